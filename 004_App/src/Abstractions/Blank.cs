@@ -1,0 +1,9 @@
+namespace Abstractions
+{
+    public class Blank
+    {
+        public Blank()
+        {
+        }
+    }
+}

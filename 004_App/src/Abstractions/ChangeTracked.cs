@@ -1,0 +1,34 @@
+using App.Layout;
+using Factories;
+using SfmNodes;
+
+namespace Abstractions
+{
+    public abstract partial class ChangeTracked : UndoableCommand
+    {
+        protected bool hasFirstValue;
+        protected bool hasSecondValue;
+        protected DiagramContext firstValue;
+        protected DiagramContext secondValue;
+
+        /// <summary>
+        /// Private constructors: only nested types can create these records.
+        /// </summary>
+        private ChangeTracked(DiagramContext value, DiagramModel model)
+        {
+            this.model = model;
+            hasFirstValue = true;
+            firstValue = value;
+        }
+
+        /// <summary>
+        /// Captures the context from after the change, for the same model.
+        /// </summary>
+        private ChangeTracked(DiagramModel model, DiagramContext value)
+        {
+            this.model = model;
+            hasSecondValue = true;
+            secondValue = value;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Abstractions
+{
+    public class CommandRoot
+    {
+        public CommandRoot()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace App.Auxiliaries
+{
+    /// <summary>
+    /// The base of auxiliary nodes.
+    /// </summary>
+    public abstract class AuxiliaryBase : AuxiliaryRoot
+    {
+        public AuxiliaryBase(string name)
+            : base(name)
+        {
+        }
+    }
+}

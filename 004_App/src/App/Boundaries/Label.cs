@@ -1,0 +1,21 @@
+using App.Containers;
+using Switching;
+
+namespace App.Boundaries
+{
+    /// <summary>
+    /// Represents a label.
+    /// </summary>
+    public class Label : LabelShape
+    {
+        /// <summary>
+        /// Get the marker.
+        /// </summary>
+        public override ShapeLayer Marker => (ShapeLayer)GetParts()[0];
+
+        /// <summary>
+        /// Get the channel.
+        /// </summary>
+        public override IChannelSource Channel => (IChannelSource)GetParts()[1];
+    }
+}

@@ -1,0 +1,25 @@
+namespace App.Elements {
+   /// <summary>
+   /// Base class for composite nodes.
+   /// </summary>
+   public abstract class CompositeNode: ComponentNode, global::App.Kinds.ModuleInstanceType, global::b.INodeSource {
+      public CompositeNode(string name): base(name) {
+      }
+   }
+   
+   /// <summary>
+   /// Base class for component nodes.
+   /// </summary>
+   public abstract class ComponentNode: global::App.Boundaries.ComponentBase, global::b.INodeSource {
+      public ComponentNode(string name): base(name) {
+      }
+   }
+   
+   /// <summary>
+   /// Base class for reference nodes.
+   /// </summary>
+   public abstract class ReferenceNode: global::App.Boundaries.ReferenceBase, global::App.Kinds.ModuleInstanceType, global::b.INodeSource {
+      public ReferenceNode(string name): base(name) {
+      }
+   }
+}

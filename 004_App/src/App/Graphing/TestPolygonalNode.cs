@@ -1,0 +1,54 @@
+using Flows;
+using Model;
+
+namespace App.Graphing
+{
+	// Test PolygonalNode
+	public class TestPolygonalNode
+		: NodeDescriptor
+	{
+		// Returns the element factories that will be slots.
+		public override IDescribable[] Ports
+		{
+			get
+			{
+				// The single polygon slot becomes element 0 of the node.
+				return new IDescribable[]
+				{
+					PolygonFactory.Instance
+				};
+			}
+		}
+
+		// Returns a brief name of item.
+		public override string DisplayName
+		{
+			get
+			{
+				return "TestPolygonalNode";
+			}
+		}
+
+		// Get the item identifier.
+		public override string FullName
+		{
+			get
+			{
+				// The full name is the identifier and must stay unique among the descriptors.
+				return "Test.TestPolygonalNode";
+			}
+		}
+
+		// Return the shared instance.
+		public static TestPolygonalNode Instance
+		{
+			get
+			{
+				return instance;
+			}
+		}
+
+		// The shared instance.
+		private static readonly TestPolygonalNode instance = new TestPolygonalNode();
+	}
+}

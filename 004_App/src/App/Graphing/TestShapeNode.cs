@@ -1,0 +1,54 @@
+using Flows;
+using Model;
+
+namespace App.Graphing
+{
+	// Test ShapeNode
+	public class TestShapeNode
+		: NodeDescriptor
+	{
+		// Returns the element factories that will be slots.
+		public override IDescribable[] Ports
+		{
+			get
+			{
+				// The single shape slot becomes element 0 of the node.
+				return new IDescribable[]
+				{
+					ShapeFactory.Instance
+				};
+			}
+		}
+
+		// Returns a brief name of item.
+		public override string DisplayName
+		{
+			get
+			{
+				return "TestShapeNode";
+			}
+		}
+
+		// Get the item identifier.
+		public override string FullName
+		{
+			get
+			{
+				// The full name is the identifier of the item, separate from its display name.
+				return "Test.TestShapeNode";
+			}
+		}
+
+		// Return the shared instance.
+		public static TestShapeNode Instance
+		{
+			get
+			{
+				return instance;
+			}
+		}
+
+		// The shared instance.
+		private static readonly TestShapeNode instance = new TestShapeNode();
+	}
+}

@@ -1,0 +1,19 @@
+using Flows;
+
+namespace App.Series
+{
+    /// <summary>
+    /// Overrides only k, returning false; every other default comes from ShapeElement.
+    /// </summary>
+    public class InertProduct : ShapeElement
+    {
+        protected override bool k()
+        {
+            return false;
+        }
+
+        public InertProduct()
+        {
+        }
+    }
+}

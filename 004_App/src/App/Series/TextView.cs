@@ -1,0 +1,28 @@
+using App.Graphing;
+using Auxiliaries2;
+
+namespace App.Series
+{
+	/// <summary>
+	/// Represents a view for the equation text.
+	/// </summary>
+	public class TextView: WPFCommand
+	{
+		/// <summary>
+		/// Creates a view for the equation.
+		/// </summary>
+		/// <param name="model">The equation.</param>
+		public TextView(Equation model): base(model)
+		{
+		}
+
+		/// <summary>
+		/// Has the signature of a handler taking ArrowStyle; this class never subscribes it itself.
+		/// </summary>
+		private void SpecsViewModelChanged(object sender, ArrowStyle e)
+		{
+			// Passes the style change on unchanged to observers of this view.
+			Notify(e);
+		}
+	}
+}

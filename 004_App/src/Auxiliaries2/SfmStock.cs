@@ -1,0 +1,65 @@
+namespace Auxiliaries2
+{
+    public class SfmStock : global::Model.NodeDescriptor
+    {
+        private static readonly global::Auxiliaries2.SfmStock instance;
+
+        private static readonly global::Model.IDescribable[] components;
+
+        public static global::Auxiliaries2.SfmStock Instance
+        {
+            get
+            {
+                return instance;
+            }
+        }
+        /// <summary>
+        /// Lookup key for the element, separate from DisplayName, which is only the shown title.
+        /// </summary>
+        public override string Identifier
+        {
+            get
+            {
+                return "RenreNex.SFM.Stock";
+            }
+        }
+        public override string DisplayName
+        {
+            get
+            {
+                return "SFM Stock";
+            }
+        }
+        public override global::Model.IDescribable[] Components
+        {
+            get
+            {
+                return components;
+            }
+        }
+        public global::App.Panels.StockRecord Resolve(global::Abstractions.Scale m)
+        {
+            return null;
+        }
+        public string Describe(global::Abstractions.Scale m)
+        {
+            return null;
+        }
+        public global::Abstractions.Scale Lookup(global::App.Panels.StockRecord m)
+        {
+            return global::Abstractions.Scale.Default;
+        }
+        public SfmStock()
+        {
+        }
+        static SfmStock()
+        {
+            // The static constructor runs once, before Instance is first read, so every reader
+            // gets this same object.
+            instance = new global::Auxiliaries2.SfmStock();
+            // These four builders make the element's diagram parts. Components hands out this one
+            // array every time, so writing into it changes it for all callers.
+            components = new global::Model.IDescribable[]{global::Captions.ManagedLayerFactory.Instance14, global::Captions.ReturnBranchFactory.Instance10, global::App.Layout.DescribedItemFactory.Instance, global::Flows.StockFactory.Instance};
+        }
+    }
+}

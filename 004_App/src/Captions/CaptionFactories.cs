@@ -1,0 +1,56 @@
+using Flows;
+using Model;
+
+namespace Captions
+{
+    /// <summary>
+    /// Despite the name, creates a TitleCaption.
+    /// </summary>
+    public class FlowHost : LabelFactory
+    {
+        public static readonly FlowHost Instance3 = new FlowHost();
+
+        protected FlowHost()
+        {
+        }
+
+        public override IShape CreateElement()
+        {
+            return new TitleCaption();
+        }
+    }
+
+    /// <summary>
+    /// Despite the name, creates a ValueCaption.
+    /// </summary>
+    public class LoopFactory : LabelFactory
+    {
+        public static readonly LoopFactory Instance5 = new LoopFactory();
+
+        protected LoopFactory()
+        {
+        }
+
+        public override IShape CreateElement()
+        {
+            return new ValueCaption();
+        }
+    }
+
+    /// <summary>
+    /// Despite the name, creates a HintCaption.
+    /// </summary>
+    public class ShuntFactory : LabelFactory
+    {
+        public static readonly ShuntFactory Instance8 = new ShuntFactory();
+
+        protected ShuntFactory()
+        {
+        }
+
+        public override IShape CreateElement()
+        {
+            return new HintCaption();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using Flows;
+using Model;
+
+namespace Captions
+{
+    /// <summary>
+    /// Same overrides as ManagedLayer, but it keeps the base default shape.
+    /// </summary>
+    public class ShuntLayer : ShapeElement
+    {
+        public ShuntLayer()
+        {
+        }
+
+        protected override bool k()
+        {
+            return true;
+        }
+
+        protected override int L()
+        {
+            return 2;
+        }
+
+        protected override bool m()
+        {
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Singleton factory for ShuntLayer; the field is named Instance9.
+    /// </summary>
+    public class ShuntLayerFactory : ShapeFactory
+    {
+        public static readonly ShuntLayerFactory Instance9 = new ShuntLayerFactory();
+
+        protected ShuntLayerFactory()
+        {
+        }
+
+        public override IShape CreateElement()
+        {
+            return new ShuntLayer();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace Contracts;
+
+
+using Abstractions;
+
+public class ConnectorBase : ConnectorItem
+{
+    public ConnectorBase(ConnectorOwner owner)
+        : base(owner)
+    {
+    }
+
+    /// <summary>
+    /// Casts the owner back to the ConnectorOwner type passed to the constructor.
+    /// </summary>
+    public ConnectorOwner GetConnectorKind()
+    {
+        return (ConnectorOwner)base.GetOwner();
+    }
+}

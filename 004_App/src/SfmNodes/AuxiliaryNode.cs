@@ -1,0 +1,14 @@
+namespace SfmNodes;
+
+using System;
+
+/// <summary>
+/// Abstract base for auxiliary nodes; it only passes the name up to AuxiliaryNodeBase.
+/// </summary>
+public abstract class AuxiliaryNode : AuxiliaryNodeBase
+{
+    public AuxiliaryNode(String name)
+        : base(name)
+    {
+    }
+}

@@ -1,0 +1,20 @@
+namespace App.Contracts
+{
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public interface IChangeNotifier
+    {
+        /// <summary>
+        /// The owner can be replaced after creation, so the notifier may move between owners.
+        /// </summary>
+        global::App.Contracts.OwnerHandle Owner { get; set; }
+
+        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> Changed { get; }
+
+        /// <summary>
+        /// State is settable from outside; StateChanged is the event to watch when it changes.
+        /// </summary>
+        global::App.Contracts.Point State { get; set; }
+
+        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> StateChanged { get; }
+    }
+}

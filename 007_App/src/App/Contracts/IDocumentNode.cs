@@ -1,0 +1,29 @@
+namespace App.Contracts
+{
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public interface IDocumentNode
+    {
+        /// <summary>
+        /// Children and Attributes are keyed by name, so adding under a name that already exists
+        /// meets the dictionary's rule on duplicate keys.
+        /// </summary>
+        string Key { get; }
+
+        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Children { get; }
+
+        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Attributes { get; }
+
+        void AddChild(string name, global::App.Contracts.INamedItem item);
+
+        void AddAttribute(string name, global::App.Contracts.INamedItem item);
+
+        void RemoveChild(string name);
+
+        void RemoveAttribute(string name);
+
+        /// <summary>
+        /// Clear affects both the children and the attributes of this node.
+        /// </summary>
+        void Clear();
+    }
+}

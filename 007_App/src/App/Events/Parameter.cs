@@ -1,0 +1,56 @@
+using System;
+
+namespace App.Events
+{
+    [Serializable]
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public delegate void ItemChangedHandler(object sender, ItemChangedArgs e);
+
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public interface IScopeListener
+    {
+        /// <summary>
+        /// Enter and Exit are called in pairs around an activatable scope.
+        /// </summary>
+        void Enter(global::App.Events.IActivatable s);
+
+        void Exit(global::App.Events.IActivatable s);
+    }
+
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public interface IBatchListener
+    {
+        /// <summary>
+        /// Push and Pop bracket one batch entry; Flush hands over the collected relation pair.
+        /// </summary>
+        void Push(global::App.Events.BatchEntry d);
+
+        void Pop(global::App.Events.BatchEntry d);
+
+        void Flush(global::App.Events.RelationPair s);
+    }
+
+    [Serializable]
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public delegate void NodeChangedHandler(object sender, NodeChangedArgs e);
+
+    [Serializable]
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public class ItemChangedArgs : global::System.EventArgs
+    {
+        internal global::App.Events.RelationPair change;
+    }
+
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public interface IActivatable
+    {
+        void Activate();
+    }
+
+    [Serializable]
+    [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public class NodeChangedArgs : global::System.EventArgs
+    {
+        internal global::App.Contracts.Box target;
+    }
+}

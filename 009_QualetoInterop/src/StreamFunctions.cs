@@ -1,0 +1,209 @@
+using System;
+using System.Linq;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Simulation.Qualeto;
+using StreamData = Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>;
+
+namespace QualetoInterop;
+
+/// Functions over arrays of streams that deliver named records.
+[RequireQualifiedAccess]
+[CompilationRepresentation(CompilationRepresentationFlags.ModuleSuffix)]
+[CompilationMapping(SourceConstructFlags.Module)]
+public static class StreamFunctions
+{
+    /// Get the underlying array of streams.
+    public static Deferred<StreamData> GetStream(StreamHolder stream) => stream.Value;
+
+    /// Combine the specified streams into one array of the given dimension.
+    public static StreamHolder MergeArray(int count, StreamHolder[] streams)
+    {
+        if (streams.Length == 0)
+        {
+            throw new DefinitionError("The array has zero length.");
+        }
+        Deferred<StreamData>[] sources = streams.Select(s => s.Value).ToArray();
+        return StreamHolder.Create(ArrayOps.CombineAll(count, sources));
+    }
+
+    /// Take the element with the specified index.
+    public static StreamHolder Take(StreamHolder stream, int index) =>
+        StreamHolder.Create(ArrayOps.GetElement(stream.Value, index));
+
+    /// Get the start indices of the array.
+    public static Outcome<int> Peek(StreamHolder stream) =>
+        Outcome<int>.Create(ArrayOps.GetStartIndices(stream.Value));
+
+    /// Get the start index of the array in the specified dimension.
+    public static Outcome<int> PeekN(StreamHolder stream, int dimension) =>
+        Outcome<int>.Create(ArrayOps.GetStartIndexAt(stream.Value, dimension));
+
+    /// Get the end indices of the array.
+    public static Outcome<int> Drop(StreamHolder stream) =>
+        Outcome<int>.Create(ArrayOps.GetEndIndices(stream.Value));
+
+    /// Get the end index of the array in the specified dimension.
+    public static Outcome<int> DropN(StreamHolder stream, int dimension) =>
+        Outcome<int>.Create(ArrayOps.GetEndIndexAt(stream.Value, dimension));
+
+    /// Get the lower bounds of the array.
+    public static Outcome<int> Last(StreamHolder stream) =>
+        Outcome<int>.Create(ArrayOps.GetLowerBounds(stream.Value));
+
+    /// Get the lower bound of the array in the specified dimension.
+    public static Outcome<int> LastN(StreamHolder stream, int dimension) =>
+        Outcome<int>.Create(ArrayOps.GetLowerBoundAt(stream.Value, dimension));
+
+    /// Get the number of dimensions of the array.
+    public static int Count(StreamHolder stream) => ArrayOps.GetCount(stream.Value);
+
+    /// A stream that never delivers anything.
+    public static StreamHolder Empty() =>
+        StreamHolder.Create(Deferred<StreamData>.Create(StreamModule.Empty<Arrival<FSharpMap<string, object>>>()));
+
+    /// Limit the scalar stream to the number of items read from the specified parameter.
+    public static StreamHolder Delay(StreamHolder stream, Parameter<int> limit)
+    {
+        // The input must be a scalar stream; GetScalar is applied before the limit is set up.
+        StreamData source = ArrayOps.GetScalar(stream.Value);
+        // StreamWorkflow.stream.Delay wraps the construction, so the parameter is read only when
+        // the stream starts, not when Delay is called. A model whose parameter changes between
+        // runs therefore gets the count of the run in progress.
+        StreamData limited = StreamWorkflow.stream.Delay<Arrival<FSharpMap<string, object>>>(new DelayedStream(limit, source));
+        return StreamHolder.Create(Deferred<StreamData>.Create(limited));
+    }
+
+    /// A stream with uniformly distributed delays.
+    public static StreamHolder RandomUniform(double min, double max) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformMap(min, max)));
+
+    /// A stream with uniformly distributed integer delays.
+    public static StreamHolder RandomUniformInt(int min, int max) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformIntMap(min, max)));
+
+    /// A stream with triangularly distributed delays.
+    public static StreamHolder RandomTriangular(double min, double median, double max) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomTriangularMap(min, median, max)));
+
+    /// A stream with normally distributed delays.
+    public static StreamHolder RandomNormal(double mean, double deviation) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomNormalMap(mean, deviation)));
+
+    /// A stream with exponentially distributed delays.
+    public static StreamHolder RandomExponential(double mean) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomExponentialMap(mean)));
+
+    /// A stream with Erlang distributed delays.
+    public static StreamHolder RandomErlang(double scale, int shape) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomErlangMap(scale, shape)));
+
+    /// A stream with Poisson distributed delays.
+    public static StreamHolder RandomPoisson(double mean) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomPoissonMap(mean)));
+
+    /// A stream with binomially distributed delays.
+    public static StreamHolder RandomBinomial(double probability, int trials) =>
+        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomBinomialMap(probability, trials)));
+
+    /// <summary>
+    /// Applies GetElement once per index from position start onward, each step indexing into the
+    /// previous result. When start equals the array length the stream comes back unchanged.
+    /// </summary>
+    internal static StreamHolder Chain(int[] indices, int start, StreamHolder stream)
+    {
+        // The loop tests with != rather than <, so a start greater than indices.Length never meets
+        // the exit condition and keeps indexing past the end of the array.
+        for (int i = start; i != indices.Length; i++)
+        {
+            stream = StreamHolder.Create(ArrayOps.GetElement(stream.Value, indices[i]));
+        }
+        return stream;
+    }
+
+    /// <summary>
+    /// A process body that reads the count parameter for the current run and passes it to the
+    /// continuation.
+    /// </summary>
+    [Serializable]
+    internal sealed class ParameterProcess : FSharpFunc<Tuple<ProcId, ContParams<int>, Point>, Unit>
+    {
+        public Parameter<int> ProcessCount;
+
+        internal ParameterProcess(Parameter<int> processCount)
+        {
+            ProcessCount = processCount;
+        }
+
+        public override Unit Invoke(Tuple<ProcId, ContParams<int>, Point> args)
+        {
+            ContParams<int> cont = args.Item2;
+            Point point = args.Item3;
+            // When cancellation was requested before the read, the flag is cleared and control
+            // moves to the cancel continuation, so no count is produced.
+            if (cont.Aux.Id.CancellationActivated)
+            {
+                cont.Aux.Id.DeactivateCancellation();
+                return FSharpFunc<Unit, Point>.InvokeFast<Unit>(cont.Aux.CCont, null, point);
+            }
+            Run run = point.Run;
+            int value = 0;
+            Exception error = null;
+            // The parameter is read inside try so that its failure reaches the error continuation
+            // instead of propagating through the simulation.
+            try
+            {
+                value = ProcessCount.Invoke.Invoke(run);
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            // Exactly one continuation is called: the normal one with the count, or the error one
+            // with the caught exception.
+            if (error == null)
+            {
+                return FSharpFunc<int, Point>.InvokeFast<Unit>(cont.Cont, value, point);
+            }
+            return FSharpFunc<Exception, Point>.InvokeFast<Unit>(cont.Aux.ECont, error, point);
+        }
+    }
+
+    /// <summary>
+    /// Maps the count read from the parameter to the first count items of the inner stream.
+    /// </summary>
+    [Serializable]
+    internal sealed class TakeStream : FSharpFunc<int, StreamData>
+    {
+        public StreamData InnerStream;
+
+        internal TakeStream(StreamData innerStream)
+        {
+            InnerStream = innerStream;
+        }
+
+        public override StreamData Invoke(int count) =>
+            StreamModule.Take<Arrival<FSharpMap<string, object>>>(count, InnerStream);
+    }
+
+    /// <summary>
+    /// The deferred body of Delay. It binds the parameter-reading process to TakeStream, so the
+    /// inner stream is limited to the count read from the parameter at run time.
+    /// </summary>
+    [Serializable]
+    internal sealed class DelayedStream : FSharpFunc<Unit, StreamData>
+    {
+        public Parameter<int> Limit;
+        public StreamData Tail;
+
+        internal DelayedStream(Parameter<int> limit, StreamData tail)
+        {
+            Limit = limit;
+            Tail = tail;
+        }
+
+        public override StreamData Invoke(Unit unit) =>
+            StreamWorkflow.stream.Bind<int, Arrival<FSharpMap<string, object>>>(
+                new Proc<int>(new ParameterProcess(Limit)), new TakeStream(Tail));
+    }
+}

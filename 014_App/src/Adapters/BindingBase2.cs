@@ -1,0 +1,13 @@
+using Nodes;
+
+namespace Adapters
+{
+	public abstract class BindingBase2 : ActionLoggerBase
+	{
+		protected BindingBase2(App.Core2.TreeNode node) : base(node)
+		{
+			// A node without a host gets no parent logger.
+			this.parentLogger = node.GetHost() != null ? node.GetHost().GetLogger() : null;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using System.Collections;
+
+namespace Adapters
+{
+    /// <summary>
+    /// Counter owned by a storage provider and holding parameters.
+    /// </summary>
+    public interface IPageHandler : App.Contexts.ICounter, App.Events.IRecordIndex, ICollection, IEnumerable
+    {
+        [System.Runtime.CompilerServices.SpecialName]
+        App.Events.IRecordRoot Provider();
+
+        [System.Runtime.CompilerServices.SpecialName]
+        global::Core.IStorageProvider GetOwner();
+
+        [System.Runtime.CompilerServices.SpecialName]
+        void SetOwner(global::Core.IStorageProvider p0);
+
+        [System.Runtime.CompilerServices.SpecialName]
+        void AddItemChanging(App.Events.RecordArchivedHandler p0);
+
+        [System.Runtime.CompilerServices.SpecialName]
+        void RemoveItemChanging(App.Events.RecordArchivedHandler p0);
+
+        [System.Runtime.CompilerServices.SpecialName]
+        void GetByKey(App.Events.RecordMarkHandler p0);
+
+        [System.Runtime.CompilerServices.SpecialName]
+        void IndexOf(App.Events.RecordMarkHandler p0);
+
+        /// <summary>
+        /// AddParameter appends; InsertParameter places at an index.
+        /// </summary>
+        int AddParameter(global::Core.ParameterDescriptor p0);
+
+        void InsertParameter(int p0, global::Core.ParameterDescriptor p1);
+    }
+}

@@ -1,0 +1,1713 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using App.Contexts;
+using App.Core2;
+using App.Events;
+using Core;
+using Nodes;
+using Wrappers;
+
+namespace Adapters
+{
+    /// <summary>
+    /// Base for tree nodes, built from a model element and a storage provider.
+    /// </summary>
+    public abstract class TreeNode : RequestBase
+    {
+        protected TreeNode(ModelElement element, IStorageProvider storage) : base(element, storage)
+        {
+        }
+
+        protected abstract class ChildSlot : RequestBase.ChangeHost
+        {
+            protected abstract class ExpandableChildSlot : RequestBase.ChangeHost.ChangeHostItem
+            {
+                protected ExpandableChildSlot(TreeNode.ChildSlot owner) : base(owner)
+                {
+                }
+
+                /// <summary>
+                /// After completion, the host node is resumed, but only if something still
+                /// references it.
+                /// </summary>
+                protected override void OnCompleted()
+                {
+                    base.OnCompleted();
+                    ResumeIfReferenced((TreeNode)(object)GetHost());
+                }
+
+                private static void ResumeIfReferenced(TreeNode node)
+                {
+                    if (node.HasReferences())
+                    {
+                        node.Resume();
+                    }
+                }
+            }
+        }
+    }
+}
+
+namespace App.Controls
+{
+    /// <summary>
+    /// Ties a data item to its ObservableOwner container, and each lifecycle stage calls base
+    /// first, then reports to the container under the data item as key.
+    /// </summary>
+    public abstract class NodeLink : TrackedNode
+    {
+        protected readonly NodeRef dataItem;
+        protected readonly ObservableOwner container;
+
+        /// <summary>
+        /// The same data item is passed to the base and also kept as the key used in the container.
+        /// </summary>
+        protected NodeLink(NodeRef dataItem, ObservableOwner container) : base((CacheBase)dataItem, (TrackedNode)container)
+        {
+            this.dataItem = dataItem;
+            this.container = container;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public NodeRef CreateChildCollection()
+        {
+            return dataItem;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override ModelElement GetOwner()
+        {
+            return container;
+        }
+
+        /// <summary>
+        /// A link keeps no child store of its own.
+        /// </summary>
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override IKeyedStore GetStorage()
+        {
+            return null;
+        }
+
+        protected override void OnPrepare()
+        {
+            base.OnPrepare();
+            container.InsertLink(dataItem, this);
+        }
+
+        protected override void OnChanged()
+        {
+            base.OnChanged();
+            container.ActivateLinkSlot(dataItem, this);
+        }
+
+        protected override void OnCommit()
+        {
+            base.OnCommit();
+            container.SwapLink(dataItem, this);
+        }
+
+        /// <summary>
+        /// Removal from the container happens after base, so base still sees the link registered.
+        /// </summary>
+        protected override void RaiseChanged()
+        {
+            base.RaiseChanged();
+            container.DeleteLink(dataItem, this);
+        }
+    }
+
+    /// <summary>
+    /// The view-side counterpart of NodeLink: it registers itself in its ItemOwner under the data
+    /// item of the link it wraps.
+    /// </summary>
+    public abstract class ViewLink : TrackedLink
+    {
+        protected readonly NodeRef dataItem;
+        protected readonly ItemOwner owner;
+
+        protected ViewLink(NodeLink link, ItemOwner owner) : base((ModelElement)link, (TrackedLink)owner)
+        {
+            // The key is taken from the wrapped link, so the view item and the model link share
+            // one key.
+            dataItem = link.CreateChildCollection();
+            this.owner = owner;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public NodeRef GetViewDataItem()
+        {
+            return dataItem;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override TreeNode GetOwner()
+        {
+            return owner;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override IItemList GetStorage()
+        {
+            return null;
+        }
+
+        protected override void OnPrepare()
+        {
+            base.OnPrepare();
+            owner.InsertItem(dataItem, this);
+        }
+
+        protected override void OnChanged()
+        {
+            base.OnChanged();
+            owner.ActivateItemSlot(dataItem, this);
+        }
+
+        protected override void OnCommit()
+        {
+            base.OnCommit();
+            owner.SwapItem(dataItem, this);
+        }
+
+        /// <summary>
+        /// The item is removed only after base has flushed pending work.
+        /// </summary>
+        protected override void FlushPending()
+        {
+            base.FlushPending();
+            owner.DeleteItem(dataItem, this);
+        }
+    }
+
+    public abstract class LinkBase : ForwardingLink
+    {
+        protected LinkBase(TrackedCollectionBase source, IStorageRecord record) : base(source, record)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Owns a keyed collection of NodeLink children, which start and stop with this owner and raise
+    /// add and remove events.
+    /// </summary>
+    public abstract class ObservableOwner : TrackedNode
+    {
+        protected readonly TrackedCollectionBase dataSource;
+        /// <summary>
+        /// The collection is created in the constructor, but it builds its dictionary only when the
+        /// first link is stored.
+        /// </summary>
+        private ObservableOwner.ChildCollection children;
+
+        protected ObservableOwner(TrackedCollectionBase dataSource, INodeSource nodeSource) : base((CacheBase)dataSource, nodeSource)
+        {
+            this.dataSource = dataSource;
+            children = new ObservableOwner.ChildCollection(this);
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public TrackedCollectionBase CreateChildCollection()
+        {
+            return dataSource;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override ModelElement GetOwner()
+        {
+            return this;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override IKeyedStore GetStorage()
+        {
+            return children;
+        }
+
+        /// <summary>
+        /// Whether the owner runs is checked again after base, and every child link is resumed or
+        /// suspended to match it, so children follow their owner.
+        /// </summary>
+        protected override void OnUnloading()
+        {
+            base.OnUnloading();
+            if (IsUnsuspended())
+            {
+                children.StartLinks();
+                return;
+            }
+            children.StopLinks();
+        }
+
+        /// <summary>
+        /// These lifecycle hooks are not supported on this owner type, and calling any of them
+        /// throws.
+        /// </summary>
+        protected override void OnRollback()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnUpdated()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnFinish()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void RaiseUpdated()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntryCommitted(TreeNode entry)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntryFlushing(TreeNode entry)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntryFlushed(TreeNode entry)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntryFinishing(TreeNode entry)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntriesUpdating(ICollection entries)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntriesUpdated(ICollection entries)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntriesReplacing(ICollection entries)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnEntriesRelinking(ICollection entries)
+        {
+            throw new InvalidOperationException();
+        }
+
+        /// <summary>
+        /// These virtual steps let subclasses wrap each stage of a link's life; the internal
+        /// methods below are the only entry points NodeLink uses.
+        /// </summary>
+        protected virtual void AddLink(NodeRef key, NodeLink link)
+        {
+            children.StoreLink(key, (ModelElement)link);
+        }
+
+        protected virtual void ActivateLink(NodeRef key, NodeLink link)
+        {
+            children.NotifyLinkStored(key, (ModelElement)link);
+        }
+
+        protected virtual void ReplaceLink(NodeRef key, NodeLink link)
+        {
+            children.NotifyLinkReleased(key, (ModelElement)link);
+        }
+
+        protected virtual void RemoveLink(NodeRef key, NodeLink link)
+        {
+            children.EraseLink(key, (ModelElement)link);
+        }
+
+        internal void InsertLink(NodeRef key, NodeLink link)
+        {
+            AddLink(key, link);
+        }
+
+        internal void ActivateLinkSlot(NodeRef key, NodeLink link)
+        {
+            ActivateLink(key, link);
+        }
+
+        internal void SwapLink(NodeRef key, NodeLink link)
+        {
+            ReplaceLink(key, link);
+        }
+
+        internal void DeleteLink(NodeRef key, NodeLink link)
+        {
+            RemoveLink(key, link);
+        }
+
+        /// <summary>
+        /// Keyed store of child links. While no link has ever been stored, the dictionary stays
+        /// null and every read acts as if the store were empty.
+        /// </summary>
+        protected class ChildCollection : IKeyedStore, IEntryCollection, ICollection, IEnumerable
+        {
+            private ObservableOwner owner;
+            private IDictionary links;
+            private IDictionary handlers;
+
+            /// <summary>
+            /// This is a shared empty list whose enumerator stands in for the missing dictionary,
+            /// so enumerating an empty collection never allocates a dictionary.
+            /// </summary>
+            private static readonly IList EmptyList = new ArrayList(1);
+
+            public ChildCollection(ObservableOwner owner)
+            {
+                this.owner = owner;
+                links = null;
+                handlers = null;
+            }
+
+            public bool IsSynchronized => false;
+
+            /// <summary>
+            /// SyncRoot is the owner, but IsSynchronized is false, so callers must lock on the
+            /// owner themselves.
+            /// </summary>
+            public object SyncRoot => owner;
+
+            public int Count => links?.Count ?? 0;
+
+            public void CopyTo(Array array, int index)
+            {
+                links?.Values.CopyTo(array, index);
+            }
+
+            public IEnumerator GetEnumerator() => links?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
+
+            public ModelElement this[NodeRef key]
+            {
+                get
+                {
+                    if (links == null)
+                    {
+                        return null;
+                    }
+                    return (ModelElement)links[key];
+                }
+            }
+
+            public bool ContainsLink(NodeRef key)
+            {
+                return links != null && links.Contains(key);
+            }
+
+            /// <summary>
+            /// This is true only if the element is the very object stored under its context key; a
+            /// different element under the same key gives false.
+            /// </summary>
+            public bool Matches(ModelElement element)
+            {
+                return links != null && (object)element == links[element.GetContext()];
+            }
+
+            /// <summary>
+            /// An existing link is reused; otherwise the key creates and attaches a new element,
+            /// and this method does not add it to the collection.
+            /// </summary>
+            public ModelElement GetOrCreateLink(NodeRef key)
+            {
+                ModelElement link = this[key];
+                if (link == null)
+                {
+                    link = key.CreateElement(owner.GetKey());
+                    key.AttachElement(link);
+                }
+                return link;
+            }
+
+            /// <summary>
+            /// These subscribe methods have empty bodies, so the handlers they take are never
+            /// stored or raised.
+            /// </summary>
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryFailed(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryFailed(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryCleared(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryCleared(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryReset(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryReset(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddNotifier(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryRenamed(RecordFailedHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryOpened(RecordCountHandler handler)
+            {
+                // AddHandler may return a new dictionary, so the result is kept; RemoveHandler's
+                // result is not reassigned.
+                handlers = EventHandlers.AddHandler(handlers, EventHandlers.HandlerKeyOne, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryOpened(RecordCountHandler handler)
+            {
+                EventHandlers.RemoveHandler(handlers, EventHandlers.HandlerKeyOne, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryClosed(RecordCountHandler handler)
+            {
+                handlers = EventHandlers.AddHandler(handlers, EventHandlers.HandlerKeyTwo, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryClosed(RecordCountHandler handler)
+            {
+                EventHandlers.RemoveHandler(handlers, EventHandlers.HandlerKeyTwo, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddEntryLoaded(RecordCountHandler handler)
+            {
+                handlers = EventHandlers.AddHandler(handlers, EventHandlers.HandlerKeyThree, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntryLoaded(RecordCountHandler handler)
+            {
+                EventHandlers.RemoveHandler(handlers, EventHandlers.HandlerKeyThree, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddChangedHandler(RecordCountHandler handler)
+            {
+                handlers = EventHandlers.AddHandler(handlers, EventHandlers.HandlerKeyFour, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveEntrySaved(RecordCountHandler handler)
+            {
+                EventHandlers.RemoveHandler(handlers, EventHandlers.HandlerKeyFour, handler);
+            }
+
+            /// <summary>
+            /// Each event has its own handler key, and the key is reached only through this raise
+            /// method.
+            /// </summary>
+            protected virtual void OnLinkCreated(ModelElement link)
+            {
+                EventHandlers.RaiseHandler(handlers, EventHandlers.HandlerKeyOne, this, link);
+            }
+
+            protected virtual void OnLinkUpdated(ModelElement link)
+            {
+                EventHandlers.RaiseHandler(handlers, EventHandlers.HandlerKeyTwo, this, link);
+            }
+
+            protected virtual void OnLinkDeleted(ModelElement link)
+            {
+                EventHandlers.RaiseHandler(handlers, EventHandlers.HandlerKeyThree, this, link);
+            }
+
+            protected virtual void OnLinkChanged(ModelElement link)
+            {
+                EventHandlers.RaiseHandler(handlers, EventHandlers.HandlerKeyFour, this, link);
+            }
+
+            /// <summary>
+            /// The created event is raised before the dictionary is built or the link is added, so
+            /// handlers never find the new link in the collection yet.
+            /// </summary>
+            internal void StoreLink(NodeRef key, ModelElement link)
+            {
+                OnLinkCreated(link);
+                if (links == null)
+                {
+                    links = new HybridDictionary();
+                }
+                // A link added while the owner runs is resumed here, so it matches siblings
+                // already started by StartLinks; a link added while the owner is suspended stays
+                // as it is until StartLinks.
+                if (owner.IsUnsuspended())
+                {
+                    link.Resume();
+                }
+                // Add throws on a duplicate key, and by then the created event has already fired
+                // and the link may already be resumed.
+                links.Add(key, link);
+            }
+
+            internal void NotifyLinkStored(NodeRef key, ModelElement link)
+            {
+                OnLinkUpdated(link);
+            }
+
+            internal void NotifyLinkReleased(NodeRef key, ModelElement link)
+            {
+                OnLinkDeleted(link);
+            }
+
+            /// <summary>
+            /// The link is suspended only when the owner runs, which matches the resume it was
+            /// given in StoreLink; the changed event is raised even when the collection was never
+            /// built.
+            /// </summary>
+            internal void EraseLink(NodeRef key, ModelElement link)
+            {
+                if (links != null)
+                {
+                    if (owner.IsUnsuspended())
+                    {
+                        link.Suspend();
+                    }
+                    links.Remove(key);
+                }
+                OnLinkChanged(link);
+            }
+
+            /// <summary>
+            /// Does nothing when no link has been stored yet.
+            /// </summary>
+            internal void StartLinks()
+            {
+                if (links != null)
+                {
+                    foreach (object link in links.Values)
+                    {
+                        ((ModelElement)link).Resume();
+                    }
+                }
+            }
+
+            internal void StopLinks()
+            {
+                if (links != null)
+                {
+                    foreach (object link in links.Values)
+                    {
+                        ((ModelElement)link).Suspend();
+                    }
+                }
+            }
+        }
+    }
+
+    public abstract class ReadOnlyLinkBase : NodeSet
+    {
+        protected ReadOnlyLinkBase(IBindingSource source) : base(source)
+        {
+        }
+
+        /// <summary>
+        /// Every replica open and close hook throws, so this set never accepts replicas through
+        /// these paths.
+        /// </summary>
+        protected override void OnReplicaOpening(ModelElement element)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicaOpened(ModelElement element)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicaClosing(ModelElement element)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicaClosed(ModelElement element)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicasOpening(ICollection elements)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicasOpened(ICollection elements)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicasClosing(ICollection elements)
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnReplicasClosed(ICollection elements)
+        {
+            throw new InvalidOperationException();
+        }
+    }
+
+    /// <summary>
+    /// Owns a keyed collection of ViewLink items, which are activated and deactivated with this
+    /// owner.
+    /// </summary>
+    public abstract class ItemOwner : TrackedLink
+    {
+        private ItemOwner.ItemCollection items;
+
+        protected ItemOwner(ModelElement element, IStorageProvider storage) : base(element, storage)
+        {
+            items = new ItemOwner.ItemCollection(this);
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override TreeNode GetOwner()
+        {
+            return this;
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override IItemList GetStorage()
+        {
+            return items;
+        }
+
+        /// <summary>
+        /// Every item is activated or deactivated to match this owner's new state after base has
+        /// updated it.
+        /// </summary>
+        protected override void OnActivationChanged()
+        {
+            base.OnActivationChanged();
+            if (IsActive())
+            {
+                items.StartItems();
+                return;
+            }
+            items.StopItems();
+        }
+
+        /// <summary>
+        /// These hooks are not supported on an item owner, and calling any of them throws.
+        /// </summary>
+        protected override void OnRollback()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnUpdated()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnFinish()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected override void OnFlushed()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected virtual void AddItem(NodeRef key, ViewLink link)
+        {
+            items.StoreItem(key, (TreeNode)link);
+        }
+
+        protected virtual void ActivateItem(NodeRef key, ViewLink link)
+        {
+            items.NotifyItemStored(key, (TreeNode)link);
+        }
+
+        protected virtual void ReplaceItem(NodeRef key, ViewLink link)
+        {
+            items.NotifyItemReleased(key, (TreeNode)link);
+        }
+
+        protected virtual void RemoveItem(NodeRef key, ViewLink link)
+        {
+            items.EraseItem(key, (TreeNode)link);
+        }
+
+        internal void InsertItem(NodeRef key, ViewLink link)
+        {
+            AddItem(key, link);
+        }
+
+        internal void ActivateItemSlot(NodeRef key, ViewLink link)
+        {
+            ActivateItem(key, link);
+        }
+
+        internal void SwapItem(NodeRef key, ViewLink link)
+        {
+            ReplaceItem(key, link);
+        }
+
+        internal void DeleteItem(NodeRef key, ViewLink link)
+        {
+            RemoveItem(key, link);
+        }
+
+        /// <summary>
+        /// Item store keyed like ChildCollection; the dictionary stays null until the first item is
+        /// stored.
+        /// </summary>
+        protected class ItemCollection : IItemList, IFilterCollection, ICollection, IEnumerable
+        {
+            private ItemOwner owner;
+            private IDictionary items;
+            private IDictionary handlers;
+
+            private static readonly IList EmptyList = new ArrayList(1);
+
+            public ItemCollection(ItemOwner owner)
+            {
+                this.owner = owner;
+                items = null;
+                handlers = null;
+            }
+
+            public bool IsSynchronized => false;
+
+            public object SyncRoot => owner;
+
+            public int Count => items?.Count ?? 0;
+
+            public void CopyTo(Array array, int index)
+            {
+                items?.Values.CopyTo(array, index);
+            }
+
+            public IEnumerator GetEnumerator() => items?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
+
+            public TreeNode this[NodeRef key]
+            {
+                get
+                {
+                    if (items == null)
+                    {
+                        return null;
+                    }
+                    return (TreeNode)items[key];
+                }
+            }
+
+            public bool ContainsItem(NodeRef key)
+            {
+                return items != null && items.Contains(key);
+            }
+
+            /// <summary>
+            /// This is true only for the exact item stored under its element's context key.
+            /// </summary>
+            public bool Contains2(TreeNode item)
+            {
+                return items != null && (object)item == items[item.GetElement().GetContext()];
+            }
+
+            /// <summary>
+            /// A missing item is resolved through the owner element's link store, creating the link
+            /// if needed, and is then inserted on the element; it is not added to this collection
+            /// here.
+            /// </summary>
+            public TreeNode GetOrCreateItem(NodeRef key)
+            {
+                TreeNode item = this[key];
+                if (item == null)
+                {
+                    ModelElement element = ((TreeNode)owner).GetElement().GetStorage().GetOrCreateLink(key);
+                    item = element.ResolveEntry(owner.GetStorageProvider());
+                    element.InsertEntry(item);
+                }
+                return item;
+            }
+
+            /// <summary>
+            /// These observer methods have empty bodies and ignore their handlers.
+            /// </summary>
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddPrimaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemovePrimaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddSecondaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveSecondaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddTertiaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveTertiaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddQuaternaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveQuaternaryObserver(CommandHandler handler)
+            {
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddActivatingHandler(StateHandler handler)
+            {
+                // Handler keys are paired as follows: Activating uses InsertedKey, Activated uses
+                // RemovedKey, Deactivating uses ModifiedKey and Deactivated uses ResetKey, and the
+                // raise methods below fire the same keys.
+                handlers = ItemEvents.AddItemHandler(handlers, ItemEvents.InsertedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveActivatingHandler(StateHandler handler)
+            {
+                ItemEvents.RemoveItemHandler(handlers, ItemEvents.InsertedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddActivatedHandler(StateHandler handler)
+            {
+                handlers = ItemEvents.AddItemHandler(handlers, ItemEvents.RemovedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveActivatedHandler(StateHandler handler)
+            {
+                ItemEvents.RemoveItemHandler(handlers, ItemEvents.RemovedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddDeactivatingHandler(StateHandler handler)
+            {
+                handlers = ItemEvents.AddItemHandler(handlers, ItemEvents.ModifiedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveDeactivatingHandler(StateHandler handler)
+            {
+                ItemEvents.RemoveItemHandler(handlers, ItemEvents.ModifiedKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void AddDeactivatedHandler(StateHandler handler)
+            {
+                handlers = ItemEvents.AddItemHandler(handlers, ItemEvents.ResetKey, handler);
+            }
+
+            [global::System.Runtime.CompilerServices.SpecialName]
+            public void RemoveDeactivatedHandler(StateHandler handler)
+            {
+                ItemEvents.RemoveItemHandler(handlers, ItemEvents.ResetKey, handler);
+            }
+
+            protected virtual void OnItemCreated(TreeNode item)
+            {
+                ItemEvents.RaiseItemEvent(handlers, ItemEvents.InsertedKey, this, item);
+            }
+
+            protected virtual void OnItemUpdated(TreeNode item)
+            {
+                ItemEvents.RaiseItemEvent(handlers, ItemEvents.RemovedKey, this, item);
+            }
+
+            protected virtual void OnItemDeleted(TreeNode item)
+            {
+                ItemEvents.RaiseItemEvent(handlers, ItemEvents.ModifiedKey, this, item);
+            }
+
+            protected virtual void OnItemChanged(TreeNode item)
+            {
+                ItemEvents.RaiseItemEvent(handlers, ItemEvents.ResetKey, this, item);
+            }
+
+            /// <summary>
+            /// Mirrors StoreLink: the created event fires first, the item is activated if the owner
+            /// is active, and a duplicate key throws after both have happened.
+            /// </summary>
+            internal void StoreItem(NodeRef key, TreeNode item)
+            {
+                OnItemCreated(item);
+                if (items == null)
+                {
+                    items = new HybridDictionary();
+                }
+                if (owner.IsActive())
+                {
+                    item.Activate();
+                }
+                items.Add(key, item);
+            }
+
+            internal void NotifyItemStored(NodeRef key, TreeNode item)
+            {
+                OnItemUpdated(item);
+            }
+
+            internal void NotifyItemReleased(NodeRef key, TreeNode item)
+            {
+                OnItemDeleted(item);
+            }
+
+            /// <summary>
+            /// The item is deactivated only while the owner is active, which matches StoreItem; the
+            /// changed event fires even with no dictionary.
+            /// </summary>
+            internal void EraseItem(NodeRef key, TreeNode item)
+            {
+                if (items != null)
+                {
+                    if (owner.IsActive())
+                    {
+                        item.Deactivate();
+                    }
+                    items.Remove(key);
+                }
+                OnItemChanged(item);
+            }
+
+            internal void StartItems()
+            {
+                if (items != null)
+                {
+                    foreach (object item in items.Values)
+                    {
+                        ((TreeNode)item).Activate();
+                    }
+                }
+            }
+
+            internal void StopItems()
+            {
+                if (items != null)
+                {
+                    foreach (object item in items.Values)
+                    {
+                        ((TreeNode)item).Deactivate();
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Passes the change events of a replica counter on to the model adapter taken from the source,
+    /// but only while this object is the adapter's current selection.
+    /// </summary>
+    public abstract class ForwardingLink : global::App.Controls.Base.ReplicaCounter
+    {
+        protected readonly ModelAdapter bindingTarget;
+
+        protected ForwardingLink(TrackedCollectionBase source, IStorageRecord record) : base(source, record)
+        {
+            // The adapter is read once here, so the link stays bound to the adapter of its source
+            // for its whole life.
+            bindingTarget = source.GetAdapter();
+        }
+
+        [global::System.Runtime.CompilerServices.SpecialName]
+        public override ModelAdapter Root()
+        {
+            return bindingTarget;
+        }
+
+        /// <summary>
+        /// Every override below calls base and then forwards to the adapter, and only while this
+        /// object is the adapter's current selection; a link that is not selected changes only its
+        /// own state.
+        /// </summary>
+        protected override void RaiseClosedInternal()
+        {
+            base.RaiseClosedInternal();
+            // This is a reference comparison, so an equal but distinct selection does not count.
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.UpdateState();
+            }
+        }
+
+        protected override void RaiseClosed()
+        {
+            base.RaiseClosed();
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.RaiseStateUpdated();
+            }
+        }
+
+        protected override void RaiseStarted()
+        {
+            base.RaiseStarted();
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyStarted();
+            }
+        }
+
+        protected override void RaiseStartedInternal()
+        {
+            base.RaiseStartedInternal();
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyStartedInternal();
+            }
+        }
+
+        protected override void RaiseStopped()
+        {
+            base.RaiseStopped();
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyStopped();
+            }
+        }
+
+        protected override void OnReplicaCreated(ModelElement element)
+        {
+            base.OnReplicaCreated(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaCreated(element);
+            }
+        }
+
+        protected override void OnReplicaStateChanged(ModelElement element)
+        {
+            base.OnReplicaStateChanged(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaStateChanged(element);
+            }
+        }
+
+        protected override void LoadEntry(ModelElement element)
+        {
+            base.LoadEntry(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryLoaded(element);
+            }
+        }
+
+        protected override void OnReplicaDeleted(ModelElement element)
+        {
+            base.OnReplicaDeleted(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaDeleted(element);
+            }
+        }
+
+        protected override void OnReplicaChanged(ModelElement element)
+        {
+            base.OnReplicaChanged(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaChanged(element);
+            }
+        }
+
+        /// <summary>
+        /// The adapter is told before the base adds the element, and the record is pointed at the
+        /// new element only after, so the record never names an element the base has not yet added.
+        /// </summary>
+        protected override void OnReplicaAdded(ModelElement element)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaAdding(element);
+            }
+            base.OnReplicaAdded(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                element.GetRecord().SetActiveElement(element);
+                element.GetRecord().UpdateState();
+                element.GetRecord().RaiseStateUpdated();
+            }
+        }
+
+        protected override void OnReplicaAttached(ModelElement element)
+        {
+            base.OnReplicaAttached(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaAttached(element);
+            }
+        }
+
+        /// <summary>
+        /// In the "-ing" and "-Detaching" overrides the adapter is told before base runs, so it
+        /// sees the element while it is still attached.
+        /// </summary>
+        protected override void OnReplicaDetaching(ModelElement element)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaDetaching(element);
+            }
+            base.OnReplicaDetaching(element);
+        }
+
+        /// <summary>
+        /// Before base runs, the removed element's record has its active element cleared and is
+        /// refreshed, so the record never points at an element the base has already removed; the
+        /// adapter hears of the removal only after the base is done.
+        /// </summary>
+        protected override void OnReplicaRemoved(ModelElement element)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                element.GetRecord().SetActiveElement((ModelElement)null);
+                element.GetRecord().UpdateState();
+                element.GetRecord().RaiseStateUpdated();
+            }
+            base.OnReplicaRemoved(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaRemoved(element);
+            }
+        }
+
+        /// <summary>
+        /// This is the batch form of OnReplicaAdded: the adapter is told first, then base runs,
+        /// then the records are set, updated and raised in three separate passes.
+        /// </summary>
+        protected override void OnReplicasAdded(ICollection elements)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasAdding(elements);
+            }
+            base.OnReplicasAdded(elements);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                // Each step runs over the whole collection before the next begins, so every record
+                // has its active element set before any record updates or raises its state.
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().SetActiveElement(element);
+                }
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().UpdateState();
+                }
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().RaiseStateUpdated();
+                }
+            }
+        }
+
+        protected override void OnReplicasAttached(ICollection elements)
+        {
+            base.OnReplicasAttached(elements);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasAttached(elements);
+            }
+        }
+
+        protected override void OnReplicasDetaching(ICollection elements)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasDetaching(elements);
+            }
+            base.OnReplicasDetaching(elements);
+        }
+
+        /// <summary>
+        /// This is the batch form of OnReplicaRemoved, in the same order: clear the records, run
+        /// base, then notify the adapter.
+        /// </summary>
+        protected override void OnReplicasRemoved(ICollection elements)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                // All records are cleared first, then all update, then all raise, so no raise sees
+                // a record still naming a removed element.
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().SetActiveElement((ModelElement)null);
+                }
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().UpdateState();
+                }
+                foreach (ModelElement element in elements)
+                {
+                    element.GetRecord().RaiseStateUpdated();
+                }
+            }
+            base.OnReplicasRemoved(elements);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasRemoved(elements);
+            }
+        }
+
+        /// <summary>
+        /// Opening is reported to the adapter before base runs, and Opened after, so adapter
+        /// notices come outside the base step.
+        /// </summary>
+        protected override void OnReplicaOpening(ModelElement element)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaOpening(element);
+            }
+            base.OnReplicaOpening(element);
+        }
+
+        protected override void OnReplicaOpened(ModelElement element)
+        {
+            base.OnReplicaOpened(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaOpened(element);
+            }
+        }
+
+        protected override void OnReplicaClosing(ModelElement element)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaClosing(element);
+            }
+            base.OnReplicaClosing(element);
+        }
+
+        protected override void OnReplicaClosed(ModelElement element)
+        {
+            base.OnReplicaClosed(element);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicaClosed(element);
+            }
+        }
+
+        protected override void OnReplicasOpening(ICollection elements)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasOpening(elements);
+            }
+            base.OnReplicasOpening(elements);
+        }
+
+        protected override void OnReplicasOpened(ICollection elements)
+        {
+            base.OnReplicasOpened(elements);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasOpened(elements);
+            }
+        }
+
+        protected override void OnReplicasClosing(ICollection elements)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasClosing(elements);
+            }
+            base.OnReplicasClosing(elements);
+        }
+
+        protected override void OnReplicasClosed(ICollection elements)
+        {
+            base.OnReplicasClosed(elements);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyReplicasClosed(elements);
+            }
+        }
+
+        protected override void OnEntryAdding(TreeNode entry)
+        {
+            base.OnEntryAdding(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryAdding(entry);
+            }
+        }
+
+        protected override void OnEntryRemoving(TreeNode entry)
+        {
+            base.OnEntryRemoving(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryRemoving(entry);
+            }
+        }
+
+        protected override void OnEntryInserted(TreeNode entry)
+        {
+            base.OnEntryInserted(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryInserted(entry);
+            }
+        }
+
+        protected override void OnEntryDeleted(TreeNode entry)
+        {
+            base.OnEntryDeleted(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryDeleted(entry);
+            }
+        }
+
+        protected override void OnEntryUpdating(TreeNode entry)
+        {
+            base.OnEntryUpdating(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryUpdating(entry);
+            }
+        }
+
+        protected override void OnEntryDetaching(TreeNode entry)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryDetaching(entry);
+            }
+            base.OnEntryDetaching(entry);
+        }
+
+        protected override void OnNameAdded(TreeNode entry)
+        {
+            base.OnNameAdded(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyNameAdded(entry);
+            }
+        }
+
+        protected override void OnEntryCommitting(TreeNode entry)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryCommitting(entry);
+            }
+            base.OnEntryCommitting(entry);
+        }
+
+        protected override void OnNameRemoved(TreeNode entry)
+        {
+            base.OnNameRemoved(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyNameRemoved(entry);
+            }
+        }
+
+        protected override void OnEntriesAdding(ICollection entries)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesAdding(entries);
+            }
+            base.OnEntriesAdding(entries);
+        }
+
+        protected override void OnNamesAdded(ICollection entries)
+        {
+            base.OnNamesAdded(entries);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyNamesAdded(entries);
+            }
+        }
+
+        protected override void OnEntriesInserted(ICollection entries)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesInserted(entries);
+            }
+            base.OnEntriesInserted(entries);
+        }
+
+        protected override void OnNamesRemoved(ICollection entries)
+        {
+            base.OnNamesRemoved(entries);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyNamesRemoved(entries);
+            }
+        }
+
+        protected override void OnEntryFlushing(TreeNode entry)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryFlushing(entry);
+            }
+            base.OnEntryFlushing(entry);
+        }
+
+        protected override void OnEntryFlushed(TreeNode entry)
+        {
+            base.OnEntryFlushed(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryFlushed(entry);
+            }
+        }
+
+        protected override void OnEntryFinishing(TreeNode entry)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryFinishing(entry);
+            }
+            base.OnEntryFinishing(entry);
+        }
+
+        protected override void OnEntryUpdated(TreeNode entry)
+        {
+            base.OnEntryUpdated(entry);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntryUpdated(entry);
+            }
+        }
+
+        protected override void OnEntriesUpdating(ICollection entries)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesUpdating(entries);
+            }
+            base.OnEntriesUpdating(entries);
+        }
+
+        protected override void OnEntriesUpdated(ICollection entries)
+        {
+            base.OnEntriesUpdated(entries);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesUpdated(entries);
+            }
+        }
+
+        protected override void OnEntriesReplacing(ICollection entries)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesReplacing(entries);
+            }
+            base.OnEntriesReplacing(entries);
+        }
+
+        protected override void OnEntriesRelinking(ICollection entries)
+        {
+            base.OnEntriesRelinking(entries);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyEntriesRelinking(entries);
+            }
+        }
+
+        protected override void OnLinkAdding(TreeItem link)
+        {
+            base.OnLinkAdding(link);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkAdding(link);
+            }
+        }
+
+        protected override void OnLinkInserted(TreeItem link)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkInserted(link);
+            }
+            base.OnLinkInserted(link);
+        }
+
+        protected override void OnLinkDeleted(TreeItem link)
+        {
+            base.OnLinkDeleted(link);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkDeleted(link);
+            }
+        }
+
+        protected override void OnLinkUpdating(TreeItem link)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkUpdating(link);
+            }
+            base.OnLinkUpdating(link);
+        }
+
+        protected override void OnLinkUpdated(TreeItem link)
+        {
+            base.OnLinkUpdated(link);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkUpdated(link);
+            }
+        }
+
+        protected override void OnLinkEntriesAdding(ICollection links)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesAdding(links);
+            }
+            base.OnLinkEntriesAdding(links);
+        }
+
+        protected override void OnLinkEntriesRemoving(ICollection links)
+        {
+            base.OnLinkEntriesRemoving(links);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesRemoving(links);
+            }
+        }
+
+        protected override void OnLinkEntriesInserted(ICollection links)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesInserted(links);
+            }
+            base.OnLinkEntriesInserted(links);
+        }
+
+        protected override void OnLinkEntriesDeleted(ICollection links)
+        {
+            base.OnLinkEntriesDeleted(links);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesDeleted(links);
+            }
+        }
+
+        protected override void OnLinkReplacing(TreeItem link)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkReplacing(link);
+            }
+            base.OnLinkReplacing(link);
+        }
+
+        protected override void OnLinkRelinking(TreeItem link)
+        {
+            base.OnLinkRelinking(link);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkRelinking(link);
+            }
+        }
+
+        protected override void OnLinkDetaching(TreeItem link)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkDetaching(link);
+            }
+            base.OnLinkDetaching(link);
+        }
+
+        protected override void OnLinkReattaching(TreeItem link)
+        {
+            base.OnLinkReattaching(link);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkReattaching(link);
+            }
+        }
+
+        protected override void OnLinkEntriesUpdating(ICollection links)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesUpdating(links);
+            }
+            base.OnLinkEntriesUpdating(links);
+        }
+
+        protected override void OnLinkEntriesUpdated(ICollection links)
+        {
+            base.OnLinkEntriesUpdated(links);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesUpdated(links);
+            }
+        }
+
+        protected override void OnLinkEntriesReplacing(ICollection links)
+        {
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesReplacing(links);
+            }
+            base.OnLinkEntriesReplacing(links);
+        }
+
+        protected override void OnLinkEntriesRelinking(ICollection links)
+        {
+            base.OnLinkEntriesRelinking(links);
+            if ((object)bindingTarget.CurrentSelection() == this)
+            {
+                bindingTarget.NotifyLinkEntriesRelinking(links);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace App.Adapters
+{
+    /// <summary>
+    /// Supplies a combined enumeration over its items.
+    /// </summary>
+    public interface IItemProvider
+    {
+        CombinedEnumerable GetCombinedEnumerable();
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections;
+
+namespace App.Contexts
+{
+    /// <summary>
+    /// Indexed by node link.
+    /// </summary>
+    [System.Reflection.DefaultMember("Item")]
+    public interface IKeyedStore : App.Events.IEntryCollection, ICollection, IEnumerable
+    {
+        /// <summary>
+        /// GetLink only looks up; GetOrCreateLink adds a missing element.
+        /// </summary>
+        [System.Runtime.CompilerServices.SpecialName]
+        App.Events.ModelElement GetLink(global::Nodes.NodeLink p0);
+
+        App.Events.ModelElement GetOrCreateLink(global::Nodes.NodeLink p0);
+    }
+}

@@ -1,0 +1,33 @@
+using Core;
+using App.Events;
+
+namespace App.Contexts
+{
+	/// <summary>
+	/// Represents arguments for an event raised when the name of an item changes.
+	/// </summary>
+	public class KeyChangedEventArgs : ItemEventArgs
+	{
+		private Translate oldName;
+		private Translate newName;
+
+		public KeyChangedEventArgs(Q parameter, Translate oldName, Translate newName)
+			: base(parameter)
+		{
+			this.oldName = oldName;
+			this.newName = newName;
+		}
+
+		/// <summary>
+		/// This hides the base Item property. Code that reads Item through an ItemEventArgs
+		/// reference gets the parameter, while this type's Item gets the old name.
+		/// </summary>
+		public new Translate Item {
+			get { return oldName; }
+		}
+
+		public Translate NewKey {
+			get { return newName; }
+		}
+	}
+}

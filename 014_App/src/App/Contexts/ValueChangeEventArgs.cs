@@ -1,0 +1,33 @@
+using Core;
+using App.Events;
+
+namespace App.Contexts
+{
+	/// <summary>
+	/// Represents arguments for an event raised when a value of an item changes.
+	/// </summary>
+	public class ValueChangeEventArgs : ItemEventArgs
+	{
+		private IStorageProvider oldValue;
+		private IStorageProvider newValue;
+	
+		public ValueChangeEventArgs(Q parameter, IStorageProvider oldValue, IStorageProvider newValue)
+			: base(parameter)
+		{
+			this.oldValue = oldValue;
+			this.newValue = newValue;
+		}
+
+		/// <summary>
+		/// This hides the base Item property and returns the old value. Read it through
+		/// ItemEventArgs to get the parameter.
+		/// </summary>
+		public new IStorageProvider Item {
+			get { return oldValue; }
+		}
+
+		public IStorageProvider NewValue {
+			get { return newValue; }
+		}
+	}	
+}

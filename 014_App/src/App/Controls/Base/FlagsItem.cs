@@ -1,0 +1,73 @@
+using global::Core;
+using global::App.Core2;
+using global::App.Events;
+using global::App.Rules;
+
+namespace App.Controls.Base;
+
+/// <summary>
+/// Flag set A starts all true and flag set B all false, and both have four slots.
+/// </summary>
+public abstract class FlagsItem : RelationOwner
+{
+	private bool flagAll = true;
+
+	/// <summary>
+	/// The flag arrays are indexed by ToExtendedIndex(direction), which must return a value from 0
+	/// to 3.
+	/// </summary>
+	private bool[] flagsA = new bool[4] { true, true, true, true };
+
+	private bool[] flagsB = new bool[4];
+
+	public override bool FlagAll()
+	{
+		return flagAll;
+	}
+
+	public override bool FlagA(Direction direction)
+	{
+		return flagsA[NameRegistry.ToExtendedIndex(direction)];
+	}
+
+	public override bool FlagB(Direction direction)
+	{
+		return flagsB[NameRegistry.ToExtendedIndex(direction)];
+	}
+
+	protected FlagsItem(ModelElement element, IStorageProvider storage)
+		: base(element, storage)
+	{
+	}
+
+	private void SetFlagAll(bool value)
+	{
+		if (flagAll != value)
+		{
+			flagAll = value;
+			OnActivating();
+		}
+	}
+
+	/// <summary>
+	/// The caller passes both the direction and its index. The direction is used only in the change
+	/// notice, so the two must agree.
+	/// </summary>
+	private void SetFlagA(Direction direction, int index, bool value)
+	{
+		if (flagsA[index] != value)
+		{
+			flagsA[index] = value;
+			((TreeNode)this).OnFlagAChanged(direction);
+		}
+	}
+
+	private void SetFlagB(Direction direction, int index, bool value)
+	{
+		if (flagsB[index] != value)
+		{
+			flagsB[index] = value;
+			((TreeNode)this).OnFlagBChanged(direction);
+		}
+	}
+}

@@ -1,0 +1,112 @@
+namespace App.Controls.Base;
+/// <summary>Represents a node that tracks readiness in total and per direction.</summary>
+public abstract partial class FlagsItem : RelationOwner
+{
+    protected abstract partial class IndexedCounterState : RelationOwner.LabelState
+    {
+        private void SetActive(bool active)
+        {
+            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).SetActive(active);
+        }
+        private void SetIndexedActive(App.Core2.Direction direction, int index, bool active)
+        {
+            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).SetIndexedActive(direction, index, active);
+        }
+        private void ClearIndexedActive(App.Core2.Direction direction, int index, bool active)
+        {
+            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).ClearIndexedActive(direction, index, active);
+        }
+        private void IncrementPost()
+        {
+            if (this.readyCount == this.count++)
+            {
+                this.SetActive(false);
+            }
+        }
+        private void IncrementPre()
+        {
+            int ready = this.readyCount + 1;
+            this.readyCount = ready;
+            if (ready == this.count)
+            {
+                this.SetActive(true);
+            }
+        }
+        private void DecrementPre()
+        {
+            int ready = this.readyCount;
+            int total = this.count - 1;
+            this.count = total;
+            if (ready == total)
+            {
+                this.SetActive(true);
+            }
+        }
+        private void DecrementPost()
+        {
+            if (this.readyCount-- == this.count)
+            {
+                this.SetActive(false);
+            }
+        }
+        private void AcquireIndexed(App.Core2.Direction direction, int index)
+        {
+            if (this.indexedCounts[index] == 0)
+            {
+                this.ClearIndexedActive(direction, index, true);
+            }
+            if (this.indexedReadyCounts[index] == this.indexedCounts[index]++)
+            {
+                this.SetIndexedActive(direction, index, false);
+            }
+        }
+        private void IncrementIndexed(App.Core2.Direction direction, int index)
+        {
+            ref int ready = ref this.indexedReadyCounts[index];
+            int value = ready + 1;
+            ready = value;
+            if (value == this.indexedCounts[index])
+            {
+                this.SetIndexedActive(direction, index, true);
+            }
+        }
+        private void ReleaseIndexed(App.Core2.Direction direction, int index)
+        {
+            int ready = this.indexedReadyCounts[index];
+            ref int total = ref this.indexedCounts[index];
+            int value = total - 1;
+            total = value;
+            if (ready == value)
+            {
+                this.SetIndexedActive(direction, index, true);
+            }
+            if (this.indexedCounts[index] == 0)
+            {
+                this.ClearIndexedActive(direction, index, false);
+            }
+        }
+        private void DecrementIndexed(App.Core2.Direction direction, int index)
+        {
+            if (this.indexedReadyCounts[index]-- == this.indexedCounts[index])
+            {
+                this.SetIndexedActive(direction, index, false);
+            }
+        }
+        private void AcquireItem(App.Core2.Direction direction)
+        {
+            this.AcquireIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
+        }
+        private void IncrementItem(App.Core2.Direction direction)
+        {
+            this.IncrementIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
+        }
+        private void ReleaseItem(App.Core2.Direction direction)
+        {
+            this.ReleaseIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
+        }
+        private void DecrementItem(App.Core2.Direction direction)
+        {
+            this.DecrementIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
+        }
+    }
+}

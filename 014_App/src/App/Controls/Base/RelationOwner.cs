@@ -1,0 +1,112 @@
+using global::App.Core2;
+using global::Core;
+using global::App.Events;
+
+namespace App.Controls.Base;
+
+public abstract class RelationOwner : TrackerBase
+{
+	private ElementPath ownedPath;
+
+	public override ElementPath OwnedPath()
+	{
+		return ownedPath;
+	}
+
+	protected RelationOwner(ModelElement element, IStorageProvider storage)
+		: base(element, storage)
+	{
+		// The path is built once at construction and rebuilt only through RefreshOwnedPaths.
+		ownedPath = BuildOwnedPath();
+	}
+
+	private void SetOwnedPath(ElementPath path)
+	{
+		// This is a reference comparison unless ElementPath overloads the != operator; only a
+		// changed path raises the notice.
+		if (ownedPath != path)
+		{
+			ownedPath = path;
+			OnOwnedPathChanged();
+		}
+	}
+
+	private ElementPath BuildOwnedPath()
+	{
+		return ElementPath.Create(ownerElement.GetTypeDescriptor(), storageProvider.Name());
+	}
+
+	private static void SetOwnedPath(RelationOwner owner, ElementPath path)
+	{
+		owner.SetOwnedPath(path);
+	}
+
+	private static void RefreshLabel(LabelState state)
+	{
+		if (state != null)
+		{
+			state.RefreshLabel();
+		}
+	}
+
+	/// <summary>
+	/// Does nothing for a null owner. Children that are RelationOwners receive the owner's path
+	/// object itself rather than their own build, then refresh their label and notify their
+	/// element.
+	/// </summary>
+	internal static void RefreshOwnedPaths(RelationOwner owner)
+	{
+		if (owner != null)
+		{
+			ElementPath path = owner.BuildOwnedPath();
+			SetOwnedPath(owner, path);
+			// The as cast gives null when the slot is not a LabelState, and RefreshLabel skips
+			// null.
+			RefreshLabel(owner.GetTreeNode().GetChildSlot() as LabelState);
+			foreach (TreeNode item in owner.Children())
+			{
+				if (item is RelationOwner)
+				{
+					SetOwnedPath(item as RelationOwner, path);
+					RefreshLabel(item.GetTreeNode().GetChildSlot() as LabelState);
+					item.Element().NotifyEntryUpdated(item);
+				}
+			}
+		}
+	}
+
+	protected abstract class LabelState : global::Adapters.TreeNode.ChildSlot
+	{
+		private string label;
+
+		public override string Label()
+		{
+			return label;
+		}
+
+		/// <summary>
+		/// The label is the target record's key text.
+		/// </summary>
+		private string BuildLabel()
+		{
+			return base.Target().Record().Key().ToString();
+		}
+
+		internal void RefreshLabel()
+		{
+			SetLabel(BuildLabel());
+		}
+
+		private void SetLabel(string value)
+		{
+			// Both changing and changed notices are raised, but only when the text actually
+			// differs.
+			if (label != value)
+			{
+				OnLabelChanging();
+				label = value;
+				OnLabelChanged();
+			}
+		}
+	}
+}

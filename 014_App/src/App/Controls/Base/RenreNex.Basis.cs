@@ -1,0 +1,112 @@
+using Core;
+using App.Events;
+using App.Core2;
+using Nodes;
+
+namespace App.Controls.Base
+{
+	/// <summary>Represents a basic element contained within a block diagram.
+	/// </summary>
+	public abstract partial class SectionNaming: TrackedCounter
+	{
+		#region Fields
+		private DisplayFormatter? formatter;
+		#endregion // Fields
+
+		
+		
+		#region Constructors
+		/// <summary>Initializes a new instance of the SectionNaming class within the specified container.
+		/// </summary>
+		protected SectionNaming(CacheBase cache, INodeSource source)
+			: base(cache, source)
+		{
+			formatter = ResolveFormatter();
+		}
+		#endregion // Constructors
+
+		#region Fields
+		/// <summary>Gets the display formatter of the element.
+		/// </summary>
+		/// <returns>A display formatter or null.</returns>
+		public override DisplayFormatter? Parent
+		{
+			get { return formatter; }
+		}
+		#endregion // Fields
+
+		#region Methods
+
+		/// <summary>Gets the display formatter associated with the element.
+		/// </summary>
+		/// <returns>A display formatter or null for the root element.
+		/// </returns>
+		private DisplayFormatter? ResolveFormatter()
+		{
+				// The root element gets no formatter. Every other element builds one from its
+				// owner's descriptor and its own name.
+				if (!object.ReferenceEquals(key, context.GetModel().GetRoot()))
+				{
+					return DisplayFormatter.Create(context.GetElementMap().Find(((IStorageProvider)key).Owner).GetDescriptor(), ((IStorageProvider)key).Name);
+				}
+				return null;
+		}
+
+		private void SetFormatter(DisplayFormatter? value)
+		{
+			// OnRefreshing is raised only when the formatter changes, so a rebuild that resolves
+			// an equal value stays quiet.
+			if (formatter != value)
+			{
+				formatter = value;
+				OnRefreshing();
+			}
+		}
+
+		private static void SetFormatter(SectionNaming element, DisplayFormatter? value)
+		{
+			element.SetFormatter(value);
+		}
+
+		private static void RefreshName(SectionNameBase? section)
+		{
+			if (section != null)
+			{
+				section.RefreshSectionName();
+			}
+		}
+
+		internal static void RebuildTree(SectionNaming? tree)
+		{
+			if (tree != null)
+			{
+				// Resolved once and shared with the nested elements in storage, which carry their
+				// container's formatter.
+				DisplayFormatter? value = tree.ResolveFormatter();
+				SetFormatter(tree, value);
+				RefreshName(tree.GetSection() as SectionNameBase);
+				foreach (ModelElement? element in tree.GetStorage())
+				{
+					if (element is SectionNaming)
+					{
+						SetFormatter(element as SectionNaming, value);
+						RefreshName(element.GetSection() as SectionNameBase);
+						element.GetContext().Update(element);
+					}
+				}
+				// Node sources recurse as subtrees, and other children are rebuilt as relations. A
+				// lookup of another type becomes null and is skipped.
+				foreach (IStorageProvider? provider in tree.GetKey().GetChildren())
+				{
+					if (provider is INodeSource)
+					{
+						RebuildTree(tree.GetContext().GetElementMap().Find((INodeSource)provider) as SectionNaming);
+						continue;
+					}
+					RelationOwner.RebuildTree(tree.GetChildren().Find(provider) as RelationOwner);
+				}
+			}
+		}
+		#endregion // Methods
+	}
+}

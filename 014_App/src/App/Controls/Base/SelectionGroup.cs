@@ -1,0 +1,64 @@
+using System;
+
+using Adapters;
+using App.Events;
+using App.Rules;
+
+namespace App.Controls.Base {
+	/// <summary>
+	/// A sorted list that, while grouped, calls ajc() on each element it holds and F() when an
+	/// element leaves.
+	/// </summary>
+	public class SelectionGroup: SortedObservableList {
+		
+		private bool grouped;
+		
+		/// <summary>
+		/// Added elements join only when the group is already grouped; the base notification goes
+		/// first.
+		/// </summary>
+		protected override void RaiseItemAdded(IRecordNotifier item, int index) {
+			base.RaiseItemAdded(item, index);
+			if (grouped) {
+				((ControlElement)item).ajc();
+			}
+		}
+		
+		/// <summary>
+		/// F() runs on removal even when not grouped.
+		/// </summary>
+		protected override void RaiseItemRemoved(IRecordNotifier item, int index) {
+			((ControlElement)item).F();
+			base.RaiseItemRemoved(item, index);
+		}
+
+		/// <summary>
+		/// Does nothing when already grouped, so ajc() is not applied twice.
+		/// </summary>
+		public void Group() {
+			if (grouped == false) {
+				foreach (Object item in this) {
+					((ControlElement)item).ajc();
+				}
+				grouped = true;
+			}
+		}
+		
+		public void Ungroup() {
+			if (grouped == true) {
+				foreach (Object item in this) {
+					((ControlElement)item).F();
+				}
+				grouped = false;
+			}
+		}
+		
+		public virtual void OnGrouped() {
+			
+		}
+
+		public virtual void OnUngrouped() {
+			
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using App.Core2;
+
+namespace App.Controls.Base
+{
+	/// <summary>
+	/// View model bound to a single tree node.
+	/// </summary>
+	public abstract class ViewBase : ModelBase
+	{
+		protected ViewBase(TreeNode node) : base(node)
+		{
+		}
+	}
+}

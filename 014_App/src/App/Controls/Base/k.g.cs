@@ -1,0 +1,13 @@
+namespace App.Controls.Base;
+public abstract class PanelBase : ControlBase
+{
+    protected PanelBase(App.Core2.TreeNode node) : base(node)
+    {
+    }
+}
+public abstract class ModelBase : PanelBase
+{
+    protected ModelBase(App.Core2.TreeNode node) : base(node)
+    {
+    }
+}

@@ -1,0 +1,49 @@
+using App.Controls.Base;
+using Core;
+
+namespace App.Controls
+{
+	/// <summary>
+	/// Represents a view link that holds content.
+	/// </summary>
+	public abstract class ContentNode : ViewLink
+	{
+		protected ContentNode(ElementNode element, VariableNode variable) : base(element, variable)
+		{
+		}
+
+		/// <summary>
+		/// True only while content is assigned.
+		/// </summary>
+		protected override bool HasContent()
+		{
+			return content != null;
+		}
+
+		protected class PartNode : ActiveFlag.PartBase
+		{
+			protected class PartView : ActiveFlag.PartBase.PartBaseView
+			{
+				private ContentNode.PartNode part;
+
+				public PartView(ContentNode.PartNode part) : base(part)
+				{
+					this.part = part;
+				}
+
+				public override string GetLabel()
+				{
+					return "(part)";
+				}
+
+				/// <summary>
+				/// Shows the node's context key as text.
+				/// </summary>
+				public override string GetText()
+				{
+					return KeyType.ToText(this.GetNode().GetContext());
+				}
+			}
+		}
+	}
+}

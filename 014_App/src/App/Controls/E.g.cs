@@ -1,0 +1,342 @@
+using System.Collections;
+using System.Reflection;
+using System.Collections.Specialized;
+namespace App.Controls;
+/// <summary>Represents an abstract parent node that keeps its children.</summary>
+public abstract partial class Contexts2 : Events2
+{
+    protected Contexts2(App.Core2.TreeNode node) : base(node)
+    {
+        children = new Contexts2.ChildCollection(this);
+    }
+    public override App.Core2.TreeItem GetSelf()
+    {
+        return this;
+    }
+    /// <summary>Gets the children of this node.</summary>
+    public override global::Nodes.IItemCollection GetChildren()
+    {
+        return children;
+    }
+    protected override void NodeKey()
+    {
+        base.NodeKey();
+        if (this.IsAttached())
+        {
+            children.ActivateEntries();
+            return;
+        }
+        children.DeactivateEntries();
+    }
+    protected override void InsertItem()
+    {
+        throw new System.InvalidOperationException();
+    }
+    protected override void OnRemoved()
+    {
+        throw new System.InvalidOperationException();
+    }
+    protected override void MoveItem()
+    {
+        throw new System.InvalidOperationException();
+    }
+    protected override void OnCleared()
+    {
+        throw new System.InvalidOperationException();
+    }
+    /// <summary>Called before a child is added to this node.</summary>
+    protected virtual void OnChildAdded(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        children.AddEntry(key, (App.Core2.TreeItem)child);
+    }
+    /// <summary>Called after a child has been added to this node.</summary>
+    protected virtual void OnChildRemoved(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        children.ReplaceEntry(key, (App.Core2.TreeItem)child);
+    }
+    /// <summary>Called before a child is removed from this node.</summary>
+    protected virtual void OnChildAttached(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        children.UpdateEntry(key, (App.Core2.TreeItem)child);
+    }
+    /// <summary>Called after a child has been removed from this node.</summary>
+    protected virtual void OnChildDetached(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        children.RemoveEntry(key, (App.Core2.TreeItem)child);
+    }
+    internal void AddChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        this.OnChildAdded(key, child);
+    }
+    internal void RemoveChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        this.OnChildRemoved(key, child);
+    }
+    internal void AttachChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        this.OnChildAttached(key, child);
+    }
+    internal void DetachChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    {
+        this.OnChildDetached(key, child);
+    }
+    /// <summary>Represents a collection of children.</summary>
+    [DefaultMember("Item")]
+    protected partial class ChildCollection : global::Nodes.IItemCollection, App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
+    {
+        static ChildCollection()
+        {
+            emptyList = new System.Collections.ArrayList(1);
+        }
+        public ChildCollection(Contexts2 owner)
+        {
+            this.owner = owner;
+            entries = null;
+            handlers = null;
+        }
+        /// <summary>Gets a flag indicating whether this collection is synchronized.</summary>
+        public bool IsSynchronized
+        {
+            get
+            {
+                return false;
+            }
+        }
+        /// <summary>Gets the object that can be used to synchronize access to this collection.</summary>
+        public object SyncRoot
+        {
+            get
+            {
+                return owner;
+            }
+        }
+        /// <summary>Gets the count of items in this collection.</summary>
+        public int Count
+        {
+            get
+            {
+                if (entries == null)
+                {
+                    return 0;
+                }
+                return entries.Count;
+            }
+        }
+        /// <summary>
+        /// Copies to the specified array starting with the specified index.
+        /// </summary>
+        /// <param name="array">The specified array.</param>
+        /// <param name="index">The specified index.</param>
+        public void CopyTo(System.Array array, int index)
+        {
+            if (entries != null)
+            {
+                entries.Values.CopyTo(array, index);
+            }
+        }
+        /// <summary>Gets an enumerator for this collection.</summary>
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            if (entries == null)
+            {
+                return emptyList.GetEnumerator();
+            }
+            return entries.Values.GetEnumerator();
+        }
+        /// <summary>Gets a child for the specified key.</summary>
+        /// <param name="key">The specified key.</param>
+        /// <returns>Returns the child that has the specified key, or null.</returns>
+        [System.Runtime.CompilerServices.SpecialName]
+        public App.Core2.TreeItem GetEntry(global::Nodes.NodeItem key)
+        {
+            if (entries == null)
+            {
+                return null;
+            }
+            return ((App.Core2.TreeItem)entries[key]);
+        }
+        /// <summary>Returns true if contains a child with the specified key.</summary>
+        /// <param name="key">The specified key.</param>
+        public bool ContainsKey(global::Nodes.NodeItem key)
+        {
+            return (entries != null && entries.Contains(key));
+        }
+        /// <summary>Returns true if contains the specified child.</summary>
+        /// <param name="item">The specified child.</param>
+        public bool Matches(App.Core2.TreeItem item)
+        {
+            return (entries != null && (object)item == entries[item.GetNode().GetSource().GetKey()]);
+        }
+        /// <summary>Gets a child for the specified key.</summary>
+        /// <param name="key">The specified key.</param>
+        /// <returns>Returns the child that has the specified key.</returns>
+        /// <exception cref="System.ArgumentException">Occurs when there is no child defined for the specified key.</exception>
+        public App.Core2.TreeItem GetOrThrow(global::Nodes.NodeItem key)
+        {
+            App.Core2.TreeItem item = this.GetEntry(key);
+            if (item == null)
+            {
+                throw new System.ArgumentException();
+            }
+            return item;
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnStart(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnStart(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AddFocusListener(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnStop(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnPause(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnPause(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnResume(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnResume(App.Core2.ResizeHandler handler)
+        {
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnOpen(App.Core2.ItemAddedHandler handler)
+        {
+            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddingKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnOpen(App.Core2.ItemAddedHandler handler)
+        {
+            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddingKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AddItemRemovedHandler(App.Core2.ItemAddedHandler handler)
+        {
+            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddedKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnClose(App.Core2.ItemAddedHandler handler)
+        {
+            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddedKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnSave(App.Core2.ItemAddedHandler handler)
+        {
+            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovingKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnSave(App.Core2.ItemAddedHandler handler)
+        {
+            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovingKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void AttachOnLoad(App.Core2.ItemAddedHandler handler)
+        {
+            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovedKey, handler);
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void DetachOnLoad(App.Core2.ItemAddedHandler handler)
+        {
+            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovedKey, handler);
+        }
+
+        /// <summary>Notifies the listeners before the specified child is added.</summary>
+        protected virtual void RaiseItemAdded(App.Core2.TreeItem item)
+        {
+            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddingKey, this, item);
+        }
+
+        /// <summary>Notifies the listeners after the specified child has been added.</summary>
+        protected virtual void RaiseItemRemoved(App.Core2.TreeItem item)
+        {
+            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddedKey, this, item);
+        }
+
+        /// <summary>Notifies the listeners before the specified child is removed.</summary>
+        protected virtual void RaiseItemChanged(App.Core2.TreeItem item)
+        {
+            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovingKey, this, item);
+        }
+
+        /// <summary>Notifies the listeners after the specified child has been removed.</summary>
+        protected virtual void RaiseCountChanged(App.Core2.TreeItem item)
+        {
+            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovedKey, this, item);
+        }
+
+        /// <summary>Adds the specified child.</summary>
+        internal void AddEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        {
+            this.RaiseItemAdded(item);
+            if (entries == null)
+            {
+                entries = new System.Collections.Specialized.HybridDictionary();
+            }
+            if (owner.IsAttached())
+            {
+                item.Attach();
+            }
+            entries.Add(key, item);
+        }
+        internal void ReplaceEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        {
+            this.RaiseItemRemoved(item);
+        }
+        internal void UpdateEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        {
+            this.RaiseItemChanged(item);
+        }
+        /// <summary>Removes the specified child.</summary>
+        internal void RemoveEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        {
+            if (entries != null)
+            {
+                if (owner.IsAttached())
+                {
+                    item.Detach();
+                }
+                entries.Remove(key);
+            }
+            this.RaiseCountChanged(item);
+        }
+        /// <summary>
+        /// Attaches all children of the parent node.
+        /// </summary>
+        internal void ActivateEntries()
+        {
+            if (entries != null)
+            {
+                foreach (App.Core2.TreeItem item in entries.Values)
+                {
+                    item.Attach();
+                }
+            }
+        }
+        /// <summary>
+        /// Detaches all children of the parent node.
+        /// </summary>
+        internal void DeactivateEntries()
+        {
+            if (entries != null)
+            {
+                foreach (App.Core2.TreeItem item in entries.Values)
+                {
+                    item.Detach();
+                }
+            }
+        }
+    }
+}

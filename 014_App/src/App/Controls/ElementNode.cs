@@ -1,0 +1,137 @@
+using System.Collections;
+using App.Controls.Base;
+using App.Core2;
+using App.Rules;
+using Core;
+using Nodes;
+
+namespace App.Controls
+{
+	/// <summary>
+	/// Represents an element node that keeps the tracker informed about its content entries.
+	/// </summary>
+	public abstract class ElementNode : NodeLink
+	{
+		protected ElementNode(NodeRef reference, ScopeNode scope) : base(reference, scope)
+		{
+		}
+
+		/// <summary>
+		/// Each entry hook calls base first and then updates the tracker for the same key.
+		/// </summary>
+		protected override void OnEntryCommitted(TreeNode entry)
+		{
+			base.OnEntryCommitted(entry);
+			this.TrackContent((ContentNode)(object)entry);
+		}
+
+		protected override void OnEntryFlushing(TreeNode entry)
+		{
+			base.OnEntryFlushing(entry);
+			this.UntrackContent((ContentNode)(object)entry);
+		}
+
+		protected override void OnEntryFlushed(TreeNode entry)
+		{
+			base.OnEntryFlushed(entry);
+			this.OpenContent((ContentNode)(object)entry);
+		}
+
+		protected override void OnEntryFinishing(TreeNode entry)
+		{
+			base.OnEntryFinishing(entry);
+			this.CloseContent((ContentNode)(object)entry);
+		}
+
+		/// <summary>
+		/// Batch hooks repeat the single-entry tracker calls for every entry in the collection.
+		/// </summary>
+		protected override void OnEntriesUpdating(ICollection entries)
+		{
+			base.OnEntriesUpdating(entries);
+			// Every entry must be a ContentNode; any other type throws InvalidCastException.
+			foreach (ContentNode content in entries)
+			{
+				this.TrackContent(content);
+			}
+		}
+
+		protected override void OnEntriesUpdated(ICollection entries)
+		{
+			base.OnEntriesUpdated(entries);
+			foreach (ContentNode content in entries)
+			{
+				this.UntrackContent(content);
+			}
+		}
+
+		protected override void OnEntriesReplacing(ICollection entries)
+		{
+			base.OnEntriesReplacing(entries);
+			foreach (ContentNode content in entries)
+			{
+				this.OpenContent(content);
+			}
+		}
+
+		protected override void OnEntriesRelinking(ICollection entries)
+		{
+			base.OnEntriesRelinking(entries);
+			foreach (ContentNode content in entries)
+			{
+				this.CloseContent(content);
+			}
+		}
+
+		private void TrackContent(ContentNode content)
+		{
+			// The key comes from dataItem, not from the content, so all entries update the same
+			// key in their own host's tracker.
+			content.GetHost().GetContext().GetTracker().AddKey(dataItem.GetKey());
+		}
+
+		private void UntrackContent(ContentNode content)
+		{
+			content.GetHost().GetContext().GetTracker().RemoveKey(dataItem.GetKey());
+		}
+
+		private void OpenContent(ContentNode content)
+		{
+			content.GetHost().GetContext().GetTracker().OpenKey(dataItem.GetKey());
+		}
+
+		private void CloseContent(ContentNode content)
+		{
+			content.GetHost().GetContext().GetTracker().CloseKey(dataItem.GetKey());
+		}
+
+		protected class SelectionItem : CounterBase.CounterState
+		{
+			protected class SelectionItemBase : SelectionBase.SelectionState.SelectionEntry
+			{
+				public SelectionItemBase(ElementNode.SelectionItem item, KeyType key) : base(item, key)
+				{
+				}
+
+				/// <summary>
+				/// Resolves the selected key to a node; an unknown key clears the node instead of
+				/// throwing.
+				/// </summary>
+				protected override void ApplySelection()
+				{
+					base.ApplySelection();
+					TreeNode node = SessionBase.ObservableHost.ObservableHostItem.FindNode(base.GetSelectedKey());
+					if (node == null)
+					{
+						base.SetNode((TreeNode)null);
+						return;
+					}
+					// The child is looked up in the found node's items using the owner element's
+					// child collection reference.
+					TreeNode selected = node.GetItems().GetItem(((ElementNode)(object)this.ResolveOwner()).CreateChildCollection());
+					this.SetNode(selected);
+				}
+			}
+		}
+	}
+}

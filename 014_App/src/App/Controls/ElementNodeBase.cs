@@ -1,0 +1,66 @@
+using App.Core2;
+using Nodes;
+
+namespace App.Controls
+{
+	/// <summary>
+	/// Represents an element node that registers itself with its contexts.
+	/// </summary>
+	public abstract class ElementNodeBase : Events2
+	{
+		private NodeRef node;
+
+		private Contexts2 contexts;
+
+		/// <summary>
+		/// Keeps the view's data item as the key used with the contexts.
+		/// </summary>
+		protected ElementNodeBase(ViewLink link, Contexts2 contexts) : base((TreeNode)link, (Events2)contexts)
+		{
+			node = link.GetViewDataItem();
+			this.contexts = contexts;
+		}
+
+		public NodeRef GetElement()
+		{
+			return node;
+		}
+
+		public override TreeItem GetParentElement()
+		{
+			return contexts;
+		}
+
+		public override IItemCollection GetOwnerNode()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Enter and leave, start and stop call the contexts in matching pairs with the same key.
+		/// </summary>
+		protected override void OnEnterNode()
+		{
+			base.OnEnterNode();
+			contexts.AddChild(node, this);
+		}
+
+		protected override void OnLeaveNode()
+		{
+			base.OnLeaveNode();
+			contexts.RemoveChild(node, this);
+		}
+
+		protected override void OnStartNode()
+		{
+			base.OnStartNode();
+			contexts.AttachChild(node, this);
+		}
+
+		protected override void OnStopNode()
+		{
+			base.OnStopNode();
+			contexts.DetachChild(node, this);
+		}
+	}
+}

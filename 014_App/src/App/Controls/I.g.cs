@@ -1,0 +1,469 @@
+#define TRACE
+using System.Collections;
+namespace App.Controls;
+/// <summary>Keeps the elements of a node in step with the items of its storage.</summary>
+public partial class TreeSyncNode : ValueNode
+{
+    public TreeSyncNode(App.Contexts.TrackedCollectionBase owner, global::Nodes.IStorageRecord record) : base(owner, record)
+    {
+    }
+    protected override App.Events.ModelElement CreateChildNode(global::Nodes.INodeSource source)
+    {
+        App.Events.ModelElement parent = ((App.Core2.CacheBase)this.cache).GetEntryIndex().Find(source);
+        System.Diagnostics.Trace.Assert(parent != null, "parent != null");
+        return new ParentNode(this, (CounterHost)parent);
+    }
+    protected override void SubscribeEvents()
+    {
+        base.SubscribeEvents();
+        global::Core.Partition partition = this.record.Descriptor();
+        partition.AddAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
+        partition.AddAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));
+        partition.AddRemovingHandler(new global::Core.ItemAddedHandler(this.HandleRemoving));
+        partition.AddRemovedHandler(new global::Core.ItemAddedHandler(this.HandleRemoved));
+        partition.AddAddingHandler(new global::Core.CopyHandler(this.HandleAdding));
+        partition.AddAddedHandler(new global::Core.CopyHandler(this.HandleAdded));
+        partition.AddRemovingHandler(new global::Core.CopyHandler(this.HandleRemoving));
+        partition.AddRemovedHandler(new global::Core.CopyHandler(this.HandleRemoved));
+        partition.AddAddingHandler(new global::Core.StateChangedHandler(this.HandleAdding));
+        partition.AddAddedHandler(new global::Core.StateChangedHandler(this.HandleAdded));
+        partition.AddRemovingHandler(new global::Core.StateChangedHandler(this.HandleRemoving));
+        partition.AddRemovedHandler(new global::Core.StateChangedHandler(this.HandleRemoved));
+        partition.VisitItems((global::Core.IStorageBinder)new TreeSyncNode.AttachHandler(this));
+        partition.VisitItemsCompleted((global::Core.IStorageBinder)new TreeSyncNode.DetachHandler(this));
+    }
+    protected override void UnsubscribeEvents()
+    {
+        base.UnsubscribeEvents();
+        global::Core.Partition partition = this.record.Descriptor();
+        partition.RemoveAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
+        partition.RemoveAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));
+        partition.RemoveRemovingHandler(new global::Core.ItemAddedHandler(this.HandleRemoving));
+        partition.RemoveRemovedHandler(new global::Core.ItemAddedHandler(this.HandleRemoved));
+        partition.RemoveAddingHandler(new global::Core.CopyHandler(this.HandleAdding));
+        partition.RemoveAddedHandler(new global::Core.CopyHandler(this.HandleAdded));
+        partition.RemoveRemovingHandler(new global::Core.CopyHandler(this.HandleRemoving));
+        partition.RemoveRemovedHandler(new global::Core.CopyHandler(this.HandleRemoved));
+        partition.RemoveAddingHandler(new global::Core.StateChangedHandler(this.HandleAdding));
+        partition.RemoveAddedHandler(new global::Core.StateChangedHandler(this.HandleAdded));
+        partition.RemoveRemovingHandler(new global::Core.StateChangedHandler(this.HandleRemoving));
+        partition.RemoveRemovedHandler(new global::Core.StateChangedHandler(this.HandleRemoved));
+        partition.VisitItems((global::Core.IStorageBinder)new TreeSyncNode.ActivateHandler(this));
+        partition.VisitItemsCompleted((global::Core.IStorageBinder)new TreeSyncNode.DeactivateHandler(this));
+    }
+    private void HandleAdding(object sender, global::Core.NodeEventArgs e)
+    {
+        this.BeginAdd(e.Node());
+    }
+    private void HandleAdded(object sender, global::Core.NodeEventArgs e)
+    {
+        this.EndAdd(e.Node());
+    }
+    private void HandleAdding(object sender, global::Nodes.OwnedItemEventArgs e)
+    {
+        this.BeginAdd(((global::Core.NodeEventArgs)e).Node(), e.Node());
+    }
+    private void HandleAdded(object sender, global::Nodes.OwnedItemEventArgs e)
+    {
+        this.EndAdd(((global::Core.NodeEventArgs)e).Node(), e.Node());
+    }
+    private void HandleAdding(object sender, global::Nodes.OwnedItemsEventArgs e)
+    {
+        this.BeginAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+    }
+    private void HandleAdded(object sender, global::Nodes.OwnedItemsEventArgs e)
+    {
+        this.EndAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+    }
+    private void HandleRemoving(object sender, global::Core.NodeEventArgs e)
+    {
+        this.BeginRemove(e.Node());
+    }
+    private void HandleRemoved(object sender, global::Core.NodeEventArgs e)
+    {
+        this.EndRemove(e.Node());
+    }
+    private void HandleRemoving(object sender, global::Nodes.OwnedItemEventArgs e)
+    {
+        this.BeginRemove(((global::Core.NodeEventArgs)e).Node(), e.Node());
+    }
+    private void HandleRemoved(object sender, global::Nodes.OwnedItemEventArgs e)
+    {
+        this.EndRemove(((global::Core.NodeEventArgs)e).Node(), e.Node());
+    }
+    private void HandleRemoving(object sender, global::Nodes.OwnedItemsEventArgs e)
+    {
+        this.BeginRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+    }
+    private void HandleRemoved(object sender, global::Nodes.OwnedItemsEventArgs e)
+    {
+        this.EndRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+    }
+    private void BeginUpdate()
+    {
+        this.cache.Suspend();
+    }
+    private void EndUpdate()
+    {
+        this.cache.Resume();
+    }
+    private void BeginRemoval()
+    {
+        this.IncrementRemovals();
+        this.cache.Suspend();
+    }
+    private void EndRemoval()
+    {
+        this.cache.Resume();
+        this.DecrementRemovals();
+    }
+    private void IncrementRemovals()
+    {
+        this.pendingRemovals = this.pendingRemovals + 1;
+    }
+    private void DecrementRemovals()
+    {
+        int remaining = this.pendingRemovals - 1;
+        this.pendingRemovals = remaining;
+        if (remaining == 0)
+        {
+            this.cache.GetController().Update();
+        }
+    }
+    private void BeginAdd(global::Core.IStorageProvider item)
+    {
+        this.BeginUpdate();
+        this.AttachElement(((App.Core2.CacheBase)this).AcquireEntry((global::Nodes.INodeSource)item));
+    }
+    private void EndAdd(global::Core.IStorageProvider item)
+    {
+        this.CompleteAttachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+        this.EndUpdate();
+    }
+    private void BeginRemove(global::Core.IStorageProvider item)
+    {
+        this.BeginRemoval();
+        this.DetachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+    }
+    private void EndRemove(global::Core.IStorageProvider item)
+    {
+        this.CompleteDetachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+        this.EndRemoval();
+    }
+    private void BeginAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
+    {
+        this.BeginUpdate();
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.SlotPair pair = element.ResolveOrCreateLink(item);
+        if (pair.Left() != null)
+        {
+            this.AttachElement(pair.Left());
+        }
+        if (pair.Right() != null)
+        {
+            this.AttachNode(pair.Right(), element);
+        }
+    }
+    private void EndAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
+    {
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        if (pair.Left() != null)
+        {
+            this.CompleteAttachElement(pair.Left());
+        }
+        if (pair.Right() != null)
+        {
+            this.CompleteAttachNode(pair.Right(), element);
+        }
+        this.EndUpdate();
+    }
+    private void BeginRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
+    {
+        this.BeginRemoval();
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        if (pair.Left() != null)
+        {
+            this.DetachElement(pair.Left());
+        }
+        if (pair.Right() != null)
+        {
+            this.DetachNode(pair.Right(), element);
+        }
+    }
+    private void EndRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
+    {
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        if (pair.Left() != null)
+        {
+            this.CompleteDetachElement(pair.Left());
+        }
+        if (pair.Right() != null)
+        {
+            this.CompleteDetachNode(pair.Right(), element);
+        }
+        this.EndRemoval();
+    }
+    private void BeginAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
+    {
+        this.BeginUpdate();
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.CollectionPair pair = element.SplitAllEntries(items);
+        if (pair.First() != null)
+        {
+            this.AttachElements(pair.First());
+        }
+        if (pair.Second() != null)
+        {
+            this.AttachNodes(pair.Second(), element);
+        }
+    }
+    private void EndAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
+    {
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        if (pair.First() != null)
+        {
+            this.CompleteAttachElements(pair.First());
+        }
+        if (pair.Second() != null)
+        {
+            this.CompleteAttachNodes(pair.Second(), element);
+        }
+        this.EndUpdate();
+    }
+    private void BeginRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
+    {
+        this.BeginRemoval();
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        if (pair.First() != null)
+        {
+            this.DetachElements(pair.First());
+        }
+        if (pair.Second() != null)
+        {
+            this.DetachNodes(pair.Second(), element);
+        }
+    }
+    private void EndRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
+    {
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        if (pair.First() != null)
+        {
+            this.CompleteDetachElements(pair.First());
+        }
+        if (pair.Second() != null)
+        {
+            this.CompleteDetachNodes(pair.Second(), element);
+        }
+        this.EndRemoval();
+    }
+    private void AttachElement(App.Events.ModelElement element)
+    {
+        this.OnElementAdding(element);
+        element.InvokeRollback();
+        element.SetExpanded(true);
+    }
+    private void CompleteAttachElement(App.Events.ModelElement element)
+    {
+        element.InvokeUpdated();
+        this.OnElementAdded(element);
+    }
+    private void DetachElement(App.Events.ModelElement element)
+    {
+        this.OnElementRemoving(element);
+        element.InvokeFinish();
+    }
+    private void CompleteDetachElement(App.Events.ModelElement element)
+    {
+        element.SetExpanded(false);
+        element.InvokeUpdatedCore();
+        this.OnElementRemoved(element);
+        base.ReleaseEntry(element);
+    }
+    private void AttachElements(System.Collections.ICollection elements)
+    {
+        this.OnElementsAdding(elements);
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).InvokeRollback();
+        }
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).SetExpanded(true);
+        }
+    }
+    private void CompleteAttachElements(System.Collections.ICollection elements)
+    {
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).InvokeUpdated();
+        }
+        this.OnElementsAdded(elements);
+    }
+    private void DetachElements(System.Collections.ICollection elements)
+    {
+        this.OnElementsRemoving(elements);
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).InvokeFinish();
+        }
+    }
+    private void CompleteDetachElements(System.Collections.ICollection elements)
+    {
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).SetExpanded(false);
+        }
+        foreach (object element in elements)
+        {
+            ((App.Events.ModelElement)element).InvokeUpdatedCore();
+        }
+        this.OnElementsRemoved(elements);
+        this.ReleaseEntries(elements);
+    }
+    private void AttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    {
+        element.NotifyEntryCommitted(node);
+        node.InvokePrepare();
+        node.SetExpanded(true);
+    }
+    private void CompleteAttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    {
+        node.InvokeChanged();
+        element.NotifyEntryFlushing(node);
+    }
+    private void DetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    {
+        element.NotifyEntryFlushed(node);
+        node.InvokeCommit();
+    }
+    private void CompleteDetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    {
+        node.SetExpanded(false);
+        node.InvokeChangedCore();
+        element.NotifyEntryFinishing(node);
+        element.DeactivateEntry(node);
+    }
+    private void AttachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
+    {
+        element.NotifyEntriesUpdating(nodes);
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).InvokePrepare();
+        }
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).SetExpanded(true);
+        }
+    }
+    private void CompleteAttachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
+    {
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).InvokeChanged();
+        }
+        element.NotifyEntriesUpdated(nodes);
+    }
+    private void DetachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
+    {
+        element.NotifyEntriesReplacing(nodes);
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).InvokeCommit();
+        }
+    }
+    private void CompleteDetachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
+    {
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).SetExpanded(false);
+        }
+        foreach (object node in nodes)
+        {
+            ((App.Core2.TreeNode)node).InvokeChangedCore();
+        }
+        element.NotifyEntriesRelinking(nodes);
+        element.DeactivateEntries(nodes);
+    }
+    private partial class AttachHandler : global::Core.IStorageBinder
+    {
+        public AttachHandler(TreeSyncNode owner)
+        {
+            this.owner = owner;
+        }
+        public void HandleAttach(object sender, global::Core.NodeEventArgs e)
+        {
+            this.owner.BeginAdd(e.Node());
+        }
+        public void HandleAttachParent(object sender, global::Nodes.OwnedItemEventArgs e)
+        {
+            this.owner.BeginAdd(((global::Core.NodeEventArgs)e).Node(), e.Node());
+        }
+        public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
+        {
+            this.owner.BeginAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        }
+    }
+    private partial class DetachHandler : global::Core.IStorageBinder
+    {
+        public DetachHandler(TreeSyncNode owner)
+        {
+            this.owner = owner;
+        }
+        public void HandleAttach(object sender, global::Core.NodeEventArgs e)
+        {
+            this.owner.EndAdd(e.Node());
+        }
+        public void HandleAttachParent(object sender, global::Nodes.OwnedItemEventArgs e)
+        {
+            this.owner.EndAdd(((global::Core.NodeEventArgs)e).Node(), e.Node());
+        }
+        public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
+        {
+            this.owner.EndAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        }
+    }
+    private partial class ActivateHandler : global::Core.IStorageBinder
+    {
+        public ActivateHandler(TreeSyncNode owner)
+        {
+            this.owner = owner;
+        }
+        public void HandleAttach(object sender, global::Core.NodeEventArgs e)
+        {
+            this.owner.BeginRemove(e.Node());
+        }
+        public void HandleAttachParent(object sender, global::Nodes.OwnedItemEventArgs e)
+        {
+            this.owner.BeginRemove(((global::Core.NodeEventArgs)e).Node(), e.Node());
+        }
+        public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
+        {
+            this.owner.BeginRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        }
+    }
+    private partial class DeactivateHandler : global::Core.IStorageBinder
+    {
+        public DeactivateHandler(TreeSyncNode owner)
+        {
+            this.owner = owner;
+        }
+        public void HandleAttach(object sender, global::Core.NodeEventArgs e)
+        {
+            this.owner.EndRemove(e.Node());
+        }
+        public void HandleAttachParent(object sender, global::Nodes.OwnedItemEventArgs e)
+        {
+            this.owner.EndRemove(((global::Core.NodeEventArgs)e).Node(), e.Node());
+        }
+        public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
+        {
+            this.owner.EndRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        }
+    }
+}

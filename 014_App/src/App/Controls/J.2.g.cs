@@ -1,0 +1,13 @@
+namespace App.Controls;
+/// <summary>Represents a node whose item entry is a default panel.</summary>
+public class IndexedCounterHost : VariableNode
+{
+    public IndexedCounterHost(App.Events.ModelElement parent, global::Core.IStorageProvider item) : base(parent, item)
+    {
+        ((App.Core2.TreeNode)this).SetExpanded(true);
+    }
+    protected override App.Core2.TreeItem CreateItemEntry()
+    {
+        return new DefaultPanel(this);
+    }
+}

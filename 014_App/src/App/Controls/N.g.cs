@@ -1,0 +1,122 @@
+namespace App.Controls;
+/// <summary>
+/// Represents the root node that follows the items of its owner.
+/// </summary>
+public class RootNode : ControlNode
+{
+    public RootNode(global::Wrappers.IBindingSource source) : base(source)
+    {
+    }
+    protected override App.Events.ModelElement FindItem(global::Nodes.INodeSource source)
+    {
+        return new CounterHost(this, source);
+    }
+    protected override global::Nodes.NodeItem ResolveItem(global::Nodes.IStorageRecord record)
+    {
+        return new TreeSyncNode(this, record);
+    }
+    protected override void OnInitialize()
+    {
+        base.OnInitialize();
+        this.RemoveOwnerEntry();
+        this.SubscribeItems();
+        ((global::Core.IStorageProvider)this.owner).AddCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
+    }
+    protected override void OnFinalize()
+    {
+        ((global::Core.IStorageProvider)this.owner).RemoveCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
+        this.UnsubscribeItems();
+        this.DetachOwnerEntry();
+        base.OnFinalize();
+    }
+    private void HandleOwnerCommitted(object sender, global::Nodes.NameChangedArgs e)
+    {
+        this.RefreshEntry(((App.Core2.CacheBase)this).GetEntryIndex().Find(this.owner));
+    }
+    private void RemoveOwnerEntry()
+    {
+        ((App.Core2.CacheBase)this).RemoveEntry(((App.Core2.CacheBase)this).FindItem((global::Nodes.INodeSource)this.owner));
+    }
+    private void DetachOwnerEntry()
+    {
+        ((App.Core2.CacheBase)this).DetachEntry(((App.Core2.CacheBase)this).GetEntryIndex().Find(this.owner));
+    }
+    private void SubscribeItems()
+    {
+        if (this.owner.GetItems() is global::Nodes.INodeCollection)
+        {
+            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetItems();
+            nodes.AddAttached(new global::Core.ItemChangedHandler(this.HandleItemAttached));
+            nodes.AddDetached(new global::Core.ItemChangedHandler(this.HandleItemDetached));
+            nodes.AddRemoved(new global::Core.StorageEventHandler(this.HandleItemChanged));
+        }
+        else if (this.owner.GetItems() is global::Nodes.IStorageListener)
+        {
+            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetItems();
+            listener.AddItemAdded(new global::Core.ItemAddedHandler(this.HandleItemAdded));
+            listener.AddItemRemoved(new global::Core.ItemAddedHandler(this.HandleItemRemoved));
+            listener.AddPurged(new global::Core.ValueHandler(this.HandleItemRenamed));
+            listener.AddRecordRemoved(new global::Core.RecordRemovedHandler(this.HandleItemsAdded));
+            listener.AddRecordCleared(new global::Core.RecordRemovedHandler(this.HandleItemsRemoved));
+        }
+        if (this.owner.GetItems().Count > 0)
+        {
+            this.ReleaseEntries(this.DetachEntries(this.owner.GetItems()));
+        }
+    }
+    private void UnsubscribeItems()
+    {
+        if (this.owner.GetItems() is global::Nodes.INodeCollection)
+        {
+            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetItems();
+            nodes.RemoveAttached(new global::Core.ItemChangedHandler(this.HandleItemAttached));
+            nodes.RemoveDetached(new global::Core.ItemChangedHandler(this.HandleItemDetached));
+            nodes.RemoveRemoved(new global::Core.StorageEventHandler(this.HandleItemChanged));
+        }
+        else if (this.owner.GetItems() is global::Nodes.IStorageListener)
+        {
+            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetItems();
+            listener.RemoveItemAdded(new global::Core.ItemAddedHandler(this.HandleItemAdded));
+            listener.RemoveItemRemoved(new global::Core.ItemAddedHandler(this.HandleItemRemoved));
+            listener.RemovePurged(new global::Core.ValueHandler(this.HandleItemRenamed));
+            listener.RemoveRecordRemoved(new global::Core.RecordRemovedHandler(this.HandleItemsAdded));
+            listener.RemoveRecordCleared(new global::Core.RecordRemovedHandler(this.HandleItemsRemoved));
+        }
+        if (this.owner.GetItems().Count > 0)
+        {
+            this.DeactivateItems(this.DetachEntries(this.owner.GetItems()));
+        }
+    }
+    private void HandleItemAttached(object sender, global::Nodes.IndexedItem e)
+    {
+        this.ActivateItem(this.ResolveItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+    }
+    private void HandleItemDetached(object sender, global::Nodes.IndexedItem e)
+    {
+        this.DeactivateItem(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+    }
+    private void HandleItemChanged(object sender, global::Wrappers.PairedLayout e)
+    {
+        this.OnItemPinned(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+    }
+    private void HandleItemAdded(object sender, global::Core.NodeEventArgs e)
+    {
+        this.ActivateItem(this.ResolveItem((global::Nodes.IStorageRecord)e.Node()));
+    }
+    private void HandleItemRemoved(object sender, global::Core.NodeEventArgs e)
+    {
+        this.DeactivateItem(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)e.Node()));
+    }
+    private void HandleItemRenamed(object sender, global::Nodes.NameChangedArgs e)
+    {
+        this.OnItemPinned(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+    }
+    private void HandleItemsAdded(object sender, global::Core.CollectionEventArgs e)
+    {
+        this.ReleaseEntries(this.RemoveEntries(e.Items()));
+    }
+    private void HandleItemsRemoved(object sender, global::Core.CollectionEventArgs e)
+    {
+        this.DeactivateItems(this.DetachEntries(e.Items()));
+    }
+}

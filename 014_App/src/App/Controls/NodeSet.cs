@@ -1,0 +1,403 @@
+using global::System.Collections;
+using global::App.Controls.Base;
+using global::App.Core2;
+using global::App.Events;
+using global::Nodes;
+using global::Wrappers;
+
+namespace App.Controls;
+
+/// <summary>
+/// Relays replica and tracker notices to its child adapter. While a child is selected most notices
+/// are held back, and a few are passed through because of overlay or active-source state.
+/// </summary>
+public abstract class NodeSet : ReplicaTracker
+{
+	protected readonly ModelAdapter children;
+
+	protected NodeSet(IBindingSource source)
+		: base(source)
+	{
+		children = new ModelAdapter(this);
+	}
+
+	public override ModelAdapter Root()
+	{
+		return children;
+	}
+
+	protected override void RaiseClosedInternal()
+	{
+		base.RaiseClosedInternal();
+		// List-level notices go out only when the adapter has no current selection.
+		if (children.CurrentSelection() == null)
+		{
+			children.RaiseRefreshing();
+		}
+	}
+
+	protected override void RaiseClosed()
+	{
+		base.RaiseClosed();
+		if (children.CurrentSelection() == null)
+		{
+			children.RaiseRefreshed();
+		}
+	}
+
+	protected override void RaiseStarted()
+	{
+		base.RaiseStarted();
+		if (children.CurrentSelection() == null)
+		{
+			children.RaiseClearing();
+		}
+	}
+
+	protected override void RaiseStartedInternal()
+	{
+		base.RaiseStartedInternal();
+		if (children.CurrentSelection() == null)
+		{
+			children.RaiseCleared();
+		}
+	}
+
+	protected override void RaiseStopped()
+	{
+		base.RaiseStopped();
+		if (children.CurrentSelection() == null)
+		{
+			children.RaiseSorting();
+		}
+	}
+
+	/// <summary>
+	/// If the removed item is the current selection, the selection is cleared so that it never
+	/// points at a removed item.
+	/// </summary>
+	protected override void RemoveItem(NodeItem item)
+	{
+		base.RemoveItem(item);
+		if (children.CurrentSelection() == item)
+		{
+			children.ChangeSelection(null);
+		}
+	}
+
+	protected override void RemoveItems(ICollection items)
+	{
+		base.RemoveItems(items);
+		// The loop ends at the first match. Only one item can be the current selection, so there
+		// is nothing left to clear after it.
+		if (children.CurrentSelection() != null)
+		{
+			foreach (NodeItem item in items)
+			{
+				if (children.CurrentSelection() == item)
+				{
+					children.ChangeSelection(null);
+					return;
+				}
+			}
+		}
+	}
+
+	protected override void OnReplicaClearing(ModelElement element)
+	{
+		base.OnReplicaClearing(element);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemClearing(element);
+		}
+	}
+
+	protected override void OnReplicaStateChanged(ModelElement element)
+	{
+		base.OnReplicaStateChanged(element);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemCleared(element);
+		}
+	}
+
+	protected override void LoadEntry(ModelElement element)
+	{
+		base.LoadEntry(element);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemFlushing(element);
+		}
+	}
+
+	protected override void OnReplicaFlushed(ModelElement element)
+	{
+		base.OnReplicaFlushed(element);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemFlushed(element);
+		}
+		else if (!element.GetRecord().HasActiveSource())
+		{
+			element.GetRecord().RaiseReordering();
+			children.RelayItemFlushed(element);
+		}
+	}
+
+	protected override void OnReplicaSwapping(ModelElement element)
+	{
+		base.OnReplicaSwapping(element);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemSwapping(element);
+		}
+	}
+
+	protected override void OnReplicaAdded(ModelElement element)
+	{
+		// With no selection, each added element becomes its record's active source before the add
+		// is relayed. Removal clears the active source only after its relay, so the two handlers
+		// bracket each other.
+		if (children.CurrentSelection() == null)
+		{
+			element.GetRecord().SetActiveSource(element);
+			element.GetRecord().RaiseRefreshing();
+		}
+		children.RelayItemAdding(element);
+		base.OnReplicaAdded(element);
+	}
+
+	protected override void OnReplicaInserted(ModelElement element)
+	{
+		base.OnReplicaInserted(element);
+		children.RelayItemAdded(element);
+	}
+
+	protected override void OnReplicaRemoving(ModelElement element)
+	{
+		children.RelayItemRemoving(element);
+		base.OnReplicaRemoving(element);
+	}
+
+	protected override void OnReplicaRemoved(ModelElement element)
+	{
+		base.OnReplicaRemoved(element);
+		children.RelayItemRemoved(element);
+		if (children.CurrentSelection() == null)
+		{
+			element.GetRecord().SetActiveSource(null);
+			element.GetRecord().RaiseRefreshing();
+		}
+	}
+
+	protected override void OnReplicasAdded(ICollection elements)
+	{
+		if (children.CurrentSelection() == null)
+		{
+			// All active sources are set before any refresh is raised, so refresh handlers see a
+			// consistent batch.
+			foreach (ModelElement item in elements)
+			{
+				item.GetRecord().SetActiveSource(item);
+			}
+			foreach (ModelElement item2 in elements)
+			{
+				item2.GetRecord().RaiseRefreshing();
+			}
+		}
+		children.RelayPairsAdding(elements);
+		base.OnReplicasAdded(elements);
+	}
+
+	protected override void OnReplicasInserted(ICollection elements)
+	{
+		base.OnReplicasInserted(elements);
+		children.RelayPairsAdded(elements);
+	}
+
+	protected override void OnReplicasRemoving(ICollection elements)
+	{
+		children.RelayPairsRemoving(elements);
+		base.OnReplicasRemoving(elements);
+	}
+
+	protected override void OnReplicasRemoved(ICollection elements)
+	{
+		base.OnReplicasRemoved(elements);
+		children.RelayPairsRemoved(elements);
+		if (children.CurrentSelection() == null)
+		{
+			foreach (ModelElement item in elements)
+			{
+				item.GetRecord().SetActiveSource(null);
+			}
+			foreach (ModelElement item2 in elements)
+			{
+				item2.GetRecord().RaiseRefreshing();
+			}
+		}
+	}
+
+	protected override void OnTrackerItemClearing(TreeNode entry)
+	{
+		base.OnTrackerItemClearing(entry);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemClearing(entry);
+		}
+	}
+
+	protected override void OnTrackerItemCleared(TreeNode entry)
+	{
+		base.OnTrackerItemCleared(entry);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemCleared(entry);
+		}
+	}
+
+	protected override void OnTrackerItemFlushing(TreeNode entry)
+	{
+		base.OnTrackerItemFlushing(entry);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemFlushing(entry);
+		}
+	}
+
+	protected override void OnTrackerItemFlushed(TreeNode entry)
+	{
+		base.OnTrackerItemFlushed(entry);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemFlushed(entry);
+		}
+	}
+
+	protected override void OnTrackerItemSwapping(TreeNode entry)
+	{
+		base.OnTrackerItemSwapping(entry);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayItemSwapping(entry);
+		}
+		else if (!entry.Links().HasOverlay())
+		{
+			entry.Links().RaiseReordered();
+			children.RelayItemSwapping(entry);
+			entry.Element().GetRecord().RelayItemSwapping(entry);
+		}
+	}
+
+	protected override void OnTrackerItemAdding(TreeNode entry)
+	{
+		children.RelayItemAdding(entry);
+		base.OnTrackerItemAdding(entry);
+	}
+
+	protected override void OnTrackerItemAdded(TreeNode entry)
+	{
+		base.OnTrackerItemAdded(entry);
+		children.RelayItemAdded(entry);
+	}
+
+	protected override void OnTrackerItemRemoving(TreeNode entry)
+	{
+		children.RelayItemRemoving(entry);
+		base.OnTrackerItemRemoving(entry);
+	}
+
+	protected override void OnTrackerItemRemoved(TreeNode entry)
+	{
+		base.OnTrackerItemRemoved(entry);
+		children.RelayItemRemoved(entry);
+	}
+
+	protected override void OnTrackerItemsAdding(ICollection entries)
+	{
+		children.RelayEntriesAdding(entries);
+		base.OnTrackerItemsAdding(entries);
+	}
+
+	protected override void OnTrackerItemsAdded(ICollection entries)
+	{
+		base.OnTrackerItemsAdded(entries);
+		children.RelayEntriesAdded(entries);
+	}
+
+	protected override void OnTrackerItemsRemoving(ICollection entries)
+	{
+		children.RelayEntriesRemoving(entries);
+		base.OnTrackerItemsRemoving(entries);
+	}
+
+	protected override void OnTrackerItemsRemoved(ICollection entries)
+	{
+		base.OnTrackerItemsRemoved(entries);
+		children.RelayEntriesRemoved(entries);
+	}
+
+	protected override void OnLinkAdding(TreeItem link)
+	{
+		base.OnLinkAdding(link);
+		if (children.CurrentSelection() == null)
+		{
+			children.RelayPairAdding(link);
+		}
+		else if (!link.Links().HasOverlay())
+		{
+			link.Links().OnRenamed();
+			children.RelayPairAdding(link);
+			link.OwnerNode().Element().GetRecord().RelayPairAdding(link);
+			link.OwnerNode().Links().RelayPairAdding(link);
+		}
+	}
+
+	protected override void OnLinkInserted(TreeItem link)
+	{
+		children.RelayPairAdded(link);
+		base.OnLinkInserted(link);
+	}
+
+	protected override void OnLinkDeleted(TreeItem link)
+	{
+		base.OnLinkDeleted(link);
+		children.RelayPairRemoving(link);
+	}
+
+	protected override void OnLinkUpdating(TreeItem link)
+	{
+		children.RelayPairRemoved(link);
+		base.OnLinkUpdating(link);
+	}
+
+	protected override void OnLinkUpdated(TreeItem link)
+	{
+		base.OnLinkUpdated(link);
+		children.RelayPairChanging(link);
+	}
+
+	protected override void OnLinkEntriesAdding(ICollection links)
+	{
+		children.RelayLinksAdding(links);
+		base.OnLinkEntriesAdding(links);
+	}
+
+	protected override void OnLinkEntriesRemoving(ICollection links)
+	{
+		base.OnLinkEntriesRemoving(links);
+		children.RelayLinksAdded(links);
+	}
+
+	protected override void OnLinkEntriesInserted(ICollection links)
+	{
+		children.RelayLinksRemoving(links);
+		base.OnLinkEntriesInserted(links);
+	}
+
+	protected override void OnLinkEntriesDeleted(ICollection links)
+	{
+		base.OnLinkEntriesDeleted(links);
+		children.RelayLinksRemoved(links);
+	}
+}

@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Collections;
+
+using App.Adapters;
+using Nodes;
+using App.Events;
+
+namespace App.Core2 {
+	/// <summary>
+	/// Captures, per item of a collection, how its link would change, then applies or reverts the
+	/// whole batch with notifications.
+	/// </summary>
+	internal class ItemBinder {
+
+		private WrappedCollection source;
+		private u context;
+
+		private IList trackers;
+
+		private IList connected;
+		private IList disconnected;
+		private IList activated;		
+		private IList deactivated;
+
+		/// <summary>
+		/// Private so every instance is built through Create, which fills the lists.
+		/// </summary>
+		private ItemBinder(WrappedCollection source, u context) {
+			this.source = source;
+			this.context = context;
+		}
+
+		public WrappedCollection Source() {
+			return source;
+		}
+		
+		public u Context() {
+			return context;
+		}
+
+		public static ItemBinder Create(WrappedCollection source, u context) {
+			
+			ItemBinder binder = new ItemBinder(source, context);
+			binder.Build();
+
+			return binder;
+		}
+
+		/// <summary>
+		/// Each list stays null until its first entry, and a null list means that kind of change is
+		/// skipped later.
+		/// </summary>
+		private void Build() {
+
+			trackers = new ArrayList(source.ItemsView().Count);
+			TreeNode previous;
+			TreeNode next;
+			bool isConnected;
+			bool isDisconnected;
+			bool isActivated;
+			bool isDeactivated;
+
+			foreach (ItemNode node in source.ItemsView()) {
+
+				ChangeTracker tracker = ChangeTracker.Create(node, context);
+				trackers.Add(tracker);
+
+				previous = tracker.GetPreviousNode();
+				next = tracker.GetNextNode();
+
+				// Gaining a node counts as connected; losing one counts as disconnected.
+				isConnected = (previous == null ) && (next != null);
+				isDisconnected = (previous != null) && (next == null);
+				// Activation is tracked apart from connection: P() turning true counts as
+				// activated, turning false or losing the node counts as deactivated.
+				isActivated = (previous == null || !previous.P()) && (next != null && next.P());
+				isDeactivated = (previous != null && previous.P()) && (next == null || !next.P());
+
+				if (isConnected) {
+					connected = AddTo(connected, next);
+				}
+
+				if (isDisconnected) {
+					disconnected = AddTo(disconnected, previous);
+				}
+
+				if (isActivated) {
+					activated = AddTo(activated, next);
+				}
+
+				if (isDeactivated) {
+					deactivated = AddTo(deactivated, previous);
+				}
+			}			
+		}
+
+		private static IList AddTo(IList list, TreeNode node) {
+
+			if (list == null) {
+				list = new ArrayList();
+				list.Add(node);
+			} else {
+				list.Add(node);
+			}
+
+			return list;
+		}
+
+		/// <summary>
+		/// Each group is relayed before the state is updated, then every tracker is finished; the
+		/// order is connect, disconnect, activate, deactivate.
+		/// </summary>
+		public void ApplyChanges() {
+
+			if (connected != null) {
+				source.RelayItemsChanging(connected);
+				source.SourceState().aA(connected);
+			}
+
+			if (disconnected != null) {
+				source.RelayItemsMoving(disconnected);
+				source.SourceState().aB(disconnected);
+			}
+
+			if (activated != null) {
+				source.RelayItemsSetting(activated);
+				source.SourceState().aC(activated);
+			}
+
+			if (deactivated != null) {
+				source.RelayItemsReplacing(deactivated);
+				source.SourceState().aD(deactivated);
+			}
+
+			foreach (ChangeTracker tracker in trackers) {
+				tracker.Finish();
+			}
+		}
+
+		public void RefreshItems() {
+			foreach (ChangeTracker tracker in trackers) {
+				tracker.Commit();
+			}
+		}
+
+		/// <summary>
+		/// Trackers revert first, then the groups are undone in reverse of ApplyChanges, state
+		/// before relay, so listeners see the restored state.
+		/// </summary>
+		public void RevertChanges() {
+
+			foreach (ChangeTracker tracker in trackers) {
+				tracker.Revert();
+			}
+
+			if (deactivated != null) {
+				source.SourceState().ad(deactivated);
+				source.RelayItemsReplaced(deactivated);
+			}
+
+			if (activated != null) {
+				source.SourceState().ac(activated);
+				source.RelayItemsSet(activated);				
+			}
+
+			if (disconnected != null) {
+				source.SourceState().ab(disconnected);
+				source.RelayItemsMoved(disconnected);
+			}
+
+			if (connected != null) {
+				source.SourceState().aa(connected);
+				source.RelayItemsChanged(connected);
+			}
+		}
+	}
+}

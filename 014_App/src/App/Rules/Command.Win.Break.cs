@@ -1,0 +1,13 @@
+using System;
+
+namespace App.Rules
+{
+    /// <summary>
+    /// Subclass of the group close; RemoveTrailingBreaks removes a trailing one from the history.
+    /// </summary>
+    public class BreakAction : Commands2.GroupCloseAction
+    {
+        public override String ToString() =>
+            "Breaking";
+    }
+}

@@ -1,0 +1,39 @@
+namespace App.Rules;
+public abstract class LayerBase : ViewBaseNode
+{
+    protected LayerBase(App.Core2.TreeNode node) : base(node)
+    {
+    }
+}
+public abstract partial class SelectionBase : SubspaceBase
+{
+    protected abstract class SelectionState : SubspaceBase.ContainerBase
+    {
+        protected class SelectionEntry : SubspaceBase.ContainerBase.ContainerEntry
+        {
+            public SelectionEntry(SelectionBase.SelectionState state, App.Controls.Events2.KeyType key) : base(state, key)
+            {
+            }
+            protected override void OnDeselected()
+            {
+                base.OnDeselected();
+                App.Core2.TreeNode node = ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetNode();
+                if (node != null)
+                {
+                    node.InvokeUpdated();
+                }
+                ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetElement().AddReference();
+            }
+            protected override void OnSelected()
+            {
+                base.OnSelected();
+                App.Core2.TreeNode node = ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetNode();
+                if (node != null)
+                {
+                    node.InvokeUpdatedCore();
+                }
+                ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetElement().ReleaseReference();
+            }
+        }
+    }
+}

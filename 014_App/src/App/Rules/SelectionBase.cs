@@ -1,0 +1,75 @@
+using global::System.Collections;
+using global::App.Core2;
+using global::Nodes;
+
+namespace App.Rules;
+
+/// <summary>
+/// Counts references from the entries that are relinked or added, and releases them when the
+/// entries are committed or deleted.
+/// </summary>
+public abstract class SelectionBase : SubspaceBase
+{
+	protected SelectionBase(CacheBase cache, INodeSource source)
+		: base(cache, source)
+	{
+	}
+
+	protected override void OnEntryRelinking(TreeNode entry)
+	{
+		base.OnEntryRelinking(entry);
+		if (entry.IsReferenced())
+		{
+			AddReference();
+		}
+	}
+
+	protected override void OnEntryCommitting(TreeNode entry)
+	{
+		base.OnEntryCommitting(entry);
+		if (entry.IsReferenced())
+		{
+			ReleaseReference();
+		}
+	}
+
+	protected override void OnEntriesAdding(ICollection entries)
+	{
+		base.OnEntriesAdding(entries);
+		foreach (TreeNode item in entries)
+		{
+			if (item.IsReferenced())
+			{
+				AddReference();
+			}
+		}
+	}
+
+	protected override void OnEntriesDeleted(ICollection entries)
+	{
+		base.OnEntriesDeleted(entries);
+		foreach (TreeNode item in entries)
+		{
+			if (item.IsReferenced())
+			{
+				ReleaseReference();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A deleted entry adds a reference when it is still referenced and releases one otherwise.
+	/// </summary>
+	protected override void OnEntryDeleted(TreeNode entry)
+	{
+		base.OnEntryDeleted(entry);
+		if (entry.IsReferenced())
+		{
+			AddReference();
+		}
+		else
+		{
+			ReleaseReference();
+		}
+	}
+}

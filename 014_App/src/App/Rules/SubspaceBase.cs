@@ -1,0 +1,20 @@
+using App.Core2;
+using Nodes;
+
+
+namespace App.Rules
+{
+	/// <summary>Represents a base subspace binding.</summary>
+	public abstract class SubspaceBase : global::Adapters.BindingBase
+	{
+		#region Constructors
+
+		/// <summary>Initializes a new instance of the <see cref="SubspaceBase" /> class.</summary>
+		protected SubspaceBase(CacheBase cache, INodeSource source)
+			: base(cache, source)
+		{
+		}
+
+		#endregion
+	}
+}

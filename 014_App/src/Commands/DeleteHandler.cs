@@ -1,0 +1,7 @@
+namespace Commands
+{
+    /// <summary>
+    /// Receives clear arguments.
+    /// </summary>
+    public delegate void DeleteHandler(object p0, ClearArgs p1);
+}

@@ -1,0 +1,7 @@
+namespace Commands
+{
+    /// <summary>
+    /// Receives group arguments.
+    /// </summary>
+    public delegate void OpenHandler(object p0, GroupArgs p1);
+}

@@ -1,0 +1,7 @@
+namespace Commands
+{
+    /// <summary>
+    /// Receives filter arguments.
+    /// </summary>
+    public delegate void ScrollHandler(object p0, FilterArgs p1);
+}

@@ -1,0 +1,7 @@
+namespace Commands
+{
+    /// <summary>
+    /// Raised with the selection change arguments.
+    /// </summary>
+    public delegate void SelectionHandler(object p0, App.Events.SelectionChangedEventArgs p1);
+}

@@ -1,0 +1,81 @@
+using Nodes;
+using App.Contexts;
+using App.Events;
+using App.Core2;
+
+namespace Nodes;
+
+/// <summary>
+/// Forwards lifecycle notifications to the owning collection only while IsInitializing is true. The
+/// base handler always runs first.
+/// </summary>
+public abstract class VariableBase : CacheBase
+{
+    protected readonly TrackedCollectionBase store;
+    protected readonly IStorageRecord context2;
+
+    protected VariableBase(TrackedCollectionBase store, IStorageRecord context) : base(context)
+    {
+        this.store = store;
+        this.context2 = context;
+    }
+
+    public override TrackedCollectionBase Parent()
+    {
+        return this.store;
+    }
+
+    public IStorageRecord Context()
+    {
+        return this.context2;
+    }
+
+    /// <summary>
+    /// The mapping is: closed-internal to enabling, closed to enabled, started to disabling,
+    /// started-internal to disabled, stopped to pinning.
+    /// </summary>
+    protected override void RaiseClosedInternal()
+    {
+        base.RaiseClosedInternal();
+        if (this.IsInitializing())
+        {
+            this.store.OnItemEnablingCore(this);
+        }
+    }
+
+    protected override void RaiseClosed()
+    {
+        base.RaiseClosed();
+        if (this.IsInitializing())
+        {
+            this.store.OnItemEnabledCore(this);
+        }
+    }
+
+    protected override void RaiseStarted()
+    {
+        base.RaiseStarted();
+        if (this.IsInitializing())
+        {
+            this.store.OnItemDisablingCore(this);
+        }
+    }
+
+    protected override void RaiseStartedInternal()
+    {
+        base.RaiseStartedInternal();
+        if (this.IsInitializing())
+        {
+            this.store.OnItemDisabledCore(this);
+        }
+    }
+
+    protected override void RaiseStopped()
+    {
+        base.RaiseStopped();
+        if (this.IsInitializing())
+        {
+            this.store.OnItemPinningCore(this);
+        }
+    }
+}

@@ -1,0 +1,154 @@
+using global::System;
+using global::System.Collections.Generic;
+using global::System.Linq;
+using global::System.Text;
+
+namespace Nodes
+{
+    /// <summary>
+    /// A storage record is also an IStorageProvider, so it can be passed wherever Core takes a
+    /// provider, such as IStorageIndexer.GetEntry.
+    /// </summary>
+    public interface IStorageRecord : global::Core.IStorageProvider
+    {
+        global::Core.Partition Descriptor();
+
+        global::Wrappers.IBindingSource Data();
+
+        void AddSaved(global::System.EventHandler handler);
+
+        void RemoveSaved(global::System.EventHandler handler);
+
+        void AddDeleted(global::System.EventHandler handler);
+
+        void RemoveDeleted(global::System.EventHandler handler);
+    }
+
+    /// <summary>
+    /// This extends Core.IRecordList, so it keeps name-based Exists and GetItem lookups beside its
+    /// subscription methods.
+    /// </summary>
+    public interface IStorageListener : global::Core.IRecordList, global::System.Collections.ICollection, global::System.Collections.IEnumerable
+    {
+        void AddValueChanged(global::Core.ValueChangedHandler handler);
+
+        void RemoveValueChanged(global::Core.ValueChangedHandler handler);
+
+        /// <summary>
+        /// Stored and purged notifications share one ValueHandler type, and so do added and removed
+        /// items through ItemAddedHandler; a shared handler must tell the events apart by other
+        /// means.
+        /// </summary>
+        void AddStored(global::Core.ValueHandler handler);
+
+        void AddPurged(global::Core.ValueHandler handler);
+
+        void RemoveStored(global::Core.ValueHandler handler);
+
+        void RemovePurged(global::Core.ValueHandler handler);
+
+        void AddItemAdded(global::Core.ItemAddedHandler handler);
+
+        void AddItemRemoved(global::Core.ItemAddedHandler handler);
+
+        void RemoveItemAdded(global::Core.ItemAddedHandler handler);
+
+        void RemoveItemRemoved(global::Core.ItemAddedHandler handler);
+
+        void AddRecordRemoved(global::Core.RecordRemovedHandler handler);
+
+        void RemoveRecordRemoved(global::Core.RecordRemovedHandler handler);
+
+        void AddRecordCleared(global::Core.RecordRemovedHandler handler);
+
+        void RemoveRecordCleared(global::Core.RecordRemovedHandler handler);
+    }
+
+    /// <summary>
+    /// Item is the default member, and the interface extends IChangeNotifier, so it carries that
+    /// contract's notifications besides the entry events below.
+    /// </summary>
+    [global::System.Reflection.DefaultMember("Item")]
+    public interface IStorageIndexer : global::App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
+    {
+        global::App.Core2.TreeItem GetEntry(global::Core.IStorageProvider provider);
+
+        bool HasEntry(global::Core.IStorageProvider provider);
+
+        void AddEntryHandler(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryHandler(global::App.Core2.ItemAddedHandler handler);
+
+        void AddEntryChanged(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryChanged(global::App.Core2.ItemAddedHandler handler);
+
+        void AddEntryDeleted(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryDeleted(global::App.Core2.ItemAddedHandler handler);
+
+        void AddEntryMoved(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryMoved(global::App.Core2.ItemAddedHandler handler);
+
+        /// <summary>
+        /// Renamed, copied, locked and unlocked use ResizeHandler, while the other entry events use
+        /// ItemAddedHandler; a handler registered for one group cannot be passed to the other.
+        /// </summary>
+        void AddEntryRenamed(global::App.Core2.ResizeHandler handler);
+
+        void RemoveEntryRenamed(global::App.Core2.ResizeHandler handler);
+
+        void AddEntryCopied(global::App.Core2.ResizeHandler handler);
+
+        void RemoveEntryCopied(global::App.Core2.ResizeHandler handler);
+
+        void AddEntryLocked(global::App.Core2.ResizeHandler handler);
+
+        void RemoveEntryLocked(global::App.Core2.ResizeHandler handler);
+
+        void AddEntryUnlocked(global::App.Core2.ResizeHandler handler);
+
+        void RemoveEntryUnlocked(global::App.Core2.ResizeHandler handler);
+
+        void AddEntryPinned(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryPinned(global::App.Core2.ItemAddedHandler handler);
+
+        void AddEntryTagged(global::App.Core2.ItemAddedHandler handler);
+
+        void RemoveEntryTagged(global::App.Core2.ItemAddedHandler handler);
+    }
+
+    /// <summary>
+    /// Item is the default member; entries are looked up by IStorageRecord, and every event here
+    /// uses SelectHandler from ISelectionSource's namespace.
+    /// </summary>
+    [global::System.Reflection.DefaultMember("Item")]
+    public interface IStorageCollection : global::App.Core2.ISelectionSource, System.Collections.ICollection, System.Collections.IEnumerable
+    {
+        StorageEntry GetItem(IStorageRecord record);
+
+        bool ContainsItem(IStorageRecord record);
+
+        void AddItemChanged(global::App.Core2.SelectHandler handler);
+
+        void RemoveItemChanged(global::App.Core2.SelectHandler handler);
+
+        void AddItemStored(global::App.Core2.SelectHandler handler);
+
+        void RemoveItemStored(global::App.Core2.SelectHandler handler);
+
+        void AddItemPurged(global::App.Core2.SelectHandler handler);
+
+        void RemoveItemPurged(global::App.Core2.SelectHandler handler);
+
+        void AddItemMoved(global::App.Core2.SelectHandler handler);
+
+        void RemoveItemMoved(global::App.Core2.SelectHandler handler);
+
+        void AddItemRenamed(global::App.Core2.SelectHandler handler);
+
+        void RemoveItemRenamed(global::App.Core2.SelectHandler handler);
+    }
+}

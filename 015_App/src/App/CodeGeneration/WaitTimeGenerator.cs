@@ -1,0 +1,93 @@
+using global::System;
+using global::System.CodeDom;
+using global::Core2;
+using global::App.Generators;
+using global::CacheMetricExpressions;
+
+namespace App.CodeGeneration
+{
+	/// <summary>
+	/// Emits the field and update statements for sampling statistics of wait times over one run.
+	/// </summary>
+	public class WaitTimeGenerator : global::App.Generators.DelayStateCodeGen
+	{
+		/// <summary>
+		/// Forwards to the base. No Int32 or Boolean accessors are offered, because the value is a
+		/// statistics object.
+		/// </summary>
+		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		{
+			return global::App.Generators.DelayStateCodeGen.GenerateDelayValue(types, unit);
+		}
+
+		/// <summary>
+		/// Each Add method passes a new WaitTimeMember to the matching base routine.
+		/// </summary>
+		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		{
+			global::App.Generators.DelayStateCodeGen.AddDelayField(members, types, options, unit, new global::App.CodeGeneration.WaitTimeGenerator.WaitTimeMember(unit, expression));
+		}
+
+		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		{
+			global::App.Generators.DelayStateCodeGen.AddDelayStatement(statements, types, options, unit, new global::App.CodeGeneration.WaitTimeGenerator.WaitTimeMember(unit, expression));
+		}
+
+		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, int index, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		{
+			global::App.Generators.DelayStateCodeGen.AddDelayStatementAt(statements, types, options, index, unit, new global::App.CodeGeneration.WaitTimeGenerator.WaitTimeMember(unit, expression));
+		}
+
+		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		{
+			global::App.Generators.DelayStateCodeGen.AddDelayUnsupported(statements, types, options, unit, new global::App.CodeGeneration.WaitTimeGenerator.WaitTimeMember(unit, expression));
+		}
+
+		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		{
+			global::App.Generators.DelayStateCodeGen.AddDelayUpdate(statements, types, options, unit, new global::App.CodeGeneration.WaitTimeGenerator.WaitTimeMember(unit, expression));
+		}
+
+		/// <summary>
+		/// Declares the field with the double sampling-stats type and refreshes it from WaitTime.
+		/// </summary>
+		public class WaitTimeMember : global::App.Generators.DelayStateCodeGen.DelayValueSource
+		{
+			private global::Core2.DataUnit unit;
+			private global::CodeDomAdapters.Expression expression;
+
+			public WaitTimeMember(global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+			{
+				this.unit = unit;
+				this.expression = expression;
+			}
+
+			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::Core2.SimulationCodeTypes types)
+			{
+				return types.DoubleSamplingStatsType();
+			}
+
+			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::Core2.SimulationCodeTypes types)
+			{
+				// Seeds with SamplingStats EmptyDoubles, an empty sample set, so the field holds
+				// an empty statistics object before the first update.
+				return (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)types.SamplingStatsModuleExpression(), "EmptyDoubles");
+			}
+
+			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
+			{
+				// The node's presence selects the indexed expression and supplies its parameters.
+				global::Core2.IExpressionNode node = this.unit.GetContext().i();
+				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
+				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
+				// Both branches render an expression that is then read through ".Value".
+				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
+				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
+
+				// Emits LinkChainModule.WaitTime(queue.Value).Invoke.Invoke(point), which needs
+				// "point" in scope in the generated method.
+				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "WaitTime", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+			}
+		}
+	}
+}

@@ -1,0 +1,66 @@
+namespace App.Evaluation
+{
+	/// <summary>
+	/// Error term returned where a function is not allowed; it carries its message until something
+	/// forces it.
+	/// </summary>
+	public class ErrorMessage : App.Expressions.SamplingTermBase
+	{
+		public ErrorMessage(string msg)
+		{
+			this.Message = msg;
+		}
+
+		/// <summary>
+		/// Evaluating and probing return the same instance, so the error travels unchanged up the
+		/// expression tree.
+		/// </summary>
+		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		{
+			return this;
+		}
+
+		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		{
+			return this;
+		}
+
+		public override Core2.Marker Kind()
+		{
+			return Core2.Marker.Tertiary;
+		}
+
+		/// <summary>
+		/// Forcing the term raises the stored message as an invalid-term exception.
+		/// </summary>
+		public override Core2.Marker Fail()
+		{
+			throw new CacheMetricExpressions.InvalidTermException(this, this.Message);
+		}
+
+		/// <summary>
+		/// An error term has no name or code of its own, so these members always throw.
+		/// </summary>
+		public override string ResolveName(string prefix)
+		{
+			throw new System.InvalidOperationException();
+		}
+
+		public override Core.ICodeGenerator Invoke(Core2.SimulationCodeTypes info)
+		{
+			throw new System.InvalidOperationException();
+		}
+
+		public override Core.ICodeGenerator Invoke(Core2.SimulationCodeTypes info, System.CodeDom.CodeExpression[] ies)
+		{
+			throw new System.InvalidOperationException();
+		}
+
+		public override string ToString()
+		{
+			return "errorMessage(\"" + this.Message + "\")";
+		}
+
+		private string Message;
+	}
+}

@@ -1,0 +1,283 @@
+using System;
+using System.CodeDom;
+
+namespace App.Expressions
+{
+	/// <summary>
+	/// Functions that return the length, the first or the last valid index by the specified dimension.
+	/// </summary>
+	/// <remarks>
+	/// length (expr, int), low (expr, int) or high (expr, int).
+	/// </remarks>
+	public class ArrayBoundExpression : global::Expressions.ComputedExpression
+	{
+		private global::C.Operand inner;
+		private global::a.ArrayBoundKind kind;
+		private int dimension;
+		/// <summary>
+		/// Set as a side effect of CheckShape or RequireShape and read by the code builder, so type
+		/// inference must run before BuildValue, which otherwise throws.
+		/// </summary>
+		private global::a.ActionShape operand;
+
+		public ArrayBoundExpression(global::C.Operand inner, global::a.ArrayBoundKind kind, int dimension)
+		{
+			this.inner = inner;
+			this.kind = kind;
+			this.dimension = dimension;
+		}
+		
+		#pragma warning disable 1591
+		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		{
+			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
+		}
+		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		{
+			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
+		}
+		#pragma warning restore 1591
+		
+		/// <summary>
+		/// Lenient form of RequireShape: returns ComputationNothing where RequireShape throws. An
+		/// array accepts dimensions 0 to rank - 1, so rank 2 accepts 0 and 1 and rejects 2. A range
+		/// has the single dimension 0.
+		/// </summary>
+		private global::a.ActionShape CheckShape(global::a.ActionShape shape)
+		{
+			operand = shape;
+			if (operand is global::C.ArrayShape)
+			{
+				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
+				{
+					return global::C.ComputationNothing.Instance;
+				}
+				return global::a.ActionShape.Integer;
+			}
+			else if (operand is global::C.ComputationFactory)
+			{
+				if (dimension == 0)
+				{
+					if (!operand.IsPure())
+					{
+						return global::a.ActionShape.DynamicInteger;
+					}
+					return global::a.ActionShape.Integer;
+				}
+				return global::C.ComputationNothing.Instance;
+			}
+			else
+			{
+				return global::C.ComputationNothing.Instance;
+			}
+		}
+		
+		private global::a.ActionShape RequireShape(global::a.ActionShape shape)
+		{
+			operand = shape;
+			if (operand is global::C.ArrayShape)
+			{
+				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
+				{
+					throw new global::d.CompilationError(this, "Invalid array dimension");
+				}
+				return global::a.ActionShape.Integer;
+			}
+			else if (operand is global::C.ComputationFactory)
+			{
+				if (dimension == 0)
+				{
+					if (!operand.IsPure())
+					{
+						return global::a.ActionShape.DynamicInteger;
+					}
+					return global::a.ActionShape.Integer;
+				}
+				throw new global::d.CompilationError(this, "Invalid range dimension");
+			}
+			else
+			{
+				throw new global::d.CompilationError(inner, "Expected an array or range");
+			}
+		}
+		
+		#pragma warning disable 1591
+		public override global::a.TypeRef InferType()
+		{
+			return new global::a.TypeRef(CheckShape(inner.InferType().Shape()));
+		}
+		
+		public override global::a.TypeRef InferStrictType()
+		{
+			return new global::a.TypeRef(RequireShape(inner.InferStrictType().Shape()));
+		}
+		
+		public override string EmitScript(string s)
+		{
+			// Binds the inner value to x, the name BindBody's text refers to; doubled braces
+			// become literal braces in string.Format.
+			return string.Format("simulation.Bind({0}, function(x) {{ return {1}; }})", inner.EmitScript(s), BindBody());
+		}
+		#pragma warning restore 1591
+		
+		/// <summary>
+		/// The x in each case must match the lambda parameter written by EmitScript.
+		/// </summary>
+		private string BindBody()
+		{
+			switch (kind)
+			{
+				case global::a.ArrayBoundKind.Length:
+				{
+					return string.Format("simulation.Return(TranslationOptionModule.LengthByDim(x, {0}))", dimension);
+				}
+				case global::a.ArrayBoundKind.Low:
+				{
+					return string.Format("simulation.Return(TranslationOptionModule.LowByDim(x, {0}))", dimension);
+				}
+				case global::a.ArrayBoundKind.High:
+				{
+					return string.Format("simulation.Return(TranslationOptionModule.HighByDim(x, {0}))", dimension);
+				}
+				default:
+				{
+					throw new System.InvalidOperationException();
+				}
+			}
+		}
+		
+		#pragma warning disable 1591
+		public override global::A.ValueExpression CreateCodeBuilder()
+		{
+			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this);
+		}
+		
+		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		{
+			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this, e);
+		}
+		#pragma warning restore 1591
+		
+		public override string ToString()
+		{
+			switch (kind)
+			{
+				case global::a.ArrayBoundKind.Length:
+				{
+					return "length (" + inner + ", " + dimension.ToString() + ")";
+				}
+				case global::a.ArrayBoundKind.Low:
+				{
+					return "low (" + inner + ", " + dimension.ToString() + ")";
+				}
+				case global::a.ArrayBoundKind.High:
+				{
+					return "high (" + inner + ", " + dimension.ToString() + ")";
+				}
+				default:
+				{
+					throw new System.InvalidOperationException();
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Builds the code of the bound function.
+		/// </summary>
+		protected class ArrayBoundCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression
+		{
+			private ArrayBoundExpression owner;
+			private CodeExpression[] arguments;
+
+			/// <summary>
+			/// Creates a new instance of the class.
+			/// </summary>
+			public ArrayBoundCodeBuilder(ArrayBoundExpression owner) : this(owner, null)
+			{
+			}
+
+			/// <summary>
+			/// Creates a new instance of the class.
+			/// </summary>
+			public ArrayBoundCodeBuilder(ArrayBoundExpression owner, CodeExpression[] arguments)
+			{
+				this.owner = owner;
+				this.arguments = arguments;
+			}
+
+			private global::A.ValueExpression InnerBuilder()
+			{
+				if (arguments == null)
+				{
+					return owner.inner.CreateCodeBuilder();
+				}
+				return owner.inner.CreateCodeBuilder(arguments);
+			}
+
+			#pragma warning disable 1591
+			public virtual CodeExpression BuildValue()
+			{
+				// Array bounds come straight from the shape, so this path never builds the inner
+				// expression.
+				if (owner.operand is global::C.ArrayShape)
+				{
+					global::a.ArrayBounds bounds = ((global::C.ArrayShape)owner.operand).Bounds();
+					switch (owner.kind)
+					{
+						case global::a.ArrayBoundKind.Length:
+							return bounds.Length(owner.dimension);
+						case global::a.ArrayBoundKind.Low:
+							return bounds.Low(owner.dimension);
+						case global::a.ArrayBoundKind.High:
+							return bounds.High(owner.dimension);
+						default:
+							throw new System.InvalidOperationException();
+					}
+				}
+				if (owner.operand is global::C.ComputationFactory)
+				{
+					// For a range the inner builder is expected to be a RangeExpressionBuilder;
+					// any other builder throws InvalidCastException here.
+					global::d.RangeExpressionBuilder range = (global::d.RangeExpressionBuilder)InnerBuilder();
+					switch (owner.kind)
+					{
+						case global::a.ArrayBoundKind.Length:
+							return LengthOf(range);
+						case global::a.ArrayBoundKind.Low:
+							return range.BuildLow();
+						case global::a.ArrayBoundKind.High:
+							return range.BuildHigh();
+						default:
+							throw new System.InvalidOperationException();
+					}
+				}
+				throw new System.InvalidOperationException();
+			}
+
+			public virtual CodeExpression BuildLeft()
+			{
+				return global::B.Moments.Left(BuildValue());
+			}
+
+			public virtual CodeExpression BuildRight()
+			{
+				return global::B.Moments.Right(BuildValue());
+			}
+			#pragma warning restore 1591
+
+			/// <summary>
+			/// Length counts both ends as high - low + 1: low 3 and high 7 give 5, and high one
+			/// below low gives 0.
+			/// </summary>
+			private CodeExpression LengthOf(global::d.RangeExpressionBuilder range)
+			{
+				CodeExpression low = range.BuildLow();
+				CodeExpression high = range.BuildHigh();
+				CodeExpression one = new CodePrimitiveExpression(1);
+				return new CodeBinaryOperatorExpression(
+					new CodeBinaryOperatorExpression(high, CodeBinaryOperatorType.Subtract, low),
+					CodeBinaryOperatorType.Add, one);
+			}
+		}
+	}
+}

@@ -1,0 +1,48 @@
+namespace App.Expressions
+{
+	/// <summary>
+	/// Represents a release function.
+	/// </summary>
+	/// <remarks>
+	/// release (expr).
+	/// </remarks>
+	public class BlockRelease : global::Expressions.ExpressionTranslator
+	{
+		/// <summary>
+		/// Shared by all instances. Each lazy rewrite takes the next number, so block names stay
+		/// distinct: (release-block-1), (release-block-2) and so on.
+		/// </summary>
+		private static long nextBlockId = 1;
+		
+		private global::C.Operand inner;
+		
+		public BlockRelease (global::C.Operand inner)
+		{
+			this.inner = inner;
+		}
+		
+		#pragma warning disable 1591
+		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		{
+			// The eager rewrite ignores inner and translates to an identity block.
+			return new global::Blocks.IdentityBlock ().Translate (unit);
+		}
+		
+		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		{
+			global::a.Space sp =
+				unit.Space ();
+			global::a.EvalContext recv = 
+				new global::Expressions.NamedBlock (sp, "(release-block-" + (nextBlockId++).ToString () + ")").Enter ().Declare ("(value)");
+			unit.Nested ().Add (recv);
+			recv.SetBody (new global::Blocks2.ReleaseBlockComputation (inner));
+			return new ExpressionWrapper (recv);
+		}
+		#pragma warning restore 1591
+
+		public override string ToString()
+		{
+			return "Block.release(" + inner + ")";
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System.CodeDom;
+using System.Collections;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace App.Expressions
+{
+	/// <summary>
+	/// Binding arguments yields a new generator, so this binder itself is a generator both before
+	/// and after binding.
+	/// </summary>
+	public interface IIndexBinder : global::Core.ICodeGenerator
+	{
+		global::Core.ICodeGenerator BindArguments(global::Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] arguments);
+	}
+	/// <summary>
+	/// A set of data units that can also be enumerated as a term sequence.
+	/// </summary>
+	public interface IMutableSet : global::CodeDomAdapters.o, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
+	{
+		bool Contains(global::Core2.DataUnit unit);
+		void Add(global::Core2.DataUnit unit);
+		void Remove(global::Core2.DataUnit unit);
+		void Clear();
+	}
+	/// <summary>
+	/// DefaultMember makes Item the indexer, so key lookups can be written with brackets.
+	/// </summary>
+	[DefaultMember("Item")]
+	public interface IKeyedCollection : global::CodeDomAdapters.o, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
+	{
+		/// <summary>
+		/// Lookup by a Domain key; the overloads below take either a key or a unit.
+		/// </summary>
+		[SpecialName] global::Core2.DataUnit Item(global::App.Expressions.Domain key);
+		global::Core2.DataUnit Lookup(global::App.Expressions.Domain key);
+		bool ContainsKey(global::App.Expressions.Domain key);
+		bool Contains(global::Core2.DataUnit unit);
+		bool RemoveKey(global::App.Expressions.Domain key);
+		bool Remove2(global::Core2.DataUnit unit);
+		bool HasKey(global::App.Expressions.Domain key);
+		bool Contains2(global::Core2.DataUnit unit);
+		bool IsPresent(global::App.Expressions.Domain key);
+		bool IsPresent(global::Core2.DataUnit unit);
+		bool Has(global::App.Expressions.Domain key);
+		bool Has(global::Core2.DataUnit unit);
+		void Insert(global::App.Expressions.Domain key);
+		void Insert(global::Core2.DataUnit unit);
+		void RemoveAt(global::App.Expressions.Domain key);
+		void Remove(global::Core2.DataUnit unit);
+		void Append(global::App.Expressions.Domain key);
+		void Append(global::Core2.DataUnit unit);
+		void Clear(global::App.Expressions.Domain key);
+		void Clear(global::Core2.DataUnit unit);
+	}
+}

@@ -1,0 +1,63 @@
+using System.CodeDom;
+using CodeDomAdapters;
+using Core2;
+
+namespace App.Expressions
+{
+    /// <summary>
+    /// A self-contained block of n dimensions with no enclosing node, so Depth and SubRank are both
+    /// n.
+    /// </summary>
+    public class FixedDimension : ArrayDimension
+    {
+        private int rank;
+
+        public FixedDimension(int n)
+        {
+            rank = n;
+        }
+
+        public override IExpressionNode Next
+        {
+            get { return null; }
+        }
+
+        public override int Depth
+        {
+            get { return rank; }
+        }
+
+        public override int SubRank
+        {
+            get { return rank; }
+        }
+
+        public override DataUnit Current
+        {
+            get { return null; }
+        }
+
+        public override DimensionKind Owner
+        {
+            get { return DimensionKinds.Fixed; }
+        }
+
+        /// <summary>
+        /// A fixed dimension supplies no bound expressions. Anything that needs bounds, such as
+        /// lengths, loops or allocation, throws NotSupportedException when it reaches this node.
+        /// </summary>
+        public override CodeExpression Render(
+            SimulationCodeTypes types, 
+            int index)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override CodeExpression RenderIndexed(
+            SimulationCodeTypes types, 
+            int index)
+        {
+            throw new System.NotSupportedException();
+        }
+    }
+}

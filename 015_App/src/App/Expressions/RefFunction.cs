@@ -1,0 +1,56 @@
+namespace App.Expressions
+{
+	/// <summary>
+	/// Represents the ref function that reads a reference.
+	/// </summary>
+	/// <remarks>
+	/// ref (expr).
+	/// </remarks>
+	public class RefFunction : global::Expressions.ExpressionTranslator
+	{
+		private global::C.Operand argument;
+		
+		public RefFunction(global::C.Operand argument)
+		{
+			this.argument = argument;
+		}
+		
+		#pragma warning disable 1591
+		/// <summary>
+		/// Chooses the form by space, testing transact first. A transact space reads the reference
+		/// directly, and a block space gets a ComputationException node that is returned rather
+		/// than thrown. Any other space becomes a RefComputation.
+		/// </summary>
+		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		{
+			if (unit.Space().IsTransactSpace())
+			{
+				return new ReferenceValue(argument).Rewrite(unit);
+			}
+			if (unit.Space().IsBlockSpace())
+			{
+				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+			}
+			return new RefComputation(argument).Rewrite(unit);
+		}
+		
+		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		{
+			if (unit.Space().IsTransactSpace())
+			{
+				return new ReferenceValue(argument).RewriteLazy(unit);
+			}
+			if (unit.Space().IsBlockSpace())
+			{
+				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+			}
+			return new RefComputation(argument).RewriteLazy(unit);
+		}
+		#pragma warning restore 1591
+		
+		public override string ToString()
+		{
+			return "ref(" + argument + ")";
+		}
+	}
+}

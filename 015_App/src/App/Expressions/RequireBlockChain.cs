@@ -1,0 +1,136 @@
+using System.CodeDom;
+
+namespace App.Expressions
+{
+	/// <summary>
+	/// Represents a require block chain function.
+	/// </summary>
+	/// <remarks>
+	/// requireBlockChain(expr).
+	/// </remarks>
+	public class RequireBlockChain : global::Expressions.ComputedExpression
+	{
+		private global::C.Operand inner;
+		
+		/// <remarks>
+		/// Creates a new RequireBlockChain object.
+		/// </remarks>
+		public RequireBlockChain(global::C.Operand inner)
+		{
+			this.inner = inner;
+		}
+		
+		#pragma warning disable 1591
+		public override global::C.Operand Rewrite(global::a.EvalContext u)
+		{
+			return new RequireBlockChain (inner.Rewrite (u));
+		}
+
+		public override global::C.Operand RewriteLazy(global::a.EvalContext u)
+		{
+			return new RequireBlockChain (inner.RewriteLazy (u));
+		}
+
+		/// <summary>
+		/// Passes a block chain shape through unchanged, so the result type is exactly the
+		/// argument's; any other shape becomes ComputationNothing.
+		/// </summary>
+		private global::a.ActionShape CheckShape(global::a.ActionShape m)
+		{
+			if (global::a.ActionShape.IsBlockChain (m))
+			{
+				return m;
+			}
+			else
+			{
+				return global::C.ComputationNothing.Instance;
+			}
+		}
+
+		private global::a.ActionShape RequireShape(global::a.ActionShape m)
+		{
+			if (global::a.ActionShape.IsBlockChain (m))
+			{
+				return m;
+			}
+			else
+			{
+				throw new global::d.CompilationError (inner, "The argument must be a block chain expression");
+			}
+		}
+
+		public override global::a.TypeRef InferType()
+		{
+			return new global::a.TypeRef (CheckShape (inner.InferType ().Shape ()));
+		}
+
+		public override global::a.TypeRef InferStrictType()
+		{
+			return new global::a.TypeRef (RequireShape (inner.InferType ().Shape ()));
+		}
+		
+		/// <summary>
+		/// Emits the argument's script unchanged, because the function only constrains the type.
+		/// </summary>
+		public override string EmitScript(string s)
+		{
+			return inner.EmitScript (s);
+		}
+		
+		public override global::A.ValueExpression CreateCodeBuilder()
+		{
+			return new RequireBlockChain.RequireBlockChainCodeBuilder(this);
+		}
+		
+		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		{
+			return new RequireBlockChain.RequireBlockChainCodeBuilder(this, e);
+		}
+		#pragma warning restore 1591
+
+		public override string ToString()
+		{
+			return "requireBlockChain(" + inner + ")";
+		}
+		
+		/// <summary>
+		/// Builds the code of the require block chain function.
+		/// </summary>
+		/// <remarks>
+		/// requireBlockChain(expr).
+		/// </remarks>
+		protected class RequireBlockChainCodeBuilder: global::d.CountExpressionBase, global::A.ValueExpression
+		{
+			/// <summary>
+			/// Must be a CountExpressionBase. Both constructors cast the argument's builder to it
+			/// and throw InvalidCastException for any other builder.
+			/// </summary>
+			private global::d.CountExpressionBase inner;
+			
+			/// <summary>
+			/// Creates a new instance of the class.
+			/// </summary>
+			public RequireBlockChainCodeBuilder(RequireBlockChain a)
+			{
+				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeBuilder ();
+			}
+			
+			/// <summary>
+			/// Creates a new instance of the class.
+			/// </summary>
+			public RequireBlockChainCodeBuilder(RequireBlockChain a, CodeExpression[] args)
+			{
+				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeBuilder (args);
+			}
+			
+			/// <summary>
+			/// Builds the code of the inner block chain.
+			/// </summary>
+			public virtual CodeExpression BuildExpression()
+			{
+				// Delegates to the argument's builder and adds no code of its own.
+				return this.inner.BuildExpression ();
+			}
+		}
+	}
+}

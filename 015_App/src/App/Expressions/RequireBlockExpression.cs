@@ -1,0 +1,110 @@
+using System.CodeDom;
+
+using E = global::Expressions.ComputedExpression;
+using D = global::d.CountExpressionBase;
+
+namespace App.Expressions
+{
+    /// <summary>
+    /// Represents the requireBlock(x) call that forces to use the core blocks when executing the computation.
+    /// </summary>
+    public class RequireBlockExpression : E
+    {
+        private readonly global::C.Operand Argument;
+
+        /// <summary>
+        /// Initializes an instance of the class.
+        /// </summary>
+        public RequireBlockExpression(global::C.Operand argument)
+        {
+            this.Argument = argument;
+        }
+
+        public override global::C.Operand Visit(global::a.EvalContext x)
+        {
+            // Rewriting rebuilds the wrapper so the block requirement survives each visit.
+            return new RequireBlockExpression(Argument.Visit(x));
+        }
+
+        public override global::C.Operand VisitCore(global::a.EvalContext x)
+        {
+            return new RequireBlockExpression(Argument.VisitCore(x));
+        }
+
+        private global::a.ActionShape ToBlockShape(global::a.ActionShape x)
+        {
+            // A non-block argument yields the shape of ComputationNothing instead of an error.
+            // Only ToRequiredBlock reports the failure.
+            if (!global::a.ActionShape.IsBlock(x)) return global::C.ComputationNothing.Shape; else return x;
+        }
+
+        private global::a.ActionShape RequireBlockShape(global::a.ActionShape x)
+        {
+            // The error is raised with the wrapped argument as its operand, not with this
+            // requireBlock wrapper.
+            if (!global::a.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
+        }
+
+        public override global::a.TypeRef ToBlock()
+        {
+            return new global::a.TypeRef(ToBlockShape(Argument.ToBlock().GetShape()));
+        }
+
+        public override global::a.TypeRef ToRequiredBlock()
+        {
+            return new global::a.TypeRef(RequireBlockShape(Argument.ToBlock().GetShape()));
+        }
+
+        public override string FormatName(string x)
+        {
+            return Argument.FormatName(x);
+        }
+
+        public override global::A.ValueExpression CreateBuilder()
+        {
+            return new BlockBuilder(this);
+        }
+
+        public override global::A.ValueExpression CreateBuilder(CodeExpression[] x)
+        {
+            return new BlockBuilder(this, x);
+        }
+
+        public override string ToString()
+        {
+            return "requireBlock(" + Argument + ")";
+        }
+
+        protected class BlockBuilder : D, global::A.ValueExpression
+        {
+            /// <summary>
+            /// Initializes an instance of the class.
+            /// </summary>
+            public BlockBuilder(RequireBlockExpression x)
+            {
+                // The argument's builder must derive from D. Any other builder makes this cast
+                // throw InvalidCastException.
+                Inner = (D)x.Argument.CreateBuilder();
+            }
+
+            /// <summary>
+            /// Initializes an instance of the class.
+            /// </summary>
+            public BlockBuilder(RequireBlockExpression x, CodeExpression[] a)
+            {
+                // The same cast rule applies here. The code expressions are handed to the
+                // argument's builder.
+                Inner = (D)x.Argument.CreateBuilder(a);
+            }
+
+            public virtual CodeExpression BuildExpression()
+            {
+                // The wrapper adds no code of its own. The output is exactly the argument's.
+                return Inner.BuildExpression();
+            }
+
+        }
+
+    }
+
+}

@@ -1,0 +1,85 @@
+using System.CodeDom;
+
+namespace App.Facility {
+    public partial class LeakFlow : global::App.Expressions.SamplingTermBase {
+        public LeakFlow(global::CodeDomAdapters.Expression inner, global::Core2.DataUnit context) {
+            this.inner = inner;
+            this.context = context;
+        }
+        /// <summary>
+        /// Registers the context's init unit as an input of unit, and the resulting LeakFlow
+        /// carries that init unit in place of the original context.
+        /// </summary>
+        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+            unit.GetInputs().Append(context.GetInitUnit());
+            return new LeakFlow(inner.Derivative(unit), context.GetInitUnit());
+        }
+        /// <summary>
+        /// Unlike Derivative, this keeps the original context and registers it as an input.
+        /// </summary>
+        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+            unit.GetInputs().Append(context);
+            return new LeakFlow(inner.Gradient(unit), context);
+        }
+        /// <summary>
+        /// The inner expression counts as a scalar only when its options are a ScalarValue;
+        /// anything else yields the counter default.
+        /// </summary>
+        private global::Core2.TypeMask GetTypeMask(global::CodeDomAdapters.ScalarValue value) {
+            if (value == null) {
+                return global::CodeDomAdapters.CounterDefaults.Default;
+            }
+            return global::Core2.TypeMask.OptionalNested;
+        }
+        private global::Core2.TypeMask GetTypeMaskStrict(global::CodeDomAdapters.ScalarValue value) {
+            if (value == null) {
+                throw new global::CacheMetricExpressions.InvalidTermException(inner);
+            }
+            return global::Core2.TypeMask.OptionalNested;
+        }
+        public override global::Core2.Marker Simplify() {
+            return new global::Core2.Marker(GetTypeMask(inner.Simplify().Options() as global::CodeDomAdapters.ScalarValue));
+        }
+        public override global::Core2.Marker Normalize() {
+            return new global::Core2.Marker(GetTypeMaskStrict(inner.Normalize().Options() as global::CodeDomAdapters.ScalarValue));
+        }
+        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types) {
+            // Requires the inner generator to be an IFlowGenerator; otherwise the cast throws
+            // InvalidCastException.
+            return ((global::App.CodeGeneration.IFlowGenerator)inner.CreateExpression(types)).CreateLeakFlow(types);
+        }
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, CodeExpression[] indexes) {
+            return ((global::App.CodeGeneration.IFlowGenerator)inner.CreateIndexedExpression(types, indexes)).CreateLeakFlow(types);
+        }
+        public override string ToString() {
+            return "leakflow (" + inner + ")";
+        }
+    }
+    public partial class LeaveBlock : global::App.Expressions.ComputationFunction {
+        public LeaveBlock(global::CodeDomAdapters.Expression target, global::CodeDomAdapters.Expression label) {
+            this.target = target;
+            this.label = label;
+        }
+        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+            return new IdentityBlock().Derivative(unit);
+        }
+        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+            // The static counter is shared by every LeaveBlock and incremented on each call, so
+            // each generated scope gets a distinct name such as "(leave-block-1)".
+            var scope = new global::App.Expressions.TransactScope(unit.GetContext(), "(leave-block-" + labelCounter++ + ")");
+            var valueUnit = scope.Value().CreateChild("(value)");
+            unit.GetInputs().Append(valueUnit);
+            valueUnit.SetValue(new global::App.Blocks.LeaveBlockGenerator(target, label));
+            return new global::Expressions.MapReference(valueUnit);
+        }
+        public override string ToString() {
+            return "Block.leave(" + target + ", " + label + ")";
+        }
+        /// <summary>
+        /// Numbering starts at 1 once per process and never resets.
+        /// </summary>
+        static LeaveBlock() {
+            labelCounter = 1L;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace App.Facility
+{
+	/// <summary>
+	/// Dispatches captureCount by computation space: the working-state function in transact space,
+	/// an error in nested block computations, and a stream elsewhere.
+	/// </summary>
+	public class CaptureCount : App.Expressions.ComputationFunction
+	{
+		public CaptureCount(CodeDomAdapters.Expression fac)
+		{
+			this.FacilityExpr = fac;
+		}
+
+		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		{
+			// The transact-space test comes first, so it wins over the nested check.
+			if (info.GetContext().IsTransactSpace())
+				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Evaluate(info);
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
+			// Reaching this point means the context is not transact space, which matches the
+			// assertion in the stream class.
+			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Evaluate(info);
+		}
+
+		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		{
+			if (info.GetContext().IsTransactSpace())
+				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Probe(info);
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
+			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Probe(info);
+		}
+
+		public override string ToString()
+		{
+			return "Facility.captureCount(" + this.FacilityExpr + ")";
+		}
+
+		private CodeDomAdapters.Expression FacilityExpr;
+	}
+}

@@ -1,0 +1,38 @@
+using App.Blocks;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+
+namespace App.Facility;
+
+/// <summary>
+/// Base for nodes that wrap an optional Argument; Evaluate wraps the instance in a constraint
+/// generator, Probe does not.
+/// </summary>
+public abstract class ContextualNode : ComputationFunction
+{
+	protected Expression Argument;
+
+	protected ContextualNode()
+	{
+		Argument = null;
+	}
+
+	protected ContextualNode(Expression argument)
+	{
+		Argument = argument;
+	}
+
+	/// <summary>
+	/// Relies on CreateOptionalInstance, which subclasses supply.
+	/// </summary>
+	public override Expression Evaluate(DataUnit context)
+	{
+		return FiniteBlock.CreateNested(context, new ConstraintGenerator(CreateOptionalInstance()));
+	}
+
+	public override Expression Probe(DataUnit context)
+	{
+		return OptionalBlock.CreateNested(context, CreateOptionalInstance());
+	}
+}

@@ -1,0 +1,183 @@
+using System;
+
+namespace App.Functions
+{
+    public partial class RandomFunction : App.Facility.GeneratorBlock
+    {
+        public RandomFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// The compiled block gets the bounds as unevaluated expressions, so it reads them again
+        /// each time it runs.
+        /// </summary>
+        protected override CodeDomAdapters.CodeGenerator CreateCompiledBlock()
+        {
+            return new global::Random.RandomBlock(this.minValue, this.maxValue);
+        }
+
+        public override String ToString()
+        {
+            return ("random(" + (this.minValue + (", " + (this.maxValue + ")"))));
+        }
+    }
+
+    public partial class RandomIntFunction : App.Facility.GeneratorBlock
+    {
+        public RandomIntFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// Same pattern as RandomFunction, but builds the integer block.
+        /// </summary>
+        protected override CodeDomAdapters.CodeGenerator CreateCompiledBlock()
+        {
+            return new global::Random.RandomIntBlock(this.minValue, this.maxValue);
+        }
+
+        public override String ToString()
+        {
+            return ("randomInt(" + (this.minValue + (", " + (this.maxValue + ")"))));
+        }
+    }
+
+    public partial class RandomIntParamFunction : App.Facility.DelegatingProcess
+    {
+        public RandomIntParamFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// The parameter form gets its generator from CreateCompiledParam rather than from a block.
+        /// </summary>
+        protected override CodeDomAdapters.CodeGenerator CreateCompiledParam()
+        {
+            return new global::Random.RandomIntParamExpression(this.minValue, this.maxValue);
+        }
+
+        public override String ToString()
+        {
+            return ("randomIntParam(" + (this.minValue + (", " + (this.maxValue + ")"))));
+        }
+    }
+
+    /// <summary>
+    /// A computation with uniformly distributed random integer value in the specified range.
+    /// </summary>
+    public partial class RandomIntBoundedFunction : App.Facility.ContextualNode
+    {
+        /// <summary>
+        /// Create a new computation for generating a random and uniformly distributed integer number.
+        /// </summary>
+        public RandomIntBoundedFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue) : base()
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// Create a new computation for generating a random and uniformly distributed integer number.
+        /// </summary>
+        public RandomIntBoundedFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue, CodeDomAdapters.Expression generator) : base(generator)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// In a transaction this delegates to RandomIntFunction, so the bounds are used there
+        /// without any generator.
+        /// </summary>
+        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        {
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new RandomIntFunction(this.minValue, this.maxValue).Evaluate(unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+            {
+                // The error is returned as a value, so translation continues and the message ends
+                // up in the result.
+                return new App.Evaluation.ErrorMessage("The randomInt function can be used only on the top level of block computations");
+            }
+            else
+            {
+                return base.Evaluate(unit);
+            }
+        }
+
+        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        {
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new RandomIntFunction(this.minValue, this.maxValue).Probe(unit);
+            } else if (unit.GetContext().IsNestedTransactSubSpace())
+            {
+                return new App.Evaluation.ErrorMessage("The randomInt function can be used only on the top level of block computations");
+            }
+            else
+            {
+                return base.Probe(unit);
+            }
+        }
+
+        /// <summary>
+        /// A null generator selects the two-argument expression. Otherwise the generator is passed
+        /// as the third argument.
+        /// </summary>
+        protected override CodeDomAdapters.CodeGenerator CreateCompiledExpression()
+        {
+            if (this.generator == null)
+            {
+                return new global::Random.RandomIntExpression(this.minValue, this.maxValue);
+            } else
+            {
+                return new global::Random.RandomIntExpression(this.minValue, this.maxValue, this.generator);
+            }
+        }
+
+        public override String ToString()
+        {
+            if (this.generator == null)
+            {
+                return ("randomInt(" + (this.minValue + (", " + (this.maxValue + ")"))));
+            } else
+            {
+                // Example output: "randomInt(1, 6, g)". The generator is printed only when one was
+                // given.
+                return ("randomInt(" + (this.minValue + (", " + (this.maxValue + (", " + this.generator + ")")))));
+            }
+        }
+    }
+
+    public partial class RandomParamFunction : App.Facility.DelegatingProcess
+    {
+        public RandomParamFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        /// <summary>
+        /// Compiles to a parameter expression over the same bounds, mirroring
+        /// RandomIntParamFunction for the non-integer case.
+        /// </summary>
+        protected override CodeDomAdapters.CodeGenerator CreateCompiledParam()
+        {
+            return new global::Random.RandomParamExpression(this.minValue, this.maxValue);
+        }
+
+        public override String ToString()
+        {
+            return ("randomParam(" + (this.minValue + (", " + (this.maxValue + ")"))));
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+
+using Core2;
+using CodeDomAdapters;
+using Expressions;
+using Models;
+using App.Blocks;
+using App.Evaluation;
+using App.Expressions;
+using App.Facility;
+using App.Poisson;
+
+namespace App.Functions
+{
+    /// <summary>
+    /// Represents the poisson application function.
+    /// </summary>
+    public class PoissonComputation : GeneratorBlock
+    {
+        public PoissonComputation(Expression t) 
+        {
+            this.mean = t;
+        }
+
+        /// <summary>
+        /// The parameter of the Poisson distribution.
+        /// </summary>
+        Expression mean;
+
+        /// <summary>
+        /// The plain block form builds a PoissonBlock from the mean.
+        /// </summary>
+        protected override CodeGenerator CreateDistribution()
+        {
+            return new PoissonBlock(this.mean);
+        }
+
+        /// <summary>
+        /// Represent the translation as a string.
+        /// </summary>
+        public override String ToString()
+        {
+            return "poisson(" + this.mean?.ToString() + ")";
+        }
+    }
+
+    /// <summary>
+    /// Represents the poisson parameter application function.
+    /// </summary>
+    public class PoissonParamComputation : DelegatingProcess
+    {
+        public PoissonParamComputation(Expression t) 
+        {
+            this.mean = t;
+        }
+
+        /// <summary>
+        /// The mean of the Poisson distribution.
+        /// </summary>
+        Expression mean;
+
+        /// <summary>
+        /// The parameter form builds a PoissonParamSource from the mean.
+        /// </summary>
+        protected override CodeGenerator CreateParamDistribution()
+        {
+            return new PoissonParamSource(this.mean);
+        }
+
+        /// <summary>
+        /// Represent the translation as a string.
+        /// </summary>
+        public override String ToString()
+        {
+            return "poissonParam(" + this.mean?.ToString() + ")";
+        }
+    }
+
+    /// <summary>
+    /// Represents the poisson function that depends on where it is applied.
+    /// </summary>
+    public class PoissonFunction : ContextualNode
+    {
+        public PoissonFunction(Expression t)
+        {
+            this.mean = t;
+        }
+
+        public PoissonFunction(Expression t, Expression argument) :
+            base(argument)
+        {
+            this.mean = t;
+        }
+
+        /// <summary>
+        /// The mean of the Poisson distribution.
+        /// </summary>
+        Expression mean;
+
+        public override Expression Transform(DataUnit unit)
+        {
+            // At the top level of a block the call becomes a PoissonComputation; deeper inside a
+            // block it is an error; anywhere else the base class decides.
+            if (unit.GetContext().IsBlockTopLevel())
+            {
+                return new PoissonComputation(this.mean).Transform(unit);
+            }
+
+            if (unit.GetContext().IsInsideBlock())
+            {
+                return new ErrorMessage("The poisson function can be used only on the top level of block computations");
+            }
+
+            return base.Transform(unit);
+        }
+
+        public override Expression TransformAlt(DataUnit unit)
+        {
+            if (unit.GetContext().IsBlockTopLevel())
+            {
+                return new PoissonComputation(this.mean).TransformAlt(unit);
+            }
+
+            if (unit.GetContext().IsInsideBlock())
+            {
+                return new ErrorMessage("The poisson function can be used only on the top level of block computations");
+            }
+
+            return base.TransformAlt(unit);
+        }
+
+        protected override CodeGenerator CreateDistribution()
+        {
+            // With no second argument the one-argument source is used; otherwise the second
+            // argument is passed as well.
+            if (secondArgument == null)
+            {
+                return new PoissonSource(this.mean);
+            }
+
+            return new PoissonSource(this.mean, secondArgument);
+        }
+
+        /// <summary>
+        /// Represent the translation as a string.
+        /// </summary>
+        public override String ToString()
+        {
+            if (secondArgument == null)
+            {
+                return "poisson (" + this.mean?.ToString() + ")";
+            }
+
+            return "poisson (" + this.mean?.ToString() + ", " + secondArgument?.ToString() + ")";
+        }
+    }
+}
+
+namespace App.Streams
+{
+    /// <summary>
+    /// Represents the stream of arrivals with the Poisson distribution.
+    /// </summary>
+    public class PoissonStreamComputation : ComputationFunction
+    {
+        public PoissonStreamComputation(Expression t)
+        {
+            this.mean = t;
+        }
+
+        /// <summary>
+        /// Shared by all instances and never reset, so each stream unit gets a unique name within
+        /// the process; the increment is not synchronized.
+        /// </summary>
+        static long counter = 1L;
+
+        Expression mean;
+
+        public override Expression Transform(DataUnit unit)
+        {
+            // Under Transform the stream is replaced by an empty stream; only TransformAlt creates
+            // a real Poisson stream.
+            return new EmptyStreamExpression().Transform(unit);
+        }
+
+        public override Expression TransformAlt(DataUnit unit)
+        {
+            ChangeArgs context = unit.GetContext();
+            long id = counter++;
+
+            // A new named timer node is built for each call, for example (poisson-stream-1), and
+            // its (value) child holds the stream.
+            DataUnit valueUnit = new TimerNode(context, "(poisson-stream-" + id.ToString() + ")").Build().GetChild("(value)");
+
+            // The value unit is registered as an input before being set up, so the caller depends
+            // on it.
+            unit.GetInputs().Add(valueUnit);
+            valueUnit.SetCategory(Status.Value4);
+            valueUnit.SetValue(new PoissonStream(this.mean));
+
+            return new MapReference(valueUnit);
+        }
+
+        /// <summary>
+        /// Represent the translation as a string.
+        /// </summary>
+        public override String ToString()
+        {
+            return "Stream.poisson(" + this.mean?.ToString() + ")";
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using CodeDomAdapters;
+using Core2;
+using App.Evaluation;
+using App.Facility;
+using App.Poisson;
+namespace App.Functions
+{
+	/// <summary>Represents the normal distribution modeling function.</summary>
+	public class NormalFunction : GeneratorBlock
+	{
+		private readonly Expression mean;
+
+		private readonly Expression deviation;
+
+		/// <summary>Represents the normal distribution modeling function.</summary>
+		public NormalFunction(Expression mean, Expression deviation)
+		{
+			this.mean = mean;
+			this.deviation = deviation;
+		}
+
+		/// <summary>Gets the generator.</summary>
+		protected override CodeGenerator CreateCompiled()
+		{
+			// Mean and deviation are passed on unevaluated; the generator receives the expressions
+			// themselves.
+			return new App.Poisson.h(mean, deviation);
+		}
+
+		/// <summary>Return a text representation of this object.</summary>
+		public override string ToString()
+		{
+			return "normal(" + mean + ", " + deviation + ")";
+		}
+	}
+
+	/// <summary>Represents the normal sequence modeling function.</summary>
+	public class NormalParamFunction : DelegatingProcess
+	{
+		private readonly Expression mean;
+
+		private readonly Expression deviation;
+
+		/// <summary>Represents the normal sequence modeling function.</summary>
+		public NormalParamFunction(Expression mean, Expression deviation)
+		{
+			this.mean = mean;
+			this.deviation = deviation;
+		}
+
+		/// <summary>Gets the generator.</summary>
+		protected override CodeGenerator CreateCompiledParam()
+		{
+			return new NormalParam(mean, deviation);
+		}
+
+		/// <summary>Return a text representation of this object.</summary>
+		public override string ToString()
+		{
+			return "normalParam(" + mean + ", " + deviation + ")";
+		}
+	}
+
+	/// <summary>Represents the normal distribution modeling function.</summary>
+	public class NormalBlockFunction : ContextualNode
+	{
+		private readonly Expression mean;
+
+		private readonly Expression deviation;
+
+		/// <summary>Represents the normal distribution modeling function.</summary>
+		public NormalBlockFunction(Expression mean, Expression deviation)
+		{
+			this.mean = mean;
+			this.deviation = deviation;
+		}
+
+		/// <summary>Represents the normal distribution modeling function.</summary>
+		public NormalBlockFunction(Expression mean, Expression deviation, Expression source) : base(source)
+		{
+			this.mean = mean;
+			this.deviation = deviation;
+		}
+
+		/// <summary>Simplifies the term.</summary>
+		public override Expression Evaluate(DataUnit unit)
+		{
+			// Option 3 is tested first: in that context the block form acts as the plain normal
+			// generator instead of a block computation.
+			if (unit.GetContext().IsOption3())
+			{
+				return new NormalFunction(mean, deviation).Evaluate(unit);
+			}
+			// Under option 18 the function is rejected with an error term rather than compiled,
+			// since it is allowed only at the top level of block computations.
+			if (unit.GetContext().IsOption18())
+			{
+				return new ErrorMessage("The normal function can be used only on the top level of block computations");
+			}
+			// Any other context falls back to the base block handling.
+			return base.Evaluate(unit);
+		}
+
+		/// <summary>Simplifies the term.</summary>
+		public override Expression Probe(DataUnit unit)
+		{
+			if (unit.GetContext().IsOption3())
+			{
+				// Same context rules as Evaluate, but the plain generator is evaluated through its
+				// nested entry point.
+				return new NormalFunction(mean, deviation).EvaluateNested(unit);
+			}
+			if (unit.GetContext().IsOption18())
+			{
+				return new ErrorMessage("The normal function can be used only on the top level of block computations");
+			}
+			return base.Probe(unit);
+		}
+
+		/// <summary>Gets the generator.</summary>
+		protected override CodeGenerator CreateBlockCompiled()
+		{
+			// Without a source term the two-argument generator is built; with one, the source is
+			// passed as a third argument.
+			if (azu == null)
+			{
+				return new App.Poisson.I(mean, deviation);
+			}
+			return new App.Poisson.I(mean, deviation, azu);
+		}
+
+		/// <summary>Return a text representation of this object.</summary>
+		public override string ToString()
+		{
+			// The text form shows the source as a third argument only when it is present, matching
+			// the generator chosen.
+			if (azu == null)
+			{
+				return "normal (" + mean + ", " + deviation + ")";
+			}
+			return "normal (" + mean + ", " + deviation + ", " + azu + ")";
+		}
+	}
+}

@@ -1,0 +1,65 @@
+namespace App.Functions2
+{
+	/// <summary>
+	/// Chooses the exponential form by computation space, in the same order as the erlang function.
+	/// </summary>
+	public class ExponentialOptional : App.Facility.ContextualNode
+	{
+		public ExponentialOptional(CodeDomAdapters.Expression value)
+		{
+			this.Arg = value;
+		}
+
+		/// <summary>
+		/// The generator argument goes to the base constructor and becomes the random generator.
+		/// </summary>
+		public ExponentialOptional(CodeDomAdapters.Expression value, CodeDomAdapters.Expression generator) : base(generator)
+		{
+			this.Arg = value;
+		}
+
+		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		{
+			// The transact-space test comes first, so the nested check only decides for contexts
+			// that are not transact space.
+			if (info.GetContext().IsTransactSpace())
+				return (new Exponential(this.Arg)).Evaluate(info);
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The exponential function can be used only on the top level of block computations");
+			return base.Evaluate(info);
+		}
+
+		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		{
+			if (info.GetContext().IsTransactSpace())
+				return (new Exponential(this.Arg)).Probe(info);
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The exponential function can be used only on the top level of block computations");
+			return base.Probe(info);
+		}
+
+		/// <summary>
+		/// Without a random generator, the one-argument overload is used; otherwise the generator
+		/// is passed along too.
+		/// </summary>
+		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
+		{
+			if (this.RandomGenerator == null) {
+				return new global::Simulation.Expressions.ExponentialWithInitExpression(this.Arg);
+			} else {
+				return new global::Simulation.Expressions.ExponentialWithInitExpression(this.Arg, this.RandomGenerator);
+			}
+		}
+
+		public override string ToString()
+		{
+			if (this.RandomGenerator == null) {
+				return "exponential(" + this.Arg + ")";
+			} else {
+				return "exponential(" + this.Arg + ", " + this.RandomGenerator + ")";
+			}
+		}
+
+		private CodeDomAdapters.Expression Arg;
+	}
+}

@@ -1,0 +1,58 @@
+using a;
+using C;
+using Expressions;
+using Expressions2;
+using BlockExpressions;
+using App.Expressions;
+
+namespace App.Queueing
+{
+    /// <summary>
+    /// It represents the Queue.content function within the block computation.
+    /// </summary>
+    public class QueueContentBlock : ExpressionTranslator
+    {
+        /// <summary>
+        /// Shared by every instance and starting at 0, so the first label is "(queue-content-0)".
+        /// </summary>
+        private static long nextIndex;
+
+        private readonly Operand queue;
+
+        /// <summary>
+        /// Create the expression.
+        /// </summary>
+        public QueueContentBlock(Operand queue)
+        {
+            this.queue = queue;
+        }
+
+        /// <summary>
+        /// Allowed outside transact spaces or inside a nested sub-space. Plain reduction gives the
+        /// integer constant 0.
+        /// </summary>
+        public override Operand Reduce(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            return new IntConstantExpression(0).Translate(context);
+        }
+
+        public override Operand ReduceBlock(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            string label0 = "(queue-content-" + (nextIndex++) + ")";
+            // Each call creates a new derived space under the current one. It is registered with
+            // the environment, given the Void kind, and then given the queue content block.
+            EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
+            context.Environment().Assign(lu);
+            lu.Assign(ScalarKind.Void);
+            lu.Assign(new Blocks2.QueueContentBlock(queue));
+            return new ExpressionWrapper(lu);
+        }
+
+        public override string ToString()
+        {
+            return "Queue.content(" + queue + ")";
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System.CodeDom;
+using a;
+using A;
+using C;
+using d;
+using D;
+using F;
+using Blocks;
+using Expressions;
+using Expressions2;
+
+namespace App.Queueing
+{
+    /// <summary>
+    /// It represents the Queue.contentStats function within the transact space.
+    /// </summary>
+    public class QueueContentStatsInTransaction : ComputedExpression
+    {
+        private readonly Operand queue;
+
+        /// <summary>
+        /// Create the expression.
+        /// </summary>
+        public QueueContentStatsInTransaction(Operand queue)
+        {
+            this.queue = queue;
+        }
+
+        public override Operand Reduce(EvalContext context)
+        {
+            // Requires a transact space. Plain reduction gives empty timing statistics with the
+            // integer 0 added.
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            return new IntTimingStatsAddBlock(new EmptyTimingStats(), new IntConstantExpression(0)).Translate(context);
+        }
+
+        public override Operand ReduceBlock(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            // Only the queue is reduced in block form; the node itself stays in-transaction.
+            return new QueueContentStatsInTransaction(queue.ReduceBlock(context));
+        }
+
+        /// <summary>
+        /// Answers Unknown for a non-queue operand instead of failing.
+        /// </summary>
+        public override TypeRef OutputKind()
+        {
+            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.StatsShape);
+            }
+            return TypeRef.Unknown;
+        }
+
+        /// <summary>
+        /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
+        /// the result has the statistics shape.
+        /// </summary>
+        public override TypeRef RequireEntityKind()
+        {
+            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.StatsShape);
+            }
+            throw new CompilationError(queue, "Expected the queue entity");
+        }
+
+        public override string ToBindingScript(string label0)
+        {
+            // The braces are doubled for string.Format; {0} becomes the queue's binding script.
+            return string.Format(
+                "simulation.Bind({0}, function(r) {{\n" +
+                "  return simulation.Return (TranslationOptionModule.QueueContentStatsBlockExpression (r));\n" +
+                "}})",
+                queue.ToBindingScript(label0));
+        }
+
+        public override ValueExpression CreateEvaluator()
+        {
+            return new QueueContentStatsExpression(this);
+        }
+
+        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        {
+            return new QueueContentStatsExpression(this, indexExprs);
+        }
+
+        public override string ToString()
+        {
+            return "Queue.contentStats(" + queue + ")";
+        }
+
+        /// <summary>
+        /// Qualified expression.
+        /// </summary>
+        protected class QueueContentStatsExpression : CodeBuilderStatsBase, ValueExpression
+        {
+            public QueueContentStatsExpression(QueueContentStatsInTransaction parent)
+            {
+                // The cast throws InvalidCastException if the queue's evaluator is not a
+                // CodeBuilder.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+            }
+
+            public QueueContentStatsExpression(QueueContentStatsInTransaction parent, CodeExpression[] indexExprs)
+            {
+                // The index expressions are applied to the queue's evaluator.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+            }
+
+            /// <summary>
+            /// This evaluator defines only the statistics expression. It defines no assignment or
+            /// release.
+            /// </summary>
+            public virtual CodeExpression CreateStatsExpression()
+            {
+                return QueueContentStatsCode.Create(this.Inner);
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System.CodeDom;
+using a;
+using A;
+using C;
+using d;
+using D;
+using F;
+using Expressions;
+
+namespace App.Queueing
+{
+    /// <summary>
+    /// It represents the Queue.nonZeroEntryWaitTime function within the transact space.
+    /// </summary>
+    public class QueueNonZeroEntryWaitTimeInTransaction : ComputedExpression
+    {
+        private readonly Operand queue;
+
+        /// <summary>
+        /// Create the expression.
+        /// </summary>
+        public QueueNonZeroEntryWaitTimeInTransaction(Operand queue)
+        {
+            this.queue = queue;
+        }
+
+        /// <summary>
+        /// Requires a transact space. Plain reduction gives empty sampling statistics.
+        /// </summary>
+        public override Operand Reduce(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            return new EmptySamplingStats().Reduce(context);
+        }
+
+        public override Operand ReduceBlock(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            // Only the queue operand is reduced in block form; the node itself stays
+            // in-transaction.
+            return new QueueNonZeroEntryWaitTimeInTransaction(queue.ReduceBlock(context));
+        }
+
+        /// <summary>
+        /// Answers Unknown for a non-queue operand instead of failing.
+        /// </summary>
+        public override TypeRef OutputKind()
+        {
+            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.StatsShape);
+            }
+            return TypeRef.Unknown;
+        }
+
+        /// <summary>
+        /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
+        /// the result has the statistics shape.
+        /// </summary>
+        public override TypeRef RequireEntityKind()
+        {
+            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.StatsShape);
+            }
+            throw new CompilationError(queue, "Expected the queue entity");
+        }
+
+        public override string ToBindingScript(string label0)
+        {
+            // The braces are doubled for string.Format; {0} becomes the queue's binding script.
+            return string.Format(
+                "simulation.Bind({0}, function(r) {{\n" +
+                "  return simulation.Return (TranslationOptionModule.QueueNonZeroEntryWaitTimeBlockExpression (r));\n" +
+                "}})",
+                queue.ToBindingScript(label0));
+        }
+
+        public override ValueExpression CreateEvaluator()
+        {
+            return new QueueNonZeroEntryWaitTimeExpression(this);
+        }
+
+        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        {
+            return new QueueNonZeroEntryWaitTimeExpression(this, indexExprs);
+        }
+
+        public override string ToString()
+        {
+            return "Queue.nonZeroEntryWaitTime(" + queue + ")";
+        }
+
+        /// <summary>
+        /// Qualified expression.
+        /// </summary>
+        protected class QueueNonZeroEntryWaitTimeExpression : CodeBuilderTimeBase, ValueExpression
+        {
+            public QueueNonZeroEntryWaitTimeExpression(QueueNonZeroEntryWaitTimeInTransaction parent)
+            {
+                // The cast throws InvalidCastException if the queue's evaluator is not a
+                // CodeBuilder.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+            }
+
+            public QueueNonZeroEntryWaitTimeExpression(QueueNonZeroEntryWaitTimeInTransaction parent, CodeExpression[] indexExprs)
+            {
+                // The index expressions are applied to the queue's evaluator.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+            }
+
+            /// <summary>
+            /// This evaluator defines only the time expression. It defines no assignment or
+            /// release.
+            /// </summary>
+            public virtual CodeExpression CreateTimeExpression()
+            {
+                return QueueNonZeroEntryWaitTimeCode.Create(this.Inner);
+            }
+        }
+    }
+}

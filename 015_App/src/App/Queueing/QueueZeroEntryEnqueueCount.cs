@@ -1,0 +1,63 @@
+using a;
+using C;
+using F;
+using Expressions;
+
+namespace App.Queueing
+{
+    /// <summary>
+    /// It represents the Queue.zeroEntryEnqueueCount function.
+    /// </summary>
+    public class QueueZeroEntryEnqueueCount : ExpressionTranslator
+    {
+        private readonly Operand queue;
+
+        /// <summary>
+        /// Create the expression.
+        /// </summary>
+        public QueueZeroEntryEnqueueCount(Operand queue)
+        {
+            this.queue = queue;
+        }
+
+        /// <summary>
+        /// The transact check runs first, so a transact space always takes the in-transaction form.
+        /// Only a nested sub-space that is not itself transact reaches the error.
+        /// </summary>
+        public override Operand Reduce(EvalContext context)
+        {
+            if (context.CurrentSpace().IsTransactSpace())
+            {
+                return new QueueZeroEntryEnqueueCountInTransaction(queue).Reduce(context);
+            }
+            if (context.CurrentSpace().IsNestedTransactSubSpace())
+            {
+                // The error is returned as the operand, not thrown, so callers see it as the
+                // reduced result.
+                return new ComputationException("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
+            }
+            return new QueueZeroEntryEnqueueCountBlock(queue).Reduce(context);
+        }
+
+        /// <summary>
+        /// Same dispatch as Reduce, but each branch reduces in block form.
+        /// </summary>
+        public override Operand ReduceBlock(EvalContext context)
+        {
+            if (context.CurrentSpace().IsTransactSpace())
+            {
+                return new QueueZeroEntryEnqueueCountInTransaction(queue).ReduceBlock(context);
+            }
+            if (context.CurrentSpace().IsNestedTransactSubSpace())
+            {
+                return new ComputationException("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
+            }
+            return new QueueZeroEntryEnqueueCountBlock(queue).ReduceBlock(context);
+        }
+
+        public override string ToString()
+        {
+            return "Queue.zeroEntryEnqueueCount(" + queue + ")";
+        }
+    }
+}

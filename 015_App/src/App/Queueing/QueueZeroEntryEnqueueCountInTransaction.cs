@@ -1,0 +1,135 @@
+using System.CodeDom;
+using a;
+using A;
+using B;
+using C;
+using d;
+using D;
+using Expressions;
+using Expressions2;
+
+namespace App.Queueing
+{
+    /// <summary>
+    /// It represents the Queue.zeroEntryEnqueueCount function within the transact space.
+    /// </summary>
+    public class QueueZeroEntryEnqueueCountInTransaction : ComputedExpression
+    {
+        private readonly Operand queue;
+
+        /// <summary>
+        /// Create the expression.
+        /// </summary>
+        public QueueZeroEntryEnqueueCountInTransaction(Operand queue)
+        {
+            this.queue = queue;
+        }
+
+        /// <summary>
+        /// Requires a transact space. Plain reduction gives the integer constant 0.
+        /// </summary>
+        public override Operand Reduce(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            return new IntConstantExpression(0).Translate(context);
+        }
+
+        public override Operand ReduceBlock(EvalContext context)
+        {
+            System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            // Only the queue operand is reduced in block form. The result stays an in-transaction
+            // node, so kind checks and evaluators still come from this class.
+            return new QueueZeroEntryEnqueueCountInTransaction(queue.ReduceBlock(context));
+        }
+
+        /// <summary>
+        /// Answers Unknown when the queue's shape is not a queue. RequireEntityKind below is the
+        /// strict variant.
+        /// </summary>
+        public override TypeRef OutputKind()
+        {
+            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.IntShape);
+            }
+            return TypeRef.Unknown;
+        }
+
+        /// <summary>
+        /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
+        /// the result is an integer.
+        /// </summary>
+        public override TypeRef RequireEntityKind()
+        {
+            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            {
+                return new TypeRef(ActionShape.IntShape);
+            }
+            throw new CompilationError(queue, "Expected the queue entity");
+        }
+
+        public override string ToBindingScript(string label0)
+        {
+            // The braces are doubled because the text goes through string.Format. {0} becomes the
+            // queue's binding script, which is bound before the count is read.
+            return string.Format(
+                "simulation.Bind({0}, function(r) {{\n" +
+                "  return simulation.Return (TranslationOptionModule.QueueZeroEntryEnqueueCountBlockExpression (r));\n" +
+                "}})",
+                queue.ToBindingScript(label0));
+        }
+
+        public override ValueExpression CreateEvaluator()
+        {
+            return new QueueZeroEntryEnqueueCountExpression(this);
+        }
+
+        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        {
+            return new QueueZeroEntryEnqueueCountExpression(this, indexExprs);
+        }
+
+        public override string ToString()
+        {
+            return "Queue.zeroEntryEnqueueCount(" + queue + ")";
+        }
+
+        /// <summary>
+        /// Qualified expression.
+        /// </summary>
+        protected class QueueZeroEntryEnqueueCountExpression : ArgumentExpression, ValueExpression
+        {
+            public QueueZeroEntryEnqueueCountExpression(QueueZeroEntryEnqueueCountInTransaction parent)
+            {
+                // The cast throws InvalidCastException if the queue's evaluator is not a
+                // CodeBuilder.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+            }
+
+            public QueueZeroEntryEnqueueCountExpression(QueueZeroEntryEnqueueCountInTransaction parent, CodeExpression[] indexExprs)
+            {
+                // The index expressions go to the queue's evaluator, so the indexing applies to
+                // the queue, not to the count.
+                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+            }
+
+            /// <summary>
+            /// Assignment and release each build a fresh value expression on every call.
+            /// </summary>
+            public virtual CodeExpression CreateAssignment()
+            {
+                return Moments.Assignment(this.CreateValueExpression());
+            }
+
+            public virtual CodeExpression CreateValueExpression()
+            {
+                return QueueZeroEntryEnqueueCountCode.Create(this.Inner);
+            }
+
+            public virtual CodeExpression CreateRelease()
+            {
+                return Moments.Release(this.CreateValueExpression());
+            }
+        }
+    }
+}

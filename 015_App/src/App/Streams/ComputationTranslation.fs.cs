@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+using Core2;
+using Model;
+using CodeDomAdapters;
+using Expressions;
+using ModelExpressions;
+using App.Expressions;
+using App.Facility;
+
+namespace App.Streams
+{
+    public class SequenceComputation : ComputationFunction
+    {
+        public SequenceComputation(params Expression[] items)
+        {
+            this.items = items;
+        }
+
+        Expression[] items;
+
+        public override Expression Transform(DataUnit unit)
+        {
+            // Each bind builds a new computation block and adds it as an input, so binding twice
+            // creates two blocks.
+            ComputationBlock block = ComputationBlock.Create(unit, this.items);
+            unit.GetInputs().Add(block.GetUnit());
+            return new MapReference(block.GetUnit());
+        }
+
+        public override Expression TransformAlt(DataUnit unit)
+        {
+            ComputationBlock block = ComputationBlock.CreateAlt(unit, this.items);
+            unit.GetInputs().Add(block.GetUnit());
+            return new MapReference(block.GetUnit());
+        }
+
+        public override String ToString()
+        {
+            StringBuilder sb = new StringBuilder();
+
+            // Items are joined with " :+: ", for example a :+: b :+: c; an empty list prints as
+            // empty text.
+            for (int i = 0; i < this.items.Length; i++)
+            {
+                if (i > 0)
+                {
+                    sb.Append(" :+: ").Append(this.items[i].ToString());
+                }
+                else
+                {
+                    sb.Append(this.items[i].ToString());
+                }
+            }
+
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Nested sequences are flattened one level, so combining (a, b) with c gives a, b, c
+        /// rather than a nested sequence.
+        /// </summary>
+        public static SequenceComputation Combine(params Expression[] items)
+        {
+            List<Expression> result = new List<Expression>();
+
+            foreach (Expression item in items)
+            {
+                SequenceComputation sequence = item as SequenceComputation;
+
+                if (sequence != null)
+                {
+                    result.AddRange(sequence.items);
+                }
+                else
+                {
+                    result.Add(item);
+                }
+            }
+
+            return new SequenceComputation(result.ToArray());
+        }
+    }
+}
+
+namespace App.Functions
+{
+    public class GuardedComputation : BlockReference
+    {
+        public GuardedComputation(UnitKey key) :
+            base(key)
+        {
+        }
+
+        public GuardedComputation(String name) :
+            base(name)
+        {
+        }
+
+        public override Expression Transform(DataUnit unit)
+        {
+            ChangeArgs scope = this.ResolveScope(unit.GetContext());
+
+            // The key is used when set; otherwise the name is looked up.
+            if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
+            {
+                return base.Transform(unit);
+            }
+
+            // With no definition in scope, Transform wraps this reference in InitWrapper instead
+            // of resolving it.
+            return new InitWrapper(this);
+        }
+
+        public override Expression TransformAlt(DataUnit unit)
+        {
+            ChangeArgs scope = this.ResolveScope(unit.GetContext());
+
+            if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
+            {
+                return base.TransformAlt(unit);
+            }
+
+            // With no definition in scope, TransformAlt returns this reference unchanged.
+            return this;
+        }
+    }
+}

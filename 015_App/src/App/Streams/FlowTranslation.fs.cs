@@ -1,0 +1,159 @@
+using System;
+using System.CodeDom;
+
+using Core;
+using Core2;
+using CodeDomAdapters;
+using CacheMetricExpressions;
+using App.CodeGeneration;
+using App.Expressions;
+
+namespace App.Streams
+{
+	public class Outflow : SamplingTermBase
+	{
+		public Outflow(Expression t, DataUnit d)
+		{
+			this.source = t;
+			this.target = d;
+		}
+
+		Expression source;
+		DataUnit target;
+
+		public override Expression Transform(DataUnit unit)
+		{
+			// Transform uses the initial unit of the target, while TransformAlt below uses the
+			// target itself.
+			unit.GetInputs().Add(this.target.GetInitUnit());
+			return new Outflow(this.source.Transform(unit), this.target.GetInitUnit());
+		}
+
+		public override Expression TransformAlt(DataUnit unit)
+		{
+			unit.GetInputs().Add(this.target);
+			return new Outflow(this.source.TransformAlt(unit), this.target);
+		}
+
+		TypeMask CheckType(ScalarValue value)
+		{
+			// A source whose options are not a ScalarValue, including null, cannot form an
+			// outflow.
+			if (value == null)
+			{
+				return CounterDefaults.Invalid;
+			}
+
+			return TypeMask.OptionalNested;
+		}
+
+		TypeMask CheckTypeStrict(ScalarValue value)
+		{
+			if (value == null)
+			{
+				throw new InvalidTermException(this.source);
+			}
+
+			return TypeMask.OptionalNested;
+		}
+
+		public override Marker Evaluate()
+		{
+			return new Marker(this.CheckType(this.source.Evaluate().Options() as ScalarValue));
+		}
+
+		public override Marker EvaluateChecked()
+		{
+			return new Marker(this.CheckTypeStrict(this.source.EvaluateChecked().Options() as ScalarValue));
+		}
+
+		public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+		{
+			// The source's generator must be a ComputationAdapter; any other kind fails the cast
+			// with an exception.
+			return ((ComputationAdapter)this.source.GenerateCode(types)).CreateOutflow(types);
+		}
+
+		public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+		{
+			return ((ComputationAdapter)this.source.GenerateCodeWithArguments(types, codes)).CreateOutflow(types);
+		}
+
+		public override String ToString()
+		{
+			return "outflow (" + this.source?.ToString() + ")";
+		}
+	}
+
+	public class Overflow : SamplingTermBase
+	{
+		public Overflow(Expression t, DataUnit d)
+		{
+			this.source = t;
+			this.target = d;
+		}
+
+		Expression source;
+		DataUnit target;
+
+		public override Expression Transform(DataUnit unit)
+		{
+			// As with Outflow, Transform uses the target's initial unit and TransformAlt the
+			// target itself.
+			unit.GetInputs().Add(this.target.GetInitUnit());
+			return new Overflow(this.source.Transform(unit), this.target.GetInitUnit());
+		}
+
+		public override Expression TransformAlt(DataUnit unit)
+		{
+			unit.GetInputs().Add(this.target);
+			return new Overflow(this.source.TransformAlt(unit), this.target);
+		}
+
+		TypeMask CheckType(ScalarValue value)
+		{
+			if (value == null)
+			{
+				return CounterDefaults.Invalid;
+			}
+
+			return TypeMask.OptionalNested;
+		}
+
+		TypeMask CheckTypeStrict(ScalarValue value)
+		{
+			if (value == null)
+			{
+				throw new InvalidTermException(this.source);
+			}
+
+			return TypeMask.OptionalNested;
+		}
+
+		public override Marker Evaluate()
+		{
+			return new Marker(this.CheckType(this.source.Evaluate().Options() as ScalarValue));
+		}
+
+		public override Marker EvaluateChecked()
+		{
+			return new Marker(this.CheckTypeStrict(this.source.EvaluateChecked().Options() as ScalarValue));
+		}
+
+		public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+		{
+			// The source generator must be a ComputationAdapter, otherwise the cast throws.
+			return ((ComputationAdapter)this.source.GenerateCode(types)).CreateOverflow(types);
+		}
+
+		public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+		{
+			return ((ComputationAdapter)this.source.GenerateCodeWithArguments(types, codes)).CreateOverflow(types);
+		}
+
+		public override String ToString()
+		{
+			return "overflow (" + this.source?.ToString() + ")";
+		}
+	}
+}

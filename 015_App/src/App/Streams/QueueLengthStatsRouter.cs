@@ -1,0 +1,61 @@
+using App.Evaluation;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+
+namespace App.Streams {
+    /// <summary>
+    /// A computation that creates and returns a statistics object
+    /// for the queue length in chain.
+    /// </summary>
+    public class QueueLengthStatsRouter : ComputationFunction {
+
+	private Expression argument;
+
+	/// <summary>
+	/// Create an instance of the computation.
+	/// </summary>
+	public QueueLengthStatsRouter(Expression p) {
+	    this.argument = p;
+	}
+
+	/// <summary>
+	/// Return a simulation value within the specified computation unit.
+	/// </summary>
+	public override Expression Transform(DataUnit m) {
+	    // The order matters: a transact space is checked first, then a nested sub-space, and
+	    // everything else falls through to the chain variant.
+	    if (m.GetContext().IsTransactSpace()) {
+		return new QueueLengthStatsTransact(argument).Transform(m);
+	    } else if (m.GetContext().IsNestedTransactSubSpace()) {
+		// Returned as an expression rather than thrown, so the message travels with the result.
+		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
+	    } else {
+		return new QueueLengthStatsChain(argument).Transform(m);
+	    }
+	}
+
+	/// <summary>
+	/// Return a simulation variable within the specified computation unit.
+	/// </summary>
+	public override Expression TransformWithStats(DataUnit m) {
+	    // Same three-way dispatch as Transform, so both paths reject the same contexts.
+	    if (m.GetContext().IsTransactSpace()) {
+		return new QueueLengthStatsTransact(argument).TransformWithStats(m);
+	    } else if (m.GetContext().IsNestedTransactSubSpace()) {
+		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
+	    } else {
+		return new QueueLengthStatsChain(argument).TransformWithStats(m);
+	    }
+	}
+
+	/// <summary>
+	/// Return the string representation of the object.
+	/// </summary>
+	public override string ToString() {
+	    return "LinkChain.queueLengthStats(" + argument + ")";
+	}
+
+    }
+
+}

@@ -1,0 +1,197 @@
+using System.CodeDom;
+ 
+namespace App.Translation
+{
+	/// <summary>Represents a block wrapper in the functional expressions.</summary>
+	public partial class AssembleBlock : global::Translation.ComputationBase
+	{
+		// for internal use
+		protected AssembleBlock(a.EvalContext env, C.Operand block)
+		{
+			// Rebuild uses this to attach the unit. The public constructor leaves it null.
+			this.bzc = env;
+			this.bzd = block;
+		}
+
+		/// <summary>Initializes a new instance of the class.</summary>
+		public AssembleBlock(C.Operand block)
+		{
+			this.bzc = null;
+			this.bzd = block;
+		}
+
+		/// <summary>Closes the expression returning an identical expression
+		/// that has no free variables.</summary>
+		/// <param name="env">Stores the information about the formed unit of the translation.</param>
+		public override C.ExpressionNode Reduce(a.EvalContext env)
+		{
+			// The block operand is not carried over; the result comes entirely from
+			// ForwardBuilder.
+			return new global::Blocks2.ForwardBuilder().F(env);
+		}
+
+		/// <summary>Unpack the expression.</summary>
+		/// <param name="env">Stores the information about the formed unit of the translation.</param>
+		public override C.ExpressionNode Rebuild(a.EvalContext env)
+		{
+			return new AssembleBlock(env, this.bzd.g(env));
+		}
+		
+		private a.ActionShape ResolveBlockType(a.ActionShape blockType)
+		{
+			// Only a block that passes the scalar test gets type aqi; any other block gives
+			// "nothing", and the strict variant throws.
+			if (global::a.ActionShape.B(blockType))
+			{
+				return global::a.ActionShape.aqi;
+			}
+			return C.ComputationNothing.a;
+		}
+		
+		private a.ActionShape ResolveStrictBlockType(a.ActionShape blockType)
+		{
+			if (global::a.ActionShape.B(blockType))
+			{
+				return global::a.ActionShape.aqi;
+			}
+			throw new d.CompilationError(this.bzd,
+				"Expected a scalar expression");
+		}
+		
+		/// <summary>Gets the expression type.</summary>
+		public override a.TypeRef AsValue()
+		{
+			return new a.TypeRef(this.ResolveBlockType(this.bzd.v().A()));
+		}
+		
+		/// <summary>Gets the exclusive expression type.</summary>
+		public override a.TypeRef AsStrictValue()
+		{
+			return new a.TypeRef(this.ResolveStrictBlockType(this.bzd.W().A()));
+		}
+
+		/// <summary>Prepares the environment for the translation.</summary>
+		/// <param name="prefix">The prefix used for translation.</param>
+		public override string ToSource(string prefix)
+		{
+			// The block is evaluated first and its value d is passed to AssembleBlock.
+			return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AssembleBlock(d));\n}})",
+				this.bzd.a(prefix));
+		}
+
+		/// <summary>Generate a code.</summary>
+		public override A.ValueExpression BuildCode()
+		{
+			return new AssembleExpression(this);
+		}
+
+		/// <summary>Generate a code.</summary>
+		public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		{
+			return new AssembleExpression(this, arguments);
+		}
+
+		/// <summary>Adds no type members.</summary>
+		/// <param name="members">The collection of type members.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitMembers(
+			CodeTypeMemberCollection members,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitStatements(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		/// <param name="count">The count.</param>
+		public override void EmitStatementsAt(
+			CodeStatementCollection statements,
+			a.GenOptions options,
+			int count)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no initialization statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitInit(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no final statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitFinal(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Return the dependency parent.</summary>
+		public override C.Operand GetReplacement()
+		{
+			// An instance with no unit, as built by the public constructor, always takes the
+			// second branch.
+			if ((this.bzc != null) && this.bzc.aC())
+			{
+				return new global::Blocks.IdentityBlock();
+			}
+			else
+			{
+				// The block operand is passed unchanged into the replacement.
+				return new F.dt(this.bzd);
+			}
+		}
+
+		/// <summary>Return a string representation of the expression.</summary>
+		public override string ToString()
+		{
+			return "Block.assemble(" + this.bzd + ")";
+		}
+		
+		/// <summary>Represents a definition.</summary>
+		protected partial class AssembleExpression : d.CountExpressionBase, A.ValueExpression
+		{
+			/// <summary>Initializes a new instance of the class.</summary>
+			public AssembleExpression(
+				AssembleBlock block)
+			{
+				// The block must generate a d.ArgumentExpression; otherwise the cast throws
+				// InvalidCastException.
+				this.A = (d.ArgumentExpression)block.bzd.A();
+			}
+
+			/// <summary>Initializes a new instance of the class.</summary>
+			public AssembleExpression(
+				AssembleBlock block,
+				System.CodeDom.CodeExpression[] arguments)
+			{
+				this.A = (d.ArgumentExpression)block.bzd.A(arguments);
+			}
+
+			/// <summary>Gets the portion value.</summary>
+			/// <remarks>The code depends on the generated unit.</remarks>
+			public virtual System.CodeDom.CodeExpression ToCode()
+			{
+				// The code is built from the block's argument expression alone.
+				return C.Z.A(this.A);
+			}
+		}
+	}
+}

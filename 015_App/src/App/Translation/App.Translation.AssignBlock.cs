@@ -1,0 +1,204 @@
+using System.CodeDom;
+
+namespace App.Translation
+{
+	/// <summary>Represents a definition of an assignment.</summary>
+	public partial class AssignBlock : global::Translation.ComputationBase
+	{
+		// for internal use
+		protected AssignBlock(a.EvalContext env, string field, C.Operand value)
+		{
+			// Rebuild uses this to attach the unit. The public constructor leaves it null.
+			this.bzg = env;
+			this.bzh = field;
+			this.bzi = value;
+		}
+
+		/// <summary>Initializes a new instance of the class.</summary>
+		public AssignBlock(string field, C.Operand value)
+		{
+			this.bzg = null;
+			this.bzh = field;
+			this.bzi = value;
+		}
+
+		/// <summary>Closes the expression returning an identical expression
+		/// that has no free variables.</summary>
+		/// <param name="env">Stores the information about the formed unit of the translation.</param>
+		public override C.ExpressionNode Reduce(a.EvalContext env)
+		{
+			// Neither the field nor the value is carried over; the result comes entirely from
+			// ForwardBuilder.
+			return new global::Blocks2.ForwardBuilder().F(env);
+		}
+
+		/// <summary>Unpack the expression.</summary>
+		/// <param name="env">Stores the information about the formed unit of the translation.</param>
+		public override C.ExpressionNode Rebuild(a.EvalContext env)
+		{
+			return new AssignBlock(env, this.bzh, this.bzi.g(env));
+		}
+		
+		private a.ActionShape ResolveValueType(a.ActionShape valueType)
+		{
+			// Only a value that passes the scalar test gives type aqi; any other value gives
+			// "nothing", and the strict variant throws.
+			if (global::a.ActionShape.B(valueType))
+			{
+				return global::a.ActionShape.aqi;
+			}
+			return C.ComputationNothing.a;
+		}
+		
+		private a.ActionShape ResolveStrictValueType(a.ActionShape valueType)
+		{
+			if (global::a.ActionShape.B(valueType))
+			{
+				return global::a.ActionShape.aqi;
+			}
+			throw new d.CompilationError(this.bzi,
+				"Expected a scalar expression");
+		}
+		
+		/// <summary>Gets the expression type.</summary>
+		public override a.TypeRef AsValue()
+		{
+			return new a.TypeRef(this.ResolveValueType(this.bzi.v().A()));
+		}
+		
+		/// <summary>Gets the exclusive expression type.</summary>
+		public override a.TypeRef AsStrictValue()
+		{
+			return new a.TypeRef(this.ResolveStrictValueType(this.bzi.W().A()));
+		}
+
+		/// <summary>Prepares the environment for the translation.</summary>
+		/// <param name="prefix">The prefix used for translation.</param>
+		public override string ToSource(string prefix)
+		{
+			// The field text is written into the script unquoted, as the first argument of
+			// AssignmentBlock.
+			return string.Format("simulation.Bind({0}, function(x) {{\n  return simulation.Return (TranslationOptionModule.AssignmentBlock({1}, x));\n}})",
+				this.bzi.a(prefix),
+				this.bzh);
+		}
+
+		/// <summary>Generate a code.</summary>
+		public override A.ValueExpression BuildCode()
+		{
+			return new AssignExpression(this);
+		}
+
+		/// <summary>Generate a code.</summary>
+		public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		{
+			return new AssignExpression(this, arguments);
+		}
+
+		/// <summary>Adds no type members.</summary>
+		/// <param name="members">The collection of type members.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitMembers(
+			CodeTypeMemberCollection members,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitStatements(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		/// <param name="count">The count.</param>
+		public override void EmitStatementsAt(
+			CodeStatementCollection statements,
+			a.GenOptions options,
+			int count)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no initialization statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitInit(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Adds no final statements.</summary>
+		/// <param name="statements">The collection of statements.</param>
+		/// <param name="options">The generation options.</param>
+		public override void EmitFinal(
+			CodeStatementCollection statements,
+			a.GenOptions options)
+		{
+			// do nothing
+		}
+
+		/// <summary>Return the dependency parent.</summary>
+		public override C.Operand GetReplacement()
+		{
+			// An instance with no unit, as built by the public constructor, always takes the
+			// second branch.
+			if ((this.bzg != null) && this.bzg.aC())
+			{
+				return new global::Blocks.IdentityBlock();
+			}
+			else
+			{
+				// The replacement keeps both the field name and the value operand.
+				return new F.du(this.bzh, this.bzi);
+			}
+		}
+
+		/// <summary>Return a string representation of the expression.</summary>
+		public override string ToString()
+		{
+			// Field "count" and value v print as "Block.assign (transact.count <- v)".
+			return "Block.assign (transact." + this.bzh + " <- " + this.bzi + ")";
+		}
+		
+		/// <summary>Represents a definition.</summary>
+		protected partial class AssignExpression : d.CountExpressionBase, A.ValueExpression
+		{
+			/// <summary>Initializes a new instance of the class.</summary>
+			public AssignExpression(
+				AssignBlock block)
+			{
+				this.A = block.bzh;
+				// The value must generate a d.ArgumentExpression; otherwise the cast throws
+				// InvalidCastException.
+				this.bzj = (d.ArgumentExpression)block.bzi.A();
+			}
+
+			/// <summary>Initializes a new instance of the class.</summary>
+			public AssignExpression(
+				AssignBlock block,
+				System.CodeDom.CodeExpression[] arguments)
+			{
+				this.A = block.bzh;
+				this.bzj = (d.ArgumentExpression)block.bzi.A(arguments);
+			}
+
+			/// <summary>Gets the portion value.</summary>
+			/// <remarks>The code depends on the generated unit.</remarks>
+			public virtual System.CodeDom.CodeExpression ToCode()
+			{
+				// The field name and the value's code are combined into one expression.
+				return C.z.A(this.A, this.bzj.k());
+			}
+		}
+	}
+}

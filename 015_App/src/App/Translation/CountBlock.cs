@@ -1,0 +1,161 @@
+namespace App.Translation
+{
+	/// <summary>
+	/// Represents the block counter.
+	/// </summary>
+	public partial class CountBlock: global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// Represents the operation.
+		/// </summary>
+		protected class CountReference: d.CountExpressionBase, A.ValueExpression
+		{
+			/// <summary>
+			/// Initializes a new instance.
+			/// </summary>
+			public CountReference (CountBlock block)
+			{
+				// The operand's reference must be an ExpressionHandle, or the cast throws
+				// InvalidCastException.
+				this.Handle = (d.ExpressionHandle)block.operand.CreateReference ();
+			}
+
+			/// <summary>
+			/// Initializes a new instance.
+			/// </summary>
+			public CountReference (CountBlock block, System.CodeDom.CodeExpression[] indices) 
+			{
+				// Uses the operand's indexed reference, so the count reads the matching element.
+				this.Handle = (d.ExpressionHandle)block.operand.CreateIndexedReference (indices);
+			}
+
+			/// <summary>
+			/// Create a target expression.
+			/// </summary>
+			public virtual System.CodeDom.CodeExpression GetCountExpression ()
+			{
+				return global::c.CountEmitter.CreateExpression (this.Handle);
+			}
+		}
+
+		/// <summary>
+		/// Initializes a new instance.
+		/// </summary>
+		protected CountBlock (a.EvalContext unit, C.Operand operand)
+		{
+			this.unit = unit;
+			this.operand = operand;
+		}
+
+		/// <summary>
+		/// Initializes a new instance.
+		/// </summary>
+		public CountBlock (C.Operand operand)
+		{
+			// An unbound block has no unit, so ToPlan always produces a count plan for it.
+			this.unit = null;
+			this.operand = operand;
+		}
+
+		public override C.ExpressionNode Instantiate (a.EvalContext unit)
+		{
+			return new global::Blocks2.ForwardBuilder ().Instantiate (unit);
+		}
+
+		public override C.ExpressionNode Bind (a.EvalContext unit)
+		{
+			// The new block and its operand are bound to the same unit.
+			return new CountBlock (unit, this.operand.Bind (unit));
+		}
+
+		/// <summary>
+		/// A non-counter shape yields ComputationNothing here, while RequireCounter throws for the
+		/// same case.
+		/// </summary>
+		private a.ActionShape ProbeCounter (a.ActionShape shape)
+		{
+			if (a.ActionShape.IsCounter (shape))
+				return a.ActionShape.Counter;
+			else
+				return C.ComputationNothing.Instance;
+		}
+
+		private a.ActionShape RequireCounter (a.ActionShape shape)
+		{
+			if (a.ActionShape.IsCounter (shape))
+				return a.ActionShape.Counter;
+			else
+				throw new d.CompilationError (this.operand, "Expected the transact counter");
+		}
+
+		public override a.TypeRef ProbeStatus ()
+		{
+			return new a.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
+		}
+
+		public override a.TypeRef RequireStatus ()
+		{
+			return new a.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
+		}
+
+		public override string ToScript (string scope)
+		{
+			// Doubled braces in the format string produce literal braces. For an operand script x,
+			// the text starts "simulation.Bind(x, function(c) {".
+			return string.Format ("simulation.Bind({0}, function(c) {{\n  return simulation.Return (TranslationOptionModule.CountBlock(c));\n}})", this.operand.ToScript (scope));
+		}
+
+		public override A.ValueExpression CreateReference ()
+		{
+			return new CountBlock.CountReference (this);
+		}
+
+		public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+		{
+			return new CountBlock.CountReference (this, indices);
+		}
+
+		/// <summary>
+		/// The counter emits no members or statements; its value comes from the expression built by
+		/// CountReference.
+		/// </summary>
+		public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options) 
+		{
+		}
+
+		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		{
+		}
+
+		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index) 
+		{
+		}
+
+		public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		{
+		}
+
+		public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		{
+		}
+
+		/// <summary>
+		/// Represents the corresponding constructing expression type.
+		/// </summary>
+		public override C.Operand ToPlan ()
+		{
+			// A count plan is built when unbound or when the unit is not counting. A counting unit
+			// gets the identity block instead.
+			if (this.unit == null || !this.unit.IsCounting ())
+				return new F.CountPlan (this.operand);
+			else
+				return new global::Blocks.IdentityBlock ();
+		}
+
+		public override string ToString ()
+		{
+			// A null operand prints as "Block.count()".
+			return "Block.count(" + operand + ")";
+		}
+	}
+}

@@ -1,0 +1,193 @@
+namespace App.Translation
+{
+	public partial class FacilityTotalWaitTime : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// Only Advance calls this, to tie the copy to a unit; the public constructor leaves cio
+		/// null.
+		/// </summary>
+		protected
+		FacilityTotalWaitTime (global::a.EvalContext This, global::C.Operand arg)
+		{
+			this.cio = This;
+			this.cip = arg;
+		}
+		
+		/// <summary>
+		/// Create an expression.
+		/// </summary>
+		public FacilityTotalWaitTime (global::C.Operand arg)
+		{
+			this.cio = null;
+			this.cip = arg;
+		}
+		
+		/// <summary>
+		/// Simplify the expression within the context of first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		{
+			// The argument plays no part here: the statistic is replaced by a wrapper around the
+			// double constant 0.0, and that wrapper is then resolved in the same unit.
+			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::StreamAndUnlinkExpressions.DoubleConstant (0.0)));
+			return tmp.Resolve (unit);
+		}
+		
+		/// <summary>
+		/// Duplicate the expression within the first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		{
+			// The copy keeps the unit in cio, which every emit step and binding reads, and carries
+			// the argument copied into that unit.
+			return new global::App.Translation.FacilityTotalWaitTime (unit, cip.g (unit));
+		}
+		
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		public override global::a.TypeRef TryGetFacilityKind ()
+		{
+			// Yields ami for a non-facility argument so callers can probe the type;
+			// GetFacilityKind throws a CompilationError instead.
+			if (global::a.ActionShape.L (cip.v ().A ())) {
+				return new global::a.TypeRef (global::a.ActionShape.apv);
+			} else {
+				return global::a.TypeRef.ami;
+			}
+		}
+
+		public override global::a.TypeRef GetFacilityKind()
+		{
+			if (global::a.ActionShape.L (cip.W().A())) {
+				return new global::a.TypeRef (global::a.ActionShape.apv);
+			} else {
+				throw new global::d.CompilationError (cip, "Expected the facility entity");
+			}
+		}
+
+		public override string RenderBinding (string arg)
+		{
+			// Braces are doubled because string.Format reads single ones as placeholders; only {0}
+			// is filled, with the argument rendered from arg.
+			return string.Format (
+				"simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.FacilityTotalWaitTimeDynamicsExpression (r);\n}})",
+				cip.a (arg));
+		}
+	
+		/// <summary>
+		/// Generate the expression.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding ()
+		{
+			return
+				new FacilityTotalWaitTimeBinding
+				(this);
+		}
+
+		/// <summary>
+		/// Generate the expression considering the instance index.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding (
+			global::System.CodeDom.CodeExpression[] index)
+		{
+			return
+				new FacilityTotalWaitTimeBinding
+				(this, index);
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitMembers (
+			global::System.CodeDom.CodeTypeMemberCollection code,
+			global::a.GenOptions mode)
+		{
+			// cio is null unless this expression came from Advance, and the helpers in D receive
+			// it as it is.
+			global::Translation.D.A (code, mode, this.cio, this.cip);
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitStatements (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+			global::Translation.D.A (code, mode, this.cio, this.cip);
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode with the specified instance index.
+		/// </summary>
+		public override void EmitStatementsAt (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode,
+			int index)
+		{
+			global::Translation.D.A (code, mode, index, this.cio, this.cip);
+		}
+
+		/// <summary>
+		/// Generate the expression in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitSetup (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+			global::Translation.D.a (code, mode, this.cio, this.cip);
+		}
+
+		public override void EmitTeardown (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+			global::Translation.D.B (code, mode, this.cio, this.cip);
+		}
+
+		/// <summary>
+		/// Get simplified representation.
+		/// </summary>
+		public override global::C.Operand Unwrap()
+		{
+			return new global::Blocks.TotalWaitTimeFunction (cip);
+		}
+
+		public override string ToString ()
+		{
+			return "Facility.totalWaitTime(" + cip + ")";
+		}
+
+		protected class FacilityTotalWaitTimeBinding : global::d.ArgumentExpression, global::A.ValueExpression
+		{
+			public
+			FacilityTotalWaitTimeBinding (FacilityTotalWaitTime This)
+			{
+				// The binding keeps only the unit, so its three expressions depend on cio alone.
+				this.A = This.cio;
+			}
+
+			public
+			FacilityTotalWaitTimeBinding (FacilityTotalWaitTime This, global::System.CodeDom.CodeExpression[] index)
+			{
+				this.A = This.cio;
+			}
+			
+			public virtual global::System.CodeDom.CodeExpression GetMainExpression ()
+			{
+				return global::Translation.D.A (this.A);
+			}
+
+			public virtual global::System.CodeDom.CodeExpression GetAlternateExpression ()
+			{ 
+				return global::Translation.D.a (this.A);
+			}
+
+			public virtual global::System.CodeDom.CodeExpression GetFinalExpression ()
+			{
+				return global::Translation.D.B (this.A);
+			}
+		}
+	}
+}

@@ -1,0 +1,99 @@
+using System.Diagnostics;
+
+using C;
+using a;
+using Blocks;
+using Expressions;
+using StreamAndUnlinkExpressions;
+
+namespace Blocks
+{
+	public partial class AverageResidenceTimeExpression : ExpressionTranslator
+	{
+		public AverageResidenceTimeExpression (Operand inner)
+		{
+			this.inner = inner;
+		}
+
+		public override Operand ApplyNaN(EvalContext unit)
+		{
+			Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+			return new DoubleConstant(double.NaN).Evaluate(unit);
+		}
+
+		public override Operand ApplyWithCounter(EvalContext unit)
+		{
+			Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+
+			Space space = unit.Space;
+
+			// Each call takes the current number and advances the counter, so successive spaces
+			// are named with suffixes 0, 1, 2 and so on.
+			long number = sequenceNumber;
+			sequenceNumber = number + 1L;
+
+			EvalContext valueUnit = new BlockExpressions.DerivedSpace(space, "(link-chain-average-residence-time-" + number.ToString() + ")")
+				.CreateUnit()
+				.WithName("(value)");
+
+			unit.Children().Add(valueUnit);
+
+			valueUnit.SetKind(ScalarKind.Double);
+			valueUnit.SetBody((ExpressionNode)new global::Blocks2.ExpressionWrapper(inner));
+
+			return new global::App.Expressions.ExpressionWrapper(valueUnit);
+		}
+
+		public override string ToString()
+		{
+			return "LinkChain.averageResidenceTime(" + inner + ")";
+		}
+	}
+}
+
+namespace App.Queueing
+{
+	public partial class AverageResidenceTimeFunction : ExpressionTranslator
+	{
+		public AverageResidenceTimeFunction (Operand inner)
+		{
+			this.inner = inner;
+		}
+
+		public override Operand EvaluateForward(EvalContext unit)
+		{
+			// Transact spaces are checked before nested subspaces, so only a space that is neither
+			// reaches the placeholder path, which satisfies the assertion there.
+			if (unit.Space.IsTransactSpace)
+			{
+				return new LinkChainAverageResidenceTime(inner).EvaluateEager(unit);
+			}
+			if (unit.Space.IsNestedTransactSubSpace())
+			{
+				// The error is returned as the operand rather than thrown.
+				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+			}
+			// Outside transact spaces the forward form yields a NaN placeholder, while the chained
+			// form builds a numbered derived unit.
+			return new AverageResidenceTimeExpression(inner).ApplyNaN(unit);
+		}
+
+		public override Operand EvaluateChained(EvalContext unit)
+		{
+			if (unit.Space.IsTransactSpace)
+			{
+				return new LinkChainAverageResidenceTime(inner).EvaluateLazy(unit);
+			}
+			if (unit.Space.IsNestedTransactSubSpace())
+			{
+				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+			}
+			return new AverageResidenceTimeExpression(inner).ApplyWithCounter(unit);
+		}
+
+		public override string ToString()
+		{
+			return "LinkChain.averageResidenceTime(" + inner + ")";
+		}
+	}
+}

@@ -1,0 +1,203 @@
+namespace Blocks2
+{
+	public partial class GatherExpression : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// Advance uses this to keep the unit in cje, which Unwrap checks.
+		/// </summary>
+		protected
+		GatherExpression (global::a.EvalContext This, global::C.Operand arg)
+		{
+			this.cje = This;
+			this.cjf = arg;
+		}
+		
+		/// <summary>
+		/// Create an expression.
+		/// </summary>
+		public GatherExpression (global::C.Operand arg)
+		{
+			this.cje = null;
+			this.cjf = arg;
+		}
+
+		/// <summary>
+		/// Simplify the expression within the context of first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		{
+			// Simplifying ignores the argument and yields the identity block resolved in the unit.
+			return new global::Blocks2.ForwardBuilder ().Resolve (unit);
+		}
+
+		/// <summary>
+		/// Duplicate the expression within the first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		{
+			return new global::Blocks2.GatherExpression (unit, cjf.g (unit));
+		}
+
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		private global::a.ActionShape TryRestrictType (global::a.ActionShape t)
+		{
+			if (global::a.ActionShape.B (t)) {
+				return global::a.ActionShape.aqi;
+			} else {
+				// A non-scalar shape yields ComputationNothing.a here instead of an error.
+				return global::C.ComputationNothing.a;
+			}
+		}
+
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		private global::a.ActionShape RestrictType (global::a.ActionShape t)
+		{
+			if (global::a.ActionShape.B (t)) {
+				return global::a.ActionShape.aqi;
+			} else {
+				throw new global::d.CompilationError (cjf, "Expected a scalar expression");
+			}
+		}
+
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		public override global::a.TypeRef TryGetFacilityKind ()
+		{
+			// Only a scalar argument passes; the result type is then aqi whatever the input shape
+			// was.
+			return
+				new global::a.TypeRef (
+					TryRestrictType (cjf.v ().A ()));
+		}
+
+		public override global::a.TypeRef GetFacilityKind()
+		{
+			return
+				new global::a.TypeRef (
+					RestrictType (cjf.W().A()));
+		}
+
+		public override string RenderBinding (string arg)
+		{
+			// Unlike the facility expressions, the gathered block is wrapped in simulation.Return
+			// inside the bound function.
+			return string.Format (
+				"simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.GatherBlock(d));\n}})",
+				cjf.a (arg));
+		}
+	
+		/// <summary>
+		/// Generate the expression.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding ()
+		{
+			return
+				new GatherBinding
+				(this);
+		}
+
+		/// <summary>
+		/// Generate the expression considering the instance index.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding (
+			global::System.CodeDom.CodeExpression[] index)
+		{
+			return
+				new GatherBinding
+				(this, index);
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitMembers (
+			global::System.CodeDom.CodeTypeMemberCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitStatements (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode with the specified instance index.
+		/// </summary>
+		public override void EmitStatementsAt (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode,
+			int index)
+		{
+		}
+
+		/// <summary>
+		/// Generate the expression in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitSetup (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// No code is emitted at any stage; the block reaches the output only through the binding
+		/// and Unwrap.
+		/// </summary>
+		public override void EmitTeardown (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Get simplified representation.
+		/// </summary>
+		public override global::C.Operand Unwrap()
+		{
+			// Without a unit, or when cje.aC() is false, the argument is gathered; otherwise the
+			// identity block stands in.
+			if (cje == null || (cje.aC () == false)) {
+				return new global::Blocks.GatherBlock (cjf);
+			} else {
+				return new global::Blocks.IdentityBlock ();
+			}
+		}
+
+		public override string ToString ()
+		{
+			return "Block.gather(" + cjf + ")";
+		}
+
+		protected class GatherBinding : global::d.CountExpressionBase, global::A.ValueExpression
+		{
+			public
+			GatherBinding (GatherExpression This)
+			{
+				// The cast goes through object, so a value of another type fails only at run time
+				// with an InvalidCastException.
+				this.A = (global::d.ArgumentExpression)(object)This.cjf.A ();
+			}
+
+			public
+			GatherBinding (GatherExpression This, global::System.CodeDom.CodeExpression[] index)
+			{
+				this.A = (global::d.ArgumentExpression)(object)This.cjf.A (index);
+			}
+
+			public virtual global::System.CodeDom.CodeExpression GetMainExpression ()
+			{
+				return global::c.V.A (this.A);
+			}
+		}
+	}
+}

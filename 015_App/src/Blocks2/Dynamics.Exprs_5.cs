@@ -1,0 +1,157 @@
+namespace Blocks2
+{
+	public partial class ForwardBuilder : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// Keeps the unit so that Resolve and Advance each return a copy tied to the given unit.
+		/// </summary>
+		protected
+		ForwardBuilder (global::a.EvalContext This)
+		{
+			this.cjl = This;
+		}
+		
+		/// <summary>
+		/// Create an expression.
+		/// </summary>
+		public ForwardBuilder ()
+		{
+			this.cjl = null;
+		}
+
+		/// <summary>
+		/// Simplify the expression within the context of first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		{
+			// There is no argument to simplify, so resolving just rebinds to the unit.
+			return
+				new global::Blocks2.ForwardBuilder (unit);
+		}
+
+		/// <summary>
+		/// Duplicate the expression within the first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		{
+			return
+				new global::Blocks2.ForwardBuilder (unit);
+		}
+
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		public override global::a.TypeRef TryGetFacilityKind ()
+		{
+			// The kind is fixed at aqh, so both the probing and the checking form always succeed.
+			return
+				new global::a.TypeRef (global::a.ActionShape.aqh);
+		}
+
+		public override global::a.TypeRef GetFacilityKind()
+		{
+			return
+				new global::a.TypeRef (global::a.ActionShape.aqh);
+		}
+
+		public override string RenderBinding (string arg)
+		{
+			// The script is a constant call that returns the identity block.
+			return
+				"simulation.Return(TranslationOptionModule.IdentityBlock())";
+		}
+	
+		/// <summary>
+		/// Generate the expression.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding ()
+		{
+			return
+				new IdentityBinding();
+		}
+
+		/// <summary>
+		/// Generate the expression considering the instance index.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding (
+			global::System.CodeDom.CodeExpression[] index)
+		{
+			// The instance index makes no difference to the identity binding.
+			return
+				new IdentityBinding();
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitMembers (
+			global::System.CodeDom.CodeTypeMemberCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitStatements (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode with the specified instance index.
+		/// </summary>
+		public override void EmitStatementsAt (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode,
+			int index)
+		{
+		}
+
+		/// <summary>
+		/// Generate the expression in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitSetup (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Nothing is emitted for the identity block at any stage.
+		/// </summary>
+		public override void EmitTeardown (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Get simplified representation.
+		/// </summary>
+		public override global::C.Operand Unwrap()
+		{
+			// Returns the static Operand.aoi instead of building a block.
+			return global::C.Operand.aoi;
+		}
+
+		public override string ToString ()
+		{
+			return "Block.identity";
+		}
+		
+		private class IdentityBinding : global::d.CountExpressionBase, global::A.ValueExpression
+		{
+			public
+			IdentityBinding ()
+			{
+			}
+
+			public virtual global::System.CodeDom.CodeExpression GetMainExpression ()
+			{
+				return global::c.w.A ();
+			}
+		}
+	}
+}

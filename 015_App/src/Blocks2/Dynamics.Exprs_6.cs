@@ -1,0 +1,39 @@
+namespace Blocks2
+{
+	public class InitExpression : global::Translation.BlockTranslatorBase
+	{
+		public
+		InitExpression (global::C.ExpressionNode arg)
+		{
+			this.A = arg;
+		}
+
+		/// <summary>
+		/// Simplify the expression within the context of first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		{
+			return this.A.Resolve (unit);
+		}
+
+		/// <summary>
+		/// Duplicate the expression within the first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		{
+			// Advance resolves rather than advances the wrapped node, so both steps give the same
+			// result for the same unit.
+			return this.A.Resolve (unit);
+		}
+
+		public override string ToString ()
+		{
+			return "init (" + this.A + ")";
+		}
+
+		public override global::C.Operand Unwrap()
+		{
+			return new global::Blocks.ComputationLift (this.A.Unwrap());
+		}
+	}
+}

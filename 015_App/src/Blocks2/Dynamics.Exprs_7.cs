@@ -1,0 +1,196 @@
+namespace Blocks2
+{
+	public partial class InstanceExpression : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// Create an expression bound to the equation, assigning it to the first specified unit.
+		/// </summary>
+		public InstanceExpression (global::a.EvalContext unit)
+		{
+			this.cjm = unit;
+			this.cjn = null;
+		}
+
+		/// <summary>
+		/// Create an expression bound to the equation, assigning it to the first specified unit,
+		/// and redefining the instance unit with the second one.
+		/// </summary>
+		public InstanceExpression (global::a.EvalContext unit,
+		          global::C.ExpressionNode old_unit)
+		{
+			this.cjm = unit;
+			this.cjn = old_unit;
+		}
+
+		/// <summary>
+		/// Simplify the expression within the context of first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		{
+			// Units are compared by reference: both must belong to the same system of equations.
+			if ((object)unit.s () != (object)cjm.s ()) {
+				throw
+					new global::System.ArgumentException (
+						"The system of equations must be the same");
+			}
+
+			// When cjm has instance index information, the unit's index must be accepted by it;
+			// without it, any unit passes.
+			if (cjm.T ().i () != null && !cjm.T ().i ().A (unit.T ().i ())) {
+				throw new global::System.ArgumentException ("The instance index is invalid");
+			}
+
+			if ((this.cjn != null)) {
+				// A replacement unit, when given, is advanced into the unit instead of resolving
+				// cjm.
+				return this.cjn.Advance (unit);
+			} else {
+				global::a.EvalContext x = cjm.aD ();
+				// The unit records the unit from cjm.aD() before deciding which expression to
+				// return.
+				unit.v ().F (x);
+				// A new expression is built only when aD() gave a different unit; otherwise this
+				// one is reused.
+				if ((object)x != (object)cjm) {
+					return
+						new InstanceExpression (
+							x);
+				} else {
+					return this;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Duplicate the expression within the first specified unit.
+		/// </summary>
+		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		{
+			if ((object)unit.s () != (object)cjm.s ()) {
+				throw
+					new global::System.ArgumentException (
+						"The system of equations must be the same");
+			}
+
+			if (cjm.T ().i () != null && !cjm.T ().i ().A (unit.T ().i ())) {
+				throw new global::System.ArgumentException ("The instance index is invalid");
+			}
+
+			// Unlike Resolve, duplicating records cjm itself and ignores the replacement unit.
+			unit.v ().F (cjm);
+
+			return this;
+		}
+
+		/// <summary>
+		/// Get type restriction.
+		/// </summary>
+		public override global::a.TypeRef TryGetFacilityKind ()
+		{
+			return cjm.u ();
+		}
+
+		public override global::a.TypeRef GetFacilityKind()
+		{
+			return cjm.u ();
+		}
+
+		public override string RenderBinding (string arg)
+		{
+			// Example: arg "m" and cjm.R() rendering as 4 give m.get_Map().eval().get_Item(4).
+			return string.Format (
+				"{0}.get_Map().eval().get_Item({1})",
+				arg, this.cjm.R ());
+		}
+
+		/// <summary>
+		/// Get the approximate value.
+		/// </summary>
+		public override global::System.Nullable<double> t ()
+		{
+			// Approximate values and bindings come from cjm.Z(); this expression adds nothing of
+			// its own.
+			return cjm.Z().t ();
+		}
+
+		public override global::System.Nullable<int> U ()
+		{
+			return cjm.Z ().U ();
+		}
+
+		/// <summary>
+		/// Generate the expression.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding ()
+		{
+			return cjm.Z ().CreateBinding ();
+		}
+
+		/// <summary>
+		/// Generate the expression considering the instance index.
+		/// </summary>
+		public override global::A.ValueExpression CreateBinding (
+			global::System.CodeDom.CodeExpression[] index)
+		{
+			return cjm.Z ().CreateBinding (index);
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitMembers (
+			global::System.CodeDom.CodeTypeMemberCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitStatements (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		/// <summary>
+		/// Emit the code in accordance with the first specified usage mode with the specified instance index.
+		/// </summary>
+		public override void EmitStatementsAt (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode,
+			int index)
+		{
+		}
+
+		/// <summary>
+		/// Generate the expression in accordance with the first specified usage mode.
+		/// </summary>
+		public override void EmitSetup (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		public override void EmitTeardown (
+			global::System.CodeDom.CodeStatementCollection code,
+			global::a.GenOptions mode)
+		{
+		}
+
+		public override string ToString ()
+		{
+			if (cjn == null) {
+				return "instance (" + cjm.S () + ")";
+			} else {
+				return "instance (" + cjm.S () + ", " + cjn + ")";
+			}
+		}
+
+		public override global::C.Operand Unwrap()
+		{
+			return
+				new global::Blocks.MapLookupBlock (cjm);
+		}
+	}
+}

@@ -1,0 +1,150 @@
+namespace Blocks2
+{
+	public partial class RandomIntStreamExpression : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// The context is kept only so that GetSourceExpression can test it. The public constructor
+		/// leaves it null.
+		/// </summary>
+		protected RandomIntStreamExpression(a.EvalContext context, global::C.Operand first, global::C.Operand second)
+		{
+			ctw = context;
+			ctx = first;
+			cty = second;
+		}
+		
+		public RandomIntStreamExpression(global::C.Operand first, global::C.Operand second)
+		{
+			ctw = null;
+			ctx = first;
+			cty = second;
+		}
+		
+		/// <summary>
+		/// The operands are ignored here. The stream form always resolves to an empty stream copied
+		/// into the context.
+		/// </summary>
+		public override global::C.ExpressionNode ResolveStreamCore(a.EvalContext context)
+		{
+			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
+		}
+		
+		public override global::C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		{
+			return new RandomIntStreamExpression(context, ctx.g(context), cty.g(context));
+		}
+		
+		/// <summary>
+		/// Returns aqn only when both shapes pass ActionShape.B. Any failure yields
+		/// ComputationNothing.a rather than an error, unlike ScalarShape.
+		/// </summary>
+		private a.ActionShape DomainShape(a.ActionShape first, a.ActionShape second)
+		{
+			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
+				return global::a.ActionShape.aqn;
+			} 
+			return global::C.ComputationNothing.a;
+		}
+		
+		/// <summary>
+		/// The second argument is blamed only when the first passes. When both fail, the error
+		/// names the first.
+		/// </summary>
+		private a.ActionShape ScalarShape(a.ActionShape first, a.ActionShape second)
+		{
+			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
+				return global::a.ActionShape.aqn;
+			} else if (global::a.ActionShape.B(first)) {
+				throw new global::d.CompilationError(cty, "Expected the second argument to be a scalar expression");
+			} else {
+				throw new global::d.CompilationError(ctx, "Expected the first argument to be a scalar expression");
+			}
+		}
+		
+		public override a.TypeRef CheckDomain ()
+		{
+			return new a.TypeRef(DomainShape(ctx.v().A(), cty.v().A()));
+		}
+		
+		public override a.TypeRef CheckScalarArguments ()
+		{
+			return new a.TypeRef(ScalarShape(ctx.W().A(), cty.W().A()));
+		}
+		
+		public override string ToSimulationCode(string scope)
+		{
+			// RandomIntStream receives m1 and m2, so renaming a lambda parameter means changing
+			// the call too. The newlines and indentation become part of the emitted script.
+			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomIntStream(m1, m2));\n  }})\n}})", ctx.a(scope), cty.a(scope));
+		}
+
+		public override A.ValueExpression CreateCodeGen()
+		{
+			return new RandomIntStreamCodeFactory(this);
+		}
+		
+		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		{
+			return new RandomIntStreamCodeFactory(this, arguments);
+		}
+		
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		{
+		}
+
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		{
+		}
+
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override global::C.Operand GetSourceExpression()
+		{
+			// A null context always yields RandomIntStream. The empty stream is used only when a
+			// context is present and aC() holds.
+			if (ctw == null || !ctw.aC()) {
+				return new global::App.Queueing.RandomIntStream(ctx, cty);
+			} else {
+				return new F.EmptyStream();
+			}
+		}
+		
+		public override string ToString()
+		{
+			return "Stream.randomInt(" + ctx + ", " + cty + ")";
+		}	
+		
+		protected partial class RandomIntStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
+		{
+			public RandomIntStreamCodeFactory(RandomIntStreamExpression owner)
+			{
+				// Each cast throws InvalidCastException if the operand's generator is not an
+				// ArgumentExpression.
+				this.A = (global::d.ArgumentExpression)owner.ctx.A();
+				this.a = (global::d.ArgumentExpression)owner.cty.A();
+			}
+			
+			public RandomIntStreamCodeFactory(RandomIntStreamExpression owner, System.CodeDom.CodeExpression[] arguments)
+			{
+				this.A = (global::d.ArgumentExpression)owner.ctx.A(arguments);
+				this.a = (global::d.ArgumentExpression)owner.cty.A(arguments);
+			}
+		
+			public virtual System.CodeDom.CodeExpression BuildStreamCode()
+			{
+				// The integer stream passes L() of each argument, while the real stream uses k().
+				return global::D.RandomIntStreamEmitter.A(this.A.L(), this.a.L());
+			}
+		}
+	}
+}

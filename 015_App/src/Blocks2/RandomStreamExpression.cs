@@ -1,0 +1,150 @@
+namespace Blocks2
+{
+	public partial class RandomStreamExpression : global::Translation.ComputationBase
+	{
+		/// <summary>
+		/// The context is stored only for GetSourceExpression. The public constructor sets it to
+		/// null.
+		/// </summary>
+		protected RandomStreamExpression(a.EvalContext context, global::C.Operand first, global::C.Operand second)
+		{
+			cun = context;
+			cuo = first;
+			cup = second;
+		}
+		
+		public RandomStreamExpression(global::C.Operand first, global::C.Operand second)
+		{
+			cun = null;
+			cuo = first;
+			cup = second;
+		}
+		
+		/// <summary>
+		/// Both operands are ignored here. The stream form resolves to an empty stream copied into
+		/// the context.
+		/// </summary>
+		public override global::C.ExpressionNode ResolveStreamCore(a.EvalContext context)
+		{
+			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
+		}
+		
+		public override global::C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		{
+			return new RandomStreamExpression(context, cuo.g(context), cup.g(context));
+		}
+		
+		/// <summary>
+		/// Returns aqn only when both shapes pass ActionShape.B. Otherwise it returns
+		/// ComputationNothing.a and never throws.
+		/// </summary>
+		private a.ActionShape DomainShape(a.ActionShape first, a.ActionShape second)
+		{
+			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
+				return global::a.ActionShape.aqn;
+			} 
+			return global::C.ComputationNothing.a;
+		}
+		
+		/// <summary>
+		/// The second argument is named only when the first passes. If both fail, the first is
+		/// reported.
+		/// </summary>
+		private a.ActionShape ScalarShape(a.ActionShape first, a.ActionShape second)
+		{
+			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
+				return global::a.ActionShape.aqn;
+			} else if (global::a.ActionShape.B(first)) {
+				throw new global::d.CompilationError(cup, "Expected the second argument to be a scalar expression");
+			} else {
+				throw new global::d.CompilationError(cuo, "Expected the first argument to be a scalar expression");
+			}
+		}
+		
+		public override a.TypeRef CheckDomain ()
+		{
+			return new a.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
+		}
+		
+		public override a.TypeRef CheckScalarArguments ()
+		{
+			return new a.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
+		}
+		
+		public override string ToSimulationCode(string scope)
+		{
+			// RandomStream reads m1 and m2, so these lambda names and the call must change
+			// together. The newlines are emitted verbatim.
+			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomStream(m1, m2));\n  }})\n}})", cuo.a(scope), cup.a(scope));
+		}
+
+		public override A.ValueExpression CreateCodeGen()
+		{
+			return new RandomStreamCodeFactory(this);
+		}
+		
+		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		{
+			return new RandomStreamCodeFactory(this, arguments);
+		}
+		
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		{
+		}
+
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		{
+		}
+
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+
+		public override global::C.Operand GetSourceExpression()
+		{
+			// A null context always gives RandomStream. EmptyStream is returned only with a
+			// context whose aC() holds.
+			if (cun == null || !cun.aC()) {
+				return new global::App.Expressions.RandomStream(cuo, cup);
+			} else {
+				return new F.EmptyStream();
+			}
+		}
+		
+		public override string ToString()
+		{
+			return "Stream.random(" + cuo + ", " + cup + ")";
+		}	
+		
+		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
+		{
+			public RandomStreamCodeFactory(RandomStreamExpression owner)
+			{
+				// The casts throw InvalidCastException unless each operand's generator is an
+				// ArgumentExpression.
+				this.A = (global::d.ArgumentExpression)owner.cuo.A();
+				this.a = (global::d.ArgumentExpression)owner.cup.A();
+			}
+			
+			public RandomStreamCodeFactory(RandomStreamExpression owner, System.CodeDom.CodeExpression[] arguments)
+			{
+				this.A = (global::d.ArgumentExpression)owner.cuo.A(arguments);
+				this.a = (global::d.ArgumentExpression)owner.cup.A(arguments);
+			}
+		
+			public virtual System.CodeDom.CodeExpression BuildStreamCode()
+			{
+				// The real stream passes k() of each argument, where the integer stream uses L().
+				return global::D.RandomStreamEmitter.A(this.A.k(), this.a.k());
+			}
+		}
+	}
+}

@@ -1,0 +1,139 @@
+using System;
+using System.CodeDom;
+
+using a;
+using A;
+using B;
+using C;
+using d;
+using Translation;
+
+using AppExpr = App.Expressions;
+using RunIndexCode = D.u;
+
+namespace Blocks2
+{
+
+	/// <summary>
+	/// Block that yields the current run's index. It has no operands, so its entry and exit shapes
+	/// are the same fixed value and every emitter is empty.
+	/// </summary>
+	public class RunIndexBlock : ComputationBase
+	{
+		public RunIndexBlock()
+		{
+			unit = null;
+		}
+
+		/// <summary>
+		/// Only CloneForUnit and RebindToUnit build a block bound to a unit. The public constructor
+		/// leaves unit null.
+		/// </summary>
+		private RunIndexBlock(EvalContext unit)
+		{
+			this.unit = unit;
+		}
+
+		// Visitor
+
+		public override ExpressionNode CloneForUnit(EvalContext unit)
+		{
+			return new RunIndexBlock(unit);
+		}
+
+		public override ExpressionNode RebindToUnit(EvalContext unit)
+		{
+			return new RunIndexBlock(unit);
+		}
+
+		// Identifier
+
+		public override TypeRef GetEntryState()
+		{
+			return new TypeRef(ActionShape.apx);
+		}
+
+		// AST Constructors
+
+		public override TypeRef GetExitState()
+		{
+			return new TypeRef(ActionShape.apx);
+		}
+
+		public override String ToScript(string simulation)
+		{
+			// The format has no placeholders, so simulation is ignored and every call returns the
+			// same script.
+			return String.Format("simulation.Return(TranslationOptionModule.RunIndex())");
+		}
+
+		public override ValueExpression CreateExpressionWriter()
+		{
+			return new RunIndexBlockExpressions(unit);
+		}
+
+		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		{
+			// args is ignored because there are no operands to substitute into.
+			return new RunIndexBlockExpressions(unit);
+		}
+
+		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d) {}
+
+		public override void EmitStatements(CodeStatementCollection body, GenOptions d) {}
+
+		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row) {}
+
+		public override void EmitPrologue(CodeStatementCollection body, GenOptions d) {}
+
+		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d) {}
+
+		// Equivalence
+
+		public override String ToString()
+		{
+			return "runIndex";
+		}
+
+		// LIFT
+
+		public override Operand CreateRuntimeBlock()
+		{
+			return new AppExpr.RunIndexBlock();
+		}
+
+		// Code
+
+		protected class RunIndexBlockExpressions : ArgumentExpression, ValueExpression
+		{
+			public RunIndexBlockExpressions(EvalContext unit)
+			{
+				this.unit = unit;
+			}
+
+			public virtual CodeExpression CreateValueExpression()
+			{
+				return Moments.A(RunIndexCode.A(unit));
+			}
+
+			public virtual CodeExpression CreatePlainExpression()
+			{
+				return RunIndexCode.A(unit);
+			}
+
+			public virtual CodeExpression CreateAlternateExpression()
+			{
+				return Moments.B(RunIndexCode.A(unit));
+			}
+
+			// Fields
+
+			EvalContext unit;
+		}
+
+		// Fields
+
+		EvalContext unit;
+	}
+
+}

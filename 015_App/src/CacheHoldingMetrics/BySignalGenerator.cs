@@ -1,0 +1,18 @@
+namespace CacheHoldingMetrics
+{
+    using System.CodeDom;
+    using Model;
+    using CacheMetricExpressions;
+    using Core;
+    using Core2;
+    
+    public class BySignalGenerator : CodeGenBase
+    {
+        public static CodeExpression GenerateBySignal(SimulationCodeTypes types, ExpressionBase signal)
+        {
+            // Builds the generator that starts when the given signal fires, with the signal
+            // rendered through M.
+            return new CodeMethodInvokeExpression(types.GeneratorBlockModuleExpression(), "BySignal0", signal.M(types));
+        }
+    }
+}

@@ -1,0 +1,196 @@
+using System.CodeDom;
+using Core2;
+using CodeDomAdapters;
+using CacheMetricExpressions;
+using App.Streams;
+using Scoping;
+
+namespace ComputeNodes
+{
+	public partial class BinomialTerm : global::App.Facility.GeneratorBlock
+	{
+		public BinomialTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+		protected override global::CodeDomAdapters.CodeGenerator Build()
+		{
+			return new global::Scoping.w(this.first, this.second);
+		}
+		public override string ToString()
+		{
+			return string.Concat(new string[] { "binomial(", this.first?.ToString(), ", ", this.second?.ToString(), ")" });
+		}
+	}
+	public partial class BinomialParamTerm : global::App.Facility.DelegatingProcess
+	{
+		public BinomialParamTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+		protected override global::CodeDomAdapters.CodeGenerator BuildParam()
+		{
+			return new global::Scoping.x(this.first, this.second);
+		}
+		public override string ToString()
+		{
+			return string.Concat(new string[] { "binomialParam(", this.first?.ToString(), ", ", this.second?.ToString(), ")" });
+		}
+	}
+	public partial class BinomialWithOptionalTerm : global::App.Facility.ContextualNode
+	{
+		public BinomialWithOptionalTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+		public BinomialWithOptionalTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second, global::CodeDomAdapters.Expression optional)
+			: base(optional)
+		{
+			this.first = first;
+			this.second = second;
+		}
+		/// <summary>
+		/// Only at the top level of a block computation does this become a plain binomial draw. In
+		/// a nested context it returns an error term, and otherwise it falls back to the base
+		/// optional-argument handling.
+		/// </summary>
+		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		{
+			// C is checked before j, so when both are true the binomial draw wins.
+			if (unit.GetContext().C())
+			{
+				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Evaluate(unit);
+			}
+			if (unit.GetContext().j())
+			{
+				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
+			}
+			return base.Evaluate(unit);
+		}
+		public override global::CodeDomAdapters.Expression Probe(global::Core2.DataUnit unit)
+		{
+			if (unit.GetContext().C())
+			{
+				return new global::ComputeNodes.BinomialTerm(this.first, this.second).EvaluateNested(unit);
+			}
+			if (unit.GetContext().j())
+			{
+				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
+			}
+			return base.Probe(unit);
+		}
+		protected override global::CodeDomAdapters.CodeGenerator BuildOptional()
+		{
+			// azu comes from the base class; a null value selects the two-argument generator.
+			if (this.azu == null)
+			{
+				return new global::Scoping.X(this.first, this.second);
+			}
+			return new global::Scoping.X(this.first, this.second, this.azu);
+		}
+		public override string ToString()
+		{
+			if (this.azu == null)
+			{
+				return string.Concat(new string[] { "binomial (", this.first?.ToString(), ", ", this.second?.ToString(), ")" });
+			}
+			return string.Concat(new string[] { "binomial (", this.first?.ToString(), ", ", this.second?.ToString(), ", ", this.azu?.ToString(), ")" });
+		}
+	}
+	public partial class BooleanConstantTerm : global::App.Streams.ChainOperatorBase
+	{
+		public BooleanConstantTerm(bool value)
+		{
+			this.value = value;
+		}
+		[global::System.Runtime.CompilerServices.SpecialName]
+		public bool Value()
+		{
+			return this.value;
+		}
+		/// <summary>
+		/// Always constant, so evaluating or compiling the term returns the same instance
+		/// unchanged.
+		/// </summary>
+		public override bool IsConstant()
+		{
+			return true;
+		}
+		public override bool Matches(bool other)
+		{
+			return this.value == other;
+		}
+		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		{
+			return this;
+		}
+		public override global::CodeDomAdapters.Expression Compile(global::Core2.DataUnit unit)
+		{
+			return this;
+		}
+		public override string ToSource(string name)
+		{
+			// The literal is always written in lowercase as "true" or "false", matching C# syntax
+			// in the generated source.
+			return string.Format("simulation.Return(TranslationOptionModule.FromBoolean({0}))", (object)(this.value ? "true" : "false"));
+		}
+		public override global::Core2.DynamicValue ToLiteral()
+		{
+			return global::Core2.DynamicValue.FromBool(this.value);
+		}
+		/// <summary>
+		/// The status and the default status are both PinnedNested.
+		/// </summary>
+		public override global::Core2.Marker GetStatus()
+		{
+			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
+		}
+		public override global::Core2.Marker GetDefaultStatus()
+		{
+			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
+		}
+		/// <summary>
+		/// Arguments are ignored, since a constant has no indices.
+		/// </summary>
+		public override global::Core.ICodeGenerator CreateNode(global::Core2.SimulationCodeTypes types)
+		{
+			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
+		}
+		public override global::Core.ICodeGenerator CreateNode(global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments)
+		{
+			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
+		}
+		public override string ToString()
+		{
+			if (!this.value)
+			{
+				return "false";
+			}
+			return "true";
+		}
+		protected partial class BooleanExpressionNode : global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator
+		{
+			public BooleanExpressionNode(global::ComputeNodes.BooleanConstantTerm term)
+			{
+				this.value = term.value;
+			}
+			public virtual global::System.CodeDom.CodeExpression Render5(global::Core2.SimulationCodeTypes types)
+			{
+				// Both numeric renders wrap the raw boolean primitive in a conversion, so each
+				// gives 0 or 1.
+				return global::Model.ConvertHelper.ToDouble(this.RenderAlt(types));
+			}
+			public virtual global::System.CodeDom.CodeExpression RenderNegated(global::Core2.SimulationCodeTypes types)
+			{
+				return global::Model.ConvertHelper.ToInt32(this.RenderAlt(types));
+			}
+			public virtual global::System.CodeDom.CodeExpression RenderAlt(global::Core2.SimulationCodeTypes types)
+			{
+				return new global::System.CodeDom.CodePrimitiveExpression((object)this.value);
+			}
+		}
+	}
+}

@@ -1,0 +1,116 @@
+using System;
+using System.CodeDom;
+
+namespace ComputeNodes
+{
+    /// <summary>
+    /// Ends an entity's path. It declares no field and emits no statements. Its only output is the
+    /// fixed script text and the terminate expression from its translator.
+    /// </summary>
+    public class TerminateBlock : global::App.CodeGeneration.ComputeNodeBase
+    {
+        public TerminateBlock()
+        {
+            this.value = null;
+        }
+
+        protected TerminateBlock(global::Core2.DataUnit value)
+        {
+            this.value = value;
+        }
+
+        /// <summary>
+        /// Append and Prepend both return a new block holding the given unit and leave this
+        /// instance unchanged. The public constructor leaves the unit null.
+        /// </summary>
+        public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit value)
+        {
+            return new TerminateBlock(value);
+        }
+
+        public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit value)
+        {
+            return new TerminateBlock(value);
+        }
+
+        public override global::Core2.Marker ToDescriptor()
+        {
+            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+        }
+
+        public override global::Core2.Marker ToReference()
+        {
+            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+        }
+
+        public override String Translate(String inPort)
+        {
+            // inPort is ignored, so every input gets the same script.
+            return "simulation.Return(TranslationOptionModule.TerminateBlock())";
+        }
+
+        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes translator)
+        {
+            return new TerminateTranslator();
+        }
+
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes translator, CodeExpression[] arguments)
+        {
+            // The index arguments are ignored; indexed and plain uses render the same terminate
+            // expression.
+            return new TerminateTranslator();
+        }
+
+        public override void EmitMember(CodeTypeMemberCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        {
+            // do nothing, because there is no variable
+        }
+
+        public override void EmitStatements(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        {
+            // do nothing
+        }
+
+        public override void EmitStatementsAt(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe, int localTime)
+        {
+            // do nothing
+        }
+
+        public override void EmitInitialization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        {
+            // do nothing
+        }
+
+        public override void EmitFinalization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        {
+            // do nothing
+        }
+
+        public override global::CodeDomAdapters.Expression GetStatements()
+        {
+            return global::CodeDomAdapters.Expression.Empty;
+        }
+
+        public override String ToString()
+        {
+            return "Block.terminate";
+        }
+
+        private class TerminateTranslator : global::CacheMetricExpressions.ISubtractOperator, global::Core.ICodeGenerator
+        {
+            public TerminateTranslator()
+            {
+            }
+
+            public virtual CodeExpression Render(global::Core2.SimulationCodeTypes translator)
+            {
+                return global::CacheMetricExpressions.TerminateExpression.Build(translator);
+            }
+        }
+
+        /// <summary>
+        /// Stored by the constructors but never read in this class.
+        /// </summary>
+        private global::Core2.DataUnit value;
+    }
+}

@@ -1,0 +1,46 @@
+namespace ConstantBlocks
+{
+	/// <summary>
+	/// Represents the constant.
+	/// </summary>
+	public class WrappedExpression: StreamAndUnlinkExpressions.OperandWrapper
+	{
+		public WrappedExpression (a.EvalContext unit, C.Operand operand) : base (unit, operand) 
+		{
+		}
+
+		public WrappedExpression (C.Operand operand) : base (operand)
+		{
+		}
+
+		/// <summary>
+		/// Returns a new wrapper around the operand bound to the given unit. This instance is left
+		/// unchanged, and Bind below does exactly the same.
+		/// </summary>
+		public override C.ExpressionNode Instantiate (a.EvalContext unit)
+		{
+			return new WrappedExpression (unit, this.operand.Bind (unit));
+		}
+
+		public override C.ExpressionNode Bind (a.EvalContext unit)
+		{
+			return new WrappedExpression (unit, this.operand.Bind (unit));
+		}
+
+		public override void EmitStatementsAt (System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		{
+		}
+
+		public override string ToString ()
+		{
+			// A null operand prints as "const ()", because string concatenation treats null as
+			// empty.
+			return "const (" + operand?.ToString () + ")";
+		}
+
+		public override C.Operand ToPlan ()
+		{
+			return new F.ConstantPlan (this.operand);
+		}
+	}
+}

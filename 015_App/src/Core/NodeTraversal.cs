@@ -1,0 +1,99 @@
+using App.Expressions;
+using Core2;
+
+namespace Core
+{
+    public class NodeTraversal
+    {
+        public static void AttachAll(Domain E)
+        {
+            // Both methods resolve the same five names through the owner's opened view, then its
+            // closed view, so AttachAll and DetachAll always touch the same units.
+            ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
+            // ContainsKeyMaybe can return null; if any of the five names is absent, the matching
+            // InitEnvironment call below throws a NullReferenceException.
+            DataUnit initVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FirstString);
+            DataUnit specsVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SecondString);
+            DataUnit runVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FourthString);
+            DataUnit finalVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SeventhString);
+            // The five units are initialised in this fixed order; DetachAll frees them in the same
+            // order, not the reverse.
+            initVar.GetActivations().InitEnvironment(E);
+            initConstVar.GetActivations().InitEnvironment(E);
+            specsVar.GetActivations().InitEnvironment(E);
+            runVar.GetActivations().InitEnvironment(E);
+            finalVar.GetActivations().InitEnvironment(E);
+        }
+
+        public static void DetachAll(Domain E)
+        {
+            ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
+            DataUnit initVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FirstString);
+            DataUnit specsVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SecondString);
+            DataUnit runVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FourthString);
+            DataUnit finalVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SeventhString);
+            // Mirrors AttachAll: every environment initialised there is freed here for the same
+            // domain.
+            initVar.GetActivations().FreeEnvironment(E);
+            initConstVar.GetActivations().FreeEnvironment(E);
+            specsVar.GetActivations().FreeEnvironment(E);
+            runVar.GetActivations().FreeEnvironment(E);
+            finalVar.GetActivations().FreeEnvironment(E);
+        }
+
+        // Retrieve a unit by the specified name
+
+        public static DataUnit FindNamed(Domain m, string name)
+        {
+            // The name is always looked up in the outermost opened domain, never in m's own
+            // variables.
+            Domain outerEnv = m.Owner().GetOpenedView();
+            DataUnit v = outerEnv.GetClosedView().LocalVars().ContainsKeyMaybe(name);
+            // When m is itself that outer domain the stored unit is returned unchanged, with no
+            // translation.
+            if (ReferenceEquals(outerEnv, m))
+            {
+                return v;
+            }
+            else if (v != null)
+            {
+                // For a nested domain the unit found outside is mapped into m through its
+                // activations.
+                return v.GetActivations().Translate(m);
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        public static DataUnit GetRoot(Domain m)
+        {
+            // Each accessor below resolves one fixed resource name through FindNamed, so each
+            // returns null when that name is not defined.
+            return FindNamed(m, ResourceStrings.ThirdString);
+        }
+
+        public static DataUnit GetParent(Domain m)
+        {
+            return FindNamed(m, ResourceStrings.FirstString);
+        }
+
+        public static DataUnit GetChild(Domain m)
+        {
+            return FindNamed(m, ResourceStrings.SecondString);
+        }
+
+        public static DataUnit GetSibling(Domain m)
+        {
+            return FindNamed(m, ResourceStrings.FourthString);
+        }
+
+        public static DataUnit GetLeaf(Domain m)
+        {
+            return FindNamed(m, ResourceStrings.SeventhString);
+        }
+    }
+}

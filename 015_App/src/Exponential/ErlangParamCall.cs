@@ -1,0 +1,289 @@
+using System;
+using a;
+using A;
+using C;
+using c;
+using d;
+using Blocks2;
+using StreamAndUnlinkExpressions;
+using Translation;
+
+namespace Exponential
+{
+    /// <summary>
+    /// This is the formal expression that represents the Erlang block.
+    /// </summary>
+    public class ErlangParamCall: SpaceScopedExpression
+    {
+        private Operand Arg1Value;
+        private Operand Arg2Value;
+        /// <summary>
+        /// Both constructors set this to null, so the emitters here always receive a null third
+        /// argument.
+        /// </summary>
+        private Operand Arg3Value;
+
+        /// <summary>
+        /// Initializes a new instance of the ErlangParamCall class.
+        /// </summary>
+        protected ErlangParamCall(EvalContext env, Operand arg1, Operand arg2): base(env)
+        {
+            this.Arg1Value = arg1;
+            this.Arg2Value = arg2;
+            this.Arg3Value = null;
+        }
+        
+        /// <summary>
+        /// Initializes a new instance of the ErlangParamCall class.
+        /// </summary>
+        public ErlangParamCall(Operand arg1, Operand arg2): base()
+        {
+            this.Arg1Value = arg1;
+            this.Arg2Value = arg2;
+            this.Arg3Value = null;
+        }
+        
+        /// <summary>
+        /// Initialize a clone of the current expression.
+        /// </summary>
+        public override ExpressionNode CopyIntoSpace(EvalContext env)
+        {
+            // CopyIntoSpace uses Translate for the arguments, while CopyWithSpace uses
+            // TranslateDirect.
+            Operand arg1 = Arg1Value.Translate(env);
+            Operand arg2 = Arg2Value.Translate(env);
+            
+            return new ErlangParamCall(env, arg1, arg2);
+        }
+
+        /// <summary>
+        /// Initialize the statement.
+        /// </summary>
+        public override ExpressionNode CopyWithSpace(EvalContext env)
+        {
+            Operand arg1 = Arg1Value.TranslateDirect(env);
+            Operand arg2 = Arg2Value.TranslateDirect(env);
+            
+            return new ErlangParamCall(env, arg1, arg2);
+        }
+        
+        /// <summary>
+        /// Infer and return the type of the expression on the basis of the static analysis.
+        /// If there is insufficient information to determine the type exactly, it returns
+        /// the most general type or NotSupported.
+        /// </summary>
+        public override TypeRef BuildPureForm()
+        {
+            // Lenient form: a non-scalar first argument returns NotSupported before the second is
+            // inferred.
+            TypeRef t1 = Arg1Value.TypeInfer();
+            if (!t1.IsScalar())
+            {
+                return TypeRef.NotSupported;
+            }
+
+            TypeRef t2 = Arg2Value.TypeInfer();
+            if (!t2.IsScalar())
+            {
+                return TypeRef.NotSupported;
+            }
+
+            // Once both arguments are scalar, the base class decides the resulting type.
+            return base.BuildPureForm();
+        }
+
+        /// <summary>
+        /// Infer and return the type of the expression on the basis of the static analysis.
+        /// If there is insufficient information to determine the type exactly, it returns
+        /// the most general type.
+        /// </summary>
+        public override TypeRef BuildStrictForm()
+        {
+            // Strict form checks the arguments in order; the first failure throws.
+            TypeRef t1 = Arg1Value.TypeInferStrong();
+            if (!t1.IsScalar())
+            {
+                throw new CompilationError(Arg1Value, "The argument must be a scalar expression");
+            }
+
+            TypeRef t2 = Arg2Value.TypeInferStrong();
+            if (!t2.IsScalar())
+            {
+                throw new CompilationError(Arg2Value, "The argument must be a scalar expression");
+            }
+
+            return base.BuildStrictForm();
+        }
+        
+        /// <summary>
+        /// Translate to F#.
+        /// </summary>
+        public override string RenderSimulation(string anno)
+        {
+            // m1 and m2 must match the names used in GenerateExpr.
+            return String.Format(
+                "simulation.Bind({0}, function(m1) {{ return simulation.Bind({1}, function(m2) {{ return {2}; }}); }})",
+                Arg1Value.TranslateToFSharp(anno), Arg2Value.TranslateToFSharp(anno), this.GenerateExpr());
+        }
+
+        private string GenerateExpr()
+        {
+            return "simulation.Return(TranslationOptionModule.ErlangParam(m1, m2))";
+        }
+        
+        /// <summary>
+        /// Return an expression object that describes the monadic value.
+        /// </summary>
+        public override ValueExpression CreateRunner()
+        {
+            return new ErlangParamTarget(this);
+        }
+
+        /// <summary>
+        /// Return an expression object that describes the monadic value.
+        /// </summary>
+        public override ValueExpression CreateRunnerWithArgs(System.CodeDom.CodeExpression[] dependencies)
+        {
+            return new ErlangParamTarget(this, dependencies);
+        }
+
+        /// <summary>
+        /// Add the CodeDOM declaration to the specified collection.
+        /// </summary>
+        public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
+        {
+            // Shares ErlangInitEmitter with ErlangInitCall but passes a null third argument.
+            ErlangInitEmitter.AddDeclaration(collection, state, EnvironmentValue, Arg1Value, Arg2Value, Arg3Value);
+        }
+
+        /// <summary>
+        /// Add the CodeDOM initialization statements to the specified collection.
+        /// </summary>
+        public override void EmitStatements(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        {
+            ErlangInitEmitter.AddInitialization(collection, state, EnvironmentValue, Arg1Value, Arg2Value, Arg3Value);
+        }
+        
+        /// <summary>
+        /// Add the CodeDOM update statements to the specified collection.
+        /// </summary>
+        public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection collection, GenOptions state, int case0)
+        {
+        }
+
+        /// <summary>
+        /// Add the CodeDOM source initialization statements to the specified collection.
+        /// </summary>
+        public override void EmitPrologue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        {
+        }
+        
+        /// <summary>
+        /// Add the CodeDOM finalization statements to the specified collection.
+        /// </summary>
+        public override void EmitEpilogue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        {
+            // Only declaration, initialization and finalization are emitted here. The update and
+            // prologue steps stay empty, unlike ErlangInitCall.
+            ErlangInitEmitter.AddFinalization(collection, state, EnvironmentValue, Arg1Value, Arg2Value, Arg3Value);
+        }
+
+        /// <summary>
+        /// Return the computation that the expression stands for.
+        /// </summary>
+        public override Operand ResolveComputation()
+        {
+            // Never wrapped in ComputationLift, whatever the context state.
+            return new ErlangParamFunction(Arg1Value, Arg2Value);
+        }
+
+        /// <summary>
+        /// Return a string representation of the expression.
+        /// </summary>
+        public override string ToString()
+        {
+            return "erlangParam(" + Arg1Value?.ToString() + ", " + Arg2Value?.ToString() + ")";
+        }
+
+        /// <summary>
+        /// This is an Expression type specialized with a generator.
+        /// </summary>
+        protected class ErlangParamTarget: CallFrameBase, ArgumentExpression, ValueExpression
+        {
+            private ErlangParamCall Expr;
+            private System.CodeDom.CodeExpression[] Dependencies;
+
+            /// <summary>
+            /// Initialize a new instance.
+            /// </summary>
+            public ErlangParamTarget(ErlangParamCall expr): this(expr, null)
+            {                
+            }
+            
+            /// <summary>
+            /// Initialize a new instance.
+            /// </summary>
+            public ErlangParamTarget(ErlangParamCall expr, System.CodeDom.CodeExpression[] dependecies): base()
+            {
+                this.Expr = expr;
+                this.Dependencies = dependecies;
+            }
+
+            private bool HasDependencies()
+            {
+                // Dependencies count only when both given and the space has a parent. Every
+                // accessor below uses this test to choose between the plain and the dependency
+                // overloads.
+                return Dependencies != null && Expr.EnvironmentValue.Space().Parent() != null;
+            }
+            
+            /// <summary>
+            /// Return a C# expression that represents the main value.
+            /// </summary>
+            public virtual System.CodeDom.CodeExpression CallExpression()
+            {
+                if (!HasDependencies())
+                {
+                    return ErlangInitEmitter.GetCallExpression(Expr.EnvironmentValue);
+                }
+                return ErlangInitEmitter.GetCallExpression(Dependencies, Expr.EnvironmentValue);
+            }
+
+            /// <summary>
+            /// Return a C# expression that represents the primary value.
+            /// </summary>
+            public virtual System.CodeDom.CodeExpression PrimaryExpression()
+            {
+                if (!HasDependencies())
+                {
+                    return ErlangInitEmitter.GetPrimaryExpression(Expr.EnvironmentValue);
+                }
+                return ErlangInitEmitter.GetPrimaryExpression(Dependencies, Expr.EnvironmentValue);
+            }
+
+            /// <summary>
+            /// Return a C# expression that represents the secondary value.
+            /// </summary>
+            public virtual System.CodeDom.CodeExpression SecondaryExpression()
+            {
+                if (!HasDependencies())
+                {
+                    return ErlangInitEmitter.GetSecondaryExpression(Expr.EnvironmentValue);
+                }
+                return ErlangInitEmitter.GetSecondaryExpression(Dependencies, Expr.EnvironmentValue);
+            }
+
+            /// <summary>
+            /// Return a C# expression that represents the stored value.
+            /// </summary>
+            public virtual System.CodeDom.CodeExpression DefaultExpression()
+            {
+                if (!HasDependencies())
+                {
+                    return ErlangInitEmitter.GetDefaultExpression(Expr.EnvironmentValue);
+                }
+                return ErlangInitEmitter.GetDefaultExpression(Dependencies, Expr.EnvironmentValue);
+            }
+        }
+    }
+}

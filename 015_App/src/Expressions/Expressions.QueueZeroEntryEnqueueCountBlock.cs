@@ -1,0 +1,47 @@
+using System;
+
+namespace Expressions
+{
+    public partial class QueueZeroEntryEnqueueCountBlock : App.Expressions.ComputationFunction
+    {
+        public QueueZeroEntryEnqueueCountBlock(CodeDomAdapters.Expression queue)
+        {
+            this.queue = queue;
+        }
+
+        /// <summary>
+        /// Plain evaluation gives the constant 0. The assert rejects a plain transact space.
+        /// </summary>
+        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        {
+            System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+        }
+
+        /// <summary>
+        /// The child is named "(queue-zero-entry-enqueue-count-N)", takes category Value4 before
+        /// its value is set, and holds QueueZeroEntryEnqueueCount. The caller gets a reference to
+        /// it.
+        /// </summary>
+        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        {
+            System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            Core2.ChangeArgs space = unit.GetContext();
+            String prefix = "(queue-zero-entry-enqueue-count-";
+            long id = nextId;
+            nextId = id + 1L;
+            Core2.DataUnit child;
+            long current = id;
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            unit.GetInputs().Add(child);
+            child.SetCategory(Core2.Status.Value4);
+            child.SetValue(new App.Blocks.QueueZeroEntryEnqueueCount(this.queue));
+            return new MapReference(child);
+        }
+
+        public override String ToString()
+        {
+            return ("Queue.zeroEntryEnqueueCount(" + (this.queue + ")"));
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.CodeDom;
+
+namespace Expressions
+{
+	/// <summary>
+	/// Wraps an operand so its value and type always count as real; integer results are widened,
+	/// everything else passes through.
+	/// </summary>
+	public class NonIntegerExpression : global::C.Operand
+	{
+        public NonIntegerExpression(global::C.Operand operand) {
+            
+            inner = operand;
+            
+        }
+        
+        /// <summary>
+        /// Rewraps the bound operand so the real typing survives binding.
+        /// </summary>
+        public override global::C.Operand Bind(global::a.EvalContext context) {
+            return new NonIntegerExpression(inner.Bind(context));
+        }
+        
+        /// <summary>
+        /// Same rewrapping as Bind, for deferred binding.
+        /// </summary>
+        public override global::C.Operand BindDeferred(global::a.EvalContext context) {
+            return new NonIntegerExpression(inner.BindDeferred(context));
+        }
+        
+        /// <summary>
+        /// A null result passes through unchanged; an integer is widened, so 3 evaluates as 3.0.
+        /// </summary>
+        public override global::a.ExpressionInfo Evaluate() {
+            global::a.ExpressionInfo info = inner.Evaluate();
+            if (info != null) {
+                if (!info.IsInteger()) {
+                    return info;
+                } else {
+                    return (global::a.ExpressionInfo.FromDouble((double) info.GetInteger()));
+                }
+            } else {
+                return info;
+            }
+        }
+        
+        /// <summary>
+        /// Integer shapes become Real; real shapes and any other shape are returned as given.
+        /// </summary>
+        private global::a.ActionShape NormalizeLeft(global::a.ActionShape shape) {
+            if (global::a.ActionShape.IsReal(shape)) {
+                return shape;
+            } else {
+                if (global::a.ActionShape.IsInteger(shape)) {
+                    return shape.Replace(global::a.ActionShape.Real);
+                } else {
+                    return shape;
+                }
+            }
+        }
+        
+        private global::a.ActionShape NormalizeRight(global::a.ActionShape shape) {
+            if (global::a.ActionShape.IsReal(shape)) {
+                return shape;
+            } else {
+                if (global::a.ActionShape.IsInteger(shape)) {
+                    return shape.Replace(global::a.ActionShape.Real);
+                } else {
+                    return shape;
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Both reductions widen only integer shapes, so a shape that is neither integer nor real
+        /// keeps its type.
+        /// </summary>
+        public override global::a.TypeRef ReduceLeft() {
+            return new global::a.TypeRef(NormalizeLeft(inner.ReduceLeft().GetShape()));
+        }
+        
+        public override global::a.TypeRef ReduceRight() {
+            return new global::a.TypeRef(NormalizeRight(inner.ReduceRight().GetShape()));
+        }
+        
+        /// <summary>
+        /// Description, domain and compiled code come straight from the wrapped operand.
+        /// </summary>
+        public override String Describe(String text) {
+            return inner.Describe(text);
+        }
+        
+        public override global::A.ValueExpression GetDomain() {
+            return inner.GetDomain();
+        }
+        
+        public override global::A.ValueExpression Compile(CodeExpression[] args) {
+            return inner.Compile(args);
+        }
+        
+        public override string ToString() {
+            return ("non-integer (" + inner + ")");
+        }
+		
+		 public override global::C.Operand Apply(global::C.Operand operand)
+		{ return (this.inner.Apply(operand)); }
+
+		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand> ba)
+		{ return (this.inner.Apply(ba)); }
+
+		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb)
+		{ return (this.inner.Apply(ba, bb)); }
+
+		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc)
+		{ return (this.inner.Apply(ba, bb, bc)); }
+
+		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc, global::C.Operand bd)
+		{ return (this.inner.Apply(ba, bb, bc, bd)); }
+
+		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc, global::C.Operand bd, global::C.Operand be)
+		{ return (this.inner.Apply(ba, bb, bc, bd, be)); }
+	}
+}

@@ -1,0 +1,156 @@
+using System;
+
+using App.Evaluation;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+
+namespace Expressions
+{
+    /// <summary>
+    /// Represents 'Storage.contentStats' function.
+    /// </summary>
+	public class ContentStatsFunction : ComputationFunction
+	{
+		/// <summary>
+		/// Creates a new expression.
+		/// </summary>
+		/// <param name="expr">The storage</param>
+		public ContentStatsFunction(Expression expr)
+		{
+			// The storage expression is not checked for null here.
+			this.Arg = expr;
+		}
+
+        /// <summary>
+        /// Computes the value of expression.
+        /// </summary>
+        /// <param name="context">The evaluation context.</param>
+		public override Expression Resolve(DataUnit context)
+		{
+			// The computation test comes first, so a context that also reports itself as a block
+			// still takes the transact form. Swapping the two tests changes which branch wins.
+			if (context.GetContext().IsComputation())
+			{
+				return new StorageContentStatsTransact(this.Arg).Resolve(context);
+
+			// else if the expression is within the block computation				
+			}
+            else if (context.GetContext().IsBlock())
+            {
+                // The failure is returned as an ErrorMessage expression rather than thrown, so
+                // callers receive it as the resolved value.
+                return new ErrorMessage("The Storage.contentStats function cannot be nested within block computation");
+            }
+            else
+            {
+                // Any context that is neither computation nor block falls through to the
+                // block-based form.
+                return new StorageContentStatsBlock(this.Arg).Resolve(context);
+            }
+		}
+
+        /// <summary>
+        /// Computes the value of expression.
+        /// </summary>
+        /// <param name="context">The evaluation context.</param>
+        public override Expression ResolveDeferred(DataUnit context)
+        {
+            // Keep these branches in step with Resolve, so a given context picks the same form
+            // whether it is resolved now or deferred.
+            if (context.GetContext().IsComputation())
+            {
+                return new StorageContentStatsTransact(this.Arg).ResolveDeferred(context);
+
+            // else if the expression is within the block computation				
+            }
+            else if (context.GetContext().IsBlock())
+            {
+                return new ErrorMessage("The Storage.contentStats function cannot be nested within block computation");
+            }
+            else
+            {
+                return new StorageContentStatsBlock(this.Arg).ResolveDeferred(context);
+            }
+        }
+
+        /// <summary>
+        /// Return a string representation of the expression.
+        /// </summary>
+        public override String ToString()
+        {
+            // String concatenation turns a null Arg into an empty string, giving
+            // "Storage.contentStats()".
+            return "Storage.contentStats(" + this.Arg + ")";
+        }
+	}
+
+    /// <summary>
+    /// Represents 'Storage.contentUtilisation' function.
+    /// </summary>
+    public class ContentUtilisationFunction : ComputationFunction
+    {
+        /// <summary>
+        /// Creates a new expression.
+        /// </summary>
+        /// <param name="expr">The storage</param>
+        public ContentUtilisationFunction(Expression expr)
+        {
+            this.Arg = expr;
+        }
+
+        /// <summary>
+        /// Computes the value of expression.
+        /// </summary>
+        /// <param name="context">The evaluation context.</param>
+        public override Expression Resolve(DataUnit context)
+        {
+            // The computation test must stay ahead of the block test, as in contentStats.
+            if (context.GetContext().IsComputation())
+            {
+                return new StorageContentUtilisationTransact(this.Arg).Resolve(context);
+
+                // else if the expression is within the block computation				
+            }
+            else if (context.GetContext().IsBlock())
+            {
+                return new ErrorMessage("The Storage.contentUtilisation function cannot be nested within block computation");
+            }
+            else
+            {
+                return new StorageContentUtilisationBlock(this.Arg).Resolve(context);
+            }
+        }
+
+        /// <summary>
+        /// Computes the value of expression.
+        /// </summary>
+        /// <param name="context">The evaluation context.</param>
+        public override Expression ResolveDeferred(DataUnit context)
+        {
+            // Mirrors Resolve branch for branch and must be changed together with it.
+            if (context.GetContext().IsComputation())
+            {
+                return new StorageContentUtilisationTransact(this.Arg).ResolveDeferred(context);
+
+                // else if the expression is within the block computation				
+            }
+            else if (context.GetContext().IsBlock())
+            {
+                return new ErrorMessage("The Storage.contentUtilisation function cannot be nested within block computation");
+            }
+            else
+            {
+                return new StorageContentUtilisationBlock(this.Arg).ResolveDeferred(context);
+            }
+        }
+
+        /// <summary>
+        /// Return a string representation of the expression.
+        /// </summary>
+        public override String ToString()
+        {
+            return "Storage.contentUtilisation(" + this.Arg + ")";
+        }
+    }
+}

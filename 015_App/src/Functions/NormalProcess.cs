@@ -1,0 +1,94 @@
+namespace Functions
+{
+    /// <summary>
+    /// Generator block whose node takes xm and xsd in that order.
+    /// </summary>
+    public class NormalFunction : global::Blocks.GeneratorBlock
+    {
+        public NormalFunction(global::C.Operand xm, global::C.Operand xsd) {
+            this.xm = xm;
+            this.xsd = xsd;
+        }
+        
+        protected override global::C.ExpressionNode CreateNormal() {
+            return new global::Translation.Expressions.NormalExpression(this.xm, this.xsd);
+        }
+        
+        public override string ToString() {
+            return ("normal(" + this.xm + ", " + this.xsd + ")");
+        }
+    }
+
+    /// <summary>
+    /// Forwarding variant that builds the parameterised node from the same two operands.
+    /// </summary>
+    public class NormalParamFunction : global::Blocks.ForwardingBlock
+    {
+        public NormalParamFunction(global::C.Operand xm, global::C.Operand xsd) {
+            this.xm = xm;
+            this.xsd = xsd;
+        }
+        
+        protected override global::C.ExpressionNode CreateNormalParam() {
+            return new global::Translation.Expressions.NormalParamTranslation(this.xm, this.xsd);
+        }
+        
+        public override string ToString() {
+            return ("normalParam(" + this.xm + ", " + this.xsd + ")");
+        }
+    }
+
+    public class NormalWithExtraArgument : global::Blocks.NamedGeneratorBlock
+    {
+        public NormalWithExtraArgument(global::C.Operand xm, global::C.Operand xsd) {
+            this.xm = xm;
+            this.xsd = xsd;
+        }
+        
+        /// <summary>
+        /// Only this constructor hands xname to the base; CreateNormalExtended and ToString test it
+        /// for null.
+        /// </summary>
+        public NormalWithExtraArgument(global::C.Operand xm, global::C.Operand xsd, global::C.Operand xname) : base(xname) {
+            this.xm = xm;
+            this.xsd = xsd;
+        }
+        
+        /// <summary>
+        /// Top level is checked first, so it wins if the scope also reports being inside a block;
+        /// there the call becomes a plain NormalFunction, dropping xname. Inside a block the error
+        /// is returned as the bound operand, not thrown.
+        /// </summary>
+        public override global::C.Operand Bind(global::a.EvalContext ne) {
+            if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).Translate(ne);
+            else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
+            else return base.Bind(ne);
+        }
+        
+        /// <summary>
+        /// Mirrors Bind, using TranslateDirect at the top level.
+        /// </summary>
+        public override global::C.Operand BindDeferred(global::a.EvalContext ne) {
+            if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).TranslateDirect(ne);
+            else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
+            else return base.BindDeferred(ne);
+        }
+        
+        /// <summary>
+        /// Without xname the two-argument node is built.
+        /// </summary>
+        protected override global::C.ExpressionNode CreateNormalExtended() {
+            if (this.xname == null)
+                return new global::Translation.Expressions.NormalTranslation(this.xm, this.xsd);
+            else
+                return new global::Translation.Expressions.NormalTranslation(this.xm, this.xsd, this.xname);
+        }
+        
+        public override string ToString() {
+            if (this.xname == null)
+                return ("normal (" + this.xm + ", " + this.xsd + ")");
+            else
+                return ("normal (" + this.xm + ", " + this.xsd + ", " + this.xname + ")");
+        }
+    }
+}

@@ -1,0 +1,64 @@
+namespace ModelExpressions
+{
+/// <summary>
+/// Refers to a block either by unit key or by name; exactly one of the two is set, depending on the
+/// constructor.
+/// </summary>
+public class BlockReference : App.Expressions.ComputationFunction {
+  private readonly Core2.UnitKey key;
+  private readonly string name;
+
+  public BlockReference(Core2.UnitKey key) {
+    this.key = key;
+    this.name = (string) null;
+  }
+  public BlockReference(string name) {
+    this.key = (Core2.UnitKey) null;
+    this.name = name;
+  }
+  protected virtual Core2.ChangeArgs ResolveScope(Core2.ChangeArgs context) {
+    return context;
+  }
+  /// <summary>
+  /// Inside a substituting scope the value is exposed as a system variable; otherwise a plain unit
+  /// transfer is made.
+  /// </summary>
+  protected virtual CodeDomAdapters.Expression CreateTransfer(Core2.DataUnit unit, Core2.DataUnit value) {
+    return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.UnitTransfer(value);
+  }
+
+  public override CodeDomAdapters.Expression Transform(Core2.DataUnit unit) {
+    Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
+    // A null key means the reference was built from a name.
+    Core2.DataUnit target = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
+    // Transform reads the target's initial unit, while BuildTransfer uses the target unit itself.
+    Core2.DataUnit valueArg = target.GetInitUnit();
+    unit.GetInputs().F(valueArg);
+    return this.CreateTransfer(target, valueArg);
+  }
+
+  public override CodeDomAdapters.Expression BuildTransfer(Core2.DataUnit unit) {
+    Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
+    Core2.DataUnit valueArg = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
+    Core2.DataUnit target = valueArg;
+    unit.GetInputs().F(valueArg);
+    return this.CreateTransfer(target, valueArg);
+  }
+
+  public override string ToString() {
+    return this.key == null ? this.name : this.key.ToString();
+  }
+
+  public override bool Equals(object obj) {
+    BlockReference idBlockByName = obj as BlockReference;
+    // Keys are compared by reference, not by value, so two references with equal but distinct key
+    // objects are not equal.
+    return idBlockByName != null ? object.ReferenceEquals((object) this.key, (object) idBlockByName.key) && this.name == idBlockByName.name : base.Equals(obj);
+  }
+
+  public override int GetHashCode() {
+    // A missing key or name contributes 0 to the hash.
+    return (this.key != null ? this.key.GetHashCode() : 0) ^ (this.name != null ? this.name.GetHashCode() : 0);
+  }
+}
+}

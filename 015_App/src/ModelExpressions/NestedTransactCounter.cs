@@ -1,0 +1,56 @@
+using System.Diagnostics;
+using App.Expressions;
+using App.Functions2;
+using CodeDomAdapters;
+using ComputeNodes;
+using Core2;
+using Expressions;
+using Models;
+namespace ModelExpressions;
+/// <summary>
+/// Represents the total count of all transacts that have entered the specified TransactCounter.
+/// </summary>
+public class NestedTransactCounter : ComputationFunction
+{
+private static long nextId;
+
+private readonly Expression counter;
+
+/// <summary>
+/// Initializes a new instance of the TransactCounter.totalCount() expression.
+/// <param name="x">The specified TransactCounter entity</param>
+/// </summary>
+public NestedTransactCounter(Expression x) {
+this.counter = x;
+}
+
+public override Expression GetNestedTransactUnit(DataUnit unit) {
+    // This passes for any unit whose context is not pinned, or is pinned but has a pinned
+    // ancestor.
+    Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+    return new ConstantReturn(0).Evaluate(unit);
+}
+
+public override Expression CreateNestedCounter(DataUnit unit) {
+    Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+    ChangeArgs space = unit.GetContext();
+    // Each call takes the next number, so the nodes are named "(transact-counter-total-count-0)",
+    // then "-1", and so on in call order.
+    long id = nextId;
+    nextId = id + 1L;
+    DataUnit unit1 = new TimerNode(space, $"(transact-counter-total-count-{id})").e().b("(value)");
+    unit.GetInputs().F(unit1);
+    unit1.SetCategory(Status.Value4);
+    unit1.SetValue(new TransactCounterTotal(counter));
+    // Callers get a reference to the new unit, whose value holds the TransactCounterTotal term.
+    return new MapReference(unit1);
+}
+
+/// <summary>
+/// Returns a string that represents the current object.
+/// <returns>A string that represents the current object.</returns>
+/// </summary>
+public override string ToString() {
+return $"TransactCounter.totalCount({counter})";
+}
+}

@@ -1,0 +1,74 @@
+using App.Evaluation;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+using Expressions;
+
+namespace ModelExpressions
+{
+    /// <summary>
+    /// Dispatches Storage.queueLengthStats by context: a transact space gets the block form, a
+    /// nested transact sub-space gets an error, and any other context gets the standalone
+    /// computation.
+    /// </summary>
+    public class QueueLengthStatsBlock : ComputationFunction
+    {
+        private readonly Expression source;
+
+        public QueueLengthStatsBlock(Expression source)
+        {
+            this.source = source;
+        }
+
+        public override Expression Evaluate(DataUnit unit)
+        {
+            // The transact-space test comes first, so a context that reports both states is
+            // treated as a transact space, not as nested.
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new QualetoStorageQueueLengthStatsBlockExpression (source)
+                    .Evaluate (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				// The error is returned as an expression value, not thrown, so evaluation still
+				// finishes and the caller sees the message.
+				return new ErrorMessage(
+					"The Storage.queueLengthStats function cannot be nested within block computation");
+			}
+			else
+			{
+                return new QualetoStorageQueueLengthStatsComputationExpression (source)
+                    .Evaluate (unit);
+			}
+        }
+
+        /// <summary>
+        /// Uses the same three-way dispatch as Evaluate, only delegating to EvaluateInTransaction,
+        /// so both paths accept and reject the same contexts.
+        /// </summary>
+        public override Expression EvaluateInTransaction(DataUnit unit)
+        {
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new QualetoStorageQueueLengthStatsBlockExpression (source)
+                    .EvaluateInTransaction (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				return new ErrorMessage(
+					"The Storage.queueLengthStats function cannot be nested within block computation");
+			}
+			else
+			{
+                return new QualetoStorageQueueLengthStatsComputationExpression (source)
+                    .EvaluateInTransaction (unit);
+			}
+        }
+
+		public override string ToString()
+		{
+			return "Storage.queueLengthStats(" + source + ")";
+		}
+    }
+}

@@ -1,0 +1,67 @@
+using App.Evaluation;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+
+namespace ModelExpressions
+{
+    /// <summary>
+    /// Entry point for Storage.useCount. It dispatches to the block form, an error, or the
+    /// generator according to the context.
+    /// </summary>
+    public class UseCountComputation : ComputationFunction
+    {
+        private readonly Expression source;
+
+        public UseCountComputation(Expression source)
+        {
+            this.source = source;
+        }
+
+        public override Expression Evaluate(DataUnit unit)
+        {
+            // Transact space is checked first, so a context that is also nested still gets the
+            // block form.
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new UseCountTransactBlock (source)
+                    .Evaluate (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				// Nested use is reported as a returned error expression.
+				return new ErrorMessage(
+					"The Storage.useCount function cannot be nested within block computation");
+			}
+			else
+			{
+                return new UseCountGenerator (source)
+                    .Evaluate (unit);
+			}
+        }
+
+        public override Expression EvaluateInTransaction(DataUnit unit)
+        {
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new UseCountTransactBlock (source)
+                    .EvaluateInTransaction (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				return new ErrorMessage(
+					"The Storage.useCount function cannot be nested within block computation");
+			}
+			else
+			{
+                return new UseCountGenerator (source)
+                    .EvaluateInTransaction (unit);
+			}
+        }
+
+		public override string ToString()
+		{
+			return "Storage.useCount(" + source + ")";
+		}
+    }
+}

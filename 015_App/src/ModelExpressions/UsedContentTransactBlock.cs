@@ -1,0 +1,121 @@
+using System.CodeDom;
+using System.Diagnostics;
+using App.Expressions;
+using App.Functions2;
+using CacheMetricExpressions;
+using CodeDomAdapters;
+using Core;
+using Core2;
+using Model;
+
+namespace ModelExpressions
+{
+    /// <summary>
+    /// Block form of Storage.usedContent, valid only in a transact space. Plain evaluation returns
+    /// a constant 0 placeholder.
+    /// </summary>
+    public class UsedContentTransactBlock : SamplingTermBase
+    {
+        private readonly Expression source;
+
+        public UsedContentTransactBlock(Expression source)
+        {
+            this.source = source;
+        }
+
+        public override Expression Evaluate(DataUnit unit)
+        {
+			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            // The integer 0 placeholder matches the sized result type.
+            return new ConstantReturn (0).Evaluate (unit);
+        }
+
+        public override Expression EvaluateInTransaction(DataUnit unit)
+        {
+			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            // Wraps the evaluated source and defers the real value to script or code output.
+            return new UsedContentTransactBlock (source.EvaluateInTransaction (unit));
+        }
+
+        public override Marker GetResultType()
+        {
+            // A named storage source gives the sized type. Other sources give Marker.Tertiary
+            // without throwing.
+            if (TypeMask.IsNamed (source.GetResultType ().Options ()))
+            {
+                return new Marker(TypeMask.SizedNested);
+            }
+            else
+            {
+                return Marker.Tertiary;
+            }
+        }
+
+        public override Marker GetValidatedResultType()
+        {
+            if (TypeMask.IsNamed (source.GetValidatedResultType ().Options ()))
+            {
+                return new Marker(TypeMask.SizedNested);
+            }
+            else
+            {
+                // Validation throws when the source is not a storage entity.
+                throw new InvalidTermException(source, "Expected the storage entity");
+            }
+        }
+
+        public override string Translate(string indent)
+		{
+            // The braces are string.Format escapes. The bound r is passed to the used-content
+            // block expression.
+            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageUsedContentBlockExpression (r));\n}})", source.Translate(indent));
+		}
+
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
+		{
+			return new UsedContentExpression (this, unit);
+		}
+
+        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+		{
+			return new UsedContentExpression (this, unit, parameters);
+		}
+
+		public override string ToString()
+		{
+			return "Storage.usedContent(" + source + ")";
+		}
+
+		/// <summary>
+		/// The integer rendering comes from RenderNegated, and the double and bool renderings
+		/// convert it.
+		/// </summary>
+		protected class UsedContentExpression : IRoundOperator, ICodeGenerator
+		{
+			public UsedContentExpression(UsedContentTransactBlock parent, SimulationCodeTypes unit)
+			{
+				this.Operand = (ValueWrapper) parent.source.CreateExpression (unit);
+			}
+
+			public UsedContentExpression(UsedContentTransactBlock parent, SimulationCodeTypes unit, CodeExpression[] parameters)
+			{
+				this.Operand = (ValueWrapper) parent.source.CreateExpressionWithArguments (unit, parameters);
+			}
+            
+            public virtual CodeExpression Render5(SimulationCodeTypes unit)
+			{
+				return ConvertHelper.ToDouble (RenderNegated (unit));
+			}
+            
+			public virtual CodeExpression RenderNegated(SimulationCodeTypes unit)
+			{
+				return global::CacheMetricExpressions.UsedContentExpression.Build (unit, Operand);
+			}
+            
+            public virtual CodeExpression RenderAlt(SimulationCodeTypes unit)
+			{
+				return ConvertHelper.ToBoolean (RenderNegated (unit));
+			}
+		}
+    }
+}

@@ -1,0 +1,66 @@
+using App.Evaluation;
+using App.Expressions;
+using CodeDomAdapters;
+using Core2;
+
+namespace ModelExpressions
+{
+    /// <summary>
+    /// Entry point for Storage.waitTime. It picks the block form, an error, or the generator by
+    /// context.
+    /// </summary>
+    public class WaitTimeComputation : ComputationFunction
+    {
+        private readonly Expression source;
+
+        public WaitTimeComputation(Expression source)
+        {
+            this.source = source;
+        }
+
+        public override Expression Evaluate(DataUnit unit)
+        {
+            // The transact-space test precedes the nested test.
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new WaitTimeTransactBlock (source)
+                    .Evaluate (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				// Nested use is reported as a returned error expression rather than thrown.
+				return new ErrorMessage(
+					"The Storage.waitTime function cannot be nested within block computation");
+			}
+			else
+			{
+                return new WaitTimeGenerator (source)
+                    .Evaluate (unit);
+			}
+        }
+
+        public override Expression EvaluateInTransaction(DataUnit unit)
+        {
+            if (unit.GetContext().IsTransactSpace())
+            {
+                return new WaitTimeTransactBlock (source)
+                    .EvaluateInTransaction (unit);
+            }
+            else if (unit.GetContext().IsNestedTransactSubSpace())
+			{
+				return new ErrorMessage(
+					"The Storage.waitTime function cannot be nested within block computation");
+			}
+			else
+			{
+                return new WaitTimeGenerator (source)
+                    .EvaluateInTransaction (unit);
+			}
+        }
+
+		public override string ToString()
+		{
+			return "Storage.waitTime(" + source + ")";
+		}
+    }
+}

@@ -1,0 +1,77 @@
+using App.Blocks;
+using App.Facility;
+using CodeDomAdapters;
+using Core2;
+using Expressions;
+
+namespace Random
+{
+	/// <summary>
+	/// Represents the initial value of a reference computation.
+	/// </summary>
+	public class ReferenceInitExpression : InitBaseExpression
+	{
+		/// <summary>
+		/// Create a new computation value.
+		/// </summary>
+		public ReferenceInitExpression (Expression m) : base(m)
+		{
+		}
+
+		/// <summary>
+		/// Create a new computation value.
+		/// </summary>
+		public ReferenceInitExpression (DataUnit e, Expression m) : base(e, m)
+		{
+		}
+
+		/// <summary>
+		/// Binds the computation to the specified unit.
+		/// </summary>
+		public override CodeGenerator Append (DataUnit e)
+		{
+			// Append rebinds with Derivative and Prepend with Gradient; both keep the single
+			// argument.
+			Expression m1 = mcomputation.Derivative (e);
+			return new ReferenceInitExpression (e, m1);
+		}
+
+		/// <summary>
+		/// Evaluate an expression returning a new expression.
+		/// </summary>
+		public override CodeGenerator Prepend (DataUnit e)
+		{
+			Expression m1 = mcomputation.Gradient (e);
+			return new ReferenceInitExpression (e, m1);
+		}
+
+		/// <summary>
+		/// Translate the computation value to a script.
+		/// </summary>
+		public override string Translate (string expr)
+		{
+			// Map rather than Bind is used because the initial value is a plain function of r, not
+			// a further computation.
+			return string.Format(
+				"simulation.Map({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
+				mcomputation.Describe (expr));
+		}
+
+		/// <summary>
+		/// Convert the value to computation.
+		/// </summary>
+		public override Expression GetStatements ()
+		{
+			// The reference computation is always wrapped in InitWrapper, whatever the unit.
+			return new InitWrapper (new ReferenceComputation (mcomputation));
+		}
+		
+		/// <summary>
+		/// Returns a string that represents the computation.
+		/// </summary>
+		public override string ToString ()
+		{
+			return "init(ref(" + mcomputation?.ToString () + "))";
+		}
+	}
+}

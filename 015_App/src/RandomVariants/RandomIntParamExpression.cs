@@ -1,0 +1,192 @@
+namespace RandomVariants
+{
+	public partial class RandomIntParamExpression : Blocks2.SpaceScopedExpression
+	{
+		/// <summary>
+		/// ctp is always null in this class, so the emitters always get a null third operand.
+		/// </summary>
+		protected RandomIntParamExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		:
+			base(context)
+		{
+			ctn = first;
+			cto = second;
+			ctp = null;
+		}
+		
+		/// <summary>
+		/// ctp is set to null here as well, so both constructors give the emitters the same
+		/// two-operand shape.
+		/// </summary>
+		public RandomIntParamExpression(C.Operand first, C.Operand second)
+		{
+			ctn = first;
+			cto = second;
+			ctp = null;
+		}
+		
+		/// <summary>
+		/// There is no third operand to resolve. The copy is rebuilt from the two resolved operands
+		/// with G.
+		/// </summary>
+		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		{
+			C.Operand first = ctn.G(context);
+			C.Operand second = cto.G(context);
+			return new RandomIntParamExpression(context, first, second);
+		}
+		
+		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		{
+			C.Operand first = ctn.g(context);
+			C.Operand second = cto.g(context);
+			return new RandomIntParamExpression(context, first, second);
+		}
+		
+		/// <summary>
+		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
+		/// The base check is reached only when both pass.
+		/// </summary>
+		public override a.TypeRef CheckDomain ()
+		{
+			if (!ctn.v().b()) {
+				return global::a.TypeRef.ami;
+			} else if (!cto.v().b()) {
+				return global::a.TypeRef.ami;
+			} else {
+				return base.CheckDomain();
+			}
+		}
+		
+		/// <summary>
+		/// Reports the first non-scalar operand. The base check runs only when both are scalar.
+		/// </summary>
+		public override a.TypeRef CheckScalarArguments ()
+		{
+			if (!ctn.W().b()) {
+				throw new global::d.CompilationError(ctn, "The argument must be a scalar expression");
+			} else if (!cto.W().b()) {
+				throw new global::d.CompilationError(cto, "The argument must be a scalar expression");
+			} else {
+				return base.CheckScalarArguments();
+			}
+		}
+		
+		public override string ToSimulationCode(string scope)
+		{
+			// The names a and b must match ReturnText's call to RandomIntParam. Braces are doubled
+			// for string.Format.
+			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }}); }})", ctn.a(scope), cto.a(scope), ReturnText());
+		}
+		
+		private string ReturnText()
+		{
+			return "simulation.Return(TranslationOptionModule.RandomIntParam(a, b))";
+		}
+		
+		public override A.ValueExpression CreateCodeGen()
+		{
+			return new RandomIntParamCodeFactory(this);
+		}
+		
+		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		{
+			return new RandomIntParamCodeFactory(this, arguments);
+		}
+		
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		{
+			global::D.RandomIntEmitter.A(members, options, cjk, ctn, cto, ctp);
+		}
+		
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+			global::D.RandomIntEmitter.A(statements, options, cjk, ctn, cto, ctp);
+		}
+		
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		{
+		}
+		
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+		}
+		
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		{
+			global::D.RandomIntEmitter.B(statements, options, cjk, ctn, cto, ctp);
+		}
+		
+		public override C.Operand GetSourceExpression()
+		{
+			// Always returns RandomIntParamBlock, whatever the state of cjk, and never wraps it in
+			// ComputationLift.
+			return new Functions.RandomIntParamBlock(ctn, cto);
+		}
+
+		public override string ToString()
+		{
+			return "randomIntParam(" + ctn + ", " + cto + ")";
+		}
+		
+		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		{
+			/// <summary>
+			/// Chaining with null arguments makes HasArguments false, so all builders use the plain
+			/// overloads.
+			/// </summary>
+			public RandomIntParamCodeFactory(RandomIntParamExpression owner)
+			: this(owner, null)
+			{
+			}
+			
+			public RandomIntParamCodeFactory(RandomIntParamExpression owner, System.CodeDom.CodeExpression[] arguments)
+			{
+				this.A = owner;
+				ctq = arguments;
+			}
+			
+			private bool HasArguments()
+			{
+				// The argument overloads need non-null arguments and a non-null cjk.T().i().
+				return ctq != null && this.A.cjk.T().i() != null;
+			}
+			
+			public virtual System.CodeDom.CodeExpression BuildValueCode()
+			{
+				if (!HasArguments()) {
+					return global::D.RandomIntEmitter.A(this.A.cjk);
+				} else {
+					return global::D.RandomIntEmitter.A(ctq, this.A.cjk);
+				}
+			}
+			
+			public virtual System.CodeDom.CodeExpression BuildAssignCode()
+			{
+				if (!HasArguments()) {
+					return global::D.RandomIntEmitter.a(this.A.cjk);
+				} else {
+					return global::D.RandomIntEmitter.a(ctq, this.A.cjk);
+				}
+			}
+			
+			public virtual System.CodeDom.CodeExpression BuildAddressCode()
+			{
+				if (!HasArguments()) {
+					return global::D.RandomIntEmitter.B(this.A.cjk);
+				} else {
+					return global::D.RandomIntEmitter.B(ctq, this.A.cjk);
+				}
+			}
+			
+			public virtual System.CodeDom.CodeExpression BuildDefaultCode()
+			{
+				if (!HasArguments()) {
+					return global::D.RandomIntEmitter.b(this.A.cjk);
+				} else {
+					return global::D.RandomIntEmitter.b(ctq, this.A.cjk);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,154 @@
+using System;
+using System.CodeDom;
+
+using App.Evaluation;
+using CacheMetricExpressions;
+using CodeDomAdapters;
+using ComputeNodes;
+using Core;
+using Core2;
+
+
+namespace Simulation.Expressions
+{
+	/// <summary>
+	/// Wraps an expression so its value is made discrete; the non-checked plan yields an empty mask
+	/// instead of failing.
+	/// </summary>
+	public class DiscreteOption : IExpressionEmitter
+	{
+		public DiscreteOption (DataUnit p, Expression v)
+			: base (p, v)
+		{
+		}
+
+		public DiscreteOption (Expression v)
+			: base (v)
+		{
+		}
+
+		public override CodeGenerator ForwardCopy (DataUnit p)
+		{
+			return new BindingWrapper (p, fValue.Derivative (p));
+		}
+
+		public override CodeGenerator CopyWithSpace (DataUnit p)
+		{
+			// Only a unit of category Value1 gets the plain binding; every other category keeps
+			// the discrete wrapper around the gradient.
+			if (p.GetCategory () != Status.Value1)
+			{
+				return new DiscreteOption (p, fValue.Gradient (p));
+			}
+			return new BindingWrapper (p, fValue.Gradient (p));
+		}
+
+		private TypeMask Discrete (TypeMask a)
+		{
+			// A frozen mask cannot be made discrete, so the lenient plan falls back to the empty
+			// mask and leaves reporting to the checked plan.
+			if (a.HasFrozen ())
+			{
+				return CounterDefaults.Empty;
+			}
+			else
+			{
+				return a.ToPositive ();
+			}
+		}
+
+		private TypeMask ProperDiscrete (TypeMask a)
+		{
+			// Same test as Discrete, but the checked plan turns a frozen mask into an error on the
+			// wrapped value.
+			if (a.HasFrozen ())
+			{
+				throw new InvalidTermException (fValue, "Cannot create a discrete array");
+			}
+			else
+			{
+				return a.ToPositive ();
+			}
+		}
+
+		public override Marker BuildPlan ()
+		{
+			// The scope of the base plan is kept unchanged; only its options are made discrete.
+			Marker t1 = base.BuildPlan ();
+			return new Marker (
+				Discrete (t1.Options ()), t1.Scope ());
+		}
+
+		public override Marker BuildCheckedPlan ()
+		{
+			Marker t1 = base.BuildCheckedPlan ();
+			return new Marker (
+				ProperDiscrete (t1.Options ()), t1.Scope ());
+		}
+
+		public override string FormatDiscreteBind (string p)
+		{	
+			// Doubled braces are format escapes, so the emitted script keeps literal braces around
+			// the function body.
+			return String.Format (
+				@"simulation.Bind({0}, function(a) {{ return simulation.Return(TranslationOptionModule.Discrete(a)); }})",
+				base.FormatDiscreteBind (p));
+		}
+
+		public override ICodeGenerator CreateBinding (SimulationCodeTypes p)
+		{
+			return new DiscreteBinding (this, p);
+		}
+
+		public override ICodeGenerator CreateBindingWithArgs (SimulationCodeTypes p, CodeExpression[] p_params)
+		{
+			return new DiscreteBinding (this, p, p_params);
+		}
+
+		public override void EmitGuarded (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L, int k)
+		{
+			// Only step zero is forwarded to the base; every other step emits nothing.
+			if (k == 0)
+				base.EmitGuarded (s, p, L, k);
+		}
+
+		public override string ToString()
+		{
+			return "discrete (" + fValue + ")";
+		}
+
+		public override Expression CreateSpace ()
+		{
+			return new DiscreteTerm (fValue);
+		}
+
+		protected class DiscreteBinding :
+			ApplicativeTranslation
+		{
+			public DiscreteBinding (DiscreteOption p, SimulationCodeTypes v)
+				: base (p, v)
+			{
+			}
+
+			public DiscreteBinding (DiscreteOption p, SimulationCodeTypes v, CodeExpression[] y)
+				: base (p, v, y)
+			{
+			}
+
+			public override CodeExpression GenerateGet (SimulationCodeTypes p)
+			{
+				return BuildGet (p, true);
+			}
+
+			public override CodeExpression GenerateSet (SimulationCodeTypes p)
+			{
+				return BuildSet (p, true);
+			}
+
+			public override CodeExpression GenerateInit (SimulationCodeTypes p)
+			{
+				return BuildInit (p, true);
+			}
+		}
+	}
+}

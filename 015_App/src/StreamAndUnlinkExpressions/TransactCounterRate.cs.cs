@@ -1,0 +1,161 @@
+using System;
+using System.CodeDom;
+
+namespace StreamAndUnlinkExpressions
+{
+	/// <summary>
+	/// Counts the rate of incoming transacts of a Transact Counter.
+	/// </summary>
+	public partial class TransactCounterRate : Translation.ComputationBase
+	{
+		/// <summary>
+		/// Creates an extension.
+		/// </summary>
+		protected TransactCounterRate (a.EvalContext unit, C.Operand value)
+		{
+			// Keeps the evaluation context for this instance; Rebind uses this constructor to
+			// attach one.
+			this.rateUnit = unit;
+			this.rateEntity = value;
+		}
+		
+		/// <summary>
+		/// Creates an extension.
+		/// </summary>
+		public TransactCounterRate (C.Operand value)
+		{
+			// The unit stays null here. Rebind produces a new instance that carries one, and the
+			// code generators receive whichever unit this instance holds.
+			this.rateUnit = null;
+			this.rateEntity = value;
+		}
+		
+		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		{
+			// Resolving stands in a time-bound double 0.0 for the rate, where the count and total
+			// count use the integer 0.
+			return new TimeBound (new DoubleConstant (0.0)).Resolve (unit);
+		}
+		
+		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		{
+			// The entity is translated in the given unit first, and a new instance is returned
+			// rather than this one being changed.
+			return new TransactCounterRate (unit, rateEntity.TranslateDirect (unit));
+		}
+		
+		public override a.TypeRef GetDependency ()
+		{
+			// Depends on the rate-specific counter entity type, not the base counter entity used
+			// by count and totalCount. A non-counter argument gives NotDefined here but a
+			// CompilationError in GetRequiredDependency.
+			if (a.ActionShape.IsTransactCounter (rateEntity.ResultKind ().GetShape ())) {
+				return new a.TypeRef (a.ActionShape.BaseTransactCounterRateEntity);
+			} else {
+				return a.TypeRef.NotDefined;
+			}
+		}
+		
+		public override a.TypeRef GetRequiredDependency ()
+		{
+			if (a.ActionShape.IsTransactCounter (rateEntity.RequireKind ().GetShape ())) {
+				return new a.TypeRef (a.ActionShape.BaseTransactCounterRateEntity);
+			} else {
+				throw new d.CompilationError (rateEntity, "Expected the TransactCounter entity");
+			}
+		}
+		
+		/// <summary>
+		/// Write a code for the given directive name.
+		/// </summary>
+		public override string ToExpression (string directive)
+		{
+			// Doubled braces emit literal braces. {0} is the entity's script for the same
+			// directive, and the rate is read inside the Bind callback.
+			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterRateDynamicsExpression (r);\n}})", rateEntity.ToScript (directive));
+		}
+		
+		public override A.ValueExpression CreateBuilder ()
+		{
+			return new RateBuilder (this);
+		}
+		
+		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		{
+			return new RateBuilder (this, args);
+		}
+		
+		/// <summary>
+		/// Add some code that should be present at the level of the code outside of all members.
+		/// </summary>
+		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		{
+			// All code-model generation goes through TransactCounterRateCode with the held unit
+			// and entity.
+			Translation.TransactCounterRateCode.AddMembers (collection, owner, rateUnit, rateEntity);
+		}
+		
+		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterRateCode.AddStatements (collection, owner, rateUnit, rateEntity);
+		}
+
+		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		{
+			Translation.TransactCounterRateCode.AddStatementsAt (collection, owner, experimentLevel, rateUnit, rateEntity);
+		}
+		
+		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterRateCode.AddInitialStatements (collection, owner, rateUnit, rateEntity);
+		}
+		
+		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterRateCode.AddFinalStatements (collection, owner, rateUnit, rateEntity);
+		}
+		
+		public override C.Operand GetOutputEntity ()
+		{
+			return new BlockExpressions.TransactCounterRateDispatcher (rateEntity);
+		}
+		
+		/// <summary>
+		/// Return a source code that represents this object.
+		/// </summary>
+		public override string ToString ()
+		{
+			return "TransactCounter.rate(" + rateEntity + ")";
+		}
+		
+		protected class RateBuilder : d.ArgumentExpression, A.ValueExpression
+		{
+			public RateBuilder (TransactCounterRate ext)
+			{
+				// The builder keeps only the unit as Owner; value, assign and increment
+				// expressions all come from it.
+				this.Owner = ext.rateUnit;
+			}
+			
+			public RateBuilder (TransactCounterRate ext, CodeExpression [] args)
+			{
+				this.Owner = ext.rateUnit;
+			}
+			
+			public virtual CodeExpression GetValueExpression ()
+			{
+				return Translation.TransactCounterRateCode.GetValueExpression (this.Owner);
+			}
+			
+			public virtual CodeExpression GetAssignExpression ()
+			{
+				return Translation.TransactCounterRateCode.GetAssignExpression (this.Owner);
+			}
+			
+			public virtual CodeExpression GetIncrementExpression ()
+			{
+				return Translation.TransactCounterRateCode.GetIncrementExpression (this.Owner);
+			}
+		}
+	}
+}

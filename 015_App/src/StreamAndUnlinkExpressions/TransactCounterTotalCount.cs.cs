@@ -1,0 +1,161 @@
+using System;
+using System.CodeDom;
+
+namespace StreamAndUnlinkExpressions
+{
+	/// <summary>
+	/// Counts the total number of incoming transacts of a Transact Counter.
+	/// </summary>
+	public partial class TransactCounterTotalCount : Translation.ComputationBase
+	{
+		/// <summary>
+		/// Creates an extension.
+		/// </summary>
+		protected TransactCounterTotalCount (a.EvalContext unit, C.Operand value)
+		{
+			// Keeps the evaluation context for this instance; Rebind uses this constructor to
+			// attach one.
+			this.totalUnit = unit;
+			this.totalEntity = value;
+		}
+		
+		/// <summary>
+		/// Creates an extension.
+		/// </summary>
+		public TransactCounterTotalCount (C.Operand value)
+		{
+			// The unit stays null here. Rebind produces a new instance that carries one, and the
+			// code generators receive whichever unit this instance holds.
+			this.totalUnit = null;
+			this.totalEntity = value;
+		}
+		
+		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		{
+			// Resolving stands in a time-bound integer constant 0 for the total count, the same as
+			// for count.
+			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
+		}
+		
+		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		{
+			// The entity is translated in the given unit first, and a new instance is returned
+			// rather than this one being changed.
+			return new TransactCounterTotalCount (unit, totalEntity.TranslateDirect (unit));
+		}
+		
+		public override a.TypeRef GetDependency ()
+		{
+			// Shares the base counter entity type with count. A non-counter argument gives
+			// NotDefined here, while GetRequiredDependency uses RequireKind and raises a
+			// CompilationError at the operand.
+			if (a.ActionShape.IsTransactCounter (totalEntity.ResultKind ().GetShape ())) {
+				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			} else {
+				return a.TypeRef.NotDefined;
+			}
+		}
+		
+		public override a.TypeRef GetRequiredDependency ()
+		{
+			if (a.ActionShape.IsTransactCounter (totalEntity.RequireKind ().GetShape ())) {
+				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			} else {
+				throw new d.CompilationError (totalEntity, "Expected the TransactCounter entity");
+			}
+		}
+		
+		/// <summary>
+		/// Write a code for the given directive name.
+		/// </summary>
+		public override string ToExpression (string directive)
+		{
+			// Doubled braces emit literal braces. {0} is the entity's script for the same
+			// directive, and the total is read inside the Bind callback.
+			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterTotalCountDynamicsExpression (r);\n}})", totalEntity.ToScript (directive));
+		}
+		
+		public override A.ValueExpression CreateBuilder ()
+		{
+			return new TotalCountBuilder (this);
+		}
+		
+		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		{
+			return new TotalCountBuilder (this, args);
+		}
+		
+		/// <summary>
+		/// Add some code that should be present at the level of the code outside of all members.
+		/// </summary>
+		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		{
+			// All code-model generation goes through TransactCounterTotalCountCode with the held
+			// unit and entity.
+			Translation.TransactCounterTotalCountCode.AddMembers (collection, owner, totalUnit, totalEntity);
+		}
+		
+		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterTotalCountCode.AddStatements (collection, owner, totalUnit, totalEntity);
+		}
+
+		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		{
+			Translation.TransactCounterTotalCountCode.AddStatementsAt (collection, owner, experimentLevel, totalUnit, totalEntity);
+		}
+		
+		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterTotalCountCode.AddInitialStatements (collection, owner, totalUnit, totalEntity);
+		}
+		
+		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		{
+			Translation.TransactCounterTotalCountCode.AddFinalStatements (collection, owner, totalUnit, totalEntity);
+		}
+		
+		public override C.Operand GetOutputEntity ()
+		{
+			return new BlockExpressions.TransactCounterTotalCountDispatcher (totalEntity);
+		}
+		
+		/// <summary>
+		/// Return a source code that represents this object.
+		/// </summary>
+		public override string ToString ()
+		{
+			return "TransactCounter.totalCount(" + totalEntity + ")";
+		}
+		
+		protected class TotalCountBuilder : d.ArgumentExpression, A.ValueExpression
+		{
+			public TotalCountBuilder (TransactCounterTotalCount ext)
+			{
+				// The builder keeps only the unit as Owner; value, assign and increment
+				// expressions all come from it.
+				this.Owner = ext.totalUnit;
+			}
+			
+			public TotalCountBuilder (TransactCounterTotalCount ext, CodeExpression [] args)
+			{
+				this.Owner = ext.totalUnit;
+			}
+			
+			public virtual CodeExpression GetValueExpression ()
+			{
+				return Translation.TransactCounterTotalCountCode.GetValueExpression (this.Owner);
+			}
+			
+			public virtual CodeExpression GetAssignExpression ()
+			{
+				return Translation.TransactCounterTotalCountCode.GetAssignExpression (this.Owner);
+			}
+			
+			public virtual CodeExpression GetIncrementExpression ()
+			{
+				return Translation.TransactCounterTotalCountCode.GetIncrementExpression (this.Owner);
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using App.Diagrams.Descriptors;
+
+namespace App.Selection
+{
+	public class TargetSource : TargetDescriptor
+	{
+		public DiagramItem Target
+		{
+			get
+			{
+				// Throws InvalidCastException if the item is not a DiagramItem; a null item yields
+				// null.
+				return (DiagramItem)base.Item;
+			}
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using App.Selection;
+
+namespace App.Tabs
+{
+	public partial class CounterBinding : SimulationState
+	{
+		/// <summary>
+		/// Idle only when no BeginUpdate is waiting for its EndUpdate.
+		/// </summary>
+		public override bool IsIdle {
+			get {
+				return updateCount == 0;
+			}
+		}
+
+		/// <summary>
+		/// Also requires the parent chain to be idle, so any open update higher up keeps this one
+		/// busy.
+		/// </summary>
+		public override bool IsIdleRecursive {
+			get {
+				return updateCount == 0 && parent.IsIdleRecursive;
+			}
+		}
+
+		public override bool IsEmpty {
+			get {
+				return updateCount == 0 && parent.IsEmpty;
+			}
+		}
+
+		/// <summary>
+		/// Each BeginUpdate needs a matching EndUpdate; the count is not guarded against going
+		/// below zero.
+		/// </summary>
+		public override void BeginUpdate ()
+		{
+			updateCount++;
+		}
+
+		public override void EndUpdate ()
+		{
+			updateCount--;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace RenreNex.UI.Documents {
+
+public partial class DiagramPage: global::App.Simulation.DocumentPage {
+
+		protected partial class PageAdapter: global::Graphs.PageComponent {
+
+			public PageAdapter(DiagramPage owner):
+				base(owner) {
+
+				// Keeps a back-reference to the page as well as passing it to the base component.
+				page = owner;
+			}
+
+		}
+
+}
+
+}

@@ -1,0 +1,14 @@
+using System;
+using RenreNex.Basis;
+
+namespace Printing {
+    [Serializable]
+    public partial class ChartTemplate : d.x {
+        public override b.k Create() {
+            return this.ApplyDefaults(base.Create());
+        }
+        public override b.k CreateFrom(string name) {
+            return this.ApplyDefaults(base.CreateFrom(name));
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using RenreNex.Basis;
+using RenreNex.Diagrams;
+
+namespace Printing {
+    [Serializable]
+    public class ReportSettings : d.y {
+        internal a.U Layout;
+        internal m Theme;
+        internal int Margin;
+        internal m Header;
+        public override string GetName() {
+            return ((a.D)global::d.y.d()).A();
+        }
+        public override b.k Lookup(string name) {
+            return ((a.D)global::d.y.d()).a(name);
+        }
+        public override b.k Create() {
+            return this.ApplyDefaults(base.Create());
+        }
+        public override b.k CreateFrom(string name) {
+            return this.ApplyDefaults(base.CreateFrom(name));
+        }
+        internal b.k ApplyDefaults(b.k item) {
+            var block = (H.z)item;
+            block.bK().A(this.Layout);
+            block.bK().A(this.Margin);
+            block.bK().A(this.Header);
+            block.bK().a(this.Theme);
+            block.bK().A(true);
+            block.bK().a(true);
+            return block;
+        }
+    }
+}
