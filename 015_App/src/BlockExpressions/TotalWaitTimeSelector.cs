@@ -3,6 +3,7 @@ using Errors;
 using Expressions;
 using Model;
 using Operands;
+using Blocks;
 
 namespace BlockExpressions
 {

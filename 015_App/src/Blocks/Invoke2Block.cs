@@ -1,5 +1,7 @@
 using System;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Simulation.Qualeto.Blocks;
 
 namespace Blocks
 {

@@ -1,6 +1,9 @@
 using System;
 using Modules;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Model;
+using Simulation.Qualeto.Blocks;
 
 namespace Blocks
 {

@@ -16,6 +16,7 @@ using Expressions;
 using App.Queueing;
 using Blocks;
 using Translation;
+using App.Core;
 
 namespace Blocks2
 {

@@ -1025,17 +1025,17 @@ namespace Blocks2
             this.inner = false;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override ExpressionInfo GetExpressionInfo()
+        public override ExpressionInfo DescribeExpression()
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
@@ -1045,37 +1045,37 @@ namespace Blocks2
         /// carry on, while the strict form and every copy or generation step throw
         /// NotSupportedException.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return TypeRef.Unknown;
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }

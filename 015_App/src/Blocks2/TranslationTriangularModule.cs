@@ -9,6 +9,7 @@ using Core;
 using Core2;
 using Model;
 using Scoping;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Blocks2
 {
@@ -102,7 +103,7 @@ namespace Blocks2
         /// <summary>
         /// It binds the expression to the unit.
         /// </summary>
-        public override CodeGenerator Prepare(DataUnit unit)
+        public override CodeGenerator Append(DataUnit unit)
         {
             // Binding is only allowed in a transact space. The assertion fires before any argument
             // is transformed.
@@ -114,7 +115,7 @@ namespace Blocks2
         /// <summary>
         /// It registers the expression in the unit.
         /// </summary>
-        public override CodeGenerator Advance(DataUnit unit)
+        public override CodeGenerator Prepend(DataUnit unit)
         {
             Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Registration uses Gradient where binding uses Derivative. Both return a new block
@@ -125,7 +126,7 @@ namespace Blocks2
         /// <summary>
         /// The internal type.
         /// </summary>
-        public override Marker GetValidatedSpan()
+        public override Marker ToDescriptor()
         {
             // Lenient check: the first argument that is not scalar gives Tertiary. It must test
             // the same conditions as GetRequiredSpan.
@@ -150,7 +151,7 @@ namespace Blocks2
         /// <summary>
         /// The checked type.
         /// </summary>
-        public override Marker GetRequiredSpan()
+        public override Marker ToReference()
         {
             // Strict check: the first non-scalar argument throws, and that argument is named in
             // the error. With several bad arguments only the earliest, in min, median, max order,
@@ -174,7 +175,7 @@ namespace Blocks2
         /// It translates the expression to Qualeto.
         /// </summary>
         /// <param name="context">The specified context variable.</param>
-        public override string ToScript(String context)
+        public override string Translate(String context)
         {
             // Doubled braces are Format escapes. {3} receives the inner return text from ToQualeto.
             var text = "simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return simulation.Bind({2}, function(c) {{return {3}; }}); }}); }})";
@@ -198,7 +199,7 @@ namespace Blocks2
         /// <summary>
         /// Compile the corresponding code expression.
         /// </summary>
-        public override ICodeGenerator CreateBinding(SimulationCodeTypes task)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes task)
         {
             // With no arguments the binding stores null, so CreateBlockExpression takes the simple
             // path.
@@ -208,7 +209,7 @@ namespace Blocks2
         /// <summary>
         /// Compile the corresponding code expression with the arguments.
         /// </summary>
-        public override ICodeGenerator CreateBindingWithArguments(SimulationCodeTypes task, CodeExpression[] argExprs)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes task, CodeExpression[] argExprs)
         {
             return new TriangularBlockBinding(this, task, argExprs);
         }
@@ -216,7 +217,7 @@ namespace Blocks2
         /// <summary>
         /// Generate the type members.
         /// </summary>
-        public override void EmitMembers(CodeTypeMemberCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
         {
             // Every emit phase passes the unit and all three arguments, in the same order, to
             // TriangularGeneratorBuilder.
@@ -234,7 +235,7 @@ namespace Blocks2
         /// <summary>
         /// Generate the initialization statements.
         /// </summary>
-        public override void EmitStatementAt(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options, int index)
         {
             TriangularGeneratorBuilder.AddTriangularIndexedStatement(resultCollection, task, options, index, this.unit, this.min, this.median, this.max);
         }
@@ -250,7 +251,7 @@ namespace Blocks2
         /// <summary>
         /// Generate the epilog statements.
         /// </summary>
-        public override void EmitCleanup(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
         {
             TriangularGeneratorBuilder.AddTriangularStatementWrapped(resultCollection, task, options, this.unit, this.min, this.median, this.max);
         }
@@ -258,7 +259,7 @@ namespace Blocks2
         /// <summary>
         /// Return the runtime expression.
         /// </summary>
-        public override Expression GetSpace()
+        public override Expression GetStatements()
         {
             // The runtime function gets only the three arguments, not the unit.
             return new TriangularOptionalFunction(this.min, this.median, this.max);

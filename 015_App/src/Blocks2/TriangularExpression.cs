@@ -9,6 +9,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Scoping;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Blocks2;
 

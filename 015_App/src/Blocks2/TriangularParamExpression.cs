@@ -8,6 +8,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Scoping;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Blocks2;
 
@@ -47,7 +48,7 @@ public class TriangularParamExpression : RandomBaseExpression
     /// <summary>
     /// Arguments go through Derivative here but through Gradient in Evaluate.
     /// </summary>
-    public override CodeGenerator ResolveIn(DataUnit unit)
+    public override CodeGenerator Append(DataUnit unit)
     {
 		Expression e1 = expr1.Derivative(unit);
 		Expression e2 = expr2.Derivative(unit);
@@ -55,7 +56,7 @@ public class TriangularParamExpression : RandomBaseExpression
 		return new TriangularParamExpression(unit, e1, e2, e3);
     }
 
-	public override CodeGenerator Evaluate(DataUnit unit)
+	public override CodeGenerator Prepend(DataUnit unit)
     {
 		Expression e1 = expr1.Gradient(unit);
 		Expression e2 = expr2.Gradient(unit);
@@ -67,7 +68,7 @@ public class TriangularParamExpression : RandomBaseExpression
 	/// Tertiary as soon as one argument does not simplify to Option2; otherwise the base class
 	/// decides.
 	/// </summary>
-	public override Marker ResolveType()
+	public override Marker ToDescriptor()
     {
 		if (!expr1.Simplify().IsOption2())
 		{
@@ -83,7 +84,7 @@ public class TriangularParamExpression : RandomBaseExpression
 		}
 		else
 		{
-            return base.ResolveType();
+            return base.ToDescriptor();
 		}
     }
 
@@ -91,7 +92,7 @@ public class TriangularParamExpression : RandomBaseExpression
 	/// Throws for the first argument that does not normalize to Option2, checking in argument
 	/// order.
 	/// </summary>
-	public override Marker ValidateScalarArguments()
+	public override Marker ToReference()
     {
 		if (!expr1.Normalize().IsOption2())
 		{
@@ -107,7 +108,7 @@ public class TriangularParamExpression : RandomBaseExpression
 		}
 		else
 		{
-			return base.ValidateScalarArguments();
+			return base.ToReference();
 		}
     }
 
@@ -115,7 +116,7 @@ public class TriangularParamExpression : RandomBaseExpression
     /// Same nested-bind layout as the plain triangular script; the innermost call must use the
     /// names m1, m2, m3 bound here.
     /// </summary>
-    public override string ToScript(string separator)
+    public override string Translate(string separator)
     {
         string code = "simulation.Bind({0}, function(m1) {{ return simulation.Bind({1}, function(m2) {{ return simulation.Bind({2}, function(m3) {{ return {3}; }}); }}); }})";
         object[] args =
@@ -139,17 +140,17 @@ public class TriangularParamExpression : RandomBaseExpression
         return new TriangularParamBuilder(this, unit);
     }
 
-    public override ICodeGenerator CreateExpressionWithArgs(SimulationCodeTypes unit, CodeExpression[] args)
+    public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] args)
     {
 		return new TriangularParamBuilder(this, unit, args);
     }
 
-    public override void GenerateMembers(CodeTypeMemberCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitMember(CodeTypeMemberCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
 		QuadGeneratorBuilder.AddQuadMember(builder, unit, type, Type, expr1, expr2, expr3, expr4);
     }
 
-    public override void GenerateStatements(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitStatements(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
 		QuadGeneratorBuilder.AddQuadStatement(builder, unit, type, Type, expr1, expr2, expr3, expr4);
     }
@@ -157,18 +158,18 @@ public class TriangularParamExpression : RandomBaseExpression
     /// <summary>
     /// Emits nothing for the indexed form.
     /// </summary>
-    public override void GenerateStatementsIndexed(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type, int index)
+    public override void EmitStatementsAt(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type, int index)
     {
     }
 
     /// <summary>
     /// Emits nothing for assignment.
     /// </summary>
-    public override void GenerateAssignment(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitInitialization(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
     }
 
-    public override void GenerateDeclaration(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitFinalization(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
 		QuadGeneratorBuilder.AddQuadStatementWrapped(builder, unit, type, Type, expr1, expr2, expr3, expr4);
     }
@@ -176,7 +177,7 @@ public class TriangularParamExpression : RandomBaseExpression
     /// <summary>
     /// No init-unit wrapping here, unlike the plain triangular node.
     /// </summary>
-    public override Expression CreateEvaluator()
+    public override Expression GetStatements()
     {
 		return new TriangularParamFunction(expr1, expr2, expr3);
     }

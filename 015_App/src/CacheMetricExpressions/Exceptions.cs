@@ -1,6 +1,7 @@
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace CacheMetricExpressions
 {

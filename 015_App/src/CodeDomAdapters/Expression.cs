@@ -13,6 +13,30 @@ using Expressions;
 using Model;
 using ModelExpressions;
 using Scoping;
+using Phase = Core2.Phase;
+using ResourceStrings = Core2.ResourceStrings;
+using ErlangParam = App.Functions2.ErlangParam;
+using ReturnBlock = Expressions.ReturnBlock;
+using RunBlock = Expressions.RunBlock;
+using SeizeBlock = Expressions.SeizeBlock;
+using ErlangStream = App.Evaluation.ErlangStream;
+using ExponentialStream = App.Evaluation.ExponentialStream;
+using FacilityQueueLength = App.Facility.FacilityQueueLength;
+using PreemptBlock = App.Streams.PreemptBlock;
+using PriorityBlock = App.Streams.PriorityBlock;
+using QueueBlock = App.Streams.QueueBlock;
+using QueueLengthBlock = ModelExpressions.QueueLengthBlock;
+using QueueLengthStatsBlock = ModelExpressions.QueueLengthStatsBlock;
+using ReleaseBlock = Expressions.ReleaseBlock;
+using ResultBlock = Expressions.ResultBlock;
+using SamplingStatsAccessor = Expressions.SamplingStatsAccessor;
+using SamplingStatsAdd = App.Evaluation.SamplingStatsAdd;
+using SamplingStatsAppend = Expressions.SamplingStatsAppend;
+using SelectBlock = Expressions.SelectBlock;
+using SmoothNBlock = Expressions.SmoothNBlock;
+using SplitBlock = Expressions.SplitBlock;
+using TableExpression = ModelExpressions.TableExpression;
+using UnlinkBlockByPredicate = ModelExpressions.UnlinkBlockByPredicate;
 
 namespace CodeDomAdapters {
 

@@ -119,27 +119,27 @@ namespace CodeDomAdapters
         /// In these handlers the base runs first, so scope sees the node after its own handling is
         /// done.
         /// </summary>
-        protected override void OnPointerPressed()
+        protected override void OnCategoryChanging()
         {
-            base.OnPointerPressed();
+            base.OnCategoryChanging();
             scope.OnPointerPressed(this);
         }
 
-        protected override void OnPointerReleased()
+        protected override void OnCategoryChanged()
         {
-            base.OnPointerReleased();
+            base.OnCategoryChanged();
             scope.OnPointerReleased(this);
         }
 
-        protected override void OnBlurred()
+        protected override void OnStyleChanging()
         {
-            base.OnBlurred();
+            base.OnStyleChanging();
             scope.OnBlurred(this);
         }
 
-        protected override void OnTextChanged()
+        protected override void OnEnabledChanging()
         {
-            base.OnTextChanged();
+            base.OnEnabledChanging();
             scope.OnTextChanged(this);
         }
 
@@ -149,45 +149,45 @@ namespace CodeDomAdapters
             scope.OnStyleChanged(this);
         }
 
-        protected override void OnVisibilityChanged()
+        protected override void OnEnabledChanged()
         {
-            base.OnVisibilityChanged();
+            base.OnEnabledChanged();
             scope.OnVisibilityChanged(this);
         }
 
-        protected override void OnCollapsed()
+        protected override void OnPriorityChanging()
         {
-            base.OnCollapsed();
+            base.OnPriorityChanging();
             scope.OnCollapsed(this);
         }
 
-        protected override void CreateReference()
+        protected override void OnPriorityChanged()
         {
-            base.CreateReference();
+            base.OnPriorityChanged();
             scope.CreateReference(this);
         }
 
-        protected override void OnShown()
+        protected override void OnLinked()
         {
-            base.OnShown();
+            base.OnLinked();
             scope.OnShown(this);
         }
 
-        protected override void OnHidden()
+        protected override void OnKeyRefined()
         {
-            base.OnHidden();
+            base.OnKeyRefined();
             scope.OnHidden(this);
         }
 
-        protected override void OnFocused()
+        protected override void OnKeyReleased()
         {
-            base.OnFocused();
+            base.OnKeyReleased();
             scope.OnFocused(this);
         }
 
-        protected override void OnResized()
+        protected override void OnKeyCreated()
         {
-            base.OnResized();
+            base.OnKeyCreated();
             scope.OnResized(this);
         }
 
@@ -197,42 +197,42 @@ namespace CodeDomAdapters
             scope.OnEnabled(this);
         }
 
-        protected override void OnDisabled()
+        protected override void OnKeyFinished()
         {
-            base.OnDisabled();
+            base.OnKeyFinished();
             scope.OnDisabled(this);
         }
 
         /// <summary>
         /// Key events pass the raw args to scope unchanged.
         /// </summary>
-        protected override void OnKeyDown(object args)
+        protected override void OnValue(object args)
         {
-            base.OnKeyDown(args);
+            base.OnValue(args);
             scope.OnKeyDown(this, args);
         }
 
-        protected override void OnKeyUp(object args)
+        protected override void RaiseValueCallback(object args)
         {
-            base.OnKeyUp(args);
+            base.RaiseValueCallback(args);
             scope.OnKeyUp(this, args);
         }
 
-        protected override void OnDragged()
+        protected override void OnValueChanging()
         {
-            base.OnDragged();
+            base.OnValueChanging();
             scope.OnDragged(this);
         }
 
-        protected override void OnDragStarted()
+        protected override void OnFrameChanging()
         {
-            base.OnDragStarted();
+            base.OnFrameChanging();
             scope.OnDragStarted(this);
         }
 
-        protected override void OnDragEnded()
+        protected override void OnFrameChanged()
         {
-            base.OnDragEnded();
+            base.OnFrameChanged();
             scope.OnDragEnded(this);
         }
 
@@ -242,9 +242,9 @@ namespace CodeDomAdapters
             scope.OnValueChanged(this);
         }
 
-        protected override void OnSelected()
+        protected override void OnClean()
         {
-            base.OnSelected();
+            base.OnClean();
             scope.OnSelected(this);
         }
 
@@ -252,15 +252,15 @@ namespace CodeDomAdapters
         /// Here the other unit comes first in the call to scope and this node second. In the
         /// handlers further down this node comes first.
         /// </summary>
-        protected override void OnScrolled(DataUnit unit)
+        protected override void OnInputAdded(DataUnit unit)
         {
-            base.OnScrolled(unit);
+            base.OnInputAdded(unit);
             scope.OnScrolled(unit, this);
         }
 
-        protected override void OnDragEntered(DataUnit unit)
+        protected override void OnInputRemoved(DataUnit unit)
         {
-            base.OnDragEntered(unit);
+            base.OnInputRemoved(unit);
             scope.OnDragEntered(unit, this);
         }
 
@@ -276,57 +276,57 @@ namespace CodeDomAdapters
             scope.OnDragEntered(this, unit);
         }
 
-        protected override void OnDragOver(DataUnit unit)
+        protected override void OnOutputAdded(DataUnit unit)
         {
-            base.OnDragOver(unit);
+            base.OnOutputAdded(unit);
             scope.OnDragOver(this, unit);
         }
 
-        protected override void OnDragLeft(DataUnit unit)
+        protected override void OnOutputRemoved(DataUnit unit)
         {
-            base.OnDragLeft(unit);
+            base.OnOutputRemoved(unit);
             scope.OnDragLeft(this, unit);
         }
 
-        protected override void OnDropped(DataUnit unit)
+        protected override void OnParentAdded(DataUnit unit)
         {
-            base.OnDropped(unit);
+            base.OnParentAdded(unit);
             scope.OnDropped(this, unit);
         }
 
-        protected override void OnFocusGained(DataUnit unit)
+        protected override void OnParentRemoved(DataUnit unit)
         {
-            base.OnFocusGained(unit);
+            base.OnParentRemoved(unit);
             scope.OnFocusGained(this, unit);
         }
 
-        protected override void OnFocusLost(DataUnit unit)
+        protected override void OnActivationAdded(DataUnit unit)
         {
-            base.OnFocusLost(unit);
+            base.OnActivationAdded(unit);
             scope.OnFocusLost(this, unit);
         }
 
-        protected override void OnHovered(DataUnit unit)
+        protected override void OnActivationRemoved(DataUnit unit)
         {
-            base.OnHovered(unit);
+            base.OnActivationRemoved(unit);
             scope.OnHovered(this, unit);
         }
 
-        protected override void OnDeselected()
+        protected override void OnActivating()
         {
-            base.OnDeselected();
+            base.OnActivating();
             scope.OnDeselected(this);
         }
 
-        protected override void CreatePartial(IRunnable runnable)
+        protected override void OnScheduled(IRunnable runnable)
         {
-            base.CreatePartial(runnable);
+            base.OnScheduled(runnable);
             scope.CreatePartial(this, runnable);
         }
 
-        protected override void OnUpdated()
+        protected override void OnActivated()
         {
-            base.OnUpdated();
+            base.OnActivated();
             scope.OnUpdated(this);
         }
 

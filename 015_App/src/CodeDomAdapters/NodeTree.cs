@@ -36,7 +36,7 @@ namespace CodeDomAdapters
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-        public override ITermCollection GetChildren ()
+        public override ITermCollection Children ()
 		{
 			return terms;
 		}
@@ -48,7 +48,7 @@ namespace CodeDomAdapters
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-        public override string GetName ()
+        public override string SegmentName ()
 		{
 			return treeName;
 		}
@@ -168,7 +168,7 @@ namespace CodeDomAdapters
 				{
                     if (owner.GetParent () != null) {
 						return owner.entries.Count + 
-							owner.GetParent ().GetChildren ().Count;
+							owner.GetParent ().Children ().Count;
 					} else {
 						return owner.entries.Count;
 					}
@@ -392,14 +392,14 @@ namespace CodeDomAdapters
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
-            public override ITermCollection GetChildren ()
+            public override ITermCollection Children ()
 			{
 				// Name lookups go to the enclosing scope.
-				return parent.GetChildren ();
+				return parent.Children ();
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
-            public override string GetName ()
+            public override string SegmentName ()
 			{
 				return "(" + nodeName + ")";
 			}

@@ -6,6 +6,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Model;
+using Phase = Core2.Phase;
 
 namespace Comparisons
 {
@@ -45,11 +46,11 @@ namespace Comparisons
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
-            return new ComparisonExpression(this.x.Specialize(context),
+            return new ComparisonExpression(this.x.Derivative(context),
                 this.compar,
-                this.y.Specialize(context));
+                this.y.Derivative(context));
         }
 
         /// <summary>
@@ -57,12 +58,12 @@ namespace Comparisons
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new structured expression</returns>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             return new ComparisonExpression(
-                    this.x.Generalize(context),
+                    this.x.Gradient(context),
                     this.compar,
-                    this.y.Generalize(context));
+                    this.y.Gradient(context));
         }
 
         /// <summary>
@@ -104,12 +105,12 @@ namespace Comparisons
         /// Get an expression information for this node as the right value.
         /// </summary>
         /// <returns>an expression information</returns>
-        public override Marker TryResolveType()
+        public override Marker Simplify()
         {
             // Caches the operand markers so the code generator can later choose the operand
             // rendering that both sides share.
-            this.OptsX = this.x.TryResolveType();
-            this.OptsY = this.y.TryResolveType();
+            this.OptsX = this.x.Simplify();
+            this.OptsY = this.y.Simplify();
             return new Marker(this.TypeAttr(this.OptsX.Options(), this.OptsY.Options()));
         }
 
@@ -117,12 +118,12 @@ namespace Comparisons
         /// Get an expression information for this node as the left value.
         /// </summary>
         /// <returns>an expression information</returns>
-        public override Marker ResolveType()
+        public override Marker Normalize()
         {
             // Caches the operand markers here too; the two resolve methods differ only in whether
             // a failed check yields Unknown or throws.
-            this.OptsX = this.x.ResolveType();
-            this.OptsY = this.y.ResolveType();
+            this.OptsX = this.x.Normalize();
+            this.OptsY = this.y.Normalize();
             return new Marker(this.LeftTypeAttr(this.OptsX.Options(), this.OptsY.Options()));
         }
 
@@ -130,14 +131,14 @@ namespace Comparisons
         /// Translate an expression to a corresponded translation option.
         /// </summary>
         /// <param name="ident">the specified indentation</param>
-        public override string ToSimulationCode(string ident)
+        public override string Describe(string ident)
         {
             // Binds x first and then y, so x's simulation runs before y's; a is x's value and b is
             // y's, and OptionComparOp must keep using those names. Braces are doubled because the
             // format string contains them literally.
             return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }}); }})",
-                this.x.ToSimulationCode(ident),
-                this.y.ToSimulationCode(ident),
+                this.x.Describe(ident),
+                this.y.Describe(ident),
                 OptionComparOp());
         }
 
@@ -170,7 +171,7 @@ namespace Comparisons
         /// Translate to an executable expression.
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes command)
         {
             return new ComparisonCodeGenerator(this, command);
         }
@@ -180,7 +181,7 @@ namespace Comparisons
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
         /// <param name="args">the arguments passed to the expression</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes command, CodeExpression[] args)
         {
             return new ComparisonCodeGenerator(this, command, args);
         }
@@ -251,17 +252,17 @@ namespace Comparisons
             private ICodeGenerator X(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return this._expression.x.CreateCodeGenerator(command);
+                    return this._expression.x.CreateExpression(command);
                 else
-                    return this._expression.x.CreateCodeGenerator(command, this._args);
+                    return this._expression.x.CreateIndexedExpression(command, this._args);
             }
 
             private ICodeGenerator Y(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return this._expression.y.CreateCodeGenerator(command);
+                    return this._expression.y.CreateExpression(command);
                 else
-                    return this._expression.y.CreateCodeGenerator(command, this._args);
+                    return this._expression.y.CreateIndexedExpression(command, this._args);
             }
 
             /// <summary>

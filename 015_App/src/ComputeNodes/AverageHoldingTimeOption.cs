@@ -7,6 +7,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Expressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes {
 

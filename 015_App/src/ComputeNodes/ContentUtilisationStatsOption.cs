@@ -10,6 +10,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Expressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes {
 

@@ -46,7 +46,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Return True if the value equals the number.
 		/// </summary>
-		public override bool IsEqualTo(double number)
+		public override bool HasValueAt(double number)
 		{
 			return this.value == number;
 		}
@@ -54,7 +54,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Return True if the value equals the number.
 		/// </summary>
-		public override bool IsEqualTo(int number)
+		public override bool HasIndexAt(int number)
 		{
 			// The int is widened to double, so 2.0 equals 2, while 2.5 matches no int.
 			return this.value == number;
@@ -63,7 +63,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			return this;
 		}
@@ -71,7 +71,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Prvides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			return this;
 		}
@@ -79,7 +79,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns the type of expression to be returned.
 		/// </summary>
-		public override DynamicValue ToStatistics()
+		public override DynamicValue ResultType()
 		{
 			return DynamicValue.FromDouble(this.value);
 		}
@@ -87,7 +87,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns an 'at time' dependency.
 		/// </summary>
-		public override Marker GetDefaultState()
+		public override Marker Simplify()
 		{
 			return new Marker(TypeMask.OptionalNested);
 		}
@@ -95,7 +95,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns a 'start' dependency.
 		/// </summary>
-		public override Marker GetDefaultStateAlt()
+		public override Marker Normalize()
 		{
 			return new Marker(TypeMask.OptionalNested);
 		}
@@ -103,7 +103,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns Qualeto expression.
 		/// </summary>
-		public override string ToSourceCode(string indent)
+		public override string Describe(string indent)
 		{
 			// The invariant culture keeps the decimal point as "." whatever the current culture,
 			// so the generated source compiles everywhere.
@@ -113,7 +113,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns the value or Nothing.
 		/// </summary>
-		public override Nullable<double> GetDoubleValue()
+		public override Nullable<double> AsNullableDouble()
 		{
 			return new Nullable<double>(this.value);
 		}
@@ -121,7 +121,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns Nothing.
 		/// </summary>
-		public override Nullable<int> GetIntValue()
+		public override Nullable<int> AsNullableInt32()
 		{
 			// Always null, even for integral values such as 3.0, so callers never treat this
 			// literal as an int.
@@ -131,7 +131,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns the code that contains the expression value.
 		/// </summary>
-		public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			return new DoubleValueTerm.DoubleCodeGenerator(this);
 		}
@@ -139,7 +139,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Returns the code that contains the expression value.
 		/// </summary>
-		public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes types, CodeExpression[] arguments)
+		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] arguments)
 		{
 			return new DoubleValueTerm.DoubleCodeGenerator(this);
 		}

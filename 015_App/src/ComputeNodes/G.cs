@@ -57,30 +57,30 @@ namespace ComputeNodes
 		/// a nested context it returns an error term, and otherwise it falls back to the base
 		/// optional-argument handling.
 		/// </summary>
-		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
 			// C is checked before j, so when both are true the binomial draw wins.
 			if (unit.GetContext().C())
 			{
-				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Evaluate(unit);
+				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Derivative(unit);
 			}
 			if (unit.GetContext().j())
 			{
 				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
 			}
-			return base.Evaluate(unit);
+			return base.Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Probe(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			if (unit.GetContext().C())
 			{
-				return new global::ComputeNodes.BinomialTerm(this.first, this.second).EvaluateNested(unit);
+				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Gradient(unit);
 			}
 			if (unit.GetContext().j())
 			{
 				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
 			}
-			return base.Probe(unit);
+			return base.Gradient(unit);
 		}
 		protected override global::CodeDomAdapters.CodeGenerator BuildOptional()
 		{
@@ -119,47 +119,47 @@ namespace ComputeNodes
 		{
 			return true;
 		}
-		public override bool Matches(bool other)
+		public override bool IsEnabledFor(bool other)
 		{
 			return this.value == other;
 		}
-		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
 			return this;
 		}
-		public override global::CodeDomAdapters.Expression Compile(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			return this;
 		}
-		public override string ToSource(string name)
+		public override string Describe(string name)
 		{
 			// The literal is always written in lowercase as "true" or "false", matching C# syntax
 			// in the generated source.
 			return string.Format("simulation.Return(TranslationOptionModule.FromBoolean({0}))", (object)(this.value ? "true" : "false"));
 		}
-		public override global::Core2.DynamicValue ToLiteral()
+		public override global::Core2.DynamicValue ResultType()
 		{
 			return global::Core2.DynamicValue.FromBool(this.value);
 		}
 		/// <summary>
 		/// The status and the default status are both PinnedNested.
 		/// </summary>
-		public override global::Core2.Marker GetStatus()
+		public override global::Core2.Marker Simplify()
 		{
 			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
 		}
-		public override global::Core2.Marker GetDefaultStatus()
+		public override global::Core2.Marker Normalize()
 		{
 			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
 		}
 		/// <summary>
 		/// Arguments are ignored, since a constant has no indices.
 		/// </summary>
-		public override global::Core.ICodeGenerator CreateNode(global::Core2.SimulationCodeTypes types)
+		public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types)
 		{
 			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
 		}
-		public override global::Core.ICodeGenerator CreateNode(global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments)
+		public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
 		}

@@ -10,6 +10,8 @@ using Core;
 using Core2;
 using Model;
 using Simulation.Expressions;
+using App.Translation;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {
@@ -31,14 +33,14 @@ namespace ComputeNodes
 		}
 		
 				
-		public override CodeGenerator CreateReference (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			return new BindingWrapper (
 				unit, 
 				this.expression.Derivative (unit));
 		} 
 		
-		public override CodeGenerator BuildAccess (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			// Units whose category is not Status.Value1 get a new IExpressionEmitter over the
 			// gradient, so the gradient again has the backing-field members of this class.
@@ -63,27 +65,27 @@ namespace ComputeNodes
 			return this.expression.ResultType ();
 		}
 		
-		public override Marker GetTypeInfo ()
+		public override Marker ToDescriptor ()
 		{
 			return this.expression.Simplify ();
 		}
 		
-		public override Marker GetOwnerType ()
+		public override Marker ToReference ()
 		{
 			return this.expression.Normalize ();
 		}
 		
-		public override string ResolveName (string indent)
+		public override string Translate (string indent)
 		{
 			return this.expression.Describe (indent);
 		}
 		
-		public override System.Nullable<double> GetNumericValue ()
+		public override System.Nullable<double> GetWeightOrNull ()
 		{
 			return this.expression.AsNullableDouble ();
 		}
 		
-		public override System.Nullable<int> GetIndexValue ()
+		public override System.Nullable<int> GetDepthOrNull ()
 		{
 			return this.expression.AsNullableInt32 ();
 		}
@@ -91,7 +93,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// True only for a StreamExpression; every other expression reports false.
 		/// </summary>
-		public override bool IsNativeValue ()
+		public override bool ShouldEmit ()
 		{
 			return this.expression is StreamExpression;
 		}
@@ -149,7 +151,7 @@ namespace ComputeNodes
 		/// decides, when it is rendered, between the backing field and the expression, based on the
 		/// unit's mode and mask.
 		/// </summary>
-		public override ICodeGenerator CreateAccessor (SimulationCodeTypes expr)
+		public override ICodeGenerator CreateExpression (SimulationCodeTypes expr)
 		{
 			return new DeferredAccessor (this, expr);
 		}
@@ -157,7 +159,7 @@ namespace ComputeNodes
 		/// <summary>
 		/// Indexed form. The arguments take effect only if the unit's context has an indexer.
 		/// </summary>
-		public override ICodeGenerator CreateIndexedAccessor (SimulationCodeTypes expr, CodeExpression [] args)
+		public override ICodeGenerator CreateIndexedExpression (SimulationCodeTypes expr, CodeExpression [] args)
 		{
 			return new DeferredAccessor (this, expr, args);
 		}
@@ -167,7 +169,7 @@ namespace ComputeNodes
 		/// Styles Option7, Option6, Option10 and Option11 never get one, and any style outside the
 		/// listed cases throws InvalidOperationException.
 		/// </summary>
-		public override void AddBackingField (CodeTypeMemberCollection source, SimulationCodeTypes expr, CodeGenOptions req)
+		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes expr, CodeGenOptions req)
 		{
 			Marker debugU = this.dataUnit.GetStyle ();
 			
@@ -632,7 +634,7 @@ namespace ComputeNodes
 		/// plain CodeAssignStatement. Options 7, 6, 10 and 11 emit nothing, inactive units emit
 		/// nothing, and unlisted styles throw.
 		/// </summary>
-		public override void AddTypedAssignment (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
+		public override void EmitStatements (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
 		{
 			Marker debugU = this.dataUnit.GetStyle ();
 			
@@ -1644,7 +1646,7 @@ namespace ComputeNodes
 		/// statements. Options 30 and 31 emit nothing, as do 7, 6, 10, 11, 12, 13 to 25 and 33. Any
 		/// style outside these lists throws.
 		/// </summary>
-		public override void AddConditionalAssignment (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req, int depend)
+		public override void EmitStatementsAt (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req, int depend)
 		{
 			Marker debugU = this.dataUnit.GetStyle ();
 			
@@ -1969,7 +1971,7 @@ namespace ComputeNodes
 		/// Options 26 to 29 and 32 emit an expr.CreateAssignmentValue store. Options 30 and 31 emit
 		/// nothing, and unlisted styles throw.
 		/// </summary>
-		public override void AddStoreStatement (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
+		public override void EmitInitialization (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
 		{
 			Marker debugU = this.dataUnit.GetStyle ();
 			
@@ -2241,7 +2243,7 @@ namespace ComputeNodes
 		/// AddBackingField, so every style that can declare a field passes here, and unlisted
 		/// styles throw.
 		/// </summary>
-		public override void AddInitializer (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
+		public override void EmitFinalization (CodeStatementCollection target, SimulationCodeTypes expr, CodeGenOptions req)
 		{
 			Marker debugU = this.dataUnit.GetStyle ();
 			
@@ -2528,7 +2530,7 @@ namespace ComputeNodes
 			return this.expression.ToString ();
 		}
 		
-		public override Expression GetTarget ()
+		public override Expression GetStatements ()
 		{
 			return this.expression;
 		}

@@ -9,6 +9,7 @@ using App.Facility;
 using App.Functions2;
 using CacheMetricExpressions;
 using ModelExpressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {

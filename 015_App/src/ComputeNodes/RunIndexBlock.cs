@@ -7,6 +7,7 @@ using CacheHoldingMetrics;
 using App.CodeGeneration;
 using Model;
 using Expressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {
@@ -30,19 +31,19 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Create the generator bound to the specified data unit.</summary>
-		public override CodeGenerator CreateBoundBlock (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			return new RunIndexBlock (unit);
 		}
 		
 		/// <summary>Create a copy for the specified data unit.</summary>
-		public override CodeGenerator CreateForContext (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			return new RunIndexBlock (unit);
 		}
 		
 		/// <summary>Get the type of the entity.</summary>
-		public override Marker GetInputType ()
+		public override Marker ToDescriptor ()
 		{
 			// Always typed SizedNested with nothing to validate, so input and output types always
 			// agree.
@@ -50,13 +51,13 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Check and get the type of the entity.</summary>
-		public override Marker GetOutputType ()
+		public override Marker ToReference ()
 		{
 			return new Marker (TypeMask.SizedNested);
 		}
 		
 		/// <summary>Return the script expression.</summary>
-		public override string GetBindScript (string tag)
+		public override string Translate (string tag)
 		{
 			// The tag is unused because the run index depends on no other entity, so no Bind is
 			// needed.
@@ -64,40 +65,40 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Create the code generator for the expression.</summary>
-		public override ICodeGenerator CreateExpressionFor (SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression (SimulationCodeTypes types)
 		{
 			// Both factories ignore types and args, since the run index takes no operands.
 			return new RunIndexBlock.RunIndexAccessor (_name);
 		}
 		
 		/// <summary>Create the code generator for the expression with the specified arguments.</summary>
-		public override ICodeGenerator CreateExpressionWithArgs (SimulationCodeTypes types, CodeExpression[] args)
+		public override ICodeGenerator CreateIndexedExpression (SimulationCodeTypes types, CodeExpression[] args)
 		{
 			return new RunIndexBlock.RunIndexAccessor (_name);
 		}
 		
 		/// <summary>Generate the member declarations.</summary>
-		public override void AddMembers (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the statements.</summary>
-		public override void AddStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the statements at the specified index.</summary>
-		public override void AddStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int size)
+		public override void EmitStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int size)
 		{
 		}
 		
 		/// <summary>Generate the initialization statements.</summary>
-		public override void AddInitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the final statements.</summary>
-		public override void AddFinalStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
@@ -108,7 +109,7 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Create the definition.</summary>
-		public override Expression CreateDefinition ()
+		public override Expression GetStatements ()
 		{
 			return new RunIndex ();
 		}

@@ -8,6 +8,7 @@ using CacheHoldingMetrics;
 using App.CodeGeneration;
 using App.Facility;
 using App.Blocks;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {
@@ -32,14 +33,14 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Create the generator bound to the specified data unit.</summary>
-		public override CodeGenerator CreateBoundBlock (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The bound generator depends only on the unit, not on the data.
 			return new ExpressionBuilder ().CreateBoundBlock (unit);
 		}
 		
 		/// <summary>Create a copy for the specified data unit.</summary>
-		public override CodeGenerator CreateForContext (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			return new SeizeBlock (unit, _data.Gradient (unit));
 		}
@@ -73,19 +74,19 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Get the type of the entity.</summary>
-		public override Marker GetInputType ()
+		public override Marker ToDescriptor ()
 		{
 			return new Marker (OnValidateFacilityAndGetType (_data.Simplify ().Options ()));
 		}
 		
 		/// <summary>Check and get the type of the entity.</summary>
-		public override Marker GetOutputType ()
+		public override Marker ToReference ()
 		{
 			return new Marker (OnValidateFacilityAndCheckType (_data.Normalize ().Options ()));
 		}
 		
 		/// <summary>Return the script expression.</summary>
-		public override string GetBindScript (string tag)
+		public override string Translate (string tag)
 		{
 			// The seize is wrapped in simulation.Return so the bound function yields a
 			// computation, not a raw value.
@@ -93,44 +94,44 @@ namespace ComputeNodes
 		}
 		
 		/// <summary>Create the code generator for the expression.</summary>
-		public override ICodeGenerator CreateExpressionFor (SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression (SimulationCodeTypes types)
 		{
 			return new SeizeBlock.SeizeAccessor (this, types);
 		}
 		
 		/// <summary>Create the code generator for the expression with the specified arguments.</summary>
-		public override ICodeGenerator CreateExpressionWithArgs (SimulationCodeTypes types, CodeExpression[] args)
+		public override ICodeGenerator CreateIndexedExpression (SimulationCodeTypes types, CodeExpression[] args)
 		{
 			return new SeizeBlock.SeizeAccessor (this, types, args);
 		}
 
 		/// <summary>Generate the member declarations.</summary>
-		public override void AddMembers (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the statements.</summary>
-		public override void AddStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the statements at the specified index.</summary>
-		public override void AddStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int size)
+		public override void EmitStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int size)
 		{
 		}
 		
 		/// <summary>Generate the initialization statements.</summary>
-		public override void AddInitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Generate the final statements.</summary>
-		public override void AddFinalStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 		}
 		
 		/// <summary>Create the definition.</summary>
-		public override Expression CreateDefinition ()
+		public override Expression GetStatements ()
 		{
 			// An init unit gets an identity block, so no seize is defined during initialisation.
 			// An unbound node (null unit) always gets the seize.

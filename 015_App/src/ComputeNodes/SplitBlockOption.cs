@@ -11,6 +11,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Expressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes {
 

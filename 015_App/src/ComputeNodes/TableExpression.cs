@@ -5,6 +5,7 @@ using CodeDomAdapters;
 using App.CodeGeneration;
 using App.Evaluation;
 using CacheMetricExpressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {

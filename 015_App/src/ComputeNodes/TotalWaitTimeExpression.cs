@@ -6,6 +6,7 @@ using CodeDomAdapters;
 using App.CodeGeneration;
 using CacheMetricExpressions;
 using ModelExpressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {

@@ -11,6 +11,9 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using ModelExpressions;
+using BlockExpressions;
+using CacheHoldingMetrics;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {

@@ -8,6 +8,8 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CacheHoldingMetrics;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes;
 

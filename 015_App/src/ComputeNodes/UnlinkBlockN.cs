@@ -10,6 +10,8 @@ using CacheMetricExpressions;
 using ModelExpressions;
 using App.Blocks;
 using App.CodeGeneration;
+using CacheHoldingMetrics;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 #nullable enable
 

@@ -7,6 +7,7 @@ using App.CodeGeneration;
 using App.Functions2;
 using CacheMetricExpressions;
 using ModelExpressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes
 {

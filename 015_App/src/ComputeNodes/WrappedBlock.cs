@@ -10,6 +10,7 @@ using ModelExpressions;
 using App.CodeGeneration;
 using App.Expressions;
 using App.Facility;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 #nullable enable
 

@@ -5,6 +5,10 @@ using G;
 using i;
 using Modules;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Codegen;
+using Model;
+using Simulation.Qualeto.Blocks;
 
 namespace Constructors
 {

@@ -1173,8 +1173,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void RaiseFocused() {
-				base.RaiseFocused();
+			protected override void Start() {
+				base.Start();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocused(this);
 				}
@@ -1182,8 +1182,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseBlurred() {
-				base.RaiseBlurred();
+			protected override void Dispose() {
+				base.Dispose();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnBlurred(this);
 				}
@@ -1191,8 +1191,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseResized() {
-				base.RaiseResized();
+			protected override void RaiseAdded() {
+				base.RaiseAdded();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnResized(this);
 				}
@@ -1200,8 +1200,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseEnabled() {
-				base.RaiseEnabled();
+			protected override void RaiseRemoved() {
+				base.RaiseRemoved();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnEnabled(this);
 				}
@@ -1209,8 +1209,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDisabled() {
-				base.RaiseDisabled();
+			protected override void RaiseLinked() {
+				base.RaiseLinked();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDisabled(this);
 				}
@@ -1218,8 +1218,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDragged() {
-				base.RaiseDragged();
+			protected override void RaiseUnlinked() {
+				base.RaiseUnlinked();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragged(this);
 				}
@@ -1227,8 +1227,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the specified point of time, for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void RaiseTextChanged() {
-				base.RaiseTextChanged();
+			protected override void RaiseBound() {
+				base.RaiseBound();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnTextChanged(this);
 				}
@@ -1236,8 +1236,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseLayoutChanged() {
-				base.RaiseLayoutChanged();
+			protected override void RaiseUnbound() {
+				base.RaiseUnbound();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnLayoutChanged(this);
 				}
@@ -1245,8 +1245,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseStyleChanged() {
-				base.RaiseStyleChanged();
+			protected override void RaiseConnected() {
+				base.RaiseConnected();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnStyleChanged(this);
 				}
@@ -1254,8 +1254,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseVisibilityChanged() {
-				base.RaiseVisibilityChanged();
+			protected override void RaiseDisconnected() {
+				base.RaiseDisconnected();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnVisibilityChanged(this);
 				}
@@ -1272,8 +1272,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDragStarted() {
-				base.RaiseDragStarted();
+			protected override void RaiseAttached() {
+				base.RaiseAttached();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragStarted(this);
 				}
@@ -1281,8 +1281,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDragEnded() {
-				base.RaiseDragEnded();
+			protected override void RaiseDetached() {
+				base.RaiseDetached();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragEnded(this);
 				}
@@ -1290,8 +1290,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseValueChanged() {
-				base.RaiseValueChanged();
+			protected override void RaiseEntered() {
+				base.RaiseEntered();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnValueChanged(this);
 				}
@@ -1299,8 +1299,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseSelected() {
-				base.RaiseSelected();
+			protected override void RaiseExited() {
+				base.RaiseExited();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnSelected(this);
 				}
@@ -1327,8 +1327,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseKeyDown(object value) {
-				base.RaiseKeyDown(value);
+			protected override void RaiseItemAdded(object value) {
+				base.RaiseItemAdded(value);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnKeyDown(this, value);
 				}
@@ -1336,8 +1336,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseKeyUp(object value) {
-				base.RaiseKeyUp(value);
+			protected override void RaiseItemRemoved(object value) {
+				base.RaiseItemRemoved(value);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnKeyUp(this, value);
 				}
@@ -1345,8 +1345,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseScrolled(DataUnit unit) {
-				base.RaiseScrolled(unit);
+			protected override void RaiseChildAdded(DataUnit unit) {
+				base.RaiseChildAdded(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					// Here the other unit comes first and this item second, as it does for
 					// drag-enter. From drag-leave onward, handlers receive this item first.
@@ -1356,8 +1356,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDragEntered(DataUnit unit) {
-				base.RaiseDragEntered(unit);
+			protected override void RaiseChildRemoved(DataUnit unit) {
+				base.RaiseChildRemoved(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragEntered(unit, this);
 				}
@@ -1384,8 +1384,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseFocusGained(DataUnit unit) {
-				base.RaiseFocusGained(unit);
+			protected override void NotifyLinked(DataUnit unit) {
+				base.NotifyLinked(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocusGained(this, unit);
 				}
@@ -1393,8 +1393,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseFocusLost(DataUnit unit) {
-				base.RaiseFocusLost(unit);
+			protected override void NotifyUnlinked(DataUnit unit) {
+				base.NotifyUnlinked(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocusLost(this, unit);
 				}
@@ -1402,8 +1402,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseHovered(DataUnit unit) {
-				base.RaiseHovered(unit);
+			protected override void NotifyBound(DataUnit unit) {
+				base.NotifyBound(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnHovered(this, unit);
 				}
@@ -1411,8 +1411,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseWheel(DataUnit unit) {
-				base.RaiseWheel(unit);
+			protected override void NotifyUnbound(DataUnit unit) {
+				base.NotifyUnbound(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnWheel(this, unit);
 				}
@@ -1420,8 +1420,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseTap(DataUnit unit) {
-				base.RaiseTap(unit);
+			protected override void NotifyConnected(DataUnit unit) {
+				base.NotifyConnected(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnTap(this, unit);
 				}
@@ -1429,8 +1429,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseResize(DataUnit unit) {
-				base.RaiseResize(unit);
+			protected override void NotifyDisconnected(DataUnit unit) {
+				base.NotifyDisconnected(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnResize(this, unit);
 				}
@@ -1438,8 +1438,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseReleased() {
-				base.RaiseReleased();
+			protected override void OnClean() {
+				base.OnClean();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnReleased(this);
 				}
@@ -1447,8 +1447,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the current definition.
 			/// </summary>
-			protected override void RaiseRunnable(IRunnable runnable) {
-				base.RaiseRunnable(runnable);
+			protected override void RaiseRunnableAdded(IRunnable runnable) {
+				base.RaiseRunnableAdded(runnable);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					// This forwards through CreatePartial, which raises the key that
 					// AddResizeHandler registers on.
@@ -1458,8 +1458,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaisePointerMoved() {
-				base.RaisePointerMoved();
+			protected override void RaiseOpened() {
+				base.RaiseOpened();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnPointerMoved(this);
 				}

@@ -10,6 +10,7 @@ using App.Blocks;
 using App.Expressions;
 using CodeDomAdapters;
 using Core;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 #nullable disable
 

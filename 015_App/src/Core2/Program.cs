@@ -4,6 +4,7 @@ using System.Collections;
 using Core;
 using CodeDomAdapters;
 using App.Expressions;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Core2;
 

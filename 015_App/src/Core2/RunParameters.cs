@@ -9,6 +9,7 @@ namespace Core2
     using CodeDomAdapters;
     using ComputeNodes;
     using Core;
+    using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
     /// <summary>
     /// Installs and reads the built-in run settings of an experiment: start time, stop time,

@@ -19,14 +19,14 @@ public partial class BlockInvoker : SamplingTermBase
     /// <param name="target">the target</param>
     public BlockInvoker(Expression target) => this.target = target;
 
-    public override Expression RewriteValue(DataUnit level)
+    public override Expression Derivative(DataUnit level)
     {
         // The rewritten argument is wrapped again so the block-chain requirement still holds after
         // rewriting.
         return new BlockInvoker(target.Derivative(level));
     }
 
-    public override Expression RewriteAssignment(DataUnit level)
+    public override Expression Gradient(DataUnit level)
     {
         return new BlockInvoker(target.Gradient(level));
     }
@@ -62,27 +62,27 @@ public partial class BlockInvoker : SamplingTermBase
         }
     }
 
-    public override Marker ResolveChain()
+    public override Marker Simplify()
     {
         return new Marker(this.reduceBlock((target.Simplify()).Options()));
     }
 
-    public override Marker ResolveRequiredChain()
+    public override Marker Normalize()
     {
         return new Marker(this.validateBlock((target.Simplify()).Options()));
     }
 
-    public override string FormatName(string code)
+    public override string Describe(string code)
     {
         return target.Describe(code);
     }
 
-    public override ICodeGenerator CreateCall(SimulationCodeTypes codeTypes)
+    public override ICodeGenerator CreateExpression(SimulationCodeTypes codeTypes)
     {
         return new RequiredCall(this, codeTypes);
     }
 
-    public override ICodeGenerator CreateCallWithArguments(
+    public override ICodeGenerator CreateIndexedExpression(
         SimulationCodeTypes codeTypes, CodeExpression[] code)
     {
         return new RequiredCall(this, codeTypes, code);

@@ -12,10 +12,10 @@ namespace Expressions
         /// <summary>
         /// Plain evaluation gives the constant 0. The assert rejects a plain transact space.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+            return new App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Expressions
         /// its value is set, and holds QueueZeroEntryEnqueueCount. The caller gets a reference to
         /// it.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Core2.ChangeArgs space = unit.GetContext();

@@ -1,4 +1,5 @@
 using System.CodeDom;
+using CodeDomAdapters;
 
 namespace Expressions
 {
@@ -79,7 +80,7 @@ namespace Expressions
 		/// </summary>
 		public override CodeExpressionInfo InferType()
 		{
-			return new CodeExpressionInfo(substituteTypeSpec(condExpr.InferType().GetKind(), trueExpr.InferType().GetKind(), elseExpr.InferType().GetKind()));
+			return new CodeExpressionInfo(substituteTypeSpec(condExpr.Simplify().GetKind(), trueExpr.Simplify().GetKind(), elseExpr.Simplify().GetKind()));
 		}
 				
 		/// <summary>
@@ -99,9 +100,9 @@ namespace Expressions
 			// Braces are doubled to escape string.Format; the condition is bound first, then both
 			// branches are evaluated before IfThenElse chooses, so neither branch is skipped.
 			return string.Format("simulation.Bind({0}, function(c) {{\n  var t = {1};\n  var f = {2};\n  return TranslationOptionModule.IfThenElse(c, t, f);\n}})", 
-			                     condExpr.ToSimulationCode(scope), 
-			                     trueExpr.ToSimulationCode(scope), 
-			                     elseExpr.ToSimulationCode(scope));
+			                     condExpr.Describe(scope), 
+			                     trueExpr.Describe(scope), 
+			                     elseExpr.Describe(scope));
 		}
 		
 		/// <summary>

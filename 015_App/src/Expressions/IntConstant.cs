@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom;
+using CodeDomAdapters;
 
 namespace Expressions
 {

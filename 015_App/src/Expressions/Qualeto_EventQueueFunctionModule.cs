@@ -39,8 +39,8 @@ namespace Expressions {
             // "(smoothN-N).(delay)" and "(smoothN-N).(singular)". For example, id 3 gives
             // "(smoothN-3).(delay)".
             ChangeNotice c3 = new TimerNode (i, "(smoothN-" + id + ")");
-            var c1 = new ResultNode (p.GetContext (), c3 .Name () + ".(delay)");
-            ChangeNotice c2 = new ListNode (p.GetContext (), c3 .Name () + ".(singular)");
+            var c1 = new ResultNode (p.GetContext (), c3 .SegmentName () + ".(delay)");
+            ChangeNotice c2 = new ListNode (p.GetContext (), c3 .SegmentName () + ".(singular)");
 
             var c = c1 .Value () .Unit ("(input)");
             var d = c1 .Value () .Unit ("(value)");

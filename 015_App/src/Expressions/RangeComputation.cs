@@ -16,13 +16,13 @@ namespace Expressions {
     /// Evaluate builds the range with Create and Compile with CreateUnscaled; both add the result
     /// to the inputs and return a reference to it.
     /// </summary>
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       RangeNode u = RangeNode.Create(unit, this.first, this.second);
       unit.GetInputs().F(u.RangeResult());
       return new MapReference(u.RangeResult());
     }
 
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       RangeNode u = RangeNode.CreateUnscaled(unit, this.first, this.second);
       unit.GetInputs().F(u.RangeResult());
       return new MapReference(u.RangeResult());

@@ -32,10 +32,10 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new pure expression</returns>
-		public override Expression Specialize(DataUnit context)
+		public override Expression Derivative(DataUnit context)
         {
             // The pure form ignores x and evaluates an IdentityBlock instead.
-            return new IdentityBlock().Evaluate(context);
+            return new IdentityBlock().Derivative(context);
         }
 
 		/// <summary>
@@ -43,7 +43,7 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new structured expression</returns>
-		public override Expression Generalize(DataUnit context)
+		public override Expression Gradient(DataUnit context)
         {
             // Creates a named unit, registers it as an input of the context before giving it a
             // value, and returns a reference to it in place of the call.

@@ -28,10 +28,10 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new pure expression</returns>
-		public override Expression Specialize(DataUnit context)
+		public override Expression Derivative(DataUnit context)
         {
             return new RequireBlock(
-                this.x.Specialize(context));
+                this.x.Derivative(context));
         }
 
 		/// <summary>
@@ -39,10 +39,10 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new structured expression</returns>
-		public override Expression Generalize(DataUnit context)
+		public override Expression Gradient(DataUnit context)
         {
             return new RequireBlock(
-                    this.x.Generalize(context));
+                    this.x.Gradient(context));
         }
 
         private TypeMask TypeAttr(TypeMask opt_x)
@@ -67,38 +67,38 @@ namespace Expressions
 		/// Get an expression information for this node.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker TryResolveType()
+		public override Marker Simplify()
         {
-            return new Marker(this.TypeAttr(this.x.TryResolveType().Options()));
+            return new Marker(this.TypeAttr(this.x.Simplify().Options()));
         }
 
 		/// <summary>
 		/// Get an expression information for this node as the left value.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker ResolveType()
+		public override Marker Normalize()
         {
             // Resolves the argument with TryResolveType, so x itself never throws here; only the
             // Tagged check below can.
-            return new Marker(this.LeftTypeAttr(this.x.TryResolveType().Options()));
+            return new Marker(this.LeftTypeAttr(this.x.Simplify().Options()));
         }
 
         /// <summary>
         /// Translate an expression to a corresponded translation option.
         /// </summary>
         /// <param name="ident">the specified indentation</param>
-        public override string ToSimulationCode(string ident)
+        public override string Describe(string ident)
         {
             // requireBlock adds nothing to the simulation script; it only type-checks x, and the
             // script is x's own.
-            return this.x.ToSimulationCode(ident);
+            return this.x.Describe(ident);
         }
 
         /// <summary>
         /// Translate to an executable expression.
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes command)
         {
             return new RequireBlockCode(this, command);
         }
@@ -108,7 +108,7 @@ namespace Expressions
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
         /// <param name="args">the arguments passed to the expression</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes command, CodeExpression[] args)
         {
             return new RequireBlockCode(this, command, args);
         }
@@ -140,7 +140,7 @@ namespace Expressions
             /// <param name="command">the command</param>
             public RequireBlockCode(RequireBlock expression, SimulationCodeTypes command)
             {
-                this.what = (ISubtractOperator)expression.x.CreateCodeGenerator(command);
+                this.what = (ISubtractOperator)expression.x.CreateExpression(command);
             }
 
             /// <summary>
@@ -151,7 +151,7 @@ namespace Expressions
             /// <param name="args">the expression arguments</param>
             public RequireBlockCode(RequireBlock expression, SimulationCodeTypes command, CodeExpression[] args)
             {
-                this.what = (ISubtractOperator)expression.x.CreateCodeGenerator(command, args);
+                this.what = (ISubtractOperator)expression.x.CreateIndexedExpression(command, args);
             }
 
 			/// <summary>

@@ -32,7 +32,7 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new pure expression</returns>
-		public override Expression Specialize(DataUnit context)
+		public override Expression Derivative(DataUnit context)
         {
             // The pure form wraps x in InitWrapper and ResultComputation inside a
             // ReferenceComputation bound to the unit's init unit, unlike the structured form
@@ -50,7 +50,7 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new structured expression</returns>
-		public override Expression Generalize(DataUnit context)
+		public override Expression Gradient(DataUnit context)
         {
             // The structured form stores ResultComputation over x directly.
             ChangeArgs args = context.GetContext();
@@ -65,20 +65,20 @@ namespace Expressions
         /// Lift the real value of the expression to a corresponded real number if possible.
         /// </summary>
         /// <returns>a real number or None</returns>
-        public override double? GetDoubleValue()
+        public override double? AsNullableDouble()
         {
             // A constant value of x passes through result unchanged, for example result(3) gives
             // 3.
-            return this.x.GetDoubleValue();
+            return this.x.AsNullableDouble();
         }
 
         /// <summary>
         /// Lift the integer value of the expression to a is corresponded integer if possible.
         /// </summary>
         /// <returns>an integer or None</returns>
-        public override int? GetIntegerValue()
+        public override int? AsNullableInt32()
         {
-            return this.x.GetIntegerValue();
+            return this.x.AsNullableInt32();
         }
 
         /// <summary>

@@ -32,10 +32,10 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
             // As with ReleaseBlock, the pure form ignores x and evaluates an IdentityBlock.
-            return new IdentityBlock().Evaluate(context);
+            return new IdentityBlock().Derivative(context);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new structured expression</returns>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             // Registers the new unit in the context inputs and returns a reference to it, not the
             // ReturnBlock itself.

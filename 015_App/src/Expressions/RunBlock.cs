@@ -35,7 +35,7 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
             // The pure form lifts both operands with Expression.LiftReference and wraps the run in
             // a ReferenceComputation on the init unit.
@@ -52,7 +52,7 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new structured expression</returns>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             // The structured form passes the operands to App.Blocks.RunBlock unchanged.
             ChangeArgs args = context.GetContext();

@@ -44,13 +44,13 @@ public partial class RunCountRewriter : ComputationFunction
         return new MapReference(variableLevel);
     }
 
-    public override Expression RewriteValue(DataUnit level)
+    public override Expression Derivative(DataUnit level)
     {
         // Each rewrite call creates a new variable, so no two uses share a counter.
         return this.make(level);
     }
 
-    public override Expression RewriteAssignment(DataUnit level)
+    public override Expression Gradient(DataUnit level)
     {
         return this.make(level);
     }

@@ -45,7 +45,7 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
             return this.CreateRunIndex(context);
         }
@@ -55,7 +55,7 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new structured expression</returns>
-		public override Expression Generalize(DataUnit context)
+		public override Expression Gradient(DataUnit context)
 		{
 			return this.CreateRunIndex(context);
 		}

@@ -33,11 +33,11 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new pure expression</returns>
-		public override Expression Specialize(DataUnit context)
+		public override Expression Derivative(DataUnit context)
         {
             return new SamplingStatsAccessor(
                     this.property,
-                    this.x.Specialize(context));
+                    this.x.Derivative(context));
         }
 
 		/// <summary>
@@ -45,11 +45,11 @@ namespace Expressions
 		/// </summary>
 		/// <param name="context">the specified simulation context</param>
 		/// <returns>a new structured expression</returns>
-		public override Expression Generalize(DataUnit context)
+		public override Expression Gradient(DataUnit context)
         {
             return new SamplingStatsAccessor(
                     this.property,
-                    this.x.Generalize(context));
+                    this.x.Gradient(context));
         }
 
         /// <summary>
@@ -167,9 +167,9 @@ namespace Expressions
 		/// Get an expression information for this node.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker TryResolveType()
+		public override Marker Simplify()
         {
-            Marker i = this.x.TryResolveType();
+            Marker i = this.x.Simplify();
             return new Marker(this.TypeAttr(this.property, i.Options()));
         }
 
@@ -177,9 +177,9 @@ namespace Expressions
 		/// Get an expression information for this node as the left value.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker ResolveType()
+		public override Marker Normalize()
         {
-            Marker i = this.x.ResolveType();
+            Marker i = this.x.Normalize();
             return new Marker(this.LeftTypeAttr(this.property, i.Options()));
         }
 
@@ -187,11 +187,11 @@ namespace Expressions
         /// Translate an expression to a corresponded translation option.
         /// </summary>
         /// <param name="ident">the specified indentation</param>
-        public override string ToSimulationCode(string ident)
+        public override string Describe(string ident)
         {
             // The property call must name the bound value a, as OptionPropOf does.
             return string.Format("simulation.Bind({0}, function(a) {{ return {1}; }})",
-                this.x.ToSimulationCode(ident),
+                this.x.Describe(ident),
                 this.OptionPropOf());
         }
 
@@ -226,7 +226,7 @@ namespace Expressions
         /// Translate to an executable expression.
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes command)
         {
             return new SamplingStatsAccessorCode(this, command);
         }
@@ -236,7 +236,7 @@ namespace Expressions
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
         /// <param name="args">the arguments passed to the expression</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes command, CodeExpression[] args)
         {
             return new SamplingStatsAccessorCode(this, command, args);
         }
@@ -328,12 +328,12 @@ namespace Expressions
             {
                 // Resolves x's type again at render time to choose between the integer and
                 // floating stats renderers; a mask that is neither Weak nor Global throws.
-                TypeMask info = this._expression.x.TryResolveType().Options();
+                TypeMask info = this._expression.x.Simplify().Options();
                 ICodeGenerator sst;
                 if (_args == null)
-                    sst = this._expression.x.CreateCodeGenerator(command);
+                    sst = this._expression.x.CreateExpression(command);
                 else
-                    sst = this._expression.x.CreateCodeGenerator(command, this._args);
+                    sst = this._expression.x.CreateIndexedExpression(command, this._args);
                 if (TypeMask.IsWeak(info))
                 {
                     // A Weak stats renders through ISqrtOperator.Render3, the integer statistics

@@ -35,9 +35,9 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
-            return new SamplingStatsAdd(this.x.Specialize(context), this.y.Specialize(context));
+            return new SamplingStatsAdd(this.x.Derivative(context), this.y.Derivative(context));
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new structured expression</returns>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
-            return new SamplingStatsAdd(this.x.Generalize(context), this.y.Generalize(context));
+            return new SamplingStatsAdd(this.x.Gradient(context), this.y.Gradient(context));
         }
 
         /// <summary>
@@ -110,10 +110,10 @@ namespace Expressions
 		/// Get an expression information for this node.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker TryResolveType()
+		public override Marker Simplify()
         {
-            Marker i1 = this.x.TryResolveType();
-            Marker i2 = this.y.TryResolveType();
+            Marker i1 = this.x.Simplify();
+            Marker i2 = this.y.Simplify();
             return new Marker(this.TypeAttr(i1.Options(), i2.Options()));
         }
 
@@ -121,10 +121,10 @@ namespace Expressions
 		/// Get an expression information for this node as the left value.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker ResolveType()
+		public override Marker Normalize()
         {
-            Marker i1 = this.x.ResolveType();
-            Marker i2 = this.y.ResolveType();
+            Marker i1 = this.x.Normalize();
+            Marker i2 = this.y.Normalize();
             return new Marker(this.LeftTypeAttr(i1.Options(), i2.Options()));
         }
 
@@ -132,20 +132,20 @@ namespace Expressions
         /// Translate an expression to a corresponded translation option.
         /// </summary>
         /// <param name="ident">the specified indentation</param>
-        public override string ToSimulationCode(string ident)
+        public override string Describe(string ident)
         {
             // Binds the value first as a and then the stats as st, so the value's simulation runs
             // before the stats'. The literal CRLF line breaks shape the emitted script.
             return string.Format("simulation.Bind({0}, function(a) {{ \r\n  return simulation.Bind({1}, function(st) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAdd(a, st)); \r\n  }}); \r\n}})",
-                this.x.ToSimulationCode(ident),
-                this.y.ToSimulationCode(ident));
+                this.x.Describe(ident),
+                this.y.Describe(ident));
         }
 
         /// <summary>
         /// Translate to an executable expression.
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes command)
         {
             return new SamplingStatsAddCode(this, command);
         }
@@ -155,7 +155,7 @@ namespace Expressions
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
         /// <param name="args">the arguments passed to the expression</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes command, CodeExpression[] args)
         {
             return new SamplingStatsAddCode(this, command, args);
         }
@@ -239,9 +239,9 @@ namespace Expressions
             private IRoundOperator What(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return (IRoundOperator)this._expression.x.CreateCodeGenerator(command);
+                    return (IRoundOperator)this._expression.x.CreateExpression(command);
                 else
-                    return (IRoundOperator)this._expression.x.CreateCodeGenerator(command, this._args);
+                    return (IRoundOperator)this._expression.x.CreateIndexedExpression(command, this._args);
             }
 
             /// <summary>
@@ -251,17 +251,17 @@ namespace Expressions
             private ISqrtOperator SamplingStats(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return (ISqrtOperator)this._expression.y.CreateCodeGenerator(command);
+                    return (ISqrtOperator)this._expression.y.CreateExpression(command);
                 else
-                    return (ISqrtOperator)this._expression.y.CreateCodeGenerator(command, this._args);
+                    return (ISqrtOperator)this._expression.y.CreateIndexedExpression(command, this._args);
             }
 
             private IMultiplyOperator SamplingStatsU(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return (IMultiplyOperator)this._expression.y.CreateCodeGenerator(command);
+                    return (IMultiplyOperator)this._expression.y.CreateExpression(command);
                 else
-                    return (IMultiplyOperator)this._expression.y.CreateCodeGenerator(command, this._args);
+                    return (IMultiplyOperator)this._expression.y.CreateIndexedExpression(command, this._args);
             }
         }
     }

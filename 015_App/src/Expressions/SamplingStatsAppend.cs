@@ -31,9 +31,9 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new pure expression</returns>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
-            return new SamplingStatsAppend(this.x.Specialize(context), this.y.Specialize(context));
+            return new SamplingStatsAppend(this.x.Derivative(context), this.y.Derivative(context));
         }
 
         /// <summary>
@@ -41,9 +41,9 @@ namespace Expressions
         /// </summary>
         /// <param name="context">the specified simulation context</param>
         /// <returns>a new structured expression</returns>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
-            return new SamplingStatsAppend(this.x.Generalize(context), this.y.Generalize(context));
+            return new SamplingStatsAppend(this.x.Gradient(context), this.y.Gradient(context));
         }
 
         /// <summary>
@@ -102,10 +102,10 @@ namespace Expressions
 		/// Get an expression information for this node.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker TryResolveType()
+		public override Marker Simplify()
         {
-            Marker i1 = this.x.TryResolveType();
-            Marker i2 = this.y.TryResolveType();
+            Marker i1 = this.x.Simplify();
+            Marker i2 = this.y.Simplify();
             return new Marker(this.TypeAttr(i1.Options(), i2.Options()));
         }
 
@@ -113,10 +113,10 @@ namespace Expressions
 		/// Get an expression information for this node as the left value.
 		/// </summary>
 		/// <returns>an expression information</returns>
-		public override Marker ResolveType()
+		public override Marker Normalize()
         {
-            Marker i1 = this.x.ResolveType();
-            Marker i2 = this.y.ResolveType();
+            Marker i1 = this.x.Normalize();
+            Marker i2 = this.y.Normalize();
             return new Marker(this.LeftTypeAttr(i1.Options(), i2.Options()));
         }
 
@@ -124,20 +124,20 @@ namespace Expressions
         /// Translate an expression to a corresponded translation option.
         /// </summary>
         /// <param name="ident">the specified indentation</param>
-        public override string ToSimulationCode(string ident)
+        public override string Describe(string ident)
         {
             // st1 is bound before st2, so the first argument's simulation runs first. The CRLF
             // breaks are part of the emitted script.
             return string.Format("simulation.Bind({0}, function(st1) {{ \r\n  return simulation.Bind({1}, function(st2) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAppend(st1, st2)); \r\n  }}); \r\n}})",
-                this.x.ToSimulationCode(ident),
-                this.y.ToSimulationCode(ident));
+                this.x.Describe(ident),
+                this.y.Describe(ident));
         }
 
         /// <summary>
         /// Translate to an executable expression.
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes command)
         {
             return new SamplingStatsAppendCode(this, command);
         }
@@ -147,7 +147,7 @@ namespace Expressions
         /// </summary>
         /// <param name="command">the command in which the expressin is used</param>
         /// <param name="args">the arguments passed to the expression</param>
-        public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes command, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes command, CodeExpression[] args)
         {
             return new SamplingStatsAppendCode(this, command, args);
         }
@@ -232,9 +232,9 @@ namespace Expressions
             private ISqrtOperator SamplingStats1(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return (ISqrtOperator)this._expression.x.CreateCodeGenerator(command);
+                    return (ISqrtOperator)this._expression.x.CreateExpression(command);
                 else
-                    return (ISqrtOperator)this._expression.x.CreateCodeGenerator(command, this._args);
+                    return (ISqrtOperator)this._expression.x.CreateIndexedExpression(command, this._args);
             }
 
 			/// <summary>
@@ -243,25 +243,25 @@ namespace Expressions
 			private IMultiplyOperator SamplingStats1U(SimulationCodeTypes command)
 			{
 				if (_args == null)
-					return (IMultiplyOperator)this._expression.x.CreateCodeGenerator(command);
+					return (IMultiplyOperator)this._expression.x.CreateExpression(command);
 				else
-					return (IMultiplyOperator)this._expression.x.CreateCodeGenerator(command, this._args);
+					return (IMultiplyOperator)this._expression.x.CreateIndexedExpression(command, this._args);
 			}
 
 			private ISqrtOperator SamplingStats2(SimulationCodeTypes command)
             {
                 if (_args == null)
-                    return (ISqrtOperator)this._expression.y.CreateCodeGenerator(command);
+                    return (ISqrtOperator)this._expression.y.CreateExpression(command);
                 else
-                    return (ISqrtOperator)this._expression.y.CreateCodeGenerator(command, this._args);
+                    return (ISqrtOperator)this._expression.y.CreateIndexedExpression(command, this._args);
             }
 
 			private IMultiplyOperator SamplingStats2U(SimulationCodeTypes command)
 			{
 				if (_args == null)
-					return (IMultiplyOperator)this._expression.y.CreateCodeGenerator(command);
+					return (IMultiplyOperator)this._expression.y.CreateExpression(command);
 				else
-					return (IMultiplyOperator)this._expression.y.CreateCodeGenerator(command, this._args);
+					return (IMultiplyOperator)this._expression.y.CreateIndexedExpression(command, this._args);
 			}
         }
     }

@@ -26,7 +26,7 @@ namespace Expressions
         /// Computes the value of expression.
         /// </summary>
         /// <param name="context">The evaluation context.</param>
-		public override Expression Resolve(DataUnit context)
+		public override Expression Derivative(DataUnit context)
 		{
 			// The computation test comes first, so a context that also reports itself as a block
 			// still takes the transact form. Swapping the two tests changes which branch wins.
@@ -54,7 +54,7 @@ namespace Expressions
         /// Computes the value of expression.
         /// </summary>
         /// <param name="context">The evaluation context.</param>
-        public override Expression ResolveDeferred(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             // Keep these branches in step with Resolve, so a given context picks the same form
             // whether it is resolved now or deferred.
@@ -103,7 +103,7 @@ namespace Expressions
         /// Computes the value of expression.
         /// </summary>
         /// <param name="context">The evaluation context.</param>
-        public override Expression Resolve(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
             // The computation test must stay ahead of the block test, as in contentStats.
             if (context.GetContext().IsComputation())
@@ -126,7 +126,7 @@ namespace Expressions
         /// Computes the value of expression.
         /// </summary>
         /// <param name="context">The evaluation context.</param>
-        public override Expression ResolveDeferred(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             // Mirrors Resolve branch for branch and must be changed together with it.
             if (context.GetContext().IsComputation())

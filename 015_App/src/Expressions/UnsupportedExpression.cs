@@ -34,7 +34,7 @@ namespace Expressions
         /// The operation is not supported.
         /// </summary>
         /// <param name="context">the specified simulation context</param>
-        public override Expression Specialize(DataUnit context)
+        public override Expression Derivative(DataUnit context)
         {
             // Any attempt to translate this node ends the translation with NotSupportedException.
             throw new NotSupportedException();
@@ -44,7 +44,7 @@ namespace Expressions
         /// The operation is not supported.
         /// </summary>
         /// <param name="context">the specified simulation context</param>
-        public override Expression Generalize(DataUnit context)
+        public override Expression Gradient(DataUnit context)
         {
             // The structured form fails in the same way as the pure form.
             throw new NotSupportedException();

@@ -23,13 +23,13 @@ namespace Expressions {
       source = first;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       // Allowed outside a pinned context, or inside one only when it also has a pinned ancestor.
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       return new App.Evaluation.v().Derivative(unit);
     }
     
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-changed-{counter++})";
@@ -55,12 +55,12 @@ namespace Expressions {
       source = first;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       System.Diagnostics.Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
       return new Comparisons.ReferenceInitialValue(source.Derivative(unit));
     }
     
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       System.Diagnostics.Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
       return new UnaryComputationBase(source.Gradient(unit));
     }
@@ -130,24 +130,24 @@ namespace Expressions {
       }
     }
 
-    public override Marker InferType() {
+    public override Marker Simplify() {
       return new Marker(this.Classify(source.Simplify().Options()));
     }
     
-    public override Marker InferStrictType() {
+    public override Marker Normalize() {
       return new Marker(this.ClassifyStrict(source.Normalize().Options()));
     }
     
-    public override string Translate(string javaTypeName) {
+    public override string Describe(string javaTypeName) {
       // The generated script binds the reference to r and returns the value read from it.
       return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationValueBlockExpression (r));\n}})", source.Describe(javaTypeName));
     }
     
-    public override Core.ICodeGenerator CreateAccess(SimulationCodeTypes ctx) {
+    public override Core.ICodeGenerator CreateExpression(SimulationCodeTypes ctx) {
       return new ReferenceAccess(this, ctx);
     }
     
-    public override Core.ICodeGenerator CreateAccess(SimulationCodeTypes ctx, System.CodeDom.CodeExpression[] cargs) {
+    public override Core.ICodeGenerator CreateIndexedExpression(SimulationCodeTypes ctx, System.CodeDom.CodeExpression[] cargs) {
       return new ReferenceAccess(this, ctx, cargs);
     }
     
@@ -215,7 +215,7 @@ namespace Expressions {
       source = first;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-init-{counter++})";
@@ -227,7 +227,7 @@ namespace Expressions {
       return new MapReference(u);
     }
     
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-{counter++})";
@@ -254,31 +254,31 @@ namespace Expressions {
       this.source = first;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       // The pinned check must come first. UnaryComputationBase asserts a pinned context, and
       // RefInitComputation is only reached when neither condition holds, which meets its own
       // assert.
       if(unit.GetContext().IsPinned()) {
-        return new UnaryComputationBase(this.source).Evaluate(unit);
+        return new UnaryComputationBase(this.source).Derivative(unit);
       }
       else if(unit.GetContext().HasPinnedAncestor()) {
         // The error is returned as an expression rather than thrown.
         return new App.Evaluation.ErrorMessage("The ref function cannot be nested within block computation");
       }
       else {
-        return new RefInitComputation(this.source).Evaluate(unit);
+        return new RefInitComputation(this.source).Derivative(unit);
       }
     }
 
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       if(unit.GetContext().IsPinned()) {
-        return new UnaryComputationBase(this.source).Compile(unit);
+        return new UnaryComputationBase(this.source).Gradient(unit);
       }
       else if(unit.GetContext().HasPinnedAncestor()) {
         return new App.Evaluation.ErrorMessage("The ref function cannot be nested within block computation");
       }
       else {
-        return new RefInitComputation(this.source).Compile(unit);
+        return new RefInitComputation(this.source).Gradient(unit);
       }
     }
     

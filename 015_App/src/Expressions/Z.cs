@@ -25,11 +25,11 @@ namespace Expressions {
       this.second = second;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       return new App.Evaluation.EmptyStreamExpression().Derivative(unit);
     }
 
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       ChangeArgs context = unit.GetContext();
       var name = $"(random-stream-{counter++})";
       // The node is created under the caller's context, added to the caller's inputs, then given
@@ -59,11 +59,11 @@ namespace Expressions {
       source = first; member = fId;
     }
     
-    public override Expression Evaluate(DataUnit unit) {
+    public override Expression Derivative(DataUnit unit) {
       return new ArrayMemberComputation(source.Derivative(unit), member);
     }
     
-    public override Expression Compile(DataUnit unit) {
+    public override Expression Gradient(DataUnit unit) {
       return new ArrayMemberComputation(source.Derivative(unit), member);
     }
     
@@ -120,15 +120,15 @@ namespace Expressions {
       }
     }
 
-    public override Marker InferType() {
+    public override Marker Simplify() {
       return new Marker(this.Classify(source.Simplify().Options()));
     }
     
-    public override Marker InferStrictType() {
+    public override Marker Normalize() {
       return new Marker(this.ClassifyStrict(source.Normalize().Options()));
     }
     
-    public override string Translate(string javaTypeName) {
+    public override string Describe(string javaTypeName) {
       // The doubled braces stay literal under string.Format; the script binds the source to x and
       // applies one of the member functions.
       return string.Format("simulation.Bind({0}, function(x) {{ return {1}; }})", source.Describe(javaTypeName), this.GetMemberFunction());
@@ -147,11 +147,11 @@ namespace Expressions {
       }
     }
     
-    public override Core.ICodeGenerator CreateAccess(SimulationCodeTypes ctx) {
+    public override Core.ICodeGenerator CreateExpression(SimulationCodeTypes ctx) {
       return new ArrayMemberAccess(this, ctx);
     }
     
-    public override Core.ICodeGenerator CreateAccess(SimulationCodeTypes ctx, CodeExpression[] cargs) {
+    public override Core.ICodeGenerator CreateIndexedExpression(SimulationCodeTypes ctx, CodeExpression[] cargs) {
       return new ArrayMemberAccess(this, ctx, cargs);
     }
     

@@ -7,6 +7,9 @@ using f;
 using g;
 using L;
 using StreamAndUnlinkExpressions;
+using App.Expressions;
+using Blocks;
+using ConstantBlocks;
 
 namespace Invocation;
 

@@ -7,6 +7,7 @@ using ComputeNodes;
 using Expressions;
 using Simulation.Expressions;
 using App.Facility;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Invocations
 {

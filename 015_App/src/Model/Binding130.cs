@@ -16,6 +16,7 @@ namespace Model
 
 	using System.Diagnostics;
 	using System.Runtime.CompilerServices;
+	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 	/// <summary>
 	/// Builds a conveyor's data units and code generators. A synchronous builder is its own root.

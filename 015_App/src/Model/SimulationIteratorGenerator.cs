@@ -8,6 +8,7 @@ using CacheMetricExpressions;
 using ComputeNodes;
 using Core;
 using Core2;
+using ResourceStrings = Core2.ResourceStrings;
 
 namespace Model
 {

@@ -213,7 +213,7 @@ public partial class SimulationModelGenerator
         // The value is cast twice: it must implement IExpressionEmitter, and the emitted result
         // must implement IRoundOperator. Otherwise an InvalidCastException is thrown.
         // BuildParameterList only admits units whose value is an IExpressionEmitter.
-        return (IRoundOperator) ((IExpressionEmitter) slot.GetValue()).Emit(config);
+        return (IRoundOperator) ((IExpressionEmitter) slot.GetValue()).CreateExpression(config);
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ namespace Model
 	using Core;
 	using Core2;
 	using Models;
+	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 	public class ParameterConverter
 	{
@@ -361,12 +362,12 @@ namespace Model
 			}
 
 			[SpecialName]
-			public override bool IsIndexed()
+			public override bool IsCollapsed()
 			{
 				return true;
 			}
 			
-			protected override Mode2 CreateSource()
+			protected override Mode2 DefaultMode()
 			{
 				return parent.GetMode();
 			}

@@ -32,6 +32,16 @@ namespace Model
 		/// <summary>
 		/// Initializes a new instance of the class.
 		/// </summary>
+		public Core2.DataUnit GetFirstUnit ()
+		{
+			return this.first;
+		}
+
+		public Core2.DataUnit GetSecondUnit ()
+		{
+			return this.second;
+		}
+
 		public ValuePair (Core2.DataUnit first, Core2.DataUnit second)
 		{
 			this.first = first;

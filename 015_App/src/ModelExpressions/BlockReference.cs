@@ -27,7 +27,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.UnitTransfer(value);
   }
 
-  public override CodeDomAdapters.Expression Transform(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
     Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
     // A null key means the reference was built from a name.
     Core2.DataUnit target = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
@@ -37,7 +37,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     return this.CreateTransfer(target, valueArg);
   }
 
-  public override CodeDomAdapters.Expression BuildTransfer(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
     Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
     Core2.DataUnit valueArg = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
     Core2.DataUnit target = valueArg;

@@ -4,6 +4,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using App.Translation;
 
 namespace ModelExpressions
 {
@@ -34,14 +35,14 @@ namespace ModelExpressions
         /// Unlike the storage terms, this runs in any context. It records the evaluating unit as
         /// the owner.
         /// </summary>
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
-            return new ByStreamBlockGenerator (unit, source.Evaluate (unit));
+            return new ByStreamBlockGenerator (unit, source.Derivative (unit));
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
-            return new ByStreamBlockGenerator (unit, source.EvaluateInTransaction (unit));
+            return new ByStreamBlockGenerator (unit, source.Gradient (unit));
         }
 
         /// <summary>
@@ -115,23 +116,23 @@ namespace ModelExpressions
             }
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
-            return new Marker(GetBlockMask (source.GetResultType ().Options ()));
+            return new Marker(GetBlockMask (source.Simplify ().Options ()));
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
             // Validation checks source.GetResultType, not source.GetValidatedResultType, so the
             // source itself is not validated on this path.
-            return new Marker(GetValidatedBlockMask (source.GetResultType ().Options ()));
+            return new Marker(GetValidatedBlockMask (source.Simplify ().Options ()));
         }
 
-        public override string Translate(string indent)
+        public override string Describe(string indent)
 		{
             // The braces are doubled for string.Format. The stream is bound as s and turned into a
             // generator block.
-            return string.Format("simulation.Bind({0}, function(s) {{\n  return simulation.Return (TranslationOptionModule.GeneratorBlockByStream(s));\n}})", source.Translate(indent));
+            return string.Format("simulation.Bind({0}, function(s) {{\n  return simulation.Return (TranslationOptionModule.GeneratorBlockByStream(s));\n}})", source.Describe(indent));
 		}
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
@@ -139,7 +140,7 @@ namespace ModelExpressions
 			return new ByStreamExpression (this, unit);
 		}
 
-        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new ByStreamExpression (this, unit, parameters);
 		}
@@ -160,7 +161,7 @@ namespace ModelExpressions
 
 			public ByStreamExpression(ByStreamBlockGenerator parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (StreamExpression) parent.source.CreateExpressionWithArguments (unit, parameters);
+				this.Operand = (StreamExpression) parent.source.CreateIndexedExpression (unit, parameters);
 			}
             
 			public virtual CodeExpression Render(SimulationCodeTypes unit)

@@ -22,7 +22,7 @@ namespace ModelExpressions
 		{
 		}
 
-		protected override Mode2 GetKind ()
+		protected override Mode2 DefaultMode ()
 		{
 			return Mode2.Value0;
 		}

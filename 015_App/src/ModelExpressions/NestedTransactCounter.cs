@@ -24,14 +24,14 @@ public NestedTransactCounter(Expression x) {
 this.counter = x;
 }
 
-public override Expression GetNestedTransactUnit(DataUnit unit) {
+public override Expression Derivative(DataUnit unit) {
     // This passes for any unit whose context is not pinned, or is pinned but has a pinned
     // ancestor.
     Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-    return new ConstantReturn(0).Evaluate(unit);
+    return new ConstantReturn(0).Derivative(unit);
 }
 
-public override Expression CreateNestedCounter(DataUnit unit) {
+public override Expression Gradient(DataUnit unit) {
     Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
     ChangeArgs space = unit.GetContext();
     // Each call takes the next number, so the nodes are named "(transact-counter-total-count-0)",

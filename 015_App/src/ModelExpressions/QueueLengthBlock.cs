@@ -19,7 +19,7 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // The transact-space check must stay ahead of the nested check, so that a context
             // reporting both still gets the block form.
@@ -42,7 +42,7 @@ namespace ModelExpressions
 			}
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {

@@ -20,7 +20,7 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // The transact-space test comes first, so a context that reports both states is
             // treated as a transact space, not as nested.
@@ -47,7 +47,7 @@ namespace ModelExpressions
         /// Uses the same three-way dispatch as Evaluate, only delegating to EvaluateInTransaction,
         /// so both paths accept and reject the same contexts.
         /// </summary>
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {

@@ -19,27 +19,27 @@ namespace ModelExpressions
             this.value = value;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             return this;
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             return this;
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
             return new Marker(TypeMask.PooledNested);
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
             return new Marker(TypeMask.PooledNested);
         }
 
-		public override string Translate(string indent)
+		public override string Describe(string indent)
 		{
 			// Converting a string with invariant format info returns the raw text. The value is
 			// inserted without quotes or escaping.
@@ -51,7 +51,7 @@ namespace ModelExpressions
 			return new StringLiteralExpression (this, unit);
 		}
 		
-		public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new StringLiteralExpression (this, unit, parameters);
 		}

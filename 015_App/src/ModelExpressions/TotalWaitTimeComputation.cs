@@ -18,13 +18,13 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // Order matters here: transact space is tested before the nested sub-space.
             if (unit.GetContext().IsTransactSpace())
             {
                 return new TotalWaitTimeTransactBlock (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -35,19 +35,19 @@ namespace ModelExpressions
 			else
 			{
                 return new TotalWaitTimeGenerator (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
         /// <summary>
         /// Mirrors Evaluate, so both evaluation paths make the same choice.
         /// </summary>
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
                 return new TotalWaitTimeTransactBlock (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -57,7 +57,7 @@ namespace ModelExpressions
 			else
 			{
                 return new TotalWaitTimeGenerator (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

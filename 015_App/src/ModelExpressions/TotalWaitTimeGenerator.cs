@@ -27,15 +27,15 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
 			// The assertion accepts any context that is not a transact space, and also a nested
 			// sub-space.
 			Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new DoubleValueTerm (0d).Evaluate (unit);
+            return new DoubleValueTerm (0d).Derivative (unit);
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
 			Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             ChangeArgs context = unit.GetContext();

@@ -23,29 +23,29 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
 			// Trace.Assert only reports a wrong context. Execution then goes on and returns the
 			// placeholder.
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Plain evaluation yields a zero placeholder of double type instead of a real wait
             // time.
-            return new DoubleValueTerm (0d).Evaluate (unit);
+            return new DoubleValueTerm (0d).Derivative (unit);
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Rebuilds the block around the evaluated source, so the result is still a term that
             // is translated later.
-            return new TotalWaitTimeTransactBlock (source.EvaluateInTransaction (unit));
+            return new TotalWaitTimeTransactBlock (source.Gradient (unit));
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
             // A named source, meaning a storage entity, gives the double-typed block result.
             // Anything else gives Marker.Tertiary, so type inference does not fail early.
-            if (TypeMask.IsNamed (source.GetResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Simplify ().Options ()))
             {
                 return new Marker(TypeMask.OptionalNested);
             }
@@ -55,9 +55,9 @@ namespace ModelExpressions
             }
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
-            if (TypeMask.IsNamed (source.GetValidatedResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Normalize ().Options ()))
             {
                 return new Marker(TypeMask.OptionalNested);
             }
@@ -68,11 +68,11 @@ namespace ModelExpressions
             }
         }
 
-        public override string Translate(string indent)
+        public override string Describe(string indent)
 		{
             // The doubled braces are escapes for string.Format. The source is bound as r, and the
             // block expression is built from r.
-            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageTotalWaitTimeBlockExpression (r));\n}})", source.Translate(indent));
+            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageTotalWaitTimeBlockExpression (r));\n}})", source.Describe(indent));
 		}
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
@@ -80,7 +80,7 @@ namespace ModelExpressions
 			return new TotalWaitTimeExpression (this, unit);
 		}
 
-        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new TotalWaitTimeExpression (this, unit, parameters);
 		}
@@ -102,7 +102,7 @@ namespace ModelExpressions
 
 			public TotalWaitTimeExpression(TotalWaitTimeTransactBlock parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (ValueWrapper) parent.source.CreateExpressionWithArguments (unit, parameters);
+				this.Operand = (ValueWrapper) parent.source.CreateIndexedExpression (unit, parameters);
 			}
             
             public virtual CodeExpression Render5(SimulationCodeTypes unit)

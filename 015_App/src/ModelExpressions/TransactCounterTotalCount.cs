@@ -23,27 +23,27 @@ public TransactCounterTotalCount(Expression x) {
 this.counter = x;
 }
 
-public override Expression GetTransactUnit(DataUnit unit) {
+public override Expression Derivative(DataUnit unit) {
     // A context that is not pinned fails this assertion, and Trace.Assert stays in builds that
     // define TRACE.
     Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
-    return new ConstantReturn(0).Evaluate(unit);
+    return new ConstantReturn(0).Derivative(unit);
 }
 
-public override Expression WrapSubSpace(DataUnit unit) {
+public override Expression Gradient(DataUnit unit) {
     Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
     // Builds a new term over the counter's gradient and leaves this one unchanged.
     return new TransactCounterTotalCount(counter.Gradient(unit));
 }
 
-public override Marker GetTransactCounterType() {
+public override Marker Simplify() {
     if (TypeMask.IsGeneric(counter.Simplify().Options())) {
         return new Marker(TypeMask.SizedNested);
     }
     return Marker.Tertiary;
 }
 
-public override Marker RequireTransactCounterType() {
+public override Marker Normalize() {
     // Unlike GetTransactCounterType, this checks the normalized counter and throws an exception
     // naming it, instead of falling back to Marker.Tertiary.
     if (TypeMask.IsGeneric(counter.Normalize().Options())) {
@@ -52,16 +52,16 @@ public override Marker RequireTransactCounterType() {
     throw new InvalidTermException(counter, "Expected the TransactCounter entity");
 }
 
-public override string BuildTotalCountScript(string x) {
+public override string Describe(string x) {
     // The braces are doubled so string.Format writes them literally. Only {0} is substituted.
     return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.TransactCounterTotalCountBlockExpression (r));\n}})", counter.Describe(x));
 }
 
-public override ICodeGenerator CreateBinding(SimulationCodeTypes types) {
+public override ICodeGenerator CreateExpression(SimulationCodeTypes types) {
     return new TotalCountBinding(this, types);
 }
 
-public override ICodeGenerator CreateBinding(SimulationCodeTypes types, CodeExpression[] arguments) {
+public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] arguments) {
     return new TotalCountBinding(this, types, arguments);
 }
 

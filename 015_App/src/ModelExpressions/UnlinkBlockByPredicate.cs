@@ -15,10 +15,10 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     this.target = target;
     this.predicate = predicate;
   }
-  public override CodeDomAdapters.Expression Transform(Core2.DataUnit unit) {
-    return new App.Facility.IdentityBlock().Evaluate(unit);
+  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
+    return new App.Facility.IdentityBlock().Derivative(unit);
   }
-  public override CodeDomAdapters.Expression BuildUnlink(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
     Core2.ChangeArgs context = unit.GetContext();
     string name = "(unlink-block-by-predicate-";
     // The static counter gives each unlink step its own node name, so two steps in one model never

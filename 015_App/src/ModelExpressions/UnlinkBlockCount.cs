@@ -15,10 +15,10 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     this.target = target;
     this.count = count;
   }
-  public override CodeDomAdapters.Expression Transform(Core2.DataUnit unit) {
-    return new App.Facility.IdentityBlock().Evaluate(unit);
+  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
+    return new App.Facility.IdentityBlock().Derivative(unit);
   }
-  public override CodeDomAdapters.Expression BuildUnlinkCount(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
     Core2.ChangeArgs context = unit.GetContext();
     string name = "(unlink-block-n-";
     // The per-class counter keeps names unique among count-based steps; it is separate from the

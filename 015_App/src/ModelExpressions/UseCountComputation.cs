@@ -18,14 +18,14 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // Transact space is checked first, so a context that is also nested still gets the
             // block form.
             if (unit.GetContext().IsTransactSpace())
             {
                 return new UseCountTransactBlock (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -36,16 +36,16 @@ namespace ModelExpressions
 			else
 			{
                 return new UseCountGenerator (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
                 return new UseCountTransactBlock (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -55,7 +55,7 @@ namespace ModelExpressions
 			else
 			{
                 return new UseCountGenerator (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

@@ -23,26 +23,26 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // The placeholder is an integer 0, which matches the integer result type of a count.
-            return new ConstantReturn (0).Evaluate (unit);
+            return new ConstantReturn (0).Derivative (unit);
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Keeps the term symbolic around the evaluated source, and the real value comes from
             // the emitted code.
-            return new UseCountTransactBlock (source.EvaluateInTransaction (unit));
+            return new UseCountTransactBlock (source.Gradient (unit));
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
             // A named storage source gives the sized result type. Any other source gives
             // Marker.Tertiary instead of an error.
-            if (TypeMask.IsNamed (source.GetResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Simplify ().Options ()))
             {
                 return new Marker(TypeMask.SizedNested);
             }
@@ -52,9 +52,9 @@ namespace ModelExpressions
             }
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
-            if (TypeMask.IsNamed (source.GetValidatedResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Normalize ().Options ()))
             {
                 return new Marker(TypeMask.SizedNested);
             }
@@ -66,11 +66,11 @@ namespace ModelExpressions
             }
         }
 
-        public override string Translate(string indent)
+        public override string Describe(string indent)
 		{
             // The braces are doubled for string.Format. The source is bound to r and passed to the
             // use-count block expression.
-            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageUseCountBlockExpression (r));\n}})", source.Translate(indent));
+            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageUseCountBlockExpression (r));\n}})", source.Describe(indent));
 		}
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
@@ -78,7 +78,7 @@ namespace ModelExpressions
 			return new UseCountExpression (this, unit);
 		}
 
-        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new UseCountExpression (this, unit, parameters);
 		}
@@ -101,7 +101,7 @@ namespace ModelExpressions
 
 			public UseCountExpression(UseCountTransactBlock parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (ValueWrapper) parent.source.CreateExpressionWithArguments (unit, parameters);
+				this.Operand = (ValueWrapper) parent.source.CreateIndexedExpression (unit, parameters);
 			}
             
             public virtual CodeExpression Render5(SimulationCodeTypes unit)

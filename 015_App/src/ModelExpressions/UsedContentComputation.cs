@@ -18,13 +18,13 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // The transact check comes first, and the nested check applies only when it fails.
             if (unit.GetContext().IsTransactSpace())
             {
                 return new UsedContentTransactBlock (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -35,16 +35,16 @@ namespace ModelExpressions
 			else
 			{
                 return new UsedContentGenerator (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
                 return new UsedContentTransactBlock (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -54,7 +54,7 @@ namespace ModelExpressions
 			else
 			{
                 return new UsedContentGenerator (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

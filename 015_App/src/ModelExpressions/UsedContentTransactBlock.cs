@@ -23,25 +23,25 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // The integer 0 placeholder matches the sized result type.
-            return new ConstantReturn (0).Evaluate (unit);
+            return new ConstantReturn (0).Derivative (unit);
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Wraps the evaluated source and defers the real value to script or code output.
-            return new UsedContentTransactBlock (source.EvaluateInTransaction (unit));
+            return new UsedContentTransactBlock (source.Gradient (unit));
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
             // A named storage source gives the sized type. Other sources give Marker.Tertiary
             // without throwing.
-            if (TypeMask.IsNamed (source.GetResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Simplify ().Options ()))
             {
                 return new Marker(TypeMask.SizedNested);
             }
@@ -51,9 +51,9 @@ namespace ModelExpressions
             }
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
-            if (TypeMask.IsNamed (source.GetValidatedResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Normalize ().Options ()))
             {
                 return new Marker(TypeMask.SizedNested);
             }
@@ -64,11 +64,11 @@ namespace ModelExpressions
             }
         }
 
-        public override string Translate(string indent)
+        public override string Describe(string indent)
 		{
             // The braces are string.Format escapes. The bound r is passed to the used-content
             // block expression.
-            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageUsedContentBlockExpression (r));\n}})", source.Translate(indent));
+            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageUsedContentBlockExpression (r));\n}})", source.Describe(indent));
 		}
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
@@ -76,7 +76,7 @@ namespace ModelExpressions
 			return new UsedContentExpression (this, unit);
 		}
 
-        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new UsedContentExpression (this, unit, parameters);
 		}
@@ -99,7 +99,7 @@ namespace ModelExpressions
 
 			public UsedContentExpression(UsedContentTransactBlock parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (ValueWrapper) parent.source.CreateExpressionWithArguments (unit, parameters);
+				this.Operand = (ValueWrapper) parent.source.CreateIndexedExpression (unit, parameters);
 			}
             
             public virtual CodeExpression Render5(SimulationCodeTypes unit)

@@ -18,13 +18,13 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // The transact-space test precedes the nested test.
             if (unit.GetContext().IsTransactSpace())
             {
                 return new WaitTimeTransactBlock (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -35,16 +35,16 @@ namespace ModelExpressions
 			else
 			{
                 return new WaitTimeGenerator (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
                 return new WaitTimeTransactBlock (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -54,7 +54,7 @@ namespace ModelExpressions
 			else
 			{
                 return new WaitTimeGenerator (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

@@ -22,25 +22,25 @@ namespace ModelExpressions
             this.source = source;
         }
 
-        public override Expression Evaluate(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Plain evaluation gives an empty computation placeholder, not a number.
-            return new EmptyComputation().Evaluate (unit);
+            return new EmptyComputation().Derivative (unit);
         }
 
-        public override Expression EvaluateInTransaction(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Keeps the term symbolic around the evaluated source.
-            return new WaitTimeTransactBlock (source.EvaluateInTransaction (unit));
+            return new WaitTimeTransactBlock (source.Gradient (unit));
         }
 
-        public override Marker GetResultType()
+        public override Marker Simplify()
         {
             // A named storage source gives the lazy type, and any other source gives
             // Marker.Tertiary.
-            if (TypeMask.IsNamed (source.GetResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Simplify ().Options ()))
             {
                 return new Marker(TypeMask.LazyNested);
             }
@@ -50,9 +50,9 @@ namespace ModelExpressions
             }
         }
 
-        public override Marker GetValidatedResultType()
+        public override Marker Normalize()
         {
-            if (TypeMask.IsNamed (source.GetValidatedResultType ().Options ()))
+            if (TypeMask.IsNamed (source.Normalize ().Options ()))
             {
                 return new Marker(TypeMask.LazyNested);
             }
@@ -63,11 +63,11 @@ namespace ModelExpressions
             }
         }
 
-        public override string Translate(string indent)
+        public override string Describe(string indent)
 		{
             // The braces are doubled for string.Format. The bound r is passed to the wait-time
             // block expression.
-            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageWaitTimeBlockExpression (r));\n}})", source.Translate(indent));
+            return string.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageWaitTimeBlockExpression (r));\n}})", source.Describe(indent));
 		}
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
@@ -75,7 +75,7 @@ namespace ModelExpressions
 			return new WaitTimeExpression (this, unit);
 		}
 
-        public override ICodeGenerator CreateExpressionWithArguments(SimulationCodeTypes unit, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] parameters)
 		{
 			return new WaitTimeExpression (this, unit, parameters);
 		}
@@ -97,7 +97,7 @@ namespace ModelExpressions
 
 			public WaitTimeExpression(WaitTimeTransactBlock parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (ValueWrapper) parent.source.CreateExpressionWithArguments (unit, parameters);
+				this.Operand = (ValueWrapper) parent.source.CreateIndexedExpression (unit, parameters);
 			}
 
 			public virtual CodeExpression Render4(SimulationCodeTypes unit)

@@ -22,7 +22,7 @@ namespace Models
         {
         }
 
-        protected override Mode2 GetKind ()
+        protected override Mode2 DefaultMode ()
         {
             return Mode2.Value0;
         }
@@ -67,7 +67,7 @@ namespace Models
 		{
 		}
 
-		protected override Direction GetResultKind ()
+		protected override Direction DefaultLevel ()
 		{
 			return Direction.Value1;
 		}
@@ -88,7 +88,7 @@ namespace Models
         {
         }
 
-        protected override Direction GetResultKind ()
+        protected override Direction DefaultLevel ()
         {
             return Direction.Value1;
         }

@@ -9,6 +9,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Random
 {

@@ -5,6 +5,9 @@ using Codegen;
 using Modules;
 using Simulation.Values;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Model;
+using Simulation.Qualeto.Blocks;
 
 namespace Referencing
 {

@@ -7,6 +7,7 @@ using a;
 using c;
 using d;
 using Simulation.Values;
+using CodeDomAdapters;
 
 namespace Referencing
 {

@@ -4,6 +4,8 @@ using Constructors;
 using Modules;
 using Simulation.Values;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Simulation.Qualeto.Blocks;
 
 namespace Referencing
 {

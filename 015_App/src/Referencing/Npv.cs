@@ -3,6 +3,8 @@ using a;
 using Distributions;
 using Simulation.Values;
 using Translation.Expressions;
+using CodeDomAdapters;
+using Simulation.Qualeto.Blocks;
 
 namespace Referencing
 {

@@ -8,6 +8,10 @@ namespace Referencing
     using Codegen;
     using Simulation.Values;
     using Translation.Expressions;
+    using App.Expressions;
+    using CodeDomAdapters;
+    using Model;
+    using Simulation.Qualeto.Blocks;
 
     public partial class ReferenceCompiler : Block
     {

@@ -11,6 +11,7 @@ namespace Scoping
 	using ComputeNodes;
 	using Core;
 	using Core2;
+	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 
 	public partial class BinomialBlock : SpaceExpressionBase {

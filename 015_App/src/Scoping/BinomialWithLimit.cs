@@ -10,6 +10,7 @@ namespace Scoping
 	using ComputeNodes;
 	using Core;
 	using Core2;
+	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 
 	public partial class BinomialWithLimit : App.Blocks.ExpressionBase {

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.CodeDom;
 using System.Linq.Expressions;
+using Distributions;
 
 namespace StreamAndUnlinkExpressions
 {

@@ -9,6 +9,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -48,7 +49,7 @@ namespace App.Blocks
         /// Builds a new aggregate bound to target from the Derivative of each argument. The
         /// arguments of this node are left unchanged.
         /// </summary>
-        public override CodeGenerator SubstituteArguments(DataUnit target)
+        public override CodeGenerator Append(DataUnit target)
         {
             Expression[] terms = new Expression[args.Length];
             for (int i = 0; i < terms.Length; i++)
@@ -63,7 +64,7 @@ namespace App.Blocks
         /// Same as SubstituteArguments, but each argument goes through Gradient instead of
         /// Derivative.
         /// </summary>
-        public override CodeGenerator SubstituteArgumentsPartial(DataUnit target)
+        public override CodeGenerator Prepend(DataUnit target)
         {
             Expression[] terms = new Expression[args.Length];
             for (int i = 0; i < terms.Length; i++)
@@ -150,17 +151,17 @@ namespace App.Blocks
             return result;
         }
 
-        public override Marker GetConstantValue()
+        public override Marker ToDescriptor()
         {
             return new Marker(GetValueMask());
         }
 
-        public override Marker GetConstantValueStrict()
+        public override Marker ToReference()
         {
             return new Marker(GetScalarMask());
         }
 
-        public override string FormatBindExpression(string indent)
+        public override string Translate(string indent)
         {
             string items = ResultFormatter.FormatList(System.Linq.Enumerable.Select(args, arg => arg.Describe(indent)).ToArray());
             // Doubled braces escape string.Format. With two arguments a and b this gives
@@ -188,42 +189,42 @@ namespace App.Blocks
             }
         }
 
-        public override ICodeGenerator CreateCodeExpression(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             return new AggregateCodeGenerator(this, types);
         }
 
-        public override ICodeGenerator CreateCodeExpressionWithArguments(SimulationCodeTypes types, CodeExpression[] indices)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] indices)
         {
             return new AggregateCodeGenerator(this, types, indices);
         }
 
-        public override void AddTypeMembers(CodeTypeMemberCollection members, SimulationCodeTypes types, CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, SimulationCodeTypes types, CodeGenOptions options)
         {
             AggregateCodeEmitter.AddFieldMember(members, types, options, unit);
         }
 
-        public override void AddStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
             AggregateCodeEmitter.EmitStatements(statements, types, options, unit, stage, args, mask);
         }
 
-        public override void AddIndexedStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int index)
         {
             AggregateCodeEmitter.EmitStatementsAt(statements, types, options, index, unit, stage, args, mask);
         }
 
-        public override void AddAssignStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
             AggregateCodeEmitter.EmitInitialStatements(statements, types, options, unit, stage, args, mask);
         }
 
-        public override void AddUpdateStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
             AggregateCodeEmitter.EmitThisFieldStatements(statements, types, options, unit, stage, args, mask);
         }
 
-        public override Expression Simplify()
+        public override Expression GetStatements()
         {
             // For an init unit, every argument is frozen as a ConstantTerm, and the whole node is
             // wrapped in InitWrapper.

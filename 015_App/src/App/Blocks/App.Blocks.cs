@@ -5,12 +5,12 @@ namespace App.Blocks
 	using System.Runtime.CompilerServices;
 	using Microsoft.FSharp.Core;
 	using App.CodeGeneration;
-	using Core2;
+	using global::Core2;
 	using App.Facility;
 	using App.Streams;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
-	using Core;
+	using global::Core;
 	using Model;
 
 	public abstract class SpaceExpressionBase : ComputeNodeBase
@@ -30,7 +30,7 @@ namespace App.Blocks
 			this.expression = null;
 		}
 
-		public override bool IsAggregate()
+		public override bool ShouldEmit()
 		{
 			return false;
 		}
@@ -64,7 +64,7 @@ namespace App.Blocks
 		/// A missing argument or one that simplifies to an option gives OptionalNested; any other
 		/// argument gives Tertiary.
 		/// </summary>
-		public override Marker GetResultType()
+		public override Marker ToDescriptor()
 		{
 			if (this.argument == null)
 			{
@@ -84,7 +84,7 @@ namespace App.Blocks
 		/// A null argument is accepted, but a present argument must normalize to an option, or
 		/// InvalidTermException is thrown.
 		/// </summary>
-		public override Marker GetScalarType()
+		public override Marker ToReference()
 		{
 			if (this.argument == null)
 			{
@@ -104,7 +104,7 @@ namespace App.Blocks
 		/// Init units are tested before the category, so an init unit always becomes a FiniteBlock.
 		/// A null source or any category but Value4 throws.
 		/// </summary>
-		public override Expression ToCommand()
+		public override Expression GetStatements()
 		{
 			if (this.source == null)
 			{
@@ -124,7 +124,7 @@ namespace App.Blocks
 			}
 		}
 
-		public override bool IsAggregate()
+		public override bool ShouldEmit()
 		{
 			return false;
 		}
@@ -144,12 +144,12 @@ namespace App.Blocks
 			this.source = null;
 		}
 
-		public override Marker GetResultType()
+		public override Marker ToDescriptor()
 		{
 			return new Marker(TypeMask.OptionalNested);
 		}
 
-		public override Marker GetScalarType()
+		public override Marker ToReference()
 		{
 			return new Marker(TypeMask.OptionalNested);
 		}
@@ -157,7 +157,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Instances made with the parameterless constructor have no source and always throw here.
 		/// </summary>
-		public override Expression ToCommand()
+		public override Expression GetStatements()
 		{
 			if (this.source == null)
 			{
@@ -166,7 +166,7 @@ namespace App.Blocks
 			return new ParameterComputation(this);
 		}
 
-		public override bool IsAggregate()
+		public override bool ShouldEmit()
 		{
 			return false;
 		}

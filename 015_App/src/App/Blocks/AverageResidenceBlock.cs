@@ -7,6 +7,7 @@ using ComputeNodes;
 using CacheMetricExpressions;
 using App.CodeGeneration;
 using App.Streams;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

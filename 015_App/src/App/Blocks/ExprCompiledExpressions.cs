@@ -4,6 +4,9 @@ using System.Linq;
 
 namespace App.Blocks
 {
+    using Core = global::Core;
+    using Core2 = global::Core2;
+    using CacheHoldingMetrics;
     /// <summary>
     /// Node that stands for a reference to another equation's unit; typing, weight, depth and code
     /// models are all taken from that unit's value.

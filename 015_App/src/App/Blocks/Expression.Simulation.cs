@@ -10,8 +10,9 @@ namespace App.Blocks
     using CacheHoldingMetrics;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
+    using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>
     /// The stream of normally distributed values.

@@ -7,6 +7,7 @@ using CacheMetricExpressions;
 using App.CodeGeneration;
 using Expressions;
 using Random;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -32,7 +33,7 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Create the generator bound to the specified data unit.</summary>
-		public override CodeGenerator CreateBoundBlock (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The bound generator receives the derivative of the data against the unit, whereas
 			// CreateForContext passes the gradient.
@@ -40,7 +41,7 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Create a copy for the specified data unit.</summary>
-		public override CodeGenerator CreateForContext (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			return new InitBaseExpression (unit, _data.Gradient (unit));
 		}
@@ -104,7 +105,7 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Get the type of the entity.</summary>
-		public override Marker GetInputType ()
+		public override Marker ToDescriptor ()
 		{
 			// Uses Simplify with the non-throwing check, while GetOutputType uses Normalize with
 			// the throwing check.
@@ -112,7 +113,7 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Check and get the type of the entity.</summary>
-		public override Marker GetOutputType ()
+		public override Marker ToReference ()
 		{
 			return new Marker (OnValidateReferenceValueAndGetTypeWhyFail (_data.Normalize ().Options ()));
 		}
@@ -148,7 +149,7 @@ namespace App.Blocks
 		}
 
 		/// <summary>Return the script expression.</summary>
-		public override string GetBindScript (string tag)
+		public override string Translate (string tag)
 		{
 			// Doubled braces are string.Format escapes. For a description "x" this yields
 			// "simulation.Bind(x, function(r) {...})", whose body returns the reference's current
@@ -157,19 +158,19 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Create the code generator for the expression.</summary>
-		public override ICodeGenerator CreateExpressionFor (SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression (SimulationCodeTypes types)
 		{
 			return new InitBaseExpression.RefAccessor (this, types);
 		}
 		
 		/// <summary>Create the code generator for the expression with the specified arguments.</summary>
-		public override ICodeGenerator CreateExpressionWithArgs (SimulationCodeTypes types, CodeExpression[] args)
+		public override ICodeGenerator CreateIndexedExpression (SimulationCodeTypes types, CodeExpression[] args)
 		{
 			return new InitBaseExpression.RefAccessor (this, types, args);
 		}
 		
 		/// <summary>Generate the member declarations.</summary>
-		public override void AddMembers (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes types, CodeGenOptions options)
 		{
 			// Every member and statement hook passes the same value type, recomputed on each call
 			// from the simplified data type.
@@ -177,31 +178,31 @@ namespace App.Blocks
 		}
 		
 		/// <summary>Generate the statements.</summary>
-		public override void AddStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 			ExpressionCodeBuilder.AppendStatementAccessor (main, types, options, _unit, _data, GetReferenceValueCodeType ());
 		}
 		
 		/// <summary>Generate the statements at the specified index.</summary>
-		public override void AddStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int index)
+		public override void EmitStatementsAt (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options, int index)
 		{
 			ExpressionCodeBuilder.AppendIndexedStatementAccessor (main, types, options, index, _unit, _data, GetReferenceValueCodeType ());
 		}
 		
 		/// <summary>Generate the initialization statements.</summary>
-		public override void AddInitStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 			ExpressionCodeBuilder.AppendAccessorStatement (main, types, options, _unit, _data, GetReferenceValueCodeType ());
 		}
 		
 		/// <summary>Generate the final statements.</summary>
-		public override void AddFinalStatements (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection main, SimulationCodeTypes types, CodeGenOptions options)
 		{
 			ExpressionCodeBuilder.AppendWriteStatement (main, types, options, _unit, _data, GetReferenceValueCodeType ());
 		}
 		
 		/// <summary>Create the definition.</summary>
-		public override Expression CreateDefinition ()
+		public override Expression GetStatements ()
 		{
 			return new RefDispatch (_data);
 		}

@@ -8,6 +8,7 @@ using CacheMetricExpressions;
 using ModelExpressions;
 using App.CodeGeneration;
 using App.Streams;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

@@ -13,6 +13,7 @@ using App.Expressions;
 using App.Streams;
 using App.Facility;
 using App.Generators;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

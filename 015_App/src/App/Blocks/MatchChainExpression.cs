@@ -1,12 +1,14 @@
 namespace App.Blocks
 {
+	using Core = global::Core;
 	using System;
 	using System.CodeDom;
 
-	using Core2;
+	using global::Core2;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;
+	using CacheHoldingMetrics;
 
 	/// <summary>
 	/// Represents a match chain.
@@ -86,7 +88,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return a default instance.
 		/// </summary>
-		public override CodeGenerator Compile (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			return new ExpressionBuilder().Compile (unit);
 		}
@@ -94,7 +96,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Clone the expression with substitution.
 		/// </summary>
-		public override CodeGenerator Rebind (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			// Operand and scope are rebound to the same unit. A rebound node always has a non-null
 			// scope for WrapOperand to inspect.
@@ -128,7 +130,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for inner clock.
 		/// </summary>
-		public override Marker TryResolveDefault ()
+		public override Marker ToDescriptor ()
 		{
 			return new Marker (this.SimplifyType (this.operand.Simplify ().Options ()));
 		}
@@ -136,7 +138,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for simulation run.
 		/// </summary>
-		public override Marker ResolveRequired ()
+		public override Marker ToReference ()
 		{
 			return new Marker (this.CheckType (this.operand.Normalize ().Options ()));
 		}
@@ -144,7 +146,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Substitute the expression without typechecking.
 		/// </summary>
-		public override string BindToSimulation (string name)
+		public override string Translate (string name)
 		{
 			// Unlike the LinkChain nodes, the block is wrapped in simulation.Return before being
 			// handed back from the bound function.
@@ -158,7 +160,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes)
+		public override Core.ICodeGenerator CreateExpression (SimulationCodeTypes codeTypes)
 		{
 			return new MatchChainBuilder (this, codeTypes);
 		}
@@ -166,7 +168,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
+		public override Core.ICodeGenerator CreateIndexedExpression (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
 		{
 			return new MatchChainBuilder (this, codeTypes, arguments);
 		}
@@ -174,42 +176,42 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary definitions.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 		}
 
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 		}
 
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
+		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
 		{
 		}
 
 		/// <summary>
 		/// Add the necessary initialization statements.
 		/// </summary>
-		public override void AddPreamble (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 		}
 
 		/// <summary>
 		/// Add the necessary finalization statements.
 		/// </summary>
-		public override void AddCleanup (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 		}
 
 		/// <summary>
 		/// Partially evaluate the expression.
 		/// </summary>
-		public override Expression WrapOperand ()
+		public override Expression GetStatements ()
 		{
 			// A null scope counts as not an init unit and also gets the wrapper. Only a rebound
 			// node whose scope is an init unit gets IdentityBlock, which drops the operand.

@@ -1,9 +1,10 @@
 namespace App.Blocks
 {
+	using Core = global::Core;
 	using System;
 	using System.CodeDom;
 
-	using Core2;
+	using global::Core2;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;
@@ -87,7 +88,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return a default instance.
 		/// </summary>
-		public override CodeGenerator Compile (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The default value never looks at the operand. It is a choice between empty
 			// statistics and the constant 0.
@@ -95,13 +96,13 @@ namespace App.Blocks
 				new App.Facility.ChoiceExpression (
 					new App.Evaluation.EmptyStats (),
 					new App.Functions2.ConstantReturn (0)))
-				.CreateReference (unit);
+				.Append (unit);
 		}
 
 		/// <summary>
 		/// Clone the expression with substitution.
 		/// </summary>
-		public override CodeGenerator Rebind (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			// The operand is rewritten through Gradient with the same unit, so the clone's scope
 			// and operand both come from that one unit.
@@ -111,7 +112,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for inner clock.
 		/// </summary>
-		public override Marker TryResolveDefault ()
+		public override Marker ToDescriptor ()
 		{
 			// Inner-clock typing is lenient. An operand that fails IsCached after Simplify yields
 			// Marker.Tertiary instead of an exception.
@@ -125,7 +126,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for simulation run.
 		/// </summary>
-		public override Marker ResolveRequired ()
+		public override Marker ToReference ()
 		{
 			// Run typing is strict. After Normalize the operand must pass IsCached, otherwise the
 			// term is rejected with InvalidTermException.
@@ -139,7 +140,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Substitute the expression without typechecking.
 		/// </summary>
-		public override string BindToSimulation (string name)
+		public override string Translate (string name)
 		{
 			// Doubled braces come out as literal braces from String.Format, and only {0} is
 			// substituted. For example, if Describe returns "q", the text begins
@@ -154,7 +155,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes)
+		public override Core.ICodeGenerator CreateExpression (SimulationCodeTypes codeTypes)
 		{
 			return new ExpressionBuilder (this, codeTypes);
 		}
@@ -162,7 +163,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
+		public override Core.ICodeGenerator CreateIndexedExpression (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
 		{
 			return new ExpressionBuilder (this, codeTypes, arguments);
 		}
@@ -170,7 +171,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary definitions.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			// Every generator hook passes this same scope and operand pair. Keep both fields in
 			// step when changing either one.
@@ -180,7 +181,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			QueueCountStatsGenerator.AddCounterStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -188,7 +189,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
+		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
 		{
 			// The indexed overload passes index ahead of scope and operand.
 			QueueCountStatsGenerator.AddIndexedCounterStatement (statements, codeTypes, options, index, this.scope, this.operand);
@@ -197,7 +198,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary initialization statements.
 		/// </summary>
-		public override void AddPreamble (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			QueueCountStatsGenerator.AddCounterReferenceStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -205,7 +206,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary finalization statements.
 		/// </summary>
-		public override void AddCleanup (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			QueueCountStatsGenerator.AddCounterDirectStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -213,7 +214,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Partially evaluate the expression.
 		/// </summary>
-		public override Expression WrapOperand ()
+		public override Expression GetStatements ()
 		{
 			return new App.Streams.QueueLengthStatsRouter (this.operand);
 		}

@@ -9,9 +9,10 @@ namespace App.Blocks
     using CacheHoldingMetrics;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
     using Model;
+    using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>
     /// The accumulator of the pipe computation items.

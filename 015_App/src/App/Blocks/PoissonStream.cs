@@ -10,6 +10,7 @@ using App.Evaluation;
 using App.Expressions;
 using App.Streams;
 using App.Translation;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

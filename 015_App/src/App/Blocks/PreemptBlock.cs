@@ -8,6 +8,7 @@ using CacheMetricExpressions;
 using CacheHoldingMetrics;
 using App.CodeGeneration;
 using App.Facility;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

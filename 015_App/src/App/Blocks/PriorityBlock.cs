@@ -8,6 +8,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using App.CodeGeneration;
 using App.Facility;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

@@ -7,6 +7,8 @@ using App.CodeGeneration;
 using App.Generators;
 using ComputeNodes;
 using CacheMetricExpressions;
+using CacheHoldingMetrics;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks {
 	public partial class FacilityQueueLength : ComputeNodeBase {

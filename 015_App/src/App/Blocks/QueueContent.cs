@@ -9,6 +9,7 @@ using ComputeNodes;
 using App.CodeGeneration;
 using App.Functions2;
 using App.Streams;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

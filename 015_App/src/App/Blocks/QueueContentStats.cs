@@ -9,6 +9,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -41,12 +42,12 @@ namespace App.Blocks
         /// The parameter hides the field of the same name, so neither the stored unit nor the queue
         /// fragment is used here. The result depends only on the unit passed in.
         /// </summary>
-        public override CodeGenerator Compile(DataUnit containerUnit)
+        public override CodeGenerator Append(DataUnit containerUnit)
         {
-            return new IExpressionEmitter(new ChoiceExpression(new EmptyStats(), new ConstantReturn(0))).CreateReference(containerUnit);
+            return new IExpressionEmitter(new ChoiceExpression(new EmptyStats(), new ConstantReturn(0))).Append(containerUnit);
         }
 
-        public override CodeGenerator Rebind(DataUnit containerUnit)
+        public override CodeGenerator Prepend(DataUnit containerUnit)
         {
             // The queue fragment is moved to the same unit as the new copy, which keeps the two in
             // step.
@@ -57,7 +58,7 @@ namespace App.Blocks
         /// Unlike RequireQueueEntity, this method does not throw: a non-queue argument yields
         /// Marker.Tertiary. It also tests the Simplify form, not the Normalize form.
         /// </summary>
-        public override Marker ResolveEntityKind()
+        public override Marker ToDescriptor()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Simplify().Options()))
             {
@@ -69,7 +70,7 @@ namespace App.Blocks
             }
         }
 
-        public override Marker RequireQueueEntity()
+        public override Marker ToReference()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Normalize().Options()))
             {
@@ -80,7 +81,7 @@ namespace App.Blocks
             throw new InvalidTermException(this.queueFragment, "Expected the queue entity");
         }
 
-        public override string GetDynamicsScript(string containerIndex)
+        public override string Translate(string containerIndex)
         {
             // The braces are doubled because this is a format string, and a lone brace would make
             // string.Format throw FormatException. {0} becomes the fragment as described for the
@@ -92,19 +93,19 @@ namespace App.Blocks
                 this.queueFragment.Describe(containerIndex));
         }
 
-        public override ICodeGenerator CreateReference(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             // The reference keeps only this term's container unit. The types and args are not
             // stored.
             return new ContentStatsReference(this, types);
         }
 
-        public override ICodeGenerator CreateReferenceWithArgs(SimulationCodeTypes types, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] args)
         {
             return new ContentStatsReference(this, types, args);
         }
 
-        public override void GenerateMembers(
+        public override void EmitMember(
             CodeTypeMemberCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -114,7 +115,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatements(
+        public override void EmitStatements(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -124,7 +125,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatementsAt(
+        public override void EmitStatementsAt(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options,
@@ -136,7 +137,7 @@ namespace App.Blocks
                 container, types, options, level, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateInitialization(
+        public override void EmitInitialization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -146,7 +147,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateCleanup(
+        public override void EmitFinalization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -160,7 +161,7 @@ namespace App.Blocks
                 this.queueFragment);
         }
 
-        public override Expression Unwrap()
+        public override Expression GetStatements()
         {
             // The function form carries only the fragment, so the container binding is dropped.
             return new QueueContentStatsFunction(this.queueFragment);

@@ -7,6 +7,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -38,12 +39,12 @@ namespace App.Blocks
         /// The parameter shadows the field, so the stored unit and the fragment are ignored here.
         /// Only the emitter built from EmptyComputation and the given unit matter.
         /// </summary>
-        public override CodeGenerator Compile(DataUnit containerUnit)
+        public override CodeGenerator Append(DataUnit containerUnit)
         {
-            return new IExpressionEmitter(new EmptyComputation()).CreateReference(containerUnit);
+            return new IExpressionEmitter(new EmptyComputation()).Append(containerUnit);
         }
 
-        public override CodeGenerator Rebind(DataUnit containerUnit)
+        public override CodeGenerator Prepend(DataUnit containerUnit)
         {
             // The fragment is rebound to the same unit as the copy, so both refer to one
             // container.
@@ -55,7 +56,7 @@ namespace App.Blocks
         /// checks the Simplify form. RequireQueueEntity checks the Normalize form and throws
         /// instead.
         /// </summary>
-        public override Marker ResolveEntityKind()
+        public override Marker ToDescriptor()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Simplify().Options()))
             {
@@ -67,7 +68,7 @@ namespace App.Blocks
             }
         }
 
-        public override Marker RequireQueueEntity()
+        public override Marker ToReference()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Normalize().Options()))
             {
@@ -78,7 +79,7 @@ namespace App.Blocks
             throw new InvalidTermException(this.queueFragment, "Expected the queue entity");
         }
 
-        public override string GetDynamicsScript(string containerIndex)
+        public override string Translate(string containerIndex)
         {
             // The doubled braces become single braces in the output. A lone brace would make
             // string.Format throw FormatException.
@@ -89,19 +90,19 @@ namespace App.Blocks
                 this.queueFragment.Describe(containerIndex));
         }
 
-        public override ICodeGenerator CreateReference(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             // The reference copies only the container unit, so rendering follows this term's
             // binding. A term from the public constructor renders with a null unit.
             return new NonZeroEntryWaitTimeReference(this, types);
         }
 
-        public override ICodeGenerator CreateReferenceWithArgs(SimulationCodeTypes types, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] args)
         {
             return new NonZeroEntryWaitTimeReference(this, types, args);
         }
 
-        public override void GenerateMembers(
+        public override void EmitMember(
             CodeTypeMemberCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -111,7 +112,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatements(
+        public override void EmitStatements(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -121,7 +122,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatementsAt(
+        public override void EmitStatementsAt(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options,
@@ -133,7 +134,7 @@ namespace App.Blocks
                 container, types, options, level, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateInitialization(
+        public override void EmitInitialization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -143,7 +144,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateCleanup(
+        public override void EmitFinalization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -157,7 +158,7 @@ namespace App.Blocks
                 this.queueFragment);
         }
 
-        public override Expression Unwrap()
+        public override Expression GetStatements()
         {
             // Only the fragment is passed on, so the container binding does not survive
             // unwrapping.

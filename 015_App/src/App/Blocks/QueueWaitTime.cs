@@ -7,6 +7,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -38,12 +39,12 @@ namespace App.Blocks
         /// The parameter hides the field, so the stored unit and the fragment take no part here.
         /// The emitter wraps EmptyComputation for the unit passed in.
         /// </summary>
-        public override CodeGenerator Compile(DataUnit containerUnit)
+        public override CodeGenerator Append(DataUnit containerUnit)
         {
-            return new IExpressionEmitter(new EmptyComputation()).CreateReference(containerUnit);
+            return new IExpressionEmitter(new EmptyComputation()).Append(containerUnit);
         }
 
-        public override CodeGenerator Rebind(DataUnit containerUnit)
+        public override CodeGenerator Prepend(DataUnit containerUnit)
         {
             // The fragment moves to the same unit as the new copy, keeping them paired.
             return new QueueWaitTime(containerUnit, this.queueFragment.Gradient(containerUnit));
@@ -53,7 +54,7 @@ namespace App.Blocks
         /// A non-queue argument gives Marker.Tertiary here, with no exception. This tests the
         /// Simplify form, while RequireQueueEntity tests the Normalize form.
         /// </summary>
-        public override Marker ResolveEntityKind()
+        public override Marker ToDescriptor()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Simplify().Options()))
             {
@@ -65,7 +66,7 @@ namespace App.Blocks
             }
         }
 
-        public override Marker RequireQueueEntity()
+        public override Marker ToReference()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Normalize().Options()))
             {
@@ -75,7 +76,7 @@ namespace App.Blocks
             throw new InvalidTermException(this.queueFragment, "Expected the queue entity");
         }
 
-        public override string GetDynamicsScript(string containerIndex)
+        public override string Translate(string containerIndex)
         {
             // The braces are doubled for string.Format, since a single brace would throw
             // FormatException. {0} takes the fragment described for the container index.
@@ -86,19 +87,19 @@ namespace App.Blocks
                 this.queueFragment.Describe(containerIndex));
         }
 
-        public override ICodeGenerator CreateReference(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             // The reference stores nothing but this term's container unit. The types and args are
             // not kept.
             return new WaitTimeReference(this, types);
         }
 
-        public override ICodeGenerator CreateReferenceWithArgs(SimulationCodeTypes types, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] args)
         {
             return new WaitTimeReference(this, types, args);
         }
 
-        public override void GenerateMembers(
+        public override void EmitMember(
             CodeTypeMemberCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -108,7 +109,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatements(
+        public override void EmitStatements(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -118,7 +119,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatementsAt(
+        public override void EmitStatementsAt(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options,
@@ -130,7 +131,7 @@ namespace App.Blocks
                 container, types, options, level, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateInitialization(
+        public override void EmitInitialization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -140,7 +141,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateCleanup(
+        public override void EmitFinalization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -154,7 +155,7 @@ namespace App.Blocks
                 this.queueFragment);
         }
 
-        public override Expression Unwrap()
+        public override Expression GetStatements()
         {
             // The function form holds only the fragment, so the container unit is lost.
             return new QueueWaitTimeFunction(this.queueFragment);

@@ -6,6 +6,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {
@@ -35,14 +36,14 @@ namespace App.Blocks
             this.queueFragment = queueFragment;
         }
 
-        public override CodeGenerator Compile(DataUnit containerUnit)
+        public override CodeGenerator Append(DataUnit containerUnit)
         {
             // The parameter shadows the field, so neither the stored unit nor the fragment is
             // used. The emitter wraps ConstantReturn(0) for the given unit.
-            return new IExpressionEmitter(new ConstantReturn(0)).CreateReference(containerUnit);
+            return new IExpressionEmitter(new ConstantReturn(0)).Append(containerUnit);
         }
 
-        public override CodeGenerator Rebind(DataUnit containerUnit)
+        public override CodeGenerator Prepend(DataUnit containerUnit)
         {
             // The fragment is rebound to the copy's own unit, so the two always match in a rebound
             // term.
@@ -53,7 +54,7 @@ namespace App.Blocks
         /// A non-queue argument is answered with Marker.Tertiary, not an exception. The test uses
         /// Simplify, whereas RequireQueueEntity uses Normalize.
         /// </summary>
-        public override Marker ResolveEntityKind()
+        public override Marker ToDescriptor()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Simplify().Options()))
             {
@@ -65,7 +66,7 @@ namespace App.Blocks
             }
         }
 
-        public override Marker RequireQueueEntity()
+        public override Marker ToReference()
         {
             if (TypeMask.IsBoxed(this.queueFragment.Normalize().Options()))
             {
@@ -76,7 +77,7 @@ namespace App.Blocks
             throw new InvalidTermException(this.queueFragment, "Expected the queue entity");
         }
 
-        public override string GetDynamicsScript(string containerIndex)
+        public override string Translate(string containerIndex)
         {
             // The braces are doubled so that string.Format emits literal braces. A single one
             // would raise FormatException. {0} is the fragment described for the container index.
@@ -87,19 +88,19 @@ namespace App.Blocks
                 this.queueFragment.Describe(containerIndex));
         }
 
-        public override ICodeGenerator CreateReference(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             // The reference holds just the container unit taken from this term. The types and args
             // passed here are not stored.
             return new ZeroEntryEnqueueCountReference(this, types);
         }
 
-        public override ICodeGenerator CreateReferenceWithArgs(SimulationCodeTypes types, CodeExpression[] args)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] args)
         {
             return new ZeroEntryEnqueueCountReference(this, types, args);
         }
 
-        public override void GenerateMembers(
+        public override void EmitMember(
             CodeTypeMemberCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -109,7 +110,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatements(
+        public override void EmitStatements(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -119,7 +120,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateStatementsAt(
+        public override void EmitStatementsAt(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options,
@@ -131,7 +132,7 @@ namespace App.Blocks
                 container, types, options, level, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateInitialization(
+        public override void EmitInitialization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -141,7 +142,7 @@ namespace App.Blocks
                 container, types, options, this.containerUnit, this.queueFragment);
         }
 
-        public override void GenerateCleanup(
+        public override void EmitFinalization(
             CodeStatementCollection container,
             SimulationCodeTypes types,
             CodeGenOptions options
@@ -155,7 +156,7 @@ namespace App.Blocks
                 this.queueFragment);
         }
 
-        public override Expression Unwrap()
+        public override Expression GetStatements()
         {
             // Only the fragment goes into Expressions2, so the container unit is not carried over.
             return new global::Expressions.Expressions2(this.queueFragment);

@@ -1,4 +1,6 @@
 namespace App.Blocks;
+    using Core = global::Core;
+    using Core2 = global::Core2;
 
 using System.CodeDom;
 

@@ -9,6 +9,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Expressions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks
 {

@@ -10,6 +10,7 @@ using App.CodeGeneration;
 using App.Streams;
 using App.Evaluation;
 using App.Facility;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 #nullable disable
 

@@ -1,9 +1,10 @@
 namespace App.Blocks
 {
+	using Core = global::Core;
 	using System;
 	using System.CodeDom;
 
-	using Core2;
+	using global::Core2;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;
@@ -105,18 +106,18 @@ namespace App.Blocks
 		/// <summary>
 		/// Return a default instance.
 		/// </summary>
-		public override CodeGenerator Compile (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The default is the double constant 0.0 and does not depend on the operand.
 			return new ComputeNodes.IExpressionEmitter (
 				new ComputeNodes.DoubleValueTerm (0d))
-				.CreateReference (unit);
+				.Append (unit);
 		}
 
 		/// <summary>
 		/// Clone the expression with substitution.
 		/// </summary>
-		public override CodeGenerator Rebind (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			// Gradient and the new scope use the same unit, so a rebound node never mixes the
 			// scope of one unit with an operand from another.
@@ -126,7 +127,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for inner clock.
 		/// </summary>
-		public override Marker TryResolveDefault ()
+		public override Marker ToDescriptor ()
 		{
 			// When the check after Simplify fails, the result falls back to Marker.Tertiary rather
 			// than throwing. OptionalNested marks an accepted operand.
@@ -140,7 +141,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for simulation run.
 		/// </summary>
-		public override Marker ResolveRequired ()
+		public override Marker ToReference ()
 		{
 			// The same IsCached check is applied after Normalize, but a failure here aborts with
 			// InvalidTermException.
@@ -154,7 +155,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Substitute the expression without typechecking.
 		/// </summary>
-		public override string BindToSimulation (string name)
+		public override string Translate (string name)
 		{
 			// Literal braces are written doubled because of String.Format. The operand's
 			// description under name fills {0}.
@@ -168,7 +169,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes)
+		public override Core.ICodeGenerator CreateExpression (SimulationCodeTypes codeTypes)
 		{
 			return new TotalWaitTimeBuilder (this, codeTypes);
 		}
@@ -176,7 +177,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
+		public override Core.ICodeGenerator CreateIndexedExpression (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
 		{
 			return new TotalWaitTimeBuilder (this, codeTypes, arguments);
 		}
@@ -184,7 +185,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary definitions.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			TotalWaitTimeGenerator.AddCounterMember (members, codeTypes, options, this.scope, this.operand);
 		}
@@ -192,7 +193,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			TotalWaitTimeGenerator.AddCounterStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -200,7 +201,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
+		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
 		{
 			// The indexed form forwards index to the generator together with the same scope and
 			// operand as the plain form.
@@ -210,7 +211,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary initialization statements.
 		/// </summary>
-		public override void AddPreamble (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			TotalWaitTimeGenerator.AddCounterReferenceStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -218,7 +219,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary finalization statements.
 		/// </summary>
-		public override void AddCleanup (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			TotalWaitTimeGenerator.AddCounterDirectStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -226,7 +227,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Partially evaluate the expression.
 		/// </summary>
-		public override Expression WrapOperand ()
+		public override Expression GetStatements ()
 		{
 			return new App.Streams.TotalWaitTimeWrapper (this.operand);
 		}

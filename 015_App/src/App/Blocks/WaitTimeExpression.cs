@@ -1,9 +1,10 @@
 namespace App.Blocks
 {
+	using Core = global::Core;
 	using System;
 	using System.CodeDom;
 
-	using Core2;
+	using global::Core2;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;
@@ -87,18 +88,18 @@ namespace App.Blocks
 		/// <summary>
 		/// Return a default instance.
 		/// </summary>
-		public override CodeGenerator Compile (DataUnit unit)
+		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The default is an empty computation and never depends on the operand.
 			return new ComputeNodes.IExpressionEmitter (
 				new App.Evaluation.EmptyComputation ())
-				.CreateReference (unit);
+				.Append (unit);
 		}
 
 		/// <summary>
 		/// Clone the expression with substitution.
 		/// </summary>
-		public override CodeGenerator Rebind (DataUnit unit)
+		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			// Scope and rebound operand both come from unit, so the two fields always describe the
 			// same unit.
@@ -108,7 +109,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for inner clock.
 		/// </summary>
-		public override Marker TryResolveDefault ()
+		public override Marker ToDescriptor ()
 		{
 			// Inner-clock typing falls back to Marker.Tertiary for an operand that fails IsCached
 			// after Simplify. GlobalNested marks acceptance.
@@ -122,7 +123,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the expression type for simulation run.
 		/// </summary>
-		public override Marker ResolveRequired ()
+		public override Marker ToReference ()
 		{
 			// Run typing applies the check after Normalize and throws InvalidTermException on
 			// failure instead of falling back.
@@ -136,7 +137,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Substitute the expression without typechecking.
 		/// </summary>
-		public override string BindToSimulation (string name)
+		public override string Translate (string name)
 		{
 			// Doubled braces emit literal braces from String.Format. Only {0}, the operand
 			// described under name, is replaced.
@@ -150,7 +151,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes)
+		public override Core.ICodeGenerator CreateExpression (SimulationCodeTypes codeTypes)
 		{
 			return new WaitTimeBuilder (this, codeTypes);
 		}
@@ -158,7 +159,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Return the fragment.
 		/// </summary>
-		public override Core.ICodeGenerator CreateBuilder (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
+		public override Core.ICodeGenerator CreateIndexedExpression (SimulationCodeTypes codeTypes, CodeExpression[] arguments)
 		{
 			return new WaitTimeBuilder (this, codeTypes, arguments);
 		}
@@ -166,7 +167,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary definitions.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitMember (CodeTypeMemberCollection members, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			WaitTimeGenerator.AddCounterMember (members, codeTypes, options, this.scope, this.operand);
 		}
@@ -174,7 +175,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			WaitTimeGenerator.AddCounterStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -182,7 +183,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary statements.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
+		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options, int index)
 		{
 			// The indexed overload differs only by forwarding index with the same scope and
 			// operand.
@@ -192,7 +193,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary initialization statements.
 		/// </summary>
-		public override void AddPreamble (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			WaitTimeGenerator.AddCounterReferenceStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -200,7 +201,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Add the necessary finalization statements.
 		/// </summary>
-		public override void AddCleanup (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
+		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
 			WaitTimeGenerator.AddCounterDirectStatement (statements, codeTypes, options, this.scope, this.operand);
 		}
@@ -208,7 +209,7 @@ namespace App.Blocks
 		/// <summary>
 		/// Partially evaluate the expression.
 		/// </summary>
-		public override Expression WrapOperand ()
+		public override Expression GetStatements ()
 		{
 			return new App.Streams.WaitTimeWrapper (this.operand);
 		}

@@ -2,8 +2,8 @@ namespace App.CodeGeneration;
 
 using System.CodeDom;
 using CacheHoldingMetrics;
-using Core;
-using Core2;
+using global::Core;
+using global::Core2;
 using CodeDomAdapters;
 using App.Expressions;
 

@@ -4,7 +4,7 @@ namespace App.CodeGeneration
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core2;
+    using global::Core2;
     using Model;
 
     /// <summary>

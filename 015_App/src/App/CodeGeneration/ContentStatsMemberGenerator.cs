@@ -4,7 +4,7 @@ namespace App.CodeGeneration
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core2;
+    using global::Core2;
 
     /// <summary>
     /// Generates the members that keep the content statistics of a storage.

@@ -4,6 +4,7 @@ using System.CodeDom;
 using Core;
 using Core2;
 using CodeDomAdapters;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.CodeGeneration
 {

@@ -26,11 +26,11 @@ namespace App.Evaluation
 		/// When evaluated directly rather than compiled, the term defers to an identity block over
 		/// the same unit.
 		/// </summary>
-		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
-			return new global::App.Facility.IdentityBlock().Evaluate(unit);
+			return new global::App.Facility.IdentityBlock().Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Compile(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			global::Core2.ChangeArgs context = unit.GetContext();
 			string prefix = "(advance-block-";
@@ -77,7 +77,7 @@ namespace App.Evaluation
 			this.names = (string[])null;
 			this.keys = keys;
 		}
-		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
 			// Evaluate uses the A factory and Compile uses the a factory. Both register the
 			// resulting unit as an input and return a reference to it.
@@ -85,7 +85,7 @@ namespace App.Evaluation
 			unit.GetInputs().F(result.B());
 			return new global::Expressions.MapReference(result.B());
 		}
-		public override global::CodeDomAdapters.Expression Compile(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			global::Model.h result = ((this.names != null) ? global::Model.h.a(unit, this.body, this.ranges, this.names) : global::Model.h.a(unit, this.body, this.ranges, this.keys));
 			unit.GetInputs().F(result.B());
@@ -138,7 +138,7 @@ namespace App.Evaluation
 			}
 			return builder.ToString();
 		}
-		public override global::CodeDomAdapters.Expression Apply(global::CodeDomAdapters.Expression term)
+		public override global::CodeDomAdapters.Expression Identity(global::CodeDomAdapters.Expression term)
 		{
 			if (this.names == null)
 			{
@@ -146,7 +146,7 @@ namespace App.Evaluation
 			}
 			return new global::App.Evaluation.SubscriptedTerm(term, this.ranges, this.names);
 		}
-		public override global::CodeDomAdapters.Expression ApplyUnary(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation)
+		public override global::CodeDomAdapters.Expression Transform(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation)
 		{
 			if (this.names == null)
 			{
@@ -158,7 +158,7 @@ namespace App.Evaluation
 		/// Every operand must have the same names, keys and ranges as this term, otherwise
 		/// InvalidTermException is thrown.
 		/// </summary>
-		public override global::CodeDomAdapters.Expression ApplyBinary(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other)
+		public override global::CodeDomAdapters.Expression Transform2(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other)
 		{
 			global::App.Evaluation.SubscriptedTerm first = this.AsSubscripted(other);
 			if (this.HasSameSubscripts(first))
@@ -171,7 +171,7 @@ namespace App.Evaluation
 			}
 			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
 		}
-		public override global::CodeDomAdapters.Expression ApplyTernary(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2)
+		public override global::CodeDomAdapters.Expression Transform3(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2)
 		{
 			global::App.Evaluation.SubscriptedTerm first = this.AsSubscripted(other1);
 			global::App.Evaluation.SubscriptedTerm second = this.AsSubscripted(other2);
@@ -185,7 +185,7 @@ namespace App.Evaluation
 			}
 			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
 		}
-		public override global::CodeDomAdapters.Expression ApplyQuaternary(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3)
+		public override global::CodeDomAdapters.Expression Transform4(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3)
 		{
 			global::App.Evaluation.SubscriptedTerm first = this.AsSubscripted(other1);
 			global::App.Evaluation.SubscriptedTerm second = this.AsSubscripted(other2);
@@ -200,7 +200,7 @@ namespace App.Evaluation
 			}
 			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
 		}
-		public override global::CodeDomAdapters.Expression ApplyQuinary(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3, global::CodeDomAdapters.Expression other4)
+		public override global::CodeDomAdapters.Expression Transform5(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3, global::CodeDomAdapters.Expression other4)
 		{
 			global::App.Evaluation.SubscriptedTerm first = this.AsSubscripted(other1);
 			global::App.Evaluation.SubscriptedTerm second = this.AsSubscripted(other2);
@@ -287,11 +287,11 @@ namespace App.Evaluation
 		{
 			this.block = block;
 		}
-		public override global::CodeDomAdapters.Expression Evaluate(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
-			return new global::App.Facility.IdentityBlock().Evaluate(unit);
+			return new global::App.Facility.IdentityBlock().Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Compile(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			global::Core2.ChangeArgs context = unit.GetContext();
 			string prefix = "(assemble-block-";

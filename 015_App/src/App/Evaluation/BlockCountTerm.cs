@@ -31,17 +31,17 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Delayed translation ignores the input and the counter and evaluates a fresh
 			// IdentityBlock.
-			return new IdentityBlock().Evaluate(unit);
+			return new IdentityBlock().Derivative(unit);
 		}
 
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			var context = unit.GetContext();
 			var index = counter++;

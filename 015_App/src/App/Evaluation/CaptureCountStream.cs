@@ -2,6 +2,7 @@
 
 namespace App.Evaluation
 {
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Stream form of the facility capture count, valid only where the dispatcher sends it.
 	/// </summary>
@@ -12,16 +13,16 @@ namespace App.Evaluation
 			this.FacilityExpr = fac;
 		}
 
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			// Trace is defined at the top of this file, so the assertion stays active in release
 			// builds.
 			System.Diagnostics.Trace.Assert(!info.GetContext().IsTransactSpace() || info.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 			// Evaluation returns the constant zero instead of a stream.
-			return (new App.Functions2.ConstantReturn(0)).Evaluate(info);
+			return (new App.Functions2.ConstantReturn(0)).Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			System.Diagnostics.Trace.Assert(!info.GetContext().IsTransactSpace() || info.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 			Core2.ChangeArgs mt = info.GetContext();

@@ -38,7 +38,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			var context = unit.GetContext();
 			// Post-increment hands out the current number and advances it, so names go "(cond-1)",
@@ -64,7 +64,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Prvides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			var context = unit.GetContext();
 			var index = counter++;

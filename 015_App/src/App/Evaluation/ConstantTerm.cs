@@ -32,7 +32,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			return TranslateConstant(unit, this.expression);
 		}
@@ -40,7 +40,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			return TranslateConstant(unit, this.expression);
 		}
@@ -84,14 +84,14 @@ namespace App.Evaluation
 			return new MapReference(value);
 		}
 
-		public override double? GetDoubleValue()
+		public override double? AsNullableDouble()
 		{
 			// These report the numeric value of the inner expression, if it has one, so the term
 			// can be folded like a literal.
 			return this.expression.AsNullableDouble();
 		}
 
-		public override int? GetIntValue()
+		public override int? AsNullableInt32()
 		{
 			return this.expression.AsNullableInt32();
 		}

@@ -75,7 +75,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Delayed translation uses the factory A and start translation uses a; everything else
 			// matches.
@@ -89,7 +89,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			ConveyorBuilder builder = ConveyorBuilder.a(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
 

@@ -30,7 +30,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Delayed translation goes straight to the derivative of the inner expression and
 			// creates no node.
@@ -40,7 +40,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			// When the context is already a TimerBase, the expression is translated in place
 			// rather than wrapped in another timer, so nested discrete terms add only one node.

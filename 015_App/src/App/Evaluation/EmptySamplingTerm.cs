@@ -23,7 +23,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Empty statistics need no translation and are returned as they are in both modes.
 			return this;
@@ -32,7 +32,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			return this;
 		}
@@ -40,7 +40,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Returns Qualeto expression.
 		/// </summary>
-		public override string ToSourceCode(string indent)
+		public override string Describe(string indent)
 		{
 			// The statistics are the empty int sampling statistics, not double ones; this must
 			// match the Render3 output and the ToString text.
@@ -50,7 +50,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Returns an 'at time' dependency.
 		/// </summary>
-		public override Marker GetEmptyState()
+		public override Marker Simplify()
 		{
 			// Both dependency kinds report the same WeakNested marker.
 			return new Marker(TypeMask.WeakNested);
@@ -59,7 +59,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Returns a 'start' dependency.
 		/// </summary>
-		public override Marker GetEmptyStateAlt()
+		public override Marker Normalize()
 		{
 			return new Marker(TypeMask.WeakNested);
 		}
@@ -67,7 +67,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Returns the code that contains the expression value.
 		/// </summary>
-		public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			return new EmptySamplingTerm.EmptySamplingCodeGenerator(this);
 		}
@@ -75,7 +75,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Returns the code that contains the expression value.
 		/// </summary>
-		public override ICodeGenerator CreateCodeGenerator(SimulationCodeTypes types, CodeExpression[] arguments)
+		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] arguments)
 		{
 			// The arguments are ignored because the value takes no inputs.
 			return new EmptySamplingTerm.EmptySamplingCodeGenerator(this);

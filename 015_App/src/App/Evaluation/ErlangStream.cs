@@ -1,5 +1,6 @@
 namespace App.Evaluation
 {
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Stream form of erlang, used outside transact space.
 	/// </summary>
@@ -14,12 +15,12 @@ namespace App.Evaluation
 		/// <summary>
 		/// Evaluation yields an empty stream; only probing declares the backing variable.
 		/// </summary>
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			return (new EmptyStreamExpression()).Evaluate(info);
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			Core2.ChangeArgs mt = info.GetContext();
 			// The static counter keeps each generated timer name distinct within the process, for

@@ -1,5 +1,7 @@
 namespace App.Evaluation
 {
+	using Core = global::Core;
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Error term returned where a function is not allowed; it carries its message until something
 	/// forces it.
@@ -15,17 +17,17 @@ namespace App.Evaluation
 		/// Evaluating and probing return the same instance, so the error travels unchanged up the
 		/// expression tree.
 		/// </summary>
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			return this;
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			return this;
 		}
 
-		public override Core2.Marker Kind()
+		public override Core2.Marker Simplify()
 		{
 			return Core2.Marker.Tertiary;
 		}
@@ -33,7 +35,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Forcing the term raises the stored message as an invalid-term exception.
 		/// </summary>
-		public override Core2.Marker Fail()
+		public override Core2.Marker Normalize()
 		{
 			throw new CacheMetricExpressions.InvalidTermException(this, this.Message);
 		}
@@ -41,17 +43,17 @@ namespace App.Evaluation
 		/// <summary>
 		/// An error term has no name or code of its own, so these members always throw.
 		/// </summary>
-		public override string ResolveName(string prefix)
+		public override string Describe(string prefix)
 		{
 			throw new System.InvalidOperationException();
 		}
 
-		public override Core.ICodeGenerator Invoke(Core2.SimulationCodeTypes info)
+		public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes info)
 		{
 			throw new System.InvalidOperationException();
 		}
 
-		public override Core.ICodeGenerator Invoke(Core2.SimulationCodeTypes info, System.CodeDom.CodeExpression[] ies)
+		public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes info, System.CodeDom.CodeExpression[] ies)
 		{
 			throw new System.InvalidOperationException();
 		}

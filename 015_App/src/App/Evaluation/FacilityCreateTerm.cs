@@ -29,7 +29,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'at time' translation.
 		/// </summary>
-		public override Expression TranslateDelayed(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			return this.Create(unit);
 		}
@@ -37,7 +37,7 @@ namespace App.Evaluation
 		/// <summary>
 		/// Provides 'start' translation.
 		/// </summary>
-		public override Expression Translate(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			return this.Create(unit);
 		}

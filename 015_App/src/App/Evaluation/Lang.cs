@@ -148,8 +148,8 @@ namespace App.Evaluation {
             // The extra node names take the main node's name as a prefix, for example
             // "(delayN-1).(diff)" and "(delayN-1).(singular)". This keeps the three nodes of one
             // delay grouped together.
-            var diffNode = new ResultNode(scope.GetContext(), $"{node.Name()}.(diff)");
-            ChangeNotice singularNode = new ListNode(scope.GetContext(), $"{node.Name()}.(singular)");
+            var diffNode = new ResultNode(scope.GetContext(), $"{node.SegmentName()}.(diff)");
+            ChangeNotice singularNode = new ListNode(scope.GetContext(), $"{node.SegmentName()}.(singular)");
             // The input unit lives on the diff node and synch lives on the singular node. Delay,
             // entity and value live on the timer node.
             var input = diffNode.Value().CreateUnit("(input)");
@@ -195,7 +195,7 @@ namespace App.Evaluation {
         /// Departing has no derivative form. This path evaluates an identity block and creates no
         /// depart unit.
         /// </summary>
-        public override Expression Derivative(DataUnit scope) => (new IdentityBlock()).Evaluate(scope);
+        public override Expression Derivative(DataUnit scope) => (new IdentityBlock()).Derivative(scope);
         public override Expression Gradient(DataUnit scope) => CreateValue(scope);
         private Expression CreateValue(DataUnit scope) {
             var context = scope.GetContext();

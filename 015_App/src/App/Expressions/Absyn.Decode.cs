@@ -290,7 +290,7 @@ namespace Core
 }
 namespace Model
 {
-    using Core;
+    using global::Core;
 
     public class NamedBinding : Expr
     {

@@ -330,51 +330,51 @@ namespace App.Expressions {
 		/// Suspends before the base call so that notifications raised during the detach are queued.
 		/// AttachResumed resumes only after its base call, and the two must be paired.
 		/// </summary>
-		protected override void DetachSuspended(global::CodeDomAdapters.TrackedSet x) {
+		protected override void OnOpening(global::CodeDomAdapters.TrackedSet x) {
 			this.SuspendNotifications();
-			base.DetachSuspended(x);
+			base.OnOpening(x);
 		}
 
 		/// <summary>
 		/// The base runs first, so the runnable is queued or run only after the base has seen it.
 		/// </summary>
-		protected override void DetachNotify(global::CodeDomAdapters.TrackedSet x, global::Core2.IRunnable y) {
-			base.DetachNotify(x, y);
+		protected override void OnProcess(global::CodeDomAdapters.TrackedSet x, global::Core2.IRunnable y) {
+			base.OnProcess(x, y);
 			this.RunOrQueue(y);
 		}
 
-		protected override void AttachResumed(global::CodeDomAdapters.TrackedSet x) {
-			base.AttachResumed(x);
+		protected override void OnOpened(global::CodeDomAdapters.TrackedSet x) {
+			base.OnOpened(x);
 			this.ResumeNotifications();
 		}
 		
-		protected override void DetachNodeSuspended(global::Core2.ChangeArgs x) {
+		protected override void ForwardContextOpen(global::Core2.ChangeArgs x) {
 			this.SuspendNotifications();
-			base.DetachNodeSuspended(x);
+			base.ForwardContextOpen(x);
 		}
 
-		protected override void DetachNodeNotify(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
-			base.DetachNodeNotify(x, y);
+		protected override void OnContextProcess(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
+			base.OnContextProcess(x, y);
 			this.RunOrQueue(y);
 		}
 
-		protected override void AttachNodeResumed(global::Core2.ChangeArgs x) {
-			base.AttachNodeResumed(x);
+		protected override void ForwardContextClose(global::Core2.ChangeArgs x) {
+			base.ForwardContextClose(x);
 			this.ResumeNotifications();
 		}
 
-		protected override void DetachItemSuspended(global::Core2.DataUnit x) {
+		protected override void OnBooting(global::Core2.DataUnit x) {
 			this.SuspendNotifications();
-			base.DetachItemSuspended(x);
+			base.OnBooting(x);
 		}
 
-		protected override void DetachItemNotify(global::Core2.DataUnit x, global::Core2.IRunnable y) {
-			base.DetachItemNotify(x, y);
+		protected override void OnNodeProcess(global::Core2.DataUnit x, global::Core2.IRunnable y) {
+			base.OnNodeProcess(x, y);
 			this.RunOrQueue(y);
 		}
 
-		protected override void AttachItemResumed(global::Core2.DataUnit x) {
-			base.AttachItemResumed(x);
+		protected override void OnBooted(global::Core2.DataUnit x) {
+			base.OnBooted(x);
 			this.ResumeNotifications();
 		}
 

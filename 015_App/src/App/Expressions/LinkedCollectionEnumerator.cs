@@ -1,6 +1,6 @@
 namespace App.Expressions
 {
-	using Core;
+	using global::Core;
 
 	using System.Collections;
 	using System.Diagnostics;

@@ -1,7 +1,7 @@
 namespace App.Expressions
 {
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
 
     /// <summary>
     /// A pipeline keeps links to an inner and an output stage and raises refresh, attach and detach
@@ -28,7 +28,7 @@ namespace App.Expressions
                 this);
             // Refresh ends by calling Attach, so a refresh registers this pipeline again and
             // raises the attached notification after the refreshing one.
-            this.Attach();
+            this.Activate();
         }
 
         public virtual void RefreshCore()
@@ -37,25 +37,25 @@ namespace App.Expressions
                 this);
             // RefreshCore ends by calling Detach, so it unregisters this pipeline and raises the
             // detached notification after the refreshing-core one.
-            this.Detach();
+            this.Deactivate();
         }
 
-        protected override void Attach()
+        protected override void Activate()
         {
             // The base attach runs first, so the pipeline is registered and announced only after
             // the base work has completed.
-            base.Attach();
+            base.Activate();
             PipelineRegistry.Register(
                 this);
             PipelineEvents.OnAttached(
                 this);
         }
 
-        protected override void Detach()
+        protected override void Deactivate()
         {
             // The base detach runs first, so unregistering and the detached notification follow
             // it; listeners see a pipeline that has already been detached.
-            base.Detach();
+            base.Deactivate();
             PipelineRegistry.Unregister(
                 this);
             PipelineEvents.OnDetached(
@@ -69,8 +69,8 @@ namespace App.Expressions
 
 namespace App.Expressions
 {
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
     using System.Reflection;
     using System.Runtime.CompilerServices;
 
@@ -203,7 +203,7 @@ namespace Core
 
 namespace Core
 {
-    using Core2;
+    using global::Core2;
     using System.Reflection;
     using System.Runtime.CompilerServices;
 

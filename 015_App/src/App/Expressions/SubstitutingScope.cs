@@ -64,7 +64,7 @@ namespace App.Expressions
         /// Return a dictionary of simulation units, which must cache internally all units.
         /// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Units()
+        public override global::Core2.ITermCollection Children()
         {
             return units;
         }
@@ -82,7 +82,7 @@ namespace App.Expressions
         /// Return the fully qualified prefix.
         /// </summary>
         [SpecialName]
-        public override string Name()
+        public override string SegmentName()
         {
             return prefix;
         }
@@ -494,7 +494,7 @@ namespace App.Expressions
             /// <summary>
             /// Bind the sensitive state to the new simulation unit.
             /// </summary>
-            protected override void OnLinkAdded(global::Core2.DataUnit unit)
+            protected override void RaiseChildAdded(global::Core2.DataUnit unit)
             {
                 if (!this.owner.substituting)
                 {
@@ -502,13 +502,13 @@ namespace App.Expressions
                     // removed again in OnLinkRemoved.
                     unit.B(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
-                base.OnLinkAdded(unit);
+                base.RaiseChildAdded(unit);
             }
 
             /// <summary>
             /// Unbind the sensitive state from the simulation unit.
             /// </summary>
-            protected override void OnLinkRemoved(global::Core2.DataUnit unit)
+            protected override void RaiseChildRemoved(global::Core2.DataUnit unit)
 			{
                 if (!this.owner.substituting)
                 {
@@ -516,7 +516,7 @@ namespace App.Expressions
                     // registered earlier by target and method.
                     unit.b(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
-                base.OnLinkRemoved(unit);
+                base.RaiseChildRemoved(unit);
 			}
 
 			/// <summary>

@@ -59,7 +59,7 @@ namespace App.Expressions
 		/// only dynamically and never proposes old (used) units for re-usage.
 		/// </summary>
         [SpecialName]
-        public override bool AllowsNesting()
+        public override bool IsCollapsed()
         {
             return true;
         }
@@ -68,7 +68,7 @@ namespace App.Expressions
 		/// Return a dictionary of simulation units, which must cache internally all units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Units()
+        public override global::Core2.ITermCollection Children()
         {
             return units;
         }
@@ -86,7 +86,7 @@ namespace App.Expressions
         /// Return the fully qualified prefix.
         /// </summary>
         [SpecialName]
-        public override string Name()
+        public override string SegmentName()
         {
             return prefix;
         }

@@ -62,7 +62,7 @@ namespace App.Expressions
 		/// must never be a fragment of a computation.
 		/// </summary>
         [SpecialName]
-        public override bool AllowsNesting()
+        public override bool IsCollapsed()
         {
             return true;
         }
@@ -81,7 +81,7 @@ namespace App.Expressions
 		/// In the transactional that-model, it is impossible to enable this property.
 		/// </summary>
         [SpecialName]
-        public override bool AllowsHidden()
+        public override bool IsPinned()
         {
             return true;
         }
@@ -90,7 +90,7 @@ namespace App.Expressions
 		/// Return a dictionary of simulation units, which must cache internally all units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Units()
+        public override global::Core2.ITermCollection Children()
         {
             return this.units;
         }
@@ -108,7 +108,7 @@ namespace App.Expressions
         /// Return the fully qualified prefix.
         /// </summary>
         [SpecialName]
-        public override string Name()
+        public override string SegmentName()
         {
             return this.prefix;
         }

@@ -1,5 +1,6 @@
 namespace App.Facility
 {
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Dispatches captureCount by computation space: the working-state function in transact space,
 	/// an error in nested block computations, and a stream elsewhere.
@@ -11,7 +12,7 @@ namespace App.Facility
 			this.FacilityExpr = fac;
 		}
 
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			// The transact-space test comes first, so it wins over the nested check.
 			if (info.GetContext().IsTransactSpace())
@@ -20,16 +21,16 @@ namespace App.Facility
 				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
 			// Reaching this point means the context is not transact space, which matches the
 			// assertion in the stream class.
-			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Evaluate(info);
+			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
 				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Probe(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
-			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Probe(info);
+			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Gradient(info);
 		}
 
 		public override string ToString()

@@ -26,12 +26,12 @@ public abstract class ContextualNode : ComputationFunction
 	/// <summary>
 	/// Relies on CreateOptionalInstance, which subclasses supply.
 	/// </summary>
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
 		return FiniteBlock.CreateNested(context, new ConstraintGenerator(CreateOptionalInstance()));
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
 		return OptionalBlock.CreateNested(context, CreateOptionalInstance());
 	}

@@ -1,17 +1,18 @@
 namespace App.Facility
 {
+    using Core2 = global::Core2;
     /// <summary>
     /// Passes the computation from Z to the stream parameter helper; only the nested form uses the
     /// checked variant.
     /// </summary>
     public abstract class DelegatingProcess : App.Expressions.ComputationFunction
     {
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             return App.Streams.ParameterComputation.Apply(ba, Z());
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             return App.Streams.ParameterComputation.ApplyChecked(ba, Z());
         }

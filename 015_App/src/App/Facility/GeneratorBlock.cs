@@ -1,5 +1,6 @@
 namespace App.Facility
 {
+    using Core2 = global::Core2;
     /// <summary>
     /// It represents the generator block.
     /// </summary>
@@ -14,7 +15,7 @@ namespace App.Facility
         /// Needs a transact scope in the context; any other context throws
         /// InvalidOperationException.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             App.Expressions.TransactScope v1 = (object)ba.GetContext() as App.Expressions.TransactScope;
             if (v1 != null)
@@ -39,7 +40,7 @@ namespace App.Facility
         /// The nested form stores the generator directly and marks it with the category that the
         /// nested blocks use.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             App.Expressions.TransactScope v1 = (object)ba.GetContext() as App.Expressions.TransactScope;
             if (v1 != null)

@@ -4,6 +4,7 @@ using CodeDomAdapters;
 using Core2;
 using Expressions;
 using Models;
+using CacheHoldingMetrics;
 
 namespace App.Facility;
 
@@ -23,7 +24,7 @@ public class IdentityBlock : ComputationFunction
 	{
 	}
 
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
 		var parentContext = context.GetContext();
 		var contextName = "(identity-block-" + nameId + ")";
@@ -38,7 +39,7 @@ public class IdentityBlock : ComputationFunction
 		return new MapReference(c0);
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
 		var parentContext = context.GetContext();
 		var contextName = "(identity-block-" + nameId + ")";
@@ -70,14 +71,14 @@ public class InitWrapper : ComputationFunction
 		this.Item = item;
 	}
 
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
-		return Item.Evaluate(context);
+		return Item.Derivative(context);
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
-		return Item.Evaluate(context);
+		return Item.Derivative(context);
 	}
 
 	public override string ToString()

@@ -5,6 +5,7 @@ using Expressions;
 using Models;
 using App.Blocks;
 using App.Expressions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Facility {
 	public partial class IntegrateExpression : ComputationFunction {

@@ -33,12 +33,12 @@ public class Invoke3Node : ComputationFunction
 		this.Third = third;
 	}
 
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
 		return Build(context, true);
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
 		return Build(context, false);
 	}
@@ -72,41 +72,41 @@ public class Invoke3Node : ComputationFunction
 		return new MapReference(target);
 	}
 
-	public override Expression Lift()
+	public override Expression Copy()
 	{
 		// The transforms from here on bypass the cells and apply Function directly to the three
 		// arguments through ApplyTernary on First, so no context is created.
 		return First.ApplyTernary(LiftResult, Second, Third);
 	}
 
-	public override Expression Bind(Expression other)
+	public override Expression Identity(Expression other)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).Bind(other), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Identity(other), Second, Third);
 	}
 
-	public override Expression MapWith(Func<Expression, Expression> mapper)
+	public override Expression Transform(Func<Expression, Expression> mapper)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).MapWith(mapper), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Transform(mapper), Second, Third);
 	}
 
-	public override Expression ZipWith(Func<Expression, Expression, Expression> zipper, Expression other)
+	public override Expression Transform2(Func<Expression, Expression, Expression> zipper, Expression other)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).ZipWith(zipper, other), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Transform2(zipper, other), Second, Third);
 	}
 
-	public override Expression Combine3(Func<Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2)
+	public override Expression Transform3(Func<Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).Combine3(combiner, other1, other2), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Transform3(combiner, other1, other2), Second, Third);
 	}
 
-	public override Expression Combine4(Func<Expression, Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2, Expression other3)
+	public override Expression Transform4(Func<Expression, Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2, Expression other3)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).Combine4(combiner, other1, other2, other3), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Transform4(combiner, other1, other2, other3), Second, Third);
 	}
 
-	public override Expression Combine5(Func<Expression, Expression, Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2, Expression other3, Expression other4)
+	public override Expression Transform5(Func<Expression, Expression, Expression, Expression, Expression, Expression> combiner, Expression other1, Expression other2, Expression other3, Expression other4)
 	{
-		return First.ApplyTernary((x, y, z) => Function(x, y, z).Combine5(combiner, other1, other2, other3, other4), Second, Third);
+		return First.ApplyTernary((x, y, z) => Function(x, y, z).Transform5(combiner, other1, other2, other3, other4), Second, Third);
 	}
 
 	public override string ToString()
@@ -116,6 +116,6 @@ public class Invoke3Node : ComputationFunction
 
 	private Expression LiftResult(Expression x, Expression y, Expression z)
 	{
-		return Function(x, y, z).Lift();
+		return Function(x, y, z).Copy();
 	}
 }

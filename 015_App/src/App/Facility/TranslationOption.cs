@@ -1,5 +1,7 @@
 namespace App.Facility
 {
+    using Core = global::Core;
+    using Core2 = global::Core2;
     /// <summary>
     /// The translation of the 'Facility.queueLength' function.
     /// </summary>
@@ -20,7 +22,7 @@ namespace App.Facility
         /// Picks one of three forms from the context: the transact-space term, an error when nested
         /// in block computation, or the plain computation form.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             // The transact-space test must come before the nesting test, so a query written inside
             // a transact is never rejected as nested.
@@ -42,7 +44,7 @@ namespace App.Facility
         /// Mirrors Evaluate in the same order of checks, but asks each helper for its nested form
         /// instead.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
@@ -81,17 +83,17 @@ namespace App.Facility
         /// Valid only in the transact space, which the assert enforces; the value returned here is
         /// a zero placeholder of double type.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
-            return new ComputeNodes.DoubleValueTerm(0.0d).TranslateDelayed(ba);
+            return new ComputeNodes.DoubleValueTerm(0.0d).Derivative(ba);
         }
 
         /// <summary>
         /// Only the facility term is rewritten against the unit; the wrapper stays a
         /// TotalHoldingTimeFunction, so its types and source form still apply.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
             return new TotalHoldingTimeFunction(facility.Gradient(ba));
@@ -101,7 +103,7 @@ namespace App.Facility
         /// A looped facility type gives an optional nested marker; any other facility type falls
         /// back to the tertiary marker.
         /// </summary>
-        public override Core2.Marker GetValueType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
             {
@@ -114,7 +116,7 @@ namespace App.Facility
         /// Unlike GetValueType, anything but a looped facility is rejected here, because a holding
         /// time has no meaning without a facility entity.
         /// </summary>
-        public override Core2.Marker GetEntityType()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
             {
@@ -127,7 +129,7 @@ namespace App.Facility
         /// Binds the facility computation and then returns the holding time of the bound facility;
         /// the doubled braces escape string.Format.
         /// </summary>
-        public override string ToSimulationSource(string ba)
+        public override string Describe(string ba)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityTotalHoldingTimeBlockExpression (r));\n}})", facility.Describe(ba));
         }
@@ -137,7 +139,7 @@ namespace App.Facility
             return new TotalHoldingTimeExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateExpressionWithArgs(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new TotalHoldingTimeExpression(this, ba, bb);
         }
@@ -210,18 +212,18 @@ namespace App.Facility
         /// Allowed outside the transact space or in a nested transact sub-space only; the value is
         /// a zero placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            return new ComputeNodes.DoubleValueTerm(0.0d).TranslateDelayed(ba);
+            return new ComputeNodes.DoubleValueTerm(0.0d).Derivative(ba);
         }
 
         /// <summary>
         /// Creates a fresh named input variable that holds the block computation and returns a
         /// reference to it rather than the computation itself.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -270,7 +272,7 @@ namespace App.Facility
         /// The placeholder combines empty statistics with a zero constant and is produced without
         /// any variable being created.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -281,7 +283,7 @@ namespace App.Facility
         /// Follows the same steps as TotalHoldingTimeBlock, but the stored value is the utilisation
         /// statistics block for the facility.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -321,7 +323,7 @@ namespace App.Facility
         /// Inside a transact, the query goes to the term form; outside any block, it goes to
         /// UtilisationCountStatsBlock.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
@@ -332,10 +334,10 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCountStats function cannot be nested within block computation");
             }
-            return new UtilisationCountStatsBlock(facility).Evaluate(ba);
+            return new UtilisationCountStatsBlock(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
@@ -346,7 +348,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCountStats function cannot be nested within block computation");
             }
-            return new UtilisationCountStatsBlock(facility).EvaluateNested(ba);
+            return new UtilisationCountStatsBlock(facility).Gradient(ba);
         }
 
         public override string ToString()
@@ -371,7 +373,7 @@ namespace App.Facility
         /// Same dispatch order as the other facility queries: transact space first, then the
         /// nesting error, then the plain form.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
@@ -385,7 +387,7 @@ namespace App.Facility
             return new N(facility).G(ba);
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
@@ -424,13 +426,13 @@ namespace App.Facility
         /// Valid only in the transact space; the value returned is an empty computation
         /// placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
             return new App.Evaluation.EmptyComputation().G(ba);
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
             return new WaitTimeFunction(facility.Gradient(ba));
@@ -440,7 +442,7 @@ namespace App.Facility
         /// Same shape as the total holding time term, but a looped facility gives a lazy nested
         /// marker here.
         /// </summary>
-        public override Core2.Marker GetValueType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
             {
@@ -449,7 +451,7 @@ namespace App.Facility
             return Core2.Marker.Tertiary;
         }
 
-        public override Core2.Marker GetEntityType()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
             {
@@ -461,7 +463,7 @@ namespace App.Facility
         /// <summary>
         /// Binds the facility computation and returns the wait time of the bound facility.
         /// </summary>
-        public override string ToSimulationSource(string ba)
+        public override string Describe(string ba)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityWaitTimeBlockExpression (r));\n}})", facility.Describe(ba));
         }
@@ -471,7 +473,7 @@ namespace App.Facility
             return new WaitTimeExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateExpressionWithArgs(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new WaitTimeExpression(this, ba, bb);
         }
@@ -524,7 +526,7 @@ namespace App.Facility
             facility = ba;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -535,7 +537,7 @@ namespace App.Facility
         /// Registers a new input variable that holds the wait-time block and returns a reference to
         /// it.
         /// </summary>
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -575,32 +577,32 @@ namespace App.Facility
         /// Inside a transact, the query goes to WaitTimeFunction; outside any block, it goes to
         /// WaitTimeBlock; a nested block gets an error.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
-                return new WaitTimeFunction(facility).Evaluate(ba);
+                return new WaitTimeFunction(facility).Derivative(ba);
             }
             if (ba.GetContext().j())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.waitTime function cannot be nested within block computation");
             }
-            return new WaitTimeBlock(facility).Evaluate(ba);
+            return new WaitTimeBlock(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             if (ba.GetContext().C())
             {
-                return new WaitTimeFunction(facility).EvaluateNested(ba);
+                return new WaitTimeFunction(facility).Gradient(ba);
             }
             if (ba.GetContext().j())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.waitTime function cannot be nested within block computation");
             }
-            return new WaitTimeBlock(facility).EvaluateNested(ba);
+            return new WaitTimeBlock(facility).Gradient(ba);
         }
 
         public override string ToString()
@@ -626,12 +628,12 @@ namespace App.Facility
             computation = ba;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             return Build(ba, computation);
         }
 
-        public override CodeDomAdapters.Expression EvaluateNested(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             return Build(ba, computation);
         }

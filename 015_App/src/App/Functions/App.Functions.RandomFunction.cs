@@ -2,6 +2,7 @@ using System;
 
 namespace App.Functions
 {
+    using Core2 = global::Core2;
     public partial class RandomFunction : App.Facility.GeneratorBlock
     {
         public RandomFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
@@ -96,11 +97,11 @@ namespace App.Functions
         /// In a transaction this delegates to RandomIntFunction, so the bounds are used there
         /// without any generator.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new RandomIntFunction(this.minValue, this.maxValue).Evaluate(unit);
+                return new RandomIntFunction(this.minValue, this.maxValue).Derivative(unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
             {
@@ -110,11 +111,11 @@ namespace App.Functions
             }
             else
             {
-                return base.Evaluate(unit);
+                return base.Derivative(unit);
             }
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -125,7 +126,7 @@ namespace App.Functions
             }
             else
             {
-                return base.Probe(unit);
+                return base.Gradient(unit);
             }
         }
 

@@ -38,7 +38,7 @@ namespace App.Functions
         /// <summary>
         /// Bind the translation to the specified unit.
         /// </summary>
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // Both operands are bound in the same pass, so a node never mixes bound and unbound
             // arguments.
@@ -51,12 +51,12 @@ namespace App.Functions
         /// <summary>
         /// Bind the translation to the specified unit.
         /// </summary>
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             return new BinaryArithmetic(
-                eleft.TransformAlt(unit),
+                eleft.Gradient(unit),
                 eop,
-                eright.TransformAlt(unit));
+                eright.Gradient(unit));
         }
 
         #region Type Checking
@@ -129,32 +129,32 @@ namespace App.Functions
         
         #endregion Type Checking
 
-        public override Marker Evaluate()
+        public override Marker Simplify()
         {
-            Marker left = eleft.Evaluate();
-            Marker right = eright.Evaluate();
+            Marker left = eleft.Simplify();
+            Marker right = eright.Simplify();
 
             // Both operands are evaluated before checking, even when the left one alone already
             // makes the result invalid.
             return new Marker(this.CheckTypes(left.Options(), right.Options()));
         }
 
-        public override Marker EvaluateChecked()
+        public override Marker Normalize()
         {
-            Marker left = eleft.EvaluateChecked();
-            Marker right = eright.EvaluateChecked();
+            Marker left = eleft.Normalize();
+            Marker right = eright.Normalize();
 
             return new Marker(this.CheckTypesStrict(left.Options(), right.Options()));
         }
 
-        public override String Translate(String prefix)
+        public override String Describe(String prefix)
         {
             // The script binds the left value to a and the right to b, then applies the operator;
             // the doubled braces are literal braces in String.Format.
             return String.Format(
                 "simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }})}})",
-                eleft.Translate(prefix),
-                eright.Translate(prefix),
+                eleft.Describe(prefix),
+                eright.Describe(prefix),
                 this.GetOperationCode());
         }
 
@@ -197,7 +197,7 @@ namespace App.Functions
         /// <summary>
         /// Represent the translation in the C# code.
         /// </summary>
-        public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             return new BinaryCodeGenerator(this, types);
         }
@@ -205,7 +205,7 @@ namespace App.Functions
         /// <summary>
         /// Represent the translation in the C# code.
         /// </summary>
-        public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
         {
             return new BinaryCodeGenerator(this, types, codes);
         }
@@ -241,11 +241,11 @@ namespace App.Functions
             {
                 if (leftCodes == null)
                 {
-                    return translation.eleft.GenerateCode(types);
+                    return translation.eleft.CreateExpression(types);
                 }
                 else
                 {
-                    return translation.eleft.GenerateCodeWithArguments(types, leftCodes);
+                    return translation.eleft.CreateIndexedExpression(types, leftCodes);
                 }
             }
 
@@ -253,11 +253,11 @@ namespace App.Functions
             {
                 if (leftCodes == null)
                 {
-                    return translation.eright.GenerateCode(types);
+                    return translation.eright.CreateExpression(types);
                 }
                 else
                 {
-                    return translation.eright.GenerateCodeWithArguments(types, leftCodes);
+                    return translation.eright.CreateIndexedExpression(types, leftCodes);
                 }
             }
 

@@ -32,7 +32,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return a simulation value within the specified computation unit.
 	/// </summary>
-	public override Expression Transform(DataUnit m) {
+	public override Expression Derivative(DataUnit m) {
 	    // Both operands are transformed into the same unit and a new operator is built, leaving
 	    // this instance unchanged.
 	    return new BinaryLogicOperator(left.Derivative(m), op, right.Derivative(m));
@@ -41,7 +41,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return a simulation variable within the specified computation unit.
 	/// </summary>
-	public override Expression TransformWithStats(DataUnit m) {
+	public override Expression Gradient(DataUnit m) {
 	    return new BinaryLogicOperator(left.Gradient(m), op, right.Gradient(m));
 	}
 
@@ -84,7 +84,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the result type.
 	/// </summary>
-	public override Marker InferType() {
+	public override Marker Simplify() {
 	    var result1 = left.Simplify();
 	    var result2 = right.Simplify();
 	    return new Marker(CombineTypes(result1.Options(), result2.Options()));
@@ -93,7 +93,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the evaluation type.
 	/// </summary>
-	public override Marker InferStrictType() {
+	public override Marker Normalize() {
 	    var eval1 = left.Normalize();
 	    var eval2 = right.Normalize();
 	    return new Marker(CombineTypesStrict(eval1.Options(), eval2.Options()));
@@ -104,7 +104,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Produce a simulation code.
 	/// </summary>
-	public override String ToScript(string p) {
+	public override String Describe(string p) {
 	    // The left value is bound to a, the right is evaluated into b inside the callback, and the
 	    // operator text combines them; doubled braces survive String.Format as literal braces.
 	    return String.Format(
@@ -134,14 +134,14 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the partially computed result for assembling the simulation code.
 	/// </summary>
-	public override ICodeGenerator CreateTranslator(SimulationCodeTypes p) {
+	public override ICodeGenerator CreateExpression(SimulationCodeTypes p) {
 	    return new BinaryLogicTranslator(this, p);
 	}
 
 	/// <summary>
 	/// Return the partially computed result for assembling the simulation code.
 	/// </summary>
-	public override ICodeGenerator CreateTranslator(SimulationCodeTypes p, CodeExpression[] q) {
+	public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes p, CodeExpression[] q) {
 	    return new BinaryLogicTranslator(this, p, q);
 	}
 

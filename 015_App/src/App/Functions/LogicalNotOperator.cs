@@ -29,7 +29,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return a simulation value within the specified computation unit.
 	/// </summary>
-	public override Expression Transform(DataUnit m) {
+	public override Expression Derivative(DataUnit m) {
 	    // Builds a new node over the transformed operand, keeping the same op.
 	    return new LogicalNotOperator(op, operand.Derivative(m));
 	}
@@ -37,7 +37,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return a simulation variable within the specified computation unit.
 	/// </summary>
-	public override Expression TransformWithStats(DataUnit m) {
+	public override Expression Gradient(DataUnit m) {
 	    return new LogicalNotOperator(op, operand.Gradient(m));
 	}
 
@@ -71,7 +71,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the result type.
 	/// </summary>
-	public override Marker InferType() {
+	public override Marker Simplify() {
 	    var result = operand.Simplify();
 	    return new Marker(CombineTypes(result.Options()));
 	}
@@ -79,7 +79,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the evaluation type.
 	/// </summary>
-	public override Marker InferStrictType() {
+	public override Marker Normalize() {
 	    var eval = operand.Normalize();
 	    return new Marker(CombineTypesStrict(eval.Options()));
 	}
@@ -89,7 +89,7 @@ namespace App.Functions {
 	/// <summary>
 	/// Produce a simulation code.
 	/// </summary>
-	public override String ToScript(string p) {
+	public override String Describe(string p) {
 	    // The operand value is bound to a and the negation is wrapped in simulation.Return.
 	    return String.Format(
 		"simulation.Bind({0}, function(a) {{ return {1}; }})",
@@ -112,14 +112,14 @@ namespace App.Functions {
 	/// <summary>
 	/// Return the partially computed result for assembling the simulation code.
 	/// </summary>
-	public override ICodeGenerator CreateTranslator(SimulationCodeTypes p) {
+	public override ICodeGenerator CreateExpression(SimulationCodeTypes p) {
 	    return new LogicalNotTranslator(this, p);
 	}
 
 	/// <summary>
 	/// Return the partially computed result for assembling the simulation code.
 	/// </summary>
-	public override ICodeGenerator CreateTranslator(SimulationCodeTypes p, CodeExpression[] q) {
+	public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes p, CodeExpression[] q) {
 	    return new LogicalNotTranslator(this, p, q);
 	}
 

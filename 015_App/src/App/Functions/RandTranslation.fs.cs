@@ -97,7 +97,7 @@ namespace App.Functions
         /// </summary>
         Expression mean;
 
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // At the top level of a block the call becomes a PoissonComputation; deeper inside a
             // block it is an error; anywhere else the base class decides.
@@ -114,11 +114,11 @@ namespace App.Functions
             return base.Transform(unit);
         }
 
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             if (unit.GetContext().IsBlockTopLevel())
             {
-                return new PoissonComputation(this.mean).TransformAlt(unit);
+                return new PoissonComputation(this.mean).Gradient(unit);
             }
 
             if (unit.GetContext().IsInsideBlock())
@@ -126,7 +126,7 @@ namespace App.Functions
                 return new ErrorMessage("The poisson function can be used only on the top level of block computations");
             }
 
-            return base.TransformAlt(unit);
+            return base.Gradient(unit);
         }
 
         protected override CodeGenerator CreateDistribution()
@@ -176,14 +176,14 @@ namespace App.Streams
 
         Expression mean;
 
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // Under Transform the stream is replaced by an empty stream; only TransformAlt creates
             // a real Poisson stream.
             return new EmptyStreamExpression().Transform(unit);
         }
 
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             ChangeArgs context = unit.GetContext();
             long id = counter++;

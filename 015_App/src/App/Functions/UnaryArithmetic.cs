@@ -31,7 +31,7 @@ namespace App.Functions
         /// <summary>
         /// Bind the translation to the specified unit.
         /// </summary>
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             return new UnaryArithmetic(
                 this.uop,
@@ -41,11 +41,11 @@ namespace App.Functions
         /// <summary>
         /// Bind the translation to the specified unit.
         /// </summary>
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             return new UnaryArithmetic(
                 this.uop,
-                this.operand.TransformAlt(unit));
+                this.operand.Gradient(unit));
         }
         
         #region Type Checking
@@ -67,7 +67,7 @@ namespace App.Functions
         /// </summary>
         bool IsArgumentSized()
         {
-            return TypeMask.IsSized(this.operand.Evaluate().Options());
+            return TypeMask.IsSized(this.operand.Simplify().Options());
         }
         
         TypeMask CheckType(TypeMask argumentMask)
@@ -124,26 +124,26 @@ namespace App.Functions
         
         #endregion Type Checking
 
-        public override Marker Evaluate()
+        public override Marker Simplify()
         {
-            Marker marker = this.operand.Evaluate();
+            Marker marker = this.operand.Simplify();
 
             return new Marker(this.CheckType(marker.Options()));
         }
 
-        public override Marker EvaluateChecked()
+        public override Marker Normalize()
         {
-            Marker marker = this.operand.EvaluateChecked();
+            Marker marker = this.operand.Normalize();
 
             return new Marker(this.CheckTypeStrict(marker.Options()));
         }
 
-        public override String Translate(String prefix)
+        public override String Describe(String prefix)
         {
             // The script binds the operand to a and applies the function to it.
             return String.Format(
                 "simulation.Bind({0}, function(a) {{ return {1}; }})",
-                this.operand.Translate(prefix),
+                this.operand.Describe(prefix),
                 this.GetOperationCode());
         }
 
@@ -207,7 +207,7 @@ namespace App.Functions
         /// <summary>
         /// Represent the translation in the C# code.
         /// </summary>
-        public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
         {
             return new UnaryCodeGenerator(this, types);
         }
@@ -215,7 +215,7 @@ namespace App.Functions
         /// <summary>
         /// Represent the translation in the C# code.
         /// </summary>
-        public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
         {
             return new UnaryCodeGenerator(this, types, codes);
         }
@@ -249,11 +249,11 @@ namespace App.Functions
             {
                 if (argumentCodes == null)
                 {
-                    return translation.operand.GenerateCode(types);
+                    return translation.operand.CreateExpression(types);
                 }
                 else
                 {
-                    return translation.operand.GenerateCodeWithArguments(types, argumentCodes);
+                    return translation.operand.CreateIndexedExpression(types, argumentCodes);
                 }
             }
 

@@ -83,13 +83,13 @@ namespace App.Functions
 		}
 
 		/// <summary>Simplifies the term.</summary>
-		public override Expression Evaluate(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Option 3 is tested first: in that context the block form acts as the plain normal
 			// generator instead of a block computation.
 			if (unit.GetContext().IsOption3())
 			{
-				return new NormalFunction(mean, deviation).Evaluate(unit);
+				return new NormalFunction(mean, deviation).Derivative(unit);
 			}
 			// Under option 18 the function is rejected with an error term rather than compiled,
 			// since it is allowed only at the top level of block computations.
@@ -98,23 +98,23 @@ namespace App.Functions
 				return new ErrorMessage("The normal function can be used only on the top level of block computations");
 			}
 			// Any other context falls back to the base block handling.
-			return base.Evaluate(unit);
+			return base.Derivative(unit);
 		}
 
 		/// <summary>Simplifies the term.</summary>
-		public override Expression Probe(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			if (unit.GetContext().IsOption3())
 			{
 				// Same context rules as Evaluate, but the plain generator is evaluated through its
 				// nested entry point.
-				return new NormalFunction(mean, deviation).EvaluateNested(unit);
+				return new NormalFunction(mean, deviation).Gradient(unit);
 			}
 			if (unit.GetContext().IsOption18())
 			{
 				return new ErrorMessage("The normal function can be used only on the top level of block computations");
 			}
-			return base.Probe(unit);
+			return base.Gradient(unit);
 		}
 
 		/// <summary>Gets the generator.</summary>

@@ -31,62 +31,62 @@ public class ConstantReturn : ActionBase
 	/// <summary>
 	/// The int is widened to double before comparing, so 3 matches 3.0 but not 3.5.
 	/// </summary>
-	public override bool Matches(double arg)
+	public override bool HasValueAt(double arg)
 	{
 		return Value == arg;
 	}
 
-	public override bool Matches(int arg)
+	public override bool HasIndexAt(int arg)
 	{
 		return Value == arg;
 	}
 
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
 		return this;
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
 		return this;
 	}	
 
-	public override DynamicValue ToRational()
+	public override DynamicValue ResultType()
 	{
 		return DynamicValue.FromInt(Value);
 	}
 
-	public override Marker AnalyzeType() {
+	public override Marker Simplify() {
 		return new Marker(TypeMask.SizedNested);
 	}
 
-	public override Marker AnalyzeTypeStrict() {
+	public override Marker Normalize() {
 		return new Marker(TypeMask.SizedNested);
 	}
 
-	public override string ToScript(string identation)
+	public override string Describe(string identation)
 	{
 		// Invariant formatting keeps the script identical across cultures, for example -5 becomes
 		// "-5" regardless of locale.
 		return $"simulation.Return(TranslationOptionModule.FromInt({Convert.ToString(Value, NumberFormatInfo.InvariantInfo)}))";
 	}
 
-	public override double? AsDouble()
+	public override double? AsNullableDouble()
 	{
 		return Value;
 	}
 
-	public override int? AsInt()
+	public override int? AsNullableInt32()
 	{
 		return Value;
 	}
 
-	public override ICodeGenerator Emit(SimulationCodeTypes context)
+	public override ICodeGenerator CreateExpression(SimulationCodeTypes context)
 	{
 		return new ConstantEmitter(this);
 	}
 
-	public override ICodeGenerator EmitWithArgs(SimulationCodeTypes context, CodeExpression[] arguments) {
+	public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes context, CodeExpression[] arguments) {
 		return new ConstantEmitter(this);
 	}
 

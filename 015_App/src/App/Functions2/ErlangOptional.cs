@@ -1,5 +1,6 @@
 namespace App.Functions2
 {
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Chooses the erlang form by computation space: the generator block in transact space, an
 	/// error in nested block computations, and the base contextual node elsewhere.
@@ -25,25 +26,25 @@ namespace App.Functions2
 
 		private CodeDomAdapters.Expression Arg2;
 
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			// The transact-space test comes first, so the nested check only decides for contexts
 			// that are not transact space.
 			if (info.GetContext().IsTransactSpace())
-				return (new Erlang(this.Arg1, this.Arg2)).Evaluate(info);
+				return (new Erlang(this.Arg1, this.Arg2)).Derivative(info);
 			// Nested block computations get an error term instead of a generator.
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The erlang function can be used only on the top level of block computations");
-			return base.Evaluate(info);
+			return base.Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
-				return (new Erlang(this.Arg1, this.Arg2)).Probe(info);
+				return (new Erlang(this.Arg1, this.Arg2)).Gradient(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The erlang function can be used only on the top level of block computations");
-			return base.Probe(info);
+			return base.Gradient(info);
 		}
 
 		/// <summary>

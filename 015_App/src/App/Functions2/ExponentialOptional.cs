@@ -1,5 +1,6 @@
 namespace App.Functions2
 {
+	using Core2 = global::Core2;
 	/// <summary>
 	/// Chooses the exponential form by computation space, in the same order as the erlang function.
 	/// </summary>
@@ -18,24 +19,24 @@ namespace App.Functions2
 			this.Arg = value;
 		}
 
-		public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
 			// The transact-space test comes first, so the nested check only decides for contexts
 			// that are not transact space.
 			if (info.GetContext().IsTransactSpace())
-				return (new Exponential(this.Arg)).Evaluate(info);
+				return (new Exponential(this.Arg)).Derivative(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The exponential function can be used only on the top level of block computations");
-			return base.Evaluate(info);
+			return base.Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Probe(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
-				return (new Exponential(this.Arg)).Probe(info);
+				return (new Exponential(this.Arg)).Gradient(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The exponential function can be used only on the top level of block computations");
-			return base.Probe(info);
+			return base.Gradient(info);
 		}
 
 		/// <summary>

@@ -25,15 +25,15 @@ public class IfThenElse : ActionBase
 		this.FalseFunction = falseFunction;
 	}
 	
-	public override Expression Evaluate(DataUnit context)
+	public override Expression Derivative(DataUnit context)
 	{
 		// All three parts are evaluated eagerly, whatever the predicate's value turns out to be.
-		return new IfThenElse(Predicate.Evaluate(context), TrueFunction.Evaluate(context), FalseFunction.Evaluate(context));
+		return new IfThenElse(Predicate.Derivative(context), TrueFunction.Derivative(context), FalseFunction.Derivative(context));
 	}
 
-	public override Expression Probe(DataUnit context)
+	public override Expression Gradient(DataUnit context)
 	{
-		return new IfThenElse(Predicate.Probe(context), TrueFunction.Probe(context), FalseFunction.Probe(context));
+		return new IfThenElse(Predicate.Gradient(context), TrueFunction.Gradient(context), FalseFunction.Gradient(context));
 	}
 
 	/// <summary>
@@ -90,35 +90,35 @@ public class IfThenElse : ActionBase
 		return returnValueType;
 	}
 
-	public override Marker AnalyzeType()
+	public override Marker Simplify()
 	{
-		return new Marker(StaticReturnSignature(Predicate.AnalyzeType().Options(), TrueFunction.AnalyzeType().Options(), FalseFunction.AnalyzeType().Options()));
+		return new Marker(StaticReturnSignature(Predicate.Simplify().Options(), TrueFunction.Simplify().Options(), FalseFunction.Simplify().Options()));
 	}
 
-	public override Marker AnalyzeTypeStrict()
+	public override Marker Normalize()
 	{
-		return new Marker(ReturnSignature(Predicate.AnalyzeTypeStrict().Options(), TrueFunction.AnalyzeTypeStrict().Options(), FalseFunction.AnalyzeTypeStrict().Options()));
+		return new Marker(ReturnSignature(Predicate.Normalize().Options(), TrueFunction.Normalize().Options(), FalseFunction.Normalize().Options()));
 	}
 
 	/// <summary>
 	/// The predicate is bound first, and both branch scripts are built before
 	/// TranslationOptionModule.IfThenElse picks one of them.
 	/// </summary>
-	public override string ToScript(string identation)
+	public override string Describe(string identation)
 	{
-		return $@"simulation.Bind({Predicate.ToScript(identation)}, function(c) {{
-  var t = {TrueFunction.ToScript(identation)};
-  var f = {FalseFunction.ToScript(identation)};
+		return $@"simulation.Bind({Predicate.Describe(identation)}, function(c) {{
+  var t = {TrueFunction.Describe(identation)};
+  var f = {FalseFunction.Describe(identation)};
   return TranslationOptionModule.IfThenElse(c, t, f);
 }})";
 	}
 
-	public override ICodeGenerator Emit(SimulationCodeTypes context)
+	public override ICodeGenerator CreateExpression(SimulationCodeTypes context)
 	{
 		return new IfThenElseEmitter(this, context);
 	}
 
-	public override ICodeGenerator EmitWithArgs(SimulationCodeTypes context, CodeExpression[] arguments)
+	public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes context, CodeExpression[] arguments)
 	{
 		return new IfThenElseEmitter(this, context, arguments);
 	}
@@ -153,11 +153,11 @@ public class IfThenElse : ActionBase
 			// is passed on to every part.
 			if(Arguments == null)
 			{
-				return Owner.Predicate.Emit(context);
+				return Owner.Predicate.CreateExpression(context);
 			}
 			else
 			{
-				return Owner.Predicate.EmitWithArgs(context, Arguments);
+				return Owner.Predicate.CreateIndexedExpression(context, Arguments);
 			}
 		}
 
@@ -165,11 +165,11 @@ public class IfThenElse : ActionBase
 		{
 			if (Arguments == null)
 			{
-				return Owner.TrueFunction.Emit(context);
+				return Owner.TrueFunction.CreateExpression(context);
 			}
 			else
 			{
-				return Owner.TrueFunction.EmitWithArgs(context, Arguments);
+				return Owner.TrueFunction.CreateIndexedExpression(context, Arguments);
 			}
 		}
 
@@ -177,11 +177,11 @@ public class IfThenElse : ActionBase
 		{
 			if (Arguments == null)
 			{
-				return Owner.FalseFunction.Emit(context);
+				return Owner.FalseFunction.CreateExpression(context);
 			}
 			else
 			{
-				return Owner.FalseFunction.EmitWithArgs(context, Arguments);
+				return Owner.FalseFunction.CreateIndexedExpression(context, Arguments);
 			}
 		}
 

@@ -6,7 +6,7 @@ using Core2;
 using App.CodeGeneration;
 
 namespace App.Generators {
-    using Core;
+    using global::Core;
     
     public class ArrayTimePointGenerator : CodeGenBase {
 

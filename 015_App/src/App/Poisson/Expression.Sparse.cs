@@ -5,10 +5,11 @@ namespace App.Poisson
 	using App.Streams;
 	using CodeDomAdapters;
 	using ComputeNodes;
-	using Core;
-	using Core2;
+	using global::Core;
+	using global::Core2;
 	using Expressions;
 	using Simulation.Expressions;
+	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 	/// <summary>
 	/// Represents the vector of normal distribution parameters.

@@ -8,6 +8,7 @@ using CacheMetricExpressions;
 using App.Blocks;
 using App.CodeGeneration;
 using App.Functions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Poisson
 {
@@ -64,7 +65,7 @@ namespace App.Poisson
 		/// <summary>
 		/// Return the result type without throwing an exception.
 		/// </summary>
-		public override Marker GetResultType ()
+		public override Marker ToDescriptor ()
 		{
 			// Both arguments must pass IsOption2 after Simplify; a failure yields Marker.Tertiary
 			// instead of an exception. Keep these checks in step with GetScalarType.
@@ -82,7 +83,7 @@ namespace App.Poisson
 		/// <summary>
 		/// Perform the analysis of the expression.
 		/// </summary>
-		public override Marker GetScalarType ()
+		public override Marker ToReference ()
 		{
 			// Same checks as GetResultType but on Normalize, throwing InvalidTermException that
 			// names the failing argument.
@@ -179,7 +180,7 @@ namespace App.Poisson
 		/// <summary>
 		/// Return the block function.
 		/// </summary>
-		public override Expression ToCommand ()
+		public override Expression GetStatements ()
 		{
 			return new NormalBlockFunction (arg1, arg2);
 		}

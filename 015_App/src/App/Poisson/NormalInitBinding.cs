@@ -7,6 +7,7 @@ using CacheMetricExpressions;
 using App.CodeGeneration;
 using App.Facility;
 using App.Functions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Poisson
 {
@@ -87,7 +88,7 @@ namespace App.Poisson
 		/// <summary>
 		/// Return the result type without throwing an exception.
 		/// </summary>
-		public override Marker GetResultType ()
+		public override Marker ToDescriptor ()
 		{
 			// Only the first two arguments are checked here; the rest of the result type comes
 			// from the base class. Keep this in step with GetScalarType.
@@ -101,14 +102,14 @@ namespace App.Poisson
 			}
 			else
 			{
-				return base.GetResultType ();
+				return base.ToDescriptor ();
 			}
 		}
 
 		/// <summary>
 		/// Perform the analysis of the expression.
 		/// </summary>
-		public override Marker GetScalarType ()
+		public override Marker ToReference ()
 		{
 			// Throws InvalidTermException naming the failing argument before deferring to the base
 			// class.
@@ -122,7 +123,7 @@ namespace App.Poisson
 			}
 			else
 			{
-				return base.GetScalarType ();
+				return base.ToReference ();
 			}
 		}
 
@@ -208,7 +209,7 @@ namespace App.Poisson
 		/// <summary>
 		/// Return the block function.
 		/// </summary>
-		public override Expression ToCommand ()
+		public override Expression GetStatements ()
 		{
 			// source is dereferenced, so this needs a bound expression; init units get the block
 			// function wrapped in InitWrapper.

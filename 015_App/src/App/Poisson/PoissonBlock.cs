@@ -11,8 +11,9 @@ namespace App.Poisson
     using CacheHoldingMetrics;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
+    using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 
     /// <summary>

@@ -6,6 +6,7 @@ using CodeDomAdapters;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using App.Functions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Poisson
 {

@@ -7,6 +7,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using App.Facility;
 using App.Functions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Poisson
 {

@@ -6,6 +6,7 @@ using Expressions;
 using Expressions2;
 using BlockExpressions;
 using App.Expressions;
+using App.Evaluation;
 
 namespace App.Queueing
 {

@@ -8,6 +8,7 @@ using F;
 using Blocks;
 using Expressions;
 using Expressions2;
+using App.Evaluation;
 
 namespace App.Queueing
 {

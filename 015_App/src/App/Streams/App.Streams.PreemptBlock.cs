@@ -2,6 +2,8 @@ using System;
 
 namespace App.Streams
 {
+    using Core = global::Core;
+    using Core2 = global::Core2;
     public partial class PreemptBlock : App.Expressions.ComputationFunction
     {
         /// <summary>
@@ -43,14 +45,14 @@ namespace App.Streams
         /// Outside probing, a preempt block evaluates to the identity block, so the surrounding
         /// computation's value passes through unchanged.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Evaluate(unit); }
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Each call makes a new, uniquely named child value under the unit's context, and the
         /// caller gets back a reference to that child rather than the block itself. Calling it
         /// twice for the same expression gives two separate children, such as ids 3 and 4.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             Core2.ChangeArgs space = unit.GetContext();
             String prefix = "(preempt-block-";
@@ -111,13 +113,13 @@ namespace App.Streams
         /// Like the preempt block, evaluation yields the identity block and does not change the
         /// passed value.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Evaluate(unit); }
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Same allocation scheme as the preempt block, except that the child is created inside a
         /// transact scope named "(priority-block-N)".
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             Core2.ChangeArgs space = unit.GetContext();
             String prefix = "(priority-block-";
@@ -162,13 +164,13 @@ namespace App.Streams
         /// <summary>
         /// Evaluation yields the identity block. The queue effect exists only in the probed child.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Evaluate(unit); }
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Creates a transact scope named "(queue-block-N)", registers its value child on the unit,
         /// and returns a reference to it.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             Core2.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-block-";
@@ -200,17 +202,17 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation gives the constant 0 in place of the live
         /// content.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+            return new App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
         /// Probes the queue sub-expression under the same unit and wraps the result again, so the
         /// probed tree keeps this node's shape.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueContentExpression(this.queue.Probe(unit));
@@ -220,7 +222,7 @@ namespace App.Streams
         /// A boxed queue type gives a sized nested marker. Any other type gives Marker.Tertiary
         /// here instead of failing, unlike the strict variant.
         /// </summary>
-        public override Core2.Marker AnalyzeType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
             {
@@ -235,7 +237,7 @@ namespace App.Streams
         /// Strict typing rejects anything that is not boxed by throwing InvalidTermException, with
         /// the queue term attached for the message.
         /// </summary>
-        public override Core2.Marker AnalyzeTypeStrict()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
             {
@@ -250,7 +252,7 @@ namespace App.Streams
         /// The doubled braces are String.Format escapes and come out as single braces in the
         /// script. Only {0} is replaced, by the queue's own script.
         /// </summary>
-        public override String ToScript(String indent)
+        public override String Describe(String indent)
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentBlockExpression (r));\n" +
@@ -311,10 +313,10 @@ namespace App.Streams
         /// The assert rejects a plain transact space unless it is also a nested sub-space. Plain
         /// evaluation gives 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+            return new App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
@@ -322,7 +324,7 @@ namespace App.Streams
         /// Value4, and stores the content block in it. The caller gets back a reference to that
         /// child.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Core2.ChangeArgs space = unit.GetContext();
@@ -357,13 +359,13 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation picks between empty statistics and the
         /// constant 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueContentStatsExpression(this.queue.Probe(unit));
@@ -372,7 +374,7 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a lazy nested marker, and any other type gives Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker AnalyzeType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
             {
@@ -387,7 +389,7 @@ namespace App.Streams
         /// A non-boxed queue throws InvalidTermException, the same rule as the other strict checks
         /// in this file.
         /// </summary>
-        public override Core2.Marker AnalyzeTypeStrict()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
             {
@@ -401,7 +403,7 @@ namespace App.Streams
         /// <summary>
         /// Braces are doubled so that String.Format emits literal braces around the callback body.
         /// </summary>
-        public override String ToScript(String indent)
+        public override String Describe(String indent)
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentStatsBlockExpression (r));\n" +
@@ -444,7 +446,7 @@ namespace App.Streams
         /// Same space rule as the other block classes. Plain evaluation gives the same
         /// empty-statistics choice as the expression form.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
@@ -454,7 +456,7 @@ namespace App.Streams
         /// The value child is named "(queue-content-stats-N)", carries category Value4, and holds
         /// QueueContentStats for the queue.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Core2.ChangeArgs space = unit.GetContext();
@@ -487,11 +489,11 @@ namespace App.Streams
         /// The transact check comes first. A nested sub-space therefore becomes an error only when
         /// the context is not also reported as a transact space.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueContentStatsExpression(this.queue).Evaluate(unit);
+                return new QueueContentStatsExpression(this.queue).Derivative(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 // The error is returned as an expression value rather than thrown, so translation
@@ -499,7 +501,7 @@ namespace App.Streams
                 return new App.Evaluation.ErrorMessage("The Queue.contentStats function cannot be nested within block computation");
             } else
             {
-                return new QueueContentStatsBlock(this.queue).Evaluate(unit);
+                return new QueueContentStatsBlock(this.queue).Derivative(unit);
             }
         }
 
@@ -507,17 +509,17 @@ namespace App.Streams
         /// Uses the same three-way split as Evaluate, so evaluation and probing always pick the
         /// same variant for a context.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueContentStatsExpression(this.queue).Probe(unit);
+                return new QueueContentStatsExpression(this.queue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.contentStats function cannot be nested within block computation");
             } else
             {
-                return new QueueContentStatsBlock(this.queue).Probe(unit);
+                return new QueueContentStatsBlock(this.queue).Gradient(unit);
             }
         }
 
@@ -539,17 +541,17 @@ namespace App.Streams
         /// and the last branch goes to QueueContentBlock, whose assert accepts a non-transact
         /// space.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueContentExpression(this.queue).Evaluate(unit);
+                return new QueueContentExpression(this.queue).Derivative(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.content function cannot be nested within block computation");
             } else
             {
-                return new QueueContentBlock(this.queue).Evaluate(unit);
+                return new QueueContentBlock(this.queue).Derivative(unit);
             }
         }
 
@@ -557,17 +559,17 @@ namespace App.Streams
         /// Probing follows the same branches, so a probe never builds the block inside a
         /// transaction.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueContentExpression(this.queue).Probe(unit);
+                return new QueueContentExpression(this.queue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.content function cannot be nested within block computation");
             } else
             {
-                return new QueueContentBlock(this.queue).Probe(unit);
+                return new QueueContentBlock(this.queue).Gradient(unit);
             }
         }
 
@@ -587,16 +589,16 @@ namespace App.Streams
         /// <summary>
         /// Requires a transact space. Plain evaluation gives the constant 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+            return new App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
         /// Probes the queue operand and rebuilds this node around the result.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueEnqueueCountExpression(this.queue.Probe(unit));
@@ -605,7 +607,7 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a sized nested marker. Any other type falls back to Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker AnalyzeType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
             {
@@ -619,7 +621,7 @@ namespace App.Streams
         /// <summary>
         /// A non-boxed queue throws InvalidTermException.
         /// </summary>
-        public override Core2.Marker AnalyzeTypeStrict()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
             {
@@ -633,7 +635,7 @@ namespace App.Streams
         /// <summary>
         /// The callback body calls the enqueue count expression on the bound queue value r.
         /// </summary>
-        public override String ToScript(String indent)
+        public override String Describe(String indent)
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueEnqueueCountBlockExpression (r));\n" +
@@ -679,17 +681,17 @@ namespace App.Streams
         /// <summary>
         /// Outside a transaction or in a nested sub-space. Plain evaluation gives 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Evaluate(unit);
+            return new App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
         /// Creates a child named "(queue-enqueue-count-N)" with category Value4 that holds
         /// QueueEnqueueCount, and returns a reference to that child.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Core2.ChangeArgs space = unit.GetContext();
@@ -718,31 +720,31 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueEnqueueCountExpression(this.queue).Evaluate(unit);
+                return new QueueEnqueueCountExpression(this.queue).Derivative(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.enqueueCount function cannot be nested within block computation");
             } else
             {
-                return new QueueEnqueueCountBlock(this.queue).Evaluate(unit);
+                return new QueueEnqueueCountBlock(this.queue).Derivative(unit);
             }
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueEnqueueCountExpression(this.queue).Probe(unit);
+                return new QueueEnqueueCountExpression(this.queue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.enqueueCount function cannot be nested within block computation");
             } else
             {
-                return new QueueEnqueueCountBlock(this.queue).Probe(unit);
+                return new QueueEnqueueCountBlock(this.queue).Gradient(unit);
             }
         }
 
@@ -763,13 +765,13 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation yields an empty computation rather than a
         /// number.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Evaluation.EmptyComputation().Evaluate(unit);
+            return new App.Evaluation.EmptyComputation().Derivative(unit);
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueNonZeroEntryWaitTimeExpression(this.queue.Probe(unit));
@@ -779,7 +781,7 @@ namespace App.Streams
         /// A boxed queue gives lazy nested, any other type gives Marker.Tertiary, and the strict
         /// variant throws.
         /// </summary>
-        public override Core2.Marker AnalyzeType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
             {
@@ -790,7 +792,7 @@ namespace App.Streams
             }
         }
 
-        public override Core2.Marker AnalyzeTypeStrict()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
             {
@@ -805,7 +807,7 @@ namespace App.Streams
         /// Braces in the template are doubled for String.Format, and {0} becomes the queue's
         /// script.
         /// </summary>
-        public override String ToScript(String indent)
+        public override String Describe(String indent)
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueNonZeroEntryWaitTimeBlockExpression (r));\n" +
@@ -848,11 +850,11 @@ namespace App.Streams
         /// Only the transact branch builds the expression form. The error branch returns a value
         /// and throws nothing.
         /// </summary>
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueNonZeroEntryWaitTimeExpression(this.queue).Evaluate(unit);
+                return new QueueNonZeroEntryWaitTimeExpression(this.queue).Derivative(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
@@ -862,11 +864,11 @@ namespace App.Streams
             }
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueNonZeroEntryWaitTimeExpression(this.queue).Probe(unit);
+                return new QueueNonZeroEntryWaitTimeExpression(this.queue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
@@ -889,13 +891,13 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Evaluation.EmptyComputation().Evaluate(unit);
+            return new App.Evaluation.EmptyComputation().Derivative(unit);
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueWaitTimeExpression(this.queue.Probe(unit));
@@ -904,7 +906,7 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a lazy nested marker. Any other type gives Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker AnalyzeType()
+        public override Core2.Marker Simplify()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
             {
@@ -915,7 +917,7 @@ namespace App.Streams
             }
         }
 
-        public override Core2.Marker AnalyzeTypeStrict()
+        public override Core2.Marker Normalize()
         {
             if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
             {
@@ -929,7 +931,7 @@ namespace App.Streams
         /// <summary>
         /// The callback calls the wait time expression on the bound queue value r.
         /// </summary>
-        public override String ToScript(String indent)
+        public override String Describe(String indent)
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueWaitTimeBlockExpression (r));\n" +
@@ -968,17 +970,17 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Evaluation.EmptyComputation().Evaluate(unit);
+            return new App.Evaluation.EmptyComputation().Derivative(unit);
         }
 
         /// <summary>
         /// Creates a child named "(queue-wait-time-N)" with category Value4 that holds
         /// QueueWaitTime, and returns a reference to that child.
         /// </summary>
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Core2.ChangeArgs space = unit.GetContext();
@@ -1007,31 +1009,31 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Evaluate(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueWaitTimeExpression(this.queue).Evaluate(unit);
+                return new QueueWaitTimeExpression(this.queue).Derivative(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.waitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueWaitTimeBlock(this.queue).Evaluate(unit);
+                return new QueueWaitTimeBlock(this.queue).Derivative(unit);
             }
         }
 
-        public override CodeDomAdapters.Expression Probe(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new QueueWaitTimeExpression(this.queue).Probe(unit);
+                return new QueueWaitTimeExpression(this.queue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The Queue.waitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueWaitTimeBlock(this.queue).Probe(unit);
+                return new QueueWaitTimeBlock(this.queue).Gradient(unit);
             }
         }
 

@@ -21,7 +21,7 @@ namespace App.Streams
 
         Expression[] items;
 
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             // Each bind builds a new computation block and adds it as an input, so binding twice
             // creates two blocks.
@@ -30,7 +30,7 @@ namespace App.Streams
             return new MapReference(block.GetUnit());
         }
 
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             ComputationBlock block = ComputationBlock.CreateAlt(unit, this.items);
             unit.GetInputs().Add(block.GetUnit());
@@ -99,14 +99,14 @@ namespace App.Functions
         {
         }
 
-        public override Expression Transform(DataUnit unit)
+        public override Expression Derivative(DataUnit unit)
         {
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
             // The key is used when set; otherwise the name is looked up.
             if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
             {
-                return base.Transform(unit);
+                return base.Derivative(unit);
             }
 
             // With no definition in scope, Transform wraps this reference in InitWrapper instead
@@ -114,13 +114,13 @@ namespace App.Functions
             return new InitWrapper(this);
         }
 
-        public override Expression TransformAlt(DataUnit unit)
+        public override Expression Gradient(DataUnit unit)
         {
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
             if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
             {
-                return base.TransformAlt(unit);
+                return base.Gradient(unit);
             }
 
             // With no definition in scope, TransformAlt returns this reference unchanged.

@@ -21,7 +21,7 @@ namespace App.Streams
 		Expression source;
 		DataUnit target;
 
-		public override Expression Transform(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// Transform uses the initial unit of the target, while TransformAlt below uses the
 			// target itself.
@@ -29,10 +29,10 @@ namespace App.Streams
 			return new Outflow(this.source.Transform(unit), this.target.GetInitUnit());
 		}
 
-		public override Expression TransformAlt(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			unit.GetInputs().Add(this.target);
-			return new Outflow(this.source.TransformAlt(unit), this.target);
+			return new Outflow(this.source.Gradient(unit), this.target);
 		}
 
 		TypeMask CheckType(ScalarValue value)
@@ -57,26 +57,26 @@ namespace App.Streams
 			return TypeMask.OptionalNested;
 		}
 
-		public override Marker Evaluate()
+		public override Marker Simplify()
 		{
-			return new Marker(this.CheckType(this.source.Evaluate().Options() as ScalarValue));
+			return new Marker(this.CheckType(this.source.Simplify().Options() as ScalarValue));
 		}
 
-		public override Marker EvaluateChecked()
+		public override Marker Normalize()
 		{
-			return new Marker(this.CheckTypeStrict(this.source.EvaluateChecked().Options() as ScalarValue));
+			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as ScalarValue));
 		}
 
-		public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			// The source's generator must be a ComputationAdapter; any other kind fails the cast
 			// with an exception.
-			return ((ComputationAdapter)this.source.GenerateCode(types)).CreateOutflow(types);
+			return ((ComputationAdapter)this.source.CreateExpression(types)).CreateOutflow(types);
 		}
 
-		public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
 		{
-			return ((ComputationAdapter)this.source.GenerateCodeWithArguments(types, codes)).CreateOutflow(types);
+			return ((ComputationAdapter)this.source.CreateIndexedExpression(types, codes)).CreateOutflow(types);
 		}
 
 		public override String ToString()
@@ -96,7 +96,7 @@ namespace App.Streams
 		Expression source;
 		DataUnit target;
 
-		public override Expression Transform(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			// As with Outflow, Transform uses the target's initial unit and TransformAlt the
 			// target itself.
@@ -104,10 +104,10 @@ namespace App.Streams
 			return new Overflow(this.source.Transform(unit), this.target.GetInitUnit());
 		}
 
-		public override Expression TransformAlt(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			unit.GetInputs().Add(this.target);
-			return new Overflow(this.source.TransformAlt(unit), this.target);
+			return new Overflow(this.source.Gradient(unit), this.target);
 		}
 
 		TypeMask CheckType(ScalarValue value)
@@ -130,25 +130,25 @@ namespace App.Streams
 			return TypeMask.OptionalNested;
 		}
 
-		public override Marker Evaluate()
+		public override Marker Simplify()
 		{
-			return new Marker(this.CheckType(this.source.Evaluate().Options() as ScalarValue));
+			return new Marker(this.CheckType(this.source.Simplify().Options() as ScalarValue));
 		}
 
-		public override Marker EvaluateChecked()
+		public override Marker Normalize()
 		{
-			return new Marker(this.CheckTypeStrict(this.source.EvaluateChecked().Options() as ScalarValue));
+			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as ScalarValue));
 		}
 
-		public override ICodeGenerator GenerateCode(SimulationCodeTypes types)
+		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			// The source generator must be a ComputationAdapter, otherwise the cast throws.
-			return ((ComputationAdapter)this.source.GenerateCode(types)).CreateOverflow(types);
+			return ((ComputationAdapter)this.source.CreateExpression(types)).CreateOverflow(types);
 		}
 
-		public override ICodeGenerator GenerateCodeWithArguments(SimulationCodeTypes types, CodeExpression[] codes)
+		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
 		{
-			return ((ComputationAdapter)this.source.GenerateCodeWithArguments(types, codes)).CreateOverflow(types);
+			return ((ComputationAdapter)this.source.CreateIndexedExpression(types, codes)).CreateOverflow(types);
 		}
 
 		public override String ToString()

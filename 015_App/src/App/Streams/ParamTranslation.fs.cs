@@ -22,7 +22,7 @@ namespace App.Streams
 
 		CodeGenerator value;
 
-		public override Expression Transform(DataUnit unit)
+		public override Expression Derivative(DataUnit unit)
 		{
 			return Create(unit, this.value);
 		}
@@ -32,7 +32,7 @@ namespace App.Streams
 			return Create(unit, value);
 		}
 
-		public override Expression TransformAlt(DataUnit unit)
+		public override Expression Gradient(DataUnit unit)
 		{
 			return Create(unit, this.value);
 		}

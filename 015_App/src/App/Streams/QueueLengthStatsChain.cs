@@ -33,7 +33,7 @@ namespace App.Streams {
 	/// <summary>
 	/// Return a simulation value within the specified computation unit.
 	/// </summary>
-	public override Expression Transform(DataUnit m) {
+	public override Expression Derivative(DataUnit m) {
 	    // Callers must route transact spaces elsewhere; only non-transact spaces or nested
 	    // transact sub-spaces may reach this method.
 	    Trace.Assert(!m.GetContext().IsTransactSpace() || m.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
@@ -45,7 +45,7 @@ namespace App.Streams {
 	/// <summary>
 	/// Return a simulation variable within the specified computation unit.
 	/// </summary>
-	public override Expression TransformWithStats(DataUnit m) {
+	public override Expression Gradient(DataUnit m) {
 
 	    Trace.Assert(!m.GetContext().IsTransactSpace() || m.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 

@@ -22,7 +22,7 @@ namespace App.Streams {
 	/// <summary>
 	/// Return a simulation value within the specified computation unit.
 	/// </summary>
-	public override Expression Transform(DataUnit m) {
+	public override Expression Derivative(DataUnit m) {
 	    // The order matters: a transact space is checked first, then a nested sub-space, and
 	    // everything else falls through to the chain variant.
 	    if (m.GetContext().IsTransactSpace()) {
@@ -31,21 +31,21 @@ namespace App.Streams {
 		// Returned as an expression rather than thrown, so the message travels with the result.
 		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
 	    } else {
-		return new QueueLengthStatsChain(argument).Transform(m);
+		return new QueueLengthStatsChain(argument).Derivative(m);
 	    }
 	}
 
 	/// <summary>
 	/// Return a simulation variable within the specified computation unit.
 	/// </summary>
-	public override Expression TransformWithStats(DataUnit m) {
+	public override Expression Gradient(DataUnit m) {
 	    // Same three-way dispatch as Transform, so both paths reject the same contexts.
 	    if (m.GetContext().IsTransactSpace()) {
 		return new QueueLengthStatsTransact(argument).TransformWithStats(m);
 	    } else if (m.GetContext().IsNestedTransactSubSpace()) {
 		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
 	    } else {
-		return new QueueLengthStatsChain(argument).TransformWithStats(m);
+		return new QueueLengthStatsChain(argument).Gradient(m);
 	    }
 	}
 

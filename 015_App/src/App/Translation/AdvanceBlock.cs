@@ -1,5 +1,7 @@
 namespace App.Translation
 {
+    using Core = global::Core;
+    using Core2 = global::Core2;
 /// <summary>
 /// Compute node for the advance block; the wrapped expression is the operand passed to the advance
 /// operation.

@@ -1,5 +1,7 @@
 namespace App.Translation
 {
+    using Core = global::Core;
+    using Core2 = global::Core2;
 /// <summary>
 /// Compute node for the assemble block; its structure matches the advance block, differing only in
 /// the term, text and render generator it uses.

@@ -8,8 +8,9 @@ namespace App.Translation
 	using App.Generators;
 	using CacheMetricExpressions;
 	using CodeDomAdapters;
-	using Core;
-	using Core2;
+	using global::Core;
+	using global::Core2;
+	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 
 	public partial class AssignBlock : ComputeNodeBase {

@@ -9,6 +9,8 @@ using App.Blocks;
 using App.Generators;
 using App.CodeGeneration;
 using CacheMetricExpressions;
+using CacheHoldingMetrics;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {
 	#region class BlockCountExpression

@@ -10,6 +10,8 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CacheHoldingMetrics;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation
 {

@@ -12,6 +12,8 @@ using App.Generators;
 using App.CodeGeneration;
 using App.Facility;
 using App.Blocks;
+using CacheHoldingMetrics;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {
   #region CreateLinkChain

@@ -8,6 +8,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {
 	/// <summary>

@@ -11,6 +11,7 @@ using ComputeNodes;
 using Core;
 using Core2;
 using Simulation.Expressions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation
 {
@@ -94,11 +95,11 @@ namespace App.Translation
         {
             if (!value.GetInitUnit().GetStyle().IsOption2())
             {
-                throw new InvalidTermException(initialTerm, ResourceStrings.GetString("Scalar_Init_Delay"));
+                throw new InvalidTermException(initialTerm, global::Core.ResourceStrings.GetString("Scalar_Init_Delay"));
             }
             if (!delay.GetStyle().IsOption2())
             {
-                throw new InvalidUnitException(delay, ResourceStrings.GetString("Scalar_Delay_Delay"));
+                throw new InvalidUnitException(delay, global::Core.ResourceStrings.GetString("Scalar_Delay_Delay"));
             }
             return new Marker(TypeMask.Optional);
         }
@@ -274,11 +275,11 @@ namespace App.Translation
             {
                 if (!owner.input.GetStyle().IsOption2())
                 {
-                    throw new InvalidTermException(inputTerm, ResourceStrings.GetString("Scalar_Input_Delay"));
+                    throw new InvalidTermException(inputTerm, global::Core.ResourceStrings.GetString("Scalar_Input_Delay"));
                 }
                 if (!owner.delay.GetStyle().IsOption2())
                 {
-                    throw new InvalidTermException(delayTerm, ResourceStrings.GetString("Scalar_Delay_Delay"));
+                    throw new InvalidTermException(delayTerm, global::Core.ResourceStrings.GetString("Scalar_Delay_Delay"));
                 }
                 return new Marker(TypeMask.Optional);
             }

@@ -8,8 +8,9 @@ namespace App.Translation
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using Core;
-    using Core2;
+    using global::Core;
+    using global::Core2;
+    using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>
     /// Represents an Erlang stream expression.
@@ -53,7 +54,7 @@ namespace App.Translation
         /// Dispatches the data unit.
         /// </summary>
         /// <param name="unit">The data unit.</param>
-        public override CodeGenerator Dispatch(DataUnit unit)
+        public override CodeGenerator Append(DataUnit unit)
         {
             // The node's own parameters are not used here. Only the given unit is appended to an
             // empty stream.
@@ -64,7 +65,7 @@ namespace App.Translation
         /// Transforms the parameters for the data unit.
         /// </summary>
         /// <param name="unit">The data unit.</param>
-        public override CodeGenerator TransformChildren(DataUnit unit)
+        public override CodeGenerator Prepend(DataUnit unit)
         {
             // This returns a new node bound to the unit, with both parameters passed through
             // Gradient. The current node keeps its null or previous unit.
@@ -111,7 +112,7 @@ namespace App.Translation
         /// <summary>
         /// Return the marker of the expression type.
         /// </summary>
-        public override Marker CombineVectors()
+        public override Marker ToDescriptor()
         {
             // Simplify is applied before reading the options, whereas CombineScalars uses
             // Normalize.
@@ -121,7 +122,7 @@ namespace App.Translation
         /// <summary>
         /// Return the marker of the expression type.
         /// </summary>
-        public override Marker CombineScalars()
+        public override Marker ToReference()
         {
             return new Marker(this.GetCheckedMask(this.first.Normalize().Options(), this.second.Normalize().Options()));
         }
@@ -130,7 +131,7 @@ namespace App.Translation
         /// Return the target code.
         /// </summary>
         /// <param name="parentApply">The parent function application.</param>
-        public override string ToErlangCode(string parentApply)
+        public override string Translate(string parentApply)
         {
             // The braces are doubled so string.Format leaves them literal in the script. The first
             // parameter is bound in the outer function, so it is evaluated before the second. Its
@@ -145,7 +146,7 @@ namespace App.Translation
         /// Return the code generator.
         /// </summary>
         /// <param name="context">The compilation context.</param>
-        public override ICodeGenerator CreateGenerator(SimulationCodeTypes context)
+        public override ICodeGenerator CreateExpression(SimulationCodeTypes context)
         {
             return new StreamCodeBuilder(this, context);
         }
@@ -155,7 +156,7 @@ namespace App.Translation
         /// </summary>
         /// <param name="context">The compilation context.</param>
         /// <param name="parameters">The compilation parameters.</param>
-        public override ICodeGenerator CreateGenerator(SimulationCodeTypes context, CodeExpression[] parameters)
+        public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes context, CodeExpression[] parameters)
         {
             return new StreamCodeBuilder(this, context, parameters);
         }
@@ -166,7 +167,7 @@ namespace App.Translation
         /// <param name="code">The code type members.</param>
         /// <param name="context">The compilation context.</param>
         /// <param name="commands">The compilation options.</param>
-        public override void GenerateMembers(CodeTypeMemberCollection code, SimulationCodeTypes context, CodeGenOptions commands)
+        public override void EmitMember(CodeTypeMemberCollection code, SimulationCodeTypes context, CodeGenOptions commands)
         {
         }
 
@@ -176,7 +177,7 @@ namespace App.Translation
         /// <param name="definitions">The code definitions.</param>
         /// <param name="context">The compilation context.</param>
         /// <param name="commands">The compilation options.</param>
-        public override void GenerateStatements(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
+        public override void EmitStatements(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
         {
         }
 
@@ -187,7 +188,7 @@ namespace App.Translation
         /// <param name="context">The compilation context.</param>
         /// <param name="commands">The compilation options.</param>
         /// <param name="parentApply">The parent function application.</param>
-        public override void GenerateIndexedStatements(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands, int parentApply)
+        public override void EmitStatementsAt(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands, int parentApply)
         {
         }
 
@@ -197,7 +198,7 @@ namespace App.Translation
         /// <param name="definitions">The code definitions.</param>
         /// <param name="context">The compilation context.</param>
         /// <param name="commands">The compilation options.</param>
-        public override void GenerateInitStatements(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
+        public override void EmitInitialization(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
         {
         }
 
@@ -207,14 +208,14 @@ namespace App.Translation
         /// <param name="definitions">The code definitions.</param>
         /// <param name="context">The compilation context.</param>
         /// <param name="commands">The compilation options.</param>
-        public override void GenerateCleanupStatements(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
+        public override void EmitFinalization(CodeStatementCollection definitions, SimulationCodeTypes context, CodeGenOptions commands)
         {
         }
 
         /// <summary>
         /// Return the stream expression.
         /// </summary>
-        public override Expression ChooseStream()
+        public override Expression GetStatements()
         {
             // A null unit means the node came from the public constructor and is not bound to any
             // data unit, so it still yields the real stream. Only a node bound to an init unit

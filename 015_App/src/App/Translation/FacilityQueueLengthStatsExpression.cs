@@ -10,6 +10,7 @@ using Translation;
 using StreamAndUnlinkExpressions;
 using Expressions2;
 using Blocks;
+using App.Evaluation;
 
 namespace App.Translation
 {

@@ -9,6 +9,7 @@ using d;
 using Expressions;
 using Translation;
 using Blocks;
+using Model;
 
 namespace App.Translation
 {

@@ -7,6 +7,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Expressions;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation
 {

@@ -7,6 +7,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {
 	/// <summary>

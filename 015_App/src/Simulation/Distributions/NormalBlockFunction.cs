@@ -3,6 +3,7 @@ using Blocks;
 using C;
 using Constructors;
 using Distributions;
+using CodeDomAdapters;
 
 namespace Simulation.Distributions
 {

@@ -1,6 +1,7 @@
 using Blocks;
 using C;
 using Distributions;
+using CodeDomAdapters;
 
 namespace Simulation.Distributions
 {

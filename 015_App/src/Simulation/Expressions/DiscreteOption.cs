@@ -7,6 +7,7 @@ using CodeDomAdapters;
 using ComputeNodes;
 using Core;
 using Core2;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 
 namespace Simulation.Expressions
@@ -27,12 +28,12 @@ namespace Simulation.Expressions
 		{
 		}
 
-		public override CodeGenerator ForwardCopy (DataUnit p)
+		public override CodeGenerator Append (DataUnit p)
 		{
 			return new BindingWrapper (p, fValue.Derivative (p));
 		}
 
-		public override CodeGenerator CopyWithSpace (DataUnit p)
+		public override CodeGenerator Prepend (DataUnit p)
 		{
 			// Only a unit of category Value1 gets the plain binding; every other category keeps
 			// the discrete wrapper around the gradient.
@@ -71,45 +72,45 @@ namespace Simulation.Expressions
 			}
 		}
 
-		public override Marker BuildPlan ()
+		public override Marker ToDescriptor ()
 		{
 			// The scope of the base plan is kept unchanged; only its options are made discrete.
-			Marker t1 = base.BuildPlan ();
+			Marker t1 = base.ToDescriptor ();
 			return new Marker (
 				Discrete (t1.Options ()), t1.Scope ());
 		}
 
-		public override Marker BuildCheckedPlan ()
+		public override Marker ToReference ()
 		{
-			Marker t1 = base.BuildCheckedPlan ();
+			Marker t1 = base.ToReference ();
 			return new Marker (
 				ProperDiscrete (t1.Options ()), t1.Scope ());
 		}
 
-		public override string FormatDiscreteBind (string p)
+		public override string Translate (string p)
 		{	
 			// Doubled braces are format escapes, so the emitted script keeps literal braces around
 			// the function body.
 			return String.Format (
 				@"simulation.Bind({0}, function(a) {{ return simulation.Return(TranslationOptionModule.Discrete(a)); }})",
-				base.FormatDiscreteBind (p));
+				base.Translate (p));
 		}
 
-		public override ICodeGenerator CreateBinding (SimulationCodeTypes p)
+		public override ICodeGenerator CreateExpression (SimulationCodeTypes p)
 		{
 			return new DiscreteBinding (this, p);
 		}
 
-		public override ICodeGenerator CreateBindingWithArgs (SimulationCodeTypes p, CodeExpression[] p_params)
+		public override ICodeGenerator CreateIndexedExpression (SimulationCodeTypes p, CodeExpression[] p_params)
 		{
 			return new DiscreteBinding (this, p, p_params);
 		}
 
-		public override void EmitGuarded (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L, int k)
+		public override void EmitStatementsAt (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L, int k)
 		{
 			// Only step zero is forwarded to the base; every other step emits nothing.
 			if (k == 0)
-				base.EmitGuarded (s, p, L, k);
+				base.EmitStatementsAt (s, p, L, k);
 		}
 
 		public override string ToString()
@@ -117,7 +118,7 @@ namespace Simulation.Expressions
 			return "discrete (" + fValue + ")";
 		}
 
-		public override Expression CreateSpace ()
+		public override Expression GetStatements ()
 		{
 			return new DiscreteTerm (fValue);
 		}

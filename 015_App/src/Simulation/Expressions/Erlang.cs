@@ -10,6 +10,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Simulation.Expressions
 {
@@ -45,7 +46,7 @@ namespace Simulation.Expressions
 			fName = v2;
 		}
 
-		public override CodeGenerator ForwardCopy (DataUnit p)
+		public override CodeGenerator Append (DataUnit p)
 		{
 			Expression p1 = fMean.Derivative (p);
 			Expression p2 = fName.Derivative (p);
@@ -56,7 +57,7 @@ namespace Simulation.Expressions
 				return new ErlangApply (p, p1, p2, fSlots.Gradient (p));
 		}
 
-		public override CodeGenerator CopyWithSpace (DataUnit p)
+		public override CodeGenerator Prepend (DataUnit p)
 		{
 			Expression p1 = fMean.Gradient (p);
 			Expression p2 = fName.Gradient (p);
@@ -66,7 +67,7 @@ namespace Simulation.Expressions
 				return new ErlangApply (p, p1, p2, fSlots.Gradient (p));
 		}
 
-		public override Marker PlanErlang ()
+		public override Marker ToDescriptor ()
 		{
 			if (!fMean.Simplify ().IsOption2 ())
 			{
@@ -79,10 +80,10 @@ namespace Simulation.Expressions
 			}
 
 			// The base plan is reached only after both arguments pass the scalar test.
-			return base.PlanErlang ();
+			return base.ToDescriptor ();
 		}
 
-		public override Marker PlanErlangChecked ()
+		public override Marker ToReference ()
 		{
 			if (!fMean.Normalize ().IsOption2 ())
 			{
@@ -94,10 +95,10 @@ namespace Simulation.Expressions
 				throw new InvalidTermException (fName, "The argument must be a scalar expression");
 			}
 
-			return base.PlanErlangChecked ();
+			return base.ToReference ();
 		}
 
-		public override string FormatErlangApplyBind (string p)
+		public override string Translate (string p)
 		{
 			// m1 and m2 are the parameter names that MakeReturn refers to, so the two must stay in
 			// step.
@@ -153,7 +154,7 @@ namespace Simulation.Expressions
 				m_Level, fMean, fName, fSlots);
 		}
 
-		public override Expression CreateStage ()
+		public override Expression GetStatements ()
 		{
 			// In an init unit the stage is wrapped so that it is evaluated at initialization.
 			if (m_Level.IsInitUnit ())
@@ -282,7 +283,7 @@ namespace Simulation.Expressions
 			fSlots = null;
 		}
 
-		public override CodeGenerator ForwardCopy (DataUnit p)
+		public override CodeGenerator Append (DataUnit p)
 		{
 			Expression p1 = fMean.Derivative (p);
 			Expression p2 = fName.Derivative (p);
@@ -290,14 +291,14 @@ namespace Simulation.Expressions
 			return new ErlangParam (p, p1, p2);
 		}
 
-		public override CodeGenerator CopyWithSpace (DataUnit p)
+		public override CodeGenerator Prepend (DataUnit p)
 		{
 			Expression p1 = fMean.Gradient (p);
 			Expression p2 = fName.Gradient (p);
 			return new ErlangParam (p, p1, p2);
 		}
 
-		public override Marker PlanErlangParam ()
+		public override Marker ToDescriptor ()
 		{
 			if (!fMean.Simplify ().IsOption2 ())
 			{
@@ -309,10 +310,10 @@ namespace Simulation.Expressions
 				return Marker.Tertiary;
 			}
 
-			return base.PlanErlangParam ();
+			return base.ToDescriptor ();
 		}
 
-		public override Marker PlanErlangParamChecked ()
+		public override Marker ToReference ()
 		{
 			if (!fMean.Normalize ().IsOption2 ())
 			{
@@ -324,10 +325,10 @@ namespace Simulation.Expressions
 				throw new InvalidTermException (fName, "The argument must be a scalar expression");
 			}
 
-			return base.PlanErlangParamChecked ();
+			return base.ToReference ();
 		}
 
-		public override string FormatErlangParamBind (string p)
+		public override string Translate (string p)
 		{
 			return String.Format (
 				@"simulation.Bind({0}, function(m1) {{ return simulation.Bind({1}, function(m2) {{ return {2}; }}); }})",
@@ -380,7 +381,7 @@ namespace Simulation.Expressions
 			ErlangCodeBuilder.AddErlangStatementAlt (s, p, L, m_Level, fMean, fName, fSlots);
 		}
 
-		public override Expression CreateStage ()
+		public override Expression GetStatements ()
 		{
 			// The stage uses the ErlangParam from App.Functions2, not this class, so the name must
 			// stay qualified.

@@ -10,6 +10,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
 using Core2;
+using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Simulation.Expressions
 {
@@ -36,7 +37,7 @@ namespace Simulation.Expressions
 			fName = v2;
 		}
 
-		public override CodeGenerator ForwardCopy (DataUnit p)
+		public override CodeGenerator Append (DataUnit p)
 		{
 			// Copies may be made only into a transact space; Trace.Assert reports the failure but
 			// does not stop execution.
@@ -47,7 +48,7 @@ namespace Simulation.Expressions
 				fName.Derivative (p));
 		}
 
-		public override CodeGenerator CopyWithSpace (DataUnit p)
+		public override CodeGenerator Prepend (DataUnit p)
 		{
 			Trace.Assert (p.GetContext ().IsTransactSpace (), "unit.Space.IsTransactSpace");
 			return new ErlangCall (
@@ -56,7 +57,7 @@ namespace Simulation.Expressions
 				fName.Gradient (p));
 		}
 
-		public override Marker PlanErlang ()
+		public override Marker ToDescriptor ()
 		{
 			// Both arguments must be scalar; the lenient plan returns Tertiary on the first one
 			// that is not, and the checked plan throws instead.
@@ -73,7 +74,7 @@ namespace Simulation.Expressions
 			return new Marker (TypeMask.OptionalNested);
 		}
 
-		public override Marker PlanErlangChecked ()
+		public override Marker ToReference ()
 		{
 			if (!fMean.Normalize ().IsOption2 ())
 			{
@@ -88,7 +89,7 @@ namespace Simulation.Expressions
 			return new Marker (TypeMask.OptionalNested);
 		}
 
-		public override string FormatErlangBind (string p)
+		public override string Translate (string p)
 		{
 			// The mean is bound to a and the second argument to b, matching the names used by
 			// MakeReturn.
@@ -144,7 +145,7 @@ namespace Simulation.Expressions
 				m_Level, fMean, fName);
 		}
 
-		public override Expression CreateStage ()
+		public override Expression GetStatements ()
 		{
 			return new ErlangOptional (fMean, fName);
 		}

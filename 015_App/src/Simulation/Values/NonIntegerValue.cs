@@ -3,6 +3,7 @@ using System.CodeDom;
 using A;
 using C;
 using a;
+using CodeDomAdapters;
 
 namespace Simulation.Values
 {
@@ -108,9 +109,9 @@ namespace Simulation.Values
         /// <summary>
         /// Resolve the specified name.
         /// </summary>
-        public override string ResolveName(string name)
+        public override string Describe(string name)
         {
-            return q.ResolveName(name);
+            return q.Describe(name);
         }
 
         /// <summary>
@@ -142,34 +143,34 @@ namespace Simulation.Values
         /// <summary>
         /// Every Apply overload forwards to q, so the result is no longer wrapped as non-integer.
         /// </summary>
-        public override Expression Apply(Expression e)
+        public override Expression Identity(Expression e)
         {
             return q.Apply(e);
         }
 
-        public override Expression Apply(Func<Expression, Expression> f)
+        public override Expression Transform(Func<Expression, Expression> f)
         {
             return q.Apply(f);
         }
 
-        public override Expression Apply(Func<Expression, Expression, Expression> f, Expression e1)
+        public override Expression Transform2(Func<Expression, Expression, Expression> f, Expression e1)
         {
-            return q.Apply(f, e1);
+            return q.Transform2(f, e1);
         }
 
-        public override Expression Apply(Func<Expression, Expression, Expression, Expression> f, Expression e1, Expression e2)
+        public override Expression Transform3(Func<Expression, Expression, Expression, Expression> f, Expression e1, Expression e2)
         {
-            return q.Apply(f, e1, e2);
+            return q.Transform3(f, e1, e2);
         }
 
-        public override Expression Apply(Func<Expression, Expression, Expression, Expression, Expression> f, Expression e1, Expression e2, Expression e3)
+        public override Expression Transform4(Func<Expression, Expression, Expression, Expression, Expression> f, Expression e1, Expression e2, Expression e3)
         {
-            return q.Apply(f, e1, e2, e3);
+            return q.Transform4(f, e1, e2, e3);
         }
 
-        public override Expression Apply(Func<Expression, Expression, Expression, Expression, Expression, Expression> f, Expression e1, Expression e2, Expression e3, Expression e4)
+        public override Expression Transform5(Func<Expression, Expression, Expression, Expression, Expression, Expression> f, Expression e1, Expression e2, Expression e3, Expression e4)
         {
-            return q.Apply(f, e1, e2, e3, e4);
+            return q.Transform5(f, e1, e2, e3, e4);
         }
     }
 }

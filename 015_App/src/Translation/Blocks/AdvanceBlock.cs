@@ -9,6 +9,8 @@ using Blocks;
 using CodeGeneration;
 using Constructors;
 using Modules;
+using CodeDomAdapters;
+using Simulation.Qualeto.Blocks;
 
 namespace Translation.Blocks
 {

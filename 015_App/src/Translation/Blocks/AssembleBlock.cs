@@ -8,6 +8,8 @@ using Blocks;
 using CodeGeneration;
 using Constructors;
 using Modules;
+using CodeDomAdapters;
+using Simulation.Qualeto.Blocks;
 
 namespace Translation.Blocks
 {

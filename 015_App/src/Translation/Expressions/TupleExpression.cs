@@ -14,6 +14,7 @@ using C;
 using d;
 using E;
 using Constructors;
+using CodeDomAdapters;
 
 namespace Translation.Expressions
 {
