@@ -9,6 +9,8 @@ namespace BlockExpressions
 	/// <summary>Represents an array.</summary>
 	public partial class TupleBlock : global::Expressions.ComputedExpression
 	{
+		private int[] bov;
+		private C.Operand[] bos;
 		/// <summary>Initializes a new instance of the class.</summary>
 		/// <param name="items">An array of items.</param>
 		public TupleBlock(params global::C.Operand[] items)

@@ -1,9 +1,6 @@
 using System;
 using Modules;
 using Translation.Expressions;
-using CodeDomAdapters;
-using Model;
-using Simulation.Qualeto.Blocks;
 
 namespace Blocks
 {

@@ -10,6 +10,7 @@ namespace Blocks
 {
 	public partial class AverageResidenceTimeExpression : ExpressionTranslator
 	{
+		private long sequenceNumber;
 		public AverageResidenceTimeExpression (Operand inner)
 		{
 			this.inner = inner;

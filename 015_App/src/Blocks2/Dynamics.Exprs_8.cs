@@ -200,6 +200,8 @@ namespace Blocks2
 
 		protected partial class IntegBinding : global::d.ArgumentExpression, global::A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] cjs;
+			private global::Blocks2.IntegExpression A;
 			/// <summary>
 			/// Chains with a null index, which HasIndex treats as unindexed.
 			/// </summary>
@@ -263,6 +265,7 @@ namespace Blocks2
 
 		public partial class IntegSynchronizationUnit : global::StreamAndUnlinkExpressions.InvokeBase
 		{
+			private global::Blocks2.IntegExpression cjt;
 			public
 			IntegSynchronizationUnit (IntegExpression This, global::C.Operand expr) 
 			{
@@ -395,6 +398,7 @@ namespace Blocks2
 
 		public partial class IntegEntityUnit : global::StreamAndUnlinkExpressions.InvokeBase
 		{
+			private global::Blocks2.IntegExpression cjv;
 			public
 			IntegEntityUnit (IntegExpression This)
 			{

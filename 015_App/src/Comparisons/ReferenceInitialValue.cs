@@ -97,6 +97,7 @@ namespace Comparisons
 		/// </summary>
 		protected partial class ReferenceInitialValueExpression : IRoundOperator, ICodeGenerator, ISqrtOperator, IMultiplyOperator, IRangeNode, IAbsOperator
 		{
+			private global::CacheMetricExpressions.IFloorOperator operand;
 			/// <summary>
 			/// Creates a new instance of the class.
 			/// </summary>

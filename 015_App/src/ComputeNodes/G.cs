@@ -9,6 +9,8 @@ namespace ComputeNodes
 {
 	public partial class BinomialTerm : global::App.Facility.GeneratorBlock
 	{
+		private global::CodeDomAdapters.Expression second;
+		private global::CodeDomAdapters.Expression first;
 		public BinomialTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
 		{
 			this.first = first;
@@ -25,6 +27,8 @@ namespace ComputeNodes
 	}
 	public partial class BinomialParamTerm : global::App.Facility.DelegatingProcess
 	{
+		private global::CodeDomAdapters.Expression second;
+		private global::CodeDomAdapters.Expression first;
 		public BinomialParamTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
 		{
 			this.first = first;
@@ -41,6 +45,8 @@ namespace ComputeNodes
 	}
 	public partial class BinomialWithOptionalTerm : global::App.Facility.ContextualNode
 	{
+		private global::CodeDomAdapters.Expression second;
+		private global::CodeDomAdapters.Expression first;
 		public BinomialWithOptionalTerm(global::CodeDomAdapters.Expression first, global::CodeDomAdapters.Expression second)
 		{
 			this.first = first;
@@ -102,6 +108,7 @@ namespace ComputeNodes
 	}
 	public partial class BooleanConstantTerm : global::App.Streams.ChainOperatorBase
 	{
+		private bool value;
 		public BooleanConstantTerm(bool value)
 		{
 			this.value = value;

@@ -17,6 +17,8 @@ namespace ComputeNodes
 {
 	public partial class IExpressionEmitter: ComputeNodeBase
 	{
+		private global::CodeDomAdapters.Expression expression;
+		private global::Core2.DataUnit dataUnit;
 		public IExpressionEmitter (DataUnit unit, Expression entry) : base()
 		{
 		this.dataUnit = unit;
@@ -3126,6 +3128,8 @@ namespace ComputeNodes
 			ILogOperator, 
 			CodeExpressionRef
 		{
+			private System.CodeDom.CodeExpression[] arguments;
+			private global::ComputeNodes.IExpressionEmitter outer;
 			/// <summary>
 			/// DeferredAccessor implements every accessor interface that the casts in the
 			/// assignment code may request. Each member tests a flag of the unit's mask and then

@@ -53,6 +53,12 @@ namespace Core2
 			return this.options;
 		}
 
+		public TypeMask ToPositive() => Options();
+
+		public TypeMask GetDescriptor() => Options();
+
+		public TypeMask GetMask() => Options();
+
 		/// <summary>
 		/// Return the assigned region.
 		/// </summary>

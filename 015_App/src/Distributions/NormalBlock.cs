@@ -131,6 +131,8 @@ namespace Distributions
 
 		protected partial class NormalBlockExpression : global::CodeGeneration.ExpressionBase, CodeEmitterBase, CodeExpressionResult
 		{
+			private System.CodeDom.CodeExpression[] args;
+			private global::Distributions.NormalBlock owner;
 			public NormalBlockExpression(NormalBlock owner)
 				: this(owner, (CodeExpression[])null)
 			{

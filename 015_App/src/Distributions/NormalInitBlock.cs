@@ -180,6 +180,8 @@ namespace Distributions
 
 		protected partial class NormalInitExpression : global::CodeGeneration.ExpressionBase, CodeEmitterBase, CodeExpressionResult
 		{
+			private System.CodeDom.CodeExpression[] args;
+			private global::Distributions.NormalInitBlock owner;
 			public NormalInitExpression(NormalInitBlock owner)
 				: this(owner, (CodeExpression[])null)
 			{

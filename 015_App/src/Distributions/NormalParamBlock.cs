@@ -139,6 +139,8 @@ namespace Distributions
 
 		protected partial class NormalParamExpression : global::CodeGeneration.ExpressionBase, CodeEmitterBase, CodeExpressionResult
 		{
+			private System.CodeDom.CodeExpression[] args;
+			private global::Distributions.NormalParamBlock owner;
 			public NormalParamExpression(NormalParamBlock owner)
 				: this(owner, (CodeExpression[])null)
 			{

@@ -119,6 +119,8 @@ namespace Exponential
 
         protected class ExponentialUnitGenerator : e.x, d.w, ValueExpression
         {
+            private System.CodeDom.CodeExpression[] cgs;
+            private global::Exponential.ExponentialUnit A;
             public ExponentialUnitGenerator(ExponentialUnit o) : this(o, null) {
             }
             

@@ -15,6 +15,10 @@ namespace Expressions
 	/// </summary>
 	public partial class ArrayDimension : App.Expressions.SamplingTermBase
 	{
+		private global::Core2.TypeMask arrayType;
+		private int dimension;
+		private global::Core2.Tag kind;
+		private global::CodeDomAdapters.Expression array;
 		/// <summary>
 		/// Creates a new expression
 		/// </summary>
@@ -230,6 +234,8 @@ namespace Expressions
 		/// </summary>
 		protected partial class ArrayDimensionExpression : IRoundOperator, ICodeGenerator
 		{
+			private System.CodeDom.CodeExpression[] arguments;
+			private global::Expressions.ArrayDimension owner;
 			/// <summary>
 			/// Creates an instance of the class with the specified owner and code types.
 			/// </summary>

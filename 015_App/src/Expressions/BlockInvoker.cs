@@ -13,6 +13,7 @@ using App.Expressions;
 /// </summary>
 public partial class BlockInvoker : SamplingTermBase
 {
+    private global::CodeDomAdapters.Expression target;
     /// <summary>
     /// Initializes a new instance of the class.
     /// </summary>
@@ -95,6 +96,7 @@ public partial class BlockInvoker : SamplingTermBase
 
     protected partial class RequiredCall : ISubtractOperator, ICodeGenerator
     {
+        private global::CacheMetricExpressions.ISubtractOperator inner;
         public RequiredCall(BlockInvoker outer, SimulationCodeTypes codeTypes)
         {
             // The cast throws InvalidCastException if the argument's generator does not implement

@@ -5,6 +5,7 @@ namespace Expressions
 	/// </summary>
 	public partial class ErrorExpression : global::D.r
 	{
+		private string errorMessage2;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ErrorExpression"/> class.
 		/// </summary>

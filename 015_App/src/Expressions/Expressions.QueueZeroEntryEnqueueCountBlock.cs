@@ -4,6 +4,8 @@ namespace Expressions
 {
     public partial class QueueZeroEntryEnqueueCountBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression queue;
         public QueueZeroEntryEnqueueCountBlock(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;

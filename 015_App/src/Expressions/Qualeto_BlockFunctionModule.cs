@@ -17,6 +17,7 @@ namespace Expressions {
     // seize
     //
     public partial class SeizeBlock : ComputationFunction {
+        private long counter;
         /// <summary>
         /// Wraps a seize expression; Gradient turns it into a named runtime value node in the
         /// caller's input list.
@@ -64,6 +65,7 @@ namespace Expressions {
     //
 
     public partial class SelectBlock : ComputationFunction {
+        private long counter;
         /// <summary>
         /// Func is the condition; Left is the branch taken when it holds, Right the branch taken
         /// otherwise, matching ToString.

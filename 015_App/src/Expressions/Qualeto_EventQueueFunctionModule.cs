@@ -14,6 +14,7 @@ namespace Expressions {
     //
 
     public partial class SmoothNBlock : ComputationFunction {
+        private long counter;
         /// <summary>
         /// Arguments are the input, the delay time, the order and the initial value. Order must be
         /// at least 1; Trace.Assert only reports a failure and does not stop construction.
@@ -83,6 +84,7 @@ namespace Expressions {
     //
 
     public partial class SplitBlock : ComputationFunction {
+        private long counter;
         /// <summary>
         /// Left is held by the SplitBlockOption itself; Right is wrapped in a BlockInvoker and
         /// stored on the "(block)" unit.

@@ -17,6 +17,7 @@ namespace Expressions
 	/// </summary>
 	public partial class ReferenceChanged : App.Expressions.SamplingTermBase
 	{
+		private global::CodeDomAdapters.Expression reference;
 		/// <summary>
 		/// Creates a new expression of the type <see cref="ReferenceChanged"/>.
 		/// </summary>
@@ -137,6 +138,7 @@ namespace Expressions
 		/// </summary>
 		protected class ReferenceChangedExpression : ExpressionBase, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.IFloorOperator Operand;
 			/// <summary>
 			/// Creates an instance of the class for the specified owner.
 			/// </summary>

@@ -13,6 +13,7 @@ namespace Expressions
 	/// </summary>
 	public class ReferenceChangedFunction : App.Expressions.ComputationFunction
 	{
+		private global::CodeDomAdapters.Expression Argument;
 		/// <summary>
 		/// Constructs a new function with the specified computation as an argument.
 		/// </summary>

@@ -13,6 +13,7 @@ using App.Expressions;
 /// </summary>
 public partial class RunCountRewriter : ComputationFunction
 {
+    private long runCount;
     static RunCountRewriter()
     {
         runCount = 1L;

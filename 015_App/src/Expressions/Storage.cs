@@ -12,6 +12,7 @@ namespace Expressions
     /// </summary>
 	public class ContentStatsFunction : ComputationFunction
 	{
+		private global::CodeDomAdapters.Expression Arg;
 		/// <summary>
 		/// Creates a new expression.
 		/// </summary>
@@ -90,6 +91,7 @@ namespace Expressions
     /// </summary>
     public class ContentUtilisationFunction : ComputationFunction
     {
+        private global::CodeDomAdapters.Expression Arg;
         /// <summary>
         /// Creates a new expression.
         /// </summary>

@@ -49,6 +49,8 @@ namespace Model
 			return Synced(value);
 		}
 
+		public DataUnit Conveyer() => Value();
+
 		[SpecialName]
 		public DataUnit Scale()
 		{

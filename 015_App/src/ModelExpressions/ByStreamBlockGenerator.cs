@@ -152,6 +152,7 @@ namespace ModelExpressions
 
 		protected class ByStreamExpression : IModuloOperator, ICodeGenerator
 		{
+			private global::App.Translation.StreamExpression Operand;
 			public ByStreamExpression(ByStreamBlockGenerator parent, SimulationCodeTypes unit)
 			{
 				// The cast throws InvalidCastException if the source does not render to a

@@ -75,6 +75,7 @@ namespace ModelExpressions
 		/// </summary>
 		private class StringLiteralExpression : LiteralExpressionBase, ICodeGenerator
 		{
+			private string Value;
 			public StringLiteralExpression(StringLiteralBlock parent, SimulationCodeTypes unit)
 			{
 				this.Value = parent.value;

@@ -12,6 +12,8 @@ namespace ModelExpressions
     /// </summary>
     public partial class ApplyExpression : global::App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression[] bmn;
+        private global::CodeDomAdapters.Expression bmm;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -228,6 +230,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class SystemVariable : global::App.Expressions.SamplingTermBase
     {
+        private global::Core2.DataUnit bmu;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -374,6 +377,8 @@ namespace ModelExpressions
     /// </summary>
     public partial class StepExpression : global::App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression bmw;
+        private global::Core2.Unit2 bmv;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -489,6 +494,8 @@ namespace ModelExpressions
         /// </summary>
         protected partial class StepBinding : global::CacheMetricExpressions.IIndexOperator, global::Core.ICodeGenerator
         {
+            private System.CodeDom.CodeExpression[] bmy;
+            private global::ModelExpressions.StepExpression bmx;
             /// <summary>
             /// Initializes a new instance of the class.
             /// </summary>
@@ -562,6 +569,10 @@ namespace ModelExpressions
     /// </summary>
     public partial class TableExpression : global::App.Expressions.ComputationFunction
     {
+        private int bna;
+        private double[] bnd;
+        private double[] bnc;
+        private double[] bnb;
         private TableExpression(double[] xs, double[] ys, double[] ds)
         {
             this.bnb = xs;
@@ -745,6 +756,8 @@ namespace ModelExpressions
     /// </summary>
     public partial class TakeStreamExpression : global::App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression a;
+        private global::CodeDomAdapters.Expression bne;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -856,6 +869,8 @@ namespace ModelExpressions
     /// </summary>
     public partial class ThatExpression : global::App.Expressions.SamplingTermBase
     {
+        private string bnh;
+        private global::Core2.DataUnit bng;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -1154,6 +1169,9 @@ namespace ModelExpressions
     /// </summary>
     public partial class TimeoutBlockExpression : global::App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression B;
+        private global::CodeDomAdapters.Expression a;
+        private global::CodeDomAdapters.Expression bni;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -1294,6 +1312,9 @@ namespace ModelExpressions
     /// </summary>
     public partial class TimingStatsAddExpression : global::App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression B;
+        private global::CodeDomAdapters.Expression bnk;
+        private global::CodeDomAdapters.Expression bnj;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -1477,6 +1498,8 @@ namespace ModelExpressions
         /// </summary>
         protected partial class TimingStatsAddBinding : global::CacheMetricExpressions.IRangeNode, global::Core.ICodeGenerator, global::CacheMetricExpressions.IAbsOperator
         {
+            private System.CodeDom.CodeExpression[] bnl;
+            private global::ModelExpressions.TimingStatsAddExpression A;
             /// <summary>
             /// Initializes a new instance of the class.
             /// </summary>

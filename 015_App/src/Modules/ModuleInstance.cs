@@ -48,6 +48,7 @@ namespace Modules
 {
 	public partial class ModuleInstance : global::CodeGeneration.OperationNode
 	{
+		private a.CodeContext[] inputs;
 		/// <summary>
 		/// Protected so only space-application paths can bind an instance to a space; the public
 		/// constructor leaves the space null.
@@ -450,6 +451,8 @@ namespace Modules
 
 		protected partial class ModuleInstanceExpression : CodeExpressionResult, IRawValue, CodeEmitterBase, ILengthAccess, IInitialAccess, IUnitAccess, ICollectionAccess, IScalarAccess, IIndexedAccess, ICountAccess, IStateAccess, IBoundAccess, IMemberAccess, IOffsetAccess, IFallbackAccess
 		{
+			private System.CodeDom.CodeExpression[] args;
+			private global::Modules.ModuleInstance owner;
 			public ModuleInstanceExpression(ModuleInstance owner)
 			{
 				this.owner = owner;
@@ -770,6 +773,8 @@ namespace Modules
 
 		private partial class ModuleFieldExpression : CodeExpressionResult, IIndexedAccess
 		{
+			private string index;
+			private global::Modules.ModuleInstance owner;
 			public ModuleFieldExpression(ModuleInstance owner, string index)
 			{
 				this.owner = owner;
@@ -821,6 +826,8 @@ namespace Modules
 
 		private partial class ModuleIndexedExpression : CodeExpressionResult, CodeEmitterBase, ILengthAccess, IInitialAccess, IUnitAccess, ICollectionAccess, IIndexedAccess, ICountAccess, IStateAccess, IBoundAccess, IMemberAccess, IOffsetAccess, IFallbackAccess
 		{
+			private System.CodeDom.CodeExpression[] indices;
+			private System.CodeDom.CodeExpression baseExpr;
 			public ModuleIndexedExpression(CodeExpression baseExpr, LazyExpression lookup, CodeExpression[] indices)
 			{
 				this.baseExpr = baseExpr;

@@ -184,6 +184,8 @@ namespace Modules
 
 	protected partial class ConveyorExpression : CodeGeneration.ExpressionBase2, d.CodeEmitterBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cax;
+	    private global::Modules.ConveyorUnit caw;
 	    /// <summary>
 	    /// Chains to the two-argument form with a null context, which makes every Get*Expression
 	    /// call take the context-free branch.
@@ -720,6 +722,8 @@ namespace Modules
 
 	protected partial class MaxInflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cbc;
+	    private global::Modules.ConveyorUnit.MaxInflow A;
 	    public MaxInflowExpression (MaxInflow parent): this(parent, null)
 	    {
 	    }
@@ -873,6 +877,8 @@ namespace Modules
 
 	protected partial class OutflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cbe;
+	    private global::Modules.ConveyorUnit.Outflow A;
 	    public OutflowExpression (Outflow parent): this(parent, null)
 	    {
 	    }
@@ -1024,6 +1030,8 @@ namespace Modules
 
 	protected partial class OverflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cbg;
+	    private global::Modules.ConveyorUnit.Overflow A;
 	    public OverflowExpression (Overflow parent): this(parent, null)
 	    {
 	    }
@@ -1175,6 +1183,8 @@ namespace Modules
 
 	protected partial class LeakageFlowExpression : d.CodeEmitterBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cbi;
+	    private global::Modules.ConveyorUnit.LeakageFlow A;
 	    public LeakageFlowExpression (LeakageFlow parent): this(parent, null)
 	    {
 	    }
@@ -1333,6 +1343,7 @@ namespace Modules
 
 	protected partial class FacilityExpression: d.ExpressionSourceBase, A.CodeExpressionResult
 	{
+	    private System.CodeDom.CodeExpression[] cbl;
 	    /// <summary>
 	    /// cbm is always built from the integer constant 1. cbl stays null, so BuildExpression
 	    /// takes the context-free branch.

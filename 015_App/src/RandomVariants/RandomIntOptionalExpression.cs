@@ -168,6 +168,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] cth;
+			private global::RandomVariants.RandomIntOptionalExpression A;
 			public RandomIntOptionalCodeFactory(RandomIntOptionalExpression owner)
 			: this(owner, null)
 			{

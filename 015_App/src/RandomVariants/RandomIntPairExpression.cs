@@ -125,6 +125,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] csz;
+			private global::RandomVariants.RandomIntPairExpression A;
 			/// <summary>
 			/// Null arguments make HasArguments false, so CreateCodeGen always gets the
 			/// argument-free default.

@@ -131,6 +131,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] ctq;
+			private global::RandomVariants.RandomIntParamExpression A;
 			/// <summary>
 			/// Chaining with null arguments makes HasArguments false, so all builders use the plain
 			/// overloads.

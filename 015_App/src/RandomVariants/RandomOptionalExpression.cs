@@ -168,6 +168,8 @@ namespace RandomVariants
 		
 		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] csq;
+			private global::RandomVariants.RandomOptionalExpression A;
 			public RandomOptionalCodeFactory(RandomOptionalExpression owner)
 			: this(owner, null)
 			{

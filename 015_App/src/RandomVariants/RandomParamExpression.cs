@@ -131,6 +131,8 @@ namespace RandomVariants
 		
 		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] cuh;
+			private global::RandomVariants.RandomParamExpression A;
 			/// <summary>
 			/// Null arguments make every builder use the argument-free overload.
 			/// </summary>

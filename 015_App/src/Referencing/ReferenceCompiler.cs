@@ -15,6 +15,7 @@ namespace Referencing
 
     public partial class ReferenceCompiler : Block
     {
+        private global::CodeDomAdapters.Expression aref;
         public ReferenceCompiler(Expression aref)
         {
             this.aref = aref;

@@ -15,6 +15,8 @@ namespace Scoping
 
 
 	public partial class BinomialBlock : SpaceExpressionBase {
+		private global::CodeDomAdapters.Expression nBox;
+		private global::CodeDomAdapters.Expression pBox;
 
 		protected BinomialBlock (DataUnit space, Expression p, Expression n) : base (space) {
 			this.pBox = p;
@@ -130,6 +132,8 @@ namespace Scoping
 		/// It represents translation settings for the ⟪binomial⟫ expression.
 		/// </summary>
 		protected partial class BinomialBlockPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
+			private System.CodeDom.CodeExpression[] output;
+			private global::Scoping.BinomialBlock box;
 			/// <summary>
 			/// With null outputs UseOutput is false, so every render takes the non-indexed path.
 			/// </summary>

@@ -14,6 +14,8 @@ namespace Scoping
 
 
 	public partial class BinomialParamBlock : RandomBaseExpression {
+		private global::CodeDomAdapters.Expression nBox;
+		private global::CodeDomAdapters.Expression pBox;
 
 		/// <summary>
 		/// argumentBox is always null, but it is still passed to each StatementBinomialDispatch
@@ -134,6 +136,8 @@ namespace Scoping
 		/// It represents translation settings for the ⟪binomialParam⟫ expression.
 		/// </summary>
 		protected partial class BinomialParamPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
+			private System.CodeDom.CodeExpression[] output;
+			private global::Scoping.BinomialParamBlock box;
 			public BinomialParamPlan (BinomialParamBlock box, SimulationCodeTypes space) : this (box, space, (CodeExpression[]) null) {
 			}
 

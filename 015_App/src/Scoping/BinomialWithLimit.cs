@@ -14,6 +14,8 @@ namespace Scoping
 
 
 	public partial class BinomialWithLimit : App.Blocks.ExpressionBase {
+		private global::CodeDomAdapters.Expression nBox;
+		private global::CodeDomAdapters.Expression pBox;
 
 		/// <summary>
 		/// The argument is optional. A null argument stays null through Append and Prepend rather
@@ -161,6 +163,8 @@ namespace Scoping
 		/// It represents translation settings for the ⟪binomial⟫ random expression.
 		/// </summary>
 		protected partial class BinomialWithLimitPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
+			private System.CodeDom.CodeExpression[] output;
+			private global::Scoping.BinomialWithLimit box;
 			public BinomialWithLimitPlan (BinomialWithLimit box, SimulationCodeTypes space) : this (box, space, (CodeExpression[]) null) {
 			}
 

@@ -103,6 +103,8 @@ public partial class ForwardingExpression : global::e.v
     }
         protected partial class ForwardingCodeBuilder : global::d.n, ValueExpression, global::d.Z
     {
+        private System.CodeDom.CodeExpression[] dej;
+        private global::StreamAndUnlinkExpressions.ForwardingExpression dei;
         public ForwardingCodeBuilder(ForwardingExpression expression) : this(expression, null) {
         }
         
@@ -140,6 +142,8 @@ public partial class ForwardingExpression : global::e.v
         
         private partial class PrefixedArgumentsCodeBuilder : global::d.w, ValueExpression
         {
+            private System.CodeDom.CodeExpression[] dek;
+            private global::StreamAndUnlinkExpressions.ForwardingExpression A;
             public PrefixedArgumentsCodeBuilder(ForwardingExpression expression, CodeExpression[] arguments)
             {
                 this.A = expression;

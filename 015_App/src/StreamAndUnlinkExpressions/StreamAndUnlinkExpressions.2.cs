@@ -270,6 +270,9 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class TableFunction : global::Translation.ComputationBase {
+		private double[] ks;
+		private double[] ys;
+		private double[] xs;
 /// <summary>
 /// Resolve and ResolveChildren use this constructor to attach a context to an existing table
 /// without copying its arrays.
@@ -393,6 +396,7 @@ public override String ToString() {
  return global::BlockExpressions.TableText.Format (this.xs, this.ys);
 }
 protected partial class TableFunctionExpression : global::Translation.FunctionExpressionBase, global::d.IArrayEvaluator, global::A.ValueExpression {
+		private global::StreamAndUnlinkExpressions.TableFunction owner;
 public TableFunctionExpression (TableFunction owner) {
  this.owner = owner;
 }

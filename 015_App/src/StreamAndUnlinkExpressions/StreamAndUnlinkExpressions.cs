@@ -12,6 +12,7 @@ namespace StreamAndUnlinkExpressions
   /// </summary>
   public class DoubleConstant : global::App.Queueing.NumericExpression
   {
+    private double constantValue;
     public DoubleConstant (double ba)
     {
       constantValue = ba;

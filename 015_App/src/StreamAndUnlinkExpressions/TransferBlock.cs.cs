@@ -144,6 +144,7 @@ namespace StreamAndUnlinkExpressions
 		/// </summary>
 		public partial class TransferBlockUnitEntity : InvokeBase
 		{
+			private global::StreamAndUnlinkExpressions.TransferBlock transferBlock;
 			public TransferBlockUnitEntity (TransferBlock ext)
 			{
 				this.transferBlock = ext;

@@ -164,6 +164,7 @@ public partial class UnlinkBlockByPredicateExpression : global::e.v
     
         public partial class UnlinkBlockByPredicateEntity : InvokeBase
         {
+            private global::StreamAndUnlinkExpressions.UnlinkBlockByPredicateExpression ddn;
             public UnlinkBlockByPredicateEntity(UnlinkBlockByPredicateExpression expression)
             {
                 ddn = expression;
@@ -375,6 +376,7 @@ public partial class UnlinkBlockNExpression : global::e.v
     
         public partial class UnlinkBlockNEntity : InvokeBase
         {
+            private global::StreamAndUnlinkExpressions.UnlinkBlockNExpression ddz;
             public UnlinkBlockNEntity(UnlinkBlockNExpression expression)
             {
                 ddz = expression;

@@ -146,6 +146,7 @@ namespace StreamAndUnlinkExpressions
     
         public partial class UnlinkBlockEntity : InvokeBase
         {
+            private global::StreamAndUnlinkExpressions.UnlinkBlockExpression ddd;
             public UnlinkBlockEntity(UnlinkBlockExpression expression)
             {
                 ddd = expression;

@@ -11,6 +11,7 @@ namespace Syntax
 	/// </summary>
 	public class RootNode: Node
 	{
+		private bool cem;
 		public RootNode(global::a.CodeBlock n, global::a.CodeBlock arg): base() // (... root ...) arg
 		{
 			cek = n;

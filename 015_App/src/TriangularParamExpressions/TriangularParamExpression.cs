@@ -145,6 +145,8 @@ public partial class TriangularParamExpression : global::i.D
     }
         protected partial class TriangularParamCodeBuilder : global::e.x, global::d.w, ValueExpression
     {
+        private System.CodeDom.CodeExpression[] dcg;
+        private global::TriangularParamExpressions.TriangularParamExpression A;
         public TriangularParamCodeBuilder(TriangularParamExpression expression) : this(expression, null) {
         }
         

@@ -204,6 +204,8 @@ namespace App.Blocks
         /// </summary>
         protected class NormalStreamBinding : ArgumentBindingBase, ICodeGenerator
         {
+            private global::CacheMetricExpressions.IRoundOperator Second;
+            private global::CacheMetricExpressions.IRoundOperator First;
             /// <summary>
             /// Both casts throw InvalidCastException if an argument's generator does not implement
             /// IRoundOperator.

@@ -29,6 +29,7 @@ namespace App.Blocks
 		/// </summary>
 		protected class MatchChainBuilder : ISubtractOperator, Core.ICodeGenerator
 		{
+			private global::CacheMetricExpressions.INegateOperator Operand;
 			/// <summary>
 			/// Initializes a new instance of the Fragment.
 			/// </summary>

@@ -32,6 +32,7 @@ namespace App.Blocks
 		/// </summary>
 		protected class ExpressionBuilder : IRangeNode, Core.ICodeGenerator
 		{
+			private global::Core2.DataUnit Scope;
 			/// <summary>
 			/// Initializes a new instance of the Fragment.
 			/// </summary>

@@ -12,6 +12,8 @@ using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks {
 	public partial class FacilityQueueLength : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression fac;
+		private global::Core2.DataUnit scope;
 		protected FacilityQueueLength (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -147,6 +149,8 @@ namespace App.Blocks {
 	}
 
 	public partial class FacilityQueueLengthStats : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression fac;
+		private global::Core2.DataUnit scope;
 		protected FacilityQueueLengthStats (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -248,6 +252,8 @@ namespace App.Blocks {
 	}
 
 	public partial class FacilityTotalHoldingTime : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression fac;
+		private global::Core2.DataUnit scope;
 		protected FacilityTotalHoldingTime (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -357,6 +363,8 @@ namespace App.Blocks {
 	}
 
 	public partial class FacilityTotalWaitTime : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression fac;
+		private global::Core2.DataUnit scope;
 		protected FacilityTotalWaitTime (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -461,6 +469,8 @@ namespace App.Blocks {
 	}
 
 	public partial class FacilityUtilisationCount : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression fac;
+		private global::Core2.DataUnit scope;
 		protected FacilityUtilisationCount (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -565,6 +575,8 @@ namespace App.Blocks {
 	}
 
 	public partial class BlockGather : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression blk;
+		private global::Core2.DataUnit scope;
 		protected BlockGather (DataUnit scope, Expression blk) {
 			this.scope = scope;
 			this.blk = blk;
@@ -682,6 +694,7 @@ namespace App.Blocks {
 		}
 
 		protected class GatherCodeWriter : ISubtractOperator, ICodeGenerator {
+			private global::CacheMetricExpressions.IRoundOperator Operand;
 
 			/// <summary>
 			/// The operand's writer must implement IRoundOperator, or this cast throws

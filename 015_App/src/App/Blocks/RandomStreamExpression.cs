@@ -190,6 +190,8 @@ namespace App.Blocks
 		/// </summary>
 		protected class RandomStreamCodeBuilder : StreamBindingBase, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.IRoundOperator SecondOperator;
+			private global::CacheMetricExpressions.IRoundOperator FirstOperator;
 			/// <summary>
 			/// Create a new code builder.
 			/// </summary>

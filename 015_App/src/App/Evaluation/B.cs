@@ -14,6 +14,7 @@ namespace App.Evaluation
 {
 	public partial class AdvanceBlockTerm : global::App.Expressions.ComputationFunction
 	{
+		private global::CodeDomAdapters.Expression block;
 		/// <summary>
 		/// Wraps a block expression; Compile registers it as a uniquely named value unit and
 		/// returns a reference to that unit.
@@ -59,6 +60,10 @@ namespace App.Evaluation
 	}
 	public partial class SubscriptedTerm : global::App.Expressions.ComputationFunction
 	{
+		private global::Core2.UnitKey[] keys;
+		private string[] names;
+		private global::CodeDomAdapters.Expression[] ranges;
+		private global::CodeDomAdapters.Expression body;
 		/// <summary>
 		/// Exactly one of names or keys is non-null; the branches below select the variant that
 		/// matches.
@@ -279,6 +284,7 @@ namespace App.Evaluation
 	}
 	public partial class AssembleBlockTerm : global::App.Expressions.ComputationFunction
 	{
+		private global::CodeDomAdapters.Expression block;
 		/// <summary>
 		/// Same pattern as AdvanceBlockTerm, but with its own counter and the "(assemble-block-"
 		/// prefix.

@@ -22,6 +22,8 @@ namespace App.Expressions
 		void Add(global::Core2.DataUnit unit);
 		void Remove(global::Core2.DataUnit unit);
 		void Clear();
+		void F(global::Core2.DataUnit unit) => Add(unit);
+		void Append(global::Core2.DataUnit unit) => Add(unit);
 	}
 	/// <summary>
 	/// DefaultMember makes Item the indexer, so key lookups can be written with brackets.

@@ -8,6 +8,7 @@ namespace App.Expressions
 	/// <summary>Represents the non-integer numbers.</summary>
 	public class NonIntegerWrapper : Expression
 	{
+		private global::CodeDomAdapters.Expression bgc;
 		/// <summary>Represents the non-integer numbers.</summary>
 		public NonIntegerWrapper(Expression inner)
 		{

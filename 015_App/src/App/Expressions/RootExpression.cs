@@ -5,6 +5,7 @@ namespace App.Expressions;
 /// </summary>
 public class RootExpression: global::E.ExpressionBase
 {
+    private bool negativeRootHandling;
     /// <summary>
     /// Creates a new operator.
     /// </summary>

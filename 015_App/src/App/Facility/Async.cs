@@ -2,6 +2,8 @@ using System.CodeDom;
 
 namespace App.Facility {
     public partial class LeakFlow : global::App.Expressions.SamplingTermBase {
+        private global::Core2.DataUnit context;
+        private global::CodeDomAdapters.Expression inner;
         public LeakFlow(global::CodeDomAdapters.Expression inner, global::Core2.DataUnit context) {
             this.inner = inner;
             this.context = context;
@@ -56,6 +58,9 @@ namespace App.Facility {
         }
     }
     public partial class LeaveBlock : global::App.Expressions.ComputationFunction {
+        private long labelCounter;
+        private global::CodeDomAdapters.Expression label;
+        private global::CodeDomAdapters.Expression target;
         public LeaveBlock(global::CodeDomAdapters.Expression target, global::CodeDomAdapters.Expression label) {
             this.target = target;
             this.label = label;

@@ -10,6 +10,9 @@ using Invocations;
 
 namespace App.Facility {
 	public partial class ChoiceExpression : SamplingTermBase {
+		private global::CodeDomAdapters.Expression time;
+		private global::CodeDomAdapters.Expression item;
+		private global::CodeDomAdapters.Expression stats;
 		/// <summary>
 		/// Only Derivative and Gradient use this constructor. It carries the time argument that the
 		/// public constructor leaves null.
@@ -85,6 +88,8 @@ namespace App.Facility {
 			return string.Concat(new string[]{"IntTimingStats.add(", stats?.ToString(), ", ", item?.ToString(), ")"});
 		}
 		protected partial class IntTimingStatsAddBinding : IRangeNode, ICodeGenerator {
+			private global::CacheMetricExpressions.IRoundOperator timeCode;
+			private global::CacheMetricExpressions.IRoundOperator itemCode;
 			public IntTimingStatsAddBinding(ChoiceExpression owner, SimulationCodeTypes types) {
 				this.statsCode = (IRangeNode)(object)owner.stats.CreateExpression(types);
 				itemCode = (IRoundOperator)(object)owner.item.CreateExpression(types);

@@ -5,6 +5,7 @@ using App.Expressions;
 
 namespace App.Facility {
 	public partial class InstanceExpression : SamplingTermBase {
+		private global::Core2.DataUnit unit;
 		/// <summary>
 		/// Wraps one data unit. Both rewrites reject a target from another scope and return a node
 		/// over a unit with the target's key.

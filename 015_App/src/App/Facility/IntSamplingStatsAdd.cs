@@ -10,6 +10,8 @@ using Invocations;
 
 namespace App.Facility {
 	public partial class IntSamplingStatsAdd : SamplingTermBase {
+		private global::CodeDomAdapters.Expression item;
+		private global::CodeDomAdapters.Expression stats;
 		/// <summary>
 		/// Node for IntSamplingStats.add(stats, item). stats must type as Weak and item as
 		/// Optional, and the result is Weak.
@@ -77,6 +79,8 @@ namespace App.Facility {
 			return string.Concat(new string[]{"IntSamplingStats.add(", stats?.ToString(), ", ", item?.ToString(), ")"});
 		}
 		protected partial class IntSamplingStatsAddBinding : ISqrtOperator, ICodeGenerator {
+			private global::CacheMetricExpressions.IRoundOperator itemCode;
+			private global::CacheMetricExpressions.ISqrtOperator statsCode;
 			public IntSamplingStatsAddBinding(IntSamplingStatsAdd owner, SimulationCodeTypes types) {
 				// The casts assume the argument generators implement these interfaces. Any other
 				// generator fails here with InvalidCastException.

@@ -9,6 +9,9 @@ using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Facility {
 	public partial class IntegrateExpression : ComputationFunction {
+		private long counter;
+		private global::CodeDomAdapters.Expression initial;
+		private global::CodeDomAdapters.Expression derivative;
 		/// <summary>
 		/// Node for integ(derivative, initial).
 		/// </summary>

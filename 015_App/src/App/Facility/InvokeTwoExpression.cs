@@ -10,6 +10,10 @@ using App.Expressions;
 
 namespace App.Facility {
 	public partial class InvokeTwoExpression : ComputationFunction {
+		private long counter;
+		private global::CodeDomAdapters.Expression second;
+		private global::CodeDomAdapters.Expression first;
+		private System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
 		/// <summary>
 		/// Node that applies a two-argument function to first and second through generated units.
 		/// </summary>
@@ -131,6 +135,8 @@ namespace App.Facility {
 			return function.Invoke(left, right).Copy();
 		}
 		private sealed partial class LiftUnaryBinding {
+			internal System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftUnaryBinding() {}
 			internal Expression ApplyMapped(Expression left, Expression right) {
 				// owner's function is applied first, and the captured function is then applied to
@@ -139,30 +145,50 @@ namespace App.Facility {
 			}
 		}
 		private sealed partial class LiftBinaryBinding {
+			internal global::CodeDomAdapters.Expression argument;
+			internal System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftBinaryBinding() {}
 			internal Expression ApplyWithBoundArgs(Expression left, Expression right) {
 				return owner.function.Invoke(left, right).Transform2(function, argument);
 			}
 		}
 		private sealed partial class LiftTernaryBinding {
+			internal global::CodeDomAdapters.Expression argument2;
+			internal global::CodeDomAdapters.Expression argument1;
+			internal System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftTernaryBinding() {}
 			internal Expression ApplyWithBoundTernary(Expression left, Expression right) {
 				return owner.function.Invoke(left, right).Transform3(function, argument1, this.argument2);
 			}
 		}
 		private sealed partial class LiftQuaternaryBinding {
+			internal global::CodeDomAdapters.Expression argument3;
+			internal global::CodeDomAdapters.Expression argument2;
+			internal global::CodeDomAdapters.Expression argument1;
+			internal System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftQuaternaryBinding() {}
 			internal Expression ApplyWithBoundQuaternary(Expression left, Expression right) {
 				return owner.function.Invoke(left, right).Transform4(function, argument1, this.argument2, this.argument3);
 			}
 		}
 		private sealed partial class LiftQuinaryBinding {
+			internal global::CodeDomAdapters.Expression argument4;
+			internal global::CodeDomAdapters.Expression argument3;
+			internal global::CodeDomAdapters.Expression argument2;
+			internal global::CodeDomAdapters.Expression argument1;
+			internal System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftQuinaryBinding() {}
 			internal Expression ApplyWithBoundQuinary(Expression left, Expression right) {
 				return owner.function.Invoke(left, right).Transform5(function, argument1, this.argument2, this.argument3, this.argument4);
 			}
 		}
 		private sealed partial class LiftApplyBinding {
+			internal global::CodeDomAdapters.Expression argument;
+			internal global::App.Facility.InvokeTwoExpression owner;
 			public LiftApplyBinding() {}
 			internal Expression ApplyWithSingleArg(Expression left, Expression right) {
 				return owner.function.Invoke(left, right).Identity(argument);

@@ -5,6 +5,8 @@ namespace App.Functions
     using Core2 = global::Core2;
     public partial class RandomFunction : App.Facility.GeneratorBlock
     {
+        private global::CodeDomAdapters.Expression maxValue;
+        private global::CodeDomAdapters.Expression minValue;
         public RandomFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
         {
             this.minValue = minValue;
@@ -28,6 +30,8 @@ namespace App.Functions
 
     public partial class RandomIntFunction : App.Facility.GeneratorBlock
     {
+        private global::CodeDomAdapters.Expression maxValue;
+        private global::CodeDomAdapters.Expression minValue;
         public RandomIntFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
         {
             this.minValue = minValue;
@@ -50,6 +54,8 @@ namespace App.Functions
 
     public partial class RandomIntParamFunction : App.Facility.DelegatingProcess
     {
+        private global::CodeDomAdapters.Expression maxValue;
+        private global::CodeDomAdapters.Expression minValue;
         public RandomIntParamFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
         {
             this.minValue = minValue;
@@ -75,6 +81,8 @@ namespace App.Functions
     /// </summary>
     public partial class RandomIntBoundedFunction : App.Facility.ContextualNode
     {
+        private global::CodeDomAdapters.Expression maxValue;
+        private global::CodeDomAdapters.Expression minValue;
         /// <summary>
         /// Create a new computation for generating a random and uniformly distributed integer number.
         /// </summary>
@@ -161,6 +169,8 @@ namespace App.Functions
 
     public partial class RandomParamFunction : App.Facility.DelegatingProcess
     {
+        private global::CodeDomAdapters.Expression maxValue;
+        private global::CodeDomAdapters.Expression minValue;
         public RandomParamFunction(CodeDomAdapters.Expression minValue, CodeDomAdapters.Expression maxValue)
         {
             this.minValue = minValue;

@@ -4,6 +4,8 @@ using System.Text;
 
 namespace App.Functions {
     public partial class BoundFunction : global::App.Streams.ActionBase {
+        private global::CodeDomAdapters.Expression[] arguments;
+        private global::CodeDomAdapters.Expression function;
         /// <summary>
         /// Wraps a function expression and its argument expressions; the arguments are kept in the
         /// order given and later rendered in that same order.
@@ -124,6 +126,8 @@ namespace App.Functions {
         }
 
         protected partial class BoundFunctionCall : global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator {
+            private System.CodeDom.CodeExpression[] indexes;
+            private global::App.Functions.BoundFunction owner;
             public BoundFunctionCall(BoundFunction owner, global::Core2.SimulationCodeTypes types) : this(owner, types, null) {
             }
 

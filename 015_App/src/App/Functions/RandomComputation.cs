@@ -10,6 +10,8 @@ namespace App.Functions
   /// </summary>
   public class RandomComputation : App.Facility.ContextualNode
   {
+    private global::CodeDomAdapters.Expression Upper;
+    private global::CodeDomAdapters.Expression Lower;
     /// <summary>
     /// Initializes a new instance of the RandomComputation class with the specified lower and upper bounds.
     /// </summary>

@@ -6,6 +6,12 @@ namespace App.Streams
     using Core2 = global::Core2;
     public partial class PreemptBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private string transferParameter;
+        private global::CodeDomAdapters.Expression transfer;
+        private global::CodeDomAdapters.Expression removalMode;
+        private global::CodeDomAdapters.Expression priorityMode;
+        private global::CodeDomAdapters.Expression facility;
         /// <summary>
         /// Constructor without a transfer target. Both transfer fields stay null, and that null
         /// transfer is what later picks the three-argument block and the short ToString form.
@@ -92,6 +98,8 @@ namespace App.Streams
 
     public partial class PriorityBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression priority;
         /// <summary>
         /// Keeps the priority expression unevaluated, and Probe forwards it as is to the generated
         /// block.
@@ -143,6 +151,9 @@ namespace App.Streams
 
     public partial class QueueBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression increment;
+        private global::CodeDomAdapters.Expression queue;
         /// <summary>
         /// Takes the queue and the increment as expressions, and both are passed unchanged to the
         /// generated queue block.
@@ -193,6 +204,7 @@ namespace App.Streams
 
     public partial class QueueContentExpression : App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentExpression(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -275,6 +287,7 @@ namespace App.Streams
 
         protected partial class ContentEvaluation : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
+            private global::CacheMetricExpressions.ICeilOperator queueGenerator;
             public ContentEvaluation(QueueContentExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
             public ContentEvaluation(QueueContentExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
@@ -304,6 +317,8 @@ namespace App.Streams
 
     public partial class QueueContentBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentBlock(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -350,6 +365,7 @@ namespace App.Streams
 
     public partial class QueueContentStatsExpression : App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentStatsExpression(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -422,6 +438,7 @@ namespace App.Streams
 
         protected partial class ContentStatsEvaluation : CacheMetricExpressions.IRangeNode, Core.ICodeGenerator
         {
+            private global::CacheMetricExpressions.ICeilOperator queueGenerator;
             public ContentStatsEvaluation(QueueContentStatsExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
             public ContentStatsEvaluation(QueueContentStatsExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
@@ -437,6 +454,8 @@ namespace App.Streams
 
     public partial class QueueContentStatsBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentStatsBlock(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -480,6 +499,7 @@ namespace App.Streams
 
     public partial class QueueContentStatsFunction : App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentStatsFunction(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -531,6 +551,7 @@ namespace App.Streams
 
     public partial class QueueContentFunction : App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueContentFunction(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -581,6 +602,7 @@ namespace App.Streams
 
     public partial class QueueEnqueueCountExpression : App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueEnqueueCountExpression(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -654,6 +676,7 @@ namespace App.Streams
 
         protected partial class EnqueueCountEvaluation : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
+            private global::CacheMetricExpressions.ICeilOperator queueGenerator;
             public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
             public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
@@ -673,6 +696,8 @@ namespace App.Streams
 
     public partial class QueueEnqueueCountBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression queue;
         public QueueEnqueueCountBlock(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -715,6 +740,7 @@ namespace App.Streams
 
     public partial class QueueEnqueueCountFunction : App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueEnqueueCountFunction(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -756,6 +782,7 @@ namespace App.Streams
 
     public partial class QueueNonZeroEntryWaitTimeExpression : App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueNonZeroEntryWaitTimeExpression(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -826,6 +853,7 @@ namespace App.Streams
 
         protected partial class NonZeroEntryWaitTimeEvaluation : CacheMetricExpressions.IMultiplyOperator, Core.ICodeGenerator
         {
+            private global::CacheMetricExpressions.ICeilOperator queueGenerator;
             public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
             public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
@@ -841,6 +869,7 @@ namespace App.Streams
 
     public partial class QueueNonZeroEntryWaitTimeFunction : App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueNonZeroEntryWaitTimeFunction(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -886,6 +915,7 @@ namespace App.Streams
 
     public partial class QueueWaitTimeExpression : App.Expressions.SamplingTermBase
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueWaitTimeExpression(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -950,6 +980,7 @@ namespace App.Streams
 
         protected partial class WaitTimeEvaluation : CacheMetricExpressions.IMultiplyOperator, Core.ICodeGenerator
         {
+            private global::CacheMetricExpressions.ICeilOperator queueGenerator;
             public WaitTimeEvaluation(QueueWaitTimeExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
             public WaitTimeEvaluation(QueueWaitTimeExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
@@ -965,6 +996,8 @@ namespace App.Streams
 
     public partial class QueueWaitTimeBlock : App.Expressions.ComputationFunction
     {
+        private long nextId;
+        private global::CodeDomAdapters.Expression queue;
         public QueueWaitTimeBlock(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;
@@ -1004,6 +1037,7 @@ namespace App.Streams
 
     public partial class QueueWaitTimeFunction : App.Expressions.ComputationFunction
     {
+        private global::CodeDomAdapters.Expression queue;
         public QueueWaitTimeFunction(CodeDomAdapters.Expression queue)
         {
             this.queue = queue;

@@ -2,6 +2,8 @@ using System.Diagnostics;
 
 namespace App.Streams {
     public partial class LinkBlock : global::App.Expressions.ComputationFunction {
+        private long counter;
+        private global::CodeDomAdapters.Expression target;
         public LinkBlock(global::CodeDomAdapters.Expression target) {
             this.target = target;
         }
@@ -30,6 +32,9 @@ namespace App.Streams {
     }
 
     public partial class LinkBlockByPriority : global::App.Expressions.ComputationFunction {
+        private long counter;
+        private global::CodeDomAdapters.Expression priority;
+        private global::CodeDomAdapters.Expression target;
         public LinkBlockByPriority(global::CodeDomAdapters.Expression target, global::CodeDomAdapters.Expression priority) {
             this.target = target;
             this.priority = priority;
@@ -57,6 +62,7 @@ namespace App.Streams {
     }
 
     public partial class LinkChainAverageResidenceTimeBlock : global::App.Expressions.ComputationFunction {
+        private global::CodeDomAdapters.Expression chain;
         public LinkChainAverageResidenceTimeBlock(global::CodeDomAdapters.Expression chain) {
             this.chain = chain;
         }
@@ -87,6 +93,7 @@ namespace App.Streams {
     }
 
     public partial class LinkChainAverageResidenceTimeFunction : global::App.Expressions.ComputationFunction {
+        private global::CodeDomAdapters.Expression chain;
         public LinkChainAverageResidenceTimeFunction(global::CodeDomAdapters.Expression chain) {
             this.chain = chain;
         }
@@ -122,6 +129,7 @@ namespace App.Streams {
     }
 
     public partial class LinkChainQueueLengthBlock : global::App.Expressions.ComputationFunction {
+        private global::CodeDomAdapters.Expression chain;
         public LinkChainQueueLengthBlock(global::CodeDomAdapters.Expression chain) {
             this.chain = chain;
         }

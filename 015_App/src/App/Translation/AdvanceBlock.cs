@@ -109,6 +109,7 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
   /// </summary>
   protected class AdvanceBlockEmitter : CacheMetricExpressions.ISubtractOperator, Core.ICodeGenerator
   {
+    private global::CacheMetricExpressions.IRoundOperator A;
     public AdvanceBlockEmitter(AdvanceBlock activity, Core2.SimulationCodeTypes ts)
     {
       this.A = (CacheMetricExpressions.IRoundOperator) (object) activity.op0.CreateExpression(ts);

@@ -255,6 +255,7 @@ namespace App.Translation
 		/// <summary>Represents a definition of an array item that corresponds to the specified index.</summary>
 		public partial class ArrayElementAccess : global::Translation.ComputationBase
 		{
+			private int byv;
 			/// <summary>Initializes a new instance of the class.</summary>
 			/// <param name="arrayAccumulator">The array accumulator description</param>
 			/// <param name="index">The corresponding item index.</param>
@@ -477,6 +478,7 @@ namespace App.Translation
 			/// <summary>Represents an expression that reads the array item.</summary>
 			protected partial class ElementReadExpression : d.ArgumentExpression, A.ValueExpression
 			{
+				private global::App.Translation.ArrayAccumulator.ArrayElementAccess A;
 				/// <summary>Initialize the instance.</summary>
 				/// <param name="expr">The specified expression parent.</param>
 				public ElementReadExpression(
@@ -509,6 +511,7 @@ namespace App.Translation
 			/// <summary>Represents an expression that returns an exclusive data.</summary>
 			protected partial class ElementWriteExpression : d.V, A.ValueExpression
 			{
+				private global::App.Translation.ArrayAccumulator.ArrayElementAccess byy;
 				/// <summary>Initialize the instance.</summary>
 				/// <param name="expr">The specified expression parent.</param>
 				public ElementWriteExpression(
@@ -552,6 +555,8 @@ namespace App.Translation
 		/// <summary>Represents an expression of the array accumulator.</summary>
 		protected partial class AccumulatorExpression : d.n, A.ValueExpression, d.Z
 		{
+			private System.CodeDom.CodeExpression[] bzb;
+			private global::App.Translation.ArrayAccumulator bza;
 			/// <summary>Initialize the instance.</summary>
 			/// <param name="expr">The specified expression parent.</param>
 			public AccumulatorExpression(ArrayAccumulator expr)

@@ -113,6 +113,7 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
   /// </summary>
   protected class AssembleBlockEmitter : CacheMetricExpressions.ISubtractOperator, Core.ICodeGenerator
   {
+    private global::CacheMetricExpressions.IRoundOperator A;
     public AssembleBlockEmitter(AssembleBlock activity, Core2.SimulationCodeTypes ts)
     {
       this.A = (CacheMetricExpressions.IRoundOperator) (object) activity.op0.CreateExpression(ts);

@@ -14,6 +14,9 @@ namespace App.Translation
 
 
 	public partial class AssignBlock : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression computationBox;
+		private global::CodeDomAdapters.Expression referenceBox;
+		private global::Core2.DataUnit initSpace;
 
 		/// <summary>
 		/// Used by Prepend to bind a copy to a data unit. The public constructor leaves initSpace
@@ -186,6 +189,9 @@ namespace App.Translation
 		/// Represents translation settings for the 'assign' computations.
 		/// </summary>
 		protected partial class AssignPlan : ISubtractOperator, ICodeGenerator {
+			private global::CacheMetricExpressions.IFloorOperator referenceExpression;
+			private global::Core2.TypeMask referenceType;
+			private global::App.Translation.AssignBlock box;
 			public AssignPlan (AssignBlock box, SimulationCodeTypes space, TypeMask refTyp) {
 				this.box = box;
 				this.referenceType = refTyp;

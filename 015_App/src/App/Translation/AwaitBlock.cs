@@ -14,6 +14,9 @@ namespace App.Translation
 
 
 	public partial class AwaitBlock : ComputeNodeBase {
+		private string name;
+		private global::CodeDomAdapters.Expression computationBox;
+		private global::Core2.DataUnit initSpace;
 
 		/// <summary>
 		/// Used by Prepend to bind a copy to a data unit. A null name means the awaited value is

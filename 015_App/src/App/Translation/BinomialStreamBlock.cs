@@ -14,6 +14,9 @@ namespace App.Translation
 
 
 	public partial class BinomialStreamBlock : ComputeNodeBase {
+		private global::CodeDomAdapters.Expression pBox;
+		private global::CodeDomAdapters.Expression nBox;
+		private global::Core2.DataUnit initSpace;
 
 		/// <summary>
 		/// Argument order is n then p, the reverse of the binomial expression blocks. Translate and
@@ -132,6 +135,8 @@ namespace App.Translation
 		/// Represents a stream of 'binomial' expressions.
 		/// </summary>
 		protected partial class BinomialStreamPlan : CodeStreamBase, ICodeGenerator {
+			private global::CacheMetricExpressions.IRoundOperator pExpression;
+			private global::CacheMetricExpressions.IRoundOperator nExpression;
 			public BinomialStreamPlan (BinomialStreamBlock box, SimulationCodeTypes space) {
 				// Both arguments must implement IRoundOperator, otherwise these casts throw.
 				this.nExpression = (IRoundOperator) box.nBox.CreateExpression (space);

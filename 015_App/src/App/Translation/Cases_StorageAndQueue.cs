@@ -228,6 +228,7 @@ namespace App.Translation {
     /// </summary>
     protected class LinkChainInvoker : ILogOperator, ICodeGenerator 
     {
+      private global::Core2.DataUnit A;
       private CodeExpression[] args;
 
       /// <summary>
@@ -487,6 +488,7 @@ namespace App.Translation {
     /// </summary>
     protected class StorageInvoker : ValueWrapper, ICodeGenerator 
     {
+      private global::Core2.DataUnit A;
       private CodeExpression[] args;
       private IRoundOperator arg;
 
@@ -723,6 +725,7 @@ namespace App.Translation {
     /// </summary>
     protected class TransactCounterInvoker : CodeExpressionRef, ICodeGenerator 
     {
+      private global::Core2.DataUnit A;
       private CodeExpression[] args;
 
       /// <summary>
@@ -997,6 +1000,7 @@ namespace App.Translation {
     /// </summary>
     protected class DepartBlockInvoker : ISubtractOperator, ICodeGenerator 
     {
+      private global::CacheMetricExpressions.ICeilOperator A;
       private IRoundOperator decrement;
 
       /// <summary>

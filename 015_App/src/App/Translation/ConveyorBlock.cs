@@ -10,6 +10,8 @@ namespace App.Translation
 	{
 		protected partial class ConveyorReference : global::Translation.CellValue, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] indices;
+			private global::App.Translation.ConveyorBlock owner;
 			/// <summary>
 			/// Reference to the conveyor value from other expressions. This overload passes null
 			/// indices, so the reference always takes the scalar form.
@@ -652,6 +654,8 @@ namespace App.Translation
 		{
 			protected partial class MaxInflowReference: global::d.ArgumentExpression, A.ValueExpression
 			{
+				private System.CodeDom.CodeExpression[] indices;
+				private global::App.Translation.ConveyorBlock.MaxInflowBlock owner;
 				/// <summary>
 				/// Reference to the max inflow value. Indexing follows the conveyor's dimension,
 				/// since the part has no dimension of its own.
@@ -804,6 +808,8 @@ namespace App.Translation
 		{
 			protected partial class OutflowReference: global::d.ArgumentExpression, A.ValueExpression
 			{
+				private System.CodeDom.CodeExpression[] indices;
+				private global::App.Translation.ConveyorBlock.OutflowBlock owner;
 				/// <summary>
 				/// Outflow reference. Indices take effect only when the conveyor's dimension has an
 				/// index.
@@ -963,6 +969,8 @@ namespace App.Translation
 		{
 			protected partial class OverflowReference: global::d.ArgumentExpression, A.ValueExpression
 			{
+				private System.CodeDom.CodeExpression[] indices;
+				private global::App.Translation.ConveyorBlock.OverflowBlock owner;
 				public OverflowReference (ConveyorBlock.OverflowBlock owner) : this (owner, (CodeExpression[])null)
 				{
 				}
@@ -1115,6 +1123,8 @@ namespace App.Translation
 		{
 			protected partial class LeakageFlowReference: global::d.ArgumentExpression, A.ValueExpression
 			{
+				private System.CodeDom.CodeExpression[] indices;
+				private global::App.Translation.ConveyorBlock.LeakageFlowBlock owner;
 				public LeakageFlowReference (ConveyorBlock.LeakageFlowBlock owner) : this (owner, (CodeExpression[])null)
 				{
 				}

@@ -246,6 +246,8 @@ namespace App.Translation
         /// </summary>
         protected class StreamCodeBuilder : CodeStreamBase, ICodeGenerator
         {
+            private global::CacheMetricExpressions.IRoundOperator a;
+            private global::CacheMetricExpressions.IRoundOperator A;
             /// <summary>
             /// Creates a new code generator.
             /// </summary>

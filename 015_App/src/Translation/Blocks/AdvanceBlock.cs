@@ -19,6 +19,7 @@ namespace Translation.Blocks
 	/// </summary>
 	public partial class AdvanceBlock : OperationNode
 	{
+		private global::CodeDomAdapters.Expression body;
 		/// <summary>
 		/// Create a new advance with the specified context and expression.
 		/// </summary>

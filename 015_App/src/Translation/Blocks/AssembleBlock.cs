@@ -18,6 +18,7 @@ namespace Translation.Blocks
 	/// </summary>
 	public partial class AssembleBlock : OperationNode
 	{
+		private global::CodeDomAdapters.Expression assemblyBody;
 		/// <summary>
 		/// Create a new assemble with the specified context and expression.
 		/// </summary>

@@ -21,6 +21,8 @@ namespace Translation.Blocks
 	/// </summary>
 	public partial class AssignReferenceBlock : OperationNode
 	{
+		private global::CodeDomAdapters.Expression valueSource;
+		private global::CodeDomAdapters.Expression refTarget;
 		/// <summary>
 		/// Create a new expression with the specified context, reference, and expression.
 		/// </summary>
@@ -203,6 +205,7 @@ namespace Translation.Blocks
 
 		protected partial class AssignCodeExpression : ILengthAccess, CodeExpressionResult
 		{
+			private global::Translation.Blocks.AssignReferenceBlock block;
 			public AssignCodeExpression (AssignReferenceBlock block, ScalarKind kind)
 			{
 				this.block = block;

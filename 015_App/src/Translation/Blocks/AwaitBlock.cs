@@ -21,6 +21,8 @@ namespace Translation.Blocks
 	/// </summary>
 	public partial class AwaitBlock : OperationNode
 	{
+		private string transactName;
+		private global::CodeDomAdapters.Expression awaitSignal;
 		/// <summary>
 		/// Create a new await with the specified context and expression
 		/// with the specified transact record field name, if any.

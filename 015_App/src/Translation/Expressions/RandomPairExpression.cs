@@ -125,6 +125,8 @@ namespace Translation.Expressions
 		
 		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private System.CodeDom.CodeExpression[] csi;
+			private global::Translation.Expressions.RandomPairExpression A;
 			/// <summary>
 			/// Chains with null arguments, so HasArguments is always false for a factory made by
 			/// CreateCodeGen.

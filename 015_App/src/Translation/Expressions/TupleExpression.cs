@@ -20,6 +20,8 @@ namespace Translation.Expressions
 {
 	public partial class TupleExpression : CompositeExpression
 	{
+		private int[] sizes;
+		private global::CodeDomAdapters.Expression[] items;
 		/// <summary>
 		/// Create a new tuple with the specified items.
 		/// </summary>
