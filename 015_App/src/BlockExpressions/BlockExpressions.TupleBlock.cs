@@ -35,7 +35,7 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Substitute(a.EvalContext env)
+		public override global::C.Operand Translate(a.EvalContext env)
 		{
 			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
@@ -48,7 +48,7 @@ namespace BlockExpressions
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Unlink(a.EvalContext env)
+		public override global::C.Operand TranslateDirect(a.EvalContext env)
 		{
 			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
@@ -60,7 +60,7 @@ namespace BlockExpressions
 
 		/// <summary>Prepares the environment for the translation.</summary>
 		/// <param name="prefix">The prefix used for translation.</param>
-		public override string ToSource(string prefix)
+		public override string ToScript(string prefix)
 		{
 			string[] items = (from item in this.bos select item.a(prefix)).ToArray();
 			string list = global::a.TextHelpers.A(items);
@@ -102,7 +102,7 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef AsValue()
+		public override a.TypeRef ResultKind()
 		{
 			return new a.TypeRef(this.ResolveType());
 		}
@@ -137,19 +137,19 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef AsStrictValue()
+		public override a.TypeRef RequireKind()
 		{
 			return new a.TypeRef(this.ResolveStrictType());
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression BuildCode()
+		public override global::A.ValueExpression CreateCodeExpression()
 		{
 			throw new NotSupportedException();
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] arguments)
 		{
 			throw new NotSupportedException();
 		}

@@ -26,14 +26,14 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Substitute(a.EvalContext env)
+		public override global::C.Operand Translate(a.EvalContext env)
 		{
 			return new global::Blocks.IdentityBlock().Translate(env);
 		}
 			
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Unlink(a.EvalContext env)
+		public override global::C.Operand TranslateDirect(a.EvalContext env)
 		{
 			// first of all, we should unpack
 			// the block, so that all calculations

@@ -50,14 +50,14 @@ namespace BlockExpressions
             this.stats = stats;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             return new TimingStatsAdd(time.Resolve(unit),
                                       value.Resolve(unit),
                                       stats.Resolve(unit));
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             return new TimingStatsAdd(time.ResolveInTransaction(unit),
                                       value.ResolveInTransaction(unit),
@@ -124,7 +124,7 @@ namespace BlockExpressions
             throw new CompilationError(time, "Expected the first argument to be a scalar expression");
         }
 
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             TypeRef timeType = time.InferType();
             TypeRef valueType = value.InferType();
@@ -132,7 +132,7 @@ namespace BlockExpressions
             return new TypeRef(InferShape(timeType.GetShape(), valueType.GetShape(), statsType.GetShape()));
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             TypeRef timeType = time.InferTypeChecked();
             TypeRef valueType = value.InferTypeChecked();
@@ -147,12 +147,12 @@ namespace BlockExpressions
             return string.Format("simulation.Bind({0}, function(t) {{ \r\n  return simulation.Bind({1}, function(a) {{ \r\n    return simulation.Bind({2}, function(st) {{ \r\n       return simulation.Return(TranslationOptionModule.TimingStatsAdd(t, a, st)); \r\n    }}); \r\n  }}); \r\n}})", time.ToScript(id), value.ToScript(id), stats.ToScript(id));
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new AddCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new AddCodeBuilder(this, args);
         }
@@ -254,12 +254,12 @@ namespace BlockExpressions
             this.stats = stats;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             return new TimingStatsAccessor(field, stats.Resolve(unit));
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             return new TimingStatsAccessor(field, stats.ResolveInTransaction(unit));
         }
@@ -374,13 +374,13 @@ namespace BlockExpressions
             }
         }
 
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             TypeRef statsType = stats.InferType();
             return new TypeRef(InferShape(statsType.GetShape()));
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             TypeRef statsType = stats.InferTypeChecked();
             return new TypeRef(InferShapeChecked(statsType.GetShape()));
@@ -432,12 +432,12 @@ namespace BlockExpressions
             }
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new TimingStatsCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new TimingStatsCodeBuilder(this, args);
         }
@@ -628,12 +628,12 @@ namespace BlockExpressions
         /// Both contexts bind to the unit given, replacing any earlier one. The name is kept as it
         /// is.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             return new TransactAttribute(unit, name);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             return new TransactAttribute(unit, name);
         }
@@ -642,12 +642,12 @@ namespace BlockExpressions
         /// Always the Attribute shape. The name is not checked here, so the checked form never
         /// raises.
         /// </summary>
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             return new TypeRef(ActionShape.Attribute);
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             return new TypeRef(ActionShape.Attribute);
         }
@@ -658,12 +658,12 @@ namespace BlockExpressions
             return string.Format("simulation.Return (TranslationOptionModule.TransactAttribute ({0}))", name);
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new TransactAttributeCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new TransactAttributeCodeBuilder(this, args);
         }
@@ -728,7 +728,7 @@ namespace BlockExpressions
             this.operand = operand;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             Space space = unit.Space;
             long id = counter++;
@@ -744,7 +744,7 @@ namespace BlockExpressions
             return new ExpressionWrapper(value);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Space space = unit.Space;
             long id = counter++;
@@ -776,7 +776,7 @@ namespace BlockExpressions
         /// In model context the count resolves to the integer constant 0, and the counter operand
         /// is not resolved. Both paths assert that the unit is in a transact space.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new IntConstantExpression(0).Translate(unit);
@@ -786,13 +786,13 @@ namespace BlockExpressions
         /// Only transaction resolution keeps the counter, and it resolves the operand in the same
         /// context.
         /// </summary>
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new TransactCounterCount(counter.ResolveInTransaction(unit));
         }
 
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
             {
@@ -802,7 +802,7 @@ namespace BlockExpressions
             return TypeRef.Unknown;
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
             {
@@ -818,12 +818,12 @@ namespace BlockExpressions
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.TransactCounterCountBlockExpression (r));\n}})", counter.ToScript(id));
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new TransactCounterCountCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new TransactCounterCountCodeBuilder(this, args);
         }
@@ -893,7 +893,7 @@ namespace BlockExpressions
             this.operand = operand;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             // Through the dispatcher this is reached only outside transact spaces, because a
             // nested transact subspace is turned into a ComputationException first. The assertion
@@ -902,7 +902,7 @@ namespace BlockExpressions
             return new IntConstantExpression(0).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Space space = unit.Space;
@@ -940,30 +940,30 @@ namespace BlockExpressions
         /// neither goes to the nested translator. In a nested transact subspace nothing is thrown;
         /// the error travels as the resolved operand.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterCount(operand).Resolve(unit);
+                return new TransactCounterCount(operand).Translate(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.count function cannot be nested within block computation");
             }
-            return new NestedTransactCounterCount(operand).Resolve(unit);
+            return new NestedTransactCounterCount(operand).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterCount(operand).ResolveInTransaction(unit);
+                return new TransactCounterCount(operand).TranslateDirect(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.count function cannot be nested within block computation");
             }
-            return new NestedTransactCounterCount(operand).ResolveInTransaction(unit);
+            return new NestedTransactCounterCount(operand).TranslateDirect(unit);
         }
 
         public override string ToString ()
@@ -991,19 +991,19 @@ namespace BlockExpressions
         /// In model context the rate resolves to a double 0, matching the Double type inferred for
         /// it.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new global::StreamAndUnlinkExpressions.DoubleConstant(0d).Evaluate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new TransactCounterRate(counter.ResolveInTransaction(unit));
         }
 
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
             {
@@ -1012,7 +1012,7 @@ namespace BlockExpressions
             return TypeRef.Unknown;
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
             {
@@ -1026,12 +1026,12 @@ namespace BlockExpressions
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.TransactCounterRateBlockExpression (r));\n}})", counter.ToScript(id));
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new TransactCounterRateCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new TransactCounterRateCodeBuilder(this, args);
         }
@@ -1097,7 +1097,7 @@ namespace BlockExpressions
             this.operand = operand;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             // Same precondition as the nested count. In model context the rate resolves to the
             // double constant 0.
@@ -1105,7 +1105,7 @@ namespace BlockExpressions
             return new global::StreamAndUnlinkExpressions.DoubleConstant(0d).Evaluate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             // Each resolution creates its own derived space from the class counter, which starts
@@ -1141,30 +1141,30 @@ namespace BlockExpressions
         /// Same dispatch order as the count dispatcher. A nested transact subspace yields an error
         /// operand instead of an exception.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterRate(operand).Resolve(unit);
+                return new TransactCounterRate(operand).Translate(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.rate function cannot be nested within block computation");
             }
-            return new NestedTransactCounterRate(operand).Resolve(unit);
+            return new NestedTransactCounterRate(operand).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterRate(operand).ResolveInTransaction(unit);
+                return new TransactCounterRate(operand).TranslateDirect(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.rate function cannot be nested within block computation");
             }
-            return new NestedTransactCounterRate(operand).ResolveInTransaction(unit);
+            return new NestedTransactCounterRate(operand).TranslateDirect(unit);
         }
 
         public override string ToString ()
@@ -1192,19 +1192,19 @@ namespace BlockExpressions
         /// In model context the total count resolves to the integer constant 0, matching its
         /// Integer type.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new IntConstantExpression(0).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
             return new TransactCounterTotalCount(counter.ResolveInTransaction(unit));
         }
 
-        public override TypeRef InferType ()
+        public override TypeRef ResultKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
             {
@@ -1213,7 +1213,7 @@ namespace BlockExpressions
             return TypeRef.Unknown;
         }
 
-        public override TypeRef InferTypeChecked ()
+        public override TypeRef RequireKind ()
         {
             if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
             {
@@ -1227,12 +1227,12 @@ namespace BlockExpressions
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.TransactCounterTotalCountBlockExpression (r));\n}})", counter.ToScript(id));
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new TransactCounterTotalCountCodeBuilder(this);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new TransactCounterTotalCountCodeBuilder(this, args);
         }
@@ -1297,7 +1297,7 @@ namespace BlockExpressions
             this.operand = operand;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             // Same precondition as the nested count. In model context the total count resolves to
             // the integer constant 0.
@@ -1305,7 +1305,7 @@ namespace BlockExpressions
             return new IntConstantExpression(0).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             Space space = unit.Space;
@@ -1340,30 +1340,30 @@ namespace BlockExpressions
         /// <summary>
         /// Same dispatch order as the other counter dispatchers. Only the error text differs.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterTotalCount(operand).Resolve(unit);
+                return new TransactCounterTotalCount(operand).Translate(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.totalCount function cannot be nested within block computation");
             }
-            return new NestedTransactCounterTotalCount(operand).Resolve(unit);
+            return new NestedTransactCounterTotalCount(operand).Translate(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
             {
-                return new TransactCounterTotalCount(operand).ResolveInTransaction(unit);
+                return new TransactCounterTotalCount(operand).TranslateDirect(unit);
             }
             if (unit.Space.IsNestedTransactSubSpace())
             {
                 return new ComputationException("The TransactCounter.totalCount function cannot be nested within block computation");
             }
-            return new NestedTransactCounterTotalCount(operand).ResolveInTransaction(unit);
+            return new NestedTransactCounterTotalCount(operand).TranslateDirect(unit);
         }
 
         public override string ToString ()
@@ -1390,14 +1390,14 @@ namespace BlockExpressions
             this.operand = operand;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             // In model context the operand is dropped and an empty block stands in. Only
             // transaction resolution builds the transfer.
             return new EmptyBlock().Resolve(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Space space = unit.Space;
             long id = counter++;
@@ -1449,7 +1449,7 @@ namespace BlockExpressions
             this.argument = argument;
         }
 
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             // UnitDescriptor builds the unit for this function and argument. Each resolution adds
             // that unit to the caller's sub-units once and returns a wrapper over it.
@@ -1458,7 +1458,7 @@ namespace BlockExpressions
             return new ExpressionWrapper(descriptor.GetUnit());
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             // Transaction resolution goes through the descriptor's own transaction path.
             // Registration and wrapping are the same as in Resolve.
@@ -1514,12 +1514,12 @@ namespace BlockExpressions
         /// <summary>
         /// In model context an empty stream stands in, and the three operands are not resolved.
         /// </summary>
-        public override Operand Resolve (EvalContext unit)
+        public override Operand Translate (EvalContext unit)
         {
             return new EmptyStream().Resolve(unit);
         }
 
-        public override Operand ResolveInTransaction (EvalContext unit)
+        public override Operand TranslateDirect (EvalContext unit)
         {
             Space space = unit.Space;
             long id = counter++;

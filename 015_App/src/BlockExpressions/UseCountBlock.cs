@@ -89,7 +89,7 @@ namespace BlockExpressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// The script calls StorageUseCountBlockExpression. Doubled braces are literal for
 			// string.Format.

@@ -17,7 +17,7 @@ namespace Blocks
 			this.evaluationUnit = evaluationUnit;
 		}
 
-		public override Operand ApplyNested(EvalContext unit)
+		public override Operand Translate(EvalContext unit)
 		{
 			// Nested application hands a separate clone to the parent's children and another to
 			// the new node, so neither shares this node's unit.
@@ -25,7 +25,7 @@ namespace Blocks
 			return new LeakFlowExpression(innerExpression.ApplyNested(unit), evaluationUnit.Clone());
 		}
 
-		public override Operand ApplyFlat(EvalContext unit)
+		public override Operand TranslateDirect(EvalContext unit)
 		{
 			// Flat application shares the same unit instance between the parent's children and the
 			// new node.
@@ -51,24 +51,24 @@ namespace Blocks
 			return ActionShape.LeakFlow;
 		}
 
-		public override TypeRef ResolveValue()
+		public override TypeRef ResultKind()
 		{
 			// A value that is not a block handle falls back to the nothing shape here, while the
 			// strict variant throws instead.
 			return new TypeRef(ShapeOrNothing(innerExpression.ResolveValue().Target() as BlockHandle));
 		}
 
-		public override TypeRef ResolveStrictValue()
+		public override TypeRef RequireKind()
 		{
 			return new TypeRef(ShapeOrError(innerExpression.ResolveStrictValue().Target() as BlockHandle));
 		}
 
-		public override ValueExpression GetScalarValue()
+		public override ValueExpression CreateCodeExpression()
 		{
 			return ((CellValue)(object)innerExpression.GetScalarValue()).ToValueExpression();
 		}
 
-		public override ValueExpression GetCallValue(CodeExpression[] args)
+		public override ValueExpression CreateCodeExpression(CodeExpression[] args)
 		{
 			return ((CellValue)(object)innerExpression.GetCallValue(args)).ToValueExpression();
 		}

@@ -43,12 +43,12 @@ public class Invoke3Expression : ExpressionTranslator
         this.third = third;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         return Evaluate(context, true);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         return Evaluate(context, false);
     }
@@ -177,12 +177,12 @@ public class Invoke4Expression : ExpressionTranslator
         this.fourth = fourth;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         return Evaluate(context, true);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         return Evaluate(context, false);
     }
@@ -291,12 +291,12 @@ public class Invoke1Expression : ExpressionTranslator
         this.argument = argument;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         return Evaluate(context, true);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         return Evaluate(context, false);
     }
@@ -389,7 +389,7 @@ public class IterantOperator : ExpressionTranslator
         this.node = node;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         // Eager evaluation wraps the node in a finite block. Lazy evaluation instead creates a
         // process variable in its own iterant space.
@@ -405,7 +405,7 @@ public class IterantOperator : ExpressionTranslator
         return FiniteBlock.CreateNew(context, new IterantNode(node));
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         return CreateIterant(context, node);
     }

@@ -42,14 +42,14 @@ public class LeaveBlock : ExpressionTranslator
         this.argument = argument;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         // Eager evaluation ignores both operands and yields an identity block. Only lazy
         // evaluation builds a LeaveNode.
         return new IdentityBlock().EvaluateEager(context);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         Space space = context.GetSpace();
         long id = leaveCounter++;
@@ -83,13 +83,13 @@ public class LinkBlock : ExpressionTranslator
         this.target = target;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         // Eager evaluation ignores the target and yields an empty block.
         return new EmptyBlock().EvaluateEager(context);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         Space space = context.GetSpace();
         long id = linkCounter++;
@@ -131,13 +131,13 @@ public class LinkBlockByPriority : ExpressionTranslator
         this.priority = priority;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         // As with LinkBlock, eager evaluation drops both operands and yields an empty block.
         return new EmptyBlock().EvaluateEager(context);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         Space space = context.GetSpace();
         long id = linkPriorityCounter++;
@@ -169,7 +169,7 @@ public class LinkChainAverageResidenceTime : ComputedExpression
         this.chain = chain;
     }
 
-    public override Operand EvaluateEager(EvalContext context)
+    public override Operand Translate(EvalContext context)
     {
         // TRACE is defined at the top of the file, so this check is compiled in and runs whenever
         // the space is not a transact space.
@@ -178,14 +178,14 @@ public class LinkChainAverageResidenceTime : ComputedExpression
         return new DoubleConstant(double.NaN).EvaluateEager(context);
     }
 
-    public override Operand EvaluateLazy(EvalContext context)
+    public override Operand TranslateDirect(EvalContext context)
     {
         Trace.Assert(context.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // Lazy evaluation keeps the node and evaluates only the chain.
         return new LinkChainAverageResidenceTime(chain.EvaluateLazy(context));
     }
 
-    public override TypeRef ResidenceTimeType()
+    public override TypeRef ResultKind()
     {
         // The result is Scalar only for a link-chain argument. Any other shape gives Unknown
         // instead of an error.
@@ -195,7 +195,7 @@ public class LinkChainAverageResidenceTime : ComputedExpression
         return TypeRef.Unknown;
     }
 
-    public override TypeRef ResidenceTimeScalarType()
+    public override TypeRef RequireKind()
     {
         if (ActionShape.IsLinkChain(chain.ResidenceTimeScalarType().GetShape())) {
             return new TypeRef(ActionShape.Scalar);
@@ -205,19 +205,19 @@ public class LinkChainAverageResidenceTime : ComputedExpression
         throw new CompilationError(chain, "Expected the LinkChain entity");
     }
 
-    public override string ToSimulationExpression(string source)
+    public override string ToScript(string source)
     {
         // Braces are doubled because of string.Format. The bound chain r is passed on as the block
         // expression.
         return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.LinkChainAverageResidenceTimeBlockExpression (r));\n}})", chain.ToSimulationExpression(source));
     }
 
-    public override ValueExpression CreateExpression()
+    public override ValueExpression CreateCodeExpression()
     {
         return new ResidenceTimeExpression(this);
     }
 
-    public override ValueExpression CreateExpression(CodeExpression[] codes)
+    public override ValueExpression CreateCodeExpression(CodeExpression[] codes)
     {
         return new ResidenceTimeExpression(this, codes);
     }

@@ -32,7 +32,7 @@ namespace Blocks
 				// of a translated value.
 				return new ComputationException ("The Facility.utilisationCount function cannot be nested within block computation");
 			} else {
-				return new UtilisationCounter (Arg).Evaluate (specs);
+				return new UtilisationCounter (Arg).Translate (specs);
 			}
 		}
 
@@ -48,7 +48,7 @@ namespace Blocks
 			} else {
 				// The direct path uses the tracked evaluation, where Translate uses plain
 				// Evaluate.
-				return new UtilisationCounter (Arg).EvaluateTracked (specs);
+				return new UtilisationCounter (Arg).TranslateDirect (specs);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace Blocks
             this.computation = computation;
         }
 
-        public override Operand Evaluate(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             // Outside item flows or in a nested transact subspace only; TotalWaitTimeFunction
             // routes transact spaces elsewhere and rejects nested ones before reaching here.
@@ -34,7 +34,7 @@ namespace Blocks
             return new DoubleConstant(0.0).Evaluate(context);
         }
 
-        public override Operand EvaluateTracked(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.GetSpace().IsTransactSpace() || context.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -71,7 +71,7 @@ namespace Blocks
             this.computation = computation;
         }
 
-        public override Operand Evaluate(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             // The transact check comes first, so a transact space always gets the item-flow form.
             if (context.GetSpace().IsTransactSpace())
@@ -87,11 +87,11 @@ namespace Blocks
             }
             else
             {
-                return new TotalWaitTimeCounter(this.computation).Evaluate(context);
+                return new TotalWaitTimeCounter(this.computation).Translate(context);
             }
         }
 
-        public override Operand EvaluateTracked(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             if (context.GetSpace().IsTransactSpace())
             {
@@ -105,7 +105,7 @@ namespace Blocks
             }
             else
             {
-                return new TotalWaitTimeCounter(this.computation).EvaluateTracked(context);
+                return new TotalWaitTimeCounter(this.computation).TranslateDirect(context);
             }
         }
 
@@ -129,13 +129,13 @@ namespace Blocks
             this.computation = computation;
         }
 
-        public override Operand Evaluate(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.GetSpace().IsTransactSpace() || context.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new IntConstantExpression(0).Translate(context);
         }
 
-        public override Operand EvaluateTracked(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.GetSpace().IsTransactSpace() || context.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 

@@ -16,13 +16,13 @@ namespace Blocks
 			this.inner = inner;
 		}
 
-		public override Operand ApplyNaN(EvalContext unit)
+		public override Operand Translate(EvalContext unit)
 		{
 			Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 			return new DoubleConstant(double.NaN).Evaluate(unit);
 		}
 
-		public override Operand ApplyWithCounter(EvalContext unit)
+		public override Operand TranslateDirect(EvalContext unit)
 		{
 			Trace.Assert(!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -61,13 +61,13 @@ namespace App.Queueing
 			this.inner = inner;
 		}
 
-		public override Operand EvaluateForward(EvalContext unit)
+		public override Operand Translate(EvalContext unit)
 		{
 			// Transact spaces are checked before nested subspaces, so only a space that is neither
 			// reaches the placeholder path, which satisfies the assertion there.
 			if (unit.Space.IsTransactSpace)
 			{
-				return new LinkChainAverageResidenceTime(inner).EvaluateEager(unit);
+				return new LinkChainAverageResidenceTime(inner).Translate(unit);
 			}
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
@@ -76,20 +76,20 @@ namespace App.Queueing
 			}
 			// Outside transact spaces the forward form yields a NaN placeholder, while the chained
 			// form builds a numbered derived unit.
-			return new AverageResidenceTimeExpression(inner).ApplyNaN(unit);
+			return new AverageResidenceTimeExpression(inner).Translate(unit);
 		}
 
-		public override Operand EvaluateChained(EvalContext unit)
+		public override Operand TranslateDirect(EvalContext unit)
 		{
 			if (unit.Space.IsTransactSpace)
 			{
-				return new LinkChainAverageResidenceTime(inner).EvaluateLazy(unit);
+				return new LinkChainAverageResidenceTime(inner).TranslateDirect(unit);
 			}
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
 				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
 			}
-			return new AverageResidenceTimeExpression(inner).ApplyWithCounter(unit);
+			return new AverageResidenceTimeExpression(inner).TranslateDirect(unit);
 		}
 
 		public override string ToString()

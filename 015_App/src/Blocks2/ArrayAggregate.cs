@@ -55,7 +55,7 @@ namespace Blocks2
 		/// <summary>
 		/// Instantiate the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Instantiate(EvalContext filter)
+		public override ExpressionNode Generate(EvalContext filter)
 		{
 			// Instantiate flows each argument into the filter, while Reduce takes each argument's
 			// value. Both build a new node for that context and leave this one unchanged.
@@ -70,7 +70,7 @@ namespace Blocks2
 		/// <summary>
 		/// Reduce the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext filter)
+		public override ExpressionNode GenerateChained(EvalContext filter)
 		{
 			Operand[] items = new Operand[args.Length];
 			for (int i = 0; i < items.Length; i++)
@@ -152,7 +152,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the value type of the expression.
 		/// </summary>
-		public override TypeRef InferValueType()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef (ValueShape ());
 		}
@@ -160,7 +160,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the type of the expression, requiring scalar arguments.
 		/// </summary>
-		public override TypeRef InferScalarType()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef (ScalarShape ());
 		}
@@ -168,7 +168,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get the simulation source code.
 		/// </summary>
-		public override string ToSimulationCode(string format)
+		public override string BuildBindScript(string format)
 		{
 			// Each argument's script is gathered into an array literal, lifted with
 			// SimulationModule.OfArray and bound to xs for the aggregate call.
@@ -200,7 +200,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding.
 		/// </summary>
-		public override ValueExpression CreateBinding ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new AggregateBinding (this);
 		}
@@ -208,7 +208,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding by taking into account the additional arguments.
 		/// </summary>
-		public override ValueExpression CreateBinding (CodeExpression[] args)
+		public override ValueExpression CreateExpression (CodeExpression[] args)
 		{
 			return new AggregateBinding (this, args);
 		}
@@ -216,7 +216,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the members.
 		/// </summary>
-		public override void EmitMembers (CodeTypeMemberCollection members, GenOptions types)
+		public override void EmitTypeMembers (CodeTypeMemberCollection members, GenOptions types)
 		{
 			ArrayAggregateCode.EmitMembers (members, types, unit);
 		}
@@ -240,7 +240,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the initialization nodes.
 		/// </summary>
-		public override void EmitInitialization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitDeclarations (CodeStatementCollection statements, GenOptions types)
 		{
 			ArrayAggregateCode.EmitInitialization (statements, types, unit, kind, args, shape);
 		}
@@ -248,7 +248,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the finalization nodes.
 		/// </summary>
-		public override void EmitFinalization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitPostStatements (CodeStatementCollection statements, GenOptions types)
 		{
 			ArrayAggregateCode.EmitFinalization (statements, types, unit, kind, args, shape);
 		}
@@ -256,7 +256,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return the computation that the expression stands for.
 		/// </summary>
-		public override Operand Materialize()
+		public override Operand ResolveBlock()
 		{
 			// In a transact space each argument is wrapped in a ConstantPlan and the aggregate is
 			// lifted with ComputationLift. Elsewhere the arguments go in directly.

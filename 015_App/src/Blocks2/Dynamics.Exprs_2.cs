@@ -21,7 +21,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// A fresh F.T sample is paired with the integer constant 0 in an
 			// IntTimingStatsAddBlock; the argument is not read.
@@ -44,7 +44,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			// ciw on the copy is the unit that the emit steps and the binding pass on.
 			return new global::Blocks2.FacilityUtilisationCountStats (unit, cix.g (unit));
@@ -53,7 +53,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			// Probe form: ami for a non-facility argument, where GetFacilityKind raises a
 			// CompilationError.
@@ -64,7 +64,7 @@ namespace Blocks2
 			}
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.L (cix.W().A())) {
 				return new global::a.TypeRef (global::a.ActionShape.are);
@@ -73,7 +73,7 @@ namespace Blocks2
 			}
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// The script binds the argument and hands it to the statistics function; doubled
 			// braces are literal for string.Format.
@@ -85,7 +85,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityUtilisationCountStatsBinding
@@ -95,7 +95,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -106,7 +106,7 @@ namespace Blocks2
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -139,14 +139,14 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
 			global::Translation.E.a (code, mode, this.ciw, this.cix);
 		}
 
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -156,7 +156,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::Blocks.m (cix);
 		}

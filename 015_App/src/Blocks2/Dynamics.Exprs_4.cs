@@ -24,16 +24,16 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// Simplifying ignores the argument and yields the identity block resolved in the unit.
-			return new global::Blocks2.ForwardBuilder ().Resolve (unit);
+			return new global::Blocks2.ForwardBuilder ().Generate (unit);
 		}
 
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			return new global::Blocks2.GatherExpression (unit, cjf.g (unit));
 		}
@@ -66,7 +66,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			// Only a scalar argument passes; the result type is then aqi whatever the input shape
 			// was.
@@ -75,14 +75,14 @@ namespace Blocks2
 					TryRestrictType (cjf.v ().A ()));
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			return
 				new global::a.TypeRef (
 					RestrictType (cjf.W().A()));
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// Unlike the facility expressions, the gathered block is wrapped in simulation.Return
 			// inside the bound function.
@@ -94,7 +94,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return
 				new GatherBinding
@@ -104,7 +104,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -115,7 +115,7 @@ namespace Blocks2
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -143,7 +143,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -153,7 +153,7 @@ namespace Blocks2
 		/// No code is emitted at any stage; the block reaches the output only through the binding
 		/// and Unwrap.
 		/// </summary>
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -162,7 +162,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			// Without a unit, or when cje.aC() is false, the argument is gathered; otherwise the
 			// identity block stands in.

@@ -22,7 +22,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// There is no argument to simplify, so resolving just rebinds to the unit.
 			return
@@ -32,7 +32,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			return
 				new global::Blocks2.ForwardBuilder (unit);
@@ -41,20 +41,20 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			// The kind is fixed at aqh, so both the probing and the checking form always succeed.
 			return
 				new global::a.TypeRef (global::a.ActionShape.aqh);
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			return
 				new global::a.TypeRef (global::a.ActionShape.aqh);
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// The script is a constant call that returns the identity block.
 			return
@@ -64,7 +64,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return
 				new IdentityBinding();
@@ -73,7 +73,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			// The instance index makes no difference to the identity binding.
@@ -84,7 +84,7 @@ namespace Blocks2
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -112,7 +112,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -121,7 +121,7 @@ namespace Blocks2
 		/// <summary>
 		/// Nothing is emitted for the identity block at any stage.
 		/// </summary>
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -130,7 +130,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			// Returns the static Operand.aoi instead of building a block.
 			return global::C.Operand.aoi;

@@ -11,7 +11,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			return this.A.Resolve (unit);
 		}
@@ -19,7 +19,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			// Advance resolves rather than advances the wrapped node, so both steps give the same
 			// result for the same unit.
@@ -31,7 +31,7 @@ namespace Blocks2
 			return "init (" + this.A + ")";
 		}
 
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::Blocks.ComputationLift (this.A.Unwrap());
 		}

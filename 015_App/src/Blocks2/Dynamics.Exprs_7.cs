@@ -25,7 +25,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// Units are compared by reference: both must belong to the same system of equations.
 			if ((object)unit.s () != (object)cjm.s ()) {
@@ -64,7 +64,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			if ((object)unit.s () != (object)cjm.s ()) {
 				throw
@@ -85,17 +85,17 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			return cjm.u ();
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			return cjm.u ();
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// Example: arg "m" and cjm.R() rendering as 4 give m.get_Map().eval().get_Item(4).
 			return string.Format (
@@ -121,7 +121,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return cjm.Z ().CreateBinding ();
 		}
@@ -129,7 +129,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return cjm.Z ().CreateBinding (index);
@@ -138,7 +138,7 @@ namespace Blocks2
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -166,13 +166,13 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
 		}
 
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -187,7 +187,7 @@ namespace Blocks2
 			}
 		}
 
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			return
 				new global::Blocks.MapLookupBlock (cjm);

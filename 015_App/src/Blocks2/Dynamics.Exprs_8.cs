@@ -23,7 +23,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// Resolve is meant to run in the initial unit, cjo.aD(); the argument is resolved
 			// there and wrapped with that unit.
@@ -39,7 +39,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			// Advance expects the value unit itself, and one for which ac() holds.
 			global::System.Diagnostics.Trace.Assert ((object)unit == (object)cjo, "unit == value");
@@ -59,7 +59,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			// The scalar check is made on the type of cjo.aD(), not on cjr.
 			if (cjo.aD ().u().b ()) {
@@ -71,7 +71,7 @@ namespace Blocks2
 			}
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (cjo.aD ().u().b ()) {
 				return
@@ -84,7 +84,7 @@ namespace Blocks2
 			}
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// {0} and {2} are both arg; {1} is the initial unit's R() and {3} is cjp's. With arg
 			// "m" and R() values 2 and 7 the script binds m.get_Map().eval().get_Item(2) and reads
@@ -107,7 +107,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return
 				new IntegBinding
@@ -117,7 +117,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -128,7 +128,7 @@ namespace Blocks2
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -161,14 +161,14 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
 			global::c.Y.a (code, mode, this.cjo);
 		}
 
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -188,7 +188,7 @@ namespace Blocks2
 		}
 
 		// Get simplified representation.
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			// Argument order matches Integ(f, i) in RenderBinding: cjp's value first, then that of
 			// the initial unit.

@@ -45,7 +45,7 @@ namespace Blocks2
 		/// <summary>
 		/// Instantiate the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Instantiate(EvalContext filter)
+		public override ExpressionNode Generate(EvalContext filter)
 		{
 			// Both arguments are dropped here. The result is an empty stream copied into the given
 			// context, and no argument is flowed into it.
@@ -55,7 +55,7 @@ namespace Blocks2
 		/// <summary>
 		/// Reduce the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext filter)
+		public override ExpressionNode GenerateChained(EvalContext filter)
 		{
 			// The arguments are replaced by their values in this context, and the context is kept
 			// so that Materialize can test for a transact space.
@@ -98,7 +98,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the value type of the expression.
 		/// </summary>
-		public override TypeRef InferValueType()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(Curr (arg1.ProductionTypeR ().Unit (), arg2.ProductionTypeR ().Unit ()));
 		}
@@ -106,7 +106,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the type of the expression, requiring scalar arguments.
 		/// </summary>
-		public override TypeRef InferScalarType()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(Currt (arg1.ProductionTypeL ().Unit (), arg2.ProductionTypeL ().Unit ()));
 		}
@@ -114,7 +114,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get the simulation source code.
 		/// </summary>
-		public override string ToSimulationCode(string format)
+		public override string BuildBindScript(string format)
 		{
 			// The doubled braces are string.Format escapes for literal braces in the script. The
 			// first argument is bound to m1 before the second is bound to m2, so the first
@@ -128,7 +128,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding.
 		/// </summary>
-		public override ValueExpression CreateBinding () 
+		public override ValueExpression CreateExpression () 
 		{
 			return new OperandBinding (this);
 		}
@@ -136,7 +136,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding by taking into account the additional arguments.
 		/// </summary>
-		public override ValueExpression CreateBinding (CodeExpression[] args)
+		public override ValueExpression CreateExpression (CodeExpression[] args)
 		{
 			return new OperandBinding (this, args);
 		}
@@ -146,7 +146,7 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="members">Where to add the members.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitMembers (CodeTypeMemberCollection members, GenOptions types)
+		public override void EmitTypeMembers (CodeTypeMemberCollection members, GenOptions types)
 		{
 		}
 
@@ -174,7 +174,7 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="statements">Where to add the statements.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitInitialization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitDeclarations (CodeStatementCollection statements, GenOptions types)
 		{
 		}
 
@@ -183,14 +183,14 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="statements">Where to add the statements.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitFinalization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitPostStatements (CodeStatementCollection statements, GenOptions types)
 		{
 		}
 
 		/// <summary>
 		/// Return the computation that the expression stands for.
 		/// </summary>
-		public override Operand Materialize()
+		public override Operand ResolveBlock()
 		{
 			// Outside a transact space, and before Reduce has supplied a context, this is a normal
 			// random stream over both arguments. Inside a transact space it is an empty stream.

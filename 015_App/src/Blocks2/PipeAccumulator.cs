@@ -33,7 +33,7 @@ namespace Blocks2
 		/// <summary>
 		/// Instantiate the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Instantiate(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
 			// Instantiate works on a clone of the descriptor, while Reduce works on the descriptor
 			// itself.
@@ -54,7 +54,7 @@ namespace Blocks2
 		/// <summary>
 		/// Reduce the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert (ReferenceEquals (unit, descr.Result ()), "unit == descr.Result");
 			if (descr.Count () > 0)
@@ -67,7 +67,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the value type of the expression.
 		/// </summary>
-		public override TypeRef InferValueType()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return InferType ();
 		}
@@ -75,7 +75,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the type of the expression.
 		/// </summary>
-		public override TypeRef InferScalarType()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return InferType ();
 		}
@@ -105,7 +105,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding.
 		/// </summary>
-		public override ValueExpression CreateBinding ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new PipeAccumulatorBinding (this);
 		}
@@ -113,7 +113,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding by taking into account the additional arguments.
 		/// </summary>
-		public override ValueExpression CreateBinding (CodeExpression[] args)
+		public override ValueExpression CreateExpression (CodeExpression[] args)
 		{
 			return new PipeAccumulatorBinding (this, args);
 		}
@@ -121,7 +121,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the members.
 		/// </summary>
-		public override void EmitMembers (CodeTypeMemberCollection members, GenOptions types)
+		public override void EmitTypeMembers (CodeTypeMemberCollection members, GenOptions types)
 		{
 			PipeAccumulatorCode.EmitMembers (members, types, descr);
 		}
@@ -145,7 +145,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the initialization nodes.
 		/// </summary>
-		public override void EmitInitialization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitDeclarations (CodeStatementCollection statements, GenOptions types)
 		{
 			PipeAccumulatorCode.EmitInitialization (statements, types, descr);
 		}
@@ -153,7 +153,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the finalization nodes.
 		/// </summary>
-		public override void EmitFinalization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitPostStatements (CodeStatementCollection statements, GenOptions types)
 		{
 			PipeAccumulatorCode.EmitFinalization (statements, types, descr);
 		}
@@ -161,7 +161,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return the computation that the expression stands for.
 		/// </summary>
-		public override Operand Materialize()
+		public override Operand ResolveBlock()
 		{
 			// The runtime computation comes entirely from the descriptor.
 			return descr.Computation ();
@@ -276,7 +276,7 @@ namespace Blocks2
 			/// <summary>
 			/// Instantiate the expression in the specified context.
 			/// </summary>
-			public override ExpressionNode Instantiate(EvalContext unit)
+			public override ExpressionNode Generate(EvalContext unit)
 			{
 				// Instantiate works on a cloned descriptor and flows the argument, while Reduce
 				// keeps the descriptor and takes the argument's value.
@@ -294,7 +294,7 @@ namespace Blocks2
 			/// <summary>
 			/// Reduce the expression in the specified context.
 			/// </summary>
-			public override ExpressionNode Reduce(EvalContext unit)
+			public override ExpressionNode GenerateChained(EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (ReferenceEquals (unit, descr.GetItem (index)), "unit == descr.GetItem (i)");
 				if (index > 0)
@@ -331,7 +331,7 @@ namespace Blocks2
 			/// <summary>
 			/// Infer the value type of the expression.
 			/// </summary>
-			public override TypeRef InferValueType()
+			public override TypeRef ResolveTargetEntity()
 			{
 				return new TypeRef (ValueShape (arg.ProductionTypeR ().Unit ()));
 			}
@@ -339,7 +339,7 @@ namespace Blocks2
 			/// <summary>
 			/// Infer the type of the expression, requiring a scalar argument.
 			/// </summary>
-			public override TypeRef InferScalarType()
+			public override TypeRef ResolveSourceEntity()
 			{
 				return new TypeRef (ScalarShape (arg.ProductionTypeL ().Unit ()));
 			}
@@ -347,7 +347,7 @@ namespace Blocks2
 			/// <summary>
 			/// Return a binding.
 			/// </summary>
-			public override ValueExpression CreateBinding ()
+			public override ValueExpression CreateExpression ()
 			{
 				return new PipeItemBinding (this);
 			}
@@ -355,7 +355,7 @@ namespace Blocks2
 			/// <summary>
 			/// Return a binding by taking into account the additional arguments.
 			/// </summary>
-			public override ValueExpression CreateBinding (CodeExpression[] args)
+			public override ValueExpression CreateExpression (CodeExpression[] args)
 			{
 				return new PipeItemBinding (this, args);
 			}
@@ -363,7 +363,7 @@ namespace Blocks2
 			/// <summary>
 			/// Generate the members.
 			/// </summary>
-			public override void EmitMembers (CodeTypeMemberCollection members, GenOptions types)
+			public override void EmitTypeMembers (CodeTypeMemberCollection members, GenOptions types)
 			{
 				PipeAccumulatorCode.ItemCode.EmitMembers (members, types, descr, index);
 			}
@@ -387,7 +387,7 @@ namespace Blocks2
 			/// <summary>
 			/// Generate the initialization nodes.
 			/// </summary>
-			public override void EmitInitialization (CodeStatementCollection statements, GenOptions types)
+			public override void EmitDeclarations (CodeStatementCollection statements, GenOptions types)
 			{
 				PipeAccumulatorCode.ItemCode.EmitInitialization (statements, types, descr, index, arg);
 			}
@@ -395,7 +395,7 @@ namespace Blocks2
 			/// <summary>
 			/// Generate the finalization nodes.
 			/// </summary>
-			public override void EmitFinalization (CodeStatementCollection statements, GenOptions types)
+			public override void EmitPostStatements (CodeStatementCollection statements, GenOptions types)
 			{
 				PipeAccumulatorCode.ItemCode.EmitFinalization (statements, types, descr, index, arg);
 			}
@@ -403,7 +403,7 @@ namespace Blocks2
 			/// <summary>
 			/// Return the computation that the expression stands for.
 			/// </summary>
-			public override Operand Materialize()
+			public override Operand ResolveBlock()
 			{
 				// At run time the item is just its argument. Accumulating happens in the
 				// descriptor's computation.

@@ -42,7 +42,7 @@ namespace Blocks2
 		/// <summary>
 		/// Instantiate the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Instantiate(EvalContext filter)
+		public override ExpressionNode Generate(EvalContext filter)
 		{
 			// The argument is dropped here. An empty stream copied into the context stands in for
 			// the whole expression.
@@ -52,7 +52,7 @@ namespace Blocks2
 		/// <summary>
 		/// Reduce the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext filter)
+		public override ExpressionNode GenerateChained(EvalContext filter)
 		{
 			// The argument is replaced by its value in this context, and the context is kept for
 			// the transact-space test in Materialize.
@@ -88,7 +88,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the value type of the expression.
 		/// </summary>
-		public override TypeRef InferValueType()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(Curr (arg.ProductionTypeR ().Unit ()));
 		}
@@ -96,7 +96,7 @@ namespace Blocks2
 		/// <summary>
 		/// Infer the type of the expression, requiring a scalar argument.
 		/// </summary>
-		public override TypeRef InferScalarType()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(Currt (arg.ProductionTypeL ().Unit ()));
 		}
@@ -104,7 +104,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get the simulation source code.
 		/// </summary>
-		public override string ToSimulationCode(string format)
+		public override string BuildBindScript(string format)
 		{
 			// The doubled braces escape literal braces for string.Format. The argument's
 			// computation is bound to mu and handed to TranslationOptionModule.PoissonStream.
@@ -116,7 +116,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding.
 		/// </summary>
-		public override ValueExpression CreateBinding () 
+		public override ValueExpression CreateExpression () 
 		{
 			return new PoissonStreamBinding (this);
 		}
@@ -124,7 +124,7 @@ namespace Blocks2
 		/// <summary>
 		/// Return a binding by taking into account the additional arguments.
 		/// </summary>
-		public override ValueExpression CreateBinding (CodeExpression[] args)
+		public override ValueExpression CreateExpression (CodeExpression[] args)
 		{
 			return new PoissonStreamBinding (this, args);
 		}
@@ -134,7 +134,7 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="members">Where to add the members.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitMembers (CodeTypeMemberCollection members, GenOptions types)
+		public override void EmitTypeMembers (CodeTypeMemberCollection members, GenOptions types)
 		{
 		}
 
@@ -162,7 +162,7 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="statements">Where to add the statements.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitInitialization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitDeclarations (CodeStatementCollection statements, GenOptions types)
 		{
 		}
 
@@ -171,14 +171,14 @@ namespace Blocks2
 		/// </summary>
 		/// <param name="statements">Where to add the statements.</param>
 		/// <param name="types">The generation options.</param>
-		public override void EmitFinalization (CodeStatementCollection statements, GenOptions types)
+		public override void EmitPostStatements (CodeStatementCollection statements, GenOptions types)
 		{
 		}
 
 		/// <summary>
 		/// Return the computation that the expression stands for.
 		/// </summary>
-		public override Operand Materialize()
+		public override Operand ResolveBlock()
 		{
 			// With no context, or a context outside a transact space, this becomes a Poisson
 			// random stream over the argument. Otherwise it becomes an empty stream.

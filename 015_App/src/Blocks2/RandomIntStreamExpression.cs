@@ -24,12 +24,12 @@ namespace Blocks2
 		/// The operands are ignored here. The stream form always resolves to an empty stream copied
 		/// into the context.
 		/// </summary>
-		public override global::C.ExpressionNode ResolveStreamCore(a.EvalContext context)
+		public override global::C.ExpressionNode Generate(a.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(a.EvalContext context)
 		{
 			return new RandomIntStreamExpression(context, ctx.g(context), cty.g(context));
 		}
@@ -61,34 +61,34 @@ namespace Blocks2
 			}
 		}
 		
-		public override a.TypeRef CheckDomain ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			return new a.TypeRef(DomainShape(ctx.v().A(), cty.v().A()));
 		}
 		
-		public override a.TypeRef CheckScalarArguments ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			return new a.TypeRef(ScalarShape(ctx.W().A(), cty.W().A()));
 		}
 		
-		public override string ToSimulationCode(string scope)
+		public override string BuildBindScript(string scope)
 		{
 			// RandomIntStream receives m1 and m2, so renaming a lambda parameter means changing
 			// the call too. The newlines and indentation become part of the emitted script.
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomIntStream(m1, m2));\n  }})\n}})", ctx.a(scope), cty.a(scope));
 		}
 
-		public override A.ValueExpression CreateCodeGen()
+		public override A.ValueExpression CreateExpression()
 		{
 			return new RandomIntStreamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override A.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntStreamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 		{
 		}
 
@@ -96,11 +96,11 @@ namespace Blocks2
 		{
 		}
 
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
 		{
 		}
 
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 		{
 		}
 
@@ -108,7 +108,7 @@ namespace Blocks2
 		{
 		}
 
-		public override global::C.Operand GetSourceExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			// A null context always yields RandomIntStream. The empty stream is used only when a
 			// context is present and aC() holds.

@@ -24,12 +24,12 @@ namespace Blocks2
 		/// Both operands are ignored here. The stream form resolves to an empty stream copied into
 		/// the context.
 		/// </summary>
-		public override global::C.ExpressionNode ResolveStreamCore(a.EvalContext context)
+		public override global::C.ExpressionNode Generate(a.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(a.EvalContext context)
 		{
 			return new RandomStreamExpression(context, cuo.g(context), cup.g(context));
 		}
@@ -61,34 +61,34 @@ namespace Blocks2
 			}
 		}
 		
-		public override a.TypeRef CheckDomain ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			return new a.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
 		}
 		
-		public override a.TypeRef CheckScalarArguments ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			return new a.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
 		}
 		
-		public override string ToSimulationCode(string scope)
+		public override string BuildBindScript(string scope)
 		{
 			// RandomStream reads m1 and m2, so these lambda names and the call must change
 			// together. The newlines are emitted verbatim.
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomStream(m1, m2));\n  }})\n}})", cuo.a(scope), cup.a(scope));
 		}
 
-		public override A.ValueExpression CreateCodeGen()
+		public override A.ValueExpression CreateExpression()
 		{
 			return new RandomStreamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override A.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomStreamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 		{
 		}
 
@@ -96,11 +96,11 @@ namespace Blocks2
 		{
 		}
 
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
 		{
 		}
 
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 		{
 		}
 
@@ -108,7 +108,7 @@ namespace Blocks2
 		{
 		}
 
-		public override global::C.Operand GetSourceExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			// A null context always gives RandomStream. EmptyStream is returned only with a
 			// context whose aC() holds.

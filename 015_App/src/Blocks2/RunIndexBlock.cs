@@ -36,57 +36,57 @@ namespace Blocks2
 
 		// Visitor
 
-		public override ExpressionNode CloneForUnit(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
 			return new RunIndexBlock(unit);
 		}
 
-		public override ExpressionNode RebindToUnit(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			return new RunIndexBlock(unit);
 		}
 
 		// Identifier
 
-		public override TypeRef GetEntryState()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(ActionShape.apx);
 		}
 
 		// AST Constructors
 
-		public override TypeRef GetExitState()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(ActionShape.apx);
 		}
 
-		public override String ToScript(string simulation)
+		public override String BuildBindScript(string simulation)
 		{
 			// The format has no placeholders, so simulation is ignored and every call returns the
 			// same script.
 			return String.Format("simulation.Return(TranslationOptionModule.RunIndex())");
 		}
 
-		public override ValueExpression CreateExpressionWriter()
+		public override ValueExpression CreateExpression()
 		{
 			return new RunIndexBlockExpressions(unit);
 		}
 
-		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		public override ValueExpression CreateExpression(CodeExpression[] args)
 		{
 			// args is ignored because there are no operands to substitute into.
 			return new RunIndexBlockExpressions(unit);
 		}
 
-		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d) {}
+		public override void EmitTypeMembers(CodeTypeMemberCollection body, GenOptions d) {}
 
 		public override void EmitStatements(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row) {}
+		public override void EmitStatementsAt(CodeStatementCollection body, GenOptions d, int row) {}
 
-		public override void EmitPrologue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitDeclarations(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitPostStatements(CodeStatementCollection body, GenOptions d) {}
 
 		// Equivalence
 
@@ -97,7 +97,7 @@ namespace Blocks2
 
 		// LIFT
 
-		public override Operand CreateRuntimeBlock()
+		public override Operand ResolveBlock()
 		{
 			return new AppExpr.RunIndexBlock();
 		}

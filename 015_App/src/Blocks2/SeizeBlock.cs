@@ -33,12 +33,12 @@ namespace Blocks2
 
 		// Visitor
 
-		public override ExpressionNode CloneForUnit(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
 			return new ForwardBuilder().F(unit);
 		}
 
-		public override ExpressionNode RebindToUnit(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			return new SeizeBlock(unit, expr.g(unit));
 		}
@@ -66,19 +66,19 @@ namespace Blocks2
 			throw new CompilationError(expr, "Expected the facility entity");
 		}
 
-		public override TypeRef GetEntryState()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(InferShape(expr.v().A()));
 		}
 
 		// AST Constructors
 
-		public override TypeRef GetExitState()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(CheckShape(expr.W().A()));
 		}
 
-		public override String ToScript(string simulation)
+		public override String BuildBindScript(string simulation)
 		{
 			// Doubled braces are String.Format escapes for the literal braces of the script
 			// function. {0} is the script of expr, and its result is bound as r.
@@ -89,29 +89,29 @@ namespace Blocks2
 				expr.a(simulation));
 		}
 
-		public override ValueExpression CreateExpressionWriter()
+		public override ValueExpression CreateExpression()
 		{
 			return new SeizeBlockExpression(this);
 		}
 
-		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		public override ValueExpression CreateExpression(CodeExpression[] args)
 		{
 			return new SeizeBlockExpression(this, args);
 		}
 
-		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d) {}
+		public override void EmitTypeMembers(CodeTypeMemberCollection body, GenOptions d) {}
 
 		public override void EmitStatements(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row) {}
+		public override void EmitStatementsAt(CodeStatementCollection body, GenOptions d, int row) {}
 
-		public override void EmitPrologue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitDeclarations(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitPostStatements(CodeStatementCollection body, GenOptions d) {}
 
 		// LIFT
 
-		public override Operand CreateRuntimeBlock()
+		public override Operand ResolveBlock()
 		{
 			// A null unit, or one whose aC() is false, gives the seize block. Otherwise an
 			// identity block takes its place.

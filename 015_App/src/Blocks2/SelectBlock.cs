@@ -38,12 +38,12 @@ namespace Blocks2
 
 		// Visitor
 
-		public override ExpressionNode CloneForUnit(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
-			return new StreamAndUnlinkExpressions.TerminateBlock().Rebind(unit);
+			return new StreamAndUnlinkExpressions.TerminateBlock().Generate(unit);
 		}
 
-		public override ExpressionNode RebindToUnit(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			return new SelectBlock(unit, cond.g(unit), t.g(unit), f.g(unit));
 		}
@@ -76,7 +76,7 @@ namespace Blocks2
 			return ActionShape.aqk;
 		}
 
-		public override TypeRef GetEntryState()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(
 				InferShape(cond.v().A(),
@@ -86,7 +86,7 @@ namespace Blocks2
 
 		// AST Constructors
 
-		public override TypeRef GetExitState()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(
 				CheckShape(cond.W().A(),
@@ -94,7 +94,7 @@ namespace Blocks2
 				  f.W().A()));
 		}
 
-		public override String ToScript(string simulation)
+		public override String BuildBindScript(string simulation)
 		{
 			// cond is bound first as c. Both branch scripts are placed in the function body, and
 			// the choice between them is left to SelectBlock.
@@ -107,29 +107,29 @@ namespace Blocks2
 				cond.a(simulation), t.a(simulation), f.a(simulation));
 		}
 
-		public override ValueExpression CreateExpressionWriter()
+		public override ValueExpression CreateExpression()
 		{
 			return new SelectBlockExpression(this);
 		}
 
-		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		public override ValueExpression CreateExpression(CodeExpression[] args)
 		{
 			return new SelectBlockExpression(this, args);
 		}
 
-		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d) {}
+		public override void EmitTypeMembers(CodeTypeMemberCollection body, GenOptions d) {}
 
 		public override void EmitStatements(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row) {}
+		public override void EmitStatementsAt(CodeStatementCollection body, GenOptions d, int row) {}
 
-		public override void EmitPrologue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitDeclarations(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitPostStatements(CodeStatementCollection body, GenOptions d) {}
 
 		// LIFT
 
-		public override Operand CreateRuntimeBlock()
+		public override Operand ResolveBlock()
 		{
 			// This follows the same rule as SeizeBlock: a null unit or aC() false gives the select
 			// block, otherwise BlockExpressions.i.

@@ -37,7 +37,7 @@ namespace Blocks2
 
 		// Visitor
 
-		public override ExpressionNode CloneForUnit(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
 			// This is only valid for the unit e.aD(). It returns a wrapped expression of init for
 			// that unit, not a SmoothBlock.
@@ -45,7 +45,7 @@ namespace Blocks2
 			return new ConstantBlocks.WrappedExpression(unit, init.G(unit));
 		}
 
-		public override ExpressionNode RebindToUnit(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			// This is only valid for e itself, and it also requires unit.ac().
 			Trace.Assert(ReferenceEquals(unit, this.e), "unit == value");
@@ -62,7 +62,7 @@ namespace Blocks2
 
 		// Identifier
 
-		public override TypeRef GetEntryState()
+		public override TypeRef ResolveTargetEntity()
 		{
 			// The shape depends only on the initial context e.aD() passing u().b(). A failure
 			// gives TypeRef.ami here and the Scalar_Init_Smooth error, at init, on exit.
@@ -74,7 +74,7 @@ namespace Blocks2
 
 		// AST Constructors
 
-		public override TypeRef GetExitState()
+		public override TypeRef ResolveSourceEntity()
 		{
 			if (!this.e.aD().u().b())
 				throw new CompilationError(init, StringTable.A("Scalar_Init_Smooth"));
@@ -82,7 +82,7 @@ namespace Blocks2
 				return new TypeRef(ActionShape.apu);
 		}
 
-		public override String ToScript(string simulation)
+		public override String BuildBindScript(string simulation)
 		{
 			// {0} is simulation, repeated for all three map lookups. The initial value is bound as
 			// the script's i. The field i goes in separately as {4}, so SmoothN receives x, t, the
@@ -101,17 +101,17 @@ namespace Blocks2
 				simulation, this.e.aD().R(), this.toInp.R(), this.toDel.R(), this.i);
 		}
 
-		public override ValueExpression CreateExpressionWriter()
+		public override ValueExpression CreateExpression()
 		{
 			return new SmoothBlockExpression(this);
 		}
 
-		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		public override ValueExpression CreateExpression(CodeExpression[] args)
 		{
 			return new SmoothBlockExpression(this, args);
 		}
 
-		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d)
+		public override void EmitTypeMembers(CodeTypeMemberCollection body, GenOptions d)
 		{
 			// All five emitters pass e and i. The indexed form also passes row.
 			SmoothCode.A(body, d, e, i);
@@ -122,17 +122,17 @@ namespace Blocks2
 			SmoothCode.A(body, d, e, i);
 		}
 
-		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row)
+		public override void EmitStatementsAt(CodeStatementCollection body, GenOptions d, int row)
 		{
 			SmoothCode.A(body, d, row, e, i);
 		}
 
-		public override void EmitPrologue(CodeStatementCollection body, GenOptions d)
+		public override void EmitDeclarations(CodeStatementCollection body, GenOptions d)
 		{
 			SmoothCode.a(body, d, e, i);
 		}
 
-		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d)
+		public override void EmitPostStatements(CodeStatementCollection body, GenOptions d)
 		{
 			SmoothCode.B(body, d, e, i);
 		}
@@ -150,7 +150,7 @@ namespace Blocks2
 
 		// LIFT
 
-		public override Operand CreateRuntimeBlock()
+		public override Operand ResolveBlock()
 		{
 			// Arguments follow the script's SmoothN order: input, delay, i, then the initial
 			// context e.aD().

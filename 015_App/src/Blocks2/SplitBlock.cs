@@ -31,12 +31,12 @@ namespace Blocks2
 
 		// Visitor
 
-		public override ExpressionNode CloneForUnit(EvalContext unit)
+		public override ExpressionNode Generate(EvalContext unit)
 		{
 			return new ForwardBuilder().F(unit);
 		}
 
-		public override ExpressionNode RebindToUnit(EvalContext unit)
+		public override ExpressionNode GenerateChained(EvalContext unit)
 		{
 			// This is only valid for the block's own unit. toInp and split go to w(), and split
 			// also goes to v(). Only expr is rebound in the new block; toInp and split are kept.
@@ -49,19 +49,19 @@ namespace Blocks2
 
 		// Identifier
 
-		public override TypeRef GetEntryState()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(ActionShape.aqi);
 		}
 
 		// AST Constructors
 
-		public override TypeRef GetExitState()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(ActionShape.aqi);
 		}
 
-		public override String ToScript(string simulation)
+		public override String BuildBindScript(string simulation)
 		{
 			// expr's script is bound as n. {1} is simulation and {2} is toInp's index. The input
 			// lookup is wrapped in a function passed to Delay.
@@ -73,25 +73,25 @@ namespace Blocks2
 				expr.a(simulation), simulation, this.toInp.R());
 		}
 
-		public override ValueExpression CreateExpressionWriter()
+		public override ValueExpression CreateExpression()
 		{
 			return new SplitBlockExpression(this);
 		}
 
-		public override ValueExpression CreateExpressionWriter(CodeExpression[] args)
+		public override ValueExpression CreateExpression(CodeExpression[] args)
 		{
 			return new SplitBlockExpression(this, args);
 		}
 
-		public override void EmitMembers(CodeTypeMemberCollection body, GenOptions d) {}
+		public override void EmitTypeMembers(CodeTypeMemberCollection body, GenOptions d) {}
 
 		public override void EmitStatements(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitIndexedStatements(CodeStatementCollection body, GenOptions d, int row) {}
+		public override void EmitStatementsAt(CodeStatementCollection body, GenOptions d, int row) {}
 
-		public override void EmitPrologue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitDeclarations(CodeStatementCollection body, GenOptions d) {}
 
-		public override void EmitEpilogue(CodeStatementCollection body, GenOptions d) {}
+		public override void EmitPostStatements(CodeStatementCollection body, GenOptions d) {}
 
 		// Equivalence
 
@@ -107,7 +107,7 @@ namespace Blocks2
 
 		// LIFT
 
-		public override Operand CreateRuntimeBlock()
+		public override Operand ResolveBlock()
 		{
 			// This follows the same rule as SeizeBlock: a null unit or aC() false gives the split
 			// block, otherwise an identity block.

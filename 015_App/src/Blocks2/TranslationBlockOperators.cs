@@ -44,13 +44,13 @@ namespace Blocks2
             this.block = block;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             // Both operands are rewritten for the same unit, the generator first.
             return new RunGeneratorComputation(unit, generator.Rewrite(unit), block.Rewrite(unit));
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new RunGeneratorComputation(unit, generator.RewriteLazy(unit), block.RewriteLazy(unit));
         }
@@ -146,12 +146,12 @@ namespace Blocks2
             throw new CompilationError(generator, "Expected a generator block computation");
         }
 
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(InferShape(generator.BuildPureForm().GetShape(), block.BuildPureForm().GetShape()));
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(CheckShape(generator.BuildStrictForm().GetShape(), block.BuildStrictForm().GetShape()));
         }
@@ -161,43 +161,43 @@ namespace Blocks2
         /// the script reads simulation.Bind(G, function(g) { return simulation.Bind(B, function(b)
         /// { return simulation.Return (TranslationOptionModule.RunGeneratorBlock(g, b)); }) }).
         /// </summary>
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}, function(g) {{\n  return simulation.Bind({1}, function(b) {{\n    return simulation.Return (TranslationOptionModule.RunGeneratorBlock(g, b));\n  }})\n}})",
                 generator.Render(udtRef), block.Render(udtRef));
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new RunGeneratorExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new RunGeneratorExpression(this, args);
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             if (context == null || !context.IsConstant())
             {
@@ -272,12 +272,12 @@ namespace Blocks2
             this.context = context;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new RunCountComputation(unit);
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new RunCountComputation(unit);
         }
@@ -285,22 +285,22 @@ namespace Blocks2
         /// <summary>
         /// Always Int, whatever the context.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(ActionShape.Int);
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(ActionShape.Int);
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return "simulation.Return(TranslationOptionModule.RunCount())";
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new RunCountExpression(context);
         }
@@ -308,28 +308,28 @@ namespace Blocks2
         /// <summary>
         /// Args play no part, because the run count depends only on the context.
         /// </summary>
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new RunCountExpression(context);
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
@@ -338,7 +338,7 @@ namespace Blocks2
             return "runCount";
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return new RunCountBlock();
         }

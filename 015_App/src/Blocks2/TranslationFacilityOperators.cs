@@ -42,12 +42,12 @@ namespace Blocks2
         /// Copying into a space yields a forward builder, so neither the operand nor this operator
         /// survives into that copy.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new ForwardBuilder().CopyIntoSpace(unit);
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new ReleaseBlockComputation(unit, operand.RewriteLazy(unit));
         }
@@ -81,28 +81,28 @@ namespace Blocks2
             throw new CompilationError(operand, "Expected the facility entity");
         }
 
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(InferShape(operand.BuildPureForm().GetShape()));
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(CheckShape(operand.BuildStrictForm().GetShape()));
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReleaseBlock(r));\n}})",
                 operand.Render(udtRef));
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new ReleaseBlockExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new ReleaseBlockExpression(this, args);
         }
@@ -111,30 +111,30 @@ namespace Blocks2
         /// No members or statements are emitted. The release expression comes entirely from the
         /// runner.
         /// </summary>
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
         /// <summary>
         /// In a constant context the release becomes an identity block.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             if (context == null || !context.IsConstant())
             {
@@ -212,12 +212,12 @@ namespace Blocks2
         /// <summary>
         /// As with release, copying into a space yields a forward builder.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new ForwardBuilder().CopyIntoSpace(unit);
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new ReturnBlockComputation(unit, operand.RewriteLazy(unit));
         }
@@ -246,56 +246,56 @@ namespace Blocks2
             throw new CompilationError(operand, "Expected the facility entity");
         }
 
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(InferShape(operand.BuildPureForm().GetShape()));
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(CheckShape(operand.BuildStrictForm().GetShape()));
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReturnBlock(r));\n}})",
                 operand.Render(udtRef));
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new ReturnBlockExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new ReturnBlockExpression(this, args);
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
         /// <summary>
         /// In a constant context the return becomes an identity block.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             if (context == null || !context.IsConstant())
             {

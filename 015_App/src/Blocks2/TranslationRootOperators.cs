@@ -46,7 +46,7 @@ namespace Blocks2
         /// translation and builds a new operator over the resolved descriptor. The unit must be
         /// that same result context, as the assertion requires.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             ComputationDescriptor iDescr = descriptor.Resolve();
 
@@ -64,7 +64,7 @@ namespace Blocks2
         /// Unlike CopyIntoSpace, this keeps the current descriptor unresolved. It copies the start
         /// and last contexts into the result's translation and returns the same instance.
         /// </summary>
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             // such a situation can never occur
             Trace.Assert(object.ReferenceEquals(unit, descriptor.GetResult()),
@@ -133,14 +133,14 @@ namespace Blocks2
             return rangeShape.ToDynamic();
         }
 
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             TypeRef start = descriptor.GetStart().GetTypeRef();
             TypeRef last = descriptor.GetLast().GetTypeRef();
             return new TypeRef(InferShape(start.GetShape(), last.GetShape()));
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             TypeRef start = descriptor.GetStart().GetTypeRef();
             TypeRef last = descriptor.GetLast().GetTypeRef();
@@ -152,18 +152,18 @@ namespace Blocks2
         /// start index of 3 and a last index of 5. The script binds m.get_Map().eval().get_Item(3)
         /// to a, then get_Item(5) to b, and returns TranslationOptionModule.FromRange(a, b).
         /// </summary>
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}.get_Map().eval().get_Item({1}), function(a) {{\n  return simulation.Bind({0}.get_Map().eval().get_Item({2}), function(b) {{\n    return simulation.Return(TranslationOptionModule.FromRange(a, b));\n  }});\n}})",
                 udtRef, descriptor.GetStart().GetIndex(), descriptor.GetLast().GetIndex());
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new RangeExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new RangeExpression(this, args);
         }
@@ -172,32 +172,32 @@ namespace Blocks2
         /// StatementGenerator does all member and statement generation for the range, driven by the
         /// descriptor.
         /// </summary>
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
             StatementGenerator.AddMembers(members, options, descriptor);
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             StatementGenerator.EmitStatements(cmnds, options, descriptor);
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
             StatementGenerator.EmitStatementsIndexed(cmnds, options, splitIndex, descriptor);
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
             StatementGenerator.EmitPrologue(cmnds, options, descriptor);
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             StatementGenerator.EmitEpilogue(cmnds, options, descriptor);
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return descriptor.ToOperand();
         }
@@ -317,12 +317,12 @@ namespace Blocks2
         /// Copying into a space yields an empty signal, so the operand does not survive into that
         /// copy.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new EmptySignal().CopyIntoSpace(unit);
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             // The operand is rewritten lazily for the unit, and the unit becomes this copy's
             // context.
@@ -333,7 +333,7 @@ namespace Blocks2
         /// Only a reference operand yields Signal. Anything else is Unknown here and a
         /// CompilationError in the strict form.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             if (ActionShape.IsReference(operand.BuildPureForm().GetShape()))
             {
@@ -342,7 +342,7 @@ namespace Blocks2
             return TypeRef.Unknown;
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             if (ActionShape.IsReference(operand.BuildStrictForm().GetShape()))
             {
@@ -351,18 +351,18 @@ namespace Blocks2
             throw new CompilationError(operand, "Expected the reference entity");
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.ReferenceComputationChangedDynamicsExpression (r);\n}})",
                 operand.Render(udtRef));
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new RefChangedExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new RefChangedExpression(this, args);
         }
@@ -371,27 +371,27 @@ namespace Blocks2
         /// No members or statements are emitted. The changed expression comes entirely from the
         /// runner built over the operand's reference source.
         /// </summary>
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return new RefChangedSelector(operand);
         }
@@ -463,12 +463,12 @@ namespace Blocks2
             this.operand = operand;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new RefInitialComputation(unit, operand.Rewrite(unit));
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new RefValueComputation(unit, operand.RewriteLazy(unit));
         }
@@ -550,12 +550,12 @@ namespace Blocks2
             throw new CompilationError(operand, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
         }
 
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(InferValueShape(operand.BuildPureForm().GetShape()));
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(CheckValueShape(operand.BuildStrictForm().GetShape()));
         }
@@ -601,18 +601,18 @@ namespace Blocks2
             throw new System.InvalidOperationException();
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.ReferenceComputationValueDynamicsExpression (r);\n}})",
                 operand.Render(udtRef));
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new RefValueExpression(this);
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return new RefValueExpression(this, args);
         }
@@ -621,32 +621,32 @@ namespace Blocks2
         /// Every generation step passes the CLR value type, recomputed from the operand on each
         /// call.
         /// </summary>
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
             ReferenceCodeGen.AddMembers(members, options, context, operand, GetValueTypeReference());
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             ReferenceCodeGen.EmitStatements(cmnds, options, context, operand, GetValueTypeReference());
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
             ReferenceCodeGen.EmitStatementsIndexed(cmnds, options, splitIndex, context, operand, GetValueTypeReference());
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
             ReferenceCodeGen.EmitPrologue(cmnds, options, context, operand, GetValueTypeReference());
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             ReferenceCodeGen.EmitEpilogue(cmnds, options, context, operand, GetValueTypeReference());
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return new RefFunction(operand);
         }
@@ -743,7 +743,7 @@ namespace Blocks2
             this.inner = inner;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             // Both checks run before anything else. The unit must belong to the same system, and a
             // context under a reference index needs a compatible index in the unit. Either failure
@@ -775,7 +775,7 @@ namespace Blocks2
             return this;
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             if (!object.ReferenceEquals(unit.GetSystem(), context.GetSystem()))
             {
@@ -795,17 +795,17 @@ namespace Blocks2
         /// The type comes straight from the referenced context, so the pure and strict forms always
         /// agree.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return context.GetTypeRef();
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return context.GetTypeRef();
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("{0}.get_Map().eval().get_Item({1})", udtRef, context.GetIndex());
         }
@@ -828,33 +828,33 @@ namespace Blocks2
         /// Runners come from the referenced computation. This node emits no members or statements
         /// of its own.
         /// </summary>
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return context.GetComputation().CreateRunner();
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return context.GetComputation().CreateRunnerWithArgs(args);
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
         }
 
@@ -867,7 +867,7 @@ namespace Blocks2
             return string.Concat(new string[] { "reference (", context.GetName(), ", ", inner?.ToString(), ")" });
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return new ExpressionWrapper(context);
         }
@@ -901,12 +901,12 @@ namespace Blocks2
             this.accumulator = null;
         }
 
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new ResultComputation(unit, operand.Rewrite(unit), null);
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             // The accumulator is built from the unit's scope, so each such copy gets its own.
             return new ResultComputation(unit, operand.RewriteLazy(unit), AccumulatorFactory.Create(unit.GetScope()));
@@ -915,17 +915,17 @@ namespace Blocks2
         /// <summary>
         /// Type, rendering, constants and runners all pass through to the operand unchanged.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return operand.BuildPureForm();
         }
 
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return operand.BuildStrictForm();
         }
 
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return operand.Render(udtRef);
         }
@@ -940,17 +940,17 @@ namespace Blocks2
             return operand.GetIntConstant();
         }
 
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return operand.CreateRunner();
         }
 
-        public override ValueExpression CreateRunnerWithArgs(CodeExpression[] args)
+        public override ValueExpression CreateExpression(CodeExpression[] args)
         {
             return operand.CreateRunnerWithArgs(args);
         }
 
-        public override void AddNoMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
             // Member generation and the main statement step receive the accumulator's description.
             // The indexed, prologue and epilogue steps receive only the context and operand.
@@ -960,7 +960,7 @@ namespace Blocks2
             }
         }
 
-        public override void EmitNothing(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             if (accumulator != null)
             {
@@ -968,7 +968,7 @@ namespace Blocks2
             }
         }
 
-        public override void EmitNothingIndexed(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
+        public override void EmitStatementsAt(CodeStatementCollection cmnds, GenOptions options, int splitIndex)
         {
             if (accumulator != null)
             {
@@ -976,7 +976,7 @@ namespace Blocks2
             }
         }
 
-        public override void EmitNothingPrologue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection cmnds, GenOptions options)
         {
             if (accumulator != null)
             {
@@ -984,7 +984,7 @@ namespace Blocks2
             }
         }
 
-        public override void EmitNothingEpilogue(CodeStatementCollection cmnds, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection cmnds, GenOptions options)
         {
             if (accumulator != null)
             {
@@ -992,7 +992,7 @@ namespace Blocks2
             }
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             // A null context counts as non-constant. In a constant context the operand is frozen
             // as a ConstantPlan and the result block is lifted.
@@ -1085,7 +1085,7 @@ namespace Blocks2
             return "(... root ...)";
         }
 
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             throw new System.NotSupportedException();
         }
@@ -1111,12 +1111,12 @@ namespace RandomVariants
         /// Both copies return RefInitialComputation, so the initial-value meaning survives copying.
         /// The inherited CopyWithSpace would otherwise build a RefValueComputation.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new RefInitialComputation(unit, operand.Rewrite(unit));
         }
 
-        public override ExpressionNode CopyWithSpace(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new RefInitialComputation(unit, operand.RewriteLazy(unit));
         }
@@ -1124,7 +1124,7 @@ namespace RandomVariants
         /// <summary>
         /// The rendered signal asks for the initial value of the bound reference, not its dynamics.
         /// </summary>
-        public override string RenderSignal(string udtRef)
+        public override string BuildBindScript(string udtRef)
         {
             return string.Format("simulation.Map({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
                 operand.Render(udtRef));
@@ -1133,7 +1133,7 @@ namespace RandomVariants
         /// <summary>
         /// The reference function is lifted here whether or not the context is constant.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             return new ComputationLift(new RefFunction(operand));
         }

@@ -18,21 +18,21 @@ namespace Expressions
         /// <summary>
         /// Rewraps the bound operand so the real typing survives binding.
         /// </summary>
-        public override global::C.Operand Bind(global::a.EvalContext context) {
+        public override global::C.Operand Translate(global::a.EvalContext context) {
             return new NonIntegerExpression(inner.Bind(context));
         }
         
         /// <summary>
         /// Same rewrapping as Bind, for deferred binding.
         /// </summary>
-        public override global::C.Operand BindDeferred(global::a.EvalContext context) {
+        public override global::C.Operand TranslateDirect(global::a.EvalContext context) {
             return new NonIntegerExpression(inner.BindDeferred(context));
         }
         
         /// <summary>
         /// A null result passes through unchanged; an integer is widened, so 3 evaluates as 3.0.
         /// </summary>
-        public override global::a.ExpressionInfo Evaluate() {
+        public override global::a.ExpressionInfo ToConstant() {
             global::a.ExpressionInfo info = inner.Evaluate();
             if (info != null) {
                 if (!info.IsInteger()) {
@@ -76,26 +76,26 @@ namespace Expressions
         /// Both reductions widen only integer shapes, so a shape that is neither integer nor real
         /// keeps its type.
         /// </summary>
-        public override global::a.TypeRef ReduceLeft() {
+        public override global::a.TypeRef ResultKind() {
             return new global::a.TypeRef(NormalizeLeft(inner.ReduceLeft().GetShape()));
         }
         
-        public override global::a.TypeRef ReduceRight() {
+        public override global::a.TypeRef RequireKind() {
             return new global::a.TypeRef(NormalizeRight(inner.ReduceRight().GetShape()));
         }
         
         /// <summary>
         /// Description, domain and compiled code come straight from the wrapped operand.
         /// </summary>
-        public override String Describe(String text) {
+        public override String ToScript(String text) {
             return inner.Describe(text);
         }
         
-        public override global::A.ValueExpression GetDomain() {
+        public override global::A.ValueExpression CreateCodeExpression() {
             return inner.GetDomain();
         }
         
-        public override global::A.ValueExpression Compile(CodeExpression[] args) {
+        public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] args) {
             return inner.Compile(args);
         }
         

@@ -33,19 +33,19 @@ namespace Initialization
             return new ReferenceInit (this.Source.RewriteLazy (unit));
         }
 
-        public override string EmitScript (string unitParamName)
+        public override string ToScript (string unitParamName)
         {
             // The doubled braces become literal braces and \n becomes a line break in the
             // generated script. The reference is bound as r before its initial value is returned.
             return String.Format ("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})", this.Source.EmitScript (unitParamName));
         }
 
-        public override ValueExpression CreateCodeBuilder ()
+        public override ValueExpression CreateCodeExpression ()
         {
             return new ReferenceInitCode (this.Source);
         }
 
-        public override ValueExpression CreateCodeBuilder (CodeExpression[] args)
+        public override ValueExpression CreateCodeExpression (CodeExpression[] args)
         {
             return new ReferenceInitCode (this.Source, args);
         }

@@ -21,13 +21,13 @@ namespace StreamAndUnlinkExpressions
 		public StorageAverageHoldingTime(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Reduce(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
 		{
 			// The entity is not consulted. Reduction always yields a NaN double constant wrapped
 			// in TimeBound, evaluated with the context argument rather than the stored field.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::StreamAndUnlinkExpressions.DoubleConstant(global::System.Double.NaN)).F(context);
 		}
-		public override global::C.ExpressionNode Rebind(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
 		{
 			// Returns a new instance, with the entity rebound under the same context, and leaves
 			// this one unchanged.
@@ -37,7 +37,7 @@ namespace StreamAndUnlinkExpressions
 		/// Non-throwing twin of Validate: an entity that fails the check yields TypeRef.ami instead
 		/// of an error. It inspects entity.v(), while Validate inspects entity.W().
 		/// </summary>
-		public override global::a.TypeRef GetKindIfStorage()
+		public override global::a.TypeRef ResolveTargetEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.v().A()))
 			{
@@ -52,7 +52,7 @@ namespace StreamAndUnlinkExpressions
 		/// A failed check throws a CompilationError tied to the entity, so the message points at
 		/// the operand rather than at this call.
 		/// </summary>
-		public override global::a.TypeRef Validate()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.W().A()))
 			{
@@ -63,7 +63,7 @@ namespace StreamAndUnlinkExpressions
 				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
-		public override string ToScript(string variable)
+		public override string BuildBindScript(string variable)
 		{
 			// Doubled braces come out of string.Format as single braces, and only {0} is replaced,
 			// by the entity's script for the variable. For entity script s the result is three
@@ -74,7 +74,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			return new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime.Expression(this);
 		}
-		public override global::A.ValueExpression CreateExpressionWithArguments(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime.Expression(this, arguments);
 		}
@@ -82,27 +82,27 @@ namespace StreamAndUnlinkExpressions
 		/// Every generation hook hands the stored context and entity to the matching helper on
 		/// Translation.o. AddStatementsAt also forwards its insert index.
 		/// </summary>
-		public override void AddMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
 		{
 			global::Translation.o.A(members, options, this.context, this.entity);
 		}
-		public override void AddStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.o.A(statements, options, this.context, this.entity);
 		}
-		public override void AddStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
 		{
 			global::Translation.o.A(statements, options, index, this.context, this.entity);
 		}
-		public override void AddInitialisation(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.o.a(statements, options, this.context, this.entity);
 		}
-		public override void AddTeardown(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.o.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ToExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.StorageAverageHoldingTime(this.entity);
 		}

@@ -20,14 +20,14 @@ namespace StreamAndUnlinkExpressions
 		public StorageContent(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Reduce(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
 		{
 			// Unlike the NaN and zero fallbacks of the sibling statistics, reduction here still
 			// depends on the entity. It wraps a CapacityBlock over the entity in TimeBound and
 			// evaluates it with the context argument, not the stored field.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity)).F(context);
 		}
-		public override global::C.ExpressionNode Rebind(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
 		{
 			// Returns a fresh instance holding the context and the rebound entity, and leaves the
 			// original as it was.
@@ -37,7 +37,7 @@ namespace StreamAndUnlinkExpressions
 		/// Returns TypeRef.ami rather than throwing when the entity fails the check. On success the
 		/// kind is apx, the same kind StorageContentUtilisation reports.
 		/// </summary>
-		public override global::a.TypeRef GetKindIfStorage()
+		public override global::a.TypeRef ResolveTargetEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.v().A()))
 			{
@@ -52,7 +52,7 @@ namespace StreamAndUnlinkExpressions
 		/// Same kind as GetKindIfStorage, but this checks entity.W() and fails with a
 		/// CompilationError on the entity.
 		/// </summary>
-		public override global::a.TypeRef Validate()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.W().A()))
 			{
@@ -63,7 +63,7 @@ namespace StreamAndUnlinkExpressions
 				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
-		public override string ToScript(string variable)
+		public override string BuildBindScript(string variable)
 		{
 			// For entity script s the output begins simulation.Bind(s, function(r) { and ends with
 			// }) on its own line. The braces are doubled because of string.Format.
@@ -73,7 +73,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContent.ContentExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpressionWithArguments(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContent.ContentExpression(this, arguments);
 		}
@@ -81,27 +81,27 @@ namespace StreamAndUnlinkExpressions
 		/// Code generation is delegated to Translation.P with the stored context and entity. The
 		/// index overload only adds the insert position.
 		/// </summary>
-		public override void AddMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
 		{
 			global::Translation.P.A(members, options, this.context, this.entity);
 		}
-		public override void AddStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.P.A(statements, options, this.context, this.entity);
 		}
-		public override void AddStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
 		{
 			global::Translation.P.A(statements, options, index, this.context, this.entity);
 		}
-		public override void AddInitialisation(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.P.a(statements, options, this.context, this.entity);
 		}
-		public override void AddTeardown(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.P.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ToExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.ContentSelector(this.entity);
 		}

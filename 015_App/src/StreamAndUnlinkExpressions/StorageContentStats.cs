@@ -23,14 +23,14 @@ namespace StreamAndUnlinkExpressions
 		public StorageContentStats(global::C.Operand entity) : this(null, entity, global::C.Operand.anw)
 		{
 		}
-		public override global::C.ExpressionNode Reduce(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
 		{
 			// Reduction pairs a new F.T operand with a CapacityBlock over the entity in an
 			// IntTimingStatsAddBlock, then evaluates that under TimeBound with the context
 			// argument. The parameter takes no part.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Blocks.IntTimingStatsAddBlock((global::C.Operand) new global::F.T(), (global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
 		}
-		public override global::C.ExpressionNode Rebind(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
 		{
 			// Both operands are rebound with the given context before a new instance is returned.
 			return new global::StreamAndUnlinkExpressions.StorageContentStats(context, this.entity.g(context), this.parameter.g(context));
@@ -39,7 +39,7 @@ namespace StreamAndUnlinkExpressions
 		/// On success the kind is are, unlike the apv and apx of the sibling statistics. A failed
 		/// check gives TypeRef.ami, not an error.
 		/// </summary>
-		public override global::a.TypeRef GetKindIfStorage()
+		public override global::a.TypeRef ResolveTargetEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.v().A()))
 			{
@@ -54,7 +54,7 @@ namespace StreamAndUnlinkExpressions
 		/// Uses entity.W() where GetKindIfStorage uses entity.v(). A failed check throws a
 		/// CompilationError on the entity.
 		/// </summary>
-		public override global::a.TypeRef Validate()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.W().A()))
 			{
@@ -65,7 +65,7 @@ namespace StreamAndUnlinkExpressions
 				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
-		public override string ToScript(string variable)
+		public override string BuildBindScript(string variable)
 		{
 			// The script is built from the entity alone, and the parameter is not written out. The
 			// doubled braces come out as single braces after string.Format.
@@ -75,31 +75,31 @@ namespace StreamAndUnlinkExpressions
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpressionWithArguments(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this, arguments);
 		}
-		public override void AddMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
 		{
 			global::Translation.p.A(members, options, this.context, this.entity, this.parameter);
 		}
-		public override void AddStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.p.A(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void AddStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
 		{
 			global::Translation.p.A(statements, options, index, this.context, this.entity, this.parameter);
 		}
-		public override void AddInitialisation(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.p.a(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void AddTeardown(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.p.B(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override global::C.Operand ToExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.ContentStatsSelector(this.entity);
 		}

@@ -19,13 +19,13 @@ namespace StreamAndUnlinkExpressions
 		public StorageContentUtilisation(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Reduce(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
 		{
 			// The entity plays no part in reduction. The result is always the integer constant 0
 			// under TimeBound, evaluated with the context argument.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Expressions2.IntConstantExpression(0)).F(context);
 		}
-		public override global::C.ExpressionNode Rebind(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
 		{
 			// Returns a new instance bound to the context, with the entity rebound under the same
 			// context.
@@ -35,7 +35,7 @@ namespace StreamAndUnlinkExpressions
 		/// Reports kind apx, the same as StorageContent, and TypeRef.ami when the entity fails the
 		/// check.
 		/// </summary>
-		public override global::a.TypeRef GetKindIfStorage()
+		public override global::a.TypeRef ResolveTargetEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.v().A()))
 			{
@@ -50,7 +50,7 @@ namespace StreamAndUnlinkExpressions
 		/// Strict counterpart of GetKindIfStorage. It checks entity.W() and throws a
 		/// CompilationError that points at the entity.
 		/// </summary>
-		public override global::a.TypeRef Validate()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.l(this.entity.W().A()))
 			{
@@ -61,7 +61,7 @@ namespace StreamAndUnlinkExpressions
 				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
-		public override string ToScript(string variable)
+		public override string BuildBindScript(string variable)
 		{
 			// Only {0} is a placeholder. The doubled braces print as single ones, giving a Bind
 			// call whose function returns StorageContentUtilisationDynamicsExpression (r).
@@ -71,7 +71,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentUtilisation.UtilisationExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpressionWithArguments(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentUtilisation.UtilisationExpression(this, arguments);
 		}
@@ -79,27 +79,27 @@ namespace StreamAndUnlinkExpressions
 		/// Generation hooks forward the stored context and entity to Translation.Q. AddStatementsAt
 		/// passes its index through unchanged.
 		/// </summary>
-		public override void AddMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
 		{
 			global::Translation.Q.A(members, options, this.context, this.entity);
 		}
-		public override void AddStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.Q.A(statements, options, this.context, this.entity);
 		}
-		public override void AddStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
 		{
 			global::Translation.Q.A(statements, options, index, this.context, this.entity);
 		}
-		public override void AddInitialisation(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.Q.a(statements, options, this.context, this.entity);
 		}
-		public override void AddTeardown(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
 		{
 			global::Translation.Q.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ToExpression()
+		public override global::C.Operand ResolveBlock()
 		{
 			// Maps back to a ContentUtilisationSelector over the same entity. Only the entity is
 			// passed, so the stored context does not carry over.

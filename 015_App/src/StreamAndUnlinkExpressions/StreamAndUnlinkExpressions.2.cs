@@ -19,16 +19,16 @@ public StorageContentUtilisationStats (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Resolve (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
  return new global::TimeBound (new global::Blocks.IntTimingStatsAddBlock (new global::F.EmptyIntTimingStats (), new global::Expressions2.IntConstantExpression (((int) (0)))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode ResolveChildren (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
  // The translated operand and the context are kept together. The code-generation hooks below pass
  // this.context on, and it is null for a node built with the public constructor.
  return new StorageContentUtilisationStats (context, this.operand.TranslateDirect (context));
 }
-public override global::a.TypeRef ReadValue () {
+public override global::a.TypeRef ResolveTargetEntity () {
  // Here a non-storage operand gives TypeRef.None. ExpectStorageValue tests the same condition
  // through RequireKind and raises CompilationError on the operand instead.
  if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
@@ -38,7 +38,7 @@ public override global::a.TypeRef ReadValue () {
  return global::a.TypeRef.None;
  }
 }
-public override global::a.TypeRef ExpectStorageValue () {
+public override global::a.TypeRef ResolveSourceEntity () {
  if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
  return new global::a.TypeRef (global::a.ActionShape.IntTimingStatsDynamics);
  }
@@ -46,7 +46,7 @@ public override global::a.TypeRef ExpectStorageValue () {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
  }
 }
-public override string ToSimulationCode (string scope) {
+public override string BuildBindScript (string scope) {
  // Doubled braces are string.Format escapes. For operand script s the result spans three lines:
  // simulation.Bind(s, function(r) {, the return of the dynamics expression applied to r, then }).
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentUtilisationStatsDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
@@ -57,22 +57,22 @@ return new ContentStatsExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new ContentStatsExpression (this, arguments);
 }
-public override void AddMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void AddStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void AddIndexedStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
 global::Translation.ContentUtilisationStatsCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void AddInitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void AddFinalStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand GetNode () {
+public override global::C.Operand ResolveBlock () {
 return new global::App.Expressions.ContentUtilisationStatsSelector (this.operand);
 }
 public override String ToString() {
@@ -105,18 +105,18 @@ public StorageQueueLength (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Resolve (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode ResolveChildren (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
  return new StorageQueueLength (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
 /// The rule is the same as for content utilisation statistics, but the value is integer dynamics
 /// rather than timing statistics.
 /// </summary>
-public override global::a.TypeRef ReadValue () {
+public override global::a.TypeRef ResolveTargetEntity () {
  if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
  return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
  }
@@ -127,7 +127,7 @@ public override global::a.TypeRef ReadValue () {
 /// <summary>
 /// The failure is reported against the operand, so the error points at the non-storage argument.
 /// </summary>
-public override global::a.TypeRef ExpectStorageValue () {
+public override global::a.TypeRef ResolveSourceEntity () {
  if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
  return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
  }
@@ -135,7 +135,7 @@ public override global::a.TypeRef ExpectStorageValue () {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
  }
 }
-public override string ToSimulationCode (string scope) {
+public override string BuildBindScript (string scope) {
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageQueueLengthDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
 }
 public override global::A.ValueExpression CreateExpression () {
@@ -144,22 +144,22 @@ return new QueueLengthExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new QueueLengthExpression (this, arguments);
 }
-public override void AddMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
 global::Translation.QueueLengthCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void AddStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.QueueLengthCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void AddIndexedStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
 global::Translation.QueueLengthCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void AddInitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.QueueLengthCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void AddFinalStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.QueueLengthCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand GetNode () {
+public override global::C.Operand ResolveBlock () {
 return new global::App.Expressions.QueueLengthSelector (this.operand);
 }
 public override String ToString() {
@@ -193,18 +193,18 @@ public StorageUsedContent (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Resolve (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode ResolveChildren (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
  return new StorageUsedContent (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
 /// Here a non-storage operand gives TypeRef.None, while ExpectStorageValue below raises
 /// CompilationError for it.
 /// </summary>
-public override global::a.TypeRef ReadValue () {
+public override global::a.TypeRef ResolveTargetEntity () {
  if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
  return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
  }
@@ -212,7 +212,7 @@ public override global::a.TypeRef ReadValue () {
  return global::a.TypeRef.None;
  }
 }
-public override global::a.TypeRef ExpectStorageValue () {
+public override global::a.TypeRef ResolveSourceEntity () {
  if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
  return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
  }
@@ -220,7 +220,7 @@ public override global::a.TypeRef ExpectStorageValue () {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
  }
 }
-public override string ToSimulationCode (string scope) {
+public override string BuildBindScript (string scope) {
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageUsedContentDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
 }
 public override global::A.ValueExpression CreateExpression () {
@@ -229,22 +229,22 @@ return new UsedContentExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new UsedContentExpression (this, arguments);
 }
-public override void AddMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
 global::Translation.UsedContentCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void AddStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.UsedContentCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void AddIndexedStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
 global::Translation.UsedContentCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void AddInitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.UsedContentCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void AddFinalStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 global::Translation.UsedContentCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand GetNode () {
+public override global::C.Operand ResolveBlock () {
 return new global::BlockExpressions.UsedContentSelector (this.operand);
 }
 public override String ToString() {
@@ -296,7 +296,7 @@ public TableFunction(global::C.Operand operand, double[] xs, double[] ys, double
  this.ys = ys;
  this.ks = ks;
 }
-public  override global::C.ExpressionNode Resolve (global::a.EvalContext context) {
+public  override global::C.ExpressionNode Generate (global::a.EvalContext context) {
  // The copy shares the xs, ys and ks arrays with this instance, so changing an element through
  // either one changes both. When the context is the same reference, no copy is made.
  if (!object.ReferenceEquals (this.context, context)) {
@@ -304,7 +304,7 @@ public  override global::C.ExpressionNode Resolve (global::a.EvalContext context
  }
 return this;
 }
-public override  global::C.ExpressionNode ResolveChildren (global::a.EvalContext context) {
+public override  global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
  if (!object.ReferenceEquals (this.context, context)) {
  return new TableFunction (context, this.operand, this.xs, this.ys, this.ks);
  }
@@ -314,17 +314,17 @@ return this;
 /// The table shape is returned whatever the operand is, so neither this method nor
 /// ExpectStorageValue ever reports an error.
 /// </summary>
-public override global::a.TypeRef ReadValue () {
+public override global::a.TypeRef ResolveTargetEntity () {
  return new global::a.TypeRef (global::a.ActionShape.Table);
 }
-public override global::a.TypeRef ExpectStorageValue () {
+public override global::a.TypeRef ResolveSourceEntity () {
  return new global::a.TypeRef (global::a.ActionShape.Table);
 }
 /// <summary>
 /// The script form passes only xs and ys. ks reaches only the generated .NET code, through the
 /// tableK field.
 /// </summary>
-public override string ToSimulationCode (string scope) {
+public override string BuildBindScript (string scope) {
  return string.Format (
 "simulation.Return(TranslationOptionModule.Table({0}.FromXY({1}, {2})))",
 TableModule.JsName,
@@ -340,7 +340,7 @@ return new TableFunctionExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new TableFunctionExpression (this);
 }
-public override void AddMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
  // xs, ys and ks must have the same length. The loop runs to xs.Length and indexes all three
  // arrays, so a shorter ys or ks throws IndexOutOfRangeException.
  CodeExpression[] x = new CodeExpression[this.xs.Length], y = new
@@ -370,18 +370,18 @@ members.Add (fieldX);
 members.Add (fieldY);
 members.Add (fieldK);
 }
-public override void AddStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
-public override void AddIndexedStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
 }
-public override void AddInitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
-public override void AddFinalStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
 /// <summary>
 /// The operand is returned unchanged as the node.
 /// </summary>
-public override global::C.Operand GetNode () {
+public override global::C.Operand ResolveBlock () {
 return this.operand;
 }
 public override String ToString() {
@@ -444,11 +444,11 @@ public StreamTake (global::C.Operand stream, global::C.Operand count) {
  this.stream = stream;
  this.count = count;
 }
-public override global::C.ExpressionNode Resolve (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
  return new global::App.Translation.EmptyStream ()
 .CopyIntoSpace (context);
 }
-public override global::C.ExpressionNode ResolveChildren (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
  return new StreamTake (context, this.stream.TranslateDirect (context), this.count.TranslateDirect (context));
 }
 /// <summary>
@@ -478,16 +478,16 @@ private global::a.ActionShape CheckShape (global::a.ActionShape streamShape, glo
  throw new global::d.CompilationError (this.stream, "Expected the first argument to be a stream");
  }
 }
-public override global::a.TypeRef ReadValue () {
+public override global::a.TypeRef ResolveTargetEntity () {
  return new global::a.TypeRef (this.InferShape (this.stream.ResultKind ().GetShape (), this.count.ResultKind ().GetShape ()));
 }
 /// <summary>
 /// This uses RequireKind on both operands, so the strict check covers the stream and the count.
 /// </summary>
-public override global::a.TypeRef ExpectStorageValue () {
+public override global::a.TypeRef ResolveSourceEntity () {
  return new global::a.TypeRef (this.CheckShape (this.stream.RequireKind ().GetShape (), this.count.RequireKind ().GetShape ()));
 }
-public override string ToSimulationCode (string scope) {
+public override string BuildBindScript (string scope) {
  // The stream is bound to s before the count is bound to n, so the stream's computation comes
  // first. Doubled braces are string.Format escapes and become single braces in the script.
  return string.Format ("simulation.Bind({0}, function(s) {{\n  return simulation.Bind({1}, function(n) {{\n    return simulation.Return (TranslationOptionModule.TakeStream(s, n));\n  }})\n}})", this.stream.ToScript (scope), this.count.ToScript (scope));
@@ -501,17 +501,17 @@ return new StreamTakeExpression (this, arguments);
 /// <summary>
 /// Take declares no members or statements. All of its generated code comes from BuildExpression.
 /// </summary>
-public override void AddMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
 }
-public override void AddStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
-public override void AddIndexedStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
 }
-public override void AddInitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
-public override void AddFinalStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
 }
-public override global::C.Operand GetNode () {
+public override global::C.Operand ResolveBlock () {
  // A null context counts as non-initial, so an unresolved node also yields StreamTakeOperation.
  // Only an initial context gets an empty stream.
  if (this.context == null || !this.context.IsInitial ()) {

@@ -31,34 +31,34 @@ namespace StreamAndUnlinkExpressions
         /// With no operands there is nothing to resolve, so Rebind and Rebuild both just attach the
         /// context to a new instance.
         /// </summary>
-        public override ExpressionNode Rebind(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             return new TerminateBlock(unit);
         }
 
-        public override ExpressionNode Rebuild(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new TerminateBlock(unit);
         }
 
-        public override TypeRef GetRequirement()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(ActionShape.aqj);
         }
 
-        public override TypeRef GetScalarRequirement()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(ActionShape.aqj);
         }
 
-        public override string GetSimulationExpression(string scope)
+        public override string BuildBindScript(string scope)
         {
             // The scope is ignored because there are no operands that could depend on it.
             string result = "simulation.Return(TranslationOptionModule.TerminateBlock())";
             return result;
         }
 
-        public override ValueExpression CreateBuilder()
+        public override ValueExpression CreateExpression()
         {
             return new TerminateBuilder();
         }
@@ -66,32 +66,32 @@ namespace StreamAndUnlinkExpressions
         /// <summary>
         /// The passed expressions are ignored because the builder takes no arguments.
         /// </summary>
-        public override ValueExpression CreateBuilder(CodeExpression[] expressions)
+        public override ValueExpression CreateExpression(CodeExpression[] expressions)
         {
             return new TerminateBuilder();
         }
 
-        public override void AddMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void AddStatements(CodeStatementCollection statements, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override void AddIndexedStatements(CodeStatementCollection statements, GenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, GenOptions options, int index)
         {
         }
 
-        public override void AddInitializers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override void AddFinalizers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override Operand GetKind()
+        public override Operand ResolveBlock()
         {
             return Operand.aoh;
         }
@@ -128,7 +128,7 @@ namespace StreamAndUnlinkExpressions
             this.unit = unit;
         }
 
-        public override ExpressionNode Rebind(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             // Unlike Rebuild, Rebind does not return a TimeBlock. It looks up the entry under
             // Labels.A in the context and returns a TimeBound over it, resolved in the
@@ -140,38 +140,38 @@ namespace StreamAndUnlinkExpressions
             return new TimeBound(unit, lookup.ResolveInTransaction(unit));
         }
 
-        public override ExpressionNode Rebuild(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new TimeBlock(unit);
         }
 
-        public override TypeRef GetRequirement()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(ActionShape.apu, TimeRequirements.ais);
         }
 
-        public override TypeRef GetScalarRequirement()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(ActionShape.apu, TimeRequirements.ais);
         }
 
-        public override string GetSimulationExpression(string scope)
+        public override string BuildBindScript(string scope)
         {
             string result = "simulation.Return(TranslationOptionModule.Time())";
             return result;
         }
 
-        public override ValueExpression CreateBuilder()
+        public override ValueExpression CreateExpression()
         {
             return new TimeBlockBuilder(this);
         }
 
-        public override ValueExpression CreateBuilder(CodeExpression[] expressions)
+        public override ValueExpression CreateExpression(CodeExpression[] expressions)
         {
             return new TimeBlockBuilder(this);
         }
 
-        public override void AddMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
             var field = new CodeMemberField();
             // The field name "var" + unit.R() is also built in AddStatements, AddIndexedStatements
@@ -182,7 +182,7 @@ namespace StreamAndUnlinkExpressions
             members.Add(field);
         }
 
-        public override void AddStatements(CodeStatementCollection statements, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, GenOptions options)
         {
             var self = new CodeThisReferenceExpression();
             var target = new CodeFieldReferenceExpression(self, "var" + unit.R());
@@ -192,7 +192,7 @@ namespace StreamAndUnlinkExpressions
             statements.Add(new CodeAssignStatement(target, source));
         }
 
-        public override void AddIndexedStatements(CodeStatementCollection statements, GenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, GenOptions options, int index)
         {
             var self = new CodeThisReferenceExpression();
             var target = new CodeFieldReferenceExpression(self, "var" + unit.R());
@@ -200,12 +200,12 @@ namespace StreamAndUnlinkExpressions
             statements.Add(new CodeAssignStatement(target, source));
         }
 
-        public override void AddInitializers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection statements, GenOptions options)
         {
             // do nothing
         }
 
-        public override void AddFinalizers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection statements, GenOptions options)
         {
             // do nothing
         }
@@ -222,7 +222,7 @@ namespace StreamAndUnlinkExpressions
             return Labels.B;
         }
 
-        public override Operand GetKind()
+        public override Operand ResolveBlock()
         {
             // Wraps a new, context-free TimeBlock, not this instance.
             return new IterantOperator(new TimeBlock());
@@ -280,64 +280,64 @@ namespace StreamAndUnlinkExpressions
         {
         }
 
-        public override ExpressionNode Rebind(EvalContext unit)
+        public override ExpressionNode Generate(EvalContext unit)
         {
             // Rebind resolves with Resolve and Rebuild with ResolveInTransaction; the two paths
             // differ only in that call.
             return new TransactBarrier(unit, operand.Resolve(unit));
         }
 
-        public override ExpressionNode Rebuild(EvalContext unit)
+        public override ExpressionNode GenerateChained(EvalContext unit)
         {
             return new TransactBarrier(unit, operand.ResolveInTransaction(unit));
         }
 
-        public override TypeRef GetRequirement()
+        public override TypeRef ResolveTargetEntity()
         {
             return operand.ResultKind();
         }
 
-        public override TypeRef GetScalarRequirement()
+        public override TypeRef ResolveSourceEntity()
         {
             return operand.RequireKind();
         }
 
-        public override string GetSimulationExpression(string scope)
+        public override string BuildBindScript(string scope)
         {
             return operand.ToScript(scope);
         }
 
-        public override ValueExpression CreateBuilder()
+        public override ValueExpression CreateExpression()
         {
             return operand.CreateCodeExpression();
         }
 
-        public override ValueExpression CreateBuilder(CodeExpression[] expressions)
+        public override ValueExpression CreateExpression(CodeExpression[] expressions)
         {
             return operand.CreateCodeExpression(expressions);
         }
 
-        public override void AddMembers(CodeTypeMemberCollection members, GenOptions options)
+        public override void EmitTypeMembers(CodeTypeMemberCollection members, GenOptions options)
         {
         }
 
-        public override void AddStatements(CodeStatementCollection statements, GenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override void AddIndexedStatements(CodeStatementCollection statements, GenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, GenOptions options, int index)
         {
         }
 
-        public override void AddInitializers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitDeclarations(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override void AddFinalizers(CodeStatementCollection statements, GenOptions options)
+        public override void EmitPostStatements(CodeStatementCollection statements, GenOptions options)
         {
         }
 
-        public override Operand GetKind()
+        public override Operand ResolveBlock()
         {
             // An unbound barrier (null context), or a context whose aC() is false, gives a plain
             // barrier. Otherwise the operand is wrapped in a ConstantPlan and the barrier is

@@ -30,21 +30,21 @@ namespace StreamAndUnlinkExpressions
 			this.countEntity = value;
 		}
 		
-		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the count, whatever the
 			// entity is.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterCount (unit, countEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef GetDependency ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			// Uses ResultKind and answers NotDefined for a non-counter argument instead of
 			// failing. GetRequiredDependency uses RequireKind and raises a CompilationError at the
@@ -56,7 +56,7 @@ namespace StreamAndUnlinkExpressions
 			}
 		}
 		
-		public override a.TypeRef GetRequiredDependency ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			if (a.ActionShape.IsTransactCounter (countEntity.RequireKind ().GetShape ())) {
 				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
@@ -68,19 +68,19 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Write a code for the given directive name.
 		/// </summary>
-		public override string ToExpression (string directive)
+		public override string BuildBindScript (string directive)
 		{
 			// Doubled braces are format escapes that emit literal braces. {0} is the entity's
 			// script for the same directive, and the count is read inside the Bind callback.
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterCountDynamicsExpression (r);\n}})", countEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateBuilder ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new CountBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		public override A.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new CountBuilder (this, args);
 		}
@@ -88,34 +88,34 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterCountCode with the held unit
 			// and entity.
 			Translation.TransactCounterCountCode.AddMembers (collection, owner, countUnit, countEntity);
 		}
 		
-		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddStatements (collection, owner, countUnit, countEntity);
 		}
 
-		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterCountCode.AddStatementsAt (collection, owner, experimentLevel, countUnit, countEntity);
 		}
 		
-		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddInitialStatements (collection, owner, countUnit, countEntity);
 		}
 		
-		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddFinalStatements (collection, owner, countUnit, countEntity);
 		}
 		
-		public override C.Operand GetOutputEntity ()
+		public override C.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterCountDispatcher (countEntity);
 		}

@@ -30,21 +30,21 @@ namespace StreamAndUnlinkExpressions
 			this.rateEntity = value;
 		}
 		
-		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			// Resolving stands in a time-bound double 0.0 for the rate, where the count and total
 			// count use the integer 0.
 			return new TimeBound (new DoubleConstant (0.0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterRate (unit, rateEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef GetDependency ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			// Depends on the rate-specific counter entity type, not the base counter entity used
 			// by count and totalCount. A non-counter argument gives NotDefined here but a
@@ -56,7 +56,7 @@ namespace StreamAndUnlinkExpressions
 			}
 		}
 		
-		public override a.TypeRef GetRequiredDependency ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			if (a.ActionShape.IsTransactCounter (rateEntity.RequireKind ().GetShape ())) {
 				return new a.TypeRef (a.ActionShape.BaseTransactCounterRateEntity);
@@ -68,19 +68,19 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Write a code for the given directive name.
 		/// </summary>
-		public override string ToExpression (string directive)
+		public override string BuildBindScript (string directive)
 		{
 			// Doubled braces emit literal braces. {0} is the entity's script for the same
 			// directive, and the rate is read inside the Bind callback.
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterRateDynamicsExpression (r);\n}})", rateEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateBuilder ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new RateBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		public override A.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new RateBuilder (this, args);
 		}
@@ -88,34 +88,34 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterRateCode with the held unit
 			// and entity.
 			Translation.TransactCounterRateCode.AddMembers (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddStatements (collection, owner, rateUnit, rateEntity);
 		}
 
-		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterRateCode.AddStatementsAt (collection, owner, experimentLevel, rateUnit, rateEntity);
 		}
 		
-		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddInitialStatements (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddFinalStatements (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override C.Operand GetOutputEntity ()
+		public override C.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterRateDispatcher (rateEntity);
 		}

@@ -30,21 +30,21 @@ namespace StreamAndUnlinkExpressions
 			this.totalEntity = value;
 		}
 		
-		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the total count, the same as
 			// for count.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterTotalCount (unit, totalEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef GetDependency ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			// Shares the base counter entity type with count. A non-counter argument gives
 			// NotDefined here, while GetRequiredDependency uses RequireKind and raises a
@@ -56,7 +56,7 @@ namespace StreamAndUnlinkExpressions
 			}
 		}
 		
-		public override a.TypeRef GetRequiredDependency ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			if (a.ActionShape.IsTransactCounter (totalEntity.RequireKind ().GetShape ())) {
 				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
@@ -68,19 +68,19 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Write a code for the given directive name.
 		/// </summary>
-		public override string ToExpression (string directive)
+		public override string BuildBindScript (string directive)
 		{
 			// Doubled braces emit literal braces. {0} is the entity's script for the same
 			// directive, and the total is read inside the Bind callback.
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterTotalCountDynamicsExpression (r);\n}})", totalEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateBuilder ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new TotalCountBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		public override A.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new TotalCountBuilder (this, args);
 		}
@@ -88,34 +88,34 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterTotalCountCode with the held
 			// unit and entity.
 			Translation.TransactCounterTotalCountCode.AddMembers (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddStatements (collection, owner, totalUnit, totalEntity);
 		}
 
-		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterTotalCountCode.AddStatementsAt (collection, owner, experimentLevel, totalUnit, totalEntity);
 		}
 		
-		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddInitialStatements (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddFinalStatements (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override C.Operand GetOutputEntity ()
+		public override C.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterTotalCountDispatcher (totalEntity);
 		}

@@ -20,13 +20,13 @@ namespace StreamAndUnlinkExpressions
 			this.targetUnit = targetUnit;
 		}
 		
-		public override C.ExpressionNode Resolve (a.EvalContext unit)
+		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			// Resolving replaces the transfer with a terminate block rebound in the given unit.
-			return new TerminateBlock ().Rebind (unit);
+			return new TerminateBlock ().Generate (unit);
 		}
 		
-		public override C.ExpressionNode Rebind (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// Trace.Assert stays active in release builds, where TRACE is defined by default, so
 			// rebinding in another unit is reported there too.
@@ -42,12 +42,12 @@ namespace StreamAndUnlinkExpressions
 			return this;
 		}
 		
-		public override a.TypeRef GetDependency ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			return new a.TypeRef (a.ActionShape.BaseTransferBlockEntityExtension);
 		}
 		
-		public override a.TypeRef GetRequiredDependency ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			return new a.TypeRef (a.ActionShape.BaseTransferBlockEntityExtension);
 		}
@@ -55,7 +55,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Write a code for the given directive name.
 		/// </summary>
-		public override string ToExpression (string directive)
+		public override string BuildBindScript (string directive)
 		{
 			// The directive names the object whose Map is evaluated, and the item is looked up by
 			// the source unit's name. Doubled braces emit literal braces; the lookup is delayed
@@ -63,12 +63,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Delay(function() {{\n  var x = simulation.Delay(function() {{ return {0}.get_Map().eval().get_Item({1}); }});\n  return simulation.Return(TranslationOptionModule.TransferBlock (x));\n}})", directive, sourceUnit.GetName ());
 		}
 		
-		public override A.ValueExpression CreateBuilder ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new TransferBlockBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateBuilder (CodeExpression [] args)
+		public override A.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new TransferBlockBuilder (this, args);
 		}
@@ -76,7 +76,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
 		{
 		}
 		
@@ -84,19 +84,19 @@ namespace StreamAndUnlinkExpressions
 		/// A transfer adds no code-model statements at any stage; only its script expression
 		/// carries it.
 		/// </summary>
-		public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 		}
 
-		public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
 		{
 		}
 		
-		public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
 		{
 		}
 		
-		public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
 		{
 		}
 		
@@ -113,7 +113,7 @@ namespace StreamAndUnlinkExpressions
 			}
 		}
 		
-		public override C.Operand GetOutputEntity ()
+		public override C.Operand ResolveBlock ()
 		{
 			// The output entity is built from the source unit's parameter, not from the target.
 			return new BlockExpressions.BlockTransfer (C.ExpressionNode.Of (sourceUnit.Parameter ()));

@@ -28,11 +28,11 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
 		}
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
 		}
@@ -102,17 +102,17 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef InferType()
+		public override global::a.TypeRef ResultKind()
 		{
 			return new global::a.TypeRef(CheckShape(inner.InferType().Shape()));
 		}
 		
-		public override global::a.TypeRef InferStrictType()
+		public override global::a.TypeRef RequireKind()
 		{
 			return new global::a.TypeRef(RequireShape(inner.InferStrictType().Shape()));
 		}
 		
-		public override string EmitScript(string s)
+		public override string ToScript(string s)
 		{
 			// Binds the inner value to x, the name BindBody's text refers to; doubled braces
 			// become literal braces in string.Format.
@@ -147,12 +147,12 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::A.ValueExpression CreateCodeExpression()
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this, e);
 		}

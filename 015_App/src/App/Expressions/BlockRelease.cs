@@ -22,13 +22,13 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			// The eager rewrite ignores inner and translates to an identity block.
 			return new global::Blocks.IdentityBlock ().Translate (unit);
 		}
 		
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			global::a.Space sp =
 				unit.Space ();

@@ -33,7 +33,7 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
@@ -52,7 +52,7 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
@@ -67,7 +67,7 @@ public class ResultBlock : ExpressionTranslator
     /// Tries to get the value as a double.
     /// </summary>
     /// <returns>nothing if failed</returns>
-    public override double? ToNullableDouble()
+    public override double? GetDoubleValue()
     {
         // The numeric views pass straight through to the argument, so result(5) reads back as 5.
         return argument.ToNullableDouble();
@@ -77,7 +77,7 @@ public class ResultBlock : ExpressionTranslator
     /// Tries to get the value as an integer.
     /// </summary>
     /// <returns>nothing if failed</returns>
-    public override int? ToNullableInt()
+    public override int? GetIntValue()
     {
         return argument.ToNullableInt();
     }
@@ -115,7 +115,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // In the simulation monad a return block becomes the identity block. The returned
         // expression plays no part in that form.
@@ -127,7 +127,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(return-block-" + nextId++ + ")";
@@ -176,7 +176,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // Both rewrite paths throw NotSupportedException, so any expression tree that contains
         // this node cannot be translated in either monad.
@@ -188,7 +188,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         throw new NotSupportedException();
     }
@@ -220,7 +220,7 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
@@ -237,7 +237,7 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
@@ -295,7 +295,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         return Build(sim);
     }
@@ -305,7 +305,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return Build(sim);
     }
@@ -357,7 +357,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         return Build(sim);
     }
@@ -367,7 +367,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return Build(sim);
     }
@@ -406,7 +406,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // Both operands are rewritten in the same monad, and a new node is built, so the original
         // node is never changed.
@@ -418,7 +418,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return new SamplingStatsAdd(sample.RewriteLazy(sim), stats.RewriteLazy(sim));
     }
@@ -481,7 +481,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferType()
+    public override a.TypeRef ResultKind()
     {
         a.TypeRef type1 = sample.InferType();
         a.TypeRef type2 = stats.InferType();
@@ -492,7 +492,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferStrictType()
+    public override a.TypeRef RequireKind()
     {
         a.TypeRef type1 = sample.InferStrictType();
         a.TypeRef type2 = stats.InferStrictType();
@@ -504,7 +504,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="env">the translation environment.</param>
     /// <returns>the script</returns>
-    public override string EmitScript(string env)
+    public override string ToScript(string env)
     {
         // Doubled braces are literal braces for string.Format, with {0} the sample and {1} the
         // statistics. The sample is bound before the statistics, so its effects run first in the
@@ -516,7 +516,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder()
+    public override A.ValueExpression CreateCodeExpression()
     {
         return new AddMethodCall(this);
     }
@@ -526,7 +526,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder(System.CodeDom.CodeExpression[] args)
+    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AddMethodCall(this, args);
     }
@@ -642,7 +642,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         return new SamplingStatsAppend(first.Rewrite(sim), second.Rewrite(sim));
     }
@@ -652,7 +652,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return new SamplingStatsAppend(first.RewriteLazy(sim), second.RewriteLazy(sim));
     }
@@ -708,7 +708,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferType()
+    public override a.TypeRef ResultKind()
     {
         a.TypeRef type1 = first.InferType();
         a.TypeRef type2 = second.InferType();
@@ -719,7 +719,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferStrictType()
+    public override a.TypeRef RequireKind()
     {
         a.TypeRef type1 = first.InferStrictType();
         a.TypeRef type2 = second.InferStrictType();
@@ -731,7 +731,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="env">the translation environment.</param>
     /// <returns>the script</returns>
-    public override string EmitScript(string env)
+    public override string ToScript(string env)
     {
         // The first statistics value is bound as st1 and then the second as st2, in that order.
         // The doubled braces are literal braces for string.Format.
@@ -742,7 +742,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder()
+    public override A.ValueExpression CreateCodeExpression()
     {
         return new AppendMethodCall(this);
     }
@@ -752,7 +752,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder(System.CodeDom.CodeExpression[] args)
+    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AppendMethodCall(this, args);
     }
@@ -866,7 +866,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.Rewrite(sim));
     }
@@ -876,7 +876,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.RewriteLazy(sim));
     }
@@ -978,7 +978,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferType()
+    public override a.TypeRef ResultKind()
     {
         a.TypeRef type = stats.InferType();
         return new a.TypeRef(CalcValueType(type.GetShape()));
@@ -988,7 +988,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferStrictType()
+    public override a.TypeRef RequireKind()
     {
         a.TypeRef type = stats.InferStrictType();
         return new a.TypeRef(CalcType(type.GetShape()));
@@ -999,7 +999,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="env">the translation environment.</param>
     /// <returns>the script</returns>
-    public override string EmitScript(string env)
+    public override string ToScript(string env)
     {
         // The statistics value is bound as a, and ScriptBody must refer to it under that exact
         // name.
@@ -1039,7 +1039,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder()
+    public override A.ValueExpression CreateCodeExpression()
     {
         return new StatPropertyReference(this);
     }
@@ -1049,7 +1049,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder(System.CodeDom.CodeExpression[] args)
+    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StatPropertyReference(this, args);
     }
@@ -1241,7 +1241,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // Seizing only has meaning inside a block. In the simulation monad it becomes the identity
         // block, and the resource is not used.
@@ -1253,7 +1253,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(seize-block-" + nextId++ + ")";
@@ -1304,7 +1304,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // In the simulation monad a select becomes the empty block, not the identity block used by
         // seize, return and split. The predicate and both alternatives are dropped.
@@ -1316,7 +1316,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(select-block-" + nextId++ + ")";
@@ -1372,7 +1372,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // The rewrite records the unit it was rewritten in. The one-argument constructor leaves
         // that context null, so only rewritten nodes carry it.
@@ -1384,7 +1384,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         return new GeneratorBySignal(sim, signal.RewriteLazy(sim));
     }
@@ -1456,7 +1456,7 @@ public class GeneratorBySignal : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferType()
+    public override a.TypeRef ResultKind()
     {
         return new a.TypeRef(CalcValueType(signal.InferType().GetShape()));
     }
@@ -1465,7 +1465,7 @@ public class GeneratorBySignal : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferStrictType()
+    public override a.TypeRef RequireKind()
     {
         return new a.TypeRef(CalcType(signal.InferType().GetShape()));
     }
@@ -1475,7 +1475,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="env">the translation environment.</param>
     /// <returns>the script</returns>
-    public override string EmitScript(string env)
+    public override string ToScript(string env)
     {
         // The signal is bound as s and passed to the generator helper. This script uses "\n" line
         // breaks, while the sampling-statistics scripts use "\r\n".
@@ -1486,7 +1486,7 @@ public class GeneratorBySignal : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder()
+    public override A.ValueExpression CreateCodeExpression()
     {
         return new SignalGeneratorExpression(this);
     }
@@ -1496,7 +1496,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder(System.CodeDom.CodeExpression[] args)
+    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new SignalGeneratorExpression(this, args);
     }
@@ -1588,7 +1588,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // Outside a block, the smoothing collapses to its initial value, and the source, value and
         // order are not used.
@@ -1600,7 +1600,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(smoothN-" + nextId++ + ")";
@@ -1674,7 +1674,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // Outside a block, a split becomes the identity block, and the count and subordinate
         // computation are not used.
@@ -1686,7 +1686,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         a.Space activeSpace = sim.GetSpace();
         string name = "(split-block-" + nextId++ + ")";
@@ -1745,7 +1745,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // This node is only meant to appear inside a transact space. The dispatcher in
         // StorageAverageHoldingTime only reaches it from that branch.
@@ -1760,7 +1760,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(sim.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // The lazy rewrite keeps this node and rewrites only the storage operand. Its script and
@@ -1772,7 +1772,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferType()
+    public override a.TypeRef ResultKind()
     {
         // The lenient inference answers Nothing for anything that is not a storage, where the
         // strict version below raises an error. Both give Double for a storage.
@@ -1790,7 +1790,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef InferStrictType()
+    public override a.TypeRef RequireKind()
     {
         if (a.ActionShape.IsStorage(storage.InferStrictType().GetShape()))
         {
@@ -1807,7 +1807,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="env">the translation environment.</param>
     /// <returns>the script</returns>
-    public override string EmitScript(string env)
+    public override string ToScript(string env)
     {
         // The doubled braces become single literal braces under string.Format, and {0} is the only
         // placeholder. The storage computation is bound first and its value passed on as r.
@@ -1818,7 +1818,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder()
+    public override A.ValueExpression CreateCodeExpression()
     {
         return new StorageHoldingTimeExpression(this);
     }
@@ -1828,7 +1828,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeBuilder(System.CodeDom.CodeExpression[] args)
+    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StorageHoldingTimeExpression(this, args);
     }
@@ -1928,7 +1928,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // The assertion accepts any space that is not a transact space, and it also accepts nested
         // transact sub-spaces. The dispatcher in StorageAverageHoldingTime never sends the nested
@@ -1945,7 +1945,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(!sim.GetSpace().IsTransactSpace() || sim.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
         a.Space activeSpace = sim.GetSpace();
@@ -1994,13 +1994,13 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Rewrite(a.EvalContext sim)
+    public override C.Operand Translate(a.EvalContext sim)
     {
         // The transact-space test runs before the nested-sub-space test, so a space that answers
         // yes to both is treated as a transact space. Any other space goes to the block form.
         if (sim.GetSpace().IsTransactSpace())
         {
-            return new TransactStorageAverageHoldingTime(storage).Rewrite(sim);
+            return new TransactStorageAverageHoldingTime(storage).Translate(sim);
         }
         else if (sim.GetSpace().IsNestedTransactSubSpace())
         {
@@ -2013,7 +2013,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
         {
             // Ordinary spaces go through the block form. In the simulation monad that form also
             // ends up as the NaN constant.
-            return new StorageAverageHoldingTimeBlock(storage).Rewrite(sim);
+            return new StorageAverageHoldingTimeBlock(storage).Translate(sim);
         }
     }
 
@@ -2022,11 +2022,11 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand RewriteLazy(a.EvalContext sim)
+    public override C.Operand TranslateDirect(a.EvalContext sim)
     {
         if (sim.GetSpace().IsTransactSpace())
         {
-            return new TransactStorageAverageHoldingTime(storage).RewriteLazy(sim);
+            return new TransactStorageAverageHoldingTime(storage).TranslateDirect(sim);
         }
         else if (sim.GetSpace().IsNestedTransactSubSpace())
         {
@@ -2036,7 +2036,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
         }
         else
         {
-            return new StorageAverageHoldingTimeBlock(storage).RewriteLazy(sim);
+            return new StorageAverageHoldingTimeBlock(storage).TranslateDirect(sim);
         }
     }
 

@@ -82,7 +82,7 @@ namespace App.Expressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// Doubled braces are literal braces for string.Format, and only {0} is replaced. It is
 			// replaced by the entity's own bind script, so this Bind wraps the entity's.

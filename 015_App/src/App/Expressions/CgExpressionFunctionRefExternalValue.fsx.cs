@@ -97,7 +97,7 @@ namespace App.Expressions
             return new TypeRef (this.InferStrictShape (this.array.InferStrictType ().GetShape ()));
         }
 
-        public override string EmitScript (string unitParamName)
+        public override string ToScript (string unitParamName)
         {
             // The braces are doubled so String.Format emits literal braces for the script function
             // body. The array computation is bound first and its bound is returned from x.
@@ -296,7 +296,7 @@ namespace App.Expressions
         public override Operand Rewrite (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
-                return new ReferenceChanged (this.reference).Rewrite (unit);
+                return new ReferenceChanged (this.reference).Translate (unit);
             // The error is returned as an operand rather than thrown, so it appears wherever this
             // operand is used.
             if (unit.Space.IsNestedTransactSubSpace ())
@@ -307,7 +307,7 @@ namespace App.Expressions
         public override Operand RewriteLazy (EvalContext unit)
         {
             if (unit.Space.IsTransactSpace)
-                return new ReferenceChanged (this.reference).RewriteLazy (unit);
+                return new ReferenceChanged (this.reference).TranslateDirect (unit);
             if (unit.Space.IsNestedTransactSubSpace ())
                 return new ComputationException ("The Ref.changed function cannot be nested within block computation");
             return new RefChanged (this.reference).RewriteLazy (unit);
@@ -438,7 +438,7 @@ namespace App.Expressions
             return this.fallback.RewriteLazy (unit);
         }
 
-        public override string EmitScript (string unitParamName)
+        public override string ToScript (string unitParamName)
         {
             // The script reads the value from the unit's evaluated map, keyed by the target's
             // reference key.
@@ -455,12 +455,12 @@ namespace App.Expressions
             return this.target.Variable ().CreateCodeBuilder (args);
         }
 
-        public override double? ConstantValue ()
+        public override double? GetDoubleValue ()
         {
             return this.target.Variable ().ConstantValue ();
         }
 
-        public override int? ConstantIntValue ()
+        public override int? GetIntValue ()
         {
             return this.target.Variable ().ConstantIntValue ();
         }

@@ -92,7 +92,7 @@ namespace App.Expressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// The script has the same shape as the capacity script but calls
 			// StorageContentBlockExpression. Braces are doubled because of string.Format.

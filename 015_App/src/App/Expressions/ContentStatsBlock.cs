@@ -91,7 +91,7 @@ namespace App.Expressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// The script calls StorageContentStatsBlockExpression. The doubled braces are literal
 			// braces for string.Format.

@@ -91,7 +91,7 @@ namespace App.Expressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// The script calls StorageContentUtilisationBlockExpression, and {0} is the entity's
 			// own bind script. The doubled braces are literal.

@@ -87,7 +87,7 @@ namespace App.Expressions
 		/// </summary>
 		/// <param name="simulationName">The simulation name.</param>
 		/// <returns>The script.</returns>
-		public override string BindScript (string simulationName)
+		public override string ToScript (string simulationName)
 		{
 			// The script calls StorageQueueLengthBlockExpression. The doubled braces survive
 			// string.Format as single braces.

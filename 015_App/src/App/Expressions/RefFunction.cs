@@ -21,11 +21,11 @@ namespace App.Expressions
 		/// directly, and a block space gets a ComputationException node that is returned rather
 		/// than thrown. Any other space becomes a RefComputation.
 		/// </summary>
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
-				return new ReferenceValue(argument).Rewrite(unit);
+				return new ReferenceValue(argument).Translate(unit);
 			}
 			if (unit.Space().IsBlockSpace())
 			{
@@ -34,11 +34,11 @@ namespace App.Expressions
 			return new RefComputation(argument).Rewrite(unit);
 		}
 		
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
-				return new ReferenceValue(argument).RewriteLazy(unit);
+				return new ReferenceValue(argument).TranslateDirect(unit);
 			}
 			if (unit.Space().IsBlockSpace())
 			{

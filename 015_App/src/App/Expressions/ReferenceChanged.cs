@@ -18,7 +18,7 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			// Valid only in a transact space. The eager rewrite drops the signal and becomes a
 			// no-op rewritten in the same context.
@@ -26,7 +26,7 @@ namespace App.Expressions
 			return new global::F.NoopExpression().Rewrite(unit);
 		}
 		
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceChanged(inner.RewriteLazy(unit));
@@ -36,7 +36,7 @@ namespace App.Expressions
 		/// A non-reference argument yields TypeRef.None, unlike the ComputationNothing shape the
 		/// other nodes here return from a failed lenient check.
 		/// </summary>
-		public override global::a.TypeRef InferType()
+		public override global::a.TypeRef ResultKind()
 		{
 			if (global::a.ActionShape.IsReference(inner.InferType().Shape()))
 			{
@@ -45,7 +45,7 @@ namespace App.Expressions
 			return global::a.TypeRef.None;
 		}
 		
-		public override global::a.TypeRef InferStrictType()
+		public override global::a.TypeRef RequireKind()
 		{
 			if (global::a.ActionShape.IsReference(inner.InferStrictType().Shape()))
 			{
@@ -54,19 +54,19 @@ namespace App.Expressions
 			throw new global::d.CompilationError(inner, "Expected the reference entity");
 		}
 		
-		public override string EmitScript(string s)
+		public override string ToScript(string s)
 		{
 			// Binds the reference to r and returns its change signal; the embedded newlines only
 			// lay out the script.
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationChangedBlockExpression (r));\n}})", inner.EmitScript(s));
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::A.ValueExpression CreateCodeExpression()
 		{
 			return new ReferenceChanged.ReferenceChangedCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ReferenceChanged.ReferenceChangedCodeBuilder(this, e);
 		}

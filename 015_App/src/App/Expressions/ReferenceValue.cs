@@ -23,13 +23,13 @@ namespace App.Expressions
 		/// Valid only in a transact space. The eager rewrite turns the read into a ReferenceInit of
 		/// the rewritten argument, while the lazy form stays a ReferenceValue.
 		/// </summary>
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new global::Initialization.ReferenceInit(inner.Rewrite(unit));
 		}
 		
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceValue(inner.RewriteLazy(unit));
@@ -113,29 +113,29 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef InferType()
+		public override global::a.TypeRef ResultKind()
 		{
 			return new global::a.TypeRef(CheckShape(inner.InferType().Shape()));
 		}
 		
-		public override global::a.TypeRef InferStrictType()
+		public override global::a.TypeRef RequireKind()
 		{
 			return new global::a.TypeRef(RequireShape(inner.InferStrictType().Shape()));
 		}
 		
-		public override string EmitScript(string s)
+		public override string ToScript(string s)
 		{
 			// Binds the reference to r and returns its value; the embedded newlines only lay out
 			// the script.
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationValueBlockExpression (r));\n}})", inner.EmitScript(s));
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::A.ValueExpression CreateCodeExpression()
 		{
 			return new ReferenceValue.ReferenceValueCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ReferenceValue.ReferenceValueCodeBuilder(this, e);
 		}

@@ -21,12 +21,12 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext u)
+		public override global::C.Operand Translate(global::a.EvalContext u)
 		{
 			return new RequireBlockChain (inner.Rewrite (u));
 		}
 
-		public override global::C.Operand RewriteLazy(global::a.EvalContext u)
+		public override global::C.Operand TranslateDirect(global::a.EvalContext u)
 		{
 			return new RequireBlockChain (inner.RewriteLazy (u));
 		}
@@ -59,12 +59,12 @@ namespace App.Expressions
 			}
 		}
 
-		public override global::a.TypeRef InferType()
+		public override global::a.TypeRef ResultKind()
 		{
 			return new global::a.TypeRef (CheckShape (inner.InferType ().Shape ()));
 		}
 
-		public override global::a.TypeRef InferStrictType()
+		public override global::a.TypeRef RequireKind()
 		{
 			return new global::a.TypeRef (RequireShape (inner.InferType ().Shape ()));
 		}
@@ -72,17 +72,17 @@ namespace App.Expressions
 		/// <summary>
 		/// Emits the argument's script unchanged, because the function only constrains the type.
 		/// </summary>
-		public override string EmitScript(string s)
+		public override string ToScript(string s)
 		{
 			return inner.EmitScript (s);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::A.ValueExpression CreateCodeExpression()
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this, e);
 		}

@@ -20,13 +20,13 @@ namespace App.Expressions
             this.Argument = argument;
         }
 
-        public override global::C.Operand Visit(global::a.EvalContext x)
+        public override global::C.Operand Translate(global::a.EvalContext x)
         {
             // Rewriting rebuilds the wrapper so the block requirement survives each visit.
             return new RequireBlockExpression(Argument.Visit(x));
         }
 
-        public override global::C.Operand VisitCore(global::a.EvalContext x)
+        public override global::C.Operand TranslateDirect(global::a.EvalContext x)
         {
             return new RequireBlockExpression(Argument.VisitCore(x));
         }
@@ -45,27 +45,27 @@ namespace App.Expressions
             if (!global::a.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
         }
 
-        public override global::a.TypeRef ToBlock()
+        public override global::a.TypeRef ResultKind()
         {
             return new global::a.TypeRef(ToBlockShape(Argument.ToBlock().GetShape()));
         }
 
-        public override global::a.TypeRef ToRequiredBlock()
+        public override global::a.TypeRef RequireKind()
         {
             return new global::a.TypeRef(RequireBlockShape(Argument.ToBlock().GetShape()));
         }
 
-        public override string FormatName(string x)
+        public override string ToScript(string x)
         {
             return Argument.FormatName(x);
         }
 
-        public override global::A.ValueExpression CreateBuilder()
+        public override global::A.ValueExpression CreateCodeExpression()
         {
             return new BlockBuilder(this);
         }
 
-        public override global::A.ValueExpression CreateBuilder(CodeExpression[] x)
+        public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] x)
         {
             return new BlockBuilder(this, x);
         }

@@ -34,12 +34,12 @@ namespace App.Queueing
         /// Outside block computation both operands are ignored and the result is the identity
         /// block.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             return new IdentityBlock().Translate(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             string label0 = "(queue-block-" + (nextIndex++) + ")";
             // Each call opens a new block space under the current space, with its own value space

@@ -24,34 +24,34 @@ namespace App.Queueing
         /// The transact check runs first, so a transact space always takes the in-transaction form.
         /// Only a nested, non-transact sub-space gets the error operand.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueContentStatsInTransaction(queue).Reduce(context);
+                return new QueueContentStatsInTransaction(queue).Translate(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
                 // The error is returned as the operand, not thrown.
                 return new ComputationException("The Queue.contentStats function cannot be nested within block computation");
             }
-            return new QueueContentStatsBlock(queue).Reduce(context);
+            return new QueueContentStatsBlock(queue).Translate(context);
         }
 
         /// <summary>
         /// Same dispatch as Reduce, but each branch reduces in block form.
         /// </summary>
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueContentStatsInTransaction(queue).ReduceBlock(context);
+                return new QueueContentStatsInTransaction(queue).TranslateDirect(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
                 return new ComputationException("The Queue.contentStats function cannot be nested within block computation");
             }
-            return new QueueContentStatsBlock(queue).ReduceBlock(context);
+            return new QueueContentStatsBlock(queue).TranslateDirect(context);
         }
 
         public override string ToString()

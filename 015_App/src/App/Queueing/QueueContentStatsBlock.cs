@@ -35,13 +35,13 @@ namespace App.Queueing
         /// Allowed outside transact spaces or inside a nested sub-space. Plain reduction gives
         /// empty timing statistics with the integer 0 added.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new IntTimingStatsAddBlock(new EmptyTimingStats(), new IntConstantExpression(0)).Translate(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             string label0 = "(queue-content-stats-" + (nextIndex++) + ")";

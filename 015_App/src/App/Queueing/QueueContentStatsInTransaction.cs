@@ -27,7 +27,7 @@ namespace App.Queueing
             this.queue = queue;
         }
 
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             // Requires a transact space. Plain reduction gives empty timing statistics with the
             // integer 0 added.
@@ -35,7 +35,7 @@ namespace App.Queueing
             return new IntTimingStatsAddBlock(new EmptyTimingStats(), new IntConstantExpression(0)).Translate(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue is reduced in block form; the node itself stays in-transaction.
@@ -45,7 +45,7 @@ namespace App.Queueing
         /// <summary>
         /// Answers Unknown for a non-queue operand instead of failing.
         /// </summary>
-        public override TypeRef OutputKind()
+        public override TypeRef ResultKind()
         {
             if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
             {
@@ -58,7 +58,7 @@ namespace App.Queueing
         /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
         /// the result has the statistics shape.
         /// </summary>
-        public override TypeRef RequireEntityKind()
+        public override TypeRef RequireKind()
         {
             if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
             {
@@ -67,7 +67,7 @@ namespace App.Queueing
             throw new CompilationError(queue, "Expected the queue entity");
         }
 
-        public override string ToBindingScript(string label0)
+        public override string ToScript(string label0)
         {
             // The braces are doubled for string.Format; {0} becomes the queue's binding script.
             return string.Format(
@@ -77,12 +77,12 @@ namespace App.Queueing
                 queue.ToBindingScript(label0));
         }
 
-        public override ValueExpression CreateEvaluator()
+        public override ValueExpression CreateCodeExpression()
         {
             return new QueueContentStatsExpression(this);
         }
 
-        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        public override ValueExpression CreateCodeExpression(CodeExpression[] indexExprs)
         {
             return new QueueContentStatsExpression(this, indexExprs);
         }

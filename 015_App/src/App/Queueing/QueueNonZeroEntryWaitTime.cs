@@ -24,34 +24,34 @@ namespace App.Queueing
         /// The transact check runs first, so a transact space always takes the in-transaction form.
         /// Only a nested sub-space that is not itself transact gets the error operand.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueNonZeroEntryWaitTimeInTransaction(queue).Reduce(context);
+                return new QueueNonZeroEntryWaitTimeInTransaction(queue).Translate(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
                 // The error is returned as the operand, not thrown.
                 return new ComputationException("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             }
-            return new QueueNonZeroEntryWaitTimeBlock(queue).Reduce(context);
+            return new QueueNonZeroEntryWaitTimeBlock(queue).Translate(context);
         }
 
         /// <summary>
         /// Same dispatch as Reduce, but each branch reduces in block form.
         /// </summary>
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueNonZeroEntryWaitTimeInTransaction(queue).ReduceBlock(context);
+                return new QueueNonZeroEntryWaitTimeInTransaction(queue).TranslateDirect(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
                 return new ComputationException("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             }
-            return new QueueNonZeroEntryWaitTimeBlock(queue).ReduceBlock(context);
+            return new QueueNonZeroEntryWaitTimeBlock(queue).TranslateDirect(context);
         }
 
         public override string ToString()

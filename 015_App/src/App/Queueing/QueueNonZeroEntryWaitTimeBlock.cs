@@ -32,13 +32,13 @@ namespace App.Queueing
         /// Allowed outside transact spaces or inside a nested sub-space. Plain reduction gives
         /// empty sampling statistics.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new EmptySamplingStats().Reduce(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(!context.CurrentSpace().IsTransactSpace() || context.CurrentSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             string label0 = "(queue-non-zero-entry-wait-time-" + (nextIndex++) + ")";

@@ -27,13 +27,13 @@ namespace App.Queueing
         /// <summary>
         /// Requires a transact space. Plain reduction gives empty sampling statistics.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new EmptySamplingStats().Reduce(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue operand is reduced in block form; the node itself stays
@@ -44,7 +44,7 @@ namespace App.Queueing
         /// <summary>
         /// Answers Unknown for a non-queue operand instead of failing.
         /// </summary>
-        public override TypeRef OutputKind()
+        public override TypeRef ResultKind()
         {
             if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
             {
@@ -57,7 +57,7 @@ namespace App.Queueing
         /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
         /// the result has the statistics shape.
         /// </summary>
-        public override TypeRef RequireEntityKind()
+        public override TypeRef RequireKind()
         {
             if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
             {
@@ -66,7 +66,7 @@ namespace App.Queueing
             throw new CompilationError(queue, "Expected the queue entity");
         }
 
-        public override string ToBindingScript(string label0)
+        public override string ToScript(string label0)
         {
             // The braces are doubled for string.Format; {0} becomes the queue's binding script.
             return string.Format(
@@ -76,12 +76,12 @@ namespace App.Queueing
                 queue.ToBindingScript(label0));
         }
 
-        public override ValueExpression CreateEvaluator()
+        public override ValueExpression CreateCodeExpression()
         {
             return new QueueNonZeroEntryWaitTimeExpression(this);
         }
 
-        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        public override ValueExpression CreateCodeExpression(CodeExpression[] indexExprs)
         {
             return new QueueNonZeroEntryWaitTimeExpression(this, indexExprs);
         }

@@ -28,7 +28,7 @@ namespace App.Queueing
 			// results.
 			if (context.T().C())
 			{
-				return new QueueWaitTimeInTransaction(A).Reduce(context);
+				return new QueueWaitTimeInTransaction(A).Translate(context);
 			}
 			else if (context.T().j())
 			{
@@ -38,18 +38,18 @@ namespace App.Queueing
 			}
 			else
 			{
-				return new QueueWaitTimeBlock(A).Reduce(context);
+				return new QueueWaitTimeBlock(A).Translate(context);
 			}
 		}
 
 		/// Return the translated versions.
-		public override Operand TranslateLazy(EvalContext context)
+		public override Operand TranslateDirect(EvalContext context)
 		{
 			// Same branch order as Translate, but each form is reduced with ReduceBlock instead of
 			// Reduce.
 			if (context.T().C())
 			{
-				return new QueueWaitTimeInTransaction(A).ReduceBlock(context);
+				return new QueueWaitTimeInTransaction(A).TranslateDirect(context);
 			}
 			else if (context.T().j())
 			{
@@ -57,7 +57,7 @@ namespace App.Queueing
 			}
 			else
 			{
-				return new QueueWaitTimeBlock(A).ReduceBlock(context);
+				return new QueueWaitTimeBlock(A).TranslateDirect(context);
 			}
 		}
 

@@ -24,11 +24,11 @@ namespace App.Queueing
         /// The transact check runs first, so a transact space always takes the in-transaction form.
         /// Only a nested sub-space that is not itself transact reaches the error.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueZeroEntryEnqueueCountInTransaction(queue).Reduce(context);
+                return new QueueZeroEntryEnqueueCountInTransaction(queue).Translate(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
@@ -36,23 +36,23 @@ namespace App.Queueing
                 // reduced result.
                 return new ComputationException("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
             }
-            return new QueueZeroEntryEnqueueCountBlock(queue).Reduce(context);
+            return new QueueZeroEntryEnqueueCountBlock(queue).Translate(context);
         }
 
         /// <summary>
         /// Same dispatch as Reduce, but each branch reduces in block form.
         /// </summary>
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             if (context.CurrentSpace().IsTransactSpace())
             {
-                return new QueueZeroEntryEnqueueCountInTransaction(queue).ReduceBlock(context);
+                return new QueueZeroEntryEnqueueCountInTransaction(queue).TranslateDirect(context);
             }
             if (context.CurrentSpace().IsNestedTransactSubSpace())
             {
                 return new ComputationException("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
             }
-            return new QueueZeroEntryEnqueueCountBlock(queue).ReduceBlock(context);
+            return new QueueZeroEntryEnqueueCountBlock(queue).TranslateDirect(context);
         }
 
         public override string ToString()

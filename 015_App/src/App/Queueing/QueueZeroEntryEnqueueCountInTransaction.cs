@@ -28,13 +28,13 @@ namespace App.Queueing
         /// <summary>
         /// Requires a transact space. Plain reduction gives the integer constant 0.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new IntConstantExpression(0).Translate(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue operand is reduced in block form. The result stays an in-transaction
@@ -46,7 +46,7 @@ namespace App.Queueing
         /// Answers Unknown when the queue's shape is not a queue. RequireEntityKind below is the
         /// strict variant.
         /// </summary>
-        public override TypeRef OutputKind()
+        public override TypeRef ResultKind()
         {
             if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
             {
@@ -59,7 +59,7 @@ namespace App.Queueing
         /// Throws a CompilationError on the queue operand when its shape is not a queue; otherwise
         /// the result is an integer.
         /// </summary>
-        public override TypeRef RequireEntityKind()
+        public override TypeRef RequireKind()
         {
             if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
             {
@@ -68,7 +68,7 @@ namespace App.Queueing
             throw new CompilationError(queue, "Expected the queue entity");
         }
 
-        public override string ToBindingScript(string label0)
+        public override string ToScript(string label0)
         {
             // The braces are doubled because the text goes through string.Format. {0} becomes the
             // queue's binding script, which is bound before the count is read.
@@ -79,12 +79,12 @@ namespace App.Queueing
                 queue.ToBindingScript(label0));
         }
 
-        public override ValueExpression CreateEvaluator()
+        public override ValueExpression CreateCodeExpression()
         {
             return new QueueZeroEntryEnqueueCountExpression(this);
         }
 
-        public override ValueExpression CreateEvaluator(CodeExpression[] indexExprs)
+        public override ValueExpression CreateCodeExpression(CodeExpression[] indexExprs)
         {
             return new QueueZeroEntryEnqueueCountExpression(this, indexExprs);
         }

@@ -35,12 +35,12 @@ namespace App.Queueing
         /// <summary>
         /// Outside block computation both bounds are ignored and the result is an empty stream.
         /// </summary>
-        public override Operand Reduce(EvalContext context)
+        public override Operand Translate(EvalContext context)
         {
             return new EmptyStream().Reduce(context);
         }
 
-        public override Operand ReduceBlock(EvalContext context)
+        public override Operand TranslateDirect(EvalContext context)
         {
             string label0 = "(random-int-stream-" + (nextIndex++) + ")";
             // Each call creates a new derived space. It is registered, given the Void kind, and

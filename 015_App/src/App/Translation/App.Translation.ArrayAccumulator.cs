@@ -17,7 +17,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Reduce(a.EvalContext env)
+		public override C.ExpressionNode Generate(a.EvalContext env)
 		{
 			// This works on a copy of the description, which must already belong to env; the
 			// assert checks that precondition.
@@ -29,7 +29,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Rebuild(a.EvalContext env)
+		public override C.ExpressionNode GenerateChained(a.EvalContext env)
 		{
 			// Unlike Reduce, this keeps the held description, so it must already belong to env.
 			System.Diagnostics.Trace.Assert(env == this.bys.B(), "unit == descr.Result");
@@ -139,13 +139,13 @@ namespace App.Translation
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef AsValue()
+		public override a.TypeRef ResolveTargetEntity()
 		{
 			return new a.TypeRef(this.ResolveType());
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef AsStrictValue()
+		public override a.TypeRef ResolveSourceEntity()
 		{
 			return new a.TypeRef(this.ResolveStrictType());
 		}
@@ -160,7 +160,7 @@ namespace App.Translation
 
 		/// <summary>Prepares the environment for the translation.</summary>
 		/// <param name="prefix">The prefix used for translation.</param>
-		public override string ToSource(string prefix)
+		public override string BuildBindScript(string prefix)
 		{
 			string[] indices = new string[this.bys.A()];
 			for (int index = 0; index < this.bys.A(); index++)
@@ -176,13 +176,13 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCode()
+		public override A.ValueExpression CreateExpression()
 		{
 			return new AccumulatorExpression(this);
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
 		{
 			return new AccumulatorExpression(this, arguments);
 		}
@@ -190,7 +190,7 @@ namespace App.Translation
 		/// <summary>Adds no type members.</summary>
 		/// <param name="members">The collection of type members.</param>
 		/// <param name="options">The generation options.</param>
-		public override void EmitMembers(
+		public override void EmitTypeMembers(
 			CodeTypeMemberCollection members,
 			a.GenOptions options)
 		{
@@ -222,7 +222,7 @@ namespace App.Translation
 		/// <summary>Adds no initialization statements.</summary>
 		/// <param name="statements">The collection of statements.</param>
 		/// <param name="options">The generation options.</param>
-		public override void EmitInit(
+		public override void EmitDeclarations(
 			CodeStatementCollection statements,
 			a.GenOptions options)
 		{
@@ -232,7 +232,7 @@ namespace App.Translation
 		/// <summary>Adds no final statements.</summary>
 		/// <param name="statements">The collection of statements.</param>
 		/// <param name="options">The generation options.</param>
-		public override void EmitFinal(
+		public override void EmitPostStatements(
 			CodeStatementCollection statements,
 			a.GenOptions options)
 		{
@@ -240,7 +240,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Return the dependency parent.</summary>
-		public override C.Operand GetAccumulated()
+		public override C.Operand ResolveBlock()
 		{
 			// The dependency parent comes straight from the description.
 			return this.bys.b();
@@ -275,7 +275,7 @@ namespace App.Translation
 			/// <summary>Closes the expression returning an identical expression
 			/// that has no free variables.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode Reduce(a.EvalContext env)
+			public override C.ExpressionNode Generate(a.EvalContext env)
 			{
 				// Reduce pairs the item with a copy of the description, while Rebuild keeps the
 				// original.
@@ -284,7 +284,7 @@ namespace App.Translation
 
 			/// <summary>Unpack the expression.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode Rebuild(a.EvalContext env)
+			public override C.ExpressionNode GenerateChained(a.EvalContext env)
 			{
 				return new ArrayElementAccess(this.byu, this.byv, this.byw.g(env));
 			}
@@ -357,27 +357,27 @@ namespace App.Translation
 			}
 			
 			/// <summary>Gets the expression type.</summary>
-			public override a.TypeRef AsValue()
+			public override a.TypeRef ResolveTargetEntity()
 			{
 				return new a.TypeRef(this.ResolveIndexType(this.byw.v().A()));
 			}
 			
 			/// <summary>Gets the exclusive expression type.</summary>
-			public override a.TypeRef AsStrictValue()
+			public override a.TypeRef ResolveSourceEntity()
 			{
 				return new a.TypeRef(this.ResolveStrictIndexType(this.byw.W().A()));
 			}
 
 			/// <summary>Prepares the environment for the translation.</summary>
 			/// <param name="prefix">The prefix used for translation.</param>
-			public override string ToSource(string prefix)
+			public override string BuildBindScript(string prefix)
 			{
 				return string.Format("simulation.Bind({0}, function(x) {{\n  return simulation.Return(TranslationOptionModule.FromIndex(x));\n}})",
 					this.byw.a(prefix));
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression BuildCode()
+			public override A.ValueExpression CreateExpression()
 			{
 				// Reading works only through BuildCodeWith, which builds the same read whatever
 				// arguments it is given.
@@ -385,7 +385,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+			public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
 			{
 				return new ElementReadExpression(this);
 			}
@@ -406,7 +406,7 @@ namespace App.Translation
 			/// <summary>Adds no type members.</summary>
 			/// <param name="members">The collection of type members.</param>
 			/// <param name="options">The generation options.</param>
-			public override void EmitMembers(
+			public override void EmitTypeMembers(
 				CodeTypeMemberCollection members,
 				a.GenOptions options)
 			{
@@ -438,7 +438,7 @@ namespace App.Translation
 			/// <summary>Adds no initialization statements.</summary>
 			/// <param name="statements">The collection of statements.</param>
 			/// <param name="options">The generation options.</param>
-			public override void EmitInit(
+			public override void EmitDeclarations(
 				CodeStatementCollection statements,
 				a.GenOptions options)
 			{
@@ -448,7 +448,7 @@ namespace App.Translation
 			/// <summary>Adds no final statements.</summary>
 			/// <param name="statements">The collection of statements.</param>
 			/// <param name="options">The generation options.</param>
-			public override void EmitFinal(
+			public override void EmitPostStatements(
 				CodeStatementCollection statements,
 				a.GenOptions options)
 			{
@@ -462,7 +462,7 @@ namespace App.Translation
 			}
 			
 			/// <summary>The dependency parent is not supported for an array item.</summary>
-			public override C.Operand GetInner()
+			public override C.Operand ResolveBlock()
 			{
 				// Item access has no inner dependency; callers use GetIndexExpression instead.
 				throw new NotSupportedException();

@@ -118,7 +118,7 @@ namespace App.Translation
 			this.handle = new global::C.BlockHandle (descr);
 		}
 
-		public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			// Dependencies are recorded on the resolved descriptor, and the new block holds that
 			// descriptor. Later Bind and emit calls therefore see the resolved units, not this
@@ -148,7 +148,7 @@ namespace App.Translation
 		/// Unlike Instantiate, Bind keeps this instance and its descriptor. Only here are the three
 		/// synchronizers registered as dependents of the conveyor.
 		/// </summary>
-		public override global::C.ExpressionNode Bind (a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The unit is compared against this descriptor as it stands, without resolving it
 			// first.
@@ -178,7 +178,7 @@ namespace App.Translation
 		/// Returns Unknown while any present optional input has no known status. The required
 		/// inputs are not consulted for the result type.
 		/// </summary>
-		public override a.TypeRef ProbeStatus ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
@@ -195,7 +195,7 @@ namespace App.Translation
 		/// Makes the same checks in the same order as ProbeStatus. The first unresolved optional
 		/// input is reported through FlowException instead of returning Unknown.
 		/// </summary>
-		public override a.TypeRef RequireStatus ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
@@ -212,12 +212,12 @@ namespace App.Translation
 		/// Each reference holds this block rather than its descriptor, so it always reads the
 		/// descriptor this block holds.
 		/// </summary>
-		public override A.ValueExpression CreateReference ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new ConveyorBlock.ConveyorReference (this);
 		}
 
-		public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new ConveyorBlock.ConveyorReference (this, indices);
 		}
@@ -226,7 +226,7 @@ namespace App.Translation
 		/// All code generation is delegated to the conveyor emitter together with this block's
 		/// descriptor. The block itself keeps no emitted state.
 		/// </summary>
-		public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitMembers (members, options, this.descr);
 		}
@@ -241,12 +241,12 @@ namespace App.Translation
 			global::c.ConveyorEmitter.EmitStatementsAt (statements, options, index, this.descr);
 		}
 
-		public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitPrologue (statements, options, this.descr);
 		}
 
-		public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitEpilogue (statements, options, this.descr);
 		}
@@ -269,7 +269,7 @@ namespace App.Translation
 		/// <summary>
 		/// Only the conveyor itself has a plan form. Every nested part below throws from ToPlan.
 		/// </summary>
-		public override global::C.Operand ToPlan ()
+		public override global::C.Operand ResolveBlock ()
 		{
 			return this.descr.ToPlan ();
 		}
@@ -711,7 +711,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (a.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -724,7 +724,7 @@ namespace App.Translation
 				return new ConveyorBlock.MaxInflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.MaxInflow (),
@@ -735,7 +735,7 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef CounterSentinel ()
+			public override a.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					return global::a.TypeRef.Unknown;
@@ -747,7 +747,7 @@ namespace App.Translation
 			/// Throws FlowException naming the conveyor when its status is not known; otherwise
 			/// returns the action shape.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override a.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
@@ -755,17 +755,17 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateReference ()
+			public override A.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this);
 			}
 
-			public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this, indices);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitMembers (members, options, this.descr);
 			}
@@ -780,12 +780,12 @@ namespace App.Translation
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -795,7 +795,7 @@ namespace App.Translation
 				return "(... the conveyor maxinflow ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::C.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -864,7 +864,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (a.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -878,7 +878,7 @@ namespace App.Translation
 				return new ConveyorBlock.OutflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Outflow (),
@@ -894,7 +894,7 @@ namespace App.Translation
 			/// The commit step is checked before the conveyor. RequireStatus keeps the same order
 			/// when choosing which unit to report.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override a.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					return global::a.TypeRef.Unknown;
@@ -905,7 +905,7 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override a.TypeRef RequireStatus ()
+			public override a.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -916,17 +916,17 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateReference ()
+			public override A.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this);
 			}
 
-			public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this, indices);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitMembers (members, options, this.descr);
 			}
@@ -941,12 +941,12 @@ namespace App.Translation
 				global::c.ConveyorEmitter.OutflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -956,7 +956,7 @@ namespace App.Translation
 				return "(... the conveyor outflow ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::C.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -1022,7 +1022,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (a.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1036,7 +1036,7 @@ namespace App.Translation
 				return new ConveyorBlock.OverflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Overflow (),
@@ -1048,7 +1048,7 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ProbeStatus ()
+			public override a.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					return global::a.TypeRef.Unknown;
@@ -1059,7 +1059,7 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override a.TypeRef RequireStatus ()
+			public override a.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1070,17 +1070,17 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateReference ()
+			public override A.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this);
 			}
 
-			public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this, indices);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitMembers (members, options, this.descr);
 			}
@@ -1095,12 +1095,12 @@ namespace App.Translation
 				global::c.ConveyorEmitter.OverflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1110,7 +1110,7 @@ namespace App.Translation
 				return "(... the conveyor overflow ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::C.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -1176,7 +1176,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (a.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1190,7 +1190,7 @@ namespace App.Translation
 				return new ConveyorBlock.LeakageFlowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.LeakageFlow (),
@@ -1202,7 +1202,7 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ProbeStatus ()
+			public override a.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					return global::a.TypeRef.Unknown;
@@ -1213,7 +1213,7 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override a.TypeRef RequireStatus ()
+			public override a.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1224,17 +1224,17 @@ namespace App.Translation
 				return new a.TypeRef (global::a.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateReference ()
+			public override A.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this);
 			}
 
-			public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this, indices);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitMembers (members, options, this.descr);
 			}
@@ -1249,12 +1249,12 @@ namespace App.Translation
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1264,7 +1264,7 @@ namespace App.Translation
 				return "(... the conveyor leakage flow ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::C.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}

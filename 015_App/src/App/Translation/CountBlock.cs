@@ -57,12 +57,12 @@ namespace App.Translation
 			this.operand = operand;
 		}
 
-		public override C.ExpressionNode Instantiate (a.EvalContext unit)
+		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
 			return new global::Blocks2.ForwardBuilder ().Instantiate (unit);
 		}
 
-		public override C.ExpressionNode Bind (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The new block and its operand are bound to the same unit.
 			return new CountBlock (unit, this.operand.Bind (unit));
@@ -88,29 +88,29 @@ namespace App.Translation
 				throw new d.CompilationError (this.operand, "Expected the transact counter");
 		}
 
-		public override a.TypeRef ProbeStatus ()
+		public override a.TypeRef ResolveTargetEntity ()
 		{
 			return new a.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
 		}
 
-		public override a.TypeRef RequireStatus ()
+		public override a.TypeRef ResolveSourceEntity ()
 		{
 			return new a.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
 		}
 
-		public override string ToScript (string scope)
+		public override string BuildBindScript (string scope)
 		{
 			// Doubled braces in the format string produce literal braces. For an operand script x,
 			// the text starts "simulation.Bind(x, function(c) {".
 			return string.Format ("simulation.Bind({0}, function(c) {{\n  return simulation.Return (TranslationOptionModule.CountBlock(c));\n}})", this.operand.ToScript (scope));
 		}
 
-		public override A.ValueExpression CreateReference ()
+		public override A.ValueExpression CreateExpression ()
 		{
 			return new CountBlock.CountReference (this);
 		}
 
-		public override A.ValueExpression CreateIndexedReference (global::System.CodeDom.CodeExpression[] indices)
+		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new CountBlock.CountReference (this, indices);
 		}
@@ -119,7 +119,7 @@ namespace App.Translation
 		/// The counter emits no members or statements; its value comes from the expression built by
 		/// CountReference.
 		/// </summary>
-		public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options) 
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options) 
 		{
 		}
 
@@ -131,18 +131,18 @@ namespace App.Translation
 		{
 		}
 
-		public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
 		{
 		}
 
-		public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
 		{
 		}
 
 		/// <summary>
 		/// Represents the corresponding constructing expression type.
 		/// </summary>
-		public override C.Operand ToPlan ()
+		public override C.Operand ResolveBlock ()
 		{
 			// A count plan is built when unbound or when the unit is not counting. A counting unit
 			// gets the identity block instead.

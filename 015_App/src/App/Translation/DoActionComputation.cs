@@ -43,7 +43,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize a clone of the current expression.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext env)
+        public override ExpressionNode Generate(EvalContext env)
         {
             // CopyIntoSpace translates the operand with Translate, while CopyWithSpace uses
             // TranslateDirect. The two copy paths differ only in this call.
@@ -53,7 +53,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize the statement.
         /// </summary>
-        public override ExpressionNode CopyWithSpace(EvalContext env)
+        public override ExpressionNode GenerateChained(EvalContext env)
         {
             return new DoActionComputation(env, NValue.TranslateDirect(env));
         }
@@ -95,7 +95,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type or NotSupported.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(this.InferType(NValue.TypeInfer().Simplify()));
         }
@@ -105,7 +105,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type.
         /// </summary>
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(this.InferTypeStrong(NValue.TypeInferStrong().Simplify()));
         }
@@ -113,7 +113,7 @@ namespace App.Translation
         /// <summary>
         /// Translate to F#.
         /// </summary>
-        public override string RenderSimulation(string anno)
+        public override string BuildBindScript(string anno)
         {
             // Doubled braces are literal braces for String.Format, and {0} is the operand's F#
             // text. For an operand rendering as "act", the result starts "simulation.Bind(act,
@@ -126,7 +126,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new DoActionTarget(this);
         }
@@ -134,7 +134,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunnerWithArgs(System.CodeDom.CodeExpression[] dependencies)
+        public override ValueExpression CreateExpression(System.CodeDom.CodeExpression[] dependencies)
         {
             return new DoActionTarget(this, dependencies);
         }
@@ -142,7 +142,7 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM declaration to the specified collection.
         /// </summary>
-        public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
+        public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
         {
             // The field holds a unit value. Inside a nested space the parent may rewrite the field
             // type through ModifyParallelSplit.
@@ -171,7 +171,7 @@ namespace App.Translation
             if (SubexpressionEnvironmentValue.Space().Parent() == null)
             {
                 var v = this.GetCodeDomExpressionStorage();
-                var c1 = this.GetCodeDomListenEventExpression((IExpressionSource)CreateRunner());
+                var c1 = this.GetCodeDomListenEventExpression((IExpressionSource)CreateExpression());
                 var v1 = new System.CodeDom.CodeMethodInvokeExpression(
                     new System.CodeDom.CodeArgumentReferenceExpression("run"),
                     "AddAction",
@@ -190,7 +190,7 @@ namespace App.Translation
                 PendingStatements m = SubexpressionEnvironmentValue.Space().Parent().AccessMExpressions(this.GetCodeDomExpressionStorage(), GetCodeDomUnitType());
                 var dependencies = m.GetDependencies();
                 var v = this.GetCodeDomExpressionStorage(dependencies);
-                var c1 = this.GetCodeDomListenEventExpression((IExpressionSource)CreateRunnerWithArgs(dependencies));
+                var c1 = this.GetCodeDomListenEventExpression((IExpressionSource)CreateExpression(dependencies));
                 var v1 = new System.CodeDom.CodeMethodInvokeExpression(
                     new System.CodeDom.CodeArgumentReferenceExpression("run"),
                     "AddAction",
@@ -214,14 +214,14 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM source initialization statements to the specified collection.
         /// </summary>
-        public override void EmitPrologue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitDeclarations(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
         }
 
         /// <summary>
         /// Add the CodeDOM finalization statements to the specified collection.
         /// </summary>
-        public override void EmitEpilogue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitPostStatements(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
             // Only a nested space needs finalization, where the parent supplies update statements
             // for the storage field. At top level nothing is added.
@@ -280,7 +280,7 @@ namespace App.Translation
         /// <summary>
         /// Get the action evaluated after execution of the expression.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             if ((SubexpressionEnvironmentValue != null) && SubexpressionEnvironmentValue.IsComplete())
             {

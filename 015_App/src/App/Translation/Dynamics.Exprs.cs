@@ -25,7 +25,7 @@ namespace App.Translation
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// The argument plays no part here: the statistic is replaced by a wrapper around the
 			// double constant 0.0, and that wrapper is then resolved in the same unit.
@@ -36,7 +36,7 @@ namespace App.Translation
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
 			// The copy keeps the unit in cio, which every emit step and binding reads, and carries
 			// the argument copied into that unit.
@@ -46,7 +46,7 @@ namespace App.Translation
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef TryGetFacilityKind ()
+		public override global::a.TypeRef ResolveTargetEntity ()
 		{
 			// Yields ami for a non-facility argument so callers can probe the type;
 			// GetFacilityKind throws a CompilationError instead.
@@ -57,7 +57,7 @@ namespace App.Translation
 			}
 		}
 
-		public override global::a.TypeRef GetFacilityKind()
+		public override global::a.TypeRef ResolveSourceEntity()
 		{
 			if (global::a.ActionShape.L (cip.W().A())) {
 				return new global::a.TypeRef (global::a.ActionShape.apv);
@@ -66,7 +66,7 @@ namespace App.Translation
 			}
 		}
 
-		public override string RenderBinding (string arg)
+		public override string BuildBindScript (string arg)
 		{
 			// Braces are doubled because string.Format reads single ones as placeholders; only {0}
 			// is filled, with the argument rendered from arg.
@@ -78,7 +78,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding ()
+		public override global::A.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityTotalWaitTimeBinding
@@ -88,7 +88,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateBinding (
+		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -99,7 +99,7 @@ namespace App.Translation
 		/// <summary>
 		/// Emit the code in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
 			global::a.GenOptions mode)
 		{
@@ -132,14 +132,14 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the expression in accordance with the first specified usage mode.
 		/// </summary>
-		public override void EmitSetup (
+		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
 			global::Translation.D.a (code, mode, this.cio, this.cip);
 		}
 
-		public override void EmitTeardown (
+		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
 			global::a.GenOptions mode)
 		{
@@ -149,7 +149,7 @@ namespace App.Translation
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand Unwrap()
+		public override global::C.Operand ResolveBlock()
 		{
 			return new global::Blocks.TotalWaitTimeFunction (cip);
 		}

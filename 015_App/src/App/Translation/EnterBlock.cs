@@ -47,7 +47,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize a clone of the current expression.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext env)
+        public override ExpressionNode Generate(EvalContext env)
         {
             return new ForwardBuilder().CopyIntoSpace(env);
         }
@@ -55,7 +55,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize the statement.
         /// </summary>
-        public override ExpressionNode CopyWithSpace(EvalContext env)
+        public override ExpressionNode GenerateChained(EvalContext env)
         {
             // Both arguments are translated directly into the same context.
             return new EnterBlock(env, Arg1Value.TranslateDirect(env), Arg2Value.TranslateDirect(env));
@@ -102,7 +102,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type or NotSupported.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(this.InferType(Arg1Value.TypeInfer().Simplify(), Arg2Value.TypeInfer().Simplify()));
         }
@@ -112,7 +112,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type.
         /// </summary>
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(this.InferTypeStrong(Arg1Value.TypeInferStrong().Simplify(), Arg2Value.TypeInferStrong().Simplify()));
         }
@@ -120,7 +120,7 @@ namespace App.Translation
         /// <summary>
         /// Translate to F#.
         /// </summary>
-        public override string RenderSimulation(string anno)
+        public override string BuildBindScript(string anno)
         {
             // The storage is bound before the count, so s is evaluated first. The lambda names s
             // and n must match the names used in the inner EnterBlock call.
@@ -132,7 +132,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new EnterBlockTarget(this);
         }
@@ -140,7 +140,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunnerWithArgs(System.CodeDom.CodeExpression[] dependencies)
+        public override ValueExpression CreateExpression(System.CodeDom.CodeExpression[] dependencies)
         {
             return new EnterBlockTarget(this, dependencies);
         }
@@ -148,7 +148,7 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM declaration to the specified collection.
         /// </summary>
-        public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
+        public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
         {
         }
 
@@ -169,21 +169,21 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM source initialization statements to the specified collection.
         /// </summary>
-        public override void EmitPrologue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitDeclarations(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
         }
 
         /// <summary>
         /// Add the CodeDOM finalization statements to the specified collection.
         /// </summary>
-        public override void EmitEpilogue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitPostStatements(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
         }
 
         /// <summary>
         /// Return the computation that the statement stands for.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             // A missing or incomplete context keeps both arguments in a BlockComputation. A
             // complete context resolves to IdentityBlock, and both arguments are dropped.

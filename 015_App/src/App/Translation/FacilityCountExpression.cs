@@ -46,7 +46,7 @@ namespace App.Translation
 		/// <summary>
 		/// Reduces the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext from)
+		public override ExpressionNode Generate(EvalContext from)
 		{
 			// The entity is ignored. The result is a constant stream of 1, whereas the captured
 			// count reduces to a constant 0.
@@ -56,7 +56,7 @@ namespace App.Translation
 		/// <summary>
 		/// Rebuilds the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Rebuild(EvalContext t)
+		public override ExpressionNode GenerateChained(EvalContext t)
 		{
 			return new FacilityCountExpression(t, entity.TranslateDirect(t));
 		}
@@ -64,7 +64,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsValue()
+		public override TypeRef ResolveTargetEntity()
 		{
 			// A non-facility entity gives Any rather than an error. Only the strict variant
 			// throws.
@@ -77,7 +77,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsStrictValue()
+		public override TypeRef ResolveSourceEntity()
 		{
 			if (ActionShape.IsFacility (entity.RequireKind ().GetShape ())) 
 				return new TypeRef(ActionShape.IntStream);
@@ -86,7 +86,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a source code.</summary>
-		public override string ToSource(string varName)
+		public override string BuildBindScript(string varName)
 		{
 			// Braces are doubled for String.Format. The bound facility is named r in the emitted
 			// callback.
@@ -95,19 +95,19 @@ namespace App.Translation
 		}
 			
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression()
+		public override ValueExpression CreateExpression()
 		{
 			return new FacilityCountCodeProvider(this);
 		}
 
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression(CodeExpression[] refs)
+		public override ValueExpression CreateExpression(CodeExpression[] refs)
 		{
 			return new FacilityCountCodeProvider(this, refs);
 		}
 			
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitMembers(CodeTypeMemberCollection context, GenOptions state)
+		public override void EmitTypeMembers(CodeTypeMemberCollection context, GenOptions state)
 		{
 			FacilityCountCodeGen.GenerateClassTypeMemberStatements (context, state, evalContext, entity);
 		}
@@ -127,19 +127,19 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitInit(CodeStatementCollection context, GenOptions state)
+		public override void EmitDeclarations(CodeStatementCollection context, GenOptions state)
 		{
 			FacilityCountCodeGen.GenerateTranslationFunctionStatements (context, state, evalContext, entity);
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitFinal(CodeStatementCollection context, GenOptions state)
+		public override void EmitPostStatements(CodeStatementCollection context, GenOptions state)
 		{
 			FacilityCountCodeGen.GenerateTranslationPropertyGetStatements(context, state, evalContext, entity);
 		}
 		
 		/// <summary>Returns the expression that replaces this one.</summary>
-		public override Operand GetReplacement()
+		public override Operand ResolveBlock()
 		{
 			// The replacement is a block built from the entity only; the context is dropped.
 			return new FacilityCountBlock(entity);

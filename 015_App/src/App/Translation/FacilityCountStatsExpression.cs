@@ -49,7 +49,7 @@ namespace App.Translation
 		/// <summary>
 		/// Reduces the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext from)
+		public override ExpressionNode Generate(EvalContext from)
 		{
 			// The entity is ignored. The result is a constant stream of timing statistics that
 			// start empty and receive a single value of 1, so they hold one sample equal to 1.
@@ -59,7 +59,7 @@ namespace App.Translation
 		/// <summary>
 		/// Rebuilds the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Rebuild(EvalContext t)
+		public override ExpressionNode GenerateChained(EvalContext t)
 		{
 			// The auxiliary argument is translated along with the entity and kept in the rebuilt
 			// node.
@@ -69,7 +69,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsValue()
+		public override TypeRef ResolveTargetEntity()
 		{
 			// A non-facility entity gives Any. AsStrictValue throws for the same case.
 			if (ActionShape.IsFacility (entity.ResultKind ().GetShape ())) 
@@ -81,7 +81,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsStrictValue()
+		public override TypeRef ResolveSourceEntity()
 		{
 			if (ActionShape.IsFacility (entity.RequireKind ().GetShape ())) 
 				return new TypeRef(ActionShape.IntTimingStatsStream);
@@ -90,7 +90,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a source code.</summary>
-		public override string ToSource(string varName)
+		public override string BuildBindScript(string varName)
 		{
 			// Braces are doubled for String.Format, and the callback parameter is named r.
 			return String.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.FacilityCountStatsDynamicsExpression (r);\n}})", 
@@ -98,19 +98,19 @@ namespace App.Translation
 		}
 			
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression()
+		public override ValueExpression CreateExpression()
 		{
 			return new FacilityCountStatsCodeProvider(this);
 		}
 
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression(CodeExpression[] refs)
+		public override ValueExpression CreateExpression(CodeExpression[] refs)
 		{
 			return new FacilityCountStatsCodeProvider(this, refs);
 		}
 			
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitMembers(CodeTypeMemberCollection context, GenOptions state)
+		public override void EmitTypeMembers(CodeTypeMemberCollection context, GenOptions state)
 		{
 			FacilityCountStatsCodeGen.GenerateTypeMemberStatements(context, state, evalContext, entity, auxiliary);
 		}
@@ -128,20 +128,20 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitInit(CodeStatementCollection context, GenOptions state)
+		public override void EmitDeclarations(CodeStatementCollection context, GenOptions state)
 		{
 			// Uses the same routine as EmitStatementsAt, only without the entity index.
 			FacilityCountStatsCodeGen.GenerateFunctionStatements(context, state, evalContext, entity, auxiliary);
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitFinal(CodeStatementCollection context, GenOptions state)
+		public override void EmitPostStatements(CodeStatementCollection context, GenOptions state)
 		{
 			FacilityCountStatsCodeGen.GeneratePropertyGetStatements(context, state, evalContext, entity, auxiliary);
 		}
 		
 		/// <summary>Returns the expression that replaces this one.</summary>
-		public override Operand GetReplacement()
+		public override Operand ResolveBlock()
 		{
 			// The replacement takes only the entity; the context and the auxiliary argument are
 			// not passed on.

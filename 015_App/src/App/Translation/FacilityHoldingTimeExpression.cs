@@ -45,7 +45,7 @@ namespace App.Translation
 		/// <summary>
 		/// Reduces the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext from)
+		public override ExpressionNode Generate(EvalContext from)
 		{
 			// The entity is ignored. The result is a constant stream of empty sampling statistics,
 			// one set of statistics with no samples.
@@ -55,7 +55,7 @@ namespace App.Translation
 		/// <summary>
 		/// Rebuilds the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Rebuild(EvalContext t)
+		public override ExpressionNode GenerateChained(EvalContext t)
 		{
 			return new FacilityHoldingTimeExpression(t, entity.TranslateDirect(t));
 		}
@@ -63,7 +63,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsValue()
+		public override TypeRef ResolveTargetEntity()
 		{
 			// A non-facility entity gives Any here. The strict variant reports it as an error.
 			if (ActionShape.IsFacility (entity.ResultKind ().GetShape ())) 
@@ -75,7 +75,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsStrictValue()
+		public override TypeRef ResolveSourceEntity()
 		{
 			if (ActionShape.IsFacility (entity.RequireKind ().GetShape ())) 
 				return new TypeRef(ActionShape.SamplingStatsStream);
@@ -84,7 +84,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a source code.</summary>
-		public override string ToSource(string varName)
+		public override string BuildBindScript(string varName)
 		{
 			// Braces are doubled for String.Format, and the callback parameter is named r.
 			return String.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.FacilityHoldingTimeDynamicsExpression (r);\n}})", 
@@ -92,19 +92,19 @@ namespace App.Translation
 		}
 			
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression()
+		public override ValueExpression CreateExpression()
 		{
 			return new FacilityHoldingTimeCodeProvider(this);
 		}
 
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression(CodeExpression[] refs)
+		public override ValueExpression CreateExpression(CodeExpression[] refs)
 		{
 			return new FacilityHoldingTimeCodeProvider(this, refs);
 		}
 			
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitMembers(CodeTypeMemberCollection context, GenOptions state)
+		public override void EmitTypeMembers(CodeTypeMemberCollection context, GenOptions state)
 		{
 			FacilityHoldingTimeCodeGen.GenerateTypeMemberStatements (context, state, evalContext, entity);
 		}
@@ -122,20 +122,20 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitInit(CodeStatementCollection context, GenOptions state)
+		public override void EmitDeclarations(CodeStatementCollection context, GenOptions state)
 		{
 			// Uses the same routine as EmitStatementsAt, only without the entity index.
 			FacilityHoldingTimeCodeGen.GenerateFunctionStatements(context, state, evalContext, entity);
 		}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitFinal(CodeStatementCollection context, GenOptions state)
+		public override void EmitPostStatements(CodeStatementCollection context, GenOptions state)
 		{
 			FacilityHoldingTimeCodeGen.GeneratePropertyGetStatements(context, state, evalContext, entity);
 		}
 		
 		/// <summary>Returns the expression that replaces this one.</summary>
-		public override Operand GetReplacement()
+		public override Operand ResolveBlock()
 		{
 			// The replacement depends only on the entity, not on the context.
 			return new FacilityHoldingTimeBlock(entity);

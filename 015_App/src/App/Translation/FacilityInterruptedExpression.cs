@@ -49,7 +49,7 @@ namespace App.Translation
 		/// <summary>
 		/// Compute an expression for this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Compile (EvalContext context)
+		public override ExpressionNode Generate (EvalContext context)
 		{
 			// Compile ignores the entity and always yields the constant false, so every facility
 			// reports no interruption here.
@@ -60,7 +60,7 @@ namespace App.Translation
 		/// <summary>
 		/// Specialize this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Specialize (EvalContext context)
+		public override ExpressionNode GenerateChained (EvalContext context)
 		{
 			return new FacilityInterruptedExpression (context, fEntity.TranslateDirect (context));
 		}
@@ -68,7 +68,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the reference type of this expression.
 		/// </summary>
-		public override TypeRef TryGetRequirement ()
+		public override TypeRef ResolveTargetEntity ()
 		{
 			// A non-facility argument yields TypeRef.Nothing here rather than an error;
 			// GetRequiredRequirement below checks RequireKind instead and throws.
@@ -82,7 +82,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the required reference type of this expression.
 		/// </summary>
-		public override TypeRef GetRequiredRequirement ()
+		public override TypeRef ResolveSourceEntity ()
 		{
 			if (ActionShape.IsFacilityType (fEntity.RequireKind ().Resolve ())) {
 				return new TypeRef (ActionShape.FacilityInterrupted);
@@ -94,7 +94,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the code.
 		/// </summary>
-		public override string FormatSimulationBinding (string prefix)
+		public override string BuildBindScript (string prefix)
 		{
 			// Doubled braces come out of string.Format as single braces, and only {0} is replaced
 			// by the entity script; for an entity script "f" the text begins "simulation.Bind(f,
@@ -109,7 +109,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder.
 		/// </summary>
-		public override ValueExpression CreateBinder ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new InterruptedCodeBuilder (this);
 		}
@@ -117,7 +117,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder with the transient arguments.
 		/// </summary>
-		public override ValueExpression CreateBinderWithArguments (CodeExpression[] transientArgs)
+		public override ValueExpression CreateExpression (CodeExpression[] transientArgs)
 		{
 			return new InterruptedCodeBuilder (this, transientArgs);
 		}
@@ -125,7 +125,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the static members within the class.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			CodeTypeMemberCollection members,
 			GenOptions options)
 		{
@@ -162,7 +162,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the initialization code.
 		/// </summary>
-		public override void EmitInitialization (
+		public override void EmitDeclarations (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -173,7 +173,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the cleanup code.
 		/// </summary>
-		public override void EmitCleanup (
+		public override void EmitPostStatements (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -184,7 +184,7 @@ namespace App.Translation
 		/// <summary>
 		/// Convert to the plain expression.
 		/// </summary>
-		public override Operand ToExpression ()
+		public override Operand ResolveBlock ()
 		{
 			return new FacilityInterruptedOperand (fEntity);
 		}

@@ -49,7 +49,7 @@ namespace App.Translation
 		/// <summary>
 		/// Compute an expression for this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Compile (EvalContext context)
+		public override ExpressionNode Generate (EvalContext context)
 		{
 			// The entity is not consulted when compiling; the result is always the integer
 			// constant 0, an empty queue.
@@ -60,7 +60,7 @@ namespace App.Translation
 		/// <summary>
 		/// Specialize this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Specialize (EvalContext context)
+		public override ExpressionNode GenerateChained (EvalContext context)
 		{
 			return new FacilityQueueLengthExpression (context, fEntity.TranslateDirect (context));
 		}
@@ -68,7 +68,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the reference type of this expression.
 		/// </summary>
-		public override TypeRef TryGetRequirement ()
+		public override TypeRef ResolveTargetEntity ()
 		{
 			// TryGetRequirement checks ResultKind and answers TypeRef.Nothing for a non-facility,
 			// while GetRequiredRequirement checks RequireKind and raises CompilationError.
@@ -82,7 +82,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the required reference type of this expression.
 		/// </summary>
-		public override TypeRef GetRequiredRequirement ()
+		public override TypeRef ResolveSourceEntity ()
 		{
 			if (ActionShape.IsFacilityType (fEntity.RequireKind ().Resolve ())) {
 				return new TypeRef (ActionShape.FacilityQueueLength);
@@ -94,7 +94,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the code.
 		/// </summary>
-		public override string FormatSimulationBinding (string prefix)
+		public override string BuildBindScript (string prefix)
 		{
 			// The double braces survive string.Format as single braces; the entity's script text
 			// fills {0} and becomes the first argument of Bind, with r as the callback parameter.
@@ -108,7 +108,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder.
 		/// </summary>
-		public override ValueExpression CreateBinder ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new QueueLengthCodeBuilder (this);
 		}
@@ -116,7 +116,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder with the transient arguments.
 		/// </summary>
-		public override ValueExpression CreateBinderWithArguments (CodeExpression[] transientArgs)
+		public override ValueExpression CreateExpression (CodeExpression[] transientArgs)
 		{
 			return new QueueLengthCodeBuilder (this, transientArgs);
 		}
@@ -124,7 +124,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the static members within the class.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			CodeTypeMemberCollection members,
 			GenOptions options)
 		{
@@ -161,7 +161,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the initialization code.
 		/// </summary>
-		public override void EmitInitialization (
+		public override void EmitDeclarations (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -172,7 +172,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the cleanup code.
 		/// </summary>
-		public override void EmitCleanup (
+		public override void EmitPostStatements (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -183,7 +183,7 @@ namespace App.Translation
 		/// <summary>
 		/// Convert to the plain expression.
 		/// </summary>
-		public override Operand ToExpression ()
+		public override Operand ResolveBlock ()
 		{
 			return new FacilityQueueLengthOperand (fEntity);
 		}

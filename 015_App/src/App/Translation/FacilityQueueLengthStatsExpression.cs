@@ -51,7 +51,7 @@ namespace App.Translation
 		/// <summary>
 		/// Compute an expression for this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Compile (EvalContext context)
+		public override ExpressionNode Generate (EvalContext context)
 		{
 			// Compiling never reads the entity: the value is always built by
 			// IntTimingStatsAddBlock from EmptyTimingStats and the integer constant 0.
@@ -65,7 +65,7 @@ namespace App.Translation
 		/// <summary>
 		/// Specialize this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Specialize (EvalContext context)
+		public override ExpressionNode GenerateChained (EvalContext context)
 		{
 			return new FacilityQueueLengthStatsExpression (context, fEntity.TranslateDirect (context));
 		}
@@ -73,7 +73,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the reference type of this expression.
 		/// </summary>
-		public override TypeRef TryGetRequirement ()
+		public override TypeRef ResolveTargetEntity ()
 		{
 			// A non-facility result kind gives TypeRef.Nothing here; only the required check below
 			// turns that into a CompilationError.
@@ -87,7 +87,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the required reference type of this expression.
 		/// </summary>
-		public override TypeRef GetRequiredRequirement ()
+		public override TypeRef ResolveSourceEntity ()
 		{
 			if (ActionShape.IsFacilityType (fEntity.RequireKind ().Resolve ())) {
 				return new TypeRef (ActionShape.FacilityQueueLengthStats);
@@ -99,7 +99,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate JavaScript code.
 		/// </summary>
-		public override string FormatSimulationBinding (string prefix)
+		public override string BuildBindScript (string prefix)
 		{
 			// In the format string "{{" and "}}" produce single braces and {0} becomes the entity
 			// script, so the callback body is the call to
@@ -114,7 +114,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder.
 		/// </summary>
-		public override ValueExpression CreateBinder ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new QueueLengthStatsCodeBuilder (this);
 		}
@@ -122,7 +122,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder with the transient arguments.
 		/// </summary>
-		public override ValueExpression CreateBinderWithArguments (CodeExpression[] transientArgs)
+		public override ValueExpression CreateExpression (CodeExpression[] transientArgs)
 		{
 			return new QueueLengthStatsCodeBuilder (this, transientArgs);
 		}
@@ -130,7 +130,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the static members within the class.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			CodeTypeMemberCollection members,
 			GenOptions options)
 		{
@@ -166,7 +166,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the initialization code.
 		/// </summary>
-		public override void EmitInitialization (
+		public override void EmitDeclarations (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -177,7 +177,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the cleanup code.
 		/// </summary>
-		public override void EmitCleanup (
+		public override void EmitPostStatements (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -188,7 +188,7 @@ namespace App.Translation
 		/// <summary>
 		/// Convert to the plain expression.
 		/// </summary>
-		public override Operand ToExpression ()
+		public override Operand ResolveBlock ()
 		{
 			return new FacilityQueueLengthStatsOperand (fEntity);
 		}

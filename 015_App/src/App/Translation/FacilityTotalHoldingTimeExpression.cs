@@ -48,7 +48,7 @@ namespace App.Translation
 		/// <summary>
 		/// Compute an expression for this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Compile (EvalContext context)
+		public override ExpressionNode Generate (EvalContext context)
 		{
 			// Compile never evaluates the entity and always gives the double 0.0, so every
 			// facility reports a total holding time of zero here.
@@ -59,7 +59,7 @@ namespace App.Translation
 		/// <summary>
 		/// Specialize this expression within the specified context.
 		/// </summary>
-		public override ExpressionNode Specialize (EvalContext context)
+		public override ExpressionNode GenerateChained (EvalContext context)
 		{
 			return new FacilityTotalHoldingTimeExpression (context, fEntity.TranslateDirect (context));
 		}
@@ -67,7 +67,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the reference type of this expression.
 		/// </summary>
-		public override TypeRef TryGetRequirement ()
+		public override TypeRef ResolveTargetEntity ()
 		{
 			// TypeRef.Nothing signals a non-facility result kind without failing;
 			// GetRequiredRequirement applies the same test to RequireKind and throws
@@ -82,7 +82,7 @@ namespace App.Translation
 		/// <summary>
 		/// Return the required reference type of this expression.
 		/// </summary>
-		public override TypeRef GetRequiredRequirement ()
+		public override TypeRef ResolveSourceEntity ()
 		{
 			if (ActionShape.IsFacilityType (fEntity.RequireKind ().Resolve ())) {
 				return new TypeRef (ActionShape.FacilityTotalHoldingTime);
@@ -94,7 +94,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the code.
 		/// </summary>
-		public override string FormatSimulationBinding (string prefix)
+		public override string BuildBindScript (string prefix)
 		{
 			// The doubled braces are escapes that string.Format turns into single braces, and only
 			// {0} is filled, with the entity script; for an entity script "f" the text begins
@@ -109,7 +109,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder.
 		/// </summary>
-		public override ValueExpression CreateBinder ()
+		public override ValueExpression CreateExpression ()
 		{
 			return new TotalHoldingTimeCodeBuilder (this);
 		}
@@ -117,7 +117,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create the value binder with the transient arguments.
 		/// </summary>
-		public override ValueExpression CreateBinderWithArguments (CodeExpression[] transientArgs)
+		public override ValueExpression CreateExpression (CodeExpression[] transientArgs)
 		{
 			return new TotalHoldingTimeCodeBuilder (this, transientArgs);
 		}
@@ -125,7 +125,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the static members within the class.
 		/// </summary>
-		public override void EmitMembers (
+		public override void EmitTypeMembers (
 			CodeTypeMemberCollection members,
 			GenOptions options)
 		{
@@ -162,7 +162,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the initialization code.
 		/// </summary>
-		public override void EmitInitialization (
+		public override void EmitDeclarations (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -173,7 +173,7 @@ namespace App.Translation
 		/// <summary>
 		/// Generate the cleanup code.
 		/// </summary>
-		public override void EmitCleanup (
+		public override void EmitPostStatements (
 			CodeStatementCollection methodStmts,
 			GenOptions options)
 		{
@@ -184,7 +184,7 @@ namespace App.Translation
 		/// <summary>
 		/// Convert to the plain expression.
 		/// </summary>
-		public override Operand ToExpression ()
+		public override Operand ResolveBlock ()
 		{
 			return new FacilityTotalHoldingTimeOperand (fEntity);
 		}

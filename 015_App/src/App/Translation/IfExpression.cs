@@ -58,7 +58,7 @@ namespace App.Translation
 		/// Substitutes the expression within the specified context.
 		/// </summary>
 		/// <param name="context">The evaluation context.</param>
-		public override ExpressionNode Substitute(EvalContext context)
+		public override ExpressionNode Generate(EvalContext context)
 		{
 			// Returns a new node bound to the given context with reordered operands. This
 			// instance's fields are not modified.
@@ -72,7 +72,7 @@ namespace App.Translation
 		/// Substitutes the expression locally within the specified context.
 		/// </summary>
 		/// <param name="context">The evaluation context.</param>
-		public override ExpressionNode SubstituteLocal(EvalContext context)
+		public override ExpressionNode GenerateChained(EvalContext context)
 		{
 			// Like Substitute, but the operands are flattened rather than reordered.
 			return new IfExpression(context,
@@ -127,7 +127,7 @@ namespace App.Translation
 		/// <summary>
 		/// Gets the monadic query representation.
 		/// </summary>
-		public override TypeRef ToBooleanConstraint()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(
 				this.TranslateIfThenElse(
@@ -139,7 +139,7 @@ namespace App.Translation
 		/// <summary>
 		/// Gets the dependent monadic query representation.
 		/// </summary>
-		public override TypeRef ToScalarConstraint()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(
 				this.TranslateDependentIfThenElse(
@@ -151,7 +151,7 @@ namespace App.Translation
 		/// <summary>
 		/// Returns the script text that represents this instance.
 		/// </summary>
-		public override string ToJavaScript(string ctx)
+		public override string BuildBindScript(string ctx)
 		{
 			// Doubled braces are literal braces in string.Format. Both branches are rendered into
 			// t and f before IfThenElse picks one. For operands X, T and F the output is
@@ -168,7 +168,7 @@ namespace App.Translation
 		/// <summary>
 		/// Returns the reference to this expression.
 		/// </summary>
-		public override ValueExpression CreateReference()
+		public override ValueExpression CreateExpression()
 		{
 			return new Reference(this);
 		}
@@ -176,7 +176,7 @@ namespace App.Translation
 		/// <summary>
 		/// Returns the reference to this expression with the specified nested simulation expressions.
 		/// </summary>
-		public override ValueExpression CreateReference(CodeExpression[] nestedSimulationExpr)
+		public override ValueExpression CreateExpression(CodeExpression[] nestedSimulationExpr)
 		{
 			return new Reference(this, nestedSimulationExpr);
 		}
@@ -186,7 +186,7 @@ namespace App.Translation
 		/// </summary>
 		/// <param name="xx">The collection of type members.</param>
 		/// <param name="ctx">The current context.</param>
-		public override void EmitMembers(CodeTypeMemberCollection xx, GenOptions ctx)
+		public override void EmitTypeMembers(CodeTypeMemberCollection xx, GenOptions ctx)
 		{
 			// Only the context is passed here; the operands are not involved in emitting members.
 			Emitter.Emit(xx, ctx, context);
@@ -208,7 +208,7 @@ namespace App.Translation
 		/// <param name="xx">The collection of statements.</param>
 		/// <param name="ctx">The current context.</param>
 		/// <param name="subscriptCount">The total number of subscripts used in all binary expressions, including this one.</param>
-		public override void EmitStatementsIndexed(CodeStatementCollection xx, GenOptions ctx, int subscriptCount)
+		public override void EmitStatementsAt(CodeStatementCollection xx, GenOptions ctx, int subscriptCount)
 		{
 			Emitter.Emit(xx, ctx, subscriptCount, context, xexp, texp, fexp);
 		}
@@ -218,7 +218,7 @@ namespace App.Translation
 		/// </summary>
 		/// <param name="xx">The collection of statements.</param>
 		/// <param name="ctx">The current context.</param>
-		public override void EmitAssignments(CodeStatementCollection xx, GenOptions ctx)
+		public override void EmitDeclarations(CodeStatementCollection xx, GenOptions ctx)
 		{
 			Emitter.EmitAssignments(xx, ctx, context, xexp, texp, fexp);
 		}
@@ -228,7 +228,7 @@ namespace App.Translation
 		/// </summary>
 		/// <param name="xx">The collection of statements.</param>
 		/// <param name="ctx">The current context.</param>
-		public override void EmitInitialization(CodeStatementCollection xx, GenOptions ctx)
+		public override void EmitPostStatements(CodeStatementCollection xx, GenOptions ctx)
 		{
 			Emitter.EmitInitialization(xx, ctx, context, xexp, texp, fexp);
 		}
@@ -236,7 +236,7 @@ namespace App.Translation
 		/// <summary>
 		/// Gets the simplified expression.
 		/// </summary>
-		public override Operand Simplify()
+		public override Operand ResolveBlock()
 		{
 			// context is null when built through the public constructor, so such instances always
 			// simplify to a plain Conditional.

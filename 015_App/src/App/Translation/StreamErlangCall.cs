@@ -45,7 +45,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize a clone of the current expression.
         /// </summary>
-        public override ExpressionNode CopyIntoSpace(EvalContext env)
+        public override ExpressionNode Generate(EvalContext env)
         {
             return new EmptyStream().CopyIntoSpace(env);
         }
@@ -53,7 +53,7 @@ namespace App.Translation
         /// <summary>
         /// Initialize the statement.
         /// </summary>
-        public override ExpressionNode CopyWithSpace(EvalContext env)
+        public override ExpressionNode GenerateChained(EvalContext env)
         {
             // Both arguments are translated directly into the same context.
             return new StreamErlangCall(env, Arg1Value.TranslateDirect(env), Arg2Value.TranslateDirect(env));
@@ -100,7 +100,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type or NotSupported.
         /// </summary>
-        public override TypeRef BuildPureForm()
+        public override TypeRef ResolveTargetEntity()
         {
             return new TypeRef(this.InferType(Arg1Value.TypeInfer().Simplify(), Arg2Value.TypeInfer().Simplify()));
         }
@@ -110,7 +110,7 @@ namespace App.Translation
         /// If there is insufficient information to determine the type exactly, it returns
         /// the most general type.
         /// </summary>
-        public override TypeRef BuildStrictForm()
+        public override TypeRef ResolveSourceEntity()
         {
             return new TypeRef(this.InferTypeStrong(Arg1Value.TypeInferStrong().Simplify(), Arg2Value.TypeInferStrong().Simplify()));
         }
@@ -118,7 +118,7 @@ namespace App.Translation
         /// <summary>
         /// Translate to F#.
         /// </summary>
-        public override string RenderSimulation(string anno)
+        public override string BuildBindScript(string anno)
         {
             // m1 is bound before m2, so the first argument is evaluated first. The names must
             // match those passed to ErlangStream.
@@ -130,7 +130,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunner()
+        public override ValueExpression CreateExpression()
         {
             return new StreamErlangTarget(this);
         }
@@ -138,7 +138,7 @@ namespace App.Translation
         /// <summary>
         /// Return an expression object that describes the monadic value.
         /// </summary>
-        public override ValueExpression CreateRunnerWithArgs(System.CodeDom.CodeExpression[] dependencies)
+        public override ValueExpression CreateExpression(System.CodeDom.CodeExpression[] dependencies)
         {
             return new StreamErlangTarget(this, dependencies);
         }
@@ -146,7 +146,7 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM declaration to the specified collection.
         /// </summary>
-        public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
+        public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection collection, GenOptions state)
         {
         }
 
@@ -167,21 +167,21 @@ namespace App.Translation
         /// <summary>
         /// Add the CodeDOM source initialization statements to the specified collection.
         /// </summary>
-        public override void EmitPrologue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitDeclarations(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
         }
 
         /// <summary>
         /// Add the CodeDOM finalization statements to the specified collection.
         /// </summary>
-        public override void EmitEpilogue(System.CodeDom.CodeStatementCollection collection, GenOptions state)
+        public override void EmitPostStatements(System.CodeDom.CodeStatementCollection collection, GenOptions state)
         {
         }
 
         /// <summary>
         /// Return the computation that the statement stands for.
         /// </summary>
-        public override Operand ResolveComputation()
+        public override Operand ResolveBlock()
         {
             if ((SubexpressionEnvironmentValue == null) || !SubexpressionEnvironmentValue.IsComplete())
             {

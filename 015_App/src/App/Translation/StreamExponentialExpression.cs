@@ -45,7 +45,7 @@ namespace App.Translation
 		/// <summary>
 		/// Reduces the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Reduce(EvalContext from)
+		public override ExpressionNode Generate(EvalContext from)
 		{
 			// The argument is discarded. The result is an empty stream placed in the given
 			// context.
@@ -55,7 +55,7 @@ namespace App.Translation
 		/// <summary>
 		/// Rebuilds the expression in the specified context.
 		/// </summary>
-		public override ExpressionNode Rebuild(EvalContext t)
+		public override ExpressionNode GenerateChained(EvalContext t)
 		{
 			// The context is kept so that GetReplacement can recognise an init context.
 			return new StreamExponentialExpression(t, value.TranslateDirect(t));
@@ -82,7 +82,7 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsValue()
+		public override TypeRef ResolveTargetEntity()
 		{
 			return new TypeRef(InferShape(value.ResultKind().GetShape()));
 		}
@@ -90,13 +90,13 @@ namespace App.Translation
 		/// <summary>
 		/// Infer the type of expression.
 		/// </summary>
-		public override TypeRef AsStrictValue()
+		public override TypeRef ResolveSourceEntity()
 		{
 			return new TypeRef(InferStrictShape(value.RequireKind().GetShape()));
 		}
 			
 		/// <summary>Generate a source code.</summary>
-		public override string ToSource(string varName)
+		public override string BuildBindScript(string varName)
 		{
 			// Braces are doubled for String.Format, and the emitted callback body spans two lines.
 			return String.Format("simulation.Bind({0}, function(mu) {{\n  return simulation.Return (TranslationOptionModule.ExponentialStream(mu));\n}})", 
@@ -104,19 +104,19 @@ namespace App.Translation
 		}
 			
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression()
+		public override ValueExpression CreateExpression()
 		{
 			return new StreamExponentialCodeProvider(this);
 		}
 
 		/// <summary>Create a target descriptor.</summary>
-		public override ValueExpression CreateCodeExpression(CodeExpression[] refs)
+		public override ValueExpression CreateExpression(CodeExpression[] refs)
 		{
 			return new StreamExponentialCodeProvider(this, refs);
 		}
 			
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitMembers(CodeTypeMemberCollection context, GenOptions state)
+		public override void EmitTypeMembers(CodeTypeMemberCollection context, GenOptions state)
 		{}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
@@ -128,15 +128,15 @@ namespace App.Translation
 		{}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitInit(CodeStatementCollection context, GenOptions state)
+		public override void EmitDeclarations(CodeStatementCollection context, GenOptions state)
 		{}
 
 		/// <summary>Generate statements by the specified descriptor.</summary>
-		public override void EmitFinal(CodeStatementCollection context, GenOptions state)
+		public override void EmitPostStatements(CodeStatementCollection context, GenOptions state)
 		{}
 		
 		/// <summary>Returns the expression that replaces this one.</summary>
-		public override Operand GetReplacement()
+		public override Operand ResolveBlock()
 		{
 			// A null context counts as non-init and yields the real stream node. An init context
 			// yields an empty stream.
