@@ -1,0 +1,143 @@
+// Stands in for the outside simulation library Simulation.Qualeto: only the members that the
+// project's code calls, written from those callers.
+using System;
+using System.Collections.Generic;
+
+namespace Simulation.Qualeto
+{
+    /// <summary>The method of integration.</summary>
+    [Serializable]
+    public sealed class Method
+    {
+        public static class Tags
+        {
+            public const int Euler = 0;
+            public const int RungeKutta2 = 1;
+            public const int RungeKutta4 = 2;
+        }
+
+        private Method(int tag)
+        {
+            Tag = tag;
+        }
+
+        public int Tag { get; }
+
+        public static Method Euler { get; } = new Method(Tags.Euler);
+
+        public static Method RungeKutta2 { get; } = new Method(Tags.RungeKutta2);
+
+        public static Method RungeKutta4 { get; } = new Method(Tags.RungeKutta4);
+
+        public bool IsEuler => Tag == Tags.Euler;
+
+        public bool IsRungeKutta2 => Tag == Tags.RungeKutta2;
+
+        public bool IsRungeKutta4 => Tag == Tags.RungeKutta4;
+
+        /// <summary>The number of integration stages within one time step.</summary>
+        internal int PhaseCount => Tag == Tags.Euler ? 1 : Tag == Tags.RungeKutta2 ? 2 : 4;
+
+        public override string ToString() => Tag == Tags.Euler ? "Euler" : Tag == Tags.RungeKutta2 ? "RungeKutta2" : "RungeKutta4";
+    }
+
+    /// <summary>The kind of the pseudo-random number generator of a run.</summary>
+    [Serializable]
+    public class GeneratorType
+    {
+        public static class Tags
+        {
+            public const int SimpleGenerator = 0;
+            public const int SimpleGeneratorWithSeed = 1;
+            public const int StrongGenerator = 2;
+        }
+
+        internal GeneratorType(int tag)
+        {
+            Tag = tag;
+        }
+
+        public int Tag { get; }
+
+        public static GeneratorType SimpleGenerator { get; } = new GeneratorType(Tags.SimpleGenerator);
+
+        public static GeneratorType StrongGenerator { get; } = new GeneratorType(Tags.StrongGenerator);
+
+        public static GeneratorType NewSimpleGeneratorWithSeed(int item) => new SimpleGeneratorWithSeed(item);
+
+        public bool IsSimpleGenerator => Tag == Tags.SimpleGenerator;
+
+        public bool IsSimpleGeneratorWithSeed => Tag == Tags.SimpleGeneratorWithSeed;
+
+        public bool IsStrongGenerator => Tag == Tags.StrongGenerator;
+
+        [Serializable]
+        public sealed class SimpleGeneratorWithSeed : GeneratorType
+        {
+            internal SimpleGeneratorWithSeed(int item) : base(Tags.SimpleGeneratorWithSeed)
+            {
+                Item = item;
+            }
+
+            public int Item { get; }
+        }
+    }
+
+    /// <summary>The specs of a simulation: the time span, the step, the method and the generator.</summary>
+    [Serializable]
+    public sealed class Specs
+    {
+        public Specs(double startTime, double stopTime, double dt, Method method, GeneratorType generatorType)
+        {
+            StartTime = startTime;
+            StopTime = stopTime;
+            DT = dt;
+            Method = method;
+            GeneratorType = generatorType;
+        }
+
+        public double StartTime { get; }
+
+        public double StopTime { get; }
+
+        public double DT { get; }
+
+        public Method Method { get; }
+
+        public GeneratorType GeneratorType { get; }
+
+        /// <summary>The number of integration time points, the start and stop times included.</summary>
+        public int IterationCount => (int)Math.Floor((StopTime - StartTime) / DT + 1e-7) + 1;
+
+        /// <summary>The integration time points in ascending order.</summary>
+        public IEnumerable<double> IntegTimes
+        {
+            get
+            {
+                int n = IterationCount;
+                for (int i = 0; i < n; i++)
+                    yield return IntegTime(i);
+            }
+        }
+
+        internal double IntegTime(int iteration) => StartTime + iteration * DT;
+
+        /// <summary>The time of a stage within the step of the given iteration.</summary>
+        internal double PhaseTime(int iteration, int phase)
+        {
+            double t0 = IntegTime(iteration);
+            if (phase <= 0)
+                return t0;
+            if (Method.Tag == Method.Tags.RungeKutta4)
+                return phase == 3 ? t0 + DT : t0 + DT / 2;
+            return t0 + DT;
+        }
+
+        /// <summary>The iteration whose time is the latest integration time not after t.</summary>
+        internal int IterationAt(double t)
+        {
+            int n = (int)Math.Floor((t - StartTime) / DT + 1e-7);
+            return n < 0 ? 0 : n;
+        }
+    }
+}
