@@ -155,6 +155,22 @@ namespace Simulation.Qualeto.Blocks
             Create<A, C>((a, pid, c, p) => first.Invoke.Invoke(Tuple.Create(a, pid, ProcModule.Continue<C, B>(c, (b, q) =>
                 second.Invoke.Invoke(Tuple.Create(b, pid, c, q))), p)));
 
+        /// <summary>The block made of a function from the value, the current time and point to the output.</summary>
+        public static Block<A, B> ArrDelegateTimePoint<A, B>(Func<A, double, Point, B> f) =>
+            Create<A, B>((a, pid, c, p) =>
+            {
+                B b;
+                try
+                {
+                    b = f(a, p.Time, p);
+                }
+                catch (Exception e)
+                {
+                    return FSharpFunc<Exception, Point>.InvokeFast(c.Aux.ECont, e, p);
+                }
+                return FSharpFunc<B, Point>.InvokeFast(c.Cont, b, p);
+            });
+
         /// <summary>The block made of a function from the value, the current time and point to a process.</summary>
         public static Block<A, B> ArrCDelegateTimePoint<A, B>(Func<A, double, Point, Proc<B>> f) =>
             Create<A, B>((a, pid, c, p) =>

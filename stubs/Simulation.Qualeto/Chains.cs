@@ -117,8 +117,8 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class StorageModule
     {
-        public static Simulation<Storage> Create(int capacity) =>
-            new Simulation<Storage>(FuncConvert.FromFunc<Run, Storage>(r => new Storage(capacity, r.Specs.StartTime)));
+        public static Eventive<Storage> Create(int capacity) =>
+            new Eventive<Storage>(FuncConvert.FromFunc<Point, Storage>(p => new Storage(capacity, p.Time)));
 
         public static Proc<Unit> Enter<T>(Transact<T> transact, int units, Storage storage) =>
             ProcModule.Create<Unit>((pid, c, p) => storage.Enter(transact.TransactId, units, pid, c, p));
@@ -245,16 +245,16 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class LinkChainModule
     {
-        private static Simulation<LinkChain<T>> Create<T>(ChainOrder order) =>
-            new Simulation<LinkChain<T>>(FuncConvert.FromFunc<Run, LinkChain<T>>(r => new LinkChain<T>(order, r.Specs.StartTime)));
+        private static Eventive<LinkChain<T>> Create<T>(ChainOrder order) =>
+            new Eventive<LinkChain<T>>(FuncConvert.FromFunc<Point, LinkChain<T>>(p => new LinkChain<T>(order, p.Time)));
 
-        public static Simulation<LinkChain<T>> CreateUsingFCFS<T>() => Create<T>(ChainOrder.Fcfs);
+        public static Eventive<LinkChain<T>> CreateUsingFCFS<T>() => Create<T>(ChainOrder.Fcfs);
 
-        public static Simulation<LinkChain<T>> CreateUsingLCFS<T>() => Create<T>(ChainOrder.Lcfs);
+        public static Eventive<LinkChain<T>> CreateUsingLCFS<T>() => Create<T>(ChainOrder.Lcfs);
 
-        public static Simulation<LinkChain<T>> CreateUsingSIRO<T>() => Create<T>(ChainOrder.Siro);
+        public static Eventive<LinkChain<T>> CreateUsingSIRO<T>() => Create<T>(ChainOrder.Siro);
 
-        public static Simulation<LinkChain<T>> CreateUsingPriorities<T>() => Create<T>(ChainOrder.Priorities);
+        public static Eventive<LinkChain<T>> CreateUsingPriorities<T>() => Create<T>(ChainOrder.Priorities);
 
         /// <summary>Puts the transact in the chain, where its process waits to be unlinked.</summary>
         public static Proc<Unit> Link<T>(Transact<T> transact, LinkChain<T> chain) =>
@@ -269,6 +269,14 @@ namespace Simulation.Qualeto.Blocks
             new Eventive<Unit>(FuncConvert.FromFunc<Point, Unit>(p =>
             {
                 chain.Unlink(count, t => true, block, p);
+                return null;
+            }));
+
+        /// <summary>Takes all the transacts out of the chain; they go on in the block.</summary>
+        public static Eventive<Unit> Unlink<T>(Block<Transact<T>, Unit> block, LinkChain<T> chain) =>
+            new Eventive<Unit>(FuncConvert.FromFunc<Point, Unit>(p =>
+            {
+                chain.Unlink(int.MaxValue, t => true, block, p);
                 return null;
             }));
 
@@ -348,8 +356,8 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class TransactCounterModule
     {
-        public static Simulation<TransactCounter> Create() =>
-            new Simulation<TransactCounter>(FuncConvert.FromFunc<Run, TransactCounter>(r => new TransactCounter(r.Specs.StartTime)));
+        public static Eventive<TransactCounter> Create() =>
+            new Eventive<TransactCounter>(FuncConvert.FromFunc<Point, TransactCounter>(p => new TransactCounter(p.Time)));
 
         public static Eventive<Unit> IncCount(TransactCounter counter) =>
             new Eventive<Unit>(FuncConvert.FromFunc<Point, Unit>(p =>
@@ -409,6 +417,46 @@ namespace Simulation.Qualeto.Blocks
             });
 
         private static readonly object GatherKey = new object();
+
+        private static readonly object AssembleKey = new object();
+
+        /// <summary>
+        /// Waits until count transacts of the assembly set have come; the first one goes on and the
+        /// others leave the model.
+        /// </summary>
+        public static Proc<Unit> Assemble(TransactId id, int count) =>
+            ProcModule.Create<Unit>((pid, c, p) =>
+            {
+                Dictionary<TransactId, Tuple<Waiter, int>> sets = p.Run.Memo(AssembleKey, () => new Dictionary<TransactId, Tuple<Waiter, int>>());
+                if (count <= 1)
+                    return ProcModule.Resume<Unit>(c, null, p);
+                if (!sets.TryGetValue(id.AssemblySet, out Tuple<Waiter, int> entry))
+                {
+                    Waiter w = new Waiter(id, pid, id.Priority, p.Time, q => null);
+                    sets[id.AssemblySet] = Tuple.Create(w, 1);
+                    pid.Suspend(FuncConvert.FromFunc<Point, Unit>(q =>
+                    {
+                        if (!w.Granted)
+                            sets.Remove(id.AssemblySet);
+                        return ProcModule.Resume<Unit>(c, null, q);
+                    }));
+                    return null;
+                }
+                if (entry.Item2 + 1 >= count)
+                {
+                    sets.Remove(id.AssemblySet);
+                    entry.Item1.Granted = true;
+                    entry.Item1.Pid.Wake(p);
+                }
+                else
+                {
+                    sets[id.AssemblySet] = Tuple.Create(entry.Item1, entry.Item2 + 1);
+                }
+                return null;
+            });
+
+        /// <summary>The transact with its value mapped.</summary>
+        public static Transact<B> MapDelegate<A, B>(Func<A, B> f, Transact<A> transact) => new Transact<B>(transact.TransactId, f(transact.Value));
 
         /// <summary>
         /// Runs the process of the transact within the timeout: when the time runs out first, the
@@ -485,6 +533,9 @@ namespace Simulation.Qualeto.Blocks
                 return null;
             });
 
+        /// <summary>The process that runs the generator, its transacts going to the block.</summary>
+        public static Proc<Unit> Run<T>(Block<T, Unit> block, GeneratorBlock<T> generator) => BlockModule.Run(block, generator.Invoke);
+
         public static GeneratorBlock<Transact<FSharpMap<string, object>>> ByStream0(Stream<Arrival<FSharpMap<string, object>>> stream) => ByStream(0, stream);
 
         public static GeneratorBlock<Transact<FSharpMap<string, object>>> BySignal0(Signal<Arrival<FSharpMap<string, object>>> signal) => BySignal(0, signal);
@@ -494,6 +545,19 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class Blocks
     {
+        /// <summary>The block that runs the first block within the time; when the time runs out first, the transact goes on through the second.</summary>
+        public static Block<Transact<T>, Transact<T>> Timeout<T>(double delay, Block<Transact<T>, Transact<T>> block, Block<Transact<T>, Transact<T>> onTimeout) =>
+            BlockModule.Create<Transact<T>, Transact<T>>((t, pid, c, p) =>
+                ProcModule.Invoke(TransactModule.TimeoutPropagatingCancel(t.TransactId, delay, BlockModule.Run(t, block)), pid,
+                    ProcModule.Continue<Transact<T>, FSharpOption<Transact<T>>>(c, (result, q) =>
+                        FSharpOption<Transact<T>>.get_IsSome(result)
+                            ? FSharpFunc<Transact<T>, Point>.InvokeFast(c.Cont, result.Value, q)
+                            : onTimeout.Invoke.Invoke(Tuple.Create(t, pid, c, q))), p));
+
+        /// <summary>The block that passes the value on to the target block for good; it never goes on itself.</summary>
+        public static Block<A, B> Transfer<A, B>(Block<A, Unit> target) =>
+            BlockModule.Create<A, B>((a, pid, c, p) => target.Invoke.Invoke(Tuple.Create(a, pid, ProcModule.Continue<B, Unit>(c, (unit, q) => null), p)));
+
         /// <summary>Makes count copies of the transact in its assembly set; each copy starts in the block, the original goes on.</summary>
         public static Block<Transact<T>, Transact<T>> SplitByCount<T>(int count, Block<Transact<T>, Unit> block) =>
             BlockModule.Create<Transact<T>, Transact<T>>((t, pid, c, p) =>

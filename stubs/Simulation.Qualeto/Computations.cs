@@ -172,6 +172,8 @@ namespace Simulation.Qualeto
         public static Simulation<T[]> OfArray<T>(Simulation<T>[] ms) =>
             new Simulation<T[]>(Fn.F<Run, T[]>(r => Array.ConvertAll(ms, m => m.Invoke.Invoke(r))));
 
+        public static Simulation<B> MapDelegate<A, B>(Func<A, B> f, Simulation<A> m) => Map(FuncConvert.FromFunc(f), m);
+
         /// <summary>Runs the simulation within a new run of the given specs and gives its result.</summary>
         public static T Run<T>(Specs specs, Simulation<T> m) => RunIndex(specs, 0, 1, m);
 
@@ -280,6 +282,8 @@ namespace Simulation.Qualeto
 
         public static Eventive<FSharpList<T>> OfList<T>(FSharpList<Eventive<T>> ms) =>
             new Eventive<FSharpList<T>>(Fn.F<Point, FSharpList<T>>(p => ListModule.Map(Fn.F<Eventive<T>, T>(m => m.Invoke.Invoke(p)), ms)));
+
+        public static Eventive<T> FromDelegateGeneric<T>(Func<Point, T> f) => new Eventive<T>(Fn.F(f));
 
         public static Eventive<Unit> FromDelegate(EventiveDelegate action) =>
             new Eventive<Unit>(Fn.F<Point, Unit>(p =>

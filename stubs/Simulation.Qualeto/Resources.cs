@@ -176,7 +176,7 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class QueueModule
     {
-        public static Simulation<Queue> Create() => new Simulation<Queue>(FuncConvert.FromFunc<Run, Queue>(r => new Queue(r.Specs.StartTime)));
+        public static Eventive<Queue> Create() => new Eventive<Queue>(FuncConvert.FromFunc<Point, Queue>(p => new Queue(p.Time)));
 
         public static Eventive<Unit> Enqueue(TransactId id, int count, Queue queue) =>
             new Eventive<Unit>(FuncConvert.FromFunc<Point, Unit>(p =>
@@ -369,7 +369,7 @@ namespace Simulation.Qualeto.Blocks
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class FacilityModule
     {
-        public static Simulation<Facility<T>> Create<T>() => new Simulation<Facility<T>>(FuncConvert.FromFunc<Run, Facility<T>>(r => new Facility<T>(r.Specs.StartTime)));
+        public static Eventive<Facility<T>> Create<T>() => new Eventive<Facility<T>>(FuncConvert.FromFunc<Point, Facility<T>>(p => new Facility<T>(p.Time)));
 
         public static Proc<Unit> Seize<T>(Transact<T> transact, Facility<T> facility) =>
             ProcModule.Create<Unit>((pid, c, p) => facility.Seize(transact, pid, c, p));

@@ -258,7 +258,7 @@ namespace Simulation.Qualeto
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class RefExtraModule
+    public static partial class RefExtraModule
     {
         /// <summary>A signal of empty attribute maps that comes whenever the reference changes.</summary>
         public static Signal<Arrival<FSharpMap<string, object>>> ChangedMap<T>(Ref<T> r)
@@ -272,6 +272,13 @@ namespace Simulation.Qualeto
                 return arrival;
             }), new Signal<Tuple<T, double>>((handler, p) => r.Changed.Subscribe((value, q) => handler(Tuple.Create(value, q.Time), q), p)));
         }
+    }
+
+    public static partial class RefExtraModule
+    {
+        /// <summary>The signal of the changes of the reference, once it is made.</summary>
+        public static Signal<Arrival<FSharpMap<string, object>>> ChangedMapLazy<T>(Lazy<Ref<T>> r) =>
+            new Signal<Arrival<FSharpMap<string, object>>>((handler, p) => ChangedMap(r.Value).Subscribe(handler, p));
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
