@@ -6,7 +6,7 @@ using Microsoft.FSharp.Collections;
 using Simulation.Qualeto;
 
 using DataMap = Microsoft.FSharp.Collections.FSharpMap<string, object>;
-using MapTransact = Simulation.Qualeto.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>;
+using MapTransact = Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>;
 using MapArrival = Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>;
 
 namespace Simulation.Qualeto.Blocks
@@ -59,8 +59,8 @@ namespace Simulation.Qualeto.Blocks
                 // The arrival's values are folded into the transact's existing attributes, each
                 // under "prefix.key"; with prefix "a" and key "x" the attribute is "a.x". A key
                 // that already exists is replaced.
-                var data = MapModule.Fold<string, object, DataMap>(folder, input.xf, arrival.Value);
-                return new MapTransact(input.xe, data);
+                var data = MapModule.Fold<string, object, DataMap>(folder, input.Value, arrival.Value);
+                return new MapTransact(input.TransactId, data);
             });
         }
 
