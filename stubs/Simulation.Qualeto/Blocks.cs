@@ -23,9 +23,6 @@ namespace Simulation.Qualeto.Blocks
 
         /// <summary>The process that carries the transact through the blocks just now.</summary>
         internal ProcId Process { get; set; }
-
-        /// <summary>The facilities the transact has lost by preemption and waits to regain.</summary>
-        internal int PreemptionCount { get; set; }
     }
 
     /// <summary>A transact: an identity with a value that goes through the blocks.</summary>

@@ -469,21 +469,19 @@ namespace Simulation.Qualeto.Blocks
                 ProcId child = new ProcId(pid);
                 id.Process = child;
                 bool done = false;
+                Func<bool> finish = () =>
+                {
+                    if (done)
+                        return false;
+                    done = true;
+                    child.Detach();
+                    if (id.Process == child)
+                        id.Process = pid;
+                    return true;
+                };
                 ContParamsAux aux = new ContParamsAux(child,
-                    FuncConvert.FromFunc<Unit, Point, Unit>((unit, q) =>
-                    {
-                        if (done)
-                            return null;
-                        done = true;
-                        return ProcModule.Resume(c, FSharpOption<T>.None, q);
-                    }),
-                    FuncConvert.FromFunc<Exception, Point, Unit>((e, q) =>
-                    {
-                        if (done)
-                            return null;
-                        done = true;
-                        return FSharpFunc<Exception, Point>.InvokeFast(c.Aux.ECont, e, q);
-                    }));
+                    FuncConvert.FromFunc<Unit, Point, Unit>((unit, q) => finish() ? ProcModule.Resume(c, FSharpOption<T>.None, q) : null),
+                    FuncConvert.FromFunc<Exception, Point, Unit>((e, q) => finish() ? FSharpFunc<Exception, Point>.InvokeFast(c.Aux.ECont, e, q) : null));
                 p.Run.EventQueue.Enqueue(p.Time + timeout, FuncConvert.FromFunc<Point, Unit>(q =>
                 {
                     if (!done)
@@ -491,12 +489,7 @@ namespace Simulation.Qualeto.Blocks
                     return null;
                 }));
                 return ProcModule.Invoke(m, child, new ContParams<T>(FuncConvert.FromFunc<T, Point, Unit>((value, q) =>
-                {
-                    if (done)
-                        return null;
-                    done = true;
-                    return ProcModule.Resume(c, FSharpOption<T>.Some(value), q);
-                }), aux), p);
+                    finish() ? ProcModule.Resume(c, FSharpOption<T>.Some(value), q) : null), aux), p);
             });
     }
 
@@ -513,7 +506,7 @@ namespace Simulation.Qualeto.Blocks
                 Func<Stream<Arrival<T>>, Point, Unit> next = null;
                 next = (s, q) => ProcModule.Invoke(s.Invoke, pid, ProcModule.Continue<Unit, Tuple<Arrival<T>, Stream<Arrival<T>>>>(c, (x, r) =>
                 {
-                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), x.Item1.Value), block), new ProcId(pid), r);
+                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), x.Item1.Value), block), new ProcId(), r);
                     return next(x.Item2, r);
                 }), q);
                 return next(stream, p);
@@ -524,7 +517,7 @@ namespace Simulation.Qualeto.Blocks
             Generator<T>((block, pid, c, p) =>
             {
                 IDisposable subscription = signal.Subscribe((arrival, q) =>
-                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), arrival.Value), block), new ProcId(pid), q), p);
+                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), arrival.Value), block), new ProcId(), q), p);
                 pid.Suspend(FuncConvert.FromFunc<Point, Unit>(q =>
                 {
                     subscription.Dispose();

@@ -12,11 +12,16 @@ namespace Simulation.Qualeto
         private long waitToken;
         private FSharpFunc<Point, Unit> onResume;
         private readonly List<ProcId> children = new List<ProcId>();
+        private readonly ProcId parent;
 
         internal ProcId(ProcId parent = null)
         {
+            this.parent = parent;
             parent?.children.Add(this);
         }
+
+        /// <summary>Ends the link to the parent, whose cancellation no longer reaches this process.</summary>
+        internal void Detach() => parent?.children.Remove(this);
 
         /// <summary>Whether the process was asked to cancel and has not yet handled it.</summary>
         public bool CancellationActivated { get; private set; }

@@ -214,6 +214,7 @@ namespace Simulation.Qualeto.Blocks
         private readonly Counter utilisation = new Counter();
         private readonly Counter queueCount = new Counter();
         private readonly WaitList delayed = new WaitList();
+        private readonly HashSet<TransactId> removed = new HashSet<TransactId>();
         private readonly List<(Transact<T> Transact, double Remaining, ProcId Pid, ContParams<Unit> Hold)> interrupted = new List<(Transact<T>, double, ProcId, ContParams<Unit>)>();
         private double ownerTime;
         private double waitTotal;
@@ -294,6 +295,15 @@ namespace Simulation.Qualeto.Blocks
 
         internal void Release(TransactId id, Point p)
         {
+            if (removed.Remove(id) && (Owner == null || Owner.TransactId != id))
+                return;
+            int preempted = interrupted.FindIndex(x => x.Transact.TransactId == id);
+            if (preempted >= 0 && (Owner == null || Owner.TransactId != id))
+            {
+                interrupted.RemoveAt(preempted);
+                GiveNext(p);
+                return;
+            }
             if (Owner == null || Owner.TransactId != id)
                 throw new InvalidOperationException("The transact does not own the facility.");
             Free(p.Time);
@@ -312,7 +322,7 @@ namespace Simulation.Qualeto.Blocks
                 ownerTime = p.Time;
                 count.Set(0, p.Time);
                 utilisation.Set(1, p.Time);
-                if (last.Hold != null)
+                if (last.Hold != null && !last.Pid.IsCancelled)
                     ProcModule.Invoke(ProcModule.Hold(last.Remaining), last.Pid, last.Hold, p);
                 return;
             }
@@ -326,11 +336,13 @@ namespace Simulation.Qualeto.Blocks
 
         /// <summary>
         /// Takes the facility from its owner for the transact. With priority mode, an owner of the
-        /// same or a higher priority is not preempted and the transact waits. The preempted owner's
-        /// hold is suspended until it regains the facility, or, with a transfer, its process
-        /// ends and the transact goes on in the transfer block with the rest of its hold time.
+        /// same or a higher priority is not preempted and the transact waits. With a transfer, the
+        /// owner's process ends and the transact goes on in the transfer block with the rest of
+        /// its hold time; without one, its hold is suspended until it regains the facility. In
+        /// remove mode the owner is out of contention for the facility; without a transfer it
+        /// then goes on holding without it.
         /// </summary>
-        internal Unit Preempt(Transact<T> transact, bool priorityMode, Func<Transact<T>, double, Point, bool> transfer, ProcId pid, ContParams<Unit> c, Point p)
+        internal Unit Preempt(Transact<T> transact, bool priorityMode, bool removeMode, Action<Transact<T>, double, Point> transfer, ProcId pid, ContParams<Unit> c, Point p)
         {
             if (Owner == null)
             {
@@ -341,22 +353,20 @@ namespace Simulation.Qualeto.Blocks
                 return Seize(transact, pid, c, p);
             Transact<T> owner = Owner;
             ProcId ownerPid = owner.TransactId.Process;
-            double remaining = 0.0;
-            ContParams<Unit> hold = null;
-            if (ownerPid != null && ownerPid.HoldUntil.HasValue)
-            {
-                remaining = Math.Max(0.0, ownerPid.HoldUntil.Value - p.Time);
-                hold = ownerPid.SuspendHold();
-            }
+            bool holding = ownerPid != null && ownerPid.HoldUntil.HasValue;
+            double remaining = holding ? Math.Max(0.0, ownerPid.HoldUntil.Value - p.Time) : 0.0;
+            ContParams<Unit> hold = holding && (transfer != null || !removeMode) ? ownerPid.SuspendHold() : null;
             Free(p.Time);
-            if (transfer != null && transfer(owner, remaining, p))
-                ownerPid?.Cancel(p);
-            else
-            {
-                owner.TransactId.PreemptionCount++;
-                interrupted.Add((owner, remaining, ownerPid, hold));
-            }
             Capture(transact, p.Time, p.Time);
+            if (removeMode)
+                removed.Add(owner.TransactId);
+            else
+                interrupted.Add((owner, remaining, transfer == null ? ownerPid : null, transfer == null ? hold : null));
+            if (transfer != null)
+            {
+                ownerPid?.Cancel(p);
+                transfer(owner, remaining, p);
+            }
             return ProcModule.Resume<Unit>(c, null, p);
         }
 
@@ -418,23 +428,19 @@ namespace Simulation.Qualeto.Blocks
     {
         /// <summary>Preempts the facility for the transact; the preempted owner waits to regain it.</summary>
         public static Proc<Unit> PreemptMap(Transact<FSharpMap<string, object>> transact, bool priorityMode, bool removeMode, Facility<FSharpMap<string, object>> facility) =>
-            ProcModule.Create<Unit>((pid, c, p) => facility.Preempt(transact, priorityMode,
-                removeMode ? (owner, remaining, q) => true : null, pid, c, p));
+            ProcModule.Create<Unit>((pid, c, p) => facility.Preempt(transact, priorityMode, removeMode, null, pid, c, p));
 
         /// <summary>
         /// Preempts the facility for the transact; the preempted owner goes on in the transfer
         /// block, with the rest of its hold time under the given attribute name when there is one.
         /// </summary>
         public static Proc<Unit> PreemptMapViaTransfer(Transact<FSharpMap<string, object>> transact, bool priorityMode, bool removeMode,
-            Block<Transact<FSharpMap<string, object>>, Unit> transfer, FSharpOption<string> remainingName, Facility<FSharpMap<string, object>> facility) =>
-            ProcModule.Create<Unit>((pid, c, p) => facility.Preempt(transact, priorityMode, (owner, remaining, q) =>
+            Block<Transact<FSharpMap<string, object>>, Unit> transfer, string remainingName, Facility<FSharpMap<string, object>> facility) =>
+            ProcModule.Create<Unit>((pid, c, p) => facility.Preempt(transact, priorityMode, removeMode, (owner, remaining, q) =>
             {
-                FSharpMap<string, object> value = FSharpOption<string>.get_IsSome(remainingName) ? owner.Value.Add(remainingName.Value, remaining) : owner.Value;
+                FSharpMap<string, object> value = string.IsNullOrEmpty(remainingName) ? owner.Value : owner.Value.Add(remainingName, remaining);
                 Transact<FSharpMap<string, object>> moved = new Transact<FSharpMap<string, object>>(owner.TransactId, value);
-                if (!removeMode)
-                    owner.TransactId.PreemptionCount++;
                 ProcModule.Start(BlockModule.Run(moved, transfer), new ProcId(), q);
-                return true;
             }, pid, c, p));
     }
 }
