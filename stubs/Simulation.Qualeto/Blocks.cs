@@ -81,21 +81,6 @@ namespace Simulation.Qualeto.Blocks
                 return body(args.Item1, args.Item2, c, args.Item4);
             }));
 
-        internal static Block<A, B> FromProc<A, B>(Func<A, Proc<B>> f) =>
-            Create<A, B>((a, pid, c, p) =>
-            {
-                Proc<B> m;
-                try
-                {
-                    m = f(a);
-                }
-                catch (Exception e)
-                {
-                    return FSharpFunc<Exception, Point>.InvokeFast(c.Aux.ECont, e, p);
-                }
-                return ProcModule.Invoke(m, pid, c, p);
-            });
-
         /// <summary>The process that runs the block on the value.</summary>
         public static Proc<B> Run<A, B>(A a, Block<A, B> block) =>
             new Proc<B>(FuncConvert.FromFunc<Tuple<ProcId, ContParams<B>, Point>, Unit>(args =>

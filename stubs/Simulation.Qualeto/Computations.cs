@@ -44,9 +44,6 @@ namespace Simulation.Qualeto
 
         public FSharpFunc<Point, T> Invoke { get; }
 
-        public static Dynamics<T> From(Parameter<T> x) => new Dynamics<T>(FuncConvert.FromFunc<Point, T>(p => x.Invoke.Invoke(p.Run)));
-
-        public static Dynamics<T> From(Simulation<T> x) => new Dynamics<T>(FuncConvert.FromFunc<Point, T>(p => x.Invoke.Invoke(p.Run)));
     }
 
     /// <summary>A computation at a point in modelling time, synchronized with the event queue.</summary>
@@ -60,11 +57,6 @@ namespace Simulation.Qualeto
 
         public FSharpFunc<Point, T> Invoke { get; }
 
-        public static Eventive<T> From(Parameter<T> x) => new Eventive<T>(FuncConvert.FromFunc<Point, T>(p => x.Invoke.Invoke(p.Run)));
-
-        public static Eventive<T> From(Simulation<T> x) => new Eventive<T>(FuncConvert.FromFunc<Point, T>(p => x.Invoke.Invoke(p.Run)));
-
-        public static Eventive<T> From(Dynamics<T> x) => new Eventive<T>(x.Invoke);
     }
 
     /// <summary>A delegate to run at a point in modelling time.</summary>
@@ -104,8 +96,6 @@ namespace Simulation.Qualeto
         public static Parameter<int> RunCount { get; } = new Parameter<int>(Fn.F<Run, int>(r => r.Count));
 
         public static Parameter<Run> RunParameter { get; } = new Parameter<Run>(Fn.F<Run, Run>(r => r));
-
-        public static Parameter<Specs> RunSpecs { get; } = new Parameter<Specs>(Fn.F<Run, Specs>(r => r.Specs));
 
         public static Parameter<double> StartTime { get; } = new Parameter<double>(Fn.F<Run, double>(r => r.Specs.StartTime));
 
@@ -185,12 +175,6 @@ namespace Simulation.Qualeto
             return result;
         }
 
-        /// <summary>Runs the simulation in the given number of runs, one after another.</summary>
-        public static IEnumerable<T> RunSeries<T>(Specs specs, int count, Simulation<T> m)
-        {
-            for (int i = 0; i < count; i++)
-                yield return RunIndex(specs, i, count, m);
-        }
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
@@ -304,22 +288,6 @@ namespace Simulation.Qualeto
         public static Simulation<T> RunInStartTime<T>(Eventive<T> m) =>
             new Simulation<T>(Fn.F<Run, T>(r => m.Invoke.Invoke(r.StartPoint)));
 
-        /// <summary>Runs the computation at the stop time of the run, after the events before it.</summary>
-        public static Simulation<T> RunInStopTime<T>(Eventive<T> m) =>
-            new Simulation<T>(Fn.F<Run, T>(r =>
-            {
-                r.EventQueue.RunUntil(r.Specs.IntegTime(r.Specs.IterationCount - 1), true);
-                return m.Invoke.Invoke(r.StopPoint);
-            }));
-
-        /// <summary>Enqueues the computation at the given time.</summary>
-        public static Eventive<Unit> Enqueue(double time, Eventive<Unit> m) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p =>
-            {
-                p.Run.EventQueue.Enqueue(time, m.Invoke);
-                return null;
-            }));
-
         /// <summary>
         /// Enqueues the computation at every integration time point from the current one on, with
         /// the given priority against the other events of the same time.
@@ -336,8 +304,6 @@ namespace Simulation.Qualeto
                 return null;
             }));
 
-        /// <summary>Enqueues the computation at every integration time point from the current one on.</summary>
-        public static Eventive<Unit> EnqueueWithIntegTimes(Eventive<Unit> m) => EnqueueWithNextPhasedIntegTimesByPriority(0, m);
     }
 
     internal sealed class Disposable : IDisposable
@@ -393,22 +359,8 @@ namespace Simulation.Qualeto
     [Serializable]
     public sealed class EventiveBuilder
     {
-        public Eventive<T> Return<T>(T value) => new Eventive<T>(Fn.F<Point, T>(p => value));
+        public Eventive<Unit> Zero() => new Eventive<Unit>(Fn.F<Point, Unit>(p => null));
 
-        public Eventive<Unit> Zero() => Return<Unit>(null);
-
-        public Eventive<B> Bind<A, B>(Eventive<A> m, FSharpFunc<A, Eventive<B>> k) =>
-            new Eventive<B>(Fn.F<Point, B>(p => k.Invoke(m.Invoke.Invoke(p)).Invoke.Invoke(p)));
-
-        public Eventive<T> Combine<T>(Eventive<Unit> m1, Eventive<T> m2) =>
-            new Eventive<T>(Fn.F<Point, T>(p =>
-            {
-                m1.Invoke.Invoke(p);
-                return m2.Invoke.Invoke(p);
-            }));
-
-        public Eventive<T> Delay<T>(FSharpFunc<Unit, Eventive<T>> f) =>
-            new Eventive<T>(Fn.F<Point, T>(p => f.Invoke(null).Invoke.Invoke(p)));
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]

@@ -15,24 +15,18 @@ namespace Simulation.Qualeto.Experiments
     /// <summary>How results are described and written as text.</summary>
     public sealed class ResultFormatInfo
     {
-        private readonly Dictionary<ResultId, string> descriptions = new Dictionary<ResultId, string>();
-
-        public ResultFormatInfo(CultureInfo culture)
+        internal ResultFormatInfo(CultureInfo culture)
         {
             Culture = culture;
         }
 
-        public CultureInfo Culture { get; }
-
-        public void SetDescription(ResultId id, string description) => descriptions[id] = description;
+        internal CultureInfo Culture { get; }
 
         /// <summary>The description of the result, when there is one.</summary>
         public FSharpOption<string> GetDescription(ResultId id)
         {
             if (id == null)
                 return FSharpOption<string>.None;
-            if (descriptions.TryGetValue(id, out string text))
-                return FSharpOption<string>.Some(text);
             return id.Description != null ? FSharpOption<string>.Some(id.Description) : FSharpOption<string>.None;
         }
     }
@@ -50,8 +44,6 @@ namespace Simulation.Qualeto.Experiments
         }
 
         public ResultFormatInfo ResultFormatInfo { get; }
-
-        public string RunText { get; set; } = "Run";
 
         public object GetFormat(Type formatType) => ResultFormatInfo.Culture.GetFormat(formatType);
 
@@ -79,15 +71,12 @@ namespace Simulation.Qualeto.Experiments
     /// <summary>The experiment a renderer is made for, and the writer it renders to.</summary>
     public sealed class ExperimentContext<T>
     {
-        public ExperimentContext(Experiment experiment, T writer)
+        internal ExperimentContext(Experiment experiment)
         {
             Experiment = experiment;
-            Writer = writer;
         }
 
         public Experiment Experiment { get; }
-
-        public T Writer { get; }
     }
 
     /// <summary>A provider of output of an experiment.</summary>
@@ -103,10 +92,6 @@ namespace Simulation.Qualeto.Experiments
 
         public int RunCount { get; set; } = 1;
 
-        public string Title { get; set; } = "Simulation Experiment";
-
-        public string Description { get; set; } = "";
-
         public ExperimentFormatInfo FormatInfo { get; set; } = new ExperimentFormatInfo();
 
         /// <summary>
@@ -114,9 +99,9 @@ namespace Simulation.Qualeto.Experiments
         /// renderer sees every run: its simulation starts at the start time of the run with the
         /// run's signals and results, and what it gives is disposed once the run is over.
         /// </summary>
-        public Task RunAsync<T>(IEnumerable<IExperimentProvider<T>> providers, T writer, Simulation<ResultSet> model, CancellationToken cancellationToken = default(CancellationToken))
+        public Task RunAsync<T>(IEnumerable<IExperimentProvider<T>> providers, Simulation<ResultSet> model, CancellationToken cancellationToken = default(CancellationToken))
         {
-            IExperimentRenderer[] renderers = providers.Select(p => p.CreateRenderer(new ExperimentContext<T>(this, writer))).ToArray();
+            IExperimentRenderer[] renderers = providers.Select(p => p.CreateRenderer(new ExperimentContext<T>(this))).ToArray();
             return Task.Run(() =>
             {
                 foreach (IExperimentRenderer renderer in renderers)

@@ -27,13 +27,7 @@ namespace Simulation.Qualeto
         public bool CancellationActivated { get; private set; }
 
         /// <summary>Whether the process has been cancelled.</summary>
-        public bool IsCancelled { get; private set; }
-
-        /// <summary>Whether the process waits until it is reactivated.</summary>
-        public bool IsPassivated { get; internal set; }
-
-        /// <summary>Whether the process is held and its hold was interrupted.</summary>
-        public bool IsInterrupted { get; internal set; }
+        internal bool IsCancelled { get; private set; }
 
         /// <summary>The time the hold of the process ends, while it holds.</summary>
         internal double? HoldUntil { get; private set; }
@@ -99,7 +93,6 @@ namespace Simulation.Qualeto
         {
             FSharpFunc<Point, Unit> resume = onResume;
             onResume = null;
-            IsPassivated = false;
             return resume == null ? null : resume.Invoke(p);
         }
     }
@@ -107,7 +100,7 @@ namespace Simulation.Qualeto
     /// <summary>The auxiliary parts of a continuation: the process, and where cancellation and errors go.</summary>
     public sealed class ContParamsAux
     {
-        public ContParamsAux(ProcId id, FSharpFunc<Unit, FSharpFunc<Point, Unit>> ccont, FSharpFunc<Exception, FSharpFunc<Point, Unit>> econt)
+        internal ContParamsAux(ProcId id, FSharpFunc<Unit, FSharpFunc<Point, Unit>> ccont, FSharpFunc<Exception, FSharpFunc<Point, Unit>> econt)
         {
             Id = id;
             CCont = ccont;
@@ -160,11 +153,6 @@ namespace Simulation.Qualeto
             return Fn.Invoke2(c.Cont, value, p);
         });
 
-        public static Proc<T> From(Simulation<T> m) => From(Eventive<T>.From(m));
-
-        public static Proc<T> From(Parameter<T> m) => From(Eventive<T>.From(m));
-
-        public static Proc<T> From(Dynamics<T> m) => From(Eventive<T>.From(m));
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
@@ -199,48 +187,17 @@ namespace Simulation.Qualeto
         internal static ContParams<T> Continue<A, T>(ContParams<A> c, Func<T, Point, Unit> cont) =>
             new ContParams<T>(FuncConvert.FromFunc<T, Point, Unit>(cont), c.Aux);
 
-        public static Proc<T> Return<T>(T value) => Create<T>((pid, c, p) => Fn.Invoke2(c.Cont, value, p));
+        internal static Proc<T> Return<T>(T value) => Create<T>((pid, c, p) => Fn.Invoke2(c.Cont, value, p));
 
         /// <summary>Holds the process for the given time span.</summary>
         public static Proc<Unit> Hold(double dt) => Create<Unit>((pid, c, p) =>
         {
             if (dt < 0)
                 return Fn.Invoke2(c.Aux.ECont, new ArgumentException("The hold time cannot be negative."), p);
-            pid.IsInterrupted = false;
             long token = pid.BeginHold(p.Time + dt, c);
             p.Run.EventQueue.Enqueue(p.Time + dt, Fn.F<Point, Unit>(q => pid.Wake(q, token)));
             return null;
         });
-
-        /// <summary>Suspends the process until another reactivates it.</summary>
-        public static Proc<Unit> Passivate() => Create<Unit>((pid, c, p) =>
-        {
-            pid.IsPassivated = true;
-            pid.Suspend(Fn.F<Point, Unit>(q => Resume<Unit>(c, null, q)));
-            return null;
-        });
-
-        /// <summary>Wakes the passivated process at once.</summary>
-        public static Eventive<Unit> Reactivate(ProcId pid) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p => pid.IsPassivated ? pid.Wake(p) : null));
-
-        /// <summary>Interrupts the hold of the process, which goes on at once.</summary>
-        public static Eventive<Unit> Interrupt(ProcId pid) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p =>
-            {
-                if (pid.IsPassivated)
-                    return null;
-                pid.IsInterrupted = true;
-                return pid.Wake(p);
-            }));
-
-        /// <summary>Cancels the process.</summary>
-        public static Eventive<Unit> Cancel(ProcId pid) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p =>
-            {
-                pid.Cancel(p);
-                return null;
-            }));
 
         /// <summary>Waits for the next value of the signal.</summary>
         public static Proc<T> Await<T>(Signal<T> signal) => Create<T>((pid, c, p) =>
@@ -289,13 +246,6 @@ namespace Simulation.Qualeto
         public static Eventive<Unit> Run(Proc<Unit> m) =>
             new Eventive<Unit>(Fn.F<Point, Unit>(p => Start(m, new ProcId(), p)));
 
-        /// <summary>Starts the process with the given identity at the current time.</summary>
-        public static Eventive<Unit> RunUsingId(ProcId pid, Proc<Unit> m) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p => Start(m, pid, p)));
-
-        /// <summary>Creates a new process identity.</summary>
-        public static Simulation<ProcId> CreateId { get; } = new Simulation<ProcId>(Fn.F<Run, ProcId>(r => new ProcId()));
-
         internal static Unit Start<T>(Proc<T> m, ProcId pid, Point p)
         {
             ContParamsAux aux = new ContParamsAux(pid,
@@ -304,8 +254,6 @@ namespace Simulation.Qualeto
             return Invoke(m, pid, new ContParams<T>(FuncConvert.FromFunc<T, Point, Unit>((value, q) => null), aux), p);
         }
 
-        /// <summary>Starts a child process that is cancelled together with its parent.</summary>
-        internal static Unit SpawnChild(ProcId parent, Proc<Unit> m, Point p) => Start(m, new ProcId(parent), p);
     }
 
     /// <summary>The builder of process workflows.</summary>
@@ -314,9 +262,7 @@ namespace Simulation.Qualeto
     {
         public Proc<T> Return<T>(T value) => ProcModule.Return(value);
 
-        public Proc<Unit> Zero() => ProcModule.Return<Unit>(null);
-
-        public Proc<B> Bind<A, B>(Proc<A> m, FSharpFunc<A, Proc<B>> k) => ProcModule.Create<B>((pid, c, p) =>
+        internal Proc<B> Bind<A, B>(Proc<A> m, FSharpFunc<A, Proc<B>> k) => ProcModule.Create<B>((pid, c, p) =>
             ProcModule.Invoke(m, pid, ProcModule.Continue<B, A>(c, (a, q) =>
             {
                 Proc<B> next;
@@ -333,7 +279,7 @@ namespace Simulation.Qualeto
 
         public Proc<T> Combine<T>(Proc<Unit> m1, Proc<T> m2) => Bind(m1, Fn.F<Unit, Proc<T>>(unit => m2));
 
-        public Proc<T> Delay<T>(FSharpFunc<Unit, Proc<T>> f) => ProcModule.Create<T>((pid, c, p) =>
+        internal Proc<T> Delay<T>(FSharpFunc<Unit, Proc<T>> f) => ProcModule.Create<T>((pid, c, p) =>
         {
             Proc<T> m;
             try

@@ -94,11 +94,9 @@ namespace Simulation.Qualeto.Results
             Description = description;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public string Description { get; }
-
-        public static ResultId Custom(string description) => new ResultId("custom", description);
+        internal string Description { get; }
 
         public bool Equals(ResultId other) => other != null && Name == other.Name && Description == other.Description;
 
@@ -117,12 +115,12 @@ namespace Simulation.Qualeto.Results
         }
 
         /// <summary>The values never change.</summary>
-        public static ResultSignal Empty { get; } = new EmptySignal();
+        internal static ResultSignal Empty { get; } = new EmptySignal();
 
         /// <summary>It is not known when the values change, so they are read at the integration times.</summary>
-        public static ResultSignal Unknown { get; } = new UnknownSignal();
+        internal static ResultSignal Unknown { get; } = new UnknownSignal();
 
-        public static ResultSignal Of(Signal<Unit> signal) => new Known(signal, false);
+        internal static ResultSignal Of(Signal<Unit> signal) => new Known(signal, false);
 
         internal sealed class EmptySignal : ResultSignal
         {
@@ -186,7 +184,7 @@ namespace Simulation.Qualeto.Results
     /// <summary>A named value of a result, with the computation that reads it and when it changes.</summary>
     public sealed class ResultValue<T>
     {
-        public ResultValue(string name, ResultId id, Eventive<T> data, ResultSignal signal)
+        internal ResultValue(string name, ResultId id, Eventive<T> data, ResultSignal signal)
         {
             Name = name;
             Id = id;
@@ -202,14 +200,12 @@ namespace Simulation.Qualeto.Results
 
         public ResultSignal Signal { get; }
 
-        internal ResultValue<B> Map<B>(Func<T, B> f) =>
-            new ResultValue<B>(Name, Id, EventiveModule.Map(FuncConvert.FromFunc(f), Data), Signal);
     }
 
     /// <summary>A result by name: one value, an object of named properties, or an array of sources.</summary>
     public abstract class ResultSource
     {
-        protected ResultSource(string name, ResultId id)
+        internal ResultSource(string name, ResultId id)
         {
             Name = name;
             Id = id;
@@ -261,18 +257,6 @@ namespace Simulation.Qualeto.Results
         internal override IEnumerable<ResultItem> Items => items;
     }
 
-    internal sealed class ArraySource : ResultSource
-    {
-        private readonly ResultSource[] sources;
-
-        internal ArraySource(string name, ResultId id, ResultSource[] sources) : base(name, id)
-        {
-            this.sources = sources;
-        }
-
-        internal override IEnumerable<ResultItem> Items => sources.SelectMany(s => s.Items);
-    }
-
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class ResultSourceModule
     {
@@ -280,19 +264,14 @@ namespace Simulation.Qualeto.Results
         public static ResultSource Empty(string name, ResultId id) => new ItemSource(name, id);
 
         /// <summary>A source of the values of a computation in time.</summary>
-        public static ResultSource FromDynamics<T>(string name, Dynamics<T> data, ResultId id) =>
-            new ItemSource(name, id, ResultItem.Of(name, id, Eventive<T>.From(data), ResultSignal.Unknown));
-
-        public static ResultSource FromEventive<T>(string name, Eventive<T> data, ResultSignal signal, ResultId id) =>
-            new ItemSource(name, id, ResultItem.Of(name, id, data, signal));
+        internal static ResultSource FromDynamics<T>(string name, Dynamics<T> data, ResultId id) =>
+            new ItemSource(name, id, ResultItem.Of(name, id, new Eventive<T>(data.Invoke), ResultSignal.Unknown));
 
         /// <summary>A source of the values of a reference, which signals its changes.</summary>
-        public static ResultSource FromRef<T>(string name, Ref<T> r, ResultId id) =>
+        internal static ResultSource FromRef<T>(string name, Ref<T> r, ResultId id) =>
             new ItemSource(name, id, ResultItem.Of(name, id, RefModule.Read(r),
                 ResultSignal.Of(SignalModule.Map(FuncConvert.FromFunc<T, Unit>(x => null), r.Changed))));
 
-        /// <summary>A source made of the sources of an array's items.</summary>
-        public static ResultSource FromArray(string name, ResultSource[] items, ResultId id) => new ArraySource(name, id, items);
     }
 
     /// <summary>The results of the resources, by name: each property of a resource is one value.</summary>
@@ -363,25 +342,20 @@ namespace Simulation.Qualeto.Results
     /// <summary>The results of a run by name.</summary>
     public sealed class ResultSet
     {
-        public ResultSet(IEnumerable<ResultSource> sources)
+        internal ResultSet(IEnumerable<ResultSource> sources)
         {
             Sources = sources.ToArray();
         }
 
-        public ResultSource[] Sources { get; }
+        internal ResultSource[] Sources { get; }
 
         internal IEnumerable<ResultItem> Items => Sources.SelectMany(s => s.Items);
-
-        /// <summary>The results whose name is one of the given names.</summary>
-        public ResultSet Filter(Func<string, bool> predicate) => new ResultSet(Sources.Where(s => predicate(s.Name)));
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class ResultSetModule
     {
         public static ResultSet Empty { get; } = new ResultSet(Array.Empty<ResultSource>());
-
-        public static ResultSet Merge(ResultSet x, ResultSet y) => new ResultSet(x.Sources.Concat(y.Sources));
 
         /// <summary>The values that are numbers; the statistics give their means, counts and bounds.</summary>
         public static IEnumerable<ResultValue<double>> DoubleValues(ResultSet results)
@@ -432,7 +406,7 @@ namespace Simulation.Qualeto.Results
             Initial = initial;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
         internal T Initial { get; }
 

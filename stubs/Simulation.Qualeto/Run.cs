@@ -21,18 +21,15 @@ namespace Simulation.Qualeto
             Generator = new Generator(specs.GeneratorType, index);
         }
 
-        public Specs Specs { get; }
+        internal Specs Specs { get; }
 
-        public int Index { get; }
+        internal int Index { get; }
 
-        public int Count { get; }
+        internal int Count { get; }
 
         internal EventQueue EventQueue { get; }
 
         internal Generator Generator { get; }
-
-        /// <summary>Actions that run once the run has come to its stop time.</summary>
-        internal List<Action> Finalizers { get; } = new List<Action>();
 
         internal T Memo<T>(object key, Func<T> create)
         {
@@ -48,8 +45,6 @@ namespace Simulation.Qualeto
 
         internal Point StartPoint => IntegPoint(0);
 
-        internal Point StopPoint => IntegPoint(Specs.IterationCount - 1);
-
         /// <summary>The point at an arbitrary time, as an event sees it.</summary>
         internal Point PointAt(double t)
         {
@@ -59,13 +54,10 @@ namespace Simulation.Qualeto
             return Math.Abs(Specs.IntegTime(n) - t) < 1e-9 * Math.Max(1.0, Math.Abs(t)) ? new Point(this, t, n, 0) : new Point(this, t, n, -1);
         }
 
-        /// <summary>Runs the queue to the stop time, then the finalizers.</summary>
+        /// <summary>Runs the events of the queue up to the stop time.</summary>
         internal void RunToStop()
         {
             EventQueue.RunUntil(Specs.IntegTime(Specs.IterationCount - 1), true);
-            foreach (Action action in Finalizers.ToArray())
-                action();
-            Finalizers.Clear();
         }
     }
 
@@ -82,7 +74,7 @@ namespace Simulation.Qualeto
 
         public Run Run { get; }
 
-        public Specs Specs => Run.Specs;
+        internal Specs Specs => Run.Specs;
 
         public double Time { get; }
 

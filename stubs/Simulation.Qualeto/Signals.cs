@@ -83,7 +83,7 @@ namespace Simulation.Qualeto
                 });
             });
 
-        public static Signal<B> Map<A, B>(FSharpFunc<A, B> f, Signal<A> signal) =>
+        internal static Signal<B> Map<A, B>(FSharpFunc<A, B> f, Signal<A> signal) =>
             new Signal<B>((handler, p) => signal.Subscribe((a, q) => handler(f.Invoke(a), q), p));
 
         /// <summary>Maps each value by a computation run at the time the value comes.</summary>
@@ -244,17 +244,8 @@ namespace Simulation.Qualeto
                 return null;
             }));
 
-        public static Eventive<Unit> Modify<T>(FSharpFunc<T, T> f, Ref<T> r) =>
-            new Eventive<Unit>(Fn.F<Point, Unit>(p =>
-            {
-                r.Write(f.Invoke(r.Value), p);
-                return null;
-            }));
-
         /// <summary>The value the reference was created with.</summary>
         public static T InitialValue<T>(Ref<T> r) => r.InitialValue;
-
-        public static Signal<T> Changed<T>(Ref<T> r) => r.Changed;
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
@@ -317,7 +308,7 @@ namespace Simulation.Qualeto
         private readonly double[] xs;
         private readonly double[] ys;
 
-        public Table(double[] xs, double[] ys)
+        internal Table(double[] xs, double[] ys)
         {
             if (xs.Length != ys.Length)
                 throw new ArgumentException("The tables of x and y differ in length.");

@@ -9,7 +9,7 @@ namespace Simulation.Qualeto
     [Serializable]
     public sealed class Method
     {
-        public static class Tags
+        internal static class Tags
         {
             public const int Euler = 0;
             public const int RungeKutta2 = 1;
@@ -29,14 +29,8 @@ namespace Simulation.Qualeto
 
         public static Method RungeKutta4 { get; } = new Method(Tags.RungeKutta4);
 
-        public bool IsEuler => Tag == Tags.Euler;
 
-        public bool IsRungeKutta2 => Tag == Tags.RungeKutta2;
 
-        public bool IsRungeKutta4 => Tag == Tags.RungeKutta4;
-
-        /// <summary>The number of integration stages within one time step.</summary>
-        internal int PhaseCount => Tag == Tags.Euler ? 1 : Tag == Tags.RungeKutta2 ? 2 : 4;
 
         public override string ToString() => Tag == Tags.Euler ? "Euler" : Tag == Tags.RungeKutta2 ? "RungeKutta2" : "RungeKutta4";
     }
@@ -45,7 +39,7 @@ namespace Simulation.Qualeto
     [Serializable]
     public class GeneratorType
     {
-        public static class Tags
+        internal static class Tags
         {
             public const int SimpleGenerator = 0;
             public const int SimpleGeneratorWithSeed = 1;
@@ -65,11 +59,8 @@ namespace Simulation.Qualeto
 
         public static GeneratorType NewSimpleGeneratorWithSeed(int item) => new SimpleGeneratorWithSeed(item);
 
-        public bool IsSimpleGenerator => Tag == Tags.SimpleGenerator;
 
-        public bool IsSimpleGeneratorWithSeed => Tag == Tags.SimpleGeneratorWithSeed;
 
-        public bool IsStrongGenerator => Tag == Tags.StrongGenerator;
 
         [Serializable]
         public sealed class SimpleGeneratorWithSeed : GeneratorType
