@@ -201,7 +201,7 @@ namespace Simulation.Qualeto
 
         /// <summary>Holds the value computed at the integration time points between them.</summary>
         public static Dynamics<T> Discrete<T>(Dynamics<T> m) =>
-            new Dynamics<T>(Fn.F<Point, T>(p => p.Phase == 0 ? m.Invoke.Invoke(p) : m.Invoke.Invoke(p.Run.IntegPoint(p.Iteration))));
+            new Dynamics<T>(Fn.F<Point, T>(p => p.Phase == 0 ? m.Invoke.Invoke(p) : m.Invoke.Invoke(p.Run.IntegPoint(Specs.GridIteration(p)))));
 
         /// <summary>Computes the dynamics once at each integration time point of a run.</summary>
         internal static Dynamics<T> MemoIntegTimes<T>(Dynamics<T> m)
@@ -210,10 +210,11 @@ namespace Simulation.Qualeto
             return new Dynamics<T>(Fn.F<Point, T>(p =>
             {
                 Dictionary<int, T> values = p.Run.Memo(key, () => new Dictionary<int, T>());
-                if (values.TryGetValue(p.Iteration, out T value))
+                int n = Specs.GridIteration(p);
+                if (values.TryGetValue(n, out T value))
                     return value;
-                value = m.Invoke.Invoke(p.Run.IntegPoint(p.Iteration));
-                values[p.Iteration] = value;
+                value = m.Invoke.Invoke(p.Run.IntegPoint(n));
+                values[n] = value;
                 return value;
             }));
         }
@@ -289,8 +290,9 @@ namespace Simulation.Qualeto
             new Simulation<T>(Fn.F<Run, T>(r => m.Invoke.Invoke(r.StartPoint)));
 
         /// <summary>
-        /// Enqueues the computation at every integration time point from the current one on, with
-        /// the given priority against the other events of the same time.
+        /// Enqueues the computation at every integration time point from the current one on, and
+        /// at the stages of the steps between them, with the given priority against the other
+        /// events of the same time.
         /// </summary>
         public static Eventive<Unit> EnqueueWithNextPhasedIntegTimesByPriority(int priority, Eventive<Unit> m) =>
             new Eventive<Unit>(Fn.F<Point, Unit>(p =>
@@ -298,8 +300,11 @@ namespace Simulation.Qualeto
                 int n = p.Phase == 0 ? p.Iteration : p.Iteration + 1;
                 for (int i = n; i < p.Specs.IterationCount; i++)
                 {
-                    Point target = p.Run.IntegPoint(i);
-                    p.Run.EventQueue.Enqueue(target.Time, Fn.F<Point, Unit>(_ => m.Invoke.Invoke(target)), priority);
+                    foreach (int phase in p.Specs.Phases(i))
+                    {
+                        Point target = p.Run.IntegPoint(i, phase);
+                        p.Run.EventQueue.Enqueue(target.Time, Fn.F<Point, Unit>(_ => m.Invoke.Invoke(target)), priority);
+                    }
                 }
                 return null;
             }));

@@ -389,7 +389,8 @@ namespace Simulation.Qualeto.Results
                 ResultValue<string>[] values = FormatStringValues(format, set).ToArray();
                 EventiveModule.EnqueueWithNextPhasedIntegTimesByPriority(int.MinValue, new Eventive<Unit>(FuncConvert.FromFunc<Point, Unit>(p =>
                 {
-                    IO.ResultTextWriter.Write(writer, p, values);
+                    if (p.Phase == 0)
+                        IO.ResultTextWriter.Write(writer, p, values);
                     return null;
                 }))).Invoke.Invoke(run.StartPoint);
                 return null;

@@ -78,10 +78,10 @@ namespace Simulation.Qualeto
 
         public double Time { get; }
 
-        /// <summary>The integration iteration whose time is the latest not after this point.</summary>
+        /// <summary>The integration iteration: the latest whose time is not after this point, or the one that a stage leads to.</summary>
         public int Iteration { get; }
 
-        /// <summary>The stage within the integration step; -1 when the point lies between the integration times.</summary>
+        /// <summary>0 at an integration time; 1 to 3 at the stages of the step that leads to the iteration; -1 between the integration times.</summary>
         public int Phase { get; }
 
         public override string ToString() => "Point(t = " + Time + ", n = " + Iteration + ", phase = " + Phase + ")";

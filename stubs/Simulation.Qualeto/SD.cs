@@ -82,48 +82,49 @@ namespace Simulation.Qualeto
                     values.Add(initial.Invoke.Invoke(run.IntegPoint(0)));
                 while (values.Count <= n)
                 {
-                    int m = values.Count - 1;
-                    double y = values[m];
+                    int next = values.Count;
+                    double y = values[next - 1];
                     double dt = run.Specs.DT;
-                    double next;
+                    double value;
                     switch (run.Specs.Method.Tag)
                     {
                         case Method.Tags.Euler:
-                            next = y + dt * Rate(m, 0);
+                            value = y + dt * Rate(next - 1, 0);
                             break;
                         case Method.Tags.RungeKutta2:
-                            next = y + dt / 2 * (Rate(m, 0) + Rate(m, 1));
+                            value = y + dt / 2 * (Rate(next - 1, 0) + Rate(next, 1));
                             break;
                         default:
-                            next = y + dt / 6 * (Rate(m, 0) + 2 * Rate(m, 1) + 2 * Rate(m, 2) + Rate(m, 3));
+                            value = y + dt / 6 * (Rate(next - 1, 0) + 2 * Rate(next, 1) + 2 * Rate(next, 2) + Rate(next, 3));
                             break;
                     }
-                    if (values.Count == m + 1)
-                        values.Add(next);
+                    if (values.Count == next)
+                        values.Add(value);
                 }
                 return values[n];
             }
 
-            /// <summary>The value at a stage within the step that starts at iteration m.</summary>
-            private double Stage(int m, int phase)
+            /// <summary>The value at a stage of the step that leads to iteration n.</summary>
+            private double Stage(int n, int phase)
             {
-                double y = Value(m);
+                double y = Value(n - 1);
                 double dt = run.Specs.DT;
                 if (run.Specs.Method.Tag == Method.Tags.RungeKutta4)
                 {
                     switch (phase)
                     {
                         case 1:
-                            return y + dt / 2 * Rate(m, 0);
+                            return y + dt / 2 * Rate(n - 1, 0);
                         case 2:
-                            return y + dt / 2 * Rate(m, 1);
+                            return y + dt / 2 * Rate(n, 1);
                         default:
-                            return y + dt * Rate(m, 2);
+                            return y + dt * Rate(n, 2);
                     }
                 }
-                return y + dt * Rate(m, 0);
+                return y + dt * Rate(n - 1, 0);
             }
 
+            /// <summary>The derivative at the point of the iteration and phase, computed once.</summary>
             private double Rate(int m, int phase)
             {
                 long key = (long)m * 4 + phase;

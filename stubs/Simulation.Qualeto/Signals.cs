@@ -286,16 +286,18 @@ namespace Simulation.Qualeto
                 int first = p.Phase == 0 ? p.Iteration : p.Iteration + 1;
                 EventiveModule.EnqueueWithNextPhasedIntegTimesByPriority(int.MaxValue, new Eventive<Unit>(Fn.F<Point, Unit>(q =>
                 {
-                    values[q.Iteration] = m.Invoke.Invoke(q);
+                    if (q.Phase == 0)
+                        values[q.Iteration] = m.Invoke.Invoke(q);
                     return null;
                 }))).Invoke.Invoke(p);
                 return new Dynamics<T>(Fn.F<Point, T>(q =>
                 {
-                    if (values.TryGetValue(q.Iteration, out T value))
+                    int n = Specs.GridIteration(q);
+                    if (values.TryGetValue(n, out T value))
                         return value;
                     value = m.Invoke.Invoke(q);
-                    if (q.Iteration >= first)
-                        values[q.Iteration] = value;
+                    if (n >= first && q.Phase == 0)
+                        values[n] = value;
                     return value;
                 }));
             }));

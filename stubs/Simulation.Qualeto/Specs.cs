@@ -113,16 +113,26 @@ namespace Simulation.Qualeto
 
         internal double IntegTime(int iteration) => StartTime + iteration * DT;
 
-        /// <summary>The time of a stage within the step of the given iteration.</summary>
+        /// <summary>
+        /// The stages of the step that comes to an iteration, in their order: the Runge-Kutta
+        /// stages 1 to 3 (or 1), then phase 0 at the integration time itself.
+        /// </summary>
+        internal int[] Phases(int iteration) =>
+            iteration == 0 || Method.Tag == Method.Tags.Euler ? new[] { 0 } :
+            Method.Tag == Method.Tags.RungeKutta2 ? new[] { 1, 0 } : new[] { 1, 2, 3, 0 };
+
+        /// <summary>
+        /// The time of a stage of the step that comes to the given iteration: phase 0 is the
+        /// integration time; the Runge-Kutta 4 stages 1 and 2 lie half a step before it.
+        /// </summary>
         internal double PhaseTime(int iteration, int phase)
         {
-            double t0 = IntegTime(iteration);
-            if (phase <= 0)
-                return t0;
-            if (Method.Tag == Method.Tags.RungeKutta4)
-                return phase == 3 ? t0 + DT : t0 + DT / 2;
-            return t0 + DT;
+            double t = IntegTime(iteration);
+            return Method.Tag == Method.Tags.RungeKutta4 && (phase == 1 || phase == 2) ? t - DT / 2 : t;
         }
+
+        /// <summary>The latest integration iteration whose value holds at the point.</summary>
+        internal static int GridIteration(Point p) => p.Phase > 0 ? p.Iteration - 1 : p.Iteration;
 
         /// <summary>The iteration whose time is the latest integration time not after t.</summary>
         internal int IterationAt(double t)
