@@ -257,31 +257,41 @@ namespace Simulation.Qualeto.Results
         internal override IEnumerable<ResultItem> Items => items;
     }
 
-    [CompilationMapping(SourceConstructFlags.Module)]
-    public static class ResultSourceModule
+    internal sealed class ArraySource : ResultSource
     {
-        /// <summary>A source with no values.</summary>
-        public static ResultSource Empty(string name, ResultId id) => new ItemSource(name, id);
+        private readonly ResultSource[] sources;
 
-        /// <summary>A source of the values of a computation in time.</summary>
-        internal static ResultSource FromDynamics<T>(string name, Dynamics<T> data, ResultId id) =>
-            new ItemSource(name, id, ResultItem.Of(name, id, new Eventive<T>(data.Invoke), ResultSignal.Unknown));
+        internal ArraySource(string name, ResultId id, ResultSource[] sources) : base(name, id)
+        {
+            this.sources = sources;
+        }
 
-        /// <summary>A source of the values of a reference, which signals its changes.</summary>
-        internal static ResultSource FromRef<T>(string name, Ref<T> r, ResultId id) =>
-            new ItemSource(name, id, ResultItem.Of(name, id, RefModule.Read(r),
-                ResultSignal.Of(SignalModule.Map(FuncConvert.FromFunc<T, Unit>(x => null), r.Changed))));
-
+        internal override IEnumerable<ResultItem> Items => sources.SelectMany(s => s.Items);
     }
 
-    /// <summary>The results of the resources, by name: each property of a resource is one value.</summary>
+    /// <summary>The results by name of the values and resources of a model: each property of a resource is one value.</summary>
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class ResultSourceExtensions
+    public static class ResultSourceModule
     {
         private static ResultItem Item<T>(string name, string property, Eventive<T> data) =>
             ResultItem.Of(name + "." + property, new ResultId(property), data, ResultSignal.Unknown);
 
-        public static ResultSource __n752b98d93435d9d359ea7689(string name, Queue queue, ResultId id) =>
+        /// <summary>A source with no values.</summary>
+        public static ResultSource Empty(string name, ResultId id) => new ItemSource(name, id);
+
+        /// <summary>A source of the values of a computation in time.</summary>
+        public static ResultSource FromDynamics<T>(string name, Dynamics<T> data, ResultId id) =>
+            new ItemSource(name, id, ResultItem.Of(name, id, new Eventive<T>(data.Invoke), ResultSignal.Unknown));
+
+        /// <summary>A source of the values of a reference, which signals its changes.</summary>
+        public static ResultSource FromRef<T>(string name, Ref<T> r, ResultId id) =>
+            new ItemSource(name, id, ResultItem.Of(name, id, RefModule.Read(r),
+                ResultSignal.Of(SignalModule.Map(FuncConvert.FromFunc<T, Unit>(x => null), r.Changed))));
+
+        /// <summary>A source made of the sources of an array's items.</summary>
+        public static ResultSource FromArray(string name, ResultSource[] items, ResultId id) => new ArraySource(name, id, items);
+
+        public static ResultSource FromQueue(string name, Queue queue, ResultId id) =>
             new ItemSource(name, id,
                 Item(name, "queueContent", QueueModule.Content(queue)),
                 Item(name, "queueContentStats", QueueModule.ContentStats(queue)),
@@ -290,7 +300,7 @@ namespace Simulation.Qualeto.Results
                 Item(name, "queueWaitTime", QueueModule.WaitTime(queue)),
                 Item(name, "queueNonZeroEntryWaitTime", QueueModule.NonZeroEntryWaitTime(queue)));
 
-        public static ResultSource __n752b98d93435d9d359ea7689<T>(string name, Facility<T> facility, ResultId id) =>
+        public static ResultSource FromFacility<T>(string name, Facility<T> facility, ResultId id) =>
             new ItemSource(name, id,
                 Item(name, "count", FacilityModule.Count(facility)),
                 Item(name, "countStats", FacilityModule.CountStats(facility)),
@@ -305,7 +315,7 @@ namespace Simulation.Qualeto.Results
                 Item(name, "holdingTime", FacilityModule.HoldingTime(facility)),
                 Item(name, "interrupted", FacilityModule.IsInterrupted(facility)));
 
-        public static ResultSource __n752b98d93435d9d359ea7689(string name, Storage storage, ResultId id) =>
+        public static ResultSource FromStorage(string name, Storage storage, ResultId id) =>
             new ItemSource(name, id,
                 Item(name, "capacity", new Eventive<int>(FuncConvert.FromFunc<Point, int>(p => storage.Capacity))),
                 Item(name, "content", StorageModule.Content(storage)),
@@ -320,7 +330,7 @@ namespace Simulation.Qualeto.Results
                 Item(name, "waitTime", StorageModule.WaitTime(storage)),
                 Item(name, "averageHoldingTime", StorageModule.AverageHoldingTime(storage)));
 
-        public static ResultSource __n752b98d93435d9d359ea7689<T>(string name, LinkChain<T> chain, ResultId id) =>
+        public static ResultSource FromLinkChain<T>(string name, LinkChain<T> chain, ResultId id) =>
             new ItemSource(name, id,
                 Item(name, "queueCount", LinkChainModule.QueueCount(chain)),
                 Item(name, "queueCountStats", LinkChainModule.QueueCountStats(chain)),
@@ -328,15 +338,11 @@ namespace Simulation.Qualeto.Results
                 Item(name, "waitTime", LinkChainModule.WaitTime(chain)),
                 Item(name, "averageResidenceTime", LinkChainModule.AverageResidenceTime(chain)));
 
-        public static ResultSource __n752b98d93435d9d359ea7689(string name, TransactCounter counter, ResultId id) =>
+        public static ResultSource FromTransactCounter(string name, TransactCounter counter, ResultId id) =>
             new ItemSource(name, id,
                 Item(name, "totalCount", TransactCounterModule.TotalCount(counter)),
                 Item(name, "count", TransactCounterModule.Count(counter)),
                 Item(name, "rate", TransactCounterModule.Rate(counter)));
-
-        public static ResultSource __n752b98d93435d9d359ea7689<T>(string name, Ref<T> r, ResultId id) => ResultSourceModule.FromRef(name, r, id);
-
-        public static ResultSource __n752b98d93435d9d359ea7689<T>(string name, Dynamics<T> data, ResultId id) => ResultSourceModule.FromDynamics(name, data, id);
     }
 
     /// <summary>The results of a run by name.</summary>
@@ -447,19 +453,19 @@ namespace Simulation.Qualeto.Results
         public ResultRefProxy<TimingStats<double>> CreateDoubleTimingStatsRefByName(TimingStats<double> initial, string name) => CreateRef(initial, name);
 
         public Lazy<Queue> CreateQueueRefByName(Lazy<Queue> value, string name) =>
-            CreateLazy(value, name, (n, x) => ResultSourceExtensions.__n752b98d93435d9d359ea7689(n, x, new ResultId(n)));
+            CreateLazy(value, name, (n, x) => ResultSourceModule.FromQueue(n, x, new ResultId(n)));
 
         public Lazy<Facility<FSharpMap<string, object>>> CreateDictionaryFacilityRefByName(Lazy<Facility<FSharpMap<string, object>>> value, string name) =>
-            CreateLazy(value, name, (n, x) => ResultSourceExtensions.__n752b98d93435d9d359ea7689(n, x, new ResultId(n)));
+            CreateLazy(value, name, (n, x) => ResultSourceModule.FromFacility(n, x, new ResultId(n)));
 
         public Lazy<Storage> CreateStorageRefByName(Lazy<Storage> value, string name) =>
-            CreateLazy(value, name, (n, x) => ResultSourceExtensions.__n752b98d93435d9d359ea7689(n, x, new ResultId(n)));
+            CreateLazy(value, name, (n, x) => ResultSourceModule.FromStorage(n, x, new ResultId(n)));
 
         public Lazy<LinkChain<FSharpMap<string, object>>> CreateDictionaryLinkChainRefByName(Lazy<LinkChain<FSharpMap<string, object>>> value, string name) =>
-            CreateLazy(value, name, (n, x) => ResultSourceExtensions.__n752b98d93435d9d359ea7689(n, x, new ResultId(n)));
+            CreateLazy(value, name, (n, x) => ResultSourceModule.FromLinkChain(n, x, new ResultId(n)));
 
         public Lazy<TransactCounter> CreateTransactCounterRefByName(Lazy<TransactCounter> value, string name) =>
-            CreateLazy(value, name, (n, x) => ResultSourceExtensions.__n752b98d93435d9d359ea7689(n, x, new ResultId(n)));
+            CreateLazy(value, name, (n, x) => ResultSourceModule.FromTransactCounter(n, x, new ResultId(n)));
 
         public Lazy<Ref<T>> CreateReferenceComputationRefByName<T>(Lazy<Ref<T>> value, string name) =>
             CreateLazy(value, name, (n, x) => ResultSourceModule.FromRef(n, x, new ResultId(n)));
