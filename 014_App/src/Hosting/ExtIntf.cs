@@ -37,12 +37,12 @@ namespace Hosting
 		{
 			// Valid only after MoveNext returned true; before that, or after the end, the source's
 			// Current throws.
-			get { return ((INotifyChannel)source.Current).Channel; }
+			get { return ((INotifyChannel)source.Current).Channel(); }
 		}
 
 		object IEnumerator.Current
 		{
-			get { return ((INotifyChannel)source.Current).Channel; }
+			get { return ((INotifyChannel)source.Current).Channel(); }
 		}
 
 		// the underlying enumerator
@@ -82,12 +82,12 @@ namespace App.Adapters
 		public INotifyContext GetCurrentImage()
 		{
 			// Valid only after MoveNext returned true.
-			return ((INotifyTopic)source.Current).Topic;
+			return ((INotifyTopic)source.Current).Topic();
 		}
 
 		object IEnumerator.Current
 		{
-			get { return ((INotifyTopic)source.Current).Topic; }
+			get { return ((INotifyTopic)source.Current).Topic(); }
 		}
 
 		// the underlying enumerator
@@ -123,12 +123,12 @@ namespace App.Adapters
 		// the current record
 		public IRecordReader CurrentBinding
 		{
-			get { return ((IItemSource)source.Current).Record; }
+			get { return ((IItemSource)source.Current).GetReader(); }
 		}
 
 		object IEnumerator.Current
 		{
-			get { return ((IItemSource)source.Current).Record; }
+			get { return ((IItemSource)source.Current).GetReader(); }
 		}
 
 		// the underlying enumerator

@@ -131,10 +131,10 @@ namespace Hosting
 			foreach (INotifyState h in fonts.Owner())
 			{
 				// Dirty states are skipped, and a font already listed is not added again.
-				if (!h.IsDirty && !(fontItems.Contains(h.Snapshot)))
+				if (!h.IsDirty() && !(fontItems.Contains(h.Snapshot())))
 					{
-						fontItems.Add(h.Snapshot);
-						nameItems.Add(h.Snapshot.Name);
+						fontItems.Add(h.Snapshot());
+						nameItems.Add(h.Snapshot().Name);
 					}
 			}
 			

@@ -81,7 +81,7 @@ namespace Hosting
 
     public interface INotifyOwner
     {
-        OwnerInfo Owner();
+        IStateSequence Owner();
     }
 
     public interface INotifyChannel
@@ -91,7 +91,7 @@ namespace Hosting
 
     public interface INotifyRoute
     {
-        RouteInfo Route();
+        IContextSequence Route();
     }
 
     public interface INotifyTopic

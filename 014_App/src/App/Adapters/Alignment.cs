@@ -8,7 +8,7 @@ namespace App.Adapters
     [TypeConverter(typeof(TableTypeConverter))]
     public enum Alignment
     {
-        Near = 0,
-        Far = 1,
+        Linear = 0,
+        Step = 1,
     }
 }

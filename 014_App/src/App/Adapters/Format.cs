@@ -231,7 +231,7 @@ namespace App.Adapters
 			ArrayList contents = new ArrayList();
 			foreach (object obj in templates.GetCombinedEnumerable()) 
 			{
-				TemplateKeyList tpl = ((IRecordReader)obj).TemplatePairList;
+				RecordBuffer tpl = ((IRecordReader)obj).GetBuffer();
 				if (tpl != null) 
 				{
 					foreach (TemplateKey h in tpl) 

@@ -15,10 +15,10 @@ namespace App.Adapters
 			xs = null;
 			ys = null;
 			rows = null;
-			bounds = PlotModel.DefaultBounds();
-			graphType = PlotModel.DefaultTable();
-			cardinality = PlotModel.DefaultSteps();
-			epsilon = PlotModel.DefaultTolerance();
+			bounds = PlotModel.DefaultBounds;
+			graphType = PlotModel.DefaultTable;
+			cardinality = PlotModel.DefaultSteps;
+			epsilon = PlotModel.DefaultTolerance;
 			template = null;
 		}
 
@@ -41,11 +41,11 @@ namespace App.Adapters
 			xs = x;
 			ys = y;
 			rows = rowIds;
-			bounds = model.Bounds();
-			graphType = model.Table();
-			cardinality = model.Steps();
-			epsilon = model.Tolerance();
-			template = model.Selection();
+			bounds = model.Bounds;
+			graphType = model.Table;
+			cardinality = model.Steps;
+			epsilon = model.Tolerance;
+			template = model.Selection;
 		}
 
 		/// <summary>
@@ -73,11 +73,11 @@ namespace App.Adapters
 				ys = null;
 				rows = null;
 			}
-			bounds = model.Bounds();
-			graphType = model.Table();
-			cardinality = model.Steps();
-			epsilon = model.Tolerance();
-			template = model.Selection();
+			bounds = model.Bounds;
+			graphType = model.Table;
+			cardinality = model.Steps;
+			epsilon = model.Tolerance;
+			template = model.Selection;
 		}
 
 		public override string ToString()
@@ -241,10 +241,10 @@ namespace App.Adapters
 		{
 			// Each part is written only when it differs from the PlotModel default; ReadXml
 			// restores defaults for absent parts.
-			var hasBounds = bounds != PlotModel.DefaultBounds();
-			var hasType = graphType != PlotModel.DefaultTable();
-			var hasCardinality = cardinality != PlotModel.DefaultSteps();
-			var hasEpsilon = epsilon != PlotModel.DefaultTolerance();
+			var hasBounds = bounds != PlotModel.DefaultBounds;
+			var hasType = graphType != PlotModel.DefaultTable;
+			var hasCardinality = cardinality != PlotModel.DefaultSteps;
+			var hasEpsilon = epsilon != PlotModel.DefaultTolerance;
 			// A data element is needed when cardinality or epsilon is non-default even with no
 			// points.
 			var hasData = hasCardinality || hasEpsilon || !IsEmpty();
@@ -269,7 +269,7 @@ namespace App.Adapters
 				{
 					// A template found in the shared set is written as a 1-based reference; e.g.
 					// index 0 becomes template-id="1".
-					int templateIndex = resources.Templates().IndexOf(template);
+					int templateIndex = resources.Templates.IndexOf(template);
 					if (templateIndex >= 0)
 					{
 						writer.WriteStartElement("ref-template");
@@ -280,8 +280,8 @@ namespace App.Adapters
 					else
 					{
 						writer.WriteStartElement("template");
-						writer.WriteAttributeString("format", template.Format());
-						writer.WriteString(template.Content());
+						writer.WriteAttributeString("format", template.Format);
+						writer.WriteString(template.Content);
 						writer.WriteEndElement();
 					}
 				}
@@ -319,10 +319,10 @@ namespace App.Adapters
 		/// </summary>
 		public virtual void WriteXml(global::System.Xml.XmlWriter writer, string elementName)
 		{
-			var hasBounds = bounds != PlotModel.DefaultBounds();
-			var hasType = graphType != PlotModel.DefaultTable();
-			var hasCardinality = cardinality != PlotModel.DefaultSteps();
-			var hasEpsilon = epsilon != PlotModel.DefaultTolerance();
+			var hasBounds = bounds != PlotModel.DefaultBounds;
+			var hasType = graphType != PlotModel.DefaultTable;
+			var hasCardinality = cardinality != PlotModel.DefaultSteps;
+			var hasEpsilon = epsilon != PlotModel.DefaultTolerance;
 			var hasData = hasCardinality || hasEpsilon || !IsEmpty();
 			var hasTemplate = template != null;
 			if (hasBounds || hasType || hasData || hasTemplate)
@@ -342,8 +342,8 @@ namespace App.Adapters
 				if (hasTemplate)
 				{
 					writer.WriteStartElement("template");
-					writer.WriteAttributeString("format", template.Format());
-					writer.WriteString(template.Content());
+					writer.WriteAttributeString("format", template.Format);
+					writer.WriteString(template.Content);
 					writer.WriteEndElement();
 				}
 				if (hasData)
@@ -405,24 +405,24 @@ namespace App.Adapters
 							// Each child kind is taken only once; later duplicates are skipped.
 							if (!boundsRead && reader.IsStartElement("bounds"))
 							{
-								model.Bounds(ReadBounds(reader));
+								model.Bounds = ReadBounds(reader);
 								boundsRead = true;
 							}
 							if (!typeRead && reader.IsStartElement("type"))
 							{
-								model.Table(TableTypeConverter.FromDisplayName(reader.ReadString()));
+								model.Table = TableTypeConverter.FromDisplayName(reader.ReadString());
 								typeRead = true;
 							}
 							// A reference and an inline template share one flag, so whichever
 							// comes first wins.
 							if (!templateRead && reader.IsStartElement("ref-template"))
 							{
-								model.Selection(ReadTemplateRef(reader, resources.Templates()));
+								model.Selection = ReadTemplateRef(reader, resources.Templates);
 								templateRead = true;
 							}
 							if (!templateRead && reader.IsStartElement("template"))
 							{
-								model.Selection(ReadTemplate(reader));
+								model.Selection = ReadTemplate(reader);
 								templateRead = true;
 							}
 							if (!dataRead && reader.IsStartElement("data"))
@@ -431,11 +431,11 @@ namespace App.Adapters
 								var epsilonText = reader.GetAttribute("epsilon");
 								if (cardText != null)
 								{
-									model.Steps(global::System.Xml.XmlConvert.ToInt32(cardText));
+									model.Steps = global::System.Xml.XmlConvert.ToInt32(cardText);
 								}
 								if (epsilonText != null)
 								{
-									model.Tolerance(global::System.Xml.XmlConvert.ToDouble(epsilonText));
+									model.Tolerance = global::System.Xml.XmlConvert.ToDouble(epsilonText);
 								}
 								// ReadPoints consumes up to the end of data, so the outer loop
 								// resumes after it.
@@ -486,17 +486,17 @@ namespace App.Adapters
 						{
 							if (!boundsRead && reader.IsStartElement("bounds"))
 							{
-								model.Bounds(ReadBounds(reader));
+								model.Bounds = ReadBounds(reader);
 								boundsRead = true;
 							}
 							if (!typeRead && reader.IsStartElement("type"))
 							{
-								model.Table(TableTypeConverter.FromDisplayName(reader.ReadString()));
+								model.Table = TableTypeConverter.FromDisplayName(reader.ReadString());
 								typeRead = true;
 							}
 							if (!templateRead && reader.IsStartElement("template"))
 							{
-								model.Selection(ReadTemplate(reader));
+								model.Selection = ReadTemplate(reader);
 								templateRead = true;
 							}
 							if (!dataRead && reader.IsStartElement("data"))
@@ -505,11 +505,11 @@ namespace App.Adapters
 								var epsilonText = reader.GetAttribute("epsilon");
 								if (cardText != null)
 								{
-									model.Steps(global::System.Xml.XmlConvert.ToInt32(cardText));
+									model.Steps = global::System.Xml.XmlConvert.ToInt32(cardText);
 								}
 								if (epsilonText != null)
 								{
-									model.Tolerance(global::System.Xml.XmlConvert.ToDouble(epsilonText));
+									model.Tolerance = global::System.Xml.XmlConvert.ToDouble(epsilonText);
 								}
 								ReadPoints(reader, xList, yList, rowList);
 								dataRead = true;
@@ -533,8 +533,8 @@ namespace App.Adapters
 		{
 			// template-id is 1-based as written by WriteXml; e.g. "1" reads entry 0.
 			var index = global::System.Xml.XmlConvert.ToInt32(reader.GetAttribute("template-id")) - 1;
-			var format = table.Formats()[index] as string;
-			var content = table.Contents()[index] as string;
+			var format = table.Formats[index] as string;
+			var content = table.Contents[index] as string;
 			return new TemplateKey(format, content);
 		}
 
@@ -549,7 +549,7 @@ namespace App.Adapters
 		private static global::App.Core.RectangleD ReadBounds(global::System.Xml.XmlReader reader)
 		{
 			// A missing p or dp keeps that part of the default bounds.
-			global::App.Core.RectangleD result = PlotModel.DefaultBounds();
+			global::App.Core.RectangleD result = PlotModel.DefaultBounds;
 			if (!reader.IsEmptyElement)
 			{
 				var locationRead = false;
@@ -608,10 +608,10 @@ namespace App.Adapters
 			if (graphText == null)
 			{
 				// Unlike WriteXml, points and template are not considered here.
-				var hasBounds = bounds != PlotModel.DefaultBounds();
-				var hasType = graphType != PlotModel.DefaultTable();
-				var hasCardinality = cardinality != PlotModel.DefaultSteps();
-				var hasEpsilon = epsilon != PlotModel.DefaultTolerance();
+				var hasBounds = bounds != PlotModel.DefaultBounds;
+				var hasType = graphType != PlotModel.DefaultTable;
+				var hasCardinality = cardinality != PlotModel.DefaultSteps;
+				var hasEpsilon = epsilon != PlotModel.DefaultTolerance;
 				// When all settings are default graphText stays null and null is returned, so the
 				// check repeats on every call.
 				if (hasBounds || hasType || hasCardinality || hasEpsilon)

@@ -5,6 +5,6 @@ namespace App.Adapters
     /// </summary>
     public interface IItemProvider
     {
-        CombinedEnumerable GetCombinedEnumerable();
+        IRecordSequence GetCombinedEnumerable();
     }
 }

@@ -223,10 +223,10 @@ namespace App.Adapters
 			{
 				// An entry is taken only if it has an image, is not enabled and the same image
 				// object is not already listed.
-				if (entry.Context != null && !entry.IsEnabled && !imageList.Contains(entry.Context))
+				if (entry.Context() != null && !entry.IsEnabled() && !imageList.Contains(entry.Context()))
 				{
-					ImageData image = entry.Context;
-					string name = entry.Label;
+					ImageData image = entry.Context();
+					string name = entry.Label();
 					string text = GeometryCodec.BytesToBase64(image.Data);
 					// Images with identical bytes are shared: the entry is pointed at the first
 					// stored copy instead of adding a duplicate.
