@@ -313,6 +313,46 @@ namespace Contracts
 		/// <summary>
 		/// Initializes a new instance of the class.
 		/// </summary>
+		/// <summary>
+		/// Inserts an item for the specified subdomain.
+		/// </summary>
+		private void InsertItem(int index, string name, Subdomain subdomain)
+		{
+			Insert(index, name, new SubdomainItem(subdomain));
+		}
+
+		/// <summary>
+		/// Creates, from the parent of the collection, the subdomain of an item that has none and
+		/// puts it at the item's position.
+		/// </summary>
+		private void CreateSubdomain(int index, SubdomainItem item)
+		{
+			Subdomain subdomain = (Subdomain)template.Create();
+			subdomain.GetCaption().SetTextId(GetItemName(index));
+			item.SetSubdomain(subdomain);
+			subdomains.InsertSubdomain(index, subdomain);
+		}
+
+		/// <summary>
+		/// Moves the subdomain of an item to the item's position and gives it the item's name.
+		/// </summary>
+		private void UpdateSubdomain(int index, SubdomainItem item)
+		{
+			Subdomain subdomain = item.GetSubdomain();
+			int current = subdomains.IndexOf(subdomain);
+			if (current != index)
+			{
+				subdomains.RemoveAt(current);
+				subdomains.InsertSubdomain(index, subdomain);
+			}
+			string name = GetItemName(index);
+			if (subdomain.GetName() != name)
+			{
+				subdomain.GetCaption().SetTextId(name);
+				subdomains.SetItemName(index, name);
+			}
+		}
+
 		public SubdomainRegistry()
 		{
 			// A fresh object, so the tag cannot clash with any key used elsewhere.

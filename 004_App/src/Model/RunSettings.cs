@@ -16,7 +16,7 @@ namespace Model
 
         private long runTick;
 
-        private Measure taskMode;
+        private TaskMode taskMode;
 
         private int runCount;
 
@@ -57,10 +57,10 @@ namespace Model
         /// <summary>
         /// The default task mode.
         /// </summary>
-        protected virtual Measure DefaultTaskMode()
+        protected virtual TaskMode DefaultTaskMode()
         {
 
-            return default(Measure);
+            return default(TaskMode);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Model
         /// <summary>
         /// Gets the task mode.
         /// </summary>
-        public Measure GetTaskMode()
+        public TaskMode GetTaskMode()
         {
 
             return this.taskMode;
@@ -151,7 +151,7 @@ namespace Model
         /// <summary>
         /// Sets the task mode.
         /// </summary>
-        public void SetTaskMode(Measure value)
+        public void SetTaskMode(TaskMode value)
         {
             if (this.taskMode != value)
             {

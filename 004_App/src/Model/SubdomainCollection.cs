@@ -149,6 +149,59 @@ namespace Model
 			}
 		}
 
+		protected override void OnItemInserted(int index, object item)
+		{
+			base.OnItemInserted(index, item);
+			if (changed != null)
+			{
+				changed(this, new SubdomainChange(index, (Subdomain)item));
+			}
+		}
+
+		protected override void OnItemRemoved(int index, object item)
+		{
+			base.OnItemRemoved(index, item);
+			if (refreshed != null)
+			{
+				refreshed(this, new SubdomainChange(index, (Subdomain)item));
+			}
+		}
+
+		/// <summary>
+		/// Inserts a subdomain at the specified index.
+		/// </summary>
+		public void InsertSubdomain(int index, Subdomain subdomain)
+		{
+			Insert(index, subdomain.GetName(), subdomain);
+		}
+
+		/// <summary>
+		/// Reads the subdomains section, if the reader stands on it, adding each subdomain made by
+		/// the parent in the order of the section.
+		/// </summary>
+		public bool ReadXml(XmlReader reader)
+		{
+			if (!reader.IsStartElement("subdomains"))
+			{
+				return false;
+			}
+			Clear();
+			if (reader.IsEmptyElement)
+			{
+				reader.Read();
+				return true;
+			}
+			reader.ReadStartElement("subdomains");
+			while (reader.IsStartElement("subdomain"))
+			{
+				Subdomain subdomain = (Subdomain)parent.Create();
+				subdomain.ReadXml(reader);
+				InsertSubdomain(Count, subdomain);
+			}
+			reader.ReadEndElement();
+			return true;
+		}
+
 		protected virtual void OnDeactivating(EventArgs e)
 		{
 		}

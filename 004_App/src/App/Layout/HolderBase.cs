@@ -1,0 +1,9 @@
+namespace App.Layout
+{
+    /// <summary>
+    /// The data of the validation of an item of a list.
+    /// </summary>
+    public class HolderBase : Model.StateArgs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Auxiliaries2
+{
+    /// <summary>
+    /// The data of a change of an item of a list.
+    /// </summary>
+    public class SourceBase : Model.ChildChange
+    {
+    }
+}

@@ -1,0 +1,142 @@
+using System.IO;
+using System.Xml;
+using Contracts;
+using Model;
+using Xunit;
+
+namespace RenreNex.Tests
+{
+    public class ModelRulesTests
+    {
+        private sealed class Content : global::App.Views.ViewHost
+        {
+            public Content(string name) : base(name)
+            {
+            }
+        }
+
+        private sealed class SubdomainTemplate : Template
+        {
+            public override Domain Create()
+            {
+                return new Subdomain(new Content("new"));
+            }
+        }
+
+        private static Subdomain NewSubdomain(string name, string title)
+        {
+            Subdomain subdomain = new Subdomain(new Content(name));
+            subdomain.GetCaption().SetTextId(name);
+            subdomain.GetCaption().SetText(title);
+            return subdomain;
+        }
+
+        private static string Write(System.Action<XmlWriter> write)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                write(writer);
+            }
+            return text.ToString();
+        }
+
+        private static XmlReader Reader(string xml)
+        {
+            XmlReader reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { IgnoreComments = true, IgnoreWhitespace = true });
+            reader.MoveToContent();
+            return reader;
+        }
+
+        [Fact]
+        public void SubdomainsAreWrittenWithIdsAndNamesAndReadBackInOrder()
+        {
+            SubdomainCollection written = new SubdomainCollection(new SubdomainTemplate());
+            written.InsertSubdomain(0, NewSubdomain("inflow", "Inflow part"));
+            written.InsertSubdomain(1, NewSubdomain("storage", "Storage part"));
+
+            string xml = Write(writer => written.WriteXml(writer));
+            Assert.Contains("<subdomain id=\"1\" text-id=\"inflow\" text=\"Inflow part\"", xml);
+            Assert.Contains("<subdomain id=\"2\" text-id=\"storage\" text=\"Storage part\"", xml);
+
+            SubdomainCollection read = new SubdomainCollection(new SubdomainTemplate());
+            Assert.True(read.ReadXml(Reader(xml)));
+            Assert.Equal(2, read.Count);
+            Assert.Equal("inflow", read.GetSubdomain(0).GetName());
+            Assert.Equal("Storage part", read.GetSubdomain(1).GetCaption().GetText());
+        }
+
+        [Fact]
+        public void EmptySubdomainsWriteNothing()
+        {
+            Assert.Equal("", Write(writer => new SubdomainCollection(new SubdomainTemplate()).WriteXml(writer)));
+        }
+
+        [Theory]
+        [InlineData("0")]
+        [InlineData("one")]
+        public void SubdomainWithBadIdIsRefused(string id)
+        {
+            XmlReader reader = Reader("<subdomain id=\"" + id + "\" text-id=\"a\" text=\"A\" />");
+            XmlException error = Assert.Throws<XmlException>(() => NewSubdomain("x", "X").ReadXml(reader));
+            Assert.Equal("The subdomain id is not valid.", error.Message);
+        }
+
+        [Fact]
+        public void RegistryEditsReachTheSubdomainsWhenSynchronized()
+        {
+            SubdomainCollection subdomains = new SubdomainCollection(new SubdomainTemplate());
+            Subdomain kept = NewSubdomain("kept", "Kept");
+            subdomains.InsertSubdomain(0, kept);
+            subdomains.InsertSubdomain(1, NewSubdomain("dropped", "Dropped"));
+            SubdomainRegistry registry = new SubdomainRegistry();
+            registry.SetSubdomainCollection(subdomains);
+            Assert.Equal(2, registry.Count);
+
+            registry.SetItemName(0, "renamed");
+            registry.RemoveAt(1);
+            registry.Insert(1, "added", new SubdomainItem(null));
+            Assert.True(registry.IsBusy());
+            registry.Synchronize();
+
+            Assert.False(registry.IsBusy());
+            Assert.Equal(2, subdomains.Count);
+            Assert.Same(kept, subdomains.GetSubdomain(0));
+            Assert.Equal("renamed", kept.GetName());
+            Assert.Equal("added", subdomains.GetSubdomain(1).GetName());
+            Assert.False(subdomains.GetSubdomain(1) == kept);
+        }
+
+        [Fact]
+        public void RunSettingsAreWrittenOnlyWhenChangedAndReadBack()
+        {
+            RunSettings unchanged = new RunSettings();
+            Assert.Equal("", Write(writer => unchanged.WriteXml(writer)));
+
+            RunSettings written = new RunSettings();
+            written.SetRunStep(0.5);
+            written.SetRunCount(20);
+            written.SetRunLive(true);
+            written.SetTaskMode(TaskMode.MonteCarlo);
+            string xml = Write(writer => written.WriteXml(writer));
+
+            RunSettings read = new RunSettings();
+            read.SetRunCount(7);
+            Assert.True(read.ReadXml(Reader(xml)));
+            Assert.Equal(0.5, read.GetRunStep());
+            Assert.Equal(20, read.GetRunCount());
+            Assert.True(read.GetRunLive());
+            Assert.Equal(TaskMode.MonteCarlo, read.GetTaskMode());
+            Assert.Equal(0L, read.GetRunTick());
+        }
+
+        [Fact]
+        public void RunSettingsMissingFromTheReaderAreLeftAlone()
+        {
+            RunSettings settings = new RunSettings();
+            settings.SetRunCount(4);
+            Assert.False(settings.ReadXml(Reader("<parameters />")));
+            Assert.Equal(4, settings.GetRunCount());
+        }
+    }
+}
