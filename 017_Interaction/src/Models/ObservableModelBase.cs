@@ -1,6 +1,7 @@
 namespace Models
 {
     using System;
+    using System.Runtime.CompilerServices;
     using Avalonia.Input;
     using Bindings;
     using Microsoft.FSharp.Control;
