@@ -470,7 +470,7 @@ public class LexemeCollection: CollectionBase
     protected virtual void OnItemInserted(Lexeme lexeme, int index)
     {
         if (ItemInserted != null) {
-            ItemInserted(this, new ItemEventArgs(lexeme, index));
+            ItemInserted(this, new TemplateEventArgs(lexeme, index));
         }
     }
 
@@ -482,7 +482,7 @@ public class LexemeCollection: CollectionBase
     protected virtual void OnItemRemoved(Lexeme lexeme, int index)
     {
         if (ItemRemoved != null) {
-            ItemRemoved(this, new ItemEventArgs(lexeme, index));
+            ItemRemoved(this, new TemplateEventArgs(lexeme, index));
         }
     }
 

@@ -8,9 +8,9 @@ namespace App
   public delegate void SeriesChangedHandler(object sender, ProjectPopupEventArgs e);
   public delegate void StyleChangedHandler(object sender, ItemEventArgs e);
   public delegate void TemplateChangedHandler(object sender, TemplateEventArgs e);
-  public delegate void AxisChangedHandler(object sender, StyleEventArgs e);
+  public delegate void AxisChangedHandler(object sender, LexemeSetEventArgs e);
   public delegate void LegendChangedHandler(object sender, LexemeEventArgs e);
   public delegate void ItemChangedHandler(object sender, ItemEventArgs e);
-  public delegate void ViewChangedHandler(object sender, ViewEventArgs e);
-  public delegate void NoteChangedHandler(object sender, NoteEventArgs e);
+  public delegate void ViewChangedHandler(object sender, FileEntryIndexEventArgs e);
+  public delegate void NoteChangedHandler(object sender, FileEntryReplacedEventArgs e);
 }

@@ -18,7 +18,17 @@ namespace Commands
 		Option5,
 		Option6,
 		Option7,
-		Option8
+		Option8,
+		Line = Default,
+		Lines = Default,
+		FillUpperArea = Option1,
+		FillLowerArea = Option2,
+		Points = Option3,
+		Sticks = Option4,
+		ConnectLine = Option5,
+		HorizStairs = Option6,
+		VertStairs = Option7,
+		BeforeHorizStairs = Option8
 	}
 	
 	/// <summary>
