@@ -365,6 +365,18 @@ namespace Charts
 			Series = series;
 			Indices = indices;
 		}
+
+		/// <summary>
+		/// Adds the recorded pairs at the given indexes to the line, in order.
+		/// </summary>
+		public override Unit Invoke(Simulation.Qualeto.Point point)
+		{
+			foreach (int i in Indices)
+			{
+				AddPoint(Points, Series, i).Invoke.Invoke(point);
+			}
+			return null;
+		}
 	}
 
 	internal sealed class ConstantLineSeries : FSharpFunc<Simulation.Qualeto.Point, LineSeries>
@@ -553,6 +565,18 @@ namespace Charts
 		{
 			Model = model;
 			Series = series;
+		}
+
+		/// <summary>
+		/// Adds every line to the model, in order.
+		/// </summary>
+		public override Unit Invoke(Simulation.Qualeto.Point point)
+		{
+			foreach (LineSeries series in Series)
+			{
+				AddSeries(Model, series).Invoke.Invoke(point);
+			}
+			return null;
 		}
 	}
 

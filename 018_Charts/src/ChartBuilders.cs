@@ -51,7 +51,7 @@ namespace Charts
         {
             // The palette is read through selfRef, so CheckThis must pass before any colour can be
             // picked.
-            OxyPlot.OxyColor[] array = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(@this.selfRef.contents).Palette();
+            OxyPlot.OxyColor[] array = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(@this.selfRef.contents).Palette;
             // The modulo wraps the index around the palette, so indices past its length reuse
             // colours from the start. An empty palette would make this a division by zero.
             return array[i % array.Length];
@@ -192,6 +192,19 @@ namespace Charts
             
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public Simulation.Qualeto.Eventive<double> Signal;
+
+            /// <summary>
+            /// Adds the signal's current value to the list of its series.
+            /// </summary>
+            public override Unit Invoke(Simulation.Qualeto.Point p)
+            {
+                double value = this.Signal.Invoke.Invoke(p);
+                lock (this.State)
+                {
+                    this.Buffer.contents[this.Index].Add(value);
+                }
+                return null;
+            }
         }
         [global::System.Serializable]
         internal sealed partial class RecordAllClosure : FSharpFunc<Simulation.Qualeto.Point, Unit>
@@ -213,6 +226,18 @@ namespace Charts
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public IEnumerable<int> Indices;
+
+            /// <summary>
+            /// Records every signal in turn.
+            /// </summary>
+            public override Unit Invoke(Simulation.Qualeto.Point p)
+            {
+                foreach (int i in this.Indices)
+                {
+                    ChartBuilders.CreateRecorder(this.Buffer, this.Source, this.Signals, i).Invoke.Invoke(p);
+                }
+                return null;
+            }
         }
         [global::System.Serializable]
         internal sealed class RecordAllAction : FSharpFunc<Simulation.Qualeto.Point, Unit>
@@ -277,7 +302,7 @@ namespace Charts
             {
                 // The time argument is ignored. The check always asks the owner's Condition, read
                 // through selfRef.
-                return LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Condition();
+                return LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Condition;
             }
             public ChartProvider2 Owner;
         }
@@ -302,6 +327,46 @@ namespace Charts
             public object Source;
             public PredefinedSignalSet Signals;
             public ResultSet Results;
+
+            /// <summary>
+            /// Starts the run: the results pass through the transform and the reducer, the first
+            /// run names the series, and at the stop time each value is recorded when the
+            /// condition holds.
+            /// </summary>
+            public override IDisposable Invoke(Simulation.Qualeto.Point p)
+            {
+                ChartProvider2 provider = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents);
+                ResultSet results = provider.Reducer.Invoke(provider.Transform.Invoke(this.Results));
+                ResultValue<double>[] values = SeqModule.ToArray<ResultValue<double>>(ResultSetModule.DoubleValues(results));
+                Eventive<double>[] signals = new Eventive<double>[values.Length];
+                for (int i = 0; i < values.Length; i++)
+                    signals[i] = values[i].Data;
+                lock (this.Source)
+                {
+                    if (this.Names.contents.Length == 0 && values.Length > 0)
+                    {
+                        string[] names = new string[values.Length];
+                        System.Collections.Generic.List<double>[] lists = new System.Collections.Generic.List<double>[values.Length];
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            names[i] = values[i].Name;
+                            lists[i] = new System.Collections.Generic.List<double>();
+                        }
+                        this.Buffer.contents = lists;
+                        this.Names.contents = names;
+                    }
+                }
+                FSharpFunc<double, Eventive<Unit>> record = ChartBuilders.CreateRecorderFactory<double>(this.Buffer, this.Source, signals);
+                FSharpFunc<double, Eventive<bool>> check = new ActiveCheck(this.Owner);
+                FSharpFunc<double, Eventive<Unit>> handler = FuncConvert.FromFunc<double, Eventive<Unit>>(t =>
+                    new Eventive<Unit>(FuncConvert.FromFunc<Simulation.Qualeto.Point, Unit>(q =>
+                    {
+                        if (check.Invoke(t).Invoke.Invoke(q))
+                            record.Invoke(t).Invoke.Invoke(q);
+                        return null;
+                    })));
+                return this.Signals.SignalInStopTime.Subscribe(handler).Invoke.Invoke(p);
+            }
         }
         [global::System.Serializable]
         internal sealed class IsFiniteFilter : FSharpFunc<double, bool>
@@ -350,24 +415,24 @@ namespace Charts
                 this.Owner.hostPanel.Children.Clear();
                 TextBlock textBlock = new TextBlock();
                 textBlock.FontWeight = FontWeight.Bold;
-                textBlock.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Title();
+                textBlock.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Title;
                 textBlock.HorizontalAlignment = HorizontalAlignment.Center;
                 textBlock.Margin = new Thickness(0.0, 20.0, 0.0, 10.0);
                 this.Owner.hostPanel.Children.Add(textBlock);
                 // The subtitle block is added only when the subtitle is not empty, so no gap is
                 // left when there is no subtitle.
-                bool flag = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Subtitle() != "";
+                bool flag = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Subtitle != "";
                 if (flag)
                 {
                     TextBlock textBlock2 = new TextBlock();
-                    textBlock2.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Subtitle();
+                    textBlock2.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Subtitle;
                     textBlock2.Margin = new Thickness(0.0, 10.0, 0.0, 10.0);
                     this.Owner.hostPanel.Children.Add(textBlock2);
                 }
                 Image image = new Image();
-                image.Width = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Size();
+                image.Width = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).Size;
                 // The image height comes from ComputeThreshold, while its width comes from Size.
-                image.Height = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).ComputeThreshold();
+                image.Height = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(this.Owner.selfRef.contents).ComputeThreshold;
                 image.Source = this.Image;
                 image.HorizontalAlignment = HorizontalAlignment.Left;
                 this.Owner.hostPanel.Children.Add(image);
@@ -388,6 +453,14 @@ namespace Charts
             
             public object source;
 
+            internal ChartRenderer(ChartProvider2 provider, FSharpRef<string[]> names, FSharpRef<System.Collections.Generic.List<double>[]> lists, object source)
+            {
+                this.@this = provider;
+                this.namesChain = names;
+                this.listChain = lists;
+                this.source = source;
+            }
+
             /// <summary>
             /// Nothing needs to be prepared before rendering starts.
             /// </summary>
@@ -401,6 +474,45 @@ namespace Charts
                 // buffer references, so values recorded in different runs end up in the same
                 // lists.
                 return new Eventive<IDisposable>(new RenderSimulation(@this, namesChain, listChain, source, signalSet, resultSet));
+            }
+
+            /// <summary>
+            /// After the last run the finite values of every series are put into common bins, one
+            /// bar per series in each bin, and the chart is drawn at the provider's size; the
+            /// panel is rebuilt on the UI thread.
+            /// </summary>
+            void IExperimentRenderer.EndRendering()
+            {
+                ChartProvider2 provider = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider2>(@this.selfRef.contents);
+                double[][] data;
+                lock (source)
+                {
+                    FSharpFunc<System.Collections.Generic.List<double>, IEnumerable<double>> finite = new FilterValues(IsFiniteFilter.Instance);
+                    data = new double[listChain.contents.Length][];
+                    for (int i = 0; i < data.Length; i++)
+                        data[i] = SeqModule.ToArray<double>(finite.Invoke(listChain.contents[i]));
+                }
+                Tuple<double, int[]>[] cases = provider.Aggregator.Invoke(data);
+                double width = cases.Length > 1 ? cases[1].Item1 - cases[0].Item1 : 1.0;
+                FSharpRef<int> binCount = new FSharpRef<int>(data.Length);
+                OxyPlot.PlotModel model = new OxyPlot.PlotModel();
+                model.Background = OxyPlot.OxyColors.White;
+                model.Axes.Add(new OxyPlot.Axes.LinearAxis { Position = OxyPlot.Axes.AxisPosition.Bottom });
+                model.Axes.Add(new OxyPlot.Axes.LinearAxis { Position = OxyPlot.Axes.AxisPosition.Left });
+                OxyPlot.Legends.Legend legend = new OxyPlot.Legends.Legend();
+                legend.LegendPosition = OxyPlot.Legends.LegendPosition.BottomLeft;
+                legend.LegendPlacement = OxyPlot.Legends.LegendPlacement.Outside;
+                model.Legends.Add(legend);
+                for (int k = 0; k < data.Length; k++)
+                    model.Series.Add(BuildBarSeries(provider, namesChain, cases, width, binCount, k));
+                OxyPlot.SkiaSharp.PngExporter exporter = new OxyPlot.SkiaSharp.PngExporter();
+                exporter.Width = provider.Size;
+                exporter.Height = provider.ComputeThreshold;
+                System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                exporter.Export(model, stream);
+                stream.Seek(0L, System.IO.SeekOrigin.Begin);
+                Bitmap image = new Bitmap(stream);
+                Dispatcher.UIThread.InvokeAsync(new Action(new ResultPanel(provider, image).BuildPanel));
             }
         }
     }

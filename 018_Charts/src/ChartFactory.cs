@@ -1,11 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Charts;
 using OxyPlot;
 using OxyPlot.Series;
 using OxyPlot.Axes;
+using OxyPlot.Legends;
+using OxyPlot.SkiaSharp;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Simulation.Qualeto;
@@ -56,7 +59,7 @@ namespace Charts
         /// </summary>
         public static OxyColor GetPaletteColor(ChartProvider chart, int i)
         {
-            OxyColor[] array = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider>(chart.Owner.contents).Palette();
+            OxyColor[] array = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider>(chart.Owner.contents).Palette;
             int index = i % array.Length;
             return array[index];
         }
@@ -221,6 +224,24 @@ namespace Charts
                 this.Index = index;
                 this.Value = value;
             }
+
+            /// <summary>
+            /// Adds the series' value at this iteration to the statistics of that iteration: a
+            /// number is added as one sample, statistics are merged in.
+            /// </summary>
+            public override Unit Invoke(Point point)
+            {
+                FSharpChoice<double, SamplingStats<double>> value = this.Value.Invoke.Invoke(point);
+                lock (this.Context)
+                {
+                    SamplingStats<double>[] stats = this.Samples.contents[this.Index];
+                    if (value.IsChoice1Of2)
+                        stats[this.Count] = SamplingStatsModule.Add(((FSharpChoice<double, SamplingStats<double>>.Choice1Of2)value).Item, stats[this.Count]);
+                    else
+                        stats[this.Count] = SamplingStatsModule.Append(stats[this.Count], ((FSharpChoice<double, SamplingStats<double>>.Choice2Of2)value).Item);
+                }
+                return null;
+            }
         }
 
         [Serializable]
@@ -239,6 +260,18 @@ namespace Charts
                 this.Series = series;
                 this.Length = length;
                 this.Indices = indices;
+            }
+
+            /// <summary>
+            /// Records every series in turn at the iteration given by Length.
+            /// </summary>
+            public override Unit Invoke(Point point)
+            {
+                foreach (int j in this.Indices)
+                {
+                    ChartFactory.CreateSampleRecorder(this.Samples, this.Context, this.Series, this.Length, j).Invoke.Invoke(point);
+                }
+                return null;
             }
         }
 
@@ -348,6 +381,42 @@ namespace Charts
                 this.Signals = signals;
                 this.Results = results;
             }
+
+            /// <summary>
+            /// Starts the run: the results pass through both transforms, the first run names the
+            /// series and sizes the statistics, and every integration time records the values.
+            /// </summary>
+            public override IDisposable Invoke(Point point)
+            {
+                ChartProvider owner = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider>(this.Chart.Owner.contents);
+                ResultSet results = owner.PostTransform.Invoke(owner.PreTransform.Invoke(this.Results));
+                ResultValue<double>[] values = SeqModule.ToArray<ResultValue<double>>(ResultSetModule.DoubleValues(results));
+                Eventive<FSharpChoice<double, SamplingStats<double>>>[] sources = new Eventive<FSharpChoice<double, SamplingStats<double>>>[values.Length];
+                for (int j = 0; j < values.Length; j++)
+                {
+                    sources[j] = EventiveModule.Map<double, FSharpChoice<double, SamplingStats<double>>>(
+                        FuncConvert.FromFunc<double, FSharpChoice<double, SamplingStats<double>>>(FSharpChoice<double, SamplingStats<double>>.NewChoice1Of2),
+                        values[j].Data);
+                }
+                lock (this.Context)
+                {
+                    if (this.Labels.contents.Length == 0 && values.Length > 0)
+                    {
+                        string[] names = new string[values.Length];
+                        SamplingStats<double>[][] samples = new SamplingStats<double>[values.Length][];
+                        for (int j = 0; j < values.Length; j++)
+                        {
+                            names[j] = values[j].Name;
+                            samples[j] = new SamplingStats<double>[this.Index];
+                            for (int k = 0; k < this.Index; k++)
+                                samples[j][k] = SamplingStatsModule.EmptyDoubles;
+                        }
+                        this.Samples.contents = samples;
+                        this.Labels.contents = names;
+                    }
+                }
+                return this.Signals.SignalInIntegTimes.Subscribe(ChartFactory.CreateRecorderFactory<double>(this.Samples, this.Context, sources)).Invoke.Invoke(point);
+            }
         }
 
         [Serializable]
@@ -375,17 +444,17 @@ namespace Charts
 
                 Avalonia.Controls.TextBlock title = new Avalonia.Controls.TextBlock();
                 title.FontWeight = Avalonia.Media.FontWeight.Bold;
-                title.Text = owner.Title();
+                title.Text = owner.Title;
                 title.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center;
                 title.Margin = new Avalonia.Thickness(0, 20, 0, 10);
                 this.Chart.Canvas.Children.Add(title);
 
                 // An empty description adds no block at all, so no blank space sits between the
                 // title and the image.
-                if (!string.Equals(owner.Description(), ""))
+                if (!string.Equals(owner.Description, ""))
                 {
                     Avalonia.Controls.TextBlock description = new Avalonia.Controls.TextBlock();
-                    description.Text = owner.Description();
+                    description.Text = owner.Description;
                     description.Margin = new Avalonia.Thickness(0, 10, 0, 10);
                     this.Chart.Canvas.Children.Add(description);
                 }
@@ -393,8 +462,8 @@ namespace Charts
                 Avalonia.Controls.Image picture = new Avalonia.Controls.Image();
                 // The width and the aspect-derived height come from the owner, so the image keeps
                 // the proportions the chart was drawn with.
-                picture.Width = owner.Width();
-                picture.Height = owner.AspectHeight();
+                picture.Width = owner.Width;
+                picture.Height = owner.AspectHeight;
                 picture.Source = this.Image;
                 picture.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Left;
                 this.Chart.Canvas.Children.Add(picture);
@@ -411,6 +480,16 @@ namespace Charts
             public FSharpRef<SamplingStats<double>[][]> Samples;
             public object Context;
 
+            internal ExperimentRenderer(ChartProvider chart, int index, double[] times, FSharpRef<string[]> labels, FSharpRef<SamplingStats<double>[][]> samples, object context)
+            {
+                this.Chart = chart;
+                this.Index = index;
+                this.Times = times;
+                this.Labels = labels;
+                this.Samples = samples;
+                this.Context = context;
+            }
+
             /// <summary>
             /// Nothing needs preparing before a run; each run's work is done in Simulate.
             /// </summary>
@@ -425,6 +504,41 @@ namespace Charts
             Eventive<IDisposable> IExperimentRenderer.Simulate(PredefinedSignalSet signals, ResultSet results)
             {
                 return new Eventive<IDisposable>(new ChartSimulator(this.Chart, this.Index, this.Labels, this.Samples, this.Context, signals, results));
+            }
+
+            /// <summary>
+            /// After the last run the chart is drawn: for each series the band between the
+            /// minimum and the maximum, and the mean over the runs. The PNG has the provider's
+            /// width and aspect height, and the panel is rebuilt on the UI thread.
+            /// </summary>
+            void IExperimentRenderer.EndRendering()
+            {
+                ChartProvider owner = LanguagePrimitives.IntrinsicFunctions.CheckThis<ChartProvider>(this.Chart.Owner.contents);
+                PlotModel model = new PlotModel();
+                model.Background = OxyColors.White;
+                model.Axes.Add(new LinearAxis { Position = AxisPosition.Bottom });
+                model.Axes.Add(new LinearAxis { Position = AxisPosition.Left });
+                Legend legend = new Legend();
+                legend.LegendPosition = LegendPosition.BottomLeft;
+                legend.LegendPlacement = LegendPlacement.Outside;
+                model.Legends.Add(legend);
+                lock (this.Context)
+                {
+                    int n = Math.Min(this.Index, this.Times.Length);
+                    for (int j = 0; j < this.Labels.contents.Length; j++)
+                    {
+                        model.Series.Add(ChartFactory.CreateMinMaxAreaSeries(this.Chart, n, this.Times, this.Labels, this.Samples, j));
+                        model.Series.Add(ChartFactory.CreateMeanLineSeries(this.Chart, n, this.Times, this.Labels, this.Samples, j));
+                    }
+                }
+                PngExporter exporter = new PngExporter();
+                exporter.Width = owner.Width;
+                exporter.Height = owner.AspectHeight;
+                MemoryStream stream = new MemoryStream();
+                exporter.Export(model, stream);
+                stream.Seek(0L, SeekOrigin.Begin);
+                Avalonia.Media.Imaging.Bitmap image = new Avalonia.Media.Imaging.Bitmap(stream);
+                Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(new Action(new SummaryPanelBuilder(this.Chart, image).RenderSummary));
             }
         }
     }

@@ -30,6 +30,24 @@ public class ChartProvider : IExperimentProvider<ExperimentWriter>
   /// </summary>
   internal int InitState;
 
+  /// <summary>
+  /// A deviation chart drawn into the given panel: the mean and the bounds of every numeric
+  /// result over the runs.
+  /// </summary>
+  public ChartProvider(Panel canvas)
+  {
+    this.Owner = new FSharpRef<ChartProvider>(null);
+    this.Canvas = canvas;
+    this.title = "Deviation Chart";
+    this.description = "";
+    this.width = 640;
+    this.preTransform = ChartFactory.IdentityResultSet.Instance;
+    this.postTransform = ChartFactory.ForwardResultSet.Instance;
+    this.palette = System.Linq.Enumerable.ToArray(new PlotModel().DefaultColors);
+    this.Owner.contents = this;
+    this.InitState = 1;
+  }
+
   public string Title
   {
     get
@@ -148,7 +166,7 @@ public class ChartProvider : IExperimentProvider<ExperimentWriter>
   {
     if (Volatile.Read(ref InitState) < 1)
       LanguagePrimitives.IntrinsicFunctions.FailInit();
-    Experiment experiment = context.Experiment;
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
     ExperimentFormatInfo formatInfo = experiment.FormatInfo;
     int runCount = experiment.RunCount;
     Specs specs = experiment.Specs;

@@ -38,6 +38,25 @@ public class ChartProvider2 : IExperimentProvider<ExperimentWriter>
   internal OxyColor[] palette;
   internal int initState;
 
+  /// <summary>
+  /// A histogram of the last values over the runs, drawn into the given panel.
+  /// </summary>
+  public ChartProvider2(Panel panel)
+  {
+    this.selfRef = new FSharpRef<ChartProvider2>(null);
+    this.hostPanel = panel;
+    this.titleText = "Histogram";
+    this.subtitleText = "";
+    this.sizeValue = 640;
+    this.conditionEvent = new Eventive<bool>(ChartBuilders.AlwaysTrueFilter.Instance);
+    this.aggregatorFn = ChartBuilders.SturgesHistogram.Instance;
+    this.transformFn = ChartBuilders.ResultSetIdentity.Instance;
+    this.reducerFn = ChartBuilders.ResultSetPassThrough.Instance;
+    this.palette = System.Linq.Enumerable.ToArray(new PlotModel().DefaultColors);
+    this.selfRef.contents = this;
+    this.initState = 1;
+  }
+
   public string Title
   {
     get
@@ -187,7 +206,7 @@ public class ChartProvider2 : IExperimentProvider<ExperimentWriter>
     // renderer.
     if (Volatile.Read(ref this.initState) < 1)
       LanguagePrimitives.IntrinsicFunctions.FailInit();
-    Experiment experiment = context.Experiment;
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
     ExperimentFormatInfo experimentFormatInfo = experiment.FormatInfo;
     int runCount = experiment.RunCount;
     Specs specs = experiment.Specs;

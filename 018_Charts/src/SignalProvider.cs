@@ -34,6 +34,25 @@ public partial class SignalProvider : IExperimentProvider<ExperimentWriter>
   internal Eventive<bool> conditionEvent;
   internal int initState;
 
+  /// <summary>
+  /// A table of the last values of every run, shown in the given panel.
+  /// </summary>
+  public SignalProvider(Panel panel)
+  {
+    this.selfRef = new FSharpRef<SignalProvider>(null);
+    this.hostPanel = panel;
+    this.titleText = "Last Values";
+    this.subtitleText = "";
+    this.labelText = "Values:";
+    this.sizeValue = 640;
+    this.tagText = "";
+    this.transformFn = ExperimentViews.ResultSetIdentity.Instance;
+    this.reducerFn = ExperimentViews.ResultSetPassthrough.Instance;
+    this.conditionEvent = new Eventive<bool>(ExperimentViews.AlwaysTrueFilter.Instance);
+    this.selfRef.contents = this;
+    this.initState = 1;
+  }
+
   public string Title
   {
     get
@@ -170,6 +189,24 @@ public partial class SignalProvider : IExperimentProvider<ExperimentWriter>
         LanguagePrimitives.IntrinsicFunctions.FailInit();
       this.conditionEvent = value;
     }
+  }
+
+  IExperimentRenderer IExperimentProvider<ExperimentWriter>.CreateRenderer(ExperimentContext<ExperimentWriter> context)
+  {
+    if (Volatile.Read(ref this.initState) < 1)
+      LanguagePrimitives.IntrinsicFunctions.FailInit();
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
+    int runCount = experiment.RunCount;
+    // One slot per run; a run fills only its own slot, and the column names come from the first
+    // run that starts.
+    ExperimentViews.ExperimentTextRenderer renderer = new ExperimentViews.ExperimentTextRenderer();
+    renderer.Experiment = this;
+    renderer.FormatInfo = experiment.FormatInfo;
+    renderer.RunCount = runCount;
+    renderer.RunNames = new FSharpRef<string[]>(new string[0]);
+    renderer.ResultOptions = new FSharpOption<string[]>[runCount];
+    renderer.Context = new object();
+    return renderer;
   }
 }
 

@@ -323,6 +323,18 @@ namespace Charts
 				this.Series = line;
 				this.Indices = indices;
 			}
+
+			/// <summary>
+			/// Adds the points at the given indexes to the line, in order.
+			/// </summary>
+			public override Unit Invoke(Point p)
+			{
+				foreach (int i in this.Indices)
+				{
+					ChartHelpers.AddPoint(this.Xs, this.Ys, this.Series, i).Invoke.Invoke(p);
+				}
+				return null;
+			}
 		}
 
 		[Serializable]
@@ -555,6 +567,18 @@ namespace Charts
 			{
 				this.Plot = m;
 				this.Series = lineList;
+			}
+
+			/// <summary>
+			/// Adds every line to the plot, in order.
+			/// </summary>
+			public override Unit Invoke(Point p)
+			{
+				foreach (LineSeries line in this.Series)
+				{
+					ChartHelpers.AddSeries(this.Plot, line).Invoke.Invoke(p);
+				}
+				return null;
 			}
 		}
 

@@ -34,8 +34,8 @@ internal static class ExperimentViews {
     TextBox valueBox = new TextBox();
     valueBox.IsReadOnly = true;
     // Size is converted to double because Avalonia widths and heights are doubles.
-    valueBox.Width = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).Size());
-    valueBox.Height = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).ComputeThreshold());
+    valueBox.Width = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).Size);
+    valueBox.Height = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).ComputeThreshold);
     valueBox.Text = value.ToString();
     valueBox.Margin = new Thickness(10.0, 0.0, 0.0, 0.0);
     valueBox.HorizontalAlignment = HorizontalAlignment.Left;
@@ -252,7 +252,7 @@ internal static class ExperimentViews {
     /// The time argument is unused. The answer depends only on the provider's Condition.
     /// </summary>
     public override Simulation.Qualeto.Eventive<bool> Invoke(double time) {
-      return LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Condition();
+      return LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Condition;
     }
   }
 
@@ -274,6 +274,32 @@ internal static class ExperimentViews {
       this.Context = context;
       this.SignalSet = signalSet;
       this.Results = results;
+    }
+
+    /// <summary>
+    /// Starts the run: the results pass through the provider's transform and reducer, the first
+    /// run names the columns, and the run's values are stored at the stop time when the
+    /// provider's condition holds.
+    /// </summary>
+    public override IDisposable Invoke(Simulation.Qualeto.Point point) {
+      global::Charts.SignalProvider provider = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents);
+      Simulation.Qualeto.Results.ResultSet results = provider.Reducer.Invoke(provider.Transform.Invoke(this.Results));
+      Simulation.Qualeto.Results.ResultValue<string>[] values = System.Linq.Enumerable.ToArray(Simulation.Qualeto.Results.ResultSetModule.FormatStringValues(this.FormatInfo, results));
+      lock (this.Context) {
+        if (this.RunNames.contents.Length == 0) {
+          this.RunNames.contents = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(values, v => v.Name));
+        }
+      }
+      FSharpFunc<double, Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>> store = CreateRunWorkflow<double>(this.ResultOptions, values);
+      FSharpFunc<double, Simulation.Qualeto.Eventive<bool>> check = new CompletionCheck(this.Experiment);
+      FSharpFunc<double, Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>> handler = FuncConvert.FromFunc<double, Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>>(t =>
+        new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>(FuncConvert.FromFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit>(p => {
+          if (check.Invoke(t).Invoke.Invoke(p)) {
+            store.Invoke(t).Invoke.Invoke(p);
+          }
+          return null;
+        })));
+      return this.SignalSet.SignalInStopTime.Subscribe(handler).Invoke.Invoke(point);
     }
   }
 
@@ -309,8 +335,8 @@ internal static class ExperimentViews {
       string chosen;
       // A non-empty tag always wins as the column separator. Otherwise the separator is picked to
       // avoid the locale's decimal mark.
-      if (!string.Equals(LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Tag(), "")) {
-        chosen = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Tag();
+      if (!string.Equals(LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Tag, "")) {
+        chosen = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Tag;
       }
       else {
         // The format info is asked for a NumberFormatInfo. If it supplies none, the separator
@@ -379,13 +405,13 @@ internal static class ExperimentViews {
       // The bold title goes in above the caption and box that AddLabeledValueRow appends after it.
       TextBlock titleBlock = new TextBlock();
       titleBlock.FontWeight = FontWeight.Bold;
-      titleBlock.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Title();
+      titleBlock.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Title;
       titleBlock.HorizontalAlignment = HorizontalAlignment.Center;
       titleBlock.Margin = new Thickness(0.0, 20.0, 0.0, 10.0);
       this.Experiment.hostPanel.Children.Add((Control) titleBlock);
       // The StringBuilder is passed as the value, and its ToString gives the finished table text
       // for the read-only box.
-      ExperimentViews.AddLabeledValueRow(this.Experiment, builder, LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Label());
+      ExperimentViews.AddLabeledValueRow(this.Experiment, builder, LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Label);
     }
   }
 

@@ -33,6 +33,23 @@ public class StatsProvider : IExperimentProvider<ExperimentWriter>
   internal Eventive<bool> conditionEvent;
   internal int initState;
 
+  /// <summary>
+  /// The statistics of the last values over the runs, shown in the given panel.
+  /// </summary>
+  public StatsProvider(Panel panel)
+  {
+    this.selfRef = new FSharpRef<StatsProvider>(null);
+    this.hostPanel = panel;
+    this.titleText = "Statistics";
+    this.subtitleText = "";
+    this.sizeValue = 640;
+    this.transformFn = ExperimentViews.ResultSetIdentity.Instance;
+    this.reducerFn = ExperimentViews.ResultSetPassthrough.Instance;
+    this.conditionEvent = new Eventive<bool>(ExperimentViews.AlwaysTrueFilter.Instance);
+    this.selfRef.contents = this;
+    this.initState = 1;
+  }
+
   public string Title
   {
     get
@@ -132,7 +149,7 @@ public class StatsProvider : IExperimentProvider<ExperimentWriter>
   {
     if (Volatile.Read(ref this.initState) < 1)
       LanguagePrimitives.IntrinsicFunctions.FailInit();
-    Experiment experiment = context.Experiment;
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
     ExperimentFormatInfo experimentFormatInfo = experiment.FormatInfo;
     int runCount = experiment.RunCount;
     // Gives each zero-based run index its own empty list of objects; with five runs the keys are 0

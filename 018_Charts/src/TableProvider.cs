@@ -31,6 +31,22 @@ public class TableProvider : IExperimentProvider<ExperimentWriter>
   internal FSharpFunc<ResultSet, ResultSet> postTransformFn;
   internal int initState;
 
+  /// <summary>
+  /// A table of the values of every run at its end, shown in the given panel.
+  /// </summary>
+  public TableProvider(Panel panel)
+  {
+    this.selfRef = new FSharpRef<TableProvider>(null);
+    this.hostPanel = panel;
+    this.headerText = "Table";
+    this.footerText = "";
+    this.captionText = "Run $RUN_INDEX of $RUN_COUNT";
+    this.transformFn = ExperimentViews.ResultSetIdentity.Instance;
+    this.postTransformFn = ExperimentViews.ResultSetPassthrough.Instance;
+    this.selfRef.contents = this;
+    this.initState = 1;
+  }
+
   public string Header
   {
     get
@@ -118,7 +134,7 @@ public class TableProvider : IExperimentProvider<ExperimentWriter>
   {
     if (Volatile.Read(ref this.initState) < 1)
       LanguagePrimitives.IntrinsicFunctions.FailInit();
-    Experiment experiment = context.Experiment;
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
     ExperimentFormatInfo experimentFormatInfo = experiment.FormatInfo;
     int runCount = experiment.RunCount;
     // Pairs each zero-based run index with its own mutable list of string pairs, so one run's rows

@@ -34,6 +34,27 @@ public class TextReportProvider : IExperimentProvider<ExperimentWriter>
   /// </summary>
   internal int InitState;
 
+  /// <summary>
+  /// A text report of every run, shown in the given panel.
+  /// </summary>
+  public TextReportProvider(Panel canvas)
+  {
+    this.Owner = new FSharpRef<TextReportProvider>(null);
+    this.Canvas = canvas;
+    this.title = "Report";
+    this.description = "";
+    this.xLabel = "t";
+    this.yLabel = "Run";
+    this.width = 640;
+    this.height = 400;
+    this.outputPath = "";
+    this.preTransform = ExperimentViews.ResultSetIdentity.Instance;
+    this.postTransform = ExperimentViews.ResultSetPassthrough.Instance;
+    this.stopCondition = new Eventive<bool>(ExperimentViews.AlwaysTrueFilter.Instance);
+    this.Owner.contents = this;
+    this.InitState = 1;
+  }
+
   public string Title
   {
     get
@@ -200,7 +221,7 @@ public class TextReportProvider : IExperimentProvider<ExperimentWriter>
   {
     if (Volatile.Read(ref InitState) < 1)
       LanguagePrimitives.IntrinsicFunctions.FailInit();
-    Experiment experiment = context.Experiment;
+    Simulation.Qualeto.Experiments.Experiment experiment = context.Experiment;
     ExperimentFormatInfo formatInfo = experiment.FormatInfo;
     int runCount = experiment.RunCount;
     // Run count widened to long; a count below 1 gives zero buffers rather than a negative range.

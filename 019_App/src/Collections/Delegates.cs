@@ -9,7 +9,7 @@ namespace Collections
 
 	public delegate void SelectionHandler (object sender, SelectionArgs e);
 
-	public delegate void CursorHandler (object sender, CursorArgs e);
+	public delegate void CursorHandler (object sender, BindingChange e);
 
 	public delegate void OwnerHandler (object sender, OwnerArgs e);
 
@@ -18,4 +18,6 @@ namespace Collections
 	public delegate void PointHandler (object sender, ItemMovedArgs e);
 
 	public delegate void ConnectionHandler (object sender, ConnectionArgs e);
+
+	public delegate void ModelChangedHandler (object sender, ItemReplacedArgs e);
 }

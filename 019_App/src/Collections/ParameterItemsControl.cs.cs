@@ -12,5 +12,15 @@ namespace Collections
         public ItemChangeArgs(DiagramList aa, int ab) : base(aa, ab)
         {
         }
+
+        public DiagramList GetItem()
+        {
+            return Target;
+        }
+
+        public System.Collections.ICollection GetItems()
+        {
+            return new DiagramList[] { Target };
+        }
     }
 }

@@ -1,4 +1,5 @@
 using App.Diagrams.Descriptors;
+using App.Selection;
 using Diagrams.Parameters;
 namespace Domain
 {

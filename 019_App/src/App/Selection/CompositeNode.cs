@@ -31,7 +31,7 @@ namespace App.Selection
 				{
 					// Children[i] matches Dependencies[i], which subclasses rely on when they cast
 					// children by index.
-					children[i] = containers[i].CreateNode();
+					children[i] = containers[i].GetNode();
 				}
 			}
 		}

@@ -1,0 +1,29 @@
+using System;
+
+namespace App
+{
+	/// <summary>
+	/// The arguments of two nodes of a tree that exchanged their indexes.
+	/// </summary>
+	public class NodeMoveArgs : EventArgs
+	{
+		private readonly int first;
+		private readonly int second;
+
+		public NodeMoveArgs(int first, int second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+
+		public int A()
+		{
+			return first;
+		}
+
+		public int a()
+		{
+			return second;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The arrow layer type.
+	/// </summary>
+	public sealed class ArrowStyle : LayerType
+	{
+		public static readonly ArrowStyle Default = new ArrowStyle();
+
+		public static ArrowStyle Instance
+		{
+			get
+			{
+				return Default;
+			}
+		}
+
+		public static ArrowStyle cch
+		{
+			get
+			{
+				return Default;
+			}
+		}
+
+		private ArrowStyle()
+			: base("arrow")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The input layer type.
+	/// </summary>
+	public sealed class InputAdapter : LayerType
+	{
+		public static readonly InputAdapter Default = new InputAdapter();
+
+		private InputAdapter()
+			: base("input")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The link layer type.
+	/// </summary>
+	public sealed class LinkStyle : LayerType
+	{
+		public static readonly LinkStyle Default = new LinkStyle();
+
+		private LinkStyle()
+			: base("link")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The output layer type.
+	/// </summary>
+	public sealed class OutputAdapter : LayerType
+	{
+		public static readonly OutputAdapter Default = new OutputAdapter();
+
+		private OutputAdapter()
+			: base("output")
+		{
+		}
+	}
+}

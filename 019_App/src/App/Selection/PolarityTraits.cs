@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The polarity layer type.
+	/// </summary>
+	public sealed class PolarityTraits : LayerType
+	{
+		public static readonly PolarityTraits dbe = new PolarityTraits();
+
+		private PolarityTraits()
+			: base("polarity")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The stock and flow layer type.
+	/// </summary>
+	public sealed class SfmTraits : LayerType
+	{
+		public static readonly SfmTraits dax = new SfmTraits();
+
+		private SfmTraits()
+			: base("stock and flow")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The text rectangle layer type.
+	/// </summary>
+	public sealed class TextRectangleStyle : LayerType
+	{
+		public static readonly TextRectangleStyle Instance = new TextRectangleStyle();
+
+		private TextRectangleStyle()
+			: base("text rectangle")
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace App.Selection
+{
+	/// <summary>
+	/// The text shape layer type.
+	/// </summary>
+	public sealed class TextShapeStyle : LayerType
+	{
+		public static readonly TextShapeStyle Instance = new TextShapeStyle();
+
+		private TextShapeStyle()
+			: base("text shape")
+		{
+		}
+	}
+}

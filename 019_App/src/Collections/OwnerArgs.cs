@@ -1,0 +1,11 @@
+using System;
+
+namespace Collections
+{
+	/// <summary>
+	/// The arguments of a change of the owner.
+	/// </summary>
+	public class OwnerArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Domain
+{
+	/// <summary>
+	/// The arguments of a change of an axis.
+	/// </summary>
+	public class AxisArgs : EventArgs
+	{
+	}
+}
