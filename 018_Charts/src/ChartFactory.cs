@@ -236,9 +236,9 @@ namespace Charts
                 {
                     SamplingStats<double>[] stats = this.Samples.contents[this.Index];
                     if (value.IsChoice1Of2)
-                        stats[this.Count] = SamplingStatsModule.Add(((FSharpChoice<double, SamplingStats<double>>.Choice1Of2)value).Item, stats[this.Count]);
+                        stats[this.Count] = stats[this.Count].Add(((FSharpChoice<double, SamplingStats<double>>.Choice1Of2)value).Item);
                     else
-                        stats[this.Count] = SamplingStatsModule.Append(stats[this.Count], ((FSharpChoice<double, SamplingStats<double>>.Choice2Of2)value).Item);
+                        stats[this.Count] = stats[this.Count].Append(((FSharpChoice<double, SamplingStats<double>>.Choice2Of2)value).Item);
                 }
                 return null;
             }

@@ -71,7 +71,7 @@ namespace f
 						{
 							int count = Math.Min(values.Length, builders.contents.Length);
 							for (int i = 0; i < count; i++)
-								builders.contents[i] = SamplingStatsModule.Add(values[i].Data.Invoke.Invoke(p), builders.contents[i]);
+								builders.contents[i] = builders.contents[i].Add(values[i].Data.Invoke.Invoke(p));
 						}
 						return null;
 					})));
