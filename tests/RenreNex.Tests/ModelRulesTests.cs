@@ -17,7 +17,7 @@ namespace RenreNex.Tests
 
         private sealed class SubdomainTemplate : Template
         {
-            public override Domain Create()
+            public override Model.Domain Create()
             {
                 return new Subdomain(new Content("new"));
             }
