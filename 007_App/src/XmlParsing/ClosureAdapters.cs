@@ -7,8 +7,8 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
 using App.Contracts;
 using App.Bases;
-using Cursor = strokeWidthChanged.Cursor;
-using Context = strokeWidthChanged.Context;
+using Cursor = c.Cursor;
+using Context = c.Context;
 
 namespace XmlParsing {
 internal static partial class ClosureAdapters
@@ -655,7 +655,7 @@ internal static partial class ClosureAdapters
 
         internal void OnRaised(object sender, EventArgs e)
         {
-            this.Owner.b();
+            this.Owner.Flush();
         }
     }
 
@@ -679,8 +679,8 @@ internal static partial class ClosureAdapters
         internal void OnFilter(object sender, EventArgs e)
         {
             Cursor cursor = (Cursor)sender;
-            FSharpOption<Cursor> currentCursor = this.Owner.hk;
-            FSharpOption<Context> currentContext = this.Owner.hl;
+            FSharpOption<Cursor> currentCursor = this.Owner.pendingVertex;
+            FSharpOption<Context> currentContext = this.Owner.pendingEdge;
             // A None option is null here, so these null checks test for None.
             if (currentCursor != null)
             {
@@ -692,11 +692,11 @@ internal static partial class ClosureAdapters
                     if (context != null)
                     {
                         // A matching context keeps the current state, so b is skipped.
-                        if (context.Matches(Box.A(cursor.A())))
+                        if (context.Matches(Box.FromRectangleF(cursor.A())))
                         {
                             return;
                         }
-                        this.Owner.b();
+                        this.Owner.Flush();
                         return;
                     }
                 }
@@ -723,11 +723,11 @@ internal static partial class ClosureAdapters
         /// </summary>
         internal void OnRefresh(object sender, EventArgs e)
         {
-            this.Owner.b();
+            this.Owner.Flush();
             Cursor cursor = (Cursor)sender;
             // The candidates come from hj for the cursor's value, compared with ItemComparer.b,
             // and FindMatchingNode walks them through the enumerator.
-            NodeFinder.FindMatchingNode<T, T>(this.Owner, cursor, this.Owner.hj.A(Box.A(cursor.A()), ItemComparer.b).GetEnumerator());
+            NodeFinder.FindMatchingNode<T, T>(this.Owner, cursor, this.Owner.inner.Query(Box.FromRectangleF(cursor.A()), ItemComparer.Vertical).GetEnumerator());
             return;
         }
     }

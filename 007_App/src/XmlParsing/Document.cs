@@ -509,7 +509,7 @@ namespace XmlParsing {
         // Only element tags go through the owner check. Any other tag goes straight to the
         // matcher.
         if (element != null) {
-          OwnerHandle owner = element.S().A();
+          OwnerHandle owner = element.S().Owner();
           OwnerHandle expected = OwnerHandle.a;
           // An element whose owner handle differs from OwnerHandle.a under generic equality is
           // skipped, not matched.
@@ -517,7 +517,7 @@ namespace XmlParsing {
             continue;
           }
         }
-        if (matcher.A(cursor, context)) {
+        if (matcher.TryPair(cursor, context)) {
           return;
         }
       }

@@ -22,7 +22,7 @@ namespace Adapters {
 		private bool flag;
 
 		private IDictionary settings;
-		private Core.t owner;
+		private Core.NamePath owner;
 		private IStorageProvider changes;
 		private RecordSourceKind activeNode;
 		
@@ -42,7 +42,7 @@ namespace Adapters {
 			return settings;
 		}
 
-		public Core.t Owner() {
+		public Core.NamePath Owner() {
 			return owner;
 		}
 
@@ -62,10 +62,10 @@ namespace Adapters {
 		/// The setters raise events only on a real change; setting the same reference again is
 		/// silent.
 		/// </summary>
-		private void SetOwner(Core.t value) {
+		private void SetOwner(Core.NamePath value) {
 
 			if (owner != value) {
-				Core.t previous = owner;
+				Core.NamePath previous = owner;
 				owner = value;
 				this.OnKeyChanged(previous, value);
 			}
@@ -203,7 +203,7 @@ namespace Adapters {
 		/// <summary>
 		/// The noteChanged event carries owner changes as key changes.
 		/// </summary>
-		protected virtual void OnKeyChanged(Core.t previous, Core.t value) {
+		protected virtual void OnKeyChanged(Core.NamePath previous, Core.NamePath value) {
 			if (noteChanged != null) {
 				noteChanged(this, new KeyChangedEventArgs(this, previous, value));
 			}

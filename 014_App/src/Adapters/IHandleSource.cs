@@ -9,10 +9,10 @@ namespace Adapters
         /// Owner and Provider each have a getter/setter pair.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        global::Core.ParameterDescriptor Owner();
+        global::App.ParameterReference Owner();
 
         [System.Runtime.CompilerServices.SpecialName]
-        void SetOwner(global::Core.ParameterDescriptor p0);
+        void SetOwner(global::App.ParameterReference p0);
 
         [System.Runtime.CompilerServices.SpecialName]
         global::Core.IStorageProvider GetProvider();

@@ -31,8 +31,8 @@ namespace Adapters
         /// <summary>
         /// AddParameter appends; InsertParameter places at an index.
         /// </summary>
-        int AddParameter(global::Core.ParameterDescriptor p0);
+        int AddParameter(global::App.ParameterReference p0);
 
-        void InsertParameter(int p0, global::Core.ParameterDescriptor p1);
+        void InsertParameter(int p0, global::App.ParameterReference p1);
     }
 }

@@ -12,7 +12,6 @@ namespace Adapters
 	/// </summary>
 	[System.Reflection.DefaultMember("Item")]
 	public class ListBase :
-		IItemList,
 		IRecordIndex,
 		ICollection,
 		IEnumerable
@@ -54,15 +53,15 @@ namespace Adapters
 		/// <summary>
 		/// Gets an element by the specified index.
 		/// </summary>
-		public Q GetIndexed(int index)
+		public IRecordNotifier GetIndexed(int index)
 		{
-			return (Q)items[index];
+			return (IRecordNotifier)items[index];
 		}
 
 		/// <summary>
 		/// Gets an element by its descriptor.
 		/// </summary>
-		public Q GetByKey(Translate name)
+		public IRecordNotifier GetByKey(VersionedName name)
 		{
 			int index = IndexOf(name);
 			if (index < 0) {
@@ -74,7 +73,7 @@ namespace Adapters
 		/// <summary>
 		/// Tells whether this list contains the element with the specified descriptor.
 		/// </summary>
-		public bool ContainsKey (Translate name)
+		public bool ContainsKey (VersionedName name)
 		{
 			return IndexOf(name) >= 0;
 		}
@@ -82,7 +81,7 @@ namespace Adapters
 		/// <summary>
 		/// Tells whether this list contains the specified element.
 		/// </summary>
-		public bool ContainsState (Q parameter)
+		public bool ContainsState (IRecordNotifier parameter)
 		{
 			return IndexOfState(parameter) >= 0;
 		}
@@ -191,7 +190,7 @@ namespace Adapters
 		/// <summary>
 		/// Raises an event after the parameter was added in the list.
 		/// </summary>
-		protected virtual void RaiseItemAdded(Q parameter, int index)
+		protected virtual void RaiseItemAdded(IRecordNotifier parameter, int index)
 		{
 			if (itemAdded != null) {
 				itemAdded(this, CreateItemArgs(parameter, index));
@@ -201,7 +200,7 @@ namespace Adapters
 		/// <summary>
 		/// Raises an event after the parameter was removed from the list.
 		/// </summary>
-		protected virtual void RaiseItemRemoved(Q parameter, int index)
+		protected virtual void RaiseItemRemoved(IRecordNotifier parameter, int index)
 		{
 			if (itemRemoved != null) {
 				itemRemoved(this, CreateItemArgs(parameter, index));
@@ -211,7 +210,7 @@ namespace Adapters
 		/// <summary>
 		/// Raises an event after the parameter was moved within the list.
 		/// </summary>
-		protected virtual void RaiseItemMoved(Q parameter, Translate oldName, Translate name, int oldIndex, int newIndex)
+		protected virtual void RaiseItemMoved(IRecordNotifier parameter, VersionedName oldName, VersionedName name, int oldIndex, int newIndex)
 		{
 			if (itemMoved != null) {
 				itemMoved(this, CreateItemMovedArgs(parameter, oldName, name, oldIndex, newIndex));
@@ -221,7 +220,7 @@ namespace Adapters
 		/// <summary>
 		/// Called when the renamed parameter gets the name of another parameter.
 		/// </summary>
-		protected virtual void OnItemReplaced(Q parameter, Q sameParameter, int index, int sameIndex)
+		protected virtual void OnItemReplaced(IRecordNotifier parameter, IRecordNotifier sameParameter, int index, int sameIndex)
 		{
 		}
 
@@ -232,7 +231,7 @@ namespace Adapters
 		/// <summary>
 		/// Puts an item to a specified inner index.
 		/// </summary>
-		protected void InsertItem(int index, Q value)
+		protected void InsertItem(int index, IRecordNotifier value)
 		{
 			if (items == null) {
 				items = new System.Collections.ArrayList(8);
@@ -262,9 +261,9 @@ namespace Adapters
 			int indexOld;
 			int indexNew;
 			int i;
-			Q parameter = ((ItemEventArgs)e).Item;
-			Translate oldName = e.Item;
-			Translate name = e.NewKey;
+			IRecordNotifier parameter = ((ItemEventArgs)e).Item;
+			VersionedName oldName = e.Item;
+			VersionedName name = e.NewKey;
 			// The item is looked up under its old name because the list is still sorted by old
 			// names at this point.
 			indexOld = IndexOfItem(oldName, parameter);
@@ -284,10 +283,10 @@ namespace Adapters
 				while ((indexOld + j < items.Count) && ReferenceEquals(parameter, items[indexOld + j])) {
 					j++;
 				}
-				int p = Translate.Compare(oldName, name);
+				int p = VersionedName.Compare(oldName, name);
 				if (p < 0) {
 					for (; indexNew + j < Count; indexNew++) {
-						p = Translate.Compare(name, GetIndexed(indexNew + j).Owner);
+						p = VersionedName.Compare(name, GetIndexed(indexNew + j).Owner);
 						if (p > 0) {
 							// The neighbour slides back one place and the item moves forward one
 							// place. For example, renaming B to D in A,B,C,E gives A,C,B,E, which
@@ -305,7 +304,7 @@ namespace Adapters
 					}
 				} else if (p > 0) {
 					for (; indexNew - i >= 0; indexNew--) {
-						p = Translate.Compare(name, GetIndexed(indexNew - i).Owner);
+						p = VersionedName.Compare(name, GetIndexed(indexNew - i).Owner);
 						if (p < 0) {
 							items[indexNew + j - 1] = items[indexNew - i];
 							items[indexNew - i] = parameter;
@@ -334,7 +333,7 @@ namespace Adapters
 		/// <summary>
 		/// Returns the inner index of a parameter by its name.
 		/// </summary>
-		public int IndexOf(Translate name)
+		public int IndexOf(VersionedName name)
 		{
 			// Binary search by name. A miss returns the bitwise complement of the insertion point.
 			// For example, ~2 means the name belongs before index 2.
@@ -342,7 +341,7 @@ namespace Adapters
 			int i2 = Count - 1;
 			while (i1 <= i2) {
 				int index = (i1 + i2) / 2;
-				int p = Translate.Compare(name, GetIndexed(index).Owner);
+				int p = VersionedName.Compare(name, GetIndexed(index).Owner);
 				if (p < 0) {
 					// Early exit: the name is less than the first candidate, so the insertion
 					// point is that index.
@@ -365,7 +364,7 @@ namespace Adapters
 		/// <summary>
 		/// Returns the indux of a parameter instance.
 		/// </summary>
-		public int IndexOfState(Q parameter)
+		public int IndexOfState(IRecordNotifier parameter)
 		{
 			return IndexOfItem(parameter.Owner, parameter);
 		}
@@ -373,7 +372,7 @@ namespace Adapters
 		/// <summary>
 		/// Returns the inner index of the parameter by its descriptor.
 		/// </summary>
-		private int IndexOfItem(Translate name, Q parameter)
+		private int IndexOfItem(VersionedName name, IRecordNotifier parameter)
 		{
 			// Binary searching is used to allow duplicating names.
 			int i1 = 0;
@@ -387,7 +386,7 @@ namespace Adapters
 				if (ReferenceEquals(parameter, GetIndexed(index))) {
 					return index;
 				}
-				int p = Translate.Compare(name, GetIndexed(index).Owner);
+				int p = VersionedName.Compare(name, GetIndexed(index).Owner);
 				if (p < 0) {
 					if (index == i1) {
 						return ~index;
@@ -407,7 +406,7 @@ namespace Adapters
 						if (ReferenceEquals(parameter, GetIndexed(index))) {
 							return index;
 						}
-						p = Translate.Compare(name, GetIndexed(index).Owner);
+						p = VersionedName.Compare(name, GetIndexed(index).Owner);
 						if (p > 0) {
 							break;
 						}
@@ -421,7 +420,7 @@ namespace Adapters
 						if (ReferenceEquals(parameter, GetIndexed(index))) {
 							return index;
 						}
-						p = Translate.Compare(name, GetIndexed(index).Owner);
+						p = VersionedName.Compare(name, GetIndexed(index).Owner);
 						if (p < 0) {
 							break;
 						}
@@ -438,7 +437,7 @@ namespace Adapters
 		/// <summary>
 		/// Creates an instance of the item event arguments.
 		/// </summary>
-		protected virtual QuantityEventArgs CreateItemArgs(Q parameter, int index)
+		protected virtual QuantityEventArgs CreateItemArgs(IRecordNotifier parameter, int index)
 		{
 			return new QuantityEventArgs(parameter, index);
 		}
@@ -446,7 +445,7 @@ namespace Adapters
 		/// <summary>
 		/// Creates an instance of the item move event arguments.
 		/// </summary>
-		protected virtual SwapEventArgs CreateItemMovedArgs(Q parameter, Translate oldName, Translate name, int oldIndex, int newIndex)
+		protected virtual SwapEventArgs CreateItemMovedArgs(IRecordNotifier parameter, VersionedName oldName, VersionedName name, int oldIndex, int newIndex)
 		{
 			return new SwapEventArgs(parameter, oldName, name, oldIndex, newIndex);
 		}
@@ -460,14 +459,14 @@ namespace Adapters
 				return "";
 			}
 			if (Count == 1) {
-				return Translate.GetEnglishText(GetIndexed(0).Owner);
+				return VersionedName.SafeDisplay(GetIndexed(0).Owner);
 			}
 			StringBuilder builder = new StringBuilder();
 			for (int i = 0; i < Count; i++) {
 				if (i > 0) {
-					builder.Append(", ").Append(Translate.GetEnglishText(GetIndexed(i).Owner));
+					builder.Append(", ").Append(VersionedName.SafeDisplay(GetIndexed(i).Owner));
 				} else {
-					builder.Append(Translate.GetEnglishText(GetIndexed(i).Owner));
+					builder.Append(VersionedName.SafeDisplay(GetIndexed(i).Owner));
 				}
 			}
 			return builder.ToString();

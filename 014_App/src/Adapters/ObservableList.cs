@@ -19,7 +19,7 @@ namespace Adapters
 		/// <summary>
 		/// Adds an item to the end of this list.
 		/// </summary>
-		public virtual int Add (Q parameter)
+		public virtual int Add (IRecordNotifier parameter)
 		{
 			int index = Count;
 			// The rename handler is attached before the item is stored, so every stored item
@@ -33,7 +33,7 @@ namespace Adapters
 		/// <summary>
 		/// Adds an item to the list at the specified index.
 		/// </summary>
-		public virtual void Insert (int index, Q parameter)
+		public virtual void Insert (int index, IRecordNotifier parameter)
 		{
 			parameter.AddNoteChanged(new RecordFilterHandler(ReorderItem));
 			InsertItem(index, parameter);
@@ -47,7 +47,7 @@ namespace Adapters
 		{
 			// A move to the same index is a no-op and raises no event.
 			if (index1 != index2) {
-				Q parameter = GetIndexed(index1);
+				IRecordNotifier parameter = GetIndexed(index1);
 				MoveItem(index1, index2);
 				RaiseListChanged(parameter, index1, index2);
 			}
@@ -56,7 +56,7 @@ namespace Adapters
 		/// <summary>
 		/// Removes the specified item from the list.
 		/// </summary>
-		public virtual void Remove (Q parameter)
+		public virtual void Remove (IRecordNotifier parameter)
 		{
 			int index = base.IndexOfState(parameter);
 			if (index >= 0) {
@@ -71,7 +71,7 @@ namespace Adapters
 		/// </summary>
 		public virtual void RemoveAt(int index)
 		{
-			Q parameter = GetIndexed(index);
+			IRecordNotifier parameter = GetIndexed(index);
 			parameter.RemoveNoteChanged(new RecordFilterHandler(ReorderItem));
 			base.RemoveAt2(index);
 			OnRemoving(parameter, index);
@@ -141,7 +141,7 @@ namespace Adapters
 		/// <summary>
 		/// Raises the event when the list changes.
 		/// </summary>
-		protected virtual void RaiseListChanged(Q parameter, int oldIndex, int newIndex)
+		protected virtual void RaiseListChanged(IRecordNotifier parameter, int oldIndex, int newIndex)
 		{
 			// A handler removed on another thread between the null check and the call can leave
 			// the field null.
@@ -153,7 +153,7 @@ namespace Adapters
 		/// <summary>
 		/// Creates the arguments of the list change event.
 		/// </summary>
-		protected virtual RangeEventArgs CreateChangedArgs(Q parameter, int oldIndex, int newIndex)
+		protected virtual RangeEventArgs CreateChangedArgs(IRecordNotifier parameter, int oldIndex, int newIndex)
 		{
 			return new RangeEventArgs(parameter, oldIndex, newIndex);
 		}

@@ -57,20 +57,20 @@ namespace App.Controls
     /// </summary>
     public abstract class NodeLink : TrackedNode
     {
-        protected readonly NodeRef dataItem;
+        protected readonly CacheBase dataItem;
         protected readonly ObservableOwner container;
 
         /// <summary>
         /// The same data item is passed to the base and also kept as the key used in the container.
         /// </summary>
-        protected NodeLink(NodeRef dataItem, ObservableOwner container) : base((CacheBase)dataItem, (TrackedNode)container)
+        protected NodeLink(CacheBase dataItem, ObservableOwner container) : base((CacheBase)dataItem, (TrackedNode)container)
         {
             this.dataItem = dataItem;
             this.container = container;
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public NodeRef CreateChildCollection()
+        public CacheBase CreateChildCollection()
         {
             return dataItem;
         }
@@ -124,7 +124,7 @@ namespace App.Controls
     /// </summary>
     public abstract class ViewLink : TrackedLink
     {
-        protected readonly NodeRef dataItem;
+        protected readonly CacheBase dataItem;
         protected readonly ItemOwner owner;
 
         protected ViewLink(NodeLink link, ItemOwner owner) : base((ModelElement)link, (TrackedLink)owner)
@@ -136,7 +136,7 @@ namespace App.Controls
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public NodeRef GetViewDataItem()
+        public CacheBase GetViewDataItem()
         {
             return dataItem;
         }
@@ -308,42 +308,42 @@ namespace App.Controls
         /// These virtual steps let subclasses wrap each stage of a link's life; the internal
         /// methods below are the only entry points NodeLink uses.
         /// </summary>
-        protected virtual void AddLink(NodeRef key, NodeLink link)
+        protected virtual void AddLink(CacheBase key, NodeLink link)
         {
             children.StoreLink(key, (ModelElement)link);
         }
 
-        protected virtual void ActivateLink(NodeRef key, NodeLink link)
+        protected virtual void ActivateLink(CacheBase key, NodeLink link)
         {
             children.NotifyLinkStored(key, (ModelElement)link);
         }
 
-        protected virtual void ReplaceLink(NodeRef key, NodeLink link)
+        protected virtual void ReplaceLink(CacheBase key, NodeLink link)
         {
             children.NotifyLinkReleased(key, (ModelElement)link);
         }
 
-        protected virtual void RemoveLink(NodeRef key, NodeLink link)
+        protected virtual void RemoveLink(CacheBase key, NodeLink link)
         {
             children.EraseLink(key, (ModelElement)link);
         }
 
-        internal void InsertLink(NodeRef key, NodeLink link)
+        internal void InsertLink(CacheBase key, NodeLink link)
         {
             AddLink(key, link);
         }
 
-        internal void ActivateLinkSlot(NodeRef key, NodeLink link)
+        internal void ActivateLinkSlot(CacheBase key, NodeLink link)
         {
             ActivateLink(key, link);
         }
 
-        internal void SwapLink(NodeRef key, NodeLink link)
+        internal void SwapLink(CacheBase key, NodeLink link)
         {
             ReplaceLink(key, link);
         }
 
-        internal void DeleteLink(NodeRef key, NodeLink link)
+        internal void DeleteLink(CacheBase key, NodeLink link)
         {
             RemoveLink(key, link);
         }
@@ -388,7 +388,7 @@ namespace App.Controls
 
             public IEnumerator GetEnumerator() => links?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
 
-            public ModelElement this[NodeRef key]
+            public ModelElement this[CacheBase key]
             {
                 get
                 {
@@ -400,7 +400,7 @@ namespace App.Controls
                 }
             }
 
-            public bool ContainsLink(NodeRef key)
+            public bool ContainsLink(CacheBase key)
             {
                 return links != null && links.Contains(key);
             }
@@ -418,13 +418,12 @@ namespace App.Controls
             /// An existing link is reused; otherwise the key creates and attaches a new element,
             /// and this method does not add it to the collection.
             /// </summary>
-            public ModelElement GetOrCreateLink(NodeRef key)
+            public ModelElement GetOrCreateLink(CacheBase key)
             {
                 ModelElement link = this[key];
                 if (link == null)
                 {
-                    link = key.CreateElement(owner.GetKey());
-                    key.AttachElement(link);
+                    link = key.EnsureEntry(owner.GetKey());
                 }
                 return link;
             }
@@ -551,7 +550,7 @@ namespace App.Controls
             /// The created event is raised before the dictionary is built or the link is added, so
             /// handlers never find the new link in the collection yet.
             /// </summary>
-            internal void StoreLink(NodeRef key, ModelElement link)
+            internal void StoreLink(CacheBase key, ModelElement link)
             {
                 OnLinkCreated(link);
                 if (links == null)
@@ -570,12 +569,12 @@ namespace App.Controls
                 links.Add(key, link);
             }
 
-            internal void NotifyLinkStored(NodeRef key, ModelElement link)
+            internal void NotifyLinkStored(CacheBase key, ModelElement link)
             {
                 OnLinkUpdated(link);
             }
 
-            internal void NotifyLinkReleased(NodeRef key, ModelElement link)
+            internal void NotifyLinkReleased(CacheBase key, ModelElement link)
             {
                 OnLinkDeleted(link);
             }
@@ -585,7 +584,7 @@ namespace App.Controls
             /// given in StoreLink; the changed event is raised even when the collection was never
             /// built.
             /// </summary>
-            internal void EraseLink(NodeRef key, ModelElement link)
+            internal void EraseLink(CacheBase key, ModelElement link)
             {
                 if (links != null)
                 {
@@ -739,42 +738,42 @@ namespace App.Controls
             throw new InvalidOperationException();
         }
 
-        protected virtual void AddItem(NodeRef key, ViewLink link)
+        protected virtual void AddItem(CacheBase key, ViewLink link)
         {
             items.StoreItem(key, (TreeNode)link);
         }
 
-        protected virtual void ActivateItem(NodeRef key, ViewLink link)
+        protected virtual void ActivateItem(CacheBase key, ViewLink link)
         {
             items.NotifyItemStored(key, (TreeNode)link);
         }
 
-        protected virtual void ReplaceItem(NodeRef key, ViewLink link)
+        protected virtual void ReplaceItem(CacheBase key, ViewLink link)
         {
             items.NotifyItemReleased(key, (TreeNode)link);
         }
 
-        protected virtual void RemoveItem(NodeRef key, ViewLink link)
+        protected virtual void RemoveItem(CacheBase key, ViewLink link)
         {
             items.EraseItem(key, (TreeNode)link);
         }
 
-        internal void InsertItem(NodeRef key, ViewLink link)
+        internal void InsertItem(CacheBase key, ViewLink link)
         {
             AddItem(key, link);
         }
 
-        internal void ActivateItemSlot(NodeRef key, ViewLink link)
+        internal void ActivateItemSlot(CacheBase key, ViewLink link)
         {
             ActivateItem(key, link);
         }
 
-        internal void SwapItem(NodeRef key, ViewLink link)
+        internal void SwapItem(CacheBase key, ViewLink link)
         {
             ReplaceItem(key, link);
         }
 
-        internal void DeleteItem(NodeRef key, ViewLink link)
+        internal void DeleteItem(CacheBase key, ViewLink link)
         {
             RemoveItem(key, link);
         }
@@ -811,7 +810,7 @@ namespace App.Controls
 
             public IEnumerator GetEnumerator() => items?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
 
-            public TreeNode this[NodeRef key]
+            public TreeNode this[CacheBase key]
             {
                 get
                 {
@@ -823,7 +822,7 @@ namespace App.Controls
                 }
             }
 
-            public bool ContainsItem(NodeRef key)
+            public bool ContainsItem(CacheBase key)
             {
                 return items != null && items.Contains(key);
             }
@@ -841,7 +840,7 @@ namespace App.Controls
             /// if needed, and is then inserted on the element; it is not added to this collection
             /// here.
             /// </summary>
-            public TreeNode GetOrCreateItem(NodeRef key)
+            public TreeNode GetOrCreateItem(CacheBase key)
             {
                 TreeNode item = this[key];
                 if (item == null)
@@ -971,7 +970,7 @@ namespace App.Controls
             /// Mirrors StoreLink: the created event fires first, the item is activated if the owner
             /// is active, and a duplicate key throws after both have happened.
             /// </summary>
-            internal void StoreItem(NodeRef key, TreeNode item)
+            internal void StoreItem(CacheBase key, TreeNode item)
             {
                 OnItemCreated(item);
                 if (items == null)
@@ -985,12 +984,12 @@ namespace App.Controls
                 items.Add(key, item);
             }
 
-            internal void NotifyItemStored(NodeRef key, TreeNode item)
+            internal void NotifyItemStored(CacheBase key, TreeNode item)
             {
                 OnItemUpdated(item);
             }
 
-            internal void NotifyItemReleased(NodeRef key, TreeNode item)
+            internal void NotifyItemReleased(CacheBase key, TreeNode item)
             {
                 OnItemDeleted(item);
             }
@@ -999,7 +998,7 @@ namespace App.Controls
             /// The item is deactivated only while the owner is active, which matches StoreItem; the
             /// changed event fires even with no dictionary.
             /// </summary>
-            internal void EraseItem(NodeRef key, TreeNode item)
+            internal void EraseItem(CacheBase key, TreeNode item)
             {
                 if (items != null)
                 {

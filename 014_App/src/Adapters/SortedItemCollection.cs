@@ -111,7 +111,7 @@ namespace Adapters
 		/// <summary>
 		/// Gets a domain property by the qualified symbolic name.
 		/// </summary>
-		public IRecordNotifier this[SortKey key]
+		public IRecordNotifier this[VersionedName key]
 		{
 			get
 			{
@@ -154,7 +154,7 @@ namespace Adapters
 		/// Determines whether the domain property with the specified
 		/// qualified symbolic name is contained in the collection.
 		/// </summary>
-		public bool ContainsKey(SortKey key)		
+		public bool ContainsKey(VersionedName key)		
 		{
 			return IndexOf(key) >= 0;
 		}
@@ -172,7 +172,7 @@ namespace Adapters
 		/// Gets an index of the domain property with the specified
 		/// qualified symbolic name in the collection.
 		/// </summary>
-		public int IndexOf(SortKey key)
+		public int IndexOf(VersionedName key)
 		{			
 			return IndexOf(key, 0, items.Count - 1);
 		}
@@ -181,7 +181,7 @@ namespace Adapters
 		/// Gets an index of the domain property with the specified
 		/// qualified symbolic name in the given subrange of the collection.
 		/// </summary>
-		private int IndexOf(SortKey key, int start, int end)
+		private int IndexOf(VersionedName key, int start, int end)
 		{		
 			if (start <= end)
 			{
@@ -234,7 +234,7 @@ namespace Adapters
 		/// Gets an index of the domain property with the specified
 		/// priority and qualified symbolic name in the collection.
 		/// </summary>
-		protected int SearchByPosition(int priority, SortKey key)
+		protected int SearchByPosition(int priority, VersionedName key)
 		{
 			return SearchByPosition(priority, key, 0, items.Count - 1);
 		}		
@@ -243,7 +243,7 @@ namespace Adapters
 		/// Gets an index of the domain property with the specified
 		/// priority and qualified symbolic name in the given subrange of the collection.
 		/// </summary>
-		private int SearchByPosition(int priority, SortKey key, int start, int end)
+		private int SearchByPosition(int priority, VersionedName key, int start, int end)
 		{						
 			// This is a binary search that returns the index of a match or the bitwise complement
 			// of the insertion point. For example, with keys A, C, E and a search for D, middle 1
@@ -283,7 +283,7 @@ namespace Adapters
 		/// Gets an index of the specified property with the given priority and
 		/// qualified symbolic name in the the collection.
 		/// </summary>
-		protected int LocateItem(int priority, SortKey key, IRangeSource item)
+		protected int LocateItem(int priority, VersionedName key, IRangeSource item)
 		{
 			return LocateItem(priority, key, item, 0, items.Count - 1);
 		}
@@ -292,7 +292,7 @@ namespace Adapters
 		/// Gets an index of the specified property with the given priority and
 		/// qualified symbolic name in the given subrange of the collection.
 		/// </summary>
-		private int LocateItem(int priority, SortKey key, IRangeSource item, int start, int end)
+		private int LocateItem(int priority, VersionedName key, IRangeSource item, int start, int end)
 		{						
 			// This binary search matches on the item reference rather than on equal keys, because
 			// several items may share the same priority and name.
@@ -363,14 +363,14 @@ namespace Adapters
 		/// symbolic name according to the total order for the domain 
 		/// property collections.
 		/// </summary>
-		private int CompareItem(int priority, SortKey key, IRangeSource item)
+		private int CompareItem(int priority, VersionedName key, IRangeSource item)
 		{
 			// Priority decides the order first and the key only breaks ties, which gives ascending
 			// priority and then ascending name.
 			int order = (priority.CompareTo(item.Priority()));			
 			
 			if (order == 0)
-				order = SortKey.Compare(key, ((IRecordNotifier)item).Owner());
+				order = VersionedName.Compare(key, ((IRecordNotifier)item).Owner());
 			
 			return order;
 		}
@@ -380,12 +380,12 @@ namespace Adapters
 		/// symbolic name according to the total order for the domain 
 		/// property collections.
 		/// </summary>
-		private int CompareKeys(int priority, SortKey key, int otherPriority, SortKey otherKey)
+		private int CompareKeys(int priority, VersionedName key, int otherPriority, VersionedName otherKey)
 		{
 			int order = (priority.CompareTo(otherPriority));
 			
 			if (order == 0)
-				order = SortKey.Compare(key, otherKey);
+				order = VersionedName.Compare(key, otherKey);
 			
 			return order;
 		}
@@ -494,7 +494,7 @@ namespace Adapters
 		/// <param name="newKey">A new qualified symbolic name.</param>
 		/// <param name="oldIndex">An old index.</param>
 		/// <param name="newIndex">A new index.</param>
-		protected virtual void OnItemMoved(IRangeSource item, SortKey oldKey, SortKey newKey, int oldIndex, int newIndex)
+		protected virtual void OnItemMoved(IRangeSource item, VersionedName oldKey, VersionedName newKey, int oldIndex, int newIndex)
 		{
             if (indexRemoved != null)
             {
@@ -536,7 +536,7 @@ namespace Adapters
 		/// <summary>
 		/// Moves a property after its priority or qualified symbolic name has changed.
 		/// </summary>
-		private void UpdatePosition(IRangeSource item, int oldPriority, int newPriority, SortKey oldKey, SortKey newKey)
+		private void UpdatePosition(IRangeSource item, int oldPriority, int newPriority, VersionedName oldKey, VersionedName newKey)
 		{
 			// The item is looked up by its old values because the list has not been reordered yet.
 			int oldIndex = LocateItem(oldPriority, oldKey, item);
@@ -662,8 +662,8 @@ namespace Adapters
 			// OnItemMoved is raised rather than OnRangeMoved.
 			int oldPriority = item.Priority();
 			int newPriority = item.Priority();
-			SortKey oldKey = e.Item();
-			SortKey newKey = e.NewKey();
+			VersionedName oldKey = e.Item();
+			VersionedName newKey = e.NewKey();
 
 			UpdatePosition(item, oldPriority, newPriority, oldKey, newKey);
 		}
@@ -704,7 +704,7 @@ namespace Adapters
 		/// Creates EventArgs for a collection changed event by specifying 
 		/// the property, old and new qualified symbolic names, and old and new indices.
 		/// </summary>
-		protected virtual SwapEventArgs CreateMovedArgs(IRangeSource item, SortKey oldKey, SortKey newKey, int oldIndex, int newIndex)
+		protected virtual SwapEventArgs CreateMovedArgs(IRangeSource item, VersionedName oldKey, VersionedName newKey, int oldIndex, int newIndex)
 		{
 			return new SwapEventArgs(item, oldKey, newKey, oldIndex, newIndex);
 		}
@@ -727,7 +727,7 @@ namespace Adapters
 				return "";
 
 			if (Count == 1)
-				return SortKey.Format(this[0].Owner());
+				return VersionedName.SafeDisplay(this[0].Owner());
 
 			StringBuilder builder = new StringBuilder();
 			
@@ -736,9 +736,9 @@ namespace Adapters
 				// Names are joined with ", " in collection order, with no separator before the
 				// first one.
 				if (i > 0)
-					builder.Append(", ").Append(SortKey.Format(this[i].Owner()));
+					builder.Append(", ").Append(VersionedName.SafeDisplay(this[i].Owner()));
 				else
-					builder.Append(SortKey.Format(this[i].Owner()));
+					builder.Append(VersionedName.SafeDisplay(this[i].Owner()));
 			}
 			return builder.ToString();			
 		}

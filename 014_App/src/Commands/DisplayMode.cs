@@ -1,11 +1,11 @@
 namespace Commands
 {
     /// <summary>
-    /// Normal is 0 and is therefore the default for an unset field.
+    /// Interactive is 0 and is therefore the default for an unset field.
     /// </summary>
-    public enum DisplayMode
+    public enum RunMode
     {
-        Normal = 0,
-        Compact = 1,
+        Interactive = 0,
+        Batch = 1,
     }
 }

@@ -9,14 +9,14 @@ namespace Commands
 	{
 		private Experiment experiment;
 		private SimulationContext context;
-		private DisplayMode runMode;
+		private RunMode runMode;
 		private int runCount;
 		private IExperimentProvider<ExperimentWriter>[] providers;
 		
 		/// <summary>
 		/// Nothing is checked here, so null values or a negative run count are accepted as given.
 		/// </summary>
-		public ExperimentContext(Experiment experiment, SimulationContext context, DisplayMode runMode,
+		public ExperimentContext(Experiment experiment, SimulationContext context, RunMode runMode,
 			int runCount, IExperimentProvider<ExperimentWriter>[] providers)
 		{
 			this.experiment = experiment;
@@ -35,7 +35,7 @@ namespace Commands
 		}
 		
 		/// <summary>Gets the run mode.</summary>
-		public DisplayMode RunMode
+		public RunMode RunMode
 		{
 			get { return runMode; }
 		}

@@ -41,38 +41,38 @@ namespace Commands
         {
             if (t == typeof(string))
             {
-                // The cast fails unless x is a boxed DisplayMode, and an undefined mode value
+                // The cast fails unless x is a boxed RunMode, and an undefined mode value
                 // throws ArgumentException from ToText.
-                return ToText((DisplayMode) x);
+                return ToText((RunMode) x);
             }
           
             return base.ConvertTo(context, culture, x, t);
         }
 
-        public static string ToText(DisplayMode f)
+        public static string ToText(RunMode f)
         {
             switch (f)
             {
-            case DisplayMode.Interactive:
+            case RunMode.Interactive:
                 return InteractiveForm;
-            case DisplayMode.Batch:
+            case RunMode.Batch:
                 return BatchForm;
             default:
                 throw new ArgumentException("Invalid argument: " + f);
             }
         }
 
-        public static DisplayMode ParseRunMode(string fname)
+        public static RunMode ParseRunMode(string fname)
         {
             // The comparison is ordinal and case-sensitive, so "batch" is rejected; a null name
             // also throws.
             if (fname == InteractiveForm)
             {
-                return DisplayMode.Interactive;
+                return RunMode.Interactive;
             }
             else if (fname == BatchForm)
             {
-                return DisplayMode.Batch;
+                return RunMode.Batch;
             }
             else
             {

@@ -3,5 +3,5 @@ namespace Commands
     /// <summary>
     /// Raised with the selection change arguments.
     /// </summary>
-    public delegate void SelectionHandler(object p0, App.Events.SelectionChangedEventArgs p1);
+    public delegate void SelectionHandler(object p0, ElementChange p1);
 }

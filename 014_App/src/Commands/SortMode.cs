@@ -7,5 +7,6 @@ namespace Commands
     {
         Ascending = 0,
         Descending = 1,
+        None = 2,
     }
 }

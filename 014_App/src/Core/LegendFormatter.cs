@@ -106,7 +106,7 @@ namespace Core
                 while (n > 0)
                 {
                     // If this text is empty, IndexOf matches at i and the range does not shrink.
-                    string identifier = block.GetItem(index).GetText();
+                    string identifier = block.GetItem(index).Display();
                     int j = text.IndexOf(identifier, i, n);
                     if (j >= 0)
                     {
@@ -317,7 +317,7 @@ namespace Core
                 else
                 {
                     // Counts from the end: _i = 0 takes the last item.
-                    output.Append(g.GetItem(g.Count - 1 - _i).GetText());
+                    output.Append(g.GetItem(g.Count - 1 - _i).Display());
                 }
             }
 
@@ -332,7 +332,7 @@ namespace Core
                 }
                 else
                 {
-                    output.Append(g.GetItem(g.Count - 1 - _i).GetText());
+                    output.Append(g.GetItem(g.Count - 1 - _i).Display());
                 }
             }
 

@@ -11,7 +11,7 @@ namespace Core {
         private IStorageProvider current;
         private ChainLink[] links;
         private VersionedName[] names;
-        private t items;
+        private NamePath items;
         private int activity;
         private int level;
         public PropertyChain(IStorageProvider root) {
@@ -128,7 +128,7 @@ namespace Core {
                 observed = global::System.Threading.Interlocked.CompareExchange(ref this.valueChanged, updated, original);
             } while (ReferenceEquals(observed, original) == false);
         }
-        public t Items {
+        public NamePath Items {
             get {
                 return this.items;
             }
@@ -215,7 +215,7 @@ namespace Core {
             this.OnValueChanged(System.EventArgs.Empty);
             this.LeaveLevel();
         }
-        private void ApplyItems(t value) {
+        private void ApplyItems(NamePath value) {
             // The order matters: the changing events are raised before any state is touched, and
             // the changed events after the new chain is attached, so handlers see a consistent
             // before and after.
@@ -232,7 +232,7 @@ namespace Core {
             this.RaiseResultChanged();
             this.RaiseChanged();
         }
-        private void BuildLinks(t value) {
+        private void BuildLinks(NamePath value) {
             // A null chain only detaches the old links. The array is kept and may be reused if a
             // later chain has the same length.
             if (value == null) {
@@ -266,7 +266,7 @@ namespace Core {
             }
             this.links[0].Release();
         }
-        private void CopyNames(t value) {
+        private void CopyNames(NamePath value) {
             // A null chain clears the names in place instead of dropping the array.
             if (value == null) {
                 for (int index = 0; index < this.names.Length; index++) {
@@ -278,7 +278,7 @@ namespace Core {
                 this.names = new VersionedName[value.Count];
             }
             for (int index = 0; index < this.names.Length; index++) {
-                this.names[index] = value.A(index);
+                this.names[index] = value.GetItem(index);
             }
         }
         private void CommitNames() {
@@ -286,7 +286,7 @@ namespace Core {
             this.RaiseResultChanging();
             // The names array is cloned so that later renames, which write into names, do not
             // change the published items instance.
-            this.items = new t(((VersionedName[])(this.names.Clone())));
+            this.items = new NamePath(((VersionedName[])(this.names.Clone())));
             this.RaiseResultChanged();
         }
         private void CommitCurrent() {
@@ -337,7 +337,7 @@ namespace Core {
         private void LeaveLevel() {
             this.level--;
         }
-        public static t GetItems(PropertyChain chain) {
+        public static NamePath GetItems(PropertyChain chain) {
             return chain.Items;
         }
         public static IStorageProvider GetCurrent(PropertyChain chain) {
@@ -349,7 +349,7 @@ namespace Core {
         public static TypedNode CaptureEntry(PropertyChain chain) {
             return new TypedNode(chain.Root, chain.Items);
         }
-        public static void SetItems(PropertyChain chain, t items) {
+        public static void SetItems(PropertyChain chain, NamePath items) {
             chain.Items = items;
         }
         public static void SetEntry(PropertyChain chain, TypedNode entry) {

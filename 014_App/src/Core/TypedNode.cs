@@ -7,21 +7,21 @@ namespace Core
 	/// </summary>
 	public class TypedNode
 	{
-		public TypedNode(IStorageProvider node, t descriptor)
+		public TypedNode(IStorageProvider node, NamePath descriptor)
 		{
 			this.node = node;
 			this.descriptor = descriptor;
 		}
 
 		private IStorageProvider node;
-		private t descriptor;
+		private NamePath descriptor;
 
 		public IStorageProvider Node()
 		{
 			return node;
 		}
 
-		public t Descriptor()
+		public NamePath Descriptor()
 		{
 			return descriptor;
 		}

@@ -16,7 +16,7 @@ namespace Core
 			if (destinationType == typeof (string))
 			{
 				// The value must be a TypedNode; any other type throws InvalidCastException.
-				return t.B(((TypedNode) value).Descriptor());
+				return NamePath.ToText(((TypedNode) value).Descriptor());
 			}
 			return base.ConvertTo(context, culture, value, destinationType);
 		}

@@ -5,6 +5,7 @@ using App.Contexts;
 using Commands;
 using Core;
 using Nodes;
+using NodeEventArgs = Commands.NodeEventArgs;
 
 namespace Hosting
 {

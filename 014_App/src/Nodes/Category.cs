@@ -7,6 +7,7 @@ namespace Nodes
 
 	using System;
 	using System.Runtime.CompilerServices;
+	using IRecordSource = App.Adapters.IRecordSource;
 
 	/// <summary>
 	/// Pairs a template with a style category; one shared instance exists per storage state.

@@ -8,6 +8,8 @@ using App.Contexts;
 using App.Core2;
 using App.Events;
 using Core;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace Nodes
 {
@@ -181,9 +183,9 @@ namespace Nodes
 		/// GetEntry and GetOrThrow differ in how a missing reference is reported; the names suggest
 		/// the second throws where the first returns nothing.
 		/// </summary>
-		TreeItem GetEntry(NodeRef reference);
+		TreeItem GetEntry(CacheBase reference);
 
-		TreeItem GetOrThrow(NodeRef reference);
+		TreeItem GetOrThrow(CacheBase reference);
 	}
 
 	/// <summary>
@@ -342,8 +344,8 @@ namespace Nodes
 		/// <summary>
 		/// GetItem only looks up, while GetOrCreateItem creates the node when it is absent.
 		/// </summary>
-		TreeNode GetItem(NodeRef reference);
+		TreeNode GetItem(CacheBase reference);
 
-		TreeNode GetOrCreateItem(NodeRef reference);
+		TreeNode GetOrCreateItem(CacheBase reference);
 	}
 }

@@ -4,22 +4,22 @@ namespace Nodes;
 /// Navigation event data; Node is the source key and To is the destination key.
 /// </summary>
 public class NavigatingEventArgs : global::App.Core2.NavigationHostEventArgs {
-    private global::Core.ItemKey node;
-    private global::Core.ItemKey to;
+    private global::Core.VersionedName node;
+    private global::Core.VersionedName to;
 
-    public global::Core.ItemKey Node() {
+    public global::Core.VersionedName Node() {
         return this.node;
     }
 
 
-    public global::Core.ItemKey To() {
+    public global::Core.VersionedName To() {
         return this.to;
     }
 
     /// <summary>
     /// The registry goes to the base args, while the keys stay here.
     /// </summary>
-    public NavigatingEventArgs(global::App.Core2.ItemRegistry registry, global::Core.ItemKey node, global::Core.ItemKey to) : base(registry) {
+    public NavigatingEventArgs(global::App.Core2.ItemRegistry registry, global::Core.VersionedName node, global::Core.VersionedName to) : base(registry) {
         this.node = node;
         this.to = to;
     }

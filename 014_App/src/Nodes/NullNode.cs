@@ -14,13 +14,13 @@ namespace Nodes
 		/// <summary>
 		/// The only state this node carries; everything else is fixed or unsupported.
 		/// </summary>
-		private KeyType context;
+		private VersionedName context;
 
 		/// <summary>
 		/// Both base arguments are null, so members that need a parent or host throw instead of
 		/// using them.
 		/// </summary>
-		internal NullNode(KeyType context) : base(null, null)
+		internal NullNode(VersionedName context) : base(null, null)
 		{
 			this.context = context;
 		}
@@ -84,7 +84,7 @@ namespace Nodes
 			return false;
 		}
 
-		public sealed override KeyType GetContext()
+		public sealed override VersionedName GetContext()
 		{
 			return context;
 		}

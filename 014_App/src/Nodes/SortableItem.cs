@@ -9,12 +9,12 @@ namespace Nodes {
 	public class SortableItem: IComparable, IRecordSource {
 
 		private IStorageProvider item;
-		private SortKey key;
+		private VersionedName key;
 
 		/// <summary>
 		/// Create a sortable item.
 		/// </summary>
-		public SortableItem(IStorageProvider item, SortKey key) {
+		public SortableItem(IStorageProvider item, VersionedName key) {
 			this.item=item;
 			this.key=key;
 		}
@@ -41,7 +41,7 @@ namespace Nodes {
 		public int CompareSortKey(SortableItem obj) {
 			// A null argument puts this item first, for a result of -1.
 			if (obj == null) return -1;
-			return SortKey.Compare(key, obj.key);
+			return VersionedName.Compare(key, obj.key);
 		}
 
 		/// <summary>
@@ -49,7 +49,7 @@ namespace Nodes {
 		/// </summary>
 		public override string ToString() {
 			// The text shown is the formatted sort key, not the item.
-			return SortKey.Format(key);
+			return VersionedName.SafeDisplay(key);
 		}
 
 	}

@@ -127,7 +127,7 @@ namespace Nodes
     [global::System.Reflection.DefaultMember("Item")]
     public interface IStorageCollection : global::App.Core2.ISelectionSource, System.Collections.ICollection, System.Collections.IEnumerable
     {
-        StorageEntry GetItem(IStorageRecord record);
+        global::App.Contexts.StorageItem GetItem(IStorageRecord record);
 
         bool ContainsItem(IStorageRecord record);
 

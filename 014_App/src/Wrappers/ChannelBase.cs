@@ -5,7 +5,7 @@ using Nodes;
 namespace Wrappers
 {
 	/// <summary>Represents a base channel over a tracked collection.</summary>
-	public abstract class ChannelBase : RecordBase
+	public abstract class ChannelBase : StorageItem
 	{
 		#region Constructors
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using App.Adapters;
 using App.Core;
+using Priority = App.Core.Priority;
 
 namespace Wrappers
 {

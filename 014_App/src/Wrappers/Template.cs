@@ -8,6 +8,7 @@ namespace Wrappers
 	using System;
 	using System.Reflection;
 	using System.Runtime.CompilerServices;
+	using IRecordSource = App.Adapters.IRecordSource;
 
 	public class Template : IndexPair, IRecordSource, ICounter
 	{

@@ -1345,7 +1345,7 @@ namespace App.Bases {
     /// <summary>
     /// This interface member reports CanExpand, not the isSelected flag.
     /// </summary>
-    bool ParentNode.IsNodeSelected() {
+    bool ParentNode.CanClose() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
@@ -1363,7 +1363,7 @@ namespace App.Bases {
       }
       this.Undo(marker);
     }
-    FSharpOption<ParentNode> ParentNode.GetNodeOptionValue() {
+    FSharpOption<ParentNode> ParentNode.GetHost() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }

@@ -3,11 +3,11 @@ namespace App.Bases
     [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public interface IChangeContext : global::App.Contracts.ICompletionSource
     {
-        global::System.Collections.IDictionary Source { get; }
+        global::System.Collections.IDictionary Source();
 
-        int Completed { get; }
+        int Completed();
 
-        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler<global::System.EventArgs>, global::System.EventArgs> Updated { get; }
+        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler<global::System.EventArgs>, global::System.EventArgs> Updated();
 
         /// <summary>
         /// The Matches overloads test a box or a point against this context; InRange takes a

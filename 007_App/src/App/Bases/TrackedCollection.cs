@@ -265,7 +265,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-				((IDelegateEvent<EventHandler>)element.DiagramBase().DiagramChanged()).AddHandler(eventHostHandler);
+				((IDelegateEvent<EventHandler>)element.S().StateChanged()).AddHandler(eventHostHandler);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-				((IDelegateEvent<EventHandler>)element.DiagramBase().DiagramChanged()).RemoveHandler(eventHostHandler);
+				((IDelegateEvent<EventHandler>)element.S().StateChanged()).RemoveHandler(eventHostHandler);
 			}
 		}
 	}

@@ -230,7 +230,7 @@ namespace App.Contracts
     /// Height non-negative, so every derived edge and test takes negative sizes as given.
     /// </summary>
     [Serializable]
-    public readonly struct Box : global::System.IEquatable<global::App.Contracts.Box>, global::System.Collections.IStructuralEquatable, global::System.IComparable<global::App.Contracts.Box>, global::System.IComparable, global::System.Collections.IStructuralComparable
+    public readonly partial struct Box : global::System.IEquatable<global::App.Contracts.Box>, global::System.Collections.IStructuralEquatable, global::System.IComparable<global::App.Contracts.Box>, global::System.IComparable, global::System.Collections.IStructuralComparable
     {
         internal readonly double XValue;
 

@@ -143,15 +143,15 @@ namespace App.Contracts
 		}
 		public bool GetCanUndo()
 		{
-			return Stack.IsEmpty();
+			return Stack.IsEmpty;
 		}
 		public bool CanUndoStack()
 		{
-			return Stack.IsActive();
+			return Stack.IsActive;
 		}
 		public bool CanRedoStack()
 		{
-			return Stack.IsCompound();
+			return Stack.IsCompound;
 		}
 		public string Description()
 		{
@@ -159,7 +159,7 @@ namespace App.Contracts
 		}
 		public int GetSize()
 		{
-			return Stack.Weight();
+			return Stack.Weight;
 		}
 		/// <summary>
 		/// Discard and IDisposable.Dispose both dispose the wrapped step.
@@ -206,15 +206,15 @@ namespace App.Contracts
 		}
 		bool IUndoable.GetCanUndo()
 		{
-			return Stack.IsEmpty();
+			return Stack.IsEmpty;
 		}
 		bool IUndoable.CanUndoStack()
 		{
-			return Stack.IsActive();
+			return Stack.IsActive;
 		}
 		bool IUndoable.CanRedoStack()
 		{
-			return Stack.IsCompound();
+			return Stack.IsCompound;
 		}
 		string IUndoable.Description()
 		{

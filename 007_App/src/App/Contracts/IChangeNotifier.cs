@@ -6,15 +6,19 @@ namespace App.Contracts
         /// <summary>
         /// The owner can be replaced after creation, so the notifier may move between owners.
         /// </summary>
-        global::App.Contracts.OwnerHandle Owner { get; set; }
+        global::App.Contracts.OwnerHandle Owner();
 
-        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> Changed { get; }
+        void Owner(global::App.Contracts.OwnerHandle value);
+
+        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> Changed();
 
         /// <summary>
         /// State is settable from outside; StateChanged is the event to watch when it changes.
         /// </summary>
-        global::App.Contracts.Point State { get; set; }
+        global::App.Contracts.Point State();
 
-        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> StateChanged { get; }
+        void State(global::App.Contracts.Point value);
+
+        global::Microsoft.FSharp.Control.IEvent<global::System.EventHandler, global::System.EventArgs> StateChanged();
     }
 }

@@ -7,11 +7,11 @@ namespace App.Contracts
         /// Children and Attributes are keyed by name, so adding under a name that already exists
         /// meets the dictionary's rule on duplicate keys.
         /// </summary>
-        string Key { get; }
+        string Key();
 
-        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Children { get; }
+        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Children();
 
-        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Attributes { get; }
+        global::System.Collections.Generic.IDictionary<string, global::App.Contracts.INamedItem> Attributes();
 
         void AddChild(string name, global::App.Contracts.INamedItem item);
 

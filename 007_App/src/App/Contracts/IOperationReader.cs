@@ -6,12 +6,12 @@ namespace App.Contracts
     [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public interface IOperationReader
     {
-        string Name { get; }
+        string Name();
 
         /// <summary>
         /// The parser takes an XmlReader positioned on the operation and returns a parse result
         /// wrapping the rebuilt writer.
         /// </summary>
-        global::Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlReader, global::App.Contracts.ParseResult<global::App.Contracts.IOperationWriter>> Parser { get; }
+        global::Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlReader, global::App.Contracts.ParseResult<global::App.Contracts.IOperationWriter>> Parser();
     }
 }

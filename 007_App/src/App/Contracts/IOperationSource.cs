@@ -7,9 +7,9 @@ namespace App.Contracts
         /// IsReady and IsComplete decide whether the recorder accepts an operation while only one
         /// kind of scope is open.
         /// </summary>
-        bool IsReady { get; }
+        bool IsReady();
 
-        bool IsComplete { get; }
+        bool IsComplete();
 
         global::App.Contracts.IOperationWriter Create();
 

@@ -13,6 +13,6 @@ namespace App.Contracts
 
         void WriteXml(global::System.Xml.XmlWriter writer);
 
-        global::App.Contracts.IOperationReader Reader { get; }
+        global::App.Contracts.IOperationReader Reader();
     }
 }

@@ -143,6 +143,25 @@ namespace App.Contracts
             return ((IBatchCollection<T0>)this).Query(new Point(x, y), comparer);
         }
 
+        void IBatchCollection<T0>.AddRange(System.Collections.Generic.IEnumerable<T0> items)
+        {
+            foreach (T0 item in items)
+            {
+                ((System.Collections.Generic.ICollection<T0>)this).Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Takes the given items out of the collection; items it does not hold are passed over.
+        /// </summary>
+        void IBatchCollection<T0>.ReplaceAll(System.Collections.Generic.IEnumerable<T0> items)
+        {
+            foreach (T0 item in items)
+            {
+                ((System.Collections.Generic.ICollection<T0>)this).Remove(item);
+            }
+        }
+
         internal object wrapperKey;
         internal object itemKey;
         internal F.ItemStore store;

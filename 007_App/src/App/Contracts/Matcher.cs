@@ -16,8 +16,8 @@ namespace App.Contracts
         /// item that is a vertex holder. pendingVertex and pendingEdge are set together by TryPair
         /// and cleared together by Flush.
         /// </summary>
-        internal FSharpOption<strokeWidthChanged.Cursor> pendingVertex;
-        internal FSharpOption<strokeWidthChanged.Context> pendingEdge;
+        internal FSharpOption<c.Cursor> pendingVertex;
+        internal FSharpOption<c.Context> pendingEdge;
         internal System.EventHandler<System.EventArgs> removeHandler;
         internal System.EventHandler<System.EventArgs> updateHandler;
         internal System.EventHandler<System.EventArgs> addHandler;
@@ -139,17 +139,17 @@ namespace App.Contracts
         internal void Flush()
         {
             Matcher<T0> self = this;
-            FSharpOption<strokeWidthChanged.Cursor> vertex = self.pendingVertex;
-            FSharpOption<strokeWidthChanged.Context> edge = self.pendingEdge;
+            FSharpOption<c.Cursor> vertex = self.pendingVertex;
+            FSharpOption<c.Context> edge = self.pendingEdge;
             if (vertex != null)
             {
-                FSharpOption<strokeWidthChanged.Cursor> someVertex = vertex;
+                FSharpOption<c.Cursor> someVertex = vertex;
                 if (edge != null)
                 {
-                    FSharpOption<strokeWidthChanged.Context> someEdge = edge;
-                    strokeWidthChanged.Context context = someEdge.Value;
-                    strokeWidthChanged.Cursor cursor = someVertex.Value;
-                    strokeWidthChanged.Tag tag = context.e();
+                    FSharpOption<c.Context> someEdge = edge;
+                    c.Context context = someEdge.Value;
+                    c.Cursor cursor = someVertex.Value;
+                    c.Tag tag = context.e();
                     tag.a(cursor);
                     cursor.a(tag);
                 }
@@ -166,13 +166,13 @@ namespace App.Contracts
         /// and false is returned.
         /// </summary>
         [CompilationArgumentCounts(new int[] { 1, 1 })]
-        internal bool TryPair(strokeWidthChanged.Cursor cursor, strokeWidthChanged.Context context)
+        internal bool TryPair(c.Cursor cursor, c.Context context)
         {
             Matcher<T0> self = this;
             if (cursor.A(context.e()) && context.e().A(cursor))
             {
-                self.pendingVertex = FSharpOption<strokeWidthChanged.Cursor>.Some(cursor);
-                self.pendingEdge = FSharpOption<strokeWidthChanged.Context>.Some(context);
+                self.pendingVertex = FSharpOption<c.Cursor>.Some(cursor);
+                self.pendingEdge = FSharpOption<c.Context>.Some(context);
                 return true;
             }
             else
@@ -193,7 +193,7 @@ namespace App.Contracts
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {
-                strokeWidthChanged.Cursor cursor = holder.F();
+                c.Cursor cursor = holder.F();
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.AddHandlerAction(cursor), new ClosureAdapters.RemoveHandlerAction(cursor), ClosureAdapters.HandlerConverter.Instance).AddHandler(self.addHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ChangedAction(cursor), new ClosureAdapters.EndAction(cursor), ClosureAdapters.SecondHandlerConverter.Instance).AddHandler(self.updateHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ResetAction(cursor), new ClosureAdapters.ClearAction(cursor), ClosureAdapters.ThirdHandlerConverter.Instance).AddHandler(self.removeHandler);
@@ -211,10 +211,32 @@ namespace App.Contracts
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {
-                strokeWidthChanged.Cursor cursor = holder.F();
+                c.Cursor cursor = holder.F();
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.StartAction(cursor), new ClosureAdapters.StopAction(cursor), ClosureAdapters.FourthHandlerConverter.Instance).RemoveHandler(self.addHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.PauseAction(cursor), new ClosureAdapters.ResumeAction(cursor), ClosureAdapters.FifthHandlerConverter.Instance).RemoveHandler(self.updateHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ShowAction(cursor), new ClosureAdapters.HideAction(cursor), ClosureAdapters.SixthHandlerConverter.Instance).RemoveHandler(self.removeHandler);
+            }
+        }
+
+        /// <summary>
+        /// Attaches the handlers to each of the items.
+        /// </summary>
+        internal void B(System.Collections.Generic.IEnumerable<T0> items)
+        {
+            foreach (T0 item in items)
+            {
+                this.Attach(item);
+            }
+        }
+
+        /// <summary>
+        /// Detaches the handlers from each of the items.
+        /// </summary>
+        internal void b(System.Collections.Generic.IEnumerable<T0> items)
+        {
+            foreach (T0 item in items)
+            {
+                this.Detach(item);
             }
         }
 

@@ -109,13 +109,13 @@ namespace App.Contracts
             {
                 T0 current = this.item;
                 // The area is turned back into a Box so the item's own Matches decides the hit.
-                return current.Matches(new Box(area.a(), area.B(), area.Flush(), area.C()));
+                return current.Matches(new Box(area.X(), area.Y(), area.Flush(), area.Height()));
             }
             else
             {
                 LanguagePrimitives.IntrinsicFunctions.FailInit();
                 T0 current = this.item;
-                return current.Matches(new Box(area.a(), area.B(), area.Flush(), area.C()));
+                return current.Matches(new Box(area.X(), area.Y(), area.Flush(), area.Height()));
             }
         }
 
@@ -133,6 +133,38 @@ namespace App.Contracts
                 T0 current = this.item;
                 return current.Matches(new Point(point.RemoveAll(), point.Size()));
             }
+        }
+
+        internal ObservedItem(T0 item)
+        {
+            this.item = item;
+            this.owner = new FSharpRef<ObservedItem<T0>>(null);
+            this.owner.contents = this;
+            this.changedEvent = new FSharpEvent<System.EventHandler<System.EventArgs>, System.EventArgs>();
+            this.removedEvent = new FSharpEvent<System.EventHandler<System.EventArgs>, System.EventArgs>();
+            this.initState = 1;
+        }
+
+        /// <summary>
+        /// Starts forwarding the item's updates as this wrapper's change event.
+        /// </summary>
+        internal void b()
+        {
+            this.item.Updated().AddHandler(this.OnItemUpdated);
+        }
+
+        /// <summary>
+        /// Stops forwarding the item's updates and raises the removal event.
+        /// </summary>
+        internal void C()
+        {
+            this.item.Updated().RemoveHandler(this.OnItemUpdated);
+            this.removedEvent.Trigger(this, System.EventArgs.Empty);
+        }
+
+        private void OnItemUpdated(object sender, System.EventArgs e)
+        {
+            this.changedEvent.Trigger(this, e);
         }
 
         internal T0 item;

@@ -34,7 +34,7 @@ namespace App.Events
             // rule.
             if (!register)
             {
-                node.Toggle(RelationChange.Removed);
+                node.Toggle(App.Contracts.DocumentKind.Removed);
             }
 
             var rules = registeredRules;

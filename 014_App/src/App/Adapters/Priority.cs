@@ -1,11 +1,11 @@
 namespace App.Adapters
 {
     /// <summary>
-    /// Normal is 0 and is the default.
+    /// X is 0 and is the default.
     /// </summary>
     public enum Priority
     {
-        Normal = 0,
-        High = 1,
+        X = 0,
+        Y = 1,
     }
 }

@@ -13,7 +13,7 @@ namespace App.Adapters
 		/// Initializes the object.
 		/// </summary>
 		/// <param name="state">The state of the object.</param>
-		public TaskItem(RunState state) : this(state, Priority.High, "", "", null)
+		public TaskItem(RunState state) : this(state, App.Core.Priority.High, "", "", null)
 		{
 		}
 
@@ -22,7 +22,7 @@ namespace App.Adapters
 		/// </summary>
 		/// <param name="state">The state of the object.</param>
 		/// <param name="level">The priority of the object.</param>
-		public TaskItem(RunState state, Priority level) : this(state, level, "", "", null)
+		public TaskItem(RunState state, App.Core.Priority level) : this(state, level, "", "", null)
 		{
 		}
 
@@ -32,7 +32,7 @@ namespace App.Adapters
 		/// <param name="state">The state of the object.</param>
 		/// <param name="level">The priority of the object.</param>
 		/// <param name="key">The key of the object.</param>
-		public TaskItem(RunState state, Priority level, IComparable key) : this(state, level, key, "", null)
+		public TaskItem(RunState state, App.Core.Priority level, IComparable key) : this(state, level, key, "", null)
 		{
 		}
 
@@ -43,7 +43,7 @@ namespace App.Adapters
 		/// <param name="level">The priority of the object.</param>
 		/// <param name="key">The key of the object.</param>
 		/// <param name="value">The value of the object.</param>
-		public TaskItem(RunState state, Priority level, 
+		public TaskItem(RunState state, App.Core.Priority level, 
 			IComparable key, IComparable value) : this(state, level, key, value, null)
 		{
 		}
@@ -56,7 +56,7 @@ namespace App.Adapters
 		/// <param name="key">The key of the object.</param>
 		/// <param name="value">The value of the object.</param>
 		/// <param name="tag">The user data attached to the object.</param>
-		public TaskItem(RunState state, Priority level, 
+		public TaskItem(RunState state, App.Core.Priority level, 
 			IComparable key, IComparable value, object tag)
 		{
 			// Each item gets its own dictionary, so entries added through GetTable are never
@@ -72,7 +72,7 @@ namespace App.Adapters
 
 		private readonly IDictionary _table;
 		private RunState _state;
-		private Priority _level;
+		private App.Core.Priority _level;
 		private IComparable _key;
 		private IComparable _value;
 		private object _tag;
@@ -145,7 +145,7 @@ namespace App.Adapters
 		/// <summary>
 		/// Gets the object's priority.
 		/// </summary>
-		public Priority GetLevel()
+		public App.Core.Priority GetLevel()
 		{
 			return _level;
 		}
@@ -153,7 +153,7 @@ namespace App.Adapters
 		/// <summary>
 		/// Sets the object's priority.
 		/// </summary>
-		public void SetLevel(Priority value)
+		public void SetLevel(App.Core.Priority value)
 		{
 			if (_level != value)
 			{

@@ -10,6 +10,9 @@ using Wrappers;
 
 namespace App.Contexts
 {
+    using ItemEventArgs = global::Commands.ItemEventArgs;
+    using NodeEventArgs = global::Core.NodeEventArgs;
+
     /// <summary>Represents a collection of bound elements kept in step with a record store.</summary>
     public abstract class BindableCollection : BindingBase
     {

@@ -12,8 +12,8 @@ namespace App.Contexts
         /// GetLink only looks up; GetOrCreateLink adds a missing element.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        App.Events.ModelElement GetLink(global::Nodes.NodeLink p0);
+        App.Events.ModelElement GetLink(global::App.Core2.CacheBase p0);
 
-        App.Events.ModelElement GetOrCreateLink(global::Nodes.NodeLink p0);
+        App.Events.ModelElement GetOrCreateLink(global::App.Core2.CacheBase p0);
     }
 }

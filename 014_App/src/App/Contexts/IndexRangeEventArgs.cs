@@ -10,7 +10,7 @@ namespace App.Contexts
 		private int oldValue;
 		private int value;
 	
-		public IndexRangeEventArgs(Q parameter, int oldValue, int value) : base(parameter)
+		public IndexRangeEventArgs(IRecordNotifier parameter, int oldValue, int value) : base(parameter)
 		{
 			this.oldValue = oldValue;
 			this.value = value;

@@ -8,10 +8,10 @@ namespace App.Contexts
 	/// </summary>
 	public class KeyChangedEventArgs : ItemEventArgs
 	{
-		private Translate oldName;
-		private Translate newName;
+		private VersionedName oldName;
+		private VersionedName newName;
 
-		public KeyChangedEventArgs(Q parameter, Translate oldName, Translate newName)
+		public KeyChangedEventArgs(IRecordNotifier parameter, VersionedName oldName, VersionedName newName)
 			: base(parameter)
 		{
 			this.oldName = oldName;
@@ -22,11 +22,11 @@ namespace App.Contexts
 		/// This hides the base Item property. Code that reads Item through an ItemEventArgs
 		/// reference gets the parameter, while this type's Item gets the old name.
 		/// </summary>
-		public new Translate Item {
+		public new VersionedName Item {
 			get { return oldName; }
 		}
 
-		public Translate NewKey {
+		public VersionedName NewKey {
 			get { return newName; }
 		}
 	}

@@ -19,7 +19,7 @@ public class QuantityEventArgs : ItemEventArgs
         }
     }
 
-    public QuantityEventArgs(RecordItem item, int index) : base(item)
+    public QuantityEventArgs(IRecordNotifier item, int index) : base(item)
     {
         this.index = index;
     }
@@ -51,7 +51,7 @@ public class RangeEventArgs : ItemEventArgs
         }
     }
 
-    public RangeEventArgs(RecordItem item, int start, int end) : base(item)
+    public RangeEventArgs(IRecordNotifier item, int start, int end) : base(item)
     {
         this.start = start;
         this.end = end;
@@ -63,15 +63,15 @@ public class RangeEventArgs : ItemEventArgs
 /// </summary>
 public class SwapEventArgs : ItemEventArgs
 {
-    private ItemKey first;
+    private VersionedName first;
 
-    private ItemKey second;
+    private VersionedName second;
 
     private int firstIndex;
 
     private int secondIndex;
 
-    public new ItemKey Item
+    public new VersionedName Item
     {
         get
         {
@@ -79,7 +79,7 @@ public class SwapEventArgs : ItemEventArgs
         }
     }
 
-    public ItemKey Second
+    public VersionedName Second
     {
         get
         {
@@ -103,7 +103,7 @@ public class SwapEventArgs : ItemEventArgs
         }
     }
 
-    public SwapEventArgs(RecordItem item, ItemKey first, ItemKey second, int firstIndex, int secondIndex) : base(item)
+    public SwapEventArgs(IRecordNotifier item, VersionedName first, VersionedName second, int firstIndex, int secondIndex) : base(item)
     {
         this.first = first;
         this.second = second;
@@ -158,7 +158,7 @@ public class ReorderEventArgs : ItemEventArgs
         }
     }
 
-    public ReorderEventArgs(RecordItem item, int oldStart, int oldEnd, int newStart, int newEnd) : base(item)
+    public ReorderEventArgs(IRecordNotifier item, int oldStart, int oldEnd, int newStart, int newEnd) : base(item)
     {
         this.oldStart = oldStart;
         this.oldEnd = oldEnd;

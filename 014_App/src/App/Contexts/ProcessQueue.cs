@@ -56,12 +56,12 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         }
     }
 
-    public RecordItem GetIndexed(int index)
+    public IRecordNotifier GetIndexed(int index)
     {
-        return (RecordItem)this.items[index];
+        return (IRecordNotifier)this.items[index];
     }
 
-    public RecordItem GetByKey(ItemKey key)
+    public IRecordNotifier GetByKey(VersionedName key)
     {
         int index = this.IndexOf(key);
         if (index < 0)
@@ -74,12 +74,12 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         }
     }
 
-    public bool ContainsKey(ItemKey key)
+    public bool ContainsKey(VersionedName key)
     {
         return this.IndexOf(key) >= 0;
     }
 
-    public bool ContainsState(RecordItem item)
+    public bool ContainsState(IRecordNotifier item)
     {
         return this.IndexOfState(item) >= 0;
     }
@@ -88,7 +88,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
     /// On a miss this returns the bitwise complement of the count, e.g. ~3 is -4 for three items,
     /// so any negative result means absent; with no list it is -1.
     /// </summary>
-    public int IndexOf(ItemKey key)
+    public int IndexOf(VersionedName key)
     {
         if (this.items is not null)
         {
@@ -108,7 +108,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         }
     }
 
-    public int IndexOfState(RecordItem item)
+    public int IndexOfState(IRecordNotifier item)
     {
         if (this.items is not null)
         {
@@ -228,7 +228,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         while (!ReferenceEquals(current, previous));
     }
 
-    protected virtual void OnInserting(RecordItem item, int index)
+    protected virtual void OnInserting(IRecordNotifier item, int index)
     {
         if (this.indexChanged is not null)
         {
@@ -240,7 +240,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
     /// Removals are raised through the index-added handlers here, not the index-changed ones used
     /// by inserts.
     /// </summary>
-    protected virtual void OnRemoving(RecordItem item, int index)
+    protected virtual void OnRemoving(IRecordNotifier item, int index)
     {
         if (this.indexAdded is not null)
         {
@@ -248,7 +248,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         }
     }
 
-    protected virtual void OnMoved(RecordItem item, ItemKey oldKey, ItemKey newKey, int oldIndex, int newIndex)
+    protected virtual void OnMoved(IRecordNotifier item, VersionedName oldKey, VersionedName newKey, int oldIndex, int newIndex)
     {
         if (this.indexRemoved is not null)
         {
@@ -256,7 +256,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         }
     }
 
-    protected void InsertItem(int index, RecordItem item)
+    protected void InsertItem(int index, IRecordNotifier item)
     {
         if (this.items is null)
         {
@@ -272,7 +272,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
     /// </summary>
     protected void MoveItem(int oldIndex, int newIndex)
     {
-        var item = (RecordItem)this.items[oldIndex];
+        var item = (IRecordNotifier)this.items[oldIndex];
         if (oldIndex < newIndex)
         {
             for (var index = oldIndex; index <= newIndex - 1; index++)
@@ -310,12 +310,12 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         this.OnMoved(((ItemEventArgs)e).Item, e.Item, e.NewKey, index, index);
     }
 
-    protected virtual QuantityEventArgs CreateQuantityArgs(RecordItem item, int index)
+    protected virtual QuantityEventArgs CreateQuantityArgs(IRecordNotifier item, int index)
     {
         return new QuantityEventArgs(item, index);
     }
 
-    protected virtual SwapEventArgs CreateMoveArgs(RecordItem item, ItemKey oldKey, ItemKey newKey, int oldIndex, int newIndex)
+    protected virtual SwapEventArgs CreateMoveArgs(IRecordNotifier item, VersionedName oldKey, VersionedName newKey, int oldIndex, int newIndex)
     {
         return new SwapEventArgs(item, oldKey, newKey, oldIndex, newIndex);
     }
@@ -330,7 +330,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
                 builder.Append(", ");
             }
 
-            builder.Append(ItemKey.Format(this.GetIndexed(index).Key));
+            builder.Append(VersionedName.SafeDisplay(this.GetIndexed(index).Key));
         }
 
         return builder.ToString();

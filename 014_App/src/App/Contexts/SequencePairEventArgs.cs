@@ -10,7 +10,7 @@ namespace App.Contexts
 		private RecordSourceKind oldType;
 		private RecordSourceKind type;
 	
-		public SequencePairEventArgs (Q parameter, RecordSourceKind oldType, RecordSourceKind type)
+		public SequencePairEventArgs (IRecordNotifier parameter, RecordSourceKind oldType, RecordSourceKind type)
 			: base(parameter)
 		{
 			this.oldType = oldType;

@@ -828,7 +828,7 @@ namespace App.Contexts
                 if (onSelected != null)
                 {
                     // The adding event is raised before the item is in the dictionary.
-                    onSelected(this, new ItemEventArgs(item));
+                    onSelected(this, new SelectEventArgs(item));
                 }
             }
 
@@ -837,7 +837,7 @@ namespace App.Contexts
             {
                 if (onHovered != null)
                 {
-                    onHovered(this, new ItemEventArgs(item));
+                    onHovered(this, new SelectEventArgs(item));
                 }
             }
 
@@ -846,7 +846,7 @@ namespace App.Contexts
             {
                 if (onFocused != null)
                 {
-                    onFocused(this, new ItemEventArgs(item));
+                    onFocused(this, new SelectEventArgs(item));
                 }
             }
 
@@ -855,7 +855,7 @@ namespace App.Contexts
             {
                 if (onPressed != null)
                 {
-                    onPressed(this, new ItemEventArgs(item));
+                    onPressed(this, new SelectEventArgs(item));
                 }
             }
 
@@ -864,7 +864,7 @@ namespace App.Contexts
             {
                 if (onReleased != null)
                 {
-                    onReleased(this, new ItemCollectionEventArgs(collection));
+                    onReleased(this, new HoverEventArgs(collection));
                 }
             }
 
@@ -873,7 +873,7 @@ namespace App.Contexts
             {
                 if (onDragged != null)
                 {
-                    onDragged(this, new ItemCollectionEventArgs(collection));
+                    onDragged(this, new HoverEventArgs(collection));
                 }
             }
 
@@ -882,7 +882,7 @@ namespace App.Contexts
             {
                 if (onDropped != null)
                 {
-                    onDropped(this, new ItemCollectionEventArgs(collection));
+                    onDropped(this, new HoverEventArgs(collection));
                 }
             }
 
@@ -891,7 +891,7 @@ namespace App.Contexts
             {
                 if (onCancelled != null)
                 {
-                    onCancelled(this, new ItemCollectionEventArgs(collection));
+                    onCancelled(this, new HoverEventArgs(collection));
                 }
             }
 
@@ -900,7 +900,7 @@ namespace App.Contexts
             {
                 if (itemChanged != null)
                 {
-                    itemChanged(this, new ItemEventArgs(item));
+                    itemChanged(this, new SelectEventArgs(item));
                 }
             }
 
@@ -909,7 +909,7 @@ namespace App.Contexts
             {
                 if (itemStored != null)
                 {
-                    itemStored(this, new ItemEventArgs(item));
+                    itemStored(this, new SelectEventArgs(item));
                 }
             }
 
@@ -918,7 +918,7 @@ namespace App.Contexts
             {
                 if (itemPurged != null)
                 {
-                    itemPurged(this, new ItemEventArgs(item));
+                    itemPurged(this, new SelectEventArgs(item));
                 }
             }
 
@@ -927,7 +927,7 @@ namespace App.Contexts
             {
                 if (itemMoved != null)
                 {
-                    itemMoved(this, new ItemEventArgs(item));
+                    itemMoved(this, new SelectEventArgs(item));
                 }
             }
 
@@ -936,7 +936,7 @@ namespace App.Contexts
             {
                 if (itemRenamed != null)
                 {
-                    itemRenamed(this, new ItemEventArgs(item));
+                    itemRenamed(this, new SelectEventArgs(item));
                 }
             }
 
@@ -945,7 +945,7 @@ namespace App.Contexts
             {
                 if (itemPinned != null)
                 {
-                    itemPinned(this, new ItemEventArgs(item));
+                    itemPinned(this, new SelectEventArgs(item));
                 }
             }
 

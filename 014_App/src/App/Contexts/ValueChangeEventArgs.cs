@@ -11,7 +11,7 @@ namespace App.Contexts
 		private IStorageProvider oldValue;
 		private IStorageProvider newValue;
 	
-		public ValueChangeEventArgs(Q parameter, IStorageProvider oldValue, IStorageProvider newValue)
+		public ValueChangeEventArgs(IRecordNotifier parameter, IStorageProvider oldValue, IStorageProvider newValue)
 			: base(parameter)
 		{
 			this.oldValue = oldValue;

@@ -41,7 +41,7 @@ namespace App.Controls
 				/// </summary>
 				public override string GetText()
 				{
-					return KeyType.ToText(this.GetNode().GetContext());
+					return VersionedName.SafeDisplay(this.GetNode().GetContext());
 				}
 			}
 		}

@@ -45,38 +45,38 @@ public abstract partial class Contexts2 : Events2
         throw new System.InvalidOperationException();
     }
     /// <summary>Called before a child is added to this node.</summary>
-    protected virtual void OnChildAdded(global::Nodes.NodeItem key, ElementNodeBase child)
+    protected virtual void OnChildAdded(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         children.AddEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been added to this node.</summary>
-    protected virtual void OnChildRemoved(global::Nodes.NodeItem key, ElementNodeBase child)
+    protected virtual void OnChildRemoved(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         children.ReplaceEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called before a child is removed from this node.</summary>
-    protected virtual void OnChildAttached(global::Nodes.NodeItem key, ElementNodeBase child)
+    protected virtual void OnChildAttached(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         children.UpdateEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been removed from this node.</summary>
-    protected virtual void OnChildDetached(global::Nodes.NodeItem key, ElementNodeBase child)
+    protected virtual void OnChildDetached(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         children.RemoveEntry(key, (App.Core2.TreeItem)child);
     }
-    internal void AddChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    internal void AddChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         this.OnChildAdded(key, child);
     }
-    internal void RemoveChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    internal void RemoveChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         this.OnChildRemoved(key, child);
     }
-    internal void AttachChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    internal void AttachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         this.OnChildAttached(key, child);
     }
-    internal void DetachChild(global::Nodes.NodeItem key, ElementNodeBase child)
+    internal void DetachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
     {
         this.OnChildDetached(key, child);
     }
@@ -147,7 +147,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key, or null.</returns>
         [System.Runtime.CompilerServices.SpecialName]
-        public App.Core2.TreeItem GetEntry(global::Nodes.NodeItem key)
+        public App.Core2.TreeItem GetEntry(global::App.Contexts.StorageItem key)
         {
             if (entries == null)
             {
@@ -157,7 +157,7 @@ public abstract partial class Contexts2 : Events2
         }
         /// <summary>Returns true if contains a child with the specified key.</summary>
         /// <param name="key">The specified key.</param>
-        public bool ContainsKey(global::Nodes.NodeItem key)
+        public bool ContainsKey(global::App.Contexts.StorageItem key)
         {
             return (entries != null && entries.Contains(key));
         }
@@ -171,7 +171,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key.</returns>
         /// <exception cref="System.ArgumentException">Occurs when there is no child defined for the specified key.</exception>
-        public App.Core2.TreeItem GetOrThrow(global::Nodes.NodeItem key)
+        public App.Core2.TreeItem GetOrThrow(global::App.Contexts.StorageItem key)
         {
             App.Core2.TreeItem item = this.GetEntry(key);
             if (item == null)
@@ -278,7 +278,7 @@ public abstract partial class Contexts2 : Events2
         }
 
         /// <summary>Adds the specified child.</summary>
-        internal void AddEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        internal void AddEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
         {
             this.RaiseItemAdded(item);
             if (entries == null)
@@ -291,16 +291,16 @@ public abstract partial class Contexts2 : Events2
             }
             entries.Add(key, item);
         }
-        internal void ReplaceEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        internal void ReplaceEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
         {
             this.RaiseItemRemoved(item);
         }
-        internal void UpdateEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        internal void UpdateEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
         {
             this.RaiseItemChanged(item);
         }
         /// <summary>Removes the specified child.</summary>
-        internal void RemoveEntry(global::Nodes.NodeItem key, App.Core2.TreeItem item)
+        internal void RemoveEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
         {
             if (entries != null)
             {

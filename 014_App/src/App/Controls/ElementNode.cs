@@ -12,7 +12,7 @@ namespace App.Controls
 	/// </summary>
 	public abstract class ElementNode : NodeLink
 	{
-		protected ElementNode(NodeRef reference, ScopeNode scope) : base(reference, scope)
+		protected ElementNode(CacheBase reference, ScopeNode scope) : base(reference, scope)
 		{
 		}
 
@@ -109,7 +109,7 @@ namespace App.Controls
 		{
 			protected class SelectionItemBase : SelectionBase.SelectionState.SelectionEntry
 			{
-				public SelectionItemBase(ElementNode.SelectionItem item, KeyType key) : base(item, key)
+				public SelectionItemBase(ElementNode.SelectionItem item, VersionedName key) : base(item, key)
 				{
 				}
 

@@ -8,7 +8,7 @@ namespace App.Controls
 	/// </summary>
 	public abstract class ElementNodeBase : Events2
 	{
-		private NodeRef node;
+		private CacheBase node;
 
 		private Contexts2 contexts;
 
@@ -21,7 +21,7 @@ namespace App.Controls
 			this.contexts = contexts;
 		}
 
-		public NodeRef GetElement()
+		public CacheBase GetElement()
 		{
 			return node;
 		}

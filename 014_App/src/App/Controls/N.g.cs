@@ -11,7 +11,7 @@ public class RootNode : ControlNode
     {
         return new CounterHost(this, source);
     }
-    protected override global::Nodes.NodeItem ResolveItem(global::Nodes.IStorageRecord record)
+    protected override global::App.Contexts.StorageItem ResolveItem(global::Nodes.IStorageRecord record)
     {
         return new TreeSyncNode(this, record);
     }

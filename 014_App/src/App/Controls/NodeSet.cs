@@ -4,6 +4,7 @@ using global::App.Core2;
 using global::App.Events;
 using global::Nodes;
 using global::Wrappers;
+using global::App.Contexts;
 
 namespace App.Controls;
 
@@ -76,7 +77,7 @@ public abstract class NodeSet : ReplicaTracker
 	/// If the removed item is the current selection, the selection is cleared so that it never
 	/// points at a removed item.
 	/// </summary>
-	protected override void RemoveItem(NodeItem item)
+	protected override void RemoveItem(StorageItem item)
 	{
 		base.RemoveItem(item);
 		if (children.CurrentSelection() == item)
@@ -92,7 +93,7 @@ public abstract class NodeSet : ReplicaTracker
 		// is nothing left to clear after it.
 		if (children.CurrentSelection() != null)
 		{
-			foreach (NodeItem item in items)
+			foreach (StorageItem item in items)
 			{
 				if (children.CurrentSelection() == item)
 				{

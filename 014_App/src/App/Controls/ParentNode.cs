@@ -12,7 +12,7 @@ namespace App.Controls
 	/// </summary>
 	public class ParentNode : ElementNode
 	{
-		public ParentNode(NodeRef reference, CounterHost host) : base(reference, host)
+		public ParentNode(CacheBase reference, CounterHost host) : base(reference, host)
 		{
 		}
 

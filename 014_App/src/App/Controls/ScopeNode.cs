@@ -89,7 +89,7 @@ namespace App.Controls
 			{
 				private ItemEntryHandler handler;
 
-				public ItemEntry(ScopeNode.ItemMap map, KeyType key) : base(map, key)
+				public ItemEntry(ScopeNode.ItemMap map, VersionedName key) : base(map, key)
 				{
 					handler = new ItemEntryHandler(map.provider, this);
 				}
@@ -139,7 +139,7 @@ namespace App.Controls
 					base.OnSelected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).RemoveEntry(this.GetKey(), this);
 					handler.SetTracking(false);
-					handler.Items((KeyType)null);
+					handler.Items((VersionedName)null);
 				}
 
 				protected internal class ItemEntryHandler : PropertyChain

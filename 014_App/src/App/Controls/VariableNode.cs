@@ -37,7 +37,7 @@ namespace App.Controls
 
 				public override string GetText()
 				{
-					return KeyType.ToText(this.GetNode().GetContext());
+					return VersionedName.SafeDisplay(this.GetNode().GetContext());
 				}
 
 				/// <summary>

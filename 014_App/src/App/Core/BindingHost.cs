@@ -124,7 +124,7 @@ namespace App.Core
 		} // OnModelChanged
 
 		// The handler of the changes.
-		private void OnElementChanged(object sender, ElementChangedEventArgs e)
+		private void OnElementChanged(object sender, ElementChange e)
 		{
 			// Reverse direction: the node's current element is mapped back through the binder
 			// store, and a null element clears the model selection.

@@ -6,6 +6,7 @@ using App.Contexts;
 using App.Events;
 using Core;
 using Nodes;
+using IRecordStore = App.Contexts.IRecordStore;
 
 namespace App.Core2
 {
@@ -28,13 +29,13 @@ namespace App.Core2
 		private long suspendCount;
 		private long referenceCount;
 
-		public abstract TrackedCollectionBase Parent { get; }
+		public abstract TrackedCollectionBase Parent();
 
-		public abstract ModelAdapter Root { get; }
+		public abstract ModelAdapter Root();
 
-		public abstract bool IsEmpty { get; }
+		public abstract bool IsEmpty();
 
-		public abstract bool IsLoaded { get; }
+		public abstract bool IsLoaded();
 
 		/// <summary>
 		/// Creates a new element for a source that the entry index does not hold. Callers register
@@ -3126,7 +3127,7 @@ namespace App.Core2
 					this.version = list.version;
 					this.current = null;
 					this.stack = new Stack();
-					PushChildren(list.cache.Parent.GetOwner());
+					PushChildren(list.cache.Parent().GetOwner());
 				}
 
 				public void Reset()
@@ -3134,7 +3135,7 @@ namespace App.Core2
 					Trace.Assert(version == list.version, "state == vars.version");
 					current = null;
 					stack.Clear();
-					PushChildren(list.cache.Parent.GetOwner());
+					PushChildren(list.cache.Parent().GetOwner());
 				}
 
 				/// <summary>

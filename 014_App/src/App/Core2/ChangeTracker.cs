@@ -6,7 +6,7 @@ class ChangeTracker
     private readonly ItemNode context;
 
     //the scope in which the next node is looked up
-    private readonly Nodes.u scope;
+    private readonly App.Contexts.StorageItem scope;
 
     //the node before the change
     private TreeNode previousNode;
@@ -35,7 +35,7 @@ class ChangeTracker
     //whether the resolved state differs
     private bool resolvedChanged;
 
-    private ChangeTracker(ItemNode context, Nodes.u scope)
+    private ChangeTracker(ItemNode context, App.Contexts.StorageItem scope)
     {
         this.context = context;
         this.scope = scope;
@@ -45,7 +45,7 @@ class ChangeTracker
     public ItemNode GetContext() => this.context;
 
     //the scope
-    public Nodes.u GetScope() => this.scope;
+    public App.Contexts.StorageItem GetScope() => this.scope;
 
     //the current wrapped node
     public TreeNode GetCurrentNode() => this.context.Wrapped();
@@ -78,7 +78,7 @@ class ChangeTracker
     public bool ResolvedChanged() => this.resolvedChanged;
 
     //creates a tracker and computes the differences
-    public static ChangeTracker Create(ItemNode context, Nodes.u scope)
+    public static ChangeTracker Create(ItemNode context, App.Contexts.StorageItem scope)
     {
         // Differences are computed once at creation; later changes to the node are not reflected
         // until a new tracker is made.

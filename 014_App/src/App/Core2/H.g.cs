@@ -2,9 +2,15 @@ namespace App.Core2;
 /// <summary>Represents a registry of keyed items.</summary>
 public partial class ItemRegistry
 {
-    protected partial class RegistryKey : App.Controls.Contexts2.RegistryKeyBase
+    protected partial class RegistryKey
     {
-        public RegistryKey(ItemRegistry registry, int index, App.Controls.Events2.KeyType key, string name, bool flag)
+        private ItemRegistry registry;
+        private int index;
+        private global::Core.VersionedName key;
+        private string name;
+        private bool flag;
+
+        public RegistryKey(ItemRegistry registry, int index, global::Core.VersionedName key, string name, bool flag)
         {
             this.registry = registry;
             this.index = index;
@@ -17,7 +23,7 @@ public partial class ItemRegistry
         {
             return this.registry;
         }
-        internal void SetKey(App.Controls.Events2.KeyType key, string name)
+        internal void SetKey(global::Core.VersionedName key, string name)
         {
             this.key = key;
             this.name = name;
@@ -31,17 +37,17 @@ public partial class ItemRegistry
             ItemRegistry.RegistryKey other = obj as ItemRegistry.RegistryKey;
             if (other != null)
             {
-                if (this.key != (App.Controls.Events2.KeyType)null)
+                if (this.key != (global::Core.VersionedName)null)
                 {
                     return this.key.Matches(other.key);
                 }
-                return other.key == (App.Controls.Events2.KeyType)null;
+                return other.key == (global::Core.VersionedName)null;
             }
             return base.Equals(obj);
         }
         public override int GetHashCode()
         {
-            if (this.key != (App.Controls.Events2.KeyType)null)
+            if (this.key != (global::Core.VersionedName)null)
             {
                 return this.key.GetHashCode();
             }
@@ -50,12 +56,14 @@ public partial class ItemRegistry
     }
     protected partial class RegistryEntry : global::Adapters.ControlElement
     {
+        private ItemRegistry.RegistryKey activeNode;
+
         [System.Runtime.CompilerServices.SpecialName]
-        public ItemRegistry.RegistryNode ActiveNode()
+        public ItemRegistry.RegistryKey ActiveNode()
         {
             return this.activeNode;
         }
-        protected override void OnKeyChanged(App.Controls.Events2.KeyType oldKey, App.Controls.Events2.KeyType newKey)
+        protected override void OnKeyChanged(global::Core.VersionedName oldKey, global::Core.VersionedName newKey)
         {
             this.activeNode.SetKey(newKey, newKey.ToString());
             base.OnKeyChanged(oldKey, newKey);

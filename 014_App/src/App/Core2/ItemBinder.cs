@@ -14,7 +14,7 @@ namespace App.Core2 {
 	internal class ItemBinder {
 
 		private WrappedCollection source;
-		private u context;
+		private App.Contexts.StorageItem context;
 
 		private IList trackers;
 
@@ -26,7 +26,7 @@ namespace App.Core2 {
 		/// <summary>
 		/// Private so every instance is built through Create, which fills the lists.
 		/// </summary>
-		private ItemBinder(WrappedCollection source, u context) {
+		private ItemBinder(WrappedCollection source,  App.Contexts.StorageItem context) {
 			this.source = source;
 			this.context = context;
 		}
@@ -35,11 +35,11 @@ namespace App.Core2 {
 			return source;
 		}
 		
-		public u Context() {
+		public App.Contexts.StorageItem Context() {
 			return context;
 		}
 
-		public static ItemBinder Create(WrappedCollection source, u context) {
+		public static ItemBinder Create(WrappedCollection source,  App.Contexts.StorageItem context) {
 			
 			ItemBinder binder = new ItemBinder(source, context);
 			binder.Build();

@@ -27,7 +27,7 @@ public partial class ItemRegistry {
     /// The same adapter object serves as the item context and, via GetAdapter, as the selection
     /// group.
     /// </summary>
-    public global::App.Contexts.IItemContext Adapter() {
+    public global::App.Controls.Base.SelectionGroup Adapter() {
         return this.adapter;
     }
 
@@ -120,7 +120,7 @@ public partial class ItemRegistry {
     /// An unknown source key only regroups the adapter if the target key exists; otherwise nothing
     /// happens.
     /// </summary>
-    public void MoveItem(global::Core.ItemKey from, global::Core.ItemKey to) {
+    public void MoveItem(global::Core.VersionedName from, global::Core.VersionedName to) {
         int i = ((global::Adapters.ListBase)this.adapter).IndexOf(from);
         if (i < 0) {
             if (((global::Adapters.ListBase)this.adapter).IndexOf(to) >= 0) {
@@ -128,13 +128,13 @@ public partial class ItemRegistry {
             }
             return;
         }
-        RegistryNode node = ((RegistryEntry)this.adapter.GetIndexed(i)).ActiveNode();
+        RegistryKey node = ((RegistryEntry)this.adapter.GetIndexed(i)).ActiveNode();
         int target = ((global::Adapters.ListBase)this.adapter).IndexOf(to);
         // Target key is free: the node is renamed in place, wrapped in Navigating/Navigated
         // events.
         if (target < 0) {
             this.OnNavigating(from, to);
-            node.SetKey(to, global::Core.ItemKey.ToText(to));
+            node.SetKey(to, global::Core.VersionedName.SafeDisplay(to));
             this.Reload();
             this.OnNavigated(from, to);
             return;
@@ -145,9 +145,9 @@ public partial class ItemRegistry {
         }
         // Target key is taken: the source node is renamed and copied over the target's node,
         // reported with Activated/Deactivated instead of navigation events.
-        RegistryNode targetNode = ((RegistryEntry)this.adapter.GetIndexed(target)).ActiveNode();
+        RegistryKey targetNode = ((RegistryEntry)this.adapter.GetIndexed(target)).ActiveNode();
         this.OnActivated();
-        node.SetKey(to, global::Core.ItemKey.ToText(to));
+        node.SetKey(to, global::Core.VersionedName.SafeDisplay(to));
         targetNode.CopyFrom(node);
         this.Reload();
         this.OnDeactivated();
@@ -325,11 +325,11 @@ public partial class ItemRegistry {
         NavigationEvents.RaiseEvent(this.eventHandlers, NavigationEvents.ClosedKey, this);
     }
 
-    protected virtual void OnNavigating(global::Core.ItemKey from, global::Core.ItemKey to) {
+    protected virtual void OnNavigating(global::Core.VersionedName from, global::Core.VersionedName to) {
         NavigationEvents.RaiseNavigationEvent(this.eventHandlers, NavigationEvents.NavigatingKey, this, from, to);
     }
 
-    protected virtual void OnNavigated(global::Core.ItemKey from, global::Core.ItemKey to) {
+    protected virtual void OnNavigated(global::Core.VersionedName from, global::Core.VersionedName to) {
         NavigationEvents.RaiseNavigationEvent(this.eventHandlers, NavigationEvents.NavigatedKey, this, from, to);
     }
 
@@ -372,7 +372,7 @@ public partial class ItemRegistry {
 
             this.OnItemInserting(newItem);
 
-            RegistryNode oldNode = oldEntry.ActiveNode();
+            RegistryKey oldNode = oldEntry.ActiveNode();
             newEntry.ActiveNode().CopyFrom(oldNode);
 
             this.RemoveAt(oldIndex);
@@ -387,7 +387,7 @@ public partial class ItemRegistry {
             }
         }
 
-        protected override void RaiseItemMoved(global::App.Events.IRecordNotifier item, global::Core.ItemKey from, global::Core.ItemKey to, int oldIndex, int newIndex) {
+        protected override void RaiseItemMoved(global::App.Events.IRecordNotifier item, global::Core.VersionedName from, global::Core.VersionedName to, int oldIndex, int newIndex) {
             base.RaiseItemMoved(item, from, to, oldIndex, newIndex);
             this.OnUngrouped();
         }

@@ -246,7 +246,7 @@ namespace App.Core2 {
 
 	public delegate void DragHandler(global::System.Object sender, DragEventArgs e);
 
-	public delegate void ResizeHandler(global::System.Object sender, ResizeEventArgs e);
+	public delegate void ResizeHandler(global::System.Object sender, TreeItemsEventArgs e);
 
 	/// <summary>
 	/// Indexed by a from/to pair of directions, giving up to 16 combinations for four directions.
@@ -264,7 +264,7 @@ namespace App.Core2 {
 	/// </summary>
 	public interface ISelectionSource : global::System.Collections.ICollection, global::System.Collections.IEnumerable {
 		
-		bool Contains(global::Nodes.NodeItem item);
+		bool Contains(global::App.Contexts.StorageItem item);
 
 		[global::System.Runtime.CompilerServices.SpecialName]
 		void AttachOnSelected(SelectHandler handler);

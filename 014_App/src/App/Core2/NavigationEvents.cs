@@ -65,7 +65,7 @@ public class NavigationEvents {
         }
     }
 
-    public static void RaiseNavigationEvent(IDictionary handlers, object key, ItemRegistry sender, global::Core.ItemKey from, global::Core.ItemKey to) {
+    public static void RaiseNavigationEvent(IDictionary handlers, object key, ItemRegistry sender, global::Core.VersionedName from, global::Core.VersionedName to) {
         if (handlers != null) {
             var handler = (ActionHandler)handlers[key];
 

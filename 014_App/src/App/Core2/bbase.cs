@@ -95,7 +95,7 @@ namespace App.Core2
 
 		public abstract bool Accepts(Direction direction);
 
-		public abstract DisplayFormatter CreateFormatter();
+		public abstract NamePath CreateFormatter();
 
 		protected abstract TreeItem CreateEntry();
 
@@ -862,7 +862,7 @@ namespace App.Core2
 
 		public override string ToString()
 		{
-			return DisplayFormatter.B(CreateFormatter());
+			return NamePath.ToText(CreateFormatter());
 		}
 
 		/// <summary>
@@ -923,7 +923,7 @@ namespace App.Core2
 
 		private IDictionary properties;
 
-		private DisplayFormatter state;
+		private NamePath state;
 
 		private TreeNode owner;
 
@@ -997,7 +997,7 @@ namespace App.Core2
 			return true;
 		}
 
-		public DisplayFormatter GetState()
+		public NamePath GetState()
 		{
 			return state;
 		}
@@ -1218,7 +1218,7 @@ namespace App.Core2
 			isShown = value;
 		}
 
-		internal void SetState(DisplayFormatter value)
+		internal void SetState(NamePath value)
 		{
 			state = value;
 		}
@@ -1250,7 +1250,7 @@ namespace App.Core2
 
 		public override string ToString()
 		{
-			return DisplayFormatter.B(GetState());
+			return NamePath.ToText(GetState());
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using App.Contexts;
 using App.Core2;
 using Nodes;
 

@@ -12,7 +12,7 @@ internal class DiffTracker
 {
     private ModelAdapter adapter;
 
-    private ModelNode selection;
+    private CacheBase selection;
 
     private CacheBase effectiveSource;
 
@@ -46,7 +46,7 @@ internal class DiffTracker
         }
     }
 
-    public ModelNode Target
+    public CacheBase Target
     {
         get
         {
@@ -110,13 +110,13 @@ internal class DiffTracker
         }
     }
 
-    private DiffTracker(ModelAdapter adapter, ModelNode selection)
+    private DiffTracker(ModelAdapter adapter, CacheBase selection)
     {
         this.adapter = adapter;
         this.selection = selection;
     }
 
-    public static DiffTracker Create(ModelAdapter adapter, ModelNode selection)
+    public static DiffTracker Create(ModelAdapter adapter, CacheBase selection)
     {
         var tracker = new DiffTracker(adapter, selection);
         tracker.Initialize();

@@ -7,17 +7,17 @@ namespace App.Events
 	/// </summary>
 	public class ItemEventArgs : EventArgs
 	{
-		private Q item;
+		private IRecordNotifier item;
 
 		/// <summary>
 		/// The item is stored as given, and a null item is accepted.
 		/// </summary>
-		public ItemEventArgs(Q item)
+		public ItemEventArgs(IRecordNotifier item)
 		{
 			this.item = item;
 		}
 
-		public Q Item {
+		public IRecordNotifier Item {
 			get { return item; }
 		}
 	}

@@ -7,23 +7,23 @@ namespace App.Events
 	/// </summary>
 	public class ItemPairEventArgs : EventArgs
 	{
-		private Q first;
-		private Q second;
+		private IRecordNotifier first;
+		private IRecordNotifier second;
 
 		/// <summary>
 		/// Both items are stored as given, and nulls are accepted.
 		/// </summary>
-		public ItemPairEventArgs(Q first, Q second)
+		public ItemPairEventArgs(IRecordNotifier first, IRecordNotifier second)
 		{
 			this.first = first;
 			this.second = second;
 		}
 
-		public Q First {
+		public IRecordNotifier First {
 			get { return first; }
 		}
 
-		public Q Second {
+		public IRecordNotifier Second {
 			get { return second; }
 		}
 	}

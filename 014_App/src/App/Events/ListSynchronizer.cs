@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 
+using App.Contexts;
 using Nodes;
 
 namespace App.Events
@@ -11,13 +12,13 @@ namespace App.Events
 	class ListSynchronizer
 	{
 		private ModelAdapter target;
-		private Context context;
+		private StorageItem context;
 
 		IList trackers;
 
 		IList appearedElements, disappearedElements, expandedElements, collapsedElements;
 
-		private ListSynchronizer(ModelAdapter target, Context context)
+		private ListSynchronizer(ModelAdapter target, StorageItem context)
 		{
 			this.target = target;
 			this.context = context;
@@ -34,7 +35,7 @@ namespace App.Events
 		/// <summary>
 		/// The context used to track the changes of the items.
 		/// </summary>
-		public Context Context()
+		public StorageItem Context()
 		{
 			return this.context;
 		}
@@ -42,7 +43,7 @@ namespace App.Events
 		/// <summary>
 		/// Creates a new synchronizer and collects the changes of the items.
 		/// </summary>
-		public static ListSynchronizer Create(ModelAdapter target, Context context)
+		public static ListSynchronizer Create(ModelAdapter target, StorageItem context)
 		{
 			ListSynchronizer synchronizer = new ListSynchronizer(target, context);
 			synchronizer.Initialize();

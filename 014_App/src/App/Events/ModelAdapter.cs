@@ -7,6 +7,9 @@ using App.Core2;
 using Core;
 using Nodes;
 using Wrappers;
+using ItemNode = App.Core2.ItemNode;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events
 {
@@ -22,7 +25,7 @@ namespace App.Events
 		protected readonly TrackedCollectionBase source;
 
 		// объект, который определяет источник данных
-		private DataSource selection;
+		private CacheBase selection;
 
 		// производные контейнеры
 		private ItemListAdapter itemList;
@@ -85,13 +88,13 @@ namespace App.Events
 		}
 
 		// получить источник данных
-		public DataSource CurrentSelection()
+		public CacheBase CurrentSelection()
 		{
 			return this.selection;
 		}
 
 		// установить источник данных
-		public void ChangeSelection(DataSource value)
+		public void ChangeSelection(CacheBase value)
 		{
 			// Assigning the same source again does nothing: no guard check, no tracker and no
 			// notifications. Reference inequality is the only trigger, so an equal but distinct
@@ -848,7 +851,7 @@ namespace App.Events
 		/// Sets the field directly, with no guard check and no notification. It is internal so that
 		/// the change tracker can switch the source during ChangeSelection.
 		/// </summary>
-		internal void AssignSelection(DataSource value)
+		internal void AssignSelection(CacheBase value)
 		{
 			this.selection = value;
 		}
@@ -3657,7 +3660,7 @@ namespace App.Events
 			}
 
 			// доступ к элементам
-			public PairHandle FindPair(IStorageProvider key)
+			public App.Core2.NodeObserver FindPair(IStorageProvider key)
 			{
 				// A key with no pair yields null. A found pair is returned as its handle.
 				TreeItem re = owner.Source().GetReferenceIndex().Find(key);

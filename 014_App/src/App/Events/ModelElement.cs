@@ -7,6 +7,8 @@ using App.Contexts;
 using App.Core2;
 using Core;
 using Nodes;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events
 {
@@ -42,7 +44,7 @@ namespace App.Events
         public abstract WrappedCollection GetRecord();
         public abstract bool IsLoaded();
         public abstract bool IsReady();
-        public abstract ElementDescriptor GetTypeDescriptor();
+        public abstract NamePath GetTypeDescriptor();
         protected abstract TreeNode CreateEntry(IStorageProvider provider);
 
         /// <summary>
@@ -520,7 +522,7 @@ namespace App.Events
 
         public override string ToString()
         {
-            return ElementDescriptor.Describe(this.GetTypeDescriptor());
+            return NamePath.ToText(this.GetTypeDescriptor());
         }
 
         /// <summary>

@@ -4,6 +4,8 @@ using System.Threading;
 using App.Core2;
 using Core;
 using Nodes;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events;
 
@@ -2347,7 +2349,7 @@ public class WrappedCollection
         /// Returns null when no link matches the key. Otherwise it returns the link's handle, not
         /// the TreeItem itself.
         /// </summary>
-        public PairHandle FindPair(IStorageProvider key)
+        public App.Core2.NodeObserver FindPair(IStorageProvider key)
         {
             TreeItem item = owner.Source().GetLinks().Find(key);
             if (item == null) {

@@ -237,7 +237,7 @@ namespace App.Events
     {
         System.Collections.IDictionary Settings();
 
-        global::Core.RecordKey Owner();
+        global::Core.VersionedName Owner();
 
         global::Core.IStorageProvider Changes();
 
@@ -291,20 +291,20 @@ namespace App.Events
     public interface IRecordIndex : global::System.Collections.ICollection, global::System.Collections.IEnumerable
     {
         /// <summary>
-        /// The search can use either a RecordKey or the notifier itself; IndexOf and IndexOfState
+        /// The search can use either a VersionedName or the notifier itself; IndexOf and IndexOfState
         /// return an int position that GetIndexed accepts.
         /// </summary>
-        int IndexOf(global::Core.RecordKey key);
+        int IndexOf(global::Core.VersionedName key);
 
         int IndexOfState(IRecordNotifier state);
 
-        bool ContainsKey(global::Core.RecordKey key);
+        bool ContainsKey(global::Core.VersionedName key);
 
         bool ContainsState(IRecordNotifier state);
 
         IRecordNotifier GetIndexed(int index);
 
-        IRecordNotifier GetByKey(global::Core.RecordKey key);
+        IRecordNotifier GetByKey(global::Core.VersionedName key);
 
         /// <summary>
         /// Changed and added notifications use RecordStoredHandler, while removal uses

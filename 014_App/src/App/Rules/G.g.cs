@@ -11,7 +11,7 @@ public abstract partial class SelectionBase : SubspaceBase
     {
         protected class SelectionEntry : SubspaceBase.ContainerBase.ContainerEntry
         {
-            public SelectionEntry(SelectionBase.SelectionState state, App.Controls.Events2.KeyType key) : base(state, key)
+            public SelectionEntry(SelectionBase.SelectionState state, global::Core.VersionedName key) : base(state, key)
             {
             }
             protected override void OnDeselected()

@@ -11,6 +11,8 @@ using Nodes;
 
 namespace App.Rules
 {
+	using ItemEventArgs = global::App.Core2.ItemEventArgs;
+
 	/// <summary>Keeps the directional links between named entities and notifies the subscribers about them.</summary>
 	public abstract class NameRegistry : global::Adapters.TreeNode
 	{
@@ -33,7 +35,7 @@ namespace App.Rules
 		private SecondaryView secondaryView;
 		private int pendingCount;
 		/// <summary>
-		/// Subrange links are collected only until FlushPending runs, and link or unlink calls made
+		/// VersionedName links are collected only until FlushPending runs, and link or unlink calls made
 		/// after that are ignored.
 		/// </summary>
 		private bool isCollecting = true;
@@ -133,7 +135,7 @@ namespace App.Rules
 			RemoveReplicaLink(ToRowIndex(row), ToColumnIndex(column), other);
 		}
 
-		internal void LinkSubrange(Direction row, Direction column, Subrange subrange)
+		internal void LinkSubrange(Direction row, Direction column, VersionedName subrange)
 		{
 			// After flushing, subrange links are neither added nor removed, so pendingCount no
 			// longer changes.
@@ -142,7 +144,7 @@ namespace App.Rules
 			}
 		}
 
-		internal void UnlinkSubrange(Direction row, Direction column, Subrange subrange)
+		internal void UnlinkSubrange(Direction row, Direction column, VersionedName subrange)
 		{
 			if (isCollecting) {
 				RemoveSubrangeLink(ToRowIndex(row), ToColumnIndex(column), subrange);
@@ -241,7 +243,7 @@ namespace App.Rules
 			}
 		}
 
-		private void AddSubrangeLink(int row, int column, Subrange subrange)
+		private void AddSubrangeLink(int row, int column, VersionedName subrange)
 		{
 			if (subrangeLinks[row, column] == null) {
 				subrangeLinks[row, column] = new HybridDictionary();
@@ -269,7 +271,7 @@ namespace App.Rules
 			}
 		}
 
-		private void RemoveSubrangeLink(int row, int column, Subrange subrange)
+		private void RemoveSubrangeLink(int row, int column, VersionedName subrange)
 		{
 			if (subrangeLinks[row, column] != null) {
 				ReferenceSlot slot = (ReferenceSlot)subrangeLinks[row, column][subrange];

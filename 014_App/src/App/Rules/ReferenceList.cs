@@ -8,7 +8,7 @@ namespace App.Rules
 {
 	public class ReferenceList : ObservableList, IPageHandler, ICounter, IRecordIndex, ICollection, IEnumerable
 	{
-		protected readonly ItemFactory Factory;
+		protected readonly HandleFactory Factory;
 
 		private IStorageProvider owner;
 
@@ -22,7 +22,7 @@ namespace App.Rules
 		/// Creates a new list of the structures giving information about 
 		/// the reference parameters by default.
 		/// </summary>
-		public ReferenceList() : this(new ItemFactory())
+		public ReferenceList() : this(new HandleFactory())
 		{
 		}
 
@@ -30,7 +30,7 @@ namespace App.Rules
 		/// Creates a new list of the structures giving information about 
 		/// the reference parameters by specifying the container factory.
 		/// </summary>
-		public ReferenceList(ItemFactory factory)
+		public ReferenceList(HandleFactory factory)
 		{
 			Factory = factory;
 		}
@@ -340,11 +340,11 @@ namespace App.Rules
 		/// </summary>
 		public virtual int AddParameter(ParameterReference parameter)
 		{
-			IHandleSource source = Factory.Create();
-			source.Parameter = parameter;
+			IHandleSource source = Factory.CreateHandle();
+			source.SetOwner(parameter);
 			// The owner is set before Add, because AttachItem rejects an item whose owner differs
 			// from the list's.
-			source.Owner = owner;
+			source.SetProvider(owner);
 			return Add(source);
 		}
 
@@ -353,9 +353,9 @@ namespace App.Rules
 		/// </summary>
 		public virtual void InsertParameter(int index, ParameterReference parameter)
 		{
-			IHandleSource source = Factory.Create();
-			source.Parameter = parameter;
-			source.Owner = owner;
+			IHandleSource source = Factory.CreateHandle();
+			source.SetOwner(parameter);
+			source.SetProvider(owner);
 			Insert(index, source);
 		}
 
@@ -372,7 +372,7 @@ namespace App.Rules
 				OnClearing("Reducing the reference parameter list");
 				foreach (IHandleSource item in this)
 				{
-					item.Parameter = ParameterReference.Reduce(item.Owner, item.Parameter);
+					item.SetOwner(ParameterReference.Reduce(item.GetProvider(), item.Owner()));
 				}
 				OnCleared();
 			}
@@ -391,7 +391,7 @@ namespace App.Rules
 				// source changes the list during its own enumeration.
 				foreach (IHandleSource item in source)
 				{
-					AddParameter(ParameterReference.Copy(item.Owner, item.Parameter));
+					AddParameter(ParameterReference.Copy(item.GetProvider(), item.Owner()));
 				}
 				OnCleared();
 			}

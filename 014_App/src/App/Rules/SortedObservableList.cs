@@ -13,14 +13,13 @@ namespace App.Rules
 	public class SortedObservableList :
 		ListBase,
 		IBatchHandler,
-		IItemList,
 		IRecordIndex,
 		ICollection,
 		IEnumerable
 	{
 		// Insert and remove operations keep the list sorted.
 
-		public virtual int InsertSorted(Q parameter)
+		public virtual int InsertSorted(IRecordNotifier parameter)
 		{
 			// With equal names, IndexOf may return any matching slot, so the new item goes next to
 			// an existing one with that name.
@@ -37,14 +36,14 @@ namespace App.Rules
 		/// <summary>
 		/// The caller must pass an index that keeps the list sorted. No check is made.
 		/// </summary>
-		protected new virtual void InsertItem(int index, Q parameter)
+		protected new virtual void InsertItem(int index, IRecordNotifier parameter)
 		{
 			parameter.AddNoteChanged(new RecordFilterHandler(ReorderItem));
 			base.InsertItem (index, parameter);
 			RaiseItemAdded (parameter, index);
 		}
 
-		public virtual void RemoveItem(Q parameter)
+		public virtual void RemoveItem(IRecordNotifier parameter)
 		{
 			// The item is found as an instance, so among several items with one name, only this
 			// exact item is removed.
@@ -58,7 +57,7 @@ namespace App.Rules
 
 		public virtual void RemoveAt (int index)
 		{
-			Q parameter = GetIndexed(index);
+			IRecordNotifier parameter = GetIndexed(index);
 			parameter.RemoveNoteChanged(new RecordFilterHandler(ReorderItem));
 			base.DeleteItemAt (index);
 			RaiseItemRemoved (parameter, index);

@@ -16,7 +16,7 @@ namespace App.Rules
 			{
 				private NameRegistry registry;
 
-				public ContainerEntry(SubspaceBase.ContainerBase container, KeyType key) : base(container, key)
+				public ContainerEntry(SubspaceBase.ContainerBase container, VersionedName key) : base(container, key)
 				{
 				}
 

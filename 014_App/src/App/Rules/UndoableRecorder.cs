@@ -24,7 +24,7 @@ public class UndoableRecorder : ObservableList
     /// The action is recorded before the base raises the change, so the history holds the step
     /// before any listener reacts.
     /// </summary>
-    protected override void OnInserting(RecordItem item, int index)
+    protected override void OnInserting(IRecordNotifier item, int index)
     {
         if (this.recorder.CanRecord)
         {
@@ -34,7 +34,7 @@ public class UndoableRecorder : ObservableList
         base.OnInserting(item, index);
     }
 
-    protected override void OnRemoving(RecordItem item, int index)
+    protected override void OnRemoving(IRecordNotifier item, int index)
     {
         if (this.recorder.CanRecord)
         {
@@ -44,7 +44,7 @@ public class UndoableRecorder : ObservableList
         base.OnRemoving(item, index);
     }
 
-    protected override void RaiseListChanged(RecordItem item, int oldIndex, int newIndex)
+    protected override void RaiseListChanged(IRecordNotifier item, int oldIndex, int newIndex)
     {
         if (this.recorder.CanRecord)
         {
@@ -77,32 +77,32 @@ public class UndoableRecorder : ObservableList
         base.OnCleared();
     }
 
-    public static IDataSession CreateInsertAction(UndoableRecorder list, RecordItem item, int index)
+    public static IDataSession CreateInsertAction(UndoableRecorder list, IRecordNotifier item, int index)
     {
         return new InsertAction(list, list.recorder, item, index);
     }
 
-    public static IDataSession CreateInsertAction(ICounter list, IColumnInfo recorder, RecordItem item, int index)
+    public static IDataSession CreateInsertAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int index)
     {
         return new InsertAction(list, recorder, item, index);
     }
 
-    public static IDataSession CreateRemoveAction(UndoableRecorder list, RecordItem item, int index)
+    public static IDataSession CreateRemoveAction(UndoableRecorder list, IRecordNotifier item, int index)
     {
         return new RemoveAction(list, list.recorder, item, index);
     }
 
-    public static IDataSession CreateRemoveAction(ICounter list, IColumnInfo recorder, RecordItem item, int index)
+    public static IDataSession CreateRemoveAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int index)
     {
         return new RemoveAction(list, recorder, item, index);
     }
 
-    public static IDataSession CreateMoveAction(UndoableRecorder list, RecordItem item, int oldIndex, int newIndex)
+    public static IDataSession CreateMoveAction(UndoableRecorder list, IRecordNotifier item, int oldIndex, int newIndex)
     {
         return new MoveAction(list, list.recorder, item, oldIndex, newIndex);
     }
 
-    public static IDataSession CreateMoveAction(ICounter list, IColumnInfo recorder, RecordItem item, int oldIndex, int newIndex)
+    public static IDataSession CreateMoveAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int oldIndex, int newIndex)
     {
         return new MoveAction(list, recorder, item, oldIndex, newIndex);
     }
@@ -113,11 +113,11 @@ public class UndoableRecorder : ObservableList
 
         private IColumnInfo recorder;
 
-        private RecordItem item;
+        private IRecordNotifier item;
 
         private int index;
 
-        public InsertAction(ICounter list, IColumnInfo recorder, RecordItem item, int index)
+        public InsertAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int index)
         {
             this.list = list;
             this.recorder = recorder;
@@ -151,11 +151,11 @@ public class UndoableRecorder : ObservableList
 
         private IColumnInfo recorder;
 
-        private RecordItem item;
+        private IRecordNotifier item;
 
         private int index;
 
-        public RemoveAction(ICounter list, IColumnInfo recorder, RecordItem item, int index)
+        public RemoveAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int index)
         {
             this.list = list;
             this.recorder = recorder;
@@ -186,13 +186,13 @@ public class UndoableRecorder : ObservableList
 
         private IColumnInfo recorder;
 
-        private RecordItem item;
+        private IRecordNotifier item;
 
         private int oldIndex;
 
         private int newIndex;
 
-        public MoveAction(ICounter list, IColumnInfo recorder, RecordItem item, int oldIndex, int newIndex)
+        public MoveAction(ICounter list, IColumnInfo recorder, IRecordNotifier item, int oldIndex, int newIndex)
         {
             this.list = list;
             this.recorder = recorder;

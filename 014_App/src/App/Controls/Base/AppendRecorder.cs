@@ -20,7 +20,7 @@ public class AppendRecorder : SortedObservableList
         this.recorder = recorder;
     }
 
-    protected override void RaiseItemAdded(RecordItem item, int index)
+    protected override void RaiseItemAdded(IRecordNotifier item, int index)
     {
         if (this.recorder.CanRecord)
         {
@@ -31,7 +31,7 @@ public class AppendRecorder : SortedObservableList
         base.RaiseItemAdded(item, index);
     }
 
-    protected override void RaiseItemRemoved(RecordItem item, int index)
+    protected override void RaiseItemRemoved(IRecordNotifier item, int index)
     {
         if (this.recorder.CanRecord)
         {
@@ -60,22 +60,22 @@ public class AppendRecorder : SortedObservableList
         base.OnCleared();
     }
 
-    public static IDataSession CreateAppendAction(AppendRecorder list, RecordItem item)
+    public static IDataSession CreateAppendAction(AppendRecorder list, IRecordNotifier item)
     {
         return new AppendAction(list, list.recorder, item);
     }
 
-    public static IDataSession CreateAppendAction(IBatchHandler list, IColumnInfo recorder, RecordItem item)
+    public static IDataSession CreateAppendAction(IBatchHandler list, IColumnInfo recorder, IRecordNotifier item)
     {
         return new AppendAction(list, recorder, item);
     }
 
-    public static IDataSession CreateDeleteAction(AppendRecorder list, RecordItem item)
+    public static IDataSession CreateDeleteAction(AppendRecorder list, IRecordNotifier item)
     {
         return new DeleteAction(list, list.recorder, item);
     }
 
-    public static IDataSession CreateDeleteAction(IBatchHandler list, IColumnInfo recorder, RecordItem item)
+    public static IDataSession CreateDeleteAction(IBatchHandler list, IColumnInfo recorder, IRecordNotifier item)
     {
         return new DeleteAction(list, recorder, item);
     }
@@ -86,9 +86,9 @@ public class AppendRecorder : SortedObservableList
 
         private IColumnInfo recorder;
 
-        private RecordItem item;
+        private IRecordNotifier item;
 
-        public AppendAction(IBatchHandler list, IColumnInfo recorder, RecordItem item)
+        public AppendAction(IBatchHandler list, IColumnInfo recorder, IRecordNotifier item)
         {
             this.list = list;
             this.recorder = recorder;
@@ -118,9 +118,9 @@ public class AppendRecorder : SortedObservableList
 
         private IColumnInfo recorder;
 
-        private RecordItem item;
+        private IRecordNotifier item;
 
-        public DeleteAction(IBatchHandler list, IColumnInfo recorder, RecordItem item)
+        public DeleteAction(IBatchHandler list, IColumnInfo recorder, IRecordNotifier item)
         {
             this.list = list;
             this.recorder = recorder;

@@ -14,7 +14,7 @@ namespace App.Controls.Base {
             // This function calculates the name of the model element.
             private string ComputeSectionName() {
                 // The suffix is fixed, so two names differ only when the owner's name differs.
-                return string.Concat(global::Core.t.B(base.n().D()), ".(section)");
+                return string.Concat(global::Core.NamePath.ToText(base.n().D()), ".(section)");
             }
 
             // This internal procedure should be called when a new entity

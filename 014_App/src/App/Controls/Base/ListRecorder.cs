@@ -45,7 +45,7 @@ public class ListRecorder : ReferenceList
     {
     }
 
-    protected override void OnInserting(RecordItem item, int index)
+    protected override void OnInserting(IRecordNotifier item, int index)
     {
         // The cast throws for items that are not ReferenceRecorder, so only recorded references
         // enter this list.
@@ -58,7 +58,7 @@ public class ListRecorder : ReferenceList
         base.OnInserting(item, index);
     }
 
-    protected override void OnRemoving(RecordItem item, int index)
+    protected override void OnRemoving(IRecordNotifier item, int index)
     {
         if (this.recorder.CanRecord)
         {
@@ -68,7 +68,7 @@ public class ListRecorder : ReferenceList
         base.OnRemoving(item, index);
     }
 
-    protected override void RaiseListChanged(RecordItem item, int oldIndex, int newIndex)
+    protected override void RaiseListChanged(IRecordNotifier item, int oldIndex, int newIndex)
     {
         if (this.recorder.CanRecord)
         {

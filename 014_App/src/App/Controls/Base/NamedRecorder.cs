@@ -118,7 +118,7 @@ public class NamedRecorder : RangeListBase
         {
             base.Undo();
             this.recorder.Suspend();
-            this.handler.RemoveRange(this.range);
+            this.handler.RemoveFrom(this.handler.IndexOf(this.range));
             this.recorder.Resume();
         }
 
@@ -126,7 +126,7 @@ public class NamedRecorder : RangeListBase
         {
             base.Redo();
             this.recorder.Suspend();
-            this.handler.AddRange(this.range);
+            this.handler.Insert(this.range);
             this.recorder.Resume();
         }
     }
@@ -150,7 +150,7 @@ public class NamedRecorder : RangeListBase
         {
             base.Undo();
             this.recorder.Suspend();
-            this.handler.AddRange(this.range);
+            this.handler.Insert(this.range);
             this.recorder.Resume();
         }
 
@@ -158,7 +158,7 @@ public class NamedRecorder : RangeListBase
         {
             base.Redo();
             this.recorder.Suspend();
-            this.handler.RemoveRange(this.range);
+            this.handler.RemoveFrom(this.handler.IndexOf(this.range));
             this.recorder.Resume();
         }
     }

@@ -22,7 +22,7 @@ public class ReferenceRecorder : ReferenceBase
     /// Before a change an action holding only the new value is recorded, after it one holding only
     /// the old value; the two are meant to merge into a single set action.
     /// </summary>
-    protected override void OnKeyChanged(ItemKey oldKey, ItemKey newKey)
+    protected override void OnKeyChanged(VersionedName oldKey, VersionedName newKey)
     {
         base.OnKeyChanged(oldKey, newKey);
         if (this.recorder.CanRecord)
@@ -31,7 +31,7 @@ public class ReferenceRecorder : ReferenceBase
         }
     }
 
-    protected override void OnKeyChanging(ItemKey oldKey, ItemKey newKey)
+    protected override void OnKeyChanging(VersionedName oldKey, VersionedName newKey)
     {
         if (this.recorder.CanRecord)
         {
@@ -85,22 +85,22 @@ public class ReferenceRecorder : ReferenceBase
         base.OnReactivating(storage);
     }
 
-    public static IDataSession CreateSetAction(ItemKey oldKey, ReferenceRecorder reference)
+    public static IDataSession CreateSetAction(VersionedName oldKey, ReferenceRecorder reference)
     {
         return new ReferenceSetAction(oldKey, (IHandleSource)reference, reference.recorder);
     }
 
-    public static IDataSession CreateSetAction(ItemKey oldKey, IHandleSource handleSource, IColumnInfo recorder)
+    public static IDataSession CreateSetAction(VersionedName oldKey, IHandleSource handleSource, IColumnInfo recorder)
     {
         return new ReferenceSetAction(oldKey, handleSource, recorder);
     }
 
-    public static IDataSession CreateSetAction(ReferenceRecorder reference, ItemKey newKey)
+    public static IDataSession CreateSetAction(ReferenceRecorder reference, VersionedName newKey)
     {
         return new ReferenceSetAction((IHandleSource)reference, reference.recorder, newKey);
     }
 
-    public static IDataSession CreateSetAction(IHandleSource handleSource, IColumnInfo recorder, ItemKey newKey)
+    public static IDataSession CreateSetAction(IHandleSource handleSource, IColumnInfo recorder, VersionedName newKey)
     {
         return new ReferenceSetAction(handleSource, recorder, newKey);
     }
@@ -235,11 +235,11 @@ public class ReferenceRecorder : ReferenceBase
 
         private bool hasNew;
 
-        private ItemKey oldKey;
+        private VersionedName oldKey;
 
-        private ItemKey newKey;
+        private VersionedName newKey;
 
-        public ReferenceSetAction(ItemKey oldKey, IHandleSource handleSource, IColumnInfo recorder)
+        public ReferenceSetAction(VersionedName oldKey, IHandleSource handleSource, IColumnInfo recorder)
         {
             this.handleSource = handleSource;
             this.recorder = recorder;
@@ -249,7 +249,7 @@ public class ReferenceRecorder : ReferenceBase
             this.newKey = null;
         }
 
-        public ReferenceSetAction(IHandleSource handleSource, IColumnInfo recorder, ItemKey newKey)
+        public ReferenceSetAction(IHandleSource handleSource, IColumnInfo recorder, VersionedName newKey)
         {
             this.handleSource = handleSource;
             this.recorder = recorder;

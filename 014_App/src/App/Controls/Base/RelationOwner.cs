@@ -6,9 +6,9 @@ namespace App.Controls.Base;
 
 public abstract class RelationOwner : TrackerBase
 {
-	private ElementPath ownedPath;
+	private NamePath ownedPath;
 
-	public override ElementPath OwnedPath()
+	public override NamePath OwnedPath()
 	{
 		return ownedPath;
 	}
@@ -20,9 +20,9 @@ public abstract class RelationOwner : TrackerBase
 		ownedPath = BuildOwnedPath();
 	}
 
-	private void SetOwnedPath(ElementPath path)
+	private void SetOwnedPath(NamePath path)
 	{
-		// This is a reference comparison unless ElementPath overloads the != operator; only a
+		// This is a reference comparison unless NamePath overloads the != operator; only a
 		// changed path raises the notice.
 		if (ownedPath != path)
 		{
@@ -31,12 +31,12 @@ public abstract class RelationOwner : TrackerBase
 		}
 	}
 
-	private ElementPath BuildOwnedPath()
+	private NamePath BuildOwnedPath()
 	{
-		return ElementPath.Create(ownerElement.GetTypeDescriptor(), storageProvider.Name());
+		return NamePath.Create(ownerElement.GetTypeDescriptor(), storageProvider.Name());
 	}
 
-	private static void SetOwnedPath(RelationOwner owner, ElementPath path)
+	private static void SetOwnedPath(RelationOwner owner, NamePath path)
 	{
 		owner.SetOwnedPath(path);
 	}
@@ -58,7 +58,7 @@ public abstract class RelationOwner : TrackerBase
 	{
 		if (owner != null)
 		{
-			ElementPath path = owner.BuildOwnedPath();
+			NamePath path = owner.BuildOwnedPath();
 			SetOwnedPath(owner, path);
 			// The as cast gives null when the slot is not a LabelState, and RefreshLabel skips
 			// null.

@@ -10,7 +10,7 @@ namespace App.Controls.Base
 	public abstract partial class SectionNaming: TrackedCounter
 	{
 		#region Fields
-		private DisplayFormatter? formatter;
+		private NamePath? formatter;
 		#endregion // Fields
 
 		
@@ -29,7 +29,7 @@ namespace App.Controls.Base
 		/// <summary>Gets the display formatter of the element.
 		/// </summary>
 		/// <returns>A display formatter or null.</returns>
-		public override DisplayFormatter? Parent
+		public override NamePath? Parent
 		{
 			get { return formatter; }
 		}
@@ -41,18 +41,18 @@ namespace App.Controls.Base
 		/// </summary>
 		/// <returns>A display formatter or null for the root element.
 		/// </returns>
-		private DisplayFormatter? ResolveFormatter()
+		private NamePath? ResolveFormatter()
 		{
 				// The root element gets no formatter. Every other element builds one from its
 				// owner's descriptor and its own name.
 				if (!object.ReferenceEquals(key, context.GetModel().GetRoot()))
 				{
-					return DisplayFormatter.Create(context.GetElementMap().Find(((IStorageProvider)key).Owner).GetDescriptor(), ((IStorageProvider)key).Name);
+					return NamePath.Create(context.GetElementMap().Find(((IStorageProvider)key).Owner).GetDescriptor(), ((IStorageProvider)key).Name);
 				}
 				return null;
 		}
 
-		private void SetFormatter(DisplayFormatter? value)
+		private void SetFormatter(NamePath? value)
 		{
 			// OnRefreshing is raised only when the formatter changes, so a rebuild that resolves
 			// an equal value stays quiet.
@@ -63,7 +63,7 @@ namespace App.Controls.Base
 			}
 		}
 
-		private static void SetFormatter(SectionNaming element, DisplayFormatter? value)
+		private static void SetFormatter(SectionNaming element, NamePath? value)
 		{
 			element.SetFormatter(value);
 		}
@@ -82,7 +82,7 @@ namespace App.Controls.Base
 			{
 				// Resolved once and shared with the nested elements in storage, which carry their
 				// container's formatter.
-				DisplayFormatter? value = tree.ResolveFormatter();
+				NamePath? value = tree.ResolveFormatter();
 				SetFormatter(tree, value);
 				RefreshName(tree.GetSection() as SectionNameBase);
 				foreach (ModelElement? element in tree.GetStorage())

@@ -34,11 +34,11 @@ namespace App.Controls.Base
 		#region Public properties
 
 		/// <summary>Gets a value indicating whether all replicas are ready.</summary>
-		public override bool IsEmpty
+		public override bool IsEmpty()
 		{
 			// The result is true when every replica is ready, including when there are none at
 			// all.
-			get { return totalCount == readyCount; }
+			return totalCount == readyCount;
 		}
 
 		#endregion

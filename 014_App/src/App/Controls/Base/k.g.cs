@@ -1,5 +1,5 @@
 namespace App.Controls.Base;
-public abstract class PanelBase : ControlBase
+public abstract class PanelBase : App.Rules.ViewBaseNode
 {
     protected PanelBase(App.Core2.TreeNode node) : base(node)
     {

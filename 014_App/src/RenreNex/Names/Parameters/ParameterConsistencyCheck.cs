@@ -22,7 +22,7 @@ namespace RenreNex.Names.Parameters
 		/// found. Both lists must also implement IRecordIndex and be sorted by Owner, or the cast
 		/// or the lockstep walk fails.
 		/// </summary>
-		public static RecordKind Compare(IItemList myNames, IItemList yourNames)
+		public static RecordKind Compare(IRecordIndex myNames, IRecordIndex yourNames)
 		{
 			// i1 and i2 only grow, so each pass either returns or moves both cursors, and the loop
 			// ends after at most the length of the longer list.
@@ -83,7 +83,7 @@ namespace RenreNex.Names.Parameters
 		/// must share myName's Changes reference. Such entries are consumed in bulk, so repeats of
 		/// that name are never reported as duplicates.
 		/// </summary>
-		public static RecordKind Compare(Q myName, IItemList myNames, IItemList yourNames)
+		public static RecordKind Compare(IRecordNotifier myName, IRecordIndex myNames, IRecordIndex yourNames)
 		{
 			int i1 = 0;
 			int i2 = 0;
@@ -152,7 +152,7 @@ namespace RenreNex.Names.Parameters
 		/// when the lists agree. Entries that appear only in yourNames are reported as undeclared,
 		/// and entries that appear only in myNames as unapplied.
 		/// </summary>
-		public static string Describe(IItemList myNames, IItemList yourNames)
+		public static string Describe(IRecordIndex myNames, IRecordIndex yourNames)
 		{
 			int i1 = 0;
 			int i2 = 0;
@@ -219,7 +219,7 @@ namespace RenreNex.Names.Parameters
 		/// Message-returning variant of the three-argument Compare. A mismatch for the exempt name
 		/// is reported as ambiguous and names myName itself, not the list entry.
 		/// </summary>
-		public static string Describe(Q myName, IItemList myNames, IItemList yourNames)
+		public static string Describe(IRecordNotifier myName, IRecordIndex myNames, IRecordIndex yourNames)
 		{
 			int i1 = 0;
 			int i2 = 0;
@@ -292,7 +292,7 @@ namespace RenreNex.Names.Parameters
 
 		// Tells whether the parameter is skipped by the check.
 
-		private static bool IsSkipped(Q parameter)
+		private static bool IsSkipped(IRecordNotifier parameter)
 		{
 			// Only parameters that implement IIndexSource and report IsActive are left out of the
 			// comparison.
@@ -301,11 +301,11 @@ namespace RenreNex.Names.Parameters
 
 		// Returns a string message.
 
-		private static string GetErrorMessage(string format, Q parameter)
+		private static string GetErrorMessage(string format, IRecordNotifier parameter)
 		{
 			// Only the literal "{0}" is replaced, so the resource strings may contain other braces
 			// without breaking string formatting.
-			return format.Replace("{0}", Translate.GetEnglishText(parameter.Owner));
+			return format.Replace("{0}", VersionedName.SafeDisplay(parameter.Owner));
 		}
 
 		static ParameterConsistencyCheck()

@@ -1,0 +1,10 @@
+namespace App.Contexts
+{
+    /// <summary>
+    /// Receives the record events of a batch of a record store.
+    /// </summary>
+    public interface IRemoveSink
+    {
+        void A(object sender, global::Core.CollectionEventArgs e);
+    }
+}

@@ -1,0 +1,10 @@
+namespace App.Contexts
+{
+    /// <summary>
+    /// Receives the removals of a batch of a record store.
+    /// </summary>
+    public interface IRemoveSinkBase
+    {
+        void A(object sender, global::Core.CollectionEventArgs e);
+    }
+}
