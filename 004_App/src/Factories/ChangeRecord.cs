@@ -4,8 +4,15 @@ namespace Factories
     /// One entry of a change history: a change that can be undone and redone, that can take in
     /// the entry recorded right after it, and that can be dropped when it changes nothing.
     /// </summary>
-    public abstract class ChangeRecord
+    public abstract class ChangeRecord : System.IDisposable
     {
+        /// <summary>
+        /// Releases what the record holds once it leaves the history or is never kept.
+        /// </summary>
+        public virtual void Dispose()
+        {
+        }
+
         /// <summary>
         /// Restores the state from before the change.
         /// </summary>

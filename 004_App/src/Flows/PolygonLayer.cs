@@ -1,11 +1,8 @@
 namespace Flows {
     using System;
-    using System.Windows;
-    using System.Windows.Media;
     using Microsoft.FSharp.Collections;
     using Microsoft.FSharp.Core;
     using RenreNex.Diagrams;
-    using RenreNex.Diagrams.Controls.WPF;
     
     
     /// <summary>
@@ -165,6 +162,18 @@ namespace Flows {
         /// </summary>
         protected class PolygonFlagChange : App.Layout.UndoableCommand {
             
+            public PolygonFlagChange(bool old, Flows.PolygonLayer obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public PolygonFlagChange(Flows.PolygonLayer obj, bool newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
+            
             private Flows.PolygonLayer layer;
             
             private bool hasOldValue;
@@ -280,6 +289,18 @@ namespace Flows {
         /// Undo record for the smoothing value, stored as a double and compared exactly.
         /// </summary>
         protected class PolygonBoolChange : App.Layout.UndoableCommand {
+            
+            public PolygonBoolChange(double old, Flows.PolygonLayer obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public PolygonBoolChange(Flows.PolygonLayer obj, double newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
             
             private Flows.PolygonLayer layer;
             

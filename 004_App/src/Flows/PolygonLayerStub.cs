@@ -1,9 +1,7 @@
 namespace Flows {
-    using System.Windows;
     using Microsoft.FSharp.Collections;
     using Microsoft.FSharp.Core;
     using RenreNex.Diagrams;
-    using RenreNex.Diagrams.Controls.WPF;
     
     
     /// <summary>

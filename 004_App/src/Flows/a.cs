@@ -1,10 +1,8 @@
 namespace Flows {
     using System;
-    using System.Windows;
     using Microsoft.FSharp.Collections;
     using Microsoft.FSharp.Core;
     using RenreNex.Diagrams;
-    using RenreNex.Diagrams.Controls.WPF;
     using RenreNex.Lang;
     
     
@@ -18,6 +16,7 @@ namespace Flows {
         public ShapeLayer2(Flows.ShapeElement ob) : 
                 base(ob) {
         }
+
         
         /// <summary>
         /// Call this before the property is set. The change record keeps only the old value, and
@@ -342,6 +341,18 @@ namespace Flows {
             
             private Flows.ShapeLayer2 layer;
             
+            public ShapeRefChange(RenreNex.Lang.Expr old, Flows.ShapeLayer2 obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public ShapeRefChange(Flows.ShapeLayer2 obj, RenreNex.Lang.Expr newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
+            
             private bool hasOldValue;
             
             private bool hasNewValue;
@@ -398,6 +409,18 @@ namespace Flows {
         protected class ShapeTextChange : App.Layout.UndoableCommand {
             
             private Flows.ShapeLayer2 layer;
+            
+            public ShapeTextChange(double old, Flows.ShapeLayer2 obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public ShapeTextChange(Flows.ShapeLayer2 obj, double newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
             
             private bool hasOldValue;
             
@@ -520,6 +543,18 @@ namespace Flows {
             
             private Flows.ShapeLayer2 layer;
             
+            public ShapeStringChange(RenreNex.Lang.Expr old, Flows.ShapeLayer2 obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public ShapeStringChange(Flows.ShapeLayer2 obj, RenreNex.Lang.Expr newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
+            
             private bool hasOldValue;
             
             private bool hasNewValue;
@@ -572,6 +607,18 @@ namespace Flows {
             
             private Flows.ShapeLayer2 layer;
             
+            public ShapeIntChange(double old, Flows.ShapeLayer2 obj) {
+                this.layer = obj;
+                this.hasOldValue = true;
+                this.oldValue = old;
+            }
+            
+            public ShapeIntChange(Flows.ShapeLayer2 obj, double newv) {
+                this.layer = obj;
+                this.hasNewValue = true;
+                this.newValue = newv;
+            }
+            
             private bool hasOldValue;
             
             private bool hasNewValue;
@@ -584,7 +631,7 @@ namespace Flows {
                 base.Undo();
                 if (this.hasOldValue) {
                     this.layer.suppressed = true;
-                    this.layer.GetElement().SetRotation(this.oldValue);
+                    this.layer.GetElement().SetOrientation(this.oldValue);
                     this.layer.suppressed = false;
                 }
             }
@@ -593,7 +640,7 @@ namespace Flows {
                 base.Redo();
                 if (this.hasNewValue) {
                     this.layer.suppressed = true;
-                    this.layer.GetElement().SetRotation(this.newValue);
+                    this.layer.GetElement().SetOrientation(this.newValue);
                     this.layer.suppressed = false;
                 }
             }

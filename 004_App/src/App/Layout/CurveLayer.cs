@@ -45,7 +45,7 @@ namespace App.Layout
                     case Weight.Style:
                         DispatchChange(
                             new CurveStyleChange(
-                                HasListeners().GetStyle(), this));
+                                HasListeners().GetLineStyle(), this));
                         break;
                     case Weight.Color:
                         DispatchChange(
@@ -98,7 +98,7 @@ namespace App.Layout
                     case Weight.Style:
                         DispatchChange(
                             new CurveStyleChange(
-                                this, HasListeners().GetStyle()));
+                                this, HasListeners().GetLineStyle()));
                         break;
                     case Weight.Color:
                         DispatchChange(

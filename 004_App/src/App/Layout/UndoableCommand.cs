@@ -4,15 +4,16 @@ namespace App.Layout
 {
     /// <summary>
     /// A change record whose undo, redo, merge and no-op test are made of hooks. A command
-    /// overrides the pair of hooks it works with (Revert and Apply, Attach and Detach, NotifyStart
-    /// and NotifyEnd, Begin and End, B and b, RevertRecreation and ApplyRecreation), and the test
-    /// and merge hooks that go with them; the hooks it leaves alone do nothing.
+    /// overrides the pair of hooks it works with, the first of each pair restoring the value from
+    /// before the change and the second the value after it (Apply and Revert, Attach and Detach,
+    /// NotifyStart and NotifyEnd, Begin and End, B and b, RevertRecreation and ApplyRecreation),
+    /// and the test and merge hooks that go with them; the hooks it leaves alone do nothing.
     /// </summary>
     public abstract class UndoableCommand : ChangeRecord
     {
         public override void Undo()
         {
-            Revert();
+            Apply();
             Attach();
             NotifyStart();
             Begin();
@@ -22,7 +23,7 @@ namespace App.Layout
 
         public override void Redo()
         {
-            Apply();
+            Revert();
             Detach();
             NotifyEnd();
             End();

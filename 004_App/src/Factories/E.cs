@@ -1,0 +1,10 @@
+namespace Factories
+{
+    /// <summary>
+    /// An element whose text is shown as a label.
+    /// </summary>
+    public interface E
+    {
+        string GetText();
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+
+namespace Flows
+{
+    public partial class LabelElement
+    {
+        /// <summary>
+        /// The default text of a caption label.
+        /// </summary>
+        protected const string CaptionText = "Caption";
+
+        /// <summary>
+        /// The default text of a plain label.
+        /// </summary>
+        protected const string DefaultCaption = "Label";
+
+        private string cfy;
+        private int cfz;
+        private bool cga;
+        private EventHandler<App.Layout.f> cge;
+
+        /// <summary>
+        /// Gets the default title of the label.
+        /// </summary>
+        protected virtual string m()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the default secondary value of the label.
+        /// </summary>
+        protected virtual int J()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Gets the default flag of the label.
+        /// </summary>
+        protected virtual bool j()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Gets the title of the label.
+        /// </summary>
+        public string A()
+        {
+            return cfy;
+        }
+
+        /// <summary>
+        /// Gets the secondary value of the label.
+        /// </summary>
+        public int K()
+        {
+            return cfz;
+        }
+
+        /// <summary>
+        /// Gets the flag of the label.
+        /// </summary>
+        public bool k()
+        {
+            return cga;
+        }
+
+        /// <summary>
+        /// Sets the text of the label.
+        /// </summary>
+        public void a(string value)
+        {
+            if (!Object.Equals(text, value))
+            {
+                RaiseRenderedLayers(Model.Sizing.A);
+                text = value;
+                RaiseMeasuredLayers(Model.Sizing.A);
+            }
+        }
+
+        /// <summary>
+        /// Sets the title of the label.
+        /// </summary>
+        public void A(string value)
+        {
+            if (!Object.Equals(cfy, value))
+            {
+                RaiseRenderedLayers(Model.Sizing.B);
+                cfy = value;
+                RaiseMeasuredLayers(Model.Sizing.B);
+            }
+        }
+
+        /// <summary>
+        /// Sets the secondary value of the label.
+        /// </summary>
+        public void A(int value)
+        {
+            if (cfz != value)
+            {
+                RaiseRenderedLayers(Model.Sizing.a);
+                cfz = value;
+                RaiseMeasuredLayers(Model.Sizing.a);
+            }
+        }
+
+        /// <summary>
+        /// Sets the flag of the label.
+        /// </summary>
+        public void A(bool value)
+        {
+            if (cga != value)
+            {
+                RaiseRenderedLayers(Model.Sizing.b);
+                cga = value;
+                RaiseMeasuredLayers(Model.Sizing.b);
+            }
+        }
+
+        /// <summary>
+        /// Gets the number of lines of the text.
+        /// </summary>
+        public int GetLineCount()
+        {
+            return string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
+        }
+
+        public void AddLayoutChanged(EventHandler<App.Layout.f> handler)
+        {
+            cge += handler;
+        }
+
+        public void RemoveLayoutChanged(EventHandler<App.Layout.f> handler)
+        {
+            cge -= handler;
+        }
+    }
+}

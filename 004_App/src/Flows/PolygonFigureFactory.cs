@@ -1,0 +1,22 @@
+namespace Flows
+{
+    /// <summary>
+    /// Creates the polygon data of a node.
+    /// </summary>
+    public class PolygonFigureFactory : Factories.FactoryBase
+    {
+        protected PolygonFigureFactory()
+        {
+        }
+
+        public override Model.IShape CreateElement()
+        {
+            return new PolygonFigure();
+        }
+
+        public override string GetDescription()
+        {
+            return "Polygon";
+        }
+    }
+}
