@@ -12,6 +12,19 @@ namespace Abstractions
         protected DiagramContext secondValue;
 
         /// <summary>
+        /// The model whose context the record restores.
+        /// </summary>
+        protected DiagramModel model;
+
+        /// <summary>
+        /// Gets the model whose context the record restores.
+        /// </summary>
+        protected DiagramModel target
+        {
+            get { return model; }
+        }
+
+        /// <summary>
         /// Private constructors: only nested types can create these records.
         /// </summary>
         private ChangeTracked(DiagramContext value, DiagramModel model)

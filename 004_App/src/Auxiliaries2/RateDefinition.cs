@@ -26,28 +26,25 @@ namespace Auxiliaries2
 		/// <summary>
 		/// The unique node type name.
 		/// </summary>
-		public override string ModuleId
+		public override string ModuleId()
 		{
-			get { return "RenreNex.SFM.Rate"; }
+		    return "RenreNex.SFM.Rate";
 		}
 
 		/// <summary>
 		/// The kind of node.
 		/// </summary>
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get { return "SFM Valve"; }
+		    return "SFM Valve";
 		}
 
 		/// <summary>
 		/// The components that make up the node.
 		/// </summary>
-		public override IDescribable[] Components
+		public override IDescribable[] Components()
 		{
-			get
-			{
-				return components;
-			}
+			return components;
 		}
 
 		/// <summary>

@@ -26,28 +26,25 @@ namespace Auxiliaries2
 		/// <summary>
 		/// The unique node type name.
 		/// </summary>
-		public override string ModuleId
+		public override string ModuleId()
 		{
-			get { return "RenreNex.SFM.Reflection"; }
+		    return "RenreNex.SFM.Reflection";
 		}
 
 		/// <summary>
 		/// The kind of node.
 		/// </summary>
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get { return "SFM Reference"; }
+		    return "SFM Reference";
 		}
 
 		/// <summary>
 		/// The components that make up the node.
 		/// </summary>
-		public override IDescribable[] Components
+		public override IDescribable[] Components()
 		{
-			get
-			{
-				return components;
-			}
+			return components;
 		}
 
 		/// <summary>

@@ -16,26 +16,17 @@ namespace Auxiliaries2
         /// <summary>
         /// Lookup key for the element, separate from DisplayName, which is only the shown title.
         /// </summary>
-        public override string Identifier
+        public override string ModuleId()
         {
-            get
-            {
-                return "RenreNex.SFM.Stock";
-            }
+            return "RenreNex.SFM.Stock";
         }
-        public override string DisplayName
+        public override string DisplayName()
         {
-            get
-            {
-                return "SFM Stock";
-            }
+            return "SFM Stock";
         }
-        public override global::Model.IDescribable[] Components
+        public override global::Model.IDescribable[] Components()
         {
-            get
-            {
-                return components;
-            }
+            return components;
         }
         public global::App.Panels.StockRecord Resolve(global::Abstractions.Scale m)
         {

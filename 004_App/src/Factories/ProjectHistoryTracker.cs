@@ -276,11 +276,11 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
         /// The record counts as a no-op only when both sides are present and equal, so a
         /// half-filled record is never treated as one.
         /// </summary>
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
             // Theme values are compared with ==, which is reference equality unless Theme
             // overloads the operator.
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 
@@ -329,9 +329,9 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
             newValue = other.newValue;
         }
 
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 
@@ -383,11 +383,11 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
             newValue = other.newValue;
         }
 
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
             // The comparison is an exact double equality. A NaN value never equals itself, so a
             // NaN-to-NaN change is not a no-op.
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 
@@ -435,9 +435,9 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
             newValue = other.newValue;
         }
 
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 
@@ -485,9 +485,9 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
             newValue = other.newValue;
         }
 
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 
@@ -538,11 +538,11 @@ public partial class ProjectHistoryTracker : ProjectHistoryBase
             newValue = other.newValue;
         }
 
-        public override bool IsNoOp
+        public override bool IsNoOp()
         {
             // Integer weights compare exactly, so setting a weight from 3 to 3 produces a no-op
             // record.
-            get { return hasOldValue && hasNewValue && oldValue == newValue; }
+            return hasOldValue && hasNewValue && oldValue == newValue;
         }
     }
 }

@@ -14,33 +14,24 @@ namespace App.Graphing
 		}
 
 		// Return the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The output item has an identifier of its own, apart from ModuleInstance.
-				return "RenreNex.Modules.ModuleInstanceOutput";
-			}
+			// The output item has an identifier of its own, apart from ModuleInstance.
+			return "RenreNex.Modules.ModuleInstanceOutput";
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "Module Instance Output";
-			}
+			return "Module Instance Output";
 		}
 
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
-			{
-				// The same shared array is returned on every call, so a change to its entries
-				// affects every caller.
-				return description;
-			}
+			// The same shared array is returned on every call, so a change to its entries
+			// affects every caller.
+			return description;
 		}
 
 		// The shared instance.

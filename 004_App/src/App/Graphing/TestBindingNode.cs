@@ -9,38 +9,29 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The slot order gives the shape as element 0 and the image as element 1, the
+			// order the nodes read them in.
+			return new IDescribable[]
 			{
-				// The slot order gives the shape as element 0 and the image as element 1, the
-				// order the nodes read them in.
-				return new IDescribable[]
-				{
-					ShapeFactory.Instance,
-					ImageItemFactory.Instance
-				};
-			}
+				ShapeFactory.Instance,
+				ImageItemFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				// The display name and the full name are fixed strings, so renaming the class does
-				// not change them.
-				return "TestBindingNode";
-			}
+			// The display name and the full name are fixed strings, so renaming the class does
+			// not change them.
+			return "TestBindingNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				return "Test.TestBindingNode";
-			}
+			return "Test.TestBindingNode";
 		}
 
 		// Return the shared instance.

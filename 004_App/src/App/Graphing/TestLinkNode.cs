@@ -8,35 +8,26 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The single slot gives the curve at element index 0.
+			return new IDescribable[]
 			{
-				// The single slot gives the curve at element index 0.
-				return new IDescribable[]
-				{
-					CurveFactory.Instance
-				};
-			}
+				CurveFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "TestLinkNode";
-			}
+			return "TestLinkNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The full name is the identifier of the item, separate from its display name.
-				return "Test.TestLinkNode";
-			}
+			// The full name is the identifier of the item, separate from its display name.
+			return "Test.TestLinkNode";
 		}
 
 		// Return the shared instance.

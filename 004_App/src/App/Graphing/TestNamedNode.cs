@@ -8,37 +8,28 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The shape comes first and the label second, the order that the two-element nodes
+			// index.
+			return new IDescribable[]
 			{
-				// The shape comes first and the label second, the order that the two-element nodes
-				// index.
-				return new IDescribable[]
-				{
-					ShapeFactory.Instance,
-					LabelFactory.Instance
-				};
-			}
+				ShapeFactory.Instance,
+				LabelFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "TestNamedNode";
-			}
+			return "TestNamedNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The full name uses the Test namespace prefix as the other test descriptors do.
-				return "Test.TestNamedNode";
-			}
+			// The full name uses the Test namespace prefix as the other test descriptors do.
+			return "Test.TestNamedNode";
 		}
 
 		// Return the shared instance.

@@ -8,35 +8,26 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The single polygon slot becomes element 0 of the node.
+			return new IDescribable[]
 			{
-				// The single polygon slot becomes element 0 of the node.
-				return new IDescribable[]
-				{
-					PolygonFactory.Instance
-				};
-			}
+				PolygonFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "TestPolygonalNode";
-			}
+			return "TestPolygonalNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The full name is the identifier and must stay unique among the descriptors.
-				return "Test.TestPolygonalNode";
-			}
+			// The full name is the identifier and must stay unique among the descriptors.
+			return "Test.TestPolygonalNode";
 		}
 
 		// Return the shared instance.

@@ -8,35 +8,26 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The single shape slot becomes element 0 of the node.
+			return new IDescribable[]
 			{
-				// The single shape slot becomes element 0 of the node.
-				return new IDescribable[]
-				{
-					ShapeFactory.Instance
-				};
-			}
+				ShapeFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "TestShapeNode";
-			}
+			return "TestShapeNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The full name is the identifier of the item, separate from its display name.
-				return "Test.TestShapeNode";
-			}
+			// The full name is the identifier of the item, separate from its display name.
+			return "Test.TestShapeNode";
 		}
 
 		// Return the shared instance.

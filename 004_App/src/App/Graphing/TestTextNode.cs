@@ -8,36 +8,27 @@ namespace App.Graphing
 		: NodeDescriptor
 	{
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
+			// The slot list and its order are the same as in TestNamedNode.
+			return new IDescribable[]
 			{
-				// The slot list and its order are the same as in TestNamedNode.
-				return new IDescribable[]
-				{
-					ShapeFactory.Instance,
-					LabelFactory.Instance
-				};
-			}
+				ShapeFactory.Instance,
+				LabelFactory.Instance
+			};
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
-				return "TestTextNode";
-			}
+			return "TestTextNode";
 		}
 
 		// Get the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
-				// The full name is the identifier of the item, separate from its display name.
-				return "Test.TestTextNode";
-			}
+			// The full name is the identifier of the item, separate from its display name.
+			return "Test.TestTextNode";
 		}
 
 		// Return the shared instance.
