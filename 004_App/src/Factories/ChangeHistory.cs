@@ -57,6 +57,30 @@ namespace Factories
         }
 
         /// <summary>
+        /// Tells whether changes are being logged now.
+        /// </summary>
+        public bool IsEnabled()
+        {
+            return IsRecording();
+        }
+
+        /// <summary>
+        /// Adds a record of a change that has just been made.
+        /// </summary>
+        public void Write(ChangeRecord record)
+        {
+            Record(record);
+        }
+
+        /// <summary>
+        /// Adds a record of a change that has just been made.
+        /// </summary>
+        public void AppendEntry(ChangeRecord record)
+        {
+            Record(record);
+        }
+
+        /// <summary>
         /// Starts restoring a recorded state; nothing is recorded until the matching EndRestore.
         /// </summary>
         public void BeginRestore()
@@ -70,6 +94,22 @@ namespace Factories
         public void EndRestore()
         {
             restoreDepth--;
+        }
+
+        /// <summary>
+        /// Stops recording until the matching Resume, as while a record replays a change.
+        /// </summary>
+        public void Suspend()
+        {
+            BeginRestore();
+        }
+
+        /// <summary>
+        /// Records again once every Suspend has been matched.
+        /// </summary>
+        public void Resume()
+        {
+            EndRestore();
         }
 
         /// <summary>

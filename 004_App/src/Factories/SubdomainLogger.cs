@@ -14,8 +14,15 @@ namespace Factories
 		/// Initializes a new instance of the class.
 		/// </summary>
 		/// <param name="parent">The parent template.</param>
-		public SubdomainLogger(Template parent) : base(parent)
+		private readonly ChangeHistory logger;
+
+		public SubdomainLogger(Template parent) : this(parent, new ChangeHistory())
 		{
+		}
+
+		public SubdomainLogger(Template parent, ChangeHistory logger) : base(parent)
+		{
+			this.logger = logger;
 		}
 
 		protected override void OnClearing(EventArgs e)

@@ -5,6 +5,8 @@ namespace Flows
     /// </summary>
     public class PolygonFigureFactory : Factories.FactoryBase
     {
+        public static readonly PolygonFigureFactory Instance = new PolygonFigureFactory();
+
         protected PolygonFigureFactory()
         {
         }

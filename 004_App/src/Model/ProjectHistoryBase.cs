@@ -222,6 +222,66 @@ namespace Model
 			}
 		}
 
+		public Theme GetTheme()
+		{
+			return method;
+		}
+
+		public void SetTheme(Theme value)
+		{
+			method = value;
+		}
+
+		public Layout2 GetLayout()
+		{
+			return randomness;
+		}
+
+		public void SetLayout(Layout2 value)
+		{
+			randomness = value;
+		}
+
+		public double GetLeft()
+		{
+			return startTime;
+		}
+
+		public void SetLeft(double value)
+		{
+			startTime = value;
+		}
+
+		public double GetTop()
+		{
+			return stopTime;
+		}
+
+		public void SetTop(double value)
+		{
+			stopTime = value;
+		}
+
+		public double GetWidth()
+		{
+			return dt;
+		}
+
+		public void SetWidth(double value)
+		{
+			dt = value;
+		}
+
+		public int GetWeight()
+		{
+			return runCount;
+		}
+
+		public void SetWeight(int value)
+		{
+			runCount = value;
+		}
+
 		/// <summary>
 		/// Occurs before the Method property is changing.
 		/// </summary>

@@ -13,7 +13,7 @@ namespace App.Graphing
 			// The single polygon slot becomes element 0 of the node.
 			return new IDescribable[]
 			{
-				PolygonFactory.Instance
+				PolygonFigureFactory.Instance
 			};
 		}
 
