@@ -27,7 +27,7 @@ namespace Arcs
         /// <param name="event">It specifies the event arguments.</param>
         public void ActivateLayer(Anchor @event)
         {
-            if (((LayerBase)this).HasListeners() && !this.suppressed)
+            if (base.HasListeners() && !this.suppressed)
             {
                 if (@event == Anchor.A)
                 {
@@ -44,7 +44,7 @@ namespace Arcs
         /// <param name="event">It specifies the event arguments.</param>
         public void DeactivateLayer(Anchor @event)
         {
-            if (((LayerBase)this).HasListeners() && !this.suppressed)
+            if (base.HasListeners() && !this.suppressed)
             {
                 if (@event == Anchor.A)
                 {

@@ -1,0 +1,23 @@
+namespace Switching
+{
+    /// <summary>
+    /// An item anchored to the item that owns it.
+    /// </summary>
+    public class AnchoredItemBase
+    {
+        private object owner;
+
+        /// <summary>
+        /// Gets the item that owns this one, or null while it has none.
+        /// </summary>
+        public object GetOwner()
+        {
+            return owner;
+        }
+
+        public void SetOwner(object value)
+        {
+            owner = value;
+        }
+    }
+}
