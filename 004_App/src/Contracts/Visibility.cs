@@ -1,7 +1,7 @@
 namespace Contracts
 {
     /// <summary>
-    /// The fault found when the flows of a stock are classified.
+    /// The fault found in a stock and its flows when they are classified.
     /// </summary>
     public enum Visibility
     {
@@ -9,6 +9,9 @@ namespace Contracts
         AmbiguousOutflow,
         AmbiguousOverflow,
         AmbiguousLeakflow,
-        UnknownFlow
+        UnderdefinedFlow,
+        UnknownFlow,
+        UnknownStock,
+        NotSupportedStock
     }
 }

@@ -72,6 +72,14 @@ namespace Flows
         /// </summary>
         public void a(string value)
         {
+            SetText(value);
+        }
+
+        /// <summary>
+        /// Sets the text of the label.
+        /// </summary>
+        public void SetText(string value)
+        {
             if (!Object.Equals(text, value))
             {
                 RaiseRenderedLayers(Model.Sizing.A);
