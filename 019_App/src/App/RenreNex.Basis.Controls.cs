@@ -29,6 +29,22 @@ namespace App {
 
 
         public abstract void Commit() ;
+
+        public abstract bool HasEquationEditor();
+        public abstract bool HasPlotEditor();
+        public abstract bool HasSubdomainEditor();
+        public abstract void SetEquationEditorOpen(bool value);
+        public abstract void SetPlotEditorOpen(bool value);
+        public abstract void SetSubdomainEditorOpen(bool value);
+        public abstract void ResetEditors();
+        public abstract void ReleaseEditors();
+
+        public bool IsEquationEditorShown() { return HasEquationEditor(); }
+        public void SetEquationEditorShown(bool value) { SetEquationEditorOpen(value); }
+        public bool IsPlotEditorShown() { return HasPlotEditor(); }
+        public void SetPlotEditorShown(bool value) { SetPlotEditorOpen(value); }
+        public bool IsSubdomainEditorShown() { return HasSubdomainEditor(); }
+        public void SetSubdomainEditorShown(bool value) { SetSubdomainEditorOpen(value); }
     }
 }
 

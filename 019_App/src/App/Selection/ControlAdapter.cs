@@ -147,6 +147,14 @@ namespace App.Selection
 		}
 
 		/// <summary>
+		/// Returns the control that holds the tabs.
+		/// </summary>
+		public Control GetControl()
+		{
+			return this.tabControl;
+		}
+
+		/// <summary>
 		///Tab page index
 		/// </summary>
 		/// <value>The integer</value>

@@ -1,8 +1,10 @@
 namespace RenreNex.UI.Documents {
 
-public partial class DiagramPage: global::App.Simulation.DocumentPage {
+public partial class DiagramPage: PageSelector {
 
 		protected partial class PageAdapter: global::Graphs.PageComponent {
+
+			private readonly DiagramPage page;
 
 			public PageAdapter(DiagramPage owner):
 				base(owner) {

@@ -31,6 +31,8 @@ namespace RenreNex.UI.Documents
         /// </summary>
         private int selectedPageIndex = -1;
 
+        private DiagramList model;
+
         static DiagramTable()
         {
             ResourceManager resource = new ResourceManager(typeof(DiagramTable));
@@ -306,7 +308,7 @@ namespace RenreNex.UI.Documents
 		public bool IsActivePageFocusable()
 		{
 			DiagramPage page = GetCurrentDocument() as DiagramPage;
-			return page != null && page.GetTabItem().IsFocusable();
+			return page != null && page.GetTabItem().Focusable;
 		}
 
 		/// <summary>
@@ -381,7 +383,7 @@ namespace RenreNex.UI.Documents
 			DiagramPage pageControl = new DiagramPage();
 			TextBlock header = new TextBlock();
 			header.Text = GetPageHeaderCaption(page);
-			header.FontSize = (double)Defaults.DefaultLimit();
+			header.FontSize = (double)Defaults.DefaultLimit;
 			((HeaderedContentControl)((ITabPage)pageControl).GetTabItem()).Header = header;
 			pageControl.SetModel(page);
 			ItemsControl tabs = (ItemsControl)GetControl();
@@ -450,7 +452,7 @@ namespace RenreNex.UI.Documents
 			if (pageControl.GetModel() == page) {
 				TextBlock header = new TextBlock();
 				header.Text = GetPageHeaderCaption(page);
-				header.FontSize = (double)Defaults.DefaultLimit();
+				header.FontSize = (double)Defaults.DefaultLimit;
 				((HeaderedContentControl)((ITabPage)pageControl).GetTabItem()).Header = header;
 			} else {
 				throw new InvalidOperationException();
@@ -472,6 +474,31 @@ namespace RenreNex.UI.Documents
 		/// <summary>
 		/// Moves the diagram page left.
 		/// </summary>
+		/// <summary>
+		/// Adds a new diagram page at the end of the model and selects its tab.
+		/// </summary>
+		public void CreateNewDiagram()
+		{
+			if (model != null) {
+				int number = model.Count + 1;
+				while (HasPageNamed("Diagram_" + number)) {
+					number++;
+				}
+				model.Add(new DiagramList("Diagram_" + number));
+				SetSelectedTabIndex(model.Count - 1);
+			}
+		}
+
+		private bool HasPageNamed(string name)
+		{
+			for (int i = 0; i < model.Count; i++) {
+				if (model.GetItem(i).GetName().GetText() == name) {
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public void MovePageLeft()
 		{
 			int selectedTableIndex = GetSelectedTabIndex();
@@ -497,6 +524,7 @@ namespace RenreNex.UI.Documents
 		private sealed partial class RenameContext
 		{
 			public DiagramTable table;
+			public DiagramList model;
 
 			internal void ShowRenamePrompt(ProjectPopup popup)
 			{
@@ -522,6 +550,15 @@ namespace RenreNex.UI.Documents
 			internal void ClosePopup(object sender, EventArgs e)
 			{
 				popup.SetShown(false);
+			}
+
+			/// <summary>
+			/// Gives the model the name in the prompt and closes the popup.
+			/// </summary>
+			internal void ApplyName(object sender, EventArgs e)
+			{
+				popup.SetShown(false);
+				owner.model.GetName().SetText(prompt.GetText());
 			}
 		}
 
@@ -552,6 +589,19 @@ namespace RenreNex.UI.Documents
 			internal void ClosePopup(object sender, EventArgs e)
 			{
 				popup.SetShown(false);
+			}
+
+			/// <summary>
+			/// Removes the page's model from the table's model and closes the popup.
+			/// </summary>
+			internal void ConfirmDelete(object sender, EventArgs e)
+			{
+				popup.SetShown(false);
+				DiagramList list = context.table.GetModel();
+				if (list != null && context.model != null)
+				{
+					list.Remove(context.model);
+				}
 			}
 		}
 	}

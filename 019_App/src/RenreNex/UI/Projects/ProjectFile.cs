@@ -233,7 +233,7 @@ namespace RenreNex.UI.Projects
 					form.ShowPopup((p)=>
 					{
 						YesNoControl control = new YesNoControl(saveBeforeNew);
-						control.InheritBackground(((ControlAdapter)form.MainDiagram()).Control());
+						control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
 						control.NoClicked += (sender, e)=>
 						{
 							p.SetShown(false);
@@ -278,7 +278,7 @@ namespace RenreNex.UI.Projects
 			lastFileSavedPath = null;
 			filePath = "";
 			// assign the new title of the form
-			Avalonia.Controls.Window window = form.TopLevelWindow() as Avalonia.Controls.Window;
+			Avalonia.Controls.Window window = form.TopLevelWindow as Avalonia.Controls.Window;
 			if (window != null)
 				window.Title = ProjectTitle();
 		}
@@ -355,7 +355,7 @@ namespace RenreNex.UI.Projects
 			if (form != null) {
 				FileName();
 				var storageProvider = 
-					form.TopLevelWindow().StorageProvider;
+					form.TopLevelWindow.StorageProvider;
 				var file = await storageProvider.SaveFilePickerAsync(
 					new FilePickerSaveOptions {
 						Title = saveText,
@@ -373,7 +373,7 @@ namespace RenreNex.UI.Projects
 		private async void SaveAsWithPicker()
 		{
 			var storageProvider = 
-				form.TopLevelWindow().StorageProvider;
+				form.TopLevelWindow.StorageProvider;
 			var file = await storageProvider.SaveFilePickerAsync(
 				new FilePickerSaveOptions {
 					Title = saveText,
@@ -393,8 +393,8 @@ namespace RenreNex.UI.Projects
 				// The wait cursor is shown during the save, and the finally block restores the
 				// previous cursor whether or not the save fails.
 				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow()).Cursor;
-				((InputElement)form.TopLevelWindow()).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+					((InputElement)form.TopLevelWindow).Cursor;
+				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					filePath = fileName;
 					modelEditor.CommitChanges();
@@ -403,14 +403,14 @@ namespace RenreNex.UI.Projects
 					simulation.DisableCancel();
 					lastFileSavedPath = fileName;
 					// assign the new title of the form
-					Avalonia.Controls.Window window = form.TopLevelWindow() as Avalonia.Controls.Window;
+					Avalonia.Controls.Window window = form.TopLevelWindow as Avalonia.Controls.Window;
 					if (window != null)
 						window.Title = ProjectTitle();
 				} catch (Exception e) {
 					form.ShowPopup((p)=>
 					{
 						MessageControl control = new MessageControl(e.Message);
-						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram()).Control());
+						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
 						control.Confirmed += (sender, args)=>
 						{
 							p.SetShown(false);
@@ -418,7 +418,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent(control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow()).Cursor = previousCursor;
+					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
 				}
 			}
 		}
@@ -428,8 +428,8 @@ namespace RenreNex.UI.Projects
 		{
 			if (form != null) {
 				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow()).Cursor;
-				((InputElement)form.TopLevelWindow()).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+					((InputElement)form.TopLevelWindow).Cursor;
+				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					filePath = fileName;
 					modelEditor.CommitChanges();
@@ -438,14 +438,14 @@ namespace RenreNex.UI.Projects
 					simulation.DisableCancel();
 					lastFileSavedPath = fileName;
 					// assign the new title of the form
-					Avalonia.Controls.Window window = form.TopLevelWindow() as Avalonia.Controls.Window;
+					Avalonia.Controls.Window window = form.TopLevelWindow as Avalonia.Controls.Window;
 					if (window != null)
 						window.Title = ProjectTitle();
 				} catch (Exception e) {
 					form.ShowPopup((p)=>
 					{
 						MessageControl control = new MessageControl(e.Message);
-						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram()).Control());
+						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
 						control.Confirmed += (sender, args)=>
 						{
 							p.SetShown(false);
@@ -453,7 +453,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent(control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow()).Cursor = previousCursor;
+					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
 				}
 			}
 		}
@@ -476,7 +476,7 @@ namespace RenreNex.UI.Projects
 			if (hasExternalModules) {
 				form.ShowPopup ((p) => {
 					MessageControl control = new MessageControl(unsavedEquations);
-					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram()).Control());
+					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
 					control.Confirmed += (sender, e) => {
 						p.SetShown(false);
 					};
@@ -492,7 +492,7 @@ namespace RenreNex.UI.Projects
 			if (requestForSave) {
 				form.ShowPopup ((p) => {
 					YesNoControl control = new YesNoControl(saveBeforeOpen);
-					control.InheritBackground(((ControlAdapter)form.MainDiagram()).Control());
+					control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
 					control.NoClicked += (sender, e) => {
 						p.SetShown(false);
 						callback (true);
@@ -539,7 +539,7 @@ namespace RenreNex.UI.Projects
 		private async void OpenWithPicker ()
 		{
 			var storageProvider = 
-				form.TopLevelWindow().StorageProvider;
+				form.TopLevelWindow.StorageProvider;
 
 			var fileType1 = new FilePickerFileType(fileName)
 			{
@@ -570,12 +570,12 @@ namespace RenreNex.UI.Projects
 			{
 				// The three calls are repeated on purpose, each one destroying one secondary
 				// diagram, before the first tab is selected again.
-				form.SecondaryDiagram().DestroyDiagram();
-				form.SecondaryDiagram().DestroyDiagram();
-				form.SecondaryDiagram().DestroyDiagram();
-				((ControlAdapter)form.SecondaryDiagram()).SetSelectedIndex(0);
-				form.SecondaryDiagram().Update();
-				((ProjectEditor)form.Simulation()).Refresh();
+				form.SecondaryDiagram.DestroyDiagram();
+				form.SecondaryDiagram.DestroyDiagram();
+				form.SecondaryDiagram.DestroyDiagram();
+				((ControlAdapter)form.SecondaryDiagram).SetSelectedIndex(0);
+				form.SecondaryDiagram.Update();
+				((ProjectEditor)form.Simulation).Refresh();
 				return;
 			}
 			if (fileNames.Length == 1)
@@ -586,7 +586,7 @@ namespace RenreNex.UI.Projects
 			form.ShowPopup((p)=>
 			{
 				MessageControl control = new MessageControl(tooManyInputFilesText);
-				control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram()).Control());
+				control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
 				control.Confirmed += (sender, e)=>
 				{
 					p.SetShown(false);
@@ -605,8 +605,8 @@ namespace RenreNex.UI.Projects
 		{
 			if (form != null) 
 			{
-				Avalonia.Input.Cursor previousCursor = ((InputElement)form.TopLevelWindow()).Cursor;
-				((InputElement)form.TopLevelWindow()).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+				Avalonia.Input.Cursor previousCursor = ((InputElement)form.TopLevelWindow).Cursor;
+				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					// reinitialize, because the project will be released
 					commandEditor.BeginUpdate ();
@@ -628,7 +628,7 @@ namespace RenreNex.UI.Projects
 					// lastFileSavedPath still records where it came from.
 					filePath = "";
 					// assign the new title of the form
-					Avalonia.Controls.Window window = form.TopLevelWindow() as Avalonia.Controls.Window;
+					Avalonia.Controls.Window window = form.TopLevelWindow as Avalonia.Controls.Window;
 					if (window != null)
 						window.Title = ProjectTitle ();
 					// External modules inside an opened project must be confirmed by the user;
@@ -657,7 +657,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent (control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow()).Cursor = previousCursor;
+					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
 				}
 			}
 		}
@@ -667,8 +667,8 @@ namespace RenreNex.UI.Projects
 		{
 			if (form != null) {
 				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow()).Cursor;
-				((InputElement)form.TopLevelWindow()).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+					((InputElement)form.TopLevelWindow).Cursor;
+				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					// reinitialize, because the project will be released
 					commandEditor.BeginUpdate ();
@@ -688,7 +688,7 @@ namespace RenreNex.UI.Projects
 					filePath = "";
 					// assign the new title of the form
 					Avalonia.Controls.Window window = 
-						form.TopLevelWindow() as Avalonia.Controls.Window;
+						form.TopLevelWindow as Avalonia.Controls.Window;
 					if (window != null)
 						window.Title = ProjectTitle ();
 					if (HasExternalModules ()) {
@@ -715,7 +715,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent (control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow()).Cursor = previousCursor;
+					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
 				}
 			}
 		}
@@ -725,7 +725,7 @@ namespace RenreNex.UI.Projects
 		{
 			// Selecting the first tab before release keeps the selection off tabs whose objects
 			// are about to be disposed.
-			if (((ItemsControl)modelEditor.Control()).Items.Count > 0)
+			if (((ItemsControl)modelEditor.GetControl()).Items.Count > 0)
 			{
 				modelEditor.SetSelectedIndex(0);
 			}
@@ -769,14 +769,14 @@ namespace RenreNex.UI.Projects
 		// Update the form
 		private void UpdateForm()
 		{
-			form.Graph().Update();
+			form.MainDiagram.Update();
 		}
 
 		// Handle the event
 		private void HandleFormChanged(object sender, ModelChangedArgs e)
 		{
 			Avalonia.Controls.Window window = 
-				form.TopLevelWindow() as Avalonia.Controls.Window;
+				form.TopLevelWindow as Avalonia.Controls.Window;
 			if (window != null)
 				window.Title = ProjectTitle ();
 		}
@@ -843,7 +843,7 @@ namespace RenreNex.UI.Projects
 			if (hasExternalModules) {
 				form.ShowPopup ((p) => {
 					MessageControl control = new MessageControl(unsavedEquations);
-					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram()).Control());
+					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
 					control.Confirmed += (sender, e) => {
 						p.SetShown(false);
 					};

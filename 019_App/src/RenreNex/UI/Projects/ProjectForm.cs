@@ -1171,6 +1171,28 @@ namespace RenreNex.UI.Projects
 				this.owner = projectForm;
 			}
 
+			public override bool IsModified { get; set; }
+
+			public override bool IsActive { get; set; }
+
+			public override bool IsVisible { get; set; }
+
+			/// <summary>
+			/// The pages are refreshed, and with them the editors that show their elements.
+			/// </summary>
+			public override void Refresh()
+			{
+				owner.MainDiagram.Update();
+			}
+
+			/// <summary>
+			/// The edit in progress on the page is finished.
+			/// </summary>
+			public override void Commit()
+			{
+				owner.MainDiagram.CommitChanges();
+			}
+
 			/// <summary>
 			/// Checks the editor, not the window, so an open side pane counts as well.
 			/// </summary>

@@ -220,28 +220,28 @@ namespace RenreNex.UI.Projects
 			if (form != null)
 			{
 				editor
-					= form.Simulation();
+					= form.Simulation;
 
 				adapter
-					= form.MainDiagram();
+					= form.MainDiagram;
 
 				file
-					= form.FileManager();
+					= form.FileManager;
 
 				help
-					= form.HelpPanel();
+					= form.HelpPanel;
 
 				pageState
-					= form.PageState();
+					= form.PageState;
 
 				simulation
-					= form.SimulationPanel();
+					= form.SimulationPanel;
 
 				exportOptions
-					= form.Model();
+					= form.Model;
 
 				controls
-					= form.ContentHost();
+					= form.ContentHost;
 
 				// Subscriptions are made only after every field is set, because a change event
 				// could fire and reach an update method that reads another part.
@@ -306,25 +306,25 @@ namespace RenreNex.UI.Projects
 		private void SetCommands()
 		{
 			undoMenuItem.Command
-				= form.FirstCommand();
+				= form.FirstCommand;
 
 			redoMenuItem.Command
-				= form.SecondCommand();
+				= form.SecondCommand;
 
 			cutMenuItem.Command
-				= adapter.CutCommand();
+				= adapter.CutCommand;
 
 			copyMenuItem.Command
-				= adapter.CopyCommand();
+				= adapter.CopyCommand;
 
 			pasteMenuItem.Command
-				= adapter.PasteCommand();
+				= adapter.PasteCommand;
 
 			deleteMenuItem.Command
-				= adapter.DeleteCommand();
+				= adapter.DeleteCommand;
 
 			selectAllMenuItem.Command
-				= adapter.SelectAllCommand();
+				= adapter.SelectAllCommand;
 		}
 
 		private void ClearCommands()
@@ -909,7 +909,7 @@ namespace RenreNex.UI.Projects
 		private void UpdateExport(object sender, global::System.EventArgs e)
 		{
 			exportMenuItem.IsEnabled
-				= adapter != null && adapter.CanExport();
+				= adapter != null && adapter.CanExport;
 		}
 
 		private void UpdateExportHeader(object sender, Avalonia.Interactivity.RoutedEventArgs e)
@@ -929,13 +929,13 @@ namespace RenreNex.UI.Projects
 		private void UpdateZoomOut(object sender, global::System.EventArgs e)
 		{
 			zoomOutMenuItem.IsEnabled
-				= adapter != null && adapter.CanZoomOut();
+				= adapter != null && adapter.CanZoomOut;
 		}
 
 		private void UpdateZoomIn(object sender, global::System.EventArgs e)
 		{
 			zoomInMenuItem.IsEnabled
-				= adapter != null && adapter.CanZoomIn();
+				= adapter != null && adapter.CanZoomIn;
 		}
 
 		private void UpdateEquationEditor(object sender, global::System.EventArgs e)
@@ -984,31 +984,31 @@ namespace RenreNex.UI.Projects
 		private void UpdateStart(object sender, global::System.EventArgs e)
 		{
 			startMenuItem.IsEnabled
-				= simulation != null && !simulation.IsResetAllowed();
+				= simulation != null && !simulation.IsResetAllowed;
 		}
 
 		private void UpdateStop(object sender, global::System.EventArgs e)
 		{
 			stopMenuItem.IsEnabled
-				= simulation != null && simulation.IsResetAllowed();
+				= simulation != null && simulation.IsResetAllowed;
 		}
 
 		private void UpdateGenerate(object sender, global::System.EventArgs e)
 		{
 			generateMenuItem.IsEnabled
-				= simulation != null && simulation.IsRunning();
+				= simulation != null && simulation.IsRunning;
 		}
 
 		private void UpdateDescribe(object sender, global::System.EventArgs e)
 		{
 			describeMenuItem.IsEnabled
-				= simulation != null && simulation.IsStopAllowed();
+				= simulation != null && simulation.IsStopAllowed;
 		}
 
 		private void UpdateExportApplication(object sender, global::System.EventArgs e)
 		{
 			exportApplicationMenuItem.IsEnabled
-				= simulation != null && simulation.IsComplete();
+				= simulation != null && simulation.IsComplete;
 		}
 
 		private void UpdateSubdomainSpecs(object sender, global::System.EventArgs e)
@@ -1034,7 +1034,7 @@ namespace RenreNex.UI.Projects
 			{
 				// Guarded on form rather than a cached part, because the secondary diagram is
 				// fetched fresh from the form on each click.
-				form.SecondaryDiagram().CreateDiagram();
+				form.SecondaryDiagram.CreateDiagram();
 			}
 		}
 
@@ -1137,7 +1137,7 @@ namespace RenreNex.UI.Projects
 			{
 				// The top-level window is looked up from the form's root control. This is reached
 				// only when exportOptions is set, which implies form is set as well.
-				exportOptions.Register(Avalonia.Controls.TopLevel.GetTopLevel(form.RootControl()));
+				exportOptions.Register(Avalonia.Controls.TopLevel.GetTopLevel(form.RootControl));
 			}
 		}
 

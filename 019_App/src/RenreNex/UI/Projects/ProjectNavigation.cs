@@ -194,7 +194,7 @@ namespace RenreNex.UI.Projects
         {
             if (projectForm != null)
             {
-                projectForm.MainDiagram().Select(diagram);
+                projectForm.MainDiagram.Select(diagram);
             }
         }
 
@@ -217,10 +217,10 @@ namespace RenreNex.UI.Projects
         private void AddDiagramMenuItems(DiagramList item)
         {
             // adds the editing commands
-            if (((ControlAdapter)projectForm.SecondaryDiagram()).GetControl().IsVisible)
+            if (((ControlAdapter)projectForm.SecondaryDiagram).GetControl().IsVisible)
             {
                 // stores some useful values
-                DiagramList col = projectForm.SecondaryDiagram().GetDiagrams();
+                DiagramList col = projectForm.SecondaryDiagram.GetDiagrams();
                 // IndexOf gives -1 when the item is not in the list, which leaves Move Up disabled
                 // and Move Down enabled.
                 Int32 pos = col.IndexOf(item);
@@ -374,7 +374,7 @@ namespace RenreNex.UI.Projects
             {
                 // Adds a diagram to the secondary diagram; throws if no project form is set when
                 // clicked.
-                navigation.projectForm.SecondaryDiagram().AddDiagram();
+                navigation.projectForm.SecondaryDiagram.AddDiagram();
             }
 
             public MenuItem GetMenuItem()
@@ -403,7 +403,7 @@ namespace RenreNex.UI.Projects
                 // The diagram is selected first because DeleteDiagram takes no argument and acts
                 // on the current selection.
                 navigation.SelectDiagram(diagram);
-                navigation.projectForm.SecondaryDiagram().DeleteDiagram();
+                navigation.projectForm.SecondaryDiagram.DeleteDiagram();
             }
 
             public MenuItem GetMenuItem()
@@ -429,7 +429,7 @@ namespace RenreNex.UI.Projects
 
             private void Tag_Click(Object sender, Avalonia.Interactivity.RoutedEventArgs e)
             {
-                DiagramList col = navigation.projectForm.SecondaryDiagram().GetDiagrams();
+                DiagramList col = navigation.projectForm.SecondaryDiagram.GetDiagrams();
                 Int32 pos = col.IndexOf(diagram);
                 // A diagram already at the top, or no longer in the list (-1), is left where it
                 // is.
@@ -438,7 +438,7 @@ namespace RenreNex.UI.Projects
                     // The moved diagram stays selected at its new index, so repeated clicks keep
                     // moving the same one.
                     col.Move(pos, pos - 1);
-                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram()).SelectIndex(pos - 1);
+                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SelectIndex(pos - 1);
                 }
             }
 
@@ -465,13 +465,13 @@ namespace RenreNex.UI.Projects
 
             private void Tag_Click(Object sender, Avalonia.Interactivity.RoutedEventArgs e)
             {
-                DiagramList col = navigation.projectForm.SecondaryDiagram().GetDiagrams();
+                DiagramList col = navigation.projectForm.SecondaryDiagram.GetDiagrams();
                 Int32 pos = col.IndexOf(diagram);
                 // With pos -1, a diagram that is no longer in the list, this test still passes.
                 if (pos < col.Count - 1)
                 {
                     col.Move(pos, pos + 1);
-                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram()).SelectIndex(pos + 1);
+                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SelectIndex(pos + 1);
                 }
             }
 

@@ -2,7 +2,7 @@ using Commands;
 
 namespace RenreNex.UI.Projects
 {
-	public class ProjectSimulation
+	public partial class ProjectSimulation
 	{
 		/// <summary>
 		/// Adapts the model options to the Avalonia UI thread so work started elsewhere can be

@@ -1,6 +1,6 @@
 namespace RenreNex.UI.Projects {
 
-public class ProjectSimulation {
+public partial class ProjectSimulation {
 
 		/// <summary>
 		/// Represents a special scheduler for events that allows interacting with the UI components directly.
