@@ -1309,6 +1309,22 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
+		/// Writes the model's code, the project files and the readme into the folder, and tells
+		/// that the application has been exported.
+		/// </summary>
+		private void ExportApplication(string projectDirectory, string sourceFile)
+		{
+			ModelSource source = this.run.CurrentDocument;
+			System.CodeDom.CodeCompileUnit unit = ModelSourceParser.GenerateCodeFromModel(source);
+			using (StreamWriter writer = File.CreateText(projectDirectory + Path.DirectorySeparatorChar + "Model.cs")) {
+				new Microsoft.CSharp.CSharpCodeProvider().GenerateCodeFromCompileUnit(
+					unit, new System.CodeDom.Compiler.IndentedTextWriter(writer, "\t"), new System.CodeDom.Compiler.CodeGeneratorOptions());
+			}
+			this.ExportApplicationFiles(projectDirectory, ModelSourceParser.CollectExternalAssemblies(source), sourceFile);
+			this.form.ShowPopupThen(this.ShowExportDonePopup);
+		}
+
+		/// <summary>
 		/// Copy template project files to a new directory.
 		/// </summary>
 		private void ExportApplicationFiles(
