@@ -20,7 +20,7 @@ namespace Diagrams.Styles
 		/// </summary>
 		public override IContainer[] GetPorts ()
 		{
-			return new IContainer[] { NameStyle.Default, TextStyle.Default };
+			return new IContainer[] { NameStyle.Default, Modifications.TextStyle.Default };
 		}
 
 		public override string GetName ()

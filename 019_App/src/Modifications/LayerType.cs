@@ -1,4 +1,6 @@
-namespace App.Selection
+using App.Selection;
+
+namespace Modifications
 {
 	/// <summary>
 	/// A kind of layer that a diagram element is built of: the ports, names, values and arrows

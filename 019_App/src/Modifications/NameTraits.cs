@@ -1,4 +1,6 @@
-namespace App.Selection
+using App.Selection;
+
+namespace Modifications
 {
 	/// <summary>
 	/// The name traits layer type.
