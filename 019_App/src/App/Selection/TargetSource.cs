@@ -2,7 +2,7 @@ using App.Diagrams.Descriptors;
 
 namespace App.Selection
 {
-	public class TargetSource : TargetDescriptor
+	public class TargetSource : Shared.ItemSource
 	{
 		public DiagramItem Target
 		{

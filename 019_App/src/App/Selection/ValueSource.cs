@@ -2,7 +2,7 @@ using App.Diagrams.Descriptors;
 
 namespace App.Selection
 {
-	public class ValueSource : ValueDescriptor
+	public class ValueSource : Shared.ItemSource
 	{
 		public DiagramItem Target
 		{
