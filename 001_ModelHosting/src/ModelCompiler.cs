@@ -48,7 +48,7 @@ namespace ModelHosting
                 inner = (SimulationModel)asm.CreateInstance(typeName);
             }
 
-            public void Dispose()
+            public override void Dispose()
             {
                 if (!disposed)
                 {

@@ -10,7 +10,7 @@ using RenreNex.Lang.Simulations;
 
 [RequireQualifiedAccess]
 [CompilationRepresentation(CompilationRepresentationFlags.ModuleSuffix)]
-public static partial class SimulationBuilder
+public static partial class SimulationBuilderModule
 {
     /// <summary>
     /// Maps the run's settings onto a simulation context, then returns a simulation that builds and
@@ -39,10 +39,10 @@ public static partial class SimulationBuilder
                 SCtx2.Method = SimulationMethod.Euler;
                 break;
             case 1:
-                SCtx2.Method = SimulationMethod.RungeKutta4;
+                SCtx2.Method = SimulationMethod.RungeKutta2;
                 break;
             case 2:
-                SCtx2.Method = SimulationMethod.BackwardEuler;
+                SCtx2.Method = SimulationMethod.RungeKutta4;
                 break;
         }
         Simulation<Unit> SPart;
@@ -59,12 +59,12 @@ public static partial class SimulationBuilder
                 // holds is copied into the context.
                 var SGen = (GeneratorType.SimpleGeneratorWithSeed)specs.GeneratorType;
                 var SSeed = SGen.Item;
-                SCtx.Randomness = SimulationRandomness.WithSeed;
+                SCtx.Randomness = SimulationRandomness.SimpleWithSeed;
                 SCtx.RandomSeed = SSeed;
                 SPart = SimulationWorkflow.simulation.Zero();
                 break;
             case 2:
-                SCtx.Randomness = SimulationRandomness.Parallel;
+                SCtx.Randomness = SimulationRandomness.Strong;
                 SPart = SimulationWorkflow.simulation.Zero();
                 break;
             case 3:

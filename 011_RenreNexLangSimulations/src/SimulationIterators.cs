@@ -1,3 +1,4 @@
+using Microsoft.FSharp.Core;
 using Simulation.Qualeto;
 using Simulation.Qualeto.Results;
 

@@ -5,12 +5,12 @@ namespace RenreNex.Lang.Simulations
 	///<summary>
 	/// Represents a simulation model.
 	///</summary>
-	public interface SimulationModel : IDisposable
+	public abstract class SimulationModel : IDisposable
 	{
 		///<summary>
 		/// Return a initialized parameter collection.
 		///</summary>
-		SimulationParameterCollection Parameters {
+		public abstract SimulationParameterCollection Parameters {
 			// Returns initialized parameters, which can be changed and passed to the second
 			// Simulate overload.
 			get;
@@ -20,14 +20,19 @@ namespace RenreNex.Lang.Simulations
 		/// Run the simulation model.
 		///</summary>
 		///<param name="run">	The launched evaluation.</param>
-		SimulationIterator Simulate(SimulationRun run);
+		public abstract SimulationIterator Simulate(SimulationRun run);
 
 		///<summary>
 		/// Run the simulation model.
 		///</summary>
 		///<param name="run">	The launched evaluation.</param>
 		///<param name="parameters">	The parameters of the evaluation.</param>
-		SimulationIterator Simulate(SimulationRun run, SimulationParameterCollection parameters);
+		public abstract SimulationIterator Simulate(SimulationRun run, SimulationParameterCollection parameters);
+
+		///<summary>
+		/// Release the model.
+		///</summary>
+		public abstract void Dispose();
 	}
 
 	///<summary>

@@ -49,7 +49,7 @@ namespace Simulation.Runtime
 		
 		protected readonly ProcessState Monitor;
 		
-		private global::C.r current;
+		private global::C.s current;
 		private global::C.j sink;
 		
 		private CancellationTokenSource cancellation;
@@ -74,7 +74,7 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::C.r GetCurrent()
+		public override global::C.s GetCurrent()
 		{
 			return current;
 		}
@@ -85,11 +85,11 @@ namespace Simulation.Runtime
 			return sink;
 		}
 
-		public override void A(global::C.r item)
+		public override void A(global::C.s item)
 		{
 		}
 
-		public override void A(global::C.r item, Int32 count)
+		public override void A(global::C.s item, Int32 count)
 		{
 		}
 
@@ -97,7 +97,7 @@ namespace Simulation.Runtime
 		/// Rejects the call when j() reports true. The flags are set before the item is attached,
 		/// so the state is already updated when the attach notification goes out.
 		/// </summary>
-		public override void EnqueueAfter(global::C.r item, Int32 count, Int64 offset)
+		public override void EnqueueAfter(global::C.s item, Int32 count, Int64 offset)
 		{
 			if (base.j()) throw new InvalidOperationException();
 			base.b(false);
@@ -184,7 +184,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only the first item is kept. Later items are ignored until Detach clears current.
 		/// </summary>
-		void Attach(global::C.r item)
+		void Attach(global::C.s item)
 		{
 			if (current==null)
 			{ global::C.T f = new global::C.T(item);
@@ -272,7 +272,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public partial class SimulationBinding:global::C.M
+	public partial class SimulationBinding:global::C.K
 	{
 		private global::d.U parent;
 		
@@ -333,10 +333,10 @@ namespace Simulation.Runtime
 				
 				if (parent!=null)
 				{
-					((global::a.d)parent).c(new global::a.A(this.OnParentRefreshed));
-					((global::a.d)parent).a(new global::a.A(this.OnParentUpdated));
-					((global::a.d)parent).d(new global::a.A(this.OnParentReallocated));
-					((global::a.d)parent).p(new global::a.P(this.OnParentTransact));
+					((global::a.h)parent).c(new global::a.H(this.OnParentRefreshed));
+					((global::a.h)parent).a(new global::a.H(this.OnParentUpdated));
+					((global::a.h)parent).d(new global::a.H(this.OnParentReallocated));
+					((global::a.h)parent).p(new global::a.P(this.OnParentTransact));
 					// Cleared only after all four handlers are removed, because the removal calls
 					// go through this field.
 					parent = null;
@@ -345,10 +345,10 @@ namespace Simulation.Runtime
 				if (value!=null)
 				{
 					parent = value;
-					((global::a.d)parent).C(new global::a.A(this.OnParentRefreshed));
-					((global::a.d)parent).A(new global::a.A(this.OnParentUpdated));
-					((global::a.d)parent).D(new global::a.A(this.OnParentReallocated));
-					((global::a.d)parent).P(new global::a.P(this.OnParentTransact));
+					((global::a.h)parent).C(new global::a.H(this.OnParentRefreshed));
+					((global::a.h)parent).A(new global::a.H(this.OnParentUpdated));
+					((global::a.h)parent).D(new global::a.H(this.OnParentReallocated));
+					((global::a.h)parent).P(new global::a.P(this.OnParentTransact));
 				}
 				
 				this.OnStateChanged(EventArgs.Empty);
@@ -360,15 +360,15 @@ namespace Simulation.Runtime
 		/// </summary>
 		global::d.U ResolveParent()
 		{
-			if ((base.A is global::E.Q))
+			if ((base.A() is global::E.Q))
 			{
-				return base.A.A().G().a().b();
+				return base.A().A().G().a().b();
 			}
 			else
 			{
-				if ((base.A is global::E.P))
+				if ((base.A() is global::E.P))
 				{
-					return base.A.A().G().A(((global::E.P)(base.A)).G());
+					return base.A().A().G().A(((global::E.P)(base.A())).G());
 				}
 				else
 				{

@@ -1,0 +1,25 @@
+namespace C
+{
+	using System;
+
+	/// <summary>
+	/// Tells of an error that stopped the work of a task.
+	/// </summary>
+	public class D : EventArgs
+	{
+		private readonly Exception error;
+
+		public D(Exception error)
+		{
+			this.error = error;
+		}
+
+		public Exception Error
+		{
+			get
+			{
+				return this.error;
+			}
+		}
+	}
+}

@@ -1,0 +1,55 @@
+namespace C
+{
+	/// <summary>
+	/// Represents an owner of a result binding: a context factory or an experiment context.
+	/// </summary>
+	public abstract class E
+	{
+		private global::C.K binding;
+
+		/// <summary>
+		/// Return what gives the model definition.
+		/// </summary>
+		public abstract global::a.j A();
+
+		/// <summary>
+		/// Return the binding or null.
+		/// </summary>
+		public global::C.K M()
+		{
+			return this.binding;
+		}
+
+		/// <summary>
+		/// Replace the binding; the old one is released and the new one initialized.
+		/// </summary>
+		public void A(global::C.K value)
+		{
+			if (this.binding != value)
+			{
+				global::C.K old = this.binding;
+				this.binding = value;
+				if (old != null)
+				{
+					old.Unbind();
+				}
+				if (value != null)
+				{
+					value.Bind();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Initialize the owner after it is made.
+		/// </summary>
+		protected virtual void Initialize()
+		{
+		}
+
+		internal void Open()
+		{
+			this.Initialize();
+		}
+	}
+}

@@ -1,0 +1,149 @@
+namespace C
+{
+	using System;
+
+	/// <summary>
+	/// Binds the results of a model to its owner and makes the tasks that compute them.
+	/// </summary>
+	public abstract class K
+	{
+		private readonly global::C.E owner;
+		private global::C.g task;
+		private global::C.J parameters;
+		private String name;
+		private bool ready;
+		private bool running;
+
+		protected K(global::C.E owner)
+		{
+			this.owner = owner;
+		}
+
+		/// <summary>
+		/// Return the owner.
+		/// </summary>
+		public global::C.E A()
+		{
+			return this.owner;
+		}
+
+		/// <summary>
+		/// Return whether the bound results are there.
+		/// </summary>
+		public bool IsReady
+		{
+			get
+			{
+				return this.ready;
+			}
+		}
+
+		/// <summary>
+		/// Return whether the bound results are being computed.
+		/// </summary>
+		public bool IsRunning
+		{
+			get
+			{
+				return this.running;
+			}
+		}
+
+		/// <summary>
+		/// Return the parameters of the last request.
+		/// </summary>
+		public global::C.J Parameters
+		{
+			get
+			{
+				return this.parameters;
+			}
+		}
+
+		/// <summary>
+		/// Return the name of the last request.
+		/// </summary>
+		public String Name
+		{
+			get
+			{
+				return this.name;
+			}
+		}
+
+		protected void a(bool value)
+		{
+			this.ready = value;
+		}
+
+		protected void B(bool value)
+		{
+			this.running = value;
+		}
+
+		/// <summary>
+		/// Return the current task or null.
+		/// </summary>
+		public global::C.g l()
+		{
+			return this.task;
+		}
+
+		/// <summary>
+		/// Replace the current task; the old one is closed.
+		/// </summary>
+		protected void A(global::C.g value)
+		{
+			if (this.task != value)
+			{
+				global::C.g old = this.task;
+				this.task = value;
+				if (old != null)
+				{
+					old.Close();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Take the parameters and the name of a new request.
+		/// </summary>
+		protected void A(global::C.J parameters, String name)
+		{
+			this.parameters = parameters;
+			this.name = name;
+		}
+
+		/// <summary>
+		/// Return the task that computes the results with the specified parameters.
+		/// </summary>
+		public abstract global::C.g A(global::C.e context, global::C.J parameters, String name);
+
+		/// <summary>
+		/// Stop computing the results.
+		/// </summary>
+		public virtual void Stop()
+		{
+			this.A((global::C.g)null);
+		}
+
+		protected virtual void Initialize()
+		{
+		}
+
+		protected virtual void Release()
+		{
+			this.A((global::C.g)null);
+		}
+
+		internal void Bind()
+		{
+			this.Initialize();
+		}
+
+		internal void Unbind()
+		{
+			this.Release();
+		}
+	}
+}

@@ -1,0 +1,38 @@
+namespace C
+{
+	using System;
+	using System.Threading;
+
+	/// <summary>
+	/// The context that the notifications of a task run in: the synchronization context it is made
+	/// in, or the thread pool.
+	/// </summary>
+	public class e
+	{
+		private readonly SynchronizationContext sync;
+
+		public e() : this(SynchronizationContext.Current)
+		{
+		}
+
+		public e(SynchronizationContext sync)
+		{
+			this.sync = sync;
+		}
+
+		/// <summary>
+		/// Run the action in the context.
+		/// </summary>
+		public virtual void A(Action action)
+		{
+			if (this.sync != null)
+			{
+				this.sync.Post(state => action(), null);
+			}
+			else
+			{
+				ThreadPool.QueueUserWorkItem(state => action());
+			}
+		}
+	}
+}

@@ -1,0 +1,307 @@
+namespace C
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Threading;
+	using Simulation.Qualeto;
+	using Simulation.Qualeto.Experiments;
+	using Simulation.Qualeto.Results;
+
+	/// <summary>
+	/// Represents a task that computes the results of a model: the attached item is run in the
+	/// background by the parameters, and the notifications go through the context.
+	/// </summary>
+	public abstract class g
+	{
+		private readonly global::C.K model;
+		private readonly global::C.e context;
+		private readonly global::C.J parameters;
+		private readonly object syncRoot = new object();
+		private CancellationTokenSource work;
+		private bool running;
+		private bool finished;
+		private bool closed;
+
+		protected g(global::C.K model, global::C.e context, global::C.J parameters)
+		{
+			this.model = model;
+			this.context = context;
+			this.parameters = parameters;
+		}
+
+		/// <summary>
+		/// Raised when an item is attached.
+		/// </summary>
+		public event EventHandler<global::C.T> Attached;
+
+		/// <summary>
+		/// Raised when an item is detached.
+		/// </summary>
+		public event EventHandler<global::C.T> Detached;
+
+		/// <summary>
+		/// Raised when the work stops with an error.
+		/// </summary>
+		public event EventHandler<global::C.D> Failed;
+
+		/// <summary>
+		/// Return the binding that made the task.
+		/// </summary>
+		public global::C.K Binding
+		{
+			get
+			{
+				return this.model;
+			}
+		}
+
+		/// <summary>
+		/// Return whether the task is running.
+		/// </summary>
+		public bool IsRunning
+		{
+			get
+			{
+				return this.running;
+			}
+		}
+
+		/// <summary>
+		/// Return whether the task has finished.
+		/// </summary>
+		public bool IsFinished
+		{
+			get
+			{
+				return this.finished;
+			}
+		}
+
+		public abstract global::C.o GetMonitor();
+
+		public abstract global::C.s GetCurrent();
+
+		public abstract global::C.j GetSink();
+
+		public abstract void A(global::C.s item);
+
+		public abstract void A(global::C.s item, Int32 count);
+
+		public abstract void EnqueueAfter(global::C.s item, Int32 count, Int64 offset);
+
+		public abstract void Reset();
+
+		public abstract void Seek(Int32 position);
+
+		public abstract void SeekWithOffset(Int32 position, Int64 offset);
+
+		public abstract void Pause();
+
+		public abstract void Stop();
+
+		public abstract void Resume();
+
+		/// <summary>
+		/// Return the context of the notifications.
+		/// </summary>
+		public global::C.e E()
+		{
+			return this.context;
+		}
+
+		/// <summary>
+		/// Return the parameters of the runs.
+		/// </summary>
+		public global::C.J e()
+		{
+			return this.parameters;
+		}
+
+		/// <summary>
+		/// The model has changed: the work in progress is dropped.
+		/// </summary>
+		public void M()
+		{
+			this.Stop();
+		}
+
+		/// <summary>
+		/// Return whether the task is closed and takes no more work.
+		/// </summary>
+		protected bool j()
+		{
+			return this.closed;
+		}
+
+		protected void a(bool value)
+		{
+			this.running = value;
+		}
+
+		protected void b(bool value)
+		{
+			this.finished = value;
+		}
+
+		internal void Close()
+		{
+			this.closed = true;
+			this.Stop();
+		}
+
+		internal void A(global::C.T args)
+		{
+			EventHandler<global::C.T> handler = this.Attached;
+			if (handler != null)
+			{
+				handler(this, args);
+			}
+		}
+
+		internal void a(global::C.T args)
+		{
+			this.Cancel();
+			EventHandler<global::C.T> handler = this.Detached;
+			if (handler != null)
+			{
+				handler(this, args);
+			}
+		}
+
+		internal void A(global::C.D args)
+		{
+			EventHandler<global::C.D> handler = this.Failed;
+			if (handler != null)
+			{
+				handler(this, args);
+			}
+		}
+
+		/// <summary>
+		/// Step through the items in the context, one a call; an error stops the steps and is
+		/// reported.
+		/// </summary>
+		protected void A<T0>(IEnumerator<T0> items)
+		{
+			this.context.A(() =>
+			{
+				bool more;
+				try
+				{
+					more = items.MoveNext();
+				}
+				catch (Exception e)
+				{
+					items.Dispose();
+					this.A(new global::C.D(e));
+					return;
+				}
+				if (more)
+				{
+					this.A<T0>(items);
+				}
+				else
+				{
+					items.Dispose();
+				}
+			});
+		}
+
+		/// <summary>
+		/// Start the work on the current item unless it is under way: the runs of the parameters are
+		/// made in the background, each result set goes to the sink and all of them to the item's
+		/// source; then the task stops in the context.
+		/// </summary>
+		protected void n()
+		{
+			global::C.s item = this.GetCurrent();
+			if (item == null || this.work != null)
+			{
+				return;
+			}
+			CancellationTokenSource cancellation = new CancellationTokenSource();
+			this.work = cancellation;
+			global::d.U source = item.Source;
+			Experiment experiment = new Experiment();
+			experiment.Specs = this.parameters.Specs;
+			experiment.RunCount = this.parameters.RunCount;
+			Collector collector = new Collector(this.GetSink());
+			source.Start();
+			experiment.RunAsync(new IExperimentProvider<global::C.j>[] { collector }, source.Model, cancellation.Token).ContinueWith(run =>
+			{
+				if (run.IsCanceled)
+				{
+					return;
+				}
+				if (run.IsFaulted)
+				{
+					this.context.A(() => this.A(new global::C.D(run.Exception.GetBaseException())));
+					return;
+				}
+				source.Complete(collector.Results);
+				this.context.A(() =>
+				{
+					if (this.work == cancellation)
+					{
+						this.Stop();
+					}
+				});
+			});
+		}
+
+		/// <summary>
+		/// Takes the result set of each run, in the order of the runs.
+		/// </summary>
+		sealed class Collector : IExperimentProvider<global::C.j>, IExperimentRenderer
+		{
+			private readonly global::C.j sink;
+			private readonly List<ResultSet> results = new List<ResultSet>();
+
+			public Collector(global::C.j sink)
+			{
+				this.sink = sink;
+			}
+
+			public List<ResultSet> Results
+			{
+				get
+				{
+					return this.results;
+				}
+			}
+
+			public IExperimentRenderer CreateRenderer(ExperimentContext<global::C.j> context)
+			{
+				return this;
+			}
+
+			public void BeginRendering()
+			{
+			}
+
+			public Eventive<IDisposable> Simulate(PredefinedSignalSet signals, ResultSet results)
+			{
+				if (this.sink != null)
+				{
+					this.sink.A(this.results.Count, results);
+				}
+				this.results.Add(results);
+				return EventiveModule.ToDisposable(EventiveWorkflow.eventive.Zero());
+			}
+
+			public void EndRendering()
+			{
+			}
+		}
+
+		void Cancel()
+		{
+			CancellationTokenSource cancellation = this.work;
+			this.work = null;
+			if (cancellation != null)
+			{
+				cancellation.Cancel();
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace C
+{
+	using Simulation.Qualeto.Results;
+
+	/// <summary>
+	/// Receives the result set of each run that a task completes.
+	/// </summary>
+	public interface j
+	{
+		void A(int runIndex, ResultSet results);
+	}
+}

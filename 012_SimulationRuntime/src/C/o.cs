@@ -1,0 +1,44 @@
+namespace C
+{
+	using System;
+
+	/// <summary>
+	/// Watches the state of a task.
+	/// </summary>
+	public abstract class o
+	{
+		private readonly global::C.g task;
+
+		protected o(global::C.g task)
+		{
+			this.task = task;
+		}
+
+		public global::C.g Task
+		{
+			get
+			{
+				return this.task;
+			}
+		}
+
+		/// <summary>
+		/// Return whether the task is ready.
+		/// </summary>
+		public abstract bool IsReady();
+
+		/// <summary>
+		/// Raised when the state changes.
+		/// </summary>
+		public event EventHandler Changed;
+
+		protected void A(EventArgs e)
+		{
+			EventHandler handler = this.Changed;
+			if (handler != null)
+			{
+				handler(this, e);
+			}
+		}
+	}
+}

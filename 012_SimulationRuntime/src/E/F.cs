@@ -1,0 +1,20 @@
+namespace E
+{
+	/// <summary>
+	/// The parent of the context factories of a model: it gives the model definition.
+	/// </summary>
+	public class F : global::a.j
+	{
+		private readonly global::e.P definition;
+
+		public F(global::e.P definition)
+		{
+			this.definition = definition;
+		}
+
+		public global::e.P G()
+		{
+			return this.definition;
+		}
+	}
+}

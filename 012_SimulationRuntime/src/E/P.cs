@@ -1,0 +1,30 @@
+namespace E
+{
+	/// <summary>
+	/// The context of a model in an experiment.
+	/// </summary>
+	public class P : global::C.E
+	{
+		private readonly global::E.Q factory;
+		private readonly global::d.E experiment;
+
+		public P(global::E.Q factory, global::d.E experiment)
+		{
+			this.factory = factory;
+			this.experiment = experiment;
+		}
+
+		public override global::a.j A()
+		{
+			return this.factory.A();
+		}
+
+		/// <summary>
+		/// Return the experiment.
+		/// </summary>
+		public global::d.E G()
+		{
+			return this.experiment;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+namespace E
+{
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// Makes the experiment contexts of a model, one an experiment.
+	/// </summary>
+	public abstract class Q : global::C.E
+	{
+		private readonly global::a.j source;
+		private readonly Dictionary<global::d.E, global::E.P> contexts = new Dictionary<global::d.E, global::E.P>();
+
+		protected Q(global::a.j source)
+		{
+			this.source = source;
+		}
+
+		public override global::a.j A()
+		{
+			return this.source;
+		}
+
+		/// <summary>
+		/// Make the context of the specified experiment.
+		/// </summary>
+		protected abstract global::E.P CreateContext(global::d.E experiment);
+
+		/// <summary>
+		/// Return the context of the specified experiment, made and initialized at the first call.
+		/// </summary>
+		public global::E.P A(global::d.E experiment)
+		{
+			global::E.P context;
+			lock (this.contexts)
+			{
+				if (this.contexts.TryGetValue(experiment, out context))
+				{
+					return context;
+				}
+				context = this.CreateContext(experiment);
+				this.contexts.Add(experiment, context);
+			}
+			context.Open();
+			return context;
+		}
+	}
+}

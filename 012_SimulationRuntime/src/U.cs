@@ -1,0 +1,40 @@
+/// <summary>
+/// Runs a model definition: it makes the factory of the model's experiment contexts when enabled.
+/// </summary>
+public abstract class U
+{
+	private readonly global::e.P definition;
+	private global::E.Q factory;
+
+	protected U(global::e.P definition)
+	{
+		this.definition = definition;
+	}
+
+	/// <summary>
+	/// Make the context factory for the specified parent.
+	/// </summary>
+	protected abstract global::E.Q CreateFactory(global::E.F parent);
+
+	/// <summary>
+	/// Return whether the runner can run the model.
+	/// </summary>
+	public virtual bool IsEnabled()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// Return the context factory of the model, made and initialized at the first call, or null
+	/// while the runner is not enabled.
+	/// </summary>
+	public global::E.Q A()
+	{
+		if (this.factory == null && this.IsEnabled())
+		{
+			this.factory = this.CreateFactory(new global::E.F(this.definition));
+			this.factory.Open();
+		}
+		return this.factory;
+	}
+}

@@ -1,0 +1,7 @@
+namespace a
+{
+	/// <summary>
+	/// Handles a change of a result source.
+	/// </summary>
+	public delegate void H(object sender, global::b.Z source);
+}

@@ -1,0 +1,11 @@
+namespace a
+{
+	using System;
+
+	/// <summary>
+	/// Describes a transaction on a result source.
+	/// </summary>
+	public class N : EventArgs
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace a
+{
+	/// <summary>
+	/// Gives the model definition whose results are bound.
+	/// </summary>
+	public interface j
+	{
+		global::e.P G();
+	}
+}

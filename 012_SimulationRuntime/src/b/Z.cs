@@ -1,0 +1,28 @@
+namespace b
+{
+	/// <summary>
+	/// The state of a result source.
+	/// </summary>
+	public interface Z
+	{
+		/// <summary>
+		/// Return whether the source holds the results of its last run.
+		/// </summary>
+		bool E();
+
+		/// <summary>
+		/// Return whether the source is running.
+		/// </summary>
+		bool e();
+
+		/// <summary>
+		/// Return whether the model changed since the results were made.
+		/// </summary>
+		bool F();
+
+		/// <summary>
+		/// Drop the results and the change mark.
+		/// </summary>
+		void f();
+	}
+}

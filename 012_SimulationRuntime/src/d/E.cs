@@ -1,0 +1,45 @@
+namespace d
+{
+	using Simulation.Qualeto.Experiments;
+
+	/// <summary>
+	/// Represents an experiment that a model runs in.
+	/// </summary>
+	public class E
+	{
+		private readonly Experiment experiment;
+		private readonly global::e.P definition;
+
+		/// <summary>
+		/// Create an experiment with the specified specs and run count.
+		/// </summary>
+		public E(Experiment experiment) : this(experiment, null)
+		{
+		}
+
+		internal E(Experiment experiment, global::e.P definition)
+		{
+			this.experiment = experiment;
+			this.definition = definition;
+		}
+
+		/// <summary>
+		/// Return the specs and the run count.
+		/// </summary>
+		public Experiment Experiment
+		{
+			get
+			{
+				return this.experiment;
+			}
+		}
+
+		/// <summary>
+		/// Return the result source of the experiment in the model that made it, or null.
+		/// </summary>
+		public global::d.U b()
+		{
+			return (this.definition == null) ? null : this.definition.A(this);
+		}
+	}
+}

@@ -1,0 +1,196 @@
+namespace d
+{
+	using System;
+	using System.Collections.Generic;
+	using Simulation.Qualeto;
+	using Simulation.Qualeto.Results;
+
+	/// <summary>
+	/// Represents the results of a model in an experiment, with the events of their changes.
+	/// </summary>
+	public class U : global::b.Z, global::a.h
+	{
+		private readonly global::e.P definition;
+		private readonly global::d.E experiment;
+		private readonly object syncRoot = new object();
+		private global::a.H refreshed;
+		private global::a.H updated;
+		private global::a.H reallocated;
+		private global::a.P transacted;
+		private IList<ResultSet> results;
+		private bool running;
+		private bool changed;
+
+		/// <summary>
+		/// Create the source of the specified model in the specified experiment.
+		/// </summary>
+		public U(global::e.P definition, global::d.E experiment)
+		{
+			this.definition = definition;
+			this.experiment = experiment;
+		}
+
+		/// <summary>
+		/// Return the simulation that gives the results of a run.
+		/// </summary>
+		public Simulation<ResultSet> Model
+		{
+			get
+			{
+				return this.definition.Model;
+			}
+		}
+
+		/// <summary>
+		/// Return the experiment.
+		/// </summary>
+		public global::d.E Experiment
+		{
+			get
+			{
+				return this.experiment;
+			}
+		}
+
+		/// <summary>
+		/// Return the result sets of the last completed runs, or null.
+		/// </summary>
+		public IList<ResultSet> Results
+		{
+			get
+			{
+				lock (this.syncRoot)
+				{
+					return this.results;
+				}
+			}
+		}
+
+		public bool E()
+		{
+			lock (this.syncRoot)
+			{
+				return this.results != null;
+			}
+		}
+
+		public bool e()
+		{
+			lock (this.syncRoot)
+			{
+				return this.running;
+			}
+		}
+
+		public bool F()
+		{
+			lock (this.syncRoot)
+			{
+				return this.changed;
+			}
+		}
+
+		public void f()
+		{
+			lock (this.syncRoot)
+			{
+				this.results = null;
+				this.running = false;
+				this.changed = false;
+			}
+			this.Raise(this.updated);
+			this.Raise(this.refreshed);
+		}
+
+		/// <summary>
+		/// Mark the start of the runs.
+		/// </summary>
+		public void Start()
+		{
+			lock (this.syncRoot)
+			{
+				this.running = true;
+			}
+			this.Raise(this.refreshed);
+		}
+
+		/// <summary>
+		/// Keep the result sets of the completed runs.
+		/// </summary>
+		public void Complete(IList<ResultSet> value)
+		{
+			lock (this.syncRoot)
+			{
+				this.results = value;
+				this.running = false;
+				this.changed = false;
+			}
+			this.Raise(this.updated);
+			this.Raise(this.refreshed);
+		}
+
+		/// <summary>
+		/// Mark the results as made by a model that has changed since.
+		/// </summary>
+		public void Invalidate()
+		{
+			lock (this.syncRoot)
+			{
+				this.changed = true;
+			}
+			this.Raise(this.reallocated);
+		}
+
+		void Raise(global::a.H handler)
+		{
+			if (handler != null)
+			{
+				handler(this, this);
+			}
+			if (this.transacted != null)
+			{
+				this.transacted(this, new global::a.N());
+			}
+		}
+
+		public void C(global::a.H handler)
+		{
+			this.refreshed = (global::a.H)Delegate.Combine(this.refreshed, handler);
+		}
+
+		public void c(global::a.H handler)
+		{
+			this.refreshed = (global::a.H)Delegate.Remove(this.refreshed, handler);
+		}
+
+		public void A(global::a.H handler)
+		{
+			this.updated = (global::a.H)Delegate.Combine(this.updated, handler);
+		}
+
+		public void a(global::a.H handler)
+		{
+			this.updated = (global::a.H)Delegate.Remove(this.updated, handler);
+		}
+
+		public void D(global::a.H handler)
+		{
+			this.reallocated = (global::a.H)Delegate.Combine(this.reallocated, handler);
+		}
+
+		public void d(global::a.H handler)
+		{
+			this.reallocated = (global::a.H)Delegate.Remove(this.reallocated, handler);
+		}
+
+		public void P(global::a.P handler)
+		{
+			this.transacted = (global::a.P)Delegate.Combine(this.transacted, handler);
+		}
+
+		public void p(global::a.P handler)
+		{
+			this.transacted = (global::a.P)Delegate.Remove(this.transacted, handler);
+		}
+	}
+}

@@ -1,0 +1,67 @@
+namespace e
+{
+	using System.Collections.Generic;
+	using Simulation.Qualeto;
+	using Simulation.Qualeto.Results;
+
+	/// <summary>
+	/// Defines a compiled model to run: its simulation and its result sources, one an experiment.
+	/// </summary>
+	public class P
+	{
+		private readonly Simulation<ResultSet> simulation;
+		private readonly Dictionary<global::d.E, global::d.U> sources = new Dictionary<global::d.E, global::d.U>();
+		private global::d.E experiment;
+
+		/// <summary>
+		/// Create the definition of a model given by its simulation.
+		/// </summary>
+		public P(Simulation<ResultSet> simulation)
+		{
+			this.simulation = simulation;
+		}
+
+		/// <summary>
+		/// Return the simulation that runs the model and gives its results.
+		/// </summary>
+		internal Simulation<ResultSet> Model
+		{
+			get
+			{
+				return this.simulation;
+			}
+		}
+
+		/// <summary>
+		/// Return the default experiment of the model.
+		/// </summary>
+		public global::d.E a()
+		{
+			lock (this.sources)
+			{
+				if (this.experiment == null)
+				{
+					this.experiment = new global::d.E(new global::Simulation.Qualeto.Experiments.Experiment(), this);
+				}
+				return this.experiment;
+			}
+		}
+
+		/// <summary>
+		/// Return the result source of the model in the specified experiment.
+		/// </summary>
+		public global::d.U A(global::d.E experiment)
+		{
+			lock (this.sources)
+			{
+				global::d.U source;
+				if (!this.sources.TryGetValue(experiment, out source))
+				{
+					source = new global::d.U(this, experiment);
+					this.sources.Add(experiment, source);
+				}
+				return source;
+			}
+		}
+	}
+}
