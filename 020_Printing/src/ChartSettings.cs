@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal m Header;
         public override string GetName() {
-            return ((a.D)global::d.W.d()).A();
+            return ((a.D)Printing.d.W.d()).A();
         }
         public override b.k Lookup(string name) {
-            return ((a.D)global::d.W.d()).a(name);
+            return ((a.D)Printing.d.W.d()).a(name);
         }
         public override b.k Create() {
             return this.ApplyDefaults(base.Create());

@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal m Header;
         public override string GetName() {
-            return ((a.D)global::d.Y.d()).A();
+            return ((a.D)Printing.d.Y.d()).A();
         }
         public override b.k Lookup(string name) {
-            return ((a.D)global::d.Y.d()).a(name);
+            return ((a.D)Printing.d.Y.d()).a(name);
         }
         public override b.k Create() {
             return this.ApplyDefaults(base.Create());

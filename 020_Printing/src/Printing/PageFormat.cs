@@ -1,0 +1,56 @@
+using System;
+using RenreNex.Basis;
+
+namespace Printing {
+    /// <summary>
+    /// The format of a printed page: layout, margin, header and theme, and whether the header
+    /// and the theme are shown.
+    /// </summary>
+    [Serializable]
+    public class PageFormat {
+        public a.U Layout { get; private set; }
+
+        public int Margin { get; private set; }
+
+        public m Header { get; private set; }
+
+        public m Theme { get; private set; }
+
+        public bool HeaderVisible { get; private set; }
+
+        public bool ThemeApplied { get; private set; }
+
+        public void A(a.U value) {
+            this.Layout = value;
+        }
+
+        public void A(int value) {
+            this.Margin = value;
+        }
+
+        public void A(m value) {
+            this.Header = value;
+        }
+
+        public void a(m value) {
+            this.Theme = value;
+        }
+
+        public void A(bool value) {
+            this.HeaderVisible = value;
+        }
+
+        public void a(bool value) {
+            this.ThemeApplied = value;
+        }
+
+        internal void CopyTo(PageFormat other) {
+            other.Layout = this.Layout;
+            other.Margin = this.Margin;
+            other.Header = this.Header;
+            other.Theme = this.Theme;
+            other.HeaderVisible = this.HeaderVisible;
+            other.ThemeApplied = this.ThemeApplied;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+
+namespace Printing {
+    /// <summary>
+    /// Print settings of one kind: they make new items and items based on the named ones.
+    /// </summary>
+    [Serializable]
+    public abstract class PageSettings<T> where T : b.k, new() {
+        [NonSerialized]
+        private readonly a.D registry;
+
+        protected PageSettings(a.D registry) {
+            this.registry = registry;
+        }
+
+        /// <summary>
+        /// Return the name of the kind.
+        /// </summary>
+        public abstract string GetName();
+
+        /// <summary>
+        /// Return the item with the specified name, or null.
+        /// </summary>
+        public abstract b.k Lookup(string name);
+
+        /// <summary>
+        /// Make a new item.
+        /// </summary>
+        public virtual b.k Create() {
+            return new T();
+        }
+
+        /// <summary>
+        /// Make an item with the specified name, in the format of the item named so if there is
+        /// one; the new item is the one named so from then on.
+        /// </summary>
+        public virtual b.k CreateFrom(string name) {
+            T item = new T();
+            item.Name = name;
+            b.k source = this.registry.a(name);
+            if (source != null) {
+                source.bK().CopyTo(item.bK());
+            }
+            this.registry.Add(item);
+            return item;
+        }
+    }
+}

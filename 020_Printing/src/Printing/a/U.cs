@@ -1,0 +1,7 @@
+namespace Printing.a {
+    /// <summary>
+    /// The layout of a printed page.
+    /// </summary>
+    public enum U {
+    }
+}

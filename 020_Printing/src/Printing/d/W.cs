@@ -1,0 +1,22 @@
+using System;
+using RenreNex.Basis;
+
+namespace Printing.d {
+    /// <summary>
+    /// The base of the chart print settings.
+    /// </summary>
+    [Serializable]
+    public abstract class W : PageSettings<H.y> {
+        private static readonly a.D registry = new a.D("Chart");
+
+        protected W() : base(registry) {
+        }
+
+        /// <summary>
+        /// Return the named chart settings.
+        /// </summary>
+        public static a.D d() {
+            return registry;
+        }
+    }
+}

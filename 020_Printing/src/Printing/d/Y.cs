@@ -1,0 +1,21 @@
+using System;
+
+namespace Printing.d {
+    /// <summary>
+    /// The base of the page print settings.
+    /// </summary>
+    [Serializable]
+    public abstract class Y : PageSettings<g.Z> {
+        private static readonly a.D registry = new a.D("Page");
+
+        protected Y() : base(registry) {
+        }
+
+        /// <summary>
+        /// Return the named page settings.
+        /// </summary>
+        public static a.D d() {
+            return registry;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using RenreNex.Basis;
+
+namespace Printing.d {
+    /// <summary>
+    /// The base of a chart template: it makes charts in its format.
+    /// </summary>
+    [Serializable]
+    public abstract class x {
+        private readonly PageFormat format = new PageFormat();
+
+        /// <summary>
+        /// Return the format that the template gives its charts.
+        /// </summary>
+        public PageFormat Format {
+            get {
+                return this.format;
+            }
+        }
+
+        /// <summary>
+        /// Make a new chart.
+        /// </summary>
+        public virtual b.k Create() {
+            return new H.y();
+        }
+
+        /// <summary>
+        /// Make a new chart with the specified name.
+        /// </summary>
+        public virtual b.k CreateFrom(string name) {
+            H.y item = new H.y();
+            item.Name = name;
+            return item;
+        }
+
+        /// <summary>
+        /// Give the item the format of the template.
+        /// </summary>
+        protected b.k ApplyDefaults(b.k item) {
+            this.format.CopyTo(item.bK());
+            return item;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using RenreNex.Basis;
+
+namespace Printing.d {
+    /// <summary>
+    /// The base of the report print settings.
+    /// </summary>
+    [Serializable]
+    public abstract class y : PageSettings<H.z> {
+        private static readonly a.D registry = new a.D("Report");
+
+        protected y() : base(registry) {
+        }
+
+        /// <summary>
+        /// Return the named report settings.
+        /// </summary>
+        public static a.D d() {
+            return registry;
+        }
+    }
+}

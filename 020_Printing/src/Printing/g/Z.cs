@@ -1,0 +1,10 @@
+using System;
+
+namespace Printing.g {
+    /// <summary>
+    /// A printed page.
+    /// </summary>
+    [Serializable]
+    public class Z : b.k {
+    }
+}
