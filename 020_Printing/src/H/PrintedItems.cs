@@ -1,0 +1,17 @@
+using System;
+
+namespace H {
+    /// <summary>
+    /// A printed chart.
+    /// </summary>
+    [Serializable]
+    public class y : Printing.b.k {
+    }
+
+    /// <summary>
+    /// A printed report.
+    /// </summary>
+    [Serializable]
+    public class z : Printing.b.k {
+    }
+}
