@@ -9,6 +9,7 @@ namespace BlockExpressions
 	/// <summary>Represents an array.</summary>
 	public partial class TupleBlock : global::Expressions.ComputedExpression
 	{
+		private global::a.EvalContext bor;
 		private int[] bov;
 		private C.Operand[] bos;
 		/// <summary>Initializes a new instance of the class.</summary>

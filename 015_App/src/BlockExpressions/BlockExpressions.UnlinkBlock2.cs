@@ -5,6 +5,8 @@ namespace BlockExpressions
 	/// <summary>Represents a block form.</summary>
 	public partial class UnlinkBlock2 : global::Expressions.ExpressionTranslator
 	{
+		private global::C.Operand a;
+		private global::C.Operand bok;
 		/// <summary>Initializes a new instance of the class.</summary>
 		/// <param name="block">The input block.</param>
 		/// <param name="chain">The link chain.</param>

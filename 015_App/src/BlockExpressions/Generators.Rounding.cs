@@ -52,16 +52,16 @@ namespace BlockExpressions
 
         public override Operand Translate (EvalContext unit)
         {
-            return new TimingStatsAdd(time.Resolve(unit),
-                                      value.Resolve(unit),
-                                      stats.Resolve(unit));
+            return new TimingStatsAdd(time.Translate(unit),
+                                      value.Translate(unit),
+                                      stats.Translate(unit));
         }
 
         public override Operand TranslateDirect (EvalContext unit)
         {
-            return new TimingStatsAdd(time.ResolveInTransaction(unit),
-                                      value.ResolveInTransaction(unit),
-                                      stats.ResolveInTransaction(unit));
+            return new TimingStatsAdd(time.TranslateDirect(unit),
+                                      value.TranslateDirect(unit),
+                                      stats.TranslateDirect(unit));
         }
 
         /// <summary>
@@ -126,17 +126,17 @@ namespace BlockExpressions
 
         public override TypeRef ResultKind ()
         {
-            TypeRef timeType = time.InferType();
-            TypeRef valueType = value.InferType();
-            TypeRef statsType = stats.InferType();
+            TypeRef timeType = time.ResultKind();
+            TypeRef valueType = value.ResultKind();
+            TypeRef statsType = stats.ResultKind();
             return new TypeRef(InferShape(timeType.GetShape(), valueType.GetShape(), statsType.GetShape()));
         }
 
         public override TypeRef RequireKind ()
         {
-            TypeRef timeType = time.InferTypeChecked();
-            TypeRef valueType = value.InferTypeChecked();
-            TypeRef statsType = stats.InferTypeChecked();
+            TypeRef timeType = time.RequireKind();
+            TypeRef valueType = value.RequireKind();
+            TypeRef statsType = stats.RequireKind();
             return new TypeRef(InferShapeChecked(timeType.GetShape(), valueType.GetShape(), statsType.GetShape()));
         }
 
@@ -215,12 +215,12 @@ namespace BlockExpressions
             /// </summary>
             private ArgumentExpression TimeArgument ()
             {
-                return (ArgumentExpression)(args != null ? owner.time.CreateCodeBuilder(args) : owner.time.CreateCodeBuilder());
+                return (ArgumentExpression)(args != null ? owner.time.CreateCodeExpression(args) : owner.time.CreateCodeExpression());
             }
 
             private ArgumentExpression ValueArgument ()
             {
-                return (ArgumentExpression)(args != null ? owner.value.CreateCodeBuilder(args) : owner.value.CreateCodeBuilder());
+                return (ArgumentExpression)(args != null ? owner.value.CreateCodeExpression(args) : owner.value.CreateCodeExpression());
             }
 
             /// <summary>
@@ -229,12 +229,12 @@ namespace BlockExpressions
             /// </summary>
             private CodeBuilderStatsBase StatsBuilder ()
             {
-                return (CodeBuilderStatsBase)(args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder());
+                return (CodeBuilderStatsBase)(args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             }
 
             private StatsValueCodeBuilder StatsValueBuilder ()
             {
-                return (StatsValueCodeBuilder)(args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder());
+                return (StatsValueCodeBuilder)(args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             }
         }
     }
@@ -256,12 +256,12 @@ namespace BlockExpressions
 
         public override Operand Translate (EvalContext unit)
         {
-            return new TimingStatsAccessor(field, stats.Resolve(unit));
+            return new TimingStatsAccessor(field, stats.Translate(unit));
         }
 
         public override Operand TranslateDirect (EvalContext unit)
         {
-            return new TimingStatsAccessor(field, stats.ResolveInTransaction(unit));
+            return new TimingStatsAccessor(field, stats.TranslateDirect(unit));
         }
 
         private ActionShape InferShape (ActionShape statsShape)
@@ -376,13 +376,13 @@ namespace BlockExpressions
 
         public override TypeRef ResultKind ()
         {
-            TypeRef statsType = stats.InferType();
+            TypeRef statsType = stats.ResultKind();
             return new TypeRef(InferShape(statsType.GetShape()));
         }
 
         public override TypeRef RequireKind ()
         {
-            TypeRef statsType = stats.InferTypeChecked();
+            TypeRef statsType = stats.RequireKind();
             return new TypeRef(InferShapeChecked(statsType.GetShape()));
         }
 
@@ -586,10 +586,10 @@ namespace BlockExpressions
                 // StatsValueCodeBuilder.ToCodeDomValue, matching the two paths of AddCodeBuilder.
                 // Any other shape throws InvalidOperationException, so code generation requires
                 // the stats operand to be a TimingStats value of one of the two kinds.
-                ActionShape shape = owner.stats.InferType().GetShape();
+                ActionShape shape = owner.stats.ResultKind().GetShape();
                 // The builder is created before the shape is tested. A builder that does not
                 // implement the interface chosen below fails with InvalidCastException.
-                ValueExpression builder = args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder();
+                ValueExpression builder = args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression();
                 if (ActionShape.IsIntegerTimingStats(shape))
                 {
                     return ((CodeBuilderStatsBase)builder).ToCodeDom();
@@ -789,12 +789,12 @@ namespace BlockExpressions
         public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
-            return new TransactCounterCount(counter.ResolveInTransaction(unit));
+            return new TransactCounterCount(counter.TranslateDirect(unit));
         }
 
         public override TypeRef ResultKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Integer);
             }
@@ -804,7 +804,7 @@ namespace BlockExpressions
 
         public override TypeRef RequireKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Integer);
             }
@@ -846,12 +846,12 @@ namespace BlockExpressions
             /// </summary>
             public TransactCounterCountCodeBuilder (TransactCounterCount owner)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder();
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression();
             }
 
             public TransactCounterCountCodeBuilder (TransactCounterCount owner, CodeExpression[] args)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder(args);
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression(args);
             }
 
             /// <summary>
@@ -1000,12 +1000,12 @@ namespace BlockExpressions
         public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
-            return new TransactCounterRate(counter.ResolveInTransaction(unit));
+            return new TransactCounterRate(counter.TranslateDirect(unit));
         }
 
         public override TypeRef ResultKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Double);
             }
@@ -1014,7 +1014,7 @@ namespace BlockExpressions
 
         public override TypeRef RequireKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Double);
             }
@@ -1054,12 +1054,12 @@ namespace BlockExpressions
             /// </summary>
             public TransactCounterRateCodeBuilder (TransactCounterRate owner)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder();
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression();
             }
 
             public TransactCounterRateCodeBuilder (TransactCounterRate owner, CodeExpression[] args)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder(args);
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression(args);
             }
 
             /// <summary>
@@ -1201,12 +1201,12 @@ namespace BlockExpressions
         public override Operand TranslateDirect (EvalContext unit)
         {
             Trace.Assert(unit.Space.IsTransactSpace, "unit.Space.IsTransactSpace");
-            return new TransactCounterTotalCount(counter.ResolveInTransaction(unit));
+            return new TransactCounterTotalCount(counter.TranslateDirect(unit));
         }
 
         public override TypeRef ResultKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferType().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Integer);
             }
@@ -1215,7 +1215,7 @@ namespace BlockExpressions
 
         public override TypeRef RequireKind ()
         {
-            if (ActionShape.IsTransactCounter(counter.InferTypeChecked().GetShape()))
+            if (ActionShape.IsTransactCounter(counter.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.Integer);
             }
@@ -1255,12 +1255,12 @@ namespace BlockExpressions
             /// </summary>
             public TransactCounterTotalCountCodeBuilder (TransactCounterTotalCount owner)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder();
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression();
             }
 
             public TransactCounterTotalCountCodeBuilder (TransactCounterTotalCount owner, CodeExpression[] args)
             {
-                handle = (ExpressionHandle)owner.counter.CreateCodeBuilder(args);
+                handle = (ExpressionHandle)owner.counter.CreateCodeExpression(args);
             }
 
             /// <summary>

@@ -11,6 +11,8 @@ namespace Blocks
 {
 	public partial class LeakFlowExpression : ComputedExpression
 	{
+		private global::a.EvalContext evaluationUnit;
+		private global::C.Operand innerExpression;
 		public LeakFlowExpression (Operand innerExpression, EvalContext evaluationUnit)
 		{
 			this.innerExpression = innerExpression;
@@ -22,7 +24,7 @@ namespace Blocks
 			// Nested application hands a separate clone to the parent's children and another to
 			// the new node, so neither shares this node's unit.
 			unit.Children().Add(evaluationUnit.Clone());
-			return new LeakFlowExpression(innerExpression.ApplyNested(unit), evaluationUnit.Clone());
+			return new LeakFlowExpression(innerExpression.Translate(unit), evaluationUnit.Clone());
 		}
 
 		public override Operand TranslateDirect(EvalContext unit)
@@ -30,7 +32,7 @@ namespace Blocks
 			// Flat application shares the same unit instance between the parent's children and the
 			// new node.
 			unit.Children().Add(evaluationUnit);
-			return new LeakFlowExpression(innerExpression.ApplyFlat(unit), evaluationUnit);
+			return new LeakFlowExpression(innerExpression.TranslateDirect(unit), evaluationUnit);
 		}
 
 		private ActionShape ShapeOrNothing(BlockHandle handle)
@@ -55,22 +57,22 @@ namespace Blocks
 		{
 			// A value that is not a block handle falls back to the nothing shape here, while the
 			// strict variant throws instead.
-			return new TypeRef(ShapeOrNothing(innerExpression.ResolveValue().Target() as BlockHandle));
+			return new TypeRef(ShapeOrNothing(innerExpression.ResultKind().Target() as BlockHandle));
 		}
 
 		public override TypeRef RequireKind()
 		{
-			return new TypeRef(ShapeOrError(innerExpression.ResolveStrictValue().Target() as BlockHandle));
+			return new TypeRef(ShapeOrError(innerExpression.RequireKind().Target() as BlockHandle));
 		}
 
 		public override ValueExpression CreateCodeExpression()
 		{
-			return ((CellValue)(object)innerExpression.GetScalarValue()).ToValueExpression();
+			return ((CellValue)(object)innerExpression.CreateCodeExpression()).ToValueExpression();
 		}
 
 		public override ValueExpression CreateCodeExpression(CodeExpression[] args)
 		{
-			return ((CellValue)(object)innerExpression.GetCallValue(args)).ToValueExpression();
+			return ((CellValue)(object)innerExpression.CreateCodeExpression(args)).ToValueExpression();
 		}
 
 		public override string ToString()

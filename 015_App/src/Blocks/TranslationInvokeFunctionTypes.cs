@@ -325,39 +325,39 @@ public class Invoke1Expression : ExpressionTranslator
 
     public override Operand Reapply()
     {
-        return argument.Bind(ReapplyTransformed);
+        return argument.Translate(ReapplyTransformed);
     }
 
     public override Operand Apply(Operand other)
     {
         // Every Apply overload binds the single argument first and then forwards to the
         // transform's output.
-        return argument.Bind(x => transform(x).Apply(other));
+        return argument.Translate(x => transform(x).Apply(other));
     }
 
     public override Operand Apply(Func<Operand, Operand> function)
     {
-        return argument.Bind(x => transform(x).Apply(function));
+        return argument.Translate(x => transform(x).Apply(function));
     }
 
     public override Operand Apply(Func<Operand, Operand, Operand> function, Operand argument1)
     {
-        return argument.Bind(x => transform(x).Apply(function, argument1));
+        return argument.Translate(x => transform(x).Apply(function, argument1));
     }
 
     public override Operand Apply(Func<Operand, Operand, Operand, Operand> function, Operand argument1, Operand argument2)
     {
-        return argument.Bind(x => transform(x).Apply(function, argument1, argument2));
+        return argument.Translate(x => transform(x).Apply(function, argument1, argument2));
     }
 
     public override Operand Apply(Func<Operand, Operand, Operand, Operand, Operand> function, Operand argument1, Operand argument2, Operand argument3)
     {
-        return argument.Bind(x => transform(x).Apply(function, argument1, argument2, argument3));
+        return argument.Translate(x => transform(x).Apply(function, argument1, argument2, argument3));
     }
 
     public override Operand Apply(Func<Operand, Operand, Operand, Operand, Operand, Operand> function, Operand argument1, Operand argument2, Operand argument3, Operand argument4)
     {
-        return argument.Bind(x => transform(x).Apply(function, argument1, argument2, argument3, argument4));
+        return argument.Translate(x => transform(x).Apply(function, argument1, argument2, argument3, argument4));
     }
 
     public override string ToString()

@@ -46,7 +46,7 @@ public class LeaveBlock : ExpressionTranslator
     {
         // Eager evaluation ignores both operands and yields an identity block. Only lazy
         // evaluation builds a LeaveNode.
-        return new IdentityBlock().EvaluateEager(context);
+        return new IdentityBlock().Translate(context);
     }
 
     public override Operand TranslateDirect(EvalContext context)
@@ -182,14 +182,14 @@ public class LinkChainAverageResidenceTime : ComputedExpression
     {
         Trace.Assert(context.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // Lazy evaluation keeps the node and evaluates only the chain.
-        return new LinkChainAverageResidenceTime(chain.EvaluateLazy(context));
+        return new LinkChainAverageResidenceTime(chain.TranslateDirect(context));
     }
 
     public override TypeRef ResultKind()
     {
         // The result is Scalar only for a link-chain argument. Any other shape gives Unknown
         // instead of an error.
-        if (ActionShape.IsLinkChain(chain.ResidenceTimeType().GetShape())) {
+        if (ActionShape.IsLinkChain(chain.ResultKind().GetShape())) {
             return new TypeRef(ActionShape.Scalar);
         }
         return TypeRef.Unknown;
@@ -197,7 +197,7 @@ public class LinkChainAverageResidenceTime : ComputedExpression
 
     public override TypeRef RequireKind()
     {
-        if (ActionShape.IsLinkChain(chain.ResidenceTimeScalarType().GetShape())) {
+        if (ActionShape.IsLinkChain(chain.RequireKind().GetShape())) {
             return new TypeRef(ActionShape.Scalar);
         }
         // The checked variant rejects any non-link-chain shape by throwing, pointing at the chain
@@ -209,7 +209,7 @@ public class LinkChainAverageResidenceTime : ComputedExpression
     {
         // Braces are doubled because of string.Format. The bound chain r is passed on as the block
         // expression.
-        return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.LinkChainAverageResidenceTimeBlockExpression (r));\n}})", chain.ToSimulationExpression(source));
+        return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.LinkChainAverageResidenceTimeBlockExpression (r));\n}})", chain.ToScript(source));
     }
 
     public override ValueExpression CreateCodeExpression()
@@ -238,12 +238,12 @@ public class LinkChainAverageResidenceTime : ComputedExpression
         {
             // The chain's expression must be a ChainExpression, or the constructor throws
             // InvalidCastException.
-            wrappedExpression = (ChainExpression)owner.chain.CreateExpression();
+            wrappedExpression = (ChainExpression)owner.chain.CreateCodeExpression();
         }
 
         public ResidenceTimeExpression(LinkChainAverageResidenceTime owner, CodeExpression[] codes)
         {
-            wrappedExpression = (ChainExpression)owner.chain.CreateExpression(codes);
+            wrappedExpression = (ChainExpression)owner.chain.CreateCodeExpression(codes);
         }
 
         public virtual CodeExpression BuildCodeExpression()

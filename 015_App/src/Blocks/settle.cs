@@ -10,6 +10,7 @@ namespace Blocks
 {
 	public partial class AverageResidenceTimeExpression : ExpressionTranslator
 	{
+		private global::C.Operand inner;
 		private long sequenceNumber;
 		public AverageResidenceTimeExpression (Operand inner)
 		{
@@ -56,6 +57,7 @@ namespace App.Queueing
 {
 	public partial class AverageResidenceTimeFunction : ExpressionTranslator
 	{
+		private global::C.Operand inner;
 		public AverageResidenceTimeFunction (Operand inner)
 		{
 			this.inner = inner;

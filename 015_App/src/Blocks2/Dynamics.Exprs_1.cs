@@ -2,6 +2,8 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCount : global::Translation.ComputationBase
 	{
+		private global::C.Operand cit;
+		private global::a.EvalContext cis;
 		/// <summary>
 		/// Only Advance calls this, to bind the copy to a unit; the public constructor sets cis to
 		/// null.
@@ -30,7 +32,7 @@ namespace Blocks2
 			// Simplifying drops the facility argument and resolves a wrapper around the integer
 			// constant 0 in the same unit.
 			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::Expressions2.IntConstantExpression (0)));
-			return tmp.Resolve (unit);
+			return tmp.Generate (unit);
 		}
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.

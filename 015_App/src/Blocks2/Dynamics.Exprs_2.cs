@@ -2,6 +2,8 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCountStats : global::Translation.ComputationBase
 	{
+		private global::C.Operand cix;
+		private global::a.EvalContext ciw;
 		/// <summary>
 		/// Advance uses this to tie the copy to a unit; otherwise ciw stays null.
 		/// </summary>
@@ -38,7 +40,7 @@ namespace Blocks2
 			
 			// Resolving happens on the wrapper, so what comes back is whatever g yields in this
 			// unit.
-			return tmp.Resolve (unit);
+			return tmp.Generate (unit);
 		}
 		
 		/// <summary>

@@ -2,6 +2,8 @@ namespace Blocks2
 {
 	public partial class FacilityWaitTime : global::Translation.ComputationBase
 	{
+		private global::C.Operand cjb;
+		private global::a.EvalContext cja;
 		/// <summary>
 		/// Only Advance calls this, giving the copy its unit; the public constructor leaves cja
 		/// null.
@@ -37,7 +39,7 @@ namespace Blocks2
 				new global::StreamAndUnlinkExpressions.g
 				 (sample);
 
-			return tmp.Resolve (unit);
+			return tmp.Generate (unit);
 		}
 
 		/// <summary>

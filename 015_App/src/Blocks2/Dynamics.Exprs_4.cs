@@ -2,6 +2,8 @@ namespace Blocks2
 {
 	public partial class GatherExpression : global::Translation.ComputationBase
 	{
+		private global::C.Operand cjf;
+		private global::a.EvalContext cje;
 		/// <summary>
 		/// Advance uses this to keep the unit in cje, which Unwrap checks.
 		/// </summary>
@@ -180,6 +182,7 @@ namespace Blocks2
 
 		protected class GatherBinding : global::d.CountExpressionBase, global::A.ValueExpression
 		{
+			private global::d.ArgumentExpression A;
 			public
 			GatherBinding (GatherExpression This)
 			{

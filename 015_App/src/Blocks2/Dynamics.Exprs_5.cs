@@ -2,6 +2,7 @@ namespace Blocks2
 {
 	public partial class ForwardBuilder : global::Translation.ComputationBase
 	{
+		private global::a.EvalContext cjl;
 		/// <summary>
 		/// Keeps the unit so that Resolve and Advance each return a copy tied to the given unit.
 		/// </summary>

@@ -2,6 +2,7 @@ namespace Blocks2
 {
 	public class InitExpression : global::Translation.BlockTranslatorBase
 	{
+		private global::C.ExpressionNode A;
 		public
 		InitExpression (global::C.ExpressionNode arg)
 		{
@@ -13,7 +14,7 @@ namespace Blocks2
 		/// </summary>
 		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
-			return this.A.Resolve (unit);
+			return this.A.Generate (unit);
 		}
 
 		/// <summary>
@@ -23,7 +24,7 @@ namespace Blocks2
 		{
 			// Advance resolves rather than advances the wrapped node, so both steps give the same
 			// result for the same unit.
-			return this.A.Resolve (unit);
+			return this.A.Generate (unit);
 		}
 
 		public override string ToString ()
@@ -33,7 +34,7 @@ namespace Blocks2
 
 		public override global::C.Operand ResolveBlock()
 		{
-			return new global::Blocks.ComputationLift (this.A.Unwrap());
+			return new global::Blocks.ComputationLift (this.A.ResolveBlock());
 		}
 	}
 }

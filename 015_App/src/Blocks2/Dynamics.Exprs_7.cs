@@ -2,6 +2,8 @@ namespace Blocks2
 {
 	public partial class InstanceExpression : global::Translation.ComputationBase
 	{
+		private global::C.ExpressionNode cjn;
+		private global::a.EvalContext cjm;
 		/// <summary>
 		/// Create an expression bound to the equation, assigning it to the first specified unit.
 		/// </summary>
@@ -43,7 +45,7 @@ namespace Blocks2
 			if ((this.cjn != null)) {
 				// A replacement unit, when given, is advanced into the unit instead of resolving
 				// cjm.
-				return this.cjn.Advance (unit);
+				return this.cjn.GenerateChained (unit);
 			} else {
 				global::a.EvalContext x = cjm.aD ();
 				// The unit records the unit from cjm.aD() before deciding which expression to

@@ -2,6 +2,11 @@ namespace Blocks2
 {
 	public partial class IntegExpression : global::Translation.ComputationBase
 	{
+		private global::C.Operand cjr;
+		private global::a.EvalContext b;
+		private global::a.EvalContext cjq;
+		private global::a.EvalContext cjp;
+		private global::a.EvalContext cjo;
 		/// <summary>
 		/// Advance expects cjo, the synchronization unit expects cjq and the entity unit expects b
 		/// as the unit they are advanced in.
@@ -265,6 +270,7 @@ namespace Blocks2
 
 		public partial class IntegSynchronizationUnit : global::StreamAndUnlinkExpressions.InvokeBase
 		{
+			private global::C.Operand cju;
 			private global::Blocks2.IntegExpression cjt;
 			public
 			IntegSynchronizationUnit (IntegExpression This, global::C.Operand expr) 

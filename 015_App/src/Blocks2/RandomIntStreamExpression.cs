@@ -2,6 +2,9 @@ namespace Blocks2
 {
 	public partial class RandomIntStreamExpression : global::Translation.ComputationBase
 	{
+		private global::C.Operand cty;
+		private global::C.Operand ctx;
+		private global::a.EvalContext ctw;
 		/// <summary>
 		/// The context is kept only so that GetSourceExpression can test it. The public constructor
 		/// leaves it null.
@@ -126,6 +129,8 @@ namespace Blocks2
 		
 		protected partial class RandomIntStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
 		{
+			private global::d.ArgumentExpression a;
+			private global::d.ArgumentExpression A;
 			public RandomIntStreamCodeFactory(RandomIntStreamExpression owner)
 			{
 				// Each cast throws InvalidCastException if the operand's generator is not an

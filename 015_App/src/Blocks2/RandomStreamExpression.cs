@@ -2,6 +2,9 @@ namespace Blocks2
 {
 	public partial class RandomStreamExpression : global::Translation.ComputationBase
 	{
+		private global::C.Operand cup;
+		private global::C.Operand cuo;
+		private global::a.EvalContext cun;
 		/// <summary>
 		/// The context is stored only for GetSourceExpression. The public constructor sets it to
 		/// null.
@@ -126,6 +129,8 @@ namespace Blocks2
 		
 		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
 		{
+			private global::d.ArgumentExpression a;
+			private global::d.ArgumentExpression A;
 			public RandomStreamCodeFactory(RandomStreamExpression owner)
 			{
 				// The casts throw InvalidCastException unless each operand's generator is an

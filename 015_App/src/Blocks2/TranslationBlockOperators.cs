@@ -47,12 +47,12 @@ namespace Blocks2
         public override ExpressionNode Generate(EvalContext unit)
         {
             // Both operands are rewritten for the same unit, the generator first.
-            return new RunGeneratorComputation(unit, generator.Rewrite(unit), block.Rewrite(unit));
+            return new RunGeneratorComputation(unit, generator.Translate(unit), block.Translate(unit));
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new RunGeneratorComputation(unit, generator.RewriteLazy(unit), block.RewriteLazy(unit));
+            return new RunGeneratorComputation(unit, generator.TranslateDirect(unit), block.TranslateDirect(unit));
         }
 
         /// <summary>
@@ -347,6 +347,7 @@ namespace Blocks2
 
         protected class RunCountExpression : ArgumentExpression, ValueExpression
         {
+            private global::a.EvalContext Context;
             /// <summary>
             /// Create a new generator within the specified context.
             /// </summary>

@@ -44,12 +44,12 @@ namespace Blocks2
         /// </summary>
         public override ExpressionNode Generate(EvalContext unit)
         {
-            return new ForwardBuilder().CopyIntoSpace(unit);
+            return new ForwardBuilder().Generate(unit);
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new ReleaseBlockComputation(unit, operand.RewriteLazy(unit));
+            return new ReleaseBlockComputation(unit, operand.TranslateDirect(unit));
         }
 
         /// <summary>
@@ -214,12 +214,12 @@ namespace Blocks2
         /// </summary>
         public override ExpressionNode Generate(EvalContext unit)
         {
-            return new ForwardBuilder().CopyIntoSpace(unit);
+            return new ForwardBuilder().Generate(unit);
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new ReturnBlockComputation(unit, operand.RewriteLazy(unit));
+            return new ReturnBlockComputation(unit, operand.TranslateDirect(unit));
         }
 
         private ActionShape InferShape(ActionShape shape)

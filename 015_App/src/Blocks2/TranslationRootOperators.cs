@@ -326,7 +326,7 @@ namespace Blocks2
         {
             // The operand is rewritten lazily for the unit, and the unit becomes this copy's
             // context.
-            return new RefChangedComputation(unit, operand.RewriteLazy(unit));
+            return new RefChangedComputation(unit, operand.TranslateDirect(unit));
         }
 
         /// <summary>
@@ -465,12 +465,12 @@ namespace Blocks2
 
         public override ExpressionNode Generate(EvalContext unit)
         {
-            return new RefInitialComputation(unit, operand.Rewrite(unit));
+            return new RefInitialComputation(unit, operand.Translate(unit));
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new RefValueComputation(unit, operand.RewriteLazy(unit));
+            return new RefValueComputation(unit, operand.TranslateDirect(unit));
         }
 
         /// <summary>
@@ -663,6 +663,7 @@ namespace Blocks2
         /// </summary>
         protected class RefValueExpression : ArgumentExpression, ValueExpression, ReferenceSourceTotal, ExpressionSourceSampler, CodeBuilderStatsBase, ExpressionSourceTyped
         {
+            private global::a.EvalContext Context;
             /// <summary>
             /// Create a new generator with the specified expression.
             /// </summary>
@@ -761,7 +762,7 @@ namespace Blocks2
             // registered here.
             if (inner != null)
             {
-                return inner.CopyWithSpace(unit);
+                return inner.GenerateChained(unit);
             }
             // The resolved context is registered in the unit's translation. A new node is made
             // only when resolution changed the context, so an already resolved reference keeps its
@@ -903,13 +904,13 @@ namespace Blocks2
 
         public override ExpressionNode Generate(EvalContext unit)
         {
-            return new ResultComputation(unit, operand.Rewrite(unit), null);
+            return new ResultComputation(unit, operand.Translate(unit), null);
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
             // The accumulator is built from the unit's scope, so each such copy gets its own.
-            return new ResultComputation(unit, operand.RewriteLazy(unit), AccumulatorFactory.Create(unit.GetScope()));
+            return new ResultComputation(unit, operand.TranslateDirect(unit), AccumulatorFactory.Create(unit.GetScope()));
         }
 
         /// <summary>
@@ -1113,12 +1114,12 @@ namespace RandomVariants
         /// </summary>
         public override ExpressionNode Generate(EvalContext unit)
         {
-            return new RefInitialComputation(unit, operand.Rewrite(unit));
+            return new RefInitialComputation(unit, operand.Translate(unit));
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new RefInitialComputation(unit, operand.RewriteLazy(unit));
+            return new RefInitialComputation(unit, operand.TranslateDirect(unit));
         }
 
         /// <summary>

@@ -180,6 +180,7 @@ namespace ComputeNodes
 		}
 		protected partial class BooleanExpressionNode : global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator
 		{
+			private bool value;
 			public BooleanExpressionNode(global::ComputeNodes.BooleanConstantTerm term)
 			{
 				this.value = term.value;

@@ -12,6 +12,7 @@ namespace Expressions
 	/// </summary>
 	public partial class MapReference : App.Expressions.SamplingTermBase
 	{
+		private global::CodeDomAdapters.Expression cachedExpression;
 		private global::Core2.DataUnit target;
 		/// <summary>
 		/// Creates a new state reference.

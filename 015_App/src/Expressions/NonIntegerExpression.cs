@@ -9,6 +9,7 @@ namespace Expressions
 	/// </summary>
 	public class NonIntegerExpression : global::C.Operand
 	{
+        private global::C.Operand inner;
         public NonIntegerExpression(global::C.Operand operand) {
             
             inner = operand;
@@ -19,21 +20,21 @@ namespace Expressions
         /// Rewraps the bound operand so the real typing survives binding.
         /// </summary>
         public override global::C.Operand Translate(global::a.EvalContext context) {
-            return new NonIntegerExpression(inner.Bind(context));
+            return new NonIntegerExpression(inner.Translate(context));
         }
         
         /// <summary>
         /// Same rewrapping as Bind, for deferred binding.
         /// </summary>
         public override global::C.Operand TranslateDirect(global::a.EvalContext context) {
-            return new NonIntegerExpression(inner.BindDeferred(context));
+            return new NonIntegerExpression(inner.TranslateDirect(context));
         }
         
         /// <summary>
         /// A null result passes through unchanged; an integer is widened, so 3 evaluates as 3.0.
         /// </summary>
         public override global::a.ExpressionInfo ToConstant() {
-            global::a.ExpressionInfo info = inner.Evaluate();
+            global::a.ExpressionInfo info = inner.ToConstant();
             if (info != null) {
                 if (!info.IsInteger()) {
                     return info;
@@ -77,26 +78,26 @@ namespace Expressions
         /// keeps its type.
         /// </summary>
         public override global::a.TypeRef ResultKind() {
-            return new global::a.TypeRef(NormalizeLeft(inner.ReduceLeft().GetShape()));
+            return new global::a.TypeRef(NormalizeLeft(inner.ResultKind().GetShape()));
         }
         
         public override global::a.TypeRef RequireKind() {
-            return new global::a.TypeRef(NormalizeRight(inner.ReduceRight().GetShape()));
+            return new global::a.TypeRef(NormalizeRight(inner.RequireKind().GetShape()));
         }
         
         /// <summary>
         /// Description, domain and compiled code come straight from the wrapped operand.
         /// </summary>
         public override String ToScript(String text) {
-            return inner.Describe(text);
+            return inner.ToScript(text);
         }
         
         public override global::A.ValueExpression CreateCodeExpression() {
-            return inner.GetDomain();
+            return inner.CreateCodeExpression();
         }
         
         public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] args) {
-            return inner.Compile(args);
+            return inner.CreateCodeExpression(args);
         }
         
         public override string ToString() {

@@ -33,7 +33,7 @@ namespace Expressions
 			// still takes the transact form. Swapping the two tests changes which branch wins.
 			if (context.GetContext().IsComputation())
 			{
-				return new StorageContentStatsTransact(this.Arg).Resolve(context);
+				return new StorageContentStatsTransact(this.Arg).Derivative(context);
 
 			// else if the expression is within the block computation				
 			}
@@ -47,7 +47,7 @@ namespace Expressions
             {
                 // Any context that is neither computation nor block falls through to the
                 // block-based form.
-                return new StorageContentStatsBlock(this.Arg).Resolve(context);
+                return new StorageContentStatsBlock(this.Arg).Derivative(context);
             }
 		}
 
@@ -61,7 +61,7 @@ namespace Expressions
             // whether it is resolved now or deferred.
             if (context.GetContext().IsComputation())
             {
-                return new StorageContentStatsTransact(this.Arg).ResolveDeferred(context);
+                return new StorageContentStatsTransact(this.Arg).Gradient(context);
 
             // else if the expression is within the block computation				
             }
@@ -71,7 +71,7 @@ namespace Expressions
             }
             else
             {
-                return new StorageContentStatsBlock(this.Arg).ResolveDeferred(context);
+                return new StorageContentStatsBlock(this.Arg).Gradient(context);
             }
         }
 
@@ -110,7 +110,7 @@ namespace Expressions
             // The computation test must stay ahead of the block test, as in contentStats.
             if (context.GetContext().IsComputation())
             {
-                return new StorageContentUtilisationTransact(this.Arg).Resolve(context);
+                return new StorageContentUtilisationTransact(this.Arg).Derivative(context);
 
                 // else if the expression is within the block computation				
             }
@@ -120,7 +120,7 @@ namespace Expressions
             }
             else
             {
-                return new StorageContentUtilisationBlock(this.Arg).Resolve(context);
+                return new StorageContentUtilisationBlock(this.Arg).Derivative(context);
             }
         }
 
@@ -133,7 +133,7 @@ namespace Expressions
             // Mirrors Resolve branch for branch and must be changed together with it.
             if (context.GetContext().IsComputation())
             {
-                return new StorageContentUtilisationTransact(this.Arg).ResolveDeferred(context);
+                return new StorageContentUtilisationTransact(this.Arg).Gradient(context);
 
                 // else if the expression is within the block computation				
             }
@@ -143,7 +143,7 @@ namespace Expressions
             }
             else
             {
-                return new StorageContentUtilisationBlock(this.Arg).ResolveDeferred(context);
+                return new StorageContentUtilisationBlock(this.Arg).Gradient(context);
             }
         }
 

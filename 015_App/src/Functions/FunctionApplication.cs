@@ -49,9 +49,9 @@ public class FunctionApplication : CompositeOperand
         // context.
         Operand[] evaluated = new Operand[arguments.Length];
         for (int i = 0; i < arguments.Length; i++) {
-            evaluated[i] = arguments[i].EvaluateEager(context);
+            evaluated[i] = arguments[i].Translate(context);
         }
-        return new FunctionApplication(function.EvaluateEager(context), evaluated);
+        return new FunctionApplication(function.Translate(context), evaluated);
     }
 
     /// <summary>
@@ -63,9 +63,9 @@ public class FunctionApplication : CompositeOperand
     {
         Operand[] evaluated = new Operand[arguments.Length];
         for (int i = 0; i < arguments.Length; i++) {
-            evaluated[i] = arguments[i].EvaluateLazy(context);
+            evaluated[i] = arguments[i].TranslateDirect(context);
         }
-        return new FunctionApplication(function.EvaluateLazy(context), evaluated);
+        return new FunctionApplication(function.TranslateDirect(context), evaluated);
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ public class FunctionApplication : CompositeOperand
     {
         // This is the non-throwing twin of CheckShape. A function or argument that does not fit
         // yields ComputationNothing instead of an error, so plain type queries never fail here.
-        TypeRef type = function.ResidenceTimeType();
+        TypeRef type = function.ResultKind();
         if (!ActionShape.IsFunction(type.GetShape())) {
             return ComputationNothing.Instance;
         }
@@ -85,7 +85,7 @@ public class FunctionApplication : CompositeOperand
         ActionShape shape = ActionShape.Scalar;
         for (int i = 0; i < arguments.Length; i++) {
             ActionShape previous = shape;
-            type = arguments[i].ResidenceTimeType();
+            type = arguments[i].ResultKind();
             // The combined shape is assigned inside the condition and carried into the next
             // iteration. The first invalid combination stops the walk.
             if (!ActionShape.IsValid(shape = previous.Combine(type.GetShape()))) {
@@ -104,14 +104,14 @@ public class FunctionApplication : CompositeOperand
     {
         // This walks the same way as InferShape but uses the checked scalar types. It throws at
         // the first argument that does not combine and names that argument in the message.
-        TypeRef type = function.ResidenceTimeScalarType();
+        TypeRef type = function.RequireKind();
         if (!ActionShape.IsFunction(type.GetShape())) {
             throw new CompilationError(this, Messages.Get("Function_First_Argument"));
         }
         ActionShape shape = ActionShape.Scalar;
         for (int i = 0; i < arguments.Length; i++) {
             ActionShape previous = shape;
-            type = arguments[i].ResidenceTimeScalarType();
+            type = arguments[i].RequireKind();
             if (!ActionShape.IsValid(shape = previous.Combine(type.GetShape()))) {
                 throw new CompilationError(this, Messages.Get("Scalar_Argument", arguments[i].ToString()));
             }
@@ -146,10 +146,10 @@ public class FunctionApplication : CompositeOperand
     {
         // Arguments are turned into script expressions in their original order and packed into one
         // array literal.
-        string argumentsString = TextHelpers.ToArrayLiteral(arguments.Select(x => x.ToSimulationExpression(source)).ToArray());
+        string argumentsString = TextHelpers.ToArrayLiteral(arguments.Select(x => x.ToScript(source)).ToArray());
         // Braces are doubled because of string.Format. The script binds the function to f and the
         // argument array to xs, then applies f to xs.
-        return string.Format("simulation.Bind({0}, function(f) {{\n  return simulation.Bind(SimulationModule.OfArray({1}), function(xs) {{\n    return simulation.Return(TranslationOptionModule.Apply(f, xs));\n  }});\n}})", function.ToSimulationExpression(source), argumentsString);
+        return string.Format("simulation.Bind({0}, function(f) {{\n  return simulation.Bind(SimulationModule.OfArray({1}), function(xs) {{\n    return simulation.Return(TranslationOptionModule.Apply(f, xs));\n  }});\n}})", function.ToScript(source), argumentsString);
     }
 
     /// <summary>
@@ -225,17 +225,17 @@ public class FunctionApplication : CompositeOperand
         private ValueExpression ArgumentAt(int index)
         {
             if (codes == null) {
-                return owner.arguments[index].CreateExpression();
+                return owner.arguments[index].CreateCodeExpression();
             }
-            return owner.arguments[index].CreateExpression(codes);
+            return owner.arguments[index].CreateCodeExpression(codes);
         }
 
         private ValueExpression FunctionExpression()
         {
             if (codes == null) {
-                return owner.function.CreateExpression();
+                return owner.function.CreateCodeExpression();
             }
-            return owner.function.CreateExpression(codes);
+            return owner.function.CreateCodeExpression(codes);
         }
 
         public virtual CodeExpression BuildCodeExpression()

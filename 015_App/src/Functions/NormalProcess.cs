@@ -5,6 +5,8 @@ namespace Functions
     /// </summary>
     public class NormalFunction : global::Blocks.GeneratorBlock
     {
+        private global::C.Operand xsd;
+        private global::C.Operand xm;
         public NormalFunction(global::C.Operand xm, global::C.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;
@@ -24,6 +26,8 @@ namespace Functions
     /// </summary>
     public class NormalParamFunction : global::Blocks.ForwardingBlock
     {
+        private global::C.Operand xsd;
+        private global::C.Operand xm;
         public NormalParamFunction(global::C.Operand xm, global::C.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;
@@ -40,6 +44,8 @@ namespace Functions
 
     public class NormalWithExtraArgument : global::Blocks.NamedGeneratorBlock
     {
+        private global::C.Operand xsd;
+        private global::C.Operand xm;
         public NormalWithExtraArgument(global::C.Operand xm, global::C.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;

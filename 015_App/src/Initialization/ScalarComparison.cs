@@ -41,11 +41,11 @@ namespace Initialization
 		#pragma warning disable 1591
 		public override global::C.Operand Rewrite(global::a.EvalContext unit)
 		{
-			return new ScalarComparison (left.Rewrite (unit), opt, right.Rewrite (unit));
+			return new ScalarComparison (left.Translate (unit), opt, right.Translate (unit));
 		}
 		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
 		{
-			return new ScalarComparison (left.RewriteLazy (unit), opt, right.RewriteLazy (unit));
+			return new ScalarComparison (left.TranslateDirect (unit), opt, right.TranslateDirect (unit));
 		}
 		#pragma warning restore 1591
 		
@@ -97,15 +97,15 @@ namespace Initialization
 		#pragma warning disable 1591
 		public override global::a.TypeRef InferType()
 		{
-			leftType = left.InferType();
-			rightType = right.InferType();
+			leftType = left.ResultKind();
+			rightType = right.ResultKind();
 			return new global::a.TypeRef(CheckShape(leftType.Shape(), rightType.Shape()));
 		}
 		
 		public override global::a.TypeRef InferStrictType()
 		{
-			leftType = left.InferStrictType();
-			rightType = right.InferStrictType();
+			leftType = left.RequireKind();
+			rightType = right.RequireKind();
 			return new global::a.TypeRef(RequireShape(leftType.Shape(), rightType.Shape()));
 		}
 		
@@ -113,7 +113,7 @@ namespace Initialization
 		{
 			// The nested binds evaluate left before right and name the results a and b, the names
 			// BindBody's text uses.
-			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }}); }})", left.EmitScript(s), right.EmitScript(s), BindBody());
+			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }}); }})", left.ToScript(s), right.ToScript(s), BindBody());
 		}
 		#pragma warning restore 1591
 		
@@ -230,18 +230,18 @@ namespace Initialization
 			{
 				if (arguments == null)
 				{
-					return owner.left.CreateCodeBuilder();
+					return owner.left.CreateCodeExpression();
 				}
-				return owner.left.CreateCodeBuilder(arguments);
+				return owner.left.CreateCodeExpression(arguments);
 			}
 
 			private global::A.ValueExpression RightBuilder()
 			{
 				if (arguments == null)
 				{
-					return owner.right.CreateCodeBuilder();
+					return owner.right.CreateCodeExpression();
 				}
-				return owner.right.CreateCodeBuilder(arguments);
+				return owner.right.CreateCodeExpression(arguments);
 			}
 
 			#pragma warning disable 1591

@@ -971,6 +971,7 @@ namespace ModelExpressions
         /// </summary>
         protected partial class ThatBinding : global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator
         {
+            private string A;
             /// <summary>
             /// Initializes a new instance of the class.
             /// </summary>

@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomIntOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
+		private global::C.Operand ctg;
+		private global::C.Operand ctf;
 		/// <summary>
 		/// The third operand is handed to the base class, and the first two are stored here.
 		/// </summary>

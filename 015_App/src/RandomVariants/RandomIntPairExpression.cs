@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomIntPairExpression : Blocks2.SingleSpaceExpression
 	{
+		private global::C.Operand csx;
+		private global::C.Operand csw;
 		/// <summary>
 		/// Only the resolve methods call this, passing operands already resolved in the context.
 		/// </summary>

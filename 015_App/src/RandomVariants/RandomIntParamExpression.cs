@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomIntParamExpression : Blocks2.SpaceScopedExpression
 	{
+		private global::C.Operand cto;
+		private global::C.Operand ctn;
 		/// <summary>
 		/// ctp is always null in this class, so the emitters always get a null third operand.
 		/// </summary>

@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
+		private global::C.Operand csp;
+		private global::C.Operand cso;
 		/// <summary>
 		/// The third operand goes to the base class. This class keeps only the first two.
 		/// </summary>

@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomParamExpression : Blocks2.SpaceScopedExpression
 	{
+		private global::C.Operand cuf;
+		private global::C.Operand cue;
 		/// <summary>
 		/// cug is always null here, so the emitters never get a third operand.
 		/// </summary>

@@ -132,6 +132,8 @@ namespace Scoping
 		/// It represents translation settings for the ⟪binomial⟫ expression.
 		/// </summary>
 		protected partial class BinomialBlockPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
+			private global::CodeDomAdapters.Expression nBox;
+			private global::CodeDomAdapters.Expression pBox;
 			private System.CodeDom.CodeExpression[] output;
 			private global::Scoping.BinomialBlock box;
 			/// <summary>

@@ -8,6 +8,7 @@ namespace StreamAndUnlinkExpressions;
 
 public partial class ForwardingExpression : global::e.v
 {
+    private global::a.EvalContext deg;
     /// <summary>
     /// The context is kept for code emission and for ToCompiledForm. The public constructor leaves
     /// it null.

@@ -114,6 +114,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.averageHoldingTime' expression.</summary>
 		protected class Expression : global::d.ArgumentExpression, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public Expression(global::StreamAndUnlinkExpressions.StorageAverageHoldingTime owner)
 			{

@@ -113,6 +113,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.content' expression.</summary>
 		protected class ContentExpression : global::d.ArgumentExpression, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public ContentExpression(global::StreamAndUnlinkExpressions.StorageContent owner)
 			{

@@ -111,6 +111,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.contentStats' expression.</summary>
 		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public ContentStatsExpression(global::StreamAndUnlinkExpressions.StorageContentStats owner)
 			{

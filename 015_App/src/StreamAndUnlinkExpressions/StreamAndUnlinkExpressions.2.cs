@@ -8,6 +8,8 @@ using RenreNex.Lang.Simulations;
 
 namespace StreamAndUnlinkExpressions {
 	public partial class StorageContentUtilisationStats : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageContentUtilisationStats (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -97,6 +99,8 @@ public virtual global::System.CodeDom.CodeExpression BuildExpression () { return
 }
 	}
 	public partial class StorageQueueLength : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageQueueLength (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -185,6 +189,8 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class StorageUsedContent : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageUsedContent (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -270,6 +276,8 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class TableFunction : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 		private double[] ks;
 		private double[] ys;
 		private double[] xs;
@@ -431,6 +439,9 @@ public virtual CodeExpression BuildYExpression () {
 }
 	}
 	public partial class StreamTake : global::Translation.ComputationBase {
+		private global::C.Operand count;
+		private global::C.Operand stream;
+		private global::a.EvalContext context;
 /// <summary>
 /// ResolveChildren uses this constructor to attach the context after translating both operands.
 /// </summary>
@@ -523,6 +534,7 @@ public override String ToString() {
  return "Stream.take(" + this.stream + ", " + this.count + ")";
 }
 protected partial class StreamTakeExpression : global::d.IEmptyStream, global::A.ValueExpression {
+		private global::d.ArgumentExpression Count;
 public StreamTakeExpression (StreamTake owner) {
  // The stream's code expression must implement IEmptyStream, and the count's must be an
  // ArgumentExpression. Anything else throws InvalidCastException at construction.

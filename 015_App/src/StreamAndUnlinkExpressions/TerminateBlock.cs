@@ -137,7 +137,7 @@ namespace StreamAndUnlinkExpressions
             var starttime = unit.s().b().C().D().A(Labels.A);
             Trace.Assert(starttime != null, "starttime != null");
             Operand lookup = new MapLookupBlock(starttime!);
-            return new TimeBound(unit, lookup.ResolveInTransaction(unit));
+            return new TimeBound(unit, lookup.TranslateDirect(unit));
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
@@ -284,12 +284,12 @@ namespace StreamAndUnlinkExpressions
         {
             // Rebind resolves with Resolve and Rebuild with ResolveInTransaction; the two paths
             // differ only in that call.
-            return new TransactBarrier(unit, operand.Resolve(unit));
+            return new TransactBarrier(unit, operand.Translate(unit));
         }
 
         public override ExpressionNode GenerateChained(EvalContext unit)
         {
-            return new TransactBarrier(unit, operand.ResolveInTransaction(unit));
+            return new TransactBarrier(unit, operand.TranslateDirect(unit));
         }
 
         public override TypeRef ResolveTargetEntity()

@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterCount : Translation.ComputationBase
 	{
+		private global::C.Operand countEntity;
+		private global::a.EvalContext countUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>

@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterRate : Translation.ComputationBase
 	{
+		private global::C.Operand rateEntity;
+		private global::a.EvalContext rateUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>

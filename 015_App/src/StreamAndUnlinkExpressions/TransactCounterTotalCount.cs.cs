@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterTotalCount : Translation.ComputationBase
 	{
+		private global::C.Operand totalEntity;
+		private global::a.EvalContext totalUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>

@@ -9,6 +9,9 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransferBlock : Translation.ComputationBase
 	{
+		private global::a.EvalContext targetUnit;
+		private global::a.EvalContext sourceUnit;
+		private global::a.EvalContext unit;
 		/// <summary>
 		/// Creates a transfer.
 		/// </summary>

@@ -7,6 +7,10 @@ namespace StreamAndUnlinkExpressions;
 
 public partial class TriangularStreamExpression : global::e.v
 {
+    private global::C.Operand dcr;
+    private global::C.Operand dcq;
+    private global::C.Operand dcp;
+    private global::a.EvalContext dco;
     /// <summary>
     /// This constructor keeps the context, so ToCompiledForm can choose its result from it. The
     /// public constructor leaves the context null.

@@ -9,6 +9,11 @@ namespace StreamAndUnlinkExpressions;
 
 public partial class UnlinkBlockByPredicateExpression : global::e.v
 {
+    private global::a.EvalContext C;
+    private global::a.EvalContext b;
+    private global::a.EvalContext ddk;
+    private global::a.EvalContext ddj;
+    private global::a.EvalContext ddi;
     public UnlinkBlockByPredicateExpression(EvalContext value, EvalContext chain, EvalContext block, EvalContext predicate, EvalContext entity)
     {
         ddi = value;
@@ -232,6 +237,11 @@ public partial class UnlinkBlockByPredicateExpression : global::e.v
 
 public partial class UnlinkBlockNExpression : global::e.v
 {
+    private global::a.EvalContext C;
+    private global::a.EvalContext b;
+    private global::a.EvalContext ddw;
+    private global::a.EvalContext ddv;
+    private global::a.EvalContext ddu;
     /// <summary>
     /// Here b holds the count and C holds the entity, the same layout as in the predicate node.
     /// </summary>

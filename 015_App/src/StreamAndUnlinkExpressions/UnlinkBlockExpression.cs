@@ -9,6 +9,10 @@ namespace StreamAndUnlinkExpressions
 {
     public partial class UnlinkBlockExpression : global::e.v
     {
+        private global::a.EvalContext b;
+        private global::a.EvalContext ddb;
+        private global::a.EvalContext dda;
+        private global::a.EvalContext dcz;
         /// <summary>
         /// The value, chain, block and entity contexts are held by reference. Reduce and the entity
         /// node assert identity against them.

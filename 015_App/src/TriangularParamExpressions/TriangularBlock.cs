@@ -80,13 +80,13 @@ namespace TriangularParamExpressions
         {
             Trace.Assert(unit.T().C(), "unit.Space.IsTransactSpace");
             // Each operand is resolved with Resolve here, while Rebuild uses ResolveInTransaction.
-            return new TriangularBlock(unit, firstArg.Resolve(unit), secondArg.Resolve(unit), thirdArg.Resolve(unit));
+            return new TriangularBlock(unit, firstArg.Translate(unit), secondArg.Translate(unit), thirdArg.Translate(unit));
         }
 
         public override ExpressionNode Rebuild(EvalContext unit)
         {
             Trace.Assert(unit.T().C(), "unit.Space.IsTransactSpace");
-            return new TriangularBlock(unit, firstArg.ResolveInTransaction(unit), secondArg.ResolveInTransaction(unit), thirdArg.ResolveInTransaction(unit));
+            return new TriangularBlock(unit, firstArg.TranslateDirect(unit), secondArg.TranslateDirect(unit), thirdArg.TranslateDirect(unit));
         }
 
         public override TypeRef GetRequirement()
@@ -294,9 +294,9 @@ namespace TriangularParamExpressions
 
         public override ExpressionNode Rebind(EvalContext unit)
         {
-            Operand first = firstArg.Resolve(unit);
-            Operand second = secondArg.Resolve(unit);
-            Operand third = thirdArg.Resolve(unit);
+            Operand first = firstArg.Translate(unit);
+            Operand second = secondArg.Translate(unit);
+            Operand third = thirdArg.Translate(unit);
             // A null initial operand stays null rather than being resolved.
             if (cjj == null)
             {
@@ -310,9 +310,9 @@ namespace TriangularParamExpressions
 
         public override ExpressionNode Rebuild(EvalContext unit)
         {
-            Operand first = firstArg.ResolveInTransaction(unit);
-            Operand second = secondArg.ResolveInTransaction(unit);
-            Operand third = thirdArg.ResolveInTransaction(unit);
+            Operand first = firstArg.TranslateDirect(unit);
+            Operand second = secondArg.TranslateDirect(unit);
+            Operand third = thirdArg.TranslateDirect(unit);
             if (cjj == null)
             {
                 return new TriangularInitBlock(unit, first, second, third, null);

@@ -7,6 +7,9 @@ namespace TriangularParamExpressions;
 
 public partial class TriangularParamExpression : global::i.D
 {
+    private global::C.Operand dcf;
+    private global::C.Operand dce;
+    private global::C.Operand dcd;
     /// <summary>
     /// Used by Evaluate and Reduce to rebuild the node around operands already processed in the
     /// given context.

@@ -30,11 +30,11 @@ namespace App.Expressions
 		#pragma warning disable 1591
 		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
-			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
+			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
 		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
-			return new ArrayBoundExpression (inner.Rewrite (unit), kind, dimension);
+			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
 		#pragma warning restore 1591
 		
@@ -104,19 +104,19 @@ namespace App.Expressions
 		#pragma warning disable 1591
 		public override global::a.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef(CheckShape(inner.InferType().Shape()));
+			return new global::a.TypeRef(CheckShape(inner.ResultKind().Shape()));
 		}
 		
 		public override global::a.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef(RequireShape(inner.InferStrictType().Shape()));
+			return new global::a.TypeRef(RequireShape(inner.RequireKind().Shape()));
 		}
 		
 		public override string ToScript(string s)
 		{
 			// Binds the inner value to x, the name BindBody's text refers to; doubled braces
 			// become literal braces in string.Format.
-			return string.Format("simulation.Bind({0}, function(x) {{ return {1}; }})", inner.EmitScript(s), BindBody());
+			return string.Format("simulation.Bind({0}, function(x) {{ return {1}; }})", inner.ToScript(s), BindBody());
 		}
 		#pragma warning restore 1591
 		
@@ -209,9 +209,9 @@ namespace App.Expressions
 			{
 				if (arguments == null)
 				{
-					return owner.inner.CreateCodeBuilder();
+					return owner.inner.CreateCodeExpression();
 				}
-				return owner.inner.CreateCodeBuilder(arguments);
+				return owner.inner.CreateCodeExpression(arguments);
 			}
 
 			#pragma warning disable 1591

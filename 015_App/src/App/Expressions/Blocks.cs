@@ -70,7 +70,7 @@ public class ResultBlock : ExpressionTranslator
     public override double? GetDoubleValue()
     {
         // The numeric views pass straight through to the argument, so result(5) reads back as 5.
-        return argument.ToNullableDouble();
+        return argument.GetDoubleValue();
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ public class ResultBlock : ExpressionTranslator
     /// <returns>nothing if failed</returns>
     public override int? GetIntValue()
     {
-        return argument.ToNullableInt();
+        return argument.GetIntValue();
     }
 
     /// <summary>
@@ -119,7 +119,7 @@ public class ReturnBlock : ExpressionTranslator
     {
         // In the simulation monad a return block becomes the identity block. The returned
         // expression plays no part in that form.
-        return new IdentityBlock().Rewrite(sim);
+        return new IdentityBlock().Translate(sim);
     }
 
     /// <summary>
@@ -410,7 +410,7 @@ public class SamplingStatsAdd : ComputedExpression
     {
         // Both operands are rewritten in the same monad, and a new node is built, so the original
         // node is never changed.
-        return new SamplingStatsAdd(sample.Rewrite(sim), stats.Rewrite(sim));
+        return new SamplingStatsAdd(sample.Translate(sim), stats.Translate(sim));
     }
 
     /// <summary>
@@ -420,7 +420,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// <returns>the expression having a representation in the block monad.</returns>
     public override C.Operand TranslateDirect(a.EvalContext sim)
     {
-        return new SamplingStatsAdd(sample.RewriteLazy(sim), stats.RewriteLazy(sim));
+        return new SamplingStatsAdd(sample.TranslateDirect(sim), stats.TranslateDirect(sim));
     }
 
     /// <summary>
@@ -483,8 +483,8 @@ public class SamplingStatsAdd : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef ResultKind()
     {
-        a.TypeRef type1 = sample.InferType();
-        a.TypeRef type2 = stats.InferType();
+        a.TypeRef type1 = sample.ResultKind();
+        a.TypeRef type2 = stats.ResultKind();
         return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
@@ -494,8 +494,8 @@ public class SamplingStatsAdd : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef RequireKind()
     {
-        a.TypeRef type1 = sample.InferStrictType();
-        a.TypeRef type2 = stats.InferStrictType();
+        a.TypeRef type1 = sample.RequireKind();
+        a.TypeRef type2 = stats.RequireKind();
         return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
@@ -509,7 +509,7 @@ public class SamplingStatsAdd : ComputedExpression
         // Doubled braces are literal braces for string.Format, with {0} the sample and {1} the
         // statistics. The sample is bound before the statistics, so its effects run first in the
         // generated script.
-        return string.Format("simulation.Bind({0}, function(a) {{ \r\n  return simulation.Bind({1}, function(st) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAdd(a, st)); \r\n  }}); \r\n}})", sample.EmitScript(env), stats.EmitScript(env));
+        return string.Format("simulation.Bind({0}, function(a) {{ \r\n  return simulation.Bind({1}, function(st) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAdd(a, st)); \r\n  }}); \r\n}})", sample.ToScript(env), stats.ToScript(env));
     }
 
     /// <summary>
@@ -602,17 +602,17 @@ public class SamplingStatsAdd : ComputedExpression
         {
             // A null args array means the operand builder is made without arguments. Otherwise the
             // same array is passed down unchanged to every operand.
-            return (d.ArgumentExpression)(args != null ? owner.sample.CreateCodeBuilder(args) : owner.sample.CreateCodeBuilder());
+            return (d.ArgumentExpression)(args != null ? owner.sample.CreateCodeExpression(args) : owner.sample.CreateCodeExpression());
         }
 
         private d.IntStatsExpression IntStatsCode()
         {
-            return (d.IntStatsExpression)(args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder());
+            return (d.IntStatsExpression)(args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
         }
 
         private d.DoubleStatsExpression DoubleStatsCode()
         {
-            return (d.DoubleStatsExpression)(args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder());
+            return (d.DoubleStatsExpression)(args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
         }
     }
     #endregion Compiling in C#
@@ -644,7 +644,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// <returns>the expression having a representation in the simulation monad.</returns>
     public override C.Operand Translate(a.EvalContext sim)
     {
-        return new SamplingStatsAppend(first.Rewrite(sim), second.Rewrite(sim));
+        return new SamplingStatsAppend(first.Translate(sim), second.Translate(sim));
     }
 
     /// <summary>
@@ -654,7 +654,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// <returns>the expression having a representation in the block monad.</returns>
     public override C.Operand TranslateDirect(a.EvalContext sim)
     {
-        return new SamplingStatsAppend(first.RewriteLazy(sim), second.RewriteLazy(sim));
+        return new SamplingStatsAppend(first.TranslateDirect(sim), second.TranslateDirect(sim));
     }
 
     private a.ActionShape CalcValueType(a.ActionShape shape1, a.ActionShape shape2)
@@ -710,8 +710,8 @@ public class SamplingStatsAppend : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef ResultKind()
     {
-        a.TypeRef type1 = first.InferType();
-        a.TypeRef type2 = second.InferType();
+        a.TypeRef type1 = first.ResultKind();
+        a.TypeRef type2 = second.ResultKind();
         return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
@@ -721,8 +721,8 @@ public class SamplingStatsAppend : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef RequireKind()
     {
-        a.TypeRef type1 = first.InferStrictType();
-        a.TypeRef type2 = second.InferStrictType();
+        a.TypeRef type1 = first.RequireKind();
+        a.TypeRef type2 = second.RequireKind();
         return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
@@ -735,7 +735,7 @@ public class SamplingStatsAppend : ComputedExpression
     {
         // The first statistics value is bound as st1 and then the second as st2, in that order.
         // The doubled braces are literal braces for string.Format.
-        return string.Format("simulation.Bind({0}, function(st1) {{ \r\n  return simulation.Bind({1}, function(st2) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAppend(st1, st2)); \r\n  }}); \r\n}})", first.EmitScript(env), second.EmitScript(env));
+        return string.Format("simulation.Bind({0}, function(st1) {{ \r\n  return simulation.Bind({1}, function(st2) {{ \r\n    return simulation.Return(TranslationOptionModule.SamplingStatsAppend(st1, st2)); \r\n  }}); \r\n}})", first.ToScript(env), second.ToScript(env));
     }
 
     /// <summary>
@@ -821,22 +821,22 @@ public class SamplingStatsAppend : ComputedExpression
 
         private d.IntStatsExpression FirstIntStats()
         {
-            return (d.IntStatsExpression)(args != null ? owner.first.CreateCodeBuilder(args) : owner.first.CreateCodeBuilder());
+            return (d.IntStatsExpression)(args != null ? owner.first.CreateCodeExpression(args) : owner.first.CreateCodeExpression());
         }
 
         private d.DoubleStatsExpression FirstDoubleStats()
         {
-            return (d.DoubleStatsExpression)(args != null ? owner.first.CreateCodeBuilder(args) : owner.first.CreateCodeBuilder());
+            return (d.DoubleStatsExpression)(args != null ? owner.first.CreateCodeExpression(args) : owner.first.CreateCodeExpression());
         }
 
         private d.IntStatsExpression SecondIntStats()
         {
-            return (d.IntStatsExpression)(args != null ? owner.second.CreateCodeBuilder(args) : owner.second.CreateCodeBuilder());
+            return (d.IntStatsExpression)(args != null ? owner.second.CreateCodeExpression(args) : owner.second.CreateCodeExpression());
         }
 
         private d.DoubleStatsExpression SecondDoubleStats()
         {
-            return (d.DoubleStatsExpression)(args != null ? owner.second.CreateCodeBuilder(args) : owner.second.CreateCodeBuilder());
+            return (d.DoubleStatsExpression)(args != null ? owner.second.CreateCodeExpression(args) : owner.second.CreateCodeExpression());
         }
     }
     #endregion Compiling in C#
@@ -868,7 +868,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <returns>the expression having a representation in the simulation monad.</returns>
     public override C.Operand Translate(a.EvalContext sim)
     {
-        return new SamplingStatsAccessor(operation, stats.Rewrite(sim));
+        return new SamplingStatsAccessor(operation, stats.Translate(sim));
     }
 
     /// <summary>
@@ -878,7 +878,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <returns>the expression having a representation in the block monad.</returns>
     public override C.Operand TranslateDirect(a.EvalContext sim)
     {
-        return new SamplingStatsAccessor(operation, stats.RewriteLazy(sim));
+        return new SamplingStatsAccessor(operation, stats.TranslateDirect(sim));
     }
 
     private a.ActionShape CalcValueType(a.ActionShape shape)
@@ -980,7 +980,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef ResultKind()
     {
-        a.TypeRef type = stats.InferType();
+        a.TypeRef type = stats.ResultKind();
         return new a.TypeRef(CalcValueType(type.GetShape()));
     }
 
@@ -990,7 +990,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef RequireKind()
     {
-        a.TypeRef type = stats.InferStrictType();
+        a.TypeRef type = stats.RequireKind();
         return new a.TypeRef(CalcType(type.GetShape()));
     }
 
@@ -1003,7 +1003,7 @@ public class SamplingStatsAccessor : ComputedExpression
     {
         // The statistics value is bound as a, and ScriptBody must refer to it under that exact
         // name.
-        return string.Format("simulation.Bind({0}, function(a) {{ return {1}; }})", stats.EmitScript(env), ScriptBody());
+        return string.Format("simulation.Bind({0}, function(a) {{ return {1}; }})", stats.ToScript(env), ScriptBody());
     }
 
     /// <summary>
@@ -1196,8 +1196,8 @@ public class SamplingStatsAccessor : ComputedExpression
             // The element type is found with the lenient inference, so this step relies on the
             // strict check having already succeeded. An operand that is neither integer nor double
             // statistics ends in InvalidOperationException.
-            a.ActionShape shape = owner.stats.InferType().GetShape();
-            A.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeBuilder(args) : owner.stats.CreateCodeBuilder());
+            a.ActionShape shape = owner.stats.ResultKind().GetShape();
+            A.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             // The shape picks which interface the operand builder is cast to. Integer statistics
             // go through CreateStatement, and double statistics through CreateExpression.
             if (a.ActionShape.IsIntSamplingStats(shape))
@@ -1245,7 +1245,7 @@ public class SeizeBlock : ExpressionTranslator
     {
         // Seizing only has meaning inside a block. In the simulation monad it becomes the identity
         // block, and the resource is not used.
-        return new IdentityBlock().Rewrite(sim);
+        return new IdentityBlock().Translate(sim);
     }
 
     /// <summary>
@@ -1376,7 +1376,7 @@ public class GeneratorBySignal : ComputedExpression
     {
         // The rewrite records the unit it was rewritten in. The one-argument constructor leaves
         // that context null, so only rewritten nodes carry it.
-        return new GeneratorBySignal(sim, signal.Rewrite(sim));
+        return new GeneratorBySignal(sim, signal.Translate(sim));
     }
 
     /// <summary>
@@ -1386,7 +1386,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <returns>the expression having a representation in the block monad.</returns>
     public override C.Operand TranslateDirect(a.EvalContext sim)
     {
-        return new GeneratorBySignal(sim, signal.RewriteLazy(sim));
+        return new GeneratorBySignal(sim, signal.TranslateDirect(sim));
     }
 
     /// <summary>
@@ -1458,7 +1458,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef ResultKind()
     {
-        return new a.TypeRef(CalcValueType(signal.InferType().GetShape()));
+        return new a.TypeRef(CalcValueType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
@@ -1467,7 +1467,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef RequireKind()
     {
-        return new a.TypeRef(CalcType(signal.InferType().GetShape()));
+        return new a.TypeRef(CalcType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
@@ -1479,7 +1479,7 @@ public class GeneratorBySignal : ComputedExpression
     {
         // The signal is bound as s and passed to the generator helper. This script uses "\n" line
         // breaks, while the sampling-statistics scripts use "\r\n".
-        return "simulation.Bind(" + signal.EmitScript(env) + ", function(s) {\n  return simulation.Return (TranslationOptionModule.GeneratorBlockBySignal(s));\n})";
+        return "simulation.Bind(" + signal.ToScript(env) + ", function(s) {\n  return simulation.Return (TranslationOptionModule.GeneratorBlockBySignal(s));\n})";
     }
 
     /// <summary>
@@ -1527,7 +1527,7 @@ public class GeneratorBySignal : ComputedExpression
         {
             // The signal builder must implement IEmptySignal. Otherwise the cast fails as soon as
             // the generator builder is created.
-            signal = (d.IEmptySignal)s.signal.CreateCodeBuilder();
+            signal = (d.IEmptySignal)s.signal.CreateCodeExpression();
         }
 
         /// <summary>
@@ -1537,7 +1537,7 @@ public class GeneratorBySignal : ComputedExpression
         /// <param name="args">the arguments</param>
         public SignalGeneratorExpression(GeneratorBySignal s, System.CodeDom.CodeExpression[] args) : base()
         {
-            signal = (d.IEmptySignal)s.signal.CreateCodeBuilder(args);
+            signal = (d.IEmptySignal)s.signal.CreateCodeExpression(args);
         }
 
         /// <summary>
@@ -1592,7 +1592,7 @@ public class SmoothNBlock : ExpressionTranslator
     {
         // Outside a block, the smoothing collapses to its initial value, and the source, value and
         // order are not used.
-        return initial.Rewrite(sim);
+        return initial.Translate(sim);
     }
 
     /// <summary>
@@ -1678,7 +1678,7 @@ public class SplitBlock : ExpressionTranslator
     {
         // Outside a block, a split becomes the identity block, and the count and subordinate
         // computation are not used.
-        return new IdentityBlock().Rewrite(sim);
+        return new IdentityBlock().Translate(sim);
     }
 
     /// <summary>
@@ -1765,7 +1765,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
         System.Diagnostics.Trace.Assert(sim.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // The lazy rewrite keeps this node and rewrites only the storage operand. Its script and
         // code emitters then stay in use.
-        return new TransactStorageAverageHoldingTime(storage.RewriteLazy(sim));
+        return new TransactStorageAverageHoldingTime(storage.TranslateDirect(sim));
     }
 
     /// <summary>
@@ -1776,7 +1776,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     {
         // The lenient inference answers Nothing for anything that is not a storage, where the
         // strict version below raises an error. Both give Double for a storage.
-        if (a.ActionShape.IsStorage(storage.InferType().GetShape()))
+        if (a.ActionShape.IsStorage(storage.ResultKind().GetShape()))
         {
             return new a.TypeRef(a.ActionShape.Double);
         }
@@ -1792,7 +1792,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// <returns>the inferred type</returns>
     public override a.TypeRef RequireKind()
     {
-        if (a.ActionShape.IsStorage(storage.InferStrictType().GetShape()))
+        if (a.ActionShape.IsStorage(storage.RequireKind().GetShape()))
         {
             return new a.TypeRef(a.ActionShape.Double);
         }
@@ -1811,7 +1811,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     {
         // The doubled braces become single literal braces under string.Format, and {0} is the only
         // placeholder. The storage computation is bound first and its value passed on as r.
-        return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageAverageHoldingTimeBlockExpression (r));\n}})", storage.EmitScript(env));
+        return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.StorageAverageHoldingTimeBlockExpression (r));\n}})", storage.ToScript(env));
     }
 
     /// <summary>
@@ -1859,7 +1859,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
         {
             // The storage builder must implement IBlockStart. Otherwise the cast fails when this
             // builder is constructed, not when code is emitted.
-            storage = (d.IBlockStart)s.storage.CreateCodeBuilder();
+            storage = (d.IBlockStart)s.storage.CreateCodeExpression();
         }
 
         /// <summary>
@@ -1869,7 +1869,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
         /// <param name="args">the arguments</param>
         public StorageHoldingTimeExpression(TransactStorageAverageHoldingTime s, System.CodeDom.CodeExpression[] args) : base()
         {
-            storage = (d.IBlockStart)s.storage.CreateCodeBuilder(args);
+            storage = (d.IBlockStart)s.storage.CreateCodeExpression(args);
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace App.Expressions
 		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
-			return new ReferenceChanged(inner.RewriteLazy(unit));
+			return new ReferenceChanged(inner.TranslateDirect(unit));
 		}
 		
 		/// <summary>
@@ -38,7 +38,7 @@ namespace App.Expressions
 		/// </summary>
 		public override global::a.TypeRef ResultKind()
 		{
-			if (global::a.ActionShape.IsReference(inner.InferType().Shape()))
+			if (global::a.ActionShape.IsReference(inner.ResultKind().Shape()))
 			{
 				return new global::a.TypeRef(global::a.ActionShape.Signal);
 			}
@@ -47,7 +47,7 @@ namespace App.Expressions
 		
 		public override global::a.TypeRef RequireKind()
 		{
-			if (global::a.ActionShape.IsReference(inner.InferStrictType().Shape()))
+			if (global::a.ActionShape.IsReference(inner.RequireKind().Shape()))
 			{
 				return new global::a.TypeRef(global::a.ActionShape.Signal);
 			}
@@ -58,7 +58,7 @@ namespace App.Expressions
 		{
 			// Binds the reference to r and returns its change signal; the embedded newlines only
 			// lay out the script.
-			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationChangedBlockExpression (r));\n}})", inner.EmitScript(s));
+			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationChangedBlockExpression (r));\n}})", inner.ToScript(s));
 		}
 		
 		public override global::A.ValueExpression CreateCodeExpression()
@@ -91,7 +91,7 @@ namespace App.Expressions
 			{
 				// The argument's builder must be a ReferenceExpression; any other type throws
 				// InvalidCastException.
-				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeBuilder();
+				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeExpression();
 			}
 			
 			/// <summary>
@@ -99,7 +99,7 @@ namespace App.Expressions
 			/// </summary>
 			public ReferenceChangedCodeBuilder(ReferenceChanged owner, CodeExpression[] args)
 			{
-				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeBuilder(args);
+				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeExpression(args);
 			}
 			
 			#pragma warning disable 1591

@@ -26,13 +26,13 @@ namespace App.Expressions
 		public override global::C.Operand Translate(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
-			return new global::Initialization.ReferenceInit(inner.Rewrite(unit));
+			return new global::Initialization.ReferenceInit(inner.Translate(unit));
 		}
 		
 		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
-			return new ReferenceValue(inner.RewriteLazy(unit));
+			return new ReferenceValue(inner.TranslateDirect(unit));
 		}
 		#pragma warning restore 1591
 		
@@ -115,19 +115,19 @@ namespace App.Expressions
 		#pragma warning disable 1591
 		public override global::a.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef(CheckShape(inner.InferType().Shape()));
+			return new global::a.TypeRef(CheckShape(inner.ResultKind().Shape()));
 		}
 		
 		public override global::a.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef(RequireShape(inner.InferStrictType().Shape()));
+			return new global::a.TypeRef(RequireShape(inner.RequireKind().Shape()));
 		}
 		
 		public override string ToScript(string s)
 		{
 			// Binds the reference to r and returns its value; the embedded newlines only lay out
 			// the script.
-			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationValueBlockExpression (r));\n}})", inner.EmitScript(s));
+			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationValueBlockExpression (r));\n}})", inner.ToScript(s));
 		}
 		
 		public override global::A.ValueExpression CreateCodeExpression()
@@ -160,7 +160,7 @@ namespace App.Expressions
 			{
 				// The argument's builder must be a ReferenceExpression; any other type throws
 				// InvalidCastException.
-				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeBuilder();
+				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeExpression();
 			}
 			
 			/// <summary>
@@ -168,7 +168,7 @@ namespace App.Expressions
 			/// </summary>
 			public ReferenceValueCodeBuilder(ReferenceValue owner, CodeExpression[] args)
 			{
-				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeBuilder(args);
+				this.reference = (global::d.ReferenceExpression)owner.inner.CreateCodeExpression(args);
 			}
 			
 			#pragma warning disable 1591

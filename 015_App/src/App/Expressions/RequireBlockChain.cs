@@ -23,12 +23,12 @@ namespace App.Expressions
 		#pragma warning disable 1591
 		public override global::C.Operand Translate(global::a.EvalContext u)
 		{
-			return new RequireBlockChain (inner.Rewrite (u));
+			return new RequireBlockChain (inner.Translate (u));
 		}
 
 		public override global::C.Operand TranslateDirect(global::a.EvalContext u)
 		{
-			return new RequireBlockChain (inner.RewriteLazy (u));
+			return new RequireBlockChain (inner.TranslateDirect (u));
 		}
 
 		/// <summary>
@@ -61,12 +61,12 @@ namespace App.Expressions
 
 		public override global::a.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef (CheckShape (inner.InferType ().Shape ()));
+			return new global::a.TypeRef (CheckShape (inner.ResultKind ().Shape ()));
 		}
 
 		public override global::a.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef (RequireShape (inner.InferType ().Shape ()));
+			return new global::a.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
 		}
 		
 		/// <summary>
@@ -74,7 +74,7 @@ namespace App.Expressions
 		/// </summary>
 		public override string ToScript(string s)
 		{
-			return inner.EmitScript (s);
+			return inner.ToScript (s);
 		}
 		
 		public override global::A.ValueExpression CreateCodeExpression()
@@ -112,7 +112,7 @@ namespace App.Expressions
 			/// </summary>
 			public RequireBlockChainCodeBuilder(RequireBlockChain a)
 			{
-				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeBuilder ();
+				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeExpression ();
 			}
 			
 			/// <summary>
@@ -120,7 +120,7 @@ namespace App.Expressions
 			/// </summary>
 			public RequireBlockChainCodeBuilder(RequireBlockChain a, CodeExpression[] args)
 			{
-				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeBuilder (args);
+				this.inner = (global::d.CountExpressionBase)a.inner.CreateCodeExpression (args);
 			}
 			
 			/// <summary>

@@ -23,12 +23,12 @@ namespace App.Expressions
         public override global::C.Operand Translate(global::a.EvalContext x)
         {
             // Rewriting rebuilds the wrapper so the block requirement survives each visit.
-            return new RequireBlockExpression(Argument.Visit(x));
+            return new RequireBlockExpression(Argument.Translate(x));
         }
 
         public override global::C.Operand TranslateDirect(global::a.EvalContext x)
         {
-            return new RequireBlockExpression(Argument.VisitCore(x));
+            return new RequireBlockExpression(Argument.TranslateDirect(x));
         }
 
         private global::a.ActionShape ToBlockShape(global::a.ActionShape x)
@@ -47,17 +47,17 @@ namespace App.Expressions
 
         public override global::a.TypeRef ResultKind()
         {
-            return new global::a.TypeRef(ToBlockShape(Argument.ToBlock().GetShape()));
+            return new global::a.TypeRef(ToBlockShape(Argument.ResultKind().GetShape()));
         }
 
         public override global::a.TypeRef RequireKind()
         {
-            return new global::a.TypeRef(RequireBlockShape(Argument.ToBlock().GetShape()));
+            return new global::a.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
         }
 
         public override string ToScript(string x)
         {
-            return Argument.FormatName(x);
+            return Argument.ToScript(x);
         }
 
         public override global::A.ValueExpression CreateCodeExpression()
@@ -84,7 +84,7 @@ namespace App.Expressions
             {
                 // The argument's builder must derive from D. Any other builder makes this cast
                 // throw InvalidCastException.
-                Inner = (D)x.Argument.CreateBuilder();
+                Inner = (D)x.Argument.CreateCodeExpression();
             }
 
             /// <summary>
@@ -94,7 +94,7 @@ namespace App.Expressions
             {
                 // The same cast rule applies here. The code expressions are handed to the
                 // argument's builder.
-                Inner = (D)x.Argument.CreateBuilder(a);
+                Inner = (D)x.Argument.CreateCodeExpression(a);
             }
 
             public virtual CodeExpression BuildExpression()

@@ -127,7 +127,7 @@ namespace App.Functions
         {
             if (unit.GetContext().IsTransactSpace())
             {
-                return new RandomIntFunction(this.minValue, this.maxValue).Probe(unit);
+                return new RandomIntFunction(this.minValue, this.maxValue).Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace())
             {
                 return new App.Evaluation.ErrorMessage("The randomInt function can be used only on the top level of block computations");

@@ -40,7 +40,7 @@ namespace App.Queueing
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue operand is reduced in block form. The result stays an in-transaction
             // node, so its kind and evaluator still come from this class.
-            return new QueueContentInTransaction(queue.ReduceBlock(context));
+            return new QueueContentInTransaction(queue.TranslateDirect(context));
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef ResultKind()
         {
-            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            if (ActionShape.IsQueue(queue.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.IntShape);
             }
@@ -62,7 +62,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef RequireKind()
         {
-            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            if (ActionShape.IsQueue(queue.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.IntShape);
             }
@@ -79,7 +79,7 @@ namespace App.Queueing
                 "simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentBlockExpression (r));\n" +
                 "}})",
-                queue.ToBindingScript(label0));
+                queue.ToScript(label0));
         }
 
         public override ValueExpression CreateCodeExpression()
@@ -106,14 +106,14 @@ namespace App.Queueing
             {
                 // The cast throws InvalidCastException if the queue's evaluator is not a
                 // CodeBuilder.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression();
             }
 
             public QueueContentExpression(QueueContentInTransaction parent, CodeExpression[] indexExprs)
             {
                 // The index expressions go to the queue's evaluator, so the indexing applies to
                 // the queue, not to the content value.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression(indexExprs);
             }
 
             /// <summary>

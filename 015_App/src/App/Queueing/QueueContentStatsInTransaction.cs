@@ -39,7 +39,7 @@ namespace App.Queueing
         {
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue is reduced in block form; the node itself stays in-transaction.
-            return new QueueContentStatsInTransaction(queue.ReduceBlock(context));
+            return new QueueContentStatsInTransaction(queue.TranslateDirect(context));
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef ResultKind()
         {
-            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            if (ActionShape.IsQueue(queue.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.StatsShape);
             }
@@ -60,7 +60,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef RequireKind()
         {
-            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            if (ActionShape.IsQueue(queue.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.StatsShape);
             }
@@ -74,7 +74,7 @@ namespace App.Queueing
                 "simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentStatsBlockExpression (r));\n" +
                 "}})",
-                queue.ToBindingScript(label0));
+                queue.ToScript(label0));
         }
 
         public override ValueExpression CreateCodeExpression()
@@ -101,13 +101,13 @@ namespace App.Queueing
             {
                 // The cast throws InvalidCastException if the queue's evaluator is not a
                 // CodeBuilder.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression();
             }
 
             public QueueContentStatsExpression(QueueContentStatsInTransaction parent, CodeExpression[] indexExprs)
             {
                 // The index expressions are applied to the queue's evaluator.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression(indexExprs);
             }
 
             /// <summary>

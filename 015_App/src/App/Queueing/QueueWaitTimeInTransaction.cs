@@ -38,7 +38,7 @@ namespace App.Queueing
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue operand is reduced in block form; the node itself stays
             // in-transaction.
-            return new QueueWaitTimeInTransaction(queue.ReduceBlock(context));
+            return new QueueWaitTimeInTransaction(queue.TranslateDirect(context));
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef ResultKind()
         {
-            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            if (ActionShape.IsQueue(queue.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.StatsShape);
             }
@@ -59,7 +59,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef RequireKind()
         {
-            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            if (ActionShape.IsQueue(queue.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.StatsShape);
             }
@@ -73,7 +73,7 @@ namespace App.Queueing
                 "simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueWaitTimeBlockExpression (r));\n" +
                 "}})",
-                queue.ToBindingScript(label0));
+                queue.ToScript(label0));
         }
 
         public override ValueExpression CreateCodeExpression()
@@ -100,13 +100,13 @@ namespace App.Queueing
             {
                 // The cast throws InvalidCastException if the queue's evaluator is not a
                 // CodeBuilder.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression();
             }
 
             public QueueWaitTimeExpression(QueueWaitTimeInTransaction parent, CodeExpression[] indexExprs)
             {
                 // The index expressions are applied to the queue's evaluator.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression(indexExprs);
             }
 
             /// <summary>

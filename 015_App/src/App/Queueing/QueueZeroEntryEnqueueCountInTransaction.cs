@@ -39,7 +39,7 @@ namespace App.Queueing
             System.Diagnostics.Trace.Assert(context.CurrentSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Only the queue operand is reduced in block form. The result stays an in-transaction
             // node, so kind checks and evaluators still come from this class.
-            return new QueueZeroEntryEnqueueCountInTransaction(queue.ReduceBlock(context));
+            return new QueueZeroEntryEnqueueCountInTransaction(queue.TranslateDirect(context));
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef ResultKind()
         {
-            if (ActionShape.IsQueue(queue.OutputKind().GetShape()))
+            if (ActionShape.IsQueue(queue.ResultKind().GetShape()))
             {
                 return new TypeRef(ActionShape.IntShape);
             }
@@ -61,7 +61,7 @@ namespace App.Queueing
         /// </summary>
         public override TypeRef RequireKind()
         {
-            if (ActionShape.IsQueue(queue.RequireEntityKind().GetShape()))
+            if (ActionShape.IsQueue(queue.RequireKind().GetShape()))
             {
                 return new TypeRef(ActionShape.IntShape);
             }
@@ -76,7 +76,7 @@ namespace App.Queueing
                 "simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueZeroEntryEnqueueCountBlockExpression (r));\n" +
                 "}})",
-                queue.ToBindingScript(label0));
+                queue.ToScript(label0));
         }
 
         public override ValueExpression CreateCodeExpression()
@@ -103,14 +103,14 @@ namespace App.Queueing
             {
                 // The cast throws InvalidCastException if the queue's evaluator is not a
                 // CodeBuilder.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator();
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression();
             }
 
             public QueueZeroEntryEnqueueCountExpression(QueueZeroEntryEnqueueCountInTransaction parent, CodeExpression[] indexExprs)
             {
                 // The index expressions go to the queue's evaluator, so the indexing applies to
                 // the queue, not to the count.
-                this.Inner = (CodeBuilder)parent.queue.CreateEvaluator(indexExprs);
+                this.Inner = (CodeBuilder)parent.queue.CreateCodeExpression(indexExprs);
             }
 
             /// <summary>

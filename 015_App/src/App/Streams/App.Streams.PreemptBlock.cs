@@ -227,7 +227,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new QueueContentExpression(this.queue.Probe(unit));
+            return new QueueContentExpression(this.queue.Gradient(unit));
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.SizedNested));
             } else
@@ -251,7 +251,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.SizedNested));
             } else
@@ -268,7 +268,7 @@ namespace App.Streams
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentBlockExpression (r));\n" +
-                "}})", new object[] { this.queue.ToScript(indent) }));
+                "}})", new object[] { this.queue.Describe(indent) }));
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new QueueContentStatsExpression(this.queue.Probe(unit));
+            return new QueueContentStatsExpression(this.queue.Gradient(unit));
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -407,7 +407,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -423,7 +423,7 @@ namespace App.Streams
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueContentStatsBlockExpression (r));\n" +
-                "}})", new object[] { this.queue.ToScript(indent) }));
+                "}})", new object[] { this.queue.Describe(indent) }));
         }
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
@@ -623,7 +623,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new QueueEnqueueCountExpression(this.queue.Probe(unit));
+            return new QueueEnqueueCountExpression(this.queue.Gradient(unit));
         }
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.SizedNested));
             } else
@@ -645,7 +645,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.SizedNested));
             } else
@@ -661,7 +661,7 @@ namespace App.Streams
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueEnqueueCountBlockExpression (r));\n" +
-                "}})", new object[] { this.queue.ToScript(indent) }));
+                "}})", new object[] { this.queue.Describe(indent) }));
         }
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
@@ -801,7 +801,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new QueueNonZeroEntryWaitTimeExpression(this.queue.Probe(unit));
+            return new QueueNonZeroEntryWaitTimeExpression(this.queue.Gradient(unit));
         }
 
         /// <summary>
@@ -810,7 +810,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -821,7 +821,7 @@ namespace App.Streams
 
         public override Core2.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -838,7 +838,7 @@ namespace App.Streams
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueNonZeroEntryWaitTimeBlockExpression (r));\n" +
-                "}})", new object[] { this.queue.ToScript(indent) }));
+                "}})", new object[] { this.queue.Describe(indent) }));
         }
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
@@ -930,7 +930,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new QueueWaitTimeExpression(this.queue.Probe(unit));
+            return new QueueWaitTimeExpression(this.queue.Gradient(unit));
         }
 
         /// <summary>
@@ -938,7 +938,7 @@ namespace App.Streams
         /// </summary>
         public override Core2.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeType().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -949,7 +949,7 @@ namespace App.Streams
 
         public override Core2.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.AnalyzeTypeStrict().Options()))
+            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
                 return (new Core2.Marker(Core2.TypeMask.LazyNested));
             } else
@@ -965,7 +965,7 @@ namespace App.Streams
         {
             return (String.Format("simulation.Bind({0}, function(r) {{\n" +
                 "  return simulation.Return (TranslationOptionModule.QueueWaitTimeBlockExpression (r));\n" +
-                "}})", new object[] { this.queue.ToScript(indent) }));
+                "}})", new object[] { this.queue.Describe(indent) }));
         }
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)

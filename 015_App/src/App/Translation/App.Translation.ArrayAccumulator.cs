@@ -255,6 +255,7 @@ namespace App.Translation
 		/// <summary>Represents a definition of an array item that corresponds to the specified index.</summary>
 		public partial class ArrayElementAccess : global::Translation.ComputationBase
 		{
+			private global::C.Operand byw;
 			private int byv;
 			/// <summary>Initializes a new instance of the class.</summary>
 			/// <param name="arrayAccumulator">The array accumulator description</param>

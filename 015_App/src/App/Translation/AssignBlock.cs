@@ -189,6 +189,7 @@ namespace App.Translation
 		/// Represents translation settings for the 'assign' computations.
 		/// </summary>
 		protected partial class AssignPlan : ISubtractOperator, ICodeGenerator {
+			private global::Core.ICodeGenerator computationExpression;
 			private global::CacheMetricExpressions.IFloorOperator referenceExpression;
 			private global::Core2.TypeMask referenceType;
 			private global::App.Translation.AssignBlock box;

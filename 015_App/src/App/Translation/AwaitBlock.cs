@@ -134,6 +134,7 @@ namespace App.Translation
 		/// Represents translation settings for the ⟪await⟫ computations.
 		/// </summary>
 		protected partial class AwaitPlan : ISubtractOperator, ICodeGenerator {
+			private string valueName;
 			public AwaitPlan (AwaitBlock box, SimulationCodeTypes space) {
 				// The computation must be a CacheMetricExpressions.ExpressionBase, otherwise this
 				// cast throws. valueName may be null and is passed on unchanged.

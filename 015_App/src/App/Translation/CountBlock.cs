@@ -5,6 +5,8 @@ namespace App.Translation
 	/// </summary>
 	public partial class CountBlock: global::Translation.ComputationBase
 	{
+		private global::C.Operand operand;
+		private global::a.EvalContext unit;
 		/// <summary>
 		/// Represents the operation.
 		/// </summary>
@@ -59,13 +61,13 @@ namespace App.Translation
 
 		public override C.ExpressionNode Generate (a.EvalContext unit)
 		{
-			return new global::Blocks2.ForwardBuilder ().Instantiate (unit);
+			return new global::Blocks2.ForwardBuilder ().Generate (unit);
 		}
 
 		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
 		{
 			// The new block and its operand are bound to the same unit.
-			return new CountBlock (unit, this.operand.Bind (unit));
+			return new CountBlock (unit, this.operand.Translate (unit));
 		}
 
 		/// <summary>

@@ -2,6 +2,8 @@ namespace App.Translation
 {
 	public partial class FacilityTotalWaitTime : global::Translation.ComputationBase
 	{
+		private global::C.Operand cip;
+		private global::a.EvalContext cio;
 		/// <summary>
 		/// Only Advance calls this, to tie the copy to a unit; the public constructor leaves cio
 		/// null.
@@ -30,7 +32,7 @@ namespace App.Translation
 			// The argument plays no part here: the statistic is replaced by a wrapper around the
 			// double constant 0.0, and that wrapper is then resolved in the same unit.
 			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::StreamAndUnlinkExpressions.DoubleConstant (0.0)));
-			return tmp.Resolve (unit);
+			return tmp.Generate (unit);
 		}
 		
 		/// <summary>

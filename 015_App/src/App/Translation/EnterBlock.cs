@@ -49,7 +49,7 @@ namespace App.Translation
         /// </summary>
         public override ExpressionNode Generate(EvalContext env)
         {
-            return new ForwardBuilder().CopyIntoSpace(env);
+            return new ForwardBuilder().Generate(env);
         }
 
         /// <summary>

@@ -201,6 +201,7 @@ namespace App.Translation
 		/// </summary>
 		protected class InterruptedCodeBuilder : ArgumentExpression, ValueExpression
 		{
+			private global::a.EvalContext fContext;
 			public InterruptedCodeBuilder (FacilityInterruptedExpression expr)
 			{
 				// The builder copies only the context, so one created before Specialize carries

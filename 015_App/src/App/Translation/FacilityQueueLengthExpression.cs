@@ -200,6 +200,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthCodeBuilder : ArgumentExpression, ValueExpression
 		{
+			private global::a.EvalContext fContext;
 			public QueueLengthCodeBuilder (FacilityQueueLengthExpression expr)
 			{
 				// Only the context is copied into the builder; the three getters pass nothing else

@@ -205,6 +205,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthStatsCodeBuilder : CodeBuilderStatsBase, ValueExpression
 		{
+			private global::a.EvalContext fContext;
 			/// <summary>
 			/// Unlike the other facility builders, this one derives from CodeBuilderStatsBase
 			/// rather than ArgumentExpression and declares only GetValueExpression itself; it

@@ -201,6 +201,7 @@ namespace App.Translation
 		/// </summary>
 		protected class TotalHoldingTimeCodeBuilder : ArgumentExpression, ValueExpression
 		{
+			private global::a.EvalContext fContext;
 			public TotalHoldingTimeCodeBuilder (FacilityTotalHoldingTimeExpression expr)
 			{
 				// Only the context reaches the builder, so a builder made from an unspecialized

@@ -159,6 +159,7 @@ namespace Translation.Blocks
 
 		protected partial class AwaitCodeExpression : ILengthAccess, CodeExpressionResult
 		{
+			private string fieldName;
 			public AwaitCodeExpression (AwaitBlock block)
 			{
 				// The signal's call result must give unit access, or the cast throws.

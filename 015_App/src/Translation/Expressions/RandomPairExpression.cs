@@ -2,6 +2,8 @@ namespace Translation.Expressions
 {
 	public partial class RandomPairExpression : Blocks2.SingleSpaceExpression
 	{
+		private global::C.Operand csg;
+		private global::C.Operand csf;
 		/// <summary>
 		/// Only the resolve methods call this, and they pass operands already resolved against the
 		/// given context.

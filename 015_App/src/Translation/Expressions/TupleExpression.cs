@@ -49,7 +49,7 @@ namespace Translation.Expressions
 			var items2 = new Expression [items.Length];
 			for (int i = 0; i < items.Length; i++) 
 			{
-				items2[i] = items [i].Specialize (unit);
+				items2[i] = items [i].Derivative (unit);
 			}
 			return new TupleExpression (unit, items2);
 		}
