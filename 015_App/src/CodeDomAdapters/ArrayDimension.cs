@@ -85,7 +85,7 @@ namespace CodeDomAdapters
         /// This gives the element count for local dimension index as upper - lower + 1, since both
         /// bounds are inclusive; bounds 1..10 give 10.
         /// </summary>
-        public CodeExpression GetLength(SimulationCodeTypes types, int index)
+        public CodeExpression RenderSigned(SimulationCodeTypes types, int index)
         {
             CodeExpression lowerBoundExpression = Render(types, index);
             CodeExpression upperBoundExpression = RenderIndexed(types, index);
@@ -120,7 +120,7 @@ namespace CodeDomAdapters
             CodeExpression resultExpression = new CodePrimitiveExpression(1);
             for (int i = 0; i < SubRank; i++)
             {
-                resultExpression = new CodeBinaryOperatorExpression(resultExpression, CodeBinaryOperatorType.Multiply, GetLength(types, i));
+                resultExpression = new CodeBinaryOperatorExpression(resultExpression, CodeBinaryOperatorType.Multiply, RenderSigned(types, i));
             }
             return resultExpression;
         }
@@ -453,7 +453,7 @@ namespace CodeDomAdapters
         /// This loops only over this node's own dimensions, at global indices Depth - SubRank up to
         /// Depth - 1, and yields index variables named to match.
         /// </summary>
-        public StatementBlock BuildSubRankLoopNest(SimulationCodeTypes types)
+        public StatementBlock DefineAll(SimulationCodeTypes types)
         {
             Trace.Assert(SubRank > 0, "this.SubRank > 0");
 

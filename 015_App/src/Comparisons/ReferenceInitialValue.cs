@@ -182,7 +182,7 @@ namespace Comparisons
 			/// </summary>
 			/// <param name="codeTypes">The code types of the evaluation model.</param>
 			/// <returns>The code expression.</returns>
-			public virtual CodeExpression BuildDefaultCode(SimulationCodeTypes codeTypes)
+			public virtual CodeExpression GetPointerExpression(SimulationCodeTypes codeTypes)
 			{
 				return InitialValueCodeWriter.CreateInitialValue(codeTypes, operand);
 			}

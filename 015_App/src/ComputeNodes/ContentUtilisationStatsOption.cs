@@ -215,7 +215,7 @@ namespace ComputeNodes {
 			/// Returns the statistics expression.
 			/// </summary>
 			/// <param name="u">The code types.</param>
-			public virtual CodeExpression BuildGetter(SimulationCodeTypes u) {
+			public virtual CodeExpression GetPointerExpression(SimulationCodeTypes u) {
 				return StorageContentCodeGen.GetContentStatsExpression(u, this.Unit);
 			}
 

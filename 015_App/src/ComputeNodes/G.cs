@@ -16,7 +16,7 @@ namespace ComputeNodes
 			this.first = first;
 			this.second = second;
 		}
-		protected override global::CodeDomAdapters.CodeGenerator Build()
+		protected override global::CodeDomAdapters.CodeGenerator CreateInstance()
 		{
 			return new global::Scoping.w(this.first, this.second);
 		}
@@ -34,7 +34,7 @@ namespace ComputeNodes
 			this.first = first;
 			this.second = second;
 		}
-		protected override global::CodeDomAdapters.CodeGenerator BuildParam()
+		protected override global::CodeDomAdapters.CodeGenerator CreateParamInstance()
 		{
 			return new global::Scoping.x(this.first, this.second);
 		}
@@ -88,7 +88,7 @@ namespace ComputeNodes
 			}
 			return base.Gradient(unit);
 		}
-		protected override global::CodeDomAdapters.CodeGenerator BuildOptional()
+		protected override global::CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
 			// azu comes from the base class; a null value selects the two-argument generator.
 			if (this.azu == null)

@@ -249,7 +249,7 @@ namespace ComputeNodes
 			/// </summary>
 			/// <param name="codeTypes">The simulation code types.</param>
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
-			public virtual CodeExpression CreateReadExpression(SimulationCodeTypes codeTypes)
+			public virtual CodeExpression GetPointerExpression(SimulationCodeTypes codeTypes)
 			{
 				return QueueCountStatsHelper.GenerateDelayValue (codeTypes, this.parentOptions);
 			}

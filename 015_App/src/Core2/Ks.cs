@@ -91,6 +91,8 @@ namespace Core2
 		global::Core2.DataUnit Find(global::Core2.UnitKey key);
 		global::Core2.DataUnit Lookup(string name);
 		global::Core2.DataUnit Lookup(global::Core2.UnitKey key);
+		global::Core2.DataUnit b(string name) => Lookup(name);
+		global::Core2.DataUnit CreateUnit(string name) => Lookup(name);
 		global::Core2.ITermEnumerator GetTermEnumerator();
 		System.Collections.IEnumerator GetEnumerator2();
 	}

@@ -11,17 +11,17 @@ public class ResourceStrings
     /// <summary>
     /// The order of the fields does not follow the order of the TokenKind values they read.
     /// </summary>
-    public static readonly string FirstString = global::Core.TokenText.GetText(global::Core.TokenKind.Value2);
+    public static readonly string FirstString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value2);
 
-    public static readonly string SecondString = global::Core.TokenText.GetText(global::Core.TokenKind.Value3);
+    public static readonly string SecondString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value3);
 
-    public static readonly string ThirdString = global::Core.TokenText.GetText(global::Core.TokenKind.Value1);
+    public static readonly string ThirdString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value1);
 
-    public static readonly string FourthString = global::Core.TokenText.GetText(global::Core.TokenKind.Value4);
+    public static readonly string FourthString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value4);
 
-    public static readonly string FifthString = global::Core.TokenText.GetText(global::Core.TokenKind.Value5);
+    public static readonly string FifthString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value5);
 
-    public static readonly string SixthString = global::Core.TokenText.GetText(global::Core.TokenKind.Value6);
+    public static readonly string SixthString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value6);
 
-    public static readonly string SeventhString = global::Core.TokenText.GetText(global::Core.TokenKind.Value107);
+    public static readonly string SeventhString = global::Core.KeywordTable.GetKeyword(global::Core.TokenKind.Value107);
 }

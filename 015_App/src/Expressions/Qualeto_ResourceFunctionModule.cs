@@ -423,7 +423,7 @@ namespace Expressions {
                 this.Source = (ValueWrapper) owner .Func .CreateIndexedExpression (types, args);
             }
 
-            public virtual CodeExpression GenerateContentStats (SimulationCodeTypes types) {
+            public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types) {
                 return ContentStatsExpression.BuildContentStats (types, this.Source);
             }
         }
@@ -614,7 +614,7 @@ namespace Expressions {
                 this.Source = (ValueWrapper) owner .Func .CreateIndexedExpression (types, args);
             }
 
-            public virtual CodeExpression GenerateUtilisationStats (SimulationCodeTypes types) {
+            public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types) {
                 return ContentUtilisationStatsExpression.BuildContentUtilisationStats (types, this.Source);
             }
         }

@@ -192,7 +192,7 @@ namespace Expressions {
         return PointReadInvokeCode.BuildPointReadInvokeExpression(ctx, this.inner);
       }
       
-      public virtual System.CodeDom.CodeExpression BuildLocation(SimulationCodeTypes ctx) {
+      public virtual System.CodeDom.CodeExpression GetPointerExpression(SimulationCodeTypes ctx) {
         return PointReadInvokeCode.BuildPointReadInvokeExpression(ctx, this.inner);
       }
       

@@ -264,7 +264,7 @@ namespace App.Blocks
 			}
 			
 			///<summary>Generate the expression.</summary>
-			public virtual CodeExpression GenerateUpdateExpression (SimulationCodeTypes types)
+			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types)
 			{
 				return ExpressionCodeBuilder.ToPlainExpression (types, this._unit);
 			}

@@ -54,7 +54,7 @@ namespace App.Blocks
 			/// <summary>
 			/// Return the expression that creates a queue length statistics.
 			/// </summary>
-			public virtual CodeExpression ToCodeExpression (SimulationCodeTypes codeTypes)
+			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes codeTypes)
 			{
 				return QueueCountStatsGenerator.GenerateDelayValue (codeTypes, this.Scope);
 			}

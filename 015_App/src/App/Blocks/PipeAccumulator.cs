@@ -226,7 +226,7 @@ namespace App.Blocks
                 return PipeEmitter.CreateAlternative(types, args, owner.descr);
             }
 
-            public virtual CodeExpression GenerateAccumulatorScalar(SimulationCodeTypes types)
+            public virtual CodeExpression GetCountExpression(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
@@ -235,7 +235,7 @@ namespace App.Blocks
                 return PipeEmitter.CreateMixed(types, args, owner.descr);
             }
 
-            public virtual CodeExpression GenerateAccumulatorCondition(SimulationCodeTypes types, bool flag)
+            public virtual CodeExpression GetOptionalExpression(SimulationCodeTypes types, bool flag)
             {
                 if (! HasArgs)
                 {

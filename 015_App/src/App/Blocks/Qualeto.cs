@@ -243,7 +243,7 @@ namespace App.Blocks {
 				Scope = p.scope;
 			}
 
-			public virtual CodeExpression GenerateMain (SimulationCodeTypes context) {
+			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes context) {
 				return QueueLengthStatsGenerator.GenerateDelayValue (context, Scope);
 			}
 

@@ -194,7 +194,7 @@ namespace App.Blocks
                 this.containerUnit = owner.containerUnit;
             }
 
-            public virtual CodeExpression ToCodeExpression(SimulationCodeTypes types)
+            public virtual CodeExpression GetPointerExpression(SimulationCodeTypes types)
             {
                 return ContentStatsCodeGen.GenerateDelayValue(types, this.containerUnit);
             }

@@ -148,7 +148,7 @@ namespace App.Expressions
 		/// </summary>
 		public void CopyTo(Array array, int index)
 		{
-			ICursor enumerator = GetEnumerator();
+			ICursor enumerator = GetCursor();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -167,7 +167,7 @@ namespace App.Expressions
 			}
 		}
 
-		public ICursor GetEnumerator()
+		public ICursor GetCursor()
 		{
 			return new LinkedCollectionEnumerator(this);
 		}

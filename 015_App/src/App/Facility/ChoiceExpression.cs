@@ -100,7 +100,7 @@ namespace App.Facility {
 				itemCode = (IRoundOperator)(object)owner.item.CreateIndexedExpression(types, indices);
 				this.timeCode = (IRoundOperator)(object)owner.time.CreateIndexedExpression(types, indices);
 			}
-			public virtual System.CodeDom.CodeExpression ToCodeExpression(SimulationCodeTypes types) {
+			public virtual System.CodeDom.CodeExpression GetPointerExpression(SimulationCodeTypes types) {
 				// Arguments are passed in the order stats, item, time.
 				return SumAddGenerator.CreateAddThreeCall(types, this.statsCode, itemCode, this.timeCode);
 			}

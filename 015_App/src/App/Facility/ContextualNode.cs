@@ -24,6 +24,11 @@ public abstract class ContextualNode : ComputationFunction
 	}
 
 	/// <summary>
+	/// The generator that the node stands for where it is applied.
+	/// </summary>
+	protected abstract CodeGenerator CreateOptionalInstance();
+
+	/// <summary>
 	/// Relies on CreateOptionalInstance, which subclasses supply.
 	/// </summary>
 	public override Expression Derivative(DataUnit context)

@@ -7,6 +7,13 @@ namespace App.Facility
     /// </summary>
     public abstract class DelegatingProcess : App.Expressions.ComputationFunction
     {
+        /// <summary>
+        /// The generator of the process's parameter.
+        /// </summary>
+        protected abstract CodeDomAdapters.CodeGenerator CreateParamInstance();
+
+        protected CodeDomAdapters.CodeGenerator Z() => CreateParamInstance();
+
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             return App.Streams.ParameterComputation.Apply(ba, Z());

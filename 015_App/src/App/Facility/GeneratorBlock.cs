@@ -12,6 +12,13 @@ namespace App.Facility
         private static long counter = 1L;
 
         /// <summary>
+        /// The generator that the block runs.
+        /// </summary>
+        protected abstract CodeDomAdapters.CodeGenerator CreateInstance();
+
+        protected CodeDomAdapters.CodeGenerator y() => CreateInstance();
+
+        /// <summary>
         /// Needs a transact scope in the context; any other context throws
         /// InvalidOperationException.
         /// </summary>

@@ -17,7 +17,7 @@ namespace App.Functions
         /// The compiled block gets the bounds as unevaluated expressions, so it reads them again
         /// each time it runs.
         /// </summary>
-        protected override CodeDomAdapters.CodeGenerator CreateCompiledBlock()
+        protected override CodeDomAdapters.CodeGenerator CreateInstance()
         {
             return new global::Random.RandomBlock(this.minValue, this.maxValue);
         }
@@ -41,7 +41,7 @@ namespace App.Functions
         /// <summary>
         /// Same pattern as RandomFunction, but builds the integer block.
         /// </summary>
-        protected override CodeDomAdapters.CodeGenerator CreateCompiledBlock()
+        protected override CodeDomAdapters.CodeGenerator CreateInstance()
         {
             return new global::Random.RandomIntBlock(this.minValue, this.maxValue);
         }
@@ -65,7 +65,7 @@ namespace App.Functions
         /// <summary>
         /// The parameter form gets its generator from CreateCompiledParam rather than from a block.
         /// </summary>
-        protected override CodeDomAdapters.CodeGenerator CreateCompiledParam()
+        protected override CodeDomAdapters.CodeGenerator CreateParamInstance()
         {
             return new global::Random.RandomIntParamExpression(this.minValue, this.maxValue);
         }
@@ -142,7 +142,7 @@ namespace App.Functions
         /// A null generator selects the two-argument expression. Otherwise the generator is passed
         /// as the third argument.
         /// </summary>
-        protected override CodeDomAdapters.CodeGenerator CreateCompiledExpression()
+        protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
         {
             if (this.generator == null)
             {
@@ -181,7 +181,7 @@ namespace App.Functions
         /// Compiles to a parameter expression over the same bounds, mirroring
         /// RandomIntParamFunction for the non-integer case.
         /// </summary>
-        protected override CodeDomAdapters.CodeGenerator CreateCompiledParam()
+        protected override CodeDomAdapters.CodeGenerator CreateParamInstance()
         {
             return new global::Random.RandomParamExpression(this.minValue, this.maxValue);
         }

@@ -30,7 +30,7 @@ namespace App.Functions
         /// <summary>
         /// The plain block form builds a PoissonBlock from the mean.
         /// </summary>
-        protected override CodeGenerator CreateDistribution()
+        protected override CodeGenerator CreateInstance()
         {
             return new PoissonBlock(this.mean);
         }
@@ -62,7 +62,7 @@ namespace App.Functions
         /// <summary>
         /// The parameter form builds a PoissonParamSource from the mean.
         /// </summary>
-        protected override CodeGenerator CreateParamDistribution()
+        protected override CodeGenerator CreateParamInstance()
         {
             return new PoissonParamSource(this.mean);
         }
@@ -129,7 +129,7 @@ namespace App.Functions
             return base.Gradient(unit);
         }
 
-        protected override CodeGenerator CreateDistribution()
+        protected override CodeGenerator CreateOptionalInstance()
         {
             // With no second argument the one-argument source is used; otherwise the second
             // argument is passed as well.

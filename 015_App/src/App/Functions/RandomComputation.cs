@@ -81,7 +81,7 @@ namespace App.Functions
     /// Specifies the compilation result.
     /// </summary>
     /// <returns>A new random source bounded by the lower and upper bounds.</returns>
-    protected override CodeGenerator CreateComputation()
+    protected override CodeGenerator CreateOptionalInstance()
     {
       // Context is null when the two-argument constructor was used; the generated source then
       // takes no context argument.

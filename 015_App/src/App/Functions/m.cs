@@ -20,7 +20,7 @@ namespace App.Functions
 		}
 
 		/// <summary>Gets the generator.</summary>
-		protected override CodeGenerator CreateCompiled()
+		protected override CodeGenerator CreateInstance()
 		{
 			// Mean and deviation are passed on unevaluated; the generator receives the expressions
 			// themselves.
@@ -49,7 +49,7 @@ namespace App.Functions
 		}
 
 		/// <summary>Gets the generator.</summary>
-		protected override CodeGenerator CreateCompiledParam()
+		protected override CodeGenerator CreateParamInstance()
 		{
 			return new NormalParam(mean, deviation);
 		}
@@ -118,7 +118,7 @@ namespace App.Functions
 		}
 
 		/// <summary>Gets the generator.</summary>
-		protected override CodeGenerator CreateBlockCompiled()
+		protected override CodeGenerator CreateOptionalInstance()
 		{
 			// Without a source term the two-argument generator is built; with one, the source is
 			// passed as a third argument.

@@ -443,7 +443,7 @@ namespace App.Streams
 
             public ContentStatsEvaluation(QueueContentStatsExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression ToStatsCode(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentStatsInvokeBuilder.BuildContentStatsInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression GetPointerExpression(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentStatsInvokeBuilder.BuildContentStatsInvoke(types, this.queueGenerator); }
         }
 
         public override String ToString()

@@ -457,7 +457,7 @@ namespace App.Streams
             /// <summary>
             /// Generate the statistics expression.
             /// </summary>
-            public virtual CodeExpression BuildStats (SimulationCodeTypes types)
+            public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types)
             {
 				// The chain generator is fixed at construction, so every call builds from the same
 				// ILogOperator.

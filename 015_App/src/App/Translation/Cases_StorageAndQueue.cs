@@ -755,7 +755,7 @@ namespace App.Translation {
       /// Generates an assignment statement for the supplied code generation context.
       /// </summary>
       /// <param name="context">the context used for the code generation</param>
-      public virtual CodeExpression BuildCall(SimulationCodeTypes context) 
+      public virtual CodeExpression GetUncheckedExpression(SimulationCodeTypes context) 
       {
         // A null args selects the plain field reference, and any array selects the indexed one.
         // The same split is used by the other invokers in this file.

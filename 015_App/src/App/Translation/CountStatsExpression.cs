@@ -203,7 +203,7 @@ namespace App.Translation {
 			/// <summary>
 			/// Returns an expression of the count statistics.
 			/// </summary>
-			public virtual CodeExpression GenerateCountStats (SimulationCodeTypes types)
+			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types)
 			{
 				return FacilityCountStatsCodeBuilder.CreateExpression (types, _unit);
 			}

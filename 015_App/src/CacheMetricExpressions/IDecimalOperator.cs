@@ -1,0 +1,13 @@
+using System.CodeDom;
+using Core2;
+
+namespace CacheMetricExpressions
+{
+	/// <summary>
+	/// Renders a decimal number.
+	/// </summary>
+	public interface IDecimalOperator : global::Core.ICodeGenerator
+	{
+		CodeExpression GetDecimalExpression (SimulationCodeTypes types);
+	}
+}

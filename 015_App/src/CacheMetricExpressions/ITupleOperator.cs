@@ -1,0 +1,13 @@
+using System.CodeDom;
+using Core2;
+
+namespace CacheMetricExpressions
+{
+	/// <summary>
+	/// Renders a tuple of values.
+	/// </summary>
+	public interface ITupleOperator : global::Core.ICodeGenerator
+	{
+		CodeExpression GetTupleExpression (SimulationCodeTypes types);
+	}
+}

@@ -1,0 +1,13 @@
+using System.CodeDom;
+using Core2;
+
+namespace CacheMetricExpressions
+{
+	/// <summary>
+	/// Renders the type of a value.
+	/// </summary>
+	public interface ITypeOfOperator : global::Core.ICodeGenerator
+	{
+		CodeExpression GetTypeOfExpression (SimulationCodeTypes types);
+	}
+}

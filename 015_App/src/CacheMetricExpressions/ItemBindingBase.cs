@@ -1,0 +1,15 @@
+using System.CodeDom;
+using Core2;
+
+namespace CacheMetricExpressions
+{
+	/// <summary>
+	/// Renders a counted item and the test whether it is present.
+	/// </summary>
+	public interface ItemBindingBase : global::Core.ICodeGenerator
+	{
+		CodeExpression GetCountExpression (SimulationCodeTypes types);
+
+		CodeExpression GetOptionalExpression (SimulationCodeTypes types, bool flag);
+	}
+}
