@@ -342,5 +342,7 @@ namespace Core
         /// </summary>
         public static readonly ScopeKeyword Time = new ScopeKeyword("time");
         public static readonly ScopeKeyword Undefined = new ScopeKeyword("undefined");
+
+        public static readonly ScopeKeyword Empty = Undefined;
     }
 }

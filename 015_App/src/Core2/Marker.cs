@@ -1,6 +1,7 @@
 using System;
 using CodeDomAdapters;
 using Core;
+using Region = Core.ScopeKeyword;
 
 namespace Core2
 {

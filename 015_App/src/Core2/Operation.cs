@@ -9,11 +9,11 @@ namespace Core2
 /// </summary>
 public abstract class Operation
 {
-	public abstract Operation Negate { get; }
+	public abstract Operation Negate();
 
 	public abstract Expression Evaluate(Marker y, DataUnit v);
 
-	public abstract Direction Result { get; }
+	public abstract Direction Result();
 
 	/// <summary>
 	/// These static fields are single shared instances and are used as tags by the OptionValue to

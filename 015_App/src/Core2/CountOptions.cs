@@ -1,0 +1,9 @@
+namespace Core2
+{
+	/// <summary>
+	/// A part of the model graph: a unit, an expression or a code generator.
+	/// </summary>
+	public interface CountOptions<T>
+	{
+	}
+}
