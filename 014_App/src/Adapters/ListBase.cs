@@ -366,7 +366,7 @@ namespace Adapters
 		/// </summary>
 		public int IndexOfState(IRecordNotifier parameter)
 		{
-			return IndexOfItem(parameter.Owner, parameter);
+			return IndexOfItem(parameter.Owner(), parameter);
 		}
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace Adapters
 			// removal can reinsert a node that is leaving the tree.
 			item.RemoveUpdated (SpatialSet_InvalidateBounds);
 			item.RemoveChanged (SpatialSet_InvalidateDepth);
-			IDictionary memberships = item.Handlers;
+			IDictionary memberships = item.Handlers();
 			// The cast throws if the item was never attached, because then the lookup finds no
 			// node; count is only lowered after the node has been detached.
 			tree.DetachNode ((Hosting.TreeNode)memberships [this]);
@@ -99,7 +99,7 @@ namespace Adapters
         /// </summary>
 		private void SpatialSet_InvalidateBounds (Object sender, EventArgs e)
 		{
-			IDictionary memberships = ((INotifySource)sender).Handlers;
+			IDictionary memberships = ((INotifySource)sender).Handlers();
 			// Detaches the node and inserts it again by its new bounds; the same node object is
 			// reused, so the entry in Handlers stays valid.
 			tree.Reinsert ((Hosting.TreeNode)memberships [this]);
@@ -138,7 +138,7 @@ namespace Adapters
 		/// </summary>
         public bool Matches (INotifySource item)
 		{
-			return item.Handlers.Contains (this);
+			return item.Handlers().Contains (this);
 		}
 		
         /// <summary>
@@ -352,7 +352,7 @@ namespace Adapters
 					// Moves toward the end while the item has lower depth than its next neighbour;
 					// equal depths stop the move, so items of equal depth keep the order they came
 					// in.
-					if (item.Count < next.Count) {
+					if (item.Count() < next.Count) {
 						list [index] = next;
 						list [index + 1] = item;
 						index++;
@@ -365,7 +365,7 @@ namespace Adapters
 					// Moves toward the front while the item has higher depth than its previous
 					// neighbour. For example, with depths 5, 3, 1 where the 1 becomes 4, the item
 					// swaps once with the 3 and stops at the 5.
-					if (item.Count > previous.Count) {
+					if (item.Count() > previous.Count) {
 						list [index] = previous;
 						list [index - 1] = item;
 						index--;
@@ -443,7 +443,7 @@ namespace Adapters
 					else
 						index++;
 					INotifySource item = (INotifySource)list [index];
-					RectangleD itemBounds = item.Bounds;
+					RectangleD itemBounds = item.Bounds();
                     // Overlap test on the two ranges; rectangles that only touch at an edge count
                     // as overlapping, because the comparison is strict.
                     double left = Math.Max (bounds.GetLeft (), itemBounds.GetLeft ());
@@ -499,7 +499,7 @@ namespace Adapters
 					else
 						index++;
 					INotifySource item = (INotifySource)list [index];
-					RectangleD bounds = item.Bounds;
+					RectangleD bounds = item.Bounds();
 					// A point on the edge of the bounds counts as inside.
 					if (bounds.GetLeft () > point.GetX ())
 						continue;

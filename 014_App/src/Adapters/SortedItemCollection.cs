@@ -645,7 +645,7 @@ namespace Adapters
 			// The old priority comes from Item() and the new one from EndIndex(). The key is
 			// passed as both the old and new name because it has not changed.
 			int oldPriority = e.Item();
-			int newPriority = e.EndIndex();
+			int newPriority = e.EndIndex;
 
 			UpdatePosition(item, oldPriority, newPriority, ((IRecordNotifier)item).Owner(), ((IRecordNotifier)item).Owner());
 		}
@@ -663,7 +663,7 @@ namespace Adapters
 			int oldPriority = item.Priority();
 			int newPriority = item.Priority();
 			VersionedName oldKey = e.Item();
-			VersionedName newKey = e.NewKey();
+			VersionedName newKey = e.NewKey;
 
 			UpdatePosition(item, oldPriority, newPriority, oldKey, newKey);
 		}

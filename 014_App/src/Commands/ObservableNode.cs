@@ -275,8 +275,8 @@ namespace Commands
 		/// </summary>
 		private ItemMovedArgs CreateSectionChange(PairChangeEventArgs aa) 
 		{
-			ChangeTracker bb = SectionOf(aa.First());
-			ChangeTracker cb = SectionOf(aa.Second());
+			ChangeTracker bb = SectionOf(aa.First);
+			ChangeTracker cb = SectionOf(aa.Second);
 
 			if (ReferenceEquals(bb, cb))
 				return null;

@@ -801,12 +801,12 @@ namespace Commands
 
 		private void OnItemsAdded(object sender, CollectionEventArgs e)
 		{
-			children.AddRange(CreateNodes(e.Items()));
+			children.AddRange(CreateNodes(e.Items));
 		}
 
 		private void OnItemsRemoved(object sender, CollectionEventArgs e)
 		{
-			RemoveNodes(children.RemoveRange(GetNodesToRemove(e.Items())));
+			RemoveNodes(children.RemoveRange(GetNodesToRemove(e.Items)));
 		}
 
 		private void OnEntryValidating(object sender, ToggleItem e)
@@ -826,7 +826,7 @@ namespace Commands
 
 		private void OnChildValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled(e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName()));
+			e.Enabled = e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
 		}
 
 		private void OnChildRenaming(object sender, NameChangedArgs e)
@@ -841,7 +841,7 @@ namespace Commands
 
 		private void OnOwnerValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled(e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName()));
+			e.Enabled = e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
 		}
 
 		private void OnOwnerRenaming(object sender, NameChangedArgs e)

@@ -29,7 +29,7 @@ namespace Commands2
         {
             // The add is recorded before the base insert, so the command is already in the history
             // when the base list changes.
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateAddCommand(this, args));
             }
             base.Add(args);
@@ -37,7 +37,7 @@ namespace Commands2
 
         protected override void OnDetached(IndexedItem args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateRemoveCommand(this, args));
             }
             base.OnDetached(args);
@@ -45,7 +45,7 @@ namespace Commands2
 
         protected override void OnMoved(RangedItem args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateMoveCommand(this, args));
             }
             base.OnMoved(args);
@@ -57,7 +57,7 @@ namespace Commands2
         /// </summary>
         protected override void OnClearing(EventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupOpenAction("Clearing the name list"));
             }
             base.OnClearing(args);
@@ -68,7 +68,7 @@ namespace Commands2
             // The base handler runs before the group is closed, so removals it reports still fall
             // inside the group.
             base.OnCleared(args);
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupCloseAction());
             }
         }
@@ -136,7 +136,7 @@ namespace Commands2
                 // Recording is suspended so the insert made here does not record another add
                 // command.
                 recorder.Suspend();
-                list.Insert(item.Node, ((NodeEventArgs)item).Node);
+                list.Insert(item.Node(), ((NodeEventArgs)item).Node());
                 recorder.Resume();
             }
 
@@ -145,9 +145,9 @@ namespace Commands2
                 base.Undo();
                 // Undo expects the list to be in the state just after the add, with the added name
                 // still at its recorded index.
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
                 recorder.Suspend();
-                list.RemoveAt(item.Node);
+                list.RemoveAt(item.Node());
                 recorder.Resume();
             }
 
@@ -184,9 +184,9 @@ namespace Commands2
             {
                 base.Redo();
                 // Redo expects the name to still sit at the index it was removed from.
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
                 recorder.Suspend();
-                list.RemoveAt(item.Node);
+                list.RemoveAt(item.Node());
                 recorder.Resume();
             }
 
@@ -194,7 +194,7 @@ namespace Commands2
             {
                 base.Undo();
                 recorder.Suspend();
-                list.Insert(item.Node, ((NodeEventArgs)item).Node);
+                list.Insert(item.Node(), ((NodeEventArgs)item).Node());
                 recorder.Resume();
             }
 
@@ -230,9 +230,9 @@ namespace Commands2
             public override void Redo()
             {
                 base.Redo();
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node) == ((NodeEventArgs)item).Node, "list [args.OldIndex] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.OldIndex] == args.Named");
                 recorder.Suspend();
-                list.MoveItem(item.Node, item.GetEnd());
+                list.MoveItem(item.Node(), item.GetEnd());
                 recorder.Resume();
             }
 
@@ -242,7 +242,7 @@ namespace Commands2
                 // Undo expects the name to be at its end index, as the redo left it.
                 System.Diagnostics.Trace.Assert(list.GetItem(item.GetEnd()) == ((NodeEventArgs)item).Node, "list [args.NewIndex] == args.Named");
                 recorder.Suspend();
-                list.MoveItem(item.GetEnd(), item.Node);
+                list.MoveItem(item.GetEnd(), item.Node());
                 recorder.Resume();
             }
 

@@ -28,7 +28,7 @@ namespace Commands2
             inner.GetManager();
 
         public Boolean IsEnabled =>
-            inner.IsEnabled;
+            inner.IsEnabled();
 
         /// <summary>
         /// Recording needs both this wrapper and the inner manager to be active.
@@ -215,11 +215,11 @@ namespace Commands2
                 // the outermost group.
                 depth--;
             }
-            else if (action.IsPreAction)
+            else if (action.IsPreAction())
             {
                 inner.Record(action);
             }
-            else if (action.IsPostAction)
+            else if (action.IsPostAction())
             {
                 inner.Record(action);
             }

@@ -204,7 +204,7 @@ namespace Core
 				}
 				else
 				{
-					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner, node);
+					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner(), node);
 					if (entry == null)
 					{
 						this.AttachEntry(args);
@@ -235,7 +235,7 @@ namespace Core
 				}
 				else
 				{
-					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner, node);
+					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner(), node);
 					this.DeselectEntry(args, entry);
 					this.DetachEntry(args, entry);
 				}
@@ -258,7 +258,7 @@ namespace Core
 				}
 				else
 				{
-					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner, node);
+					OwnedItemEventArgs args = new OwnedItemEventArgs(node.Owner(), node);
 					this.DeselectEntry(args, entry);
 				}
 
@@ -1027,125 +1027,125 @@ namespace Core
 		protected void BeginAttachNode(NodeEventArgs e)
 		{
 			// A new entry is created here; BeginAttach stores it.
-			this.CreateEntry(e.Node).BeginAttach(e);
+			this.CreateEntry(e.Node()).BeginAttach(e);
 		}
 
 		protected void EndAttachNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).EndAttach(e);
+			this.GetEntry(e.Node()).EndAttach(e);
 		}
 
 		protected void BeginDetachNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).BeginDetach(e);
+			this.GetEntry(e.Node()).BeginDetach(e);
 		}
 
 		protected void EndDetachNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).EndDetach(e);
+			this.GetEntry(e.Node()).EndDetach(e);
 		}
 
 		protected void BeginSelectNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).BeginSelect(e);
+			this.GetEntry(e.Node()).BeginSelect(e);
 		}
 
 		protected void EndSelectNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).EndSelect(e);
+			this.GetEntry(e.Node()).EndSelect(e);
 		}
 
 		protected void BeginDeselectNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).BeginDeselect(e);
+			this.GetEntry(e.Node()).BeginDeselect(e);
 		}
 
 		protected void EndDeselectNode(NodeEventArgs e)
 		{
-			this.GetEntry(e.Node).EndDeselect(e);
+			this.GetEntry(e.Node()).EndDeselect(e);
 		}
 
 		protected void BeginAttachItem(OwnedItemEventArgs e)
 		{
 			// For item arguments, the owner's entry handles the change. The cast treats the owner
 			// as a storage node.
-			this.GetEntry((IStorageProvider) e.Node).BeginAttachItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).BeginAttachItem(e);
 		}
 
 		protected void EndAttachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).EndAttachItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).EndAttachItem(e);
 		}
 
 		protected void BeginDetachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).BeginDetachItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).BeginDetachItem(e);
 		}
 
 		protected void EndDetachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).EndDetachItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).EndDetachItem(e);
 		}
 
 		protected void BeginSelectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).BeginSelectItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).BeginSelectItem(e);
 		}
 
 		protected void EndSelectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).EndSelectItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).EndSelectItem(e);
 		}
 
 		protected void BeginDeselectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).BeginDeselectItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).BeginDeselectItem(e);
 		}
 
 		protected void EndDeselectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node).EndDeselectItem(e);
+			this.GetEntry((IStorageProvider) e.Node()).EndDeselectItem(e);
 		}
 
 		protected void BeginAttachRange(OwnedItemsEventArgs e)
 		{
 			// Range arguments are looked up by their item collection cast to a storage node.
-			this.GetEntry((IStorageProvider) e.Items).BeginAttachRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).BeginAttachRange(e);
 		}
 
 		protected void EndAttachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).EndAttachRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).EndAttachRange(e);
 		}
 
 		protected void BeginDetachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).BeginDetachRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).BeginDetachRange(e);
 		}
 
 		protected void EndDetachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).EndDetachRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).EndDetachRange(e);
 		}
 
 		protected void BeginSelectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).BeginSelectRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).BeginSelectRange(e);
 		}
 
 		protected void EndSelectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).EndSelectRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).EndSelectRange(e);
 		}
 
 		protected void BeginDeselectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).BeginDeselectRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).BeginDeselectRange(e);
 		}
 
 		protected void EndDeselectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items).EndDeselectRange(e);
+			this.GetEntry((IStorageProvider) e.Items()).EndDeselectRange(e);
 		}
 
 		/// <summary>Find the nearest attached owner of the node.</summary>
@@ -1156,7 +1156,7 @@ namespace Core
 			// BeginAttach registers it. The first owner found with an entry must be attached or an
 			// InvalidOperationException is thrown. Running off the top without reaching the root
 			// means the node is not under this partition, which throws an ArgumentException.
-			for (INodeSource owner = node.Owner; owner != null; owner = ((IStorageProvider) owner).Owner)
+			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
 			{
 				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
 				if (entry == null)
@@ -1186,7 +1186,7 @@ namespace Core
 			// InvalidOperationException is thrown. The walk stops at the root or at the first
 			// unselected owner. That owner receives the routed deselection, and selected owners
 			// below it are deselected on the way down.
-			for (INodeSource owner = node.Owner; owner != null; owner = ((IStorageProvider) owner).Owner)
+			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
 			{
 				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
 				if (entry == null)
@@ -1213,7 +1213,7 @@ namespace Core
 		/// <summary>Find the owner of the node that receives the detachment.</summary>
 		private PartitionEntry FindDetachingOwner(IStorageProvider node)
 		{
-			for (INodeSource owner = node.Owner; owner != null; owner = ((IStorageProvider) owner).Owner)
+			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
 			{
 				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
 				if (entry == null)
@@ -1284,7 +1284,7 @@ namespace Core
 		/// </summary>
 		private void AttachEntry(NodeEventArgs e)
 		{
-			PartitionEntry entry = this.CreateEntry(e.Node);
+			PartitionEntry entry = this.CreateEntry(e.Node());
 			// The range is taken before BeginAttach so that every current child is included. For a
 			// leaf node GetAllRange is null, and the range steps are skipped.
 			OwnedItemsEventArgs range = entry.GetAllRange();
@@ -1312,14 +1312,14 @@ namespace Core
 		{
 			// Casting to NodeEventArgs reads the item itself. The uncast e.Node is the owning
 			// container, so the two lookups in this method refer to different nodes.
-			PartitionEntry owner = this.FindAttachedOwner(((NodeEventArgs) e).Node);
+			PartitionEntry owner = this.FindAttachedOwner(((NodeEventArgs) e).Node());
 			NodeEventArgs ownerArgs = this.GetAttachArgs(owner);
 			if (ownerArgs != null)
 			{
 				owner.BeginAttach(ownerArgs);
 			}
 			owner.RouteBeginAttach(e);
-			PartitionEntry entry = this.GetEntry(((NodeEventArgs) e).Node);
+			PartitionEntry entry = this.GetEntry(((NodeEventArgs) e).Node());
 			OwnedItemsEventArgs range = entry.GetAllRange();
 			if (range != null)
 			{
@@ -1333,7 +1333,7 @@ namespace Core
 			}
 			// The owner's entry has to exist by this point, because the routed attach above
 			// registers every container on the path.
-			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node);
+			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node());
 			parent.BeginSelectItem(e, entry);
 			if (range != null)
 			{
@@ -1374,7 +1374,7 @@ namespace Core
 				entry.BeginAttachRange(range, EntryScope.Own);
 				entry.EndAttachRange(range, EntryScope.Own);
 			}
-			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node);
+			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node());
 			parent.BeginSelectItem(e, entry);
 			if (range != null)
 			{
@@ -1413,7 +1413,7 @@ namespace Core
 		{
 			// The owner is found before any change, because it must be read while the path's
 			// selection flags are still intact.
-			PartitionEntry owner = this.FindSelectingOwner(((NodeEventArgs) e).Node);
+			PartitionEntry owner = this.FindSelectingOwner(((NodeEventArgs) e).Node());
 			NodeEventArgs ownerArgs = this.GetDeselectArgs(owner);
 			if (ownerArgs != null)
 			{
@@ -1460,7 +1460,7 @@ namespace Core
 		{
 			// Detach is routed from the nearest owner that stays attached, so every owner that
 			// would lose its last child is detached on the way down.
-			PartitionEntry owner = this.FindDetachingOwner(((NodeEventArgs) e).Node);
+			PartitionEntry owner = this.FindDetachingOwner(((NodeEventArgs) e).Node());
 			NodeEventArgs ownerArgs = this.GetDetachArgs(owner);
 			if (ownerArgs != null)
 			{
@@ -2377,7 +2377,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.CreateEntry(((NodeEventArgs) e).Node);
+					entry = partition.CreateEntry(((NodeEventArgs) e).Node());
 				}
 				partition.OnSubnameActivating(e);
 				partition.OnItemAttached(e);
@@ -2394,7 +2394,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.GetEntry(((NodeEventArgs) e).Node);
+					entry = partition.GetEntry(((NodeEventArgs) e).Node());
 				}
 				if (base.IsActivating && this.IsInactiveChild(entry))
 				{
@@ -2459,7 +2459,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.GetEntry(((NodeEventArgs) e).Node);
+					entry = partition.GetEntry(((NodeEventArgs) e).Node());
 				}
 				this.IncreaseSelected();
 				entry.SetSelected(true);
@@ -2494,7 +2494,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.GetEntry(((NodeEventArgs) e).Node);
+					entry = partition.GetEntry(((NodeEventArgs) e).Node());
 				}
 				// The child flag is cleared before the parent's count drops. With a null entry,
 				// the entry is looked up from the item.
@@ -2528,7 +2528,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.GetEntry(((NodeEventArgs) e).Node);
+					entry = partition.GetEntry(((NodeEventArgs) e).Node());
 				}
 				partition.OnSubnameDeactivating(e);
 				partition.OnItemReparented(e);
@@ -2542,7 +2542,7 @@ namespace Core
 			{
 				if (entry == null)
 				{
-					entry = partition.GetEntry(((NodeEventArgs) e).Node);
+					entry = partition.GetEntry(((NodeEventArgs) e).Node());
 				}
 				if (base.IsActive && this.IsActiveChild(entry))
 				{
@@ -3374,7 +3374,7 @@ namespace Core
 			public override void RouteBeginAttach(OwnedItemEventArgs e)
 			{
 				// A null owner means the item has left its container, so routing cannot continue.
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3387,14 +3387,14 @@ namespace Core
 					this.BeginAttachItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteBeginAttach(ownerArgs);
 				partition.GetEntry((IStorageProvider) owner).BeginAttachItem(e);
 			}
 
 			public override void RouteEndAttach(OwnedItemEventArgs e)
 			{
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3407,13 +3407,13 @@ namespace Core
 				// End steps run for the nearer owner before recursing upward, which is the reverse
 				// of RouteBeginAttach.
 				partition.GetEntry((IStorageProvider) owner).EndAttachItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteEndAttach(ownerArgs);
 			}
 
 			public override void RouteBeginDetach(OwnedItemEventArgs e)
 			{
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3423,14 +3423,14 @@ namespace Core
 					this.BeginDetachItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteBeginDetach(ownerArgs);
 				partition.GetEntry((IStorageProvider) owner).BeginDetachItem(e);
 			}
 
 			public override void RouteEndDetach(OwnedItemEventArgs e)
 			{
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3441,7 +3441,7 @@ namespace Core
 					return;
 				}
 				partition.GetEntry((IStorageProvider) owner).EndDetachItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteEndDetach(ownerArgs);
 			}
 
@@ -3451,7 +3451,7 @@ namespace Core
 			/// </summary>
 			public override void RouteBeginDeselect(OwnedItemEventArgs e)
 			{
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3461,14 +3461,14 @@ namespace Core
 					this.BeginDeselectItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteBeginDeselect(ownerArgs);
 				partition.GetEntry((IStorageProvider) owner).BeginDeselectItem(e);
 			}
 
 			public override void RouteEndDeselect(OwnedItemEventArgs e)
 			{
-				INodeSource owner = e.Node;
+				INodeSource owner = e.Node();
 				if (owner == null)
 				{
 					throw new InvalidOperationException();
@@ -3479,7 +3479,7 @@ namespace Core
 					return;
 				}
 				partition.GetEntry((IStorageProvider) owner).EndDeselectItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner, owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
 				this.RouteEndDeselect(ownerArgs);
 			}
 
@@ -3694,8 +3694,8 @@ namespace Core
 					// container the child stays outside the partition.
 					if (base.IsSelected)
 					{
-						PartitionEntry entry = partition.CreateEntry(e.Node);
-						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node);
+						PartitionEntry entry = partition.CreateEntry(e.Node());
+						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node());
 						partition.NotifyMessage("Add a subname to the partition", true);
 						// The whole attach-and-select sequence runs inside one update, so the
 						// begin and end update events fire once around it.
@@ -3711,10 +3711,10 @@ namespace Core
 				}
 				else if (base.IsActivating)
 				{
-					PartitionEntry entry = partition.GetEntry(e.Node);
+					PartitionEntry entry = partition.GetEntry(e.Node());
 					if (this.IsInactiveChild(entry))
 					{
-						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node);
+						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node());
 						this.BeginActivateItem(args, entry, EntryScope.Own);
 						this.EndActivateItem(args, entry, EntryScope.Own);
 					}
@@ -3764,10 +3764,10 @@ namespace Core
 			{
 				if (partition.CanAttach())
 				{
-					PartitionEntry entry = partition.GetEntry(e.Node);
+					PartitionEntry entry = partition.GetEntry(e.Node());
 					if (entry != null)
 					{
-						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node);
+						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node());
 						partition.NotifyMessage("Remove a subname from the partition", true);
 						// EndSuspend increments the update count and BeginSuspend decrements it.
 						// They bracket the removal as a single update and raise the semi-replica
@@ -3790,10 +3790,10 @@ namespace Core
 				else if (base.IsActive)
 				{
 					// A removed child that is not active is ignored in this path.
-					PartitionEntry entry = partition.GetEntry(e.Node);
+					PartitionEntry entry = partition.GetEntry(e.Node());
 					if (this.IsActiveChild(entry))
 					{
-						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node);
+						OwnedItemEventArgs args = new OwnedItemEventArgs(container, e.Node());
 						this.BeginDeactivateItem(args, entry, EntryScope.Inherited);
 						this.EndDeactivateItem(args, entry, EntryScope.Inherited);
 					}

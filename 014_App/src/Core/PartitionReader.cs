@@ -84,7 +84,7 @@ namespace Core
                     {
                         if (reader.IsStartElement("selection"))
                         {
-                            IStorageProvider subNode = node.GetOwner().Find(ReadTextId(reader));
+                            IStorageProvider subNode = node.GetOwner().GetItem(ReadTextId(reader));
                             if (subNode != null)
                             {
                                 context.Select(subNode);
@@ -92,7 +92,7 @@ namespace Core
                         }
                         else if (reader.IsStartElement("activation"))
                         {
-                            IStorageProvider subNode = node.GetOwner().Find(ReadTextId(reader));
+                            IStorageProvider subNode = node.GetOwner().GetItem(ReadTextId(reader));
                             // A found node that is not a node source cannot be descended into, so
                             // its subtree is skipped by the depth loop.
                             if (subNode is INodeSource)

@@ -26,7 +26,7 @@ namespace Core
         /// </summary>
         private static void WriteNode(XmlWriter writer, Partition context, IStorageProvider node)
         {
-            NodeState status = context.GetNodeState(node);
+            NodeState status = context.GetPartitionState(node);
             // Selected and activation states are only written for expanded nodes, so a selected
             // node that is collapsed is not saved.
             if (status.Expanded)

@@ -356,7 +356,7 @@ namespace Core {
             // An entry is accepted only for the same root instance; an entry captured from another
             // chain is rejected.
             if ((object)chain.Root == (object)entry.Node) {
-                chain.Items = entry.Descriptor;
+                chain.Items = entry.Descriptor();
             } else {
                 throw new System.ArgumentException("Incorrect entry name");
             }
@@ -397,7 +397,7 @@ namespace Core {
                     // Depth 0 sits directly under the root, so only deeper links watch their
                     // source for owner changes and renames.
                     if ((this.depth > 0)) {
-                        this.owner = ((IStorageProvider)this.source).Owner;
+                        this.owner = ((IStorageProvider)this.source).Owner();
                         ((IStorageProvider)this.source).AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
                         ((IStorageProvider)this.source).AddCommitted(new ValueHandler(this.OnNameCommitted));
                     }
@@ -479,15 +479,15 @@ namespace Core {
                 if ((this.chain.items != null)) {
                     // A committed rename of the source updates the name one level up, and the new
                     // chain is then published as items.
-                    this.chain.names[(this.depth - 1)] = e.NewName;
+                    this.chain.names[(this.depth - 1)] = e.NewName();
                     this.chain.CommitNames();
                 }
             }
             private void OnItemAppeared(object sender, global::Nodes.IndexedItem e) {
-                this.CheckNode(((NodeEventArgs)e).Node);
+                this.CheckNode(((NodeEventArgs)e).Node());
             }
             private void OnItemAppeared(object sender, NodeEventArgs e) {
-                this.CheckNode(e.Node);
+                this.CheckNode(e.Node());
             }
             private void OnItemAppeared(object sender, CollectionEventArgs e) {
                 this.CheckNodes(e.Items);
@@ -496,13 +496,13 @@ namespace Core {
                 this.OnNameChanging(e.GetSecond());
             }
             private void OnNameChanged(object sender, global::Wrappers.PairedLayout e) {
-                this.OnNameChanged(((NodeEventArgs)e).Node);
+                this.OnNameChanged(((NodeEventArgs)e).Node());
             }
             private void OnNameChanging(object sender, global::Nodes.NameChangedArgs e) {
-                this.OnNameChanging(e.NewName);
+                this.OnNameChanging(e.NewName());
             }
             private void OnNameChanged(object sender, global::Nodes.NameChangedArgs e) {
-                this.OnNameChanged(((NodeEventArgs)e).Node);
+                this.OnNameChanged(((NodeEventArgs)e).Node());
             }
             private void OnNameChanging(VersionedName name) {
                 this.EnterNameChange();
@@ -554,7 +554,7 @@ namespace Core {
                 this.chain.links[(this.linkIndex + 1)].Attach(node);
             }
             private bool Matches(IStorageProvider node) {
-                VersionedName name = node.Name;
+                VersionedName name = node.Name();
                 return (name == this.chain.names[this.depth]);
             }
         }
@@ -579,7 +579,7 @@ namespace Core {
                     }
                     if ((node != null)) {
                         this.target = node;
-                        this.targetOwner = node.Owner;
+                        this.targetOwner = node.Owner();
                         this.target.AddCommitted(new ValueHandler(this.OnNameCommitted));
                         this.target.AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
                     }
@@ -615,7 +615,7 @@ namespace Core {
                 // The name is updated only while an item is resolved; renames that arrive after
                 // release are ignored.
                 if ((this.chain.resolved != null)) {
-                    this.chain.names[this.depth] = e.NewName;
+                    this.chain.names[this.depth] = e.NewName();
                     this.chain.CommitNames();
                 }
             }
@@ -623,7 +623,7 @@ namespace Core {
                 // The stored owner is updated before the refresh, so a repeated event for the same
                 // move does nothing.
                 if (((object)this.target.Owner != (object)this.targetOwner)) {
-                    this.targetOwner = this.target.Owner;
+                    this.targetOwner = this.target.Owner();
                     this.chain.links[(this.linkIndex - 1)].Refresh();
                 }
             }
@@ -644,7 +644,7 @@ namespace Core {
                 this.Release();
                 this.node = node;
                 if ((this.node != null)) {
-                    this.owner = this.node.Owner;
+                    this.owner = this.node.Owner();
                     this.node.AddRenamed(new ValueHandler(this.OnRenamed));
                     this.node.AddCommitted(new ValueHandler(this.OnRenameCommitted));
                     this.node.AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
@@ -683,19 +683,19 @@ namespace Core {
                 // nothing is attached further down.
                 if (((this.node.Owner == null) && (this.depth == 0))) {
                     this.state = PropertyChain.ForwardingState.Pending;
-                    if ((this.node.Name == this.chain.names[0])) {
+                    if ((this.node.Name() == this.chain.names[0])) {
                         this.chain.links[(this.linkIndex + 2)].Attach(this.node);
                     }
                 } else {
                     this.state = PropertyChain.ForwardingState.Forwarding;
                     if ((this.node.Owner != null)) {
-                        this.chain.links[(this.linkIndex + 1)].Attach((IStorageProvider)this.node.Owner);
+                        this.chain.links[(this.linkIndex + 1)].Attach((IStorageProvider)this.node.Owner());
                     }
                 }
             }
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
                 if (((object)this.node.Owner != (object)this.owner)) {
-                    this.owner = this.node.Owner;
+                    this.owner = this.node.Owner();
                     // The old downstream link is released before Resolve picks a new route for the
                     // new owner.
                     this.Transition(PropertyChain.ForwardingState.Bound);
@@ -705,7 +705,7 @@ namespace Core {
             private void OnRenamed(object sender, global::Nodes.NameChangedArgs e) {
                 // A match needs a rename from a different name to the tracked one. A rename to the
                 // same name leaves the state alone.
-                if (((this.state == PropertyChain.ForwardingState.Pending) && !(e.Node == this.chain.names[0]) && (e.NewName == this.chain.names[0]))) {
+                if (((this.state == PropertyChain.ForwardingState.Pending) && !(e.Node() == this.chain.names[0]) && (e.NewName() == this.chain.names[0]))) {
                     this.state = PropertyChain.ForwardingState.Matched;
                     this.chain.OnChainChanged();
                 }

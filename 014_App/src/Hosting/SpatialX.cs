@@ -514,7 +514,7 @@ namespace Hosting
 				if (current.Kind == NotifyChange.Removed) {
 					// Bounds are read at insert time; if they change later, the node must be
 					// reinserted or queries will miss it.
-					if (((SplitNode)current).IsRectBelow (item.Bounds)) {
+					if (((SplitNode)current).IsRectBelow (item.Bounds())) {
 						if (current.IsLeftThreaded)
 							return current.AttachChild (node, false);
 						current = current.Left;
@@ -540,8 +540,8 @@ namespace Hosting
 
 		private TreeNode Split (TreeNode existing, TreeNode node)
 		{
-			RectangleD existingBounds = ((ItemNode)existing).Kind.Bounds;
-			RectangleD nodeBounds = ((ItemNode)node).Kind.Bounds;
+			RectangleD existingBounds = ((ItemNode)existing).Kind.Bounds();
+			RectangleD nodeBounds = ((ItemNode)node).Kind.Bounds();
 			SplitInfo split = SplitInfo.ComputeSplit (existingBounds, nodeBounds);
 			if (split.Axis != NotifyScope.Shared) {
 				// A node coming back from Reinsert still holds its old parent, so a junction with

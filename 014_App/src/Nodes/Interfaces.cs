@@ -8,8 +8,8 @@ using App.Contexts;
 using App.Core2;
 using App.Events;
 using Core;
-using ItemAddedHandler = App.Core2.ItemAddedHandler;
-using ItemChangedHandler = App.Core2.ItemChangedHandler;
+using ItemAddedHandler = Core.ItemAddedHandler;
+using ItemChangedHandler = Core.ItemChangedHandler;
 
 namespace Nodes
 {

@@ -42,15 +42,15 @@ namespace Nodes
         /// These three properties pass the recorder's state on to the base partition.
         /// </summary>
         protected override bool IsReceiving {
-            get { return recorder.IsEnabled; }
+            get { return recorder.IsEnabled(); }
         }
 
         protected override bool IsRecording {
-            get { return recorder.CanRecord; }
+            get { return recorder.CanRecord(); }
         }
 
         protected override bool CanAttach {
-            get { return recorder.CanCapture; }
+            get { return recorder.CanCapture(); }
         }
 
         /// <summary>
@@ -76,28 +76,28 @@ namespace Nodes
         /// </summary>
         public override void NotifyMessage(string message)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupOpenAction(message));
             }
         }
 
         public override void NotifyMessage(string message, bool flag)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupOpenAction(message, flag));
             }
         }
 
         public override void NotifyEmpty()
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupCloseAction());
             }
         }
 
         public override void NotifyFlag(bool flag)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new GroupCloseAction(flag));
             }
         }
@@ -108,196 +108,196 @@ namespace Nodes
         /// </summary>
         protected override void OnReplicaStarting(EventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new StartReplicaCommand(this));
             }
         }
 
         protected override void OnReplicaCompleting(EventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new CompleteReplicaCommand(this));
             }
         }
 
         protected override void OnSemiReplicaStarting(EventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new StartSemiReplicaCommand(this));
             }
         }
 
         protected override void OnSemiReplicaCompleting(EventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new CompleteSemiReplicaCommand(this));
             }
         }
 
         protected override void OnNameActivating(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatingNameCommand(this, args));
             }
         }
 
         protected override void OnNameActivated(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatedNameCommand(this, args));
             }
         }
 
         protected override void OnNameDeactivating(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatingNameCommand(this, args));
             }
         }
 
         protected override void OnNameDeactivated(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatedNameCommand(this, args));
             }
         }
 
         protected override void OnNameSelecting(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectingNameCommand(this, args));
             }
         }
 
         protected override void OnNameSelected(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectedNameCommand(this, args));
             }
         }
 
         protected override void OnNameDeselecting(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectingNameCommand(this, args));
             }
         }
 
         protected override void OnNameDeselected(NodeEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectedNameCommand(this, args));
             }
         }
 
         protected override void OnSubnameActivating(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatingSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameActivated(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatedSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameDeactivating(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatingSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameDeactivated(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatedSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameSelecting(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectingSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameSelected(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectedSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameDeselecting(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectingSubnameCommand(this, args));
             }
         }
 
         protected override void OnSubnameDeselected(OwnedItemEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectedSubnameCommand(this, args));
             }
         }
 
         protected override void OnRangeActivating(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatingRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeActivated(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new ActivatedRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeDeactivating(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatingRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeDeactivated(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeactivatedRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeSelecting(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectingRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeSelected(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new SelectedRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeDeselecting(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectingRangeCommand(this, args));
             }
         }
 
         protected override void OnRangeDeselected(OwnedItemsEventArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(new DeselectedRangeCommand(this, args));
             }
         }

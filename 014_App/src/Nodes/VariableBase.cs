@@ -37,7 +37,7 @@ public abstract class VariableBase : CacheBase
     protected override void RaiseClosedInternal()
     {
         base.RaiseClosedInternal();
-        if (this.IsInitializing())
+        if (this.IsInitializing)
         {
             this.store.OnItemEnablingCore(this);
         }
@@ -46,7 +46,7 @@ public abstract class VariableBase : CacheBase
     protected override void RaiseClosed()
     {
         base.RaiseClosed();
-        if (this.IsInitializing())
+        if (this.IsInitializing)
         {
             this.store.OnItemEnabledCore(this);
         }
@@ -55,7 +55,7 @@ public abstract class VariableBase : CacheBase
     protected override void RaiseStarted()
     {
         base.RaiseStarted();
-        if (this.IsInitializing())
+        if (this.IsInitializing)
         {
             this.store.OnItemDisablingCore(this);
         }
@@ -64,7 +64,7 @@ public abstract class VariableBase : CacheBase
     protected override void RaiseStartedInternal()
     {
         base.RaiseStartedInternal();
-        if (this.IsInitializing())
+        if (this.IsInitializing)
         {
             this.store.OnItemDisabledCore(this);
         }
@@ -73,7 +73,7 @@ public abstract class VariableBase : CacheBase
     protected override void RaiseStopped()
     {
         base.RaiseStopped();
-        if (this.IsInitializing())
+        if (this.IsInitializing)
         {
             this.store.OnItemPinningCore(this);
         }

@@ -295,8 +295,8 @@ namespace Wrappers
 			// below.
 			if (nPoints < 4)
 				return false;
-			PointD sourcePoint = source.Origin;
-			PointD targetPoint = target.Origin;
+			PointD sourcePoint = source.Origin();
+			PointD targetPoint = target.Origin();
 			bool sourceDetached = false;
 			bool targetDetached = false;
 			if (source is IContextOwner)
@@ -331,8 +331,8 @@ namespace Wrappers
 		public void DragSpan(INotifyTarget source, INotifyTarget target, ObservableState state)
 		{
 			bool translate = CanTranslate(source, target);
-			PointD sourcePoint = source.Origin;
-			PointD targetPoint = target.Origin;
+			PointD sourcePoint = source.Origin();
+			PointD targetPoint = target.Origin();
 			if (translate)
 			{
 				Slide(sourcePoint.GetX() - pointsX[0], sourcePoint.GetY() - pointsY[0]);
@@ -352,10 +352,10 @@ namespace Wrappers
 			if (nPoints < 4)
 			{
 				PointD direction = Math.Abs(dx) > Math.Abs(dy) ? new PointD(Math.Sign(dx), 0d) : new PointD(0d, Math.Sign(dy));
-				ConnectSource(source, direction, target.Origin);
+				ConnectSource(source, direction, target.Origin());
 				direction.SetX(-direction.GetX());
 				direction.SetY(-direction.GetY());
-				ConnectTarget(target, direction, source.Origin);
+				ConnectTarget(target, direction, source.Origin());
 				MakeSourceOrthogonal();
 				MakeTargetOrthogonal();
 				// A freshly routed line has no meaningful old anchor, so the snapshot is moved to
@@ -380,7 +380,7 @@ namespace Wrappers
 		/// </summary>
 		private static PointD ConnectionPoint(INotifyTarget node, PointD direction, PointD reference)
 		{
-			PointD q = node.Origin;
+			PointD q = node.Origin();
 			if (node is RectNode)
 			{
 				RectangleD r = ((RectNode)node).GetBounds();
@@ -435,7 +435,7 @@ namespace Wrappers
 		/// </summary>
 		private PointD SourceConnectionPoint(INotifyTarget node)
 		{
-			PointD m = node.Origin;
+			PointD m = node.Origin();
 			PointD n = new PointD(pointsX[2], pointsY[2]);
 			PointD q = new PointD(pointsX[3], pointsY[3]);
 			PointD r = new PointD(pointsX[1] - pointsX[0], pointsY[1] - pointsY[0]);
@@ -470,7 +470,7 @@ namespace Wrappers
 		/// </summary>
 		private PointD TargetConnectionPoint(INotifyTarget node)
 		{
-			PointD m = node.Origin;
+			PointD m = node.Origin();
 			PointD n = new PointD(pointsX[nPoints - 3], pointsY[nPoints - 3]);
 			PointD q = new PointD(pointsX[nPoints - 4], pointsY[nPoints - 4]);
 			PointD r = new PointD(pointsX[nPoints - 2] - pointsX[nPoints - 1], pointsY[nPoints - 2] - pointsY[nPoints - 1]);
@@ -509,7 +509,7 @@ namespace Wrappers
 				sourcePointBoundsSouthEnd = rect.GetBottom();
 				return;
 			}
-			PointD point = node.Origin;
+			PointD point = node.Origin();
 			sourcePointBoundsWestEnd = point.GetX();
 			sourcePointBoundsEastEnd = point.GetX();
 			sourcePointBoundsNorthEnd = point.GetY();
@@ -527,7 +527,7 @@ namespace Wrappers
 				targetPointBoundsSouthEnd = rect.GetBottom();
 				return;
 			}
-			PointD point = node.Origin;
+			PointD point = node.Origin();
 			targetPointBoundsWestEnd = point.GetX();
 			targetPointBoundsEastEnd = point.GetX();
 			targetPointBoundsNorthEnd = point.GetY();
@@ -540,7 +540,7 @@ namespace Wrappers
 		/// </summary>
 		private void ConnectSource(INotifyTarget node, PointD direction, PointD reference)
 		{
-			PointD origin = node.Origin;
+			PointD origin = node.Origin();
 			PointD point = ConnectionPoint(node, direction, reference);
 			Insert(point, 0);
 			Insert(origin, 0);
@@ -552,7 +552,7 @@ namespace Wrappers
 		/// </summary>
 		private void ConnectTarget(INotifyTarget node, PointD direction, PointD reference)
 		{
-			PointD origin = node.Origin;
+			PointD origin = node.Origin();
 			PointD point = ConnectionPoint(node, direction, reference);
 			Insert(point, nPoints);
 			Insert(origin, nPoints);
@@ -612,7 +612,7 @@ namespace Wrappers
 		/// </summary>
 		private void MoveSource(INotifyTarget node, ObservableState state)
 		{
-			PointD origin = node.Origin;
+			PointD origin = node.Origin();
 			PointD q = SourceConnectionPoint(node);
 			if (pointsX[0] != origin.GetX() || pointsY[0] != origin.GetY() || pointsX[1] != q.GetX() || pointsY[1] != q.GetY())
 			{
@@ -641,7 +641,7 @@ namespace Wrappers
 
 		private void MoveTarget(INotifyTarget node, ObservableState state)
 		{
-			PointD origin = node.Origin;
+			PointD origin = node.Origin();
 			PointD q = TargetConnectionPoint(node);
 			if (pointsX[nPoints - 1] != origin.GetX() || pointsY[nPoints - 1] != origin.GetY() || pointsX[nPoints - 2] != q.GetX() || pointsY[nPoints - 2] != q.GetY())
 			{
@@ -671,7 +671,7 @@ namespace Wrappers
 		/// </summary>
 		private void ReconnectToSource(INotifyTarget node)
 		{
-			PointD q = node.Origin;
+			PointD q = node.Origin();
 			bool reverseOrientationFlag = (Math.Abs(pointsX[1] - pointsX[2]) <= 1e-6);
 			double n = reverseOrientationFlag ? pointsX[2] - q.GetX() : 0d;
 			double v = reverseOrientationFlag ? 0d : pointsY[2] - q.GetY();
@@ -692,7 +692,7 @@ namespace Wrappers
 
 		private void ReconnectToTarget(INotifyTarget node)
 		{
-			PointD q = node.Origin;
+			PointD q = node.Origin();
 			bool reverseOrientationFlag = (Math.Abs(pointsX[nPoints - 2] - pointsX[nPoints - 3]) <= 1e-6);
 			double n = reverseOrientationFlag ? pointsX[nPoints - 3] - q.GetX() : 0d;
 			double v = reverseOrientationFlag ? 0d : pointsY[nPoints - 3] - q.GetY();

@@ -679,7 +679,7 @@ namespace Wrappers
 				// keeps the list's keys unique; renaming to the same key is allowed.
 				if (((NameChangedArgs)e).Node() != e.NewName() && this.Exists(e.NewName()))
 				{
-					e.Enabled(false);
+					e.Enabled = false;
 					return;
 				}
 				// The list's own listeners may veto further, and their decision replaces the flag
@@ -688,7 +688,7 @@ namespace Wrappers
 				this.OnValidating(args);
 				if (e.Node() != args.Node())
 				{
-					e.Enabled(args.Node());
+					e.Enabled = args.Node();
 				}
 			}
 		}

@@ -32,7 +32,7 @@ namespace Wrappers
 
             // Recording is skipped while the recorder cannot record, so replaying a rename from
             // undo or redo adds no new command.
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateActivation(this, args));
             }
         }
@@ -43,7 +43,7 @@ namespace Wrappers
         /// </summary>
         protected override void OnCommitted(NameChangedArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateDeactivation(this, args));
             }
 
@@ -52,24 +52,24 @@ namespace Wrappers
 
         public static IDataSession CreateActivation(PartitionRange range, NameChangedArgs args)
         {
-            return new RangeToggleCommand(args.Node, range, range.recorder);
+            return new RangeToggleCommand(args.Node(), range, range.recorder);
         }
 
         public static IDataSession CreateActivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
-            return new RangeToggleCommand(args.Node, node, recorder);
+            return new RangeToggleCommand(args.Node(), node, recorder);
         }
 
         public static IDataSession CreateDeactivation(PartitionRange range, NameChangedArgs args)
         {
             // A deactivation carries only the new name, so on its own it changes nothing on undo
             // and only sets the name on redo.
-            return new RangeToggleCommand(range, range.recorder, args.NewName);
+            return new RangeToggleCommand(range, range.recorder, args.NewName());
         }
 
         public static IDataSession CreateDeactivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
-            return new RangeToggleCommand(node, recorder, args.NewName);
+            return new RangeToggleCommand(node, recorder, args.NewName());
         }
 
         /// <summary>

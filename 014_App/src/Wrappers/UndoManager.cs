@@ -591,7 +591,7 @@ namespace Wrappers
 
                 action = Next;
 
-                if (action == null || !(chained || action.IsPostAction))
+                if (action == null || !(chained() || action.IsPostAction))
                 {
                     break;
                 }
@@ -625,7 +625,7 @@ namespace Wrappers
 
                 action = Current;
 
-                if (action == null || ! (chained || action.IsPreAction))
+                if (action == null || ! (chained() || action.IsPreAction))
                 {
                     break;
                 }
@@ -721,7 +721,7 @@ namespace Wrappers
             current.Merge(action);
 
             // A fully merged pair is removed as a whole step, taking its mark with it.
-            if (current.IsMerged)
+            if (current.IsMerged())
             {
                 AdjustSavedAt(position);
 

@@ -311,7 +311,7 @@ namespace App.Adapters
 		}
 
 		public PointSeries()
-			: this(PlotModel.DefaultSteps())
+			: this(PlotModel.DefaultSteps)
 		{
 		}
 
@@ -322,10 +322,10 @@ namespace App.Adapters
 			yValues = new double[xCardinality];
 			keyList = new KeyCollection(this);
 			valueList = new ValueCollection(this);
-			bounds = PlotModel.DefaultBounds();
-			spacingMode = PlotModel.DefaultTable();
+			bounds = PlotModel.DefaultBounds;
+			spacingMode = PlotModel.DefaultTable;
 			SetCardinalityCore(xCardinality);
-			resolution = PlotModel.DefaultTolerance();
+			resolution = PlotModel.DefaultTolerance;
 			caption = null;
 			UpdateYPrecision();
 			UpdateXPrecision();
@@ -1458,11 +1458,11 @@ namespace App.Adapters
 		public virtual GraphData CreateSnapshot()
 		{
 			PlotModel model = new PlotModel();
-			model.Bounds(bounds);
-			model.Table(spacingMode);
-			model.Steps(cardinality);
-			model.Tolerance(resolution);
-			model.Selection(caption);
+			model.Bounds = bounds;
+			model.Table = spacingMode;
+			model.Steps = cardinality;
+			model.Tolerance = resolution;
+			model.Selection = caption;
 			double[] xs = null;
 			double[] ys = null;
 			int[] indices = null;
@@ -1512,15 +1512,15 @@ namespace App.Adapters
 		/// </summary>
 		public void ResetToDefaults()
 		{
-			ItemEventArgs args = new ItemEventArgs(Permissions.None | CompareBounds(PlotModel.DefaultBounds()) | CompareSpacingMode(PlotModel.DefaultTable()) | CompareCardinality(PlotModel.DefaultSteps()) | CompareResolution(PlotModel.DefaultTolerance()) | CompareCaption(null));
+			ItemEventArgs args = new ItemEventArgs(Permissions.None | CompareBounds(PlotModel.DefaultBounds) | CompareSpacingMode(PlotModel.DefaultTable) | CompareCardinality(PlotModel.DefaultSteps) | CompareResolution(PlotModel.DefaultTolerance) | CompareCaption(null));
 			SeriesChangedArgs seriesArgs = new SeriesChangedArgs(this);
 			OnSeriesChanging(seriesArgs);
 			OnChanging(args);
 			Suspend();
-			Bounds(PlotModel.DefaultBounds());
-			SpacingMode(PlotModel.DefaultTable());
-			SetCardinalityCore(PlotModel.DefaultSteps());
-			Resolution(PlotModel.DefaultTolerance());
+			Bounds(PlotModel.DefaultBounds);
+			SpacingMode(PlotModel.DefaultTable);
+			SetCardinalityCore(PlotModel.DefaultSteps);
+			Resolution(PlotModel.DefaultTolerance);
 			Caption(null);
 			InitializeValues();
 			Resume();

@@ -1395,7 +1395,7 @@ namespace App.Contexts
             {
                 // A batch from the store is wrapped and registered as one batch, so the batch
                 // handlers fire once for it.
-                owner.AddEntities(e.Items());
+                owner.AddEntities(e.Items);
             }
         }
 
@@ -1427,7 +1427,7 @@ namespace App.Contexts
             {
                 // Records in the batch that have no element give null entries from ResolveItems,
                 // which are then passed on to DetachBindingItems.
-                owner.RemoveEntities(e.Items());
+                owner.RemoveEntities(e.Items);
             }
         }
     }

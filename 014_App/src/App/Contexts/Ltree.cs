@@ -83,8 +83,8 @@ namespace App.Contexts
 		/// </summary>
 		public override String ToString ()
 		{
-			RectangleD bounds = storedItem.Bounds;
-			return "(Depth:" + storedItem.Count.ToString () + ", Bounds:{(" + bounds.GetLeft ().ToString () + "; " + bounds.GetRight ().ToString () + ") x (" + bounds.GetTop ().ToString () + "; " + bounds.GetBottom ().ToString () + ")})";
+			RectangleD bounds = storedItem.Bounds();
+			return "(Depth:" + storedItem.Count().ToString () + ", Bounds:{(" + bounds.GetLeft ().ToString () + "; " + bounds.GetRight ().ToString () + ") x (" + bounds.GetTop ().ToString () + "; " + bounds.GetBottom ().ToString () + ")})";
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace App.Contexts
 		/// </summary>
 		public bool MatchesRect (RectangleD rect)
 		{
-			RectangleD bounds = storedItem.Bounds;
+			RectangleD bounds = storedItem.Bounds();
 			// Same closed-range overlap as in the sorted list: shared edges count as a hit.
 			double left = Math.Max (rect.GetLeft (), bounds.GetLeft ());
 			if (Math.Min (rect.GetRight (), bounds.GetRight ()) < left)
@@ -111,7 +111,7 @@ namespace App.Contexts
 		/// </summary>
 		public bool MatchesPoint (PointD point)
 		{
-			RectangleD bounds = storedItem.Bounds;
+			RectangleD bounds = storedItem.Bounds();
 			// Closed bounds: a point on an edge is inside.
 			if (point.GetX () < bounds.GetLeft ())
 				return false;

@@ -47,7 +47,7 @@ namespace App.Contexts
         {
             // Repeated activation is ignored while frozen, so initialization and the opened event
             // happen once per activation.
-            if (!IsFrozen())
+            if (!IsFrozen)
             {
                 OnInitialize();
                 // The frozen flag is set only after OnInitialize returns, so an exception there
@@ -61,7 +61,7 @@ namespace App.Contexts
         public void GetItemList()
         {
             // Deactivation runs only while frozen, which makes it the exact inverse of activation.
-            if (IsFrozen())
+            if (IsFrozen)
             {
                 OnFinalize();
                 base.SetFrozen(false);

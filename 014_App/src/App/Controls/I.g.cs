@@ -69,11 +69,11 @@ public partial class TreeSyncNode : ValueNode
     }
     private void HandleAdding(object sender, global::Nodes.OwnedItemsEventArgs e)
     {
-        this.BeginAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        this.BeginAdd(((global::Core.CollectionEventArgs)e).Items, e.Items());
     }
     private void HandleAdded(object sender, global::Nodes.OwnedItemsEventArgs e)
     {
-        this.EndAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        this.EndAdd(((global::Core.CollectionEventArgs)e).Items, e.Items());
     }
     private void HandleRemoving(object sender, global::Core.NodeEventArgs e)
     {
@@ -93,11 +93,11 @@ public partial class TreeSyncNode : ValueNode
     }
     private void HandleRemoving(object sender, global::Nodes.OwnedItemsEventArgs e)
     {
-        this.BeginRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        this.BeginRemove(((global::Core.CollectionEventArgs)e).Items, e.Items());
     }
     private void HandleRemoved(object sender, global::Nodes.OwnedItemsEventArgs e)
     {
-        this.EndRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+        this.EndRemove(((global::Core.CollectionEventArgs)e).Items, e.Items());
     }
     private void BeginUpdate()
     {
@@ -406,7 +406,7 @@ public partial class TreeSyncNode : ValueNode
         }
         public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
         {
-            this.owner.BeginAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+            this.owner.BeginAdd(((global::Core.CollectionEventArgs)e).Items, e.Items());
         }
     }
     private partial class DetachHandler : global::Core.IStorageBinder
@@ -425,7 +425,7 @@ public partial class TreeSyncNode : ValueNode
         }
         public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
         {
-            this.owner.EndAdd(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+            this.owner.EndAdd(((global::Core.CollectionEventArgs)e).Items, e.Items());
         }
     }
     private partial class ActivateHandler : global::Core.IStorageBinder
@@ -444,7 +444,7 @@ public partial class TreeSyncNode : ValueNode
         }
         public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
         {
-            this.owner.BeginRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+            this.owner.BeginRemove(((global::Core.CollectionEventArgs)e).Items, e.Items());
         }
     }
     private partial class DeactivateHandler : global::Core.IStorageBinder
@@ -463,7 +463,7 @@ public partial class TreeSyncNode : ValueNode
         }
         public void HandleAttachList(object sender, global::Nodes.OwnedItemsEventArgs e)
         {
-            this.owner.EndRemove(((global::Core.CollectionEventArgs)e).Items(), e.Items());
+            this.owner.EndRemove(((global::Core.CollectionEventArgs)e).Items, e.Items());
         }
     }
 }

@@ -85,11 +85,11 @@ public class CounterHost : ScopeNode
     }
     private void HandleItemsAdded(object sender, global::Core.CollectionEventArgs e)
     {
-        this.AttachItems(e.Items());
+        this.AttachItems(e.Items);
     }
     private void HandleItemsRemoved(object sender, global::Core.CollectionEventArgs e)
     {
-        this.DetachItems(e.Items());
+        this.DetachItems(e.Items);
     }
     private void RefreshItem(global::Core.IStorageProvider item)
     {

@@ -31,7 +31,7 @@ public class RootNode : ControlNode
     }
     private void HandleOwnerCommitted(object sender, global::Nodes.NameChangedArgs e)
     {
-        this.RefreshEntry(((App.Core2.CacheBase)this).GetEntryIndex().Find(this.owner));
+        this.RefreshEntry(((App.Core2.CacheBase)this).GetEntryIndex.Find(this.owner));
     }
     private void RemoveOwnerEntry()
     {
@@ -39,7 +39,7 @@ public class RootNode : ControlNode
     }
     private void DetachOwnerEntry()
     {
-        ((App.Core2.CacheBase)this).DetachEntry(((App.Core2.CacheBase)this).GetEntryIndex().Find(this.owner));
+        ((App.Core2.CacheBase)this).DetachEntry(((App.Core2.CacheBase)this).GetEntryIndex.Find(this.owner));
     }
     private void SubscribeItems()
     {
@@ -113,10 +113,10 @@ public class RootNode : ControlNode
     }
     private void HandleItemsAdded(object sender, global::Core.CollectionEventArgs e)
     {
-        this.ReleaseEntries(this.RemoveEntries(e.Items()));
+        this.ReleaseEntries(this.RemoveEntries(e.Items));
     }
     private void HandleItemsRemoved(object sender, global::Core.CollectionEventArgs e)
     {
-        this.DeactivateItems(this.DetachEntries(e.Items()));
+        this.DeactivateItems(this.DetachEntries(e.Items));
     }
 }

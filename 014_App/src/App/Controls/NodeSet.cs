@@ -42,7 +42,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.RaiseClosed();
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseRefreshed();
+			children.NotifyRefreshed();
 		}
 	}
 
@@ -109,7 +109,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaClearing(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemClearing(element);
+			children.RaiseItemClearing(element);
 		}
 	}
 
@@ -118,7 +118,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaStateChanged(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemCleared(element);
+			children.RaiseItemCleared(element);
 		}
 	}
 
@@ -127,7 +127,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.LoadEntry(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemFlushing(element);
+			children.RaiseItemFlushing(element);
 		}
 	}
 
@@ -136,12 +136,12 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaFlushed(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemFlushed(element);
+			children.RaiseItemFlushed(element);
 		}
 		else if (!element.GetRecord().HasActiveSource())
 		{
 			element.GetRecord().RaiseReordering();
-			children.RelayItemFlushed(element);
+			children.RaiseItemFlushed(element);
 		}
 	}
 
@@ -150,7 +150,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaSwapping(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemSwapping(element);
+			children.RaiseItemSwapping(element);
 		}
 	}
 
@@ -164,26 +164,26 @@ public abstract class NodeSet : ReplicaTracker
 			element.GetRecord().SetActiveSource(element);
 			element.GetRecord().RaiseRefreshing();
 		}
-		children.RelayItemAdding(element);
+		children.RaiseItemAdding(element);
 		base.OnReplicaAdded(element);
 	}
 
 	protected override void OnReplicaInserted(ModelElement element)
 	{
 		base.OnReplicaInserted(element);
-		children.RelayItemAdded(element);
+		children.RaiseItemAdded(element);
 	}
 
 	protected override void OnReplicaRemoving(ModelElement element)
 	{
-		children.RelayItemRemoving(element);
+		children.RaiseItemRemoving(element);
 		base.OnReplicaRemoving(element);
 	}
 
 	protected override void OnReplicaRemoved(ModelElement element)
 	{
 		base.OnReplicaRemoved(element);
-		children.RelayItemRemoved(element);
+		children.RaiseItemRemoved(element);
 		if (children.CurrentSelection() == null)
 		{
 			element.GetRecord().SetActiveSource(null);
@@ -206,26 +206,26 @@ public abstract class NodeSet : ReplicaTracker
 				item2.GetRecord().RaiseRefreshing();
 			}
 		}
-		children.RelayPairsAdding(elements);
+		children.RaisePairsAdding(elements);
 		base.OnReplicasAdded(elements);
 	}
 
 	protected override void OnReplicasInserted(ICollection elements)
 	{
 		base.OnReplicasInserted(elements);
-		children.RelayPairsAdded(elements);
+		children.RaisePairsAdded(elements);
 	}
 
 	protected override void OnReplicasRemoving(ICollection elements)
 	{
-		children.RelayPairsRemoving(elements);
+		children.RaisePairsRemoving(elements);
 		base.OnReplicasRemoving(elements);
 	}
 
 	protected override void OnReplicasRemoved(ICollection elements)
 	{
 		base.OnReplicasRemoved(elements);
-		children.RelayPairsRemoved(elements);
+		children.RaisePairsRemoved(elements);
 		if (children.CurrentSelection() == null)
 		{
 			foreach (ModelElement item in elements)
@@ -244,7 +244,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnTrackerItemClearing(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemClearing(entry);
+			children.RaiseItemClearing(entry);
 		}
 	}
 
@@ -253,7 +253,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnTrackerItemCleared(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemCleared(entry);
+			children.RaiseItemCleared(entry);
 		}
 	}
 
@@ -262,7 +262,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnTrackerItemFlushing(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemFlushing(entry);
+			children.RaiseItemFlushing(entry);
 		}
 	}
 
@@ -271,7 +271,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnTrackerItemFlushed(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemFlushed(entry);
+			children.RaiseItemFlushed(entry);
 		}
 	}
 
@@ -280,38 +280,38 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnTrackerItemSwapping(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayItemSwapping(entry);
+			children.RaiseItemSwapping(entry);
 		}
 		else if (!entry.Links().HasOverlay())
 		{
 			entry.Links().RaiseReordered();
-			children.RelayItemSwapping(entry);
+			children.RaiseItemSwapping(entry);
 			entry.Element().GetRecord().RelayItemSwapping(entry);
 		}
 	}
 
 	protected override void OnTrackerItemAdding(TreeNode entry)
 	{
-		children.RelayItemAdding(entry);
+		children.RaiseItemAdding(entry);
 		base.OnTrackerItemAdding(entry);
 	}
 
 	protected override void OnTrackerItemAdded(TreeNode entry)
 	{
 		base.OnTrackerItemAdded(entry);
-		children.RelayItemAdded(entry);
+		children.RaiseItemAdded(entry);
 	}
 
 	protected override void OnTrackerItemRemoving(TreeNode entry)
 	{
-		children.RelayItemRemoving(entry);
+		children.RaiseItemRemoving(entry);
 		base.OnTrackerItemRemoving(entry);
 	}
 
 	protected override void OnTrackerItemRemoved(TreeNode entry)
 	{
 		base.OnTrackerItemRemoved(entry);
-		children.RelayItemRemoved(entry);
+		children.RaiseItemRemoved(entry);
 	}
 
 	protected override void OnTrackerItemsAdding(ICollection entries)
@@ -343,12 +343,12 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnLinkAdding(link);
 		if (children.CurrentSelection() == null)
 		{
-			children.RelayPairAdding(link);
+			children.RaisePairAdding(link);
 		}
 		else if (!link.Links().HasOverlay())
 		{
 			link.Links().OnRenamed();
-			children.RelayPairAdding(link);
+			children.RaisePairAdding(link);
 			link.OwnerNode().Element().GetRecord().RelayPairAdding(link);
 			link.OwnerNode().Links().RelayPairAdding(link);
 		}
@@ -356,26 +356,26 @@ public abstract class NodeSet : ReplicaTracker
 
 	protected override void OnLinkInserted(TreeItem link)
 	{
-		children.RelayPairAdded(link);
+		children.RaisePairAdded(link);
 		base.OnLinkInserted(link);
 	}
 
 	protected override void OnLinkDeleted(TreeItem link)
 	{
 		base.OnLinkDeleted(link);
-		children.RelayPairRemoving(link);
+		children.RaisePairRemoving(link);
 	}
 
 	protected override void OnLinkUpdating(TreeItem link)
 	{
-		children.RelayPairRemoved(link);
+		children.RaisePairRemoved(link);
 		base.OnLinkUpdating(link);
 	}
 
 	protected override void OnLinkUpdated(TreeItem link)
 	{
 		base.OnLinkUpdated(link);
-		children.RelayPairChanging(link);
+		children.RaisePairChanging(link);
 	}
 
 	protected override void OnLinkEntriesAdding(ICollection links)

@@ -127,7 +127,7 @@ namespace App.Controls
 					base.OnDeselected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).AddEntry(this.GetKey(), this);
 					handler.SetTracking(true);
-					handler.Items(this.GetKey());
+					handler.Items = this.GetKey();
 				}
 
 				/// <summary>
@@ -139,7 +139,7 @@ namespace App.Controls
 					base.OnSelected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).RemoveEntry(this.GetKey(), this);
 					handler.SetTracking(false);
-					handler.Items((VersionedName)null);
+					handler.Items = (VersionedName)null;
 				}
 
 				protected internal class ItemEntryHandler : PropertyChain
@@ -174,7 +174,7 @@ namespace App.Controls
 						base.OnResultChanged(e);
 						if (tracking)
 						{
-							entry.SetSourceKind(this.Items());
+							entry.SetSourceKind(this.Items);
 						}
 					}
 

@@ -317,7 +317,6 @@ namespace App.Core {
 	/// DefaultMember plus get_Item and set_Item give a two-argument indexer, row first and then
 	/// column.
 	/// </summary>
-	[global::System.Reflection.DefaultMember("Item")]
 	public interface IIndexable {
 
 		[global::System.Runtime.CompilerServices.SpecialName]
@@ -347,11 +346,7 @@ namespace App.Core {
 		/// <summary>
 		/// Nothing here bounds row or column; range checks rest with the implementer.
 		/// </summary>
-		[global::System.Runtime.CompilerServices.SpecialName]
-		ValueSource get_Item(int row, int column);
-
-		[global::System.Runtime.CompilerServices.SpecialName]
-		void set_Item(int row, int column, ValueSource value);
+		ValueSource this[int row, int column] { get; set; }
 
 		/// <summary>
 		/// Each descriptor reports a count and a capacity through ICounter.

@@ -2495,7 +2495,7 @@ namespace App.Core2
 				{
 					return null;
 				}
-				return GetItemByKey(reference.Changes);
+				return GetItemByKey(reference.Changes());
 			}
 
 			public bool ContainsKey(IStorageProvider key)
@@ -2509,7 +2509,7 @@ namespace App.Core2
 				{
 					return false;
 				}
-				return ContainsKey(reference.Changes);
+				return ContainsKey(reference.Changes());
 			}
 
 			/// <summary>

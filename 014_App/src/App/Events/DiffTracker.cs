@@ -42,7 +42,7 @@ internal class DiffTracker
     {
         get
         {
-            return this.adapter.Source;
+            return this.adapter.Source();
         }
     }
 

@@ -120,22 +120,22 @@ namespace App.Events
 			// adapter is told.
 			if (appearedElements != null)
 			{
-				target.RelayPairsChanging(appearedElements);
+				target.RaisePairsChanging(appearedElements);
 			}
 
 			if (disappearedElements != null)
 			{
-				target.RelayPairsMoving(disappearedElements);
+				target.RaisePairsMoving(disappearedElements);
 			}
 
 			if (expandedElements != null)
 			{
-				target.RelayPairsSetting(expandedElements);
+				target.RaisePairsSetting(expandedElements);
 			}
 
 			if (collapsedElements != null)
 			{
-				target.RelayPairsReplacing(collapsedElements);
+				target.RaisePairsReplacing(collapsedElements);
 			}
 
 			foreach (ChangeTracker tracker in trackers)
@@ -171,22 +171,22 @@ namespace App.Events
 			// Replacing then Replaced for collapsed elements.
 			if (collapsedElements != null)
 			{
-				target.RelayPairsReplaced(collapsedElements);
+				target.RaisePairsReplaced(collapsedElements);
 			}
 
 			if (expandedElements != null)
 			{
-				target.RelayPairsSet(expandedElements);
+				target.RaisePairsSet(expandedElements);
 			}
 
 			if (disappearedElements != null)
 			{
-				target.RelayPairsMoved(disappearedElements);
+				target.RaisePairsMoved(disappearedElements);
 			}
 
 			if (appearedElements != null)
 			{
-				target.RelayPairsChanged(appearedElements);
+				target.RaisePairsChanged(appearedElements);
 			}
 		}
 	}

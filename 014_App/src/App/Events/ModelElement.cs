@@ -1177,12 +1177,12 @@ namespace App.Events
                 {
                     return null;
                 }
-                return this.GetItemByKey(reference.Changes);
+                return this.GetItemByKey(reference.Changes());
             }
 
             public bool ContainsKey(IStorageProvider provider)
             {
-                return provider != null && provider.Tags.Contains(tagKey);
+                return provider != null && provider.Tags().Contains(tagKey);
             }
 
             public bool ContainsReference(IRecordNotifier reference)
@@ -1191,7 +1191,7 @@ namespace App.Events
                 {
                     return false;
                 }
-                return this.ContainsKey(reference.Changes);
+                return this.ContainsKey(reference.Changes());
             }
 
             /// <summary>

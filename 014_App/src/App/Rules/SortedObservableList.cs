@@ -23,7 +23,7 @@ namespace App.Rules
 		{
 			// With equal names, IndexOf may return any matching slot, so the new item goes next to
 			// an existing one with that name.
-			int index = base.IndexOf (parameter.Owner);
+			int index = base.IndexOf (parameter.Owner());
 			if (index < 0) {
 				index = ~index;
 			}

@@ -26,7 +26,7 @@ public class UndoableRecorder : ObservableList
     /// </summary>
     protected override void OnInserting(IRecordNotifier item, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateInsertAction(this, item, index));
         }
@@ -36,7 +36,7 @@ public class UndoableRecorder : ObservableList
 
     protected override void OnRemoving(IRecordNotifier item, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateRemoveAction(this, item, index));
         }
@@ -46,7 +46,7 @@ public class UndoableRecorder : ObservableList
 
     protected override void RaiseListChanged(IRecordNotifier item, int oldIndex, int newIndex)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateMoveAction(this, item, oldIndex, newIndex));
         }
@@ -61,7 +61,7 @@ public class UndoableRecorder : ObservableList
     protected override void OnClearing(string description)
     {
         base.OnClearing(description);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupOpenAction(description));
         }
@@ -69,7 +69,7 @@ public class UndoableRecorder : ObservableList
 
     protected override void OnCleared()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupCloseAction());
         }

@@ -22,7 +22,7 @@ public class AppendRecorder : SortedObservableList
 
     protected override void RaiseItemAdded(IRecordNotifier item, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             // No index is stored, because the sorted list decides the position again on redo.
             this.recorder.Record(CreateAppendAction(this, item));
@@ -33,7 +33,7 @@ public class AppendRecorder : SortedObservableList
 
     protected override void RaiseItemRemoved(IRecordNotifier item, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateDeleteAction(this, item));
         }
@@ -44,7 +44,7 @@ public class AppendRecorder : SortedObservableList
     protected override void OnClearing(string description)
     {
         base.OnClearing(description);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupOpenAction(description));
         }
@@ -52,7 +52,7 @@ public class AppendRecorder : SortedObservableList
 
     protected override void OnCleared()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupCloseAction());
         }

@@ -50,7 +50,7 @@ public class ListRecorder : ReferenceList
         // The cast throws for items that are not ReferenceRecorder, so only recorded references
         // enter this list.
         this.CheckItem((ReferenceRecorder)item);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(UndoableRecorder.CreateInsertAction((ICounter)this, this.recorder, item, index));
         }
@@ -60,7 +60,7 @@ public class ListRecorder : ReferenceList
 
     protected override void OnRemoving(IRecordNotifier item, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(UndoableRecorder.CreateRemoveAction((ICounter)this, this.recorder, item, index));
         }
@@ -70,7 +70,7 @@ public class ListRecorder : ReferenceList
 
     protected override void RaiseListChanged(IRecordNotifier item, int oldIndex, int newIndex)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(UndoableRecorder.CreateMoveAction((ICounter)this, this.recorder, item, oldIndex, newIndex));
         }
@@ -81,7 +81,7 @@ public class ListRecorder : ReferenceList
     protected override void OnClearing(string description)
     {
         base.OnClearing(description);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupOpenAction(description));
         }
@@ -89,7 +89,7 @@ public class ListRecorder : ReferenceList
 
     protected override void OnCleared()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupCloseAction());
         }
@@ -104,7 +104,7 @@ public class ListRecorder : ReferenceList
     protected override void OnOwnerChanging(IStorageProvider oldOwner, IStorageProvider newOwner)
     {
         base.OnOwnerChanging(oldOwner, newOwner);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateAddAction(oldOwner, this));
         }
@@ -112,7 +112,7 @@ public class ListRecorder : ReferenceList
 
     protected override void OnOwnerChanged(IStorageProvider oldOwner, IStorageProvider newOwner)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSwapAction(this, newOwner));
         }

@@ -26,7 +26,7 @@ public class NamedRecorder : RangeListBase
 
     protected override void RaiseRangeAdded(IRangeSource range, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSetNameAction(this, range));
         }
@@ -36,7 +36,7 @@ public class NamedRecorder : RangeListBase
 
     protected override void RaiseRangeRemoved(IRangeSource range, int index)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateClearNameAction(this, range));
         }
@@ -51,7 +51,7 @@ public class NamedRecorder : RangeListBase
     protected override void OnClearing(string description, bool flag)
     {
         base.OnClearing(description, flag);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupOpenAction(description, flag));
         }
@@ -63,7 +63,7 @@ public class NamedRecorder : RangeListBase
     protected override void OnResetting(string description)
     {
         base.OnResetting(description);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupOpenAction(description));
         }
@@ -71,7 +71,7 @@ public class NamedRecorder : RangeListBase
 
     protected override void OnCleared()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(new GroupCloseAction());
         }

@@ -25,7 +25,7 @@ public class ReferenceRecorder : ReferenceBase
     protected override void OnKeyChanged(VersionedName oldKey, VersionedName newKey)
     {
         base.OnKeyChanged(oldKey, newKey);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSetAction(oldKey, this));
         }
@@ -33,7 +33,7 @@ public class ReferenceRecorder : ReferenceBase
 
     protected override void OnKeyChanging(VersionedName oldKey, VersionedName newKey)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSetAction(this, newKey));
         }
@@ -44,7 +44,7 @@ public class ReferenceRecorder : ReferenceBase
     protected override void OnStorageChanged(IStorageProvider oldStorage, IStorageProvider newStorage)
     {
         base.OnStorageChanged(oldStorage, newStorage);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateAddAction(oldStorage, this));
         }
@@ -52,7 +52,7 @@ public class ReferenceRecorder : ReferenceBase
 
     protected override void OnStorageChanging(IStorageProvider oldStorage, IStorageProvider newStorage)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateAddAction(this, newStorage));
         }
@@ -62,7 +62,7 @@ public class ReferenceRecorder : ReferenceBase
 
     protected override void OnInactivating()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateReactivationAction(this));
         }
@@ -76,7 +76,7 @@ public class ReferenceRecorder : ReferenceBase
     /// </summary>
     protected override void OnReactivating(IStorageProvider storage)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateInactivationAction(this));
             ManagerLinker.CutBetween(this.recorder, storage as IColumnInfo);

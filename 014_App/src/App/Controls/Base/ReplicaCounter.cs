@@ -50,7 +50,7 @@ namespace App.Controls.Base
 			base.OnReplicaAdded(replica);
 			// A replica that is already ready raises both counts together, keeping the difference
 			// the same and raising no event.
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				totalCount++;
 				readyCount++;
 			} else {
@@ -64,7 +64,7 @@ namespace App.Controls.Base
 		{
 			base.OnReplicaRemoved(replica);
 			// Removal has to test the same readiness as the add did, or the counts drift apart.
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				totalCount--;
 				readyCount--;
 			} else {
@@ -78,7 +78,7 @@ namespace App.Controls.Base
 			// A batch is applied one item at a time, so Closed can be raised once per item in the
 			// batch.
 			foreach (ModelElement replica in replicas) {
-				if (replica.IsReady) {
+				if (replica.IsReady()) {
 					totalCount++;
 					readyCount++;
 				} else {
@@ -91,7 +91,7 @@ namespace App.Controls.Base
 		{
 			base.OnReplicasRemoved(replicas);
 			foreach (ModelElement replica in replicas) {
-				if (replica.IsReady) {
+				if (replica.IsReady()) {
 					totalCount--;
 					readyCount--;
 				} else {
@@ -107,7 +107,7 @@ namespace App.Controls.Base
 		protected override void OnReplicaStateChanged(ModelElement replica)
 		{
 			base.OnReplicaStateChanged(replica);
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				MarkReady();
 			} else {
 				MarkNotReady();

@@ -50,7 +50,7 @@ namespace App.Controls.Base
 			base.OnReplicaAdded(replica);
 			// Ready replicas change both counts together, and replicas that are not ready go
 			// through AddPending.
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				totalCount++;
 				readyCount++;
 			} else {
@@ -61,7 +61,7 @@ namespace App.Controls.Base
 		protected override void OnReplicaRemoved(ModelElement replica)
 		{
 			base.OnReplicaRemoved(replica);
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				totalCount--;
 				readyCount--;
 			} else {
@@ -73,7 +73,7 @@ namespace App.Controls.Base
 		{
 			base.OnReplicasAdded(replicas);
 			foreach (ModelElement replica in replicas) {
-				if (replica.IsReady) {
+				if (replica.IsReady()) {
 					totalCount++;
 					readyCount++;
 				} else {
@@ -86,7 +86,7 @@ namespace App.Controls.Base
 		{
 			base.OnReplicasRemoved(replicas);
 			foreach (ModelElement replica in replicas) {
-				if (replica.IsReady) {
+				if (replica.IsReady()) {
 					totalCount--;
 					readyCount--;
 				} else {
@@ -102,7 +102,7 @@ namespace App.Controls.Base
 		protected override void OnReplicaStateChanged(ModelElement replica)
 		{
 			base.OnReplicaStateChanged(replica);
-			if (replica.IsReady) {
+			if (replica.IsReady()) {
 				MarkReady();
 			} else {
 				MarkNotReady();

@@ -49,7 +49,7 @@ namespace App.Controls.Base
 		protected override void OnEntryRelinking(TreeNode entry)
 		{
 			base.OnEntryRelinking(entry);
-			if (entry.IsActive) {
+			if (entry.IsActive()) {
 				totalCount++;
 				readyCount++;
 			} else {
@@ -64,7 +64,7 @@ namespace App.Controls.Base
 		protected override void OnEntryCommitting(TreeNode entry)
 		{
 			base.OnEntryCommitting(entry);
-			if (entry.IsActive) {
+			if (entry.IsActive()) {
 				totalCount--;
 				readyCount--;
 			} else {
@@ -76,7 +76,7 @@ namespace App.Controls.Base
 		{
 			base.OnEntriesAdding(entries);
 			foreach (TreeNode entry in entries) {
-				if (entry.IsActive) {
+				if (entry.IsActive()) {
 					totalCount++;
 					readyCount++;
 				} else {
@@ -89,7 +89,7 @@ namespace App.Controls.Base
 		{
 			base.OnEntriesDeleted(entries);
 			foreach (TreeNode entry in entries) {
-				if (entry.IsActive) {
+				if (entry.IsActive()) {
 					totalCount--;
 					readyCount--;
 				} else {
@@ -105,7 +105,7 @@ namespace App.Controls.Base
 		protected override void OnEntryRemoving(TreeNode entry)
 		{
 			base.OnEntryRemoving(entry);
-			if (entry.IsActive) {
+			if (entry.IsActive()) {
 				MarkReady();
 			} else {
 				MarkNotReady();

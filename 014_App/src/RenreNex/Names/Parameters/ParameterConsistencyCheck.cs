@@ -296,7 +296,7 @@ namespace RenreNex.Names.Parameters
 		{
 			// Only parameters that implement IIndexSource and report IsActive are left out of the
 			// comparison.
-			return parameter is IIndexSource && ((IIndexSource)parameter).IsActive;
+			return parameter() is IIndexSource && ((IIndexSource)parameter).IsActive;
 		}
 
 		// Returns a string message.
@@ -305,7 +305,7 @@ namespace RenreNex.Names.Parameters
 		{
 			// Only the literal "{0}" is replaced, so the resource strings may contain other braces
 			// without breaking string formatting.
-			return format.Replace("{0}", VersionedName.SafeDisplay(parameter.Owner));
+			return format.Replace("{0}", VersionedName.SafeDisplay(parameter.Owner()));
 		}
 
 		static ParameterConsistencyCheck()

@@ -1,0 +1,10 @@
+namespace App.Handles
+{
+    /// <summary>
+    /// The handle of an elliptic shape: its placement and the area of its bounding box.
+    /// </summary>
+    public interface IBoxHandle : global::c.ShapeHandle
+    {
+        global::App.Contracts.Matcher GetMatcher();
+    }
+}

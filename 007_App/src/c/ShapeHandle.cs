@@ -1,0 +1,10 @@
+namespace c
+{
+    /// <summary>
+    /// A handle to a shape's geometry: the point the shape is placed at.
+    /// </summary>
+    public interface ShapeHandle
+    {
+        App.Contracts.ElementSource GetSource();
+    }
+}

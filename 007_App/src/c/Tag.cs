@@ -1,0 +1,12 @@
+namespace c
+{
+    /// <summary>
+    /// The receiving side of a connection: it accepts a cursor and is then linked to it.
+    /// </summary>
+    public interface Tag
+    {
+        bool A(Cursor cursor);
+
+        void a(Cursor cursor);
+    }
+}

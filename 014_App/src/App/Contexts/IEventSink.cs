@@ -1,0 +1,10 @@
+namespace App.Contexts
+{
+    /// <summary>
+    /// Receives the record events of one indexed item of a record store.
+    /// </summary>
+    public interface IEventSink
+    {
+        void A(object sender, global::Nodes.IndexedItem e);
+    }
+}

@@ -1,0 +1,10 @@
+namespace App.Contexts
+{
+    /// <summary>
+    /// Receives the removals of one indexed item of a record store.
+    /// </summary>
+    public interface IEventSource
+    {
+        void A(object sender, global::Nodes.IndexedItem e);
+    }
+}
