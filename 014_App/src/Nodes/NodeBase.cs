@@ -9,7 +9,7 @@ namespace Nodes
 	/// <summary>
 	/// This is the base class for most components.
 	/// </summary>
-	public abstract class NodeBase : IStorageProvider
+	public abstract class StorageNodeBase : IStorageProvider
 	{	
 		/// <summary>
 		/// Returns a set of common properties associated with this component.
@@ -172,7 +172,7 @@ namespace Nodes
 		/// </summary>
 		private VersionedName name = VersionedName.Empty;
 
-		protected NodeBase()
+		protected StorageNodeBase()
 		{
 		}
 	}

@@ -7,7 +7,7 @@ namespace Wrappers
 	/// <summary>
     /// Extends the node to record its name changes as undoable commands.
     /// </summary>
-    public abstract class PartitionRange : NodeBase
+    public abstract class PartitionRange : StorageNodeBase
     {
         /// <summary>
         /// The recorder of the commands.
@@ -55,7 +55,7 @@ namespace Wrappers
             return new RangeToggleCommand(args.Node(), range, range.recorder);
         }
 
-        public static IDataSession CreateActivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
+        public static IDataSession CreateActivation(StorageNodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
             return new RangeToggleCommand(args.Node(), node, recorder);
         }
@@ -67,7 +67,7 @@ namespace Wrappers
             return new RangeToggleCommand(range, range.recorder, args.NewName());
         }
 
-        public static IDataSession CreateDeactivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
+        public static IDataSession CreateDeactivation(StorageNodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
             return new RangeToggleCommand(node, recorder, args.NewName());
         }
@@ -78,14 +78,14 @@ namespace Wrappers
         /// </summary>
         private class RangeToggleCommand : EditAction
         {
-            private NodeBase node;
+            private StorageNodeBase node;
             private IColumnInfo recorder;
             private bool hasOldName;
             private bool hasNewName;
             private VersionedName oldName;
             private VersionedName newName;
 
-            public RangeToggleCommand(VersionedName oldName, NodeBase node, IColumnInfo recorder)
+            public RangeToggleCommand(VersionedName oldName, StorageNodeBase node, IColumnInfo recorder)
             {
                 this.node = node;
                 this.recorder = recorder;
@@ -95,7 +95,7 @@ namespace Wrappers
                 newName = null;
             }
 
-            public RangeToggleCommand(NodeBase node, IColumnInfo recorder, VersionedName newName)
+            public RangeToggleCommand(StorageNodeBase node, IColumnInfo recorder, VersionedName newName)
             {
                 this.node = node;
                 this.recorder = recorder;
