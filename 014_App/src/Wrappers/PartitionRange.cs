@@ -7,7 +7,7 @@ namespace Wrappers
 	/// <summary>
     /// Extends the node to record its name changes as undoable commands.
     /// </summary>
-    public abstract class PartitionRange : NodeBase
+    public abstract class PartitionRange : StorageNodeBase
     {
         /// <summary>
         /// The recorder of the commands.
@@ -32,7 +32,7 @@ namespace Wrappers
 
             // Recording is skipped while the recorder cannot record, so replaying a rename from
             // undo or redo adds no new command.
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateActivation(this, args));
             }
         }
@@ -43,7 +43,7 @@ namespace Wrappers
         /// </summary>
         protected override void OnCommitted(NameChangedArgs args)
         {
-            if (recorder.CanRecord) {
+            if (recorder.CanRecord()) {
                 recorder.Record(CreateDeactivation(this, args));
             }
 
@@ -52,24 +52,24 @@ namespace Wrappers
 
         public static IDataSession CreateActivation(PartitionRange range, NameChangedArgs args)
         {
-            return new RangeToggleCommand(args.Node, range, range.recorder);
+            return new RangeToggleCommand(args.Node(), range, range.recorder);
         }
 
-        public static IDataSession CreateActivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
+        public static IDataSession CreateActivation(StorageNodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
-            return new RangeToggleCommand(args.Node, node, recorder);
+            return new RangeToggleCommand(args.Node(), node, recorder);
         }
 
         public static IDataSession CreateDeactivation(PartitionRange range, NameChangedArgs args)
         {
             // A deactivation carries only the new name, so on its own it changes nothing on undo
             // and only sets the name on redo.
-            return new RangeToggleCommand(range, range.recorder, args.NewName);
+            return new RangeToggleCommand(range, range.recorder, args.NewName());
         }
 
-        public static IDataSession CreateDeactivation(NodeBase node, IColumnInfo recorder, NameChangedArgs args)
+        public static IDataSession CreateDeactivation(StorageNodeBase node, IColumnInfo recorder, NameChangedArgs args)
         {
-            return new RangeToggleCommand(node, recorder, args.NewName);
+            return new RangeToggleCommand(node, recorder, args.NewName());
         }
 
         /// <summary>
@@ -78,14 +78,14 @@ namespace Wrappers
         /// </summary>
         private class RangeToggleCommand : EditAction
         {
-            private NodeBase node;
+            private StorageNodeBase node;
             private IColumnInfo recorder;
             private bool hasOldName;
             private bool hasNewName;
             private VersionedName oldName;
             private VersionedName newName;
 
-            public RangeToggleCommand(VersionedName oldName, NodeBase node, IColumnInfo recorder)
+            public RangeToggleCommand(VersionedName oldName, StorageNodeBase node, IColumnInfo recorder)
             {
                 this.node = node;
                 this.recorder = recorder;
@@ -95,7 +95,7 @@ namespace Wrappers
                 newName = null;
             }
 
-            public RangeToggleCommand(NodeBase node, IColumnInfo recorder, VersionedName newName)
+            public RangeToggleCommand(StorageNodeBase node, IColumnInfo recorder, VersionedName newName)
             {
                 this.node = node;
                 this.recorder = recorder;
