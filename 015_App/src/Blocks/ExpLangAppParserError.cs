@@ -38,7 +38,7 @@ namespace Blocks {
         private static String Format(Qualifier attribute) {
             // Every "{0}" in the template is replaced with the attribute word. A null word makes
             // Replace remove the placeholder instead.
-            return MessageTemplate.Replace("{0}", attribute.Word());
+            return MessageTemplate.Replace("{0}", attribute.Word);
         }
 
         private static readonly String MessageTemplate = "Invalid attribute {0} in the current context";

@@ -332,8 +332,8 @@ global::Core2.IExpressionNode node = unit.GetContext().GetExpressionNode();
 // parameters stays null when the unit has no expression node.
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
 global::Model.Argument argument = guarded.Owner().Arguments()[index];
-global::Core2.Marker kind = argument.Kind();
-global::Core2.Status bound = argument.LowerBound();
+global::Core2.Marker kind = argument.Kind;
+global::Core2.Status bound = argument.LowerBound;
 // For this kind, and for Option3, 2, 26, 27, 28, 29 and 32, a lower bound of Status.Value4 on an
 // inactive instance turns the rendered value into lambda source text. For example, a rendered "x +
 // 1" becomes "(point) => x + 1" when types.IsArray() is true, and "() => x + 1" otherwise.

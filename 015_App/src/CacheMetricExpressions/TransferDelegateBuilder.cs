@@ -24,9 +24,9 @@ namespace CacheMetricExpressions
             
             // Generic type arguments are formatted to source text and spliced into the method
             // name, because the call is emitted as a plain name with no CodeDOM type arguments.
-            string cls0 = CodeFormatter.Format(type0);
+            string cls0 = global::Core.CodeGenerator.GenerateExpression(type0);
             
-            string generic = "Transfer<" + cls0 + ", " + CodeFormatter.Format(type1) + ">";
+            string generic = "Transfer<" + cls0 + ", " + global::Core.CodeGenerator.GenerateExpression(type1) + ">";
             
             CodeExpression expr0 = new CodeMethodInvokeExpression(
                 proc,
@@ -43,12 +43,12 @@ namespace CacheMetricExpressions
                 expr1,
                 expr0);
             
-            string cls = CodeFormatter.Format(type0);
-            string cls1 = CodeFormatter.Format(type1);
+            string cls = global::Core.CodeGenerator.GenerateExpression(type0);
+            string cls1 = global::Core.CodeGenerator.GenerateExpression(type1);
             
             string arrCDT = "ArrCDelegateTimePoint<" + cls + ", " + cls1 + ">";
             
-            string v1 = CodeFormatter.Format(bind);
+            string v1 = global::Core.CodeGenerator.GenerateExpression(bind);
             
             // The lambda is emitted as a raw snippet, so the formatted text of the bound
             // expression must already be valid C#.

@@ -29,9 +29,9 @@ namespace CacheMetricExpressions
             
             CodeExpression transact0 = h.ProcTypeExpression();
             
-            string cls0 = CodeFormatter.Format(type_2);
+            string cls0 = global::Core.CodeGenerator.GenerateExpression(type_2);
             
-            string cls1 = CodeFormatter.Format(unitType);
+            string cls1 = global::Core.CodeGenerator.GenerateExpression(unitType);
             
             // The Unlink type argument is FSharpMap<string, object>, formatted to text because the
             // name is emitted as a plain string.
@@ -79,7 +79,7 @@ namespace CacheMetricExpressions
             // it received.
             string arrCDT = "ArrCDelegateTimePoint<" + cls0 + ", " + cls0 + ">";
 
-            string cls3 = CodeFormatter.Format(result1);
+            string cls3 = global::Core.CodeGenerator.GenerateExpression(result1);
             
             // The snippet relies on the parameter name transact, which expr0 refers to.
             CodeExpression delegateExpression = new CodeSnippetExpression(

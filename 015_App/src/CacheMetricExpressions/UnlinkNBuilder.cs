@@ -27,9 +27,9 @@ namespace CacheMetricExpressions
             
             CodeExpression transact0 = h.ProcTypeExpression();
             
-            string cls0 = CodeFormatter.Format(type_2);
+            string cls0 = global::Core.CodeGenerator.GenerateExpression(type_2);
             
-            string cls1 = CodeFormatter.Format(unitType);
+            string cls1 = global::Core.CodeGenerator.GenerateExpression(unitType);
             
             string generic = "UnlinkN<" + cls1 + ">";
 
@@ -77,7 +77,7 @@ namespace CacheMetricExpressions
 
             string arrCDT = "ArrCDelegateTimePoint<" + cls0 + ", " + cls0 + ">";
 
-            string cls3 = CodeFormatter.Format(result1);
+            string cls3 = global::Core.CodeGenerator.GenerateExpression(result1);
             
             // The lambda parameters must stay named transact, time and point to match the
             // formatted body.

@@ -19,7 +19,7 @@ namespace CacheMetricExpressions
 			// code method invocation here carries no separate type arguments.
 			CodeTypeReferenceExpression blockModule = context.BlockModuleExpression();
 			// CodeFormatter turns the type expression into source text for the generic argument.
-			string transactType = CodeFormatter.Format(context.TransactTypeExpression());
+			string transactType = global::Core.CodeGenerator.GenerateExpression(context.TransactTypeExpression());
 			// For example, with the transact type formatted as T this yields Terminate<T>.
 			string methodName = "Terminate<" + transactType + ">";
 			return

@@ -28,8 +28,8 @@ namespace CacheMetricExpressions
 			// The Timeout call is specialised for an F# map from string to object, spelled out as
 			// text in the method name.
 			CodeTypeReferenceExpression mapType = new CodeTypeReferenceExpression(typeof(FSharpMap<string, object>));
-			string transactTypeName = CodeFormatter.Format(transactType);
-			string mapTypeName = CodeFormatter.Format(mapType);
+			string transactTypeName = global::Core.CodeGenerator.GenerateExpression(transactType);
+			string mapTypeName = global::Core.CodeGenerator.GenerateExpression(mapType);
 			string timeoutMethod = "Timeout<" + mapTypeName + ">";
 			// Delay and the two bounds are rendered once and passed to Timeout in this order:
 			// delay, first, second.
@@ -47,7 +47,7 @@ namespace CacheMetricExpressions
 			CodeExpression transact = new CodeArgumentReferenceExpression("transact");
 			// The body is formatted to text because it is spliced into a snippet lambda, which
 			// CodeDom cannot build as a tree.
-			string body = CodeFormatter.Format(
+			string body = global::Core.CodeGenerator.GenerateExpression(
 				new CodeMethodInvokeExpression(
 					blockModule,
 					"Run",

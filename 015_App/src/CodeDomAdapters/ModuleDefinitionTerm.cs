@@ -25,13 +25,13 @@ namespace CodeDomAdapters
         {
             // The text tells the definition of a canonical procedure, "Initial ...", apart from
             // the others.
-            if (!this.procedure.IsCanonical())
+            if (!this.procedure.IsCanonical)
             {
-                return "Module instance definition of " + this.procedure.Name();
+                return "Module instance definition of " + this.procedure.Name;
             }
             else
             {
-                return "Initial module instance definition of " + this.procedure.Name();
+                return "Initial module instance definition of " + this.procedure.Name;
             }
         }
     }

@@ -24,7 +24,7 @@ namespace CodeDomAdapters
 
         public override string ToString()
         {
-            return "Module instance of " + this.instance.Owner().Name();
+            return "Module instance of " + this.instance.Owner().Name;
         }
     }
 }

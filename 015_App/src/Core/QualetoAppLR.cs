@@ -20,9 +20,9 @@ namespace Core {
         /// </summary>
         public static Argument Convert(TypedDeclaration declaration) {
             return new Argument(
-                declaration.Name(),
-                new Marker(ToMask(((SourceElement) declaration).Span(), declaration.Name(), declaration.Context())),
-                ToStatus(((SourceElement) declaration).Span(), declaration.Name(), declaration.Context()));
+                declaration.Name,
+                new Marker(ToMask(((SourceElement) declaration).Span(), declaration.Name, declaration.Context)),
+                ToStatus(((SourceElement) declaration).Span(), declaration.Name, declaration.Context));
         }
 
         /// <summary>
@@ -90,12 +90,12 @@ namespace Core {
                 // The inner mask is resolved recursively with the same parameter name, so an error
                 // inside still reports the outer parameter.
                 TypeSymbol.WrappedType wrapped = (TypeSymbol.WrappedType)type;
-                return new ClrTypeDescriptor(ToMask(span, name, wrapped.Inner()));
+                return new ClrTypeDescriptor(ToMask(span, name, wrapped.Inner));
             } else if (type is TypeSymbol.SizedType) {
                 TypeSymbol.SizedType sized = (TypeSymbol.SizedType)type;
                 // A sized type becomes an array of its inner mask with a fixed dimension taken
                 // from Size(). A sized type of a sized type yields nested arrays.
-                return new ArrayValueType(ToMask(span, name, sized.Inner()), new FixedDimension(sized.Size()));
+                return new ArrayValueType(ToMask(span, name, sized.Inner), new FixedDimension(sized.Size));
             } else {
                 // ArrayType is not listed for inputs and ends here, like any other unlisted type.
                 throw new SyntaxError(span, "The following parameter has unknown type: " + name);
@@ -160,7 +160,7 @@ namespace Core {
                 TypeSymbol.SizedType sized = (TypeSymbol.SizedType)type;
                 // An array of DynamicsFloat is therefore Value4 and an array of FloatType is
                 // Value3.
-                return ToStatus(span, name, sized.Inner());
+                return ToStatus(span, name, sized.Inner);
             } else {
                 throw new SyntaxError(span, "The following parameter has unknown type: " + name);
             }
@@ -179,9 +179,9 @@ namespace Core {
         /// </summary>
         public static Result ConvertOutput(TypedDeclaration declaration) {
             return new Result(
-                declaration.Name(),
-                new Marker(ToMask(((SourceElement) declaration).Span(), declaration.Name(), declaration.Context())),
-                ToStatus(((SourceElement) declaration).Span(), declaration.Name(), declaration.Context()));
+                declaration.Name,
+                new Marker(ToMask(((SourceElement) declaration).Span(), declaration.Name, declaration.Context)),
+                ToStatus(((SourceElement) declaration).Span(), declaration.Name, declaration.Context));
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Core {
                 throw new SyntaxError(span, "Unsupported output parameter type: " + name);
             } else if (type is TypeSymbol.ArrayType) {
                 TypeSymbol.ArrayType array = (TypeSymbol.ArrayType)type;
-                return new ArrayValueType(ToMask(span, name, array.Inner()), new FixedArrayReference(array.Dimensions()));
+                return new ArrayValueType(ToMask(span, name, array.Inner), new FixedArrayReference(array.Dimensions));
             } else {
                 throw new SyntaxError(span, "The following parameter has unknown type: " + name);
             }
@@ -314,7 +314,7 @@ namespace Core {
                 throw new SyntaxError(span, "Unsupported output parameter type: " + name);
             } else if (type is TypeSymbol.ArrayType) {
                 TypeSymbol.ArrayType array = (TypeSymbol.ArrayType)type;
-                return ToStatus(span, name, array.Inner());
+                return ToStatus(span, name, array.Inner);
             } else {
                 throw new SyntaxError(span, "The following parameter has unknown type: " + name);
             }

@@ -147,7 +147,7 @@ namespace Core2 {
 		/// Returns the partial definition according to the specified context.
 		/// </summary>
 		public virtual global::CodeDomAdapters.ChangeNotice CreateReference(DataUnit unit) {
-			return new global::Models.ExtendedNode(this, unit.Name());
+			return new global::Models.ExtendedNode(this, unit.Name);
 		}
 		/// <summary>
 		/// Returns the default partial definition for the specified context.

@@ -195,7 +195,7 @@ namespace Core2
 		private static string FormatName(DataUnit unit)
 		{
 			// A quote inside the name is not escaped.
-			return string.Format("\"{0}\"", unit.Name());
+			return string.Format("\"{0}\"", unit.Name);
 		}
 
 		private static string FormatResultId(DataUnit unit)

@@ -198,11 +198,11 @@ namespace Expressions
 			{
 				// The condition is always emitted flat, whatever form the branches use, so the
 				// ternary tests a plain value.
-				string runCondExpr = CodeRenderer.Render(((CodeEmitterBase)condExpr).EmitFlat());
+				string runCondExpr = global::Core.CodeGenerator.GenerateExpression(((CodeEmitterBase)condExpr).EmitFlat());
 				CodeExpression trueCDExpr = ((CodeEmitterBase)trueExpr).EmitExpression();
 				CodeExpression falseCDExpr = ((CodeEmitterBase)elseExpr).EmitExpression();
-				string runTrueExpr = CodeRenderer.Render(trueCDExpr);
-				string runFalseExpr = CodeRenderer.Render(falseCDExpr);
+				string runTrueExpr = global::Core.CodeGenerator.GenerateExpression(trueCDExpr);
+				string runFalseExpr = global::Core.CodeGenerator.GenerateExpression(falseCDExpr);
 				// Every part is parenthesised, so the snippet is safe to embed inside any
 				// surrounding operator.
 				return new CodeSnippetExpression("((" + runCondExpr + ") ? (" + runTrueExpr + ") : (" + runFalseExpr + "))");
@@ -210,21 +210,21 @@ namespace Expressions
 			
 			public virtual CodeExpression EmitValue()
 			{
-				string runCondExpr = CodeRenderer.Render(((CodeEmitterBase)condExpr).EmitFlat());
+				string runCondExpr = global::Core.CodeGenerator.GenerateExpression(((CodeEmitterBase)condExpr).EmitFlat());
 				CodeExpression trueCDExpr = ((CodeEmitterBase)trueExpr).EmitValue();
 				CodeExpression falseCDExpr = ((CodeEmitterBase)elseExpr).EmitValue();
-				string runTrueExpr = CodeRenderer.Render(trueCDExpr);
-				string runFalseExpr = CodeRenderer.Render(falseCDExpr);
+				string runTrueExpr = global::Core.CodeGenerator.GenerateExpression(trueCDExpr);
+				string runFalseExpr = global::Core.CodeGenerator.GenerateExpression(falseCDExpr);
 				return new CodeSnippetExpression("((" + runCondExpr + ") ? (" + runTrueExpr + ") : (" + runFalseExpr + "))");
 			}
 			
 			public virtual CodeExpression EmitFlat()
 			{
-				string runCondExpr = CodeRenderer.Render(((CodeEmitterBase)condExpr).EmitFlat());
+				string runCondExpr = global::Core.CodeGenerator.GenerateExpression(((CodeEmitterBase)condExpr).EmitFlat());
 				CodeExpression trueCDExpr = ((CodeEmitterBase)trueExpr).EmitFlat();
 				CodeExpression falseCDExpr = ((CodeEmitterBase)elseExpr).EmitFlat();
-				string runTrueExpr = CodeRenderer.Render(trueCDExpr);
-				string runFalseExpr = CodeRenderer.Render(falseCDExpr);
+				string runTrueExpr = global::Core.CodeGenerator.GenerateExpression(trueCDExpr);
+				string runFalseExpr = global::Core.CodeGenerator.GenerateExpression(falseCDExpr);
 				return new CodeSnippetExpression("((" + runCondExpr + ") ? (" + runTrueExpr + ") : (" + runFalseExpr + "))");
 			}
 			

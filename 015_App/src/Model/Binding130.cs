@@ -601,7 +601,7 @@ namespace Model
 		[SpecialName]
 		public bool IsActive()
 		{
-			return trigger.IsInitUnit() || owner.IsCanonical();
+			return trigger.IsInitUnit() || owner.IsCanonical;
 		}
 	}
 

@@ -1026,10 +1026,10 @@ namespace Model
 				// When both units of a binding are the same, adding twice with the same key would
 				// throw, so it is added once.
 				if (parameters.GetBinding (i).GetFirstUnit () == parameters.GetBinding (i).GetSecondUnit ()) {
-					parameters.GetBinding (i).GetFirstUnit ().Properties ().Add (key, expr);
+					parameters.GetBinding (i).GetFirstUnit ().Properties .Add (key, expr);
 				} else {
-					parameters.GetBinding (i).GetFirstUnit ().Properties ().Add (key, expr);
-					parameters.GetBinding (i).GetSecondUnit ().Properties ().Add (key, expr);
+					parameters.GetBinding (i).GetFirstUnit ().Properties .Add (key, expr);
+					parameters.GetBinding (i).GetSecondUnit ().Properties .Add (key, expr);
 				}
 			}
 		}
@@ -1041,10 +1041,10 @@ namespace Model
 		{
 			for (int i = 0; i < parameters.Count; i++) {
 				if (parameters.GetBinding (i).GetFirstUnit () == parameters.GetBinding (i).GetSecondUnit ()) {
-					parameters.GetBinding (i).GetFirstUnit ().Properties ().Remove (key);
+					parameters.GetBinding (i).GetFirstUnit ().Properties .Remove (key);
 				} else {
-					parameters.GetBinding (i).GetFirstUnit ().Properties ().Remove (key);
-					parameters.GetBinding (i).GetSecondUnit ().Properties ().Remove (key);
+					parameters.GetBinding (i).GetFirstUnit ().Properties .Remove (key);
+					parameters.GetBinding (i).GetSecondUnit ().Properties .Remove (key);
 				}
 			}
 		}
@@ -1056,7 +1056,7 @@ namespace Model
 		{
 			// Units without a registration for this key are assumed to give null from the property
 			// indexer, which then selects the default initializer.
-			return (CodeExpression)unit.Properties () [key];
+			return (CodeExpression)unit.Properties  [key];
 		}
 
 		/// <summary>

@@ -124,7 +124,7 @@ namespace App.Blocks
 					// Inputs are matched to arguments by position, so the counts must agree
 					// exactly; this also keeps the loop below from indexing past the end of
 					// Inputs(), e.g. for a module with two inputs given three arguments.
-					if (leftUnit.Inputs ().Count != embeddedArgs.Length)
+					if (leftUnit.Inputs .Count != embeddedArgs.Length)
 					{
 						return Marker.Tertiary;
 					}
@@ -133,16 +133,16 @@ namespace App.Blocks
 
 					for (int i = 0; i < embeddedArgs.Length; i++)
 					{
-						Argument arg = leftUnit.Inputs () [i];
+						Argument arg = leftUnit.Inputs  [i];
 
 						// An argument whose category is above the input's LowerBound is rejected;
 						// an equal category passes.
-						if (embeddedArgs [i].GetCategory () > arg.LowerBound ())
+						if (embeddedArgs [i].GetCategory () > arg.LowerBound )
 						{
 							return Marker.Tertiary;
 						}
 
-						TypeMask aType = arg.Kind ().Options ();
+						TypeMask aType = arg.Kind .Options ();
 
 						// The declared input mask must come back unchanged from intersection with
 						// the argument's mask, so a partial overlap is rejected.
@@ -154,12 +154,12 @@ namespace App.Blocks
 
 					args = new List <Result> ();
 
-					for (int i = 0; i < leftUnit.Outputs ().Count; i++)
+					for (int i = 0; i < leftUnit.Outputs .Count; i++)
 					{
-						Result arg = leftUnit.Outputs () [i];
+						Result arg = leftUnit.Outputs  [i];
 						// Fixed-size array outputs are rewritten to sized arrays that read this
 						// instance's output field; other kinds pass through unchanged.
-						Result newArg = arg.WithKind (ReplaceResultKind (arg.Name (), arg.Kind ()));
+						Result newArg = arg.WithKind (ReplaceResultKind (arg.Name , arg.Kind ));
 
 						args.Add (newArg);
 					}
@@ -207,7 +207,7 @@ namespace App.Blocks
 				{
 					Procedure leftUnit = leftReference.GetQualifier ();
 
-					if (leftUnit.Inputs ().Count != embeddedArgs.Length)
+					if (leftUnit.Inputs .Count != embeddedArgs.Length)
 					{
 						throw new InvalidUnitException (reqUnit, "The module instance input list has another length");
 					}
@@ -216,9 +216,9 @@ namespace App.Blocks
 
 					for (int i = 0; i < embeddedArgs.Length; i++)
 					{
-						Argument arg = leftUnit.Inputs () [i];
+						Argument arg = leftUnit.Inputs  [i];
 
-						if (embeddedArgs [i].GetCategory () > arg.LowerBound ())
+						if (embeddedArgs [i].GetCategory () > arg.LowerBound )
 						{
 							// The reported input number is the zero-based index, so the first
 							// input appears as no. 0.
@@ -227,7 +227,7 @@ namespace App.Blocks
 								"Module instance input no. " + i.ToString () + " should have a lower level");
 						}
 
-						TypeMask aType = arg.Kind ().Options ();
+						TypeMask aType = arg.Kind .Options ();
 
 						if (aType != aType.Intersect (embeddedArgs [i].GetStyle ().Options ()))
 						{
@@ -239,10 +239,10 @@ namespace App.Blocks
 
 					args = new List <Result> ();
 
-					for (int i = 0; i < leftUnit.Outputs ().Count; i++)
+					for (int i = 0; i < leftUnit.Outputs .Count; i++)
 					{
-						Result arg = leftUnit.Outputs () [i];
-						Result newArg = arg.WithKind (ReplaceResultKind (arg.Name (), arg.Kind ()));
+						Result arg = leftUnit.Outputs  [i];
+						Result newArg = arg.WithKind (ReplaceResultKind (arg.Name , arg.Kind ));
 
 						args.Add (newArg);
 					}
@@ -288,9 +288,9 @@ namespace App.Blocks
 
 				// A function module gives the expression the kind of its first output instead of
 				// the module instance.
-				if (unit.IsFunction ())
+				if (unit.IsFunction )
 				{
-					return unit.FirstOutput ().Kind ();
+					return unit.FirstOutput .Kind ();
 				}
 
 				return result;
@@ -310,9 +310,9 @@ namespace App.Blocks
 			{
 				Procedure unit = ((ModuleInstance) result.Options ()).GetQualifier ().Owner ();
 
-				if (unit.IsFunction ())
+				if (unit.IsFunction )
 				{
-					return unit.FirstOutput ().Kind ();
+					return unit.FirstOutput .Kind ();
 				}
 
 				return result;
@@ -603,7 +603,7 @@ namespace App.Blocks
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
 				// Function modules read their first output; other modules render the module part
 				// as a call on the inputs.
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return ConvertHelper.ToDouble (nm.MapExpression (GetOutputExpression (nm, instance)));
 				}
@@ -625,7 +625,7 @@ namespace App.Blocks
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return ConvertHelper.ToInt32 (nm.MapExpression (GetOutputExpression (nm, instance)));
 				}
@@ -640,7 +640,7 @@ namespace App.Blocks
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return ConvertHelper.ToBoolean (nm.MapExpression (GetOutputExpression (nm, instance)));
 				}
@@ -652,7 +652,7 @@ namespace App.Blocks
 				// This and the following renderers support only function modules and throw
 				// InvalidOperationException otherwise.
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return nm.MapExpression (GetOutputExpression (nm, instance));
 				}
@@ -662,7 +662,7 @@ namespace App.Blocks
 			public CodeExpression Render4 (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return nm.MapExpression (GetOutputExpression (nm, instance));
 				}
@@ -672,7 +672,7 @@ namespace App.Blocks
 			public CodeExpression RenderMapped (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return nm.MapExpression (GetOutputExpression (nm, instance));
 				}
@@ -682,7 +682,7 @@ namespace App.Blocks
 			CodeExpression IAbsOperator.Render (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return nm.MapExpression (GetOutputExpression (nm, instance));
 				}
@@ -692,7 +692,7 @@ namespace App.Blocks
 			public virtual CodeExpression RenderConverted (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return nm.MapExpression (GetOutputExpression (nm, instance));
 				}
@@ -702,7 +702,7 @@ namespace App.Blocks
 			CodeExpression ISubtractOperator.Render (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					// Returned without nm.MapExpression, unlike the renderers above.
 					return GetOutputExpression (nm, instance);
@@ -713,7 +713,7 @@ namespace App.Blocks
 			public CodeExpression RenderDirect (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return GetOutputExpression (nm, instance);
 				}
@@ -723,7 +723,7 @@ namespace App.Blocks
 			public CodeExpression RenderPlain (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return GetOutputExpression (nm, instance);
 				}
@@ -733,7 +733,7 @@ namespace App.Blocks
 			public CodeExpression RenderUnit (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return GetOutputUnitExpression (nm, instance);
 				}
@@ -743,7 +743,7 @@ namespace App.Blocks
 			CodeExpression IMinOperator.Render (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					return GetOutputExpression (nm, instance);
 				}
@@ -756,7 +756,7 @@ namespace App.Blocks
 			public ICodeGenerator BindArguments (SimulationCodeTypes nm, CodeExpression[] indices)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					// Both casts throw InvalidCastException unless the trigger unit's options are
 					// an array type with a sized reference.
@@ -772,7 +772,7 @@ namespace App.Blocks
 			CodeExpression IComparisonOperator.Render (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					// The lower bound of the output array is always 0.
 					return new CodePrimitiveExpression (0);
@@ -786,7 +786,7 @@ namespace App.Blocks
 			public CodeExpression RenderInverted (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
-				if (instance != null && instance.Owner ().IsFunction ())
+				if (instance != null && instance.Owner ().IsFunction )
 				{
 					// The upper bound is Length - 1, e.g. 4 for an array of length 5.
 					CodePropertyReferenceExpression length = new CodePropertyReferenceExpression (GetOutputExpression (nm, instance), "Length");
@@ -820,7 +820,7 @@ namespace App.Blocks
 				{
 					return GetInitialOutputExpression (nm, instance);
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput ().Name ());
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name ());
 			}
 
 			/// <summary>
@@ -828,7 +828,7 @@ namespace App.Blocks
 			/// </summary>
 			private CodeExpression GetInitialOutputExpression (SimulationCodeTypes nm, Guarded instance)
 			{
-				Marker kind = instance.Owner ().FirstOutput ().Kind ();
+				Marker kind = instance.Owner ().FirstOutput .Kind ();
 				// These kinds have fixed initial expressions that do not read the instance at all.
 				if (kind.IsOption14 ())
 				{
@@ -846,7 +846,7 @@ namespace App.Blocks
 				{
 					return EmptyCodeGen.BuildEmptyExpression (nm);
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput ().Name () + "Initial");
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name () + "Initial");
 			}
 
 			/// <summary>
@@ -858,7 +858,7 @@ namespace App.Blocks
 				{
 					return GetInitialOutputUnitExpression (nm, instance);
 				}
-				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput ().Name ());
+				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name ());
 				return new CodeMethodInvokeExpression (
 					new CodeTypeReferenceExpression (typeof (RenreNex.Lang.Simulations.Utils.UnitConvert)),
 					"ToUnit",
@@ -872,7 +872,7 @@ namespace App.Blocks
 			{
 				// Unlike GetInitialOutputExpression, this reads the Initial property for every
 				// kind.
-				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput ().Name () + "Initial");
+				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name () + "Initial");
 				return new CodeMethodInvokeExpression (
 					new CodeTypeReferenceExpression (typeof (RenreNex.Lang.Simulations.Utils.UnitConvert)),
 					"ToUnit",
@@ -934,9 +934,9 @@ namespace App.Blocks
 				Guarded instance = parentConstruct.GetModuleInstance ();
 				if (instance.IsActive ())
 				{
-					return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName () [name].Name () + "Initial");
+					return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name () + "Initial");
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName () [name].Name ());
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name ());
 			}
 
 			/// <summary>

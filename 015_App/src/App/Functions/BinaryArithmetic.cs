@@ -360,7 +360,7 @@ namespace App.Functions
 
                 if (constant != null)
                 {
-                    int power = constant.Value();
+                    int power = constant.Value;
 
                     // Exponents 1 to 5 map to the helpers Pow2 to Pow5, and 1 returns the base
                     // itself; 0, negatives and 6 or more fall through to Math.Pow.

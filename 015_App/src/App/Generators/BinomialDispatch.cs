@@ -164,7 +164,7 @@ namespace App.Generators
 		            // A double constant is rounded with Math.Round, which rounds halves to even,
 		            // so 2.5 becomes 2 and 3.5 becomes 4.
 		            int initIntValue = (countArg is global::App.Functions2.ConstantReturn) ?
-		                (countArg as global::App.Functions2.ConstantReturn).Value () :
+		                (countArg as global::App.Functions2.ConstantReturn).Value  :
 		                (int) Math.Round ((countArg as global::ComputeNodes.DoubleValueTerm).GetValue ());
 		
 		            // The first argument is cast to the rounding operator interface; an argument

@@ -45,14 +45,14 @@ public class CounterCodeBuilder : CodeGenBase {
         CodeExpression expr5 =
             new CodeMethodInvokeExpression(expr2, "Combine", expr3, expr4);
         
-        string returnType = CodePrinter.Print(x);
+        string returnType = global::Core.CodeGenerator.GenerateExpression(x);
         // Input and output type are the same transact type, because the transact is only passed
         // through.
         string funcType = "ArrCDelegateTimePoint<" + returnType + ", " + returnType + ">";
         
         // The lambda parameter must be named "transact" to match the argument reference built
         // above; time and point are required by the delegate shape but unused here.
-        CodeExpression item1 = new CodeSnippetExpression("(transact, time, point) => " + CodePrinter.Print(expr5));
+        CodeExpression item1 = new CodeSnippetExpression("(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression(expr5));
        
         return new CodeMethodInvokeExpression(
             transact,

@@ -475,7 +475,7 @@ namespace App.Generators
             // The dequeue call runs first, and then the same transact is returned, so the block
             // passes its input through unchanged.
             var resultExpr = new CodeMethodInvokeExpression(procExpr, "Combine", fromExpr, retExpr);
-            var type = CodePrinter.Print(transactType);
+            var type = global::Core.CodeGenerator.GenerateExpression(transactType);
             // The generic method name is built as text from the printed transact type, once for
             // the input and once for the output.
             var type2 = "ArrCDelegateTimePoint" + "<" + type + ", " + type + ">";
@@ -483,7 +483,7 @@ namespace App.Generators
             // The lambda is built as a snippet because CodeDom has no lambda node. It declares the
             // parameters transact, time and point.
             CodeSnippetExpression lambdaExpr =
-                 new CodeSnippetExpression("(transact, time, point) => " + CodePrinter.Print(resultExpr));
+                 new CodeSnippetExpression("(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression(resultExpr));
             return new CodeMethodInvokeExpression(blockModule, type2, lambdaExpr);
         }
     }
@@ -552,7 +552,7 @@ namespace App.Generators
         public static CodeExpression BuildEmptyExpression(SimulationCodeTypes cgenv)
         {
             var type = cgenv.SignalModuleExpression();
-            var unboxedType = CodePrinter.Print(cgenv.ArrivalTypeExpression());
+            var unboxedType = global::Core.CodeGenerator.GenerateExpression(cgenv.ArrivalTypeExpression());
             // The element type is written into the method name as text, because the call has no
             // generic type arguments of its own.
             var method = "Empty<" + unboxedType + ">";
@@ -572,7 +572,7 @@ namespace App.Generators
         public static CodeExpression BuildEmptyReferenceExpression(SimulationCodeTypes cgenv)
         {
             var type = cgenv.StreamModuleExpression();
-            var unboxedType = CodePrinter.Print(cgenv.ArrivalTypeExpression());
+            var unboxedType = global::Core.CodeGenerator.GenerateExpression(cgenv.ArrivalTypeExpression());
             // This is built the same way as the empty signal in EmptyCodeGen, but it uses the
             // stream module instead.
             var method = "Empty<" + unboxedType + ">";
@@ -605,11 +605,11 @@ namespace App.Generators
             // The storage Enter call is combined with returning the transact, so the block passes
             // its input through unchanged.
             var resultExpr = new CodeMethodInvokeExpression(procExpr, "Combine", innerExpr, retExpr);
-            var type = CodePrinter.Print(transactType);
+            var type = global::Core.CodeGenerator.GenerateExpression(transactType);
             var type2 = "ArrCDelegateTimePoint" + "<" + type + ", " + type + ">";
 
             CodeSnippetExpression lambdaExpr =
-                 new CodeSnippetExpression("(transact, time, point) => " + CodePrinter.Print(resultExpr));
+                 new CodeSnippetExpression("(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression(resultExpr));
             return new CodeMethodInvokeExpression(blockModule, type2, lambdaExpr);
         }
     }

@@ -118,7 +118,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeExpression eventive = ctx.EventiveModuleExpression();
         CodeExpression simulation = ctx.SimulationModuleExpression();
         CodeExpression mapType = new CodeTypeReferenceExpression(typeof(FSharpMap<string, object>));
-        string createName = "Create<" + CodePrinter.Print(mapType) + ">";
+        string createName = "Create<" + global::Core.CodeGenerator.GenerateExpression(mapType) + ">";
         CodeExpression expr2 =
             new CodeMethodInvokeExpression(facility, createName, Array.Empty<CodeExpression>());
         CodeExpression expr3 =
@@ -130,7 +130,7 @@ public class EntityCodeBuilder : CodeGenBase {
             new CodePropertyReferenceExpression(
                 new CodeArgumentReferenceExpression("entityRef" + m.GetId().ToString()),
                 "Value");
-        string expr8x = CodePrinter.Print(expr7x);
+        string expr8x = global::Core.CodeGenerator.GenerateExpression(expr7x);
         // The lazy wrapper reads entityRefN.Value when it is first used, by which point the
         // start-time action has stored the facility; with id 3 the text is "() =>
         // entityRef3.Value".
@@ -146,8 +146,8 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr13x =
             new CodeMethodReturnStatement(expr11x);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr3x = CodePrinter.Print(expr12x);
-        string expr4x = CodePrinter.Print(expr13x);
+        string expr3x = global::Core.CodeGenerator.GenerateExpression(expr12x);
+        string expr4x = global::Core.CodeGenerator.GenerateExpression(expr13x);
         // The printed statements supply their own terminators, so they are concatenated without
         // separators.
         CodeExpression expr2x =
@@ -155,8 +155,8 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeExpression expr3xx =
             ctx.FacilityTypeExpression();
         CodeTypeReferenceExpression expr1xx = new CodeTypeReferenceExpression(typeof(Unit));
-        string expr4xx = CodePrinter.Print(expr3xx);
-        string expr5xx = CodePrinter.Print(expr1xx);
+        string expr4xx = global::Core.CodeGenerator.GenerateExpression(expr3xx);
+        string expr5xx = global::Core.CodeGenerator.GenerateExpression(expr1xx);
         string expr6xx = "MapDelegate<" + expr4xx + ", " + expr5xx + ">";
         // MapDelegate runs the callback on the created facility; the callback stores it and
         // returns null as the Unit result.

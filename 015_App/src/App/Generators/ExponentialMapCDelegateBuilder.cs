@@ -28,7 +28,7 @@ namespace App.Generators
 			// expression may use point and nothing typed is checked until the generated code
 			// compiles.
 			CodeExpression objectCreationExpr =
-				new CodeSnippetExpression("(point) => " + LambdaRenderer.Render(rate.Render5(context)));
+				new CodeSnippetExpression("(point) => " + global::Core.CodeGenerator.GenerateExpression(rate.Render5(context)));
 			CodeExpression dsexpr =
 				new CodeMethodInvokeExpression(staticClassTypeRef, dtype, objectCreationExpr);
 			return new CodeMethodInvokeExpression(runVarsVarExpr, "RandomExponentialMapC", dsexpr);

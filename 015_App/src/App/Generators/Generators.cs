@@ -30,12 +30,12 @@ namespace App.Generators {
             var Combine = new CodeMethodInvokeExpression(Proc, "Combine", Gather, Return);
             // The generic method name is built as text, so eType must render to valid source for
             // the target language.
-            var eType = CodeRenderer.ToSource(Element);
+            var eType = global::Core.CodeGenerator.GenerateExpression(Element);
             var mType = "ArrCDelegateTimePoint<" + eType + ", " + eType + ">";
             // The lambda body is a text snippet, so its parameter names transact, time and point
             // must match the argument reference named transact above; renaming one side alone
             // breaks the generated code.
-            var delegateExpr = new CodeSnippetExpression("(transact, time, point) => " + CodeRenderer.ToSource(Combine));
+            var delegateExpr = new CodeSnippetExpression("(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression(Combine));
             return new CodeMethodInvokeExpression
                 (Factory, mType, delegateExpr);
         }
@@ -407,7 +407,7 @@ namespace App.Generators {
         public static CodeExpression CreateIdentityCall(SimulationCodeTypes types) {
             var Factory = types.BlockModuleExpression();
             var Element = types.TransactTypeExpression();
-            var eType = CodeRenderer.ToSource(Element);
+            var eType = global::Core.CodeGenerator.GenerateExpression(Element);
             var mType = "Identity<" + eType + ">";
             return new CodeMethodInvokeExpression
                 (Factory, mType);

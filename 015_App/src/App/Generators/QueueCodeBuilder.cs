@@ -118,7 +118,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeExpression mapType = new CodeTypeReferenceExpression(typeof(FSharpMap<string, object>));
         // The strategy picks the factory method name, and the generic argument is the map type;
         // for Value1 the result is "CreateUsingLCFS<...>".
-        string createName = StrategyMethodName(strategy) + "<" + CodePrinter.Print(mapType) + ">";
+        string createName = StrategyMethodName(strategy) + "<" + global::Core.CodeGenerator.GenerateExpression(mapType) + ">";
         CodeExpression expr2 =
                 new CodeMethodInvokeExpression(
                     linkChain,
@@ -133,7 +133,7 @@ public class QueueCodeBuilder : CodeGenBase {
             new CodePropertyReferenceExpression(
                 new CodeArgumentReferenceExpression("entityRef" + m.GetId().ToString()),
                 "Value");
-        string expr6 = CodePrinter.Print(expr5);
+        string expr6 = global::Core.CodeGenerator.GenerateExpression(expr5);
         // The wrapper reads the holder on each lazy access, for example "() => entityRef5.Value"
         // for id 5.
         string expr7 = "() => " + expr6;
@@ -150,15 +150,15 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr11 =
             new CodeMethodReturnStatement(expr9);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr12 = CodePrinter.Print(expr10);
-        string expr13 = CodePrinter.Print(expr11);
+        string expr12 = global::Core.CodeGenerator.GenerateExpression(expr10);
+        string expr13 = global::Core.CodeGenerator.GenerateExpression(expr11);
         CodeExpression expr3 =
             new CodeSnippetExpression("entity => {\n" + expr12 + expr13 + " }");
         CodeExpression expr14 =
             ctx.LinkChainTypeExpression();
         CodeTypeReferenceExpression expr15 = new CodeTypeReferenceExpression(typeof(Unit));
-        string expr16 = CodePrinter.Print(expr14);
-        string expr17 = CodePrinter.Print(expr15);
+        string expr16 = global::Core.CodeGenerator.GenerateExpression(expr14);
+        string expr17 = global::Core.CodeGenerator.GenerateExpression(expr15);
         // The type arguments are the chain type and Unit, matching a callback that takes the chain
         // and returns nothing useful.
         string expr18 = "MapDelegate<" + expr16 + ", " + expr17 + ">";

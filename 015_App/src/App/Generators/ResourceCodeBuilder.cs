@@ -114,7 +114,7 @@ public class ResourceCodeBuilder : CodeGenBase {
             new CodePropertyReferenceExpression(
                 new CodeArgumentReferenceExpression("entityRef" + m.GetId().ToString()),
                 "Value");
-        string expr9 = CodePrinter.Print(expr8);
+        string expr9 = global::Core.CodeGenerator.GenerateExpression(expr8);
         // The lazy wrapper defers reading the holder until first use, for example "() =>
         // entityRef2.Value".
         string expr10 = "() => " + expr9;
@@ -131,15 +131,15 @@ public class ResourceCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr14 =
             new CodeMethodReturnStatement(expr12);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr15 = CodePrinter.Print(expr13);
-        string expr16 = CodePrinter.Print(expr14);
+        string expr15 = global::Core.CodeGenerator.GenerateExpression(expr13);
+        string expr16 = global::Core.CodeGenerator.GenerateExpression(expr14);
         CodeExpression expr4 =
             new CodeSnippetExpression("entity => {\n" + expr15 + expr16 + " }");
         CodeExpression expr17 =
             ctx.MatchChainTypeExpression();
         CodeTypeReferenceExpression expr18 = new CodeTypeReferenceExpression(typeof(Unit));
-        string expr19 = CodePrinter.Print(expr17);
-        string expr20 = CodePrinter.Print(expr18);
+        string expr19 = global::Core.CodeGenerator.GenerateExpression(expr17);
+        string expr20 = global::Core.CodeGenerator.GenerateExpression(expr18);
         string expr21 = "MapDelegate<" + expr19 + ", " + expr20 + ">";
         // The action stores the created match chain in the holder; null is returned as the Unit
         // result.

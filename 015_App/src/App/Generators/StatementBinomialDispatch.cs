@@ -198,7 +198,7 @@ namespace App.Generators
 		            // Math.Round rounds halves to even, so a constant of 2.5 gives 2 and 3.5 gives
 		            // 4.
 		            int countValue = (countArg is global::App.Functions2.ConstantReturn) ?
-		                (countArg as global::App.Functions2.ConstantReturn).Value () :
+		                (countArg as global::App.Functions2.ConstantReturn).Value  :
 		                (int) Math.Round ((countArg as global::ComputeNodes.DoubleValueTerm).GetValue ());
 
 		            countExpr = new CodePrimitiveExpression (countValue);

@@ -118,7 +118,7 @@ public class StorageCodeBuilder : CodeGenBase {
             new CodePropertyReferenceExpression(
                 new CodeArgumentReferenceExpression("entityRef" + m.GetId().ToString()),
                 "Value");
-        string expr9 = CodePrinter.Print(expr8);
+        string expr9 = global::Core.CodeGenerator.GenerateExpression(expr8);
         // For id 4 the wrapper text is "() => entityRef4.Value", read only when the lazy is first
         // forced.
         string expr10 = "() => " + expr9;
@@ -135,15 +135,15 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr14 =
             new CodeMethodReturnStatement(expr12);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr15 = CodePrinter.Print(expr13);
-        string expr16 = CodePrinter.Print(expr14);
+        string expr15 = global::Core.CodeGenerator.GenerateExpression(expr13);
+        string expr16 = global::Core.CodeGenerator.GenerateExpression(expr14);
         CodeExpression expr4 =
             new CodeSnippetExpression("entity => {\n" + expr15 + expr16 + " }");
         CodeExpression expr17 =
             ctx.QueueTypeExpression();
         CodeTypeReferenceExpression expr18 = new CodeTypeReferenceExpression(typeof(Unit));
-        string expr19 = CodePrinter.Print(expr17);
-        string expr20 = CodePrinter.Print(expr18);
+        string expr19 = global::Core.CodeGenerator.GenerateExpression(expr17);
+        string expr20 = global::Core.CodeGenerator.GenerateExpression(expr18);
         // The type arguments are the queue type and Unit, because the callback returns null as its
         // result.
         string expr21 = "MapDelegate<" + expr19 + ", " + expr20 + ">";
