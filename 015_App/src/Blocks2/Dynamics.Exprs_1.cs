@@ -163,6 +163,7 @@ namespace Blocks2
 
 		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			public
 			FacilityUtilisationCountBinding (FacilityUtilisationCount This)
 			{

@@ -173,6 +173,7 @@ namespace Blocks2
 		/// </summary>
 		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			public
 			FacilityUtilisationCountStatsBinding (FacilityUtilisationCountStats This)
 			{

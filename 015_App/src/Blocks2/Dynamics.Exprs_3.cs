@@ -172,6 +172,7 @@ namespace Blocks2
 		/// </summary>
 		protected class FacilityWaitTimeBinding : global::d.P, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			public
 			FacilityWaitTimeBinding (FacilityWaitTime This)
 			{

@@ -71,6 +71,7 @@ namespace Expressions {
         }
 
         protected partial class StorageAverageHoldingTimeBinding : IRoundOperator, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageAverageHoldingTimeBinding (StorageAverageHoldingTimeTransact owner, SimulationCodeTypes types) {
                 // The cast throws InvalidCastException if Func's generator is not a ValueWrapper,
                 // so Func must be a storage entity.
@@ -210,6 +211,7 @@ namespace Expressions {
         }
 
         protected partial class StorageCapacityBinding : IRoundOperator, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageCapacityBinding (StorageCapacityTransact owner, SimulationCodeTypes types) {
                 this.Source = (ValueWrapper) owner .Func .CreateExpression (types);
             }
@@ -285,6 +287,7 @@ namespace Expressions {
         }
 
         protected partial class StorageContentBinding : IRoundOperator, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageContentBinding (StorageContentTransact owner, SimulationCodeTypes types) {
                 this.Source = (ValueWrapper) owner .Func .CreateExpression (types);
             }
@@ -415,6 +418,7 @@ namespace Expressions {
         }
 
         protected partial class StorageContentStatsBinding : IRangeNode, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageContentStatsBinding (StorageContentStatsTransact owner, SimulationCodeTypes types) {
                 this.Source = (ValueWrapper) owner .Func .CreateExpression (types);
             }
@@ -508,6 +512,7 @@ namespace Expressions {
         }
 
         protected partial class StorageContentUtilisationBinding : IRoundOperator, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageContentUtilisationBinding (StorageContentUtilisationTransact owner, SimulationCodeTypes types) {
                 this.Source = (ValueWrapper) owner .Func .CreateExpression (types);
             }
@@ -606,6 +611,7 @@ namespace Expressions {
         }
 
         protected partial class StorageContentUtilisationStatsBinding : IRangeNode, ICodeGenerator {
+            private global::CacheMetricExpressions.ValueWrapper Source;
             public StorageContentUtilisationStatsBinding (StorageContentUtilisationStatsTransact owner, SimulationCodeTypes types) {
                 this.Source = (ValueWrapper) owner .Func .CreateExpression (types);
             }

@@ -42,10 +42,8 @@ public partial class SimulationModelGenerator
         var parameters = BuildParameterList(slot);
         var ret = new CodeTypeDeclaration();
         ret.Name = name;
-        // Both object and SimulationModel go into the base-type list. The generated Parameters,
-        // Simulate and Dispose members are emitted as overrides, so they depend on SimulationModel
-        // declaring them as overridable.
-        ret.BaseTypes.Add(new CodeTypeReference(typeof(object)));
+        // The generated Parameters, Simulate and Dispose members are emitted as overrides of
+        // SimulationModel's abstract members.
         ret.BaseTypes.Add(new CodeTypeReference(typeof(RenreNex.Lang.Simulations.SimulationModel)));
         ret.Members.Add(CreateParametersProperty());
         ret.Members.Add(CreateParameters(config, parameters));

@@ -95,6 +95,7 @@ namespace ModelExpressions
 		/// </summary>
 		protected class TotalWaitTimeExpression : IRoundOperator, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.ValueWrapper Operand;
 			public TotalWaitTimeExpression(TotalWaitTimeTransactBlock parent, SimulationCodeTypes unit)
 			{
 				this.Operand = (ValueWrapper) parent.source.CreateExpression (unit);

@@ -94,6 +94,7 @@ namespace ModelExpressions
 		/// </summary>
 		protected class UseCountExpression : IRoundOperator, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.ValueWrapper Operand;
 			public UseCountExpression(UseCountTransactBlock parent, SimulationCodeTypes unit)
 			{
 				this.Operand = (ValueWrapper) parent.source.CreateExpression (unit);

@@ -92,6 +92,7 @@ namespace ModelExpressions
 		/// </summary>
 		protected class UsedContentExpression : IRoundOperator, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.ValueWrapper Operand;
 			public UsedContentExpression(UsedContentTransactBlock parent, SimulationCodeTypes unit)
 			{
 				this.Operand = (ValueWrapper) parent.source.CreateExpression (unit);

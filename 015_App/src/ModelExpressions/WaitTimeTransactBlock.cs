@@ -90,6 +90,7 @@ namespace ModelExpressions
 		/// </summary>
 		protected class WaitTimeExpression : IMultiplyOperator, ICodeGenerator
 		{
+			private global::CacheMetricExpressions.ValueWrapper Operand;
 			public WaitTimeExpression(WaitTimeTransactBlock parent, SimulationCodeTypes unit)
 			{
 				this.Operand = (ValueWrapper) parent.source.CreateExpression (unit);

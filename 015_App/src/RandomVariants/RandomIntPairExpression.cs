@@ -127,6 +127,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private global::C.Operand a;
+			private global::C.Operand csy;
 			private System.CodeDom.CodeExpression[] csz;
 			private global::RandomVariants.RandomIntPairExpression A;
 			/// <summary>

@@ -85,6 +85,7 @@ public override String ToString() {
 /// BuildExpression hands to ContentUtilisationStatsCode.
 /// </summary>
 protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public ContentStatsExpression (StorageContentUtilisationStats owner) {
  this.Context = owner.context;
 }
@@ -174,6 +175,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class QueueLengthExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public QueueLengthExpression (StorageQueueLength owner) {
  this.Context = owner.context;
 }
@@ -261,6 +263,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class UsedContentExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public UsedContentExpression (StorageUsedContent owner) {
  this.Context = owner.context;
 }

@@ -132,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class CountBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public CountBuilder (TransactCounterCount ext)
 			{
 				// The builder keeps only the unit as Owner; its value, assign and increment

@@ -132,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class RateBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public RateBuilder (TransactCounterRate ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

@@ -132,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class TotalCountBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public TotalCountBuilder (TransactCounterTotalCount ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

@@ -88,6 +88,7 @@ namespace App.Facility {
 			return string.Concat(new string[]{"IntTimingStats.add(", stats?.ToString(), ", ", item?.ToString(), ")"});
 		}
 		protected partial class IntTimingStatsAddBinding : IRangeNode, ICodeGenerator {
+			private global::CacheMetricExpressions.IRangeNode statsCode;
 			private global::CacheMetricExpressions.IRoundOperator timeCode;
 			private global::CacheMetricExpressions.IRoundOperator itemCode;
 			public IntTimingStatsAddBinding(ChoiceExpression owner, SimulationCodeTypes types) {

@@ -163,6 +163,7 @@ namespace App.Translation
 
 		protected class FacilityTotalWaitTimeBinding : global::d.ArgumentExpression, global::A.ValueExpression
 		{
+			private global::a.EvalContext A;
 			public
 			FacilityTotalWaitTimeBinding (FacilityTotalWaitTime This)
 			{

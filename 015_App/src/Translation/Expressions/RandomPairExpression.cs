@@ -127,6 +127,8 @@ namespace Translation.Expressions
 		
 		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private global::C.Operand a;
+			private global::C.Operand csh;
 			private System.CodeDom.CodeExpression[] csi;
 			private global::Translation.Expressions.RandomPairExpression A;
 			/// <summary>
