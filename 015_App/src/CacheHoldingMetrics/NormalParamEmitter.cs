@@ -194,8 +194,8 @@ namespace CacheHoldingMetrics
 				{
 					// An indexed element renders mu and sigma with the same index arguments as the
 					// generator field, so all three refer to the same index value.
-					CodeExpression muExpr = (fb != null) ? mu.CreateIndexedExpression(context, args).Render5(context) : mu.CreateExpression(context).Render5(context);
-					CodeExpression sigmaExpr = (fb != null) ? sigma.CreateIndexedExpression(context, args).Render5(context) : sigma.CreateExpression(context).Render5(context);
+					CodeExpression muExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)mu.CreateIndexedExpression(context, args)).Render5(context) : ((CacheMetricExpressions.IRoundOperator)mu.CreateExpression(context)).Render5(context);
+					CodeExpression sigmaExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)sigma.CreateIndexedExpression(context, args)).Render5(context) : ((CacheMetricExpressions.IRoundOperator)sigma.CreateExpression(context)).Render5(context);
 					return new CodeBinaryOperatorExpression(
 						new CodeBinaryOperatorExpression(sigmaExpr, CodeBinaryOperatorType.Multiply, result),
 						CodeBinaryOperatorType.Add,
@@ -206,7 +206,7 @@ namespace CacheHoldingMetrics
 				// scales the draw only if it has no index at 1.
 				if (!sigma.HasIndexAt(1))
 				{
-					CodeExpression sigmaExpr = (fb != null) ? sigma.CreateIndexedExpression(context, args).Render5(context) : sigma.CreateExpression(context).Render5(context);
+					CodeExpression sigmaExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)sigma.CreateIndexedExpression(context, args)).Render5(context) : ((CacheMetricExpressions.IRoundOperator)sigma.CreateExpression(context)).Render5(context);
 					return new CodeBinaryOperatorExpression(sigmaExpr, CodeBinaryOperatorType.Multiply, result);
 				}
 

@@ -459,7 +459,7 @@ namespace CacheHoldingMetrics
 				CodeExpression itemExpr2 = PipeEmitter.ArrayVarReferenceExpression(context, descr, true, index);
 				// For an indexed element the value expression is rendered with the index
 				// parameters, so each index value reads its own inputs.
-				CodeExpression valueExpr = (fb != null) ? expr.CreateIndexedExpression(context, fb.Parameters()).Render5(context) : expr.CreateExpression(context).Render5(context);
+				CodeExpression valueExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)expr.CreateIndexedExpression(context, fb.Parameters())).Render5(context) : ((CacheMetricExpressions.IRoundOperator)expr.CreateExpression(context)).Render5(context);
 				// The continuous and the discrete item are both set to the same value.
 				stmts.Add(context.CreateAssignment(itemExpr1, valueExpr));
 				stmts.Add(context.CreateAssignment(itemExpr2, valueExpr));
@@ -474,7 +474,7 @@ namespace CacheHoldingMetrics
 				{
 					CodeExpression itemExpr1 = PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index);
 					CodeExpression itemExpr2 = PipeEmitter.ArrayVarReferenceExpression(context, descr, true, index);
-					CodeExpression valueExpr = (fb != null) ? expr.CreateIndexedExpression(context, args).Render5(context) : expr.CreateExpression(context).Render5(context);
+					CodeExpression valueExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)expr.CreateIndexedExpression(context, args)).Render5(context) : ((CacheMetricExpressions.IRoundOperator)expr.CreateExpression(context)).Render5(context);
 					stmts.Add(context.CreateAssignmentValue(itemExpr1, valueExpr));
 					stmts.Add(context.CreateAssignmentValue(itemExpr2, valueExpr));
 					return;
@@ -486,7 +486,7 @@ namespace CacheHoldingMetrics
 				if (!descr.GetArgument(index).GetStyle().IsDiscrete())
 				{
 					CodeExpression itemExpr = PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index);
-					CodeExpression valueExpr = (fb != null) ? expr.CreateIndexedExpression(context, args).Render5(context) : expr.CreateExpression(context).Render5(context);
+					CodeExpression valueExpr = (fb != null) ? ((CacheMetricExpressions.IRoundOperator)expr.CreateIndexedExpression(context, args)).Render5(context) : ((CacheMetricExpressions.IRoundOperator)expr.CreateExpression(context)).Render5(context);
 					stmts.Add(context.CreateAssignmentValue(itemExpr, valueExpr));
 				}
 			}

@@ -96,6 +96,8 @@ namespace Core2
 			return TypeMask.IsNested(options);
 		}
 
+		public bool IsDiscrete() => IsOption5();
+
 		public bool IsOption6()
 		{
 			return TypeMask.IsBounded(options);
