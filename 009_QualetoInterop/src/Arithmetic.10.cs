@@ -99,7 +99,7 @@ public static partial class Arithmetic
     /// </summary>
     public static NumericValue DoAction(NumericValue x) =>
         x is NumericValue.ProcessorValue action
-            ? NumericValue.Wrap(Mapper.DoAction(action.Item))
+            ? NumericValue.Wrap(Mapper.ToDoActionExpression(action.Item))
             : throw new NumericException("Expected the action definition.");
 
     /// <summary>
@@ -107,7 +107,7 @@ public static partial class Arithmetic
     /// </summary>
     public static NumericValue MemoAction(NumericValue x) =>
         x is NumericValue.ProcessorValue action
-            ? NumericValue.Wrap(Mapper.MemoAction(action.Item))
+            ? NumericValue.Wrap(Mapper.MemoizeAction(action.Item))
             : throw new NumericException("Expected the action definition.");
 
     /// <summary>

@@ -461,21 +461,21 @@ public static partial class Arithmetic
     public static NumericValue
         ReferenceComputationInitialValue(NumericValue expr)
     {
-        // Each reference kind keeps its own EntitySource case, and the cast in each case depends
+        // Each reference kind keeps its own BlockHandle case, and the cast in each case depends
         // on that tag. Tags 6 to 11 are the Ref cases, and any other tag is rejected as not being
         // a reference.
         var x =
             ToEntitySource(expr);
 
-        // Tags 6 to 11 must stay in step with the EntitySource union. Adding a Ref case there
+        // Tags 6 to 11 must stay in step with the BlockHandle union. Adding a Ref case there
         // needs a new branch here and in ReferenceComputationValueBlockExpression, or that kind
         // falls through to the DefinitionError.
         switch (x.Tag)
         {
             case 6:
                 {
-                    var xir = (EntitySource.RefIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntRefCell)x;
+                    var ia = xir.Item;
                     // Unlike the block translations, the whole reference array is mapped and not
                     // reduced to a scalar, so an indexed reference yields an indexed result of
                     // initial values of the same shape.
@@ -484,15 +484,15 @@ public static partial class Arithmetic
                 }
             case 7:
                 {
-                    var xir = (EntitySource.RefDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleRefCell)x;
+                    var ia = xir.Item;
                     return NumericValue.Wrap(Cell<double>.Create(ArrayOps.MapArray<Simulation.Qualeto.Ref<double>, double>(DoubleRefInitialValue.Instance,
                                 ia)));
                 }
             case 8:
                 {
-                    var xir = (EntitySource.RefSamplingIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntSamplingStatsRefComputation)x;
+                    var ia = xir.Item;
                     // The result element type follows the reference type exactly. A sampling-stats
                     // reference over int gives SamplingStats of int, and nothing is converted
                     // between int and double.
@@ -501,22 +501,22 @@ public static partial class Arithmetic
                 }
             case 9:
                 {
-                    var xir = (EntitySource.RefSamplingDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleSamplingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return NumericValue.Wrap(Cell<Simulation.Qualeto.SamplingStats<double>>.Create(ArrayOps.MapArray<Simulation.Qualeto.Ref<Simulation.Qualeto.SamplingStats<double>>, Simulation.Qualeto.SamplingStats<double>>(DoubleSamplingStatsRefInitialValue.Instance,
                                 ia)));
                 }
             case 10:
                 {
-                    var xir = (EntitySource.RefTimingIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntTimingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<int>>.Create(ArrayOps.MapArray<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<int>>, Simulation.Qualeto.TimingStats<int>>(IntTimingStatsRefInitialValue.Instance,
                                 ia)));
                 }
             case 11:
                 {
-                    var xir = (EntitySource.RefTimingDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleTimingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<double>>.Create(ArrayOps.MapArray<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<double>>, Simulation.Qualeto.TimingStats<double>>(DoubleTimingStatsRefInitialValue.Instance,
                                 ia)));
                 }
@@ -547,8 +547,8 @@ public static partial class Arithmetic
         {
             case 6:
                 {
-                    var xir = (EntitySource.RefIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntRefCell)x;
+                    var ia = xir.Item;
                     // GetScalar requires the reference to be a single value. Unlike the
                     // initial-value case, an indexed reference is not mapped element by element
                     // here.
@@ -558,40 +558,40 @@ public static partial class Arithmetic
                 }
             case 7:
                 {
-                    var xir = (EntitySource.RefDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleRefCell)x;
+                    var ia = xir.Item;
                     return
                         NumericValue.Wrap(Cell<double>.Create(Boxed<FSharpFunc<ModelTransact, Simulation.Qualeto.Eventive<double>>>.Create(
                             ReadReference<ModelTransact>(ArrayOps.GetScalar(ia)))));
                 }
             case 8:
                 {
-                    var xir = (EntitySource.RefSamplingIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntSamplingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return
                         NumericValue.Wrap(Cell<Simulation.Qualeto.SamplingStats<int>>.Create(Boxed<FSharpFunc<ModelTransact, Simulation.Qualeto.Eventive<Simulation.Qualeto.SamplingStats<int>>>>.Create(
                             ReadReference<ModelTransact>(ArrayOps.GetScalar(ia)))));
                 }
             case 9:
                 {
-                    var xir = (EntitySource.RefSamplingDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleSamplingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return
                         NumericValue.Wrap(Cell<Simulation.Qualeto.SamplingStats<double>>.Create(Boxed<FSharpFunc<ModelTransact, Simulation.Qualeto.Eventive<Simulation.Qualeto.SamplingStats<double>>>>.Create(
                             ReadReference<ModelTransact>(ArrayOps.GetScalar(ia)))));
                 }
             case 10:
                 {
-                    var xir = (EntitySource.RefTimingIntSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.IntTimingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return
                         NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<int>>.Create(Boxed<FSharpFunc<ModelTransact, Simulation.Qualeto.Eventive<Simulation.Qualeto.TimingStats<int>>>>.Create(
                             ReadReference<ModelTransact>(ArrayOps.GetScalar(ia)))));
                 }
             case 11:
                 {
-                    var xir = (EntitySource.RefTimingDoubleSpec)x;
-                    var ia = xir.Reference;
+                    var xir = (BlockHandle.DoubleTimingStatsRefComputation)x;
+                    var ia = xir.Item;
                     return
                         NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<double>>.Create(Boxed<FSharpFunc<ModelTransact, Simulation.Qualeto.Eventive<Simulation.Qualeto.TimingStats<double>>>>.Create(
                             ReadReference<ModelTransact>(ArrayOps.GetScalar(ia)))));

@@ -156,7 +156,7 @@ namespace QualetoInterop
                 }
                 case 13: {
                     BlockSourceNode[] sources = MapValues<BlockSourceNode>(values, AsBlockSourceNode);
-                    return NumericValue.Wrap(Pulser.Combine(count, sources));
+                    return NumericValue.Wrap(Pulser.Sequence(count, sources));
                 }
                 case 14: {
                     Dial[] dials = MapValues<Dial>(values, AsDial);
@@ -172,7 +172,7 @@ namespace QualetoInterop
                 }
                 case 17: {
                     HoldingTimeExpr[] expressions = MapValues<HoldingTimeExpr>(values, AsHoldingTimeExpr);
-                    return NumericValue.Wrap(Mapper.Combine(count, expressions));
+                    return NumericValue.Wrap(Mapper.BuildArrayAction(count, expressions, null));
                 }
                 case 18: {
                     BlockHandle[] handles = MapValues<BlockHandle>(values, AsBlockHandle);

@@ -439,7 +439,7 @@ namespace QualetoInterop
                 {
                     // Converting the value and building the block both happen inside the try. A
                     // value that cannot be converted is reported through ECont rather than thrown.
-                    Deferred<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, double>> deferredBlock = global::QualetoInterop.ClosureFactory.ToBlock<double>(global::QualetoInterop.Arithmetic.ToDoubleSource(value));
+                    Boxed<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, double>> deferredBlock = global::QualetoInterop.ClosureFactory.ToBlock<double>(global::QualetoInterop.Arithmetic.ToDoubleSource(value));
 
                     // The deferred block is read as a scalar before it is run on the captured
                     // transaction.

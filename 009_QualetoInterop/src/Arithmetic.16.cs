@@ -37,7 +37,7 @@ namespace QualetoInterop
         // instead of propagating through the event loop.
         try
         {
-          Deferred<Block<Transact<FSharpMap<string, object>>, double>> block = global::QualetoInterop.ClosureFactory.ToBlock<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
+          Boxed<Block<Transact<FSharpMap<string, object>>, double>> block = global::QualetoInterop.ClosureFactory.ToBlock<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
           Proc<double> run = BlockModule.Run<Transact<FSharpMap<string, object>>, double>(this.Block, global::QualetoInterop.ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, double>>(block));
           proc = new Proc<double>(new global::QualetoInterop.Arithmetic.ProcContinuation(run));
         }
@@ -346,7 +346,7 @@ namespace QualetoInterop
         // The source is read first, and its value fixes which expression is built. The expression
         // is then evaluated for the transaction at the same point.
         NumericValue value = this.Source.Invoke.Invoke(point);
-        Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>> expression = global::QualetoInterop.ClosureFactory.ToExpression<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
+        Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>> expression = global::QualetoInterop.ClosureFactory.ToExpression<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
         Eventive<double> result = global::QualetoInterop.ArrayOps.GetScalar<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>>(expression).Invoke(this.Transaction);
         return result.Invoke.Invoke(point);
       }
@@ -384,7 +384,7 @@ namespace QualetoInterop
       public override double Invoke(Point point)
       {
         NumericValue value = this.Source.Invoke.Invoke(point);
-        Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>> expression = global::QualetoInterop.ClosureFactory.ToExpression<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
+        Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>> expression = global::QualetoInterop.ClosureFactory.ToExpression<double>(global::QualetoInterop.Arithmetic.ToDoubleValue(value));
         Eventive<double> result = global::QualetoInterop.ArrayOps.GetScalar<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<double>>>(expression).Invoke(this.Transaction);
         return result.Invoke.Invoke(point);
       }

@@ -103,11 +103,11 @@ namespace QualetoInterop
         /// <summary>
         /// A stateless conversion, so one shared instance serves all callers.
         /// </summary>
-        internal sealed class StateToSeries : FSharpFunc<NumericValue, Outcome<double>>
+        internal sealed class StateToSeries : FSharpFunc<NumericValue, Cell<double>>
         {
             internal static readonly StateToSeries Instance = new StateToSeries();
 
-            public override Outcome<double> Invoke(NumericValue value)
+            public override Cell<double> Invoke(NumericValue value)
             {
                 return ToDoubleOutcome(value);
             }
@@ -117,11 +117,11 @@ namespace QualetoInterop
         /// A stateless wrapper from a double outcome to deferred dynamics, shared through a single
         /// instance.
         /// </summary>
-        internal sealed class SeriesToDynamics : FSharpFunc<Outcome<double>, Deferred<Dynamics<double>>>
+        internal sealed class SeriesToDynamics : FSharpFunc<Cell<double>, Boxed<Dynamics<double>>>
         {
             internal static readonly SeriesToDynamics Instance = new SeriesToDynamics();
 
-            public override Deferred<Dynamics<double>> Invoke(Outcome<double> outcome)
+            public override Boxed<Dynamics<double>> Invoke(Cell<double> outcome)
             {
                 return ClosureFactory.ToDynamics<double>(outcome);
             }
@@ -130,11 +130,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as StateToSeries; the two are separate types with identical bodies.
         /// </summary>
-        internal sealed class StateToSeriesCopy : FSharpFunc<NumericValue, Outcome<double>>
+        internal sealed class StateToSeriesCopy : FSharpFunc<NumericValue, Cell<double>>
         {
             internal static readonly StateToSeriesCopy Instance = new StateToSeriesCopy();
 
-            public override Outcome<double> Invoke(NumericValue value)
+            public override Cell<double> Invoke(NumericValue value)
             {
                 return ToDoubleOutcome(value);
             }
@@ -143,11 +143,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as SeriesToDynamics.
         /// </summary>
-        internal sealed class SeriesToDynamicsCopy : FSharpFunc<Outcome<double>, Deferred<Dynamics<double>>>
+        internal sealed class SeriesToDynamicsCopy : FSharpFunc<Cell<double>, Boxed<Dynamics<double>>>
         {
             internal static readonly SeriesToDynamicsCopy Instance = new SeriesToDynamicsCopy();
 
-            public override Deferred<Dynamics<double>> Invoke(Outcome<double> outcome)
+            public override Boxed<Dynamics<double>> Invoke(Cell<double> outcome)
             {
                 return ClosureFactory.ToDynamics<double>(outcome);
             }
@@ -156,11 +156,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as StateToSeries.
         /// </summary>
-        internal sealed class StateToSeriesAlt : FSharpFunc<NumericValue, Outcome<double>>
+        internal sealed class StateToSeriesAlt : FSharpFunc<NumericValue, Cell<double>>
         {
             internal static readonly StateToSeriesAlt Instance = new StateToSeriesAlt();
 
-            public override Outcome<double> Invoke(NumericValue value)
+            public override Cell<double> Invoke(NumericValue value)
             {
                 return ToDoubleOutcome(value);
             }
@@ -169,11 +169,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as SeriesToDynamics.
         /// </summary>
-        internal sealed class SeriesToDynamicsAlt : FSharpFunc<Outcome<double>, Deferred<Dynamics<double>>>
+        internal sealed class SeriesToDynamicsAlt : FSharpFunc<Cell<double>, Boxed<Dynamics<double>>>
         {
             internal static readonly SeriesToDynamicsAlt Instance = new SeriesToDynamicsAlt();
 
-            public override Deferred<Dynamics<double>> Invoke(Outcome<double> outcome)
+            public override Boxed<Dynamics<double>> Invoke(Cell<double> outcome)
             {
                 return ClosureFactory.ToDynamics<double>(outcome);
             }
@@ -182,11 +182,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as StateToSeries.
         /// </summary>
-        internal sealed class StateToSeriesExtra : FSharpFunc<NumericValue, Outcome<double>>
+        internal sealed class StateToSeriesExtra : FSharpFunc<NumericValue, Cell<double>>
         {
             internal static readonly StateToSeriesExtra Instance = new StateToSeriesExtra();
 
-            public override Outcome<double> Invoke(NumericValue value)
+            public override Cell<double> Invoke(NumericValue value)
             {
                 return ToDoubleOutcome(value);
             }
@@ -195,11 +195,11 @@ namespace QualetoInterop
         /// <summary>
         /// Behaves the same as SeriesToDynamics.
         /// </summary>
-        internal sealed class SeriesToDynamicsExtra : FSharpFunc<Outcome<double>, Deferred<Dynamics<double>>>
+        internal sealed class SeriesToDynamicsExtra : FSharpFunc<Cell<double>, Boxed<Dynamics<double>>>
         {
             internal static readonly SeriesToDynamicsExtra Instance = new SeriesToDynamicsExtra();
 
-            public override Deferred<Dynamics<double>> Invoke(Outcome<double> outcome)
+            public override Boxed<Dynamics<double>> Invoke(Cell<double> outcome)
             {
                 return ClosureFactory.ToDynamics<double>(outcome);
             }

@@ -226,7 +226,7 @@ namespace QualetoInterop
       internal static readonly MinExprFunc Instance = new MinExprFunc();
     }
 
-    internal sealed class LiftedIntMinOperator : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMinOperator : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       /// <summary>
       /// The field is public and mutable. Replacing it changes what every later Invoke computes.
@@ -243,7 +243,7 @@ namespace QualetoInterop
       /// classes derive from FSharpFunc of a curried function, so their shared instances can be
       /// passed in as Combine.
       /// </summary>
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -267,7 +267,7 @@ namespace QualetoInterop
       internal static readonly MinIntOperatorC Instance = new MinIntOperatorC();
     }
 
-    internal sealed class LiftedIntMinOperatorB : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMinOperatorB : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -276,7 +276,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -300,7 +300,7 @@ namespace QualetoInterop
       internal static readonly MinIntOperatorD Instance = new MinIntOperatorD();
     }
 
-    internal sealed class LiftedDoubleMinOperator : OptimizedClosures.FSharpFunc<Outcome<double>, Outcome<double>, Outcome<double>>
+    internal sealed class LiftedDoubleMinOperator : OptimizedClosures.FSharpFunc<Cell<double>, Cell<double>, Cell<double>>
     {
       public FSharpFunc<double, FSharpFunc<double, double>> Combine;
 
@@ -313,7 +313,7 @@ namespace QualetoInterop
       /// This is the same lifting as for ints, applied to double outcomes. Any NaN or infinity from
       /// Combine passes through unchanged.
       /// </summary>
-      public override Outcome<double> Invoke(Outcome<double> x, Outcome<double> y)
+      public override Cell<double> Invoke(Cell<double> x, Cell<double> y)
       {
         return ClosureFactory.LiftBinary<double, double, double>(Combine, x, y);
       }
@@ -404,7 +404,7 @@ namespace QualetoInterop
       internal static readonly MaxExprFunc Instance = new MaxExprFunc();
     }
 
-    internal sealed class LiftedIntMinOperatorC : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMinOperatorC : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -413,7 +413,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -437,7 +437,7 @@ namespace QualetoInterop
       internal static readonly MaxIntOperatorC Instance = new MaxIntOperatorC();
     }
 
-    internal sealed class LiftedIntMaxOperator : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMaxOperator : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -446,7 +446,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -470,7 +470,7 @@ namespace QualetoInterop
       internal static readonly MaxIntOperatorD Instance = new MaxIntOperatorD();
     }
 
-    internal sealed class LiftedDoubleMaxOperator : OptimizedClosures.FSharpFunc<Outcome<double>, Outcome<double>, Outcome<double>>
+    internal sealed class LiftedDoubleMaxOperator : OptimizedClosures.FSharpFunc<Cell<double>, Cell<double>, Cell<double>>
     {
       public FSharpFunc<double, FSharpFunc<double, double>> Combine;
 
@@ -479,7 +479,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<double> Invoke(Outcome<double> x, Outcome<double> y)
+      public override Cell<double> Invoke(Cell<double> x, Cell<double> y)
       {
         return ClosureFactory.LiftBinary<double, double, double>(Combine, x, y);
       }
@@ -559,7 +559,7 @@ namespace QualetoInterop
       internal static readonly MinGenericOperatorC Instance = new MinGenericOperatorC();
     }
 
-    internal sealed class LiftedIntAddOperator : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntAddOperator : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -568,7 +568,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -588,7 +588,7 @@ namespace QualetoInterop
       internal static readonly AddIntOperatorC Instance = new AddIntOperatorC();
     }
 
-    internal sealed class LiftedIntAddOperatorB : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntAddOperatorB : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -597,7 +597,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -617,7 +617,7 @@ namespace QualetoInterop
       internal static readonly AddIntOperatorD Instance = new AddIntOperatorD();
     }
 
-    internal sealed class LiftedDoubleAddOperator : OptimizedClosures.FSharpFunc<Outcome<double>, Outcome<double>, Outcome<double>>
+    internal sealed class LiftedDoubleAddOperator : OptimizedClosures.FSharpFunc<Cell<double>, Cell<double>, Cell<double>>
     {
       public FSharpFunc<double, FSharpFunc<double, double>> Combine;
 
@@ -626,7 +626,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<double> Invoke(Outcome<double> x, Outcome<double> y)
+      public override Cell<double> Invoke(Cell<double> x, Cell<double> y)
       {
         return ClosureFactory.LiftBinary<double, double, double>(Combine, x, y);
       }
@@ -710,7 +710,7 @@ namespace QualetoInterop
       internal static readonly MinGenericOperatorD Instance = new MinGenericOperatorD();
     }
 
-    internal sealed class LiftedIntMultiplyOperator : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMultiplyOperator : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -719,7 +719,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -739,7 +739,7 @@ namespace QualetoInterop
       internal static readonly MultiplyIntOperatorC Instance = new MultiplyIntOperatorC();
     }
 
-    internal sealed class LiftedIntMultiplyOperatorB : OptimizedClosures.FSharpFunc<Outcome<int>, Outcome<int>, Outcome<int>>
+    internal sealed class LiftedIntMultiplyOperatorB : OptimizedClosures.FSharpFunc<Cell<int>, Cell<int>, Cell<int>>
     {
       public FSharpFunc<int, FSharpFunc<int, int>> Combine;
 
@@ -748,7 +748,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<int> Invoke(Outcome<int> x, Outcome<int> y)
+      public override Cell<int> Invoke(Cell<int> x, Cell<int> y)
       {
         return ClosureFactory.LiftBinary<int, int, int>(Combine, x, y);
       }
@@ -768,7 +768,7 @@ namespace QualetoInterop
       internal static readonly MultiplyIntOperatorD Instance = new MultiplyIntOperatorD();
     }
 
-    internal sealed class LiftedDoubleMultiplyOperator : OptimizedClosures.FSharpFunc<Outcome<double>, Outcome<double>, Outcome<double>>
+    internal sealed class LiftedDoubleMultiplyOperator : OptimizedClosures.FSharpFunc<Cell<double>, Cell<double>, Cell<double>>
     {
       public FSharpFunc<double, FSharpFunc<double, double>> Combine;
 
@@ -777,7 +777,7 @@ namespace QualetoInterop
         Combine = combine;
       }
 
-      public override Outcome<double> Invoke(Outcome<double> x, Outcome<double> y)
+      public override Cell<double> Invoke(Cell<double> x, Cell<double> y)
       {
         return ClosureFactory.LiftBinary<double, double, double>(Combine, x, y);
       }

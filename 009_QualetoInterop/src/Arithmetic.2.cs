@@ -50,30 +50,30 @@ namespace QualetoInterop
                 case NumericValue.FunctionValue expressionFunction:
                     // Composite variants take plain int indices. NthsIndices needs every index to
                     // be reducible to a constant value when the model is built.
-                    return NumericValue.Wrap(LookupTableOps.Nths(expressionFunction.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(LookupTableOps.FoldDelays(NthsIndices(first), 0, expressionFunction.Item));
                 case NumericValue.ReferenceValue expressionReference:
-                    return NumericValue.Wrap(RangeOperations.Nths(expressionReference.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(RangeOperations.SelectIndices(NthsIndices(first), 0, expressionReference.Item));
                 case NumericValue.BlockValue expressionBlock:
-                    return NumericValue.Wrap(ProcessBuilders.Nths(expressionBlock.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(ProcessBuilders.ChainBlockList(NthsIndices(first), 0, expressionBlock.Item));
                 case NumericValue.BlockUnitValue expressionBlockUnit:
-                    return NumericValue.Wrap(BlockComposer.Nths(expressionBlockUnit.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(BlockComposer.ApplyBlocks(NthsIndices(first), 0, expressionBlockUnit.Item));
                 case NumericValue.BlockSourceValue expressionBlockSource:
                     // Unlike the other composite variants, block sources take the index cells
                     // unchanged, so their indices do not have to reduce to constants here.
-                    return NumericValue.Wrap(Pulser.Nths(expressionBlockSource.Item, first));
+                    return NumericValue.Wrap(Pulser.AttachAll(expressionBlockSource.Item, first));
                 case NumericValue.GeneratorBlockValue expressionGenerator:
-                    return NumericValue.Wrap(GeneratorBlocks.Nths(expressionGenerator.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(GeneratorBlocks.ChainIndices(NthsIndices(first), 0, expressionGenerator.Item));
                 case NumericValue.StreamValue expressionStream:
-                    return NumericValue.Wrap(StreamFunctions.Nths(expressionStream.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(StreamFunctions.Chain(NthsIndices(first), 0, expressionStream.Item));
                 case NumericValue.SignalValue expressionSignal:
-                    return NumericValue.Wrap(SignalFunctions.Nths(expressionSignal.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(SignalFunctions.Chain(NthsIndices(first), 0, expressionSignal.Item));
                 case NumericValue.ProcessorValue expressionProcessor:
-                    return NumericValue.Wrap(Mapper.Nths(expressionProcessor.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(Mapper.CombineIndexed(NthsIndices(first), 0, expressionProcessor.Item));
                 default:
                     // Any variant not matched above must be a list. Anything else makes this cast
                     // throw InvalidCastException rather than returning a value.
                     var expressionList = (NumericValue.ListValue)func2;
-                    return NumericValue.Wrap(ModelFactory.Nths(expressionList.Item, NthsIndices(first)));
+                    return NumericValue.Wrap(ModelFactory.FoldStates(NthsIndices(first), 0, expressionList.Item));
             }
         }
 

@@ -408,6 +408,15 @@ namespace QualetoInterop
         this.ProcessId = processId;
         this.Continuation = continuation;
       }
+
+        /// <summary>
+        /// After the unit step the process goes on with the transact it started with.
+        /// </summary>
+        public override Unit Invoke(Unit unit, Point point)
+        {
+          Proc<Transact<FSharpMap<string, object>>> process = new Proc<Transact<FSharpMap<string, object>>>(new global::QualetoInterop.Arithmetic.TransactForwarder(this.TransactValue));
+          return process.Invoke.Invoke(Tuple.Create<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(this.ProcessId, this.Continuation, point));
+        }
     }
   }
 }

@@ -11,14 +11,14 @@ namespace QualetoInterop
     /// instance is enough.
     /// </summary>
     [Serializable]
-    internal sealed class GToDConverter : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, BlockHolder>
+    internal sealed class GToDConverter : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, ProcessRef>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToDConverter()
       {
       }
 
-      public override BlockHolder Invoke(NumericValue value)
+      public override ProcessRef Invoke(NumericValue value)
       {
         // The conversion is delegated entirely to ToBlockHolder, so this function adds no
         // behaviour of its own.
@@ -37,14 +37,14 @@ namespace QualetoInterop
     /// own shared instance.
     /// </summary>
     [Serializable]
-    internal sealed class GToDForwarder : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, BlockHolder>
+    internal sealed class GToDForwarder : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, ProcessRef>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToDForwarder()
       {
       }
 
-      public override BlockHolder Invoke(NumericValue value)
+      public override ProcessRef Invoke(NumericValue value)
       {
         return global::QualetoInterop.Arithmetic.ToBlockHolder(value);
       }
@@ -57,14 +57,14 @@ namespace QualetoInterop
     /// shared Instance.
     /// </summary>
     [Serializable]
-    internal sealed class GToGMapper1 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper1 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper1()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         // Wrap performs the whole conversion, and this method only adapts it to the F# function
         // type.
@@ -75,14 +75,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper2 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper2 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper2()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -91,14 +91,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper3 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper3 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper3()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -107,14 +107,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper4 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper4 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper4()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -123,14 +123,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper5 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper5 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper5()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -139,14 +139,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper6 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper6 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper6()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -213,10 +213,10 @@ namespace QualetoInterop
     internal sealed class SimulationBinder : global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, NumericValue>
     {
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::Simulation.Qualeto.Simulation<EntitySource> Simulation;
+      public global::Simulation.Qualeto.Simulation<BlockHandle> Simulation;
 
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal SimulationBinder(global::Simulation.Qualeto.Simulation<EntitySource> simulation)
+      internal SimulationBinder(global::Simulation.Qualeto.Simulation<BlockHandle> simulation)
       {
         this.Simulation = simulation;
       }
@@ -225,7 +225,7 @@ namespace QualetoInterop
       {
         // The inner simulation must be run first to obtain the entity source. The second
         // simulation built from it depends on that result, so the two steps cannot be swapped.
-        EntitySource @string = this.Simulation.Invoke.Invoke(run);
+        BlockHandle @string = this.Simulation.Invoke.Invoke(run);
         // The simulation built from the source is applied to the same run, so both stages observe
         // one consistent run rather than two separate ones.
         global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.ToSimulation(@string);
@@ -260,14 +260,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper7 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper7 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper7()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -276,14 +276,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper8 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper8 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper8()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -292,14 +292,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper9 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper9 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper9()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -308,14 +308,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper10 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper10 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper10()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -324,14 +324,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper11 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper11 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper11()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -340,14 +340,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper12 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper12 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper12()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -356,14 +356,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper13 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper13 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper13()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }
@@ -372,14 +372,14 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class GToGMapper14 : global::Microsoft.FSharp.Core.FSharpFunc<EntitySource, NumericValue>
+    internal sealed class GToGMapper14 : global::Microsoft.FSharp.Core.FSharpFunc<BlockHandle, NumericValue>
     {
       [global::System.Diagnostics.DebuggerNonUserCode]
       internal GToGMapper14()
       {
       }
 
-      public override NumericValue Invoke(EntitySource source)
+      public override NumericValue Invoke(BlockHandle source)
       {
         return global::QualetoInterop.NumericValue.Wrap(source);
       }

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Qualeto = global::Simulation.Qualeto;
-using Blocks = global::Simulation.Qualeto.Blocks;
+using QualetoBlocks = global::Simulation.Qualeto.Blocks;
 
 namespace QualetoInterop
 {
@@ -12,7 +12,7 @@ namespace QualetoInterop
     internal sealed partial class QueueEventFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<int>>
     {
       [DebuggerNonUserCode]
-      internal QueueEventFunction(Blocks.Queue @if)
+      internal QueueEventFunction(QualetoBlocks.Queue @if)
       {
         this.LineRef = @if;
       }
@@ -25,7 +25,7 @@ namespace QualetoInterop
       {
         // The argument is never read. The result is an Eventive computation, so the count is taken
         // when the simulation evaluates it at event time, not when this function is called.
-        return Blocks.QueueModule.ZeroEntryEnqueueCount(this.LineRef);
+        return QualetoBlocks.QueueModule.ZeroEntryEnqueueCount(this.LineRef);
       }
     }
 
@@ -40,10 +40,10 @@ namespace QualetoInterop
       /// This field is public and mutable, and Invoke reads it on every call. Reassigning it after
       /// construction changes what every later run evaluates.
       /// </summary>
-      public Blocks.Queue Queue;
+      public QualetoBlocks.Queue Queue;
 
       [DebuggerNonUserCode]
-      internal QueueSimulationRun(Blocks.Queue @if)
+      internal QueueSimulationRun(QualetoBlocks.Queue @if)
       {
         this.Queue = @if;
       }
@@ -118,17 +118,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class QueueWaitTimeFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<Qualeto.SamplingStats<double>>>
     {
-      public Blocks.Queue Queue;
+      public QualetoBlocks.Queue Queue;
 
       [DebuggerNonUserCode]
-      internal QueueWaitTimeFunction(Blocks.Queue @if)
+      internal QueueWaitTimeFunction(QualetoBlocks.Queue @if)
       {
         this.Queue = @if;
       }
 
       public override Qualeto.Eventive<Qualeto.SamplingStats<double>> Invoke(T0 @if)
       {
-        return Blocks.QueueModule.WaitTime(this.Queue);
+        return QualetoBlocks.QueueModule.WaitTime(this.Queue);
       }
     }
 
@@ -138,10 +138,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class QueueStatsRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.Queue Queue;
+      public QualetoBlocks.Queue Queue;
 
       [DebuggerNonUserCode]
-      internal QueueStatsRun(Blocks.Queue @if)
+      internal QueueStatsRun(QualetoBlocks.Queue @if)
       {
         this.Queue = @if;
       }
@@ -201,17 +201,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class NonZeroQueueWaitTimeFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<Qualeto.SamplingStats<double>>>
     {
-      public Blocks.Queue Queue;
+      public QualetoBlocks.Queue Queue;
 
       [DebuggerNonUserCode]
-      internal NonZeroQueueWaitTimeFunction(Blocks.Queue @if)
+      internal NonZeroQueueWaitTimeFunction(QualetoBlocks.Queue @if)
       {
         this.Queue = @if;
       }
 
       public override Qualeto.Eventive<Qualeto.SamplingStats<double>> Invoke(T0 @if)
       {
-        return Blocks.QueueModule.NonZeroEntryWaitTime(this.Queue);
+        return QualetoBlocks.QueueModule.NonZeroEntryWaitTime(this.Queue);
       }
     }
 
@@ -221,10 +221,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class QueueCountRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.Queue Queue;
+      public QualetoBlocks.Queue Queue;
 
       [DebuggerNonUserCode]
-      internal QueueCountRun(Blocks.Queue @if)
+      internal QueueCountRun(QualetoBlocks.Queue @if)
       {
         this.Queue = @if;
       }
@@ -287,17 +287,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainQueueCountFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<int>>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainQueueCountFunction(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainQueueCountFunction(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
 
       public override Qualeto.Eventive<int> Invoke(T0 @if)
       {
-        return Blocks.LinkChainModule.QueueCount<FSharpMap<string, object>>(this.LinkChain);
+        return QualetoBlocks.LinkChainModule.QueueCount<FSharpMap<string, object>>(this.LinkChain);
       }
     }
 
@@ -307,10 +307,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainSimulationRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainSimulationRun(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainSimulationRun(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
@@ -372,17 +372,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainQueueCountStatsFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<Qualeto.TimingStats<int>>>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainQueueCountStatsFunction(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainQueueCountStatsFunction(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
 
       public override Qualeto.Eventive<Qualeto.TimingStats<int>> Invoke(T0 @if)
       {
-        return Blocks.LinkChainModule.QueueCountStats<FSharpMap<string, object>>(this.LinkChain);
+        return QualetoBlocks.LinkChainModule.QueueCountStats<FSharpMap<string, object>>(this.LinkChain);
       }
     }
 
@@ -392,10 +392,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainCountStatsRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainCountStatsRun(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainCountStatsRun(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
@@ -453,17 +453,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainTotalWaitTimeFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<double>>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainTotalWaitTimeFunction(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainTotalWaitTimeFunction(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
 
       public override Qualeto.Eventive<double> Invoke(T0 @if)
       {
-        return Blocks.LinkChainModule.TotalWaitTime<FSharpMap<string, object>>(this.LinkChain);
+        return QualetoBlocks.LinkChainModule.TotalWaitTime<FSharpMap<string, object>>(this.LinkChain);
       }
     }
 
@@ -473,10 +473,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainWaitRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainWaitRun(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainWaitRun(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
@@ -533,17 +533,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainWaitTimeFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<Qualeto.SamplingStats<double>>>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainWaitTimeFunction(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainWaitTimeFunction(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
 
       public override Qualeto.Eventive<Qualeto.SamplingStats<double>> Invoke(T0 @if)
       {
-        return Blocks.LinkChainModule.WaitTime<FSharpMap<string, object>>(this.LinkChain);
+        return QualetoBlocks.LinkChainModule.WaitTime<FSharpMap<string, object>>(this.LinkChain);
       }
     }
 
@@ -553,10 +553,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainQueueRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainQueueRun(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainQueueRun(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
@@ -614,17 +614,17 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainAverageResidenceTimeFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<double>>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainAverageResidenceTimeFunction(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainAverageResidenceTimeFunction(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
 
       public override Qualeto.Eventive<double> Invoke(T0 @if)
       {
-        return Blocks.LinkChainModule.AverageResidenceTime<FSharpMap<string, object>>(this.LinkChain);
+        return QualetoBlocks.LinkChainModule.AverageResidenceTime<FSharpMap<string, object>>(this.LinkChain);
       }
     }
 
@@ -634,10 +634,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class LinkChainCounterRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.LinkChain<FSharpMap<string, object>> LinkChain;
+      public QualetoBlocks.LinkChain<FSharpMap<string, object>> LinkChain;
 
       [DebuggerNonUserCode]
-      internal LinkChainCounterRun(Blocks.LinkChain<FSharpMap<string, object>> @if)
+      internal LinkChainCounterRun(QualetoBlocks.LinkChain<FSharpMap<string, object>> @if)
       {
         this.LinkChain = @if;
       }
@@ -690,10 +690,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class TransactCountFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<int>>
     {
-      public Blocks.TransactCounter TransactCounter;
+      public QualetoBlocks.TransactCounter TransactCounter;
 
       [DebuggerNonUserCode]
-      internal TransactCountFunction(Blocks.TransactCounter @if)
+      internal TransactCountFunction(QualetoBlocks.TransactCounter @if)
       {
         this.TransactCounter = @if;
       }
@@ -702,7 +702,7 @@ namespace QualetoInterop
       {
         // Reads TotalCount. TransactCounterCountFunction reads Count from the same kind of
         // counter, so the two classes must not be swapped.
-        return Blocks.TransactCounterModule.TotalCount(this.TransactCounter);
+        return QualetoBlocks.TransactCounterModule.TotalCount(this.TransactCounter);
       }
     }
 
@@ -712,10 +712,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class TransactCounterRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.TransactCounter TransactCounter;
+      public QualetoBlocks.TransactCounter TransactCounter;
 
       [DebuggerNonUserCode]
-      internal TransactCounterRun(Blocks.TransactCounter @if)
+      internal TransactCounterRun(QualetoBlocks.TransactCounter @if)
       {
         this.TransactCounter = @if;
       }
@@ -769,10 +769,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class TransactCounterCountFunction<T0> : FSharpFunc<T0, Qualeto.Eventive<int>>
     {
-      public Blocks.TransactCounter TransactCounter;
+      public QualetoBlocks.TransactCounter TransactCounter;
 
       [DebuggerNonUserCode]
-      internal TransactCounterCountFunction(Blocks.TransactCounter @if)
+      internal TransactCounterCountFunction(QualetoBlocks.TransactCounter @if)
       {
         this.TransactCounter = @if;
       }
@@ -780,7 +780,7 @@ namespace QualetoInterop
       public override Qualeto.Eventive<int> Invoke(T0 @if)
       {
         // Reads Count, not TotalCount, from the held counter.
-        return Blocks.TransactCounterModule.Count(this.TransactCounter);
+        return QualetoBlocks.TransactCounterModule.Count(this.TransactCounter);
       }
     }
 
@@ -790,10 +790,10 @@ namespace QualetoInterop
     [Serializable]
     internal sealed class TransactCounterSimulationRun : FSharpFunc<Qualeto.Run, NumericValue>
     {
-      public Blocks.TransactCounter TransactCounter;
+      public QualetoBlocks.TransactCounter TransactCounter;
 
       [DebuggerNonUserCode]
-      internal TransactCounterSimulationRun(Blocks.TransactCounter @if)
+      internal TransactCounterSimulationRun(QualetoBlocks.TransactCounter @if)
       {
         this.TransactCounter = @if;
       }

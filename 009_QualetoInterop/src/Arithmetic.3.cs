@@ -146,7 +146,7 @@ namespace QualetoInterop
                 NumericValue.ProcessorValue z = (NumericValue.ProcessorValue)x;
                 // Processor values delegate to Mapper, which has a matching member for each of the
                 // four operations in this class.
-                return NumericValue.Wrap(Mapper.Length(z.Item));
+                return NumericValue.Wrap(Mapper.ToIntResult(z.Item));
             }
             else if (x is NumericValue.ListValue)
             {
@@ -264,7 +264,7 @@ namespace QualetoInterop
             else if (x is NumericValue.ProcessorValue)
             {
                 NumericValue.ProcessorValue z = (NumericValue.ProcessorValue)x;
-                return NumericValue.Wrap(Mapper.LengthByDim(z.Item, y));
+                return NumericValue.Wrap(Mapper.ApplyIntToIntResult(z.Item, y));
             }
             else if (x is NumericValue.ListValue)
             {
@@ -376,7 +376,7 @@ namespace QualetoInterop
             else if (x is NumericValue.ProcessorValue)
             {
                 NumericValue.ProcessorValue z = (NumericValue.ProcessorValue)x;
-                return NumericValue.Wrap(Mapper.Low(z.Item));
+                return NumericValue.Wrap(Mapper.ToArray1Result(z.Item));
             }
             else if (x is NumericValue.ListValue)
             {
@@ -487,7 +487,7 @@ namespace QualetoInterop
             else if (x is NumericValue.ProcessorValue)
             {
                 NumericValue.ProcessorValue z = (NumericValue.ProcessorValue)x;
-                return NumericValue.Wrap(Mapper.LowByDim(z.Item, y));
+                return NumericValue.Wrap(Mapper.ApplyIntToResult2(z.Item, y));
             }
             else if (x is NumericValue.ListValue)
             {

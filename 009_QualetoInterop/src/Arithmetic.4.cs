@@ -57,7 +57,7 @@ namespace QualetoInterop
                 case NumericValue.ProcessorValue processorValue:
                     // Processors delegate to Mapper, which handles their bound computation
                     // separately from arrays.
-                    return NumericValue.Wrap(Mapper.High(processorValue.Item));
+                    return NumericValue.Wrap(Mapper.GetActionCount(processorValue.Item));
                 case NumericValue.ListValue listValue:
                     // Lists are turned into an integer combinator reference instead of being
                     // evaluated directly.
@@ -114,7 +114,7 @@ namespace QualetoInterop
                     return NumericValue.Wrap(Cell<int>.Create(ArrayOps.GetLowerBoundAt<ArrivalSignal>(signalValue.Item.Value, index)));
                 case NumericValue.ProcessorValue processorValue:
                     // Processors delegate the indexed bound to Mapper with the same index.
-                    return NumericValue.Wrap(Mapper.HighByDim(processorValue.Item, index));
+                    return NumericValue.Wrap(Mapper.ApplyIntToArray1Result(processorValue.Item, index));
                 case NumericValue.ListValue listValue:
                     // Lists are turned into an integer combinator reference for the given index.
                     return NumericValue.Wrap(ModelFactory.ToIntCombinatorRefAt(listValue.Item, index));
@@ -170,7 +170,7 @@ namespace QualetoInterop
                 case NumericValue.SignalValue signalValue:
                     return ArrayOps.GetCount<ArrivalSignal>(signalValue.Item.Value);
                 case NumericValue.ProcessorValue processorValue:
-                    return Mapper.Card(processorValue.Item);
+                    return Mapper.GetElementCount(processorValue.Item);
                 case NumericValue.ListValue listValue:
                     // For lists, the count is the number of states reported by ModelFactory.
                     return ModelFactory.StateCount(listValue.Item);

@@ -228,7 +228,7 @@ namespace QualetoInterop
         {
           if (left.Tag == 17)
           {
-            return NumericValue.Wrap(Mapper.Combine(ExpectMapping(left), ExpectMapping(right)));
+            return NumericValue.Wrap(Mapper.CombineActions(ExpectMapping(left), ExpectMapping(right)));
           }
           break;
         }

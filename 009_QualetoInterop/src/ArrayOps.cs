@@ -1318,6 +1318,13 @@ namespace QualetoInterop
                 ProcId = procId;
                 ContParams = contParams;
             }
+
+            public override Unit Invoke(int[] indices, Point point)
+            {
+                // The indices select the block that the input then passes.
+                Block<T0, U> block = ArrayOps.GetScalar<Block<T0, U>>(ArrayOps.GetElements<Block<T0, U>>(Blocks, indices));
+                return block.Invoke.Invoke(new Tuple<T0, ProcId, ContParams<U>, Point>(Input, ProcId, ContParams, point));
+            }
         }
 
         internal sealed partial class BlockProcClosure<T0, U> : FSharpFunc<Tuple<ProcId, ContParams<U>, Point>, Unit>
@@ -1331,6 +1338,14 @@ namespace QualetoInterop
                 Blocks = blocks;
                 Input = input;
                 Proc = proc;
+            }
+
+            public override Unit Invoke(Tuple<ProcId, ContParams<U>, Point> args)
+            {
+                ProcId pid = args.Item1;
+                ContParams<U> cont = args.Item2;
+                ContParams<int[]> next = new ContParams<int[]>(new BlockArrayClosure<T0, U>(Blocks, Input, pid, cont), cont.Aux);
+                return Proc.Invoke.Invoke(new Tuple<ProcId, ContParams<int[]>, Point>(pid, next, args.Item3));
             }
         }
 

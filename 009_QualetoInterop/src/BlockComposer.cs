@@ -609,7 +609,7 @@ namespace QualetoInterop
 				Exception error = null;
 				try
 				{
-					Proc<Unit> linked = LinkChainModule.LinkByPriority<RecordMap>(priority, this.Transact, this.Chain);
+					Proc<Unit> linked = LinkChainModule.LinkByPriority<RecordMap>((int)Math.Round(priority), this.Transact, this.Chain);
 					process = new Proc<Unit>(new ProcContinuation(linked));
 				}
 				catch (Exception ex)
@@ -735,5 +735,18 @@ namespace QualetoInterop
 
 			internal static readonly BlockChainFactory Instance = new BlockChainFactory();
 		}
+
+	    		/// <summary>
+	    		/// Links the transact into the chain in FIFO order (LinkChainProc).
+	    		/// </summary>
+	    		internal static Proc<Unit> LinkTransact(EntityChain chain, EntityTransact transact) =>
+	    			new Proc<Unit>(new LinkChainProc(chain, transact));
+
+	    		/// <summary>
+	    		/// Computes the priority for the transact, then links it into the chain by that priority
+	    		/// (DelayedLinkProc).
+	    		/// </summary>
+	    		internal static Proc<Unit> LinkTransactWithDelay(DelayFunction delayFunc, EntityChain chain, EntityTransact transact) =>
+	    			new Proc<Unit>(new DelayedLinkProc(delayFunc, chain, transact));
 	}
 }

@@ -60,6 +60,11 @@ public static partial class ClosureFactory
             this.TransactBlock = transactBlock;
             this.InnerBlock = innerBlock;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<a>, global::Simulation.Qualeto.Point> args) {
+            // The transact block gives the function, which the inner block then applies.
+            global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>> next = new global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>(new global::QualetoInterop.ClosureFactory.BlockStepClosure<T0, a>(this.InnerBlock, args.Item2, args.Item3), args.Item3.Aux);
+            return this.TransactBlock.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>, global::Simulation.Qualeto.Point>(args.Item1, args.Item2, next, args.Item4));
+        }
     }
     /// <summary>
     /// Inner step used with a parameter. It receives the function, process id, continuations and
@@ -180,6 +185,11 @@ public static partial class ClosureFactory
             this.TransactBlock = transactBlock;
             this.InnerBlock = innerBlock;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<a>, global::Simulation.Qualeto.Point> args) {
+            // The transact block gives the function, which the inner block then applies.
+            global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>> next = new global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>(new global::QualetoInterop.ClosureFactory.BlockInvocationClosure<T0, a>(this.InnerBlock, args.Item2, args.Item3), args.Item3.Aux);
+            return this.TransactBlock.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>, global::Simulation.Qualeto.Point>(args.Item1, args.Item2, next, args.Item4));
+        }
     }
     /// <summary>
     /// Inner step used with a simulation value. The function arrives with each transaction.
@@ -259,8 +269,8 @@ public static partial class ClosureFactory
         }
     }
     [global::System.Serializable]
-    internal sealed partial class BlockDynamicsApply<T0, a> : global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Dynamics<T0>, global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, a>> {
-        public global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.FSharpFunc<T0, a>> Block;
+    internal sealed partial class BlockDynamicsApply<T0, TResult> : global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Dynamics<T0>, global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, TResult>> {
+        public global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.FSharpFunc<T0, TResult>> Block;
     }
     internal sealed partial class DynamicsTupleApplicator<T0, a> : global::Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Eventive<T0>>, global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Eventive<a>> {
         public override global::Simulation.Qualeto.Eventive<a> Invoke(global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Eventive<T0>> selector, global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>> pair) {
@@ -317,6 +327,11 @@ public static partial class ClosureFactory
         internal TransactBlockPair(global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.FSharpFunc<T0, a>> transactBlock, global::Simulation.Qualeto.Blocks.Block<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>, a> innerBlock) {
             this.TransactBlock = transactBlock;
             this.InnerBlock = innerBlock;
+        }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<a>, global::Simulation.Qualeto.Point> args) {
+            // The transact block gives the function, which the inner block then applies.
+            global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>> next = new global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>(new global::QualetoInterop.ClosureFactory.ProcessBlockClosure<T0, a>(this.InnerBlock, args.Item2, args.Item3), args.Item3.Aux);
+            return this.TransactBlock.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.FSharpFunc<T0, a>>, global::Simulation.Qualeto.Point>(args.Item1, args.Item2, next, args.Item4));
         }
     }
     /// <summary>

@@ -31,6 +31,29 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     return new Boxed<T0>.ScalarCase(x);
   }
 
+  /// <summary>
+  /// The callers' other names for FromScalar.
+  /// </summary>
+  public static Boxed<T0> Create(T0 x) => new Boxed<T0>.ScalarCase(x);
+
+  public static Boxed<T0> A(T0 x) => new Boxed<T0>.ScalarCase(x);
+
+  public static Boxed<T0> Of(T0 x) => new Boxed<T0>.ScalarCase(x);
+
+  public static Boxed<T0> NewScalar(T0 x) => new Boxed<T0>.ScalarCase(x);
+
+  public static Boxed<T0> Scalar(T0 x) => new Boxed<T0>.ScalarCase(x);
+
+  public static Boxed<T0> Create(Array1<T0> x) => new Boxed<T0>.Array1Case(x);
+
+  public static Boxed<T0> Create(Array2<T0> x) => new Boxed<T0>.Array2Case(x);
+
+  public static Boxed<T0> Create(Array3<T0> x) => new Boxed<T0>.Array3Case(x);
+
+  public static Boxed<T0> Create(Array4<T0> x) => new Boxed<T0>.Array4Case(x);
+
+  public static Boxed<T0> Create(Array5<T0> x) => new Boxed<T0>.Array5Case(x);
+
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public bool IsScalar
   {
@@ -271,6 +294,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly T0 scalarValue;
 
+    public T0 Item => scalarValue;
+
+    internal T0 xg => scalarValue;
+
     [DebuggerNonUserCode]
     internal ScalarCase(T0 x)
       : base(0)
@@ -301,6 +328,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly Array1<T0> array1Value;
 
+    public Array1<T0> Item => array1Value;
+
+    internal Array1<T0> xh => array1Value;
+
     [DebuggerNonUserCode]
     internal Array1Case(Array1<T0> x)
       : base(1)
@@ -330,6 +361,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly Array2<T0> array2Value;
 
+    public Array2<T0> Item => array2Value;
+
+    internal Array2<T0> xi => array2Value;
+
     [DebuggerNonUserCode]
     internal Array2Case(Array2<T0> x)
       : base(2)
@@ -355,6 +390,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
   {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly Array3<T0> array3Value;
+
+    public Array3<T0> Item => array3Value;
+
+    internal Array3<T0> xj => array3Value;
 
     [DebuggerNonUserCode]
     internal Array3Case(Array3<T0> x)
@@ -382,6 +421,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly Array4<T0> array4Value;
 
+    public Array4<T0> Item => array4Value;
+
+    internal Array4<T0> xk => array4Value;
+
     [DebuggerNonUserCode]
     internal Array4Case(Array4<T0> x)
       : base(4)
@@ -407,6 +450,10 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
   {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly Array5<T0> array5Value;
+
+    public Array5<T0> Item => array5Value;
+
+    internal Array5<T0> xl => array5Value;
 
     [DebuggerNonUserCode]
     internal Array5Case(Array5<T0> x)

@@ -34,6 +34,39 @@ namespace QualetoInterop
         public static Cell<T0> FromBlock(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
         public bool IsTupleTransactFunction => Tag == 6;
         /// <summary>
+        /// The callers' other names for the factories: Create, A and Of choose the case by the
+        /// argument's type like FromBlock; each New... names its case.
+        /// </summary>
+        public static Cell<T0> Create(Boxed<T0> x) => new ConstantCase(x);
+        public static Cell<T0> Create(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
+        public static Cell<T0> Create(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);
+        public static Cell<T0> Create(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
+        public static Cell<T0> Create(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
+        public static Cell<T0> Create(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
+        public static Cell<T0> Create(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
+        public static Cell<T0> A(Boxed<T0> x) => new ConstantCase(x);
+        public static Cell<T0> A(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
+        public static Cell<T0> A(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);
+        public static Cell<T0> A(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
+        public static Cell<T0> A(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
+        public static Cell<T0> A(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
+        public static Cell<T0> A(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
+        public static Cell<T0> Of(Boxed<T0> x) => new ConstantCase(x);
+        public static Cell<T0> Of(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
+        public static Cell<T0> Of(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);
+        public static Cell<T0> Of(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
+        public static Cell<T0> Of(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
+        public static Cell<T0> Of(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
+        public static Cell<T0> Of(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
+        public static Cell<T0> NewConstant(Boxed<T0> x) => new ConstantCase(x);
+        public static Cell<T0> NewParameter(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
+        public static Cell<T0> NewSimulation(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);
+        public static Cell<T0> NewDynamics(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
+        public static Cell<T0> NewBlock(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
+        public static Cell<T0> NewEventive(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
+        public static Cell<T0> NewEventivePair(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
+        public static Cell<T0> FromDynamics(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
+        /// <summary>
         /// Each case class hides this with its own Tag that returns the payload. Through a
         /// Cell&lt;T0&gt; reference Tag gives the number; through a case-typed reference it gives
         /// the boxed content.
@@ -55,6 +88,9 @@ namespace QualetoInterop
         public class ConstantCase : Cell<T0>
         {
             internal readonly Boxed<T0> value;
+            public Boxed<T0> Item => value;
+            public Boxed<T0> Values => value;
+            internal Boxed<T0> xu => value;
             internal ConstantCase(Boxed<T0> x) : base(0)
             {
                 value = x;
@@ -71,6 +107,9 @@ namespace QualetoInterop
         public class ParameterCase : Cell<T0>
         {
             internal readonly Boxed<Simulation.Qualeto.Parameter<T0>> parameter;
+            public Boxed<Simulation.Qualeto.Parameter<T0>> Item => parameter;
+            public Boxed<Simulation.Qualeto.Parameter<T0>> Parameters => parameter;
+            internal Boxed<Simulation.Qualeto.Parameter<T0>> xv => parameter;
             internal ParameterCase(Boxed<Simulation.Qualeto.Parameter<T0>> x) : base(1)
             {
                 parameter = x;
@@ -83,6 +122,9 @@ namespace QualetoInterop
         public class SimulationCase : Cell<T0>
         {
             internal readonly Boxed<Simulation.Qualeto.Simulation<T0>> simulation;
+            public Boxed<Simulation.Qualeto.Simulation<T0>> Item => simulation;
+            public Boxed<Simulation.Qualeto.Simulation<T0>> Simulations => simulation;
+            internal Boxed<Simulation.Qualeto.Simulation<T0>> xw => simulation;
             internal SimulationCase(Boxed<Simulation.Qualeto.Simulation<T0>> x) : base(2)
             {
                 simulation = x;
@@ -95,6 +137,9 @@ namespace QualetoInterop
         public class DynamicsCase : Cell<T0>
         {
             internal readonly Boxed<Simulation.Qualeto.Dynamics<T0>> dynamics;
+            public Boxed<Simulation.Qualeto.Dynamics<T0>> Item => dynamics;
+            public Boxed<Simulation.Qualeto.Dynamics<T0>> DynamicsValues => dynamics;
+            internal Boxed<Simulation.Qualeto.Dynamics<T0>> xx => dynamics;
             internal DynamicsCase(Boxed<Simulation.Qualeto.Dynamics<T0>> x) : base(3)
             {
                 dynamics = x;
@@ -107,6 +152,9 @@ namespace QualetoInterop
         public class BlockCase : Cell<T0>
         {
             internal readonly Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> block;
+            public Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> Item => block;
+            public Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> Blocks => block;
+            internal Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> xy => block;
             internal BlockCase(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) : base(4)
             {
                 block = x;
@@ -119,6 +167,9 @@ namespace QualetoInterop
         public class EventiveCase : Cell<T0>
         {
             internal readonly Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> transactFunction;
+            public Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> Item => transactFunction;
+            public Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> Eventives => transactFunction;
+            internal Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> xz => transactFunction;
             internal EventiveCase(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) : base(5)
             {
                 transactFunction = x;
@@ -131,6 +182,9 @@ namespace QualetoInterop
         public class EventivePairArgCase : Cell<T0>
         {
             internal readonly Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> tupleTransactFunction;
+            public Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> Item => tupleTransactFunction;
+            public Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> EventivePairs => tupleTransactFunction;
+            internal Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> ya => tupleTransactFunction;
             internal EventivePairArgCase(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) : base(6)
             {
                 tupleTransactFunction = x;

@@ -66,6 +66,15 @@ public static partial class ClosureFactory
             this.TransactBlock = dw;
             this.NextBlock = dx;
         }
+
+        /// <summary>
+        /// The transact block gives the function, which the next block then applies.
+        /// </summary>
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<TResult>, global::Simulation.Qualeto.Point> args)
+        {
+            global::Simulation.Qualeto.ContParams<FSharpFunc<T0, TResult>> next = new global::Simulation.Qualeto.ContParams<FSharpFunc<T0, TResult>>(new BlockInvokeClosure<T0, TResult>(this.NextBlock, args.Item2, args.Item3), args.Item3.Aux);
+            return this.TransactBlock.Invoke.Invoke(new global::System.Tuple<Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<FSharpFunc<T0, TResult>>, global::Simulation.Qualeto.Point>(args.Item1, args.Item2, next, args.Item4));
+        }
     }
 
     [global::System.Serializable]

@@ -15,9 +15,9 @@ namespace QualetoInterop
 {
     public static partial class ClosureFactory
     {
-        internal sealed partial class EventiveParameterLeftClosure<TFirst, TSecond, TResult> : FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<TResult>>
+        internal sealed partial class EventiveParameterLeftClosure<T0, T1, TResult> : FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<TResult>>
         {
-            internal EventiveParameterLeftClosure(FSharpFunc<TFirst, FSharpFunc<TSecond, TResult>> combiner, Parameter<TSecond> parameter, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<TFirst>> producer)
+            internal EventiveParameterLeftClosure(FSharpFunc<T0, FSharpFunc<T1, TResult>> combiner, Parameter<T1> parameter, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>> producer)
             {
                 Combiner = combiner;
                 Parameter = parameter;
@@ -28,7 +28,7 @@ namespace QualetoInterop
             {
                 // The transaction's value is the first argument and the parameter the second, so a
                 // non-commutative combiner such as subtraction gives transaction minus parameter.
-                return EventiveModule.Lift2<TFirst, TSecond, TResult>(Combiner, Producer.Invoke(transact), new Eventive<TSecond>(new ParameterPointReader<TSecond>(Parameter)));
+                return EventiveModule.Lift2<T0, T1, TResult>(Combiner, Producer.Invoke(transact), new Eventive<T1>(new ParameterPointReader<T1>(Parameter)));
             }
         }
 

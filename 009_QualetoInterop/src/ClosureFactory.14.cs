@@ -31,27 +31,27 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed class ConstantOutcomeRun : FSharpFunc<Run, Outcome<bool>> {
+        internal sealed class ConstantOutcomeRun : FSharpFunc<Run, Cell<bool>> {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Value;
+            public Cell<bool> Value;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ConstantOutcomeRun(Outcome<bool> value) {
+            internal ConstantOutcomeRun(Cell<bool> value) {
                 Value = value;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 return Value;
             }
         }
 
         [global::System.Serializable]
-        internal sealed class ParameterBind : FSharpFunc<Run, Outcome<bool>> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class ParameterBind : FSharpFunc<Run, Cell<bool>> {
+            public Simulation<Cell<bool>> Source;
             public Parameter<bool> Switch;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ParameterBind(Simulation<Outcome<bool>> source, Parameter<bool> @switch) {
+            internal ParameterBind(Simulation<Cell<bool>> source, Parameter<bool> @switch) {
                 Source = source;
                 Switch = @switch;
             }
@@ -60,8 +60,8 @@ namespace QualetoInterop {
             /// The guard is rebuilt on every invocation and applied to the run passed in. The
             /// trailing unit argument only satisfies the helper's signature.
             /// </summary>
-            public override Outcome<bool> Invoke(Run run) {
-                Simulation<Outcome<bool>> simulation = ClosureFactory.GuardWithParameter(Source, Switch, (Unit)null);
+            public override Cell<bool> Invoke(Run run) {
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithParameter(Source, Switch, (Unit)null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -81,13 +81,13 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed class BindSimulation : FSharpFunc<Run, Outcome<bool>> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class BindSimulation : FSharpFunc<Run, Cell<bool>> {
+            public Simulation<Cell<bool>> Source;
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public Simulation<bool> Condition;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal BindSimulation(Simulation<Outcome<bool>> source, Simulation<bool> condition) {
+            internal BindSimulation(Simulation<Cell<bool>> source, Simulation<bool> condition) {
                 Source = source;
                 Condition = condition;
             }
@@ -96,87 +96,87 @@ namespace QualetoInterop {
             /// The condition is read for this run before the guarded simulation is chosen. The
             /// resulting flag is then fixed for the rest of this invocation.
             /// </summary>
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 bool flag = Condition.Invoke.Invoke(run);
-                Simulation<Outcome<bool>> simulation = ClosureFactory.GuardWithDefault(Source, flag);
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithDefault(Source, flag);
                 return simulation.Invoke.Invoke(run);
             }
         }
 
         [global::System.Serializable]
-        internal sealed class ConstantOutcome : FSharpFunc<Run, Outcome<bool>> {
+        internal sealed class ConstantOutcome : FSharpFunc<Run, Cell<bool>> {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Outcome;
+            public Cell<bool> Outcome;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ConstantOutcome(Outcome<bool> outcome) {
+            internal ConstantOutcome(Cell<bool> outcome) {
                 Outcome = outcome;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 return Outcome;
             }
         }
 
         [global::System.Serializable]
-        internal sealed class ConditionalRun : FSharpFunc<Run, Outcome<bool>> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class ConditionalRun : FSharpFunc<Run, Cell<bool>> {
+            public Simulation<Cell<bool>> Source;
             public Simulation<bool> Condition;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ConditionalRun(Simulation<Outcome<bool>> source, Simulation<bool> condition) {
+            internal ConditionalRun(Simulation<Cell<bool>> source, Simulation<bool> condition) {
                 Source = source;
                 Condition = condition;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
-                Simulation<Outcome<bool>> simulation = ClosureFactory.GuardWithSimulation(Source, Condition, (Unit)null);
+            public override Cell<bool> Invoke(Run run) {
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithSimulation(Source, Condition, (Unit)null);
                 return simulation.Invoke.Invoke(run);
             }
         }
 
         [global::System.Serializable]
-        internal sealed class BindSimulationAlt : FSharpFunc<Run, Outcome<bool>> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class BindSimulationAlt : FSharpFunc<Run, Cell<bool>> {
+            public Simulation<Cell<bool>> Source;
             public Simulation<bool> Condition;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal BindSimulationAlt(Simulation<Outcome<bool>> source, Simulation<bool> condition) {
+            internal BindSimulationAlt(Simulation<Cell<bool>> source, Simulation<bool> condition) {
                 Source = source;
                 Condition = condition;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 // This matches BindSimulation, except that the flag chooses through
                 // GuardWithFallback instead of GuardWithDefault.
                 bool flag = Condition.Invoke.Invoke(run);
-                Simulation<Outcome<bool>> simulation = ClosureFactory.GuardWithFallback(Source, flag);
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithFallback(Source, flag);
                 return simulation.Invoke.Invoke(run);
             }
         }
 
         [global::System.Serializable]
-        internal sealed class FalseRunClosure : FSharpFunc<Run, Outcome<bool>> {
+        internal sealed class FalseRunClosure : FSharpFunc<Run, Cell<bool>> {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Outcome;
+            public Cell<bool> Outcome;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal FalseRunClosure(Outcome<bool> outcome) {
+            internal FalseRunClosure(Cell<bool> outcome) {
                 Outcome = outcome;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 return Outcome;
             }
         }
 
         [global::System.Serializable]
         internal sealed class DynamicsBind : FSharpFunc<Point, bool> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Dynamics<bool> Trajectory;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal DynamicsBind(Simulation<Outcome<bool>> source, Dynamics<bool> trajectory) {
+            internal DynamicsBind(Simulation<Cell<bool>> source, Dynamics<bool> trajectory) {
                 Source = source;
                 Trajectory = trajectory;
             }
@@ -193,11 +193,11 @@ namespace QualetoInterop {
 
         [global::System.Serializable]
         internal sealed class BindTrajectory : FSharpFunc<Point, bool> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Dynamics<bool> Trajectory;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal BindTrajectory(Simulation<Outcome<bool>> source, Dynamics<bool> trajectory) {
+            internal BindTrajectory(Simulation<Cell<bool>> source, Dynamics<bool> trajectory) {
                 Source = source;
                 Trajectory = trajectory;
             }
@@ -214,11 +214,11 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed class MapRunOutcome : FSharpFunc<Point, Outcome<bool>> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class MapRunOutcome : FSharpFunc<Point, Cell<bool>> {
+            public Simulation<Cell<bool>> Source;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal MapRunOutcome(Simulation<Outcome<bool>> source) {
+            internal MapRunOutcome(Simulation<Cell<bool>> source) {
                 Source = source;
             }
 
@@ -226,7 +226,7 @@ namespace QualetoInterop {
             /// Only the run of the point is used, so every time point in one run yields the same
             /// outcome.
             /// </summary>
-            public override Outcome<bool> Invoke(Point point) {
+            public override Cell<bool> Invoke(Point point) {
                 return Source.Invoke.Invoke(point.Run);
             }
         }
@@ -234,10 +234,10 @@ namespace QualetoInterop {
         [global::System.Serializable]
         internal sealed class PointToBoolFunc : FSharpFunc<Point, bool> {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Dynamics<Outcome<bool>> Trajectory;
+            public Dynamics<Cell<bool>> Trajectory;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal PointToBoolFunc(Dynamics<Outcome<bool>> trajectory) {
+            internal PointToBoolFunc(Dynamics<Cell<bool>> trajectory) {
                 Trajectory = trajectory;
             }
 
@@ -246,8 +246,8 @@ namespace QualetoInterop {
             /// that dynamics at the same point returns the value the outcome carries there.
             /// </summary>
             public override bool Invoke(Point point) {
-                Outcome<bool> outcome = Trajectory.Invoke.Invoke(point);
-                Dynamics<bool> dynamics = ClosureFactory.ToConstant(outcome);
+                Cell<bool> outcome = Trajectory.Invoke.Invoke(point);
+                Dynamics<bool> dynamics = ArrayOps.GetScalar(ClosureFactory.ToDynamics<bool>(outcome));
                 return dynamics.Invoke.Invoke(point);
             }
         }
@@ -282,7 +282,7 @@ namespace QualetoInterop {
             /// </summary>
             public override bool Invoke(Point point) {
                 bool flag = Trajectory.Invoke.Invoke(point);
-                Dynamics<bool> dynamics = ClosureFactory.ToDynamics(flag);
+                Dynamics<bool> dynamics = new Dynamics<bool>(new FixedFlag(flag));
                 return dynamics.Invoke.Invoke(point);
             }
         }
@@ -302,27 +302,27 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed class DynamicsRun : FSharpFunc<Run, Outcome<bool>> {
+        internal sealed class DynamicsRun : FSharpFunc<Run, Cell<bool>> {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Outcome;
+            public Cell<bool> Outcome;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal DynamicsRun(Outcome<bool> outcome) {
+            internal DynamicsRun(Cell<bool> outcome) {
                 Outcome = outcome;
             }
 
-            public override Outcome<bool> Invoke(Run run) {
+            public override Cell<bool> Invoke(Run run) {
                 return Outcome;
             }
         }
 
         [global::System.Serializable]
         internal sealed class BlockBind : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<bool>, Point>, Unit> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Block<Transact<FSharpMap<string, object>>, bool> Step;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal BlockBind(Simulation<Outcome<bool>> source, Block<Transact<FSharpMap<string, object>>, bool> step) {
+            internal BlockBind(Simulation<Cell<bool>> source, Block<Transact<FSharpMap<string, object>>, bool> step) {
                 Source = source;
                 Step = step;
             }
@@ -352,12 +352,12 @@ namespace QualetoInterop {
 
         [global::System.Serializable]
         internal sealed class ProcessBlockRun : FSharpFunc<Tuple<ProcId, ContParams<bool>, Point>, Unit> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Block<Transact<FSharpMap<string, object>>, bool> Step;
             public Transact<FSharpMap<string, object>> Input;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ProcessBlockRun(Simulation<Outcome<bool>> source, Block<Transact<FSharpMap<string, object>>, bool> step, Transact<FSharpMap<string, object>> input) {
+            internal ProcessBlockRun(Simulation<Cell<bool>> source, Block<Transact<FSharpMap<string, object>>, bool> step, Transact<FSharpMap<string, object>> input) {
                 Source = source;
                 Step = step;
                 Input = input;
@@ -405,7 +405,7 @@ namespace QualetoInterop {
         /// </summary>
         [global::System.Serializable]
         internal sealed class ProcessBlockContinuation : OptimizedClosures.FSharpFunc<bool, Point, Unit> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Transact<FSharpMap<string, object>> Input;
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public ProcId ProcessId;
@@ -413,7 +413,7 @@ namespace QualetoInterop {
             public ContParams<bool> Params;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ProcessBlockContinuation(Simulation<Outcome<bool>> source, Transact<FSharpMap<string, object>> input, ProcId processId, ContParams<bool> parameters) {
+            internal ProcessBlockContinuation(Simulation<Cell<bool>> source, Transact<FSharpMap<string, object>> input, ProcId processId, ContParams<bool> parameters) {
                 Source = source;
                 Input = input;
                 ProcessId = processId;
@@ -430,7 +430,7 @@ namespace QualetoInterop {
                     // transaction. When it is false, the shared false continuation is used and the
                     // source is never evaluated.
                     if (condition) {
-                        Proc<Outcome<bool>> outcomeProcess = new Proc<Outcome<bool>>(new RunSimulationStep(Source));
+                        Proc<Cell<bool>> outcomeProcess = new Proc<Cell<bool>>(new RunSimulationStep(Source));
                         process = new Proc<bool>(new ProcessStepWrapper(Input, outcomeProcess));
                     } else {
                         process = new Proc<bool>(FalseContinuation.Instance);
@@ -450,13 +450,13 @@ namespace QualetoInterop {
         /// </summary>
         [global::System.Serializable]
         internal sealed class ProcessBlockWithCancel : FSharpFunc<Tuple<ProcId, ContParams<bool>, Point>, Unit> {
-            public Simulation<Outcome<bool>> Source;
+            public Simulation<Cell<bool>> Source;
             public Transact<FSharpMap<string, object>> Input;
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public Proc<bool> Process;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal ProcessBlockWithCancel(Simulation<Outcome<bool>> source, Transact<FSharpMap<string, object>> input, Proc<bool> process) {
+            internal ProcessBlockWithCancel(Simulation<Cell<bool>> source, Transact<FSharpMap<string, object>> input, Proc<bool> process) {
                 Source = source;
                 Input = input;
                 Process = process;
@@ -479,11 +479,11 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed class RunSimulationStep : FSharpFunc<Tuple<ProcId, ContParams<Outcome<bool>>, Point>, Unit> {
-            public Simulation<Outcome<bool>> Source;
+        internal sealed class RunSimulationStep : FSharpFunc<Tuple<ProcId, ContParams<Cell<bool>>, Point>, Unit> {
+            public Simulation<Cell<bool>> Source;
 
             [global::System.Diagnostics.DebuggerNonUserCode()]
-            internal RunSimulationStep(Simulation<Outcome<bool>> source) {
+            internal RunSimulationStep(Simulation<Cell<bool>> source) {
                 Source = source;
             }
 
@@ -491,15 +491,15 @@ namespace QualetoInterop {
             /// The process id is not needed, because the simulation is evaluated against the run of
             /// the current point.
             /// </summary>
-            public override Unit Invoke(Tuple<ProcId, ContParams<Outcome<bool>>, Point> args) {
-                ContParams<Outcome<bool>> contParams = args.Item2;
+            public override Unit Invoke(Tuple<ProcId, ContParams<Cell<bool>>, Point> args) {
+                ContParams<Cell<bool>> contParams = args.Item2;
                 Point point = args.Item3;
                 if (contParams.Aux.Id.CancellationActivated) {
                     contParams.Aux.Id.DeactivateCancellation();
                     return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
                 }
                 Run run = point.Run;
-                Outcome<bool> outcome;
+                Cell<bool> outcome;
                 try {
                     // The simulation depends only on the run, not on the time within it. Any
                     // exception it throws is passed to the error continuation rather than
@@ -511,12 +511,12 @@ namespace QualetoInterop {
                 }
                 // The outcome is delivered at the same point. No simulated time passes during this
                 // step.
-                return FSharpFunc<Outcome<bool>, Point>.InvokeFast(contParams.Cont, outcome, point);
+                return FSharpFunc<Cell<bool>, Point>.InvokeFast(contParams.Cont, outcome, point);
             }
         }
 
         [global::System.Serializable]
-        internal sealed partial class BlockRunProcess : OptimizedClosures.FSharpFunc<Outcome<bool>, Point, Unit> {
+        internal sealed partial class BlockRunProcess : OptimizedClosures.FSharpFunc<Cell<bool>, Point, Unit> {
             public Transact<FSharpMap<string, object>> Input;
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public ProcId ProcId;

@@ -376,7 +376,7 @@ namespace QualetoInterop
         // The cell is produced at this point and turned back into a bool dynamics, which is
         // evaluated at the same point.
         global::QualetoInterop.Cell<bool> outcome = this.Dynamics.Invoke.Invoke(point);
-        global::Simulation.Qualeto.Dynamics<bool> converted = ToParameter(outcome);
+        global::Simulation.Qualeto.Dynamics<bool> converted = ArrayOps.GetScalar(ToDynamics<bool>(outcome));
         return converted.Invoke.Invoke(point);
       }
     }

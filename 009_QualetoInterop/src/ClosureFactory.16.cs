@@ -15,22 +15,22 @@ public static partial class ClosureFactory
     /// point.
     /// </summary>
     [Serializable]
-    internal sealed class BoolSimulationRunner : FSharpFunc<Point, Outcome<bool>>
+    internal sealed class BoolSimulationRunner : FSharpFunc<Point, Cell<bool>>
     {
-        public Simulation<Outcome<bool>> Simulation;
+        public Simulation<Cell<bool>> Simulation;
 
-        internal BoolSimulationRunner(Simulation<Outcome<bool>> dw)
+        internal BoolSimulationRunner(Simulation<Cell<bool>> dw)
         {
             Simulation = dw;
         }
 
-        public override Outcome<bool> Invoke(Point dw)
+        public override Cell<bool> Invoke(Point dw)
         {
             // A per-run computation is sampled at a point by taking the point's run; the time
             // inside the point is ignored, so every point of one run gives the same outcome.
-            FSharpFunc<Run, Outcome<bool>> dx = Simulation.Invoke;
+            FSharpFunc<Run, Cell<bool>> dx = Simulation.Invoke;
             Run dy = dw.Run;
-            Outcome<bool> dz = dx.Invoke(dy);
+            Cell<bool> dz = dx.Invoke(dy);
             return dz;
         }
     }
@@ -41,9 +41,9 @@ public static partial class ClosureFactory
         public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Branches;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Eventive<Outcome<bool>> Condition;
+        public Eventive<Cell<bool>> Condition;
 
-        internal EventiveBranchPredicate(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> dw, Eventive<Outcome<bool>> dx)
+        internal EventiveBranchPredicate(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> dw, Eventive<Cell<bool>> dx)
         {
             Branches = dw;
             Condition = dx;
@@ -51,11 +51,11 @@ public static partial class ClosureFactory
 
         public override bool Invoke(Point dw)
         {
-            FSharpFunc<Point, Outcome<bool>> dx = Condition.Invoke;
-            Outcome<bool> dy = dx.Invoke(dw);
+            FSharpFunc<Point, Cell<bool>> dx = Condition.Invoke;
+            Cell<bool> dy = dx.Invoke(dw);
             // The condition outcome is turned into a deferred function over the pair of items and
             // read as a single scalar; the chosen function then decides from the stored pair.
-            Deferred<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>>> dz = ClosureFactory.ToExpressionPair<bool>(dy);
+            Boxed<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>>> dz = ClosureFactory.ToExpressionPair<bool>(dy);
             FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> ea = ArrayOps.GetScalar<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>>>(dz);
             Eventive<bool> eb = ea.Invoke(Branches);
             // The resulting event computation is wrapped once more and run at the same point, so
@@ -114,19 +114,19 @@ public static partial class ClosureFactory
     /// Gives the same outcome for every run, whatever run is passed in.
     /// </summary>
     [Serializable]
-    internal sealed class ConstantBoolResult : FSharpFunc<Run, Outcome<bool>>
+    internal sealed class ConstantBoolResult : FSharpFunc<Run, Cell<bool>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Outcome<bool> Result;
+        public Cell<bool> Result;
 
-        internal ConstantBoolResult(Outcome<bool> dw)
+        internal ConstantBoolResult(Cell<bool> dw)
         {
             Result = dw;
         }
 
-        public override Outcome<bool> Invoke(Run dw)
+        public override Cell<bool> Invoke(Run dw)
         {
-            Outcome<bool> dx = Result;
+            Cell<bool> dx = Result;
             return dx;
         }
     }
@@ -135,15 +135,15 @@ public static partial class ClosureFactory
     /// Shared, stateless combiner of two outcomes; one instance per type argument is enough.
     /// </summary>
     [Serializable]
-    internal sealed class ChoiceCombiner<T0> : OptimizedClosures.FSharpFunc<Outcome<T0>, Outcome<T0>, Outcome<T0>>
+    internal sealed class ChoiceCombiner<T0> : OptimizedClosures.FSharpFunc<Cell<T0>, Cell<T0>, Cell<T0>>
     {
         internal ChoiceCombiner()
         {
         }
 
-        public override Outcome<T0> Invoke(Outcome<T0> dw, Outcome<T0> dx)
+        public override Cell<T0> Invoke(Cell<T0> dw, Cell<T0> dx)
         {
-            Outcome<T0> dy = ClosureFactory.Apply<T0, T0>(dw, dx);
+            Cell<T0> dy = ClosureFactory.Apply<T0, T0>(dw, dx);
             return dy;
         }
 
@@ -154,15 +154,15 @@ public static partial class ClosureFactory
     /// Shared, stateless step that combines an outcome with an integer outcome.
     /// </summary>
     [Serializable]
-    internal sealed class ApplyStep<T0> : OptimizedClosures.FSharpFunc<Outcome<T0>, Outcome<int>, Outcome<T0>>
+    internal sealed class ApplyStep<T0> : OptimizedClosures.FSharpFunc<Cell<T0>, Cell<int>, Cell<T0>>
     {
         internal ApplyStep()
         {
         }
 
-        public override Outcome<T0> Invoke(Outcome<T0> dw, Outcome<int> dx)
+        public override Cell<T0> Invoke(Cell<T0> dw, Cell<int> dx)
         {
-            Outcome<T0> dy = ClosureFactory.Apply<T0, int>(dw, dx);
+            Cell<T0> dy = ClosureFactory.Apply<T0, int>(dw, dx);
             return dy;
         }
 
@@ -316,28 +316,28 @@ public static partial class ClosureFactory
     /// time the run is given.
     /// </summary>
     [Serializable]
-    internal sealed class ParameterBranchSimulation<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ParameterBranchSimulation<T0> : FSharpFunc<Run, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Parameter<bool> Condition;
 
-        internal ParameterBranchSimulation(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Parameter<bool> dy)
+        internal ParameterBranchSimulation(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Parameter<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
             Condition = dy;
         }
 
-        public override Outcome<T0> Invoke(Run dw)
+        public override Cell<T0> Invoke(Run dw)
         {
             // The extra argument is passed as null; the selection relies only on the two
             // computations and the parameter.
-            Simulation<Outcome<T0>> dx = ClosureFactory.Branch<T0>(WhenTrue, WhenFalse, Condition, null);
-            FSharpFunc<Run, Outcome<T0>> dy = dx.Invoke;
-            Outcome<T0> dz = dy.Invoke(dw);
+            Simulation<Cell<T0>> dx = ClosureFactory.Branch<T0>(WhenTrue, WhenFalse, Condition, null);
+            FSharpFunc<Run, Cell<T0>> dy = dx.Invoke;
+            Cell<T0> dz = dy.Invoke(dw);
             return dz;
         }
     }
@@ -368,27 +368,27 @@ public static partial class ClosureFactory
     /// no effect on this run.
     /// </summary>
     [Serializable]
-    internal sealed class SwitchBranchSimulation<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class SwitchBranchSimulation<T0> : FSharpFunc<Run, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public Simulation<bool> Selector;
 
-        internal SwitchBranchSimulation(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Simulation<bool> dy)
+        internal SwitchBranchSimulation(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Simulation<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
             Selector = dy;
         }
 
-        public override Outcome<T0> Invoke(Run dw)
+        public override Cell<T0> Invoke(Run dw)
         {
             FSharpFunc<Run, bool> dx = Selector.Invoke;
             bool dy = dx.Invoke(dw);
-            Simulation<Outcome<T0>> dz;
+            Simulation<Cell<T0>> dz;
             if (dy)
             {
                 dz = WhenTrue;
@@ -398,8 +398,8 @@ public static partial class ClosureFactory
                 dz = WhenFalse;
             }
 
-            FSharpFunc<Run, Outcome<T0>> ea = dz.Invoke;
-            Outcome<T0> eb = ea.Invoke(dw);
+            FSharpFunc<Run, Cell<T0>> ea = dz.Invoke;
+            Cell<T0> eb = ea.Invoke(dw);
             return eb;
         }
     }
@@ -408,26 +408,26 @@ public static partial class ClosureFactory
     /// Same choice as the parameter form, driven by a per-run boolean computation instead.
     /// </summary>
     [Serializable]
-    internal sealed class ParameterSwitchSimulation<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ParameterSwitchSimulation<T0> : FSharpFunc<Run, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Simulation<bool> Condition;
 
-        internal ParameterSwitchSimulation(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Simulation<bool> dy)
+        internal ParameterSwitchSimulation(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Simulation<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
             Condition = dy;
         }
 
-        public override Outcome<T0> Invoke(Run dw)
+        public override Cell<T0> Invoke(Run dw)
         {
-            Simulation<Outcome<T0>> dx = ClosureFactory.Branch<T0>(WhenTrue, WhenFalse, Condition, null);
-            FSharpFunc<Run, Outcome<T0>> dy = dx.Invoke;
-            Outcome<T0> dz = dy.Invoke(dw);
+            Simulation<Cell<T0>> dx = ClosureFactory.Branch<T0>(WhenTrue, WhenFalse, Condition, null);
+            FSharpFunc<Run, Cell<T0>> dy = dx.Invoke;
+            Cell<T0> dz = dy.Invoke(dw);
             return dz;
         }
     }
@@ -437,26 +437,26 @@ public static partial class ClosureFactory
     /// selector comes first.
     /// </summary>
     [Serializable]
-    internal sealed class ConditionalBranchSimulation<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ConditionalBranchSimulation<T0> : FSharpFunc<Run, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Simulation<bool> Selector;
 
-        internal ConditionalBranchSimulation(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Simulation<bool> dy)
+        internal ConditionalBranchSimulation(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Simulation<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
             Selector = dy;
         }
 
-        public override Outcome<T0> Invoke(Run dw)
+        public override Cell<T0> Invoke(Run dw)
         {
             FSharpFunc<Run, bool> dx = Selector.Invoke;
             bool dy = dx.Invoke(dw);
-            Simulation<Outcome<T0>> dz;
+            Simulation<Cell<T0>> dz;
             if (dy)
             {
                 dz = WhenTrue;
@@ -466,8 +466,8 @@ public static partial class ClosureFactory
                 dz = WhenFalse;
             }
 
-            FSharpFunc<Run, Outcome<T0>> ea = dz.Invoke;
-            Outcome<T0> eb = ea.Invoke(dw);
+            FSharpFunc<Run, Cell<T0>> ea = dz.Invoke;
+            Cell<T0> eb = ea.Invoke(dw);
             return eb;
         }
     }
@@ -479,13 +479,13 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class DynamicsConditionalValue<T0> : FSharpFunc<Point, T0>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Dynamics<bool> Selector;
 
-        internal DynamicsConditionalValue(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Dynamics<bool> dy)
+        internal DynamicsConditionalValue(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Dynamics<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
@@ -504,13 +504,13 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class DynamicsConditionalSelector<T0> : FSharpFunc<Point, T0>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Dynamics<bool> Condition;
 
-        internal DynamicsConditionalSelector(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Dynamics<bool> dy)
+        internal DynamicsConditionalSelector(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Dynamics<bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
@@ -536,20 +536,20 @@ public static partial class ClosureFactory
     /// Samples a per-run outcome at a point; only the point's run is used.
     /// </summary>
     [Serializable]
-    internal sealed class SimulationPointRunner<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class SimulationPointRunner<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Simulation;
+        public Simulation<Cell<T0>> Simulation;
 
-        internal SimulationPointRunner(Simulation<Outcome<T0>> dw)
+        internal SimulationPointRunner(Simulation<Cell<T0>> dw)
         {
             Simulation = dw;
         }
 
-        public override Outcome<T0> Invoke(Point dw)
+        public override Cell<T0> Invoke(Point dw)
         {
-            FSharpFunc<Run, Outcome<T0>> dx = Simulation.Invoke;
+            FSharpFunc<Run, Cell<T0>> dx = Simulation.Invoke;
             Run dy = dw.Run;
-            Outcome<T0> dz = dx.Invoke(dy);
+            Cell<T0> dz = dx.Invoke(dy);
             return dz;
         }
     }
@@ -558,9 +558,9 @@ public static partial class ClosureFactory
     internal sealed class DynamicsUnwrapFunction<T0> : FSharpFunc<Point, T0>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Dynamics<Outcome<T0>> Dynamics;
+        public Dynamics<Cell<T0>> Dynamics;
 
-        internal DynamicsUnwrapFunction(Dynamics<Outcome<T0>> dw)
+        internal DynamicsUnwrapFunction(Dynamics<Cell<T0>> dw)
         {
             Dynamics = dw;
         }
@@ -571,8 +571,8 @@ public static partial class ClosureFactory
         /// </summary>
         public override T0 Invoke(Point dw)
         {
-            FSharpFunc<Point, Outcome<T0>> dx = Dynamics.Invoke;
-            Outcome<T0> dy = dx.Invoke(dw);
+            FSharpFunc<Point, Cell<T0>> dx = Dynamics.Invoke;
+            Cell<T0> dy = dx.Invoke(dw);
             Dynamics<T0> dz = ClosureFactory.UnwrapDynamics<T0>(dy);
             FSharpFunc<Point, T0> ea = dz.Invoke;
             T0 eb = ea.Invoke(dw);
@@ -627,20 +627,20 @@ public static partial class ClosureFactory
     }
 
     [Serializable]
-    internal sealed class SimulationPointRunnerB<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class SimulationPointRunnerB<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Simulation;
+        public Simulation<Cell<T0>> Simulation;
 
-        internal SimulationPointRunnerB(Simulation<Outcome<T0>> dw)
+        internal SimulationPointRunnerB(Simulation<Cell<T0>> dw)
         {
             Simulation = dw;
         }
 
-        public override Outcome<T0> Invoke(Point dw)
+        public override Cell<T0> Invoke(Point dw)
         {
-            FSharpFunc<Run, Outcome<T0>> dx = Simulation.Invoke;
+            FSharpFunc<Run, Cell<T0>> dx = Simulation.Invoke;
             Run dy = dw.Run;
-            Outcome<T0> dz = dx.Invoke(dy);
+            Cell<T0> dz = dx.Invoke(dy);
             return dz;
         }
     }
@@ -652,17 +652,17 @@ public static partial class ClosureFactory
     internal sealed class DynamicsUnwrapSampleFunction<T0> : FSharpFunc<Point, T0>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Dynamics<Outcome<T0>> Dynamics;
+        public Dynamics<Cell<T0>> Dynamics;
 
-        internal DynamicsUnwrapSampleFunction(Dynamics<Outcome<T0>> dw)
+        internal DynamicsUnwrapSampleFunction(Dynamics<Cell<T0>> dw)
         {
             Dynamics = dw;
         }
 
         public override T0 Invoke(Point dw)
         {
-            FSharpFunc<Point, Outcome<T0>> dx = Dynamics.Invoke;
-            Outcome<T0> dy = dx.Invoke(dw);
+            FSharpFunc<Point, Cell<T0>> dx = Dynamics.Invoke;
+            Cell<T0> dy = dx.Invoke(dw);
             Dynamics<T0> dz = ClosureFactory.UnwrapSampleDynamics<T0>(dy);
             FSharpFunc<Point, T0> ea = dz.Invoke;
             T0 eb = ea.Invoke(dw);
@@ -716,19 +716,19 @@ public static partial class ClosureFactory
     /// Gives the stored outcome for every run.
     /// </summary>
     [Serializable]
-    internal sealed class ConstantSimulationResult<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ConstantSimulationResult<T0> : FSharpFunc<Run, Cell<T0>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Outcome<T0> Result;
+        public Cell<T0> Result;
 
-        internal ConstantSimulationResult(Outcome<T0> dw)
+        internal ConstantSimulationResult(Cell<T0> dw)
         {
             Result = dw;
         }
 
-        public override Outcome<T0> Invoke(Run dw)
+        public override Cell<T0> Invoke(Run dw)
         {
-            Outcome<T0> dx = Result;
+            Cell<T0> dx = Result;
             return dx;
         }
     }
@@ -740,13 +740,13 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class BlockFromParameter<T0> : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<T0>, Point>, Unit>
     {
-        public Simulation<Outcome<T0>> WhenTrue;
+        public Simulation<Cell<T0>> WhenTrue;
 
-        public Simulation<Outcome<T0>> WhenFalse;
+        public Simulation<Cell<T0>> WhenFalse;
 
         public Block<Transact<FSharpMap<string, object>>, bool> Guard;
 
-        internal BlockFromParameter(Simulation<Outcome<T0>> dw, Simulation<Outcome<T0>> dx, Block<Transact<FSharpMap<string, object>>, bool> dy)
+        internal BlockFromParameter(Simulation<Cell<T0>> dw, Simulation<Cell<T0>> dx, Block<Transact<FSharpMap<string, object>>, bool> dy)
         {
             WhenTrue = dw;
             WhenFalse = dx;
@@ -786,9 +786,9 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed partial class ProcessStateHolder<T0> : FSharpFunc<Tuple<ProcId, ContParams<T0>, Point>, Unit>
     {
-        public Simulation<Outcome<T0>> First;
+        public Simulation<Cell<T0>> First;
 
-        public Simulation<Outcome<T0>> Second;
+        public Simulation<Cell<T0>> Second;
 
         public Block<Transact<FSharpMap<string, object>>, bool> Block;
 

@@ -7,7 +7,7 @@ namespace QualetoInterop {
   public static partial class ClosureFactory {
     internal sealed partial class ProcessStateHolder<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal ProcessStateHolder(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, bool> block, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input) {
+      internal ProcessStateHolder(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, bool> block, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input) {
         this.First = first;
         this.Second = second;
         this.Block = block;
@@ -78,21 +78,34 @@ namespace QualetoInterop {
     /// </summary>
     [global::System.Serializable]
     internal sealed class ConditionContinuation<T0> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<bool, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> First;
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Second;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> First;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Second;
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.ProcId ProcessId;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.ContParams<T0> Params;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal ConditionContinuation(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.ProcId processId, global::Simulation.Qualeto.ContParams<T0> contParams) {
+      internal ConditionContinuation(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.ProcId processId, global::Simulation.Qualeto.ContParams<T0> contParams) {
         this.First = first;
         this.Second = second;
         this.Input = input;
         this.ProcessId = processId;
         this.Params = contParams;
       }
+        /// <summary>
+        /// The chosen alternative is computed and applied to the transaction, and the outer process goes
+        /// on with its value.
+        /// </summary>
+        public override global::Microsoft.FSharp.Core.Unit Invoke(bool condition, global::Simulation.Qualeto.Point point) {
+          global::Simulation.Qualeto.Proc<T0> process;
+          if (condition) {
+            process = new global::Simulation.Qualeto.Proc<T0>(new global::QualetoInterop.ClosureFactory.TransactProcess<T0>(this.Input, new global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.SimulationRunClosure<T0>(this.First))));
+          } else {
+            process = new global::Simulation.Qualeto.Proc<T0>(new global::QualetoInterop.ClosureFactory.TransactResultProcess<T0>(this.Input, new global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.SimulationResultClosure<T0>(this.Second))));
+          }
+          return process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>(this.ProcessId, this.Params, point));
+        }
     }
 
     /// <summary>
@@ -101,13 +114,13 @@ namespace QualetoInterop {
     /// </summary>
     [global::System.Serializable]
     internal sealed class ConditionProcess<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> First;
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Second;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> First;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Second;
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.Proc<bool> Process;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal ConditionProcess(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<bool> process) {
+      internal ConditionProcess(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<bool> process) {
         this.First = first;
         this.Second = second;
         this.Input = input;
@@ -144,17 +157,17 @@ namespace QualetoInterop {
     /// continuation. Any exception goes to ECont.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class SimulationRunClosure<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Simulation;
+    internal sealed class SimulationRunClosure<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Simulation;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal SimulationRunClosure(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> simulation) {
+      internal SimulationRunClosure(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> simulation) {
         this.Simulation = simulation;
       }
       /// <summary>
       /// The process id is not read. The simulation depends only on the run taken from the point.
       /// </summary>
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>>, global::Simulation.Qualeto.Point> args) {
-        global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>> contParams;
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point> args) {
+        global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> contParams;
         contParams = args.Item2;
         global::Simulation.Qualeto.Point point;
         point = args.Item3;
@@ -164,7 +177,7 @@ namespace QualetoInterop {
         } else {
           global::Simulation.Qualeto.Run run;
           run = point.Run;
-          global::QualetoInterop.Outcome<T0> result;
+          global::QualetoInterop.Cell<T0> result;
           // Result stays null only when the try failed. In that case the ECont branch is taken and
           // the null is never passed on.
           result = null;
@@ -190,7 +203,7 @@ namespace QualetoInterop {
           // The continuation runs only after the try has finished. A throw inside Cont is not
           // routed to ECont here, so a single failure is never reported twice.
           if (object.ReferenceEquals(caught, null)) {
-            return global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.Outcome<T0>, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Cont, result, point);
+            return global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.Cell<T0>, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Cont, result, point);
           } else {
             return global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.ECont, caught, point);
           }
@@ -203,7 +216,7 @@ namespace QualetoInterop {
     /// parameters needed to resume.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class TransactContinuation<T0> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.Outcome<T0>, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit> {
+    internal sealed class TransactContinuation<T0> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.Cell<T0>, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit> {
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.ProcId ProcessId;
@@ -215,6 +228,14 @@ namespace QualetoInterop {
         this.ProcessId = processId;
         this.Params = contParams;
       }
+        /// <summary>
+        /// The outcome is taken as a block, which the transaction passes through as a process of its own.
+        /// </summary>
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::QualetoInterop.Cell<T0> outcome, global::Simulation.Qualeto.Point point) {
+          global::Simulation.Qualeto.Proc<T0> inner = global::Simulation.Qualeto.Blocks.BlockModule.Run<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>(this.Input, global::QualetoInterop.ArrayOps.GetScalar<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>>(global::QualetoInterop.ClosureFactory.ToBlock<T0>(outcome)));
+          global::Simulation.Qualeto.Proc<T0> process = new global::Simulation.Qualeto.Proc<T0>(new global::QualetoInterop.ClosureFactory.ValueProcess<T0>(inner));
+          return process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>(this.ProcessId, this.Params, point));
+        }
     }
 
     /// <summary>
@@ -224,12 +245,24 @@ namespace QualetoInterop {
     internal sealed class TransactProcess<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::Simulation.Qualeto.Proc<global::QualetoInterop.Outcome<T0>> Process;
+      public global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>> Process;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal TransactProcess(global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<global::QualetoInterop.Outcome<T0>> process) {
+      internal TransactProcess(global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>> process) {
         this.Input = input;
         this.Process = process;
       }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point> args) {
+          global::Simulation.Qualeto.ProcId procId = args.Item1;
+          global::Simulation.Qualeto.ContParams<T0> contParams = args.Item2;
+          global::Simulation.Qualeto.Point point = args.Item3;
+          if (contParams.Aux.Id.CancellationActivated) {
+            contParams.Aux.Id.DeactivateCancellation();
+            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          }
+          // The process gives the outcome; the continuation applies it to the transaction.
+          global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> nextParams = new global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.TransactContinuation<T0>(this.Input, procId, contParams), contParams.Aux);
+          return this.Process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point>(procId, nextParams, point));
+        }
     }
 
     /// <summary>
@@ -280,6 +313,9 @@ namespace QualetoInterop {
         this.ProcessId = processId;
         this.Params = contParams;
       }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(T0 value, global::Simulation.Qualeto.Point point) {
+          return global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(this.Params.Cont, value, point);
+        }
     }
 
     /// <summary>
@@ -321,14 +357,14 @@ namespace QualetoInterop {
     /// Cont on success or ECont on failure.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class SimulationResultClosure<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Simulation;
+    internal sealed class SimulationResultClosure<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Simulation;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal SimulationResultClosure(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> simulation) {
+      internal SimulationResultClosure(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> simulation) {
         this.Simulation = simulation;
       }
-      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>>, global::Simulation.Qualeto.Point> args) {
-        global::Simulation.Qualeto.ContParams<global::QualetoInterop.Outcome<T0>> contParams;
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point> args) {
+        global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> contParams;
         contParams = args.Item2;
         global::Simulation.Qualeto.Point point;
         point = args.Item3;
@@ -338,7 +374,7 @@ namespace QualetoInterop {
         } else {
           global::Simulation.Qualeto.Run run;
           run = point.Run;
-          global::QualetoInterop.Outcome<T0> result;
+          global::QualetoInterop.Cell<T0> result;
           result = null;
           global::System.Exception failure;
           failure = null;
@@ -360,7 +396,7 @@ namespace QualetoInterop {
           // Same as in SimulationRunClosure: Cont is reached only when evaluation succeeded, and
           // it is called outside the try.
           if (object.ReferenceEquals(caught, null)) {
-            return global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.Outcome<T0>, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Cont, result, point);
+            return global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.Cell<T0>, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Cont, result, point);
           } else {
             return global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.ECont, caught, point);
           }
@@ -373,7 +409,7 @@ namespace QualetoInterop {
     /// produced.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class ResultContinuation<T0> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.Outcome<T0>, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit> {
+    internal sealed class ResultContinuation<T0> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.Cell<T0>, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit> {
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.ProcId ProcessId;
@@ -385,6 +421,14 @@ namespace QualetoInterop {
         this.ProcessId = processId;
         this.Params = contParams;
       }
+        /// <summary>
+        /// The outcome is taken as a block, which the transaction passes through as a process of its own.
+        /// </summary>
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::QualetoInterop.Cell<T0> outcome, global::Simulation.Qualeto.Point point) {
+          global::Simulation.Qualeto.Proc<T0> inner = global::Simulation.Qualeto.Blocks.BlockModule.Run<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>(this.Input, global::QualetoInterop.ArrayOps.GetScalar<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>>(global::QualetoInterop.ClosureFactory.ToBlock<T0>(outcome)));
+          global::Simulation.Qualeto.Proc<T0> process = new global::Simulation.Qualeto.Proc<T0>(new global::QualetoInterop.ClosureFactory.ValueCaptureProcess<T0>(inner));
+          return process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>(this.ProcessId, this.Params, point));
+        }
     }
 
     /// <summary>
@@ -394,12 +438,24 @@ namespace QualetoInterop {
     internal sealed class TransactResultProcess<T0> : Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit> {
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::Simulation.Qualeto.Proc<global::QualetoInterop.Outcome<T0>> Process;
+      public global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>> Process;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal TransactResultProcess(global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<global::QualetoInterop.Outcome<T0>> process) {
+      internal TransactResultProcess(global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Proc<global::QualetoInterop.Cell<T0>> process) {
         this.Input = input;
         this.Process = process;
       }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T0>, global::Simulation.Qualeto.Point> args) {
+          global::Simulation.Qualeto.ProcId procId = args.Item1;
+          global::Simulation.Qualeto.ContParams<T0> contParams = args.Item2;
+          global::Simulation.Qualeto.Point point = args.Item3;
+          if (contParams.Aux.Id.CancellationActivated) {
+            contParams.Aux.Id.DeactivateCancellation();
+            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          }
+          // The process gives the outcome; the continuation applies it to the transaction.
+          global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> nextParams = new global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.ResultContinuation<T0>(this.Input, procId, contParams), contParams.Aux);
+          return this.Process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>, global::Simulation.Qualeto.Point>(procId, nextParams, point));
+        }
     }
 
     /// <summary>
@@ -444,6 +500,9 @@ namespace QualetoInterop {
         this.ProcessId = processId;
         this.Params = contParams;
       }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(T0 value, global::Simulation.Qualeto.Point point) {
+          return global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(this.Params.Cont, value, point);
+        }
     }
 
     /// <summary>
@@ -483,17 +542,17 @@ namespace QualetoInterop {
     /// Simulation that ignores the run and always returns the same stored Outcome.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class RunConstant2<T0> : Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::QualetoInterop.Outcome<T0>> {
+    internal sealed class RunConstant2<T0> : Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::QualetoInterop.Cell<T0>> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::QualetoInterop.Outcome<T0> Value;
+      public global::QualetoInterop.Cell<T0> Value;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal RunConstant2(global::QualetoInterop.Outcome<T0> value) {
+      internal RunConstant2(global::QualetoInterop.Cell<T0> value) {
         this.Value = value;
       }
       /// <summary>
       /// The run argument is unused, so every run and every call gets the same instance.
       /// </summary>
-      public override global::QualetoInterop.Outcome<T0> Invoke(global::Simulation.Qualeto.Run run) {
+      public override global::QualetoInterop.Cell<T0> Invoke(global::Simulation.Qualeto.Run run) {
         return this.Value;
       }
     }
@@ -504,12 +563,12 @@ namespace QualetoInterop {
     /// </summary>
     [global::System.Serializable]
     internal sealed class EventiveRunner<T0> : Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, T0> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> First;
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Second;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> First;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Second;
       public global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> Block;
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal EventiveRunner(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> block, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input) {
+      internal EventiveRunner(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> block, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input) {
         this.First = first;
         this.Second = second;
         this.Block = block;
@@ -536,11 +595,11 @@ namespace QualetoInterop {
     /// </summary>
     [global::System.Serializable]
     internal sealed class TransactEventFromParameter<T0> : Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<T0>> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> First;
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Second;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> First;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Second;
       public global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> Block;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal TransactEventFromParameter(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> block) {
+      internal TransactEventFromParameter(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Eventive<bool>> block) {
         this.First = first;
         this.Second = second;
         this.Block = block;
@@ -553,13 +612,13 @@ namespace QualetoInterop {
 
     [global::System.Serializable]
     internal sealed partial class ConditionalBranch<T0> : Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, T0> {
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> First;
-      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> Second;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> First;
+      public global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> Second;
       public global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> Input;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Simulation.Qualeto.Eventive<bool> Condition;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal ConditionalBranch(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Outcome<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Eventive<bool> condition) {
+      internal ConditionalBranch(global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> first, global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<T0>> second, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>> input, global::Simulation.Qualeto.Eventive<bool> condition) {
         this.First = first;
         this.Second = second;
         this.Input = input;

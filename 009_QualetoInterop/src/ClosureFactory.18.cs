@@ -14,19 +14,19 @@ public static partial class ClosureFactory
     /// same instance.
     /// </summary>
     [Serializable]
-    internal sealed class ConstantBox<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ConstantBox<T0> : FSharpFunc<Run, Cell<T0>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Outcome<T0> Value;
+        public Cell<T0> Value;
 
         [DebuggerHidden]
-        internal ConstantBox(Outcome<T0> value)
+        internal ConstantBox(Cell<T0> value)
         {
             Value = value;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Run run)
+        public override Cell<T0> Invoke(Run run)
         {
             // The run is not consulted, so any state inside the outcome is shared across runs.
             return Value;
@@ -36,9 +36,9 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class PairEventFromParameter<T0> : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>
     {
-        public Simulation<Outcome<T0>> First;
+        public Simulation<Cell<T0>> First;
 
-        public Simulation<Outcome<T0>> Second;
+        public Simulation<Cell<T0>> Second;
 
         /// <summary>
         /// The predicate is applied to the whole pair, so it can compare both transacts.
@@ -46,7 +46,7 @@ public static partial class ClosureFactory
         public FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> Predicate;
 
         [DebuggerHidden]
-        internal PairEventFromParameter(Simulation<Outcome<T0>> first, Simulation<Outcome<T0>> second, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> predicate)
+        internal PairEventFromParameter(Simulation<Cell<T0>> first, Simulation<Cell<T0>> second, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> predicate)
         {
             First = first;
             Second = second;
@@ -63,18 +63,18 @@ public static partial class ClosureFactory
     }
 
     [Serializable]
-    internal sealed class ThenSimulationRunner<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class ThenSimulationRunner<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Source;
+        public Simulation<Cell<T0>> Source;
 
         [DebuggerHidden]
-        internal ThenSimulationRunner(Simulation<Outcome<T0>> source)
+        internal ThenSimulationRunner(Simulation<Cell<T0>> source)
         {
             Source = source;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Point point)
+        public override Cell<T0> Invoke(Point point)
         {
             // The point is narrowed to its run before the simulation is invoked, the same as in
             // SimulationRunner.
@@ -88,10 +88,10 @@ public static partial class ClosureFactory
         public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Eventive<Outcome<T0>> Upstream;
+        public Eventive<Cell<T0>> Upstream;
 
         [DebuggerHidden]
-        internal PairTransactDispatcher(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<Outcome<T0>> upstream)
+        internal PairTransactDispatcher(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<Cell<T0>> upstream)
         {
             Pair = pair;
             Upstream = upstream;
@@ -102,9 +102,9 @@ public static partial class ClosureFactory
         {
             // This runs the same steps as TransactDispatcher but for a pair. The outcome is turned
             // into a function of the pair, and that function is applied to the stored pair.
-            Outcome<T0> outcome = Upstream.Invoke.Invoke(point);
+            Cell<T0> outcome = Upstream.Invoke.Invoke(point);
             Eventive<T0> result;
-            Deferred<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>> deferred = ToExpressionPair<T0>(outcome);
+            Boxed<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>> deferred = ToExpressionPair<T0>(outcome);
             result = ArrayOps.GetScalar<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>>(deferred).Invoke(Pair);
             // The result is evaluated at the same point as the upstream, so the whole dispatch
             // takes no simulated time.
@@ -113,18 +113,18 @@ public static partial class ClosureFactory
     }
 
     [Serializable]
-    internal sealed class AltSimulationRunner<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class AltSimulationRunner<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Source;
+        public Simulation<Cell<T0>> Source;
 
         [DebuggerHidden]
-        internal AltSimulationRunner(Simulation<Outcome<T0>> source)
+        internal AltSimulationRunner(Simulation<Cell<T0>> source)
         {
             Source = source;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Point point)
+        public override Cell<T0> Invoke(Point point)
         {
             // This does the same as ThenSimulationRunner but is used only on the else branch of
             // PairBranch.
@@ -138,10 +138,10 @@ public static partial class ClosureFactory
         public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Eventive<Outcome<T0>> Upstream;
+        public Eventive<Cell<T0>> Upstream;
 
         [DebuggerHidden]
-        internal ElsePairTransactDispatcher(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<Outcome<T0>> upstream)
+        internal ElsePairTransactDispatcher(Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<Cell<T0>> upstream)
         {
             Pair = pair;
             Upstream = upstream;
@@ -152,9 +152,9 @@ public static partial class ClosureFactory
         {
             // This matches PairTransactDispatcher step for step; only the branch that builds it
             // differs.
-            Outcome<T0> outcome = Upstream.Invoke.Invoke(point);
+            Cell<T0> outcome = Upstream.Invoke.Invoke(point);
             Eventive<T0> result;
-            Deferred<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>> deferred = ToExpressionPair<T0>(outcome);
+            Boxed<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>> deferred = ToExpressionPair<T0>(outcome);
             result = ArrayOps.GetScalar<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T0>>>(deferred).Invoke(Pair);
             return result.Invoke.Invoke(point);
         }
@@ -164,19 +164,19 @@ public static partial class ClosureFactory
     /// This behaves the same as ConstantBox: it returns the same stored outcome for any run.
     /// </summary>
     [Serializable]
-    internal sealed class ConstantBoxAlt<T0> : FSharpFunc<Run, Outcome<T0>>
+    internal sealed class ConstantBoxAlt<T0> : FSharpFunc<Run, Cell<T0>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Outcome<T0> Value;
+        public Cell<T0> Value;
 
         [DebuggerHidden]
-        internal ConstantBoxAlt(Outcome<T0> value)
+        internal ConstantBoxAlt(Cell<T0> value)
         {
             Value = value;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Run run)
+        public override Cell<T0> Invoke(Run run)
         {
             return Value;
         }
@@ -483,19 +483,19 @@ public static partial class ClosureFactory
             // the chosen branch's simulation ever runs; the other is never invoked for this call.
             bool condition = Condition.Invoke.Invoke(point);
             Eventive<T0> result;
-            Eventive<Outcome<T0>> upstream;
+            Eventive<Cell<T0>> upstream;
             Eventive<T0> branch;
             if (condition)
             {
                 // The then-branch pairs SimulationRunner with TransactDispatcher and the
                 // else-branch pairs ElseSimulationRunner with ElseTransactDispatcher; both paths
                 // behave the same apart from which simulation they run.
-                upstream = new Eventive<Outcome<T0>>(new SimulationRunner<T0>(First));
+                upstream = new Eventive<Cell<T0>>(new SimulationRunner<T0>(First));
                 branch = new Eventive<T0>(new TransactDispatcher<T0>(Input, upstream));
             }
             else
             {
-                upstream = new Eventive<Outcome<T0>>(new ElseSimulationRunner<T0>(Second));
+                upstream = new Eventive<Cell<T0>>(new ElseSimulationRunner<T0>(Second));
                 branch = new Eventive<T0>(new ElseTransactDispatcher<T0>(Input, upstream));
             }
             result = branch;
@@ -506,18 +506,18 @@ public static partial class ClosureFactory
     }
 
     [Serializable]
-    internal sealed class SimulationRunner<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class SimulationRunner<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Source;
+        public Simulation<Cell<T0>> Source;
 
         [DebuggerHidden]
-        internal SimulationRunner(Simulation<Outcome<T0>> source)
+        internal SimulationRunner(Simulation<Cell<T0>> source)
         {
             Source = source;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Point point)
+        public override Cell<T0> Invoke(Point point)
         {
             // Only point.Run reaches the simulation. It sees the run but not the current time, so
             // its result cannot depend on when within the run it is called.
@@ -531,10 +531,10 @@ public static partial class ClosureFactory
         public Transact<FSharpMap<string, object>> Transact;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Eventive<Outcome<T0>> Upstream;
+        public Eventive<Cell<T0>> Upstream;
 
         [DebuggerHidden]
-        internal TransactDispatcher(Transact<FSharpMap<string, object>> transact, Eventive<Outcome<T0>> upstream)
+        internal TransactDispatcher(Transact<FSharpMap<string, object>> transact, Eventive<Cell<T0>> upstream)
         {
             Transact = transact;
             Upstream = upstream;
@@ -545,9 +545,9 @@ public static partial class ClosureFactory
         {
             // Order matters here: the upstream simulation must produce its outcome first, because
             // that outcome supplies the function the transact is handed to.
-            Outcome<T0> outcome = Upstream.Invoke.Invoke(point);
+            Cell<T0> outcome = Upstream.Invoke.Invoke(point);
             Eventive<T0> result;
-            Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>> deferred = ToExpression<T0>(outcome);
+            Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>> deferred = ToExpression<T0>(outcome);
             // The deferred value is read as a single scalar function and applied to this transact.
             // The resulting eventive is then run at the same point.
             result = ArrayOps.GetScalar<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>>(deferred).Invoke(Transact);
@@ -556,18 +556,18 @@ public static partial class ClosureFactory
     }
 
     [Serializable]
-    internal sealed class ElseSimulationRunner<T0> : FSharpFunc<Point, Outcome<T0>>
+    internal sealed class ElseSimulationRunner<T0> : FSharpFunc<Point, Cell<T0>>
     {
-        public Simulation<Outcome<T0>> Source;
+        public Simulation<Cell<T0>> Source;
 
         [DebuggerHidden]
-        internal ElseSimulationRunner(Simulation<Outcome<T0>> source)
+        internal ElseSimulationRunner(Simulation<Cell<T0>> source)
         {
             Source = source;
         }
 
         [DebuggerHidden]
-        public override Outcome<T0> Invoke(Point point)
+        public override Cell<T0> Invoke(Point point)
         {
             // This does the same as SimulationRunner but is used only on the else branch of
             // ConditionalBranch.
@@ -581,10 +581,10 @@ public static partial class ClosureFactory
         public Transact<FSharpMap<string, object>> Transact;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Eventive<Outcome<T0>> Upstream;
+        public Eventive<Cell<T0>> Upstream;
 
         [DebuggerHidden]
-        internal ElseTransactDispatcher(Transact<FSharpMap<string, object>> transact, Eventive<Outcome<T0>> upstream)
+        internal ElseTransactDispatcher(Transact<FSharpMap<string, object>> transact, Eventive<Cell<T0>> upstream)
         {
             Transact = transact;
             Upstream = upstream;
@@ -594,9 +594,9 @@ public static partial class ClosureFactory
         public override T0 Invoke(Point point)
         {
             // This matches TransactDispatcher step for step; it is used only on the else branch.
-            Outcome<T0> outcome = Upstream.Invoke.Invoke(point);
+            Cell<T0> outcome = Upstream.Invoke.Invoke(point);
             Eventive<T0> result;
-            Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>> deferred = ToExpression<T0>(outcome);
+            Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>> deferred = ToExpression<T0>(outcome);
             result = ArrayOps.GetScalar<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T0>>>(deferred).Invoke(Transact);
             return result.Invoke.Invoke(point);
         }
@@ -605,9 +605,9 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class PairSwitch<T0> : FSharpFunc<Point, T0>
     {
-        public Simulation<Outcome<T0>> First;
+        public Simulation<Cell<T0>> First;
 
-        public Simulation<Outcome<T0>> Second;
+        public Simulation<Cell<T0>> Second;
 
         public FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> Predicate;
 
@@ -618,7 +618,7 @@ public static partial class ClosureFactory
         public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
 
         [DebuggerHidden]
-        internal PairSwitch(Simulation<Outcome<T0>> first, Simulation<Outcome<T0>> second, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> predicate, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair)
+        internal PairSwitch(Simulation<Cell<T0>> first, Simulation<Cell<T0>> second, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> predicate, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair)
         {
             First = first;
             Second = second;
@@ -643,9 +643,9 @@ public static partial class ClosureFactory
     [Serializable]
     internal sealed class PairBranch<T0> : FSharpFunc<Point, T0>
     {
-        public Simulation<Outcome<T0>> First;
+        public Simulation<Cell<T0>> First;
 
-        public Simulation<Outcome<T0>> Second;
+        public Simulation<Cell<T0>> Second;
 
         public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
 
@@ -653,7 +653,7 @@ public static partial class ClosureFactory
         public Eventive<bool> Condition;
 
         [DebuggerHidden]
-        internal PairBranch(Simulation<Outcome<T0>> first, Simulation<Outcome<T0>> second, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<bool> condition)
+        internal PairBranch(Simulation<Cell<T0>> first, Simulation<Cell<T0>> second, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<bool> condition)
         {
             First = first;
             Second = second;
@@ -668,18 +668,18 @@ public static partial class ClosureFactory
             // if it reads transact state, it sees that state as it is now.
             bool condition = Condition.Invoke.Invoke(point);
             Eventive<T0> result;
-            Eventive<Outcome<T0>> upstream;
+            Eventive<Cell<T0>> upstream;
             Eventive<T0> branch;
             // Only the selected simulation runs. First is used when the predicate yields true and
             // Second when it yields false.
             if (condition)
             {
-                upstream = new Eventive<Outcome<T0>>(new ThenSimulationRunner<T0>(First));
+                upstream = new Eventive<Cell<T0>>(new ThenSimulationRunner<T0>(First));
                 branch = new Eventive<T0>(new PairTransactDispatcher<T0>(Pair, upstream));
             }
             else
             {
-                upstream = new Eventive<Outcome<T0>>(new AltSimulationRunner<T0>(Second));
+                upstream = new Eventive<Cell<T0>>(new AltSimulationRunner<T0>(Second));
                 branch = new Eventive<T0>(new ElsePairTransactDispatcher<T0>(Pair, upstream));
             }
             result = branch;

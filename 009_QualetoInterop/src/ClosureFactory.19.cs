@@ -42,13 +42,13 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class BlockWrapper : FSharpFunc<Outcome<Block<Transact<FSharpMap<string, object>>, Unit>>, Deferred<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>>
+    internal sealed class BlockWrapper : FSharpFunc<Cell<Block<Transact<FSharpMap<string, object>>, Unit>>, Boxed<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>>
     {
       internal BlockWrapper()
       {
       }
 
-      public override Deferred<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>> Invoke(Outcome<Block<Transact<FSharpMap<string, object>>, Unit>> dw)
+      public override Boxed<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>> Invoke(Cell<Block<Transact<FSharpMap<string, object>>, Unit>> dw)
       {
         // Turns the outcome of a block computation into a deferred block that BlockUnwrapper later
         // reads back as a single value.
@@ -62,13 +62,13 @@ namespace QualetoInterop
     }
 
     [Serializable]
-    internal sealed class BlockUnwrapper : FSharpFunc<Deferred<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>, Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>
+    internal sealed class BlockUnwrapper : FSharpFunc<Boxed<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>, Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>
     {
       internal BlockUnwrapper()
       {
       }
 
-      public override Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>> Invoke(Deferred<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>> dw)
+      public override Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>> Invoke(Boxed<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>> dw)
       {
         // The deferred value is read as a scalar, so it is expected to hold exactly one block.
         return ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, Block<Transact<FSharpMap<string, object>>, Unit>>>(dw);

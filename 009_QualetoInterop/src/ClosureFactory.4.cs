@@ -17,7 +17,7 @@ public static partial class ClosureFactory
   {
     Cell<bool> result;
 
-    switch (condition.A)
+    switch (condition.Tag)
     {
       case 1:
       {
@@ -99,7 +99,7 @@ public static partial class ClosureFactory
   {
     Cell<bool> result;
 
-    switch (condition.A)
+    switch (condition.Tag)
     {
       case 1:
       {
@@ -177,12 +177,12 @@ public static partial class ClosureFactory
   [CompilationArgumentCounts(new int[] { 1, 1 })]
   internal static Cell<T> Apply<T, TOther>(Cell<T> first, Cell<TOther> second)
   {
-    switch (first.A)
+    switch (first.Tag)
     {
       // A constant first stays constant against a constant, block or event-handler second, and
       // rises only to parameter or simulation.
       case 0:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
           case 4:
@@ -197,7 +197,7 @@ public static partial class ClosureFactory
         break;
 
       case 1:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
           case 1:
@@ -211,7 +211,7 @@ public static partial class ClosureFactory
         break;
 
       case 2:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
           case 1:
@@ -224,7 +224,7 @@ public static partial class ClosureFactory
         break;
 
       case 4:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
             return Cell<T>.A(ToConstant<T>(first));
@@ -240,7 +240,7 @@ public static partial class ClosureFactory
         break;
 
       case 5:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
             return Cell<T>.A(ToConstant<T>(first));
@@ -259,7 +259,7 @@ public static partial class ClosureFactory
       // A pair-argument handler meets a single-argument handler at the single-argument kind, and
       // stays paired only against another pair.
       case 6:
-        switch (second.A)
+        switch (second.Tag)
         {
           case 0:
             return Cell<T>.A(ToConstant<T>(first));
@@ -297,7 +297,7 @@ public static partial class ClosureFactory
 
     // The array and each index are converted to the kind found by the fold, not to their own
     // kinds, so the lookup below mixes only values of a single kind.
-    switch (combined.A)
+    switch (combined.Tag)
     {
       case 1:
       {
@@ -349,7 +349,7 @@ public static partial class ClosureFactory
       {
         Boxed<T> array = ToConstant<T>(source);
         int[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<int>(ToConstant<int>(index)));
-        return Cell<T>.A(ArrayOps.GetElement<T>(array, items));
+        return Cell<T>.A(ArrayOps.GetElements<T>(array, items));
       }
     }
   }

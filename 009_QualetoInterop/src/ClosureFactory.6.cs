@@ -310,36 +310,36 @@ namespace QualetoInterop
                 case 1:
                     Cell<T>.ParameterCase parameterCase = (Cell<T>.ParameterCase)cell;
                     Boxed<Parameter<T>> parameters = parameterCase.Parameters;
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T>(combine, parameters));
+                    return Cell<T>.Create(ArrayOps.MapArray<T>(combine, parameters));
                 case 2:
                     Cell<T>.SimulationCase simulationCase = (Cell<T>.SimulationCase)cell;
                     Boxed<Simulation<T>> simulations = simulationCase.Simulations;
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T>(combine, simulations));
+                    return Cell<T>.Create(ArrayOps.MapArray<T>(combine, simulations));
                 case 3:
                     Cell<T>.DynamicsCase dynamicsCase = (Cell<T>.DynamicsCase)cell;
                     Boxed<Dynamics<T>> dynamics = dynamicsCase.DynamicsValues;
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T>(combine, dynamics));
+                    return Cell<T>.Create(ArrayOps.MapArray<T>(combine, dynamics));
                 case 4:
                     Cell<T>.BlockCase blockCase = (Cell<T>.BlockCase)cell;
                     Boxed<Block<Transact<global::Microsoft.FSharp
                         .Collections.FSharpMap<string, object>>, T>> blocks = blockCase.Blocks;
                     // Blocks need the extra transact type argument, which selects the MapArray
                     // overload for block elements; the other cases infer it from the element type.
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T,
+                    return Cell<T>.Create(ArrayOps.MapArray<T,
                         Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>>(combine, blocks));
                 case 5:
                     Cell<T>.EventiveCase eventiveCase = (Cell<T>.EventiveCase)cell;
                     Boxed<FSharpFunc<Transact<global::Microsoft.FSharp.Collections.FSharpMap
                         <string, object>>, Eventive<T>>> eventives = eventiveCase.Eventives;
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T>(combine, eventives));
+                    return Cell<T>.Create(ArrayOps.MapArray<T>(combine, eventives));
                 default:
                     Cell<T>.EventivePairArgCase pairCase = (Cell<T>.EventivePairArgCase)cell;
                     Boxed<FSharpFunc<global::System.Tuple<Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>, Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>>, Eventive<T>>>
                         eventivePairs = pairCase.EventivePairs;
-                    return Cell<T>.NewConstant(ArrayOps.MapArray<T>(combine, eventivePairs));
+                    return Cell<T>.Create(ArrayOps.MapArray<T>(combine, eventivePairs));
             }
         }
 
@@ -361,36 +361,36 @@ namespace QualetoInterop
                 case 1:
                     Cell<TItem>.ParameterCase parameterCase = (Cell<TItem>.ParameterCase)cell;
                     Boxed<Parameter<TItem>> parameters = parameterCase.Parameters;
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem>(combine, seed, parameters));
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem>(combine, seed, parameters));
                 case 2:
                     Cell<TItem>.SimulationCase simulationCase = (Cell<TItem>.SimulationCase)cell;
                     Boxed<Simulation<TItem>> simulations = simulationCase.Simulations;
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem>(combine, seed, simulations));
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem>(combine, seed, simulations));
                 case 3:
                     Cell<TItem>.DynamicsCase dynamicsCase = (Cell<TItem>.DynamicsCase)cell;
                     Boxed<Dynamics<TItem>> dynamics = dynamicsCase.DynamicsValues;
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem>(combine, seed, dynamics));
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem>(combine, seed, dynamics));
                 case 4:
                     Cell<TItem>.BlockCase blockCase = (Cell<TItem>.BlockCase)cell;
                     Boxed<Block<Transact<global::Microsoft.FSharp
                         .Collections.FSharpMap<string, object>>, TItem>> blocks = blockCase.Blocks;
                     // As in LiftBinary, the block case needs the transact type spelled out to
                     // reach the block overload of FoldArray.
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem,
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem,
                         Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>>(combine, seed, blocks));
                 case 5:
                     Cell<TItem>.EventiveCase eventiveCase = (Cell<TItem>.EventiveCase)cell;
                     Boxed<FSharpFunc<Transact<global::Microsoft.FSharp.Collections.FSharpMap
                         <string, object>>, Eventive<TItem>>> eventives = eventiveCase.Eventives;
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem>(combine, seed, eventives));
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem>(combine, seed, eventives));
                 default:
                     Cell<TItem>.EventivePairArgCase pairCase = (Cell<TItem>.EventivePairArgCase)cell;
                     Boxed<FSharpFunc<global::System.Tuple<Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>, Transact<global::Microsoft.FSharp.Collections
                         .FSharpMap<string, object>>>, Eventive<TItem>>>
                         eventivePairs = pairCase.EventivePairs;
-                    return Cell<TState>.NewConstant(ArrayOps.FoldArray<TState, TItem>(combine, seed, eventivePairs));
+                    return Cell<TState>.Create(ArrayOps.FoldArray<TState, TItem>(combine, seed, eventivePairs));
             }
         }
         /// <summary>

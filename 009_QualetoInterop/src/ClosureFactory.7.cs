@@ -12,19 +12,19 @@ namespace QualetoInterop {
     /// When the flag is set the simulation passes through unchanged; otherwise it is replaced by
     /// one that always yields a deferred false, ignoring the input.
     /// </summary>
-    internal static Simulation<Outcome<bool>> GuardWithDefault(Simulation<Outcome<bool>> x, bool u) {
+    internal static Simulation<Cell<bool>> GuardWithFallback(Simulation<Cell<bool>> x, bool u) {
       if (u) return x;
-      var p = Outcome<bool>.Create(Deferred<bool>.Create(false));
-      return new Simulation<Outcome<bool>>(new FalseRunClosure(p));
+      var p = Cell<bool>.Create(Boxed<bool>.Create(false));
+      return new Simulation<Cell<bool>>(new FalseRunClosure(p));
     }
 
     /// <summary>
     /// A set flag lifts the simulation into time-varying form by running it at each point; a clear
     /// flag gives a constant false regardless of the input.
     /// </summary>
-    internal static Dynamics<bool> LiftDynamicsBool(Simulation<Outcome<bool>> x, bool u) {
+    internal static Dynamics<bool> LiftDynamicsBool(Simulation<Cell<bool>> x, bool u) {
       if (u) {
-        var w = new Dynamics<Outcome<bool>>(new MapRunOutcome(x));
+        var w = new Dynamics<Cell<bool>>(new MapRunOutcome(x));
         return new Dynamics<bool>(new PointToBoolFunc(w));
       };
       return new Dynamics<bool>(ConstantFalseDynamics.Instance);
@@ -34,10 +34,10 @@ namespace QualetoInterop {
     /// Opposite polarity to GuardWithDefault: a set flag forces a deferred true and a clear flag
     /// keeps the input simulation.
     /// </summary>
-    internal static Simulation<Outcome<bool>> SimulationOrTrue(Simulation<Outcome<bool>> x, bool u) {
+    internal static Simulation<Cell<bool>> SimulationOrTrue(Simulation<Cell<bool>> x, bool u) {
       if (u) {
-        var w = Outcome<bool>.Create(Deferred<bool>.Create(true));
-        return new Simulation<Outcome<bool>>(new RunValueWrapper(w));
+        var w = Cell<bool>.Create(Boxed<bool>.Create(true));
+        return new Simulation<Cell<bool>>(new RunValueWrapper(w));
       };
       return x;
     }
@@ -46,10 +46,10 @@ namespace QualetoInterop {
     /// Same mapping as SimulationOrTrue; only the wrapper class holding the constant outcome
     /// differs.
     /// </summary>
-    internal static Simulation<Outcome<bool>> SimulationOrTrueRun(Simulation<Outcome<bool>> x, bool u) {
+    internal static Simulation<Cell<bool>> SimulationOrTrueRun(Simulation<Cell<bool>> x, bool u) {
       if (u) {
-        var w = Outcome<bool>.Create(Deferred<bool>.Create(true));
-        return new Simulation<Outcome<bool>>(new RunValueBox(w));
+        var w = Cell<bool>.Create(Boxed<bool>.Create(true));
+        return new Simulation<Cell<bool>>(new RunValueBox(w));
       };
       return x;
     }
@@ -58,15 +58,15 @@ namespace QualetoInterop {
     /// A set flag yields constant true without running the input; only a clear flag evaluates the
     /// simulation at each point.
     /// </summary>
-    internal static Dynamics<bool> DynamicsOrFalseConstant(Simulation<Outcome<bool>> x, bool u) {
+    internal static Dynamics<bool> DynamicsOrFalseConstant(Simulation<Cell<bool>> x, bool u) {
       if (u) return new Dynamics<bool>(AlwaysTrue2.Instance);
-      var w = new Dynamics<Outcome<bool>>(new RunSimulationOfPoint(x));
+      var w = new Dynamics<Cell<bool>>(new RunSimulationOfPoint(x));
       return new Dynamics<bool>(new DynamicsBindPoint(w));
     }
 
-    internal static Outcome<T> ReduceChoiceArray<T>(int n, Outcome<T>[] x, Unit u)
+    internal static Cell<T> ReduceChoiceArray<T>(int n, Cell<T>[] x, Unit u = null)
     {
-      var combine = Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<Outcome<T>, Outcome<T>, Outcome<T>>.Adapt(ChoiceCombiner<T>.Instance);
+      var combine = Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<Cell<T>, Cell<T>, Cell<T>>.Adapt(ChoiceCombiner<T>.Instance);
       // Validation runs after the combiner is adapted but before any element is read; a null or
       // empty array fails with the parameter name "array".
       if (x == null) throw new ArgumentNullException("array");
@@ -74,7 +74,7 @@ namespace QualetoInterop {
       if (p == 0) throw new ArgumentException(LanguagePrimitives.ErrorStrings.InputArrayEmptyString, "array");
       // The fold seeds with the first element and combines left to right, so a single-element
       // array skips the loop and its own tag decides the branch.
-      Outcome<T> acc = x[0];
+      Cell<T> acc = x[0];
       var j = 1;
       while (j < x.Length)
       {
@@ -86,7 +86,7 @@ namespace QualetoInterop {
       // combining.
       switch (acc.Tag) {
         case 1: {
-          var r = new Deferred<Parameter<T>>[p];
+          var r = new Boxed<Parameter<T>>[p];
           j = 0;
           while (j < r.Length)
           {
@@ -95,69 +95,69 @@ namespace QualetoInterop {
           };
           // Each branch sizes its buffer from the original length and converts from the original
           // elements, not from the folded accumulator, which only serves to choose the kind.
-          return Outcome<T>.Create(ArrayOps.CombineAll<Parameter<T>>(n, r));
+          return Cell<T>.Create(ArrayOps.CombineAll<Parameter<T>>(n, r));
         }
         case 2: {
-          var s = new Deferred<Simulation<T>>[p];
+          var s = new Boxed<Simulation<T>>[p];
           j = 0;
           while (j < s.Length)
           {
             s[j] = ToSimulation<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<Simulation<T>>(n, s));
+          return Cell<T>.Create(ArrayOps.CombineAll<Simulation<T>>(n, s));
         }
         case 3: {
-          var t = new Deferred<Dynamics<T>>[p];
+          var t = new Boxed<Dynamics<T>>[p];
           j = 0;
           while (j < t.Length)
           {
             t[j] = ToDynamics<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<Dynamics<T>>(n, t));
+          return Cell<T>.Create(ArrayOps.CombineAll<Dynamics<T>>(n, t));
         }
         case 4: {
-          var b = new Deferred<Block<Transact<FSharpMap<string, object>>, T>>[p];
+          var b = new Boxed<Block<Transact<FSharpMap<string, object>>, T>>[p];
           j = 0;
           while (j < b.Length)
           {
             b[j] = ToBlock<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<Block<Transact<FSharpMap<string, object>>, T>>(n, b));
+          return Cell<T>.Create(ArrayOps.CombineAll<Block<Transact<FSharpMap<string, object>>, T>>(n, b));
         }
         case 5: {
-          var v = new Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T>>>[p];
+          var v = new Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T>>>[p];
           j = 0;
           while (j < v.Length)
           {
             v[j] = ToExpression<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T>>>(n, v));
+          return Cell<T>.Create(ArrayOps.CombineAll<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<T>>>(n, v));
         }
         case 6: {
-          var w = new Deferred<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T>>>[p];
+          var w = new Boxed<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T>>>[p];
           j = 0;
           while (j < w.Length)
           {
             w[j] = ToExpressionPair<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T>>>(n, w));
+          return Cell<T>.Create(ArrayOps.CombineAll<FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<T>>>(n, w));
         }
         // Any tag not listed, including the one for plain constants, falls back to combining raw
         // values; every element is converted with ToConstant.
         default: {
-          var qm = new Deferred<T>[p];
+          var qm = new Boxed<T>[p];
           j = 0;
           while (j < qm.Length)
           {
             qm[j] = ToConstant<T>(x[j]);
             j = j + 1;
           };
-          return Outcome<T>.Create(ArrayOps.CombineAll<T>(n, qm));
+          return Cell<T>.Create(ArrayOps.CombineAll<T>(n, qm));
         }
       };
     }

@@ -177,6 +177,15 @@ namespace QualetoInterop
         this.Source = source;
         Target = target;
       }
+
+        /// <summary>
+        /// The transact passes the source block first; its result goes on through the target block.
+        /// </summary>
+        public override Microsoft.FSharp.Core.Unit Invoke(Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<TResult>, Point> args)
+        {
+          ContParams<T> next = new ContParams<T>(new BlockInvoker<T, TResult>(Target, args.Item2, args.Item3), args.Item3.Aux);
+          return this.Source.Invoke.Invoke(Tuple.Create<Transact<FSharpMap<string, object>>, ProcId, ContParams<T>, Point>(args.Item1, args.Item2, next, args.Item4));
+        }
     }
 
     /// <summary>
@@ -382,6 +391,12 @@ namespace QualetoInterop
         Source = source;
         Target = target;
       }
+
+        public override Microsoft.FSharp.Core.Unit Invoke(Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<TResult>, Point> args)
+        {
+          ContParams<T> next = new ContParams<T>(new BlockContinuationInvoker<T, TResult>(Target, args.Item2, args.Item3), args.Item3.Aux);
+          return Source.Invoke.Invoke(Tuple.Create<Transact<FSharpMap<string, object>>, ProcId, ContParams<T>, Point>(args.Item1, args.Item2, next, args.Item4));
+        }
     }
 
     /// <summary>

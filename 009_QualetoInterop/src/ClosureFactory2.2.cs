@@ -47,6 +47,14 @@ namespace QualetoInterop
               Flag = flag;
               Eventives = eventives;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Point point)
+          {
+              foreach (var eventive in Eventives)
+              {
+                  new EventiveAssignment<T>(Combiner, Accumulator, Flag, eventive.Invoke(Transacts)).Invoke(point);
+              }
+              return null;
+          }
       }
 
       /// <summary>
@@ -72,6 +80,16 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Flag = flag;
               Eventive = eventive;
+          }
+          /// <summary>
+          /// The first value starts the accumulator; each later one is combined into it.
+          /// </summary>
+          public override Unit Invoke(global::Simulation.Qualeto.Point point)
+          {
+              T value = Eventive.Invoke.Invoke(point);
+              Accumulator.contents = Flag.contents ? FSharpFunc<T, T>.InvokeFast(Combiner, Accumulator.contents, value) : value;
+              Flag.contents = true;
+              return null;
           }
       }
 
@@ -178,6 +196,12 @@ namespace QualetoInterop
               Initial = initial;
               Parameters = parameters;
           }
+          public override TState Invoke(global::Simulation.Qualeto.Run run)
+          {
+              FSharpRef<TState> accumulator = new FSharpRef<TState>(Initial);
+              new Array4ParameterWriter<TState, TItem>(Combiner, accumulator, Parameters.Array).Invoke(run);
+              return accumulator.contents;
+          }
       }
 
       /// <summary>
@@ -201,6 +225,14 @@ namespace QualetoInterop
               Combiner = combiner;
               Accumulator = accumulator;
               Results = results;
+          }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array3ParameterWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
           }
       }
 
@@ -275,6 +307,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Results = results;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array2ParameterWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
+          }
       }
 
       [Serializable]
@@ -294,6 +334,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Results = results;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array1ParameterWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
+          }
       }
 
       [Serializable]
@@ -312,6 +360,14 @@ namespace QualetoInterop
               Combiner = combiner;
               Accumulator = accumulator;
               Results = results;
+          }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new ParameterSequenceWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
           }
       }
 
@@ -336,6 +392,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Parameters = parameters;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var parameter in Parameters)
+              {
+                  new SingleParameterWriter<TState, TItem>(Combiner, Accumulator, parameter).Invoke(run);
+              }
+              return null;
+          }
       }
 
       /// <summary>
@@ -356,6 +420,12 @@ namespace QualetoInterop
               Combiner = combiner;
               Accumulator = accumulator;
               Parameter = parameter;
+          }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              TItem item = Parameter.Invoke.Invoke(run);
+              Accumulator.contents = FSharpFunc<TState, TItem>.InvokeFast(Combiner, Accumulator.contents, item);
+              return null;
           }
       }
 
@@ -432,6 +502,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Results = results;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array3SimulationWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
+          }
       }
 
       /// <summary>
@@ -503,6 +581,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Results = results;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array2SimulationWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
+          }
       }
 
       [Serializable]
@@ -522,6 +608,14 @@ namespace QualetoInterop
               Accumulator = accumulator;
               Results = results;
           }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new Array1SimulationWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
+          }
       }
 
       [Serializable]
@@ -540,6 +634,14 @@ namespace QualetoInterop
               Combiner = combiner;
               Accumulator = accumulator;
               Results = results;
+          }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var item in Results)
+              {
+                  new SimulationSequenceWriter<TState, TItem>(Combiner, Accumulator, item.Array).Invoke(run);
+              }
+              return null;
           }
       }
 
@@ -562,6 +664,14 @@ namespace QualetoInterop
               Combiner = combiner;
               Accumulator = accumulator;
               Simulations = simulations;
+          }
+          public override Unit Invoke(global::Simulation.Qualeto.Run run)
+          {
+              foreach (var simulation in Simulations)
+              {
+                  new SingleSimulationWriter<TState, TItem>(Combiner, Accumulator, simulation).Invoke(run);
+              }
+              return null;
           }
       }
 
@@ -658,6 +768,19 @@ namespace QualetoInterop
 
           [DebuggerBrowsable(DebuggerBrowsableState.Never)]
           public IEnumerable<global::Simulation.Qualeto.Results.Array4<global::Simulation.Qualeto.Dynamics<TItem>>> Results;
+          /// <summary>
+          /// Goes through the arrays down to their dynamics in order, folding each value in.
+          /// </summary>
+          public override Unit Invoke(global::Simulation.Qualeto.Point point)
+          {
+              foreach (var array4 in Results)
+                  foreach (var array3 in array4.Array)
+                      foreach (var array2 in array3.Array)
+                          foreach (var array1 in array2.Array)
+                              foreach (var dynamics in array1.Array)
+                                  Accumulator.contents = FSharpFunc<TState, TItem>.InvokeFast(Combiner, Accumulator.contents, dynamics.Invoke.Invoke(point));
+              return null;
+          }
       }
   }
 }

@@ -42,6 +42,14 @@ public static partial class ClosureFactory2
             StateRef = stateRef;
             Branches = branches;
         }
+        public override Unit Invoke(Point point)
+        {
+            foreach (var branch in Branches)
+            {
+                new EventBindClosure<T0, TItem>(Step, StateRef, branch.Invoke(TransactPair)).Invoke(point);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -64,6 +72,12 @@ public static partial class ClosureFactory2
             Step = step;
             StateRef = stateRef;
             Source = source;
+        }
+        public override Unit Invoke(Point point)
+        {
+            TItem item = Source.Invoke.Invoke(point);
+            StateRef.contents = FSharpFunc<T0, TItem>.InvokeFast(Step, StateRef.contents, item);
+            return null;
         }
     }
 

@@ -47,6 +47,17 @@ namespace QualetoInterop {
                 this.Blocks = blocks;
                 this.Value = value;
             }
+            /// <summary>
+            /// Runs the blocks one after another on the value; the first result starts the state and each
+            /// later one is merged into it by the Combiner.
+            /// </summary>
+            public override Microsoft.FSharp.Core.Unit Invoke(System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point> args) {
+                Microsoft.FSharp.Core.FSharpRef<T> accumulator = new Microsoft.FSharp.Core.FSharpRef<T>(default(T));
+                Microsoft.FSharp.Core.FSharpRef<bool> done = new Microsoft.FSharp.Core.FSharpRef<bool>(false);
+                Simulation.Qualeto.Proc<Microsoft.FSharp.Core.Unit> loop = Simulation.Qualeto.ProcWorkflow.proc.For<Simulation.Qualeto.Results.Array4<Simulation.Qualeto.Blocks.Block<TInput, T>>>(this.Blocks.Array, new Array4ForLoop<T, TInput>(this.Combiner, this.Value, accumulator, done));
+                Simulation.Qualeto.Proc<T> process = new Simulation.Qualeto.Proc<T>(new ProcBindClosure<T>(loop, new Simulation.Qualeto.Proc<T>(new RefCellPair<T>(accumulator, done))));
+                return process.Invoke.Invoke(args);
+            }
         }
         /// <summary>
         /// Top level of the nested loop: walks the outer array in order and hands each four-level
@@ -85,6 +96,18 @@ namespace QualetoInterop {
                 this.Accumulator = accumulator;
                 this.Done = done;
             }
+            public override Microsoft.FSharp.Core.Unit Invoke(System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point> args) {
+                Simulation.Qualeto.ContParams<T> parameters = args.Item2;
+                Simulation.Qualeto.Point point = args.Item3;
+                if (parameters.Aux.Id.CancellationActivated) {
+                    parameters.Aux.Id.DeactivateCancellation();
+                    return Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
+                }
+                if (!this.Done.contents) {
+                    return Microsoft.FSharp.Core.FSharpFunc<System.Exception, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.ECont, new DefinitionError("The array has zero length."), point);
+                }
+                return Microsoft.FSharp.Core.FSharpFunc<T, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Cont, this.Accumulator.contents, point);
+            }
         }
         internal sealed class ProcDelayClosure<T> : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -98,6 +121,9 @@ namespace QualetoInterop {
                 this.Process = process;
                 this.Id = id;
                 this.Params = parameters;
+            }
+            public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unit, Simulation.Qualeto.Point point) {
+                return this.Process.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>(this.Id, this.Params, point));
             }
         }
         internal sealed class ProcBindClosure<T> : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>, Microsoft.FSharp.Core.Unit> {
@@ -235,6 +261,11 @@ namespace QualetoInterop {
                 this.Id = id;
                 this.Params = parameters;
             }
+            public override Microsoft.FSharp.Core.Unit Invoke(T value, Simulation.Qualeto.Point point) {
+                this.Accumulator.contents = this.Done.contents ? Microsoft.FSharp.Core.FSharpFunc<T, T>.InvokeFast(this.Combiner, this.Accumulator.contents, value) : value;
+                this.Done.contents = true;
+                return Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(this.Params.Cont, null, point);
+            }
         }
         /// <summary>
         /// Holds what is needed to run one block's process and then fold its result into the shared
@@ -252,6 +283,17 @@ namespace QualetoInterop {
                 this.Accumulator = accumulator;
                 this.Done = done;
                 this.Process = process;
+            }
+            public override Microsoft.FSharp.Core.Unit Invoke(System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<Microsoft.FSharp.Core.Unit>, Simulation.Qualeto.Point> args) {
+                Simulation.Qualeto.ProcId id = args.Item1;
+                Simulation.Qualeto.ContParams<Microsoft.FSharp.Core.Unit> parameters = args.Item2;
+                Simulation.Qualeto.Point point = args.Item3;
+                if (parameters.Aux.Id.CancellationActivated) {
+                    parameters.Aux.Id.DeactivateCancellation();
+                    return Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
+                }
+                Simulation.Qualeto.ContParams<T> next = new Simulation.Qualeto.ContParams<T>(new RunLoopStateClosure<T>(this.Combiner, this.Accumulator, this.Done, id, parameters), parameters.Aux);
+                return this.Process.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>(id, next, point));
             }
         }
         /// <summary>
@@ -323,6 +365,9 @@ namespace QualetoInterop {
                 this.Id = id;
                 this.Params = parameters;
             }
+            public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unit, Simulation.Qualeto.Point point) {
+                return this.Process.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>(this.Id, this.Params, point));
+            }
         }
         internal sealed class ProcSuspendBindClosure<T> : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>, Microsoft.FSharp.Core.Unit> {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -390,6 +435,12 @@ namespace QualetoInterop {
                 this.Combiner = combiner;
                 this.Routes = routes;
                 this.Transact = transact;
+            }
+            /// <summary>
+            /// Every route is applied to the transact and their values are combined in order.
+            /// </summary>
+            public override T Invoke(Simulation.Qualeto.Point point) {
+                return ReduceItems((x, y) => Microsoft.FSharp.Core.FSharpFunc<T, T>.InvokeFast(this.Combiner, x, y), System.Linq.Enumerable.Select(Items(this.Routes), f => f.Invoke(this.Transact).Invoke.Invoke(point)));
             }
         }
     }

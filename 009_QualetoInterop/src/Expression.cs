@@ -45,6 +45,15 @@ public abstract class Expression
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public bool IsLeft => (this is KnownValue);
 
+    /// <summary>
+    /// The callers' other names for MakeLeft and MakeRight.
+    /// </summary>
+    public static Expression NewKnownValue(NumericValue value) => new KnownValue(value);
+
+    public static Expression A(NumericValue value) => new KnownValue(value);
+
+    public static Expression NewIndexValue(NumericValue value) => new IndexValue(value);
+
     [DebuggerNonUserCode]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public static Expression Empty
@@ -127,6 +136,8 @@ public abstract class Expression
             Payload = value;
         }
 
+        public NumericValue Value => Payload;
+
         /// <summary>
         /// This hides Expression.Tag. Through a KnownValue-typed reference, Tag gives the payload;
         /// through an Expression reference, it gives the case number 0.
@@ -171,6 +182,8 @@ public abstract class Expression
         {
             Payload = value;
         }
+
+        public NumericValue IndexedValue => Payload;
 
         /// <summary>
         /// Hides Expression.Tag the same way: the payload here, and the case number 2 through an

@@ -14,27 +14,28 @@ namespace QualetoInterop {
         /// construction.
         /// </summary>
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal readonly Outcome<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> block;
+        internal readonly Cell<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> block;
         /// <summary>
         /// The public way to build this type, since the constructor is internal. UnionCase 0 makes
         /// F# code see this as the only case.
         /// </summary>
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static BlockSourceNode Create(Outcome<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> x) {
+        public static BlockSourceNode Create(Cell<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> x) {
             return new BlockSourceNode(x);
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal BlockSourceNode(Outcome<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> x) {
+        internal BlockSourceNode(Cell<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> x) {
             block = x;
         }
+        public Cell<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> Value => block;
         /// <summary>
         /// Field(0, 0) maps Block to the first field of case 0, which F# pattern matching uses to
         /// take the value apart.
         /// </summary>
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public Outcome<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> Block {
+        public Cell<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Microsoft.FSharp.Core.Unit>> Block {
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             get {
                 return block;
@@ -82,19 +83,20 @@ namespace QualetoInterop {
         /// Stored unevaluated, so building a Dial does not run the deferred computation.
         /// </summary>
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal readonly Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator;
+        internal readonly Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static Dial Create(Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        public static Dial Create(Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             return new Dial(x);
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal Dial(Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        internal Dial(Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             generator = x;
         }
+        public Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Value => generator;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Generator {
+        public Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Generator {
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             get {
                 return generator;
@@ -130,19 +132,21 @@ namespace QualetoInterop {
         /// Stored unevaluated, so building a Matrix does not run the deferred computation.
         /// </summary>
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal readonly Deferred<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> stream;
+        internal readonly Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> stream;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static Matrix Create(Deferred<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        public static Matrix Create(Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             return new Matrix(x);
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal Matrix(Deferred<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        internal Matrix(Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             stream = x;
         }
+        public static Matrix Of(Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) => new Matrix(x);
+        public Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Value => stream;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public Deferred<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Stream {
+        public Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Stream {
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             get {
                 return stream;
@@ -177,19 +181,21 @@ namespace QualetoInterop {
         /// Stored unevaluated, so building an AwaitSignal does not run the deferred computation.
         /// </summary>
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal readonly Deferred<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> signal;
+        internal readonly Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> signal;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static AwaitSignal Create(Deferred<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        public static AwaitSignal Create(Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             return new AwaitSignal(x);
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal AwaitSignal(Deferred<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
+        internal AwaitSignal(Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) {
             signal = x;
         }
+        public static AwaitSignal Of(Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> x) => new AwaitSignal(x);
+        public Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Value => signal;
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public Deferred<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Signal {
+        public Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> Signal {
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
             get {
                 return signal;
@@ -235,9 +241,13 @@ namespace QualetoInterop {
         /// </summary>
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static HoldingTimeExpr MakeAction(Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
+        public static HoldingTimeExpr MakeAction(Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
             return new HoldingTimeExpr.ActionStep(x);
         }
+        /// <summary>
+        /// The callers' other name for MakeAction.
+        /// </summary>
+        public static HoldingTimeExpr Create(Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) => new HoldingTimeExpr.ActionStep(x);
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         public bool IsActionStep {
@@ -252,7 +262,7 @@ namespace QualetoInterop {
         /// </summary>
         [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
-        public static HoldingTimeExpr MakeContinuation(Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
+        public static HoldingTimeExpr MakeContinuation(Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
             return new HoldingTimeExpr.ContinuationStep(x);
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
@@ -305,14 +315,14 @@ namespace QualetoInterop {
             /// Readonly and hidden from the debugger. ActionStepProxy.Action exposes it instead.
             /// </summary>
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal readonly Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> action;
+            internal readonly Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> action;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal ActionStep(Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
+            internal ActionStep(Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
                 action = x;
             }
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            public new Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Tag {
+            public new Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Tag {
                 [System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get {
                     return action;
@@ -333,14 +343,14 @@ namespace QualetoInterop {
             /// instead.
             /// </summary>
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal readonly Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> continuation;
+            internal readonly Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> continuation;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal ContinuationStep(Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
+            internal ContinuationStep(Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> x) {
                 continuation = x;
             }
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 1, 0)]
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            public new Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Tag {
+            public new Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Tag {
                 [System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get {
                     return continuation;
@@ -366,7 +376,7 @@ namespace QualetoInterop {
             /// </summary>
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            public Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Action {
+            public Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Action {
                 [System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get {
                     return step.action;
@@ -391,7 +401,7 @@ namespace QualetoInterop {
             /// </summary>
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 1, 0)]
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            public Deferred<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Continuation {
+            public Boxed<Simulation.Qualeto.Simulation<Microsoft.FSharp.Core.Unit>> Continuation {
                 [System.Diagnostics.DebuggerNonUserCodeAttribute]
                 get {
                     return step.continuation;

@@ -21,6 +21,43 @@ namespace QualetoInterop {
             }
         }
 
+        /// <summary>
+        /// The callers' names: Wrap is Create, and Tag is the case number read by Value.
+        /// </summary>
+        public int Tag => this.tag;
+
+        public static NumericValue Wrap(Cell<global::Microsoft.FSharp.Core.Unit> x) => new UnitValue(x);
+        public static NumericValue Wrap(Cell<bool> x) => new BoolValue(x);
+        public static NumericValue Wrap(Cell<string> x) => new StringValue(x);
+        public static NumericValue Wrap(Cell<int> x) => new IntValue(x);
+        public static NumericValue Wrap(Cell<double> x) => new DoubleValue(x);
+        public static NumericValue Wrap(Cell<global::Simulation.Qualeto.SamplingStats<int>> x) => new SamplingStatsIntValue(x);
+        public static NumericValue Wrap(Cell<global::Simulation.Qualeto.SamplingStats<double>> x) => new SamplingStatsDoubleValue(x);
+        public static NumericValue Wrap(Cell<global::Simulation.Qualeto.TimingStats<int>> x) => new TimingStatsIntValue(x);
+        public static NumericValue Wrap(Cell<global::Simulation.Qualeto.TimingStats<double>> x) => new TimingStatsDoubleValue(x);
+        public static NumericValue Wrap(Cell2 x) => new FunctionValue(x);
+        public static NumericValue Wrap(FloatConverter x) => new ReferenceValue(x);
+        public static NumericValue Wrap(BlockNode x) => new BlockValue(x);
+        public static NumericValue Wrap(ProcessRef x) => new BlockUnitValue(x);
+        public static NumericValue Wrap(BlockSourceNode x) => new BlockSourceValue(x);
+        public static NumericValue Wrap(Dial x) => new GeneratorBlockValue(x);
+        public static NumericValue Wrap(Matrix x) => new StreamValue(x);
+        public static NumericValue Wrap(AwaitSignal x) => new SignalValue(x);
+        public static NumericValue Wrap(HoldingTimeExpr x) => new ProcessorValue(x);
+        public static NumericValue Wrap(BlockHandle x) => new ListValue(x);
+        public static NumericValue A(Cell<int> x) => new IntValue(x);
+        public static NumericValue A(Cell<double> x) => new DoubleValue(x);
+
+        /// <summary>
+        /// Case numbers the switches name: a literal (tag 1) is read as an integer.
+        /// </summary>
+        public static class Tags {
+            public const int Literal = 1;
+            public const int Integer = 1;
+            public const int IntValue = 3;
+            public const int DoubleValue = 4;
+        }
+
         [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public static NumericValue Create(Cell<global::Microsoft.FSharp.Core.Unit> x) {
@@ -311,6 +348,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<global::Microsoft.FSharp.Core.Unit> unitValue;
 
+            public Cell<global::Microsoft.FSharp.Core.Unit> Item => this.unitValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 0, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Cell<global::Microsoft.FSharp.Core.Unit> Value {
@@ -333,6 +372,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<bool> boolValue;
+
+            public Cell<bool> Item => this.boolValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 1, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -357,6 +398,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<string> textValue;
 
+            public Cell<string> Item => this.textValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 2, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Cell<string> Value {
@@ -379,6 +422,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<int> intValue;
+
+            public Cell<int> Item => this.intValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 3, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -403,6 +448,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<double> floatValue;
 
+            public Cell<double> Item => this.floatValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 4, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Cell<double> Value {
@@ -425,6 +472,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<global::Simulation.Qualeto.SamplingStats<int>> intSamplingStats;
+
+            public Cell<global::Simulation.Qualeto.SamplingStats<int>> Item => this.intSamplingStats;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 5, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -449,6 +498,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<global::Simulation.Qualeto.SamplingStats<double>> floatSamplingStats;
 
+            public Cell<global::Simulation.Qualeto.SamplingStats<double>> Item => this.floatSamplingStats;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 6, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Cell<global::Simulation.Qualeto.SamplingStats<double>> Value {
@@ -471,6 +522,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<global::Simulation.Qualeto.TimingStats<int>> intTimingStats;
+
+            public Cell<global::Simulation.Qualeto.TimingStats<int>> Item => this.intTimingStats;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 7, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -495,6 +548,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell<global::Simulation.Qualeto.TimingStats<double>> floatTimingStats;
 
+            public Cell<global::Simulation.Qualeto.TimingStats<double>> Item => this.floatTimingStats;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 8, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Cell<global::Simulation.Qualeto.TimingStats<double>> Value {
@@ -517,6 +572,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Cell2 cellValue;
+
+            public Cell2 Item => this.cellValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 9, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -541,6 +598,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly FloatConverter gridValue;
 
+            public FloatConverter Item => this.gridValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 10, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new FloatConverter Value {
@@ -563,6 +622,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly BlockNode matrixValue;
+
+            public BlockNode Item => this.matrixValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 11, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -587,6 +648,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly ProcessRef vectorValue;
 
+            public ProcessRef Item => this.vectorValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 12, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new ProcessRef Value {
@@ -609,6 +672,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly BlockSourceNode tableValue;
+
+            public BlockSourceNode Item => this.tableValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 13, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -633,6 +698,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Dial queueValue;
 
+            public Dial Item => this.queueValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 14, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new Dial Value {
@@ -655,6 +722,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly Matrix ledgerValue;
+
+            public Matrix Item => this.ledgerValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 15, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -679,6 +748,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly AwaitSignal treeValue;
 
+            public AwaitSignal Item => this.treeValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 16, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new AwaitSignal Value {
@@ -702,6 +773,8 @@ namespace QualetoInterop {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly HoldingTimeExpr graphValue;
 
+            public HoldingTimeExpr Item => this.graphValue;
+
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 17, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public new HoldingTimeExpr Value {
@@ -724,6 +797,8 @@ namespace QualetoInterop {
 
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly BlockHandle stackValue;
+
+            public BlockHandle Item => this.stackValue;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 18, 0)]
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -6,7 +6,7 @@ using Simulation.Qualeto.Results;
 [global::Microsoft.FSharp.Core.RequireQualifiedAccessAttribute, global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Module), global::Microsoft.FSharp.Core.CompilationRepresentationAttribute(global::Microsoft.FSharp.Core.CompilationRepresentationFlags.ModuleSuffix)]
 public static class GeneratorBlocks
 {
-	public static global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> GetBlock(global::QualetoInterop.Dial x)
+	public static global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> GetBlock(global::QualetoInterop.Dial x)
 	{
 		// Exposes the deferred generator of x unchanged.
 		return x.Generator;
@@ -27,7 +27,7 @@ public static class GeneratorBlocks
 		}
 		// Only the Generator of each Dial is copied out, in the same order as y, so the position
 		// of each generator in the combined result matches its position in y.
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>[] generators = new global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>[y.Length];
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>[] generators = new global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>[y.Length];
 		for (int i = 0; i < generators.Length; i++)
 		{
 			generators[i] = y[i].Generator;
@@ -43,14 +43,14 @@ public static class GeneratorBlocks
 		})]
 	public static global::QualetoInterop.Dial Repeat(global::QualetoInterop.Dial x, int y)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// y selects a single element of the generator array of x through GetElement.
 		return global::QualetoInterop.Dial.Create(ArrayOps.GetElement<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator, y));
 	}
 
 	public static global::QualetoInterop.Cell<int> GetCount(global::QualetoInterop.Dial x)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// The result comes from GetStartIndices over the generator of x, wrapped in a Cell.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetStartIndices<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator));
 	}
@@ -62,14 +62,14 @@ public static class GeneratorBlocks
 		})]
 	public static global::QualetoInterop.Cell<int> GetCountAt(global::QualetoInterop.Dial x, int y)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// Same as GetCount, but taken only at position y through GetStartIndexAt.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetStartIndexAt<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator, y));
 	}
 
 	public static global::QualetoInterop.Cell<int> GetTotal(global::QualetoInterop.Dial x)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// The result comes from GetEndIndices over the generator of x, wrapped in a Cell.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetEndIndices<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator));
 	}
@@ -81,14 +81,14 @@ public static class GeneratorBlocks
 		})]
 	public static global::QualetoInterop.Cell<int> GetTotalAt(global::QualetoInterop.Dial x, int y)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// Same as GetTotal, but taken only at position y through GetEndIndexAt.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetEndIndexAt<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator, y));
 	}
 
 	public static global::QualetoInterop.Cell<int> GetTally(global::QualetoInterop.Dial x)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// The result comes from GetLowerBounds over the generator of x, wrapped in a Cell.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetLowerBounds<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator));
 	}
@@ -100,7 +100,7 @@ public static class GeneratorBlocks
 		})]
 	public static global::QualetoInterop.Cell<int> GetTallyAt(global::QualetoInterop.Dial x, int y)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// Same as GetTally, but taken only at position y through GetLowerBoundAt.
 		return global::QualetoInterop.Cell<int>.Create(ArrayOps.GetLowerBoundAt<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(generator, y));
 	}
@@ -121,8 +121,8 @@ public static class GeneratorBlocks
 	{
 		// Both deferred values are read before the call so that Map2Array gets the block and the
 		// generator in a fixed argument order, generator first.
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>> block = y.Block;
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>> block = y.Block;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> generator = x.Generator;
 		// Pairs each generator of x with the block of y through Map2Array and runs every pair from
 		// the start time via RunBlockInStartTime.
 		return global::QualetoInterop.HoldingTimeExpr.Create(ArrayOps.Map2Array<Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>, Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>(GeneratorBlocks.RunBlockInStartTime.Instance, generator, block));
@@ -130,7 +130,7 @@ public static class GeneratorBlocks
 
 	public static global::QualetoInterop.Dial FromStream(global::QualetoInterop.Matrix x)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> stream = x.Stream;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> stream = x.Stream;
 		// Each stream of x is turned into a generator one to one through MapArray, so the result
 		// keeps the shape of x.
 		return global::QualetoInterop.Dial.Create(ArrayOps.MapArray<Simulation.Qualeto.Stream<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(GeneratorBlocks.StreamToGenerator.Instance, stream));
@@ -138,7 +138,7 @@ public static class GeneratorBlocks
 
 	public static global::QualetoInterop.Dial FromSignal(global::QualetoInterop.AwaitSignal x)
 	{
-		global::QualetoInterop.Deferred<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> signal = x.Signal;
+		global::QualetoInterop.Boxed<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>> signal = x.Signal;
 		// Each signal of x is turned into a generator one to one through MapArray, so the result
 		// keeps the shape of x.
 		return global::QualetoInterop.Dial.Create(ArrayOps.MapArray<Simulation.Qualeto.Signal<Simulation.Qualeto.Arrival<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Blocks.GeneratorBlock<Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(GeneratorBlocks.SignalToGenerator.Instance, signal));

@@ -124,6 +124,12 @@ namespace QualetoInterop
 				this.SourceBlock = sourceBlock;
 				TargetBlock = targetBlock;
 			}
+
+		    public override Unit Invoke(Tuple<MapTransact, ProcId, ContParams<TResult>, Point> args)
+		    {
+		    	ContParams<T> next = new ContParams<T>(new BlockInputClosure<T, TResult>(TargetBlock, args.Item2, args.Item3), args.Item3.Aux);
+		    	return this.SourceBlock.Invoke.Invoke(new Tuple<MapTransact, ProcId, ContParams<T>, Point>(args.Item1, args.Item2, next, args.Item4));
+		    }
 		}
 
 		[Serializable]
@@ -488,6 +494,12 @@ namespace QualetoInterop
 				this.SourceBlock = sourceBlock;
 				TargetBlock = targetBlock;
 			}
+
+		    public override Unit Invoke(Tuple<MapTransact, ProcId, ContParams<TResult>, Point> args)
+		    {
+		    	ContParams<T> next = new ContParams<T>(new BlockPointInputClosure<T, TResult>(TargetBlock, args.Item2, args.Item3), args.Item3.Aux);
+		    	return this.SourceBlock.Invoke.Invoke(new Tuple<MapTransact, ProcId, ContParams<T>, Point>(args.Item1, args.Item2, next, args.Item4));
+		    }
 		}
 
 		[Serializable]

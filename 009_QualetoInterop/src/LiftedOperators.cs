@@ -23,7 +23,7 @@ public static class LiftedOperators
     {
         // The operand is converted to a truth value first. The negation is lifted over the outcome
         // rather than applied to a raw bool.
-        Outcome<bool> t1 = Arithmetic.AsBool(x);
+        Cell<bool> t1 = Arithmetic.AsBool(x);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((bool y) => !y), t1));
     }
 
@@ -34,13 +34,13 @@ public static class LiftedOperators
     {
         // The left operand is converted at once, while the right one stays a deferred simulation
         // step until the combinator decides on it.
-        Outcome<bool> t1 = Arithmetic.AsBool(x);
+        Cell<bool> t1 = Arithmetic.AsBool(x);
         // The conversion of the right operand is mapped inside the simulation, so it happens only
         // when that step actually runs.
-        Simulation<Outcome<bool>> t2 = SimulationModule.Map(FuncConvert.FromFunc((NumericValue m1) => Arithmetic.AsBool(m1)), y);
+        Simulation<Cell<bool>> t2 = SimulationModule.Map(FuncConvert.FromFunc((NumericValue m1) => Arithmetic.AsBool(m1)), y);
         // The combined outcome is wrapped back into a value so the result has the same kind as the
         // other operators.
-        return SimulationModule.Map(FuncConvert.FromFunc((Outcome<bool> m1) => NumericValue.Wrap(m1)), ClosureFactory.UnlessTrue(t1, t2));
+        return SimulationModule.Map(FuncConvert.FromFunc((Cell<bool> m1) => NumericValue.Wrap(m1)), ClosureFactory.UnlessTrue(t1, t2));
     }
 
     /// <summary>
@@ -50,9 +50,9 @@ public static class LiftedOperators
     {
         // Built like And, but combined with WhenTrue instead of UnlessTrue. Keep both methods in
         // step when either changes.
-        Outcome<bool> t1 = Arithmetic.AsBool(x);
-        Simulation<Outcome<bool>> t2 = SimulationModule.Map(FuncConvert.FromFunc((NumericValue m1) => Arithmetic.AsBool(m1)), y);
-        return SimulationModule.Map(FuncConvert.FromFunc((Outcome<bool> m1) => NumericValue.Wrap(m1)), ClosureFactory.WhenTrue(t1, t2));
+        Cell<bool> t1 = Arithmetic.AsBool(x);
+        Simulation<Cell<bool>> t2 = SimulationModule.Map(FuncConvert.FromFunc((NumericValue m1) => Arithmetic.AsBool(m1)), y);
+        return SimulationModule.Map(FuncConvert.FromFunc((Cell<bool> m1) => NumericValue.Wrap(m1)), ClosureFactory.WhenTrue(t1, t2));
     }
 
     /// <summary>
@@ -67,8 +67,8 @@ public static class LiftedOperators
         {
             // Both sides are converted with AsString even when only one is text, so the number
             // side is compared in its text form.
-            Outcome<string> t1 = Arithmetic.AsString(x);
-            Outcome<string> t2 = Arithmetic.AsString(y);
+            Cell<string> t1 = Arithmetic.AsString(x);
+            Cell<string> t2 = Arithmetic.AsString(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((string v1, string v2) => string.Equals(v1, v2)), t1, t2));
         }
 
@@ -76,15 +76,15 @@ public static class LiftedOperators
         // real is promoted instead of truncating the real.
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t3 = Arithmetic.AsDouble(x);
-            Outcome<double> t4 = Arithmetic.AsDouble(y);
+            Cell<double> t3 = Arithmetic.AsDouble(x);
+            Cell<double> t4 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 == v2), t3, t4));
         }
 
         // Reached only when neither operand carries the text or real tag, so whole-number
         // comparison is the fallback for every other kind.
-        Outcome<int> t5 = Arithmetic.AsInt(x);
-        Outcome<int> t6 = Arithmetic.AsInt(y);
+        Cell<int> t5 = Arithmetic.AsInt(x);
+        Cell<int> t6 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 == v2), t5, t6));
     }
 
@@ -97,20 +97,20 @@ public static class LiftedOperators
         // negation of Equal for the same pair.
         if (x.Tag == StringTag || y.Tag == StringTag)
         {
-            Outcome<string> t1 = Arithmetic.AsString(x);
-            Outcome<string> t2 = Arithmetic.AsString(y);
+            Cell<string> t1 = Arithmetic.AsString(x);
+            Cell<string> t2 = Arithmetic.AsString(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((string v1, string v2) => !string.Equals(v1, v2)), t1, t2));
         }
 
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t3 = Arithmetic.AsDouble(x);
-            Outcome<double> t4 = Arithmetic.AsDouble(y);
+            Cell<double> t3 = Arithmetic.AsDouble(x);
+            Cell<double> t4 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 != v2), t3, t4));
         }
 
-        Outcome<int> t5 = Arithmetic.AsInt(x);
-        Outcome<int> t6 = Arithmetic.AsInt(y);
+        Cell<int> t5 = Arithmetic.AsInt(x);
+        Cell<int> t6 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 != v2), t5, t6));
     }
 
@@ -123,13 +123,13 @@ public static class LiftedOperators
         // AsInt, and whatever outcome that conversion gives is carried into the result.
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t1 = Arithmetic.AsDouble(x);
-            Outcome<double> t2 = Arithmetic.AsDouble(y);
+            Cell<double> t1 = Arithmetic.AsDouble(x);
+            Cell<double> t2 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 < v2), t1, t2));
         }
 
-        Outcome<int> t3 = Arithmetic.AsInt(x);
-        Outcome<int> t4 = Arithmetic.AsInt(y);
+        Cell<int> t3 = Arithmetic.AsInt(x);
+        Cell<int> t4 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 < v2), t3, t4));
     }
 
@@ -140,13 +140,13 @@ public static class LiftedOperators
     {
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t1 = Arithmetic.AsDouble(x);
-            Outcome<double> t2 = Arithmetic.AsDouble(y);
+            Cell<double> t1 = Arithmetic.AsDouble(x);
+            Cell<double> t2 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 > v2), t1, t2));
         }
 
-        Outcome<int> t3 = Arithmetic.AsInt(x);
-        Outcome<int> t4 = Arithmetic.AsInt(y);
+        Cell<int> t3 = Arithmetic.AsInt(x);
+        Cell<int> t4 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 > v2), t3, t4));
     }
 
@@ -157,13 +157,13 @@ public static class LiftedOperators
     {
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t1 = Arithmetic.AsDouble(x);
-            Outcome<double> t2 = Arithmetic.AsDouble(y);
+            Cell<double> t1 = Arithmetic.AsDouble(x);
+            Cell<double> t2 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 <= v2), t1, t2));
         }
 
-        Outcome<int> t3 = Arithmetic.AsInt(x);
-        Outcome<int> t4 = Arithmetic.AsInt(y);
+        Cell<int> t3 = Arithmetic.AsInt(x);
+        Cell<int> t4 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 <= v2), t3, t4));
     }
 
@@ -174,13 +174,13 @@ public static class LiftedOperators
     {
         if (x.Tag == DoubleTag || y.Tag == DoubleTag)
         {
-            Outcome<double> t1 = Arithmetic.AsDouble(x);
-            Outcome<double> t2 = Arithmetic.AsDouble(y);
+            Cell<double> t1 = Arithmetic.AsDouble(x);
+            Cell<double> t2 = Arithmetic.AsDouble(y);
             return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((double v1, double v2) => v1 >= v2), t1, t2));
         }
 
-        Outcome<int> t3 = Arithmetic.AsInt(x);
-        Outcome<int> t4 = Arithmetic.AsInt(y);
+        Cell<int> t3 = Arithmetic.AsInt(x);
+        Cell<int> t4 = Arithmetic.AsInt(y);
         return NumericValue.Wrap(ClosureFactory.LiftBinary(FuncConvert.FromFunc((int v1, int v2) => v1 >= v2), t3, t4));
     }
 }

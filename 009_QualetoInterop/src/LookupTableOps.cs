@@ -94,7 +94,7 @@ public static class LookupTableOps
             return ArrayOps.GetCount<Table>(((Cell2.LookupTableValue)x).yi);
     }
 
-    internal static Cell2 ZipTables(int n, Cell2[] lst, Unit unit)
+    internal static Cell2 ZipTables(int n, Cell2[] lst, Unit unit = null)
     {
         // Reduce checks every adjacent pair through Combine, so a mix of lookup and stepwise
         // values throws before any table is read. An empty array also throws, because Reduce needs

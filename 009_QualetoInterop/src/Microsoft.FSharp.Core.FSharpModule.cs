@@ -425,6 +425,12 @@ namespace QualetoInterop {
             this.Source = source;
             this.Target = target;
           }
+
+            public override __B__ Invoke(global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<TResult>, global::Simulation.Qualeto.Point> args)
+            {
+              global::Simulation.Qualeto.ContParams<T> next = new global::Simulation.Qualeto.ContParams<T>(new BlockEntryClosure<T, TResult>(this.Target, args.Item2, args.Item3), args.Item3.Aux);
+              return this.Source.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<T>, global::Simulation.Qualeto.Point>(args.Item1, args.Item2, next, args.Item4));
+            }
         }
 
         [global::System.Serializable]
@@ -562,11 +568,11 @@ namespace QualetoInterop {
         }
 
         [global::System.Serializable]
-        internal sealed partial class DynamicsTupleApplicator<T, TResult> : OptimizedClosures.FSharpFunc<FSharpFunc<Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>>, global::Simulation.Qualeto.Eventive<T>>, Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>>, global::Simulation.Qualeto.Eventive<TResult>> {
-          public global::Simulation.Qualeto.Dynamics<FSharpFunc<T, TResult>> Dynamics;
+        internal sealed partial class DynamicsTupleApplicator<T0, a> : OptimizedClosures.FSharpFunc<FSharpFunc<Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>>, global::Simulation.Qualeto.Eventive<T0>>, Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>>, global::Simulation.Qualeto.Eventive<a>> {
+          public global::Simulation.Qualeto.Dynamics<FSharpFunc<T0, a>> Dynamics;
 
           [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-          internal DynamicsTupleApplicator(global::Simulation.Qualeto.Dynamics<FSharpFunc<T, TResult>> dynamics)
+          internal DynamicsTupleApplicator(global::Simulation.Qualeto.Dynamics<FSharpFunc<T0, a>> dynamics)
           {
             this.Dynamics = dynamics;
           }

@@ -1466,7 +1466,7 @@ namespace QualetoInterop
         /// For example, three queue handles with rank 1 become one queue handle whose definition is
         /// the combination of the three.
         /// </summary>
-        internal static BlockHandle CombineArray(int rank, BlockHandle[] items, Unit unit)
+        internal static BlockHandle CombineArray(int rank, BlockHandle[] items, Unit unit = null)
         {
             // The pairwise check is adapted once, before the loop, so each step calls a
             // two-argument closure directly instead of building a partial application.

@@ -9,7 +9,7 @@ namespace QualetoInterop {
   using Microsoft.FSharp.Collections;
 
   public static partial class ProcessBuilders {
-    internal sealed partial class MatchChainProcClosure : FSharpFunc<Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<FSharpMap<string, object?>>>, global::Simulation.Qualeto.Point>, Microsoft.FSharp.Core.Unit> {
+    internal sealed partial class MatchChainProcClosure {
       /// <summary>
       /// Runs the match step for one transact: it builds the wait on the match chain, then runs it
       /// under the caller's process id and continuations.
@@ -299,6 +299,26 @@ namespace QualetoInterop {
         ContinuationParams = continuationParams;
       }
 
+
+        /// <summary>
+        /// The transacts of the chain are unlinked into the block of the process reference; then the
+        /// outer process goes on with Input.
+        /// </summary>
+        public override Microsoft.FSharp.Core.Unit Invoke(global::QualetoInterop.ProcessRef model, global::Simulation.Qualeto.Point p) {
+          global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>> r = null;
+          global::System.Exception p3 = null;
+          try {
+            global::Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit> unlink = global::Simulation.Qualeto.Blocks.LinkChainModule.Unlink(global::QualetoInterop.ArrayOps.GetScalar(model.Value), Links);
+            r = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>>(new TransactProcClosure<T0>(Input, new global::Simulation.Qualeto.Proc<Microsoft.FSharp.Core.Unit>(new EventiveUnitClosure(unlink))));
+          }
+          catch (global::System.Exception ex) {
+            p3 = (ex is RuntimeWrappedException) ? (global::System.Exception)((RuntimeWrappedException)(object)ex).WrappedException : ex;
+          }
+          if ((object)p3 == null) {
+            return r.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<T0>>, global::Simulation.Qualeto.Point>(ProcessId, ContinuationParams, p));
+          }
+          return FSharpFunc<System.Exception, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(ContinuationParams.Aux.ECont, p3, p);
+        }
     }
 
     /// <summary>
@@ -431,6 +451,10 @@ namespace QualetoInterop {
         ProcessId = processId;
         ContinuationParams = continuationParams;
       }
+
+        public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unit, global::Simulation.Qualeto.Point p) {
+          return FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<T0>, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(ContinuationParams.Cont, Input, p);
+        }
     }
 
     /// <summary>

@@ -285,7 +285,7 @@ namespace QualetoInterop
                 Exception failure;
                 try
                 {
-                    Deferred<Block<Transact<FSharpMap<string, object>>, Unit>> deferredBlock = bh.DeferredBlock;
+                    Boxed<Block<Transact<FSharpMap<string, object>>, Unit>> deferredBlock = bh.DeferredBlock;
                     // The deferred block is read as a single value; if that read throws, the
                     // failure goes to the error continuation through the catch below.
                     Block<Transact<FSharpMap<string, object>>, Unit> block = ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, Unit>>(deferredBlock);

@@ -36,7 +36,7 @@ namespace QualetoInterop
             // The tag is checked before the cast, so the cast cannot fail for a wrong case.
             if ((bh.Tag == 3))
             {
-                global::QualetoInterop.BlockHandle.MatchChainEntity bi = ((global::QualetoInterop.BlockHandle.MatchChainEntity)(bh));
+                global::QualetoInterop.BlockHandle.MatchChainState bi = ((global::QualetoInterop.BlockHandle.MatchChainState)(bh));
                 global::QualetoInterop.Boxed<MatchChain> bj = bi.Item;
                 return global::QualetoInterop.BlockNode.Create(global::QualetoInterop.ArrayOps.MapArray<MatchChain, Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>(global::QualetoInterop.ProcessBuilders.MatchChainBlockFactory.Instance, bj));
             }
@@ -150,7 +150,7 @@ namespace QualetoInterop
         {
             if ((bh.Tag == 5))
             {
-                global::QualetoInterop.BlockHandle.TransactCounterEntity bi = ((global::QualetoInterop.BlockHandle.TransactCounterEntity)(bh));
+                global::QualetoInterop.BlockHandle.TransactCounterState bi = ((global::QualetoInterop.BlockHandle.TransactCounterState)(bh));
                 global::QualetoInterop.Boxed<TransactCounter> bj = bi.Item;
                 // The factory is a shared instance per type argument, so calling
                 // CreateCounterBlock again makes nothing new.

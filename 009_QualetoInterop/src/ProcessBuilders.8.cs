@@ -468,6 +468,11 @@ public static partial class ProcessBuilders
             this.ProcId = bi;
             this.ContParams = bj;
         }
+
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Microsoft.FSharp.Core.Unit unit, global::Simulation.Qualeto.Point point)
+        {
+            return global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(this.ContParams.Cont, this.Payload, point);
+        }
     }
 #pragma warning restore 1591
 }

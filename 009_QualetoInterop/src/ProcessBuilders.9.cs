@@ -3,19 +3,19 @@ using System.Diagnostics;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Simulation.Qualeto;
-using Blocks = Simulation.Qualeto.Blocks;
+using QualetoBlocks = Simulation.Qualeto.Blocks;
 
 namespace QualetoInterop
 {
     public static partial class ProcessBuilders
     {
         internal sealed partial class ProcessHolder :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
-            public override Unit Invoke(Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 procId = args.Item1;
                 contParams = args.Item2;
@@ -56,7 +56,7 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class BlockIndexRunner :
-            FSharpFunc<Tuple<Blocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<QualetoBlocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
             public int BlockIndex;
 
@@ -67,14 +67,14 @@ namespace QualetoInterop
             }
 
             /// <summary>
-            /// This runs as the body of a Blocks.Block. The transaction comes in as Item1 and is
+            /// This runs as the body of a QualetoBlocks.Block. The transaction comes in as Item1 and is
             /// passed to RunAtIndex, while the caller's continuation parameters are kept as given.
             /// </summary>
-            public override Unit Invoke(Tuple<Blocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<QualetoBlocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
-                Blocks.Transact<FSharpMap<string, object?>> transact;
+                QualetoBlocks.Transact<FSharpMap<string, object?>> transact;
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 transact = args.Item1;
                 procId = args.Item2;
@@ -89,13 +89,13 @@ namespace QualetoInterop
                         point);
                 }
 
-                Proc<Blocks.Transact<FSharpMap<string, object?>>> proc;
+                Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>> proc;
                 // The block at this index is resolved only after the cancellation check, so a
                 // cancelled process never looks up or starts a block.
                 proc = ProcessBuilders.RunAtIndex(BlockIndex, transact);
 
                 return proc.Invoke.Invoke(
-                    new Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
+                    new Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
             }
         }
 
@@ -107,16 +107,16 @@ namespace QualetoInterop
         internal sealed class ChainedBlockRunner2 :
             OptimizedClosures.FSharpFunc<int, Point, Unit>
         {
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ProcId ProcIdentity;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public ContParams<Blocks.Transact<FSharpMap<string, object?>>> Params;
+            public ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> Params;
 
             [DebuggerNonUserCode]
-            internal ChainedBlockRunner2(Blocks.Transact<FSharpMap<string, object?>> transaction, ProcId procIdentity, ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams)
+            internal ChainedBlockRunner2(QualetoBlocks.Transact<FSharpMap<string, object?>> transaction, ProcId procIdentity, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams)
             {
                 Transaction = transaction;
                 ProcIdentity = procIdentity;
@@ -130,7 +130,7 @@ namespace QualetoInterop
             /// </summary>
             public override Unit Invoke(int index, Point point)
             {
-                Proc<Blocks.Transact<FSharpMap<string, object?>>> runner = null;
+                Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>> runner = null;
                 Exception error = null;
 
                 try
@@ -138,9 +138,9 @@ namespace QualetoInterop
                     // BlockModule.Run is called inside the try so that a failure in building the
                     // process, for example from an index it rejects, turns into a simulation error
                     // and not a host exception.
-                    runner = Simulation.Qualeto.Blocks.BlockModule.Run<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>(
+                    runner = Simulation.Qualeto.Blocks.BlockModule.Run<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                         Transaction,
-                        new Blocks.Block<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>(
+                        new QualetoBlocks.Block<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                             new BlockIndexRunner(index)));
                 }
                 catch (Exception ex)
@@ -153,7 +153,7 @@ namespace QualetoInterop
                 if (error == null)
                 {
                     return runner.Invoke.Invoke(
-                        new Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>(ProcIdentity, Params, point));
+                        new Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>(ProcIdentity, Params, point));
                 }
 
                 return FSharpFunc<Exception, Point>.InvokeFast(
@@ -170,24 +170,24 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class IntProcContinuation :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public Proc<int> Process;
 
             [DebuggerNonUserCode]
-            internal IntProcContinuation(Blocks.Transact<FSharpMap<string, object?>> transaction, Proc<int> process)
+            internal IntProcContinuation(QualetoBlocks.Transact<FSharpMap<string, object?>> transaction, Proc<int> process)
             {
                 Transaction = transaction;
                 Process = process;
             }
 
-            public override Unit Invoke(Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 procId = args.Item1;
                 contParams = args.Item2;
@@ -219,16 +219,16 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class MatchChainBlockFactory :
-            FSharpFunc<Blocks.MatchChain, Blocks.Block<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>>
+            FSharpFunc<QualetoBlocks.MatchChain, QualetoBlocks.Block<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>>
         {
             [DebuggerNonUserCode]
             internal MatchChainBlockFactory()
             {
             }
 
-            public override Blocks.Block<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>> Invoke(Blocks.MatchChain chain)
+            public override QualetoBlocks.Block<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>> Invoke(QualetoBlocks.MatchChain chain)
             {
-                return new Blocks.Block<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>(
+                return new QualetoBlocks.Block<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                     new MatchChainProcRunner(chain));
             }
 
@@ -241,21 +241,21 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class MatchChainProcRunner :
-            FSharpFunc<Tuple<Blocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<QualetoBlocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
-            public Blocks.MatchChain Chain;
+            public QualetoBlocks.MatchChain Chain;
 
             [DebuggerNonUserCode]
-            internal MatchChainProcRunner(Blocks.MatchChain chain)
+            internal MatchChainProcRunner(QualetoBlocks.MatchChain chain)
             {
                 Chain = chain;
             }
 
-            public override Unit Invoke(Tuple<Blocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<QualetoBlocks.Transact<FSharpMap<string, object?>>, ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
-                Blocks.Transact<FSharpMap<string, object?>> transact;
+                QualetoBlocks.Transact<FSharpMap<string, object?>> transact;
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 transact = args.Item1;
                 procId = args.Item2;
@@ -270,11 +270,11 @@ namespace QualetoInterop
                         point);
                 }
 
-                Proc<Blocks.Transact<FSharpMap<string, object?>>> proc;
+                Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>> proc;
                 proc = ProcessBuilders.RunMatchChain(Chain, transact);
 
                 return proc.Invoke.Invoke(
-                    new Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
+                    new Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
             }
         }
 
@@ -284,23 +284,23 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class GuardedMatchChainRunner :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
-            public Blocks.MatchChain Chain;
+            public QualetoBlocks.MatchChain Chain;
 
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerNonUserCode]
-            internal GuardedMatchChainRunner(Blocks.MatchChain chain, Blocks.Transact<FSharpMap<string, object?>> transaction)
+            internal GuardedMatchChainRunner(QualetoBlocks.MatchChain chain, QualetoBlocks.Transact<FSharpMap<string, object?>> transaction)
             {
                 Chain = chain;
                 Transaction = transaction;
             }
 
-            public override Unit Invoke(Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 procId = args.Item1;
                 contParams = args.Item2;
@@ -314,16 +314,16 @@ namespace QualetoInterop
                         point);
                 }
 
-                Proc<Blocks.Transact<FSharpMap<string, object?>>> runner = null;
+                Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>> runner = null;
                 Exception error = null;
 
                 try
                 {
                     // Only the building of the block process is guarded here. Once runner exists,
                     // anything it throws is outside this try.
-                    runner = Simulation.Qualeto.Blocks.BlockModule.Run<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>(
+                    runner = Simulation.Qualeto.Blocks.BlockModule.Run<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                         Transaction,
-                        new Blocks.Block<Blocks.Transact<FSharpMap<string, object?>>, Blocks.Transact<FSharpMap<string, object?>>>(
+                        new QualetoBlocks.Block<QualetoBlocks.Transact<FSharpMap<string, object?>>, QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                             new TransactMatchClosure(Chain)));
                 }
                 catch (Exception ex)
@@ -334,7 +334,7 @@ namespace QualetoInterop
                 if (error == null)
                 {
                     return runner.Invoke.Invoke(
-                        new Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
+                        new Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>(procId, contParams, point));
                 }
 
                 return FSharpFunc<Exception, Point>.InvokeFast(
@@ -350,13 +350,13 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class TransactContinuation :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerNonUserCode]
-            internal TransactContinuation(Blocks.Transact<FSharpMap<string, object?>> transaction)
+            internal TransactContinuation(QualetoBlocks.Transact<FSharpMap<string, object?>> transaction)
             {
                 Transaction = transaction;
             }
@@ -364,9 +364,9 @@ namespace QualetoInterop
             /// <summary>
             /// Item1, the process id, is ignored because nothing here depends on it.
             /// </summary>
-            public override Unit Invoke(Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 contParams = args.Item2;
                 point = args.Item3;
@@ -379,7 +379,7 @@ namespace QualetoInterop
                         point);
                 }
 
-                return FSharpFunc<Blocks.Transact<FSharpMap<string, object?>>, Point>.InvokeFast(
+                return FSharpFunc<QualetoBlocks.Transact<FSharpMap<string, object?>>, Point>.InvokeFast(
                     contParams.Cont,
                     Transaction,
                     point);
@@ -395,16 +395,16 @@ namespace QualetoInterop
             OptimizedClosures.FSharpFunc<Unit, Point, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ProcId ProcIdentity;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public ContParams<Blocks.Transact<FSharpMap<string, object?>>> Params;
+            public ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> Params;
 
             [DebuggerNonUserCode]
-            internal UnitProcFactory(Blocks.Transact<FSharpMap<string, object?>> transaction, ProcId procIdentity, ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams)
+            internal UnitProcFactory(QualetoBlocks.Transact<FSharpMap<string, object?>> transaction, ProcId procIdentity, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams)
             {
                 Transaction = transaction;
                 ProcIdentity = procIdentity;
@@ -413,7 +413,7 @@ namespace QualetoInterop
 
             public override Unit Invoke(Unit unit, Point point)
             {
-                Proc<Blocks.Transact<FSharpMap<string, object?>>> runner = null;
+                Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>> runner = null;
                 Exception error = null;
 
                 try
@@ -421,7 +421,7 @@ namespace QualetoInterop
                     // Only the creation of the Proc wrapper is inside the try. The guard follows
                     // the same shape as the other runners, so any error at this step goes to
                     // ECont.
-                    runner = new Proc<Blocks.Transact<FSharpMap<string, object?>>>(
+                    runner = new Proc<QualetoBlocks.Transact<FSharpMap<string, object?>>>(
                         new TransactContinuation(Transaction));
                 }
                 catch (Exception ex)
@@ -432,7 +432,7 @@ namespace QualetoInterop
                 if (error == null)
                 {
                     return runner.Invoke.Invoke(
-                        new Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>(ProcIdentity, Params, point));
+                        new Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>(ProcIdentity, Params, point));
                 }
 
                 return FSharpFunc<Exception, Point>.InvokeFast(
@@ -449,25 +449,25 @@ namespace QualetoInterop
         /// </summary>
         [Serializable]
         internal sealed class ProcStartContinuation :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public Blocks.Transact<FSharpMap<string, object?>> Transaction;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Transaction;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public Proc<Unit> Process;
 
             [DebuggerNonUserCode]
-            internal ProcStartContinuation(Blocks.Transact<FSharpMap<string, object?>> transaction, Proc<Unit> process)
+            internal ProcStartContinuation(QualetoBlocks.Transact<FSharpMap<string, object?>> transaction, Proc<Unit> process)
             {
                 Transaction = transaction;
                 Process = process;
             }
 
-            public override Unit Invoke(Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point> args)
             {
                 ProcId procId;
-                ContParams<Blocks.Transact<FSharpMap<string, object?>>> contParams;
+                ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>> contParams;
                 Point point;
                 procId = args.Item1;
                 contParams = args.Item2;
@@ -495,19 +495,19 @@ namespace QualetoInterop
 
         [Serializable]
         internal sealed partial class MatchChainProcClosure :
-            FSharpFunc<Tuple<ProcId, ContParams<Blocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
+            FSharpFunc<Tuple<ProcId, ContParams<QualetoBlocks.Transact<FSharpMap<string, object?>>>, Point>, Unit>
         {
             /// <summary>
             /// This holds the chain and the input transaction for a match-chain process. Its Invoke
             /// is defined in another part of this partial class.
             /// </summary>
-            public Blocks.MatchChain Chain;
+            public QualetoBlocks.MatchChain Chain;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public Blocks.Transact<FSharpMap<string, object?>> Input;
+            public QualetoBlocks.Transact<FSharpMap<string, object?>> Input;
 
             [DebuggerNonUserCode]
-            internal MatchChainProcClosure(Blocks.MatchChain chain, Blocks.Transact<FSharpMap<string, object?>> input)
+            internal MatchChainProcClosure(QualetoBlocks.MatchChain chain, QualetoBlocks.Transact<FSharpMap<string, object?>> input)
             {
                 Chain = chain;
                 Input = input;

@@ -247,7 +247,7 @@ namespace QualetoInterop
         }
 
         [Serializable]
-        internal sealed class BlockSlotSelector : FSharpFunc<ProcessRef, Deferred<TransactUnitBlock>>
+        internal sealed class BlockSlotSelector : FSharpFunc<ProcessRef, Boxed<TransactUnitBlock>>
         {
             internal BlockSlotSelector()
             {
@@ -257,7 +257,7 @@ namespace QualetoInterop
             /// Projects the block slot of a process reference so it can be used in a mapping
             /// pipeline.
             /// </summary>
-            public override Deferred<TransactUnitBlock> Invoke(ProcessRef processRef)
+            public override Boxed<TransactUnitBlock> Invoke(ProcessRef processRef)
             {
                 return processRef.BlockSlot;
             }
@@ -269,13 +269,13 @@ namespace QualetoInterop
         }
 
         [Serializable]
-        internal sealed class BlockUnwrapper : FSharpFunc<Deferred<TransactUnitBlock>, TransactUnitBlock>
+        internal sealed class BlockUnwrapper : FSharpFunc<Boxed<TransactUnitBlock>, TransactUnitBlock>
         {
             internal BlockUnwrapper()
             {
             }
 
-            public override TransactUnitBlock Invoke(Deferred<TransactUnitBlock> deferred)
+            public override TransactUnitBlock Invoke(Boxed<TransactUnitBlock> deferred)
             {
                 // Reads the single value held in the deferred slot; this assumes the slot holds
                 // exactly one block.

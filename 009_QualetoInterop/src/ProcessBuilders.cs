@@ -16,7 +16,7 @@ namespace QualetoInterop
         /// <summary>
         /// Exposes the node's Deferred block value unchanged.
         /// </summary>
-        public static Deferred<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> ToBlock(BlockNode node)
+        public static Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>> ToBlock(BlockNode node)
         {
             return node.Value;
         }
@@ -48,43 +48,43 @@ namespace QualetoInterop
         /// Without an index, reports the start indices of the whole value, wrapped as an Outcome so
         /// it can be used as a model expression.
         /// </summary>
-        public static Outcome<int> CountItems(BlockNode node)
+        public static Cell<int> CountItems(BlockNode node)
         {
-            return Outcome<int>.Create(ArrayOps.GetStartIndices<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
+            return Cell<int>.Create(ArrayOps.GetStartIndices<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
         }
 
         /// <summary>
         /// Start index at the given element, wrapped as an Outcome.
         /// </summary>
-        public static Outcome<int> CountItems(BlockNode node, int index)
+        public static Cell<int> CountItems(BlockNode node, int index)
         {
-            return Outcome<int>.Create(ArrayOps.GetStartIndexAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
+            return Cell<int>.Create(ArrayOps.GetStartIndexAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
         }
 
         /// <summary>
         /// End indices of the whole value, wrapped as an Outcome.
         /// </summary>
-        public static Outcome<int> MeasureItems(BlockNode node)
+        public static Cell<int> MeasureItems(BlockNode node)
         {
-            return Outcome<int>.Create(ArrayOps.GetEndIndices<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
+            return Cell<int>.Create(ArrayOps.GetEndIndices<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
         }
 
-        public static Outcome<int> MeasureItems(BlockNode node, int index)
+        public static Cell<int> MeasureItems(BlockNode node, int index)
         {
-            return Outcome<int>.Create(ArrayOps.GetEndIndexAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
+            return Cell<int>.Create(ArrayOps.GetEndIndexAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
         }
 
         /// <summary>
         /// Lower bounds of the whole value, wrapped as an Outcome.
         /// </summary>
-        public static Outcome<int> CountEvents(BlockNode node)
+        public static Cell<int> CountEvents(BlockNode node)
         {
-            return Outcome<int>.Create(ArrayOps.GetLowerBounds<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
+            return Cell<int>.Create(ArrayOps.GetLowerBounds<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value));
         }
 
-        public static Outcome<int> CountEvents(BlockNode node, int index)
+        public static Cell<int> CountEvents(BlockNode node, int index)
         {
-            return Outcome<int>.Create(ArrayOps.GetLowerBoundAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
+            return Cell<int>.Create(ArrayOps.GetLowerBoundAt<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>(node.Value, index));
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace QualetoInterop
         /// </summary>
         public static BlockNode Empty()
         {
-            return BlockNode.Create(Deferred<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>.Create(BlockModule.Identity<Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>()));
+            return BlockNode.Create(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>>.Create(BlockModule.Identity<Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>()));
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace QualetoInterop
         /// The queue and the count block are paired element by element through Map2Array. The count
         /// expression becomes a block over the transact that yields an int.
         /// </summary>
-        public static BlockNode Enqueue(BlockHandle handle, Outcome<int> count)
+        public static BlockNode Enqueue(BlockHandle handle, Cell<int> count)
         {
             // Any handle other than a queue resource ends definition with a DefinitionError;
             // nothing is built for it.
@@ -136,7 +136,7 @@ namespace QualetoInterop
         /// Pairs the queue with the count block element by element, as Enqueue does, using
         /// DequeueFunc.
         /// </summary>
-        public static BlockNode Dequeue(BlockHandle handle, Outcome<int> count)
+        public static BlockNode Dequeue(BlockHandle handle, Cell<int> count)
         {
             if (handle is BlockHandle.QueueResource queue)
             {
@@ -170,11 +170,11 @@ namespace QualetoInterop
         /// conditions and the handler block must each be a single value rather than an array. The
         /// label is handed to the runner unchanged.
         /// </summary>
-        public static BlockNode SeizeWithHandler(BlockHandle handle, Outcome<bool> firstCondition, Outcome<bool> secondCondition, ProcessRef handler, string label)
+        public static BlockNode SeizeWithHandler(BlockHandle handle, Cell<bool> firstCondition, Cell<bool> secondCondition, ProcessRef handler, string label)
         {
             if (handle is BlockHandle.FacilityResource facility)
             {
-                return BlockNode.Create(Deferred<Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>.Create(new Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>(new FacilityBlockRunner(label, ArrayOps.GetScalar<Facility<FSharpMap<string, object>>>(facility.Facility), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(firstCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(secondCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, Unit>>(handler.Block)))));
+                return BlockNode.Create(Boxed<Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>.Create(new Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>(new FacilityBlockRunner(label, ArrayOps.GetScalar<Facility<FSharpMap<string, object>>>(facility.Facility), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(firstCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(secondCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, Unit>>(handler.Block)))));
             }
             else
             {
@@ -186,11 +186,11 @@ namespace QualetoInterop
         /// Same scalar rule as SeizeWithHandler but with no handler or label: the facility and both
         /// conditions must each be a single value.
         /// </summary>
-        public static BlockNode SeizeIf(BlockHandle handle, Outcome<bool> firstCondition, Outcome<bool> secondCondition)
+        public static BlockNode SeizeIf(BlockHandle handle, Cell<bool> firstCondition, Cell<bool> secondCondition)
         {
             if (handle is BlockHandle.FacilityResource facility)
             {
-                return BlockNode.Create(Deferred<Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>.Create(new Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>(new FacilityBlockProcessor(ArrayOps.GetScalar<Facility<FSharpMap<string, object>>>(facility.Facility), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(firstCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(secondCondition))))));
+                return BlockNode.Create(Boxed<Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>.Create(new Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>(new FacilityBlockProcessor(ArrayOps.GetScalar<Facility<FSharpMap<string, object>>>(facility.Facility), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(firstCondition)), ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(ClosureFactory.ToBlock<bool>(secondCondition))))));
             }
             else
             {
@@ -225,7 +225,7 @@ namespace QualetoInterop
         /// <summary>
         /// The storage and the count block are paired element by element through Map2Array.
         /// </summary>
-        public static BlockNode Store(BlockHandle handle, Outcome<int> count)
+        public static BlockNode Store(BlockHandle handle, Cell<int> count)
         {
             // Only a storage resource is accepted; other handle kinds throw a DefinitionError.
             if (handle is BlockHandle.StorageResource storage)
@@ -242,7 +242,7 @@ namespace QualetoInterop
         /// Pairs the storage with the count block element by element, as Store does, using
         /// RetrieveFunc.
         /// </summary>
-        public static BlockNode Retrieve(BlockHandle handle, Outcome<int> count)
+        public static BlockNode Retrieve(BlockHandle handle, Cell<int> count)
         {
             if (handle is BlockHandle.StorageResource storage)
             {
@@ -260,11 +260,11 @@ namespace QualetoInterop
         /// expression alone sets the shape of the result, one forked block per element of its block
         /// array.
         /// </summary>
-        public static BlockNode Fork(Outcome<int> count, Simulation.Qualeto.Simulation<ProcessRef> process)
+        public static BlockNode Fork(Cell<int> count, Simulation.Qualeto.Simulation<ProcessRef> process)
         {
             // The handler's block is selected from the ProcessRef first, then unwrapped from its
             // Deferred, so the mapper sees a plain Block whose output is Unit.
-            Simulation.Qualeto.Simulation<Block<Transact<FSharpMap<string, object>>, Unit>> blocks = SimulationModule.Map<Deferred<Block<Transact<FSharpMap<string, object>>, Unit>>, Block<Transact<FSharpMap<string, object>>, Unit>>(BlockUnwrapper.Instance, SimulationModule.Map<ProcessRef, Deferred<Block<Transact<FSharpMap<string, object>>, Unit>>>(BlockSlotSelector.Instance, process));
+            Simulation.Qualeto.Simulation<Block<Transact<FSharpMap<string, object>>, Unit>> blocks = SimulationModule.Map<Boxed<Block<Transact<FSharpMap<string, object>>, Unit>>, Block<Transact<FSharpMap<string, object>>, Unit>>(BlockUnwrapper.Instance, SimulationModule.Map<ProcessRef, Boxed<Block<Transact<FSharpMap<string, object>>, Unit>>>(BlockSlotSelector.Instance, process));
             return BlockNode.Create(ArrayOps.MapArray<Block<Transact<FSharpMap<string, object>>, int>, Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>>(new BlockMapper(blocks), ClosureFactory.ToBlock<int>(count)));
         }
     }

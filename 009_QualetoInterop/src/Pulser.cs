@@ -34,7 +34,7 @@ namespace QualetoInterop
       }
       // Only each node's block is passed on, in the order of y; x is the number that picks among
       // them.
-      return BlockSourceNode.Create(ClosureFactory.Choose(x, y.Select(node => node.block).ToArray()));
+      return BlockSourceNode.Create(ClosureFactory.ReduceChoiceArray(x, y.Select(node => node.block).ToArray()));
     }
 
     /// <summary>

@@ -10,16 +10,16 @@ namespace QualetoInterop
 {
     public static partial class ClosureFactory
     {
-        internal sealed partial class ProcessSimulationHolder : FSharpFunc<Tuple<ProcId, ContParams<Outcome<bool>>, Point>, Unit>
+        internal sealed partial class ProcessSimulationHolder : FSharpFunc<Tuple<ProcId, ContParams<Cell<bool>>, Point>, Unit>
         {
             /// <summary>
             /// Runs the stored computation once for the current run and hands its outcome to the
             /// process continuation. A pending cancellation takes priority, so the computation is
             /// skipped entirely when cancellation is active.
             /// </summary>
-            public override Unit Invoke(Tuple<ProcId, ContParams<Outcome<bool>>, Point> args)
+            public override Unit Invoke(Tuple<ProcId, ContParams<Cell<bool>>, Point> args)
             {
-                ContParams<Outcome<bool>> contParams = args.Item2;
+                ContParams<Cell<bool>> contParams = args.Item2;
                 Point point = args.Item3;
                 // Cancellation is checked before any work. The flag is cleared before the cancel
                 // continuation is called, so the same request is not seen again by the next step
@@ -32,7 +32,7 @@ namespace QualetoInterop
                 else
                 {
                     Run run = point.Run;
-                    Outcome<bool> result = null;
+                    Cell<bool> result = null;
                     Exception error = null;
                     try
                     {
@@ -54,7 +54,7 @@ namespace QualetoInterop
                         // This is called outside the try on purpose. An exception raised further
                         // down the continuation chain then propagates normally and is not reported
                         // a second time through ECont.
-                        return FSharpFunc<Outcome<bool>, Point>.InvokeFast<Unit>(contParams.Cont, result, point);
+                        return FSharpFunc<Cell<bool>, Point>.InvokeFast<Unit>(contParams.Cont, result, point);
                     }
                     else
                     {
@@ -65,7 +65,7 @@ namespace QualetoInterop
         }
 
         [System.Serializable]
-        internal sealed class TransactBlockRunner : OptimizedClosures.FSharpFunc<Outcome<bool>, Point, Unit>
+        internal sealed class TransactBlockRunner : OptimizedClosures.FSharpFunc<Cell<bool>, Point, Unit>
         {
             public Transact<FSharpMap<string, object>> Transaction;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -86,7 +86,7 @@ namespace QualetoInterop
             /// process happens after the try, so failures inside the running block are left to the
             /// block's own continuations.
             /// </summary>
-            public override Unit Invoke(Outcome<bool> outcome, Point point)
+            public override Unit Invoke(Cell<bool> outcome, Point point)
             {
                 Proc<bool> process;
                 Proc<bool> blockProcess = default(Proc<bool>);
@@ -96,7 +96,7 @@ namespace QualetoInterop
                 {
                     // The outcome decides which block is chosen, which is how a true/false result
                     // routes the transaction to one branch or the other.
-                    Deferred<Block<Transact<FSharpMap<string, object>>, bool>> deferred = ToBlock<bool>(outcome);
+                    Boxed<Block<Transact<FSharpMap<string, object>>, bool>> deferred = ToBlock<bool>(outcome);
                     Block<Transact<FSharpMap<string, object>>, bool> block = ArrayOps.GetScalar<Block<Transact<FSharpMap<string, object>>, bool>>(deferred);
                     blockProcess = BlockModule.Run<Transact<FSharpMap<string, object>>, bool>(Transaction, block);
                     // The block process is wrapped so that its bool result passes through the
@@ -128,10 +128,10 @@ namespace QualetoInterop
         {
             public Transact<FSharpMap<string, object>> Transaction;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Proc<Outcome<bool>> Process;
+            public Proc<Cell<bool>> Process;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ProcWithContParams(Transact<FSharpMap<string, object>> transaction, Proc<Outcome<bool>> process)
+            internal ProcWithContParams(Transact<FSharpMap<string, object>> transaction, Proc<Cell<bool>> process)
             {
                 Transaction = transaction;
                 Process = process;
@@ -153,11 +153,11 @@ namespace QualetoInterop
                 }
                 else
                 {
-                    FSharpFunc<Outcome<bool>, FSharpFunc<Point, Unit>> continuation = new TransactBlockRunner(Transaction, processId, contParams);
+                    FSharpFunc<Cell<bool>, FSharpFunc<Point, Unit>> continuation = new TransactBlockRunner(Transaction, processId, contParams);
                     // The Aux from the caller is kept unchanged, so cancellation, error and the
                     // process id stay shared between the outcome step and the block step.
-                    ContParams<Outcome<bool>> outcomeParams = new ContParams<Outcome<bool>>(continuation, contParams.Aux);
-                    return Process.Invoke.Invoke(new Tuple<ProcId, ContParams<Outcome<bool>>, Point>(processId, outcomeParams, point));
+                    ContParams<Cell<bool>> outcomeParams = new ContParams<Cell<bool>>(continuation, contParams.Aux);
+                    return Process.Invoke.Invoke(new Tuple<ProcId, ContParams<Cell<bool>>, Point>(processId, outcomeParams, point));
                 }
             }
         }
@@ -266,18 +266,18 @@ namespace QualetoInterop
         }
 
         [System.Serializable]
-        internal sealed class BlockRunAlt : FSharpFunc<Run, Outcome<bool>>
+        internal sealed class BlockRunAlt : FSharpFunc<Run, Cell<bool>>
         {
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Result;
+            public Cell<bool> Result;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal BlockRunAlt(Outcome<bool> result)
+            internal BlockRunAlt(Cell<bool> result)
             {
                 Result = result;
             }
 
-            public override Outcome<bool> Invoke(Run run)
+            public override Cell<bool> Invoke(Run run)
             {
                 return Result;
             }
@@ -286,12 +286,12 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class EventiveBoolPoint : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> Body;
             public Transact<FSharpMap<string, object>> Transaction;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal EventiveBoolPoint(Simulation<Outcome<bool>> simulation, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> body, Transact<FSharpMap<string, object>> transaction)
+            internal EventiveBoolPoint(Simulation<Cell<bool>> simulation, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> body, Transact<FSharpMap<string, object>> transaction)
             {
                 Simulation = simulation;
                 Body = body;
@@ -310,11 +310,11 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class EventiveBindAlt : FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> Body;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal EventiveBindAlt(Simulation<Outcome<bool>> simulation, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> body)
+            internal EventiveBindAlt(Simulation<Cell<bool>> simulation, FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> body)
             {
                 Simulation = simulation;
                 Body = body;
@@ -329,13 +329,13 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class ConditionalEventive : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public Transact<FSharpMap<string, object>> Transaction;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public Eventive<bool> Eventive;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ConditionalEventive(Simulation<Outcome<bool>> simulation, Transact<FSharpMap<string, object>> transaction, Eventive<bool> eventive)
+            internal ConditionalEventive(Simulation<Cell<bool>> simulation, Transact<FSharpMap<string, object>> transaction, Eventive<bool> eventive)
             {
                 Simulation = simulation;
                 Transaction = transaction;
@@ -356,7 +356,7 @@ namespace QualetoInterop
                 {
                     // The simulation runs against the run of the current point, so its outcome
                     // belongs to the same run as the condition.
-                    Eventive<Outcome<bool>> outcome = new Eventive<Outcome<bool>>(new SimulationRunAdapter(Simulation));
+                    Eventive<Cell<bool>> outcome = new Eventive<Cell<bool>>(new SimulationRunAdapter(Simulation));
                     next = new Eventive<bool>(new TransactEventiveInvoker(Transaction, outcome));
                 }
                 result = next;
@@ -365,17 +365,17 @@ namespace QualetoInterop
         }
 
         [System.Serializable]
-        internal sealed class SimulationRunAdapter : FSharpFunc<Point, Outcome<bool>>
+        internal sealed class SimulationRunAdapter : FSharpFunc<Point, Cell<bool>>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal SimulationRunAdapter(Simulation<Outcome<bool>> simulation)
+            internal SimulationRunAdapter(Simulation<Cell<bool>> simulation)
             {
                 Simulation = simulation;
             }
 
-            public override Outcome<bool> Invoke(Point point)
+            public override Cell<bool> Invoke(Point point)
             {
                 return Simulation.Invoke.Invoke(point.Run);
             }
@@ -400,10 +400,10 @@ namespace QualetoInterop
         {
             public Transact<FSharpMap<string, object>> Transaction;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Eventive<Outcome<bool>> Eventive;
+            public Eventive<Cell<bool>> Eventive;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal TransactEventiveInvoker(Transact<FSharpMap<string, object>> transaction, Eventive<Outcome<bool>> eventive)
+            internal TransactEventiveInvoker(Transact<FSharpMap<string, object>> transaction, Eventive<Cell<bool>> eventive)
             {
                 Transaction = transaction;
                 Eventive = eventive;
@@ -411,9 +411,9 @@ namespace QualetoInterop
 
             public override bool Invoke(Point point)
             {
-                Outcome<bool> outcome = Eventive.Invoke.Invoke(point);
+                Cell<bool> outcome = Eventive.Invoke.Invoke(point);
                 Eventive<bool> result;
-                Deferred<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>>> deferred = ToExpression<bool>(outcome);
+                Boxed<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>>> deferred = ToExpression<bool>(outcome);
                 // The expression comes back deferred, and only its scalar value is used as the
                 // per-transaction function.
                 FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>> function = ArrayOps.GetScalar<FSharpFunc<Transact<FSharpMap<string, object>>, Eventive<bool>>>(deferred);
@@ -461,18 +461,18 @@ namespace QualetoInterop
         }
 
         [System.Serializable]
-        internal sealed class ConstantOutcome2 : FSharpFunc<Run, Outcome<bool>>
+        internal sealed class ConstantOutcome2 : FSharpFunc<Run, Cell<bool>>
         {
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public Outcome<bool> Result;
+            public Cell<bool> Result;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ConstantOutcome2(Outcome<bool> result)
+            internal ConstantOutcome2(Cell<bool> result)
             {
                 Result = result;
             }
 
-            public override Outcome<bool> Invoke(Run run)
+            public override Cell<bool> Invoke(Run run)
             {
                 return Result;
             }
@@ -481,12 +481,12 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class TupleEventive : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> Body;
             public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal TupleEventive(Simulation<Outcome<bool>> simulation, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> body, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair)
+            internal TupleEventive(Simulation<Cell<bool>> simulation, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> body, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair)
             {
                 Simulation = simulation;
                 Body = body;
@@ -505,11 +505,11 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class TupleEventBindAlt : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> Body;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal TupleEventBindAlt(Simulation<Outcome<bool>> simulation, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> body)
+            internal TupleEventBindAlt(Simulation<Cell<bool>> simulation, FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>>, Eventive<bool>> body)
             {
                 Simulation = simulation;
                 Body = body;
@@ -524,13 +524,13 @@ namespace QualetoInterop
         [System.Serializable]
         internal sealed class ConditionalTupleEventive : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Simulation;
+            public Simulation<Cell<bool>> Simulation;
             public Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> Pair;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public Eventive<bool> Eventive;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ConditionalTupleEventive(Simulation<Outcome<bool>> simulation, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<bool> eventive)
+            internal ConditionalTupleEventive(Simulation<Cell<bool>> simulation, Tuple<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> pair, Eventive<bool> eventive)
             {
                 Simulation = simulation;
                 Pair = pair;
@@ -549,7 +549,7 @@ namespace QualetoInterop
                 {
                     // As in the single-transaction case, the simulation runs only on the false
                     // branch and at the current point.
-                    Eventive<Outcome<bool>> outcome = new Eventive<Outcome<bool>>(new BoolSimulationRunner(Simulation));
+                    Eventive<Cell<bool>> outcome = new Eventive<Cell<bool>>(new BoolSimulationRunner(Simulation));
                     next = new Eventive<bool>(new EventiveBranchPredicate(Pair, outcome));
                 }
                 result = next;

@@ -309,6 +309,18 @@ public static partial class MapStoreOps
 			FallbackMapper = aa;
 			LazyResult = ab;
 		}
+		/// <summary>
+		/// Registers every key of the sequence, each bound to the registry that is being built.
+		/// </summary>
+		public override FSharpMap<T0, Simulation<Expression>> Invoke(Unit x)
+		{
+			FSharpRef<FSharpMap<T0, Simulation<Expression>>> map = new FSharpRef<FSharpMap<T0, Simulation<Expression>>>(MapModule.Empty<T0, Simulation<Expression>>());
+			foreach (T0 key in Sequence)
+			{
+				Signal2<T0>.Register(key, LazyResult, KeyMapper, LookupMapper, FallbackMapper, map);
+			}
+			return map.contents;
+		}
 	}
 
 	[Serializable]
@@ -367,6 +379,19 @@ public static partial class MapStoreOps
 			Sequence = x;
 			TargetValue = y;
 			MapRef = z;
+		}
+		/// <summary>
+		/// Computes the value of every key in this run, in the order of the sequence, and stores
+		/// it under its key.
+		/// </summary>
+		public override Unit Invoke(Run x)
+		{
+			foreach (T0 key in Sequence)
+			{
+				Simulation<Unit> store = new Simulation<Unit>(new StoreValueAction<T0>(MapRef, key, TargetValue.Item(key)));
+				store.Invoke.Invoke(x);
+			}
+			return null;
 		}
 	}
 

@@ -8,7 +8,7 @@ namespace QualetoInterop
 {
     public static partial class ClosureFactory
     {
-        internal sealed partial class BlockEventiveProc<TArg, TResult> : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<TResult>, Point>, Unit>
+        internal sealed partial class BlockEventiveProc<T0, TResult> : FSharpFunc<Tuple<Transact<FSharpMap<string, object>>, ProcId, ContParams<TResult>, Point>, Unit>
         {
             /// <summary>
             /// Runs the wrapped eventive computation as a process step for one transact. A pending
@@ -34,7 +34,7 @@ namespace QualetoInterop
                 {
                     // The process is built anew on each call, so it always sees the transact
                     // passed in now and not one captured earlier.
-                    Proc<TResult> process = ClosureFactory.RunBlockEventive<TArg, TResult>(this.EventiveFunction, this.Block, transact);
+                    Proc<TResult> process = ClosureFactory.RunBlockEventive<T0, TResult>(this.EventiveFunction, this.Block, transact);
                     return process.Invoke.Invoke(new Tuple<ProcId, ContParams<TResult>, Point>(processId, continuation, point));
                 }
             }
@@ -516,9 +516,9 @@ namespace QualetoInterop
         }
 
         [Serializable]
-        internal sealed partial class ConstantPointFunc3<TValue> : FSharpFunc<Point, TValue>
+        internal sealed partial class ConstantPointFunc3<T0> : FSharpFunc<Point, T0>
         {
-            public TValue Value;
+            public T0 Value;
         }
     }
 }

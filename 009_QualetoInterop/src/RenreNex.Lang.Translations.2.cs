@@ -398,7 +398,7 @@ namespace QualetoInterop
     }
     
     [global::System.Serializable()]
-    internal sealed class RunResultMapper : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,BlockHolder>
+    internal sealed class RunResultMapper : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,ProcessRef>
     {
       
       [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -409,7 +409,7 @@ namespace QualetoInterop
       /// Wraps a numeric value as a block holder using the shared conversion, so all three mappers
       /// give the same result for the same input.
       /// </summary>
-      public override BlockHolder Invoke(NumericValue value) {
+      public override ProcessRef Invoke(NumericValue value) {
         return global::QualetoInterop.Arithmetic.ToBlockHolder(value);
       }
       
@@ -420,14 +420,14 @@ namespace QualetoInterop
     }
     
     [global::System.Serializable()]
-    internal sealed class RunResultMapperAlt : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,BlockHolder>
+    internal sealed class RunResultMapperAlt : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,ProcessRef>
     {
       
       [global::System.Diagnostics.DebuggerNonUserCode()]
       internal RunResultMapperAlt() {
       }
       
-      public override BlockHolder Invoke(NumericValue value) {
+      public override ProcessRef Invoke(NumericValue value) {
         return global::QualetoInterop.Arithmetic.ToBlockHolder(value);
       }
       
@@ -438,14 +438,14 @@ namespace QualetoInterop
     }
     
     [global::System.Serializable()]
-    internal sealed class RunResultMapperSecond : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,BlockHolder>
+    internal sealed class RunResultMapperSecond : global::Microsoft.FSharp.Core.FSharpFunc<NumericValue,ProcessRef>
     {
       
       [global::System.Diagnostics.DebuggerNonUserCode()]
       internal RunResultMapperSecond() {
       }
       
-      public override BlockHolder Invoke(NumericValue value) {
+      public override ProcessRef Invoke(NumericValue value) {
         return global::QualetoInterop.Arithmetic.ToBlockHolder(value);
       }
       

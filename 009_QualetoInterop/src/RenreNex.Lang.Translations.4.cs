@@ -20,6 +20,15 @@ namespace QualetoInterop
                 this.ProcessId = processId;
                 this.Parameters = parameters;
             }
+
+            /// <summary>
+            /// The result of the wrapped unit process is replaced by the payload, with which the outer
+            /// process goes on.
+            /// </summary>
+            public override Unit Invoke(Unit unit, Point point)
+            {
+                return FSharpFunc<Transact<T0>, Point>.InvokeFast<Unit>(this.Parameters.Cont, this.Payload, point);
+            }
         }
 
         [Serializable]
@@ -320,7 +329,7 @@ namespace QualetoInterop
                 {
                     // The target's exit block is the fallback for a transaction that does not
                     // finish the inner block within the time limit.
-                    Deferred<Block<Transact<FSharpMap<string, object>>, Unit>> deferredExit =
+                    Boxed<Block<Transact<FSharpMap<string, object>>, Unit>> deferredExit =
                         target.ExitBlock;
                     Block<Transact<FSharpMap<string, object>>, Transact<FSharpMap<string, object>>> innerBlock =
                         ArrayOps.GetScalar(this.Owner.InnerBlock);

@@ -13,13 +13,13 @@ namespace QualetoInterop
         /// <summary>
         /// Runs the block built from the outcome as a process for the stored transact.
         /// </summary>
-        internal sealed partial class BlockRunProcess : OptimizedClosures.FSharpFunc<Outcome<bool>, Point, Unit>
+        internal sealed partial class BlockRunProcess : OptimizedClosures.FSharpFunc<Cell<bool>, Point, Unit>
         {
             /// <summary>
             /// Runs as the continuation of ProcessStepWrapper, so the outcome is the value the
             /// process body produced at this point.
             /// </summary>
-            public override Unit Invoke(Outcome<bool> outcome, Point point)
+            public override Unit Invoke(Cell<bool> outcome, Point point)
             {
                 Proc<bool> process = null;
                 Exception error = null;
@@ -28,7 +28,7 @@ namespace QualetoInterop
                 // error continuation a second time.
                 try
                 {
-                    Deferred<Block<TransactMap, bool>> deferred = ClosureFactory.ToBlock<bool>(outcome);
+                    Boxed<Block<TransactMap, bool>> deferred = ClosureFactory.ToBlock<bool>(outcome);
                     Block<TransactMap, bool> block = ArrayOps.GetScalar<Block<TransactMap, bool>>(deferred);
                     Proc<bool> run = BlockModule.Run<TransactMap, bool>(Input, block);
                     process = new Proc<bool>(new ProcessCallbackWrapper(run));
@@ -56,9 +56,9 @@ namespace QualetoInterop
         internal sealed class ProcessStepWrapper : FSharpFunc<ProcArgs, Unit>
         {
             public TransactMap TransactState;
-            public Proc<Outcome<bool>> ProcessBody;
+            public Proc<Cell<bool>> ProcessBody;
 
-            internal ProcessStepWrapper(TransactMap transactState, Proc<Outcome<bool>> processBody)
+            internal ProcessStepWrapper(TransactMap transactState, Proc<Cell<bool>> processBody)
             {
                 TransactState = transactState;
                 ProcessBody = processBody;
@@ -83,10 +83,10 @@ namespace QualetoInterop
                 }
                 // The rest of the work is set up before the body runs: its outcome goes to
                 // BlockRunProcess, which builds and runs the block for this transact.
-                FSharpFunc<Outcome<bool>, FSharpFunc<Point, Unit>> next = new BlockRunProcess(TransactState, procId, cont);
+                FSharpFunc<Cell<bool>, FSharpFunc<Point, Unit>> next = new BlockRunProcess(TransactState, procId, cont);
                 // Reusing cont.Aux keeps the cancel and error continuations and the process id
                 // shared with the caller.
-                ContParams<Outcome<bool>> nextCont = new ContParams<Outcome<bool>>(next, cont.Aux);
+                ContParams<Cell<bool>> nextCont = new ContParams<Cell<bool>>(next, cont.Aux);
                 return ProcessBody.Invoke.Invoke(Tuple.Create(procId, nextCont, point));
             }
         }
@@ -229,11 +229,11 @@ namespace QualetoInterop
         /// <summary>
         /// Returns the stored outcome for any run.
         /// </summary>
-        internal sealed class BlockRun : FSharpFunc<Run, Outcome<bool>>
+        internal sealed class BlockRun : FSharpFunc<Run, Cell<bool>>
         {
-            public Outcome<bool> Result;
+            public Cell<bool> Result;
 
-            internal BlockRun(Outcome<bool> result)
+            internal BlockRun(Cell<bool> result)
             {
                 Result = result;
             }
@@ -241,7 +241,7 @@ namespace QualetoInterop
             /// <summary>
             /// The run is ignored: every run gets the same stored outcome object.
             /// </summary>
-            public override Outcome<bool> Invoke(Run run)
+            public override Cell<bool> Invoke(Run run)
             {
                 return Result;
             }
@@ -252,11 +252,11 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class SimulationBindStep : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public FSharpFunc<TransactMap, Eventive<bool>> EventFactory;
             public TransactMap TransactInput;
 
-            internal SimulationBindStep(Simulation<Outcome<bool>> model, FSharpFunc<TransactMap, Eventive<bool>> eventFactory, TransactMap transactInput)
+            internal SimulationBindStep(Simulation<Cell<bool>> model, FSharpFunc<TransactMap, Eventive<bool>> eventFactory, TransactMap transactInput)
             {
                 Model = model;
                 EventFactory = eventFactory;
@@ -282,10 +282,10 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class EventiveBind : FSharpFunc<TransactMap, Eventive<bool>>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public FSharpFunc<TransactMap, Eventive<bool>> EventFactory;
 
-            internal EventiveBind(Simulation<Outcome<bool>> model, FSharpFunc<TransactMap, Eventive<bool>> eventFactory)
+            internal EventiveBind(Simulation<Cell<bool>> model, FSharpFunc<TransactMap, Eventive<bool>> eventFactory)
             {
                 Model = model;
                 EventFactory = eventFactory;
@@ -306,11 +306,11 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class ConditionalEventBranch : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public TransactMap TransactInput;
             public Eventive<bool> Condition;
 
-            internal ConditionalEventBranch(Simulation<Outcome<bool>> model, TransactMap transactInput, Eventive<bool> condition)
+            internal ConditionalEventBranch(Simulation<Cell<bool>> model, TransactMap transactInput, Eventive<bool> condition)
             {
                 Model = model;
                 TransactInput = transactInput;
@@ -327,7 +327,7 @@ namespace QualetoInterop
                 {
                     // The model runs inside the run of the current point rather than a new
                     // simulation run.
-                    Eventive<Outcome<bool>> outcome = new Eventive<Outcome<bool>>(new SimulationRunResult(Model));
+                    Eventive<Cell<bool>> outcome = new Eventive<Cell<bool>>(new SimulationRunResult(Model));
                     next = new Eventive<bool>(new TransactBindEventStep(TransactInput, outcome));
                 }
                 else
@@ -342,16 +342,16 @@ namespace QualetoInterop
         /// <summary>
         /// Runs the model within the run of the current point.
         /// </summary>
-        internal sealed class SimulationRunResult : FSharpFunc<Point, Outcome<bool>>
+        internal sealed class SimulationRunResult : FSharpFunc<Point, Cell<bool>>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
 
-            internal SimulationRunResult(Simulation<Outcome<bool>> model)
+            internal SimulationRunResult(Simulation<Cell<bool>> model)
             {
                 Model = model;
             }
 
-            public override Outcome<bool> Invoke(Point point)
+            public override Cell<bool> Invoke(Point point)
             {
                 // Passes point.Run, so the model shares the run's specs and state with the calling
                 // event.
@@ -365,9 +365,9 @@ namespace QualetoInterop
         internal sealed class TransactBindEventStep : FSharpFunc<Point, bool>
         {
             public TransactMap TransactInput;
-            public Eventive<Outcome<bool>> SourceEvent;
+            public Eventive<Cell<bool>> SourceEvent;
 
-            internal TransactBindEventStep(TransactMap transactInput, Eventive<Outcome<bool>> sourceEvent)
+            internal TransactBindEventStep(TransactMap transactInput, Eventive<Cell<bool>> sourceEvent)
             {
                 TransactInput = transactInput;
                 SourceEvent = sourceEvent;
@@ -379,10 +379,10 @@ namespace QualetoInterop
             /// </summary>
             public override bool Invoke(Point point)
             {
-                Outcome<bool> outcome = SourceEvent.Invoke.Invoke(point);
+                Cell<bool> outcome = SourceEvent.Invoke.Invoke(point);
                 // ToExpression and GetScalar must give a single function; the result is applied to
                 // the transact at the same point.
-                Deferred<FSharpFunc<TransactMap, Eventive<bool>>> deferred = ClosureFactory.ToExpression<bool>(outcome);
+                Boxed<FSharpFunc<TransactMap, Eventive<bool>>> deferred = ClosureFactory.ToExpression<bool>(outcome);
                 FSharpFunc<TransactMap, Eventive<bool>> factory = ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<bool>>>(deferred);
                 Eventive<bool> result = factory.Invoke(TransactInput);
                 // The result is evaluated through EventiveValueIdentity, which gives the same
@@ -457,11 +457,11 @@ namespace QualetoInterop
         /// <summary>
         /// Returns the stored outcome for any run.
         /// </summary>
-        internal sealed class ConstantRunValue2 : FSharpFunc<Run, Outcome<bool>>
+        internal sealed class ConstantRunValue2 : FSharpFunc<Run, Cell<bool>>
         {
-            public Outcome<bool> Result;
+            public Cell<bool> Result;
 
-            internal ConstantRunValue2(Outcome<bool> result)
+            internal ConstantRunValue2(Cell<bool> result)
             {
                 Result = result;
             }
@@ -469,7 +469,7 @@ namespace QualetoInterop
             /// <summary>
             /// The run is ignored: every run gets the same stored outcome object.
             /// </summary>
-            public override Outcome<bool> Invoke(Run run)
+            public override Cell<bool> Invoke(Run run)
             {
                 return Result;
             }
@@ -480,11 +480,11 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class TupleEventBinder : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public FSharpFunc<TransactPair, Eventive<bool>> EventFactory;
             public TransactPair TuplePair;
 
-            internal TupleEventBinder(Simulation<Outcome<bool>> model, FSharpFunc<TransactPair, Eventive<bool>> eventFactory, TransactPair tuplePair)
+            internal TupleEventBinder(Simulation<Cell<bool>> model, FSharpFunc<TransactPair, Eventive<bool>> eventFactory, TransactPair tuplePair)
             {
                 Model = model;
                 EventFactory = eventFactory;
@@ -508,10 +508,10 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class TupleEventBind : FSharpFunc<TransactPair, Eventive<bool>>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public FSharpFunc<TransactPair, Eventive<bool>> EventFactory;
 
-            internal TupleEventBind(Simulation<Outcome<bool>> model, FSharpFunc<TransactPair, Eventive<bool>> eventFactory)
+            internal TupleEventBind(Simulation<Cell<bool>> model, FSharpFunc<TransactPair, Eventive<bool>> eventFactory)
             {
                 Model = model;
                 EventFactory = eventFactory;
@@ -532,11 +532,11 @@ namespace QualetoInterop
         /// </summary>
         internal sealed class TupleConditionalEventBranch : FSharpFunc<Point, bool>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
             public TransactPair TuplePair;
             public Eventive<bool> Condition;
 
-            internal TupleConditionalEventBranch(Simulation<Outcome<bool>> model, TransactPair tuplePair, Eventive<bool> condition)
+            internal TupleConditionalEventBranch(Simulation<Cell<bool>> model, TransactPair tuplePair, Eventive<bool> condition)
             {
                 Model = model;
                 TuplePair = tuplePair;
@@ -553,7 +553,7 @@ namespace QualetoInterop
                 {
                     // The model is run within the current point's run, as in the single-transact
                     // branch.
-                    Eventive<Outcome<bool>> outcome = new Eventive<Outcome<bool>>(new PointRunResult(Model));
+                    Eventive<Cell<bool>> outcome = new Eventive<Cell<bool>>(new PointRunResult(Model));
                     next = new Eventive<bool>(new DynamicAndThen(TuplePair, outcome));
                 }
                 else
@@ -567,16 +567,16 @@ namespace QualetoInterop
         /// <summary>
         /// Runs the model within the run of the current point.
         /// </summary>
-        internal sealed class PointRunResult : FSharpFunc<Point, Outcome<bool>>
+        internal sealed class PointRunResult : FSharpFunc<Point, Cell<bool>>
         {
-            public Simulation<Outcome<bool>> Model;
+            public Simulation<Cell<bool>> Model;
 
-            internal PointRunResult(Simulation<Outcome<bool>> model)
+            internal PointRunResult(Simulation<Cell<bool>> model)
             {
                 Model = model;
             }
 
-            public override Outcome<bool> Invoke(Point point)
+            public override Cell<bool> Invoke(Point point)
             {
                 // Passes point.Run, so the model shares the current run rather than starting a new
                 // one.
@@ -594,9 +594,9 @@ namespace QualetoInterop
             /// pair as a whole.
             /// </summary>
             public TransactPair Pair;
-            public Eventive<Outcome<bool>> Source;
+            public Eventive<Cell<bool>> Source;
 
-            internal DynamicAndThen(TransactPair pair, Eventive<Outcome<bool>> source)
+            internal DynamicAndThen(TransactPair pair, Eventive<Cell<bool>> source)
             {
                 Pair = pair;
                 Source = source;

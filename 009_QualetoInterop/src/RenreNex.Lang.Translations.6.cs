@@ -113,6 +113,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Run run)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array3Loop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(run);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -190,6 +199,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Run run)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array2Loop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(run);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -213,6 +231,15 @@ public static partial class ClosureFactory2
             this.Accumulator = accumulator;
             this.Flag = flag;
             this.Items = items;
+        }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Run run)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array1Loop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(run);
+            }
+            return null;
         }
     }
 
@@ -238,6 +265,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Run run)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new SimulationLoop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(run);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -260,6 +296,14 @@ public static partial class ClosureFactory2
             this.Accumulator = accumulator;
             this.Flag = flag;
             this.Items = items;
+        }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Run run)
+        {
+            foreach (var item in this.Items)
+            {
+                new SimulationThenApply<T0>(this.Combiner, this.Accumulator, this.Flag, item).Invoke(run);
+            }
+            return null;
         }
     }
 
@@ -420,6 +464,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array3DynamicsLoop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(point);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -497,6 +550,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array2DynamicsLoop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(point);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -520,6 +582,15 @@ public static partial class ClosureFactory2
             this.Accumulator = accumulator;
             this.Flag = flag;
             this.Items = items;
+        }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new Array1DynamicsLoop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(point);
+            }
+            return null;
         }
     }
 
@@ -545,6 +616,15 @@ public static partial class ClosureFactory2
             this.Flag = flag;
             this.Items = items;
         }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+        {
+            // The arrays are gone through in order, each one level deeper, on the same accumulator.
+            foreach (var item in this.Items)
+            {
+                new DynamicsLoop<T0>(this.Combiner, this.Accumulator, this.Flag, item.Array).Invoke(point);
+            }
+            return null;
+        }
     }
 
     /// <summary>
@@ -567,6 +647,14 @@ public static partial class ClosureFactory2
             this.Accumulator = accumulator;
             this.Flag = flag;
             this.Items = items;
+        }
+        public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+        {
+            foreach (var item in this.Items)
+            {
+                new DynamicsThenApply<T0>(this.Combiner, this.Accumulator, this.Flag, item).Invoke(point);
+            }
+            return null;
         }
     }
 

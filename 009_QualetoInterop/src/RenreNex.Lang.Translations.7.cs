@@ -7,6 +7,22 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Proc = proc;
             }
+            /// <summary>
+            /// Runs the process and folds its result into the reference before going on.
+            /// </summary>
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.Unit>, global::Simulation.Qualeto.Point> args) {
+                global::Simulation.Qualeto.ProcId id = args.Item1;
+                global::Simulation.Qualeto.ContParams<global::Microsoft.FSharp.Core.Unit> cont = args.Item2;
+                if (cont.Aux.Id.CancellationActivated) {
+                    cont.Aux.Id.DeactivateCancellation();
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cont.Aux.CCont, null, args.Item3);
+                }
+                global::Simulation.Qualeto.ContParams<TItem> next = new global::Simulation.Qualeto.ContParams<TItem>(global::Microsoft.FSharp.Core.FuncConvert.FromFunc<TItem, global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>((item, point) => {
+                    this.Ref.contents = global::Microsoft.FSharp.Core.FSharpFunc<TState, TItem>.InvokeFast(this.Bind, this.Ref.contents, item);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cont.Cont, null, point);
+                }), cont.Aux);
+                return this.Proc.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<TItem>, global::Simulation.Qualeto.Point>(id, next, args.Item3));
+            }
         }
         /// <summary>
         /// These closures are marked Serializable, so every field type must be serializable too if
@@ -62,6 +78,11 @@ namespace QualetoInterop {
                 this.Steps = steps;
                 this.Transact = transact;
             }
+            public override TState Invoke(global::Simulation.Qualeto.Point point) {
+                global::Microsoft.FSharp.Core.FSharpRef<TState> reference = new global::Microsoft.FSharp.Core.FSharpRef<TState>(this.Seed);
+                new TransactArrayStep4Ref<TState, TItem>(this.Bind, this.Transact, reference, this.Steps.Array).Invoke(point);
+                return reference.contents;
+            }
         }
         [System.Serializable]
         internal sealed partial class TransactArrayStep4Ref<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -76,6 +97,12 @@ namespace QualetoInterop {
                 this.Transact = transact;
                 this.Ref = reference;
                 this.Steps = steps;
+            }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TransactArrayStep3<TState, TItem>(this.Bind, this.Transact, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
             }
         }
         [System.Serializable]
@@ -134,6 +161,12 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Steps = steps;
             }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TransactArrayStep2<TState, TItem>(this.Bind, this.Transact, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
+            }
         }
         [System.Serializable]
         internal sealed partial class TransactArrayStep2<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -148,6 +181,12 @@ namespace QualetoInterop {
                 this.Transact = transact;
                 this.Ref = reference;
                 this.Steps = steps;
+            }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TransactArrayStep1<TState, TItem>(this.Bind, this.Transact, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
             }
         }
         [System.Serializable]
@@ -164,6 +203,12 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Steps = steps;
             }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TransactEnumerableStep<TState, TItem>(this.Bind, this.Transact, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
+            }
         }
         [System.Serializable]
         internal sealed partial class TransactEnumerableStep<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -179,6 +224,12 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Steps = steps;
             }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var step in this.Steps) {
+                    new ProcRefEventiveBind<TState, TItem>(this.Bind, this.Ref, step.Invoke(this.Transact)).Invoke(point);
+                }
+                return null;
+            }
         }
         [System.Serializable]
         internal sealed partial class ProcRefEventiveBind<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -191,6 +242,11 @@ namespace QualetoInterop {
                 this.Bind = bind;
                 this.Ref = reference;
                 this.Next = next;
+            }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                TItem item = this.Next.Invoke.Invoke(point);
+                this.Ref.contents = global::Microsoft.FSharp.Core.FSharpFunc<TState, TItem>.InvokeFast(this.Bind, this.Ref.contents, item);
+                return null;
             }
         }
         [System.Serializable]
@@ -224,6 +280,11 @@ namespace QualetoInterop {
                 this.Steps = steps;
                 this.Pair = pair;
             }
+            public override TState Invoke(global::Simulation.Qualeto.Point point) {
+                global::Microsoft.FSharp.Core.FSharpRef<TState> reference = new global::Microsoft.FSharp.Core.FSharpRef<TState>(this.Seed);
+                new TuplePairArrayStep4<TState, TItem>(this.Bind, this.Pair, reference, this.Steps.Array).Invoke(point);
+                return reference.contents;
+            }
         }
         [System.Serializable]
         internal sealed partial class TuplePairArrayStep4<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -238,6 +299,12 @@ namespace QualetoInterop {
                 this.Pair = pair;
                 this.Ref = reference;
                 this.Steps = steps;
+            }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TuplePairArrayStep3<TState, TItem>(this.Bind, this.Pair, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
             }
         }
         [System.Serializable]
@@ -291,6 +358,12 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Steps = steps;
             }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TuplePairArrayStep2<TState, TItem>(this.Bind, this.Pair, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
+            }
         }
         [System.Serializable]
         internal sealed partial class TuplePairArrayStep2<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -306,6 +379,12 @@ namespace QualetoInterop {
                 this.Ref = reference;
                 this.Steps = steps;
             }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new TuplePairArrayStep1<TState, TItem>(this.Bind, this.Pair, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
+            }
         }
         [System.Serializable]
         internal sealed partial class TuplePairArrayStep1<TState, TItem> : Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit> {
@@ -320,6 +399,12 @@ namespace QualetoInterop {
                 this.Pair = pair;
                 this.Ref = reference;
                 this.Steps = steps;
+            }
+            public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point) {
+                foreach (var item in this.Steps) {
+                    new ArrivalSequenceClosure<TState, TItem>(this.Bind, this.Pair, this.Ref, item.Array).Invoke(point);
+                }
+                return null;
             }
         }
     }

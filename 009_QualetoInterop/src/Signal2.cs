@@ -27,6 +27,36 @@ public class Signal2<T0>
 
     internal FSharpFunc<T0, IEnumerable<T0>> ExpandRule;
 
+    /// <summary>
+    /// The registry over the lazily built map, with the rules that say for every key how its
+    /// simulation is made (dependencyRule), which keys depend on it (expandRule), and which key
+    /// it is linked to and which comes next (linkRule, nextRule), in the order in which
+    /// MapStoreOps.LazyMapFactory and SimulationCatalog.LazyStateThunk pass them.
+    /// </summary>
+    internal Signal2(Lazy<FSharpMap<T0, Simulation<Expression>>> entries, FSharpFunc<T0, ISimulationFactory<T0>> dependencyRule,
+        FSharpFunc<T0, IEnumerable<T0>> expandRule, FSharpFunc<T0, FSharpOption<T0>> linkRule, FSharpFunc<T0, FSharpOption<T0>> nextRule)
+    {
+        this.entries = entries;
+        this.DependencyRule = dependencyRule;
+        this.ExpandRule = expandRule;
+        this.LinkRule = linkRule;
+        this.NextRule = nextRule;
+    }
+
+    // The names under which SimulationCatalog reads the rules back.
+    internal FSharpFunc<T0, ISimulationFactory<T0>> abq => DependencyRule;
+
+    internal FSharpFunc<T0, IEnumerable<T0>> abt => ExpandRule;
+
+    internal FSharpFunc<T0, FSharpOption<T0>> a => LinkRule;
+
+    internal FSharpFunc<T0, FSharpOption<T0>> abr => NextRule;
+
+    /// <summary>
+    /// The registry with the key bound to the simulation; the same as Add2.
+    /// </summary>
+    public Signal2<T0> A(T0 key, Simulation<Expression> simulation) => Add2(key, simulation);
+
     [SpecialName]
     public Lazy<FSharpMap<T0, Simulation<Expression>>> Entries()
     {

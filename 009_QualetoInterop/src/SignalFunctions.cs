@@ -14,10 +14,10 @@ namespace QualetoInterop;
 public static class SignalFunctions
 {
     /// Get the underlying array of signals.
-    public static Deferred<SignalData> GetSignal(SignalHolder signal) => signal.Value;
+    public static Boxed<SignalData> GetSignal(AwaitSignal signal) => signal.Signal;
 
     /// Combine the specified signals into one array of the given dimension.
-    public static SignalHolder MergeArray(int count, SignalHolder[] signals)
+    public static AwaitSignal MergeArray(int count, AwaitSignal[] signals)
     {
         // An empty input is rejected before combining, so ArrayOps.CombineAll never sees zero
         // elements.
@@ -25,58 +25,58 @@ public static class SignalFunctions
         {
             throw new DefinitionError("The array has zero length.");
         }
-        Deferred<SignalData>[] sources = signals.Select(s => s.Value).ToArray();
-        return SignalHolder.Create(ArrayOps.CombineAll(count, sources));
+        Boxed<SignalData>[] sources = signals.Select(s => s.Signal).ToArray();
+        return AwaitSignal.Create(ArrayOps.CombineAll(count, sources));
     }
 
     /// Take the element with the specified index.
-    public static SignalHolder Take(SignalHolder signal, int index) =>
-        SignalHolder.Create(ArrayOps.GetElement(signal.Value, index));
+    public static AwaitSignal Take(AwaitSignal signal, int index) =>
+        AwaitSignal.Create(ArrayOps.GetElement(signal.Signal, index));
 
     /// Get the start indices of the array.
-    public static Outcome<int> Peek(SignalHolder signal) =>
-        Outcome<int>.Create(ArrayOps.GetStartIndices(signal.Value));
+    public static Cell<int> Peek(AwaitSignal signal) =>
+        Cell<int>.Create(ArrayOps.GetStartIndices(signal.Signal));
 
     /// Get the start index of the array in the specified dimension.
-    public static Outcome<int> PeekN(SignalHolder signal, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetStartIndexAt(signal.Value, dimension));
+    public static Cell<int> PeekN(AwaitSignal signal, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetStartIndexAt(signal.Signal, dimension));
 
     /// Get the end indices of the array.
-    public static Outcome<int> Drop(SignalHolder signal) =>
-        Outcome<int>.Create(ArrayOps.GetEndIndices(signal.Value));
+    public static Cell<int> Drop(AwaitSignal signal) =>
+        Cell<int>.Create(ArrayOps.GetEndIndices(signal.Signal));
 
     /// Get the end index of the array in the specified dimension.
-    public static Outcome<int> DropN(SignalHolder signal, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetEndIndexAt(signal.Value, dimension));
+    public static Cell<int> DropN(AwaitSignal signal, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetEndIndexAt(signal.Signal, dimension));
 
     /// Get the lower bounds of the array.
-    public static Outcome<int> Last(SignalHolder signal) =>
-        Outcome<int>.Create(ArrayOps.GetLowerBounds(signal.Value));
+    public static Cell<int> Last(AwaitSignal signal) =>
+        Cell<int>.Create(ArrayOps.GetLowerBounds(signal.Signal));
 
     /// Get the lower bound of the array in the specified dimension.
-    public static Outcome<int> LastN(SignalHolder signal, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetLowerBoundAt(signal.Value, dimension));
+    public static Cell<int> LastN(AwaitSignal signal, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetLowerBoundAt(signal.Signal, dimension));
 
     /// Get the number of dimensions of the array.
-    public static int Count(SignalHolder signal) => ArrayOps.GetCount(signal.Value);
+    public static int Count(AwaitSignal signal) => ArrayOps.GetCount(signal.Signal);
 
     /// A signal that never fires.
-    public static SignalHolder Empty() =>
-        SignalHolder.Create(Deferred<SignalData>.Create(SignalModule.Empty<Arrival<FSharpMap<string, object>>>()));
+    public static AwaitSignal Empty() =>
+        AwaitSignal.Create(Boxed<SignalData>.Create(SignalModule.Empty<Arrival<FSharpMap<string, object>>>()));
 
     /// Merge two scalar signals.
-    public static SignalHolder Merge(SignalHolder x, SignalHolder y)
+    public static AwaitSignal Merge(AwaitSignal x, AwaitSignal y)
     {
         // Both inputs must be scalar signals; GetScalar is applied to each before
         // SignalModule.Merge joins them into one signal.
-        SignalData first = ArrayOps.GetScalar(x.Value);
-        SignalData second = ArrayOps.GetScalar(y.Value);
-        return SignalHolder.Create(Deferred<SignalData>.Create(SignalModule.Merge(first, second)));
+        SignalData first = ArrayOps.GetScalar(x.Signal);
+        SignalData second = ArrayOps.GetScalar(y.Signal);
+        return AwaitSignal.Create(Boxed<SignalData>.Create(SignalModule.Merge(first, second)));
     }
 
     /// A signal fired with exponential delays whose mean is given by the specified dynamics.
-    public static SignalHolder FromDynamics(Dynamics<double> mean) =>
-        SignalHolder.Create(Deferred<SignalData>.Create(
+    public static AwaitSignal FromDynamics(Dynamics<double> mean) =>
+        AwaitSignal.Create(Boxed<SignalData>.Create(
             (SignalData)SignalExtraModule.RandomExponentialMapC(new Eventive<double>(new DynamicsInvoker(mean)))));
 
     /// <summary>
@@ -84,13 +84,13 @@ public static class SignalFunctions
     /// result of the previous one. When start equals the array length the signal comes back
     /// unchanged.
     /// </summary>
-    internal static SignalHolder Chain(int[] indices, int start, SignalHolder signal)
+    internal static AwaitSignal Chain(int[] indices, int start, AwaitSignal signal)
     {
         // The loop tests with != rather than <, so a start greater than indices.Length never meets
         // the exit condition and keeps indexing past the end of the array.
         for (int i = start; i != indices.Length; i++)
         {
-            signal = SignalHolder.Create(ArrayOps.GetElement(signal.Value, indices[i]));
+            signal = AwaitSignal.Create(ArrayOps.GetElement(signal.Signal, indices[i]));
         }
         return signal;
     }

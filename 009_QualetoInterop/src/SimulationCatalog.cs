@@ -44,7 +44,7 @@ namespace QualetoInterop
     /// </summary>
     [global::Microsoft.FSharp.Core.CompiledName("Time")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression TimeResult = Expression.A(Arithmetic.A);
+    internal static readonly Expression TimeResult = Expression.A(Arithmetic.Time);
     [global::Microsoft.FSharp.Core.CompiledName("StartTime")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal static readonly Expression StartTimeResult = Expression.A(Arithmetic.StartTime);
@@ -79,6 +79,15 @@ namespace QualetoInterop
       public FSharpSet<T> Keys;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public Lazy<Signal2<T>> LazyState;
+
+      /// <summary>
+      /// The name under which Signal2.Add2 sets the thunk's own Lazy once it exists.
+      /// </summary>
+      internal Lazy<Signal2<T>> cos
+      {
+        get => this.LazyState;
+        set => this.LazyState = value;
+      }
 
       [DebuggerNonUserCode]
       internal LazyStateThunk(Signal2<T> source, T value, Simulation<Expression> simulation, FSharpSet<T> keys, Lazy<Signal2<T>> lazyState)
@@ -119,6 +128,23 @@ namespace QualetoInterop
         this.Simulation = simulation;
         this.Keys = keys;
         this.LazyMap = lazyMap;
+      }
+      /// <summary>
+      /// The map of the source with the key bound to the new simulation. Every other key that
+      /// depends on it is registered again, so that it reads the new registry.
+      /// </summary>
+      public override FSharpMap<T, Simulation<Expression>> Invoke(Unit unit)
+      {
+        FSharpRef<FSharpMap<T, Simulation<Expression>>> map = new FSharpRef<FSharpMap<T, Simulation<Expression>>>(this.Source.Entries().Value);
+        foreach (T key in this.Keys)
+        {
+          if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(key, this.Value))
+          {
+            Signal2<T>.Register(key, this.LazyMap, this.Source.abq, this.Source.a, this.Source.abr, map);
+          }
+        }
+        map.contents = map.contents.Add(this.Value, SimulationModule.Memo(this.Simulation));
+        return map.contents;
       }
     }
 

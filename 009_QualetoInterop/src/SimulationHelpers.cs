@@ -25,7 +25,7 @@ namespace QualetoInterop
     {
       // Case numbers 0 to 4 name scalar and Array1 to Array4; any other number is treated as
       // Array5.
-      switch (left.A)
+      switch (left.Tag)
       {
         case 0:
           return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
@@ -48,7 +48,7 @@ namespace QualetoInterop
     /// </summary>
     internal static int CompareValuesWith<T>(IComparer comparer, Boxed<T> left, Boxed<T> right, Unit unit)
     {
-      switch (left.A)
+      switch (left.Tag)
       {
         case 0:
           return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
@@ -73,7 +73,7 @@ namespace QualetoInterop
     internal static int HashValue<T>(IEqualityComparer comparer, Boxed<T> value, Unit unit)
     {
       int tag = 0;
-      switch (value.A)
+      switch (value.Tag)
       {
         case 0:
           tag = 0;
@@ -111,7 +111,7 @@ namespace QualetoInterop
     /// </summary>
     internal static bool EqualValuesWith<T>(Boxed<T> left, Boxed<T> right, IEqualityComparer comparer, Unit unit)
     {
-      switch (left.A)
+      switch (left.Tag)
       {
         case 0:
           return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
@@ -134,9 +134,9 @@ namespace QualetoInterop
     /// </summary>
     internal static bool EqualValues<T>(Boxed<T> left, Boxed<T> right, Unit unit)
     {
-      if (right != null && left.xe == right.xe)
+      if (right != null && left.Tag == right.Tag)
       {
-        switch (left.A)
+        switch (left.Tag)
         {
           case 0:
             return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<T>(((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
@@ -189,5 +189,62 @@ namespace QualetoInterop
     {
       return SimulationHelpers.CreateListSimulation<T>(head, ArrayModule.ToList<T>(items), source);
     }
+
+          /// <summary>
+          /// The keys reachable from the given ones through the source's expand rule (the keys that
+          /// depend on them), added to the set; a key already in the set is not followed again.
+          /// </summary>
+          internal static FSharpSet<T> CreateListSimulation<T>(Signal2<T> source, FSharpList<T> keys, FSharpSet<T> acc)
+          {
+            foreach (T key in keys)
+            {
+              if (!acc.Contains(key))
+              {
+                acc = CreateListSimulation(source, SeqModule.ToList(source.ExpandRule.Invoke(key)), acc.Add(key));
+              }
+            }
+            return acc;
+          }
+
+          /// <summary>
+          /// The simulation of head with the index keys of tail running over their ranges: with no index
+          /// left it is the simulation of head in the source; otherwise the first index key is read (its
+          /// value is its range) and head is computed for each index of that range, giving an array.
+          /// </summary>
+          internal static Simulation<Expression> A<T>(T head, FSharpList<T> tail, Signal2<T> source, Unit unit)
+          {
+            if (tail.IsEmpty)
+            {
+              return source.Item(head);
+            }
+            T index = tail.Head;
+            return new Simulation<Expression>(new SimulationCatalog.FoldSimulation<T>(head, source, tail.Tail, index, source.Item(index)));
+          }
+
+          /// <summary>
+          /// head computed for every index of the range that the index key has in this run, each with
+          /// the index key bound to that index; the results form an array that starts at the lower
+          /// bound of the range. An unknown range gives Empty.
+          /// </summary>
+          internal static Simulation<Expression> A<T>(T head, Signal2<T> source, FSharpList<T> tail, T index, Expression range)
+          {
+            if (!(range is Expression.KnownValue known))
+            {
+              return new Simulation<Expression>(new SimulationCatalog.ConstantResult(Expression.Empty));
+            }
+            if (!(known.Value is NumericValue.ReferenceValue reference))
+            {
+              throw new DefinitionError("Expected a range as the value of the index.");
+            }
+            Tuple<int, int> bounds = ArrayOps.GetScalar<Tuple<int, int>>(reference.Item.Value);
+            int low = bounds.Item1;
+            int count = Math.Max(0, bounds.Item2 - bounds.Item1 + 1);
+            Simulation<Expression>[] items = new Simulation<Expression>[count];
+            for (int i = 0; i < count; i++)
+            {
+              items[i] = new Simulation<Expression>(new SimulationCatalog.IndexedSimulation<T>(head, source, tail, index, low + i));
+            }
+            return new Simulation<Expression>(new SimulationCatalog.ArrayStepSimulation(low, SimulationModule.OfArray(items)));
+          }
   }
 }

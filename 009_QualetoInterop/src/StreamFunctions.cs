@@ -14,109 +14,109 @@ namespace QualetoInterop;
 public static class StreamFunctions
 {
     /// Get the underlying array of streams.
-    public static Deferred<StreamData> GetStream(StreamHolder stream) => stream.Value;
+    public static Boxed<StreamData> GetStream(Matrix stream) => stream.Stream;
 
     /// Combine the specified streams into one array of the given dimension.
-    public static StreamHolder MergeArray(int count, StreamHolder[] streams)
+    public static Matrix MergeArray(int count, Matrix[] streams)
     {
         if (streams.Length == 0)
         {
             throw new DefinitionError("The array has zero length.");
         }
-        Deferred<StreamData>[] sources = streams.Select(s => s.Value).ToArray();
-        return StreamHolder.Create(ArrayOps.CombineAll(count, sources));
+        Boxed<StreamData>[] sources = streams.Select(s => s.Stream).ToArray();
+        return Matrix.Create(ArrayOps.CombineAll(count, sources));
     }
 
     /// Take the element with the specified index.
-    public static StreamHolder Take(StreamHolder stream, int index) =>
-        StreamHolder.Create(ArrayOps.GetElement(stream.Value, index));
+    public static Matrix Take(Matrix stream, int index) =>
+        Matrix.Create(ArrayOps.GetElement(stream.Stream, index));
 
     /// Get the start indices of the array.
-    public static Outcome<int> Peek(StreamHolder stream) =>
-        Outcome<int>.Create(ArrayOps.GetStartIndices(stream.Value));
+    public static Cell<int> Peek(Matrix stream) =>
+        Cell<int>.Create(ArrayOps.GetStartIndices(stream.Stream));
 
     /// Get the start index of the array in the specified dimension.
-    public static Outcome<int> PeekN(StreamHolder stream, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetStartIndexAt(stream.Value, dimension));
+    public static Cell<int> PeekN(Matrix stream, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetStartIndexAt(stream.Stream, dimension));
 
     /// Get the end indices of the array.
-    public static Outcome<int> Drop(StreamHolder stream) =>
-        Outcome<int>.Create(ArrayOps.GetEndIndices(stream.Value));
+    public static Cell<int> Drop(Matrix stream) =>
+        Cell<int>.Create(ArrayOps.GetEndIndices(stream.Stream));
 
     /// Get the end index of the array in the specified dimension.
-    public static Outcome<int> DropN(StreamHolder stream, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetEndIndexAt(stream.Value, dimension));
+    public static Cell<int> DropN(Matrix stream, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetEndIndexAt(stream.Stream, dimension));
 
     /// Get the lower bounds of the array.
-    public static Outcome<int> Last(StreamHolder stream) =>
-        Outcome<int>.Create(ArrayOps.GetLowerBounds(stream.Value));
+    public static Cell<int> Last(Matrix stream) =>
+        Cell<int>.Create(ArrayOps.GetLowerBounds(stream.Stream));
 
     /// Get the lower bound of the array in the specified dimension.
-    public static Outcome<int> LastN(StreamHolder stream, int dimension) =>
-        Outcome<int>.Create(ArrayOps.GetLowerBoundAt(stream.Value, dimension));
+    public static Cell<int> LastN(Matrix stream, int dimension) =>
+        Cell<int>.Create(ArrayOps.GetLowerBoundAt(stream.Stream, dimension));
 
     /// Get the number of dimensions of the array.
-    public static int Count(StreamHolder stream) => ArrayOps.GetCount(stream.Value);
+    public static int Count(Matrix stream) => ArrayOps.GetCount(stream.Stream);
 
     /// A stream that never delivers anything.
-    public static StreamHolder Empty() =>
-        StreamHolder.Create(Deferred<StreamData>.Create(StreamModule.Empty<Arrival<FSharpMap<string, object>>>()));
+    public static Matrix Empty() =>
+        Matrix.Create(Boxed<StreamData>.Create(StreamModule.Empty<Arrival<FSharpMap<string, object>>>()));
 
     /// Limit the scalar stream to the number of items read from the specified parameter.
-    public static StreamHolder Delay(StreamHolder stream, Parameter<int> limit)
+    public static Matrix Delay(Matrix stream, Parameter<int> limit)
     {
         // The input must be a scalar stream; GetScalar is applied before the limit is set up.
-        StreamData source = ArrayOps.GetScalar(stream.Value);
+        StreamData source = ArrayOps.GetScalar(stream.Stream);
         // StreamWorkflow.stream.Delay wraps the construction, so the parameter is read only when
         // the stream starts, not when Delay is called. A model whose parameter changes between
         // runs therefore gets the count of the run in progress.
         StreamData limited = StreamWorkflow.stream.Delay<Arrival<FSharpMap<string, object>>>(new DelayedStream(limit, source));
-        return StreamHolder.Create(Deferred<StreamData>.Create(limited));
+        return Matrix.Create(Boxed<StreamData>.Create(limited));
     }
 
     /// A stream with uniformly distributed delays.
-    public static StreamHolder RandomUniform(double min, double max) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformMap(min, max)));
+    public static Matrix RandomUniform(double min, double max) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformMap(min, max)));
 
     /// A stream with uniformly distributed integer delays.
-    public static StreamHolder RandomUniformInt(int min, int max) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformIntMap(min, max)));
+    public static Matrix RandomUniformInt(int min, int max) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformIntMap(min, max)));
 
     /// A stream with triangularly distributed delays.
-    public static StreamHolder RandomTriangular(double min, double median, double max) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomTriangularMap(min, median, max)));
+    public static Matrix RandomTriangular(double min, double median, double max) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomTriangularMap(min, median, max)));
 
     /// A stream with normally distributed delays.
-    public static StreamHolder RandomNormal(double mean, double deviation) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomNormalMap(mean, deviation)));
+    public static Matrix RandomNormal(double mean, double deviation) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomNormalMap(mean, deviation)));
 
     /// A stream with exponentially distributed delays.
-    public static StreamHolder RandomExponential(double mean) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomExponentialMap(mean)));
+    public static Matrix RandomExponential(double mean) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomExponentialMap(mean)));
 
     /// A stream with Erlang distributed delays.
-    public static StreamHolder RandomErlang(double scale, int shape) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomErlangMap(scale, shape)));
+    public static Matrix RandomErlang(double scale, int shape) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomErlangMap(scale, shape)));
 
     /// A stream with Poisson distributed delays.
-    public static StreamHolder RandomPoisson(double mean) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomPoissonMap(mean)));
+    public static Matrix RandomPoisson(double mean) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomPoissonMap(mean)));
 
     /// A stream with binomially distributed delays.
-    public static StreamHolder RandomBinomial(double probability, int trials) =>
-        StreamHolder.Create(Deferred<StreamData>.Create((StreamData)StreamExtraModule.RandomBinomialMap(probability, trials)));
+    public static Matrix RandomBinomial(double probability, int trials) =>
+        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomBinomialMap(probability, trials)));
 
     /// <summary>
     /// Applies GetElement once per index from position start onward, each step indexing into the
     /// previous result. When start equals the array length the stream comes back unchanged.
     /// </summary>
-    internal static StreamHolder Chain(int[] indices, int start, StreamHolder stream)
+    internal static Matrix Chain(int[] indices, int start, Matrix stream)
     {
         // The loop tests with != rather than <, so a start greater than indices.Length never meets
         // the exit condition and keeps indexing past the end of the array.
         for (int i = start; i != indices.Length; i++)
         {
-            stream = StreamHolder.Create(ArrayOps.GetElement(stream.Value, indices[i]));
+            stream = Matrix.Create(ArrayOps.GetElement(stream.Stream, indices[i]));
         }
         return stream;
     }

@@ -70,7 +70,7 @@ namespace QualetoInterop
     /// </summary>
     public static Expression FromUnit()
     {
-      return Expression.NewKnownValue(NumericValue.Wrap(Cell<global::Microsoft.FSharp.Core.Unit>.Create(Boxed<global::Microsoft.FSharp.Core.Unit>.Create(null))));
+      return Expression.NewKnownValue(NumericValue.Wrap(Cell<global::Microsoft.FSharp.Core.Unit>.Create(Boxed<global::Microsoft.FSharp.Core.Unit>.Create((global::Microsoft.FSharp.Core.Unit)null))));
     }
 
     public static Expression FromBoolean(bool value)

@@ -288,6 +288,10 @@ namespace Simulation.Qualeto.Blocks
                 return null;
             }));
 
+        /// <summary>Takes out all the transacts for which the computation holds; they go on in the block.</summary>
+        public static Eventive<Unit> UnlinkByPredicateC<T>(FSharpFunc<Transact<T>, Eventive<bool>> predicate, Block<Transact<T>, Unit> block, LinkChain<T> chain) =>
+            UnlinkByPredicateC(int.MaxValue, predicate, block, chain);
+
         public static Eventive<int> QueueCount<T>(LinkChain<T> chain) => QueueModule.Read(() => chain.QueueCount);
 
         public static Eventive<TimingStats<int>> QueueCountStats<T>(LinkChain<T> chain) => QueueModule.Read(() => chain.QueueCountStats);
