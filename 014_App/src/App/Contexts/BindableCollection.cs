@@ -10,6 +10,9 @@ using Wrappers;
 
 namespace App.Contexts
 {
+    using ItemEventArgs = global::Commands.ItemEventArgs;
+    using NodeEventArgs = global::Core.NodeEventArgs;
+
     /// <summary>Represents a collection of bound elements kept in step with a record store.</summary>
     public abstract class BindableCollection : BindingBase
     {
@@ -1392,7 +1395,7 @@ namespace App.Contexts
             {
                 // A batch from the store is wrapped and registered as one batch, so the batch
                 // handlers fire once for it.
-                owner.AddEntities(e.Items());
+                owner.AddEntities(e.Items);
             }
         }
 
@@ -1424,7 +1427,7 @@ namespace App.Contexts
             {
                 // Records in the batch that have no element give null entries from ResolveItems,
                 // which are then passed on to DetachBindingItems.
-                owner.RemoveEntities(e.Items());
+                owner.RemoveEntities(e.Items);
             }
         }
     }

@@ -7,6 +7,9 @@ using App.Core2;
 using Core;
 using Nodes;
 using Wrappers;
+using ItemNode = App.Core2.ItemNode;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events
 {
@@ -22,7 +25,7 @@ namespace App.Events
 		protected readonly TrackedCollectionBase source;
 
 		// объект, который определяет источник данных
-		private DataSource selection;
+		private CacheBase selection;
 
 		// производные контейнеры
 		private ItemListAdapter itemList;
@@ -85,13 +88,13 @@ namespace App.Events
 		}
 
 		// получить источник данных
-		public DataSource CurrentSelection()
+		public CacheBase CurrentSelection()
 		{
 			return this.selection;
 		}
 
 		// установить источник данных
-		public void ChangeSelection(DataSource value)
+		public void ChangeSelection(CacheBase value)
 		{
 			// Assigning the same source again does nothing: no guard check, no tracker and no
 			// notifications. Reference inequality is the only trigger, so an equal but distinct
@@ -178,11 +181,11 @@ namespace App.Events
 		{
 			if (this.selection == null)
 			{
-				return this.source.IsLocked();
+				return this.source.IsLocked;
 			}
 			else
 			{
-				return this.selection.IsLocked();
+				return this.selection.IsLocked;
 			}
 		}
 
@@ -193,11 +196,11 @@ namespace App.Events
 		{
 			if (this.selection == null)
 			{
-				return this.source.IsSuspended();
+				return this.source.IsSuspended;
 			}
 			else
 			{
-				return this.selection.IsSuspended();
+				return this.selection.IsSuspended;
 			}
 		}
 
@@ -208,11 +211,11 @@ namespace App.Events
 		{
 			if (this.selection == null)
 			{
-				return this.source.IsReferenced();
+				return this.source.IsReferenced;
 			}
 			else
 			{
-				return this.selection.IsReferenced();
+				return this.selection.IsReferenced;
 			}
 		}
 
@@ -848,7 +851,7 @@ namespace App.Events
 		/// Sets the field directly, with no guard check and no notification. It is internal so that
 		/// the change tracker can switch the source during ChangeSelection.
 		/// </summary>
-		internal void AssignSelection(DataSource value)
+		internal void AssignSelection(CacheBase value)
 		{
 			this.selection = value;
 		}
@@ -1366,7 +1369,7 @@ namespace App.Events
 				// The cast assumes the source is a CacheBase. Any other TrackedCollectionBase
 				// makes this line, and every other member of this view, throw
 				// InvalidCastException.
-				ModelElement re = ((CacheBase)owner.Source()).GetEntryIndex().Find(key);
+				ModelElement re = ((CacheBase)owner.Source()).GetEntryIndex.Find(key);
 
 				// A key with no entry yields null rather than an exception.
 				if (re == null)
@@ -1397,7 +1400,7 @@ namespace App.Events
 				{
 					// Lock on the index's own sync object so that callers serialise with the index
 					// rather than with this wrapper.
-					return ((CacheBase)this.owner.Source()).GetEntryIndex().SyncRoot;
+					return ((CacheBase)this.owner.Source()).GetEntryIndex.SyncRoot;
 				}
 			}
 
@@ -1408,7 +1411,7 @@ namespace App.Events
 				{
 					// The count is taken from the live index, so it can differ from what a later
 					// CopyTo or enumeration sees if the index changes in between.
-					return ((CacheBase)this.owner.Source()).GetEntryIndex().Count;
+					return ((CacheBase)this.owner.Source()).GetEntryIndex.Count;
 				}
 			}
 
@@ -1419,7 +1422,7 @@ namespace App.Events
 				// count of 3 and index 2, slots 2, 3 and 4 are filled. No bounds check is done
 				// first, so a short array only fails when SetValue reaches the missing slot, after
 				// the earlier slots have been written.
-				foreach (ModelElement element in ((CacheBase)this.owner.Source()).GetEntryIndex())
+				foreach (ModelElement element in ((CacheBase)this.owner.Source()).GetEntryIndex)
 				{
 					array.SetValue(element.GetRecord(), index++);
 				}
@@ -1430,7 +1433,7 @@ namespace App.Events
 			{
 				// Enumerates through a wrapper over the index, so callers can use this view
 				// directly in a foreach loop.
-				return ItemCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetEntryIndex()).GetEnumerator();
+				return ItemCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetEntryIndex).GetEnumerator();
 			}
 
 			/// <summary>
@@ -2523,7 +2526,7 @@ namespace App.Events
 			{
 				// Returns null when the key is not found. Otherwise it returns the node's own
 				// ItemNode rather than the TreeNode.
-				TreeNode re = ((CacheBase)owner.Source()).GetItemList().Find(key);
+				TreeNode re = ((CacheBase)owner.Source()).GetItemList.Find(key);
 
 				if (re == null)
 				{
@@ -2552,7 +2555,7 @@ namespace App.Events
 				{
 					// Locks on the item list's sync object, the same one used by the underlying
 					// list.
-					return ((CacheBase)this.owner.Source()).GetItemList().SyncRoot;
+					return ((CacheBase)this.owner.Source()).GetItemList.SyncRoot;
 				}
 			}
 
@@ -2561,7 +2564,7 @@ namespace App.Events
 			{
 				get
 				{
-					return ((CacheBase)this.owner.Source()).GetItemList().Count;
+					return ((CacheBase)this.owner.Source()).GetItemList.Count;
 				}
 			}
 
@@ -2571,7 +2574,7 @@ namespace App.Events
 				// Writes each node's ItemNode starting at index. The array must hold Count slots
 				// from index onward, or SetValue throws partway through, after the earlier slots
 				// have been written.
-				foreach (TreeNode node in ((CacheBase)this.owner.Source()).GetItemList())
+				foreach (TreeNode node in ((CacheBase)this.owner.Source()).GetItemList)
 				{
 					array.SetValue(node.GetNode(), index++);
 				}
@@ -2581,7 +2584,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper view over the live item list.
-				return NodeCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetItemList()).GetEnumerator();
+				return NodeCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetItemList).GetEnumerator();
 			}
 
 			/// <summary>
@@ -3657,10 +3660,10 @@ namespace App.Events
 			}
 
 			// доступ к элементам
-			public PairHandle FindPair(IStorageProvider key)
+			public App.Core2.NodeObserver FindPair(IStorageProvider key)
 			{
 				// A key with no pair yields null. A found pair is returned as its handle.
-				TreeItem re = owner.Source().GetReferenceIndex().Find(key);
+				TreeItem re = owner.Source().GetReferenceIndex.Find(key);
 
 				if (re == null)
 				{
@@ -3688,7 +3691,7 @@ namespace App.Events
 				get
 				{
 					// Locks on the reference index's sync object.
-					return this.owner.Source().GetReferenceIndex().SyncRoot;
+					return this.owner.Source().GetReferenceIndex.SyncRoot;
 				}
 			}
 
@@ -3698,7 +3701,7 @@ namespace App.Events
 				get
 				{
 					// The count comes from the live reference index at the moment of the call.
-					return this.owner.Source().GetReferenceIndex().Count;
+					return this.owner.Source().GetReferenceIndex.Count;
 				}
 			}
 
@@ -3707,7 +3710,7 @@ namespace App.Events
 			{
 				// Writes each pair's handle starting at index. The slots are filled in the order
 				// the index enumerates its pairs.
-				foreach (TreeItem pair in this.owner.Source().GetReferenceIndex())
+				foreach (TreeItem pair in this.owner.Source().GetReferenceIndex)
 				{
 					array.SetValue(pair.GetHandle(), index++);
 				}
@@ -3717,7 +3720,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper over the live reference index.
-				return PairEnumerable.Wrap((ICollection)this.owner.Source().GetReferenceIndex()).GetEnumerator();
+				return PairEnumerable.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
 			}
 
 			/// <summary>

@@ -7,6 +7,8 @@ using App.Contexts;
 using App.Core2;
 using Core;
 using Nodes;
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events
 {
@@ -42,7 +44,7 @@ namespace App.Events
         public abstract WrappedCollection GetRecord();
         public abstract bool IsLoaded();
         public abstract bool IsReady();
-        public abstract ElementDescriptor GetTypeDescriptor();
+        public abstract NamePath GetTypeDescriptor();
         protected abstract TreeNode CreateEntry(IStorageProvider provider);
 
         /// <summary>
@@ -520,7 +522,7 @@ namespace App.Events
 
         public override string ToString()
         {
-            return ElementDescriptor.Describe(this.GetTypeDescriptor());
+            return NamePath.ToText(this.GetTypeDescriptor());
         }
 
         /// <summary>
@@ -1175,12 +1177,12 @@ namespace App.Events
                 {
                     return null;
                 }
-                return this.GetItemByKey(reference.Changes);
+                return this.GetItemByKey(reference.Changes());
             }
 
             public bool ContainsKey(IStorageProvider provider)
             {
-                return provider != null && provider.Tags.Contains(tagKey);
+                return provider != null && provider.Tags().Contains(tagKey);
             }
 
             public bool ContainsReference(IRecordNotifier reference)
@@ -1189,7 +1191,7 @@ namespace App.Events
                 {
                     return false;
                 }
-                return this.ContainsKey(reference.Changes);
+                return this.ContainsKey(reference.Changes());
             }
 
             /// <summary>

@@ -22,18 +22,18 @@ public class ReferenceRecorder : ReferenceBase
     /// Before a change an action holding only the new value is recorded, after it one holding only
     /// the old value; the two are meant to merge into a single set action.
     /// </summary>
-    protected override void OnKeyChanged(ItemKey oldKey, ItemKey newKey)
+    protected override void OnKeyChanged(VersionedName oldKey, VersionedName newKey)
     {
         base.OnKeyChanged(oldKey, newKey);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSetAction(oldKey, this));
         }
     }
 
-    protected override void OnKeyChanging(ItemKey oldKey, ItemKey newKey)
+    protected override void OnKeyChanging(VersionedName oldKey, VersionedName newKey)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateSetAction(this, newKey));
         }
@@ -44,7 +44,7 @@ public class ReferenceRecorder : ReferenceBase
     protected override void OnStorageChanged(IStorageProvider oldStorage, IStorageProvider newStorage)
     {
         base.OnStorageChanged(oldStorage, newStorage);
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateAddAction(oldStorage, this));
         }
@@ -52,7 +52,7 @@ public class ReferenceRecorder : ReferenceBase
 
     protected override void OnStorageChanging(IStorageProvider oldStorage, IStorageProvider newStorage)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateAddAction(this, newStorage));
         }
@@ -62,7 +62,7 @@ public class ReferenceRecorder : ReferenceBase
 
     protected override void OnInactivating()
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateReactivationAction(this));
         }
@@ -76,7 +76,7 @@ public class ReferenceRecorder : ReferenceBase
     /// </summary>
     protected override void OnReactivating(IStorageProvider storage)
     {
-        if (this.recorder.CanRecord)
+        if (this.recorder.CanRecord())
         {
             this.recorder.Record(CreateInactivationAction(this));
             ManagerLinker.CutBetween(this.recorder, storage as IColumnInfo);
@@ -85,22 +85,22 @@ public class ReferenceRecorder : ReferenceBase
         base.OnReactivating(storage);
     }
 
-    public static IDataSession CreateSetAction(ItemKey oldKey, ReferenceRecorder reference)
+    public static IDataSession CreateSetAction(VersionedName oldKey, ReferenceRecorder reference)
     {
         return new ReferenceSetAction(oldKey, (IHandleSource)reference, reference.recorder);
     }
 
-    public static IDataSession CreateSetAction(ItemKey oldKey, IHandleSource handleSource, IColumnInfo recorder)
+    public static IDataSession CreateSetAction(VersionedName oldKey, IHandleSource handleSource, IColumnInfo recorder)
     {
         return new ReferenceSetAction(oldKey, handleSource, recorder);
     }
 
-    public static IDataSession CreateSetAction(ReferenceRecorder reference, ItemKey newKey)
+    public static IDataSession CreateSetAction(ReferenceRecorder reference, VersionedName newKey)
     {
         return new ReferenceSetAction((IHandleSource)reference, reference.recorder, newKey);
     }
 
-    public static IDataSession CreateSetAction(IHandleSource handleSource, IColumnInfo recorder, ItemKey newKey)
+    public static IDataSession CreateSetAction(IHandleSource handleSource, IColumnInfo recorder, VersionedName newKey)
     {
         return new ReferenceSetAction(handleSource, recorder, newKey);
     }
@@ -235,11 +235,11 @@ public class ReferenceRecorder : ReferenceBase
 
         private bool hasNew;
 
-        private ItemKey oldKey;
+        private VersionedName oldKey;
 
-        private ItemKey newKey;
+        private VersionedName newKey;
 
-        public ReferenceSetAction(ItemKey oldKey, IHandleSource handleSource, IColumnInfo recorder)
+        public ReferenceSetAction(VersionedName oldKey, IHandleSource handleSource, IColumnInfo recorder)
         {
             this.handleSource = handleSource;
             this.recorder = recorder;
@@ -249,7 +249,7 @@ public class ReferenceRecorder : ReferenceBase
             this.newKey = null;
         }
 
-        public ReferenceSetAction(IHandleSource handleSource, IColumnInfo recorder, ItemKey newKey)
+        public ReferenceSetAction(IHandleSource handleSource, IColumnInfo recorder, VersionedName newKey)
         {
             this.handleSource = handleSource;
             this.recorder = recorder;
