@@ -510,7 +510,7 @@ namespace Simulation.Qualeto.Blocks
                 Func<Stream<Arrival<T>>, Point, Unit> next = null;
                 next = (s, q) => ProcModule.Invoke(s.Invoke, pid, ProcModule.Continue<Unit, Tuple<Arrival<T>, Stream<Arrival<T>>>>(c, (x, r) =>
                 {
-                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), x.Item1.Value), block), new ProcId(), r);
+                    Start(new Transact<T>(new TransactId(priority), x.Item1.Value), block, r);
                     return next(x.Item2, r);
                 }), q);
                 return next(stream, p);
@@ -521,7 +521,7 @@ namespace Simulation.Qualeto.Blocks
             Generator<T>((block, pid, c, p) =>
             {
                 IDisposable subscription = signal.Subscribe((arrival, q) =>
-                    ProcModule.Start(BlockModule.Run(new Transact<T>(new TransactId(priority), arrival.Value), block), new ProcId(), q), p);
+                    Start(new Transact<T>(new TransactId(priority), arrival.Value), block, q), p);
                 pid.Suspend(FuncConvert.FromFunc<Point, Unit>(q =>
                 {
                     subscription.Dispose();
@@ -529,6 +529,14 @@ namespace Simulation.Qualeto.Blocks
                 }));
                 return null;
             });
+
+        /// <summary>Starts the transact in the block within a process of its own, which the transact carries from then on.</summary>
+        private static Unit Start<T>(Transact<T> transact, Block<Transact<T>, Unit> block, Point p)
+        {
+            ProcId process = new ProcId();
+            transact.TransactId.Process = process;
+            return ProcModule.Start(BlockModule.Run(transact, block), process, p);
+        }
 
         /// <summary>The process that runs the generator, its transacts going to the block.</summary>
         public static Proc<Unit> Run<T>(Block<T, Unit> block, GeneratorBlock<T> generator) => BlockModule.Run(block, generator.Invoke);

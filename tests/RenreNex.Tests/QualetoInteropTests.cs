@@ -149,6 +149,39 @@ namespace RenreNex.Tests
         }
 
         /// <summary>
+        /// An owner seizes the facility at 1 for 5; a transact preempts it at 2 for 1 and returns
+        /// it: the preempter is done at 3 and the owner, held off for 1, at 7 rather than 6 (the
+        /// model gives ten times the owners done plus the preempters done).
+        /// </summary>
+        [Fact]
+        public void APreemptedOwnerFinishesLaterByTheTimeItWasHeldOff()
+        {
+            NumericValue no = NumericValue.Wrap(Cell<bool>.Create(Boxed<bool>.Create(false)));
+            double[] done = ValuesAt(Specs, run =>
+            {
+                NumericValue facility = Arithmetic.CreateFacility().Invoke.Invoke(run);
+                NumericValue owners = Arithmetic.CreateTransactCounter().Invoke.Invoke(run);
+                NumericValue preempters = Arithmetic.CreateTransactCounter().Invoke.Invoke(run);
+                NumericValue owner = Arithmetic.ComposeBlock(Arithmetic.SeizeBlock(facility),
+                    Arithmetic.ComposeBlock(Arithmetic.AdvanceBlock(Number(5.0)),
+                    Arithmetic.ComposeBlock(Arithmetic.ReleaseBlock(facility),
+                    Arithmetic.ComposeBlock(Arithmetic.CountBlock(owners), Arithmetic.TerminateBlock()))));
+                NumericValue preempter = Arithmetic.ComposeBlock(Arithmetic.AdvanceBlock(Number(1.0)),
+                    Arithmetic.ComposeBlock(Arithmetic.PreemptBlock(facility, no, no),
+                    Arithmetic.ComposeBlock(Arithmetic.AdvanceBlock(Number(1.0)),
+                    Arithmetic.ComposeBlock(Arithmetic.ReturnBlock(facility),
+                    Arithmetic.ComposeBlock(Arithmetic.CountBlock(preempters), Arithmetic.TerminateBlock())))));
+                NumericValue arrival = Arithmetic.TakeStream(Arithmetic.RandomStream(Number(1.0), Number(1.0)), Whole(1));
+                Start(Arithmetic.RunGeneratorBlock(Arithmetic.GeneratorBlockByStream(arrival), owner), run);
+                Start(Arithmetic.RunGeneratorBlock(Arithmetic.GeneratorBlockByStream(arrival), preempter), run);
+                return Arithmetic.Add(Arithmetic.Multiply(Whole(10), Arithmetic.TransactCounterCountDynamicsExpression(owners).Invoke.Invoke(run)),
+                    Arithmetic.TransactCounterCountDynamicsExpression(preempters).Invoke.Invoke(run));
+            }, 2.5, 3.5, 6.5, 7.5);
+
+            Assert.Equal(new[] { 0.0, 1.0, 1.0, 11.0 }, done);
+        }
+
+        /// <summary>
         /// Three transacts write the time into a reference at 1, 2 and 3; the signal of its changes
         /// makes a transact at each, and a counter counts them.
         /// </summary>
