@@ -221,7 +221,7 @@ namespace Shapes
         /// <inheritdoc />
         public override FSharpFunc<XmlReader, ParseResult<Unit>> ReadXmlParser()
         {
-            return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.A<Box, Unit>(
+            return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.Map<Box, Unit>(
                 new ChangeRegistry.RectangleSetter(this), ValueReaders.ReadRect), base.ReadXmlParser());
         }
 

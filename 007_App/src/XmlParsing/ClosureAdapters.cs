@@ -262,7 +262,7 @@ internal static partial class ClosureAdapters
         {
             // The sender is cast to T. A sender of another type makes this cast fail before any
             // lookup.
-            int index = this.List.gh.IndexOf(LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<T>(sender));
+            int index = this.List.Items.IndexOf(LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<T>(sender));
             if (index >= 0)
             {
                 // Removal is by the index just found, so it affects only the first occurrence of
@@ -627,7 +627,7 @@ internal static partial class ClosureAdapters
         {
             // The sender must be an IChangeNotifier, or this cast fails.
             IChangeNotifier notifier = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<IChangeNotifier>(sender);
-            switch (notifier.Owner().A)
+            switch (notifier.Owner().Tag)
             {
                 case 3:
                     this.Source.IncrementLock();

@@ -20,22 +20,22 @@ namespace XmlParsing {
     public static void WriteRectContents(Box box, XmlWriter writer) {
       // XmlConvert formats numbers culture-independently, so a file written under one locale
       // parses under another. A comma decimal separator would break reading.
-      writer.WriteElementString("x", XmlConvert.ToString(box.x));
-      writer.WriteElementString("y", XmlConvert.ToString(box.y));
-      writer.WriteElementString("width", XmlConvert.ToString(box.width));
-      writer.WriteElementString("height", XmlConvert.ToString(box.height));
+      writer.WriteElementString("x", XmlConvert.ToString(box.XValue));
+      writer.WriteElementString("y", XmlConvert.ToString(box.YValue));
+      writer.WriteElementString("width", XmlConvert.ToString(box.WidthValue));
+      writer.WriteElementString("height", XmlConvert.ToString(box.HeightValue));
     }
     [CompilationArgumentCounts(new int[]{ 1, 1 })]
     [CompilationSourceName("writePointContents")]
     public static void WritePointContents(Point point, XmlWriter writer) {
-      writer.WriteElementString("x", XmlConvert.ToString(point.x));
-      writer.WriteElementString("y", XmlConvert.ToString(point.y));
+      writer.WriteElementString("x", XmlConvert.ToString(point.XValue));
+      writer.WriteElementString("y", XmlConvert.ToString(point.YValue));
     }
     [CompilationArgumentCounts(new int[]{ 1, 1 })]
     [CompilationSourceName("writeSizeContents")]
     public static void WriteSizeContents(PageSize size, XmlWriter writer) {
-      writer.WriteElementString("width", XmlConvert.ToString(size.width));
-      writer.WriteElementString("height", XmlConvert.ToString(size.height));
+      writer.WriteElementString("width", XmlConvert.ToString(size.Width));
+      writer.WriteElementString("height", XmlConvert.ToString(size.Height));
     }
     [CompilationArgumentCounts(new int[]{ 1, 1 })]
     [CompilationSourceName("writeOptionFloats")]
@@ -171,8 +171,8 @@ namespace XmlParsing {
     internal static int Compare(Brush left, Brush right, Unit unit) {
       int first;
       IComparer comparer = LanguagePrimitives.GenericComparer;
-      double leftValue = left.g;
-      double rightValue = right.g;
+      double leftValue = left.minY;
+      double rightValue = right.minY;
       int firstComparison;
       // The three plain tests decide every pair of ordinary doubles. Only when at least one value
       // is NaN do all three fail, and then the generic comparer settles the order.
@@ -198,8 +198,8 @@ namespace XmlParsing {
         return first;
       }
       comparer = LanguagePrimitives.GenericComparer;
-      leftValue = left.b;
-      rightValue = right.b;
+      leftValue = left.maxX;
+      rightValue = right.maxX;
       int secondComparison;
       if (leftValue < rightValue) {
         secondComparison = -1;
@@ -221,8 +221,8 @@ namespace XmlParsing {
         return second;
       }
       comparer = LanguagePrimitives.GenericComparer;
-      leftValue = left.a;
-      rightValue = right.a;
+      leftValue = left.maxY;
+      rightValue = right.maxY;
       if (leftValue < rightValue) {
         return -1;
       }
@@ -240,8 +240,8 @@ namespace XmlParsing {
     /// </summary>
     internal static int CompareWithComparer(IComparer comparer, Brush left, Brush right, Unit unit) {
       int first;
-      double leftValue = left.g;
-      double rightValue = right.g;
+      double leftValue = left.minY;
+      double rightValue = right.minY;
       int firstComparison;
       if (leftValue < rightValue) {
         firstComparison = -1;
@@ -262,8 +262,8 @@ namespace XmlParsing {
       if (first > 0) {
         return first;
       }
-      leftValue = left.b;
-      rightValue = right.b;
+      leftValue = left.maxX;
+      rightValue = right.maxX;
       int secondComparison;
       if (leftValue < rightValue) {
         secondComparison = -1;
@@ -284,8 +284,8 @@ namespace XmlParsing {
       if (second > 0) {
         return second;
       }
-      leftValue = left.a;
-      rightValue = right.a;
+      leftValue = left.maxY;
+      rightValue = right.maxY;
       if (leftValue < rightValue) {
         return -1;
       }
@@ -303,8 +303,8 @@ namespace XmlParsing {
     /// itself.
     /// </summary>
     internal static bool AreEqual(Brush left, Brush right, Unit unit) {
-      double leftValue = left.r;
-      double rightValue = right.r;
+      double leftValue = left.minX;
+      double rightValue = right.minX;
       bool redEqual;
       if (leftValue == rightValue) {
         redEqual = true;
@@ -316,8 +316,8 @@ namespace XmlParsing {
         redEqual = false;
       }
       if (redEqual) {
-        leftValue = left.g;
-        rightValue = right.g;
+        leftValue = left.minY;
+        rightValue = right.minY;
         bool greenEqual;
         if (leftValue == rightValue) {
           greenEqual = true;
@@ -329,8 +329,8 @@ namespace XmlParsing {
           greenEqual = false;
         }
         if (greenEqual) {
-          leftValue = left.b;
-          rightValue = right.b;
+          leftValue = left.maxX;
+          rightValue = right.maxX;
           bool blueEqual;
           if (leftValue == rightValue) {
             blueEqual = true;
@@ -342,8 +342,8 @@ namespace XmlParsing {
             blueEqual = false;
           }
           if (blueEqual) {
-            leftValue = left.a;
-            rightValue = right.a;
+            leftValue = left.maxY;
+            rightValue = right.maxY;
             // This alpha test mirrors the channel tests above. NaN on both sides returns true, and
             // NaN on one side only returns false.
             if (leftValue == rightValue) {
@@ -465,29 +465,29 @@ namespace XmlParsing {
       DotDashStyle = new DashStyle(new int[]{ 3, 3 });
       // A null pattern stands for a solid fill.
       SolidFill = new HatchStyle(null);
-      ReadInt = XmlParser.Reader<string, int>(ValueReaders.Int32Parser.Instance, XmlParser.Text);
-      ReadInt64 = XmlParser.Reader<string, long>(ValueReaders.Int64Parser.Instance, XmlParser.Text);
-      ReadDouble = XmlParser.Reader<string, double>(ValueReaders.DoubleParser.Instance, XmlParser.Text);
-      ReadRectContents = XmlDefaults.Default.A<Box>(ValueReaders.RectContentsReaderFactory.Instance);
-      ReadRect = XmlParser.Reader<Box>("rectangle", ValueReaders.ReadRectContents);
-      ReadPointContents = XmlDefaults.Default.A<Point>(ValueReaders.PointContentsReaderFactory.Instance);
-      ReadPoint = XmlParser.Reader<Point>("point", ValueReaders.ReadPointContents);
-      ReadSizeContents = XmlDefaults.Default.A<PageSize>(ValueReaders.SizeContentsReaderFactory.Instance);
-      ReadSize = XmlParser.Reader<PageSize>("size", ValueReaders.ReadSizeContents);
-      ReadColor = XmlParser.Reader<Brush>("color", XmlDefaults.Default.A<Brush>(ValueReaders.ColorReaderFactory.Instance));
+      ReadInt = XmlParser.Map<string, int>(ValueReaders.Int32Parser.Instance, XmlParser.Text);
+      ReadInt64 = XmlParser.Map<string, long>(ValueReaders.Int64Parser.Instance, XmlParser.Text);
+      ReadDouble = XmlParser.Map<string, double>(ValueReaders.DoubleParser.Instance, XmlParser.Text);
+      ReadRectContents = XmlDefaults.Default.Delay<Box>(ValueReaders.RectContentsReaderFactory.Instance);
+      ReadRect = XmlParser.Element<Box>("rectangle", ValueReaders.ReadRectContents);
+      ReadPointContents = XmlDefaults.Default.Delay<Point>(ValueReaders.PointContentsReaderFactory.Instance);
+      ReadPoint = XmlParser.Element<Point>("point", ValueReaders.ReadPointContents);
+      ReadSizeContents = XmlDefaults.Default.Delay<PageSize>(ValueReaders.SizeContentsReaderFactory.Instance);
+      ReadSize = XmlParser.Element<PageSize>("size", ValueReaders.ReadSizeContents);
+      ReadColor = XmlParser.Element<Brush>("color", XmlDefaults.Default.Delay<Brush>(ValueReaders.ColorReaderFactory.Instance));
       // The no-color reader is the left operand and the color reader the right, so both the
       // "no-color" and the "color" element names are accepted for an optional colour.
-      ReadOptionColor = XmlCombinators.op_PlusPlusPlus<FSharpOption<Brush>>(XmlParser.Reader<FSharpOption<Brush>>("no-color", XmlDefaults.Default.A<FSharpOption<Brush>>(ValueReaders.OptionColorNoneReader.Instance)), XmlParser.Reader<FSharpOption<Brush>>("color", XmlDefaults.Default.A<FSharpOption<Brush>>(ValueReaders.OptionColorReaderFactory.Instance)));
+      ReadOptionColor = XmlCombinators.op_PlusPlusPlus<FSharpOption<Brush>>(XmlParser.Element<FSharpOption<Brush>>("no-color", XmlDefaults.Default.Delay<FSharpOption<Brush>>(ValueReaders.OptionColorNoneReader.Instance)), XmlParser.Element<FSharpOption<Brush>>("color", XmlDefaults.Default.Delay<FSharpOption<Brush>>(ValueReaders.OptionColorReaderFactory.Instance)));
       ReadOptionDoubles = ValueReaders.ReadOptionItems<double>(ValueReaders.DoubleConverter.Instance);
       // A "dash" element is read as a list of "item" children, each an Int32 from text, and that
       // list is then turned into a DashStyle. This is the inverse of the layout WriteDashStyle
       // produces.
-      ReadDashStyle = XmlParser.Reader<FSharpList<int>, DashStyle>(ValueReaders.IntListToDashStyle.Instance, XmlParser.Reader<FSharpList<int>>("dash", XmlParser.Reader<int>(XmlParser.Reader<int>("item", XmlParser.Reader<string, int>(ValueReaders.Int32Converter.Instance, XmlParser.Text)))));
+      ReadDashStyle = XmlParser.Map<FSharpList<int>, DashStyle>(ValueReaders.IntListToDashStyle.Instance, XmlParser.Element<FSharpList<int>>("dash", XmlParser.Many<int>(XmlParser.Element<int>("item", XmlParser.Map<string, int>(ValueReaders.Int32Converter.Instance, XmlParser.Text)))));
       // The "dash-style" and "hatch-style" readers are kept next to the "dash" and "hatch"
       // readers, so both element names can be read.
-      ReadLegacyDashStyle = XmlParser.Reader<DashStyle>("dash-style", XmlDefaults.Default.A<DashStyle>(ValueReaders.DashStyleReaderFactory.Instance));
-      ReadHatchStyle = XmlParser.Reader<HatchStyle>("hatch", XmlDefaults.Default.A<HatchStyle>(ValueReaders.HatchStyleReaderFactory.Instance));
-      ReadLegacyHatchStyle = XmlParser.Reader<HatchStyle>("hatch-style", XmlDefaults.Default.A<HatchStyle>(ValueReaders.LegacyHatchStyleReaderFactory.Instance));
+      ReadLegacyDashStyle = XmlParser.Element<DashStyle>("dash-style", XmlDefaults.Default.Delay<DashStyle>(ValueReaders.DashStyleReaderFactory.Instance));
+      ReadHatchStyle = XmlParser.Element<HatchStyle>("hatch", XmlDefaults.Default.Delay<HatchStyle>(ValueReaders.HatchStyleReaderFactory.Instance));
+      ReadLegacyHatchStyle = XmlParser.Element<HatchStyle>("hatch-style", XmlDefaults.Default.Delay<HatchStyle>(ValueReaders.LegacyHatchStyleReaderFactory.Instance));
     }
   }
   /// <summary>

@@ -1764,13 +1764,13 @@ namespace XmlParsing
                 List<RelationPair> relations = new List<RelationPair>();
                 List<DanglingRelation> dangling = new List<DanglingRelation>();
                 UnitParser nodesReader = XmlParser.Element("nodes",
-                    XmlParser.Iterate(XmlParser.Element("node", XmlDefaults.Default.Delay(new NodeEntryReader(document, nodes)))));
+                    XmlParser.Contents(XmlParser.Element("node", XmlDefaults.Default.Delay(new NodeEntryReader(document, nodes)))));
                 UnitParser relationsReader = XmlParser.Element("relations",
-                    XmlParser.Iterate(XmlDefaults.Default.Delay(new RelationEntryReader(document, nodes, relations, dangling))));
+                    XmlParser.Contents(XmlDefaults.Default.Delay(new RelationEntryReader(document, nodes, relations, dangling))));
                 // The resolver runs only after every section has been read, so relations may refer
                 // to nodes from a nodes section that comes later.
                 return XmlDefaults.Default.Bind(
-                    XmlParser.Iterate(XmlCombinators.op_PlusPlusPlus(nodesReader, relationsReader)),
+                    XmlParser.Contents(XmlCombinators.op_PlusPlusPlus(nodesReader, relationsReader)),
                     new ReferenceResolver(node, nodes, relations, dangling));
             }
         }

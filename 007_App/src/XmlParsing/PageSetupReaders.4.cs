@@ -11,7 +11,7 @@ internal static partial class PageSetupReaders
     /// </summary>
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     internal static readonly FSharpFunc<XmlReader, ParseResult<Orientation>> OrientationReader =
-        XmlParser.A<Orientation>("orientation", XmlParser.A<string, Orientation>(PageLayoutModule.UnitParser.Instance, XmlParser.Text));
+        XmlParser.Element<Orientation>("orientation", XmlParser.Map<string, Orientation>(PageLayoutModule.UnitParser.Instance, XmlParser.Text));
 
     /// <summary>
     /// Reads a "page-format" element with PageLayoutParser, going through the XmlDefaults.Default
@@ -19,7 +19,7 @@ internal static partial class PageSetupReaders
     /// </summary>
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     internal static readonly FSharpFunc<XmlReader, ParseResult<PageFormat>> PageFormatReader =
-        XmlParser.A<PageFormat>("page-format", XmlDefaults.Default.A<PageFormat>(PageLayoutModule.PageLayoutParser.Instance));
+        XmlParser.Element<PageFormat>("page-format", XmlDefaults.Default.Delay<PageFormat>(PageLayoutModule.PageLayoutParser.Instance));
 
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     internal static int Revision = 0;

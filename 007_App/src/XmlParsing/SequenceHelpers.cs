@@ -132,7 +132,7 @@ namespace XmlParsing
     }
 
     [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static class XmlCombinators
+    public static partial class XmlCombinators
     {
 
         /// <summary>
@@ -189,11 +189,11 @@ namespace XmlParsing
 
             if (result is ParseResult<T>.Success success)
             {
-                return success.fg;
+                return success.FirstItem;
             }
             if (result is ParseResult<T>.Failure failure)
             {
-                return failure.fh;
+                return failure.SecondItem;
             }
             // Any third result kind, where the parser produced no value, is reported as an
             // XmlException.
@@ -206,7 +206,7 @@ namespace XmlParsing
         {
             get
             {
-                return r.ajl;
+                return ReaderParsers.Reader;
             }
         }
 
@@ -216,7 +216,7 @@ namespace XmlParsing
         {
             get
             {
-                return r.ajm;
+                return ReaderParsers.InnerXml;
             }
         }
 
@@ -226,7 +226,7 @@ namespace XmlParsing
         {
             get
             {
-                return r.ajn;
+                return ReaderParsers.OuterXml;
             }
         }
 
@@ -236,7 +236,7 @@ namespace XmlParsing
         {
             get
             {
-                return r.ajo;
+                return ReaderParsers.Text2;
             }
         }
 
@@ -253,7 +253,7 @@ namespace XmlParsing
         {
             // The child search is wrapped so that RequiredValue turns an absent match into an
             // XmlException "Not found".
-            return XmlParser.A<FSharpOption<T>, T>(XmlParser.RequiredValue<T>.Instance, XmlParser.a<T>(parser));
+            return XmlParser.Map<FSharpOption<T>, T>(XmlParser.RequiredValue<T>.Instance, XmlParser.a<T>(parser));
         }
 
         /// <summary>
@@ -281,15 +281,15 @@ namespace XmlParsing
 
                 if (result is ParseResult<T0>.Success success)
                 {
-                    return ParseResult<TResult>.A(this.Mapper.Invoke(success.fg));
+                    return ParseResult<TResult>.FirstOf(this.Mapper.Invoke(success.FirstItem));
                 }
                 if (result is ParseResult<T0>.Failure failure)
                 {
                     // A Failure is mapped too, so a mapper must accept values from failed parses
                     // as well.
-                    return ParseResult<TResult>.a(this.Mapper.Invoke(failure.fh));
+                    return ParseResult<TResult>.SecondOf(this.Mapper.Invoke(failure.SecondItem));
                 }
-                return ParseResult<TResult>.a;
+                return ParseResult<TResult>.Empty;
             }
 
         }
@@ -319,11 +319,11 @@ namespace XmlParsing
 
                 if (result is ParseResult<T0>.Success success)
                 {
-                    if (this.Predicate.Invoke(success.fg))
+                    if (this.Predicate.Invoke(success.FirstItem))
                     {
                         return result;
                     }
-                    return ParseResult<T0>.a;
+                    return ParseResult<T0>.Empty;
                 }
                 // A Failure cannot be filtered. It is raised as an XmlException instead of being
                 // dropped.
@@ -331,7 +331,7 @@ namespace XmlParsing
                 {
                     throw new XmlException("Cannot filter data");
                 }
-                return ParseResult<T0>.a;
+                return ParseResult<T0>.Empty;
             }
 
         }
@@ -351,7 +351,7 @@ namespace XmlParsing
             /// </summary>
             public override ParseResult<XmlReader> Invoke(XmlReader reader)
             {
-                return ParseResult<XmlReader>.a(reader);
+                return ParseResult<XmlReader>.FirstOf(reader);
             }
 
             internal static readonly XmlParser.IdentityReader Instance = new XmlParser.IdentityReader();
@@ -376,7 +376,7 @@ namespace XmlParsing
             /// </summary>
             public override ParseResult<string> Invoke(XmlReader reader)
             {
-                return ParseResult<string>.A(reader.GetAttribute(this.Name));
+                return ParseResult<string>.FirstOf(reader.GetAttribute(this.Name));
             }
 
         }
@@ -397,7 +397,7 @@ namespace XmlParsing
             {
                 // An index outside the element's attribute range makes XmlReader throw
                 // ArgumentOutOfRangeException.
-                return ParseResult<string>.A(reader.GetAttribute(this.Index));
+                return ParseResult<string>.FirstOf(reader.GetAttribute(this.Index));
             }
 
         }
@@ -414,7 +414,7 @@ namespace XmlParsing
             public override ParseResult<string> Invoke(XmlReader reader)
             {
                 // ReadInnerXml consumes the whole current node, so the reader ends after it.
-                return ParseResult<string>.a(reader.ReadInnerXml());
+                return ParseResult<string>.FirstOf(reader.ReadInnerXml());
             }
 
             internal static readonly XmlParser.InnerXmlReader Instance = new XmlParser.InnerXmlReader();
@@ -434,7 +434,7 @@ namespace XmlParsing
             {
                 // ReadOuterXml includes the element's own tags and also moves the reader past the
                 // element.
-                return ParseResult<string>.a(reader.ReadOuterXml());
+                return ParseResult<string>.FirstOf(reader.ReadOuterXml());
             }
 
             internal static readonly XmlParser.OuterXmlReader Instance = new XmlParser.OuterXmlReader();
@@ -459,9 +459,9 @@ namespace XmlParsing
                     // Steps past the start tag so that ReadContentAsString reads the text content
                     // rather than the element node.
                     reader.ReadStartElement();
-                    return ParseResult<string>.a(reader.ReadContentAsString());
+                    return ParseResult<string>.FirstOf(reader.ReadContentAsString());
                 }
-                return ParseResult<string>.a;
+                return ParseResult<string>.Empty;
             }
 
             internal static readonly XmlParser.ElementTextReader Instance = new XmlParser.ElementTextReader();
@@ -491,7 +491,7 @@ namespace XmlParsing
                 {
                     return this.Inner.Invoke(reader);
                 }
-                return ParseResult<T0>.a;
+                return ParseResult<T0>.Empty;
             }
 
         }
@@ -511,7 +511,7 @@ namespace XmlParsing
             /// </summary>
             public override ParseResult<T0> Invoke(XmlReader reader)
             {
-                return ParseResult<T0>.a;
+                return ParseResult<T0>.Empty;
             }
 
             internal static readonly XmlParser.EmptyReader<T0> Instance = new XmlParser.EmptyReader<T0>();
@@ -557,9 +557,9 @@ namespace XmlParsing
                         }
                     }
                     // Reports a unit value whether or not the element had children.
-                    return ParseResult<Unit>.a(null);
+                    return ParseResult<Unit>.FirstOf(null);
                 }
-                return ParseResult<Unit>.a(null);
+                return ParseResult<Unit>.FirstOf(null);
             }
 
         }
@@ -603,20 +603,20 @@ namespace XmlParsing
 
                                 if (result is ParseResult<T0>.Success success)
                                 {
-                                    this.Action.Invoke(success.fg);
+                                    this.Action.Invoke(success.FirstItem);
                                 }
                                 else if (result is ParseResult<T0>.Failure failure)
                                 {
                                     // Values from Failure results are passed to Action as well.
                                     // Children with no value are skipped.
-                                    this.Action.Invoke(failure.fh);
+                                    this.Action.Invoke(failure.SecondItem);
                                 }
                             }
                         }
                     }
-                    return ParseResult<Unit>.a(null);
+                    return ParseResult<Unit>.FirstOf(null);
                 }
-                return ParseResult<Unit>.a(null);
+                return ParseResult<Unit>.FirstOf(null);
             }
 
         }
@@ -655,20 +655,20 @@ namespace XmlParsing
 
                                 if (result is ParseResult<T0>.Success success)
                                 {
-                                    collector.Add(success.fg);
+                                    collector.Add(success.FirstItem);
                                 }
                                 else if (result is ParseResult<T0>.Failure failure)
                                 {
-                                    collector.Add(failure.fh);
+                                    collector.Add(failure.SecondItem);
                                 }
                             }
                         }
                     }
-                    return ParseResult<FSharpList<T0>>.a(collector.Close());
+                    return ParseResult<FSharpList<T0>>.FirstOf(collector.Close());
                 }
                 // When the reader is not on a start element, the result is an empty list and
                 // nothing is consumed.
-                return ParseResult<FSharpList<T0>>.a(FSharpList<T0>.Empty);
+                return ParseResult<FSharpList<T0>>.FirstOf(FSharpList<T0>.Empty);
             }
 
         }
@@ -711,12 +711,12 @@ namespace XmlParsing
 
                                 if (result is ParseResult<T0>.Success success)
                                 {
-                                    found = FSharpOption<T0>.Some(success.fg);
+                                    found = FSharpOption<T0>.Some(success.FirstItem);
                                     searching = false;
                                 }
                                 else if (result is ParseResult<T0>.Failure failure)
                                 {
-                                    found = FSharpOption<T0>.Some(failure.fh);
+                                    found = FSharpOption<T0>.Some(failure.SecondItem);
                                     searching = false;
                                 }
                             }
@@ -724,9 +724,9 @@ namespace XmlParsing
                     }
                     // found stays null (None) when no child produced a value, including for an
                     // empty element.
-                    return ParseResult<FSharpOption<T0>>.a(found);
+                    return ParseResult<FSharpOption<T0>>.FirstOf(found);
                 }
-                return ParseResult<FSharpOption<T0>>.a(null);
+                return ParseResult<FSharpOption<T0>>.FirstOf(null);
             }
 
         }
@@ -799,23 +799,23 @@ namespace XmlParsing
 
                                 if (result is ParseResult<TItem>.Success success)
                                 {
-                                    state = FSharpFunc<T0, TItem>.InvokeFast<T0>(this.Folder, state, success.fg);
+                                    state = FSharpFunc<T0, TItem>.InvokeFast<T0>(this.Folder, state, success.FirstItem);
                                 }
                                 else if (result is ParseResult<TItem>.Failure failure)
                                 {
                                     // Failure values are folded in just like Success values.
                                     // Children with no value leave the state unchanged.
-                                    state = FSharpFunc<T0, TItem>.InvokeFast<T0>(this.Folder, state, failure.fh);
+                                    state = FSharpFunc<T0, TItem>.InvokeFast<T0>(this.Folder, state, failure.SecondItem);
                                 }
                             }
                         }
                     }
 
-                    return ParseResult<T0>.a(state);
+                    return ParseResult<T0>.FirstOf(state);
                 }
                 // When the reader is not on a start element, Seed is returned unchanged and
                 // nothing is consumed.
-                return ParseResult<T0>.a(this.Seed);
+                return ParseResult<T0>.FirstOf(this.Seed);
             }
 
         }
@@ -832,7 +832,7 @@ namespace XmlParsing
         {
             get
             {
-                return r.ajk;
+                return ReaderParsers.Empty2;
             }
         }
 

@@ -160,7 +160,7 @@ namespace XmlParsing
                 // The Box is made in RectBuilder only after Children finishes, so it sees the last
                 // value written to each cell; if a field element appears twice, the later one
                 // wins.
-                return XmlDefaults.Default.Bind<Unit, Box>(XmlParser.Children(fields), new RectBuilder(x, y, width, height));
+                return XmlDefaults.Default.Bind<Unit, Box>(XmlParser.Contents(fields), new RectBuilder(x, y, width, height));
             }
 
             internal static readonly RectContentsReaderFactory Instance = new RectContentsReaderFactory();
@@ -284,7 +284,7 @@ namespace XmlParsing
                     XmlParser.Element<Unit>("y", XmlParser.Map<double, Unit>(new PointYSetter(y), ReadDouble)));
 
                 // Example: only a "y" child holding 5 gives Point(0, 5).
-                return XmlDefaults.Default.Bind<Unit, Point>(XmlParser.Children(fields), new PointBuilder(x, y));
+                return XmlDefaults.Default.Bind<Unit, Point>(XmlParser.Contents(fields), new PointBuilder(x, y));
             }
 
             internal static readonly PointContentsReaderFactory Instance = new PointContentsReaderFactory();
@@ -361,7 +361,7 @@ namespace XmlParsing
                     XmlParser.Element<Unit>("height", XmlParser.Map<double, Unit>(new SizeHeightSetter(height), ReadDouble)));
 
                 // Example: width=100 and no height give PageSize(100, 0).
-                return XmlDefaults.Default.Bind<Unit, PageSize>(XmlParser.Children(fields), new SizeBuilder(width, height));
+                return XmlDefaults.Default.Bind<Unit, PageSize>(XmlParser.Contents(fields), new SizeBuilder(width, height));
             }
 
             internal static readonly SizeContentsReaderFactory Instance = new SizeContentsReaderFactory();
@@ -446,7 +446,7 @@ namespace XmlParsing
                     XmlParser.Element<Unit>("a", XmlParser.Map<double, Unit>(new ColorASetter(a), ReadDouble)));
 
                 // Example: r=1, g=0.5, b=0 and no "a" give Brush(1, 0.5, 0, 0).
-                return XmlDefaults.Default.Bind<Unit, Brush>(XmlParser.Children(fields), new ColorBuilder(r, g, b, a));
+                return XmlDefaults.Default.Bind<Unit, Brush>(XmlParser.Contents(fields), new ColorBuilder(r, g, b, a));
             }
 
             internal static readonly ColorReaderFactory Instance = new ColorReaderFactory();
@@ -584,7 +584,7 @@ namespace XmlParsing
                         XmlParser.Element<Unit>("b", XmlParser.Map<double, Unit>(new OptionColorBSetter(b), ReadDouble))),
                     XmlParser.Element<Unit>("a", XmlParser.Map<double, Unit>(new OptionColorASetter(a), ReadDouble)));
 
-                return XmlDefaults.Default.Bind<Unit, FSharpOption<Brush>>(XmlParser.Children(fields), new OptionColorBuilder(r, g, b, a));
+                return XmlDefaults.Default.Bind<Unit, FSharpOption<Brush>>(XmlParser.Contents(fields), new OptionColorBuilder(r, g, b, a));
             }
 
             internal static readonly OptionColorReaderFactory Instance = new OptionColorReaderFactory();

@@ -20,19 +20,19 @@ namespace XmlParsing
             ParseResult<T> result = parser.Invoke(reader);
             if (result is ParseResult<T>.Success success)
             {
-                return FSharpFunc<T, XmlReader>.InvokeFast(continuation, success.Item, reader);
+                return FSharpFunc<T, XmlReader>.InvokeFast(continuation, success.FirstItem, reader);
             }
             if (result is ParseResult<T>.Failure failure)
             {
                 // The continuation runs with the failure's payload. Whatever it produces, the
                 // overall result is never a success, because a failure has to stay a failure
                 // through the chain.
-                ParseResult<TResult> next = FSharpFunc<T, XmlReader>.InvokeFast(continuation, failure.Item, reader);
+                ParseResult<TResult> next = FSharpFunc<T, XmlReader>.InvokeFast(continuation, failure.SecondItem, reader);
                 if (next is ParseResult<TResult>.Success nextSuccess)
                 {
                     // This rewraps the continuation's success value as a failure, so the earlier
                     // failure is not lost.
-                    return ParseResult<TResult>.NewFailure(nextSuccess.Item);
+                    return ParseResult<TResult>.SecondOf(nextSuccess.FirstItem);
                 }
                 if (next is ParseResult<TResult>.Failure)
                 {
@@ -95,7 +95,7 @@ namespace XmlParsing
         /// </summary>
         internal static ParseResult<Unit> While(FSharpFunc<Unit, bool> condition, FSharpFunc<XmlReader, ParseResult<Unit>> body, XmlReader reader)
         {
-            FSharpRef<ParseResult<Unit>> state = (new FSharpRef<ParseResult<Unit>>(ParseResult<Unit>.NewSuccess(null)));
+            FSharpRef<ParseResult<Unit>> state = (new FSharpRef<ParseResult<Unit>>(ParseResult<Unit>.FirstOf(null)));
             // The Empty test comes first, so the condition is not called again once the loop has
             // collapsed to Empty.
             while (!state.contents.Equals(ParseResult<Unit>.Empty, LanguagePrimitives.GenericEqualityComparer) && condition.Invoke(null))
@@ -114,7 +114,7 @@ namespace XmlParsing
                     {
                         // A later success does not clear an earlier failure. The state stays a
                         // failure, but it carries no payload.
-                        state.contents = ParseResult<Unit>.NewFailure(null);
+                        state.contents = ParseResult<Unit>.SecondOf(null);
                     }
                     else if (next is ParseResult<Unit>.Failure)
                     {
@@ -312,7 +312,7 @@ namespace XmlParsing
             /// </summary>
             public override ParseResult<T> Invoke(XmlReader reader)
             {
-                return ParseResult<T>.NewSuccess(Value);
+                return ParseResult<T>.FirstOf(Value);
             }
         }
         internal sealed class BindParser<T, TResult> : FSharpFunc<XmlReader, ParseResult<TResult>>
@@ -355,7 +355,7 @@ namespace XmlParsing
             public override ParseResult<Unit> Invoke(XmlReader reader)
             {
                 // Always succeeds with unit and leaves the reader untouched.
-                return ParseResult<Unit>.NewSuccess(null);
+                return ParseResult<Unit>.FirstOf(null);
             }
         }
         internal sealed class UsingParser<TResource, TResult> : FSharpFunc<XmlReader, ParseResult<TResult>> where TResource : global::System.IDisposable

@@ -235,7 +235,7 @@ namespace App.Bases {
       }
       // The reader that subclasses build in CreateReaderFunction is always passed through
       // XmlParser.Wrap before it is handed out.
-      return XmlParser.Wrap(this.CreateReaderFunction());
+      return XmlParser.Contents(this.CreateReaderFunction());
     }
     public virtual void WriteXml(XmlWriter writer) {
       if (this.initState < 1) {

@@ -237,11 +237,11 @@ namespace App.Bases
 		/// </summary>
 		internal bool IsWithinBounds(Box area)
 		{
-			if (area.IsInvalid())
+			if (area.IsEmpty())
 			{
 				return false;
 			}
-			return area.Left <= currentBounds.Left || area.Top <= currentBounds.Top || area.Left + area.Width >= currentBounds.Left + currentBounds.Width || area.Top + area.Height >= currentBounds.Top + currentBounds.Height;
+			return area.Left() <= currentBounds.Left() || area.Top() <= currentBounds.Top() || area.Left() + area.Width() >= currentBounds.Left() + currentBounds.Width() || area.Top() + area.Height() >= currentBounds.Top() + currentBounds.Height();
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace App.Contracts
 {
     [Serializable()]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public class ElementReader
+    public partial class ElementReader
     {
         /// <summary>
         /// Hands back an XML reading step whose successful result is unit, so the element read
@@ -16,7 +16,7 @@ namespace App.Contracts
         /// </summary>
         public FSharpFunc<XmlReader, ParseResult<Unit>> Create()
         {
-            return global::XmlParsing.XmlParsers.UnitParser;
+            return global::XmlParsing.ReaderParsers.UnitParser.Instance;
         }
     }
 

@@ -15,6 +15,12 @@ namespace App.Contracts
         internal object key;
         internal System.Collections.IEnumerator source;
 
+        internal ChangeSink(System.Collections.IEnumerator source, object key)
+        {
+            this.source = source;
+            this.key = key;
+        }
+
         void System.Collections.IEnumerator.Reset()
         {
             source.Reset();

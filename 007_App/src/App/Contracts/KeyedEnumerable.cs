@@ -25,5 +25,11 @@ namespace App.Contracts
 
         internal object key;
         internal System.Collections.IEnumerable source;
+
+        internal KeyedEnumerable(System.Collections.IEnumerable source, object key)
+        {
+            this.source = source;
+            this.key = key;
+        }
     }
 }

@@ -25,6 +25,17 @@ namespace App.Contracts
         }
 
         /// <summary>
+        /// Takes the item at index out of the list and stops listening to it.
+        /// </summary>
+        internal void B(int index)
+        {
+            T0 item = this.Items[index];
+            ((Microsoft.FSharp.Control.IDelegateEvent<System.EventHandler<System.EventArgs>>)item.Updated()).RemoveHandler(this.ChangedHandler);
+            this.Items.RemoveAt(index);
+            this.Version = this.Version + 1;
+        }
+
+        /// <summary>
         /// Moves the item at index towards the end while the next item has a higher Completed().
         /// </summary>
         internal void MoveForward(int index)

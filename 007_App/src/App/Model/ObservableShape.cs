@@ -184,8 +184,8 @@ namespace App.Model
         {
             // The parser reads the "z" element together with the base parser, so ReadXmlParser and
             // WriteXml must keep the same element name.
-            return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.A<Unit>("z",
-                XmlParser.A<int, Unit>(new ChangeRegistry.IntSetter(this), ValueReaders.ReadInt)), base.ReadXmlParser());
+            return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.Element<Unit>("z",
+                XmlParser.Map<int, Unit>(new ChangeRegistry.IntSetter(this), ValueReaders.ReadInt)), base.ReadXmlParser());
         }
 
         /// <inheritdoc />
