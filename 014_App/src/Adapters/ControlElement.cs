@@ -22,7 +22,7 @@ namespace Adapters {
 		private bool flag;
 
 		private IDictionary settings;
-		private Core.NamePath owner;
+		private Core.VersionedName owner;
 		private IStorageProvider changes;
 		private RecordSourceKind activeNode;
 		
@@ -42,7 +42,7 @@ namespace Adapters {
 			return settings;
 		}
 
-		public Core.NamePath Owner() {
+		public Core.VersionedName Owner() {
 			return owner;
 		}
 
@@ -62,10 +62,10 @@ namespace Adapters {
 		/// The setters raise events only on a real change; setting the same reference again is
 		/// silent.
 		/// </summary>
-		private void SetOwner(Core.NamePath value) {
+		private void SetOwner(Core.VersionedName value) {
 
 			if (owner != value) {
-				Core.NamePath previous = owner;
+				Core.VersionedName previous = owner;
 				owner = value;
 				this.OnKeyChanged(previous, value);
 			}
@@ -203,7 +203,7 @@ namespace Adapters {
 		/// <summary>
 		/// The noteChanged event carries owner changes as key changes.
 		/// </summary>
-		protected virtual void OnKeyChanged(Core.NamePath previous, Core.NamePath value) {
+		protected virtual void OnKeyChanged(Core.VersionedName previous, Core.VersionedName value) {
 			if (noteChanged != null) {
 				noteChanged(this, new KeyChangedEventArgs(this, previous, value));
 			}

@@ -23,10 +23,10 @@ namespace Adapters
         void RemoveItemChanging(App.Events.RecordArchivedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void GetByKey(App.Events.RecordMarkHandler p0);
+        void AddOwnerChanged(App.Events.RecordMarkHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void IndexOf(App.Events.RecordMarkHandler p0);
+        void RemoveOwnerChanged(App.Events.RecordMarkHandler p0);
 
         /// <summary>
         /// AddParameter appends; InsertParameter places at an index.

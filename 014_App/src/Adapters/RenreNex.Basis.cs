@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using App.Contexts;
 using App.Core2;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 using Nodes;
 using Wrappers;
@@ -388,16 +389,13 @@ namespace App.Controls
 
             public IEnumerator GetEnumerator() => links?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
 
-            public ModelElement this[CacheBase key]
+            public ModelElement FindElement(CacheBase key)
             {
-                get
+                if (links == null)
                 {
-                    if (links == null)
-                    {
-                        return null;
-                    }
-                    return (ModelElement)links[key];
+                    return null;
                 }
+                return (ModelElement)links[key];
             }
 
             public bool ContainsLink(CacheBase key)
@@ -463,7 +461,7 @@ namespace App.Controls
             }
 
             [global::System.Runtime.CompilerServices.SpecialName]
-            public void AddNotifier(RecordFailedHandler handler)
+            public void AddEntryRenamed(RecordFailedHandler handler)
             {
             }
 
@@ -511,7 +509,7 @@ namespace App.Controls
             }
 
             [global::System.Runtime.CompilerServices.SpecialName]
-            public void AddChangedHandler(RecordCountHandler handler)
+            public void AddEntrySaved(RecordCountHandler handler)
             {
                 handlers = EventHandlers.AddHandler(handlers, EventHandlers.HandlerKeyFour, handler);
             }
@@ -810,16 +808,13 @@ namespace App.Controls
 
             public IEnumerator GetEnumerator() => items?.Values.GetEnumerator() ?? EmptyList.GetEnumerator();
 
-            public TreeNode this[CacheBase key]
+            public TreeNode GetItem(CacheBase key)
             {
-                get
+                if (items == null)
                 {
-                    if (items == null)
-                    {
-                        return null;
-                    }
-                    return (TreeNode)items[key];
+                    return null;
                 }
+                return (TreeNode)items[key];
             }
 
             public bool ContainsItem(CacheBase key)

@@ -122,6 +122,16 @@ namespace Adapters
 			}
 		}
 
+		public IRecordNotifier GetIndexed(int index)
+		{
+			return this[index];
+		}
+
+		public IRecordNotifier GetByKey(VersionedName key)
+		{
+			return this[key];
+		}
+
 		#endregion
 
 		#region ICollection Members
@@ -397,61 +407,53 @@ namespace Adapters
 		/// <summary>
 		/// Occurs when items are inserted into the collection.
 		/// </summary>
-		public event RecordStoredHandler IndexChanged
+		public void AddIndexChanged(RecordStoredHandler value)
 		{
-			add
-			{
-				indexChanged = (RecordStoredHandler)Delegate.Combine(indexChanged, value);
-			}
-			remove
-			{
-				indexChanged = (RecordStoredHandler)Delegate.Remove(indexChanged, value);
-			}
+			indexChanged = (RecordStoredHandler)Delegate.Combine(indexChanged, value);
+		}
+
+		public void RemoveIndexChanged(RecordStoredHandler value)
+		{
+			indexChanged = (RecordStoredHandler)Delegate.Remove(indexChanged, value);
 		}
 
 		/// <summary>
 		/// Occurs when items are removed from the collection.
 		/// </summary>		
-		public event RecordStoredHandler IndexAdded
+		public void AddIndexAdded(RecordStoredHandler value)
 		{
-			add
-			{
-				indexAdded = (RecordStoredHandler)Delegate.Combine(indexAdded, value);
-			}
-			remove
-			{
-				indexAdded = (RecordStoredHandler)Delegate.Remove(indexAdded, value);
-			}
+			indexAdded = (RecordStoredHandler)Delegate.Combine(indexAdded, value);
+		}
+
+		public void RemoveIndexAdded(RecordStoredHandler value)
+		{
+			indexAdded = (RecordStoredHandler)Delegate.Remove(indexAdded, value);
 		}
 
 		/// <summary>
 		/// Occurs when items are moved within the collection.
 		/// </summary>		
-		public event RecordSavedHandler IndexRemoved
+		public void AddIndexRemoved(RecordSavedHandler value)
 		{
-			add
-			{
-				indexRemoved = (RecordSavedHandler)Delegate.Combine(indexRemoved, value);
-			}
-			remove
-			{
-				indexRemoved = (RecordSavedHandler)Delegate.Remove(indexRemoved, value);
-			}
+			indexRemoved = (RecordSavedHandler)Delegate.Combine(indexRemoved, value);
+		}
+
+		public void RemoveIndexRemoved(RecordSavedHandler value)
+		{
+			indexRemoved = (RecordSavedHandler)Delegate.Remove(indexRemoved, value);
 		}
 
 		/// <summary>
 		/// Occurs when the priority of an item changes.
 		/// </summary>		
-		public event RecordItemHandler RangeMoved
+		public void AddRangeMovedHandler(RecordItemHandler value)
 		{
-			add
-			{
-				rangeMoved = (RecordItemHandler)Delegate.Combine(rangeMoved, value);
-			}
-			remove
-			{
-				rangeMoved = (RecordItemHandler)Delegate.Remove(rangeMoved, value);
-			}
+			rangeMoved = (RecordItemHandler)Delegate.Combine(rangeMoved, value);
+		}
+
+		public void RemoveRangeMovedHandler(RecordItemHandler value)
+		{
+			rangeMoved = (RecordItemHandler)Delegate.Remove(rangeMoved, value);
 		}
 
 		#endregion

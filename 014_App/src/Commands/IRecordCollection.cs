@@ -19,7 +19,7 @@ namespace Commands
         /// Returns the element bound to a storage record.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        App.Contexts.Element GetElement(global::Nodes.IStorageRecord p0);
+        App.Contexts.Element GetBindingItem(global::Nodes.IStorageRecord p0);
 
         /// <summary>
         /// Single-item events use ClickHandler with ItemEventArgs.

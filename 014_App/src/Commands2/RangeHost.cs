@@ -13,7 +13,7 @@ namespace Commands2
         /// <summary>
         /// Gets the record list that owns the node.
         /// </summary>
-        public abstract IRecordList GetOwner { get; }
+        public abstract IRecordList GetOwner();
 
         /// <summary>Initializes a new instance of the <see cref="RangeHost" /> class.</summary>
         /// <param name="recorder">The recorder of the commands.</param>

@@ -24,6 +24,15 @@ namespace Commands2
             this.inner = inner;
         }
 
+        Boolean IColumnInfo.IsEnabled() =>
+            IsEnabled;
+
+        Boolean IColumnInfo.CanRecord() =>
+            CanRecord;
+
+        Boolean IColumnInfo.CanCapture() =>
+            CanCapture;
+
         public IColumnInfo GetManager() =>
             inner.GetManager();
 
@@ -34,10 +43,10 @@ namespace Commands2
         /// Recording needs both this wrapper and the inner manager to be active.
         /// </summary>
         public Boolean CanRecord =>
-            suspendCount == 0 && inner.CanRecord;
+            suspendCount == 0 && inner.CanRecord();
 
         public Boolean CanCapture =>
-            suspendCount == 0 && inner.CanCapture;
+            suspendCount == 0 && inner.CanCapture();
 
         public void RecordMessage(String message)
         {

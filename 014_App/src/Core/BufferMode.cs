@@ -1,16 +1,16 @@
 namespace Core
 {
     /// <summary>
-    /// ReadWrite 3 equals Read|Write, but this enum is not Flags.
+    /// The template kinds, one slot each in Template.Default.
     /// </summary>
     public enum BufferMode
     {
         None = 0,
-        Read = 1,
-        Write = 2,
-        ReadWrite = 3,
-        Append = 4,
-        Truncate = 5,
+        Line = 1,
+        Block = 2,
+        Full = 3,
+        Auto = 4,
+        Manual = 5,
         Shared = 6,
         Exclusive = 7,
     }

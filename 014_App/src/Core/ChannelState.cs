@@ -1,26 +1,26 @@
 namespace Core
 {
     /// <summary>
-    /// None is 0; Faulted, Aborted and Disposed are the terminal values.
+    /// The kinds of style a diagram element carries; each style map gives them its own slots.
     /// </summary>
     public enum ChannelState
     {
-        None = 0,
-        Connecting = 1,
-        Connected = 2,
-        Sending = 3,
-        Sent = 4,
-        Receiving = 5,
-        Received = 6,
-        Waiting = 7,
-        Idle = 8,
-        Busy = 9,
-        Suspended = 10,
-        Resuming = 11,
-        Closing = 12,
-        Closed = 13,
-        Faulted = 14,
-        Aborted = 15,
-        Disposed = 16,
+        FontName = 0,
+        FontSize = 1,
+        FontBold = 2,
+        FontItalic = 3,
+        FontUnderline = 4,
+        FontColor = 5,
+        ArrowHead = 6,
+        ArrowSize = 7,
+        ArrowFill = 8,
+        LoopDirection = 9,
+        FillColor = 10,
+        HorizontalAlignment = 11,
+        VerticalAlignment = 12,
+        LineColor = 13,
+        LineWidth = 14,
+        LineStyle = 15,
+        Shadow = 16,
     }
 }

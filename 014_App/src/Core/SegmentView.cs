@@ -52,7 +52,7 @@ namespace Core
 				IContext context = this.source.Current as IContext;
 				if (context != null)
 				{
-					return context.GetCurrent()[this.group, this.index];
+					return context.GetCurrent().GetCell(this.group, this.index);
 				}
 				return null;
 			}

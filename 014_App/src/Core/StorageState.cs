@@ -1,22 +1,22 @@
 namespace Core
 {
     /// <summary>
-    /// Values pair an in-progress state with the finished state after it; Failed is 12.
+    /// The text categories, each with one shared Category.
     /// </summary>
     public enum StorageState
     {
-        None = 0,
-        Created = 1,
-        Opening = 2,
-        Opened = 3,
-        Loading = 4,
-        Loaded = 5,
-        Saving = 6,
-        Saved = 7,
-        Closing = 8,
-        Closed = 9,
-        Deleting = 10,
-        Deleted = 11,
-        Failed = 12,
+        Title = 0,
+        Subtitle = 1,
+        Body = 2,
+        Footnote = 3,
+        Caption = 4,
+        Heading = 5,
+        Label = 6,
+        Tooltip = 7,
+        Banner = 8,
+        Notice = 9,
+        Summary = 10,
+        Legend = 11,
+        Footer = 12,
     }
 }

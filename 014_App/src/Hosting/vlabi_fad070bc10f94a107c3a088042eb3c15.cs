@@ -193,9 +193,9 @@ namespace Hosting
     {
         void Notify(global::App.Core.PointD point);
 
-        BoundsList Handle();
+        BoundsList Handle { get; }
 
-        NotifyPriority Dispatcher();
+        NotifyPriority Dispatcher { get; }
     }
 
     /// <summary>

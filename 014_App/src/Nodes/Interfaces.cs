@@ -125,7 +125,7 @@ namespace Nodes
 		/// <summary>
 		/// Index-based access to providers; IndexOfKey maps a versioned name back to that index.
 		/// </summary>
-		IStorageProvider GetItemAt(int index);
+		IStorageProvider GetItem(int index);
 
 		int IndexOfKey(VersionedName name);
 

@@ -39,18 +39,18 @@ namespace Nodes
         }
 
         /// <summary>
-        /// These three properties pass the recorder's state on to the base partition.
+        /// These three methods pass the recorder's state on to the base partition.
         /// </summary>
-        protected override bool IsReceiving {
-            get { return recorder.IsEnabled(); }
+        protected override bool IsReceiving() {
+            return recorder.IsEnabled();
         }
 
-        protected override bool IsRecording {
-            get { return recorder.CanRecord(); }
+        protected override bool IsRecording() {
+            return recorder.CanRecord();
         }
 
-        protected override bool CanAttach {
-            get { return recorder.CanCapture(); }
+        protected override bool CanAttach() {
+            return recorder.CanCapture();
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using App.Core2;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 
 

@@ -119,5 +119,23 @@ namespace Wrappers
 
         public virtual String Description =>
             "";
+
+        Boolean IDataSession.CanUndo() =>
+            CanUndo;
+
+        Boolean IDataSession.CanRedo() =>
+            CanRedo;
+
+        Boolean IDataSession.IsMerged() =>
+            IsMerged;
+
+        Boolean IDataSession.IsPostAction() =>
+            IsPostAction;
+
+        Boolean IDataSession.IsPreAction() =>
+            IsPreAction;
+
+        String IDataSession.Description() =>
+            Description;
     }
 }

@@ -766,32 +766,24 @@ namespace Wrappers
 		/// <summary>
 		/// The drawn start is the border point, not the node origin at index 0.
 		/// </summary>
-		public override PointD StartPoint
+		public override PointD StartPoint()
 		{
-			get {
-				return new PointD(pointsX[1], pointsY[1]);
-			}
+			return new PointD(pointsX[1], pointsY[1]);
 		}
 
-		public override PointD EndPoint
+		public override PointD EndPoint()
 		{
-			get {
-				return new PointD(pointsX[nPoints - 2], pointsY[nPoints - 2]);
-			}
+			return new PointD(pointsX[nPoints - 2], pointsY[nPoints - 2]);
 		}
 
-		public override RectangleD Bounds
+		public override RectangleD Bounds()
 		{
-			get {
-				return bounds;
-			}
+			return bounds;
 		}
 
-		public override double Length
+		public override double Length()
 		{
-			get {
-				return length;
-			}
+			return length;
 		}
 
 		public override double LengthTo(PointD v)
@@ -1729,7 +1721,7 @@ namespace Wrappers
 			{
 				this.editor = editor;
 				point = editor.GetPoint();
-				tolerance = editor.Tolerance;
+				tolerance = editor.Tolerance();
 				mode = editor.GetMode();
 				arcLength = editor.GetArcLength();
 				totalLength = editor.GetTotalLength();
@@ -1836,11 +1828,9 @@ namespace Wrappers
 				}
 			}
 
-			public double Tolerance
+			public double Tolerance()
 			{
-				get {
-					return tolerance;
-				}
+				return tolerance;
 			}
 
 			public void SetTolerance(double value)

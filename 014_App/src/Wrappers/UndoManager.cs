@@ -394,6 +394,15 @@ namespace Wrappers
             }
         }
 
+        Boolean IColumnInfo.IsEnabled() =>
+            IsEnabled;
+
+        Boolean IColumnInfo.CanRecord() =>
+            CanRecord;
+
+        Boolean IColumnInfo.CanCapture() =>
+            CanCapture;
+
         public IColumnInfo GetManager() =>
             this;
 
@@ -548,7 +557,7 @@ namespace Wrappers
                     // Drops the oldest step while a cut is pending, while the first entry is a
                     // post action, or while the list exceeds the limit. The last step is never
                     // dropped for size (marks.Count > 1).
-                    if (!(cutPending || (actions[0] as IDataSession).IsPostAction) && !(marks.Count > 1 && maxActions > 0 && actions.Count > maxActions))
+                    if (!(cutPending || (actions[0] as IDataSession).IsPostAction()) && !(marks.Count > 1 && maxActions > 0 && actions.Count > maxActions))
                     {
                         break;
                     }
@@ -585,13 +594,13 @@ namespace Wrappers
                 }
 
                 // chained is captured before Redo, using the depth after this entry is counted.
-                Boolean chained = groupDepth != 0 || action.IsPreAction;
+                Boolean chained = groupDepth != 0 || action.IsPreAction();
 
                 action.Redo();
 
                 action = Next;
 
-                if (action == null || !(chained() || action.IsPostAction))
+                if (action == null || !(chained || action.IsPostAction()))
                 {
                     break;
                 }
@@ -617,7 +626,7 @@ namespace Wrappers
                     groupDepth++;
                 }
 
-                Boolean chained = groupDepth != 0 || action.IsPostAction;
+                Boolean chained = groupDepth != 0 || action.IsPostAction();
 
                 action.Undo();
                 StepBack();
@@ -625,7 +634,7 @@ namespace Wrappers
 
                 action = Current;
 
-                if (action == null || ! (chained() || action.IsPreAction))
+                if (action == null || ! (chained || action.IsPreAction()))
                 {
                     break;
                 }

@@ -247,7 +247,7 @@ namespace App.Adapters
         {
             if (this.onAdded != null)
             {
-                this.onAdded(this, new ItemEventArgs(value));
+                this.onAdded(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -255,7 +255,7 @@ namespace App.Adapters
         {
             if (this.onRemoved != null)
             {
-                this.onRemoved(this, new ItemEventArgs(value));
+                this.onRemoved(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -263,7 +263,7 @@ namespace App.Adapters
         {
             if (this.onMoved != null)
             {
-                this.onMoved(this, new ItemEventArgs(value));
+                this.onMoved(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -276,7 +276,7 @@ namespace App.Adapters
         {
             if (this.onSorted != null)
             {
-                this.onSorted(this, new ItemEventArgs(value));
+                this.onSorted(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -284,7 +284,7 @@ namespace App.Adapters
         {
             if (this.onFiltered != null)
             {
-                this.onFiltered(this, new ItemEventArgs(value));
+                this.onFiltered(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -292,7 +292,7 @@ namespace App.Adapters
         {
             if (this.onRefreshed != null)
             {
-                this.onRefreshed(this, new ItemEventArgs(value));
+                this.onRefreshed(this, new App.Core.ItemEventArgs(value));
             }
         }
 
@@ -300,7 +300,7 @@ namespace App.Adapters
         {
             if (this.onCleared != null)
             {
-                this.onCleared(this, new ItemEventArgs(value));
+                this.onCleared(this, new App.Core.ItemEventArgs(value));
             }
         }
 

@@ -146,7 +146,7 @@ namespace App.Adapters
 			// Each raise builds a new ItemEventArgs, so handlers of one raise share the same
 			// argument object but never see it reused by a later raise.
 			if (ItemAdded != null)
-				ItemAdded(this, new ItemEventArgs(o));
+				ItemAdded(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemRemoved;
@@ -173,7 +173,7 @@ namespace App.Adapters
 		protected virtual void OnItemRemoved(IRecord o)
 		{
 			if (ItemRemoved != null)
-				ItemRemoved(this, new ItemEventArgs(o));
+				ItemRemoved(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemChanged;
@@ -200,7 +200,7 @@ namespace App.Adapters
 		protected virtual void OnItemChanged(IRecord o)
 		{
 			if (ItemChanged != null)
-				ItemChanged(this, new ItemEventArgs(o));
+				ItemChanged(this, new App.Core.ItemEventArgs(o));
 		}
 		#endregion
 
@@ -316,7 +316,7 @@ namespace App.Adapters
 		protected virtual void OnItemUpdated(IRecord o)
 		{
 			if (ItemUpdated != null)
-				ItemUpdated(this, new ItemEventArgs(o));
+				ItemUpdated(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemValidated;
@@ -343,7 +343,7 @@ namespace App.Adapters
 		protected virtual void OnItemValidated(IRecord o)
 		{
 			if (ItemValidated != null)
-				ItemValidated(this, new ItemEventArgs(o));
+				ItemValidated(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemStatusChanged;
@@ -370,7 +370,7 @@ namespace App.Adapters
 		protected virtual void OnItemStatusChanged(IRecord o)
 		{
 			if (ItemStatusChanged != null)
-				ItemStatusChanged(this, new ItemEventArgs(o));
+				ItemStatusChanged(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemCompleted;
@@ -397,7 +397,7 @@ namespace App.Adapters
 		protected virtual void OnItemCompleted(IRecord o)
 		{
 			if (ItemCompleted != null)
-				ItemCompleted(this, new ItemEventArgs(o));
+				ItemCompleted(this, new App.Core.ItemEventArgs(o));
 		}
 
 		private event ValueChangedHandler ItemDeleted;
@@ -424,7 +424,7 @@ namespace App.Adapters
 		protected virtual void OnItemDeleted(IRecord o)
 		{
 			if (ItemDeleted != null)
-				ItemDeleted(this, new ItemEventArgs(o));
+				ItemDeleted(this, new App.Core.ItemEventArgs(o));
 		}
 		#endregion
 		#endregion

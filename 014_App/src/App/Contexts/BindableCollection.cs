@@ -12,6 +12,7 @@ namespace App.Contexts
 {
     using ItemEventArgs = global::Commands.ItemEventArgs;
     using NodeEventArgs = global::Core.NodeEventArgs;
+    using ItemChangedHandler = global::Core.ItemChangedHandler;
 
     /// <summary>Represents a collection of bound elements kept in step with a record store.</summary>
     public abstract class BindableCollection : BindingBase

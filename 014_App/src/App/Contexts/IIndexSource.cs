@@ -9,9 +9,9 @@ namespace App.Contexts
         bool IsActive();
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddBatchHandler(App.Events.RecordBatchHandler p0);
+        void AddActiveChanged(App.Events.RecordBatchHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveBatchHandler(App.Events.RecordBatchHandler p0);
+        void RemoveActiveChanged(App.Events.RecordBatchHandler p0);
     }
 }

@@ -9,10 +9,10 @@ namespace App.Contexts
     public interface IKeyedStore : App.Events.IEntryCollection, ICollection, IEnumerable
     {
         /// <summary>
-        /// GetLink only looks up; GetOrCreateLink adds a missing element.
+        /// FindElement only looks up; GetOrCreateLink adds a missing element.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        App.Events.ModelElement GetLink(global::App.Core2.CacheBase p0);
+        App.Events.ModelElement FindElement(global::App.Core2.CacheBase p0);
 
         App.Events.ModelElement GetOrCreateLink(global::App.Core2.CacheBase p0);
     }

@@ -9,104 +9,104 @@ namespace App.Contexts
     public interface IRecordStore : App.Events.IEntryCollection, ICollection, IEnumerable
     {
         /// <summary>
-        /// ContainsItem tells whether GetItem has an element for a source.
+        /// ContainsKey tells whether GetItem has an element for a source.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
         App.Events.ModelElement GetItem(global::Nodes.INodeSource p0);
 
-        bool ContainsItem(global::Nodes.INodeSource p0);
+        bool ContainsKey(global::Nodes.INodeSource p0);
 
         /// <summary>
-        /// Created, marked and unmarked events report counts.
+        /// Single-entry update and replace events report counts.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemCreatedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryUpdating(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemCreatedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryUpdating(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemMarkedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryUpdated(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemMarkedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryUpdated(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemUnmarkedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryReplacing(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemUnmarkedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryReplacing(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemsCreatedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryReplaced(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemsCreatedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryReplaced(App.Events.RecordCountHandler p0);
 
         /// <summary>
-        /// Each failure kind has its own handler list.
+        /// Events for several entries at once use the failure handler type.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        void AddEditFailedHandler(App.Events.RecordFailedHandler p0);
+        void AddEntriesUpdating(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveEditFailedHandler(App.Events.RecordFailedHandler p0);
+        void RemoveEntriesUpdating(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddReleaseFailedHandler(App.Events.RecordFailedHandler p0);
+        void AddEntriesUpdated(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveReleaseFailedHandler(App.Events.RecordFailedHandler p0);
+        void RemoveEntriesUpdated(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddSubEditFailedHandler(App.Events.RecordFailedHandler p0);
+        void AddEntriesReplacing(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveSubEditFailedHandler(App.Events.RecordFailedHandler p0);
+        void RemoveEntriesReplacing(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddModifyFailedHandler(App.Events.RecordFailedHandler p0);
+        void AddEntriesReplaced(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveModifyFailedHandler(App.Events.RecordFailedHandler p0);
+        void RemoveEntriesReplaced(App.Events.RecordFailedHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemsAddedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryRelinking(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemsAddedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryRelinking(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddItemsRemovedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryRelinked(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveItemsRemovedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryRelinked(App.Events.RecordCountHandler p0);
 
         /// <summary>
-        /// Task events report add, release, removal and modification separately.
+        /// Relink, detach and reattach events report each step before and after.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        void AddTaskAddedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryDetaching(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveTaskAddedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryDetaching(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddTaskReleasedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryDetached(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveTaskReleasedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryDetached(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddTaskRemovedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryReattaching(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveTaskRemovedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryReattaching(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void AddTaskModifiedHandler(App.Events.RecordCountHandler p0);
+        void AddEntryReattached(App.Events.RecordCountHandler p0);
 
         [System.Runtime.CompilerServices.SpecialName]
-        void RemoveTaskModifiedHandler(App.Events.RecordCountHandler p0);
+        void RemoveEntryReattached(App.Events.RecordCountHandler p0);
     }
 }

@@ -2,6 +2,8 @@ using App.Events;
 
 namespace App.Contexts
 {
+	using ItemEventArgs = App.Events.ItemEventArgs;
+
 	/// <summary>
 	/// Represents arguments for an event associated with an item and two indices.
 	/// </summary>

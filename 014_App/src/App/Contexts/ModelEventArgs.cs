@@ -18,12 +18,9 @@ public class ModelEventArgs : IValueHolder
         }
     }
 
-    public IBindingSource Value
+    public IBindingSource Value()
     {
-        get
-        {
-            return this.state.GetOwner();
-        }
+        return this.state.GetOwner();
     }
 
     public ModelEventArgs(TrackedCollectionBase state)

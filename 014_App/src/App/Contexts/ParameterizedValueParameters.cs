@@ -3,6 +3,8 @@ using Core;
 
 namespace App.Contexts;
 
+using ItemEventArgs = App.Events.ItemEventArgs;
+
 /// <summary>
 /// The new Item hides the base item and returns the index, so callers typed as ItemEventArgs still
 /// get the record.

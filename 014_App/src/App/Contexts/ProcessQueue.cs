@@ -8,6 +8,8 @@ using Core;
 
 namespace App.Contexts;
 
+using ItemEventArgs = App.Events.ItemEventArgs;
+
 /// <summary>
 /// Lazily backed record list: the list is only created by the first insert, and until then Count is
 /// 0 and enumeration yields nothing.

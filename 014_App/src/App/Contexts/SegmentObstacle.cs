@@ -292,7 +292,6 @@ namespace Hosting {
     /// <summary>
     /// Represents a list of bounds.
     /// </summary>
-    [DefaultMember("Item")]
     public class BoundsList: ICloneable {
 
         /// <summary>

@@ -3,6 +3,8 @@ using App.Events;
 
 namespace App.Contexts
 {
+	using ItemEventArgs = App.Events.ItemEventArgs;
+
 	/// <summary>
 	/// Represents arguments for an event raised when a value of an item changes.
 	/// </summary>

@@ -147,7 +147,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key, or null.</returns>
         [System.Runtime.CompilerServices.SpecialName]
-        public App.Core2.TreeItem GetEntry(global::App.Contexts.StorageItem key)
+        public App.Core2.TreeItem GetEntry(global::App.Core2.CacheBase key)
         {
             if (entries == null)
             {
@@ -171,7 +171,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key.</returns>
         /// <exception cref="System.ArgumentException">Occurs when there is no child defined for the specified key.</exception>
-        public App.Core2.TreeItem GetOrThrow(global::App.Contexts.StorageItem key)
+        public App.Core2.TreeItem GetOrThrow(global::App.Core2.CacheBase key)
         {
             App.Core2.TreeItem item = this.GetEntry(key);
             if (item == null)
@@ -189,7 +189,7 @@ public abstract partial class Contexts2 : Events2
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AddFocusListener(App.Core2.ResizeHandler handler)
+        public void AttachOnStop(App.Core2.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -223,7 +223,7 @@ public abstract partial class Contexts2 : Events2
             App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddingKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AddItemRemovedHandler(App.Core2.ItemAddedHandler handler)
+        public void AttachOnClose(App.Core2.ItemAddedHandler handler)
         {
             handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddedKey, handler);
         }

@@ -2,6 +2,7 @@ using global::System;
 using global::App.Controls.Base;
 using global::App.Core2;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 using global::Core;
 
 namespace App.Controls;

@@ -1,6 +1,7 @@
 using System.Collections;
 using App.Controls.Base;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 
 namespace App.Controls

@@ -22,14 +22,12 @@ namespace App.Core {
 	}
 
 	/// <summary>
-	/// DefaultMember together with the SpecialName get_Item lets the lookup be read as an indexer
-	/// keyed by BufferMode.
+	/// Gives the slot index of a BufferMode.
 	/// </summary>
 	[global::System.Reflection.DefaultMember("Item")]
 	public interface IKeyedLookup {
 		
-		[global::System.Runtime.CompilerServices.SpecialName]
-		int get_Item(global::Core.BufferMode mode);
+		int GetIndex(global::Core.BufferMode mode);
 	}
 
 	/// <summary>
@@ -38,8 +36,7 @@ namespace App.Core {
 	[global::System.Reflection.DefaultMember("Item")]
 	public interface IRecordLookup {
 		
-		[global::System.Runtime.CompilerServices.SpecialName]
-		int get_Item(global::Core.ChannelState state);
+		int GetIndex(global::Core.ChannelState state);
 	}
 
 }

@@ -314,8 +314,7 @@ namespace App.Core {
 	}
 
 	/// <summary>
-	/// DefaultMember plus get_Item and set_Item give a two-argument indexer, row first and then
-	/// column.
+	/// Cells are read and written by row first and then column.
 	/// </summary>
 	public interface IIndexable {
 
@@ -346,7 +345,9 @@ namespace App.Core {
 		/// <summary>
 		/// Nothing here bounds row or column; range checks rest with the implementer.
 		/// </summary>
-		ValueSource this[int row, int column] { get; set; }
+		ValueSource GetCell(int row, int column);
+
+		void SetCell(int row, int column, ValueSource value);
 
 		/// <summary>
 		/// Each descriptor reports a count and a capacity through ICounter.

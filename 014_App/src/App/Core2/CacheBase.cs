@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using App.Contexts;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 using Nodes;
 using IRecordStore = App.Contexts.IRecordStore;

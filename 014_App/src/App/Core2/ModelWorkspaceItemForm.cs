@@ -251,11 +251,9 @@ namespace App.Core2 {
 	/// <summary>
 	/// Indexed by a from/to pair of directions, giving up to 16 combinations for four directions.
 	/// </summary>
-	[global::System.Reflection.DefaultMember("Item")]
 	public interface IMapper {
 		
-		[global::System.Runtime.CompilerServices.SpecialName]
-		IFilterCollection get_Item(Direction from, Direction to);
+		IFilterCollection this[Direction from, Direction to] { get; }
 	}
 
 	/// <summary>

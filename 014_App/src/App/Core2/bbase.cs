@@ -1,6 +1,7 @@
 using Nodes;
 using Core;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -461,7 +462,7 @@ namespace App.Core2
 			while ((object)eventHandler != eventHandler2);
 		}
 
-		protected internal bool IsActive()
+		protected internal virtual bool IsActive()
 		{
 			return isActive;
 		}

@@ -7,12 +7,12 @@ using App.Core2;
 using Core;
 using Nodes;
 using Wrappers;
-using ItemNode = App.Core2.ItemNode;
-using ItemAddedHandler = App.Core2.ItemAddedHandler;
-using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events
 {
+	using ItemNode = App.Core2.ItemNode;
+	using ItemAddedHandler = App.Core2.ItemAddedHandler;
+
 	/// <summary>
 	/// Wraps a tracked collection and an optional selected data source. It exposes three derived
 	/// views over the same source and relays change notifications to subscribers of each view. The
@@ -2478,41 +2478,41 @@ namespace App.Events
 			// исходный контейнер
 			private ModelAdapter owner;
 
-			private ItemChangedHandler itemAdding;
-			private ItemChangedHandler itemAdded;
-			private ItemChangedHandler itemRemoving;
-			private ItemChangedHandler itemRemoved;
+			private App.Core2.ItemChangedHandler itemAdding;
+			private App.Core2.ItemChangedHandler itemAdded;
+			private App.Core2.ItemChangedHandler itemRemoving;
+			private App.Core2.ItemChangedHandler itemRemoved;
 
 			private RecordHandler itemsAdding;
 			private RecordHandler itemsAdded;
 			private RecordHandler itemsRemoving;
 			private RecordHandler itemsRemoved;
 
-			private ItemChangedHandler itemChanging;
-			private ItemChangedHandler itemChanged;
-			private ItemChangedHandler itemMoving;
-			private ItemChangedHandler itemMoved;
+			private App.Core2.ItemChangedHandler itemChanging;
+			private App.Core2.ItemChangedHandler itemChanged;
+			private App.Core2.ItemChangedHandler itemMoving;
+			private App.Core2.ItemChangedHandler itemMoved;
 
 			private RecordHandler itemsSetting;
 			private RecordHandler itemsSet;
 			private RecordHandler itemsReplacing;
 			private RecordHandler itemsReplaced;
 
-			private ItemChangedHandler itemSwapping;
-			private ItemChangedHandler itemSet;
-			private ItemChangedHandler itemReplacing;
-			private ItemChangedHandler itemReplaced;
+			private App.Core2.ItemChangedHandler itemSwapping;
+			private App.Core2.ItemChangedHandler itemSet;
+			private App.Core2.ItemChangedHandler itemReplacing;
+			private App.Core2.ItemChangedHandler itemReplaced;
 
 			private RecordHandler itemsChanging;
 			private RecordHandler itemsChanged;
 			private RecordHandler itemsMoving;
 			private RecordHandler itemsMoved;
 
-			private ItemChangedHandler itemFlushing;
-			private ItemChangedHandler itemFlushed;
-			private ItemChangedHandler itemClearing;
-			private ItemChangedHandler itemCleared;
-			private ItemChangedHandler itemSetting;
+			private App.Core2.ItemChangedHandler itemFlushing;
+			private App.Core2.ItemChangedHandler itemFlushed;
+			private App.Core2.ItemChangedHandler itemClearing;
+			private App.Core2.ItemChangedHandler itemCleared;
+			private App.Core2.ItemChangedHandler itemSetting;
 
 			// конструктор создает производный контейнер
 			public FolderListAdapter(ModelAdapter owner)
@@ -2591,90 +2591,90 @@ namespace App.Events
 			/// Folder subscriptions use the lock-free compare-and-swap loop. A lost race is
 			/// retried, never dropped.
 			/// </summary>
-			public void AddItemAdding(ItemChangedHandler value)
+			public void AddItemAdding(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdding;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdding, after, before) != before);
 			}
 
-			public void RemoveItemAdding(ItemChangedHandler value)
+			public void RemoveItemAdding(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdding;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdding, after, before) != before);
 			}
 
-			public void AddItemAdded(ItemChangedHandler value)
+			public void AddItemAdded(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdded;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdded, after, before) != before);
 			}
 
-			public void RemoveItemAdded(ItemChangedHandler value)
+			public void RemoveItemAdded(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdded;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdded, after, before) != before);
 			}
 
-			public void AddItemRemoving(ItemChangedHandler value)
+			public void AddItemRemoving(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoving;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoving, after, before) != before);
 			}
 
-			public void RemoveItemRemoving(ItemChangedHandler value)
+			public void RemoveItemRemoving(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoving;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoving, after, before) != before);
 			}
 
-			public void AddItemRemoved(ItemChangedHandler value)
+			public void AddItemRemoved(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoved;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoved, after, before) != before);
 			}
 
-			public void RemoveItemRemoved(ItemChangedHandler value)
+			public void RemoveItemRemoved(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoved;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoved, after, before) != before);
 			}
@@ -2767,90 +2767,90 @@ namespace App.Events
 					ref this.itemsRemoved, after, before) != before);
 			}
 
-			public void AddItemChanging(ItemChangedHandler value)
+			public void AddItemChanging(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanging;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanging, after, before) != before);
 			}
 
-			public void RemoveItemChanging(ItemChangedHandler value)
+			public void RemoveItemChanging(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanging;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanging, after, before) != before);
 			}
 
-			public void AddItemChanged(ItemChangedHandler value)
+			public void AddItemChanged(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanged;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanged, after, before) != before);
 			}
 
-			public void RemoveItemChanged(ItemChangedHandler value)
+			public void RemoveItemChanged(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanged;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanged, after, before) != before);
 			}
 
-			public void AddItemMoving(ItemChangedHandler value)
+			public void AddItemMoving(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoving;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoving, after, before) != before);
 			}
 
-			public void RemoveItemMoving(ItemChangedHandler value)
+			public void RemoveItemMoving(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoving;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoving, after, before) != before);
 			}
 
-			public void AddItemMoved(ItemChangedHandler value)
+			public void AddItemMoved(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoved;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoved, after, before) != before);
 			}
 
-			public void RemoveItemMoved(ItemChangedHandler value)
+			public void RemoveItemMoved(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoved;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoved, after, before) != before);
 			}
@@ -2943,90 +2943,90 @@ namespace App.Events
 					ref this.itemsReplaced, after, before) != before);
 			}
 
-			public void AddItemSwapping(ItemChangedHandler value)
+			public void AddItemSwapping(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSwapping;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSwapping, after, before) != before);
 			}
 
-			public void RemoveItemSwapping(ItemChangedHandler value)
+			public void RemoveItemSwapping(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSwapping;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSwapping, after, before) != before);
 			}
 
-			public void AddItemSet(ItemChangedHandler value)
+			public void AddItemSet(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSet;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSet, after, before) != before);
 			}
 
-			public void RemoveItemSet(ItemChangedHandler value)
+			public void RemoveItemSet(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSet;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSet, after, before) != before);
 			}
 
-			public void AddItemReplacing(ItemChangedHandler value)
+			public void AddItemReplacing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplacing;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplacing, after, before) != before);
 			}
 
-			public void RemoveItemReplacing(ItemChangedHandler value)
+			public void RemoveItemReplacing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplacing;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplacing, after, before) != before);
 			}
 
-			public void AddItemReplaced(ItemChangedHandler value)
+			public void AddItemReplaced(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplaced;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplaced, after, before) != before);
 			}
 
-			public void RemoveItemReplaced(ItemChangedHandler value)
+			public void RemoveItemReplaced(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplaced;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplaced, after, before) != before);
 			}
@@ -3119,112 +3119,112 @@ namespace App.Events
 					ref this.itemsMoved, after, before) != before);
 			}
 
-			public void AddItemFlushing(ItemChangedHandler value)
+			public void AddItemFlushing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushing;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushing, after, before) != before);
 			}
 
-			public void RemoveItemFlushing(ItemChangedHandler value)
+			public void RemoveItemFlushing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushing;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushing, after, before) != before);
 			}
 
-			public void AddItemFlushed(ItemChangedHandler value)
+			public void AddItemFlushed(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushed;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushed, after, before) != before);
 			}
 
-			public void RemoveItemFlushed(ItemChangedHandler value)
+			public void RemoveItemFlushed(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushed;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushed, after, before) != before);
 			}
 
-			public void AddItemClearing(ItemChangedHandler value)
+			public void AddItemClearing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemClearing;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemClearing, after, before) != before);
 			}
 
-			public void RemoveItemClearing(ItemChangedHandler value)
+			public void RemoveItemClearing(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemClearing;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemClearing, after, before) != before);
 			}
 
-			public void AddItemCleared(ItemChangedHandler value)
+			public void AddItemCleared(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemCleared;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemCleared, after, before) != before);
 			}
 
-			public void RemoveItemCleared(ItemChangedHandler value)
+			public void RemoveItemCleared(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemCleared;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemCleared, after, before) != before);
 			}
 
-			public void AddItemSetting(ItemChangedHandler value)
+			public void AddItemSetting(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSetting;
-					after = (ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSetting, after, before) != before);
 			}
 
-			public void RemoveItemSetting(ItemChangedHandler value)
+			public void RemoveItemSetting(App.Core2.ItemChangedHandler value)
 			{
-				ItemChangedHandler before, after;
+				App.Core2.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSetting;
-					after = (ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSetting, after, before) != before);
 			}

@@ -1657,7 +1657,7 @@ namespace App.Events
 
             public void AttachOnOpen(ItemAddedHandler value) { Subscribe(ref openHandler, value); }
             public void DetachOnOpen(ItemAddedHandler value) { Unsubscribe(ref openHandler, value); }
-            public void AddLinkAddedHandler(ItemAddedHandler value) { Subscribe(ref closeHandler, value); }
+            public void AttachOnClose(ItemAddedHandler value) { Subscribe(ref closeHandler, value); }
             public void DetachOnClose(ItemAddedHandler value) { Unsubscribe(ref closeHandler, value); }
             public void AttachOnSave(ItemAddedHandler value) { Subscribe(ref saveHandler, value); }
             public void DetachOnSave(ItemAddedHandler value) { Unsubscribe(ref saveHandler, value); }
@@ -1665,7 +1665,7 @@ namespace App.Events
             public void DetachOnLoad(ItemAddedHandler value) { Unsubscribe(ref loadHandler, value); }
             public void AttachOnStart(ResizeHandler value) { Subscribe(ref startHandler, value); }
             public void DetachOnStart(ResizeHandler value) { Unsubscribe(ref startHandler, value); }
-            public void AddLinksAddedHandler(ResizeHandler value) { Subscribe(ref stopHandler, value); }
+            public void AttachOnStop(ResizeHandler value) { Subscribe(ref stopHandler, value); }
             public void DetachOnStop(ResizeHandler value) { Unsubscribe(ref stopHandler, value); }
             public void AttachOnPause(ResizeHandler value) { Subscribe(ref pauseHandler, value); }
             public void DetachOnPause(ResizeHandler value) { Unsubscribe(ref pauseHandler, value); }

@@ -4,10 +4,10 @@ using System.Threading;
 using App.Core2;
 using Core;
 using Nodes;
-using ItemAddedHandler = App.Core2.ItemAddedHandler;
-using ItemChangedHandler = App.Core2.ItemChangedHandler;
 
 namespace App.Events;
+
+using ItemAddedHandler = App.Core2.ItemAddedHandler;
 
 /// <summary>
 /// Wraps one model element and exposes its children through an item view and its links through a
@@ -1273,101 +1273,101 @@ public class WrappedCollection
         /// Subscription uses the same lock-free compare-and-swap scheme as the outer class. The
         /// Add/Remove pairs below repeat it for each handler field.
         /// </summary>
-        private ItemChangedHandler itemAdding;
+        private App.Core2.ItemChangedHandler itemAdding;
 
-        public void AddItemAdding(ItemChangedHandler handler)
+        public void AddItemAdding(App.Core2.ItemChangedHandler handler)
         {
             // The loop retries until the field still holds the delegate it was built from. The
             // comparison is by reference, so a concurrent change forces a rebuild instead of being
             // overwritten.
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemAdding;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemAdding;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemAdding(ItemChangedHandler handler)
+        public void RemoveItemAdding(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemAdding;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemAdding;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemAdded;
+        private App.Core2.ItemChangedHandler itemAdded;
 
-        public void AddItemAdded(ItemChangedHandler handler)
+        public void AddItemAdded(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemAdded;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemAdded;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemAdded(ItemChangedHandler handler)
+        public void RemoveItemAdded(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemAdded;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemAdded;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemRemoving;
+        private App.Core2.ItemChangedHandler itemRemoving;
 
-        public void AddItemRemoving(ItemChangedHandler handler)
+        public void AddItemRemoving(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemRemoving;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemRemoving;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemRemoving(ItemChangedHandler handler)
+        public void RemoveItemRemoving(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemRemoving;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemRemoving;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemRemoved;
+        private App.Core2.ItemChangedHandler itemRemoved;
 
-        public void AddItemRemoved(ItemChangedHandler handler)
+        public void AddItemRemoved(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemRemoved;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemRemoved;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemRemoved(ItemChangedHandler handler)
+        public void RemoveItemRemoved(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemRemoved;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemRemoved;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1468,98 +1468,98 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemChanging;
+        private App.Core2.ItemChangedHandler itemChanging;
 
-        public void AddItemChanging(ItemChangedHandler handler)
+        public void AddItemChanging(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemChanging;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemChanging;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemChanging(ItemChangedHandler handler)
+        public void RemoveItemChanging(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemChanging;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemChanging;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemChanged;
+        private App.Core2.ItemChangedHandler itemChanged;
 
-        public void AddItemChanged(ItemChangedHandler handler)
+        public void AddItemChanged(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemChanged;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemChanged;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemChanged(ItemChangedHandler handler)
+        public void RemoveItemChanged(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemChanged;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemChanged;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemMoving;
+        private App.Core2.ItemChangedHandler itemMoving;
 
-        public void AddItemMoving(ItemChangedHandler handler)
+        public void AddItemMoving(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemMoving;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemMoving;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemMoving(ItemChangedHandler handler)
+        public void RemoveItemMoving(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemMoving;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemMoving;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemMoved;
+        private App.Core2.ItemChangedHandler itemMoved;
 
-        public void AddItemMoved(ItemChangedHandler handler)
+        public void AddItemMoved(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemMoved;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemMoved;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemMoved(ItemChangedHandler handler)
+        public void RemoveItemMoved(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemMoved;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemMoved;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1660,98 +1660,98 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemSwapping;
+        private App.Core2.ItemChangedHandler itemSwapping;
 
-        public void AddItemSwapping(ItemChangedHandler handler)
+        public void AddItemSwapping(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSwapping;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSwapping;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSwapping(ItemChangedHandler handler)
+        public void RemoveItemSwapping(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSwapping;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSwapping;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemSet;
+        private App.Core2.ItemChangedHandler itemSet;
 
-        public void AddItemSet(ItemChangedHandler handler)
+        public void AddItemSet(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSet;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSet;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSet(ItemChangedHandler handler)
+        public void RemoveItemSet(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSet;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSet;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemReplacing;
+        private App.Core2.ItemChangedHandler itemReplacing;
 
-        public void AddItemReplacing(ItemChangedHandler handler)
+        public void AddItemReplacing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemReplacing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemReplacing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemReplacing(ItemChangedHandler handler)
+        public void RemoveItemReplacing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemReplacing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemReplacing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemReplaced;
+        private App.Core2.ItemChangedHandler itemReplaced;
 
-        public void AddItemReplaced(ItemChangedHandler handler)
+        public void AddItemReplaced(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemReplaced;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemReplaced;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemReplaced(ItemChangedHandler handler)
+        public void RemoveItemReplaced(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemReplaced;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemReplaced;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1852,122 +1852,122 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemFlushing;
+        private App.Core2.ItemChangedHandler itemFlushing;
 
-        public void AddItemFlushing(ItemChangedHandler handler)
+        public void AddItemFlushing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemFlushing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemFlushing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemFlushing(ItemChangedHandler handler)
+        public void RemoveItemFlushing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemFlushing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemFlushing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemFlushed;
+        private App.Core2.ItemChangedHandler itemFlushed;
 
-        public void AddItemFlushed(ItemChangedHandler handler)
+        public void AddItemFlushed(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemFlushed;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemFlushed;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemFlushed(ItemChangedHandler handler)
+        public void RemoveItemFlushed(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemFlushed;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemFlushed;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemClearing;
+        private App.Core2.ItemChangedHandler itemClearing;
 
-        public void AddItemClearing(ItemChangedHandler handler)
+        public void AddItemClearing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemClearing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemClearing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemClearing(ItemChangedHandler handler)
+        public void RemoveItemClearing(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemClearing;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemClearing;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemCleared;
+        private App.Core2.ItemChangedHandler itemCleared;
 
-        public void AddItemCleared(ItemChangedHandler handler)
+        public void AddItemCleared(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemCleared;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemCleared;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemCleared(ItemChangedHandler handler)
+        public void RemoveItemCleared(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemCleared;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemCleared;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private ItemChangedHandler itemSetting;
+        private App.Core2.ItemChangedHandler itemSetting;
 
-        public void AddItemSetting(ItemChangedHandler handler)
+        public void AddItemSetting(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSetting;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSetting;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Combine(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSetting(ItemChangedHandler handler)
+        public void RemoveItemSetting(App.Core2.ItemChangedHandler handler)
         {
-            ItemChangedHandler original;
-            ItemChangedHandler current = itemSetting;
+            App.Core2.ItemChangedHandler original;
+            App.Core2.ItemChangedHandler current = itemSetting;
             do {
                 original = current;
-                ItemChangedHandler updated = (ItemChangedHandler)Delegate.Remove(original, handler);
+                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
             } while ((object)current != (object)original);
         }

@@ -1,5 +1,6 @@
 using global::Core;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 
 namespace App.Rules;
 

@@ -5,7 +5,7 @@ public abstract class LayerBase : ViewBaseNode
     {
     }
 }
-public abstract partial class SelectionBase : SubspaceBase
+public abstract partial class SelectionBase
 {
     protected abstract class SelectionState : SubspaceBase.ContainerBase
     {

@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 
 using App.Core2;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 using Nodes;
 

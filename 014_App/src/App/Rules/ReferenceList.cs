@@ -38,10 +38,10 @@ namespace App.Rules
 		/// <summary>
 		/// Get the factory that creates the list items.
 		/// </summary>
-		public IRecordRoot Provider
+		public IRecordRoot Provider()
 		{
 			// The factory is exposed under its IRecordRoot type.
-			get { return Factory; }
+			return Factory;
 		}
 
 		/// <summary>
@@ -149,66 +149,62 @@ namespace App.Rules
 		/// <summary>
 		/// Listen to changing the items.
 		/// </summary>
-		public event RecordArchivedHandler ItemChanging
+		public void AddItemChanging(RecordArchivedHandler value)
 		{
-			add
+			// The handler list is swapped without a lock: the combined delegate is published
+			// only if no other thread replaced the field in between, otherwise the loop
+			// retries with the newer value.
+			RecordArchivedHandler current = itemChanging;
+			RecordArchivedHandler previous;
+			do
 			{
-				// The handler list is swapped without a lock: the combined delegate is published
-				// only if no other thread replaced the field in between, otherwise the loop
-				// retries with the newer value.
-				RecordArchivedHandler current = itemChanging;
-				RecordArchivedHandler previous;
-				do
-				{
-					previous = current;
-					RecordArchivedHandler combined = (RecordArchivedHandler)System.Delegate.Combine(previous, value);
-					current = System.Threading.Interlocked.CompareExchange(ref itemChanging, combined, previous);
-				}
-				while (!object.ReferenceEquals(current, previous));
+				previous = current;
+				RecordArchivedHandler combined = (RecordArchivedHandler)System.Delegate.Combine(previous, value);
+				current = System.Threading.Interlocked.CompareExchange(ref itemChanging, combined, previous);
 			}
-			remove
+			while (!object.ReferenceEquals(current, previous));
+		}
+
+		public void RemoveItemChanging(RecordArchivedHandler value)
+		{
+			RecordArchivedHandler current = itemChanging;
+			RecordArchivedHandler previous;
+			do
 			{
-				RecordArchivedHandler current = itemChanging;
-				RecordArchivedHandler previous;
-				do
-				{
-					previous = current;
-					RecordArchivedHandler combined = (RecordArchivedHandler)System.Delegate.Remove(previous, value);
-					current = System.Threading.Interlocked.CompareExchange(ref itemChanging, combined, previous);
-				}
-				while (!object.ReferenceEquals(current, previous));
+				previous = current;
+				RecordArchivedHandler combined = (RecordArchivedHandler)System.Delegate.Remove(previous, value);
+				current = System.Threading.Interlocked.CompareExchange(ref itemChanging, combined, previous);
 			}
+			while (!object.ReferenceEquals(current, previous));
 		}
 
 		/// <summary>
 		/// Listen to changing the owner of the list.
 		/// </summary>
-		public event RecordMarkHandler OwnerChanged
+		public void AddOwnerChanged(RecordMarkHandler value)
 		{
-			add
+			RecordMarkHandler current = ownerChanged;
+			RecordMarkHandler previous;
+			do
 			{
-				RecordMarkHandler current = ownerChanged;
-				RecordMarkHandler previous;
-				do
-				{
-					previous = current;
-					RecordMarkHandler combined = (RecordMarkHandler)System.Delegate.Combine(previous, value);
-					current = System.Threading.Interlocked.CompareExchange(ref ownerChanged, combined, previous);
-				}
-				while (!object.ReferenceEquals(current, previous));
+				previous = current;
+				RecordMarkHandler combined = (RecordMarkHandler)System.Delegate.Combine(previous, value);
+				current = System.Threading.Interlocked.CompareExchange(ref ownerChanged, combined, previous);
 			}
-			remove
+			while (!object.ReferenceEquals(current, previous));
+		}
+
+		public void RemoveOwnerChanged(RecordMarkHandler value)
+		{
+			RecordMarkHandler current = ownerChanged;
+			RecordMarkHandler previous;
+			do
 			{
-				RecordMarkHandler current = ownerChanged;
-				RecordMarkHandler previous;
-				do
-				{
-					previous = current;
-					RecordMarkHandler combined = (RecordMarkHandler)System.Delegate.Remove(previous, value);
-					current = System.Threading.Interlocked.CompareExchange(ref ownerChanged, combined, previous);
-				}
-				while (!object.ReferenceEquals(current, previous));
+				previous = current;
+				RecordMarkHandler combined = (RecordMarkHandler)System.Delegate.Remove(previous, value);
+				current = System.Threading.Interlocked.CompareExchange(ref ownerChanged, combined, previous);
 			}
+			while (!object.ReferenceEquals(current, previous));
 		}
 
 		/// <summary>

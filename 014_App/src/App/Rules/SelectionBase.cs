@@ -8,7 +8,7 @@ namespace App.Rules;
 /// Counts references from the entries that are relinked or added, and releases them when the
 /// entries are committed or deleted.
 /// </summary>
-public abstract class SelectionBase : SubspaceBase
+public abstract partial class SelectionBase : SubspaceBase
 {
 	protected SelectionBase(CacheBase cache, INodeSource source)
 		: base(cache, source)

@@ -8,7 +8,7 @@ namespace App.Rules
 	/// <summary>
 	/// Represents a binding whose container entries resolve a name registry.
 	/// </summary>
-	public abstract class SubspaceBase : BindingBase
+	public abstract partial class SubspaceBase
 	{
 		protected abstract class ContainerBase : SessionBase.ObservableHost
 		{

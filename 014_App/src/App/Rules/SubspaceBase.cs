@@ -5,7 +5,7 @@ using Nodes;
 namespace App.Rules
 {
 	/// <summary>Represents a base subspace binding.</summary>
-	public abstract class SubspaceBase : global::Adapters.BindingBase
+	public abstract partial class SubspaceBase : global::Adapters.BindingBase
 	{
 		#region Constructors
 

@@ -5,7 +5,7 @@ namespace App.Controls.Base
 	/// <summary>
 	/// Represents a flag item whose parts switch it on while they hold content.
 	/// </summary>
-	public abstract class ActiveFlag : FlagsItem
+	public abstract partial class ActiveFlag
 	{
 		protected abstract class PartBase : FlagsItem.IndexedCounterState
 		{

@@ -1,11 +1,12 @@
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using Core;
 
 
 namespace App.Controls.Base
 {
 	/// <summary>Represents an item that keeps an active flag.</summary>
-	public abstract class ActiveFlag : FlagsItem
+	public abstract partial class ActiveFlag : FlagsItem
 	{
 		#region Constructors
 
@@ -26,9 +27,9 @@ namespace App.Controls.Base
 		#region Public properties
 
 		/// <summary>Gets a value indicating whether the item is active.</summary>
-		public override bool IsActive
+		protected internal override bool IsActive()
 		{
-			get { return isActive; }
+			return isActive;
 		}
 
 		#endregion

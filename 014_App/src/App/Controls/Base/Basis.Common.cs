@@ -1,5 +1,5 @@
 namespace App.Controls.Base {
-    public abstract class SectionNaming : TrackedCounter {
+    public abstract partial class SectionNaming {
         // This abstract nested class creates an anchored address,
         // that is, a model element that is created for each
         // corresponding entity instance to make it possible

@@ -6,7 +6,7 @@ namespace App.Controls.Base;
 /// <summary>
 /// Loaded state starts as true. Activation is raised only when the value actually changes.
 /// </summary>
-public abstract class CounterBase : SectionNaming
+public abstract partial class CounterBase : SectionNaming
 {
 	private bool isEnabled = true;
 

@@ -1,6 +1,7 @@
 using global::Core;
 using global::App.Core2;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 using global::App.Rules;
 
 namespace App.Controls.Base;
@@ -8,7 +9,7 @@ namespace App.Controls.Base;
 /// <summary>
 /// Flag set A starts all true and flag set B all false, and both have four slots.
 /// </summary>
-public abstract class FlagsItem : RelationOwner
+public abstract partial class FlagsItem : RelationOwner
 {
 	private bool flagAll = true;
 

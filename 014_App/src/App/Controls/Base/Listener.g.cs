@@ -1,6 +1,6 @@
 namespace App.Controls.Base;
 /// <summary>Represents a node that tracks readiness in total and per direction.</summary>
-public abstract partial class FlagsItem : RelationOwner
+public abstract partial class FlagsItem
 {
     protected abstract partial class IndexedCounterState : RelationOwner.LabelState
     {

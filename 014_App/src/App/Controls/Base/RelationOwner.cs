@@ -1,6 +1,7 @@
 using global::App.Core2;
 using global::Core;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 
 namespace App.Controls.Base;
 

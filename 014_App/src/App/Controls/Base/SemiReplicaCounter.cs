@@ -33,10 +33,10 @@ namespace App.Controls.Base
 		#region Public properties
 
 		/// <summary>Gets a value indicating whether all entries are active.</summary>
-		public override bool IsReady
+		public override bool IsReady()
 		{
 			// With no entries both counts are 0, so IsReady is true.
-			get { return totalCount == readyCount; }
+			return totalCount == readyCount;
 		}
 
 		#endregion

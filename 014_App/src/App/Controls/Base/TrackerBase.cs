@@ -1,4 +1,5 @@
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using App.Rules;
 using Core;
 

@@ -1,6 +1,6 @@
 namespace App.Controls.Base;
 /// <summary>Represents a node that becomes active once all of its parts are ready.</summary>
-public abstract partial class CounterBase : SectionNaming
+public abstract partial class CounterBase
 {
     protected abstract partial class CounterState : SectionNaming.SectionNameBase
     {
