@@ -95,6 +95,8 @@ namespace Simulation.Qualeto
 
         public static Parameter<int> RunCount { get; } = new Parameter<int>(Fn.F<Run, int>(r => r.Count));
 
+        public static Parameter<Specs> RunSpecs { get; } = new Parameter<Specs>(Fn.F<Run, Specs>(r => r.Specs));
+
         public static Parameter<Run> RunParameter { get; } = new Parameter<Run>(Fn.F<Run, Run>(r => r));
 
         public static Parameter<double> StartTime { get; } = new Parameter<double>(Fn.F<Run, double>(r => r.Specs.StartTime));

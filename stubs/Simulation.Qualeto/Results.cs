@@ -50,6 +50,21 @@ namespace Simulation.Qualeto
         }
     }
 
+    [CompilationMapping(SourceConstructFlags.Module)]
+    public static class PredefinedSignalSetModule
+    {
+        private static readonly object key = new object();
+
+        /// <summary>The run's predefined signals, scheduled once a run.</summary>
+        public static Simulation<PredefinedSignalSet> Create() =>
+            new Simulation<PredefinedSignalSet>(FuncConvert.FromFunc<Run, PredefinedSignalSet>(r => r.Memo(key, () =>
+            {
+                PredefinedSignalSet signals = new PredefinedSignalSet();
+                signals.Schedule(r);
+                return signals;
+            })));
+    }
+
     /// <summary>The history of the values of a signal: the times and the values.</summary>
     public sealed class SignalHistory<T>
     {

@@ -45,6 +45,8 @@ namespace Simulation.Qualeto
 
         internal Point StartPoint => IntegPoint(0);
 
+        public Point IntegStartPoint => StartPoint;
+
         /// <summary>The point at an arbitrary time, as an event sees it.</summary>
         internal Point PointAt(double t)
         {
