@@ -22,6 +22,25 @@ namespace Logging
 		protected abstract void WriteError(string message);
 
 		/// <summary>
+		/// Logs an information message; after Dispose it is dropped.
+		/// </summary>
+		public void Info(string message)
+		{
+			if (!disposed)
+			{
+				WriteInfo(message);
+			}
+		}
+
+		/// <summary>
+		/// The editor whose Start and Stop run the project's simulation.
+		/// </summary>
+		public ProjectEditor GetRunner()
+		{
+			return Parent;
+		}
+
+		/// <summary>
 		/// Stops the log and detaches the simulation; later messages are dropped.
 		/// </summary>
 		public void Dispose()

@@ -182,7 +182,8 @@ namespace Modifications
 		/// </summary>
 		public void Add(SelectionBase step)
 		{
-			if (step == null || step.GetIsEmpty())
+			// The changes made while the project is reloaded are not edits.
+			if (step == null || step.GetIsEmpty() || updating > 0)
 			{
 				return;
 			}
@@ -196,19 +197,9 @@ namespace Modifications
 			}
 			steps.Add(step);
 			position = steps.Count;
-			Refresh();
+			Notify();
 		}
 
-		/// <summary>
-		/// Forgets every step; the current state counts as saved.
-		/// </summary>
-		public void Clear()
-		{
-			steps.Clear();
-			position = 0;
-			savedPosition = 0;
-			Refresh();
-		}
 
 		/// <summary>
 		/// Undoes the last applied step.
@@ -219,7 +210,7 @@ namespace Modifications
 			{
 				position--;
 				steps[position].Undo();
-				Refresh();
+				Notify();
 			}
 		}
 
@@ -232,7 +223,7 @@ namespace Modifications
 			{
 				steps[position].Redo();
 				position++;
-				Refresh();
+				Notify();
 			}
 		}
 
@@ -268,7 +259,7 @@ namespace Modifications
 		public void MarkAsSaved()
 		{
 			savedPosition = position;
-			Refresh();
+			Notify();
 		}
 
 		/// <summary>
@@ -310,13 +301,26 @@ namespace Modifications
 			{
 				updating--;
 			}
-			Refresh();
+			Notify();
 		}
 
 		/// <summary>
-		/// Tells the listeners that the history or the saved state may have changed.
+		/// Takes the project as it now stands, after it was made or read again, as the saved one
+		/// with no history, and tells the listeners.
 		/// </summary>
 		public void Refresh()
+		{
+			steps.Clear();
+			position = 0;
+			savedPosition = 0;
+			Notify();
+		}
+
+		/// <summary>
+		/// Tells the listeners that the history or the saved state may have changed; held back
+		/// during an update.
+		/// </summary>
+		private void Notify()
 		{
 			if (updating > 0)
 			{

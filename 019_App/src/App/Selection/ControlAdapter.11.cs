@@ -83,11 +83,22 @@ namespace App.Selection
 			}
 		}
 
+		/// <summary>
+		/// Whether a page is selected while the events are on.
+		/// </summary>
+		private bool HasSelectedProject
+		{
+			get
+			{
+				return this.IsOpen && this.SelectedProject != null;
+			}
+		}
+
 		public bool CanPaste
 		{
 			get
 			{
-				return this.IsOpen && this.SelectedProject.CanPaste;
+				return this.HasSelectedProject && this.SelectedProject.CanPaste;
 			}
 		}
 
@@ -95,7 +106,7 @@ namespace App.Selection
 		{
 			get
 			{
-				return this.IsOpen && this.SelectedProject.CanDelete;
+				return this.HasSelectedProject && this.SelectedProject.CanDelete;
 			}
 		}
 
@@ -103,7 +114,7 @@ namespace App.Selection
 		{
 			get
 			{
-				return this.IsOpen && this.SelectedProject.CanSelectAll;
+				return this.HasSelectedProject && this.SelectedProject.CanSelectAll;
 			}
 		}
 
@@ -111,7 +122,7 @@ namespace App.Selection
 		{
 			get
 			{
-				return this.IsOpen && this.SelectedProject.CanPrint;
+				return this.HasSelectedProject && this.SelectedProject.CanPrint;
 			}
 		}
 
@@ -119,7 +130,7 @@ namespace App.Selection
 		{
 			get
 			{
-				return this.IsOpen && this.SelectedProject.CanExport;
+				return this.HasSelectedProject && this.SelectedProject.CanExport;
 			}
 		}
 
@@ -128,7 +139,7 @@ namespace App.Selection
 		/// </summary>
 		public string ExportTitle()
 		{
-			return this.IsOpen ? this.SelectedProject.ExportTitle : null;
+			return this.HasSelectedProject ? this.SelectedProject.ExportTitle : null;
 		}
 
 		public bool CanZoomIn
@@ -298,7 +309,7 @@ namespace App.Selection
 		{
 			get
 			{
-				return this.IsOpen ? this.SelectedProject.ActiveDiagram : null;
+				return this.HasSelectedProject ? this.SelectedProject.ActiveDiagram : null;
 			}
 		}
 
@@ -343,7 +354,7 @@ namespace App.Selection
 		/// </summary>
 		public void CommitChanges()
 		{
-			if (this.IsOpen)
+			if (this.HasSelectedProject)
 			{
 				this.SelectedProject.Validate();
 			}

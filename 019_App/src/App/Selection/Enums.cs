@@ -2,11 +2,14 @@ using System.ComponentModel;
 
 namespace App.Selection
 {
+	/// <summary>
+	/// The method of integration of a simulation.
+	/// </summary>
 	public enum ViewState
 	{
-		Default,
-		Option1,
-		Option2
+		Euler,
+		RungeKutta2,
+		RungeKutta4
 	}
 
 	public enum PlacementKind
@@ -32,11 +35,14 @@ namespace App.Selection
 		Option1
 	}
 
+	/// <summary>
+	/// The generator of the random numbers of a simulation.
+	/// </summary>
 	public enum PriorityLevel
 	{
-		Default,
-		Option1,
-		Option2
+		Simple,
+		SimpleWithSeed,
+		Strong
 	}
 
 	public enum ShapeKind

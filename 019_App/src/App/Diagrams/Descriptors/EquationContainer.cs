@@ -34,6 +34,15 @@ namespace App.Diagrams.Descriptors
 			return "Test.TestLinkNode";
 		}
 
+		/// <summary>
+		/// The equation that the container holds.
+		/// </summary>
+		public EquationModel Model {
+			get {
+				return EquationModel.Instance;
+			}
+		}
+
 		public static EquationContainer Instance {
 			get {
 				return instance;

@@ -294,6 +294,17 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
+		/// Selects the tab of the diagram page for the specified model.
+		/// </summary>
+		public void Select(DiagramList list)
+		{
+			int index = model == null ? -1 : model.IndexOf(list);
+			if (index >= 0) {
+				SetSelectedTabIndex(index);
+			}
+		}
+
+		/// <summary>
 		/// Checks whether the active page is visible.
 		/// </summary>
 		public bool IsActivePageVisible()

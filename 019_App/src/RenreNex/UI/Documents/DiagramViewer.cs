@@ -39,15 +39,15 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		public int GetSelectedTabIndex()
 		{
-			return SelectedIndex;
+			return SelectedIndex < TabControl.Items.Count ? SelectedIndex : -1;
 		}
 
 		/// <summary>
-		/// Selects the tab at the index.
+		/// Selects the tab at the index; an index past the tabs selects none.
 		/// </summary>
 		public void SetSelectedTabIndex(int index)
 		{
-			SelectedIndex = index;
+			SelectedIndex = index < TabControl.Items.Count ? index : -1;
 			RestoreSelection(EventArgs.Empty);
 		}
 

@@ -50,6 +50,7 @@ namespace RenreNex.UI.Projects
 		private ControlAdapter modelEditor;
 		private ProjectSimulation simulation;
 		private ExportOptions exportOptions;
+		private ProjectModel model;
 		private string lastFileSavedPath;
 
 		/// <summary>
@@ -145,6 +146,44 @@ namespace RenreNex.UI.Projects
 				OnFormChanging(EventArgs.Empty);
 				form = value;
 				OnFormChanged(EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Leaves the parts of the form that is replaced.
+		/// </summary>
+		protected virtual void OnFormChanging(EventArgs e)
+		{
+			if (form != null)
+			{
+				model.RemoveModelChanged(HandleFormChanged);
+				Uninit();
+				commandEditor = null;
+				modelEditor = null;
+				simulation = null;
+				exportOptions = null;
+				model = null;
+			}
+		}
+
+		/// <summary>
+		/// Takes the editor, the page table, the simulation and the model of the new form.
+		/// </summary>
+		protected virtual void OnFormChanged(EventArgs e)
+		{
+			if (form != null)
+			{
+				commandEditor = form.Simulation;
+				modelEditor = form.MainDiagram;
+				simulation = form.SimulationPanel;
+				exportOptions = form.Model;
+				model = exportOptions.Model();
+				model.AddModelChanged(HandleFormChanged);
+				Init();
+			}
+			if (formChanged != null)
+			{
+				formChanged(this, e);
 			}
 		}
 
@@ -568,11 +607,10 @@ namespace RenreNex.UI.Projects
 		{
 			if (fileNames.Length == 0)
 			{
-				// The three calls are repeated on purpose, each one destroying one secondary
-				// diagram, before the first tab is selected again.
-				form.SecondaryDiagram.DestroyDiagram();
-				form.SecondaryDiagram.DestroyDiagram();
-				form.SecondaryDiagram.DestroyDiagram();
+				// A new project starts with three diagram pages, and the first tab is selected.
+				form.SecondaryDiagram.CreateNewDiagram();
+				form.SecondaryDiagram.CreateNewDiagram();
+				form.SecondaryDiagram.CreateNewDiagram();
 				((ControlAdapter)form.SecondaryDiagram).SetSelectedIndex(0);
 				form.SecondaryDiagram.Update();
 				((ProjectEditor)form.Simulation).Refresh();
@@ -636,7 +674,7 @@ namespace RenreNex.UI.Projects
 					if (HasExternalModules ()) {
 						form.ShowPopup ((p) => {
 							YesNoControl control = new YesNoControl (doYouTrustExternalModulesText);
-							control.InheritBackground (((ControlAdapter)form.MainDiagram ()).Control ());
+							control.InheritBackground (((ControlAdapter)form.MainDiagram).GetControl ());
 							control.NoClicked += (sender, e) => {
 								p.SetShown (false);
 								CreateNewFile ();
@@ -650,7 +688,7 @@ namespace RenreNex.UI.Projects
 				} catch (Exception e) {
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
-						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram ()).Control ());
+						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
 						control.Confirmed += (sender, args) => {
 							p.SetShown (false);
 						};
@@ -694,7 +732,7 @@ namespace RenreNex.UI.Projects
 					if (HasExternalModules ()) {
 						form.ShowPopup ((p) => {
 							YesNoControl control = new YesNoControl (doYouTrustExternalModulesText);
-							control.InheritBackground (((ControlAdapter)form.MainDiagram ()).Control ());
+							control.InheritBackground (((ControlAdapter)form.MainDiagram).GetControl ());
 							control.NoClicked += (sender, e) => {
 								p.SetShown (false);
 								CreateNewFile ();
@@ -708,7 +746,7 @@ namespace RenreNex.UI.Projects
 				} catch (Exception e) {
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
-						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram ()).Control ());
+						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
 						control.Confirmed += (sender, args) => {
 							p.SetShown (false);
 						};
@@ -751,7 +789,7 @@ namespace RenreNex.UI.Projects
 				}
 				for (i = model.LibraryObjects().Count - 1; i >= 0; i--)
 				{
-					DiagramList obj = model.LibraryObjects().Get(i);
+					DiagramList obj = model.LibraryObjects().GetItem(i);
 					model.LibraryObjects().RemoveAt(i);
 					obj.Dispose();
 				}
@@ -799,6 +837,27 @@ namespace RenreNex.UI.Projects
 			if (filePath != "")
 				form = form + " [" + filePath + "]";
 			return form + " - " + ApplicationTitle();
+		}
+
+		// Make the model of a new project
+		private void CreateInitialModel()
+		{
+			form.CreateInitialModel();
+		}
+
+		// Whether the project names external modules
+		private bool HasExternalModules()
+		{
+			return model.RequestedObjects().Count > 0;
+		}
+
+		/// <summary>
+		/// The path of the saved project file, which the run and the export resolve the
+		/// project's references against; the user is asked to save the project first when needed.
+		/// </summary>
+		public Task<string> SelectFolderAsync()
+		{
+			return GetSavePathAsync();
 		}
 
 		// Application title

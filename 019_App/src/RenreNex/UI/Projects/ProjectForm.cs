@@ -9,6 +9,7 @@ using Avalonia.Layout;
 
 using RenreNex.UI.Documents;
 using RenreNex.UI.Domains;
+using RenreNex.UI.Utils;
 using RenreNex.UI.Equations;
 using RenreNex.UI.Graphs;
 
@@ -94,6 +95,7 @@ namespace RenreNex.UI.Projects
 
 		#region Represent Shared UI Controls
 
+		private SimulationState simulationState;
 		private TopLevel topLevel;
 		private Grid mainGrid;
 		private Grid contentGrid;
@@ -114,6 +116,125 @@ namespace RenreNex.UI.Projects
 		Action popupCloseAction;
 
 		#endregion Represent Shared UI Controls
+
+		#region Constructors
+
+		/// <summary>
+		/// Makes the project window's parts around a new model: the model and its history, the
+		/// page tables, the menu, the toolbar and the navigation tree, and lays them out.
+		/// </summary>
+		public ProjectForm()
+		{
+			exportOptions = new ExportOptions();
+			simulation = new ProjectLogWriter(this);
+			firstCommand = new PrimaryCommand(simulation);
+			secondCommand = new SecondaryCommand(simulation);
+			// The initial model is made before its history reports to the editor, so a new window
+			// has nothing to save.
+			CreateInitialModel();
+			exportOptions.Model().History().SetEditor(simulation);
+			simulationState = new SimulationState(simulation, exportOptions.Model().LibraryObjects());
+			contentHost = new ControlCollection();
+			pageState = new PageStateAdapter(this);
+
+			projectPopup = new ProjectPopup();
+			projectPopup.AddClosed(projectPopup_Closed);
+
+			diagramTable = CreateDiagramTable();
+			diagramTable.SetModel(exportOptions.Model().LibraryObjects());
+			diagramTable.FocusGained += diagramTable_GotFocus;
+			diagramTable.FocusLost += diagramTable_LostFocus;
+			diagramTable.ContentChanged += diagramTable_Changed;
+			diagramTable.PopupRequested += OnPopupAction;
+			secondaryDiagramTable = CreateDiagramTable();
+			secondaryDiagramTable.SetModel(exportOptions.Model().LibraryObjects());
+			secondaryDiagramTable.PopupRequested += OnPopupAction;
+
+			projectSimulation = new ProjectSimulation();
+			simulation.Runner = projectSimulation;
+			projectFile = new ProjectFile();
+			projectHelp = new ProjectHelp();
+			editCommands = new EditCommands();
+			projectMenu = new ProjectMenu();
+			projectToolBar = new ProjectToolBar();
+			projectNavigation = new ProjectNavigation();
+
+			projectSimulation.Form = this;
+			projectFile.SetForm(this);
+			projectHelp.SetForm(this);
+			editCommands.SetForm(this);
+			projectMenu.SetOwnerForm(this);
+			projectToolBar.SetForm(this);
+			projectNavigation.SetForm(this);
+
+			InitializeLayout();
+		}
+
+		/// <summary>
+		/// The menu and the toolbar above; below them the navigation tree, a splitter, and the
+		/// grid of the page tabs with the column of the editor panes at its right.
+		/// </summary>
+		private void InitializeLayout()
+		{
+			secondaryGrid = new Grid();
+			secondaryGrid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+			secondaryGrid.RowDefinitions.Add(new RowDefinition(GridLength.Star));
+			secondaryGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+			secondaryGrid.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(0)));
+			secondaryGrid.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(0)));
+			Control diagramControl = diagramTable.GetControl();
+			Grid.SetRow(diagramControl, 1);
+			Grid.SetColumn(diagramControl, 0);
+			secondaryGrid.Children.Add(diagramControl);
+			secondarySplitter = new GridSplitter();
+			secondarySplitter.ResizeDirection = GridResizeDirection.Columns;
+			Grid.SetRow(secondarySplitter, 1);
+			Grid.SetColumn(secondarySplitter, 1);
+
+			TextBlock modelPane = new TextBlock();
+			modelPane.Text = modelPaneText;
+			modelPane.Margin = new Thickness(4);
+			DockPanel navigationPanel = new DockPanel();
+			DockPanel.SetDock(modelPane, Dock.Top);
+			navigationPanel.Children.Add(modelPane);
+			navigationPanel.Children.Add(projectNavigation.GetTree());
+
+			contentGrid = new Grid();
+			contentGrid.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(220)));
+			contentGrid.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(5)));
+			contentGrid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+			Grid.SetColumn(navigationPanel, 0);
+			contentGrid.Children.Add(navigationPanel);
+			mainSplitter = new GridSplitter();
+			mainSplitter.ResizeDirection = GridResizeDirection.Columns;
+			Grid.SetColumn(mainSplitter, 1);
+			contentGrid.Children.Add(mainSplitter);
+			Grid.SetColumn(secondaryGrid, 2);
+			contentGrid.Children.Add(secondaryGrid);
+
+			mainGrid = new Grid();
+			mainGrid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+			mainGrid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+			mainGrid.RowDefinitions.Add(new RowDefinition(GridLength.Star));
+			Control menu = projectMenu.GetMainMenu();
+			Grid.SetRow(menu, 0);
+			mainGrid.Children.Add(menu);
+			Grid.SetRow(projectToolBar, 1);
+			mainGrid.Children.Add(projectToolBar);
+			Grid.SetRow(contentGrid, 2);
+			mainGrid.Children.Add(contentGrid);
+		}
+
+		/// <summary>
+		/// Gives the model the name of a new project; its pages are added by the caller.
+		/// </summary>
+		internal void CreateInitialModel()
+		{
+			exportOptions.Model().LibraryObjects().GetName().SetText(projectNameText);
+			exportOptions.Model().ResetSimulation();
+		}
+
+		#endregion Constructors
 
 		#region Properties
 
@@ -382,8 +503,8 @@ namespace RenreNex.UI.Projects
 				editRedoCommand = new GuardedCommand(this, editRedoCommand);
 			}
 
-			ICommand saveProjectCommand = new GuardedCommand(this, projectFile.SaveCommand);
-			ICommand openProjectCommand = new GuardedCommand(this, projectFile.OpenCommand);
+			ICommand saveProjectCommand = new GuardedCommand(this, projectFile.SaveCommand());
+			ICommand openProjectCommand = new GuardedCommand(this, projectFile.OpenCommand());
 
 			// Add key bindings
 
@@ -496,9 +617,12 @@ namespace RenreNex.UI.Projects
 			ClosePopup(null);
 		}
 
+		/// <summary>
+		/// A page asks for a popup: the popup is shown with the page's action applied to it.
+		/// </summary>
 		private void OnPopupAction(object sender, ProjectPopupEventArgs args)
 		{
-			ClosePopup(args.PopupAction);
+			ShowPopup(args.PopupAction);
 		}
 
 		private void diagramTable_Changed(object sender, EventArgs e)
@@ -530,7 +654,7 @@ namespace RenreNex.UI.Projects
 			}
 			else if (diagram is IStyleProvider)
 			{
-				graphicStyle = (diagram as IStyleProvider).Style;
+				graphicStyle = (diagram as IStyleProvider).GetStyle();
 			}
 
 			if (equationModel != null)

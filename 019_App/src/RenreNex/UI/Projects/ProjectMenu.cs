@@ -1034,7 +1034,7 @@ namespace RenreNex.UI.Projects
 			{
 				// Guarded on form rather than a cached part, because the secondary diagram is
 				// fetched fresh from the form on each click.
-				form.SecondaryDiagram.CreateDiagram();
+				form.SecondaryDiagram.CreateNewDiagram();
 			}
 		}
 

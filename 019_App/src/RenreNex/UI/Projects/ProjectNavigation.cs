@@ -7,6 +7,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Layout;
 using Collections;
+using RenreNex.UI.Utils;
 
 namespace RenreNex.UI.Projects
 {
@@ -177,13 +178,62 @@ namespace RenreNex.UI.Projects
         }
 
         /// <summary>
-        /// Opening the menu only empties it; the items are built earlier, on selection change or
-        /// double tap, so what opens is what was last built.
+        /// The menu is built again each time it opens, so its items match the selected item.
         /// </summary>
         private void ContextMenu_Opening(object sender, CancelEventArgs e)
         {
-            // clear menu
+            BuildContextMenu();
+        }
+
+        /// <summary>
+        /// The changing event still sees the old form.
+        /// </summary>
+        protected virtual void OnFormChanging(EventArgs e)
+        {
+            if (formChanging != null)
+            {
+                formChanging(this, e);
+            }
+        }
+
+        /// <summary>
+        /// The root item follows the new form before the changed event is raised.
+        /// </summary>
+        protected virtual void OnFormChanged(EventArgs e)
+        {
+            diagramSetRootItem.SetForm(projectForm);
+            if (formChanged != null)
+            {
+                formChanged(this, e);
+            }
+        }
+
+        private void ClearContextMenu()
+        {
+            contextMenu.Items.Clear();
+        }
+
+        /// <summary>
+        /// Fills the menu for the selected item: the project's items for the root, the page's
+        /// items for a page.
+        /// </summary>
+        private void BuildContextMenu()
+        {
             ClearContextMenu();
+            TreeViewItem item = tree.SelectedItem as TreeViewItem;
+            if (item == null || projectForm == null)
+            {
+                return;
+            }
+            if (item.Tag is SimulationState)
+            {
+                AddCommonMenuItems((SimulationState)item.Tag);
+                AddDiagramSetRootMenuItems((SimulationState)item.Tag);
+            }
+            else if (item.Tag is DiagramList)
+            {
+                AddDiagramMenuItems((DiagramList)item.Tag);
+            }
         }
 
         private void AddCommonMenuItems(SimulationState item)
@@ -220,7 +270,7 @@ namespace RenreNex.UI.Projects
             if (((ControlAdapter)projectForm.SecondaryDiagram).GetControl().IsVisible)
             {
                 // stores some useful values
-                DiagramList col = projectForm.SecondaryDiagram.GetDiagrams();
+                DiagramList col = projectForm.SecondaryDiagram.GetModel();
                 // IndexOf gives -1 when the item is not in the list, which leaves Move Up disabled
                 // and Move Down enabled.
                 Int32 pos = col.IndexOf(item);
@@ -299,6 +349,7 @@ namespace RenreNex.UI.Projects
         private partial class RenameMenuItem : MenuItem
         {
             private ProjectNavigation navigation;
+            private SimulationState state;
             private MenuItem tag;
 
             public RenameMenuItem(ProjectNavigation nav, SimulationState s)
@@ -308,6 +359,27 @@ namespace RenreNex.UI.Projects
                 tag = new MenuItem();
                 tag.Header = ProjectNavigation.renameText;
                 tag.Click += tag_Click;
+            }
+
+            /// <summary>
+            /// Asks for the new title of the project in a popup.
+            /// </summary>
+            private void tag_Click(object sender, Avalonia.Interactivity.RoutedEventArgs e)
+            {
+                ProjectForm form = navigation.projectForm;
+                form.ShowPopup(p =>
+                {
+                    TextPromptControl prompt = new TextPromptControl(ProjectNavigation.renameText);
+                    prompt.SetText(state.GetText());
+                    prompt.ApplyBackground(((ControlAdapter)form.MainDiagram).GetControl());
+                    prompt.AddCancelHandler((s, args) => p.SetShown(false));
+                    prompt.AddOkHandler((s, args) =>
+                    {
+                        p.SetShown(false);
+                        state.SetText(prompt.GetText());
+                    });
+                    p.SetContent(prompt);
+                });
             }
 
             public MenuItem GetMenuItem()
@@ -359,6 +431,7 @@ namespace RenreNex.UI.Projects
         private partial class NewDiagramMenuItem
         {
             private ProjectNavigation navigation;
+            private SimulationState state;
             private MenuItem tag;
 
             public NewDiagramMenuItem(ProjectNavigation nav, SimulationState s)
@@ -374,7 +447,7 @@ namespace RenreNex.UI.Projects
             {
                 // Adds a diagram to the secondary diagram; throws if no project form is set when
                 // clicked.
-                navigation.projectForm.SecondaryDiagram.AddDiagram();
+                navigation.projectForm.SecondaryDiagram.CreateNewDiagram();
             }
 
             public MenuItem GetMenuItem()
@@ -403,7 +476,7 @@ namespace RenreNex.UI.Projects
                 // The diagram is selected first because DeleteDiagram takes no argument and acts
                 // on the current selection.
                 navigation.SelectDiagram(diagram);
-                navigation.projectForm.SecondaryDiagram.DeleteDiagram();
+                navigation.projectForm.SecondaryDiagram.DeleteActivePage();
             }
 
             public MenuItem GetMenuItem()
@@ -429,7 +502,7 @@ namespace RenreNex.UI.Projects
 
             private void Tag_Click(Object sender, Avalonia.Interactivity.RoutedEventArgs e)
             {
-                DiagramList col = navigation.projectForm.SecondaryDiagram.GetDiagrams();
+                DiagramList col = navigation.projectForm.SecondaryDiagram.GetModel();
                 Int32 pos = col.IndexOf(diagram);
                 // A diagram already at the top, or no longer in the list (-1), is left where it
                 // is.
@@ -438,7 +511,7 @@ namespace RenreNex.UI.Projects
                     // The moved diagram stays selected at its new index, so repeated clicks keep
                     // moving the same one.
                     col.Move(pos, pos - 1);
-                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SelectIndex(pos - 1);
+                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SetSelectedIndex(pos - 1);
                 }
             }
 
@@ -465,13 +538,13 @@ namespace RenreNex.UI.Projects
 
             private void Tag_Click(Object sender, Avalonia.Interactivity.RoutedEventArgs e)
             {
-                DiagramList col = navigation.projectForm.SecondaryDiagram.GetDiagrams();
+                DiagramList col = navigation.projectForm.SecondaryDiagram.GetModel();
                 Int32 pos = col.IndexOf(diagram);
                 // With pos -1, a diagram that is no longer in the list, this test still passes.
                 if (pos < col.Count - 1)
                 {
                     col.Move(pos, pos + 1);
-                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SelectIndex(pos + 1);
+                    ((ControlAdapter)navigation.projectForm.SecondaryDiagram).SetSelectedIndex(pos + 1);
                 }
             }
 

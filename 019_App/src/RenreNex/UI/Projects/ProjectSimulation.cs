@@ -75,6 +75,40 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
+		/// Makes the simulation part with the options that hand the run's work to the UI thread.
+		/// </summary>
+		public ProjectSimulation()
+		{
+			this.modelOptions = new DispatcherBridge();
+		}
+
+		/// <summary>
+		/// Leaves the model host of the form that is replaced.
+		/// </summary>
+		protected virtual void OnFormChanging(EventArgs args)
+		{
+			if (this.form != null) {
+				this.project.RemoveControlsUpdated(this.HandleSettingsUpdated);
+				this.project = null;
+				this.host = null;
+			}
+		}
+
+		/// <summary>
+		/// Takes the model host of the new form and brings the states up to date.
+		/// </summary>
+		protected virtual void OnFormChanged(EventArgs args)
+		{
+			if (this.form != null) {
+				this.host = this.form.Model;
+				this.project = new SimulationProject(this.host.Model(), this.form.Simulation);
+				this.project.AddControlsUpdated(this.HandleSettingsUpdated);
+			}
+			this.HandleRefreshed(this, args);
+			this.HandleClosed(this, args);
+		}
+
+		/// <summary>
 		/// The handler is added with a compare-exchange loop, so two callers subscribing at once do
 		/// not lose each other's handlers. The same pattern is used for every Subscribe and
 		/// Unsubscribe method below.
@@ -1132,7 +1166,7 @@ namespace RenreNex.UI.Projects
 				this.project.SpecsControl.DTime,
 				this.project.SpecsControl.Method == ViewState.Euler ? global::Simulation.Qualeto.Method.Euler : this.project.SpecsControl.Method == ViewState.RungeKutta2 ? global::Simulation.Qualeto.Method.RungeKutta2 : global::Simulation.Qualeto.Method.RungeKutta4,
 				this.project.SpecsControl.Randomness == PriorityLevel.Simple ? global::Simulation.Qualeto.GeneratorType.SimpleGenerator : this.project.SpecsControl.Randomness == PriorityLevel.SimpleWithSeed ? global::Simulation.Qualeto.GeneratorType.NewSimpleGeneratorWithSeed(this.project.SpecsControl.RandomSeed) : global::Simulation.Qualeto.GeneratorType.StrongGenerator);
-			Experiment experiment = new Experiment();
+			global::Simulation.Qualeto.Experiments.Experiment experiment = new global::Simulation.Qualeto.Experiments.Experiment();
 			experiment.Specs = specs;
 			IExperimentProvider<ExperimentWriter>[] experimentProviders = this.CreateExperimentProviders().ToArray();
 			experiment.RunCount = this.project.SimulationQueue.RunCount;
@@ -1227,7 +1261,7 @@ namespace RenreNex.UI.Projects
 		public void RequestReset()
 		{
 			if (this.popupAllowed) {
-				this.form.ShowPopupThen(this.ShowResetPopup);
+				this.form.ShowPopupThen(this.ShowResetPopup, null);
 			}
 		}
 
@@ -1253,7 +1287,7 @@ namespace RenreNex.UI.Projects
 			// When export is not allowed, the unresolved popup is shown and nothing runs. The
 			// result is Off in both cases.
 			if (!this.IsExportAllowed) {
-				this.form.ShowPopupThen(this.ShowUnresolvedPopup);
+				this.form.ShowPopupThen(this.ShowUnresolvedPopup, null);
 				return result;
 			}
 			if (this.form != null) {
@@ -1272,7 +1306,7 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		public void RequestParameters()
 		{
-			this.form.ShowPopupThen(this.ShowParametersPopup);
+			this.form.ShowPopupThen(this.ShowParametersPopup, null);
 		}
 
 		/// <summary>
@@ -1321,7 +1355,7 @@ namespace RenreNex.UI.Projects
 					unit, new System.CodeDom.Compiler.IndentedTextWriter(writer, "\t"), new System.CodeDom.Compiler.CodeGeneratorOptions());
 			}
 			this.ExportApplicationFiles(projectDirectory, ModelSourceParser.CollectExternalAssemblies(source), sourceFile);
-			this.form.ShowPopupThen(this.ShowExportDonePopup);
+			this.form.ShowPopupThen(this.ShowExportDonePopup, null);
 		}
 
 		/// <summary>
@@ -1603,7 +1637,7 @@ namespace RenreNex.UI.Projects
 							errorPopup.SetShown(false);
 						};
 						errorPopup.SetContent(errorMessage);
-					});
+					}, null);
 				}
 			});
 			popup.SetContent(parameterControl);
@@ -1643,6 +1677,8 @@ namespace RenreNex.UI.Projects
 
 		private ProjectForm form;
 		private ExportOptions host;
+		private ModelOptions modelOptions;
+		private SimulationProject project;
 		private EventHandler refreshed;
 		private EventHandler closed;
 		private SimulationRun run;

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using Collections;
+using Modifications;
+
+namespace App
+{
+	/// <summary>
+	/// Records the changes of a project's pages as steps of the project editor, so that they can
+	/// be undone and make the project modified. Nothing is recorded while the batch is suspended,
+	/// while the handlers are disabled, or while a step is being undone or redone.
+	/// </summary>
+	public class ProjectHistory
+	{
+		private readonly DiagramList pages;
+		private readonly UndoBatch batch = new UndoBatch();
+		private readonly ListenerSet listeners = new ListenerSet();
+		private readonly Dictionary<DiagramList, string> names = new Dictionary<DiagramList, string>();
+		private ProjectEditor editor;
+		private bool replaying;
+
+		public ProjectHistory(DiagramList pages)
+		{
+			this.pages = pages;
+			names[pages] = pages.GetName().GetText();
+			pages.AddItemAdded(OnItemAdded);
+			pages.AddItemRemoved(OnItemRemoved);
+			pages.AddItemMoved(OnItemMoved);
+			pages.AddItemReplaced(OnItemReplaced);
+			pages.GetName().AddChanged(OnNameChanged);
+		}
+
+		/// <summary>
+		/// The batch of the recording: suspended, it records nothing.
+		/// </summary>
+		public object Batch()
+		{
+			return batch;
+		}
+
+		/// <summary>
+		/// The listeners of the pages; disabled, they record nothing.
+		/// </summary>
+		public ListenerSet Listeners()
+		{
+			return listeners;
+		}
+
+		/// <summary>
+		/// The editor that keeps the recorded steps.
+		/// </summary>
+		public ProjectEditor GetEditor()
+		{
+			return editor;
+		}
+
+		public void SetEditor(ProjectEditor value)
+		{
+			editor = value;
+		}
+
+		private bool IsRecording
+		{
+			get
+			{
+				return editor != null && !replaying && !batch.IsSuspended && listeners.Handlers().IsEnabled;
+			}
+		}
+
+		private void Record(SelectionBase step)
+		{
+			if (IsRecording)
+			{
+				editor.Add(step);
+			}
+		}
+
+		private void Replay(Action action)
+		{
+			replaying = true;
+			try
+			{
+				action();
+			}
+			finally
+			{
+				replaying = false;
+			}
+		}
+
+		private void OnItemAdded(object sender, ItemChangeArgs e)
+		{
+			DiagramList page = e.GetItem();
+			names[page] = page.GetName().GetText();
+			Record(new PageStep(this, page, -1, e.GetIndex()));
+		}
+
+		private void OnItemRemoved(object sender, ItemChangeArgs e)
+		{
+			Record(new PageStep(this, e.GetItem(), e.GetIndex(), -1));
+		}
+
+		private void OnItemMoved(object sender, ItemMovedArgs e)
+		{
+			Record(new PageStep(this, e.GetItem(), e.GetSourceIndex(), e.GetTargetIndex()));
+		}
+
+		private void OnItemReplaced(object sender, ItemReplacedArgs e)
+		{
+			OnRenamed(e.GetItem());
+		}
+
+		private void OnNameChanged(object sender, EventArgs e)
+		{
+			OnRenamed(pages);
+		}
+
+		private void OnRenamed(DiagramList item)
+		{
+			string oldName;
+			names.TryGetValue(item, out oldName);
+			string newName = item.GetName().GetText();
+			names[item] = newName;
+			if (oldName != null && oldName != newName)
+			{
+				Record(new NameStep(this, item, oldName, newName));
+			}
+		}
+
+		/// <summary>
+		/// The switch of the listeners.
+		/// </summary>
+		public class ListenerSet
+		{
+			private readonly HandlerSwitch handlers = new HandlerSwitch();
+
+			public HandlerSwitch Handlers()
+			{
+				return handlers;
+			}
+		}
+
+		/// <summary>
+		/// Turns the handlers off and on again; the calls nest.
+		/// </summary>
+		public class HandlerSwitch
+		{
+			private int disabled;
+
+			public bool IsEnabled
+			{
+				get
+				{
+					return disabled == 0;
+				}
+			}
+
+			public void Disable()
+			{
+				disabled++;
+			}
+
+			public void Enable()
+			{
+				if (disabled > 0)
+				{
+					disabled--;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A page added (from -1), removed (to -1) or moved between two indexes of the pages.
+		/// </summary>
+		private class PageStep : SelectionBase
+		{
+			private readonly ProjectHistory history;
+			private readonly DiagramList page;
+			private readonly int sourceIndex;
+			private readonly int targetIndex;
+
+			public PageStep(ProjectHistory history, DiagramList page, int sourceIndex, int targetIndex)
+			{
+				this.history = history;
+				this.page = page;
+				this.sourceIndex = sourceIndex;
+				this.targetIndex = targetIndex;
+			}
+
+			public override void OnApply()
+			{
+				history.Replay(() => Place(sourceIndex, targetIndex));
+			}
+
+			public override void OnRevert()
+			{
+				history.Replay(() => Place(targetIndex, sourceIndex));
+			}
+
+			public override bool IsSelected
+			{
+				get
+				{
+					return sourceIndex == targetIndex;
+				}
+			}
+
+			public override bool IsStructural()
+			{
+				return true;
+			}
+
+			private void Place(int from, int to)
+			{
+				DiagramList pages = history.pages;
+				if (from < 0)
+				{
+					pages.Insert(to, page);
+				}
+				else if (to < 0)
+				{
+					pages.RemoveAt(from);
+				}
+				else
+				{
+					pages.Move(from, to);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A page or the project renamed.
+		/// </summary>
+		private class NameStep : SelectionBase
+		{
+			private readonly ProjectHistory history;
+			private readonly DiagramList item;
+			private readonly string oldName;
+			private readonly string newName;
+
+			public NameStep(ProjectHistory history, DiagramList item, string oldName, string newName)
+			{
+				this.history = history;
+				this.item = item;
+				this.oldName = oldName;
+				this.newName = newName;
+			}
+
+			public override void OnApply()
+			{
+				history.Replay(() => item.GetName().SetText(newName));
+			}
+
+			public override void OnRevert()
+			{
+				history.Replay(() => item.GetName().SetText(oldName));
+			}
+
+			public override bool IsSelected
+			{
+				get
+				{
+					return oldName == newName;
+				}
+			}
+		}
+	}
+}

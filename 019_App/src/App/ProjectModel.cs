@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using App.Selection;
+using Collections;
+
+namespace App
+{
+	/// <summary>
+	/// The document of a project: its pages, the equations that answer to its elements, the
+	/// modules it names, and the history of its changes. It is written to and read from the XML
+	/// of a .qualeto file.
+	/// </summary>
+	public class ProjectModel
+	{
+		private const string defaultName = "Model";
+		private const string rootElement = "project";
+		private const string pagesElement = "pages";
+		private const string pageElement = "page";
+		private const string modulesElement = "modules";
+		private const string moduleElement = "module";
+		private const string builtinElement = "builtin";
+		private const string nameAttribute = "name";
+		private const string shownAttribute = "shown";
+		private const string specsElement = "specs";
+		private const string queueElement = "queue";
+
+		private readonly DiagramList pages;
+		private readonly ProjectInfo info;
+		private readonly ProjectHistory history;
+		private readonly ItemList<DiagramItem> equations = new ItemList<DiagramItem>();
+		private readonly List<string> requestedObjects = new List<string>();
+		private readonly List<string> builtinObjects = new List<string>();
+		private SimulationSpecs specs = new SimulationSpecs();
+		private SimulationQueue queue = new SimulationQueue();
+		private EventHandler<ModelChangedArgs> modelChanged;
+
+		public ProjectModel()
+		{
+			pages = new DiagramList(defaultName);
+			info = new ProjectInfo(pages.GetName());
+			history = new ProjectHistory(pages);
+			pages.GetName().AddChanged(OnNameChanged);
+		}
+
+		/// <summary>
+		/// The name and the title of the project.
+		/// </summary>
+		public ProjectInfo Info()
+		{
+			return info;
+		}
+
+		/// <summary>
+		/// The recorder of the changes that can be undone.
+		/// </summary>
+		public ProjectHistory History()
+		{
+			return history;
+		}
+
+		/// <summary>
+		/// The equations of the elements, in the order they were made.
+		/// </summary>
+		public ItemList<DiagramItem> RespondingEquations()
+		{
+			return equations;
+		}
+
+		/// <summary>
+		/// The pages of the project; the list's own name is the name of the project.
+		/// </summary>
+		public DiagramList LibraryObjects()
+		{
+			return pages;
+		}
+
+		/// <summary>
+		/// The names of the external modules (libraries and functions) the project uses.
+		/// </summary>
+		public List<string> RequestedObjects()
+		{
+			return requestedObjects;
+		}
+
+		/// <summary>
+		/// The names of the modules that come with the program.
+		/// </summary>
+		public List<string> BuiltinObjects()
+		{
+			return builtinObjects;
+		}
+
+		/// <summary>
+		/// The specs of the project's simulation.
+		/// </summary>
+		public SimulationSpecs Specs()
+		{
+			return specs;
+		}
+
+		/// <summary>
+		/// How the runs of the project's simulation are queued.
+		/// </summary>
+		public SimulationQueue Queue()
+		{
+			return queue;
+		}
+
+		/// <summary>
+		/// Gives the simulation the specs and the queue of a new project.
+		/// </summary>
+		public void ResetSimulation()
+		{
+			specs = new SimulationSpecs();
+			queue = new SimulationQueue();
+		}
+
+		/// <summary>
+		/// The title of the project.
+		/// </summary>
+		public string Title
+		{
+			get
+			{
+				return info.Title();
+			}
+		}
+
+		/// <summary>
+		/// Whether the project is one of the models that come with the program.
+		/// </summary>
+		public bool IsBuiltin()
+		{
+			return false;
+		}
+
+		public void AddModelChanged(EventHandler<ModelChangedArgs> handler)
+		{
+			modelChanged += handler;
+		}
+
+		public void RemoveModelChanged(EventHandler<ModelChangedArgs> handler)
+		{
+			modelChanged -= handler;
+		}
+
+		/// <summary>
+		/// Writes the project as XML and returns the number of bytes written. The external
+		/// modules are written only when asked for; hasExternalModules tells that some were left
+		/// out.
+		/// </summary>
+		public long SaveToStream(Stream stream, bool containsExternalFiles, out bool hasExternalModules)
+		{
+			long start = stream.Position;
+			XmlWriterSettings settings = new XmlWriterSettings();
+			settings.Indent = true;
+			settings.CloseOutput = false;
+			using (XmlWriter writer = XmlWriter.Create(stream, settings))
+			{
+				writer.WriteStartElement(rootElement);
+				writer.WriteAttributeString(nameAttribute, pages.GetName().GetText());
+				writer.WriteStartElement(pagesElement);
+				for (int i = 0; i < pages.Count; i++)
+				{
+					DiagramList page = pages.GetItem(i);
+					writer.WriteStartElement(pageElement);
+					writer.WriteAttributeString(nameAttribute, page.GetName().GetText());
+					writer.WriteAttributeString(shownAttribute, XmlConvert.ToString(page.IsShown()));
+					writer.WriteEndElement();
+				}
+				writer.WriteEndElement();
+				writer.WriteStartElement(specsElement);
+				writer.WriteAttributeString("start", XmlConvert.ToString(specs.StartTime));
+				writer.WriteAttributeString("stop", XmlConvert.ToString(specs.StopTime));
+				writer.WriteAttributeString("dt", XmlConvert.ToString(specs.DTime));
+				writer.WriteAttributeString("method", specs.Method.ToString());
+				writer.WriteAttributeString("randomness", specs.Randomness.ToString());
+				writer.WriteAttributeString("seed", XmlConvert.ToString(specs.RandomSeed));
+				writer.WriteAttributeString("runs", XmlConvert.ToString(specs.RunCount));
+				writer.WriteEndElement();
+				writer.WriteStartElement(queueElement);
+				writer.WriteAttributeString("runs", XmlConvert.ToString(queue.RunCount));
+				writer.WriteAttributeString("logging", XmlConvert.ToString(queue.IsLogging));
+				writer.WriteAttributeString("period", XmlConvert.ToString(queue.TimePeriod));
+				writer.WriteAttributeString("logged", XmlConvert.ToString(queue.SpecsLoggingMaxCount));
+				writer.WriteEndElement();
+				writer.WriteStartElement(modulesElement);
+				if (containsExternalFiles)
+				{
+					foreach (string module in requestedObjects)
+					{
+						writer.WriteElementString(moduleElement, module);
+					}
+				}
+				foreach (string module in builtinObjects)
+				{
+					writer.WriteElementString(builtinElement, module);
+				}
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+			}
+			hasExternalModules = !containsExternalFiles && requestedObjects.Count > 0;
+			return stream.Position - start;
+		}
+
+		/// <summary>
+		/// Reads a project written by SaveToStream into this one, which must be empty.
+		/// </summary>
+		public void OpenFromStream(Stream stream)
+		{
+			XmlDocument document = new XmlDocument();
+			document.Load(stream);
+			XmlElement root = document.DocumentElement;
+			if (root == null || root.Name != rootElement)
+			{
+				throw new InvalidDataException();
+			}
+			history.Listeners().Handlers().Disable();
+			try
+			{
+				pages.GetName().SetText(root.GetAttribute(nameAttribute));
+				foreach (XmlNode node in root.ChildNodes)
+				{
+					if (node.Name == pagesElement)
+					{
+						foreach (XmlNode pageNode in node.ChildNodes)
+						{
+							XmlElement pageElementNode = pageNode as XmlElement;
+							if (pageElementNode != null && pageElementNode.Name == pageElement)
+							{
+								DiagramList page = new DiagramList(pageElementNode.GetAttribute(nameAttribute));
+								page.SetShown(pageElementNode.GetAttribute(shownAttribute) != XmlConvert.ToString(false));
+								page.IsConfirmed = true;
+								pages.Add(page);
+							}
+						}
+					}
+					else if (node.Name == specsElement)
+					{
+						XmlElement element = (XmlElement)node;
+						specs = new SimulationSpecs();
+						specs.StartTime = XmlConvert.ToDouble(element.GetAttribute("start"));
+						specs.StopTime = XmlConvert.ToDouble(element.GetAttribute("stop"));
+						specs.DTime = XmlConvert.ToDouble(element.GetAttribute("dt"));
+						specs.Method = Enum.Parse<ViewState>(element.GetAttribute("method"));
+						specs.Randomness = Enum.Parse<PriorityLevel>(element.GetAttribute("randomness"));
+						specs.RandomSeed = XmlConvert.ToInt32(element.GetAttribute("seed"));
+						specs.RunCount = XmlConvert.ToInt32(element.GetAttribute("runs"));
+					}
+					else if (node.Name == queueElement)
+					{
+						XmlElement element = (XmlElement)node;
+						queue = new SimulationQueue();
+						queue.RunCount = XmlConvert.ToInt32(element.GetAttribute("runs"));
+						queue.IsLogging = XmlConvert.ToBoolean(element.GetAttribute("logging"));
+						queue.TimePeriod = XmlConvert.ToDouble(element.GetAttribute("period"));
+						queue.SpecsLoggingMaxCount = XmlConvert.ToInt32(element.GetAttribute("logged"));
+					}
+					else if (node.Name == modulesElement)
+					{
+						foreach (XmlNode moduleNode in node.ChildNodes)
+						{
+							if (moduleNode.Name == moduleElement)
+							{
+								requestedObjects.Add(moduleNode.InnerText);
+							}
+							else if (moduleNode.Name == builtinElement)
+							{
+								builtinObjects.Add(moduleNode.InnerText);
+							}
+						}
+					}
+				}
+			}
+			finally
+			{
+				history.Listeners().Handlers().Enable();
+			}
+		}
+
+		private void OnNameChanged(object sender, EventArgs e)
+		{
+			modelChanged?.Invoke(this, new ModelChangedArgs(this));
+		}
+	}
+
+	/// <summary>
+	/// The name of a project and the title made of it.
+	/// </summary>
+	public class ProjectInfo
+	{
+		private readonly DiagramInfo name;
+
+		public ProjectInfo(DiagramInfo name)
+		{
+			this.name = name;
+		}
+
+		public string Name()
+		{
+			return name.GetText();
+		}
+
+		public string Title()
+		{
+			return name.GetTitle();
+		}
+	}
+
+	/// <summary>
+	/// A list of items read by index.
+	/// </summary>
+	public class ItemList<T> : List<T>
+	{
+		public T Get(int index)
+		{
+			return this[index];
+		}
+	}
+}
