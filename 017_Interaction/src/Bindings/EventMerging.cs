@@ -4,6 +4,7 @@ namespace Bindings
     using System.Diagnostics;
     using Microsoft.FSharp.Control;
     using Microsoft.FSharp.Core;
+    using StateSource = Interaction.ParentDescriptor;
 
     [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Module)]
     public static partial class EventMerging
@@ -14,7 +15,7 @@ namespace Bindings
         /// subscription.
         /// </summary>
         [Serializable]
-        internal sealed class StateFromArgs : FSharpFunc<EventArgs, global::b.AppState>
+        internal sealed class StateFromArgs : FSharpFunc<EventArgs, global::Documents.Document>
         {
             public StateSource Source;
 
@@ -24,20 +25,20 @@ namespace Bindings
                 this.Source = source;
             }
 
-            public override global::b.AppState Invoke(EventArgs parms)
+            public override global::Documents.Document Invoke(EventArgs parms)
             {
-                return EventMerging.A(this.Source.H());
+                return EventMerging.A(this.Source.Document());
             }
         }
 
         [Serializable]
-        internal sealed partial class PassThroughState : FSharpFunc<global::b.AppState, global::b.AppState>
+        internal sealed partial class PassThroughState : FSharpFunc<global::Documents.Document, global::Documents.Document>
         {
             /// <summary>
             /// Passes the state's y() view to the wrapped function only for its side effect, then
             /// returns the input state unchanged so the call can sit inside a pipeline.
             /// </summary>
-            public override global::b.AppState Invoke(global::b.AppState n)
+            public override global::Documents.Document Invoke(global::Documents.Document n)
             {
                 this.A.Invoke(n.y());
                 return n;
@@ -47,7 +48,7 @@ namespace Bindings
         [Serializable]
         internal sealed partial class StateSubscriber : FSharpFunc<global::Models.StateChange, Unit>
         {
-            public global::b.AppState State;
+            public global::Documents.Document State;
 
             /// <summary>
             /// The change value itself is dropped; each notification re-reads y() from the captured
@@ -60,14 +61,14 @@ namespace Bindings
         }
 
         [Serializable]
-        internal sealed partial class MergedEventsSelector : FSharpFunc<global::b.AppState, IObservable<Unit>>
+        internal sealed partial class MergedEventsSelector : FSharpFunc<global::Documents.Document, IObservable<Unit>>
         {
             /// <summary>
             /// Both change events of the state are merged into one stream, so the wrapped function
             /// runs once for every change on either event. It does not run once per pair of
             /// changes.
             /// </summary>
-            public override IObservable<Unit> Invoke(global::b.AppState n)
+            public override IObservable<Unit> Invoke(global::Documents.Document n)
             {
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = n.aD();
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = n.ad();
@@ -76,9 +77,9 @@ namespace Bindings
         }
 
         [Serializable]
-        internal sealed partial class ForwardAltState : FSharpFunc<global::b.AppState, global::b.AppState>
+        internal sealed partial class ForwardAltState : FSharpFunc<global::Documents.Document, global::Documents.Document>
         {
-            public override global::b.AppState Invoke(global::b.AppState cc)
+            public override global::Documents.Document Invoke(global::Documents.Document cc)
             {
                 this.A.Invoke(cc.Z());
                 return cc;
@@ -88,7 +89,7 @@ namespace Bindings
         [Serializable]
         internal sealed partial class AltStateSubscriber : FSharpFunc<global::Models.StateChange, Unit>
         {
-            public global::b.AppState State;
+            public global::Documents.Document State;
 
             public override Unit Invoke(global::Models.StateChange parms)
             {
@@ -97,13 +98,13 @@ namespace Bindings
         }
 
         [Serializable]
-        internal sealed partial class MergedAltEventsSelector : FSharpFunc<global::b.AppState, IObservable<Unit>>
+        internal sealed partial class MergedAltEventsSelector : FSharpFunc<global::Documents.Document, IObservable<Unit>>
         {
             /// <summary>
             /// Same pattern as the selector above, but over the aF/af pair and feeding the Z()
             /// view, so the two selectors together cover both views.
             /// </summary>
-            public override IObservable<Unit> Invoke(global::b.AppState cc)
+            public override IObservable<Unit> Invoke(global::Documents.Document cc)
             {
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.aF();
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.af();
@@ -112,13 +113,13 @@ namespace Bindings
         }
 
         [Serializable]
-        internal sealed partial class MergedAllEventsSelector : FSharpFunc<global::b.AppState, IObservable<Unit>>
+        internal sealed partial class MergedAllEventsSelector : FSharpFunc<global::Documents.Document, IObservable<Unit>>
         {
             /// <summary>
             /// Merges all four change events, two pairs first and then the pairs together. Any
             /// single change on any of them yields exactly one Unit on the result.
             /// </summary>
-            public override IObservable<Unit> Invoke(global::b.AppState cc)
+            public override IObservable<Unit> Invoke(global::Documents.Document cc)
             {
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.aD();
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.ad();

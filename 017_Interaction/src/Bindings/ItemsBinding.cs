@@ -12,7 +12,7 @@ namespace Bindings
 	/// Adapters that bind the tab control and its item list to the presenter: selection changes
 	/// become item reports, and item events pass on only while that item is selected.
 	/// </summary>
-	internal static class ItemsBinding
+	internal static partial class ItemsBinding
 	{
 		[global::System.Serializable]
 		[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]

@@ -11,7 +11,7 @@ namespace Editing
   /// Editor view that tracks bindings and their open and close subscriptions. It reuses the names
   /// Workflow and Overlay for different members than its base class.
   /// </summary>
-  public class EditorView : CenteringView
+  public partial class EditorView : CenteringView
   {
     internal EventSource context;
     internal FSharpRef<EditorView> selfRef;
@@ -39,12 +39,12 @@ namespace Editing
 
     internal void AddItem(Binding binding)
     {
-      ((ICollection<h.EntryHandle>)this.items).Add(binding.Bj());
+      ((ICollection<h.EntryHandle>)this.items).Add(binding.Handle());
     }
 
     internal void RemoveItem(Binding binding)
     {
-      ((ICollection<h.EntryHandle>)this.items).Remove(binding.Bj());
+      ((ICollection<h.EntryHandle>)this.items).Remove(binding.Handle());
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ namespace Editing
     /// </summary>
     internal void TrackOpen(Binding binding)
     {
-      IDisposable subscription = binding.BK().aj().A(this.selfRef.contents.Surface.Pane);
+      IDisposable subscription = binding.BK().aj().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
       entry.Z().Add(this.openKey, (object)subscription);
     }
@@ -74,7 +74,7 @@ namespace Editing
     /// </summary>
     internal void TrackClose(Binding binding)
     {
-      IDisposable subscription = binding.BK().aK().A(this.selfRef.contents.Surface.Pane);
+      IDisposable subscription = binding.BK().aK().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
       entry.Z().Add(this.closeKey, (object)subscription);
     }

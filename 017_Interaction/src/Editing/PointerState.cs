@@ -16,6 +16,13 @@ namespace Editing
     /// </summary>
     internal Lazy<PointerPointProperties> pointerProperties;
 
+    public PointerState(PointerEventArgs e, OverlayCanvas overlay)
+      : base(e, overlay)
+    {
+      this.pointerArgs = e;
+      this.pointerProperties = new Lazy<PointerPointProperties>(() => new InteractionHelpers.PointerPropertiesGetter(this, overlay).Invoke(null));
+    }
+
     /// <summary>
     /// Gets the horizontal position of the mouse pointer.
     /// </summary>

@@ -47,7 +47,7 @@ namespace Interaction
 
     public void Refresh()
     {
-      var document = this.workspace.H();
+      var document = this.workspace.Document();
 
       // A null option means no document is loaded. In that case only visibility is updated.
       if (document != null)
@@ -96,7 +96,7 @@ namespace Interaction
 
       if (first)
         {
-          var document = this.workspace.H();
+          var document = this.workspace.Document();
 
           if (document != null)
             {
@@ -123,7 +123,7 @@ namespace Interaction
 
       if (last)
         {
-          var document = this.workspace.H();
+          var document = this.workspace.Document();
 
           if (document != null)
             {
@@ -147,7 +147,7 @@ namespace Interaction
 
     internal void UpdateVisibility()
     {
-      var document = ShellRoot.Instance.workspace.H();
+      var document = ShellRoot.Instance.workspace.Document();
 
       if (document != null)
         {
@@ -169,13 +169,13 @@ namespace Interaction
     internal void Commit()
     {
       // GetValue throws when no document is loaded, so Commit and Reset require an open document.
-      var document = OptionModule.GetValue(this.workspace.H());
+      var document = OptionModule.GetValue(this.workspace.Document());
       document.Z().C();
     }
 
     internal void Reset()
     {
-      var document = OptionModule.GetValue(this.workspace.H());
+      var document = OptionModule.GetValue(this.workspace.Document());
       document.y().c();
     }
   }

@@ -6,7 +6,7 @@ namespace Interaction
         [global::Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[] { 1, 1 })]
         public static global::System.IDisposable Bind(CenteringView view, global::Documents.EventSource events)
         {
-            OverlayCanvas overlay = view.Overlay();
+            OverlayCanvas overlay = view.Overlay;
             global::Avalonia.Controls.Canvas canvas = new global::Avalonia.Controls.Canvas();
             // The first draw happens before any subscription exists, so the canvas already has
             // content before the first layout, item or size event. Refresh gets the same canvas
@@ -30,7 +30,7 @@ namespace Interaction
                     new RemoveItemHandler(events),
                     ItemHandlerFactory.Instance),
                 new ItemCanvasRefresher(view, events, canvas));
-            // The size subscription listens on the overlay returned by view.Overlay(), not on the
+            // The size subscription listens on the overlay returned by view.Overlay, not on the
             // view itself. A resize counts only when it changes the overlay's size.
             global::System.IDisposable sizeSubscription = global::Microsoft.FSharp.Control.CommonExtensions.SubscribeToObservable<global::Avalonia.Controls.SizeChangedEventArgs>(
                 global::Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<global::System.EventHandler<global::Avalonia.Controls.SizeChangedEventArgs>, global::Avalonia.Controls.SizeChangedEventArgs>(
@@ -38,7 +38,7 @@ namespace Interaction
                     new SizeChangedUnsubscriber(overlay),
                     SizeChangedHandlerFactory.Instance),
                 new SizeChangedCanvasRefresher(view, events, canvas));
-            ((global::Avalonia.Controls.Panel)overlay.Backdrop()).Children.Add(canvas);
+            ((global::Avalonia.Controls.Panel)overlay.Backdrop).Children.Add(canvas);
             // The canvas is added to the backdrop only after all three subscriptions are made. The
             // returned handle ends only the three subscriptions; nothing here removes the canvas
             // from the backdrop's children.

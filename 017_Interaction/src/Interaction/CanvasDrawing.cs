@@ -10,9 +10,9 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
 using Documents;
-using Elements;
 using Events;
 using Frames;
+using h;
 using Mover = Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>;
 using UnitAsync = Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>;
 using DragChoice = Microsoft.FSharp.Core.FSharpChoice<Avalonia.Input.PointerEventArgs, Avalonia.Input.PointerReleasedEventArgs>;
@@ -2000,7 +2000,7 @@ namespace Interaction
 
         internal sealed partial class CanvasBuildWorkflow<T> : FSharpFunc<Unit, UnitAsync>
         {
-            public FSharpList<LayerItem> Builders;
+            public FSharpList<CanvasHandler> Builders;
             public Canvas Canvas;
             public IPointer Pointer;
             public IObservable<PointerEventArgs> Moves;
@@ -2019,7 +2019,7 @@ namespace Interaction
                 // The builders are attached in list order, and their disposables are collected in
                 // the same order for later release.
                 ListCollector<IDisposable> collector = default;
-                foreach (LayerItem item in Builders)
+                foreach (CanvasHandler item in Builders)
                 {
                     // Every builder draws on the new layer, not on the main canvas, so all of them
                     // can later be removed together.

@@ -9,7 +9,7 @@ namespace Interaction
   /// Scrolling user control that hosts the layered canvases and keeps the content centred when it
   /// is smaller than the viewport.
   /// </summary>
-  public class CenteringView : UserControl
+  public partial class CenteringView : UserControl
   {
     internal ParentDescriptor workflow;
     internal ScrollViewer scrollViewer;

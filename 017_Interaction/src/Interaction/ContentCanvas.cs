@@ -6,7 +6,7 @@ namespace Interaction
   /// <summary>
   /// Middle layer of the presenter, holding the model pane and the adorner canvas.
   /// </summary>
-  public class ContentCanvas : Canvas
+  public partial class ContentCanvas : Canvas
   {
     /// <summary>
     /// The host is resolved lazily, so the canvas can be built before its presenter exists.

@@ -15,6 +15,7 @@ namespace Interaction
     internal static Cursor sizeWECursor;
     internal static Cursor sizeNSCursor;
     internal static Cursor handCursor;
+    internal static int initState;
 
     /// <summary>
     /// Gets the arrow cursor.

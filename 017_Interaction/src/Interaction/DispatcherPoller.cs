@@ -7,7 +7,7 @@ namespace Interaction
   /// <summary>
   /// Repeatedly posts a refresh to the UI thread from a background loop until Stop is called.
   /// </summary>
-  public class DispatcherPoller
+  public partial class DispatcherPoller
   {
     internal CenteringView view;
     internal bool running;

@@ -7,6 +7,7 @@ using Microsoft.FSharp.Core;
 using Documents;
 using Editing;
 using Handles;
+using h;
 
 namespace Interaction;
 
@@ -23,8 +24,8 @@ public static partial class InteractionHandlers
     /// <param name="next">The next pointer handler.</param>
     public static IDisposable BeginInteraction(SelectionHolder holder, CenteringView view, FSharpOption<PointerHandler> next)
     {
-        ParentDescriptor workflow = view.Workflow();
-        OverlayCanvas overlay = view.Overlay();
+        ParentDescriptor workflow = view.Workflow;
+        OverlayCanvas overlay = view.Overlay;
         FSharpRef<FSharpOption<Binding>> selection = new FSharpRef<FSharpOption<Binding>>(null);
 
         // These start as null and are assigned below because the Lazy factories refer to them
@@ -319,7 +320,7 @@ public static partial class InteractionHandlers
             Avalonia.Input.PointerPointProperties properties = state.pointerProperties.Value;
             if (properties.IsRightButtonPressed)
             {
-                holder.Selection(null);
+                holder.Selection = null;
             }
         }
     }
@@ -468,7 +469,7 @@ public static partial class InteractionHandlers
             // Escape drops the palette choice on key up; every other key goes to the prototype.
             if (key.keyArgs.Key == Key.Escape)
             {
-                holder.Selection(null);
+                holder.Selection = null;
             }
             else
             {
@@ -561,7 +562,7 @@ public static partial class InteractionHandlers
         internal void OnElementSelected(object sender, EventArgs e)
         {
             // A sender that is not an ElementWrapper owned by a Binding is ignored.
-            if (sender is ElementWrapper wrapper && wrapper.Owner() is Binding element)
+            if (sender is ElementWrapper wrapper && wrapper.Element() is Binding element)
             {
                 SetSelectedElement(Selection, element);
             }
@@ -581,7 +582,7 @@ public static partial class InteractionHandlers
 
         internal void OnElementHovered(object sender, EventArgs e)
         {
-            if (sender is ElementWrapper wrapper && wrapper.Owner() is Binding element)
+            if (sender is ElementWrapper wrapper && wrapper.Element() is Binding element)
             {
                 ApplyElementCursor(Element, Selection, element);
             }
@@ -1766,11 +1767,11 @@ public static partial class InteractionHandlers
                 document.Value.EndUpdate();
             }
 
-            // Selection is cleared before Host.Selection(null) is called. If that change reaches
+            // Selection is cleared before Host.Selection is set to None. If that change reaches
             // the cancel callback, it finds no prototype and does not remove the entry that was
             // just committed.
             Selection.contents = null;
-            Host.Selection(null);
+            Host.Selection = null;
             Host.clearedEvent.Trigger(Host, EventArgs.Empty);
         }
     }
@@ -1854,7 +1855,7 @@ public static partial class InteractionHandlers
             // The holder is cleared and clearedEvent raised only if a palette choice is still set.
             if (Host.selection != null)
             {
-                Host.Selection(null);
+                Host.Selection = null;
                 Host.clearedEvent.Trigger(Host, EventArgs.Empty);
             }
         }
@@ -2008,7 +2009,7 @@ public static partial class InteractionHandlers
                 {
                     // An entry that is not a Binding cannot be held in Selection, so the palette
                     // choice is dropped instead.
-                    Host.Selection(null);
+                    Host.Selection = null;
                 }
             }
 

@@ -20,6 +20,7 @@ using Accessors;
 using Documents;
 using Editing;
 using Handles;
+using h;
 
 namespace Interaction;
 
@@ -371,7 +372,7 @@ internal static partial class InteractionHelpers
             EntryHandle handle = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<EntryHandle>(sender);
             object element = (object)((ElementAccessor)handle).Element();
             if (element is Binding binding) {
-                binding.Target().Invalidate();
+                binding.Handle().Invalidate();
                 return;
             }
         }

@@ -6,7 +6,7 @@ namespace Interaction
   /// <summary>
   /// Canvas layer holding the backdrop and frame canvases, bound to the same workflow as its host.
   /// </summary>
-  public class OverlayCanvas : Canvas
+  public partial class OverlayCanvas : Canvas
   {
     /// <summary>
     /// The host is resolved lazily on first access to Host.

@@ -17,7 +17,7 @@ namespace Interaction
         /// <returns>The subscription to the pressed events.</returns>
         public static IDisposable SubscribeLeftPresses(CenteringView view)
         {
-            OverlayCanvas overlay = view.Overlay();
+            OverlayCanvas overlay = view.Overlay;
             // One poller slot shared by every press on this subscription; null means no poller is
             // running.
             var context = new FSharpRef<FSharpOption<DispatcherPoller>>(null);
@@ -52,7 +52,7 @@ namespace Interaction
                     Fun<PointerReleasedEventArgs, bool>(d => d.InitialPressMouseButton == MouseButton.Left),
                     FromEvent<PointerReleasedEventArgs>(h => overlay.PointerReleased += h, h => overlay.PointerReleased -= h));
 
-                return builder.Bind(global::B.EventChoice.A(mouseMove, mouseExit, mouseUp), Fun<PointerChoice, FSharpAsync<Unit>>(evt => {
+                return builder.Bind(global::Events.EventChoice.Await(mouseMove, mouseExit, mouseUp), Fun<PointerChoice, FSharpAsync<Unit>>(evt => {
                     // The second and third cases stop the poller and end the loop by returning
                     // Zero; only the first case keeps looping.
                     if (evt.IsChoice2Of3)
@@ -70,7 +70,7 @@ namespace Interaction
                         var m = ((PointerChoice.Choice1Of3) evt).Item;
                         var point = m.GetPosition(overlay);
 
-                        MovePress(view, context, point.X, point.Y);
+                        TrackPress(view, context, point.X, point.Y);
                         return mouseDrag.Value;
                     }
                 }));

@@ -16,7 +16,7 @@ namespace Interaction {
     /// </summary>
     public static IDisposable ObserveLeftPress(CenteringView view) {
       FSharpFunc<PointerPressedEventArgs, Unit> onPress = new PressSourceCapture(view);
-      OverlayCanvas overlay = view.Overlay();
+      OverlayCanvas overlay = view.Overlay;
       // CreateEvent wraps the raw PointerPressed event. It uses the add and remove functions to
       // attach and detach one delegate built by the adapter factory.
       IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed = RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(
@@ -31,7 +31,7 @@ namespace Interaction {
     /// </summary>
     public static IDisposable ObserveLeftPressVariant(CenteringView view) {
       FSharpFunc<PointerPressedEventArgs, Unit> onPress = new PressSourceHolder(view);
-      OverlayCanvas overlay = view.Overlay();
+      OverlayCanvas overlay = view.Overlay;
       IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed = RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(
         new AddPressedHandlerSecond(overlay), new RemovePressedHandlerSecond(overlay), PressedAdapterFactorySecond.Instance);
       return CommonExtensions.SubscribeToObservable(ObservableModule.Filter<PointerPressedEventArgs>(new LeftButtonPressedFilterSecond(view), pressed), onPress);
@@ -42,7 +42,7 @@ namespace Interaction {
     /// </summary>
     public static IDisposable ObserveLeftPressAlternate(CenteringView view) {
       FSharpFunc<PointerPressedEventArgs, Unit> onPress = new PressSourceCapturePrimary(view);
-      OverlayCanvas overlay = view.Overlay();
+      OverlayCanvas overlay = view.Overlay;
       IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed = RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(
         new AddPressedHandlerThird(overlay), new RemovePressedHandlerThird(overlay), PressedAdapterFactoryThird.Instance);
       return CommonExtensions.SubscribeToObservable(ObservableModule.Filter<PointerPressedEventArgs>(new LeftButtonPressedFilterThird(view), pressed), onPress);
@@ -54,7 +54,7 @@ namespace Interaction {
     public static IDisposable ObserveLeftPressWithoutShift(CenteringView view) {
       FSharpFunc<PointerPressedEventArgs, Unit> onPress = new PressSourceCaptureSecond(view);
       ShiftNotPressedFilter withoutShift = ShiftNotPressedFilter.Instance;
-      OverlayCanvas overlay = view.Overlay();
+      OverlayCanvas overlay = view.Overlay;
       IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed = RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(
         new AddPressedHandlerFourth(overlay), new RemovePressedHandlerFourth(overlay), PressedAdapterFactoryFourth.Instance);
       IObservable<PointerPressedEventArgs> leftPresses = ObservableModule.Filter<PointerPressedEventArgs>(new LeftButtonPressedFilterFourth(view), pressed);
@@ -78,8 +78,8 @@ namespace Interaction {
       if ((pointer.pointerArgs.KeyModifiers & KeyModifiers.Shift) == KeyModifiers.Shift) {
         // With Shift held, the entry's flag is inverted whatever its current state, and the rest
         // of the selection is left as it is.
-        entry.B(!entry.aC());
-      } else if (!entry.aC()) {
+        entry.B(!entry.IsSelected());
+      } else if (!entry.IsSelected()) {
         // The two document-wide clears run before the entry is set. If either clear also reaches
         // this entry, setting it last keeps it set afterwards.
         document.Z().b();
@@ -269,7 +269,7 @@ namespace Interaction {
       internal UnselectedItemFilter() {
       }
       public override bool Invoke(EntryBase entry) {
-        return !entry.aC();
+        return !entry.IsSelected();
       }
       internal static readonly UnselectedItemFilter Instance = new UnselectedItemFilter();
     }
@@ -289,7 +289,7 @@ namespace Interaction {
       internal UnselectedItemFilterSecond() {
       }
       public override bool Invoke(EntryBase entry) {
-        return !entry.aC();
+        return !entry.IsSelected();
       }
       internal static readonly UnselectedItemFilterSecond Instance = new UnselectedItemFilterSecond();
     }

@@ -13,6 +13,12 @@ namespace Interaction
     internal FSharpEvent<EventHandler<EventArgs>, EventArgs> clearedEvent;
     internal FSharpOption<Editing.EditorWorkspace> selection;
 
+    public SelectionHolder()
+    {
+      this.selectedEvent = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+      this.clearedEvent = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+    }
+
     public FSharpOption<Editing.EditorWorkspace> Selection
     {
       get { return selection; }

@@ -26,7 +26,7 @@ public static class ToggleObservables
             FSharpOption<EditorWorkspace> value = toggle.IsChecked == true
                 ? FSharpOption<EditorWorkspace>.Some(workspace)
                 : null;
-            selection.Selection(value);
+            selection.Selection = value;
         };
         toggle.Click += onClick;
 
@@ -78,7 +78,7 @@ public static class ToggleObservables
 
         // Any value from the source clears the selection to None, which in turn unchecks every
         // bound toggle through their change handlers.
-        IDisposable reset = source.Subscribe(new ActionObserver<T>(_ => selection.Selection((FSharpOption<EditorWorkspace>)null)));
+        IDisposable reset = source.Subscribe(new ActionObserver<T>(_ => selection.Selection = null));
         IDisposable result = new GroupDisposable(disposables, reset);
         return new Tuple<Control, IDisposable>(scrollViewer, result);
     }
