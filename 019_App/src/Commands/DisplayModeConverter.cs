@@ -7,9 +7,35 @@ namespace Commands
 	/// </summary>
 	public class DisplayModeConverter : EnumConverter
 	{
+		/// <summary>
+		/// The name written for each plot type, in the order of the values.
+		/// </summary>
+		private static readonly string[] names =
+		{
+			"Line", "FillUpperArea", "FillLowerArea", "Points", "Sticks",
+			"ConnectLine", "HorizStairs", "VertStairs", "BeforeHorizStairs"
+		};
+
 		public DisplayModeConverter()
 			: base(typeof(DisplayMode))
 		{
+		}
+
+		/// <summary>
+		/// Returns the name of a plot type.
+		/// </summary>
+		public static string Convert(DisplayMode mode)
+		{
+			return names[(int)mode];
+		}
+
+		/// <summary>
+		/// Returns the plot type of a name; any name of the enum is read, without regard to case.
+		/// </summary>
+		public static DisplayMode Convert(string name)
+		{
+			int index = System.Array.IndexOf(names, name);
+			return index >= 0 ? (DisplayMode)index : (DisplayMode)System.Enum.Parse(typeof(DisplayMode), name, true);
 		}
 	}
 }

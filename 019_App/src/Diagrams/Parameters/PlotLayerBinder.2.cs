@@ -4,7 +4,7 @@ using Modifications;
 
 namespace Diagrams.Parameters
 {
-    public partial class PlotLayerBinder : LayerBinderBase
+    public partial class PlotLayerBinder
     {
         /// <summary>
         /// Undo record for the plot's Template. The constructor's argument order decides whether it
@@ -15,17 +15,17 @@ namespace Diagrams.Parameters
             private readonly PlotLayerBinder owner;
             private readonly bool hasUndoValue;
             private readonly bool hasRedoValue;
-            private readonly Template undoValue;
-            private readonly Template redoValue;
+            private readonly PlotTemplate undoValue;
+            private readonly PlotTemplate redoValue;
 
-            public ObjectChangeCommand(Template value, PlotLayerBinder owner)
+            public ObjectChangeCommand(PlotTemplate value, PlotLayerBinder owner)
             {
                 this.owner = owner;
                 hasUndoValue = true;
                 undoValue = value;
             }
 
-            public ObjectChangeCommand(PlotLayerBinder owner, Template value)
+            public ObjectChangeCommand(PlotLayerBinder owner, PlotTemplate value)
             {
                 this.owner = owner;
                 hasRedoValue = true;
