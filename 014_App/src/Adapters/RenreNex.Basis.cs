@@ -143,41 +143,41 @@ namespace App.Controls
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public override TreeNode GetOwner()
+        public override TreeNode CreateDuplicate()
         {
             return owner;
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public override IItemList GetStorage()
+        public override IItemList CreateRenderer()
         {
             return null;
         }
 
-        protected override void OnPrepare()
+        protected override void OnAttaching()
         {
-            base.OnPrepare();
+            base.OnAttaching();
             owner.InsertItem(dataItem, this);
         }
 
-        protected override void OnChanged()
+        protected override void OnActivated()
         {
-            base.OnChanged();
+            base.OnActivated();
             owner.ActivateItemSlot(dataItem, this);
         }
 
-        protected override void OnCommit()
+        protected override void OnDetaching()
         {
-            base.OnCommit();
+            base.OnDetaching();
             owner.SwapItem(dataItem, this);
         }
 
         /// <summary>
         /// The item is removed only after base has flushed pending work.
         /// </summary>
-        protected override void FlushPending()
+        protected override void OnActivatedReset()
         {
-            base.FlushPending();
+            base.OnActivatedReset();
             owner.DeleteItem(dataItem, this);
         }
     }
@@ -632,42 +632,42 @@ namespace App.Controls
         /// Every replica open and close hook throws, so this set never accepts replicas through
         /// these paths.
         /// </summary>
-        protected override void OnReplicaOpening(ModelElement element)
+        protected override void OnElementUpdating(ModelElement element)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicaOpened(ModelElement element)
+        protected override void OnElementUpdated(ModelElement element)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicaClosing(ModelElement element)
+        protected override void OnElementReplacing(ModelElement element)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicaClosed(ModelElement element)
+        protected override void OnElementReplaced(ModelElement element)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicasOpening(ICollection elements)
+        protected override void OnElementsUpdating(ICollection elements)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicasOpened(ICollection elements)
+        protected override void OnElementsUpdated(ICollection elements)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicasClosing(ICollection elements)
+        protected override void OnElementsReplacing(ICollection elements)
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnReplicasClosed(ICollection elements)
+        protected override void OnElementsReplaced(ICollection elements)
         {
             throw new InvalidOperationException();
         }
@@ -687,13 +687,13 @@ namespace App.Controls
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public override TreeNode GetOwner()
+        public override TreeNode CreateDuplicate()
         {
             return this;
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public override IItemList GetStorage()
+        public override IItemList CreateRenderer()
         {
             return items;
         }
@@ -702,9 +702,9 @@ namespace App.Controls
         /// Every item is activated or deactivated to match this owner's new state after base has
         /// updated it.
         /// </summary>
-        protected override void OnActivationChanged()
+        protected override void OnUnloaded()
         {
-            base.OnActivationChanged();
+            base.OnUnloaded();
             if (IsActive())
             {
                 items.StartItems();
@@ -716,22 +716,22 @@ namespace App.Controls
         /// <summary>
         /// These hooks are not supported on an item owner, and calling any of them throws.
         /// </summary>
-        protected override void OnRollback()
+        protected override void OnEnabling()
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnUpdated()
+        protected override void OnDeactivated()
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnFinish()
+        protected override void OnDisabling()
         {
             throw new InvalidOperationException();
         }
 
-        protected override void OnFlushed()
+        protected override void OnDeactivatedAndExit()
         {
             throw new InvalidOperationException();
         }
@@ -1102,9 +1102,9 @@ namespace App.Controls
             }
         }
 
-        protected override void OnReplicaCreated(ModelElement element)
+        protected override void OnElementRelinking(ModelElement element)
         {
-            base.OnReplicaCreated(element);
+            base.OnElementRelinking(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaCreated(element);
@@ -1129,18 +1129,18 @@ namespace App.Controls
             }
         }
 
-        protected override void OnReplicaDeleted(ModelElement element)
+        protected override void OnElementDetached(ModelElement element)
         {
-            base.OnReplicaDeleted(element);
+            base.OnElementDetached(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaDeleted(element);
             }
         }
 
-        protected override void OnReplicaChanged(ModelElement element)
+        protected override void OnElementReattaching(ModelElement element)
         {
-            base.OnReplicaChanged(element);
+            base.OnElementReattaching(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaChanged(element);
@@ -1166,9 +1166,9 @@ namespace App.Controls
             }
         }
 
-        protected override void OnReplicaAttached(ModelElement element)
+        protected override void OnElementAdded(ModelElement element)
         {
-            base.OnReplicaAttached(element);
+            base.OnElementAdded(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaAttached(element);
@@ -1179,13 +1179,13 @@ namespace App.Controls
         /// In the "-ing" and "-Detaching" overrides the adapter is told before base runs, so it
         /// sees the element while it is still attached.
         /// </summary>
-        protected override void OnReplicaDetaching(ModelElement element)
+        protected override void OnElementRemoving(ModelElement element)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaDetaching(element);
             }
-            base.OnReplicaDetaching(element);
+            base.OnElementRemoving(element);
         }
 
         /// <summary>
@@ -1238,22 +1238,22 @@ namespace App.Controls
             }
         }
 
-        protected override void OnReplicasAttached(ICollection elements)
+        protected override void OnElementsAdded(ICollection elements)
         {
-            base.OnReplicasAttached(elements);
+            base.OnElementsAdded(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasAttached(elements);
             }
         }
 
-        protected override void OnReplicasDetaching(ICollection elements)
+        protected override void OnElementsRemoving(ICollection elements)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasDetaching(elements);
             }
-            base.OnReplicasDetaching(elements);
+            base.OnElementsRemoving(elements);
         }
 
         /// <summary>
@@ -1290,414 +1290,414 @@ namespace App.Controls
         /// Opening is reported to the adapter before base runs, and Opened after, so adapter
         /// notices come outside the base step.
         /// </summary>
-        protected override void OnReplicaOpening(ModelElement element)
+        protected override void OnElementUpdating(ModelElement element)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaOpening(element);
             }
-            base.OnReplicaOpening(element);
+            base.OnElementUpdating(element);
         }
 
-        protected override void OnReplicaOpened(ModelElement element)
+        protected override void OnElementUpdated(ModelElement element)
         {
-            base.OnReplicaOpened(element);
+            base.OnElementUpdated(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaOpened(element);
             }
         }
 
-        protected override void OnReplicaClosing(ModelElement element)
+        protected override void OnElementReplacing(ModelElement element)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaClosing(element);
             }
-            base.OnReplicaClosing(element);
+            base.OnElementReplacing(element);
         }
 
-        protected override void OnReplicaClosed(ModelElement element)
+        protected override void OnElementReplaced(ModelElement element)
         {
-            base.OnReplicaClosed(element);
+            base.OnElementReplaced(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicaClosed(element);
             }
         }
 
-        protected override void OnReplicasOpening(ICollection elements)
+        protected override void OnElementsUpdating(ICollection elements)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasOpening(elements);
             }
-            base.OnReplicasOpening(elements);
+            base.OnElementsUpdating(elements);
         }
 
-        protected override void OnReplicasOpened(ICollection elements)
+        protected override void OnElementsUpdated(ICollection elements)
         {
-            base.OnReplicasOpened(elements);
+            base.OnElementsUpdated(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasOpened(elements);
             }
         }
 
-        protected override void OnReplicasClosing(ICollection elements)
+        protected override void OnElementsReplacing(ICollection elements)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasClosing(elements);
             }
-            base.OnReplicasClosing(elements);
+            base.OnElementsReplacing(elements);
         }
 
-        protected override void OnReplicasClosed(ICollection elements)
+        protected override void OnElementsReplaced(ICollection elements)
         {
-            base.OnReplicasClosed(elements);
+            base.OnElementsReplaced(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyReplicasClosed(elements);
             }
         }
 
-        protected override void OnEntryAdding(TreeNode entry)
+        protected override void OnNodeRelinking(TreeNode entry)
         {
-            base.OnEntryAdding(entry);
+            base.OnNodeRelinking(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryAdding(entry);
             }
         }
 
-        protected override void OnEntryRemoving(TreeNode entry)
+        protected override void OnNodeRelinked(TreeNode entry)
         {
-            base.OnEntryRemoving(entry);
+            base.OnNodeRelinked(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryRemoving(entry);
             }
         }
 
-        protected override void OnEntryInserted(TreeNode entry)
+        protected override void OnNodeDetaching(TreeNode entry)
         {
-            base.OnEntryInserted(entry);
+            base.OnNodeDetaching(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryInserted(entry);
             }
         }
 
-        protected override void OnEntryDeleted(TreeNode entry)
+        protected override void OnNodeDetached(TreeNode entry)
         {
-            base.OnEntryDeleted(entry);
+            base.OnNodeDetached(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryDeleted(entry);
             }
         }
 
-        protected override void OnEntryUpdating(TreeNode entry)
+        protected override void OnNodeReattaching(TreeNode entry)
         {
-            base.OnEntryUpdating(entry);
+            base.OnNodeReattaching(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryUpdating(entry);
             }
         }
 
-        protected override void OnEntryDetaching(TreeNode entry)
+        protected override void OnNodeAdding(TreeNode entry)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryDetaching(entry);
             }
-            base.OnEntryDetaching(entry);
+            base.OnNodeAdding(entry);
         }
 
-        protected override void OnNameAdded(TreeNode entry)
+        protected override void OnTrackerItemAdded(TreeNode entry)
         {
-            base.OnNameAdded(entry);
+            base.OnTrackerItemAdded(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyNameAdded(entry);
             }
         }
 
-        protected override void OnEntryCommitting(TreeNode entry)
+        protected override void OnNodeRemoving(TreeNode entry)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryCommitting(entry);
             }
-            base.OnEntryCommitting(entry);
+            base.OnNodeRemoving(entry);
         }
 
-        protected override void OnNameRemoved(TreeNode entry)
+        protected override void OnTrackerItemRemoved(TreeNode entry)
         {
-            base.OnNameRemoved(entry);
+            base.OnTrackerItemRemoved(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyNameRemoved(entry);
             }
         }
 
-        protected override void OnEntriesAdding(ICollection entries)
+        protected override void OnNodesAdding(ICollection entries)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesAdding(entries);
             }
-            base.OnEntriesAdding(entries);
+            base.OnNodesAdding(entries);
         }
 
-        protected override void OnNamesAdded(ICollection entries)
+        protected override void OnTrackerItemsAdded(ICollection entries)
         {
-            base.OnNamesAdded(entries);
+            base.OnTrackerItemsAdded(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyNamesAdded(entries);
             }
         }
 
-        protected override void OnEntriesInserted(ICollection entries)
+        protected override void OnNodesRemoving(ICollection entries)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesInserted(entries);
             }
-            base.OnEntriesInserted(entries);
+            base.OnNodesRemoving(entries);
         }
 
-        protected override void OnNamesRemoved(ICollection entries)
+        protected override void OnTrackerItemsRemoved(ICollection entries)
         {
-            base.OnNamesRemoved(entries);
+            base.OnTrackerItemsRemoved(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyNamesRemoved(entries);
             }
         }
 
-        protected override void OnEntryFlushing(TreeNode entry)
+        protected override void OnNodeUpdating(TreeNode entry)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryFlushing(entry);
             }
-            base.OnEntryFlushing(entry);
+            base.OnNodeUpdating(entry);
         }
 
-        protected override void OnEntryFlushed(TreeNode entry)
+        protected override void OnNodeUpdated(TreeNode entry)
         {
-            base.OnEntryFlushed(entry);
+            base.OnNodeUpdated(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryFlushed(entry);
             }
         }
 
-        protected override void OnEntryFinishing(TreeNode entry)
+        protected override void OnNodeReplacing(TreeNode entry)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryFinishing(entry);
             }
-            base.OnEntryFinishing(entry);
+            base.OnNodeReplacing(entry);
         }
 
-        protected override void OnEntryUpdated(TreeNode entry)
+        protected override void OnNodeReplaced(TreeNode entry)
         {
-            base.OnEntryUpdated(entry);
+            base.OnNodeReplaced(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntryUpdated(entry);
             }
         }
 
-        protected override void OnEntriesUpdating(ICollection entries)
+        protected override void OnNodesUpdating(ICollection entries)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesUpdating(entries);
             }
-            base.OnEntriesUpdating(entries);
+            base.OnNodesUpdating(entries);
         }
 
-        protected override void OnEntriesUpdated(ICollection entries)
+        protected override void OnNodesUpdated(ICollection entries)
         {
-            base.OnEntriesUpdated(entries);
+            base.OnNodesUpdated(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesUpdated(entries);
             }
         }
 
-        protected override void OnEntriesReplacing(ICollection entries)
+        protected override void OnNodesReplacing(ICollection entries)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesReplacing(entries);
             }
-            base.OnEntriesReplacing(entries);
+            base.OnNodesReplacing(entries);
         }
 
-        protected override void OnEntriesRelinking(ICollection entries)
+        protected override void OnNodesReplaced(ICollection entries)
         {
-            base.OnEntriesRelinking(entries);
+            base.OnNodesReplaced(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyEntriesRelinking(entries);
             }
         }
 
-        protected override void OnLinkAdding(TreeItem link)
+        protected override void OnItemPinned(TreeItem link)
         {
-            base.OnLinkAdding(link);
+            base.OnItemPinned(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkAdding(link);
             }
         }
 
-        protected override void OnLinkInserted(TreeItem link)
+        protected override void OnItemAdding(TreeItem link)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkInserted(link);
             }
-            base.OnLinkInserted(link);
+            base.OnItemAdding(link);
         }
 
-        protected override void OnLinkDeleted(TreeItem link)
+        protected override void OnItemAdded(TreeItem link)
         {
-            base.OnLinkDeleted(link);
+            base.OnItemAdded(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkDeleted(link);
             }
         }
 
-        protected override void OnLinkUpdating(TreeItem link)
+        protected override void OnItemRemoving(TreeItem link)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkUpdating(link);
             }
-            base.OnLinkUpdating(link);
+            base.OnItemRemoving(link);
         }
 
-        protected override void OnLinkUpdated(TreeItem link)
+        protected override void OnItemRemoved(TreeItem link)
         {
-            base.OnLinkUpdated(link);
+            base.OnItemRemoved(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkUpdated(link);
             }
         }
 
-        protected override void OnLinkEntriesAdding(ICollection links)
+        protected override void OnItemsAdding(ICollection links)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesAdding(links);
             }
-            base.OnLinkEntriesAdding(links);
+            base.OnItemsAdding(links);
         }
 
-        protected override void OnLinkEntriesRemoving(ICollection links)
+        protected override void OnItemsAdded(ICollection links)
         {
-            base.OnLinkEntriesRemoving(links);
+            base.OnItemsAdded(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesRemoving(links);
             }
         }
 
-        protected override void OnLinkEntriesInserted(ICollection links)
+        protected override void OnItemsRemoving(ICollection links)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesInserted(links);
             }
-            base.OnLinkEntriesInserted(links);
+            base.OnItemsRemoving(links);
         }
 
-        protected override void OnLinkEntriesDeleted(ICollection links)
+        protected override void OnItemsRemoved(ICollection links)
         {
-            base.OnLinkEntriesDeleted(links);
+            base.OnItemsRemoved(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesDeleted(links);
             }
         }
 
-        protected override void OnLinkReplacing(TreeItem link)
+        protected override void OnItemHandled(TreeItem link)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkReplacing(link);
             }
-            base.OnLinkReplacing(link);
+            base.OnItemHandled(link);
         }
 
-        protected override void OnLinkRelinking(TreeItem link)
+        protected override void OnItemChanged(TreeItem link)
         {
-            base.OnLinkRelinking(link);
+            base.OnItemChanged(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkRelinking(link);
             }
         }
 
-        protected override void OnLinkDetaching(TreeItem link)
+        protected override void OnItemDeleted(TreeItem link)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkDetaching(link);
             }
-            base.OnLinkDetaching(link);
+            base.OnItemDeleted(link);
         }
 
-        protected override void OnLinkReattaching(TreeItem link)
+        protected override void OnItemMoved(TreeItem link)
         {
-            base.OnLinkReattaching(link);
+            base.OnItemMoved(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkReattaching(link);
             }
         }
 
-        protected override void OnLinkEntriesUpdating(ICollection links)
+        protected override void OnItemsRenamed(ICollection links)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesUpdating(links);
             }
-            base.OnLinkEntriesUpdating(links);
+            base.OnItemsRenamed(links);
         }
 
-        protected override void OnLinkEntriesUpdated(ICollection links)
+        protected override void OnItemsCopied(ICollection links)
         {
-            base.OnLinkEntriesUpdated(links);
+            base.OnItemsCopied(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesUpdated(links);
             }
         }
 
-        protected override void OnLinkEntriesReplacing(ICollection links)
+        protected override void OnItemsLocked(ICollection links)
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesReplacing(links);
             }
-            base.OnLinkEntriesReplacing(links);
+            base.OnItemsLocked(links);
         }
 
-        protected override void OnLinkEntriesRelinking(ICollection links)
+        protected override void OnItemsUnlocked(ICollection links)
         {
-            base.OnLinkEntriesRelinking(links);
+            base.OnItemsUnlocked(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyLinkEntriesRelinking(links);

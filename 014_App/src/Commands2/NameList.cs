@@ -25,14 +25,14 @@ namespace Commands2
             this.recorder = recorder;
         }
         
-        protected override void Add(IndexedItem args)
+        protected override void OnAttached(IndexedItem args)
         {
             // The add is recorded before the base insert, so the command is already in the history
             // when the base list changes.
             if (recorder.CanRecord()) {
                 recorder.Record(CreateAddCommand(this, args));
             }
-            base.Add(args);
+            base.OnAttached(args);
         }
 
         protected override void OnDetached(IndexedItem args)

@@ -14,30 +14,30 @@ namespace Nodes
 		/// <summary>
 		/// The only state this node carries; everything else is fixed or unsupported.
 		/// </summary>
-		private VersionedName context;
+		private NamePath context;
 
 		/// <summary>
 		/// Both base arguments are null, so members that need a parent or host throw instead of
 		/// using them.
 		/// </summary>
-		internal NullNode(VersionedName context) : base(null, null)
+		internal NullNode(NamePath context) : base(null, null)
 		{
 			this.context = context;
 		}
 
-		public override TreeNode GetParent()
+		public override TreeNode CreateDuplicate()
 		{
 			// Navigation and lifecycle members throw NotSupportedException, so callers must not
 			// treat this node as a live tree node.
 			throw new NotSupportedException();
 		}
 
-		public override IItemList GetItems()
+		public override IItemList CreateRenderer()
 		{
 			throw new NotSupportedException();
 		}
 
-		public override ItemNode GetRootNode()
+		public override ItemNode CreateStyle()
 		{
 			throw new NotSupportedException();
 		}
@@ -45,12 +45,12 @@ namespace Nodes
 		/// <summary>
 		/// Both list accessors share one empty mapper, so no allocation happens per call.
 		/// </summary>
-		public override IMapper GetEmptyList2()
+		public override IMapper CreateTransition()
 		{
 			return EmptyList.Instance;
 		}
 
-		public override IMapper GetEmptyList()
+		public override IMapper CreateExitTransition()
 		{
 			return EmptyList.Instance;
 		}
@@ -59,47 +59,47 @@ namespace Nodes
 		/// Reports not empty even though it has no items; code that skips empty nodes will still
 		/// visit it.
 		/// </summary>
-		public sealed override bool IsEmpty()
+		public sealed override bool IsReady()
 		{
 			return false;
 		}
 
-		public sealed override bool IsLocked()
+		public sealed override bool IsQuiescent()
 		{
 			return false;
 		}
 
-		public sealed override bool IsReadOnly()
+		public sealed override bool HasContent()
 		{
 			return false;
 		}
 
-		public sealed override bool CanMove(Direction direction)
+		public sealed override bool CanAccept(Direction direction)
 		{
 			return false;
 		}
 
-		public sealed override bool HasNeighbor(Direction direction)
+		public sealed override bool Accepts(Direction direction)
 		{
 			return false;
 		}
 
-		public sealed override VersionedName GetContext()
+		public sealed override NamePath CreateFormatter()
 		{
 			return context;
 		}
 
-		protected sealed override void OnEnter()
+		protected sealed override void OnAttaching()
 		{
 			throw new NotSupportedException();
 		}
 
-		protected sealed override void OnLeave()
+		protected sealed override void OnDetaching()
 		{
 			throw new NotSupportedException();
 		}
 
-		protected sealed override TreeItem CreateNodes()
+		protected sealed override TreeItem CreateEntry()
 		{
 			throw new NotSupportedException();
 		}
@@ -225,7 +225,7 @@ namespace Nodes
 			}
 		}
 
-		private class EmptyList : IMapper
+		internal class EmptyList : IMapper
 		{
 			internal static readonly EmptyList Instance;
 

@@ -26,7 +26,7 @@ namespace App.Contexts
             return record;
         }
 
-        public TrackedCollectionBase GetCollection()
+        public override TrackedCollectionBase Parent()
         {
             return collection;
         }

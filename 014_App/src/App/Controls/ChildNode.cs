@@ -13,7 +13,7 @@ namespace App.Controls
 		{
 		}
 
-		protected override TreeItem CreatePart()
+		protected override TreeItem CreateEntry()
 		{
 			// The owner panel must exist; the assert traces a null.
 			TreeItem item = owner.GetPanel();
@@ -21,9 +21,9 @@ namespace App.Controls
 			return new PartList(this, (DefaultPanel)(object)item);
 		}
 
-		protected override void OnApply()
+		protected override void OnUnloaded()
 		{
-			base.OnApply();
+			base.OnUnloaded();
 			// A held child that cannot add a reference detaches, and may then unload its parent if
 			// it was the last child.
 			if (!this.IsUnheld() && !this.AddReference())

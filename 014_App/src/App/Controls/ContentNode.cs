@@ -15,7 +15,7 @@ namespace App.Controls
 		/// <summary>
 		/// True only while content is assigned.
 		/// </summary>
-		protected override bool HasContent()
+		public override bool HasContent()
 		{
 			return content != null;
 		}

@@ -9,18 +9,18 @@ public abstract partial class Contexts2 : Events2
     {
         children = new Contexts2.ChildCollection(this);
     }
-    public override App.Core2.TreeItem GetSelf()
+    public override App.Core2.TreeItem CreateCopy()
     {
         return this;
     }
     /// <summary>Gets the children of this node.</summary>
-    public override global::Nodes.IItemCollection GetChildren()
+    public override global::Nodes.IItemCollection CreateRenderState()
     {
         return children;
     }
-    protected override void NodeKey()
+    protected override void OnClosed()
     {
-        base.NodeKey();
+        base.OnClosed();
         if (this.IsAttached())
         {
             children.ActivateEntries();
@@ -28,19 +28,19 @@ public abstract partial class Contexts2 : Events2
         }
         children.DeactivateEntries();
     }
-    protected override void InsertItem()
+    protected override void OnEnabling()
     {
         throw new System.InvalidOperationException();
     }
-    protected override void OnRemoved()
+    protected override void OnDeactivated()
     {
         throw new System.InvalidOperationException();
     }
-    protected override void MoveItem()
+    protected override void OnEnabled()
     {
         throw new System.InvalidOperationException();
     }
-    protected override void OnCleared()
+    protected override void OnDeactivatedAgain()
     {
         throw new System.InvalidOperationException();
     }

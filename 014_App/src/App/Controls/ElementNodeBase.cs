@@ -26,12 +26,12 @@ namespace App.Controls
 			return node;
 		}
 
-		public override TreeItem GetParentElement()
+		public override TreeItem CreateCopy()
 		{
 			return contexts;
 		}
 
-		public override IItemCollection GetOwnerNode()
+		public override IItemCollection CreateRenderState()
 		{
 			return null;
 		}
@@ -39,27 +39,27 @@ namespace App.Controls
 		/// <summary>
 		/// Enter and leave, start and stop call the contexts in matching pairs with the same key.
 		/// </summary>
-		protected override void OnEnterNode()
+		protected override void OnInitializing()
 		{
-			base.OnEnterNode();
+			base.OnInitializing();
 			contexts.AddChild(node, this);
 		}
 
-		protected override void OnLeaveNode()
+		protected override void OnActivated()
 		{
-			base.OnLeaveNode();
+			base.OnActivated();
 			contexts.RemoveChild(node, this);
 		}
 
-		protected override void OnStartNode()
+		protected override void OnInitialized()
 		{
-			base.OnStartNode();
+			base.OnInitialized();
 			contexts.AttachChild(node, this);
 		}
 
-		protected override void OnStopNode()
+		protected override void OnActivatedAgain()
 		{
-			base.OnStopNode();
+			base.OnActivatedAgain();
 			contexts.DetachChild(node, this);
 		}
 	}

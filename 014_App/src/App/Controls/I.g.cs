@@ -7,15 +7,15 @@ public partial class TreeSyncNode : ValueNode
     public TreeSyncNode(App.Contexts.TrackedCollectionBase owner, global::Nodes.IStorageRecord record) : base(owner, record)
     {
     }
-    protected override App.Events.ModelElement CreateChildNode(global::Nodes.INodeSource source)
+    protected override App.Events.ModelElement FindItem(global::Nodes.INodeSource source)
     {
         App.Events.ModelElement parent = ((App.Core2.CacheBase)this.cache).GetEntryIndex().Find(source);
         System.Diagnostics.Trace.Assert(parent != null, "parent != null");
         return new ParentNode(this, (CounterHost)parent);
     }
-    protected override void SubscribeEvents()
+    protected override void OnInitialize()
     {
-        base.SubscribeEvents();
+        base.OnInitialize();
         global::Core.Partition partition = this.record.Descriptor();
         partition.AddAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
         partition.AddAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));
@@ -32,9 +32,9 @@ public partial class TreeSyncNode : ValueNode
         partition.VisitItems((global::Core.IStorageBinder)new TreeSyncNode.AttachHandler(this));
         partition.VisitItemsCompleted((global::Core.IStorageBinder)new TreeSyncNode.DetachHandler(this));
     }
-    protected override void UnsubscribeEvents()
+    protected override void OnFinalize()
     {
-        base.UnsubscribeEvents();
+        base.OnFinalize();
         global::Core.Partition partition = this.record.Descriptor();
         partition.RemoveAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
         partition.RemoveAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));

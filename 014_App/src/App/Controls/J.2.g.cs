@@ -6,7 +6,7 @@ public class IndexedCounterHost : VariableNode
     {
         ((App.Core2.TreeNode)this).SetExpanded(true);
     }
-    protected override App.Core2.TreeItem CreateItemEntry()
+    protected override App.Core2.TreeItem CreateEntry()
     {
         return new DefaultPanel(this);
     }

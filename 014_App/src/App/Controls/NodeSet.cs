@@ -104,9 +104,9 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnReplicaClearing(ModelElement element)
+	protected override void OnElementRelinking(ModelElement element)
 	{
-		base.OnReplicaClearing(element);
+		base.OnElementRelinking(element);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemClearing(element);
@@ -131,9 +131,9 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnReplicaFlushed(ModelElement element)
+	protected override void OnElementDetached(ModelElement element)
 	{
-		base.OnReplicaFlushed(element);
+		base.OnElementDetached(element);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemFlushed(element);
@@ -145,9 +145,9 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnReplicaSwapping(ModelElement element)
+	protected override void OnElementReattaching(ModelElement element)
 	{
-		base.OnReplicaSwapping(element);
+		base.OnElementReattaching(element);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemSwapping(element);
@@ -168,16 +168,16 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaAdded(element);
 	}
 
-	protected override void OnReplicaInserted(ModelElement element)
+	protected override void OnElementAdded(ModelElement element)
 	{
-		base.OnReplicaInserted(element);
+		base.OnElementAdded(element);
 		children.RaiseItemAdded(element);
 	}
 
-	protected override void OnReplicaRemoving(ModelElement element)
+	protected override void OnElementRemoving(ModelElement element)
 	{
 		children.RaiseItemRemoving(element);
-		base.OnReplicaRemoving(element);
+		base.OnElementRemoving(element);
 	}
 
 	protected override void OnReplicaRemoved(ModelElement element)
@@ -210,16 +210,16 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicasAdded(elements);
 	}
 
-	protected override void OnReplicasInserted(ICollection elements)
+	protected override void OnElementsAdded(ICollection elements)
 	{
-		base.OnReplicasInserted(elements);
+		base.OnElementsAdded(elements);
 		children.RaisePairsAdded(elements);
 	}
 
-	protected override void OnReplicasRemoving(ICollection elements)
+	protected override void OnElementsRemoving(ICollection elements)
 	{
 		children.RaisePairsRemoving(elements);
-		base.OnReplicasRemoving(elements);
+		base.OnElementsRemoving(elements);
 	}
 
 	protected override void OnReplicasRemoved(ICollection elements)
@@ -239,45 +239,45 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnTrackerItemClearing(TreeNode entry)
+	protected override void OnNodeRelinking(TreeNode entry)
 	{
-		base.OnTrackerItemClearing(entry);
+		base.OnNodeRelinking(entry);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemClearing(entry);
 		}
 	}
 
-	protected override void OnTrackerItemCleared(TreeNode entry)
+	protected override void OnNodeRelinked(TreeNode entry)
 	{
-		base.OnTrackerItemCleared(entry);
+		base.OnNodeRelinked(entry);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemCleared(entry);
 		}
 	}
 
-	protected override void OnTrackerItemFlushing(TreeNode entry)
+	protected override void OnNodeDetaching(TreeNode entry)
 	{
-		base.OnTrackerItemFlushing(entry);
+		base.OnNodeDetaching(entry);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemFlushing(entry);
 		}
 	}
 
-	protected override void OnTrackerItemFlushed(TreeNode entry)
+	protected override void OnNodeDetached(TreeNode entry)
 	{
-		base.OnTrackerItemFlushed(entry);
+		base.OnNodeDetached(entry);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemFlushed(entry);
 		}
 	}
 
-	protected override void OnTrackerItemSwapping(TreeNode entry)
+	protected override void OnNodeReattaching(TreeNode entry)
 	{
-		base.OnTrackerItemSwapping(entry);
+		base.OnNodeReattaching(entry);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaiseItemSwapping(entry);
@@ -290,10 +290,10 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnTrackerItemAdding(TreeNode entry)
+	protected override void OnNodeAdding(TreeNode entry)
 	{
 		children.RaiseItemAdding(entry);
-		base.OnTrackerItemAdding(entry);
+		base.OnNodeAdding(entry);
 	}
 
 	protected override void OnTrackerItemAdded(TreeNode entry)
@@ -302,10 +302,10 @@ public abstract class NodeSet : ReplicaTracker
 		children.RaiseItemAdded(entry);
 	}
 
-	protected override void OnTrackerItemRemoving(TreeNode entry)
+	protected override void OnNodeRemoving(TreeNode entry)
 	{
 		children.RaiseItemRemoving(entry);
-		base.OnTrackerItemRemoving(entry);
+		base.OnNodeRemoving(entry);
 	}
 
 	protected override void OnTrackerItemRemoved(TreeNode entry)
@@ -314,10 +314,10 @@ public abstract class NodeSet : ReplicaTracker
 		children.RaiseItemRemoved(entry);
 	}
 
-	protected override void OnTrackerItemsAdding(ICollection entries)
+	protected override void OnNodesAdding(ICollection entries)
 	{
 		children.RelayEntriesAdding(entries);
-		base.OnTrackerItemsAdding(entries);
+		base.OnNodesAdding(entries);
 	}
 
 	protected override void OnTrackerItemsAdded(ICollection entries)
@@ -326,10 +326,10 @@ public abstract class NodeSet : ReplicaTracker
 		children.RelayEntriesAdded(entries);
 	}
 
-	protected override void OnTrackerItemsRemoving(ICollection entries)
+	protected override void OnNodesRemoving(ICollection entries)
 	{
 		children.RelayEntriesRemoving(entries);
-		base.OnTrackerItemsRemoving(entries);
+		base.OnNodesRemoving(entries);
 	}
 
 	protected override void OnTrackerItemsRemoved(ICollection entries)
@@ -338,9 +338,9 @@ public abstract class NodeSet : ReplicaTracker
 		children.RelayEntriesRemoved(entries);
 	}
 
-	protected override void OnLinkAdding(TreeItem link)
+	protected override void OnItemPinned(TreeItem link)
 	{
-		base.OnLinkAdding(link);
+		base.OnItemPinned(link);
 		if (children.CurrentSelection() == null)
 		{
 			children.RaisePairAdding(link);
@@ -354,51 +354,51 @@ public abstract class NodeSet : ReplicaTracker
 		}
 	}
 
-	protected override void OnLinkInserted(TreeItem link)
+	protected override void OnItemAdding(TreeItem link)
 	{
 		children.RaisePairAdded(link);
-		base.OnLinkInserted(link);
+		base.OnItemAdding(link);
 	}
 
-	protected override void OnLinkDeleted(TreeItem link)
+	protected override void OnItemAdded(TreeItem link)
 	{
-		base.OnLinkDeleted(link);
+		base.OnItemAdded(link);
 		children.RaisePairRemoving(link);
 	}
 
-	protected override void OnLinkUpdating(TreeItem link)
+	protected override void OnItemRemoving(TreeItem link)
 	{
 		children.RaisePairRemoved(link);
-		base.OnLinkUpdating(link);
+		base.OnItemRemoving(link);
 	}
 
-	protected override void OnLinkUpdated(TreeItem link)
+	protected override void OnItemRemoved(TreeItem link)
 	{
-		base.OnLinkUpdated(link);
+		base.OnItemRemoved(link);
 		children.RaisePairChanging(link);
 	}
 
-	protected override void OnLinkEntriesAdding(ICollection links)
+	protected override void OnItemsAdding(ICollection links)
 	{
 		children.RelayLinksAdding(links);
-		base.OnLinkEntriesAdding(links);
+		base.OnItemsAdding(links);
 	}
 
-	protected override void OnLinkEntriesRemoving(ICollection links)
+	protected override void OnItemsAdded(ICollection links)
 	{
-		base.OnLinkEntriesRemoving(links);
+		base.OnItemsAdded(links);
 		children.RelayLinksAdded(links);
 	}
 
-	protected override void OnLinkEntriesInserted(ICollection links)
+	protected override void OnItemsRemoving(ICollection links)
 	{
 		children.RelayLinksRemoving(links);
-		base.OnLinkEntriesInserted(links);
+		base.OnItemsRemoving(links);
 	}
 
-	protected override void OnLinkEntriesDeleted(ICollection links)
+	protected override void OnItemsRemoved(ICollection links)
 	{
-		base.OnLinkEntriesDeleted(links);
+		base.OnItemsRemoved(links);
 		children.RelayLinksRemoved(links);
 	}
 }

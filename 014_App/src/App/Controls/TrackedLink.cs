@@ -28,44 +28,26 @@ public abstract class TrackedLink : ActiveFlag
 		links = template.Links();
 	}
 
-	public override ItemNode Links()
+	public override ItemNode CreateStyle()
 	{
 		return links;
 	}
 
-	protected override void OnUpdated()
+	protected override void OnDeactivated()
 	{
-		base.OnUpdated();
+		base.OnDeactivated();
 		if (links.Overlay() == this)
 		{
 			links.RaiseClearing();
 		}
 	}
 
-	protected override void RaiseUpdated()
+	protected override void OnDeactivatedAndExit()
 	{
-		base.RaiseUpdated();
+		base.OnDeactivatedAndExit();
 		if (links.Overlay() == this)
 		{
 			links.RaiseClearing();
-		}
-	}
-
-	protected override void OnActivating()
-	{
-		base.OnActivating();
-		if (links.Overlay() == this)
-		{
-			links.RaiseCleared();
-		}
-	}
-
-	protected override void OnDeactivating()
-	{
-		base.OnDeactivating();
-		if (links.Overlay() == this)
-		{
-			links.RaiseSorting();
 		}
 	}
 
@@ -74,31 +56,49 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnLoading();
 		if (links.Overlay() == this)
 		{
+			links.RaiseCleared();
+		}
+	}
+
+	protected override void OnLoaded()
+	{
+		base.OnLoaded();
+		if (links.Overlay() == this)
+		{
+			links.RaiseSorting();
+		}
+	}
+
+	protected override void OnUnloading()
+	{
+		base.OnUnloading();
+		if (links.Overlay() == this)
+		{
 			links.RaiseSorted();
 		}
 	}
 
-	protected override void OnApply()
+	protected override void OnUnloaded()
 	{
-		base.OnApply();
+		base.OnUnloaded();
 		if (links.Overlay() == this)
 		{
 			links.RaiseReordering();
 		}
 	}
 
-	protected override void OnExpiring()
+	protected override void OnShowing()
 	{
-		base.OnExpiring();
+		base.OnShowing();
 		if (links.Overlay() == this)
 		{
 			links.RaiseReordered();
 		}
 	}
 
-	protected override void OnLinkAdding(TreeItem link)
+	protected override void ShowEntry(TreeItem link)
 	{
-		base.OnLinkAdding(link);
+		base.ShowEntry(link);
 		if (links.Overlay() == this)
 		{
 			links.RelayPairAdding(link);
@@ -109,7 +109,7 @@ public abstract class TrackedLink : ActiveFlag
 	/// The owner's overlay is set before the relay and the foreign overlay after the base, as in
 	/// the node relinking handler.
 	/// </summary>
-	protected override void OnLinkInserted(TreeItem link)
+	protected override void DisposeEntry(TreeItem link)
 	{
 		AttachOverlay(link);
 		if (GetOwner() == this)
@@ -120,13 +120,13 @@ public abstract class TrackedLink : ActiveFlag
 		{
 			links.RelayPairChanged(link);
 		}
-		base.OnLinkInserted(link);
+		base.DisposeEntry(link);
 		AttachForeignOverlay(link);
 	}
 
-	protected override void OnLinkDeleted(TreeItem link)
+	protected override void OpenEntry(TreeItem link)
 	{
-		base.OnLinkDeleted(link);
+		base.OpenEntry(link);
 		if (GetOwner() == this)
 		{
 			links.RelayPairRemoving(link);
@@ -137,7 +137,7 @@ public abstract class TrackedLink : ActiveFlag
 		}
 	}
 
-	protected override void OnLinkUpdating(TreeItem link)
+	protected override void CloseEntry(TreeItem link)
 	{
 		if (GetOwner() == this)
 		{
@@ -147,17 +147,17 @@ public abstract class TrackedLink : ActiveFlag
 		{
 			links.RelayPairMoved(link);
 		}
-		base.OnLinkUpdating(link);
+		base.CloseEntry(link);
 	}
 
 	/// <summary>
 	/// The order is the reverse of the inserted handler: the foreign overlay comes off first and
 	/// the owner's overlay last.
 	/// </summary>
-	protected override void OnLinkUpdated(TreeItem link)
+	protected override void ReleaseEntry(TreeItem link)
 	{
 		DetachForeignOverlay(link);
-		base.OnLinkUpdated(link);
+		base.ReleaseEntry(link);
 		if (GetOwner() == this)
 		{
 			links.RelayPairChanging(link);
@@ -169,36 +169,36 @@ public abstract class TrackedLink : ActiveFlag
 		DetachOverlay(link);
 	}
 
-	protected override void OnLinkReplacing(TreeItem link)
+	protected override void RemoveEntry(TreeItem link)
 	{
 		if (links.Overlay() == this)
 		{
 			links.RelayPairSet(link);
 		}
-		base.OnLinkReplacing(link);
+		base.RemoveEntry(link);
 	}
 
-	protected override void OnLinkRelinking(TreeItem link)
+	protected override void ActivateEntry(TreeItem link)
 	{
-		base.OnLinkRelinking(link);
+		base.ActivateEntry(link);
 		if (links.Overlay() == this)
 		{
 			links.RelayPairReplacing(link);
 		}
 	}
 
-	protected override void OnLinkDetaching(TreeItem link)
+	protected override void DeactivateEntry(TreeItem link)
 	{
 		if (links.Overlay() == this)
 		{
 			links.RelayPairReplaced(link);
 		}
-		base.OnLinkDetaching(link);
+		base.DeactivateEntry(link);
 	}
 
-	protected override void OnLinkReattaching(TreeItem link)
+	protected override void InsertEntry(TreeItem link)
 	{
-		base.OnLinkReattaching(link);
+		base.InsertEntry(link);
 		if (links.Overlay() == this)
 		{
 			links.RelayPairClearing(link);

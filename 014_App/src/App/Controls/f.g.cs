@@ -2,41 +2,43 @@ namespace App.Controls;
 /// <summary>Represents an abstract node that shares an observer with related nodes.</summary>
 public abstract partial class Events2 : App.Controls.Base.ViewBase
 {
+    private App.Core2.PageNode observer;
+
     protected Events2(App.Core2.TreeNode node) : base(node)
     {
-        observer = new App.Core2.NodeObserver(this);
+        observer = new App.Core2.PageNode(this);
     }
     protected Events2(App.Core2.TreeNode node, Events2 source) : base(node)
     {
-        observer = source.GetObserver();
+        observer = source.CreateLayout();
     }
     /// <summary>Gets the observer.</summary>
-    public override App.Core2.NodeObserver GetObserver()
+    public override App.Core2.PageNode CreateLayout()
     {
         return observer;
     }
-    protected override void OnRemoved()
+    protected override void OnDeactivated()
     {
-        base.OnRemoved();
-        if ((object)observer.GetTarget() == this)
+        base.OnDeactivated();
+        if ((object)observer.PendingState() == this)
         {
-            observer.Reset();
+            observer.RaiseLoading();
         }
     }
-    protected override void OnCleared()
+    protected override void OnDeactivatedAgain()
     {
-        base.OnCleared();
-        if ((object)observer.GetTarget() == this)
+        base.OnDeactivatedAgain();
+        if ((object)observer.PendingState() == this)
         {
-            observer.Reset();
+            observer.RaiseLoading();
         }
     }
-    protected override void NodeKey()
+    protected override void OnClosed()
     {
-        base.NodeKey();
-        if ((object)observer.GetTarget() == this)
+        base.OnClosed();
+        if ((object)observer.PendingState() == this)
         {
-            observer.Update();
+            observer.RaiseLoaded();
         }
     }
 }

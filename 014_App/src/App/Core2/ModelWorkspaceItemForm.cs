@@ -80,11 +80,11 @@ namespace App.Core2 {
 	public interface IRecordSet : global::System.Collections.ICollection, global::System.Collections.IEnumerable {
 
 		/// <summary>
-		/// Looked up by an IStorageProvider and returns a NodeObserver; SpecialName marks it as an
+		/// Looked up by an IStorageProvider and returns the PageNode of the matching item; SpecialName marks it as an
 		/// accessor.
 		/// </summary>
 		[global::System.Runtime.CompilerServices.SpecialName]
-		NodeObserver FindPair(global::Core.IStorageProvider provider);
+		PageNode FindPair(global::Core.IStorageProvider provider);
 
 		/// <summary>
 		/// Each change comes as a before/after pair (Adding/Added, Removing/Removed and so on), so

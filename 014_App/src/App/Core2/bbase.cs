@@ -88,9 +88,9 @@ namespace App.Core2
 
 		public abstract bool IsReady();
 
-		public abstract bool IsBusy();
+		public abstract bool IsQuiescent();
 
-		public abstract bool IsSuspended();
+		public abstract bool HasContent();
 
 		public abstract bool CanAccept(Direction direction);
 
@@ -462,7 +462,7 @@ namespace App.Core2
 			while ((object)eventHandler != eventHandler2);
 		}
 
-		protected internal virtual bool IsActive()
+		protected internal bool IsActive()
 		{
 			return isActive;
 		}

@@ -3660,7 +3660,7 @@ namespace App.Events
 			}
 
 			// доступ к элементам
-			public App.Core2.NodeObserver FindPair(IStorageProvider key)
+			public App.Core2.PageNode FindPair(IStorageProvider key)
 			{
 				// A key with no pair yields null. A found pair is returned as its handle.
 				TreeItem re = owner.Source().GetReferenceIndex.Find(key);
@@ -3671,7 +3671,7 @@ namespace App.Events
 				}
 				else
 				{
-					return re.GetHandle();
+					return re.CreateLayout();
 				}
 			}
 
@@ -3712,7 +3712,7 @@ namespace App.Events
 				// the index enumerates its pairs.
 				foreach (TreeItem pair in this.owner.Source().GetReferenceIndex)
 				{
-					array.SetValue(pair.GetHandle(), index++);
+					array.SetValue(pair.CreateLayout(), index++);
 				}
 			}
 

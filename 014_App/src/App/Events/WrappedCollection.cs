@@ -2349,13 +2349,13 @@ public class WrappedCollection
         /// Returns null when no link matches the key. Otherwise it returns the link's handle, not
         /// the TreeItem itself.
         /// </summary>
-        public App.Core2.NodeObserver FindPair(IStorageProvider key)
+        public App.Core2.PageNode FindPair(IStorageProvider key)
         {
             TreeItem item = owner.Source().GetLinks().Find(key);
             if (item == null) {
                 return null;
             }
-            return item.GetHandle();
+            return item.CreateLayout();
         }
 
         /// <summary>
@@ -2391,7 +2391,7 @@ public class WrappedCollection
         public void CopyTo(Array array, int index)
         {
             foreach (TreeItem item in owner.Source().GetLinks()) {
-                array.SetValue(item.GetHandle(), index++);
+                array.SetValue(item.CreateLayout(), index++);
             }
         }
 

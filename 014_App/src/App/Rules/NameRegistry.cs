@@ -36,7 +36,7 @@ namespace App.Rules
 		private SecondaryView secondaryView;
 		private int pendingCount;
 		/// <summary>
-		/// VersionedName links are collected only until FlushPending runs, and link or unlink calls made
+		/// Subrange links are collected only until OnActivatedReset runs, and link or unlink calls made
 		/// after that are ignored.
 		/// </summary>
 		private bool isCollecting = true;
@@ -53,21 +53,21 @@ namespace App.Rules
 		#region Public properties
 
 		/// <summary>Gets the subscriptions of this entity by direction.</summary>
-		public override IMapper Primary
+		public override IMapper CreateTransition()
 		{
-			get { return primaryView; }
+			return primaryView;
 		}
 
 		/// <summary>Gets the subscriptions made on behalf of this entity by direction.</summary>
-		public override IMapper Secondary
+		public override IMapper CreateExitTransition()
 		{
-			get { return secondaryView; }
+			return secondaryView;
 		}
 
 		/// <summary>Gets a value indicating whether no subrange link is pending.</summary>
-		public override bool IsQuiescent
+		public override bool IsQuiescent()
 		{
-			get { return pendingCount == 0; }
+			return pendingCount == 0;
 		}
 
 		#endregion
@@ -136,7 +136,7 @@ namespace App.Rules
 			RemoveReplicaLink(ToRowIndex(row), ToColumnIndex(column), other);
 		}
 
-		internal void LinkSubrange(Direction row, Direction column, VersionedName subrange)
+		internal void LinkSubrange(Direction row, Direction column, NamePath subrange)
 		{
 			// After flushing, subrange links are neither added nor removed, so pendingCount no
 			// longer changes.
@@ -145,7 +145,7 @@ namespace App.Rules
 			}
 		}
 
-		internal void UnlinkSubrange(Direction row, Direction column, VersionedName subrange)
+		internal void UnlinkSubrange(Direction row, Direction column, NamePath subrange)
 		{
 			if (isCollecting) {
 				RemoveSubrangeLink(ToRowIndex(row), ToColumnIndex(column), subrange);
@@ -156,9 +156,9 @@ namespace App.Rules
 		/// The flush runs once. It drops every remaining subrange link regardless of its reference
 		/// count and ends one pending item for each, which brings pendingCount back to 0.
 		/// </summary>
-		protected override void FlushPending()
+		protected override void OnActivatedReset()
 		{
-			base.FlushPending();
+			base.OnActivatedReset();
 			if (isCollecting) {
 				isCollecting = false;
 				for (int row = 0; row < 3; row++) {
@@ -244,7 +244,7 @@ namespace App.Rules
 			}
 		}
 
-		private void AddSubrangeLink(int row, int column, VersionedName subrange)
+		private void AddSubrangeLink(int row, int column, NamePath subrange)
 		{
 			if (subrangeLinks[row, column] == null) {
 				subrangeLinks[row, column] = new HybridDictionary();
@@ -272,7 +272,7 @@ namespace App.Rules
 			}
 		}
 
-		private void RemoveSubrangeLink(int row, int column, VersionedName subrange)
+		private void RemoveSubrangeLink(int row, int column, NamePath subrange)
 		{
 			if (subrangeLinks[row, column] != null) {
 				ReferenceSlot slot = (ReferenceSlot)subrangeLinks[row, column][subrange];

@@ -27,7 +27,7 @@ namespace App.Controls.Base
 		#region Public properties
 
 		/// <summary>Gets a value indicating whether the item is active.</summary>
-		protected internal override bool IsActive()
+		public override bool HasContent()
 		{
 			return isActive;
 		}

@@ -21,17 +21,17 @@ public abstract partial class FlagsItem : RelationOwner
 
 	private bool[] flagsB = new bool[4];
 
-	public override bool FlagAll()
+	public override bool IsReady()
 	{
 		return flagAll;
 	}
 
-	public override bool FlagA(Direction direction)
+	public override bool CanAccept(Direction direction)
 	{
 		return flagsA[NameRegistry.ToExtendedIndex(direction)];
 	}
 
-	public override bool FlagB(Direction direction)
+	public override bool Accepts(Direction direction)
 	{
 		return flagsB[NameRegistry.ToExtendedIndex(direction)];
 	}

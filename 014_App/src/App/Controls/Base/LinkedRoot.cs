@@ -14,16 +14,16 @@ public abstract class LinkedRoot : AbstractTracker
 	{
 	}
 
-	protected override void OnTrackerItemChanged(TreeNode entry)
+	protected override void OnNodeReattaching(TreeNode entry)
 	{
-		base.OnTrackerItemChanged(entry);
+		base.OnNodeReattaching(entry);
 		// The cast throws if the entry is not a RelationOwner.
 		RelationOwner.RefreshOwnedPaths((RelationOwner)entry);
 	}
 
-	protected override void OnReplicaChanged(ModelElement element)
+	protected override void OnElementReattaching(ModelElement element)
 	{
-		base.OnReplicaChanged(element);
+		base.OnElementReattaching(element);
 		SectionNaming.RefreshSectionNames((SectionNaming)element);
 	}
 }

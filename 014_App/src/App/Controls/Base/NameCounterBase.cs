@@ -28,24 +28,24 @@ namespace App.Controls.Base
 		/// Each single name that is added takes one reference, and the matching removal releases
 		/// one.
 		/// </summary>
-		protected override void OnNameAdded(TreeNode name)
+		protected override void OnTrackerItemAdded(TreeNode name)
 		{
-			base.OnNameAdded(name);
+			base.OnTrackerItemAdded(name);
 			AddRef();
 		}
 
-		protected override void OnNameRemoved(TreeNode name)
+		protected override void OnTrackerItemRemoved(TreeNode name)
 		{
-			base.OnNameRemoved(name);
+			base.OnTrackerItemRemoved(name);
 			Release();
 		}
 
 		/// <summary>
 		/// A batch takes as many references as it has items, so an empty batch takes none.
 		/// </summary>
-		protected override void OnNamesAdded(ICollection names)
+		protected override void OnTrackerItemsAdded(ICollection names)
 		{
-			base.OnNamesAdded(names);
+			base.OnTrackerItemsAdded(names);
 			AddRefs(names.Count);
 		}
 
@@ -53,9 +53,9 @@ namespace App.Controls.Base
 		/// The release count must equal the add count for the same batch, or the reference count
 		/// stays off.
 		/// </summary>
-		protected override void OnNamesRemoved(ICollection names)
+		protected override void OnTrackerItemsRemoved(ICollection names)
 		{
-			base.OnNamesRemoved(names);
+			base.OnTrackerItemsRemoved(names);
 			ReleaseRefs(names.Count);
 		}
 

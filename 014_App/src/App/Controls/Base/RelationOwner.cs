@@ -9,7 +9,7 @@ public abstract class RelationOwner : TrackerBase
 {
 	private NamePath ownedPath;
 
-	public override NamePath OwnedPath()
+	public override NamePath CreateFormatter()
 	{
 		return ownedPath;
 	}

@@ -29,9 +29,9 @@ namespace App.Controls.Base
 		/// <summary>Gets the display formatter of the element.
 		/// </summary>
 		/// <returns>A display formatter or null.</returns>
-		public override NamePath? Parent
+		public override NamePath GetTypeDescriptor()
 		{
-			get { return formatter; }
+			return formatter;
 		}
 		#endregion // Fields
 

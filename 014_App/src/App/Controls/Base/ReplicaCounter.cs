@@ -35,10 +35,10 @@ namespace App.Controls.Base
 		#region Public properties
 
 		/// <summary>Gets a value indicating whether all replicas are ready.</summary>
-		public override bool IsBalanced
+		public override bool IsEmpty()
 		{
 			// With no replicas both counts are 0, so the counter reports balanced.
-			get { return totalCount == readyCount; }
+			return totalCount == readyCount;
 		}
 
 		#endregion
