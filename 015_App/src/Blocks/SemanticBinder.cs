@@ -322,7 +322,7 @@ public class Domain : TrackedSet
 	/// <summary>
 	/// Creates a new domain binder.
 	/// </summary>
-	public Domain(DomainModel x) : this(x, null)
+	public Domain(ModelingSystem x) : this(x, null)
 	{
 	}
 
@@ -333,7 +333,7 @@ public class Domain : TrackedSet
 	{
 	}
 
-	private Domain(DomainModel x, Domain y)
+	private Domain(ModelingSystem x, Domain y)
 	{
 		// Take the next value of a shared static counter as this binder's id, so every binder
 		// created in the process gets a distinct number starting at 0. The read and the increment
@@ -348,7 +348,7 @@ public class Domain : TrackedSet
 		// assigned. An override must not read those fields, because they are still null at this
 		// point.
 		this.context = this.CreateContext();
-		this.scope = new LexicalScope();
+		this.scope = new NodeList();
 		this.firstFunctions = new FunctionTable();
 		this.secondFunctions = new FunctionTable();
 		this.thirdFunctions = new FunctionTable();
@@ -361,7 +361,7 @@ public class Domain : TrackedSet
 	/// <summary>
 	/// Get the semantic domain definition.
 	/// </summary>
-	public DomainModel Owner()
+	public ModelingSystem Owner()
 	{
 		return this.model;
 	}
@@ -393,7 +393,7 @@ public class Domain : TrackedSet
 	/// <summary>
 	/// Get the lexical environment.
 	/// </summary>
-	public override Store GetSnapshot()
+	public override ModelCollection GetSnapshot()
 	{
 		return this.scope;
 	}
@@ -435,7 +435,7 @@ public class Domain : TrackedSet
 	/// </summary>
 	protected virtual ChangeArgs CreateContext()
 	{
-		return new ScopeView (this);
+		return new NodeTree (this);
 	}
 
 	/// <summary>
@@ -445,200 +445,200 @@ public class Domain : TrackedSet
 	protected override void OnOpening(TrackedSet x)
 	{
 		base.OnOpening(x);
-		this.model.OnOpening(x);
+		this.model.AddObject(x);
 	}
 
 	protected override void OnOpened(TrackedSet x)
 	{
 		base.OnOpened(x);
-		this.model.OnOpened(x);
+		this.model.RemoveObject(x);
 	}
 
 	protected override void OnBegin(TrackedSet x)
 	{
 		base.OnBegin(x);
-		this.model.OnBegin(x);
+		this.model.AddObjectLink(x);
 	}
 
 	protected override void OnFinish(TrackedSet x)
 	{
 		base.OnFinish(x);
-		this.model.OnFinish(x);
+		this.model.RemoveObjectLink(x);
 	}
 
 	protected override void OnLoad(TrackedSet x)
 	{
 		base.OnLoad(x);
-		this.model.OnLoad(x);
+		this.model.AddObjectSlot(x);
 	}
 
 	protected override void OnUnload(TrackedSet x)
 	{
 		base.OnUnload(x);
-		this.model.OnUnload(x);
+		this.model.RemoveObjectSlot(x);
 	}
 
 	protected override void OnInit(TrackedSet x)
 	{
 		base.OnInit(x);
-		this.model.OnInit(x);
+		this.model.AddObjectGroup(x);
 	}
 
 	protected override void OnProcess(TrackedSet x, IRunnable y)
 	{
 		base.OnProcess(x, y);
-		this.model.OnProcess(x, y);
+		this.model.NotifyObject(x, y);
 	}
 
 	protected override void OnClose(TrackedSet x)
 	{
 		base.OnClose(x);
-		this.model.OnClose(x);
+		this.model.RemoveObjectGroup(x);
 	}
 
 	internal void ForwardStart(NodeBase x)
 	{
-		((EventHost)this).CreateRequest(x);
+		base.CreateRequest(x);
 	}
 
 	internal void ForwardStop(NodeBase x)
 	{
-		((EventHost)this).Stop(x);
+		base.OnCreated(x);
 	}
 
 	internal void ForwardPause(NodeBase x)
 	{
-		((EventHost)this).Pause(x);
+		base.OnNodeStarting(x);
 	}
 
 	internal void ForwardResume(NodeBase x)
 	{
-		((EventHost)this).Resume(x);
+		base.OnNodeStarted(x);
 	}
 
 	internal void ForwardAbort(NodeBase x)
 	{
-		((EventHost)this).Abort(x);
+		base.OnNodeStopping(x);
 	}
 
 	internal void ForwardRetry(NodeBase x)
 	{
-		((EventHost)this).Retry(x);
+		base.OnNodeStopped(x);
 	}
 
 	internal void ForwardSkip(NodeBase x)
 	{
-		((EventHost)this).Skip(x);
+		base.OnNodeSuspending(x);
 	}
 
 	internal void ForwardFinish(NodeBase x)
 	{
-		((EventHost)this).Finish(x);
+		base.OnNodeSuspended(x);
 	}
 
 	internal void ForwardCancel(NodeBase x)
 	{
-		((EventHost)this).OnNodeLeft(x);
+		base.OnNodeLeft(x);
 	}
 
 	internal void ForwardReset(NodeBase x)
 	{
-		((EventHost)this).OnNodeDisposed(x);
+		base.OnNodeDisposed(x);
 	}
 
 	internal void ForwardJoin(NodeBase x)
 	{
-		((EventHost)this).Join(x);
+		base.OnNodeResuming(x);
 	}
 
 	internal void ForwardWait(NodeBase x)
 	{
-		((EventHost)this).Wait(x);
+		base.OnNodeResumed(x);
 	}
 
 	internal void ForwardSignal(NodeBase x)
 	{
-		((EventHost)this).Signal(x);
+		base.OnNodeChanging(x);
 	}
 
 	internal void ForwardNotify(NodeBase x)
 	{
-		((EventHost)this).Notify(x);
+		base.OnNodeChanged(x);
 	}
 
 	internal void ForwardWithValue(NodeBase x, object y)
 	{
-		((EventHost)this).ApplyValue(x, y);
+		base.OnNodeValueChanging(x, y);
 	}
 
 	internal void ForwardWithState(NodeBase x, object y)
 	{
-		((EventHost)this).ApplyState(x, y);
+		base.OnNodeValueChanged(x, y);
 	}
 
 	internal void ForwardRelease(NodeBase x)
 	{
-		((EventHost)this).OnNodeChildAdded(x);
+		base.OnNodeChildAdded(x);
 	}
 
 	internal void ForwardLock(NodeBase x)
 	{
-		((EventHost)this).Lock(x);
+		base.OnNodeEntered(x);
 	}
 
 	internal void ForwardUnlock(NodeBase x)
 	{
-		((EventHost)this).OnNodeChildRemoved(x);
+		base.OnNodeChildRemoved(x);
 	}
 
 	internal void ForwardEmit(NodeBase x)
 	{
-		((EventHost)this).OnNodeSiblingAdded(x);
+		base.OnNodeSiblingAdded(x);
 	}
 
 	internal void ForwardDrain(NodeBase x)
 	{
-		((EventHost)this).OnNodeSiblingRemoved(x);
+		base.OnNodeSiblingRemoved(x);
 	}
 
 	internal void ForwardPair(DataUnit x, NodeBase y)
 	{
-		((EventHost)this).Pair(x, y);
+		base.OnNodeLinked(x, y);
 	}
 
 	internal void ForwardPairAlt(DataUnit x, NodeBase y)
 	{
-		((EventHost)this).PairAlt(x, y);
+		base.OnNodeUnlinked(x, y);
 	}
 
 	internal void ForwardChain(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).Chain(x, y);
+		base.OnNodeMoving(x, y);
 	}
 
 	internal void ForwardChainAlt(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).ChainAlt(x, y);
+		base.OnNodeMoved(x, y);
 	}
 
 	internal void ForwardLink(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).Link(x, y);
+		base.OnNodeAttached(x, y);
 	}
 
 	internal void ForwardLinkAlt(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).LinkAlt(x, y);
+		base.OnNodeDetached(x, y);
 	}
 
 	internal void ForwardBind(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).Bind(x, y);
+		base.OnNodeReplacing(x, y);
 	}
 
 	internal void ForwardBindAlt(NodeBase x, DataUnit y)
 	{
-		((EventHost)this).BindAlt(x, y);
+		base.OnNodeReplaced(x, y);
 	}
 
 	/// <summary>
@@ -647,27 +647,27 @@ public class Domain : TrackedSet
 	/// </summary>
 	internal void ForwardMerge(NodeBase x, DataUnit y)
 	{
-		this.Merge(x, y);
+		base.OnNodeBound(x, y);
 	}
 
 	internal void ForwardMergeAlt(NodeBase x, DataUnit y)
 	{
-		this.MergeAlt(x, y);
+		base.OnNodeUnbound(x, y);
 	}
 
 	internal void ForwardSplit(NodeBase x)
 	{
-		((EventHost)this).Split(x);
+		base.OnNodeRefreshed(x);
 	}
 
 	internal void ForwardWithFlags(NodeBase x, IRunnable y)
 	{
-		((EventHost)this).Schedule(x, y);
+		base.OnNodeProcess(x, y);
 	}
 
 	internal void ForwardTrack(NodeBase x)
 	{
-		((EventHost)this).Track(x);
+		base.OnNodeCommitted(x);
 	}
 
 	/// <summary>
@@ -676,7 +676,7 @@ public class Domain : TrackedSet
 	/// </summary>
 	internal void TrackInTracker(NodeBase x)
 	{
-		this.scope.Add(x);
+		this.scope.AddLast(x);
 	}
 
 	internal void ForwardUntrack(NodeBase x)
@@ -686,12 +686,12 @@ public class Domain : TrackedSet
 
 	internal void ForwardDetach(NodeBase x)
 	{
-		((EventHost)this).OnBooting(x);
+		base.OnBooting(x);
 	}
 
 	internal void ForwardAttach(NodeBase x)
 	{
-		((EventHost)this).OnBooted(x);
+		base.OnBooted(x);
 	}
 
 	/// <summary>
@@ -701,11 +701,11 @@ public class Domain : TrackedSet
 	/// </summary>
 	internal void RouteTransition(Pipeline x)
 	{
-		if (x.GetStatus() == Status.Value1) {
+		if (x.Level() == Status.Value1) {
 			this.firstFunctions.Add(x);
-		} else if (x.GetStatus() == Status.Value2) {
+		} else if (x.Level() == Status.Value2) {
 			this.secondFunctions.Add(x);
-		} else if (x.GetStatus() == Status.Value4) {
+		} else if (x.Level() == Status.Value4) {
 			this.thirdFunctions.Add(x);
 		} else {
 			throw new InvalidOperationException ();
@@ -719,11 +719,11 @@ public class Domain : TrackedSet
 	/// </summary>
 	internal void RouteTransitionAlt(Pipeline x)
 	{
-		if (x.GetStatus() == Status.Value1) {
+		if (x.Level() == Status.Value1) {
 			this.firstFunctions.Remove(x);
-		} else if (x.GetStatus() == Status.Value2) {
+		} else if (x.Level() == Status.Value2) {
 			this.secondFunctions.Remove(x);
-		} else if (x.GetStatus() == Status.Value4) {
+		} else if (x.Level() == Status.Value4) {
 			this.thirdFunctions.Remove(x);
 		} else {
 			throw new InvalidOperationException ();
@@ -732,12 +732,12 @@ public class Domain : TrackedSet
 
 	internal void ForwardRequest(Pipeline x)
 	{
-		((EventHost)this).FinishRequest(x);
+		base.FinishRequest(x);
 	}
 
 	internal void ForwardRequestAlt(Pipeline x)
 	{
-		((EventHost)this).AbortRequest(x);
+		base.OnComponentFinished(x);
 	}
 
 	internal ComponentBase CreateRequest(DataUnit x)
@@ -760,27 +760,27 @@ public class Domain : TrackedSet
 
 	internal void ForwardContextOpen(ChangeArgs x)
 	{
-		((EventHost)this).ForwardContextOpen(x);
+		base.ForwardContextOpen(x);
 	}
 
 	internal void ForwardContextClose(ChangeArgs x)
 	{
-		((EventHost)this).ForwardContextClose(x);
+		base.ForwardContextClose(x);
 	}
 
 	internal void ForwardContextSave(ChangeArgs x)
 	{
-		((EventHost)this).SaveContext(x);
+		base.OnContextChanged(x);
 	}
 
 	internal void ForwardContextWith(ChangeArgs x, IRunnable y)
 	{
-		((EventHost)this).RunInContext(x, y);
+		base.OnContextProcess(x, y);
 	}
 
 	internal void ForwardContextLoad(ChangeArgs x)
 	{
-		((EventHost)this).LoadContext(x);
+		base.OnContextReset(x);
 	}
 
 	#region Private Fields
@@ -789,13 +789,13 @@ public class Domain : TrackedSet
 	private static long nextId;
 	private long id;
 	// The semantic domain definition.
-	private DomainModel model;
+	private ModelingSystem model;
 	// The parent binder or null.
 	private Domain parent;
 	// The context.
 	private ChangeArgs context;
 	// The lexical environment.
-	private LexicalScope scope;
+	private NodeList scope;
 	// The function definitions.
 	private FunctionTable firstFunctions, secondFunctions, thirdFunctions;
 	// The function hash. 

@@ -212,7 +212,7 @@ namespace CacheHoldingMetrics
         {
             // A scalar field must belong to a unit with no index context; indexed units go through
             // CreateIndexedVariableField.
-            Trace.Assert(unit.GetContext().i() == null, "index == null");
+            Trace.Assert(unit.GetContext().GetLayer() == null, "index == null");
             // The field name is var followed by the unit id, for example var12 for id 12;
             // GetVariableName and CreateVariableFieldExpression build the same name and must stay
             // in step.
@@ -221,7 +221,7 @@ namespace CacheHoldingMetrics
         
         protected static CodeExpression CreateIndexedVariableField(SimulationCodeTypes types, CodeExpression[] indices, DataUnit unit)
         {
-            IExpressionNode index = unit.GetContext().i();
+            IExpressionNode index = unit.GetContext().GetLayer();
             Trace.Assert(index != null, "index != null");
             CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + unit.GetId().ToString());
             // The index node decides how the indices are applied to the field.

@@ -118,10 +118,10 @@ namespace CacheHoldingMetrics
 			// Both fields hold ints passed through MapTypeArgument. With an index context, the
 			// context then resolves each mapped type.
 			CodeTypeReference[] fieldTypes = new CodeTypeReference[]{ types.MapTypeArgument(StartType()), types.MapTypeArgument(LastType()) };
-			if (range.RangeResult().GetContext().i() != null)
+			if (range.RangeResult().GetContext().GetLayer() != null)
 			{
-				fieldTypes[0] = range.RangeResult().GetContext().i().ResolveType(fieldTypes[0]);
-				fieldTypes[1] = range.RangeResult().GetContext().i().ResolveType(fieldTypes[1]);
+				fieldTypes[0] = range.RangeResult().GetContext().GetLayer().ResolveType(fieldTypes[0]);
+				fieldTypes[1] = range.RangeResult().GetContext().GetLayer().ResolveType(fieldTypes[1]);
 			}
 			// The names are "start" + id + "D" and "last" + id + "D", so id 3 gives start3D and
 			// last3D. The reference helpers below build the same strings, so all of them must
@@ -147,7 +147,7 @@ namespace CacheHoldingMetrics
 		{
 			// Without an index context, two plain assignments are emitted. The return keeps the
 			// indexed path from running as well.
-			if (range.RangeResult().GetContext().i() == null)
+			if (range.RangeResult().GetContext().GetLayer() == null)
 			{
 				CodeExpression startRef = StartFieldReference(types, range);
 				CodeExpression startValue = StartValueExpression(types, range, false);
@@ -162,7 +162,7 @@ namespace CacheHoldingMetrics
 			// types used when the fields are declared.
 			CodeExpression[] fieldRefs = new CodeExpression[]{ StartFieldReference(types, range), LastFieldReference(types, range) };
 			CodeTypeReference[] fieldTypes = new CodeTypeReference[]{ StartType(), LastType() };
-			StatementBlock block = range.RangeResult().GetContext().i().DeclareArgs(types, fieldRefs, fieldTypes);
+			StatementBlock block = range.RangeResult().GetContext().GetLayer().DeclareArgs(types, fieldRefs, fieldTypes);
 			// References and values are built from the block's arguments. The assignments go into
 			// the block so they follow its declarations, and the whole block is appended once at
 			// the end.
@@ -193,7 +193,7 @@ namespace CacheHoldingMetrics
 			// Only index 0 emits statements. Any other index leaves the collection unchanged.
 			if (index == 0)
 			{
-				if (range.RangeResult().GetContext().i() == null)
+				if (range.RangeResult().GetContext().GetLayer() == null)
 				{
 					CodeExpression startRef = StartFieldReference(types, range);
 					CodeExpression startValue = StartValueExpression(types, range, false);
@@ -208,7 +208,7 @@ namespace CacheHoldingMetrics
 
 				// DeclareAll takes no field references, unlike the DeclareArgs call in
 				// AddDelayedStateStatements.
-				StatementBlock block = range.RangeResult().GetContext().i().DeclareAll(types);
+				StatementBlock block = range.RangeResult().GetContext().GetLayer().DeclareAll(types);
 				CodeExpression[] args = block.Expressions();
 				CodeExpression startRef2 = StartFieldReference(types, args, range);
 				CodeExpression startValue2 = StartValueExpression(types, args, range, false);
@@ -250,10 +250,10 @@ namespace CacheHoldingMetrics
 		{
 			// Without an index context, update emits nothing. With one, the context assigns the
 			// plain field references, start before last.
-			if (range.RangeResult().GetContext().i() != null)
+			if (range.RangeResult().GetContext().GetLayer() != null)
 			{
-				statements.AddRange(range.RangeResult().GetContext().i().Assign(types, StartFieldReference(types, range)));
-				statements.AddRange(range.RangeResult().GetContext().i().Assign(types, LastFieldReference(types, range)));
+				statements.AddRange(range.RangeResult().GetContext().GetLayer().Assign(types, StartFieldReference(types, range)));
+				statements.AddRange(range.RangeResult().GetContext().GetLayer().Assign(types, LastFieldReference(types, range)));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace CacheHoldingMetrics
 			CodeExpression fieldRef = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "start" + range.RangeResult().GetId().ToString() + "D");
 			// This dereferences the context without a null check. A range without an index context
 			// would throw NullReferenceException here.
-			return range.RangeResult().GetContext().i().RenderWithArgs(types, args, fieldRef);
+			return range.RangeResult().GetContext().GetLayer().RenderWithArgs(types, args, fieldRef);
 		}
 
 		private static CodeExpression LastFieldReference(SimulationCodeTypes types, RangeNode range)
@@ -278,7 +278,7 @@ namespace CacheHoldingMetrics
 		private static CodeExpression LastFieldReference(SimulationCodeTypes types, CodeExpression[] args, RangeNode range)
 		{
 			CodeExpression fieldRef = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "last" + range.RangeResult().GetId().ToString() + "D");
-			return range.RangeResult().GetContext().i().RenderWithArgs(types, args, fieldRef);
+			return range.RangeResult().GetContext().GetLayer().RenderWithArgs(types, args, fieldRef);
 		}
 
 		private static CodeExpression StartValueExpression(SimulationCodeTypes types, RangeNode range, bool stored)

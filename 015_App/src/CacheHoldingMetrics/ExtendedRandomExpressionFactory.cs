@@ -188,7 +188,7 @@ public class ExtendedRandomExpressionFactory : CodeGenBase {
     } /* GetVarInitialValue */
 
   	public override CodeDom.CodeExpression BuildVarValue(SimulationCodeTypes types) {
-        IExpressionNode node = unit.GetContext().i();
+        IExpressionNode node = unit.GetContext().GetLayer();
         CodeDom.CodeExpression[] parameters = node != null ? node.Parameters() : null;
         CodeDom.CodeExpression field;
         // The name follows the same "gen" plus unit id pattern. It has to agree with the field

@@ -169,7 +169,7 @@ namespace App.CodeGeneration
 			{
 				// A non-null node means netVar has an indexed context, so the measure is built
 				// with the node's parameters as indices.
-				IExpressionNode node = this.netVarValue.GetContext ().i ();
+				IExpressionNode node = this.netVarValue.GetContext ().GetLayer ();
 				// When there is no node, args stays null and is never used.
 				global::System.CodeDom.CodeExpression [] args = node != null ? node.Parameters () : null;
 				ICeilOperator op = node != null

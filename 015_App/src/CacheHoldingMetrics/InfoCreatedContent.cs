@@ -147,7 +147,7 @@ namespace App.CodeGeneration
 			{
 				// With an indexed context, the measure is built using the node's parameters, and
 				// otherwise it is built plainly.
-				IExpressionNode node = this.netVarValue.GetContext ().i ();
+				IExpressionNode node = this.netVarValue.GetContext ().GetLayer ();
 				global::System.CodeDom.CodeExpression [] args = node != null ? node.Parameters () : null;
 				ICeilOperator op = node != null
 					? (ICeilOperator)this.measValue.CreateIndexedExpression (ctx, args)

@@ -145,7 +145,7 @@ namespace App.CodeGeneration
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue (SimulationCodeTypes ctx)
 			{
 				// A non-null node selects the indexed construction of the measure.
-				IExpressionNode node = this.netVarValue.GetContext ().i ();
+				IExpressionNode node = this.netVarValue.GetContext ().GetLayer ();
 				global::System.CodeDom.CodeExpression [] args = node != null ? node.Parameters () : null;
 				ICeilOperator op = node != null
 					? (ICeilOperator)this.measValue.CreateIndexedExpression (ctx, args)

@@ -163,7 +163,7 @@ namespace App.CodeGeneration
 			{
 				// A non-null node selects the indexed construction of the measure, using the
 				// node's parameters.
-				IExpressionNode node = this.netVarValue.GetContext ().i ();
+				IExpressionNode node = this.netVarValue.GetContext ().GetLayer ();
 				global::System.CodeDom.CodeExpression [] args = node != null ? node.Parameters () : null;
 				ICeilOperator op = node != null
 					? (ICeilOperator)this.measValue.CreateIndexedExpression (ctx, args)

@@ -23,7 +23,7 @@ return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst
 public static CodeExpression InstanceCallExpression(
 global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetId().ToString());
-return guarded.Trigger().GetContext().GetExpressionNode().RenderWithArgs(types, indices, field);
+return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
 
 /// <summary>
@@ -42,7 +42,7 @@ return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst
 public static CodeExpression ChildInstanceCallExpression(
 global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetInitUnit().GetId().ToString());
-return guarded.Trigger().GetInitUnit().GetContext().GetExpressionNode().RenderWithArgs(types, indices, field);
+return guarded.Trigger().GetInitUnit().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
 
 /// <summary>
@@ -57,9 +57,9 @@ global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
 CodeTypeReference instanceType = types.MapDeclaringType(GetInstanceType(options, guarded));
 CodeTypeReference inputType = types.MapDeclaringType(GetInputType(guarded));
-if (guarded.Trigger().GetContext().GetExpressionNode() != null) {
-instanceType = guarded.Trigger().GetContext().GetExpressionNode().ResolveType(instanceType);
-inputType = guarded.Trigger().GetContext().GetExpressionNode().ResolveType(inputType);
+if (guarded.Trigger().GetContext().GetLayer() != null) {
+instanceType = guarded.Trigger().GetContext().GetLayer().ResolveType(instanceType);
+inputType = guarded.Trigger().GetContext().GetLayer().ResolveType(inputType);
 }
 CodeMemberField instanceField = new CodeMemberField();
 CodeMemberField inputField = new CodeMemberField();
@@ -85,7 +85,7 @@ global::Model.Guarded guarded) {
 if (guarded.IsActive()) {
 AppendPreInitialization(statements, types, options, guarded);
 } else {
-if (guarded.Trigger().GetContext().GetExpressionNode() == null) {
+if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression input = InputFieldReference(types, guarded);
 // A fresh input object is created on every initialization, so values from an earlier run are not
 // carried over.
@@ -113,7 +113,7 @@ input)));
 } else {
 // Declare yields a statement block whose Expressions() are the index variables it introduces. The
 // input and instance blocks each get their own indices.
-global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetExpressionNode().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
+global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
 CodeExpression[] inputIndices = inputBlock.Expressions();
 CodeExpression input = InputCallExpression(types, guarded, inputIndices);
 CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(GetInputType(guarded)), new CodeExpression[] {});
@@ -123,7 +123,7 @@ CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name());
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
-global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetExpressionNode().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
+global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
 CodeExpression[] instanceIndices = instanceBlock.Expressions();
 // The input is rendered again with the instance block's indices, because the indices from the
 // input block are not in scope inside the instance block.
@@ -155,7 +155,7 @@ System.CodeDom.CodeStatementCollection statements,
 global::Core2.SimulationCodeTypes types,
 global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
-if (guarded.Trigger().GetContext().GetExpressionNode() == null) {
+if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression input = InputFieldReference(types, guarded);
 CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(GetInputType(guarded)), new CodeExpression[] {});
 statements.Add(new CodeAssignStatement(input, newInput));
@@ -179,7 +179,7 @@ new CodeArgumentReferenceExpression("run0"),
 new CodeArgumentReferenceExpression("parameters"),
 input)));
 } else {
-global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetExpressionNode().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
+global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
 CodeExpression[] inputIndices = inputBlock.Expressions();
 CodeExpression input = InputCallExpression(types, guarded, inputIndices);
 CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(GetInputType(guarded)), new CodeExpression[] {});
@@ -189,7 +189,7 @@ CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name() + "Initial");
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
-global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetExpressionNode().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
+global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
 CodeExpression[] instanceIndices = instanceBlock.Expressions();
 CodeExpression indexedInput = InputCallExpression(types, guarded, instanceIndices);
 CodeExpression instance = InstanceCallExpression(types, guarded, instanceIndices);
@@ -217,7 +217,7 @@ global::Core2.CodeGenOptions options,
 int phase,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive ()) {
-if (guarded.Trigger().GetContext().GetExpressionNode() == null) {
+if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression instance = InstanceFieldReference(types, guarded);
 statements.Add(new CodeExpressionStatement(
 new CodeMethodInvokeExpression(
@@ -227,7 +227,7 @@ new CodeArgumentReferenceExpression("point0"))));
 } else {
 // DeclareAll produces a block covering every index of the expression node, so Iterate is called
 // once per indexed instance.
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetExpressionNode().DeclareAll(types);
+global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 block.StatementCollection().Add(new CodeExpressionStatement(
@@ -250,7 +250,7 @@ global::Core2.SimulationCodeTypes types,
 global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive ()) {
-if (guarded.Trigger().GetContext().GetExpressionNode() == null) {
+if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression instance = InstanceFieldReference(types, guarded);
 statements.Add(new CodeExpressionStatement(
 new CodeMethodInvokeExpression(
@@ -259,7 +259,7 @@ instance,
 new CodeArgumentReferenceExpression("parameters"),
 new CodeArgumentReferenceExpression("point0"))));
 } else {
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetExpressionNode().DeclareAll(types);
+global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 block.StatementCollection().Add(new CodeExpressionStatement(
@@ -282,10 +282,10 @@ System.CodeDom.CodeStatementCollection statements,
 global::Core2.SimulationCodeTypes types,
 global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
-if (guarded.Trigger().GetContext().GetExpressionNode() != null) {
+if (guarded.Trigger().GetContext().GetLayer() != null) {
 CodeExpression input = InputFieldReference(types, guarded);
-statements.AddRange(guarded.Trigger().GetContext().GetExpressionNode().Assign(types, InstanceFieldReference(types, guarded)));
-statements.AddRange(guarded.Trigger().GetContext().GetExpressionNode().Assign(types, input));
+statements.AddRange(guarded.Trigger().GetContext().GetLayer().Assign(types, InstanceFieldReference(types, guarded)));
+statements.AddRange(guarded.Trigger().GetContext().GetLayer().Assign(types, input));
 }
 }
 
@@ -297,7 +297,7 @@ System.CodeDom.CodeStatementCollection statements,
 global::Core2.SimulationCodeTypes types,
 global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
-if (guarded.Trigger().GetContext().GetExpressionNode() == null) {
+if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression instance = InstanceFieldReference(types, guarded);
 // The generated cast requires the instance type to implement IDisposable. If it does not, the cast
 // throws InvalidCastException at run time in the generated code.
@@ -307,7 +307,7 @@ new CodeMethodInvokeExpression(
 disposable,
 "Dispose")));
 } else {
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetExpressionNode().DeclareAll(types);
+global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 CodeExpression disposable = new CodeCastExpression(typeof (System.IDisposable), instance);
@@ -328,7 +328,7 @@ global::Core2.SimulationCodeTypes types,
 global::Model.Guarded guarded,
 int index) {
 global::Core2.DataUnit unit = guarded.Items()[index];
-global::Core2.IExpressionNode node = unit.GetContext().GetExpressionNode();
+global::Core2.IExpressionNode node = unit.GetContext().GetLayer();
 // parameters stays null when the unit has no expression node.
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
 global::Model.Argument argument = guarded.Owner().Arguments()[index];
@@ -602,7 +602,7 @@ return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst
 
 private static CodeExpression InputCallExpression(global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "instInput" + guarded.Trigger().GetId().ToString());
-return guarded.Trigger().GetContext().GetExpressionNode().RenderWithArgs(types, indices, field);
+return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
 
 /// <summary>

@@ -135,7 +135,7 @@ return new CodeObjectCreateExpression(typeof(NormalGenerator), run);
 /// mean 10, deviation 2 and Next() returning 0.5 give 2 * 0.5 + 10 = 11.
 /// </summary>
 public override CodeExpression BuildValue (global::Core2.SimulationCodeTypes types) {
-global::Core2.IExpressionNode node = unit.GetContext().GetExpressionNode();
+global::Core2.IExpressionNode node = unit.GetContext().GetLayer();
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
 // The field name "gen" plus the unit id must match the field that AddGeneratedField declares. It
 // is indexed only when the unit has an expression node.

@@ -172,7 +172,7 @@ namespace CacheHoldingMetrics
 			{
 				// For an indexed element the generator field is itself indexed, so the same index
 				// parameters address both the generator and mu and sigma.
-				IExpressionNode fb = unit.GetContext().Index();
+				IExpressionNode fb = unit.GetContext().GetLayer();
 				CodeExpression[] args = (fb != null) ? fb.Parameters() : null;
 				// The field name is "gen" followed by the element id, so id 7 gives this.gen7.
 				CodeExpression fieldExpr =

@@ -21,7 +21,7 @@ namespace CacheHoldingMetrics
 			// Each public method has a variant for non-indexed and for indexed elements. The
 			// assertion stops generation when a caller picks the variant that does not match the
 			// element.
-			Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 			return ArrayVarReferenceExpression(context, descr, false);
 		}
 
@@ -30,7 +30,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateIndexedVariableExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 			return SpaceVarReferenceExpression(context, args, descr, false);
 		}
 
@@ -39,7 +39,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateWrappedVariableExpression(SimulationCodeTypes context, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 			return ConvertHelper.ToInt32(ArrayVarReferenceExpression(context, descr, false));
 		}
 
@@ -48,7 +48,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateWrappedIndexedVariableExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 			return ConvertHelper.ToInt32(SpaceVarReferenceExpression(context, args, descr, false));
 		}
 
@@ -57,7 +57,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateSecondaryVariableExpression(SimulationCodeTypes context, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 			return ConvertHelper.ToBoolean(ArrayVarReferenceExpression(context, descr, false));
 		}
 
@@ -66,7 +66,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateSecondaryIndexedVariableExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 			return ConvertHelper.ToBoolean(SpaceVarReferenceExpression(context, args, descr, false));
 		}
 
@@ -75,7 +75,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateRawVariableExpression(SimulationCodeTypes context, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 			return ArrayVarFieldReferenceExpression(context, descr, false);
 		}
 
@@ -84,7 +84,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateRawIndexedVariableExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 			return SpaceVarFieldReferenceExpression(context, args, descr, false);
 		}
 
@@ -93,7 +93,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateVariableExpressionOfKind(SimulationCodeTypes context, ComputationBlock descr, bool discrete)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 			return ArrayVarFieldReferenceExpression(context, descr, discrete);
 		}
 
@@ -102,7 +102,7 @@ namespace CacheHoldingMetrics
 		/// </summary>
 		public static CodeExpression CreateIndexedVariableExpressionOfKind(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr, bool discrete)
 		{
-			Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+			Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 			return SpaceVarFieldReferenceExpression(context, args, descr, discrete);
 		}
 
@@ -171,7 +171,7 @@ namespace CacheHoldingMetrics
 
 		private static CodeTypeMember DeclarationCodeMember(SimulationCodeTypes context, ComputationBlock descr, bool discrete)
 		{
-			IExpressionNode fb = descr.Result().GetContext().Index();
+			IExpressionNode fb = descr.Result().GetContext().GetLayer();
 			CodeTypeReference type = context.DoubleArrayType();
 			if (fb != null)
 			{
@@ -248,7 +248,7 @@ namespace CacheHoldingMetrics
 
 		private static CodeExpression ArrayVarFieldReferenceExpression(SimulationCodeTypes context, ComputationBlock descr, bool discrete)
 		{
-			IExpressionNode fb = descr.Result().GetContext().Index();
+			IExpressionNode fb = descr.Result().GetContext().GetLayer();
 			CodeExpression targetExpr =
 				new CodeFieldReferenceExpression(
 					new CodeThisReferenceExpression(),
@@ -265,7 +265,7 @@ namespace CacheHoldingMetrics
 
 		private static CodeExpression SpaceVarFieldReferenceExpression(SimulationCodeTypes context, CodeExpression[] spaceExprs, ComputationBlock descr, bool discrete)
 		{
-			IExpressionNode fb = descr.Result().GetContext().Index();
+			IExpressionNode fb = descr.Result().GetContext().GetLayer();
 			CodeExpression targetExpr =
 				new CodeFieldReferenceExpression(
 					new CodeThisReferenceExpression(),
@@ -301,7 +301,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateArrayElementExpression(SimulationCodeTypes context, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 				return PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index);
 			}
 
@@ -310,7 +310,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateIndexedArrayElementExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 				return PipeEmitter.SpaceVarReferenceExpression(context, args, descr, false, index);
 			}
 
@@ -319,7 +319,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateWrappedArrayElementExpression(SimulationCodeTypes context, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 				return ConvertHelper.ToInt32(PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index));
 			}
 
@@ -328,7 +328,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateWrappedIndexedArrayElementExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 				return ConvertHelper.ToInt32(PipeEmitter.SpaceVarReferenceExpression(context, args, descr, false, index));
 			}
 
@@ -337,7 +337,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateSecondaryArrayElementExpression(SimulationCodeTypes context, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() == null, "descr.Result.Space.Index == null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() == null, "descr.Result.Space.Index == null");
 				return ConvertHelper.ToBoolean(PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index));
 			}
 
@@ -346,7 +346,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static CodeExpression CreateSecondaryIndexedArrayElementExpression(SimulationCodeTypes context, CodeExpression[] args, ComputationBlock descr, int index)
 			{
-				Trace.Assert(descr.Result().GetContext().Index() != null, "descr.Result.Space.Index != null");
+				Trace.Assert(descr.Result().GetContext().GetLayer() != null, "descr.Result.Space.Index != null");
 				return ConvertHelper.ToBoolean(PipeEmitter.SpaceVarReferenceExpression(context, args, descr, false, index));
 			}
 
@@ -362,7 +362,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static void AddArrayStatements(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, ComputationBlock descr, int index, Expression expr)
 			{
-				IExpressionNode fb = descr.Result().GetContext().Index();
+				IExpressionNode fb = descr.Result().GetContext().GetLayer();
 				// Only item 0 creates the arrays, so its statements must come before those of
 				// every other item. Otherwise the later items would write into arrays that do not
 				// exist yet.
@@ -411,7 +411,7 @@ namespace CacheHoldingMetrics
 			/// </summary>
 			public static void AddIndexedArrayStatements(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, int phase, ComputationBlock descr, int index, Expression expr)
 			{
-				IExpressionNode fb = descr.Result().GetContext().Index();
+				IExpressionNode fb = descr.Result().GetContext().GetLayer();
 				if (fb != null)
 				{
 					StatementBlock block = fb.DeclareAll(context);
@@ -442,7 +442,7 @@ namespace CacheHoldingMetrics
 				// other case it adds nothing. AssignAll receives both raw array fields.
 				if (index == 0)
 				{
-					IExpressionNode fb = descr.Result().GetContext().Index();
+					IExpressionNode fb = descr.Result().GetContext().GetLayer();
 					if (fb != null)
 					{
 						CodeExpression arrayExpr1 = PipeEmitter.ArrayVarFieldReferenceExpression(descr, false);
@@ -454,7 +454,7 @@ namespace CacheHoldingMetrics
 
 			private static void AddArrayAssignments(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, ComputationBlock descr, int index, Expression expr)
 			{
-				IExpressionNode fb = descr.Result().GetContext().Index();
+				IExpressionNode fb = descr.Result().GetContext().GetLayer();
 				CodeExpression itemExpr1 = PipeEmitter.ArrayVarReferenceExpression(context, descr, false, index);
 				CodeExpression itemExpr2 = PipeEmitter.ArrayVarReferenceExpression(context, descr, true, index);
 				// For an indexed element the value expression is rendered with the index
@@ -467,7 +467,7 @@ namespace CacheHoldingMetrics
 
 			private static void AddIndexedArrayAssignments(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, int phase, ComputationBlock descr, int index, Expression expr)
 			{
-				IExpressionNode fb = descr.Result().GetContext().Index();
+				IExpressionNode fb = descr.Result().GetContext().GetLayer();
 				CodeExpression[] args = (fb != null) ? fb.Parameters() : null;
 				// Phase 0 seeds both arrays with the same value.
 				if (phase == 0)

@@ -157,7 +157,7 @@ public class RandomExpressionFactory : CodeGenBase {
         public override CodeDom.CodeExpression BuildValue(SimulationCodeTypes types) {
             // A non-null node means the unit is indexed. In that case both the field reference and
             // the bounds are built against the node's parameters.
-            IExpressionNode node = unit.GetContext().i();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeDom.CodeExpression[] parameters = node != null ? node.Parameters() : null;
             CodeDom.CodeExpression field;
             // The field name is "gen" followed by the unit id, so id 7 gives this.gen7. It must

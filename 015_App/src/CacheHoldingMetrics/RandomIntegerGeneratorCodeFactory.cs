@@ -224,7 +224,7 @@ namespace CacheHoldingMetrics
 			{
 				// A null node means the unit has no index context. In that case the plain field
 				// and the plain bound expressions are used throughout.
-				IExpressionNode node = unit.GetContext().i();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				// This stays null without a node, and it is only read on the branches guarded by
 				// node != null.
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;

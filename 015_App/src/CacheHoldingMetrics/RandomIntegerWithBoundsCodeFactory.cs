@@ -266,7 +266,7 @@ namespace CacheHoldingMetrics
 			{
 				// A null node means there is no index context. The field and the bounds are then
 				// emitted without arguments.
-				IExpressionNode node = unit.GetContext().i();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				// This is null without a node, and it is only read where node != null.
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;
 				// The name is "gen" followed by the unit id, so unit 12 gives this.gen12. The

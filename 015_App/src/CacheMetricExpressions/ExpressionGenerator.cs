@@ -165,7 +165,7 @@ namespace CacheMetricExpressions
         // assign the field for unit the interpolated domain
         public static void AddInitializerStatements(CodeStatementCollection members, SimulationCodeTypes lang, CodeGenOptions entity, DataUnit unit, ExpressionArray tmap)
         {
-            IExpressionNode interp = unit.GetContext().GetInterpolation();
+            IExpressionNode interp = unit.GetContext().GetLayer();
             if (interp != null)
             {
                 // Only units with an interpolation get statements here; for the others nothing is
@@ -187,7 +187,7 @@ namespace CacheMetricExpressions
         // assign the field for unit, within the interpolation block if there is one
         private static void translateUnitAssignCSharp(CodeStatementCollection members, SimulationCodeTypes lang, CodeGenOptions entity, DataUnit unit, ExpressionArray tmap, bool define)
         {
-            IExpressionNode interp = unit.GetContext().GetInterpolation();
+            IExpressionNode interp = unit.GetContext().GetLayer();
             if (interp != null)
             {
                 // The element assignments go into the block body before ToStatements, so they run
@@ -207,7 +207,7 @@ namespace CacheMetricExpressions
         {
             ArrayValueType unitRef = (ArrayValueType)unit.GetStyle().GetDescriptor();
             TypeMask dom = unitRef.GetDomain();
-            IExpressionNode interp = unit.GetContext().GetInterpolation();
+            IExpressionNode interp = unit.GetContext().GetLayer();
             IExpressionNode index = unitRef.GetIndex();
             CodeExpression[] sourceParams = interp != null ? interp.Parameters() : null;
             // Layout of args: interpolation parameters first, loop counters in the last

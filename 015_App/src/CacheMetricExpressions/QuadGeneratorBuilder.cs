@@ -152,7 +152,7 @@ namespace CacheMetricExpressions
             
             public override CodeExpression BuildVarValue(SimulationCodeTypes h)
             {
-                IExpressionNode n = unit.GetContext().GetExpressionNode();
+                IExpressionNode n = unit.GetContext().GetLayer();
 
                 CodeExpression[] ind = (n != null) ? n.Parameters() : null;
 

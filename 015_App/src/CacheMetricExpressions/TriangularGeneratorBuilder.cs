@@ -139,7 +139,7 @@ namespace CacheMetricExpressions
             
             public override CodeExpression BuildValue(SimulationCodeTypes h)
             {
-                IExpressionNode n = unit.GetContext().GetExpressionNode();
+                IExpressionNode n = unit.GetContext().GetLayer();
 
                 CodeExpression[] ind = (n != null) ? n.Parameters() : null;
 

@@ -86,7 +86,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static readonly Expression Unit = new RunIndex ();
 
-	public static readonly Expression Dividend = new RunCount ();
+	public static readonly Expression Dividend = new RunCountRewriter ();
 
 	/// <summary>
 	/// These static fields are single shared instances, so a node type stored here must not carry
@@ -104,7 +104,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static readonly Expression Exponential = new EmptyComputation ();
 
-	public static readonly Expression Logarithm = new EmptyStats ();
+	public static readonly Expression Logarithm = new App.Evaluation.EmptyTimingStats ();
 
 	public static readonly Expression Sign = new EmptyValueTerm ();
 
@@ -241,7 +241,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 		return r;
 	}
 
-	public static Expression Variable(DataUnit a) => new VariableNode(a);
+	public static Expression Variable(DataUnit a) => new SystemVariable(a);
 
 	public static Expression Parameter(DataUnit a) => new MapReference(a);
 
@@ -260,7 +260,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static Expression Interpolate(double[] tm, double[] tv) => TableExpression.Create(tm, tv);
 
-	public static Expression Invoke(Expression tm, params Expression[] tv) => new InvokeComputation(tm, tv);
+	public static Expression Invoke(Expression tm, params Expression[] tv) => new App.Functions.BoundFunction(tm, tv);
 
 	/// <summary>
 	/// Add.
@@ -354,7 +354,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 		return Discrete(a7);
 	}
 
-	public static Expression Power(Expression tm, Expression tv) => new PowerNode(tm, tv);
+	public static Expression Power(Expression tm, Expression tv) => new IntegrateExpression(tm, tv);
 
 	/// <summary>
 	/// The Annuity and Futures overloads differ only in the integer passed to SmoothNBlock or
@@ -486,27 +486,27 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static Expression Ln(Expression z) => Discrete(new StepExpression(Unit2.Value0, z));
 
-	public static Expression MaxOf(params Expression[] xs) => new AggregateComputation(Stage.Value0, xs);
+	public static Expression MaxOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value0, xs);
 
-	public static Expression MinOf(params Expression[] xs) => new AggregateComputation(Stage.Value1, xs);
+	public static Expression MinOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value1, xs);
 
-	public static Expression AverageOf(params Expression[] xs) => new AggregateComputation(Stage.Value2, xs);
+	public static Expression AverageOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value2, xs);
 
-	public static Expression Concat(params Expression[] xs) => new AggregateComputation(Stage.Value3, xs);
+	public static Expression Concat(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value3, xs);
 
-	public static Expression Join(params Expression[] xs) => new AggregateComputation(Stage.Value4, xs);
+	public static Expression Join(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value4, xs);
 
 	/// <summary>
 	/// Each Tag value has a one-step form and a Periods form that also passes the count n.
 	/// </summary>
-	public static Expression Lag(Expression a) => new LagExpression(a, Tag.Value0);
-	public static Expression LagPeriods(Expression i, int n) => new ArrayDimension(i, Tag.Value0, n);
+	public static Expression Lag(Expression a) => new ArrayMemberComputation(a, Tag.Value0);
+	public static Expression LagPeriods(Expression i, int n) => new Expressions.ArrayDimension(i, Tag.Value0, n);
 
-	public static Expression Lead(Expression a) => new LagExpression(a, Tag.Value1);
-	public static Expression LeadPeriods(Expression i, int n) => new ArrayDimension(i, Tag.Value1, n);
+	public static Expression Lead(Expression a) => new ArrayMemberComputation(a, Tag.Value1);
+	public static Expression LeadPeriods(Expression i, int n) => new Expressions.ArrayDimension(i, Tag.Value1, n);
 
-	public static Expression Delta(Expression a) => new LagExpression(a, Tag.Value2);
-	public static Expression DeltaPeriods(Expression i, int n) => new ArrayDimension(i, Tag.Value2, n);
+	public static Expression Delta(Expression a) => new ArrayMemberComputation(a, Tag.Value2);
+	public static Expression DeltaPeriods(Expression i, int n) => new Expressions.ArrayDimension(i, Tag.Value2, n);
 
 	public static Expression Sum2(Expression a, Expression b) => new RandomComputation(a, b);
 
@@ -645,9 +645,9 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static Expression Take(Expression a, Expression b) => new TakeStreamExpression(a, new ConstantTerm(b));
 
-	public static Expression Difference(Expression a, Expression b) => new DifferenceExpression((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Difference(Expression a, Expression b) => new RandomStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
 
-	public static Expression Cross(Expression a, Expression b) => new CrossExpression((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Cross(Expression a, Expression b) => new RandomIntStreamFunction((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
 
 	public static Expression Clamp(Expression a, Expression b, Expression c) => new TriangularStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b), (Expression)new ConstantTerm(c));
 
@@ -673,7 +673,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	public static Expression Zero2() => new QueueCreateTerm();
 
 	public static Expression One() => new FacilityCreateTerm();
-	public static Expression Square(Expression a) => new SquareTerm((Expression)new ConstantTerm(a));
+	public static Expression Square(Expression a) => new StorageCreator((Expression)new ConstantTerm(a));
 
 	public static Expression Two() => new MatchChainCreateTerm();
 
@@ -688,7 +688,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	public static Expression ConstantC() => new LinkChainCreateTerm(Option.Value2);
 	public static Expression ConstantD() => new LinkChainCreateTerm(Option.Value3);
 
-	public static Expression Empty2() => new EmptyCollectionTerm();
+	public static Expression Empty2() => new TransactCounterCreator();
 
 	public static Expression Triple(Expression a) => new RefNode((Expression)new ConstantTerm(a));
 	public static Expression Cube(Expression a) => new CubeNode(a);
@@ -710,7 +710,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Beta3(Expression z) => new WaitTimeDispatcher(z);
 
-	public static Expression Digamma(Expression z) => new DigammaNode(z);
+	public static Expression Digamma(Expression z) => new TotalHoldingTimeFunction(z);
 
 	public static Expression Sinh(Expression z) => new SinhNode(z);
 

@@ -122,85 +122,85 @@ namespace CodeDomAdapters
         protected override void OnCategoryChanging()
         {
             base.OnCategoryChanging();
-            scope.OnPointerPressed(this);
+            scope.AddRecord(this);
         }
 
         protected override void OnCategoryChanged()
         {
             base.OnCategoryChanged();
-            scope.OnPointerReleased(this);
+            scope.RemoveRecord(this);
         }
 
         protected override void OnStyleChanging()
         {
             base.OnStyleChanging();
-            scope.OnBlurred(this);
+            scope.AddRecordLink(this);
         }
 
         protected override void OnEnabledChanging()
         {
             base.OnEnabledChanging();
-            scope.OnTextChanged(this);
+            scope.RemoveRecordLink(this);
         }
 
         protected override void OnStyleChanged()
         {
             base.OnStyleChanged();
-            scope.OnStyleChanged(this);
+            scope.AddRecordSlot(this);
         }
 
         protected override void OnEnabledChanged()
         {
             base.OnEnabledChanged();
-            scope.OnVisibilityChanged(this);
+            scope.RemoveRecordSlot(this);
         }
 
         protected override void OnPriorityChanging()
         {
             base.OnPriorityChanging();
-            scope.OnCollapsed(this);
+            scope.AddRecordGroup(this);
         }
 
         protected override void OnPriorityChanged()
         {
             base.OnPriorityChanged();
-            scope.CreateReference(this);
+            scope.ReleaseRecord(this);
         }
 
         protected override void OnLinked()
         {
             base.OnLinked();
-            scope.OnShown(this);
+            scope.AddRecordItem(this);
         }
 
         protected override void OnKeyRefined()
         {
             base.OnKeyRefined();
-            scope.OnHidden(this);
+            scope.RemoveRecordItem(this);
         }
 
         protected override void OnKeyReleased()
         {
             base.OnKeyReleased();
-            scope.OnFocused(this);
+            scope.AddRecordEntry(this);
         }
 
         protected override void OnKeyCreated()
         {
             base.OnKeyCreated();
-            scope.OnResized(this);
+            scope.RemoveRecordEntry(this);
         }
 
         protected override void OnDirty()
         {
             base.OnDirty();
-            scope.OnEnabled(this);
+            scope.AddRecordNode(this);
         }
 
         protected override void OnKeyFinished()
         {
             base.OnKeyFinished();
-            scope.OnDisabled(this);
+            scope.RemoveRecordNode(this);
         }
 
         /// <summary>
@@ -209,43 +209,43 @@ namespace CodeDomAdapters
         protected override void OnValue(object args)
         {
             base.OnValue(args);
-            scope.OnKeyDown(this, args);
+            scope.AttachRecordValue(this, args);
         }
 
         protected override void RaiseValueCallback(object args)
         {
             base.RaiseValueCallback(args);
-            scope.OnKeyUp(this, args);
+            scope.DetachRecordValue(this, args);
         }
 
         protected override void OnValueChanging()
         {
             base.OnValueChanging();
-            scope.OnDragged(this);
+            scope.AddRecordFlag(this);
         }
 
         protected override void OnFrameChanging()
         {
             base.OnFrameChanging();
-            scope.OnDragStarted(this);
+            scope.RemoveRecordFlag(this);
         }
 
         protected override void OnFrameChanged()
         {
             base.OnFrameChanged();
-            scope.OnDragEnded(this);
+            scope.AddRecordMark(this);
         }
 
         protected override void OnValueChanged()
         {
             base.OnValueChanged();
-            scope.OnValueChanged(this);
+            scope.RemoveRecordMark(this);
         }
 
         protected override void OnClean()
         {
             base.OnClean();
-            scope.OnSelected(this);
+            scope.ClearRecordMark(this);
         }
 
         /// <summary>
@@ -255,85 +255,84 @@ namespace CodeDomAdapters
         protected override void OnInputAdded(DataUnit unit)
         {
             base.OnInputAdded(unit);
-            scope.OnScrolled(unit, this);
+            scope.LinkItemRecord(unit, this);
         }
 
         protected override void OnInputRemoved(DataUnit unit)
         {
             base.OnInputRemoved(unit);
-            scope.OnDragEntered(unit, this);
+            scope.UnlinkItemRecord(unit, this);
         }
 
         protected override void NotifyInput(DataUnit unit)
         {
             base.NotifyInput(unit);
-            scope.OnScrolled(this, unit);
+            scope.LinkRecordPair(this, unit);
         }
 
         protected override void NotifyOutput(DataUnit unit)
         {
             base.NotifyOutput(unit);
-            scope.OnDragEntered(this, unit);
+            scope.UnlinkRecordPair(this, unit);
         }
 
         protected override void OnOutputAdded(DataUnit unit)
         {
             base.OnOutputAdded(unit);
-            scope.OnDragOver(this, unit);
+            scope.AddRecordPair(this, unit);
         }
 
         protected override void OnOutputRemoved(DataUnit unit)
         {
             base.OnOutputRemoved(unit);
-            scope.OnDragLeft(this, unit);
+            scope.ChainRecordPair(this, unit);
         }
 
         protected override void OnParentAdded(DataUnit unit)
         {
             base.OnParentAdded(unit);
-            scope.OnDropped(this, unit);
+            scope.AddRecordPairGroup(this, unit);
         }
 
         protected override void OnParentRemoved(DataUnit unit)
         {
             base.OnParentRemoved(unit);
-            scope.OnFocusGained(this, unit);
+            scope.RemoveRecordPairGroup(this, unit);
         }
 
         protected override void OnActivationAdded(DataUnit unit)
         {
             base.OnActivationAdded(unit);
-            scope.OnFocusLost(this, unit);
+            scope.AddRecordPairItem(this, unit);
         }
 
         protected override void OnActivationRemoved(DataUnit unit)
         {
             base.OnActivationRemoved(unit);
-            scope.OnHovered(this, unit);
+            scope.RemoveRecordPairItem(this, unit);
         }
 
         protected override void OnActivating()
         {
             base.OnActivating();
-            scope.OnDeselected(this);
+            scope.ClearRecordEntry(this);
         }
 
         protected override void OnScheduled(IRunnable runnable)
         {
             base.OnScheduled(runnable);
-            scope.CreatePartial(this, runnable);
+            scope.NotifyRecord(this, runnable);
         }
 
         protected override void OnActivated()
         {
             base.OnActivated();
-            scope.OnUpdated(this);
+            scope.DiscardRecord(this);
         }
 
         protected override void MarkPersistent()
         {
             base.MarkPersistent();
-            scope.OnMarkedPersistent(this);
         }
 
         /// <summary>
@@ -341,7 +340,7 @@ namespace CodeDomAdapters
         /// </summary>
         public override void Start()
         {
-            scope.OnStarting(this);
+            scope.TrackForeground(this);
             base.Start();
         }
 
@@ -351,7 +350,7 @@ namespace CodeDomAdapters
         /// </summary>
         public override void Dispose()
         {
-            scope.OnDisposing(this);
+            scope.UntrackBackground(this);
             base.Dispose();
         }
 
@@ -361,13 +360,13 @@ namespace CodeDomAdapters
         protected override void RaiseInitialized()
         {
             base.RaiseInitialized();
-            scope.OnInitialized(this);
+            scope.AddRecordNodeItem(this);
         }
 
         protected override void RaiseDisposed()
         {
             base.RaiseDisposed();
-            scope.OnDisposed(this);
+            scope.RemoveRecordNodeItem(this);
         }
 
         /// <summary>
@@ -377,25 +376,25 @@ namespace CodeDomAdapters
         protected override void BeforeRefresh()
         {
             base.BeforeRefresh();
-            scope.OnLayoutChanged(this);
+            scope.BeginRecordBackground(this);
         }
 
         protected override void AfterRefresh()
         {
             base.AfterRefresh();
-            scope.OnReleased(this);
+            scope.EndRecordBackground(this);
         }
 
         protected override void OnPrepare()
         {
             base.OnPrepare();
-            scope.OnPointerMoved(this);
+            scope.BeginRecordForeground(this);
         }
 
         protected override void OnCommit()
         {
             base.OnCommit();
-            scope.OnCommitted(this);
+            scope.EndRecordForeground(this);
         }
     }
 }

@@ -6,6 +6,8 @@ using Model;
 
 namespace CodeDomAdapters
 {
+	using Domain = App.Expressions.Domain;
+
 	/// <summary>
 	/// A naming scope with entries keyed by simple names and child scopes keyed by name. Dotted
 	/// names such as "a.b.c" go down through child scopes "a" and "b" to entry "c".
@@ -411,7 +413,7 @@ namespace CodeDomAdapters
 			public string GetPath ()
 			{
 				if (parent != null) {
-					System.Text.StringBuilder b = parent.GetPathBuilder ();
+					System.Text.StringBuilder b = parent.BuildPath ();
 					if (b.Length > 0) {
 						b.Append ('.');
 					}

@@ -10,10 +10,10 @@ namespace CodeDomAdapters
     /// </summary>
     public abstract class TrackedSet : EventHost
     {
-        private ITermCollection openedView;
-        private ITermCollection closedView;
-        private ITermCollection startedView;
-        private ITermCollection stoppedView;
+        private ModelCollection openedView;
+        private ModelCollection closedView;
+        private ModelCollection startedView;
+        private ModelCollection stoppedView;
         private int startedCount;
         private int openedCount;
         private int totalCount;
@@ -28,14 +28,14 @@ namespace CodeDomAdapters
         /// Every filtered view enumerates this snapshot, so the views reflect the snapshot, not the
         /// counters.
         /// </summary>
-        public abstract ITermCollection GetSnapshot();
+        public abstract ModelCollection GetSnapshot();
 
         public virtual object Transform(object value)
         {
             return null;
         }
 
-        public ITermCollection GetOpenedView()
+        public ModelCollection GetOpenedView()
         {
             // Each view is created on first use and then reused; the views hold no copy of the
             // data.
@@ -46,7 +46,7 @@ namespace CodeDomAdapters
             return openedView;
         }
 
-        public ITermCollection GetClosedView()
+        public ModelCollection GetClosedView()
         {
             if (closedView == null)
             {
@@ -55,7 +55,7 @@ namespace CodeDomAdapters
             return closedView;
         }
 
-        public ITermCollection GetStartedView()
+        public ModelCollection GetStartedView()
         {
             if (startedView == null)
             {
@@ -64,7 +64,7 @@ namespace CodeDomAdapters
             return startedView;
         }
 
-        public ITermCollection GetStoppedView()
+        public ModelCollection GetStoppedView()
         {
             if (stoppedView == null)
             {
@@ -143,7 +143,7 @@ namespace CodeDomAdapters
             base.OnBooting(unit);
             // The member counts as started when the unit has a value at boot time.
             AddMember(DataUnit.HasValue(unit));
-            if (unit.GetContext().GetDirection() == Direction.Value1)
+            if (unit.GetContext().GetLevel() == Direction.Value1)
             {
                 IncrementDepth();
             }
@@ -153,7 +153,7 @@ namespace CodeDomAdapters
         {
             base.OnBooted(unit);
             RemoveMember(DataUnit.HasValue(unit));
-            if (unit.GetContext().GetDirection() == Direction.Value1)
+            if (unit.GetContext().GetLevel() == Direction.Value1)
             {
                 DecrementDepth();
             }
@@ -289,7 +289,7 @@ namespace CodeDomAdapters
             }
         }
 
-        private abstract class FilteredView : ITermCollection, ITermSequence, IEnumerable, ICollection
+        private abstract class FilteredView : ModelCollection, ITermSequence, IEnumerable, ICollection
         {
             protected readonly TrackedSet owner;
             protected readonly TermPredicate filter;

@@ -66,11 +66,11 @@ namespace ComputeNodes
 		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
 		{
 			// C is checked before j, so when both are true the binomial draw wins.
-			if (unit.GetContext().C())
+			if (unit.GetContext().IsTransactSpace())
 			{
 				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Derivative(unit);
 			}
-			if (unit.GetContext().j())
+			if (unit.GetContext().IsNestedTransactSubSpace())
 			{
 				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
 			}
@@ -78,11 +78,11 @@ namespace ComputeNodes
 		}
 		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
-			if (unit.GetContext().C())
+			if (unit.GetContext().IsTransactSpace())
 			{
 				return new global::ComputeNodes.BinomialTerm(this.first, this.second).Gradient(unit);
 			}
-			if (unit.GetContext().j())
+			if (unit.GetContext().IsNestedTransactSubSpace())
 			{
 				return new global::App.Evaluation.ErrorMessage("The binomial function can be used only on the top level of block computations");
 			}

@@ -184,9 +184,9 @@ namespace ComputeNodes
 					// In an indexed context the indexer wraps the element type. The indexed
 					// assignments pass the unwrapped type from GetFieldType to
 					// CreateAssignmentBlock instead.
-					if (this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.dataUnit.GetContext ().GetLayer () != null) 
 					{
-						newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+						newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 					}
 					
 					CodeMemberField varName = new CodeMemberField ();
@@ -214,9 +214,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -232,9 +232,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -250,9 +250,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -268,9 +268,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -286,9 +286,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -304,9 +304,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -322,9 +322,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -340,9 +340,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -358,9 +358,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -376,9 +376,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -394,9 +394,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -412,9 +412,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -430,9 +430,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -448,9 +448,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -466,9 +466,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -484,9 +484,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -502,9 +502,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -520,9 +520,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -538,9 +538,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -559,9 +559,9 @@ namespace ComputeNodes
 						// CreateAssignmentBlock, and the two must stay in step.
 						CodeTypeReference newType = expr.MapDeclaringType (this.GetFieldType (expr, req));
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -577,9 +577,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -609,7 +609,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -644,7 +644,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -665,7 +665,7 @@ namespace ComputeNodes
 						// element type. Its Expressions() are the index expressions, and they
 						// address one element on both sides of the assignment.
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+							this.dataUnit.GetContext ().GetLayer ().Declare (
 								expr,
 								this.GetFieldReference (
 									expr),
@@ -703,7 +703,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -722,7 +722,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -751,7 +751,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -766,7 +766,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -795,7 +795,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -810,7 +810,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -839,7 +839,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -854,7 +854,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -883,7 +883,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -898,7 +898,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -927,7 +927,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -942,7 +942,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -971,7 +971,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -986,7 +986,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1015,7 +1015,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1030,7 +1030,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1059,7 +1059,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1074,7 +1074,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1103,7 +1103,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1118,7 +1118,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1147,7 +1147,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1162,7 +1162,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1191,7 +1191,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1206,7 +1206,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1235,7 +1235,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1250,7 +1250,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1279,7 +1279,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1294,7 +1294,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1323,7 +1323,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1342,7 +1342,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1371,7 +1371,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1386,7 +1386,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1415,7 +1415,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1430,7 +1430,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1459,7 +1459,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1474,7 +1474,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1503,7 +1503,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1518,7 +1518,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1547,7 +1547,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1566,7 +1566,7 @@ namespace ComputeNodes
 							// The element type is mapped with MapDeclaringType here, matching the
 							// field that AddBackingField declares for Option30.
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1596,7 +1596,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1611,7 +1611,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1661,7 +1661,7 @@ namespace ComputeNodes
 					(depend == 0 ||
 						!debugU.IsOption5 ())) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1681,7 +1681,7 @@ namespace ComputeNodes
 						// Unlike AddTypedAssignment, the block comes from CreateIterationBlock and
 						// needs no field type.
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+							this.dataUnit.GetContext ().GetLayer ().DefineAll (
 								expr);
 						CodeExpression [] list = correctExpr.Expressions ();
 						CodeExpression varExpr = this.GetFieldReference (
@@ -1729,7 +1729,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1744,7 +1744,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1770,7 +1770,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1785,7 +1785,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1811,7 +1811,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1826,7 +1826,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1852,7 +1852,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1867,7 +1867,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1893,7 +1893,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1908,7 +1908,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1948,7 +1948,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1981,7 +1981,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1996,7 +1996,7 @@ namespace ComputeNodes
 					else 
 					{
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+							this.dataUnit.GetContext ().GetLayer ().DefineAll (
 								expr);
 						CodeExpression [] list = correctExpr.Expressions ();
 						CodeExpression varExpr = this.GetFieldReference (
@@ -2040,7 +2040,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2055,7 +2055,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2079,7 +2079,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2094,7 +2094,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2118,7 +2118,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2133,7 +2133,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2157,7 +2157,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2172,7 +2172,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2196,7 +2196,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2211,7 +2211,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2251,10 +2251,10 @@ namespace ComputeNodes
 			
 			if (debugU.IsOption2 ()) 
 			{
-				if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+				if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 				{
 					target.AddRange (
-						this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+						this.dataUnit.GetContext ().GetLayer ().Assign (
 							expr,
 							this.GetFieldReference (
 								expr)));
@@ -2269,10 +2269,10 @@ namespace ComputeNodes
 				if (debugU.IsOption13 () ||
 					debugU.IsOption14 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2281,10 +2281,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption15 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2293,10 +2293,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption16 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2305,10 +2305,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption17 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2317,10 +2317,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption18 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2329,10 +2329,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption19 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2341,10 +2341,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption20 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2353,10 +2353,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption21 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2365,10 +2365,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption22 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2377,10 +2377,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption23 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2389,10 +2389,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption24 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2401,10 +2401,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption25 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2413,10 +2413,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption33 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2425,10 +2425,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption12 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2437,10 +2437,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption26 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2449,10 +2449,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption27 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2461,10 +2461,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption28 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2473,10 +2473,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption29 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2485,10 +2485,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption32 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2497,10 +2497,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption30 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2509,10 +2509,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption31 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2556,7 +2556,7 @@ namespace ComputeNodes
 			CodeExpression thisExpr = new CodeFieldReferenceExpression (
 				new CodeThisReferenceExpression (),
 				"var" + this.dataUnit.GetId ().ToString ());
-			return this.dataUnit.GetContext ().GetIndexer ().CreateIndexedReference (expr, args, thisExpr);
+			return this.dataUnit.GetContext ().GetLayer ().CreateIndexedReference (expr, args, thisExpr);
 		}
 		
 		/// <summary>
@@ -3057,7 +3057,7 @@ namespace ComputeNodes
 		{
 			TypeMask debugLocalType = this.dataUnit.GetStyle ().Options ();
 			
-			if (this.dataUnit.GetContext ().GetIndexer () == null) 
+			if (this.dataUnit.GetContext ().GetLayer () == null) 
 			{
 				return debugLocalType;
 			}
@@ -3075,7 +3075,7 @@ namespace ComputeNodes
 		{
 			TypeMask debugLocalType = this.dataUnit.GetStyle ().Options ();
 			
-			if (this.dataUnit.GetContext ().GetIndexer () != null) 
+			if (this.dataUnit.GetContext ().GetLayer () != null) 
 			{
 				return debugLocalType;
 			}
@@ -3159,7 +3159,7 @@ namespace ComputeNodes
 			private bool HasArguments ()	
 			{
 				return this.arguments != null &&
-					this.outer.dataUnit.GetContext ().GetIndexer () != null;
+					this.outer.dataUnit.GetContext ().GetLayer () != null;
 			}
 			
 			

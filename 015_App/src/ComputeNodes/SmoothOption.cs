@@ -284,7 +284,7 @@ namespace ComputeNodes {
 				// Index arguments are used only when they are given and the declaring unit's
 				// context has an initial unit; otherwise the unindexed expressions are produced
 				// even if arguments were passed.
-				return (this.Arguments != null) && (Owner.Value.GetContext().GetInitialUnit() != null);
+				return (this.Arguments != null) && (Owner.Value.GetContext().GetLayer() != null);
 			}
 
 			/// <summary>

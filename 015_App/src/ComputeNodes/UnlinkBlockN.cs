@@ -107,12 +107,12 @@ namespace ComputeNodes
 		{
 			// Descriptors use the lenient inference, while references use the strict one and can
 			// throw.
-			return new Marker (this.TryInferMask (this.linkChain.GetStyle ().GetTypeMask (), this.n.GetStyle ().GetTypeMask ()));
+			return new Marker (this.TryInferMask (this.linkChain.GetStyle ().Options (), this.n.GetStyle ().Options ()));
 		}
 
 		public override Marker ToReference ()
 		{
-			return new Marker (this.InferMask (this.linkChain.GetStyle ().GetTypeMask (), this.n.GetStyle ().GetTypeMask ()));
+			return new Marker (this.InferMask (this.linkChain.GetStyle ().Options (), this.n.GetStyle ().Options ()));
 		}
 
 		/// <summary>

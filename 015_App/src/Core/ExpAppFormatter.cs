@@ -5,6 +5,8 @@ using App.Expressions;
 
 namespace Core
 {
+    using Domain = App.Expressions.Domain;
+
     /// <summary>
     /// Represents a localized message container.
     /// </summary>

@@ -41,14 +41,14 @@ namespace Core
                     }
                     else
                     {
-                        throw new ErrorBase(item.Span, "A variable name is expected: " + item?.ToString());
+                        throw new ErrorBase(item.Span(), "A variable name is expected: " + item?.ToString());
                     }
                 }
                 return names;
             }
 
             // Reached for any other index node, such as a literal or an expression.
-            throw new ErrorBase(index.Span, "An index name is expected");
+            throw new ErrorBase(index.Span(), "An index name is expected");
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Core2;
 
 namespace Core
 {
+	using Domain = App.Expressions.Domain;
     public class NodeTraversal
     {
         public static void AttachAll(Domain E)
@@ -12,35 +13,35 @@ namespace Core
             ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
             // ContainsKeyMaybe can return null; if any of the five names is absent, the matching
             // InitEnvironment call below throws a NullReferenceException.
-            DataUnit initVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.ThirdString);
-            DataUnit initConstVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FirstString);
-            DataUnit specsVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SecondString);
-            DataUnit runVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FourthString);
-            DataUnit finalVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SeventhString);
+            DataUnit initVar = P.Children().Item(Core2.ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.Children().Item(Core2.ResourceStrings.FirstString);
+            DataUnit specsVar = P.Children().Item(Core2.ResourceStrings.SecondString);
+            DataUnit runVar = P.Children().Item(Core2.ResourceStrings.FourthString);
+            DataUnit finalVar = P.Children().Item(Core2.ResourceStrings.SeventhString);
             // The five units are initialised in this fixed order; DetachAll frees them in the same
             // order, not the reverse.
-            initVar.GetActivations().InitEnvironment(E);
-            initConstVar.GetActivations().InitEnvironment(E);
-            specsVar.GetActivations().InitEnvironment(E);
-            runVar.GetActivations().InitEnvironment(E);
-            finalVar.GetActivations().InitEnvironment(E);
+            initVar.GetActivations().Insert(E);
+            initConstVar.GetActivations().Insert(E);
+            specsVar.GetActivations().Insert(E);
+            runVar.GetActivations().Insert(E);
+            finalVar.GetActivations().Insert(E);
         }
 
         public static void DetachAll(Domain E)
         {
             ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
-            DataUnit initVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.ThirdString);
-            DataUnit initConstVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FirstString);
-            DataUnit specsVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SecondString);
-            DataUnit runVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.FourthString);
-            DataUnit finalVar = P.LocalVars().ContainsKeyMaybe(ResourceStrings.SeventhString);
+            DataUnit initVar = P.Children().Item(Core2.ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.Children().Item(Core2.ResourceStrings.FirstString);
+            DataUnit specsVar = P.Children().Item(Core2.ResourceStrings.SecondString);
+            DataUnit runVar = P.Children().Item(Core2.ResourceStrings.FourthString);
+            DataUnit finalVar = P.Children().Item(Core2.ResourceStrings.SeventhString);
             // Mirrors AttachAll: every environment initialised there is freed here for the same
             // domain.
-            initVar.GetActivations().FreeEnvironment(E);
-            initConstVar.GetActivations().FreeEnvironment(E);
-            specsVar.GetActivations().FreeEnvironment(E);
-            runVar.GetActivations().FreeEnvironment(E);
-            finalVar.GetActivations().FreeEnvironment(E);
+            initVar.GetActivations().RemoveAt(E);
+            initConstVar.GetActivations().RemoveAt(E);
+            specsVar.GetActivations().RemoveAt(E);
+            runVar.GetActivations().RemoveAt(E);
+            finalVar.GetActivations().RemoveAt(E);
         }
 
         // Retrieve a unit by the specified name
@@ -50,7 +51,7 @@ namespace Core
             // The name is always looked up in the outermost opened domain, never in m's own
             // variables.
             Domain outerEnv = m.Owner().GetOpenedView();
-            DataUnit v = outerEnv.GetClosedView().LocalVars().ContainsKeyMaybe(name);
+            DataUnit v = outerEnv.GetClosedView().Children().ContainsKeyMaybe(name);
             // When m is itself that outer domain the stored unit is returned unchanged, with no
             // translation.
             if (ReferenceEquals(outerEnv, m))
@@ -61,7 +62,7 @@ namespace Core
             {
                 // For a nested domain the unit found outside is mapped into m through its
                 // activations.
-                return v.GetActivations().Translate(m);
+                return v.GetActivations().Lookup(m);
             }
             else
             {
@@ -73,27 +74,27 @@ namespace Core
         {
             // Each accessor below resolves one fixed resource name through FindNamed, so each
             // returns null when that name is not defined.
-            return FindNamed(m, ResourceStrings.ThirdString);
+            return FindNamed(m, Core2.ResourceStrings.ThirdString);
         }
 
         public static DataUnit GetParent(Domain m)
         {
-            return FindNamed(m, ResourceStrings.FirstString);
+            return FindNamed(m, Core2.ResourceStrings.FirstString);
         }
 
         public static DataUnit GetChild(Domain m)
         {
-            return FindNamed(m, ResourceStrings.SecondString);
+            return FindNamed(m, Core2.ResourceStrings.SecondString);
         }
 
         public static DataUnit GetSibling(Domain m)
         {
-            return FindNamed(m, ResourceStrings.FourthString);
+            return FindNamed(m, Core2.ResourceStrings.FourthString);
         }
 
         public static DataUnit GetLeaf(Domain m)
         {
-            return FindNamed(m, ResourceStrings.SeventhString);
+            return FindNamed(m, Core2.ResourceStrings.SeventhString);
         }
     }
 }

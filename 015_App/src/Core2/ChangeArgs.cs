@@ -147,7 +147,7 @@ namespace Core2 {
 		/// Returns the partial definition according to the specified context.
 		/// </summary>
 		public virtual global::CodeDomAdapters.ChangeNotice CreateReference(DataUnit unit) {
-			return new global::Models.ExtendedNode(this, unit.Name);
+			return new global::Models.ExtendedNode(this, unit.Name());
 		}
 		/// <summary>
 		/// Returns the default partial definition for the specified context.
@@ -157,6 +157,13 @@ namespace Core2 {
 			// The node is built on the closed view of the domain passed in, not on this
 			// definition's model.
 			return new global::Models.BasicNode(domain.GetClosedView(), "(partial-" + unit.GetId().ToString() + ")");
+		}
+		/// <summary>
+		/// Returns the unit whose inputs the units of this definition take, or null when they
+		/// have their own.
+		/// </summary>
+		public virtual DataUnit GetSource() {
+			return null;
 		}
 		protected virtual global::Core.Mode2 DefaultMode() {
 			return global::Core.Mode2.Value1;
@@ -202,7 +209,7 @@ namespace Core2 {
 		public virtual bool IsCollapsed() {
 			return false;
 		}
-		public virtual bool IsPinned() {
+		public virtual bool IsTransactSpace() {
 			return false;
 		}
 		public virtual bool IsLocked() {
@@ -212,19 +219,19 @@ namespace Core2 {
 		/// A definition that is pinned itself reports false even when an ancestor is pinned. The
 		/// result is true only when the pin comes from an enclosing definition alone.
 		/// </summary>
-		public bool HasPinnedAncestor() {
-			if (IsPinned()) {
+		public bool IsNestedTransactSubSpace() {
+			if (IsTransactSpace()) {
 				return false;
 			}
 			for (ChangeArgs definition = parent; definition != null; definition = definition.GetParent()) {
-				if (definition.IsPinned()) {
+				if (definition.IsTransactSpace()) {
 					return true;
 				}
 			}
 			return false;
 		}
 		/// <summary>
-		/// Same rule as HasPinnedAncestor. This returns false when this definition is locked
+		/// Same rule as IsNestedTransactSubSpace. This returns false when this definition is locked
 		/// itself, and true only for a lock held by an enclosing definition.
 		/// </summary>
 		public bool HasLockedAncestor() {
@@ -1155,8 +1162,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void RaiseShown() {
-				base.RaiseShown();
+			protected override void OnFrameChanged() {
+				base.OnFrameChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnShown(this);
 				}
@@ -1164,8 +1171,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void RaiseHidden() {
-				base.RaiseHidden();
+			protected override void OnValueChanged() {
+				base.OnValueChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnHidden(this);
 				}
@@ -1173,7 +1180,7 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void Start() {
+			public override void Start() {
 				base.Start();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocused(this);
@@ -1182,7 +1189,7 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void Dispose() {
+			public override void Dispose() {
 				base.Dispose();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnBlurred(this);
@@ -1191,8 +1198,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseAdded() {
-				base.RaiseAdded();
+			protected override void OnCategoryChanging() {
+				base.OnCategoryChanging();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnResized(this);
 				}
@@ -1200,8 +1207,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseRemoved() {
-				base.RaiseRemoved();
+			protected override void OnCategoryChanged() {
+				base.OnCategoryChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnEnabled(this);
 				}
@@ -1209,8 +1216,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseLinked() {
-				base.RaiseLinked();
+			protected override void OnStyleChanging() {
+				base.OnStyleChanging();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDisabled(this);
 				}
@@ -1218,8 +1225,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseUnlinked() {
-				base.RaiseUnlinked();
+			protected override void OnEnabledChanging() {
+				base.OnEnabledChanging();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragged(this);
 				}
@@ -1227,8 +1234,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the specified point of time, for the basic definition and also for all non-hereditable definition.
 			/// </summary>
-			protected override void RaiseBound() {
-				base.RaiseBound();
+			protected override void OnStyleChanged() {
+				base.OnStyleChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnTextChanged(this);
 				}
@@ -1236,8 +1243,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseUnbound() {
-				base.RaiseUnbound();
+			protected override void OnEnabledChanged() {
+				base.OnEnabledChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnLayoutChanged(this);
 				}
@@ -1245,8 +1252,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseConnected() {
-				base.RaiseConnected();
+			protected override void OnPriorityChanging() {
+				base.OnPriorityChanging();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnStyleChanged(this);
 				}
@@ -1254,8 +1261,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDisconnected() {
-				base.RaiseDisconnected();
+			protected override void OnPriorityChanged() {
+				base.OnPriorityChanged();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnVisibilityChanged(this);
 				}
@@ -1263,8 +1270,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseCollapsed() {
-				base.RaiseCollapsed();
+			protected override void OnActivating() {
+				base.OnActivating();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnCollapsed(this);
 				}
@@ -1272,8 +1279,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseAttached() {
-				base.RaiseAttached();
+			protected override void OnLinked() {
+				base.OnLinked();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragStarted(this);
 				}
@@ -1281,8 +1288,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseDetached() {
-				base.RaiseDetached();
+			protected override void OnKeyRefined() {
+				base.OnKeyRefined();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragEnded(this);
 				}
@@ -1290,8 +1297,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseEntered() {
-				base.RaiseEntered();
+			protected override void OnKeyReleased() {
+				base.OnKeyReleased();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnValueChanged(this);
 				}
@@ -1299,8 +1306,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseExited() {
-				base.RaiseExited();
+			protected override void OnKeyCreated() {
+				base.OnKeyCreated();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnSelected(this);
 				}
@@ -1318,8 +1325,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseExpanded() {
-				base.RaiseExpanded();
+			protected override void OnKeyFinished() {
+				base.OnKeyFinished();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnExpanded(this);
 				}
@@ -1327,8 +1334,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseItemAdded(object value) {
-				base.RaiseItemAdded(value);
+			protected override void OnValue(object value) {
+				base.OnValue(value);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnKeyDown(this, value);
 				}
@@ -1336,8 +1343,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseItemRemoved(object value) {
-				base.RaiseItemRemoved(value);
+			protected override void RaiseValueCallback(object value) {
+				base.RaiseValueCallback(value);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnKeyUp(this, value);
 				}
@@ -1345,8 +1352,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseChildAdded(DataUnit unit) {
-				base.RaiseChildAdded(unit);
+			protected override void OnInputAdded(DataUnit unit) {
+				base.OnInputAdded(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					// Here the other unit comes first and this item second, as it does for
 					// drag-enter. From drag-leave onward, handlers receive this item first.
@@ -1356,8 +1363,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseChildRemoved(DataUnit unit) {
-				base.RaiseChildRemoved(unit);
+			protected override void OnInputRemoved(DataUnit unit) {
+				base.OnInputRemoved(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnDragEntered(unit, this);
 				}
@@ -1384,8 +1391,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyLinked(DataUnit unit) {
-				base.NotifyLinked(unit);
+			protected override void OnOutputAdded(DataUnit unit) {
+				base.OnOutputAdded(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocusGained(this, unit);
 				}
@@ -1393,8 +1400,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyUnlinked(DataUnit unit) {
-				base.NotifyUnlinked(unit);
+			protected override void OnOutputRemoved(DataUnit unit) {
+				base.OnOutputRemoved(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnFocusLost(this, unit);
 				}
@@ -1402,8 +1409,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyBound(DataUnit unit) {
-				base.NotifyBound(unit);
+			protected override void OnParentAdded(DataUnit unit) {
+				base.OnParentAdded(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnHovered(this, unit);
 				}
@@ -1411,8 +1418,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyUnbound(DataUnit unit) {
-				base.NotifyUnbound(unit);
+			protected override void OnParentRemoved(DataUnit unit) {
+				base.OnParentRemoved(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnWheel(this, unit);
 				}
@@ -1420,8 +1427,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyConnected(DataUnit unit) {
-				base.NotifyConnected(unit);
+			protected override void OnActivationAdded(DataUnit unit) {
+				base.OnActivationAdded(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnTap(this, unit);
 				}
@@ -1429,8 +1436,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void NotifyDisconnected(DataUnit unit) {
-				base.NotifyDisconnected(unit);
+			protected override void OnActivationRemoved(DataUnit unit) {
+				base.OnActivationRemoved(unit);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnResize(this, unit);
 				}
@@ -1447,8 +1454,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the current definition.
 			/// </summary>
-			protected override void RaiseRunnableAdded(IRunnable runnable) {
-				base.RaiseRunnableAdded(runnable);
+			protected override void OnScheduled(IRunnable runnable) {
+				base.OnScheduled(runnable);
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					// This forwards through CreatePartial, which raises the key that
 					// AddResizeHandler registers on.
@@ -1458,8 +1465,8 @@ namespace Core2 {
 			/// <summary>
 			/// Raises the event for the basic definition and also for all non-hereditable definitions.
 			/// </summary>
-			protected override void RaiseOpened() {
-				base.RaiseOpened();
+			protected override void OnValueChanging() {
+				base.OnValueChanging();
 				for (ChangeArgs definition = context; definition != null; definition = definition.parent) {
 					definition.OnPointerMoved(this);
 				}

@@ -16,6 +16,8 @@ using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Core2;
 
+using Domain = App.Expressions.Domain;
+
 /// <summary>Represents a unit of the model graph connected to its inputs, outputs, children and activations.</summary>
 public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparable<DataUnit>
 {
@@ -37,9 +39,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// All value, enabled and priority changes are wrapped in scope.BeginUpdate/EndUpdate pairs, so
     /// nested changes are grouped into one update.
     /// </summary>
-    protected UpdateScope scope;
+    protected ModelingSystem scope;
     protected Domain unitKey;
-    protected ExperimentSpace context;
+    protected ChangeArgs context;
     private CodeGenerator value;
     private CodeGenerator initialValue;
     private DynamicValue frame;
@@ -118,19 +120,19 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     #region Properties
 
     /// <summary>Get the name of the unit.</summary>
-    public abstract string Name { get; }
+    public abstract string Name();
 
     /// <summary>Build the text representation of the unit.</summary>
     public abstract StringBuilder ToText();
 
     /// <summary>Create a new unit within the specified context.</summary>
-    protected DataUnit(ExperimentSpace context)
+    protected DataUnit(ChangeArgs context)
     {
         // Post-increment, so the first unit gets id 1 and 0 is never used.
         id = nextId++;
         properties = null;
         scope = context.GetScope();
-        unitKey = context.GetDomain();
+        unitKey = context.GetRoot();
         this.context = context;
         value = null;
         initialValue = null;
@@ -250,12 +252,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         return null;
     }
 
-    public UpdateScope GetScope()
+    public ModelingSystem GetScope()
     {
         return scope;
     }
 
-    public ExperimentSpace GetContext()
+    public ChangeArgs GetContext()
     {
         return context;
     }
@@ -415,7 +417,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         if ((object)initialValue != (object)source)
         {
-            scope.BeginUpdate();
+            scope.DecrementDepth();
             // Three flags are taken up front. Clearing drops everything. With a context source,
             // inputs come from that source and no frame is built. Without one, a frame is built
             // and no inputs are added.
@@ -493,7 +495,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 // after every value change.
                 activations.RefreshValues();
             }
-            scope.EndUpdate();
+            scope.MarkClosed();
         }
     }
 
@@ -558,7 +560,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         if (enabled != newEnabled)
         {
-            scope.BeginUpdate();
+            scope.DecrementDepth();
             // A unit without an init companion only toggles itself.
             if (initUnit == null)
             {
@@ -593,7 +595,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     initUnit.Refresh();
                 }
             }
-            scope.EndUpdate();
+            scope.MarkClosed();
         }
     }
 
@@ -610,11 +612,11 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         // SortOutputStep and the other step methods.
         if (priority != newPriority)
         {
-            scope.BeginUpdate();
+            scope.DecrementDepth();
             this.OnPriorityChanging();
             priority = newPriority;
             this.OnPriorityChanged();
-            scope.EndUpdate();
+            scope.MarkClosed();
         }
     }
 
@@ -651,14 +653,14 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         // The companion is created once. Later calls return the cached unit.
         if (initUnit == null)
         {
-            scope.BeginUpdate();
+            scope.DecrementDepth();
             // Creates, binds and syncs init companions for this unit and for every related unit in
             // the same domain. See Prepare.
             Prepare();
             // Priority stays raised while EndUpdate runs. The traversals see a nonzero priority
             // and skip this unit during the flush. The value is restored afterwards.
             priority++;
-            scope.EndUpdate();
+            scope.MarkClosed();
             priority--;
         }
         return initUnit;
@@ -680,7 +682,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     protected virtual DataUnit CreateInitUnit(Domain key)
     {
-        return context.CreateNotice(this, key).Value().WithLabel("(value)");
+        return context.CreateDefaultPartial(this, key).Value().Lookup("(value)");
     }
 
     private Marker ComputeStyle()
@@ -2242,8 +2244,8 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     private void CreateInit()
     {
-        ChangeNotice notice = context.CreateInitNotice(this);
-        initUnit = notice.Value().WithLabel("(init)");
+        ChangeNotice notice = context.CreateReference(this);
+        initUnit = notice.Value().Lookup("(init)");
         // Self-reference marks the companion as an init unit. IsInitUnit and the SetValue guard
         // rely on this.
         initUnit.initUnit = initUnit;
@@ -2759,7 +2761,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     currentLink.Checked = false;
                     link.Checked = false;
                 }
-                else if (currentKey.IsSupersededBy(source.committedKey))
+                else if (currentKey.IsBefore(source.committedKey))
                 {
                     DemoteCurrent();
                     currentKey = source.committedKey;
@@ -2862,7 +2864,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 target.currentLink.Checked = false;
                 link.Checked = false;
             }
-            else if (target.currentKey.IsSupersededBy(source.committedKey))
+            else if (target.currentKey.IsBefore(source.committedKey))
             {
                 target.DemoteCurrent();
                 target.currentKey = source.committedKey;
@@ -2893,7 +2895,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 {
                     target.RecomputeCurrent();
                 }
-                else if (target.currentKey.IsSupersededBy(source.committedKey))
+                else if (target.currentKey.IsBefore(source.committedKey))
                 {
                     // A sole holder only swaps the key. The link is already the current one.
                     if (link.Checked)
@@ -2925,7 +2927,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 target.RecomputeCurrent();
             }
-            else if (!target.currentKey.Accepts(source.committedKey))
+            else if (!target.currentKey.IsAfter(source.committedKey))
             {
                 target.RecomputeCurrent();
             }
@@ -2978,11 +2980,11 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                             target.OnKeyReleased();
                             target.DropCurrentLink();
                         }
-                        else if (target.currentKey.Accepts(target))
+                        else if (target.currentKey.IsCompatibleAfter(target))
                         {
                             target.OnKeyRefined();
                         }
-                        else if (target.currentKey.IsSupersededBy(target))
+                        else if (target.currentKey.IsCompatibleBefore(target))
                         {
                             target.OnKeyReleased();
                             target.DemoteCurrent();
@@ -3012,12 +3014,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                             target.ReleaseKey(target.committedKey);
                             target.DropCurrentLink();
                         }
-                        else if (target.currentKey.Accepts(target))
+                        else if (target.currentKey.IsCompatibleAfter(target))
                         {
                             target.ReleaseKey(target.committedKey);
                             target.OnLinked();
                         }
-                        else if (target.currentKey.IsSupersededBy(target))
+                        else if (target.currentKey.IsCompatibleBefore(target))
                         {
                             target.ReleaseKey(target.committedKey);
                             target.DemoteCurrent();
@@ -3042,11 +3044,11 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     {
                         target.DropCurrentLink();
                     }
-                    else if (target.currentKey.Accepts(target))
+                    else if (target.currentKey.IsCompatibleAfter(target))
                     {
                         target.OnLinked();
                     }
-                    else if (target.currentKey.IsSupersededBy(target))
+                    else if (target.currentKey.IsCompatibleBefore(target))
                     {
                         target.DemoteCurrent();
                         target.currentKey = target.AcquireKey();
@@ -3368,7 +3370,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     }
 
     /// <summary>Represents the set of child units.</summary>
-    private class ChildSet : IMutableSet, IUnitCollection, ITermSequence, IEnumerable, ICollection
+    private class ChildSet : IMutableSet, ITermSequence, IEnumerable, ICollection
     {
         private DataUnit owner;
 
@@ -3571,12 +3573,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return !((object)(current = current.Next) == (object)head);
         }
 
-        public DataUnit Current
+        public DataUnit Current()
         {
-            get
-            {
-                return current.Child;
-            }
+            return current.Child;
         }
 
         object IEnumerator.Current
@@ -3606,7 +3605,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     }
 
     /// <summary>Represents the set of units connected to the input of the owner.</summary>
-    private class InputSet : IMutableSet, IUnitCollection, ITermSequence, IEnumerable, ICollection
+    private class InputSet : IMutableSet, ITermSequence, IEnumerable, ICollection
     {
         private DataUnit owner;
 
@@ -3643,7 +3642,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         /// Each unit goes through Add, so duplicates are skipped and the lock is checked per
         /// element. A null collection adds nothing.
         /// </summary>
-        public void AddRange(IUnitCollection units)
+        public void AddRange(ITermSequence units)
         {
             if (units != null)
             {
@@ -3652,7 +3651,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 {
                     while (enumerator.MoveNext())
                     {
-                        DataUnit unit = enumerator.Current;
+                        DataUnit unit = enumerator.Current();
                         this.Add(unit);
                     }
                 }
@@ -3806,7 +3805,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     }
 
     /// <summary>Represents the set of units connected to the output of the owner.</summary>
-    private class OutputSet : IMutableSet, IUnitCollection, ITermSequence, IEnumerable, ICollection
+    private class OutputSet : IMutableSet, ITermSequence, IEnumerable, ICollection
     {
         private DataUnit owner;
 
@@ -3990,12 +3989,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return !((object)current == (object)head);
         }
 
-        public DataUnit Current
+        public DataUnit Current()
         {
-            get
-            {
-                return current.Source;
-            }
+            return current.Source;
         }
 
         object IEnumerator.Current
@@ -4029,12 +4025,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return !((object)current == (object)head);
         }
 
-        public DataUnit Current
+        public DataUnit Current()
         {
-            get
-            {
-                return current.Target;
-            }
+            return current.Target;
         }
 
         object IEnumerator.Current
@@ -4153,12 +4146,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return false;
         }
 
-        public DataUnit Current
+        public DataUnit Current()
         {
-            get
-            {
-                return current;
-            }
+            return current;
         }
 
         object IEnumerator.Current
@@ -4198,7 +4188,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     }
 
     /// <summary>Represents the activated units of the owner, keyed by their domains.</summary>
-    private class ActivationSet : IKeyedCollection, IUnitCollection, ITermSequence, IEnumerable, ICollection
+    private class ActivationSet : IKeyedCollection, ITermSequence, IEnumerable, ICollection
     {
         private DataUnit owner;
 
@@ -4362,17 +4352,15 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return link.Unit;
         }
 
-        public DataUnit this[Domain key]
+        [System.Runtime.CompilerServices.SpecialName]
+        public DataUnit Item(Domain key)
         {
-            get
+            ActivationLink link = this.Find(key);
+            if (link == null)
             {
-                ActivationLink link = this.Find(key);
-                if (link == null)
-                {
-                    return null;
-                }
-                return link.Unit;
+                return null;
             }
+            return link.Unit;
         }
 
         public bool ContainsKey(Domain key)
@@ -4537,7 +4525,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (link.State != ActivationState.Idle)
             {
-                owner.scope.BeginUpdate();
+                owner.scope.DecrementDepth();
                 switch (link.State)
                 {
                     case ActivationState.Pending:
@@ -4559,7 +4547,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         break;
                 }
                 owner.OnActivationDeactivated(link.Unit);
-                owner.scope.EndUpdate();
+                owner.scope.MarkClosed();
             }
         }
 
@@ -4572,7 +4560,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (link.State != ActivationState.Pending)
             {
-                owner.scope.BeginUpdate();
+                owner.scope.DecrementDepth();
                 switch (link.State)
                 {
                     case ActivationState.Idle:
@@ -4589,7 +4577,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         break;
                 }
                 owner.OnActivationPending(link.Unit);
-                owner.scope.EndUpdate();
+                owner.scope.MarkClosed();
             }
         }
 
@@ -4601,7 +4589,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (link.State != ActivationState.Active)
             {
-                owner.scope.BeginUpdate();
+                owner.scope.DecrementDepth();
                 switch (link.State)
                 {
                     case ActivationState.Idle:
@@ -4623,7 +4611,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         break;
                 }
                 owner.OnActivationActivated(link.Unit);
-                owner.scope.EndUpdate();
+                owner.scope.MarkClosed();
             }
         }
 
@@ -4635,7 +4623,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (link.State != ActivationState.Deferred)
             {
-                owner.scope.BeginUpdate();
+                owner.scope.DecrementDepth();
                 switch (link.State)
                 {
                     case ActivationState.Idle:
@@ -4652,7 +4640,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         break;
                 }
                 owner.OnActivationDeferred(link.Unit);
-                owner.scope.EndUpdate();
+                owner.scope.MarkClosed();
             }
         }
 
@@ -4759,12 +4747,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return !((object)(current = current.Next) == (object)head);
         }
 
-        public DataUnit Current
+        public DataUnit Current()
         {
-            get
-            {
-                return current.Unit;
-            }
+            return current.Unit;
         }
 
         object IEnumerator.Current

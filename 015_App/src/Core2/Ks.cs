@@ -21,7 +21,7 @@ namespace Core2
 		[SpecialName] int Depth();
 		[SpecialName] int Rank();
 		[SpecialName] global::Core2.DataUnit Current();
-		[SpecialName] global::CodeDomAdapters.o Owner();
+		[SpecialName] global::CodeDomAdapters.ModelCollection Owner();
 		/// <summary>
 		/// The index argument picks which element or position to render; the interface leaves its
 		/// range to implementers.
@@ -144,8 +144,8 @@ namespace Core2
 		Value4 = 4,
 	}
 	public delegate void BlockVisitor(object sender, global::Core2.ChangeArgs args, global::Core2.IRunnable runnable);
-	public delegate void KeyHandler(object sender, global::App.Expressions.GraphEvents events);
-	public delegate void KeyedVisitor(object sender, global::App.Expressions.GraphEvents events, global::Core2.IRunnable runnable);
+	public delegate void KeyHandler(object sender, global::App.Expressions.ModelingSystem events);
+	public delegate void KeyedVisitor(object sender, global::App.Expressions.ModelingSystem events, global::Core2.IRunnable runnable);
 	/// <summary>
 	/// A minimal sequence of terms that exposes only the typed enumerator.
 	/// </summary>

@@ -8,6 +8,8 @@ using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Core2;
 
+
+using Domain = App.Expressions.Domain;
 public class ResolutionReport {
 
     public static void WriteGraphReport(TrackedSet resolver)
@@ -80,16 +82,16 @@ public class ResolutionReport {
                     w.WriteLine();
                     w.WriteLine("    step {0}{1}. set {2}{3} = {4}",
                         j++,
-                        Mark(item.GetUnit()),
-                        GetStatus(item.GetUnit()),
-                        item.GetUnit(),
-                        item.GetUnit().GetValue());
+                        Mark(item.Root()),
+                        GetStatus(item.Root()),
+                        item.Root(),
+                        item.Root().GetValue());
 
                     // GetUnits includes the component's own unit, which has already been printed
                     // as the set step. It is skipped here so it is not numbered twice.
-                    foreach (var item2 in item.GetUnits())
+                    foreach (var item2 in item.Owner())
                     {
-                        if (item2 != item.GetUnit())
+                        if (item2 != item.Root())
                         {
                             w.WriteLine("    step {0}{1}. calculate {2}{3} = {4}",
                                 j++,
@@ -120,13 +122,13 @@ public class ResolutionReport {
                     w.WriteLine();
                     w.WriteLine("    step {0}{1}. iterate {2}{3}",
                                 j++,
-                                Mark(item.GetUnit()),
-                                GetStatus(item.GetUnit()),
-                                item.GetUnit());
+                                Mark(item.Root()),
+                                GetStatus(item.Root()),
+                                item.Root());
 
-                    foreach (var item2 in item.GetUnits())
+                    foreach (var item2 in item.Owner())
                     {
-                        if (item2 != item.GetUnit())
+                        if (item2 != item.Root())
                         {
                             w.WriteLine("    step {0}{1}. calculate {2}{3} = {4}",
                                 j++,
@@ -155,13 +157,13 @@ public class ResolutionReport {
                     w.WriteLine();
                     w.WriteLine("    step {0}{1}. iterate {2}{3}",
                         j++,
-                        Mark(item.GetUnit()),
-                        GetStatus(item.GetUnit()),
-                        item.GetUnit());
+                        Mark(item.Root()),
+                        GetStatus(item.Root()),
+                        item.Root());
 
-                    foreach (var item2 in item.GetUnits())
+                    foreach (var item2 in item.Owner())
                     {
-                        if (item2 != item.GetUnit())
+                        if (item2 != item.Root())
                         {
                             w.WriteLine("    step {0}{1}. calculate {2}{3} = {4}",
                                 j++,
@@ -281,10 +283,10 @@ public class ResolutionReport {
 
         // A null position prints as an empty string, because the null-conditional ToString yields
         // null and concatenation treats null as empty.
-        if (unit.GetContext().GetIndex() != null)
+        if (unit.GetContext().GetLayer() != null)
         {
             w.WriteLine();
-            w.Write("      that has index at " + unit.GetContext().GetIndex().GetPosition()?.ToString());
+            w.Write("      that has index at " + unit.GetContext().GetLayer().GetPosition()?.ToString());
         }
 
         w.WriteLine();
@@ -390,7 +392,7 @@ public class ResolutionReport {
 
 /// <summary>
 /// Writes resolver events to the console, one "[log]" line per event. Nothing is written until
-/// RegisterLogging attaches the handlers to a GraphEvents instance.
+/// RegisterLogging attaches the handlers to a global::App.Expressions.ModelingSystem instance.
 /// </summary>
 public class GraphLogger
 {
@@ -405,7 +407,7 @@ public class GraphLogger
     /// UnregisterLogging therefore build equal delegates and detach what was attached here. A
     /// handler added here without its matching Remove stays attached.
     /// </summary>
-    public static void RegisterLogging(GraphEvents events)
+    public static void RegisterLogging(global::App.Expressions.ModelingSystem events)
     {
         events.AddGarbageCollectingHandler(OnGarbageCollecting);
         events.AddGarbageCollectedHandler(OnGarbageCollected);
@@ -468,7 +470,7 @@ public class GraphLogger
     /// <summary>
     /// Must mirror RegisterLogging handler for handler, with the same method for each event.
     /// </summary>
-    public static void UnregisterLogging(GraphEvents events)
+    public static void UnregisterLogging(global::App.Expressions.ModelingSystem events)
     {
         events.RemoveGarbageCollectingHandler(OnGarbageCollecting);
         events.RemoveGarbageCollectedHandler(OnGarbageCollected);
@@ -527,47 +529,47 @@ public class GraphLogger
         events.RemoveBranchRemovedHandler(OnBranchRemoved);
     }
 
-    private static void OnGarbageCollecting(object o, GraphEvents e)
+    private static void OnGarbageCollecting(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] starting the garbage collection (GC)...");
     }
 
-    private static void OnGarbageCollected(object o, GraphEvents e)
+    private static void OnGarbageCollected(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] completed the garbage collection (GC), units: {0}", e.GetUnits().Count);
     }
 
-    private static void OnGarbageCollectionSuspended(object o, GraphEvents e)
+    private static void OnGarbageCollectionSuspended(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] suspended the garbage collection (GC)");
     }
 
-    private static void OnGarbageCollectionResumed(object o, GraphEvents e)
+    private static void OnGarbageCollectionResumed(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] resumed the garbage collection (GC)");
     }
 
-    private static void OnOperationPerformed(object o, GraphEvents e, IRunnable op)
+    private static void OnOperationPerformed(object o, global::App.Expressions.ModelingSystem e, IRunnable op)
     {
         Writer.WriteLine("[log] system operation {0} has been performed", op);
     }
 
-    private static void OnForegroundComputing(object o, GraphEvents e)
+    private static void OnForegroundComputing(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] start computing the system in foreground");
     }
 
-    private static void OnForegroundComputed(object o, GraphEvents e)
+    private static void OnForegroundComputed(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] the system has been computed in foreground");
     }
 
-    private static void OnBackgroundComputing(object o, GraphEvents e)
+    private static void OnBackgroundComputing(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] start computing the system in background");
     }
 
-    private static void OnBackgroundComputed(object o, GraphEvents e)
+    private static void OnBackgroundComputed(object o, global::App.Expressions.ModelingSystem e)
     {
         Writer.WriteLine("[log] the system has been computed in background");
     }

@@ -9,6 +9,7 @@ using Core;
 
 namespace Core2
 {
+	using Domain = App.Expressions.Domain;
 	/// <summary>
 	/// Turns model units into text for generated code; every string here is spliced into source
 	/// text as written, with no escaping.
@@ -29,7 +30,7 @@ namespace Core2
 				while (firstComponents.MoveNext())
 				{
 					ComponentBase component = firstComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -48,7 +49,7 @@ namespace Core2
 				while (secondComponents.MoveNext())
 				{
 					ComponentBase component = secondComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -67,7 +68,7 @@ namespace Core2
 				while (thirdComponents.MoveNext())
 				{
 					ComponentBase component = thirdComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -84,12 +85,12 @@ namespace Core2
 		{
 			// The parent comes first, then children, then outputs; a unit with no parent yields
 			// only children and outputs.
-			if (unit.GetParent() != null && !unit.GetParent().GetContext().b())
+			if (unit.GetParent() != null && !unit.GetParent().GetContext().IsCollapsed())
 			{
 				yield return unit.GetParent();
 			}
 
-			ITermEnumerator children = unit.GetChildren().A();
+			ITermEnumerator children = unit.GetChildren().GetTermEnumerator();
 
 			using (children as IDisposable)
 			{
@@ -97,14 +98,14 @@ namespace Core2
 				{
 					var child = children.Current();
 
-					if (!child.GetContext().b())
+					if (!child.GetContext().IsCollapsed())
 					{
 						yield return child;
 					}
 				}
 			}
 
-			ITermEnumerator outputs = unit.GetOutputs().A();
+			ITermEnumerator outputs = unit.GetOutputs().GetTermEnumerator();
 
 			using (outputs as IDisposable)
 			{
@@ -114,8 +115,8 @@ namespace Core2
 
 					// Only outputs whose context matches this unit's context, by equality or by A,
 					// are kept; outputs from other contexts are skipped.
-					if ((output.GetContext().H() == unit.GetContext().H() || output.GetContext().H().A(unit.GetContext().H())) &&
-					    !output.GetContext().b())
+					if ((output.GetContext().GetOwner() == unit.GetContext().GetOwner() || output.GetContext().GetOwner().A(unit.GetContext().GetOwner())) &&
+					    !output.GetContext().IsCollapsed())
 					{
 						yield return output;
 					}

@@ -34,7 +34,7 @@ namespace Expressions
             nextId = id + 1L;
             Core2.DataUnit child;
             long current = id;
-            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetCategory(Core2.Status.Value4);
             child.SetValue(new App.Blocks.QueueZeroEntryEnqueueCount(this.queue));

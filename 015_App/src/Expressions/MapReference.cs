@@ -59,7 +59,7 @@ namespace Expressions
 			{
 				// A null index on the target places no restriction; otherwise the target's index
 				// must include the caller's index.
-				if (target.GetContext().GetIndex() != null && !target.GetContext().GetIndex().Includes(unit.GetContext().GetIndex()))
+				if (target.GetContext().GetLayer() != null && !target.GetContext().GetLayer().Matches(unit.GetContext().GetLayer()))
 				{
 					throw new System.ArgumentException("The reference index is invalid");
 				}
@@ -97,7 +97,7 @@ namespace Expressions
 			}
 			if (unit.GetUnitKey() == target.GetUnitKey())
 			{
-				if (target.GetContext().GetIndex() != null && !target.GetContext().GetIndex().Includes(unit.GetContext().GetIndex()))
+				if (target.GetContext().GetLayer() != null && !target.GetContext().GetLayer().Matches(unit.GetContext().GetLayer()))
 				{
 					throw new System.ArgumentException("The reference index is invalid");
 				}

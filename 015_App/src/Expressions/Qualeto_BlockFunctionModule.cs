@@ -17,6 +17,7 @@ namespace Expressions {
     // seize
     //
     public partial class SeizeBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         private long counter;
         /// <summary>
         /// Wraps a seize expression; Gradient turns it into a named runtime value node in the
@@ -40,7 +41,7 @@ namespace Expressions {
             // next "(seize-block-2)". The counter is shared by all instances and is not
             // synchronised.
             var id = counter++;
-            var c = new ValueNode (i, "(seize-block-" + id + ")") .Value () .Unit ("(value)");
+            var c = new ValueNode (i, "(seize-block-" + id + ")") .Value () .Lookup ("(value)");
             // The node is added to p's inputs before its value is set, so the input list may hold
             // it for a moment while it has no value.
             p.GetInputs () .Add (c);
@@ -65,6 +66,9 @@ namespace Expressions {
     //
 
     public partial class SelectBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
+		private global::CodeDomAdapters.Expression Left;
+		private global::CodeDomAdapters.Expression Right;
         private long counter;
         /// <summary>
         /// Func is the condition; Left is the branch taken when it holds, Right the branch taken
@@ -86,7 +90,7 @@ namespace Expressions {
             var id = counter++;
             // Unlike seize, this builds on a TransactScope rather than a ValueNode, with its own
             // "(select-block-N)" numbering.
-            var c = new TransactScope (i, "(select-block-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TransactScope (i, "(select-block-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             c .SetValue (new SelectBlockOption (Func, Left, Right));
             return new MapReference (c);
@@ -106,6 +110,8 @@ namespace Expressions {
     //
 
     public partial class BlockGeneratorBySignal : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Signal;
+		private global::Core2.DataUnit Symbol;
         /// <summary>
         /// A Symbol of null marks a term that has not yet been bound to a DataUnit; Derivative and
         /// Gradient always return a copy bound to p.

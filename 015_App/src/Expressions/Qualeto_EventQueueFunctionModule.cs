@@ -14,6 +14,10 @@ namespace Expressions {
     //
 
     public partial class SmoothNBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Input;
+		private global::CodeDomAdapters.Expression DelayTime;
+		private int Order;
+		private global::CodeDomAdapters.Expression InitialValue;
         private long counter;
         /// <summary>
         /// Arguments are the input, the delay time, the order and the initial value. Order must be
@@ -43,11 +47,11 @@ namespace Expressions {
             var c1 = new ResultNode (p.GetContext (), c3 .SegmentName () + ".(delay)");
             ChangeNotice c2 = new ListNode (p.GetContext (), c3 .SegmentName () + ".(singular)");
 
-            var c = c1 .Value () .Unit ("(input)");
-            var d = c1 .Value () .Unit ("(value)");
-            var e = c2 .Value () .Unit ("(synch)");
-            var f = c3 .Value () .Unit ("(entity)");
-            var g = c3 .Value () .Unit ("(value)");
+            var c = c1 .Value () .Lookup ("(input)");
+            var d = c1 .Value () .Lookup ("(value)");
+            var e = c2 .Value () .Lookup ("(synch)");
+            var f = c3 .Value () .Lookup ("(entity)");
+            var g = c3 .Value () .Lookup ("(value)");
             // The result is discarded; the call is kept for whatever effect it has on g before g
             // is registered.
             g .GetInitUnit ();
@@ -84,6 +88,8 @@ namespace Expressions {
     //
 
     public partial class SplitBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Left;
+		private global::CodeDomAdapters.Expression Right;
         private long counter;
         /// <summary>
         /// Left is held by the SplitBlockOption itself; Right is wrapped in a BlockInvoker and
@@ -105,9 +111,9 @@ namespace Expressions {
             // This result node is created under the split scope c1 instead of under the context,
             // and is named only ".(delay)".
             ChangeNotice b = new ResultNode (c1, ".(delay)");
-            var c = c1 .Value () .Unit ("(value)");
-            var d = b .Value () .Unit ("(block)");
-            var e = c1 .Value () .Unit ("(entity)");
+            var c = c1 .Value () .Lookup ("(value)");
+            var d = b .Value () .Lookup ("(block)");
+            var e = c1 .Value () .Lookup ("(entity)");
 
             // Only the "(value)" unit goes into p's inputs; the block and entity units are reached
             // through f.

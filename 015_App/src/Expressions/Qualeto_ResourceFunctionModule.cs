@@ -21,6 +21,7 @@ namespace Expressions {
     //
 
     public partial class StorageAverageHoldingTimeTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         /// <summary>
         /// The transact-space form of Storage.averageHoldingTime; the selector picks it when the
         /// context is a transact space.
@@ -101,6 +102,7 @@ namespace Expressions {
     }
 
     public partial class StorageAverageHoldingTimeBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageAverageHoldingTimeBlock (Expression m) {
             Func = m;
         }
@@ -118,7 +120,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var i = p.GetContext ();
             var id = counter++;
-            var c = new TimerNode (i, "(storage-average-holding-time-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TimerNode (i, "(storage-average-holding-time-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             // Status.Value4 is set before the value, as in the other storage block nodes.
             c .SetCategory (Status.Value4);
@@ -132,6 +134,7 @@ namespace Expressions {
     }
 
     public partial class StorageAverageHoldingTimeSelector : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageAverageHoldingTimeSelector (Expression m) {
             Func = m;
         }
@@ -166,6 +169,7 @@ namespace Expressions {
     //
 
     public partial class StorageCapacityTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         public StorageCapacityTransact (Expression m) {
             Func = m;
         }
@@ -243,6 +247,7 @@ namespace Expressions {
     //
 
     public partial class StorageContentTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentTransact (Expression m) {
             Func = m;
         }
@@ -313,6 +318,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentBlock (Expression m) {
             Func = m;
         }
@@ -327,7 +333,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var i = p.GetContext ();
             var id = counter++;
-            var c = new TimerNode (i, "(storage-content-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TimerNode (i, "(storage-content-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             c .SetCategory (Status.Value4);
             c .SetValue (new ContentOption (Func));
@@ -340,6 +346,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentSelector : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentSelector (Expression m) {
             Func = m;
         }
@@ -374,6 +381,7 @@ namespace Expressions {
     //
 
     public partial class StorageContentStatsTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentStatsTransact (Expression m) {
             Func = m;
         }
@@ -434,6 +442,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentStatsBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentStatsBlock (Expression m) {
             Func = m;
         }
@@ -449,7 +458,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var i = p.GetContext ();
             var id = counter++;
-            var c = new TimerNode (i, "(storage-content-stats-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TimerNode (i, "(storage-content-stats-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             c .SetCategory (Status.Value4);
             c .SetValue (new ContentStatsOption (Func));
@@ -466,6 +475,7 @@ namespace Expressions {
     //
 
     public partial class StorageContentUtilisationTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationTransact (Expression m) {
             Func = m;
         }
@@ -536,6 +546,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentUtilisationBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationBlock (Expression m) {
             Func = m;
         }
@@ -549,7 +560,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var i = p.GetContext ();
             var id = counter++;
-            var c = new TimerNode (i, "(storage-content-utilisation-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TimerNode (i, "(storage-content-utilisation-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             c .SetCategory (Status.Value4);
             c .SetValue (new ContentUtilisationOption (Func));
@@ -566,6 +577,7 @@ namespace Expressions {
     //
 
     public partial class StorageContentUtilisationStatsTransact : SamplingTermBase {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationStatsTransact (Expression m) {
             Func = m;
         }
@@ -627,6 +639,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentUtilisationStatsBlock : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationStatsBlock (Expression m) {
             Func = m;
         }
@@ -640,7 +653,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var i = p.GetContext ();
             var id = counter++;
-            var c = new TimerNode (i, "(storage-content-utilisation-stats-" + id + ")") .Value () .Unit ("(value)");
+            var c = new TimerNode (i, "(storage-content-utilisation-stats-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
             c .SetCategory (Status.Value4);
             c .SetValue (new ContentUtilisationStatsOption (Func));
@@ -653,6 +666,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentUtilisationStatsSelector : ComputationFunction {
+		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationStatsSelector (Expression m) {
             Func = m;
         }

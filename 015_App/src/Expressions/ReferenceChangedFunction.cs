@@ -35,7 +35,7 @@ namespace Expressions
 			{
 				return new ReferenceChanged(this.Argument).Derivative(unit);
 			}
-			else if (unit.GetContext().IsBlockSpace())
+			else if (unit.GetContext().HasLockedAncestor())
 			{
 				// An error expression rather than an exception, so the rest of the model can still
 				// be processed and reported.
@@ -60,7 +60,7 @@ namespace Expressions
 			{
 				return new ReferenceChanged(this.Argument).Gradient(unit);
 			}
-			else if (unit.GetContext().IsBlockSpace())
+			else if (unit.GetContext().HasLockedAncestor())
 			{
 				return new App.Evaluation.ErrorMessage("The Ref.changed function cannot be nested within block computation");
 			}

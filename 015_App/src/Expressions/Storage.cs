@@ -31,13 +31,13 @@ namespace Expressions
 		{
 			// The computation test comes first, so a context that also reports itself as a block
 			// still takes the transact form. Swapping the two tests changes which branch wins.
-			if (context.GetContext().IsComputation())
+			if (context.GetContext().IsTransactSpace())
 			{
 				return new StorageContentStatsTransact(this.Arg).Derivative(context);
 
 			// else if the expression is within the block computation				
 			}
-            else if (context.GetContext().IsBlock())
+            else if (context.GetContext().IsLocked())
             {
                 // The failure is returned as an ErrorMessage expression rather than thrown, so
                 // callers receive it as the resolved value.
@@ -59,13 +59,13 @@ namespace Expressions
         {
             // Keep these branches in step with Resolve, so a given context picks the same form
             // whether it is resolved now or deferred.
-            if (context.GetContext().IsComputation())
+            if (context.GetContext().IsTransactSpace())
             {
                 return new StorageContentStatsTransact(this.Arg).Gradient(context);
 
             // else if the expression is within the block computation				
             }
-            else if (context.GetContext().IsBlock())
+            else if (context.GetContext().IsLocked())
             {
                 return new ErrorMessage("The Storage.contentStats function cannot be nested within block computation");
             }
@@ -108,13 +108,13 @@ namespace Expressions
         public override Expression Derivative(DataUnit context)
         {
             // The computation test must stay ahead of the block test, as in contentStats.
-            if (context.GetContext().IsComputation())
+            if (context.GetContext().IsTransactSpace())
             {
                 return new StorageContentUtilisationTransact(this.Arg).Derivative(context);
 
                 // else if the expression is within the block computation				
             }
-            else if (context.GetContext().IsBlock())
+            else if (context.GetContext().IsLocked())
             {
                 return new ErrorMessage("The Storage.contentUtilisation function cannot be nested within block computation");
             }
@@ -131,13 +131,13 @@ namespace Expressions
         public override Expression Gradient(DataUnit context)
         {
             // Mirrors Resolve branch for branch and must be changed together with it.
-            if (context.GetContext().IsComputation())
+            if (context.GetContext().IsTransactSpace())
             {
                 return new StorageContentUtilisationTransact(this.Arg).Gradient(context);
 
                 // else if the expression is within the block computation				
             }
-            else if (context.GetContext().IsBlock())
+            else if (context.GetContext().IsLocked())
             {
                 return new ErrorMessage("The Storage.contentUtilisation function cannot be nested within block computation");
             }

@@ -5,6 +5,7 @@ namespace Expressions
 	/// </summary>
 	public partial class EmptyStream : global::D.s
 	{
+		private static long A;
 		/// <summary>
 		/// Create an actual computation in F#.
 		/// </summary>
@@ -56,6 +57,7 @@ namespace Expressions
 	/// </summary>
 	public partial class EnterBlockStream : global::D.s
 	{
+		private static long A;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="EnterBlockStream"/> class.
 		/// </summary>
@@ -111,6 +113,7 @@ namespace Expressions
 	/// </summary>
 	public partial class ErlangStream : global::D.s
 	{
+		private static long A;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ErlangStream"/> class.
 		/// </summary>

@@ -25,12 +25,12 @@ namespace Expressions {
     
     public override Expression Derivative(DataUnit unit) {
       // Allowed outside a pinned context, or inside one only when it also has a pinned ancestor.
-      System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+      System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       return new App.Evaluation.v().Derivative(unit);
     }
     
     public override Expression Gradient(DataUnit unit) {
-      System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+      System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-changed-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).e().b("(value)");
@@ -56,12 +56,12 @@ namespace Expressions {
     }
     
     public override Expression Derivative(DataUnit unit) {
-      System.Diagnostics.Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+      System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
       return new Comparisons.ReferenceInitialValue(source.Derivative(unit));
     }
     
     public override Expression Gradient(DataUnit unit) {
-      System.Diagnostics.Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+      System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
       return new UnaryComputationBase(source.Gradient(unit));
     }
     
@@ -216,7 +216,7 @@ namespace Expressions {
     }
     
     public override Expression Derivative(DataUnit unit) {
-      System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+      System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-init-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).e().b("(value)");
@@ -228,7 +228,7 @@ namespace Expressions {
     }
     
     public override Expression Gradient(DataUnit unit) {
-      System.Diagnostics.Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+      System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).e().b("(value)");
@@ -258,10 +258,10 @@ namespace Expressions {
       // The pinned check must come first. UnaryComputationBase asserts a pinned context, and
       // RefInitComputation is only reached when neither condition holds, which meets its own
       // assert.
-      if(unit.GetContext().IsPinned()) {
+      if(unit.GetContext().IsTransactSpace()) {
         return new UnaryComputationBase(this.source).Derivative(unit);
       }
-      else if(unit.GetContext().HasPinnedAncestor()) {
+      else if(unit.GetContext().IsNestedTransactSubSpace()) {
         // The error is returned as an expression rather than thrown.
         return new App.Evaluation.ErrorMessage("The ref function cannot be nested within block computation");
       }
@@ -271,10 +271,10 @@ namespace Expressions {
     }
 
     public override Expression Gradient(DataUnit unit) {
-      if(unit.GetContext().IsPinned()) {
+      if(unit.GetContext().IsTransactSpace()) {
         return new UnaryComputationBase(this.source).Gradient(unit);
       }
-      else if(unit.GetContext().HasPinnedAncestor()) {
+      else if(unit.GetContext().IsNestedTransactSubSpace()) {
         return new App.Evaluation.ErrorMessage("The ref function cannot be nested within block computation");
       }
       else {

@@ -75,7 +75,7 @@ namespace Expressions {
       sourceType = t;
       if(sourceType is ArrayValueType) {
         // For arrays, length is always allowed, but low and high need HasMarked().B() to be 1.
-        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().B() != 1) {
+        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().Depth() != 1) {
           return CounterDefaults.Error;
         }
       
@@ -101,7 +101,7 @@ namespace Expressions {
     private TypeMask ClassifyStrict(TypeMask t) {
       sourceType = t;
       if(sourceType is ArrayValueType) {
-        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().B() != 1) {
+        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().Depth() != 1) {
           throw new InvalidTermException(source, "The array is multi-dimensional");
         }
         

@@ -20,7 +20,7 @@ namespace Model
 		/// <summary>
 		/// Creates the simulation iterator class.
 		/// </summary>
-		public static CodeTypeDeclaration CreateIteratorClass (Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, string name)
+		public static CodeTypeDeclaration CreateIteratorClass (App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, string name)
 		{
 			// declare the class
 			CodeTypeDeclaration type = new CodeTypeDeclaration ();
@@ -102,7 +102,7 @@ namespace Model
 		/// <summary>
 		/// Generates the Dispose method.
 		/// </summary>
-		private static CodeTypeMember EmitSimulationIteratorDisposeMethod (Domain domain, SimulationCodeTypes types, CodeGenOptions method)
+		private static CodeTypeMember EmitSimulationIteratorDisposeMethod (App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method)
 		{
 			var type = new CodeMemberMethod ();
 			type.Name = "Dispose";
@@ -117,7 +117,7 @@ namespace Model
 		/// Generates the Initialize method.
 		/// </summary>
 		private static CodeTypeMember EmitSimulationIteratorInitializeMethod (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters)
 		{
 			var param1 = new CodeParameterDeclarationExpression ();
 			var param2 = new CodeParameterDeclarationExpression ();
@@ -164,7 +164,7 @@ namespace Model
 		/// Generates the Iterate method.
 		/// </summary>
 		private static CodeTypeMember EmitSimulationIteratorIterateMethod (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method)
 		{
 			var param = new CodeParameterDeclarationExpression ();
 			param.Name = "point0";
@@ -188,7 +188,7 @@ namespace Model
 		/// Generates the Correct method.
 		/// </summary>
 		private static CodeTypeMember EmitSimulationIteratorCorrectMethod (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters)
 		{
 			var param1 = new CodeParameterDeclarationExpression ();
 			var param2 = new CodeParameterDeclarationExpression ();
@@ -378,7 +378,7 @@ namespace Model
 		/// Emits the variable definition statements.
 		/// </summary>
 		private static CodeStatementCollection EmitVariableDefinitionStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method)
 		{
 			var statements = new CodeStatementCollection ();
 			EmitVariableDefinitionStatements (domain, types, method, statements);
@@ -389,7 +389,7 @@ namespace Model
 		/// Emits the variable definition statements.
 		/// </summary>
 		private static void EmitVariableDefinitionStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeStatementCollection statements)
 		{
 			// Euler emits a single phase 0 branch; both Runge-Kutta variants start the nested
 			// if-else chain at phase 1 and fall through to phase 0 last.
@@ -415,7 +415,7 @@ namespace Model
 		/// Emits the variable definition statements.
 		/// </summary>
 		private static void EmitVariableDefinitionStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, int ph, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, int ph, CodeStatementCollection statements)
 		{
 			CodePropertyReferenceExpression fieldExpr =
 				new CodePropertyReferenceExpression (
@@ -513,7 +513,7 @@ namespace Model
 		/// Emits the source code that computes all variables in the specified phase.
 		/// </summary>
 		private static void EmitVariableIterationStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, int ph, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, int ph, CodeStatementCollection statements)
 		{
 			string comment =
 				"iterate the variables with help of the " +
@@ -523,8 +523,8 @@ namespace Model
 			// Iteration covers only started Value4 components, in cursor order; that order is the
 			// order of the generated statements.
 			foreach (ComponentBase component in GetComponents (domain, Status.Value4)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
-					unit.GetValue ().Variable (statements, types, method, ph);
+				foreach (DataUnit unit in component.Owner ()) {
+					unit.GetValue ().EmitStatementsAt (statements, types, method, ph);
 				}
 			}
 		}
@@ -549,12 +549,12 @@ namespace Model
 		/// <summary>
 		/// Emits the hidden fields.
 		/// </summary>
-		private static void EmitTypeMembers (Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeTypeMemberCollection members)
+		private static void EmitTypeMembers (App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeTypeMemberCollection members)
 		{
 			foreach (DataUnit unit in domain.GetSnapshot ()) {
 				// Only keyed units from the domain snapshot contribute their own fields.
 				if (DataUnit.IsKeyed (unit)) {
-					unit.GetValue ().TypeMember (members, types, method);
+					unit.GetValue ().EmitMember (members, types, method);
 				}
 			}
 
@@ -610,7 +610,7 @@ namespace Model
 		/// Emits the statements that initialize the variables.
 		/// </summary>
 		private static void EmitInitializeVariablesStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
 		{
 			statements.Add (new CodeSnippetStatement ());
 			statements.Add (new CodeCommentStatement ("initialization of simple variables"));
@@ -633,8 +633,8 @@ namespace Model
 			statements.Add (new CodeSnippetStatement ());
 			statements.Add (new CodeCommentStatement ("initialization of iterative variables"));
 			foreach (ComponentBase component in GetComponents (domain, Status.Value4)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
-					unit.GetValue ().Initialize (statements, types, method);
+				foreach (DataUnit unit in component.Owner ()) {
+					unit.GetValue ().EmitStatements (statements, types, method);
 				}
 			}
 		}
@@ -643,7 +643,7 @@ namespace Model
 		/// Emits the statements that correct the variables.
 		/// </summary>
 		private static void EmitCorrectVariablesStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
 		{
 			statements.Add (new CodeSnippetStatement ());
 			statements.Add (new CodeCommentStatement ("correction of simple variables"));
@@ -664,14 +664,14 @@ namespace Model
 			statements.Add (new CodeSnippetStatement ());
 			statements.Add (new CodeCommentStatement ("correction of iterative variables"));
 			foreach (ComponentBase component in GetComponents (domain, Status.Value4)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					// Lookup components get an Identity and a Correct statement; all other
 					// iterative units only get Identity.
 					if (unit.GetValue () is LookupComponent) {
-						unit.GetValue ().Identity (statements, types, method);
-						unit.GetValue ().Correct (statements, types, method);
+						unit.GetValue ().EmitFinalization (statements, types, method);
+						unit.GetValue ().EmitInitialization (statements, types, method);
 					} else {
-						unit.GetValue ().Identity (statements, types, method);
+						unit.GetValue ().EmitFinalization (statements, types, method);
 					}
 				}
 			}
@@ -681,7 +681,7 @@ namespace Model
 		/// Emits the statements that initialize the simple variables.
 		/// </summary>
 		private static void EmitSimpleInitializeVariablesStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
 		{
 			// A fresh key object keeps these registrations apart from any other entries in the
 			// unit property bags and is removed in finally even if emission throws.
@@ -691,16 +691,16 @@ namespace Model
 				EmitSimpleInitDeclaration (parameters, key);
 				// initialize the simple variables
 				foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-					DataUnit mainUnit = component.GetMainUnit ();
-					foreach (DataUnit unit in component.GetUnits ()) {
+					DataUnit mainUnit = component.Root ();
+					foreach (DataUnit unit in component.Owner ()) {
 						CodeExpression initLoc;
 						// Only the main unit and the main unit's init owner take a parameter
 						// expression; other units of the component use their default initializer.
 						initLoc = ((unit == mainUnit || unit == mainUnit.GetInitOwner ()) ? GetSimpleInitExpression (unit, key) : null);
 						if (initLoc != null) {
-							((IExpressionEmitter)unit.GetValue ()).Initialize (statements, types, initLoc);
+							((IExpressionEmitter)unit.GetValue ()).AddValueAssignment (statements, types, initLoc);
 						} else {
-							unit.GetValue ().Initialize (statements, types, method);
+							unit.GetValue ().EmitStatements (statements, types, method);
 						}
 					}
 				}
@@ -714,7 +714,7 @@ namespace Model
 		/// Emits the statements that correct the simple variables.
 		/// </summary>
 		private static void EmitSimpleCorrectVariablesStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, ParameterBindingList parameters, CodeStatementCollection statements)
 		{
 			object key = new object ();
 			try {
@@ -722,19 +722,19 @@ namespace Model
 				EmitSimpleInitDeclaration (parameters, key);
 				// correct the simple variables
 				foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-					DataUnit mainUnit = component.GetMainUnit ();
-					foreach (DataUnit unit in component.GetUnits ()) {
+					DataUnit mainUnit = component.Root ();
+					foreach (DataUnit unit in component.Owner ()) {
 						// Init units are skipped during correction, so they keep the values given
 						// at Initialize.
 						if (!unit.IsInitUnit ()) {
 							CodeExpression initLoc;
 							initLoc = ((unit == mainUnit || unit == mainUnit.GetInitOwner ()) ? GetSimpleInitExpression (unit, key) : null);
 							if (initLoc != null) {
-								unit.GetValue ().Identity (statements, types, method);
-								((IExpressionEmitter)unit.GetValue ()).Correct (statements, types, initLoc);
+								unit.GetValue ().EmitFinalization (statements, types, method);
+								((IExpressionEmitter)unit.GetValue ()).AddStoreAssignment (statements, types, initLoc);
 							} else {
-								unit.GetValue ().Identity (statements, types, method);
-								unit.GetValue ().Correct (statements, types, method);
+								unit.GetValue ().EmitFinalization (statements, types, method);
+								unit.GetValue ().EmitInitialization (statements, types, method);
 							}
 						}
 					}
@@ -749,12 +749,12 @@ namespace Model
 		/// Emits the statements that dispose the variables in reverse order.
 		/// </summary>
 		private static void EmitDisposeVariablesStatements (
-			Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeStatementCollection statements)
+			App.Expressions.Domain domain, SimulationCodeTypes types, CodeGenOptions method, CodeStatementCollection statements)
 		{
 			var temp = new CodeStatementCollection ();
 			foreach (ComponentBase component in GetAllSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
-					unit.GetValue ().Release (temp, types, method);
+				foreach (DataUnit unit in component.Owner ()) {
+					unit.GetValue ().EmitPrologue (temp, types, method);
 				}
 			}
 			if (temp.Count > 0) {
@@ -771,19 +771,19 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the simulation constants.
 		/// </summary>
-		private static CodeStatement EmitInitializeConstants (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeConstants (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			var outerExpr1 = new CodeArrayCreateExpression ();
 			var innerExpr1 = new CodeObjectCreateExpression ();
 			outerExpr1.CreateType = new CodeTypeReference (typeof(RenreNex.Lang.Simulations.SimulationConstant));
 			foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					if (CheckCondition1 (unit)) {
 						CodeExpression item1 =
 							new CodePrimitiveExpression (unit.GetId ());
 						CodeExpression item2 =
 							new CodePrimitiveExpression (unit.Label ());
-						CodeExpression item3 = ((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+						CodeExpression item3 = ((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 						CodeExpression initExpr =
 							new CodeObjectCreateExpression (
 								typeof(RenreNex.Lang.Simulations.SimulationConstant), 
@@ -809,14 +809,14 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the simulation variables.
 		/// </summary>
-		private static CodeStatement EmitInitializeVariables (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeVariables (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			int index = 0;
 			var outerExpr1 = new CodeArrayCreateExpression ();
 			var innerExpr1 = new CodeObjectCreateExpression ();
 			outerExpr1.CreateType = new CodeTypeReference (typeof(RenreNex.Lang.Simulations.SimulationVariable));
 			foreach (ComponentBase component in GetComponents (domain, Status.Value4)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					if (CheckCondition1 (unit)) {
 						CodeExpression exprName =
 							new CodePrimitiveExpression (unit.GetId ());
@@ -825,7 +825,7 @@ namespace Model
 						CodeExpression exprIndex =
 							new CodePrimitiveExpression (index++);
 						CodeExpression exprValue =
-							((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+							((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 						CodeExpression exprNew =
 							new CodeObjectCreateExpression (
 								typeof(RenreNex.Lang.Simulations.SimulationVariable), 
@@ -850,13 +850,13 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the simulation tables.
 		/// </summary>
-		private static CodeStatement EmitInitializeTables (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeTables (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			var outerExpr1 = new CodeArrayCreateExpression ();
 			var innerExpr1 = new CodeObjectCreateExpression ();
 			outerExpr1.CreateType = new CodeTypeReference (typeof(RenreNex.Lang.Simulations.SimulationTable));
 			foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					// CheckCondition3 and CheckCondition4 are mutually exclusive for the same
 					// style because CheckCondition4 rejects IsOption7.
 					if (CheckCondition3 (unit)) {
@@ -886,13 +886,13 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the simulation functions.
 		/// </summary>
-		private static CodeStatement EmitInitializeFunctions (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeFunctions (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			var outerExpr1 = new CodeArrayCreateExpression ();
 			var innerExpr1 = new CodeObjectCreateExpression ();
 			outerExpr1.CreateType = new CodeTypeReference (typeof(RenreNex.Lang.Simulations.SimulationFunction));
 			foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					if (CheckCondition4 (unit)) {
 						CodeExpression item1 =
 							new CodePrimitiveExpression (unit.GetId ());
@@ -920,7 +920,7 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that recreates the simulation constants with their initial numbers.
 		/// </summary>
-		private static CodeStatement EmitInitializeConstantSpecials (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeConstantSpecials (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			var outerExpr1 = new CodeArrayCreateExpression ();
 			var innerExpr1 = new CodeObjectCreateExpression ();
@@ -930,13 +930,13 @@ namespace Model
 					new CodeThisReferenceExpression (), "constants");
 			int index = 0;
 			foreach (ComponentBase component in GetSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					if (CheckCondition1 (unit)) {
 						CodeExpression item1 =
 							new CodePrimitiveExpression (unit.GetId ());
 						CodeExpression item2 =
 							new CodePrimitiveExpression (unit.Label ());
-						CodeExpression item3 = ((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+						CodeExpression item3 = ((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 						// The index counts accepted constants in the same traversal as
 						// EmitInitializeConstants, so constants[index].InitNumber refers to the
 						// same constant; a differing filter or order would mismatch them.
@@ -968,7 +968,7 @@ namespace Model
 		/// <summary>
 		/// Gets the components of the first two stages.
 		/// </summary>
-		private static IEnumerable<ComponentBase> GetSimulationFormulas (Domain domain)
+		private static IEnumerable<ComponentBase> GetSimulationFormulas (App.Expressions.Domain domain)
 		{
 			foreach (ComponentBase component in GetComponents (domain, Status.Value1)) {
 				yield return component;
@@ -981,7 +981,7 @@ namespace Model
 		/// <summary>
 		/// Gets the components of all three stages.
 		/// </summary>
-		private static IEnumerable<ComponentBase> GetAllSimulationFormulas (Domain domain)
+		private static IEnumerable<ComponentBase> GetAllSimulationFormulas (App.Expressions.Domain domain)
 		{
 			foreach (ComponentBase component in GetComponents (domain, Status.Value1)) {
 				yield return component;
@@ -997,11 +997,11 @@ namespace Model
 		/// <summary>
 		/// Gets the started components with the specified status.
 		/// </summary>
-		private static IEnumerable<ComponentBase> GetComponents (Domain domain, Status status)
+		private static IEnumerable<ComponentBase> GetComponents (App.Expressions.Domain domain, Status status)
 		{
 			// Only started components with the given status are returned; the cursor is disposed
 			// when enumeration ends or the caller stops early.
-			ICursor cursor = domain.GetStartedView ().Filter (status).GetCursor ();
+			ICursor cursor = domain.GetStartedView ().GetComponent (status).GetCursor ();
 			try {
 				while (cursor.MoveNext ()) {
 					yield return cursor.NextNode ();
@@ -1138,7 +1138,7 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the start time.
 		/// </summary>
-		private static CodeStatement EmitInitializeStartTime (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeStartTime (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			// FindUnit throws if the name is missing from the root domain or the domain has no
 			// activation of it.
@@ -1147,14 +1147,14 @@ namespace Model
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (), "mint");
 			CodeExpression valueExpr =
-				((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+				((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 			return types.CreateAssignment (fieldExpr, valueExpr);
 		}
 
 		/// <summary>
 		/// Emits the source code that initializes the stop time.
 		/// </summary>
-		private static CodeStatement EmitInitializeStopTime (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeStopTime (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			return EmitStopTime (domain, types, true);
 		}
@@ -1162,14 +1162,14 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes or corrects the stop time.
 		/// </summary>
-		private static CodeStatement EmitStopTime (Domain domain, SimulationCodeTypes types, bool initFlag)
+		private static CodeStatement EmitStopTime (App.Expressions.Domain domain, SimulationCodeTypes types, bool initFlag)
 		{
 			DataUnit unit = FindUnit (domain, ResourceStrings.SecondString);
 			CodeExpression fieldExpr =
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (), "maxt");
 			CodeExpression valueExpr =
-				((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+				((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 			if (initFlag) {
 				return types.CreateAssignment (fieldExpr, valueExpr);
 			} else {
@@ -1180,7 +1180,7 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes the integration time step.
 		/// </summary>
-		private static CodeStatement EmitInitializeTimeStep (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitInitializeTimeStep (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			return EmitTimeStep (domain, types, true);
 		}
@@ -1188,14 +1188,14 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that initializes or corrects the integration time step.
 		/// </summary>
-		private static CodeStatement EmitTimeStep (Domain domain, SimulationCodeTypes types, bool initFlag)
+		private static CodeStatement EmitTimeStep (App.Expressions.Domain domain, SimulationCodeTypes types, bool initFlag)
 		{
 			DataUnit unit = FindUnit (domain, ResourceStrings.FourthString);
 			CodeExpression fieldExpr =
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (), "dt");
 			CodeExpression valueExpr =
-				((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+				((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 			if (initFlag) {
 				return types.CreateAssignment (fieldExpr, valueExpr);
 			} else {
@@ -1206,13 +1206,13 @@ namespace Model
 		/// <summary>
 		/// Finds the unit with the specified name as seen from the domain.
 		/// </summary>
-		private static DataUnit FindUnit (Domain domain, string name)
+		private static DataUnit FindUnit (App.Expressions.Domain domain, string name)
 		{
-			Domain root = domain.Owner ().GetRootDomain ();
-			DataUnit unit = root.GetClosedView ().GetUnits ().Find (name);
+			App.Expressions.Domain root = domain.Owner ().GetOpenedView ();
+			DataUnit unit = root.GetClosedView ().Children ().Find (name);
 			// For a nested domain the root unit is replaced by its activation in that domain.
 			if (domain != root) {
-				return unit.GetActivations ().Find (domain);
+				return unit.GetActivations ().Lookup (domain);
 			}
 			return unit;
 		}
@@ -1366,14 +1366,14 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that checks whether the start time is modified.
 		/// </summary>
-		private static CodeStatement EmitStartTimeModifiedCheck (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitStartTimeModifiedCheck (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			DataUnit unit = FindUnit (domain, ResourceStrings.FirstString);
 			CodeExpression timeExpr =
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (), "mint");
 			CodeExpression startTimeExpr =
-				((IRoundOperator)unit.GetValue ().Translate (types)).Render5 (types);
+				((IRoundOperator)unit.GetValue ().CreateExpression (types)).Render5 (types);
 			CodeExpression conditionExpr =
 				new CodeBinaryOperatorExpression (
 					types.MapExpression (timeExpr),
@@ -1391,7 +1391,7 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that corrects the stop time.
 		/// </summary>
-		private static CodeStatement EmitCorrectStopTime (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitCorrectStopTime (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			return EmitStopTime (domain, types, false);
 		}
@@ -1399,7 +1399,7 @@ namespace Model
 		/// <summary>
 		/// Emits the source code that corrects the integration time step.
 		/// </summary>
-		private static CodeStatement EmitCorrectTimeStep (Domain domain, SimulationCodeTypes types)
+		private static CodeStatement EmitCorrectTimeStep (App.Expressions.Domain domain, SimulationCodeTypes types)
 		{
 			return EmitTimeStep (domain, types, false);
 		}
@@ -1569,11 +1569,11 @@ namespace Model
 		/// <summary>
 		/// Collects the names of all slices referenced by the lookup components.
 		/// </summary>
-		public static ICollection<string> CollectNamedReferences (Domain domain)
+		public static ICollection<string> CollectNamedReferences (App.Expressions.Domain domain)
 		{
 			IDictionary<string, string> dict = new Dictionary<string, string> ();
 			foreach (ComponentBase component in GetAllSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
+				foreach (DataUnit unit in component.Owner ()) {
 					LookupComponent lookup = unit.GetValue () as LookupComponent;
 					if (lookup != null) {
 						SimulationModelSlicesCollection slices = lookup.GetModelSlices ();
@@ -1593,13 +1593,13 @@ namespace Model
 		/// <summary>
 		/// Checks whether any component is updating.
 		/// </summary>
-		public static bool HasUpdatingComponent (Domain domain)
+		public static bool HasUpdatingComponent (App.Expressions.Domain domain)
 		{
 			// Returns at the first updating unit; because enumeration stops early, the cursor's
 			// finally block disposes it.
 			foreach (ComponentBase component in GetAllSimulationFormulas (domain)) {
-				foreach (DataUnit unit in component.GetUnits ()) {
-					if (unit.GetValue ().IsUpdating ()) {
+				foreach (DataUnit unit in component.Owner ()) {
+					if (unit.GetValue ().ShouldEmit ()) {
 						return true;
 					}
 				}

@@ -17,13 +17,13 @@ public partial class SimulationModelGenerator
     /// Gets a collection of parameters.
     /// </summary>
     /// <param name="slot">The model domain.</param>
-    public static ParameterSet BuildParameterList(Domain slot)
+    public static ParameterSet BuildParameterList(App.Expressions.Domain slot)
     {
         IList outList = new ArrayList();
         var list = GetComponents(slot);
         foreach (var component in list)
         {
-            var unit = component.GetDataUnit().GetInitOwner();
+            var unit = component.Root().GetInitOwner();
             // A unit counts as a parameter only if all of these hold: its priority is nonzero, its
             // style is numeric, it has a frame, and its value can emit code. The priority is read
             // from its own activation when it has one, and otherwise from the unit itself.
@@ -31,7 +31,7 @@ public partial class SimulationModelGenerator
                 (unit.GetOwnActivation() == null
                     ? unit.GetPriority() != 0
                     : unit.GetOwnActivation().GetPriority() != 0) &&
-                unit.GetStyle().IsNum() &&
+                unit.GetStyle().IsOption2() &&
                 unit.GetFrame() != null &&
                 unit.GetValue() is IExpressionEmitter;
             if (haveValue)
@@ -62,12 +62,12 @@ public partial class SimulationModelGenerator
     /// Gets the components of the domain.
     /// </summary>
     /// <param name="slot">The model domain.</param>
-    private static IEnumerable<ComponentBase> GetComponents(Domain slot)
+    private static IEnumerable<ComponentBase> GetComponents(App.Expressions.Domain slot)
     {
         // Components with status Value1 are yielded before those with Value2, and this order fixes
         // the order of the generated parameters. Each cursor is disposed in a finally block, even
         // if enumeration stops early.
-        var cursor = slot.GetStartedView().WithStatus(Status.Value1).GetCursor();
+        var cursor = slot.GetStartedView().GetComponent(Status.Value1).GetCursor();
         try
         {
             while (cursor.MoveNext())
@@ -79,7 +79,7 @@ public partial class SimulationModelGenerator
         {
             (cursor as IDisposable)?.Dispose();
         }
-        cursor = slot.GetStartedView().WithStatus(Status.Value2).GetCursor();
+        cursor = slot.GetStartedView().GetComponent(Status.Value2).GetCursor();
         try
         {
             while (cursor.MoveNext())

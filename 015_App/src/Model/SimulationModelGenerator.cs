@@ -21,7 +21,7 @@ public partial class SimulationModelGenerator
     /// </summary>
     /// <param name="slot">The model domain.</param>
     /// <param name="config">The code types.</param>
-    public static CodeTypeDeclaration GenerateModel(Domain slot, SimulationCodeTypes config)
+    public static CodeTypeDeclaration GenerateModel(App.Expressions.Domain slot, SimulationCodeTypes config)
     {
         // The static counter gives each unnamed model a distinct class name, for example "Model1"
         // then "Model2". The pre-increment means the first name ends in 1, not 0. The increment is
@@ -35,7 +35,7 @@ public partial class SimulationModelGenerator
     /// <param name="slot">The model domain.</param>
     /// <param name="config">The code types.</param>
     /// <param name="name">The class name.</param>
-    public static CodeTypeDeclaration GenerateModel(Domain slot, SimulationCodeTypes config, string name)
+    public static CodeTypeDeclaration GenerateModel(App.Expressions.Domain slot, SimulationCodeTypes config, string name)
     {
         // The parameter list is gathered before the type is built, because the field initializer
         // generated below embeds every collected parameter.
@@ -171,17 +171,17 @@ public partial class SimulationModelGenerator
             // The parameter's style decides both the wrapper class and the rendering call:
             // booleans, integers and doubles each use a different Render variant. The order of
             // these checks matters only if a style could report more than one kind.
-            if (p.GetStyle().IsBool())
+            if (p.GetStyle().IsOption4())
             {
                 typ = typeof(BooleanParameter);
                 exp = GetUnboxedValue(config, slot).RenderAlt(config);
             }
-            else if (p.GetStyle().IsInt())
+            else if (p.GetStyle().IsOption3())
             {
                 typ = typeof(IntegerParameter);
                 exp = GetUnboxedValue(config, slot).RenderNegated(config);
             }
-            else if (p.GetStyle().IsNum())
+            else if (p.GetStyle().IsOption2())
             {
                 typ = typeof(DoubleParameter);
                 exp = GetUnboxedValue(config, slot).Render5(config);

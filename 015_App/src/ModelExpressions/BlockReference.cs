@@ -30,7 +30,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
   public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
     Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
     // A null key means the reference was built from a name.
-    Core2.DataUnit target = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
+    Core2.DataUnit target = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     // Transform reads the target's initial unit, while BuildTransfer uses the target unit itself.
     Core2.DataUnit valueArg = target.GetInitUnit();
     unit.GetInputs().F(valueArg);
@@ -39,7 +39,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
 
   public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
     Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
-    Core2.DataUnit valueArg = this.key == null ? context.D().B(this.name) : context.D().B(this.key);
+    Core2.DataUnit valueArg = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     Core2.DataUnit target = valueArg;
     unit.GetInputs().F(valueArg);
     return this.CreateTransfer(target, valueArg);

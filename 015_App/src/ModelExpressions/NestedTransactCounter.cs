@@ -27,12 +27,12 @@ this.counter = x;
 public override Expression Derivative(DataUnit unit) {
     // This passes for any unit whose context is not pinned, or is pinned but has a pinned
     // ancestor.
-    Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+    Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
     return new ConstantReturn(0).Derivative(unit);
 }
 
 public override Expression Gradient(DataUnit unit) {
-    Trace.Assert(!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+    Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
     ChangeArgs space = unit.GetContext();
     // Each call takes the next number, so the nodes are named "(transact-counter-total-count-0)",
     // then "-1", and so on in call order.

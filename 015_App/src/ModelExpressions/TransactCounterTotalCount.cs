@@ -26,12 +26,12 @@ this.counter = x;
 public override Expression Derivative(DataUnit unit) {
     // A context that is not pinned fails this assertion, and Trace.Assert stays in builds that
     // define TRACE.
-    Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+    Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
     return new ConstantReturn(0).Derivative(unit);
 }
 
 public override Expression Gradient(DataUnit unit) {
-    Trace.Assert(unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+    Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
     // Builds a new term over the counter's gradient and leaves this one unchanged.
     return new TransactCounterTotalCount(counter.Gradient(unit));
 }

@@ -271,7 +271,7 @@ namespace ModelExpressions
             // target's index, if it has one. After that the reference is redirected to the init
             // unit.
             if (unit.GetUnitKey() == this.bmu.GetUnitKey()) {
-                if (this.bmu.GetContext().i() != null && !this.bmu.GetContext().i().A(unit.GetContext ().i ())) {
+                if (this.bmu.GetContext().GetLayer() != null && !this.bmu.GetContext().GetLayer().Matches(unit.GetContext ().GetLayer ())) {
                     throw new ArgumentException ("The substitute index is invalid");
                 }
 
@@ -314,7 +314,7 @@ namespace ModelExpressions
             }
 
             if (unit.GetUnitKey() == this.bmu.GetUnitKey()) {
-                if (this.bmu.GetContext().i() != null && !this.bmu.GetContext().i().A(unit.GetContext().i())) {
+                if (this.bmu.GetContext().GetLayer() != null && !this.bmu.GetContext().GetLayer().Matches(unit.GetContext().GetLayer())) {
                     throw new ArgumentException("The substitute index is invalid");
                 }
 
@@ -756,6 +756,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TakeStreamExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         private global::CodeDomAdapters.Expression a;
         private global::CodeDomAdapters.Expression bne;
         /// <summary>
@@ -813,6 +814,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TerminateBlockExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -1044,7 +1046,7 @@ namespace ModelExpressions
         {
             // Time is only valid inside a transact space. TimeVariableExpression sends other
             // contexts elsewhere before reaching this term.
-            Trace.Assert(unit.GetContext().C(), "unit.Space.IsTransactSpace");
+            Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return this;
         }
 
@@ -1054,7 +1056,7 @@ namespace ModelExpressions
         /// <param name="unit">The computation unit to translate</param>
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
-            Trace.Assert(unit.GetContext().C(), "unit.Space.IsTransactSpace");
+            Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return this;
         }
 
@@ -1170,6 +1172,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TimeoutBlockExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         private global::CodeDomAdapters.Expression B;
         private global::CodeDomAdapters.Expression a;
         private global::CodeDomAdapters.Expression bni;
@@ -1275,9 +1278,9 @@ namespace ModelExpressions
             // A transact space uses the time term directly. A block context reports an error,
             // because time may not be nested in a block. Any other context resolves time through a
             // named reference.
-            if (unit.GetContext().C()) {
+            if (unit.GetContext().IsTransactSpace()) {
                 return new global::ModelExpressions.TimeExpression().Derivative(unit);
-            } else if (unit.GetContext().j()) {
+            } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
                 return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Derivative(unit);
@@ -1290,9 +1293,9 @@ namespace ModelExpressions
         /// <param name="unit">The computation unit to translate</param>
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
-            if (unit.GetContext().C()) {
+            if (unit.GetContext().IsTransactSpace()) {
                 return new global::ModelExpressions.TimeExpression().Gradient(unit);
-            } else if (unit.GetContext().j()) {
+            } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
                 return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Gradient(unit);

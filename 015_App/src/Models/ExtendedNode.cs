@@ -36,13 +36,13 @@ namespace Models
 		[System.Runtime.CompilerServices.SpecialName]
 		public override bool IsCounted ()
 		{
-			return parent.IsCounted ();
+			return parent.IsTransactSpace ();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public override bool IsCounting ()
 		{
-			return parent.IsCounting ();
+			return parent.IsLocked ();
 		}
 	}
 

@@ -154,7 +154,7 @@ namespace Scoping
 			/// has a translated data type.
 			/// </summary>
 			private System.Boolean UseOutput () {
-				return this.output != null && this.box.expression.GetContext ().GetTranslatedDataType () != null;
+				return this.output != null && this.box.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes space) {

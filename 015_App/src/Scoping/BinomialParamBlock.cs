@@ -151,7 +151,7 @@ namespace Scoping
 			/// translated data type.
 			/// </summary>
 			private System.Boolean UseOutput () {
-				return this.output != null && this.box.source.GetContext ().GetTranslatedDataType () != null;
+				return this.output != null && this.box.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes space) {

@@ -271,7 +271,7 @@ namespace App.Blocks
             /// </summary>
             private bool IsIndexed()
             {
-                return indices != null && owner.unit.GetContext().GetIndices() != null;
+                return indices != null && owner.unit.GetContext().GetLayer() != null;
             }
 
             public virtual CodeExpression Render5(SimulationCodeTypes types)

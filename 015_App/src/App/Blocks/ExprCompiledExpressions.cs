@@ -38,7 +38,7 @@ namespace App.Blocks
             }
             // The index check runs only when the referenced unit is indexed; an unindexed unit can
             // be referenced from any index, while an indexed one must include the owner's index.
-            if (unit.GetContext().GetIndex() != null && !unit.GetContext().GetIndex().Includes(owner.GetContext().GetIndex()))
+            if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(owner.GetContext().GetLayer()))
             {
                 throw new System.ArgumentException("The reference index is invalid");
             }
@@ -71,7 +71,7 @@ namespace App.Blocks
             {
                 throw new System.ArgumentException("The system of equations must be the same");
             }
-            if (unit.GetContext().GetIndex() != null && !unit.GetContext().GetIndex().Includes(owner.GetContext().GetIndex()))
+            if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(owner.GetContext().GetLayer()))
             {
                 throw new System.ArgumentException("The reference index is invalid");
             }

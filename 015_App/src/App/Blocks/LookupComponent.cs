@@ -359,7 +359,7 @@ namespace App.Blocks
 					// reqUnit is dereferenced here, so output rewriting needs a bound node.
 					return new ArrayValueType (
 						arrayType.GetQualifier (),
-						new SizedArrayReference (fixedReference.GetElements (), render, reqUnit.GetContext ().GetIndexNode ()));
+						new SizedArrayReference (fixedReference.GetElements (), render, reqUnit.GetContext ().GetLayer ()));
 				}
 
 				// Only fixed and sized array references are accepted; any other marked reference
@@ -885,7 +885,7 @@ namespace App.Blocks
 			private static CodeExpression GetInstanceReference (SimulationCodeTypes nm, Guarded instance)
 			{
 				DataUnit unit = instance.Trigger ();
-				IExpressionNode indexNode = unit.GetContext ().GetIndexNode ();
+				IExpressionNode indexNode = unit.GetContext ().GetLayer ();
 				CodeExpression[] parameters = indexNode != null ? indexNode.Parameters () : null;
 				// The field is named "inst" plus the trigger unit's id, e.g. inst12 for id 12.
 				// InstanceFieldAccess builds the same name, so the two must agree. In an indexed
@@ -944,7 +944,7 @@ namespace App.Blocks
 			/// </summary>
 			private static CodeExpression GetInstanceReference (SimulationCodeTypes nm, DataUnit unit)
 			{
-				IExpressionNode indexNode = unit.GetContext ().GetIndexNode ();
+				IExpressionNode indexNode = unit.GetContext ().GetLayer ();
 				CodeExpression[] parameters = indexNode != null ? indexNode.Parameters () : null;
 				CodeExpression result = new CodeFieldReferenceExpression (new CodeThisReferenceExpression (), "inst" + unit.GetId ().ToString ());
 				if (indexNode != null)

@@ -60,7 +60,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 
         // A non-null context means the range is not top-level (see the exception text in
         // CheckResultType). This gives the Error mask instead of throwing.
-        if (idescr_1.RangeResult().GetContext().i() != null)
+        if (idescr_1.RangeResult().GetContext().GetLayer() != null)
         {
             return CodeDomAdapters.CounterDefaults.Error;
         }
@@ -88,7 +88,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 
         // The checks run in this order: top-level, then start, then last. Only the first failure
         // is reported.
-        if (idescr_1.RangeResult().GetContext().i() != null)
+        if (idescr_1.RangeResult().GetContext().GetLayer() != null)
         {
             throw new CacheMetricExpressions.InvalidUnitException(idescr_1.RangeResult(), "The range must be a top-level expression");
         }
@@ -212,7 +212,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         /// </summary>
         private bool HasParameters()
         {
-            return this.pars_1 != null && this.idescr_1.RangeResult().GetContext().i() != null;
+            return this.pars_1 != null && this.idescr_1.RangeResult().GetContext().GetLayer() != null;
         }
         
         public virtual CodeExpression Render(Core2.SimulationCodeTypes tenv)

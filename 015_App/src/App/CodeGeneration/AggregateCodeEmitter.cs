@@ -19,7 +19,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
     /// </summary>
     public static void AddFieldMember(CodeTypeMemberCollection members, SimulationCodeTypes generator, CodeGenOptions model, DataUnit context)
     {
-        IExpressionNode cg = context.GetContext().i();
+        IExpressionNode cg = context.GetContext().GetLayer();
         CodeTypeReference type1 = generator.MapTypeArgument(CodeDomBuilder.B(context));
         // When an indexed context exists, it widens the field type to hold one value per index.
         if (cg != null) type1 = cg.ResolveType(type1);
@@ -32,7 +32,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
     /// </summary>
     public static void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes generator, CodeGenOptions model, DataUnit context, Stage kind, Expression[] args, TypeMask mt)
     {
-        IExpressionNode cg = context.GetContext().i();
+        IExpressionNode cg = context.GetContext().GetLayer();
         if (cg != null)
         {
             StatementBlock cgr = cg.Declare(generator, CodeDomBuilder.a(context), generator.MapTypeArgument(CodeDomBuilder.B(context)));
@@ -54,7 +54,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
         // nothing.
         if (index == 0 || !context.GetStyle().IsOption5())
         {
-            IExpressionNode cg = context.GetContext().i();
+            IExpressionNode cg = context.GetContext().GetLayer();
             if (cg != null)
             {
                 StatementBlock cgr = cg.DeclareAll(generator);
@@ -82,7 +82,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
     /// </summary>
     public static void EmitThisFieldStatements(CodeStatementCollection statements, SimulationCodeTypes generator, CodeGenOptions model, DataUnit context, Stage kind, Expression[] args, TypeMask mt)
     {
-        IExpressionNode cg = context.GetContext().i();
+        IExpressionNode cg = context.GetContext().GetLayer();
         // The field is assigned only when an indexed context exists; otherwise the aggregate is
         // computed directly into the field and nothing is needed here.
         if (cg != null)
@@ -94,7 +94,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
 
     private static void EmitCore(CodeStatementCollection statements, SimulationCodeTypes generator, CodeGenOptions model, DataUnit context, Stage kind, Expression[] args, TypeMask mt, bool statementFlag)
     {
-        IExpressionNode cg = context.GetContext().i();
+        IExpressionNode cg = context.GetContext().GetLayer();
         // Indexed contexts supply their index expressions, which are passed to every argument and
         // to the field reference so each element of the result is computed separately.
         CodeExpression[] extraArgs = (cg != null) ? cg.Parameters() : null;

@@ -81,7 +81,7 @@ namespace App.CodeGeneration
 
 			public override CodeExpression CreateUpdateValue(SimulationCodeTypes context)
 			{
-				IExpressionNode node = unit.GetContext().GetEnclosingNode();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				// Parameters are read only when an enclosing node exists; otherwise the operand is
 				// built without indexing.
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;

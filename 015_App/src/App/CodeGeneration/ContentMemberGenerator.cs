@@ -203,7 +203,7 @@ namespace App.CodeGeneration
             {
                 // When the mapped object sits inside an array, the storage expression is indexed
                 // with the array's parameters, so each element reads its own storage.
-                var arrayIndexModel = this.model.GetContext().ArrayIndex();
+                var arrayIndexModel = this.model.GetContext().GetLayer();
                 // The indices are read only when an array index exists; in the scalar case they
                 // stay null and are never used.
                 var indices = arrayIndexModel != null ? arrayIndexModel.Parameters() : null;

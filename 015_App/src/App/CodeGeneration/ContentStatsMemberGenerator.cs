@@ -186,7 +186,7 @@ namespace App.CodeGeneration
             {
                 // When the mapped object sits inside an array, the storage expression is indexed
                 // with the array's parameters, so each element reads its own storage.
-                var arrayIndexModel = this.model.GetContext().ArrayIndex();
+                var arrayIndexModel = this.model.GetContext().GetLayer();
                 var indices = arrayIndexModel != null ? arrayIndexModel.Parameters() : null;
                 return arrayIndexModel == null
                     ? (ValueWrapper)(object)anyTypeCollection.CreateExpression(context)
@@ -200,7 +200,7 @@ namespace App.CodeGeneration
             {
                 // This resolves the second expression with the same indexing rule as the content
                 // model, so the two always refer to the same array element.
-                var arrayIndexModel = this.model.GetContext().ArrayIndex();
+                var arrayIndexModel = this.model.GetContext().GetLayer();
                 var indices = arrayIndexModel != null ? arrayIndexModel.Parameters() : null;
                 return arrayIndexModel == null
                     ? (IRoundOperator)(object)otherTypeCollection.CreateExpression(context)

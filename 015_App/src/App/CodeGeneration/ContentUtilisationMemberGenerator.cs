@@ -179,7 +179,7 @@ namespace App.CodeGeneration
             {
                 // The storage model is resolved inline here, but it follows the same rule as
                 // elsewhere: it is indexed only when the mapped object is inside an array.
-                var arrayIndexModel = this.model.GetContext().ArrayIndex();
+                var arrayIndexModel = this.model.GetContext().GetLayer();
                 var indices = arrayIndexModel != null ? arrayIndexModel.Parameters() : null;
                 var typeExpression = context.StorageModuleExpression();
                 // The indexed or unindexed storage reference is chosen here, and the Value

@@ -101,7 +101,7 @@ namespace App.CodeGeneration
 			/// </summary>
 			private IDivideOperator GetDivideOperator(SimulationCodeTypes context)
 			{
-				IExpressionNode node = unit.GetContext().GetEnclosingNode();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;
 
 				if (node == null)

@@ -91,7 +91,7 @@ namespace App.CodeGeneration
 
 			private IDivideOperator GetDivideOperator(SimulationCodeTypes context)
 			{
-				IExpressionNode node = unit.GetContext().GetEnclosingNode();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;
 
 				if (node == null)
@@ -108,7 +108,7 @@ namespace App.CodeGeneration
 			/// </summary>
 			private IRoundOperator GetRoundOperator(SimulationCodeTypes context)
 			{
-				IExpressionNode node = unit.GetContext().GetEnclosingNode();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;
 
 				if (node == null)

@@ -64,7 +64,7 @@ namespace App.CodeGeneration {
             /// an argument that must be in scope in the emitted method.
             /// </summary>
             public override CodeExpression CreateUpdateValue(SimulationCodeTypes types) {
-                IExpressionNode index = unit.GetContext().GetIndex();
+                IExpressionNode index = unit.GetContext().GetLayer();
                 var indexes = index != null ? index.Parameters() : null;
                 var module = types.FacilityModuleExpression();
                 // Indexed units render the expression against the index parameters so each element

@@ -115,7 +115,7 @@ namespace App.CodeGeneration
             {
                 // When the unit sits inside an expression node, its parameters index the argument.
                 // Otherwise a plain expression is built and ind stays null.
-                IExpressionNode n = unit.GetContext().GetExpressionNode();
+                IExpressionNode n = unit.GetContext().GetLayer();
 
                 CodeExpression[] ind = (n != null) ? n.Parameters() : null;
 

@@ -134,7 +134,7 @@ namespace App.CodeGeneration
             /// </summary>
             private IFloorOperator GetOperator(SimulationCodeTypes context)
             {
-                IExpressionNode comp = unit.GetContext().GetParentNode();
+                IExpressionNode comp = unit.GetContext().GetLayer();
                 // Indexes are only computed for per-element quantities; with no parent node they
                 // stay null and are never used.
                 CodeExpression[] indexes = comp != null ? comp.Parameters() : null;

@@ -71,7 +71,7 @@ namespace App.CodeGeneration
 
 			public override CodeExpression CreateUpdateValue(SimulationCodeTypes context)
 			{
-				IExpressionNode node = unit.GetContext().GetEnclosingNode();
+				IExpressionNode node = unit.GetContext().GetLayer();
 				CodeExpression[] parameters = node != null ? node.Parameters() : null;
 				CodeTypeReferenceExpression module = context.FacilityModuleExpression();
 				// With an enclosing node the operand is indexed by the node's parameters. Either

@@ -87,7 +87,7 @@ namespace App.CodeGeneration
 	        {
 	            // A non-null node means an indexed context, and its parameters feed the facility
 	            // expression.
-	            IExpressionNode node = this.unit.GetContext ().i ();
+	            IExpressionNode node = this.unit.GetContext ().GetLayer ();
 	            CodeExpression[] parameters = node != null ? node.Parameters () : null;
 	            CodeTypeReferenceExpression module = types.FacilityModuleExpression ();
 	            // Both branches cast to IDivideOperator, which throws InvalidCastException for

@@ -86,7 +86,7 @@ namespace App.CodeGeneration
 	        {
 	            // A non-null node means the unit sits in an indexed context, so the facility is
 	            // built with that node's parameters. Otherwise it is built unindexed.
-	            IExpressionNode node = this.unit.GetContext ().i ();
+	            IExpressionNode node = this.unit.GetContext ().GetLayer ();
 	            CodeExpression[] parameters = node != null ? node.Parameters () : null;
 	            CodeTypeReferenceExpression module = types.FacilityModuleExpression ();
 	            // Both branches cast to IDivideOperator, so an expression of any other kind throws

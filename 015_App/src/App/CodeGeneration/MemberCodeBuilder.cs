@@ -274,7 +274,7 @@ namespace App.CodeGeneration
         {
             if (IsReservedNameAnyRun(x))
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 CodeTypeReference type = GetMemberTypeReference(context, x);
                 if (comp != null)
                 {
@@ -293,7 +293,7 @@ namespace App.CodeGeneration
         {
             if (IsReservedNameAnyRun(x))
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 if (comp != null)
                 {
                     // The parent node builds the surrounding block; the assignment goes into its
@@ -314,7 +314,7 @@ namespace App.CodeGeneration
             // initial value once.
             if (IsReservedNameAnyTime(x) && index == 0)
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 if (comp != null)
                 {
                     // DeclareAll supplies the enclosing statements for every element; the single
@@ -349,7 +349,7 @@ namespace App.CodeGeneration
 
         private static void AddResultRefAssignment(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression, string resultName)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             CodeExpression[] indexes = comp != null ? comp.Parameters() : null;
             CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));
             if (comp != null)
@@ -372,7 +372,7 @@ namespace App.CodeGeneration
 
         private static void AddInitialWrite(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             CodeExpression[] indexes = comp != null ? comp.Parameters() : null;
             CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));
             if (comp != null)
@@ -388,7 +388,7 @@ namespace App.CodeGeneration
 
         private static void AddNodeAssignments(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             if (comp != null)
             {
                 CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));

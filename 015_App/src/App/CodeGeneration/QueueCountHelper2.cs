@@ -84,7 +84,7 @@ namespace App.CodeGeneration
 
 	        public override CodeExpression CreateUpdateValue (SimulationCodeTypes types)
 	        {
-	            IExpressionNode node = this.unit.GetContext ().i ();
+	            IExpressionNode node = this.unit.GetContext ().GetLayer ();
 	            CodeExpression[] parameters = node != null ? node.Parameters () : null;
 	            CodeTypeReferenceExpression module = types.FacilityModuleExpression ();
 	            // The expression must render to an IDivideOperator, or the cast throws. An indexed

@@ -79,7 +79,7 @@ namespace App.CodeGeneration
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
 			{
 				// A non-null node switches to the indexed expression, built from its parameters.
-				global::Core2.IExpressionNode node = this.unit.GetContext().i();
+				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// The rendered expression is accessed through ".Value" in both branches.

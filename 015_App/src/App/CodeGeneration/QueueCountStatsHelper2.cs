@@ -75,7 +75,7 @@ namespace App.CodeGeneration
 
 	        public override CodeExpression CreateUpdateValue (SimulationCodeTypes types)
 	        {
-	            IExpressionNode node = this.unit.GetContext ().i ();
+	            IExpressionNode node = this.unit.GetContext ().GetLayer ();
 	            CodeExpression[] parameters = node != null ? node.Parameters () : null;
 	            CodeTypeReferenceExpression module = types.FacilityModuleExpression ();
 	            // The cast to IDivideOperator throws for any other expression kind. A non-null

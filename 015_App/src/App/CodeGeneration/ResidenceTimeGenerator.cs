@@ -101,7 +101,7 @@ namespace App.CodeGeneration
 			{
 				// A non-null node means the unit sits in an indexed context. Its parameters then
 				// select the element the queue expression refers to.
-				global::Core2.IExpressionNode node = this.unit.GetContext().i();
+				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// The rendered queue expression is read through ".Value", so the indexed and plain

@@ -95,7 +95,7 @@ namespace App.CodeGeneration
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
 			{
 				// A non-null node means indexed access, using the parameters it supplies.
-				global::Core2.IExpressionNode node = this.unit.GetContext().i();
+				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");

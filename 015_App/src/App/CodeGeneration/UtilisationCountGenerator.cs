@@ -103,7 +103,7 @@ public class UtilisationCountGenerator : DelayStateCodeGen
         {
             // When the symbol's context yields a node, the expression is built indexed with that
             // node's parameters. Otherwise args stays null and is never read.
-            IExpressionNode node = VariableSymbol.GetContext().i();
+            IExpressionNode node = VariableSymbol.GetContext().GetLayer();
             CodeExpression[] args = node != null ? node.Parameters() : null;
             var me = transformation.FacilityModuleExpression();
             // Both branches must produce an IDivideOperator, or the cast throws

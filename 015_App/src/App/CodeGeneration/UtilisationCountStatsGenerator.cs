@@ -94,7 +94,7 @@ public class UtilisationCountStatsGenerator : DelayStateCodeGen
         {
             // A non-null context node selects the indexed expression built with its parameters.
             // Otherwise args stays null and goes unused.
-            IExpressionNode node = VariableSymbol.GetContext().i();
+            IExpressionNode node = VariableSymbol.GetContext().GetLayer();
             CodeExpression[] args = node != null ? node.Parameters() : null;
             var me = transformation.FacilityModuleExpression();
             // Either branch must yield an IDivideOperator, otherwise the cast throws

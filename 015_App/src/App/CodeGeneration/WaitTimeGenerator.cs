@@ -77,7 +77,7 @@ namespace App.CodeGeneration
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
 			{
 				// The node's presence selects the indexed expression and supplies its parameters.
-				global::Core2.IExpressionNode node = this.unit.GetContext().i();
+				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// Both branches render an expression that is then read through ".Value".

@@ -86,7 +86,7 @@ namespace App.CodeGeneration
 	        {
 	            // A null node selects the unindexed expression. Otherwise the node's parameters
 	            // index the facility expression.
-	            IExpressionNode node = this.unit.GetContext ().i ();
+	            IExpressionNode node = this.unit.GetContext ().GetLayer ();
 	            CodeExpression[] parameters = node != null ? node.Parameters () : null;
 	            CodeTypeReferenceExpression module = types.FacilityModuleExpression ();
 	            // The rendered expression must be an IDivideOperator, or the cast throws.

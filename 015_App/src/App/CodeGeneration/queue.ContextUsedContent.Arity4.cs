@@ -202,7 +202,7 @@ namespace App.CodeGeneration
 			{
 				// A non-null parameter means the value is indexed and needs its external
 				// arguments.
-				IExpressionNode param = parameter.GetContext().GetParameter();
+				IExpressionNode param = parameter.GetContext().GetLayer();
 				// extArgs stays null when there is no parameter; it is only used on the indexed
 				// branch.
 				CodeExpression[] extArgs = param != null ? param.Parameters() : null;

@@ -28,7 +28,7 @@ namespace App.Evaluation
 			string name = "(erlang-stream-" + (_Counter++) + ")";
 			Core2.DataUnit ret = new Models.TimerNode(mt, name).GetBody().CreateVar("(value)");
 			// The variable is registered as a declaration before its category and value are set.
-			info.GetInputs().RegisterDecl(ret);
+			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);
 			ret.SetValue(new App.Translation.ErlangStreamExpression(this.Arg1, this.Arg2));
 			return new global::Expressions.MapReference(ret);

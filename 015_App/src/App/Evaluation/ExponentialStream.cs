@@ -26,7 +26,7 @@ namespace App.Evaluation
 			// the process.
 			string name = "(exponential-stream-" + (_Counter++) + ")";
 			Core2.DataUnit ret = new Models.TimerNode(mt, name).GetBody().CreateVar("(value)");
-			info.GetInputs().RegisterDecl(ret);
+			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);
 			ret.SetValue(new App.Translation.StreamExpression(this.Arg));
 			return new global::Expressions.MapReference(ret);

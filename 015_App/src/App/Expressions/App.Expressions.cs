@@ -379,117 +379,117 @@ namespace App.Expressions {
 		}
 
 		internal void AddNode(global::Core2.ChangeArgs x) {
-			((global::Core2.EventHost)this).ForwardContextOpen(x);
+			base.ForwardContextOpen(x);
 		}
 
 		internal void RemoveNode(global::Core2.ChangeArgs x) {
-			((global::Core2.EventHost)this).ForwardContextClose(x);
+			base.ForwardContextClose(x);
 		}
 
 		internal void AddNodeChild(global::Core2.ChangeArgs x) {
-			((global::Core2.EventHost)this).OnAddNodeChild(x);
+			base.OnContextChanged(x);
 		}
 
 		internal void NotifyNode(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
-			((global::Core2.EventHost)this).OnNotifyNode(x, y);
+			base.OnContextProcess(x, y);
 		}
 
 		internal void RemoveNodeChild(global::Core2.ChangeArgs x) {
-			((global::Core2.EventHost)this).OnRemoveNodeChild(x);
+			base.OnContextReset(x);
 		}
 
 		internal void AddRecord(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).CreateRequest(x);
+			base.CreateRequest(x);
 		}
 
 		internal void RemoveRecord(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecord(x);
+			base.OnCreated(x);
 		}
 
 		internal void AddRecordLink(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnAddRecordLink(x);
+			base.OnNodeStarting(x);
 		}
 
 		internal void RemoveRecordLink(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecordLink(x);
+			base.OnNodeStarted(x);
 		}
 
 		internal void AddRecordSlot(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnAddRecordSlot(x);
+			base.OnNodeStopping(x);
 		}
 
 		internal void RemoveRecordSlot(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecordSlot(x);
+			base.OnNodeStopped(x);
 		}
 		
 		internal void AddRecordGroup(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnAddRecordGroup(x);
+			base.OnNodeSuspending(x);
 		}
 
 		/// <summary>
 		/// Only nodes whose priority is 0 are queued for the next flush's sort pass.
 		/// </summary>
 		internal void ReleaseRecord(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnReleaseRecord(x);
+			base.OnNodeSuspended(x);
 			if (x.GetPriority() == 0) {
 				this.sortingNodes.Add(x);
 			}
 		}
 
 		internal void AddRecordItem(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeLeft(x);
+			base.OnNodeLeft(x);
 		}
 
 		internal void RemoveRecordItem(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeDisposed(x);
+			base.OnNodeDisposed(x);
 		}
 		
 		internal void AddRecordEntry(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnAddRecordEntry(x);
+			base.OnNodeResuming(x);
 		}
 
 		internal void RemoveRecordEntry(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecordEntry(x);
+			base.OnNodeResumed(x);
 		}
 
 		internal void AddRecordNode(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnAddRecordNode(x);
+			base.OnNodeChanging(x);
 		}
 
 		internal void RemoveRecordNode(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecordNode(x);
+			base.OnNodeChanged(x);
 		}
 
 		internal void AttachRecordValue(global::CodeDomAdapters.NodeBase x, object y) {
-			((global::Core2.EventHost)this).OnAttachRecordValue(x, y);
+			base.OnNodeValueChanging(x, y);
 		}
 		
 		internal void DetachRecordValue(global::CodeDomAdapters.NodeBase x, object y) {
-			((global::Core2.EventHost)this).OnDetachRecordValue(x, y);
+			base.OnNodeValueChanged(x, y);
 		}
 
 		internal void AddRecordFlag(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeChildAdded(x);
+			base.OnNodeChildAdded(x);
 		}
 
 		internal void RemoveRecordFlag(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnRemoveRecordFlag(x);
+			base.OnNodeEntered(x);
 		}
 
 		internal void AddRecordMark(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeChildRemoved(x);
+			base.OnNodeChildRemoved(x);
 		}
 
 		internal void RemoveRecordMark(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeSiblingAdded(x);
+			base.OnNodeSiblingAdded(x);
 		}
 
 		internal void ClearRecordMark(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnNodeSiblingRemoved(x);
+			base.OnNodeSiblingRemoved(x);
 		}
 		
 		internal void LinkItemRecord(global::Core2.DataUnit x, global::CodeDomAdapters.NodeBase y) {
-			((global::Core2.EventHost)this).OnLinkItemRecord(x, y);
+			base.OnNodeLinked(x, y);
 		}
 
 		/// <summary>
@@ -497,14 +497,14 @@ namespace App.Expressions {
 		/// InvalidCastException after the event host has already been told.
 		/// </summary>
 		internal void UnlinkItemRecord(global::Core2.DataUnit x, global::CodeDomAdapters.NodeBase y) {
-			((global::Core2.EventHost)this).OnUnlinkItemRecord(x, y);
+			base.OnNodeUnlinked(x, y);
 			if (x.GetPriority() == 0) {
 				this.sortingNodes.Add((global::CodeDomAdapters.NodeBase)x);
 			}
 		}
 
 		internal void LinkRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnLinkRecordPair(x, y);
+			base.OnNodeMoving(x, y);
 		}
 
 		/// <summary>
@@ -512,7 +512,7 @@ namespace App.Expressions {
 		/// priority is 0.
 		/// </summary>
 		internal void UnlinkRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnUnlinkRecordPair(x, y);
+			base.OnNodeMoved(x, y);
 			if (x.GetPriority() == 0) {
 				this.sortingNodes.Add(x);
 			}
@@ -522,39 +522,39 @@ namespace App.Expressions {
 		}
 
 		internal void AddRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnAddRecordPair(x, y);
+			base.OnNodeAttached(x, y);
 		}
 
 		internal void ChainRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnChainRecordPair(x, y);
+			base.OnNodeDetached(x, y);
 		}
 
 		internal void AddRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnAddRecordPairGroup(x, y);
+			base.OnNodeReplacing(x, y);
 		}
 
 		internal void RemoveRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			((global::Core2.EventHost)this).OnRemoveRecordPairGroup(x, y);
+			base.OnNodeReplaced(x, y);
 		}
 
 		internal void AddRecordPairItem(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			this.OnPairItemAdded(x, y);
+			base.OnNodeBound(x, y);
 		}
 
 		internal void RemoveRecordPairItem(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
-			this.OnPairItemRemoved(x, y);
+			base.OnNodeUnbound(x, y);
 		}
 
 		internal void ClearRecordEntry(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnClearRecordEntry(x);
+			base.OnNodeRefreshed(x);
 		}
 
 		internal void NotifyRecord(global::CodeDomAdapters.NodeBase x, global::Core2.IRunnable y) {
-			((global::Core2.EventHost)this).OnNotifyRecord(x, y);
+			base.OnNodeProcess(x, y);
 		}
 		
 		internal void DiscardRecord(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnDiscardRecord(x);
+			base.OnNodeCommitted(x);
 		}
 
 		internal void BeginRecordForeground(global::CodeDomAdapters.NodeBase x) {
@@ -594,55 +594,55 @@ namespace App.Expressions {
 		}
 		
 		internal void AddRecordNodeItem(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnBooting(x);
+			base.OnBooting(x);
 		}
 		
 		internal void RemoveRecordNodeItem(global::CodeDomAdapters.NodeBase x) {
-			((global::Core2.EventHost)this).OnBooted(x);
+			base.OnBooted(x);
 		}
 
 		internal void AddKey(Pipeline x) {
-			((global::Core2.EventHost)this).FinishRequest(x);
+			base.FinishRequest(x);
 		}
 
 		internal void RemoveKey(Pipeline x) {
-			((global::Core2.EventHost)this).OnRemoveKey(x);
+			base.OnComponentFinished(x);
 		}
 
 		internal void AddObject(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnOpening(x);
+			base.OnOpening(x);
 		}
 
 		internal void RemoveObject(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnOpened(x);
+			base.OnOpened(x);
 		}
 
 		internal void AddObjectLink(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnBegin(x);
+			base.OnBegin(x);
 		}
 
 		internal void RemoveObjectLink(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnFinish(x);
+			base.OnFinish(x);
 		}
 
 		internal void AddObjectSlot(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnLoad(x);
+			base.OnLoad(x);
 		}
 
 		internal void RemoveObjectSlot(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnUnload(x);
+			base.OnUnload(x);
 		}
 
 		internal void AddObjectGroup(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnInit(x);
+			base.OnInit(x);
 		}
 
 		internal void NotifyObject(global::CodeDomAdapters.TrackedSet x, global::Core2.IRunnable y) {
-			((global::Core2.EventHost)this).OnProcess(x, y);
+			base.OnProcess(x, y);
 		}
 
 		internal void RemoveObjectGroup(global::CodeDomAdapters.TrackedSet x) {
-			((global::Core2.EventHost)this).OnClose(x);
+			base.OnClose(x);
 		}
 
 		/// <summary>

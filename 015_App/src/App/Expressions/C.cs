@@ -16,7 +16,7 @@ namespace App.Expressions
 	/// <summary>
 	/// A set of data units that can also be enumerated as a term sequence.
 	/// </summary>
-	public interface IMutableSet : global::CodeDomAdapters.o, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
+	public interface IMutableSet : global::CodeDomAdapters.ModelCollection, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
 	{
 		bool Contains(global::Core2.DataUnit unit);
 		void Add(global::Core2.DataUnit unit);
@@ -29,7 +29,7 @@ namespace App.Expressions
 	/// DefaultMember makes Item the indexer, so key lookups can be written with brackets.
 	/// </summary>
 	[DefaultMember("Item")]
-	public interface IKeyedCollection : global::CodeDomAdapters.o, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
+	public interface IKeyedCollection : global::CodeDomAdapters.ModelCollection, global::Core2.ITermSequence, System.Collections.IEnumerable, System.Collections.ICollection
 	{
 		/// <summary>
 		/// Lookup by a Domain key; the overloads below take either a key or a unit.

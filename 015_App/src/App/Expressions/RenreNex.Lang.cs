@@ -10,7 +10,7 @@ namespace App.Expressions
     internal class Pipeline : ComponentBase
     {
 
-        internal Component Dimension;
+        internal FunctionTable Dimension;
         internal Pipeline Inner;
         internal Pipeline Output;
 
@@ -24,8 +24,7 @@ namespace App.Expressions
 
         public virtual void Refresh()
         {
-            PipelineEvents.OnRefreshing(
-                this);
+            this.Group().AddKey(this);
             // Refresh ends by calling Attach, so a refresh registers this pipeline again and
             // raises the attached notification after the refreshing one.
             this.Activate();
@@ -33,8 +32,7 @@ namespace App.Expressions
 
         public virtual void RefreshCore()
         {
-            PipelineEvents.OnRefreshingCore(
-                this);
+            this.Group().RemoveKey(this);
             // RefreshCore ends by calling Detach, so it unregisters this pipeline and raises the
             // detached notification after the refreshing-core one.
             this.Deactivate();
@@ -45,10 +43,8 @@ namespace App.Expressions
             // The base attach runs first, so the pipeline is registered and announced only after
             // the base work has completed.
             base.Activate();
-            PipelineRegistry.Register(
-                this);
-            PipelineEvents.OnAttached(
-                this);
+            this.Kind().RouteTransition(this);
+            this.Kind().ForwardRequest(this);
         }
 
         protected override void Deactivate()
@@ -56,10 +52,8 @@ namespace App.Expressions
             // The base detach runs first, so unregistering and the detached notification follow
             // it; listeners see a pipeline that has already been detached.
             base.Deactivate();
-            PipelineRegistry.Unregister(
-                this);
-            PipelineEvents.OnDetached(
-                this);
+            this.Kind().RouteTransitionAlt(this);
+            this.Kind().ForwardRequestAlt(this);
         }
 
 
@@ -80,14 +74,14 @@ namespace App.Expressions
     [DefaultMember("Item")]
     internal class ComponentSet : IComponentIndexer
     {
-        private Component first;
-        private Component second;
-        private Component third;
+        private FunctionTable first;
+        private FunctionTable second;
+        private FunctionTable third;
 
         internal ComponentSet(
-            Component first,
-            Component second,
-            Component third)
+            FunctionTable first,
+            FunctionTable second,
+            FunctionTable third)
         {
             this.first = first;
             this.second = second;

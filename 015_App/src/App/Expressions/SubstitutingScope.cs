@@ -23,7 +23,7 @@ namespace App.Expressions
 		/// Initializes a new resolver for the specified model and its parent
 		/// with the qualified name for all local attributes.
 		/// </summary>
-		public SubstitutingScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.H(), prefix, false)
+		public SubstitutingScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix, false)
 		{
 		}
 
@@ -31,7 +31,7 @@ namespace App.Expressions
         /// Initializes a new resolver for the specified model and its parent
         /// with the qualified name for all local attributes.
         /// </summary>
-        public SubstitutingScope(global::Core2.ChangeArgs model, string prefix, bool substituting) : this(model, model.H(), prefix, substituting)
+        public SubstitutingScope(global::Core2.ChangeArgs model, string prefix, bool substituting) : this(model, model.GetOwner(), prefix, substituting)
         {
         }
 
@@ -494,7 +494,7 @@ namespace App.Expressions
             /// <summary>
             /// Bind the sensitive state to the new simulation unit.
             /// </summary>
-            protected override void RaiseChildAdded(global::Core2.DataUnit unit)
+            protected override void OnInputAdded(global::Core2.DataUnit unit)
             {
                 if (!this.owner.substituting)
                 {
@@ -502,13 +502,13 @@ namespace App.Expressions
                     // removed again in OnLinkRemoved.
                     unit.B(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
-                base.RaiseChildAdded(unit);
+                base.OnInputAdded(unit);
             }
 
             /// <summary>
             /// Unbind the sensitive state from the simulation unit.
             /// </summary>
-            protected override void RaiseChildRemoved(global::Core2.DataUnit unit)
+            protected override void OnInputRemoved(global::Core2.DataUnit unit)
 			{
                 if (!this.owner.substituting)
                 {
@@ -516,7 +516,7 @@ namespace App.Expressions
                     // registered earlier by target and method.
                     unit.b(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
-                base.RaiseChildRemoved(unit);
+                base.OnInputRemoved(unit);
 			}
 
 			/// <summary>

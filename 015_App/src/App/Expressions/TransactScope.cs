@@ -38,7 +38,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-		public TransactScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.H(), prefix)
+		public TransactScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
 		{
 		}
 		

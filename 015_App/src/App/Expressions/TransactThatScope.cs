@@ -36,7 +36,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-		public TransactThatScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.H(), prefix)
+		public TransactThatScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
 		{
 		}
 
@@ -81,7 +81,7 @@ namespace App.Expressions
 		/// In the transactional that-model, it is impossible to enable this property.
 		/// </summary>
         [SpecialName]
-        public override bool IsPinned()
+        public override bool IsTransactSpace()
         {
             return true;
         }

@@ -12,7 +12,7 @@ namespace App.Expressions
 		/// </summary>
 		public static void AddField (CodeTypeMemberCollection code, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetIndexNode ();
+		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		    // The field type is the unit's type mapped through the compiler info, then wrapped by
 		    // the index node for arrays.
 		    CodeTypeReference monoidType = compilerInfo.MapTypeArgument (
@@ -34,7 +34,7 @@ namespace App.Expressions
 		/// </summary>
 		public static void AddInitialization (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetIndexNode ();
+		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		
 		    if (rankIndex != null)
 		    {
@@ -69,7 +69,7 @@ namespace App.Expressions
 		        return;
 		    }
 		
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetIndexNode ();
+		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		
 		    if (rankIndex != null)
 		    {
@@ -112,7 +112,7 @@ namespace App.Expressions
 		/// </summary>
 		private static void AddConditionalAssignment (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3, bool isInitializer)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetIndexNode ();
+		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		    CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		    CodeExpression monoidField = new CodeFieldReferenceExpression (
@@ -158,7 +158,7 @@ namespace App.Expressions
 		
 		private static void AddArrayUpdate (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetIndexNode ();
+		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 
 		    // Only arrays get an update; for a scalar unit nothing is emitted.
 		    if (rankIndex != null)

@@ -22,9 +22,9 @@ namespace App.Expressions;
 /// Forwards every lifecycle and change notification to the owner in unitKey after the base class
 /// has done its own work.
 /// </summary>
-public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
+public abstract class NodeBase : global::CodeDomAdapters.NodeBase
 {
-    internal NodeSource source;
+    internal NodeList source;
 
     internal NodeBase previous;
 
@@ -41,7 +41,7 @@ public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
     /// </summary>
     public override void Start()
     {
-        unitKey.OnStarting(this);
+        unitKey.TrackInTracker(this);
         base.Start();
     }
 
@@ -50,7 +50,7 @@ public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
     /// </summary>
     public override void Dispose()
     {
-        unitKey.OnDisposing(this);
+        unitKey.ForwardUntrack(this);
         base.Dispose();
     }
 
@@ -59,153 +59,153 @@ public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
         // Reports after base has finished, so the owner observes the completed state. The same
         // order holds for every override below except Start and Dispose.
         base.RaiseInitialized();
-        unitKey.OnInitialized(this);
+        unitKey.ForwardDetach(this);
     }
 
     protected override void RaiseDisposed()
     {
         base.RaiseDisposed();
-        unitKey.OnDisposed(this);
+        unitKey.ForwardAttach(this);
     }
 
-    protected override void RaiseAdded()
+    protected override void OnCategoryChanging()
     {
-        base.RaiseAdded();
-        unitKey.OnAdded(this);
+        base.OnCategoryChanging();
+        unitKey.ForwardStart(this);
     }
 
-    protected override void RaiseRemoved()
+    protected override void OnCategoryChanged()
     {
-        base.RaiseRemoved();
-        unitKey.OnRemoved(this);
+        base.OnCategoryChanged();
+        unitKey.ForwardStop(this);
     }
 
-    protected override void RaiseLinked()
+    protected override void OnStyleChanging()
     {
-        base.RaiseLinked();
-        unitKey.OnLinked(this);
+        base.OnStyleChanging();
+        unitKey.ForwardPause(this);
     }
 
-    protected override void RaiseUnlinked()
+    protected override void OnEnabledChanging()
     {
-        base.RaiseUnlinked();
-        unitKey.OnUnlinked(this);
+        base.OnEnabledChanging();
+        unitKey.ForwardResume(this);
     }
 
-    protected override void RaiseBound()
+    protected override void OnStyleChanged()
     {
-        base.RaiseBound();
-        unitKey.OnBound(this);
+        base.OnStyleChanged();
+        unitKey.ForwardAbort(this);
     }
 
-    protected override void RaiseUnbound()
+    protected override void OnEnabledChanged()
     {
-        base.RaiseUnbound();
-        unitKey.OnUnbound(this);
+        base.OnEnabledChanged();
+        unitKey.ForwardRetry(this);
     }
 
-    protected override void RaiseConnected()
+    protected override void OnPriorityChanging()
     {
-        base.RaiseConnected();
-        unitKey.OnConnected(this);
+        base.OnPriorityChanging();
+        unitKey.ForwardSkip(this);
     }
 
-    protected override void RaiseDisconnected()
+    protected override void OnPriorityChanged()
     {
-        base.RaiseDisconnected();
-        unitKey.OnDisconnected(this);
+        base.OnPriorityChanged();
+        unitKey.ForwardFinish(this);
     }
 
-    protected override void RaiseAttached()
+    protected override void OnLinked()
     {
-        base.RaiseAttached();
-        unitKey.OnAttached(this);
+        base.OnLinked();
+        unitKey.ForwardCancel(this);
     }
 
-    protected override void RaiseDetached()
+    protected override void OnKeyRefined()
     {
-        base.RaiseDetached();
-        unitKey.OnDetached(this);
+        base.OnKeyRefined();
+        unitKey.ForwardReset(this);
     }
 
-    protected override void RaiseEntered()
+    protected override void OnKeyReleased()
     {
-        base.RaiseEntered();
-        unitKey.OnEntered(this);
+        base.OnKeyReleased();
+        unitKey.ForwardJoin(this);
     }
 
-    protected override void RaiseExited()
+    protected override void OnKeyCreated()
     {
-        base.RaiseExited();
-        unitKey.OnExited(this);
+        base.OnKeyCreated();
+        unitKey.ForwardWait(this);
     }
 
     protected override void OnDirty()
     {
         base.OnDirty();
-        unitKey.OnMarked(this);
+        unitKey.ForwardSignal(this);
     }
 
     protected override void OnClean()
     {
         base.OnClean();
-        unitKey.OnUnmarked(this);
+        unitKey.ForwardNotify(this);
     }
 
-    protected override void RaiseItemAdded(object item)
+    protected override void OnValue(object item)
     {
-        base.RaiseItemAdded(item);
-        unitKey.OnAdded(this, item);
+        base.OnValue(item);
+        unitKey.ForwardWithValue(this, item);
     }
 
-    protected override void RaiseItemRemoved(object item)
+    protected override void RaiseValueCallback(object item)
     {
-        base.RaiseItemRemoved(item);
-        unitKey.OnRemoved(this, item);
+        base.RaiseValueCallback(item);
+        unitKey.ForwardWithState(this, item);
     }
 
-    protected override void RaiseOpened()
+    protected override void OnValueChanging()
     {
-        base.RaiseOpened();
-        unitKey.OnOpened(this);
+        base.OnValueChanging();
+        unitKey.ForwardRelease(this);
     }
 
-    protected override void RaiseClosed()
+    protected override void OnFrameChanging()
     {
-        base.RaiseClosed();
-        unitKey.OnClosed(this);
+        base.OnFrameChanging();
+        unitKey.ForwardLock(this);
     }
 
-    protected override void RaiseShown()
+    protected override void OnFrameChanged()
     {
-        base.RaiseShown();
-        unitKey.OnShown(this);
+        base.OnFrameChanged();
+        unitKey.ForwardUnlock(this);
     }
 
-    protected override void RaiseHidden()
+    protected override void OnValueChanged()
     {
-        base.RaiseHidden();
-        unitKey.OnHidden(this);
+        base.OnValueChanged();
+        unitKey.ForwardEmit(this);
     }
 
-    protected override void RaiseExpanded()
+    protected override void OnKeyFinished()
     {
-        base.RaiseExpanded();
-        unitKey.OnExpanded(this);
+        base.OnKeyFinished();
+        unitKey.ForwardDrain(this);
     }
 
-    protected override void RaiseChildAdded(global::Core2.DataUnit unit)
+    protected override void OnInputAdded(global::Core2.DataUnit unit)
     {
-        base.RaiseChildAdded(unit);
+        base.OnInputAdded(unit);
         // The child is passed first and this node second, the reverse of RaiseItemAdded. The owner
         // tells the two apart by argument order.
-        unitKey.OnAdded(unit, this);
+        unitKey.ForwardPair(unit, this);
     }
 
-    protected override void RaiseChildRemoved(global::Core2.DataUnit unit)
+    protected override void OnInputRemoved(global::Core2.DataUnit unit)
     {
-        base.RaiseChildRemoved(unit);
-        unitKey.OnRemoved(unit, this);
+        base.OnInputRemoved(unit);
+        unitKey.ForwardPairAlt(unit, this);
     }
 
     protected override void NotifyInput(global::Core2.DataUnit unit)
@@ -213,67 +213,67 @@ public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
         base.NotifyInput(unit);
         // Input and output are reported through the same OnAdded and OnRemoved calls used for
         // items, and carry no separate signal.
-        unitKey.OnAdded(this, unit);
+        unitKey.ForwardChain(this, unit);
     }
 
     protected override void NotifyOutput(global::Core2.DataUnit unit)
     {
         base.NotifyOutput(unit);
-        unitKey.OnRemoved(this, unit);
+        unitKey.ForwardChainAlt(this, unit);
     }
 
-    protected override void NotifyLinked(global::Core2.DataUnit unit)
+    protected override void OnOutputAdded(global::Core2.DataUnit unit)
     {
-        base.NotifyLinked(unit);
-        unitKey.OnLinked(this, unit);
+        base.OnOutputAdded(unit);
+        unitKey.ForwardLink(this, unit);
     }
 
-    protected override void NotifyUnlinked(global::Core2.DataUnit unit)
+    protected override void OnOutputRemoved(global::Core2.DataUnit unit)
     {
-        base.NotifyUnlinked(unit);
-        unitKey.OnUnlinked(this, unit);
+        base.OnOutputRemoved(unit);
+        unitKey.ForwardLinkAlt(this, unit);
     }
 
-    protected override void NotifyBound(global::Core2.DataUnit unit)
+    protected override void OnParentAdded(global::Core2.DataUnit unit)
     {
-        base.NotifyBound(unit);
-        unitKey.OnBound(this, unit);
+        base.OnParentAdded(unit);
+        unitKey.ForwardBind(this, unit);
     }
 
-    protected override void NotifyUnbound(global::Core2.DataUnit unit)
+    protected override void OnParentRemoved(global::Core2.DataUnit unit)
     {
-        base.NotifyUnbound(unit);
-        unitKey.OnUnbound(this, unit);
+        base.OnParentRemoved(unit);
+        unitKey.ForwardBindAlt(this, unit);
     }
 
-    protected override void NotifyConnected(global::Core2.DataUnit unit)
+    protected override void OnActivationAdded(global::Core2.DataUnit unit)
     {
-        base.NotifyConnected(unit);
-        unitKey.OnConnected(this, unit);
+        base.OnActivationAdded(unit);
+        unitKey.ForwardMerge(this, unit);
     }
 
-    protected override void NotifyDisconnected(global::Core2.DataUnit unit)
+    protected override void OnActivationRemoved(global::Core2.DataUnit unit)
     {
-        base.NotifyDisconnected(unit);
-        unitKey.OnDisconnected(this, unit);
+        base.OnActivationRemoved(unit);
+        unitKey.ForwardMergeAlt(this, unit);
     }
 
-    protected override void RaiseCollapsed()
+    protected override void OnActivating()
     {
-        base.RaiseCollapsed();
-        unitKey.OnCollapsed(this);
+        base.OnActivating();
+        unitKey.ForwardSplit(this);
     }
 
-    protected override void RaiseRunnableAdded(global::Core2.IRunnable runnable)
+    protected override void OnScheduled(global::Core2.IRunnable runnable)
     {
-        base.RaiseRunnableAdded(runnable);
-        unitKey.OnAdded(this, runnable);
+        base.OnScheduled(runnable);
+        unitKey.ForwardWithFlags(this, runnable);
     }
 
-    protected override void RaiseRefreshed()
+    protected override void OnActivated()
     {
-        base.RaiseRefreshed();
-        unitKey.OnRefreshed(this);
+        base.OnActivated();
+        unitKey.ForwardTrack(this);
     }
 }
 
@@ -281,15 +281,15 @@ public abstract class NodeBase : global::CodeDomAdapters.LinkedUnit
 /// Intrusive doubly linked list. Links live on the units themselves in slot index, so one unit can
 /// belong to several collections at once, one per slot.
 /// </summary>
-internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::Core2.ITermSequence, IEnumerable, ICollection
+internal class NodeCollection : global::CodeDomAdapters.ModelCollection, global::Core2.ITermSequence, IEnumerable, ICollection
 {
-    protected readonly NodeOwner owner;
+    protected readonly ModelingSystem owner;
 
     protected readonly int index;
 
-    private global::CodeDomAdapters.LinkedUnit head;
+    private global::CodeDomAdapters.NodeBase head;
 
-    private global::CodeDomAdapters.LinkedUnit tail;
+    private global::CodeDomAdapters.NodeBase tail;
 
     private int count;
 
@@ -298,7 +298,7 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
     /// </summary>
     private int version;
 
-    internal NodeCollection(NodeOwner owner, int index)
+    internal NodeCollection(ModelingSystem owner, int index)
     {
         this.owner = owner;
         this.index = index;
@@ -324,17 +324,17 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
         return index;
     }
 
-    public global::CodeDomAdapters.LinkedUnit Head()
+    public global::CodeDomAdapters.NodeBase Head()
     {
         return head;
     }
 
-    public global::CodeDomAdapters.LinkedUnit Tail()
+    public global::CodeDomAdapters.NodeBase Tail()
     {
         return tail;
     }
 
-    public void Add(global::CodeDomAdapters.LinkedUnit unit)
+    public void Add(global::CodeDomAdapters.NodeBase unit)
     {
         // Adding a unit that is already here is ignored, so duplicates are never linked twice.
         if (unit.GetOwner(index) == this)
@@ -351,8 +351,8 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
 
         // The unit's own links are set before the tail is updated, so the list is consistent
         // whichever branch follows.
-        unit.SetPrevious(index, tail);
-        unit.SetNext(index, null);
+        unit.SetLink(index, tail);
+        unit.SetPeer(index, null);
         unit.SetOwner(index, this);
         if (tail == null)
         {
@@ -361,7 +361,7 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
         }
         else
         {
-            tail.SetNext(index, unit);
+            tail.SetPeer(index, unit);
             tail = unit;
         }
 
@@ -369,7 +369,7 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
         version++;
     }
 
-    public void Remove(global::CodeDomAdapters.LinkedUnit unit)
+    public void Remove(global::CodeDomAdapters.NodeBase unit)
     {
         // Also rejects a unit that was already removed, because its owner for this slot is then
         // null.
@@ -378,8 +378,8 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
             throw new InvalidOperationException();
         }
 
-        global::CodeDomAdapters.LinkedUnit previous = unit.GetPrevious(index);
-        global::CodeDomAdapters.LinkedUnit next = unit.GetNext(index);
+        global::CodeDomAdapters.NodeBase previous = unit.GetLink(index);
+        global::CodeDomAdapters.NodeBase next = unit.GetPeer(index);
         if (previous == null)
         {
             if (next == null)
@@ -390,23 +390,23 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
             else
             {
                 head = next;
-                head.SetPrevious(index, null);
+                head.SetLink(index, null);
             }
         }
         else if (next == null)
         {
             tail = previous;
-            tail.SetNext(index, null);
+            tail.SetPeer(index, null);
         }
         else
         {
-            previous.SetNext(index, next);
-            next.SetPrevious(index, previous);
+            previous.SetPeer(index, next);
+            next.SetLink(index, previous);
         }
 
         // The unit is fully unlinked so it can be added again, here or in another collection.
-        unit.SetPrevious(index, null);
-        unit.SetNext(index, null);
+        unit.SetLink(index, null);
+        unit.SetPeer(index, null);
         unit.SetOwner(index, null);
 
         count--;
@@ -423,7 +423,7 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
         }
     }
 
-    public bool Contains(global::CodeDomAdapters.LinkedUnit unit)
+    public bool Contains(global::CodeDomAdapters.NodeBase unit)
     {
         // Constant time. It checks the owner stored in the unit, and does not walk the list.
         return unit != null && unit.GetOwner(index) == this;
@@ -437,7 +437,7 @@ internal class NodeCollection : global::CodeDomAdapters.TermContainer, global::C
         {
             while (enumerator.MoveNext())
             {
-                global::CodeDomAdapters.LinkedUnit unit = (global::CodeDomAdapters.LinkedUnit)enumerator.Current();
+                global::CodeDomAdapters.NodeBase unit = (global::CodeDomAdapters.NodeBase)enumerator.Current();
 
                 // Writes past the end of the array throw from Array.SetValue. No bounds check is
                 // made up front.

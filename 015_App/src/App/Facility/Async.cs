@@ -72,7 +72,7 @@ namespace App.Facility {
             // The static counter is shared by every LeaveBlock and incremented on each call, so
             // each generated scope gets a distinct name such as "(leave-block-1)".
             var scope = new global::App.Expressions.TransactScope(unit.GetContext(), "(leave-block-" + labelCounter++ + ")");
-            var valueUnit = scope.Value().CreateChild("(value)");
+            var valueUnit = scope.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             valueUnit.SetValue(new global::App.Blocks.LeaveBlockGenerator(target, label));
             return new global::Expressions.MapReference(valueUnit);

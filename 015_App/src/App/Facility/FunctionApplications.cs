@@ -106,7 +106,7 @@ namespace App.Facility
             // determine if we commit strict or not
             var eret = strict ? qproxy.GetInitUnit () : qproxy;
             // do not forget to tell the environment
-            z.GetInputs().AddExpression (eret);
+            z.GetInputs().Add (eret);
             // The argument cells are bumped only after the returned cell has been registered with
             // the data unit. The result and proxy cells are never bumped.
             q1.Bump ();
@@ -299,7 +299,7 @@ namespace App.Facility
             // itself.
             var eret = strict ? qproxy.GetInitUnit () : qproxy;
             // do not forget to store the expression
-            z.GetInputs().AddExpression (eret);
+            z.GetInputs().Add (eret);
             // The argument cell is bumped after registration, as in the four-argument form.
             q.Bump ();
             return new MapReference(eret);

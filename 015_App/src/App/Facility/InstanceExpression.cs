@@ -29,7 +29,7 @@ namespace App.Facility {
 			if ((object)target.GetUnitKey() == (object)unit.GetUnitKey()) {
 				// A non-null layer must have the target's layer as an ancestor. A null layer is
 				// always accepted.
-				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().HasAncestor(target.GetContext().GetLayer())) {
+				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(target.GetContext().GetLayer())) {
 					throw new System.ArgumentException("The instance index is invalid");
 				}
 				initUnit = unit.GetInitUnit();
@@ -42,7 +42,7 @@ namespace App.Facility {
 			}
 			// For another key the unit is resolved through its init owner's activations, and only
 			// that activation's init unit is recorded and referenced.
-			DataUnit activation = unit.GetInitOwner().GetActivations().a(target.GetUnitKey());
+			DataUnit activation = unit.GetInitOwner().GetActivations().Lookup(target.GetUnitKey());
 			target.GetInputs().Append(activation.GetInitUnit());
 			return new InstanceExpression(activation.GetInitUnit());
 		}
@@ -51,7 +51,7 @@ namespace App.Facility {
 				throw new System.ArgumentException("The system of equations must be the same");
 			}
 			if ((object)target.GetUnitKey() == (object)unit.GetUnitKey()) {
-				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().HasAncestor(target.GetContext().GetLayer())) {
+				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(target.GetContext().GetLayer())) {
 					throw new System.ArgumentException("The instance index is invalid");
 				}
 				target.GetInputs().Append(unit);
@@ -61,11 +61,11 @@ namespace App.Facility {
 			// Init units resolve through their init owner so the result is still an init unit.
 			// Other units use their own activations directly.
 			if (unit.IsInitUnit()) {
-				ownerActivation = unit.GetInitOwner().GetActivations().a(target.GetUnitKey());
+				ownerActivation = unit.GetInitOwner().GetActivations().Lookup(target.GetUnitKey());
 				target.GetInputs().Append(ownerActivation.GetInitUnit());
 				return new InstanceExpression(ownerActivation.GetInitUnit());
 			}
-			DataUnit activation = unit.GetActivations().a(target.GetUnitKey());
+			DataUnit activation = unit.GetActivations().Lookup(target.GetUnitKey());
 			target.GetInputs().Append(activation);
 			return new InstanceExpression(activation);
 		}

@@ -72,7 +72,7 @@ namespace App.Facility
             var id = "(iterant-" + nextId++ + ")";
             var value = new ProcessBuilder(space, id).GetExpressionResolver().Parameter("(value)");
             // The cell is registered first, and only afterwards is its category and value set.
-            z.GetInputs().AddExpression(value);
+            z.GetInputs().Add(value);
             value.SetCategory(Status.Value4);
             value.SetValue(g);
             return new MapReference(value);

@@ -26,13 +26,13 @@ namespace App.Facility
         {
             // The transact-space test must come before the nesting test, so a query written inside
             // a transact is never rejected as nested.
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new TotalHoldingTimeCore(facility).G(ba);
             }
             // Block computations may not contain this query, so an error expression is returned in
             // place of throwing, and translation carries on.
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
@@ -46,11 +46,11 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new TotalHoldingTimeCore(facility).g(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
@@ -85,7 +85,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new ComputeNodes.DoubleValueTerm(0.0d).Derivative(ba);
         }
 
@@ -95,7 +95,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new TotalHoldingTimeFunction(facility.Gradient(ba));
         }
 
@@ -214,7 +214,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             return new ComputeNodes.DoubleValueTerm(0.0d).Derivative(ba);
         }
@@ -225,7 +225,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
@@ -274,7 +274,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             return new ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).G(ba);
         }
@@ -285,7 +285,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
@@ -325,11 +325,11 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new n(facility).G(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCountStats function cannot be nested within block computation");
@@ -339,11 +339,11 @@ namespace App.Facility
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new n(facility).g(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCountStats function cannot be nested within block computation");
@@ -375,11 +375,11 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new m(facility).G(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
@@ -389,11 +389,11 @@ namespace App.Facility
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new m(facility).g(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
@@ -428,13 +428,13 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Evaluation.EmptyComputation().G(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(ba.GetContext().C(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new WaitTimeFunction(facility.Gradient(ba));
         }
 
@@ -528,7 +528,7 @@ namespace App.Facility
 
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             return new App.Evaluation.EmptyComputation().G(ba);
         }
@@ -539,7 +539,7 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            System.Diagnostics.Trace.Assert(!ba.GetContext().C() || ba.GetContext().j(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
@@ -579,11 +579,11 @@ namespace App.Facility
         /// </summary>
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new WaitTimeFunction(facility).Derivative(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.waitTime function cannot be nested within block computation");
@@ -593,11 +593,11 @@ namespace App.Facility
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
-            if (ba.GetContext().C())
+            if (ba.GetContext().IsTransactSpace())
             {
                 return new WaitTimeFunction(facility).Gradient(ba);
             }
-            if (ba.GetContext().j())
+            if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.waitTime function cannot be nested within block computation");

@@ -101,12 +101,12 @@ namespace App.Functions
         {
             // At the top level of a block the call becomes a PoissonComputation; deeper inside a
             // block it is an error; anywhere else the base class decides.
-            if (unit.GetContext().IsBlockTopLevel())
+            if (unit.GetContext().IsLocked())
             {
                 return new PoissonComputation(this.mean).Transform(unit);
             }
 
-            if (unit.GetContext().IsInsideBlock())
+            if (unit.GetContext().HasLockedAncestor())
             {
                 return new ErrorMessage("The poisson function can be used only on the top level of block computations");
             }
@@ -116,12 +116,12 @@ namespace App.Functions
 
         public override Expression Gradient(DataUnit unit)
         {
-            if (unit.GetContext().IsBlockTopLevel())
+            if (unit.GetContext().IsLocked())
             {
                 return new PoissonComputation(this.mean).Gradient(unit);
             }
 
-            if (unit.GetContext().IsInsideBlock())
+            if (unit.GetContext().HasLockedAncestor())
             {
                 return new ErrorMessage("The poisson function can be used only on the top level of block computations");
             }

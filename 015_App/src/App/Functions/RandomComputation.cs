@@ -50,7 +50,7 @@ namespace App.Functions
       }
       // Inside block computations the draw is rejected with an error expression rather than an
       // exception, so processing of the model continues.
-      if (unit.GetContext().IsBlockSpace())
+      if (unit.GetContext().HasLockedAncestor())
       {
         return new App.Evaluation.ErrorMessage("The random function can be used only on the top level of block computations");
       }
@@ -70,7 +70,7 @@ namespace App.Functions
       {
         return new RandomFunction(this.Lower, this.Upper).Gradient(unit);
       }
-      if (unit.GetContext().IsBlockSpace())
+      if (unit.GetContext().HasLockedAncestor())
       {
         return new App.Evaluation.ErrorMessage("The random function can be used only on the top level of block computations");
       }

@@ -87,13 +87,13 @@ namespace App.Functions
 		{
 			// Option 3 is tested first: in that context the block form acts as the plain normal
 			// generator instead of a block computation.
-			if (unit.GetContext().IsOption3())
+			if (unit.GetContext().IsLocked())
 			{
 				return new NormalFunction(mean, deviation).Derivative(unit);
 			}
 			// Under option 18 the function is rejected with an error term rather than compiled,
 			// since it is allowed only at the top level of block computations.
-			if (unit.GetContext().IsOption18())
+			if (unit.GetContext().HasLockedAncestor())
 			{
 				return new ErrorMessage("The normal function can be used only on the top level of block computations");
 			}
@@ -104,13 +104,13 @@ namespace App.Functions
 		/// <summary>Simplifies the term.</summary>
 		public override Expression Gradient(DataUnit unit)
 		{
-			if (unit.GetContext().IsOption3())
+			if (unit.GetContext().IsLocked())
 			{
 				// Same context rules as Evaluate, but the plain generator is evaluated through its
 				// nested entry point.
 				return new NormalFunction(mean, deviation).Gradient(unit);
 			}
-			if (unit.GetContext().IsOption18())
+			if (unit.GetContext().HasLockedAncestor())
 			{
 				return new ErrorMessage("The normal function can be used only on the top level of block computations");
 			}

@@ -140,7 +140,7 @@ namespace App.Generators
 		    {
 		        // A non-null index node means the unit is an array, and its parameters supply the
 		        // loop indices used in every indexed expression below.
-		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetIndexNode ();
+		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
 		        CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		        CodeExpression thisExpr = new CodeThisReferenceExpression ();

@@ -15,7 +15,7 @@ namespace App.Generators
         {
             // The plain accessor is only for scalar conveyers. An indexed conveyer must go through
             // GetIndexedValueExpression with explicit indices.
-            Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
             return types.MapExpression(GetValueReference(types, builder));
         }
 
@@ -25,7 +25,7 @@ namespace App.Generators
         {
             // The indexed accessor requires an indexed conveyer, because GetIndexedValueReference
             // calls the index without a null check.
-            Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
             return types.MapExpression(GetIndexedValueReference(types, indices, builder));
         }
 
@@ -33,7 +33,7 @@ namespace App.Generators
         /// when it is undefined (indexed) outside.
         public static CodeExpression GetScaledValueExpression(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
             // This is the same value as GetValueExpression, wrapped in a conversion to Int32.
             return ConvertHelper.ToInt32(types.MapExpression(GetValueReference(types, builder)));
         }
@@ -42,7 +42,7 @@ namespace App.Generators
         /// when it is defined (indexed) outside.
         public static CodeExpression GetScaledIndexedValueExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
             return ConvertHelper.ToInt32(types.MapExpression(GetIndexedValueReference(types, indices, builder)));
         }
 
@@ -50,7 +50,7 @@ namespace App.Generators
         /// when it is undefined (indexed) outside.
         public static CodeExpression GetRawValueExpression(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
             // This is the same value as GetValueExpression, wrapped in a conversion to Boolean.
             return ConvertHelper.ToBoolean(types.MapExpression(GetValueReference(types, builder)));
         }
@@ -59,7 +59,7 @@ namespace App.Generators
         /// when it is defined (indexed) outside.
         public static CodeExpression GetRawIndexedValueExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+            Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
             return ConvertHelper.ToBoolean(types.MapExpression(GetIndexedValueReference(types, indices, builder)));
         }
 
@@ -80,7 +80,7 @@ namespace App.Generators
         /// </summary>
         public static void AddConveyerStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             if (index != null)
             {
                 // The two arrays are matched by position. The value field goes with the mapped
@@ -109,7 +109,7 @@ namespace App.Generators
             // Statements are emitted only for step 0. Any other step number adds nothing.
             if (step == 0)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     // DeclareAll opens a loop over every index element without declaring new
@@ -139,7 +139,7 @@ namespace App.Generators
         /// </summary>
         public static void AddLinkedStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             if (index != null)
             {
                 statements.AddRange(index.Assign(types, GetValueFieldExpression(builder)));
@@ -153,13 +153,13 @@ namespace App.Generators
         /// </summary>
         private static void AddInitialStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeExpression self = new CodeThisReferenceExpression();
             // These field names must match the names declared by CreateValueField and
             // CreateConveyerField ("var"+Id and "var"+Id+"C"), or the generated code will not
             // compile.
-            CodeExpression valueRef = new CodeFieldReferenceExpression(self, "var" + builder.Conveyer().Id());
-            CodeExpression conveyerRef = new CodeFieldReferenceExpression(self, "var" + builder.Conveyer().Id() + "C");
+            CodeExpression valueRef = new CodeFieldReferenceExpression(self, "var" + builder.Conveyer().GetId());
+            CodeExpression conveyerRef = new CodeFieldReferenceExpression(self, "var" + builder.Conveyer().GetId() + "C");
             // This stays null for a scalar conveyer. It is read only inside the branches guarded
             // by index != null.
             CodeExpression[] parameters = null;
@@ -224,13 +224,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateValueField(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id().ToString());
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId().ToString());
         }
 
         /// <summary>
@@ -239,13 +239,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateConveyerField(ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = new CodeTypeReference(typeof(RenreNex.Lang.Simulations.Stocks.Conveyer));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id().ToString() + "C");
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId().ToString() + "C");
         }
 
         /// <summary>
@@ -254,13 +254,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateMaxInflowField(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id().ToString() + "M");
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId().ToString() + "M");
         }
 
         /// <summary>
@@ -269,13 +269,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateOutflowField(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id().ToString() + "O");
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId().ToString() + "O");
         }
 
         /// <summary>
@@ -284,13 +284,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateOverflowField(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id().ToString() + "V");
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId().ToString() + "V");
         }
 
         /// <summary>
@@ -299,13 +299,13 @@ namespace App.Generators
         /// </summary>
         private static CodeTypeMember CreateLeakageField(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null)
             {
                 fieldType = index.ResolveType(fieldType);
             }
-            return new CodeMemberField(fieldType, "var" + builder.Conveyer().Id() + "L");
+            return new CodeMemberField(fieldType, "var" + builder.Conveyer().GetId() + "L");
         }
 
         /// <summary>
@@ -314,32 +314,32 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression GetValueFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString());
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString());
         }
 
         private static CodeExpression GetConveyerFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString() + "C");
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString() + "C");
         }
 
         private static CodeExpression GetMaxInflowFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString() + "M");
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString() + "M");
         }
 
         private static CodeExpression GetOutflowFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString() + "O");
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString() + "O");
         }
 
         private static CodeExpression GetOverflowFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString() + "V");
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString() + "V");
         }
 
         private static CodeExpression GetLeakageFieldExpression(ConveyorBuilder builder)
         {
-            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id().ToString() + "L");
+            return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId().ToString() + "L");
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace App.Generators
             // passed to the LinkedConveyer constructor. Otherwise the parameterless form is used.
             if (builder.Content() != null)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 CodeExpression content =
                     index == null ?
                     (CodeExpression) ((IRoundOperator) builder.Content().Expression().Compile(types)).Render5(types) :
@@ -420,8 +420,8 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression GetValueReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id());
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId());
             return index != null ? index.RenderWith(types, field) : field;
         }
 
@@ -431,8 +431,8 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression GetIndexedValueReference(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id());
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId());
             return index.RenderWithArgs(types, indices, field);
         }
 
@@ -442,8 +442,8 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression GetConveyerReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "C");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "C");
             return index != null ? index.RenderWith(types, field) : field;
         }
 
@@ -471,7 +471,7 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression CreateInitExpression(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeExpression[] parameters = index != null ? index.Parameters() : null;
             var initialValue =
                 builder.InitialValue() != null ?
@@ -481,16 +481,16 @@ namespace App.Generators
                 (CodeExpression) new CodePrimitiveExpression(0.0d);
             var inflow =
                 index == null ? 
-                ((IRoundOperator) builder.Inflow().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.Inflow().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types, parameters)).Render5(types);
             var transitTime =
                 index == null ? 
-                ((IRoundOperator) builder.TransitTime().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.TransitTime().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types, parameters)).Render5(types);
             var capacity =
                 index == null ? 
-                ((IRoundOperator) builder.Capacity().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.Capacity().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types, parameters)).Render5(types);
             var leakageFraction =
                 index == null ? 
                 ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types)).Render5(types) :
@@ -523,22 +523,22 @@ namespace App.Generators
         {
             // Fails when the builder has no inflow, before any compilation is attempted.
             Trace.Assert(builder.Inflow() != null, "descr.Inflow != null");
-            IExpressionNode index = builder.Conveyer().Space().Index();
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             // This is null for a scalar conveyer. It is then never used, because each compile call
             // picks the form without parameters.
             CodeExpression[] parameters = index != null ? index.Parameters() : null;
             var inflow =
                 index == null ? 
-                ((IRoundOperator) builder.Inflow().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.Inflow().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types, parameters)).Render5(types);
             var transitTime =
                 index == null ? 
-                ((IRoundOperator) builder.TransitTime().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.TransitTime().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types, parameters)).Render5(types);
             var capacity =
                 index == null ? 
-                ((IRoundOperator) builder.Capacity().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.Capacity().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types, parameters)).Render5(types);
             var leakageFraction =
                 index == null ? 
                 ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types)).Render5(types) :
@@ -622,57 +622,57 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression GetMaxInflowReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "M");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "M");
             return index != null ? index.RenderWith(types, field) : field;
         }
 
         private static CodeExpression GetIndexedMaxInflowReference(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "M");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "M");
             return index.RenderWithArgs(types, indices, field);
         }
 
         private static CodeExpression GetOutflowReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "O");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "O");
             return index != null ? index.RenderWith(types, field) : field;
         }
 
         private static CodeExpression GetIndexedOutflowReference(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "O");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "O");
             return index.RenderWithArgs(types, indices, field);
         }
 
         private static CodeExpression GetOverflowReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "V");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "V");
             return index != null ? index.RenderWith(types, field) : field;
         }
 
         private static CodeExpression GetIndexedOverflowReference(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "V");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "V");
             return index.RenderWithArgs(types, indices, field);
         }
 
         private static CodeExpression GetLeakageReference(SimulationCodeTypes types, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "L");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "L");
             return index != null ? index.RenderWith(types, field) : field;
         }
 
         private static CodeExpression GetIndexedLeakageReference(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
         {
-            IExpressionNode index = builder.Conveyer().Space().Index();
-            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().Id() + "L");
+            IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
+            CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + builder.Conveyer().GetId() + "L");
             return index.RenderWithArgs(types, indices, field);
         }
 
@@ -707,7 +707,7 @@ namespace App.Generators
             /// </summary>
             public static void AddStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
@@ -728,7 +728,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -779,7 +779,7 @@ namespace App.Generators
             /// </summary>
             public static void AddStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
@@ -799,7 +799,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -847,7 +847,7 @@ namespace App.Generators
             /// </summary>
             public static void AddStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
@@ -867,7 +867,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -921,7 +921,7 @@ namespace App.Generators
             {
                 // The scalar accessor for the "M" field. It is asserted to be used only when there
                 // is no index.
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return types.MapExpression(ConveyerGenerator.GetMaxInflowReference(types, builder));
             }
 
@@ -930,7 +930,7 @@ namespace App.Generators
             public static CodeExpression GetInflowValueExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
                 // The indexed accessor for the "M" field. It needs a non-null index.
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return types.MapExpression(ConveyerGenerator.GetIndexedMaxInflowReference(types, indices, builder));
             }
 
@@ -938,7 +938,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetScaledInflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetMaxInflowReference(types, builder)));
             }
 
@@ -946,7 +946,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetScaledIndexedInflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetIndexedMaxInflowReference(types, indices, builder)));
             }
 
@@ -954,7 +954,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetRawInflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetMaxInflowReference(types, builder)));
             }
 
@@ -962,7 +962,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetRawIndexedInflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetIndexedMaxInflowReference(types, indices, builder)));
             }
 
@@ -981,7 +981,7 @@ namespace App.Generators
             /// </summary>
             public static void AddInflowStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetMaxInflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.MaxInflowTypeReference()));
@@ -1002,7 +1002,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -1073,7 +1073,7 @@ namespace App.Generators
             {
                 // The scalar accessor for the "O" field. It is asserted to be used only when there
                 // is no index.
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return types.MapExpression(ConveyerGenerator.GetOutflowReference(types, builder));
             }
 
@@ -1082,7 +1082,7 @@ namespace App.Generators
             public static CodeExpression GetIndexedOutflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
                 // The indexed accessor for the "O" field. It needs a non-null index.
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return types.MapExpression(ConveyerGenerator.GetIndexedOutflowReference(types, indices, builder));
             }
 
@@ -1090,7 +1090,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetScaledOutflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetOutflowReference(types, builder)));
             }
 
@@ -1098,7 +1098,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetScaledIndexedOutflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetIndexedOutflowReference(types, indices, builder)));
             }
 
@@ -1106,7 +1106,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetRawOutflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetOutflowReference(types, builder)));
             }
 
@@ -1114,7 +1114,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetRawIndexedOutflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetIndexedOutflowReference(types, indices, builder)));
             }
 
@@ -1132,7 +1132,7 @@ namespace App.Generators
             /// </summary>
             public static void AddOutflowStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOutflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OutflowTypeReference()));
@@ -1152,7 +1152,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -1218,7 +1218,7 @@ namespace App.Generators
             {
                 // The scalar accessor for the "V" field. It is asserted to be used only when there
                 // is no index.
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return types.MapExpression(ConveyerGenerator.GetOverflowReference(types, builder));
             }
 
@@ -1227,7 +1227,7 @@ namespace App.Generators
             public static CodeExpression GetIndexedOverflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
                 // The indexed accessor for the "V" field. It needs a non-null index.
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return types.MapExpression(ConveyerGenerator.GetIndexedOverflowReference(types, indices, builder));
             }
 
@@ -1235,7 +1235,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetScaledOverflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetOverflowReference(types, builder)));
             }
 
@@ -1243,7 +1243,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetScaledIndexedOverflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetIndexedOverflowReference(types, indices, builder)));
             }
 
@@ -1251,7 +1251,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetRawOverflowExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetOverflowReference(types, builder)));
             }
 
@@ -1259,7 +1259,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetRawIndexedOverflowExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetIndexedOverflowReference(types, indices, builder)));
             }
 
@@ -1277,7 +1277,7 @@ namespace App.Generators
             /// </summary>
             public static void AddOverflowStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOverflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OverflowTypeReference()));
@@ -1297,7 +1297,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
@@ -1363,7 +1363,7 @@ namespace App.Generators
             {
                 // The scalar accessor for the "L" field. It is asserted to be used only when there
                 // is no index.
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return types.MapExpression(ConveyerGenerator.GetLeakageReference(types, builder));
             }
 
@@ -1372,7 +1372,7 @@ namespace App.Generators
             public static CodeExpression GetIndexedLeakageExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
                 // The indexed accessor for the "L" field. It needs a non-null index.
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return types.MapExpression(ConveyerGenerator.GetIndexedLeakageReference(types, indices, builder));
             }
 
@@ -1380,7 +1380,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetScaledLeakageExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetLeakageReference(types, builder)));
             }
 
@@ -1388,7 +1388,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetScaledIndexedLeakageExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToInt32(types.MapExpression(ConveyerGenerator.GetIndexedLeakageReference(types, indices, builder)));
             }
 
@@ -1396,7 +1396,7 @@ namespace App.Generators
             /// when it is undefined (indexed) outside.
             public static CodeExpression GetRawLeakageExpression(SimulationCodeTypes types, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() == null, "descr.Conveyer.Space.Index == null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() == null, "descr.Conveyer.Space.Index == null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetLeakageReference(types, builder)));
             }
 
@@ -1404,7 +1404,7 @@ namespace App.Generators
             /// when it is defined (indexed) outside.
             public static CodeExpression GetRawIndexedLeakageExpression(SimulationCodeTypes types, CodeExpression[] indices, ConveyorBuilder builder)
             {
-                Trace.Assert(builder.Conveyer().Space().Index() != null, "descr.Conveyer.Space.Index != null");
+                Trace.Assert(builder.Conveyer().GetContext().GetLayer() != null, "descr.Conveyer.Space.Index != null");
                 return ConvertHelper.ToBoolean(types.MapExpression(ConveyerGenerator.GetIndexedLeakageReference(types, indices, builder)));
             }
 
@@ -1422,7 +1422,7 @@ namespace App.Generators
             /// </summary>
             public static void AddLeakageStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
-                IExpressionNode index = builder.Conveyer().Space().Index();
+                IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetLeakageFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.LeakageTypeReference()));
@@ -1442,7 +1442,7 @@ namespace App.Generators
             {
                 if (step == 0)
                 {
-                    IExpressionNode index = builder.Conveyer().Space().Index();
+                    IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);

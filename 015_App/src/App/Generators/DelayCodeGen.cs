@@ -174,7 +174,7 @@ namespace App.Generators
                 // In an array context, the statements go inside the block declared by the array
                 // node, so each element is set through its own parameters. Otherwise they are
                 // added directly.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.Declare(cgenv, FieldReference(expr), FieldType(cgenv));
@@ -195,7 +195,7 @@ namespace App.Generators
             {
                 // This is the update counterpart of AddDelayAssignments. It uses DeclareAll
                 // instead of Declare, because the array fields already exist at this point.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.DeclareAll(cgenv);
@@ -234,7 +234,7 @@ namespace App.Generators
             private static void DeclareFields(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info,
                 DataUnit expr, DataUnit value, DataUnit delay, int order)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 var type = cgenv.MapTypeArgument(new CodeTypeReference(typeof(double)));
                 if (arrayNode != null)
                     type = arrayNode.ResolveType(type);
@@ -250,7 +250,7 @@ namespace App.Generators
             private static void EmitChain(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
                 int stage, DataUnit expr, DataUnit value, DataUnit delay, int order, bool initial)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 var self = new CodeThisReferenceExpression();
                 CodeExpression valueExpr, delayExpr;
                 CodeExpression[] parameters;
@@ -335,7 +335,7 @@ namespace App.Generators
             {
                 // Only array contexts emit a copy of the var<id>D field. In a scalar context,
                 // nothing is added.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var target = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString() + "D");
@@ -627,7 +627,7 @@ namespace App.Generators
         {
             // In an array context, the field is indexed with the array node's own parameters
             // before it is mapped through MapExpression.
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             var variable = FieldReference(expr);
             if (arrayNode != null)
@@ -640,7 +640,7 @@ namespace App.Generators
         /// </summary>
         protected static void AddDelayField(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
 
             var type = source.CreateTypeReference(cgenv);
             if (arrayNode != null)
@@ -657,7 +657,7 @@ namespace App.Generators
         /// </summary>
         protected static void AddDelayStatement(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             if (arrayNode != null)
             {
                 var block = arrayNode.Declare(cgenv, FieldReference(expr), source.CreateTypeReference(cgenv));
@@ -677,7 +677,7 @@ namespace App.Generators
             // nothing.
             if (index == 0)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.DeclareAll(cgenv);
@@ -708,7 +708,7 @@ namespace App.Generators
 
         private static void EmitAssignment(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             CodeExpression variable = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString());
             if (arrayNode != null)
@@ -718,7 +718,7 @@ namespace App.Generators
 
         private static void EmitAssignmentAt(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, int index, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             CodeExpression variable = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString());
             if (arrayNode != null)
@@ -728,7 +728,7 @@ namespace App.Generators
 
         private static void EmitUpdate(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             // Only array contexts emit an AssignAll of the var<id> field. In a scalar context,
             // nothing is added.
             if (arrayNode != null)
@@ -895,7 +895,7 @@ namespace App.Generators
             /// </summary>
             public override CodeExpression BuildValue(SimulationCodeTypes cgenv)
             {
-                var arrayNode = unit.GetContext().GetArrayNode();
+                var arrayNode = unit.GetContext().GetLayer();
                 var next = arrayNode != null ? arrayNode.Parameters() : null;
                 // The generator field is named gen<id>. This must match the name that
                 // IndexedFieldGenerator declares for the field.

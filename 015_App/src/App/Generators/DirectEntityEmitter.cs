@@ -24,7 +24,7 @@ namespace App.Generators
 
 	    public static CodeExpression CreateIndexedReference(SimulationCodeTypes generator, DataUnit entity, CodeExpression[] arguments)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    Trace.Assert(localIndexWithBrackets != null, "index != null");
 		    return localIndexWithBrackets.RenderWithArgs(generator, arguments, GetEntityFieldReference(entity));
 	    }
@@ -36,7 +36,7 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // Unlike the kinded emitter, the type ignores the mask and is always the lazy storage
             // type.
             var localEntityType = GetTypeReference(generator, entity);
@@ -59,7 +59,7 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
@@ -116,7 +116,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             var localCodeArgs = localIndexWithBrackets != null ? localIndexWithBrackets.Parameters() : null;
             CodeExpression localCodeVarRef1 = new CodeFieldReferenceExpression(
                 new CodeThisReferenceExpression(), GetEntityFieldName(entity));
@@ -132,8 +132,8 @@ namespace App.Generators
             // The initial value is always rendered through the negated round form, whatever the
             // parent's mask; with an index it receives the index parameters.
             var localCodeExpr1 = localIndexWithBrackets != null ?
-                ((IRoundOperator)parent.GetValue().GenerateInit(generator, localCodeArgs)).RenderNegated(generator) :
-                ((IRoundOperator)parent.GetValue().GenerateInit(generator)).RenderNegated(generator);
+                ((IRoundOperator)parent.GetValue().CreateExpression(generator, localCodeArgs)).RenderNegated(generator) :
+                ((IRoundOperator)parent.GetValue().CreateExpression(generator)).RenderNegated(generator);
             var localCodeExpr2 = new CodeMethodInvokeExpression(localCodeType2, "Create", new CodeExpression[] { localCodeExpr1 });
             // Creation is wrapped to run at start time, so the storage exists only once the
             // simulation starts.
@@ -192,7 +192,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             if (localIndexWithBrackets != null)
             {
                 var localCodeVarRef1 = new CodeFieldReferenceExpression(

@@ -26,7 +26,7 @@ public class EntityCodeBuilder : CodeGenBase {
     /// reference.
     /// </summary>
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // Callers must reach this path only for indexed entities, so a missing index is treated as
         // a broken invariant.
         Trace.Assert(index != null, "index != null");
@@ -41,7 +41,7 @@ public class EntityCodeBuilder : CodeGenBase {
         
         // With an index, the field type becomes the collection type wrapping the lazy facility
         // type.
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
         
         if (index != null) {
@@ -62,7 +62,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // For indexed entities, the creation statements go inside the block the index declares, so
         // each element gets its own reference variable and creation action.
         if (index != null) {
@@ -104,7 +104,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // Without an index there are no parameters, and sources stays null because it is never
         // rendered.
         CodeExpression[] sources = index != null ? index.Parameters() : null;
@@ -189,7 +189,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

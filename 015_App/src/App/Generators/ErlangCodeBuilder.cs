@@ -223,7 +223,7 @@ namespace App.Generators
 			{
 				// A null index node means the term is not indexed; every later step branches on
 				// this same null check.
-				IExpressionNode node = term.GetContext().GetIndexNode();
+				IExpressionNode node = term.GetContext().GetLayer();
 				CodeExpression[] specialArgs = node != null ? node.Parameters() : null;
 				// The generator field name is built from the term id, e.g. id 7 gives this.gen7,
 				// so it must match the name used when the field is declared.

@@ -196,7 +196,7 @@ namespace App.Generators
 			{
 				// A null index node means the term is not indexed, and both the generator
 				// reference and the rate follow that choice.
-				IExpressionNode node = term.GetContext().GetIndexNode();
+				IExpressionNode node = term.GetContext().GetLayer();
 				CodeExpression[] specialArgs = node != null ? node.Parameters() : null;
 				CodeExpression genExpr =
 					new CodeFieldReferenceExpression(

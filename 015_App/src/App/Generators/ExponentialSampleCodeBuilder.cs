@@ -214,7 +214,7 @@ namespace App.Generators
 			{
 				// A null index node selects the plain path; a non-null one indexes both the
 				// generator and the rate with the same parameters.
-				IExpressionNode node = term.GetContext().GetIndexNode();
+				IExpressionNode node = term.GetContext().GetLayer();
 				CodeExpression[] specialArgs = node != null ? node.Parameters() : null;
 				CodeExpression genExpr =
 					new CodeFieldReferenceExpression(

@@ -47,11 +47,11 @@ namespace App.Generators {
         /// passes through, and any other style throws InvalidOperationException.
         /// </summary>
         public static CodeExpression GetPrimaryValueExpression(SimulationCodeTypes types, DataUnit unit, IndexedFieldSource source) {
-            if (unit.GetStyle().IsBoolean()) {
+            if (unit.GetStyle().IsOption4()) {
                 return ConvertHelper.ToDouble(source.BuildValue(types));
-            } else if (unit.GetStyle().IsInteger()) {
+            } else if (unit.GetStyle().IsOption3()) {
                 return ConvertHelper.ToDouble(source.BuildValue(types));
-            } else if (unit.GetStyle().IsDouble()) {
+            } else if (unit.GetStyle().IsOption2()) {
                 return source.BuildValue(types);
             } else {
                 throw new System.InvalidOperationException();
@@ -63,11 +63,11 @@ namespace App.Generators {
         /// passes through, and any other style throws.
         /// </summary>
         public static CodeExpression GetSecondaryValueExpression(SimulationCodeTypes types, DataUnit unit, IndexedFieldSource source) {
-            if (unit.GetStyle().IsBoolean()) {
+            if (unit.GetStyle().IsOption4()) {
                 return ConvertHelper.ToInt32(source.BuildValue(types));
-            } else if (unit.GetStyle().IsInteger()) {
+            } else if (unit.GetStyle().IsOption3()) {
                 return source.BuildValue(types);
-            } else if (unit.GetStyle().IsDouble()) {
+            } else if (unit.GetStyle().IsOption2()) {
                 return ConvertHelper.ToInt32(source.BuildValue(types));
             } else {
                 throw new System.InvalidOperationException();
@@ -79,11 +79,11 @@ namespace App.Generators {
         /// passes through, and any other style throws.
         /// </summary>
         public static CodeExpression GetTertiaryValueExpression(SimulationCodeTypes types, DataUnit unit, IndexedFieldSource source) {
-            if (unit.GetStyle().IsBoolean()) {
+            if (unit.GetStyle().IsOption4()) {
                 return source.BuildValue(types);
-            } else if (unit.GetStyle().IsInteger()) {
+            } else if (unit.GetStyle().IsOption3()) {
                 return ConvertHelper.ToBoolean(source.BuildValue(types));
-            } else if (unit.GetStyle().IsDouble()) {
+            } else if (unit.GetStyle().IsOption2()) {
                 return ConvertHelper.ToBoolean(source.BuildValue(types));
             } else {
                 throw new System.InvalidOperationException();
@@ -95,7 +95,7 @@ namespace App.Generators {
         /// to this.gen7.
         /// </summary>
         public static CodeExpression GetIndexlessFieldReference(SimulationCodeTypes types, DataUnit unit) {
-            System.Diagnostics.Trace.Assert(unit.GetContext().GetIndex() == null, "index == null");
+            System.Diagnostics.Trace.Assert(unit.GetContext().GetLayer() == null, "index == null");
             return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
         }
         
@@ -104,7 +104,7 @@ namespace App.Generators {
         /// using the caller's index expressions.
         /// </summary>
         public static CodeExpression GetIndexedFieldReference(SimulationCodeTypes types, CodeExpression[] indexes, DataUnit unit) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             System.Diagnostics.Trace.Assert(index != null, "index != null");
             CodeExpression expr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
             return index.RenderWithArgs(types, indexes, expr);
@@ -115,7 +115,7 @@ namespace App.Generators {
         /// type, so one field holds every element.
         /// </summary>
         public static void AddGeneratedField(CodeTypeMemberCollection members, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, IndexedFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             var dTypeRef = source.GetDeclaredType();
             if (index != null) dTypeRef = index.ResolveType(dTypeRef);
             var dField = new CodeMemberField { Name = "gen" + unit.GetId().ToString(), Type = dTypeRef };
@@ -128,7 +128,7 @@ namespace App.Generators {
         /// directly.
         /// </summary>
         public static void AddFieldAssignment(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, IndexedFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             if (index != null) {
                 var block = index.DeclareArgs(types, GetFieldExpressions(unit), GetFieldTypes(source));
                 AddInitialAssignment(block.Body(), types, options, unit, source);
@@ -143,7 +143,7 @@ namespace App.Generators {
         /// </summary>
         public static void AddFieldAssignmentAtZero(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int phase, DataUnit unit, IndexedFieldSource source) {
             if (phase == 0) {
-                var index = unit.GetContext().GetIndex();
+                var index = unit.GetContext().GetLayer();
                 if (index != null) {
                     var block = index.DeclareAll(types);
                     AddStepAssignment(block.Body(), types, options, phase, unit, source);
@@ -183,7 +183,7 @@ namespace App.Generators {
         /// its generated value is used.
         /// </summary>
         private static void AddInitialAssignment(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, IndexedFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             var dIndexes = index != null ? index.Parameters() : null;
             CodeExpression dExpr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
             if (index != null) dExpr = index.RenderWithArgs(types, dIndexes, dExpr);
@@ -204,7 +204,7 @@ namespace App.Generators {
         /// AssignAll is given only the gen field, so only that field is reassigned per element.
         /// </summary>
         private static void AddIndexedUpdate(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             if (index != null) {
                 CodeExpression dExpr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
                 statements.AddRange(index.AssignAll(types, new CodeExpression[] { dExpr }));
@@ -230,13 +230,13 @@ namespace App.Generators {
     /// </summary>
     public class VariableFieldGenerator : CodeGenBase {
         public static CodeExpression GetVarReference(SimulationCodeTypes types, DataUnit unit) {
-            System.Diagnostics.Trace.Assert(unit.GetContext().GetIndex() == null, "index == null");
+            System.Diagnostics.Trace.Assert(unit.GetContext().GetLayer() == null, "index == null");
             CodeExpression expr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + unit.GetId().ToString());
             return types.MapExpression(expr);
         }
 
         public static CodeExpression GetIndexedVarReference(SimulationCodeTypes types, CodeExpression[] indexes, DataUnit unit) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             System.Diagnostics.Trace.Assert(index != null, "index != null");
             CodeExpression expr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + unit.GetId().ToString());
             return types.MapExpression(index.RenderWithArgs(types, indexes, expr));
@@ -263,12 +263,12 @@ namespace App.Generators {
         }
 
         public static CodeExpression GetGenReference(SimulationCodeTypes types, DataUnit unit) {
-            System.Diagnostics.Trace.Assert(unit.GetContext().GetIndex() == null, "index == null");
+            System.Diagnostics.Trace.Assert(unit.GetContext().GetLayer() == null, "index == null");
             return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
         }
         
         public static CodeExpression GetIndexedGenReference(SimulationCodeTypes types, CodeExpression[] indexes, DataUnit unit) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             System.Diagnostics.Trace.Assert(index != null, "index != null");
             CodeExpression expr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
             return index.RenderWithArgs(types, indexes, expr);
@@ -279,7 +279,7 @@ namespace App.Generators {
         /// type; both are widened by the index when there is one.
         /// </summary>
         public static void AddVarAndGenFields(CodeTypeMemberCollection members, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, VariableFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             var dTypeRef = source.GetVarDeclaredType();
             var vTypeRef = types.MapTypeArgument(new CodeTypeReference(typeof(double)));
             if (index != null) {
@@ -297,7 +297,7 @@ namespace App.Generators {
         /// gen with the source's type, as DeclareArgs pairs them by position.
         /// </summary>
         public static void AddVarAndGenAssignments(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, VariableFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             if (index != null) {
                 var block = index.DeclareArgs(types, GetVarAndGenExpressions(unit), GetVarAndGenTypes(types, source));
                 AddInitialAssignments(block.Body(), types, options, unit, source);
@@ -309,7 +309,7 @@ namespace App.Generators {
 
         public static void AddVarAndGenAssignmentsAtZero(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int phase, DataUnit unit, VariableFieldSource source) {
             if (phase == 0) {
-                var index = unit.GetContext().GetIndex();
+                var index = unit.GetContext().GetLayer();
                 if (index != null) {
                     var block = index.DeclareAll(types);
                     AddStepAssignment(block.Body(), types, options, phase, unit, source);
@@ -344,7 +344,7 @@ namespace App.Generators {
         /// branches.
         /// </summary>
         private static void AddInitialAssignments(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, VariableFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             var dIndexes = index != null ? index.Parameters() : null;
             CodeExpression dExpr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "gen" + unit.GetId().ToString());
             CodeExpression vExpr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + unit.GetId().ToString());
@@ -370,14 +370,14 @@ namespace App.Generators {
         /// instead of the explicit parameters; the gen field keeps its initial value.
         /// </summary>
         private static void AddStepAssignment(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int phase, DataUnit unit, VariableFieldSource source) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             CodeExpression vExpr = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + unit.GetId().ToString());
             if (index != null) vExpr = index.RenderWith(types, vExpr);            
             statements.Add(types.CreateAssignmentValue(vExpr, source.BuildVarValue(types)));
         }
         
         private static void AddIndexedUpdates(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit) {
-            var index = unit.GetContext().GetIndex();
+            var index = unit.GetContext().GetLayer();
             if (index != null) {
                 var self = new CodeThisReferenceExpression();
                 CodeExpression vExpr = new CodeFieldReferenceExpression(self, "var" + unit.GetId().ToString());

@@ -29,7 +29,7 @@ namespace App.Generators
 	    /// </summary>
 	    public static CodeExpression CreateIndexedReference(SimulationCodeTypes generator, DataUnit entity, CodeExpression[] arguments)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    Trace.Assert(localIndexWithBrackets != null, "index != null");
 		    return localIndexWithBrackets.RenderWithArgs(generator, arguments, GetEntityFieldReference(entity));
 	    }
@@ -45,7 +45,7 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // An indexed entity wraps the scalar lazy type in the index's array type; otherwise
             // the field holds a single lazy reference.
             var localEntityType = GetTypeReference(generator, parent);
@@ -68,7 +68,7 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, parent));
@@ -131,7 +131,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // Index parameters are passed on to the initial value so each array element can
             // compute its own start value.
             var localCodeArgs = localIndexWithBrackets != null ? localIndexWithBrackets.Parameters() : null;
@@ -152,10 +152,10 @@ namespace App.Generators
             var localCodeExpr1 = localIndexWithBrackets != null ? ConvertValueExpression(
                 generator,
                 parent,
-                parent.GetValue().GenerateInit(generator, localCodeArgs)) : ConvertValueExpression(
+                parent.GetValue().CreateExpression(generator, localCodeArgs)) : ConvertValueExpression(
                 generator,
                 parent,
-                parent.GetValue().GenerateInit(generator));
+                parent.GetValue().CreateExpression(generator));
             var localCodeExpr2 = new CodeMethodInvokeExpression(localCodeType2, "Create", new CodeExpression[] { localCodeExpr1 });
             var localCodeExpr4 = new CodeArgumentReferenceExpression("entity");
             // The holder name shares the entity id, so entity 7 uses field entity7 and holder
@@ -213,7 +213,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             if (localIndexWithBrackets != null)
             {
                 var localCodeVarRef1 = new CodeFieldReferenceExpression(

@@ -23,7 +23,7 @@ namespace App.Generators
 
 	    public static CodeExpression CreateIndexedReference(SimulationCodeTypes generator, DataUnit entity, CodeExpression[] arguments)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    Trace.Assert(localIndexWithBrackets != null, "index != null");
 		    return localIndexWithBrackets.RenderWithArgs(generator, arguments, GetEntityFieldReference(entity));
 	    }
@@ -34,7 +34,7 @@ namespace App.Generators
 		    CodeGenOptions model,
 		    DataUnit entity)
 	    {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // The type is always the lazy transaction counter type; an index wraps it in its array
             // form.
             var localEntityType = GetTypeReference(generator, entity);
@@ -56,7 +56,7 @@ namespace App.Generators
 		    CodeGenOptions model,
 		    DataUnit entity)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
@@ -108,7 +108,7 @@ namespace App.Generators
             CodeGenOptions model,
             DataUnit entity)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // Index parameters are used only to address the element being assigned; the counter's
             // Create takes no arguments.
             var localCodeArgs = localIndexWithBrackets != null ? localIndexWithBrackets.Parameters() : null;
@@ -177,7 +177,7 @@ namespace App.Generators
             CodeGenOptions model,
             DataUnit entity)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             if (localIndexWithBrackets != null)
             {
                 var localCodeVarRef1 = new CodeFieldReferenceExpression(

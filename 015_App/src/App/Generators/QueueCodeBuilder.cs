@@ -21,7 +21,7 @@ public class QueueCodeBuilder : CodeGenBase {
     }
 
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         Trace.Assert(index != null, "index != null");
         return index.RenderWithArgs(ctx, sources, EntityReference(m));
     }
@@ -32,7 +32,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
 
         if (index != null) {
@@ -57,7 +57,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m,
         Option strategy) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
             AddQueuedCreation(b.Statements(), ctx, ha, m, strategy);
@@ -104,7 +104,7 @@ public class QueueCodeBuilder : CodeGenBase {
         DataUnit m,
         Option strategy) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeExpression[] sources = index != null ? index.Parameters() : null;
         CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
         
@@ -187,7 +187,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

@@ -53,7 +53,7 @@ namespace App.Generators
         /// </summary>
         private static CodeExpression CreateVariableReference(SimulationCodeTypes types, CodeExpression[] indices, DataUnit unit)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(),
                                     "var" + unit.GetId().ToString());
             return node.RenderWithArgs(types, indices, field);
@@ -118,7 +118,7 @@ namespace App.Generators
         /// </summary>
         public static void AddStagedUpdateStatementsWithRate(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, int stageCount, IExpressionWriter writer)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             if (node != null)
             {
                 // The field and type arrays are built in the same stage order and with the same
@@ -149,7 +149,7 @@ namespace App.Generators
         /// </summary>
         public static void AddStepUpdateStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int step, DataUnit unit, int stageCount)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             if (node != null)
             {
                 // DeclareAll receives no field list here, unlike the DeclareArgs call in
@@ -268,7 +268,7 @@ namespace App.Generators
         /// </summary>
         private static void DeclareEulerFields(CodeTypeMemberCollection members, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             // The base type is Double mapped by the types object, before any node-specific
             // resolution.
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(Double)));
@@ -290,7 +290,7 @@ namespace App.Generators
         /// </summary>
         private static void AddEulerValueAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix, IExpressionWriter writer)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeThisReferenceExpression self = new CodeThisReferenceExpression();
             CodeExpression value = new CodeFieldReferenceExpression(self,
                 "var" + unit.GetId().ToString() + suffix);
@@ -318,7 +318,7 @@ namespace App.Generators
         /// </summary>
         private static void AddEulerStepAssignments(CodeStatementCollection statements, SimulationCodeTypes types, int step, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeThisReferenceExpression self = new CodeThisReferenceExpression();
             CodeExpression value = new CodeFieldReferenceExpression(self,
                 "var" + unit.GetId().ToString() + suffix);
@@ -343,7 +343,7 @@ namespace App.Generators
         /// </summary>
         private static void AddEulerFinalAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             if (node != null)
             {
                 CodeThisReferenceExpression self = new CodeThisReferenceExpression();
@@ -360,7 +360,7 @@ namespace App.Generators
         /// </summary>
         private static void DeclareRungeKutta2Fields(CodeTypeMemberCollection members, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(Double)));
             if (node != null)
             {
@@ -382,7 +382,7 @@ namespace App.Generators
 
         private static void AddRungeKutta2ValueAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix, IExpressionWriter writer)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeThisReferenceExpression self = new CodeThisReferenceExpression();
             CodeExpression value = new CodeFieldReferenceExpression(self,
                 "var" + unit.GetId().ToString() + suffix);
@@ -420,7 +420,7 @@ namespace App.Generators
         /// </summary>
         private static void AddRungeKutta2StepAssignments(CodeStatementCollection statements, SimulationCodeTypes types, int step, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeExpression self = new CodeThisReferenceExpression();
             CodeExpression dt = new CodeFieldReferenceExpression(self, "dt");
             CodeExpression value = new CodeFieldReferenceExpression(self,
@@ -482,7 +482,7 @@ namespace App.Generators
         /// </summary>
         private static void AddRungeKutta2FinalAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             if (node != null)
             {
                 CodeThisReferenceExpression self = new CodeThisReferenceExpression();
@@ -503,7 +503,7 @@ namespace App.Generators
         /// </summary>
         private static void DeclareRungeKutta4Fields(CodeTypeMemberCollection members, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeTypeReference fieldType = types.MapTypeArgument(new CodeTypeReference(typeof(Double)));
             if (node != null)
             {
@@ -531,7 +531,7 @@ namespace App.Generators
 
         private static void AddRungeKutta4ValueAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix, IExpressionWriter writer)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeThisReferenceExpression self = new CodeThisReferenceExpression();
             CodeExpression value = new CodeFieldReferenceExpression(self,
                 "var" + unit.GetId().ToString() + suffix);
@@ -578,7 +578,7 @@ namespace App.Generators
         /// </summary>
         private static void AddRungeKutta4StepAssignments(CodeStatementCollection statements, SimulationCodeTypes types, int step, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             CodeExpression self = new CodeThisReferenceExpression();
             CodeExpression dt = new CodeFieldReferenceExpression(self, "dt");
             CodeExpression value = new CodeFieldReferenceExpression(self,
@@ -687,7 +687,7 @@ namespace App.Generators
         /// </summary>
         private static void AddRungeKutta4FinalAssignments(CodeStatementCollection statements, SimulationCodeTypes types, DataUnit unit, string suffix)
         {
-            IExpressionNode node = unit.GetContext().GetNode();
+            IExpressionNode node = unit.GetContext().GetLayer();
             if (node != null)
             {
                 CodeThisReferenceExpression self = new CodeThisReferenceExpression();
@@ -907,7 +907,7 @@ namespace App.Generators
             /// </summary>
             public static void AddStageAssignments(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, DataUnit source)
             {
-                IExpressionNode node = unit.GetContext().GetNode();
+                IExpressionNode node = unit.GetContext().GetLayer();
                 if (node != null)
                 {
                     StatementBlock block = node.DeclareAll(types);
@@ -925,7 +925,7 @@ namespace App.Generators
             /// </summary>
             public static void AddIndexedStageAssignments(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int step, DataUnit unit, DataUnit source)
             {
-                IExpressionNode node = unit.GetContext().GetNode();
+                IExpressionNode node = unit.GetContext().GetLayer();
                 if (node != null)
                 {
                     StatementBlock block = node.DeclareAll(types);
@@ -958,7 +958,7 @@ namespace App.Generators
             /// </summary>
             public static void AppendK1Assignment(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, DataUnit unit, DataUnit source)
             {
-                IExpressionNode node = unit.GetContext().GetNode();
+                IExpressionNode node = unit.GetContext().GetLayer();
                 CodeExpression k1 = new CodeFieldReferenceExpression(
                     new CodeThisReferenceExpression(),
                     "var" + unit.GetId().ToString() + "K1");
@@ -983,7 +983,7 @@ namespace App.Generators
             /// </summary>
             public static void AppendKStageAssignment(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int step, DataUnit unit, DataUnit source)
             {
-                IExpressionNode node = unit.GetContext().GetNode();
+                IExpressionNode node = unit.GetContext().GetLayer();
                 CodeExpression k = new CodeFieldReferenceExpression(
                     new CodeThisReferenceExpression(),
                     "var" + unit.GetId().ToString() + "K" + (1 + step).ToString());

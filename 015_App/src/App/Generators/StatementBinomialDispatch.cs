@@ -170,7 +170,7 @@ namespace App.Generators
 		    {
 		        // A non-null index node marks the unit as an array; its parameters index every
 		        // per-element expression below.
-		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetIndexNode ();
+		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
 		        CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		        // The field name "gen" plus the unit id must match the declared generator field.

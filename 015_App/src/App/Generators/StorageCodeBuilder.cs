@@ -23,7 +23,7 @@ public class StorageCodeBuilder : CodeGenBase {
     /// Only valid for indexed entities; rendering wraps the field in the index access.
     /// </summary>
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         Trace.Assert(index != null, "index != null");
         return index.RenderWithArgs(ctx, sources, EntityReference(m));
     }
@@ -34,7 +34,7 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
 
         if (index != null) {
@@ -58,7 +58,7 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
             AddCreation(b.Statements(), ctx, ha, m);
@@ -92,7 +92,7 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeExpression[] sources = index != null ? index.Parameters() : null;
         CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
         
@@ -174,7 +174,7 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

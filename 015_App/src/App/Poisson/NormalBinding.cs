@@ -228,7 +228,7 @@ namespace App.Poisson
 			{
 				// The indexed forms are used only when args were given and the bound unit has an
 				// index node; otherwise args are ignored.
-				return args != null && parentConstruct.expression.GetContext ().GetIndexNode () != null;
+				return args != null && parentConstruct.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes nm)

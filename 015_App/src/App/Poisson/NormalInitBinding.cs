@@ -278,7 +278,7 @@ namespace App.Poisson
 			{
 				// The indexed forms are used only when args were given and the bound unit has an
 				// index node; otherwise args are ignored.
-				return args != null && parentConstruct.source.GetContext ().GetIndexNode () != null;
+				return args != null && parentConstruct.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes nm)

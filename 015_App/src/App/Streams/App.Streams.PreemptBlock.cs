@@ -70,7 +70,7 @@ namespace App.Streams
             long current = id;
             // The name is the prefix, the id and a closing parenthesis. For id 7 that gives
             // "(preempt-block-7)", and the value lives in its "(value)" child.
-            child = new Models.ValueNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.ValueNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             // The child is registered as an input of the unit before its value is set, so the unit
             // depends on it whatever the value turns out to be.
             unit.GetInputs().Add(child);
@@ -137,7 +137,7 @@ namespace App.Streams
             long current = id;
             // For id 2 the scope name is "(priority-block-2)". The value is held in its "(value)"
             // child.
-            child = new App.Expressions.TransactScope(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new App.Expressions.TransactScope(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetValue(new App.Blocks.PriorityBlock(this.priority));
             return new global::Expressions.MapReference(child);
@@ -189,7 +189,7 @@ namespace App.Streams
             nextId = id + 1;
             Core2.DataUnit child;
             long current = id;
-            child = new App.Expressions.TransactScope(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new App.Expressions.TransactScope(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetValue(new App.Blocks.QueueBlock(this.queue, this.increment));
             return new global::Expressions.MapReference(child);
@@ -349,7 +349,7 @@ namespace App.Streams
             Core2.DataUnit child;
             long current = id;
             // For id 5 the node name is "(queue-content-5)".
-            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             // The category is set on the child before its value is assigned.
             child.SetCategory(Core2.Status.Value4);
@@ -484,7 +484,7 @@ namespace App.Streams
             nextId = id + 1L;
             Core2.DataUnit child;
             long current = id;
-            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetCategory(Core2.Status.Value4);
             child.SetValue(new App.Blocks.QueueContentStats(this.queue));
@@ -725,7 +725,7 @@ namespace App.Streams
             nextId = id + 1L;
             Core2.DataUnit child;
             long current = id;
-            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetCategory(Core2.Status.Value4);
             child.SetValue(new App.Blocks.QueueEnqueueCount(this.queue));
@@ -1022,7 +1022,7 @@ namespace App.Streams
             nextId = id + 1L;
             Core2.DataUnit child;
             long current = id;
-            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().CreateChild("(value)");
+            child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             child.SetCategory(Core2.Status.Value4);
             child.SetValue(new App.Blocks.QueueWaitTime(this.queue));

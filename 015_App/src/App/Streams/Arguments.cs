@@ -18,11 +18,11 @@ namespace App.Streams {
         public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
             // TRACE is defined in this file, so this assert runs in every build: the context must
             // be unpinned, or pinned with a pinned ancestor.
-            global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new global::App.Evaluation.EmptyComputation().Derivative(unit);
         }
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
-            global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsPinned() || unit.GetContext().HasPinnedAncestor(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
+            global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             global::Core2.ChangeArgs context = unit.GetContext();
             // Post-increment takes the current value, so successive calls give names like
             // "(queue-non-zero-entry-wait-time-0)", then "-1", keeping each node name distinct.
@@ -50,12 +50,12 @@ namespace Expressions {
         }
         public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
             // Both forms require a pinned context; Expressions2 routes only pinned contexts here.
-            global::System.Diagnostics.Trace.Assert (unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // The derivative of an enqueue count is always the constant 0.
             return new global::App.Functions2.ConstantReturn(0).Derivative(unit);
         }
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
-            global::System.Diagnostics.Trace.Assert (unit.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new global::Expressions.ZeroEntryEnqueueCountFunction(this.operand.Gradient(unit));
         }
         public override global::Core2.Marker Simplify() {
@@ -115,19 +115,19 @@ namespace Expressions {
             this.queue = queue;
         }
         public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
-            // Checking IsPinned first means a pinned context with a pinned ancestor still takes
+            // Checking IsTransactSpace first means a pinned context with a pinned ancestor still takes
             // this branch; the error applies only to unpinned contexts inside a pinned one.
-            if (unit.GetContext().IsPinned())
+            if (unit.GetContext().IsTransactSpace())
                 return new global::Expressions.ZeroEntryEnqueueCountFunction(this.queue).Derivative(unit);
-            else if (unit.GetContext().HasPinnedAncestor())
+            else if (unit.GetContext().IsNestedTransactSubSpace())
                 return new global::App.Evaluation.ErrorMessage("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
             // A context with no pinned ancestor builds the count as a block.
             return new global::Expressions.QueueZeroEntryEnqueueCountBlock(this.queue).Derivative(unit);
         }
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
-            if (unit.GetContext().IsPinned())
+            if (unit.GetContext().IsTransactSpace())
                 return new global::Expressions.ZeroEntryEnqueueCountFunction(this.queue).Gradient(unit);
-            else if (unit.GetContext().HasPinnedAncestor())
+            else if (unit.GetContext().IsNestedTransactSubSpace())
                 return new global::App.Evaluation.ErrorMessage ("The Queue.zeroEntryEnqueueCount function cannot be nested within block computation");
             return new global::Expressions.QueueZeroEntryEnqueueCountBlock(this.queue).Gradient (unit);
         }

@@ -104,7 +104,7 @@ namespace App.Functions
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
             // The key is used when set; otherwise the name is looked up.
-            if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
+            if (key != null ? scope.Children().Contains(key) : scope.Children().Contains(name))
             {
                 return base.Derivative(unit);
             }
@@ -118,7 +118,7 @@ namespace App.Functions
         {
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
-            if (key != null ? scope.GetDefinitions().Contains(key) : scope.GetDefinitions().Contains(name))
+            if (key != null ? scope.Children().Contains(key) : scope.Children().Contains(name))
             {
                 return base.Gradient(unit);
             }

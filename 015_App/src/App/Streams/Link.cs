@@ -16,7 +16,7 @@ namespace App.Streams {
             // The counter is incremented on every Gradient call, so node names stay unique across
             // LinkBlock instances.
             var node = new global::Models.ValueNode(unit.GetContext(), "(link-block-" + counter++ + ")");
-            var valueUnit = node.Value().CreateChild("(value)");
+            var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             valueUnit.SetValue(new global::App.Blocks.LinkBlockGenerator(target));
             return new global::Expressions.MapReference(valueUnit);
@@ -46,7 +46,7 @@ namespace App.Streams {
 
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
             var node = new global::Models.ValueNode(unit.GetContext(), "(link-block-by-priority-" + counter++ + ")");
-            var valueUnit = node.Value().CreateChild("(value)");
+            var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             valueUnit.SetValue(new global::App.Blocks.LinkByPriorityBlock(target, priority));
             return new global::Expressions.MapReference(valueUnit);
@@ -79,7 +79,7 @@ namespace App.Streams {
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var node = new global::Models.TimerNode(unit.GetContext(), "(link-chain-average-residence-time-" + counter++ + ")");
-            var valueUnit = node.Value().CreateChild("(value)");
+            var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             // The value unit is placed in category Value4 before its generator is attached.
             valueUnit.SetCategory(global::Core2.Status.Value4);
@@ -144,7 +144,7 @@ namespace App.Streams {
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var node = new global::Models.TimerNode(unit.GetContext(), "(link-chain-queue-length-" + counter++ + ")");
-            var valueUnit = node.Value().CreateChild("(value)");
+            var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             valueUnit.SetCategory(global::Core2.Status.Value4);
             valueUnit.SetValue(new global::App.Blocks.QueueLengthBlock(chain));

@@ -40,7 +40,7 @@ namespace App.Streams
         {
             // Both modes require a pinned context. Trace.Assert is compiled whenever TRACE is
             // defined, including release builds.
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Strict mode never evaluates the link chain and always yields a NaN constant.
             return new DoubleValueTerm(double.NaN).Derivative(z);
         }
@@ -50,7 +50,7 @@ namespace App.Streams
         /// </summary>
         public override Expression Gradient(DataUnit z)
         {
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Lazy mode evaluates only the link chain argument and wraps the result again, so the
             // measurement itself stays deferred.
             return new LinkChainResidenceTime(this.linkChain.Gradient(z));
@@ -199,7 +199,7 @@ namespace App.Streams
         /// </summary>
         public override Expression Derivative(DataUnit z)
         {
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Strict mode never evaluates the link chain and always yields the constant 0.
             return new ConstantReturn(0).Derivative(z);
         }
@@ -209,7 +209,7 @@ namespace App.Streams
         /// </summary>
         public override Expression Gradient(DataUnit z)
         {
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new LinkChainQueueLength(this.linkChain.Gradient(z));
         }
 
@@ -352,7 +352,7 @@ namespace App.Streams
         /// </summary>
         public override Expression Derivative(DataUnit z)
         {
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Strict mode never evaluates the link chain. It yields a fixed choice between
             // EmptyStats and the constant 0.
             return new ChoiceExpression(new EmptyStats(), new ConstantReturn(0)).Derivative(z);
@@ -363,7 +363,7 @@ namespace App.Streams
         /// </summary>
         public override Expression Gradient(DataUnit z)
         {
-            Trace.Assert(z.GetContext().IsPinned(), "unit.Space.IsTransactSpace");
+            Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new LinkChainQueueLengthStats(this.linkChain.Gradient(z));
         }
 

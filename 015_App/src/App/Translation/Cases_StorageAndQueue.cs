@@ -362,7 +362,7 @@ namespace App.Translation {
     {
       // On this path a capacity of the wrong type gives an error marker. ToReference throws for
       // the same input instead.
-      return new Marker(InferType(capacity.GetStyle().A()));
+      return new Marker(InferType(capacity.GetStyle().Options()));
     }
 
     /// <summary>
@@ -370,7 +370,7 @@ namespace App.Translation {
     /// </summary>
     public override Marker ToReference()
     {
-      return new Marker(CheckType(capacity.GetStyle().A()));
+      return new Marker(CheckType(capacity.GetStyle().Options()));
     }
 
     /// <summary>
@@ -503,7 +503,7 @@ namespace App.Translation {
         args = null;
         // The cast runs at construction, inside CreateExpression. It fails with
         // InvalidCastException if the capacity's generated expression is not an IRoundOperator.
-        this.arg = (IRoundOperator)component.capacity.GetValue().A(context);
+        this.arg = (IRoundOperator)component.capacity.GetValue().CreateExpression(context);
       }
 
       /// <summary>
@@ -518,7 +518,7 @@ namespace App.Translation {
         args = exprs;
         // The child expressions are passed to the capacity as well, so an indexed storage gets an
         // indexed capacity expression.
-        this.arg = (IRoundOperator)component.capacity.GetValue().A(context, exprs);
+        this.arg = (IRoundOperator)component.capacity.GetValue().CreateExpression(context, exprs);
       }
 
       /// <summary>
@@ -866,7 +866,7 @@ namespace App.Translation {
     /// </summary>
     public override Marker ToDescriptor()
     {
-      return new Marker(InferType(inputLocation.Simplify().A(), outputLocation.Simplify().A()));
+      return new Marker(InferType(inputLocation.Simplify().Options(), outputLocation.Simplify().Options()));
     }
 
     /// <summary>
@@ -876,7 +876,7 @@ namespace App.Translation {
     {
       // Throws InvalidTermException naming the failing location when an argument does not fit.
       // With valid arguments it returns the same type as ToDescriptor.
-      return new Marker(CheckType(inputLocation.Normalize().A(), outputLocation.Normalize().A()));
+      return new Marker(CheckType(inputLocation.Normalize().Options(), outputLocation.Normalize().Options()));
     }
 
     /// <summary>

@@ -191,7 +191,7 @@ namespace App.Translation
             /// </summary>
             private bool HasIndices()
             {
-                return indices != null && owner.value.GetContext().GetIndex() != null;
+                return indices != null && owner.value.GetContext().GetLayer() != null;
             }
 
             public virtual CodeExpression Render5(SimulationCodeTypes types)

@@ -102,8 +102,8 @@ namespace App.Translation
 			// example to an indexed container.
 			CodeTypeReference t = makeActionType ();
 
-			if (space.GetContext ().GetInnerTranslate () != null)
-				t = space.GetContext ().GetInnerTranslate ().MapType (t);
+			if (space.GetContext ().GetLayer () != null)
+				t = space.GetContext ().GetLayer ().ResolveType (t);
 
 			CodeMemberField store = new CodeMemberField ();
 			store.Name = "var" + space.GetId ();
@@ -115,7 +115,7 @@ namespace App.Translation
 		{
 			// Without an inner translation the action is registered once and the field is reset
 			// directly.
-			if (space.GetContext ().GetInnerTranslate () == null)
+			if (space.GetContext ().GetLayer () == null)
 			{
 				CodeExpression left = makeStorageReference (p); // var{0}
 				CodeExpression right = makeActionInvoke (
@@ -135,7 +135,7 @@ namespace App.Translation
 				// With an inner translation the same two statements go into a generated block
 				// whose parameters index the storage and the action.
 				StatementBlock t =
-					space.GetContext ().GetInnerTranslate ().CreateBlock (p,
+					space.GetContext ().GetLayer ().CreateBlock (p,
 						makeStorageReference (p),
 						makeActionType ()
 					);
@@ -170,10 +170,10 @@ namespace App.Translation
 		{
 			// Finalization is needed only when an inner translation exists; the plain field needs
 			// no cleanup.
-			if (space.GetContext ().GetInnerTranslate () != null)
+			if (space.GetContext ().GetLayer () != null)
 			{
 				s.AddRange (
-					space.GetContext ().GetInnerTranslate ().CreateFinalization (p, makeStorageReference (p)));
+					space.GetContext ().GetLayer ().Assign (p, makeStorageReference (p)));
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace App.Translation
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (),
 					"var" + space.GetId ());
-			return space.GetContext ().GetInnerTranslate ().MapReference (
+			return space.GetContext ().GetLayer ().MapReference (
 				p, pars, variable);
 		}
 

@@ -1,0 +1,10 @@
+namespace CodeDomAdapters
+{
+	/// <summary>
+	/// Supplies the dotted path of a named definition.
+	/// </summary>
+	public interface IPathProvider
+	{
+		string GetPath();
+	}
+}

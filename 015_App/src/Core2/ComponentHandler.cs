@@ -1,0 +1,4 @@
+namespace Core2
+{
+	public delegate void ComponentHandler(object sender, global::Core.ComponentBase component);
+}
