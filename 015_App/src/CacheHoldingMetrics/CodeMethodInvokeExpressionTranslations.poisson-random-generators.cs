@@ -157,7 +157,7 @@ namespace CacheHoldingMetrics
             public override CodeExpression BuildValue(
                 SimulationCodeTypes types)
             {
-                var type_BasicNumber = munit.GetContext().BasicNumberType();
+                var type_BasicNumber = munit.GetContext().GetLayer();
                 var argv_BasicNumber = type_BasicNumber != null ?
                     type_BasicNumber.Parameters() :
                     null;

@@ -95,7 +95,7 @@ statements.Add(new CodeAssignStatement(input, newInput));
 // entries as Items(), and each argument name must match a property on the input type.
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name());
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name());
 statements.Add(new CodeAssignStatement(property, argumentValue));
 }
 CodeExpression instance = InstanceFieldReference(types, guarded);
@@ -120,7 +120,7 @@ CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(
 inputBlock.StatementCollection().Add(new CodeAssignStatement(input, newInput));
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name());
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name());
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
 global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
@@ -163,7 +163,7 @@ for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 // The "Initial" suffix matches GetInputType, which names the "Initial" input class when the
 // instance is active. This method is only reached in that case.
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name() + "Initial");
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name() + "Initial");
 statements.Add(new CodeAssignStatement(property, argumentValue));
 }
 CodeExpression instance = InstanceFieldReference(types, guarded);
@@ -186,7 +186,7 @@ CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(
 inputBlock.StatementCollection().Add(new CodeAssignStatement(input, newInput));
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Arguments()[i].Name() + "Initial");
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name() + "Initial");
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
 global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
@@ -331,7 +331,7 @@ global::Core2.DataUnit unit = guarded.Items()[index];
 global::Core2.IExpressionNode node = unit.GetContext().GetLayer();
 // parameters stays null when the unit has no expression node.
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
-global::Model.Argument argument = guarded.Owner().Arguments()[index];
+global::Model.Argument argument = guarded.Owner().Inputs[index];
 global::Core2.Marker kind = argument.Kind;
 global::Core2.Status bound = argument.LowerBound;
 // For this kind, and for Option3, 2, 26, 27, 28, 29 and 32, a lower bound of Status.Value4 on an
@@ -613,9 +613,9 @@ private static CodeTypeReference GetInstanceType(
 global::Core2.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive()) {
-return new CodeTypeReference(guarded.Owner().ClassName() + global::Model.SimulationIteratorGenerator.GetProcessName(options));
+return new CodeTypeReference(guarded.Owner().Name + global::Model.SimulationIteratorGenerator.GetProcessName(options));
 } else {
-return new CodeTypeReference(guarded.Owner().ClassName() + global::Model.SimulationIteratorGenerator.GetProcessName(options));
+return new CodeTypeReference(guarded.Owner().Name + global::Model.SimulationIteratorGenerator.GetProcessName(options));
 }
 }
 
@@ -626,9 +626,9 @@ return new CodeTypeReference(guarded.Owner().ClassName() + global::Model.Simulat
 private static CodeTypeReference GetInputType(
 global::Model.Guarded guarded) {
 if (!guarded.IsActive()) {
-return new CodeTypeReference(guarded.Owner().InputClassName());
+return new CodeTypeReference(guarded.Owner().InputName);
 } else {
-return new CodeTypeReference(guarded.Owner().InputClassName() + "Initial");
+return new CodeTypeReference(guarded.Owner().InputName + "Initial");
 }
 }
 }

@@ -193,7 +193,7 @@ namespace CacheMetricExpressions
                 // The element assignments go into the block body before ToStatements, so they run
                 // inside the scope the interpolation declares.
                 StatementBlock block = interp.DeclareAll(lang);
-                translateUnitAssignElementsCSharp(block.Body(), lang, entity, unit, tmap, define);
+                translateUnitAssignElementsCSharp(block.StatementCollection(), lang, entity, unit, tmap, define);
                 members.AddRange(block.ToStatements());
             }
             else

@@ -32,7 +32,7 @@ namespace CodeDomAdapters
         /// </summary>
         public bool Matches(IExpressionNode node)
         {
-            for (; node != null; node = node.Next)
+            for (; node != null; node = node.Next())
             {
                 if ((object)node == (object)this)
                 {
@@ -59,13 +59,13 @@ namespace CodeDomAdapters
         /// </summary>
         private static CodeExpression RenderLowerBound(SimulationCodeTypes types, IExpressionNode node, int index)
         {
-            while (index < node.Depth - node.SubRank) { node = node.Next; }
+            while (index < node.Depth - node.SubRank) { node = node.Next(); }
             return node.Render(types, index - (node.Depth - node.SubRank));
         }
 
         private static CodeExpression RenderUpperBound(SimulationCodeTypes types, IExpressionNode node, int index)
         {
-            while (index < node.Depth - node.SubRank) { node = node.Next; }
+            while (index < node.Depth - node.SubRank) { node = node.Next(); }
             return node.RenderIndexed(types, index - (node.Depth - node.SubRank));
         }
 

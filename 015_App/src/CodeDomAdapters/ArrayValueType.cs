@@ -34,7 +34,7 @@ namespace CodeDomAdapters
 
         public override string ToString()
         {
-            return "Array x " + indexShape.Length() + " of " + array;
+            return "Array x " + indexShape.Depth() + " of " + array;
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace CodeDomAdapters
             }
             else
             {
-                return new App.Blocks.UnitComputation(unit);
+                return new App.Blocks.RootComputation(unit, unit);
             }
         }
 

@@ -486,15 +486,15 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static Expression Ln(Expression z) => Discrete(new StepExpression(Unit2.Value0, z));
 
-	public static Expression MaxOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value0, xs);
+	public static Expression MaxOf(params Expression[] xs) => new App.Evaluation.AggregateComputation(Stage.Value0, xs);
 
-	public static Expression MinOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value1, xs);
+	public static Expression MinOf(params Expression[] xs) => new App.Evaluation.AggregateComputation(Stage.Value1, xs);
 
-	public static Expression AverageOf(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value2, xs);
+	public static Expression AverageOf(params Expression[] xs) => new App.Evaluation.AggregateComputation(Stage.Value2, xs);
 
-	public static Expression Concat(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value3, xs);
+	public static Expression Concat(params Expression[] xs) => new App.Evaluation.AggregateComputation(Stage.Value3, xs);
 
-	public static Expression Join(params Expression[] xs) => new App.Blocks.AggregateExpression(Stage.Value4, xs);
+	public static Expression Join(params Expression[] xs) => new App.Evaluation.AggregateComputation(Stage.Value4, xs);
 
 	/// <summary>
 	/// Each Tag value has a one-step form and a Periods form that also passes the count n.
@@ -570,7 +570,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	public static Expression OptionVega(Expression z) => new BlockWrapper(Operation.Identity2, z);
 	public static Expression Pipeline(params Expression[] xs) => new SequenceComputation(xs);
 
-	public static Expression Alpha(Expression a, Expression b) => new AlphaExpression(a, b);
+	public static Expression Alpha(Expression a, Expression b) => new SequenceBlock(a, b);
 
 	public static Expression Beta2(Expression a, Expression b) => new Beta2Term(a, b);
 
@@ -584,9 +584,9 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Rho(Expression a) => new BlockGeneratorBySignal(a);
 
-	public static Expression Epsilon(Expression a) => new EpsilonTerm(a);
+	public static Expression Epsilon(Expression a) => new App.Evaluation.DoAction(a);
 
-	public static Expression Zeta(Expression a) => new BlockTransfer(a);
+	public static Expression Zeta(Expression a) => new ModelExpressions.TransactBarrier(a);
 
 	public static Expression Eta(Expression a) => new AdvanceBlockTerm(a);
 
@@ -596,7 +596,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Select(Expression a, Expression b) => new SelectTerm(a, b);
 
-	public static Expression Between(Expression a, Expression b, Expression c) => new SelectBlock(a, new TransactBarrier(b), new TransactBarrier(c));
+	public static Expression Between(Expression a, Expression b, Expression c) => new SelectBlock(a, new ModelExpressions.TransactBarrier(b), new ModelExpressions.TransactBarrier(c));
 
 	/// <summary>
 	/// From here many builders wrap their first argument in ConstantTerm before handing it to the
@@ -604,7 +604,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// </summary>
 	public static Expression Compare(Expression a, Expression b) => new QueueBlock((Expression)new ConstantTerm(a), b);
 
-	public static Expression Hold(Expression a, Expression b) => new HoldTerm((Expression)new ConstantTerm(a), b);
+	public static Expression Hold(Expression a, Expression b) => new DepartBlock((Expression)new ConstantTerm(a), b);
 
 	public static Expression Wrap(Expression a) => new SeizeBlock((Expression)new ConstantTerm(a));
 
@@ -649,7 +649,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Cross(Expression a, Expression b) => new RandomIntStreamFunction((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
 
-	public static Expression Clamp(Expression a, Expression b, Expression c) => new TriangularStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b), (Expression)new ConstantTerm(c));
+	public static Expression Clamp(Expression a, Expression b, Expression c) => new App.Evaluation.TriangularStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b), (Expression)new ConstantTerm(c));
 
 	public static Expression Area(Expression a, Expression b) => new NormalStreamNode((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
 
@@ -718,13 +718,13 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Tanh(Expression z) => new StorageContentSelector(z);
 
-	public static Expression Asinh(Expression z) => new AsinhExpression(z);
+	public static Expression Asinh(Expression z) => new ContentStatsFunction(z);
 
 	public static Expression Acosh(Expression z) => new UseCountComputation(z);
 
 	public static Expression Atanh(Expression z) => new UsedContentComputation(z);
 
-	public static Expression Asin(Expression z) => new AsinExpression(z);
+	public static Expression Asin(Expression z) => new ContentUtilisationFunction(z);
 
 	public static Expression Atan(Expression z) => new StorageContentUtilisationStatsSelector(z);
 
@@ -743,13 +743,13 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression LeakyRelu(Expression z) => new QueueEnqueueCountFunction(z);
 
-	public static Expression Elu(Expression z) => new EluExpression(z);
+	public static Expression Elu(Expression z) => new ZeroEntryEnqueueCountFunction(z);
 
 	public static Expression Selu(Expression z) => new QueueWaitTimeFunction(z);
 
 	public static Expression Gelu(Expression z) => new QueueNonZeroEntryWaitTimeFunction(z);
 
-	public static Expression Swish(Expression z) => new SwishComputation(z);
+	public static Expression Swish(Expression z) => new App.Streams.LinkChainQueueLength(z);
 
 	public static Expression Mish(Expression z) => new QueueLengthStatsRouter(z);
 
@@ -765,7 +765,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Log1p(Expression z) => new TransactCounterRateDispatcher(z);
 
-	public static Expression Frac(Expression z) => new FracExpression(z);
+	public static Expression Frac(Expression z) => new RefDispatch(z);
 
 	public static Expression Fract(Expression z) => new ReferenceChangedFunction(z);
 

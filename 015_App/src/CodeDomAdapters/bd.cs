@@ -24,11 +24,11 @@ public class OutflowPolicy : global::Core2.Operation
     {
         // Produces an expression only when the marker's options are a QueueReference. Any other
         // marker yields null.
-        QueueReference reference = marker.Options() as QueueReference;
+        Conveyer reference = marker.Options() as Conveyer;
 
         if (reference != null)
         {
-            global::Core2.DataUnit outflow = reference.GetQualifier().GetOutflow();
+            global::Core2.DataUnit outflow = reference.GetQualifier().ResolveOutflow();
 
             return new global::App.Streams.Outflow(new MapReference(unit), outflow);
         }
@@ -59,11 +59,11 @@ public class OverflowPolicy : global::Core2.Operation
 
     public override Expression Evaluate(global::Core2.Marker marker, global::Core2.DataUnit unit)
     {
-        QueueReference reference = marker.Options() as QueueReference;
+        Conveyer reference = marker.Options() as Conveyer;
 
         if (reference != null)
         {
-            global::Core2.DataUnit overflow = reference.GetQualifier().GetOverflow();
+            global::Core2.DataUnit overflow = reference.GetQualifier().ResolveOverflow();
 
             return new global::App.Streams.Overflow(new MapReference(unit), overflow);
         }

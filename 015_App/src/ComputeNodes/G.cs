@@ -91,19 +91,19 @@ namespace ComputeNodes
 		protected override global::CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
 			// azu comes from the base class; a null value selects the two-argument generator.
-			if (this.azu == null)
+			if (this.Argument == null)
 			{
 				return new global::Scoping.X(this.first, this.second);
 			}
-			return new global::Scoping.X(this.first, this.second, this.azu);
+			return new global::Scoping.X(this.first, this.second, this.Argument);
 		}
 		public override string ToString()
 		{
-			if (this.azu == null)
+			if (this.Argument == null)
 			{
 				return string.Concat(new string[] { "binomial (", this.first?.ToString(), ", ", this.second?.ToString(), ")" });
 			}
-			return string.Concat(new string[] { "binomial (", this.first?.ToString(), ", ", this.second?.ToString(), ", ", this.azu?.ToString(), ")" });
+			return string.Concat(new string[] { "binomial (", this.first?.ToString(), ", ", this.second?.ToString(), ", ", this.Argument?.ToString(), ")" });
 		}
 	}
 	public partial class BooleanConstantTerm : global::App.Streams.ChainOperatorBase

@@ -12,6 +12,7 @@ using Model;
 using Simulation.Expressions;
 using App.Translation;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
+using ExpressionBase = CacheMetricExpressions.ExpressionBase;
 
 namespace ComputeNodes
 {
@@ -2556,7 +2557,7 @@ namespace ComputeNodes
 			CodeExpression thisExpr = new CodeFieldReferenceExpression (
 				new CodeThisReferenceExpression (),
 				"var" + this.dataUnit.GetId ().ToString ());
-			return this.dataUnit.GetContext ().GetLayer ().CreateIndexedReference (expr, args, thisExpr);
+			return this.dataUnit.GetContext ().GetLayer ().RenderWithArgs (expr, args, thisExpr);
 		}
 		
 		/// <summary>
@@ -3024,16 +3025,16 @@ namespace ComputeNodes
 				// qualifier's ToPositive().ToNegative() text joined directly, with no separator,
 				// to the process name for req. The declared type therefore depends on the
 				// generation options as well as on the unit.
-				if (!((ModuleInstance) debugU.Options ()).GetQualifier ().HasMarked ()) 
+				if (!((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().IsFunction) 
 				{
 					return new CodeTypeReference (
-						((ModuleInstance) debugU.Options ()).GetQualifier ().ToPositive ().ToNegative () +
+						((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().Name +
 						SimulationIteratorGenerator.GetProcessName (req));
 				}
 				else 
 				{
 					return new CodeTypeReference (
-						((ModuleInstance) debugU.Options ()).GetQualifier ().ToPositive ().ToNegative () +
+						((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().Name +
 						SimulationIteratorGenerator.GetProcessName (req));
 				}
 			}

@@ -129,7 +129,7 @@ namespace ComputeNodes {
 			}
 			// The error points at the source expression, since the init unit has no term of its
 			// own to report.
-			throw new InvalidTermException(this.Delay, Core.ResourceStrings.GetString("Scalar_Init_Smooth"));
+			throw new InvalidTermException(this.Delay, Core.ResourceStrings.Get("Scalar_Init_Smooth"));
 		}
 
 		/// <summary>
@@ -390,10 +390,10 @@ namespace ComputeNodes {
 				// The input is checked before the delay, so when both are wrong only the input
 				// error is reported.
 				if (!Owner.InputValue.GetStyle().IsOption2()) {
-					throw new InvalidTermException(this.InputSource, Core.ResourceStrings.GetString("Scalar_Input_Smooth"));
+					throw new InvalidTermException(this.InputSource, Core.ResourceStrings.Get("Scalar_Input_Smooth"));
 				}
 				if (!Owner.DelayValue.GetStyle().IsOption2()) {
-					throw new InvalidTermException(this.DelaySource, Core.ResourceStrings.GetString("Scalar_Delay_Smooth"));
+					throw new InvalidTermException(this.DelaySource, Core.ResourceStrings.Get("Scalar_Delay_Smooth"));
 				}
 				return new Marker(TypeMask.Optional);
 			}

@@ -51,7 +51,7 @@ namespace Core
             // The name is always looked up in the outermost opened domain, never in m's own
             // variables.
             Domain outerEnv = m.Owner().GetOpenedView();
-            DataUnit v = outerEnv.GetClosedView().Children().ContainsKeyMaybe(name);
+            DataUnit v = outerEnv.GetClosedView().Children().Item(name);
             // When m is itself that outer domain the stored unit is returned unchanged, with no
             // translation.
             if (ReferenceEquals(outerEnv, m))

@@ -23,7 +23,7 @@ namespace Core2
 		private static IEnumerable<DataUnit> EnumerateUnits(Domain domain)
 		{
 			// Each cursor and term enumerator is disposed only if it implements IDisposable.
-			ICursor firstComponents = domain.GetStartedView().A(Status.Value1).A();
+			ICursor firstComponents = domain.GetStartedView().GetComponent(Status.Value1).GetCursor();
 
 			using (firstComponents as IDisposable)
 			{
@@ -42,7 +42,7 @@ namespace Core2
 				}
 			}
 
-			ICursor secondComponents = domain.GetStartedView().A(Status.Value2).A();
+			ICursor secondComponents = domain.GetStartedView().GetComponent(Status.Value2).GetCursor();
 
 			using (secondComponents as IDisposable)
 			{
@@ -61,7 +61,7 @@ namespace Core2
 				}
 			}
 
-			ICursor thirdComponents = domain.GetStartedView().A(Status.Value4).A();
+			ICursor thirdComponents = domain.GetStartedView().GetComponent(Status.Value4).GetCursor();
 
 			using (thirdComponents as IDisposable)
 			{
@@ -115,7 +115,7 @@ namespace Core2
 
 					// Only outputs whose context matches this unit's context, by equality or by A,
 					// are kept; outputs from other contexts are skipped.
-					if ((output.GetContext().GetOwner() == unit.GetContext().GetOwner() || output.GetContext().GetOwner().A(unit.GetContext().GetOwner())) &&
+					if ((output.GetContext().GetOwner() == unit.GetContext().GetOwner() || output.GetContext().GetOwner().HasAncestor(unit.GetContext().GetOwner())) &&
 					    !output.GetContext().IsCollapsed())
 					{
 						yield return output;

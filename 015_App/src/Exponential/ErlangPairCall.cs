@@ -47,7 +47,7 @@ namespace Exponential
             // Trace.Assert stays active whenever TRACE is defined, unlike Debug.Assert. Copying
             // into a space that is not a transact space is reported on every build that defines
             // it.
-            System.Diagnostics.Trace.Assert(env.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(env.Space.IsTransactSpace(), "unit.Space.IsTransactSpace");
             // CopyIntoSpace uses Translate for the arguments, while CopyWithSpace uses
             // TranslateDirect.
             return new ErlangPairCall(env, Arg1Value.Translate(env), Arg2Value.Translate(env));
@@ -58,7 +58,7 @@ namespace Exponential
         /// </summary>
         public override ExpressionNode CopyWithSpace(EvalContext env)
         {
-            System.Diagnostics.Trace.Assert(env.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            System.Diagnostics.Trace.Assert(env.Space.IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new ErlangPairCall(env, Arg1Value.TranslateDirect(env), Arg2Value.TranslateDirect(env));
         }
         

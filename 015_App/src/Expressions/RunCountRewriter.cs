@@ -39,7 +39,7 @@ public partial class RunCountRewriter : ComputationFunction
         variableLevel = new TimerNode(
             scopeLevel, variableName).New().let("(value)");
         DataUnit variableLevel2 = variableLevel.GetInitUnit();
-        level.GetInputs().bind(variableLevel);
+        level.GetInputs().Add(variableLevel);
         variableLevel2.SetCategory(Status.Value2);
         variableLevel.SetValue(new RunCount());
         return new MapReference(variableLevel);

@@ -42,7 +42,7 @@ namespace Functions
         /// </summary>
         public override Operand Reduce(EvalContext context)
         {
-            if (context.CurrentSpace().IsTransactSpace())
+            if (context.CurrentSpace().IsTransactSpace)
             {
                 return new RandomBlock(minimum, maximum).Translate(context);
             }
@@ -57,7 +57,7 @@ namespace Functions
         {
             // Same dispatch as Reduce, but the transact branch uses TranslateDirect instead of
             // Translate.
-            if (context.CurrentSpace().IsTransactSpace())
+            if (context.CurrentSpace().IsTransactSpace)
             {
                 return new RandomBlock(minimum, maximum).TranslateDirect(context);
             }

@@ -43,7 +43,7 @@ namespace Functions
         /// </summary>
         public override Operand Reduce(EvalContext context)
         {
-            if (context.CurrentSpace().IsTransactSpace())
+            if (context.CurrentSpace().IsTransactSpace)
             {
                 return new RandomIntBlock(minimum, maximum).Translate(context);
             }
@@ -58,7 +58,7 @@ namespace Functions
         {
             // Same dispatch as Reduce, but the transact branch uses TranslateDirect instead of
             // Translate.
-            if (context.CurrentSpace().IsTransactSpace())
+            if (context.CurrentSpace().IsTransactSpace)
             {
                 return new RandomIntBlock(minimum, maximum).TranslateDirect(context);
             }

@@ -308,8 +308,8 @@ namespace Model
 				}
 			}
 			
-			query.element = valueStream.e().b("(element)");
-			query.result = sourceStream.e().b("(result)");
+			query.element = valueStream.Value().b("(element)");
+			query.result = sourceStream.Value().b("(result)");
 			
 			int lastValueIndex = (query.indices.Length) - 1;
 			if (0 <= lastValueIndex)

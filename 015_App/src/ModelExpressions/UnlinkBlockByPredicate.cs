@@ -28,10 +28,10 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     // The node name is "(unlink-block-by-predicate-" plus the id and ")", e.g.
     // "(unlink-block-by-predicate-3)" for the third step; child nodes append suffixes to it.
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
-    CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.d() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.d() + ".(transact)");
-    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.d() + ".(calc-transact)");
-    DefaultNode pairEventActivity = new DefaultNode((Core2.ChangeArgs)subactivity, subactivity.d() + ".(calc-transact-pair)");
+    CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
+    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+    DefaultNode pairEventActivity = new DefaultNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
     Core2.DataUnit valueArg = bodyActivity.Value().b("(value)");
     Core2.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
     Core2.DataUnit blockArg = eventActivity.Value().b("(block)");

@@ -27,9 +27,9 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     ++counter;
     // With id 2 the node name is "(unlink-block-n-2)".
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
-    CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.d() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.d() + ".(transact)");
-    Models.ExprNode eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.d() + ".(calc-transact)");
+    CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
+    Models.ExprNode eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
     Core2.DataUnit valueArg = bodyActivity.Value().b("(value)");
     Core2.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
     Core2.DataUnit blockArg = eventActivity.Value().b("(block)");

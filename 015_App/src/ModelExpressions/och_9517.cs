@@ -67,7 +67,7 @@ namespace ModelExpressions
 
             // The computation must take exactly as many arguments as this term has. Zero arguments
             // is accepted when the counts match.
-            if (m.b().B() != this.bmn.Length) {
+            if (m.HasMarked().Depth() != this.bmn.Length) {
                 return global::CodeDomAdapters.CounterDefaults.a;    
             }
 
@@ -84,9 +84,9 @@ namespace ModelExpressions
 
             // If any argument drops Nested, the result type is turned negative with ToNegative.
             if (!global::Core2.TypeMask.IsNested(k)) {
-                return m.B().ToNegative();
+                return m.GetQualifier().ToNegative();
             } else {
-                return m.B();
+                return m.GetQualifier();
             }
         }
 
@@ -101,7 +101,7 @@ namespace ModelExpressions
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
             }
 
-            if (m.b().B() != this.bmn.Length) {
+            if (m.HasMarked().Depth() != this.bmn.Length) {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
             }
 
@@ -114,9 +114,9 @@ namespace ModelExpressions
             }
 
             if (!global::Core2.TypeMask.IsNested(k)) {
-                return m.B().ToNegative();
+                return m.GetQualifier().ToNegative();
             } else {
-                return m.B();
+                return m.GetQualifier();
             }
         }
 
@@ -603,7 +603,7 @@ namespace ModelExpressions
             global::Core2.ChangeArgs s = unit.GetContext();
             // The static counter gives each unit a distinct name within the process. It starts at
             // 1 and is never reset, so the numbers keep growing across translations.
-            global::Core2.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().b("(value)");
             // The new unit is registered as an input of the calling unit before it gets its value.
             // Derivative and Gradient both go through here, so both create a fresh unit on every
             // call.
@@ -789,7 +789,7 @@ namespace ModelExpressions
         {
             global::Core2.ChangeArgs s = unit.GetContext();
             // The take node's name is numbered from the static counter A, which starts at 1.
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::ComputeNodes.i(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
@@ -832,7 +832,7 @@ namespace ModelExpressions
             // new unit's init unit. Gradient instead marks the unit with Status.Value4 and stores
             // the computation directly.
             global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.j()));
             return new global::Expressions.MapReference(unit2);
@@ -845,7 +845,7 @@ namespace ModelExpressions
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
             global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetCategory(global::Core2.Status.Value4);
             unit2.SetValue(new global::ComputeNodes.j());
@@ -1212,16 +1212,16 @@ namespace ModelExpressions
             // nested inside that. Their names extend the parent's name, for example
             // "(timeout-block-1).(delay).(transact)".
             global::Models.TimerNode unit2 = new global::Models.TimerNode(s, "(timeout-block-" + global::ModelExpressions.TimeoutBlockExpression.A++ + ")");
-            global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.d() + ".(delay)");
-            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::Core2.ChangeArgs)unit2Delay, unit2Delay.d() + ".(transact)");
+            global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.FullPath() + ".(delay)");
+            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::Core2.ChangeArgs)unit2Delay, unit2Delay.FullPath() + ".(transact)");
 
-            global::Core2.DataUnit unit3 = unit2.e().b("(value)");
+            global::Core2.DataUnit unit3 = unit2.Value().b("(value)");
 
-            global::Core2.DataUnit unit_dt = unit2Transact.e().b("(dt)");
-            global::Core2.DataUnit unit_b = unit2Transact.e().b("(block)");
-            global::Core2.DataUnit unit_oe = unit2Transact.e().b("(or-else)");
+            global::Core2.DataUnit unit_dt = unit2Transact.Value().b("(dt)");
+            global::Core2.DataUnit unit_b = unit2Transact.Value().b("(block)");
+            global::Core2.DataUnit unit_oe = unit2Transact.Value().b("(or-else)");
 
-            global::Core2.DataUnit unit_e = unit2.e().b("(entity)");
+            global::Core2.DataUnit unit_e = unit2.Value().b("(entity)");
 
             // Only the value unit is registered as an input of the caller. The dt, block, or-else
             // and entity units are reached through the TimeoutBlock.

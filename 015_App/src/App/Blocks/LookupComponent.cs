@@ -290,7 +290,7 @@ namespace App.Blocks
 				// the module instance.
 				if (unit.IsFunction )
 				{
-					return unit.FirstOutput .Kind ();
+					return unit.FirstOutput .Kind;
 				}
 
 				return result;
@@ -312,7 +312,7 @@ namespace App.Blocks
 
 				if (unit.IsFunction )
 				{
-					return unit.FirstOutput .Kind ();
+					return unit.FirstOutput .Kind;
 				}
 
 				return result;
@@ -820,7 +820,7 @@ namespace App.Blocks
 				{
 					return GetInitialOutputExpression (nm, instance);
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name ());
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name);
 			}
 
 			/// <summary>
@@ -828,7 +828,7 @@ namespace App.Blocks
 			/// </summary>
 			private CodeExpression GetInitialOutputExpression (SimulationCodeTypes nm, Guarded instance)
 			{
-				Marker kind = instance.Owner ().FirstOutput .Kind ();
+				Marker kind = instance.Owner ().FirstOutput .Kind;
 				// These kinds have fixed initial expressions that do not read the instance at all.
 				if (kind.IsOption14 ())
 				{
@@ -846,7 +846,7 @@ namespace App.Blocks
 				{
 					return EmptyCodeGen.BuildEmptyExpression (nm);
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name () + "Initial");
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name + "Initial");
 			}
 
 			/// <summary>
@@ -858,7 +858,7 @@ namespace App.Blocks
 				{
 					return GetInitialOutputUnitExpression (nm, instance);
 				}
-				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name ());
+				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name);
 				return new CodeMethodInvokeExpression (
 					new CodeTypeReferenceExpression (typeof (RenreNex.Lang.Simulations.Utils.UnitConvert)),
 					"ToUnit",
@@ -872,7 +872,7 @@ namespace App.Blocks
 			{
 				// Unlike GetInitialOutputExpression, this reads the Initial property for every
 				// kind.
-				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name () + "Initial");
+				CodeExpression output = new CodePropertyReferenceExpression (GetInstanceReference (nm, instance), instance.Owner ().FirstOutput .Name + "Initial");
 				return new CodeMethodInvokeExpression (
 					new CodeTypeReferenceExpression (typeof (RenreNex.Lang.Simulations.Utils.UnitConvert)),
 					"ToUnit",
@@ -934,9 +934,9 @@ namespace App.Blocks
 				Guarded instance = parentConstruct.GetModuleInstance ();
 				if (instance.IsActive ())
 				{
-					return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name () + "Initial");
+					return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name + "Initial");
 				}
-				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name ());
+				return new CodePropertyReferenceExpression (GetInstanceReference (nm, instance.Trigger ()), instance.Owner ().OutputsByName  [name].Name);
 			}
 
 			/// <summary>

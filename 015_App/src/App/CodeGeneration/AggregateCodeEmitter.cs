@@ -20,10 +20,10 @@ public class AggregateCodeEmitter : CodeDomBuilder
     public static void AddFieldMember(CodeTypeMemberCollection members, SimulationCodeTypes generator, CodeGenOptions model, DataUnit context)
     {
         IExpressionNode cg = context.GetContext().GetLayer();
-        CodeTypeReference type1 = generator.MapTypeArgument(CodeDomBuilder.B(context));
+        CodeTypeReference type1 = generator.MapTypeArgument(CodeDomBuilder.GetVariableTypeReference(context));
         // When an indexed context exists, it widens the field type to hold one value per index.
         if (cg != null) type1 = cg.ResolveType(type1);
-        CodeMemberField x0Field = new CodeMemberField(type1, CodeDomBuilder.A(context));
+        CodeMemberField x0Field = new CodeMemberField(type1, CodeDomBuilder.GetVariableName(context));
         members.Add(x0Field);
     }
 
@@ -35,9 +35,9 @@ public class AggregateCodeEmitter : CodeDomBuilder
         IExpressionNode cg = context.GetContext().GetLayer();
         if (cg != null)
         {
-            StatementBlock cgr = cg.Declare(generator, CodeDomBuilder.a(context), generator.MapTypeArgument(CodeDomBuilder.B(context)));
-            EmitCore(cgr.a(), generator, model, context, kind, args, mt, true);
-            statements.AddRange(cgr.A());
+            StatementBlock cgr = cg.Declare(generator, CodeDomBuilder.CreateVariableFieldExpression(context), generator.MapTypeArgument(CodeDomBuilder.GetVariableTypeReference(context)));
+            EmitCore(cgr.StatementCollection(), generator, model, context, kind, args, mt, true);
+            statements.AddRange(cgr.Statements());
         }
         else
         {
@@ -58,8 +58,8 @@ public class AggregateCodeEmitter : CodeDomBuilder
             if (cg != null)
             {
                 StatementBlock cgr = cg.DeclareAll(generator);
-                EmitCore(cgr.a(), generator, model, context, kind, args, mt, false);
-                statements.AddRange(cgr.A());
+                EmitCore(cgr.StatementCollection(), generator, model, context, kind, args, mt, false);
+                statements.AddRange(cgr.Statements());
             }
             else
             {
@@ -87,7 +87,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
         // computed directly into the field and nothing is needed here.
         if (cg != null)
         {
-            CodeExpression x0Field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), CodeDomBuilder.A(context));
+            CodeExpression x0Field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), CodeDomBuilder.GetVariableName(context));
             statements.AddRange(cg.Assign(generator, x0Field));
         }
     }
@@ -98,7 +98,7 @@ public class AggregateCodeEmitter : CodeDomBuilder
         // Indexed contexts supply their index expressions, which are passed to every argument and
         // to the field reference so each element of the result is computed separately.
         CodeExpression[] extraArgs = (cg != null) ? cg.Parameters() : null;
-        CodeExpression x0Field = new System.CodeDom.CodeFieldReferenceExpression(new CodeThisReferenceExpression(), CodeDomBuilder.A(context));
+        CodeExpression x0Field = new System.CodeDom.CodeFieldReferenceExpression(new CodeThisReferenceExpression(), CodeDomBuilder.GetVariableName(context));
         if (cg != null) x0Field = cg.RenderWithArgs(generator, extraArgs, x0Field);
         TypeMask valueType = context.GetStyle().Options();
 
@@ -107,37 +107,37 @@ public class AggregateCodeEmitter : CodeDomBuilder
             // An array-valued aggregate takes exactly one argument, the array; the elements are
             // combined by the loop.
             Trace.Assert(args.Length == 1, "args.Length == 1");
-            StatementBlock equationExprGenerator = ((ArrayValueType)mt).b().B(generator);
+            StatementBlock equationExprGenerator = ((ArrayValueType)mt).HasMarked().DefineAll(generator);
             ICodeGenerator arg = (cg != null) ?
                 args[0].CreateIndexedExpression(generator, extraArgs) :
                 args[0].CreateExpression(generator);
             // Binds the array argument to the loop index, so each iteration reads one element.
-            arg = ((IIndexBinder)arg).BindArguments(generator, equationExprGenerator.B());
-            CodeExpression typedArg = CodeDomBuilder.A(generator, arg, valueType);
+            arg = ((IIndexBinder)arg).BindArguments(generator, equationExprGenerator.Expressions());
+            CodeExpression typedArg = CodeDomBuilder.GenerateValueByKind(generator, arg, valueType);
             // Each iteration folds the current element into the running value held in the field.
             CodeExpression x0FieldAssignedExpr = Combine(kind, generator.MapExpression(x0Field), typedArg);
-            equationExprGenerator.a().Add(generator.CreateAssignmentValue(x0Field, x0FieldAssignedExpr));
+            equationExprGenerator.StatementCollection().Add(generator.CreateAssignmentValue(x0Field, x0FieldAssignedExpr));
                 
             // The initial assignment must come before the loop statements, because every iteration
             // reads the field it updates.
             if (statementFlag)
             {
                 statements.Add(generator.CreateAssignment(x0Field, InitialValue(kind, valueType)));
-                statements.AddRange(equationExprGenerator.A());
+                statements.AddRange(equationExprGenerator.Statements());
             }
             else
             {
                 statements.Add(generator.CreateAssignmentValue(x0Field, InitialValue(kind, valueType)));
-                statements.AddRange(equationExprGenerator.A());
+                statements.AddRange(equationExprGenerator.Statements());
             }
                 
             // For an average over an array, the accumulated sum is divided once, after the loop,
             // by the array length; the length is cast to double so integer inputs never truncate.
             if (kind == Stage.Value2) {
                 if (statementFlag) {
-                    statements.Add(generator.CreateAssignment(x0Field, Divide(generator.MapExpression(x0Field), ((ArrayValueType)mt).b().A(generator))));
+                    statements.Add(generator.CreateAssignment(x0Field, Divide(generator.MapExpression(x0Field), ((ArrayValueType)mt).HasMarked().RenderTerm(generator))));
                 } else {
-                    statements.Add(generator.CreateAssignmentValue(x0Field, Divide(generator.MapExpression(x0Field), ((ArrayValueType)mt).b().A(generator))));
+                    statements.Add(generator.CreateAssignmentValue(x0Field, Divide(generator.MapExpression(x0Field), ((ArrayValueType)mt).HasMarked().RenderTerm(generator))));
                 }
             }
         }
@@ -170,14 +170,14 @@ public class AggregateCodeEmitter : CodeDomBuilder
     {
         if (args.Length == 1)
         {
-            return CodeDomBuilder.A(generator, args[0].CreateExpression(generator), mt);
+            return CodeDomBuilder.GenerateValueByKind(generator, args[0].CreateExpression(generator), mt);
         }
         else
         {
-            CodeExpression x = CodeDomBuilder.A(generator, args[0].CreateExpression(generator), mt);
+            CodeExpression x = CodeDomBuilder.GenerateValueByKind(generator, args[0].CreateExpression(generator), mt);
             for (int i = 1; i < args.Length; i++)
             {
-                x = Combine(kind, x, CodeDomBuilder.A(generator, args[i].CreateExpression(generator), mt));
+                x = Combine(kind, x, CodeDomBuilder.GenerateValueByKind(generator, args[i].CreateExpression(generator), mt));
             }
             return x;
         }
@@ -191,14 +191,14 @@ public class AggregateCodeEmitter : CodeDomBuilder
     {
         if (args.Length == 1)
         {
-            return CodeDomBuilder.A(generator, args[0].CreateIndexedExpression(generator, extraArgs), mt);
+            return CodeDomBuilder.GenerateValueByKind(generator, args[0].CreateIndexedExpression(generator, extraArgs), mt);
         }
         else
         {
-            CodeExpression x = CodeDomBuilder.A(generator, args[0].CreateIndexedExpression(generator, extraArgs), mt);
+            CodeExpression x = CodeDomBuilder.GenerateValueByKind(generator, args[0].CreateIndexedExpression(generator, extraArgs), mt);
             for (int i = 1; i < args.Length; i++)
             {
-                x = Combine(kind, x, CodeDomBuilder.A(generator, args[i].CreateIndexedExpression(generator, extraArgs), mt));
+                x = Combine(kind, x, CodeDomBuilder.GenerateValueByKind(generator, args[i].CreateIndexedExpression(generator, extraArgs), mt));
             }
             return x;
         }

@@ -86,7 +86,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.WriteExpression(context, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, (IExpressionWriter)expression);
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {
@@ -142,7 +142,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.WriteExpression(context, indexes, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, indexes, (IExpressionWriter)expression);
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {
@@ -299,7 +299,7 @@ namespace App.CodeGeneration
                     // The parent node builds the surrounding block; the assignment goes into its
                     // body before the block's statements are copied out.
                     StatementBlock block = comp.Declare(context, GetResourceFieldReference(x), GetMemberTypeReference(context, x));
-                    AddResultRefAssignment(block.Body(), context, options, x, expression, resultName);
+                    AddResultRefAssignment(block.StatementCollection(), context, options, x, expression, resultName);
                     stmts.AddRange(block.Statements());
                     // Return here so the assignment is not also emitted unwrapped below.
                     return;
@@ -320,7 +320,7 @@ namespace App.CodeGeneration
                     // DeclareAll supplies the enclosing statements for every element; the single
                     // write inside its body runs per element.
                     StatementBlock block = comp.DeclareAll(context);
-                    AddInitialWrite(block.Body(), context, options, x, expression);
+                    AddInitialWrite(block.StatementCollection(), context, options, x, expression);
                     stmts.AddRange(block.Statements());
                     return;
                 }

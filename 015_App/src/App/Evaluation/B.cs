@@ -14,6 +14,7 @@ namespace App.Evaluation
 {
 	public partial class AdvanceBlockTerm : global::App.Expressions.ComputationFunction
 	{
+		private static long counter;
 		private global::CodeDomAdapters.Expression block;
 		/// <summary>
 		/// Wraps a block expression; Compile registers it as a uniquely named value unit and
@@ -86,15 +87,15 @@ namespace App.Evaluation
 		{
 			// Evaluate uses the A factory and Compile uses the a factory. Both register the
 			// resulting unit as an input and return a reference to it.
-			global::Model.h result = ((this.names != null) ? global::Model.h.A(unit, this.body, this.ranges, this.names) : global::Model.h.A(unit, this.body, this.ranges, this.keys));
-			unit.GetInputs().F(result.B());
-			return new global::Expressions.MapReference(result.B());
+			global::Model.ArrayQuery result = ((this.names != null) ? global::Model.ArrayQuery.Create(unit, this.body, this.ranges, this.names) : global::Model.ArrayQuery.Create(unit, this.body, this.ranges, this.keys));
+			unit.GetInputs().F(result.GetResultRoot());
+			return new global::Expressions.MapReference(result.GetResultRoot());
 		}
 		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
-			global::Model.h result = ((this.names != null) ? global::Model.h.a(unit, this.body, this.ranges, this.names) : global::Model.h.a(unit, this.body, this.ranges, this.keys));
-			unit.GetInputs().F(result.B());
-			return new global::Expressions.MapReference(result.B());
+			global::Model.ArrayQuery result = ((this.names != null) ? global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.names) : global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.keys));
+			unit.GetInputs().F(result.GetResultRoot());
+			return new global::Expressions.MapReference(result.GetResultRoot());
 		}
 		/// <summary>
 		/// Only the body is deep-copied; ranges and names or keys are shared with the original.
@@ -284,6 +285,7 @@ namespace App.Evaluation
 	}
 	public partial class AssembleBlockTerm : global::App.Expressions.ComputationFunction
 	{
+		private static long counter;
 		private global::CodeDomAdapters.Expression block;
 		/// <summary>
 		/// Same pattern as AdvanceBlockTerm, but with its own counter and the "(assemble-block-"
@@ -307,7 +309,7 @@ namespace App.Evaluation
 			global::App.Evaluation.AssembleBlockTerm.counter = index + 1L;
 			global::Core2.DataUnit valueUnit;
 			long number = index;
-			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).e().b("(value)");
+			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
 			unit.GetInputs().F(valueUnit);
 			valueUnit.SetValue((global::CodeDomAdapters.CodeGenerator) new global::App.Translation.AssembleBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);

@@ -29,7 +29,7 @@ namespace App.Evaluation
 			// Unlike the other streams, this counter starts at the default 0, so the first name is
 			// "(facility-capture-count-0)".
 			string name = "(facility-capture-count-" + (_Counter++) + ")";
-			Core2.DataUnit ret = new Models.TimerNode(mt, name).GetBody().CreateVar("(value)");
+			Core2.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
 			// The variable is registered as a declaration before its category and value are set.
 			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);

@@ -79,11 +79,11 @@ namespace App.Evaluation
 		{
 			// Delayed translation uses the factory A and start translation uses a; everything else
 			// matches.
-			ConveyorBuilder builder = ConveyorBuilder.A(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
+			ConveyorBuilder builder = ConveyorBuilder.Create(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
 
 			// The same builder result is registered as an input and then returned as a reference.
-			unit.GetInputs().F(builder.A());
-			return new MapReference(builder.A());
+			unit.GetInputs().F(builder.Value());
+			return new MapReference(builder.Value());
 		}
 
 		/// <summary>
@@ -91,10 +91,10 @@ namespace App.Evaluation
 		/// </summary>
 		public override Expression Gradient(DataUnit unit)
 		{
-			ConveyorBuilder builder = ConveyorBuilder.a(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
+			ConveyorBuilder builder = ConveyorBuilder.CreateUnscaled(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
 
-			unit.GetInputs().F(builder.A());
-			return new MapReference(builder.A());
+			unit.GetInputs().F(builder.Value());
+			return new MapReference(builder.Value());
 		}
 
 		public override string ToString()

@@ -26,7 +26,7 @@ namespace App.Evaluation
 			// The static counter keeps each generated timer name distinct within the process, for
 			// example "(erlang-stream-1)" then "(erlang-stream-2)".
 			string name = "(erlang-stream-" + (_Counter++) + ")";
-			Core2.DataUnit ret = new Models.TimerNode(mt, name).GetBody().CreateVar("(value)");
+			Core2.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
 			// The variable is registered as a declaration before its category and value are set.
 			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);

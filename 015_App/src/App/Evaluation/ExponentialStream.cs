@@ -25,7 +25,7 @@ namespace App.Evaluation
 			// The static counter starts at 1 and keeps each generated timer name distinct within
 			// the process.
 			string name = "(exponential-stream-" + (_Counter++) + ")";
-			Core2.DataUnit ret = new Models.TimerNode(mt, name).GetBody().CreateVar("(value)");
+			Core2.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
 			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);
 			ret.SetValue(new App.Translation.StreamExpression(this.Arg));

@@ -161,7 +161,7 @@ namespace App.Expressions
                 {
                     // The count adds the local table and the units of g(), while lookups go to
                     // amo, so the count may not match what Item and Find can reach.
-                    return owner.Value().Count + owner.g().Units().Count;
+                    return owner.Value().Count + owner.GetParent().Children().Count;
                 }
             }
 
@@ -170,43 +170,43 @@ namespace App.Expressions
             {
                 // All name and key lookups in this view go to the amo scope; local units are
                 // reached only through Value().
-                return owner.amo.Units().Item(name);
+                return owner.parent.Children().Item(name);
             }
 
             [SpecialName]
             public global::Core2.DataUnit Item(global::Core2.UnitKey key)
             {
-                return owner.amo.Units().Item(key);
+                return owner.parent.Children().Item(key);
             }
 
             public bool ContainsName(string name)
             {
-                return owner.amo.Units().ContainsName(name);
+                return owner.parent.Children().ContainsName(name);
             }
 
             public bool Contains(global::Core2.UnitKey key)
             {
-                return owner.amo.Units().Contains(key);
+                return owner.parent.Children().Contains(key);
             }
 
             public global::Core2.DataUnit Find(string name)
             {
-                return owner.amo.Units().Find(name);
+                return owner.parent.Children().Find(name);
             }
 
             public global::Core2.DataUnit Find(global::Core2.UnitKey key)
             {
-                return owner.amo.Units().Find(key);
+                return owner.parent.Children().Find(key);
             }
 
             public global::Core2.DataUnit Lookup(string name)
             {
-                return owner.amo.Units().Lookup(name);
+                return owner.parent.Children().Lookup(name);
             }
 
             public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
             {
-                return owner.amo.Units().Lookup(key);
+                return owner.parent.Children().Lookup(key);
             }
 
             /// <summary>
@@ -486,8 +486,8 @@ namespace App.Expressions
                 if (this.owner.substituting)
                 {
                     global::Core2.DataUnit initUnit = this.GetInitUnit();
-                    initUnit.A(new global::Core2.PairAction(this.HandleLinkAdded));
-                    initUnit.B(new global::Core2.PairAction(this.HandleLinkRemoved));
+                    initUnit.AddInputAddedHandler(new global::Core2.PairAction(this.HandleLinkAdded));
+                    initUnit.AddInputRemovedHandler(new global::Core2.PairAction(this.HandleLinkRemoved));
                 }
             }
 
@@ -500,7 +500,7 @@ namespace App.Expressions
                 {
                     // Each new link forwards assigned values into this unit; the handler is
                     // removed again in OnLinkRemoved.
-                    unit.B(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.AddValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
                 base.OnInputAdded(unit);
             }
@@ -514,7 +514,7 @@ namespace App.Expressions
                 {
                     // A fresh delegate over the same method is passed, which matches the one
                     // registered earlier by target and method.
-                    unit.b(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.RemoveValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
                 base.OnInputRemoved(unit);
 			}
@@ -526,7 +526,7 @@ namespace App.Expressions
             {
                 if (this.owner.substituting)
                 {
-                    unit.B(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.AddValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
             }
 
@@ -537,7 +537,7 @@ namespace App.Expressions
             {
                 if (this.owner.substituting)
                 {
-                    unit.b(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.RemoveValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
                 }
             }
 
@@ -547,7 +547,7 @@ namespace App.Expressions
 			private void HandleValueAssigned(object sender, global::Core2.DataUnit unit, object value)
 			{
                 // A value assigned on a linked unit is passed on as this unit's value.
-                this.B(value);
+                this.OnValue(value);
 			}
 
             /// <summary>

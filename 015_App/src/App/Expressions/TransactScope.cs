@@ -126,9 +126,9 @@ namespace App.Expressions
                 {
                     // Both local tables are counted together with the parent units only when g()
                     // exists.
-                    if (owner.g() != null)
+                    if (owner.GetParent() != null)
                     {
-                        return owner.transactTable.Count + owner.hiddenTable.Count + owner.g().Units().Count;
+                        return owner.transactTable.Count + owner.hiddenTable.Count + owner.GetParent().Children().Count;
                     }
                     return (owner.transactTable.Count + owner.hiddenTable.Count);
                 }
@@ -147,7 +147,7 @@ namespace App.Expressions
                     }
                     return (global::Core2.DataUnit)owner.transactTable[name];
                 }
-                return owner.amo.Units().Item(name);
+                return owner.parent.Children().Item(name);
 			}
 
 			[SpecialName]
@@ -179,7 +179,7 @@ namespace App.Expressions
                     }
                     return unit;
                 }
-                return owner.amo.Units().Find(name);
+                return owner.parent.Children().Find(name);
 			}
 
             public global::Core2.DataUnit Find(global::Core2.UnitKey key)
@@ -215,7 +215,7 @@ namespace App.Expressions
                     }
 					return unit;
 				}
-                return owner.amo.Units().Lookup(name);
+                return owner.parent.Children().Lookup(name);
 			}
 
 			public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)

@@ -146,11 +146,11 @@ namespace App.Expressions
             {
                 get
                 {
-                    if (owner.g() != null)
+                    if (owner.GetParent() != null)
                     {
                         // Both local tables are counted together with the parent units only when
                         // g() exists; otherwise only the two tables are counted.
-                        return owner.transactTable.Count + owner.hiddenTable.Count + owner.g().Units().Count;
+                        return owner.transactTable.Count + owner.hiddenTable.Count + owner.GetParent().Children().Count;
                     }
                     return (owner.transactTable.Count + this.owner.hiddenTable.Count);
                 }
@@ -172,7 +172,7 @@ namespace App.Expressions
                     // rather than falling back to the parent.
                     return (global::Core2.DataUnit)owner.transactTable[name];
                 }
-                return owner.amo.Units().Item(name);
+                return owner.parent.Children().Item(name);
 			}
 
 			[SpecialName]
@@ -206,7 +206,7 @@ namespace App.Expressions
                     }
                     return unit;
                 }
-                return owner.amo.Units().Find(name);
+                return owner.parent.Children().Find(name);
 			}
 
             public global::Core2.DataUnit Find(global::Core2.UnitKey key)
@@ -254,7 +254,7 @@ namespace App.Expressions
                     }
 					return unit;
 				}
-                return owner.amo.Units().Lookup(name);
+                return owner.parent.Children().Lookup(name);
 			}
 
 			public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)

@@ -48,7 +48,7 @@ namespace App.Expressions
 		           initArg1, initArg2, initArg3, true);
 		
 		        // The whole block is added only after the inner statements are filled in.
-		        statements.AddRange (arrInitializer.GetStatements ());
+		        statements.AddRange (arrInitializer.Statements ());
 		    }
 		    else
 		    {
@@ -81,7 +81,7 @@ namespace App.Expressions
 		        AddConditionalAssignment (arrInitializer.GetInnerStatements (), compilerInfo, binding, type,
 		           initArg1, initArg2, initArg3, false);
 		
-		        statements.AddRange (arrInitializer.GetStatements ());
+		        statements.AddRange (arrInitializer.Statements ());
 		    }
 		    else
 		    {

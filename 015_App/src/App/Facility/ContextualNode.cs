@@ -38,6 +38,6 @@ public abstract class ContextualNode : ComputationFunction
 
 	public override Expression Gradient(DataUnit context)
 	{
-		return OptionalBlock.CreateNested(context, CreateOptionalInstance());
+		return FiniteBlock.Create(context, CreateOptionalInstance());
 	}
 }

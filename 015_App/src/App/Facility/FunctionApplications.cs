@@ -81,13 +81,13 @@ namespace App.Facility
             // The cell names below are scoped to this freshly named node, which is why fixed names
             // like "(arg1)" can repeat from one build to the next.
             var laenv = new TimerNode(space, id);
-            var le = laenv.GetExpressionResolver ();
-            var q1 = le.Parameter ("(arg1)");
-            var q2 = le.Parameter ("(arg2)");
-            var q3 = le.Parameter ("(arg3)");
-            var q4 = le.Parameter ("(arg4)");
-            var qr = le.Parameter ("(result)");
-            var qproxy = le.Parameter ("(proxy)");
+            var le = laenv.Value ();
+            var q1 = le.Lookup ("(arg1)");
+            var q2 = le.Lookup ("(arg2)");
+            var q3 = le.Lookup ("(arg3)");
+            var q4 = le.Lookup ("(arg4)");
+            var qr = le.Lookup ("(result)");
+            var qproxy = le.Lookup ("(proxy)");
             // assign expressions
             q1.SetValue(exprArg1);
             q2.SetValue(exprArg2);
@@ -285,10 +285,10 @@ namespace App.Facility
             // create new unique identifier
             var id = "(invoke-" + nextId++ + ")";
             var laenv = new TimerNode (space, id);
-            var le = laenv.GetExpressionResolver ();
-            var q = le.Parameter ("(arg)");
-            var qr = le.Parameter ("(result)");
-            var qproxy = le.Parameter ("(proxy)");
+            var le = laenv.Value ();
+            var q = le.Lookup ("(arg)");
+            var qr = le.Lookup ("(result)");
+            var qproxy = le.Lookup ("(proxy)");
             // The argument is stored unevaluated, and the function receives a reference to its
             // cell.
             q.SetValue(x);

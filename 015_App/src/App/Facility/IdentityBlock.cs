@@ -31,7 +31,7 @@ public class IdentityBlock : ComputationFunction
 		nameId += 1;
 		// The number goes into the name, for example "(identity-block-1)" and then
 		// "(identity-block-2)".
-		var c0 = new TimerNode(parentContext, contextName).Extend().Bind("(value)");
+		var c0 = new TimerNode(parentContext, contextName).Value().Lookup("(value)");
 		context.GetInputs().Add(c0);
 		// Evaluate points the value at the cell's init unit; Probe instead marks the category and
 		// leaves a bare builder.
@@ -44,7 +44,7 @@ public class IdentityBlock : ComputationFunction
 		var parentContext = context.GetContext();
 		var contextName = "(identity-block-" + nameId + ")";
 		nameId += 1;
-		var c0 = new TimerNode(parentContext, contextName).Extend().Bind("(value)");
+		var c0 = new TimerNode(parentContext, contextName).Value().Lookup("(value)");
 		context.GetInputs().Add(c0);
 		c0.SetCategory(Status.Value4);
 		c0.SetValue(new ExpressionBuilder());

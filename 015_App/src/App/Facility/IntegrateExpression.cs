@@ -41,8 +41,8 @@ namespace App.Facility {
 			IntegrationState.IntegrationProxy proxy;
 			long id = current;
 			entity = new TimerNode(context, string.Concat(prefix, id.ToString(), ")"));
-			delay = new ResultNode(target.GetContext(), string.Concat(entity.d(), ".(delay)"));
-			ListNode singular = new ListNode(target.GetContext(), string.Concat(entity.d(), ".(singular)"));
+			delay = new ResultNode(target.GetContext(), string.Concat(entity.FullPath(), ".(delay)"));
+			ListNode singular = new ListNode(target.GetContext(), string.Concat(entity.FullPath(), ".(singular)"));
 			valueUnit = entity.Value().b("(value)");
 			diffUnit = delay.Value().b("(diff)");
 			synchUnit = singular.Value().b("(synch)");

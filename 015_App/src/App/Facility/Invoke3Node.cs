@@ -49,11 +49,11 @@ public class Invoke3Node : ComputationFunction
 		var contextName = "(invoke3-" + nameId + ")";
 		nameId += 1;
 		var node = new TimerNode(parentContext, contextName);
-		var arg1 = node.Extend().Bind("(arg1)");
-		var arg2 = node.Extend().Bind("(arg2)");
-		var arg3 = node.Extend().Bind("(arg3)");
-		var result = node.Extend().Bind("(result)");
-		var proxy = node.Extend().Bind("(proxy)");
+		var arg1 = node.Value().Lookup("(arg1)");
+		var arg2 = node.Value().Lookup("(arg2)");
+		var arg3 = node.Value().Lookup("(arg3)");
+		var result = node.Value().Lookup("(result)");
+		var proxy = node.Value().Lookup("(proxy)");
 		arg1.SetValue(First);
 		arg2.SetValue(Second);
 		arg3.SetValue(Third);

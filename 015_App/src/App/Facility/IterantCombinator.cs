@@ -70,7 +70,7 @@ namespace App.Facility
         {
             var space = z.GetContext();
             var id = "(iterant-" + nextId++ + ")";
-            var value = new ProcessBuilder(space, id).GetExpressionResolver().Parameter("(value)");
+            var value = new ProcessBuilder(space, id).Value().Lookup("(value)");
             // The cell is registered first, and only afterwards is its category and value set.
             z.GetInputs().Add(value);
             value.SetCategory(Status.Value4);

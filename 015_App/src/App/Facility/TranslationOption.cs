@@ -232,7 +232,7 @@ namespace App.Facility
             // With the counter at 3, the name becomes "(facility-total-holding-time-3)" once the
             // closing parenthesis is added below.
             string name = "(facility-total-holding-time-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").e().b("(value)");
+            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             // The variable must be registered in the unit's inputs before it is given a category
             // and a value.
             ba.GetInputs().F(v1);
@@ -290,7 +290,7 @@ namespace App.Facility
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-stats-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").e().b("(value)");
+            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
             v1.SetCategory(Core2.Status.Value4);
@@ -544,7 +544,7 @@ namespace App.Facility
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-wait-time-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").e().b("(value)");
+            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
             v1.SetCategory(Core2.Status.Value4);
@@ -657,7 +657,7 @@ namespace App.Facility
             // create the new variable
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(finite-"; name += counter++;
-            Core2.DataUnit v = new Models.TimerNode(x, name + ")").e().b("(value)");
+            Core2.DataUnit v = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v);
 
             // The computation is bound to the variable's init unit, so it is evaluated there

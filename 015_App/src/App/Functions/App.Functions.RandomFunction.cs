@@ -144,25 +144,25 @@ namespace App.Functions
         /// </summary>
         protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
         {
-            if (this.generator == null)
+            if (this.Argument == null)
             {
                 return new global::Random.RandomIntExpression(this.minValue, this.maxValue);
             } else
             {
-                return new global::Random.RandomIntExpression(this.minValue, this.maxValue, this.generator);
+                return new global::Random.RandomIntExpression(this.minValue, this.maxValue, this.Argument);
             }
         }
 
         public override String ToString()
         {
-            if (this.generator == null)
+            if (this.Argument == null)
             {
                 return ("randomInt(" + (this.minValue + (", " + (this.maxValue + ")"))));
             } else
             {
                 // Example output: "randomInt(1, 6, g)". The generator is printed only when one was
                 // given.
-                return ("randomInt(" + (this.minValue + (", " + (this.maxValue + (", " + this.generator + ")")))));
+                return ("randomInt(" + (this.minValue + (", " + (this.maxValue + (", " + this.Argument + ")")))));
             }
         }
     }

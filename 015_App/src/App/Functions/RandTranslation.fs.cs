@@ -190,7 +190,7 @@ namespace App.Streams
 
             // A new named timer node is built for each call, for example (poisson-stream-1), and
             // its (value) child holds the stream.
-            DataUnit valueUnit = new TimerNode(context, "(poisson-stream-" + id.ToString() + ")").Build().GetChild("(value)");
+            DataUnit valueUnit = new TimerNode(context, "(poisson-stream-" + id.ToString() + ")").Value().Lookup("(value)");
 
             // The value unit is registered as an input before being set up, so the caller depends
             // on it.

@@ -53,19 +53,19 @@ namespace App.Functions2
 		/// </summary>
 		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
-			if (this.RandomGenerator == null) {
+			if (this.Argument == null) {
 				return new global::Simulation.Expressions.ErlangApply(this.Arg1, this.Arg2);
 			} else {
-				return new global::Simulation.Expressions.ErlangApply(this.Arg1, this.Arg2, this.RandomGenerator);
+				return new global::Simulation.Expressions.ErlangApply(this.Arg1, this.Arg2, this.Argument);
 			}
 		}
 
 		public override string ToString()
 		{
-			if (this.RandomGenerator == null) {
+			if (this.Argument == null) {
 				return "erlang(" + this.Arg1 + ", " + this.Arg2 + ")";
 			} else {
-				return "erlang(" + this.Arg1 + ", " + this.Arg2 + ", " + this.RandomGenerator + ")";
+				return "erlang(" + this.Arg1 + ", " + this.Arg2 + ", " + this.Argument + ")";
 			}
 		}
 	}

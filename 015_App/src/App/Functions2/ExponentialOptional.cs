@@ -45,19 +45,19 @@ namespace App.Functions2
 		/// </summary>
 		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
-			if (this.RandomGenerator == null) {
+			if (this.Argument == null) {
 				return new global::Simulation.Expressions.ExponentialWithInitExpression(this.Arg);
 			} else {
-				return new global::Simulation.Expressions.ExponentialWithInitExpression(this.Arg, this.RandomGenerator);
+				return new global::Simulation.Expressions.ExponentialWithInitExpression(this.Arg, this.Argument);
 			}
 		}
 
 		public override string ToString()
 		{
-			if (this.RandomGenerator == null) {
+			if (this.Argument == null) {
 				return "exponential(" + this.Arg + ")";
 			} else {
-				return "exponential(" + this.Arg + ", " + this.RandomGenerator + ")";
+				return "exponential(" + this.Arg + ", " + this.Argument + ")";
 			}
 		}
 

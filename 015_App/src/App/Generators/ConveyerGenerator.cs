@@ -92,7 +92,7 @@ namespace App.Generators
                 // loop over the index. The initial statements are therefore written into the block
                 // body, and only the finished block result is added.
                 StatementBlock block = index.DeclareArgs(types, fields, fieldTypes);
-                AddInitialStatements(block.Body(), types, options, builder);
+                AddInitialStatements(block.StatementCollection(), types, options, builder);
                 statements.AddRange(block.Result());
             }
             else
@@ -115,7 +115,7 @@ namespace App.Generators
                     // DeclareAll opens a loop over every index element without declaring new
                     // fields, because the fields already exist from the start-up code.
                     StatementBlock block = index.DeclareAll(types);
-                    AddSumStepStatements(block.Body(), types, options, step, builder);
+                    AddSumStepStatements(block.StatementCollection(), types, options, step, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -711,7 +711,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -732,7 +732,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -783,7 +783,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -803,7 +803,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -851,7 +851,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.DeclareAll(types);
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -871,7 +871,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -985,7 +985,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetMaxInflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.MaxInflowTypeReference()));
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -1006,7 +1006,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -1136,7 +1136,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOutflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OutflowTypeReference()));
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -1156,7 +1156,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -1281,7 +1281,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOverflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OverflowTypeReference()));
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -1301,7 +1301,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else
@@ -1426,7 +1426,7 @@ namespace App.Generators
                 if (index != null)
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetLeakageFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.LeakageTypeReference()));
-                    AddInitialStatements(block.Body(), types, options, builder);
+                    AddInitialStatements(block.StatementCollection(), types, options, builder);
                     statements.AddRange(block.Result());
                 }
                 else
@@ -1446,7 +1446,7 @@ namespace App.Generators
                     if (index != null)
                     {
                         StatementBlock block = index.DeclareAll(types);
-                        AddIterationStatements(block.Body(), types, options, step, builder);
+                        AddIterationStatements(block.StatementCollection(), types, options, step, builder);
                         statements.AddRange(block.Result());
                     }
                     else

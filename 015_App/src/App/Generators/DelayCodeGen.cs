@@ -180,8 +180,8 @@ namespace App.Generators
                     var block = arrayNode.Declare(cgenv, FieldReference(expr), FieldType(cgenv));
                     // The stage is 0 and initial is true, so this emits first assignments to the
                     // K1 rate fields using CreateAssignment.
-                    EmitChain(block.GetBody(), cgenv, info, 0, expr, value, delay, order, true);
-                    statements.AddRange(block.GetStatements());
+                    EmitChain(block.StatementCollection(), cgenv, info, 0, expr, value, delay, order, true);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitChain(statements, cgenv, info, 0, expr, value, delay, order, true);
@@ -201,8 +201,8 @@ namespace App.Generators
                     var block = arrayNode.DeclareAll(cgenv);
                     // Passing initial as false makes EmitChain use CreateAssignmentValue, and the
                     // stage picks which K field (K1 + stage) gets written.
-                    EmitChain(block.GetBody(), cgenv, info, stage, expr, value, delay, order, false);
-                    statements.AddRange(block.GetStatements());
+                    EmitChain(block.StatementCollection(), cgenv, info, stage, expr, value, delay, order, false);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitChain(statements, cgenv, info, stage, expr, value, delay, order, false);
@@ -597,7 +597,7 @@ namespace App.Generators
 
             var transactVar = new CodeArgumentReferenceExpression("transact");
             // The storage value is read through the Value property of what RenderValue returns.
-            var valueExpr = new CodePropertyReferenceExpression(expr102.RenderValue(cgenv), "Value");
+            var valueExpr = new CodePropertyReferenceExpression(expr102.Render(cgenv), "Value");
             var innerExpr = new CodeMethodInvokeExpression(storageModule, "Enter",
                                                            transactVar, expr100.RenderNegated(cgenv), valueExpr);
             var procExpr = new CodeFieldReferenceExpression(cgenv.ProcWorkflowExpression(), "proc");
@@ -661,8 +661,8 @@ namespace App.Generators
             if (arrayNode != null)
             {
                 var block = arrayNode.Declare(cgenv, FieldReference(expr), source.CreateTypeReference(cgenv));
-                EmitAssignment(block.GetBody(), cgenv, info, expr, source);
-                statements.AddRange(block.GetStatements());
+                EmitAssignment(block.StatementCollection(), cgenv, info, expr, source);
+                statements.AddRange(block.Statements());
                 return;
             }
             EmitAssignment(statements, cgenv, info, expr, source);
@@ -681,8 +681,8 @@ namespace App.Generators
                 if (arrayNode != null)
                 {
                     var block = arrayNode.DeclareAll(cgenv);
-                    EmitAssignmentAt(block.GetBody(), cgenv, info, index, expr, source);
-                    statements.AddRange(block.GetStatements());
+                    EmitAssignmentAt(block.StatementCollection(), cgenv, info, index, expr, source);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitAssignmentAt(statements, cgenv, info, index, expr, source);

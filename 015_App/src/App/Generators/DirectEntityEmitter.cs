@@ -64,7 +64,7 @@ namespace App.Generators
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
 			    generateDeclarationStatements(arr.GetValue(), generator, model, entity, parent);
-			    statements.AddRange(arr.GetStatements());
+			    statements.AddRange(arr.Statements());
 
 		    }
 		    else

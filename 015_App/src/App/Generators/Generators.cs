@@ -131,7 +131,7 @@ namespace App.Generators {
             var index = unit.GetContext().GetLayer();
             if (index != null) {
                 var block = index.DeclareArgs(types, GetFieldExpressions(unit), GetFieldTypes(source));
-                AddInitialAssignment(block.Body(), types, options, unit, source);
+                AddInitialAssignment(block.StatementCollection(), types, options, unit, source);
                 statements.AddRange(block.Statements());
             } else {
                 AddInitialAssignment(statements, types, options, unit, source);
@@ -146,7 +146,7 @@ namespace App.Generators {
                 var index = unit.GetContext().GetLayer();
                 if (index != null) {
                     var block = index.DeclareAll(types);
-                    AddStepAssignment(block.Body(), types, options, phase, unit, source);
+                    AddStepAssignment(block.StatementCollection(), types, options, phase, unit, source);
                     statements.AddRange(block.Statements());
                 } else {
                     AddStepAssignment(statements, types, options, phase, unit, source);
@@ -300,7 +300,7 @@ namespace App.Generators {
             var index = unit.GetContext().GetLayer();
             if (index != null) {
                 var block = index.DeclareArgs(types, GetVarAndGenExpressions(unit), GetVarAndGenTypes(types, source));
-                AddInitialAssignments(block.Body(), types, options, unit, source);
+                AddInitialAssignments(block.StatementCollection(), types, options, unit, source);
                 statements.AddRange(block.Statements());
             } else {
                 AddInitialAssignments(statements, types, options, unit, source);
@@ -312,7 +312,7 @@ namespace App.Generators {
                 var index = unit.GetContext().GetLayer();
                 if (index != null) {
                     var block = index.DeclareAll(types);
-                    AddStepAssignment(block.Body(), types, options, phase, unit, source);
+                    AddStepAssignment(block.StatementCollection(), types, options, phase, unit, source);
                     statements.AddRange(block.Statements());
                 } else {
                     AddStepAssignment(statements, types, options, phase, unit, source);

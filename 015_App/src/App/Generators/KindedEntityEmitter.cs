@@ -75,7 +75,7 @@ namespace App.Generators
 			    generateDeclarationStatements(arr.GetValue(), generator, model, entity, parent);
 			    // Only the index's outer statements are appended here; the per-element statements
 			    // were already written into arr.GetValue() above.
-			    statements.AddRange(arr.GetStatements());
+			    statements.AddRange(arr.Statements());
 
 		    }
 		    else

@@ -61,7 +61,7 @@ namespace App.Generators
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
 			    generateDeclarationStatements(arr.GetValue(), generator, model, entity);
-			    statements.AddRange(arr.GetStatements());
+			    statements.AddRange(arr.Statements());
 		    }
 		    else
 		    {

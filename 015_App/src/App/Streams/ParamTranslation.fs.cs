@@ -49,7 +49,7 @@ namespace App.Streams
 
 			// Each call builds a new named node, for example (param-1), and uses its (value)
 			// child.
-			DataUnit valueUnit = new ProcessBuilder(context, "(param-" + id.ToString() + ")").Build().GetChild("(value)");
+			DataUnit valueUnit = new ProcessBuilder(context, "(param-" + id.ToString() + ")").Value().Lookup("(value)");
 			DataUnit initUnit = valueUnit.GetInitUnit();
 
 			unit.GetInputs().Add(valueUnit);

@@ -126,7 +126,7 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
     /// </summary>
     public virtual System.CodeDom.CodeExpression Render(Core2.SimulationCodeTypes ts)
     {
-      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointHoldGenerator.bsk(ts, this.A);
+      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointHoldGenerator.Generate(ts, this.A);
     }
   }
 }

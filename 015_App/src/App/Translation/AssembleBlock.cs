@@ -128,7 +128,7 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
     {
       // Rendering uses the time-point return generator, whereas the advance emitter uses the hold
       // generator.
-      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointReturnGenerator.A(ts, this.A);
+      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointReturnGenerator.Generate(ts, this.A);
     }
   }
 }

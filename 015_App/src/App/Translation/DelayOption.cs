@@ -95,11 +95,11 @@ namespace App.Translation
         {
             if (!value.GetInitUnit().GetStyle().IsOption2())
             {
-                throw new InvalidTermException(initialTerm, global::Core.ResourceStrings.GetString("Scalar_Init_Delay"));
+                throw new InvalidTermException(initialTerm, global::Core.ResourceStrings.Get("Scalar_Init_Delay"));
             }
             if (!delay.GetStyle().IsOption2())
             {
-                throw new InvalidUnitException(delay, global::Core.ResourceStrings.GetString("Scalar_Delay_Delay"));
+                throw new InvalidUnitException(delay, global::Core.ResourceStrings.Get("Scalar_Delay_Delay"));
             }
             return new Marker(TypeMask.Optional);
         }
@@ -275,11 +275,11 @@ namespace App.Translation
             {
                 if (!owner.input.GetStyle().IsOption2())
                 {
-                    throw new InvalidTermException(inputTerm, global::Core.ResourceStrings.GetString("Scalar_Input_Delay"));
+                    throw new InvalidTermException(inputTerm, global::Core.ResourceStrings.Get("Scalar_Input_Delay"));
                 }
                 if (!owner.delay.GetStyle().IsOption2())
                 {
-                    throw new InvalidTermException(delayTerm, global::Core.ResourceStrings.GetString("Scalar_Delay_Delay"));
+                    throw new InvalidTermException(delayTerm, global::Core.ResourceStrings.Get("Scalar_Delay_Delay"));
                 }
                 return new Marker(TypeMask.Optional);
             }

@@ -135,12 +135,12 @@ namespace App.Translation
 				// With an inner translation the same two statements go into a generated block
 				// whose parameters index the storage and the action.
 				StatementBlock t =
-					space.GetContext ().GetLayer ().CreateBlock (p,
+					space.GetContext ().GetLayer ().Declare (p,
 						makeStorageReference (p),
 						makeActionType ()
 					);
 
-				CodeExpression[] args = t.GetParameters ();
+				CodeExpression[] args = t.Expressions ();
 
 				CodeExpression left = makeStorageReference (p, args); // var{0}
 				CodeExpression right = makeActionInvoke (
@@ -150,11 +150,11 @@ namespace App.Translation
 					argument, "AddAction", new CodeExpression [] { right });
 				CodeExpression nullExpr = new CodePrimitiveExpression (null);
 
-				t.GetBody ().Add (new CodeExpressionStatement (add));
-				t.GetBody ().Add (new CodeAssignStatement (left, nullExpr));
+				t.StatementCollection ().Add (new CodeExpressionStatement (add));
+				t.StatementCollection ().Add (new CodeAssignStatement (left, nullExpr));
 				// The block's statements are appended only after its body is filled, so the add
 				// and reset end up inside the block.
-				s.AddRange (t.GetStatements ());
+				s.AddRange (t.Statements ());
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace App.Translation
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (),
 					"var" + space.GetId ());
-			return space.GetContext ().GetLayer ().MapReference (
+			return space.GetContext ().GetLayer ().RenderWithArgs (
 				p, pars, variable);
 		}
 

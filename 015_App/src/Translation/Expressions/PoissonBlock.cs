@@ -43,7 +43,7 @@ namespace Translation.Expressions
 		{
 			// Allowed only in a transact space; the assertion tests the space of the filter passed
 			// in.
-			System.Diagnostics.Trace.Assert (filter.Space ().IsTransactSpace (), "unit.Space.IsTransactSpace");
+			System.Diagnostics.Trace.Assert (filter.Space.IsTransactSpace (), "unit.Space.IsTransactSpace");
 			return new PoissonBlock (filter, arg.Flow (filter));
 		}
 
@@ -52,7 +52,7 @@ namespace Translation.Expressions
 		/// </summary>
 		public override ExpressionNode Reduce(EvalContext filter)
 		{
-			System.Diagnostics.Trace.Assert (filter.Space ().IsTransactSpace (), "unit.Space.IsTransactSpace");
+			System.Diagnostics.Trace.Assert (filter.Space.IsTransactSpace (), "unit.Space.IsTransactSpace");
 			// Reduce takes the argument's value, whereas Instantiate flows it.
 			return new PoissonBlock (filter, arg.Val (filter));
 		}

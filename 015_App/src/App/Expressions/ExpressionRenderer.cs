@@ -1,0 +1,10 @@
+namespace App.Expressions
+{
+	/// <summary>
+	/// The code of a value of a reference kind.
+	/// </summary>
+	public interface ExpressionRenderer : global::Core.ICodeGenerator
+	{
+		System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes types);
+	}
+}

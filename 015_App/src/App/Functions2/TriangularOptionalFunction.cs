@@ -1,0 +1,57 @@
+namespace App.Functions2
+{
+	using Core2 = global::Core2;
+
+	/// <summary>
+	/// The random value of the triangular distribution, optionally drawn from the specified
+	/// generator: <c>triangular</c>.
+	/// </summary>
+	public class TriangularOptionalFunction : App.Facility.ContextualNode
+	{
+		public TriangularOptionalFunction(CodeDomAdapters.Expression minimum, CodeDomAdapters.Expression median, CodeDomAdapters.Expression maximum)
+		{
+			this.Minimum = minimum;
+			this.Median = median;
+			this.Maximum = maximum;
+		}
+
+		public TriangularOptionalFunction(CodeDomAdapters.Expression minimum, CodeDomAdapters.Expression median, CodeDomAdapters.Expression maximum, CodeDomAdapters.Expression generator) : base(generator)
+		{
+			this.Minimum = minimum;
+			this.Median = median;
+			this.Maximum = maximum;
+		}
+
+		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		{
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The triangular function can be used only on the top level of block computations");
+			return base.Derivative(info);
+		}
+
+		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		{
+			if (info.GetContext().IsNestedTransactSubSpace())
+				return new App.Evaluation.ErrorMessage("The triangular function can be used only on the top level of block computations");
+			return base.Gradient(info);
+		}
+
+		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
+		{
+			return new global::Blocks2.TriangularBlock(this.Minimum, this.Median, this.Maximum);
+		}
+
+		public override string ToString()
+		{
+			if (this.Argument == null) {
+				return "triangular(" + this.Minimum + ", " + this.Median + ", " + this.Maximum + ")";
+			} else {
+				return "triangular(" + this.Minimum + ", " + this.Median + ", " + this.Maximum + ", " + this.Argument + ")";
+			}
+		}
+
+		private CodeDomAdapters.Expression Minimum;
+		private CodeDomAdapters.Expression Median;
+		private CodeDomAdapters.Expression Maximum;
+	}
+}

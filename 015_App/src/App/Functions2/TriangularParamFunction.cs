@@ -1,0 +1,30 @@
+namespace App.Functions2
+{
+	/// <summary>
+	/// The random parameter of the triangular distribution, drawn once per run:
+	/// <c>triangularParam</c>.
+	/// </summary>
+	public class TriangularParamFunction : App.Facility.DelegatingProcess
+	{
+		public TriangularParamFunction(CodeDomAdapters.Expression minimum, CodeDomAdapters.Expression median, CodeDomAdapters.Expression maximum)
+		{
+			this.Minimum = minimum;
+			this.Median = median;
+			this.Maximum = maximum;
+		}
+
+		protected override CodeDomAdapters.CodeGenerator CreateParamInstance()
+		{
+			return new global::Blocks2.TriangularParamExpression(this.Minimum, this.Median, this.Maximum);
+		}
+
+		public override string ToString()
+		{
+			return "triangularParam(" + this.Minimum + ", " + this.Median + ", " + this.Maximum + ")";
+		}
+
+		private CodeDomAdapters.Expression Minimum;
+		private CodeDomAdapters.Expression Median;
+		private CodeDomAdapters.Expression Maximum;
+	}
+}
