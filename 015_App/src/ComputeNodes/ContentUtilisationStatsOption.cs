@@ -54,7 +54,7 @@ namespace ComputeNodes {
 		public override CodeGenerator Append(DataUnit u) {
 			// Append gives a choice of empty statistics and the constant 0, so an appended unit
 			// starts with no recorded content.
-			return new IExpressionEmitter(new ChoiceExpression(new EmptyStats(), new ConstantReturn(0))).Append(u);
+			return new IExpressionEmitter(new ChoiceExpression(new EmptyTimingStats(), new ConstantReturn(0))).Append(u);
 		}
 
 		/// <summary>Return a new node declared in the specified unit.</summary>

@@ -389,7 +389,7 @@ namespace Expressions {
         public override Expression Derivative (DataUnit p) {
             Trace.Assert (p.GetContext () .IsTransactSpace (), "unit.Space.IsTransactSpace");
             // The derivative is a choice between empty statistics and the capacity derivative.
-            return new ChoiceExpression (new EmptyStats (), new StorageCapacityTransact (Func)) .Derivative (p);
+            return new ChoiceExpression (new EmptyTimingStats (), new StorageCapacityTransact (Func)) .Derivative (p);
         }
 
         public override Expression Gradient (DataUnit p) {
@@ -451,7 +451,7 @@ namespace Expressions {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             // The derivative is the same choice as in the transact form, in spite of the block
             // context.
-            return new ChoiceExpression (new EmptyStats (), new StorageCapacityTransact (Func)) .Derivative (p);
+            return new ChoiceExpression (new EmptyTimingStats (), new StorageCapacityTransact (Func)) .Derivative (p);
         }
 
         public override Expression Gradient (DataUnit p) {
@@ -586,7 +586,7 @@ namespace Expressions {
             Trace.Assert (p.GetContext () .IsTransactSpace (), "unit.Space.IsTransactSpace");
             // This is an empty-stats choice over the constant 0, matching the zero derivative used
             // for scalar utilisation.
-            return new ChoiceExpression (new EmptyStats (), new ConstantReturn (0)) .Derivative (p);
+            return new ChoiceExpression (new EmptyTimingStats (), new ConstantReturn (0)) .Derivative (p);
         }
 
         public override Expression Gradient (DataUnit p) {
@@ -646,7 +646,7 @@ namespace Expressions {
 
         public override Expression Derivative (DataUnit p) {
             Trace.Assert (!p.GetContext () .IsTransactSpace () || p.GetContext () .IsNestedTransactSubSpace (), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new ChoiceExpression (new EmptyStats (), new ConstantReturn (0)) .Derivative (p);
+            return new ChoiceExpression (new EmptyTimingStats (), new ConstantReturn (0)) .Derivative (p);
         }
 
         public override Expression Gradient (DataUnit p) {

@@ -43,7 +43,7 @@ namespace ModelExpressions
             // storage-total-wait-time-1.
             long id = counter++;
             DataUnit valueUnit = new TimerNode (context, "(storage-total-wait-time-" + id + ")")
-                .GetRoot ().GetChild ("(value)");
+                .Value ().Lookup ("(value)");
             // The value node is appended to the unit's inputs before its category and value are
             // set, so the unit depends on it.
             unit.GetInputs ().Append (valueUnit);

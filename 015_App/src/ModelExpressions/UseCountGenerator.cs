@@ -41,7 +41,7 @@ namespace ModelExpressions
             // For example, ids 0 and 1 give storage-use-count-0 and storage-use-count-1.
             long id = counter++;
             DataUnit valueUnit = new TimerNode (context, "(storage-use-count-" + id + ")")
-                .GetRoot ().GetChild ("(value)");
+                .Value ().Lookup ("(value)");
             // The node is linked as an input of the unit, then given its category and the
             // use-count computation.
             unit.GetInputs ().Append (valueUnit);

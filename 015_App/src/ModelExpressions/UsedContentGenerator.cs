@@ -41,7 +41,7 @@ namespace ModelExpressions
             // storage-used-content-1.
             long id = counter++;
             DataUnit valueUnit = new TimerNode (context, "(storage-used-content-" + id + ")")
-                .GetRoot ().GetChild ("(value)");
+                .Value ().Lookup ("(value)");
             // The node is added to the unit's inputs before it is configured, so the unit depends
             // on it.
             unit.GetInputs ().Append (valueUnit);

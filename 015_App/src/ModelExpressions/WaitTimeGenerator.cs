@@ -41,7 +41,7 @@ namespace ModelExpressions
             // For example, ids 0 and 1 give storage-wait-time-0 and storage-wait-time-1.
             long id = counter++;
             DataUnit valueUnit = new TimerNode (context, "(storage-wait-time-" + id + ")")
-                .GetRoot ().GetChild ("(value)");
+                .Value ().Lookup ("(value)");
             // The node is linked into the unit's inputs, then set to Value4 with the wait-time
             // computation.
             unit.GetInputs ().Append (valueUnit);

@@ -43,7 +43,7 @@ namespace Models
         {
         }
 
-        protected override Direction GetResultKind ()
+        protected override Direction DefaultLevel ()
         {
             return Direction.Value1;
         }

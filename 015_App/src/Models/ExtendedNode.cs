@@ -23,24 +23,24 @@ namespace Models
 		{
 		}
 
-		protected override Mode2 GetKind ()
+		protected override Mode2 DefaultMode ()
 		{
 			return parent.GetMode ();
 		}
 
-		protected override Direction GetResultKind ()
+		protected override Direction DefaultLevel ()
 		{
 			return Direction.Value2;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override bool IsCounted ()
+		public override bool IsTransactSpace ()
 		{
 			return parent.IsTransactSpace ();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override bool IsCounting ()
+		public override bool IsLocked ()
 		{
 			return parent.IsLocked ();
 		}

@@ -21,7 +21,7 @@ namespace Models
 		{
 		}
 
-		protected override Direction GetResultKind ()
+		protected override Direction DefaultLevel ()
 		{
             return Direction.Value3;
 		}

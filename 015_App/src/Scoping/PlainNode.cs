@@ -19,7 +19,7 @@ namespace Scoping
 		{
 		}
 
-        protected override Mode2 GetKind ()
+        protected override Mode2 DefaultMode ()
         {
             return Mode2.Value0;
         }
