@@ -286,7 +286,7 @@ namespace Adapters
 				int p = VersionedName.Compare(oldName, name);
 				if (p < 0) {
 					for (; indexNew + j < Count; indexNew++) {
-						p = VersionedName.Compare(name, GetIndexed(indexNew + j).Owner);
+						p = VersionedName.Compare(name, GetIndexed(indexNew + j).Owner());
 						if (p > 0) {
 							// The neighbour slides back one place and the item moves forward one
 							// place. For example, renaming B to D in A,B,C,E gives A,C,B,E, which
@@ -304,7 +304,7 @@ namespace Adapters
 					}
 				} else if (p > 0) {
 					for (; indexNew - i >= 0; indexNew--) {
-						p = VersionedName.Compare(name, GetIndexed(indexNew - i).Owner);
+						p = VersionedName.Compare(name, GetIndexed(indexNew - i).Owner());
 						if (p < 0) {
 							items[indexNew + j - 1] = items[indexNew - i];
 							items[indexNew - i] = parameter;
@@ -341,7 +341,7 @@ namespace Adapters
 			int i2 = Count - 1;
 			while (i1 <= i2) {
 				int index = (i1 + i2) / 2;
-				int p = VersionedName.Compare(name, GetIndexed(index).Owner);
+				int p = VersionedName.Compare(name, GetIndexed(index).Owner());
 				if (p < 0) {
 					// Early exit: the name is less than the first candidate, so the insertion
 					// point is that index.
@@ -386,7 +386,7 @@ namespace Adapters
 				if (ReferenceEquals(parameter, GetIndexed(index))) {
 					return index;
 				}
-				int p = VersionedName.Compare(name, GetIndexed(index).Owner);
+				int p = VersionedName.Compare(name, GetIndexed(index).Owner());
 				if (p < 0) {
 					if (index == i1) {
 						return ~index;
@@ -406,7 +406,7 @@ namespace Adapters
 						if (ReferenceEquals(parameter, GetIndexed(index))) {
 							return index;
 						}
-						p = VersionedName.Compare(name, GetIndexed(index).Owner);
+						p = VersionedName.Compare(name, GetIndexed(index).Owner());
 						if (p > 0) {
 							break;
 						}
@@ -420,7 +420,7 @@ namespace Adapters
 						if (ReferenceEquals(parameter, GetIndexed(index))) {
 							return index;
 						}
-						p = VersionedName.Compare(name, GetIndexed(index).Owner);
+						p = VersionedName.Compare(name, GetIndexed(index).Owner());
 						if (p < 0) {
 							break;
 						}
@@ -459,14 +459,14 @@ namespace Adapters
 				return "";
 			}
 			if (Count == 1) {
-				return VersionedName.SafeDisplay(GetIndexed(0).Owner);
+				return VersionedName.SafeDisplay(GetIndexed(0).Owner());
 			}
 			StringBuilder builder = new StringBuilder();
 			for (int i = 0; i < Count; i++) {
 				if (i > 0) {
-					builder.Append(", ").Append(VersionedName.SafeDisplay(GetIndexed(i).Owner));
+					builder.Append(", ").Append(VersionedName.SafeDisplay(GetIndexed(i).Owner()));
 				} else {
-					builder.Append(VersionedName.SafeDisplay(GetIndexed(i).Owner));
+					builder.Append(VersionedName.SafeDisplay(GetIndexed(i).Owner()));
 				}
 			}
 			return builder.ToString();

@@ -35,14 +35,14 @@ namespace Adapters
                 protected override void OnCompleted()
                 {
                     base.OnCompleted();
-                    ResumeIfReferenced((TreeNode)(object)GetHost());
+                    ResumeIfReferenced((TreeNode)(object)GetNode());
                 }
 
                 private static void ResumeIfReferenced(TreeNode node)
                 {
-                    if (node.HasReferences())
+                    if (node.HasActivations())
                     {
-                        node.Resume();
+                        node.Unlock();
                     }
                 }
             }
@@ -418,7 +418,7 @@ namespace App.Controls
             /// </summary>
             public ModelElement GetOrCreateLink(CacheBase key)
             {
-                ModelElement link = this[key];
+                ModelElement link = this.FindElement(key);
                 if (link == null)
                 {
                     link = key.EnsureEntry(owner.GetKey());
@@ -827,7 +827,7 @@ namespace App.Controls
             /// </summary>
             public bool Contains2(TreeNode item)
             {
-                return items != null && (object)item == items[item.GetElement().GetContext()];
+                return items != null && (object)item == items[item.GetHost().GetContext()];
             }
 
             /// <summary>
@@ -837,11 +837,11 @@ namespace App.Controls
             /// </summary>
             public TreeNode GetOrCreateItem(CacheBase key)
             {
-                TreeNode item = this[key];
+                TreeNode item = this.GetItem(key);
                 if (item == null)
                 {
-                    ModelElement element = ((TreeNode)owner).GetElement().GetStorage().GetOrCreateLink(key);
-                    item = element.ResolveEntry(owner.GetStorageProvider());
+                    ModelElement element = ((TreeNode)owner).GetHost().GetStorage().GetOrCreateLink(key);
+                    item = element.ResolveEntry(owner.GetContext());
                     element.InsertEntry(item);
                 }
                 return item;
@@ -974,7 +974,7 @@ namespace App.Controls
                 }
                 if (owner.IsActive())
                 {
-                    item.Activate();
+                    item.Unlock();
                 }
                 items.Add(key, item);
             }
@@ -999,7 +999,7 @@ namespace App.Controls
                 {
                     if (owner.IsActive())
                     {
-                        item.Deactivate();
+                        item.Lock();
                     }
                     items.Remove(key);
                 }
@@ -1012,7 +1012,7 @@ namespace App.Controls
                 {
                     foreach (object item in items.Values)
                     {
-                        ((TreeNode)item).Activate();
+                        ((TreeNode)item).Unlock();
                     }
                 }
             }
@@ -1023,7 +1023,7 @@ namespace App.Controls
                 {
                     foreach (object item in items.Values)
                     {
-                        ((TreeNode)item).Deactivate();
+                        ((TreeNode)item).Lock();
                     }
                 }
             }
@@ -1042,7 +1042,7 @@ namespace App.Controls
         {
             // The adapter is read once here, so the link stays bound to the adapter of its source
             // for its whole life.
-            bindingTarget = source.GetAdapter();
+            bindingTarget = source.Root();
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
@@ -1062,7 +1062,7 @@ namespace App.Controls
             // This is a reference comparison, so an equal but distinct selection does not count.
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.UpdateState();
+                bindingTarget.NotifyItemsChanged();
             }
         }
 
@@ -1071,7 +1071,7 @@ namespace App.Controls
             base.RaiseClosed();
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.RaiseStateUpdated();
+                bindingTarget.NotifyRefreshed();
             }
         }
 
@@ -1080,7 +1080,7 @@ namespace App.Controls
             base.RaiseStarted();
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyStarted();
+                bindingTarget.NotifyFoldersChanged();
             }
         }
 
@@ -1089,7 +1089,7 @@ namespace App.Controls
             base.RaiseStartedInternal();
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyStartedInternal();
+                bindingTarget.NotifyComponentsChanged();
             }
         }
 
@@ -1098,7 +1098,7 @@ namespace App.Controls
             base.RaiseStopped();
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyStopped();
+                bindingTarget.NotifyStatusChanged();
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace App.Controls
             base.OnElementRelinking(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaCreated(element);
+                bindingTarget.RaiseRecordNoted(element);
             }
         }
 
@@ -1116,7 +1116,7 @@ namespace App.Controls
             base.OnReplicaStateChanged(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaStateChanged(element);
+                bindingTarget.RaiseRecordCommented(element);
             }
         }
 
@@ -1125,7 +1125,7 @@ namespace App.Controls
             base.LoadEntry(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryLoaded(element);
+                bindingTarget.RaiseRecordAssigned(element);
             }
         }
 
@@ -1134,7 +1134,7 @@ namespace App.Controls
             base.OnElementDetached(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaDeleted(element);
+                bindingTarget.RaiseRecordQueued(element);
             }
         }
 
@@ -1143,7 +1143,7 @@ namespace App.Controls
             base.OnElementReattaching(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaChanged(element);
+                bindingTarget.RaiseRecordRetried(element);
             }
         }
 
@@ -1155,14 +1155,14 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaAdding(element);
+                bindingTarget.RaiseRecordSynced(element);
             }
             base.OnReplicaAdded(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                element.GetRecord().SetActiveElement(element);
-                element.GetRecord().UpdateState();
-                element.GetRecord().RaiseStateUpdated();
+                element.GetRecord().SetActiveSource(element);
+                element.GetRecord().RaiseRefreshing();
+                element.GetRecord().RaiseRefreshed();
             }
         }
 
@@ -1171,7 +1171,7 @@ namespace App.Controls
             base.OnElementAdded(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaAttached(element);
+                bindingTarget.RaiseRecordExported(element);
             }
         }
 
@@ -1183,7 +1183,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaDetaching(element);
+                bindingTarget.RaiseRecordImported(element);
             }
             base.OnElementRemoving(element);
         }
@@ -1197,14 +1197,14 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                element.GetRecord().SetActiveElement((ModelElement)null);
-                element.GetRecord().UpdateState();
-                element.GetRecord().RaiseStateUpdated();
+                element.GetRecord().SetActiveSource((ModelElement)null);
+                element.GetRecord().RaiseRefreshing();
+                element.GetRecord().RaiseRefreshed();
             }
             base.OnReplicaRemoved(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaRemoved(element);
+                bindingTarget.RaiseRecordValidated(element);
             }
         }
 
@@ -1216,7 +1216,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasAdding(elements);
+                bindingTarget.RaiseRecordPinned(elements);
             }
             base.OnReplicasAdded(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
@@ -1225,15 +1225,15 @@ namespace App.Controls
                 // has its active element set before any record updates or raises its state.
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().SetActiveElement(element);
+                    element.GetRecord().SetActiveSource(element);
                 }
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().UpdateState();
+                    element.GetRecord().RaiseRefreshing();
                 }
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().RaiseStateUpdated();
+                    element.GetRecord().RaiseRefreshed();
                 }
             }
         }
@@ -1243,7 +1243,7 @@ namespace App.Controls
             base.OnElementsAdded(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasAttached(elements);
+                bindingTarget.RaiseRecordUnpinned(elements);
             }
         }
 
@@ -1251,7 +1251,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasDetaching(elements);
+                bindingTarget.RaiseRecordTagged(elements);
             }
             base.OnElementsRemoving(elements);
         }
@@ -1268,21 +1268,21 @@ namespace App.Controls
                 // a record still naming a removed element.
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().SetActiveElement((ModelElement)null);
+                    element.GetRecord().SetActiveSource((ModelElement)null);
                 }
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().UpdateState();
+                    element.GetRecord().RaiseRefreshing();
                 }
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().RaiseStateUpdated();
+                    element.GetRecord().RaiseRefreshed();
                 }
             }
             base.OnReplicasRemoved(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasRemoved(elements);
+                bindingTarget.RaiseRecordUntagged(elements);
             }
         }
 
@@ -1294,7 +1294,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaOpening(element);
+                bindingTarget.RaiseRecordRenamed(element);
             }
             base.OnElementUpdating(element);
         }
@@ -1304,7 +1304,7 @@ namespace App.Controls
             base.OnElementUpdated(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaOpened(element);
+                bindingTarget.RaiseRecordRelinked(element);
             }
         }
 
@@ -1312,7 +1312,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaClosing(element);
+                bindingTarget.RaiseRecordShared(element);
             }
             base.OnElementReplacing(element);
         }
@@ -1322,7 +1322,7 @@ namespace App.Controls
             base.OnElementReplaced(element);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicaClosed(element);
+                bindingTarget.RaiseRecordHidden(element);
             }
         }
 
@@ -1330,7 +1330,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasOpening(elements);
+                bindingTarget.RaiseRecordFlagged(elements);
             }
             base.OnElementsUpdating(elements);
         }
@@ -1340,7 +1340,7 @@ namespace App.Controls
             base.OnElementsUpdated(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasOpened(elements);
+                bindingTarget.RaiseRecordUnflagged(elements);
             }
         }
 
@@ -1348,7 +1348,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasClosing(elements);
+                bindingTarget.RaiseRecordStarred(elements);
             }
             base.OnElementsReplacing(elements);
         }
@@ -1358,7 +1358,7 @@ namespace App.Controls
             base.OnElementsReplaced(elements);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyReplicasClosed(elements);
+                bindingTarget.RaiseRecordMarked(elements);
             }
         }
 
@@ -1367,7 +1367,7 @@ namespace App.Controls
             base.OnNodeRelinking(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryAdding(entry);
+                bindingTarget.RaiseItemFlushing(entry);
             }
         }
 
@@ -1376,7 +1376,7 @@ namespace App.Controls
             base.OnNodeRelinked(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryRemoving(entry);
+                bindingTarget.RaiseItemFlushed(entry);
             }
         }
 
@@ -1385,7 +1385,7 @@ namespace App.Controls
             base.OnNodeDetaching(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryInserted(entry);
+                bindingTarget.RaiseItemClearing(entry);
             }
         }
 
@@ -1394,7 +1394,7 @@ namespace App.Controls
             base.OnNodeDetached(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryDeleted(entry);
+                bindingTarget.RaiseItemCleared(entry);
             }
         }
 
@@ -1403,7 +1403,7 @@ namespace App.Controls
             base.OnNodeReattaching(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryUpdating(entry);
+                bindingTarget.RaiseItemSetting(entry);
             }
         }
 
@@ -1411,7 +1411,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryDetaching(entry);
+                bindingTarget.RaiseItemChanging(entry);
             }
             base.OnNodeAdding(entry);
         }
@@ -1421,7 +1421,7 @@ namespace App.Controls
             base.OnTrackerItemAdded(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyNameAdded(entry);
+                bindingTarget.RaiseItemChanged(entry);
             }
         }
 
@@ -1429,7 +1429,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryCommitting(entry);
+                bindingTarget.RaiseItemMoving(entry);
             }
             base.OnNodeRemoving(entry);
         }
@@ -1439,7 +1439,7 @@ namespace App.Controls
             base.OnTrackerItemRemoved(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyNameRemoved(entry);
+                bindingTarget.RaiseItemMoved(entry);
             }
         }
 
@@ -1447,7 +1447,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesAdding(entries);
+                bindingTarget.RaiseItemsSetting(entries);
             }
             base.OnNodesAdding(entries);
         }
@@ -1457,7 +1457,7 @@ namespace App.Controls
             base.OnTrackerItemsAdded(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyNamesAdded(entries);
+                bindingTarget.RaiseItemsSet(entries);
             }
         }
 
@@ -1465,7 +1465,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesInserted(entries);
+                bindingTarget.RaiseItemsReplacing(entries);
             }
             base.OnNodesRemoving(entries);
         }
@@ -1475,7 +1475,7 @@ namespace App.Controls
             base.OnTrackerItemsRemoved(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyNamesRemoved(entries);
+                bindingTarget.RaiseItemsReplaced(entries);
             }
         }
 
@@ -1483,7 +1483,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryFlushing(entry);
+                bindingTarget.RaiseItemSwapping(entry);
             }
             base.OnNodeUpdating(entry);
         }
@@ -1493,7 +1493,7 @@ namespace App.Controls
             base.OnNodeUpdated(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryFlushed(entry);
+                bindingTarget.RaiseItemSet(entry);
             }
         }
 
@@ -1501,7 +1501,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryFinishing(entry);
+                bindingTarget.RaiseItemReplacing(entry);
             }
             base.OnNodeReplacing(entry);
         }
@@ -1511,7 +1511,7 @@ namespace App.Controls
             base.OnNodeReplaced(entry);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntryUpdated(entry);
+                bindingTarget.RaiseItemReplaced(entry);
             }
         }
 
@@ -1519,7 +1519,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesUpdating(entries);
+                bindingTarget.RaiseItemsChanging(entries);
             }
             base.OnNodesUpdating(entries);
         }
@@ -1529,7 +1529,7 @@ namespace App.Controls
             base.OnNodesUpdated(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesUpdated(entries);
+                bindingTarget.RaiseItemsChanged(entries);
             }
         }
 
@@ -1537,7 +1537,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesReplacing(entries);
+                bindingTarget.RaiseItemsMoving(entries);
             }
             base.OnNodesReplacing(entries);
         }
@@ -1547,7 +1547,7 @@ namespace App.Controls
             base.OnNodesReplaced(entries);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyEntriesRelinking(entries);
+                bindingTarget.RaiseItemsMoved(entries);
             }
         }
 
@@ -1556,7 +1556,7 @@ namespace App.Controls
             base.OnItemPinned(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkAdding(link);
+                bindingTarget.RaisePairClearing(link);
             }
         }
 
@@ -1564,7 +1564,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkInserted(link);
+                bindingTarget.RaisePairChanging(link);
             }
             base.OnItemAdding(link);
         }
@@ -1574,7 +1574,7 @@ namespace App.Controls
             base.OnItemAdded(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkDeleted(link);
+                bindingTarget.RaisePairChanged(link);
             }
         }
 
@@ -1582,7 +1582,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkUpdating(link);
+                bindingTarget.RaisePairMoving(link);
             }
             base.OnItemRemoving(link);
         }
@@ -1592,7 +1592,7 @@ namespace App.Controls
             base.OnItemRemoved(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkUpdated(link);
+                bindingTarget.RaisePairMoved(link);
             }
         }
 
@@ -1600,7 +1600,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesAdding(links);
+                bindingTarget.RaisePairsChanging(links);
             }
             base.OnItemsAdding(links);
         }
@@ -1610,7 +1610,7 @@ namespace App.Controls
             base.OnItemsAdded(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesRemoving(links);
+                bindingTarget.RaisePairsChanged(links);
             }
         }
 
@@ -1618,7 +1618,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesInserted(links);
+                bindingTarget.RaisePairsMoving(links);
             }
             base.OnItemsRemoving(links);
         }
@@ -1628,7 +1628,7 @@ namespace App.Controls
             base.OnItemsRemoved(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesDeleted(links);
+                bindingTarget.RaisePairsMoved(links);
             }
         }
 
@@ -1636,7 +1636,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkReplacing(link);
+                bindingTarget.RaisePairSetting(link);
             }
             base.OnItemHandled(link);
         }
@@ -1646,7 +1646,7 @@ namespace App.Controls
             base.OnItemChanged(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkRelinking(link);
+                bindingTarget.RaisePairSet(link);
             }
         }
 
@@ -1654,7 +1654,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkDetaching(link);
+                bindingTarget.RaisePairReplacing(link);
             }
             base.OnItemDeleted(link);
         }
@@ -1664,7 +1664,7 @@ namespace App.Controls
             base.OnItemMoved(link);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkReattaching(link);
+                bindingTarget.RaisePairReplaced(link);
             }
         }
 
@@ -1672,7 +1672,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesUpdating(links);
+                bindingTarget.RaisePairsSetting(links);
             }
             base.OnItemsRenamed(links);
         }
@@ -1682,7 +1682,7 @@ namespace App.Controls
             base.OnItemsCopied(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesUpdated(links);
+                bindingTarget.RaisePairsSet(links);
             }
         }
 
@@ -1690,7 +1690,7 @@ namespace App.Controls
         {
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesReplacing(links);
+                bindingTarget.RaisePairsReplacing(links);
             }
             base.OnItemsLocked(links);
         }
@@ -1700,7 +1700,7 @@ namespace App.Controls
             base.OnItemsUnlocked(links);
             if ((object)bindingTarget.CurrentSelection() == this)
             {
-                bindingTarget.NotifyLinkEntriesRelinking(links);
+                bindingTarget.RaisePairsReplaced(links);
             }
         }
     }

@@ -36,7 +36,7 @@ namespace Adapters
 			// The node is stored in the item's own Handlers dictionary under this collection as
 			// key, so one item can belong to several collections and Detach, Matches and the
 			// bounds handler find the node without searching the tree.
-			item.Handlers [this] = tree.Insert (item);
+			item.Handlers() [this] = tree.Insert (item);
 			// The depth handler has an empty body, since the tree orders items by bounds only; it
 			// is still subscribed so that Detach has a matching handler to remove.
 			item.AddChanged (SpatialSet_InvalidateDepth);
@@ -352,7 +352,7 @@ namespace Adapters
 					// Moves toward the end while the item has lower depth than its next neighbour;
 					// equal depths stop the move, so items of equal depth keep the order they came
 					// in.
-					if (item.Count() < next.Count) {
+					if (item.Count() < next.Count()) {
 						list [index] = next;
 						list [index + 1] = item;
 						index++;
@@ -365,7 +365,7 @@ namespace Adapters
 					// Moves toward the front while the item has higher depth than its previous
 					// neighbour. For example, with depths 5, 3, 1 where the 1 becomes 4, the item
 					// swaps once with the 3 and stops at the 5.
-					if (item.Count() > previous.Count) {
+					if (item.Count() > previous.Count()) {
 						list [index] = previous;
 						list [index - 1] = item;
 						index--;
@@ -455,7 +455,7 @@ namespace Adapters
 					// Objects with a shape of their own get a finer test after the cheap bounds
 					// test has passed.
 					IFormatter shape = item as IFormatter;
-                    if (shape != null && !shape.Contains (bounds))
+                    if (shape != null && !shape.Intersects (bounds))
 						continue;
 					return true;
 				}
@@ -510,7 +510,7 @@ namespace Adapters
 					if (bounds.GetBottom () < point.GetY ())
 						continue;
 					IFormatter shape = item as IFormatter;
-					if (shape != null && !shape.Contains (point))
+					if (shape != null && !shape.Intersects (point))
 						continue;
 					return true;
 				}

@@ -145,7 +145,7 @@ namespace Commands2
                 base.Undo();
                 // Undo expects the list to be in the state just after the add, with the added name
                 // still at its recorded index.
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node(), "list [args.Index] == args.Named");
                 recorder.Suspend();
                 list.RemoveAt(item.Node());
                 recorder.Resume();
@@ -184,7 +184,7 @@ namespace Commands2
             {
                 base.Redo();
                 // Redo expects the name to still sit at the index it was removed from.
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.Index] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node(), "list [args.Index] == args.Named");
                 recorder.Suspend();
                 list.RemoveAt(item.Node());
                 recorder.Resume();
@@ -230,7 +230,7 @@ namespace Commands2
             public override void Redo()
             {
                 base.Redo();
-                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node, "list [args.OldIndex] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.Node()) == ((NodeEventArgs)item).Node(), "list [args.OldIndex] == args.Named");
                 recorder.Suspend();
                 list.MoveItem(item.Node(), item.GetEnd());
                 recorder.Resume();
@@ -240,7 +240,7 @@ namespace Commands2
             {
                 base.Undo();
                 // Undo expects the name to be at its end index, as the redo left it.
-                System.Diagnostics.Trace.Assert(list.GetItem(item.GetEnd()) == ((NodeEventArgs)item).Node, "list [args.NewIndex] == args.Named");
+                System.Diagnostics.Trace.Assert(list.GetItem(item.GetEnd()) == ((NodeEventArgs)item).Node(), "list [args.NewIndex] == args.Named");
                 recorder.Suspend();
                 list.MoveItem(item.GetEnd(), item.Node());
                 recorder.Resume();

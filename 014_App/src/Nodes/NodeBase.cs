@@ -47,7 +47,7 @@ namespace Nodes
 				this.OnChanging(args);
 				// Any changing handler may veto; when vetoed, no renamed or committed events fire
 				// and the name is kept.
-				if (args.Node())
+				if (args.Enabled)
 				{
 					// Renamed handlers run before the assignment and still see the old name
 					// through Name(); committed handlers run after it and see the new one.

@@ -162,30 +162,30 @@ namespace Nodes {
 			if (parent!=null) {
 				// Each parent notification is subscribed with three handler types, one for each
 				// kind of event arguments.
-				parent.OnItemAttached(new ItemAddedHandler(HandleChildAttached));
-				parent.OnItemReparented(new ItemAddedHandler(HandleChildDetached));
-				parent.OnItemInserted(new ItemAddedHandler(HandleChildReparented));
-				parent.OnItemCleared(new ItemAddedHandler(HandleChildReparentedDone));
-				parent.OnSubnameActivating(new ItemAddedHandler(HandleChildInserted));
-				parent.OnSubnameDeactivating(new ItemAddedHandler(HandleChildInsertedDone));
-				parent.OnSubnameSelecting(new ItemAddedHandler(HandleChildCleared));
-				parent.OnSubnameDeselecting(new ItemAddedHandler(HandleChildClearedDone));
-				parent.OnItemAttached(new CopyHandler(HandleItemAttached));
-				parent.OnItemReparented(new CopyHandler(HandleItemDetached));
-				parent.OnItemInserted(new CopyHandler(HandleItemReparented));
-				parent.OnItemCleared(new CopyHandler(HandleItemReparentedDone));
-				parent.OnSubnameActivating(new CopyHandler(HandleItemInserted));
-				parent.OnSubnameDeactivating(new CopyHandler(HandleItemInsertedDone));
-				parent.OnSubnameSelecting(new CopyHandler(HandleItemCleared));
-				parent.OnSubnameDeselecting(new CopyHandler(HandleItemClearedDone));
-				parent.OnItemAttached(new StateChangedHandler(HandleStateAttached));
-				parent.OnItemReparented(new StateChangedHandler(HandleStateDetached));
-				parent.OnItemInserted(new StateChangedHandler(HandleStateReparented));
-				parent.OnItemCleared(new StateChangedHandler(HandleStateReparentedDone));
-				parent.OnSubnameActivating(new StateChangedHandler(HandleStateInserted));
-				parent.OnSubnameDeactivating(new StateChangedHandler(HandleStateInsertedDone));
-				parent.OnSubnameSelecting(new StateChangedHandler(HandleStateCleared));
-				parent.OnSubnameDeselecting(new StateChangedHandler(HandleStateClearedDone));
+				parent.ChildAttached += new ItemAddedHandler(HandleChildAttached);
+				parent.ChildDetached += new ItemAddedHandler(HandleChildDetached);
+				parent.ChildReparented += new ItemAddedHandler(HandleChildReparented);
+				parent.ChildReparentedDone += new ItemAddedHandler(HandleChildReparentedDone);
+				parent.ChildInserted += new ItemAddedHandler(HandleChildInserted);
+				parent.ChildInsertedDone += new ItemAddedHandler(HandleChildInsertedDone);
+				parent.ChildCleared += new ItemAddedHandler(HandleChildCleared);
+				parent.ChildClearedDone += new ItemAddedHandler(HandleChildClearedDone);
+				parent.ItemAttached += new CopyHandler(HandleItemAttached);
+				parent.ItemDetached += new CopyHandler(HandleItemDetached);
+				parent.ItemReparented += new CopyHandler(HandleItemReparented);
+				parent.ItemReparentedDone += new CopyHandler(HandleItemReparentedDone);
+				parent.ItemInserted += new CopyHandler(HandleItemInserted);
+				parent.ItemInsertedDone += new CopyHandler(HandleItemInsertedDone);
+				parent.ItemCleared += new CopyHandler(HandleItemCleared);
+				parent.ItemClearedDone += new CopyHandler(HandleItemClearedDone);
+				parent.StateAttached += new StateChangedHandler(HandleStateAttached);
+				parent.StateDetached += new StateChangedHandler(HandleStateDetached);
+				parent.StateReparented += new StateChangedHandler(HandleStateReparented);
+				parent.StateReparentedDone += new StateChangedHandler(HandleStateReparentedDone);
+				parent.StateInserted += new StateChangedHandler(HandleStateInserted);
+				parent.StateInsertedDone += new StateChangedHandler(HandleStateInsertedDone);
+				parent.StateCleared += new StateChangedHandler(HandleStateCleared);
+				parent.StateClearedDone += new StateChangedHandler(HandleStateClearedDone);
 			}
 		}
 
@@ -196,30 +196,30 @@ namespace Nodes {
 			if (parent!=null) {
 				// Unsubscribing uses the matching detach methods with handlers equal to those
 				// passed in BindParent.
-				parent.OnItemDetached(new ItemAddedHandler(HandleChildAttached));
-				parent.OnItemReparentedDone(new ItemAddedHandler(HandleChildDetached));
-				parent.OnItemInsertedDone(new ItemAddedHandler(HandleChildReparented));
-				parent.OnItemClearedDone(new ItemAddedHandler(HandleChildReparentedDone));
-				parent.OnSubnameActivated(new ItemAddedHandler(HandleChildInserted));
-				parent.OnSubnameDeactivated(new ItemAddedHandler(HandleChildInsertedDone));
-				parent.OnSubnameSelected(new ItemAddedHandler(HandleChildCleared));
-				parent.OnSubnameDeselected(new ItemAddedHandler(HandleChildClearedDone));
-				parent.OnItemDetached(new CopyHandler(HandleItemAttached));
-				parent.OnItemReparentedDone(new CopyHandler(HandleItemDetached));
-				parent.OnItemInsertedDone(new CopyHandler(HandleItemReparented));
-				parent.OnItemClearedDone(new CopyHandler(HandleItemReparentedDone));
-				parent.OnSubnameActivated(new CopyHandler(HandleItemInserted));
-				parent.OnSubnameDeactivated(new CopyHandler(HandleItemInsertedDone));
-				parent.OnSubnameSelected(new CopyHandler(HandleItemCleared));
-				parent.OnSubnameDeselected(new CopyHandler(HandleItemClearedDone));
-				parent.OnItemDetached(new StateChangedHandler(HandleStateAttached));
-				parent.OnItemReparentedDone(new StateChangedHandler(HandleStateDetached));
-				parent.OnItemInsertedDone(new StateChangedHandler(HandleStateReparented));
-				parent.OnItemClearedDone(new StateChangedHandler(HandleStateReparentedDone));
-				parent.OnSubnameActivated(new StateChangedHandler(HandleStateInserted));
-				parent.OnSubnameDeactivated(new StateChangedHandler(HandleStateInsertedDone));
-				parent.OnSubnameSelected(new StateChangedHandler(HandleStateCleared));
-				parent.OnSubnameDeselected(new StateChangedHandler(HandleStateClearedDone));
+				parent.ChildAttached -= new ItemAddedHandler(HandleChildAttached);
+				parent.ChildDetached -= new ItemAddedHandler(HandleChildDetached);
+				parent.ChildReparented -= new ItemAddedHandler(HandleChildReparented);
+				parent.ChildReparentedDone -= new ItemAddedHandler(HandleChildReparentedDone);
+				parent.ChildInserted -= new ItemAddedHandler(HandleChildInserted);
+				parent.ChildInsertedDone -= new ItemAddedHandler(HandleChildInsertedDone);
+				parent.ChildCleared -= new ItemAddedHandler(HandleChildCleared);
+				parent.ChildClearedDone -= new ItemAddedHandler(HandleChildClearedDone);
+				parent.ItemAttached -= new CopyHandler(HandleItemAttached);
+				parent.ItemDetached -= new CopyHandler(HandleItemDetached);
+				parent.ItemReparented -= new CopyHandler(HandleItemReparented);
+				parent.ItemReparentedDone -= new CopyHandler(HandleItemReparentedDone);
+				parent.ItemInserted -= new CopyHandler(HandleItemInserted);
+				parent.ItemInsertedDone -= new CopyHandler(HandleItemInsertedDone);
+				parent.ItemCleared -= new CopyHandler(HandleItemCleared);
+				parent.ItemClearedDone -= new CopyHandler(HandleItemClearedDone);
+				parent.StateAttached -= new StateChangedHandler(HandleStateAttached);
+				parent.StateDetached -= new StateChangedHandler(HandleStateDetached);
+				parent.StateReparented -= new StateChangedHandler(HandleStateReparented);
+				parent.StateReparentedDone -= new StateChangedHandler(HandleStateReparentedDone);
+				parent.StateInserted -= new StateChangedHandler(HandleStateInserted);
+				parent.StateInsertedDone -= new StateChangedHandler(HandleStateInsertedDone);
+				parent.StateCleared -= new StateChangedHandler(HandleStateCleared);
+				parent.StateClearedDone -= new StateChangedHandler(HandleStateClearedDone);
 			}
 		}
 
@@ -231,7 +231,7 @@ namespace Nodes {
 				// The state is taken over while suspended, so the notifications it raises do not
 				// activate the node through TryActivate.
 				BeginSuspend();
-				Partition.Transfer(parent, this);
+				Partition.Copy(parent, this);
 				EndSuspend();
 				// Copying the parent's state leaves this node in step with it, so it is marked
 				// inactive.
@@ -262,7 +262,7 @@ namespace Nodes {
 				// The node is unbound while it pushes its state into the parent, so the parent's
 				// notifications are not forwarded back into this node.
 				UnbindParent();
-				Partition.Transfer(this, parent);
+				Partition.Copy(this, parent);
 				BindParent();
 				SetActive(false);
 			}
@@ -286,7 +286,7 @@ namespace Nodes {
 				// The state moves to the new partition after the old one is unbound and before the
 				// field is set, so the old parent's notifications are not forwarded during the
 				// transfer.
-				Partition.Transfer(this, ex);
+				Partition.Copy(this, ex);
 				parent=ex;
 				BindParent();
 				SetActive(false);
@@ -471,7 +471,7 @@ namespace Nodes {
 			EnsureNotActive();
 			// The notification is applied unless the parent is locked and ChangeParent returns
 			// true for it.
-			if (!parent.IsLocked() || ! Partition.ChangeParent(parent)) {
+			if (!parent.HasHandle || ! Partition.ChangeParent(parent)) {
 				// Applying under suspension keeps the forwarded change from activating the node.
 				BeginSuspend();
 				Dispatch(v, ag);
@@ -485,7 +485,7 @@ namespace Nodes {
 		private void Forward(ParentedNode.ForwardKind v, OwnedItemEventArgs ag) {
 			// Same rule as the overload for NodeEventArgs.
 			EnsureNotActive();
-			if (!parent.IsLocked() || ! Partition.ChangeParent(parent)) {
+			if (!parent.HasHandle || ! Partition.ChangeParent(parent)) {
 				BeginSuspend();
 				Dispatch(v, ag);
 				EndSuspend();
@@ -498,7 +498,7 @@ namespace Nodes {
 		private void Forward(ParentedNode.ForwardKind v, OwnedItemsEventArgs ag) {
 			// Same rule as the overload for NodeEventArgs.
 			EnsureNotActive();
-			if (!parent.IsLocked() || ! Partition.ChangeParent(parent)) {
+			if (!parent.HasHandle || ! Partition.ChangeParent(parent)) {
 				BeginSuspend();
 				Dispatch(v, ag);
 				EndSuspend();
@@ -512,28 +512,28 @@ namespace Nodes {
 			// Only the Child kinds are valid for NodeEventArgs; any other kind throws.
 			switch (v) {
 				case ParentedNode.ForwardKind.ChildAttached:
-					ApplyAttached(ag);
+					BeginAttachNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildDetached:
-					ApplyDetached(ag);
+					EndAttachNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildReparented:
-					ApplyReparented(ag);
+					BeginDetachNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildReparentedDone:
-					ApplyReparentedDone(ag);
+					EndDetachNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildInserted:
-					ApplyInserted(ag);
+					BeginSelectNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildInsertedDone:
-					ApplyInsertedDone(ag);
+					EndSelectNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildCleared:
-					ApplyCleared(ag);
+					BeginDeselectNode(ag);
 					break;
 				case ParentedNode.ForwardKind.ChildClearedDone:
-					ApplyClearedDone(ag);
+					EndDeselectNode(ag);
 					break;
 				default:
 					throw new System.InvalidOperationException();
@@ -547,28 +547,28 @@ namespace Nodes {
 			// Only the Item kinds are valid for OwnedItemEventArgs; any other kind throws.
 			switch (v) {
 				case ParentedNode.ForwardKind.ItemAttached:
-					ApplyAttached(ag);
+					BeginAttachItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemDetached:
-					ApplyDetached(ag);
+					EndAttachItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemReparented:
-					ApplyReparented(ag);
+					BeginDetachItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemReparentedDone:
-					ApplyReparentedDone(ag);
+					EndDetachItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemInserted:
-					ApplyInserted(ag);
+					BeginSelectItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemInsertedDone:
-					ApplyInsertedDone(ag);
+					EndSelectItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemCleared:
-					ApplyCleared(ag);
+					BeginDeselectItem(ag);
 					break;
 				case ParentedNode.ForwardKind.ItemClearedDone:
-					ApplyClearedDone(ag);
+					EndDeselectItem(ag);
 					break;
 				default:
 					throw new System.InvalidOperationException();
@@ -582,28 +582,28 @@ namespace Nodes {
 			// Only the State kinds are valid for OwnedItemsEventArgs; any other kind throws.
 			switch (v) {
 				case ParentedNode.ForwardKind.StateAttached:
-					ApplyAttached(ag);
+					BeginAttachRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateDetached:
-					ApplyDetached(ag);
+					EndAttachRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateReparented:
-					ApplyReparented(ag);
+					BeginDetachRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateReparentedDone:
-					ApplyReparentedDone(ag);
+					EndDetachRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateInserted:
-					ApplyInserted(ag);
+					BeginSelectRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateInsertedDone:
-					ApplyInsertedDone(ag);
+					EndSelectRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateCleared:
-					ApplyCleared(ag);
+					BeginDeselectRange(ag);
 					break;
 				case ParentedNode.ForwardKind.StateClearedDone:
-					ApplyClearedDone(ag);
+					EndDeselectRange(ag);
 					break;
 				default:
 					throw new System.InvalidOperationException();
@@ -871,7 +871,7 @@ namespace Nodes {
 		protected new void TryActivate() {
 			// Activation is skipped while suspended, when already active, or when the base node is
 			// locked.
-			if ((suspendCount==0) && ! active && ! base.IsLocked()) {
+			if ((suspendCount==0) && ! active && ! base.HasHandle) {
 				SetActive(true);
 			}
 		}

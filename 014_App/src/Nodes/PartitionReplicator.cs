@@ -336,7 +336,7 @@ namespace Nodes
 				base.Redo();
 				// The replay is wrapped in GetParent and EndChange so it records no new command.
 				owner.GetParent();
-				owner.Activate(name);
+				owner.BeginAttachNode(name);
 				owner.EndChange();
 			}
 
@@ -344,7 +344,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnUnactivated(name);
+				owner.EndDetachNode(name);
 				owner.EndChange();
 			}
 
@@ -369,7 +369,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnActivated(name);
+				owner.EndAttachNode(name);
 				owner.EndChange();
 			}
 
@@ -377,7 +377,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Unactivate(name);
+				owner.BeginDetachNode(name);
 				owner.EndChange();
 			}
 
@@ -402,7 +402,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Unactivate(name);
+				owner.BeginDetachNode(name);
 				owner.EndChange();
 			}
 
@@ -410,7 +410,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnActivated(name);
+				owner.EndAttachNode(name);
 				owner.EndChange();
 			}
 
@@ -435,7 +435,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnUnactivated(name);
+				owner.EndDetachNode(name);
 				owner.EndChange();
 			}
 
@@ -443,7 +443,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Activate(name);
+				owner.BeginAttachNode(name);
 				owner.EndChange();
 			}
 
@@ -468,7 +468,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Select(name);
+				owner.BeginSelectNode(name);
 				owner.EndChange();
 			}
 
@@ -476,7 +476,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnDeselected(name);
+				owner.EndDeselectNode(name);
 				owner.EndChange();
 			}
 
@@ -501,7 +501,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnSelected(name);
+				owner.EndSelectNode(name);
 				owner.EndChange();
 			}
 
@@ -509,7 +509,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Deselect(name);
+				owner.BeginDeselectNode(name);
 				owner.EndChange();
 			}
 
@@ -534,7 +534,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Deselect(name);
+				owner.BeginDeselectNode(name);
 				owner.EndChange();
 			}
 
@@ -542,7 +542,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnSelected(name);
+				owner.EndSelectNode(name);
 				owner.EndChange();
 			}
 
@@ -567,7 +567,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnDeselected(name);
+				owner.EndDeselectNode(name);
 				owner.EndChange();
 			}
 
@@ -575,7 +575,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Select(name);
+				owner.BeginSelectNode(name);
 				owner.EndChange();
 			}
 
@@ -616,7 +616,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Activate(subname);
+				owner.BeginAttachItem(subname);
 				owner.EndChange();
 			}
 
@@ -624,7 +624,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnUnactivated(subname);
+				owner.EndDetachItem(subname);
 				owner.EndChange();
 			}
 
@@ -650,7 +650,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnActivated(subname);
+				owner.EndAttachItem(subname);
 				owner.EndChange();
 			}
 
@@ -658,7 +658,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Unactivate(subname);
+				owner.BeginDetachItem(subname);
 				owner.EndChange();
 			}
 
@@ -683,7 +683,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Unactivate(subname);
+				owner.BeginDetachItem(subname);
 				owner.EndChange();
 			}
 
@@ -691,7 +691,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnActivated(subname);
+				owner.EndAttachItem(subname);
 				owner.EndChange();
 			}
 
@@ -716,7 +716,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnUnactivated(subname);
+				owner.EndDetachItem(subname);
 				owner.EndChange();
 			}
 
@@ -724,7 +724,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Activate(subname);
+				owner.BeginAttachItem(subname);
 				owner.EndChange();
 			}
 
@@ -749,7 +749,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Select(subname);
+				owner.BeginSelectItem(subname);
 				owner.EndChange();
 			}
 
@@ -757,7 +757,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnDeselected(subname);
+				owner.EndDeselectItem(subname);
 				owner.EndChange();
 			}
 
@@ -782,7 +782,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnSelected(subname);
+				owner.EndSelectItem(subname);
 				owner.EndChange();
 			}
 
@@ -790,7 +790,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Deselect(subname);
+				owner.BeginDeselectItem(subname);
 				owner.EndChange();
 			}
 
@@ -815,7 +815,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Deselect(subname);
+				owner.BeginDeselectItem(subname);
 				owner.EndChange();
 			}
 
@@ -823,7 +823,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnSelected(subname);
+				owner.EndSelectItem(subname);
 				owner.EndChange();
 			}
 
@@ -848,7 +848,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnDeselected(subname);
+				owner.EndDeselectItem(subname);
 				owner.EndChange();
 			}
 
@@ -856,7 +856,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Select(subname);
+				owner.BeginSelectItem(subname);
 				owner.EndChange();
 			}
 
@@ -897,7 +897,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Activate(range);
+				owner.BeginAttachRange(range);
 				owner.EndChange();
 			}
 
@@ -905,7 +905,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnUnactivated(range);
+				owner.EndDetachRange(range);
 				owner.EndChange();
 			}
 
@@ -931,7 +931,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnActivated(range);
+				owner.EndAttachRange(range);
 				owner.EndChange();
 			}
 
@@ -939,7 +939,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Unactivate(range);
+				owner.BeginDetachRange(range);
 				owner.EndChange();
 			}
 
@@ -964,7 +964,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Unactivate(range);
+				owner.BeginDetachRange(range);
 				owner.EndChange();
 			}
 
@@ -972,7 +972,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnActivated(range);
+				owner.EndAttachRange(range);
 				owner.EndChange();
 			}
 
@@ -997,7 +997,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnUnactivated(range);
+				owner.EndDetachRange(range);
 				owner.EndChange();
 			}
 
@@ -1005,7 +1005,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Activate(range);
+				owner.BeginAttachRange(range);
 				owner.EndChange();
 			}
 
@@ -1030,7 +1030,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Select(range);
+				owner.BeginSelectRange(range);
 				owner.EndChange();
 			}
 
@@ -1038,7 +1038,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnDeselected(range);
+				owner.EndDeselectRange(range);
 				owner.EndChange();
 			}
 
@@ -1063,7 +1063,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnSelected(range);
+				owner.EndSelectRange(range);
 				owner.EndChange();
 			}
 
@@ -1071,7 +1071,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Deselect(range);
+				owner.BeginDeselectRange(range);
 				owner.EndChange();
 			}
 
@@ -1096,7 +1096,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.Deselect(range);
+				owner.BeginDeselectRange(range);
 				owner.EndChange();
 			}
 
@@ -1104,7 +1104,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.OnSelected(range);
+				owner.EndSelectRange(range);
 				owner.EndChange();
 			}
 
@@ -1129,7 +1129,7 @@ namespace Nodes
 			{
 				base.Redo();
 				owner.GetParent();
-				owner.OnDeselected(range);
+				owner.EndDeselectRange(range);
 				owner.EndChange();
 			}
 
@@ -1137,7 +1137,7 @@ namespace Nodes
 			{
 				base.Undo();
 				owner.GetParent();
-				owner.Select(range);
+				owner.BeginSelectRange(range);
 				owner.EndChange();
 			}
 

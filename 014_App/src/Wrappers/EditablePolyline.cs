@@ -373,7 +373,7 @@ namespace Wrappers
 		}
 
 		/// <summary>
-		/// Finds where a connector meets a node's border. For a RectNode the side is chosen by
+		/// Finds where a connector meets a node's border. For a IContextSource the side is chosen by
 		/// which of the rectangle's two diagonals the reference point lies beyond, and the point
 		/// keeps the origin's x or y. Other bounded nodes cast a ray from the origin along the
 		/// direction, and nodes without bounds return their origin.
@@ -381,9 +381,9 @@ namespace Wrappers
 		private static PointD ConnectionPoint(INotifyTarget node, PointD direction, PointD reference)
 		{
 			PointD q = node.Origin();
-			if (node is RectNode)
+			if (node is IContextSource)
 			{
-				RectangleD r = ((RectNode)node).GetBounds();
+				RectangleD r = ((IContextSource)node).GetBounds();
 				PointD s = PointD.Zero;
 				double w = (reference.GetX() - r.GetLeft()) * (r.GetTop() - r.GetBottom()) - (reference.GetY() - r.GetBottom()) * (r.GetRight() - r.GetLeft());
 				double t = (reference.GetX() - r.GetLeft()) * (r.GetBottom() - r.GetTop()) - (reference.GetY() - r.GetTop()) * (r.GetRight() - r.GetLeft());
@@ -1868,7 +1868,7 @@ namespace Wrappers
 
 			public PointD GetMidPoint()
 			{
-				double total = owner.Length;
+				double total = owner.Length();
 				if (total > 0d)
 				{
 					PointD middle = owner.PointAtLength(total / 2d);
@@ -1901,7 +1901,7 @@ namespace Wrappers
 
 			public double GetMidArcLength()
 			{
-				double total = owner.Length;
+				double total = owner.Length();
 				if (total > 0d)
 				{
 					PointD middle = owner.PointAtLength(total / 2d);
@@ -1918,7 +1918,7 @@ namespace Wrappers
 
 			public double GetTotalLength()
 			{
-				return owner.Length;
+				return owner.Length();
 			}
 
 			public PointD GetTangent()

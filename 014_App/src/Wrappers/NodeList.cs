@@ -673,7 +673,7 @@ namespace Wrappers
 
 		private void HandleNameChanging(object sender, SwitchOption e)
 		{
-			if (e.Node())
+			if (e.Enabled)
 			{
 				// A rename is refused when the new key already belongs to another element, which
 				// keeps the list's keys unique; renaming to the same key is allowed.
@@ -686,9 +686,9 @@ namespace Wrappers
 				// only when it differs.
 				ToggleItem args = this.CreateValidationArgs(((NodeEventArgs)e).Node(), this.IndexOfKey(((NameChangedArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
 				this.OnValidating(args);
-				if (e.Node() != args.Node())
+				if (e.Enabled != args.Node)
 				{
-					e.Enabled = args.Node();
+					e.Enabled = args.Node;
 				}
 			}
 		}

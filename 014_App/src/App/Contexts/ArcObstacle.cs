@@ -183,14 +183,14 @@ namespace App.Contexts {
                 // Targets with IContextSource are trimmed at the ellipse inside their rectangle,
                 // and targets with IContextOwner at the sides of the rectangle itself.
                 if (source is IContextSource) {
-                    this.Trim(((IContextSource) source).a(), true);
+                    this.Trim(((IContextSource) source).GetBounds(), true);
                 } else if (source is IContextOwner) {
-                    this.TrimToBounds(((IContextOwner) source).a(), true);
+                    this.TrimToBounds(((IContextOwner) source).GetBounds(), true);
                 }
                 if (target is IContextSource) {
-                    this.Trim(((IContextSource) target).a(), false);
+                    this.Trim(((IContextSource) target).GetBounds(), false);
                 } else if (target is IContextOwner) {
-                    this.TrimToBounds(((IContextOwner) target).a(), false);
+                    this.TrimToBounds(((IContextOwner) target).GetBounds(), false);
                 }
                 // Start from the chord's box, then widen it to every extreme point of the circle
                 // that lies inside the arc's span.

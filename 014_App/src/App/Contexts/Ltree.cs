@@ -101,7 +101,7 @@ namespace App.Contexts
 			if (Math.Min (rect.GetBottom (), bounds.GetBottom ()) < top)
 				return false;
 			IFormatter shape = storedItem as IFormatter;
-			if (shape != null && !shape.Contains (rect))
+			if (shape != null && !shape.Intersects (rect))
 				return false;
 			return true;
 		}
@@ -122,7 +122,7 @@ namespace App.Contexts
 			if (point.GetY () > bounds.GetBottom ())
 				return false;
 			IFormatter shape = storedItem as IFormatter;
-			if (shape != null && !shape.Contains (point))
+			if (shape != null && !shape.Intersects (point))
 				return false;
 			return true;
 		}

@@ -96,7 +96,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
         {
             for (int index = 0, count = this.items.Count; index < count; index++)
             {
-                if (this.GetIndexed(index).Key == key)
+                if (this.GetIndexed(index).Owner() == key)
                 {
                     return index;
                 }
@@ -332,7 +332,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
                 builder.Append(", ");
             }
 
-            builder.Append(VersionedName.SafeDisplay(this.GetIndexed(index).Key));
+            builder.Append(VersionedName.SafeDisplay(this.GetIndexed(index).Owner()));
         }
 
         return builder.ToString();

@@ -10,7 +10,7 @@ namespace App.Contexts
 		/// <summary>
 		/// Initializes a new instance of the ReferenceListBase class.
 		/// </summary>
-		protected ReferenceListBase(Element element, ListSettings settings) : base(element, settings, SortMode.None)
+		protected ReferenceListBase(Commands.Element element, ListSettings settings) : base(element, settings, SortMode.None)
 		{
 		}
 	}

@@ -105,14 +105,14 @@ namespace App.Contexts {
             this.startPoint = source.Origin();
             this.endPoint = target.Origin();
             if (source is IContextSource) {
-                this.Trim(((IContextSource) source).a(), true);
+                this.Trim(((IContextSource) source).GetBounds(), true);
             } else if (source is IContextOwner) {
-                this.TrimToBounds(((IContextOwner) source).a(), true);
+                this.TrimToBounds(((IContextOwner) source).GetBounds(), true);
             }
             if (target is IContextSource) {
-                this.Trim(((IContextSource) target).a(), false);
+                this.Trim(((IContextSource) target).GetBounds(), false);
             } else if (target is IContextOwner) {
-                this.TrimToBounds(((IContextOwner) target).a(), false);
+                this.TrimToBounds(((IContextOwner) target).GetBounds(), false);
             }
             var aMinX = Math.Min(this.startPoint.GetX(), this.endPoint.GetX());
             var aMaxX = Math.Max(this.startPoint.GetX(), this.endPoint.GetX());

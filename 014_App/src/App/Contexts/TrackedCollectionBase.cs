@@ -43,7 +43,7 @@ namespace App.Contexts
         public IStorageCollection GetStore() => store;
 
         // Activate the collection.
-        public void GetEntryIndex()
+        public void Activate()
         {
             // Repeated activation is ignored while frozen, so initialization and the opened event
             // happen once per activation.
@@ -58,7 +58,7 @@ namespace App.Contexts
         }
 
         // Deactivate the collection.
-        public void GetItemList()
+        public void Deactivate()
         {
             // Deactivation runs only while frozen, which makes it the exact inverse of activation.
             if (IsFrozen)

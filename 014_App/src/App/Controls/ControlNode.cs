@@ -5,9 +5,22 @@ namespace App.Controls
 	/// </summary>
 	public abstract class ControlNode : ReadOnlyLinkBase
 	{
+		/// <summary>The activation whose state the control's loaded state follows.</summary>
+		protected readonly App.Core2.ItemRegistry target = new App.Core2.ItemRegistry();
+
+		protected ControlNode(global::Wrappers.IBindingSource source) : base(source)
+		{
+		}
+
 		public override bool IsLoaded()
 		{
-			return target.GetState().IsActive();
+			return target.IsActive();
+		}
+
+		/// <summary>The target is started with the control unless the control is suspended.</summary>
+		protected virtual bool IsAutoStart()
+		{
+			return !IsSuspended;
 		}
 
 		protected override void RaiseStartedInternal()

@@ -5,6 +5,8 @@ namespace App.Controls;
 /// <summary>Represents an abstract parent node that keeps its children.</summary>
 public abstract partial class Contexts2 : Events2
 {
+    private Contexts2.ChildCollection children;
+
     protected Contexts2(App.Core2.TreeNode node) : base(node)
     {
         children = new Contexts2.ChildCollection(this);
@@ -84,6 +86,11 @@ public abstract partial class Contexts2 : Events2
     [DefaultMember("Item")]
     protected partial class ChildCollection : global::Nodes.IItemCollection, App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
     {
+        private static System.Collections.IList emptyList;
+        private Contexts2 owner;
+        private System.Collections.IDictionary entries;
+        private System.Collections.IDictionary handlers;
+
         static ChildCollection()
         {
             emptyList = new System.Collections.ArrayList(1);
@@ -165,7 +172,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="item">The specified child.</param>
         public bool Matches(App.Core2.TreeItem item)
         {
-            return (entries != null && (object)item == entries[item.GetNode().GetSource().GetKey()]);
+            return (entries != null && (object)item == entries[((ViewLink)item.GetOwner()).GetViewDataItem()]);
         }
         /// <summary>Gets a child for the specified key.</summary>
         /// <param name="key">The specified key.</param>
@@ -215,66 +222,66 @@ public abstract partial class Contexts2 : Events2
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnOpen(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddingKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnOpen(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddingKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnClose(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddedKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnClose(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddedKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnSave(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovingKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnSave(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovingKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnLoad(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovedKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnLoad(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovedKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
         }
 
         /// <summary>Notifies the listeners before the specified child is added.</summary>
         protected virtual void RaiseItemAdded(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddingKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ActivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been added.</summary>
         protected virtual void RaiseItemRemoved(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddedKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.DeactivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners before the specified child is removed.</summary>
         protected virtual void RaiseItemChanged(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovingKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.UnloadedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been removed.</summary>
         protected virtual void RaiseCountChanged(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovedKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ChangedKey, this, item);
         }
 
         /// <summary>Adds the specified child.</summary>
@@ -287,7 +294,7 @@ public abstract partial class Contexts2 : Events2
             }
             if (owner.IsAttached())
             {
-                item.Attach();
+                item.SetAttached(true);
             }
             entries.Add(key, item);
         }
@@ -306,7 +313,7 @@ public abstract partial class Contexts2 : Events2
             {
                 if (owner.IsAttached())
                 {
-                    item.Detach();
+                    item.SetAttached(false);
                 }
                 entries.Remove(key);
             }
@@ -321,7 +328,7 @@ public abstract partial class Contexts2 : Events2
             {
                 foreach (App.Core2.TreeItem item in entries.Values)
                 {
-                    item.Attach();
+                    item.SetAttached(true);
                 }
             }
         }
@@ -334,7 +341,7 @@ public abstract partial class Contexts2 : Events2
             {
                 foreach (App.Core2.TreeItem item in entries.Values)
                 {
-                    item.Detach();
+                    item.SetAttached(false);
                 }
             }
         }

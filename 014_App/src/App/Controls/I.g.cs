@@ -4,12 +4,14 @@ namespace App.Controls;
 /// <summary>Keeps the elements of a node in step with the items of its storage.</summary>
 public partial class TreeSyncNode : ValueNode
 {
+    private int pendingRemovals;
+
     public TreeSyncNode(App.Contexts.TrackedCollectionBase owner, global::Nodes.IStorageRecord record) : base(owner, record)
     {
     }
     protected override App.Events.ModelElement FindItem(global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement parent = ((App.Core2.CacheBase)this.cache).GetEntryIndex().Find(source);
+        App.Events.ModelElement parent = this.collection.GetEntryIndex.GetItem(source);
         System.Diagnostics.Trace.Assert(parent != null, "parent != null");
         return new ParentNode(this, (CounterHost)parent);
     }
@@ -17,39 +19,39 @@ public partial class TreeSyncNode : ValueNode
     {
         base.OnInitialize();
         global::Core.Partition partition = this.record.Descriptor();
-        partition.AddAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
-        partition.AddAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));
-        partition.AddRemovingHandler(new global::Core.ItemAddedHandler(this.HandleRemoving));
-        partition.AddRemovedHandler(new global::Core.ItemAddedHandler(this.HandleRemoved));
-        partition.AddAddingHandler(new global::Core.CopyHandler(this.HandleAdding));
-        partition.AddAddedHandler(new global::Core.CopyHandler(this.HandleAdded));
-        partition.AddRemovingHandler(new global::Core.CopyHandler(this.HandleRemoving));
-        partition.AddRemovedHandler(new global::Core.CopyHandler(this.HandleRemoved));
-        partition.AddAddingHandler(new global::Core.StateChangedHandler(this.HandleAdding));
-        partition.AddAddedHandler(new global::Core.StateChangedHandler(this.HandleAdded));
-        partition.AddRemovingHandler(new global::Core.StateChangedHandler(this.HandleRemoving));
-        partition.AddRemovedHandler(new global::Core.StateChangedHandler(this.HandleRemoved));
-        partition.VisitItems((global::Core.IStorageBinder)new TreeSyncNode.AttachHandler(this));
-        partition.VisitItemsCompleted((global::Core.IStorageBinder)new TreeSyncNode.DetachHandler(this));
+        partition.ChildInserted += (new global::Core.ItemAddedHandler(this.HandleAdding));
+        partition.ChildInsertedDone += (new global::Core.ItemAddedHandler(this.HandleAdded));
+        partition.ChildCleared += (new global::Core.ItemAddedHandler(this.HandleRemoving));
+        partition.ChildClearedDone += (new global::Core.ItemAddedHandler(this.HandleRemoved));
+        partition.ItemInserted += (new global::Core.CopyHandler(this.HandleAdding));
+        partition.ItemInsertedDone += (new global::Core.CopyHandler(this.HandleAdded));
+        partition.ItemCleared += (new global::Core.CopyHandler(this.HandleRemoving));
+        partition.ItemClearedDone += (new global::Core.CopyHandler(this.HandleRemoved));
+        partition.StateInserted += (new global::Core.StateChangedHandler(this.HandleAdding));
+        partition.StateInsertedDone += (new global::Core.StateChangedHandler(this.HandleAdded));
+        partition.StateCleared += (new global::Core.StateChangedHandler(this.HandleRemoving));
+        partition.StateClearedDone += (new global::Core.StateChangedHandler(this.HandleRemoved));
+        partition.Join((global::Core.IStorageBinder)new TreeSyncNode.AttachHandler(this));
+        partition.Leave((global::Core.IStorageBinder)new TreeSyncNode.DetachHandler(this));
     }
     protected override void OnFinalize()
     {
         base.OnFinalize();
         global::Core.Partition partition = this.record.Descriptor();
-        partition.RemoveAddingHandler(new global::Core.ItemAddedHandler(this.HandleAdding));
-        partition.RemoveAddedHandler(new global::Core.ItemAddedHandler(this.HandleAdded));
-        partition.RemoveRemovingHandler(new global::Core.ItemAddedHandler(this.HandleRemoving));
-        partition.RemoveRemovedHandler(new global::Core.ItemAddedHandler(this.HandleRemoved));
-        partition.RemoveAddingHandler(new global::Core.CopyHandler(this.HandleAdding));
-        partition.RemoveAddedHandler(new global::Core.CopyHandler(this.HandleAdded));
-        partition.RemoveRemovingHandler(new global::Core.CopyHandler(this.HandleRemoving));
-        partition.RemoveRemovedHandler(new global::Core.CopyHandler(this.HandleRemoved));
-        partition.RemoveAddingHandler(new global::Core.StateChangedHandler(this.HandleAdding));
-        partition.RemoveAddedHandler(new global::Core.StateChangedHandler(this.HandleAdded));
-        partition.RemoveRemovingHandler(new global::Core.StateChangedHandler(this.HandleRemoving));
-        partition.RemoveRemovedHandler(new global::Core.StateChangedHandler(this.HandleRemoved));
-        partition.VisitItems((global::Core.IStorageBinder)new TreeSyncNode.ActivateHandler(this));
-        partition.VisitItemsCompleted((global::Core.IStorageBinder)new TreeSyncNode.DeactivateHandler(this));
+        partition.ChildInserted -= (new global::Core.ItemAddedHandler(this.HandleAdding));
+        partition.ChildInsertedDone -= (new global::Core.ItemAddedHandler(this.HandleAdded));
+        partition.ChildCleared -= (new global::Core.ItemAddedHandler(this.HandleRemoving));
+        partition.ChildClearedDone -= (new global::Core.ItemAddedHandler(this.HandleRemoved));
+        partition.ItemInserted -= (new global::Core.CopyHandler(this.HandleAdding));
+        partition.ItemInsertedDone -= (new global::Core.CopyHandler(this.HandleAdded));
+        partition.ItemCleared -= (new global::Core.CopyHandler(this.HandleRemoving));
+        partition.ItemClearedDone -= (new global::Core.CopyHandler(this.HandleRemoved));
+        partition.StateInserted -= (new global::Core.StateChangedHandler(this.HandleAdding));
+        partition.StateInsertedDone -= (new global::Core.StateChangedHandler(this.HandleAdded));
+        partition.StateCleared -= (new global::Core.StateChangedHandler(this.HandleRemoving));
+        partition.StateClearedDone -= (new global::Core.StateChangedHandler(this.HandleRemoved));
+        partition.Join((global::Core.IStorageBinder)new TreeSyncNode.ActivateHandler(this));
+        partition.Leave((global::Core.IStorageBinder)new TreeSyncNode.DeactivateHandler(this));
     }
     private void HandleAdding(object sender, global::Core.NodeEventArgs e)
     {
@@ -101,20 +103,20 @@ public partial class TreeSyncNode : ValueNode
     }
     private void BeginUpdate()
     {
-        this.cache.Suspend();
+        this.collection.Suspend();
     }
     private void EndUpdate()
     {
-        this.cache.Resume();
+        this.collection.Resume();
     }
     private void BeginRemoval()
     {
         this.IncrementRemovals();
-        this.cache.Suspend();
+        this.collection.Suspend();
     }
     private void EndRemoval()
     {
-        this.cache.Resume();
+        this.collection.Resume();
         this.DecrementRemovals();
     }
     private void IncrementRemovals()
@@ -127,33 +129,33 @@ public partial class TreeSyncNode : ValueNode
         this.pendingRemovals = remaining;
         if (remaining == 0)
         {
-            this.cache.GetController().Update();
+            this.collection.Root().NotifyRefreshed();
         }
     }
     private void BeginAdd(global::Core.IStorageProvider item)
     {
         this.BeginUpdate();
-        this.AttachElement(((App.Core2.CacheBase)this).AcquireEntry((global::Nodes.INodeSource)item));
+        this.AttachElement(((App.Core2.CacheBase)this).EnsureEntry((global::Nodes.INodeSource)item));
     }
     private void EndAdd(global::Core.IStorageProvider item)
     {
-        this.CompleteAttachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+        this.CompleteAttachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndUpdate();
     }
     private void BeginRemove(global::Core.IStorageProvider item)
     {
         this.BeginRemoval();
-        this.DetachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+        this.DetachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
     }
     private void EndRemove(global::Core.IStorageProvider item)
     {
-        this.CompleteDetachElement(((App.Core2.CacheBase)this).GetEntry((global::Nodes.INodeSource)item));
+        this.CompleteDetachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndRemoval();
     }
     private void BeginAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.SlotPair pair = element.ResolveOrCreateLink(item);
         if (pair.Left() != null)
         {
@@ -166,7 +168,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -181,7 +183,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -194,7 +196,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -209,7 +211,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.CollectionPair pair = element.SplitAllEntries(items);
         if (pair.First() != null)
         {
@@ -222,7 +224,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
@@ -237,7 +239,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
@@ -250,7 +252,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).GetEntry(source);
+        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
         App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
@@ -264,30 +266,30 @@ public partial class TreeSyncNode : ValueNode
     }
     private void AttachElement(App.Events.ModelElement element)
     {
-        this.OnElementAdding(element);
+        this.OnElementUpdating(element);
         element.InvokeRollback();
         element.SetExpanded(true);
     }
     private void CompleteAttachElement(App.Events.ModelElement element)
     {
         element.InvokeUpdated();
-        this.OnElementAdded(element);
+        this.OnElementUpdated(element);
     }
     private void DetachElement(App.Events.ModelElement element)
     {
-        this.OnElementRemoving(element);
+        this.OnElementReplacing(element);
         element.InvokeFinish();
     }
     private void CompleteDetachElement(App.Events.ModelElement element)
     {
         element.SetExpanded(false);
         element.InvokeUpdatedCore();
-        this.OnElementRemoved(element);
+        this.OnElementReplaced(element);
         base.ReleaseEntry(element);
     }
     private void AttachElements(System.Collections.ICollection elements)
     {
-        this.OnElementsAdding(elements);
+        this.OnElementsUpdating(elements);
         foreach (object element in elements)
         {
             ((App.Events.ModelElement)element).InvokeRollback();
@@ -303,11 +305,11 @@ public partial class TreeSyncNode : ValueNode
         {
             ((App.Events.ModelElement)element).InvokeUpdated();
         }
-        this.OnElementsAdded(elements);
+        this.OnElementsUpdated(elements);
     }
     private void DetachElements(System.Collections.ICollection elements)
     {
-        this.OnElementsRemoving(elements);
+        this.OnElementsReplacing(elements);
         foreach (object element in elements)
         {
             ((App.Events.ModelElement)element).InvokeFinish();
@@ -323,29 +325,29 @@ public partial class TreeSyncNode : ValueNode
         {
             ((App.Events.ModelElement)element).InvokeUpdatedCore();
         }
-        this.OnElementsRemoved(elements);
+        this.OnElementsReplaced(elements);
         this.ReleaseEntries(elements);
     }
     private void AttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
     {
         element.NotifyEntryCommitted(node);
-        node.InvokePrepare();
-        node.SetExpanded(true);
+        node.NotifyAttaching();
+        node.SetEnabled(true);
     }
     private void CompleteAttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
     {
-        node.InvokeChanged();
+        node.NotifyActivated();
         element.NotifyEntryFlushing(node);
     }
     private void DetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
     {
         element.NotifyEntryFlushed(node);
-        node.InvokeCommit();
+        node.NotifyDetaching();
     }
     private void CompleteDetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
     {
-        node.SetExpanded(false);
-        node.InvokeChangedCore();
+        node.SetEnabled(false);
+        node.NotifyActivatedReset();
         element.NotifyEntryFinishing(node);
         element.DeactivateEntry(node);
     }
@@ -354,18 +356,18 @@ public partial class TreeSyncNode : ValueNode
         element.NotifyEntriesUpdating(nodes);
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).InvokePrepare();
+            ((App.Core2.TreeNode)node).NotifyAttaching();
         }
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).SetExpanded(true);
+            ((App.Core2.TreeNode)node).SetEnabled(true);
         }
     }
     private void CompleteAttachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
     {
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).InvokeChanged();
+            ((App.Core2.TreeNode)node).NotifyActivated();
         }
         element.NotifyEntriesUpdated(nodes);
     }
@@ -374,24 +376,26 @@ public partial class TreeSyncNode : ValueNode
         element.NotifyEntriesReplacing(nodes);
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).InvokeCommit();
+            ((App.Core2.TreeNode)node).NotifyDetaching();
         }
     }
     private void CompleteDetachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
     {
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).SetExpanded(false);
+            ((App.Core2.TreeNode)node).SetEnabled(false);
         }
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).InvokeChangedCore();
+            ((App.Core2.TreeNode)node).NotifyActivatedReset();
         }
         element.NotifyEntriesRelinking(nodes);
         element.DeactivateEntries(nodes);
     }
     private partial class AttachHandler : global::Core.IStorageBinder
     {
+        private TreeSyncNode owner;
+
         public AttachHandler(TreeSyncNode owner)
         {
             this.owner = owner;
@@ -411,6 +415,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private partial class DetachHandler : global::Core.IStorageBinder
     {
+        private TreeSyncNode owner;
+
         public DetachHandler(TreeSyncNode owner)
         {
             this.owner = owner;
@@ -430,6 +436,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private partial class ActivateHandler : global::Core.IStorageBinder
     {
+        private TreeSyncNode owner;
+
         public ActivateHandler(TreeSyncNode owner)
         {
             this.owner = owner;
@@ -449,6 +457,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private partial class DeactivateHandler : global::Core.IStorageBinder
     {
+        private TreeSyncNode owner;
+
         public DeactivateHandler(TreeSyncNode owner)
         {
             this.owner = owner;

@@ -31,60 +31,60 @@ public class RootNode : ControlNode
     }
     private void HandleOwnerCommitted(object sender, global::Nodes.NameChangedArgs e)
     {
-        this.RefreshEntry(((App.Core2.CacheBase)this).GetEntryIndex.Find(this.owner));
+        this.GetEntryIndex.GetItem(this.owner).InvokeUpdated();
     }
     private void RemoveOwnerEntry()
     {
-        ((App.Core2.CacheBase)this).RemoveEntry(((App.Core2.CacheBase)this).FindItem((global::Nodes.INodeSource)this.owner));
+        this.RemoveEntry(this.FindItem((global::Nodes.INodeSource)this.owner));
     }
     private void DetachOwnerEntry()
     {
-        ((App.Core2.CacheBase)this).DetachEntry(((App.Core2.CacheBase)this).GetEntryIndex.Find(this.owner));
+        this.DetachEntry(this.GetEntryIndex.GetItem(this.owner));
     }
     private void SubscribeItems()
     {
-        if (this.owner.GetItems() is global::Nodes.INodeCollection)
+        if (this.owner.GetRecords() is global::Nodes.INodeCollection)
         {
-            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetItems();
+            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetRecords();
             nodes.AddAttached(new global::Core.ItemChangedHandler(this.HandleItemAttached));
             nodes.AddDetached(new global::Core.ItemChangedHandler(this.HandleItemDetached));
             nodes.AddRemoved(new global::Core.StorageEventHandler(this.HandleItemChanged));
         }
-        else if (this.owner.GetItems() is global::Nodes.IStorageListener)
+        else if (this.owner.GetRecords() is global::Nodes.IStorageListener)
         {
-            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetItems();
+            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetRecords();
             listener.AddItemAdded(new global::Core.ItemAddedHandler(this.HandleItemAdded));
             listener.AddItemRemoved(new global::Core.ItemAddedHandler(this.HandleItemRemoved));
             listener.AddPurged(new global::Core.ValueHandler(this.HandleItemRenamed));
             listener.AddRecordRemoved(new global::Core.RecordRemovedHandler(this.HandleItemsAdded));
             listener.AddRecordCleared(new global::Core.RecordRemovedHandler(this.HandleItemsRemoved));
         }
-        if (this.owner.GetItems().Count > 0)
+        if (this.owner.GetRecords().Count > 0)
         {
-            this.ReleaseEntries(this.DetachEntries(this.owner.GetItems()));
+            this.ReleaseEntries(this.DetachEntries(this.owner.GetRecords()));
         }
     }
     private void UnsubscribeItems()
     {
-        if (this.owner.GetItems() is global::Nodes.INodeCollection)
+        if (this.owner.GetRecords() is global::Nodes.INodeCollection)
         {
-            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetItems();
+            global::Nodes.INodeCollection nodes = (global::Nodes.INodeCollection)this.owner.GetRecords();
             nodes.RemoveAttached(new global::Core.ItemChangedHandler(this.HandleItemAttached));
             nodes.RemoveDetached(new global::Core.ItemChangedHandler(this.HandleItemDetached));
             nodes.RemoveRemoved(new global::Core.StorageEventHandler(this.HandleItemChanged));
         }
-        else if (this.owner.GetItems() is global::Nodes.IStorageListener)
+        else if (this.owner.GetRecords() is global::Nodes.IStorageListener)
         {
-            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetItems();
+            global::Nodes.IStorageListener listener = (global::Nodes.IStorageListener)this.owner.GetRecords();
             listener.RemoveItemAdded(new global::Core.ItemAddedHandler(this.HandleItemAdded));
             listener.RemoveItemRemoved(new global::Core.ItemAddedHandler(this.HandleItemRemoved));
             listener.RemovePurged(new global::Core.ValueHandler(this.HandleItemRenamed));
             listener.RemoveRecordRemoved(new global::Core.RecordRemovedHandler(this.HandleItemsAdded));
             listener.RemoveRecordCleared(new global::Core.RecordRemovedHandler(this.HandleItemsRemoved));
         }
-        if (this.owner.GetItems().Count > 0)
+        if (this.owner.GetRecords().Count > 0)
         {
-            this.DeactivateItems(this.DetachEntries(this.owner.GetItems()));
+            this.DeactivateItems(this.DetachEntries(this.owner.GetRecords()));
         }
     }
     private void HandleItemAttached(object sender, global::Nodes.IndexedItem e)
@@ -93,11 +93,11 @@ public class RootNode : ControlNode
     }
     private void HandleItemDetached(object sender, global::Nodes.IndexedItem e)
     {
-        this.DeactivateItem(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+        this.DeactivateItem(this.FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
     }
     private void HandleItemChanged(object sender, global::Wrappers.PairedLayout e)
     {
-        this.OnItemPinned(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+        this.OnItemPinned(this.FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
     }
     private void HandleItemAdded(object sender, global::Core.NodeEventArgs e)
     {
@@ -105,11 +105,11 @@ public class RootNode : ControlNode
     }
     private void HandleItemRemoved(object sender, global::Core.NodeEventArgs e)
     {
-        this.DeactivateItem(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)e.Node()));
+        this.DeactivateItem(this.FindItem((global::Nodes.IStorageRecord)e.Node()));
     }
     private void HandleItemRenamed(object sender, global::Nodes.NameChangedArgs e)
     {
-        this.OnItemPinned(((App.Contexts.TrackedCollectionBase)this).FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
+        this.OnItemPinned(this.FindItem((global::Nodes.IStorageRecord)((global::Core.NodeEventArgs)e).Node()));
     }
     private void HandleItemsAdded(object sender, global::Core.CollectionEventArgs e)
     {

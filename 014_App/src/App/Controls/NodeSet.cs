@@ -33,7 +33,7 @@ public abstract class NodeSet : ReplicaTracker
 		// List-level notices go out only when the adapter has no current selection.
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseRefreshing();
+			children.NotifyItemsChanged();
 		}
 	}
 
@@ -51,7 +51,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.RaiseStarted();
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseClearing();
+			children.NotifyFoldersChanged();
 		}
 	}
 
@@ -60,7 +60,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.RaiseStartedInternal();
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseCleared();
+			children.NotifyComponentsChanged();
 		}
 	}
 
@@ -69,7 +69,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.RaiseStopped();
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseSorting();
+			children.NotifyStatusChanged();
 		}
 	}
 
@@ -109,7 +109,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnElementRelinking(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemClearing(element);
+			children.RaiseRecordNoted(element);
 		}
 	}
 
@@ -118,7 +118,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnReplicaStateChanged(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemCleared(element);
+			children.RaiseRecordCommented(element);
 		}
 	}
 
@@ -127,7 +127,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.LoadEntry(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemFlushing(element);
+			children.RaiseRecordAssigned(element);
 		}
 	}
 
@@ -136,12 +136,12 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnElementDetached(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemFlushed(element);
+			children.RaiseRecordQueued(element);
 		}
 		else if (!element.GetRecord().HasActiveSource())
 		{
 			element.GetRecord().RaiseReordering();
-			children.RaiseItemFlushed(element);
+			children.RaiseRecordQueued(element);
 		}
 	}
 
@@ -150,7 +150,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnElementReattaching(element);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemSwapping(element);
+			children.RaiseRecordRetried(element);
 		}
 	}
 
@@ -164,26 +164,26 @@ public abstract class NodeSet : ReplicaTracker
 			element.GetRecord().SetActiveSource(element);
 			element.GetRecord().RaiseRefreshing();
 		}
-		children.RaiseItemAdding(element);
+		children.RaiseRecordCreated(element);
 		base.OnReplicaAdded(element);
 	}
 
 	protected override void OnElementAdded(ModelElement element)
 	{
 		base.OnElementAdded(element);
-		children.RaiseItemAdded(element);
+		children.RaiseRecordUpdated(element);
 	}
 
 	protected override void OnElementRemoving(ModelElement element)
 	{
-		children.RaiseItemRemoving(element);
+		children.RaiseRecordDeleted(element);
 		base.OnElementRemoving(element);
 	}
 
 	protected override void OnReplicaRemoved(ModelElement element)
 	{
 		base.OnReplicaRemoved(element);
-		children.RaiseItemRemoved(element);
+		children.RaiseRecordArchived(element);
 		if (children.CurrentSelection() == null)
 		{
 			element.GetRecord().SetActiveSource(null);
@@ -206,26 +206,26 @@ public abstract class NodeSet : ReplicaTracker
 				item2.GetRecord().RaiseRefreshing();
 			}
 		}
-		children.RaisePairsAdding(elements);
+		children.RaiseRecordMoved(elements);
 		base.OnReplicasAdded(elements);
 	}
 
 	protected override void OnElementsAdded(ICollection elements)
 	{
 		base.OnElementsAdded(elements);
-		children.RaisePairsAdded(elements);
+		children.RaiseRecordCopied(elements);
 	}
 
 	protected override void OnElementsRemoving(ICollection elements)
 	{
-		children.RaisePairsRemoving(elements);
+		children.RaiseRecordLocked(elements);
 		base.OnElementsRemoving(elements);
 	}
 
 	protected override void OnReplicasRemoved(ICollection elements)
 	{
 		base.OnReplicasRemoved(elements);
-		children.RaisePairsRemoved(elements);
+		children.RaiseRecordUnlocked(elements);
 		if (children.CurrentSelection() == null)
 		{
 			foreach (ModelElement item in elements)
@@ -244,7 +244,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnNodeRelinking(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemClearing(entry);
+			children.RaiseItemFlushing(entry);
 		}
 	}
 
@@ -253,7 +253,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnNodeRelinked(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemCleared(entry);
+			children.RaiseItemFlushed(entry);
 		}
 	}
 
@@ -262,7 +262,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnNodeDetaching(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemFlushing(entry);
+			children.RaiseItemClearing(entry);
 		}
 	}
 
@@ -271,7 +271,7 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnNodeDetached(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemFlushed(entry);
+			children.RaiseItemCleared(entry);
 		}
 	}
 
@@ -280,13 +280,13 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnNodeReattaching(entry);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaiseItemSwapping(entry);
+			children.RaiseItemSetting(entry);
 		}
-		else if (!entry.Links().HasOverlay())
+		else if (!entry.CreateStyle().HasOverlay())
 		{
-			entry.Links().RaiseReordered();
-			children.RaiseItemSwapping(entry);
-			entry.Element().GetRecord().RelayItemSwapping(entry);
+			entry.CreateStyle().RaiseShown();
+			children.RaiseItemSetting(entry);
+			entry.GetHost().GetRecord().RelayItemSwapping(entry);
 		}
 	}
 
@@ -316,26 +316,26 @@ public abstract class NodeSet : ReplicaTracker
 
 	protected override void OnNodesAdding(ICollection entries)
 	{
-		children.RelayEntriesAdding(entries);
+		children.RaiseItemsAdding(entries);
 		base.OnNodesAdding(entries);
 	}
 
 	protected override void OnTrackerItemsAdded(ICollection entries)
 	{
 		base.OnTrackerItemsAdded(entries);
-		children.RelayEntriesAdded(entries);
+		children.RaiseItemsAdded(entries);
 	}
 
 	protected override void OnNodesRemoving(ICollection entries)
 	{
-		children.RelayEntriesRemoving(entries);
+		children.RaiseItemsRemoving(entries);
 		base.OnNodesRemoving(entries);
 	}
 
 	protected override void OnTrackerItemsRemoved(ICollection entries)
 	{
 		base.OnTrackerItemsRemoved(entries);
-		children.RelayEntriesRemoved(entries);
+		children.RaiseItemsRemoved(entries);
 	}
 
 	protected override void OnItemPinned(TreeItem link)
@@ -343,62 +343,62 @@ public abstract class NodeSet : ReplicaTracker
 		base.OnItemPinned(link);
 		if (children.CurrentSelection() == null)
 		{
-			children.RaisePairAdding(link);
+			children.RaisePairClearing(link);
 		}
-		else if (!link.Links().HasOverlay())
+		else if (!link.CreateLayout().HasPendingState())
 		{
-			link.Links().OnRenamed();
-			children.RaisePairAdding(link);
-			link.OwnerNode().Element().GetRecord().RelayPairAdding(link);
-			link.OwnerNode().Links().RelayPairAdding(link);
+			link.CreateLayout().RaiseSaved();
+			children.RaisePairClearing(link);
+			link.GetOwner().GetHost().GetRecord().RelayPairAdding(link);
+			link.GetOwner().CreateStyle().RaiseLinkAdding(link);
 		}
 	}
 
 	protected override void OnItemAdding(TreeItem link)
 	{
-		children.RaisePairAdded(link);
+		children.RaisePairAdding(link);
 		base.OnItemAdding(link);
 	}
 
 	protected override void OnItemAdded(TreeItem link)
 	{
 		base.OnItemAdded(link);
-		children.RaisePairRemoving(link);
+		children.RaisePairAdded(link);
 	}
 
 	protected override void OnItemRemoving(TreeItem link)
 	{
-		children.RaisePairRemoved(link);
+		children.RaisePairRemoving(link);
 		base.OnItemRemoving(link);
 	}
 
 	protected override void OnItemRemoved(TreeItem link)
 	{
 		base.OnItemRemoved(link);
-		children.RaisePairChanging(link);
+		children.RaisePairRemoved(link);
 	}
 
 	protected override void OnItemsAdding(ICollection links)
 	{
-		children.RelayLinksAdding(links);
+		children.RaisePairsAdding(links);
 		base.OnItemsAdding(links);
 	}
 
 	protected override void OnItemsAdded(ICollection links)
 	{
 		base.OnItemsAdded(links);
-		children.RelayLinksAdded(links);
+		children.RaisePairsAdded(links);
 	}
 
 	protected override void OnItemsRemoving(ICollection links)
 	{
-		children.RelayLinksRemoving(links);
+		children.RaisePairsRemoving(links);
 		base.OnItemsRemoving(links);
 	}
 
 	protected override void OnItemsRemoved(ICollection links)
 	{
 		base.OnItemsRemoved(links);
-		children.RelayLinksRemoved(links);
+		children.RaisePairsRemoved(links);
 	}
 }

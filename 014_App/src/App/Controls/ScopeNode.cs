@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Text;
+using System.Xml;
 using App.Contexts;
 using App.Controls.Base;
 using App.Events;
@@ -17,6 +19,42 @@ namespace App.Controls
 	{
 		protected ScopeNode(TrackedCollectionBase collection, INodeSource source) : base(collection, source)
 		{
+		}
+
+		/// <summary>
+		/// Writes the points of a graph as "(x, y), (x, y)" in invariant form.
+		/// </summary>
+		public static string FormatPoints(double[] xs, double[] ys)
+		{
+			return FormatPoints(xs, ys, int.MaxValue);
+		}
+
+		/// <summary>
+		/// A point that would run a line past lineWidth characters starts a new line.
+		/// </summary>
+		public static string FormatPoints(double[] xs, double[] ys, int lineWidth)
+		{
+			StringBuilder text = new StringBuilder();
+			int lineStart = 0;
+			for (int i = 0; i < xs.Length; i++)
+			{
+				string point = "(" + XmlConvert.ToString(xs[i]) + ", " + XmlConvert.ToString(ys[i]) + ")";
+				if (i > 0)
+				{
+					text.Append(',');
+					if (text.Length - lineStart + 1 + point.Length > lineWidth)
+					{
+						text.Append(Environment.NewLine);
+						lineStart = text.Length;
+					}
+					else
+					{
+						text.Append(' ');
+					}
+				}
+				text.Append(point);
+			}
+			return text.ToString();
 		}
 
 		protected partial class ItemMap : CounterBase.CounterState

@@ -22,10 +22,10 @@ public abstract class TrackedLink : ActiveFlag
 	}
 
 	protected TrackedLink(ModelElement element, TrackedLink template)
-		: base(element, template.GetStorageProvider())
+		: base(element, template.GetContext())
 	{
 		// The copy shares the template's link node rather than owning a new one.
-		links = template.Links();
+		links = template.CreateStyle();
 	}
 
 	public override ItemNode CreateStyle()
@@ -38,7 +38,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnDeactivated();
 		if (links.Overlay() == this)
 		{
-			links.RaiseClearing();
+			links.RaiseUpdated();
 		}
 	}
 
@@ -47,7 +47,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnDeactivatedAndExit();
 		if (links.Overlay() == this)
 		{
-			links.RaiseClearing();
+			links.RaiseUpdated();
 		}
 	}
 
@@ -56,7 +56,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnLoading();
 		if (links.Overlay() == this)
 		{
-			links.RaiseCleared();
+			links.RaiseRenamed();
 		}
 	}
 
@@ -65,7 +65,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnLoaded();
 		if (links.Overlay() == this)
 		{
-			links.RaiseSorting();
+			links.RaiseMoved();
 		}
 	}
 
@@ -74,7 +74,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnUnloading();
 		if (links.Overlay() == this)
 		{
-			links.RaiseSorted();
+			links.RaiseResized();
 		}
 	}
 
@@ -83,7 +83,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnUnloaded();
 		if (links.Overlay() == this)
 		{
-			links.RaiseReordering();
+			links.RaiseHidden();
 		}
 	}
 
@@ -92,7 +92,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.OnShowing();
 		if (links.Overlay() == this)
 		{
-			links.RaiseReordered();
+			links.RaiseShown();
 		}
 	}
 
@@ -101,7 +101,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.ShowEntry(link);
 		if (links.Overlay() == this)
 		{
-			links.RelayPairAdding(link);
+			links.RaiseLinkAdding(link);
 		}
 	}
 
@@ -112,13 +112,13 @@ public abstract class TrackedLink : ActiveFlag
 	protected override void DisposeEntry(TreeItem link)
 	{
 		AttachOverlay(link);
-		if (GetOwner() == this)
+		if (CreateDuplicate() == this)
 		{
-			links.RelayPairAdded(link);
+			links.RaiseLinkInserted(link);
 		}
 		else if (links.Overlay() == this)
 		{
-			links.RelayPairChanged(link);
+			links.RaiseLinkReplacing(link);
 		}
 		base.DisposeEntry(link);
 		AttachForeignOverlay(link);
@@ -127,25 +127,25 @@ public abstract class TrackedLink : ActiveFlag
 	protected override void OpenEntry(TreeItem link)
 	{
 		base.OpenEntry(link);
-		if (GetOwner() == this)
+		if (CreateDuplicate() == this)
 		{
-			links.RelayPairRemoving(link);
+			links.RaiseLinkDeleted(link);
 		}
 		else if (links.Overlay() == this)
 		{
-			links.RelayPairMoving(link);
+			links.RaiseLinkRelinking(link);
 		}
 	}
 
 	protected override void CloseEntry(TreeItem link)
 	{
-		if (GetOwner() == this)
+		if (CreateDuplicate() == this)
 		{
-			links.RelayPairRemoved(link);
+			links.RaiseLinkUpdating(link);
 		}
 		else if (links.Overlay() == this)
 		{
-			links.RelayPairMoved(link);
+			links.RaiseLinkDetaching(link);
 		}
 		base.CloseEntry(link);
 	}
@@ -158,13 +158,13 @@ public abstract class TrackedLink : ActiveFlag
 	{
 		DetachForeignOverlay(link);
 		base.ReleaseEntry(link);
-		if (GetOwner() == this)
+		if (CreateDuplicate() == this)
 		{
-			links.RelayPairChanging(link);
+			links.RaiseLinkUpdated(link);
 		}
 		else if (links.Overlay() == this)
 		{
-			links.RelayPairSetting(link);
+			links.RaiseLinkReattaching(link);
 		}
 		DetachOverlay(link);
 	}
@@ -173,7 +173,7 @@ public abstract class TrackedLink : ActiveFlag
 	{
 		if (links.Overlay() == this)
 		{
-			links.RelayPairSet(link);
+			links.RaiseLinkRemoving(link);
 		}
 		base.RemoveEntry(link);
 	}
@@ -183,7 +183,7 @@ public abstract class TrackedLink : ActiveFlag
 		base.ActivateEntry(link);
 		if (links.Overlay() == this)
 		{
-			links.RelayPairReplacing(link);
+			links.RaiseLinkRemoved(link);
 		}
 	}
 
@@ -191,7 +191,7 @@ public abstract class TrackedLink : ActiveFlag
 	{
 		if (links.Overlay() == this)
 		{
-			links.RelayPairReplaced(link);
+			links.RaiseLinkChanged(link);
 		}
 		base.DeactivateEntry(link);
 	}
@@ -201,48 +201,48 @@ public abstract class TrackedLink : ActiveFlag
 		base.InsertEntry(link);
 		if (links.Overlay() == this)
 		{
-			links.RelayPairClearing(link);
+			links.RaiseLinkMoved(link);
 		}
 	}
 
 	private void AttachOverlay(TreeItem link)
 	{
-		if (links.Overlay() == this && GetOwner() == this)
+		if (links.Overlay() == this && CreateDuplicate() == this)
 		{
-			link.Links().SetOverlay(link);
-			link.Links().OnAttached();
+			link.CreateLayout().SetPendingState(link);
+			link.CreateLayout().RaiseLoading();
 		}
 	}
 
 	private void DetachOverlay(TreeItem link)
 	{
-		if (links.Overlay() == this && GetOwner() == this)
+		if (links.Overlay() == this && CreateDuplicate() == this)
 		{
 			// The cast picks the TreeItem overload of SetOverlay for the null argument.
-			link.Links().SetOverlay((TreeItem)null);
-			link.Links().OnAttached();
+			link.CreateLayout().SetPendingState(null);
+			link.CreateLayout().RaiseLoading();
 		}
 	}
 
 	private void AttachForeignOverlay(TreeItem link)
 	{
-		if (links.Overlay() == this && GetOwner() != this)
+		if (links.Overlay() == this && CreateDuplicate() != this)
 		{
-			link.Links().SetOverlay(link);
-			link.Links().OnAttached();
+			link.CreateLayout().SetPendingState(link);
+			link.CreateLayout().RaiseLoading();
 			// A foreign copy raises both attached and detached, whereas the owner raises attached
 			// only.
-			link.Links().OnDetached();
+			link.CreateLayout().RaiseLoaded();
 		}
 	}
 
 	private void DetachForeignOverlay(TreeItem link)
 	{
-		if (links.Overlay() == this && GetOwner() != this)
+		if (links.Overlay() == this && CreateDuplicate() != this)
 		{
-			link.Links().SetOverlay((TreeItem)null);
-			link.Links().OnAttached();
-			link.Links().OnDetached();
+			link.CreateLayout().SetPendingState(null);
+			link.CreateLayout().RaiseLoading();
+			link.CreateLayout().RaiseLoaded();
 		}
 	}
 }

@@ -367,8 +367,8 @@ public abstract class TrackedNode : SemiReplicaCounter
 	{
 		if (relations.ActiveSource() == this && GetOwner() == this)
 		{
-			entry.Links().SetOverlay(entry);
-			entry.Links().RaiseRefreshing();
+			entry.CreateStyle().SetOverlay(entry);
+			entry.CreateStyle().RaiseAttached();
 		}
 	}
 
@@ -380,11 +380,11 @@ public abstract class TrackedNode : SemiReplicaCounter
 			// whole batch already attached.
 			foreach (TreeNode item in entries)
 			{
-				item.Links().SetOverlay(item);
+				item.CreateStyle().SetOverlay(item);
 			}
 			foreach (TreeNode item2 in entries)
 			{
-				item2.Links().RaiseRefreshing();
+				item2.CreateStyle().RaiseAttached();
 			}
 		}
 	}
@@ -394,8 +394,8 @@ public abstract class TrackedNode : SemiReplicaCounter
 		if (relations.ActiveSource() == this && GetOwner() == this)
 		{
 			// The cast picks the TreeNode overload of SetOverlay for the null argument.
-			entry.Links().SetOverlay((TreeNode)null);
-			entry.Links().RaiseRefreshing();
+			entry.CreateStyle().SetOverlay((TreeNode)null);
+			entry.CreateStyle().RaiseAttached();
 		}
 	}
 
@@ -405,11 +405,11 @@ public abstract class TrackedNode : SemiReplicaCounter
 		{
 			foreach (TreeNode item in entries)
 			{
-				item.Links().SetOverlay((TreeNode)null);
+				item.CreateStyle().SetOverlay((TreeNode)null);
 			}
 			foreach (TreeNode item2 in entries)
 			{
-				item2.Links().RaiseRefreshing();
+				item2.CreateStyle().RaiseAttached();
 			}
 		}
 	}
@@ -422,9 +422,9 @@ public abstract class TrackedNode : SemiReplicaCounter
 	{
 		if (relations.ActiveSource() == this && GetOwner() != this)
 		{
-			entry.Links().SetOverlay(entry);
-			entry.Links().RaiseRefreshing();
-			entry.Links().RaiseRefreshed();
+			entry.CreateStyle().SetOverlay(entry);
+			entry.CreateStyle().RaiseAttached();
+			entry.CreateStyle().RaiseDetached();
 		}
 	}
 
@@ -436,15 +436,15 @@ public abstract class TrackedNode : SemiReplicaCounter
 			// all refreshed notices.
 			foreach (TreeNode item in entries)
 			{
-				item.Links().SetOverlay(item);
+				item.CreateStyle().SetOverlay(item);
 			}
 			foreach (TreeNode item2 in entries)
 			{
-				item2.Links().RaiseRefreshing();
+				item2.CreateStyle().RaiseAttached();
 			}
 			foreach (TreeNode item3 in entries)
 			{
-				item3.Links().RaiseRefreshed();
+				item3.CreateStyle().RaiseDetached();
 			}
 		}
 	}
@@ -453,9 +453,9 @@ public abstract class TrackedNode : SemiReplicaCounter
 	{
 		if (relations.ActiveSource() == this && GetOwner() != this)
 		{
-			entry.Links().SetOverlay((TreeNode)null);
-			entry.Links().RaiseRefreshing();
-			entry.Links().RaiseRefreshed();
+			entry.CreateStyle().SetOverlay((TreeNode)null);
+			entry.CreateStyle().RaiseAttached();
+			entry.CreateStyle().RaiseDetached();
 		}
 	}
 
@@ -465,15 +465,15 @@ public abstract class TrackedNode : SemiReplicaCounter
 		{
 			foreach (TreeNode item in entries)
 			{
-				item.Links().SetOverlay((TreeNode)null);
+				item.CreateStyle().SetOverlay((TreeNode)null);
 			}
 			foreach (TreeNode item2 in entries)
 			{
-				item2.Links().RaiseRefreshing();
+				item2.CreateStyle().RaiseAttached();
 			}
 			foreach (TreeNode item3 in entries)
 			{
-				item3.Links().RaiseRefreshed();
+				item3.CreateStyle().RaiseDetached();
 			}
 		}
 	}

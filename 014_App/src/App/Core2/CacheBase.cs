@@ -838,7 +838,7 @@ namespace App.Core2
 		protected void ReleaseEntry(ModelElement element)
 		{
 			element.SetVisible(false);
-			if (!element.HasReferences)
+			if (!element.HasReferences())
 			{
 				DetachEntry(element);
 			}
@@ -855,7 +855,7 @@ namespace App.Core2
 			foreach (ModelElement element in elements)
 			{
 				element.SetVisible(false);
-				if (!element.HasReferences)
+				if (!element.HasReferences())
 				{
 					if (released == null)
 					{
@@ -1592,7 +1592,7 @@ namespace App.Core2
 			{
 				if (EntryOpened != null)
 				{
-					EntryOpened(this, new ItemEventArgs2(element));
+					EntryOpened(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1600,7 +1600,7 @@ namespace App.Core2
 			{
 				if (EntryClosed != null)
 				{
-					EntryClosed(this, new ItemEventArgs2(element));
+					EntryClosed(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1608,7 +1608,7 @@ namespace App.Core2
 			{
 				if (EntryLoaded != null)
 				{
-					EntryLoaded(this, new ItemEventArgs2(element));
+					EntryLoaded(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1616,7 +1616,7 @@ namespace App.Core2
 			{
 				if (EntrySaved != null)
 				{
-					EntrySaved(this, new ItemEventArgs2(element));
+					EntrySaved(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1624,7 +1624,7 @@ namespace App.Core2
 			{
 				if (EntryFailed != null)
 				{
-					EntryFailed(this, new CollectionEventArgs(elements));
+					EntryFailed(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1632,7 +1632,7 @@ namespace App.Core2
 			{
 				if (EntryCleared != null)
 				{
-					EntryCleared(this, new CollectionEventArgs(elements));
+					EntryCleared(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1640,7 +1640,7 @@ namespace App.Core2
 			{
 				if (EntryReset != null)
 				{
-					EntryReset(this, new CollectionEventArgs(elements));
+					EntryReset(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1648,7 +1648,7 @@ namespace App.Core2
 			{
 				if (EntryRenamed != null)
 				{
-					EntryRenamed(this, new CollectionEventArgs(elements));
+					EntryRenamed(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1656,7 +1656,7 @@ namespace App.Core2
 			{
 				if (EntryUpdating != null)
 				{
-					EntryUpdating(this, new ItemEventArgs2(element));
+					EntryUpdating(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1664,7 +1664,7 @@ namespace App.Core2
 			{
 				if (EntryUpdated != null)
 				{
-					EntryUpdated(this, new ItemEventArgs2(element));
+					EntryUpdated(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1672,7 +1672,7 @@ namespace App.Core2
 			{
 				if (EntryReplacing != null)
 				{
-					EntryReplacing(this, new ItemEventArgs2(element));
+					EntryReplacing(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1680,7 +1680,7 @@ namespace App.Core2
 			{
 				if (EntryReplaced != null)
 				{
-					EntryReplaced(this, new ItemEventArgs2(element));
+					EntryReplaced(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1688,7 +1688,7 @@ namespace App.Core2
 			{
 				if (EntriesUpdating != null)
 				{
-					EntriesUpdating(this, new CollectionEventArgs(elements));
+					EntriesUpdating(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1696,7 +1696,7 @@ namespace App.Core2
 			{
 				if (EntriesUpdated != null)
 				{
-					EntriesUpdated(this, new CollectionEventArgs(elements));
+					EntriesUpdated(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1704,7 +1704,7 @@ namespace App.Core2
 			{
 				if (EntriesReplacing != null)
 				{
-					EntriesReplacing(this, new CollectionEventArgs(elements));
+					EntriesReplacing(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1712,7 +1712,7 @@ namespace App.Core2
 			{
 				if (EntriesReplaced != null)
 				{
-					EntriesReplaced(this, new CollectionEventArgs(elements));
+					EntriesReplaced(this, new App.Events.CollectionEventArgs(elements));
 				}
 			}
 
@@ -1720,7 +1720,7 @@ namespace App.Core2
 			{
 				if (EntryRelinking != null)
 				{
-					EntryRelinking(this, new ItemEventArgs2(element));
+					EntryRelinking(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1728,7 +1728,7 @@ namespace App.Core2
 			{
 				if (EntryRelinked != null)
 				{
-					EntryRelinked(this, new ItemEventArgs2(element));
+					EntryRelinked(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1736,7 +1736,7 @@ namespace App.Core2
 			{
 				if (EntryDetaching != null)
 				{
-					EntryDetaching(this, new ItemEventArgs2(element));
+					EntryDetaching(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1744,7 +1744,7 @@ namespace App.Core2
 			{
 				if (EntryDetached != null)
 				{
-					EntryDetached(this, new ItemEventArgs2(element));
+					EntryDetached(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1752,7 +1752,7 @@ namespace App.Core2
 			{
 				if (EntryReattaching != null)
 				{
-					EntryReattaching(this, new ItemEventArgs2(element));
+					EntryReattaching(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1760,7 +1760,7 @@ namespace App.Core2
 			{
 				if (EntryReattached != null)
 				{
-					EntryReattached(this, new ItemEventArgs2(element));
+					EntryReattached(this, new App.Events.ItemEventArgs2(element));
 				}
 			}
 
@@ -1961,7 +1961,7 @@ namespace App.Core2
 			/// </summary>
 			public bool Matches(TreeItem item)
 			{
-				return item != null && references[item.GetKey()] == item;
+				return item != null && references[item.GetContext()] == item;
 			}
 
 			private event ItemAddedHandler Opened;
@@ -2167,7 +2167,7 @@ namespace App.Core2
 			{
 				if (EntryPinned != null)
 				{
-					EntryPinned(this, new TreeItemEventArgs(item));
+					EntryPinned(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2175,7 +2175,7 @@ namespace App.Core2
 			{
 				if (Opened != null)
 				{
-					Opened(this, new TreeItemEventArgs(item));
+					Opened(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2183,7 +2183,7 @@ namespace App.Core2
 			{
 				if (Closed != null)
 				{
-					Closed(this, new TreeItemEventArgs(item));
+					Closed(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2191,7 +2191,7 @@ namespace App.Core2
 			{
 				if (Saved != null)
 				{
-					Saved(this, new TreeItemEventArgs(item));
+					Saved(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2199,7 +2199,7 @@ namespace App.Core2
 			{
 				if (Loaded != null)
 				{
-					Loaded(this, new TreeItemEventArgs(item));
+					Loaded(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2239,7 +2239,7 @@ namespace App.Core2
 			{
 				if (EntryHandled != null)
 				{
-					EntryHandled(this, new TreeItemEventArgs(item));
+					EntryHandled(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2247,7 +2247,7 @@ namespace App.Core2
 			{
 				if (EntryChanged != null)
 				{
-					EntryChanged(this, new TreeItemEventArgs(item));
+					EntryChanged(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2255,7 +2255,7 @@ namespace App.Core2
 			{
 				if (EntryDeleted != null)
 				{
-					EntryDeleted(this, new TreeItemEventArgs(item));
+					EntryDeleted(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2263,7 +2263,7 @@ namespace App.Core2
 			{
 				if (EntryMoved != null)
 				{
-					EntryMoved(this, new TreeItemEventArgs(item));
+					EntryMoved(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2303,7 +2303,7 @@ namespace App.Core2
 			{
 				if (EntryTagged != null)
 				{
-					EntryTagged(this, new TreeItemEventArgs(item));
+					EntryTagged(this, new NavigationEventArgs(item));
 				}
 			}
 
@@ -2313,8 +2313,8 @@ namespace App.Core2
 			internal void AddEntry(TreeItem item)
 			{
 				OnOpened(item);
-				references.Add(item.GetKey(), item);
-				item.SetActive(true);
+				references.Add(item.GetContext(), item);
+				item.SetAttached(true);
 			}
 
 			internal void RaiseClosed(TreeItem item)
@@ -2329,8 +2329,8 @@ namespace App.Core2
 
 			internal void RemoveEntry(TreeItem item)
 			{
-				references.Remove(item.GetKey());
-				item.SetActive(false);
+				references.Remove(item.GetContext());
+				item.SetAttached(false);
 				OnLoaded(item);
 			}
 
@@ -2339,8 +2339,8 @@ namespace App.Core2
 				OnStarted(items);
 				foreach (TreeItem item in items)
 				{
-					references.Add(item.GetKey(), item);
-					item.SetActive(true);
+					references.Add(item.GetContext(), item);
+					item.SetAttached(true);
 				}
 			}
 
@@ -2358,8 +2358,8 @@ namespace App.Core2
 			{
 				foreach (TreeItem item in items)
 				{
-					references.Remove(item.GetKey());
-					item.SetActive(false);
+					references.Remove(item.GetContext());
+					item.SetAttached(false);
 				}
 				OnResumed(items);
 			}
@@ -2487,7 +2487,7 @@ namespace App.Core2
 				{
 					return null;
 				}
-				return key.Tags[tagKey] as TreeNode;
+				return key.Tags()[tagKey] as TreeNode;
 			}
 
 			public TreeNode GetItemByReference(IRecordNotifier reference)
@@ -2518,7 +2518,7 @@ namespace App.Core2
 			/// </summary>
 			public bool Contains2(TreeNode node)
 			{
-				return node != null && GetItemByKey(node.GetKey()) == node;
+				return node != null && GetItemByKey(node.GetContext()) == node;
 			}
 
 			private event StateHandler Activating;
@@ -2967,7 +2967,7 @@ namespace App.Core2
 			internal void AddItem(TreeNode node)
 			{
 				OnActivating(node);
-				node.GetKey().Tags.Add(tagKey, node);
+				node.GetContext().Tags().Add(tagKey, node);
 				count++;
 				version++;
 				node.SetActive(true);
@@ -2989,7 +2989,7 @@ namespace App.Core2
 			/// </summary>
 			internal void RemoveItem(TreeNode node)
 			{
-				node.GetKey().Tags.Remove(tagKey);
+				node.GetContext().Tags().Remove(tagKey);
 				count--;
 				version++;
 				node.SetActive(false);
@@ -3005,7 +3005,7 @@ namespace App.Core2
 				OnPrimary(nodes);
 				foreach (TreeNode node in nodes)
 				{
-					node.GetKey().Tags.Add(tagKey, node);
+					node.GetContext().Tags().Add(tagKey, node);
 					count++;
 					version++;
 					node.SetActive(true);
@@ -3026,7 +3026,7 @@ namespace App.Core2
 			{
 				foreach (TreeNode node in nodes)
 				{
-					node.GetKey().Tags.Remove(tagKey);
+					node.GetContext().Tags().Remove(tagKey);
 					count--;
 					version++;
 					node.SetActive(false);

@@ -94,7 +94,7 @@ class ChangeTracker
         this.previousNode = this.context.Overlay();
         // With no scope the next node is the current wrapped node itself, so the tracker compares
         // the overlay against the unwrapped state.
-        this.nextNode = this.scope is not null ? current.a().A(this.scope) : current;
+        this.nextNode = this.scope is not null ? current.CreateRenderer().GetItem(this.scope) : current;
         // Each flag is an exclusive or, so it is true only when exactly one side holds the state;
         // a null node counts as lacking every state.
         this.presenceChanged = (this.IsPresent(this.previousNode) ^ this.IsPresent(this.nextNode));
@@ -108,18 +108,18 @@ class ChangeTracker
 
     private bool IsPresent(TreeNode node) => node is not null;
 
-    private bool IsReady(TreeNode node) => node is not null && node.P();
+    private bool IsReady(TreeNode node) => node is not null && node.IsShown();
 
-    private bool IsDirty(TreeNode node) => node is not null && node.d();
+    private bool IsDirty(TreeNode node) => node is not null && node.IsEnabled();
 
-    private bool IsLocked(TreeNode node) => node is not null && node.E();
+    private bool IsLocked(TreeNode node) => node is not null && node.HasActivations();
 
-    private bool IsFlagged(TreeNode node) => node is not null && node.e();
+    private bool IsFlagged(TreeNode node) => node is not null && node.IsActive();
 
-    private bool IsPinned(TreeNode node) => node is not null && node.p();
+    private bool IsPinned(TreeNode node) => node is not null && node.IsLoaded();
 
     //falls back to the current wrapped node when there is none
-    private bool IsResolved(TreeNode node) => node is null ? this.context.Wrapped().Q() : node.Q();
+    private bool IsResolved(TreeNode node) => node is null ? this.context.Wrapped().IsIdle() : node.IsIdle();
 
     /// <summary>
     /// Intentionally does nothing; callers may still call it to end the tracking step.
@@ -137,7 +137,7 @@ class ChangeTracker
         {
             // The overlay is replaced before the follow-up call so that call sees the new node.
             this.context.SetOverlay(this.nextNode);
-            this.context.j();
+            this.context.RaiseAttached();
         }
     }
 
@@ -151,42 +151,42 @@ class ChangeTracker
         // node itself, without the two outer levels.
         if (this.resolvedChanged)
         {
-            this.context.N();
+            this.context.RaiseShown();
             // The outer level is notified before the inner one, for every state that has one.
-            this.context.B().B().q(current);
-            this.context.B().q(current);
+            this.context.Collection().SourceState().RaiseItemSetting(current);
+            this.context.Collection().RelayItemSwapping(current);
         }
         if (this.pinnedChanged)
         {
-            this.context.m();
-            this.context.B().B().Q(current);
-            this.context.B().Q(current);
+            this.context.RaiseHidden();
+            this.context.Collection().SourceState().RaiseItemCleared(current);
+            this.context.Collection().RelayItemFlushed(current);
         }
         if (this.flaggedChanged)
         {
-            this.context.M();
-            this.context.B().B().p(current);
-            this.context.B().p(current);
+            this.context.RaiseResized();
+            this.context.Collection().SourceState().RaiseItemClearing(current);
+            this.context.Collection().RelayItemFlushing(current);
         }
         if (this.lockedChanged)
         {
-            this.context.l();
-            this.context.B().B().P(current);
-            this.context.B().P(current);
+            this.context.RaiseMoved();
+            this.context.Collection().SourceState().RaiseItemFlushed(current);
+            this.context.Collection().RelayItemCleared(current);
         }
         if (this.dirtyChanged)
         {
-            this.context.L();
-            this.context.B().B().o(current);
-            this.context.B().o(current);
+            this.context.RaiseRenamed();
+            this.context.Collection().SourceState().RaiseItemFlushing(current);
+            this.context.Collection().RelayItemClearing(current);
         }
         if (this.readyChanged)
         {
-            this.context.k();
+            this.context.RaiseUpdated();
         }
         if (this.presenceChanged)
         {
-            this.context.K();
+            this.context.RaiseDetached();
         }
     }
 }

@@ -39,7 +39,7 @@ public partial class ItemRegistry
             {
                 if (this.key != (global::Core.VersionedName)null)
                 {
-                    return this.key.Matches(other.key);
+                    return this.key.Equals(other.key);
                 }
                 return other.key == (global::Core.VersionedName)null;
             }

@@ -72,10 +72,10 @@ namespace App.Core2 {
 				// Gaining a node counts as connected; losing one counts as disconnected.
 				isConnected = (previous == null ) && (next != null);
 				isDisconnected = (previous != null) && (next == null);
-				// Activation is tracked apart from connection: P() turning true counts as
+				// Activation is tracked apart from connection: IsShown turning true counts as
 				// activated, turning false or losing the node counts as deactivated.
-				isActivated = (previous == null || !previous.P()) && (next != null && next.P());
-				isDeactivated = (previous != null && previous.P()) && (next == null || !next.P());
+				isActivated = (previous == null || !previous.IsShown()) && (next != null && next.IsShown());
+				isDeactivated = (previous != null && previous.IsShown()) && (next == null || !next.IsShown());
 
 				if (isConnected) {
 					connected = AddTo(connected, next);
@@ -115,22 +115,22 @@ namespace App.Core2 {
 
 			if (connected != null) {
 				source.RelayItemsChanging(connected);
-				source.SourceState().aA(connected);
+				source.SourceState().RaiseItemsSetting(connected);
 			}
 
 			if (disconnected != null) {
 				source.RelayItemsMoving(disconnected);
-				source.SourceState().aB(disconnected);
+				source.SourceState().RaiseItemsReplacing(disconnected);
 			}
 
 			if (activated != null) {
 				source.RelayItemsSetting(activated);
-				source.SourceState().aC(activated);
+				source.SourceState().RaiseItemsChanging(activated);
 			}
 
 			if (deactivated != null) {
 				source.RelayItemsReplacing(deactivated);
-				source.SourceState().aD(deactivated);
+				source.SourceState().RaiseItemsMoving(deactivated);
 			}
 
 			foreach (ChangeTracker tracker in trackers) {
@@ -155,22 +155,22 @@ namespace App.Core2 {
 			}
 
 			if (deactivated != null) {
-				source.SourceState().ad(deactivated);
+				source.SourceState().RaiseItemsMoved(deactivated);
 				source.RelayItemsReplaced(deactivated);
 			}
 
 			if (activated != null) {
-				source.SourceState().ac(activated);
+				source.SourceState().RaiseItemsChanged(activated);
 				source.RelayItemsSet(activated);				
 			}
 
 			if (disconnected != null) {
-				source.SourceState().ab(disconnected);
+				source.SourceState().RaiseItemsReplaced(disconnected);
 				source.RelayItemsMoved(disconnected);
 			}
 
 			if (connected != null) {
-				source.SourceState().aa(connected);
+				source.SourceState().RaiseItemsSet(connected);
 				source.RelayItemsChanged(connected);
 			}
 		}

@@ -5,5 +5,5 @@ namespace App.Core2
     /// </summary>
     public delegate void ItemChangedHandler(object p0, NodeEventArgs p1);
 
-    public delegate void ItemAddedHandler(object p0, TreeItemEventArgs p1);
+    public delegate void ItemAddedHandler(object p0, NavigationEventArgs p1);
 }

@@ -38,11 +38,11 @@ namespace App.Core2 {
 		}
 
 		public IStorageProvider Owner() {
-			return wrapped.O();
+			return wrapped.GetContext();
 		}
 
 		public WrappedCollection Collection() {
-			return wrapped.N().B();
+			return wrapped.GetHost().GetRecord();
 		}
 
 		public TreeNode Overlay() {
@@ -60,35 +60,35 @@ namespace App.Core2 {
 			if (overlay == null) {
 				return false;
 			}
-			return overlay.P();
+			return overlay.IsShown();
 		}
 
 		public bool IsOverlayOpen() {
 			if (overlay == null) {
 				return false;
 			}
-			return overlay.d();
+			return overlay.IsEnabled();
 		}
 
 		public bool IsOverlayEnabled() {
 			if (overlay == null) {
 				return false;
 			}
-			return overlay.E();
+			return overlay.HasActivations();
 		}
 
 		public bool IsOverlayValid() {
 			if (overlay == default(TreeNode)) {
 				return false;
 			}
-			return overlay.e();
+			return overlay.IsActive();
 		}
 
 		public bool IsOverlayPending() {
 			if (overlay == default(TreeNode)) {
 				return false;
 			}
-			return overlay.p();
+			return overlay.IsLoaded();
 		}
 
 		/// <summary>
@@ -96,9 +96,9 @@ namespace App.Core2 {
 		/// </summary>
 		public bool IsEffective() {
 			if (overlay == null) {
-				return wrapped.Q();
+				return wrapped.IsIdle();
 			}
-			return overlay.Q();
+			return overlay.IsIdle();
 		}
 
 		/// <summary>
@@ -499,73 +499,73 @@ namespace App.Core2 {
 		/// </summary>
 		internal static void NotifyLinksInserted(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkInserted(link);
+				link.GetOwner().CreateStyle().RaiseLinkInserted(link);
 			}
 		}
 
 		internal static void NotifyLinksDeleted(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkDeleted(link);
+				link.GetOwner().CreateStyle().RaiseLinkDeleted(link);
 			}
 		}
 
 		internal static void NotifyLinksUpdating(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkUpdating(link);
+				link.GetOwner().CreateStyle().RaiseLinkUpdating(link);
 			}
 		}
 
 		internal static void NotifyLinksUpdated(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkUpdated(link);
+				link.GetOwner().CreateStyle().RaiseLinkUpdated(link);
 			}
 		}
 
 		internal static void NotifyLinksReplacing(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkReplacing(link);
+				link.GetOwner().CreateStyle().RaiseLinkReplacing(link);
 			}
 		}
 
 		internal static void NotifyLinksRelinking(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkRelinking(link);
+				link.GetOwner().CreateStyle().RaiseLinkRelinking(link);
 			}
 		}
 
 		internal static void NotifyLinksDetaching(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkDetaching(link);
+				link.GetOwner().CreateStyle().RaiseLinkDetaching(link);
 			}
 		}
 
 		internal static void NotifyLinksReattaching(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkReattaching(link);
+				link.GetOwner().CreateStyle().RaiseLinkReattaching(link);
 			}
 		}
 
 		internal static void NotifyLinksRemoving(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkRemoving(link);
+				link.GetOwner().CreateStyle().RaiseLinkRemoving(link);
 			}
 		}
 
 		internal static void NotifyLinksRemoved(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkRemoved(link);
+				link.GetOwner().CreateStyle().RaiseLinkRemoved(link);
 			}
 		}
 
 		internal static void NotifyLinksChanged(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkChanged(link);
+				link.GetOwner().CreateStyle().RaiseLinkChanged(link);
 			}
 		}
 
 		internal static void NotifyLinksMoved(ICollection links) {
 			foreach (TreeItem link in links) {
-				link.H().B().RaiseLinkMoved(link);
+				link.GetOwner().CreateStyle().RaiseLinkMoved(link);
 			}
 		}
 	}

@@ -26,10 +26,10 @@ namespace App.Core2 {
 		}
 
 		/// <summary>
-		/// Takes the item node from the value's B() rather than from the caller.
+		/// Takes the item node from the value's CreateStyle() rather than from the caller.
 		/// </summary>
 		public static NodeEventArgs CreateFromValue(TreeNode value) {
-			return new NodeEventArgs(value.B());
+			return new NodeEventArgs(value.CreateStyle());
 		}
 	}
 }

@@ -74,7 +74,7 @@ internal class PageItem
         TreeItem item = this.node.State();
         this.previousState = this.node.PendingState();
         // With no domain, the current state is the node's own state.
-        this.currentState = this.domain != null ? item.CreateRenderState().A(this.domain) : item;
+        this.currentState = this.domain != null ? item.CreateRenderState().GetEntry(this.domain) : item;
         // XOR makes each flag true only when the property differs. For example, null to shown sets
         // existence and active, and dirty only if IsUnreferenced differs.
         this.existenceChanged = this.HasState(this.previousState) ^ this.HasState(this.currentState);
@@ -130,9 +130,9 @@ internal class PageItem
         if (this.dirtyChanged)
         {
             this.node.RaiseSaved();
-            this.node.Tracker().B().B().g(item);
-            this.node.Tracker().B().g(item);
-            this.node.Tracker().g(item);
+            this.node.Tracker().Collection().SourceState().RaisePairClearing(item);
+            this.node.Tracker().Collection().RelayPairClearing(item);
+            this.node.Tracker().RaiseLinkMoved(item);
         }
         if (this.activeChanged)
         {

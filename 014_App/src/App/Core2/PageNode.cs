@@ -53,7 +53,7 @@ namespace App.Core2
 
         public ItemNode Tracker()
         {
-            return this.state.GetOwner().B();
+            return this.state.GetOwner().CreateStyle();
         }
 
         public TreeItem PendingState()

@@ -108,27 +108,27 @@ internal class PageSynchronizer
     {
         if (this.added != null)
         {
-            ItemNode.C((System.Collections.ICollection)this.added);
+            ItemNode.NotifyLinksUpdated((System.Collections.ICollection)this.added);
             this.store.RelayPairsChanging(this.added);
-            this.store.SourceState().aG(this.added);
+            this.store.SourceState().RaisePairsChanging(this.added);
         }
         if (this.removed != null)
         {
-            ItemNode.D((System.Collections.ICollection)this.removed);
+            ItemNode.NotifyLinksRelinking((System.Collections.ICollection)this.removed);
             this.store.RelayPairsMoving(this.removed);
-            this.store.SourceState().aH(this.removed);
+            this.store.SourceState().RaisePairsMoving(this.removed);
         }
         if (this.shown != null)
         {
-            ItemNode.E((System.Collections.ICollection)this.shown);
+            ItemNode.NotifyLinksReattaching((System.Collections.ICollection)this.shown);
             this.store.RelayPairsSetting(this.shown);
-            this.store.SourceState().aI(this.shown);
+            this.store.SourceState().RaisePairsSetting(this.shown);
         }
         if (this.hidden != null)
         {
-            ItemNode.F((System.Collections.ICollection)this.hidden);
+            ItemNode.NotifyLinksRemoved((System.Collections.ICollection)this.hidden);
             this.store.RelayPairsReplacing(this.hidden);
-            this.store.SourceState().aJ(this.hidden);
+            this.store.SourceState().RaisePairsReplacing(this.hidden);
         }
         // Items are touched only after every list notification has gone out.
         foreach (object item in this.items)
@@ -155,27 +155,27 @@ internal class PageSynchronizer
         }
         if (this.hidden != null)
         {
-            this.store.SourceState().aj(this.hidden);
+            this.store.SourceState().RaisePairsReplaced(this.hidden);
             this.store.RelayPairsReplaced(this.hidden);
-            ItemNode.f((System.Collections.ICollection)this.hidden);
+            ItemNode.NotifyLinksChanged((System.Collections.ICollection)this.hidden);
         }
         if (this.shown != null)
         {
-            this.store.SourceState().ai(this.shown);
+            this.store.SourceState().RaisePairsSet(this.shown);
             this.store.RelayPairsSet(this.shown);
-            ItemNode.e((System.Collections.ICollection)this.shown);
+            ItemNode.NotifyLinksRemoving((System.Collections.ICollection)this.shown);
         }
         if (this.removed != null)
         {
-            this.store.SourceState().ah(this.removed);
+            this.store.SourceState().RaisePairsMoved(this.removed);
             this.store.RelayPairsMoved(this.removed);
-            ItemNode.d((System.Collections.ICollection)this.removed);
+            ItemNode.NotifyLinksDetaching((System.Collections.ICollection)this.removed);
         }
         if (this.added != null)
         {
-            this.store.SourceState().ag(this.added);
+            this.store.SourceState().RaisePairsChanged(this.added);
             this.store.RelayPairsChanged(this.added);
-            ItemNode.c((System.Collections.ICollection)this.added);
+            ItemNode.NotifyLinksReplacing((System.Collections.ICollection)this.added);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace App.Core2 {
 	public class CommentFormatter {
 
 		public static string FormatComment(INodeObservable node) {
-			return FormatCommentText(node.M());
+			return FormatCommentText(node.GetComment());
 		}
 
 		/// <summary>
@@ -98,44 +98,44 @@ namespace App.Core2 {
 
 		public static string GetDescription(INodeObservable node) {
 
-			if (node.P() != null) {
-				return node.P().h();
+			if (node.GetGraph() != null) {
+				return node.GetGraph().ToString();
 			}
 
 			return null;
 		}
 
 		/// <summary>
-		/// Falls back to the bare type name when P() is null or its B() is true; otherwise the
+		/// Falls back to the bare type name when there is no graph or it is empty; otherwise the
 		/// label is "text (type)".
 		/// </summary>
 		public static string GetTypeLabel(INodeObservable node) {
 
-			if (node.P() == null) {
-				return FormatTypeName(node.m());
+			if (node.GetGraph() == null) {
+				return FormatTypeName(node.GetKindName());
 			}
 
-			if (node.P().B()) {
-				return FormatTypeName(node.m());
+			if (node.GetGraph().IsEmpty()) {
+				return FormatTypeName(node.GetKindName());
 			}
 
-			return node.P().ToString() + " (" + FormatTypeName(node.m()) + ")";
+			return node.GetGraph().ToString() + " (" + FormatTypeName(node.GetKindName()) + ")";
 		}
 
 		/// <summary>
-		/// Same rule as GetTypeLabel, but the prefix comes from a() instead of ToString().
+		/// Same rule as GetTypeLabel, but the prefix comes from ToGraphString() instead of ToString().
 		/// </summary>
 		public static string GetLabelWithType(INodeObservable node) {
 
-			if (node.P() == null) {
-				return FormatTypeName(node.m());
+			if (node.GetGraph() == null) {
+				return FormatTypeName(node.GetKindName());
 			}
 
-			if (node.P().B()) {
-				return FormatTypeName(node.m());
+			if (node.GetGraph().IsEmpty()) {
+				return FormatTypeName(node.GetKindName());
 			}
 
-			return node.P().a() + " (" + FormatTypeName(node.m()) + ")";
+			return node.GetGraph().ToGraphString() + " (" + FormatTypeName(node.GetKindName()) + ")";
 		}
 
 		private static string EscapeCommentText(string text) {

@@ -164,7 +164,7 @@ namespace App.Core2
 
 		protected virtual bool HasCurrentEntry()
 		{
-			return FindCurrentEntry() != null;
+			return GetCurrentEntry() != null;
 		}
 
 		/// <summary>
@@ -500,7 +500,7 @@ namespace App.Core2
 			}
 			if (currentEntry == null)
 			{
-				ShowDefaultEntry();
+				SwitchEntry(CreateEntry());
 			}
 		}
 

@@ -172,27 +172,27 @@ namespace App.Events
             if (rootChanged)
             {
                 source.RaiseReordered();
-                source.SourceState().NotifyRootChanged(element);
+                source.SourceState().RaiseRecordRetried(element);
             }
             if (primaryChanged)
             {
                 source.RaiseReordering();
-                source.SourceState().NotifyPrimaryChanged(element);
+                source.SourceState().RaiseRecordQueued(element);
             }
             if (lockedChanged)
             {
                 source.RaiseSorted();
-                source.SourceState().NotifyLockedChanged(element);
+                source.SourceState().RaiseRecordAssigned(element);
             }
             if (visibleChanged)
             {
                 source.RaiseSorting();
-                source.SourceState().NotifyVisibleChanged(element);
+                source.SourceState().RaiseRecordCommented(element);
             }
             if (enabledChanged)
             {
                 source.RaiseCleared();
-                source.SourceState().NotifyEnabledChanged(element);
+                source.SourceState().RaiseRecordNoted(element);
             }
             // The selectable and presence changes raise only a collection event, with no call on
             // the source state.

@@ -129,19 +129,19 @@ internal class DiffTracker
     /// </summary>
     private void Initialize()
     {
-        var source = this.adapter.Source;
-        this.effectiveSource = this.adapter.CurrentSelection is null ? source : this.adapter.CurrentSelection;
+        var source = this.adapter.Source();
+        this.effectiveSource = this.adapter.CurrentSelection() is null ? source : this.adapter.CurrentSelection();
         this.effectiveTarget = this.selection is null ? source : this.selection;
         // Each flag is captured once here; later changes to either side are not reflected until a
         // new tracker is created.
-        this.differsB = (this.effectiveSource.IsLoaded != this.effectiveTarget.IsLoaded);
-        this.differsC = (this.effectiveSource.IsEmpty != this.effectiveTarget.IsEmpty);
+        this.differsB = (this.effectiveSource.IsLoaded() != this.effectiveTarget.IsLoaded());
+        this.differsC = (this.effectiveSource.IsEmpty() != this.effectiveTarget.IsEmpty());
         this.differsD = (this.effectiveSource.IsLocked != this.effectiveTarget.IsLocked);
         this.differsE = (this.effectiveSource.IsSuspended != this.effectiveTarget.IsSuspended);
         this.differsF = (this.effectiveSource.IsReferenced != this.effectiveTarget.IsReferenced);
         // The synchronizer is built from the raw selection, not the effective target, so a null
         // selection is passed through as null.
-        this.synchronizer = ListSynchronizer.Create(this.adapter, this.selection);
+        this.synchronizer = ListSynchronizer.Create(this.adapter, (App.Contexts.StorageItem)this.selection);
     }
 
     public void Apply()
@@ -156,11 +156,11 @@ internal class DiffTracker
     public void Sync()
     {
         var current = this.selection;
-        var previous = this.adapter.CurrentSelection;
+        var previous = this.adapter.CurrentSelection();
         if (!ReferenceEquals(current, previous))
         {
             this.adapter.ChangeSelection(this.selection);
-            this.adapter.OnCurrentChanged();
+            this.adapter.NotifySelectionChanged();
         }
 
         this.synchronizer.Activate();
@@ -177,27 +177,27 @@ internal class DiffTracker
         // equal state raises none of these.
         if (this.differsF)
         {
-            this.adapter.OnReferencedStateChanged();
+            this.adapter.NotifyRefreshed();
         }
 
         if (this.differsE)
         {
-            this.adapter.OnSuspendedStateChanged();
+            this.adapter.NotifyStatusChanged();
         }
 
         if (this.differsD)
         {
-            this.adapter.OnLockedStateChanged();
+            this.adapter.NotifyComponentsChanged();
         }
 
         if (this.differsC)
         {
-            this.adapter.OnEmptyStateChanged();
+            this.adapter.NotifyFoldersChanged();
         }
 
         if (this.differsB)
         {
-            this.adapter.OnLoadedStateChanged();
+            this.adapter.NotifyItemsChanged();
         }
     }
 }

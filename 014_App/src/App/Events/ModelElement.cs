@@ -210,7 +210,7 @@ namespace App.Events
             // inactive elements change state without being tracked.
             if (isActive)
             {
-                context.TrackActivating(this);
+                context.NotifyElementRelinking(this);
             }
         }
 
@@ -222,7 +222,7 @@ namespace App.Events
             }
             if (isActive)
             {
-                context.TrackDeactivating(this);
+                context.NotifyReplicaStateChanged(this);
             }
         }
 
@@ -234,7 +234,7 @@ namespace App.Events
             }
             if (isActive)
             {
-                context.TrackLoading(this);
+                context.NotifyElementDetaching(this);
             }
         }
 
@@ -246,7 +246,7 @@ namespace App.Events
             }
             if (isActive)
             {
-                context.TrackUnloading(this);
+                context.NotifyElementDetached(this);
             }
         }
 
@@ -258,7 +258,7 @@ namespace App.Events
             }
             if (isActive)
             {
-                context.TrackExpiring(this);
+                context.NotifyElementReattaching(this);
             }
         }
 
@@ -276,67 +276,67 @@ namespace App.Events
 
         protected virtual void OnEntryAdding(TreeNode node)
         {
-            context.DetachEntry(node);
+            context.NotifyNodeRelinking(node);
             children.RaiseEntryRelinking(node);
         }
 
         protected virtual void OnEntryRemoving(TreeNode node)
         {
-            context.ReleaseEntry(node);
+            context.NotifyNodeRelinked(node);
             children.RaiseEntryRelinked(node);
         }
 
         protected virtual void OnEntryInserted(TreeNode node)
         {
-            context.TrackActivating(node);
+            context.NotifyNodeDetaching(node);
             children.RaiseEntryDetaching(node);
         }
 
         protected virtual void OnEntryDeleted(TreeNode node)
         {
-            context.TrackDeactivating(node);
+            context.NotifyNodeDetached(node);
             children.RaiseEntryDetached(node);
         }
 
         protected virtual void OnEntryUpdating(TreeNode node)
         {
-            context.TrackLoading(node);
+            context.NotifyNodeReattaching(node);
             children.RaiseEntryReattaching(node);
         }
 
         protected virtual void OnEntryUpdated(TreeNode node)
         {
-            context.TrackUnloading(node);
+            context.NotifyNodeReattached(node);
             children.RaiseEntryReattached(node);
         }
 
         protected virtual void OnEntryReplacing(TreeNode node)
         {
-            context.TrackExpiring(node);
+            context.NotifyNodeFlushing(node);
             children.RaiseEntryFlushing(node);
         }
 
         protected virtual void OnEntryRelinking(TreeNode node)
         {
             children.AddEntry(node);
-            context.TrackEntryRelinking(node);
+            context.NotifyNodeAdding(node);
         }
 
         protected virtual void OnEntryDetaching(TreeNode node)
         {
-            context.TrackEntryDetaching(node);
+            context.NotifyNodeAdded(node);
             children.RaiseEntryAdded(node);
         }
 
         protected virtual void OnEntryReattaching(TreeNode node)
         {
             children.RaiseEntryRemoving(node);
-            context.TrackEntryReattaching(node);
+            context.NotifyNodeRemoving(node);
         }
 
         protected virtual void OnEntryCommitting(TreeNode node)
         {
-            context.TrackEntryCommitting(node);
+            context.NotifyNodeRemoved(node);
             children.RemoveEntry(node);
         }
 
@@ -367,24 +367,24 @@ namespace App.Events
         protected virtual void OnEntryCommitted(TreeNode node)
         {
             children.RaiseEntryUpdating(node);
-            context.TrackEntryCommitted(node);
+            context.NotifyNodeUpdating(node);
         }
 
         protected virtual void OnEntryFlushing(TreeNode node)
         {
-            context.TrackEntryFlushing(node);
+            context.NotifyNodeUpdated(node);
             children.RaiseEntryUpdated(node);
         }
 
         protected virtual void OnEntryFlushed(TreeNode node)
         {
             children.RaiseEntryReplacing(node);
-            context.TrackEntryFlushed(node);
+            context.NotifyNodeReplacing(node);
         }
 
         protected virtual void OnEntryFinishing(TreeNode node)
         {
-            context.TrackEntryFinishing(node);
+            context.NotifyNodeReplaced(node);
             children.RaiseEntryReplaced(node);
         }
 
@@ -396,7 +396,7 @@ namespace App.Events
 
         protected virtual void OnEntriesUpdated(ICollection nodes)
         {
-            context.TrackEntriesUpdated(nodes);
+            context.NotifyNodesUpdated(nodes);
             children.RaiseEntriesUpdated(nodes);
         }
 
@@ -414,37 +414,37 @@ namespace App.Events
 
         protected virtual void OnLinkAdding(TreeItem item)
         {
-            context.TrackLinkAdding(item);
+            context.NotifyItemPinned(item);
             links.RaiseLinkFlushing(item);
         }
 
         protected virtual void OnLinkRemoving(TreeItem item)
         {
-            context.TrackLinkRemoving(item);
+            context.NotifyItemTagged(item);
             links.RaiseLinkRelinking(item);
         }
 
         protected virtual void OnLinkInserted(TreeItem item)
         {
             links.AddLink(item);
-            context.TrackLinkInserted(item);
+            context.NotifyItemAdding(item);
         }
 
         protected virtual void OnLinkDeleted(TreeItem item)
         {
-            context.TrackLinkDeleted(item);
+            context.NotifyItemAdded(item);
             links.RaiseLinkAdded(item);
         }
 
         protected virtual void OnLinkUpdating(TreeItem item)
         {
             links.RaiseLinkRemoving(item);
-            context.RemoveEntry(item);
+            context.NotifyItemRemoving(item);
         }
 
         protected virtual void OnLinkUpdated(TreeItem item)
         {
-            context.DetachEntry(item);
+            context.NotifyItemRemoved(item);
             links.RemoveLink(item);
         }
 
@@ -456,67 +456,67 @@ namespace App.Events
 
         protected virtual void OnLinkEntriesRemoving(ICollection items)
         {
-            context.TrackLinkEntriesRemoving(items);
+            context.NotifyItemsAdded(items);
             links.RaiseLinksAdded(items);
         }
 
         protected virtual void OnLinkEntriesInserted(ICollection items)
         {
             links.RaiseLinksRemoving(items);
-            context.TrackLinkEntriesInserted(items);
+            context.NotifyItemsRemoving(items);
         }
 
         protected virtual void OnLinkEntriesDeleted(ICollection items)
         {
-            context.TrackLinkEntriesDeleted(items);
+            context.NotifyItemsRemoved(items);
             links.RemoveLinks(items);
         }
 
         protected virtual void OnLinkReplacing(TreeItem item)
         {
             links.RaiseLinkUpdating(item);
-            context.ReleaseEntry(item);
+            context.NotifyItemHandled(item);
         }
 
         protected virtual void OnLinkRelinking(TreeItem item)
         {
-            context.TrackActivating(item);
+            context.NotifyItemChanged(item);
             links.RaiseLinkUpdated(item);
         }
 
         protected virtual void OnLinkDetaching(TreeItem item)
         {
             links.RaiseLinkReplacing(item);
-            context.TrackDeactivating(item);
+            context.NotifyItemDeleted(item);
         }
 
         protected virtual void OnLinkReattaching(TreeItem item)
         {
-            context.TrackLoading(item);
+            context.NotifyItemMoved(item);
             links.RaiseLinkReplaced(item);
         }
 
         protected virtual void OnLinkEntriesUpdating(ICollection items)
         {
             links.RaiseLinksUpdating(items);
-            context.TrackLinkEntriesUpdating(items);
+            context.NotifyItemsRenamed(items);
         }
 
         protected virtual void OnLinkEntriesUpdated(ICollection items)
         {
-            context.TrackLinkEntriesUpdated(items);
+            context.NotifyItemsCopied(items);
             links.RaiseLinksUpdated(items);
         }
 
         protected virtual void OnLinkEntriesReplacing(ICollection items)
         {
             links.RaiseLinksReplacing(items);
-            context.TrackLinkEntriesReplacing(items);
+            context.NotifyItemsLocked(items);
         }
 
         protected virtual void OnLinkEntriesRelinking(ICollection items)
         {
-            context.TrackLinkEntriesRelinking(items);
+            context.NotifyItemsUnlocked(items);
             links.RaiseLinksReplaced(items);
         }
 
@@ -674,7 +674,7 @@ namespace App.Events
             {
                 return new SlotPair(null, this.CreateEntry(provider));
             }
-            return new SlotPair(context.CreateEntryForKey(provider as INodeSource), null);
+            return new SlotPair(context.FindItemInternal(provider as INodeSource), null);
         }
 
         /// <summary>
@@ -795,7 +795,7 @@ namespace App.Events
                     {
                         shared = new ArrayList(providers.Count);
                     }
-                    shared.Add(context.CreateEntryForKey(provider as INodeSource));
+                    shared.Add(context.FindItemInternal(provider as INodeSource));
                 }
                 else
                 {
@@ -861,7 +861,7 @@ namespace App.Events
                     }
                     if (element == null)
                     {
-                        element = context.CreateEntryForKey(provider as INodeSource);
+                        element = context.FindItemInternal(provider as INodeSource);
                         element.SetVisible(true);
                         if (createdShared == null)
                         {
@@ -908,7 +908,7 @@ namespace App.Events
             }
             if (createdShared != null)
             {
-                context.InsertEntries(createdShared);
+                context.RemoveEntriesInternal(createdShared);
             }
             return new CollectionPair(shared, local);
         }
@@ -921,9 +921,9 @@ namespace App.Events
         protected void InsertEntryCore(TreeNode node)
         {
             this.OnEntryRelinking(node);
-            node.Hold();
-            node.SetSelected(true);
-            node.InvokeRollback();
+            node.NotifyAttaching();
+            node.SetActive(true);
+            node.NotifyActivated();
             this.OnEntryDetaching(node);
         }
 
@@ -937,15 +937,15 @@ namespace App.Events
             this.OnEntriesAdding(nodes);
             foreach (object node in nodes)
             {
-                ((TreeNode)node).Hold();
+                ((TreeNode)node).NotifyAttaching();
             }
             foreach (object node in nodes)
             {
-                ((TreeNode)node).SetSelected(true);
+                ((TreeNode)node).SetActive(true);
             }
             foreach (object node in nodes)
             {
-                ((TreeNode)node).InvokeRollback();
+                ((TreeNode)node).NotifyActivated();
             }
             this.OnEntriesRemoving(nodes);
         }
@@ -958,9 +958,9 @@ namespace App.Events
         protected void DetachEntryCore(TreeNode node)
         {
             this.OnEntryReattaching(node);
-            node.Release();
-            node.SetSelected(false);
-            node.InvokeFinish();
+            node.NotifyDetaching();
+            node.SetActive(false);
+            node.NotifyActivatedReset();
             this.OnEntryCommitting(node);
         }
 
@@ -973,15 +973,15 @@ namespace App.Events
             this.OnEntriesInserted(nodes);
             foreach (object node in nodes)
             {
-                ((TreeNode)node).Release();
+                ((TreeNode)node).NotifyDetaching();
             }
             foreach (object node in nodes)
             {
-                ((TreeNode)node).SetSelected(false);
+                ((TreeNode)node).SetActive(false);
             }
             foreach (object node in nodes)
             {
-                ((TreeNode)node).InvokeFinish();
+                ((TreeNode)node).NotifyActivatedReset();
             }
             this.OnEntriesDeleted(nodes);
         }
@@ -993,7 +993,7 @@ namespace App.Events
         protected void DeactivateEntryCore(TreeNode node)
         {
             node.SetVisible(false);
-            if (!node.IsUnheld())
+            if (!node.HasActivations())
             {
                 this.DetachEntryCore(node);
             }
@@ -1009,7 +1009,7 @@ namespace App.Events
             foreach (TreeNode node in nodes)
             {
                 node.SetVisible(false);
-                if (!node.IsUnheld())
+                if (!node.HasActivations())
                 {
                     if (held == null)
                     {
@@ -1168,7 +1168,7 @@ namespace App.Events
                 {
                     return null;
                 }
-                return provider.Tags[tagKey] as TreeNode;
+                return provider.Tags()[tagKey] as TreeNode;
             }
 
             public TreeNode GetItemByReference(IRecordNotifier reference)
@@ -1200,7 +1200,7 @@ namespace App.Events
             /// </summary>
             public bool Contains2(TreeNode node)
             {
-                return node != null && (object)node == (object)this.GetItemByKey(node.GetProvider());
+                return node != null && (object)node == (object)this.GetItemByKey(node.GetContext());
             }
 
             public void AddActivatingHandler(StateHandler value) { Subscribe(ref activatingHandler, value); }
@@ -1254,7 +1254,7 @@ namespace App.Events
             {
                 if (activatingHandler != null)
                 {
-                    activatingHandler(this, new ItemEventArgs(node));
+                    activatingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1262,7 +1262,7 @@ namespace App.Events
             {
                 if (activatedHandler != null)
                 {
-                    activatedHandler(this, new ItemEventArgs(node));
+                    activatedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1270,7 +1270,7 @@ namespace App.Events
             {
                 if (deactivatingHandler != null)
                 {
-                    deactivatingHandler(this, new ItemEventArgs(node));
+                    deactivatingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1278,7 +1278,7 @@ namespace App.Events
             {
                 if (deactivatedHandler != null)
                 {
-                    deactivatedHandler(this, new ItemEventArgs(node));
+                    deactivatedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1318,7 +1318,7 @@ namespace App.Events
             {
                 if (entryUpdatingHandler != null)
                 {
-                    entryUpdatingHandler(this, new ItemEventArgs(node));
+                    entryUpdatingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1326,7 +1326,7 @@ namespace App.Events
             {
                 if (entryUpdatedHandler != null)
                 {
-                    entryUpdatedHandler(this, new ItemEventArgs(node));
+                    entryUpdatedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1334,7 +1334,7 @@ namespace App.Events
             {
                 if (entryReplacingHandler != null)
                 {
-                    entryReplacingHandler(this, new ItemEventArgs(node));
+                    entryReplacingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1342,7 +1342,7 @@ namespace App.Events
             {
                 if (entryReplacedHandler != null)
                 {
-                    entryReplacedHandler(this, new ItemEventArgs(node));
+                    entryReplacedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1382,7 +1382,7 @@ namespace App.Events
             {
                 if (entryRelinkingHandler != null)
                 {
-                    entryRelinkingHandler(this, new ItemEventArgs(node));
+                    entryRelinkingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1390,7 +1390,7 @@ namespace App.Events
             {
                 if (entryRelinkedHandler != null)
                 {
-                    entryRelinkedHandler(this, new ItemEventArgs(node));
+                    entryRelinkedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1398,7 +1398,7 @@ namespace App.Events
             {
                 if (entryDetachingHandler != null)
                 {
-                    entryDetachingHandler(this, new ItemEventArgs(node));
+                    entryDetachingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1406,7 +1406,7 @@ namespace App.Events
             {
                 if (entryDetachedHandler != null)
                 {
-                    entryDetachedHandler(this, new ItemEventArgs(node));
+                    entryDetachedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1414,7 +1414,7 @@ namespace App.Events
             {
                 if (entryReattachingHandler != null)
                 {
-                    entryReattachingHandler(this, new ItemEventArgs(node));
+                    entryReattachingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1422,7 +1422,7 @@ namespace App.Events
             {
                 if (entryReattachedHandler != null)
                 {
-                    entryReattachedHandler(this, new ItemEventArgs(node));
+                    entryReattachedHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1430,7 +1430,7 @@ namespace App.Events
             {
                 if (entryFlushingHandler != null)
                 {
-                    entryFlushingHandler(this, new ItemEventArgs(node));
+                    entryFlushingHandler(this, new App.Core2.ItemEventArgs(node));
                 }
             }
 
@@ -1441,7 +1441,7 @@ namespace App.Events
             internal void AddEntry(TreeNode node)
             {
                 this.OnEntryAdding(node);
-                node.GetProvider().Tags.Add(tagKey, node);
+                node.GetContext().Tags().Add(tagKey, node);
                 count++;
                 version++;
             }
@@ -1455,7 +1455,7 @@ namespace App.Events
             /// </summary>
             internal void RemoveEntry(TreeNode node)
             {
-                node.GetProvider().Tags.Remove(tagKey);
+                node.GetContext().Tags().Remove(tagKey);
                 count--;
                 version++;
                 this.OnEntryRemoved(node);
@@ -1470,7 +1470,7 @@ namespace App.Events
                 this.OnEntriesAdding(nodes);
                 foreach (TreeNode node in nodes)
                 {
-                    node.GetProvider().Tags.Add(tagKey, node);
+                    node.GetContext().Tags().Add(tagKey, node);
                     count++;
                     version++;
                 }
@@ -1483,7 +1483,7 @@ namespace App.Events
             {
                 foreach (object node in nodes)
                 {
-                    ((TreeNode)node).GetProvider().Tags.Remove(tagKey);
+                    ((TreeNode)node).GetContext().Tags().Remove(tagKey);
                     count--;
                     version++;
                 }
@@ -1652,7 +1652,7 @@ namespace App.Events
             {
                 // Reference comparison: the item must be the exact instance stored under its
                 // provider.
-                return item != null && items[item.GetProvider()] == (object)item;
+                return item != null && items[item.GetContext()] == (object)item;
             }
 
             public void AttachOnOpen(ItemAddedHandler value) { Subscribe(ref openHandler, value); }
@@ -1696,7 +1696,7 @@ namespace App.Events
             {
                 if (entryPinnedHandler != null)
                 {
-                    entryPinnedHandler(this, new TreeItemEventArgs(item));
+                    entryPinnedHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1704,7 +1704,7 @@ namespace App.Events
             {
                 if (openHandler != null)
                 {
-                    openHandler(this, new TreeItemEventArgs(item));
+                    openHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1712,7 +1712,7 @@ namespace App.Events
             {
                 if (closeHandler != null)
                 {
-                    closeHandler(this, new TreeItemEventArgs(item));
+                    closeHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1720,7 +1720,7 @@ namespace App.Events
             {
                 if (saveHandler != null)
                 {
-                    saveHandler(this, new TreeItemEventArgs(item));
+                    saveHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1728,7 +1728,7 @@ namespace App.Events
             {
                 if (loadHandler != null)
                 {
-                    loadHandler(this, new TreeItemEventArgs(item));
+                    loadHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1768,7 +1768,7 @@ namespace App.Events
             {
                 if (entryHandler != null)
                 {
-                    entryHandler(this, new TreeItemEventArgs(item));
+                    entryHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1776,7 +1776,7 @@ namespace App.Events
             {
                 if (entryChangedHandler != null)
                 {
-                    entryChangedHandler(this, new TreeItemEventArgs(item));
+                    entryChangedHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1784,7 +1784,7 @@ namespace App.Events
             {
                 if (entryDeletedHandler != null)
                 {
-                    entryDeletedHandler(this, new TreeItemEventArgs(item));
+                    entryDeletedHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1792,7 +1792,7 @@ namespace App.Events
             {
                 if (entryMovedHandler != null)
                 {
-                    entryMovedHandler(this, new TreeItemEventArgs(item));
+                    entryMovedHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1832,7 +1832,7 @@ namespace App.Events
             {
                 if (entryTaggedHandler != null)
                 {
-                    entryTaggedHandler(this, new TreeItemEventArgs(item));
+                    entryTaggedHandler(this, new NavigationEventArgs(item));
                 }
             }
 
@@ -1841,7 +1841,7 @@ namespace App.Events
                 this.OnLinkAdding(item);
                 // Hashtable.Add throws ArgumentException if the provider already has a link.
                 // Listeners have already been notified by that point.
-                items.Add(item.GetProvider(), item);
+                items.Add(item.GetContext(), item);
             }
 
             internal void RaiseLinkAdded(TreeItem item) { this.OnLinkAdded(item); }
@@ -1851,7 +1851,7 @@ namespace App.Events
             {
                 // Removing a provider that is absent is a no-op in Hashtable, but OnLinkRemoved is
                 // still raised.
-                items.Remove(item.GetProvider());
+                items.Remove(item.GetContext());
                 this.OnLinkRemoved(item);
             }
 
@@ -1862,7 +1862,7 @@ namespace App.Events
                 this.OnLinksAdding(links);
                 foreach (TreeItem item in links)
                 {
-                    items.Add(item.GetProvider(), item);
+                    items.Add(item.GetContext(), item);
                 }
             }
 
@@ -1873,7 +1873,7 @@ namespace App.Events
             {
                 foreach (TreeItem item in links)
                 {
-                    items.Remove(item.GetProvider());
+                    items.Remove(item.GetContext());
                 }
                 this.OnLinksRemoved(links);
             }

@@ -33,7 +33,7 @@ public class NodeCollectionView : System.Collections.ICollection
         {
             // Starting at index, one slot is written per item, so the array needs Count free slots
             // from there or SetValue throws.
-            array.SetValue(node.B(), index++);
+            array.SetValue(node.CreateStyle(), index++);
         }
     }
 
@@ -58,6 +58,6 @@ public class NodeCollectionView : System.Collections.ICollection
         public bool MoveNext() => this.inner.MoveNext();
 
         //Gets a value wrapped by the iterator
-        public object Current => ((App.Core2.TreeNode)this.inner.Current).B();
+        public object Current => ((App.Core2.TreeNode)this.inner.Current).CreateStyle();
     }
 }

@@ -170,7 +170,7 @@ public class WrappedCollection
     /// rather than one captured at construction.
     /// </summary>
     public ModelAdapter SourceState() {
-        return source.GetContext().GetAdapter();
+        return source.GetContext().Root();
     }
 
     /// <summary>

@@ -196,12 +196,12 @@ namespace RenreNex.Names.Parameters
 
 				// names are not the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner < ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() < ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
 
 				// Because both lists are sorted, the smaller current name is missing from the
 				// other list. Only that entry is reported, and its cursor is not advanced.
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner > ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() > ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// names are the same, but have different types
@@ -273,10 +273,10 @@ namespace RenreNex.Names.Parameters
 
 				// names are not the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner < ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() < ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner > ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() > ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// names are the same, but have different types
@@ -296,7 +296,7 @@ namespace RenreNex.Names.Parameters
 		{
 			// Only parameters that implement IIndexSource and report IsActive are left out of the
 			// comparison.
-			return parameter() is IIndexSource && ((IIndexSource)parameter).IsActive;
+			return parameter is IIndexSource && ((IIndexSource)parameter).IsActive();
 		}
 
 		// Returns a string message.
