@@ -1,6 +1,7 @@
 using System;
 using CodeDomAdapters;
 using Core;
+using Region = Core.ScopeKeyword;
 
 namespace Core2
 {
@@ -94,6 +95,8 @@ namespace Core2
 		{
 			return TypeMask.IsNested(options);
 		}
+
+		public bool IsDiscrete() => IsOption5();
 
 		public bool IsOption6()
 		{

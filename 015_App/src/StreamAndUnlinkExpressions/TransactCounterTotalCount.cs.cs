@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterTotalCount : Translation.ComputationBase
 	{
+		private global::C.Operand totalEntity;
+		private global::a.EvalContext totalUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
@@ -130,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class TotalCountBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public TotalCountBuilder (TransactCounterTotalCount ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

@@ -88,6 +88,7 @@ namespace App.Facility {
 			return string.Concat(new string[]{"IntTimingStats.add(", stats?.ToString(), ", ", item?.ToString(), ")"});
 		}
 		protected partial class IntTimingStatsAddBinding : IRangeNode, ICodeGenerator {
+			private global::CacheMetricExpressions.IRangeNode statsCode;
 			private global::CacheMetricExpressions.IRoundOperator timeCode;
 			private global::CacheMetricExpressions.IRoundOperator itemCode;
 			public IntTimingStatsAddBinding(ChoiceExpression owner, SimulationCodeTypes types) {
@@ -100,7 +101,7 @@ namespace App.Facility {
 				itemCode = (IRoundOperator)(object)owner.item.CreateIndexedExpression(types, indices);
 				this.timeCode = (IRoundOperator)(object)owner.time.CreateIndexedExpression(types, indices);
 			}
-			public virtual System.CodeDom.CodeExpression ToCodeExpression(SimulationCodeTypes types) {
+			public virtual System.CodeDom.CodeExpression GetPointerExpression(SimulationCodeTypes types) {
 				// Arguments are passed in the order stats, item, time.
 				return SumAddGenerator.CreateAddThreeCall(types, this.statsCode, itemCode, this.timeCode);
 			}

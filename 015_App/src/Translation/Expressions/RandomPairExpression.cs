@@ -2,6 +2,8 @@ namespace Translation.Expressions
 {
 	public partial class RandomPairExpression : Blocks2.SingleSpaceExpression
 	{
+		private global::C.Operand csg;
+		private global::C.Operand csf;
 		/// <summary>
 		/// Only the resolve methods call this, and they pass operands already resolved against the
 		/// given context.
@@ -125,6 +127,8 @@ namespace Translation.Expressions
 		
 		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private global::C.Operand a;
+			private global::C.Operand csh;
 			private System.CodeDom.CodeExpression[] csi;
 			private global::Translation.Expressions.RandomPairExpression A;
 			/// <summary>
