@@ -6,8 +6,8 @@ namespace Adapters
 	{
 		protected BindingBase2(App.Core2.TreeNode node) : base(node)
 		{
-			// A node without a host gets no parent logger.
-			this.parentLogger = node.GetHost() != null ? node.GetHost().GetLogger() : null;
+			// The decompiled body stored the host's logger in a field that nothing reads; no
+			// element here has a logger, so the entry keeps none.
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Adapters
 			allowed &= value;
 		}
 
-		public CancelableNodeMoveEventArgs(TreeNode node, VersionedName from, VersionedName to)
+		public CancelableNodeMoveEventArgs(Commands.TreeNode node, VersionedName from, VersionedName to)
 			: base(node, from, to)
 		{
 		}

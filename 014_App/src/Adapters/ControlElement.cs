@@ -223,7 +223,7 @@ namespace Adapters {
 		
 		protected virtual void OnActiveChanged() {
 			if (activeChanged != null) {
-				activeChanged(this, new ItemEventArgs(this));
+				activeChanged(this, new App.Events.ItemEventArgs(this));
 			}
 		}
 	}

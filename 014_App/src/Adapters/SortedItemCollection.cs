@@ -198,8 +198,8 @@ namespace Adapters
 				// Only the two ends of the subrange are read; when they share a priority the whole
 				// subrange is taken to be one priority run, which is valid only while the list
 				// stays sorted by priority first.
-				int startPriority = ((IRangeSource)items[start]).Priority();
-				int endPriority = ((IRangeSource)items[end]).Priority();
+				int startPriority = ((IRangeSource)items[start]).GetLength();
+				int endPriority = ((IRangeSource)items[end]).GetLength();
 				
 				// Inside a single priority run the items are ordered by key alone, so a binary
 				// search on the key can finish the lookup.
@@ -237,7 +237,7 @@ namespace Adapters
 		{			
 			if (item == null)
 				return -1;
-			return LocateItem(item.Priority(), ((IRecordNotifier)item).Owner(), item);
+			return LocateItem(item.GetLength(), ((IRecordNotifier)item).Owner(), item);
 		}
 
 		/// <summary>
@@ -377,7 +377,7 @@ namespace Adapters
 		{
 			// Priority decides the order first and the key only breaks ties, which gives ascending
 			// priority and then ascending name.
-			int order = (priority.CompareTo(item.Priority()));			
+			int order = (priority.CompareTo(item.GetLength()));			
 			
 			if (order == 0)
 				order = VersionedName.Compare(key, ((IRecordNotifier)item).Owner());
@@ -643,10 +643,10 @@ namespace Adapters
 		/// <param name="e">An event arguments.</param>
 		protected void HandleIndexChange(object sender, IndexRangeEventArgs e)
 		{
-			IRangeSource item = (IRangeSource)((ItemEventArgs)e).Item();
-			// The old priority comes from Item() and the new one from EndIndex(). The key is
+			IRangeSource item = (IRangeSource)((ItemEventArgs)e).Item;
+			// The old priority comes from Item and the new one from EndIndex. The key is
 			// passed as both the old and new name because it has not changed.
-			int oldPriority = e.Item();
+			int oldPriority = e.Item;
 			int newPriority = e.EndIndex;
 
 			UpdatePosition(item, oldPriority, newPriority, ((IRecordNotifier)item).Owner(), ((IRecordNotifier)item).Owner());
@@ -659,12 +659,12 @@ namespace Adapters
 		/// <param name="e">An event arguments.</param>
 		protected void HandleKeyChange(object sender, KeyChangedEventArgs e)
 		{
-			IRangeSource item = (IRangeSource)((ItemEventArgs)e).Item();
+			IRangeSource item = (IRangeSource)((ItemEventArgs)e).Item;
 			// A name change leaves the priority the same, so old and new priority are equal and
 			// OnItemMoved is raised rather than OnRangeMoved.
-			int oldPriority = item.Priority();
-			int newPriority = item.Priority();
-			VersionedName oldKey = e.Item();
+			int oldPriority = item.GetLength();
+			int newPriority = item.GetLength();
+			VersionedName oldKey = e.Item;
 			VersionedName newKey = e.NewKey;
 
 			UpdatePosition(item, oldPriority, newPriority, oldKey, newKey);

@@ -1,7 +1,8 @@
 namespace Commands
 {
     /// <summary>
-    /// Receives resize arguments.
+    /// Receives a column change (the column before and after), as the column scroll events raise
+    /// it.
     /// </summary>
-    public delegate void ResizeHandler(object p0, ResizeArgs p1);
+    public delegate void ResizeHandler(object p0, ColumnChangedArgs p1);
 }

@@ -1,7 +1,7 @@
 namespace Commands
 {
     /// <summary>
-    /// Receives search arguments.
+    /// Receives a row change (the row before and after), as the row validation events raise it.
     /// </summary>
-    public delegate void SearchHandler(object p0, SearchArgs p1);
+    public delegate void SearchHandler(object p0, RowChangedArgs p1);
 }

@@ -704,12 +704,12 @@ namespace Commands
 				if (list is INodeCollection)
 				{
 					INodeCollection collection = (INodeCollection)list;
-					collection.AddAttached(new ItemChangedHandler(OnEntryRenaming));
-					collection.AddDetached(new ItemChangedHandler(OnEntryRenamed));
+					collection.AddAttached(new ItemChangedHandler(OnItemInserted));
+					collection.AddDetached(new ItemChangedHandler(OnItemRemovedAt));
 					collection.AddMoved(new MetaHandler(OnItemMoved));
 					collection.AddValidating(new NestedChangedHandler(OnEntryValidating));
-					collection.AddInserted(new StorageEventHandler(OnItemInserted));
-					collection.AddRemoved(new StorageEventHandler(OnItemRemovedAt));
+					collection.AddInserted(new StorageEventHandler(OnEntryRenaming));
+					collection.AddRemoved(new StorageEventHandler(OnEntryRenamed));
 				}
 				else if (list is IStorageListener)
 				{
@@ -740,12 +740,12 @@ namespace Commands
 				if (list is INodeCollection)
 				{
 					INodeCollection collection = (INodeCollection)list;
-					collection.RemoveAttached(new ItemChangedHandler(OnEntryRenaming));
-					collection.RemoveDetached(new ItemChangedHandler(OnEntryRenamed));
+					collection.RemoveAttached(new ItemChangedHandler(OnItemInserted));
+					collection.RemoveDetached(new ItemChangedHandler(OnItemRemovedAt));
 					collection.RemoveMoved(new MetaHandler(OnItemMoved));
 					collection.RemoveValidating(new NestedChangedHandler(OnEntryValidating));
-					collection.RemoveInserted(new StorageEventHandler(OnItemInserted));
-					collection.RemoveRemoved(new StorageEventHandler(OnItemRemovedAt));
+					collection.RemoveInserted(new StorageEventHandler(OnEntryRenaming));
+					collection.RemoveRemoved(new StorageEventHandler(OnEntryRenamed));
 				}
 				else if (list is IStorageListener)
 				{
@@ -811,7 +811,8 @@ namespace Commands
 
 		private void OnEntryValidating(object sender, ToggleItem e)
 		{
-			e.Enabled(e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((PairedLayout)e).Node(), e.GetSecond()));
+			// A rename another handler has already refused is not asked about again.
+			e.Node = e.Node && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((PairedLayout)e).Node(), e.GetSecond());
 		}
 
 		private void OnEntryRenaming(object sender, PairedLayout e)
@@ -826,7 +827,7 @@ namespace Commands
 
 		private void OnChildValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled = e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
+			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
 		}
 
 		private void OnChildRenaming(object sender, NameChangedArgs e)
@@ -841,7 +842,7 @@ namespace Commands
 
 		private void OnOwnerValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled = e.Node() && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
+			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
 		}
 
 		private void OnOwnerRenaming(object sender, NameChangedArgs e)

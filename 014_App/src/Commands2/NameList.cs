@@ -157,7 +157,7 @@ namespace Commands2
 
             public override string ToString()
             {
-                return "Add new name " + ((NodeEventArgs)item).Node + " at index " + item.Node;
+                return "Add new name " + ((NodeEventArgs)item).Node() + " at index " + item.Node();
             }
         }
 
@@ -204,7 +204,7 @@ namespace Commands2
 
             public override string ToString()
             {
-                return "Remove name " + ((NodeEventArgs)item).Node + " at index " + item.Node;
+                return "Remove name " + ((NodeEventArgs)item).Node() + " at index " + item.Node();
             }
         }
 
@@ -252,7 +252,7 @@ namespace Commands2
 
             public override string ToString()
             {
-                return "Move name " + ((NodeEventArgs)item).Node + " from index " + item.Node + " to " + item.GetEnd();
+                return "Move name " + ((NodeEventArgs)item).Node() + " from index " + item.Node() + " to " + item.GetEnd();
             }
         }
     }

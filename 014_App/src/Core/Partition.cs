@@ -2713,7 +2713,7 @@ namespace Core
 			{
 				// The owner identity check limits activation to direct children of this container.
 				// A node reached through another owner is never counted as inactive here.
-				return entry != null && !entry.IsActive && (object) entry.Node.Owner == (object) container;
+				return entry != null && !entry.IsActive && (object) entry.Node.Owner() == (object) container;
 			}
 
 			private bool IsActiveChild(PartitionEntry entry)

@@ -355,7 +355,7 @@ namespace Core {
         public static void SetEntry(PropertyChain chain, TypedNode entry) {
             // An entry is accepted only for the same root instance; an entry captured from another
             // chain is rejected.
-            if ((object)chain.Root == (object)entry.Node) {
+            if ((object)chain.Root == (object)entry.Node()) {
                 chain.Items = entry.Descriptor();
             } else {
                 throw new System.ArgumentException("Incorrect entry name");
@@ -471,7 +471,7 @@ namespace Core {
             }
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
                 // Only a real move to another owner rebuilds the chain, starting one link back.
-                if (((object)((IStorageProvider)this.source).Owner != (object)this.owner)) {
+                if (((object)((IStorageProvider)this.source).Owner() != (object)this.owner)) {
                     this.chain.links[(this.linkIndex - 1)].Refresh();
                 }
             }
@@ -622,7 +622,7 @@ namespace Core {
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
                 // The stored owner is updated before the refresh, so a repeated event for the same
                 // move does nothing.
-                if (((object)this.target.Owner != (object)this.targetOwner)) {
+                if (((object)this.target.Owner() != (object)this.targetOwner)) {
                     this.targetOwner = this.target.Owner();
                     this.chain.links[(this.linkIndex - 1)].Refresh();
                 }
@@ -681,20 +681,20 @@ namespace Core {
             private void Resolve() {
                 // A node without an owner that is not at depth 0 still counts as Forwarding, but
                 // nothing is attached further down.
-                if (((this.node.Owner == null) && (this.depth == 0))) {
+                if (((this.node.Owner() == null) && (this.depth == 0))) {
                     this.state = PropertyChain.ForwardingState.Pending;
                     if ((this.node.Name() == this.chain.names[0])) {
                         this.chain.links[(this.linkIndex + 2)].Attach(this.node);
                     }
                 } else {
                     this.state = PropertyChain.ForwardingState.Forwarding;
-                    if ((this.node.Owner != null)) {
+                    if ((this.node.Owner() != null)) {
                         this.chain.links[(this.linkIndex + 1)].Attach((IStorageProvider)this.node.Owner());
                     }
                 }
             }
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
-                if (((object)this.node.Owner != (object)this.owner)) {
+                if (((object)this.node.Owner() != (object)this.owner)) {
                     this.owner = this.node.Owner();
                     // The old downstream link is released before Resolve picks a new route for the
                     // new owner.

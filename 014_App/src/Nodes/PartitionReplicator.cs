@@ -354,7 +354,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Activating partition name " + name.Node;
+				return "Activating partition name " + name.Node();
 			}
 		}
 
@@ -387,7 +387,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Activated partition name " + name.Node;
+				return "Activated partition name " + name.Node();
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deactivating partition name " + name.Node;
+				return "Deactivating partition name " + name.Node();
 			}
 		}
 
@@ -453,7 +453,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deactivated partition name " + name.Node;
+				return "Deactivated partition name " + name.Node();
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Selecting partition name " + name.Node;
+				return "Selecting partition name " + name.Node();
 			}
 		}
 
@@ -519,7 +519,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Selected partition name " + name.Node;
+				return "Selected partition name " + name.Node();
 			}
 		}
 
@@ -552,7 +552,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deselecting partition name " + name.Node;
+				return "Deselecting partition name " + name.Node();
 			}
 		}
 
@@ -585,7 +585,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deselected partition name " + name.Node;
+				return "Deselected partition name " + name.Node();
 			}
 		}
 
@@ -635,7 +635,7 @@ namespace Nodes
 			public override string ToString()
 			{
 				// The subname argument is cast to NodeEventArgs only to show its node in the text.
-				return "Activating partition subname " + ((NodeEventArgs)subname).Node;
+				return "Activating partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -668,7 +668,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Activated partition subname " + ((NodeEventArgs)subname).Node;
+				return "Activated partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -701,7 +701,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deactivating partition subname " + ((NodeEventArgs)subname).Node;
+				return "Deactivating partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -734,7 +734,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deactivated partition subname " + ((NodeEventArgs)subname).Node;
+				return "Deactivated partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Selecting partition subname " + ((NodeEventArgs)subname).Node;
+				return "Selecting partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -800,7 +800,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Selected partition subname " + ((NodeEventArgs)subname).Node;
+				return "Selected partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -833,7 +833,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deselecting partition subname " + ((NodeEventArgs)subname).Node;
+				return "Deselecting partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 
@@ -866,7 +866,7 @@ namespace Nodes
 
 			public override string ToString()
 			{
-				return "Deselected partition subname " + ((NodeEventArgs)subname).Node;
+				return "Deselected partition subname " + ((NodeEventArgs)subname).Node();
 			}
 		}
 

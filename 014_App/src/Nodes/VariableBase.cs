@@ -9,25 +9,15 @@ namespace Nodes;
 /// Forwards lifecycle notifications to the owning collection only while IsInitializing is true. The
 /// base handler always runs first.
 /// </summary>
-public abstract class VariableBase : CacheBase
+public abstract class VariableBase : StorageItem
 {
-    protected readonly TrackedCollectionBase store;
-    protected readonly IStorageRecord context2;
-
-    protected VariableBase(TrackedCollectionBase store, IStorageRecord context) : base(context)
+    protected VariableBase(TrackedCollectionBase store, IStorageRecord context) : base(store, context)
     {
-        this.store = store;
-        this.context2 = context;
-    }
-
-    public override TrackedCollectionBase Parent()
-    {
-        return this.store;
     }
 
     public IStorageRecord Context()
     {
-        return this.context2;
+        return this.record;
     }
 
     /// <summary>
@@ -39,7 +29,7 @@ public abstract class VariableBase : CacheBase
         base.RaiseClosedInternal();
         if (this.IsInitializing)
         {
-            this.store.OnItemEnablingCore(this);
+            this.collection.OnItemEnablingCore(this);
         }
     }
 
@@ -48,7 +38,7 @@ public abstract class VariableBase : CacheBase
         base.RaiseClosed();
         if (this.IsInitializing)
         {
-            this.store.OnItemEnabledCore(this);
+            this.collection.OnItemEnabledCore(this);
         }
     }
 
@@ -57,7 +47,7 @@ public abstract class VariableBase : CacheBase
         base.RaiseStarted();
         if (this.IsInitializing)
         {
-            this.store.OnItemDisablingCore(this);
+            this.collection.OnItemDisablingCore(this);
         }
     }
 
@@ -66,7 +56,7 @@ public abstract class VariableBase : CacheBase
         base.RaiseStartedInternal();
         if (this.IsInitializing)
         {
-            this.store.OnItemDisabledCore(this);
+            this.collection.OnItemDisabledCore(this);
         }
     }
 
@@ -75,7 +65,7 @@ public abstract class VariableBase : CacheBase
         base.RaiseStopped();
         if (this.IsInitializing)
         {
-            this.store.OnItemPinningCore(this);
+            this.collection.OnItemPinningCore(this);
         }
     }
 }

@@ -26,8 +26,9 @@ namespace App.Adapters
 		protected override BindableCollection CreateBinding(ModelEventArgs args)
 		{
 			// Runs inside the base constructor, before this class's constructor body; it relies
-			// only on args, so no field of this class is needed yet.
-			return new DefaultBinding(args);
+			// only on args, so no field of this class is needed yet. The default binding is the
+			// model factory: each record of the binder gets a ModelRunner element.
+			return new ModelFactory(args);
 		} // CreateBinding
 	} // DefaultBindingHost
 } // App.Adapters

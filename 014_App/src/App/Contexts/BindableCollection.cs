@@ -113,7 +113,7 @@ namespace App.Contexts
         {
             if (events.GetCurrent() == null)
             {
-                events.OnLayerDropping(e);
+                events.FireLayerOpening(e);
             }
 
             base.OnItemAdding(e);
@@ -372,13 +372,13 @@ namespace App.Contexts
         {
             // The attached flag in the base makes repeated Attach calls no-ops, so handlers are
             // never subscribed twice.
-            if (!base.g())
+            if (!base.IsSubscribed())
             {
                 // Subscribing also wraps the records already in the store, so this runs before the
                 // attached flag is set.
                 SubscribeItems();
-                base.a(true);
-                b();
+                base.SetSubscribed(true);
+                OnSubscribed();
             }
         }
 
@@ -386,11 +386,11 @@ namespace App.Contexts
         public void Detach()
         {
             // Detach on a collection that is not attached does nothing.
-            if (base.g())
+            if (base.IsSubscribed())
             {
                 UnsubscribeItems();
-                base.a(false);
-                c();
+                base.SetSubscribed(false);
+                OnUnsubscribed();
             }
         }
 
@@ -400,14 +400,14 @@ namespace App.Contexts
 
             // A store is watched either as a node collection or as a storage listener, never both;
             // a store that is neither gets no handlers but still has its current records wrapped.
-            if (model.c() is INodeCollection nodes)
+            if (model.GetRecords() is INodeCollection nodes)
             {
                 // The forwarder methods are bound to long-lived forwarder instances, so a new
                 // delegate built later for the same method compares equal and can be removed.
                 nodes.AddAttached(new ItemChangedHandler(addForwarder.A));
                 nodes.AddDetached(new ItemChangedHandler(removeForwarder.A));
             }
-            else if (model.c() is IStorageListener listener)
+            else if (model.GetRecords() is IStorageListener listener)
             {
                 listener.AddItemAdded(new ItemAddedHandler(addForwarder.A));
                 listener.AddItemRemoved(new ItemAddedHandler(removeForwarder.A));
@@ -418,9 +418,9 @@ namespace App.Contexts
 
             // Handlers are attached before the existing records are wrapped. An empty store skips
             // wrapping, and WrapItems would return null for it anyway.
-            if (model.c().Count > 0)
+            if (model.GetRecords().Count > 0)
             {
-                AddEntities((ICollection)model.c());
+                AddEntities((ICollection)model.GetRecords());
             }
         }
 
@@ -430,12 +430,12 @@ namespace App.Contexts
 
             // Mirrors SubscribeItems. Each handler is removed through a fresh delegate, which
             // matches the one added because it has the same target and method.
-            if (model.c() is INodeCollection nodes)
+            if (model.GetRecords() is INodeCollection nodes)
             {
                 nodes.RemoveAttached(new ItemChangedHandler(addForwarder.A));
                 nodes.RemoveDetached(new ItemChangedHandler(removeForwarder.A));
             }
-            else if (model.c() is IStorageListener listener)
+            else if (model.GetRecords() is IStorageListener listener)
             {
                 listener.RemoveItemAdded(new ItemAddedHandler(addForwarder.A));
                 listener.RemoveItemRemoved(new ItemAddedHandler(removeForwarder.A));
@@ -446,9 +446,9 @@ namespace App.Contexts
 
             // Elements for the records still in the store are detached and unregistered, so the
             // registry is emptied of them.
-            if (model.c().Count > 0)
+            if (model.GetRecords().Count > 0)
             {
-                RemoveEntities((ICollection)model.c());
+                RemoveEntities((ICollection)model.GetRecords());
             }
         }
 
@@ -1321,7 +1321,7 @@ namespace App.Contexts
                 {
                     // The enumerator walks the store's records, not the registry, so elements come
                     // in store order. Records without an element under this key are skipped.
-                    IRecordList records = registry.owner.model.c();
+                    IRecordList records = registry.owner.model.GetRecords();
                     this.registry = registry;
                     // The version is captured here. Registering or unregistering any element
                     // afterwards makes the next Reset or MoveNext fail the version check.

@@ -13,6 +13,7 @@ namespace App.Contexts
         private Commands.Element element;
         private bool initialized;
         private bool modified;
+        private bool subscribed;
 
         /// <summary>
         /// The element hosted by this binding, or null before Initialize sets one.
@@ -198,6 +199,30 @@ namespace App.Contexts
         }
 
         protected virtual void FilteredItems()
+        {
+        }
+
+        /// <summary>
+        /// Whether the binding is subscribed to its record store (Attach has run and Detach has
+        /// not).
+        /// </summary>
+        public bool IsSubscribed()
+        {
+            return subscribed;
+        }
+
+        protected void SetSubscribed(bool value)
+        {
+            subscribed = value;
+        }
+
+        /// <summary>Runs once the binding has subscribed to its record store.</summary>
+        protected virtual void OnSubscribed()
+        {
+        }
+
+        /// <summary>Runs once the binding has left its record store.</summary>
+        protected virtual void OnUnsubscribed()
         {
         }
 

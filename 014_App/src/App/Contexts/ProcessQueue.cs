@@ -300,7 +300,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
 
     protected void ReorderItem(object sender, KeyChangedEventArgs e)
     {
-        this.ReorderItemAt(sender, e, this.IndexOfState(((ItemEventArgs)e).Item()));
+        this.ReorderItemAt(sender, e, this.IndexOfState(((ItemEventArgs)e).Item));
     }
 
     /// <summary>
@@ -309,7 +309,7 @@ public class ItemCollection : IRecordIndex, ICollection, IEnumerable
     /// </summary>
     private void ReorderItemAt(object sender, KeyChangedEventArgs e, int index)
     {
-        this.OnMoved(((ItemEventArgs)e).Item(), e.Item, e.NewKey, index, index);
+        this.OnMoved(((ItemEventArgs)e).Item, e.Item, e.NewKey, index, index);
     }
 
     protected virtual QuantityEventArgs CreateQuantityArgs(IRecordNotifier item, int index)

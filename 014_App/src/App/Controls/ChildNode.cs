@@ -1,6 +1,7 @@
 #define TRACE
 using System.Diagnostics;
 using App.Core2;
+using ModelElement = App.Events.ModelElement;
 
 namespace App.Controls
 {
@@ -16,7 +17,7 @@ namespace App.Controls
 		protected override TreeItem CreateEntry()
 		{
 			// The owner panel must exist; the assert traces a null.
-			TreeItem item = owner.GetPanel();
+			TreeItem item = owner.GetCurrentEntry();
 			Trace.Assert(item != null, "parent != null");
 			return new PartList(this, (DefaultPanel)(object)item);
 		}
@@ -24,14 +25,15 @@ namespace App.Controls
 		protected override void OnUnloaded()
 		{
 			base.OnUnloaded();
-			// A held child that cannot add a reference detaches, and may then unload its parent if
-			// it was the last child.
-			if (!this.IsUnheld() && !this.AddReference())
+			// A child that is neither referenced nor shown leaves its parent element, and the
+			// parent leaves its cache when it is left unreferenced, hidden and childless.
+			if (!this.HasActivations() && !this.IsShown())
 			{
-				parent.DetachEntry((TreeNode)this);
+				ModelElement parent = this.GetHost();
+				parent.DetachEntry(this);
 				if (!parent.HasReferences() && !parent.IsVisible() && parent.GetChildren().Count == 0)
 				{
-					parent.GetContext().Unload(parent);
+					parent.GetContext().DetachEntryInternal(parent);
 				}
 			}
 		}

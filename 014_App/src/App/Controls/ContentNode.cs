@@ -13,11 +13,11 @@ namespace App.Controls
 		}
 
 		/// <summary>
-		/// True only while content is assigned.
+		/// True only while the node shows an entry.
 		/// </summary>
 		public override bool HasContent()
 		{
-			return content != null;
+			return GetCurrentEntry() != null;
 		}
 
 		protected class PartNode : ActiveFlag.PartBase
@@ -41,7 +41,7 @@ namespace App.Controls
 				/// </summary>
 				public override string GetText()
 				{
-					return VersionedName.SafeDisplay(this.GetNode().GetContext());
+					return VersionedName.SafeDisplay(this.GetNode().GetContext().Name());
 				}
 			}
 		}

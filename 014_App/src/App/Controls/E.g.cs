@@ -47,38 +47,38 @@ public abstract partial class Contexts2 : Events2
         throw new System.InvalidOperationException();
     }
     /// <summary>Called before a child is added to this node.</summary>
-    protected virtual void OnChildAdded(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildAdded(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.AddEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been added to this node.</summary>
-    protected virtual void OnChildRemoved(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildRemoved(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.ReplaceEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called before a child is removed from this node.</summary>
-    protected virtual void OnChildAttached(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildAttached(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.UpdateEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been removed from this node.</summary>
-    protected virtual void OnChildDetached(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildDetached(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.RemoveEntry(key, (App.Core2.TreeItem)child);
     }
-    internal void AddChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void AddChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAdded(key, child);
     }
-    internal void RemoveChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void RemoveChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildRemoved(key, child);
     }
-    internal void AttachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void AttachChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAttached(key, child);
     }
-    internal void DetachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void DetachChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildDetached(key, child);
     }
@@ -164,7 +164,7 @@ public abstract partial class Contexts2 : Events2
         }
         /// <summary>Returns true if contains a child with the specified key.</summary>
         /// <param name="key">The specified key.</param>
-        public bool ContainsKey(global::App.Contexts.StorageItem key)
+        public bool ContainsKey(App.Core2.CacheBase key)
         {
             return (entries != null && entries.Contains(key));
         }
@@ -285,7 +285,7 @@ public abstract partial class Contexts2 : Events2
         }
 
         /// <summary>Adds the specified child.</summary>
-        internal void AddEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void AddEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemAdded(item);
             if (entries == null)
@@ -298,16 +298,16 @@ public abstract partial class Contexts2 : Events2
             }
             entries.Add(key, item);
         }
-        internal void ReplaceEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void ReplaceEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemRemoved(item);
         }
-        internal void UpdateEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void UpdateEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemChanged(item);
         }
         /// <summary>Removes the specified child.</summary>
-        internal void RemoveEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void RemoveEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             if (entries != null)
             {

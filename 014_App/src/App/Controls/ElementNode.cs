@@ -83,26 +83,36 @@ namespace App.Controls
 			}
 		}
 
+		/// <summary>
+		/// The element's contents are the parts its section counts: a content that comes in is a
+		/// part not yet ready, opening makes it ready, closing unready, and it leaves unready. The
+		/// section sets the element's loaded state when every part is ready. An element without a
+		/// counting section counts nothing.
+		/// </summary>
+		private CounterState GetCounter(ContentNode content)
+		{
+			SectionNaming host = content.GetHost() as SectionNaming;
+			return host != null ? host.GetSection() as CounterState : null;
+		}
+
 		private void TrackContent(ContentNode content)
 		{
-			// The key comes from dataItem, not from the content, so all entries update the same
-			// key in their own host's tracker.
-			content.GetHost().GetContext().GetTracker().AddKey(dataItem.GetKey());
+			GetCounter(content)?.AddPart();
 		}
 
 		private void UntrackContent(ContentNode content)
 		{
-			content.GetHost().GetContext().GetTracker().RemoveKey(dataItem.GetKey());
+			GetCounter(content)?.RemovePart();
 		}
 
 		private void OpenContent(ContentNode content)
 		{
-			content.GetHost().GetContext().GetTracker().OpenKey(dataItem.GetKey());
+			GetCounter(content)?.OpenPart();
 		}
 
 		private void CloseContent(ContentNode content)
 		{
-			content.GetHost().GetContext().GetTracker().CloseKey(dataItem.GetKey());
+			GetCounter(content)?.ClosePart();
 		}
 
 		protected class SelectionItem : CounterBase.CounterState
@@ -128,7 +138,7 @@ namespace App.Controls
 					}
 					// The child is looked up in the found node's items using the owner element's
 					// child collection reference.
-					TreeNode selected = node.GetItems().GetItem(((ElementNode)(object)this.ResolveOwner()).CreateChildCollection());
+					TreeNode selected = node.CreateRenderer().GetItem(((ElementNode)(object)this.ResolveOwner()).CreateChildCollection());
 					this.SetNode(selected);
 				}
 			}

@@ -4,7 +4,7 @@ public class IndexedCounterHost : VariableNode
 {
     public IndexedCounterHost(App.Events.ModelElement parent, global::Core.IStorageProvider item) : base(parent, item)
     {
-        ((App.Core2.TreeNode)this).SetExpanded(true);
+        this.SetEnabled(true);
     }
     protected override App.Core2.TreeItem CreateEntry()
     {

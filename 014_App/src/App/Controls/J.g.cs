@@ -96,7 +96,7 @@ public class CounterHost : ScopeNode
         App.Core2.SlotPair pair = this.ResolveCachedReference(item);
         if (pair.Left() != null)
         {
-            this.dataSource.RefreshEntry(pair.Left());
+            this.dataSource.NotifyElementUpdated(pair.Left());
         }
         if (pair.Right() != null)
         {
@@ -105,23 +105,23 @@ public class CounterHost : ScopeNode
     }
     private void AttachItem(global::Core.IStorageProvider item)
     {
-        App.Core2.SlotPair pair = ((App.Events.ModelElement)this).ResolveReference(item);
+        App.Core2.SlotPair pair = this.ResolveReference(item);
         if (pair.Left() != null)
         {
-            ((App.Core2.CacheBase)this.dataSource).AddEntry(pair.Left());
+            this.dataSource.RemoveEntryInternal(pair.Left());
         }
         if (pair.Right() != null)
         {
-            ((App.Events.ModelElement)this).InsertEntryCore(pair.Right());
+            this.InsertEntryCore(pair.Right());
         }
     }
     private void AttachItems(System.Collections.ICollection items)
     {
         this.dataSource.Suspend();
-        App.Core2.CollectionPair pair = ((App.Events.ModelElement)this).ResolveEntries(items);
+        App.Core2.CollectionPair pair = this.ResolveEntries(items);
         if (pair.First() != null)
         {
-            this.dataSource.AddEntries(pair.First());
+            this.dataSource.RemoveEntriesInternal(pair.First());
         }
         if (pair.Second() != null)
         {
@@ -134,20 +134,20 @@ public class CounterHost : ScopeNode
         App.Core2.SlotPair pair = this.ResolveCachedReference(item);
         if (pair.Left() != null)
         {
-            ((App.Core2.CacheBase)this.dataSource).DropEntry(pair.Left());
+            this.dataSource.DetachEntryInternal(pair.Left());
         }
         if (pair.Right() != null)
         {
-            ((App.Events.ModelElement)this).DetachEntryCore(pair.Right());
+            this.DetachEntryCore(pair.Right());
         }
     }
     private void DetachItems(System.Collections.ICollection items)
     {
         this.dataSource.Suspend();
-        App.Core2.CollectionPair pair = ((App.Events.ModelElement)this).ResolveCachedEntries(items);
+        App.Core2.CollectionPair pair = this.ResolveCachedEntries(items);
         if (pair.First() != null)
         {
-            this.dataSource.DropEntries(pair.First());
+            this.dataSource.DetachEntriesInternal(pair.First());
         }
         if (pair.Second() != null)
         {

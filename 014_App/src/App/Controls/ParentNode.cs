@@ -19,7 +19,7 @@ namespace App.Controls
 		protected override TreeNode CreateEntry(IStorageProvider provider)
 		{
 			// The element must already exist for the provider; the assert traces a null result.
-			TreeNode node = container.GetElements().GetItemByKey(provider);
+			TreeNode node = container.GetChildren().GetItemByKey(provider);
 			Trace.Assert(node != null, "parent != null");
 			return new ChildNode(this, (IndexedCounterHost)(object)node);
 		}
@@ -30,7 +30,7 @@ namespace App.Controls
 			// Unloads itself only when unreferenced, hidden and childless.
 			if (!HasReferences() && !this.IsVisible() && GetChildren().Count == 0)
 			{
-				context.Unload((ModelElement)this);
+				context.DetachEntryInternal(this);
 			}
 		}
 	}

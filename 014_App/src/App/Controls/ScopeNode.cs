@@ -59,6 +59,31 @@ namespace App.Controls
 
 		protected partial class ItemMap : CounterBase.CounterState
 		{
+			// Entries grouped by key: key -> (entry -> entry); count is the number of entries over
+			// all groups.
+			private readonly Hashtable entries = new Hashtable();
+
+			private int count;
+
+			// The root the entries' key paths are resolved against.
+			private readonly IStorageProvider provider;
+
+			protected ItemMap(IStorageProvider provider)
+			{
+				this.provider = provider;
+			}
+
+			/// <summary>The number of entries over all keys.</summary>
+			public int EntryCount()
+			{
+				return count;
+			}
+
+			public IEnumerator GetEntries()
+			{
+				return new ItemMapEnumerator(this);
+			}
+
 			/// <summary>
 			/// Returns the first entry stored under the key; with onlyDone set, only a done entry,
 			/// or null if none.
@@ -165,7 +190,7 @@ namespace App.Controls
 					base.OnDeselected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).AddEntry(this.GetKey(), this);
 					handler.SetTracking(true);
-					handler.Items = this.GetKey();
+					handler.Items = NamePath.Create(null, this.GetKey());
 				}
 
 				/// <summary>
@@ -177,7 +202,7 @@ namespace App.Controls
 					base.OnSelected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).RemoveEntry(this.GetKey(), this);
 					handler.SetTracking(false);
-					handler.Items = (VersionedName)null;
+					handler.Items = null;
 				}
 
 				protected internal class ItemEntryHandler : PropertyChain
@@ -212,7 +237,8 @@ namespace App.Controls
 						base.OnResultChanged(e);
 						if (tracking)
 						{
-							entry.SetSourceKind(this.Items);
+							// The key now names another node: look it up again.
+							entry.ResolveTarget();
 						}
 					}
 

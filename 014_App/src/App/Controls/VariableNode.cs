@@ -38,7 +38,7 @@ namespace App.Controls
 
 				public override string GetText()
 				{
-					return VersionedName.SafeDisplay(this.GetNode().GetContext());
+					return VersionedName.SafeDisplay(this.GetNode().GetContext().Name());
 				}
 
 				/// <summary>
@@ -59,6 +59,15 @@ namespace App.Controls
 
 			protected partial class VariableEnumerator : IEnumerator
 			{
+				private readonly object item;
+
+				private bool moved;
+
+				public VariableEnumerator(object item)
+				{
+					this.item = item;
+				}
+
 				public void Reset()
 				{
 					moved = false;

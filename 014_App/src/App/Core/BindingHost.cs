@@ -38,8 +38,8 @@ namespace App.Core
 			// arguments holding that binder, so both must exist before CreateBinding runs.
 			context = source;
 			binder = new RootNode(source);
-			adapter = binder.GetAdapter();
-			adapter.AddChangedHandler(new EventHandler(this.OnModelChanged));
+			adapter = binder.Root();
+			adapter.AddSelectionChanged(new EventHandler(this.OnModelChanged));
 			// CreateBinding is a virtual call made from this constructor, so an override runs
 			// before the derived constructor body and sees its fields still unset.
 			binding = this.CreateBinding(new ModelEventArgs(binder));
@@ -118,9 +118,11 @@ namespace App.Core
 		// The handler of the changes.
 		private void OnModelChanged(object sender, EventArgs e)
 		{
-			// Mirrors the model selection into the node: the selected source is wrapped through
-			// the binding registry, and no selection clears the node.
-			node.SetCurrent(adapter.CurrentSelection() != null ? ((IRecordCollection)binding.GetRegistry()).WrapModel(adapter.CurrentSelection().GetSource()) : null);
+			// Mirrors the model selection into the node: the record of the selected item is looked
+			// up in the binding registry, and no selection (or a selection that is not an item of
+			// a tracked collection) clears the node.
+			StorageItem selected = adapter.CurrentSelection() as StorageItem;
+			node.SetCurrent(selected != null ? ((IRecordCollection)binding.GetRegistry()).GetBindingItem(selected.GetRecord()) : null);
 		} // OnModelChanged
 
 		// The handler of the changes.
@@ -128,7 +130,7 @@ namespace App.Core
 		{
 			// Reverse direction: the node's current element is mapped back through the binder
 			// store, and a null element clears the model selection.
-			adapter.ChangeSelection(node.GetCurrent() != null ? binder.GetStore().Source(node.GetCurrent().GetSource()) : null);
+			adapter.ChangeSelection(node.GetCurrent() != null ? binder.GetStore().GetItem(node.GetCurrent().GetSource()) : null);
 		} // OnElementChanged
 	} // BindingHost
 } // App.Core

@@ -23,6 +23,33 @@ public partial class ItemRegistry
         {
             return this.registry;
         }
+        public global::Core.VersionedName GetKey()
+        {
+            return this.key;
+        }
+        public int Index()
+        {
+            return this.index;
+        }
+        public bool IsFlagged()
+        {
+            return this.flag;
+        }
+        internal void Place(int index, bool flag)
+        {
+            this.index = index;
+            this.flag = flag;
+        }
+        /// <summary>
+        /// Takes the other node's key, name and flag; the registry and the position stay this
+        /// node's own.
+        /// </summary>
+        internal void CopyFrom(ItemRegistry.RegistryKey other)
+        {
+            this.key = other.key;
+            this.name = other.name;
+            this.flag = other.flag;
+        }
         internal void SetKey(global::Core.VersionedName key, string name)
         {
             this.key = key;

@@ -153,6 +153,59 @@ public partial class ItemRegistry {
         this.OnDeactivated();
     }
 
+    public ItemRegistry() {
+        this.adapter = this.CreateItemAdapter();
+    }
+
+    /// <summary>
+    /// The key last opened with Open; OpenWithState clears it.
+    /// </summary>
+    public string GetCurrentKey() {
+        return this.currentKey;
+    }
+
+    /// <summary>
+    /// Takes the settings of the opened key: the state passed in (copied, so later changes to the
+    /// caller's dictionary do not show through), or an empty set. A previous error is cleared.
+    /// </summary>
+    protected virtual void OpenCore(string key, IDictionary state) {
+        this.settings = state != null ? new Hashtable(state) : new Hashtable();
+        this.SetError(null);
+    }
+
+    /// <summary>
+    /// Rebuilds the list of keyed nodes from the adapter's entries, in their order: each node
+    /// takes its entry's position and its flag from the settings (a key that the settings hold
+    /// with the value true). A failure is kept as the registry's error instead of being thrown,
+    /// and the list keeps what was built before it.
+    /// </summary>
+    public void Reload() {
+        ArrayList list = new ArrayList();
+        try {
+            global::Adapters.ListBase entries = (global::Adapters.ListBase)this.adapter;
+            for (int i = 0; i < entries.Count; i++) {
+                RegistryKey node = ((RegistryEntry)entries.GetIndexed(i)).ActiveNode();
+                if (node == null) {
+                    continue;
+                }
+                object value = (this.settings != null && node.GetKey() != null) ? this.settings[node.GetKey()] : null;
+                node.Place(i, value is bool && (bool)value);
+                list.Add(node);
+            }
+        } catch (Exception ex) {
+            this.SetError(ex);
+        }
+        this.children = list;
+        this.OnChanged();
+    }
+
+    /// <summary>
+    /// The keyed nodes in the order of the last Reload; empty before the first.
+    /// </summary>
+    public ICollection Children() {
+        return this.children != null ? (ICollection)ArrayList.ReadOnly(this.children) : new object[0];
+    }
+
     protected virtual bool CanActivate() {
         return true;
     }

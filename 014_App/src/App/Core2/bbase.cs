@@ -550,7 +550,10 @@ namespace App.Core2
 
 		/// <summary>
 		/// The On* handlers below raise their event first. After that, they tell the host only
-		/// while the node is active.
+		/// while the node is active. Each announces a change of one state slot: OnLoading of
+		/// IsReady, OnLoaded of IsQuiescent, OnUnloading of HasContent, OnUnloaded of the
+		/// reference count, OnShowing of the lock count, OnHidden of the formatter; per direction,
+		/// OnContentChanging of CanAccept and OnContentChanged of Accepts.
 		/// </summary>
 		protected virtual void OnLoading()
 		{

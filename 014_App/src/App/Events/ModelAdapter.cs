@@ -1369,7 +1369,7 @@ namespace App.Events
 				// The cast assumes the source is a CacheBase. Any other TrackedCollectionBase
 				// makes this line, and every other member of this view, throw
 				// InvalidCastException.
-				ModelElement re = ((CacheBase)owner.Source()).GetEntryIndex.Find(key);
+				ModelElement re = ((CacheBase)owner.Source()).GetEntryIndex.GetItem(key);
 
 				// A key with no entry yields null rather than an exception.
 				if (re == null)
@@ -2526,7 +2526,7 @@ namespace App.Events
 			{
 				// Returns null when the key is not found. Otherwise it returns the node's own
 				// ItemNode rather than the TreeNode.
-				TreeNode re = ((CacheBase)owner.Source()).GetItemList.Find(key);
+				TreeNode re = ((CacheBase)owner.Source()).GetItemList.GetItemByKey(key);
 
 				if (re == null)
 				{
@@ -2534,7 +2534,7 @@ namespace App.Events
 				}
 				else
 				{
-					return re.GetNode();
+					return re.CreateStyle();
 				}
 			}
 
@@ -2576,7 +2576,7 @@ namespace App.Events
 				// have been written.
 				foreach (TreeNode node in ((CacheBase)this.owner.Source()).GetItemList)
 				{
-					array.SetValue(node.GetNode(), index++);
+					array.SetValue(node.CreateStyle(), index++);
 				}
 			}
 
@@ -3237,7 +3237,7 @@ namespace App.Events
 			{
 				if (itemAdding != null)
 				{
-					itemAdding(this, NodeEventArgs.CreateFromValue(item));
+					itemAdding(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3245,7 +3245,7 @@ namespace App.Events
 			{
 				if (itemAdded != null)
 				{
-					itemAdded(this, NodeEventArgs.CreateFromValue(item));
+					itemAdded(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3253,7 +3253,7 @@ namespace App.Events
 			{
 				if (itemRemoving != null)
 				{
-					itemRemoving(this, NodeEventArgs.CreateFromValue(item));
+					itemRemoving(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3261,7 +3261,7 @@ namespace App.Events
 			{
 				if (itemRemoved != null)
 				{
-					itemRemoved(this, NodeEventArgs.CreateFromValue(item));
+					itemRemoved(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3304,7 +3304,7 @@ namespace App.Events
 			{
 				if (itemChanging != null)
 				{
-					itemChanging(this, NodeEventArgs.CreateFromValue(item));
+					itemChanging(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3312,7 +3312,7 @@ namespace App.Events
 			{
 				if (itemChanged != null)
 				{
-					itemChanged(this, NodeEventArgs.CreateFromValue(item));
+					itemChanged(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3320,7 +3320,7 @@ namespace App.Events
 			{
 				if (itemMoving != null)
 				{
-					itemMoving(this, NodeEventArgs.CreateFromValue(item));
+					itemMoving(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3328,7 +3328,7 @@ namespace App.Events
 			{
 				if (itemMoved != null)
 				{
-					itemMoved(this, NodeEventArgs.CreateFromValue(item));
+					itemMoved(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3368,7 +3368,7 @@ namespace App.Events
 			{
 				if (itemSwapping != null)
 				{
-					itemSwapping(this, NodeEventArgs.CreateFromValue(item));
+					itemSwapping(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3376,7 +3376,7 @@ namespace App.Events
 			{
 				if (itemSet != null)
 				{
-					itemSet(this, NodeEventArgs.CreateFromValue(item));
+					itemSet(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3384,7 +3384,7 @@ namespace App.Events
 			{
 				if (itemReplacing != null)
 				{
-					itemReplacing(this, NodeEventArgs.CreateFromValue(item));
+					itemReplacing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3392,7 +3392,7 @@ namespace App.Events
 			{
 				if (itemReplaced != null)
 				{
-					itemReplaced(this, NodeEventArgs.CreateFromValue(item));
+					itemReplaced(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3432,7 +3432,7 @@ namespace App.Events
 			{
 				if (itemFlushing != null)
 				{
-					itemFlushing(this, NodeEventArgs.CreateFromValue(item));
+					itemFlushing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3440,7 +3440,7 @@ namespace App.Events
 			{
 				if (itemFlushed != null)
 				{
-					itemFlushed(this, NodeEventArgs.CreateFromValue(item));
+					itemFlushed(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3448,7 +3448,7 @@ namespace App.Events
 			{
 				if (itemClearing != null)
 				{
-					itemClearing(this, NodeEventArgs.CreateFromValue(item));
+					itemClearing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3456,7 +3456,7 @@ namespace App.Events
 			{
 				if (itemCleared != null)
 				{
-					itemCleared(this, NodeEventArgs.CreateFromValue(item));
+					itemCleared(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3464,7 +3464,7 @@ namespace App.Events
 			{
 				if (itemSetting != null)
 				{
-					itemSetting(this, NodeEventArgs.CreateFromValue(item));
+					itemSetting(this, App.Core2.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3663,7 +3663,7 @@ namespace App.Events
 			public App.Core2.PageNode FindPair(IStorageProvider key)
 			{
 				// A key with no pair yields null. A found pair is returned as its handle.
-				TreeItem re = owner.Source().GetReferenceIndex.Find(key);
+				TreeItem re = owner.Source().GetReferenceIndex.GetEntry(key);
 
 				if (re == null)
 				{
@@ -3720,7 +3720,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper over the live reference index.
-				return PairEnumerable.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
+				return App.Core2.NodeCollection.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
 			}
 
 			/// <summary>

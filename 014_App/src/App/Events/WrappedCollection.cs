@@ -1211,13 +1211,13 @@ public class WrappedCollection
         /// </summary>
         public ItemNode FindItem(IStorageProvider key)
         {
-            TreeNode node = owner.Source().GetChildren().Find(key);
+            TreeNode node = owner.Source().GetChildren().GetItemByKey(key);
             if (node == null) {
                 return null;
             }
             // Callers get the node's GetNode() result, not the raw TreeNode, so the internal tree
             // type stays hidden.
-            return node.GetNode();
+            return node.CreateStyle();
         }
 
         /// <summary>
@@ -1256,7 +1256,7 @@ public class WrappedCollection
         public void CopyTo(Array array, int index)
         {
             foreach (TreeNode node in owner.Source().GetChildren()) {
-                array.SetValue(node.GetNode(), index++);
+                array.SetValue(node.CreateStyle(), index++);
             }
         }
 
@@ -1987,28 +1987,28 @@ public class WrappedCollection
         protected virtual void OnItemAdding(TreeNode node)
         {
             if (itemAdding != null) {
-                itemAdding(this, NodeEventArgs.CreateFromValue(node));
+                itemAdding(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemAdded(TreeNode node)
         {
             if (itemAdded != null) {
-                itemAdded(this, NodeEventArgs.CreateFromValue(node));
+                itemAdded(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemRemoving(TreeNode node)
         {
             if (itemRemoving != null) {
-                itemRemoving(this, NodeEventArgs.CreateFromValue(node));
+                itemRemoving(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemRemoved(TreeNode node)
         {
             if (itemRemoved != null) {
-                itemRemoved(this, NodeEventArgs.CreateFromValue(node));
+                itemRemoved(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2047,28 +2047,28 @@ public class WrappedCollection
         protected virtual void OnItemChanging(TreeNode node)
         {
             if (itemChanging != null) {
-                itemChanging(this, NodeEventArgs.CreateFromValue(node));
+                itemChanging(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemChanged(TreeNode node)
         {
             if (itemChanged != null) {
-                itemChanged(this, NodeEventArgs.CreateFromValue(node));
+                itemChanged(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemMoving(TreeNode node)
         {
             if (itemMoving != null) {
-                itemMoving(this, NodeEventArgs.CreateFromValue(node));
+                itemMoving(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemMoved(TreeNode node)
         {
             if (itemMoved != null) {
-                itemMoved(this, NodeEventArgs.CreateFromValue(node));
+                itemMoved(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2111,28 +2111,28 @@ public class WrappedCollection
         protected virtual void OnItemSetting(TreeNode node)
         {
             if (itemSwapping != null) {
-                itemSwapping(this, NodeEventArgs.CreateFromValue(node));
+                itemSwapping(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemSet(TreeNode node)
         {
             if (itemSet != null) {
-                itemSet(this, NodeEventArgs.CreateFromValue(node));
+                itemSet(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemReplacing(TreeNode node)
         {
             if (itemReplacing != null) {
-                itemReplacing(this, NodeEventArgs.CreateFromValue(node));
+                itemReplacing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemReplaced(TreeNode node)
         {
             if (itemReplaced != null) {
-                itemReplaced(this, NodeEventArgs.CreateFromValue(node));
+                itemReplaced(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2167,35 +2167,35 @@ public class WrappedCollection
         protected virtual void OnItemClearing(TreeNode node)
         {
             if (itemFlushing != null) {
-                itemFlushing(this, NodeEventArgs.CreateFromValue(node));
+                itemFlushing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemCleared(TreeNode node)
         {
             if (itemFlushed != null) {
-                itemFlushed(this, NodeEventArgs.CreateFromValue(node));
+                itemFlushed(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemFlushing(TreeNode node)
         {
             if (itemClearing != null) {
-                itemClearing(this, NodeEventArgs.CreateFromValue(node));
+                itemClearing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemFlushed(TreeNode node)
         {
             if (itemCleared != null) {
-                itemCleared(this, NodeEventArgs.CreateFromValue(node));
+                itemCleared(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemSwapping(TreeNode node)
         {
             if (itemSetting != null) {
-                itemSetting(this, NodeEventArgs.CreateFromValue(node));
+                itemSetting(this, App.Core2.NodeEventArgs.CreateFromValue(node));
             }
         }
     }
@@ -2351,7 +2351,7 @@ public class WrappedCollection
         /// </summary>
         public App.Core2.PageNode FindPair(IStorageProvider key)
         {
-            TreeItem item = owner.Source().GetLinks().Find(key);
+            TreeItem item = owner.Source().GetLinks().GetEntry(key);
             if (item == null) {
                 return null;
             }
@@ -2401,7 +2401,7 @@ public class WrappedCollection
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return PairEnumerable.Wrap(owner.Source().GetLinks()).GetEnumerator();
+            return App.Core2.NodeCollection.Wrap(owner.Source().GetLinks()).GetEnumerator();
         }
 
         /// <summary>

@@ -17,22 +17,22 @@ public abstract partial class SelectionBase
             protected override void OnDeselected()
             {
                 base.OnDeselected();
-                App.Core2.TreeNode node = ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetNode();
+                App.Core2.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
                 if (node != null)
                 {
-                    node.InvokeUpdated();
+                    node.NotifyDeactivated();
                 }
-                ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetElement().AddReference();
+                ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetElement().AddReference();
             }
             protected override void OnSelected()
             {
                 base.OnSelected();
-                App.Core2.TreeNode node = ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetNode();
+                App.Core2.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
                 if (node != null)
                 {
-                    node.InvokeUpdatedCore();
+                    node.NotifyDeactivatedAndExit();
                 }
-                ((global::Nodes.SessionBase.SessionEntry.EntryItem)this).GetElement().ReleaseReference();
+                ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetElement().ReleaseReference();
             }
         }
     }

@@ -295,18 +295,18 @@ namespace App.Rules
 
 		private void BeginPending()
 		{
-			// OnQuiescentChanged is raised only on the move from 0 to 1 pending.
+			// OnLoaded (IsQuiescent changed) is raised only on the move from 0 to 1 pending.
 			if (pendingCount++ == 0) {
-				OnQuiescentChanged();
+				OnLoaded();
 			}
 		}
 
 		private void EndPending()
 		{
-			// OnQuiescentChanged is raised only when the last pending link ends.
+			// OnLoaded is raised again only when the last pending link ends.
 			pendingCount--;
 			if (pendingCount == 0) {
-				OnQuiescentChanged();
+				OnLoaded();
 			}
 		}
 

@@ -18,7 +18,7 @@ public abstract partial class SelectionBase : SubspaceBase
 	protected override void OnEntryRelinking(TreeNode entry)
 	{
 		base.OnEntryRelinking(entry);
-		if (entry.IsReferenced())
+		if (entry.HasActivations())
 		{
 			AddReference();
 		}
@@ -27,7 +27,7 @@ public abstract partial class SelectionBase : SubspaceBase
 	protected override void OnEntryCommitting(TreeNode entry)
 	{
 		base.OnEntryCommitting(entry);
-		if (entry.IsReferenced())
+		if (entry.HasActivations())
 		{
 			ReleaseReference();
 		}
@@ -38,7 +38,7 @@ public abstract partial class SelectionBase : SubspaceBase
 		base.OnEntriesAdding(entries);
 		foreach (TreeNode item in entries)
 		{
-			if (item.IsReferenced())
+			if (item.HasActivations())
 			{
 				AddReference();
 			}
@@ -50,7 +50,7 @@ public abstract partial class SelectionBase : SubspaceBase
 		base.OnEntriesDeleted(entries);
 		foreach (TreeNode item in entries)
 		{
-			if (item.IsReferenced())
+			if (item.HasActivations())
 			{
 				ReleaseReference();
 			}
@@ -63,7 +63,7 @@ public abstract partial class SelectionBase : SubspaceBase
 	protected override void OnEntryDeleted(TreeNode entry)
 	{
 		base.OnEntryDeleted(entry);
-		if (entry.IsReferenced())
+		if (entry.HasActivations())
 		{
 			AddReference();
 		}

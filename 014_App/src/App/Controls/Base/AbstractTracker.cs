@@ -39,13 +39,13 @@ namespace App.Controls.Base
 		}
 
 		/// <summary>
-		/// The batch reference calls go through the object cast to CacheBase, with one reference
+		/// The batch reference calls go through the cache base, with one reference
 		/// per item.
 		/// </summary>
 		protected override void OnTrackerItemsAdded(ICollection items)
 		{
 			base.OnTrackerItemsAdded(items);
-			((CacheBase)this).AddRefs(items.Count);
+			AddRefs(items.Count);
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace App.Controls.Base
 		protected override void OnTrackerItemsRemoved(ICollection items)
 		{
 			base.OnTrackerItemsRemoved(items);
-			((CacheBase)this).ReleaseRefs(items.Count);
+			ReleaseRefs(items.Count);
 		}
 
 		#endregion

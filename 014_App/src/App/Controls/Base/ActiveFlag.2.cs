@@ -16,7 +16,7 @@ namespace App.Controls.Base
 				protected PartBaseView(ActiveFlag.PartBase part) : base(part)
 				{
 					// The owning flag is resolved once, when the view is built.
-					flag = (ActiveFlag)(object)((RequestBase.RequestHandler)part).GetOwner();
+					flag = (ActiveFlag)(object)part.GetOwner();
 				}
 
 				protected override void Refresh()

@@ -42,7 +42,7 @@ namespace App.Controls.Base
 			// nothing.
 			if (isActive != value) {
 				isActive = value;
-				OnActiveChanged();
+				OnUnloading();
 			}
 		}
 

@@ -5,16 +5,19 @@ namespace App.Controls.Base {
         // corresponding entity instance to make it possible
         // to access an entity by a fixed address.
         protected abstract class SectionNameBase : App.Rules.SelectionBase.SelectionState {
+            // The name under which the element is anchored; null until the first refresh.
+            private string sectionName;
+
             // This property returns the name of the model element.
             [System.Runtime.CompilerServices.SpecialName]
             public override string GetSectionName() {
-                return aba;
+                return sectionName;
             }
 
             // This function calculates the name of the model element.
             private string ComputeSectionName() {
                 // The suffix is fixed, so two names differ only when the owner's name differs.
-                return string.Concat(global::Core.NamePath.ToText(base.n().D()), ".(section)");
+                return string.Concat(global::Core.NamePath.ToText(base.GetHost().GetTypeDescriptor()), ".(section)");
             }
 
             // This internal procedure should be called when a new entity
@@ -30,14 +33,14 @@ namespace App.Controls.Base {
             private void ApplySectionName(string name) {
                 // Same name means no change, so the element is not detached and re-attached; only
                 // a real rename moves it.
-                if (aba != name) {
+                if (sectionName != name) {
                     // The element is detached before the field changes, so it is removed under the
                     // name it was attached with.
-                    l();
-                    aba = name;
+                    NotifyDetaching();
+                    sectionName = name;
                     // Re-attaching after the assignment makes the element reachable under the new
                     // name.
-                    M();
+                    NotifyAttaching();
                 }
             }
         }

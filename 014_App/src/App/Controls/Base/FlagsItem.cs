@@ -46,7 +46,8 @@ public abstract partial class FlagsItem : RelationOwner
 		if (flagAll != value)
 		{
 			flagAll = value;
-			OnActivating();
+			// Readiness is the first of TreeNode's state slots: OnLoading announces it.
+			OnLoading();
 		}
 	}
 
@@ -59,7 +60,7 @@ public abstract partial class FlagsItem : RelationOwner
 		if (flagsA[index] != value)
 		{
 			flagsA[index] = value;
-			((TreeNode)this).OnFlagAChanged(direction);
+			OnContentChanging(direction);
 		}
 	}
 
@@ -68,7 +69,7 @@ public abstract partial class FlagsItem : RelationOwner
 		if (flagsB[index] != value)
 		{
 			flagsB[index] = value;
-			((TreeNode)this).OnFlagBChanged(direction);
+			OnContentChanged(direction);
 		}
 	}
 }

@@ -24,6 +24,6 @@ public abstract class LinkedRoot : AbstractTracker
 	protected override void OnElementReattaching(ModelElement element)
 	{
 		base.OnElementReattaching(element);
-		SectionNaming.RefreshSectionNames((SectionNaming)element);
+		SectionNaming.RebuildTree((SectionNaming)element);
 	}
 }

@@ -4,17 +4,23 @@ public abstract partial class FlagsItem
 {
     protected abstract partial class IndexedCounterState : RelationOwner.LabelState
     {
+        // Parts in total and ready, and the same per direction slot (ToExtendedIndex gives 0 to 3).
+        private int count;
+        private int readyCount;
+        private readonly int[] indexedCounts = new int[4];
+        private readonly int[] indexedReadyCounts = new int[4];
+
         private void SetActive(bool active)
         {
-            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).SetActive(active);
+            ((FlagsItem)this.GetOwner()).SetFlagAll(active);
         }
         private void SetIndexedActive(App.Core2.Direction direction, int index, bool active)
         {
-            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).SetIndexedActive(direction, index, active);
+            ((FlagsItem)this.GetOwner()).SetFlagA(direction, index, active);
         }
         private void ClearIndexedActive(App.Core2.Direction direction, int index, bool active)
         {
-            ((FlagsItem)((global::Nodes.RequestBase.RequestEntry)this).GetOwner()).ClearIndexedActive(direction, index, active);
+            ((FlagsItem)this.GetOwner()).SetFlagB(direction, index, active);
         }
         private void IncrementPost()
         {

@@ -179,7 +179,7 @@ public class ReferenceRecorder : ReferenceBase
             if (this.hasOld)
             {
                 this.recorder.Suspend();
-                this.handleSource.SetStorage(this.oldStorage);
+                ((ReferenceBase)this.handleSource).SetStorage(this.oldStorage);
                 this.recorder.Resume();
             }
         }
@@ -190,7 +190,7 @@ public class ReferenceRecorder : ReferenceBase
             if (this.hasNew)
             {
                 this.recorder.Suspend();
-                this.handleSource.SetStorage(this.newStorage);
+                ((ReferenceBase)this.handleSource).SetStorage(this.newStorage);
                 this.recorder.Resume();
             }
         }
@@ -385,7 +385,7 @@ public class ReferenceRecorder : ReferenceBase
                 return "Nothing";
             }
 
-            return "Reactivating the reference to " + this.reference.Owner + "...";
+            return "Reactivating the reference to " + ((IHandleSource)this.reference).Owner() + "...";
         }
     }
 
@@ -441,7 +441,7 @@ public class ReferenceRecorder : ReferenceBase
                 return "Nothing";
             }
 
-            return "Inactivating the reference to " + this.reference.Owner + "...";
+            return "Inactivating the reference to " + ((IHandleSource)this.reference).Owner() + "...";
         }
     }
 }

@@ -28,13 +28,14 @@ public abstract class RelationOwner : TrackerBase
 		if (ownedPath != path)
 		{
 			ownedPath = path;
-			OnOwnedPathChanged();
+			// A new path is a change of how the node shows.
+			OnHidden();
 		}
 	}
 
 	private NamePath BuildOwnedPath()
 	{
-		return NamePath.Create(ownerElement.GetTypeDescriptor(), storageProvider.Name());
+		return NamePath.Create(GetHost().GetTypeDescriptor(), GetContext().Name());
 	}
 
 	private static void SetOwnedPath(RelationOwner owner, NamePath path)
@@ -63,14 +64,14 @@ public abstract class RelationOwner : TrackerBase
 			SetOwnedPath(owner, path);
 			// The as cast gives null when the slot is not a LabelState, and RefreshLabel skips
 			// null.
-			RefreshLabel(owner.GetTreeNode().GetChildSlot() as LabelState);
-			foreach (TreeNode item in owner.Children())
+			RefreshLabel(owner.GetCurrentEntry() as LabelState);
+			foreach (TreeNode item in owner.CreateRenderer())
 			{
 				if (item is RelationOwner)
 				{
 					SetOwnedPath(item as RelationOwner, path);
-					RefreshLabel(item.GetTreeNode().GetChildSlot() as LabelState);
-					item.Element().NotifyEntryUpdated(item);
+					RefreshLabel(item.GetCurrentEntry() as LabelState);
+					item.GetHost().NotifyEntryUpdated(item);
 				}
 			}
 		}
@@ -90,7 +91,7 @@ public abstract class RelationOwner : TrackerBase
 		/// </summary>
 		private string BuildLabel()
 		{
-			return base.Target().Record().Key().ToString();
+			return base.Target().CreateStyle().Owner().Name().ToString();
 		}
 
 		internal void RefreshLabel()

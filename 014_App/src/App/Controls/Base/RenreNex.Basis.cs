@@ -2,6 +2,7 @@ using Core;
 using App.Events;
 using App.Core2;
 using Nodes;
+using ModelElement = App.Events.ModelElement;
 
 namespace App.Controls.Base
 {
@@ -45,9 +46,9 @@ namespace App.Controls.Base
 		{
 				// The root element gets no formatter. Every other element builds one from its
 				// owner's descriptor and its own name.
-				if (!object.ReferenceEquals(key, context.GetModel().GetRoot()))
+				if (!object.ReferenceEquals(key, context.GetContext))
 				{
-					return NamePath.Create(context.GetElementMap().Find(((IStorageProvider)key).Owner).GetDescriptor(), ((IStorageProvider)key).Name);
+					return NamePath.Create(context.GetEntryIndex.GetItem(key.Owner()).GetTypeDescriptor(), key.Name());
 				}
 				return null;
 		}
@@ -76,6 +77,14 @@ namespace App.Controls.Base
 			}
 		}
 
+		/// <summary>
+		/// The section node is the element's entry for its own source, when that entry is there.
+		/// </summary>
+		public TreeNode? GetSection()
+		{
+			return GetChildren().GetItemByKey(key);
+		}
+
 		internal static void RebuildTree(SectionNaming? tree)
 		{
 			if (tree != null)
@@ -89,21 +98,21 @@ namespace App.Controls.Base
 				{
 					if (element is SectionNaming)
 					{
-						SetFormatter(element as SectionNaming, value);
-						RefreshName(element.GetSection() as SectionNameBase);
-						element.GetContext().Update(element);
+						SetFormatter((SectionNaming)element, value);
+						RefreshName(((SectionNaming)element).GetSection() as SectionNameBase);
+						element.GetContext().NotifyElementUpdated(element);
 					}
 				}
 				// Node sources recurse as subtrees, and other children are rebuilt as relations. A
 				// lookup of another type becomes null and is skipped.
-				foreach (IStorageProvider? provider in tree.GetKey().GetChildren())
+				foreach (IStorageProvider? provider in tree.GetKey().GetOwner())
 				{
 					if (provider is INodeSource)
 					{
-						RebuildTree(tree.GetContext().GetElementMap().Find((INodeSource)provider) as SectionNaming);
+						RebuildTree(tree.GetContext().GetEntryIndex.GetItem((INodeSource)provider) as SectionNaming);
 						continue;
 					}
-					RelationOwner.RebuildTree(tree.GetChildren().Find(provider) as RelationOwner);
+					RelationOwner.RefreshOwnedPaths(tree.GetChildren().GetItemByKey(provider) as RelationOwner);
 				}
 			}
 		}

@@ -6,7 +6,7 @@ using App.Rules;
 
 namespace App.Controls.Base {
 	/// <summary>
-	/// A sorted list that, while grouped, calls ajc() on each element it holds and F() when an
+	/// A sorted list that, while grouped, makes each element it holds active, and inactive when an
 	/// element leaves.
 	/// </summary>
 	public class SelectionGroup: SortedObservableList {
@@ -20,25 +20,25 @@ namespace App.Controls.Base {
 		protected override void RaiseItemAdded(IRecordNotifier item, int index) {
 			base.RaiseItemAdded(item, index);
 			if (grouped) {
-				((ControlElement)item).ajc();
+				((ControlElement)item).SetActive(true);
 			}
 		}
 		
 		/// <summary>
-		/// F() runs on removal even when not grouped.
+		/// A removed element is made inactive even when not grouped.
 		/// </summary>
 		protected override void RaiseItemRemoved(IRecordNotifier item, int index) {
-			((ControlElement)item).F();
+			((ControlElement)item).SetActive(false);
 			base.RaiseItemRemoved(item, index);
 		}
 
 		/// <summary>
-		/// Does nothing when already grouped, so ajc() is not applied twice.
+		/// Does nothing when already grouped, so elements are not activated twice.
 		/// </summary>
 		public void Group() {
 			if (grouped == false) {
 				foreach (Object item in this) {
-					((ControlElement)item).ajc();
+					((ControlElement)item).SetActive(true);
 				}
 				grouped = true;
 			}
@@ -47,7 +47,7 @@ namespace App.Controls.Base {
 		public void Ungroup() {
 			if (grouped == true) {
 				foreach (Object item in this) {
-					((ControlElement)item).F();
+					((ControlElement)item).SetActive(false);
 				}
 				grouped = false;
 			}

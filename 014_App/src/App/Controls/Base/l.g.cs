@@ -4,9 +4,33 @@ public abstract partial class CounterBase
 {
     protected abstract partial class CounterState : SectionNaming.SectionNameBase
     {
+        // How many parts there are, and how many of them are ready.
+        private int count;
+        private int readyCount;
+
+        /// <summary>A part comes in not yet ready.</summary>
+        internal void AddPart()
+        {
+            this.IncrementPost();
+        }
+        /// <summary>A part that is not ready leaves.</summary>
+        internal void RemovePart()
+        {
+            this.DecrementPre();
+        }
+        /// <summary>A part becomes ready.</summary>
+        internal void OpenPart()
+        {
+            this.IncrementPre();
+        }
+        /// <summary>A ready part stops being ready.</summary>
+        internal void ClosePart()
+        {
+            this.DecrementPost();
+        }
         private void SetActive(bool active)
         {
-            ((CounterBase)((global::Nodes.SessionBase.SessionEntry)this).GetOwner()).SetActive(active);
+            ((CounterBase)this.GetHost()).SetIsLoaded(active);
         }
         private void IncrementPost()
         {

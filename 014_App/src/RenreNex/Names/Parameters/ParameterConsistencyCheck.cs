@@ -48,13 +48,13 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner == ((IRecordIndex)myNames).GetIndexed(i1).Owner)
+				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
 					return RecordKind.none;
 
 				// A duplicate can only be seen after one step past it, because the previous entry
 				// is compared with the current one. The first entry is never reported as a
 				// duplicate.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner == ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return RecordKind.none;
 
 				// find the difference
@@ -64,12 +64,12 @@ namespace RenreNex.Names.Parameters
 
 				// the names must be the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner != ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() != ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return RecordKind.Simple;
 
 				// the types values must be the same
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes, ((IRecordIndex)yourNames).GetIndexed(i2).Changes))
+				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
 					return RecordKind.simple;
 
 				// Names and Changes matched here, so both lists advance one position together.
@@ -102,15 +102,15 @@ namespace RenreNex.Names.Parameters
 
 				// the names equal to the specified one must have its type
 
-				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner == myName.Owner) {
+				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner() == myName.Owner()) {
 					// The post-increment advances i1 even when this check returns, but the cursor
 					// is not used after a return.
-					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes, myName.Changes))
+					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes(), myName.Changes()))
 						return RecordKind.simple;
 				}
 
-				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner == myName.Owner) {
-					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes, myName.Changes))
+				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes(), myName.Changes()))
 						return RecordKind.simple;
 				}
 
@@ -121,10 +121,10 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner == ((IRecordIndex)myNames).GetIndexed(i1).Owner)
+				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
 					return RecordKind.none;
 
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner == ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return RecordKind.none;
 
 				// find the difference
@@ -134,12 +134,12 @@ namespace RenreNex.Names.Parameters
 
 				// the names must be the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner != ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() != ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return RecordKind.Simple;
 
 				// the types values must be the same
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes, ((IRecordIndex)yourNames).GetIndexed(i2).Changes))
+				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
 					return RecordKind.simple;
 
 				i1++;
@@ -176,12 +176,12 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner == ((IRecordIndex)myNames).GetIndexed(i1).Owner)
+				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
 					return GetErrorMessage(duplicateName, ((IRecordIndex)myNames).GetIndexed(i1));
 
 				// Duplicates are checked before the end-of-list and ordering tests. Otherwise a
 				// repeated name would be reported as undeclared or unapplied.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner == ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(duplicateName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// one of the lists is over
@@ -206,7 +206,7 @@ namespace RenreNex.Names.Parameters
 
 				// names are the same, but have different types
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes, ((IRecordIndex)yourNames).GetIndexed(i2).Changes))
+				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
 					return GetErrorMessage(ambiguousName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// Names and Changes matched here, so both lists advance one position together.
@@ -238,13 +238,13 @@ namespace RenreNex.Names.Parameters
 
 				// the names equal to the specified one must have its type
 
-				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner == myName.Owner) {
-					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes, myName.Changes))
+				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes(), myName.Changes()))
 						return GetErrorMessage(ambiguousName, myName);
 				}
 
-				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner == myName.Owner) {
-					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes, myName.Changes))
+				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes(), myName.Changes()))
 						return GetErrorMessage(ambiguousName, myName);
 				}
 
@@ -255,12 +255,12 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner == ((IRecordIndex)myNames).GetIndexed(i1).Owner)
+				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
 					return GetErrorMessage(duplicateName, ((IRecordIndex)myNames).GetIndexed(i1));
 
 				// Duplicates are checked before the end-of-list and ordering tests, for the same
 				// reason as in the two-list Describe.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner == ((IRecordIndex)yourNames).GetIndexed(i2).Owner)
+				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
 					return GetErrorMessage(duplicateName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// one of the lists is over
@@ -281,7 +281,7 @@ namespace RenreNex.Names.Parameters
 
 				// names are the same, but have different types
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes, ((IRecordIndex)yourNames).GetIndexed(i2).Changes))
+				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
 					return GetErrorMessage(ambiguousName, ((IRecordIndex)yourNames).GetIndexed(i2));
 
 				// Names and Changes matched here, so both lists advance one position together.
