@@ -82,6 +82,87 @@ namespace RenreNex.Tests
             Assert.Equal(1, read.IndexOf(new TemplateKey("html", "<b>{0}</b> & more")));
         }
 
+        /// <summary>
+        /// A node of a small name tree for the partition: a name, its owner, tags for the
+        /// partition's entries and, for a node source, its children.
+        /// </summary>
+        private sealed class TestNode : global::Nodes.INodeSource
+        {
+            private readonly Hashtable tags = new Hashtable();
+            private readonly global::Core.VersionedName name;
+            private readonly TestNode owner;
+            public readonly TestList Children = new TestList();
+
+            public TestNode(string name, TestNode owner)
+            {
+                this.name = global::Core.VersionedName.Parse(name);
+                this.owner = owner;
+                if (owner != null)
+                {
+                    owner.Children.Add(this);
+                }
+            }
+
+            public IDictionary Tags() => tags;
+            public global::Core.VersionedName Name() => name;
+            public void ChangeName(global::Core.VersionedName p0) => throw new NotSupportedException();
+            public global::Nodes.INodeSource Owner() => owner;
+            public global::Core.IRecordList GetOwner() => Children;
+            public void AddChanging(global::Core.ValueChangedHandler p0) { }
+            public void RemoveChanging(global::Core.ValueChangedHandler p0) { }
+            public void AddRenamed(global::Core.ValueHandler p0) { }
+            public void RemoveRenamed(global::Core.ValueHandler p0) { }
+            public void AddCommitted(global::Core.ValueHandler p0) { }
+            public void RemoveCommitted(global::Core.ValueHandler p0) { }
+            public void AddModified(EventHandler p0) { }
+            public void RemoveModified(EventHandler p0) { }
+            public void AddDetached(EventHandler p0) { }
+            public void RemoveDetached(EventHandler p0) { }
+        }
+
+        private sealed class TestList : ArrayList, global::Core.IRecordList
+        {
+            public bool Exists(global::Core.VersionedName name) => GetItem(name) != null;
+            public global::Core.IStorageProvider GetItem(global::Core.VersionedName name) =>
+                this.Cast<TestNode>().FirstOrDefault(n => n.Name() == name);
+        }
+
+        [Fact]
+        public void PartitionWrittenReadBackAlike()
+        {
+            // root { a { a1, a2 }, b }: selecting a1 and b keeps root and a attached but not
+            // selected; a selected node is written as a leaf, an attached one as an activation
+            // holding its children.
+            var root = new TestNode("root", null);
+            var a = new TestNode("a", root);
+            var a1 = new TestNode("a1", a);
+            var a2 = new TestNode("a2", a);
+            var b = new TestNode("b", root);
+            var nodes = new[] { root, a, a1, a2, b };
+
+            var partition = new global::Core.Partition(root);
+            partition.Select(a1);
+            partition.Select(b);
+            string xml = Write(partition.WriteXml);
+
+            Assert.Equal(
+                "<project><partition><activation text-id=\"root\"><activation text-id=\"a\"><selection text-id=\"a1\" /></activation>" +
+                "<selection text-id=\"b\" /></activation></partition></project>",
+                xml);
+            Assert.False(partition.IsSelected(a2));
+
+            var read = new global::Core.Partition(root, new global::Core.AttachedValueStore());
+            Assert.True(Read(xml, read.ReadXml));
+
+            foreach (var node in nodes)
+            {
+                var written = partition.GetPartitionState(node);
+                var readBack = read.GetPartitionState(node);
+                Assert.Equal((written.Expanded, written.Selected, written.Visible), (readBack.Expanded, readBack.Selected, readBack.Visible));
+            }
+            Assert.Equal(xml, Write(read.WriteXml));
+        }
+
         [Fact]
         public void EmptySectionIsNotWrittenAndNotFound()
         {
