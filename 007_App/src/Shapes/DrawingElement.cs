@@ -1,3 +1,4 @@
+using App.Bases;
 #pragma warning disable 1540
 
 

@@ -354,7 +354,7 @@ namespace Shapes {
         /// Copies all five settings from p into the fields with no events and no history. p must be
         /// a ShapeElement; the unbox throws an InvalidCastException for any other GraphNode.
         /// </summary>
-        public override void Matches(global::App.Abstractions.GraphNode p) {
+        public override void Matches(global::App.Bases.GraphNode p) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
@@ -371,7 +371,7 @@ namespace Shapes {
         /// therefore raises its own events and commits its own history entry, while equal values
         /// are skipped by the setters' guards. Nothing here runs unless the change set's Tag is 1.
         /// </summary>
-        public override void ApplyChange(global::App.Abstractions.GraphNode p, App.Contracts.ChangeSet q, App.Contracts.ChangeMode r) {
+        public override void ApplyChange(global::App.Bases.GraphNode p, App.Contracts.ChangeSet q, App.Contracts.ChangeMode r) {
             ShapeElement s = this;
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();

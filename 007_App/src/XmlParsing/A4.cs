@@ -14,11 +14,11 @@ public static class SessionFunctions {
   /// The session node gets a fresh document node whose id is a lowercase GUID string. The caller's
   /// action is set afterwards.
   /// </summary>
-  public static Node CreateSession(string name, FSharpOption<NodeAction> action) { Node session = new Node(name);
+  public static Node CreateSession(string name, FSharpOption<ActionRegister> action) { Node session = new Node(name);
     Node target = session; System.Guid id = System.Guid.NewGuid();
     // SetAction is called twice on the same node, with the document node first and the given
     // action second. The order is kept as written.
-    target.SetAction(FSharpOption<IDocumentNode>.Some(new DocumentNode(id.ToString().ToLower()) as IDocumentNode)); session.SetAction(action); return session; }
+    target.SetFocus(FSharpOption<IDocumentNode>.Some(new DocumentNode(id.ToString().ToLower()) as IDocumentNode)); session.SetAction(action); return session; }
   /// <summary>
   /// ProjectValue and ProjectEntry both project ChangeArgs to their source. TestValue and TestEntry
   /// both test IsComplete. AppendToList and AppendEntries both append source.Create() to a shared
@@ -121,11 +121,11 @@ internal static class UnionComparer {
   internal static void RemoveWithEvent(Graph graph, RelationPair pair) {
     // Both ends must be out of the Pending state before anything is recorded or changed. A throw
     // here leaves the history and the owner untouched.
-    if (pair.Source.IsMarked(Marker.Pending)) throw new System.InvalidOperationException();
-    if (pair.Target.IsMarked(Marker.Pending)) throw new System.InvalidOperationException();
+    if (pair.Source.CanRun(Marker.Pending)) throw new System.InvalidOperationException();
+    if (pair.Target.CanRun(Marker.Pending)) throw new System.InvalidOperationException();
     // History is written only while the history itself is marked Pending. Outside that state the
     // change happens with no undo entry.
-    if (graph.History.IsMarked(Marker.Pending)) graph.History.Record(new OperationFactory(ChangeKind.Added, pair, false, true));
+    if (graph.ParentElement.CanRun(Marker.Pending)) graph.ParentElement.Apply(new OperationFactory(RelationOp.Add, pair, false, true));
     // The owner is mutated only after the history entry is recorded.
     pair.Source.Owner().Add(pair); }
   internal static bool IsSetOrEmpty(GraphNode node, RelationPair pair) {
@@ -143,11 +143,11 @@ internal static class UnionComparer {
     GraphNode node = pair.Source;
     if (node.Attributes().Contains(item)) { node = pair.Target; return !node.Attributes().Contains(item); } return true; }
   internal static void RemoveWithSignal(Graph graph, RelationPair pair) {
-    if (pair.Source.IsMarked(Marker.Pending)) throw new System.InvalidOperationException();
-    if (pair.Target.IsMarked(Marker.Pending)) throw new System.InvalidOperationException();
+    if (pair.Source.CanRun(Marker.Pending)) throw new System.InvalidOperationException();
+    if (pair.Target.CanRun(Marker.Pending)) throw new System.InvalidOperationException();
     // The Removed entry is recorded before the pair leaves the owner, so the entry describes the
     // pair as it was.
-    if (graph.History.IsMarked(Marker.Pending)) graph.History.Record(new OperationFactory(ChangeKind.Removed, pair, false, true));
+    if (graph.ParentElement.CanRun(Marker.Pending)) graph.ParentElement.Apply(new OperationFactory(RelationOp.Remove, pair, false, true));
     pair.Source.Owner().Remove(pair); }
   internal static FSharpFunc<RelationPair, bool> CreateMatchFilter(FSharpFunc<string, bool> hasKey, FSharpFunc<string, GraphNode> getNode, GraphNode left, GraphNode right) {
     return new GraphSerializerSetup.RelationMatcher(hasKey, getNode, left, right); }
@@ -189,14 +189,14 @@ internal static class UnionComparer {
     // Lookup order matches ContainsKeyInProvider: the dictionary first, then the provider's
     // document children.
     return LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<GraphNode>(current.Document.Children()[key]); }
-  internal static bool AllPairsEqual(System.Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode>[] pairs, int count, int index) {
+  internal static bool AllPairsEqual(System.Tuple<App.Bases.GraphNode, App.Bases.GraphNode>[] pairs, int count, int index) {
     while (true) {
       // This loop checks the elements from index up to count - 1. An index at or past count,
       // including an empty range, gives true. The loop stops at the first pair that is not
       // equivalent.
       if (index >= count) return true;
-      System.Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode> pair = pairs[index];
-      if (pair.Item1.IsEquivalentTo(pair.Item2)) { index = index + 1; continue; } break; }
+      System.Tuple<App.Bases.GraphNode, App.Bases.GraphNode> pair = pairs[index];
+      if (pair.Item1.CanDetach(pair.Item2)) { index = index + 1; continue; } break; }
     return false; }
   /// <summary>
   /// This is the same walk as UnionCasesEqual, but it uses the ER equality intrinsic with no

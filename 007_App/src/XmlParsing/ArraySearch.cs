@@ -1,5 +1,6 @@
 namespace XmlParsing;
 
+using App.Bases;
 using App.Abstractions;
 using App.Model;
 using Microsoft.FSharp.Collections;

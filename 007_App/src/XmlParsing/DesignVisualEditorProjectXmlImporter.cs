@@ -24,7 +24,7 @@ internal sealed class ParentLinkAccessor : global::App.Contracts.ElementSource<g
     me.SetBinding(value);
   }
   public override void SetSecond(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
-    me.SetChildList(value);
+    me.SetLastChild(value);
   }
   public override void SetSiblingLink(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Core.Unit> value) {
     me.SetBinding(value);
@@ -50,10 +50,10 @@ internal sealed class ChildLinkAccessor : global::App.Contracts.ElementSource<gl
     me.SetNextSibling(value);
   }
   public override void SetSecond(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
-    me.SetFirstChild(value);
+    me.SetPreviousSibling(value);
   }
   public override void SetSiblingLink(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Core.Unit> value) {
-    me.SetPreviousSibling(value);
+    me.SetLastSibling(value);
   }
 }
 
@@ -73,13 +73,13 @@ internal sealed class SiblingLinkAccessor : global::App.Contracts.ElementSource<
     return me.GetFirstSibling();
   }
   public override void SetFirst(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
-    me.SetLastChild(value);
+    me.SetChildList(value);
   }
   public override void SetSecond(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
-    me.SetLeftChild(value);
+    me.SetChildListTail(value);
   }
   public override void SetSiblingLink(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Core.Unit> value) {
-    me.SetFirstSibling(value);
+    me.SetChildListEnd(value);
   }
 }
 
@@ -99,7 +99,7 @@ internal sealed class DocumentLinkAccessor : global::App.Contracts.ElementSource
     return me.GetRightEnd();
   }
   public override void SetFirst(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
-    me.SetLeftEnd(value);
+    me.SetLeftChild(value);
   }
   public override void SetSecond(global::App.Bases.GraphNode me, global::Microsoft.FSharp.Core.FSharpOption<global::App.Bases.GraphNode> value) {
     me.SetRightChild(value);
@@ -369,9 +369,8 @@ internal sealed class DescriptionReader : global::Microsoft.FSharp.Core.FSharpFu
     this.text = text;
   }
   public override global::Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlReader, global::App.Contracts.ParseResult<global::App.Bases.Node>> Invoke(string presentable) {
-    // "description" is read as a child element, not an attribute. It must come before the nested
-    // nodes and relations parsed in the next step.
-    return global::XmlParsing.XmlDefaults.Default.Bind<string, global::App.Bases.Node>(global::XmlParsing.XmlParser.Element<string>("description", global::XmlParsing.XmlParser.Text), new GraphSerializerSetup.DescriptionResultReader(guid, text, presentable));
+    // "description" is the last attribute read before the nested nodes and relations.
+    return global::XmlParsing.XmlDefaults.Default.Bind<string, global::App.Bases.Node>(global::XmlParsing.XmlParser.Attribute ("description"), new GraphSerializerSetup.DescriptionResultReader(guid, text, presentable));
   }
 }
 
@@ -525,7 +524,7 @@ internal sealed class ChildrenSelector : global::Microsoft.FSharp.Core.FSharpFun
     global::App.Events.MemberSequence div = node.Owner();
     // Keeps only those relations from the node's Owner() sequence that RelationOwnerFilter accepts
     // for this node.
-    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.RelationOwnerFilter(node), div);
+    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.SetOrEmptyFilter(node), div);
   }
   static ChildrenSelector() {
     Instance = new GraphSerializerSetup.ChildrenSelector ();
@@ -570,7 +569,7 @@ internal sealed class ChildrenSelectorAlt : global::Microsoft.FSharp.Core.FSharp
     global::App.Events.MemberSequence div = it.Owner();
     // Filters the Owner() sequence of each element against the captured node through
     // RelationValueFilter.
-    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.RelationValueFilter(this.node, it), div);
+    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.MemberOrAbsentFilter(this.node, it), div);
   }
 }
 
@@ -695,7 +694,7 @@ internal sealed class ChildrenSelectorSecond : global::Microsoft.FSharp.Core.FSh
   public override global::System.Collections.Generic.IEnumerable<global::App.Events.RelationPair> Invoke(global::App.Bases.GraphNode it) {
     global::App.Events.MemberSequence div = it.Owner();
     // Same as ChildrenSelectorAlt, but with RelationValueFilterAlt.
-    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.RelationValueFilterAlt(this.node2, it), div);
+    return global::Microsoft.FSharp.Collections.SeqModule.Filter<global::App.Events.RelationPair>(new GraphSerializerSetup.OwnerOrAbsentFilter(this.node2, it), div);
   }
 }
 
@@ -1247,7 +1246,7 @@ internal sealed class RelationFormatter : global::App.Abstractions.RelationEvalu
   public override bool Evaluate(global::App.Events.IScopeListener drawer, global::App.Events.RelationPredicate context, global::App.Bases.GraphNode node) {
     // Enters the node on the listener and always returns true, so evaluation never stops at this
     // rule.
-    drawer.Enter(node);
+    drawer.EnterNode(node);
     return true;
   }
 }

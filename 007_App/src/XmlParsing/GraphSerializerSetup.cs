@@ -32,9 +32,8 @@ namespace XmlParsing
             // attribute.
             GraphReaders.Graph = XmlParser.Element("graph", XmlDefaults.Default.Delay(GuidReader.Instance));
 
-            // Starts with an empty operation table. Kinds whose KindName and Reader are set below
-            // are identified by those names when operations are read.
-            OperationRegistry.Entries = new Dictionary<string, OperationEntry>();
+            // Kinds whose KindName and Reader are set below are identified by those names when
+            // operations are read.
 
             RawGraphOperation.KindName = "NodeInnerRangeLoaded";
             RawGraphOperation.Reader = new NodeInnerRangeOpReader();
@@ -51,52 +50,67 @@ namespace XmlParsing
             GraphPresentable.Reader = new GraphPresentableChangedReader();
 
             // Specifier map
-            RelationReaders.NameAliases = MapModule.OfList(
+            RelationReaders.labelMap = MapModule.OfList(
                 FSharpList<Tuple<string, string>>.Cons(
                     new Tuple<string, string>("RenreNex.SFM.AuxWithName", "RenreNex.SFM.AuxiliaryWithName"),
                     FSharpList<Tuple<string, string>>.Empty));
 
             // Alternatives are tried in order by element name. Each name fixes the relation
             // scheme, and an unknown name fails every branch.
-            RelationReaders.GuidRelations =
+            RelationReaders.relationReaderCache =
                 XmlCombinators.op_PlusPlusPlus(
                     XmlCombinators.op_PlusPlusPlus(
                         XmlCombinators.op_PlusPlusPlus(
                             XmlCombinators.op_PlusPlusPlus(
-                                XmlParser.Element("composite", RelationReaders.GuidRelation(RelationScheme.Composite)),
-                                XmlParser.Element("aggregate", RelationReaders.GuidRelation(RelationScheme.Aggregate))),
-                            XmlParser.Element("additive", RelationReaders.GuidRelation(RelationScheme.Additive))),
-                        XmlParser.Element("associate", RelationReaders.GuidRelation(RelationScheme.Associate))),
-                    XmlParser.Element("reference", RelationReaders.GuidRelation(RelationScheme.Reference)));
+                                XmlParser.Element("composite", RelationReaders.BuildRelationReader(RelationType.Composition)),
+                                XmlParser.Element("aggregate", RelationReaders.BuildRelationReader(RelationType.Aggregation))),
+                            XmlParser.Element("additive", RelationReaders.BuildRelationReader(RelationType.Additive))),
+                        XmlParser.Element("associate", RelationReaders.BuildRelationReader(RelationType.Association))),
+                    XmlParser.Element("reference", RelationReaders.BuildRelationReader(RelationType.Reference)));
 
             // Same five schemes as GuidRelations, but the readers take source-id and target-id
             // attributes where the other takes source-guid and target-guid.
-            RelationReaders.IdRelations =
+            RelationReaders.composedReaderCache =
                 XmlCombinators.op_PlusPlusPlus(
                     XmlCombinators.op_PlusPlusPlus(
                         XmlCombinators.op_PlusPlusPlus(
                             XmlCombinators.op_PlusPlusPlus(
-                                XmlParser.Element("composite", RelationReaders.IdRelation(RelationScheme.Composite)),
-                                XmlParser.Element("aggregate", RelationReaders.IdRelation(RelationScheme.Aggregate))),
-                            XmlParser.Element("additive", RelationReaders.IdRelation(RelationScheme.Additive))),
-                        XmlParser.Element("associate", RelationReaders.IdRelation(RelationScheme.Associate))),
-                    XmlParser.Element("reference", RelationReaders.IdRelation(RelationScheme.Reference)));
+                                XmlParser.Element("composite", RelationReaders.BuildComposedReader(RelationType.Composition)),
+                                XmlParser.Element("aggregate", RelationReaders.BuildComposedReader(RelationType.Aggregation))),
+                            XmlParser.Element("additive", RelationReaders.BuildComposedReader(RelationType.Additive))),
+                        XmlParser.Element("associate", RelationReaders.BuildComposedReader(RelationType.Association))),
+                    XmlParser.Element("reference", RelationReaders.BuildComposedReader(RelationType.Reference)));
 
             OperationPresentable.KindName = "RelationOp";
             OperationPresentable.Reader = new RelationOpReader();
 
+            global::System.Threading.Volatile.Write(ref RawGraphOperation.initState, 3);
+            global::System.Threading.Volatile.Write(ref NodeListOperation.initState, 4);
+            global::System.Threading.Volatile.Write(ref FilteredNodeOperation.initState, 3);
+            global::System.Threading.Volatile.Write(ref RawDescriptionOperation.initState, 2);
+            global::System.Threading.Volatile.Write(ref GraphNameOperation.initState, 3);
+            global::System.Threading.Volatile.Write(ref GraphDescriptionOperation.initState, 3);
+            ElementTable.Register(RawGraphOperation.Reader);
+            ElementTable.Register(NodeListOperation.Reader);
+            ElementTable.Register(FilteredNodeOperation.Reader);
+            ElementTable.Register(RawDescriptionOperation.Reader);
+            ElementTable.Register(GraphNameOperation.Reader);
+            ElementTable.Register(GraphDescriptionOperation.Reader);
+            ElementTable.Register(GraphPresentable.Reader);
+            ElementTable.Register(OperationPresentable.Reader);
+
             // Each list holds one entry. Adding a relation type or direction means consing it
             // here.
-            RelationTypes.All = FSharpList<RelationBaseType>.Cons(new RelationFormatter(), FSharpList<RelationBaseType>.Empty);
-            DirectionalTypes.All = FSharpList<DirectionalBase>.Cons(new RuleWriterAlt(), FSharpList<DirectionalBase>.Empty);
+            RelationRegistry.registeredRules = FSharpList<RelationBaseType>.Cons(new RelationFormatter(), FSharpList<RelationBaseType>.Empty);
+            ShapeRegistry.Items = FSharpList<DirectionalBase>.Cons(new RuleWriterAlt(), FSharpList<DirectionalBase>.Empty);
         }
 
         internal sealed class EdgeAddHandler : FSharpFunc<ItemChangedArgs, Unit>
         {
             public Node node;
-            public NodeChange change;
+            public RelationOp change;
 
-            internal EdgeAddHandler(Node node, NodeChange change)
+            internal EdgeAddHandler(Node node, RelationOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -113,9 +127,9 @@ namespace XmlParsing
         internal sealed class EdgeRemoveHandler : FSharpFunc<ItemChangedArgs, Unit>
         {
             public Node node;
-            public NodeChange change;
+            public RelationOp change;
 
-            internal EdgeRemoveHandler(Node node, NodeChange change)
+            internal EdgeRemoveHandler(Node node, RelationOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -131,9 +145,9 @@ namespace XmlParsing
         internal sealed class NodeAddHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeAddHandler(Node node, LinkChange change)
+            internal NodeAddHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -149,9 +163,9 @@ namespace XmlParsing
         internal sealed class NodeRemoveHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeRemoveHandler(Node node, LinkChange change)
+            internal NodeRemoveHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -167,9 +181,9 @@ namespace XmlParsing
         internal sealed class NodeAttachHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeAttachHandler(Node node, LinkChange change)
+            internal NodeAttachHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -185,9 +199,9 @@ namespace XmlParsing
         internal sealed class NodeDetachHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeDetachHandler(Node node, LinkChange change)
+            internal NodeDetachHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -203,9 +217,9 @@ namespace XmlParsing
         internal sealed class NodeMoveHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeMoveHandler(Node node, LinkChange change)
+            internal NodeMoveHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -221,9 +235,9 @@ namespace XmlParsing
         internal sealed class NodeRenameHandler : FSharpFunc<LinkChangedArgs, Unit>
         {
             public Node node;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeRenameHandler(Node node, LinkChange change)
+            internal NodeRenameHandler(Node node, NodeRangeOp change)
             {
                 this.node = node;
                 this.change = change;
@@ -377,7 +391,7 @@ namespace XmlParsing
 
             public override UnitParser Invoke(Unit unit)
             {
-                return XmlDefaults.Default.Bind(RelationReaders.ReadGuidRelations(), new RelationReader(nodes, relations));
+                return XmlDefaults.Default.Bind(RelationReaders.GetRelationReader(), new RelationReader(nodes, relations));
             }
         }
 
@@ -433,7 +447,7 @@ namespace XmlParsing
 
             public override UnitParser Invoke(Unit unit)
             {
-                return XmlDefaults.Default.Bind(RelationReaders.ReadIdRelations(), new RelationTupleReader(nodes, relations));
+                return XmlDefaults.Default.Bind(RelationReaders.GetComposedReader(), new RelationTupleReader(nodes, relations));
             }
         }
 
@@ -533,7 +547,7 @@ namespace XmlParsing
 
             public override Unit Invoke(RelationPair relation)
             {
-                RelationWriter.Write(writer, relation);
+                RelationWriter.WriteRelation(writer, relation.Source.GetName(), relation.Target.GetName(), relation.Kind);
                 return null;
             }
         }
@@ -1157,9 +1171,9 @@ namespace XmlParsing
             /// </summary>
             public override Unit Invoke(ItemChangedArgs args)
             {
-                GraphNode source = args.Relation().Source;
-                GraphNode target = args.Relation().Target;
-                if (Equals(source, node.Self.Value))
+                GraphNode source = args.Item().Source;
+                GraphNode target = args.Item().Target;
+                if (Equals(source, node.context.contents))
                 {
                     FSharpOption<Node> sourceParent = source.Parent2();
                     FSharpOption<Node> targetParent = target.Parent2();
@@ -1174,9 +1188,9 @@ namespace XmlParsing
                 }
                 // The binding is detached before the children are rebound and the event is raised,
                 // so handlers see the updated bindings.
-                node.Self.Value.DetachBinding();
-                node.Self.Value.RebindChildren();
-                node.Self.Value.OnNodeAdded(args);
+                node.context.contents.DetachBinding();
+                node.context.contents.RebindChildren();
+                node.context.contents.OnNodeAdded(args);
                 return null;
             }
         }
@@ -1196,9 +1210,9 @@ namespace XmlParsing
             /// </summary>
             public override Unit Invoke(ItemChangedArgs args)
             {
-                GraphNode source = args.Relation().Source;
-                GraphNode target = args.Relation().Target;
-                if (Equals(source, node.Self.Value))
+                GraphNode source = args.Item().Source;
+                GraphNode target = args.Item().Target;
+                if (Equals(source, node.context.contents))
                 {
                     FSharpOption<Node> sourceParent = source.Parent2();
                     FSharpOption<Node> targetParent = target.Parent2();
@@ -1211,9 +1225,9 @@ namespace XmlParsing
                         throw new Exception("Graph mismatch");
                     }
                 }
-                node.Self.Value.DetachBinding();
-                node.Self.Value.RebindChildren();
-                node.Self.Value.OnNodeRemoved(args);
+                node.context.contents.DetachBinding();
+                node.context.contents.RebindChildren();
+                node.context.contents.OnNodeRemoved(args);
                 return null;
             }
         }
@@ -1234,14 +1248,14 @@ namespace XmlParsing
             /// </summary>
             public override Unit Invoke(EventArgs args)
             {
-                FSharpOption<IDocumentNode> binding = node.Self.Value.GetBindingOption();
+                FSharpOption<IDocumentNode> binding = node.context.contents.GetBindingOption();
                 if (binding == null)
                 {
                     throw new Exception("Unset context");
                 }
                 IDocumentNode document = binding.Value;
-                document.AddAttribute(node.Key, node.Self.Value);
-                document.AddChild(node.Key, node.Self.Value);
+                document.AddAttribute(node.GetName(), node.context.contents);
+                document.AddChild(node.GetName(), node.context.contents);
                 return null;
             }
         }
@@ -1257,14 +1271,14 @@ namespace XmlParsing
 
             public override Unit Invoke(EventArgs args)
             {
-                FSharpOption<IDocumentNode> binding = node.Self.Value.GetBindingOption();
+                FSharpOption<IDocumentNode> binding = node.context.contents.GetBindingOption();
                 if (binding == null)
                 {
                     throw new Exception("Unset context");
                 }
                 IDocumentNode document = binding.Value;
-                document.RemoveChild(node.Key);
-                document.RemoveAttribute(node.Key);
+                document.RemoveChild(node.GetName());
+                document.RemoveAttribute(node.GetName());
                 return null;
             }
         }
@@ -1421,17 +1435,17 @@ namespace XmlParsing
             internal static readonly NodeListKindReader Instance = new NodeListKindReader();
         }
 
-        internal sealed class LinkChangeParser : FSharpFunc<string, LinkChange>
+        internal sealed class LinkChangeParser : FSharpFunc<string, NodeRangeOp>
         {
-            public override LinkChange Invoke(string value)
+            public override NodeRangeOp Invoke(string value)
             {
-                return LinkChanges.Parse(value);
+                return NodeRangeOpNames.Parse(value);
             }
 
             internal static readonly LinkChangeParser Instance = new LinkChangeParser();
         }
 
-        internal sealed class NodeListGuidReader : FSharpFunc<LinkChange, OperationParser>
+        internal sealed class NodeListGuidReader : FSharpFunc<NodeRangeOp, OperationParser>
         {
             public string name;
 
@@ -1440,7 +1454,7 @@ namespace XmlParsing
                 this.name = name;
             }
 
-            public override OperationParser Invoke(LinkChange change)
+            public override OperationParser Invoke(NodeRangeOp change)
             {
                 return XmlDefaults.Default.Bind(XmlParser.Attribute("graph-guid"), new NodeListGuidsReader(name, change));
             }
@@ -1449,9 +1463,9 @@ namespace XmlParsing
         internal sealed class NodeListGuidsReader : FSharpFunc<string, OperationParser>
         {
             public string name;
-            public LinkChange change;
+            public NodeRangeOp change;
 
-            internal NodeListGuidsReader(string name, LinkChange change)
+            internal NodeListGuidsReader(string name, NodeRangeOp change)
             {
                 this.name = name;
                 this.change = change;
@@ -1468,10 +1482,10 @@ namespace XmlParsing
         internal sealed class NodeListOpBuilder : FSharpFunc<FSharpList<string>, OperationParser>
         {
             public string name;
-            public LinkChange change;
+            public NodeRangeOp change;
             public string graphGuid;
 
-            internal NodeListOpBuilder(string name, LinkChange change, string graphGuid)
+            internal NodeListOpBuilder(string name, NodeRangeOp change, string graphGuid)
             {
                 this.name = name;
                 this.change = change;
@@ -1505,11 +1519,11 @@ namespace XmlParsing
 
         internal sealed class NodeListOpFactory : FSharpFunc<Unit, OperationParser>
         {
-            public LinkChange change;
+            public NodeRangeOp change;
             public string graphGuid;
             public FSharpList<string> nodeGuids;
 
-            internal NodeListOpFactory(LinkChange change, string graphGuid, FSharpList<string> nodeGuids)
+            internal NodeListOpFactory(NodeRangeOp change, string graphGuid, FSharpList<string> nodeGuids)
             {
                 this.change = change;
                 this.graphGuid = graphGuid;
@@ -1925,7 +1939,7 @@ namespace XmlParsing
 
             public override UnitParser Invoke(Unit unit)
             {
-                return XmlDefaults.Default.Bind(RelationReaders.ReadGuidRelations(), new RelationEntryBinder(document, nodes, relations, dangling));
+                return XmlDefaults.Default.Bind(RelationReaders.GetRelationReader(), new RelationEntryBinder(document, nodes, relations, dangling));
             }
         }
 
@@ -2101,7 +2115,7 @@ namespace XmlParsing
 
             public override Unit Invoke(RelationPair relation)
             {
-                RelationWriter.Write(writer, relation);
+                RelationWriter.WriteRelation(writer, relation.Source.GetName(), relation.Target.GetName(), relation.Kind);
                 return null;
             }
         }
@@ -2560,9 +2574,9 @@ namespace XmlParsing
 
         internal sealed class TargetGuidReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
 
-            internal TargetGuidReader(RelationScheme scheme)
+            internal TargetGuidReader(RelationType scheme)
             {
                 this.scheme = scheme;
             }
@@ -2575,10 +2589,10 @@ namespace XmlParsing
 
         internal sealed class CardReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceGuid;
 
-            internal CardReader(RelationScheme scheme, string sourceGuid)
+            internal CardReader(RelationType scheme, string sourceGuid)
             {
                 this.scheme = scheme;
                 this.sourceGuid = sourceGuid;
@@ -2592,11 +2606,11 @@ namespace XmlParsing
 
         internal sealed class RelationNameReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceGuid;
             public string targetGuid;
 
-            internal RelationNameReader(RelationScheme scheme, string sourceGuid, string targetGuid)
+            internal RelationNameReader(RelationType scheme, string sourceGuid, string targetGuid)
             {
                 this.scheme = scheme;
                 this.sourceGuid = sourceGuid;
@@ -2613,12 +2627,12 @@ namespace XmlParsing
 
         internal sealed class RelationCardParser : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceGuid;
             public string targetGuid;
             public string card;
 
-            internal RelationCardParser(RelationScheme scheme, string sourceGuid, string targetGuid, string card)
+            internal RelationCardParser(RelationType scheme, string sourceGuid, string targetGuid, string card)
             {
                 this.scheme = scheme;
                 this.sourceGuid = sourceGuid;
@@ -2636,16 +2650,16 @@ namespace XmlParsing
                 switch (card)
                 {
                     case "1:1":
-                        functor = RelationFunctor.OneToOne(scheme, name);
+                        functor = RelationFunctor.NewByKey(scheme, name);
                         break;
                     case "1:*":
-                        functor = RelationFunctor.OneToMany(scheme, name);
+                        functor = RelationFunctor.NewByName(scheme, name);
                         break;
                     case "*:1":
-                        functor = RelationFunctor.ManyToOne(scheme, name);
+                        functor = RelationFunctor.NewByPath(scheme, name);
                         break;
                     case "*:*":
-                        functor = RelationFunctor.ManyToMany(scheme, name);
+                        functor = RelationFunctor.NewByRange(scheme, name);
                         break;
                     default:
                         throw new Exception("Illegal relation card " + card);
@@ -2656,9 +2670,9 @@ namespace XmlParsing
 
         internal sealed class SourceGuidReader : FSharpFunc<Unit, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
 
-            internal SourceGuidReader(RelationScheme scheme)
+            internal SourceGuidReader(RelationType scheme)
             {
                 this.scheme = scheme;
             }
@@ -2671,9 +2685,9 @@ namespace XmlParsing
 
         internal sealed class TargetIdReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
 
-            internal TargetIdReader(RelationScheme scheme)
+            internal TargetIdReader(RelationType scheme)
             {
                 this.scheme = scheme;
             }
@@ -2686,10 +2700,10 @@ namespace XmlParsing
 
         internal sealed class CardIdReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceId;
 
-            internal CardIdReader(RelationScheme scheme, string sourceId)
+            internal CardIdReader(RelationType scheme, string sourceId)
             {
                 this.scheme = scheme;
                 this.sourceId = sourceId;
@@ -2703,11 +2717,11 @@ namespace XmlParsing
 
         internal sealed class RelationNameIdReader : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceId;
             public string targetId;
 
-            internal RelationNameIdReader(RelationScheme scheme, string sourceId, string targetId)
+            internal RelationNameIdReader(RelationType scheme, string sourceId, string targetId)
             {
                 this.scheme = scheme;
                 this.sourceId = sourceId;
@@ -2724,12 +2738,12 @@ namespace XmlParsing
 
         internal sealed class RelationCardIdParser : FSharpFunc<string, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
             public string sourceId;
             public string targetId;
             public string card;
 
-            internal RelationCardIdParser(RelationScheme scheme, string sourceId, string targetId, string card)
+            internal RelationCardIdParser(RelationType scheme, string sourceId, string targetId, string card)
             {
                 this.scheme = scheme;
                 this.sourceId = sourceId;
@@ -2744,21 +2758,21 @@ namespace XmlParsing
             /// </summary>
             public override RelationParser Invoke(string rawName)
             {
-                string name = RelationReaders.NameAliases.ContainsKey(rawName) ? RelationReaders.NameAliases[rawName] : rawName;
+                string name = RelationReaders.labelMap.ContainsKey(rawName) ? RelationReaders.labelMap[rawName] : rawName;
                 RelationFunctor functor;
                 switch (card)
                 {
                     case "1:1":
-                        functor = RelationFunctor.OneToOne(scheme, name);
+                        functor = RelationFunctor.NewByKey(scheme, name);
                         break;
                     case "1:*":
-                        functor = RelationFunctor.OneToMany(scheme, name);
+                        functor = RelationFunctor.NewByName(scheme, name);
                         break;
                     case "*:1":
-                        functor = RelationFunctor.ManyToOne(scheme, name);
+                        functor = RelationFunctor.NewByPath(scheme, name);
                         break;
                     case "*:*":
-                        functor = RelationFunctor.ManyToMany(scheme, name);
+                        functor = RelationFunctor.NewByRange(scheme, name);
                         break;
                     default:
                         throw new Exception("Illegal relation card " + card);
@@ -2769,9 +2783,9 @@ namespace XmlParsing
 
         internal sealed class SourceIdReader : FSharpFunc<Unit, RelationParser>
         {
-            public RelationScheme scheme;
+            public RelationType scheme;
 
-            internal SourceIdReader(RelationScheme scheme)
+            internal SourceIdReader(RelationType scheme)
             {
                 this.scheme = scheme;
             }
@@ -2805,17 +2819,17 @@ namespace XmlParsing
             internal static readonly NodeChangeReader Instance = new NodeChangeReader();
         }
 
-        internal sealed class NodeChangeParser : FSharpFunc<string, NodeChange>
+        internal sealed class NodeChangeParser : FSharpFunc<string, RelationOp>
         {
-            public override NodeChange Invoke(string value)
+            public override RelationOp Invoke(string value)
             {
-                return NodeChanges.Parse(value);
+                return RelationOpNames.OpFromName(value);
             }
 
             internal static readonly NodeChangeParser Instance = new NodeChangeParser();
         }
 
-        internal sealed class InnerFlagReader : FSharpFunc<NodeChange, OperationParser>
+        internal sealed class InnerFlagReader : FSharpFunc<RelationOp, OperationParser>
         {
             public string name;
 
@@ -2828,7 +2842,7 @@ namespace XmlParsing
             /// The inner and outer attributes are read with XmlConvert, so "true", "false", "1" and
             /// "0" are allowed. Any other value throws.
             /// </summary>
-            public override OperationParser Invoke(NodeChange change)
+            public override OperationParser Invoke(RelationOp change)
             {
                 return XmlDefaults.Default.Bind(XmlParser.Map(BooleanParser.Instance, XmlParser.Attribute("inner")), new OuterFlagReader(name, change));
             }
@@ -2847,9 +2861,9 @@ namespace XmlParsing
         internal sealed class OuterFlagReader : FSharpFunc<bool, OperationParser>
         {
             public string name;
-            public NodeChange change;
+            public RelationOp change;
 
-            internal OuterFlagReader(string name, NodeChange change)
+            internal OuterFlagReader(string name, RelationOp change)
             {
                 this.name = name;
                 this.change = change;
@@ -2874,10 +2888,10 @@ namespace XmlParsing
         internal sealed class RelationOpRelationReader : FSharpFunc<bool, OperationParser>
         {
             public string name;
-            public NodeChange change;
+            public RelationOp change;
             public bool inner;
 
-            internal RelationOpRelationReader(string name, NodeChange change, bool inner)
+            internal RelationOpRelationReader(string name, RelationOp change, bool inner)
             {
                 this.name = name;
                 this.change = change;
@@ -2887,7 +2901,7 @@ namespace XmlParsing
             public override OperationParser Invoke(bool outer)
             {
                 return XmlDefaults.Default.Bind(
-                    XmlParser.FindContents(RelationReaders.ReadGuidRelations()),
+                    XmlParser.FindContents(RelationReaders.GetRelationReader()),
                     new RelationOpBuilder(name, change, inner, outer));
             }
         }
@@ -2895,11 +2909,11 @@ namespace XmlParsing
         internal sealed class RelationOpBuilder : FSharpFunc<RelationEntry, OperationParser>
         {
             public string name;
-            public NodeChange change;
+            public RelationOp change;
             public bool inner;
             public bool outer;
 
-            internal RelationOpBuilder(string name, NodeChange change, bool inner, bool outer)
+            internal RelationOpBuilder(string name, RelationOp change, bool inner, bool outer)
             {
                 this.name = name;
                 this.change = change;
@@ -2938,14 +2952,14 @@ namespace XmlParsing
 
         internal sealed class RelationOpFactory : FSharpFunc<Unit, OperationParser>
         {
-            public NodeChange change;
+            public RelationOp change;
             public bool inner;
             public bool outer;
             public string targetGuid;
             public string sourceGuid;
             public RelationFunctor kind;
 
-            internal RelationOpFactory(NodeChange change, bool inner, bool outer, string targetGuid, string sourceGuid, RelationFunctor kind)
+            internal RelationOpFactory(RelationOp change, bool inner, bool outer, string targetGuid, string sourceGuid, RelationFunctor kind)
             {
                 this.change = change;
                 this.inner = inner;
@@ -2965,7 +2979,7 @@ namespace XmlParsing
         {
             public FSharpFunc<GraphNode, bool> predicate;
             public RelationBaseType type;
-            public App.Abstractions.RelationScope scope;
+            public App.Abstractions.RelationCollector scope;
 
             bool INodeVisitor.VisitNode(GraphNode node)
             {
@@ -3159,9 +3173,9 @@ namespace XmlParsing
 
         internal sealed class ElementReadStep : FSharpFunc<XmlReader, UnitParser>
         {
-            public App.Abstractions.GraphNode node;
+            public App.Bases.GraphNode node;
 
-            internal ElementReadStep(App.Abstractions.GraphNode node)
+            internal ElementReadStep(App.Bases.GraphNode node)
             {
                 this.node = node;
             }
@@ -3182,9 +3196,9 @@ namespace XmlParsing
 
         internal sealed class ElementReadFactory : FSharpFunc<Unit, UnitParser>
         {
-            public App.Abstractions.GraphNode node;
+            public App.Bases.GraphNode node;
 
-            internal ElementReadFactory(App.Abstractions.GraphNode node)
+            internal ElementReadFactory(App.Bases.GraphNode node)
             {
                 this.node = node;
             }
@@ -3198,9 +3212,9 @@ namespace XmlParsing
         internal sealed class HostAttachHandler : FSharpFunc<EventArgs, Unit>
         {
             public CompositeGraphElement element;
-            public FSharpRef<ElementHost> host;
+            public FSharpRef<ModelContext> host;
 
-            internal HostAttachHandler(CompositeGraphElement element, FSharpRef<ElementHost> host)
+            internal HostAttachHandler(CompositeGraphElement element, FSharpRef<ModelContext> host)
             {
                 this.element = element;
                 this.host = host;
@@ -3212,35 +3226,35 @@ namespace XmlParsing
                 // binding option to the host node. HostDetachHandler clears the same three slots
                 // with None.
                 host.Value.GetNode().SetAction(element.GetBindingValue());
-                host.Value.GetNode().SetAction(FSharpOption<INamedItem>.Some(element));
-                host.Value.GetNode().SetAction(element.GetBindingOption());
+                host.Value.GetNode().SetHandler(FSharpOption<INamedItem>.Some(element));
+                host.Value.GetNode().SetFocus(element.GetBindingOption());
                 return null;
             }
         }
 
         internal sealed class HostDetachHandler : FSharpFunc<EventArgs, Unit>
         {
-            public FSharpRef<ElementHost> host;
+            public FSharpRef<ModelContext> host;
 
-            internal HostDetachHandler(FSharpRef<ElementHost> host)
+            internal HostDetachHandler(FSharpRef<ModelContext> host)
             {
                 this.host = host;
             }
 
             public override Unit Invoke(EventArgs args)
             {
-                host.Value.GetNode().SetAction(FSharpOption<IDocumentNode>.None);
-                host.Value.GetNode().SetAction(FSharpOption<INamedItem>.None);
-                host.Value.GetNode().SetAction(FSharpOption<ElementOptions>.None);
+                host.Value.GetNode().SetFocus(FSharpOption<IDocumentNode>.None);
+                host.Value.GetNode().SetHandler(FSharpOption<INamedItem>.None);
+                host.Value.GetNode().SetAction(FSharpOption<ActionRegister>.None);
                 return null;
             }
         }
 
         internal sealed class ElementTextReader : FSharpFunc<string, UnitParser>
         {
-            public ElementHost host;
+            public ModelContext host;
 
-            internal ElementTextReader(ElementHost host)
+            internal ElementTextReader(ModelContext host)
             {
                 this.host = host;
             }
@@ -3253,10 +3267,10 @@ namespace XmlParsing
 
         internal sealed class ElementPresentableReader : FSharpFunc<string, UnitParser>
         {
-            public ElementHost host;
+            public ModelContext host;
             public string guid;
 
-            internal ElementPresentableReader(ElementHost host, string guid)
+            internal ElementPresentableReader(ModelContext host, string guid)
             {
                 this.host = host;
                 this.guid = guid;
@@ -3270,11 +3284,11 @@ namespace XmlParsing
 
         internal sealed class ElementDescriptionReader : FSharpFunc<string, UnitParser>
         {
-            public ElementHost host;
+            public ModelContext host;
             public string guid;
             public string text;
 
-            internal ElementDescriptionReader(ElementHost host, string guid, string text)
+            internal ElementDescriptionReader(ModelContext host, string guid, string text)
             {
                 this.host = host;
                 this.guid = guid;
@@ -3283,18 +3297,18 @@ namespace XmlParsing
 
             public override UnitParser Invoke(string presentable)
             {
-                return XmlDefaults.Default.Bind(XmlParser.Element("description", XmlParser.Text), new ElementContentReader(host, guid, text, presentable));
+                return XmlDefaults.Default.Bind(XmlParser.Attribute("description"), new ElementContentReader(host, guid, text, presentable));
             }
         }
 
         internal sealed class ElementContentReader : FSharpFunc<string, UnitParser>
         {
-            public ElementHost host;
+            public ModelContext host;
             public string guid;
             public string text;
             public string presentable;
 
-            internal ElementContentReader(ElementHost host, string guid, string text, string presentable)
+            internal ElementContentReader(ModelContext host, string guid, string text, string presentable)
             {
                 this.host = host;
                 this.guid = guid;
@@ -3315,9 +3329,9 @@ namespace XmlParsing
 
         internal sealed class ElementGuidReader : FSharpFunc<Unit, UnitParser>
         {
-            public ElementHost host;
+            public ModelContext host;
 
-            internal ElementGuidReader(ElementHost host)
+            internal ElementGuidReader(ModelContext host)
             {
                 this.host = host;
             }

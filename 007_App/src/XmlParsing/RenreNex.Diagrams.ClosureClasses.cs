@@ -231,7 +231,7 @@ internal static class ChangeRegistry
                 Element.locationChanged.Trigger(self, args);
                 Element.boundsChanged.Trigger(self, args);
                 self.CommitBounds();
-                App.Abstractions.GraphNode node = self;
+                App.Bases.GraphNode node = self;
                 node.Session.Commit();
             }
         }
@@ -359,7 +359,7 @@ internal static class ChangeRegistry
             {
                 return false;
             }
-            RelationKind kind = pair.Relation.Kind();
+            RelationKind kind = pair.Kind.Kind();
             if (!kind.Equals(RelationKind.Child, LanguagePrimitives.GenericEqualityComparer))
             {
                 return false;

@@ -111,8 +111,8 @@ namespace XmlParsing
         {
             // The readers table is created empty here; entries are looked up by name later, and a
             // name that was never added makes the indexer throw.
-            ElementTable.ReadersTable = new Dictionary<string, IOperationReader>();
-            Volatile.Write(ref ElementTable.InitStage, 1);
+            ElementTable.Table = new Dictionary<string, IOperationReader>();
+            Volatile.Write(ref ElementTable.InitState, 1);
             AppendTextOperation.OperationName = "Begin";
             Volatile.Write(ref AppendTextOperation.InitStage, 2);
             AppendTextOperation.OperationReader = new BeginOperation();
@@ -121,7 +121,12 @@ namespace XmlParsing
             Volatile.Write(ref EndMarkerOperation.InitStage, 1);
             EndMarkerOperation.OperationReader = new EndElement();
             Volatile.Write(ref EndMarkerOperation.InitStage, 2);
+            ElementTable.Register(AppendTextOperation.OperationReader);
+            ElementTable.Register(EndMarkerOperation.OperationReader);
+            GraphSerializerSetup.InitStage = 0;
         }
+
+        internal static int InitGuard;
         [Serializable]
         internal sealed class ElementByName : FSharpFunc<string, FSharpFunc<XmlReader, ParseResult<IOperationWriter>>>
         {
@@ -130,7 +135,7 @@ namespace XmlParsing
             {
                 // Looks the reader up by the element's name attribute; a name with no registered
                 // reader makes the dictionary indexer throw, not a parse failure.
-                FSharpFunc<XmlReader, ParseResult<IOperationWriter>> unit = ElementTable.Readers()[name].Parser();
+                FSharpFunc<XmlReader, ParseResult<IOperationWriter>> unit = ElementTable.GetTable()[name].Parser();
                 return unit;
             }
 
@@ -390,11 +395,11 @@ namespace XmlParsing
                 var orientationRef = new FSharpRef<Orientation>(Orientation.Portrait);
                 var sizeRef = new FSharpRef<PageSize>(new PageSize(0d, 0d));
                 var areaRef = new FSharpRef<Box>(new Box(0d, 0d, 0d, 0d));
-                // Many repeats the three alternatives in any order, so a later duplicate of
+                // Contents runs the three alternatives on each child in any order, so a later duplicate of
                 // orientation, size or imageable-area overwrites the earlier value in its cell,
                 // and the last one read wins.
                 FSharpFunc<XmlReader, ParseResult<PageFormat>> unit = XmlDefaults.Default.Bind<Unit, PageFormat>(
-                    XmlParser.Many(XmlCombinators.op_PlusPlusPlus<Unit>(
+                    XmlParser.Contents(XmlCombinators.op_PlusPlusPlus<Unit>(
                         XmlCombinators.op_PlusPlusPlus<Unit>(
                             XmlParser.Map<Orientation, Unit>(new UnitSetter(orientationRef), PageLayoutModule.UnitReader),
                             XmlParser.Element<Unit>("size", XmlParser.Map<PageSize, Unit>(new SizeSetter(sizeRef), ValueReaders.ReadSizeContents))),

@@ -1,7 +1,7 @@
 namespace App.Layout
 {
     using Factories;
-    using Model;
+    using global::Model;
 
     /// <summary>
     /// It represents a drawing pad factory which is able 

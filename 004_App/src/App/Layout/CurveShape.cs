@@ -2,7 +2,7 @@ namespace App.Layout
 {
     using System;
     using Factories;
-    using Model;
+    using global::Model;
 
     /// <summary>
     /// It represents a diagram curve.

@@ -3,7 +3,7 @@ namespace App.Layout
     /// <summary>
     /// The data of the validation of an item of a list.
     /// </summary>
-    public class HolderBase : Model.StateArgs
+    public class HolderBase : global::Model.StateArgs
     {
     }
 }

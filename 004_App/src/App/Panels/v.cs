@@ -5,12 +5,12 @@ namespace App.Panels
     /// </summary>
     public interface v
     {
-        void AddRenderedHandler(Model.FocusHandler handler);
+        void AddRenderedHandler(global::Model.FocusHandler handler);
 
-        void RemoveRenderedHandler(Model.FocusHandler handler);
+        void RemoveRenderedHandler(global::Model.FocusHandler handler);
 
-        void AddMeasuredHandler(Model.FocusHandler handler);
+        void AddMeasuredHandler(global::Model.FocusHandler handler);
 
-        void RemoveMeasuredHandler(Model.FocusHandler handler);
+        void RemoveMeasuredHandler(global::Model.FocusHandler handler);
     }
 }

@@ -14,7 +14,7 @@ public abstract class RelationEvaluator : RelationBaseType {
         // Checked from the source side, a Conditional relation defers to Accepts on the target,
         // while Backward and None reject it. Any other direction is accepted.
         if (Equals(pair.Source, node)) {
-            switch (pair.Relation.Direction.Tag) {
+            switch (pair.Kind.Direction.Tag) {
                 case RelationDirection.Tags.Conditional:
                     return Accepts(predicate, pair.Target, pair);
                 case RelationDirection.Tags.Backward:
@@ -27,7 +27,7 @@ public abstract class RelationEvaluator : RelationBaseType {
         // Checked from the target side, Forward and None reject the relation and every other
         // direction accepts it.
         if (Equals(pair.Target, node)) {
-            switch (pair.Relation.Direction.Tag) {
+            switch (pair.Kind.Direction.Tag) {
                 case RelationDirection.Tags.Forward:
                 case RelationDirection.Tags.None:
                     return false;
@@ -37,6 +37,13 @@ public abstract class RelationEvaluator : RelationBaseType {
         }
         // Throws when the node is neither the source nor the target of the pair.
         throw new Exception("Illegal relation");
+    }
+
+    /// <summary>
+    /// Whether the node at the far end of a conditional relation is taken.
+    /// </summary>
+    public virtual bool Accepts(RelationPredicate predicate, App.Bases.GraphNode node, RelationPair pair) {
+        return predicate.Invoke(node);
     }
 
     /// <summary>
@@ -60,7 +67,7 @@ public abstract class RelationEvaluator : RelationBaseType {
                     // A Conditional relation is allowed only while the second node's Owner has no
                     // items yet, so adding one to an empty owner passes and adding one to an owner
                     // with a single item fails.
-                    return node.Owner.Items.Count == 0;
+                    return node.Owner().Count() == 0;
                 case RelationDirection.Tags.Backward:
                 case RelationDirection.Tags.None:
                     return false;
@@ -81,7 +88,7 @@ public abstract class DirectionalRelationEvaluator : DirectionalBase {
     /// </summary>
     public virtual bool EvaluateDirectional(IBatchListener listener, RelationPredicate predicate, App.Bases.GraphNode node, RelationPair pair) {
         if (Equals(pair.Source, node)) {
-            switch (pair.Relation.Direction.Tag) {
+            switch (pair.Kind.Direction.Tag) {
                 case RelationDirection.Tags.None:
                     return false;
                 default:
@@ -89,7 +96,7 @@ public abstract class DirectionalRelationEvaluator : DirectionalBase {
             }
         }
         if (Equals(pair.Target, node)) {
-            switch (pair.Relation.Direction.Tag) {
+            switch (pair.Kind.Direction.Tag) {
                 case RelationDirection.Tags.Conditional:
                     return predicate.Invoke(node);
                 case RelationDirection.Tags.Backward:

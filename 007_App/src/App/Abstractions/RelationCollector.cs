@@ -56,7 +56,7 @@ namespace App.Abstractions
 
                 if (batch != null)
                 {
-                    batch.nodes = FSharpList<GraphNode>.Cons(node, batch.nodes);
+                    batch.items = FSharpList<GraphNode>.Cons(node, batch.items);
                     return;
                 }
             }
@@ -76,7 +76,7 @@ namespace App.Abstractions
 
                 if (batch != null)
                 {
-                    batch.nodes = FSharpList<GraphNode>.Cons(node, batch.nodes);
+                    batch.items = FSharpList<GraphNode>.Cons(node, batch.items);
                     return;
                 }
             }

@@ -11,7 +11,7 @@ using static Microsoft.FSharp.Core.LanguagePrimitives;
 namespace App.Bases {
   [Serializable()]
   [AbstractClass()]
-  public abstract partial class GraphNode : D.ITreeItem, ParentNode, INamedItem {
+  public abstract partial class GraphNode : App.Operations.IOperationTarget, ParentNode, INamedItem {
     /// <summary>
     /// Every member checks initState first: below 1 the object has not finished construction, and
     /// FailInit throws instead of handing out fields that are not yet assigned.
@@ -771,7 +771,7 @@ namespace App.Bases {
       }
       return null;
     }
-    public D.ITreeItem GetParentNode() {
+    public App.Operations.IOperationTarget GetParentNode() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
@@ -784,7 +784,7 @@ namespace App.Bases {
       }
       return null;
     }
-    public FSharpOption<App.Model.ActionItem> GetBindingValue() {
+    public FSharpOption<App.Model.ActionRegister> GetBindingValue() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
@@ -809,7 +809,7 @@ namespace App.Bases {
         }
       }
     }
-    public void ApplyChange(D.TreeChange change) {
+    public void ApplyChange(App.Contracts.IUndoable change) {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
@@ -1164,10 +1164,10 @@ namespace App.Bases {
             // opposite end. A binding that names neither end fails with "Invalid binding." For a
             // JoinTerm with Left equal to this node, only Right is passed on.
             if (HashCompare.GenericEqualityIntrinsic<GraphNode>(leftNode, this)) {
-              graph.BindConnection(new NodeListArgs(FSharpList<GraphNode>.Cons(rightNode, FSharpList<GraphNode>.Empty)));
+              graph.BindConnection(new LinkChangedArgs(FSharpList<GraphNode>.Cons(rightNode, FSharpList<GraphNode>.Empty)));
             }
             else if (HashCompare.GenericEqualityIntrinsic<GraphNode>(rightNode, this)) {
-              graph.BindConnection(new NodeListArgs(FSharpList<GraphNode>.Cons(leftNode, FSharpList<GraphNode>.Empty)));
+              graph.BindConnection(new LinkChangedArgs(FSharpList<GraphNode>.Cons(leftNode, FSharpList<GraphNode>.Empty)));
             }
             else {
               PrintfModule.PrintFormatToStringThenFail<Unit, Unit>(new PrintfFormat<Unit, Unit, string, Unit, Unit>("Invalid binding."));
@@ -1405,7 +1405,7 @@ namespace App.Bases {
       }
       this.ResetSelection();
     }
-    D.ITreeItem D.ITreeItem.GetNodeReference() {
+    App.Operations.IOperationTarget App.Operations.IOperationTarget.GetTarget() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
@@ -1415,37 +1415,37 @@ namespace App.Bases {
     /// Visibility for the tree is the graph's CanAccept result, not the isVisible field. The locked
     /// and expanded queries below likewise map to HasChildren and CanExpand.
     /// </summary>
-    bool D.ITreeItem.IsNodeVisible() {
+    bool App.Operations.IOperationTarget.CanAccept() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
       return this.IsSelectedChecked();
     }
-    bool D.ITreeItem.IsNodeLocked() {
+    bool App.Operations.IOperationTarget.IsReady() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
       return this.HasChildren();
     }
-    bool D.ITreeItem.IsNodeExpanded() {
+    bool App.Operations.IOperationTarget.CanClose() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
       return this.CanExpand();
     }
-    void D.ITreeItem.ApplyChange(D.TreeChange change) {
+    void App.Operations.IOperationTarget.ApplyChange(App.Contracts.IUndoable change) {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
       this.ApplyChange(change);
     }
-    void D.ITreeItem.ExpandNodeReference() {
+    void App.Operations.IOperationTarget.ExecuteDefault() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
       this.ExpandNode();
     }
-    void D.ITreeItem.CollapseNodeReference() {
+    void App.Operations.IOperationTarget.UndoDefault() {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }

@@ -87,97 +87,97 @@ namespace App.Bases {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> PortAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> PortAdded()
         {
             return portAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> PortRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> PortRemoved()
         {
             return portRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> SlotAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> SlotAdded()
         {
             return slotAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> SlotRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> SlotRemoved()
         {
             return slotRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> ConnectionAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> ConnectionAdded()
         {
             return connectionAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> ConnectionRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> ConnectionRemoved()
         {
             return connectionRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> EdgeAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> EdgeAdded()
         {
             return edgeAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> EdgeRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> EdgeRemoved()
         {
             return edgeRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> BranchAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> BranchAdded()
         {
             return branchAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> BranchRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> BranchRemoved()
         {
             return branchRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> LeafAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> LeafAdded()
         {
             return leafAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> LeafRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> LeafRemoved()
         {
             return leafRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> RootAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> RootAdded()
         {
             return rootAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> RootRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> RootRemoved()
         {
             return rootRemoved.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> ItemAdded()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> ItemAdded()
         {
             return itemAdded.Publish;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.SourceEventArgs> ItemRemoved()
+        public Microsoft.FSharp.Control.IEvent<App.Events.SourceEventHandler, App.Events.LinkChangedArgs> ItemRemoved()
         {
             return itemRemoved.Publish;
         }
@@ -303,122 +303,122 @@ namespace App.Bases {
             // by default doing nothing
         }
 
-        public virtual void OnPortAdded(App.Events.SourceEventArgs args)
+        public virtual void OnPortAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnPortRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnPortRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnSlotAdded(App.Events.SourceEventArgs args)
+        public virtual void OnSlotAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnSlotRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnSlotRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnConnectionAdded(App.Events.SourceEventArgs args)
+        public virtual void OnConnectionAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnConnectionRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnConnectionRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnEdgeAdded(App.Events.SourceEventArgs args)
+        public virtual void OnEdgeAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnEdgeRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnEdgeRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnBranchAdded(App.Events.SourceEventArgs args)
+        public virtual void OnBranchAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnBranchRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnBranchRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnLeafAdded(App.Events.SourceEventArgs args)
+        public virtual void OnLeafAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnLeafRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnLeafRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnRootAdded(App.Events.SourceEventArgs args)
+        public virtual void OnRootAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnRootRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnRootRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnItemAdded(App.Events.SourceEventArgs args)
+        public virtual void OnItemAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnItemRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnItemRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnGroupAdded(App.Events.SourceEventArgs args)
+        public virtual void OnGroupAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnGroupRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnGroupRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnTrackAdded(App.Events.SourceEventArgs args)
+        public virtual void OnTrackAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnTrackRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnTrackRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnSpanAdded(App.Events.SourceEventArgs args)
+        public virtual void OnSpanAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnSpanRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnSpanRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnMarkAdded(App.Events.SourceEventArgs args)
+        public virtual void OnMarkAdded(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
 
-        public virtual void OnMarkRemoved(App.Events.SourceEventArgs args)
+        public virtual void OnMarkRemoved(App.Events.LinkChangedArgs args)
         {
             // by default doing nothing
         }
@@ -435,7 +435,7 @@ namespace App.Bases {
             this.OnNodeRemoved(args);
         }
 
-        internal void BindConnection(App.Events.SourceEventArgs args)
+        internal void BindConnection(App.Events.LinkChangedArgs args)
         {
             // Binding is ignored when there is no selection. This block must be either the source
             // or the target of the selected binding.
@@ -472,7 +472,7 @@ namespace App.Bases {
         /// This mirrors BindConnection, using Unbind and the leaf-removed hook, with the same flag
         /// per side and the same rejection.
         /// </summary>
-        internal void UnbindConnection(App.Events.SourceEventArgs args)
+        internal void UnbindConnection(App.Events.LinkChangedArgs args)
         {
             Microsoft.FSharp.Core.FSharpOption<App.Events.NodeBinding> current = selection;
             if (current != null)
@@ -516,14 +516,14 @@ namespace App.Bases {
                     // valueChanged fires before the change and valueChanging fires after it.
                     // Handlers rely on this order as written.
                     valueChanged.Trigger(this, System.EventArgs.Empty);
-                    this.DetachInputs(new App.Events.SourceEventArgs(inputs));
-                    this.DetachDependencies(new App.Events.SourceEventArgs(dependencies));
+                    this.DetachInputs(new App.Events.LinkChangedArgs(inputs));
+                    this.DetachDependencies(new App.Events.LinkChangedArgs(dependencies));
                 }
                 label = value;
                 if (focus != null)
                 {
-                    this.AttachInputs(new App.Events.SourceEventArgs(inputs));
-                    this.AttachDependencies(new App.Events.SourceEventArgs(dependencies));
+                    this.AttachInputs(new App.Events.LinkChangedArgs(inputs));
+                    this.AttachDependencies(new App.Events.LinkChangedArgs(dependencies));
                     valueChanging.Trigger(this, System.EventArgs.Empty);
                 }
             }
@@ -563,14 +563,14 @@ namespace App.Bases {
                 if (focus != null)
                 {
                     valueChanged.Trigger(this, System.EventArgs.Empty);
-                    this.DetachInputs(new App.Events.SourceEventArgs(inputs));
-                    this.DetachDependencies(new App.Events.SourceEventArgs(dependencies));
+                    this.DetachInputs(new App.Events.LinkChangedArgs(inputs));
+                    this.DetachDependencies(new App.Events.LinkChangedArgs(dependencies));
                 }
                 focus = value;
                 if (focus != null)
                 {
-                    this.AttachInputs(new App.Events.SourceEventArgs(inputs));
-                    this.AttachDependencies(new App.Events.SourceEventArgs(dependencies));
+                    this.AttachInputs(new App.Events.LinkChangedArgs(inputs));
+                    this.AttachDependencies(new App.Events.LinkChangedArgs(dependencies));
                     valueChanging.Trigger(this, System.EventArgs.Empty);
                 }
             }
@@ -809,7 +809,7 @@ namespace App.Bases {
             }
         }
 
-        public void ApplyChange(App.Operations.OperationChange change)
+        public void ApplyChange(App.Contracts.IUndoable change)
         {
             Microsoft.FSharp.Core.FSharpOption<App.Model.ActionRegister> current = action;
             if (current != null)
@@ -1258,7 +1258,7 @@ namespace App.Bases {
             return this.CanClose();
         }
 
-        void App.Operations.IOperationTarget.ApplyChange(App.Operations.OperationChange change)
+        void App.Operations.IOperationTarget.ApplyChange(App.Contracts.IUndoable change)
         {
             this.ApplyChange(change);
         }
@@ -1278,11 +1278,11 @@ namespace App.Bases {
             this.Dispose();
         }
 
-        internal void RouteNode(App.Events.NodeCollection sender, App.Events.ItemChangedArgs args)
+        internal void RouteNode(App.Events.RelationOp sender, App.Events.ItemChangedArgs args)
         {
             // Changes that involve a prototype at either end are never recorded.
-            GraphNode from = args.Item().From;
-            GraphNode to = args.Item().To;
+            GraphNode from = args.Item().Source;
+            GraphNode to = args.Item().Target;
             if (!from.IsPrototype() && !to.IsPrototype())
             {
                 // Primary takes precedence: secondary is checked only when primary cannot run. At
@@ -1296,7 +1296,7 @@ namespace App.Bases {
             }
         }
 
-        internal void RouteLink(App.Events.SourceCollection sender, App.Events.SourceEventArgs args)
+        internal void RouteLink(App.Events.NodeRangeOp sender, App.Events.LinkChangedArgs args)
         {
             // Link changes are recorded only when the Primary marker can run. There is no
             // Secondary fallback here.

@@ -30,6 +30,13 @@ namespace App.Contracts
 			}
 			return Table;
 		}
+		/// <summary>
+		/// Makes the reader known under its name, so an op element naming it is read by it.
+		/// </summary>
+		public static void Register(IOperationReader reader)
+		{
+			Table[reader.Name()] = reader;
+		}
 		static ElementTable()
 		{
 			// Touching a static field of ConfigReaders makes its type initializer run while this
@@ -60,6 +67,22 @@ namespace App.Contracts
 		internal bool succeeded;
 		internal IOperationSource action;
 		internal bool cancelled;
+		/// <summary>
+		/// The edit, whether it opens the outermost compound edit and whether it closes it.
+		/// </summary>
+		public ChangeArgs(IOperationSource action, bool first, bool last)
+		{
+			this.action = action;
+			this.succeeded = first;
+			this.cancelled = last;
+		}
+		public IOperationSource Source
+		{
+			get
+			{
+				return action;
+			}
+		}
 		public IOperationSource GetAction()
 		{
 			return action;
@@ -83,6 +106,16 @@ namespace App.Contracts
 		internal bool HasUndo;
 		internal IPatchStep Stack;
 		internal bool HasRedo;
+		/// <summary>
+		/// The step of an edit, and whether it was recorded outside any scope (redone and undone
+		/// with the primary marker) or outside the default scope (with the secondary marker).
+		/// </summary>
+		public ChangeSnapshot(IPatchStep stack, bool ready, bool complete)
+		{
+			this.Stack = stack;
+			this.HasRedo = ready;
+			this.HasUndo = complete;
+		}
 		public IPatchStep GetStack()
 		{
 			return Stack;

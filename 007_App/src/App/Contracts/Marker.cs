@@ -23,6 +23,22 @@ namespace App.Contracts
 
         public static readonly Marker Pending = new Marker(2);
 
+        /// <summary>
+        /// The marker of the default scope, the one opened around the edits of a command.
+        /// </summary>
+        public static Marker Default
+        {
+            get { return Secondary; }
+        }
+
+        /// <summary>
+        /// True for the secondary marker, the one of the outer level of an edit.
+        /// </summary>
+        public bool IsOuter
+        {
+            get { return this.tag == 1; }
+        }
+
         public int Tag
         {
             get { return this.tag; }

@@ -91,7 +91,7 @@ public partial class Graph : global::System.Collections.IEnumerable {
     /// <summary>
     /// Returns all nodes of the collection and the associated relations.
     /// </summary>
-    public global::System.Tuple<global::System.Collections.Generic.IEnumerable<global::App.Bases.GraphNode>, global::System.Collections.Generic.IEnumerable<RelationEntry>> Split()
+    public global::System.Tuple<global::System.Collections.Generic.IEnumerable<global::App.Bases.GraphNode>, global::System.Collections.Generic.IEnumerable<RelationPair>> Split()
     {
         // Passes a predicate that accepts everything; the expanded views pass folder predicates
         // instead.

@@ -15,6 +15,10 @@ namespace App.Events
         void Enter(global::App.Events.IActivatable s);
 
         void Exit(global::App.Events.IActivatable s);
+
+        void EnterNode(global::App.Bases.GraphNode node);
+
+        void ExitNode(global::App.Bases.GraphNode node);
     }
 
     [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
@@ -23,11 +27,13 @@ namespace App.Events
         /// <summary>
         /// Push and Pop bracket one batch entry; Flush hands over the collected relation pair.
         /// </summary>
-        void Push(global::App.Events.BatchEntry d);
+        void Push(global::App.Events.ChangeItem d);
 
-        void Pop(global::App.Events.BatchEntry d);
+        void Pop(global::App.Events.ChangeItem d);
 
         void Flush(global::App.Events.RelationPair s);
+
+        void Collect(global::App.Bases.GraphNode node);
     }
 
     [Serializable]
@@ -39,6 +45,19 @@ namespace App.Events
     public class ItemChangedArgs : global::System.EventArgs
     {
         internal global::App.Events.RelationPair change;
+
+        public ItemChangedArgs(global::App.Events.RelationPair change)
+        {
+            this.change = change;
+        }
+
+        /// <summary>
+        /// The relation added or removed.
+        /// </summary>
+        public global::App.Events.RelationPair Item()
+        {
+            return this.change;
+        }
     }
 
     [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]

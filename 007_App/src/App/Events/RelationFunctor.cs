@@ -12,7 +12,7 @@ namespace App.Events;
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 [DebuggerDisplay("{__DebugDisplay(),nq}")]
 [CompilationMapping(SourceConstructFlags.SumType)]
-public abstract class RelationFunctor : IEquatable<RelationFunctor>, IStructuralEquatable, IComparable<RelationFunctor>, IComparable, IStructuralComparable {
+public abstract partial class RelationFunctor : IEquatable<RelationFunctor>, IStructuralEquatable, IComparable<RelationFunctor>, IComparable, IStructuralComparable {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   internal readonly int TagValue;
   /// <summary>
@@ -90,10 +90,10 @@ public abstract class RelationFunctor : IEquatable<RelationFunctor>, IStructural
   internal object __DebugDisplay() {
     // Debug view: %+0.8A prints public members and limits output depth so large values stay
     // readable in the debugger.
-    return PrintfModule.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationFunctor, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
+    return ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationFunctor, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
   }
   override public string ToString() {
-    return PrintfModule.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationFunctor, string>, Unit, string, string, RelationFunctor>("%+A")).Invoke(this);
+    return ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationFunctor, string>, Unit, string, string, RelationFunctor>("%+A")).Invoke(this);
   }
   /// <summary>
   /// Orders by case tag first, then by key, then by label compared ordinally. A null other sorts

@@ -33,12 +33,12 @@ namespace App.Events
         /// </summary>
         internal static FSharpFunc<XmlReader, ParseResult<Tuple<string, string, RelationFunctor>>> BuildRelationReader(RelationType relationType)
         {
-            return XmlDefaults.Default.Delay<Tuple<string, string, RelationFunctor>>(new GraphSerializerSetup.RelationReaderFactory(relationType));
+            return XmlDefaults.Default.Delay<Tuple<string, string, RelationFunctor>>(new GraphSerializerSetup.SourceGuidReader(relationType));
         }
 
         internal static FSharpFunc<XmlReader, ParseResult<Tuple<string, string, RelationFunctor>>> BuildComposedReader(RelationType relationType)
         {
-            return XmlDefaults.Default.Delay<Tuple<string, string, RelationFunctor>>(new GraphSerializerSetup.ComposedReaderFactory(relationType));
+            return XmlDefaults.Default.Delay<Tuple<string, string, RelationFunctor>>(new GraphSerializerSetup.SourceIdReader(relationType));
         }
 
         /// <summary>

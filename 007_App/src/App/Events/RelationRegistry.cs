@@ -45,7 +45,7 @@ namespace App.Events
                 // Each rule gets a fresh collector, so all of one rule's actions activate before
                 // the next rule visits the nodes.
                 var collector = new RelationCollector(node, register);
-                var callback = new GraphSerializerSetup.FilteredRelationCallback(filter, rule, collector);
+                var callback = new GraphSerializerSetup.RelationTypeVisitor(filter, rule, collector);
 
                 GraphNode.Visit(nodes, callback);
 

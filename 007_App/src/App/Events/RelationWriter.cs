@@ -21,7 +21,7 @@ namespace App.Events
             string rel;
             string name;
 
-            switch (functor.Tag)
+            switch (functor.Key)
             {
                 case 1:
                     {

@@ -17,7 +17,7 @@ namespace App.Events {
 [Serializable]
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 [DebuggerDisplay("{__DebugDisplay(),nq}")]
-[CompilationMapping(SourceConstructFlags.UnionType)]
+[CompilationMapping(SourceConstructFlags.SumType)]
 public sealed class RelationType : IEquatable<RelationType>, IStructuralEquatable, IComparable<RelationType>, IComparable, IStructuralComparable
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -1,5 +1,7 @@
 namespace App.Events;
 
+using System;
+using System.Collections.Generic;
 using App.Bases;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -58,16 +60,16 @@ public static class ShapeRegistry
     {
         var elements = new List<GraphNode>();
         var relations = new List<RelationPair>();
-        var pending = new List<PendingRelation>();
-        var deferred = new List<PendingRelation>();
+        var pending = new List<ChangeItem>();
+        var deferred = new List<ChangeItem>();
 
-        IBatchListener listener = new GraphSerializerSetup.BuildContext(
+        IBatchListener listener = new GraphSerializerSetup.BatchCollector(
             elements, relations, pending, deferred);
 
         // Every handler traverses all the nodes, so the sequence is enumerated once per handler.
         foreach (var shape in Items)
         {
-            var visitor = new GraphSerializerSetup.ElementVisitor(
+            var visitor = new GraphSerializerSetup.DirectionalVisitor(
                 filter, elements, relations, listener, shape);
             GraphNode.Traverse(nodes, visitor);
         }

@@ -1,5 +1,6 @@
 namespace App.Events;
 
+using System;
 using System.Collections;
 using Microsoft.FSharp.Core;
 

@@ -14,15 +14,15 @@ using XmlParsing;
 
 namespace App.Model
 {
-    public partial class GraphPresentable : GraphPresentableBase
+    public partial class GraphPresentable : OperationWriterBase
     {
         /// <summary>
         /// Replays a saved visibility change by looking up the node under its key and setting the
         /// stored flag. The cast assumes the child under that key is a Node.
         /// </summary>
-        public override void Apply(IDocumentNode document, Marker marker)
+        public override void Execute(IDocumentNode document, Marker marker)
         {
-            ((Node)document.Children[key]).SetVisible(visible);
+            ((Node)document.Children()[key]).SetVisible(visible);
         }
 
         public override void WriteXml(XmlWriter writer)
@@ -35,9 +35,9 @@ namespace App.Model
             writer.WriteEndElement();
         }
 
-        public override IOperationReader Descriptor => descriptor;
+        public override IOperationReader OperationKind => Reader;
 
-        public static IOperationReader SharedDescriptor => descriptor;
+        public static IOperationReader SharedDescriptor => Reader;
     }
 
     public partial class OperationRule : PatchStepBase
@@ -48,12 +48,12 @@ namespace App.Model
         /// </summary>
         public override void Undo(Marker marker, ElementMode mode)
         {
-            ((Node)document.Children[key]).SetVisible(oldValue);
+            ((Node)document.Children()[key]).SetVisible(oldValue);
         }
 
         public override void Execute(Marker marker, ElementMode mode)
         {
-            ((Node)document.Children[key]).SetVisible(newValue);
+            ((Node)document.Children()[key]).SetVisible(newValue);
         }
 
         public override void SetDirty(bool dirty)
@@ -65,14 +65,14 @@ namespace App.Model
         }
     }
 
-    public partial class PresentableFactory : PresentableFactoryBase
+    public partial class PresentableFactory : OperationSourceBase
     {
         /// <summary>
         /// This step is replayed only in the forward direction.
         /// </summary>
-        public override bool IsForward => true;
+        public override bool IsReady => true;
 
-        public override bool IsBackward => false;
+        public override bool IsComplete => false;
 
         public override IOperationWriter Create()
         {
@@ -110,18 +110,18 @@ namespace App.Model
             // fails, the step quietly does nothing.
             if (ElementChecks.RequireElement(marker, sourceKey, document) && ElementChecks.RequireElement(marker, targetKey, document))
             {
-                GraphNode source = (GraphNode)document.Children[sourceKey];
-                GraphNode target = (GraphNode)document.Children[targetKey];
+                GraphNode source = (GraphNode)document.Children()[sourceKey];
+                GraphNode target = (GraphNode)document.Children()[targetKey];
                 RelationPair pair = new RelationPair(relation, source, target);
                 if (operation.IsRemove)
                 {
                     // The pair is built from the relation and both endpoints, and it always
                     // changes the source's Owner, never the target's.
-                    source.Owner.Remove(pair);
+                    source.Owner().Remove(pair);
                 }
                 else
                 {
-                    source.Owner.Add(pair);
+                    source.Owner().Add(pair);
                 }
             }
         }
@@ -138,16 +138,16 @@ namespace App.Model
             }
             if (ElementChecks.RequireElement(marker, sourceKey, document) && ElementChecks.RequireElement(marker, targetKey, document))
             {
-                GraphNode source = (GraphNode)document.Children[sourceKey];
-                GraphNode target = (GraphNode)document.Children[targetKey];
+                GraphNode source = (GraphNode)document.Children()[sourceKey];
+                GraphNode target = (GraphNode)document.Children()[targetKey];
                 RelationPair pair = new RelationPair(relation, source, target);
                 if (operation.IsRemove)
                 {
-                    source.Owner.Add(pair);
+                    source.Owner().Add(pair);
                 }
                 else
                 {
-                    source.Owner.Remove(pair);
+                    source.Owner().Remove(pair);
                 }
             }
         }
@@ -162,9 +162,9 @@ namespace App.Model
         }
     }
 
-    public partial class OperationPresentable : GraphPresentableBase
+    public partial class OperationPresentable : OperationWriterBase
     {
-        public override void Apply(IDocumentNode document, Marker marker)
+        public override void Execute(IDocumentNode document, Marker marker)
         {
             if (inner != !marker.IsOuter)
             {
@@ -176,16 +176,16 @@ namespace App.Model
             }
             if (ElementChecks.RequireElement(marker, sourceKey, document) && ElementChecks.RequireElement(marker, targetKey, document))
             {
-                GraphNode source = (GraphNode)document.Children[sourceKey];
-                GraphNode target = (GraphNode)document.Children[targetKey];
+                GraphNode source = (GraphNode)document.Children()[sourceKey];
+                GraphNode target = (GraphNode)document.Children()[targetKey];
                 RelationPair pair = new RelationPair(relation, source, target);
                 if (operation.IsRemove)
                 {
-                    source.Owner.Remove(pair);
+                    source.Owner().Remove(pair);
                 }
                 else
                 {
-                    source.Owner.Add(pair);
+                    source.Owner().Add(pair);
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace App.Model
         public override void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("op");
-            writer.WriteAttributeString("name", OperationName);
+            writer.WriteAttributeString("name", KindName);
             // The op attribute is always "RemoveRelation" or "AddRelation", taken from
             // operation.IsRemove. The inner and outer flags are written as XML booleans.
             writer.WriteAttributeString("op", operation.IsRemove ? "RemoveRelation" : "AddRelation");
@@ -201,20 +201,20 @@ namespace App.Model
             writer.WriteAttributeString("outer", XmlConvert.ToString(outer));
             // The endpoint keys here are node names from GetName, the same keys the patch step
             // uses.
-            RelationWriter.Write(writer, sourceKey, targetKey, relation);
+            RelationWriter.WriteRelation(writer, sourceKey, targetKey, relation);
             writer.WriteEndElement();
         }
 
-        public override IOperationReader Descriptor => descriptor;
+        public override IOperationReader OperationKind => Reader;
 
-        public static IOperationReader SharedDescriptor => descriptor;
+        public static IOperationReader SharedDescriptor => Reader;
     }
 
-    public partial class OperationFactory : PresentableFactoryBase
+    public partial class OperationFactory : OperationSourceBase
     {
-        public override bool IsForward => forward;
+        public override bool IsReady => forward;
 
-        public override bool IsBackward => backward;
+        public override bool IsComplete => backward;
 
         public override IOperationWriter Create()
         {
@@ -222,18 +222,18 @@ namespace App.Model
             GraphNode target = pair.Target;
             // Names, not node objects, go into the serialisable operation, so a replay can resolve
             // them against another document.
-            return new OperationPresentable(operation, source.GetName(), target.GetName(), pair.Relation, forward, backward);
+            return new OperationPresentable(operation, source.GetName(), target.GetName(), pair.Kind, forward, backward);
         }
 
         public override IPatchStep CreateFor(IDocumentNode document)
         {
             GraphNode source = pair.Source;
             GraphNode target = pair.Target;
-            // Both endpoints are registered under their names so that document.Children[name]
+            // Both endpoints are registered under their names so that document.Children()[name]
             // resolves them during Execute and Undo.
             document.AddAttribute(source.GetName(), source);
             document.AddAttribute(target.GetName(), target);
-            return new RelationOperation(document, operation, source.GetName(), target.GetName(), pair.Relation, forward, backward);
+            return new RelationOperation(document, operation, source.GetName(), target.GetName(), pair.Kind, forward, backward);
         }
     }
 
@@ -251,10 +251,10 @@ namespace App.Model
             // both.
             if (scoped)
             {
-                target.Scope.AddNodes(items);
+                target.Scope().AddNodes(items);
                 return;
             }
-            target.Network.AddNodes(items);
+            target.Network().AddNodes(items);
         }
     }
 
@@ -265,33 +265,30 @@ namespace App.Model
             // The base content is written first and the elements follow in array order. The reader
             // function must accept the same order.
             base.WriteXml(writer);
-            foreach (App.Abstractions.GraphNode element in Elements)
+            foreach (App.Bases.GraphNode element in Elements)
             {
                 element.WriteXml(writer);
             }
         }
 
-        public override FSharpFunc<XmlReader, ParseResult<Unit>> CreateReaderFunction
+        public override FSharpFunc<XmlReader, ParseResult<Unit>> CreateReaderFunction()
         {
-            get
+            FSharpFunc<XmlReader, ParseResult<Unit>> reader = base.CreateReaderFunction();
+            FSharpFunc<XmlReader, ParseResult<Unit>>[] readers =
+                Array.ConvertAll(Elements, element => element.CreateReaderFunction());
+            // The loop walks backwards so that after folding the chain reads readers[0], then
+            // readers[1] and so on, with the base reader last.
+            for (int i = readers.Length - 1; i >= 0; i--)
             {
-                FSharpFunc<XmlReader, ParseResult<Unit>> reader = base.CreateReaderFunction;
-                FSharpFunc<XmlReader, ParseResult<Unit>>[] readers =
-                    Array.ConvertAll(Elements, element => element.ReaderFunction);
-                // The loop walks backwards so that after folding the chain reads readers[0], then
-                // readers[1] and so on, with the base reader last.
-                for (int i = readers.Length - 1; i >= 0; i--)
-                {
-                    reader = XmlCombinators.op_PlusPlusPlus<Unit>(readers[i], reader);
-                }
-                return reader;
+                reader = XmlCombinators.op_PlusPlusPlus<Unit>(readers[i], reader);
             }
+            return reader;
         }
 
         public override void Refresh()
         {
             base.Refresh();
-            foreach (App.Abstractions.GraphNode element in Elements)
+            foreach (App.Bases.GraphNode element in Elements)
             {
                 element.Refresh();
             }
@@ -302,9 +299,9 @@ namespace App.Model
             base.Attach(other);
             // Zip pairs elements by position, so both composites must hold matching element
             // arrays. The cast throws if other is not a CompositeGraphElement.
-            Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode>[] pairs =
+            Tuple<App.Bases.GraphNode, App.Bases.GraphNode>[] pairs =
                 ArrayModule.Zip(Elements, ((CompositeGraphElement)other).Elements);
-            foreach (Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode> pair in pairs)
+            foreach (Tuple<App.Bases.GraphNode, App.Bases.GraphNode> pair in pairs)
             {
                 pair.Item1.Attach(pair.Item2);
             }
@@ -313,9 +310,9 @@ namespace App.Model
         public override void Link(GraphNode other, ChangeSet changes, ChangeMode mode)
         {
             base.Link(other, changes, mode);
-            Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode>[] pairs =
+            Tuple<App.Bases.GraphNode, App.Bases.GraphNode>[] pairs =
                 ArrayModule.Zip(Elements, ((CompositeGraphElement)other).Elements);
-            foreach (Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode> pair in pairs)
+            foreach (Tuple<App.Bases.GraphNode, App.Bases.GraphNode> pair in pairs)
             {
                 pair.Item1.Link(pair.Item2, changes, mode);
             }
@@ -324,9 +321,9 @@ namespace App.Model
         public override void Connect(GraphNode other, ChangeSet changes)
         {
             base.Connect(other, changes);
-            Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode>[] pairs =
+            Tuple<App.Bases.GraphNode, App.Bases.GraphNode>[] pairs =
                 ArrayModule.Zip(Elements, ((CompositeGraphElement)other).Elements);
-            foreach (Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode> pair in pairs)
+            foreach (Tuple<App.Bases.GraphNode, App.Bases.GraphNode> pair in pairs)
             {
                 pair.Item1.Connect(pair.Item2, changes);
             }
@@ -338,7 +335,7 @@ namespace App.Model
             // compares equal.
             if (base.CanDetach(other))
             {
-                Tuple<App.Abstractions.GraphNode, App.Abstractions.GraphNode>[] pairs =
+                Tuple<App.Bases.GraphNode, App.Bases.GraphNode>[] pairs =
                     ArrayModule.Zip(Elements, ((CompositeGraphElement)other).Elements);
                 return UnionComparer.AllPairsEqual(pairs, pairs.Length, 0);
             }
@@ -348,7 +345,7 @@ namespace App.Model
         public override void OnAttached()
         {
             base.OnAttached();
-            foreach (App.Abstractions.GraphNode element in Elements)
+            foreach (App.Bases.GraphNode element in Elements)
             {
                 element.OnAttached();
             }
@@ -357,7 +354,7 @@ namespace App.Model
         public override void OnDetached()
         {
             base.OnDetached();
-            foreach (App.Abstractions.GraphNode element in Elements)
+            foreach (App.Bases.GraphNode element in Elements)
             {
                 element.OnDetached();
             }
@@ -369,13 +366,13 @@ namespace App.Model
         public override void ClearPath()
         {
             base.ClearPath();
-            App.Abstractions.GraphNode element = Element;
-            // Detaches the host of the held element after the base path is cleared.
-            element.HostNode.Detach();
+            App.Bases.GraphNode element = Element;
+            // Detaches the node that holds the graph after the base path is cleared.
+            element.Detach();
         }
     }
 
-    public partial class SubgraphElement : App.Abstractions.GraphNode
+    public partial class SubgraphElement : App.Bases.GraphNode
     {
         internal string GraphId
         {
@@ -413,25 +410,25 @@ namespace App.Model
         /// The nested "graph" element is parsed first and the base content after it. WriteXml
         /// writes them the other way round, base first and then the graph.
         /// </summary>
-        public override FSharpFunc<XmlReader, ParseResult<Unit>> ReaderFunction =>
+        public override FSharpFunc<XmlReader, ParseResult<Unit>> CreateReaderFunction() =>
             XmlCombinators.op_PlusPlusPlus<Unit>(
                 XmlParser.Element<Unit>("graph", XmlDefaults.Default.Delay<Unit>(GraphContentReader)),
-                base.ReaderFunction);
+                base.CreateReaderFunction());
 
-        public override void Attach(App.Abstractions.GraphNode other)
+        public override void Attach(App.Bases.GraphNode other)
         {
             base.Attach(other);
             SubgraphElement source = (SubgraphElement)other;
             // Copies the source subgraph's nodes and relations into this element's own network.
-            Tuple<IEnumerable<GraphNode>, IEnumerable<RelationPair>> contents = source.Graph.Network.Export();
-            Graph.Network.Import(contents.Item1, contents.Item2);
+            Tuple<IEnumerable<GraphNode>, IEnumerable<RelationPair>> contents = source.Graph.Network().Export();
+            Graph.Network().Import(contents.Item1, contents.Item2);
         }
 
-        public override void Link(App.Abstractions.GraphNode other, ChangeSet changes, ChangeMode mode)
+        public override void Link(App.Bases.GraphNode other, ChangeSet changes, ChangeMode mode)
         {
             base.Link(other, changes, mode);
             // A shallow change set stops after the base link and leaves the nested graph alone.
-            if (!changes.IsDeep)
+            if (!changes.IsBackward)
             {
                 return;
             }
@@ -439,10 +436,10 @@ namespace App.Model
             Graph.Connect(source.Graph, mode);
         }
 
-        public override void Connect(App.Abstractions.GraphNode other, ChangeSet changes)
+        public override void Connect(App.Bases.GraphNode other, ChangeSet changes)
         {
             base.Connect(other, changes);
-            if (!changes.IsDeep)
+            if (!changes.IsBackward)
             {
                 return;
             }

@@ -20,11 +20,11 @@ namespace App.Model
       var builder = new global::XmlParsing.GraphSerializerSetup.NodeByKindLookup(this);
       // The graph key must name an existing child of the document. A missing key throws from the
       // indexer, and a child that is not a Node fails the unbox.
-      var from = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.graphKey]);
+      var from = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.graphKey]);
       // The node keys are mapped to nodes once and copied into an F# list, so every branch below
       // works on the same fixed set of nodes.
       var to = Microsoft.FSharp.Collections.ListModule.OfSeq<global::App.Bases.GraphNode>(Microsoft.FSharp.Collections.SeqModule.Map<string, global::App.Bases.GraphNode>(builder, this.nodeKeys));
-      var relation = new global::App.Events.NodeList(to);
+      var relation = to;
       switch (this.mode.Tag) {
       case 1: from.RemoveInputs(relation); break;
       case 2: from.AddDependencies(relation); break;
@@ -44,9 +44,9 @@ namespace App.Model
     public override void Execute(global::App.Contracts.Marker sink, global::App.Contracts.ElementMode time)
     {
       var builder = new global::XmlParsing.GraphSerializerSetup.NodeByKindLookupAlt(this);
-      var from = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.graphKey]);
+      var from = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.graphKey]);
       var to = Microsoft.FSharp.Collections.ListModule.OfSeq<global::App.Bases.GraphNode>(Microsoft.FSharp.Collections.SeqModule.Map<string, global::App.Bases.GraphNode>(builder, this.nodeKeys));
-      var relation = new global::App.Events.NodeList(to);
+      var relation = to;
       switch (this.mode.Tag) {
       case 1: from.AddInputs(relation); break;
       case 2: from.RemoveDependencies(relation); break;
@@ -75,7 +75,7 @@ namespace App.Model
       if (global::System.Threading.Volatile.Read(ref initState) < 2) {
         global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
       }
-      sink.WriteAttributeString("name", operationName);
+      sink.WriteAttributeString("name", KindName);
       sink.WriteAttributeString("graph-guid", this.graphKey);
       sink.WriteRaw(this.rawXml);
       sink.WriteEndElement();
@@ -91,7 +91,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -103,7 +103,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -131,9 +131,9 @@ namespace App.Model
       var builder = new global::XmlParsing.GraphSerializerSetup.InvalidCallLookup(this, parser);
       // The graph is looked up in the document being replayed, not in a stored document, so the
       // same step can be applied to any parser that holds the key.
-      var parent = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children[this.graphKey]);
+      var parent = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children()[this.graphKey]);
       var listNodes = Microsoft.FSharp.Collections.ListModule.OfSeq<global::App.Bases.GraphNode>(Microsoft.FSharp.Collections.SeqModule.Map<string, global::App.Bases.GraphNode>(builder, this.nodeKeys));
-      var relation = new global::App.Events.NodeList(listNodes);
+      var relation = listNodes;
       switch (this.mode.Tag) {
       case 1: parent.RemoveInputs(relation); break;
       case 2: parent.AddDependencies(relation); break;
@@ -150,16 +150,16 @@ namespace App.Model
       if (global::System.Threading.Volatile.Read(ref initState) < 3) {
         global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
       }
-      sink.WriteAttributeString("name", operationName);
+      sink.WriteAttributeString("name", KindName);
       // The mode is written as a code through ConnectionModeToCode, so a reader must map it back
       // with the same table for replay to pick the same branch.
-      sink.WriteAttributeString("op", global::App.Events.ConnectionModes.ConnectionModeToCode(this.mode));
+      sink.WriteAttributeString("op", global::App.Events.NodeRangeOpNames.ToName(this.mode));
       sink.WriteAttributeString("graph-guid", this.graphKey);
       sink.WriteStartElement("node-guids");
       // Each node key becomes one child of node-guids, in sequence order. An empty key list still
       // writes an empty node-guids element.
       var keys = this.nodeKeys;
-      global::Microsoft.FSharp.Collections.SeqModule.Iterate<string>(new global::XmlParsing.GraphSerializerSetup.NodeKeyWriter(sink), keys);
+      global::Microsoft.FSharp.Collections.SeqModule.Iterate<string>(new global::XmlParsing.GraphSerializerSetup.GuidElementWriter(sink), keys);
       sink.WriteEndElement();
       sink.WriteEndElement();
     }
@@ -172,7 +172,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 4) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -184,7 +184,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 4) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -197,14 +197,14 @@ namespace App.Model
 
   [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
   [Serializable]
-  public partial class NodeListSerializer : global::App.Bases.OperationFactoryBase
+  public partial class NodeListSerializer : global::App.Bases.OperationSourceBase
   {
     /// <summary>
     /// This factory reports itself as direct and not indirect, the reverse of GraphSerializer
     /// below.
     /// </summary>
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsDirect
+    public override bool IsReady
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -213,7 +213,7 @@ namespace App.Model
     }
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsIndirect
+    public override bool IsComplete
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -251,14 +251,14 @@ namespace App.Model
     /// </summary>
     public override void Execute(global::App.Contracts.IDocumentNode parser, global::App.Contracts.Marker expr)
     {
-      var ifType = new global::XmlParsing.GraphSerializerSetup.KnownKeyFilter(parser);
+      var ifType = new global::XmlParsing.GraphSerializerSetup.ChildKeyPredicate(parser);
       var toNode = new global::XmlParsing.GraphSerializerSetup.DictionaryLookupAlt(parser);
-      if (parser.Children.ContainsKey(this.graphKey)) {
-        var nodeType = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children[this.graphKey]);
+      if (parser.Children().ContainsKey(this.graphKey)) {
+        var nodeType = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children()[this.graphKey]);
         // Keys are filtered first, so only keys the filter accepts reach the dictionary lookup.
         // Unknown node keys are dropped instead of throwing.
         var to = Microsoft.FSharp.Collections.ListModule.OfSeq<global::App.Bases.GraphNode>(Microsoft.FSharp.Collections.SeqModule.Map<string, global::App.Bases.GraphNode>(toNode, Microsoft.FSharp.Collections.SeqModule.Filter<string>(ifType, this.nodeKeys)));
-        nodeType.Network.AttachMarkers(to);
+        nodeType.Network().AttachMarkers(to);
       }
     }
 
@@ -268,11 +268,11 @@ namespace App.Model
       if (global::System.Threading.Volatile.Read(ref initState) < 2) {
         global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
       }
-      sink.WriteAttributeString("name", operationName);
+      sink.WriteAttributeString("name", KindName);
       sink.WriteAttributeString("graph-guid", this.graphKey);
       sink.WriteStartElement("node-guids");
       var keys = this.nodeKeys;
-      global::Microsoft.FSharp.Collections.SeqModule.Iterate<string>(new global::XmlParsing.GraphSerializerSetup.NodeKeyWriterAlt(sink), keys);
+      global::Microsoft.FSharp.Collections.SeqModule.Iterate<string>(new global::XmlParsing.GraphSerializerSetup.GuidElementWriter2(sink), keys);
       sink.WriteEndElement();
       sink.WriteEndElement();
     }
@@ -285,7 +285,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -297,7 +297,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -322,7 +322,7 @@ namespace App.Model
       if (global::System.Threading.Volatile.Read(ref initState) < 1) {
         global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
       }
-      sink.WriteAttributeString("name", operationName);
+      sink.WriteAttributeString("name", KindName);
       sink.WriteRaw(this.rawXml);
       sink.WriteEndElement();
     }
@@ -335,7 +335,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 2) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -347,7 +347,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 2) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -398,13 +398,13 @@ namespace App.Model
 
   [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
   [Serializable]
-  public partial class GraphSerializer : global::App.Bases.OperationFactoryBase
+  public partial class GraphSerializer : global::App.Bases.OperationSourceBase
   {
     /// <summary>
     /// This factory is indirect rather than direct, unlike NodeListSerializer.
     /// </summary>
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsDirect
+    public override bool IsReady
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -413,7 +413,7 @@ namespace App.Model
     }
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsIndirect
+    public override bool IsComplete
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -437,7 +437,7 @@ namespace App.Model
       global::Microsoft.FSharp.Collections.SeqModule.Iterate<global::App.Bases.GraphNode>(new global::XmlParsing.GraphSerializerSetup.NodeWriterSecond(writer), this.nodes);
       writer.WriteEndElement();
       writer.WriteStartElement("relations");
-      global::Microsoft.FSharp.Collections.SeqModule.Iterate<global::App.Events.RelationPair>(new global::XmlParsing.GraphSerializerSetup.RelationWriter(writer), this.relations);
+      global::Microsoft.FSharp.Collections.SeqModule.Iterate<global::App.Events.RelationPair>(new global::XmlParsing.GraphSerializerSetup.RelationWriteAction(writer), this.relations);
       writer.WriteEndElement();
       writer.WriteEndElement();
       writer.Close();
@@ -455,7 +455,7 @@ namespace App.Model
     {
       // The name is applied straight to the looked-up graph. A missing key or a child that is not
       // a Node throws.
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children[this.graphKey]).Apply(this.graphName);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children()[this.graphKey]).Apply(this.graphName);
     }
 
     public override void WriteXml(global::System.Xml.XmlWriter sink)
@@ -464,7 +464,7 @@ namespace App.Model
       sink.WriteAttributeString("guid", this.graphKey);
       // WriteString escapes the name text, so any characters in it are safe in the element
       // content.
-      sink.WriteString(this.graphName.Text);
+      sink.WriteString(this.graphName);
       sink.WriteEndElement();
     }
 
@@ -476,7 +476,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -488,7 +488,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -505,12 +505,12 @@ namespace App.Model
   {
     public override void Undo(global::App.Contracts.Marker sink, global::App.Contracts.ElementMode time)
     {
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.key]).Apply(this.oldName);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.key]).Apply(this.oldName);
     }
 
     public override void Execute(global::App.Contracts.Marker sink, global::App.Contracts.ElementMode time)
     {
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.key]).Apply(this.newName);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.key]).Apply(this.newName);
     }
 
     /// <summary>
@@ -526,10 +526,10 @@ namespace App.Model
 
   [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
   [Serializable]
-  public partial class GraphCreationOperation : global::App.Bases.OperationFactoryBase
+  public partial class GraphCreationOperation : global::App.Bases.OperationSourceBase
   {
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsDirect
+    public override bool IsReady
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -538,7 +538,7 @@ namespace App.Model
     }
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsIndirect
+    public override bool IsComplete
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -550,7 +550,7 @@ namespace App.Model
     /// The forward operation stores only the graph label and the new name, so replay depends on the
     /// label resolving to the same graph.
     /// </summary>
-    public override global::App.Contracts.IOperationWriter CreateOperation()
+    public override global::App.Contracts.IOperationWriter Create()
     {
       return new global::App.Model.GraphNameOperation(this.node.GetLabel(), this.newName);
     }
@@ -559,7 +559,7 @@ namespace App.Model
     /// The node is registered in the document under its label before the inverse step is built. The
     /// inverse step's Execute and Undo look it up there by that key.
     /// </summary>
-    public override global::App.Contracts.IPatchStep CreateInverse(global::App.Contracts.IDocumentNode parser)
+    public override global::App.Contracts.IPatchStep CreateFor(global::App.Contracts.IDocumentNode parser)
     {
       parser.AddAttribute(this.node.GetLabel(), this.node);
       return new global::App.Model.ActivatableOperation(parser, this.node.GetLabel(), this.oldName, this.newName);
@@ -572,7 +572,7 @@ namespace App.Model
   {
     public override void Execute(global::App.Contracts.IDocumentNode parser, global::App.Contracts.Marker expr)
     {
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children[this.graphKey]).SetTitle(this.description);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(parser.Children()[this.graphKey]).SetTitle(this.description);
     }
 
     public override void WriteXml(global::System.Xml.XmlWriter sink)
@@ -593,7 +593,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -605,7 +605,7 @@ namespace App.Model
         if (global::System.Threading.Volatile.Read(ref initState) < 3) {
           global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
         }
-        return reader;
+        return Reader;
       }
     }
 
@@ -622,12 +622,12 @@ namespace App.Model
   {
     public override void Undo(global::App.Contracts.Marker sink, global::App.Contracts.ElementMode time)
     {
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.key]).SetTitle(this.oldDescription);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.key]).SetTitle(this.oldDescription);
     }
 
     public override void Execute(global::App.Contracts.Marker sink, global::App.Contracts.ElementMode time)
     {
-      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children[this.key]).SetTitle(this.newDescription);
+      global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Bases.Node>(this.document.Children()[this.key]).SetTitle(this.newDescription);
     }
 
     /// <summary>
@@ -643,10 +643,10 @@ namespace App.Model
 
   [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
   [Serializable]
-  public partial class NodeCreationOperation : global::App.Bases.OperationFactoryBase
+  public partial class NodeCreationOperation : global::App.Bases.OperationSourceBase
   {
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsDirect
+    public override bool IsReady
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -655,7 +655,7 @@ namespace App.Model
     }
 
     [global::System.Runtime.CompilerServices.SpecialName]
-    public override bool IsIndirect
+    public override bool IsComplete
     {
       [global::System.Runtime.CompilerServices.SpecialName]
       get {
@@ -663,7 +663,7 @@ namespace App.Model
       }
     }
 
-    public override global::App.Contracts.IOperationWriter CreateOperation()
+    public override global::App.Contracts.IOperationWriter Create()
     {
       return new global::App.Model.GraphDescriptionOperation(this.node.GetLabel(), this.newDescription);
     }
@@ -672,7 +672,7 @@ namespace App.Model
     /// The node must be registered first so that ActivatableNodeOperation can find it under its
     /// label when it executes or is undone.
     /// </summary>
-    public override global::App.Contracts.IPatchStep CreateInverse(global::App.Contracts.IDocumentNode parser)
+    public override global::App.Contracts.IPatchStep CreateFor(global::App.Contracts.IDocumentNode parser)
     {
       parser.AddAttribute(this.node.GetLabel(), this.node);
       return new global::App.Model.ActivatableNodeOperation(parser, this.node.GetLabel(), this.oldDescription, this.newDescription);

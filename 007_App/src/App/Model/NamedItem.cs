@@ -1,3 +1,4 @@
+using App.Bases;
 using System;
 using System.Runtime.CompilerServices;
 using System.Xml;

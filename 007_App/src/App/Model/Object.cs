@@ -17,7 +17,7 @@ namespace App.Model
         /// Applying an added text leaves the node unchanged; the effect is carried only by the
         /// written XML and the record.
         /// </summary>
-        public override void Apply(IDocumentNode d, Marker y)
+        public override void Execute(IDocumentNode d, Marker y)
         {
         }
 
@@ -26,7 +26,7 @@ namespace App.Model
             d.WriteStartElement("op");
             // The name attribute lets the reader matching this operation pick it out among the
             // other "op" elements.
-            d.WriteAttributeString("name", operationName);
+            d.WriteAttributeString("name", OperationName);
             d.WriteAttributeString("text", this.text);
             // XmlConvert writes the flag as "true" or "false", matching the XML schema boolean
             // format that readers expect.
@@ -34,7 +34,7 @@ namespace App.Model
             d.WriteEndElement();
         }
 
-        public override IOperationReader Reader
+        public override IOperationReader OperationKind
         {
             get
             {
@@ -64,7 +64,7 @@ namespace App.Model
         {
             get
             {
-                return defaultReader;
+                return OperationReader;
             }
         }
     }
@@ -120,7 +120,7 @@ namespace App.Model
         /// <summary>
         /// Both flags are fixed to true, whatever the text or append flag.
         /// </summary>
-        public override bool IsActive
+        public override bool IsReady
         {
             get
             {
@@ -128,7 +128,7 @@ namespace App.Model
             }
         }
 
-        public override bool IsCompound
+        public override bool IsComplete
         {
             get
             {

@@ -1,3 +1,4 @@
+using App.Bases;
 using System;
 using System.Collections;
 using System.Xml;

@@ -16,20 +16,20 @@ namespace App.Model
         /// <summary>
         /// The end operation leaves the node unchanged; only its XML and its record carry it.
         /// </summary>
-        public override void Apply(IDocumentNode d, Marker y)
+        public override void Execute(IDocumentNode d, Marker y)
         {
         }
 
         public override void WriteXml(XmlWriter d)
         {
             d.WriteStartElement("op");
-            d.WriteAttributeString("name", operationName);
+            d.WriteAttributeString("name", OperationName);
             // Only the prepend flag is written; an end operation carries no text.
             d.WriteAttributeString("prepend", XmlConvert.ToString(this.prepend));
             d.WriteEndElement();
         }
 
-        public override IOperationReader Reader
+        public override IOperationReader OperationKind
         {
             get
             {
@@ -59,7 +59,7 @@ namespace App.Model
         {
             get
             {
-                return defaultReader;
+                return OperationReader;
             }
         }
     }
@@ -71,7 +71,7 @@ namespace App.Model
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public partial class EndSource : OperationSourceBase
     {
-        public override bool IsActive
+        public override bool IsReady
         {
             get
             {
@@ -79,7 +79,7 @@ namespace App.Model
             }
         }
 
-        public override bool IsCompound
+        public override bool IsComplete
         {
             get
             {

@@ -367,13 +367,13 @@ namespace App.Model
             if (flag)
             {
                 bool flag2;
-                if (d.IsReady && self.IsAIdle())
+                if (d.IsReady() && self.IsAIdle())
                 {
                     flag2 = true;
                 }
                 else
                 {
-                    if (d.IsComplete)
+                    if (d.IsComplete())
                     {
                         flag2 = self.IsBIdle();
                     }
@@ -404,12 +404,12 @@ namespace App.Model
                         this.Enqueue(new MarkerRecord());
                         return;
                     }
-                    ChangeSnapshot x = new ChangeSnapshot(d.CreateFor(this.document), d.IsReady, d.IsComplete);
+                    ChangeSnapshot x = new ChangeSnapshot(d.CreateFor(this.document), d.IsReady(), d.IsComplete());
                     self.inner.Enqueue(x);
                     // Adds Weight-1 filler records after the snapshot, so a step of weight 3 takes
                     // three slots. A weight of 1 or less adds none.
                     int num = 2;
-                    int num2 = x.step.Weight;
+                    int num2 = x.Stack.Weight;
                     bool flag4 = num2 >= num;
                     if (flag4)
                     {
@@ -426,7 +426,7 @@ namespace App.Model
         /// <summary>
         /// Records are dropped silently while any scope is open.
         /// </summary>
-        public void Enqueue(IRecord d)
+        public void Enqueue(IUndoable d)
         {
             ObservableOperation self = this;
             bool flag = self.IsAIdle();
@@ -468,7 +468,7 @@ namespace App.Model
             }
         }
 
-        void IRecorder.Enqueue(IRecord d)
+        void IRecorder.Enqueue(IUndoable d)
         {
             this.Enqueue(d);
         }

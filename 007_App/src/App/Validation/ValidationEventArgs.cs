@@ -1,0 +1,28 @@
+using System;
+
+namespace App.Validation
+{
+    /// <summary>
+    /// A check of a graph before a change: setting the message refuses the change.
+    /// </summary>
+    [Serializable]
+    public class ValidationEventArgs : EventArgs
+    {
+        internal string message;
+
+        public string Message()
+        {
+            return this.message;
+        }
+
+        public void Refuse(string message)
+        {
+            this.message = message;
+        }
+
+        public bool IsRefused()
+        {
+            return this.message != null;
+        }
+    }
+}
