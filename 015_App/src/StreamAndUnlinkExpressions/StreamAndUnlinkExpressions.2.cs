@@ -8,6 +8,8 @@ using RenreNex.Lang.Simulations;
 
 namespace StreamAndUnlinkExpressions {
 	public partial class StorageContentUtilisationStats : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageContentUtilisationStats (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -83,6 +85,7 @@ public override String ToString() {
 /// BuildExpression hands to ContentUtilisationStatsCode.
 /// </summary>
 protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public ContentStatsExpression (StorageContentUtilisationStats owner) {
  this.Context = owner.context;
 }
@@ -97,6 +100,8 @@ public virtual global::System.CodeDom.CodeExpression BuildExpression () { return
 }
 	}
 	public partial class StorageQueueLength : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageQueueLength (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -170,6 +175,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class QueueLengthExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public QueueLengthExpression (StorageQueueLength owner) {
  this.Context = owner.context;
 }
@@ -185,6 +191,8 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class StorageUsedContent : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 protected StorageUsedContent (global::a.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
@@ -255,6 +263,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class UsedContentExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+		private global::a.EvalContext Context;
 public UsedContentExpression (StorageUsedContent owner) {
  this.Context = owner.context;
 }
@@ -270,6 +279,8 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class TableFunction : global::Translation.ComputationBase {
+		private global::C.Operand operand;
+		private global::a.EvalContext context;
 		private double[] ks;
 		private double[] ys;
 		private double[] xs;
@@ -431,6 +442,9 @@ public virtual CodeExpression BuildYExpression () {
 }
 	}
 	public partial class StreamTake : global::Translation.ComputationBase {
+		private global::C.Operand count;
+		private global::C.Operand stream;
+		private global::a.EvalContext context;
 /// <summary>
 /// ResolveChildren uses this constructor to attach the context after translating both operands.
 /// </summary>
@@ -523,6 +537,7 @@ public override String ToString() {
  return "Stream.take(" + this.stream + ", " + this.count + ")";
 }
 protected partial class StreamTakeExpression : global::d.IEmptyStream, global::A.ValueExpression {
+		private global::d.ArgumentExpression Count;
 public StreamTakeExpression (StreamTake owner) {
  // The stream's code expression must implement IEmptyStream, and the count's must be an
  // ArgumentExpression. Anything else throws InvalidCastException at construction.

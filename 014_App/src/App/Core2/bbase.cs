@@ -1,6 +1,7 @@
 using Nodes;
 using Core;
 using App.Events;
+using ModelElement = App.Events.ModelElement;
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -87,9 +88,9 @@ namespace App.Core2
 
 		public abstract bool IsReady();
 
-		public abstract bool IsBusy();
+		public abstract bool IsQuiescent();
 
-		public abstract bool IsSuspended();
+		public abstract bool HasContent();
 
 		public abstract bool CanAccept(Direction direction);
 

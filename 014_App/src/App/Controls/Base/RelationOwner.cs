@@ -1,6 +1,7 @@
 using global::App.Core2;
 using global::Core;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 
 namespace App.Controls.Base;
 
@@ -8,7 +9,7 @@ public abstract class RelationOwner : TrackerBase
 {
 	private NamePath ownedPath;
 
-	public override NamePath OwnedPath()
+	public override NamePath CreateFormatter()
 	{
 		return ownedPath;
 	}
