@@ -47,6 +47,16 @@ namespace XmlParsing
             graph.Network().Load(contents.Item1, contents.Item2, new List<DanglingRelation>());
         }
 
+        internal sealed class SubgraphElementFactory : FSharpFunc<string, GraphNode>
+        {
+            public override GraphNode Invoke(string name)
+            {
+                return new SubgraphElement(name);
+            }
+
+            internal static readonly SubgraphElementFactory Instance = new SubgraphElementFactory();
+        }
+
         internal sealed class NodeNameSelector : FSharpFunc<GraphNode, string>
         {
             public override string Invoke(GraphNode node)

@@ -99,6 +99,9 @@ namespace XmlParsing
             ElementTable.Register(GraphPresentable.Reader);
             ElementTable.Register(OperationPresentable.Reader);
 
+            // The kinds of node that graphs are read with.
+            NodeRegistry.Register(new NodeContainer("SubgraphElement", typeof(SubgraphElement), SubgraphElementFactory.Instance));
+
             // Each list holds one entry. Adding a relation type or direction means consing it
             // here.
             RelationRegistry.registeredRules = FSharpList<RelationBaseType>.Cons(new RelationFormatter(), FSharpList<RelationBaseType>.Empty);

@@ -74,6 +74,11 @@ namespace App.Events
     {
         internal static readonly Dictionary<string, NodeContainer> nodes = new Dictionary<string, NodeContainer>();
 
+        static NodeRegistry()
+        {
+            GraphSerializerSetup.InitStage = 0;
+        }
+
         public static IDictionary<string, NodeContainer> Nodes()
         {
             return nodes;
