@@ -121,7 +121,7 @@ namespace XmlParsing
                 // The binder is wrapped so that its exceptions go to onError; onError is passed
                 // again separately so that a failure of source and a failure of the binder end in
                 // the same handler.
-                return this.continuation.Invoke(AsyncHelpers.A<T, TResult, Exception>(this.Binder, continuations, onError));
+                return this.continuation.Invoke(new Tuple<Microsoft.FSharp.Core.FSharpFunc<T, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<Exception, Microsoft.FSharp.Core.Unit>>(new TryBindClosure<T, TResult>(this.Binder, continuations, onError), onError));
             }
         }
         /// <summary>
