@@ -41,7 +41,7 @@ internal static partial class PageSetupReaders
 
             // Uses structural generic equality, so an equal but distinct Box does not count as a
             // change.
-            if (!ac.A(ab, LanguagePrimitives.GenericEqualityComparer))
+            if (!ac.EqualsWithComparer(ab, LanguagePrimitives.GenericEqualityComparer))
             {
                 Owner.ja.Trigger(LanguagePrimitives.IntrinsicFunctions.CheckThis(OwnerRef.contents), aa);
 
