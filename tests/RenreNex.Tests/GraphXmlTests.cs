@@ -7,7 +7,9 @@ using App.Bases;
 using App.Contracts;
 using App.Events;
 using App.Model;
+using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
+using Shapes;
 using XmlParsing;
 using Xunit;
 
@@ -98,6 +100,122 @@ namespace RenreNex.Tests
             GraphIn(other, "g1");
             XmlException kind = Assert.Throws<XmlException>(() => Read(xml.Replace("name=\"SubgraphElement\"", "name=\"Nothing\"")).Apply(other, Marker.Primary));
             Assert.Equal("Not found node Nothing", kind.Message);
+        }
+
+        /// <summary>
+        /// A node made of a named item and a shape, the way a diagram node is built.
+        /// </summary>
+        private sealed class ShapeNode : CompositeGraphElement
+        {
+            public readonly NamedItem Label;
+            public readonly ShapeElement Shape;
+
+            public ShapeNode(string key) : base(key)
+            {
+                Label = new NamedItem(this);
+                Shape = new ShapeElement(this);
+            }
+
+            public override GraphNode[] Elements
+            {
+                get { return new GraphNode[] { Label, Shape }; }
+            }
+        }
+
+        private static string WriteNode(GraphNode node)
+        {
+            StringBuilder text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("node");
+                node.WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            return text.ToString();
+        }
+
+        private static void ReadNode(GraphNode node, string xml)
+        {
+            using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                XmlParser.Run(reader, node.ReaderFunction());
+            }
+        }
+
+        [Fact]
+        public void ShapeNodeIsWrittenAndReadBack()
+        {
+            ShapeNode node = new ShapeNode("n1");
+            node.Label.SetName("Pump");
+            node.Shape.SetBounds(new Box(10.0, 20.0, 100.0, 50.0));
+            node.Shape.SetValue(3);
+            node.Shape.SetKind(ShapeKind.Ellipse);
+            node.Shape.SetStroke(FSharpOption<Brush>.Some(new Brush(1.0, 0.0, 0.0, 1.0)));
+            node.Shape.SetStrokeWidth(2.5);
+            node.Shape.SetStrokeDash(FSharpOption<FSharpList<double>>.Some(ListModule.OfArray(new[] { 4.0, 2.0 })));
+            node.Shape.SetFill(FSharpOption<Brush>.Some(new Brush(0.0, 0.0, 1.0, 0.5)));
+
+            string xml = WriteNode(node);
+            ShapeNode copy = new ShapeNode("n1");
+            ReadNode(copy, xml);
+
+            Assert.Equal("Pump", copy.Label.Name());
+            Assert.Equal(new Box(10.0, 20.0, 100.0, 50.0), copy.Shape.GetBox());
+            Assert.Equal(3, copy.Shape.Value());
+            Assert.Equal(ShapeKind.Ellipse, copy.Shape.Kind());
+            Assert.Equal(node.Shape.Stroke(), copy.Shape.Stroke());
+            Assert.Equal(2.5, copy.Shape.StrokeWidth());
+            Assert.Equal(new[] { 4.0, 2.0 }, copy.Shape.StrokeDash().Value.ToArray());
+            Assert.Equal(node.Shape.Fill(), copy.Shape.Fill());
+            // Refreshed, the shape takes its bounds from its outer area: the outline of width 2.5
+            // grows the box by half of it on each side.
+            copy.Refresh();
+            Assert.Equal(new Box(8.75, 18.75, 102.5, 52.5), copy.Shape.Bounds());
+        }
+
+        [Fact]
+        public void ShapeChangesAreReplayedFromTheirOperationsAndUndone()
+        {
+            ShapeNode node = new ShapeNode("n1");
+            DocumentNode document = new DocumentNode("d");
+            document.AddChild("n1", node);
+
+            string width = Write(new StrokeWidthChange(node, 1.0, 2.5).Create());
+            Read(width).Apply(document, Marker.Primary);
+            Assert.Equal(2.5, node.Shape.StrokeWidth());
+
+            string name = Write(new NameChange(node, "", "Valve").Create());
+            Read(name).Apply(document, Marker.Primary);
+            Assert.Equal("Valve", node.Label.Name());
+
+            string bounds = Write(new BoundsChange(node, node.Shape.GetBox(), new Box(5.0, 6.0, 30.0, 40.0)).Create());
+            Read(bounds).Apply(document, Marker.Primary);
+            Assert.Equal(new Box(5.0, 6.0, 30.0, 40.0), node.Shape.GetBox());
+
+            IPatchStep step = new StrokeWidthChange(node, 2.5, 4.0).CreateFor(document);
+            step.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Equal(4.0, node.Shape.StrokeWidth());
+            step.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Equal(2.5, node.Shape.StrokeWidth());
+
+            IPatchStep rename = new NameChange(node, "Valve", "Tank").CreateFor(document);
+            rename.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Equal("Tank", node.Label.Name());
+            rename.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Equal("Valve", node.Label.Name());
+        }
+
+        [Fact]
+        public void MalformedShapeOperationGivesItsError()
+        {
+            ShapeNode node = new ShapeNode("n1");
+            string width = Write(new StrokeWidthChange(node, 1.0, 2.5).Create());
+            Assert.ThrowsAny<FormatException>(() => Read(width.Replace(">2.5<", ">wide<")));
+
+            string kind = Write(new ShapeKindChange(node, ShapeKind.Rectangle, ShapeKind.Ellipse).Create());
+            Exception illegal = Assert.ThrowsAny<Exception>(() => Read(kind.Replace("EllipseShape", "Hexagon")));
+            Assert.Equal("Illegal shape Hexagon", illegal.Message);
         }
     }
 }

@@ -12,6 +12,7 @@ using App.Model;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Core.CompilerServices;
 using XmlParsing;
 
 namespace Shapes
@@ -21,10 +22,76 @@ namespace Shapes
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public partial class DrawingElement : ObservableShape, App.Contracts.XmlElement
     {
-        /// <summary>Gets the widget box.</summary>
-        public new Box BoundsChanged()
+        /// <summary>The widget box.</summary>
+        internal Box box;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> boxChanging;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> boxChanged;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> locationChanging;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> locationChanged;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> sizeChanging;
+
+        internal readonly FSharpEvent<EventHandler, EventArgs> sizeChanged;
+
+        /// <summary>The state a drag tool moves the widget through: its status and its point.</summary>
+        internal readonly ObservableState mover;
+
+        /// <summary>What the drag tool watches: the mover's status and point, with their events.</summary>
+        internal readonly IChangeNotifier notifier;
+
+        /// <summary>The location the widget had when its current move started.</summary>
+        internal Point moveOrigin;
+
+        /// <summary>
+        /// A widget of the host node with the default box, 20 by 20 at the origin. The drag tool
+        /// drives it through its notifier: status Inactive copies the widget's location into the
+        /// mover, ConnectionFailure moves the widget to the mover's point and Connected finishes
+        /// the move.
+        /// </summary>
+        public DrawingElement(CompositeGraphElement host) : base(host)
         {
-            return this.xr;
+            this.box = new Box(0.0, 0.0, 20.0, 20.0);
+            this.boxChanging = new FSharpEvent<EventHandler, EventArgs>();
+            this.boxChanged = new FSharpEvent<EventHandler, EventArgs>();
+            this.locationChanging = new FSharpEvent<EventHandler, EventArgs>();
+            this.locationChanged = new FSharpEvent<EventHandler, EventArgs>();
+            this.sizeChanging = new FSharpEvent<EventHandler, EventArgs>();
+            this.sizeChanged = new FSharpEvent<EventHandler, EventArgs>();
+            this.moveOrigin = new Point(0.0, 0.0);
+            this.mover = new ObservableState();
+
+            FSharpEvent<EventHandler, EventArgs> geometryChanged = new FSharpEvent<EventHandler, EventArgs>();
+            FSharpEvent<EventHandler, EventArgs> styleChanged = new FSharpEvent<EventHandler, EventArgs>();
+            ChangeRegistry.PropertyEventSource source = new ChangeRegistry.PropertyEventSource();
+            source.Owner2 = this.mover;
+            source.GeometryChanged = geometryChanged;
+            source.StyleChanged = styleChanged;
+            this.notifier = source;
+
+            FSharpRef<DrawingElement> self = new FSharpRef<DrawingElement>(this);
+            // A new status and a new point of the mover both move the widget as the status says;
+            // the notifier then reports the status change as Changed and the point change as
+            // StateChanged.
+            EventModule.Add<EventArgs, EventHandler>(new ChangeRegistry.RectangleMoveHandler(this, self, this.mover, styleChanged), this.mover.StatusChanged());
+            EventModule.Add<EventArgs, EventHandler>(new ChangeRegistry.RectangleMoveHandler(this, self, this.mover, geometryChanged), this.mover.LocationChanged());
+            // A box changed by any other way is reported to the drag tool as well.
+            EventModule.Add<EventArgs, EventHandler>(new ChangeRegistry.EventRaiser(this, geometryChanged), this.boxChanged.Publish);
+
+            // Asked for its bounds, the widget gives its box.
+            IEvent<NodeChangedHandler, NodeChangedArgs> transform = RuntimeHelpers.CreateEvent<NodeChangedHandler, NodeChangedArgs>(
+                new ChangeRegistry.RectangleSubscribeAction(this), new ChangeRegistry.RectangleUnsubscribeAction(this), ChangeRegistry.ArgsWrapperFactory.Instance);
+            EventModule.Add<NodeChangedArgs, NodeChangedHandler>(new ChangeRegistry.ShapeStateCopier(this), transform);
+            this.bounds = this.box;
+        }
+
+        /// <summary>Gets the widget box.</summary>
+        public Box GetBox()
+        {
+            return this.box;
         }
 
         /// <summary>Sets the widget box and records the change.</summary>
@@ -33,174 +100,174 @@ namespace Shapes
             DrawingElement obj = this;
 
             // Setting an equal box raises no event and records no change.
-            if (!this.xr.A(graphBox, LanguagePrimitives.GenericEqualityComparer))
+            if (!this.box.EqualsWithComparer(graphBox, LanguagePrimitives.GenericEqualityComparer))
             {
                 EventArgs eventArgs = EventArgs.Empty;
-                // This flag compares left and top, despite its name, so it is false when the
-                // widget moves. A change from (0,0,20,20) to (5,0,20,20) leaves equalsYSize true.
-                bool equalsXSize = this.xr.ft == graphBox.ft & this.xr.fu == graphBox.fu;
-                bool equalsYSize = this.xr.fv == graphBox.fv & this.xr.fw == graphBox.fw;
+                // The location test compares left and top, the size test width and height. A change
+                // from (0,0,20,20) to (5,0,20,20) moves the widget and leaves sameSize true.
+                bool sameLocation = this.box.X() == graphBox.X() & this.box.Y() == graphBox.Y();
+                bool sameSize = this.box.Width() == graphBox.Width() & this.box.Height() == graphBox.Height();
                 // The order is: box changing, then moving, then resizing, then the box is
                 // assigned, then resized, moved and box changed in reverse order. Handlers that
                 // run before the assignment still see the old box.
-                this.xs.Trigger(this, eventArgs);
-                if (!equalsXSize) this.xu.Trigger(this, eventArgs);
-                if (!equalsYSize) this.C.Trigger(this, eventArgs);
-                Box savedGraphBox = this.xr; this.xr = graphBox;
+                this.boxChanging.Trigger(this, eventArgs);
+                if (!sameLocation) this.locationChanging.Trigger(this, eventArgs);
+                if (!sameSize) this.sizeChanging.Trigger(this, eventArgs);
+                Box savedGraphBox = this.box; this.box = graphBox;
                 // The old box is recorded after the assignment and before any "after" event fires.
                 obj.NotifyBoundsChanged(savedGraphBox, graphBox);
-                if (!equalsYSize) this.c.Trigger(this, eventArgs);
-                if (!equalsXSize) this.xv.Trigger(this, eventArgs);
-                this.xt.Trigger(this, eventArgs);
+                if (!sameSize) this.sizeChanged.Trigger(this, eventArgs);
+                if (!sameLocation) this.locationChanged.Trigger(this, eventArgs);
+                this.boxChanged.Trigger(this, eventArgs);
                 ((ObservableShape)obj).CommitBounds();
-                this.history.Detach();
+                this.host.Commit();
             }
         }
 
         /// <summary>Gets the left side.</summary>
-        public new double Bounds()
+        public double Left()
         {
-            return this.xr.ft;
+            return this.box.X();
         }
 
         /// <summary>Sets the left side.</summary>
-        public void SetStrokeWidth(double XLocation)
+        public void SetLeft(double XLocation)
         {
             // Every single-side setter goes through SetBounds, so each one raises events and
             // records a change.
-            this.SetBounds(new Box(XLocation, this.xr.fu, this.xr.fv, this.xr.fw));
+            this.SetBounds(new Box(XLocation, this.box.Y(), this.box.Width(), this.box.Height()));
         }
 
         /// <summary>Gets the top side.</summary>
-        public new double ValueChanged()
+        public double Top()
         {
-            return this.xr.fu;
+            return this.box.Y();
         }
 
         /// <summary>Sets the top side.</summary>
-        public void SetY(double YLocation)
+        public void SetTop(double YLocation)
         {
-            this.SetBounds(new Box(this.xr.ft, YLocation, this.xr.fv, this.xr.fw));
+            this.SetBounds(new Box(this.box.X(), YLocation, this.box.Width(), this.box.Height()));
         }
 
         /// <summary>Gets the width.</summary>
-        public new double Value()
+        public double Width()
         {
-            return this.xr.fv;
+            return this.box.Width();
         }
 
         /// <summary>Sets the width.</summary>
         public void SetWidth(double XSize)
         {
-            this.SetBounds(new Box(this.xr.ft, this.xr.fu, XSize, this.xr.fw));
+            this.SetBounds(new Box(this.box.X(), this.box.Y(), XSize, this.box.Height()));
         }
 
         /// <summary>Gets the height.</summary>
-        public new double CommitBounds()
+        public double Height()
         {
-            return this.xr.fw;
+            return this.box.Height();
         }
 
         /// <summary>Sets the height.</summary>
         public void SetHeight(double YSize)
         {
-            this.SetBounds(new Box(this.xr.ft, this.xr.fu, this.xr.fv, YSize));
+            this.SetBounds(new Box(this.box.X(), this.box.Y(), this.box.Width(), YSize));
         }
 
         /// <summary>Gets the location.</summary>
-        public Point KindChanging()
+        public Point Location()
         {
-            Box paintBox = this.xr;
-            return new Point(paintBox.ft, paintBox.fu);
+            Box paintBox = this.box;
+            return new Point(paintBox.X(), paintBox.Y());
         }
 
         /// <summary>Sets the location.</summary>
         public void SetLocation(Point Location)
         {
-            this.SetBounds(new Box(Location.fr, Location.fs, this.xr.fv, this.xr.fw));
+            this.SetBounds(new Box(Location.X(), Location.Y(), this.box.Width(), this.box.Height()));
         }
 
         /// <summary>Gets the size.</summary>
-        public PageSize KindChanged()
+        public PageSize Size()
         {
-            Box paintBox = this.xr;
-            return new PageSize(paintBox.fv, paintBox.fw);
+            Box paintBox = this.box;
+            return new PageSize(paintBox.Width(), paintBox.Height());
         }
 
         /// <summary>Sets the size.</summary>
         public void SetSize(PageSize Size)
         {
-            this.SetBounds(new Box(this.xr.ft, this.xr.fu, Size.fp, Size.fq));
+            this.SetBounds(new Box(this.box.X(), this.box.Y(), Size.GetWidth(), Size.GetHeight()));
         }
 
         // Calculated properties.
 
         /// <summary>Gets the right side.</summary>
-        public double StrokeChanging()
+        public double Right()
         {
-            Box paintBox = this.xr;
+            Box paintBox = this.box;
             // The right side is left plus width, for example 10 + 20 = 30.
-            return paintBox.ft + paintBox.fv;
+            return paintBox.X() + paintBox.Width();
         }
 
         /// <summary>Gets the bottom side.</summary>
-        public double StrokeChanged()
+        public double Bottom()
         {
-            Box paintBox = this.xr;
+            Box paintBox = this.box;
             // The bottom side is top plus height.
-            return paintBox.fu + paintBox.fw;
+            return paintBox.Y() + paintBox.Height();
         }
 
         // [EVENTS]
 
         /// <summary>Gets the event raised before the box changes.</summary>
-        public IEvent<EventHandler, EventArgs> StrokeWidthChanging()
+        public IEvent<EventHandler, EventArgs> BoxChanging()
         {
-            return this.xs.Publish;
+            return this.boxChanging.Publish;
         }
 
         /// <summary>Gets the event raised after the box has changed.</summary>
-        public IEvent<EventHandler, EventArgs> StrokeWidthChanged()
+        public IEvent<EventHandler, EventArgs> BoxChanged()
         {
-            return this.xt.Publish;
+            return this.boxChanged.Publish;
         }
 
         /// <summary>Gets the event raised before the widget moves.</summary>
-        public IEvent<EventHandler, EventArgs> StrokeDashChanging()
+        public IEvent<EventHandler, EventArgs> LocationChanging()
         {
-            return this.xu.Publish;
+            return this.locationChanging.Publish;
         }
 
         /// <summary>Gets the event raised after the widget has moved.</summary>
-        public IEvent<EventHandler, EventArgs> StrokeDashChanged()
+        public IEvent<EventHandler, EventArgs> LocationChanged()
         {
-            return this.xv.Publish;
+            return this.locationChanged.Publish;
         }
 
         /// <summary>Gets the event raised before the widget is resized.</summary>
-        public IEvent<EventHandler, EventArgs> FillChanging()
+        public IEvent<EventHandler, EventArgs> SizeChanging()
         {
-            return this.C.Publish;
+            return this.sizeChanging.Publish;
         }
 
         /// <summary>Gets the event raised after the widget has been resized.</summary>
-        public IEvent<EventHandler, EventArgs> FillChanged()
+        public IEvent<EventHandler, EventArgs> SizeChanged()
         {
-            return this.c.Publish;
+            return this.sizeChanged.Publish;
         }
 
         // [CORE]
 
-        /// <inheritdoc />
-        public override Point Kind2()
+        /// <summary>The location a reset widget has.</summary>
+        public virtual Point DefaultLocation()
         {
             return new Point(0.0, 0.0);
         }
 
-        /// <inheritdoc />
-        public override PageSize Stroke()
+        /// <summary>The size a reset widget has.</summary>
+        public virtual PageSize DefaultSize()
         {
-            // The default size is 20 by 20, and ResetKind uses it.
+            // The default size is 20 by 20, and ClearCache uses it.
             return new PageSize(20.0, 20.0);
         }
 
@@ -209,7 +276,7 @@ namespace Shapes
         {
             base.WriteXml(XmlWriter);
 
-            Box ywp = this.xr;
+            Box ywp = this.box;
 
             XmlWriter.WriteStartElement("rectangle");
 
@@ -220,55 +287,55 @@ namespace Shapes
         }
 
         /// <inheritdoc />
-        public override FSharpFunc<XmlReader, ParseResult<Unit>> ReadXmlParser()
+        public override FSharpFunc<XmlReader, ParseResult<Unit>> CreateReaderFunction()
         {
             return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.Map<Box, Unit>(
-                new ChangeRegistry.RectangleSetter(this), ValueReaders.ReadRect), base.ReadXmlParser());
+                new ChangeRegistry.RectangleSetter(this), ValueReaders.ReadRect), base.CreateReaderFunction());
         }
 
         /// <inheritdoc />
-        public override void ResetKind()
+        public override void ClearCache()
         {
-            base.ResetKind();
+            base.ClearCache();
 
-            Point obj = this.Kind2();
+            Point obj = this.DefaultLocation();
 
-            PageSize obj2 = this.Stroke();
+            PageSize obj2 = this.DefaultSize();
 
             // Resetting sets the box directly, raising no events and recording no change.
-            this.xr =
-                new Box(obj.fr, obj.fs, obj2.fp, obj2.fq);
+            this.box =
+                new Box(obj.X(), obj.Y(), obj2.GetWidth(), obj2.GetHeight());
         }
 
         /// <inheritdoc />
-        public override void CopyFrom(GraphNode WidgetFrom)
+        public override void Attach(GraphNode WidgetFrom)
         {
-            base.CopyFrom(WidgetFrom);
+            base.Attach(WidgetFrom);
 
             // The box is copied directly, with no notifications.
-            this.xr = ((DrawingElement)WidgetFrom).BoundsChanged();
+            this.box = ((DrawingElement)WidgetFrom).GetBox();
         }
 
         /// <inheritdoc />
-        public override void ApplyChange(GraphNode WidgetFrom, ChangeSet widgetUpdate, ChangeMode createWidgetsContext)
+        public override void Link(GraphNode WidgetFrom, ChangeSet widgetUpdate, ChangeMode createWidgetsContext)
         {
             DrawingElement obj1 = this;
 
-            base.ApplyChange(WidgetFrom, widgetUpdate, createWidgetsContext);
+            base.Link(WidgetFrom, widgetUpdate, createWidgetsContext);
 
             DrawingElement fromValue = (DrawingElement)WidgetFrom;
 
             // The size is compared before any change, so both branches below see the box as it was
             // when the method was entered.
-            bool sameSize = obj1.KindChanged().A(fromValue.KindChanged(), LanguagePrimitives.GenericEqualityComparer);
+            bool sameSize = obj1.Size().EqualsWith(fromValue.Size(), LanguagePrimitives.GenericEqualityComparer);
 
-            if (widgetUpdate.A == 1)
+            if (widgetUpdate.Tag == 1)
             {
                 // If the size changed, or the target location equals the point saved when the move
                 // started, the whole box is set through the ordinary path.
-                if (!sameSize || this.xx.A(fromValue.KindChanging(), LanguagePrimitives.GenericEqualityComparer))
+                if (!sameSize || this.moveOrigin.EqualsWithComparer(fromValue.Location(), LanguagePrimitives.GenericEqualityComparer))
                 {
-                    this.SetBounds(fromValue.BoundsChanged());
+                    this.SetBounds(fromValue.GetBox());
                     return;
                 }
 
@@ -279,80 +346,66 @@ namespace Shapes
 
                 // The move is finished at the point saved when it started, not at the current
                 // location.
-                obj1.RecordMoveFinish(this.xx);
+                obj1.RecordMoveFinish(this.moveOrigin);
 
                 // Only the "after" events fire here; their "before" events fired when the move
                 // started.
-                this.xv.Trigger(this, eventArgs);
-                this.xt.Trigger(this, eventArgs);
+                this.locationChanged.Trigger(this, eventArgs);
+                this.boxChanged.Trigger(this, eventArgs);
 
                 ((ObservableShape)obj1).CommitBounds();
 
-                this.history.Detach();
+                this.host.Commit();
             }
-            else if (sameSize && !obj1.KindChanging().A(fromValue.KindChanging(), LanguagePrimitives.GenericEqualityComparer))
+            else if (sameSize && !obj1.Location().EqualsWithComparer(fromValue.Location(), LanguagePrimitives.GenericEqualityComparer))
             {
                 /*
                 Only the location differs: the move is started.
                 */
-                EventArgs eventArgs = EventArgs.Empty;
-
-                Point newLocation = fromValue.KindChanging();
-
-                Box widgetBox2 = this.xr;
-
-                this.xs.Trigger(this, eventArgs);
-                this.xu.Trigger(this, eventArgs);
-
-                // The box is assigned without recording a bounds change; only the move start is
-                // recorded.
-                this.xr = new Box
-                    (newLocation.fr, newLocation.fs, widgetBox2.fv, widgetBox2.fw);
-
-                // The old location is kept so that the later call can finish the move against it.
-                this.xx = new Point(widgetBox2.ft, widgetBox2.fu);
-
-                this.RecordMoveStart(newLocation);
+                this.StartMove(fromValue.Location());
             }
             else
             {
                 // With no change to apply, the current location is saved for the next call.
-                this.xx = obj1.KindChanging();
+                this.moveOrigin = obj1.Location();
             }
         }
 
         /// <inheritdoc />
         public override bool Matches(Box value)
         {
-            return this.xr.a(value);
+            return this.box.IntersectsWith(value);
         }
 
         /// <inheritdoc />
         public override bool Matches(Point value)
         {
-            return this.xr.a(value);
+            return this.box.Contains(value);
         }
 
         /// <inheritdoc />
         public override bool InRange(double value, double YSize)
         {
-            return this.xr.a(value, YSize);
+            return this.box.Contains(value, YSize);
         }
 
         // [INTERFACE]
 
         /// <summary>Gets the change notifier.</summary>
-        public IChangeNotifier StrokeWidth()
+        public IChangeNotifier Notifier()
         {
-            return this.xw;
+            return this.notifier;
         }
 
-        /// <summary>Gets the position of the widget relative to its parent.</summary>
-        public Y StrokeDash()
+        /// <summary>
+        /// Gets the position of the widget relative to the widget of its parent node: the node
+        /// that holds the host by composition and has a widget of its own.
+        /// </summary>
+        public ShapePlacement Placement()
         {
             DrawingElement obj1 = this;
 
-            CompositeGraphElement graph = this.history;
+            CompositeGraphElement graph = this.host;
 
             FSharpFunc<RelationPair, bool> filter = new ChangeRegistry.ShapeMatcher(graph);
 
@@ -360,46 +413,46 @@ namespace Shapes
 
             FSharpOption<RelationPair> result = SeqModule.TryFind<RelationPair>(filter, members);
 
-            // With no matching entry the result is Y.A, and no flags are set.
+            // With no matching entry the result is None, and no flags are set.
             if (result == null)
-                return Y.A;
+                return ShapePlacement.None;
 
             RelationPair entry = result.Value;
 
-            DrawingElement parentWidget = y.a((CompositeGraphElement)entry.uv);
+            DrawingElement parentWidget = ShapeUpdates.FindDrawing((CompositeGraphElement)entry.Source);
 
-            Y obj3 = Y.A;
+            ShapePlacement obj3 = ShapePlacement.None;
 
             // The horizontal flags exclude each other: at or past the parent's right side, or else
             // ending at or before its left side.
-            if (obj1.Bounds() >= parentWidget.StrokeChanging())
+            if (obj1.Left() >= parentWidget.Right())
             {
-                obj3 |= Y.B;
+                obj3 |= ShapePlacement.RightOf;
             }
             else
             {
-                if (obj1.StrokeChanging() <= parentWidget.Bounds())
-                    obj3 |= Y.a;
+                if (obj1.Right() <= parentWidget.Left())
+                    obj3 |= ShapePlacement.LeftOf;
             }
 
             // The vertical flags follow the same rule against the parent's bottom and top sides.
-            if (obj1.ValueChanged() >= parentWidget.StrokeChanged())
+            if (obj1.Top() >= parentWidget.Bottom())
             {
-                obj3 |= Y.C;
+                obj3 |= ShapePlacement.Below;
             }
             else
             {
-                if (obj1.StrokeChanged() <= parentWidget.ValueChanged())
-                    obj3 |= Y.b;
+                if (obj1.Bottom() <= parentWidget.Top())
+                    obj3 |= ShapePlacement.Above;
             }
 
             return obj3;
         }
 
         /// <summary>Gets the widget box without notifications.</summary>
-        internal Box Fill()
+        internal Box RawBox()
         {
-            return this.xr;
+            return this.box;
         }
 
         /// <summary>Sets the widget box without notifications.</summary>
@@ -407,31 +460,44 @@ namespace Shapes
         {
             // This bypasses events and history, so callers must raise and record any change
             // themselves.
-            this.xr = value;
+            this.box = value;
         }
 
-        /// <summary>Gets the event fired before the box changes.</summary>
-        internal FSharpEvent<EventHandler, EventArgs> Changed()
+        /// <summary>
+        /// Starts a move to the location: the "before" events fire, the box takes the location
+        /// with its size kept, and the location it had is kept for the finish. Only the move start
+        /// is recorded; the box change itself is not.
+        /// </summary>
+        internal void StartMove(Point location)
         {
-            return this.xs;
+            EventArgs eventArgs = EventArgs.Empty;
+
+            Box widgetBox2 = this.box;
+
+            this.boxChanging.Trigger(this, eventArgs);
+            this.locationChanging.Trigger(this, eventArgs);
+
+            this.box = new Box(location.X(), location.Y(), widgetBox2.Width(), widgetBox2.Height());
+
+            // The old location is kept so that the later call can finish the move against it.
+            this.moveOrigin = new Point(widgetBox2.X(), widgetBox2.Y());
+
+            this.RecordMoveStart(location);
         }
 
-        /// <summary>Gets the event fired after the box has changed.</summary>
-        internal FSharpEvent<EventHandler, EventArgs> CreateHandle()
+        /// <summary>
+        /// Finishes the move that started from the origin: the finish is recorded, the "after"
+        /// events fire, the bounds are asked for again and the host commits.
+        /// </summary>
+        internal void FinishMove(Point origin)
         {
-            return this.xt;
-        }
+            EventArgs eventArgs = EventArgs.Empty;
 
-        /// <summary>Gets the event fired before the widget moves.</summary>
-        internal FSharpEvent<EventHandler, EventArgs> OuterBounds()
-        {
-            return this.xu;
-        }
-
-        /// <summary>Gets the event fired after the widget has moved.</summary>
-        internal FSharpEvent<EventHandler, EventArgs> OuterGeometry()
-        {
-            return this.xv;
+            this.RecordMoveFinish(origin);
+            this.locationChanged.Trigger(this, eventArgs);
+            this.boxChanged.Trigger(this, eventArgs);
+            ((ObservableShape)this).CommitBounds();
+            this.host.Commit();
         }
 
         internal void NotifyBoundsChanged(
@@ -440,24 +506,38 @@ namespace Shapes
         {
             // The same old and new boxes that SetBounds passes in are recorded, so the change can
             // be undone.
-            this.history.a(new strokeDashChanging(this.xq, oldWidgetBox, newWidgetBox));
+            this.host.Apply(new BoundsChange(this.host, oldWidgetBox, newWidgetBox));
         }
 
         internal void RecordMoveStart(Point location)
         {
-            this.history.a(new MoveStartChange(this.xq, location));
+            this.host.Apply(new MoveStartChange(this.host, location));
         }
 
         internal void RecordMoveFinish(Point location)
         {
-            this.history.a(new MoveFinishChange(this.xq, location));
+            this.host.Apply(new MoveFinishChange(this.host, location));
         }
 
         // [INTERFACE]
 
         IChangeNotifier App.Contracts.XmlElement.S()
         {
-            return StrokeWidth();
+            return Notifier();
         }
+    }
+
+    /// <summary>
+    /// Where a widget lies against the widget of its parent node. Right and left exclude each
+    /// other, as do below and above; a widget that overlaps the parent's widget has none.
+    /// </summary>
+    [Flags]
+    public enum ShapePlacement
+    {
+        None = 0,
+        RightOf = 1,
+        LeftOf = 2,
+        Below = 4,
+        Above = 8,
     }
 }

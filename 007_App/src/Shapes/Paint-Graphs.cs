@@ -12,24 +12,39 @@ using XmlParsing;
 
 namespace Shapes
 {
-    /// <summary>The value data of a value change.</summary>
+    /// <summary>The z order value of a value change.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class ValueData : v
+    public partial class ZOrderValue : PropertyValue
     {
+        internal static int InitState;
+        internal static IOperationReader Template;
+        internal readonly int value;
+
+        public ZOrderValue(string key, int value) : base(key)
+        {
+            this.value = value;
+        }
+
+        static ZOrderValue()
+        {
+            ChangeRegistry.InitialState = 0;
+            _ = ChangeRegistry.InitialState;
+        }
+
         /// <inheritdoc />
         public override void Deserialize(INamedItem GraphComponentCreated)
         {
             // The created item is cast to CompositeGraphElement, so Deserialize throws for any
             // other kind of item.
-            x.A((CompositeGraphElement)GraphComponentCreated, new ChangeRegistry.ApplyFirstValue(this));
+            ShapeUpdates.Apply((CompositeGraphElement)GraphComponentCreated, new ChangeRegistry.ApplyFirstValue(this));
         }
 
         /// <inheritdoc />
         public override void WriteValueXml(XmlWriter XmlWriter)
         {
             // Only the bare integer is written, with no enclosing element.
-            XmlWriter.WriteValue(XmlConvert.ToString(this.xj));
+            XmlWriter.WriteValue(XmlConvert.ToString(this.value));
         }
 
         // [INTERFACE]
@@ -37,54 +52,80 @@ namespace Shapes
         /// <inheritdoc />
         public override IOperationReader DefaultValue()
         {
-            return xk;
+            return Template;
         }
 
         /// <inheritdoc />
         public static IOperationReader SharedDefaultValue()
         {
-            return xk;
+            return Template;
         }
     }
 
-    /// <summary>A change of the node value.</summary>
+    /// <summary>A change of the z order of a node's shape.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class fill : w
+    public partial class ZOrderChange : StepFactoryBase
     {
+        internal readonly CompositeGraphElement element;
+        internal readonly int A;
+        internal readonly int value;
+
+        public ZOrderChange(CompositeGraphElement element, int oldValue, int newValue)
+        {
+            this.element = element;
+            this.A = oldValue;
+            this.value = newValue;
+        }
+
         // [INTERFACE]
 
         /// <inheritdoc />
-        public override IOperationWriter CreateWriter()
+        public override IOperationWriter CreateSource()
         {
-            // The writer gets the node reference from aO() together with the value in xo.
-            return new ValueData(this.xp.aO(), this.xo);
+            // The writer gets the node key together with the new value.
+            return new ZOrderValue(this.element.GetName(), this.value);
         }
 
         /// <inheritdoc />
-        public override IPatchStep CreateStep(IDocumentNode ModelExceptionHandling)
+        public override IPatchStep CreateSink(IDocumentNode ModelExceptionHandling)
         {
-            // The patch step is built from the same node reference and value as the writer.
-            return new dk(ModelExceptionHandling, this.xp.aO(), this.A, this.xo);
+            // The patch step is built from the same node key, with the value before and after.
+            return new ValueChangeStep(ModelExceptionHandling, this.element.GetName(), this.A, this.value);
         }
     }
 
     /// <summary>The rectangle data of a bounds change.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class strokeWidthChanging : v
+    public partial class BoundsValue : PropertyValue
     {
+        internal static int InitState;
+        internal static IOperationReader Template;
+        internal readonly Box value;
+
+        public BoundsValue(string key, Box value) : base(key)
+        {
+            this.value = value;
+        }
+
+        static BoundsValue()
+        {
+            ChangeRegistry.InitialState = 0;
+            _ = ChangeRegistry.InitialState;
+        }
+
         /// <inheritdoc />
         public override void Deserialize(INamedItem GraphComponentCreated)
         {
             // The created item must be a CompositeGraphElement, or the cast throws.
-            y.A((CompositeGraphElement)GraphComponentCreated, (FSharpFunc<DrawingElement, Unit>)new ChangeRegistry.ApplyFourthValue(this));
+            ShapeUpdates.Apply((CompositeGraphElement)GraphComponentCreated, new ChangeRegistry.ApplyFourthValue(this));
         }
 
         /// <inheritdoc />
         public override void WriteValueXml(XmlWriter XmlWriter)
         {
-            Box ywp = this.ya;
+            Box ywp = this.value;
 
             // The element name "rectangle" is the same one DrawingElement.WriteXml uses for its
             // box.
@@ -100,55 +141,81 @@ namespace Shapes
         /// <inheritdoc />
         public override IOperationReader DefaultValue()
         {
-            return yb;
+            return Template;
         }
 
         /// <inheritdoc />
         public static IOperationReader SharedDefaultValue()
         {
-            return yb;
+            return Template;
         }
     }
 
     /// <summary>A change of the widget bounds.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class strokeDashChanging : w
+    public partial class BoundsChange : StepFactoryBase
     {
+        internal readonly CompositeGraphElement element;
+        internal readonly Box A;
+        internal readonly Box value;
+
+        public BoundsChange(CompositeGraphElement element, Box oldValue, Box newValue)
+        {
+            this.element = element;
+            this.A = oldValue;
+            this.value = newValue;
+        }
+
         // [INTERFACE]
 
         /// <inheritdoc />
-        public override IOperationWriter CreateWriter()
+        public override IOperationWriter CreateSource()
         {
-            // The writer gets only the box in yf, not both boxes.
-            return new strokeWidthChanging(this.yg.aO(), this.yf);
+            // The writer gets only the new box, not both boxes.
+            return new BoundsValue(this.element.GetName(), this.value);
         }
 
         /// <inheritdoc />
-        public override IPatchStep CreateStep(IDocumentNode ModelExceptionHandling)
-            {
-                return new strokeWidthChanged(ModelExceptionHandling, this.yg.aO(), A, this.yf);
-            }
+        public override IPatchStep CreateSink(IDocumentNode ModelExceptionHandling)
+        {
+            // The patch step is built from the same node key, with the value before and after.
+            return new BoundsStep(ModelExceptionHandling, this.element.GetName(), this.A, this.value);
+        }
     }
-
 
     /// <summary>The point data of a started move.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class strokeDashChanged : v
+    public partial class MoveStartValue : PropertyValue
     {
+        internal static int InitState;
+        internal static IOperationReader Template;
+        internal readonly Point value;
+
+        public MoveStartValue(string key, Point value) : base(key)
+        {
+            this.value = value;
+        }
+
+        static MoveStartValue()
+        {
+            ChangeRegistry.InitialState = 0;
+            _ = ChangeRegistry.InitialState;
+        }
+
         /// <inheritdoc />
         public override void Deserialize(INamedItem GraphComponentCreated)
         {
             // The created item must be a CompositeGraphElement, or the cast throws.
-            y.A((CompositeGraphElement)GraphComponentCreated, (FSharpFunc<DrawingElement, Unit>)new ChangeRegistry.RaiseAndSetDefault(this));
+            ShapeUpdates.Apply((CompositeGraphElement)GraphComponentCreated, new ChangeRegistry.RaiseAndSetDefault(this));
         }
 
         /// <inheritdoc />
         public override void WriteValueXml(XmlWriter XmlWriter)
         {
-            // The point recorded when the move started is written inside a "point" element.
-            Point ywp = this.yh;
+            // The point the widget moves to is written inside a "point" element.
+            Point ywp = this.value;
 
             XmlWriter.WriteStartElement("point");
 
@@ -162,33 +229,48 @@ namespace Shapes
         /// <inheritdoc />
         public override IOperationReader DefaultValue()
         {
-            return yi;
+            return Template;
         }
 
         /// <inheritdoc />
         public static IOperationReader SharedDefaultValue()
         {
-            return yi;
+            return Template;
         }
     }
 
     /// <summary>The point data of a finished move.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class fillChanging : v
+    public partial class MoveFinishValue : PropertyValue
     {
+        internal static int InitState;
+        internal static IOperationReader Template;
+        internal readonly Point value;
+
+        public MoveFinishValue(string key, Point value) : base(key)
+        {
+            this.value = value;
+        }
+
+        static MoveFinishValue()
+        {
+            ChangeRegistry.InitialState = 0;
+            _ = ChangeRegistry.InitialState;
+        }
+
         /// <inheritdoc />
         public override void Deserialize(INamedItem GraphComponentCreated)
         {
             // The created item must be a CompositeGraphElement, or the cast throws.
-            y.A((CompositeGraphElement)GraphComponentCreated, (FSharpFunc<DrawingElement, Unit>)new ChangeRegistry.RaiseAndSetFlag(this));
+            ShapeUpdates.Apply((CompositeGraphElement)GraphComponentCreated, new ChangeRegistry.RaiseAndSetFlag(this));
         }
 
         /// <inheritdoc />
         public override void WriteValueXml(XmlWriter XmlWriter)
         {
-            // The point recorded when the move finished is written inside a "point" element.
-            Point ywp = this.yk;
+            // The point the move started from is written inside a "point" element.
+            Point ywp = this.value;
 
             XmlWriter.WriteStartElement("point");
 
@@ -202,55 +284,73 @@ namespace Shapes
         /// <inheritdoc />
         public override IOperationReader DefaultValue()
         {
-            return yl;
+            return Template;
         }
 
         /// <inheritdoc />
         public static IOperationReader SharedDefaultValue()
         {
-            return yl;
+            return Template;
         }
     }
 
     /// <summary>A change that starts a move of the widget.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class MoveStartChange : w
+    public partial class MoveStartChange : StepFactoryBase
     {
+        internal readonly CompositeGraphElement element;
+        internal readonly Point A;
+
+        public MoveStartChange(CompositeGraphElement element, Point location)
+        {
+            this.element = element;
+            this.A = location;
+        }
+
         // [INTERFACE]
 
         /// <inheritdoc />
-        public override IOperationWriter CreateWriter()
+        public override IOperationWriter CreateSource()
         {
-            // A move start is stored as its point only.
-            return new strokeDashChanged(this.yp.aO(), this.A);
+            // A move start is stored as the point moved to.
+            return new MoveStartValue(this.element.GetName(), this.A);
         }
 
         /// <inheritdoc />
-        public override IPatchStep CreateStep(IDocumentNode ModelExceptionHandling)
+        public override IPatchStep CreateSink(IDocumentNode ModelExceptionHandling)
         {
-            return new e(ModelExceptionHandling, this.yp.aO(), A);
+            return new MoveStartStep(ModelExceptionHandling, this.element.GetName(), this.A);
         }
     }
 
     /// <summary>A change that finishes a move of the widget.</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public partial class MoveFinishChange : w
+    public partial class MoveFinishChange : StepFactoryBase
     {
+        internal readonly CompositeGraphElement element;
+        internal readonly Point A;
+
+        public MoveFinishChange(CompositeGraphElement element, Point location)
+        {
+            this.element = element;
+            this.A = location;
+        }
+
         // [INTERFACE]
 
         /// <inheritdoc />
-        public override IOperationWriter CreateWriter()
+        public override IOperationWriter CreateSource()
         {
-            // A move finish is stored as its point only.
-            return new fillChanging(this.yq.aO(), this.A);
+            // A move finish is stored as the point the move started from.
+            return new MoveFinishValue(this.element.GetName(), this.A);
         }
 
         /// <inheritdoc />
-        public override IPatchStep CreateStep(IDocumentNode ModelExceptionHandling)
+        public override IPatchStep CreateSink(IDocumentNode ModelExceptionHandling)
         {
-            return new F(ModelExceptionHandling, this.yq.aO(), A);
+            return new MoveFinishStep(ModelExceptionHandling, this.element.GetName(), this.A);
         }
     }
 }

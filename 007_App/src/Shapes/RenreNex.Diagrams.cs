@@ -2,8 +2,48 @@ namespace Shapes {
     [System.Serializable]
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public partial class ShapeElement : DrawingElement {
+        internal static int InitState;
+        internal static Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> defaultStroke;
+        internal int init;
+        internal App.Events.ShapeKind kind;
+        internal Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> stroke;
+        internal double strokeWidth;
+        internal Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> strokeDash;
+        internal Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> fill;
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> kindChanging = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> kindChanged = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeChanging = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeChanged = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeWidthChanging = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeWidthChanged = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeDashChanging = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> strokeDashChanged = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> fillChanging = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> fillChanged = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+        internal readonly Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs> changed = new Microsoft.FSharp.Control.FSharpEvent<System.EventHandler, System.EventArgs>();
+
+        /// <summary>
+        /// A shape of the host node with the default settings: a rectangle with the default
+        /// outline, a width of 1, no dash and no fill. Asked for its bounds, it gives its outer
+        /// area, outline included.
+        /// </summary>
+        public ShapeElement(global::App.Model.CompositeGraphElement host) : base(host) {
+            if (System.Threading.Volatile.Read(ref InitState) < 2) {
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
+            }
+            kind = global::App.Events.ShapeKind.Rectangle;
+            stroke = defaultStroke;
+            strokeWidth = 1d;
+            strokeDash = null;
+            fill = null;
+            Microsoft.FSharp.Control.IEvent<global::App.Events.NodeChangedHandler, global::App.Events.NodeChangedArgs> transform = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<global::App.Events.NodeChangedHandler, global::App.Events.NodeChangedArgs>(
+                new global::XmlParsing.ChangeRegistry.ShapeSubscribeAction(this), new global::XmlParsing.ChangeRegistry.ShapeUnsubscribeAction(this), global::XmlParsing.ChangeRegistry.FocusWrapperFactory.Instance);
+            Microsoft.FSharp.Control.EventModule.Add<global::App.Events.NodeChangedArgs, global::App.Events.NodeChangedHandler>(new global::XmlParsing.ChangeRegistry.ShapeBoundsCopier(this), transform);
+            init = 1;
+            bounds = this.OuterBounds();
+        }
         [System.Runtime.CompilerServices.SpecialName]
-        public override App.Events.ShapeKind BoundsChanged() {
+        public virtual App.Events.ShapeKind DefaultKind() {
             // Accessing a member before the object's construction has finished fails here rather
             // than returning an unset value. The same guard precedes every member below.
             if (System.Threading.Volatile.Read(ref init) < 1) {
@@ -12,31 +52,31 @@ namespace Shapes {
             return global::App.Events.ShapeKind.Rectangle;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public override Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> Bounds() {
+        public virtual Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> DefaultStroke() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            if (System.Threading.Volatile.Read(ref staticInit) < 2) {
+            if (System.Threading.Volatile.Read(ref InitState) < 2) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
             return defaultStroke;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public override double ValueChanged() {
+        public virtual double DefaultStrokeWidth() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
             return 1d;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public override Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> Value() {
+        public virtual Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> DefaultStrokeDash() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
             return null;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public override Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> CommitBounds() {
+        public virtual Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> DefaultFill() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
@@ -113,7 +153,7 @@ namespace Shapes {
             return this.fillChanged.Publish;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public App.Events.ShapeKind Kind2() {
+        public App.Events.ShapeKind Kind() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
@@ -149,7 +189,7 @@ namespace Shapes {
             this.changed.Trigger(this, e);
             // Each setter commits on its own. Setting several properties in a row therefore
             // produces one history step per property that actually changed.
-            history.Commit();
+            host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> Stroke() {
@@ -159,7 +199,7 @@ namespace Shapes {
             return stroke;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void SetStrokeDash(Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> p) {
+        public void SetStroke(Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> p) {
             ShapeElement q = this;
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
@@ -174,11 +214,11 @@ namespace Shapes {
             strokeChanging.Trigger(this, e);
             Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> oldValue = stroke;
             stroke = p;
-            q.RaiseStrokeDashChanged(oldValue, p);
+            q.RaiseStrokeChanged(oldValue, p);
             this.strokeChanged.Trigger(this, e);
             this.changed.Trigger(this, e);
             ((global::App.Model.ObservableShape)q).CommitBounds();
-            history.Commit();
+            host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public double StrokeWidth() {
@@ -207,7 +247,7 @@ namespace Shapes {
             this.strokeWidthChanged.Trigger(this, e);
             this.changed.Trigger(this, e);
             ((global::App.Model.ObservableShape)q).CommitBounds();
-            history.Commit();
+            host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> StrokeDash() {
@@ -234,7 +274,7 @@ namespace Shapes {
             strokeDash = p;
             q.RaiseStrokeDashChanged(oldValue, p);
             this.strokeDashChanged.Trigger(this, e);
-            history.Commit();
+            host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> Fill() {
@@ -259,7 +299,7 @@ namespace Shapes {
             this.fill = p;
             q.RaiseFillChanged(oldValue, p);
             this.fillChanged.Trigger(this, e);
-            history.Commit();
+            host.Commit();
         }
         /// <summary>
         /// Writes only the settings that differ from this shape's defaults, after the base
@@ -275,7 +315,7 @@ namespace Shapes {
             // The default kind comes from the virtual BoundsChanged, which returns Rectangle here.
             // Comparing against that call rather than a constant lets a subclass change the
             // default and still keep the output minimal.
-            App.Events.ShapeKind s = this.BoundsChanged();
+            App.Events.ShapeKind s = this.DefaultKind();
             if (!r.Equals(s, Microsoft.FSharp.Core.LanguagePrimitives.GenericEqualityComparer)) {
                 System.Xml.XmlWriter xmlWriter = p;
                 string localName = "shape";
@@ -283,7 +323,7 @@ namespace Shapes {
                 // Tag 1 is written as "EllipseShape" and every other kind as "RectangleShape". The
                 // same mapping appears in ShapeKindValue.WriteValueXml, and both must stay in step
                 // with the text the "shape" element reader accepts.
-                if (kind.Tag == 1) {
+                if (kind.Index == 1) {
                     value = "EllipseShape";
                 }
                 else {
@@ -295,72 +335,72 @@ namespace Shapes {
             // The default outline brush comes from Bounds, which returns the static defaultStroke.
             // Bounds fails if the static initialisation has not reached stage 2, so this
             // comparison cannot run during type initialisation.
-            Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> u = this.Bounds();
+            Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> u = this.DefaultStroke();
             if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>>(t, u)) {
                 p.WriteStartElement("stroke");
-                global::XmlParsing.XmlShapeWriter.WriteOptionFloats(stroke, p);
+                global::XmlParsing.XmlShapeWriter.WriteOptionColor(stroke, p);
                 p.WriteEndElement();
             }
             // The width is compared exactly against the default of 1. A width of 1.0000001 is
             // still written. XmlConvert.ToString keeps the text culture-invariant, so "1.5" is
             // never written as "1,5".
-            if (strokeWidth != this.ValueChanged()) {
+            if (strokeWidth != this.DefaultStrokeWidth()) {
                 p.WriteElementString("stroke-width", System.Xml.XmlConvert.ToString(strokeWidth));
             }
             Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> v = strokeDash;
             // The default dash is None, so a stored Some with an empty list still differs from the
             // default and is written as an empty element.
-            Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> w = this.Value();
+            Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> w = this.DefaultStrokeDash();
             if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>>>(v, w)) {
                 p.WriteStartElement("stroke-dash");
                 global::XmlParsing.XmlShapeWriter.WriteOptionFloats(strokeDash, p);
                 p.WriteEndElement();
             }
             t = this.fill;
-            u = this.CommitBounds();
+            u = this.DefaultFill();
             if (!Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>>(t, u)) {
                 p.WriteStartElement("fill");
-                global::XmlParsing.XmlShapeWriter.WriteOptionFloats(this.fill, p);
+                global::XmlParsing.XmlShapeWriter.WriteOptionColor(this.fill, p);
                 p.WriteEndElement();
             }
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public override Microsoft.FSharp.Core.FSharpFunc<System.Xml.XmlReader, App.Contracts.ParseResult<Microsoft.FSharp.Core.Unit>> ReadXmlParser() {
+        public override Microsoft.FSharp.Core.FSharpFunc<System.Xml.XmlReader, App.Contracts.ParseResult<Microsoft.FSharp.Core.Unit>> CreateReaderFunction() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
             // The element names must match those written by WriteXml: "shape", "stroke",
             // "stroke-width", "stroke-dash" and "fill". The base parser is combined last, so the
             // parsers for this class come first in the chain.
-            return global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlParser.Element("shape", global::XmlParsing.XmlParser.Map<string, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.ShapeTypeSetter(this), global::XmlParsing.XmlParser.Text)), global::XmlParsing.XmlParser.Element("stroke", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.ShapeFillSetter(this), global::XmlParsing.ValueReaders.ReadOptionColor)))), global::XmlParsing.XmlParser.Element("stroke-width", global::XmlParsing.XmlParser.Map<string, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeWidthSetter(this), global::XmlParsing.XmlParser.Text))), global::XmlParsing.XmlParser.Element("stroke-dash", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeDashSetter(this), global::XmlParsing.ValueReaders.ReadOptionDoubles)))), global::XmlParsing.XmlParser.Element("fill", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeSetter(this), global::XmlParsing.ValueReaders.ReadOptionColor)))), base.ReadXmlParser());
+            return global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlCombinators.op_PlusPlusPlus(global::XmlParsing.XmlParser.Element("shape", global::XmlParsing.XmlParser.Map<string, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.ShapeTypeSetter(this), global::XmlParsing.XmlParser.Text)), global::XmlParsing.XmlParser.Element("stroke", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeSetter(this), global::XmlParsing.ValueReaders.ReadOptionColor)))), global::XmlParsing.XmlParser.Element("stroke-width", global::XmlParsing.XmlParser.Map<string, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeWidthSetter(this), global::XmlParsing.XmlParser.Text))), global::XmlParsing.XmlParser.Element("stroke-dash", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.StrokeDashSetter(this), global::XmlParsing.ValueReaders.ReadOptionDoubles)))), global::XmlParsing.XmlParser.Element("fill", global::XmlParsing.XmlParser.FindContents(global::XmlParsing.XmlParser.Map<Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush>, Microsoft.FSharp.Core.Unit>(new global::XmlParsing.ChangeRegistry.ShapeFillSetter(this), global::XmlParsing.ValueReaders.ReadOptionColor)))), base.CreateReaderFunction());
         }
         /// <summary>
         /// Puts every shape setting back to its default after the base reset. The fields are
         /// assigned directly, so no change events are raised and no undo entries are recorded. Call
         /// this only when that silence is intended.
         /// </summary>
-        public override void ResetKind() {
+        public override void ClearCache() {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            base.ResetKind();
-            kind = this.BoundsChanged();
-            stroke = this.Bounds();
-            strokeWidth = this.ValueChanged();
-            strokeDash = this.Value();
-            this.fill = this.CommitBounds();
+            base.ClearCache();
+            kind = this.DefaultKind();
+            stroke = this.DefaultStroke();
+            strokeWidth = this.DefaultStrokeWidth();
+            strokeDash = this.DefaultStrokeDash();
+            this.fill = this.DefaultFill();
         }
         /// <summary>
         /// Copies all five settings from p into the fields with no events and no history. p must be
         /// a ShapeElement; the unbox throws an InvalidCastException for any other GraphNode.
         /// </summary>
-        public override void Matches(global::App.Bases.GraphNode p) {
+        public override void Attach(global::App.Bases.GraphNode p) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            base.Matches(p);
+            base.Attach(p);
             ShapeElement q = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ShapeElement>(p);
-            kind = q.Kind2();
+            kind = q.Kind();
             stroke = q.Stroke();
             strokeWidth = q.StrokeWidth();
             strokeDash = q.StrokeDash();
@@ -371,17 +411,17 @@ namespace Shapes {
         /// therefore raises its own events and commits its own history entry, while equal values
         /// are skipped by the setters' guards. Nothing here runs unless the change set's Tag is 1.
         /// </summary>
-        public override void ApplyChange(global::App.Bases.GraphNode p, App.Contracts.ChangeSet q, App.Contracts.ChangeMode r) {
+        public override void Link(global::App.Bases.GraphNode p, App.Contracts.ChangeSet q, App.Contracts.ChangeMode r) {
             ShapeElement s = this;
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            base.ApplyChange(p, q, r);
+            base.Link(p, q, r);
             if (q.Tag != 1)
                 return;
             ShapeElement q2 = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ShapeElement>(p);
-            s.SetKind(q2.Kind2());
-            s.SetStrokeDash(q2.Stroke());
+            s.SetKind(q2.Kind());
+            s.SetStroke(q2.Stroke());
             s.SetStrokeWidth(q2.StrokeWidth());
             s.SetStrokeDash(q2.StrokeDash());
             this.SetFill(q2.Fill());
@@ -390,7 +430,7 @@ namespace Shapes {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            return ((global::App.Model.ObservableShape)this).InRange(p.X, p.Y);
+            return ((global::App.Model.ObservableShape)this).InRange(p.X(), p.Y());
         }
         /// <summary>
         /// Point hit test with three cases. With both an outline and a fill, the whole outer area
@@ -405,9 +445,9 @@ namespace Shapes {
             }
             if (stroke != null) {
                 if (this.fill != null) {
-                    if (kind.Tag == 1) {
+                    if (kind.Index == 1) {
                         App.Contracts.BoxF filledGeometry = r.OuterGeometry();
-                        return filledGeometry.Contains(p, q);
+                        return filledGeometry.EllipseContains(p, q);
                     }
                     App.Contracts.Box filledBounds = r.OuterBounds();
                     return filledBounds.Contains(p, q);
@@ -415,23 +455,23 @@ namespace Shapes {
                 // An outlined shape with no fill is hit only on its outline. A point strictly
                 // inside the inner area is a miss, while a point on the inner edge still counts as
                 // part of the outline.
-                if (kind.Tag == 1) {
-                    if (r.OuterGeometry().Contains(p, q)) {
-                        App.Contracts.Box geometryHole = r.InnerGeometry();
-                        return !geometryHole.ContainsStrictly(p, q);
+                if (kind.Index == 1) {
+                    if (r.OuterGeometry().EllipseContains(p, q)) {
+                        App.Contracts.BoxF geometryHole = r.InnerGeometry();
+                        return !geometryHole.EllipseStrictlyContains(p, q);
                     }
                     return false;
                 }
                 App.Contracts.Box strokeBounds = r.OuterBounds();
                 if (strokeBounds.Contains(p, q)) {
                     App.Contracts.Box boundsHole = r.InnerBounds();
-                    return !boundsHole.ContainsStrictly(p, q);
+                    return !boundsHole.ContainsExclusive(p, q);
                 }
                 return false;
             }
-            if (kind.Tag == 1) {
-                App.Contracts.Box innerGeometryArea = r.InnerGeometry();
-                return innerGeometryArea.Contains(p, q);
+            if (kind.Index == 1) {
+                App.Contracts.BoxF innerGeometryArea = r.InnerGeometry();
+                return innerGeometryArea.EllipseContains(p, q);
             }
             App.Contracts.Box innerBoundsArea = r.InnerBounds();
             return innerBoundsArea.Contains(p, q);
@@ -448,33 +488,33 @@ namespace Shapes {
             }
             if (stroke != null) {
                 if (this.fill != null) {
-                    if (kind.Tag == 1) {
+                    if (kind.Index == 1) {
                         App.Contracts.BoxF filledGeometry = q.OuterGeometry();
-                        return filledGeometry.Intersects(p);
+                        return filledGeometry.IntersectsEllipse(p);
                     }
                     App.Contracts.Box filledBounds = q.OuterBounds();
-                    return filledBounds.Intersects(p);
+                    return filledBounds.IntersectsWith(p);
                 }
-                if (kind.Tag == 1) {
-                    if (q.OuterGeometry().Intersects(p)) {
-                        App.Contracts.Box geometryHole = q.InnerGeometry();
-                        return !geometryHole.Contains(p);
+                if (kind.Index == 1) {
+                    if (q.OuterGeometry().IntersectsEllipse(p)) {
+                        App.Contracts.BoxF geometryHole = q.InnerGeometry();
+                        return !geometryHole.EllipseStrictlyContainsRect(p);
                     }
                     return false;
                 }
                 App.Contracts.Box strokeBounds = q.OuterBounds();
-                if (strokeBounds.Intersects(p)) {
+                if (strokeBounds.IntersectsWith(p)) {
                     App.Contracts.Box boundsHole = q.InnerBounds();
-                    return !boundsHole.Contains(p);
+                    return !boundsHole.ContainsExclusive(p);
                 }
                 return false;
             }
-            if (kind.Tag == 1) {
-                App.Contracts.Box innerGeometryArea = q.InnerGeometry();
-                return innerGeometryArea.Intersects(p);
+            if (kind.Index == 1) {
+                App.Contracts.BoxF innerGeometryArea = q.InnerGeometry();
+                return innerGeometryArea.IntersectsEllipse(p);
             }
             App.Contracts.Box innerBoundsArea = q.InnerBounds();
-            return innerBoundsArea.Intersects(p);
+            return innerBoundsArea.IntersectsWith(p);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public Microsoft.FSharp.Control.IEvent<System.EventHandler, System.EventArgs> Changed() {
@@ -493,12 +533,12 @@ namespace Shapes {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            if (kind.Tag == 1) {
+            if (kind.Index == 1) {
                 App.Contracts.BoxF geometryArea = q.OuterGeometry();
-                return new global::XmlParsing.ChangeRegistry.ShapeSource(geometryArea);
+                return new global::XmlParsing.ChangeRegistry.ShapeSource { Shape = geometryArea };
             }
             App.Contracts.Box boundsArea = q.OuterBounds();
-            return new global::XmlParsing.ChangeRegistry.RectangleSource(boundsArea);
+            return new global::XmlParsing.ChangeRegistry.RectangleSource { Rectangle = boundsArea };
         }
         /// <summary>
         /// Records an undo entry holding the owner and the old and new kinds. The entry is only
@@ -508,31 +548,31 @@ namespace Shapes {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            history.Add(new ReaderFactory(owner, p, q));
+            host.Apply(new ShapeKindChange(host, p, q));
         }
-        internal void RaiseStrokeDashChanged(Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> p, Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> q) {
+        internal void RaiseStrokeChanged(Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> p, Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> q) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            history.Add(new WriterFactory(owner, p, q));
+            host.Apply(new StrokeChange(host, p, q));
         }
         internal void RaiseStrokeWidthChanged(double p, double q) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            history.Add(new CursorFactory(owner, p, q));
+            host.Apply(new StrokeWidthChange(host, p, q));
         }
         internal void RaiseStrokeDashChanged(Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> p, Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Collections.FSharpList<double>> q) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            history.Add(new ListFactory(owner, p, q));
+            host.Apply(new StrokeDashChange(host, p, q));
         }
         internal void RaiseFillChanged(Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> p, Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> q) {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            history.Add(new MapFactory(owner, p, q));
+            host.Apply(new FillChange(host, p, q));
         }
         /// <summary>
         /// Outer area of the shape, grown by half the outline width on every side so that it covers
@@ -549,13 +589,11 @@ namespace Shapes {
                 width = 0d;
             }
             double p = width;
-            // This reads the parent's bounds through parentRef. CheckThis fails if that reference
-            // is still unset during construction, so the bounds helpers must not run before the
-            // parent is linked.
-            double x = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Bounds() - p / 2d;
-            double y = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).ValueChanged() - p / 2d;
-            double w = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Value() + p;
-            double h = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).CommitBounds() + p;
+            // This reads the widget box that the shape outlines.
+            double x = this.Left() - p / 2d;
+            double y = this.Top() - p / 2d;
+            double w = this.Width() + p;
+            double h = this.Height() + p;
             return new App.Contracts.Box(x, y, w, h);
         }
         internal App.Contracts.BoxF OuterGeometry() {
@@ -567,10 +605,10 @@ namespace Shapes {
                 width = 0d;
             }
             double p = width;
-            double x = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Bounds() - p / 2d;
-            double y = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).ValueChanged() - p / 2d;
-            double w = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Value() + p;
-            double h = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).CommitBounds() + p;
+            double x = this.Left() - p / 2d;
+            double y = this.Top() - p / 2d;
+            double w = this.Width() + p;
+            double h = this.Height() + p;
             return new App.Contracts.BoxF(x, y, w, h);
         }
         /// <summary>
@@ -587,13 +625,13 @@ namespace Shapes {
                 width = 0d;
             }
             double p = width;
-            double x = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Bounds() + p / 2d;
-            double y = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).ValueChanged() + p / 2d;
-            double w = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Value() - p;
-            double h = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).CommitBounds() - p;
+            double x = this.Left() + p / 2d;
+            double y = this.Top() + p / 2d;
+            double w = this.Width() - p;
+            double h = this.Height() - p;
             return new App.Contracts.Box(x, y, w, h);
         }
-        internal App.Contracts.Box InnerGeometry() {
+        internal App.Contracts.BoxF InnerGeometry() {
             double width;
             if (stroke != null) {
                 width = strokeWidth;
@@ -602,11 +640,11 @@ namespace Shapes {
                 width = 0d;
             }
             double p = width;
-            double x = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Bounds() + p / 2d;
-            double y = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).ValueChanged() + p / 2d;
-            double w = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).Value() - p;
-            double h = ((DrawingElement)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ShapeElement>(parentRef.contents)).CommitBounds() - p;
-            return new App.Contracts.Box(x, y, w, h);
+            double x = this.Left() + p / 2d;
+            double y = this.Top() + p / 2d;
+            double w = this.Width() - p;
+            double h = this.Height() - p;
+            return new App.Contracts.BoxF(x, y, w, h);
         }
         static ShapeElement() {
             global::XmlParsing.ChangeRegistry.InitialState = 0;
@@ -616,37 +654,46 @@ namespace Shapes {
     [System.Serializable]
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public partial class ShapeKindValue : global::App.Model.PropertyValue {
+        internal static int InitState;
+        internal static App.Contracts.IOperationReader Template;
+        internal readonly App.Events.ShapeKind value;
+        /// <summary>
+        /// The new shape kind of the element of the node under the key.
+        /// </summary>
+        public ShapeKindValue(string key, App.Events.ShapeKind value) : base(key) {
+            this.value = value;
+        }
         public override void Deserialize(App.Contracts.INamedItem p) {
-            global::XmlParsing.XmlHelpers.ApplyValue(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupOne(this));
+            global::XmlParsing.ShapeUpdates.Apply(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupOne(this));
         }
         public override void WriteValueXml(System.Xml.XmlWriter p) {
             System.Xml.XmlWriter xmlWriter = p;
-            string value;
-            // Tag 1 is written as "EllipseShape" and every other kind as "RectangleShape",
+            string text;
+            // Index 1 is written as "EllipseShape" and every other kind as "RectangleShape",
             // matching ShapeElement.WriteXml.
-            if (kind2.Tag == 1) {
-                value = "EllipseShape";
+            if (value.Index == 1) {
+                text = "EllipseShape";
             }
             else {
-                value = "RectangleShape";
+                text = "RectangleShape";
             }
-            xmlWriter.WriteValue(value);
+            xmlWriter.WriteValue(text);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override App.Contracts.IOperationReader DefaultValue() {
             // Fails unless static initialisation has reached stage 3. The shared default must not
             // be read from inside the type's own initialiser.
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultKind;
+            return Template;
         }
         [System.Runtime.CompilerServices.SpecialName]
         public static App.Contracts.IOperationReader SharedDefaultValue() {
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultKind;
+            return Template;
         }
         static ShapeKindValue() {
             global::XmlParsing.ChangeRegistry.InitialState = 0;
@@ -656,25 +703,34 @@ namespace Shapes {
     [System.Serializable]
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public partial class BrushValue : global::App.Model.PropertyValue {
+        internal static int InitState;
+        internal static App.Contracts.IOperationReader Template;
+        internal readonly Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> value;
+        /// <summary>
+        /// The new outline brush of the element of the node under the key; None for no outline.
+        /// </summary>
+        public BrushValue(string key, Microsoft.FSharp.Core.FSharpOption<App.Contracts.Brush> value) : base(key) {
+            this.value = value;
+        }
         public override void Deserialize(App.Contracts.INamedItem p) {
-            global::XmlParsing.XmlHelpers.ApplyValue(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupTwo(this));
+            global::XmlParsing.ShapeUpdates.Apply(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupTwo(this));
         }
         public override void WriteValueXml(System.Xml.XmlWriter p) {
-            global::XmlParsing.XmlShapeWriter.WriteOptionFloats(brush, p);
+            global::XmlParsing.XmlShapeWriter.WriteOptionColor(value, p);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override App.Contracts.IOperationReader DefaultValue() {
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultBrush;
+            return Template;
         }
         [System.Runtime.CompilerServices.SpecialName]
         public static App.Contracts.IOperationReader SharedDefaultValue() {
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultBrush;
+            return Template;
         }
         static BrushValue() {
             global::XmlParsing.ChangeRegistry.InitialState = 0;
@@ -684,27 +740,36 @@ namespace Shapes {
     [System.Serializable]
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
     public partial class StrokeWidthValue : global::App.Model.PropertyValue {
+        internal static int InitState;
+        internal static App.Contracts.IOperationReader Template;
+        internal readonly double value;
+        /// <summary>
+        /// The new outline width of the element of the node under the key.
+        /// </summary>
+        public StrokeWidthValue(string key, double value) : base(key) {
+            this.value = value;
+        }
         public override void Deserialize(App.Contracts.INamedItem p) {
-            global::XmlParsing.XmlHelpers.ApplyValue(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupThree(this));
+            global::XmlParsing.ShapeUpdates.Apply(Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::App.Model.CompositeGraphElement>(p), new global::XmlParsing.ChangeRegistry.SetGroupThree(this));
         }
         public override void WriteValueXml(System.Xml.XmlWriter p) {
             // Written culture-invariant with XmlConvert, the same form ShapeElement uses for the
             // "stroke-width" element.
-            p.WriteValue(System.Xml.XmlConvert.ToString(width));
+            p.WriteValue(System.Xml.XmlConvert.ToString(value));
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override App.Contracts.IOperationReader DefaultValue() {
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultWidth;
+            return Template;
         }
         [System.Runtime.CompilerServices.SpecialName]
         public static App.Contracts.IOperationReader SharedDefaultValue() {
-            if (System.Threading.Volatile.Read(ref staticInit) < 3) {
+            if (System.Threading.Volatile.Read(ref InitState) < 3) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailStaticInit();
             }
-            return defaultWidth;
+            return Template;
         }
         static StrokeWidthValue() {
             global::XmlParsing.ChangeRegistry.InitialState = 0;

@@ -1,12 +1,34 @@
 using System;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
 using App.Contracts;
+using App.Events;
 using App.Model;
 
 namespace Shapes;
 
+/// <summary>
+/// A change of the outline brush of a node's shape.
+/// </summary>
 [Serializable]
-public partial class WriterFactory : StepFactoryBase
+public partial class StrokeChange : StepFactoryBase
 {
+    /// <summary>The node whose element changed.</summary>
+    internal readonly CompositeGraphElement element;
+
+    /// <summary>The value before the change.</summary>
+    internal readonly FSharpOption<Brush> Target;
+
+    /// <summary>The value after the change.</summary>
+    internal readonly FSharpOption<Brush> value;
+
+    public StrokeChange(CompositeGraphElement element, FSharpOption<Brush> oldValue, FSharpOption<Brush> newValue)
+    {
+        this.element = element;
+        this.Target = oldValue;
+        this.value = newValue;
+    }
+
     /// <summary>
     /// The stroke source writes the value as a BrushValue.
     /// </summary>
@@ -24,9 +46,28 @@ public partial class WriterFactory : StepFactoryBase
     }
 }
 
+/// <summary>
+/// A change of the outline width of a node's shape.
+/// </summary>
 [Serializable]
-public partial class CursorFactory : StepFactoryBase
+public partial class StrokeWidthChange : StepFactoryBase
 {
+    /// <summary>The node whose element changed.</summary>
+    internal readonly CompositeGraphElement element;
+
+    /// <summary>The value before the change.</summary>
+    internal readonly double Target;
+
+    /// <summary>The value after the change.</summary>
+    internal readonly double value;
+
+    public StrokeWidthChange(CompositeGraphElement element, double oldValue, double newValue)
+    {
+        this.element = element;
+        this.Target = oldValue;
+        this.value = newValue;
+    }
+
     /// <summary>
     /// The stroke width is paired with StrokeWidthStep for undo and redo.
     /// </summary>
@@ -35,21 +76,43 @@ public partial class CursorFactory : StepFactoryBase
         return new StrokeWidthValue(element.GetName(), value);
     }
 
+    /// <summary>
+    /// The sink step sets the old or the new width.
+    /// </summary>
     public override IPatchStep CreateSink(IDocumentNode p1)
     {
         return new StrokeWidthStep(p1, element.GetName(), Target, value);
     }
 }
 
+/// <summary>
+/// A change of the outline dash of a node's shape.
+/// </summary>
 [Serializable]
-public partial class ListFactory : StepFactoryBase
+public partial class StrokeDashChange : StepFactoryBase
 {
+    /// <summary>The node whose element changed.</summary>
+    internal readonly CompositeGraphElement element;
+
+    /// <summary>The value before the change.</summary>
+    internal readonly FSharpOption<FSharpList<double>> Target;
+
+    /// <summary>The value after the change.</summary>
+    internal readonly FSharpOption<FSharpList<double>> value;
+
+    public StrokeDashChange(CompositeGraphElement element, FSharpOption<FSharpList<double>> oldValue, FSharpOption<FSharpList<double>> newValue)
+    {
+        this.element = element;
+        this.Target = oldValue;
+        this.value = newValue;
+    }
+
     /// <summary>
-    /// The stroke dash source is FirstSetting, which writes its values as optional floats.
+    /// The stroke dash source is StrokeDashValue, which writes its values as optional floats.
     /// </summary>
     public override IOperationWriter CreateSource()
     {
-        return new FirstSetting(element.GetName(), value);
+        return new StrokeDashValue(element.GetName(), value);
     }
 
     /// <summary>
@@ -61,22 +124,41 @@ public partial class ListFactory : StepFactoryBase
     }
 }
 
+/// <summary>
+/// A change of the fill of a node's shape.
+/// </summary>
 [Serializable]
-public partial class MapFactory : StepFactoryBase
+public partial class FillChange : StepFactoryBase
 {
-    /// <summary>
-    /// The dash style source is SecondSetting, and its sink is DashStyleStep.
-    /// </summary>
-    public override IOperationWriter CreateSource()
+    /// <summary>The node whose element changed.</summary>
+    internal readonly CompositeGraphElement element;
+
+    /// <summary>The value before the change.</summary>
+    internal readonly FSharpOption<Brush> Target;
+
+    /// <summary>The value after the change.</summary>
+    internal readonly FSharpOption<Brush> value;
+
+    public FillChange(CompositeGraphElement element, FSharpOption<Brush> oldValue, FSharpOption<Brush> newValue)
     {
-        return new SecondSetting(element.GetName(), value);
+        this.element = element;
+        this.Target = oldValue;
+        this.value = newValue;
     }
 
     /// <summary>
-    /// The sink stores Target and the new dash style for undo and redo.
+    /// The fill source is FillValue, and its sink is FillStep.
+    /// </summary>
+    public override IOperationWriter CreateSource()
+    {
+        return new FillValue(element.GetName(), value);
+    }
+
+    /// <summary>
+    /// The sink stores Target and the new fill for undo and redo.
     /// </summary>
     public override IPatchStep CreateSink(IDocumentNode p1)
     {
-        return new DashStyleStep(p1, element.GetName(), Target, value);
+        return new FillStep(p1, element.GetName(), Target, value);
     }
 }

@@ -30,7 +30,7 @@ internal static class ArraySearch
         }
 
         // When nothing matches, this throws rather than returning null.
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -47,7 +47,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -82,7 +82,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -99,6 +99,6 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 }

@@ -13,7 +13,7 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplyFirstValue : FSharpFunc<ObservableShape, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplyFirstValue(ValueStep step)
+        internal ApplyFirstValue(ZOrderValue step)
         {
             this.step = step;
         }
@@ -65,15 +65,15 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplyFourthValue : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplyFourthValue(strokeWidthChanging step)
+        internal ApplyFourthValue(BoundsValue step)
         {
             this.step = step;
         }
 
         public override Unit Invoke(DrawingElement element)
         {
-            // ApplyState runs directly, with no history commit here.
-            element.ApplyState(this.step.value);
+            // The box is set through SetBounds, so the replay raises the box events and records.
+            element.SetBounds(this.step.value);
             return null;
         }
     }
@@ -82,7 +82,7 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplyFifthValue : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplyFifthValue(StateChangeStep step)
+        internal ApplyFifthValue(BoundsStep step)
         {
             this.step = step;
         }
@@ -90,7 +90,7 @@ internal static partial class ChangeRegistry
         public override Unit Invoke(DrawingElement element)
         {
             // Redo direction: the new state is applied.
-            element.ApplyState(this.step.newValue);
+            element.SetBounds(this.step.newValue);
             return null;
         }
     }
@@ -99,7 +99,7 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplySixthValue : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplySixthValue(StateChangeStep step)
+        internal ApplySixthValue(BoundsStep step)
         {
             this.step = step;
         }
@@ -107,7 +107,7 @@ internal static partial class ChangeRegistry
         public override Unit Invoke(DrawingElement element)
         {
             // Undo direction: the old state is restored.
-            element.ApplyState(this.step.oldValue);
+            element.SetBounds(this.step.oldValue);
             return null;
         }
     }
@@ -116,25 +116,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class RaiseAndSetDefault : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal RaiseAndSetDefault(strokeDashChanged step)
+        internal RaiseAndSetDefault(MoveStartValue step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// Events fire before the bounds change, and the bounds are set twice: first the new
-        /// position with the current size, then the full box, so a move and a resize are each seen
-        /// on their own.
+        /// Replays a started move: the widget moves to the point, with the "before" events.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.Changed().Trigger(element, empty);
-            element.OuterBounds().Trigger(element, empty);
-            Box current = element.BoundsChanged();
-            // With current size 40x20 and target box (10,5,80,30), this first sets (10,5,40,20).
-            element.SetBounds(new Box(this.step.bounds.X, this.step.bounds.Y, current.Width, current.Height));
-            element.SetBounds(this.step.bounds);
+            element.StartMove(this.step.value);
             return null;
         }
     }
@@ -143,24 +135,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class RaiseAndSetFlag : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal RaiseAndSetFlag(fillChanging step)
+        internal RaiseAndSetFlag(MoveFinishValue step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// The final bounds are set before the geometry and handle events fire, then the bounds are
-        /// committed and the history is committed last, so the recorded step sees the settled
-        /// bounds.
+        /// Replays a finished move: the "after" events fire, the bounds are asked for again and the host commits last, so the recorded step sees the settled bounds.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.SetFinalBounds(this.step.bounds);
-            element.OuterGeometry().Trigger(element, empty);
-            element.CreateHandle().Trigger(element, empty);
-            ((ObservableShape)element).CommitBounds();
-            element.history.Commit();
+            element.FinishMove(this.step.value);
             return null;
         }
     }
@@ -169,24 +154,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class RaiseAndSetAlt : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal RaiseAndSetAlt(BoundsChangeStep step)
+        internal RaiseAndSetAlt(MoveStartStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// The steps are the same as in RaiseAndSetDefault: events fire, then the position moves,
-        /// then the size changes.
+        /// Redoes a started move: the widget moves to the point, with the "before" events.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.Changed().Trigger(element, empty);
-            element.OuterBounds().Trigger(element, empty);
-            Box current = element.BoundsChanged();
-            // Size is kept at first, so a listener sees the move before the resize.
-            element.SetBounds(new Box(this.step.bounds.X, this.step.bounds.Y, current.Width, current.Height));
-            element.SetBounds(this.step.bounds);
+            element.StartMove(this.step.value);
             return null;
         }
     }
@@ -195,23 +173,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplyAltValue : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplyAltValue(BoundsChangeStep step)
+        internal ApplyAltValue(MoveStartStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// The same commit order as RaiseAndSetFlag: final bounds, events, bounds commit, then
-        /// history commit.
+        /// Undoes a started move by finishing it: the move finished after it has been undone already and has put the widget back.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.SetFinalBounds(this.step.bounds);
-            element.OuterGeometry().Trigger(element, empty);
-            element.CreateHandle().Trigger(element, empty);
-            ((ObservableShape)element).CommitBounds();
-            element.history.Commit();
+            element.FinishMove(this.step.value);
             return null;
         }
     }
@@ -220,23 +192,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class ClearFlag : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal ClearFlag(BoundsCommitStep step)
+        internal ClearFlag(MoveFinishStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// The same commit order: the history commit must come after CommitBounds so the step it
-        /// records is complete.
+        /// Redoes a finished move: the "after" events fire, then the bounds commit, then the host commits.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.SetFinalBounds(this.step.bounds);
-            element.OuterGeometry().Trigger(element, empty);
-            element.CreateHandle().Trigger(element, empty);
-            ((ObservableShape)element).CommitBounds();
-            element.history.Commit();
+            element.FinishMove(this.step.value);
             return null;
         }
     }
@@ -245,22 +211,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class RaiseAndSetOther : FSharpFunc<DrawingElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal RaiseAndSetOther(BoundsCommitStep step)
+        internal RaiseAndSetOther(MoveFinishStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// The same two-stage bounds update as RaiseAndSetDefault, driven by a commit step.
+        /// Undoes a finished move by starting a move back to the point the move started from.
         /// </summary>
         public override Unit Invoke(DrawingElement element)
         {
-            EventArgs empty = EventArgs.Empty;
-            element.Changed().Trigger(element, empty);
-            element.OuterBounds().Trigger(element, empty);
-            Box current = element.BoundsChanged();
-            element.SetBounds(new Box(this.step.bounds.X, this.step.bounds.Y, current.Width, current.Height));
-            element.SetBounds(this.step.bounds);
+            element.StartMove(this.step.value);
             return null;
         }
     }
@@ -326,7 +287,7 @@ internal static partial class ChangeRegistry
     internal sealed partial class SetGroupFour : FSharpFunc<ShapeElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal SetGroupFour(FirstSetting step)
+        internal SetGroupFour(StrokeDashValue step)
         {
             this.step = step;
         }
@@ -345,17 +306,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class WriteTextChild : FSharpFunc<ShapeElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal WriteTextChild(SecondSetting step)
+        internal WriteTextChild(FillValue step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// Applies the recorded dash style.
+        /// Applies the recorded fill.
         /// </summary>
         public override Unit Invoke(ShapeElement shape)
         {
-            shape.SetDashStyle(this.step.value);
+            shape.SetFill(this.step.value);
             return null;
         }
     }
@@ -516,17 +477,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class WriteChildA : FSharpFunc<ShapeElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal WriteChildA(DashStyleStep step)
+        internal WriteChildA(FillStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// Redo direction for the dash style.
+        /// Redo direction for the fill.
         /// </summary>
         public override Unit Invoke(ShapeElement shape)
         {
-            shape.SetDashStyle(this.step.newValue);
+            shape.SetFill(this.step.newValue);
             return null;
         }
     }
@@ -535,17 +496,17 @@ internal static partial class ChangeRegistry
     internal sealed partial class WriteChildB : FSharpFunc<ShapeElement, Unit>
     {
         [DebuggerNonUserCode]
-        internal WriteChildB(DashStyleStep step)
+        internal WriteChildB(FillStep step)
         {
             this.step = step;
         }
 
         /// <summary>
-        /// Undo direction for the dash style.
+        /// Undo direction for the fill.
         /// </summary>
         public override Unit Invoke(ShapeElement shape)
         {
-            shape.SetDashStyle(this.step.oldValue);
+            shape.SetFill(this.step.oldValue);
             return null;
         }
     }
@@ -554,7 +515,7 @@ internal static partial class ChangeRegistry
     internal sealed partial class ApplyNameValue : FSharpFunc<NamedItem, Unit>
     {
         [DebuggerNonUserCode]
-        internal ApplyNameValue(ValueSetting step)
+        internal ApplyNameValue(NameValue step)
         {
             this.step = step;
         }

@@ -179,11 +179,11 @@ namespace XmlParsing
         internal sealed partial class TemplateValueReader<T0>
         {
             /// <summary>
-            /// The value is read from the children of the op element.
+            /// The value is read from the op element by the template's parser.
             /// </summary>
             public override OperationParser Invoke(string nodeGuid)
             {
-                return XmlDefaults.Default.Bind(XmlParser.FindContents(template.CreateParser), new TemplateOpBuilder<T0>(template, name, nodeGuid));
+                return XmlDefaults.Default.Bind(template.CreateParser(), new TemplateOpBuilder<T0>(template, name, nodeGuid));
             }
         }
 
@@ -195,7 +195,7 @@ namespace XmlParsing
             public override OperationParser Invoke(T0 value)
             {
                 ElementReader reader = XmlDefaults.Default;
-                if (!string.Equals(template.Name, name))
+                if (!string.Equals(template.Name(), name))
                 {
                     throw new Exception("Illegal name attribute");
                 }

@@ -102,6 +102,10 @@ namespace XmlParsing
             // The kinds of node that graphs are read with.
             NodeRegistry.Register(new NodeContainer("SubgraphElement", typeof(SubgraphElement), SubgraphElementFactory.Instance));
 
+            // The operations on the shapes and names of nodes are read by the readers that the
+            // change registry registers when it initializes.
+            global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ChangeRegistry).TypeHandle);
+
             // Each list holds one entry. Adding a relation type or direction means consing it
             // here.
             RelationRegistry.registeredRules = FSharpList<RelationBaseType>.Cons(new RelationFormatter(), FSharpList<RelationBaseType>.Empty);

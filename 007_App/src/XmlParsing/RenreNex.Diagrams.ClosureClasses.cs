@@ -14,7 +14,7 @@ using Shapes;
 
 namespace XmlParsing;
 
-internal static class ChangeRegistry
+internal static partial class ChangeRegistry
 {
     internal static int InitialState;
 
@@ -25,13 +25,13 @@ internal static class ChangeRegistry
         // thread that sees the new state also sees the template. Keep that order for every pair
         // below.
         Volatile.Write(ref ZOrderValue.InitState, 3);
-        strokeWidthChanging.Template = new RectangleChangedEvent();
-        Volatile.Write(ref strokeWidthChanging.InitState, 3);
-        strokeDashChanged.Template = new RectangleUpdateMovingEvent();
-        Volatile.Write(ref strokeDashChanged.InitState, 3);
-        fillChanging.Template = new RectangleCommitMovingEvent();
-        Volatile.Write(ref fillChanging.InitState, 3);
-        ShapeElement.DefaultStroke = FSharpOption<Brush>.Some(new Brush(0.0, 0.0, 0.0, 1.0));
+        BoundsValue.Template = new RectangleChangedEvent();
+        Volatile.Write(ref BoundsValue.InitState, 3);
+        MoveStartValue.Template = new RectangleUpdateMovingEvent();
+        Volatile.Write(ref MoveStartValue.InitState, 3);
+        MoveFinishValue.Template = new RectangleCommitMovingEvent();
+        Volatile.Write(ref MoveFinishValue.InitState, 3);
+        ShapeElement.defaultStroke = FSharpOption<Brush>.Some(new Brush(0.0, 0.0, 0.0, 1.0));
         // ShapeElement is published with 2, not 3 like the templates. Its default stroke is opaque
         // with all colour channels at zero, alpha 1.0.
         Volatile.Write(ref ShapeElement.InitState, 2);
@@ -41,12 +41,23 @@ internal static class ChangeRegistry
         Volatile.Write(ref BrushValue.InitState, 3);
         StrokeWidthValue.Template = new ShapeStrokeWidthChangedEvent();
         Volatile.Write(ref StrokeWidthValue.InitState, 3);
-        FirstSetting.Template = new ShapeStrokeDashChangedEvent();
-        Volatile.Write(ref FirstSetting.InitState, 3);
-        SecondSetting.Template = new ShapeFillChangedEvent();
-        Volatile.Write(ref SecondSetting.InitState, 3);
-        ValueSetting.Template = new NameChangedEvent();
-        Volatile.Write(ref ValueSetting.InitState, 3);
+        StrokeDashValue.Template = new ShapeStrokeDashChangedEvent();
+        Volatile.Write(ref StrokeDashValue.InitState, 3);
+        FillValue.Template = new ShapeFillChangedEvent();
+        Volatile.Write(ref FillValue.InitState, 3);
+        NameValue.Template = new NameChangedEvent();
+        Volatile.Write(ref NameValue.InitState, 3);
+        // The shape and name operations are read by the names of their templates.
+        ElementTable.Register(ZOrderValue.Template);
+        ElementTable.Register(BoundsValue.Template);
+        ElementTable.Register(MoveStartValue.Template);
+        ElementTable.Register(MoveFinishValue.Template);
+        ElementTable.Register(ShapeKindValue.Template);
+        ElementTable.Register(BrushValue.Template);
+        ElementTable.Register(StrokeWidthValue.Template);
+        ElementTable.Register(StrokeDashValue.Template);
+        ElementTable.Register(FillValue.Template);
+        ElementTable.Register(NameValue.Template);
     }
 
     internal sealed class IntSetter : FSharpFunc<int, Unit>
@@ -141,7 +152,7 @@ internal static class ChangeRegistry
 
         public override Unit Invoke(EventArgs args)
         {
-            TriggerEvent.Trigger(Element.sender, args);
+            TriggerEvent.Trigger(Element, args);
             return null;
         }
     }
@@ -172,7 +183,7 @@ internal static class ChangeRegistry
             {
                 case 1:
                 case 5:
-                    Mover.SetLocation(new Point(Element.bounds.X, Element.bounds.Y));
+                    Mover.SetLocation(new Point(Element.box.X(), Element.box.Y()));
                     break;
                 case 3:
                     UpdateMoving(args);
@@ -183,56 +194,55 @@ internal static class ChangeRegistry
             }
             // This fires after whichever branch ran, so subscribers always see the updated bounds
             // and location.
-            MoveChanged.Trigger(Element.sender, args);
+            MoveChanged.Trigger(Element, args);
             return null;
         }
 
         private void UpdateMoving(EventArgs args)
         {
             Point location = Mover.CurrentLocation;
-            Box current = Element.bounds;
+            Box current = Element.box;
             // Points are compared by structural equality. A step to the position the element
             // already has raises no events and skips OnMoving.
-            if (!location.Equals(new Point(current.X, current.Y), LanguagePrimitives.GenericEqualityComparer))
+            if (!location.EqualsWithComparer(new Point(current.X(), current.Y()), LanguagePrimitives.GenericEqualityComparer))
             {
                 DrawingElement self = SelfRef.Value;
                 // The changing events fire before the bounds are replaced, so their handlers still
                 // read the old position.
                 Element.locationChanging.Trigger(self, args);
-                Element.boundsChanging.Trigger(self, args);
+                Element.boxChanging.Trigger(self, args);
                 // Only the location changes; width and height are carried over. For example,
                 // bounds (10, 20, 50, 30) dragged to (15, 25) become (15, 25, 50, 30).
-                Element.bounds = new Box(location.X, location.Y, current.Width, current.Height);
+                Element.box = new Box(location.X(), location.Y(), current.Width(), current.Height());
                 // The origin is the position just before this step, not the position where the
                 // drag started. Commit compares against it.
-                Element.moveOrigin = new Point(current.X, current.Y);
-                self.OnMoving(location);
+                Element.moveOrigin = new Point(current.X(), current.Y());
+                self.RecordMoveStart(location);
             }
             else
             {
                 // With no movement the origin is set to the current position, so a following
                 // commit finds them equal and does nothing.
-                Element.moveOrigin = new Point(current.X, current.Y);
+                Element.moveOrigin = new Point(current.X(), current.Y());
             }
         }
 
         private void CommitMoving(EventArgs args)
         {
             Point origin = Element.moveOrigin;
-            Box current = Element.bounds;
+            Box current = Element.box;
             // A commit is recorded only when the element sits somewhere other than the stored
             // origin. Otherwise no events fire and the session is not committed.
-            if (!origin.Equals(new Point(current.X, current.Y), LanguagePrimitives.GenericEqualityComparer))
+            if (!origin.EqualsWithComparer(new Point(current.X(), current.Y()), LanguagePrimitives.GenericEqualityComparer))
             {
                 DrawingElement self = SelfRef.Value;
                 // The move is registered with the stored origin before the changed events and
                 // CommitBounds run. The session commit comes last, after all of them.
-                self.RegisterMove(Element.moveOrigin);
+                self.RecordMoveFinish(Element.moveOrigin);
                 Element.locationChanged.Trigger(self, args);
-                Element.boundsChanged.Trigger(self, args);
-                self.CommitBounds();
-                App.Bases.GraphNode node = self;
-                node.Session.Commit();
+                Element.boxChanged.Trigger(self, args);
+                ((ObservableShape)self).CommitBounds();
+                self.host.Commit();
             }
         }
     }
@@ -316,7 +326,7 @@ internal static class ChangeRegistry
         {
             // This copies the element's stored bounds. ShapeBoundsCopier copies OuterBounds
             // instead.
-            args.target = Element.bounds;
+            args.target = Element.box;
             return null;
         }
     }
@@ -332,7 +342,7 @@ internal static class ChangeRegistry
 
         public override Unit Invoke(Box bounds)
         {
-            Element.bounds = bounds;
+            Element.box = bounds;
             return null;
         }
     }
@@ -347,26 +357,24 @@ internal static class ChangeRegistry
         }
 
         /// <summary>
-        /// This matches only pairs whose first node is this owner, whose relation is Child, and
-        /// whose second node is a linked CompositeGraphElement. Every other pair gives false,
-        /// including one whose second node is of another type.
+        /// This matches only a composition whose part is this owner and whose whole is a node
+        /// with a widget of its own: the parent whose widget the owner's widget is placed
+        /// against. Every other pair gives false.
         /// </summary>
         public override bool Invoke(RelationPair pair)
         {
-            App.Bases.GraphNode first = pair.First;
             App.Bases.GraphNode owner = Owner;
-            if (!object.Equals(first, owner))
+            if (!object.ReferenceEquals(pair.Target, owner))
             {
                 return false;
             }
-            RelationKind kind = pair.Kind.Kind();
-            if (!kind.Equals(RelationKind.Child, LanguagePrimitives.GenericEqualityComparer))
+            if (!pair.Kind.GetKey().IsComposition)
             {
                 return false;
             }
-            if (pair.Second is CompositeGraphElement composite)
+            if (pair.Source is CompositeGraphElement composite)
             {
-                return CompositeChecks.IsLinked(composite);
+                return ShapeQuery.ContainsLeafShape(composite);
             }
             return false;
         }
@@ -386,7 +394,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, Box value)
         {
-            return new strokeWidthChanging(name, value);
+            return new BoundsValue(name, value);
         }
     }
 
@@ -404,7 +412,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, Point value)
         {
-            return new strokeDashChanged(name, value);
+            return new MoveStartValue(name, value);
         }
     }
 
@@ -422,7 +430,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, Point value)
         {
-            return new fillChanging(name, value);
+            return new MoveFinishValue(name, value);
         }
     }
 
@@ -517,9 +525,9 @@ internal static class ChangeRegistry
 
         public override Unit Invoke(string text)
         {
-            // This uses the same ShapeKindParser as ShapeTypeParserFunc, so the two paths read the
+            // This uses the same ShapeKindConverter as ShapeTypeParserFunc, so the two paths read the
             // same kinds.
-            Shape.kind = ShapeKindParser.Parse(text);
+            Shape.kind = ShapeKindConverter.FromName(text);
             return null;
         }
     }
@@ -594,16 +602,16 @@ internal static class ChangeRegistry
     {
         public Box Rectangle;
 
-        ElementSource ShapeHandle.GetSource()
+        ElementSource global::c.ShapeHandle.GetSource()
         {
             // The source holds only the rectangle's location; its size is not passed on.
             Point location = Rectangle.Location();
-            return new ElementSource(location.X, location.Y);
+            return new ElementSource(location.X(), location.Y());
         }
 
         Matcher IRectangleHandle.GetMatcher()
         {
-            return Rectangle.ToMatcher();
+            return Rectangle.ToRectangleF();
         }
     }
 
@@ -611,17 +619,17 @@ internal static class ChangeRegistry
     {
         public BoxF Shape;
 
-        ElementSource ShapeHandle.GetSource()
+        ElementSource global::c.ShapeHandle.GetSource()
         {
             Point location = Shape.Location();
-            return new ElementSource(location.X, location.Y);
+            return new ElementSource(location.X(), location.Y());
         }
 
         Matcher IBoxHandle.GetMatcher()
         {
             // BoxF has no matcher of its own here; it is converted to Box first.
-            Box box = Shape.ToBox();
-            return box.ToMatcher();
+            Box box = Shape.ToRectangleF();
+            return box.ToRectangleF();
         }
     }
 
@@ -634,7 +642,7 @@ internal static class ChangeRegistry
 
         public override FSharpFunc<XmlReader, ParseResult<ShapeKind>> CreateParser()
         {
-            // The element text is read first, then mapped through ShapeKindParser.
+            // The element text is read first, then mapped through ShapeKindConverter.
             return XmlParser.Map<string, ShapeKind>(ShapeTypeParserFunc.Instance, XmlParser.Text);
         }
 
@@ -654,7 +662,7 @@ internal static class ChangeRegistry
 
         public override ShapeKind Invoke(string text)
         {
-            return ShapeKindParser.Parse(text);
+            return ShapeKindConverter.FromName(text);
         }
     }
 
@@ -724,7 +732,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, FSharpOption<FSharpList<double>> value)
         {
-            return new FirstSetting(name, value);
+            return new StrokeDashValue(name, value);
         }
     }
 
@@ -742,7 +750,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, FSharpOption<Brush> value)
         {
-            return new SecondSetting(name, value);
+            return new FillValue(name, value);
         }
     }
 
@@ -757,7 +765,7 @@ internal static class ChangeRegistry
 
         public override Unit Invoke(string name)
         {
-            Item.name = name;
+            Item.itemName = name;
             return null;
         }
     }
@@ -777,7 +785,7 @@ internal static class ChangeRegistry
 
         public override IOperationWriter Build(string name, string value)
         {
-            return new ValueSetting(name, value);
+            return new NameValue(name, value);
         }
     }
 }

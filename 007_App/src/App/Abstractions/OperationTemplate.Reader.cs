@@ -12,7 +12,7 @@ namespace App.Abstractions
     {
         string IOperationReader.Name()
         {
-            return this.Name;
+            return this.Name();
         }
 
         FSharpFunc<XmlReader, ParseResult<IOperationWriter>> IOperationReader.Parser()

@@ -14,13 +14,13 @@ namespace App.Abstractions
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public abstract partial class OperationTemplate<T> : IOperationReader
     {
-        public abstract string Name { get; }
+        public abstract string Name();
 
         /// <summary>
         /// The parser yields a raw value of T, which Build then turns into the operation under the
         /// given name.
         /// </summary>
-        public abstract FSharpFunc<XmlReader, ParseResult<T>> CreateParser { get; }
+        public abstract FSharpFunc<XmlReader, ParseResult<T>> CreateParser();
 
         public abstract IOperationWriter Build(string name, T value);
     }

@@ -12,6 +12,17 @@ namespace App.Bases
 	[Serializable]
 	public class ObservableState : IChangeNotifier
 	{
+		/// <summary>
+		/// A state that starts out taking background input at the origin.
+		/// </summary>
+		public ObservableState()
+		{
+			StatusChangedEvent = new FSharpEvent<EventHandler, EventArgs>();
+			LocationChangedEvent = new FSharpEvent<EventHandler, EventArgs>();
+			CurrentStatus = OwnerHandle.BackgroundInput;
+			CurrentLocation = new Point(0.0, 0.0);
+		}
+
 		public virtual void OnStatusChanged(EventArgs e)
 		{
 		}

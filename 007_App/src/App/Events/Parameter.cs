@@ -71,5 +71,23 @@ namespace App.Events
     public class NodeChangedArgs : global::System.EventArgs
     {
         internal global::App.Contracts.Box target;
+
+        public NodeChangedArgs()
+        {
+        }
+
+        /// <summary>
+        /// A question for the box of a node, with the box to start from; handlers replace it.
+        /// </summary>
+        public NodeChangedArgs(global::App.Contracts.Box target)
+        {
+            this.target = target;
+        }
+
+        public global::App.Contracts.Box Target
+        {
+            get { return this.target; }
+            set { this.target = value; }
+        }
     }
 }

@@ -13,11 +13,11 @@ public static class ShapeQuery
     /// </summary>
     public static bool ContainsLeafShape(CompositeGraphElement element)
     {
-        var children = element.GetChildren();
+        var children = element.Elements;
         // A null child array throws ArgumentNullException.
         if (children == null)
         {
-            throw new ArgumentNullException("array");
+            throw new System.ArgumentNullException("array");
         }
 
         var found = false;

@@ -153,6 +153,15 @@ namespace App.Model
         }
 
         public abstract GraphNode[] Elements { get; }
+
+        /// <summary>
+        /// An element of this node has finished a change it recorded: the node's Changed event
+        /// tells the node's watchers that its content is new.
+        /// </summary>
+        public void Commit()
+        {
+            this.RaiseChangedAgain(EventArgs.Empty);
+        }
     }
 
     /// <summary>
@@ -214,6 +223,19 @@ namespace App.Model
     {
         internal IDocumentNode document;
         internal string key;
+
+        protected ElementStep()
+        {
+        }
+
+        /// <summary>
+        /// A step on the element that the document holds under the key.
+        /// </summary>
+        protected ElementStep(IDocumentNode document, string key)
+        {
+            this.document = document;
+            this.key = key;
+        }
 
         public abstract FSharpFunc<INamedItem, Unit> ExecuteAction { get; }
 

@@ -16,28 +16,67 @@ namespace App.Model
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public partial class ObservableShape : GraphNode, App.Bases.IChangeContext, ICompletionSource
     {
+        /// <summary>The node this shape is an element of; it records the shape's changes.</summary>
+        internal readonly CompositeGraphElement host;
+
+        internal readonly FSharpEvent<NodeChangedHandler, NodeChangedArgs> nodeChanged;
+
+        internal readonly FSharpEvent<EventHandler<EventArgs>, EventArgs> moved;
+
+        internal readonly FSharpEvent<EventHandler<EventArgs>, EventArgs> resized;
+
+        internal Box bounds;
+
+        internal readonly FSharpEvent<EventHandler<EventArgs>, EventArgs> boundsChanged;
+
+        internal int zIndex;
+
+        internal readonly FSharpEvent<EventHandler<EventArgs>, EventArgs> zIndexChanged;
+
+        /// <summary>
+        /// An element of the host node, under the host's key. It starts with empty bounds at z
+        /// order 0.
+        /// </summary>
+        public ObservableShape(CompositeGraphElement host) : base(host.GetName())
+        {
+            this.host = host;
+            this.nodeChanged = new FSharpEvent<NodeChangedHandler, NodeChangedArgs>();
+            this.moved = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+            this.resized = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+            this.bounds = new Box(0.0, 0.0, 0.0, 0.0);
+            this.boundsChanged = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+            this.zIndex = 0;
+            this.zIndexChanged = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
+        }
+
+        /// <summary>The node this shape is an element of.</summary>
+        public CompositeGraphElement Host()
+        {
+            return this.host;
+        }
+
         /// <summary>Gets the event raised when the bounds have changed.</summary>
         public IEvent<EventHandler<EventArgs>, EventArgs> BoundsChanged()
         {
-            return xg.Publish;
+            return boundsChanged.Publish;
         }
 
         /// <summary>Gets the bounds.</summary>
         public Box Bounds()
         {
-            return xf;
+            return bounds;
         }
 
         /// <summary>Gets the event raised when the value has changed.</summary>
         public IEvent<EventHandler<EventArgs>, EventArgs> ValueChanged()
         {
-            return xi.Publish;
+            return zIndexChanged.Publish;
         }
 
         /// <summary>Gets the value.</summary>
         public int Value()
         {
-            return xh;
+            return zIndex;
         }
 
         /// <summary>Sets the value and records the change.</summary>
@@ -48,94 +87,94 @@ namespace App.Model
 
             // Setting an equal value records nothing and raises no event, so repeated sets leave
             // the history unchanged.
-            if (xh != value)
+            if (zIndex != value)
             {
-                int oldValue = xh;
-                xh = value;
+                int oldValue = zIndex;
+                zIndex = value;
                 // The old value is recorded before ValueChanged fires, so a handler that reads the
                 // history already sees this change.
                 shape.NotifyChange(oldValue, value);
-                xi.Trigger(this, EventArgs.Empty);
-                history.Detach();
+                zIndexChanged.Trigger(this, EventArgs.Empty);
+                host.Commit();
             }
         }
 
         /// <inheritdoc />
-        public override int Kind()
+        public virtual int DefaultValue()
         {
             return 0;
         }
 
         /// <inheritdoc />
-        public override bool Matches(Box value)
+        public virtual bool Matches(Box value)
         {
-            return xf.a(value);
+            return bounds.IntersectsWith(value);
         }
 
         /// <inheritdoc />
-        public override bool Matches(Point value)
+        public virtual bool Matches(Point value)
         {
-            return xf.a(value);
+            return bounds.Contains(value);
         }
 
         /// <inheritdoc />
-        public override bool InRange(double x, double y)
+        public virtual bool InRange(double x, double y)
         {
-            return xf.a(x, y);
+            return bounds.Contains(x, y);
         }
 
         /// <summary>Adds a handler of the bounds transformation.</summary>
         public void AddTransformHandler(NodeChangedHandler handler)
         {
-            xc.Publish.AddHandler(handler);
+            nodeChanged.Publish.AddHandler(handler);
         }
 
         /// <summary>Removes a handler of the bounds transformation.</summary>
         public void RemoveTransformHandler(NodeChangedHandler handler)
         {
-            xc.Publish.RemoveHandler(handler);
+            nodeChanged.Publish.RemoveHandler(handler);
         }
 
         /// <summary>Adds a handler raised when the node is moved.</summary>
         public void AddMovedHandler(EventHandler<EventArgs> handler)
         {
-            xd.Publish.AddHandler(handler);
+            moved.Publish.AddHandler(handler);
         }
 
         /// <summary>Removes a handler raised when the node is moved.</summary>
         public void RemoveMovedHandler(EventHandler<EventArgs> handler)
         {
-            xd.Publish.RemoveHandler(handler);
+            moved.Publish.RemoveHandler(handler);
         }
 
         /// <summary>Adds a handler raised when the node is resized.</summary>
         public void AddResizedHandler(EventHandler<EventArgs> handler)
         {
-            xe.Publish.AddHandler(handler);
+            resized.Publish.AddHandler(handler);
         }
 
         /// <summary>Removes a handler raised when the node is resized.</summary>
         public void RemoveResizedHandler(EventHandler<EventArgs> handler)
         {
-            xe.Publish.RemoveHandler(handler);
+            resized.Publish.RemoveHandler(handler);
         }
 
         /// <inheritdoc />
-        public override void OnBoundsChanging(NodeChangedArgs args)
+        public virtual void OnBoundsChanging(NodeChangedArgs args)
         {
-            xc.Trigger(this, args);
+            nodeChanged.Trigger(this, args);
         }
 
         /// <inheritdoc />
-        public override void OnMoved(EventArgs args)
+        public virtual void OnMoved(EventArgs args)
         {
-            xd.Trigger(this, args);
+            moved.Trigger(this, args);
         }
 
         /// <inheritdoc />
-        public override void OnResized(EventArgs args)
+        public virtual void OnResized(EventArgs args)
         {
-            xe.Trigger(this, args);
+            resized.Trigger(this, args);
         }
 
         /// <summary>Asks the handlers for the new bounds and takes them.</summary>
@@ -150,15 +189,15 @@ namespace App.Model
             this.OnBoundsChanging(args);
             this.OnMoved(args);
 
-            Box oldBounds = xf;
+            Box oldBounds = bounds;
             Box newBounds = args.target;
 
             // BoundsChanged fires only when the target differs from the current bounds; resized
             // handlers run either way.
-            if (!oldBounds.A(newBounds, LanguagePrimitives.GenericEqualityComparer))
+            if (!oldBounds.EqualsWithComparer(newBounds, LanguagePrimitives.GenericEqualityComparer))
             {
-                xf = args.target;
-                xg.Trigger(this, args);
+                bounds = args.target;
+                boundsChanged.Trigger(this, args);
             }
 
             this.OnResized(args);
@@ -177,44 +216,44 @@ namespace App.Model
         {
             base.WriteXml(writer);
             // The value is written after the base content, under the element name "z".
-            writer.WriteElementString("z", XmlConvert.ToString(xh));
+            writer.WriteElementString("z", XmlConvert.ToString(zIndex));
         }
 
         /// <inheritdoc />
-        public override FSharpFunc<XmlReader, ParseResult<Unit>> ReadXmlParser()
+        public override FSharpFunc<XmlReader, ParseResult<Unit>> CreateReaderFunction()
         {
             // The parser reads the "z" element together with the base parser, so ReadXmlParser and
             // WriteXml must keep the same element name.
             return XmlCombinators.op_PlusPlusPlus<Unit>(XmlParser.Element<Unit>("z",
-                XmlParser.Map<int, Unit>(new ChangeRegistry.IntSetter(this), ValueReaders.ReadInt)), base.ReadXmlParser());
+                XmlParser.Map<int, Unit>(new ChangeRegistry.IntSetter(this), ValueReaders.ReadInt)), base.CreateReaderFunction());
         }
 
         /// <inheritdoc />
-        public override void ResetKind()
+        public override void ClearCache()
         {
-            base.ResetKind();
-            // After a reset the value equals Kind(), which is 0 for this class.
-            xh = Kind();
+            base.ClearCache();
+            // After a reset the value equals DefaultValue(), which is 0 for this class.
+            zIndex = DefaultValue();
         }
 
         /// <inheritdoc />
-        public override void CopyFrom(GraphNode source)
+        public override void Attach(GraphNode source)
         {
-            base.CopyFrom(source);
+            base.Attach(source);
             // This cast throws InvalidCastException if the source is not an ObservableShape.
-            xh = ((ObservableShape)source).xh;
+            zIndex = ((ObservableShape)source).zIndex;
         }
 
         /// <inheritdoc />
-        public override void ApplyChange(GraphNode source, ChangeSet changes, ChangeMode mode)
+        public override void Link(GraphNode source, ChangeSet changes, ChangeMode mode)
         {
-            base.ApplyChange(source, changes, mode);
+            base.Link(source, changes, mode);
 
-            // The value is copied through SetValue only when the change set's A is 1, so that copy
-            // is recorded and raises ValueChanged.
-            if (changes.A == 1)
+            // The value is copied through SetValue only for a backward change set (tag 1), so that
+            // copy is recorded and raises ValueChanged.
+            if (changes.Tag == 1)
             {
-                this.SetValue(((ObservableShape)source).xh);
+                this.SetValue(((ObservableShape)source).zIndex);
             }
         }
 
@@ -222,34 +261,34 @@ namespace App.Model
         {
             // Each change is recorded with both the old and new value, so it can be undone and
             // redone.
-            history.a(new Shapes.fill(xb, oldValue, newValue));
+            host.Apply(new Shapes.ZOrderChange(host, oldValue, newValue));
         }
 
         // [INTERFACE]
 
         Box ICompletionSource.Source()
         {
-            return xf;
+            return bounds;
         }
 
         IEvent<EventHandler<EventArgs>, EventArgs> ICompletionSource.Completed()
         {
-            return xg.Publish;
+            return boundsChanged.Publish;
         }
 
         IDictionary App.Bases.IChangeContext.Source()
         {
-            return history.Attributes();
+            return host.Attributes();
         }
 
         int App.Bases.IChangeContext.Completed()
         {
-            return xh;
+            return zIndex;
         }
 
         IEvent<EventHandler<EventArgs>, EventArgs> App.Bases.IChangeContext.Updated()
         {
-            return xi.Publish;
+            return zIndexChanged.Publish;
         }
 
         bool App.Bases.IChangeContext.Matches(Box value)
