@@ -2,6 +2,7 @@ using System;
 using System.Resources;
 using Avalonia.Controls;
 using Avalonia.Layout;
+using RenreNex.Lang.Simulations;
 using RenreNex.UI.Utils;
 
 namespace App

@@ -7,7 +7,7 @@ namespace RenreNex.Lang.Simulations
     /// <summary>
     /// Represents the source of a simulation model: the model domain that its code is generated from.
     /// </summary>
-    public class ModelSource : IModelValidator
+    public partial class ModelSource : IModelValidator
     {
         private readonly App.Expressions.Domain domain;
 

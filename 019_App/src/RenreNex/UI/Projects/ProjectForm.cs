@@ -146,6 +146,7 @@ namespace RenreNex.UI.Projects
 			diagramTable.FocusLost += diagramTable_LostFocus;
 			diagramTable.ContentChanged += diagramTable_Changed;
 			diagramTable.PopupRequested += OnPopupAction;
+			new DiagramTableMenu().SetTable(diagramTable);
 			secondaryDiagramTable = CreateDiagramTable();
 			secondaryDiagramTable.SetModel(exportOptions.Model().LibraryObjects());
 			secondaryDiagramTable.PopupRequested += OnPopupAction;

@@ -18,6 +18,7 @@ using Avalonia.Platform.Storage;
 using Commands;
 using Simulation.Qualeto.Experiments;
 using RenreNex.UI.Utils;
+using ModelHosting;
 using RenreNex.Lang.Simulations;
 
 namespace RenreNex.UI.Projects
@@ -89,6 +90,12 @@ namespace RenreNex.UI.Projects
 		{
 			if (this.form != null) {
 				this.project.RemoveControlsUpdated(this.HandleSettingsUpdated);
+				this.run.RemoveModelUpdated(this.HandleModelUpdated);
+				this.run.RemoveResultUpdated(this.HandleResultUpdated);
+				this.run.RemoveRefreshed(this.HandleRefreshed);
+				this.run.Close();
+				this.run = null;
+				this.validator = null;
 				this.project = null;
 				this.host = null;
 			}
@@ -103,6 +110,11 @@ namespace RenreNex.UI.Projects
 				this.host = this.form.Model;
 				this.project = new SimulationProject(this.host.Model(), this.form.Simulation);
 				this.project.AddControlsUpdated(this.HandleSettingsUpdated);
+				this.run = new SimulationRun(this.host, this.project, this.modelOptions);
+				this.run.AddModelUpdated(this.HandleModelUpdated);
+				this.run.AddResultUpdated(this.HandleResultUpdated);
+				this.run.AddRefreshed(this.HandleRefreshed);
+				this.validator = new ModelValidator(this.run);
 			}
 			this.HandleRefreshed(this, args);
 			this.HandleClosed(this, args);
@@ -1643,6 +1655,81 @@ namespace RenreNex.UI.Projects
 			popup.SetContent(parameterControl);
 		}
 
+		/// <summary>
+		/// The providers of the runs' output, each in its own part of the window of the results:
+		/// the deviation chart, the histogram of the last values, their statistics, the table of
+		/// the runs and the summary text.
+		/// </summary>
+		private IEnumerable<IExperimentProvider<ExperimentWriter>> CreateExperimentProviders()
+		{
+			StackPanel results = new StackPanel();
+			Window window = new Window();
+			window.Title = runTitle;
+			window.Width = 720;
+			window.Height = 640;
+			window.Content = new ScrollViewer { Content = results };
+			window.Show();
+			List<IExperimentProvider<ExperimentWriter>> providers = new List<IExperimentProvider<ExperimentWriter>>();
+			providers.Add(new global::Charts.ChartProvider(AddResultsPanel(results)));
+			providers.Add(new global::Charts.ChartProvider2(AddResultsPanel(results)));
+			providers.Add(new global::Charts.StatsProvider(AddResultsPanel(results)));
+			providers.Add(new global::Charts.TableProvider(AddResultsPanel(results)));
+			providers.Add(new global::Charts.TextReportProvider(AddResultsPanel(results)));
+			return providers;
+		}
+
+		private static Panel AddResultsPanel(StackPanel results)
+		{
+			StackPanel panel = new StackPanel();
+			results.Children.Add(panel);
+			return panel;
+		}
+
+		/// <summary>
+		/// Shows the code generated from the current model, or that the model is unresolved.
+		/// </summary>
+		public void Generate()
+		{
+			ModelSource source = this.run == null ? null : this.run.CurrentDocument;
+			if (source == null || !source.IsResolved) {
+				this.form.ShowPopupThen(this.ShowUnresolvedPopup, null);
+				return;
+			}
+			StringWriter code = new StringWriter(CultureInfo.InvariantCulture);
+			new Microsoft.CSharp.CSharpCodeProvider().GenerateCodeFromCompileUnit(
+				ModelSourceParser.GenerateCodeFromModel(source), code, new System.CodeDom.Compiler.CodeGeneratorOptions());
+			this.ShowText(code.ToString());
+		}
+
+		/// <summary>
+		/// Shows the title of the model and the specs of its simulation.
+		/// </summary>
+		public void Describe()
+		{
+			SimulationSpecs specs = this.project.SpecsControl;
+			StringBuilder text = new StringBuilder();
+			text.Append(this.project.Document.Title).Append('\n');
+			text.Append("start ").Append(FormatDouble(specs.StartTime));
+			text.Append(", stop ").Append(FormatDouble(specs.StopTime));
+			text.Append(", dt ").Append(FormatDouble(specs.DTime));
+			text.Append(", ").Append(specs.Method).Append(", ").Append(specs.Randomness);
+			text.Append(", seed ").Append(FormatInt(specs.RandomSeed));
+			text.Append(", runs ").Append(FormatInt(this.project.SimulationQueue.RunCount));
+			this.ShowText(text.ToString());
+		}
+
+		private void ShowText(string text)
+		{
+			this.form.ShowPopupThen(delegate(ProjectPopup popup) {
+				LargeMessageControl message = new LargeMessageControl(text);
+				message.ApplyTopLevelBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+				message.Confirmed += delegate(object sender, EventArgs args) {
+					popup.SetShown(false);
+				};
+				popup.SetContent(message);
+			}, null);
+		}
+
 		private async void RunPipelineAsync()
 		{
 			await this.PickFolderAsync();
@@ -1679,6 +1766,7 @@ namespace RenreNex.UI.Projects
 		private ExportOptions host;
 		private ModelOptions modelOptions;
 		private SimulationProject project;
+		private ModelValidator validator;
 		private EventHandler refreshed;
 		private EventHandler closed;
 		private SimulationRun run;
