@@ -12,16 +12,21 @@ namespace App
 	/// </summary>
 	public class ProjectHistory
 	{
+		private readonly ProjectModel model;
 		private readonly DiagramList pages;
 		private readonly UndoBatch batch = new UndoBatch();
 		private readonly ListenerSet listeners = new ListenerSet();
 		private readonly Dictionary<DiagramList, string> names = new Dictionary<DiagramList, string>();
 		private ProjectEditor editor;
 		private bool replaying;
+		private SimulationSpecs specs;
+		private SimulationQueue queue;
 
-		public ProjectHistory(DiagramList pages)
+		public ProjectHistory(ProjectModel model)
 		{
-			this.pages = pages;
+			this.model = model;
+			this.pages = model.LibraryObjects();
+			OnSimulationSet(model.Specs(), model.Queue());
 			names[pages] = pages.GetName().GetText();
 			pages.AddItemAdded(OnItemAdded);
 			pages.AddItemRemoved(OnItemRemoved);
@@ -85,6 +90,30 @@ namespace App
 			finally
 			{
 				replaying = false;
+			}
+		}
+
+		/// <summary>
+		/// The model took other specs or another queue: they are what later changes are told from.
+		/// </summary>
+		internal void OnSimulationSet(SimulationSpecs specs, SimulationQueue queue)
+		{
+			this.specs = specs.Clone();
+			this.queue = queue.Clone();
+		}
+
+		/// <summary>
+		/// Records the change of the specs or the queue since they were last set or recorded.
+		/// </summary>
+		public void RecordSimulation()
+		{
+			SimulationSpecs newSpecs = model.Specs().Clone();
+			SimulationQueue newQueue = model.Queue().Clone();
+			if (!newSpecs.SameAs(specs) || !newQueue.SameAs(queue))
+			{
+				Record(new SimulationStep(this, specs, queue, newSpecs, newQueue));
+				specs = newSpecs;
+				queue = newQueue;
 			}
 		}
 
@@ -225,6 +254,37 @@ namespace App
 				{
 					pages.Move(from, to);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The specs and the queue of the simulation changed.
+		/// </summary>
+		private class SimulationStep : SelectionBase
+		{
+			private readonly ProjectHistory history;
+			private readonly SimulationSpecs oldSpecs;
+			private readonly SimulationQueue oldQueue;
+			private readonly SimulationSpecs newSpecs;
+			private readonly SimulationQueue newQueue;
+
+			public SimulationStep(ProjectHistory history, SimulationSpecs oldSpecs, SimulationQueue oldQueue, SimulationSpecs newSpecs, SimulationQueue newQueue)
+			{
+				this.history = history;
+				this.oldSpecs = oldSpecs;
+				this.oldQueue = oldQueue;
+				this.newSpecs = newSpecs;
+				this.newQueue = newQueue;
+			}
+
+			public override void OnApply()
+			{
+				history.model.SetSimulation(newSpecs.Clone(), newQueue.Clone());
+			}
+
+			public override void OnRevert()
+			{
+				history.model.SetSimulation(oldSpecs.Clone(), oldQueue.Clone());
 			}
 		}
 

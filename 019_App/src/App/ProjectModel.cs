@@ -40,7 +40,7 @@ namespace App
 		{
 			pages = new DiagramList(defaultName);
 			info = new ProjectInfo(pages.GetName());
-			history = new ProjectHistory(pages);
+			history = new ProjectHistory(this);
 			pages.GetName().AddChanged(OnNameChanged);
 		}
 
@@ -113,8 +113,17 @@ namespace App
 		/// </summary>
 		public void ResetSimulation()
 		{
-			specs = new SimulationSpecs();
-			queue = new SimulationQueue();
+			SetSimulation(new SimulationSpecs(), new SimulationQueue());
+		}
+
+		/// <summary>
+		/// Gives the simulation other specs and another queue.
+		/// </summary>
+		public void SetSimulation(SimulationSpecs specs, SimulationQueue queue)
+		{
+			this.specs = specs;
+			this.queue = queue;
+			history.OnSimulationSet(specs, queue);
 		}
 
 		/// <summary>
@@ -240,7 +249,7 @@ namespace App
 					else if (node.Name == specsElement)
 					{
 						XmlElement element = (XmlElement)node;
-						specs = new SimulationSpecs();
+						SimulationSpecs specs = new SimulationSpecs();
 						specs.StartTime = XmlConvert.ToDouble(element.GetAttribute("start"));
 						specs.StopTime = XmlConvert.ToDouble(element.GetAttribute("stop"));
 						specs.DTime = XmlConvert.ToDouble(element.GetAttribute("dt"));
@@ -248,15 +257,17 @@ namespace App
 						specs.Randomness = Enum.Parse<PriorityLevel>(element.GetAttribute("randomness"));
 						specs.RandomSeed = XmlConvert.ToInt32(element.GetAttribute("seed"));
 						specs.RunCount = XmlConvert.ToInt32(element.GetAttribute("runs"));
+						SetSimulation(specs, queue);
 					}
 					else if (node.Name == queueElement)
 					{
 						XmlElement element = (XmlElement)node;
-						queue = new SimulationQueue();
+						SimulationQueue queue = new SimulationQueue();
 						queue.RunCount = XmlConvert.ToInt32(element.GetAttribute("runs"));
 						queue.IsLogging = XmlConvert.ToBoolean(element.GetAttribute("logging"));
 						queue.TimePeriod = XmlConvert.ToDouble(element.GetAttribute("period"));
 						queue.SpecsLoggingMaxCount = XmlConvert.ToInt32(element.GetAttribute("logged"));
+						SetSimulation(specs, queue);
 					}
 					else if (node.Name == modulesElement)
 					{

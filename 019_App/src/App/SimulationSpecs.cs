@@ -33,6 +33,18 @@ namespace App
 		public int RandomSeed { get; set; }
 
 		public int RunCount { get; set; }
+
+		public SimulationSpecs Clone()
+		{
+			return (SimulationSpecs)MemberwiseClone();
+		}
+
+		public bool SameAs(SimulationSpecs other)
+		{
+			return StartTime == other.StartTime && StopTime == other.StopTime && DTime == other.DTime
+				&& Method == other.Method && Randomness == other.Randomness
+				&& RandomSeed == other.RandomSeed && RunCount == other.RunCount;
+		}
 	}
 
 	/// <summary>
@@ -55,5 +67,16 @@ namespace App
 		public double TimePeriod { get; set; }
 
 		public int SpecsLoggingMaxCount { get; set; }
+
+		public SimulationQueue Clone()
+		{
+			return (SimulationQueue)MemberwiseClone();
+		}
+
+		public bool SameAs(SimulationQueue other)
+		{
+			return RunCount == other.RunCount && IsLogging == other.IsLogging
+				&& TimePeriod == other.TimePeriod && SpecsLoggingMaxCount == other.SpecsLoggingMaxCount;
+		}
 	}
 }

@@ -67,6 +67,7 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		public void UpdateControls()
 		{
+			model.History().RecordSimulation();
 			controlsUpdated?.Invoke(this, EventArgs.Empty);
 		}
 
