@@ -4,6 +4,17 @@ namespace App.Tabs
 {
 	public partial class CounterBinding : SimulationState
 	{
+		private readonly SimulationState parent;
+		private int updateCount;
+
+		/// <summary>
+		/// A state of its own updates within the parent's.
+		/// </summary>
+		public CounterBinding (SimulationState parent)
+		{
+			this.parent = parent;
+		}
+
 		/// <summary>
 		/// Idle only when no BeginUpdate is waiting for its EndUpdate.
 		/// </summary>

@@ -12,6 +12,7 @@ namespace App.Tabs
 	{
 		protected readonly DiagramTable diagramTable;
 		protected readonly DiagramList diagramList;
+		protected readonly App.Support.ViewPort document;
 
 		/// <summary>
 		/// Handles the diagram page found in the table.

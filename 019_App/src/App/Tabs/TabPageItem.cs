@@ -301,7 +301,7 @@ namespace App.Tabs
                             ControlAdapter adapter = tabControl.Tag as ControlAdapter;
                             if (adapter != null)
                             {
-                                adapter.SetActive (true);
+                                adapter.IsActive = true;
                                 tabControl.SelectedItem = tabItem;
                             }
                             // Focus is given whenever the parent is a TabControl, even without an
