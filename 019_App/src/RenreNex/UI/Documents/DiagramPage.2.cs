@@ -6,6 +6,7 @@ using Avalonia.Platform.Storage;
 
 using App;
 using Collections;
+using RenreNex.Sheets;
 using RenreNex.UI.Projects;
 
 namespace RenreNex.UI.Documents
@@ -15,11 +16,92 @@ namespace RenreNex.UI.Documents
 		private static readonly string exportNameText;
 		private static readonly string defaultExt;
 
+		private MyElementsControl elementsView;
+		private DiagramList importedItem;
+		private IPropertySheetProvider propertySheetProvider;
+		private EventHandler elementImported;
+		private EventHandler propertySheetProviderChanged;
+
 		static DiagramPage()
 		{
 			ResourceManager resources = new ResourceManager(typeof(DiagramPage));
 			exportNameText = resources.GetString("exportNameText");
 			defaultExt = resources.GetString("defaultExt");
+		}
+
+		/// <summary>
+		/// The control of the page's elements.
+		/// </summary>
+		protected MyElementsControl ElementsView
+		{
+			get
+			{
+				if (elementsView == null)
+				{
+					elementsView = new MyElementsControl(this);
+				}
+				return elementsView;
+			}
+		}
+
+		/// <summary>
+		/// The element that last entered the page.
+		/// </summary>
+		public DiagramList GetImportedItem()
+		{
+			return importedItem;
+		}
+
+		/// <summary>
+		/// The provider of the property sheet of the page's element, or null.
+		/// </summary>
+		public IPropertySheetProvider GetPropertySheetProvider()
+		{
+			return propertySheetProvider;
+		}
+
+		public void SetPropertySheetProvider(IPropertySheetProvider value)
+		{
+			if (propertySheetProvider != value)
+			{
+				propertySheetProvider = value;
+				OnDiagramPropertySheetProviderChanged(value);
+			}
+		}
+
+		public void AddElementImported(EventHandler handler)
+		{
+			elementImported += handler;
+		}
+
+		public void RemoveElementImported(EventHandler handler)
+		{
+			elementImported -= handler;
+		}
+
+		public void AddPropertySheetProviderChanged(EventHandler handler)
+		{
+			propertySheetProviderChanged += handler;
+		}
+
+		public void RemovePropertySheetProviderChanged(EventHandler handler)
+		{
+			propertySheetProviderChanged -= handler;
+		}
+
+		protected virtual void OnElementImported(EventArgs e)
+		{
+			elementImported?.Invoke(this, e);
+		}
+
+		protected virtual void OnDiagramPropertySheetProviderChanged(IPropertySheetProvider provider)
+		{
+			propertySheetProviderChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		protected partial class MyElementsControl
+		{
+			private readonly DiagramPage owner;
 		}
 
 		public override bool CanExport

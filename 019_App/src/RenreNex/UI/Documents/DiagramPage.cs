@@ -4,6 +4,7 @@ using App;
 using Collections;
 using Modifications;
 using Panels;
+using RenreNex.Sheets;
 
 namespace RenreNex.UI.Documents
 {
@@ -31,7 +32,7 @@ namespace RenreNex.UI.Documents
 				owner.OnActivate (System.EventArgs.Empty);
 				// The cast yields null when the item is not a property provider, which clears the
 				// provider.
-				owner.OnDiagramPropertySheetProviderChanged ((object)item as PropertyProvider);
+				owner.OnDiagramPropertySheetProviderChanged ((object)item as IPropertySheetProvider);
 
 				DesignActionHistory p = owner.ElementsView.DesignHistory;
 				if (p.Current != null) {
@@ -51,7 +52,7 @@ namespace RenreNex.UI.Documents
 				// Stored before the imported event is raised so handlers can read it.
 				owner.importedItem = item;
 				owner.OnElementImported (System.EventArgs.Empty);
-				owner.SetPropertySheetProvider ((object)item as PropertyProvider);
+				owner.SetPropertySheetProvider ((object)item as IPropertySheetProvider);
 				if (item != null) {
 					DesignActionHistory p = owner.ElementsView.DesignHistory;
 					p.Current = new AttachedElementAction (item);
