@@ -9,6 +9,6 @@ namespace Commands
     /// <summary>
     /// Returns the style to apply when drawing.
     /// </summary>
-    IGraphicStyle GetStyle();
+    IGraphicStyle Style { get; }
   }
 }

@@ -7,7 +7,7 @@ namespace Diagrams.Parameters
 	/// <summary>
 	/// Represents a diagram element that notifies about changes of its source and target.
 	/// </summary>
-	public abstract class ChangingSourceBase: DiagramElementControl
+	public abstract partial class ChangingSourceBase: DiagramElementControl
 	{
 		/// <summary>
 		/// Display names for the two change notifications, assigned once in the static constructor.
