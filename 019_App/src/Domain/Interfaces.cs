@@ -1,6 +1,7 @@
 using System;
 using Collections;
 using Diagrams.Styles;
+using Flows;
 namespace Domain
 {
   ///<summary>
