@@ -10,6 +10,7 @@ using Avalonia.Layout;
 using Domain;
 using Diagrams.Styles;
 using Collections;
+using App;
 namespace App {
     public abstract class PageStateBase {
         public abstract bool IsModified { get; set; }
