@@ -27,7 +27,7 @@ namespace Modifications
 
 	/// <summary>
 	/// The values of a target that the records of a host write: its value, text, reference,
-	/// alternate value and offset. Each write raises Changed.
+	/// alternate value, offset and state. Each write raises Changed.
 	/// </summary>
 	public class HostTarget
 	{
@@ -36,6 +36,7 @@ namespace Modifications
 		private string reference;
 		private object alternateValue;
 		private int offset;
+		private bool state;
 
 		public event EventHandler Changed;
 
@@ -91,6 +92,17 @@ namespace Modifications
 		public void SetOffset(int value)
 		{
 			offset = value;
+			OnChanged();
+		}
+
+		public bool GetState()
+		{
+			return state;
+		}
+
+		public void SetState(bool value)
+		{
+			state = value;
 			OnChanged();
 		}
 
