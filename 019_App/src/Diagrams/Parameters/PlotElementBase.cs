@@ -249,9 +249,9 @@ namespace Diagrams.Parameters
   }
 
   ///<summary>
-  /// The metamodel of a plot.
+  /// The metamodel of a plot; as a container it gives a new plot under its name.
   ///</summary>
-  public abstract class PlotDescriptorBase
+  public abstract class PlotDescriptorBase : IContainer
   {
     ///<summary>
     /// Create an instance of the component corresponding to the metamodel.
@@ -262,5 +262,15 @@ namespace Diagrams.Parameters
     /// Return a name of the type.
     ///</summary>
     public abstract string Name { get; }
+
+    public IProjectNode GetNode()
+    {
+      return CreatePlot();
+    }
+
+    public string Title
+    {
+      get { return Name; }
+    }
   }
 }
