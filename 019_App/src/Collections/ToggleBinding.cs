@@ -16,7 +16,7 @@ namespace Collections
 			base.Enable ();
 			if (canEnable) {
 				target.BeginUpdate ();
-				target.Apply (enabledState);
+				target.SetValue (enabledState);
 				target.EndUpdate ();
 			}
 		}
@@ -26,7 +26,7 @@ namespace Collections
 			base.Disable ();
 			if (canDisable) {
 				target.BeginUpdate ();
-				target.Apply (disabledState);
+				target.SetValue (disabledState);
 				target.EndUpdate ();
 			}
 		}

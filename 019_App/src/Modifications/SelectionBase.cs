@@ -146,12 +146,26 @@ namespace Modifications
 		/// <summary>
 		/// Whether the step is the active one of its context.
 		/// </summary>
-		public bool IsActive
+		public virtual bool IsActive
 		{
 			get
 			{
 				return active;
 			}
+		}
+
+		/// <summary>
+		/// Reimplement this to switch the step's target to its enabled state.
+		/// </summary>
+		public virtual void Enable()
+		{
+		}
+
+		/// <summary>
+		/// Reimplement this to switch the step's target to its disabled state.
+		/// </summary>
+		public virtual void Disable()
+		{
 		}
 
 		/// <summary>
