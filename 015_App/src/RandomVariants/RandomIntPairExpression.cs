@@ -2,6 +2,8 @@ namespace RandomVariants
 {
 	public partial class RandomIntPairExpression : Blocks2.SingleSpaceExpression
 	{
+		private global::C.Operand csx;
+		private global::C.Operand csw;
 		/// <summary>
 		/// Only the resolve methods call this, passing operands already resolved in the context.
 		/// </summary>
@@ -125,6 +127,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
+			private global::C.Operand a;
+			private global::C.Operand csy;
 			private System.CodeDom.CodeExpression[] csz;
 			private global::RandomVariants.RandomIntPairExpression A;
 			/// <summary>

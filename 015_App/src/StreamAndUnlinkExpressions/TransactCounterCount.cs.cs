@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterCount : Translation.ComputationBase
 	{
+		private global::C.Operand countEntity;
+		private global::a.EvalContext countUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
@@ -130,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class CountBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public CountBuilder (TransactCounterCount ext)
 			{
 				// The builder keeps only the unit as Owner; its value, assign and increment

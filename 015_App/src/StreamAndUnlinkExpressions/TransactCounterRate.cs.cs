@@ -8,6 +8,8 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterRate : Translation.ComputationBase
 	{
+		private global::C.Operand rateEntity;
+		private global::a.EvalContext rateUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
@@ -130,6 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class RateBuilder : d.ArgumentExpression, A.ValueExpression
 		{
+			private global::a.EvalContext Owner;
 			public RateBuilder (TransactCounterRate ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

@@ -9,6 +9,6 @@ namespace Commands
     /// <summary>
     /// Returns the style to apply when drawing.
     /// </summary>
-    IGraphicStyle Style { get; }
+    IGraphicStyle GetStyle();
   }
 }

@@ -1,140 +1,133 @@
 using System;
+using Collections;
+using Logging;
 
 namespace App.Selection
 {
 	/// <summary>
-	/// The state of a simulated model: its text, and the updates that group its changes. It is
-	/// idle while no update is open.
+	/// The state of the open project: its title, its diagram pages, the session that runs it and
+	/// the updates in progress. A nested state counts its own updates and asks its parent for the
+	/// rest.
 	/// </summary>
-	public abstract partial class SimulationState
+	public class SimulationState : IDisposable
 	{
-		private string text;
+		private readonly ProjectLogBase session;
+		private readonly DiagramList diagrams;
+		private int updates;
+		private bool disposed;
+		private EventHandler textChanged;
 
-		public event EventHandler TextChanged;
-
-		public abstract bool IsIdle { get; }
-
-		/// <summary>
-		/// Idle here and in every state it belongs to.
-		/// </summary>
-		public abstract bool IsIdleRecursive { get; }
-
-		public abstract bool IsEmpty { get; }
-
-		public abstract void BeginUpdate ();
-
-		public abstract void EndUpdate ();
-
-		public string GetText ()
+		protected SimulationState()
 		{
-			return text;
 		}
 
-		public void SetText (string value)
+		public SimulationState(ProjectLogBase session, DiagramList diagrams)
 		{
-			if (text != value) {
-				text = value;
-				if (TextChanged != null) {
-					TextChanged (this, EventArgs.Empty);
+			this.session = session;
+			this.diagrams = diagrams;
+			diagrams.GetName().AddChanged(OnNameChanged);
+		}
+
+		/// <summary>
+		/// Whether no update of this state is in progress.
+		/// </summary>
+		public virtual bool IsIdle
+		{
+			get
+			{
+				return updates == 0;
+			}
+		}
+
+		/// <summary>
+		/// Whether no update of this state or of the states above it is in progress.
+		/// </summary>
+		public virtual bool IsIdleRecursive
+		{
+			get
+			{
+				return IsIdle;
+			}
+		}
+
+		/// <summary>
+		/// Whether nothing waits to be applied.
+		/// </summary>
+		public virtual bool IsEmpty
+		{
+			get
+			{
+				return updates == 0;
+			}
+		}
+
+		public virtual void BeginUpdate()
+		{
+			updates++;
+		}
+
+		public virtual void EndUpdate()
+		{
+			if (updates > 0)
+			{
+				updates--;
+			}
+		}
+
+		/// <summary>
+		/// The title of the project, which is the name of its page list.
+		/// </summary>
+		public string GetText()
+		{
+			return diagrams.GetName().GetText();
+		}
+
+		public void SetText(string value)
+		{
+			diagrams.GetName().SetText(value);
+		}
+
+		public void AddTextChanged(EventHandler handler)
+		{
+			textChanged += handler;
+		}
+
+		public void RemoveTextChanged(EventHandler handler)
+		{
+			textChanged -= handler;
+		}
+
+		/// <summary>
+		/// The pages of the project.
+		/// </summary>
+		public DiagramList GetDiagrams()
+		{
+			return diagrams;
+		}
+
+		/// <summary>
+		/// The log of the project, whose editor starts and stops the run.
+		/// </summary>
+		public ProjectLogBase GetSession()
+		{
+			return session;
+		}
+
+		public void Dispose()
+		{
+			if (!disposed)
+			{
+				disposed = true;
+				if (diagrams != null)
+				{
+					diagrams.GetName().RemoveChanged(OnNameChanged);
 				}
 			}
 		}
-	}
 
-	/// <summary>
-	/// A target that takes values inside updates.
-	/// </summary>
-	public class StateTarget
-	{
-		private int updateCount;
-		private StateValue value;
-
-		public event EventHandler ValueChanged;
-
-		public bool IsUpdating
+		private void OnNameChanged(object sender, EventArgs e)
 		{
-			get { return updateCount > 0; }
-		}
-
-		public void BeginUpdate ()
-		{
-			updateCount++;
-		}
-
-		public void EndUpdate ()
-		{
-			updateCount--;
-		}
-
-		public StateValue GetValue ()
-		{
-			return value;
-		}
-
-		public void SetValue (StateValue value)
-		{
-			this.value = value;
-			if (ValueChanged != null) {
-				ValueChanged (this, EventArgs.Empty);
-			}
-		}
-	}
-
-	/// <summary>
-	/// A value of a state target; two values match when they hold equal data.
-	/// </summary>
-	public sealed class StateValue
-	{
-		private readonly object data;
-
-		public StateValue (object data)
-		{
-			this.data = data;
-		}
-
-		public object Data
-		{
-			get { return data; }
-		}
-
-		public bool Matches (StateValue other)
-		{
-			return other != null && object.Equals (data, other.data);
-		}
-	}
-
-	public partial class RangeBinding
-	{
-		private readonly SimulationState state;
-		private readonly bool hasOldText;
-		private readonly string oldText;
-		private readonly bool hasNewText;
-		private readonly string newText;
-	}
-
-	public partial class RangeTracker
-	{
-		private readonly StateTarget target;
-		private readonly bool hasOldValue;
-		private readonly StateValue oldValue;
-		private readonly bool hasNewValue;
-		private readonly StateValue newValue;
-
-		/// <summary>
-		/// Value first records the old value, target first the new one.
-		/// </summary>
-		public RangeTracker (StateValue oldValue, StateTarget target)
-		{
-			this.target = target;
-			hasOldValue = true;
-			this.oldValue = oldValue;
-		}
-
-		public RangeTracker (StateTarget target, StateValue newValue)
-		{
-			this.target = target;
-			hasNewValue = true;
-			this.newValue = newValue;
+			textChanged?.Invoke(this, e);
 		}
 	}
 }

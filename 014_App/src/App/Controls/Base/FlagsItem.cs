@@ -1,6 +1,7 @@
 using global::Core;
 using global::App.Core2;
 using global::App.Events;
+using ModelElement = global::App.Events.ModelElement;
 using global::App.Rules;
 
 namespace App.Controls.Base;
@@ -8,7 +9,7 @@ namespace App.Controls.Base;
 /// <summary>
 /// Flag set A starts all true and flag set B all false, and both have four slots.
 /// </summary>
-public abstract class FlagsItem : RelationOwner
+public abstract partial class FlagsItem : RelationOwner
 {
 	private bool flagAll = true;
 
@@ -20,17 +21,17 @@ public abstract class FlagsItem : RelationOwner
 
 	private bool[] flagsB = new bool[4];
 
-	public override bool FlagAll()
+	public override bool IsReady()
 	{
 		return flagAll;
 	}
 
-	public override bool FlagA(Direction direction)
+	public override bool CanAccept(Direction direction)
 	{
 		return flagsA[NameRegistry.ToExtendedIndex(direction)];
 	}
 
-	public override bool FlagB(Direction direction)
+	public override bool Accepts(Direction direction)
 	{
 		return flagsB[NameRegistry.ToExtendedIndex(direction)];
 	}
