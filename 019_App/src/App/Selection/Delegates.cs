@@ -1,5 +1,8 @@
 using Diagrams.Parameters;
 using Modifications;
+using ShapeLayer = Flows.ShapeElement;
+using LabelLayer = Flows.LabelElement;
+using CurveStyle = App.Layout.CurveShape;
 
 namespace App.Selection
 {

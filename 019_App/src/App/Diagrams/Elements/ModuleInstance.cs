@@ -1,5 +1,7 @@
 using App.Diagrams.Links;
 using Modifications;
+using ShapeLayer = Flows.ShapeElement;
+using LabelLayer = Flows.LabelElement;
 
 namespace App.Diagrams.Elements
 {

@@ -1,4 +1,6 @@
 using Modifications;
+using ShapeLayer = Flows.ShapeElement;
+using LabelLayer = Flows.LabelElement;
 
 namespace App.Diagrams.Links
 {
