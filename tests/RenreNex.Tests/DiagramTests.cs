@@ -9,6 +9,11 @@ using Editing;
 using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
+using System.IO;
+using System.Xml;
+using Commands;
+using Diagrams.Parameters;
+using Diagrams.Styles;
 using Xunit;
 
 namespace RenreNex.Tests
@@ -130,6 +135,110 @@ namespace RenreNex.Tests
             window.MouseMove(new Point(500, 400));
             window.MouseUp(new Point(500, 400), MouseButton.Left);
             Assert.Equal(new[] { false, true, true }, new[] { first.IsSelected(), second.IsSelected(), third.IsSelected() });
+        }
+
+        /// <summary>A change of a plot is recorded as its undo and redo steps; replaying a step is not recorded again.</summary>
+        [Fact]
+        public void PlotChangesAreRecordedAndReplayed()
+        {
+            Plot plot = new Plot();
+            plot.Title = "Stocks";
+            plot.PlotType = DisplayMode.Points;
+
+            var steps = plot.Diagram.Steps;
+            Assert.Equal(4, steps.Count);
+            steps[0].Undo();
+            Assert.Equal("Untitled", plot.Title);
+            steps[1].Redo();
+            Assert.Equal("Stocks", plot.Title);
+            steps[2].Undo();
+            Assert.Equal(DisplayMode.Lines, plot.PlotType);
+            Assert.Equal(4, steps.Count);
+        }
+
+        /// <summary>A plot writes only what differs from its defaults, and reads back what it wrote.</summary>
+        [Fact]
+        public void PlotXmlKeepsTheChangedSettings()
+        {
+            Plot plot = new Plot();
+            Assert.Equal("", Write(plot));
+
+            plot.Title = null;
+            plot.PlotType = DisplayMode.HorizStairs;
+            plot.ShowGrid = false;
+            plot.Template = new PlotTemplate("csv", "a;b");
+            string xml = Write(plot);
+
+            Plot read = new Plot();
+            using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+            {
+                reader.MoveToContent();
+                Assert.True(read.ReadXml(reader));
+            }
+            Assert.Null(read.Title);
+            Assert.Equal(DisplayMode.HorizStairs, read.PlotType);
+            Assert.False(read.ShowGrid);
+            Assert.True(read.ShowMarks);
+            Assert.Equal(("csv", "a;b"), (read.Template.Format, read.Template.Text));
+            Assert.Equal(DisplayMode.VertStairs, DisplayModeConverter.Convert("vertstairs"));
+        }
+
+        private static string Write(Plot plot)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                plot.WriteXml(writer);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>A style change is recorded only outside its replay, and an undo restores the old value.</summary>
+        [Fact]
+        public void StyleChangesUndoWithoutRecordingAgain()
+        {
+            StyleChangeSet style = new StyleChangeSet(null);
+            int visibleChanges = 0;
+            style.VisibleChanged += (sender, e) => visibleChanges++;
+
+            style.IsVisible = false;
+            style.Opacity = 0.5;
+            Assert.Equal(4, style.Steps.Count);
+
+            style.Steps[0].Undo();
+            style.Steps[2].Undo();
+            Assert.True(style.IsVisible);
+            Assert.Equal(1.0, style.Opacity);
+            Assert.Equal(2, visibleChanges);
+            Assert.Equal(4, style.Steps.Count);
+        }
+
+        private sealed class Variables : ChangingSourceBase
+        {
+            public Variables() : base("variables")
+            {
+            }
+        }
+
+        /// <summary>The tree panel follows its source: entries inserted, exchanged and removed, with the selection kept on its entry.</summary>
+        [AvaloniaFact]
+        public void TreePanelFollowsItsSource()
+        {
+            Variables variables = new Variables();
+            variables.Add("x");
+            variables.Add("y");
+            global::App.TreePanel panel = new global::App.TreePanel();
+            panel.SetSource(variables);
+            Assert.Equal(1, panel.ActiveIndex());
+
+            panel.SelectItemAt(1);
+            variables.Insert(0, "z");
+            Assert.Equal((2, 2), (panel.SelectedIndex(), panel.ActiveIndex()));
+
+            variables.Swap(0, 2);
+            variables.Remove(1);
+            Assert.Equal(1, panel.ActiveIndex());
+            Assert.Equal(new object[] { "y", "z" }, variables.Cast<object>().ToArray());
         }
     }
 }
