@@ -3,7 +3,7 @@ using Modifications;
 
 namespace Diagrams.Parameters
 {
-	public partial class SequenceBinding : BindingHost
+	public partial class SequenceBinding : TabBinding
 	{
 		protected partial class SequenceToggle : SelectionBase
 		{
