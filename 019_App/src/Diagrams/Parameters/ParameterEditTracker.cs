@@ -12,7 +12,7 @@ namespace Diagrams.Parameters
         /// Parameter list that runs the owner's add, remove and move hooks after the base handling.
         /// When recording applies, it brackets both in Suspend/BeginUpdate.
         /// </summary>
-        private class ParameterEditHandler : TrackedParameterList
+        private class ParameterEditHandler : ObservableParameterList
         {
             private readonly ParameterEditTracker owner;
 

@@ -1,26 +1,14 @@
+using ShapeRendering.v;
+
 namespace App.Diagrams.Bases.H
 {
 	/// <summary>
-	/// A view of a node; among the views that can show a node, the one with the highest priority
-	/// is taken.
+	/// A view of a node.
 	/// </summary>
-	public abstract class NodeViewBase
+	public abstract class NodeViewBase : ViewHandle
 	{
-		private readonly object node;
-
-		protected NodeViewBase(object node)
+		protected NodeViewBase(object node) : base(node)
 		{
-			this.node = node;
-		}
-
-		public object Node
-		{
-			get { return node; }
-		}
-
-		public virtual int GetPriority()
-		{
-			return 0;
 		}
 	}
 }
