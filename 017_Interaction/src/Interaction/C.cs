@@ -253,12 +253,12 @@ return new Tuple<double, double>(width, desiredAgain.Height);}
 public static partial class InputObservables{
 [CompilationArgumentCounts(new int[]{1, 0})]
 public static IObservable<EventArgs>PointerEvents(Control control){
-IEvent<EventHandler<PointerCaptureLostEventArgs>, PointerCaptureLostEventArgs> captureLost=RuntimeHelpers.CreateEvent<EventHandler<PointerCaptureLostEventArgs>, PointerCaptureLostEventArgs>(new PointerCaptureLostAdder(control), new PointerCaptureLostRemover(control), CaptureLostHandlerFactory.Instance);
+IEvent<EventHandler<PointerCaptureLostEventArgs>, PointerCaptureLostEventArgs> captureLost=Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<PointerCaptureLostEventArgs>, PointerCaptureLostEventArgs>(new PointerCaptureLostAdder(control), new PointerCaptureLostRemover(control), CaptureLostHandlerFactory.Instance);
 
 // Capture-loss events pass through unfiltered; only the press stream below is narrowed.
 IObservable<EventArgs>captureLostArgs=ObservableModule.Map(CaptureLostToEventArgs.Instance, captureLost);
 
-IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed=RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(new PointerPressedAdder(control), new PointerPressedRemover(control), PressedHandlerFactory.Instance);
+IEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs> pressed=Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<PointerPressedEventArgs>, PointerPressedEventArgs>(new PointerPressedAdder(control), new PointerPressedRemover(control), PressedHandlerFactory.Instance);
 
 // Only presses with the right button down reach the merged stream; other presses are dropped here.
 IObservable<EventArgs>rightPressedArgs=ObservableModule.Map(PressedToEventArgs.Instance, ObservableModule.Filter(new RightButtonFilter(control), pressed));
