@@ -1,0 +1,14 @@
+using ShapeRendering.v;
+
+namespace App.Diagrams.Bases.H
+{
+	/// <summary>
+	/// A view of a node.
+	/// </summary>
+	public abstract class NodeViewBase : ViewHandle
+	{
+		protected NodeViewBase(object node) : base(node)
+		{
+		}
+	}
+}
