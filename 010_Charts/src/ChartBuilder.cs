@@ -637,6 +637,18 @@ namespace Charts
         this.lineSeries = lineSeries;
         this.indices = indices;
       }
+
+      /// <summary>
+      /// Adds the recorded (x, y) pair of each index to the line, in order.
+      /// </summary>
+      public override Unit Invoke(Point point)
+      {
+        foreach (int i in this.indices)
+        {
+          this.lineSeries.Points.Add(new DataPoint(this.points[i].Item1, this.points[i].Item2));
+        }
+        return null;
+      }
     }
 
     [Serializable]
@@ -753,6 +765,18 @@ namespace Charts
       {
         this.plotModel = plotModel;
         this.series = series;
+      }
+
+      /// <summary>
+      /// Adds every line to the model, in order.
+      /// </summary>
+      public override Unit Invoke(Point point)
+      {
+        foreach (LineSeries lineSeries in this.series)
+        {
+          this.plotModel.Series.Add(lineSeries);
+        }
+        return null;
       }
     }
 

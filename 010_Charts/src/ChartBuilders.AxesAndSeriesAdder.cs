@@ -26,6 +26,18 @@ namespace Charts
                 Model = model;
                 Series = series;
             }
+
+            /// <summary>
+            /// Adds every line to the model, in order.
+            /// </summary>
+            public override Unit Invoke(Point point)
+            {
+                foreach (LineSeries series in Series)
+                {
+                    ExperimentPlotting.AddSeries(Model, series).Invoke.Invoke(point);
+                }
+                return null;
+            }
         }
     }
 }

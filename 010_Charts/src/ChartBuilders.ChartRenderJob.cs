@@ -35,22 +35,22 @@ namespace Charts
             {
                 // Clears the host panel so that content from a previous rendering is not left
                 // behind.
-                this.Host.u.Children.Clear();
+                this.Host.panel.Children.Clear();
                 TextBlock textBlock = new TextBlock();
                 textBlock.FontWeight = global::System.Windows.FontWeights.Bold;
-                textBlock.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.v.contents)).ag();
+                textBlock.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).GetTitle();
                 textBlock.HorizontalAlignment = global::System.Windows.HorizontalAlignment.Center;
                 textBlock.Margin = new global::System.Windows.Thickness((double)0, (double)20, (double)0, (double)10);
-                int num = this.Host.u.Children.Add(textBlock);
-                string text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.v.contents)).B();
+                int num = this.Host.panel.Children.Add(textBlock);
+                string text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).B();
                 // The description is added when it is null or non-empty; only an empty string
                 // skips it.
                 if (text != null ? (text.Length != 0) : true)
                 {
                     TextBlock textBlock2 = new TextBlock();
-                    textBlock2.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.v.contents)).B();
+                    textBlock2.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).B();
                     textBlock2.Margin = new global::System.Windows.Thickness((double)0, (double)10, (double)0, (double)10);
-                    num = this.Host.u.Children.Add(textBlock2);
+                    num = this.Host.panel.Children.Add(textBlock2);
                 }
                 // Mode 1 shows a single plot for the first run; any other mode adds one section
                 // per run.

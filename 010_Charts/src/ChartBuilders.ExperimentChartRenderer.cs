@@ -41,7 +41,7 @@ namespace Charts
             {
                 // Header and chart controls must be built on the UI thread, so the job is queued
                 // to the host dispatcher rather than run here.
-                DispatcherOperation operation = Host.u.Dispatcher.BeginInvoke(new Action(new ChartRenderJob(Host, FormatInfo, Mode, Plots).RenderHeader));
+                DispatcherOperation operation = Host.panel.Dispatcher.BeginInvoke(new Action(new ChartRenderJob(Host, FormatInfo, Mode, Plots).RenderHeader));
             }
         }
     }

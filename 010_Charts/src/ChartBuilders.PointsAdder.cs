@@ -32,6 +32,18 @@ namespace Charts
                 Series = series;
                 Indices = indices;
             }
+
+            /// <summary>
+            /// Adds the point of each index, time as X and value as Y, in order.
+            /// </summary>
+            public override Unit Invoke(Point point)
+            {
+                foreach (int i in Indices)
+                {
+                    ExperimentPlotting.AddDataPoint(YValues, XValues, Series, i).Invoke.Invoke(point);
+                }
+                return null;
+            }
         }
     }
 }

@@ -33,8 +33,8 @@ namespace Charts
                 Eventive<IDisposable> eventive;
                 // The transform is applied before the filter, so the filter sees results already
                 // reshaped by the first host function.
-                ResultSet transformed = CheckThis<ReportHost>(Host.v.contents).D().Invoke(Results);
-                ResultSet filtered = CheckThis<ReportHost>(Host.v.contents).d().Invoke(transformed);
+                ResultSet transformed = CheckThis<ReportHost>(Host.self.contents).D().Invoke(Results);
+                ResultSet filtered = CheckThis<ReportHost>(Host.self.contents).d().Invoke(transformed);
                 // Only double-valued results are kept; their order here fixes the series order and
                 // palette index below.
                 FSharpList<ResultValue<double>> values = SeqModule.ToList<ResultValue<double>>(ResultSetModule.DoubleValues(filtered));

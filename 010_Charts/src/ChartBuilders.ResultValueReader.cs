@@ -26,7 +26,7 @@ namespace Charts
                 Eventive<double> eventive;
                 // The host condition is evaluated at the sampling point; while it is false the
                 // sample is NaN instead of the real value.
-                Eventive<bool> condition = CheckThis<ReportHost>(Host.v.contents).c();
+                Eventive<bool> condition = CheckThis<ReportHost>(Host.self.contents).c();
                 eventive = new Eventive<double>(new ConditionalValue(Value, condition));
                 return eventive.Invoke.Invoke(point);
             }

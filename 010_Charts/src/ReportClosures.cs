@@ -54,6 +54,15 @@ namespace Charts
       public LabelsRef Labels;
       public global::Microsoft.FSharp.Core.FSharpRef<StatisticsTable> Statistics;
       public object State;
+      internal SimulationRenderer(global::Charts.StatisticsChartProvider source, int runCount, double[] timings, LabelsRef labels, global::Microsoft.FSharp.Core.FSharpRef<StatisticsTable> statistics, object state)
+      {
+        Source = source;
+        RunCount = runCount;
+        Timings = timings;
+        Labels = labels;
+        Statistics = statistics;
+        State = state;
+      }
       /// <summary>
       /// Nothing needs to happen before rendering starts.
       /// </summary>
@@ -69,6 +78,31 @@ namespace Charts
         // the returned Eventive.
         return new global::Simulation.Qualeto.Eventive<global::System.IDisposable>
           (new global::Charts.ReportClosures.SimulateClosure(Source, RunCount, Labels, Statistics, State, signals, results));
+      }
+      /// <summary>
+      /// After the last run the chart is built: for each series the band between the minimum and
+      /// the maximum over the runs, and the mean line; the panel is rebuilt on its dispatcher.
+      /// </summary>
+      void global::Simulation.Qualeto.Experiments.IExperimentRenderer.EndRendering()
+      {
+        global::OxyPlot.PlotModel model = new global::OxyPlot.PlotModel();
+        model.Background = global::OxyPlot.OxyColors.White;
+        model.Axes.Add(new global::OxyPlot.Axes.LinearAxis { Position = global::OxyPlot.Axes.AxisPosition.Bottom });
+        model.Axes.Add(new global::OxyPlot.Axes.LinearAxis { Position = global::OxyPlot.Axes.AxisPosition.Left });
+        global::OxyPlot.Legends.Legend legend = new global::OxyPlot.Legends.Legend();
+        legend.LegendPosition = global::OxyPlot.Legends.LegendPosition.BottomLeft;
+        legend.LegendPlacement = global::OxyPlot.Legends.LegendPlacement.Outside;
+        model.Legends.Add(legend);
+        lock (State)
+        {
+          int count = global::System.Math.Min(RunCount, Timings.Length);
+          for (int i = 0; i < Labels.contents.Length; i++)
+          {
+            model.Series.Add(global::Charts.ChartSeriesFactory.CreateRangeSeries(Source, count, Timings, Labels, Statistics, i));
+            model.Series.Add(global::Charts.ChartSeriesFactory.CreateMeanSeries(Source, count, Timings, Labels, Statistics, i));
+          }
+        }
+        global::System.Windows.Threading.DispatcherOperation operation = Source.plotPanel.Dispatcher.BeginInvoke(new global::System.Action(new global::Charts.ReportClosures.ReportPanelBuilder(Source, model).BuildPanel));
       }
     }
     /// <summary>
@@ -101,6 +135,43 @@ namespace Charts
         State = state;
         Signals = signals;
         Results = results;
+      }
+      /// <summary>
+      /// Starts the run: the results pass through both transforms, the first run names the series
+      /// and sizes the statistics, and every integration time records the values.
+      /// </summary>
+      public override global::System.IDisposable Invoke(global::Simulation.Qualeto.Point point)
+      {
+        global::Charts.StatisticsChartProvider owner = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Source.owner.contents);
+        global::Simulation.Qualeto.Results.ResultSet results = owner.SecondaryTransform.Invoke(owner.PrimaryTransform.Invoke(Results));
+        global::Simulation.Qualeto.Results.ResultValue<double>[] values = global::Microsoft.FSharp.Collections.SeqModule.ToArray(global::Simulation.Qualeto.Results.ResultSetModule.DoubleValues(results));
+        global::Simulation.Qualeto.Eventive<global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>>[] steps = new global::Simulation.Qualeto.Eventive<global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>>[values.Length];
+        for (int i = 0; i < values.Length; i++)
+        {
+          steps[i] = global::Simulation.Qualeto.EventiveModule.Map(
+            global::Microsoft.FSharp.Core.FuncConvert.FromFunc<double, global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>>(global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>.NewChoice1Of2),
+            values[i].Data);
+        }
+        lock (State)
+        {
+          if (Labels.contents.Length == 0 && values.Length > 0)
+          {
+            string[] names = new string[values.Length];
+            StatisticsTable table = new global::Simulation.Qualeto.SamplingStats<double>[values.Length][];
+            for (int i = 0; i < values.Length; i++)
+            {
+              names[i] = values[i].Name;
+              table[i] = new global::Simulation.Qualeto.SamplingStats<double>[RunCount];
+              for (int j = 0; j < RunCount; j++)
+              {
+                table[i][j] = global::Simulation.Qualeto.SamplingStatsModule.EmptyDoubles;
+              }
+            }
+            Statistics.contents = table;
+            Labels.contents = names;
+          }
+        }
+        return Signals.SignalInIntegTimes.Subscribe(global::Charts.ChartSeriesFactory.CreateSampleHandler<double>(Statistics, State, steps)).Invoke.Invoke(point);
       }
     }
     [global::System.Serializable()]
@@ -215,6 +286,18 @@ namespace Charts
         Count = count;
         Indices = indices;
       }
+      /// <summary>
+      /// Records every series in turn at the iteration given by Count.
+      /// </summary>
+      public override global::Microsoft.FSharp.Core.Unit
+        Invoke(global::Simulation.Qualeto.Point point)
+      {
+        foreach (int index in Indices)
+        {
+          global::Charts.ChartSeriesFactory.CreateSampleEvent(Statistics, State, Steps, Count, index).Invoke.Invoke(point);
+        }
+        return null;
+      }
     }
     [global::System.Serializable()]
     internal sealed class SeriesRangeRunner :
@@ -284,6 +367,28 @@ namespace Charts
         Index = index;
         Step = step;
       }
+      /// <summary>
+      /// Adds the series' value at this iteration to the statistics of that iteration: a number is
+      /// added as one sample, statistics are merged in.
+      /// </summary>
+      public override global::Microsoft.FSharp.Core.Unit
+        Invoke(global::Simulation.Qualeto.Point point)
+      {
+        global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>> value = Step.Invoke.Invoke(point);
+        lock (State)
+        {
+          global::Simulation.Qualeto.SamplingStats<double>[] stats = Statistics.contents[Index];
+          if (value.IsChoice1Of2)
+          {
+            stats[StartIndex] = stats[StartIndex].Add(((global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>.Choice1Of2)value).Item);
+          }
+          else
+          {
+            stats[StartIndex] = stats[StartIndex].Append(((global::Microsoft.FSharp.Core.FSharpChoice<double, global::Simulation.Qualeto.SamplingStats<double>>.Choice2Of2)value).Item);
+          }
+        }
+        return null;
+      }
     }
     [global::System.Serializable()]
     [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
@@ -306,7 +411,7 @@ namespace Charts
         global::System.Windows.Controls.TextBlock title = new global::System.Windows.Controls.TextBlock ();
         title.FontWeight = global::System.Windows.FontWeights.Bold;
         title.Text =
-          global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).Title();
+          global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).Title;
         title.HorizontalAlignment = global::System.Windows.HorizontalAlignment.Center;
         // Thickness takes left, top, right, bottom, so the title has 20 above it and 10 below it.
         title.Margin =
@@ -317,7 +422,7 @@ namespace Charts
         // chart.
         int index = Host.plotPanel.Children.Add(title);
         string xAxisTitle =
-          global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).XAxisTitle();
+          global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).XAxisTitle;
         bool isEmpty;
         // Only an empty string skips the caption line. A null title still leaves isEmpty false, so
         // a caption block is added.
@@ -336,7 +441,7 @@ namespace Charts
           // The title is read again here, so this text comes from a second call rather than the
           // value tested above.
           xAxisBlock.Text =
-            global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).XAxisTitle();
+            global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).XAxisTitle;
           xAxisBlock.Margin =
             new global::System.Windows.Thickness(System.Convert.ToDouble(0),
               System.Convert.ToDouble(10), System.Convert.ToDouble(0),
@@ -350,9 +455,9 @@ namespace Charts
         // The width comes from SampleCount and the height from ReducedSampleCount, both converted
         // to WPF units. For example, 400 and 300 give a 400 by 300 chart.
         plotView.Width =
-          System.Convert.ToDouble(global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).SampleCount());
+          System.Convert.ToDouble(global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).SampleCount);
         plotView.Height =
-          System.Convert.ToDouble(global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).ReducedSampleCount());
+          System.Convert.ToDouble(global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.StatisticsChartProvider>(Host.owner.contents).ReducedSampleCount);
         // Left alignment keeps the chart at the panel's left edge, unlike the centred title.
         plotView.HorizontalAlignment = global::System.Windows.HorizontalAlignment.Left;
         index = Host.plotPanel.Children.Add(plotView);

@@ -302,6 +302,20 @@ namespace Charts
         Values = values;
         RunIndex = runIndex;
       }
+
+      /// <summary>
+      /// Reads this run's index, then every value's name and text at this point, and stores them
+      /// in the run's cell.
+      /// </summary>
+      public override global::Microsoft.FSharp.Core.Unit Invoke(global::Simulation.Qualeto.Point point)
+      {
+        int runIndex = RunIndex.Invoke.Invoke(point);
+        global::Microsoft.FSharp.Collections.FSharpList<global::Simulation.Qualeto.Eventive<global::System.Tuple<string, string>>> pairs = global::Microsoft.FSharp.Collections.ListModule.Map(
+          global::Microsoft.FSharp.Core.FuncConvert.FromFunc<global::Simulation.Qualeto.Results.ResultValue<string>, global::Simulation.Qualeto.Eventive<global::System.Tuple<string, string>>>(value => new global::Simulation.Qualeto.Eventive<global::System.Tuple<string, string>>(new global::Charts.ResultTableFunctions.NameValuePairFunc(value))),
+          global::Microsoft.FSharp.Collections.ListModule.OfArray(Values));
+        global::Simulation.Qualeto.Eventive<global::Microsoft.FSharp.Core.Unit> store = new global::Simulation.Qualeto.Eventive<global::Microsoft.FSharp.Core.Unit>(new global::Charts.ResultTableFunctions.StoreRunValuesFunc(RunValues, runIndex, global::Simulation.Qualeto.EventiveModule.OfList(pairs)));
+        return store.Invoke.Invoke(point);
+      }
     }
 
     [global::System.Serializable]

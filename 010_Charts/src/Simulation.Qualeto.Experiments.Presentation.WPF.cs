@@ -27,6 +27,24 @@ namespace Charts
         internal FSharpFunc<ResultSet, ResultSet> secondaryTransform;
         internal Eventive<bool> stopSignal;
 
+        /// <summary>
+        /// A text report of the values at every integration time, shown in the given panel.
+        /// </summary>
+        public RunReportProvider(Panel panel)
+        {
+            this.plotPanel = panel;
+            this.title = "Report";
+            this.xAxisTitle = "t";
+            this.yAxisTitle = "Run";
+            this.footer = "";
+            this.width = 640;
+            this.height = 400;
+            this.legend = "";
+            this.primaryTransform = ReportClosures.IdentityResults.IdentityInstance;
+            this.secondaryTransform = ReportClosures.PassThroughResults.PassThroughInstance;
+            this.stopSignal = new Eventive<bool>(ChartBuilder.AlwaysTrue.Instance);
+        }
+
         /// Get or set the title.
         public string Title
         {
@@ -114,6 +132,7 @@ namespace Charts
     public class StatisticsChartProvider : IExperimentProvider<ExperimentWriter>
     {
         internal Panel plotPanel;
+        internal FSharpRef<StatisticsChartProvider> owner;
         internal string title;
         internal string xAxisTitle;
         internal int sampleCount;
@@ -121,6 +140,23 @@ namespace Charts
         internal FSharpFunc<ResultSet, ResultSet> primaryTransform;
         internal FSharpFunc<ResultSet, ResultSet> secondaryTransform;
         internal OxyColor[] palette;
+
+        /// <summary>
+        /// A deviation chart shown in the given panel: the mean and the bounds of every numeric
+        /// result over the runs.
+        /// </summary>
+        public StatisticsChartProvider(Panel panel)
+        {
+            this.owner = new FSharpRef<StatisticsChartProvider>(null);
+            this.plotPanel = panel;
+            this.title = "Deviation Chart";
+            this.xAxisTitle = "";
+            this.sampleCount = 640;
+            this.primaryTransform = ReportClosures.IdentityResults.IdentityInstance;
+            this.secondaryTransform = ReportClosures.PassThroughResults.PassThroughInstance;
+            this.palette = Charts.Palette.Predefined;
+            this.owner.contents = this;
+        }
 
         /// Get or set the title.
         public string Title
@@ -181,7 +217,7 @@ namespace Charts
             var array = new FSharpRef<SamplingStats<double>[][]>(Array.Empty<SamplingStats<double>[]>());
             var locker = new object();
 
-            return new StatisticsChartRenderer(this, iterationCount, times, names, array, locker);
+            return new ReportClosures.SimulationRenderer(this, iterationCount, times, names, array, locker);
         }
     }
 
@@ -192,12 +228,12 @@ namespace Charts
             // The index selects which source feeds this slot. It must be within the bounds of the
             // sources array.
             var source = sources[index];
-            return new Eventive<Unit>(new SampleRecorder(array, locker, runIndex, index, source));
+            return new Eventive<Unit>(new ReportClosures.SingleSeriesRunner(array, locker, runIndex, index, source));
         }
 
         internal static FSharpFunc<T, Eventive<Unit>> CreateSampleHandler<T>(FSharpRef<SamplingStats<double>[][]> array, object locker, Eventive<FSharpChoice<double, SamplingStats<double>>>[] sources)
         {
-            return new SampleHandler<T>(array, locker, sources);
+            return new ReportClosures.DeferredRunner<T>(array, locker, sources);
         }
 
         internal static bool IsFinite(double x)
