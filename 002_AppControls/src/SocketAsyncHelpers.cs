@@ -1023,6 +1023,15 @@ public static partial class SocketAsyncHelpers
       this.Continuation = continuation;
       this.Result = result;
     }
+
+    /// <summary>
+    /// Delivers the captured result to the success callback inside a started async.
+    /// </summary>
+    public override FSharpAsync<Unit> Invoke(Unit unit)
+    {
+      this.Continuation.Invoke(this.Result.contents);
+      return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+    }
   }
 
   /// <summary>
