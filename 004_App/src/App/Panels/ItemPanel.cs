@@ -451,7 +451,7 @@ namespace App.Panels
         /// <summary>
         /// Highlights the background when the changed item is selected.
         /// </summary>
-        protected override void RaiseContainerChanged(ItemEventArgs args)
+        protected override void RaiseContainerChanged(App.Tree.ItemEventArgs args)
         {
             base.RaiseContainerChanged(args);
             // The background follows the selected state of the item that changed, which may lie

@@ -1,9 +1,9 @@
+using System;
 namespace App.Tree;
 
 /// <summary>
 /// Keeps each UI element at most once and enables only the exclusive element while one is set.
 /// </summary>
-[System.Reflection.DefaultMember("Item")]
 public class ElementCollection : System.Collections.ICollection
 {
     public SeriesChangedHandler? ElementAdded;

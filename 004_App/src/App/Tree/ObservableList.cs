@@ -275,10 +275,10 @@ namespace App.Tree
         /// <param name="item">Item</param>
         /// <param name="index">Item index</param>
         /// <returns>Returns a new instance of the event arguments.</returns>
-        protected virtual ItemEventArgs CreateAddedArgs(ListItem item, int index)
+        protected virtual ChangeArgs CreateAddedArgs(ListItem item, int index)
         {
             // Virtual so a subclass can supply a derived argument type for all three events.
-            return new ItemEventArgs(item, index);
+            return new ChangeArgs(item, index);
         }
 
         /// <summary>
@@ -289,9 +289,9 @@ namespace App.Tree
         /// <param name="item">Item</param>
         /// <param name="index">Item index</param>
         /// <returns>Returns a new instance of the event arguments.</returns>
-        protected virtual ItemEventArgs CreateRemovedArgs(ListItem item, int index)
+        protected virtual ChangeArgs CreateRemovedArgs(ListItem item, int index)
         {
-            return new ItemEventArgs(item, index);
+            return new ChangeArgs(item, index);
         }
 
         /// <summary>
@@ -303,9 +303,9 @@ namespace App.Tree
         /// <param name="newItem">New item</param>
         /// <param name="index">Item index</param>
         /// <returns>Returns a new instance of the event arguments.</returns>
-        protected virtual ItemSetEventArgs CreateReplacedArgs(ListItem oldItem, ListItem newItem, int index)
+        protected virtual PlotEventArgs CreateReplacedArgs(ListItem oldItem, ListItem newItem, int index)
         {
-            return new ItemSetEventArgs(oldItem, newItem, index);
+            return new PlotEventArgs(oldItem, newItem, index);
         }
     }
 }

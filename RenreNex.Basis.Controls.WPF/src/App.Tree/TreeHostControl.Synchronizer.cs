@@ -1,0 +1,7 @@
+namespace App.Tree
+{
+    public partial class TreeHostControl
+    {
+        private NodeSynchronizer asm;
+    }
+}
