@@ -291,7 +291,7 @@ namespace App.Layout
         /// <param name="e">
         /// The event data.
         /// </param>
-        protected override void RaiseContainerChanged(ItemEventArgs e)
+        protected override void RaiseContainerChanged(App.Tree.ItemEventArgs e)
         {
             base.RaiseContainerChanged(e);
             // The background is changed only when a derived class allows it; by default

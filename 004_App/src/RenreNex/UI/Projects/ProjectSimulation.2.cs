@@ -9,6 +9,8 @@ public partial class ProjectSimulation
     /// </summary>
     private partial class UiDispatcher : global::C.DispatchTarget
     {
+        protected System.Windows.Controls.Control control;
+
         /// <summary>
         /// Queue the action on the control's dispatcher.
         /// </summary>

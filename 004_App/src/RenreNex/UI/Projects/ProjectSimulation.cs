@@ -2045,11 +2045,6 @@ namespace RenreNex.UI.Projects
         private class DispatcherInvoker : UiDispatcher
         {
             /// <summary>
-            /// Хранит элемент управления.
-            /// </summary>
-            private System.Windows.Controls.Control control;
-
-            /// <summary>
             /// Создает новый экземпляр класса.
             /// </summary>
             public DispatcherInvoker(System.Windows.Controls.Control control)
@@ -2061,7 +2056,7 @@ namespace RenreNex.UI.Projects
             /// <summary>
             /// Асинхронно выполняет действие в потоке элемента управления.
             /// </summary>
-            public override void A(Action action)
+            public override void Post(Action action)
             {
                 // BeginInvoke queues the action on the control's thread and returns immediately.
                 // The action runs later, not before this call returns.
@@ -2071,12 +2066,15 @@ namespace RenreNex.UI.Projects
             /// <summary>
             /// Возвращает признак, что вызов выполняется не из потока элемента управления.
             /// </summary>
-            public override Boolean A()
+            public override Boolean NeedsDispatch
             {
-                // The result is true only when the caller is on a thread other than the control's,
-                // which is when actions must be sent through A(Action).
-                Boolean result = !control.Dispatcher.CheckAccess();
-                return result;
+                get
+                {
+                    // The result is true only when the caller is on a thread other than the
+                    // control's, which is when actions must be sent through Post.
+                    Boolean result = !control.Dispatcher.CheckAccess();
+                    return result;
+                }
             }
         }
     }
