@@ -17,6 +17,5 @@ namespace C
         /// Tells whether the caller is on another thread than the owning one.
         /// </summary>
         public abstract bool NeedsDispatch { get; }
-
     }
 }
