@@ -147,7 +147,7 @@ namespace App.Controls
                 get { return items.Count; }
             }
 
-            public override global::Tabs.TabView GetAt(int index)
+            public override global::Tabs.IViewContent GetAt(int index)
             {
                 return items[index];
             }
@@ -157,9 +157,9 @@ namespace App.Controls
             /// control. Any other TabView fails the cast only after it has been attached and
             /// stored, so the two lists fall out of step.
             /// </summary>
-            public override void SetAt(int index, global::Tabs.TabView value)
+            public override void SetAt(int index, global::Tabs.IViewContent value)
             {
-                global::Tabs.TabView old = items[index];
+                global::Tabs.IViewContent old = items[index];
                 // Replacing an item with the same reference does nothing, so that item is never
                 // detached and re-attached and the on-screen element is left in place.
                 if (!object.ReferenceEquals(value, old))
@@ -172,7 +172,7 @@ namespace App.Controls
                     // Every method here changes both, so index N in one always matches index N in
                     // the other.
                     items[index] = value;
-                    ((ItemsControl)host.control).Items[index] = ((ItemViewBase)value).Element;
+                    ((ItemsControl)host.tabHost).Items[index] = ((ItemViewBase)value).Element;
                 }
             }
 
@@ -180,29 +180,29 @@ namespace App.Controls
             /// The item is attached before it is stored. An attach that throws leaves both lists
             /// unchanged.
             /// </summary>
-            public override void Add(global::Tabs.TabView item)
+            public override void Add(global::Tabs.IViewContent item)
             {
                 host.Attach(item);
                 items.Add(item);
-                ((ItemsControl)host.control).Items.Add(((ItemViewBase)item).Element);
+                ((ItemsControl)host.tabHost).Items.Add(((ItemViewBase)item).Element);
             }
 
             /// <summary>
             /// The index rules are the same as for List insert: 0 to Count is allowed. For example,
             /// with Count 3 and index 3 the item is added at the end.
             /// </summary>
-            public override void InsertAt(int index, global::Tabs.TabView item)
+            public override void InsertAt(int index, global::Tabs.IViewContent item)
             {
                 host.Attach(item);
                 items.Insert(index, item);
-                ((ItemsControl)host.control).Items.Insert(index, ((ItemViewBase)item).Element);
+                ((ItemsControl)host.tabHost).Items.Insert(index, ((ItemViewBase)item).Element);
             }
 
             /// <summary>
             /// Only the first match is removed, so a duplicate item stays attached at its later
             /// index. Returns false when the item is absent, and nothing is detached.
             /// </summary>
-            public override bool Remove(global::Tabs.TabView item)
+            public override bool Remove(global::Tabs.IViewContent item)
             {
                 int index = items.IndexOf(item);
                 if (index >= 0)
@@ -219,10 +219,10 @@ namespace App.Controls
             /// </summary>
             public override void RemoveAt(int index)
             {
-                global::Tabs.TabView item = items[index];
+                global::Tabs.IViewContent item = items[index];
                 host.Detach(item);
                 items.RemoveAt(index);
-                ((ItemsControl)host.control).Items.RemoveAt(index);
+                ((ItemsControl)host.tabHost).Items.RemoveAt(index);
             }
 
             /// <summary>
@@ -231,30 +231,30 @@ namespace App.Controls
             /// </summary>
             public override void Clear()
             {
-                foreach (global::Tabs.TabView item in items)
+                foreach (global::Tabs.IViewContent item in items)
                 {
                     host.Detach(item);
                 }
                 items.Clear();
-                ((ItemsControl)host.control).Items.Clear();
+                ((ItemsControl)host.tabHost).Items.Clear();
             }
 
-            public override bool Contains(global::Tabs.TabView item)
+            public override bool Contains(global::Tabs.IViewContent item)
             {
                 return items.Contains(item);
             }
 
-            public override int IndexOf(global::Tabs.TabView item)
+            public override int IndexOf(global::Tabs.IViewContent item)
             {
                 return items.IndexOf(item);
             }
 
-            public override void CopyTo(global::Tabs.TabView[] array, int arrayIndex)
+            public override void CopyTo(global::Tabs.IViewContent[] array, int arrayIndex)
             {
                 items.CopyTo(array, arrayIndex);
             }
 
-            public override IEnumerator<global::Tabs.TabView> GetEnumerator()
+            public override IEnumerator<global::Tabs.IViewContent> GetEnumerator()
             {
                 return items.GetEnumerator();
             }

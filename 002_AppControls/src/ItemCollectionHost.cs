@@ -6,9 +6,9 @@ namespace App.Controls
     using System.Windows.Input;
     using Microsoft.FSharp.Control;
     using Microsoft.FSharp.Core;
-    using Tabs;
+    using global::Tabs;
 
-    internal static class ItemCollectionHost
+    internal static partial class ItemCollectionHost
     {
         /// <summary>
         /// Name reads the label cell on every call, so callers see the current value rather than
@@ -18,14 +18,14 @@ namespace App.Controls
         {
             public TabPresenter State;
 
-            string INamedChangeSource.Name()
+            string INamedChangeSource.Name
             {
-                return State.sourceLabel.Value;
+                get { return State.sourceLabel.Value; }
             }
 
-            IObservable<EventArgs> INamedChangeSource.Changes()
+            IObservable<EventArgs> INamedChangeSource.Changes
             {
-                return State.sourceChanged.Publish;
+                get { return State.sourceChanged.Publish; }
             }
         }
 
@@ -38,6 +38,12 @@ namespace App.Controls
         {
             public FSharpRef<ICommand> Inner;
             public FSharpEvent<EventHandler, EventArgs> CanExecuteChangedSource;
+
+            internal CommandBinding(FSharpRef<ICommand> inner, FSharpEvent<EventHandler, EventArgs> canExecuteChangedSource)
+            {
+                Inner = inner;
+                CanExecuteChangedSource = canExecuteChangedSource;
+            }
 
             void ICommand.Execute(object parameter)
             {
@@ -81,9 +87,9 @@ namespace App.Controls
         internal sealed class CloneStateObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal CloneStateObserver(TabPresenter state, TabModel key)
+            internal CloneStateObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -94,7 +100,7 @@ namespace App.Controls
                 // Static Equals tolerates a None (null) current item and then returns false, so
                 // nothing is raised while no tab is selected. For Some, the comparison falls
                 // through to Key's own Equals.
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.sourceChanged.Trigger(State.source, args);
                     return null;
@@ -190,9 +196,9 @@ namespace App.Controls
         internal sealed class CloseStateObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal CloseStateObserver(TabPresenter state, TabModel key)
+            internal CloseStateObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -200,7 +206,7 @@ namespace App.Controls
 
             public override Unit Invoke(EventArgs args)
             {
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.cloneStateChanged.Trigger(State.cloneCommand, args);
                     return null;
@@ -279,9 +285,9 @@ namespace App.Controls
         internal sealed class SaveStateObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal SaveStateObserver(TabPresenter state, TabModel key)
+            internal SaveStateObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -289,7 +295,7 @@ namespace App.Controls
 
             public override Unit Invoke(EventArgs args)
             {
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.closeStateChanged.Trigger(State.cloneCommand, args);
                     return null;
@@ -368,9 +374,9 @@ namespace App.Controls
         internal sealed class RenameStateObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal RenameStateObserver(TabPresenter state, TabModel key)
+            internal RenameStateObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -378,7 +384,7 @@ namespace App.Controls
 
             public override Unit Invoke(EventArgs args)
             {
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.saveStateChanged.Trigger(State.cloneCommand, args);
                     return null;
@@ -457,9 +463,9 @@ namespace App.Controls
         internal sealed class PinStateObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal PinStateObserver(TabPresenter state, TabModel key)
+            internal PinStateObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -467,7 +473,7 @@ namespace App.Controls
 
             public override Unit Invoke(EventArgs args)
             {
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.renameStateChanged.Trigger(State.cloneCommand, args);
                     return null;
@@ -546,9 +552,9 @@ namespace App.Controls
         internal sealed class SubscriptionObserver : FSharpFunc<EventArgs, Unit>
         {
             public TabPresenter State;
-            public TabModel Key;
+            public IViewContent Key;
 
-            internal SubscriptionObserver(TabPresenter state, TabModel key)
+            internal SubscriptionObserver(TabPresenter state, IViewContent key)
             {
                 State = state;
                 Key = key;
@@ -556,7 +562,7 @@ namespace App.Controls
 
             public override Unit Invoke(EventArgs args)
             {
-                if (Equals(FSharpOption<TabModel>.Some(Key), State.currentItemRef.Value))
+                if (Equals(FSharpOption<IViewContent>.Some(Key), State.currentItemRef.Value))
                 {
                     State.pinStateChanged.Trigger(State.cloneCommand, args);
                     return null;
@@ -577,6 +583,16 @@ namespace App.Controls
             public IDisposable StatusSubscription;
             public IDisposable LoadSubscription;
             public IDisposable ClosedSubscription;
+
+            internal SubscriptionBag(IDisposable modelSubscription, IDisposable titleSubscription, IDisposable changedSubscription, IDisposable statusSubscription, IDisposable loadSubscription, IDisposable closedSubscription)
+            {
+                ModelSubscription = modelSubscription;
+                TitleSubscription = titleSubscription;
+                ChangedSubscription = changedSubscription;
+                StatusSubscription = statusSubscription;
+                LoadSubscription = loadSubscription;
+                ClosedSubscription = closedSubscription;
+            }
 
             /// <summary>
             /// Disposes in declaration order. Every field must be assigned before Dispose is
@@ -669,9 +685,9 @@ namespace App.Controls
         internal sealed class SelectedItemInvoker : FSharpFunc<SelectionChangedEventArgs, Unit>
         {
             public TabPresenter State;
-            public List<TabModel> Items;
+            public List<IViewContent> Items;
 
-            internal SelectedItemInvoker(TabPresenter state, List<TabModel> items)
+            internal SelectedItemInvoker(TabPresenter state, List<IViewContent> items)
             {
                 State = state;
                 Items = items;
@@ -685,10 +701,10 @@ namespace App.Controls
             public override Unit Invoke(SelectionChangedEventArgs args)
             {
                 int index = State.tabHost.SelectedIndex;
-                FSharpOption<TabModel> item;
+                FSharpOption<IViewContent> item;
                 if (index >= 0)
                 {
-                    item = FSharpOption<TabModel>.Some(Items[index]);
+                    item = FSharpOption<IViewContent>.Some(Items[index]);
                 }
                 else
                 {

@@ -135,19 +135,19 @@ namespace Tabs
     {
       IDisposable disposable1 = CommonExtensions.SubscribeToObservable<EventArgs>(((ItemViewBase) ic).Source.Changes, new ItemCollectionHost.CloneStateObserver(this, ic));
       ICommand command = ((ItemViewBase) ic).EditCommand;
-      IEvent<EventHandler, EventArgs> canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.CloneAddHandler(command), new ItemCollectionHost.CloneRemoveHandler(command), ItemCollectionHost.CloneEventFactory.Instance);
+      IEvent<EventHandler, EventArgs> canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.CloneAddHandler(command), new ItemCollectionHost.CloneRemoveHandler(command), ItemCollectionHost.CloneEventFactory.Default);
       IDisposable disposable2 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.CloseStateObserver(this, ic));
       command = ((ItemViewBase) ic).DeleteCommand;
-      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.CloseAddHandler(command), new ItemCollectionHost.CloseRemoveHandler(command), ItemCollectionHost.CloseEventFactory.Instance);
+      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.CloseAddHandler(command), new ItemCollectionHost.CloseRemoveHandler(command), ItemCollectionHost.CloseEventFactory.Default);
       IDisposable disposable3 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.SaveStateObserver(this, ic));
       command = ((ItemViewBase) ic).MoveUpCommand;
-      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.SaveAddHandler(command), new ItemCollectionHost.SaveRemoveHandler(command), ItemCollectionHost.SaveEventFactory.Instance);
+      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.SaveAddHandler(command), new ItemCollectionHost.SaveRemoveHandler(command), ItemCollectionHost.SaveEventFactory.Default);
       IDisposable disposable4 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.RenameStateObserver(this, ic));
       command = ((ItemViewBase) ic).MoveDownCommand;
-      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.RenameAddHandler(command), new ItemCollectionHost.RenameRemoveHandler(command), ItemCollectionHost.RenameEventFactory.Instance);
+      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.RenameAddHandler(command), new ItemCollectionHost.RenameRemoveHandler(command), ItemCollectionHost.RenameEventFactory.Default);
       IDisposable disposable5 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.PinStateObserver(this, ic));
       command = ((ItemViewBase) ic).SelectCommand;
-      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.PinAddHandler(command), new ItemCollectionHost.PinRemoveHandler(command), ItemCollectionHost.PinEventFactory.Instance);
+      canExecuteChanged = Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ItemCollectionHost.PinAddHandler(command), new ItemCollectionHost.PinRemoveHandler(command), ItemCollectionHost.PinEventFactory.Default);
       IDisposable disposable6 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.SubscriptionObserver(this, ic));
       // Entities.Add throws if the key is already there, so attaching the same item twice without
       // a Detach in between fails instead of stacking a second set of subscriptions.
