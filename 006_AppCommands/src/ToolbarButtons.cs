@@ -30,11 +30,11 @@ namespace App.Commands
         static ToolbarButtons()
         {
             SaveButtonControl = new global::System.Windows.Controls.Button();
-            Toolbar.SaveButtonAlias.Content = "Save";
-            SaveButton = Toolbar.SaveButtonAlias;
+            SaveButtonControl.Content = "Save";
+            SaveButton = SaveButtonControl;
             OpenButtonControl = new global::System.Windows.Controls.Button();
-            Toolbar.OpenButtonAlias.Content = "Open";
-            OpenButton = Toolbar.OpenButtonAlias;
+            OpenButtonControl.Content = "Open";
+            OpenButton = OpenButtonControl;
         }
     }
 }
