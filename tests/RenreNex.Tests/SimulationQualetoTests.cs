@@ -40,7 +40,7 @@ namespace RenreNex.Tests
                 Block<MapTransact, MapTransact> tagged = BlockModule.Compose(
                     BlockModule.ArrDelegateTimePoint<MapTransact, MapTransact>((t, time, p) => TransactModule.MapDelegate<FSharpMap<string, object>, FSharpMap<string, object>>(m => m.Add("k", 1), t)),
                     block(signal));
-                Block<MapTransact, MapTransact> timed = double.IsNaN(timeout) ? tagged : Blocks.Timeout(timeout, tagged, BlockModule.Never<MapTransact, MapTransact>());
+                Block<MapTransact, MapTransact> timed = double.IsNaN(timeout) ? tagged : Simulation.Qualeto.Blocks.Blocks.Timeout(timeout, tagged, BlockModule.Never<MapTransact, MapTransact>());
                 Block<MapTransact, Unit> sink = new Block<MapTransact, Unit>(FuncConvert.FromFunc<Tuple<MapTransact, ProcId, ContParams<Unit>, Point>, Unit>(args =>
                 {
                     output.Items.Add(Tuple.Create(args.Item4.Time, args.Item1));

@@ -1,10 +1,11 @@
 using System;
 using System.CodeDom;
 
-using CodeModel;
+using a;
+using A;
+using C;
 using Core;
 using Expressions;
-using Operands;
 
 namespace Blocks
 {
@@ -134,7 +135,7 @@ namespace Blocks
 		/// <returns>The expression.</returns>
 		public override ValueExpression CreateCodeExpression ()
 		{
-			return Variable.GetExpression ().CreateCodeExpression ();
+			return Variable.GetExpression ().CreateExpression ();
 		}
 
 		/// <summary>
@@ -143,7 +144,7 @@ namespace Blocks
 		/// <returns>The expression.</returns>
 		public override ValueExpression CreateCodeExpression (CodeExpression[] args)
 		{
-			return Variable.GetExpression ().CreateCodeExpression (args);
+			return Variable.GetExpression ().CreateExpression (args);
 		}
 
 		/// <summary>

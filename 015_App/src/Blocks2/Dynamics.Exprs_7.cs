@@ -30,7 +30,7 @@ namespace Blocks2
 		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
 		{
 			// Units are compared by reference: both must belong to the same system of equations.
-			if ((object)unit.s () != (object)cjm.s ()) {
+			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
 				throw
 					new global::System.ArgumentException (
 						"The system of equations must be the same");
@@ -38,7 +38,7 @@ namespace Blocks2
 
 			// When cjm has instance index information, the unit's index must be accepted by it;
 			// without it, any unit passes.
-			if (cjm.T ().i () != null && !cjm.T ().i ().A (unit.T ().i ())) {
+			if (cjm.GetSpace ().GetIndex () != null && !cjm.GetSpace ().GetIndex ().IsCompatibleWith (unit.GetSpace ().GetIndex ())) {
 				throw new global::System.ArgumentException ("The instance index is invalid");
 			}
 
@@ -47,10 +47,10 @@ namespace Blocks2
 				// cjm.
 				return this.cjn.GenerateChained (unit);
 			} else {
-				global::a.EvalContext x = cjm.aD ();
+				global::a.EvalContext x = cjm.Resolve ();
 				// The unit records the unit from cjm.aD() before deciding which expression to
 				// return.
-				unit.v ().F (x);
+				unit.GetChildren ().Add (x);
 				// A new expression is built only when aD() gave a different unit; otherwise this
 				// one is reused.
 				if ((object)x != (object)cjm) {
@@ -68,18 +68,18 @@ namespace Blocks2
 		/// </summary>
 		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
 		{
-			if ((object)unit.s () != (object)cjm.s ()) {
+			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
 				throw
 					new global::System.ArgumentException (
 						"The system of equations must be the same");
 			}
 
-			if (cjm.T ().i () != null && !cjm.T ().i ().A (unit.T ().i ())) {
+			if (cjm.GetSpace ().GetIndex () != null && !cjm.GetSpace ().GetIndex ().IsCompatibleWith (unit.GetSpace ().GetIndex ())) {
 				throw new global::System.ArgumentException ("The instance index is invalid");
 			}
 
 			// Unlike Resolve, duplicating records cjm itself and ignores the replacement unit.
-			unit.v ().F (cjm);
+			unit.GetChildren ().Add (cjm);
 
 			return this;
 		}
@@ -89,12 +89,12 @@ namespace Blocks2
 		/// </summary>
 		public override global::a.TypeRef ResolveTargetEntity ()
 		{
-			return cjm.u ();
+			return cjm.GetTypeRef ();
 		}
 
 		public override global::a.TypeRef ResolveSourceEntity()
 		{
-			return cjm.u ();
+			return cjm.GetTypeRef ();
 		}
 
 		public override string BuildBindScript (string arg)
@@ -102,22 +102,22 @@ namespace Blocks2
 			// Example: arg "m" and cjm.R() rendering as 4 give m.get_Map().eval().get_Item(4).
 			return string.Format (
 				"{0}.get_Map().eval().get_Item({1})",
-				arg, this.cjm.R ());
+				arg, this.cjm.GetKey ());
 		}
 
 		/// <summary>
 		/// Get the approximate value.
 		/// </summary>
-		public override global::System.Nullable<double> t ()
+		public override global::System.Nullable<double> GetDoubleValue ()
 		{
 			// Approximate values and bindings come from cjm.Z(); this expression adds nothing of
 			// its own.
-			return cjm.Z().t ();
+			return cjm.GetExpression ().GetDoubleValue ();
 		}
 
-		public override global::System.Nullable<int> U ()
+		public override global::System.Nullable<int> GetIntValue ()
 		{
-			return cjm.Z ().U ();
+			return cjm.GetExpression ().GetIntValue ();
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace Blocks2
 		/// </summary>
 		public override global::A.ValueExpression CreateExpression ()
 		{
-			return cjm.Z ().CreateBinding ();
+			return cjm.GetExpression ().CreateExpression ();
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace Blocks2
 		public override global::A.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
-			return cjm.Z ().CreateBinding (index);
+			return cjm.GetExpression ().CreateExpression (index);
 		}
 
 		/// <summary>
@@ -183,9 +183,9 @@ namespace Blocks2
 		public override string ToString ()
 		{
 			if (cjn == null) {
-				return "instance (" + cjm.S () + ")";
+				return "instance (" + cjm.GetDisplayName () + ")";
 			} else {
-				return "instance (" + cjm.S () + ", " + cjn + ")";
+				return "instance (" + cjm.GetDisplayName () + ", " + cjn + ")";
 			}
 		}
 

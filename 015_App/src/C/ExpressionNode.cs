@@ -30,6 +30,24 @@ namespace C
 		public abstract ExpressionInfo DescribeExpression ();
 
 		/// <summary>
+		/// The constant value of the node as a real number, or null.
+		/// </summary>
+		public virtual double? GetDoubleValue ()
+		{
+			ExpressionInfo info = DescribeExpression ();
+			return info != null ? info.GetDouble () : (double?) null;
+		}
+
+		/// <summary>
+		/// The constant value of the node as an integer, or null.
+		/// </summary>
+		public virtual int? GetIntValue ()
+		{
+			ExpressionInfo info = DescribeExpression ();
+			return info != null && info.IsInteger () ? info.GetInteger () : (int?) null;
+		}
+
+		/// <summary>
 		/// The type of the node, or an undefined type.
 		/// </summary>
 		public abstract TypeRef ResolveTargetEntity ();

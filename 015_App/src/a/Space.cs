@@ -15,5 +15,10 @@ namespace a
 		/// Whether this space is nested within a block computation of a transact space.
 		/// </summary>
 		public abstract bool IsNestedTransactSubSpace ();
+
+		/// <summary>
+		/// The instance index of the space, or null when its units are not indexed.
+		/// </summary>
+		public abstract SpaceIndex GetIndex ();
 	}
 }
