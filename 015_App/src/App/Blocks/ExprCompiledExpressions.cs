@@ -441,7 +441,7 @@ namespace App.Blocks
 
             public virtual CodeExpression Render(Core2.SimulationCodeTypes types)
             {
-                return CacheHoldingMetrics.ReturnBlockCode.Create(types, operand);
+                return CacheHoldingMetrics.ReturnResourceGenerator.GenerateReturn(types, operand);
             }
         }
     }
@@ -773,7 +773,7 @@ namespace App.Blocks
 
             public virtual CodeExpression Render(Core2.SimulationCodeTypes types)
             {
-                return CacheHoldingMetrics.RunBlockCode.Create(types, generatorOperand, blockOperand);
+                return CacheHoldingMetrics.RunInStartTimeGenerator.GenerateRunInStart(types, generatorOperand, blockOperand);
             }
         }
     }
@@ -884,17 +884,17 @@ namespace App.Blocks
 
             public virtual CodeExpression Render5(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountCode.Create(unit));
+                return Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
 
             public virtual CodeExpression RenderNegated(Core2.SimulationCodeTypes types)
             {
-                return CacheHoldingMetrics.RunCountCode.Create(unit);
+                return CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit);
             }
 
             public virtual CodeExpression RenderAlt(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountCode.Create(unit));
+                return Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
         }
     }

@@ -114,7 +114,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityInterruptedCodeBuilder.AddMember (source, types, options, _unit, _arg);
+			InterruptedHelper.AddInterruptedMembers (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityInterruptedCodeBuilder.AddStatement (source, types, options, _unit, _arg);
+			InterruptedHelper.AddInterruptedStatements (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			FacilityInterruptedCodeBuilder.AddStatementAt (source, types, options, level, _unit, _arg);
+			InterruptedHelper.AddInterruptedStatementsAt (source, types, options, level, _unit, _arg);
 		}
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityInterruptedCodeBuilder.AddStatementPlain (source, types, options, _unit, _arg);
+			InterruptedHelper.AddInterruptedStatementsRef (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -146,7 +146,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityInterruptedCodeBuilder.AddStatementAlt (source, types, options, _unit, _arg);
+			InterruptedHelper.AddInterruptedStatementsDirect (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -194,17 +194,17 @@ namespace App.Blocks {
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				return FacilityInterruptedCodeBuilder.CreateExpression (types, _unit);
+				return InterruptedHelper.GenerateDelayValue (types, _unit);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return FacilityInterruptedCodeBuilder.CreateValueExpression (types, _unit);
+				return InterruptedHelper.BuildInterruptedValue (types, _unit);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return FacilityInterruptedCodeBuilder.CreateSeedExpression (types, _unit);
+				return InterruptedHelper.BuildInterruptedBase (types, _unit);
 			}
 		}
 	}

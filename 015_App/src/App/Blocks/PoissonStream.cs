@@ -199,7 +199,7 @@ namespace App.Blocks
 		}
 
 		protected class PoissonStreamCodeGen
-			: IStreamOperator, ICodeGenerator
+			: App.Expressions.CodeStreamBase, ICodeGenerator
 		{
 			private IRoundOperator mu;
 
@@ -220,11 +220,11 @@ namespace App.Blocks
 				this.mu = (IRoundOperator)expr.mu.CreateIndexedExpression(context, args);
 			}
 
-			public virtual System.CodeDom.CodeExpression RenderStream(SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression Render(SimulationCodeTypes context)
 			{
 				// The argument is rendered inside the template, not through any member of this
 				// term.
-				return PoissonStreamTemplate.Create(context, this.mu);
+				return CacheHoldingMetrics.PoissonMapBuilder.CreateRandomPoissonMapExpression(context, this.mu);
 			}
 		}
 	}

@@ -216,7 +216,7 @@ namespace App.Blocks
 			{
 				// This term emits no members or statements; all of its code comes from this
 				// template call.
-				return PriorityBlockTemplate.Create(context, this.priority);
+				return CacheHoldingMetrics.PriorityMapBuilder.CreatePriorityMapExpression(context, this.priority);
 			}
 		}
 	}

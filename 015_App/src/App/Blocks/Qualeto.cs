@@ -83,23 +83,23 @@ namespace App.Blocks {
 		/// the index overload also passes the insertion position.
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection ctms, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthGenerator.AddMembers (ctms, context, h, scope, fac);
+			QueueCountHelper2.AddQueueCountMembers (ctms, context, h, scope, fac);
 		}
 
 		public override void EmitStatements (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthGenerator.AddStatements (css, context, h, scope, fac);
+			QueueCountHelper2.AddQueueCountStatements (css, context, h, scope, fac);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h, int index) {
-			QueueLengthGenerator.AddStatementsAtIndex (css, context, h, index, scope, fac);
+			QueueCountHelper2.AddQueueCountStatementsAt (css, context, h, index, scope, fac);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthGenerator.AddStatementsBase (css, context, h, scope, fac);
+			QueueCountHelper2.AddQueueCountStatementsRef (css, context, h, scope, fac);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthGenerator.AddStatementsWrapped (css, context, h, scope, fac);
+			QueueCountHelper2.AddQueueCountStatementsDirect (css, context, h, scope, fac);
 		}
 
 		/// <summary>
@@ -133,15 +133,15 @@ namespace App.Blocks {
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes context) {
-				return QueueLengthGenerator.GenerateDelayValue (context, Scope);
+				return QueueCountHelper2.GenerateDelayValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes context) {
-				return QueueLengthGenerator.CreateBaseExpression (context, Scope);
+				return QueueCountHelper2.BuildQueueCountValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes context) {
-				return QueueLengthGenerator.CreateWrappedExpression (context, Scope);
+				return QueueCountHelper2.BuildQueueCountBase (context, Scope);
 			}
 
 		}
@@ -206,23 +206,23 @@ namespace App.Blocks {
 		}
 
 		public override void EmitMember (CodeTypeMemberCollection ctms, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthStatsGenerator.AddMembers (ctms, context, h, scope, fac);
+			QueueCountStatsHelper2.AddQueueCountStatsMembers (ctms, context, h, scope, fac);
 		}
 
 		public override void EmitStatements (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthStatsGenerator.AddStatements (css, context, h, scope, fac);
+			QueueCountStatsHelper2.AddQueueCountStatsStatements (css, context, h, scope, fac);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h, int index) {
-			QueueLengthStatsGenerator.AddStatementsAtIndex (css, context, h, index, scope, fac);
+			QueueCountStatsHelper2.AddQueueCountStatsStatementsAt (css, context, h, index, scope, fac);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthStatsGenerator.AddStatementsBase (css, context, h, scope, fac);
+			QueueCountStatsHelper2.AddQueueCountStatsStatementsRef (css, context, h, scope, fac);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			QueueLengthStatsGenerator.AddStatementsWrapped (css, context, h, scope, fac);
+			QueueCountStatsHelper2.AddQueueCountStatsStatementsDirect (css, context, h, scope, fac);
 		}
 
 		public override Expression GetStatements () {
@@ -244,7 +244,7 @@ namespace App.Blocks {
 			}
 
 			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes context) {
-				return QueueLengthStatsGenerator.GenerateDelayValue (context, Scope);
+				return QueueCountStatsHelper2.GenerateDelayValue (context, Scope);
 			}
 
 		}
@@ -309,23 +309,23 @@ namespace App.Blocks {
 		}
 
 		public override void EmitMember (CodeTypeMemberCollection ctms, SimulationCodeTypes context, CodeGenOptions h) {
-			HoldingTimeGenerator.AddMembers (ctms, context, h, scope, fac);
+			HoldingTimeHelper.AddHoldingTimeMembers (ctms, context, h, scope, fac);
 		}
 
 		public override void EmitStatements (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			HoldingTimeGenerator.AddStatements (css, context, h, scope, fac);
+			HoldingTimeHelper.AddHoldingTimeStatements (css, context, h, scope, fac);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h, int index) {
-			HoldingTimeGenerator.AddStatementsAtIndex (css, context, h, index, scope, fac);
+			HoldingTimeHelper.AddHoldingTimeStatementsAt (css, context, h, index, scope, fac);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			HoldingTimeGenerator.AddStatementsBase (css, context, h, scope, fac);
+			HoldingTimeHelper.AddHoldingTimeStatementsRef (css, context, h, scope, fac);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			HoldingTimeGenerator.AddStatementsWrapped (css, context, h, scope, fac);
+			HoldingTimeHelper.AddHoldingTimeStatementsDirect (css, context, h, scope, fac);
 		}
 
 		public override Expression GetStatements () {
@@ -347,15 +347,15 @@ namespace App.Blocks {
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes context) {
-				return HoldingTimeGenerator.GenerateDelayValue (context, Scope);
+				return HoldingTimeHelper.GenerateDelayValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes context) {
-				return HoldingTimeGenerator.CreateBaseExpression (context, Scope);
+				return HoldingTimeHelper.BuildHoldingTimeValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes context) {
-				return HoldingTimeGenerator.CreateWrappedExpression (context, Scope);
+				return HoldingTimeHelper.BuildHoldingTimeBase (context, Scope);
 			}
 
 		}
@@ -415,23 +415,23 @@ namespace App.Blocks {
 		}
 
 		public override void EmitMember (CodeTypeMemberCollection ctms, SimulationCodeTypes context, CodeGenOptions h) {
-			WaitTimeGenerator.AddMembers (ctms, context, h, scope, fac);
+			WaitTimeHelper.AddWaitTimeMembers (ctms, context, h, scope, fac);
 		}
 
 		public override void EmitStatements (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			WaitTimeGenerator.AddStatements (css, context, h, scope, fac);
+			WaitTimeHelper.AddWaitTimeStatements (css, context, h, scope, fac);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h, int index) {
-			WaitTimeGenerator.AddStatementsAtIndex (css, context, h, index, scope, fac);
+			WaitTimeHelper.AddWaitTimeStatementsAt (css, context, h, index, scope, fac);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			WaitTimeGenerator.AddStatementsBase (css, context, h, scope, fac);
+			WaitTimeHelper.AddWaitTimeStatementsRef (css, context, h, scope, fac);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection css, SimulationCodeTypes context, CodeGenOptions h) {
-			WaitTimeGenerator.AddStatementsWrapped (css, context, h, scope, fac);
+			WaitTimeHelper.AddWaitTimeStatementsDirect (css, context, h, scope, fac);
 		}
 
 		public override Expression GetStatements () {
@@ -453,15 +453,15 @@ namespace App.Blocks {
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes context) {
-				return WaitTimeGenerator.GenerateDelayValue (context, Scope);
+				return WaitTimeHelper.GenerateDelayValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes context) {
-				return WaitTimeGenerator.CreateBaseExpression (context, Scope);
+				return WaitTimeHelper.BuildWaitTimeValue (context, Scope);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes context) {
-				return WaitTimeGenerator.CreateWrappedExpression (context, Scope);
+				return WaitTimeHelper.BuildWaitTimeBase (context, Scope);
 			}
 
 		}

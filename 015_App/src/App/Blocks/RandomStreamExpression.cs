@@ -171,7 +171,7 @@ namespace App.Blocks
 			// A null unit counts as not being an init unit; only a bound init unit gets the empty
 			// stream expression.
 			if (unit == null || !unit.IsInitUnit ()) {
-				return new RandomStreamSampler (ycomputation, ocomputation);
+				return new global::Expressions.RandomStream (ycomputation, ocomputation);
 			} else {
 				return new EmptyStreamExpression ();
 			}
@@ -188,7 +188,7 @@ namespace App.Blocks
 		/// <summary>
 		/// A code builder for the stream.
 		/// </summary>
-		protected class RandomStreamCodeBuilder : StreamBindingBase, ICodeGenerator
+		protected class RandomStreamCodeBuilder : App.Expressions.CodeStreamBase, ICodeGenerator
 		{
 			private global::CacheMetricExpressions.IRoundOperator SecondOperator;
 			private global::CacheMetricExpressions.IRoundOperator FirstOperator;
@@ -216,9 +216,9 @@ namespace App.Blocks
 			/// <summary>
 			/// Represent the stream as a code expression.
 			/// </summary>
-			public virtual CodeExpression CreateStreamExpression (SimulationCodeTypes pr)
+			public virtual CodeExpression Render (SimulationCodeTypes pr)
 			{
-				return RandomStreamCodeGen.CreateExpression (pr, this.FirstOperator, this.SecondOperator);
+				return CacheHoldingMetrics.RandomUniformMapCode.BuildUniformMapExpression (pr, this.FirstOperator, this.SecondOperator);
 			}
 		}
 

@@ -230,7 +230,7 @@ namespace App.Blocks
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new App.Streams.TotalWaitTimeWrapper (this.operand);
+			return new global::ModelExpressions.TotalWaitTimeComputation (this.operand);
 		}
 
 		/// <summary>

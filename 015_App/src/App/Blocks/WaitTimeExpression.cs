@@ -212,7 +212,7 @@ namespace App.Blocks
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new App.Streams.WaitTimeWrapper (this.operand);
+			return new global::ModelExpressions.WaitTimeComputation (this.operand);
 		}
 
 		/// <summary>

@@ -1,0 +1,101 @@
+using System;
+using System.CodeDom;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CacheMetricExpressions;
+using Core2;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Simulation.Qualeto;
+using Simulation.Qualeto.Blocks;
+using Xunit;
+using MapTransact = Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>;
+
+namespace RenreNex.Tests
+{
+	/// <summary>
+	/// 015's discrete-event constructs: the code they generate compiles against the simulation
+	/// library and does in a short run what the construct says.
+	/// </summary>
+	public class TranslatorBlocksTests
+	{
+		private sealed class Named : ICeilOperator, IRoundOperator
+		{
+			private readonly string name;
+
+			public Named (string name)
+			{
+				this.name = name;
+			}
+
+			public CodeExpression Render (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
+			public CodeExpression Render5 (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
+			public CodeExpression RenderNegated (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
+			public CodeExpression RenderAlt (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
+		}
+
+		/// <summary>
+		/// Compiles a static Make(parameters) returning the generated expression, and gives the method.
+		/// </summary>
+		private static MethodInfo Compile (string parameters, CodeExpression body)
+		{
+			string source =
+				"public static class Generated {\n" +
+				"  public static object Make(" + parameters + ") {\n" +
+				"    return " + Core.CodeGenerator.GenerateExpression (body) + ";\n" +
+				"  }\n" +
+				"}\n";
+			var references = AppDomain.CurrentDomain.GetAssemblies ()
+				.Where (a => !a.IsDynamic && a.Location != "")
+				.Select (a => MetadataReference.CreateFromFile (a.Location))
+				.Concat (new[] {
+					MetadataReference.CreateFromFile (typeof (Queue).Assembly.Location),
+					MetadataReference.CreateFromFile (typeof (Unit).Assembly.Location)
+				});
+			var compilation = CSharpCompilation.Create ("Generated" + Guid.NewGuid ().ToString ("N"),
+				new[] { CSharpSyntaxTree.ParseText (source) }, references,
+				new CSharpCompilationOptions (OutputKind.DynamicallyLinkedLibrary));
+			using (var stream = new MemoryStream ()) {
+				var result = compilation.Emit (stream);
+				Assert.True (result.Success, string.Join ("\n", result.Diagnostics.Where (d => d.Severity == DiagnosticSeverity.Error)));
+				return Assembly.Load (stream.ToArray ()).GetType ("Generated").GetMethod ("Make");
+			}
+		}
+
+		/// <summary>
+		/// Block.queue(q, n): three transacts arrive at times 1, 2 and 3 and go through the block;
+		/// each is enqueued with the increment and passes on at its own time, so the queue's content
+		/// and enqueue count grow by the increment with every transact.
+		/// </summary>
+		[Fact]
+		public void QueueBlockEnqueuesEachTransactAndPassesItOn ()
+		{
+			var types = new SimulationCodeTypes ();
+			MethodInfo make = Compile ("System.Lazy<Simulation.Qualeto.Blocks.Queue> queue, int increment",
+				global::App.Blocks.QueueBlockTemplate.Create (types, new Named ("queue"), new Named ("increment")));
+
+			var seen = new List<Tuple<double, int, int>> ();
+			SimulationModule.Run (new Specs (0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator), new Simulation<Unit> (FuncConvert.FromFunc<Run, Unit> (run => {
+				Queue queue = EventiveModule.RunInStartTime (QueueModule.Create ()).Invoke.Invoke (run);
+				var block = (Block<MapTransact, MapTransact>) make.Invoke (null, new object[] { new Lazy<Queue> (() => queue), 2 });
+				var sink = new Block<MapTransact, Unit> (FuncConvert.FromFunc<Tuple<MapTransact, ProcId, ContParams<Unit>, Point>, Unit> (args => {
+					seen.Add (Tuple.Create (args.Item4.Time,
+						QueueModule.Content (queue).Invoke.Invoke (args.Item4),
+						QueueModule.EnqueueCount (queue).Invoke.Invoke (args.Item4)));
+					return FSharpFunc<Unit, Point>.InvokeFast (args.Item3.Cont, null, args.Item4);
+				}));
+				GeneratorBlock<MapTransact> generator = GeneratorBlockModule.ByStream0 (StreamModule.Take (3, StreamExtraModule.RandomUniformMap (1.0, 1.0)));
+				EventiveModule.RunInStartTime (ProcModule.Run (GeneratorBlockModule.Run (BlockModule.Compose (block, sink), generator))).Invoke.Invoke (run);
+				return null;
+			})));
+
+			Assert.Equal (new[] { 1.0, 2.0, 3.0 }, seen.Select (s => s.Item1));
+			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item2));
+			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item3));
+		}
+	}
+}
