@@ -47,7 +47,7 @@ namespace App.Blocks
 		{
 			// Appending discards this node and delegates to an empty term, so nothing from the
 			// link survives into the appended scope.
-			return new EmptyTerm ().Append (scope);
+			return new ExpressionBuilder ().Append (scope);
 		}
 
 		public override CodeGenerator Prepend (DataUnit scope)
@@ -189,7 +189,7 @@ namespace App.Blocks
 
 			public virtual CodeExpression Render (SimulationCodeTypes scope)
 			{
-				return CacheHoldingMetrics.ExpressionBuilder.LinkBlockByPriority (scope, this.firstBinding, this.secondBinding);
+				return CacheHoldingMetrics.ExpressionBuilder.BuildLinkByPriorityDelegate (scope, this.firstBinding, this.secondBinding);
 			}
 		}
 	}

@@ -123,7 +123,7 @@ namespace App.Blocks
         /// </summary>
         public override void EmitMember(CodeTypeMemberCollection classBody, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PipeEmitter.EmitMember(classBody, types, options, descr);
+            PipeEmitter.AddVariableMembers(classBody, types, options, descr);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace App.Blocks
         /// </summary>
         public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PipeEmitter.EmitStatements(statements, types, options, descr);
+            PipeEmitter.AddVariableStatements(statements, types, options, descr);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace App.Blocks
         /// </summary>
         public override void EmitStatementsAt(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int index)
         {
-            PipeEmitter.EmitStatementsAt(statements, types, options, index, descr);
+            PipeEmitter.AddIndexedVariableStatements(statements, types, options, index, descr);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace App.Blocks
         /// </summary>
         public override void EmitInitialization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PipeEmitter.EmitInitialization(statements, types, options, descr);
+            PipeEmitter.AddVariableInitStatements(statements, types, options, descr);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace App.Blocks
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PipeEmitter.EmitFinalization(statements, types, options, descr);
+            PipeEmitter.AddVariableUpdateStatements(statements, types, options, descr);
         }
 
         /// <summary>
@@ -203,45 +203,45 @@ namespace App.Blocks
             {
                 if (! HasArgs)
                 {
-                    return PipeEmitter.CreateValue(types, owner.descr);
+                    return PipeEmitter.CreateVariableExpression(types, owner.descr);
                 }
-                return PipeEmitter.CreateValue(types, args, owner.descr);
+                return PipeEmitter.CreateIndexedVariableExpression(types, args, owner.descr);
             }
 
             public virtual CodeExpression RenderNegated(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
-                    return PipeEmitter.CreateNegated(types, owner.descr);
+                    return PipeEmitter.CreateWrappedVariableExpression(types, owner.descr);
                 }
-                return PipeEmitter.CreateNegated(types, args, owner.descr);
+                return PipeEmitter.CreateWrappedIndexedVariableExpression(types, args, owner.descr);
             }
 
             public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
-                    return PipeEmitter.CreateAlternative(types, owner.descr);
+                    return PipeEmitter.CreateSecondaryVariableExpression(types, owner.descr);
                 }
-                return PipeEmitter.CreateAlternative(types, args, owner.descr);
+                return PipeEmitter.CreateSecondaryIndexedVariableExpression(types, args, owner.descr);
             }
 
             public virtual CodeExpression GetCountExpression(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
-                    return PipeEmitter.CreateMixed(types, owner.descr);
+                    return PipeEmitter.CreateRawVariableExpression(types, owner.descr);
                 }
-                return PipeEmitter.CreateMixed(types, args, owner.descr);
+                return PipeEmitter.CreateRawIndexedVariableExpression(types, args, owner.descr);
             }
 
             public virtual CodeExpression GetOptionalExpression(SimulationCodeTypes types, bool flag)
             {
                 if (! HasArgs)
                 {
-                    return PipeEmitter.CreateCondition(types, owner.descr, flag);
+                    return PipeEmitter.CreateVariableExpressionOfKind(types, owner.descr, flag);
                 }
-                return PipeEmitter.CreateCondition(types, args, owner.descr, flag);
+                return PipeEmitter.CreateIndexedVariableExpressionOfKind(types, args, owner.descr, flag);
             }
         }
 
@@ -338,27 +338,27 @@ namespace App.Blocks
 
             public override void EmitMember(CodeTypeMemberCollection classBody, SimulationCodeTypes types, CodeGenOptions options)
             {
-                PipeEmitter.PipeItemEmitter.EmitMember(classBody, types, options, descr, index);
+                PipeEmitter.PipeItemEmitter.AddArrayMembers(classBody, types, options, descr, index);
             }
 
             public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
             {
-                PipeEmitter.PipeItemEmitter.EmitStatements(statements, types, options, descr, index, item);
+                PipeEmitter.PipeItemEmitter.AddArrayStatements(statements, types, options, descr, index, item);
             }
 
             public override void EmitStatementsAt(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int position)
             {
-                PipeEmitter.PipeItemEmitter.EmitStatementsAt(statements, types, options, position, descr, index, item);
+                PipeEmitter.PipeItemEmitter.AddIndexedArrayStatements(statements, types, options, position, descr, index, item);
             }
 
             public override void EmitInitialization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
             {
-                PipeEmitter.PipeItemEmitter.EmitInitialization(statements, types, options, descr, index, item);
+                PipeEmitter.PipeItemEmitter.AddArrayInitStatements(statements, types, options, descr, index, item);
             }
 
             public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
             {
-                PipeEmitter.PipeItemEmitter.EmitFinalization(statements, types, options, descr, index, item);
+                PipeEmitter.PipeItemEmitter.AddArrayUpdateStatements(statements, types, options, descr, index, item);
             }
 
             public override Expression GetStatements()
@@ -400,27 +400,27 @@ namespace App.Blocks
                 {
                     if (! HasArgs)
                     {
-                        return PipeEmitter.PipeItemEmitter.CreateValue(types, owner.descr, owner.index);
+                        return PipeEmitter.PipeItemEmitter.CreateArrayElementExpression(types, owner.descr, owner.index);
                     }
-                    return PipeEmitter.PipeItemEmitter.CreateValue(types, args, owner.descr, owner.index);
+                    return PipeEmitter.PipeItemEmitter.CreateIndexedArrayElementExpression(types, args, owner.descr, owner.index);
                 }
 
                 public virtual CodeExpression RenderNegated(SimulationCodeTypes types)
                 {
                     if (! HasArgs)
                     {
-                        return PipeEmitter.PipeItemEmitter.CreateNegated(types, owner.descr, owner.index);
+                        return PipeEmitter.PipeItemEmitter.CreateWrappedArrayElementExpression(types, owner.descr, owner.index);
                     }
-                    return PipeEmitter.PipeItemEmitter.CreateNegated(types, args, owner.descr, owner.index);
+                    return PipeEmitter.PipeItemEmitter.CreateWrappedIndexedArrayElementExpression(types, args, owner.descr, owner.index);
                 }
 
                 public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
                 {
                     if (! HasArgs)
                     {
-                        return PipeEmitter.PipeItemEmitter.CreateAlternative(types, owner.descr, owner.index);
+                        return PipeEmitter.PipeItemEmitter.CreateSecondaryArrayElementExpression(types, owner.descr, owner.index);
                     }
-                    return PipeEmitter.PipeItemEmitter.CreateAlternative(types, args, owner.descr, owner.index);
+                    return PipeEmitter.PipeItemEmitter.CreateSecondaryIndexedArrayElementExpression(types, args, owner.descr, owner.index);
                 }
             }
         }
