@@ -23,7 +23,7 @@ namespace RenreNex.Tests
 	/// </summary>
 	public class TranslatorBlocksTests
 	{
-		private sealed class Named : ICeilOperator, IRoundOperator
+		private sealed class Named : ICeilOperator, IRoundOperator, IDivideOperator
 		{
 			private readonly string name;
 
@@ -36,6 +36,28 @@ namespace RenreNex.Tests
 			public CodeExpression Render5 (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
 			public CodeExpression RenderNegated (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
 			public CodeExpression RenderAlt (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
+		}
+
+		private static readonly Specs Specs = new Specs (0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator);
+
+		/// <summary>
+		/// Runs three transacts, made at times 1, 2 and 3, through the block and gives what the
+		/// probe read at each time one came out.
+		/// </summary>
+		private static List<Tuple<double, T>> RunThree<T> (Func<Run, Block<MapTransact, MapTransact>> block, Func<Point, T> probe)
+		{
+			var seen = new List<Tuple<double, T>> ();
+			SimulationModule.Run (Specs, new Simulation<Unit> (FuncConvert.FromFunc<Run, Unit> (run => {
+				Block<MapTransact, MapTransact> tested = block (run);
+				var sink = new Block<MapTransact, Unit> (FuncConvert.FromFunc<Tuple<MapTransact, ProcId, ContParams<Unit>, Point>, Unit> (args => {
+					seen.Add (Tuple.Create (args.Item4.Time, probe (args.Item4)));
+					return FSharpFunc<Unit, Point>.InvokeFast (args.Item3.Cont, null, args.Item4);
+				}));
+				GeneratorBlock<MapTransact> generator = GeneratorBlockModule.ByStream0 (StreamModule.Take (3, StreamExtraModule.RandomUniformMap (1.0, 1.0)));
+				EventiveModule.RunInStartTime (ProcModule.Run (GeneratorBlockModule.Run (BlockModule.Compose (tested, sink), generator))).Invoke.Invoke (run);
+				return null;
+			})));
+			return seen;
 		}
 
 		/// <summary>
@@ -78,24 +100,43 @@ namespace RenreNex.Tests
 			MethodInfo make = Compile ("System.Lazy<Simulation.Qualeto.Blocks.Queue> queue, int increment",
 				global::App.Blocks.QueueBlockTemplate.Create (types, new Named ("queue"), new Named ("increment")));
 
-			var seen = new List<Tuple<double, int, int>> ();
-			SimulationModule.Run (new Specs (0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator), new Simulation<Unit> (FuncConvert.FromFunc<Run, Unit> (run => {
-				Queue queue = EventiveModule.RunInStartTime (QueueModule.Create ()).Invoke.Invoke (run);
-				var block = (Block<MapTransact, MapTransact>) make.Invoke (null, new object[] { new Lazy<Queue> (() => queue), 2 });
-				var sink = new Block<MapTransact, Unit> (FuncConvert.FromFunc<Tuple<MapTransact, ProcId, ContParams<Unit>, Point>, Unit> (args => {
-					seen.Add (Tuple.Create (args.Item4.Time,
-						QueueModule.Content (queue).Invoke.Invoke (args.Item4),
-						QueueModule.EnqueueCount (queue).Invoke.Invoke (args.Item4)));
-					return FSharpFunc<Unit, Point>.InvokeFast (args.Item3.Cont, null, args.Item4);
-				}));
-				GeneratorBlock<MapTransact> generator = GeneratorBlockModule.ByStream0 (StreamModule.Take (3, StreamExtraModule.RandomUniformMap (1.0, 1.0)));
-				EventiveModule.RunInStartTime (ProcModule.Run (GeneratorBlockModule.Run (BlockModule.Compose (block, sink), generator))).Invoke.Invoke (run);
-				return null;
-			})));
+			Queue queue = null;
+			var seen = RunThree (run => {
+				queue = EventiveModule.RunInStartTime (QueueModule.Create ()).Invoke.Invoke (run);
+				return (Block<MapTransact, MapTransact>) make.Invoke (null, new object[] { new Lazy<Queue> (() => queue), 2 });
+			}, point => Tuple.Create (QueueModule.Content (queue).Invoke.Invoke (point), QueueModule.EnqueueCount (queue).Invoke.Invoke (point)));
 
 			Assert.Equal (new[] { 1.0, 2.0, 3.0 }, seen.Select (s => s.Item1));
-			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item2));
-			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item3));
+			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item2.Item1));
+			Assert.Equal (new[] { 2, 4, 6 }, seen.Select (s => s.Item2.Item2));
+		}
+
+		/// <summary>
+		/// Block.seize(f), a hold of 2.5 and Block.release(f): three transacts come at 1, 2 and 3;
+		/// each waits until the one before has released the facility, so they leave at 3.5, 6 and
+		/// 8.5, and the facility has been captured once by each.
+		/// </summary>
+		[Fact]
+		public void SeizeAndReleaseLetOneTransactAtATimeHoldTheFacility ()
+		{
+			var types = new SimulationCodeTypes ();
+			var facility = new Named ("facility");
+			MethodInfo make = Compile ("System.Lazy<Simulation.Qualeto.Blocks.Facility<Microsoft.FSharp.Collections.FSharpMap<string, object>>> facility",
+				new CodeArrayCreateExpression (typeof (object),
+					CacheHoldingMetrics.SeizeResourceGenerator.GenerateSeize (types, facility),
+					CacheHoldingMetrics.ReleaseResourceGenerator.GenerateRelease (types, facility)));
+
+			Facility<FSharpMap<string, object>> created = null;
+			var seen = RunThree (run => {
+				created = EventiveModule.RunInStartTime (FacilityModule.Create<FSharpMap<string, object>> ()).Invoke.Invoke (run);
+				var blocks = (object[]) make.Invoke (null, new object[] { new Lazy<Facility<FSharpMap<string, object>>> (() => created) });
+				var hold = BlockModule.ArrCDelegateTimePoint<MapTransact, MapTransact> ((transact, time, point) =>
+					ProcWorkflow.proc.Combine (ProcModule.Hold (2.5), ProcWorkflow.proc.Return (transact)));
+				return BlockModule.Compose (BlockModule.Compose ((Block<MapTransact, MapTransact>) blocks[0], hold), (Block<MapTransact, MapTransact>) blocks[1]);
+			}, point => FacilityModule.CaptureCount (created).Invoke.Invoke (point));
+
+			Assert.Equal (new[] { 3.5, 6.0, 8.5 }, seen.Select (s => s.Item1));
+			Assert.Equal (3, seen.Last ().Item2);
 		}
 	}
 }
