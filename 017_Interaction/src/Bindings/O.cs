@@ -1,0 +1,14 @@
+using System;
+
+namespace Bindings
+{
+	/// <summary>
+	/// A source of a status: its text and the changes of it.
+	/// </summary>
+	public interface O
+	{
+		string A();
+
+		IObservable<EventArgs> a();
+	}
+}

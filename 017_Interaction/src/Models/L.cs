@@ -1,0 +1,10 @@
+namespace Models
+{
+	/// <summary>
+	/// An item shown as a tab: it gives the content of its tab.
+	/// </summary>
+	public interface L
+	{
+		object A();
+	}
+}
