@@ -6,6 +6,7 @@ namespace Models
     using Bindings;
     using Microsoft.FSharp.Control;
     using Microsoft.FSharp.Core;
+    using StateSource = Interaction.ParentDescriptor;
 
     [Serializable]
     [AbstractClass]
