@@ -13,7 +13,6 @@ using System.Diagnostics;
 using Microsoft.Win32;
 
 using RenreNex.UI.Utils;
-using RenreNex.UI.Handlers;
 using RenreNex.UI.Licensing;
 
 namespace RenreNex.UI.Projects
