@@ -81,6 +81,37 @@ namespace RenreNex.Tests
         }
 
         [Fact]
+        public void GraphElementIsWrittenAndReadIntoANewGraph()
+        {
+            DocumentNode saved = new DocumentNode("saved");
+            Node graph = GraphIn(saved, "g2");
+            graph.Apply("Plant");
+            graph.SetTitle("Two tanks");
+            SubgraphElement a = new SubgraphElement("a");
+            SubgraphElement b = new SubgraphElement("b");
+            graph.Network().AddRange(new GraphNode[] { a, b });
+            a.MoveBefore(RelationFunctor.NewByKey(RelationType.Aggregation, "holds"), b);
+
+            StringBuilder text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                GraphXml.Write(writer, graph);
+            }
+            Node copy;
+            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                reader.MoveToContent();
+                copy = GraphXml.Read(reader);
+            }
+
+            Assert.Equal("g2", copy.GetLabel());
+            Assert.Equal("Plant", copy.GetName());
+            Assert.Equal("Two tanks", copy.GetTitle());
+            Assert.Equal(new[] { "a", "b" }, copy.Network().Select(n => n.GetName()).OrderBy(n => n).ToArray());
+            Assert.Equal(Relations(graph), Relations(copy));
+        }
+
+        [Fact]
         public void MalformedRelationGivesItsError()
         {
             DocumentNode saved = new DocumentNode("saved");

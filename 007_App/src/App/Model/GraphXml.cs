@@ -1,15 +1,25 @@
 using System.Xml;
+using App.Contracts;
 using App.Bases;
 using App.Events;
 
 namespace App.Model
 {
     /// <summary>
-    /// Writes a graph as a "graph" element: its guid, name, visibility and description as
-    /// attributes, then its nodes and its relations.
+    /// A graph as a "graph" element: its guid, name, visibility and description as attributes,
+    /// then its nodes and its relations.
     /// </summary>
     public static class GraphXml
     {
+        /// <summary>
+        /// A new graph from the "graph" element the reader is on, with the nodes and relations
+        /// written in it. A malformed element throws its error.
+        /// </summary>
+        public static Node Read(XmlReader reader)
+        {
+            return global::XmlParsing.XmlParser.Run(reader, GraphReaders.Graph);
+        }
+
         public static void Write(XmlWriter writer, Node graph)
         {
             writer.WriteStartElement("graph");
