@@ -202,7 +202,7 @@ namespace App.Blocks
         /// <summary>
         /// Generates the code of the normal stream.
         /// </summary>
-        protected class NormalStreamBinding : ArgumentBindingBase, ICodeGenerator
+        protected class NormalStreamBinding : App.Expressions.CodeStreamBase, ICodeGenerator
         {
             private global::CacheMetricExpressions.IRoundOperator Second;
             private global::CacheMetricExpressions.IRoundOperator First;
@@ -229,9 +229,9 @@ namespace App.Blocks
             /// Returns a value of the stream.
             /// </summary>
             /// <param name="types">the simulation code types.</param>
-            public virtual CodeExpression GenerateStreamValue(SimulationCodeTypes types)
+            public virtual CodeExpression Render(SimulationCodeTypes types)
             {
-                return NormalStreamEmitter.CreateValue(types, this.First, this.Second);
+                return NormalStreamEmitter.CreateRandomNormalMap(types, this.First, this.Second);
             }
         }
     }

@@ -328,11 +328,11 @@ namespace App.Blocks
             }
 
             /// Convert the expression to a code expression.
-            public virtual CodeExpression GenerateExpression (SimulationCodeTypes runt)
+            public virtual CodeExpression Render (SimulationCodeTypes runt)
             {
                 // The left expression is always passed before the right, keeping the order used by
                 // the script translation.
-                return ExpressionFactory.A(runt, leftExpr, rightExpr);
+                return ExpressionFactory.BuildMerge(runt, leftExpr, rightExpr);
             }
         }
 
