@@ -1,5 +1,6 @@
 namespace XmlParsing;
 
+using App.Bases;
 using App.Abstractions;
 using App.Model;
 using Microsoft.FSharp.Collections;
@@ -29,7 +30,7 @@ internal static class ArraySearch
         }
 
         // When nothing matches, this throws rather than returning null.
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -46,7 +47,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     /// <summary>
@@ -64,7 +65,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -81,7 +82,7 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 
     internal static GraphNode FindFromConnector(
@@ -98,6 +99,6 @@ internal static class ArraySearch
             index = index + 1;
         }
 
-        return ArrayModule.indexNotFound<GraphNode>();
+        throw new System.Collections.Generic.KeyNotFoundException("An index satisfying the predicate was not found in the collection.");
     }
 }

@@ -5,6 +5,8 @@ namespace App.Controls;
 /// <summary>Represents an abstract parent node that keeps its children.</summary>
 public abstract partial class Contexts2 : Events2
 {
+    private Contexts2.ChildCollection children;
+
     protected Contexts2(App.Core2.TreeNode node) : base(node)
     {
         children = new Contexts2.ChildCollection(this);
@@ -45,38 +47,38 @@ public abstract partial class Contexts2 : Events2
         throw new System.InvalidOperationException();
     }
     /// <summary>Called before a child is added to this node.</summary>
-    protected virtual void OnChildAdded(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildAdded(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.AddEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been added to this node.</summary>
-    protected virtual void OnChildRemoved(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildRemoved(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.ReplaceEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called before a child is removed from this node.</summary>
-    protected virtual void OnChildAttached(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildAttached(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.UpdateEntry(key, (App.Core2.TreeItem)child);
     }
     /// <summary>Called after a child has been removed from this node.</summary>
-    protected virtual void OnChildDetached(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    protected virtual void OnChildDetached(App.Core2.CacheBase key, ElementNodeBase child)
     {
         children.RemoveEntry(key, (App.Core2.TreeItem)child);
     }
-    internal void AddChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void AddChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAdded(key, child);
     }
-    internal void RemoveChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void RemoveChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildRemoved(key, child);
     }
-    internal void AttachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void AttachChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAttached(key, child);
     }
-    internal void DetachChild(global::App.Contexts.StorageItem key, ElementNodeBase child)
+    internal void DetachChild(App.Core2.CacheBase key, ElementNodeBase child)
     {
         this.OnChildDetached(key, child);
     }
@@ -84,6 +86,11 @@ public abstract partial class Contexts2 : Events2
     [DefaultMember("Item")]
     protected partial class ChildCollection : global::Nodes.IItemCollection, App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
     {
+        private static System.Collections.IList emptyList;
+        private Contexts2 owner;
+        private System.Collections.IDictionary entries;
+        private System.Collections.IDictionary handlers;
+
         static ChildCollection()
         {
             emptyList = new System.Collections.ArrayList(1);
@@ -157,7 +164,7 @@ public abstract partial class Contexts2 : Events2
         }
         /// <summary>Returns true if contains a child with the specified key.</summary>
         /// <param name="key">The specified key.</param>
-        public bool ContainsKey(global::App.Contexts.StorageItem key)
+        public bool ContainsKey(App.Core2.CacheBase key)
         {
             return (entries != null && entries.Contains(key));
         }
@@ -165,7 +172,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="item">The specified child.</param>
         public bool Matches(App.Core2.TreeItem item)
         {
-            return (entries != null && (object)item == entries[item.GetNode().GetSource().GetKey()]);
+            return (entries != null && (object)item == entries[((ViewLink)item.GetOwner()).GetViewDataItem()]);
         }
         /// <summary>Gets a child for the specified key.</summary>
         /// <param name="key">The specified key.</param>
@@ -215,70 +222,70 @@ public abstract partial class Contexts2 : Events2
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnOpen(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddingKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnOpen(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddingKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnClose(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.AddedKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnClose(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.AddedKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnSave(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovingKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnSave(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovingKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void AttachOnLoad(App.Core2.ItemAddedHandler handler)
         {
-            handlers = App.Core2.EventTable.Add(handlers, App.Core2.EventTable.RemovedKey, handler);
+            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void DetachOnLoad(App.Core2.ItemAddedHandler handler)
         {
-            App.Core2.EventTable.Remove(handlers, App.Core2.EventTable.RemovedKey, handler);
+            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
         }
 
         /// <summary>Notifies the listeners before the specified child is added.</summary>
         protected virtual void RaiseItemAdded(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddingKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ActivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been added.</summary>
         protected virtual void RaiseItemRemoved(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.AddedKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.DeactivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners before the specified child is removed.</summary>
         protected virtual void RaiseItemChanged(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovingKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.UnloadedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been removed.</summary>
         protected virtual void RaiseCountChanged(App.Core2.TreeItem item)
         {
-            App.Core2.EventTable.Raise(handlers, App.Core2.EventTable.RemovedKey, this, item);
+            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ChangedKey, this, item);
         }
 
         /// <summary>Adds the specified child.</summary>
-        internal void AddEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void AddEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemAdded(item);
             if (entries == null)
@@ -287,26 +294,26 @@ public abstract partial class Contexts2 : Events2
             }
             if (owner.IsAttached())
             {
-                item.Attach();
+                item.SetAttached(true);
             }
             entries.Add(key, item);
         }
-        internal void ReplaceEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void ReplaceEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemRemoved(item);
         }
-        internal void UpdateEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void UpdateEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             this.RaiseItemChanged(item);
         }
         /// <summary>Removes the specified child.</summary>
-        internal void RemoveEntry(global::App.Contexts.StorageItem key, App.Core2.TreeItem item)
+        internal void RemoveEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
         {
             if (entries != null)
             {
                 if (owner.IsAttached())
                 {
-                    item.Detach();
+                    item.SetAttached(false);
                 }
                 entries.Remove(key);
             }
@@ -321,7 +328,7 @@ public abstract partial class Contexts2 : Events2
             {
                 foreach (App.Core2.TreeItem item in entries.Values)
                 {
-                    item.Attach();
+                    item.SetAttached(true);
                 }
             }
         }
@@ -334,7 +341,7 @@ public abstract partial class Contexts2 : Events2
             {
                 foreach (App.Core2.TreeItem item in entries.Values)
                 {
-                    item.Detach();
+                    item.SetAttached(false);
                 }
             }
         }

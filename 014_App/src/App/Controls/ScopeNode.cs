@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Text;
+using System.Xml;
 using App.Contexts;
 using App.Controls.Base;
 using App.Events;
@@ -19,8 +21,69 @@ namespace App.Controls
 		{
 		}
 
+		/// <summary>
+		/// Writes the points of a graph as "(x, y), (x, y)" in invariant form.
+		/// </summary>
+		public static string FormatPoints(double[] xs, double[] ys)
+		{
+			return FormatPoints(xs, ys, int.MaxValue);
+		}
+
+		/// <summary>
+		/// A point that would run a line past lineWidth characters starts a new line.
+		/// </summary>
+		public static string FormatPoints(double[] xs, double[] ys, int lineWidth)
+		{
+			StringBuilder text = new StringBuilder();
+			int lineStart = 0;
+			for (int i = 0; i < xs.Length; i++)
+			{
+				string point = "(" + XmlConvert.ToString(xs[i]) + ", " + XmlConvert.ToString(ys[i]) + ")";
+				if (i > 0)
+				{
+					text.Append(',');
+					if (text.Length - lineStart + 1 + point.Length > lineWidth)
+					{
+						text.Append(Environment.NewLine);
+						lineStart = text.Length;
+					}
+					else
+					{
+						text.Append(' ');
+					}
+				}
+				text.Append(point);
+			}
+			return text.ToString();
+		}
+
 		protected partial class ItemMap : CounterBase.CounterState
 		{
+			// Entries grouped by key: key -> (entry -> entry); count is the number of entries over
+			// all groups.
+			private readonly Hashtable entries = new Hashtable();
+
+			private int count;
+
+			// The root the entries' key paths are resolved against.
+			private readonly IStorageProvider provider;
+
+			protected ItemMap(IStorageProvider provider)
+			{
+				this.provider = provider;
+			}
+
+			/// <summary>The number of entries over all keys.</summary>
+			public int EntryCount()
+			{
+				return count;
+			}
+
+			public IEnumerator GetEntries()
+			{
+				return new ItemMapEnumerator(this);
+			}
+
 			/// <summary>
 			/// Returns the first entry stored under the key; with onlyDone set, only a done entry,
 			/// or null if none.
@@ -127,7 +190,7 @@ namespace App.Controls
 					base.OnDeselected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).AddEntry(this.GetKey(), this);
 					handler.SetTracking(true);
-					handler.Items = this.GetKey();
+					handler.Items = NamePath.Create(null, this.GetKey());
 				}
 
 				/// <summary>
@@ -139,7 +202,7 @@ namespace App.Controls
 					base.OnSelected();
 					((ScopeNode.ItemMap)(object)base.GetOwnerState()).RemoveEntry(this.GetKey(), this);
 					handler.SetTracking(false);
-					handler.Items = (VersionedName)null;
+					handler.Items = null;
 				}
 
 				protected internal class ItemEntryHandler : PropertyChain
@@ -174,7 +237,8 @@ namespace App.Controls
 						base.OnResultChanged(e);
 						if (tracking)
 						{
-							entry.SetSourceKind(this.Items);
+							// The key now names another node: look it up again.
+							entry.ResolveTarget();
 						}
 					}
 
