@@ -18,7 +18,7 @@ namespace ComputeNodes
 {
 	public partial class IExpressionEmitter: ComputeNodeBase
 	{
-		private global::CodeDomAdapters.Expression expression;
+		protected global::CodeDomAdapters.Expression expression;
 		private global::Core2.DataUnit dataUnit;
 		public IExpressionEmitter (DataUnit unit, Expression entry) : base()
 		{

@@ -141,9 +141,9 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitMember(CodeTypeMemberCollection declarationCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			// Each emit step passes identical options and entity to TotalWaitTimeCodeGen, so the
+			// Each emit step passes identical options and entity to TotalWaitTimeGenerator, so the
 			// generated pieces match.
-			TotalWaitTimeCodeGen.AddMembers(declarationCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.TotalWaitTimeGenerator.AddCounterMember(declarationCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitStatements(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			TotalWaitTimeCodeGen.AddStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.TotalWaitTimeGenerator.AddCounterStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -166,7 +166,7 @@ namespace ComputeNodes
 		/// <param name="level">The level of simulation entity.</param>
 		public override void EmitStatementsAt(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options, int level)
 		{
-			TotalWaitTimeCodeGen.AddIndexedStatements(statementCollection, codeTypes, options, level, this.parentOptions, this.entity);
+			App.CodeGeneration.TotalWaitTimeGenerator.AddIndexedCounterStatement(statementCollection, codeTypes, options, level, this.parentOptions, this.entity);
 		}
 			
 		/// <summary>
@@ -177,7 +177,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitInitialization(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			TotalWaitTimeCodeGen.AddGuardedStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.TotalWaitTimeGenerator.AddCounterReferenceStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -188,7 +188,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitFinalization(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			TotalWaitTimeCodeGen.AddTrackedStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.TotalWaitTimeGenerator.AddCounterDirectStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -247,7 +247,7 @@ namespace ComputeNodes
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
 			public virtual CodeExpression Render5(SimulationCodeTypes codeTypes)
 			{
-				return TotalWaitTimeCodeGen.GenerateDelayValue (codeTypes, this.parentOptions);
+				return App.CodeGeneration.TotalWaitTimeGenerator.GenerateDelayValue (codeTypes, this.parentOptions);
 			}
 
 			/// <summary>
@@ -257,7 +257,7 @@ namespace ComputeNodes
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
 			public virtual CodeExpression RenderNegated(SimulationCodeTypes codeTypes)
 			{
-				return TotalWaitTimeCodeGen.CreateReference (codeTypes, this.parentOptions);
+				return App.CodeGeneration.TotalWaitTimeGenerator.GetCounterValueExpression (codeTypes, this.parentOptions);
 			}
 
 			/// <summary>
@@ -267,7 +267,7 @@ namespace ComputeNodes
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
 			public virtual CodeExpression RenderAlt(SimulationCodeTypes codeTypes)
 			{
-				return TotalWaitTimeCodeGen.CreateTracked (codeTypes, this.parentOptions);
+				return App.CodeGeneration.TotalWaitTimeGenerator.GetCounterTypeExpression (codeTypes, this.parentOptions);
 			}
 		}
 	}

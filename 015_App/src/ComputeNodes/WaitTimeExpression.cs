@@ -18,7 +18,7 @@ namespace ComputeNodes
 	public class WaitTimeExpression: ComputeNodeBase
 	{
 		/// <summary>
-		/// Null until Prepend; WaitTimeCodeGen gets the value as is.
+		/// Null until Prepend; WaitTimeGenerator gets the value as is.
 		/// </summary>
 		private readonly DataUnit parentOptions;
 		private readonly Expression entity;
@@ -140,8 +140,8 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitMember(CodeTypeMemberCollection declarationCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			// All stages pass the same options and entity to WaitTimeCodeGen.
-			WaitTimeCodeGen.AddMembers(declarationCollection, codeTypes, options, this.parentOptions, this.entity);
+			// All stages pass the same options and entity to WaitTimeGenerator.
+			App.CodeGeneration.WaitTimeGenerator.AddCounterMember(declarationCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -152,7 +152,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitStatements(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			WaitTimeCodeGen.AddStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.WaitTimeGenerator.AddCounterStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace ComputeNodes
 		/// <param name="level">The level of simulation entity.</param>
 		public override void EmitStatementsAt(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options, int level)
 		{
-			WaitTimeCodeGen.AddIndexedStatements(statementCollection, codeTypes, options, level, this.parentOptions, this.entity);
+			App.CodeGeneration.WaitTimeGenerator.AddIndexedCounterStatement(statementCollection, codeTypes, options, level, this.parentOptions, this.entity);
 		}
 			
 		/// <summary>
@@ -175,7 +175,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitInitialization(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			WaitTimeCodeGen.AddGuardedStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.WaitTimeGenerator.AddCounterReferenceStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace ComputeNodes
 		/// <param name="options">The code generation options.</param>
 		public override void EmitFinalization(CodeStatementCollection statementCollection, SimulationCodeTypes codeTypes, CodeGenOptions options)
 		{
-			WaitTimeCodeGen.AddTrackedStatements(statementCollection, codeTypes, options, this.parentOptions, this.entity);
+			App.CodeGeneration.WaitTimeGenerator.AddCounterDirectStatement(statementCollection, codeTypes, options, this.parentOptions, this.entity);
 		}
 
 		/// <summary>
@@ -244,7 +244,7 @@ namespace ComputeNodes
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
 			public virtual CodeExpression Render4(SimulationCodeTypes codeTypes)
 			{
-				return WaitTimeCodeGen.GenerateDelayValue (codeTypes, this.parentOptions);
+				return App.CodeGeneration.WaitTimeGenerator.GenerateDelayValue (codeTypes, this.parentOptions);
 			}
 		}
 	}

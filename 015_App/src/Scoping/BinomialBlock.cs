@@ -97,23 +97,23 @@ namespace Scoping
 		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes space, CodeGenOptions context) {
 			// Each emit hook forwards to the matching BinomialDispatch step with this.expression
 			// and both arguments.
-			BinomialDispatch.TranslateCodeDeclaration (decls, space, context, this.expression, this.pBox, this.nBox);
+			BinomialDispatch.AddGeneratedField (decls, space, context, this.expression, this.pBox, this.nBox);
 		}
 
 		public override void EmitStatements (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			BinomialDispatch.TranslateCodePre (output, space, context, this.expression, this.pBox, this.nBox);
+			BinomialDispatch.AddFieldAssignment (output, space, context, this.expression, this.pBox, this.nBox);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context, int outputIndex) {
-			BinomialDispatch.TranslateCodePost (output, space, context, outputIndex, this.expression, this.pBox, this.nBox);
+			BinomialDispatch.AddFieldAssignmentAtZero (output, space, context, outputIndex, this.expression, this.pBox, this.nBox);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			BinomialDispatch.TranslateCodePostWithInput (output, space, context, this.expression, this.pBox, this.nBox);
+			BinomialDispatch.AddUnsupportedStatement (output, space, context, this.expression, this.pBox, this.nBox);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			BinomialDispatch.TranslateCodeGetOutput (output, space, context, this.expression, this.pBox, this.nBox);
+			BinomialDispatch.AddFieldUpdate (output, space, context, this.expression, this.pBox, this.nBox);
 		}
 
 		/// <summary>
@@ -158,22 +158,22 @@ namespace Scoping
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes space) {
-				return BinomialDispatch.FloatDirectCode (space, this.box.expression, this.pBox, this.nBox);
+				return BinomialDispatch.GetPrimaryValueExpression (space, this.box.expression, this.pBox, this.nBox);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes space) {
-				return BinomialDispatch.IntDirectCode (space, this.box.expression, this.pBox, this.nBox);
+				return BinomialDispatch.GetSecondaryValueExpression (space, this.box.expression, this.pBox, this.nBox);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes space) {
-				return BinomialDispatch.BoolDirectCode (space, this.box.expression, this.pBox, this.nBox);
+				return BinomialDispatch.GetTertiaryValueExpression (space, this.box.expression, this.pBox, this.nBox);
 			}
 
-			public virtual CodeExpression EmitInvocationExpression (SimulationCodeTypes space) {
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return BinomialDispatch.EventDirectCode (space, this.box.expression);
+					return BinomialDispatch.GetIndexlessFieldReference (space, this.box.expression);
 				}
-				return BinomialDispatch.EventDirectCode (space, this.output, this.box.expression);
+				return BinomialDispatch.GetIndexedFieldReference (space, this.output, this.box.expression);
 			}
 		}
 	}

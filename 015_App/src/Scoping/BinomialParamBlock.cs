@@ -16,6 +16,7 @@ namespace Scoping
 	public partial class BinomialParamBlock : RandomBaseExpression {
 		private global::CodeDomAdapters.Expression nBox;
 		private global::CodeDomAdapters.Expression pBox;
+		private global::CodeDomAdapters.Expression argumentBox;
 
 		/// <summary>
 		/// argumentBox is always null, but it is still passed to each StatementBinomialDispatch
@@ -100,11 +101,11 @@ namespace Scoping
 		}
 
 		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodeDeclaration (decls, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
+			StatementBinomialDispatch.AddVarAndGenFields (decls, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
 		}
 
 		public override void EmitStatements (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodePre (output, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
+			StatementBinomialDispatch.AddVarAndGenAssignments (output, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
 		}
 
 		/// <summary>
@@ -118,7 +119,7 @@ namespace Scoping
 		}
 
 		public override void EmitFinalization (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodeGetOutput (output, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
+			StatementBinomialDispatch.AddVarUpdate (output, space, context, this.source, this.pBox, this.nBox, this.argumentBox);
 		}
 
 		/// <summary>
@@ -156,30 +157,30 @@ namespace Scoping
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.FloatDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.FloatDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetIndexedVarReference (space, this.output, this.box.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.IntDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetWrappedVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.IntDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetWrappedIndexedVarReference (space, this.output, this.box.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.BoolDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetScaledVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.BoolDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetScaledIndexedVarReference (space, this.output, this.box.source);
 			}
 
-			public virtual CodeExpression EmitParamInvocationExpression (SimulationCodeTypes space) {
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.EventDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetGenReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.EventDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetIndexedGenReference (space, this.output, this.box.source);
 			}
 		}
 	}

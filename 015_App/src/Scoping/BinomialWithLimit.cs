@@ -108,23 +108,23 @@ namespace Scoping
 
 		public override void EmitMember (CodeTypeMemberCollection decls, SimulationCodeTypes space, CodeGenOptions context) {
 			// The argument may be null here. Every dispatch step receives it unchanged.
-			StatementBinomialDispatch.TranslateCodeDeclaration (decls, space, context, this.source, this.pBox, this.nBox, this.argument);
+			StatementBinomialDispatch.AddVarAndGenFields (decls, space, context, this.source, this.pBox, this.nBox, this.argument);
 		}
 
 		public override void EmitStatements (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodePre (output, space, context, this.source, this.pBox, this.nBox, this.argument);
+			StatementBinomialDispatch.AddVarAndGenAssignments (output, space, context, this.source, this.pBox, this.nBox, this.argument);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context, int outputIndex) {
-			StatementBinomialDispatch.TranslateCodePost (output, space, context, outputIndex, this.source, this.pBox, this.nBox, this.argument);
+			StatementBinomialDispatch.AddVarAndGenAssignmentsAtZero (output, space, context, outputIndex, this.source, this.pBox, this.nBox, this.argument);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodePostWithInput (output, space, context, this.source, this.pBox, this.nBox, this.argument);
+			StatementBinomialDispatch.AddUnsupportedVarStatement (output, space, context, this.source, this.pBox, this.nBox, this.argument);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection output, SimulationCodeTypes space, CodeGenOptions context) {
-			StatementBinomialDispatch.TranslateCodeGetOutput (output, space, context, this.source, this.pBox, this.nBox, this.argument);
+			StatementBinomialDispatch.AddVarUpdate (output, space, context, this.source, this.pBox, this.nBox, this.argument);
 		}
 
 		/// <summary>
@@ -183,30 +183,30 @@ namespace Scoping
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.FloatDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.FloatDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetIndexedVarReference (space, this.output, this.box.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.IntDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetWrappedVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.IntDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetWrappedIndexedVarReference (space, this.output, this.box.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.BoolDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetScaledVarReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.BoolDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetScaledIndexedVarReference (space, this.output, this.box.source);
 			}
 
 			public virtual CodeExpression EmitLimitInvocationExpression (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
-					return StatementBinomialDispatch.EventDirectCode (space, this.box.source);
+					return StatementBinomialDispatch.GetGenReference (space, this.box.source);
 				}
-				return StatementBinomialDispatch.EventDirectCode (space, this.output, this.box.source);
+				return StatementBinomialDispatch.GetIndexedGenReference (space, this.output, this.box.source);
 			}
 		}
 	}

@@ -3,6 +3,7 @@ using Core2;
 using Model;
 using App.Expressions;
 using App.Generators;
+using CacheMetricExpressions;
 using CodeDomAdapters;
 
 namespace App.CodeGeneration

@@ -195,9 +195,9 @@ public class IfThenElse : ActionBase
 			var expr1Code = expr1.Render5(context);
 			var expr2 = ((IRoundOperator)FalseFunction(context));
 			var expr2Code = expr2.Render5(context);
-			var predicateValueCode = TranslationModule.AsValueExpression(predicateCode);
-			var expr1ValueCode = TranslationModule.AsValueExpression(expr1Code);
-			var expr2ValueCode = TranslationModule.AsValueExpression(expr2Code);
+			var predicateValueCode = global::Core.CodeGenerator.GenerateExpression(predicateCode);
+			var expr1ValueCode = global::Core.CodeGenerator.GenerateExpression(expr1Code);
+			var expr2ValueCode = global::Core.CodeGenerator.GenerateExpression(expr2Code);
 			// Every operand is parenthesised, so operator precedence inside the parts cannot
 			// change how the ternary groups.
 			return new CodeSnippetExpression($"(({predicateValueCode}) ? ({expr1ValueCode}) : ({expr2ValueCode}))");
@@ -211,9 +211,9 @@ public class IfThenElse : ActionBase
 			var expr1Code = expr1.RenderNegated(context);
 			var expr2 = ((IRoundOperator)FalseFunction(context));
 			var expr2Code = expr2.RenderNegated(context);
-			var predicateValueCode = TranslationModule.AsValueExpression(predicateCode);
-			var expr1ValueCode = TranslationModule.AsValueExpression(expr1Code);
-			var expr2ValueCode = TranslationModule.AsValueExpression(expr2Code);
+			var predicateValueCode = global::Core.CodeGenerator.GenerateExpression(predicateCode);
+			var expr1ValueCode = global::Core.CodeGenerator.GenerateExpression(expr1Code);
+			var expr2ValueCode = global::Core.CodeGenerator.GenerateExpression(expr2Code);
 			return new CodeSnippetExpression($"(({predicateValueCode}) ? ({expr1ValueCode}) : ({expr2ValueCode}))");
 		}
 
@@ -225,9 +225,9 @@ public class IfThenElse : ActionBase
 			var expr1Code = expr1.RenderAlt(context);
 			var expr2 = ((IRoundOperator)FalseFunction(context));
 			var expr2Code = expr2.RenderAlt(context);
-			var predicateValueCode = TranslationModule.AsValueExpression(predicateCode);
-			var expr1ValueCode = TranslationModule.AsValueExpression(expr1Code);
-			var expr2ValueCode = TranslationModule.AsValueExpression(expr2Code);
+			var predicateValueCode = global::Core.CodeGenerator.GenerateExpression(predicateCode);
+			var expr1ValueCode = global::Core.CodeGenerator.GenerateExpression(expr1Code);
+			var expr2ValueCode = global::Core.CodeGenerator.GenerateExpression(expr2Code);
 			return new CodeSnippetExpression($"(({predicateValueCode}) ? ({expr1ValueCode}) : ({expr2ValueCode}))");
 		}
 	}

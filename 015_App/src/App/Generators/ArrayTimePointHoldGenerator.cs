@@ -37,7 +37,7 @@ namespace App.Generators
 		        primitivesProc, "Combine",
 		        holdMethod, returnStatement);
 		
-		    string typeParam = global::Core.CodeRenderer.ToCode (expr2);
+		    string typeParam = global::Core.CodeGenerator.GenerateExpression (expr2);
 		
 		    // Input and output types are the same transact type, because the transact is returned
 		    // as it came in.
@@ -46,7 +46,7 @@ namespace App.Generators
 		    // The lambda parameter names must match the "transact" argument reference used inside
 		    // the rendered body.
 		    CodeExpression primitivesExpr = new CodeSnippetExpression (
-		        "(transact, time, point) => " + global::Core.CodeRenderer.ToCode (combinedExpr));
+		        "(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression (combinedExpr));
 		
 		    return new CodeMethodInvokeExpression (
 		        expr1, primitivesType, primitivesExpr);

@@ -40,14 +40,14 @@ namespace App.Generators
 		    CodeExpression combinedExpr = new CodeMethodInvokeExpression (
 		        primitivesProc, "Combine", getParameterExpr, returnStatement);
 		
-		    string typeParam = global::Core.CodeRenderer.ToCode (expr2);
+		    string typeParam = global::Core.CodeGenerator.GenerateExpression (expr2);
 		
 		    string primitivesType = "ArrCDelegateTimePoint<" + typeParam + ", " + typeParam + ">";
 		
 		    // The lambda names its parameter "transact", which the argument reference above relies
 		    // on.
 		    CodeExpression primitivesExpr = new CodeSnippetExpression (
-		        "(transact, time, point) => " + global::Core.CodeRenderer.ToCode (combinedExpr));
+		        "(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression (combinedExpr));
 		
 		    return new CodeMethodInvokeExpression (
 		        expr1, primitivesType, primitivesExpr);

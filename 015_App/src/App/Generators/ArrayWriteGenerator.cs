@@ -49,12 +49,12 @@ namespace App.Generators
 		    CodeExpression combinedExpr = new CodeMethodInvokeExpression (
 		        primitivesProc, "Combine", methodExpr, returnStatement);
 		
-		    string typeParam = global::Core.CodeRenderer.ToCode (expr3);
+		    string typeParam = global::Core.CodeGenerator.GenerateExpression (expr3);
 		
 		    string primitivesType = "ArrCDelegateTimePoint<" + typeParam + ", " + typeParam + ">";
 		
 		    CodeExpression primitivesExpr = new CodeSnippetExpression (
-		        "(transact, time, point) => " + global::Core.CodeRenderer.ToCode (combinedExpr));
+		        "(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression (combinedExpr));
 		
 		    return new CodeMethodInvokeExpression (
 		        expr1, primitivesType, primitivesExpr);

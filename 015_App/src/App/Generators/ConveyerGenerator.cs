@@ -93,7 +93,7 @@ namespace App.Generators
                 // body, and only the finished block result is added.
                 StatementBlock block = index.DeclareArgs(types, fields, fieldTypes);
                 AddInitialStatements(block.StatementCollection(), types, options, builder);
-                statements.AddRange(block.Result());
+                statements.AddRange(block.Statements());
             }
             else
             {
@@ -116,7 +116,7 @@ namespace App.Generators
                     // fields, because the fields already exist from the start-up code.
                     StatementBlock block = index.DeclareAll(types);
                     AddSumStepStatements(block.StatementCollection(), types, options, step, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -712,7 +712,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.DeclareAll(types);
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -733,7 +733,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -784,7 +784,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.DeclareAll(types);
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -804,7 +804,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -852,7 +852,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.DeclareAll(types);
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -872,7 +872,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -986,7 +986,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetMaxInflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.MaxInflowTypeReference()));
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -1007,7 +1007,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -1137,7 +1137,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOutflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OutflowTypeReference()));
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -1157,7 +1157,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -1282,7 +1282,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetOverflowFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.OverflowTypeReference()));
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -1302,7 +1302,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {
@@ -1427,7 +1427,7 @@ namespace App.Generators
                 {
                     StatementBlock block = index.Declare(types, ConveyerGenerator.GetLeakageFieldExpression(builder), types.MapTypeArgument(ConveyerGenerator.LeakageTypeReference()));
                     AddInitialStatements(block.StatementCollection(), types, options, builder);
-                    statements.AddRange(block.Result());
+                    statements.AddRange(block.Statements());
                 }
                 else
                 {
@@ -1447,7 +1447,7 @@ namespace App.Generators
                     {
                         StatementBlock block = index.DeclareAll(types);
                         AddIterationStatements(block.StatementCollection(), types, options, step, builder);
-                        statements.AddRange(block.Result());
+                        statements.AddRange(block.Statements());
                     }
                     else
                     {

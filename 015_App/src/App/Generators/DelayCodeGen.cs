@@ -20,7 +20,7 @@ namespace App.Generators
         {
             // The generated expression is field * index / scale; for example, a field value of 6
             // with index 2 and scale 4 gives 6 * 2 / 4 = 3.
-            var prefixExpr = DelayFieldCodeGen.FieldReference(cgenv, shape);
+            var prefixExpr = RungeKuttaCodeBuilder.ToExpression(cgenv, shape);
             var indexExpr = new CodePrimitiveExpression(index);
             // The scale is rendered through IRoundOperator.Render5, so the value must create an
             // expression that implements IRoundOperator, or the cast throws InvalidCastException.
@@ -39,7 +39,7 @@ namespace App.Generators
         {
             // This is the indexed form of DelayEqualityExpression, and both must build the same
             // field * index / scale shape so that scalar and array models agree.
-            var prefixExpr = DelayFieldCodeGen.FieldReference(cgenv, arguments, shape);
+            var prefixExpr = RungeKuttaCodeBuilder.ToExpressionWithArgs(cgenv, arguments, shape);
             var indexExpr = new CodePrimitiveExpression(index);
             // The scale is built with the same arguments as the field, so every element is divided
             // by the scale of its own index.
@@ -96,7 +96,7 @@ namespace App.Generators
         public static void AddDelayMembers(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info,
                                DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddFields(members, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddStagedFieldDeclarations(members, cgenv, info, expr, index);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace App.Generators
         {
             // The initial value comes from DifferenceCheckRule, which renders init * delay /
             // index. Here index acts as the chain order, so it must not be zero.
-            DelayFieldCodeGen.AddAssignment(statements, cgenv, info, expr, index, new DifferenceCheckRule(expr.GetInitUnit(), delay, index));
+            RungeKuttaCodeBuilder.AddStagedUpdateStatementsWithRate(statements, cgenv, info, expr, index, new DifferenceCheckRule(expr.GetInitUnit(), delay, index));
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace App.Generators
         public static void AddDelayStatementsAt(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             int stage, DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddAssignmentAt(statements, cgenv, info, stage, expr, index);
+            RungeKuttaCodeBuilder.AddStepUpdateStatements(statements, cgenv, info, stage, expr, index);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace App.Generators
         public static void AddDelayUpdate(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddUpdate(statements, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddInitStatementsUnsupported(statements, cgenv, info, expr, index);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace App.Generators
         public static void AddDelayAssignment(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddCopy(statements, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddFinalStagedStatements(statements, cgenv, info, expr, index);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace App.Generators
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
-			    generateDeclarationStatements(arr.GetValue(), generator, model, entity, parent);
+			    generateDeclarationStatements(arr.StatementCollection(), generator, model, entity, parent);
 			    statements.AddRange(arr.Statements());
 
 		    }
@@ -132,7 +132,7 @@ namespace App.Generators
             // The initial value is always rendered through the negated round form, whatever the
             // parent's mask; with an index it receives the index parameters.
             var localCodeExpr1 = localIndexWithBrackets != null ?
-                ((IRoundOperator)parent.GetValue().CreateExpression(generator, localCodeArgs)).RenderNegated(generator) :
+                ((IRoundOperator)parent.GetValue().CreateIndexedExpression(generator, localCodeArgs)).RenderNegated(generator) :
                 ((IRoundOperator)parent.GetValue().CreateExpression(generator)).RenderNegated(generator);
             var localCodeExpr2 = new CodeMethodInvokeExpression(localCodeType2, "Create", new CodeExpression[] { localCodeExpr1 });
             // Creation is wrapped to run at start time, so the storage exists only once the
@@ -140,7 +140,7 @@ namespace App.Generators
             var localCodeExpr3 = new CodeMethodInvokeExpression(localCodeVarRef3, "RunInStartTime", new CodeExpression[] { localCodeExpr2 });
             var localCodeExpr5 = new CodeArgumentReferenceExpression("entity");
             var localCodeExpr6 = new CodePropertyReferenceExpression(new CodeArgumentReferenceExpression("entityRef" + entity.GetId().ToString()), "Value");
-            var localCode1 = CodeWriter.Render(localCodeExpr6);
+            var localCode1 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr6);
             // The lazy wrapper reads the holder when invoked, after the run action has replaced
             // its initial null.
             var localCode2 = "() => " + localCode1;
@@ -149,16 +149,16 @@ namespace App.Generators
             var localCodeV1 = new CodePrimitiveExpression(null);
             var localCodeStatemnt1 = new CodeAssignStatement(localCodeExpr6, localCodeExpr5);
             var localCodeStatemnt2 = new CodeMethodReturnStatement(localCodeV1);
-            var localCode3 = CodeWriter.Render(localCodeStatemnt1);
-            var localCode4 = CodeWriter.Render(localCodeStatemnt2);
+            var localCode3 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt1);
+            var localCode4 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt2);
             // The callback stores the created storage in the holder and returns null as the unit
             // result.
             var localCodeExpr8 = new CodeSnippetExpression(
                 "entity => {\n" + localCode3 + localCode4 + " }");
             var localCodeExpr9 = generator.StorageTypeExpression();
             var localCodeType4 = new CodeTypeReferenceExpression(typeof(Microsoft.FSharp.Core.Unit));
-            var localCode5 = CodeWriter.Render(localCodeExpr9);
-            var localCode6 = CodeWriter.Render(localCodeType4);
+            var localCode5 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr9);
+            var localCode6 = global::Core.CodeGenerator.GenerateExpression(localCodeType4);
             // Type arguments are spliced into the method name as rendered text.
             var localCode7 = "MapDelegate<" + localCode5 + ", " + localCode6 + ">";
             var localCodeExpr10 = new CodeMethodInvokeExpression(

@@ -67,10 +67,10 @@ public class EntityCodeBuilder : CodeGenBase {
         // each element gets its own reference variable and creation action.
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddCreation(b.Statements(), ctx, ha, m);
+            AddCreation(b.StatementCollection(), ctx, ha, m);
             // Only the block's outer expressions are appended; the creation statements already
             // live inside it.
-            statements.AddRange(b.Expressions());
+            statements.AddRange(b.Statements());
         } else {
             AddCreation(statements, ctx, ha, m);
         }
@@ -146,8 +146,8 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr13x =
             new CodeMethodReturnStatement(expr11x);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr3x = global::Core.CodeGenerator.GenerateExpression(expr12x);
-        string expr4x = global::Core.CodeGenerator.GenerateExpression(expr13x);
+        string expr3x = global::Core.CodeGenerator.GenerateStatement(expr12x);
+        string expr4x = global::Core.CodeGenerator.GenerateStatement(expr13x);
         // The printed statements supply their own terminators, so they are concatenated without
         // separators.
         CodeExpression expr2x =

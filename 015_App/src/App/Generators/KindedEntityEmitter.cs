@@ -72,9 +72,9 @@ namespace App.Generators
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, parent));
-			    generateDeclarationStatements(arr.GetValue(), generator, model, entity, parent);
+			    generateDeclarationStatements(arr.StatementCollection(), generator, model, entity, parent);
 			    // Only the index's outer statements are appended here; the per-element statements
-			    // were already written into arr.GetValue() above.
+			    // were already written into arr.StatementCollection() above.
 			    statements.AddRange(arr.Statements());
 
 		    }
@@ -152,7 +152,7 @@ namespace App.Generators
             var localCodeExpr1 = localIndexWithBrackets != null ? ConvertValueExpression(
                 generator,
                 parent,
-                parent.GetValue().CreateExpression(generator, localCodeArgs)) : ConvertValueExpression(
+                parent.GetValue().CreateIndexedExpression(generator, localCodeArgs)) : ConvertValueExpression(
                 generator,
                 parent,
                 parent.GetValue().CreateExpression(generator));
@@ -161,7 +161,7 @@ namespace App.Generators
             // The holder name shares the entity id, so entity 7 uses field entity7 and holder
             // entityRef7; the lambda and the action must agree on this name.
             var localCodeExpr5 = new CodePropertyReferenceExpression(new CodeArgumentReferenceExpression("entityRef" + entity.GetId().ToString()), "Value");
-            var localCode1 = CodeWriter.Render(localCodeExpr5);
+            var localCode1 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr5);
             // The lazy wrapper reads the holder only when invoked, so it sees the value filled in
             // later by the run action, not the null it starts with.
             var localCode2 = "() => " + localCode1;
@@ -170,16 +170,16 @@ namespace App.Generators
             var localCodeV1 = new CodePrimitiveExpression(null);
             var localCodeStatemnt1 = new CodeAssignStatement(localCodeExpr5, localCodeExpr4);
             var localCodeStatemnt2 = new CodeMethodReturnStatement(localCodeV1);
-            var localCode3 = CodeWriter.Render(localCodeStatemnt1);
-            var localCode4 = CodeWriter.Render(localCodeStatemnt2);
+            var localCode3 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt1);
+            var localCode4 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt2);
             // The callback stores the created reference into the holder and returns null, standing
             // for a unit result.
             var localCodeExpr7 = new CodeSnippetExpression(
                 "entity => {\n" + localCode3 + localCode4 + " }");
             var localCodeExpr8 = GetTypeReferenceExpression(generator, parent);
             var localCodeType4 = new CodeTypeReferenceExpression(typeof(Microsoft.FSharp.Core.Unit));
-            var localCode5 = CodeWriter.Render(localCodeExpr8);
-            var localCode6 = CodeWriter.Render(localCodeType4);
+            var localCode5 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr8);
+            var localCode6 = global::Core.CodeGenerator.GenerateExpression(localCodeType4);
             // The method name carries its type arguments as text, since the rendered element type
             // and unit type are spliced into the call name.
             var localCode7 = "MapDelegate<" + localCode5 + ", " + localCode6 + ">";

@@ -29,7 +29,7 @@ namespace App.Generators
 		    CodeExpression addMethodExpr1 = new CodeMethodInvokeExpression (
 		        mapModuleExpr, "Add<string, object>", p1, p2, mapArg);
 		
-		    string typeParam1 = global::Core.CodeRenderer.ToCode (expr2);
+		    string typeParam1 = global::Core.CodeGenerator.GenerateExpression (expr2);
 		    // The map delegate maps an FSharpMap of string to object onto the same type, so the
 		    // attribute map keeps its type.
 		    string primitivesType1 = "MapDelegate<" + typeParam1 + ", " + typeParam1 + ">";
@@ -37,7 +37,7 @@ namespace App.Generators
 		    // The lambda parameter must be named "map" to match the argument reference in the
 		    // rendered body.
 		    CodeExpression primitivesExpr1 = new CodeSnippetExpression (
-		        "map => " + global::Core.CodeRenderer.ToCode (addMethodExpr1));
+		        "map => " + global::Core.CodeGenerator.GenerateExpression (addMethodExpr1));
 		
 		    CodeExpression transactArg = new CodeArgumentReferenceExpression (
 		        "transact");
@@ -47,12 +47,12 @@ namespace App.Generators
 		    CodeExpression methodExpr2 = new CodeMethodInvokeExpression (
 		        expr4, primitivesType1, primitivesExpr1, transactArg);
 		
-		    string typeParam2 = global::Core.CodeRenderer.ToCode (expr3);
+		    string typeParam2 = global::Core.CodeGenerator.GenerateExpression (expr3);
 		    // This uses ArrDelegateTimePoint, not the ArrC form used by the process-based blocks.
 		    string primitivesType2 = "ArrDelegateTimePoint<" + typeParam2 + ", " + typeParam2 + ">";
 		
 		    CodeExpression primitivesExpr2 = new CodeSnippetExpression (
-		        "(transact, time, point) => " + global::Core.CodeRenderer.ToCode (methodExpr2));
+		        "(transact, time, point) => " + global::Core.CodeGenerator.GenerateExpression (methodExpr2));
 		
 		    return new CodeMethodInvokeExpression (
 		        expr1, primitivesType2, primitivesExpr2);

@@ -60,7 +60,7 @@ namespace App.Generators
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
-			    generateDeclarationStatements(arr.GetValue(), generator, model, entity);
+			    generateDeclarationStatements(arr.StatementCollection(), generator, model, entity);
 			    statements.AddRange(arr.Statements());
 		    }
 		    else
@@ -128,7 +128,7 @@ namespace App.Generators
             var localCodeExpr3 = new CodeMethodInvokeExpression(localCodeVarRef3, "RunInStartTime", new CodeExpression[] { localCodeExpr2 });
             var localCodeExpr5 = new CodeArgumentReferenceExpression("entity");
             var localCodeExpr6 = new CodePropertyReferenceExpression(new CodeArgumentReferenceExpression("entityRef" + entity.GetId().ToString()), "Value");
-            var localCode1 = CodeWriter.Render(localCodeExpr6);
+            var localCode1 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr6);
             // The wrapper defers reading the holder until invoked, after the run action has filled
             // it.
             var localCode2 = "() => " + localCode1;
@@ -137,15 +137,15 @@ namespace App.Generators
             var localCodeV1 = new CodePrimitiveExpression(null);
             var localCodeStatemnt1 = new CodeAssignStatement(localCodeExpr6, localCodeExpr5);
             var localCodeStatemnt2 = new CodeMethodReturnStatement(localCodeV1);
-            var localCode3 = CodeWriter.Render(localCodeStatemnt1);
-            var localCode4 = CodeWriter.Render(localCodeStatemnt2);
+            var localCode3 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt1);
+            var localCode4 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt2);
             // The callback stores the counter in the holder and returns null as the unit result.
             var localCodeExpr8 = new CodeSnippetExpression(
                 "entity => {\n" + localCode3 + localCode4 + " }");
             var localCodeExpr9 = generator.TransactCounterTypeExpression();
             var localCodeType4 = new CodeTypeReferenceExpression(typeof(Microsoft.FSharp.Core.Unit));
-            var localCode5 = CodeWriter.Render(localCodeExpr9);
-            var localCode6 = CodeWriter.Render(localCodeType4);
+            var localCode5 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr9);
+            var localCode6 = global::Core.CodeGenerator.GenerateExpression(localCodeType4);
             var localCode7 = "MapDelegate<" + localCode5 + ", " + localCode6 + ">";
             var localCodeExpr10 = new CodeMethodInvokeExpression(
                 localCodeVarRef5,

@@ -60,8 +60,8 @@ public class QueueCodeBuilder : CodeGenBase {
         IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddQueuedCreation(b.Statements(), ctx, ha, m, strategy);
-            statements.AddRange(b.Expressions());
+            AddQueuedCreation(b.StatementCollection(), ctx, ha, m, strategy);
+            statements.AddRange(b.Statements());
         } else {
             AddQueuedCreation(statements, ctx, ha, m, strategy);
         }
@@ -150,8 +150,8 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr11 =
             new CodeMethodReturnStatement(expr9);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr12 = global::Core.CodeGenerator.GenerateExpression(expr10);
-        string expr13 = global::Core.CodeGenerator.GenerateExpression(expr11);
+        string expr12 = global::Core.CodeGenerator.GenerateStatement(expr10);
+        string expr13 = global::Core.CodeGenerator.GenerateStatement(expr11);
         CodeExpression expr3 =
             new CodeSnippetExpression("entity => {\n" + expr12 + expr13 + " }");
         CodeExpression expr14 =

@@ -61,8 +61,8 @@ public class StorageCodeBuilder : CodeGenBase {
         IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddCreation(b.Statements(), ctx, ha, m);
-            statements.AddRange(b.Expressions());
+            AddCreation(b.StatementCollection(), ctx, ha, m);
+            statements.AddRange(b.Statements());
         } else {
             AddCreation(statements, ctx, ha, m);
         }
@@ -135,8 +135,8 @@ public class StorageCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr14 =
             new CodeMethodReturnStatement(expr12);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr15 = global::Core.CodeGenerator.GenerateExpression(expr13);
-        string expr16 = global::Core.CodeGenerator.GenerateExpression(expr14);
+        string expr15 = global::Core.CodeGenerator.GenerateStatement(expr13);
+        string expr16 = global::Core.CodeGenerator.GenerateStatement(expr14);
         CodeExpression expr4 =
             new CodeSnippetExpression("entity => {\n" + expr15 + expr16 + " }");
         CodeExpression expr17 =

@@ -116,7 +116,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCaptureCountCodeBuilder.AddMember (source, types, options, _unit, _arg);
+			CaptureCountEmitter.AddMember (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -124,7 +124,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCaptureCountCodeBuilder.AddStatement (source, types, options, _unit, _arg);
+			CaptureCountEmitter.AddStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			FacilityCaptureCountCodeBuilder.AddStatementAt (source, types, options, level, _unit, _arg);
+			CaptureCountEmitter.AddStatement (source, types, options, level, _unit, _arg);
 		}
 
 		/// <summary>
@@ -140,7 +140,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCaptureCountCodeBuilder.AddStatementPlain (source, types, options, _unit, _arg);
+			CaptureCountEmitter.AddStatementChecked (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCaptureCountCodeBuilder.AddStatementAlt (source, types, options, _unit, _arg);
+			CaptureCountEmitter.AddInvokeStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -196,17 +196,17 @@ namespace App.Translation {
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				return FacilityCaptureCountCodeBuilder.CreateExpression (types, _unit);
+				return CaptureCountEmitter.GenerateDelayValue (types, _unit);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return FacilityCaptureCountCodeBuilder.CreateValueExpression (types, _unit);
+				return CaptureCountEmitter.ToBaseExpression (types, _unit);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return FacilityCaptureCountCodeBuilder.CreateSeedExpression (types, _unit);
+				return CaptureCountEmitter.ToInvokeExpression (types, _unit);
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace Simulation.Expressions
 
 		public override CodeGenerator Append (DataUnit p)
 		{
-			return new BindingWrapper (p, fValue.Derivative (p));
+			return new BindingWrapper (p, expression.Derivative (p));
 		}
 
 		public override CodeGenerator Prepend (DataUnit p)
@@ -39,9 +39,9 @@ namespace Simulation.Expressions
 			// the discrete wrapper around the gradient.
 			if (p.GetCategory () != Status.Value1)
 			{
-				return new DiscreteOption (p, fValue.Gradient (p));
+				return new DiscreteOption (p, expression.Gradient (p));
 			}
-			return new BindingWrapper (p, fValue.Gradient (p));
+			return new BindingWrapper (p, expression.Gradient (p));
 		}
 
 		private TypeMask Discrete (TypeMask a)
@@ -64,7 +64,7 @@ namespace Simulation.Expressions
 			// wrapped value.
 			if (a.HasFrozen ())
 			{
-				throw new InvalidTermException (fValue, "Cannot create a discrete array");
+				throw new InvalidTermException (expression, "Cannot create a discrete array");
 			}
 			else
 			{
@@ -115,12 +115,12 @@ namespace Simulation.Expressions
 
 		public override string ToString()
 		{
-			return "discrete (" + fValue + ")";
+			return "discrete (" + expression + ")";
 		}
 
 		public override Expression GetStatements ()
 		{
-			return new DiscreteTerm (fValue);
+			return new DiscreteTerm (expression);
 		}
 
 		protected class DiscreteBinding :

@@ -51,20 +51,20 @@ namespace Simulation.Expressions
 			Expression p1 = fMean.Derivative (p);
 			Expression p2 = fName.Derivative (p);
 			// Slots may be null, so it is transformed only when present.
-			if (fSlots == null)
+			if (argument == null)
 				return new ErlangApply (p, p1, p2, null);
 			else
-				return new ErlangApply (p, p1, p2, fSlots.Gradient (p));
+				return new ErlangApply (p, p1, p2, argument.Gradient (p));
 		}
 
 		public override CodeGenerator Prepend (DataUnit p)
 		{
 			Expression p1 = fMean.Gradient (p);
 			Expression p2 = fName.Gradient (p);
-			if (fSlots == null)
+			if (argument == null)
 				return new ErlangApply (p, p1, p2, null);
 			else
-				return new ErlangApply (p, p1, p2, fSlots.Gradient (p));
+				return new ErlangApply (p, p1, p2, argument.Gradient (p));
 		}
 
 		public override Marker ToDescriptor ()
@@ -127,39 +127,39 @@ namespace Simulation.Expressions
 		public override void EmitMember (CodeTypeMemberCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeBuilder.AddErlangGeneratorMember (s, p, L,
-				m_Level, fMean, fName, fSlots);
+				source, fMean, fName, argument);
 		}
 
 		public override void EmitStatements (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeBuilder.AddErlangGeneratorStatement (s, p, L,
-				m_Level, fMean, fName, fSlots);
+				source, fMean, fName, argument);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L, int k)
 		{
 			ErlangCodeBuilder.AddErlangGeneratorStatementAt (s, p, L, k,
-				m_Level, fMean, fName, fSlots);
+				source, fMean, fName, argument);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeBuilder.AddErlangStatementPlain (s, p, L,
-				m_Level, fMean, fName, fSlots);
+				source, fMean, fName, argument);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeBuilder.AddErlangStatementAlt (s, p, L,
-				m_Level, fMean, fName, fSlots);
+				source, fMean, fName, argument);
 		}
 
 		public override Expression GetStatements ()
 		{
 			// In an init unit the stage is wrapped so that it is evaluated at initialization.
-			if (m_Level.IsInitUnit ())
-				return new InitWrapper (new ErlangOptional (fMean, fName, fSlots));
-			return new ErlangOptional (fMean, fName, fSlots);
+			if (source.IsInitUnit ())
+				return new InitWrapper (new ErlangOptional (fMean, fName, argument));
+			return new ErlangOptional (fMean, fName, argument);
 		}
 
 		public override string ToString()
@@ -167,22 +167,22 @@ namespace Simulation.Expressions
 			// The textual form shows slots only when present; for example erlang(a, b) with slots
 			// s prints "(a, b, s)".
 			string args;
-			if (fSlots == null)
+			if (argument == null)
 				args = "(" + fMean + ", " + fName + ")";
 			else
-				args = "(" + fMean + ", " + fName + ", " + fSlots + ")";
+				args = "(" + fMean + ", " + fName + ", " + argument + ")";
 
-			if (m_Level == null)
+			if (source == null)
 				return "erlang " + args;
 
-			if (m_Level.IsInitUnit ())
-				return "init (erlang:" + m_Level.GetId () + " " + args + ")";
+			if (source.IsInitUnit ())
+				return "init (erlang:" + source.GetId () + " " + args + ")";
 
 			// A unit owned by an init unit prints the id of that init unit, not its own id.
-			if (m_Level.IsInitOwned ())
-				return "erlang:" + m_Level.GetInitUnit ().GetId () + " " + args;
+			if (source.IsInitOwned ())
+				return "erlang:" + source.GetInitUnit ().GetId () + " " + args;
 
-			return "erlang:" + m_Level.GetId () + " " + args;
+			return "erlang:" + source.GetId () + " " + args;
 		}
 
 		protected class ErlangApplyBinding :
@@ -198,47 +198,47 @@ namespace Simulation.Expressions
 			private bool HasParams ()
 			{
 				return fParams != null
-					&& fCluster.m_Level.GetContext ().GetInnerTranslate () != null;
+					&& fCluster.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangValueExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangValueExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangSeedExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangSeedExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes p)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes p)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangStepExpression (
-						p, fCluster.m_Level);
+						p, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangStepExpression (
-						p, fParams, fCluster.m_Level);
+						p, fParams, fCluster.source);
 			}
 
 			public ErlangApplyBinding (ErlangApply o,
@@ -354,12 +354,12 @@ namespace Simulation.Expressions
 
 		public override void EmitMember (CodeTypeMemberCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
-			ErlangCodeBuilder.AddErlangGeneratorMember (s, p, L, m_Level, fMean, fName, fSlots);
+			ErlangCodeBuilder.AddErlangGeneratorMember (s, p, L, source, fMean, fName, fSlots);
 		}
 
 		public override void EmitStatements (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
-			ErlangCodeBuilder.AddErlangGeneratorStatement (s, p, L, m_Level, fMean, fName, fSlots);
+			ErlangCodeBuilder.AddErlangGeneratorStatement (s, p, L, source, fMean, fName, fSlots);
 		}
 
 		/// <summary>
@@ -378,7 +378,7 @@ namespace Simulation.Expressions
 
 		public override void EmitFinalization (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
-			ErlangCodeBuilder.AddErlangStatementAlt (s, p, L, m_Level, fMean, fName, fSlots);
+			ErlangCodeBuilder.AddErlangStatementAlt (s, p, L, source, fMean, fName, fSlots);
 		}
 
 		public override Expression GetStatements ()
@@ -404,47 +404,47 @@ namespace Simulation.Expressions
 				// Same rule as the other bindings: parameters alone are not enough without an
 				// inner translation.
 				return fParams != null
-					&& fCluster.m_Level.GetContext ().GetInnerTranslate () != null;
+					&& fCluster.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangValueExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangValueExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes o)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangSeedExpression (
-						o, fCluster.m_Level);
+						o, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangSeedExpression (
-						o, fParams, fCluster.m_Level);
+						o, fParams, fCluster.source);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes p)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes p)
 			{
 				if (!HasParams ())
 					return ErlangCodeBuilder.CreateErlangStepExpression (
-						p, fCluster.m_Level);
+						p, fCluster.source);
 				else
 					return ErlangCodeBuilder.CreateErlangStepExpression (
-						p, fParams, fCluster.m_Level);
+						p, fParams, fCluster.source);
 			}
 
 			public ErlangParamBinding (ErlangParam o,

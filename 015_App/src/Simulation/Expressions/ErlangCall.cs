@@ -118,31 +118,31 @@ namespace Simulation.Expressions
 		public override void EmitMember (CodeTypeMemberCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeGen.AddErlangMembers (s, p, L,
-				m_Level, fMean, fName);
+				this.expression, fMean, fName);
 		}
 
 		public override void EmitStatements (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeGen.AddErlangStatements (s, p, L,
-				m_Level, fMean, fName);
+				this.expression, fMean, fName);
 		}
 
 		public override void EmitStatementsAt (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L, int k)
 		{
 			ErlangCodeGen.AddErlangStatementsAt (s, p, L, k,
-				m_Level, fMean, fName);
+				this.expression, fMean, fName);
 		}
 
 		public override void EmitInitialization (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeGen.AddErlangUpdate (s, p, L,
-				m_Level, fMean, fName);
+				this.expression, fMean, fName);
 		}
 
 		public override void EmitFinalization (CodeStatementCollection s, SimulationCodeTypes p, CodeGenOptions L)
 		{
 			ErlangCodeGen.AddErlangAssign (s, p, L,
-				m_Level, fMean, fName);
+				this.expression, fMean, fName);
 		}
 
 		public override Expression GetStatements ()
@@ -164,7 +164,7 @@ namespace Simulation.Expressions
 			private CodeExpression[] fParams;
 
 			/// <summary>
-			/// A null parameter array selects the unindexed form in GenerateDefault.
+			/// A null parameter array selects the unindexed form in CreateGenValue.
 			/// </summary>
 			public ErlangCallBinding (ErlangCall o, SimulationCodeTypes p)
 				: this (o, p, null)
@@ -185,7 +185,7 @@ namespace Simulation.Expressions
 				// Indexed code needs both parameters and an inner translation; having only one
 				// falls back to the simple form.
 				return fParams != null
-					&& cluster.m_Level.GetContext ().GetInnerTranslate () != null;
+					&& cluster.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes o)
@@ -193,32 +193,32 @@ namespace Simulation.Expressions
 				// RenderNegated calls the checked builder and RenderAlt calls the negated one; the
 				// names do not match the builders.
 				return ErlangCodeGen.BuildErlangExpression (
-					o, cluster.m_Level,
+					o, cluster.expression,
 					fMean, fAlpha);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes o)
 			{
 				return ErlangCodeGen.BuildErlangCheckedExpression (
-					o, cluster.m_Level,
+					o, cluster.expression,
 					fMean, fAlpha);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes o)
 			{
 				return ErlangCodeGen.BuildErlangNegatedExpression (
-					o, cluster.m_Level,
+					o, cluster.expression,
 					fMean, fAlpha);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes p)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes p)
 			{
 				if (!HasParams ())
 					return ErlangCodeGen.BuildErlangSimple (
-						p, cluster.m_Level);
+						p, cluster.expression);
 				else
 					return ErlangCodeGen.BuildErlangIndexed (
-						p, fParams, cluster.m_Level);
+						p, fParams, cluster.expression);
 			}
 		}
 	}

@@ -138,7 +138,7 @@ namespace Simulation.Expressions {
 		{
 			// Each Emit* method passes the bound Source and the argument to the builder variant
 			// matching the emission stage.
-			ExponentialCodeBuilder.AddExponentialGeneratorMember (source, types, options, Source, _arg);
+			ExponentialCodeBuilder.AddExponentialGeneratorMember (source, types, options, this.expression, _arg);
 		}
 
 		/// <summary>
@@ -146,7 +146,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialCodeBuilder.AddExponentialGeneratorStatement (source, types, options, Source, _arg);
+			ExponentialCodeBuilder.AddExponentialGeneratorStatement (source, types, options, this.expression, _arg);
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			ExponentialCodeBuilder.AddExponentialGeneratorStatementAt (source, types, options, level, Source, _arg);
+			ExponentialCodeBuilder.AddExponentialGeneratorStatementAt (source, types, options, level, this.expression, _arg);
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialCodeBuilder.AddExponentialStatementPlain (source, types, options, Source, _arg);
+			ExponentialCodeBuilder.AddExponentialStatementPlain (source, types, options, this.expression, _arg);
 		}
 
 		/// <summary>
@@ -170,7 +170,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialCodeBuilder.AddExponentialStatementAlt (source, types, options, Source, _arg);
+			ExponentialCodeBuilder.AddExponentialStatementAlt (source, types, options, this.expression, _arg);
 		}
 
 		/// <summary>
@@ -226,32 +226,32 @@ namespace Simulation.Expressions {
 			{
 				// Indexed arguments are used only when they were supplied and the owning context
 				// has an index variable; otherwise the plain form is generated.
-				return _args != null && _parent.Source.GetContext ().GetIndexVariable () != null;
+				return _args != null && _parent.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				// Unlike GenerateDefault, this render passes the argument and ignores any indexed
+				// Unlike CreateGenValue, this render passes the argument and ignores any indexed
 				// arguments.
-				return ExponentialCodeBuilder.CreateExponentialExpression (types, _parent.Source, _arg);
+				return ExponentialCodeBuilder.CreateExponentialExpression (types, _parent.expression, _arg);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return ExponentialCodeBuilder.CreateExponentialValueExpression (types, _parent.Source, _arg);
+				return ExponentialCodeBuilder.CreateExponentialValueExpression (types, _parent.expression, _arg);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return ExponentialCodeBuilder.CreateExponentialSeedExpression (types, _parent.Source, _arg);
+				return ExponentialCodeBuilder.CreateExponentialSeedExpression (types, _parent.expression, _arg);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialCodeBuilder.CreateExponentialExpression (types, _parent.Source);
+					return ExponentialCodeBuilder.CreateExponentialExpression (types, _parent.expression);
 				}
-				return ExponentialCodeBuilder.CreateExponentialExpression (types, _args, _parent.Source);
+				return ExponentialCodeBuilder.CreateExponentialExpression (types, _args, _parent.expression);
 			}
 		}
 	}

@@ -128,7 +128,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleMember (source, types, options, Source, _arg, _init);
+			ExponentialSampleCodeBuilder.AddExponentialSampleMember (source, types, options, this.source, _arg, _init);
 		}
 
 		/// <summary>
@@ -136,7 +136,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatement (source, types, options, Source, _arg, _init);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatement (source, types, options, this.source, _arg, _init);
 		}
 
 		/// <summary>
@@ -160,7 +160,7 @@ namespace Simulation.Expressions {
 		{
 			// Only the member, statement and finalization stages emit code; the at-level and
 			// initialization stages emit nothing.
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAlt (source, types, options, Source, _arg, _init);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAlt (source, types, options, this.source, _arg, _init);
 		}
 
 		/// <summary>
@@ -210,39 +210,39 @@ namespace Simulation.Expressions {
 			{
 				// Indexed arguments are used only when they were supplied and the context defines
 				// an index variable.
-				return _args != null && _parent.Source.GetContext ().GetIndexVariable () != null;
+				return _args != null && _parent.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _args, _parent.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _args, _parent.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _args, _parent.source);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _args, _parent.source);
 			}
 		}
 	}

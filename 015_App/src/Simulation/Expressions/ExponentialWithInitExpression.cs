@@ -55,11 +55,11 @@ namespace Simulation.Expressions {
 			Expression arg = _arg.Derivative (unit);
 			// A null Initial must stay null: calling Gradient on it would throw, so the null case
 			// is handled separately.
-			if (Initial == null) {
+			if (this.argument == null) {
 				return new ExponentialWithInitExpression (unit, arg, null);
 			}
 			// Append uses Derivative for the argument but Gradient for the initial value.
-			return new ExponentialWithInitExpression (unit, arg, Initial.Gradient (unit));
+			return new ExponentialWithInitExpression (unit, arg, this.argument.Gradient (unit));
 		}
 
 		/// <summary>
@@ -68,10 +68,10 @@ namespace Simulation.Expressions {
 		public override CodeGenerator Prepend (DataUnit unit)
 		{
 			Expression arg = _arg.Gradient (unit);
-			if (Initial == null) {
+			if (this.argument == null) {
 				return new ExponentialWithInitExpression (unit, arg, null);
 			}
-			return new ExponentialWithInitExpression (unit, arg, Initial.Gradient (unit));
+			return new ExponentialWithInitExpression (unit, arg, this.argument.Gradient (unit));
 		}
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleMember (source, types, options, Source, _arg, Initial);
+			ExponentialSampleCodeBuilder.AddExponentialSampleMember (source, types, options, this.source, _arg, this.argument);
 		}
 
 		/// <summary>
@@ -152,7 +152,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatement (source, types, options, Source, _arg, Initial);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatement (source, types, options, this.source, _arg, this.argument);
 		}
 
 		/// <summary>
@@ -160,7 +160,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAt (source, types, options, level, Source, _arg, Initial);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAt (source, types, options, level, this.source, _arg, this.argument);
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatementPlain (source, types, options, Source, _arg, Initial);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatementPlain (source, types, options, this.source, _arg, this.argument);
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace Simulation.Expressions {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAlt (source, types, options, Source, _arg, Initial);
+			ExponentialSampleCodeBuilder.AddExponentialSampleStatementAlt (source, types, options, this.source, _arg, this.argument);
 		}
 
 		/// <summary>
@@ -186,10 +186,10 @@ namespace Simulation.Expressions {
 		{
 			// Init units wrap the computation in InitWrapper so it is treated as initialisation;
 			// other units get it unwrapped.
-			if (Source.IsInitUnit ()) {
-				return new InitWrapper (new ExponentialOptional (_arg, Initial));
+			if (this.source.IsInitUnit ()) {
+				return new InitWrapper (new ExponentialOptional (_arg, this.argument));
 			}
-			return new ExponentialOptional (_arg, Initial);
+			return new ExponentialOptional (_arg, this.argument);
 		}
 
 		/// <summary>
@@ -198,17 +198,17 @@ namespace Simulation.Expressions {
 		public override string ToString ()
 		{
 			// The initial value is printed only when present, for example "(m, i)" versus "(m)".
-			string args = Initial != null ? "(" + _arg + ", " + Initial + ")" : "(" + _arg + ")";
+			string args = this.argument != null ? "(" + _arg + ", " + this.argument + ")" : "(" + _arg + ")";
 
 			// A null Source means the expression has not been bound to a unit yet.
-			if (Source == null) {
+			if (this.source == null) {
 				return "exponential " + args;
-			} else if (Source.IsInitUnit ()) {
-				return "init (exponential:" + Source.GetId () + " " + args + ")";
-			} else if (Source.IsInitOwned ()) {
-				return "exponential:" + Source.GetInitUnit ().GetId () + " " + args;
+			} else if (this.source.IsInitUnit ()) {
+				return "init (exponential:" + this.source.GetId () + " " + args + ")";
+			} else if (this.source.IsInitOwned ()) {
+				return "exponential:" + this.source.GetInitUnit ().GetId () + " " + args;
 			} else {
-				return "exponential:" + Source.GetId () + " " + args;
+				return "exponential:" + this.source.GetId () + " " + args;
 			}
 		}
 
@@ -243,39 +243,39 @@ namespace Simulation.Expressions {
 			{
 				// Indexed arguments apply only when supplied and the context has an index
 				// variable; every render below branches on this check.
-				return _args != null && _parent.Source.GetContext ().GetIndexVariable () != null;
+				return _args != null && _parent.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleExpression (types, _args, _parent.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleValue (types, _args, _parent.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleSeed (types, _args, _parent.source);
 			}
 
-			public virtual CodeExpression GenerateDefault (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!HasIndexedArguments ()) {
-					return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _parent.Source);
+					return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _parent.source);
 				}
-				return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _args, _parent.Source);
+				return ExponentialSampleCodeBuilder.CreateExponentialSampleStep (types, _args, _parent.source);
 			}
 		}
 	}

@@ -1,0 +1,142 @@
+using System.CodeDom;
+using Core2;
+using Model;
+using App.Expressions;
+using App.Generators;
+using CacheMetricExpressions;
+using CodeDomAdapters;
+
+namespace App.CodeGeneration
+{
+    /// <summary>
+    /// Exposes a delayed transact counter rate. Each entry point passes a fresh RateValueProvider
+    /// to the matching DelayStateCodeGen step.
+    /// </summary>
+    public class TransactCounterRateCodeBuilder : DelayStateCodeGen
+    {
+        /// <summary>
+        /// The delayed rate is stored as double; BuildExpressionCore and BuildExpressionWrapped
+        /// convert it to int and bool.
+        /// </summary>
+        public static CodeExpression GenerateDelayValue(SimulationCodeTypes h, DataUnit c)
+        {
+            return DelayStateCodeGen.GenerateDelayValue(h, c);
+        }
+
+        public static CodeExpression BuildExpressionCore(SimulationCodeTypes h, DataUnit c)
+        {
+            return ConvertHelper.ToInt32(GenerateDelayValue(h, c));
+        }
+
+        public static CodeExpression BuildExpressionWrapped(SimulationCodeTypes h, DataUnit c)
+        {
+            return ConvertHelper.ToBoolean(GenerateDelayValue(h, c));
+        }
+
+        public static void AddMemberDelegate(
+            CodeTypeMemberCollection t,
+            SimulationCodeTypes h, CodeGenOptions s, DataUnit c,
+            Expression arg)
+        {
+            // Declares the delay field. A provider is built per call and holds no shared state, so
+            // field and statements stay consistent only if every call gets the same unit and
+            // argument.
+            DelayStateCodeGen.AddDelayField(t, h, s, c,
+                new RateValueProvider(c, arg));
+        }
+
+        public static void AddStatementDelegate(
+            CodeStatementCollection t,
+            SimulationCodeTypes h, CodeGenOptions s, DataUnit c,
+            Expression arg)
+        {
+            DelayStateCodeGen.AddDelayStatement(t, h, s, c,
+                new RateValueProvider(c, arg));
+        }
+
+        /// <summary>
+        /// with_sc is passed through unchanged to the indexed variant of the delay statement.
+        /// </summary>
+        public static void AddIndexedStatementDelegate(
+            CodeStatementCollection t,
+            SimulationCodeTypes h, CodeGenOptions s, int with_sc, DataUnit c,
+            Expression arg)
+        {
+            DelayStateCodeGen.AddDelayStatementAt(t, h, s, with_sc, c,
+                new RateValueProvider(c, arg));
+        }
+
+        public static void AddStatementDelegateCore(
+            CodeStatementCollection t,
+            SimulationCodeTypes h, CodeGenOptions s, DataUnit c,
+            Expression arg)
+        {
+            DelayStateCodeGen.AddDelayUnsupported(t, h, s, c,
+                new RateValueProvider(c, arg));
+        }
+
+        public static void AddStatementDelegateWrapped(
+            CodeStatementCollection t,
+            SimulationCodeTypes h, CodeGenOptions s, DataUnit c,
+            Expression arg)
+        {
+            DelayStateCodeGen.AddDelayUpdate(t, h, s, c,
+                new RateValueProvider(c, arg));
+        }
+
+        /// <summary>
+        /// Supplies the type, start value and update expression for a delayed counter rate.
+        /// </summary>
+        public class RateValueProvider : DelayStateCodeGen.DelayValueSource
+        {
+            DataUnit unit;
+            Expression arg;
+            
+            public RateValueProvider(DataUnit c, Expression _arg)
+            {
+                unit = c;
+                arg = _arg;
+            }
+            
+            public override CodeTypeReference CreateTypeReference(SimulationCodeTypes h)
+            {
+                return h.DoubleType();
+            }
+        
+            public override System.CodeDom.CodeExpression CreateInitialValue(SimulationCodeTypes h)
+            {
+                return new CodePrimitiveExpression(0.0);
+            }
+            
+            public override CodeExpression CreateUpdateValue(SimulationCodeTypes h)
+            {
+                // When the unit sits inside an expression node, its parameters index the argument.
+                // Otherwise a plain expression is built and ind stays null.
+                IExpressionNode n = unit.GetContext().GetLayer();
+
+                CodeExpression[] ind = (n != null) ? n.Parameters() : null;
+
+                CodeTypeReferenceExpression ty = h.TransactCounterModuleExpression();
+            
+                // The cast assumes the argument always yields a CodeExpressionRef. Any other
+                // result throws InvalidCastException at generation time.
+                CodeExpression mx = (n != null)
+                    ? ((CodeExpressionRef)arg.CreateIndexedExpression(h, ind)).Resolve(h)
+                    : ((CodeExpressionRef)arg.CreateExpression(h)).Resolve(h);
+                
+                CodeExpression proc =
+                    new CodePropertyReferenceExpression(
+                        mx, "Value");
+                
+                CodeExpression point = new CodeArgumentReferenceExpression("point");
+                
+                return new CodeMethodInvokeExpression(
+                    new CodePropertyReferenceExpression(
+                        new CodeMethodInvokeExpression(
+                            ty, "Rate", proc),
+                        "Invoke"),
+                    "Invoke", point);
+            }
+        }
+    }
+}
