@@ -12,15 +12,20 @@ namespace CodeDomAdapters
     /// </summary>
     public abstract class ArrayDimension : IExpressionNode
     {
-        public abstract IExpressionNode Next { get; }
+        public abstract IExpressionNode Next();
 
-        public abstract int Depth { get; }
+        public abstract int Depth();
 
-        public abstract int SubRank { get; }
+        public abstract int SubRank();
 
-        public abstract DataUnit Current { get; }
+        public abstract DataUnit Current();
 
-        public abstract DimensionKind Owner { get; }
+        public abstract ModelCollection Owner();
+
+        public int Rank()
+        {
+            return SubRank();
+        }
 
         public abstract CodeExpression Render(SimulationCodeTypes types, int index);
 
@@ -59,21 +64,21 @@ namespace CodeDomAdapters
         /// </summary>
         private static CodeExpression RenderLowerBound(SimulationCodeTypes types, IExpressionNode node, int index)
         {
-            while (index < node.Depth - node.SubRank) { node = node.Next(); }
-            return node.Render(types, index - (node.Depth - node.SubRank));
+            while (index < node.Depth() - node.Rank()) { node = node.Next(); }
+            return node.Render(types, index - (node.Depth() - node.Rank()));
         }
 
         private static CodeExpression RenderUpperBound(SimulationCodeTypes types, IExpressionNode node, int index)
         {
-            while (index < node.Depth - node.SubRank) { node = node.Next(); }
-            return node.RenderIndexed(types, index - (node.Depth - node.SubRank));
+            while (index < node.Depth() - node.Rank()) { node = node.Next(); }
+            return node.RenderIndexed(types, index - (node.Depth() - node.Rank()));
         }
 
         public CodeExpression RenderOffset(int index)
         {
             // The index variable of local dimension index is named by its global position, so an
             // index of 0 with Depth 5 and SubRank 2 gives "i3".
-            return new CodeVariableReferenceExpression("i" + (Depth - SubRank + index));
+            return new CodeVariableReferenceExpression("i" + (Depth() - SubRank() + index));
         }
 
         public CodeExpression RenderSize(int index)
@@ -118,7 +123,7 @@ namespace CodeDomAdapters
         public CodeExpression RenderTerm(SimulationCodeTypes types)
         {
             CodeExpression resultExpression = new CodePrimitiveExpression(1);
-            for (int i = 0; i < SubRank; i++)
+            for (int i = 0; i < SubRank(); i++)
             {
                 resultExpression = new CodeBinaryOperatorExpression(resultExpression, CodeBinaryOperatorType.Multiply, RenderSigned(types, i));
             }
@@ -132,7 +137,7 @@ namespace CodeDomAdapters
         public CodeExpression RenderTermAlt(SimulationCodeTypes types)
         {
             CodeExpression resultExpression = new CodePrimitiveExpression(1);
-            for (int i = 0; i < Depth; i++)
+            for (int i = 0; i < Depth(); i++)
             {
                 resultExpression = new CodeBinaryOperatorExpression(resultExpression, CodeBinaryOperatorType.Multiply, RenderShifted(types, i));
             }
@@ -141,7 +146,7 @@ namespace CodeDomAdapters
 
         public CodeExpression[] Arguments()
         {
-            CodeExpression[] results = new CodeExpression[SubRank];
+            CodeExpression[] results = new CodeExpression[SubRank()];
             for (int i = 0; i < results.Length; i++)
             {
                 results[i] = RenderOffset(i);
@@ -151,7 +156,7 @@ namespace CodeDomAdapters
 
         public CodeExpression[] Parameters()
         {
-            CodeExpression[] results = new CodeExpression[Depth];
+            CodeExpression[] results = new CodeExpression[Depth()];
             for (int i = 0; i < results.Length; i++)
             {
                 results[i] = RenderSize(i);
@@ -166,7 +171,7 @@ namespace CodeDomAdapters
 
         public CodeExpression RenderWithArgs(SimulationCodeTypes types, CodeExpression[] indexVariables, CodeExpression variable)
         {
-            return RenderWithArgsAt(types, indexVariables, variable, Depth);
+            return RenderWithArgsAt(types, indexVariables, variable, Depth());
         }
 
         /// <summary>
@@ -191,7 +196,7 @@ namespace CodeDomAdapters
 
         public CodeExpression RenderList(CodeExpression[] indexVariables, CodeExpression variable)
         {
-            return RenderListAt(indexVariables, variable, Depth);
+            return RenderListAt(indexVariables, variable, Depth());
         }
 
         /// <summary>
@@ -228,7 +233,7 @@ namespace CodeDomAdapters
 
         public CodeTypeReference ResolveType(CodeTypeReference elementType)
         {
-            for (int i = 0; i < Depth; i++)
+            for (int i = 0; i < Depth(); i++)
             {
                 elementType = new CodeTypeReference(elementType, 1);
             }
@@ -243,16 +248,16 @@ namespace CodeDomAdapters
         /// </summary>
         public CodeStatement[] RenderTyped(SimulationCodeTypes types, CodeExpression variable, CodeTypeReference elementType)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
             CodeExpression[] indexVariables = Parameters();
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            CodeTypeReference[] elementTypes = GetElementTypes(elementType, Depth);
-            for (int i = 0; i < Depth; i++)
+            CodeTypeReference[] elementTypes = GetElementTypes(elementType, Depth());
+            for (int i = 0; i < Depth(); i++)
             {
                 // The innermost dimension needs no loop because its arrays are created by the loop
                 // one level up. When Depth is 1 there are no loops at all and only the outer
                 // creation is emitted.
-                CodeIterationStatement loop = (i < Depth - 1) ? CreateMutableLoop(types, i) : null;
+                CodeIterationStatement loop = (i < Depth() - 1) ? CreateMutableLoop(types, i) : null;
 
                 if (outerLoop == null)
                 {
@@ -297,14 +302,14 @@ namespace CodeDomAdapters
         /// </summary>
         public CodeStatement[] RenderTypedArgs(SimulationCodeTypes types, CodeExpression[] variables, CodeTypeReference[] elementTypes)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
             CodeExpression[] indexVariables = Parameters();
 
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            CodeTypeReference[][] elementTypeSets = GetElementTypeSets(elementTypes, Depth);
-            for (int i = 0; i < Depth; i++)
+            CodeTypeReference[][] elementTypeSets = GetElementTypeSets(elementTypes, Depth());
+            for (int i = 0; i < Depth(); i++)
             {
-                CodeIterationStatement loop = (i < Depth - 1) ? CreateMutableLoop(types, i) : null;
+                CodeIterationStatement loop = (i < Depth() - 1) ? CreateMutableLoop(types, i) : null;
 
                 if (outerLoop == null)
                 {
@@ -351,11 +356,11 @@ namespace CodeDomAdapters
         /// </summary>
         public StatementBlock Declare(SimulationCodeTypes types, CodeExpression variable, CodeTypeReference elementType)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
             CodeExpression[] indexVariables = Parameters();
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            CodeTypeReference[] elementTypes = GetElementTypes(elementType, Depth);
-            for (int i = 0; i < Depth; i++)
+            CodeTypeReference[] elementTypes = GetElementTypes(elementType, Depth());
+            for (int i = 0; i < Depth(); i++)
             {
                 CodeIterationStatement loop = CreateMutableLoop(types, i);
 
@@ -383,12 +388,12 @@ namespace CodeDomAdapters
 
         public StatementBlock DeclareArgs(SimulationCodeTypes types, CodeExpression[] variables, CodeTypeReference[] elementTypes)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
             CodeExpression[] indexVariables = Parameters();
 
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            CodeTypeReference[][] elementTypeSets = GetElementTypeSets(elementTypes, Depth);
-            for (int i = 0; i < Depth; i++)
+            CodeTypeReference[][] elementTypeSets = GetElementTypeSets(elementTypes, Depth());
+            for (int i = 0; i < Depth(); i++)
             {
                 CodeIterationStatement loop = CreateMutableLoop(types, i);
 
@@ -427,11 +432,11 @@ namespace CodeDomAdapters
         /// </summary>
         public StatementBlock DeclareAll(SimulationCodeTypes types)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
 
             CodeExpression[] indexVariables = Parameters();
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            for (int i = 0; i < Depth; i++)
+            for (int i = 0; i < Depth(); i++)
             {
                 CodeIterationStatement loop = CreateMutableLoop(types, i);
 
@@ -455,11 +460,11 @@ namespace CodeDomAdapters
         /// </summary>
         public StatementBlock DefineAll(SimulationCodeTypes types)
         {
-            Trace.Assert(SubRank > 0, "this.SubRank > 0");
+            Trace.Assert(SubRank() > 0, "this.SubRank > 0");
 
             CodeExpression[] indexVariables = Arguments();
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            for (int i = Depth - SubRank; i < Depth; i++)
+            for (int i = Depth() - SubRank(); i < Depth(); i++)
             {
                 CodeIterationStatement loop = CreateMutableLoop(types, i);
 
@@ -482,13 +487,13 @@ namespace CodeDomAdapters
         /// </summary>
         public CodeStatement[] Assign(SimulationCodeTypes types, CodeExpression variable)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
 
             CodeExpression[] indexVariables = Parameters();
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            for (int i = 0; i < Depth; i++)
+            for (int i = 0; i < Depth(); i++)
             {
-                CodeIterationStatement loop = (i < Depth - 1) ? CreateCheckLoop(types, i) : null;
+                CodeIterationStatement loop = (i < Depth() - 1) ? CreateCheckLoop(types, i) : null;
 
                 if (outerLoop == null)
                 {
@@ -525,14 +530,14 @@ namespace CodeDomAdapters
 
         public CodeStatement[] AssignAll(SimulationCodeTypes types, CodeExpression[] variables)
         {
-            Trace.Assert(Depth > 0, "this.Rank > 0");
+            Trace.Assert(Depth() > 0, "this.Rank > 0");
 
             CodeExpression[] indexVariables = Parameters();
 
             CodeIterationStatement outerLoop = null, innerLoop = null;
-            for (int i = 0; i < Depth; i++)
+            for (int i = 0; i < Depth(); i++)
             {
-                CodeIterationStatement loop = (i < Depth - 1) ? CreateCheckLoop(types, i) : null;
+                CodeIterationStatement loop = (i < Depth() - 1) ? CreateCheckLoop(types, i) : null;
 
                 if (outerLoop == null)
                 {

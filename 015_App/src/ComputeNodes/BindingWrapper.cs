@@ -23,6 +23,13 @@ namespace ComputeNodes
 			this.expression = expression;
 		}
 
+		/// <summary>
+		/// Not yet bound: Append and Prepend bind it to a unit.
+		/// </summary>
+		public BindingWrapper(Expression expression) : this(null, expression)
+		{
+		}
+
 		public override CodeGenerator Append(DataUnit owner)
 		{
 			return new BindingWrapper(owner, this.expression.Derivative(owner));

@@ -62,7 +62,7 @@ namespace Expressions
 			{
 				// Valid dimensions run from 0 to Rank - 1; for rank 2, dimensions 0 and 1 pass and
 				// 2 or -1 fall back.
-				if (dimension >= 0 && ((ArrayValueType) arrayType).GetDimensions().Rank() - 1 >= dimension)
+				if (dimension >= 0 && ((ArrayValueType) arrayType).HasMarked().Rank() - 1 >= dimension)
 				{
 					return TypeMask.SizedNested;
 				}
@@ -105,7 +105,7 @@ namespace Expressions
 			arrayType = type;
 			if (arrayType is ArrayValueType)
 			{
-				if (dimension < 0 || ((ArrayValueType) arrayType).GetDimensions().Rank() - 1 < dimension)
+				if (dimension < 0 || ((ArrayValueType) arrayType).HasMarked().Rank() - 1 < dimension)
 				{
 					throw new InvalidTermException(this, "Invalid array dimension");
 				}
@@ -281,11 +281,11 @@ namespace Expressions
 				// final branch throws.
 				if (owner.arrayType is ArrayValueType)
 				{
-					IExpressionNode dimensions = ((ArrayValueType) owner.arrayType).GetDimensions();
+					IExpressionNode dimensions = ((ArrayValueType) owner.arrayType).HasMarked();
 					switch (owner.kind)
 					{
 						case Tag.Value0:
-							return dimensions.RenderLength(codeTypes, owner.dimension);
+							return dimensions.RenderSigned(codeTypes, owner.dimension);
 						case Tag.Value1:
 							return dimensions.Render(codeTypes, owner.dimension);
 						case Tag.Value2:

@@ -86,7 +86,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.GenerateValue(context, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, expression.CreateExpression(context));
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {
@@ -142,7 +142,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.GenerateValue(context, indexes, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, expression.CreateIndexedExpression(context, indexes));
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {

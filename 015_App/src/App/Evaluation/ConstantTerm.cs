@@ -79,7 +79,7 @@ namespace App.Evaluation
 			
 			unit.GetInputs().F(value);
 			// The binding is evaluated through the init unit of the value.
-			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new BindingWrapper(expression)));
+			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new ComputeNodes.BindingWrapper(expression)));
 
 			return new MapReference(value);
 		}

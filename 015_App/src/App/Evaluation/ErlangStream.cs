@@ -17,7 +17,7 @@ namespace App.Evaluation
 		/// </summary>
 		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
-			return (new EmptyStreamExpression()).Evaluate(info);
+			return (new EmptyStreamExpression()).Derivative(info);
 		}
 
 		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
@@ -30,7 +30,7 @@ namespace App.Evaluation
 			// The variable is registered as a declaration before its category and value are set.
 			info.GetInputs().Add(ret);
 			ret.SetCategory(Core2.Status.Value4);
-			ret.SetValue(new App.Translation.ErlangStreamExpression(this.Arg1, this.Arg2));
+			ret.SetValue(new App.Translation.ErlangStreamCombinator(this.Arg1, this.Arg2));
 			return new global::Expressions.MapReference(ret);
 		}
 

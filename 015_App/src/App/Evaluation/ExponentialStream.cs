@@ -16,7 +16,7 @@ namespace App.Evaluation
 		/// </summary>
 		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
 		{
-			return (new EmptyStreamExpression()).Evaluate(info);
+			return (new EmptyStreamExpression()).Derivative(info);
 		}
 
 		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)

@@ -62,7 +62,7 @@ namespace App.Evaluation
 			
 			unit.GetInputs().F(value);
 			// The discipline is passed to the chain construction unchanged.
-			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.q(this.discipline)));
+			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.LinkChainSpec(this.discipline)));
 
 			return new MapReference(value);
 		}

@@ -71,9 +71,9 @@ namespace App.Expressions
 		/// <summary>
 		/// Return the category of the array.
 		/// </summary>
-		public override global::CodeDomAdapters.ArrayCategory Owner ()
+		public override global::CodeDomAdapters.ModelCollection Owner ()
 		{
-		    return global::CodeDomAdapters.ArrayCategories.Default;
+		    return global::App.Expressions.EmptyList.Instance;
 		}
 		
 		/// <summary>

@@ -304,7 +304,7 @@ namespace App.Expressions
 
 			protected override global::CodeDomAdapters.CodeGenerator ComputeValue(bool flag)
 			{
-                return ((global::Core2.DataUnit)this).ReadValue(flag);
+                return this.ReadValue(flag);
 			}
 		}
 		

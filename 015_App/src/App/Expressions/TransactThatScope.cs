@@ -345,7 +345,7 @@ namespace App.Expressions
 			protected override global::CodeDomAdapters.CodeGenerator ComputeValue(bool flag)
 			{
                 // The value is read through the DataUnit base.
-                return ((global::Core2.DataUnit)this).ReadValue(flag);
+                return this.ReadValue(flag);
 			}
 		}
 

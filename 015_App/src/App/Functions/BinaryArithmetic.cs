@@ -43,9 +43,9 @@ namespace App.Functions
             // Both operands are bound in the same pass, so a node never mixes bound and unbound
             // arguments.
             return new BinaryArithmetic(
-                eleft.Transform(unit),
+                eleft.Derivative(unit),
                 eop,
-                eright.Transform(unit));
+                eright.Derivative(unit));
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace App.Functions
             // block it is an error; anywhere else the base class decides.
             if (unit.GetContext().IsLocked())
             {
-                return new PoissonComputation(this.mean).Transform(unit);
+                return new PoissonComputation(this.mean).Derivative(unit);
             }
 
             if (unit.GetContext().HasLockedAncestor())
@@ -111,7 +111,7 @@ namespace App.Functions
                 return new ErrorMessage("The poisson function can be used only on the top level of block computations");
             }
 
-            return base.Transform(unit);
+            return base.Derivative(unit);
         }
 
         public override Expression Gradient(DataUnit unit)
@@ -133,12 +133,12 @@ namespace App.Functions
         {
             // With no second argument the one-argument source is used; otherwise the second
             // argument is passed as well.
-            if (secondArgument == null)
+            if (Argument == null)
             {
                 return new PoissonSource(this.mean);
             }
 
-            return new PoissonSource(this.mean, secondArgument);
+            return new PoissonSource(this.mean, Argument);
         }
 
         /// <summary>
@@ -146,12 +146,12 @@ namespace App.Functions
         /// </summary>
         public override String ToString()
         {
-            if (secondArgument == null)
+            if (Argument == null)
             {
                 return "poisson (" + this.mean?.ToString() + ")";
             }
 
-            return "poisson (" + this.mean?.ToString() + ", " + secondArgument?.ToString() + ")";
+            return "poisson (" + this.mean?.ToString() + ", " + Argument?.ToString() + ")";
         }
     }
 }
@@ -180,7 +180,7 @@ namespace App.Streams
         {
             // Under Transform the stream is replaced by an empty stream; only TransformAlt creates
             // a real Poisson stream.
-            return new EmptyStreamExpression().Transform(unit);
+            return new EmptyStreamExpression().Derivative(unit);
         }
 
         public override Expression Gradient(DataUnit unit)

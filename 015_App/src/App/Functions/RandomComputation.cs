@@ -85,13 +85,13 @@ namespace App.Functions
     {
       // Context is null when the two-argument constructor was used; the generated source then
       // takes no context argument.
-      if (Context == null)
+      if (Argument == null)
       {
         return new global::Random.RandomWithInit(this.Lower, this.Upper);
       }
       else
       {
-        return new global::Random.RandomWithInit(this.Lower, this.Upper, Context);
+        return new global::Random.RandomWithInit(this.Lower, this.Upper, Argument);
       }
     }
 
@@ -103,13 +103,13 @@ namespace App.Functions
     {
       // The text mirrors the constructor used, so a context appears as a third argument only when
       // one was given.
-      if (Context == null)
+      if (Argument == null)
       {
         return "random (" + this.Lower + ", " + this.Upper + ")";
       }
       else
       {
-        return "random (" + this.Lower + ", " + this.Upper + ", " + Context + ")";
+        return "random (" + this.Lower + ", " + this.Upper + ", " + Argument + ")";
       }
     }
   }

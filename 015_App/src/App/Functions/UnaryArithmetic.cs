@@ -35,7 +35,7 @@ namespace App.Functions
         {
             return new UnaryArithmetic(
                 this.uop,
-                this.operand.Transform(unit));
+                this.operand.Derivative(unit));
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace App.Functions
 		{
 			// Mean and deviation are passed on unevaluated; the generator receives the expressions
 			// themselves.
-			return new App.Poisson.h(mean, deviation);
+			return new App.Poisson.NormalBinding(mean, deviation);
 		}
 
 		/// <summary>Return a text representation of this object.</summary>
@@ -122,11 +122,11 @@ namespace App.Functions
 		{
 			// Without a source term the two-argument generator is built; with one, the source is
 			// passed as a third argument.
-			if (azu == null)
+			if (Argument == null)
 			{
-				return new App.Poisson.I(mean, deviation);
+				return new App.Poisson.NormalInitBinding(mean, deviation);
 			}
-			return new App.Poisson.I(mean, deviation, azu);
+			return new App.Poisson.NormalInitBinding(mean, deviation, Argument);
 		}
 
 		/// <summary>Return a text representation of this object.</summary>
@@ -134,11 +134,11 @@ namespace App.Functions
 		{
 			// The text form shows the source as a third argument only when it is present, matching
 			// the generator chosen.
-			if (azu == null)
+			if (Argument == null)
 			{
 				return "normal (" + mean + ", " + deviation + ")";
 			}
-			return "normal (" + mean + ", " + deviation + ", " + azu + ")";
+			return "normal (" + mean + ", " + deviation + ", " + Argument + ")";
 		}
 	}
 }

@@ -105,13 +105,13 @@ namespace App.Translation
 		}
 
 		private class EmptySignalBinding :
-			ExpressionBase, ICodeGenerator
+			CacheMetricExpressions.ExpressionBase, ICodeGenerator
 		{
 			public EmptySignalBinding ()
 			{
 			}
 
-			public virtual CodeExpression Generate (SimulationCodeTypes p)
+			public virtual CodeExpression GetPlainExpression (SimulationCodeTypes p)
 			{
 				// Each binding is built from the code types alone; the unit is never consulted.
 				return EmptyCodeGen.BuildEmptyExpression (p);
@@ -210,13 +210,13 @@ namespace App.Translation
 		}
 
 		private class EmptyStreamBinding :
-			StreamExpression, ICodeGenerator
+			App.Expressions.CodeStreamBase, ICodeGenerator
 		{
 			public EmptyStreamBinding ()
 			{
 			}
 
-			public virtual CodeExpression Generate (SimulationCodeTypes p)
+			public virtual CodeExpression GetInitExpression (SimulationCodeTypes p)
 			{
 				return EmptyReferenceCodeGen.BuildEmptyReferenceExpression (p);
 			}

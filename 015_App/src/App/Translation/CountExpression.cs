@@ -115,7 +115,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountCodeBuilder.AddMember (source, types, options, _unit, _arg);
+			CountEmitter.AddMember (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountCodeBuilder.AddStatement (source, types, options, _unit, _arg);
+			CountEmitter.AddStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			FacilityCountCodeBuilder.AddStatementAt (source, types, options, level, _unit, _arg);
+			CountEmitter.AddStatement (source, types, options, level, _unit, _arg);
 		}
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountCodeBuilder.AddStatementPlain (source, types, options, _unit, _arg);
+			CountEmitter.AddStatementChecked (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountCodeBuilder.AddStatementAlt (source, types, options, _unit, _arg);
+			CountEmitter.AddInvokeStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace App.Translation {
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new Count (_arg);
+			return new App.Evaluation.InverseNode (_arg);
 		}
 
 		/// <summary>
@@ -194,17 +194,17 @@ namespace App.Translation {
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				return FacilityCountCodeBuilder.CreateExpression (types, _unit);
+				return CountEmitter.GenerateDelayValue (types, _unit);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return FacilityCountCodeBuilder.CreateValueExpression (types, _unit);
+				return CountEmitter.ToBaseExpression (types, _unit);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return FacilityCountCodeBuilder.CreateSeedExpression (types, _unit);
+				return CountEmitter.ToInvokeExpression (types, _unit);
 			}
 		}
 	}

@@ -55,7 +55,7 @@ namespace App.Translation {
 		public override CodeGenerator Append (DataUnit unit)
 		{
 			// Append substitutes a choice between empty statistics and the constant 1.
-			return new IExpressionEmitter (new ChoiceExpression (new EmptyStats (), new ConstantReturn (1))).Append (unit);
+			return new IExpressionEmitter (new ChoiceExpression (new EmptyTimingStats (), new ConstantReturn (1))).Append (unit);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountStatsCodeBuilder.AddMember (source, types, options, _unit, _arg, _param);
+			CountStatsEmitter.AddMember (source, types, options, _unit, _arg, _param);
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountStatsCodeBuilder.AddStatement (source, types, options, _unit, _arg, _param);
+			CountStatsEmitter.AddStatement (source, types, options, _unit, _arg, _param);
 		}
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			FacilityCountStatsCodeBuilder.AddStatementAt (source, types, options, level, _unit, _arg, _param);
+			CountStatsEmitter.AddStatement (source, types, options, level, _unit, _arg, _param);
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountStatsCodeBuilder.AddStatementPlain (source, types, options, _unit, _arg, _param);
+			CountStatsEmitter.AddStatementChecked (source, types, options, _unit, _arg, _param);
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityCountStatsCodeBuilder.AddStatementAlt (source, types, options, _unit, _arg, _param);
+			CountStatsEmitter.AddInvokeStatement (source, types, options, _unit, _arg, _param);
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace App.Translation {
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new CountStats (_arg);
+			return new App.Evaluation.Exp2Node (_arg);
 		}
 
 		/// <summary>
@@ -205,7 +205,7 @@ namespace App.Translation {
 			/// </summary>
 			public virtual CodeExpression GetPointerExpression (SimulationCodeTypes types)
 			{
-				return FacilityCountStatsCodeBuilder.CreateExpression (types, _unit);
+				return CountStatsEmitter.GenerateDelayValue (types, _unit);
 			}
 		}
 	}

@@ -115,7 +115,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityHoldingTimeCodeBuilder.AddMember (source, types, options, _unit, _arg);
+			HoldingTimeEmitter.AddMember (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityHoldingTimeCodeBuilder.AddStatement (source, types, options, _unit, _arg);
+			HoldingTimeEmitter.AddStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options, int level)
 		{
-			FacilityHoldingTimeCodeBuilder.AddStatementAt (source, types, options, level, _unit, _arg);
+			HoldingTimeEmitter.AddStatement (source, types, options, level, _unit, _arg);
 		}
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityHoldingTimeCodeBuilder.AddStatementPlain (source, types, options, _unit, _arg);
+			HoldingTimeEmitter.AddStatementChecked (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace App.Translation {
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection source, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			FacilityHoldingTimeCodeBuilder.AddStatementAlt (source, types, options, _unit, _arg);
+			HoldingTimeEmitter.AddInvokeStatement (source, types, options, _unit, _arg);
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace App.Translation {
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new HoldingTime (_arg);
+			return new App.Evaluation.SinhNode (_arg);
 		}
 
 		/// <summary>
@@ -201,7 +201,7 @@ namespace App.Translation {
 			/// </summary>
 			public virtual CodeExpression Render4 (SimulationCodeTypes types)
 			{
-				return FacilityHoldingTimeCodeBuilder.CreateExpression (types, _unit);
+				return HoldingTimeEmitter.GenerateDelayValue (types, _unit);
 			}
 		}
 	}

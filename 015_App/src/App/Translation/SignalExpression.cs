@@ -168,9 +168,9 @@ namespace App.Translation {
 			// An unbound expression, or one bound to a non-init unit, produces the signal; init
 			// units get an empty signal.
 			if (_unit == null || !_unit.IsInitUnit ()) {
-				return new ExponentialSignal (_arg);
+				return new App.Evaluation.DoubleTerm (_arg);
 			}
-			return new EmptySignalExpression ();
+			return new App.Evaluation.EmptyBlockTerm ();
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace App.Translation {
 		/// <summary>
 		/// Represents the generator translation source.
 		/// </summary>
-		protected class SignalBinding : ExpressionBase, ICodeGenerator {
+		protected class SignalBinding : CacheMetricExpressions.ExpressionBase, ICodeGenerator {
 			private readonly IRoundOperator _operand;
 
 			/// <summary>
@@ -211,7 +211,7 @@ namespace App.Translation {
 			/// <summary>
 			/// Returns an expression of the exponential signal.
 			/// </summary>
-			public virtual CodeExpression GenerateSignal (SimulationCodeTypes types)
+			public virtual CodeExpression GetPlainExpression (SimulationCodeTypes types)
 			{
 				return ExponentialMapCDelegateBuilder.CreateExponentialMapCDelegate (types, _operand);
 			}

@@ -183,7 +183,7 @@ namespace App.Translation {
 		/// <summary>
 		/// Represents the generator translation source.
 		/// </summary>
-		protected class StreamBinding : StreamBindingBase, ICodeGenerator {
+		protected class StreamBinding : App.Expressions.CodeStreamBase, ICodeGenerator {
 			private readonly IRoundOperator _operand;
 
 			/// <summary>
@@ -209,7 +209,7 @@ namespace App.Translation {
 			/// <summary>
 			/// Returns an expression of the exponential stream.
 			/// </summary>
-			public virtual CodeExpression GenerateStream (SimulationCodeTypes types)
+			public virtual CodeExpression GetInitExpression (SimulationCodeTypes types)
 			{
 				return ExponentialMapCodeBuilder.CreateExponentialMapCall (types, _operand);
 			}
