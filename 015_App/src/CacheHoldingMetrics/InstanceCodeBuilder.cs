@@ -95,7 +95,7 @@ statements.Add(new CodeAssignStatement(input, newInput));
 // entries as Items(), and each argument name must match a property on the input type.
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name());
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name);
 statements.Add(new CodeAssignStatement(property, argumentValue));
 }
 CodeExpression instance = InstanceFieldReference(types, guarded);
@@ -120,7 +120,7 @@ CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(
 inputBlock.StatementCollection().Add(new CodeAssignStatement(input, newInput));
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name());
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name);
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
 global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
@@ -163,7 +163,7 @@ for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 // The "Initial" suffix matches GetInputType, which names the "Initial" input class when the
 // instance is active. This method is only reached in that case.
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name() + "Initial");
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name + "Initial");
 statements.Add(new CodeAssignStatement(property, argumentValue));
 }
 CodeExpression instance = InstanceFieldReference(types, guarded);
@@ -186,7 +186,7 @@ CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(
 inputBlock.StatementCollection().Add(new CodeAssignStatement(input, newInput));
 for (int i = 0; i < guarded.Items().Length; i++) {
 CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
-CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name() + "Initial");
+CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name + "Initial");
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
 global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));

@@ -63,6 +63,14 @@ namespace CacheMetricExpressions
 			this.term = term;
 		}
 
+		/// <summary>
+		/// The message names the term itself.
+		/// </summary>
+		public InvalidTermException(Expression term) : base(messagePrefix + term)
+		{
+			this.term = term;
+		}
+
 		private static string messagePrefix = "Invalid computational term: ";
 	}
 

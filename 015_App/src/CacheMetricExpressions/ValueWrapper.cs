@@ -18,6 +18,8 @@ namespace CacheMetricExpressions
 		/// </summary>
 		CodeExpression GetBoxedIndex (SimulationCodeTypes types) => GetBoxedExpression (types);
 
+		CodeExpression GetCapacity (SimulationCodeTypes types) => GetBoxedIndex (types);
+
 		CodeExpression Ref (SimulationCodeTypes types) => GetBoxedExpression (types);
 
 		CodeExpression GetReference (SimulationCodeTypes types) => GetBoxedExpression (types);

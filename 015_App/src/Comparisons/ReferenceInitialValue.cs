@@ -34,7 +34,7 @@ namespace Comparisons
 			// Only transact space is expected here; the assertion reports a violation but does not
 			// stop the rewrite.
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-			return new ReferenceInitialValue(Operand.Derivative(unit));
+			return new ReferenceInitialValue(source.Derivative(unit));
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Comparisons
 		public override Expression Gradient(DataUnit unit)
 		{
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-			return new ReferenceInitialValue(Operand.Gradient(unit));
+			return new ReferenceInitialValue(source.Gradient(unit));
 		}
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace Comparisons
 		{
 			// The script binds the reference as r and reads its initial value through
 			// TranslationOptionModule.
-			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})", Operand.Describe(modelName));
+			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})", source.Describe(modelName));
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace Comparisons
 		{
 			// The operand is passed unchanged; the generator compiles it itself, indexed when
 			// arguments are given.
-			return new ReferenceInitialValueExpression(Operand, codeTypes);
+			return new ReferenceInitialValueExpression(source, codeTypes);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace Comparisons
 		/// <returns>The compiled expression.</returns>
 		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes codeTypes, CodeExpression[] arguments)
 		{
-			return new ReferenceInitialValueExpression(Operand, codeTypes, arguments);
+			return new ReferenceInitialValueExpression(source, codeTypes, arguments);
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace Comparisons
 		/// <returns>A string that represents the current object.</returns>
 		public override string ToString()
 		{
-			return "init(ref(" + Operand + "))";
+			return "init(ref(" + source + "))";
 		}
 
 		/// <summary>

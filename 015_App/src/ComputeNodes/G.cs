@@ -18,7 +18,7 @@ namespace ComputeNodes
 		}
 		protected override global::CodeDomAdapters.CodeGenerator CreateInstance()
 		{
-			return new global::Scoping.w(this.first, this.second);
+			return new global::Scoping.BinomialBlock(this.first, this.second);
 		}
 		public override string ToString()
 		{
@@ -36,7 +36,7 @@ namespace ComputeNodes
 		}
 		protected override global::CodeDomAdapters.CodeGenerator CreateParamInstance()
 		{
-			return new global::Scoping.x(this.first, this.second);
+			return new global::Scoping.BinomialParamBlock(this.first, this.second);
 		}
 		public override string ToString()
 		{
@@ -90,12 +90,12 @@ namespace ComputeNodes
 		}
 		protected override global::CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
-			// azu comes from the base class; a null value selects the two-argument generator.
+			// Argument comes from the base class; a null value selects the two-argument generator.
 			if (this.Argument == null)
 			{
-				return new global::Scoping.X(this.first, this.second);
+				return new global::Scoping.BinomialWithLimit(this.first, this.second);
 			}
-			return new global::Scoping.X(this.first, this.second, this.Argument);
+			return new global::Scoping.BinomialWithLimit(this.first, this.second, this.Argument);
 		}
 		public override string ToString()
 		{

@@ -145,7 +145,7 @@ namespace ComputeNodes
 			{
 				return new global::App.Evaluation.EmptyStreamExpression();
 			}
-			return new global::ModelExpressions.TriangularStream(this._min, this._mode, this._max);
+			return new global::App.Evaluation.TriangularStream(this._min, this._mode, this._max);
 		}
 		
 		public override string ToString()
@@ -184,7 +184,7 @@ namespace ComputeNodes
 				this._max = (global::CacheMetricExpressions.IRoundOperator)outer._max.CreateIndexedExpression(context, args);
 			}
 			
-			public virtual System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression GetInitExpression(global::Core2.SimulationCodeTypes context)
 			{
 				return global::CacheMetricExpressions.RandomTriangularMapBuilder.BuildRandomTriangularMap(context, this._min, this._mode, this._max);
 			}
@@ -317,7 +317,7 @@ namespace ComputeNodes
 		
 		public override global::CodeDomAdapters.Expression GetStatements()
 		{
-			return new global::ModelExpressions.BlockUnlink(global::CodeDomAdapters.CodeGenerator.Unwrap(this._chain.GetValue()), global::CodeDomAdapters.CodeGenerator.Unwrap(this._block.GetValue()));
+			return new global::App.Evaluation.BlockUnlink(global::CodeDomAdapters.CodeGenerator.Unwrap(this._chain.GetValue()), global::CodeDomAdapters.CodeGenerator.Unwrap(this._block.GetValue()));
 		}
 		
 		

@@ -514,7 +514,7 @@ namespace Core2
 			{
 				return Sized;
 			}
-			return T.a;
+			return global::CodeDomAdapters.Outcome.Error;
 		}
 
 		public static bool operator ==( Qualifier left, Qualifier right )

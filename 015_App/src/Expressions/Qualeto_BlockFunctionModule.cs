@@ -18,7 +18,7 @@ namespace Expressions {
     //
     public partial class SeizeBlock : ComputationFunction {
 		private global::CodeDomAdapters.Expression Func;
-        private long counter;
+        private static long counter;
         /// <summary>
         /// Wraps a seize expression; Gradient turns it into a named runtime value node in the
         /// caller's input list.
@@ -69,7 +69,7 @@ namespace Expressions {
 		private global::CodeDomAdapters.Expression Func;
 		private global::CodeDomAdapters.Expression Left;
 		private global::CodeDomAdapters.Expression Right;
-        private long counter;
+        private static long counter;
         /// <summary>
         /// Func is the condition; Left is the branch taken when it holds, Right the branch taken
         /// otherwise, matching ToString.

@@ -18,7 +18,7 @@ namespace Expressions {
 		private global::CodeDomAdapters.Expression DelayTime;
 		private int Order;
 		private global::CodeDomAdapters.Expression InitialValue;
-        private long counter;
+        private static long counter;
         /// <summary>
         /// Arguments are the input, the delay time, the order and the initial value. Order must be
         /// at least 1; Trace.Assert only reports a failure and does not stop construction.
@@ -90,7 +90,7 @@ namespace Expressions {
     public partial class SplitBlock : ComputationFunction {
 		private global::CodeDomAdapters.Expression Left;
 		private global::CodeDomAdapters.Expression Right;
-        private long counter;
+        private static long counter;
         /// <summary>
         /// Left is held by the SplitBlockOption itself; Right is wrapped in a BlockInvoker and
         /// stored on the "(block)" unit.

@@ -13,7 +13,7 @@ using App.Expressions;
 /// </summary>
 public partial class RunCountRewriter : ComputationFunction
 {
-    private long runCount;
+    private static long runCount;
     static RunCountRewriter()
     {
         runCount = 1L;

@@ -17,7 +17,7 @@ namespace Expressions {
     /// </summary>
     private static long counter;
 
-    private Expression source;
+    protected Expression source;
 
     public RefChangedComputation(Expression first) {
       source = first;
@@ -49,7 +49,7 @@ namespace Expressions {
   /// there, and the asserts check it.
   /// </summary>
   public class UnaryComputationBase : SamplingTermBase {
-    private Expression source;
+    protected Expression source;
 
     public UnaryComputationBase(Expression first) {
       source = first;
@@ -209,7 +209,7 @@ namespace Expressions {
     /// </summary>
     private static long counter;
 
-    private Expression source;
+    protected Expression source;
 
     public RefInitComputation(Expression first) {
       source = first;
@@ -248,7 +248,7 @@ namespace Expressions {
   /// is rejected, and anything else builds an initialised reference.
   /// </summary>
   public class RefDispatch : ComputationFunction {
-    private Expression source;
+    protected Expression source;
 
     public RefDispatch(Expression first) {
       this.source = first;

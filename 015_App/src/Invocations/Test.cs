@@ -61,7 +61,7 @@ namespace Invocations
 		public override string Translate (string identStack)
 		{
 			// The JavaScript comes from the inner unit, not from combinator or the operands.
-			return innerExpression.Evaluate (identStack);
+			return innerExpression.GetValue ().Translate (identStack);
 		}
 
 		public override ICodeGenerator CreateExpression (SimulationCodeTypes transLang)
@@ -157,7 +157,7 @@ namespace Invocations
 
 		public override string Translate (string identStack)
 		{
-			return innerExpression.Evaluate (identStack);
+			return innerExpression.GetValue ().Translate (identStack);
 		}
 
 		public override ICodeGenerator CreateExpression (SimulationCodeTypes transLang)
@@ -250,7 +250,7 @@ namespace Invocations
 
 		public override string Translate (string identStack)
 		{
-			return innerExpression.Evaluate (identStack);
+			return innerExpression.GetValue ().Translate (identStack);
 		}
 
 		public override ICodeGenerator CreateExpression (SimulationCodeTypes transLang)
@@ -350,7 +350,7 @@ namespace Invocations
 
 		public override string Translate (string identStack)
 		{
-			return innerExpression.Evaluate (identStack);
+			return innerExpression.GetValue ().Translate (identStack);
 		}
 
 		public override ICodeGenerator CreateExpression (SimulationCodeTypes transLang)

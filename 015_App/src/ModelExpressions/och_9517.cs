@@ -569,7 +569,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TableExpression : global::App.Expressions.ComputationFunction
     {
-        private int bna;
+        private static int bna;
         private double[] bnd;
         private double[] bnc;
         private double[] bnb;

@@ -34,7 +34,7 @@ namespace App.Evaluation
 			string name = "(create-binomial-stream-" + (counter++).ToString() + ")";
 			DataUnit value = new Models.TimerNode(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.BinomialStreamBlock(this.probability, this.trials)));
+			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.BinomialStreamBlock(this.trials, this.probability)));
 			return new global::Expressions.MapReference(value);
 		}
 

@@ -13,7 +13,7 @@ namespace App.Generators
 		public static CodeExpression Generate (global::Core2.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.ExpressionBase pa0, string pa1)
 		{
 		    CodeExpression expr1 = compilerInfo.BlockExtraModuleExpression ();
-		    CodeExpression methodExpr = pa0.RenderMapping (compilerInfo);
+		    CodeExpression methodExpr = pa0.Render (compilerInfo);
 		
 		    // A null name selects the plain AwaitMap; any other value, even an empty string,
 		    // selects AwaitMapAssign with that name as its first argument.

@@ -4,6 +4,7 @@ using Core;
 using Core2;
 using Model;
 using App.Expressions;
+using CacheMetricExpressions;
 
 namespace App.Generators;
 

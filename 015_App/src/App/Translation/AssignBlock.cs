@@ -171,12 +171,12 @@ namespace App.Translation
 		}
 
 		/// <summary>
-		/// Outside an init unit the assignment becomes a BindSimulationBox. Inside one it becomes
+		/// Outside an init unit the assignment becomes a Beta2Term. Inside one it becomes
 		/// an IdentityBlock.
 		/// </summary>
 		public override Expression GetStatements () {
 			if (this.initSpace == null || !this.initSpace.IsInitUnit ()) {
-				return new BindSimulationBox (this.referenceBox, this.computationBox);
+				return new App.Evaluation.Beta2Term (this.referenceBox, this.computationBox);
 			}
 			return new IdentityBlock ();
 		}
@@ -216,22 +216,22 @@ namespace App.Translation
 			/// </summary>
 			public virtual CodeExpression Render (SimulationCodeTypes space) {
 				if (TypeMask.IsSized (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((IRoundOperator) this.computationExpression).RenderNegated (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((IRoundOperator) this.computationExpression).RenderNegated (space));
 				}
 				if (TypeMask.IsOptional (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((IRoundOperator) this.computationExpression).Render5 (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((IRoundOperator) this.computationExpression).Render5 (space));
 				}
 				if (TypeMask.IsWeak (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((ISqrtOperator) this.computationExpression).Render3 (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((ISqrtOperator) this.computationExpression).Render3 (space));
 				}
 				if (TypeMask.IsGlobal (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((IMultiplyOperator) this.computationExpression).Render4 (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((IMultiplyOperator) this.computationExpression).Render4 (space));
 				}
 				if (TypeMask.IsLazy (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((IRangeNode) this.computationExpression).RenderRange (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((IRangeNode) this.computationExpression).RenderRange (space));
 				}
 				if (TypeMask.IsStatic (this.referenceType)) {
-					return ArrayWriteGenerator.CreateRunStrict (space, this.referenceExpression, ((IAbsOperator) this.computationExpression).Render (space));
+					return ArrayWriteGenerator.Generate (space, this.referenceExpression, ((IAbsOperator) this.computationExpression).Render (space));
 				}
 				// Reached only when the reference type is none of the six kinds.
 				throw new System.InvalidOperationException ();

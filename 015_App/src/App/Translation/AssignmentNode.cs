@@ -244,7 +244,7 @@ namespace App.Translation
             if (this.context == null ||
                 !this.context.IsInitUnit())
             {
-                return new App.Evaluation.Assignment(
+                return new App.Evaluation.NamedValueTerm(
                     this.targetName,
                     this.expression);
             }
@@ -309,7 +309,7 @@ namespace App.Translation
             {
                 // The assignment is rendered from the stored name and inner generator, so Render
                 // can be called after the owning node is no longer referenced.
-                return MapDelegateGenerator.CreateAssignment(
+                return MapDelegateGenerator.Generate(
                     CodeDom,
                     this.name,
                     this.inner);

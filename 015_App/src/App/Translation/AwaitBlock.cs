@@ -113,12 +113,12 @@ namespace App.Translation
 		}
 
 		/// <summary>
-		/// Outside an init unit the await becomes an AwaitSimulationBox carrying the name. Inside
+		/// Outside an init unit the await becomes a LabelTerm carrying the name. Inside
 		/// one it becomes an IdentityBlock.
 		/// </summary>
 		public override Expression GetStatements () {
 			if (this.initSpace == null || !this.initSpace.IsInitUnit ()) {
-				return new AwaitSimulationBox (this.computationBox, this.name);
+				return new App.Evaluation.LabelTerm (this.computationBox, this.name);
 			}
 			return new IdentityBlock ();
 		}
@@ -134,6 +134,7 @@ namespace App.Translation
 		/// Represents translation settings for the ⟪await⟫ computations.
 		/// </summary>
 		protected partial class AwaitPlan : ISubtractOperator, ICodeGenerator {
+			private CacheMetricExpressions.ExpressionBase computationExpression;
 			private string valueName;
 			public AwaitPlan (AwaitBlock box, SimulationCodeTypes space) {
 				// The computation must be a CacheMetricExpressions.ExpressionBase, otherwise this
@@ -148,7 +149,7 @@ namespace App.Translation
 			}
 
 			public virtual CodeExpression Render (SimulationCodeTypes space) {
-				return AwaitMapGenerator.CreateAwaitCode (space, this.computationExpression, valueName);
+				return AwaitMapGenerator.Generate (space, this.computationExpression, valueName);
 			}
 		}
 	}

@@ -118,11 +118,11 @@ namespace App.Translation
 
 		/// <summary>
 		/// Inside an init unit the stream becomes an EmptyStreamExpression instead of a
-		/// BinomialStreamSimulationBox.
+		/// ProjectionTerm.
 		/// </summary>
 		public override Expression GetStatements () {
 			if (this.initSpace == null || !this.initSpace.IsInitUnit ()) {
-				return new BinomialStreamSimulationBox (this.nBox, this.pBox);
+				return new App.Evaluation.ProjectionTerm (this.pBox, this.nBox);
 			}
 			return new EmptyStreamExpression ();
 		}
@@ -148,8 +148,8 @@ namespace App.Translation
 				this.pExpression = (IRoundOperator) box.pBox.CreateIndexedExpression (space, outputs);
 			}
 
-			public virtual CodeExpression EmitStreamExpression (SimulationCodeTypes space) {
-				return RandomBinomialMapGenerator.CreateRequestCode (space, this.nExpression, this.pExpression);
+			public virtual CodeExpression GetInitExpression (SimulationCodeTypes space) {
+				return RandomBinomialMapGenerator.Generate (space, this.pExpression, this.nExpression);
 			}
 		}
 	}

@@ -148,7 +148,7 @@ namespace App.Translation
 		{
 			if (space == null || !space.IsInitUnit ())
 			{
-				return new EnterTerm (first, second);
+				return new App.Evaluation.SliceTerm (first, second);
 			}
 			// In an init unit the enter is replaced by an identity block.
 			return new IdentityBlock ();

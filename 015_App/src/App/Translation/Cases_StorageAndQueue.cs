@@ -518,14 +518,14 @@ namespace App.Translation {
         args = exprs;
         // The child expressions are passed to the capacity as well, so an indexed storage gets an
         // indexed capacity expression.
-        this.arg = (IRoundOperator)component.capacity.GetValue().CreateExpression(context, exprs);
+        this.arg = (IRoundOperator)component.capacity.GetValue().CreateIndexedExpression(context, exprs);
       }
 
       /// <summary>
       /// Generates an assignment statement for the supplied code generation context.
       /// </summary>
       /// <param name="context">the context used for the code generation</param>
-      public virtual CodeExpression BuildCall(SimulationCodeTypes context) 
+      public virtual CodeExpression GetBoxedExpression(SimulationCodeTypes context) 
       {
         // A null args means the non-indexed form, including an indexed call that passed a null
         // array. Any other array, even an empty one, selects the indexed reference.
@@ -543,7 +543,7 @@ namespace App.Translation {
       /// Generates an assignment statement for the supplied code generation context.
       /// </summary>
       /// <param name="context">the context used for the code generation</param>
-      public virtual CodeExpression BuildExpression(SimulationCodeTypes context)
+      public virtual CodeExpression GetBoxedIndex(SimulationCodeTypes context)
       {
         return arg.RenderNegated(context);
       }

@@ -279,7 +279,7 @@ namespace App.Translation
             /// Return the code of the sample from the stream.
             /// </summary>
             /// <param name="context">The compilation context.</param>
-            public virtual CodeExpression GenerateCode(SimulationCodeTypes context)
+            public virtual CodeExpression GetInitExpression(SimulationCodeTypes context)
             {
                 return ErlangMapCodeBuilder.CreateErlangMapCall(context, this.A, this.a);
             }
