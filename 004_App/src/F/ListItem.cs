@@ -1,0 +1,9 @@
+namespace F
+{
+	/// <summary>
+	/// An item of a list that an item collection holds.
+	/// </summary>
+	public class ListItem
+	{
+	}
+}
