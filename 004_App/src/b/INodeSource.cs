@@ -1,0 +1,8 @@
+namespace b;
+
+/// <summary>
+/// Marks a node that is the source of the nodes that refer to it.
+/// </summary>
+public interface INodeSource
+{
+}
