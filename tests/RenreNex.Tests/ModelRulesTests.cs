@@ -138,5 +138,50 @@ namespace RenreNex.Tests
             Assert.False(settings.ReadXml(Reader("<parameters />")));
             Assert.Equal(4, settings.GetRunCount());
         }
+
+        [Fact]
+        public void PlotSettingsAreWrittenOnlyWhenChangedAndReadBack()
+        {
+            Assert.Equal("", Write(writer => new Flows.Plot().WriteXml(writer)));
+
+            Flows.Plot written = new Flows.Plot();
+            written.SetKind(Bindings.Units.XyChart);
+            written.SetTitle(null);
+            written.SetTemplate(new global::App.Adapters.TemplateKey("csv", "x;y"));
+            written.SetDataStep(3);
+            written.SetShowMarks(false);
+            string xml = Write(writer => written.WriteXml(writer));
+
+            Flows.Plot read = new Flows.Plot();
+            Assert.True(read.ReadXml(Reader(xml)));
+            Assert.Equal(Bindings.Units.XyChart, read.GetKind());
+            Assert.Null(read.GetTitle());
+            Assert.Equal(new global::App.Adapters.TemplateKey("csv", "x;y"), read.GetTemplate());
+            Assert.Equal((short)3, read.GetDataStep());
+            Assert.False(read.GetShowMarks());
+            Assert.True(read.GetShowGrid());
+        }
+
+        [Fact]
+        public void PlotChangesAreUndoneAndRedoneOneByOne()
+        {
+            Flows.Plot plot = new Flows.Plot();
+            Factories.ChangeHistory history = new Factories.ChangeHistory();
+            ((Factories.LayerBase)plot.GetStyle()).AddListener((sender, args) => history.Record(args.A()));
+            plot.SetKind(Bindings.Units.TimeSeries);
+            plot.SetTitle("Stocks");
+
+            history.Undo();
+            Assert.Equal("Untitled", plot.GetTitle());
+            Assert.Equal(Bindings.Units.TimeSeries, plot.GetKind());
+            history.Undo();
+            Assert.Equal(Bindings.Units.DataPlot, plot.GetKind());
+            Assert.False(history.CanUndo());
+
+            history.Redo();
+            Assert.Equal(Bindings.Units.TimeSeries, plot.GetKind());
+            Assert.Equal("Untitled", plot.GetTitle());
+            Assert.True(history.CanRedo());
+        }
     }
 }
