@@ -246,7 +246,7 @@ namespace App.Poisson
 				return NormalGeneratorCodeBuilder.CreateStopExpression (nm, parentConstruct.expression, r1, r2);
 			}
 
-			public virtual CodeExpression RenderValue (SimulationCodeTypes nm)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes nm)
 			{
 				if (!HasIndexedArguments ())
 				{

@@ -308,7 +308,7 @@ namespace App.Poisson
 				return NormalParamEmitter.CreateSpaceExpressionWithArgs (nm, args, parentConstruct.source);
 			}
 
-			public virtual CodeExpression RenderValue (SimulationCodeTypes nm)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes nm)
 			{
 				if (!HasIndexedArguments ())
 				{

@@ -20,7 +20,7 @@ namespace App.Poisson
     {
         private readonly Expression m1;
         private readonly Expression m2;
-        private readonly DataUnit rdescr;
+        private readonly Expression rdescr;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NormalParam"/> class.
@@ -162,7 +162,7 @@ namespace App.Poisson
         {
             // EmitMember, EmitStatements and EmitFinalization pass the same five values to the
             // emitter; EmitStatementsAt and EmitInitialization emit nothing for this node.
-            NormalParamEmitter.EmitMember(classBody, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorMembers(classBody, types, options, idescr, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            NormalParamEmitter.EmitStatements(statements, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorStatements(statements, types, options, idescr, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            NormalParamEmitter.EmitFinalization(statements, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorUpdateStatements(statements, types, options, idescr, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -261,11 +261,11 @@ namespace App.Poisson
                 // HasArgs rule, so the four stay consistent.
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateValue(types, expr.idescr);
+                    return NormalParamEmitter.CreateExpression(types, expr.idescr);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateValue(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateExpressionWithArgs(types, args, expr.idescr);
                 }
             }
 
@@ -277,11 +277,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateNegated(types, expr.idescr);
+                    return NormalParamEmitter.CreateIndexedExpression(types, expr.idescr);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateNegated(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateIndexedExpressionWithArgs(types, args, expr.idescr);
                 }
             }
 
@@ -293,11 +293,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateAlternative(types, expr.idescr);
+                    return NormalParamEmitter.CreateSpaceExpression(types, expr.idescr);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateAlternative(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateSpaceExpressionWithArgs(types, args, expr.idescr);
                 }
             }
 
@@ -305,15 +305,15 @@ namespace App.Poisson
             /// Returns a value of the parameter.
             /// </summary>
             /// <param name="types">The simulation code types.</param>
-            public virtual CodeExpression GenerateMixed(SimulationCodeTypes types)
+            public virtual CodeExpression CreateGenValue(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateMixed(types, expr.idescr);
+                    return NormalParamEmitter.CreateValueExpression(types, expr.idescr);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateMixed(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateValueExpressionWithArgs(types, args, expr.idescr);
                 }
             }
         }

@@ -128,7 +128,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitMember(CodeTypeMemberCollection classBody, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.EmitMember(classBody, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorMembers(classBody, types, options, spaceUnit, m1);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.EmitStatements(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatements(statements, types, options, spaceUnit, m1);
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatementsAt(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int index)
         {
-            PoissonEmitter.EmitStatementsAt(statements, types, options, index, spaceUnit, m1);
+            PoissonEmitter.AddIndexedGeneratorStatements(statements, types, options, index, spaceUnit, m1);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitInitialization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.EmitInitialization(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatementsUnbound(statements, types, options, spaceUnit, m1);
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.EmitFinalization(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatementsPlain(statements, types, options, spaceUnit, m1);
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression Render5(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateValue(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateGenerator(types, expr.spaceUnit, m1);
             }
 
             /// <summary>
@@ -225,7 +225,7 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression RenderNegated(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateNegated(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateGeneratorVariant(types, expr.spaceUnit, m1);
             }
 
             /// <summary>
@@ -234,22 +234,22 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateAlternative(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateSeededGenerator(types, expr.spaceUnit, m1);
             }
 
             /// <summary>
             /// Returns a value of the block.
             /// </summary>
             /// <param name="types">the simulation code types.</param>
-            public virtual CodeExpression GeneratePoissonMixed(SimulationCodeTypes types)
+            public virtual CodeExpression CreateGenValue(SimulationCodeTypes types)
             {
                 if (! HasArgs)
                 {
-                    return PoissonEmitter.CreateMixed(types, expr.spaceUnit);
+                    return PoissonEmitter.CreateGeneratorDefault(types, expr.spaceUnit);
                 }
                 else
                 {
-                    return PoissonEmitter.CreateMixed(types, args, expr.spaceUnit);
+                    return PoissonEmitter.CreateGeneratorWithArguments(types, args, expr.spaceUnit);
                 }
             }
         }

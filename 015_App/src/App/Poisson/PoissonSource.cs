@@ -271,7 +271,7 @@ namespace App.Poisson
 				return RandomSourceTemplate.ResultScope(context, this.args, this.expr.scope);
 			}
 
-			public virtual System.CodeDom.CodeExpression RenderDynamics(SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression CreateGenValue(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
