@@ -196,7 +196,7 @@ namespace Random
 				return RandomExpressionFactory.CreateOffsetExpression (types, outer.unit, arg1, arg2);
 			}
 			
-			public virtual CodeExpression GetSpaceExpression (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				// Only the space expression depends on the index arguments. The other renderings
 				// always use the captured arg1 and arg2.

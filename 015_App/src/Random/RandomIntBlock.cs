@@ -110,27 +110,27 @@ namespace Random
 
 		public override void EmitMember (CodeTypeMemberCollection memberCollection, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomIntBlockCodeGen.AddMemberDeclaration (memberCollection, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerMembers (memberCollection, types, options, unit, arg1, arg2);
 		}
 		
 		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomIntBlockCodeGen.AddStatementDeclaration (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerStatements (statements, types, options, unit, arg1, arg2);
 		}
 		
 		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int targetIndex)
 		{
-			RandomIntBlockCodeGen.AddIndexedStatement (statements, types, options, targetIndex, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerIndexedStatements (statements, types, options, targetIndex, unit, arg1, arg2);
 		}
 		
 		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomIntBlockCodeGen.AddStatementCall (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerInitStatements (statements, types, options, unit, arg1, arg2);
 		}
 		
 		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomIntBlockCodeGen.AddStatementInvocation (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerUpdateStatements (statements, types, options, unit, arg1, arg2);
 		}
 
 		public override Expression GetStatements ()
@@ -181,25 +181,25 @@ namespace Random
 			{
 				// These renderings always use the captured arguments. Only GetSpaceExpression
 				// depends on argsType.
-				return RandomIntBlockCodeGen.CreateExpression (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerExpression (types, outer.unit, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return RandomIntBlockCodeGen.CreateExpressionAlt (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerLazyExpression (types, outer.unit, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return RandomIntBlockCodeGen.CreateOffsetExpression (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerStrictExpression (types, outer.unit, arg1, arg2);
 			}
 
-			public virtual CodeExpression GetSpaceExpression (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
-					return RandomIntBlockCodeGen.CreateSimpleExpression (types, outer.unit);
+					return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerDefaultExpression (types, outer.unit);
 				}
-				return RandomIntBlockCodeGen.CreateExpressionWithArguments (types, argsType, outer.unit);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerFromArgsExpression (types, argsType, outer.unit);
 			}
 		}
 	}

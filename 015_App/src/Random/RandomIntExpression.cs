@@ -151,7 +151,7 @@ namespace Random
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection moduleMembers, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddMemberDeclaration (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerMembers (
 				moduleMembers, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -161,7 +161,7 @@ namespace Random
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddStatementDeclaration (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerStatements (
 				statementCollection, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -171,7 +171,7 @@ namespace Random
 		/// </summary>
 		public override void EmitStatementsAt (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl, int bindingLabel)
 		{
-			RandomIntCodeGen.AddIndexedStatement (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerIndexedStatements (
 				statementCollection, pr, decl, bindingLabel,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -181,7 +181,7 @@ namespace Random
 		/// </summary>
 		public override void EmitInitialization (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddStatementCall (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerInitStatements (
 				statementCollection, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -191,7 +191,7 @@ namespace Random
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddStatementInvocation (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerUpdateStatements (
 				statementCollection, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -273,9 +273,9 @@ namespace Random
 			public virtual CodeExpression Render5 (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateSimpleExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
@@ -285,9 +285,9 @@ namespace Random
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateExpressionAlt (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateExpressionAltWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
@@ -297,21 +297,21 @@ namespace Random
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateOffsetExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateOffsetExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
 			/// <summary>
 			/// Represent the computation as a scaled code expression.
 			/// </summary>
-			public virtual CodeExpression CreateIntDrawExpression (SimulationCodeTypes pr)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateScaledExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateScaledExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 

@@ -133,7 +133,7 @@ namespace Random
 		{
 			// Only member, statement and finalization output is produced; the indexed and
 			// initialization emitters are empty for this node.
-			RandomIntCodeGen.AddMemberDeclaration (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerMembers (
 				moduleMembers, pr, decl, 
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -143,7 +143,7 @@ namespace Random
 		/// </summary>
 		public override void EmitStatements (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddStatementDeclaration (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerStatements (
 				statementCollection, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -167,7 +167,7 @@ namespace Random
 		/// </summary>
 		public override void EmitFinalization (CodeStatementCollection statementCollection, SimulationCodeTypes pr, CodeGenOptions decl)
 		{
-			RandomIntCodeGen.AddStatementInvocation (
+			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerUpdateStatements (
 				statementCollection, pr, decl,
 				unit, xcomputation, ycomputation, ocomputation);
 		}
@@ -227,9 +227,9 @@ namespace Random
 			public virtual CodeExpression Render5 (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateSimpleExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
@@ -239,9 +239,9 @@ namespace Random
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateExpressionAlt (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateExpressionAltWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
@@ -251,21 +251,21 @@ namespace Random
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateOffsetExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateOffsetExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 
 			/// <summary>
 			/// Represent the computation as a scaled code expression.
 			/// </summary>
-			public virtual CodeExpression CreateIntParamDrawExpression (SimulationCodeTypes pr)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return RandomIntCodeGen.CreateScaledExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.unit);
 				} else {
-					return RandomIntCodeGen.CreateScaledExpressionWithArguments (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.unit);
 				}
 			}
 

@@ -259,7 +259,7 @@ namespace Random
 			/// <summary>
 			/// Represent the computation as a scaled code expression.
 			/// </summary>
-			public virtual CodeExpression CreateParamDrawExpression (SimulationCodeTypes pr)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
 					return ExtendedRandomExpressionFactory.CreateScaledExpression (pr, parent.unit);

@@ -241,7 +241,7 @@ namespace Random
 				return ExtendedRandomExpressionFactory.CreateOffsetExpressionWithArguments (types, argsType, outer.sourceUnit);
 			}
 
-			public virtual CodeExpression GetSpaceExpression (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
 					return ExtendedRandomExpressionFactory.CreateScaledExpression (types, outer.sourceUnit);
