@@ -159,7 +159,7 @@ namespace Random
 			private CodeExpression[] argsType;
 
 			/// <summary>
-			/// A null argsType marks the non-indexed binder. GetSpaceExpression then always takes
+			/// A null argsType marks the non-indexed binder. CreateGenValue then always takes
 			/// the simple path.
 			/// </summary>
 			public RandomBlockBinder (RandomBlock outer, SimulationCodeTypes types):

@@ -179,7 +179,7 @@ namespace Random
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				// These renderings always use the captured arguments. Only GetSpaceExpression
+				// These renderings always use the captured arguments. Only CreateGenValue
 				// depends on argsType.
 				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerExpression (types, outer.unit, arg1, arg2);
 			}

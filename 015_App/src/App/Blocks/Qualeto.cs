@@ -79,7 +79,7 @@ namespace App.Blocks {
 		}
 
 		/// <summary>
-		/// Each emit hook passes its own scope and fac to the matching QueueLengthGenerator method;
+		/// Each emit hook passes its own scope and fac to the matching QueueCountHelper2 method;
 		/// the index overload also passes the insertion position.
 		/// </summary>
 		public override void EmitMember (CodeTypeMemberCollection ctms, SimulationCodeTypes context, CodeGenOptions h) {

@@ -202,7 +202,7 @@ namespace App.Poisson
             }
 
             /// <summary>
-            /// Only GeneratePoissonMixed consults HasArgs; the other render methods always emit the
+            /// Only CreateGenValue consults HasArgs; the other render methods always emit the
             /// plain form and pass m1 instead of the arguments.
             /// </summary>
             private bool HasArgs
