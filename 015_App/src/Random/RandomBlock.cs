@@ -159,7 +159,7 @@ namespace Random
 			private CodeExpression[] argsType;
 
 			/// <summary>
-			/// A null argsType marks the non-indexed binder. GetSpaceExpression then always takes
+			/// A null argsType marks the non-indexed binder. CreateGenValue then always takes
 			/// the simple path.
 			/// </summary>
 			public RandomBlockBinder (RandomBlock outer, SimulationCodeTypes types):
@@ -196,7 +196,7 @@ namespace Random
 				return RandomExpressionFactory.CreateOffsetExpression (types, outer.unit, arg1, arg2);
 			}
 			
-			public virtual CodeExpression GetSpaceExpression (SimulationCodeTypes types)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				// Only the space expression depends on the index arguments. The other renderings
 				// always use the captured arg1 and arg2.
