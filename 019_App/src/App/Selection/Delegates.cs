@@ -1,8 +1,5 @@
 using Diagrams.Parameters;
 using Modifications;
-using ShapeLayer = Flows.ShapeElement;
-using LabelLayer = Flows.LabelElement;
-using CurveStyle = App.Layout.CurveShape;
 
 namespace App.Selection
 {

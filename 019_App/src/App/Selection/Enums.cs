@@ -31,8 +31,8 @@ namespace App.Selection
 	[TypeConverter(typeof(SegmentKindConverter))]
 	public enum SegmentKind
 	{
-		Default,
-		Option1
+		Straight,
+		Polyline
 	}
 
 	/// <summary>
@@ -56,8 +56,12 @@ namespace App.Selection
 		Option1,
 		Option2,
 		Option3,
-		Option4,
-		Option5
+		Left,
+		Right,
+		Top,
+		Bottom,
+		InnerLeft,
+		InnerRight
 	}
 
 	public enum FlowKind
@@ -77,10 +81,11 @@ namespace App.Selection
 	public enum EdgeKind
 	{
 		Default,
-		Option1,
-		Option2,
-		Option3,
-		Option4
+		Start,
+		End,
+		Font,
+		Text,
+		Reference
 	}
 
 	public enum AnchorKind
@@ -91,8 +96,8 @@ namespace App.Selection
 	public enum LabelKind
 	{
 		Default,
-		Option1,
-		Option2,
+		Definition,
+		Instance,
 		Option3,
 		Option4
 	}

@@ -19,6 +19,24 @@ namespace App.Selection
 		DashDot,
 		DashDotDot,
 		Style6,
-		Style7
+		Style7,
+		Created,
+		Loaded,
+		Reset,
+		Moved,
+		Resized,
+		Restyled,
+		Selected,
+		Deselected,
+		Rows,
+		Columns,
+		Segment,
+		BorderAvailability,
+		BorderThickness,
+		BorderColor,
+		BorderStyle,
+		FillAvailability,
+		FillColor,
+		FillStyle
 	}
 }

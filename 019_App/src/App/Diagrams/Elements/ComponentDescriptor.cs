@@ -1,7 +1,5 @@
 using App.Diagrams.Links;
 using Modifications;
-using ShapeLayer = Flows.ShapeElement;
-using LabelLayer = Flows.LabelElement;
 
 namespace App.Diagrams.Elements
 {

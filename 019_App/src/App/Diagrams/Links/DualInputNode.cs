@@ -1,6 +1,4 @@
 using Modifications;
-using ShapeLayer = Flows.ShapeElement;
-using LabelLayer = Flows.LabelElement;
 
 namespace App.Diagrams.Links
 {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Microsoft.FSharp.Control;
 using Modifications;
-using ShapeLayer = Flows.ShapeElement;
-using LabelLayer = Flows.LabelElement;
 
 namespace App.Diagrams.Links
 {
