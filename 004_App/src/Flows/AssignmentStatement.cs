@@ -63,7 +63,7 @@ namespace Flows
         {
             // The text is built from GetName and GetValue. For example, name "x" and value "5"
             // give "x = 5;".
-            this.SetText(this.GetName() + " = " + this.GetValue() + ";");
+            this.Text = this.GetName() + " = " + this.GetValue() + ";";
         }
 
         /// <summary>
