@@ -12,6 +12,9 @@ namespace Model
     /// </summary>
     public abstract class ElementHost: TextEditorBase
     {
+        private IShape[] shapes;
+        private bool isAttached;
+
         /// <summary>
         /// Returns the child shapes of this element.
         /// </summary>
@@ -30,10 +33,10 @@ namespace Model
         /// <remarks>Whether this member is thread safe depends on the concrete implementation of the class.</remarks>
         protected ElementHost(string name): base(name)
         {
-            NodeDescriptor descriptor = this.GetDescriptor() as NodeDescriptor;
+            NodeDescriptor descriptor = this.GetDescriptor();
             // If the descriptor is not a NodeDescriptor or has no child descriptors, shapes stays
             // null.
-            IDescribable[] descriptions = descriptor == null ? null : descriptor.GetChildDescriptors();
+            IDescribable[] descriptions = descriptor == null ? null : descriptor.Components();
             if (descriptions != null)
             {
                 // There is one shape per child descriptor, in the same order.
@@ -120,7 +123,7 @@ namespace Model
             {
                 foreach (IShape shape in shapes)
                 {
-                    ((Recorder)shape.GetStyle()).RemoveValueChangedHandler(new ValueChangedHandler(OnValueChanged));
+                    ((Recorder)shape.GetStyle()).RemoveListener(new ValueChangedHandler(OnValueChanged));
                 }
             }
             isAttached = false;
@@ -142,7 +145,7 @@ namespace Model
                 // being attached.
                 foreach (IShape shape in shapes)
                 {
-                    ((Recorder)shape.GetStyle()).AddValueChangedHandler(new ValueChangedHandler(OnValueChanged));
+                    ((Recorder)shape.GetStyle()).AddListener(new ValueChangedHandler(OnValueChanged));
                 }
             }
         }
@@ -152,7 +155,7 @@ namespace Model
         {
             // Calling base.Update runs the base implementation directly, so an override of Update
             // in a subclass is not used for shape value changes.
-            base.Update(args.GetValue());
+            base.Update(args.A());
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Presentation
 			get
 			{
 				// This node reads only element 0, which must be a shape.
-				return (ShapeElement)((ElementHost)this).GetElements()[0];
+				return (ShapeElement)GetElements()[0];
 			}
 		}
 	}

@@ -42,10 +42,10 @@ namespace Presentation {
 
 			base.HandleModeChanged (placement);
 
-			// Only inside and outside placement realign the shape; every mode change refreshes the
+			// Only outline and border width changes realign the shape; every mode change refreshes the
 			// host unless the shape is locked.
-			if (placement == Placement.Inside || placement == Placement.Outside) {
-				Snapping ();
+			if (placement == Placement.Shape || placement == Placement.BorderWidth) {
+				Snap ();
 			}
 
 			if (!IsLocked ()) {
@@ -60,8 +60,8 @@ namespace Presentation {
 			Sizing sizing) {
 
 			// Only text and font changes alter the label's size, so only they realign the shape.
-			if (sizing == Sizing.Text || sizing == Sizing.Font) {
-				Snapping ();
+			if (sizing == Sizing.A || sizing == Sizing.B) {
+				Snap ();
 			}
 
 			if (!IsLocked ()) {
@@ -83,7 +83,7 @@ namespace Presentation {
 		/// <summary>
 		/// Gets the style.
 		/// </summary>
-		public ShapeStyle GetStyle () {
+		public LabelElement GetStyle () {
 
 			// The label serves as both the shape style and the text style.
 			return GetLabel ();
@@ -92,7 +92,7 @@ namespace Presentation {
 		/// <summary>
 		/// Gets the text style.
 		/// </summary>
-		public TextStyle GetTextStyle () {
+		public LabelElement GetTextStyle () {
 
 			return GetLabel ();
 		}
@@ -127,7 +127,7 @@ namespace Presentation {
 			if (IsLoaded () && IsAttached ()) {
 
 				BeginUpdate ();
-				Snapping ();
+				Snap ();
 				EndUpdate ();
 			}
 
@@ -141,7 +141,7 @@ namespace Presentation {
 			if (IsLoaded () && !IsAttached ()) {
 
 				BeginUpdate ();
-				Snapping ();
+				Snap ();
 				EndUpdate ();
 			}
 

@@ -28,9 +28,9 @@ namespace Presentation {
 		/// <summary>
 		/// Gets the model.
 		/// </summary>
-		public ShapeModel GetModel () {
+		public Flows.ShapeElement GetModel () {
 
-			return model;
+			return Data;
 		}
 
 		/// <summary>

@@ -40,20 +40,24 @@ namespace Presentation
 		// Process the event when the node has been changed.
 		protected virtual void HandleModeChanged(Placement change)
 		{
-			// Size and type changes need new bounds, while state, color and container changes only
-			// need a repaint.
+			// Changes of the outline, its width, rotation, orientation or text need new bounds,
+			// while border and fill changes only need a repaint.
 			switch (change)
 			{
-				case Placement.ItemSizeHasChanged:
-				case Placement.ItemSizeMayHaveChanged:
-				case Placement.ItemTypeHasChanged:
+				case Placement.Shape:
+				case Placement.BorderWidth:
+				case Placement.Rotation:
+				case Placement.Orientation:
+				case Placement.Expression:
+				case Placement.LabelExpression:
 					GetLayoutCache().InvalidateBounds();
 					break;
-				case Placement.ItemStateHasChanged:
-				case Placement.ItemStateMayHaveChanged:
-				case Placement.ItemColorHasChanged:
-				case Placement.ItemColorMayHaveChanged:
-				case Placement.ItemContainerTypeHasChanged:
+				case Placement.Bordered:
+				case Placement.Filled:
+				case Placement.BorderBrush:
+				case Placement.BorderDash:
+				case Placement.FillBrush:
+				case Placement.FillOpacity:
 					GetRenderCache().InvalidateRendering();
 					break;
 				default:
@@ -165,9 +169,9 @@ namespace Presentation
 				// throws here.
 				switch (Data.GetShape())
 				{
-					case Margin.Normal:
+					case Margin.Rectangle:
 						return Handler;
-					case Margin.Extended:
+					case Margin.Ellipse:
 						return ExtendedHandler;
 					default:
 						throw new InvalidOperationException();

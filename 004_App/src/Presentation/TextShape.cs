@@ -33,7 +33,7 @@ namespace Presentation {
 		/// <summary>
 		/// Gets the layout.
 		/// </summary>
-		public TextLayout GetLayout () {
+		public ImageItem GetLayout () {
 
 			return GetImageItem ();
 		}

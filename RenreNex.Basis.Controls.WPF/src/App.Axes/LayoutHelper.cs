@@ -1,0 +1,18 @@
+namespace App.Axes
+{
+	/// <summary>
+	/// The state a node keeps of its layout. Every kind of node reports its own kind number, so
+	/// the layouts of different kinds can be told apart.
+	/// </summary>
+	public abstract class LayoutHelper
+	{
+		/// <summary>
+		/// Returns the kind number of the node whose layout this is; 0 when the node has no kind
+		/// of its own.
+		/// </summary>
+		public virtual int GetKind()
+		{
+			return 0;
+		}
+	}
+}

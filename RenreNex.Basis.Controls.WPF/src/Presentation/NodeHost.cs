@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+using App.Layout;
+using Factories;
+
+namespace Presentation
+{
+	/// <summary>
+	/// Shows nodes on a canvas: it puts them on and takes them off, draws their overlays again
+	/// when refreshed, and hands on the changes its nodes record.
+	/// </summary>
+	public class NodeHost
+	{
+		private readonly Canvas canvas;
+		private readonly List<ResizableBase> nodes;
+		private ValueChangedHandler changeRecorded;
+
+		/// <summary>
+		/// Creates a host drawing on the canvas.
+		/// </summary>
+		public NodeHost(Canvas canvas)
+		{
+			this.canvas = canvas;
+			nodes = new List<ResizableBase>();
+		}
+
+		/// <summary>
+		/// Returns the canvas the nodes are drawn on.
+		/// </summary>
+		public Canvas GetCanvas()
+		{
+			return canvas;
+		}
+
+		/// <summary>
+		/// Returns the nodes on the host.
+		/// </summary>
+		public IList<ResizableBase> GetNodes()
+		{
+			return nodes.AsReadOnly();
+		}
+
+		/// <summary>
+		/// Puts the node on the host and draws it.
+		/// </summary>
+		public void Add(ResizableBase node)
+		{
+			if (!nodes.Contains(node))
+			{
+				nodes.Add(node);
+				node.AttachTo(this);
+				node.GetRenderCache().Render(canvas);
+			}
+		}
+
+		/// <summary>
+		/// Takes the node off the host.
+		/// </summary>
+		public void Remove(ResizableBase node)
+		{
+			if (nodes.Remove(node))
+			{
+				node.DetachFrom(this);
+			}
+		}
+
+		/// <summary>
+		/// Draws every node that is not being updated again.
+		/// </summary>
+		public void Refresh()
+		{
+			foreach (ResizableBase node in nodes)
+			{
+				if (!node.IsLocked())
+				{
+					node.GetRenderCache().Render(canvas);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds a handler of the changes the nodes record.
+		/// </summary>
+		public void AddChangeRecorded(ValueChangedHandler handler)
+		{
+			changeRecorded += handler;
+		}
+
+		/// <summary>
+		/// Removes a handler of the changes the nodes record.
+		/// </summary>
+		public void RemoveChangeRecorded(ValueChangedHandler handler)
+		{
+			changeRecorded -= handler;
+		}
+
+		/// <summary>
+		/// Hands on a change recorded by a node.
+		/// </summary>
+		internal void RecordChange(UndoableCommand change)
+		{
+			if (changeRecorded != null)
+			{
+				changeRecorded(this, new ValueChangedArgs(change));
+			}
+		}
+	}
+}
