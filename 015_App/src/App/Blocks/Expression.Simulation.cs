@@ -229,7 +229,7 @@ namespace App.Blocks
             /// Returns a value of the stream.
             /// </summary>
             /// <param name="types">the simulation code types.</param>
-            public virtual CodeExpression Render(SimulationCodeTypes types)
+            public virtual CodeExpression GetInitExpression(SimulationCodeTypes types)
             {
                 return NormalStreamEmitter.CreateRandomNormalMap(types, this.First, this.Second);
             }

@@ -220,7 +220,7 @@ namespace App.Blocks
 				this.mu = (IRoundOperator)expr.mu.CreateIndexedExpression(context, args);
 			}
 
-			public virtual System.CodeDom.CodeExpression Render(SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression GetInitExpression(SimulationCodeTypes context)
 			{
 				// The argument is rendered inside the template, not through any member of this
 				// term.

@@ -157,7 +157,7 @@ public class RandomIntStreamExpression : App.CodeGeneration.ComputeNodeBase
             expr2_1 = (CacheMetricExpressions.IRoundOperator) outer.expr2_1.CreateIndexedExpression(tenv, pars);
         }
 
-        public virtual CodeExpression GenerateCode(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression GetInitExpression(Core2.SimulationCodeTypes tenv)
         {
             return CacheHoldingMetrics.RandomUniformIntMapCode.BuildUniformIntMapExpression( tenv, expr1_1, expr2_1);
         }

@@ -216,7 +216,7 @@ namespace App.Blocks
 			/// <summary>
 			/// Represent the stream as a code expression.
 			/// </summary>
-			public virtual CodeExpression Render (SimulationCodeTypes pr)
+			public virtual CodeExpression GetInitExpression (SimulationCodeTypes pr)
 			{
 				return CacheHoldingMetrics.RandomUniformMapCode.BuildUniformMapExpression (pr, this.FirstOperator, this.SecondOperator);
 			}

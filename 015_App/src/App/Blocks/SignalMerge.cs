@@ -328,7 +328,7 @@ namespace App.Blocks
             }
 
             /// Convert the expression to a code expression.
-            public virtual CodeExpression Render (SimulationCodeTypes runt)
+            public virtual CodeExpression GetPlainExpression (SimulationCodeTypes runt)
             {
                 // The left expression is always passed before the right, keeping the order used by
                 // the script translation.
