@@ -36,5 +36,17 @@ namespace Collections
 		/// both.
 		/// </summary>
 		Maximum = 15,
+
+		/// <summary>The start of the element's range changes.</summary>
+		Start = 16,
+
+		/// <summary>The position of the element's range changes.</summary>
+		Position = 32,
+
+		/// <summary>The length of the element's range changes.</summary>
+		Length = 64,
+
+		/// <summary>The value of the element's range changes.</summary>
+		Value = 128,
 	}
 }

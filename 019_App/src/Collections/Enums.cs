@@ -14,9 +14,9 @@ namespace Collections
 
 	internal enum AlignKind
 	{
-		Default,
-		Option1,
-		Option2
+		None,
+		Start,
+		End
 	}
 
 	/// <summary>
@@ -34,7 +34,7 @@ namespace Collections
 
 	public enum ModeKind
 	{
-		Default,
+		Normal,
 		Option1,
 		Option2
 	}

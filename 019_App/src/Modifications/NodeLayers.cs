@@ -18,10 +18,92 @@ namespace Modifications
 	}
 
 	/// <summary>
-	/// The text layer of a node.
+	/// The text layer of a node: its text, drawn in the upper section, and the reference it
+	/// names, drawn below; each line takes the line height.
 	/// </summary>
-	public class TextLayer
+	public class TextLayer : ShapeRendering.ElementDataModel
 	{
+		public const int LineHeight = 14;
+
+		private string text;
+		private string reference;
+		private ValueHandler valueChanged;
+		private ValueHandler valueInvalidated;
+
+		public string GetText()
+		{
+			return text;
+		}
+
+		public void SetText(string value)
+		{
+			if (text != value)
+			{
+				text = value;
+				valueChanged?.Invoke(this, LabelKind.Definition);
+			}
+		}
+
+		public string GetReference()
+		{
+			return reference;
+		}
+
+		/// <summary>
+		/// Sets the name of the referenced element; the values that depend on it are invalid.
+		/// </summary>
+		public void SetReference(string value)
+		{
+			if (reference != value)
+			{
+				reference = value;
+				valueInvalidated?.Invoke(this, LabelKind.Instance);
+			}
+		}
+
+		public override void AddValueChanged(ValueHandler handler)
+		{
+			valueChanged += handler;
+		}
+
+		public override void RemoveValueChanged(ValueHandler handler)
+		{
+			valueChanged -= handler;
+		}
+
+		public override void AddValueInvalidated(ValueHandler handler)
+		{
+			valueInvalidated += handler;
+		}
+
+		public override void RemoveValueInvalidated(ValueHandler handler)
+		{
+			valueInvalidated -= handler;
+		}
+
+		public override ShapeRendering.ViewState CreateState()
+		{
+			ShapeRendering.ViewState state = new ShapeRendering.ViewState();
+			state.SetValue("text", text);
+			state.SetValue("reference", reference);
+			state.GetChangeLog().Clear();
+			return state;
+		}
+
+		public override int UpdateElementRequiredDrawingUpperSection()
+		{
+			return LineCount(text) * LineHeight;
+		}
+
+		public override int UpdateElementRequiredReferenceDrawingHeight()
+		{
+			return LineCount(reference) * LineHeight;
+		}
+
+		private static int LineCount(string value)
+		{
+			return string.IsNullOrEmpty(value) ? 0 : value.Split('\n').Length;
+		}
 	}
 
 	/// <summary>

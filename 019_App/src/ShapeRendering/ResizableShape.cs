@@ -33,7 +33,7 @@ namespace ShapeRendering
 		/// </summary>
 		protected ResizableShape (string name) : base (name)
 		{
-			GetState ().AddStateChanged (new SourceHandler (HandleStateChanged));
+			GetState ().AddChangedHandler (new SourceHandler (HandleStateChanged));
 		}
 
 		/// <summary>
@@ -69,10 +69,10 @@ namespace ShapeRendering
 
 		public SegmentKind Mode {
 			get {
-				return GetState ().Mode;
+				return GetState ().Segment;
 			}
 			set {
-				GetState ().Mode = value;
+				GetState ().Segment = value;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace ShapeRendering
 		/// </summary>
 		protected override IHandleSet GetHandleSet ()
 		{
-			switch (GetState ().Mode) {
+			switch (GetState ().Segment) {
 			case SegmentKind.Straight:
 				return ResizeHandles;
 			case SegmentKind.Polyline:

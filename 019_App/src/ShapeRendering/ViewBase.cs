@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 
+using Abstractions;
 using Adapters;
 using App.Diagrams.Links;
 using App.Selection;
@@ -42,7 +43,7 @@ public abstract class ViewBase : ElementModifyControl
         initialState = model.CreateState();
         currentState = initialState.Clone();
         notifier = new ChangeNotifier();
-        notifier.AddNotified(new EventHandler<EventArgs>(ElementReferencePropertyChanged));
+        notifier.AddChangedHandler(new EventHandler(ElementReferencePropertyChanged));
     }
 
     #endregion Constructors
@@ -193,7 +194,7 @@ public abstract class ViewBase : ElementModifyControl
     /// </summary>
     private void ModelValueInvalidated(ElementDataModel model, LabelKind kind)
     {
-        ElementReferencePropertyChanged(model, kind);
+        ElementReferencePropertyChanged(model, EventArgs.Empty);
     }
 
     private void ElementReferencePropertyChanged(object sender, EventArgs e)

@@ -125,26 +125,26 @@ namespace App.Diagrams.Bases
 			get { return (this.ComputeWeighted() - 1) * 0.7 + 7.0; }
 		}
 
-		protected override double GetLowerBound
+		protected override double GetLowerBound()
 		{
 			// The vertical margin is added only on sides that carry a caption; with no caption the
 			// base bound is kept.
-			get { return base.GetLowerBound + (this.HasTopCaption ? this.VerticalMargin : 0.0); }
+			return base.GetLowerBound() + (this.HasTopCaption ? this.VerticalMargin : 0.0);
 		}
 
-		protected override double GetUpperBound
+		protected override double GetUpperBound()
 		{
-			get { return base.GetUpperBound + (this.HasBottomCaption ? this.VerticalMargin : 0.0); }
+			return base.GetUpperBound() + (this.HasBottomCaption ? this.VerticalMargin : 0.0);
 		}
 
-		protected override bool ShouldRedraw
+		protected override bool ShouldRedraw()
 		{
-			get { return this.shouldRedraw; }
+			return this.shouldRedraw;
 		}
 
-		protected override bool IsLocked
+		protected override bool IsLocked()
 		{
-			get { return this.isLocked; }
+			return this.isLocked;
 		}
 
 		protected bool IsInteractive

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml;
 using Microsoft.FSharp.Control;
+using App.Selection;
 using Modifications;
 
 namespace App.Diagrams.Links
@@ -10,12 +12,17 @@ namespace App.Diagrams.Links
 	/// A node of a diagram built from layers, in a fixed order, over a model. Its bound
 	/// properties follow the model's values: they are read again on each render.
 	/// </summary>
-	public abstract class ElementNodeBase
+	public abstract class ElementNodeBase : S
 	{
 		private readonly string name;
 		private readonly List<object> children = new List<object>();
 		private readonly Hashtable properties = new Hashtable();
 		private readonly NodeModel model = new NodeModel();
+		private bool initialized;
+		private bool attached;
+		private int loadDepth;
+		private int updateDepth;
+		private int suspendDepth;
 
 		protected ElementNodeBase() : this(string.Empty)
 		{
@@ -35,6 +42,11 @@ namespace App.Diagrams.Links
 		}
 
 		public IList GetLayers()
+		{
+			return children;
+		}
+
+		IList S.CF()
 		{
 			return children;
 		}
@@ -128,6 +140,157 @@ namespace App.Diagrams.Links
 		{
 			get { return Find<ConnectorLayer>(); }
 		}
+
+		#region Life cycle
+
+		/// <summary>
+		/// Whether the node has been initialized.
+		/// </summary>
+		public bool IsInitialized
+		{
+			get { return initialized; }
+		}
+
+		/// <summary>
+		/// Completes the node once its layers are in place.
+		/// </summary>
+		public virtual void Initialize()
+		{
+			initialized = true;
+		}
+
+		/// <summary>
+		/// Whether the node is on a diagram.
+		/// </summary>
+		public bool IsAttached()
+		{
+			return attached;
+		}
+
+		/// <summary>
+		/// Puts the node on a diagram.
+		/// </summary>
+		public void Attach()
+		{
+			if (!attached)
+			{
+				attached = true;
+				OnAttach();
+			}
+		}
+
+		/// <summary>
+		/// Takes the node off its diagram.
+		/// </summary>
+		public void Detach()
+		{
+			if (attached)
+			{
+				attached = false;
+				OnDetach();
+			}
+		}
+
+		public virtual void OnAttach()
+		{
+		}
+
+		public virtual void OnDetach()
+		{
+		}
+
+		/// <summary>
+		/// Whether the node is being read; the nodes skip their layout while loading.
+		/// </summary>
+		public bool IsLoading()
+		{
+			return loadDepth > 0;
+		}
+
+		public void BeginLoad()
+		{
+			loadDepth++;
+		}
+
+		public void EndLoad()
+		{
+			loadDepth--;
+		}
+
+		/// <summary>
+		/// Whether the node is inside an update.
+		/// </summary>
+		public bool IsUpdating()
+		{
+			return updateDepth > 0;
+		}
+
+		/// <summary>
+		/// Updates nest; the node is updated once, when the outermost update ends.
+		/// </summary>
+		public void BeginUpdate()
+		{
+			updateDepth++;
+		}
+
+		public void EndUpdate()
+		{
+			if (--updateDepth == 0)
+			{
+				OnUpdate(EventArgs.Empty);
+			}
+		}
+
+		public virtual void OnUpdate(EventArgs e)
+		{
+			Refresh(e);
+		}
+
+		/// <summary>
+		/// Whether the node's notifications are suspended.
+		/// </summary>
+		public bool IsSuspended()
+		{
+			return suspendDepth > 0;
+		}
+
+		public void Suspend()
+		{
+			suspendDepth++;
+		}
+
+		public void Resume()
+		{
+			suspendDepth--;
+		}
+
+		/// <summary>
+		/// Draws the node again from its layers.
+		/// </summary>
+		public virtual void Refresh(EventArgs e)
+		{
+		}
+
+		#endregion Life cycle
+
+		#region XML
+
+		/// <summary>
+		/// Writes the node's own elements.
+		/// </summary>
+		public virtual void WriteXml(XmlWriter writer)
+		{
+		}
+
+		/// <summary>
+		/// Reads one element of the node; false when the element is not the node's.
+		/// </summary>
+		public virtual bool ReadXml(XmlReader reader)
+		{
+			return false;
+		}
+
+		#endregion XML
 
 		protected T Find<T>() where T : class
 		{

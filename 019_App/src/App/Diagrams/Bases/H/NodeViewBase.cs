@@ -1,4 +1,4 @@
-using ShapeRendering.v;
+using App.Diagrams.Links;
 
 namespace App.Diagrams.Bases.H
 {

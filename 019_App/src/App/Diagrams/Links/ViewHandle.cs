@@ -1,0 +1,104 @@
+using System;
+
+namespace App.Diagrams.Links
+{
+	/// <summary>
+	/// A view that an element makes of itself; among the views of an element, the one with the
+	/// highest priority is taken. A view is drawn again after it has been invalidated; its data is
+	/// read again after the data has been invalidated.
+	/// </summary>
+	public abstract class ViewHandle
+	{
+		private readonly object owner;
+		private bool invalid = true;
+		private bool dataInvalid = true;
+		private EventHandler redrawn;
+
+		protected ViewHandle(object owner)
+		{
+			this.owner = owner;
+		}
+
+		public object Owner
+		{
+			get { return owner; }
+		}
+
+		public virtual int GetPriority()
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// The order in which the views of a diagram are drawn.
+		/// </summary>
+		public virtual int Order
+		{
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// Whether the view waits to be drawn again.
+		/// </summary>
+		public bool IsInvalid
+		{
+			get { return invalid; }
+		}
+
+		/// <summary>
+		/// Whether the view's data waits to be read again.
+		/// </summary>
+		public bool IsDataInvalid
+		{
+			get { return dataInvalid; }
+		}
+
+		public void AddRedrawn(EventHandler handler)
+		{
+			redrawn += handler;
+		}
+
+		public void RemoveRedrawn(EventHandler handler)
+		{
+			redrawn -= handler;
+		}
+
+		/// <summary>
+		/// Marks the view to be drawn again.
+		/// </summary>
+		public void Invalidate()
+		{
+			invalid = true;
+		}
+
+		/// <summary>
+		/// Marks the view's data to be read again; the view is drawn again too.
+		/// </summary>
+		public void InvalidateData()
+		{
+			dataInvalid = true;
+			invalid = true;
+		}
+
+		/// <summary>
+		/// Draws the view now.
+		/// </summary>
+		public void Redraw()
+		{
+			OnRefresh(EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Draws the view: its data is read again when it was invalidated.
+		/// </summary>
+		public virtual void OnRefresh(EventArgs e)
+		{
+			dataInvalid = false;
+			invalid = false;
+			if (redrawn != null)
+			{
+				redrawn(this, e);
+			}
+		}
+	}
+}
