@@ -22,12 +22,12 @@ namespace Presentation {
         /// The decorator is created on first use and cached, so every call returns the same
         /// instance for this shape.
         /// </summary>
-        protected override global::App.Panels.IDecorator Decorator() {
+        protected override global::App.Panels.IDecorator Decorator { get {
             if (decorator == null) {
                 decorator = new ArrowedBase.ArrowedBaseHandle(this);
             }
             return decorator;
-        }
+        } }
 
         protected class ArrowedBaseKindOne : ResizableNode.ResizableNodeBounds {
             private static readonly int kind = 1;

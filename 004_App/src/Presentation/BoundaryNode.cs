@@ -27,15 +27,15 @@ public abstract class BoundaryNode : TextShape
         return new BoundaryNode.BoundaryPolygonLayer(this);
     }
 
-    protected override IPanelDecorator Decorator()
-    {
+    protected override IPanelDecorator Decorator
+    { get {
         // Created lazily so every caller gets the same decorator instance.
         if (decorator == null)
         {
             decorator = new BoundaryNode.BoundaryNodeLayer(this);
         }
         return decorator;
-    }
+    } }
 
     protected class BoundaryPolygonLayer : ResizableNode.ResizableNodeBounds
     {

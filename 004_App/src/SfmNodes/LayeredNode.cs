@@ -19,23 +19,23 @@ public class LayeredNode : ObservableNode
 
     public override ShapeElement GetShapeLayer()
     {
-        return (ShapeElement)((ElementHost)this).Layers()[0];
+        return (ShapeElement)GetElements()[0];
     }
 
     public override ImageItem GetImageLayer()
     {
-        return (ImageItem)((ElementHost)this).Layers()[1];
+        return (ImageItem)GetElements()[1];
     }
 
     private DescribedItem GetDescriptionLayer()
     {
-        return (DescribedItem)((ElementHost)this).Layers()[2];
+        return (DescribedItem)GetElements()[2];
     }
 
     public override Stock GetNamedNode()
     {
         // Called from the ObservableNode constructor, so layer 3 must already exist when the base
         // constructor runs.
-        return (Stock)((ElementHost)this).Layers()[3];
+        return (Stock)GetElements()[3];
     }
 }

@@ -1,10 +1,12 @@
+using Presentation;
+
 namespace App.Axes
 {
 	/// <summary>
-	/// The state a node keeps of its layout. Every kind of node reports its own kind number, so
+	/// The layout of a node of a given kind. Every kind of node reports its own kind number, so
 	/// the layouts of different kinds can be told apart.
 	/// </summary>
-	public abstract class LayoutHelper
+	public abstract class LayoutHelper : LayoutAdapter
 	{
 		/// <summary>
 		/// Returns the kind number of the node whose layout this is; 0 when the node has no kind

@@ -6,7 +6,7 @@ namespace Presentation
 	/// The layout of a resizable node: the node's bounds, widened on each side by an offset the
 	/// subclass may add to (room for handles drawn around the node).
 	/// </summary>
-	public abstract class BaseLayoutAdapter : LayoutAdapter
+	public abstract class BaseLayoutAdapter : ViewLayer
 	{
 		private readonly ResizableBase node;
 

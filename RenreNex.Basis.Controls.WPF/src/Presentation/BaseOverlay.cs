@@ -242,6 +242,44 @@ namespace Presentation
 			return triangle;
 		}
 
+		/// <summary>
+		/// Creates a line of the node through the points.
+		/// </summary>
+		protected static Shape CreatePolyline(ResizableBase node, Point[] points)
+		{
+			Polyline line = new Polyline();
+			foreach (Point point in points)
+			{
+				line.Points.Add(point);
+			}
+			line.Stroke = Brushes.Black;
+			line.StrokeThickness = System.Math.Max(1, node.Data.GetBorderWidth());
+			return line;
+		}
+
+		/// <summary>
+		/// Creates an arrow of the node through the points: a line with a head at the last point.
+		/// </summary>
+		protected static Shape CreateArrow(ResizableBase node, Point[] points)
+		{
+			Polyline line = (Polyline)CreatePolyline(node, points);
+			if (points.Length >= 2)
+			{
+				Point end = points[points.Length - 1];
+				Vector back = points[points.Length - 2] - end;
+				if (back.Length > 0)
+				{
+					back.Normalize();
+					back *= 8;
+					Vector side = new Vector(-back.Y, back.X) * 0.5;
+					line.Points.Add(end + back + side);
+					line.Points.Add(end);
+					line.Points.Add(end + back - side);
+				}
+			}
+			return line;
+		}
+
 		#endregion
 	}
 }

@@ -1,14 +1,12 @@
 using System.Windows;
 
-using App.Axes;
-
 namespace Presentation
 {
 	/// <summary>
 	/// The layout of a node: the bounds it takes on the canvas, computed from the node's own
 	/// bounds and kept until invalidated.
 	/// </summary>
-	public abstract class LayoutAdapter : LayoutHelper
+	public abstract class LayoutAdapter
 	{
 		private Rect bounds;
 		private bool valid;

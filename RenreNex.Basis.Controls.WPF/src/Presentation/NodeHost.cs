@@ -4,6 +4,7 @@ using System.Windows.Controls;
 
 using App.Layout;
 using Factories;
+using Microsoft.FSharp.Control;
 
 namespace Presentation
 {
@@ -16,6 +17,7 @@ namespace Presentation
 		private readonly Canvas canvas;
 		private readonly List<ResizableBase> nodes;
 		private ValueChangedHandler changeRecorded;
+		private readonly FSharpEvent<EventHandler, EventArgs> changed;
 
 		/// <summary>
 		/// Creates a host drawing on the canvas.
@@ -24,6 +26,16 @@ namespace Presentation
 		{
 			this.canvas = canvas;
 			nodes = new List<ResizableBase>();
+			changed = new FSharpEvent<EventHandler, EventArgs>();
+		}
+
+		/// <summary>
+		/// Returns the event raised when a node is put on or taken off the host, or records a
+		/// change.
+		/// </summary>
+		public IDelegateEvent<EventHandler> GetChanged()
+		{
+			return changed.Publish;
 		}
 
 		/// <summary>
@@ -52,6 +64,7 @@ namespace Presentation
 				nodes.Add(node);
 				node.AttachTo(this);
 				node.GetRenderCache().Render(canvas);
+				changed.Trigger(this, EventArgs.Empty);
 			}
 		}
 
@@ -63,6 +76,7 @@ namespace Presentation
 			if (nodes.Remove(node))
 			{
 				node.DetachFrom(this);
+				changed.Trigger(this, EventArgs.Empty);
 			}
 		}
 
@@ -105,6 +119,7 @@ namespace Presentation
 			{
 				changeRecorded(this, new ValueChangedArgs(change));
 			}
+			changed.Trigger(this, EventArgs.Empty);
 		}
 	}
 }

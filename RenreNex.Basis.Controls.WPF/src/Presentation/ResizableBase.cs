@@ -12,12 +12,13 @@ namespace Presentation
 {
 	/// <summary>
 	/// A node of a diagram that has bounds on the canvas of its host and can be resized with
-	/// handles. It holds its shape element, its label and its image; its layout (the room it
+	/// handles. It holds its elements (its shape, image, description, stock and label); its
+	/// layout (the room it
 	/// takes) and its overlay (what is drawn over it) are made by the subclass on first use and
 	/// kept until invalidated. Changes made between BeginUpdate and EndUpdate lock the node, so
 	/// the host is refreshed once, when the last update ends.
 	/// </summary>
-	public abstract class ResizableBase
+	public abstract class ResizableBase : IDisposable
 	{
 		private const string boundsElement = "bounds";	// do not localize
 
@@ -25,9 +26,12 @@ namespace Presentation
 		private readonly ShapeElement data;
 		private readonly LabelElement label;
 		private readonly ImageItem image;
+		private readonly DescribedItem description;
+		private readonly Stock stock;
 		private readonly NodeBorder border;
 		private Rect bounds;
 		private NodeHost host;
+		private ResizableBase parent;
 		private LayoutAdapter layout;
 		private BaseOverlay overlay;
 		private bool loaded;
@@ -44,6 +48,8 @@ namespace Presentation
 			data = new ShapeElement();
 			label = new LabelElement();
 			image = new ImageItem();
+			description = new DescribedItem();
+			stock = new Stock();
 			border = new NodeBorder(this);
 			bounds = new Rect(0, 0, 80, 40);
 		}
@@ -69,9 +75,49 @@ namespace Presentation
 		/// <summary>
 		/// Returns the label of the node.
 		/// </summary>
-		public LabelElement GetLabel()
+		public virtual LabelElement GetLabelLayer()
 		{
 			return label;
+		}
+
+		/// <summary>
+		/// Returns the label of the node.
+		/// </summary>
+		public LabelElement GetLabel()
+		{
+			return GetLabelLayer();
+		}
+
+		/// <summary>
+		/// Returns the description of the node.
+		/// </summary>
+		public virtual DescribedItem GetDescriptiveLayer()
+		{
+			return description;
+		}
+
+		/// <summary>
+		/// Returns the stock the node names.
+		/// </summary>
+		public virtual Stock GetNamedNode()
+		{
+			return stock;
+		}
+
+		/// <summary>
+		/// Gets the image item of the node.
+		/// </summary>
+		public virtual ImageItem Display
+		{
+			get { return image; }
+		}
+
+		/// <summary>
+		/// Returns the image item of the node.
+		/// </summary>
+		public virtual ImageItem GetImageLayer()
+		{
+			return Display;
 		}
 
 		/// <summary>
@@ -79,7 +125,15 @@ namespace Presentation
 		/// </summary>
 		public ImageItem GetImageItem()
 		{
-			return image;
+			return GetImageLayer();
+		}
+
+		/// <summary>
+		/// Returns the element that holds the shape of the node: its outline and border.
+		/// </summary>
+		public virtual ShapeElement GetShapeLayer()
+		{
+			return Data;
 		}
 
 		/// <summary>
@@ -91,11 +145,12 @@ namespace Presentation
 		}
 
 		/// <summary>
-		/// Returns the elements of the node, in the order they are written.
+		/// Returns the elements of the node, in the order they are written: the shape, the image,
+		/// the description, the stock and the label.
 		/// </summary>
-		public virtual IShape[] GetElements()
+		public IShape[] GetElements()
 		{
-			return new IShape[] { Data, label, image };
+			return new IShape[] { data, image, description, stock, label };
 		}
 
 		/// <summary>
@@ -154,6 +209,55 @@ namespace Presentation
 		public double GetRightEdge()
 		{
 			return bounds.Right;
+		}
+
+		/// <summary>
+		/// Returns the left edge of the node.
+		/// </summary>
+		public double GetLeft()
+		{
+			return bounds.Left;
+		}
+
+		/// <summary>
+		/// Returns the right edge of the node.
+		/// </summary>
+		public double GetRight()
+		{
+			return bounds.Right;
+		}
+
+		/// <summary>
+		/// Returns the first of the four edges GetX, GetWidth, GetY and GetDepth give: the left
+		/// edge.
+		/// </summary>
+		public double GetX()
+		{
+			return bounds.Left;
+		}
+
+		/// <summary>
+		/// Returns the second of the four edges: the top edge.
+		/// </summary>
+		public double GetWidth()
+		{
+			return bounds.Top;
+		}
+
+		/// <summary>
+		/// Returns the third of the four edges: the right edge.
+		/// </summary>
+		public double GetY()
+		{
+			return bounds.Right;
+		}
+
+		/// <summary>
+		/// Returns the fourth of the four edges: the bottom edge.
+		/// </summary>
+		public double GetDepth()
+		{
+			return bounds.Bottom;
 		}
 
 		/// <summary>
@@ -269,6 +373,34 @@ namespace Presentation
 		public NodeHost GetHost()
 		{
 			return host;
+		}
+
+		/// <summary>
+		/// Returns the diagram the node is on: its host.
+		/// </summary>
+		public NodeHost GetDiagram()
+		{
+			return host;
+		}
+
+		/// <summary>
+		/// Returns the node that contains this one; null for a node at the top.
+		/// </summary>
+		public ResizableBase GetParent()
+		{
+			return parent;
+		}
+
+		/// <summary>
+		/// Puts the node into another node, or at the top with null.
+		/// </summary>
+		public void SetParent(ResizableBase value)
+		{
+			if (parent != value)
+			{
+				parent = value;
+				OnParentChanged(EventArgs.Empty);
+			}
 		}
 
 		/// <summary>
@@ -453,6 +585,34 @@ namespace Presentation
 		}
 
 		/// <summary>
+		/// Lays the node out and draws it again.
+		/// </summary>
+		protected void RefreshState()
+		{
+			GetLayoutCache().InvalidateBounds();
+			GetRenderCache().InvalidateRendering();
+		}
+
+		/// <summary>
+		/// Releases the node: it is taken off its host.
+		/// </summary>
+		public void Dispose()
+		{
+			OnDisposing(EventArgs.Empty);
+			if (host != null)
+			{
+				host.Remove(this);
+			}
+		}
+
+		/// <summary>
+		/// Called when the node is being released.
+		/// </summary>
+		protected virtual void OnDisposing(EventArgs e)
+		{
+		}
+
+		/// <summary>
 		/// Returns whether the node shows an editor of its own over the canvas.
 		/// </summary>
 		protected virtual bool IsTargetVisible()
@@ -473,6 +633,15 @@ namespace Presentation
 			{
 				element.Reset();
 			}
+			OnReset(EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Called when the elements of the node have been put back to their defaults.
+		/// </summary>
+		protected virtual void OnReset(EventArgs e)
+		{
+			RefreshState();
 		}
 
 		/// <summary>

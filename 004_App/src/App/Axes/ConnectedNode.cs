@@ -9,6 +9,12 @@ namespace App.Axes
 	public class ConnectedNode
 		: ObservableShape
 	{
+		// Create a new instance.
+		public ConnectedNode(string name)
+			: base(name)
+		{
+		}
+
 		// Return the shape.
 		public override ShapeElement Data
 		{
@@ -16,7 +22,7 @@ namespace App.Axes
 			{
 				// Slot 0 holds the shape and slot 1 the image; the casts throw if the element
 				// order differs.
-				return (ShapeElement)((ElementHost)this).GetElements()[0];
+				return (ShapeElement)GetElements()[0];
 			}
 		}
 
@@ -25,7 +31,7 @@ namespace App.Axes
 		{
 			get
 			{
-				return (ImageItem)((ElementHost)this).GetElements()[1];
+				return (ImageItem)GetElements()[1];
 			}
 		}
 	}
