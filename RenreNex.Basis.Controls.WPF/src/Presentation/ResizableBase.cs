@@ -307,6 +307,22 @@ namespace Presentation
 		}
 
 		/// <summary>
+		/// Creates the layout of the node as the view of its kind.
+		/// </summary>
+		protected virtual LayoutAdapter CreateView()
+		{
+			return CreateLayout();
+		}
+
+		/// <summary>
+		/// Creates the layout of the node as the state of its type.
+		/// </summary>
+		protected virtual LayoutAdapter CreateState()
+		{
+			return CreateView();
+		}
+
+		/// <summary>
 		/// Creates the overlay drawn over the node.
 		/// </summary>
 		protected virtual BaseOverlay CreateOverlay()
@@ -337,7 +353,7 @@ namespace Presentation
 		{
 			if (layout == null)
 			{
-				layout = CreateLayout();
+				layout = CreateState();
 			}
 			return layout;
 		}
@@ -610,6 +626,14 @@ namespace Presentation
 		/// </summary>
 		protected virtual void OnDisposing(EventArgs e)
 		{
+		}
+
+		/// <summary>
+		/// Returns whether the node may be joined to another node by more than one link.
+		/// </summary>
+		protected virtual bool SupportsParallelLinks()
+		{
+			return true;
 		}
 
 		/// <summary>

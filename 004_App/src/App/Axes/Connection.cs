@@ -8,11 +8,11 @@ namespace App.Axes {
         /// different order.
         /// </summary>
         public override global::Flows.ShapeElement GetShapeLayer() {
-            return (global::Flows.ShapeElement)((global::Model.ElementHost)this).GetElements()[0];
+            return (global::Flows.ShapeElement)GetElements()[0];
         }
 
         public override global::Flows.LabelElement GetLabelLayer() {
-            return (global::Flows.LabelElement)((global::Model.ElementHost)this).GetElements()[1];
+            return (global::Flows.LabelElement)GetElements()[1];
         }
     }
 }

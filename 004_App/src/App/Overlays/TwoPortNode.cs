@@ -8,13 +8,19 @@ namespace App.Overlays
 	public class TwoPortNode
 		: NodeWithLinkBase
 	{
+		// Create a new instance.
+		public TwoPortNode(string name)
+			: base(name)
+		{
+		}
+
 		// Return the shape.
 		public override ShapeElement PrimaryData
 		{
 			get
 			{
 				// Element 0 must be a shape and element 1 a label, or the casts throw.
-				return (ShapeElement)((ElementHost)this).GetElements()[0];
+				return (ShapeElement)GetElements()[0];
 			}
 		}
 
@@ -23,7 +29,7 @@ namespace App.Overlays
 		{
 			get
 			{
-				return (LabelElement)((ElementHost)this).GetElements()[1];
+				return (LabelElement)GetElements()[1];
 			}
 		}
 	}
