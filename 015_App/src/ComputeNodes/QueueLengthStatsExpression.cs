@@ -58,7 +58,7 @@ namespace ComputeNodes
 		{
 			// Unlike the plain queue length, this result is a choice between empty stats and a
 			// zero constant, so it carries statistics rather than a bare number.
-			return new IExpressionEmitter (new ChoiceExpression (new EmptyStats (), new ConstantReturn (0))).Append(parentOptions);
+			return new IExpressionEmitter (new ChoiceExpression (new App.Evaluation.EmptyValueTerm (), new ConstantReturn (0))).Append(parentOptions);
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace ComputeNodes
 		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The bound generator depends only on the unit, not on the data.
-			return new ExpressionBuilder ().CreateBoundBlock (unit);
+			return new App.Blocks.ExpressionBuilder().Append (unit);
 		}
 		
 		/// <summary>Create a copy for the specified data unit.</summary>

@@ -59,7 +59,7 @@ namespace ComputeNodes {
 		/// <param name="u">The unit.</param>
 		public override CodeGenerator Append(DataUnit u) {
 			// Append delegates to a fresh ExpressionBuilder and uses none of this node's fields.
-			return new ExpressionBuilder().Append(u);
+			return new App.Blocks.ExpressionBuilder().Append(u);
 		}
 
 		/// <summary>

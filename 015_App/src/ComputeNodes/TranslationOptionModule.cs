@@ -60,7 +60,7 @@ namespace ComputeNodes
         {
             // Binding does not keep this node. It hands the bound unit to a fresh
             // ExpressionBuilder, so the unit-specific state lives there.
-            return new ExpressionBuilder().Append(u);
+            return new App.Blocks.ExpressionBuilder().Append(u);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ public class UnlinkBlockByPredicate : ComputeNodeBase
 
     public override CodeGenerator Append(DataUnit entity)
     {
-        return new ExpressionBuilder().Build(entity);
+        return new App.Blocks.ExpressionBuilder().Append(entity);
     }
 
     /// <summary>

@@ -41,7 +41,7 @@ namespace ComputeNodes
 
 		public override CodeGenerator Append (DataUnit unit)
 		{
-			return new ExpressionBuilder ().Append (unit);
+			return new App.Blocks.ExpressionBuilder().Append (unit);
 		}
 
 		public override CodeGenerator Prepend (DataUnit unit)

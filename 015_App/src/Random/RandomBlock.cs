@@ -111,27 +111,27 @@ namespace Random
 
 		public override void EmitMember (CodeTypeMemberCollection memberCollection, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomExpressionFactory.AddMemberDeclaration (memberCollection, types, options, unit, arg1, arg2);
+			RandomExpressionFactory.AddMemberDeclaration (memberCollection, types, options, expression, arg1, arg2);
 		}
 
 		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomExpressionFactory.AddStatementDeclaration (statements, types, options, unit, arg1, arg2);
+			RandomExpressionFactory.AddStatementDeclaration (statements, types, options, expression, arg1, arg2);
 		}
 		
 		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int targetIndex)
 		{
-			RandomExpressionFactory.AddIndexedStatement (statements, types, options, targetIndex, unit, arg1, arg2);
+			RandomExpressionFactory.AddIndexedStatement (statements, types, options, targetIndex, expression, arg1, arg2);
 		}
 		
 		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomExpressionFactory.AddStatementCall (statements, types, options, unit, arg1, arg2);
+			RandomExpressionFactory.AddStatementCall (statements, types, options, expression, arg1, arg2);
 		}
 		
 		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			RandomExpressionFactory.AddStatementInvocation (statements, types, options, unit, arg1, arg2);
+			RandomExpressionFactory.AddStatementInvocation (statements, types, options, expression, arg1, arg2);
 		}
 
 		public override Expression GetStatements ()
@@ -178,22 +178,22 @@ namespace Random
 			{
 				// The argument form is used only when index arguments were supplied and the unit's
 				// context has a transact type. Both conditions are required.
-				return argsType != null && outer.unit.GetContext ().TransactType () != null;
+				return argsType != null && outer.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
-				return RandomExpressionFactory.CreateExpression (types, outer.unit, arg1, arg2);
+				return RandomExpressionFactory.CreateExpression (types, outer.expression, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return RandomExpressionFactory.CreateExpressionAlt (types, outer.unit, arg1, arg2);
+				return RandomExpressionFactory.CreateExpressionAlt (types, outer.expression, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return RandomExpressionFactory.CreateOffsetExpression (types, outer.unit, arg1, arg2);
+				return RandomExpressionFactory.CreateOffsetExpression (types, outer.expression, arg1, arg2);
 			}
 			
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
@@ -201,9 +201,9 @@ namespace Random
 				// Only the space expression depends on the index arguments. The other renderings
 				// always use the captured arg1 and arg2.
 				if (!argHasTemplate ()) {
-					return RandomExpressionFactory.CreateSimpleExpression (types, outer.unit);
+					return RandomExpressionFactory.CreateSimpleExpression (types, outer.expression);
 				}
-				return RandomExpressionFactory.CreateExpressionWithArguments (types, argsType, outer.unit);
+				return RandomExpressionFactory.CreateExpressionWithArguments (types, argsType, outer.expression);
 			}
 		}
 	}

@@ -110,27 +110,27 @@ namespace Random
 
 		public override void EmitMember (CodeTypeMemberCollection memberCollection, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerMembers (memberCollection, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerMembers (memberCollection, types, options, expression, arg1, arg2);
 		}
 		
 		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerStatements (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerStatements (statements, types, options, expression, arg1, arg2);
 		}
 		
 		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int targetIndex)
 		{
-			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerIndexedStatements (statements, types, options, targetIndex, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerIndexedStatements (statements, types, options, targetIndex, expression, arg1, arg2);
 		}
 		
 		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerInitStatements (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerInitStatements (statements, types, options, expression, arg1, arg2);
 		}
 		
 		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerUpdateStatements (statements, types, options, unit, arg1, arg2);
+			CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.AddRandomIntegerUpdateStatements (statements, types, options, expression, arg1, arg2);
 		}
 
 		public override Expression GetStatements ()
@@ -174,32 +174,32 @@ namespace Random
 			{
 				// Both index arguments and a transact type on the unit's context are needed before
 				// the argument form is chosen.
-				return argsType != null && outer.unit.GetContext ().TransactType () != null;
+				return argsType != null && outer.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
 			{
 				// These renderings always use the captured arguments. Only CreateGenValue
 				// depends on argsType.
-				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerExpression (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerExpression (types, outer.expression, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
-				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerLazyExpression (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerLazyExpression (types, outer.expression, arg1, arg2);
 			}
 			
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
-				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerStrictExpression (types, outer.unit, arg1, arg2);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerStrictExpression (types, outer.expression, arg1, arg2);
 			}
 
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
-					return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerDefaultExpression (types, outer.unit);
+					return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerDefaultExpression (types, outer.expression);
 				}
-				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerFromArgsExpression (types, argsType, outer.unit);
+				return CacheHoldingMetrics.RandomIntegerGeneratorCodeFactory.BuildRandomIntegerFromArgsExpression (types, argsType, outer.expression);
 			}
 		}
 	}

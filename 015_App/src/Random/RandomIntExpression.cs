@@ -9,6 +9,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
+using ExpressionBase = App.Blocks.ExpressionBase;
 
 namespace Random
 {
@@ -56,8 +57,8 @@ namespace Random
 
 			// The third argument is optional; when it is null the rebound node keeps it null
 			// instead of calling into it.
-			if (ocomputation != null) {
-				return new RandomIntExpression (e, x1, y1, ocomputation.Gradient (e));
+			if (argument != null) {
+				return new RandomIntExpression (e, x1, y1, argument.Gradient (e));
 			} else {
 				return new RandomIntExpression (e, x1, y1, null);
 			}
@@ -71,8 +72,8 @@ namespace Random
 			Expression x1 = xcomputation.Gradient (e);
 			Expression y1 = ycomputation.Gradient (e);
 
-			if (ocomputation != null) {
-				return new RandomIntExpression (e, x1, y1, ocomputation.Gradient (e));
+			if (argument != null) {
+				return new RandomIntExpression (e, x1, y1, argument.Gradient (e));
 			} else {
 				return new RandomIntExpression (e, x1, y1, null);
 			}
@@ -153,7 +154,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerMembers (
 				moduleMembers, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, argument);
 		}
 
 		/// <summary>
@@ -163,7 +164,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerStatements (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, argument);
 		}
 
 		/// <summary>
@@ -173,7 +174,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerIndexedStatements (
 				statementCollection, pr, decl, bindingLabel,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, argument);
 		}
 
 		/// <summary>
@@ -183,7 +184,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerInitStatements (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, argument);
 		}
 
 		/// <summary>
@@ -193,7 +194,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerUpdateStatements (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, argument);
 		}
 
 		/// <summary>
@@ -203,10 +204,10 @@ namespace Random
 		{
 			// Inside an init unit the bounded draw is wrapped in InitWrapper; otherwise it is
 			// returned bare.
-			if (unit.IsInitUnit ()) {
-				return new InitWrapper (new RandomIntBoundedFunction (xcomputation, ycomputation, ocomputation));
+			if (source.IsInitUnit ()) {
+				return new InitWrapper (new RandomIntBoundedFunction (xcomputation, ycomputation, argument));
 			} else {
-				return new RandomIntBoundedFunction (xcomputation, ycomputation, ocomputation);
+				return new RandomIntBoundedFunction (xcomputation, ycomputation, argument);
 			}
 		}
 
@@ -217,20 +218,20 @@ namespace Random
 		{
 			// The third argument is printed only when present, and each argument uses ?. so a null
 			// one prints as empty text.
-			string args = (ocomputation != null
-				? "(" + xcomputation?.ToString () + ", " + ycomputation?.ToString () + ", " + ocomputation?.ToString () + ")"
+			string args = (argument != null
+				? "(" + xcomputation?.ToString () + ", " + ycomputation?.ToString () + ", " + argument?.ToString () + ")"
 				: "(" + xcomputation?.ToString () + ", " + ycomputation?.ToString () + ")");
-			if (unit == null) {
+			if (source == null) {
 				return "randomInt " + args;
 			} else {
 				// An init unit is printed as init(...) with its own id, and a unit owned by an
 				// init unit prints the id of that owning init unit.
-				if (unit.IsInitUnit ()) {
-					return "init (randomInt:" + unit.GetId ().ToString () + " " + args + ")";
-				} else if (unit.IsInitOwned ()) {
-					return "randomInt:" + unit.GetInitUnit ().GetId ().ToString () + " " + args;
+				if (source.IsInitUnit ()) {
+					return "init (randomInt:" + source.GetId ().ToString () + " " + args + ")";
+				} else if (source.IsInitOwned ()) {
+					return "randomInt:" + source.GetInitUnit ().GetId ().ToString () + " " + args;
 				} else {
-					return "randomInt:" + unit.GetId ().ToString () + " " + args;
+					return "randomInt:" + source.GetId ().ToString () + " " + args;
 				}
 			}
 		}
@@ -263,7 +264,7 @@ namespace Random
 				{
 					// Arguments are used only when they were supplied and the unit's context has
 					// an index; otherwise every render falls back to the plain form.
-					return (pars != null) && (parent.unit.GetContext ().GetIndex () != null);
+					return (pars != null) && (parent.source.GetContext ().GetLayer () != null);
 				}
 			}
 
@@ -273,9 +274,9 @@ namespace Random
 			public virtual CodeExpression Render5 (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -285,9 +286,9 @@ namespace Random
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -297,9 +298,9 @@ namespace Random
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -309,9 +310,9 @@ namespace Random
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 

@@ -135,7 +135,7 @@ namespace Random
 			// initialization emitters are empty for this node.
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerMembers (
 				moduleMembers, pr, decl, 
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -145,7 +145,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerStatements (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace Random
 		{
 			CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.AddBoundedIntegerUpdateStatements (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace Random
 				{
 					// Arguments are used only when they were supplied and the unit's context has
 					// an index.
-					return (pars != null) && (parent.unit.GetContext ().GetIndex () != null);
+					return (pars != null) && (parent.source.GetContext ().GetLayer () != null);
 				}
 			}
 
@@ -227,9 +227,9 @@ namespace Random
 			public virtual CodeExpression Render5 (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -239,9 +239,9 @@ namespace Random
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerLazyFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -251,9 +251,9 @@ namespace Random
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerStrictFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 
@@ -263,9 +263,9 @@ namespace Random
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltExpression (pr, parent.source);
 				} else {
-					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.unit);
+					return CacheHoldingMetrics.RandomIntegerWithBoundsCodeFactory.BuildBoundedIntegerAltFromArgsExpression (pr, pars, parent.source);
 				}
 			}
 

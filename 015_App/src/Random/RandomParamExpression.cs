@@ -134,7 +134,7 @@ namespace Random
 			// the indexed and initialization emitters are empty.
 			ExtendedRandomExpressionFactory.AddMemberDeclaration (
 				moduleMembers, pr, decl, 
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace Random
 		{
 			ExtendedRandomExpressionFactory.AddStatementDeclaration (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace Random
 		{
 			ExtendedRandomExpressionFactory.AddStatementInvocation (
 				statementCollection, pr, decl,
-				unit, xcomputation, ycomputation, ocomputation);
+				source, xcomputation, ycomputation, ocomputation);
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace Random
 				{
 					// Arguments are used only when they were supplied and the unit's context has
 					// an index.
-					return (pars != null) && (parent.unit.GetContext ().GetIndex () != null);
+					return (pars != null) && (parent.source.GetContext ().GetLayer () != null);
 				}
 			}
 
@@ -226,9 +226,9 @@ namespace Random
 			public virtual CodeExpression Render5 (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return ExtendedRandomExpressionFactory.CreateSimpleExpression (pr, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateSimpleExpression (pr, parent.source);
 				} else {
-					return ExtendedRandomExpressionFactory.CreateExpressionWithArguments (pr, pars, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateExpressionWithArguments (pr, pars, parent.source);
 				}
 			}
 
@@ -238,9 +238,9 @@ namespace Random
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return ExtendedRandomExpressionFactory.CreateExpressionAlt (pr, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateExpressionAlt (pr, parent.source);
 				} else {
-					return ExtendedRandomExpressionFactory.CreateExpressionAltWithArguments (pr, pars, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateExpressionAltWithArguments (pr, pars, parent.source);
 				}
 			}
 
@@ -250,9 +250,9 @@ namespace Random
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return ExtendedRandomExpressionFactory.CreateOffsetExpression (pr, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateOffsetExpression (pr, parent.source);
 				} else {
-					return ExtendedRandomExpressionFactory.CreateOffsetExpressionWithArguments (pr, pars, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateOffsetExpressionWithArguments (pr, pars, parent.source);
 				}
 			}
 
@@ -262,9 +262,9 @@ namespace Random
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes pr)
 			{
 				if (!this.HasParameters) {
-					return ExtendedRandomExpressionFactory.CreateScaledExpression (pr, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateScaledExpression (pr, parent.source);
 				} else {
-					return ExtendedRandomExpressionFactory.CreateScaledExpressionWithArguments (pr, pars, parent.unit);
+					return ExtendedRandomExpressionFactory.CreateScaledExpressionWithArguments (pr, pars, parent.source);
 				}
 			}
 

@@ -9,6 +9,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
+using ExpressionBase = App.Blocks.ExpressionBase;
 
 namespace Random
 {
@@ -24,7 +25,7 @@ namespace Random
 		/// Initializes a new instance of the <see cref="RandomWithInit"/> class with
 		/// the specified unit and arguments.
 		/// </summary>
-		protected RandomWithInit (DataUnit unit, Expression arg1, Expression arg2, Expression arg3) : base (unit, arg3)
+		protected RandomWithInit (DataUnit unit, Expression arg1, Expression arg2, Expression argument) : base (unit, argument)
 		{
 			this.arg1 = arg1;
 			this.arg2 = arg2;
@@ -44,7 +45,7 @@ namespace Random
 		/// Initializes a new instance of the <see cref="RandomWithInit"/> class with
 		/// the specified arguments.
 		/// </summary>
-		public RandomWithInit (Expression arg1, Expression arg2, Expression arg3) : base (arg3)
+		public RandomWithInit (Expression arg1, Expression arg2, Expression argument) : base (argument)
 		{
 			this.arg1 = arg1;
 			this.arg2 = arg2;
@@ -57,10 +58,10 @@ namespace Random
 			// A missing third argument stays null in the derived node rather than being derived.
 			// Otherwise the third argument takes the gradient even on this derivative path, while
 			// arg1 and arg2 take the derivative.
-			if (arg3 == null) {
+			if (argument == null) {
 				return new RandomWithInit (unit, arg1, arg2, (Expression)null);
 			} else {
-				return new RandomWithInit (unit, arg1, arg2, arg3.Gradient (unit));
+				return new RandomWithInit (unit, arg1, arg2, argument.Gradient (unit));
 			}
 		}
 		
@@ -69,11 +70,11 @@ namespace Random
 			Expression arg1 = this.arg1.Gradient (unit);
 			Expression arg2 = this.arg2.Gradient (unit);
 			// The null third argument is carried through unchanged, so ToString and the emit calls
-			// must accept arg3 being null.
-			if (arg3 == null) {
+			// must accept argument being null.
+			if (argument == null) {
 				return new RandomWithInit (unit, arg1, arg2, (Expression)null);
 			} else {
-				return new RandomWithInit (unit, arg1, arg2, arg3.Gradient (unit));
+				return new RandomWithInit (unit, arg1, arg2, argument.Gradient (unit));
 			}
 		}
 
@@ -130,37 +131,37 @@ namespace Random
 
 		public override void EmitMember (CodeTypeMemberCollection memberCollection, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExtendedRandomExpressionFactory.AddMemberDeclaration (memberCollection, types, options, sourceUnit, arg1, arg2, arg3);
+			ExtendedRandomExpressionFactory.AddMemberDeclaration (memberCollection, types, options, source, arg1, arg2, argument);
 		}
 
 		public override void EmitStatements (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExtendedRandomExpressionFactory.AddStatementDeclaration (statements, types, options, sourceUnit, arg1, arg2, arg3);
+			ExtendedRandomExpressionFactory.AddStatementDeclaration (statements, types, options, source, arg1, arg2, argument);
 		}
 		
 		public override void EmitStatementsAt (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int targetIndex)
 		{
-			ExtendedRandomExpressionFactory.AddIndexedStatement (statements, types, options, targetIndex, sourceUnit, arg1, arg2, arg3);
+			ExtendedRandomExpressionFactory.AddIndexedStatement (statements, types, options, targetIndex, source, arg1, arg2, argument);
 		}
 		
 		public override void EmitInitialization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExtendedRandomExpressionFactory.AddStatementCall (statements, types, options, sourceUnit, arg1, arg2, arg3);
+			ExtendedRandomExpressionFactory.AddStatementCall (statements, types, options, source, arg1, arg2, argument);
 		}
 		
 		public override void EmitFinalization (CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
 		{
-			ExtendedRandomExpressionFactory.AddStatementInvocation (statements, types, options, sourceUnit, arg1, arg2, arg3);
+			ExtendedRandomExpressionFactory.AddStatementInvocation (statements, types, options, source, arg1, arg2, argument);
 		}
 
 		public override Expression GetStatements ()
 		{
 			// In an init unit, the computation is wrapped in InitWrapper. All other units,
 			// including init-owned ones, get the bare computation.
-			if (sourceUnit.IsInitUnit ()) {
-				return new InitWrapper (new RandomComputation (arg1, arg2, arg3));
+			if (source.IsInitUnit ()) {
+				return new InitWrapper (new RandomComputation (arg1, arg2, argument));
 			}
-			return new RandomComputation (arg1, arg2, arg3);
+			return new RandomComputation (arg1, arg2, argument);
 		}
 		
 		/// <summary>
@@ -168,24 +169,24 @@ namespace Random
 		/// </summary>
 		public override string ToString ()
 		{
-			// With arg3 the text reads "(x, y, z)", and without it "(x, y)".
-			string args = arg3 != null
-				? string.Concat ("(", arg1?.ToString(), ", ", arg2?.ToString(), ", ", arg3?.ToString(), ")")
+			// With argument the text reads "(x, y, z)", and without it "(x, y)".
+			string args = argument != null
+				? string.Concat ("(", arg1?.ToString(), ", ", arg2?.ToString(), ", ", argument?.ToString(), ")")
 				: string.Concat ("(", arg1?.ToString(), ", ", arg2?.ToString(), ")");
-			// A null sourceUnit comes from the public constructors, and the text is then "random
+			// A null source comes from the public constructors, and the text is then "random
 			// (x, y)".
-			if (sourceUnit == null) {
+			if (source == null) {
 				return string.Concat ("random ", args);
-			} else if (sourceUnit.IsInitUnit ()) {
+			} else if (source.IsInitUnit ()) {
 				// For an init unit the text takes the form "init (random:ID (x, y))", using the
 				// unit's own id.
-				return string.Concat ("init (random:", sourceUnit.GetId ().ToString(), " ", args, ")");
-			} else if (sourceUnit.IsInitOwned ()) {
+				return string.Concat ("init (random:", source.GetId ().ToString(), " ", args, ")");
+			} else if (source.IsInitOwned ()) {
 				// An init-owned unit prints the id of its init unit, not its own, so it shares the
 				// label of that init unit.
-				return string.Concat ("random:", sourceUnit.GetInitUnit ().GetId ().ToString(), " ", args);
+				return string.Concat ("random:", source.GetInitUnit ().GetId ().ToString(), " ", args);
 			} else {
-				return string.Concat ("random:", sourceUnit.GetId ().ToString(), " ", args);
+				return string.Concat ("random:", source.GetId ().ToString(), " ", args);
 			}
 		}
 		
@@ -210,9 +211,9 @@ namespace Random
 			
 			private bool argHasTemplate()
 			{
-				// The outer node's sourceUnit is dereferenced here without a null check. The
+				// The outer node's source is dereferenced here without a null check. The
 				// argument variants require index arguments and a context with a transact type.
-				return argsType != null && outer.sourceUnit.GetContext ().TransactType () != null;
+				return argsType != null && outer.source.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes types)
@@ -220,33 +221,33 @@ namespace Random
 				// Every rendering here switches between the simple and the argument form, unlike
 				// RandomBlockBinder, where only the space expression does.
 				if (!argHasTemplate ()) {
-					return ExtendedRandomExpressionFactory.CreateSimpleExpression (types, outer.sourceUnit);
+					return ExtendedRandomExpressionFactory.CreateSimpleExpression (types, outer.source);
 				}
-				return ExtendedRandomExpressionFactory.CreateExpressionWithArguments (types, argsType, outer.sourceUnit);
+				return ExtendedRandomExpressionFactory.CreateExpressionWithArguments (types, argsType, outer.source);
 			}
 
 			public virtual CodeExpression RenderNegated (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
-					return ExtendedRandomExpressionFactory.CreateExpressionAlt (types, outer.sourceUnit);
+					return ExtendedRandomExpressionFactory.CreateExpressionAlt (types, outer.source);
 				}
-				return ExtendedRandomExpressionFactory.CreateExpressionAltWithArguments (types, argsType, outer.sourceUnit);
+				return ExtendedRandomExpressionFactory.CreateExpressionAltWithArguments (types, argsType, outer.source);
 			}
 
 			public virtual CodeExpression RenderAlt (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
-					return ExtendedRandomExpressionFactory.CreateOffsetExpression (types, outer.sourceUnit);
+					return ExtendedRandomExpressionFactory.CreateOffsetExpression (types, outer.source);
 				}
-				return ExtendedRandomExpressionFactory.CreateOffsetExpressionWithArguments (types, argsType, outer.sourceUnit);
+				return ExtendedRandomExpressionFactory.CreateOffsetExpressionWithArguments (types, argsType, outer.source);
 			}
 
 			public virtual CodeExpression CreateGenValue (SimulationCodeTypes types)
 			{
 				if (!argHasTemplate ()) {
-					return ExtendedRandomExpressionFactory.CreateScaledExpression (types, outer.sourceUnit);
+					return ExtendedRandomExpressionFactory.CreateScaledExpression (types, outer.source);
 				}
-				return ExtendedRandomExpressionFactory.CreateScaledExpressionWithArguments (types, argsType, outer.sourceUnit);
+				return ExtendedRandomExpressionFactory.CreateScaledExpressionWithArguments (types, argsType, outer.source);
 			}
 		}
 	}

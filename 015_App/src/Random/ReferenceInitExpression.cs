@@ -32,7 +32,7 @@ namespace Random
 		{
 			// Append rebinds with Derivative and Prepend with Gradient; both keep the single
 			// argument.
-			Expression m1 = mcomputation.Derivative (e);
+			Expression m1 = _data.Derivative (e);
 			return new ReferenceInitExpression (e, m1);
 		}
 
@@ -41,7 +41,7 @@ namespace Random
 		/// </summary>
 		public override CodeGenerator Prepend (DataUnit e)
 		{
-			Expression m1 = mcomputation.Gradient (e);
+			Expression m1 = _data.Gradient (e);
 			return new ReferenceInitExpression (e, m1);
 		}
 
@@ -54,7 +54,7 @@ namespace Random
 			// a further computation.
 			return string.Format(
 				"simulation.Map({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
-				mcomputation.Describe (expr));
+				_data.Describe (expr));
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace Random
 		public override Expression GetStatements ()
 		{
 			// The reference computation is always wrapped in InitWrapper, whatever the unit.
-			return new InitWrapper (new ReferenceComputation (mcomputation));
+			return new InitWrapper (new RefInitComputation (_data));
 		}
 		
 		/// <summary>
@@ -71,7 +71,7 @@ namespace Random
 		/// </summary>
 		public override string ToString ()
 		{
-			return "init(ref(" + mcomputation?.ToString () + "))";
+			return "init(ref(" + _data?.ToString () + "))";
 		}
 	}
 }

@@ -168,9 +168,9 @@ namespace App.Blocks
     {
         private readonly Core2.DataUnit unit;
         private readonly CodeDomAdapters.Expression expression;
-        private readonly Model.ParentEntry parent;
+        private readonly global::Model.ParentEntry parent;
 
-        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, Model.ParentEntry parent)
+        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, global::Model.ParentEntry parent)
         {
             this.unit = unit;
             this.expression = expression;
@@ -197,7 +197,7 @@ namespace App.Blocks
 
         public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
         {
-            return new ResultComputation(owner, expression.Gradient(owner), Model.ParentLocator.FindParent(owner.GetContext()));
+            return new ResultComputation(owner, expression.Gradient(owner), global::Model.ParentLocator.FindParent(owner.GetContext()));
         }
 
         public override Core2.Marker ToDescriptor()
@@ -884,7 +884,7 @@ namespace App.Blocks
 
             public virtual CodeExpression Render5(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
+                return global::Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
 
             public virtual CodeExpression RenderNegated(Core2.SimulationCodeTypes types)
@@ -894,7 +894,7 @@ namespace App.Blocks
 
             public virtual CodeExpression RenderAlt(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
+                return global::Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
         }
     }

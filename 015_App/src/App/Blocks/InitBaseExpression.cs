@@ -15,7 +15,7 @@ namespace App.Blocks
 	public class InitBaseExpression : ComputeNodeBase
 	{
 		private readonly DataUnit _unit;
-		private readonly Expression _data;
+		protected readonly Expression _data;
 
 		/// <summary>Initializes a new instance with the specified data unit and data.</summary>
 		protected InitBaseExpression (DataUnit unit, Expression data)

@@ -91,7 +91,7 @@ namespace App.Blocks
 		/// </summary>
 		public override CodeGenerator Append (DataUnit unit)
 		{
-			return new ExpressionBuilder().Compile (unit);
+			return new ExpressionBuilder().Append (unit);
 		}
 
 		/// <summary>

@@ -95,7 +95,7 @@ namespace App.Blocks
 			// statistics and the constant 0.
 			return new ComputeNodes.IExpressionEmitter (
 				new App.Facility.ChoiceExpression (
-					new App.Evaluation.EmptyStats (),
+					new App.Evaluation.EmptyValueTerm (),
 					new App.Functions2.ConstantReturn (0)))
 				.Append (unit);
 		}

@@ -115,6 +115,7 @@ namespace App.Blocks {
 		}
 
 		protected class QueueLengthCodeWriter : IRoundOperator, ICodeGenerator {
+			private global::Core2.DataUnit Scope;
 
 			/// <summary>
 			/// context is taken but not used; the writer keeps only the node's scope, which is null
@@ -164,7 +165,7 @@ namespace App.Blocks {
 		public override CodeGenerator Append (DataUnit scope) {
 			// The appended contribution pairs empty statistics with the constant 0, so the
 			// statistics start out empty.
-			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyStats (), new global::App.Functions2.ConstantReturn (0))).Append (scope);
+			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyValueTerm (), new global::App.Functions2.ConstantReturn (0))).Append (scope);
 		}
 
 		public override CodeGenerator Prepend (DataUnit scope) {
@@ -226,7 +227,7 @@ namespace App.Blocks {
 		}
 
 		public override Expression GetStatements () {
-			return new global::App.Facility.QueueLengthStatsFunction (fac);
+			return new global::App.Evaluation.Gamma1Node (fac);
 		}
 
 		public override String ToString () {
@@ -234,6 +235,7 @@ namespace App.Blocks {
 		}
 
 		protected class QueueLengthStatsCodeWriter : IRangeNode, ICodeGenerator {
+			private global::Core2.DataUnit Scope;
 
 			public QueueLengthStatsCodeWriter (FacilityQueueLengthStats p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -337,6 +339,7 @@ namespace App.Blocks {
 		}
 
 		protected class HoldingTimeCodeWriter : IRoundOperator, ICodeGenerator {
+			private global::Core2.DataUnit Scope;
 
 			public HoldingTimeCodeWriter (FacilityTotalHoldingTime p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -435,7 +438,7 @@ namespace App.Blocks {
 		}
 
 		public override Expression GetStatements () {
-			return new global::App.Facility.TotalWaitTimeFunction (fac);
+			return new global::App.Evaluation.Gamma2Node (fac);
 		}
 
 		public override String ToString () {
@@ -443,6 +446,7 @@ namespace App.Blocks {
 		}
 
 		protected class WaitTimeCodeWriter : IRoundOperator, ICodeGenerator {
+			private global::Core2.DataUnit Scope;
 
 			public WaitTimeCodeWriter (FacilityTotalWaitTime p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -549,6 +553,7 @@ namespace App.Blocks {
 		}
 
 		protected class UtilisationCodeWriter : IRoundOperator, ICodeGenerator {
+			private global::Core2.DataUnit Scope;
 
 			public UtilisationCodeWriter (FacilityUtilisationCount p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -683,7 +688,7 @@ namespace App.Blocks {
 			// The null test must come first: IsInitUnit is only called on a non-null scope, so
 			// swapping the operands would throw for nodes built with the public constructor.
 			if (scope == null || !scope.IsInitUnit ()) {
-				return new global::App.Facility.GatherFunction (blk);
+				return new global::App.Evaluation.UniqueNode (blk);
 			} else {
 				return new global::App.Facility.IdentityBlock ();
 			}

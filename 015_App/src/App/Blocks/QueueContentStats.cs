@@ -44,7 +44,7 @@ namespace App.Blocks
         /// </summary>
         public override CodeGenerator Append(DataUnit containerUnit)
         {
-            return new IExpressionEmitter(new ChoiceExpression(new EmptyStats(), new ConstantReturn(0))).Append(containerUnit);
+            return new IExpressionEmitter(new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new ConstantReturn(0))).Append(containerUnit);
         }
 
         public override CodeGenerator Prepend(DataUnit containerUnit)

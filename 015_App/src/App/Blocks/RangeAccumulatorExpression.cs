@@ -12,10 +12,10 @@ using System.Diagnostics;
 /// </summary>
 public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 {
-    private Model.RangeNode idescr_1;
+    private global::Model.RangeNode idescr_1;
     private Core2.TypeMask halfAtomicUnit;
 
-    public RangeAccumulatorExpression( Model.RangeNode idescr )
+    public RangeAccumulatorExpression( global::Model.RangeNode idescr )
     {
         idescr_1 = idescr;
         // Computed once per instance. It is the base of the result type: returned as is, or made
@@ -26,7 +26,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
     public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit descr)
     {
         // Works on the root node, not this node, and returns a new node that wraps that root.
-        Model.RangeNode result = this.idescr_1.GetOrCreateRoot();
+        global::Model.RangeNode result = this.idescr_1.GetOrCreateRoot();
 
         // Precondition: the unit must be the root's range result. Trace.Assert stays in release
         // builds because TRACE is defined by default.
@@ -190,7 +190,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 
     protected class RangeBinding: CacheMetricExpressions.IComparisonOperator, Core.ICodeGenerator
     {
-        private Model.RangeNode idescr_1;
+        private global::Model.RangeNode idescr_1;
         private CodeExpression[] pars_1;
 
        /// <summary>

@@ -35,7 +35,7 @@ namespace App.Blocks
 		public override CodeGenerator Append (DataUnit unit)
 		{
 			// The bound generator depends only on the unit, not on the data.
-			return new ExpressionBuilder ().CreateBoundBlock (unit);
+			return new ExpressionBuilder ().Append (unit);
 		}
 		
 		/// <summary>Create a copy for the specified data unit.</summary>

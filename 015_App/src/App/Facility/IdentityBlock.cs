@@ -35,7 +35,7 @@ public class IdentityBlock : ComputationFunction
 		context.GetInputs().Add(c0);
 		// Evaluate points the value at the cell's init unit; Probe instead marks the category and
 		// leaves a bare builder.
-		c0.SetValue(new ReferenceComputation(c0.GetInitUnit(), new ExpressionBuilder()));
+		c0.SetValue(new ReferenceComputation(c0.GetInitUnit(), new App.Blocks.ExpressionBuilder()));
 		return new MapReference(c0);
 	}
 
@@ -47,7 +47,7 @@ public class IdentityBlock : ComputationFunction
 		var c0 = new TimerNode(parentContext, contextName).Value().Lookup("(value)");
 		context.GetInputs().Add(c0);
 		c0.SetCategory(Status.Value4);
-		c0.SetValue(new ExpressionBuilder());
+		c0.SetValue(new App.Blocks.ExpressionBuilder());
 		return new MapReference(c0);
 	}
 

@@ -28,7 +28,7 @@ namespace App.Facility
             // a transact is never rejected as nested.
             if (ba.GetContext().IsTransactSpace())
             {
-                return new TotalHoldingTimeCore(facility).G(ba);
+                return new TotalHoldingTimeCore(facility).Derivative(ba);
             }
             // Block computations may not contain this query, so an error expression is returned in
             // place of throwing, and translation carries on.
@@ -37,7 +37,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).G(ba);
+            return new H(facility).Derivative(ba);
         }
 
         /// <summary>
@@ -48,14 +48,14 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new TotalHoldingTimeCore(facility).g(ba);
+                return new TotalHoldingTimeCore(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).g(ba);
+            return new H(facility).Gradient(ba);
         }
 
         public override string ToString()
@@ -177,7 +177,7 @@ namespace App.Facility
             /// </summary>
             public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
             {
-                return Model.ConvertHelper.ToInt32(Render5(ba));
+                return global::Model.ConvertHelper.ToInt32(Render5(ba));
             }
 
             /// <summary>
@@ -185,7 +185,7 @@ namespace App.Facility
             /// </summary>
             public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
             {
-                return Model.ConvertHelper.ToBoolean(Render5(ba));
+                return global::Model.ConvertHelper.ToBoolean(Render5(ba));
             }
         }
     }
@@ -276,7 +276,7 @@ namespace App.Facility
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            return new ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).G(ba);
+            return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(ba);
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).G(ba);
+                return new n(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -341,7 +341,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).g(ba);
+                return new n(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -377,28 +377,28 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).G(ba);
+                return new m(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).G(ba);
+            return new N(facility).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).g(ba);
+                return new m(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).g(ba);
+            return new N(facility).Gradient(ba);
         }
 
         public override string ToString()
@@ -429,7 +429,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Evaluation.EmptyComputation().G(ba);
+            return new App.Evaluation.EmptyComputation().Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
@@ -530,7 +530,7 @@ namespace App.Facility
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            return new App.Evaluation.EmptyComputation().G(ba);
+            return new App.Evaluation.EmptyComputation().Derivative(ba);
         }
 
         /// <summary>

@@ -2,12 +2,13 @@ namespace App.Poisson
 {
 	using System.CodeDom;
 
+	using App.Evaluation;
 	using App.Streams;
 	using CodeDomAdapters;
 	using ComputeNodes;
 	using global::Core;
 	using global::Core2;
-	using Expressions;
+	using global::Expressions;
 	using Simulation.Expressions;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
@@ -90,7 +91,7 @@ namespace App.Poisson
 		/// <param name="target">The translation target.</param>
 		public override string Translate(string target)
 		{
-			return source.Evaluate(target);
+			return source.GetValue().Translate(target);
 		}
 
 		/// <summary>
@@ -223,7 +224,7 @@ namespace App.Poisson
 		/// <param name="target">The translation target.</param>
 		public override string Translate(string target)
 		{
-			return source.Evaluate(target);
+			return source.GetValue().Translate(target);
 		}
 
 		/// <summary>

@@ -162,7 +162,7 @@ namespace App.Poisson
         {
             // EmitMember, EmitStatements and EmitFinalization pass the same five values to the
             // emitter; EmitStatementsAt and EmitInitialization emit nothing for this node.
-            NormalParamEmitter.AddGeneratorMembers(classBody, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorMembers(classBody, types, options, source, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            NormalParamEmitter.AddGeneratorStatements(statements, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorStatements(statements, types, options, source, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            NormalParamEmitter.AddGeneratorUpdateStatements(statements, types, options, idescr, m1, m2, rdescr);
+            NormalParamEmitter.AddGeneratorUpdateStatements(statements, types, options, source, m1, m2, rdescr);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace App.Poisson
             {
                 // A null args array, from the two-argument constructor, always selects the plain
                 // form.
-                get { return args != null && expr.idescr.GetContext().GetIndices() != null; }
+                get { return args != null && expr.source.GetContext().GetLayer() != null; }
             }
 
             /// <summary>
@@ -261,11 +261,11 @@ namespace App.Poisson
                 // HasArgs rule, so the four stay consistent.
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateExpression(types, expr.idescr);
+                    return NormalParamEmitter.CreateExpression(types, expr.source);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateExpressionWithArgs(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateExpressionWithArgs(types, args, expr.source);
                 }
             }
 
@@ -277,11 +277,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateIndexedExpression(types, expr.idescr);
+                    return NormalParamEmitter.CreateIndexedExpression(types, expr.source);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateIndexedExpressionWithArgs(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateIndexedExpressionWithArgs(types, args, expr.source);
                 }
             }
 
@@ -293,11 +293,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateSpaceExpression(types, expr.idescr);
+                    return NormalParamEmitter.CreateSpaceExpression(types, expr.source);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateSpaceExpressionWithArgs(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateSpaceExpressionWithArgs(types, args, expr.source);
                 }
             }
 
@@ -309,11 +309,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return NormalParamEmitter.CreateValueExpression(types, expr.idescr);
+                    return NormalParamEmitter.CreateValueExpression(types, expr.source);
                 }
                 else
                 {
-                    return NormalParamEmitter.CreateValueExpressionWithArgs(types, args, expr.idescr);
+                    return NormalParamEmitter.CreateValueExpressionWithArgs(types, args, expr.source);
                 }
             }
         }

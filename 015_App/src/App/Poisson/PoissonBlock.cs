@@ -128,7 +128,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitMember(CodeTypeMemberCollection classBody, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.AddGeneratorMembers(classBody, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorMembers(classBody, types, options, expression, m1);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.AddGeneratorStatements(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatements(statements, types, options, expression, m1);
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitStatementsAt(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, int index)
         {
-            PoissonEmitter.AddIndexedGeneratorStatements(statements, types, options, index, spaceUnit, m1);
+            PoissonEmitter.AddIndexedGeneratorStatements(statements, types, options, index, expression, m1);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitInitialization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.AddGeneratorStatementsUnbound(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatementsUnbound(statements, types, options, expression, m1);
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace App.Poisson
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options)
         {
-            PoissonEmitter.AddGeneratorStatementsPlain(statements, types, options, spaceUnit, m1);
+            PoissonEmitter.AddGeneratorStatementsPlain(statements, types, options, expression, m1);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace App.Poisson
             /// </summary>
             private bool HasArgs
             {
-                get { return args != null && expr.spaceUnit.GetContext().GetIndices() != null; }
+                get { return args != null && expr.expression.GetContext().GetLayer() != null; }
             }
 
             /// <summary>
@@ -216,7 +216,7 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression Render5(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateGenerator(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateGenerator(types, expr.expression, m1);
             }
 
             /// <summary>
@@ -225,7 +225,7 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression RenderNegated(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateGeneratorVariant(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateGeneratorVariant(types, expr.expression, m1);
             }
 
             /// <summary>
@@ -234,7 +234,7 @@ namespace App.Poisson
             /// <param name="types">the simulation code types.</param>
             public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
             {
-                return PoissonEmitter.CreateSeededGenerator(types, expr.spaceUnit, m1);
+                return PoissonEmitter.CreateSeededGenerator(types, expr.expression, m1);
             }
 
             /// <summary>
@@ -245,11 +245,11 @@ namespace App.Poisson
             {
                 if (! HasArgs)
                 {
-                    return PoissonEmitter.CreateGeneratorDefault(types, expr.spaceUnit);
+                    return PoissonEmitter.CreateGeneratorDefault(types, expr.expression);
                 }
                 else
                 {
-                    return PoissonEmitter.CreateGeneratorWithArguments(types, args, expr.spaceUnit);
+                    return PoissonEmitter.CreateGeneratorWithArguments(types, args, expr.expression);
                 }
             }
         }

@@ -117,7 +117,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddMember(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairMembers(cdecl, expr, param_t, this.source, this.mu, this.generator);
 		}
 
 		public override void EmitStatements(
@@ -125,7 +125,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddStatement(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairStatements(cdecl, expr, param_t, this.source, this.mu, this.generator);
 		}
 
 		/// <summary>
@@ -152,7 +152,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddFinalization(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairStatementsPlain(cdecl, expr, param_t, this.source, this.mu, this.generator);
 		}
 
 		public override Expression GetStatements()
@@ -197,43 +197,43 @@ namespace App.Poisson
 			{
 				// This needs a non-null scope; a term built with the public constructor relies on
 				// the base class for its scope.
-				return this.args != null && this.expr.scope.GetContext().GetVariable() != null;
+				return this.args != null && this.expr.source.GetContext().GetLayer() != null;
 			}
 
 			public virtual System.CodeDom.CodeExpression Render5(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.ArgumentScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpression(context, this.expr.source);
 				}
-				return RandomSourceTemplate.ArgumentScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression RenderNegated(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.VariableScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpressionVariant(context, this.expr.source);
 				}
-				return RandomSourceTemplate.VariableScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionVariantWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression RenderAlt(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.ResultScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreateSeededPairExpression(context, this.expr.source);
 				}
-				return RandomSourceTemplate.ResultScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreateSeededPairExpressionWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression CreateGenValue(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.DynamicsScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpressionOrdered(context, this.expr.source);
 				}
-				return RandomSourceTemplate.DynamicsScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionOrderedWithArguments(context, this.args, this.expr.source);
 			}
 		}
 	}

@@ -46,7 +46,7 @@ namespace App.Poisson
 
 		public override CodeGenerator Append(DataUnit scope)
 		{
-			if (this.generator == null)
+			if (this.argument == null)
 			{
 				// Without a generator only the argument is carried into the new scope; the null
 				// generator stays null, so the copy still omits the generator when printed.
@@ -54,7 +54,7 @@ namespace App.Poisson
 			}
 			// The argument goes through Derivative while the generator goes through Gradient, so
 			// the two are mapped differently here.
-			return new PoissonSource(scope, this.mu.Derivative(scope), this.generator.Gradient(scope));
+			return new PoissonSource(scope, this.mu.Derivative(scope), this.argument.Gradient(scope));
 		}
 
 		/// <summary>
@@ -62,11 +62,11 @@ namespace App.Poisson
 		/// </summary>
 		public override CodeGenerator Prepend(DataUnit scope)
 		{
-			if (this.generator == null)
+			if (this.argument == null)
 			{
 				return new PoissonSource(scope, this.mu.Gradient(scope), null);
 			}
-			return new PoissonSource(scope, this.mu.Gradient(scope), this.generator.Gradient(scope));
+			return new PoissonSource(scope, this.mu.Gradient(scope), this.argument.Gradient(scope));
 		}
 
 		public override Marker ToDescriptor()
@@ -136,7 +136,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddMember(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairMembers(cdecl, expr, param_t, this.source, this.mu, this.argument);
 		}
 
 		public override void EmitStatements(
@@ -144,7 +144,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddStatement(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairStatements(cdecl, expr, param_t, this.source, this.mu, this.argument);
 		}
 
 		public override void EmitStatementsAt(
@@ -153,7 +153,7 @@ namespace App.Poisson
 			CodeGenOptions param_t,
 			int param_i)
 		{
-			RandomSourceTemplate.AddIndexedStatement(cdecl, expr, param_t, param_i, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddIndexedPairStatements(cdecl, expr, param_t, param_i, this.source, this.mu, this.argument);
 		}
 
 		public override void EmitInitialization(
@@ -161,7 +161,7 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddInitialization(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairStatementsUnbound(cdecl, expr, param_t, this.source, this.mu, this.argument);
 		}
 
 		public override void EmitFinalization(
@@ -169,42 +169,42 @@ namespace App.Poisson
 			SimulationCodeTypes expr,
 			CodeGenOptions param_t)
 		{
-			RandomSourceTemplate.AddFinalization(cdecl, expr, param_t, this.scope, this.mu, this.generator);
+			PoissonGeneratorPairBuilder.AddPairStatementsPlain(cdecl, expr, param_t, this.source, this.mu, this.argument);
 		}
 
 		public override Expression GetStatements()
 		{
 			// In an init unit the same computation is wrapped in InitWrapper.
-			if (this.scope.IsInitUnit())
+			if (this.source.IsInitUnit())
 			{
-				return new InitWrapper(new PoissonFunction(this.mu, this.generator));
+				return new InitWrapper(new PoissonFunction(this.mu, this.argument));
 			}
-			return new PoissonFunction(this.mu, this.generator);
+			return new PoissonFunction(this.mu, this.argument);
 		}
 
 		public override string ToString()
 		{
-			string term = (this.generator != null) ?
-				"(" + this.mu + ", " + this.generator + ")" : "(" + this.mu + ")";
+			string term = (this.argument != null) ?
+				"(" + this.mu + ", " + this.argument + ")" : "(" + this.mu + ")";
 
 			// The printed prefix depends on the scope: none when unscoped, the unit's own id for
 			// an init unit, the owning init unit's id for init-owned scopes, and the scope id
 			// otherwise. For example, an init unit with id 3 prints "init (poisson:3 (mu))".
-			if (this.scope == null)
+			if (this.source == null)
 			{
 				return "poisson " + term;
 			}
-			else if (this.scope.IsInitUnit())
+			else if (this.source.IsInitUnit())
 			{
-				return "init (poisson:" + this.scope.GetId().ToString() + " " + term + ")";
+				return "init (poisson:" + this.source.GetId().ToString() + " " + term + ")";
 			}
-			else if (this.scope.IsInitOwned())
+			else if (this.source.IsInitOwned())
 			{
-				return "poisson:" + this.scope.GetInitUnit().GetId().ToString() + " " + term;
+				return "poisson:" + this.source.GetInitUnit().GetId().ToString() + " " + term;
 			}
 			else
 			{
-				return "poisson:" + this.scope.GetId().ToString() + " " + term;
+				return "poisson:" + this.source.GetId().ToString() + " " + term;
 			}
 		}
 
@@ -241,43 +241,43 @@ namespace App.Poisson
 			private bool IsVariableArguments()
 			{
 				// This assumes the scope and its context are non-null when called.
-				return this.args != null && this.expr.scope.GetContext().GetVariable() != null;
+				return this.args != null && this.expr.source.GetContext().GetLayer() != null;
 			}
 
 			public virtual System.CodeDom.CodeExpression Render5(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.ArgumentScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpression(context, this.expr.source);
 				}
-				return RandomSourceTemplate.ArgumentScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression RenderNegated(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.VariableScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpressionVariant(context, this.expr.source);
 				}
-				return RandomSourceTemplate.VariableScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionVariantWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression RenderAlt(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.ResultScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreateSeededPairExpression(context, this.expr.source);
 				}
-				return RandomSourceTemplate.ResultScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreateSeededPairExpressionWithArguments(context, this.args, this.expr.source);
 			}
 
 			public virtual System.CodeDom.CodeExpression CreateGenValue(SimulationCodeTypes context)
 			{
 				if (!IsVariableArguments())
 				{
-					return RandomSourceTemplate.DynamicsScope(context, this.expr.scope);
+					return PoissonGeneratorPairBuilder.CreatePairExpressionOrdered(context, this.expr.source);
 				}
-				return RandomSourceTemplate.DynamicsScope(context, this.args, this.expr.scope);
+				return PoissonGeneratorPairBuilder.CreatePairExpressionOrderedWithArguments(context, this.args, this.expr.source);
 			}
 		}
 	}

@@ -295,7 +295,7 @@ namespace App.Streams
             /// <summary>
             /// Double form: the same content invocation converted to double.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
             /// <summary>
             /// Base invocation that the double and boolean forms wrap. All three read the same
@@ -306,7 +306,7 @@ namespace App.Streams
             /// <summary>
             /// Boolean form: the content invocation converted to boolean.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()
@@ -378,7 +378,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
@@ -468,7 +468,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
         }
 
         /// <summary>
@@ -681,11 +681,11 @@ namespace App.Streams
 
             public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
             public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.EnqueueCountInvokeBuilder.BuildEnqueueCountInvoke(types, this.queueGenerator); }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()

@@ -26,7 +26,7 @@ namespace App.Streams
 			// Transform uses the initial unit of the target, while TransformAlt below uses the
 			// target itself.
 			unit.GetInputs().Add(this.target.GetInitUnit());
-			return new Outflow(this.source.Transform(unit), this.target.GetInitUnit());
+			return new Outflow(this.source.Derivative(unit), this.target.GetInitUnit());
 		}
 
 		public override Expression Gradient(DataUnit unit)
@@ -101,7 +101,7 @@ namespace App.Streams
 			// As with Outflow, Transform uses the target's initial unit and TransformAlt the
 			// target itself.
 			unit.GetInputs().Add(this.target.GetInitUnit());
-			return new Overflow(this.source.Transform(unit), this.target.GetInitUnit());
+			return new Overflow(this.source.Derivative(unit), this.target.GetInitUnit());
 		}
 
 		public override Expression Gradient(DataUnit unit)

@@ -355,7 +355,7 @@ namespace App.Streams
             Trace.Assert(z.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // Strict mode never evaluates the link chain. It yields a fixed choice between
             // EmptyStats and the constant 0.
-            return new ChoiceExpression(new EmptyStats(), new ConstantReturn(0)).Derivative(z);
+            return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new ConstantReturn(0)).Derivative(z);
         }
 
         /// <summary>

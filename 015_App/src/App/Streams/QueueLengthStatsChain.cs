@@ -39,7 +39,7 @@ namespace App.Streams {
 	    Trace.Assert(!m.GetContext().IsTransactSpace() || m.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 	    // Without statistics the value is a choice between an empty statistics object and a
 	    // constant zero.
-	    return new ChoiceExpression(new EmptyStats(), new ConstantReturn(0)).Derivative(m);
+	    return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new ConstantReturn(0)).Derivative(m);
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
   }
 
   public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit prm) {
-    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().F(prm);
+    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().Append(prm);
   }
 
   public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit prm) {

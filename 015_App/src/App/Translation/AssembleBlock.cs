@@ -28,7 +28,7 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
 
   public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit prm)
   {
-    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().F(prm);
+    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().Append(prm);
   }
 
   public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit prm)

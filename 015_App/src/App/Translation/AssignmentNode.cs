@@ -59,7 +59,7 @@ namespace App.Translation
         {
             // Appending ignores this node's target and expression entirely and delegates to a
             // fresh builder at the given position.
-            return new ExpressionBuilder().Append(
+            return new App.Blocks.ExpressionBuilder().Append(
                 pos);
         }
 

@@ -36,7 +36,7 @@ namespace App.Translation {
 
 		/// <summary>Dispatch the expression.</summary>
 		public override CodeGenerator Append(DataUnit unit) {
-			return new ExpressionBuilder().Append(unit);
+			return new App.Blocks.ExpressionBuilder().Append(unit);
 		}
 
 		/// <summary>Apply a transformation to all sub-expressions.</summary>

@@ -43,7 +43,7 @@ namespace App.Translation
 		{
 			// Append builds a fresh expression builder rather than a BlockEnter, so the operands
 			// are not carried into it.
-			return new ExpressionBuilder ().Append (p);
+			return new App.Blocks.ExpressionBuilder().Append (p);
 		}
 
 		public override CodeGenerator Prepend (DataUnit p)

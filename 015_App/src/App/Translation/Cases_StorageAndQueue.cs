@@ -817,7 +817,7 @@ namespace App.Translation {
     /// <param name="aModel">the parent model component</param>
     public override CodeGenerator Append(DataUnit aModel)
     {
-      return new ExpressionBuilder().F(aModel);
+      return new App.Blocks.ExpressionBuilder().Append(aModel);
     }
 
     /// <summary>
