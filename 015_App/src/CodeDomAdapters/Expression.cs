@@ -749,7 +749,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Gelu(Expression z) => new QueueNonZeroEntryWaitTimeFunction(z);
 
-	public static Expression Swish(Expression z) => new App.Streams.LinkChainQueueLength(z);
+	public static Expression Swish(Expression z) => new SwishComputation(z);
 
 	public static Expression Mish(Expression z) => new QueueLengthStatsRouter(z);
 

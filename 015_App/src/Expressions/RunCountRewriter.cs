@@ -37,7 +37,7 @@ public partial class RunCountRewriter : ComputationFunction
         String variableName = "(run-count-" + (runCount++) + ")";
         DataUnit variableLevel;
         variableLevel = new TimerNode(
-            scopeLevel, variableName).New().let("(value)");
+            scopeLevel, variableName).Value().Lookup("(value)");
         DataUnit variableLevel2 = variableLevel.GetInitUnit();
         level.GetInputs().Add(variableLevel);
         variableLevel2.SetCategory(Status.Value2);

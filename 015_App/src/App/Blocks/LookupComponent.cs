@@ -398,6 +398,34 @@ namespace App.Blocks
 		}
 
 		/// <summary>
+		/// Return the model slices that the module instance takes from outside the model, or
+		/// null: a module defined within the model takes none.
+		/// </summary>
+		public SimulationModelSlicesCollection GetModelSlices ()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Return the script that reads the module instance from the model's map, with its inputs.
+		/// </summary>
+		public override string Translate (string name)
+		{
+			StringBuilder builder = new StringBuilder ();
+			builder.AppendFormat ("simulation.Return(TranslationOptionModule.ModuleInstance({0}.get_Map().eval().get_Item({1}), [", name, left.GetId ());
+			for (int i = 0; i < embeddedArgs.Length; i++)
+			{
+				if (i > 0)
+				{
+					builder.Append (", ");
+				}
+				builder.AppendFormat ("{0}.get_Map().eval().get_Item({1})", name, embeddedArgs [i].GetId ());
+			}
+			builder.Append ("]))");
+			return builder.ToString ();
+		}
+
+		/// <summary>
 		/// Create the code generator for the expression.
 		/// </summary>
 		public override ICodeGenerator CreateExpression (SimulationCodeTypes nm)
@@ -669,7 +697,7 @@ namespace App.Blocks
 				throw new InvalidOperationException ();
 			}
 
-			public CodeExpression RenderMapped (SimulationCodeTypes nm)
+			public CodeExpression GetPointerExpression (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
 				if (instance != null && instance.Owner ().IsFunction )
@@ -710,7 +738,7 @@ namespace App.Blocks
 				throw new InvalidOperationException ();
 			}
 
-			public CodeExpression RenderDirect (SimulationCodeTypes nm)
+			public CodeExpression GetInitExpression (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
 				if (instance != null && instance.Owner ().IsFunction )
@@ -720,7 +748,7 @@ namespace App.Blocks
 				throw new InvalidOperationException ();
 			}
 
-			public CodeExpression RenderPlain (SimulationCodeTypes nm)
+			public CodeExpression GetPlainExpression (SimulationCodeTypes nm)
 			{
 				Guarded instance = parentConstruct.GetModuleInstanceOrNull ();
 				if (instance != null && instance.Owner ().IsFunction )
@@ -998,7 +1026,7 @@ namespace App.Blocks
 				return nm.MapExpression (GetElementExpression (nm));
 			}
 
-			public CodeExpression RenderMapped (SimulationCodeTypes nm)
+			public CodeExpression GetPointerExpression (SimulationCodeTypes nm)
 			{
 				return nm.MapExpression (GetElementExpression (nm));
 			}
@@ -1018,12 +1046,12 @@ namespace App.Blocks
 				return GetElementExpression (nm);
 			}
 
-			public CodeExpression RenderDirect (SimulationCodeTypes nm)
+			public CodeExpression GetInitExpression (SimulationCodeTypes nm)
 			{
 				return GetElementExpression (nm);
 			}
 
-			public CodeExpression RenderPlain (SimulationCodeTypes nm)
+			public CodeExpression GetPlainExpression (SimulationCodeTypes nm)
 			{
 				return GetElementExpression (nm);
 			}

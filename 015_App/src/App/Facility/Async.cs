@@ -58,7 +58,7 @@ namespace App.Facility {
         }
     }
     public partial class LeaveBlock : global::App.Expressions.ComputationFunction {
-        private long labelCounter;
+        private static long labelCounter;
         private global::CodeDomAdapters.Expression label;
         private global::CodeDomAdapters.Expression target;
         public LeaveBlock(global::CodeDomAdapters.Expression target, global::CodeDomAdapters.Expression label) {

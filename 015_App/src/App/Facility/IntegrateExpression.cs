@@ -9,7 +9,7 @@ using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Facility {
 	public partial class IntegrateExpression : ComputationFunction {
-		private long counter;
+		private static long counter;
 		private global::CodeDomAdapters.Expression initial;
 		private global::CodeDomAdapters.Expression derivative;
 		/// <summary>

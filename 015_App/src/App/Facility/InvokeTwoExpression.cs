@@ -10,7 +10,7 @@ using App.Expressions;
 
 namespace App.Facility {
 	public partial class InvokeTwoExpression : ComputationFunction {
-		private long counter;
+		private static long counter;
 		private global::CodeDomAdapters.Expression second;
 		private global::CodeDomAdapters.Expression first;
 		private System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> function;

@@ -6,7 +6,7 @@ namespace App.Streams
     using Core2 = global::Core2;
     public partial class PreemptBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private string transferParameter;
         private global::CodeDomAdapters.Expression transfer;
         private global::CodeDomAdapters.Expression removalMode;
@@ -98,7 +98,7 @@ namespace App.Streams
 
     public partial class PriorityBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression priority;
         /// <summary>
         /// Keeps the priority expression unevaluated, and Probe forwards it as is to the generated
@@ -151,7 +151,7 @@ namespace App.Streams
 
     public partial class QueueBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression increment;
         private global::CodeDomAdapters.Expression queue;
         /// <summary>
@@ -317,7 +317,7 @@ namespace App.Streams
 
     public partial class QueueContentBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueContentBlock(CodeDomAdapters.Expression queue)
         {
@@ -454,7 +454,7 @@ namespace App.Streams
 
     public partial class QueueContentStatsBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueContentStatsBlock(CodeDomAdapters.Expression queue)
         {
@@ -696,7 +696,7 @@ namespace App.Streams
 
     public partial class QueueEnqueueCountBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueEnqueueCountBlock(CodeDomAdapters.Expression queue)
         {
@@ -996,7 +996,7 @@ namespace App.Streams
 
     public partial class QueueWaitTimeBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueWaitTimeBlock(CodeDomAdapters.Expression queue)
         {

@@ -2,7 +2,7 @@ using System.Diagnostics;
 
 namespace App.Streams {
     public partial class LinkBlock : global::App.Expressions.ComputationFunction {
-        private long counter;
+        private static long counter;
         private global::CodeDomAdapters.Expression target;
         public LinkBlock(global::CodeDomAdapters.Expression target) {
             this.target = target;
@@ -32,7 +32,7 @@ namespace App.Streams {
     }
 
     public partial class LinkBlockByPriority : global::App.Expressions.ComputationFunction {
-        private long counter;
+        private static long counter;
         private global::CodeDomAdapters.Expression priority;
         private global::CodeDomAdapters.Expression target;
         public LinkBlockByPriority(global::CodeDomAdapters.Expression target, global::CodeDomAdapters.Expression priority) {
@@ -62,6 +62,7 @@ namespace App.Streams {
     }
 
     public partial class LinkChainAverageResidenceTimeBlock : global::App.Expressions.ComputationFunction {
+        private static long counter = 1L;
         private global::CodeDomAdapters.Expression chain;
         public LinkChainAverageResidenceTimeBlock(global::CodeDomAdapters.Expression chain) {
             this.chain = chain;
@@ -105,7 +106,7 @@ namespace App.Streams {
         /// </summary>
         public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
             if (unit.GetContext().IsTransactSpace()) {
-                return new LinkChainAverageResidenceTimeInTransact(chain).Derivative(unit);
+                return new LinkChainResidenceTime(chain).Derivative(unit);
             }
             if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The LinkChain.averageResidenceTime function cannot be nested within block computation");
@@ -115,7 +116,7 @@ namespace App.Streams {
 
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
             if (unit.GetContext().IsTransactSpace()) {
-                return new LinkChainAverageResidenceTimeInTransact(chain).Gradient(unit);
+                return new LinkChainResidenceTime(chain).Gradient(unit);
             }
             if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The LinkChain.averageResidenceTime function cannot be nested within block computation");
@@ -129,6 +130,7 @@ namespace App.Streams {
     }
 
     public partial class LinkChainQueueLengthBlock : global::App.Expressions.ComputationFunction {
+        private static long counter = 1L;
         private global::CodeDomAdapters.Expression chain;
         public LinkChainQueueLengthBlock(global::CodeDomAdapters.Expression chain) {
             this.chain = chain;

@@ -54,8 +54,8 @@ namespace App.Streams {
 	    // The counter makes the node name unique, e.g. the third call yields
 	    // "(link-chain-queue-length-stats-2)".
 	    var iexpr = new TimerNode(space, "(link-chain-queue-length-stats-" + (counter++) + ")")
-		.Register()
-		.Property("(value)");
+		.Value()
+		.Lookup("(value)");
 	    // The node is added to the unit's inputs before its category and value are set.
 	    m.GetInputs().Add(iexpr);
 	    iexpr.SetCategory(Status.Value4);

@@ -26,7 +26,7 @@ namespace App.Streams {
 	    // The order matters: a transact space is checked first, then a nested sub-space, and
 	    // everything else falls through to the chain variant.
 	    if (m.GetContext().IsTransactSpace()) {
-		return new QueueLengthStatsTransact(argument).Transform(m);
+		return new LinkChainQueueLengthStats(argument).Derivative(m);
 	    } else if (m.GetContext().IsNestedTransactSubSpace()) {
 		// Returned as an expression rather than thrown, so the message travels with the result.
 		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
@@ -41,7 +41,7 @@ namespace App.Streams {
 	public override Expression Gradient(DataUnit m) {
 	    // Same three-way dispatch as Transform, so both paths reject the same contexts.
 	    if (m.GetContext().IsTransactSpace()) {
-		return new QueueLengthStatsTransact(argument).TransformWithStats(m);
+		return new LinkChainQueueLengthStats(argument).Gradient(m);
 	    } else if (m.GetContext().IsNestedTransactSubSpace()) {
 		return new ErrorMessage("The LinkChain.queueLengthStats function cannot be nested within block computation");
 	    } else {

@@ -1,0 +1,13 @@
+using System.CodeDom;
+using Core2;
+
+namespace CacheMetricExpressions
+{
+	/// <summary>
+	/// Renders a value converted to the unit value.
+	/// </summary>
+	public interface IUnitSource : global::Core.ICodeGenerator
+	{
+		CodeExpression RenderUnit (SimulationCodeTypes types);
+	}
+}
