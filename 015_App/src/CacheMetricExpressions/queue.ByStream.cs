@@ -15,7 +15,7 @@ namespace CacheMetricExpressions
 		/// </summary>
 		public static CodeExpression Build(
 			SimulationCodeTypes context,
-			StreamRef stream)
+			CodeStreamBase stream)
 		{
 			// The generator block is built directly from the referenced stream, with no other
 			// arguments.
@@ -23,7 +23,7 @@ namespace CacheMetricExpressions
 				new CodeMethodInvokeExpression(
 					context.GeneratorBlockModuleExpression(),
 					"ByStream0",
-					stream.Ref(context));
+					stream.GetInitExpression(context));
 		}
 	}
 }

@@ -15,12 +15,12 @@ namespace CacheMetricExpressions
 		/// </summary>
 		public static CodeExpression Build(
 			SimulationCodeTypes context,
-			StreamRef stream,
+			CodeStreamBase stream,
 			IRoundOperator count)
 		{
 			// Take is generated as a static call on the stream module.
 			CodeTypeReferenceExpression streamModule = context.StreamModuleExpression();
-			CodeExpression source = stream.Ref(context);
+			CodeExpression source = stream.GetInitExpression(context);
 			// The count is rendered through RenderNegated, and that rendered value is passed as
 			// the item count.
 			CodeExpression countValue = count.RenderNegated(context);

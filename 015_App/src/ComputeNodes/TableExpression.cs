@@ -312,7 +312,7 @@ namespace ComputeNodes
 			/// </summary>
 			/// <param name="codeTypes">The simulation code types.</param>
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
-			public virtual CodeExpression CreateXReference(SimulationCodeTypes codeTypes)
+			public override CodeExpression CreateXReference(SimulationCodeTypes codeTypes)
 			{
 				CodeThisReferenceExpression t = new CodeThisReferenceExpression();
 				// Refers to the same field as EmitMember declares; it needs the options to be set.
@@ -325,7 +325,7 @@ namespace ComputeNodes
 			/// </summary>
 			/// <param name="codeTypes">The simulation code types.</param>
 			/// <returns>Code as a System.CodeDom.CodeExpression.</returns>
-			public virtual CodeExpression CreateYReference(SimulationCodeTypes codeTypes)
+			public override CodeExpression CreateYReference(SimulationCodeTypes codeTypes)
 			{
 				CodeThisReferenceExpression t = new CodeThisReferenceExpression();
 				CodeExpression y = new CodeFieldReferenceExpression(t, "tableY" + this.table.parentOptions.GetId().ToString());

@@ -11,7 +11,6 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using ModelExpressions;
-using BlockExpressions;
 using CacheHoldingMetrics;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

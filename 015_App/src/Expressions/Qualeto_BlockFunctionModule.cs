@@ -45,7 +45,7 @@ namespace Expressions {
             // The node is added to p's inputs before its value is set, so the input list may hold
             // it for a moment while it has no value.
             p.GetInputs () .Add (c);
-            c .SetValue (new SeizeBlockOption (Func));
+            c .SetValue (new ComputeNodes.SeizeBlock (Func));
             return new MapReference (c);
         }
 
@@ -92,7 +92,7 @@ namespace Expressions {
             // "(select-block-N)" numbering.
             var c = new TransactScope (i, "(select-block-" + id + ")") .Value () .Lookup ("(value)");
             p.GetInputs () .Add (c);
-            c .SetValue (new SelectBlockOption (Func, Left, Right));
+            c .SetValue (new ComputeNodes.SelectBlockOption (Func, Left, Right));
             return new MapReference (c);
         }
 
@@ -203,6 +203,7 @@ namespace Expressions {
         }
 
         protected partial class BySignalBinding : IModuloOperator, ICodeGenerator {
+			private global::CacheMetricExpressions.ExpressionBase Source;
             public BySignalBinding (BlockGeneratorBySignal owner, SimulationCodeTypes types) {
                 // The cast throws InvalidCastException if Signal's generator is not an
                 // ExpressionBase.
@@ -214,7 +215,7 @@ namespace Expressions {
             }
 
             public virtual CodeExpression Render (SimulationCodeTypes types) {
-                return SignalGeneratorExpression.BuildBySignal (types, this.Source);
+                return CacheHoldingMetrics.BySignalGenerator.GenerateBySignal (types, this.Source);
             }
         }
 

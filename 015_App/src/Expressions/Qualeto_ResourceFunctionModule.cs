@@ -102,6 +102,7 @@ namespace Expressions {
     }
 
     public partial class StorageAverageHoldingTimeBlock : ComputationFunction {
+        private static long counter = 1L;
 		private global::CodeDomAdapters.Expression Func;
         public StorageAverageHoldingTimeBlock (Expression m) {
             Func = m;
@@ -318,6 +319,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentBlock : ComputationFunction {
+        private static long counter = 1L;
 		private global::CodeDomAdapters.Expression Func;
         public StorageContentBlock (Expression m) {
             Func = m;
@@ -442,6 +444,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentStatsBlock : ComputationFunction {
+        private static long counter = 1L;
 		private global::CodeDomAdapters.Expression Func;
         public StorageContentStatsBlock (Expression m) {
             Func = m;
@@ -546,6 +549,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentUtilisationBlock : ComputationFunction {
+        private static long counter = 1L;
 		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationBlock (Expression m) {
             Func = m;
@@ -639,6 +643,7 @@ namespace Expressions {
     }
 
     public partial class StorageContentUtilisationStatsBlock : ComputationFunction {
+        private static long counter = 1L;
 		private global::CodeDomAdapters.Expression Func;
         public StorageContentUtilisationStatsBlock (Expression m) {
             Func = m;

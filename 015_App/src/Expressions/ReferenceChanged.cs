@@ -41,7 +41,7 @@ namespace Expressions
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			// Derivative drops the reference entirely and yields a default expression, unlike
 			// Gradient, which keeps it.
-			return new App.Evaluation.DefaultExpression().Derivative(unit);
+			return new App.Evaluation.EmptyBlockTerm().Derivative(unit);
 		}
 
 		/// <summary>
@@ -167,9 +167,9 @@ namespace Expressions
 			/// </summary>
 			/// <param name="codeTypes">The code types of the evaluation model.</param>
 			/// <returns>The code expression.</returns>
-			public virtual CodeExpression BuildExpression(SimulationCodeTypes codeTypes)
+			public virtual CodeExpression GetPlainExpression(SimulationCodeTypes codeTypes)
 			{
-				return ReferenceCodeWriter.CreateChangedExpression(codeTypes, Operand);
+				return CacheHoldingMetrics.ChangedMapLazyCode.BuildChangedMapLazyExpression(codeTypes, Operand);
 			}
 		}
 	}

@@ -43,7 +43,7 @@ namespace Expressions
 			}
 			else
 			{
-				return new ReferenceChangedEvent(this.Argument).Derivative(unit);
+				return new RefChangedComputation(this.Argument).Derivative(unit);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Expressions
 			}
 			else
 			{
-				return new ReferenceChangedEvent(this.Argument).Gradient(unit);
+				return new RefChangedComputation(this.Argument).Gradient(unit);
 			}
 		}
 

@@ -36,7 +36,7 @@ namespace Expressions
 			context.GetInputs().Add(xex);
 			// The init unit's category is set to Status.Value2 before the unit receives its value.
 			v.SetCategory(Status.Value2);
-			xex.SetValue(new ComputeNodes.RunIndexNode());
+			xex.SetValue(new ComputeNodes.RunIndexBlock());
 			return new MapReference(xex);
 		}
 

@@ -26,7 +26,7 @@ namespace Expressions {
     public override Expression Derivative(DataUnit unit) {
       // Allowed outside a pinned context, or inside one only when it also has a pinned ancestor.
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-      return new App.Evaluation.v().Derivative(unit);
+      return new App.Evaluation.EmptyBlockTerm().Derivative(unit);
     }
     
     public override Expression Gradient(DataUnit unit) {

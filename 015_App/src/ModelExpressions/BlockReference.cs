@@ -5,8 +5,8 @@ namespace ModelExpressions
 /// constructor.
 /// </summary>
 public class BlockReference : App.Expressions.ComputationFunction {
-  private readonly Core2.UnitKey key;
-  private readonly string name;
+  protected readonly Core2.UnitKey key;
+  protected readonly string name;
 
   public BlockReference(Core2.UnitKey key) {
     this.key = key;
@@ -24,7 +24,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
   /// transfer is made.
   /// </summary>
   protected virtual CodeDomAdapters.Expression CreateTransfer(Core2.DataUnit unit, Core2.DataUnit value) {
-    return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.UnitTransfer(value);
+    return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.InstanceExpression(value);
   }
 
   public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {

@@ -152,17 +152,17 @@ namespace ModelExpressions
 
 		protected class ByStreamExpression : IModuloOperator, ICodeGenerator
 		{
-			private global::App.Translation.StreamExpression Operand;
+			private global::App.Expressions.CodeStreamBase Operand;
 			public ByStreamExpression(ByStreamBlockGenerator parent, SimulationCodeTypes unit)
 			{
 				// The cast throws InvalidCastException if the source does not render to a
 				// StreamExpression.
-				this.Operand = (StreamExpression) parent.source.CreateExpression (unit);
+				this.Operand = (global::App.Expressions.CodeStreamBase) parent.source.CreateExpression (unit);
 			}
 
 			public ByStreamExpression(ByStreamBlockGenerator parent, SimulationCodeTypes unit, CodeExpression[] parameters)
 			{
-				this.Operand = (StreamExpression) parent.source.CreateIndexedExpression (unit, parameters);
+				this.Operand = (global::App.Expressions.CodeStreamBase) parent.source.CreateIndexedExpression (unit, parameters);
 			}
             
 			public virtual CodeExpression Render(SimulationCodeTypes unit)

@@ -26,7 +26,7 @@ namespace ModelExpressions
             if (unit.GetContext().IsTransactSpace())
             {
                 return new QualetoStorageQueueLengthBlockExpression (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -38,7 +38,7 @@ namespace ModelExpressions
 			else
 			{
                 return new QualetoStorageQueueLengthComputationExpression (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
@@ -47,7 +47,7 @@ namespace ModelExpressions
             if (unit.GetContext().IsTransactSpace())
             {
                 return new QualetoStorageQueueLengthBlockExpression (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -57,7 +57,7 @@ namespace ModelExpressions
 			else
 			{
                 return new QualetoStorageQueueLengthComputationExpression (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

@@ -27,7 +27,7 @@ namespace ModelExpressions
             if (unit.GetContext().IsTransactSpace())
             {
                 return new QualetoStorageQueueLengthStatsBlockExpression (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -39,12 +39,12 @@ namespace ModelExpressions
 			else
 			{
                 return new QualetoStorageQueueLengthStatsComputationExpression (source)
-                    .Evaluate (unit);
+                    .Derivative (unit);
 			}
         }
 
         /// <summary>
-        /// Uses the same three-way dispatch as Evaluate, only delegating to EvaluateInTransaction,
+        /// Uses the same three-way dispatch as Derivative, only delegating to Gradient,
         /// so both paths accept and reject the same contexts.
         /// </summary>
         public override Expression Gradient(DataUnit unit)
@@ -52,7 +52,7 @@ namespace ModelExpressions
             if (unit.GetContext().IsTransactSpace())
             {
                 return new QualetoStorageQueueLengthStatsBlockExpression (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
             }
             else if (unit.GetContext().IsNestedTransactSubSpace())
 			{
@@ -62,7 +62,7 @@ namespace ModelExpressions
 			else
 			{
                 return new QualetoStorageQueueLengthStatsComputationExpression (source)
-                    .EvaluateInTransaction (unit);
+                    .Gradient (unit);
 			}
         }
 

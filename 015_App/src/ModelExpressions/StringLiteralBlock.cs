@@ -73,7 +73,7 @@ namespace ModelExpressions
 		/// <summary>
 		/// Both constructors copy the literal value, and the parameters are not used.
 		/// </summary>
-		private class StringLiteralExpression : LiteralExpressionBase, ICodeGenerator
+		private class StringLiteralExpression : global::CacheMetricExpressions.ITupleOperator, ICodeGenerator
 		{
 			private string Value;
 			public StringLiteralExpression(StringLiteralBlock parent, SimulationCodeTypes unit)
@@ -86,7 +86,7 @@ namespace ModelExpressions
 				this.Value = parent.value;
 			}
 			
-			public virtual CodeExpression BuildPrimitiveExpression(SimulationCodeTypes unit)
+			public virtual CodeExpression GetTupleExpression(SimulationCodeTypes unit)
 			{
 				// CodeDom's primitive expression emits the string as a quoted, escaped literal in
 				// the target language.

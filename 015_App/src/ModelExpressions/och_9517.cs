@@ -546,12 +546,12 @@ namespace ModelExpressions
 
                 switch (this.bmx.bmv) {
                     case global::Core2.Unit2.Value0:
-                        // The cast requires the table argument's generator to be App.Evaluation.A.
-                        // Its s and T outputs become the first two arguments of Transform.
-                        global::App.Evaluation.A c = (global::App.Evaluation.A)this.CreateArgumentGenerator(g);
+                        // The cast requires the table argument's generator to be a table translator.
+                        // Its X and Y references become the first two arguments of Transform.
+                        global::CacheMetricExpressions.TranslatorBase c = (global::CacheMetricExpressions.TranslatorBase)this.CreateArgumentGenerator(g);
 
-                        CodeExpression x = c.s(g);
-                        CodeExpression y = c.T(g);
+                        CodeExpression x = c.CreateXReference(g);
+                        CodeExpression y = c.CreateYReference(g);
 
                         return new CodeMethodInvokeExpression(
                             new CodeTypeReferenceExpression(typeof(global::RenreNex.Lang.Simulations.Utils.BuiltInFunctions)),
@@ -834,7 +834,7 @@ namespace ModelExpressions
             global::Core2.ChangeArgs s = unit.GetContext();
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
-            unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.j()));
+            unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.TerminateBlock()));
             return new global::Expressions.MapReference(unit2);
         }
 
@@ -848,7 +848,7 @@ namespace ModelExpressions
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetCategory(global::Core2.Status.Value4);
-            unit2.SetValue(new global::ComputeNodes.j());
+            unit2.SetValue(new global::ComputeNodes.TerminateBlock());
             return new global::Expressions.MapReference(unit2);
         }
 
@@ -1530,12 +1530,12 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression F(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression GetPointerExpression(global::Core2.SimulationCodeTypes g)
             {
                 // The range form renders the value with RenderNegated, which is an Int32
                 // conversion. Render uses Render5 instead, so the same term gives an integer or a
                 // double depending on which path is taken.
-                CodeExpression x = this.GetStatsRange(g).F(g);
+                CodeExpression x = this.GetStatsRange(g).GetPointerExpression(g);
                 CodeExpression a1 = this.GetTimeOperator(g).Render5(g);
                 CodeExpression a2 = this.GetValueOperator(g).RenderNegated(g);
                 return new CodeMethodInvokeExpression(x, "Add", a1, a2);

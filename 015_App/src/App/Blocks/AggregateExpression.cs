@@ -235,15 +235,15 @@ namespace App.Blocks
                 {
                     terms[i] = new ConstantTerm(args[i]);
                 }
-                return new InitWrapper(new AggregateNode(stage, terms));
+                return new InitWrapper(new App.Evaluation.AggregateComputation(stage, terms));
             }
 
-            return new AggregateNode(stage, args);
+            return new App.Evaluation.AggregateComputation(stage, args);
         }
 
         public override string ToString()
         {
-            return AggregateNode.Format(stage, args);
+            return App.Evaluation.AggregateComputation.Format(stage, args);
         }
 
         protected class AggregateCodeGenerator : IRoundOperator, ICodeGenerator

@@ -168,9 +168,9 @@ namespace App.Blocks
     {
         private readonly Core2.DataUnit unit;
         private readonly CodeDomAdapters.Expression expression;
-        private readonly global::Model.ParentEntry parent;
+        private readonly global::CodeDomAdapters.IPathProvider parent;
 
-        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, global::Model.ParentEntry parent)
+        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, global::CodeDomAdapters.IPathProvider parent)
         {
             this.unit = unit;
             this.expression = expression;
@@ -241,7 +241,7 @@ namespace App.Blocks
             // expression only.
             if (parent != null)
             {
-                App.CodeGeneration.MemberCodeBuilder.AddFieldDeclaration(members, types, options, unit, parent.GetName());
+                App.CodeGeneration.MemberCodeBuilder.AddFieldDeclaration(members, types, options, unit, parent.GetPath());
             }
         }
 
@@ -249,7 +249,7 @@ namespace App.Blocks
         {
             if (parent != null)
             {
-                App.CodeGeneration.MemberCodeBuilder.AddFieldAssignment(statements, types, options, unit, expression, parent.GetName());
+                App.CodeGeneration.MemberCodeBuilder.AddFieldAssignment(statements, types, options, unit, expression, parent.GetPath());
             }
         }
 
@@ -866,7 +866,7 @@ namespace App.Blocks
 
         public override CodeDomAdapters.Expression GetStatements()
         {
-            return new global::Expressions.RunCountBlock();
+            return new global::Expressions.RunCountRewriter();
         }
 
         /// <summary>

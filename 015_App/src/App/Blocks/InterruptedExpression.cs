@@ -154,7 +154,7 @@ namespace App.Blocks {
 		/// </summary>
 		public override Expression GetStatements ()
 		{
-			return new Interrupted (_arg);
+			return new App.Evaluation.CubeNode (_arg);
 		}
 
 		/// <summary>

@@ -217,7 +217,7 @@ namespace App.Blocks
 			// A null scope counts as not an init unit and also gets the wrapper. Only a rebound
 			// node whose scope is an init unit gets IdentityBlock, which drops the operand.
 			if (this.scope == null || !this.scope.IsInitUnit ()) {
-				return new App.Streams.MatchChainWrapper (this.operand);
+				return new App.Evaluation.ReverseComputation (this.operand);
 			} else {
 				return new App.Facility.IdentityBlock ();
 			}

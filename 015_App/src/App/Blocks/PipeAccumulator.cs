@@ -11,7 +11,7 @@ namespace App.Blocks
     using CodeDomAdapters;
     using global::Core;
     using global::Core2;
-    using Model;
+    using global::Model;
     using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>
@@ -38,14 +38,14 @@ namespace App.Blocks
         {
             // The block is cloned, so input links are added only to the copy and the original
             // block is left unchanged.
-            ComputationBlock idescr = descr.Clone();
+            ComputationBlock idescr = descr.GetOrCreateRoot();
             // The assertion compares references; the result of a clone matches only if Clone keeps
             // that result unit.
-            Trace.Assert(ReferenceEquals(unit, idescr.GetResult()), "unit == idescr.Result");
+            Trace.Assert(ReferenceEquals(unit, idescr.Result()), "unit == idescr.Result");
             // With no items there is nothing to link, and the result gets no input.
-            if (idescr.GetItemCount() > 0)
+            if (idescr.Count() > 0)
             {
-                idescr.GetResult().GetInputs().Add(idescr.GetItem(idescr.GetItemCount() - 1));
+                idescr.Result().GetInputs().Add(idescr.GetArgument(idescr.Count() - 1));
             }
             return new PipeAccumulator(idescr);
         }
@@ -58,10 +58,10 @@ namespace App.Blocks
         {
             // Unlike Append, this mutates the inputs of the shared block in place and returns the
             // same node.
-            Trace.Assert(ReferenceEquals(unit, descr.GetResult()), "unit == descr.Result");
-            if (descr.GetItemCount() > 0)
+            Trace.Assert(ReferenceEquals(unit, descr.Result()), "unit == descr.Result");
+            if (descr.Count() > 0)
             {
-                descr.GetResult().GetInputs().Add(descr.GetItem(descr.GetItemCount() - 1));
+                descr.Result().GetInputs().Add(descr.GetArgument(descr.Count() - 1));
             }
             return this;
         }
@@ -89,9 +89,9 @@ namespace App.Blocks
         private Marker DefineType()
         {
             TypeMask mask = TypeMask.OptionalNested;
-            for (int i = 0; i < descr.GetItemCount(); i++)
+            for (int i = 0; i < descr.Count(); i++)
             {
-                mask = mask.Intersect(descr.GetItem(i).GetStyle().Options());
+                mask = mask.Intersect(descr.GetArgument(i).GetStyle().Options());
             }
             // An optional mask becomes rooted, keeping its nested flag; a mask that is no longer
             // optional is returned as it stands.
@@ -100,6 +100,19 @@ namespace App.Blocks
                 mask = TypeMask.IsNested(mask) ? TypeMask.RootedNested : TypeMask.Rooted;
             }
             return new Marker(mask);
+        }
+
+        /// <summary>
+        /// Returns the script of the pipe over its items, read from the model's map.
+        /// </summary>
+        public override string Translate(string target)
+        {
+            string[] items = new string[descr.Count()];
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i] = string.Format("{0}.get_Map().eval().get_Item({1})", target, descr.GetArgument(i).GetId());
+            }
+            return "simulation.Return(TranslationOptionModule.Pipe([" + string.Join(", ", items) + "]))";
         }
 
         /// <summary>
@@ -163,7 +176,7 @@ namespace App.Blocks
         /// </summary>
         public override Expression GetStatements()
         {
-            return descr.GetExpression();
+            return descr.ToArrayFlow();
         }
 
         /// <summary>
@@ -196,7 +209,7 @@ namespace App.Blocks
             {
                 // Index arguments are checked against the context of the result unit, not of any
                 // item.
-                get { return args != null && owner.descr.GetResult().GetContext().GetIndices() != null; }
+                get { return args != null && owner.descr.Result().GetContext().GetLayer() != null; }
             }
 
             public virtual CodeExpression Render5(SimulationCodeTypes types)
@@ -271,23 +284,23 @@ namespace App.Blocks
             {
                 // Works on a clone, as in the outer Append, and asserts that the given unit is the
                 // item at index in that clone.
-                ComputationBlock idescr = descr.Clone();
-                Trace.Assert(ReferenceEquals(unit, idescr.GetItem(index)), "unit == idescr.GetItem (i)");
+                ComputationBlock idescr = descr.GetOrCreateRoot();
+                Trace.Assert(ReferenceEquals(unit, idescr.GetArgument(index)), "unit == idescr.GetItem (i)");
                 // Item 0 has no predecessor; every later item takes the previous one as input, so
                 // the inputs form a chain from the first item to the last.
                 if (index > 0)
                 {
-                    idescr.GetItem(index).GetInputs().Add(idescr.GetItem(index - 1));
+                    idescr.GetArgument(index).GetInputs().Add(idescr.GetArgument(index - 1));
                 }
                 return new PipeItemAccumulator(idescr, index, item.Derivative(unit));
             }
 
             public override CodeGenerator Prepend(DataUnit unit)
             {
-                Trace.Assert(ReferenceEquals(unit, descr.GetItem(index)), "unit == descr.GetItem (i)");
+                Trace.Assert(ReferenceEquals(unit, descr.GetArgument(index)), "unit == descr.GetItem (i)");
                 if (index > 0)
                 {
-                    descr.GetItem(index).GetInputs().Add(descr.GetItem(index - 1));
+                    descr.GetArgument(index).GetInputs().Add(descr.GetArgument(index - 1));
                 }
                 return new PipeItemAccumulator(descr, index, item.Gradient(unit));
             }
@@ -324,6 +337,11 @@ namespace App.Blocks
             public override Marker ToReference()
             {
                 return new Marker(CheckType(item.Normalize().Options()));
+            }
+
+            public override string Translate(string target)
+            {
+                return item.Describe(target);
             }
 
             public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
@@ -393,7 +411,7 @@ namespace App.Blocks
                 {
                     // Indexing is decided by the context of the block's result unit, the same rule
                     // as in PipeAccumulatorBinding.
-                    get { return args != null && owner.descr.GetResult().GetContext().GetIndices() != null; }
+                    get { return args != null && owner.descr.Result().GetContext().GetLayer() != null; }
                 }
 
                 public virtual CodeExpression Render5(SimulationCodeTypes types)

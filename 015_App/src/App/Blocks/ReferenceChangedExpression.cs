@@ -134,7 +134,7 @@ public class ReferenceChangedExpression : App.CodeGeneration.ComputeNodeBase
             expr1_1 = (CacheMetricExpressions.IFloorOperator) outer.expr1_1.CreateIndexedExpression(tenv, pars);
         }
 
-        public virtual CodeExpression GenerateCode(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression GetPlainExpression(Core2.SimulationCodeTypes tenv)
         {
             return CacheHoldingMetrics.ChangedMapLazyExpressionCode.BuildChangedMapLazyAltExpression( tenv, this.expr1_1 );
         }

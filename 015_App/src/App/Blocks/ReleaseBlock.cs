@@ -135,7 +135,7 @@ namespace App.Blocks
 			// An init unit gets an identity block, so no release is defined during initialisation.
 			// An unbound node (null unit) always gets the release.
 			if (_unit == null || !_unit.IsInitUnit ()) {
-				return new Expressions.ReleaseBlock (_data);
+				return new global::Expressions.ReleaseBlock (_data);
 			} else {
 				return new IdentityBlock ();
 			}

@@ -41,10 +41,20 @@ namespace App.Evaluation
 
 		public override string ToString()
 		{
-			StringBuilder builder = new StringBuilder("aggregate-" + (int)this.stage + " (");
-			for (int i = 0; i < this.items.Length; i++)
+			return Format(this.stage, this.items);
+		}
+
+		/// <summary>
+		/// Return the aggregate as written: the function's name (min, max, mean, sum or prod, by
+		/// stage) and its terms.
+		/// </summary>
+		public static string Format(Stage stage, Expression[] items)
+		{
+			string[] names = { "min", "max", "mean", "sum", "prod" };
+			StringBuilder builder = new StringBuilder(names[(int)stage] + "(");
+			for (int i = 0; i < items.Length; i++)
 			{
-				builder.Append(i > 0 ? ", " : "").Append(this.items[i]);
+				builder.Append(i > 0 ? ", " : "").Append(items[i]);
 			}
 			return builder.Append(")").ToString();
 		}

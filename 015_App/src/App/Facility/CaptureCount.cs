@@ -16,7 +16,7 @@ namespace App.Facility
 		{
 			// The transact-space test comes first, so it wins over the nested check.
 			if (info.GetContext().IsTransactSpace())
-				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Evaluate(info);
+				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Derivative(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
 			// Reaching this point means the context is not transact space, which matches the
@@ -27,7 +27,7 @@ namespace App.Facility
 		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
-				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Probe(info);
+				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Gradient(info);
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The Facility.captureCount function cannot be nested within block computation");
 			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Gradient(info);

@@ -378,7 +378,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
@@ -468,7 +468,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
         }
 
         /// <summary>
@@ -889,7 +889,7 @@ namespace App.Streams
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueNonZeroEntryWaitTimeBlock(this.queue).Evaluate(unit);
+                return new NonZeroEntryWaitTimeFunction(this.queue).Derivative(unit);
             }
         }
 
@@ -903,7 +903,7 @@ namespace App.Streams
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueNonZeroEntryWaitTimeBlock(this.queue).Probe(unit);
+                return new NonZeroEntryWaitTimeFunction(this.queue).Gradient(unit);
             }
         }
 

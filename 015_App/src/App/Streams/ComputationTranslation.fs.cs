@@ -26,15 +26,15 @@ namespace App.Streams
             // Each bind builds a new computation block and adds it as an input, so binding twice
             // creates two blocks.
             ComputationBlock block = ComputationBlock.Create(unit, this.items);
-            unit.GetInputs().Add(block.GetUnit());
-            return new MapReference(block.GetUnit());
+            unit.GetInputs().Add(block.Result());
+            return new MapReference(block.Result());
         }
 
         public override Expression Gradient(DataUnit unit)
         {
-            ComputationBlock block = ComputationBlock.CreateAlt(unit, this.items);
-            unit.GetInputs().Add(block.GetUnit());
-            return new MapReference(block.GetUnit());
+            ComputationBlock block = ComputationBlock.CreateUnscaled(unit, this.items);
+            unit.GetInputs().Add(block.Result());
+            return new MapReference(block.Result());
         }
 
         public override String ToString()
@@ -104,7 +104,7 @@ namespace App.Functions
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
             // The key is used when set; otherwise the name is looked up.
-            if (key != null ? scope.Children().Contains(key) : scope.Children().Contains(name))
+            if (key != null ? scope.Children().Contains(key) : scope.Children().ContainsName(name))
             {
                 return base.Derivative(unit);
             }
@@ -118,7 +118,7 @@ namespace App.Functions
         {
             ChangeArgs scope = this.ResolveScope(unit.GetContext());
 
-            if (key != null ? scope.Children().Contains(key) : scope.Children().Contains(name))
+            if (key != null ? scope.Children().Contains(key) : scope.Children().ContainsName(name))
             {
                 return base.Gradient(unit);
             }

@@ -226,7 +226,7 @@ namespace App.Translation
 		{
 			// Only memoised units can invoke the action; any other style throws
 			// InvalidOperationException with no message.
-			if (space.GetStyle ().IsMemoized ())
+			if (space.GetStyle ().IsOption19 ())
 			{
 				return e.Render (p);
 			}
@@ -236,7 +236,7 @@ namespace App.Translation
 		private CodeExpression makeActionInvoke (
 			SimulationCodeTypes p, IMaxOperator e)
 		{
-			if (space.GetStyle ().IsMemoized ())
+			if (space.GetStyle ().IsOption19 ())
 			{
 				return e.Render2 (p);
 			}
@@ -255,9 +255,9 @@ namespace App.Translation
 			// wrapped as a constant within an init wrapper.
 			if (space == null || !space.IsInitUnit ())
 			{
-				return new ActionTerm (operand);
+				return new App.Evaluation.DoAction (operand);
 			}
-			return new InitWrapper (new ActionTerm (new ConstantTerm (operand)));
+			return new InitWrapper (new App.Evaluation.DoAction (new ConstantTerm (operand)));
 		}
 
 		public override string ToString ()

@@ -172,7 +172,7 @@ namespace App.Translation
         /// </summary>
         public override string Translate(string simulation)
         {
-            return string.Format("simulation.Bind({0}, function(v) {{\n  return TranslationOptionModule.CreateReferenceComputation(v);\n}})", source.GetValue(simulation));
+            return string.Format("simulation.Bind({0}, function(v) {{\n  return TranslationOptionModule.CreateReferenceComputation(v);\n}})", source.GetValue().Translate(simulation));
         }
 
         public override ICodeGenerator CreateExpression(SimulationCodeTypes types)

@@ -1,0 +1,104 @@
+namespace App.Evaluation
+{
+    using Core = global::Core;
+    using Core2 = global::Core2;
+    /// <summary>
+    /// The translation of the 'Facility.captureCount' function within the transact space.
+    /// </summary>
+    public class CaptureWorkingStateNumberFunc : App.Expressions.SamplingTermBase
+    {
+        private CodeDomAdapters.Expression facility;
+
+        public CaptureWorkingStateNumberFunc(CodeDomAdapters.Expression ba)
+        {
+            facility = ba;
+        }
+
+        /// <summary>
+        /// Valid only in the transact space; the value returned here is a zero count placeholder.
+        /// </summary>
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        {
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+        }
+
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        {
+            System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
+            return new CaptureWorkingStateNumberFunc(facility.Gradient(ba));
+        }
+
+        public override Core2.Marker Simplify()
+        {
+            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            {
+                return new Core2.Marker(Core2.TypeMask.SizedNested);
+            }
+            return Core2.Marker.Tertiary;
+        }
+
+        public override Core2.Marker Normalize()
+        {
+            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            {
+                return new Core2.Marker(Core2.TypeMask.SizedNested);
+            }
+            throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
+        }
+
+        public override string Describe(string ba)
+        {
+            return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityCaptureCountBlockExpression (r));\n}})", facility.Describe(ba));
+        }
+
+        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        {
+            return new CaptureWorkingStateNumberFuncExpression(this, ba);
+        }
+
+        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        {
+            return new CaptureWorkingStateNumberFuncExpression(this, ba, bb);
+        }
+
+        public override string ToString()
+        {
+            return "Facility.captureCount(" + facility + ")";
+        }
+
+        /// <summary>
+        /// Code generator for the term; both constructors require the facility generator to
+        /// implement IDivideOperator, or the cast throws.
+        /// </summary>
+        protected class CaptureWorkingStateNumberFuncExpression : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
+        {
+            private CacheMetricExpressions.IDivideOperator expression;
+
+            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, Core2.SimulationCodeTypes bb)
+            {
+                expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
+            }
+
+            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            {
+                expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
+            }
+
+            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes ba)
+            {
+                return global::Model.ConvertHelper.ToDouble(RenderNegated(ba));
+            }
+
+            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
+            {
+                return App.Generators.CaptureCountCodeBuilder.CreateCaptureCountCall(ba, expression);
+            }
+
+            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
+            {
+                return global::Model.ConvertHelper.ToBoolean(RenderNegated(ba));
+            }
+        }
+    }
+}
