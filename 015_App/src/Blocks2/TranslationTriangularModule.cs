@@ -18,12 +18,12 @@ namespace Blocks2
     /// </summary>
     public class DescribedTransact : ReferenceComputation
     {
-        private readonly TransactDescriptor descriptor;
+        private readonly Mapper descriptor;
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DescribedTransact(TransactDescriptor descriptor) : base(descriptor.Source())
+        public DescribedTransact(Mapper descriptor) : base(descriptor.Argument())
         {
             this.descriptor = descriptor;
         }
@@ -35,13 +35,13 @@ namespace Blocks2
         {
             // Each binding instantiates a fresh descriptor, so every bound copy has its own result
             // and source units.
-            TransactDescriptor idescr = this.descriptor.Instantiate();
+            Mapper idescr = this.descriptor.CreateRoot();
             // The unit being bound must be the result unit of the new instance. Any other unit
             // fails the assertion.
             Trace.Assert(Object.ReferenceEquals(unit, idescr.Result()), "unit == idescr.Result");
             // The source becomes an input of the result unit, so it is evaluated before the
             // transact.
-            idescr.Result().GetInputs().Add(idescr.Source());
+            idescr.Result().GetInputs().Add(idescr.Argument());
             // Returns a node built on the instantiated descriptor, leaving the original descriptor
             // unbound.
             return new DescribedTransact(idescr);
@@ -55,10 +55,10 @@ namespace Blocks2
             // Unlike Append, this registers the existing descriptor in place and returns this
             // node, without instantiating a new one.
             Trace.Assert(Object.ReferenceEquals(unit, this.descriptor.Result()), "unit == descr.Result");
-            this.descriptor.Result().GetInputs().Add(this.descriptor.Source());
+            this.descriptor.Result().GetInputs().Add(this.descriptor.Argument());
             // The owner's initialization owner becomes a child of the result unit, so it is tied
             // to the transact's result.
-            this.descriptor.Result().GetChildren().Add(this.descriptor.Owner().GetInitOwner());
+            this.descriptor.Result().GetChildren().Add(this.descriptor.Recipient().GetInitOwner());
             return this;
         }
 
@@ -67,7 +67,7 @@ namespace Blocks2
         /// </summary>
         public override Expression GetStatements()
         {
-            return this.descriptor.ToExpression();
+            return this.descriptor.BuildFlow();
         }
     }
 
@@ -221,7 +221,7 @@ namespace Blocks2
         {
             // Every emit phase passes the unit and all three arguments, in the same order, to
             // TriangularGeneratorBuilder.
-            TriangularGeneratorBuilder.AddTriangularMember(resultCollection, task, options, this.unit, this.min, this.median, this.max);
+            TriangularGeneratorBuilder.AddTriangularMember(resultCollection, task, options, this.expression, this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace Blocks2
         /// </summary>
         public override void EmitStatements(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
         {
-            TriangularGeneratorBuilder.AddTriangularStatement(resultCollection, task, options, this.unit, this.min, this.median, this.max);
+            TriangularGeneratorBuilder.AddTriangularStatement(resultCollection, task, options, this.expression, this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Blocks2
         /// </summary>
         public override void EmitStatementsAt(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options, int index)
         {
-            TriangularGeneratorBuilder.AddTriangularIndexedStatement(resultCollection, task, options, index, this.unit, this.min, this.median, this.max);
+            TriangularGeneratorBuilder.AddTriangularIndexedStatement(resultCollection, task, options, index, this.expression, this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace Blocks2
         /// </summary>
         public override void EmitInitialization(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
         {
-            TriangularGeneratorBuilder.AddTriangularStatementCore(resultCollection, task, options, this.unit, this.min, this.median, this.max);
+            TriangularGeneratorBuilder.AddTriangularStatementCore(resultCollection, task, options, this.expression, this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Blocks2
         /// </summary>
         public override void EmitFinalization(CodeStatementCollection resultCollection, SimulationCodeTypes task, CodeGenOptions options)
         {
-            TriangularGeneratorBuilder.AddTriangularStatementWrapped(resultCollection, task, options, this.unit, this.min, this.median, this.max);
+            TriangularGeneratorBuilder.AddTriangularStatementWrapped(resultCollection, task, options, this.expression, this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace Blocks2
         public override Expression GetStatements()
         {
             // The runtime function gets only the three arguments, not the unit.
-            return new TriangularOptionalFunction(this.min, this.median, this.max);
+            return new App.Functions2.TriangularOptionalFunction(this.min, this.median, this.max);
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace Blocks2
             {
                 // Both a non-null argument array and distribution type information on the unit's
                 // context are required. If either is missing, the simple form is generated.
-                return this.argExprs != null && owner.unit.GetContext().RandomDistributionTypeInfo() != null;
+                return this.argExprs != null && owner.expression.GetContext().GetLayer() != null;
             }
 
             /// <summary>
@@ -320,7 +320,7 @@ namespace Blocks2
             {
                 // The render methods ignore argExprs and always pass the owner's unit together
                 // with min, median and max.
-                return TriangularGeneratorBuilder.BuildTriangular(task, owner.unit, this.min, this.median, this.max);
+                return TriangularGeneratorBuilder.BuildTriangular(task, owner.expression, this.min, this.median, this.max);
             }
 
             /// <summary>
@@ -328,7 +328,7 @@ namespace Blocks2
             /// </summary>
             public virtual CodeExpression RenderNegated(SimulationCodeTypes task)
             {
-                return TriangularGeneratorBuilder.BuildTriangularCore(task, owner.unit, this.min, this.median, this.max);
+                return TriangularGeneratorBuilder.BuildTriangularCore(task, owner.expression, this.min, this.median, this.max);
             }
 
             /// <summary>
@@ -336,23 +336,23 @@ namespace Blocks2
             /// </summary>
             public virtual CodeExpression RenderAlt(SimulationCodeTypes task)
             {
-                return TriangularGeneratorBuilder.BuildTriangularWrapped(task, owner.unit, this.min, this.median, this.max);
+                return TriangularGeneratorBuilder.BuildTriangularWrapped(task, owner.expression, this.min, this.median, this.max);
             }
 
             /// <summary>
             /// A static regular result without side effects, such as updating a target mutable variable.
             /// </summary>
-            public virtual CodeExpression CreateBlockExpression(SimulationCodeTypes task)
+            public virtual CodeExpression CreateGenValue(SimulationCodeTypes task)
             {
                 // Without usable arguments the builder receives only the unit. The arguments are
                 // passed only when HasArguments holds.
                 if (!this.HasArguments())
                 {
-                    return TriangularGeneratorBuilder.BuildSimpleTriangular(task, owner.unit);
+                    return TriangularGeneratorBuilder.BuildSimpleTriangular(task, owner.expression);
                 }
                 else
                 {
-                    return TriangularGeneratorBuilder.BuildTriangularWithArgs(task, this.argExprs, owner.unit);
+                    return TriangularGeneratorBuilder.BuildTriangularWithArgs(task, this.argExprs, owner.expression);
                 }
             }
         }

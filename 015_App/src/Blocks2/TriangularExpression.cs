@@ -10,12 +10,14 @@ using Core;
 using Core2;
 using Scoping;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
+using ExpressionBase = App.Blocks.ExpressionBase;
+using TriangularOptionalFunction = App.Functions2.TriangularOptionalFunction;
 
 namespace Blocks2;
 
 /// <summary>
 /// Expression node for triangular random values; holds three scalar arguments plus an optional
-/// fourth (expr4) kept by the base class, which may be null.
+/// fourth (the generator) kept by the base class, which may be null.
 /// </summary>
 public class TriangularExpression : ExpressionBase
 {
@@ -28,7 +30,7 @@ public class TriangularExpression : ExpressionBase
 		Expression expr1,
 		Expression expr2,
 		Expression expr3,
-		Expression expr4):base(unit, expr4)
+		Expression argument):base(unit, argument)
     {
         this.expr1 = expr1;
         this.expr2 = expr2;
@@ -49,7 +51,7 @@ public class TriangularExpression : ExpressionBase
 		Expression expr1,
 		Expression expr2,
 		Expression expr3,
-		Expression expr4) : base(expr4)
+		Expression argument) : base(argument)
     {
         this.expr1 = expr1;
         this.expr2 = expr2;
@@ -57,38 +59,38 @@ public class TriangularExpression : ExpressionBase
     }
 
     /// <summary>
-    /// Rebuilds the node bound to the unit; the three arguments go through Derivative but expr4
-    /// goes through Gradient, so the two paths are not symmetric.
+    /// Rebuilds the node bound to the unit; the three arguments go through Derivative but the
+    /// generator goes through Gradient, so the two paths are not symmetric.
     /// </summary>
-    public override CodeGenerator ResolveIn(DataUnit unit)
+    public override CodeGenerator Append(DataUnit unit)
     {
 		Expression e1 = expr1.Derivative(unit);
 		Expression e2 = expr2.Derivative(unit);
 		Expression e3 = expr3.Derivative(unit);
-        // A null expr4 must stay null, since ToString and the generators tell the two forms apart
+        // A null argument must stay null, since ToString and the generators tell the two forms apart
         // by it.
-        if (this.expr4 == null)
+        if (this.argument == null)
         {
             return new TriangularExpression(unit, e1, e2, e3, null);
         }
         else
         {
-            return new TriangularExpression(unit, e1, e2, e3, expr4.Gradient(unit));
+            return new TriangularExpression(unit, e1, e2, e3, argument.Gradient(unit));
         }
     }
 
-	public override CodeGenerator Evaluate(DataUnit unit)
+	public override CodeGenerator Prepend(DataUnit unit)
     {
 		Expression e1 = expr1.Gradient(unit);
 		Expression e2 = expr2.Gradient(unit);
 		Expression e3 = expr3.Gradient(unit);
-        if (this.expr4 == null)
+        if (this.argument == null)
         {
             return new TriangularExpression(unit, e1, e2, e3, null);
         }
         else
         {
-            return new TriangularExpression(unit, e1, e2, e3, expr4.Gradient(unit));
+            return new TriangularExpression(unit, e1, e2, e3, argument.Gradient(unit));
         }
     }
 
@@ -96,7 +98,7 @@ public class TriangularExpression : ExpressionBase
 	/// Any argument that does not simplify to Option2 makes the whole node Tertiary; only when all
 	/// three pass does the base class decide the type.
 	/// </summary>
-	public override Marker ResolveType()
+	public override Marker ToDescriptor()
     {
 		if (!expr1.Simplify().IsOption2())
 		{
@@ -112,7 +114,7 @@ public class TriangularExpression : ExpressionBase
 		}
 		else
 		{
-            return base.ResolveType();
+            return base.ToDescriptor();
 		}
     }
 
@@ -120,7 +122,7 @@ public class TriangularExpression : ExpressionBase
 	/// Checks arguments in order and throws for the first non-scalar one, so an error always names
 	/// the leftmost bad argument.
 	/// </summary>
-	public override Marker ValidateScalarArguments()
+	public override Marker ToReference()
     {
 		if (!expr1.Normalize().IsOption2())
 		{
@@ -136,15 +138,15 @@ public class TriangularExpression : ExpressionBase
 		}
 		else
 		{
-			return base.ValidateScalarArguments();
+			return base.ToReference();
 		}
     }
 
     /// <summary>
     /// Chains three nested binds so m1, m2 and m3 are in scope in the innermost return; doubled
-    /// braces are literal braces under String.Format. The script ignores expr4.
+    /// braces are literal braces under String.Format. The script ignores argument.
     /// </summary>
-    public override string ToScript(string separator)
+    public override string Translate(string separator)
     {
         // Placeholders 0 to 2 take the described arguments in order; 3 takes the returned call,
         // which must use the names m1, m2, m3.
@@ -170,98 +172,98 @@ public class TriangularExpression : ExpressionBase
         return new TriangularBuilder(this, unit);
     }
 
-    public override ICodeGenerator CreateExpressionWithArgs(SimulationCodeTypes unit, CodeExpression[] args)
+    public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes unit, CodeExpression[] args)
     {
 		return new TriangularBuilder(this, unit, args);
     }
 
-    public override void GenerateMembers(CodeTypeMemberCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitMember(CodeTypeMemberCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadMember(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadMember(builder, unit, type, source, expr1, expr2, expr3, argument);
     }
 
-    public override void GenerateStatements(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitStatements(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadStatement(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadStatement(builder, unit, type, source, expr1, expr2, expr3, argument);
     }
 
-    public override void GenerateStatementsIndexed(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type, int index)
+    public override void EmitStatementsAt(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type, int index)
     {
-		QuadGeneratorBuilder.AddQuadIndexedStatement(builder, unit, type, index, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadIndexedStatement(builder, unit, type, index, source, expr1, expr2, expr3, argument);
     }
 
-    public override void GenerateAssignment(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitInitialization(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadStatementCore(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadStatementCore(builder, unit, type, source, expr1, expr2, expr3, argument);
     }
 
-    public override void GenerateDeclaration(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
+    public override void EmitFinalization(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadStatementWrapped(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadStatementWrapped(builder, unit, type, source, expr1, expr2, expr3, argument);
     }
 
     /// <summary>
     /// Init units wrap the function in InitWrapper; other units use it as it stands.
     /// </summary>
-    public override Expression CreateEvaluator()
+    public override Expression GetStatements()
     {
-		if (Type.IsInitUnit())
+		if (source.IsInitUnit())
 		{
-            return new InitWrapper(new TriangularOptionalFunction(expr1, expr2, expr3, expr4));
+            return new InitWrapper(new TriangularOptionalFunction(expr1, expr2, expr3, argument));
 		}
 		else
 		{
-            return new TriangularOptionalFunction(expr1, expr2, expr3, expr4);
+            return new TriangularOptionalFunction(expr1, expr2, expr3, argument);
 		}
     }
 
     /// <summary>
-    /// Text form depends on whether expr4 is present and on Type: null Type gives "triangular (a,
-    /// b, c)", an init unit gives "init (triangular:id (…))", an init-owned type shows its init
+    /// Text form depends on whether the generator is present and on the unit: no unit gives "triangular (a,
+    /// b, c)", an init unit gives "init (triangular:id (…))", an init-owned unit shows its init
     /// unit's id.
     /// </summary>
     public override string ToString()
     {
-		if (expr4 == null)
+		if (argument == null)
 		{
 	        string result =
 			    "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ")";
-        	if (Type == null)
+        	if (source == null)
         	{
             	return "triangular " + result;
         	}
-        	else if (Type.IsInitUnit())
+        	else if (source.IsInitUnit())
         	{
-            	return "init (triangular:" + Type.GetId() + " " + result + ")";
+            	return "init (triangular:" + source.GetId() + " " + result + ")";
         	}
-        	else if (Type.IsInitOwned())
+        	else if (source.IsInitOwned())
         	{
-	            return "triangular:" + Type.GetInitUnit().GetId() + " " + result;
+	            return "triangular:" + source.GetInitUnit().GetId() + " " + result;
         	}
         	else
         	{
-        	    return "triangular:" + Type.GetId() + " " + result;
+        	    return "triangular:" + source.GetId() + " " + result;
         	}
 		}
 		else
 		{
 	        string result =
-			    "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ", " + ((object)expr4) + ")";
-        	if (Type == null)
+			    "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ", " + ((object)argument) + ")";
+        	if (source == null)
         	{
             	return "triangular " + result;
         	}
-        	else if (Type.IsInitUnit())
+        	else if (source.IsInitUnit())
         	{
-            	return "init (triangular:" + Type.GetId() + " " + result + ")";
+            	return "init (triangular:" + source.GetId() + " " + result + ")";
         	}
-        	else if (Type.IsInitOwned())
+        	else if (source.IsInitOwned())
         	{
-	            return "triangular:" + Type.GetInitUnit().GetId() + " " + result;
+	            return "triangular:" + source.GetInitUnit().GetId() + " " + result;
         	}
         	else
         	{
-        	    return "triangular:" + Type.GetId() + " " + result;
+        	    return "triangular:" + source.GetId() + " " + result;
         	}
 		}
     }
@@ -295,18 +297,18 @@ public class TriangularExpression : ExpressionBase
         /// </summary>
         private bool IsPrimitive()
         {
-            return args != null && expr.Type.GetContext().GetPrimitiveType() != null;
+            return args != null && expr.source.GetContext().GetLayer() != null;
         }
 
         public virtual CodeExpression Render5(SimulationCodeTypes unit)
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuad(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuad(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgs(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgs(unit, args, expr.source);
             }
         }
 
@@ -314,11 +316,11 @@ public class TriangularExpression : ExpressionBase
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadCore(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadCore(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgsCore(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgsCore(unit, args, expr.source);
             }
         }
 
@@ -326,23 +328,23 @@ public class TriangularExpression : ExpressionBase
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadWrapped(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWrapped(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgsWrapped(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgsWrapped(unit, args, expr.source);
             }
         }
 
-        public virtual CodeExpression ToReferenceExpression(SimulationCodeTypes unit)
+        public virtual CodeExpression CreateGenValue(SimulationCodeTypes unit)
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadAlternate(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadAlternate(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadAlternateWithArgs(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadAlternateWithArgs(unit, args, expr.source);
             }
         }
     }

@@ -8,6 +8,7 @@ using CodeDomAdapters;
 using Core;
 using Core2;
 using Scoping;
+using App.Functions2;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Blocks2;
@@ -20,6 +21,7 @@ public class TriangularParamExpression : RandomBaseExpression
     private Expression expr1;
     private Expression expr2;
     private Expression expr3;
+    private Expression expr4;
 
     protected TriangularParamExpression(
 		DataUnit unit,
@@ -147,12 +149,12 @@ public class TriangularParamExpression : RandomBaseExpression
 
     public override void EmitMember(CodeTypeMemberCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadMember(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadMember(builder, unit, type, source, expr1, expr2, expr3, expr4);
     }
 
     public override void EmitStatements(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadStatement(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadStatement(builder, unit, type, source, expr1, expr2, expr3, expr4);
     }
 
     /// <summary>
@@ -171,7 +173,7 @@ public class TriangularParamExpression : RandomBaseExpression
 
     public override void EmitFinalization(CodeStatementCollection builder, SimulationCodeTypes unit, CodeGenOptions type)
     {
-		QuadGeneratorBuilder.AddQuadStatementWrapped(builder, unit, type, Type, expr1, expr2, expr3, expr4);
+		QuadGeneratorBuilder.AddQuadStatementWrapped(builder, unit, type, source, expr1, expr2, expr3, expr4);
     }
 
     /// <summary>
@@ -210,18 +212,18 @@ public class TriangularParamExpression : RandomBaseExpression
         /// </summary>
         private bool IsPrimitive()
         {
-            return args != null && expr.Type.GetContext().GetPrimitiveType() != null;
+            return args != null && expr.source.GetContext().GetLayer() != null;
         }
 
         public virtual CodeExpression Render5(SimulationCodeTypes unit)
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuad(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuad(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgs(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgs(unit, args, expr.source);
             }
         }
 
@@ -229,11 +231,11 @@ public class TriangularParamExpression : RandomBaseExpression
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadCore(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadCore(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgsCore(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgsCore(unit, args, expr.source);
             }
         }
 
@@ -241,23 +243,23 @@ public class TriangularParamExpression : RandomBaseExpression
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadWrapped(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWrapped(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadWithArgsWrapped(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadWithArgsWrapped(unit, args, expr.source);
             }
         }
 
-        public virtual CodeExpression ToReferenceExpression(SimulationCodeTypes unit)
+        public virtual CodeExpression CreateGenValue(SimulationCodeTypes unit)
         {
             if (!IsPrimitive())
             {
-                return QuadGeneratorBuilder.BuildQuadAlternate(unit, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadAlternate(unit, expr.source);
             }
             else
             {
-                return QuadGeneratorBuilder.BuildQuadAlternateWithArgs(unit, args, expr.Type);
+                return QuadGeneratorBuilder.BuildQuadAlternateWithArgs(unit, args, expr.source);
             }
         }
     }

@@ -1071,10 +1071,16 @@ namespace Model
 		/// </summary>
 		private class MapperState : ScopeBase
 		{
+			private static long counter = 1L;
 			private Mapper mapper;
 			private DataUnit argument;
 			private DataUnit recipient;
 			private DataUnit result;
+
+			public MapperState(ChangeArgs context, Mapper mapper) : base(context, "(mapper-" + (counter++).ToString() + ")")
+			{
+				this.mapper = mapper;
+			}
 
 			[SpecialName]
 			public override Operation Scope()
@@ -1087,7 +1093,7 @@ namespace Model
 			{
 				if (argument == null)
 				{
-					argument = e().b("(arg)");
+					argument = Value().b("(arg)");
 				}
 				return argument;
 			}
@@ -1097,7 +1103,7 @@ namespace Model
 			{
 				if (recipient == null)
 				{
-					recipient = e().b("(recipient)");
+					recipient = Value().b("(recipient)");
 				}
 				return recipient;
 			}
@@ -1107,7 +1113,7 @@ namespace Model
 			{
 				if (result == null)
 				{
-					result = e().b("(result)");
+					result = Value().b("(result)");
 				}
 				return result;
 			}
@@ -1116,27 +1122,27 @@ namespace Model
 			/// Adding, changing or removing the argument slot schedules a re-evaluation. Other
 			/// slots get only the base handling.
 			/// </summary>
-			protected override void OnSlotAdded(DataUnit unit)
+			protected override void OnHidden(DataUnit unit)
 			{
-				base.OnSlotAdded(unit);
+				base.OnHidden(unit);
 				if (ReferenceEquals(unit, argument))
 				{
 					ScheduleTransformation();
 				}
 			}
 
-			protected override void OnSlotChanged(DataUnit unit)
+			protected override void OnTextChanged(DataUnit unit)
 			{
-				base.OnSlotChanged(unit);
+				base.OnTextChanged(unit);
 				if (ReferenceEquals(unit, argument))
 				{
 					ScheduleTransformation();
 				}
 			}
 
-			protected override void OnSlotRemoved(DataUnit unit)
+			protected override void OnReleased(DataUnit unit)
 			{
-				base.OnSlotRemoved(unit);
+				base.OnReleased(unit);
 				if (ReferenceEquals(unit, argument))
 				{
 					ScheduleTransformation();
@@ -1148,9 +1154,9 @@ namespace Model
 			/// </summary>
 			private void ScheduleTransformation()
 			{
-				m();
-				A(new TransformationTrigger(this));
-				N();
+				scope.DecrementDepth();
+				RaiseMoved(new TransformationTrigger(this));
+				scope.MarkClosed();
 			}
 
 			/// <summary>

@@ -27,23 +27,23 @@ namespace App.Facility {
         /// The inner expression counts as a scalar only when its options are a ScalarValue;
         /// anything else yields the counter default.
         /// </summary>
-        private global::Core2.TypeMask GetTypeMask(global::CodeDomAdapters.ScalarValue value) {
+        private global::Core2.TypeMask GetTypeMask(global::CodeDomAdapters.Conveyer value) {
             if (value == null) {
                 return global::CodeDomAdapters.CounterDefaults.Default;
             }
             return global::Core2.TypeMask.OptionalNested;
         }
-        private global::Core2.TypeMask GetTypeMaskStrict(global::CodeDomAdapters.ScalarValue value) {
+        private global::Core2.TypeMask GetTypeMaskStrict(global::CodeDomAdapters.Conveyer value) {
             if (value == null) {
                 throw new global::CacheMetricExpressions.InvalidTermException(inner);
             }
             return global::Core2.TypeMask.OptionalNested;
         }
         public override global::Core2.Marker Simplify() {
-            return new global::Core2.Marker(GetTypeMask(inner.Simplify().Options() as global::CodeDomAdapters.ScalarValue));
+            return new global::Core2.Marker(GetTypeMask(inner.Simplify().Options() as global::CodeDomAdapters.Conveyer));
         }
         public override global::Core2.Marker Normalize() {
-            return new global::Core2.Marker(GetTypeMaskStrict(inner.Normalize().Options() as global::CodeDomAdapters.ScalarValue));
+            return new global::Core2.Marker(GetTypeMaskStrict(inner.Normalize().Options() as global::CodeDomAdapters.Conveyer));
         }
         public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types) {
             // Requires the inner generator to be an IFlowGenerator; otherwise the cast throws
@@ -52,6 +52,9 @@ namespace App.Facility {
         }
         public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, CodeExpression[] indexes) {
             return ((global::App.CodeGeneration.IFlowGenerator)inner.CreateIndexedExpression(types, indexes)).CreateLeakFlow(types);
+        }
+        public override string Describe(string map) {
+            return string.Format("simulation.Bind({0}, function(c) {{ return simulation.Return(TranslationOptionModule.LeakFlow(c)); }})", inner.Describe(map));
         }
         public override string ToString() {
             return "leakflow (" + inner + ")";

@@ -173,10 +173,10 @@ namespace App.Generators
             }
             // A builder is treated as a link follower only when it has a link and is not the
             // primary one. A primary conveyer, even when linked, builds its own conveyer below.
-            if (builder.HasLink() && !builder.IsPrimary())
+            if (builder.HasRoot() && !builder.IsRoot())
             {
-                CodeExpression linkValueRef = new CodeFieldReferenceExpression(self, "var" + builder.Link().Conveyer().Id());
-                CodeExpression linkConveyerRef = new CodeFieldReferenceExpression(self, "var" + builder.Link().Conveyer().Id() + "C");
+                CodeExpression linkValueRef = new CodeFieldReferenceExpression(self, "var" + builder.GetOrCreateRoot().Conveyer().GetId());
+                CodeExpression linkConveyerRef = new CodeFieldReferenceExpression(self, "var" + builder.GetOrCreateRoot().Conveyer().GetId() + "C");
                 if (index != null)
                 {
                     linkValueRef = index.RenderWithArgs(types, parameters, linkValueRef);
@@ -191,14 +191,14 @@ namespace App.Generators
                 // it is an object and not a simulation value.
                 statements.Add(new CodeAssignStatement(conveyerRef, linkConveyerRef));
             }
-            else if (builder.InitialValue() != null)
+            else if (builder.ValueInit() != null)
             {
                 // The initial value is compiled with the index parameters when the conveyer is
                 // indexed, so each element can start from its own value.
                 var initialValue =
                     index == null ?
-                    ((IRoundOperator) builder.InitialValue().Expression().Compile(types)).Render5(types) :
-                    ((IRoundOperator) builder.InitialValue().Expression().Compile(types, parameters)).Render5(types);
+                    ((IRoundOperator) builder.ValueInit().GetValue().CreateExpression(types)).Render5(types) :
+                    ((IRoundOperator) builder.ValueInit().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
                 // The conveyer field is assigned before the value field in both branches. A
                 // maintainer changing the order must check that the initial value expression never
                 // reads this conveyer.
@@ -381,13 +381,13 @@ namespace App.Generators
         {
             // When the builder supplies content, it is compiled, per element when indexed, and
             // passed to the LinkedConveyer constructor. Otherwise the parameterless form is used.
-            if (builder.Content() != null)
+            if (builder.Capacity() != null)
             {
                 IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 CodeExpression content =
                     index == null ?
-                    (CodeExpression) ((IRoundOperator) builder.Content().Expression().Compile(types)).Render5(types) :
-                    (CodeExpression) ((IRoundOperator) builder.Content().Expression().Compile(types, index.Parameters())).Render5(types);
+                    (CodeExpression) ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
+                    (CodeExpression) ((IRoundOperator) builder.Capacity().GetValue().CreateIndexedExpression(types, index.Parameters())).Render5(types);
                 // With nullable simulation types, the generated constructor also receives the run
                 // argument "run0". The generated method that hosts this code must have a parameter
                 // with that name.
@@ -466,7 +466,7 @@ namespace App.Generators
 
         /// <summary>
         /// Builds the conveyer's Init call. Argument order is: initial value, inflow, transit time,
-        /// capacity, leakage fraction, time step, half step, and point when nullable. The receiving
+        /// decay rate (0 without one), time, time step, half step, and point when nullable. The receiving
         /// method expects this order.
         /// </summary>
         private static CodeExpression CreateInitExpression(SimulationCodeTypes types, ConveyorBuilder builder)
@@ -474,31 +474,32 @@ namespace App.Generators
             IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
             CodeExpression[] parameters = index != null ? index.Parameters() : null;
             var initialValue =
-                builder.InitialValue() != null ?
+                builder.ValueInit() != null ?
                 (index == null ? 
-                    (CodeExpression) ((IRoundOperator) builder.InitialValue().Expression().Compile(types)).Render5(types) :
-                    (CodeExpression) ((IRoundOperator) builder.InitialValue().Expression().Compile(types, parameters)).Render5(types)) :
+                    (CodeExpression) ((IRoundOperator) builder.ValueInit().GetValue().CreateExpression(types)).Render5(types) :
+                    (CodeExpression) ((IRoundOperator) builder.ValueInit().GetValue().CreateIndexedExpression(types, parameters)).Render5(types)) :
                 (CodeExpression) new CodePrimitiveExpression(0.0d);
             var inflow =
                 index == null ? 
                 ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Inflow().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var transitTime =
                 index == null ? 
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var capacity =
+                builder.DecayRate() == null ? (CodeExpression) new CodePrimitiveExpression(0.0d) :
                 index == null ? 
-                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.DecayRate().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.DecayRate().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var leakageFraction =
                 index == null ? 
-                ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Scale().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Scale().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var timeStep =
                 index == null ? 
-                ((IRoundOperator) builder.TimeStep().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.TimeStep().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Offset().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Offset().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             // The half step is emitted as an expression in the generated code and not computed
             // here, because the time step may be an expression. For example, a time step of 0.25
             // gives 0.25 * 0.5 = 0.125.
@@ -530,23 +531,24 @@ namespace App.Generators
             var inflow =
                 index == null ? 
                 ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Inflow().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var transitTime =
                 index == null ? 
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.TransitTime().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var capacity =
+                builder.DecayRate() == null ? (CodeExpression) new CodePrimitiveExpression(0.0d) :
                 index == null ? 
-                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
-                ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.DecayRate().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.DecayRate().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var leakageFraction =
                 index == null ? 
-                ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.LeakageFraction().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Scale().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Scale().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var timeStep =
                 index == null ? 
-                ((IRoundOperator) builder.TimeStep().Expression().Compile(types)).Render5(types) :
-                ((IRoundOperator) builder.TimeStep().Expression().Compile(types, parameters)).Render5(types);
+                ((IRoundOperator) builder.Offset().GetValue().CreateExpression(types)).Render5(types) :
+                ((IRoundOperator) builder.Offset().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             CodeExpression half = new CodePrimitiveExpression(0.5d);
             CodeExpression halfStep = new CodeBinaryOperatorExpression(timeStep, CodeBinaryOperatorType.Multiply, half);
             var conveyer = GetConveyerReference(types, builder);
@@ -1035,12 +1037,12 @@ namespace App.Generators
             private static void AddInitialStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
                 CodeExpression target, value;
-                if (builder.HasLink() && !builder.IsPrimary())
+                if (builder.HasRoot() && !builder.IsRoot())
                 {
                     target = ConveyerGenerator.GetMaxInflowReference(types, builder);
                     // The link's reference is built from the link builder, so it uses the link's
                     // own id and index.
-                    value = types.MapExpression(ConveyerGenerator.GetMaxInflowReference(types, builder.Link()));
+                    value = types.MapExpression(ConveyerGenerator.GetMaxInflowReference(types, builder.GetOrCreateRoot()));
                 }
                 else
                 {
@@ -1185,10 +1187,10 @@ namespace App.Generators
             private static void AddInitialStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
                 CodeExpression target, value;
-                if (builder.HasLink() && !builder.IsPrimary())
+                if (builder.HasRoot() && !builder.IsRoot())
                 {
                     target = ConveyerGenerator.GetOutflowReference(types, builder);
-                    value = types.MapExpression(ConveyerGenerator.GetOutflowReference(types, builder.Link()));
+                    value = types.MapExpression(ConveyerGenerator.GetOutflowReference(types, builder.GetOrCreateRoot()));
                 }
                 else
                 {
@@ -1330,10 +1332,10 @@ namespace App.Generators
             private static void AddInitialStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
                 CodeExpression target, value;
-                if (builder.HasLink() && !builder.IsPrimary())
+                if (builder.HasRoot() && !builder.IsRoot())
                 {
                     target = ConveyerGenerator.GetOverflowReference(types, builder);
-                    value = types.MapExpression(ConveyerGenerator.GetOverflowReference(types, builder.Link()));
+                    value = types.MapExpression(ConveyerGenerator.GetOverflowReference(types, builder.GetOrCreateRoot()));
                 }
                 else
                 {
@@ -1475,10 +1477,10 @@ namespace App.Generators
             private static void AddInitialStatements(CodeStatementCollection statements, SimulationCodeTypes types, CodeGenOptions options, ConveyorBuilder builder)
             {
                 CodeExpression target, value;
-                if (builder.HasLink() && !builder.IsPrimary())
+                if (builder.HasRoot() && !builder.IsRoot())
                 {
                     target = ConveyerGenerator.GetLeakageReference(types, builder);
-                    value = types.MapExpression(ConveyerGenerator.GetLeakageReference(types, builder.Link()));
+                    value = types.MapExpression(ConveyerGenerator.GetLeakageReference(types, builder.GetOrCreateRoot()));
                 }
                 else
                 {

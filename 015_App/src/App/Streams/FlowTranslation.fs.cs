@@ -35,9 +35,9 @@ namespace App.Streams
 			return new Outflow(this.source.Gradient(unit), this.target);
 		}
 
-		TypeMask CheckType(ScalarValue value)
+		TypeMask CheckType(Conveyer value)
 		{
-			// A source whose options are not a ScalarValue, including null, cannot form an
+			// A source whose options are not a Conveyer, including null, cannot form an
 			// outflow.
 			if (value == null)
 			{
@@ -47,7 +47,7 @@ namespace App.Streams
 			return TypeMask.OptionalNested;
 		}
 
-		TypeMask CheckTypeStrict(ScalarValue value)
+		TypeMask CheckTypeStrict(Conveyer value)
 		{
 			if (value == null)
 			{
@@ -59,24 +59,29 @@ namespace App.Streams
 
 		public override Marker Simplify()
 		{
-			return new Marker(this.CheckType(this.source.Simplify().Options() as ScalarValue));
+			return new Marker(this.CheckType(this.source.Simplify().Options() as Conveyer));
 		}
 
 		public override Marker Normalize()
 		{
-			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as ScalarValue));
+			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as Conveyer));
 		}
 
 		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			// The source's generator must be a ComputationAdapter; any other kind fails the cast
 			// with an exception.
-			return ((ComputationAdapter)this.source.CreateExpression(types)).CreateOutflow(types);
+			return ((IFlowGenerator)this.source.CreateExpression(types)).CreateOutflow(types);
 		}
 
 		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
 		{
-			return ((ComputationAdapter)this.source.CreateIndexedExpression(types, codes)).CreateOutflow(types);
+			return ((IFlowGenerator)this.source.CreateIndexedExpression(types, codes)).CreateOutflow(types);
+		}
+
+		public override string Describe(string map)
+		{
+			return string.Format("simulation.Bind({0}, function(c) {{ return simulation.Return(TranslationOptionModule.Outflow(c)); }})", this.source.Describe(map));
 		}
 
 		public override String ToString()
@@ -110,7 +115,7 @@ namespace App.Streams
 			return new Overflow(this.source.Gradient(unit), this.target);
 		}
 
-		TypeMask CheckType(ScalarValue value)
+		TypeMask CheckType(Conveyer value)
 		{
 			if (value == null)
 			{
@@ -120,7 +125,7 @@ namespace App.Streams
 			return TypeMask.OptionalNested;
 		}
 
-		TypeMask CheckTypeStrict(ScalarValue value)
+		TypeMask CheckTypeStrict(Conveyer value)
 		{
 			if (value == null)
 			{
@@ -132,23 +137,28 @@ namespace App.Streams
 
 		public override Marker Simplify()
 		{
-			return new Marker(this.CheckType(this.source.Simplify().Options() as ScalarValue));
+			return new Marker(this.CheckType(this.source.Simplify().Options() as Conveyer));
 		}
 
 		public override Marker Normalize()
 		{
-			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as ScalarValue));
+			return new Marker(this.CheckTypeStrict(this.source.Normalize().Options() as Conveyer));
 		}
 
 		public override ICodeGenerator CreateExpression(SimulationCodeTypes types)
 		{
 			// The source generator must be a ComputationAdapter, otherwise the cast throws.
-			return ((ComputationAdapter)this.source.CreateExpression(types)).CreateOverflow(types);
+			return ((IFlowGenerator)this.source.CreateExpression(types)).CreateOverflow(types);
 		}
 
 		public override ICodeGenerator CreateIndexedExpression(SimulationCodeTypes types, CodeExpression[] codes)
 		{
-			return ((ComputationAdapter)this.source.CreateIndexedExpression(types, codes)).CreateOverflow(types);
+			return ((IFlowGenerator)this.source.CreateIndexedExpression(types, codes)).CreateOverflow(types);
+		}
+
+		public override string Describe(string map)
+		{
+			return string.Format("simulation.Bind({0}, function(c) {{ return simulation.Return(TranslationOptionModule.Overflow(c)); }})", this.source.Describe(map));
 		}
 
 		public override String ToString()

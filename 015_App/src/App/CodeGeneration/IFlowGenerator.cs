@@ -1,0 +1,16 @@
+using Core2;
+
+namespace App.CodeGeneration
+{
+	/// <summary>
+	/// The code form of a conveyor, which gives the code forms of its flows.
+	/// </summary>
+	public interface IFlowGenerator : global::Core.ICodeGenerator
+	{
+		global::Core.ICodeGenerator CreateOutflow(SimulationCodeTypes types);
+
+		global::Core.ICodeGenerator CreateOverflow(SimulationCodeTypes types);
+
+		global::Core.ICodeGenerator CreateLeakFlow(SimulationCodeTypes types);
+	}
+}
