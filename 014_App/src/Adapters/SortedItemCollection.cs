@@ -11,7 +11,7 @@ namespace Adapters
 	/// <summary>
 	/// A typed collection of domain properties ordered by priority and qualified symbolic name.
 	/// </summary>
-	public abstract class SortedItemCollection : ICursor, IRecordIndex, ICollection, IEnumerable
+	public abstract class SortedItemCollection : App.Contexts.ICursor, IRecordIndex, ICollection, IEnumerable
 	{
 		/// <summary>
 		/// An underlying array list.

@@ -11,8 +11,8 @@ namespace CacheHoldingMetrics
         public static CodeExpression GenerateBySignal(SimulationCodeTypes types, ExpressionBase signal)
         {
             // Builds the generator that starts when the given signal fires, with the signal
-            // rendered through M.
-            return new CodeMethodInvokeExpression(types.GeneratorBlockModuleExpression(), "BySignal0", signal.M(types));
+            // rendered through its plain expression.
+            return new CodeMethodInvokeExpression(types.GeneratorBlockModuleExpression(), "BySignal0", signal.GetPlainExpression(types));
         }
     }
 }

@@ -22,14 +22,18 @@ namespace ComputeNodes {
 
 		protected Expression Source;
 
-		protected ContentStatsOption(DataUnit u, Expression v) {
+		protected Expression Time;
+
+		protected ContentStatsOption(DataUnit u, Expression v, Expression time) {
 			this.Unit2 = u;
 			this.Source = v;
+			this.Time = time;
 		}
 
 		public ContentStatsOption(Expression u) {
 			this.Unit2 = null;
 			this.Source = u;
+			this.Time = null;
 		}
 
 		public override CodeGenerator Append(DataUnit u) {
@@ -37,7 +41,7 @@ namespace ComputeNodes {
 		}
 
 		public override CodeGenerator Prepend(DataUnit u) {
-			return new ContentStatsOption(u, this.Source.Gradient(u));
+			return new ContentStatsOption(u, this.Source.Gradient(u), Expression.Spot.Gradient(u));
 		}
 
 		public override Marker ToDescriptor() {
@@ -71,23 +75,23 @@ namespace ComputeNodes {
 		}
 
 		public override void EmitMember(CodeTypeMemberCollection dt, SimulationCodeTypes types, CodeGenOptions options) {
-			ContentStatsMemberGenerator.AddContentStatsMembers(dt, types, options, Unit2, Source, new StorageCapacityTransact(Source));
+			ContentStatsMemberGenerator.AddContentStatsMembers(dt, types, options, Unit2, Source, Time);
 		}
 
 		public override void EmitStatements(CodeStatementCollection dt, SimulationCodeTypes types, CodeGenOptions options) {
-			ContentStatsMemberGenerator.AddContentStatsStatements(dt, types, options, Unit2, Source, new StorageCapacityTransact(Source));
+			ContentStatsMemberGenerator.AddContentStatsStatements(dt, types, options, Unit2, Source, Time);
 		}
 
 		public override void EmitStatementsAt(CodeStatementCollection dt, SimulationCodeTypes types, CodeGenOptions options, int arg) {
-			ContentStatsMemberGenerator.AddContentStatsStatementsAt(dt, types, options, arg, Unit2, Source, new StorageCapacityTransact(Source));
+			ContentStatsMemberGenerator.AddContentStatsStatementsAt(dt, types, options, arg, Unit2, Source, Time);
 		}
 
 		public override void EmitInitialization(CodeStatementCollection dt, SimulationCodeTypes types, CodeGenOptions options) {
-			ContentStatsMemberGenerator.AppendContentStatsStatements(dt, types, options, Unit2, Source, new StorageCapacityTransact(Source));
+			ContentStatsMemberGenerator.AppendContentStatsStatements(dt, types, options, Unit2, Source, Time);
 		}
 
 		public override void EmitFinalization(CodeStatementCollection dt, SimulationCodeTypes types, CodeGenOptions options) {
-			ContentStatsMemberGenerator.InsertContentStatsStatements(dt, types, options, Unit2, Source, new StorageCapacityTransact(Source));
+			ContentStatsMemberGenerator.InsertContentStatsStatements(dt, types, options, Unit2, Source, Time);
 		}
 
 		public override Expression GetStatements() {

@@ -1,4 +1,5 @@
 using Core2;
+using CodeDomAdapters;
 
 namespace Model
 {

@@ -349,7 +349,7 @@ namespace Model
 		
 		private partial class SourceStream : TimerNode
 		{
-			protected override Mode2 CreateSource()
+			protected override Mode2 DefaultMode()
 			{
 				return parent.GetMode();
 			}
@@ -382,15 +382,15 @@ namespace Model
 			}
 		}
 
-		private class ProxyStream : Z
+		private class ProxyStream : TimerNode
 		{
 			public ProxyStream(ChangeNotice source) : base(source, "(proxy)")
 			{
 			}
 			
-			protected override Mode2 CreateSource()
+			protected override Mode2 DefaultMode()
 			{
-				return brc.h();
+				return parent.GetMode();
 			}
 		}
 
@@ -403,12 +403,12 @@ namespace Model
 				this.query = query;
 			}
 
-			protected override Mode2 CreateSource()
+			protected override Mode2 DefaultMode()
 			{
 				return parent.GetMode();
 			}
 
-			protected override IExpressionNode CreateValueSource()
+			protected override IExpressionNode DefaultLayer()
 			{
 				return new ArrayQuery.ValueStream.ValueRowSource(this.query, parent.GetLayer());
 			}

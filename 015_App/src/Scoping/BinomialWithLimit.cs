@@ -202,7 +202,7 @@ namespace Scoping
 				return StatementBinomialDispatch.GetScaledIndexedVarReference (space, this.output, this.box.source);
 			}
 
-			public virtual CodeExpression EmitLimitInvocationExpression (SimulationCodeTypes space) {
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes space) {
 				if (!this.UseOutput ()) {
 					return StatementBinomialDispatch.GetGenReference (space, this.box.source);
 				}

@@ -5,7 +5,7 @@ namespace App.CodeGeneration
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core2;
-    using Model;
+    using global::Model;
 
     /// <summary>
     /// Generates the members that keep the current content of a storage.
@@ -169,7 +169,7 @@ namespace App.CodeGeneration
             {
                 // The initial value comes from the content model itself rather than a constant, so
                 // an indexed storage gets the initial value of its own element.
-                return this.GetContentModel(context).GetInitialValue(context);
+                return this.GetContentModel(context).GetCapacity(context);
             }
 
             /// <summary>

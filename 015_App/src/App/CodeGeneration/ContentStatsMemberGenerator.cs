@@ -153,7 +153,7 @@ namespace App.CodeGeneration
                 // The three-argument add combines the empty statistics, the initial content and
                 // the value rendered by the operator model, which is resolved by the same indexing
                 // rule as the content.
-                return SumAddGenerator.CreateAddThreeInvoke(context, t1, this.GetContentModel(context).GetInitialValue(context), this.GetOperatorModel(context).Render5(context));
+                return SumAddGenerator.CreateAddThreeInvoke(context, t1, this.GetContentModel(context).GetCapacity(context), this.GetOperatorModel(context).Render5(context));
             }
 
             /// <summary>

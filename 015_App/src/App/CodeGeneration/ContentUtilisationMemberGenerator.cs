@@ -5,7 +5,7 @@ namespace App.CodeGeneration
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core2;
-    using Model;
+    using global::Model;
 
     /// <summary>
     /// Generates the members that keep the content utilisation of a storage.
