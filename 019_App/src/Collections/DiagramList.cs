@@ -8,9 +8,9 @@ namespace Collections
 	/// <summary>
 	/// A diagram page of the project and the pages it holds, in order. The holder tells when a
 	/// page is added, removed, moved or changed in place; a page tells when its name or state
-	/// changes.
+	/// changes. The changes made on a page are recorded in its batches.
 	/// </summary>
-	public class DiagramList : IEnumerable, IDisposable
+	public class DiagramList : UndoBatch, IEnumerable, IDisposable
 	{
 		private readonly List<DiagramList> items = new List<DiagramList>();
 		private readonly DiagramInfo info;

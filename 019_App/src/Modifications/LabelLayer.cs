@@ -34,6 +34,19 @@ namespace Modifications
 			set { SetText(value); }
 		}
 
+		/// <summary>
+		/// Whether the label has any text.
+		/// </summary>
+		public bool HasLines
+		{
+			get { return GetLineCount() > 0; }
+		}
+
+		public int LineCount
+		{
+			get { return GetLineCount(); }
+		}
+
 		public FontDescriptor Font
 		{
 			get { return font; }

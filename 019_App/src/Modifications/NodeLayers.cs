@@ -176,5 +176,41 @@ namespace Modifications
 		{
 			changed -= handler;
 		}
+
+		/// <summary>
+		/// Gets the text, as GetText.
+		/// </summary>
+		public string i()
+		{
+			return GetText();
+		}
+
+		/// <summary>
+		/// Sets the text, as SetText.
+		/// </summary>
+		public void B(string value)
+		{
+			SetText(value);
+		}
+
+		public void A(NodeHandler handler)
+		{
+			AddChanging(handler);
+		}
+
+		public void a(NodeHandler handler)
+		{
+			RemoveChanging(handler);
+		}
+
+		public void B(NodeHandler handler)
+		{
+			AddChanged(handler);
+		}
+
+		public void b(NodeHandler handler)
+		{
+			RemoveChanged(handler);
+		}
 	}
 }

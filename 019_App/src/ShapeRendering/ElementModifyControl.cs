@@ -79,14 +79,6 @@ namespace ShapeRendering
 		}
 
 		/// <summary>
-		/// Reads the values of the model into the element's bound properties.
-		/// </summary>
-		protected void UpdateExpressions()
-		{
-			UpdateBindings();
-		}
-
-		/// <summary>
 		/// Records the element's bound properties in the state of its edits.
 		/// </summary>
 		protected void UpdateExpressionsInStates()

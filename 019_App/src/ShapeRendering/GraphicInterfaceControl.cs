@@ -145,7 +145,7 @@ namespace ShapeRendering
 		protected virtual void ApplyScale(double x, double y)
 		{
 			SetLength(GetLength() * x);
-			SetValue(((Adapters.ValueSource)this).GetValue() * y);
+			SetValue(((global::Adapters.ValueSource)this).GetValue() * y);
 		}
 
 		#endregion Figure

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Reflection;
 
 using Adapters;
+using ValueSource = Adapters.ValueSource;
 using App.Diagrams.Links;
 using App.Selection;
 using Collections;

@@ -23,6 +23,7 @@ namespace App.Diagrams.Links
 		private int loadDepth;
 		private int updateDepth;
 		private int suspendDepth;
+		private Collections.DiagramList page;
 
 		protected ElementNodeBase() : this(string.Empty)
 		{
@@ -72,6 +73,27 @@ namespace App.Diagrams.Links
 		public NodeModel GetModel()
 		{
 			return model;
+		}
+
+		/// <summary>
+		/// The page the node is placed on, or null.
+		/// </summary>
+		public Collections.DiagramList GetPage()
+		{
+			return page;
+		}
+
+		public void SetPage(Collections.DiagramList value)
+		{
+			page = value;
+		}
+
+		/// <summary>
+		/// Reads the values of the model into the node's bound properties.
+		/// </summary>
+		protected void UpdateExpressions()
+		{
+			UpdateBindings();
 		}
 
 		/// <summary>
@@ -129,6 +151,31 @@ namespace App.Diagrams.Links
 		public virtual LabelLayer GetOutput()
 		{
 			return Find<LabelLayer>();
+		}
+
+		public virtual ShapeLayer GetShapeLayer()
+		{
+			return Find<ShapeLayer>();
+		}
+
+		public virtual LabelLayer GetLabelLayer()
+		{
+			return Find<LabelLayer>();
+		}
+
+		public virtual DescriptionLayer GetDescriptionLayer()
+		{
+			return Find<DescriptionLayer>();
+		}
+
+		public virtual DescriptionLayer GetTextDescriptionLayer()
+		{
+			return Find<DescriptionLayer>();
+		}
+
+		public virtual DescriptionLayer GetPolarityLayer()
+		{
+			return Find<DescriptionLayer>();
 		}
 
 		public virtual ShapeLayer Head

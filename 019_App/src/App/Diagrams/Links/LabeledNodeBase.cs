@@ -10,5 +10,9 @@ namespace App.Diagrams.Links
         public LabeledNodeBase(string name) : base(name)
         {
         }
+
+        protected LabeledNodeBase() : this(string.Empty)
+        {
+        }
     }
 }

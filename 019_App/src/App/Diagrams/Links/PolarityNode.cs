@@ -1,5 +1,6 @@
 namespace App.Diagrams.Links {
 	using global::Adapters;
+	using ValueSource = global::Adapters.ValueSource;
 	using global::App.Diagrams.Bases;
 	using global::App.Selection;
 	using global::Collections;
@@ -46,6 +47,8 @@ namespace App.Diagrams.Links {
 		/// </summary>
 		[global::System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
 		protected class NodePropertySheet : global::RenreNex.Diagrams.SFM.Sheets.PolarityPropertySheet {
+			private readonly ConstrainedNode node;
+
 			/// <summary>
 			/// Конструирует промежуточное свойство.
 			/// </summary>

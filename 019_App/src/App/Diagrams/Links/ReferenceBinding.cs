@@ -145,7 +145,7 @@ public abstract partial class ReferenceBinding : NodeBase
     {
         base.Initialize();
 
-        var notification = GetOwner() as DiagramList;
+        var notification = GetPage();
         reference = new BoundReference(this);
         // Delegated notification is chosen only for an owner that is a DiagramList not yet
         // confirmed; any other owner, or none, evaluates directly.

@@ -72,6 +72,14 @@ namespace App.Diagrams.Links
 		}
 
 		/// <summary>
+		/// Marks the view to be drawn again, as its node asks when the node is invalidated.
+		/// </summary>
+		public void aq()
+		{
+			Invalidate();
+		}
+
+		/// <summary>
 		/// Marks the view's data to be read again; the view is drawn again too.
 		/// </summary>
 		public void InvalidateData()
