@@ -12,12 +12,13 @@ using Model;
 using Simulation.Expressions;
 using App.Translation;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
+using ExpressionBase = CacheMetricExpressions.ExpressionBase;
 
 namespace ComputeNodes
 {
 	public partial class IExpressionEmitter: ComputeNodeBase
 	{
-		private global::CodeDomAdapters.Expression expression;
+		protected global::CodeDomAdapters.Expression expression;
 		private global::Core2.DataUnit dataUnit;
 		public IExpressionEmitter (DataUnit unit, Expression entry) : base()
 		{
@@ -184,9 +185,9 @@ namespace ComputeNodes
 					// In an indexed context the indexer wraps the element type. The indexed
 					// assignments pass the unwrapped type from GetFieldType to
 					// CreateAssignmentBlock instead.
-					if (this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.dataUnit.GetContext ().GetLayer () != null) 
 					{
-						newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+						newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 					}
 					
 					CodeMemberField varName = new CodeMemberField ();
@@ -214,9 +215,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -232,9 +233,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -250,9 +251,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -268,9 +269,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -286,9 +287,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -304,9 +305,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -322,9 +323,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -340,9 +341,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -358,9 +359,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -376,9 +377,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -394,9 +395,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -412,9 +413,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -430,9 +431,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -448,9 +449,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -466,9 +467,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -484,9 +485,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -502,9 +503,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -520,9 +521,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -538,9 +539,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -559,9 +560,9 @@ namespace ComputeNodes
 						// CreateAssignmentBlock, and the two must stay in step.
 						CodeTypeReference newType = expr.MapDeclaringType (this.GetFieldType (expr, req));
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -577,9 +578,9 @@ namespace ComputeNodes
 					{
 						CodeTypeReference newType = this.GetFieldType (expr, req);
 						
-						if (this.dataUnit.GetContext ().GetIndexer () != null) 
+						if (this.dataUnit.GetContext ().GetLayer () != null) 
 						{
-							newType = this.dataUnit.GetContext ().GetIndexer ().WrapType (newType);
+							newType = this.dataUnit.GetContext ().GetLayer ().ResolveType (newType);
 						}
 						
 						CodeMemberField varName = new CodeMemberField ();
@@ -609,7 +610,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -644,7 +645,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -665,7 +666,7 @@ namespace ComputeNodes
 						// element type. Its Expressions() are the index expressions, and they
 						// address one element on both sides of the assignment.
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+							this.dataUnit.GetContext ().GetLayer ().Declare (
 								expr,
 								this.GetFieldReference (
 									expr),
@@ -703,7 +704,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -722,7 +723,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -751,7 +752,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -766,7 +767,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -795,7 +796,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -810,7 +811,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -839,7 +840,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -854,7 +855,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -883,7 +884,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -898,7 +899,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -927,7 +928,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -942,7 +943,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -971,7 +972,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -986,7 +987,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1015,7 +1016,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1030,7 +1031,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1059,7 +1060,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1074,7 +1075,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1103,7 +1104,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1118,7 +1119,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1147,7 +1148,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1162,7 +1163,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1191,7 +1192,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1206,7 +1207,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1235,7 +1236,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1250,7 +1251,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1279,7 +1280,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1294,7 +1295,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1323,7 +1324,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1342,7 +1343,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1371,7 +1372,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1386,7 +1387,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1415,7 +1416,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1430,7 +1431,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1459,7 +1460,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1474,7 +1475,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1503,7 +1504,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1518,7 +1519,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1547,7 +1548,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1566,7 +1567,7 @@ namespace ComputeNodes
 							// The element type is mapped with MapDeclaringType here, matching the
 							// field that AddBackingField declares for Option30.
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1596,7 +1597,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1611,7 +1612,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateAssignmentBlock (
+								this.dataUnit.GetContext ().GetLayer ().Declare (
 									expr,
 									this.GetFieldReference (
 										expr),
@@ -1661,7 +1662,7 @@ namespace ComputeNodes
 					(depend == 0 ||
 						!debugU.IsOption5 ())) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1681,7 +1682,7 @@ namespace ComputeNodes
 						// Unlike AddTypedAssignment, the block comes from CreateIterationBlock and
 						// needs no field type.
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+							this.dataUnit.GetContext ().GetLayer ().DefineAll (
 								expr);
 						CodeExpression [] list = correctExpr.Expressions ();
 						CodeExpression varExpr = this.GetFieldReference (
@@ -1729,7 +1730,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1744,7 +1745,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1770,7 +1771,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1785,7 +1786,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1811,7 +1812,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1826,7 +1827,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1852,7 +1853,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1867,7 +1868,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1893,7 +1894,7 @@ namespace ComputeNodes
 						(depend == 0 ||
 							!debugU.IsOption5 ())) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -1908,7 +1909,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -1948,7 +1949,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1981,7 +1982,7 @@ namespace ComputeNodes
 			{
 				if (this.IsActiveMode ()) 
 				{
-					if (this.dataUnit.GetContext ().GetIndexer () == null) 
+					if (this.dataUnit.GetContext ().GetLayer () == null) 
 					{
 						CodeExpression varExpr = this.GetFieldReference (
 							expr);
@@ -1996,7 +1997,7 @@ namespace ComputeNodes
 					else 
 					{
 						StatementBlock correctExpr =
-							this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+							this.dataUnit.GetContext ().GetLayer ().DefineAll (
 								expr);
 						CodeExpression [] list = correctExpr.Expressions ();
 						CodeExpression varExpr = this.GetFieldReference (
@@ -2040,7 +2041,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2055,7 +2056,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2079,7 +2080,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2094,7 +2095,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2118,7 +2119,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2133,7 +2134,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2157,7 +2158,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2172,7 +2173,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2196,7 +2197,7 @@ namespace ComputeNodes
 				{
 					if (this.IsActiveMode ()) 
 					{
-						if (this.dataUnit.GetContext ().GetIndexer () == null) 
+						if (this.dataUnit.GetContext ().GetLayer () == null) 
 						{
 							CodeExpression varExpr = this.GetFieldReference (
 								expr);
@@ -2211,7 +2212,7 @@ namespace ComputeNodes
 						else 
 						{
 							StatementBlock correctExpr =
-								this.dataUnit.GetContext ().GetIndexer ().CreateIterationBlock (
+								this.dataUnit.GetContext ().GetLayer ().DefineAll (
 									expr);
 							CodeExpression [] list = correctExpr.Expressions ();
 							CodeExpression varExpr = this.GetFieldReference (
@@ -2251,10 +2252,10 @@ namespace ComputeNodes
 			
 			if (debugU.IsOption2 ()) 
 			{
-				if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+				if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 				{
 					target.AddRange (
-						this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+						this.dataUnit.GetContext ().GetLayer ().Assign (
 							expr,
 							this.GetFieldReference (
 								expr)));
@@ -2269,10 +2270,10 @@ namespace ComputeNodes
 				if (debugU.IsOption13 () ||
 					debugU.IsOption14 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2281,10 +2282,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption15 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2293,10 +2294,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption16 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2305,10 +2306,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption17 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2317,10 +2318,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption18 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2329,10 +2330,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption19 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2341,10 +2342,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption20 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2353,10 +2354,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption21 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2365,10 +2366,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption22 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2377,10 +2378,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption23 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2389,10 +2390,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption24 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2401,10 +2402,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption25 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2413,10 +2414,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption33 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2425,10 +2426,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption12 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2437,10 +2438,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption26 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2449,10 +2450,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption27 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2461,10 +2462,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption28 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2473,10 +2474,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption29 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2485,10 +2486,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption32 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2497,10 +2498,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption30 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2509,10 +2510,10 @@ namespace ComputeNodes
 				else 
 					if (debugU.IsOption31 ()) 
 				{
-					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetIndexer () != null) 
+					if (this.IsActiveMode () && this.dataUnit.GetContext ().GetLayer () != null) 
 					{
 						target.AddRange (
-							this.dataUnit.GetContext ().GetIndexer ().CreateFinalization (
+							this.dataUnit.GetContext ().GetLayer ().Assign (
 								expr,
 								this.GetFieldReference (
 									expr)));
@@ -2556,7 +2557,7 @@ namespace ComputeNodes
 			CodeExpression thisExpr = new CodeFieldReferenceExpression (
 				new CodeThisReferenceExpression (),
 				"var" + this.dataUnit.GetId ().ToString ());
-			return this.dataUnit.GetContext ().GetIndexer ().CreateIndexedReference (expr, args, thisExpr);
+			return this.dataUnit.GetContext ().GetLayer ().RenderWithArgs (expr, args, thisExpr);
 		}
 		
 		/// <summary>
@@ -3024,16 +3025,16 @@ namespace ComputeNodes
 				// qualifier's ToPositive().ToNegative() text joined directly, with no separator,
 				// to the process name for req. The declared type therefore depends on the
 				// generation options as well as on the unit.
-				if (!((ModuleInstance) debugU.Options ()).GetQualifier ().HasMarked ()) 
+				if (!((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().IsFunction) 
 				{
 					return new CodeTypeReference (
-						((ModuleInstance) debugU.Options ()).GetQualifier ().ToPositive ().ToNegative () +
+						((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().Name +
 						SimulationIteratorGenerator.GetProcessName (req));
 				}
 				else 
 				{
 					return new CodeTypeReference (
-						((ModuleInstance) debugU.Options ()).GetQualifier ().ToPositive ().ToNegative () +
+						((ModuleInstance) debugU.Options ()).GetQualifier ().Owner ().Name +
 						SimulationIteratorGenerator.GetProcessName (req));
 				}
 			}
@@ -3057,7 +3058,7 @@ namespace ComputeNodes
 		{
 			TypeMask debugLocalType = this.dataUnit.GetStyle ().Options ();
 			
-			if (this.dataUnit.GetContext ().GetIndexer () == null) 
+			if (this.dataUnit.GetContext ().GetLayer () == null) 
 			{
 				return debugLocalType;
 			}
@@ -3075,7 +3076,7 @@ namespace ComputeNodes
 		{
 			TypeMask debugLocalType = this.dataUnit.GetStyle ().Options ();
 			
-			if (this.dataUnit.GetContext ().GetIndexer () != null) 
+			if (this.dataUnit.GetContext ().GetLayer () != null) 
 			{
 				return debugLocalType;
 			}
@@ -3159,7 +3160,7 @@ namespace ComputeNodes
 			private bool HasArguments ()	
 			{
 				return this.arguments != null &&
-					this.outer.dataUnit.GetContext ().GetIndexer () != null;
+					this.outer.dataUnit.GetContext ().GetLayer () != null;
 			}
 			
 			

@@ -9,6 +9,7 @@ using Core;
 
 namespace Core2
 {
+	using Domain = App.Expressions.Domain;
 	/// <summary>
 	/// Turns model units into text for generated code; every string here is spliced into source
 	/// text as written, with no escaping.
@@ -22,14 +23,14 @@ namespace Core2
 		private static IEnumerable<DataUnit> EnumerateUnits(Domain domain)
 		{
 			// Each cursor and term enumerator is disposed only if it implements IDisposable.
-			ICursor firstComponents = domain.GetStartedView().A(Status.Value1).A();
+			ICursor firstComponents = domain.GetStartedView().GetComponent(Status.Value1).GetCursor();
 
 			using (firstComponents as IDisposable)
 			{
 				while (firstComponents.MoveNext())
 				{
 					ComponentBase component = firstComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -41,14 +42,14 @@ namespace Core2
 				}
 			}
 
-			ICursor secondComponents = domain.GetStartedView().A(Status.Value2).A();
+			ICursor secondComponents = domain.GetStartedView().GetComponent(Status.Value2).GetCursor();
 
 			using (secondComponents as IDisposable)
 			{
 				while (secondComponents.MoveNext())
 				{
 					ComponentBase component = secondComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -60,14 +61,14 @@ namespace Core2
 				}
 			}
 
-			ICursor thirdComponents = domain.GetStartedView().A(Status.Value4).A();
+			ICursor thirdComponents = domain.GetStartedView().GetComponent(Status.Value4).GetCursor();
 
 			using (thirdComponents as IDisposable)
 			{
 				while (thirdComponents.MoveNext())
 				{
 					ComponentBase component = thirdComponents.NextNode();
-					ITermEnumerator units = component.D().A();
+					ITermEnumerator units = component.Owner().GetTermEnumerator();
 
 					using (units as IDisposable)
 					{
@@ -84,12 +85,12 @@ namespace Core2
 		{
 			// The parent comes first, then children, then outputs; a unit with no parent yields
 			// only children and outputs.
-			if (unit.GetParent() != null && !unit.GetParent().GetContext().b())
+			if (unit.GetParent() != null && !unit.GetParent().GetContext().IsCollapsed())
 			{
 				yield return unit.GetParent();
 			}
 
-			ITermEnumerator children = unit.GetChildren().A();
+			ITermEnumerator children = unit.GetChildren().GetTermEnumerator();
 
 			using (children as IDisposable)
 			{
@@ -97,14 +98,14 @@ namespace Core2
 				{
 					var child = children.Current();
 
-					if (!child.GetContext().b())
+					if (!child.GetContext().IsCollapsed())
 					{
 						yield return child;
 					}
 				}
 			}
 
-			ITermEnumerator outputs = unit.GetOutputs().A();
+			ITermEnumerator outputs = unit.GetOutputs().GetTermEnumerator();
 
 			using (outputs as IDisposable)
 			{
@@ -114,8 +115,8 @@ namespace Core2
 
 					// Only outputs whose context matches this unit's context, by equality or by A,
 					// are kept; outputs from other contexts are skipped.
-					if ((output.GetContext().H() == unit.GetContext().H() || output.GetContext().H().A(unit.GetContext().H())) &&
-					    !output.GetContext().b())
+					if ((output.GetContext().GetOwner() == unit.GetContext().GetOwner() || output.GetContext().GetOwner().HasAncestor(unit.GetContext().GetOwner())) &&
+					    !output.GetContext().IsCollapsed())
 					{
 						yield return output;
 					}

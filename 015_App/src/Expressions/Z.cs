@@ -34,7 +34,7 @@ namespace Expressions {
       var name = $"(random-stream-{counter++})";
       // The node is created under the caller's context, added to the caller's inputs, then given
       // its category and value; the caller only ever sees the returned MapReference.
-      DataUnit u = new Models.TimerNode(context, name).e().b("(value)");
+      DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
       unit.GetInputs().F(u);
       u.SetCategory(Status.Value4);
       u.SetValue(new App.Blocks.RandomStreamExpression(this.first, this.second));
@@ -75,7 +75,7 @@ namespace Expressions {
       sourceType = t;
       if(sourceType is ArrayValueType) {
         // For arrays, length is always allowed, but low and high need HasMarked().B() to be 1.
-        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().B() != 1) {
+        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().Depth() != 1) {
           return CounterDefaults.Error;
         }
       
@@ -101,7 +101,7 @@ namespace Expressions {
     private TypeMask ClassifyStrict(TypeMask t) {
       sourceType = t;
       if(sourceType is ArrayValueType) {
-        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().B() != 1) {
+        if(member != Tag.Value0 && ((ArrayValueType)sourceType).HasMarked().Depth() != 1) {
           throw new InvalidTermException(source, "The array is multi-dimensional");
         }
         

@@ -67,7 +67,7 @@ namespace ModelExpressions
 
             // The computation must take exactly as many arguments as this term has. Zero arguments
             // is accepted when the counts match.
-            if (m.b().B() != this.bmn.Length) {
+            if (m.HasMarked().Depth() != this.bmn.Length) {
                 return global::CodeDomAdapters.CounterDefaults.a;    
             }
 
@@ -84,9 +84,9 @@ namespace ModelExpressions
 
             // If any argument drops Nested, the result type is turned negative with ToNegative.
             if (!global::Core2.TypeMask.IsNested(k)) {
-                return m.B().ToNegative();
+                return m.GetQualifier().ToNegative();
             } else {
-                return m.B();
+                return m.GetQualifier();
             }
         }
 
@@ -101,7 +101,7 @@ namespace ModelExpressions
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
             }
 
-            if (m.b().B() != this.bmn.Length) {
+            if (m.HasMarked().Depth() != this.bmn.Length) {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
             }
 
@@ -114,9 +114,9 @@ namespace ModelExpressions
             }
 
             if (!global::Core2.TypeMask.IsNested(k)) {
-                return m.B().ToNegative();
+                return m.GetQualifier().ToNegative();
             } else {
-                return m.B();
+                return m.GetQualifier();
             }
         }
 
@@ -271,7 +271,7 @@ namespace ModelExpressions
             // target's index, if it has one. After that the reference is redirected to the init
             // unit.
             if (unit.GetUnitKey() == this.bmu.GetUnitKey()) {
-                if (this.bmu.GetContext().i() != null && !this.bmu.GetContext().i().A(unit.GetContext ().i ())) {
+                if (this.bmu.GetContext().GetLayer() != null && !this.bmu.GetContext().GetLayer().Matches(unit.GetContext ().GetLayer ())) {
                     throw new ArgumentException ("The substitute index is invalid");
                 }
 
@@ -314,7 +314,7 @@ namespace ModelExpressions
             }
 
             if (unit.GetUnitKey() == this.bmu.GetUnitKey()) {
-                if (this.bmu.GetContext().i() != null && !this.bmu.GetContext().i().A(unit.GetContext().i())) {
+                if (this.bmu.GetContext().GetLayer() != null && !this.bmu.GetContext().GetLayer().Matches(unit.GetContext().GetLayer())) {
                     throw new ArgumentException("The substitute index is invalid");
                 }
 
@@ -603,7 +603,7 @@ namespace ModelExpressions
             global::Core2.ChangeArgs s = unit.GetContext();
             // The static counter gives each unit a distinct name within the process. It starts at
             // 1 and is never reset, so the numbers keep growing across translations.
-            global::Core2.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().b("(value)");
             // The new unit is registered as an input of the calling unit before it gets its value.
             // Derivative and Gradient both go through here, so both create a fresh unit on every
             // call.
@@ -756,6 +756,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TakeStreamExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         private global::CodeDomAdapters.Expression a;
         private global::CodeDomAdapters.Expression bne;
         /// <summary>
@@ -788,7 +789,7 @@ namespace ModelExpressions
         {
             global::Core2.ChangeArgs s = unit.GetContext();
             // The take node's name is numbered from the static counter A, which starts at 1.
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::ComputeNodes.i(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
@@ -813,6 +814,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TerminateBlockExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -830,7 +832,7 @@ namespace ModelExpressions
             // new unit's init unit. Gradient instead marks the unit with Status.Value4 and stores
             // the computation directly.
             global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.j()));
             return new global::Expressions.MapReference(unit2);
@@ -843,7 +845,7 @@ namespace ModelExpressions
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
             global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").e().b("(value)");
+            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetCategory(global::Core2.Status.Value4);
             unit2.SetValue(new global::ComputeNodes.j());
@@ -1044,7 +1046,7 @@ namespace ModelExpressions
         {
             // Time is only valid inside a transact space. TimeVariableExpression sends other
             // contexts elsewhere before reaching this term.
-            Trace.Assert(unit.GetContext().C(), "unit.Space.IsTransactSpace");
+            Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return this;
         }
 
@@ -1054,7 +1056,7 @@ namespace ModelExpressions
         /// <param name="unit">The computation unit to translate</param>
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
-            Trace.Assert(unit.GetContext().C(), "unit.Space.IsTransactSpace");
+            Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return this;
         }
 
@@ -1170,6 +1172,7 @@ namespace ModelExpressions
     /// </summary>
     public partial class TimeoutBlockExpression : global::App.Expressions.ComputationFunction
     {
+		private static int A;
         private global::CodeDomAdapters.Expression B;
         private global::CodeDomAdapters.Expression a;
         private global::CodeDomAdapters.Expression bni;
@@ -1209,16 +1212,16 @@ namespace ModelExpressions
             // nested inside that. Their names extend the parent's name, for example
             // "(timeout-block-1).(delay).(transact)".
             global::Models.TimerNode unit2 = new global::Models.TimerNode(s, "(timeout-block-" + global::ModelExpressions.TimeoutBlockExpression.A++ + ")");
-            global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.d() + ".(delay)");
-            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::Core2.ChangeArgs)unit2Delay, unit2Delay.d() + ".(transact)");
+            global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.FullPath() + ".(delay)");
+            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::Core2.ChangeArgs)unit2Delay, unit2Delay.FullPath() + ".(transact)");
 
-            global::Core2.DataUnit unit3 = unit2.e().b("(value)");
+            global::Core2.DataUnit unit3 = unit2.Value().b("(value)");
 
-            global::Core2.DataUnit unit_dt = unit2Transact.e().b("(dt)");
-            global::Core2.DataUnit unit_b = unit2Transact.e().b("(block)");
-            global::Core2.DataUnit unit_oe = unit2Transact.e().b("(or-else)");
+            global::Core2.DataUnit unit_dt = unit2Transact.Value().b("(dt)");
+            global::Core2.DataUnit unit_b = unit2Transact.Value().b("(block)");
+            global::Core2.DataUnit unit_oe = unit2Transact.Value().b("(or-else)");
 
-            global::Core2.DataUnit unit_e = unit2.e().b("(entity)");
+            global::Core2.DataUnit unit_e = unit2.Value().b("(entity)");
 
             // Only the value unit is registered as an input of the caller. The dt, block, or-else
             // and entity units are reached through the TimeoutBlock.
@@ -1275,9 +1278,9 @@ namespace ModelExpressions
             // A transact space uses the time term directly. A block context reports an error,
             // because time may not be nested in a block. Any other context resolves time through a
             // named reference.
-            if (unit.GetContext().C()) {
+            if (unit.GetContext().IsTransactSpace()) {
                 return new global::ModelExpressions.TimeExpression().Derivative(unit);
-            } else if (unit.GetContext().j()) {
+            } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
                 return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Derivative(unit);
@@ -1290,9 +1293,9 @@ namespace ModelExpressions
         /// <param name="unit">The computation unit to translate</param>
         public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
         {
-            if (unit.GetContext().C()) {
+            if (unit.GetContext().IsTransactSpace()) {
                 return new global::ModelExpressions.TimeExpression().Gradient(unit);
-            } else if (unit.GetContext().j()) {
+            } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
                 return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Gradient(unit);

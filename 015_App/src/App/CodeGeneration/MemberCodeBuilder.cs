@@ -86,7 +86,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.WriteExpression(context, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, (IExpressionWriter)expression);
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {
@@ -142,7 +142,7 @@ namespace App.CodeGeneration
         {
             if (TypeMask.IsOptional(x.GetStyle().GetMask()))
             {
-                return CodeDomBuilder.WriteExpression(context, indexes, (IExpressionWriter)expression);
+                return CodeDomBuilder.GenerateValue(context, indexes, (IExpressionWriter)expression);
             }
             if (TypeMask.IsBoxed(x.GetStyle().GetMask()))
             {
@@ -274,7 +274,7 @@ namespace App.CodeGeneration
         {
             if (IsReservedNameAnyRun(x))
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 CodeTypeReference type = GetMemberTypeReference(context, x);
                 if (comp != null)
                 {
@@ -293,13 +293,13 @@ namespace App.CodeGeneration
         {
             if (IsReservedNameAnyRun(x))
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 if (comp != null)
                 {
                     // The parent node builds the surrounding block; the assignment goes into its
                     // body before the block's statements are copied out.
                     StatementBlock block = comp.Declare(context, GetResourceFieldReference(x), GetMemberTypeReference(context, x));
-                    AddResultRefAssignment(block.Body(), context, options, x, expression, resultName);
+                    AddResultRefAssignment(block.StatementCollection(), context, options, x, expression, resultName);
                     stmts.AddRange(block.Statements());
                     // Return here so the assignment is not also emitted unwrapped below.
                     return;
@@ -314,13 +314,13 @@ namespace App.CodeGeneration
             // initial value once.
             if (IsReservedNameAnyTime(x) && index == 0)
             {
-                IExpressionNode comp = x.GetContext().GetParentNode();
+                IExpressionNode comp = x.GetContext().GetLayer();
                 if (comp != null)
                 {
                     // DeclareAll supplies the enclosing statements for every element; the single
                     // write inside its body runs per element.
                     StatementBlock block = comp.DeclareAll(context);
-                    AddInitialWrite(block.Body(), context, options, x, expression);
+                    AddInitialWrite(block.StatementCollection(), context, options, x, expression);
                     stmts.AddRange(block.Statements());
                     return;
                 }
@@ -349,7 +349,7 @@ namespace App.CodeGeneration
 
         private static void AddResultRefAssignment(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression, string resultName)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             CodeExpression[] indexes = comp != null ? comp.Parameters() : null;
             CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));
             if (comp != null)
@@ -372,7 +372,7 @@ namespace App.CodeGeneration
 
         private static void AddInitialWrite(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             CodeExpression[] indexes = comp != null ? comp.Parameters() : null;
             CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));
             if (comp != null)
@@ -388,7 +388,7 @@ namespace App.CodeGeneration
 
         private static void AddNodeAssignments(CodeStatementCollection stmts, SimulationCodeTypes context, CodeGenOptions options, DataUnit x, Expression expression)
         {
-            IExpressionNode comp = x.GetContext().GetParentNode();
+            IExpressionNode comp = x.GetContext().GetLayer();
             if (comp != null)
             {
                 CodeExpression exp = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), GetResourceName(x));

@@ -20,7 +20,7 @@ namespace App.Generators
         {
             // The generated expression is field * index / scale; for example, a field value of 6
             // with index 2 and scale 4 gives 6 * 2 / 4 = 3.
-            var prefixExpr = DelayFieldCodeGen.FieldReference(cgenv, shape);
+            var prefixExpr = RungeKuttaCodeBuilder.ToExpression(cgenv, shape);
             var indexExpr = new CodePrimitiveExpression(index);
             // The scale is rendered through IRoundOperator.Render5, so the value must create an
             // expression that implements IRoundOperator, or the cast throws InvalidCastException.
@@ -39,7 +39,7 @@ namespace App.Generators
         {
             // This is the indexed form of DelayEqualityExpression, and both must build the same
             // field * index / scale shape so that scalar and array models agree.
-            var prefixExpr = DelayFieldCodeGen.FieldReference(cgenv, arguments, shape);
+            var prefixExpr = RungeKuttaCodeBuilder.ToExpressionWithArgs(cgenv, arguments, shape);
             var indexExpr = new CodePrimitiveExpression(index);
             // The scale is built with the same arguments as the field, so every element is divided
             // by the scale of its own index.
@@ -96,7 +96,7 @@ namespace App.Generators
         public static void AddDelayMembers(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info,
                                DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddFields(members, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddStagedFieldDeclarations(members, cgenv, info, expr, index);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace App.Generators
         {
             // The initial value comes from DifferenceCheckRule, which renders init * delay /
             // index. Here index acts as the chain order, so it must not be zero.
-            DelayFieldCodeGen.AddAssignment(statements, cgenv, info, expr, index, new DifferenceCheckRule(expr.GetInitUnit(), delay, index));
+            RungeKuttaCodeBuilder.AddStagedUpdateStatementsWithRate(statements, cgenv, info, expr, index, new DifferenceCheckRule(expr.GetInitUnit(), delay, index));
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace App.Generators
         public static void AddDelayStatementsAt(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             int stage, DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddAssignmentAt(statements, cgenv, info, stage, expr, index);
+            RungeKuttaCodeBuilder.AddStepUpdateStatements(statements, cgenv, info, stage, expr, index);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace App.Generators
         public static void AddDelayUpdate(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddUpdate(statements, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddInitStatementsUnsupported(statements, cgenv, info, expr, index);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace App.Generators
         public static void AddDelayAssignment(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
             DataUnit expr, int index)
         {
-            DelayFieldCodeGen.AddCopy(statements, cgenv, info, expr, index);
+            RungeKuttaCodeBuilder.AddFinalStagedStatements(statements, cgenv, info, expr, index);
         }
 
         /// <summary>
@@ -174,14 +174,14 @@ namespace App.Generators
                 // In an array context, the statements go inside the block declared by the array
                 // node, so each element is set through its own parameters. Otherwise they are
                 // added directly.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.Declare(cgenv, FieldReference(expr), FieldType(cgenv));
                     // The stage is 0 and initial is true, so this emits first assignments to the
                     // K1 rate fields using CreateAssignment.
-                    EmitChain(block.GetBody(), cgenv, info, 0, expr, value, delay, order, true);
-                    statements.AddRange(block.GetStatements());
+                    EmitChain(block.StatementCollection(), cgenv, info, 0, expr, value, delay, order, true);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitChain(statements, cgenv, info, 0, expr, value, delay, order, true);
@@ -195,14 +195,14 @@ namespace App.Generators
             {
                 // This is the update counterpart of AddDelayAssignments. It uses DeclareAll
                 // instead of Declare, because the array fields already exist at this point.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.DeclareAll(cgenv);
                     // Passing initial as false makes EmitChain use CreateAssignmentValue, and the
                     // stage picks which K field (K1 + stage) gets written.
-                    EmitChain(block.GetBody(), cgenv, info, stage, expr, value, delay, order, false);
-                    statements.AddRange(block.GetStatements());
+                    EmitChain(block.StatementCollection(), cgenv, info, stage, expr, value, delay, order, false);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitChain(statements, cgenv, info, stage, expr, value, delay, order, false);
@@ -234,7 +234,7 @@ namespace App.Generators
             private static void DeclareFields(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info,
                 DataUnit expr, DataUnit value, DataUnit delay, int order)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 var type = cgenv.MapTypeArgument(new CodeTypeReference(typeof(double)));
                 if (arrayNode != null)
                     type = arrayNode.ResolveType(type);
@@ -250,7 +250,7 @@ namespace App.Generators
             private static void EmitChain(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info,
                 int stage, DataUnit expr, DataUnit value, DataUnit delay, int order, bool initial)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 var self = new CodeThisReferenceExpression();
                 CodeExpression valueExpr, delayExpr;
                 CodeExpression[] parameters;
@@ -335,7 +335,7 @@ namespace App.Generators
             {
                 // Only array contexts emit a copy of the var<id>D field. In a scalar context,
                 // nothing is added.
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var target = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString() + "D");
@@ -597,7 +597,7 @@ namespace App.Generators
 
             var transactVar = new CodeArgumentReferenceExpression("transact");
             // The storage value is read through the Value property of what RenderValue returns.
-            var valueExpr = new CodePropertyReferenceExpression(expr102.RenderValue(cgenv), "Value");
+            var valueExpr = new CodePropertyReferenceExpression(expr102.Render(cgenv), "Value");
             var innerExpr = new CodeMethodInvokeExpression(storageModule, "Enter",
                                                            transactVar, expr100.RenderNegated(cgenv), valueExpr);
             var procExpr = new CodeFieldReferenceExpression(cgenv.ProcWorkflowExpression(), "proc");
@@ -627,7 +627,7 @@ namespace App.Generators
         {
             // In an array context, the field is indexed with the array node's own parameters
             // before it is mapped through MapExpression.
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             var variable = FieldReference(expr);
             if (arrayNode != null)
@@ -640,7 +640,7 @@ namespace App.Generators
         /// </summary>
         protected static void AddDelayField(CodeTypeMemberCollection members, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
 
             var type = source.CreateTypeReference(cgenv);
             if (arrayNode != null)
@@ -657,12 +657,12 @@ namespace App.Generators
         /// </summary>
         protected static void AddDelayStatement(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             if (arrayNode != null)
             {
                 var block = arrayNode.Declare(cgenv, FieldReference(expr), source.CreateTypeReference(cgenv));
-                EmitAssignment(block.GetBody(), cgenv, info, expr, source);
-                statements.AddRange(block.GetStatements());
+                EmitAssignment(block.StatementCollection(), cgenv, info, expr, source);
+                statements.AddRange(block.Statements());
                 return;
             }
             EmitAssignment(statements, cgenv, info, expr, source);
@@ -677,12 +677,12 @@ namespace App.Generators
             // nothing.
             if (index == 0)
             {
-                var arrayNode = expr.GetContext().GetArrayNode();
+                var arrayNode = expr.GetContext().GetLayer();
                 if (arrayNode != null)
                 {
                     var block = arrayNode.DeclareAll(cgenv);
-                    EmitAssignmentAt(block.GetBody(), cgenv, info, index, expr, source);
-                    statements.AddRange(block.GetStatements());
+                    EmitAssignmentAt(block.StatementCollection(), cgenv, info, index, expr, source);
+                    statements.AddRange(block.Statements());
                     return;
                 }
                 EmitAssignmentAt(statements, cgenv, info, index, expr, source);
@@ -708,7 +708,7 @@ namespace App.Generators
 
         private static void EmitAssignment(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             CodeExpression variable = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString());
             if (arrayNode != null)
@@ -718,7 +718,7 @@ namespace App.Generators
 
         private static void EmitAssignmentAt(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, int index, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             var parameters = arrayNode != null ? arrayNode.Parameters() : null;
             CodeExpression variable = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "var" + expr.GetId().ToString());
             if (arrayNode != null)
@@ -728,7 +728,7 @@ namespace App.Generators
 
         private static void EmitUpdate(CodeStatementCollection statements, SimulationCodeTypes cgenv, CodeGenOptions info, DataUnit expr, DelayValueSource source)
         {
-            var arrayNode = expr.GetContext().GetArrayNode();
+            var arrayNode = expr.GetContext().GetLayer();
             // Only array contexts emit an AssignAll of the var<id> field. In a scalar context,
             // nothing is added.
             if (arrayNode != null)
@@ -895,7 +895,7 @@ namespace App.Generators
             /// </summary>
             public override CodeExpression BuildValue(SimulationCodeTypes cgenv)
             {
-                var arrayNode = unit.GetContext().GetArrayNode();
+                var arrayNode = unit.GetContext().GetLayer();
                 var next = arrayNode != null ? arrayNode.Parameters() : null;
                 // The generator field is named gen<id>. This must match the name that
                 // IndexedFieldGenerator declares for the field.

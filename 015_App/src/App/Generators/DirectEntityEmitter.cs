@@ -24,7 +24,7 @@ namespace App.Generators
 
 	    public static CodeExpression CreateIndexedReference(SimulationCodeTypes generator, DataUnit entity, CodeExpression[] arguments)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    Trace.Assert(localIndexWithBrackets != null, "index != null");
 		    return localIndexWithBrackets.RenderWithArgs(generator, arguments, GetEntityFieldReference(entity));
 	    }
@@ -36,7 +36,7 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             // Unlike the kinded emitter, the type ignores the mask and is always the lazy storage
             // type.
             var localEntityType = GetTypeReference(generator, entity);
@@ -59,12 +59,12 @@ namespace App.Generators
             DataUnit entity,
 		    DataUnit parent)
 	    {
-		    var localIndexWithBrackets = entity.GetContext().GetIndex();
+		    var localIndexWithBrackets = entity.GetContext().GetLayer();
 		    if (localIndexWithBrackets != null)
 		    {
 			    var arr = localIndexWithBrackets.Declare(generator, GetEntityFieldReference(entity), GetTypeReference(generator, entity));
-			    generateDeclarationStatements(arr.GetValue(), generator, model, entity, parent);
-			    statements.AddRange(arr.GetStatements());
+			    generateDeclarationStatements(arr.StatementCollection(), generator, model, entity, parent);
+			    statements.AddRange(arr.Statements());
 
 		    }
 		    else
@@ -116,7 +116,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             var localCodeArgs = localIndexWithBrackets != null ? localIndexWithBrackets.Parameters() : null;
             CodeExpression localCodeVarRef1 = new CodeFieldReferenceExpression(
                 new CodeThisReferenceExpression(), GetEntityFieldName(entity));
@@ -132,15 +132,15 @@ namespace App.Generators
             // The initial value is always rendered through the negated round form, whatever the
             // parent's mask; with an index it receives the index parameters.
             var localCodeExpr1 = localIndexWithBrackets != null ?
-                ((IRoundOperator)parent.GetValue().GenerateInit(generator, localCodeArgs)).RenderNegated(generator) :
-                ((IRoundOperator)parent.GetValue().GenerateInit(generator)).RenderNegated(generator);
+                ((IRoundOperator)parent.GetValue().CreateIndexedExpression(generator, localCodeArgs)).RenderNegated(generator) :
+                ((IRoundOperator)parent.GetValue().CreateExpression(generator)).RenderNegated(generator);
             var localCodeExpr2 = new CodeMethodInvokeExpression(localCodeType2, "Create", new CodeExpression[] { localCodeExpr1 });
             // Creation is wrapped to run at start time, so the storage exists only once the
             // simulation starts.
             var localCodeExpr3 = new CodeMethodInvokeExpression(localCodeVarRef3, "RunInStartTime", new CodeExpression[] { localCodeExpr2 });
             var localCodeExpr5 = new CodeArgumentReferenceExpression("entity");
             var localCodeExpr6 = new CodePropertyReferenceExpression(new CodeArgumentReferenceExpression("entityRef" + entity.GetId().ToString()), "Value");
-            var localCode1 = CodeWriter.Render(localCodeExpr6);
+            var localCode1 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr6);
             // The lazy wrapper reads the holder when invoked, after the run action has replaced
             // its initial null.
             var localCode2 = "() => " + localCode1;
@@ -149,16 +149,16 @@ namespace App.Generators
             var localCodeV1 = new CodePrimitiveExpression(null);
             var localCodeStatemnt1 = new CodeAssignStatement(localCodeExpr6, localCodeExpr5);
             var localCodeStatemnt2 = new CodeMethodReturnStatement(localCodeV1);
-            var localCode3 = CodeWriter.Render(localCodeStatemnt1);
-            var localCode4 = CodeWriter.Render(localCodeStatemnt2);
+            var localCode3 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt1);
+            var localCode4 = global::Core.CodeGenerator.GenerateStatement(localCodeStatemnt2);
             // The callback stores the created storage in the holder and returns null as the unit
             // result.
             var localCodeExpr8 = new CodeSnippetExpression(
                 "entity => {\n" + localCode3 + localCode4 + " }");
             var localCodeExpr9 = generator.StorageTypeExpression();
             var localCodeType4 = new CodeTypeReferenceExpression(typeof(Microsoft.FSharp.Core.Unit));
-            var localCode5 = CodeWriter.Render(localCodeExpr9);
-            var localCode6 = CodeWriter.Render(localCodeType4);
+            var localCode5 = global::Core.CodeGenerator.GenerateExpression(localCodeExpr9);
+            var localCode6 = global::Core.CodeGenerator.GenerateExpression(localCodeType4);
             // Type arguments are spliced into the method name as rendered text.
             var localCode7 = "MapDelegate<" + localCode5 + ", " + localCode6 + ">";
             var localCodeExpr10 = new CodeMethodInvokeExpression(
@@ -192,7 +192,7 @@ namespace App.Generators
             DataUnit entity,
             DataUnit parent)
         {
-            var localIndexWithBrackets = entity.GetContext().GetIndex();
+            var localIndexWithBrackets = entity.GetContext().GetLayer();
             if (localIndexWithBrackets != null)
             {
                 var localCodeVarRef1 = new CodeFieldReferenceExpression(

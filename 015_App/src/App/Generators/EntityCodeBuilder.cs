@@ -26,7 +26,7 @@ public class EntityCodeBuilder : CodeGenBase {
     /// reference.
     /// </summary>
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // Callers must reach this path only for indexed entities, so a missing index is treated as
         // a broken invariant.
         Trace.Assert(index != null, "index != null");
@@ -41,7 +41,7 @@ public class EntityCodeBuilder : CodeGenBase {
         
         // With an index, the field type becomes the collection type wrapping the lazy facility
         // type.
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
         
         if (index != null) {
@@ -62,15 +62,15 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // For indexed entities, the creation statements go inside the block the index declares, so
         // each element gets its own reference variable and creation action.
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddCreation(b.Statements(), ctx, ha, m);
+            AddCreation(b.StatementCollection(), ctx, ha, m);
             // Only the block's outer expressions are appended; the creation statements already
             // live inside it.
-            statements.AddRange(b.Expressions());
+            statements.AddRange(b.Statements());
         } else {
             AddCreation(statements, ctx, ha, m);
         }
@@ -104,7 +104,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         // Without an index there are no parameters, and sources stays null because it is never
         // rendered.
         CodeExpression[] sources = index != null ? index.Parameters() : null;
@@ -146,8 +146,8 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr13x =
             new CodeMethodReturnStatement(expr11x);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr3x = global::Core.CodeGenerator.GenerateExpression(expr12x);
-        string expr4x = global::Core.CodeGenerator.GenerateExpression(expr13x);
+        string expr3x = global::Core.CodeGenerator.GenerateStatement(expr12x);
+        string expr4x = global::Core.CodeGenerator.GenerateStatement(expr13x);
         // The printed statements supply their own terminators, so they are concatenated without
         // separators.
         CodeExpression expr2x =
@@ -189,7 +189,7 @@ public class EntityCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

@@ -21,7 +21,7 @@ public class QueueCodeBuilder : CodeGenBase {
     }
 
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         Trace.Assert(index != null, "index != null");
         return index.RenderWithArgs(ctx, sources, EntityReference(m));
     }
@@ -32,7 +32,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
 
         if (index != null) {
@@ -57,11 +57,11 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m,
         Option strategy) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddQueuedCreation(b.Statements(), ctx, ha, m, strategy);
-            statements.AddRange(b.Expressions());
+            AddQueuedCreation(b.StatementCollection(), ctx, ha, m, strategy);
+            statements.AddRange(b.Statements());
         } else {
             AddQueuedCreation(statements, ctx, ha, m, strategy);
         }
@@ -104,7 +104,7 @@ public class QueueCodeBuilder : CodeGenBase {
         DataUnit m,
         Option strategy) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeExpression[] sources = index != null ? index.Parameters() : null;
         CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
         
@@ -150,8 +150,8 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr11 =
             new CodeMethodReturnStatement(expr9);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr12 = global::Core.CodeGenerator.GenerateExpression(expr10);
-        string expr13 = global::Core.CodeGenerator.GenerateExpression(expr11);
+        string expr12 = global::Core.CodeGenerator.GenerateStatement(expr10);
+        string expr13 = global::Core.CodeGenerator.GenerateStatement(expr11);
         CodeExpression expr3 =
             new CodeSnippetExpression("entity => {\n" + expr12 + expr13 + " }");
         CodeExpression expr14 =
@@ -187,7 +187,7 @@ public class QueueCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

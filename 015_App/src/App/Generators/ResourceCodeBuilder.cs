@@ -23,7 +23,7 @@ public class ResourceCodeBuilder : CodeGenBase {
     /// Indexed access only; the assertion below enforces that an index exists.
     /// </summary>
     public static CodeExpression BuildCall(SimulationCodeTypes ctx, DataUnit m, CodeExpression[] sources) {
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         Trace.Assert(index != null, "index != null");
         return index.RenderWithArgs(ctx, sources, EntityReference(m));
     }
@@ -34,7 +34,7 @@ public class ResourceCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeTypeReference tref = EntityType(ctx, m);
 
         if (index != null) {
@@ -59,11 +59,11 @@ public class ResourceCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
         
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             StatementBlock b = index.Declare(ctx, EntityReference(m), EntityType(ctx, m));
-            AddCreation(b.Statements(), ctx, ha, m);
-            statements.AddRange(b.Expressions());
+            AddCreation(b.StatementCollection(), ctx, ha, m);
+            statements.AddRange(b.Statements());
         } else {
             AddCreation(statements, ctx, ha, m);
         }
@@ -92,7 +92,7 @@ public class ResourceCodeBuilder : CodeGenBase {
         CodeGenOptions ha, 
         DataUnit m) {
 
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         CodeExpression[] sources = index != null ? index.Parameters() : null;
         CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
         
@@ -131,8 +131,8 @@ public class ResourceCodeBuilder : CodeGenBase {
         CodeMethodReturnStatement expr14 =
             new CodeMethodReturnStatement(expr12);
         // entity => { entityRef0.Value = entity; return null; }
-        string expr15 = global::Core.CodeGenerator.GenerateExpression(expr13);
-        string expr16 = global::Core.CodeGenerator.GenerateExpression(expr14);
+        string expr15 = global::Core.CodeGenerator.GenerateStatement(expr13);
+        string expr16 = global::Core.CodeGenerator.GenerateStatement(expr14);
         CodeExpression expr4 =
             new CodeSnippetExpression("entity => {\n" + expr15 + expr16 + " }");
         CodeExpression expr17 =
@@ -169,7 +169,7 @@ public class ResourceCodeBuilder : CodeGenBase {
 
         // Only indexed entities get per-element assignment statements; non-indexed entities emit
         // nothing.
-        IExpressionNode index = m.GetContext().Index();
+        IExpressionNode index = m.GetContext().GetLayer();
         if (index != null) {
             CodeExpression myvar = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), EntityName(m));
             statements.AddRange(index.Assign(ctx, myvar));

@@ -228,7 +228,7 @@ namespace App.Poisson
 			{
 				// The indexed forms are used only when args were given and the bound unit has an
 				// index node; otherwise args are ignored.
-				return args != null && parentConstruct.expression.GetContext ().GetIndexNode () != null;
+				return args != null && parentConstruct.expression.GetContext ().GetLayer () != null;
 			}
 
 			public virtual CodeExpression Render5 (SimulationCodeTypes nm)
@@ -246,7 +246,7 @@ namespace App.Poisson
 				return NormalGeneratorCodeBuilder.CreateStopExpression (nm, parentConstruct.expression, r1, r2);
 			}
 
-			public virtual CodeExpression RenderValue (SimulationCodeTypes nm)
+			public virtual CodeExpression CreateGenValue (SimulationCodeTypes nm)
 			{
 				if (!HasIndexedArguments ())
 				{

@@ -102,8 +102,8 @@ namespace App.Translation
 			// example to an indexed container.
 			CodeTypeReference t = makeActionType ();
 
-			if (space.GetContext ().GetInnerTranslate () != null)
-				t = space.GetContext ().GetInnerTranslate ().MapType (t);
+			if (space.GetContext ().GetLayer () != null)
+				t = space.GetContext ().GetLayer ().ResolveType (t);
 
 			CodeMemberField store = new CodeMemberField ();
 			store.Name = "var" + space.GetId ();
@@ -115,7 +115,7 @@ namespace App.Translation
 		{
 			// Without an inner translation the action is registered once and the field is reset
 			// directly.
-			if (space.GetContext ().GetInnerTranslate () == null)
+			if (space.GetContext ().GetLayer () == null)
 			{
 				CodeExpression left = makeStorageReference (p); // var{0}
 				CodeExpression right = makeActionInvoke (
@@ -135,12 +135,12 @@ namespace App.Translation
 				// With an inner translation the same two statements go into a generated block
 				// whose parameters index the storage and the action.
 				StatementBlock t =
-					space.GetContext ().GetInnerTranslate ().CreateBlock (p,
+					space.GetContext ().GetLayer ().Declare (p,
 						makeStorageReference (p),
 						makeActionType ()
 					);
 
-				CodeExpression[] args = t.GetParameters ();
+				CodeExpression[] args = t.Expressions ();
 
 				CodeExpression left = makeStorageReference (p, args); // var{0}
 				CodeExpression right = makeActionInvoke (
@@ -150,11 +150,11 @@ namespace App.Translation
 					argument, "AddAction", new CodeExpression [] { right });
 				CodeExpression nullExpr = new CodePrimitiveExpression (null);
 
-				t.GetBody ().Add (new CodeExpressionStatement (add));
-				t.GetBody ().Add (new CodeAssignStatement (left, nullExpr));
+				t.StatementCollection ().Add (new CodeExpressionStatement (add));
+				t.StatementCollection ().Add (new CodeAssignStatement (left, nullExpr));
 				// The block's statements are appended only after its body is filled, so the add
 				// and reset end up inside the block.
-				s.AddRange (t.GetStatements ());
+				s.AddRange (t.Statements ());
 			}
 		}
 
@@ -170,10 +170,10 @@ namespace App.Translation
 		{
 			// Finalization is needed only when an inner translation exists; the plain field needs
 			// no cleanup.
-			if (space.GetContext ().GetInnerTranslate () != null)
+			if (space.GetContext ().GetLayer () != null)
 			{
 				s.AddRange (
-					space.GetContext ().GetInnerTranslate ().CreateFinalization (p, makeStorageReference (p)));
+					space.GetContext ().GetLayer ().Assign (p, makeStorageReference (p)));
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace App.Translation
 				new CodeFieldReferenceExpression (
 					new CodeThisReferenceExpression (),
 					"var" + space.GetId ());
-			return space.GetContext ().GetInnerTranslate ().MapReference (
+			return space.GetContext ().GetLayer ().RenderWithArgs (
 				p, pars, variable);
 		}
 
