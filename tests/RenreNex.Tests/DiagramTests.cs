@@ -56,6 +56,25 @@ namespace RenreNex.Tests
             Assert.Equal((150.0, 140.0, 40.0, 30.0), (frame.Left(), frame.Top(), frame.Width(), frame.Height()));
         }
 
+        /// <summary>J9: a zoomed canvas places an element at the canvas position under the pointer, not the screen one.</summary>
+        [AvaloniaFact]
+        public void ZoomScalesTheCanvas()
+        {
+            var (window, view, document) = OpenCanvas();
+            SelectionHolder palette = new SelectionHolder();
+            using var interaction = InteractionHandlers.BeginInteraction(palette, view, null);
+            view.Zoom.Scale = 2.0;
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            palette.Selection = FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new FrameElement(id, ShapeKind.Rectangle, 40, 30)));
+
+            window.MouseMove(new Point(200, 200));
+            window.MouseDown(new Point(200, 200), MouseButton.Left);
+            window.MouseUp(new Point(200, 200), MouseButton.Left);
+
+            FrameModel frame = (FrameModel)Assert.IsType<FrameElement>(Assert.Single(document.Entries())).Handle();
+            Assert.Equal((100.0, 100.0), (frame.Left(), frame.Top()));
+        }
+
         private static FrameElement Place(Document document, double left, double top)
         {
             FrameElement element = new FrameElement("e" + left, ShapeKind.Rectangle, 40, 30);

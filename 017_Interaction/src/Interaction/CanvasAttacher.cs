@@ -38,8 +38,27 @@ namespace Interaction
   /// <summary>
   /// The zoom of a view.
   /// </summary>
+  /// <summary>
+  /// The scale at which a view shows its canvas; 1 shows it at its size.
+  /// </summary>
   public class ZoomState
   {
+    internal double scale = 1.0;
+
+    public event EventHandler Changed;
+
+    public double Scale
+    {
+      get { return this.scale; }
+      set
+      {
+        if (this.scale != value)
+          {
+            this.scale = value;
+            this.Changed?.Invoke(this, EventArgs.Empty);
+          }
+      }
+    }
   }
 
   /// <summary>

@@ -33,7 +33,14 @@ namespace Interaction
       this.scrollViewer = new ScrollViewer();
       this.scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
       this.scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
-      this.scrollViewer.Content = overlay;
+      // The canvas is scaled by the view's zoom inside the scroll viewer, so the scroll extent
+      // follows the scale.
+      LayoutTransformControl zoomed = new LayoutTransformControl();
+      zoomed.Child = overlay;
+      zoomed.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Left;
+      zoomed.VerticalAlignment = Avalonia.Layout.VerticalAlignment.Top;
+      this.zoom.Changed += (sender, e) => zoomed.LayoutTransform = new ScaleTransform(this.zoom.Scale, this.zoom.Scale);
+      this.scrollViewer.Content = zoomed;
       FSharpFunc<EventArgs, Unit> onScrolled = new InteractionHelpers.StoreCommandTarget(this, self);
       this.scrollViewer.ScrollChanged += (sender, e) => onScrolled.Invoke(e);
       this.Content = this.scrollViewer;

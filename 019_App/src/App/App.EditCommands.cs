@@ -124,9 +124,9 @@ namespace App
             {
                 // A new LinkHandler over the same method is built here; removal relies on
                 // delegates comparing equal by target and method.
-                projectForm.SimulationState().GetDiagrams().RemoveItemsAdded(new LinkHandler(HandleItemsAdding));
-                projectForm.SimulationState().GetDiagrams().RemoveItemsRemoved(new LinkHandler(HandleItemsRemoved));
-                RemoveItem(projectForm.SimulationState().GetDiagrams());
+                projectForm.SimulationState.GetDiagrams().RemoveItemAdded(new LinkHandler(HandleItemsAdding));
+                projectForm.SimulationState.GetDiagrams().RemoveItemRemoved(new LinkHandler(HandleItemsRemoved));
+                RemoveItem(projectForm.SimulationState.GetDiagrams());
             }
             if (projectChanging != null)
             {
@@ -142,9 +142,9 @@ namespace App
         {
             if (projectForm != null)
             {
-                AddItem(projectForm.SimulationState().GetDiagrams());
-                projectForm.SimulationState().GetDiagrams().AddItemsAdded(new LinkHandler(HandleItemsAdding));
-                projectForm.SimulationState().GetDiagrams().AddItemsRemoved(new LinkHandler(HandleItemsRemoved));
+                AddItem(projectForm.SimulationState.GetDiagrams());
+                projectForm.SimulationState.GetDiagrams().AddItemAdded(new LinkHandler(HandleItemsAdding));
+                projectForm.SimulationState.GetDiagrams().AddItemRemoved(new LinkHandler(HandleItemsRemoved));
             }
             if (projectChanged != null)
             {
@@ -189,13 +189,26 @@ namespace App
         {
             private DiagramList items;
             private RenreNex.UI.Projects.ProjectForm form;
+            private ReferenceBinding binding;
 
             public RenameCommand(ReferenceBinding reference, RenreNex.UI.Projects.ProjectForm form)
             {
                 this.binding = reference;
                 // Null when the reference target is not a DiagramList.
-                this.items = reference.GetTarget() as DiagramList;
+                this.items = reference.GetReference().GetTarget() as DiagramList;
                 this.form = form;
+            }
+
+            /// <summary>
+            /// Gives the referenced page the new name; a reference to anything else keeps its
+            /// name.
+            /// </summary>
+            private void Rename(string name)
+            {
+                if (items != null && !string.IsNullOrEmpty(name))
+                {
+                    items.GetName().SetText(name);
+                }
             }
 
             public void BeginRename()
@@ -217,12 +230,19 @@ namespace App
                     this.nameControl = nameControl;
                 }
 
+                /// <summary>
+                /// The prompt closed: the name, if confirmed, was applied already.
+                /// </summary>
+                internal void OnPromptClosed()
+                {
+                }
+
                 internal void ShowNamePrompt(RenreNex.UI.Projects.ProjectPopup popup)
                 {
                     RenamePromptHandlers handlers = new RenamePromptHandlers(this, popup);
                     // The prompt takes its background from the main diagram control, which is
                     // assumed to be a ControlAdapter.
-                    nameControl.ApplyBackground(((ControlAdapter)owner.form.MainDiagram()).GetControl());
+                    nameControl.ApplyBackground(((ControlAdapter)owner.form.MainDiagram).GetControl());
                     // The prompt opens with the current name already filled in.
                     nameControl.SetText(NameUtilities.GetName(owner.binding.GetReference()));
                     nameControl.AddCancelHandler(handlers.OnCancel);

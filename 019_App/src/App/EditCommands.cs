@@ -4,8 +4,12 @@ namespace App
 {
 	public partial class EditCommands
 	{
+		private readonly ChangeCommand changeCommand;
+
 		protected partial class ChangeCommand : ActionHistory
 		{
+			private readonly EditCommands owner;
+
 			/// <summary>
 			/// Keeps the owning command set so the change can reach it later.
 			/// </summary>

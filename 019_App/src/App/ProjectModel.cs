@@ -18,6 +18,7 @@ namespace App
 		private const string rootElement = "project";
 		private const string pagesElement = "pages";
 		private const string pageElement = "page";
+		private const string elementElement = "element";
 		private const string modulesElement = "modules";
 		private const string moduleElement = "module";
 		private const string builtinElement = "builtin";
@@ -177,6 +178,14 @@ namespace App
 					writer.WriteStartElement(pageElement);
 					writer.WriteAttributeString(nameAttribute, page.GetName().GetText());
 					writer.WriteAttributeString(shownAttribute, XmlConvert.ToString(page.IsShown()));
+					foreach (Documents.EntryBase entry in page.GetDocument().Entries())
+					{
+						RenreNex.UI.Documents.DesignElement element = entry as RenreNex.UI.Documents.DesignElement;
+						if (element != null && !element.IsPending())
+						{
+							element.WriteXml(writer, elementElement);
+						}
+					}
 					writer.WriteEndElement();
 				}
 				writer.WriteEndElement();
@@ -242,6 +251,15 @@ namespace App
 								DiagramList page = new DiagramList(pageElementNode.GetAttribute(nameAttribute));
 								page.SetShown(pageElementNode.GetAttribute(shownAttribute) != XmlConvert.ToString(false));
 								page.IsConfirmed = true;
+								foreach (XmlNode elementNode in pageElementNode.ChildNodes)
+								{
+									if (elementNode.Name == elementElement)
+									{
+										RenreNex.UI.Documents.DesignElement element = RenreNex.UI.Documents.DesignElement.ReadXml((XmlElement)elementNode);
+										page.GetDocument().Entries().Add(element);
+										element.Complete();
+									}
+								}
 								pages.Add(page);
 							}
 						}

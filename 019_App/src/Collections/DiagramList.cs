@@ -16,6 +16,7 @@ namespace Collections
 		private readonly DiagramInfo info;
 		private readonly FSharpEvent<EventHandler, EventArgs> changed = new FSharpEvent<EventHandler, EventArgs>();
 		private DiagramList owner;
+		private global::Documents.Document document;
 		private bool shown = true;
 		private bool confirmed;
 		private bool disposed;
@@ -66,6 +67,18 @@ namespace Collections
 			{
 				return owner;
 			}
+		}
+
+		/// <summary>
+		/// The document of the page's elements, which its canvas shows and edits.
+		/// </summary>
+		public global::Documents.Document GetDocument()
+		{
+			if (document == null)
+			{
+				document = new global::Documents.Document(info.GetText());
+			}
+			return document;
 		}
 
 		public DiagramInfo GetInfo()

@@ -1,22 +1,44 @@
 using System;
+using System.Collections.Generic;
 using Avalonia.Controls;
+using Microsoft.FSharp.Core;
 
 using Collections;
+using Documents;
+using Editing;
+using Interaction;
 
 namespace RenreNex.UI.Documents
 {
 	/// <summary>
-	/// The control of a diagram page's elements: an element enters the page by ImportElement and
-	/// leaves it by DeportElement, and the design actions on them are kept in its history.
+	/// The control of a diagram page's elements: the design toolbar over the canvas of the page's
+	/// document. The tool chosen on the toolbar places its element where the canvas is pressed;
+	/// the pointer selects, moves and resizes the elements. An element enters the page by
+	/// ImportElement and leaves it by DeportElement, and the design actions on them are kept in
+	/// its history.
 	/// </summary>
 	public class DesignPage : UserControl
 	{
 		private readonly DiagramPage page;
 		private readonly DesignActionHistory designHistory = new DesignActionHistory();
+		private readonly DesignToolBar toolBar = new DesignToolBar();
+		private readonly SelectionHolder holder = new SelectionHolder();
+		private readonly Panel host = new Panel();
+		private readonly List<IDisposable> subscriptions = new List<IDisposable>();
+		private DiagramList model;
+		private EditorView view;
+		private double zoom = 1.0;
 
 		public DesignPage(DiagramPage page)
 		{
 			this.page = page;
+			toolBar.SelectionChanged += OnToolChanged;
+			holder.AddSelectedHandler(OnHolderSelected);
+			DockPanel panel = new DockPanel();
+			DockPanel.SetDock(toolBar, Avalonia.Controls.Dock.Top);
+			panel.Children.Add(toolBar);
+			panel.Children.Add(host);
+			Content = panel;
 		}
 
 		/// <summary>
@@ -38,6 +60,77 @@ namespace RenreNex.UI.Documents
 			get
 			{
 				return designHistory;
+			}
+		}
+
+		/// <summary>
+		/// The toolbar of the design tools.
+		/// </summary>
+		public DesignToolBar ToolBar
+		{
+			get
+			{
+				return toolBar;
+			}
+		}
+
+		/// <summary>
+		/// The canvas of the page's document, or null before the page has a model.
+		/// </summary>
+		public EditorView View
+		{
+			get
+			{
+				return view;
+			}
+		}
+
+		/// <summary>
+		/// The scale of the canvas.
+		/// </summary>
+		public double Zoom
+		{
+			get
+			{
+				return zoom;
+			}
+			set
+			{
+				zoom = value;
+				if (view != null)
+				{
+					view.Zoom.Scale = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Shows the document of another page model: the canvas is made again over it.
+		/// </summary>
+		public void ShowModel(DiagramList value)
+		{
+			if (model == value)
+			{
+				return;
+			}
+			foreach (IDisposable subscription in subscriptions)
+			{
+				subscription.Dispose();
+			}
+			subscriptions.Clear();
+			holder.Selection = null;
+			model = value;
+			view = null;
+			host.Children.Clear();
+			if (model != null)
+			{
+				view = EditorView.Create(model.GetDocument());
+				view.Zoom.Scale = zoom;
+				host.Children.Add(view);
+				subscriptions.Add(InteractionHandlers.BeginInteraction(holder, view, null));
+				subscriptions.Add(PressSubscriptions.ObserveLeftPress(view));
+				subscriptions.Add(PressSubscriptions.ObserveLeftPressVariant(view));
+				subscriptions.Add(PressSubscriptions.ObserveLeftPressWithoutShift(view));
 			}
 		}
 
@@ -69,6 +162,55 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		protected virtual void OnElementDeport(DiagramList item)
 		{
+		}
+
+		/// <summary>
+		/// A design tool makes the element that a press on the canvas places; the pointer places
+		/// nothing.
+		/// </summary>
+		private void OnToolChanged(object sender, DesignToolEventArgs e)
+		{
+			DesignTool tool = e.Tool;
+			holder.Selection = tool == DesignTool.Pointer
+				? null
+				: FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new DesignElement(id, tool, NewName(tool))));
+		}
+
+		/// <summary>
+		/// Once the element is placed the canvas drops the tool; the toolbar goes back to the
+		/// pointer.
+		/// </summary>
+		private void OnHolderSelected(object sender, EventArgs e)
+		{
+			if (holder.Selection == null && toolBar.SelectedTool != DesignTool.Pointer)
+			{
+				toolBar.SelectTool(DesignTool.Pointer);
+			}
+		}
+
+		/// <summary>
+		/// The first name of the tool's kind, numbered, that no element of the page has.
+		/// </summary>
+		private string NewName(DesignTool tool)
+		{
+			HashSet<string> names = new HashSet<string>();
+			if (model != null)
+			{
+				foreach (EntryBase entry in model.GetDocument().Entries())
+				{
+					DesignElement element = entry as DesignElement;
+					if (element != null)
+					{
+						names.Add(element.GetName());
+					}
+				}
+			}
+			int number = 1;
+			while (names.Contains(tool.ToString() + number))
+			{
+				number++;
+			}
+			return tool.ToString() + number;
 		}
 	}
 

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Resources;
 using System.Threading.Tasks;
+using Avalonia.Controls;
 using Avalonia.Platform.Storage;
 
 using App;
 using Collections;
+using Documents;
 using RenreNex.Sheets;
 using RenreNex.UI.Projects;
 
@@ -168,6 +171,231 @@ namespace RenreNex.UI.Documents
 				int size = (int)model.SaveToStream(memory, false, out hasExternalModules);
 				await GzipFile.CompressAsync(stream, memory.GetBuffer(), 0, size);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The page shows the canvas of its model's elements. Its edit commands act on the elements
+	/// selected on the canvas: the copies are kept on a clipboard shared by the pages, and pasted
+	/// copies are placed beside the originals.
+	/// </summary>
+	public partial class DiagramPage
+	{
+		private const double PasteOffset = 10.0;
+
+		private static readonly List<DesignElement> clipboard = new List<DesignElement>();
+
+		private Document document;
+
+		public override Control View
+		{
+			get
+			{
+				return ElementsView;
+			}
+		}
+
+		/// <summary>
+		/// The page follows its model: the canvas shows the model's document, and the selection of
+		/// the document tells which commands are offered.
+		/// </summary>
+		protected override void OnContentChanged(EventArgs e)
+		{
+			if (document != null)
+			{
+				document.aF().RemoveHandler(OnSelectionChanged);
+				document.af().RemoveHandler(OnSelectionChanged);
+			}
+			document = GetModel() == null ? null : GetModel().GetDocument();
+			if (document != null)
+			{
+				document.aF().AddHandler(OnSelectionChanged);
+				document.af().AddHandler(OnSelectionChanged);
+			}
+			ElementsView.ShowModel(GetModel());
+			base.OnContentChanged(e);
+			RaiseEditStateChanged();
+		}
+
+		public override bool CanZoom
+		{
+			get
+			{
+				return document != null;
+			}
+		}
+
+		/// <summary>
+		/// The scale of the canvas.
+		/// </summary>
+		public override double Zoom
+		{
+			get
+			{
+				return base.Zoom;
+			}
+			set
+			{
+				ElementsView.Zoom = value;
+				base.Zoom = value;
+			}
+		}
+
+		public override bool CanCut
+		{
+			get
+			{
+				return HasSelection();
+			}
+		}
+
+		public override bool CanCopy
+		{
+			get
+			{
+				return HasSelection();
+			}
+		}
+
+		public override bool CanDelete
+		{
+			get
+			{
+				return HasSelection();
+			}
+		}
+
+		public override bool CanPaste
+		{
+			get
+			{
+				return document != null && clipboard.Count > 0;
+			}
+		}
+
+		public override bool CanSelectAll
+		{
+			get
+			{
+				return document != null && document.Entries().Count > 0;
+			}
+		}
+
+		/// <summary>
+		/// The element selected alone on the canvas, or null.
+		/// </summary>
+		public override object ActiveDiagram
+		{
+			get
+			{
+				if (document == null || document.Z().a() != 1)
+				{
+					return null;
+				}
+				foreach (EntryBase entry in document.Z())
+				{
+					return entry;
+				}
+				return null;
+			}
+		}
+
+		public override void Copy()
+		{
+			if (!HasSelection())
+			{
+				return;
+			}
+			clipboard.Clear();
+			foreach (EntryBase entry in document.Z())
+			{
+				DesignElement element = entry as DesignElement;
+				if (element != null)
+				{
+					clipboard.Add(element.Copy(0, 0));
+				}
+			}
+			RaiseEditStateChanged();
+		}
+
+		public override void Cut()
+		{
+			Copy();
+			Delete();
+		}
+
+		/// <summary>
+		/// Places copies of the clipboard's elements beside where they were copied from; the
+		/// copies alone are selected.
+		/// </summary>
+		public override void Paste()
+		{
+			if (!CanPaste)
+			{
+				return;
+			}
+			document.Z().b();
+			document.BeginUpdate("Paste");
+			List<DesignElement> pasted = new List<DesignElement>();
+			foreach (DesignElement element in clipboard)
+			{
+				DesignElement copy = element.Copy(PasteOffset, PasteOffset);
+				document.Entries().Add(copy);
+				copy.Complete();
+				pasted.Add(copy);
+			}
+			document.EndUpdate();
+			foreach (DesignElement copy in pasted)
+			{
+				copy.B(true);
+			}
+			clipboard.Clear();
+			foreach (DesignElement copy in pasted)
+			{
+				clipboard.Add(copy.Copy(0, 0));
+			}
+			RaiseEditStateChanged();
+		}
+
+		/// <summary>
+		/// Takes the selected elements off the page.
+		/// </summary>
+		public override void Delete()
+		{
+			if (HasSelection())
+			{
+				document.Z().C();
+				RaiseEditStateChanged();
+			}
+		}
+
+		public override void SelectAll()
+		{
+			if (document != null)
+			{
+				foreach (EntryBase entry in document.Entries())
+				{
+					entry.B(true);
+				}
+			}
+		}
+
+		private bool HasSelection()
+		{
+			return document != null && document.Z().a() > 0;
+		}
+
+		private void OnSelectionChanged(object sender, Models.StateChange e)
+		{
+			RaiseEditStateChanged();
+		}
+
+		private void RaiseEditStateChanged()
+		{
+			OnCanCutChanged(EventArgs.Empty);
+			OnCanCopyChanged(EventArgs.Empty);
+			OnCanZoomChanged(EventArgs.Empty);
+			OnStateChanged(EventArgs.Empty);
 		}
 	}
 }

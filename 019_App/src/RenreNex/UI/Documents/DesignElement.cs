@@ -1,0 +1,244 @@
+using System;
+using System.Xml;
+using Avalonia.Collections;
+using Avalonia.Controls;
+using Avalonia.Media;
+using Frames;
+using Interaction;
+using Microsoft.FSharp.Core;
+
+namespace RenreNex.UI.Documents
+{
+	/// <summary>
+	/// An element of the model placed on a page by a design tool: its kind, its name and the
+	/// frame it takes on the canvas. The name is drawn in the middle of the frame.
+	/// </summary>
+	public class DesignElement : FrameElement
+	{
+		private const string kindAttribute = "kind";
+		private const string nameAttribute = "name";
+
+		private readonly DesignTool tool;
+		private string name;
+		private event EventHandler nameChanged;
+
+		public DesignElement(string id, DesignTool tool, string name)
+			: base(id, KindOf(tool), WidthOf(tool), HeightOf(tool))
+		{
+			this.tool = tool;
+			this.name = name;
+			FrameShapeModel shape = (FrameShapeModel)Handle();
+			if (tool == DesignTool.Reference || tool == DesignTool.Text)
+			{
+				shape.SetStrokeDash(new AvaloniaList<double> { 3, 3 });
+			}
+			this.traits = new global::Documents.BindingTraits(
+				new CanvasAttacher(new LabelledContent(this, this.traits.aj())), this.traits.aK(), true, true, false);
+		}
+
+		/// <summary>
+		/// The tool the element was placed with: the kind of the element.
+		/// </summary>
+		public DesignTool Tool
+		{
+			get { return tool; }
+		}
+
+		public string GetName()
+		{
+			return name;
+		}
+
+		public void SetName(string value)
+		{
+			if (name != value)
+			{
+				name = value;
+				nameChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		public void AddNameChanged(EventHandler handler)
+		{
+			nameChanged += handler;
+		}
+
+		public void RemoveNameChanged(EventHandler handler)
+		{
+			nameChanged -= handler;
+		}
+
+		/// <summary>
+		/// The frame of the element on the canvas.
+		/// </summary>
+		public FrameModel Frame
+		{
+			get { return (FrameModel)Handle(); }
+		}
+
+		/// <summary>
+		/// Writes the element: its kind, name and frame.
+		/// </summary>
+		public void WriteXml(XmlWriter writer, string elementName)
+		{
+			writer.WriteStartElement(elementName);
+			writer.WriteAttributeString(kindAttribute, tool.ToString());
+			writer.WriteAttributeString(nameAttribute, name);
+			writer.WriteAttributeString("left", XmlConvert.ToString(Frame.Left()));
+			writer.WriteAttributeString("top", XmlConvert.ToString(Frame.Top()));
+			writer.WriteAttributeString("width", XmlConvert.ToString(Frame.Width()));
+			writer.WriteAttributeString("height", XmlConvert.ToString(Frame.Height()));
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Reads an element written by WriteXml.
+		/// </summary>
+		public static DesignElement ReadXml(XmlElement element)
+		{
+			DesignTool tool = Enum.Parse<DesignTool>(element.GetAttribute(kindAttribute));
+			DesignElement result = new DesignElement(Guid.NewGuid().ToString().ToLower(), tool, element.GetAttribute(nameAttribute));
+			result.Frame.SetBounds(
+				XmlConvert.ToDouble(element.GetAttribute("left")),
+				XmlConvert.ToDouble(element.GetAttribute("top")),
+				XmlConvert.ToDouble(element.GetAttribute("width")),
+				XmlConvert.ToDouble(element.GetAttribute("height")));
+			return result;
+		}
+
+		/// <summary>
+		/// A copy of the element, with the same kind, name and size, moved by the offsets.
+		/// </summary>
+		public DesignElement Copy(double dx, double dy)
+		{
+			DesignElement copy = new DesignElement(Guid.NewGuid().ToString().ToLower(), tool, name);
+			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
+			return copy;
+		}
+
+		private static ShapeKind KindOf(DesignTool tool)
+		{
+			return tool == DesignTool.Auxiliary || tool == DesignTool.Flow ? ShapeKind.Ellipse : ShapeKind.Rectangle;
+		}
+
+		private static double WidthOf(DesignTool tool)
+		{
+			switch (tool)
+			{
+				case DesignTool.Flow:
+					return 20;
+				case DesignTool.Auxiliary:
+					return 40;
+				case DesignTool.Graph:
+					return 160;
+				case DesignTool.Text:
+					return 80;
+				default:
+					return 60;
+			}
+		}
+
+		private static double HeightOf(DesignTool tool)
+		{
+			switch (tool)
+			{
+				case DesignTool.Flow:
+					return 20;
+				case DesignTool.Graph:
+					return 120;
+				case DesignTool.Text:
+					return 24;
+				default:
+					return 40;
+			}
+		}
+
+		/// <summary>
+		/// Draws the shape of the element and its name over it, centred in the frame.
+		/// </summary>
+		private sealed class LabelledContent : FSharpFunc<Canvas, IDisposable>
+		{
+			private readonly DesignElement owner;
+			private readonly FSharpFunc<Canvas, IDisposable> shape;
+
+			public LabelledContent(DesignElement owner, FSharpFunc<Canvas, IDisposable> shape)
+			{
+				this.owner = owner;
+				this.shape = shape;
+			}
+
+			public override IDisposable Invoke(Canvas canvas)
+			{
+				return new Label(owner, canvas, shape.Invoke(canvas));
+			}
+		}
+
+		private sealed class Label : IDisposable
+		{
+			private readonly DesignElement owner;
+			private readonly Canvas canvas;
+			private readonly IDisposable shape;
+			private readonly IDisposable bounds;
+			private readonly TextBlock text = new TextBlock();
+
+			public Label(DesignElement owner, Canvas canvas, IDisposable shape)
+			{
+				this.owner = owner;
+				this.canvas = canvas;
+				this.shape = shape;
+				text.Foreground = Brushes.Black;
+				text.TextAlignment = TextAlignment.Center;
+				text.IsHitTestVisible = false;
+				Place();
+				canvas.Children.Add(text);
+				bounds = owner.Frame.BoundsChanged().Subscribe(new Observer(this));
+				owner.AddNameChanged(OnNameChanged);
+			}
+
+			public void Place()
+			{
+				FrameModel frame = owner.Frame;
+				text.Text = owner.name;
+				text.Width = Math.Max(frame.Width(), 80);
+				Canvas.SetLeft(text, frame.Left() + 0.5 * frame.Width() - 0.5 * text.Width);
+				Canvas.SetTop(text, owner.tool == DesignTool.Text ? frame.Top() + 4 : frame.Top() + frame.Height() + 2);
+			}
+
+			private void OnNameChanged(object sender, EventArgs e)
+			{
+				Place();
+			}
+
+			public void Dispose()
+			{
+				owner.RemoveNameChanged(OnNameChanged);
+				bounds.Dispose();
+				canvas.Children.Remove(text);
+				shape.Dispose();
+			}
+
+			private sealed class Observer : IObserver<EventArgs>
+			{
+				private readonly Label label;
+
+				public Observer(Label label)
+				{
+					this.label = label;
+				}
+
+				public void OnNext(EventArgs value)
+				{
+					label.Place();
+				}
+
+				public void OnError(Exception error)
+				{
+				}
+
+				public void OnCompleted()
+				{
+				}
+			}
+		}
+	}
+}
