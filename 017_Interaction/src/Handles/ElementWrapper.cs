@@ -103,7 +103,8 @@ namespace Handles
     }
 
     /// <summary>
-    /// A pending element is put at the pointer; a placed one is selected and starts a drag.
+    /// A pending element is put at the pointer; a placed one is selected and starts a drag. As
+    /// with the presses of the canvas, a press selects an element alone unless Shift adds it.
     /// </summary>
     public virtual void PointerPress(PointerState state)
     {
@@ -122,6 +123,11 @@ namespace Handles
         {
           if (entry != null && !entry.IsSelected())
             {
+              if ((state.pointerArgs.KeyModifiers & KeyModifiers.Shift) != KeyModifiers.Shift && entry.Document() != null)
+                {
+                  entry.Document().Value.Z().b();
+                }
+
               entry.B(true);
             }
 

@@ -19,6 +19,7 @@ namespace App
 		private const string pagesElement = "pages";
 		private const string pageElement = "page";
 		private const string elementElement = "element";
+		private const string linkElement = "link";
 		private const string modulesElement = "modules";
 		private const string moduleElement = "module";
 		private const string builtinElement = "builtin";
@@ -186,6 +187,14 @@ namespace App
 							element.WriteXml(writer, elementElement);
 						}
 					}
+					foreach (Documents.EntryBase entry in page.GetDocument().Entries())
+					{
+						RenreNex.UI.Documents.DesignLink link = entry as RenreNex.UI.Documents.DesignLink;
+						if (link != null)
+						{
+							link.WriteXml(writer, linkElement);
+						}
+					}
 					writer.WriteEndElement();
 				}
 				writer.WriteEndElement();
@@ -251,6 +260,7 @@ namespace App
 								DiagramList page = new DiagramList(pageElementNode.GetAttribute(nameAttribute));
 								page.SetShown(pageElementNode.GetAttribute(shownAttribute) != XmlConvert.ToString(false));
 								page.IsConfirmed = true;
+								Dictionary<string, RenreNex.UI.Documents.DesignElement> elements = new Dictionary<string, RenreNex.UI.Documents.DesignElement>();
 								foreach (XmlNode elementNode in pageElementNode.ChildNodes)
 								{
 									if (elementNode.Name == elementElement)
@@ -258,6 +268,19 @@ namespace App
 										RenreNex.UI.Documents.DesignElement element = RenreNex.UI.Documents.DesignElement.ReadXml((XmlElement)elementNode);
 										page.GetDocument().Entries().Add(element);
 										element.Complete();
+										elements[element.GetName()] = element;
+									}
+									else if (elementNode.Name == linkElement)
+									{
+										XmlElement linkNode = (XmlElement)elementNode;
+										RenreNex.UI.Documents.DesignElement from;
+										RenreNex.UI.Documents.DesignElement to;
+										if (elements.TryGetValue(linkNode.GetAttribute("from"), out from) && elements.TryGetValue(linkNode.GetAttribute("to"), out to))
+										{
+											RenreNex.UI.Documents.DesignLink link = new RenreNex.UI.Documents.DesignLink(Enum.Parse<RenreNex.UI.Documents.DesignTool>(linkNode.GetAttribute("kind")), from, to);
+											page.GetDocument().Entries().Add(link);
+											link.Complete();
+										}
 									}
 								}
 								pages.Add(page);

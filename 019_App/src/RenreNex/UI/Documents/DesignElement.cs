@@ -116,6 +116,28 @@ namespace RenreNex.UI.Documents
 			return copy;
 		}
 
+		/// <summary>
+		/// The first name of the tool's kind, numbered, that no element of the document has.
+		/// </summary>
+		public static string NewName(global::Documents.Document document, DesignTool tool)
+		{
+			System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>();
+			foreach (global::Documents.EntryBase entry in document.Entries())
+			{
+				DesignElement element = entry as DesignElement;
+				if (element != null)
+				{
+					names.Add(element.GetName());
+				}
+			}
+			int number = 1;
+			while (names.Contains(tool.ToString() + number))
+			{
+				number++;
+			}
+			return tool.ToString() + number;
+		}
+
 		private static ShapeKind KindOf(DesignTool tool)
 		{
 			return tool == DesignTool.Auxiliary || tool == DesignTool.Flow ? ShapeKind.Ellipse : ShapeKind.Rectangle;

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
 using Microsoft.FSharp.Core;
 
 using Collections;
@@ -13,7 +16,8 @@ namespace RenreNex.UI.Documents
 	/// <summary>
 	/// The control of a diagram page's elements: the design toolbar over the canvas of the page's
 	/// document. The tool chosen on the toolbar places its element where the canvas is pressed;
-	/// the pointer selects, moves and resizes the elements. An element enters the page by
+	/// the link and arrow tools connect the element pressed to the element released on; the
+	/// pointer selects, moves and resizes the elements. An element enters the page by
 	/// ImportElement and leaves it by DeportElement, and the design actions on them are kept in
 	/// its history.
 	/// </summary>
@@ -27,6 +31,7 @@ namespace RenreNex.UI.Documents
 		private readonly List<IDisposable> subscriptions = new List<IDisposable>();
 		private DiagramList model;
 		private EditorView view;
+		private DesignElement linkSource;
 		private double zoom = 1.0;
 
 		public DesignPage(DiagramPage page)
@@ -131,6 +136,8 @@ namespace RenreNex.UI.Documents
 				subscriptions.Add(PressSubscriptions.ObserveLeftPress(view));
 				subscriptions.Add(PressSubscriptions.ObserveLeftPressVariant(view));
 				subscriptions.Add(PressSubscriptions.ObserveLeftPressWithoutShift(view));
+				((CenteringView)view).Overlay.AddHandler(InputElement.PointerPressedEvent, OnLinkPressed, RoutingStrategies.Tunnel);
+				((CenteringView)view).Overlay.AddHandler(InputElement.PointerReleasedEvent, OnLinkReleased, RoutingStrategies.Tunnel);
 			}
 		}
 
@@ -171,9 +178,10 @@ namespace RenreNex.UI.Documents
 		private void OnToolChanged(object sender, DesignToolEventArgs e)
 		{
 			DesignTool tool = e.Tool;
-			holder.Selection = tool == DesignTool.Pointer
+			linkSource = null;
+			holder.Selection = tool == DesignTool.Pointer || IsLinkTool(tool)
 				? null
-				: FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new DesignElement(id, tool, NewName(tool))));
+				: FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new DesignElement(id, tool, DesignElement.NewName(model.GetDocument(), tool))));
 		}
 
 		/// <summary>
@@ -188,29 +196,64 @@ namespace RenreNex.UI.Documents
 			}
 		}
 
-		/// <summary>
-		/// The first name of the tool's kind, numbered, that no element of the page has.
-		/// </summary>
-		private string NewName(DesignTool tool)
+		private static bool IsLinkTool(DesignTool tool)
 		{
-			HashSet<string> names = new HashSet<string>();
-			if (model != null)
+			return tool == DesignTool.Link || tool == DesignTool.Arrow;
+		}
+
+		/// <summary>
+		/// With a link tool, a press on an element starts a link from it; the canvas does not take
+		/// the press.
+		/// </summary>
+		private void OnLinkPressed(object sender, PointerPressedEventArgs e)
+		{
+			if (IsLinkTool(toolBar.SelectedTool))
 			{
-				foreach (EntryBase entry in model.GetDocument().Entries())
+				linkSource = ElementAt(e.GetPosition(((CenteringView)view).Overlay));
+				e.Handled = linkSource != null;
+			}
+		}
+
+		/// <summary>
+		/// The release on another element ends the link there; the toolbar goes back to the
+		/// pointer.
+		/// </summary>
+		private void OnLinkReleased(object sender, PointerReleasedEventArgs e)
+		{
+			if (linkSource == null)
+			{
+				return;
+			}
+			DesignElement target = ElementAt(e.GetPosition(((CenteringView)view).Overlay));
+			if (target != null && target != linkSource)
+			{
+				Document document = model.GetDocument();
+				DesignLink link = new DesignLink(toolBar.SelectedTool, linkSource, target);
+				document.BeginUpdate("Link");
+				document.Entries().Add(link);
+				link.Complete();
+				document.EndUpdate();
+			}
+			linkSource = null;
+			e.Handled = true;
+			toolBar.SelectTool(DesignTool.Pointer);
+		}
+
+		/// <summary>
+		/// The topmost element of the page under a point of the canvas, or null.
+		/// </summary>
+		private DesignElement ElementAt(Point point)
+		{
+			DesignElement found = null;
+			foreach (EntryBase entry in model.GetDocument().Entries())
+			{
+				DesignElement element = entry as DesignElement;
+				if (element != null && element.Frame.Contains(point.X, point.Y))
 				{
-					DesignElement element = entry as DesignElement;
-					if (element != null)
-					{
-						names.Add(element.GetName());
-					}
+					found = element;
 				}
 			}
-			int number = 1;
-			while (names.Contains(tool.ToString() + number))
-			{
-				number++;
-			}
-			return tool.ToString() + number;
+			return found;
 		}
 	}
 

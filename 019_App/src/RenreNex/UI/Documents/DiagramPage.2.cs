@@ -340,6 +340,7 @@ namespace RenreNex.UI.Documents
 			foreach (DesignElement element in clipboard)
 			{
 				DesignElement copy = element.Copy(PasteOffset, PasteOffset);
+				copy.SetName(DesignElement.NewName(document, copy.Tool));
 				document.Entries().Add(copy);
 				copy.Complete();
 				pasted.Add(copy);
