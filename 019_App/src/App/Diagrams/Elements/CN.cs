@@ -6,6 +6,7 @@ namespace App.Diagrams.Elements {
 	using global::Domain;
 	using global::ShapeRendering;
 	using global::ShapeRendering.v;
+	using Stock = global::Flows.Stock;
 
 	/// <summary>
 	/// Представляет абстрактную связь с оберткой.
@@ -23,7 +24,7 @@ namespace App.Diagrams.Elements {
 	/// <summary>
 	/// Представляет абстрактный элемент диаграммы.
 	/// </summary>
-	public abstract class ElementNode : N, IPlotSource, EquationContainer, IBindingHost {
+	public abstract class ElementNode : N, IPlotSource, IBindingHost {
 
 		/// <summary>
 		/// Инициализирует новый объект.
@@ -93,7 +94,7 @@ namespace App.Diagrams.Elements {
 		/// <summary>
 		/// Представление элемента.
 		/// </summary>
-		protected class ElementView : ViewBase {
+		protected class ElementView : global::ShapeRendering.v.ViewBase {
 			private readonly ElementNode owner;
 
 			/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Modifications;
 
 namespace App.Diagrams.Links
 {
@@ -28,6 +29,22 @@ namespace App.Diagrams.Links
 		}
 
 		protected abstract ViewHandle CreateHandle();
+
+		/// <summary>
+		/// The curve layer of the node, or null.
+		/// </summary>
+		public virtual CurveStyle bG()
+		{
+			return Find<CurveStyle>();
+		}
+
+		/// <summary>
+		/// The description layer of the node, or null.
+		/// </summary>
+		public virtual DescriptionLayer bz()
+		{
+			return Find<DescriptionLayer>();
+		}
 
 		/// <summary>
 		/// Whether the node is drawn animated.

@@ -38,6 +38,8 @@ namespace App.Diagrams.Nodes {
 		/// </summary>
 		[global::System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
 		protected class NodePropertySheet : global::RenreNex.Diagrams.SFM.Sheets.LinkPropertySheet {
+			private readonly WrappedNode node;
+
 			/// <summary>
 			/// Конструирует промежуточное свойство.
 			/// </summary>

@@ -39,6 +39,8 @@ namespace App.Diagrams.Nodes {
 		/// </summary>
 		[global::System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
 		protected class NodePropertySheet : global::RenreNex.Diagrams.SFM.Sheets.NamePropertySheet {
+			private readonly ElementNode node;
+
 			/// <summary>
 			/// Конструирует промежуточное свойство.
 			/// </summary>

@@ -1,0 +1,42 @@
+namespace App.Diagrams.Links
+{
+	/// <summary>
+	/// A node that shows an element of the model, with a view of its own.
+	/// </summary>
+	public abstract class N : NodeBase
+	{
+		private object model;
+		private ViewHandle view;
+
+		protected N(string name) : base(name)
+		{
+		}
+
+		/// <summary>
+		/// The element of the model the node shows, or null.
+		/// </summary>
+		public object bX()
+		{
+			return model;
+		}
+
+		public void SetModelElement(object value)
+		{
+			model = value;
+		}
+
+		/// <summary>
+		/// The view of the node; made on first use.
+		/// </summary>
+		public ViewHandle GetView()
+		{
+			if (view == null)
+			{
+				view = CreateHandle();
+			}
+			return view;
+		}
+
+		protected abstract ViewHandle CreateHandle();
+	}
+}
