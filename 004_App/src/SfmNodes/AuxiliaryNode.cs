@@ -1,5 +1,7 @@
 namespace SfmNodes;
 
+using Nodes;
+
 using System;
 
 /// <summary>

@@ -8,11 +8,11 @@ namespace App.Overlays {
         /// different order.
         /// </summary>
         public override global::Flows.ShapeElement GetShapeLayer() {
-            return (global::Flows.ShapeElement)((global::Model.ElementHost)this).GetElements()[0];
+            return (global::Flows.ShapeElement)GetElements()[0];
         }
 
         public override global::App.Layout.ImageItem GetImageLayer() {
-            return (global::App.Layout.ImageItem)((global::Model.ElementHost)this).GetElements()[1];
+            return (global::App.Layout.ImageItem)GetElements()[1];
         }
     }
 }

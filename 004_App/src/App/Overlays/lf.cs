@@ -32,7 +32,7 @@ namespace App.Overlays
 			get
 			{
 				// Element 0 must be a shape and element 1 an image, or the casts throw.
-				return (ShapeElement)((ElementHost)this).GetElements()[0];
+				return (ShapeElement)GetElements()[0];
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace App.Overlays
 		{
 			get
 			{
-				return (ImageItem)((ElementHost)this).GetElements()[1];
+				return (ImageItem)GetElements()[1];
 			}
 		}
 	}

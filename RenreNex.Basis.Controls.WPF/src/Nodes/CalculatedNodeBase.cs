@@ -1,0 +1,18 @@
+using Presentation;
+
+namespace Nodes
+{
+	/// <summary>
+	/// A node whose value is calculated from an equation.
+	/// </summary>
+	public abstract class CalculatedNodeBase : ObservableShape
+	{
+		/// <summary>
+		/// Creates the node with the given name.
+		/// </summary>
+		protected CalculatedNodeBase(string name)
+			: base(name)
+		{
+		}
+	}
+}
