@@ -1,4 +1,7 @@
+using System;
 using System.Windows;
+
+using App.Axes;
 
 namespace Presentation
 {
@@ -6,7 +9,7 @@ namespace Presentation
 	/// The layout of a resizable node: the node's bounds, widened on each side by an offset the
 	/// subclass may add to (room for handles drawn around the node).
 	/// </summary>
-	public abstract class BaseLayoutAdapter : ViewLayer
+	public abstract class BaseLayoutAdapter : Adapter
 	{
 		private readonly ResizableBase node;
 
@@ -16,6 +19,7 @@ namespace Presentation
 		protected BaseLayoutAdapter(ResizableBase node)
 		{
 			this.node = node;
+			Owner = node;
 		}
 
 		/// <summary>
@@ -59,15 +63,16 @@ namespace Presentation
 		}
 
 		/// <summary>
-		/// The node's bounds with the four offsets added around them.
+		/// The node's bounds, at least MinimumSize wide and high, with the four offsets added
+		/// around them.
 		/// </summary>
 		protected override Rect ComputeBounds()
 		{
 			Rect bounds = node.GetBounds();
 			double left = bounds.Left - GetLeftOffset();
 			double top = bounds.Top - GetTopOffset();
-			double width = bounds.Width + GetLeftOffset() + GetRightOffset();
-			double height = bounds.Height + GetTopOffset() + GetBottomOffset();
+			double width = Math.Max(bounds.Width, MinimumSize) + GetLeftOffset() + GetRightOffset();
+			double height = Math.Max(bounds.Height, MinimumSize) + GetTopOffset() + GetBottomOffset();
 			return new Rect(left, top, width < 0 ? 0 : width, height < 0 ? 0 : height);
 		}
 	}

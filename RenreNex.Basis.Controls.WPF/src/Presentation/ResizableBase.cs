@@ -323,6 +323,14 @@ namespace Presentation
 		}
 
 		/// <summary>
+		/// Creates the layout of the node as the adapter of the items it holds.
+		/// </summary>
+		protected virtual LayoutAdapter CreateAdapter()
+		{
+			return CreateState();
+		}
+
+		/// <summary>
 		/// Creates the overlay drawn over the node.
 		/// </summary>
 		protected virtual BaseOverlay CreateOverlay()
@@ -353,7 +361,7 @@ namespace Presentation
 		{
 			if (layout == null)
 			{
-				layout = CreateState();
+				layout = CreateAdapter();
 			}
 			return layout;
 		}

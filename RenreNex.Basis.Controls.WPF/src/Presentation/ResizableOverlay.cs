@@ -1,0 +1,16 @@
+namespace Presentation
+{
+	/// <summary>
+	/// A resizable node drawn over the diagram, over the nodes it stands for.
+	/// </summary>
+	public abstract class ResizableOverlay : ResizableNode
+	{
+		/// <summary>
+		/// Creates the node with the given name.
+		/// </summary>
+		protected ResizableOverlay(string name)
+			: base(name)
+		{
+		}
+	}
+}
