@@ -84,7 +84,7 @@ namespace Flows
 			{
 				s = "";
 			}
-			SetText(s);
+			Text = s;
 		}
 	}
 }

@@ -82,12 +82,12 @@ namespace Flows
 		private void UpdateText()
 		{
 			string s = Method.GetTextValue(Source);
-			// A null text from the source is shown as empty rather than passed to SetText.
+			// A null text from the source is shown as empty text.
 			if (s == null)
 			{
 				s = "";
 			}
-			SetText(s);				
+			Text = s;
 		}
 	}
 }
