@@ -52,5 +52,19 @@ namespace Contracts {
             }
             return "unknownflow";
         }
+        
+        /// <summary>Return the description of the flow kind; null for a kind with none.</summary>
+        public static string GetDescription(Density f) {
+            switch (f) {
+                case Density.OutflowKind:
+                    return "Outflow: the stock drains at the rate of the flow.";
+                case Density.OverflowKind:
+                    return "Overflow: the stock gives away what exceeds its capacity.";
+                case Density.LeakflowKind:
+                    return "Leakflow: the stock leaks a fraction of its content.";
+                default:
+                    return null;
+            }
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows;
 using App.Tree;
 using Contracts;
 using Abstractions;
+using Visibility = System.Windows.Visibility;
 
 namespace RenreNex.UI.Equations
 {
@@ -363,8 +364,8 @@ namespace RenreNex.UI.Equations
             base.OnModelChanged(args);
             // Both casts run on every model change; a model implementing neither clears both
             // contexts and brings back the general label.
-            this.setStockContext(this.Model() as IStock);
-            this.setHolderContext(this.Model() as IStockHolder);
+            this.setStockContext(this.Model as IStock);
+            this.setHolderContext(this.Model as IStockHolder);
             // Mode is chosen after the contexts are set, since possibleEditState reads them.
             this.setEditState(possibleEditState());
             this.SetTag(null);
