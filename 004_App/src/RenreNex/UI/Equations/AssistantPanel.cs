@@ -45,8 +45,8 @@ namespace RenreNex.UI.Equations
 			lexemesListBox.VerticalAlignment   = VerticalAlignment.Stretch;
 			// Entries are appended one at a time in this order, so their indices follow this
 			// listing and any ItemAdded handler runs once per entry. Each Lexeme must be a
-			// ListItem, or AppendCollection throws partway through.
-			lexemesListBox.Lexemes.AppendCollection(new Lexeme[]
+			// ListItem, or AddRange throws partway through.
+			lexemesListBox.Lexemes.AddRange(new Lexeme[]
 			{				
 				Lexemes.ArrayComprehension1D,
 				Lexemes.ArrayComprehension2D,
