@@ -5,6 +5,11 @@ namespace App.Arrows;
 /// </summary>
 public class CanvasElement : GraphicElement
 {
+    public CanvasElement(string name)
+        : base(name)
+    {
+    }
+
     /// <summary>
     /// Gets the model of this element.
     /// </summary>
