@@ -17,11 +17,20 @@ namespace Presentation
 		}
 
 		/// <summary>
-		/// The kind number of the node is its type code.
+		/// Returns the id of the node's state; its type code unless the state has an id of its
+		/// own.
+		/// </summary>
+		public virtual int GetStateId()
+		{
+			return GetTypeCode();
+		}
+
+		/// <summary>
+		/// The kind number of the node is the id of its state.
 		/// </summary>
 		public override int GetKind()
 		{
-			return GetTypeCode();
+			return GetStateId();
 		}
 	}
 }
