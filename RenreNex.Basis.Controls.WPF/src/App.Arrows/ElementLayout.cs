@@ -6,7 +6,7 @@ namespace App.Arrows
 	/// The layout of an element: the box it takes, computed when asked for and kept until
 	/// invalidated.
 	/// </summary>
-	public abstract class ElementLayout : ElementState
+	public abstract class ElementLayout : HandleBase
 	{
 		private Rect bounds;
 		private bool valid;

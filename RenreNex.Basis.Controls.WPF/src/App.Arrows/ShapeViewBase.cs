@@ -1,0 +1,16 @@
+namespace App.Arrows
+{
+	/// <summary>
+	/// The state of a shape's view: the layer the shape is drawn on.
+	/// </summary>
+	public abstract class ShapeViewBase : ElementState
+	{
+		/// <summary>
+		/// Returns the layer the shape is drawn on; 0 is the lowest.
+		/// </summary>
+		public virtual int GetLayerIndex()
+		{
+			return 0;
+		}
+	}
+}
