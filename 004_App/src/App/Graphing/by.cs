@@ -15,34 +15,25 @@ namespace App.Graphing
 		}
 
 		// Return the item identifier.
-		public override string FullName
+		public override string ModuleId()
 		{
-			get
-			{
 				// The full name identifies the item, so changing it changes which items are
 				// recognized as this one.
 				return "RenreNex.Modules.ModuleInstance";
-			}
 		}
 
 		// Returns a brief name of item.
-		public override string DisplayName
+		public override string DisplayName()
 		{
-			get
-			{
 				return "Module Instance";
-			}
 		}
 
 		// Returns the element factories that will be slots.
-		public override IDescribable[] Ports
+		public override IDescribable[] Components()
 		{
-			get
-			{
 				// The same shared array is returned on every call, so a change to its entries
 				// affects every caller.
 				return description;
-			}
 		}
 
 		// The shared instance.
@@ -65,6 +56,12 @@ namespace App.Overlays
 	public class ModuleInstanceNode
 		: ModuleInstanceNodeBase
 	{
+		// Create the new instance.
+		public ModuleInstanceNode(string id)
+			: base(id)
+		{
+		}
+
 		// Return the shape.
 		public override ShapeElement Data
 		{
@@ -72,7 +69,7 @@ namespace App.Overlays
 			{
 				// The cast holds only if the first slot of the descriptor produces a shape
 				// element.
-				return (ShapeElement)((ElementHost)this).GetElements()[0];
+				return (ShapeElement)GetElements()[0];
 			}
 		}
 
@@ -82,7 +79,7 @@ namespace App.Overlays
 			get
 			{
 				// Element 1 comes from the ImageItemFactory slot.
-				return (ImageItem)((ElementHost)this).GetElements()[1];
+				return (ImageItem)GetElements()[1];
 			}
 		}
 	}
