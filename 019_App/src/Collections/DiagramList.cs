@@ -8,14 +8,15 @@ namespace Collections
 	/// <summary>
 	/// A diagram page of the project and the pages it holds, in order. The holder tells when a
 	/// page is added, removed, moved or changed in place; a page tells when its name or state
-	/// changes.
+	/// changes. The changes made on a page are recorded in its batches.
 	/// </summary>
-	public class DiagramList : IEnumerable, IDisposable
+	public class DiagramList : UndoBatch, IEnumerable, IDisposable
 	{
 		private readonly List<DiagramList> items = new List<DiagramList>();
 		private readonly DiagramInfo info;
 		private readonly FSharpEvent<EventHandler, EventArgs> changed = new FSharpEvent<EventHandler, EventArgs>();
 		private DiagramList owner;
+		private global::Documents.Document document;
 		private bool shown = true;
 		private bool confirmed;
 		private bool disposed;
@@ -66,6 +67,18 @@ namespace Collections
 			{
 				return owner;
 			}
+		}
+
+		/// <summary>
+		/// The document of the page's elements, which its canvas shows and edits.
+		/// </summary>
+		public global::Documents.Document GetDocument()
+		{
+			if (document == null)
+			{
+				document = new global::Documents.Document(info.GetText());
+			}
+			return document;
 		}
 
 		public DiagramInfo GetInfo()
