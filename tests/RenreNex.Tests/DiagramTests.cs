@@ -156,6 +156,30 @@ namespace RenreNex.Tests
             Assert.Equal(new[] { false, true, true }, new[] { first.IsSelected(), second.IsSelected(), third.IsSelected() });
         }
 
+        /// <summary>J11: the plot type box writes the chosen type into the chart's plot; a cancelled edit puts the plot's settings back, an ended one keeps them.</summary>
+        [AvaloniaFact]
+        public void PlotEditsAreCancelledOrKept()
+        {
+            Plot plot = new Plot();
+            var typeBox = new RenreNex.UI.Graphs.PlotTypeBox();
+            typeBox.Model = plot;
+            var box = (Avalonia.Controls.ComboBox)((StackPanel)typeBox.Content).Children[1];
+
+            plot.BeginEdit();
+            box.SelectedIndex = 3;
+            plot.Title = "Stocks";
+            Assert.Equal((DisplayMode.Points, "Stocks"), (plot.PlotType, plot.Title));
+            plot.CancelEdit();
+            Assert.Equal((DisplayMode.Lines, "Untitled"), (plot.PlotType, plot.Title));
+            Assert.Equal(0, box.SelectedIndex);
+
+            plot.BeginEdit();
+            box.SelectedIndex = 4;
+            plot.EndEdit();
+            Assert.Equal(DisplayMode.Sticks, plot.PlotType);
+            Assert.False(plot.IsEditing);
+        }
+
         /// <summary>A change of a plot is recorded as its undo and redo steps; replaying a step is not recorded again.</summary>
         [Fact]
         public void PlotChangesAreRecordedAndReplayed()

@@ -39,3 +39,20 @@ namespace Commands
 		}
 	}
 }
+
+namespace Commands
+{
+	/// <summary>
+	/// The titles of the plot types, as their lists show them.
+	/// </summary>
+	public static class DisplayModeTitles
+	{
+		/// <summary>
+		/// The title of a plot type: its name.
+		/// </summary>
+		public static string Title(this DisplayMode mode)
+		{
+			return DisplayModeConverter.Convert(mode);
+		}
+	}
+}

@@ -9,7 +9,7 @@ namespace Diagrams.Parameters
   ///<summary>
   /// A plot layer.
   ///</summary>
-  public class Plot : PlotElementBase, IPlotElement
+  public partial class Plot : PlotElementBase, IPlotElement, Collections.IGraphicStyle
   {
     /// <summary>
     /// Setters raise change notifications only when the new value differs from the stored one.
@@ -158,6 +158,7 @@ namespace Diagrams.Parameters
     ///</summary>
     protected virtual void OnPropertyChanging(PlotProperty xm)
     {
+      this.RaiseStyleChanging(xm);
       // Notifications go to this event first, then the parent model, then the diagram program.
       // OnPropertyChanged runs them in the reverse order.
       if (this.LayerChanged != null)
@@ -195,6 +196,7 @@ namespace Diagrams.Parameters
       {
         this.Rendered(this, xm);
       }
+      this.RaiseStyleChanged(xm);
     }
 
     ///<summary>

@@ -3,6 +3,9 @@ using System.Xml;
 using Avalonia.Collections;
 using Avalonia.Controls;
 using Avalonia.Media;
+using Collections;
+using Commands;
+using Diagrams.Parameters;
 using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
@@ -11,14 +14,16 @@ namespace RenreNex.UI.Documents
 {
 	/// <summary>
 	/// An element of the model placed on a page by a design tool: its kind, its name and the
-	/// frame it takes on the canvas. The name is drawn in the middle of the frame.
+	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A graph holds
+	/// its plot, the style the plot editor edits.
 	/// </summary>
-	public class DesignElement : FrameElement
+	public class DesignElement : FrameElement, IStyleProvider
 	{
 		private const string kindAttribute = "kind";
 		private const string nameAttribute = "name";
 
 		private readonly DesignTool tool;
+		private readonly Plot plot;
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -27,6 +32,7 @@ namespace RenreNex.UI.Documents
 		{
 			this.tool = tool;
 			this.name = name;
+			plot = tool == DesignTool.Graph ? new Plot() : null;
 			FrameShapeModel shape = (FrameShapeModel)Handle();
 			if (tool == DesignTool.Reference || tool == DesignTool.Text)
 			{
@@ -42,6 +48,14 @@ namespace RenreNex.UI.Documents
 		public DesignTool Tool
 		{
 			get { return tool; }
+		}
+
+		/// <summary>
+		/// The plot of a graph; null for the other kinds.
+		/// </summary>
+		public IGraphicStyle GetStyle()
+		{
+			return plot;
 		}
 
 		public string GetName()
@@ -88,6 +102,10 @@ namespace RenreNex.UI.Documents
 			writer.WriteAttributeString("top", XmlConvert.ToString(Frame.Top()));
 			writer.WriteAttributeString("width", XmlConvert.ToString(Frame.Width()));
 			writer.WriteAttributeString("height", XmlConvert.ToString(Frame.Height()));
+			if (plot != null)
+			{
+				plot.WriteXml(writer);
+			}
 			writer.WriteEndElement();
 		}
 
@@ -103,6 +121,15 @@ namespace RenreNex.UI.Documents
 				XmlConvert.ToDouble(element.GetAttribute("top")),
 				XmlConvert.ToDouble(element.GetAttribute("width")),
 				XmlConvert.ToDouble(element.GetAttribute("height")));
+			XmlElement plotElement = element["plot"];
+			if (result.plot != null && plotElement != null)
+			{
+				using (XmlReader reader = new XmlNodeReader(plotElement))
+				{
+					reader.MoveToContent();
+					result.plot.ReadXml(reader);
+				}
+			}
 			return result;
 		}
 
@@ -112,6 +139,10 @@ namespace RenreNex.UI.Documents
 		public DesignElement Copy(double dx, double dy)
 		{
 			DesignElement copy = new DesignElement(Guid.NewGuid().ToString().ToLower(), tool, name);
+			if (plot != null)
+			{
+				copy.plot.CopyFrom(plot);
+			}
 			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
 			return copy;
 		}

@@ -386,7 +386,7 @@ namespace RenreNex.UI.Documents
 			return document != null && document.Z().a() > 0;
 		}
 
-		private void OnSelectionChanged(object sender, Models.StateChange e)
+		private void OnSelectionChanged(object sender, global::Models.StateChange e)
 		{
 			RaiseEditStateChanged();
 		}

@@ -97,7 +97,7 @@ namespace RenreNex.UI.Graphs
 		protected virtual void OnModelChanged(EventArgs e)
 		{
 			if (service != null) {
-				service.RemoveValueChanged(OnBoxServiceValueChanged);
+				service.PlotTypeChanged -= OnBoxServiceValueChanged;
 			}
 			var handler = ModelChanged;
 			if (handler != null) {
@@ -111,7 +111,7 @@ namespace RenreNex.UI.Graphs
 		protected virtual void OnRefreshed(EventArgs e)
 		{
 			if (service != null) {
-				service.AddValueChanged(OnBoxServiceValueChanged);
+				service.PlotTypeChanged += OnBoxServiceValueChanged;
 			}
 			RunService();
 			var handler = Refreshed;
@@ -129,7 +129,7 @@ namespace RenreNex.UI.Graphs
 		{
 			if (service != null) {
 				// A value not found in items leaves the current selection as it is.
-				int index = items.IndexOf(service.Value());
+				int index = items.IndexOf(service.PlotType);
 				if (index >= 0) {
 					box.SelectedIndex = index;
 				}
@@ -145,7 +145,7 @@ namespace RenreNex.UI.Graphs
 			// the model.
 			if (0 <= x && x < items.Count) {
 				if (service != null) {
-					service.Value(items[x]);
+					service.PlotType = items[x];
 				}
 			}
 		}

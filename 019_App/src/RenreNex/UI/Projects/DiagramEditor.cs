@@ -79,7 +79,7 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
-		/// Whether the editor only shows the element and applies nothing to it.
+		/// Set by the form on each editor it opens; the edits and the buttons do not depend on it.
 		/// </summary>
 		public bool ReadOnly
 		{
@@ -185,12 +185,12 @@ namespace RenreNex.UI.Projects
 
 		private void UpdateButtons()
 		{
-			applyButton.IsEnabled = !readOnly && modified;
+			applyButton.IsEnabled = modified;
 		}
 
 		private void OnOkClick(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
-			if (!readOnly && modified)
+			if (modified)
 			{
 				Apply();
 				SetModified(false);
