@@ -180,6 +180,29 @@ namespace RenreNex.Tests
             Assert.False(plot.IsEditing);
         }
 
+        /// <summary>J10: the description panel keeps its edit until it is committed into the equation, and a reset shows the equation's description again.</summary>
+        [AvaloniaFact]
+        public void DescriptionEditsWaitForCommit()
+        {
+            var model = new global::App.Diagrams.Descriptors.EquationModel("Stock", "Water");
+            model.SetDescription("The water");
+            var panel = new global::App.Tabs.EquationDescriptionEditor();
+            panel.SetModel(model);
+            var box = ((StackPanel)panel.Content).Children.OfType<TextBox>().Last();
+            Assert.Equal("The water", box.Text);
+
+            box.Text = "The water in the tank";
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.True(panel.IsModified());
+            panel.Reset();
+            Assert.Equal(("The water", "The water"), (box.Text, model.GetDescription()));
+
+            box.Text = "The water in the tank";
+            panel.Commit();
+            Assert.Equal("The water in the tank", model.GetDescription());
+            Assert.False(panel.IsModified());
+        }
+
         /// <summary>A change of a plot is recorded as its undo and redo steps; replaying a step is not recorded again.</summary>
         [Fact]
         public void PlotChangesAreRecordedAndReplayed()

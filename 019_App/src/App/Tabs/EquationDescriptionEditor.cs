@@ -25,17 +25,17 @@ namespace App.Tabs
 		/// </summary>
 		private string description;
 
-		protected override void OnAttached(EventArgs e)
+		protected override void OnDetached(EventArgs e)
 		{
 			EquationModel model = GetModel();
 			if (model != null) {
 				model.RemoveDescriptionChanged(OnModelDescriptionChanged);
 				model.RemoveNameChanged(OnModelNameChanged);
 			}
-			base.OnAttached(e);
+			base.OnDetached(e);
 		}
 
-		protected override void OnDetached(EventArgs e)
+		protected override void OnAttached(EventArgs e)
 		{
 			EquationModel model = GetModel();
 			if (model != null) {
@@ -47,7 +47,7 @@ namespace App.Tabs
 			SetActive(model != null);
 			// Cleared after LoadDescription, since the box now matches the model.
 			SetModified(false);
-			base.OnDetached(e);
+			base.OnAttached(e);
 		}
 
 		/// <summary>

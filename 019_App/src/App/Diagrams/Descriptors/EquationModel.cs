@@ -1,8 +1,13 @@
+using System;
 using App.Selection;
 using Modifications;
 
 namespace App.Diagrams.Descriptors
 {
+	/// <summary>
+	/// The equation of a variable of the model: the variable's name and kind, the equation that
+	/// gives its value and its description. Each change is told by its own event.
+	/// </summary>
 	public class EquationModel : NodeDescriptor
 	{
 		/// <summary>
@@ -11,8 +16,116 @@ namespace App.Diagrams.Descriptors
 		/// </summary>
 		private static readonly EquationModel instance;
 
+		private string name = "";
+		private string kind = "";
+		private string equation = "";
+		private string description = "";
+		private EventHandler changed;
+		private EventHandler nameChanged;
+		private EventHandler stateChanged;
+		private EventHandler descriptionChanged;
+
 		public EquationModel ()
 		{
+		}
+
+		public EquationModel (string kind, string name)
+		{
+			this.kind = kind;
+			this.name = name;
+		}
+
+		/// <summary>
+		/// The name of the variable.
+		/// </summary>
+		public string Name {
+			get {
+				return name;
+			}
+			set {
+				if (name != value) {
+					name = value;
+					nameChanged?.Invoke (this, EventArgs.Empty);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The kind of the variable, as its element names it.
+		/// </summary>
+		public string GetKind ()
+		{
+			return kind;
+		}
+
+		/// <summary>
+		/// The equation that gives the variable's value.
+		/// </summary>
+		public string GetEquation ()
+		{
+			return equation;
+		}
+
+		public void SetEquation (string value)
+		{
+			if (equation != value) {
+				equation = value;
+				changed?.Invoke (this, EventArgs.Empty);
+				stateChanged?.Invoke (this, EventArgs.Empty);
+			}
+		}
+
+		public string GetDescription ()
+		{
+			return description;
+		}
+
+		public void SetDescription (string value)
+		{
+			if (description != value) {
+				description = value;
+				descriptionChanged?.Invoke (this, EventArgs.Empty);
+			}
+		}
+
+		public void AddChanged (EventHandler handler)
+		{
+			changed += handler;
+		}
+
+		public void RemoveChanged (EventHandler handler)
+		{
+			changed -= handler;
+		}
+
+		public void AddNameChanged (EventHandler handler)
+		{
+			nameChanged += handler;
+		}
+
+		public void RemoveNameChanged (EventHandler handler)
+		{
+			nameChanged -= handler;
+		}
+
+		public void AddStateChanged (EventHandler handler)
+		{
+			stateChanged += handler;
+		}
+
+		public void RemoveStateChanged (EventHandler handler)
+		{
+			stateChanged -= handler;
+		}
+
+		public void AddDescriptionChanged (EventHandler handler)
+		{
+			descriptionChanged += handler;
+		}
+
+		public void RemoveDescriptionChanged (EventHandler handler)
+		{
+			descriptionChanged -= handler;
 		}
 
 		/// <summary>

@@ -4,6 +4,7 @@ using Avalonia.Collections;
 using Avalonia.Controls;
 using Avalonia.Media;
 using Collections;
+using App.Diagrams.Descriptors;
 using Commands;
 using Diagrams.Parameters;
 using Frames;
@@ -14,8 +15,10 @@ namespace RenreNex.UI.Documents
 {
 	/// <summary>
 	/// An element of the model placed on a page by a design tool: its kind, its name and the
-	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A graph holds
-	/// its plot, the style the plot editor edits.
+	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A variable of
+	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
+	/// edits and whose name is the element's; a graph holds its plot, the style the plot editor
+	/// edits.
 	/// </summary>
 	public class DesignElement : FrameElement, IStyleProvider
 	{
@@ -24,6 +27,7 @@ namespace RenreNex.UI.Documents
 
 		private readonly DesignTool tool;
 		private readonly Plot plot;
+		private readonly EquationModel equation;
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -33,6 +37,11 @@ namespace RenreNex.UI.Documents
 			this.tool = tool;
 			this.name = name;
 			plot = tool == DesignTool.Graph ? new Plot() : null;
+			if (IsVariable(tool))
+			{
+				equation = new EquationModel(tool.ToString(), name);
+				equation.AddNameChanged(OnEquationNameChanged);
+			}
 			FrameShapeModel shape = (FrameShapeModel)Handle();
 			if (tool == DesignTool.Reference || tool == DesignTool.Text)
 			{
@@ -58,6 +67,14 @@ namespace RenreNex.UI.Documents
 			return plot;
 		}
 
+		/// <summary>
+		/// The equation of a variable of the model; null for the other kinds.
+		/// </summary>
+		public EquationModel GetEquation()
+		{
+			return equation;
+		}
+
 		public string GetName()
 		{
 			return name;
@@ -68,8 +85,22 @@ namespace RenreNex.UI.Documents
 			if (name != value)
 			{
 				name = value;
+				if (equation != null)
+				{
+					equation.Name = value;
+				}
 				nameChanged?.Invoke(this, EventArgs.Empty);
 			}
+		}
+
+		private void OnEquationNameChanged(object sender, EventArgs e)
+		{
+			SetName(equation.Name);
+		}
+
+		private static bool IsVariable(DesignTool tool)
+		{
+			return tool == DesignTool.Auxiliary || tool == DesignTool.Stock || tool == DesignTool.Flow || tool == DesignTool.Reference;
 		}
 
 		public void AddNameChanged(EventHandler handler)
@@ -102,6 +133,11 @@ namespace RenreNex.UI.Documents
 			writer.WriteAttributeString("top", XmlConvert.ToString(Frame.Top()));
 			writer.WriteAttributeString("width", XmlConvert.ToString(Frame.Width()));
 			writer.WriteAttributeString("height", XmlConvert.ToString(Frame.Height()));
+			if (equation != null)
+			{
+				writer.WriteAttributeString("equation", equation.GetEquation());
+				writer.WriteElementString("description", equation.GetDescription());
+			}
 			if (plot != null)
 			{
 				plot.WriteXml(writer);
@@ -121,6 +157,12 @@ namespace RenreNex.UI.Documents
 				XmlConvert.ToDouble(element.GetAttribute("top")),
 				XmlConvert.ToDouble(element.GetAttribute("width")),
 				XmlConvert.ToDouble(element.GetAttribute("height")));
+			if (result.equation != null)
+			{
+				result.equation.SetEquation(element.GetAttribute("equation"));
+				XmlElement descriptionElement = element["description"];
+				result.equation.SetDescription(descriptionElement == null ? "" : descriptionElement.InnerText);
+			}
 			XmlElement plotElement = element["plot"];
 			if (result.plot != null && plotElement != null)
 			{
@@ -142,6 +184,11 @@ namespace RenreNex.UI.Documents
 			if (plot != null)
 			{
 				copy.plot.CopyFrom(plot);
+			}
+			if (equation != null)
+			{
+				copy.equation.SetEquation(equation.GetEquation());
+				copy.equation.SetDescription(equation.GetDescription());
 			}
 			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
 			return copy;

@@ -282,7 +282,8 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
-		/// The element selected alone on the canvas, or null.
+		/// What the editors work on: the equation of the variable selected alone on the canvas,
+		/// or the element itself when it has no equation; null without a single selection.
 		/// </summary>
 		public override object ActiveDiagram
 		{
@@ -294,6 +295,11 @@ namespace RenreNex.UI.Documents
 				}
 				foreach (EntryBase entry in document.Z())
 				{
+					DesignElement element = entry as DesignElement;
+					if (element != null && element.GetEquation() != null)
+					{
+						return element.GetEquation();
+					}
 					return entry;
 				}
 				return null;

@@ -1,32 +1,162 @@
 using System;
+using System.Collections.Generic;
+using System.Resources;
+using System.Text.RegularExpressions;
 using Avalonia.Controls;
+using Avalonia.Layout;
+using Avalonia.Media;
 
+using App.Diagrams.Descriptors;
 using App.Selection;
+using App.Tabs;
+using Collections;
+using Documents;
+using RenreNex.UI.Documents;
 using RenreNex.UI.Projects;
 
 namespace RenreNex.UI.Equations
 {
 	/// <summary>
-	/// The editor of the equation of the element selected on the current page. Without a selected
+	/// The editor of the equation of the variable selected on the current page: its name, its
+	/// equation and its description. An empty or repeated name, or an equation that names a
+	/// variable the page does not have, is shown as an error and not applied. Without a selected
 	/// variable it says so.
 	/// </summary>
 	public class EquationEditor : DiagramEditor
 	{
+		private static readonly ResourceManager resources = new ResourceManager(typeof(EquationEditor));
+		private static readonly string noSelectedVariableText = resources.GetString("noSelectedVariableText");
+		private static readonly string nameText = resources.GetString("nameText");
+		private static readonly string equationText = resources.GetString("equationText");
+		private static readonly string emptyNameText = resources.GetString("emptyNameText");
+		private static readonly string duplicatedNameText = resources.GetString("duplicatedNameText");
+		private static readonly string undefinedVariableText = resources.GetString("undefinedVariableText");
+
+		/// <summary>
+		/// The words of the equations that name no variable.
+		/// </summary>
+		private static readonly HashSet<string> keywords = new HashSet<string> { "and", "or", "not", "time", "pi", "true", "false", "if", "then", "else" };
+
+		private EquationModel model;
+		private TextBox nameBox;
+		private TextBox equationBox;
+		private EquationDescriptionEditor descriptionEditor;
+		private TextBlock errors;
+
 		protected override string GetTitle(object element)
 		{
+			EquationModel equation = element as EquationModel;
+			if (equation != null)
+			{
+				return VariableLabelFormatter.Format(equation.GetKind()) + " " + equation.Name;
+			}
 			NodeDescriptor descriptor = element as NodeDescriptor;
 			return descriptor == null ? "" : descriptor.GetName();
 		}
 
 		protected override Control CreateContent(object element)
 		{
-			if (element == null)
+			model = element as EquationModel;
+			if (model == null)
 			{
 				return new DescriptionPanelStub();
 			}
-			TextBlock text = new TextBlock();
-			text.Text = element.ToString();
-			return text;
+			nameBox = new TextBox { Text = model.Name };
+			nameBox.TextChanged += (sender, e) => SetModified(true);
+			equationBox = new TextBox { Text = model.GetEquation(), AcceptsReturn = true, MinWidth = 300 };
+			equationBox.TextChanged += (sender, e) => SetModified(true);
+			descriptionEditor = new EquationDescriptionEditor();
+			descriptionEditor.SetModel(model);
+			descriptionEditor.ModifiedChanged += (sender, e) => SetModified(descriptionEditor.IsModified() || IsEdited());
+			errors = new TextBlock { Foreground = Brushes.Red, TextWrapping = TextWrapping.Wrap };
+			StackPanel panel = new StackPanel();
+			panel.Children.Add(new Label { Content = nameText });
+			panel.Children.Add(nameBox);
+			panel.Children.Add(new Label { Content = equationText });
+			panel.Children.Add(equationBox);
+			panel.Children.Add(descriptionEditor);
+			panel.Children.Add(errors);
+			return panel;
+		}
+
+		/// <summary>
+		/// The errors of the edits are shown; the edits are applied only without errors.
+		/// </summary>
+		protected override bool CanApply()
+		{
+			if (model == null)
+			{
+				return true;
+			}
+			List<string> found = Validate(nameBox.Text ?? "", equationBox.Text ?? "");
+			errors.Text = string.Join(Environment.NewLine, found);
+			return found.Count == 0;
+		}
+
+		protected override void Apply()
+		{
+			if (model != null)
+			{
+				model.Name = nameBox.Text.Trim();
+				model.SetEquation(equationBox.Text ?? "");
+				descriptionEditor.Commit();
+			}
+		}
+
+		private bool IsEdited()
+		{
+			return nameBox.Text != model.Name || equationBox.Text != model.GetEquation();
+		}
+
+		/// <summary>
+		/// The errors of a name and an equation on the element's page.
+		/// </summary>
+		private List<string> Validate(string name, string equation)
+		{
+			List<string> found = new List<string>();
+			HashSet<string> others = new HashSet<string>();
+			HashSet<string> names = new HashSet<string>();
+			DiagramList page = GetPage();
+			if (page != null)
+			{
+				foreach (EntryBase entry in page.GetDocument().Entries())
+				{
+					DesignElement element = entry as DesignElement;
+					if (element != null && element.GetEquation() != null)
+					{
+						names.Add(element.GetName());
+						if (element.GetEquation() != model)
+						{
+							others.Add(element.GetName());
+						}
+					}
+				}
+			}
+			string trimmed = name.Trim();
+			names.Remove(model.Name);
+			names.Add(trimmed);
+			if (trimmed.Length == 0)
+			{
+				found.Add(emptyNameText);
+			}
+			else if (others.Contains(trimmed))
+			{
+				found.Add(duplicatedNameText.Replace("{0}", trimmed));
+			}
+			foreach (Match match in Regex.Matches(equation, @"(?<![A-Za-z0-9_.])[A-Za-z_][A-Za-z0-9_]*"))
+			{
+				string word = match.Value;
+				bool isFunction = Regex.IsMatch(equation.Substring(match.Index + match.Length), @"^\s*\(");
+				if (!isFunction && !keywords.Contains(word) && !names.Contains(word))
+				{
+					string error = undefinedVariableText.Replace("{0}", word);
+					if (!found.Contains(error))
+					{
+						found.Add(error);
+					}
+				}
+			}
+			return found;
 		}
 	}
 }

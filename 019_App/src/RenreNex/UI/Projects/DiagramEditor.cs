@@ -188,10 +188,31 @@ namespace RenreNex.UI.Projects
 			applyButton.IsEnabled = modified;
 		}
 
+		/// <summary>
+		/// The page of the element, or null.
+		/// </summary>
+		protected DiagramList GetPage()
+		{
+			return page;
+		}
+
+		/// <summary>
+		/// Reimplement this to refuse edits that cannot be applied; the editor then stays open
+		/// with its edits.
+		/// </summary>
+		protected virtual bool CanApply()
+		{
+			return true;
+		}
+
 		private void OnOkClick(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
 			if (modified)
 			{
+				if (!CanApply())
+				{
+					return;
+				}
 				Apply();
 				SetModified(false);
 			}
@@ -200,6 +221,10 @@ namespace RenreNex.UI.Projects
 
 		private void OnApplyClick(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
+			if (!CanApply())
+			{
+				return;
+			}
 			Apply();
 			SetModified(false);
 		}
