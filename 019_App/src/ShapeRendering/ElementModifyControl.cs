@@ -221,7 +221,7 @@ namespace ShapeRendering
 		/// <summary>
 		/// Makes the element the active one of its diagram.
 		/// </summary>
-		public void Activate()
+		public virtual void Activate()
 		{
 			OnActivate(EventArgs.Empty);
 		}

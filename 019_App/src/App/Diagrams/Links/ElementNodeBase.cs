@@ -323,10 +323,11 @@ namespace App.Diagrams.Links
 		#region XML
 
 		/// <summary>
-		/// Writes the node's own elements.
+		/// Writes the node's own elements: its children's.
 		/// </summary>
 		public virtual void WriteXml(XmlWriter writer)
 		{
+			WriteChildren(writer);
 		}
 
 		/// <summary>
@@ -334,7 +335,24 @@ namespace App.Diagrams.Links
 		/// </summary>
 		public virtual bool ReadXml(XmlReader reader)
 		{
+			return ReadChildren(reader);
+		}
+
+		public virtual void WriteChildren(XmlWriter writer)
+		{
+		}
+
+		public virtual bool ReadChildren(XmlReader reader)
+		{
 			return false;
+		}
+
+		/// <summary>
+		/// The definition of the node's kind, or null.
+		/// </summary>
+		public virtual object GetDefinition()
+		{
+			return null;
 		}
 
 		#endregion XML
