@@ -56,6 +56,25 @@ namespace RenreNex.Tests
             Assert.Equal((150.0, 140.0, 40.0, 30.0), (frame.Left(), frame.Top(), frame.Width(), frame.Height()));
         }
 
+        /// <summary>J9: a zoomed canvas places an element at the canvas position under the pointer, not the screen one.</summary>
+        [AvaloniaFact]
+        public void ZoomScalesTheCanvas()
+        {
+            var (window, view, document) = OpenCanvas();
+            SelectionHolder palette = new SelectionHolder();
+            using var interaction = InteractionHandlers.BeginInteraction(palette, view, null);
+            view.Zoom.Scale = 2.0;
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            palette.Selection = FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new FrameElement(id, ShapeKind.Rectangle, 40, 30)));
+
+            window.MouseMove(new Point(200, 200));
+            window.MouseDown(new Point(200, 200), MouseButton.Left);
+            window.MouseUp(new Point(200, 200), MouseButton.Left);
+
+            FrameModel frame = (FrameModel)Assert.IsType<FrameElement>(Assert.Single(document.Entries())).Handle();
+            Assert.Equal((100.0, 100.0), (frame.Left(), frame.Top()));
+        }
+
         private static FrameElement Place(Document document, double left, double top)
         {
             FrameElement element = new FrameElement("e" + left, ShapeKind.Rectangle, 40, 30);
@@ -135,6 +154,53 @@ namespace RenreNex.Tests
             window.MouseMove(new Point(500, 400));
             window.MouseUp(new Point(500, 400), MouseButton.Left);
             Assert.Equal(new[] { false, true, true }, new[] { first.IsSelected(), second.IsSelected(), third.IsSelected() });
+        }
+
+        /// <summary>J11: the plot type box writes the chosen type into the chart's plot; a cancelled edit puts the plot's settings back, an ended one keeps them.</summary>
+        [AvaloniaFact]
+        public void PlotEditsAreCancelledOrKept()
+        {
+            Plot plot = new Plot();
+            var typeBox = new RenreNex.UI.Graphs.PlotTypeBox();
+            typeBox.Model = plot;
+            var box = (Avalonia.Controls.ComboBox)((StackPanel)typeBox.Content).Children[1];
+
+            plot.BeginEdit();
+            box.SelectedIndex = 3;
+            plot.Title = "Stocks";
+            Assert.Equal((DisplayMode.Points, "Stocks"), (plot.PlotType, plot.Title));
+            plot.CancelEdit();
+            Assert.Equal((DisplayMode.Lines, "Untitled"), (plot.PlotType, plot.Title));
+            Assert.Equal(0, box.SelectedIndex);
+
+            plot.BeginEdit();
+            box.SelectedIndex = 4;
+            plot.EndEdit();
+            Assert.Equal(DisplayMode.Sticks, plot.PlotType);
+            Assert.False(plot.IsEditing);
+        }
+
+        /// <summary>J10: the description panel keeps its edit until it is committed into the equation, and a reset shows the equation's description again.</summary>
+        [AvaloniaFact]
+        public void DescriptionEditsWaitForCommit()
+        {
+            var model = new global::App.Diagrams.Descriptors.EquationModel("Stock", "Water");
+            model.SetDescription("The water");
+            var panel = new global::App.Tabs.EquationDescriptionEditor();
+            panel.SetModel(model);
+            var box = ((StackPanel)panel.Content).Children.OfType<TextBox>().Last();
+            Assert.Equal("The water", box.Text);
+
+            box.Text = "The water in the tank";
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.True(panel.IsModified());
+            panel.Reset();
+            Assert.Equal(("The water", "The water"), (box.Text, model.GetDescription()));
+
+            box.Text = "The water in the tank";
+            panel.Commit();
+            Assert.Equal("The water in the tank", model.GetDescription());
+            Assert.False(panel.IsModified());
         }
 
         /// <summary>A change of a plot is recorded as its undo and redo steps; replaying a step is not recorded again.</summary>

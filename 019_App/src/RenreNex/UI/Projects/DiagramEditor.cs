@@ -79,7 +79,7 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
-		/// Whether the editor only shows the element and applies nothing to it.
+		/// Set by the form on each editor it opens; the edits and the buttons do not depend on it.
 		/// </summary>
 		public bool ReadOnly
 		{
@@ -185,13 +185,34 @@ namespace RenreNex.UI.Projects
 
 		private void UpdateButtons()
 		{
-			applyButton.IsEnabled = !readOnly && modified;
+			applyButton.IsEnabled = modified;
+		}
+
+		/// <summary>
+		/// The page of the element, or null.
+		/// </summary>
+		protected DiagramList GetPage()
+		{
+			return page;
+		}
+
+		/// <summary>
+		/// Reimplement this to refuse edits that cannot be applied; the editor then stays open
+		/// with its edits.
+		/// </summary>
+		protected virtual bool CanApply()
+		{
+			return true;
 		}
 
 		private void OnOkClick(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
-			if (!readOnly && modified)
+			if (modified)
 			{
+				if (!CanApply())
+				{
+					return;
+				}
 				Apply();
 				SetModified(false);
 			}
@@ -200,6 +221,10 @@ namespace RenreNex.UI.Projects
 
 		private void OnApplyClick(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
+			if (!CanApply())
+			{
+				return;
+			}
 			Apply();
 			SetModified(false);
 		}
