@@ -83,9 +83,15 @@ namespace ModelHosting
         /// </summary>
         public static SimulationModel Compile(ModelSource doc, String projectFilePath)
         {
-            // Generation assumes a verified model, so invalid input stops here before any code is
-            // produced.
-            if (!((IModelValidator)doc).Verify()) throw new InvalidOperationException();
+            // Generation assumes a verified model, so an unresolved one stops here, with its
+            // undefined names, type errors and cycles, before any code is produced.
+            if (!((IModelValidator)doc).Verify())
+            {
+                IList<String> errors = doc.Errors;
+                throw new SimulationModelException(errors.Count == 0
+                    ? "The model has nothing to simulate."
+                    : "The model is not resolved: \r\n\r\n" + String.Join("\r\n", errors) + "\r\n");
+            }
             CodeCompileUnit unit = ModelSourceParser.GenerateCodeFromModel(doc);
             // Only the first namespace and its first type are used to name the class that is
             // instantiated after loading.

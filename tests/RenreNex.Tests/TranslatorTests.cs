@@ -7,6 +7,7 @@ using CacheMetricExpressions;
 using Core2;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
+using RenreNex.Lang.Simulations;
 using Xunit;
 
 namespace RenreNex.Tests
@@ -89,6 +90,154 @@ namespace RenreNex.Tests
 
 			Assert.Contains ("RunInStartTime", code);
 			Assert.Empty (Compile (code));
+		}
+	}
+
+	/// <summary>
+	/// Small models built on a model domain as the model source holds it: the built-in start and
+	/// stop times, time, step and run count, then the model's own units.
+	/// </summary>
+	internal static class SmallModels
+	{
+		public static global::App.Expressions.Domain Create (Action<ITermCollection> equations)
+		{
+			var domain = new global::App.Expressions.ModelingSystem ().GetOpenedView ();
+			ITermCollection units = domain.GetClosedView ().Children ();
+			Define (units, Core2.ResourceStrings.FirstString, Status.Value1, 0d);
+			Define (units, Core2.ResourceStrings.SecondString, Status.Value1, 10d);
+			Define (units, Core2.ResourceStrings.ThirdString, Status.Value4, new ComputeNodes.TimeBlock ());
+			Define (units, Core2.ResourceStrings.FourthString, Status.Value1, 0.5);
+			Define (units, Core2.ResourceStrings.SeventhString, Status.Value1, 1);
+			equations (units);
+			return domain;
+		}
+
+		/// <summary>Give the named unit its level and equation.</summary>
+		public static DataUnit Define (ITermCollection units, string name, Status level, CodeDomAdapters.CodeGenerator equation)
+		{
+			DataUnit unit = units.Find (name);
+			unit.SetCategory (level);
+			unit.SetValue (equation);
+			return unit;
+		}
+
+		public static DataUnit Define (ITermCollection units, string name, Status level, CodeDomAdapters.Expression equation)
+		{
+			return Define (units, name, level, (CodeDomAdapters.CodeGenerator)equation);
+		}
+
+		/// <summary>Keep the unit in the model's code even when no other unit reads it.</summary>
+		public static DataUnit Keep (DataUnit unit)
+		{
+			var priority = unit.GetPriority ();
+			unit.SetPriority (++priority);
+			return unit;
+		}
+
+		/// <summary>
+		/// Run the compiled model from 0 to 10 with step 0.5 in the simulation library and return
+		/// its iterator as it is at the stop time.
+		/// </summary>
+		public static SimulationIterator Run (SimulationModel model, SimulationMethod method)
+		{
+			var context = new SimulationContext ();
+			context.Method = method;
+			context.StartTime = 0;
+			context.StopTime = 10;
+			context.DTime = 0.5;
+			var specs = new Simulation.Qualeto.Specs (0, 10, 0.5, context.QualetoMethod, context.QualetoGeneratorType);
+			SimulationIterator iterator = null;
+			var simulation = new Simulation.Qualeto.Simulation<Simulation.Qualeto.Results.ResultSet> (
+				Microsoft.FSharp.Core.FuncConvert.FromFunc<Simulation.Qualeto.Run, Simulation.Qualeto.Results.ResultSet> (run => {
+					iterator = model.Simulate (new SimulationRun (context, run, 0, 1));
+					return SimulationIterators.SimulationResults (iterator).Invoke.Invoke (run);
+				}));
+			Simulation.Qualeto.SimulationModule.Run (specs, simulation);
+			return iterator;
+		}
+
+		/// <summary>The unit's value in the iterator: the field that its code form declares.</summary>
+		public static double Value (SimulationIterator iterator, DataUnit unit)
+		{
+			var field = iterator.GetType ().GetField ("var" + unit.GetId (),
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			return Convert.ToDouble (field.GetValue (iterator));
+		}
+	}
+
+	/// <summary>
+	/// J14's translator pipeline: a model domain through CacheModelFactory to a compile unit that
+	/// ModelCompiler compiles and that runs on the simulation library.
+	/// </summary>
+	public class TranslatorPipelineTests
+	{
+		private sealed class DecayModel
+		{
+			public ModelSource Source;
+			public DataUnit A, F, S;
+		}
+
+		/// <summary>
+		/// A stock s (starting at 100) drained by the flow f = a * s / 20 with the parameter a = 2:
+		/// s' = -s / 10.
+		/// </summary>
+		private static DecayModel Decay ()
+		{
+			DataUnit a = null, f = null, s = null;
+			var domain = SmallModels.Create (units => {
+				a = SmallModels.Keep (SmallModels.Define (units, "a", Status.Value2, 2d));
+				s = SmallModels.Keep (SmallModels.Define (units, "s", Status.Value4,
+					CodeDomAdapters.Expression.Power (-CodeDomAdapters.Expression.Reference ("f"), 100d)));
+				f = SmallModels.Keep (SmallModels.Define (units, "f", Status.Value4,
+					CodeDomAdapters.Expression.Reference ("a") * CodeDomAdapters.Expression.Reference ("s") / 20d));
+			});
+			return new DecayModel { Source = new ModelSource (domain), A = a, F = f, S = s };
+		}
+
+		[Fact]
+		public void CreateModelGivesTheModelClassAndItsThreeIterators ()
+		{
+			ModelSource source = Decay ().Source;
+
+			Assert.True (Core.CacheModelFactory.HasModel (source.Domain));
+			Assert.Empty (Core.CacheModelFactory.GetModelNames (source.Domain));
+			CodeCompileUnit unit = Core.CacheModelFactory.CreateModel (source.Domain, "Decay");
+			CodeNamespace ns = unit.Namespaces [0];
+			Assert.Equal (new[] { "Decay", "DecayEulerProcess", "DecayRK2Process", "DecayRK4Process" },
+				ns.Types.Cast<CodeTypeDeclaration> ().Select (t => t.Name).ToArray ());
+		}
+
+		[Fact]
+		public void StockFlowAndParameterRunToTheirValuesWithEuler ()
+		{
+			DecayModel decay = Decay ();
+			ModelSource source = decay.Source;
+			Assert.True (source.IsResolved);
+			Assert.Empty (source.Errors);
+
+			using (SimulationModel model = ModelHosting.ModelCompiler.Compile (source, Path.Combine (Path.GetTempPath (), "decay.model"))) {
+				Assert.Equal (2d, ((RenreNex.Lang.Simulations.Parameters.DoubleParameter)model.Parameters [0]).Number);
+				SimulationIterator iterator = SmallModels.Run (model, SimulationMethod.Euler);
+
+				// 20 steps of s -= 0.5 * s / 10.
+				double expected = 100 * Math.Pow (0.95, 20);
+				Assert.Equal (expected, SmallModels.Value (iterator, decay.S), 9);
+				Assert.Equal (expected / 10, SmallModels.Value (iterator, decay.F), 9);
+				Assert.Equal (2d, SmallModels.Value (iterator, decay.A));
+			}
+		}
+
+		[Fact]
+		public void StockRunsToItsValueWithRungeKutta4 ()
+		{
+			DecayModel decay = Decay ();
+			using (SimulationModel model = ModelHosting.ModelCompiler.Compile (decay.Source, Path.Combine (Path.GetTempPath (), "decay.model"))) {
+				SimulationIterator iterator = SmallModels.Run (model, SimulationMethod.RungeKutta4);
+
+				double h = -0.05;
+				double step = 1 + h + h * h / 2 + h * h * h / 6 + h * h * h * h / 24;
+				Assert.Equal (100 * Math.Pow (step, 20), SmallModels.Value (iterator, decay.S), 9);
+			}
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace ComputeNodes
         {
             // The start unit is looked up through the scope of the given unit and must exist
             // before it is wrapped and differentiated.
-            global::Core2.DataUnit start = unit.GetScope().b().C().D().A(global::Core2.ResourceStrings.FirstString);
+            global::Core2.DataUnit start = unit.GetScope().GetOpenedView().GetClosedView().Children().Item(global::Core2.ResourceStrings.FirstString);
             Trace.Assert(start != null, "starttime != null");
             global::CodeDomAdapters.Expression quantityExpression = new global::App.Facility.InstanceExpression(start);
             // Unlike Prepend, Append does not return a TimeBlock. It returns an emitter pairing

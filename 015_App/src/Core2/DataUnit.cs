@@ -2970,6 +2970,13 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             }
             if ((object)target.committedKey != (object)target.currentKey)
             {
+                // The inherited key is kept (refined, linked) when it accepts the target as a unit
+                // of its own stage (IsCompatibleBefore: a constant or variable in a constant or
+                // parameter component, a variable in an iterant one), and the target gets a key
+                // of its own, a later stage, when it follows the key's stage (IsCompatibleAfter: a
+                // parameter or iterant after a constant one, an iterant after a parameter one). So
+                // a stock fed by a flow of a parameter lands in an iterant component, and not in
+                // its input's.
                 // Old key was inherited from an input.
                 if (target.committedLink != null)
                 {
@@ -2980,11 +2987,11 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                             target.OnKeyReleased();
                             target.DropCurrentLink();
                         }
-                        else if (target.currentKey.IsCompatibleAfter(target))
+                        else if (target.currentKey.IsCompatibleBefore(target))
                         {
                             target.OnKeyRefined();
                         }
-                        else if (target.currentKey.IsCompatibleBefore(target))
+                        else if (target.currentKey.IsCompatibleAfter(target))
                         {
                             target.OnKeyReleased();
                             target.DemoteCurrent();
@@ -3014,12 +3021,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                             target.ReleaseKey(target.committedKey);
                             target.DropCurrentLink();
                         }
-                        else if (target.currentKey.IsCompatibleAfter(target))
+                        else if (target.currentKey.IsCompatibleBefore(target))
                         {
                             target.ReleaseKey(target.committedKey);
                             target.OnLinked();
                         }
-                        else if (target.currentKey.IsCompatibleBefore(target))
+                        else if (target.currentKey.IsCompatibleAfter(target))
                         {
                             target.ReleaseKey(target.committedKey);
                             target.DemoteCurrent();
@@ -3044,11 +3051,11 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     {
                         target.DropCurrentLink();
                     }
-                    else if (target.currentKey.IsCompatibleAfter(target))
+                    else if (target.currentKey.IsCompatibleBefore(target))
                     {
                         target.OnLinked();
                     }
-                    else if (target.currentKey.IsCompatibleBefore(target))
+                    else if (target.currentKey.IsCompatibleAfter(target))
                     {
                         target.DemoteCurrent();
                         target.currentKey = target.AcquireKey();

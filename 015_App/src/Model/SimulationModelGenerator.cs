@@ -208,10 +208,17 @@ public partial class SimulationModelGenerator
     /// <param name="slot">The data unit.</param>
     private static IRoundOperator GetUnboxedValue(SimulationCodeTypes config, DataUnit slot)
     {
-        // The value is cast twice: it must implement IExpressionEmitter, and the emitted result
-        // must implement IRoundOperator. Otherwise an InvalidCastException is thrown.
-        // BuildParameterList only admits units whose value is an IExpressionEmitter.
-        return (IRoundOperator) ((IExpressionEmitter) slot.GetValue()).CreateExpression(config);
+        // The parameter's default is rendered in the model class, where the iterator's backing
+        // fields do not exist, so an emitter gives its defining expression (CreateTarget) rather
+        // than the field read its CreateExpression gives an active unit. An init unit's value (a
+        // binding wrapper) renders its expression already. The emitted result must implement
+        // IRoundOperator, otherwise an InvalidCastException is thrown.
+        var value = slot.GetValue();
+        if (value is IExpressionEmitter emitter)
+        {
+            return (IRoundOperator) emitter.CreateTarget(config);
+        }
+        return (IRoundOperator) value.CreateExpression(config);
     }
 
     /// <summary>

@@ -31,11 +31,23 @@ namespace RenreNex.Lang.Simulations
         }
 
         /// <summary>
-        /// Return whether the domain holds a model to simulate.
+        /// Return whether the domain holds a model to simulate and every unit of it is resolved.
         /// </summary>
         public Boolean Verify()
         {
-            return Core.CacheModelFactory.HasModel(this.domain);
+            return Core.CacheModelFactory.HasModel(this.domain) && ModelSourceParser.IsResolved(this);
+        }
+
+        /// <summary>
+        /// Return why the model is not resolved: undefined names, type errors and units that
+        /// depend on themselves, one line each; empty when it is resolved.
+        /// </summary>
+        public System.Collections.Generic.IList<String> Errors
+        {
+            get
+            {
+                return ModelSourceParser.CollectErrors(this);
+            }
         }
     }
 }
