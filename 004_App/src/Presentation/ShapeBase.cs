@@ -64,20 +64,20 @@ namespace Presentation {
 			CurveShape curve,
 			Weight weight) {
 
-			// Structural changes invalidate the whole view, while point moves only refresh the
-			// host; neither happens while the element is locked.
+			// Changes of the curve's shape invalidate the whole view, while changes of its look
+			// only refresh the host; neither happens while the element is locked.
 			switch (weight) {
-			case Weight.PointAdded:
-			case Weight.PointRemoved:
-			case Weight.PointsCleared:
-			case Weight.PointsReset:
+			case Weight.Count:
+			case Weight.Closed:
+			case Weight.Smooth:
+			case Weight.Points:
 				if (!IsLocked ()) {
 					GetView ().Invalidate ();
 				}
 
 				break;
-			case Weight.PointMoving:
-			case Weight.PointMoved:
+			case Weight.Style:
+			case Weight.Color:
 				if (!IsLocked ()) {
 					GetHost ().Refresh ();
 				}

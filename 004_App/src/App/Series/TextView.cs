@@ -17,6 +17,13 @@ namespace App.Series
 		}
 
 		/// <summary>
+		/// Creates a view with the given name.
+		/// </summary>
+		public TextView(string name): base(name)
+		{
+		}
+
+		/// <summary>
 		/// Has the signature of a handler taking ArrowStyle; this class never subscribes it itself.
 		/// </summary>
 		private void SpecsViewModelChanged(object sender, ArrowStyle e)

@@ -1,0 +1,541 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace App.Series
+{
+	/// <summary>
+	/// A diagram element shown on a canvas through its view: it has a name, a box, an enabled and
+	/// a loaded state, knows whether the pointer is over it, may be locked against editing, and
+	/// shows the adorner of its kind while it is resized or moved. It tells its observers of the
+	/// changes of what it shows.
+	/// </summary>
+	public abstract class WPFCommand
+	{
+		private readonly string name;
+		private readonly object model;
+		private ViewBase view;
+		private Rect bounds = new Rect(0, 0, 40, 40);
+		private bool enabled = true;
+		private bool loaded;
+		private bool entered;
+		private bool locked;
+		private EventHandler<ChangeNotice> changed;
+
+		/// <summary>
+		/// Creates the element with the given name.
+		/// </summary>
+		protected WPFCommand(string name)
+		{
+			this.name = name;
+		}
+
+		/// <summary>
+		/// Creates the element that shows the given model.
+		/// </summary>
+		protected WPFCommand(object model)
+		{
+			this.model = model;
+			this.name = model != null ? model.ToString() : null;
+		}
+
+		/// <summary>
+		/// Returns the name of the element.
+		/// </summary>
+		public string GetName()
+		{
+			return name;
+		}
+
+		/// <summary>
+		/// Returns the model the element shows; null when it was made by name.
+		/// </summary>
+		public object GetModel()
+		{
+			return model;
+		}
+
+		#region Observers
+
+		/// <summary>
+		/// Adds a handler told of each change the element passes on.
+		/// </summary>
+		public void AddChanged(EventHandler<ChangeNotice> handler)
+		{
+			changed += handler;
+		}
+
+		public void RemoveChanged(EventHandler<ChangeNotice> handler)
+		{
+			changed -= handler;
+		}
+
+		/// <summary>
+		/// Tells the observers of the element of the change.
+		/// </summary>
+		protected void Notify(object change)
+		{
+			EventHandler<ChangeNotice> handler = changed;
+			if (handler != null)
+			{
+				handler(this, new ChangeNotice(change));
+			}
+		}
+
+		#endregion
+
+		#region View
+
+		/// <summary>
+		/// Creates the view of the element.
+		/// </summary>
+		protected virtual ViewBase CreateView()
+		{
+			return new ViewBase(this);
+		}
+
+		/// <summary>
+		/// Returns the view of the element, made on first use.
+		/// </summary>
+		public ViewBase GetView()
+		{
+			if (view == null)
+			{
+				view = CreateView();
+			}
+			return view;
+		}
+
+		/// <summary>
+		/// Returns what hosts the element on its canvas: its view.
+		/// </summary>
+		public ViewBase GetHost()
+		{
+			return GetView();
+		}
+
+		/// <summary>
+		/// Lays the view out again from the state of the element.
+		/// </summary>
+		protected void RestoreView()
+		{
+			OnRestoreState(EventArgs.Empty);
+			GetView().Invalidate();
+		}
+
+		/// <summary>
+		/// Makes the view again, on the canvas the old one was on.
+		/// </summary>
+		protected void RefreshView()
+		{
+			Canvas canvas = view != null ? view.GetCanvas() : null;
+			if (view != null)
+			{
+				view.Detach();
+			}
+			view = CreateView();
+			OnRestoreState(EventArgs.Empty);
+			if (canvas != null)
+			{
+				view.Attach(canvas);
+			}
+		}
+
+		/// <summary>
+		/// Returns the adorner drawn while the element is being resized or moved; null when its
+		/// kind has none.
+		/// </summary>
+		protected virtual AdornerBase GetAdorner()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Brings the element's state on screen up to date.
+		/// </summary>
+		protected virtual void OnRestoreState(EventArgs e)
+		{
+		}
+
+		/// <summary>
+		/// Lays the element's box out again.
+		/// </summary>
+		protected void UpdateBounds()
+		{
+			GetView().Invalidate();
+		}
+
+		/// <summary>
+		/// Draws the adorner of the element again, where it has one.
+		/// </summary>
+		protected void UpdateAdorners()
+		{
+			GetView().SetAdorner(GetAdorner());
+		}
+
+		#endregion
+
+		#region Box
+
+		/// <summary>
+		/// Returns the box of the element.
+		/// </summary>
+		public Rect GetBounds()
+		{
+			return bounds;
+		}
+
+		/// <summary>
+		/// Returns the number of the points selected with the element; 1 for an element of one.
+		/// </summary>
+		protected virtual int GetSelectionIndex()
+		{
+			return 1;
+		}
+
+		/// <summary>
+		/// Returns whether the element has a size of its own rather than the default one.
+		/// </summary>
+		protected virtual bool HasCustomSize()
+		{
+			return false;
+		}
+
+		protected virtual bool AllowResize()
+		{
+			return false;
+		}
+
+		protected virtual bool AllowMove()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Resizes the element, where its kind allows it.
+		/// </summary>
+		public void Resize(double width, double height)
+		{
+			if (AllowResize() && !IsLocked())
+			{
+				SetWidthHeight(width, height);
+			}
+		}
+
+		/// <summary>
+		/// Moves the element, where its kind allows it.
+		/// </summary>
+		public void MoveTo(double x, double y)
+		{
+			if (AllowMove() && !IsLocked())
+			{
+				SetPosition(x, y);
+			}
+		}
+
+		/// <summary>
+		/// Sets the size of the box.
+		/// </summary>
+		protected virtual void SetWidthHeight(double width, double height)
+		{
+			bounds = new Rect(bounds.X, bounds.Y, Math.Max(0, width), Math.Max(0, height));
+			OnRestoreState(EventArgs.Empty);
+			UpdateBounds();
+		}
+
+		/// <summary>
+		/// Sets the position of the box.
+		/// </summary>
+		protected virtual void SetPosition(double x, double y)
+		{
+			bounds = new Rect(x, y, bounds.Width, bounds.Height);
+			OnRestoreState(EventArgs.Empty);
+			UpdateBounds();
+		}
+
+		#endregion
+
+		#region State
+
+		/// <summary>
+		/// Returns whether the element is on a loaded page.
+		/// </summary>
+		public bool IsLoaded()
+		{
+			return loaded;
+		}
+
+		/// <summary>
+		/// Puts the element on its canvas.
+		/// </summary>
+		public void Load(Canvas canvas)
+		{
+			loaded = true;
+			OnRestoreState(EventArgs.Empty);
+			GetView().Attach(canvas);
+		}
+
+		/// <summary>
+		/// Takes the element off its canvas.
+		/// </summary>
+		public void Unload()
+		{
+			loaded = false;
+			GetView().Detach();
+		}
+
+		public bool IsEnabled()
+		{
+			return enabled;
+		}
+
+		public void SetEnabled(bool value)
+		{
+			if (enabled != value)
+			{
+				enabled = value;
+				OnEnabledChanged(EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Called when the element has been enabled or disabled.
+		/// </summary>
+		public virtual void OnEnabledChanged(EventArgs e)
+		{
+			GetView().Invalidate();
+		}
+
+		/// <summary>
+		/// Returns whether the element is locked against editing.
+		/// </summary>
+		public bool IsLocked()
+		{
+			return locked;
+		}
+
+		public void SetLocked(bool value)
+		{
+			locked = value;
+		}
+
+		/// <summary>
+		/// Returns whether the pointer is over the element.
+		/// </summary>
+		public bool IsEntered()
+		{
+			return entered;
+		}
+
+		/// <summary>
+		/// Tells the element the pointer has come over it or left it.
+		/// </summary>
+		public void SetEntered(bool value)
+		{
+			if (entered != value)
+			{
+				entered = value;
+				if (value)
+				{
+					OnEnter(EventArgs.Empty);
+				}
+				else
+				{
+					OnLeave(EventArgs.Empty);
+				}
+			}
+		}
+
+		protected virtual void OnEnter(EventArgs e)
+		{
+		}
+
+		protected virtual void OnLeave(EventArgs e)
+		{
+		}
+
+		#endregion
+
+		/// <summary>
+		/// A change an element passes on to its observers.
+		/// </summary>
+		public class ChangeNotice : EventArgs
+		{
+			private readonly object change;
+
+			public ChangeNotice(object change)
+			{
+				this.change = change;
+			}
+
+			public object GetChange()
+			{
+				return change;
+			}
+		}
+
+		/// <summary>
+		/// The view of an element on a canvas: it draws the element's adorner while there is one.
+		/// </summary>
+		public class ViewBase
+		{
+			private readonly WPFCommand element;
+			private Canvas canvas;
+			private AdornerBase adorner;
+			private IDisposable drawn;
+
+			public ViewBase(WPFCommand element)
+			{
+				this.element = element;
+			}
+
+			/// <summary>
+			/// Returns the element the view shows.
+			/// </summary>
+			public WPFCommand GetElement()
+			{
+				return element;
+			}
+
+			/// <summary>
+			/// Returns the canvas the view is on; null while it is on none.
+			/// </summary>
+			public Canvas GetCanvas()
+			{
+				return canvas;
+			}
+
+			public void Attach(Canvas value)
+			{
+				canvas = value;
+				Refresh();
+			}
+
+			public void Detach()
+			{
+				Clear();
+				canvas = null;
+			}
+
+			/// <summary>
+			/// Sets the adorner the view draws; null draws none.
+			/// </summary>
+			public void SetAdorner(AdornerBase value)
+			{
+				adorner = value;
+				Refresh();
+			}
+
+			/// <summary>
+			/// Marks what is drawn as stale and draws it again.
+			/// </summary>
+			public void Invalidate()
+			{
+				OnSurfaceUpdate(EventArgs.Empty);
+				Refresh();
+			}
+
+			/// <summary>
+			/// Draws the view again.
+			/// </summary>
+			public void Refresh()
+			{
+				Clear();
+				if (canvas != null && adorner != null)
+				{
+					drawn = adorner.Draw(canvas);
+				}
+			}
+
+			/// <summary>
+			/// Called when what the view draws has become stale.
+			/// </summary>
+			public virtual void OnSurfaceUpdate(EventArgs e)
+			{
+			}
+
+			private void Clear()
+			{
+				if (drawn != null)
+				{
+					drawn.Dispose();
+					drawn = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// What an element draws over itself while it is resized or moved.
+		/// </summary>
+		public class AdornerBase
+		{
+			private readonly WPFCommand element;
+
+			public AdornerBase(WPFCommand element)
+			{
+				this.element = element;
+			}
+
+			public WPFCommand GetElement()
+			{
+				return element;
+			}
+
+			/// <summary>
+			/// Draws the adorner on the canvas; disposing the result takes it off: the outline of
+			/// the element's box.
+			/// </summary>
+			public virtual IDisposable Draw(Canvas canvas)
+			{
+				return new Outline(canvas, element.GetBounds());
+			}
+
+			private sealed class Outline : IDisposable
+			{
+				private readonly Canvas canvas;
+				private readonly System.Windows.Shapes.Rectangle shape;
+
+				public Outline(Canvas canvas, Rect bounds)
+				{
+					this.canvas = canvas;
+					shape = new System.Windows.Shapes.Rectangle();
+					shape.Width = bounds.Width;
+					shape.Height = bounds.Height;
+					shape.Stroke = System.Windows.SystemColors.HighlightBrush;
+					shape.StrokeDashArray = new System.Windows.Media.DoubleCollection(new double[] { 3, 3 });
+					Canvas.SetLeft(shape, bounds.Left);
+					Canvas.SetTop(shape, bounds.Top);
+					canvas.Children.Add(shape);
+				}
+
+				public void Dispose()
+				{
+					canvas.Children.Remove(shape);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The view of an element that shows a text.
+		/// </summary>
+		public class TextBaseView : App.Axes.ViewAdapter
+		{
+			public TextBaseView(WPFCommand element)
+				: base(element)
+			{
+			}
+		}
+
+		/// <summary>
+		/// The adorner of an element that shows a text.
+		/// </summary>
+		public class TextBaseAdorner : AdornerBase
+		{
+			public TextBaseAdorner(WPFCommand element)
+				: base(element)
+			{
+			}
+		}
+	}
+}
