@@ -3,7 +3,7 @@ namespace App.Arrows
 	/// <summary>
 	/// The state of a shape's view: the layer the shape is drawn on.
 	/// </summary>
-	public abstract class ShapeViewBase : ElementState
+	public abstract class ShapeViewBase : ShapeView
 	{
 		/// <summary>
 		/// Returns the layer the shape is drawn on; 0 is the lowest.

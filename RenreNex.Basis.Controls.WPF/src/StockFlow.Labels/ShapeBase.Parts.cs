@@ -1,0 +1,86 @@
+using System.Windows;
+
+using b;
+
+namespace StockFlow.Labels
+{
+	public abstract partial class ShapeBase
+	{
+		private ShapeRectangle _rectangle = new ShapeRectangle(0, 0, 40, 40);
+
+		/// <summary>
+		/// Creates the shape with the given name.
+		/// </summary>
+		protected ShapeBase(string name)
+			: base(name)
+		{
+		}
+
+		public double GetRadiusX()
+		{
+			return _rectangle.RadiusX;
+		}
+
+		public void SetRadiusX(double value)
+		{
+			if (_rectangle.RadiusX != value)
+			{
+				OnBeforeMemberChanged(ShapeProperty.RadiusX);
+				_rectangle.RadiusX = value;
+				OnAfterMemberChanged(ShapeProperty.RadiusX);
+			}
+		}
+
+		public double GetRadiusY()
+		{
+			return _rectangle.RadiusY;
+		}
+
+		public void SetRadiusY(double value)
+		{
+			if (_rectangle.RadiusY != value)
+			{
+				OnBeforeMemberChanged(ShapeProperty.RadiusY);
+				_rectangle.RadiusY = value;
+				OnAfterMemberChanged(ShapeProperty.RadiusY);
+			}
+		}
+
+		/// <summary>
+		/// Returns the box of the shape with the radii of its corners.
+		/// </summary>
+		public ShapeRectangle GetRectangle()
+		{
+			return _rectangle;
+		}
+
+		/// <summary>
+		/// Sets the whole box of the shape at once.
+		/// </summary>
+		public void SetRectangle(ShapeRectangle value)
+		{
+			OnBeforeMemberChanged(ShapeProperty.All);
+			_rectangle = value;
+			OnAfterMemberChanged(ShapeProperty.All);
+		}
+
+		/// <summary>
+		/// The view of the shape: the layout of its box.
+		/// </summary>
+		protected class ShapeView : App.Arrows.ElementLayout
+		{
+			private readonly ShapeBase shape;
+
+			public ShapeView(ShapeBase shape)
+			{
+				this.shape = shape;
+			}
+
+			protected override Rect ComputeBounds()
+			{
+				ShapeRectangle box = shape._rectangle;
+				return new Rect(box.X, box.Y, System.Math.Max(0, box.Width), System.Math.Max(0, box.Height));
+			}
+		}
+	}
+}
