@@ -6,46 +6,32 @@ using System.Windows.Controls;
 namespace App.Series
 {
 	/// <summary>
-	/// A diagram element shown on a canvas through its view: it has a name, a box, an enabled and
-	/// a loaded state, knows whether the pointer is over it, may be locked against editing, and
-	/// shows the adorner of its kind while it is resized or moved. It tells its observers of the
-	/// changes of what it shows.
+	/// A diagram element that hosts its layers and is shown on a canvas through its view: it may
+	/// be enabled or not, knows whether the pointer is over it, and shows the adorner of its kind
+	/// while it is resized or moved. It tells its observers of the changes of what it shows.
 	/// </summary>
-	public abstract class WPFCommand
+	public abstract class WPFCommand : global::Model.ElementHost
 	{
-		private readonly string name;
 		private readonly object model;
-		private ViewBase view;
-		private Rect bounds = new Rect(0, 0, 40, 40);
 		private bool enabled = true;
-		private bool loaded;
 		private bool entered;
-		private bool locked;
 		private EventHandler<ChangeNotice> changed;
 
 		/// <summary>
 		/// Creates the element with the given name.
 		/// </summary>
 		protected WPFCommand(string name)
+			: base(name)
 		{
-			this.name = name;
 		}
 
 		/// <summary>
 		/// Creates the element that shows the given model.
 		/// </summary>
 		protected WPFCommand(object model)
+			: base(model != null ? model.ToString() : null)
 		{
 			this.model = model;
-			this.name = model != null ? model.ToString() : null;
-		}
-
-		/// <summary>
-		/// Returns the name of the element.
-		/// </summary>
-		public string GetName()
-		{
-			return name;
 		}
 
 		/// <summary>
@@ -90,29 +76,17 @@ namespace App.Series
 		/// <summary>
 		/// Creates the view of the element.
 		/// </summary>
-		protected virtual ViewBase CreateView()
+		protected override ViewBase CreateView()
 		{
 			return new ViewBase(this);
 		}
 
 		/// <summary>
-		/// Returns the view of the element, made on first use.
+		/// Returns the view of the element: its layout, made on first use.
 		/// </summary>
 		public ViewBase GetView()
 		{
-			if (view == null)
-			{
-				view = CreateView();
-			}
-			return view;
-		}
-
-		/// <summary>
-		/// Returns what hosts the element on its canvas: its view.
-		/// </summary>
-		public ViewBase GetHost()
-		{
-			return GetView();
+			return (ViewBase)GetLayoutCache();
 		}
 
 		/// <summary>
@@ -125,20 +99,15 @@ namespace App.Series
 		}
 
 		/// <summary>
-		/// Makes the view again, on the canvas the old one was on.
+		/// Lays the element out again and draws its view on its canvas.
 		/// </summary>
 		protected void RefreshView()
 		{
-			Canvas canvas = view != null ? view.GetCanvas() : null;
-			if (view != null)
-			{
-				view.Detach();
-			}
-			view = CreateView();
+			InvalidateLayout();
 			OnRestoreState(EventArgs.Empty);
-			if (canvas != null)
+			if (GetHost() != null)
 			{
-				view.Attach(canvas);
+				GetView().Attach(GetHost().GetCanvas());
 			}
 		}
 
@@ -177,14 +146,6 @@ namespace App.Series
 		#endregion
 
 		#region Box
-
-		/// <summary>
-		/// Returns the box of the element.
-		/// </summary>
-		public Rect GetBounds()
-		{
-			return bounds;
-		}
 
 		/// <summary>
 		/// Returns the number of the points selected with the element; 1 for an element of one.
@@ -239,7 +200,8 @@ namespace App.Series
 		/// </summary>
 		protected virtual void SetWidthHeight(double width, double height)
 		{
-			bounds = new Rect(bounds.X, bounds.Y, Math.Max(0, width), Math.Max(0, height));
+			Rect bounds = GetBounds();
+			SetBounds(new Rect(bounds.X, bounds.Y, Math.Max(0, width), Math.Max(0, height)));
 			OnRestoreState(EventArgs.Empty);
 			UpdateBounds();
 		}
@@ -249,7 +211,8 @@ namespace App.Series
 		/// </summary>
 		protected virtual void SetPosition(double x, double y)
 		{
-			bounds = new Rect(x, y, bounds.Width, bounds.Height);
+			Rect bounds = GetBounds();
+			SetBounds(new Rect(x, y, bounds.Width, bounds.Height));
 			OnRestoreState(EventArgs.Empty);
 			UpdateBounds();
 		}
@@ -259,30 +222,22 @@ namespace App.Series
 		#region State
 
 		/// <summary>
-		/// Returns whether the element is on a loaded page.
+		/// Shows the view of the element on the canvas of the host it has been put on.
 		/// </summary>
-		public bool IsLoaded()
+		public override void OnAttached(EventArgs e)
 		{
-			return loaded;
+			base.OnAttached(e);
+			OnRestoreState(e);
+			GetView().Attach(GetHost().GetCanvas());
 		}
 
 		/// <summary>
-		/// Puts the element on its canvas.
+		/// Takes the view of the element off its canvas.
 		/// </summary>
-		public void Load(Canvas canvas)
+		public override void OnDetached(EventArgs e)
 		{
-			loaded = true;
-			OnRestoreState(EventArgs.Empty);
-			GetView().Attach(canvas);
-		}
-
-		/// <summary>
-		/// Takes the element off its canvas.
-		/// </summary>
-		public void Unload()
-		{
-			loaded = false;
 			GetView().Detach();
+			base.OnDetached(e);
 		}
 
 		public bool IsEnabled()
@@ -302,22 +257,10 @@ namespace App.Series
 		/// <summary>
 		/// Called when the element has been enabled or disabled.
 		/// </summary>
-		public virtual void OnEnabledChanged(EventArgs e)
+		public override void OnEnabledChanged(EventArgs e)
 		{
+			base.OnEnabledChanged(e);
 			GetView().Invalidate();
-		}
-
-		/// <summary>
-		/// Returns whether the element is locked against editing.
-		/// </summary>
-		public bool IsLocked()
-		{
-			return locked;
-		}
-
-		public void SetLocked(bool value)
-		{
-			locked = value;
 		}
 
 		/// <summary>
@@ -378,7 +321,7 @@ namespace App.Series
 		/// <summary>
 		/// The view of an element on a canvas: it draws the element's adorner while there is one.
 		/// </summary>
-		public class ViewBase
+		public class ViewBase : Presentation.LayoutAdapter
 		{
 			private readonly WPFCommand element;
 			private Canvas canvas;
@@ -396,6 +339,14 @@ namespace App.Series
 			public WPFCommand GetElement()
 			{
 				return element;
+			}
+
+			/// <summary>
+			/// The box of the element.
+			/// </summary>
+			protected override Rect ComputeBounds()
+			{
+				return element.GetBounds();
 			}
 
 			/// <summary>
@@ -432,6 +383,7 @@ namespace App.Series
 			/// </summary>
 			public void Invalidate()
 			{
+				InvalidateBounds();
 				OnSurfaceUpdate(EventArgs.Empty);
 				Refresh();
 			}
