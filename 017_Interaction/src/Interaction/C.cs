@@ -16,6 +16,7 @@ using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 
 using Interaction;
+using App.Diagrams.Descriptors;
 namespace Interaction{
 [RequireQualifiedAccess]
 [CompilationRepresentation(CompilationRepresentationFlags.ModuleSuffix)]
