@@ -2,11 +2,12 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Themes.Fluent;
+using RenreNex.UI.Projects;
 
 namespace RenreNex
 {
     /// <summary>
-    /// The application: the Fluent theme and the main window.
+    /// The application: the Fluent theme and the main window, which holds the project window.
     /// </summary>
     public class App : Application
     {
@@ -19,7 +20,15 @@ namespace RenreNex
         {
             if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
             {
-                desktop.MainWindow = new Window { Title = "RenreNex", Width = 1024, Height = 768 };
+                ProjectForm form = new ProjectForm();
+                Window window = new Window { Title = "RenreNex", Width = 1024, Height = 768, Content = form.RootControl };
+                window.Opened += (sender, e) =>
+                {
+                    form.HookWindowEvents();
+                    form.FileManager.OpenFromArgs(desktop.Args ?? new string[0]);
+                };
+                desktop.Exit += (sender, e) => form.Dispose();
+                desktop.MainWindow = window;
             }
             base.OnFrameworkInitializationCompleted();
         }

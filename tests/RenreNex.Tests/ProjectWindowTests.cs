@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Collections;
+using RenreNex.UI.Documents;
+using RenreNex.UI.Projects;
+using RenreNex.UI.Utils;
+using Xunit;
+
+namespace RenreNex.Tests
+{
+    public class ProjectWindowTests
+    {
+        private static (ProjectForm, Window) OpenWindow()
+        {
+            var form = new ProjectForm();
+            var window = new Window { Content = form.RootControl };
+            window.Show();
+            form.HookWindowEvents();
+            form.FileManager.OpenFromArgs(new string[0]);
+            return (form, window);
+        }
+
+        private static string[] PageNames(ProjectForm form)
+        {
+            DiagramList pages = form.SimulationState.GetDiagrams();
+            return Enumerable.Range(0, pages.Count).Select(i => pages.GetItem(i).GetName().GetText()).ToArray();
+        }
+
+        /// <summary>J1: the program's window holds the project window: its menus open, and the toolbar, the tree and the first page are there.</summary>
+        [AvaloniaFact]
+        public void StartShowsProjectWindow()
+        {
+            var lifetime = new ClassicDesktopStyleApplicationLifetime();
+            var app = new App { ApplicationLifetime = lifetime };
+            app.OnFrameworkInitializationCompleted();
+            Window window = lifetime.MainWindow;
+            window.Show();
+
+            var root = (Grid)window.Content;
+            Menu menu = root.Children.OfType<Menu>().Single();
+            var headers = menu.Items.Cast<MenuItem>().Select(m => ((string)m.Header).Replace("_", "")).ToArray();
+            Assert.Equal(new[] { "File", "Edit", "View", "Simulation", "Window", "Help" }, headers);
+            foreach (MenuItem item in menu.Items)
+            {
+                item.Open();
+                Assert.True(item.IsSubMenuOpen);
+                Assert.NotEmpty(item.Items);
+                item.Close();
+            }
+            Assert.NotEmpty(root.Children.OfType<ProjectToolBar>().Single().Children);
+            TreeView tree = root.GetLogicalDescendants().OfType<TreeView>().First(t => t.ItemCount > 0);
+            var project = (TreeViewItem)tree.Items[0];
+            Assert.Equal(3, project.ItemCount);
+            TabControl tabs = root.GetLogicalDescendants().OfType<TabControl>().First();
+            Assert.Equal(0, tabs.SelectedIndex);
+        }
+
+        /// <summary>J2: after a change, New model asks to save; No gives the new, empty model.</summary>
+        [AvaloniaFact]
+        public void NewModelAfterChangeAsksToSave()
+        {
+            var (form, window) = OpenWindow();
+            form.FileManager.CloseProject();
+            Assert.Null(form.Popup.GetContent());
+            Assert.Empty(PageNames(form));
+
+            form.SecondaryDiagram.CreateNewDiagram();
+            form.FileManager.CloseProject();
+            var question = Assert.IsType<YesNoControl>(form.Popup.GetContent());
+            Assert.True(form.Popup.IsShown());
+            question.NoButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+            Assert.Empty(PageNames(form));
+            Assert.Equal("Untitled - RenreNex", window.Title);
+            Assert.False(form.Simulation.HasAnyModification());
+        }
+
+        /// <summary>J4 then J3: the project saved to a .qualeto file is read back with the same pages and title, unmodified.</summary>
+        [AvaloniaFact]
+        public void SavedProjectOpensBackAlike()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                DiagramList pages = form.SimulationState.GetDiagrams();
+                pages.GetItem(1).GetName().SetText("Stocks");
+                form.SimulationState.SetText("Queue");
+                Assert.True(form.Simulation.HasAnyModification());
+                // The path of an earlier Save as, where Save writes without a picker.
+                typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
+                form.FileManager.Save();
+                Assert.False(form.Simulation.HasAnyModification());
+                Assert.Equal("Queue [" + path + "] - RenreNex", window.Title);
+
+                var (other, otherWindow) = OpenWindow();
+                other.FileManager.OpenFile(path);
+                Assert.Equal(new[] { "Diagram_1", "Stocks", "Diagram_3" }, PageNames(other));
+                Assert.Equal("Queue", other.SimulationState.GetText());
+                Assert.False(other.Simulation.HasAnyModification());
+                Assert.Equal(3, other.MainDiagram.TabControl.ItemCount);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>J5: a page is renamed through its text prompt and deleted after yes; the tabs and the tree follow.</summary>
+        [AvaloniaFact]
+        public void PagesRenamedAndDeleted()
+        {
+            var (form, window) = OpenWindow();
+            form.MainDiagram.SetSelectedTabIndex(1);
+            form.MainDiagram.RenameActivePage();
+            var prompt = Assert.IsType<TextPromptControl>(form.Popup.GetContent());
+            prompt.SetText("Flows");
+            prompt.GetOkButton().RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(new[] { "Diagram_1", "Flows", "Diagram_3" }, PageNames(form));
+            var tab = (TabItem)form.MainDiagram.TabControl.Items[1];
+            Assert.Equal("Flows", ((TextBlock)tab.Header).Text);
+
+            form.MainDiagram.DeleteActivePage();
+            var question = Assert.IsType<YesNoControl>(form.Popup.GetContent());
+            question.YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(new[] { "Diagram_1", "Diagram_3" }, PageNames(form));
+            Assert.Equal(2, form.MainDiagram.TabControl.ItemCount);
+            TreeView tree = form.RootControl.GetLogicalDescendants().OfType<TreeView>().First(t => t.ItemCount > 0);
+            Assert.Equal(2, ((TreeViewItem)tree.Items[0]).ItemCount);
+
+            form.Simulation.Undo();
+            Assert.Equal(new[] { "Diagram_1", "Flows", "Diagram_3" }, PageNames(form));
+        }
+
+        /// <summary>J13: Simulation > Parameters sets the specs from the popup; a bad number shows its message and keeps the value.</summary>
+        [AvaloniaFact]
+        public void ParametersPopupSetsSpecs()
+        {
+            var (form, window) = OpenWindow();
+            form.SimulationPanel.RequestParameters();
+            var parameters = Assert.IsType<SelectParameterControl>(form.Popup.GetContent());
+            parameters.SetStopTime("50");
+            parameters.SetIntegrationMethod(global::App.Selection.ViewState.Euler);
+            parameters.SetRunCount("3");
+            parameters.GetOkButton().RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            global::App.SimulationSpecs specs = form.Model.Model().Specs();
+            Assert.Equal(50.0, specs.StopTime);
+            Assert.Equal(global::App.Selection.ViewState.Euler, specs.Method);
+            Assert.Equal(3, form.Model.Model().Queue().RunCount);
+            Assert.True(form.Simulation.HasAnyModification());
+
+            form.SimulationPanel.RequestParameters();
+            parameters = Assert.IsType<SelectParameterControl>(form.Popup.GetContent());
+            parameters.SetStartTime("zero");
+            parameters.GetOkButton().RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.IsType<MessageControl>(form.Popup.GetContent());
+            Assert.Equal(0.0, form.Model.Model().Specs().StartTime);
+
+            form.Simulation.Undo();
+            Assert.Equal(100.0, form.Model.Model().Specs().StopTime);
+        }
+
+        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone.</summary>
+        [AvaloniaFact]
+        public async Task ExportedPageOpensAsProject()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                form.MainDiagram.SetSelectedTabIndex(1);
+                var page = (DiagramPage)form.MainDiagram.GetCurrentDocument();
+                Assert.True(form.MainDiagram.CanExport);
+                Assert.Equal(page.ExportTitle, form.MainDiagram.ExportTitle());
+                using (var stream = File.Create(path))
+                {
+                    await DiagramPage.ExportTo(page.GetModel(), form.Model.Model(), stream);
+                }
+
+                form.FileManager.OpenFile(path);
+                Assert.Equal(new[] { "Diagram_2" }, PageNames(form));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
