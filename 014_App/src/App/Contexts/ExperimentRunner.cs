@@ -5,8 +5,8 @@ namespace App.Contexts
 	
 	using Microsoft.FSharp.Core;
 	
-	using Simulation.Qualeto;
-	using Simulation.Qualeto.Results;
+	using global::Simulation.Qualeto;
+	using global::Simulation.Qualeto.Results;
 	
 	using RenreNex.Lang.Simulations;
 	

@@ -133,13 +133,13 @@ namespace App.Blocks
 				} else if (TypeMask.IsOptional (valueType)) {
 					return new CodeTypeReference (typeof(Double));
 				} else if (TypeMask.IsWeak (valueType)) {
-					return new CodeTypeReference (typeof(Simulation.Qualeto.SamplingStats<Int32>));
+					return new CodeTypeReference (typeof(global::Simulation.Qualeto.SamplingStats<Int32>));
 				} else if (TypeMask.IsGlobal (valueType)) {
-					return new CodeTypeReference (typeof(Simulation.Qualeto.SamplingStats<Double>));
+					return new CodeTypeReference (typeof(global::Simulation.Qualeto.SamplingStats<Double>));
 				} else if (TypeMask.IsLazy (valueType)) {
-					return new CodeTypeReference (typeof(Simulation.Qualeto.TimingStats<Int32>));
+					return new CodeTypeReference (typeof(global::Simulation.Qualeto.TimingStats<Int32>));
 				} else if (TypeMask.IsStatic (valueType)) {
-					return new CodeTypeReference (typeof(Simulation.Qualeto.TimingStats<Double>));
+					return new CodeTypeReference (typeof(global::Simulation.Qualeto.TimingStats<Double>));
 				} else {
 					throw new InvalidOperationException ();
 				}

@@ -107,7 +107,7 @@ namespace App.Evaluation
 			public virtual CodeExpression Render3(SimulationCodeTypes types)
 			{
 				// This references the same EmptyInt32s member that ToSourceCode names in its text.
-				return new CodePropertyReferenceExpression(new CodeTypeReferenceExpression(typeof(Simulation.Qualeto.SamplingStatsModule)), "EmptyInt32s");
+				return new CodePropertyReferenceExpression(new CodeTypeReferenceExpression(typeof(global::Simulation.Qualeto.SamplingStatsModule)), "EmptyInt32s");
 			}
 		}
 	}

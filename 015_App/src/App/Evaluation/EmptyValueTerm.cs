@@ -37,7 +37,7 @@ namespace App.Evaluation
 		protected class EmptyValueTermBinding : IRangeNode, ICodeGenerator
 		{
 			public virtual CodeExpression GetPointerExpression(SimulationCodeTypes types)
-				=> new CodePropertyReferenceExpression(new CodeTypeReferenceExpression(typeof(Simulation.Qualeto.TimingStatsModule)), "EmptyInt32s");
+				=> new CodePropertyReferenceExpression(new CodeTypeReferenceExpression(typeof(global::Simulation.Qualeto.TimingStatsModule)), "EmptyInt32s");
 		}
 	}
 }

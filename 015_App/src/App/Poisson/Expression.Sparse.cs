@@ -9,7 +9,7 @@ namespace App.Poisson
 	using global::Core;
 	using global::Core2;
 	using global::Expressions;
-	using Simulation.Expressions;
+	using global::Simulation.Expressions;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 	/// <summary>

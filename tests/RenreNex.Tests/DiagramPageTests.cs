@@ -1,0 +1,213 @@
+using System.Linq;
+using System.IO;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Threading;
+using App;
+using Collections;
+using Documents;
+using RenreNex.UI.Documents;
+using RenreNex.UI.Projects;
+using App.Selection;
+using Xunit;
+using Avalonia.LogicalTree;
+
+namespace RenreNex.Tests
+{
+    public class DiagramPageTests
+    {
+        private static (ProjectForm, Window, DiagramPage, DesignPage) OpenPage()
+        {
+            var form = new ProjectForm();
+            var window = new Window { Width = 1000, Height = 800, Content = form.RootControl };
+            window.Show();
+            form.HookWindowEvents();
+            form.FileManager.OpenFromArgs(new string[0]);
+            var page = (DiagramPage)((ControlAdapter)form.MainDiagram).SelectedProject;
+            Dispatcher.UIThread.RunJobs();
+            return (form, window, page, (DesignPage)page.View);
+        }
+
+        private static void Click(Window window, DesignPage design, double x, double y)
+        {
+            Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(x, y), window).Value;
+            window.MouseMove(at);
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
+        }
+
+        private static void Drag(Window window, DesignPage design, double x, double y, double toX, double toY)
+        {
+            Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(x, y), window).Value;
+            Point to = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(toX, toY), window).Value;
+            window.MouseMove(at);
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseMove(to);
+            window.MouseUp(to, MouseButton.Left);
+        }
+
+        /// <summary>J6: on the page canvas of the project window, a design tool places its element, the pointer moves it, the link tool connects two elements, and the elements and links are kept in the saved project.</summary>
+        [AvaloniaFact]
+        public void ElementsArePlacedMovedAndConnectedOnThePage()
+        {
+            var (form, window, page, design) = OpenPage();
+            Document document = page.GetModel().GetDocument();
+
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 100);
+            var stock = Assert.IsType<DesignElement>(document.Entries().First());
+            Assert.Equal(new[] { "Stock1", "Auxiliary1" }, document.Entries().Cast<DesignElement>().Select(e => e.GetName()));
+            Assert.Equal(DesignTool.Pointer, design.ToolBar.SelectedTool);
+
+            Drag(window, design, 110, 110, 160, 150);
+            Assert.Equal((150.0, 140.0), (stock.Frame.Left(), stock.Frame.Top()));
+            Assert.Same(stock.GetEquation(), page.ActiveDiagram);
+
+            design.ToolBar.SelectTool(DesignTool.Link);
+            Drag(window, design, 160, 150, 310, 110);
+            var link = Assert.IsType<DesignLink>(document.Entries().Last());
+            Assert.Equal(("Stock1", "Auxiliary1"), (link.From.GetName(), link.To.GetName()));
+            Assert.Equal((150.0, 140.0), (stock.Frame.Left(), stock.Frame.Top()));
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            Document reopened = model.LibraryObjects().GetItem(0).GetDocument();
+            Assert.Equal(new[] { "Stock1", "Auxiliary1" }, reopened.Entries().OfType<DesignElement>().Select(e => e.GetName()));
+            Assert.Equal((150.0, 140.0), (reopened.Entries().OfType<DesignElement>().First().Frame.Left(), reopened.Entries().OfType<DesignElement>().First().Frame.Top()));
+            Assert.Equal("Auxiliary1", Assert.Single(reopened.Entries().OfType<DesignLink>()).To.GetName());
+        }
+
+        /// <summary>J7, J9: the edit commands act on the canvas selection; deleting an element takes its links with it; zoom scales the canvas.</summary>
+        [AvaloniaFact]
+        public void EditCommandsAndZoomActOnTheCanvas()
+        {
+            var (form, window, page, design) = OpenPage();
+            var table = (ControlAdapter)form.MainDiagram;
+            Document document = page.GetModel().GetDocument();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Flow);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Link);
+            Drag(window, design, 110, 110, 305, 105);
+            Assert.Equal(3, document.Entries().Count);
+
+            Click(window, design, 110, 110);
+            Assert.True(table.CanCopy);
+            table.Copy();
+            table.Paste();
+            Assert.Equal(4, document.Entries().Count);
+            Assert.Equal((110.0, 110.0), (((DesignElement)document.Entries().Last()).Frame.Left(), ((DesignElement)document.Entries().Last()).Frame.Top()));
+
+            Assert.Equal("Stock2", ((DesignElement)document.Entries().Last()).GetName());
+
+            Click(window, design, 105, 105);
+            table.Delete();
+            Assert.Equal(new[] { "Flow1", "Stock2" }, document.Entries().Cast<DesignElement>().Select(e => e.GetName()));
+
+            table.SelectAll();
+            table.Cut();
+            Assert.Empty(document.Entries());
+            table.Paste();
+            Assert.Equal(2, document.Entries().Count);
+
+            table.ZoomIn();
+            Assert.Equal(1.25, design.View.Zoom.Scale);
+        }
+
+        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, and the plot is saved with the page.</summary>
+        [AvaloniaFact]
+        public void PlotEditorEditsTheSelectedGraph()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 100);
+            Click(window, design, 120, 120);
+            var graph = (DesignElement)Assert.Single(page.GetModel().GetDocument().Entries());
+            Assert.True(graph.IsSelected());
+            var table = (ControlAdapter)form.MainDiagram;
+            var plotItem = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Plot"));
+            plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var plotForm = (RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            Assert.NotNull(plotForm);
+            var editor = plotForm.DiagramEditor;
+            var plot = (global::Diagrams.Parameters.Plot)graph.GetStyle();
+            var typeBox = editor.GetLogicalDescendants().OfType<RenreNex.UI.Graphs.PlotTypeBox>().Single();
+            var box = typeBox.GetLogicalDescendants().OfType<ComboBox>().Single();
+            box.SelectedIndex = 3;
+            Assert.Equal(Commands.DisplayMode.Points, plot.PlotType);
+            editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Cancel").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(Commands.DisplayMode.Lines, plot.PlotType);
+
+            plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            plotForm = (RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            editor = plotForm.DiagramEditor;
+            box = editor.GetLogicalDescendants().OfType<RenreNex.UI.Graphs.PlotTypeBox>().Single().GetLogicalDescendants().OfType<ComboBox>().Single();
+            box.SelectedIndex = 4;
+            editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(Commands.DisplayMode.Sticks, plot.PlotType);
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            var reopened = (DesignElement)Assert.Single(model.LibraryObjects().GetItem(0).GetDocument().Entries());
+            Assert.Equal(Commands.DisplayMode.Sticks, reopened.GetStyle().PlotType);
+        }
+
+        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page.</summary>
+        [AvaloniaFact]
+        public void EquationEditorEditsTheSelectedVariable()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            Click(window, design, 110, 110);
+            var stock = (DesignElement)page.GetModel().GetDocument().Entries().Last();
+            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
+            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var equationForm = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            var editor = equationForm.DiagramEditor;
+            var boxes = editor.GetLogicalDescendants().OfType<TextBox>().ToArray();
+            var errors = editor.GetLogicalDescendants().OfType<TextBlock>().Last();
+            Button apply = editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply");
+
+            boxes[1].Text = "Auxiliary1 * 2 + abs(x)";
+            apply.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal("Undefined variable: x.", errors.Text);
+            Assert.Equal("", stock.GetEquation().GetEquation());
+
+            boxes[0].Text = "Auxiliary1";
+            boxes[1].Text = "Auxiliary1 * 2";
+            apply.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Contains("Auxiliary1 is given to another element", errors.Text);
+
+            boxes[0].Text = "Water";
+            boxes.Last().Text = "The water in the tank";
+            editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(("Water", "Auxiliary1 * 2", "The water in the tank"), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.GetName() == "Water");
+            Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
+        }
+    }
+}
