@@ -228,6 +228,38 @@ namespace RenreNex.Tests
 		}
 
 		[Fact]
+		public void UnitsDefinedBeforeTheirInputsAreComputedAfterThem ()
+		{
+			// x' = -y / 10, y' = x / 10 from (1, 0), and k = g + h, each unit defined before the
+			// units it reads.
+			DataUnit x = null, y = null, k = null;
+			var domain = SmallModels.Create (units => {
+				k = SmallModels.Keep (SmallModels.Define (units, "k", Status.Value4,
+					CodeDomAdapters.Expression.Reference ("g") + CodeDomAdapters.Expression.Reference ("h")));
+				SmallModels.Define (units, "g", Status.Value4, CodeDomAdapters.Expression.Reference ("x") / 10d);
+				SmallModels.Define (units, "h", Status.Value4, CodeDomAdapters.Expression.Reference ("y") / 10d);
+				y = SmallModels.Keep (SmallModels.Define (units, "y", Status.Value4,
+					CodeDomAdapters.Expression.Power (CodeDomAdapters.Expression.Reference ("g"), 0d)));
+				x = SmallModels.Keep (SmallModels.Define (units, "x", Status.Value4,
+					CodeDomAdapters.Expression.Power (-CodeDomAdapters.Expression.Reference ("h"), 1d)));
+			});
+
+			using (SimulationModel model = ModelHosting.ModelCompiler.Compile (new ModelSource (domain), Path.Combine (Path.GetTempPath (), "turn.model"))) {
+				SimulationIterator iterator = SmallModels.Run (model, SimulationMethod.Euler);
+
+				double ex = 1, ey = 0;
+				for (int i = 0; i < 20; i++) {
+					double nx = ex - 0.5 * ey / 10, ny = ey + 0.5 * ex / 10;
+					ex = nx;
+					ey = ny;
+				}
+				Assert.Equal (ex, SmallModels.Value (iterator, x), 9);
+				Assert.Equal (ey, SmallModels.Value (iterator, y), 9);
+				Assert.Equal ((ex + ey) / 10, SmallModels.Value (iterator, k), 9);
+			}
+		}
+
+		[Fact]
 		public void StockRunsToItsValueWithRungeKutta4 ()
 		{
 			DecayModel decay = Decay ();

@@ -349,9 +349,9 @@ public class Domain : TrackedSet
 		// point.
 		this.context = this.CreateContext();
 		this.scope = new NodeList();
-		this.firstFunctions = new FunctionTable();
-		this.secondFunctions = new FunctionTable();
-		this.thirdFunctions = new FunctionTable();
+		this.firstFunctions = new LinkedCollection();
+		this.secondFunctions = new LinkedCollection();
+		this.thirdFunctions = new LinkedCollection();
 		// The component set wraps the same three tables that RouteTransition and
 		// RouteTransitionAlt change. Adding to or removing from a table is therefore seen through
 		// GetStartedView without any copying.
@@ -797,7 +797,7 @@ public class Domain : TrackedSet
 	// The lexical environment.
 	private NodeList scope;
 	// The function definitions.
-	private FunctionTable firstFunctions, secondFunctions, thirdFunctions;
+	private LinkedCollection firstFunctions, secondFunctions, thirdFunctions;
 	// The function hash. 
 	private ComponentSet components;
 	#endregion

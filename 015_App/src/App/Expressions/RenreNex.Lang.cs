@@ -10,7 +10,7 @@ namespace App.Expressions
     internal class Pipeline : ComponentBase
     {
 
-        internal FunctionTable Dimension;
+        internal LinkedCollection Dimension;
         internal Pipeline Inner;
         internal Pipeline Output;
 
@@ -74,14 +74,14 @@ namespace App.Expressions
     [DefaultMember("Item")]
     internal class ComponentSet : IComponentIndexer
     {
-        private FunctionTable first;
-        private FunctionTable second;
-        private FunctionTable third;
+        private LinkedCollection first;
+        private LinkedCollection second;
+        private LinkedCollection third;
 
         internal ComponentSet(
-            FunctionTable first,
-            FunctionTable second,
-            FunctionTable third)
+            LinkedCollection first,
+            LinkedCollection second,
+            LinkedCollection third)
         {
             this.first = first;
             this.second = second;
