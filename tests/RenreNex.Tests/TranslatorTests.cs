@@ -260,6 +260,24 @@ namespace RenreNex.Tests
 		}
 
 		[Fact]
+		public void BlockTransferToTerminateCompilesToTheLibrarysTransfer ()
+		{
+			var domain = SmallModels.Create (units =>
+				SmallModels.Keep (SmallModels.Define (units, "b", Status.Value4,
+					CodeDomAdapters.Expression.Zeta (CodeDomAdapters.Expression.Empty))));
+			var source = new ModelSource (domain);
+			var code = new StringWriter ();
+			new Microsoft.CSharp.CSharpCodeProvider ().GenerateCodeFromCompileUnit (
+				Core.CacheModelFactory.CreateModel (domain), code, new System.CodeDom.Compiler.CodeGeneratorOptions ());
+
+			Assert.Contains ("Blocks.Transfer<", code.ToString ());
+			Assert.Contains ("BlockModule.Terminate<", code.ToString ());
+			using (SimulationModel model = ModelHosting.ModelCompiler.Compile (source, Path.Combine (Path.GetTempPath (), "transfer.model"))) {
+				Assert.NotNull (SmallModels.Run (model, SimulationMethod.Euler));
+			}
+		}
+
+		[Fact]
 		public void StockRunsToItsValueWithRungeKutta4 ()
 		{
 			DecayModel decay = Decay ();

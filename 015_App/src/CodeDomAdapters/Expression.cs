@@ -586,7 +586,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Epsilon(Expression a) => new App.Evaluation.DoAction(a);
 
-	public static Expression Zeta(Expression a) => new ModelExpressions.TransactBarrier(a);
+	public static Expression Zeta(Expression a) => new ModelExpressions.BlockTransfer(a);
 
 	public static Expression Eta(Expression a) => new AdvanceBlockTerm(a);
 

@@ -25,7 +25,7 @@ public abstract class Operation
 
 	public static readonly Operation Reciprocal = new OverflowPolicy();
 
-	public static readonly Operation Identity2 = new IdentityPolicy();
+	public static readonly Operation Identity2 = new global::CodeDomAdapters.LeakFlow();
 }
 
 }

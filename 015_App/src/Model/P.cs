@@ -204,6 +204,11 @@ namespace Model
 			{
 				return new d.FlowBinding(this.builder, this.args);
 			}
+
+			public virtual ICodeGenerator CreateMaxInflow(SimulationCodeTypes types)
+			{
+				return new C.FlowBinding(this.builder, this.args);
+			}
 		}
 
 		/// <summary>

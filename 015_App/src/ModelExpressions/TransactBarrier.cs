@@ -4,7 +4,7 @@ using Core2;
 namespace ModelExpressions
 {
 	/// <summary>
-	/// The transfer of transacts to the specified block: <c>transfer</c>.
+	/// The transact barrier before the specified block: <c>transactBarrier</c>.
 	/// </summary>
 	public class TransactBarrier : App.Expressions.ComputationFunction
 	{
@@ -23,7 +23,7 @@ namespace ModelExpressions
 
 		public override Expression Gradient(DataUnit unit)
 		{
-			string name = "(transfer-" + (counter++).ToString() + ")";
+			string name = "(transact-barrier-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
 			value.SetValue(new ComputeNodes.TransactBarrier(this.target));
@@ -32,7 +32,7 @@ namespace ModelExpressions
 
 		public override string ToString()
 		{
-			return "transfer (" + this.target + ")";
+			return "transactBarrier(" + this.target + ")";
 		}
 	}
 }

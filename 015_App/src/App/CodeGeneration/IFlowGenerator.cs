@@ -12,5 +12,7 @@ namespace App.CodeGeneration
 		global::Core.ICodeGenerator CreateOverflow(SimulationCodeTypes types);
 
 		global::Core.ICodeGenerator CreateLeakFlow(SimulationCodeTypes types);
+
+		global::Core.ICodeGenerator CreateMaxInflow(SimulationCodeTypes types);
 	}
 }
