@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 
 using App.Axes;
+using ViewBase = App.Axes.ViewBase;
 
 namespace Presentation {
 

@@ -5,6 +5,7 @@ using System.Windows.Shapes;
 
 using Abstractions;
 using App.Axes;
+using ViewBase = App.Axes.ViewBase;
 using App.Layout;
 using App.Panels;
 using App.Series;

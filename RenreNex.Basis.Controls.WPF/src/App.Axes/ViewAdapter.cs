@@ -3,9 +3,9 @@ namespace App.Axes
 	/// <summary>
 	/// The view through which an element is adapted to its canvas.
 	/// </summary>
-	public class ViewAdapter : App.Series.WPFCommand.ViewBase
+	public class ViewAdapter : LayoutHelper
 	{
-		public ViewAdapter(App.Series.WPFCommand element)
+		public ViewAdapter(Presentation.ResizableBase element)
 			: base(element)
 		{
 		}

@@ -76,17 +76,17 @@ namespace App.Series
 		/// <summary>
 		/// Creates the view of the element.
 		/// </summary>
-		protected override ViewBase CreateView()
+		protected override App.Axes.ViewBase CreateView()
 		{
-			return new ViewBase(this);
+			return new App.Axes.ViewBase(this);
 		}
 
 		/// <summary>
 		/// Returns the view of the element: its layout, made on first use.
 		/// </summary>
-		public ViewBase GetView()
+		public App.Axes.ViewBase GetView()
 		{
-			return (ViewBase)GetLayoutCache();
+			return (App.Axes.ViewBase)GetLayoutCache();
 		}
 
 		/// <summary>
@@ -315,105 +315,6 @@ namespace App.Series
 			public object GetChange()
 			{
 				return change;
-			}
-		}
-
-		/// <summary>
-		/// The view of an element on a canvas: it draws the element's adorner while there is one.
-		/// </summary>
-		public class ViewBase : Presentation.LayoutAdapter
-		{
-			private readonly WPFCommand element;
-			private Canvas canvas;
-			private AdornerBase adorner;
-			private IDisposable drawn;
-
-			public ViewBase(WPFCommand element)
-			{
-				this.element = element;
-			}
-
-			/// <summary>
-			/// Returns the element the view shows.
-			/// </summary>
-			public WPFCommand GetElement()
-			{
-				return element;
-			}
-
-			/// <summary>
-			/// The box of the element.
-			/// </summary>
-			protected override Rect ComputeBounds()
-			{
-				return element.GetBounds();
-			}
-
-			/// <summary>
-			/// Returns the canvas the view is on; null while it is on none.
-			/// </summary>
-			public Canvas GetCanvas()
-			{
-				return canvas;
-			}
-
-			public void Attach(Canvas value)
-			{
-				canvas = value;
-				Refresh();
-			}
-
-			public void Detach()
-			{
-				Clear();
-				canvas = null;
-			}
-
-			/// <summary>
-			/// Sets the adorner the view draws; null draws none.
-			/// </summary>
-			public void SetAdorner(AdornerBase value)
-			{
-				adorner = value;
-				Refresh();
-			}
-
-			/// <summary>
-			/// Marks what is drawn as stale and draws it again.
-			/// </summary>
-			public void Invalidate()
-			{
-				InvalidateBounds();
-				OnSurfaceUpdate(EventArgs.Empty);
-				Refresh();
-			}
-
-			/// <summary>
-			/// Draws the view again.
-			/// </summary>
-			public void Refresh()
-			{
-				Clear();
-				if (canvas != null && adorner != null)
-				{
-					drawn = adorner.Draw(canvas);
-				}
-			}
-
-			/// <summary>
-			/// Called when what the view draws has become stale.
-			/// </summary>
-			public virtual void OnSurfaceUpdate(EventArgs e)
-			{
-			}
-
-			private void Clear()
-			{
-				if (drawn != null)
-				{
-					drawn.Dispose();
-					drawn = null;
-				}
 			}
 		}
 
