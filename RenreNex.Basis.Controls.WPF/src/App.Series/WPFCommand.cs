@@ -15,6 +15,8 @@ namespace App.Series
 		private readonly object model;
 		private bool enabled = true;
 		private bool entered;
+		private bool restoring;
+		private bool dragging;
 		private EventHandler<ChangeNotice> changed;
 
 		/// <summary>
@@ -32,6 +34,16 @@ namespace App.Series
 			: base(model != null ? model.ToString() : null)
 		{
 			this.model = model;
+		}
+
+		/// <summary>
+		/// Returns the layers of the element: those its descriptor makes, in the descriptor's
+		/// order, where its kind has a descriptor.
+		/// </summary>
+		public override global::Model.IShape[] GetElements()
+		{
+			global::Model.IShape[] layers = Children();
+			return layers != null ? layers : base.GetElements();
 		}
 
 		/// <summary>
@@ -90,12 +102,37 @@ namespace App.Series
 		}
 
 		/// <summary>
-		/// Lays the view out again from the state of the element.
+		/// Lays the view out again from the state of the element, and updates the element while
+		/// it is being restored.
 		/// </summary>
 		protected void RestoreView()
 		{
-			OnRestoreState(EventArgs.Empty);
+			restoring = true;
+			try
+			{
+				OnRestoreState(EventArgs.Empty);
+				OnUpdate(EventArgs.Empty);
+			}
+			finally
+			{
+				restoring = false;
+			}
 			GetView().Invalidate();
+		}
+
+		/// <summary>
+		/// Returns whether the element is being restored from its state.
+		/// </summary>
+		protected bool IsRestoring()
+		{
+			return restoring;
+		}
+
+		/// <summary>
+		/// Called when the element has been updated, while being restored or otherwise.
+		/// </summary>
+		public virtual void OnUpdate(EventArgs e)
+		{
 		}
 
 		/// <summary>
@@ -105,6 +142,7 @@ namespace App.Series
 		{
 			InvalidateLayout();
 			OnRestoreState(EventArgs.Empty);
+			OnUpdate(EventArgs.Empty);
 			if (GetHost() != null)
 			{
 				GetView().Attach(GetHost().GetCanvas());
@@ -174,6 +212,40 @@ namespace App.Series
 		}
 
 		/// <summary>
+		/// Returns whether connections may be made to the element.
+		/// </summary>
+		protected virtual bool AllowConnect()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Gets whether the element is being dragged.
+		/// </summary>
+		protected bool IsDragging
+		{
+			get { return dragging; }
+		}
+
+		/// <summary>
+		/// Starts dragging the element: its adorner is shown until the drag ends.
+		/// </summary>
+		protected void BeginDrag()
+		{
+			dragging = true;
+			UpdateAdorners();
+		}
+
+		/// <summary>
+		/// Ends dragging the element.
+		/// </summary>
+		protected void EndDrag()
+		{
+			dragging = false;
+			GetView().SetAdorner(null);
+		}
+
+		/// <summary>
 		/// Resizes the element, where its kind allows it.
 		/// </summary>
 		public void Resize(double width, double height)
@@ -220,6 +292,33 @@ namespace App.Series
 		#endregion
 
 		#region State
+
+		/// <summary>
+		/// Returns whether the element is locked against editing.
+		/// </summary>
+		protected new virtual bool IsLocked()
+		{
+			return base.IsLocked();
+		}
+
+		/// <summary>
+		/// Deletes the element from its diagram.
+		/// </summary>
+		public void Delete()
+		{
+			OnDeleted(EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Called when the element has been deleted: it leaves its host.
+		/// </summary>
+		public virtual void OnDeleted(EventArgs e)
+		{
+			if (GetHost() != null)
+			{
+				GetHost().Remove(this);
+			}
+		}
 
 		/// <summary>
 		/// Shows the view of the element on the canvas of the host it has been put on.

@@ -148,7 +148,7 @@ namespace Presentation
 		/// Returns the elements of the node, in the order they are written: the shape, the image,
 		/// the description, the stock and the label.
 		/// </summary>
-		public IShape[] GetElements()
+		public virtual IShape[] GetElements()
 		{
 			return new IShape[] { data, image, description, stock, label };
 		}

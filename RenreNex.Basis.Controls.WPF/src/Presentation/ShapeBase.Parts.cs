@@ -40,9 +40,17 @@ namespace Presentation
 		/// <summary>
 		/// Returns the curve the shape is built on.
 		/// </summary>
-		public CurveShape GetCurve()
+		public virtual CurveShape GetCurve()
 		{
 			return curve;
+		}
+
+		/// <summary>
+		/// Returns the layer the curve of the shape is on: its curve.
+		/// </summary>
+		public virtual CurveShape GetCurveLayer()
+		{
+			return GetCurve();
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace App.Axes
 	/// Describes a reference expression region.
 	/// </summary>
 	/// <remarks>The classes follows the <b>Adapter</b> design pattern [GoF].</remarks>
-	public abstract class ReferenceWrapper : Presentation.NodeShape
+	public abstract partial class ReferenceWrapper : Presentation.NodeShape
 	{
 		private App.Series.SeriesElement ourContainerRectangle;
 
@@ -19,6 +19,8 @@ namespace App.Axes
 		/// </summary>
 		protected class ReferenceAdapter : Presentation.NodeShape.NodePointAdorner
 		{
+			private readonly ReferenceWrapper ourContainer;
+
 			/// <summary>
 			/// Initializes a new instance of the <see cref="ReferenceAdapter"/> class.
 			/// </summary>
@@ -84,7 +86,7 @@ namespace App.Axes
 		/// <param name="sender">The rectangle.</param>
 		/// <param name="member">The changed member.</param>
 		private void OnTargetChanged(
-			Captions.RectangleBase sender, Abstractions.Options member)
+			Captions.RectangleBase sender, global::Abstractions.Options member)
 		{
 			// The drag is started only once, so repeated target changes during a drag do not begin
 			// another one.

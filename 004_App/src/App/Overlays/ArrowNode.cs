@@ -12,16 +12,25 @@ namespace App.Overlays
 {
     public class ArrowNode : NamedNode, IPropertySheetProvider
     {
+        public ArrowNode(string name) : base(name)
+        {
+        }
+
+        public override NodeDescriptor GetDescriptor()
+        {
+            return App.Graphing.ArrowStyle.Instance;
+        }
+
         public override CurveShape GetCurveLayer()
         {
             // Layer order must match ArrowStyle's factories: the curve is at index 0.
-            return (CurveShape)((ElementHost)this).GetLayers()[0];
+            return (CurveShape)((ElementHost)this).GetElements()[0];
         }
 
         public override DescribedItem GetDescriptiveLayer()
         {
             // The descriptive layer sits at index 1, after the curve.
-            return (DescribedItem)((ElementHost)this).GetLayers()[1];
+            return (DescribedItem)((ElementHost)this).GetElements()[1];
         }
 
         /// <summary>
@@ -37,6 +46,8 @@ namespace App.Overlays
         [Obfuscation(Exclude = true, ApplyToMembers = true)]
         protected class NodePropertySheet : ArrowPropertySheet
         {
+            private readonly NamedNode node;
+
             public NodePropertySheet(NamedNode node)
             {
                 this.node = node;
