@@ -9,6 +9,10 @@ namespace Nodes
     /// </summary>
     public class LinkElement : LinkBase
     {
+        public LinkElement(string name) : base(name)
+        {
+        }
+
         /// <summary>
         /// Get the marker.
         /// </summary>

@@ -8,6 +8,10 @@ namespace App.Boundaries
     /// </summary>
     public class Label : LabelShape
     {
+        public Label(string name) : base(name)
+        {
+        }
+
         /// <summary>
         /// Get the marker.
         /// </summary>
