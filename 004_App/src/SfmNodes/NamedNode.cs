@@ -11,15 +11,19 @@ namespace SfmNodes
     /// </summary>
     public class NamedNode : NamedShapeNode, RenreNex.Sheets.IPropertySheetProvider
     {
+        public NamedNode(string name) : base(name)
+        {
+        }
+
         public override ShapeElement ShapeLayer4()
         {
             // Layer 0 is the shape and layer 1 the label. The casts depend on that order.
-            return (ShapeElement) ((ElementHost) this).GetLayers()[0];
+            return (ShapeElement) ((ElementHost) this).GetElements()[0];
         }
 
         public override LabelElement LabelLayer3()
         {
-            return (LabelElement) ((ElementHost) this).GetLayers()[1];
+            return (LabelElement) ((ElementHost) this).GetElements()[1];
         }
 
         public RenreNex.Sheets.IPropertySheet GetPropertySheet()
@@ -69,10 +73,10 @@ namespace SfmNodes
                 // removes the same pair.
                 base.Bind();
                 ((RectangleBase) this.node).AddValueChanged(
-                        new RectangleHandler(
+                        new RectangleChangedEventHandler(
                             this.NameRectangleChanging));
                 ((RectangleBase) this.node).AddStateChanged(
-                        new RectangleHandler(
+                        new RectangleChangedEventHandler(
                             this.NameRectangleChanged));
             }
 
@@ -83,10 +87,10 @@ namespace SfmNodes
             {
                 base.Unbind();
                 ((RectangleBase) this.node).RemoveValueChanged(
-                        new RectangleHandler(
+                        new RectangleChangedEventHandler(
                             this.NameRectangleChanging));
                 ((RectangleBase) this.node).RemoveStateChanged(
-                        new RectangleHandler(
+                        new RectangleChangedEventHandler(
                             this.NameRectangleChanged));
             }
         

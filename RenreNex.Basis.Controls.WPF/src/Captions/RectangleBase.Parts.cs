@@ -17,6 +17,26 @@ namespace Captions
 		{
 		}
 
+		public void AddValueChanged(Abstractions.RectangleChangedEventHandler handler)
+		{
+			ValueChanged += handler;
+		}
+
+		public void RemoveValueChanged(Abstractions.RectangleChangedEventHandler handler)
+		{
+			ValueChanged -= handler;
+		}
+
+		public void AddStateChanged(Abstractions.RectangleChangedEventHandler handler)
+		{
+			StateChanged += handler;
+		}
+
+		public void RemoveStateChanged(Abstractions.RectangleChangedEventHandler handler)
+		{
+			StateChanged -= handler;
+		}
+
 		/// <summary>
 		/// Returns whether the changes of the rectangle are recorded now: while it is on a host
 		/// and not being updated.

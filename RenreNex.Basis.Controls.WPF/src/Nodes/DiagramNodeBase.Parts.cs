@@ -20,6 +20,87 @@ namespace Nodes
 			AddShapeChanged(OnShapeInvalidated);
 		}
 
+		private DiagramNodeBase ownerNode;
+		private DiagramNodeBase root;
+		private c.IElementContext boundContext;
+
+		/// <summary>
+		/// Returns the node this one belongs to; null for a node of its own.
+		/// </summary>
+		public DiagramNodeBase GetOwnerNode()
+		{
+			return ownerNode;
+		}
+
+		/// <summary>
+		/// Puts the node into its owner; the node's context is ready from then on.
+		/// </summary>
+		public void SetOwnerNode(DiagramNodeBase value)
+		{
+			ownerNode = value;
+			OnContextReady();
+		}
+
+		/// <summary>
+		/// Returns the node at the top of the owners of this one.
+		/// </summary>
+		public DiagramNodeBase GetRoot()
+		{
+			DiagramNodeBase node = this;
+			while (node.ownerNode != null)
+			{
+				node = node.ownerNode;
+			}
+			return node;
+		}
+
+		/// <summary>
+		/// Binds the node to the root it is evaluated under, in the context of its owner.
+		/// </summary>
+		protected void Bind(DiagramNodeBase root, c.IElementContext context)
+		{
+			this.root = root;
+			boundContext = context;
+		}
+
+		/// <summary>
+		/// Returns the root the node was last bound to.
+		/// </summary>
+		public DiagramNodeBase GetBoundRoot()
+		{
+			return root;
+		}
+
+		/// <summary>
+		/// Returns the context the node was last bound in.
+		/// </summary>
+		public c.IElementContext GetBoundContext()
+		{
+			return boundContext;
+		}
+
+		/// <summary>
+		/// Evaluates the node: it is told before.
+		/// </summary>
+		public void Evaluate()
+		{
+			OnBeforeEvaluation();
+		}
+
+		/// <summary>
+		/// Called when the context of the node is ready.
+		/// </summary>
+		protected virtual void OnContextReady()
+		{
+		}
+
+		/// <summary>
+		/// Called before the node is evaluated.
+		/// </summary>
+		protected virtual void OnBeforeEvaluation()
+		{
+		}
+
 		/// <summary>
 		/// Returns the layer the node was on when it was last made the one edited.
 		/// </summary>

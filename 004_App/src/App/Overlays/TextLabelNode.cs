@@ -16,21 +16,25 @@ namespace App.Overlays
 {
     public class TextLabelNode : TextNodeBase, IPropertySheetProvider
     {
+        public TextLabelNode(string name) : base(name)
+        {
+        }
+
         public override ShapeElement GetShapeLayer()
         {
             // Layer indexes must line up with the text style's factory list: index 0, then the
             // label at 1 and the description at 2.
-            return (ShapeElement)((ElementHost)this).GetLayers()[0];
+            return (ShapeElement)GetElements()[0];
         }
 
         public override LabelElement GetLabelLayer()
         {
-            return (LabelElement)((ElementHost)this).GetLayers()[1];
+            return (LabelElement)GetElements()[1];
         }
 
-        public override DescribedItem GetDescriptionLayer()
+        public override DescribedItem GetDescriptiveLayer()
         {
-            return (DescribedItem)((ElementHost)this).GetLayers()[2];
+            return (DescribedItem)GetElements()[2];
         }
 
         public IPropertySheet GetPropertySheet()
@@ -44,6 +48,8 @@ namespace App.Overlays
         [Obfuscation(Exclude = true, ApplyToMembers = true)]
         protected class NodePropertySheet : TextPropertySheet
         {
+            private readonly TextNodeBase node;
+
             public NodePropertySheet(TextNodeBase node)
             {
                 this.node = node;
@@ -51,7 +57,7 @@ namespace App.Overlays
 
             protected override ShapeElement ShapeLayer => this.node.GetShapeLayer();
             protected override LabelElement LabelLayer => this.node.GetLabelLayer();
-            protected DescribedItem DescriptiveLayer => this.node.GetDescriptionLayer();
+            protected DescribedItem DescriptiveLayer => this.node.GetDescriptiveLayer();
 
             [PropertyName("Description")]
             [Category("Label")]
@@ -72,8 +78,8 @@ namespace App.Overlays
             protected override void Bind()
             {
                 base.Bind();
-                ((RectangleBase)this.node).AddValueChanged(TextRectangleChanging);
-                ((RectangleBase)this.node).AddStateChanged(TextRectangleChanged);
+                ((RectangleBase)(object)this.node).AddValueChanged(TextRectangleChanging);
+                ((RectangleBase)(object)this.node).AddStateChanged(TextRectangleChanged);
                 this.DescriptiveLayer.AddChanging(DescriptiveLayerChanging);
                 this.DescriptiveLayer.AddChanged(DescriptiveLayerChanged);
             }
@@ -85,8 +91,8 @@ namespace App.Overlays
             protected override void Unbind()
             {
                 base.Unbind();
-                ((RectangleBase)this.node).RemoveValueChanged(TextRectangleChanging);
-                ((RectangleBase)this.node).RemoveStateChanged(TextRectangleChanged);
+                ((RectangleBase)(object)this.node).RemoveValueChanged(TextRectangleChanging);
+                ((RectangleBase)(object)this.node).RemoveStateChanged(TextRectangleChanged);
                 this.DescriptiveLayer.RemoveChanging(DescriptiveLayerChanging);
                 this.DescriptiveLayer.RemoveChanged(DescriptiveLayerChanged);
             }
