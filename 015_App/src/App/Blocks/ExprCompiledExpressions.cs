@@ -168,9 +168,9 @@ namespace App.Blocks
     {
         private readonly Core2.DataUnit unit;
         private readonly CodeDomAdapters.Expression expression;
-        private readonly Model.ParentEntry parent;
+        private readonly global::CodeDomAdapters.IPathProvider parent;
 
-        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, Model.ParentEntry parent)
+        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, global::CodeDomAdapters.IPathProvider parent)
         {
             this.unit = unit;
             this.expression = expression;
@@ -197,7 +197,7 @@ namespace App.Blocks
 
         public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
         {
-            return new ResultComputation(owner, expression.Gradient(owner), Model.ParentLocator.FindParent(owner.GetContext()));
+            return new ResultComputation(owner, expression.Gradient(owner), global::Model.ParentLocator.FindParent(owner.GetContext()));
         }
 
         public override Core2.Marker ToDescriptor()
@@ -241,7 +241,7 @@ namespace App.Blocks
             // expression only.
             if (parent != null)
             {
-                App.CodeGeneration.MemberCodeBuilder.AddFieldDeclaration(members, types, options, unit, parent.GetName());
+                App.CodeGeneration.MemberCodeBuilder.AddFieldDeclaration(members, types, options, unit, parent.GetPath());
             }
         }
 
@@ -249,7 +249,7 @@ namespace App.Blocks
         {
             if (parent != null)
             {
-                App.CodeGeneration.MemberCodeBuilder.AddFieldAssignment(statements, types, options, unit, expression, parent.GetName());
+                App.CodeGeneration.MemberCodeBuilder.AddFieldAssignment(statements, types, options, unit, expression, parent.GetPath());
             }
         }
 
@@ -866,7 +866,7 @@ namespace App.Blocks
 
         public override CodeDomAdapters.Expression GetStatements()
         {
-            return new global::Expressions.RunCountBlock();
+            return new global::Expressions.RunCountRewriter();
         }
 
         /// <summary>
@@ -884,7 +884,7 @@ namespace App.Blocks
 
             public virtual CodeExpression Render5(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
+                return global::Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
 
             public virtual CodeExpression RenderNegated(Core2.SimulationCodeTypes types)
@@ -894,7 +894,7 @@ namespace App.Blocks
 
             public virtual CodeExpression RenderAlt(Core2.SimulationCodeTypes types)
             {
-                return Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
+                return global::Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
         }
     }

@@ -6,7 +6,7 @@ namespace App.Streams
     using Core2 = global::Core2;
     public partial class PreemptBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private string transferParameter;
         private global::CodeDomAdapters.Expression transfer;
         private global::CodeDomAdapters.Expression removalMode;
@@ -98,7 +98,7 @@ namespace App.Streams
 
     public partial class PriorityBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression priority;
         /// <summary>
         /// Keeps the priority expression unevaluated, and Probe forwards it as is to the generated
@@ -151,7 +151,7 @@ namespace App.Streams
 
     public partial class QueueBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression increment;
         private global::CodeDomAdapters.Expression queue;
         /// <summary>
@@ -295,7 +295,7 @@ namespace App.Streams
             /// <summary>
             /// Double form: the same content invocation converted to double.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
             /// <summary>
             /// Base invocation that the double and boolean forms wrap. All three read the same
@@ -306,7 +306,7 @@ namespace App.Streams
             /// <summary>
             /// Boolean form: the content invocation converted to boolean.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()
@@ -317,7 +317,7 @@ namespace App.Streams
 
     public partial class QueueContentBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueContentBlock(CodeDomAdapters.Expression queue)
         {
@@ -378,7 +378,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
@@ -454,7 +454,7 @@ namespace App.Streams
 
     public partial class QueueContentStatsBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueContentStatsBlock(CodeDomAdapters.Expression queue)
         {
@@ -468,7 +468,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyStats(), new App.Functions2.ConstantReturn(0)).Evaluate(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
         }
 
         /// <summary>
@@ -681,11 +681,11 @@ namespace App.Streams
 
             public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
             public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.EnqueueCountInvokeBuilder.BuildEnqueueCountInvoke(types, this.queueGenerator); }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()
@@ -696,7 +696,7 @@ namespace App.Streams
 
     public partial class QueueEnqueueCountBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueEnqueueCountBlock(CodeDomAdapters.Expression queue)
         {
@@ -889,7 +889,7 @@ namespace App.Streams
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueNonZeroEntryWaitTimeBlock(this.queue).Evaluate(unit);
+                return new NonZeroEntryWaitTimeFunction(this.queue).Derivative(unit);
             }
         }
 
@@ -903,7 +903,7 @@ namespace App.Streams
                 return new App.Evaluation.ErrorMessage("The Queue.nonZeroEntryWaitTime function cannot be nested within block computation");
             } else
             {
-                return new QueueNonZeroEntryWaitTimeBlock(this.queue).Probe(unit);
+                return new NonZeroEntryWaitTimeFunction(this.queue).Gradient(unit);
             }
         }
 
@@ -996,7 +996,7 @@ namespace App.Streams
 
     public partial class QueueWaitTimeBlock : App.Expressions.ComputationFunction
     {
-        private long nextId;
+        private static long nextId;
         private global::CodeDomAdapters.Expression queue;
         public QueueWaitTimeBlock(CodeDomAdapters.Expression queue)
         {

@@ -3,6 +3,10 @@ using System.Xml;
 using Avalonia.Collections;
 using Avalonia.Controls;
 using Avalonia.Media;
+using Collections;
+using App.Diagrams.Descriptors;
+using Commands;
+using Diagrams.Parameters;
 using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
@@ -11,14 +15,19 @@ namespace RenreNex.UI.Documents
 {
 	/// <summary>
 	/// An element of the model placed on a page by a design tool: its kind, its name and the
-	/// frame it takes on the canvas. The name is drawn in the middle of the frame.
+	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A variable of
+	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
+	/// edits and whose name is the element's; a graph holds its plot, the style the plot editor
+	/// edits.
 	/// </summary>
-	public class DesignElement : FrameElement
+	public class DesignElement : FrameElement, IStyleProvider
 	{
 		private const string kindAttribute = "kind";
 		private const string nameAttribute = "name";
 
 		private readonly DesignTool tool;
+		private readonly Plot plot;
+		private readonly EquationModel equation;
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -27,6 +36,12 @@ namespace RenreNex.UI.Documents
 		{
 			this.tool = tool;
 			this.name = name;
+			plot = tool == DesignTool.Graph ? new Plot() : null;
+			if (IsVariable(tool))
+			{
+				equation = new EquationModel(tool.ToString(), name);
+				equation.AddNameChanged(OnEquationNameChanged);
+			}
 			FrameShapeModel shape = (FrameShapeModel)Handle();
 			if (tool == DesignTool.Reference || tool == DesignTool.Text)
 			{
@@ -44,6 +59,22 @@ namespace RenreNex.UI.Documents
 			get { return tool; }
 		}
 
+		/// <summary>
+		/// The plot of a graph; null for the other kinds.
+		/// </summary>
+		public IGraphicStyle GetStyle()
+		{
+			return plot;
+		}
+
+		/// <summary>
+		/// The equation of a variable of the model; null for the other kinds.
+		/// </summary>
+		public EquationModel GetEquation()
+		{
+			return equation;
+		}
+
 		public string GetName()
 		{
 			return name;
@@ -54,8 +85,22 @@ namespace RenreNex.UI.Documents
 			if (name != value)
 			{
 				name = value;
+				if (equation != null)
+				{
+					equation.Name = value;
+				}
 				nameChanged?.Invoke(this, EventArgs.Empty);
 			}
+		}
+
+		private void OnEquationNameChanged(object sender, EventArgs e)
+		{
+			SetName(equation.Name);
+		}
+
+		private static bool IsVariable(DesignTool tool)
+		{
+			return tool == DesignTool.Auxiliary || tool == DesignTool.Stock || tool == DesignTool.Flow || tool == DesignTool.Reference;
 		}
 
 		public void AddNameChanged(EventHandler handler)
@@ -88,6 +133,15 @@ namespace RenreNex.UI.Documents
 			writer.WriteAttributeString("top", XmlConvert.ToString(Frame.Top()));
 			writer.WriteAttributeString("width", XmlConvert.ToString(Frame.Width()));
 			writer.WriteAttributeString("height", XmlConvert.ToString(Frame.Height()));
+			if (equation != null)
+			{
+				writer.WriteAttributeString("equation", equation.GetEquation());
+				writer.WriteElementString("description", equation.GetDescription());
+			}
+			if (plot != null)
+			{
+				plot.WriteXml(writer);
+			}
 			writer.WriteEndElement();
 		}
 
@@ -103,6 +157,21 @@ namespace RenreNex.UI.Documents
 				XmlConvert.ToDouble(element.GetAttribute("top")),
 				XmlConvert.ToDouble(element.GetAttribute("width")),
 				XmlConvert.ToDouble(element.GetAttribute("height")));
+			if (result.equation != null)
+			{
+				result.equation.SetEquation(element.GetAttribute("equation"));
+				XmlElement descriptionElement = element["description"];
+				result.equation.SetDescription(descriptionElement == null ? "" : descriptionElement.InnerText);
+			}
+			XmlElement plotElement = element["plot"];
+			if (result.plot != null && plotElement != null)
+			{
+				using (XmlReader reader = new XmlNodeReader(plotElement))
+				{
+					reader.MoveToContent();
+					result.plot.ReadXml(reader);
+				}
+			}
 			return result;
 		}
 
@@ -112,6 +181,15 @@ namespace RenreNex.UI.Documents
 		public DesignElement Copy(double dx, double dy)
 		{
 			DesignElement copy = new DesignElement(Guid.NewGuid().ToString().ToLower(), tool, name);
+			if (plot != null)
+			{
+				copy.plot.CopyFrom(plot);
+			}
+			if (equation != null)
+			{
+				copy.equation.SetEquation(equation.GetEquation());
+				copy.equation.SetDescription(equation.GetDescription());
+			}
 			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
 			return copy;
 		}
