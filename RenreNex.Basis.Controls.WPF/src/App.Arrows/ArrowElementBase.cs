@@ -23,6 +23,20 @@ namespace App.Arrows
 		}
 
 		/// <summary>
+		/// The layers of an arrow: its shape layer, the image layer it starts from and its
+		/// descriptive layer.
+		/// </summary>
+		protected override object[] CreateParts()
+		{
+			return new object[]
+			{
+				new App.Containers.ShapeLayer(),
+				new Switching.ImageLayer(),
+				new Switching.DescriptiveLayerBase()
+			};
+		}
+
+		/// <summary>
 		/// Gets or sets the state of the arrow's layer.
 		/// </summary>
 		protected ElementState State { get; set; }

@@ -7,18 +7,27 @@ public abstract partial class GraphicElement
     private object[] _parts;
 
     /// <summary>
-    /// Returns the layers of the element: its shape layer, drawn with the thickness of its model,
-    /// then its label layer.
+    /// Creates the layers of the element, in the order its kind reads them: its shape layer, its
+    /// label layer and its descriptive layer.
+    /// </summary>
+    protected virtual object[] CreateParts()
+    {
+        return new object[]
+        {
+            new global::App.Containers.ShapeLayer(),
+            new global::Switching.IChannelSource(),
+            new global::Switching.DescriptiveLayerBase()
+        };
+    }
+
+    /// <summary>
+    /// Returns the layers of the element, made on first use.
     /// </summary>
     public object[] GetParts()
     {
         if (_parts == null)
         {
-            _parts = new object[]
-            {
-                new global::App.Containers.ShapeLayer(GetPrimaryPoint()),
-                new global::Switching.IChannelSource()
-            };
+            _parts = CreateParts();
         }
         return _parts;
     }
@@ -44,7 +53,31 @@ public abstract partial class GraphicElement
     /// </summary>
     public virtual global::Switching.IChannelSource GetLabelLayer()
     {
-        return (global::Switching.IChannelSource)GetParts()[1];
+        return GetParts()[1] as global::Switching.IChannelSource;
+    }
+
+    /// <summary>
+    /// Returns the image layer of the element, where its kind has one.
+    /// </summary>
+    public virtual global::Switching.ImageLayerBase GetImageLayer()
+    {
+        return GetParts()[1] as global::Switching.ImageLayerBase;
+    }
+
+    /// <summary>
+    /// Returns the descriptive layer of the element.
+    /// </summary>
+    public virtual global::Switching.DescriptiveLayerBase GetDescriptiveLayer()
+    {
+        return GetParts()[2] as global::Switching.DescriptiveLayerBase;
+    }
+
+    /// <summary>
+    /// Gets the image layer the element starts from, where its kind has one.
+    /// </summary>
+    public virtual global::Switching.ImageLayer Origin
+    {
+        get { return GetParts()[1] as global::Switching.ImageLayer; }
     }
 
     /// <summary>

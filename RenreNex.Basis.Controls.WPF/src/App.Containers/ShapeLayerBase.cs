@@ -1,27 +1,23 @@
 namespace App.Containers
 {
 	/// <summary>
-	/// The shape layer of a drawn element: the thickness of the line it is drawn with.
+	/// The shape layer of a drawn element: the shape layer of the library, whose border is the
+	/// line the element is drawn with.
 	/// </summary>
-	public abstract class ShapeLayerBase
+	public abstract class ShapeLayerBase : Flows.ShapeElement
 	{
 		/// <summary>
-		/// Returns the thickness of the line, in whole units.
+		/// Returns the thickness of the line: the width of the border.
 		/// </summary>
-		public abstract int GetThickness();
+		public virtual int GetThickness()
+		{
+			return GetBorderWidth();
+		}
 
 		/// <summary>
 		/// Returns the thickness of the stroke the line is drawn with.
 		/// </summary>
 		public double GetStrokeThickness()
-		{
-			return GetThickness();
-		}
-
-		/// <summary>
-		/// Returns the width of the border the shape is drawn with: its line.
-		/// </summary>
-		public int GetBorderWidth()
 		{
 			return GetThickness();
 		}

@@ -8,14 +8,11 @@ namespace Switching
 	public delegate void ChannelChangeHandler(IChannelSource source, ChannelMode mode);
 
 	/// <summary>
-	/// The label layer of a drawn element: the text it shows, the name it is known by, and
-	/// whether it is connected; it tells its handlers before and after each change.
+	/// The label layer of a drawn element: the library's label layer, whose changes it also
+	/// tells by channel: its text, its title (the settings), its style (the default look).
 	/// </summary>
-	public class IChannelSource
+	public class IChannelSource : Flows.LabelElement
 	{
-		private string text = string.Empty;
-		private string name = string.Empty;
-		private bool connected;
 		private ChannelChangeHandler changing;
 		private ChannelChangeHandler changed;
 
@@ -39,60 +36,40 @@ namespace Switching
 			changed -= handler;
 		}
 
-		public string GetText()
+		protected override void RaiseRenderedLayers(Model.Sizing member)
 		{
-			return text;
-		}
-
-		public void SetText(string value)
-		{
-			if (text != value)
+			base.RaiseRenderedLayers(member);
+			if (changing != null)
 			{
-				Raise(changing, ChannelMode.Text);
-				text = value;
-				Raise(changed, ChannelMode.Text);
+				changing(this, ToMode(member));
 			}
 		}
 
-		public string GetName()
+		protected override void RaiseMeasuredLayers(Model.Sizing member)
 		{
-			return name;
-		}
-
-		public void SetName(string value)
-		{
-			if (name != value)
+			base.RaiseMeasuredLayers(member);
+			if (changed != null)
 			{
-				Raise(changing, ChannelMode.Settings);
-				name = value;
-				Raise(changed, ChannelMode.Settings);
+				changed(this, ToMode(member));
 			}
-		}
-
-		public bool IsConnected()
-		{
-			return connected;
 		}
 
 		/// <summary>
-		/// Connects or disconnects the channel.
+		/// The channel member a label member is: its text, its title, its style, or another of
+		/// its values.
 		/// </summary>
-		public void SetConnected(bool value)
+		private static ChannelMode ToMode(Model.Sizing member)
 		{
-			if (connected != value)
+			switch (member)
 			{
-				ChannelMode mode = value ? ChannelMode.Connected : ChannelMode.Disconnected;
-				Raise(changing, mode);
-				connected = value;
-				Raise(changed, mode);
-			}
-		}
-
-		private void Raise(ChannelChangeHandler handler, ChannelMode mode)
-		{
-			if (handler != null)
-			{
-				handler(this, mode);
+			case Model.Sizing.A:
+				return ChannelMode.Text;
+			case Model.Sizing.B:
+				return ChannelMode.Settings;
+			case Model.Sizing.C:
+				return ChannelMode.Default;
+			default:
+				return ChannelMode.Primary;
 			}
 		}
 	}

@@ -5,6 +5,7 @@ using App.Arrows;
 using App.Containers;
 using App.Events;
 using App.Model;
+using b;
 using StockFlow.Labels;
 using Switching;
 using RenreNex.Diagrams.SFM.Sheets;
@@ -115,8 +116,8 @@ namespace App.Boundaries
             protected override void Bind()
             {
                 base.Bind();
-                ((ShapeBase)node).AddChanging(new ShapeEventHandler(BoundaryRectangleChanging));
-                ((ShapeBase)node).AddChanged(new ShapeEventHandler(BoundaryRectangleChanged));
+                ((ShapeBase)(object)node).AddChanging(new ShapeEventHandler(BoundaryRectangleChanging));
+                ((ShapeBase)(object)node).AddChanged(new ShapeEventHandler(BoundaryRectangleChanged));
                 // Every descriptive member change refreshes the sheet, with no filtering by
                 // member.
                 node.GetDescriptiveLayer().AddChanging(new DescriptiveLayerHandler(DescriptiveLayerChanging));
@@ -126,8 +127,8 @@ namespace App.Boundaries
             protected override void Unbind()
             {
                 base.Unbind();
-                ((ShapeBase)node).RemoveChanging(new ShapeEventHandler(BoundaryRectangleChanging));
-                ((ShapeBase)node).RemoveChanged(new ShapeEventHandler(BoundaryRectangleChanged));
+                ((ShapeBase)(object)node).RemoveChanging(new ShapeEventHandler(BoundaryRectangleChanging));
+                ((ShapeBase)(object)node).RemoveChanged(new ShapeEventHandler(BoundaryRectangleChanged));
                 node.GetDescriptiveLayer().RemoveChanging(new DescriptiveLayerHandler(DescriptiveLayerChanging));
                 node.GetDescriptiveLayer().RemoveChanged(new DescriptiveLayerHandler(DescriptiveLayerChanged));
             }

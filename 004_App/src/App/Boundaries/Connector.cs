@@ -9,6 +9,10 @@ namespace App.Boundaries
     /// </summary>
     public class Connector : ArrowBase2
     {
+        public Connector(string name) : base(name)
+        {
+        }
+
         /// <summary>
         /// Get the marker.
         /// </summary>
