@@ -1,6 +1,6 @@
 namespace App.Arrows;
 
-public abstract partial class GraphicElement
+public abstract partial class GraphicElement : global::Shaping.NodeData
 {
     private global::c.IElementContext _primaryContext;
     private global::c.IElementContext _secondaryContext;

@@ -6,11 +6,15 @@ using Switching;
 using App.Boundaries;
 using App.Containers;
 using StockFlow.Labels;
+using b;
+using ShapeBase = StockFlow.Labels.ShapeBase;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;
 
 namespace App.Elements {
 	public class PolarityLink : PolarityNodeBase, IPropertySheetProvider {
+		public PolarityLink (string name) : base (name) {}
+
 		/// <summary>
 		/// Layer indexes 0, 1 and 2 are shape, label and descriptive, in the order of the item
 		/// types in SfmPolarityDescriptor.
@@ -76,8 +80,8 @@ namespace App.Elements {
 			/// </summary>
 			protected override void Bind () {
 				base.Bind ();
-				((ShapeBase)this.node).AddChanging (new ShapeEventHandler (PolarityRectangleChanging));
-				((ShapeBase)this.node).AddChanged (new ShapeEventHandler (PolarityRectangleChanged));
+				((ShapeBase)(object)this.node).AddChanging (new ShapeEventHandler (PolarityRectangleChanging));
+				((ShapeBase)(object)this.node).AddChanged (new ShapeEventHandler (PolarityRectangleChanged));
 				this.node.GetDescriptiveLayer ().AddChanging (new DescriptiveLayerHandler (DescriptiveLayerChanging));
 				this.node.GetDescriptiveLayer ().AddChanged (new DescriptiveLayerHandler (DescriptiveLayerChanged));
 			}
@@ -88,8 +92,8 @@ namespace App.Elements {
 			/// </summary>
 			protected override void Unbind () {
 				base.Unbind ();
-				((ShapeBase)this.node).RemoveChanging (new ShapeEventHandler (PolarityRectangleChanging));
-				((ShapeBase)this.node).RemoveChanged (new ShapeEventHandler (PolarityRectangleChanged));
+				((ShapeBase)(object)this.node).RemoveChanging (new ShapeEventHandler (PolarityRectangleChanging));
+				((ShapeBase)(object)this.node).RemoveChanged (new ShapeEventHandler (PolarityRectangleChanged));
 				this.node.GetDescriptiveLayer ().RemoveChanging (new DescriptiveLayerHandler (DescriptiveLayerChanging));
 				this.node.GetDescriptiveLayer ().RemoveChanged (new DescriptiveLayerHandler (DescriptiveLayerChanged));
 			}
