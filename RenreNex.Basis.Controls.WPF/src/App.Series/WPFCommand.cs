@@ -15,6 +15,8 @@ namespace App.Series
 		private readonly object model;
 		private bool enabled = true;
 		private bool entered;
+		private bool restoring;
+		private bool dragging;
 		private EventHandler<ChangeNotice> changed;
 
 		/// <summary>
@@ -32,6 +34,16 @@ namespace App.Series
 			: base(model != null ? model.ToString() : null)
 		{
 			this.model = model;
+		}
+
+		/// <summary>
+		/// Returns the layers of the element: those its descriptor makes, in the descriptor's
+		/// order, where its kind has a descriptor.
+		/// </summary>
+		public override global::Model.IShape[] GetElements()
+		{
+			global::Model.IShape[] layers = Children();
+			return layers != null ? layers : base.GetElements();
 		}
 
 		/// <summary>
@@ -76,26 +88,51 @@ namespace App.Series
 		/// <summary>
 		/// Creates the view of the element.
 		/// </summary>
-		protected override ViewBase CreateView()
+		protected override App.Axes.ViewBase CreateView()
 		{
-			return new ViewBase(this);
+			return new App.Axes.ViewBase(this);
 		}
 
 		/// <summary>
 		/// Returns the view of the element: its layout, made on first use.
 		/// </summary>
-		public ViewBase GetView()
+		public App.Axes.ViewBase GetView()
 		{
-			return (ViewBase)GetLayoutCache();
+			return (App.Axes.ViewBase)GetLayoutCache();
 		}
 
 		/// <summary>
-		/// Lays the view out again from the state of the element.
+		/// Lays the view out again from the state of the element, and updates the element while
+		/// it is being restored.
 		/// </summary>
 		protected void RestoreView()
 		{
-			OnRestoreState(EventArgs.Empty);
+			restoring = true;
+			try
+			{
+				OnRestoreState(EventArgs.Empty);
+				OnUpdate(EventArgs.Empty);
+			}
+			finally
+			{
+				restoring = false;
+			}
 			GetView().Invalidate();
+		}
+
+		/// <summary>
+		/// Returns whether the element is being restored from its state.
+		/// </summary>
+		protected bool IsRestoring()
+		{
+			return restoring;
+		}
+
+		/// <summary>
+		/// Called when the element has been updated, while being restored or otherwise.
+		/// </summary>
+		public virtual void OnUpdate(EventArgs e)
+		{
 		}
 
 		/// <summary>
@@ -105,6 +142,7 @@ namespace App.Series
 		{
 			InvalidateLayout();
 			OnRestoreState(EventArgs.Empty);
+			OnUpdate(EventArgs.Empty);
 			if (GetHost() != null)
 			{
 				GetView().Attach(GetHost().GetCanvas());
@@ -174,6 +212,40 @@ namespace App.Series
 		}
 
 		/// <summary>
+		/// Returns whether connections may be made to the element.
+		/// </summary>
+		protected virtual bool AllowConnect()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Gets whether the element is being dragged.
+		/// </summary>
+		protected bool IsDragging
+		{
+			get { return dragging; }
+		}
+
+		/// <summary>
+		/// Starts dragging the element: its adorner is shown until the drag ends.
+		/// </summary>
+		protected void BeginDrag()
+		{
+			dragging = true;
+			UpdateAdorners();
+		}
+
+		/// <summary>
+		/// Ends dragging the element.
+		/// </summary>
+		protected void EndDrag()
+		{
+			dragging = false;
+			GetView().SetAdorner(null);
+		}
+
+		/// <summary>
 		/// Resizes the element, where its kind allows it.
 		/// </summary>
 		public void Resize(double width, double height)
@@ -220,6 +292,33 @@ namespace App.Series
 		#endregion
 
 		#region State
+
+		/// <summary>
+		/// Returns whether the element is locked against editing.
+		/// </summary>
+		protected new virtual bool IsLocked()
+		{
+			return base.IsLocked();
+		}
+
+		/// <summary>
+		/// Deletes the element from its diagram.
+		/// </summary>
+		public void Delete()
+		{
+			OnDeleted(EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Called when the element has been deleted: it leaves its host.
+		/// </summary>
+		public virtual void OnDeleted(EventArgs e)
+		{
+			if (GetHost() != null)
+			{
+				GetHost().Remove(this);
+			}
+		}
 
 		/// <summary>
 		/// Shows the view of the element on the canvas of the host it has been put on.
@@ -315,105 +414,6 @@ namespace App.Series
 			public object GetChange()
 			{
 				return change;
-			}
-		}
-
-		/// <summary>
-		/// The view of an element on a canvas: it draws the element's adorner while there is one.
-		/// </summary>
-		public class ViewBase : Presentation.LayoutAdapter
-		{
-			private readonly WPFCommand element;
-			private Canvas canvas;
-			private AdornerBase adorner;
-			private IDisposable drawn;
-
-			public ViewBase(WPFCommand element)
-			{
-				this.element = element;
-			}
-
-			/// <summary>
-			/// Returns the element the view shows.
-			/// </summary>
-			public WPFCommand GetElement()
-			{
-				return element;
-			}
-
-			/// <summary>
-			/// The box of the element.
-			/// </summary>
-			protected override Rect ComputeBounds()
-			{
-				return element.GetBounds();
-			}
-
-			/// <summary>
-			/// Returns the canvas the view is on; null while it is on none.
-			/// </summary>
-			public Canvas GetCanvas()
-			{
-				return canvas;
-			}
-
-			public void Attach(Canvas value)
-			{
-				canvas = value;
-				Refresh();
-			}
-
-			public void Detach()
-			{
-				Clear();
-				canvas = null;
-			}
-
-			/// <summary>
-			/// Sets the adorner the view draws; null draws none.
-			/// </summary>
-			public void SetAdorner(AdornerBase value)
-			{
-				adorner = value;
-				Refresh();
-			}
-
-			/// <summary>
-			/// Marks what is drawn as stale and draws it again.
-			/// </summary>
-			public void Invalidate()
-			{
-				InvalidateBounds();
-				OnSurfaceUpdate(EventArgs.Empty);
-				Refresh();
-			}
-
-			/// <summary>
-			/// Draws the view again.
-			/// </summary>
-			public void Refresh()
-			{
-				Clear();
-				if (canvas != null && adorner != null)
-				{
-					drawn = adorner.Draw(canvas);
-				}
-			}
-
-			/// <summary>
-			/// Called when what the view draws has become stale.
-			/// </summary>
-			public virtual void OnSurfaceUpdate(EventArgs e)
-			{
-			}
-
-			private void Clear()
-			{
-				if (drawn != null)
-				{
-					drawn.Dispose();
-					drawn = null;
-				}
 			}
 		}
 
