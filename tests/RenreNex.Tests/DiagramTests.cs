@@ -306,5 +306,57 @@ namespace RenreNex.Tests
             Assert.Equal(1, panel.ActiveIndex());
             Assert.Equal(new object[] { "y", "z" }, variables.Cast<object>().ToArray());
         }
+
+        /// <summary>J10: the model links of a page make flows the inflows and outflows of a stock; the flow panels list them, keep or revert the flows' two-way flags, and set the stock's kind.</summary>
+        [AvaloniaFact]
+        public void FlowPanelsEditTheFlowsAndKindOfAStock()
+        {
+            Document document = new Document("page");
+            var stock = new RenreNex.UI.Documents.DesignElement("s", RenreNex.UI.Documents.DesignTool.Stock, "Water");
+            var rain = new RenreNex.UI.Documents.DesignElement("r", RenreNex.UI.Documents.DesignTool.Flow, "Rain");
+            var drain = new RenreNex.UI.Documents.DesignElement("d", RenreNex.UI.Documents.DesignTool.Flow, "Drain");
+            foreach (var element in new[] { stock, rain, drain })
+            {
+                document.Entries().Add(element);
+            }
+            document.Entries().Add(new RenreNex.UI.Documents.DesignLink(RenreNex.UI.Documents.DesignTool.Link, rain, stock));
+            var drainLink = new RenreNex.UI.Documents.DesignLink(RenreNex.UI.Documents.DesignTool.Link, stock, drain);
+            document.Entries().Add(drainLink);
+            document.Entries().Add(new RenreNex.UI.Documents.DesignLink(RenreNex.UI.Documents.DesignTool.Arrow, drain, stock));
+
+            var inflows = new RenreNex.UI.Equations.InflowPanel();
+            inflows.SetModel(stock.GetEquation());
+            var inflowGrid = ((StackPanel)inflows.Content).Children.OfType<RenreNex.UI.Parameters.FlowParameterGridPanel>().Single().GridView;
+            Assert.Equal(new object[] { "Rain" }, Enumerable.Range(0, inflowGrid.Parameters.Count).Select(i => inflowGrid.Parameters.GetParameter(i).GetName()));
+            rain.GetFlow().Dirty = true;
+            Assert.True(inflows.IsModified());
+            inflows.Reset();
+            Assert.False(rain.GetFlow().Dirty);
+
+            var outflows = new RenreNex.UI.Equations.OutflowPanel();
+            outflows.SetModel(stock.GetEquation());
+            var outflowGrid = ((StackPanel)outflows.Content).Children.OfType<RenreNex.UI.Parameters.FlowParameterGridPanel>().Single().GridView;
+            Assert.Same(drain.GetFlow(), Assert.Single(Enumerable.Range(0, outflowGrid.Parameters.Count).Select(i => outflowGrid.Parameters.GetParameter(i))));
+            drain.GetFlow().Dirty = true;
+            Assert.True(outflows.IsModified());
+            outflows.Reset();
+            Assert.False(drain.GetFlow().Dirty);
+            drain.GetFlow().Dirty = true;
+            outflows.Commit();
+            outflows.Reset();
+            Assert.True(drain.GetFlow().Dirty);
+
+            var kind = new RenreNex.UI.Equations.DiscriminantPanel();
+            kind.SetModel(stock.GetEquation());
+            var kindBox = ((StackPanel)kind.Content).Children.OfType<ComboBox>().Single(box => box.IsVisible);
+            Assert.Equal("integral", kindBox.SelectedItem);
+            kindBox.SelectedItem = "conveyor";
+            Assert.True(kind.IsModified());
+            kind.Commit();
+            Assert.Equal(Abstractions.Scale.Conveyer, stock.GetStock().StockType());
+
+            document.Entries().Remove(drainLink);
+            Assert.Empty(stock.GetStock().GetConnections().GetFlows(global::Domain.Alignment.Right));
+        }
     }
 }

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Xml;
 using Abstractions;
+using Domain;
 using Factories;
 using Model;
 
@@ -14,6 +17,12 @@ namespace Flows
         private Scale stockType;
         private MoveHandler changingHandlers;
         private MoveHandler changedHandlers;
+        private readonly FlowConnections connections = new FlowConnections();
+
+        /// <summary>
+        /// Raised after the stock type has changed.
+        /// </summary>
+        public event EventHandler StockTypeChanged;
 
         public Stock()
         {
@@ -55,7 +64,24 @@ namespace Flows
                 NotifyFlowChanging(Weighting.StockType);
                 stockType = value;
                 NotifyFlowChanged(Weighting.StockType);
+                StockTypeChanged?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// The flows linked to the stock: its inflows on the left, its outflows on the right.
+        /// </summary>
+        public FlowConnections GetConnections()
+        {
+            return connections;
+        }
+
+        /// <summary>
+        /// The inflows of the stock, in their order.
+        /// </summary>
+        public IEnumerable<IChartElement> InflowSeq
+        {
+            get { return connections.GetFlows(Alignment.Left); }
         }
 
         /// <summary>

@@ -97,6 +97,17 @@ namespace RenreNex.UI.Parameters {
                 return gridView;
             }
         }
+        /// <summary>
+        /// Shows the flows given, or none.
+        /// </summary>
+        public void LoadFromData(IChartElement[] flows) {
+            FlowParameterList list = null;
+            if (flows != null) {
+                list = new FlowParameterList();
+                list.Load(flows);
+            }
+            gridView.Parameters = list;
+        }
         public Avalonia.Controls.Panel ButtonPanel {
             get {
                 return buttonPanel;

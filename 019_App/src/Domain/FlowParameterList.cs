@@ -13,6 +13,11 @@ namespace Domain
 
 		public event EventHandler<App.CldArrowDefinition> ParameterMoved;
 
+		/// <summary>
+		/// Raised when the list has been loaded with other parameters.
+		/// </summary>
+		public event EventHandler Loaded;
+
 		public int Count
 		{
 			get { return parameters.Count; }
@@ -39,6 +44,7 @@ namespace Domain
 			parameters.Clear();
 			parameters.AddRange(items);
 			loaded = true;
+			Loaded?.Invoke(this, EventArgs.Empty);
 		}
 
 		/// <summary>

@@ -34,6 +34,14 @@ namespace App.Tabs
 		}
 
 		/// <summary>
+		/// The variable's own model that the panel edits (the stock of a stock), or null.
+		/// </summary>
+		public object GetEditedObject()
+		{
+			return model == null ? null : model.GetVariable();
+		}
+
+		/// <summary>
 		/// Shows another model: the panel leaves the old one and is attached to the new one.
 		/// </summary>
 		public void SetModel(EquationModel value)

@@ -20,6 +20,7 @@ namespace App.Diagrams.Descriptors
 		private string kind = "";
 		private string equation = "";
 		private string description = "";
+		private object variable;
 		private EventHandler changed;
 		private EventHandler nameChanged;
 		private EventHandler stateChanged;
@@ -73,6 +74,20 @@ namespace App.Diagrams.Descriptors
 				changed?.Invoke (this, EventArgs.Empty);
 				stateChanged?.Invoke (this, EventArgs.Empty);
 			}
+		}
+
+		/// <summary>
+		/// The variable's own model: the stock of a stock, the flow of a flow; null for the
+		/// others.
+		/// </summary>
+		public object GetVariable ()
+		{
+			return variable;
+		}
+
+		public void SetVariable (object value)
+		{
+			variable = value;
 		}
 
 		public string GetDescription ()

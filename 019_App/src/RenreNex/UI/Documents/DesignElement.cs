@@ -7,6 +7,7 @@ using Collections;
 using App.Diagrams.Descriptors;
 using Commands;
 using Diagrams.Parameters;
+using Domain;
 using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
@@ -17,8 +18,8 @@ namespace RenreNex.UI.Documents
 	/// An element of the model placed on a page by a design tool: its kind, its name and the
 	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A variable of
 	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
-	/// edits and whose name is the element's; a graph holds its plot, the style the plot editor
-	/// edits.
+	/// edits and whose name is the element's; a stock holds its stock, with its type and the flows
+	/// linked to it, and a flow its flow; a graph holds its plot, the style the plot editor edits.
 	/// </summary>
 	public class DesignElement : FrameElement, IStyleProvider
 	{
@@ -28,6 +29,8 @@ namespace RenreNex.UI.Documents
 		private readonly DesignTool tool;
 		private readonly Plot plot;
 		private readonly EquationModel equation;
+		private readonly Flows.Stock stock;
+		private readonly StockFlow flow;
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -37,9 +40,12 @@ namespace RenreNex.UI.Documents
 			this.tool = tool;
 			this.name = name;
 			plot = tool == DesignTool.Graph ? new Plot() : null;
+			stock = tool == DesignTool.Stock ? new Flows.Stock() : null;
+			flow = tool == DesignTool.Flow ? new StockFlow(name) : null;
 			if (IsVariable(tool))
 			{
 				equation = new EquationModel(tool.ToString(), name);
+				equation.SetVariable(stock != null ? stock : flow);
 				equation.AddNameChanged(OnEquationNameChanged);
 			}
 			FrameShapeModel shape = (FrameShapeModel)Handle();
@@ -75,6 +81,22 @@ namespace RenreNex.UI.Documents
 			return equation;
 		}
 
+		/// <summary>
+		/// The stock of a stock; null for the other kinds.
+		/// </summary>
+		public Flows.Stock GetStock()
+		{
+			return stock;
+		}
+
+		/// <summary>
+		/// The flow of a flow; null for the other kinds.
+		/// </summary>
+		public StockFlow GetFlow()
+		{
+			return flow;
+		}
+
 		public string GetName()
 		{
 			return name;
@@ -88,6 +110,10 @@ namespace RenreNex.UI.Documents
 				if (equation != null)
 				{
 					equation.Name = value;
+				}
+				if (flow != null)
+				{
+					flow.Name = value;
 				}
 				nameChanged?.Invoke(this, EventArgs.Empty);
 			}
@@ -133,6 +159,14 @@ namespace RenreNex.UI.Documents
 			writer.WriteAttributeString("top", XmlConvert.ToString(Frame.Top()));
 			writer.WriteAttributeString("width", XmlConvert.ToString(Frame.Width()));
 			writer.WriteAttributeString("height", XmlConvert.ToString(Frame.Height()));
+			if (stock != null)
+			{
+				writer.WriteAttributeString("stockType", Abstractions.StockTypeConverter.ToLabel(stock.StockType()));
+			}
+			if (flow != null && flow.Dirty)
+			{
+				writer.WriteAttributeString("bidirectional", XmlConvert.ToString(true));
+			}
 			if (equation != null)
 			{
 				writer.WriteAttributeString("equation", equation.GetEquation());
@@ -163,6 +197,14 @@ namespace RenreNex.UI.Documents
 				XmlElement descriptionElement = element["description"];
 				result.equation.SetDescription(descriptionElement == null ? "" : descriptionElement.InnerText);
 			}
+			if (result.stock != null && element.HasAttribute("stockType"))
+			{
+				result.stock.SetStockType(Abstractions.StockTypeConverter.ParseStockType(element.GetAttribute("stockType")));
+			}
+			if (result.flow != null && element.HasAttribute("bidirectional"))
+			{
+				result.flow.Dirty = XmlConvert.ToBoolean(element.GetAttribute("bidirectional"));
+			}
 			XmlElement plotElement = element["plot"];
 			if (result.plot != null && plotElement != null)
 			{
@@ -189,6 +231,14 @@ namespace RenreNex.UI.Documents
 			{
 				copy.equation.SetEquation(equation.GetEquation());
 				copy.equation.SetDescription(equation.GetDescription());
+			}
+			if (stock != null)
+			{
+				copy.stock.SetStockType(stock.StockType());
+			}
+			if (flow != null)
+			{
+				copy.flow.Dirty = flow.Dirty;
 			}
 			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
 			return copy;

@@ -15,6 +15,8 @@ namespace RenreNex.UI.Documents
 	/// <summary>
 	/// A link placed on a page between two elements: drawn from the middle of one to the middle
 	/// of the other, it follows both when they move, and leaves the page with either of them.
+	/// While on the page, a link from a flow to a stock makes the flow an inflow of the stock, and
+	/// a link from a stock to a flow makes it an outflow.
 	/// </summary>
 	public class DesignLink : EntryBase, Binding
 	{
@@ -40,6 +42,8 @@ namespace RenreNex.UI.Documents
 				false, false, true);
 			from.DisabledEvent().AddHandler(OnEndRemoved);
 			to.DisabledEvent().AddHandler(OnEndRemoved);
+			EnabledEvent().AddHandler(OnAdded);
+			DisabledEvent().AddHandler(OnRemoved);
 		}
 
 		/// <summary>
@@ -99,6 +103,48 @@ namespace RenreNex.UI.Documents
 		{
 			FrameModel frame = element.Frame;
 			return new Point(frame.Left() + 0.5 * frame.Width(), frame.Top() + 0.5 * frame.Height());
+		}
+
+		private void OnAdded(object sender, EventArgs e)
+		{
+			if (IsFlowLink())
+			{
+				Stock().GetConnections().Connect(Side(), Flow());
+			}
+		}
+
+		private void OnRemoved(object sender, EventArgs e)
+		{
+			if (IsFlowLink())
+			{
+				Stock().GetConnections().Disconnect(Side(), Flow());
+			}
+		}
+
+		/// <summary>
+		/// Whether the link is a link of the model between a flow and a stock.
+		/// </summary>
+		private bool IsFlowLink()
+		{
+			return tool == DesignTool.Link && Stock() != null && Flow() != null;
+		}
+
+		private Flows.Stock Stock()
+		{
+			return to.GetStock() ?? from.GetStock();
+		}
+
+		private Domain.StockFlow Flow()
+		{
+			return from.GetFlow() ?? to.GetFlow();
+		}
+
+		/// <summary>
+		/// A flow linked to a stock is one of its inflows; linked from it, one of its outflows.
+		/// </summary>
+		private Domain.Alignment Side()
+		{
+			return to.GetStock() != null ? Domain.Alignment.Left : Domain.Alignment.Right;
 		}
 
 		/// <summary>

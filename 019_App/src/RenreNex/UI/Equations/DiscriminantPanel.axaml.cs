@@ -8,6 +8,9 @@ using Avalonia.Layout;
 using App;
 using Collections;
 using Domain;
+using App.Tabs;
+using Abstractions;
+using Stock = Flows.Stock;
 
 namespace RenreNex.UI.Equations;
 
@@ -177,7 +180,7 @@ public class DiscriminantPanel: EditorPanelBase
 
     private void OnDirectionSelectionChanged(object? sender, SelectionChangedEventArgs e)
     {
-        this.OnSetInternalMarkAsChanged(true);
+        this.SetModified(true);
     }
 
     #endregion
@@ -188,7 +191,7 @@ public class DiscriminantPanel: EditorPanelBase
     {
         // A user pick both marks the panel changed and updates the flow label at once, before
         // anything is saved.
-        this.OnSetInternalMarkAsChanged(true);
+        this.SetModified(true);
         this.UpdateSpecialitySelection();
     }
 
@@ -205,11 +208,11 @@ public class DiscriminantPanel: EditorPanelBase
         {
             // The selected item is mapped back to an alignment first, so the label matches what
             // saving would store; for example "overflow" gives Bottom.
-            this.OnSetContent(FlowLabels.GetLabel(SpecialityItemToAlignment(this.specialityBox.SelectedItem)));
+            this.Tag = FlowLabels.GetLabel(SpecialityItemToAlignment(this.specialityBox.SelectedItem));
         }
         else
         {
-            this.OnSetContent(null);
+            this.Tag = null;
         }
     }
 
@@ -219,17 +222,15 @@ public class DiscriminantPanel: EditorPanelBase
 
     private void OnStockSelectionChanged(object? sender, SelectionChangedEventArgs e)
     {
-        this.OnSetInternalMarkAsChanged(true);
+        this.SetModified(true);
     }
 
     #endregion
 
     #region Inherited event handlers
 
-    /// <inheritdoc />
-    protected override void OnDataLoaded(EventArgs e)
+    private void OnDataLoaded(EventArgs e)
     {
-        base.OnDataLoaded(e);
         this.SetStock(this.GetEditedObject() as Stock);
         this.SetReservoir(this.GetEditedObject() as Reservoir);
         // Mode is chosen after both setters run, so a stock wins over a reservoir if the edited
@@ -237,34 +238,35 @@ public class DiscriminantPanel: EditorPanelBase
         this.OnTypeChanged(this.ContentForGeneralEquation());
         // Drops whatever flow label the speciality refresh set during loading, so the content
         // starts empty for each loaded object.
-        this.OnSetContent(null);
+        this.Tag = null;
         // Loading fires selection changes in all three boxes, which mark the panel as changed;
         // clearing the mark last leaves a freshly loaded panel unmodified.
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     /// <inheritdoc />
-    public override void LoadData()
+    protected override void OnAttached(EventArgs e)
     {
         // Refreshes every box from the current model before the base load runs, so the controls
         // never show values left over from an earlier object.
         this.ApplyStockOptions();
         this.ApplyDirectionOptions();
         this.ApplySpecialityOptions();
-        this.OnSetContent(null);
-        base.LoadData();
+        this.Tag = null;
+        base.OnAttached(e);
+        this.OnDataLoaded(e);
     }
 
     /// <inheritdoc />
-    public override void SaveData()
+    public override void OnCommit()
     {
         // Each apply step writes back only when its box is enabled and its model object is
         // present, so a hidden or disabled box never overwrites the model.
         this.ApplyStockChanges();
         this.ApplyDirectionChanges();
         this.ApplySpecialityChanges();
-        this.OnSetContent(null);
-        base.SaveData();
+        this.Tag = null;
+        base.OnCommit();
     }
 
     #endregion
@@ -365,31 +367,31 @@ public class DiscriminantPanel: EditorPanelBase
         this.ApplyStockOptions();
         // A model-side change only refreshes the box; passing false keeps the refresh from
         // counting as a user edit.
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     private void OnReservoirChanged(object? sender, EventArgs e)
     {
         this.ApplyReservoirOptions();
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     private void OnSeriesGrouped(object? sender, EventArgs e)
     {
         this.ApplyDirectionOptions();
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     private void OnSeriesScrolled(object? sender, EventArgs e)
     {
         this.ApplySpecialityOptions();
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     private void OnSeriesEntered(object? sender, EventArgs e)
     {
         this.ApplySpecialityOptions();
-        this.OnSetInternalMarkAsChanged(false);
+        this.SetModified(false);
     }
 
     private void ChangeTypePanel()
@@ -627,15 +629,15 @@ public class DiscriminantPanel: EditorPanelBase
     /// </summary>
     private static object ItemByStockType(Stock stock)
     {
-        switch (stock.StockType)
+        switch (stock.StockType())
         {
-            case StyleKind.InfinityStock:
+            case Scale.Reservoir:
                 return "integral";
-            case StyleKind.TransferStock:
+            case Scale.Conveyer:
                 return "conveyor";
-            case StyleKind.DiscreteOvenStock:
+            case Scale.Oven:
                 return "oven";
-            case StyleKind.SequentialQueueStock:
+            case Scale.Queue:
                 return "queue";
             default:
                 return "unknown_stock";
@@ -680,16 +682,16 @@ public class DiscriminantPanel: EditorPanelBase
         switch (selectedItem as string)
         {
             case "integral":
-                stock.StockType = StyleKind.InfinityStock;
+                stock.SetStockType(Scale.Reservoir);
                 break;
             case "conveyor":
-                stock.StockType = StyleKind.TransferStock;
+                stock.SetStockType(Scale.Conveyer);
                 break;
             case "oven":
-                stock.StockType = StyleKind.DiscreteOvenStock;
+                stock.SetStockType(Scale.Oven);
                 break;
             case "queue":
-                stock.StockType = StyleKind.SequentialQueueStock;
+                stock.SetStockType(Scale.Queue);
                 break;
             default:
                 break;

@@ -18,9 +18,9 @@ namespace RenreNex.UI.Equations
 {
 	/// <summary>
 	/// The editor of the equation of the variable selected on the current page: its name, its
-	/// equation and its description. An empty or repeated name, or an equation that names a
-	/// variable the page does not have, is shown as an error and not applied. Without a selected
-	/// variable it says so.
+	/// equation, its description, and the inflows, outflows and kind of a stock. An empty or
+	/// repeated name, or an equation that names a variable the page does not have, is shown as an
+	/// error and not applied. Without a selected variable it says so.
 	/// </summary>
 	public class EquationEditor : DiagramEditor
 	{
@@ -41,6 +41,7 @@ namespace RenreNex.UI.Equations
 		private TextBox nameBox;
 		private TextBox equationBox;
 		private EquationDescriptionEditor descriptionEditor;
+		private EditorPanelBase[] flowPanels;
 		private TextBlock errors;
 
 		protected override string GetTitle(object element)
@@ -56,6 +57,15 @@ namespace RenreNex.UI.Equations
 
 		protected override Control CreateContent(object element)
 		{
+			if (flowPanels != null)
+			{
+				foreach (EditorPanelBase flowPanel in flowPanels)
+				{
+					flowPanel.Reset();
+					flowPanel.SetModel(null);
+				}
+				flowPanels = null;
+			}
 			model = element as EquationModel;
 			if (model == null)
 			{
@@ -67,7 +77,8 @@ namespace RenreNex.UI.Equations
 			equationBox.TextChanged += (sender, e) => SetModified(true);
 			descriptionEditor = new EquationDescriptionEditor();
 			descriptionEditor.SetModel(model);
-			descriptionEditor.ModifiedChanged += (sender, e) => SetModified(descriptionEditor.IsModified() || IsEdited());
+			descriptionEditor.ModifiedChanged += (sender, e) => SetModified(IsEdited());
+			flowPanels = new EditorPanelBase[] { new InflowPanel(), new OutflowPanel(), new DiscriminantPanel() };
 			errors = new TextBlock { Foreground = Brushes.Red, TextWrapping = TextWrapping.Wrap };
 			StackPanel panel = new StackPanel();
 			panel.Children.Add(new Label { Content = nameText });
@@ -75,6 +86,12 @@ namespace RenreNex.UI.Equations
 			panel.Children.Add(new Label { Content = equationText });
 			panel.Children.Add(equationBox);
 			panel.Children.Add(descriptionEditor);
+			foreach (EditorPanelBase flowPanel in flowPanels)
+			{
+				flowPanel.SetModel(model);
+				flowPanel.ModifiedChanged += (sender, e) => SetModified(IsEdited());
+				panel.Children.Add(flowPanel);
+			}
 			panel.Children.Add(errors);
 			return panel;
 		}
@@ -100,12 +117,23 @@ namespace RenreNex.UI.Equations
 				model.Name = nameBox.Text.Trim();
 				model.SetEquation(equationBox.Text ?? "");
 				descriptionEditor.Commit();
+				foreach (EditorPanelBase flowPanel in flowPanels)
+				{
+					flowPanel.Commit();
+				}
 			}
 		}
 
 		private bool IsEdited()
 		{
-			return nameBox.Text != model.Name || equationBox.Text != model.GetEquation();
+			foreach (EditorPanelBase flowPanel in flowPanels)
+			{
+				if (flowPanel.IsModified())
+				{
+					return true;
+				}
+			}
+			return descriptionEditor.IsModified() || nameBox.Text != model.Name || equationBox.Text != model.GetEquation();
 		}
 
 		/// <summary>

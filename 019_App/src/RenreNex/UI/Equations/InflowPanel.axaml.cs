@@ -7,6 +7,7 @@ using Avalonia.Markup.Xaml;
 
 using Domain;
 using App.Tabs;
+using Stock = Flows.Stock;
 using Diagrams.Parameters;
 
 using App;
@@ -38,6 +39,7 @@ public partial class InflowPanel : EditorPanelBase
     private TextBox inflowsForLabel;
     private FlowParameterGridPanel inflowsPanel;
     private FlowParameterGridView inflowsView;
+    private CodeEventCollector collector;
     
     /// <summary>
     /// Initializes a new instance of the <see cref="InflowPanel"/> class.
@@ -54,7 +56,7 @@ public partial class InflowPanel : EditorPanelBase
         collector.CodeChanged += this.OnCodeChanged;
         
         inflowsPanel = new FlowParameterGridPanel();
-        inflowsView = inflowsPanel.GetView();
+        inflowsView = inflowsPanel.GridView;
         // The grid stays disabled until a stock is attached, so nothing can be edited without a
         // target.
         inflowsView.IsEnabled = false;
@@ -73,7 +75,7 @@ public partial class InflowPanel : EditorPanelBase
     /// </summary>
     private void OnCodeChanged(object? sender, EventArgs e)
     {
-        OnCodeChanged(e);
+        SetModified(true);
     }
 
     /// <summary>
@@ -85,7 +87,7 @@ public partial class InflowPanel : EditorPanelBase
         // attachment sees the current stock.
         RefreshCaption();
         RefreshGrid();
-        NotifyChangesOfVariableParameterView(false);
+        SetModified(false);
         
         base.OnAttached(e);
     }
@@ -104,7 +106,7 @@ public partial class InflowPanel : EditorPanelBase
     /// <summary>
     /// Completes the editing if it has not been yet done.
     /// </summary>
-    public override void Connect()
+    public override void OnCommit()
     {
         // Pending grid edits are committed only while someone listens for code changes, and before
         // the base connects.
@@ -112,13 +114,13 @@ public partial class InflowPanel : EditorPanelBase
             inflowsView.FinishEditing();
         }
         
-        base.Connect();
+        base.OnCommit();
     }
 
     /// <summary>
     /// Rolls back the pending changes if any.
     /// </summary>
-    public override void Disconnect()
+    public override void OnReset()
     {
         // Pending changes are rolled back before the base disconnects, so they never reach the
         // detached object.
@@ -126,14 +128,14 @@ public partial class InflowPanel : EditorPanelBase
             collector.RollbackChanges();
         }
         
-        base.Disconnect();
+        base.OnReset();
     }
 
     private void RefreshCaption()
     {
-        if (ParameterObject is Stock) {
+        if (GetEditedObject() is Stock) {
             // Only a stock has inflows; any other parameter object leaves the caption empty.
-            inflowsForLabel.Text = inflowsForText.Replace("{0}", ParameterName);
+            inflowsForLabel.Text = inflowsForText.Replace("{0}", GetModelName());
         } else {
             inflowsForLabel.Text = "";
         }        
@@ -141,16 +143,16 @@ public partial class InflowPanel : EditorPanelBase
     
     private void RefreshGrid()
     {
-        if (ParameterObject is Stock stock) {
+        if (GetEditedObject() is Stock stock) {
             // The inflows are copied into an array, so the grid works on a snapshot rather than
             // the live sequence.
             inflowsPanel.LoadFromData(stock.InflowSeq.ToArray());
             inflowsView.IsEnabled = true;        
-            RefreshVisibility(true);
+            SetActive(true);
         } else {
             // For a non-stock the view is hidden and disabled before the data is cleared, the
             // reverse of the loading order.
-            RefreshVisibility(false);
+            SetActive(false);
             inflowsView.IsEnabled = false;
             inflowsPanel.LoadFromData(null);
         }        

@@ -4,6 +4,8 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Diagrams.Parameters;
 using Domain;
+using App.Tabs;
+using Stock = Flows.Stock;
 using System;
 using System.Text;
 using RenreNex.UI.Parameters;
@@ -44,10 +46,10 @@ namespace RenreNex.UI.Equations
             flowPanel = new FlowParameterGridPanel();
             // The toolbar stays disabled for the panel's whole lifetime. The grid starts disabled
             // and is enabled only while a stock is selected.
-            flowPanel.GetToolBar().IsEnabled = false;
-            flowGridView = flowPanel.GetGridView();
+            flowPanel.ButtonPanel.IsEnabled = false;
+            flowGridView = flowPanel.GridView;
             flowGridView.IsEnabled = false;
-            flowGridView.SetFlows(flows);
+            flowGridView.Parameters = flows;
 
             // configure layout
             var panel = new StackPanel();
@@ -59,42 +61,42 @@ namespace RenreNex.UI.Equations
 
         private void OnFlowsChanged(object sender, EventArgs e) => SetModified(flows.IsModified());
 
-        protected override void OnContextChanged(EventArgs e)
+        protected override void OnAttached(EventArgs e)
         {
             // The flows are reloaded first and the flag is reset afterwards, so the panel starts
             // unmodified after a context change.
             UpdateTitle();
             UpdateFlows();
             SetModified(false);
-            base.OnContextChanged(e);
+            base.OnAttached(e);
         }
 
-        protected override void OnStateChanged(EventArgs e)
+        protected override void OnRefreshed(EventArgs e)
         {
-            base.OnStateChanged(e);
+            base.OnRefreshed(e);
             UpdateTitle();
         }
 
         /// <summary>
         /// Applies the changes to the chart component.
         /// </summary>
-        public override void Activate()
+        public override void OnCommit()
         {
             // Without a source there is nothing to apply or revert; this happens whenever the
             // selected component is not a stock.
             if (flows.GetSource() != null)
                 flows.Apply();
-            base.Activate();
+            base.OnCommit();
         }
 
         /// <summary>
         /// Reverts the changes made in the panel.
         /// </summary>
-        public override void Deactivate()
+        public override void OnReset()
         {
             if (flows.GetSource() != null)
                 flows.Revert();
-            base.Deactivate();
+            base.OnReset();
         }
 
         /// <summary>
@@ -102,8 +104,8 @@ namespace RenreNex.UI.Equations
         /// </summary>
         private void UpdateTitle()
         {
-            if (GetComponent() is Stock)
-                titleTextBox.Text = titleFormat.Replace("{0}", GetComponentName());
+            if (GetEditedObject() is Stock)
+                titleTextBox.Text = titleFormat.Replace("{0}", GetModelName());
             else
                 titleTextBox.Text = "";
         }
@@ -113,18 +115,18 @@ namespace RenreNex.UI.Equations
         /// </summary>
         private void UpdateFlows()
         {
-            if (GetComponent() is Stock stock)
+            if (GetEditedObject() is Stock stock)
             {
                 // Connections aligned to the right of the stock are taken to be its outflows.
                 flows.SetSource(stock.GetConnections().GetFlows(Alignment.Right));
                 flowGridView.IsEnabled = true;
-                SetAvailable(true);
+                SetActive(true);
             }
             else
             {
                 // The grid is disabled before the source is cleared, so the user cannot edit it
                 // while its list is being emptied.
-                SetAvailable(false);
+                SetActive(false);
                 flowGridView.IsEnabled = false;
                 flows.SetSource(null);
             }
