@@ -183,5 +183,38 @@ namespace RenreNex.Tests
             Assert.Equal("Untitled", plot.GetTitle());
             Assert.True(history.CanRedo());
         }
+
+        /// <summary>J10: the equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it.</summary>
+        [Avalonia.Headless.XUnit.AvaloniaFact]
+        public void EquationNodesStateTheErrorsOfTheirVariables()
+        {
+            Documents.Document document = new Documents.Document("page");
+            var water = new RenreNex.UI.Documents.DesignElement("w", RenreNex.UI.Documents.DesignTool.Stock, "Water");
+            var rate = new RenreNex.UI.Documents.DesignElement("r", RenreNex.UI.Documents.DesignTool.Auxiliary, "Rate");
+            document.Entries().Add(water);
+            document.Entries().Add(rate);
+            Assert.Equal("The variable is not defined.", water.GetNode().GetMessage());
+
+            water.GetEquation().SetEquation("10");
+            rate.GetEquation().SetEquation("2");
+            Assert.Null(water.GetNode().GetMessage());
+            rate.SetName("Water");
+            Assert.Equal("The name is used by more than one variable.", water.GetNode().GetMessage());
+            Assert.Equal("The name is used by more than one variable.", rate.GetNode().GetMessage());
+            rate.SetName("Rate");
+            Assert.Null(water.GetNode().GetMessage());
+
+            water.GetEquation().SetEquation("Rain");
+            Assert.Equal("The variable cannot be resolved.", water.GetNode().GetMessage());
+            water.GetEquation().SetEquation("2 * Rate");
+            Assert.Equal("The variable is used but not linked.", water.GetNode().GetMessage());
+            document.Entries().Add(new RenreNex.UI.Documents.DesignLink(RenreNex.UI.Documents.DesignTool.Link, rate, water));
+            Assert.Null(water.GetNode().GetMessage());
+
+            water.GetEquation().SetEquation("(Rate");
+            Assert.Equal("The variable's equation has an error.", water.GetNode().GetMessage());
+            document.Entries().Remove(water);
+            Assert.Null(water.GetNode().GetMessage());
+        }
     }
 }

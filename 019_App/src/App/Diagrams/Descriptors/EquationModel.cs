@@ -21,6 +21,8 @@ namespace App.Diagrams.Descriptors
 		private string equation = "";
 		private string description = "";
 		private object variable;
+		private object scope;
+		private EventHandler keyChanged;
 		private EventHandler changed;
 		private EventHandler nameChanged;
 		private EventHandler stateChanged;
@@ -47,8 +49,45 @@ namespace App.Diagrams.Descriptors
 				if (name != value) {
 					name = value;
 					nameChanged?.Invoke (this, EventArgs.Empty);
+					keyChanged?.Invoke (this, EventArgs.Empty);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The scope of the variable's name (its page), or null.
+		/// </summary>
+		public object Scope {
+			get {
+				return scope;
+			}
+			set {
+				if (scope != value) {
+					scope = value;
+					keyChanged?.Invoke (this, EventArgs.Empty);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The variables of the scope, or null without a scope.
+		/// </summary>
+		public VariableSet GetVariables ()
+		{
+			return scope == null ? null : VariableSet.Of (scope);
+		}
+
+		/// <summary>
+		/// Told when the name or the scope has changed: the key of the variable.
+		/// </summary>
+		public void AddKeyChanged (EventHandler handler)
+		{
+			keyChanged += handler;
+		}
+
+		public void RemoveKeyChanged (EventHandler handler)
+		{
+			keyChanged -= handler;
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using Collections;
 using Diagrams.Styles;
+using ParameterSet = App.Events.IRecordIndex;
 
 namespace App.Diagrams.Nodes
 {
@@ -74,7 +75,7 @@ namespace App.Diagrams.Nodes
 			}
 		}
 
-		protected virtual void OnUpdated (EventArgs e)
+		protected override void OnUpdated (EventArgs e)
 		{
 			if (updated != null) {
 				updated (this, e);
@@ -97,7 +98,7 @@ namespace App.Diagrams.Nodes
 
 		private void CheckConsistency (ParameterSet current, ParameterSet bound)
 		{
-			SetConsistency (RenreNex.Names.Parameters.ParameterConsistencyCheck.Check ((IBindingSource)this, current, bound));
+			SetConsistency (RenreNex.Names.Parameters.ParameterConsistencyCheck.Compare (current, bound));
 		}
 
 		/// <summary>

@@ -11,6 +11,7 @@ using Domain;
 using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
+using RenreNex.Diagrams.Equations.Nodes;
 
 namespace RenreNex.UI.Documents
 {
@@ -18,7 +19,8 @@ namespace RenreNex.UI.Documents
 	/// An element of the model placed on a page by a design tool: its kind, its name and the
 	/// frame it takes on the canvas. The name is drawn in the middle of the frame. A variable of
 	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
-	/// edits and whose name is the element's; a stock holds its stock, with its type and the flows
+	/// edits and whose name is the element's, and the node that states its errors among the
+	/// variables of its page while it is on one; a stock holds its stock, with its type and the flows
 	/// linked to it, and a flow its flow; a graph holds its plot, the style the plot editor edits.
 	/// </summary>
 	public class DesignElement : FrameElement, IStyleProvider
@@ -31,6 +33,7 @@ namespace RenreNex.UI.Documents
 		private readonly EquationModel equation;
 		private readonly Flows.Stock stock;
 		private readonly StockFlow flow;
+		private readonly EquationNode node;
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -47,6 +50,9 @@ namespace RenreNex.UI.Documents
 				equation = new EquationModel(tool.ToString(), name);
 				equation.SetVariable(stock != null ? stock : flow);
 				equation.AddNameChanged(OnEquationNameChanged);
+				node = new EquationNode();
+				EnabledEvent().AddHandler(OnAdded);
+				DisabledEvent().AddHandler(OnRemoved);
 			}
 			FrameShapeModel shape = (FrameShapeModel)Handle();
 			if (tool == DesignTool.Reference || tool == DesignTool.Text)
@@ -79,6 +85,33 @@ namespace RenreNex.UI.Documents
 		public EquationModel GetEquation()
 		{
 			return equation;
+		}
+
+		/// <summary>
+		/// The node of the equation of a variable; null for the other kinds.
+		/// </summary>
+		public EquationNode GetNode()
+		{
+			return node;
+		}
+
+		/// <summary>
+		/// The variable joins the variables of its page, and its node follows it among them.
+		/// </summary>
+		private void OnAdded(object sender, EventArgs e)
+		{
+			equation.Scope = Document().Value;
+			equation.GetVariables().Add(equation);
+			node.SetModel(equation);
+			node.OnAttached(EventArgs.Empty);
+		}
+
+		private void OnRemoved(object sender, EventArgs e)
+		{
+			node.OnDetached(EventArgs.Empty);
+			node.SetModel(null);
+			equation.GetVariables().Remove(equation);
+			equation.Scope = null;
 		}
 
 		/// <summary>

@@ -15,8 +15,9 @@ namespace RenreNex.UI.Documents
 	/// <summary>
 	/// A link placed on a page between two elements: drawn from the middle of one to the middle
 	/// of the other, it follows both when they move, and leaves the page with either of them.
-	/// While on the page, a link from a flow to a stock makes the flow an inflow of the stock, and
-	/// a link from a stock to a flow makes it an outflow.
+	/// While on the page, a link of the model joins the variables it goes from and to, a link
+	/// from a flow to a stock makes the flow an inflow of the stock, and a link from a stock to a
+	/// flow makes it an outflow.
 	/// </summary>
 	public class DesignLink : EntryBase, Binding
 	{
@@ -28,6 +29,7 @@ namespace RenreNex.UI.Documents
 		private readonly LinkHandle handle;
 		private readonly ElementWrapper wrapper;
 		private readonly BindingTraits traits;
+		private App.Diagrams.Descriptors.VariableSet linkedIn;
 
 		public DesignLink(DesignTool tool, DesignElement from, DesignElement to)
 		{
@@ -107,6 +109,11 @@ namespace RenreNex.UI.Documents
 
 		private void OnAdded(object sender, EventArgs e)
 		{
+			if (tool == DesignTool.Link && from.GetEquation() != null && to.GetEquation() != null)
+			{
+				linkedIn = App.Diagrams.Descriptors.VariableSet.Of(Document().Value);
+				linkedIn.Link(from.GetEquation(), to.GetEquation());
+			}
 			if (IsFlowLink())
 			{
 				Stock().GetConnections().Connect(Side(), Flow());
@@ -115,6 +122,11 @@ namespace RenreNex.UI.Documents
 
 		private void OnRemoved(object sender, EventArgs e)
 		{
+			if (linkedIn != null)
+			{
+				linkedIn.Unlink(from.GetEquation(), to.GetEquation());
+				linkedIn = null;
+			}
 			if (IsFlowLink())
 			{
 				Stock().GetConnections().Disconnect(Side(), Flow());

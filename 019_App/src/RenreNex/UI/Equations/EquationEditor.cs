@@ -20,7 +20,8 @@ namespace RenreNex.UI.Equations
 	/// The editor of the equation of the variable selected on the current page: its name, its
 	/// equation, its description, and the inflows, outflows and kind of a stock. An empty or
 	/// repeated name, or an equation that names a variable the page does not have, is shown as an
-	/// error and not applied. Without a selected variable it says so.
+	/// error and not applied; the errors that the variable's node states are shown with it. Without
+	/// a selected variable it says so.
 	/// </summary>
 	public class EquationEditor : DiagramEditor
 	{
@@ -79,7 +80,7 @@ namespace RenreNex.UI.Equations
 			descriptionEditor.SetModel(model);
 			descriptionEditor.ModifiedChanged += (sender, e) => SetModified(IsEdited());
 			flowPanels = new EditorPanelBase[] { new InflowPanel(), new OutflowPanel(), new DiscriminantPanel() };
-			errors = new TextBlock { Foreground = Brushes.Red, TextWrapping = TextWrapping.Wrap };
+			errors = new TextBlock { Foreground = Brushes.Red, TextWrapping = TextWrapping.Wrap, Text = GetNodeMessage() };
 			StackPanel panel = new StackPanel();
 			panel.Children.Add(new Label { Content = nameText });
 			panel.Children.Add(nameBox);
@@ -121,7 +122,28 @@ namespace RenreNex.UI.Equations
 				{
 					flowPanel.Commit();
 				}
+				errors.Text = GetNodeMessage();
 			}
+		}
+
+		/// <summary>
+		/// The error that the node of the variable states, or none.
+		/// </summary>
+		private string GetNodeMessage()
+		{
+			DiagramList page = GetPage();
+			if (page != null)
+			{
+				foreach (EntryBase entry in page.GetDocument().Entries())
+				{
+					DesignElement element = entry as DesignElement;
+					if (element != null && element.GetEquation() == model)
+					{
+						return element.GetNode().GetMessage() ?? "";
+					}
+				}
+			}
+			return "";
 		}
 
 		private bool IsEdited()
