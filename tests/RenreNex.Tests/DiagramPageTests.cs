@@ -197,7 +197,7 @@ namespace RenreNex.Tests
             Assert.Contains("Auxiliary1 is given to another element", errors.Text);
 
             boxes[0].Text = "Water";
-            boxes.Last().Text = "The water in the tank";
+            editor.GetLogicalDescendants().OfType<global::App.Tabs.EquationDescriptionEditor>().Single().GetLogicalDescendants().OfType<TextBox>().Last().Text = "The water in the tank";
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Equal(("Water", "Auxiliary1 * 2", "The water in the tank"), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
 
