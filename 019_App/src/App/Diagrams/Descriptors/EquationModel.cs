@@ -20,6 +20,9 @@ namespace App.Diagrams.Descriptors
 		private string kind = "";
 		private string equation = "";
 		private string description = "";
+		private object variable;
+		private object scope;
+		private EventHandler keyChanged;
 		private EventHandler changed;
 		private EventHandler nameChanged;
 		private EventHandler stateChanged;
@@ -46,8 +49,45 @@ namespace App.Diagrams.Descriptors
 				if (name != value) {
 					name = value;
 					nameChanged?.Invoke (this, EventArgs.Empty);
+					keyChanged?.Invoke (this, EventArgs.Empty);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The scope of the variable's name (its page), or null.
+		/// </summary>
+		public object Scope {
+			get {
+				return scope;
+			}
+			set {
+				if (scope != value) {
+					scope = value;
+					keyChanged?.Invoke (this, EventArgs.Empty);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The variables of the scope, or null without a scope.
+		/// </summary>
+		public VariableSet GetVariables ()
+		{
+			return scope == null ? null : VariableSet.Of (scope);
+		}
+
+		/// <summary>
+		/// Told when the name or the scope has changed: the key of the variable.
+		/// </summary>
+		public void AddKeyChanged (EventHandler handler)
+		{
+			keyChanged += handler;
+		}
+
+		public void RemoveKeyChanged (EventHandler handler)
+		{
+			keyChanged -= handler;
 		}
 
 		/// <summary>
@@ -73,6 +113,20 @@ namespace App.Diagrams.Descriptors
 				changed?.Invoke (this, EventArgs.Empty);
 				stateChanged?.Invoke (this, EventArgs.Empty);
 			}
+		}
+
+		/// <summary>
+		/// The variable's own model: the stock of a stock, the flow of a flow; null for the
+		/// others.
+		/// </summary>
+		public object GetVariable ()
+		{
+			return variable;
+		}
+
+		public void SetVariable (object value)
+		{
+			variable = value;
 		}
 
 		public string GetDescription ()
