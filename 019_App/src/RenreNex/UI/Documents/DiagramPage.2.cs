@@ -149,7 +149,8 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
-		/// Writes the project of the page alone, compressed, into the stream.
+		/// Writes the project of the page alone, with copies of its elements and links, compressed,
+		/// into the stream.
 		/// </summary>
 		public static async Task ExportTo(DiagramList page, ProjectModel project, Stream stream)
 		{
@@ -157,6 +158,27 @@ namespace RenreNex.UI.Documents
 			model.LibraryObjects().GetName().SetText(page.GetName().GetText());
 			DiagramList copy = new DiagramList(page.GetName().GetText());
 			copy.SetShown(page.IsShown());
+			Dictionary<EntryBase, DesignElement> copies = new Dictionary<EntryBase, DesignElement>();
+			foreach (EntryBase entry in page.GetDocument().Entries())
+			{
+				DesignElement element = entry as DesignElement;
+				if (element != null && !element.IsPending())
+				{
+					copies[element] = element.Copy(0, 0);
+					copy.GetDocument().Entries().Add(copies[element]);
+					copies[element].Complete();
+				}
+			}
+			foreach (EntryBase entry in page.GetDocument().Entries())
+			{
+				DesignLink link = entry as DesignLink;
+				if (link != null && copies.ContainsKey(link.From) && copies.ContainsKey(link.To))
+				{
+					DesignLink linkCopy = new DesignLink(link.Tool, copies[link.From], copies[link.To]);
+					copy.GetDocument().Entries().Add(linkCopy);
+					linkCopy.Complete();
+				}
+			}
 			model.LibraryObjects().Add(copy);
 			model.Specs().StartTime = project.Specs().StartTime;
 			model.Specs().StopTime = project.Specs().StopTime;
