@@ -3,11 +3,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Collections;
 using RenreNex.UI.Documents;
 using RenreNex.UI.Projects;
@@ -168,7 +173,7 @@ namespace RenreNex.Tests
             Assert.Equal(100.0, form.Model.Model().Specs().StopTime);
         }
 
-        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone.</summary>
+        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements and links.</summary>
         [AvaloniaFact]
         public async Task ExportedPageOpensAsProject()
         {
@@ -178,6 +183,15 @@ namespace RenreNex.Tests
                 var (form, window) = OpenWindow();
                 form.MainDiagram.SetSelectedTabIndex(1);
                 var page = (DiagramPage)form.MainDiagram.GetCurrentDocument();
+                var stock = new DesignElement("s", DesignTool.Stock, "Stock1");
+                var flow = new DesignElement("f", DesignTool.Flow, "Flow1");
+                page.GetModel().GetDocument().Entries().Add(stock);
+                page.GetModel().GetDocument().Entries().Add(flow);
+                page.GetModel().GetDocument().Entries().Add(new DesignLink(DesignTool.Link, flow, stock));
+                foreach (var entry in page.GetModel().GetDocument().Entries())
+                {
+                    entry.Complete();
+                }
                 Assert.True(form.MainDiagram.CanExport);
                 Assert.Equal(page.ExportTitle, form.MainDiagram.ExportTitle());
                 using (var stream = File.Create(path))
@@ -187,11 +201,41 @@ namespace RenreNex.Tests
 
                 form.FileManager.OpenFile(path);
                 Assert.Equal(new[] { "Diagram_2" }, PageNames(form));
+                var entries = form.SimulationState.GetDiagrams().GetItem(0).GetDocument().Entries();
+                Assert.Equal(new[] { "Stock1", "Flow1" }, entries.OfType<DesignElement>().Select(e => e.GetName()));
+                Assert.Equal("Stock1", Assert.Single(entries.OfType<DesignLink>()).To.GetName());
             }
             finally
             {
                 File.Delete(path);
             }
+        }
+
+        /// <summary>J8: an element placed on the page is the last edit: Ctrl+Z takes it off and leaves the project unmodified, Edit > Redo puts it back.</summary>
+        [AvaloniaFact]
+        public void ElementPlacedIsUndoneAndRedone()
+        {
+            var (form, window) = OpenWindow();
+            window.Width = 1000;
+            window.Height = 800;
+            var page = (DiagramPage)form.MainDiagram.GetCurrentDocument();
+            Dispatcher.UIThread.RunJobs();
+            var design = (DesignPage)page.View;
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(100, 100), window).Value;
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
+            var entries = page.GetModel().GetDocument().Entries();
+            Assert.Single(entries);
+            Assert.True(form.Simulation.HasAnyModification());
+
+            window.KeyPressQwerty(PhysicalKey.Z, RawInputModifiers.Control);
+            Assert.Empty(entries);
+            Assert.False(form.Simulation.HasAnyModification());
+
+            MenuItem redo = form.RootControl.GetLogicalDescendants().OfType<MenuItem>().Single(m => (string)m.Header == "_Redo");
+            redo.Command.Execute(null);
+            Assert.Equal("Stock1", ((DesignElement)Assert.Single(entries)).GetName());
         }
     }
 }

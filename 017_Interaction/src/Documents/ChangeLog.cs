@@ -14,6 +14,12 @@ namespace Documents
     internal Stack<int> groups = new Stack<int>();
     internal Stack<string> titles = new Stack<string>();
     internal bool undoing;
+    internal bool reverting;
+
+    /// <summary>
+    /// Raised with each step made by Flush.
+    /// </summary>
+    public event Action<ChangeLog, List<Action>> Flushed;
 
     internal void Record(Action undo)
     {
@@ -74,10 +80,36 @@ namespace Documents
     /// </summary>
     public void Flush()
     {
-      if (this.groups.Count == 0 && this.pending.Count > 0)
+      if (this.groups.Count == 0 && this.pending.Count > 0 && !this.reverting)
         {
-          this.steps.Add(this.pending);
+          List<Action> step = this.pending;
+          this.steps.Add(step);
           this.pending = new List<Action>();
+          this.Flushed?.Invoke(this, step);
+        }
+    }
+
+    /// <summary>
+    /// Undoes the changes of a step, last first, and returns the step that does them again.
+    /// </summary>
+    public List<Action> Revert(List<Action> step)
+    {
+      List<Action> saved = this.pending;
+      this.pending = new List<Action>();
+      this.reverting = true;
+      try
+        {
+          for (int i = step.Count - 1; i >= 0; i--)
+            {
+              step[i]();
+            }
+
+          return this.pending;
+        }
+      finally
+        {
+          this.pending = saved;
+          this.reverting = false;
         }
     }
   }

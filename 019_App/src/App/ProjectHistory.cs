@@ -121,7 +121,17 @@ namespace App
 		{
 			DiagramList page = e.GetItem();
 			names[page] = page.GetName().GetText();
+			// The changes made on the page before it came are no edits of the project.
+			global::Documents.ChangeLog changes = page.GetDocument().Changes();
+			changes.Flush();
+			changes.Flushed -= OnPageChanged;
+			changes.Flushed += OnPageChanged;
 			Record(new PageStep(this, page, -1, e.GetIndex()));
+		}
+
+		private void OnPageChanged(global::Documents.ChangeLog changes, List<Action> step)
+		{
+			Record(new ChangeStep(this, changes, step));
 		}
 
 		private void OnItemRemoved(object sender, ItemChangeArgs e)
@@ -254,6 +264,33 @@ namespace App
 				{
 					pages.Move(from, to);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The elements of a page changed: the step of the page's change log.
+		/// </summary>
+		private class ChangeStep : SelectionBase
+		{
+			private readonly ProjectHistory history;
+			private readonly global::Documents.ChangeLog changes;
+			private List<Action> step;
+
+			public ChangeStep(ProjectHistory history, global::Documents.ChangeLog changes, List<Action> step)
+			{
+				this.history = history;
+				this.changes = changes;
+				this.step = step;
+			}
+
+			public override void OnApply()
+			{
+				history.Replay(() => step = changes.Revert(step));
+			}
+
+			public override void OnRevert()
+			{
+				history.Replay(() => step = changes.Revert(step));
 			}
 		}
 
