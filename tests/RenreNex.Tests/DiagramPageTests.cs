@@ -209,5 +209,56 @@ namespace RenreNex.Tests
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.GetName() == "Water");
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
         }
+
+        /// <summary>J11: the plot editor takes the variables a graph plots from the variables of its page; a variable goes in once, Cancel takes the edit back, OK keeps it, and the graph plots it again once the project is read back.</summary>
+        [AvaloniaFact]
+        public void PlotEditorTakesThePlottedVariablesFromThePage()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 100);
+            Click(window, design, 120, 120);
+            var graph = (DesignElement)page.GetModel().GetDocument().Entries().Last();
+            var plot = (global::Diagrams.Parameters.Plot)graph.GetStyle();
+            var plotItem = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Plot"));
+            RenreNex.UI.Projects.DiagramEditor OpenEditor()
+            {
+                plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+                Dispatcher.UIThread.RunJobs();
+                return ((RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).DiagramEditor;
+            }
+            void Press(Control editor, string text)
+            {
+                editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == text).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            }
+
+            var editor = OpenEditor();
+            var tree = editor.GetLogicalDescendants().OfType<TreeView>().First();
+            var stock = ((TreeViewItem)tree.Items[0]).Items.Cast<TreeViewItem>().Single();
+            Assert.Equal("Stock1", stock.Header);
+            tree.SelectedItem = stock;
+            Press(editor, ">>");
+            Press(editor, ">>");
+            Assert.Equal(new object[] { "Stock1" }, plot.Source.Cast<object>().Select(v => v.ToString()));
+            Press(editor, "Cancel");
+            Assert.Equal(0, plot.Source.Count);
+
+            editor = OpenEditor();
+            tree = editor.GetLogicalDescendants().OfType<TreeView>().First();
+            tree.SelectedItem = ((TreeViewItem)tree.Items[0]).Items[0];
+            Press(editor, ">>");
+            Press(editor, "OK");
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            var entries = model.LibraryObjects().GetItem(0).GetDocument().Entries().Cast<DesignElement>().ToArray();
+            var reopened = (global::Diagrams.Parameters.Plot)entries.Single(e => e.Tool == DesignTool.Graph).GetStyle();
+            Assert.Same(entries.Single(e => e.Tool == DesignTool.Stock).GetEquation(), Assert.Single(reopened.Source.Cast<object>()));
+        }
     }
 }

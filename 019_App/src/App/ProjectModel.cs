@@ -283,6 +283,10 @@ namespace App
 										}
 									}
 								}
+								foreach (RenreNex.UI.Documents.DesignElement element in elements.Values)
+								{
+									element.ResolvePlotted(elements);
+								}
 								pages.Add(page);
 							}
 						}

@@ -117,10 +117,11 @@ namespace Diagrams.Parameters
     }
 
     ///<summary>
-    /// The settings of a plot when an edit began.
+    /// The settings of a plot, and the variables it plots, when an edit began.
     ///</summary>
     private sealed class Snapshot
     {
+      private readonly object[] variables;
       private readonly PlotTemplate template;
       private readonly DisplayMode plotType;
       private readonly string title;
@@ -136,6 +137,8 @@ namespace Diagrams.Parameters
         dataStep = plot.DataStep;
         showMarks = plot.ShowMarks;
         showGrid = plot.ShowGrid;
+        variables = new object[plot.Source.Count];
+        plot.Source.CopyTo(variables, 0);
       }
 
       public void Restore(Plot plot)
@@ -146,6 +149,14 @@ namespace Diagrams.Parameters
         plot.DataStep = dataStep;
         plot.ShowMarks = showMarks;
         plot.ShowGrid = showGrid;
+        while (plot.Source.Count > 0)
+        {
+          plot.Source.Remove(plot.Source.Count - 1);
+        }
+        foreach (object variable in variables)
+        {
+          plot.Source.Add(variable);
+        }
       }
     }
 

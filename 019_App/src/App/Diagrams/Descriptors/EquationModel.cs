@@ -1,14 +1,18 @@
 using System;
+using System.Collections;
+using System.Collections.Specialized;
 using App.Selection;
+using Collections;
 using Modifications;
 
 namespace App.Diagrams.Descriptors
 {
 	/// <summary>
 	/// The equation of a variable of the model: the variable's name and kind, the equation that
-	/// gives its value and its description. Each change is told by its own event.
+	/// gives its value and its description. Each change is told by its own event. A chart plots
+	/// it by its name.
 	/// </summary>
-	public class EquationModel : NodeDescriptor
+	public class EquationModel : NodeDescriptor, IBindingSource
 	{
 		/// <summary>
 		/// The single shared descriptor, created by the static constructor. The public constructor
@@ -23,6 +27,7 @@ namespace App.Diagrams.Descriptors
 		private object variable;
 		private object scope;
 		private EventHandler keyChanged;
+		private readonly IDictionary properties = new HybridDictionary ();
 		private EventHandler changed;
 		private EventHandler nameChanged;
 		private EventHandler stateChanged;
@@ -72,9 +77,9 @@ namespace App.Diagrams.Descriptors
 		/// <summary>
 		/// The variables of the scope, or null without a scope.
 		/// </summary>
-		public VariableSet GetVariables ()
+		public ParameterGroup GetVariables ()
 		{
-			return scope == null ? null : VariableSet.Of (scope);
+			return scope == null ? null : ParameterGroup.Of (scope);
 		}
 
 		/// <summary>
@@ -199,6 +204,27 @@ namespace App.Diagrams.Descriptors
 		public override string GetFullName ()
 		{
 			return "Test.TestBindingNode";
+		}
+
+		IDictionary IBindingSource.A ()
+		{
+			return properties;
+		}
+
+		IDictionary IBindingSource.Properties {
+			get {
+				return properties;
+			}
+		}
+
+		object IBindingSource.GetName ()
+		{
+			return name;
+		}
+
+		public override string ToString ()
+		{
+			return name;
 		}
 
 		public static EquationModel Instance {

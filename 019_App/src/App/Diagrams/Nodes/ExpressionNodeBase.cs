@@ -22,7 +22,7 @@ namespace App.Diagrams.Nodes
 
 		private readonly string name;
 		private EquationModel model;
-		private VariableSet variables;
+		private ParameterGroup variables;
 		private NodeStatus status = new NodeStatus(false, false, false, false);
 		private Exception exception;
 		private int issues;

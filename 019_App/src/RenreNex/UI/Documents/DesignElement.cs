@@ -34,6 +34,7 @@ namespace RenreNex.UI.Documents
 		private readonly Flows.Stock stock;
 		private readonly StockFlow flow;
 		private readonly EquationNode node;
+		private readonly System.Collections.Generic.List<string> plottedNames = new System.Collections.Generic.List<string>();
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -208,6 +209,10 @@ namespace RenreNex.UI.Documents
 			if (plot != null)
 			{
 				plot.WriteXml(writer);
+				foreach (object variable in plot.Source)
+				{
+					writer.WriteElementString("plotted", variable.ToString());
+				}
 			}
 			writer.WriteEndElement();
 		}
@@ -238,6 +243,10 @@ namespace RenreNex.UI.Documents
 			{
 				result.flow.Dirty = XmlConvert.ToBoolean(element.GetAttribute("bidirectional"));
 			}
+			foreach (XmlElement plotted in element.GetElementsByTagName("plotted"))
+			{
+				result.plottedNames.Add(plotted.InnerText);
+			}
 			XmlElement plotElement = element["plot"];
 			if (result.plot != null && plotElement != null)
 			{
@@ -248,6 +257,23 @@ namespace RenreNex.UI.Documents
 				}
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// A graph read from a project plots again the variables of its page it plotted, by
+		/// their names.
+		/// </summary>
+		public void ResolvePlotted(System.Collections.Generic.IDictionary<string, DesignElement> elements)
+		{
+			foreach (string plottedName in plottedNames)
+			{
+				DesignElement variable;
+				if (elements.TryGetValue(plottedName, out variable) && variable.equation != null)
+				{
+					plot.Source.Add(variable.equation);
+				}
+			}
+			plottedNames.Clear();
 		}
 
 		/// <summary>

@@ -29,7 +29,7 @@ namespace RenreNex.UI.Documents
 		private readonly LinkHandle handle;
 		private readonly ElementWrapper wrapper;
 		private readonly BindingTraits traits;
-		private App.Diagrams.Descriptors.VariableSet linkedIn;
+		private App.Diagrams.Descriptors.ParameterGroup linkedIn;
 
 		public DesignLink(DesignTool tool, DesignElement from, DesignElement to)
 		{
@@ -111,7 +111,7 @@ namespace RenreNex.UI.Documents
 		{
 			if (tool == DesignTool.Link && from.GetEquation() != null && to.GetEquation() != null)
 			{
-				linkedIn = App.Diagrams.Descriptors.VariableSet.Of(Document().Value);
+				linkedIn = App.Diagrams.Descriptors.ParameterGroup.Of(Document().Value);
 				linkedIn.Link(from.GetEquation(), to.GetEquation());
 			}
 			if (IsFlowLink())

@@ -6,13 +6,16 @@ using Avalonia.Layout;
 using App.Selection;
 using Collections;
 using Commands;
+using App.Diagrams.Descriptors;
 using RenreNex.UI.Documents;
+using RenreNex.UI.Parameters;
 using RenreNex.UI.Projects;
 
 namespace RenreNex.UI.Graphs
 {
 	/// <summary>
-	/// The editor of the chart selected on the current page: its plot type, title, marks and grid.
+	/// The editor of the chart selected on the current page: its plot type, title, marks, grid and
+	/// the variables of the page it plots.
 	/// The edits go into the chart's style at once and are kept by Apply or OK; Cancel puts the
 	/// style back as it was. Without a selected chart it says so.
 	/// </summary>
@@ -45,6 +48,7 @@ namespace RenreNex.UI.Graphs
 			if (editing != null)
 			{
 				editing.PlotTypeChanged -= OnStyleChanged;
+				FollowVariables(false);
 				editing.CancelEdit();
 				editing = null;
 			}
@@ -73,6 +77,14 @@ namespace RenreNex.UI.Graphs
 			grid.IsChecked = style.ShowGrid;
 			grid.IsCheckedChanged += (sender, e) => Edit(() => style.ShowGrid = grid.IsChecked == true);
 
+			ParameterEditBox variables = new ParameterEditBox();
+			variables.SetSource(style.Source);
+			if (GetPage() != null)
+			{
+				variables.SetGroup(ParameterGroup.Of(GetPage().GetDocument()));
+			}
+			FollowVariables(true);
+
 			StackPanel titlePanel = new StackPanel();
 			titlePanel.Orientation = Orientation.Horizontal;
 			titlePanel.Children.Add(new Label { Content = titleText });
@@ -82,6 +94,7 @@ namespace RenreNex.UI.Graphs
 			panel.Children.Add(titlePanel);
 			panel.Children.Add(marks);
 			panel.Children.Add(grid);
+			panel.Children.Add(variables);
 			return panel;
 		}
 
@@ -106,6 +119,22 @@ namespace RenreNex.UI.Graphs
 		private void OnStyleChanged(object sender, EventArgs e)
 		{
 			SetModified(true);
+		}
+
+		private void FollowVariables(bool follow)
+		{
+			if (follow)
+			{
+				editing.Source.NodeInserted += OnStyleChanged;
+				editing.Source.NodeRemoved += OnStyleChanged;
+				editing.Source.NodesMoved += OnStyleChanged;
+			}
+			else
+			{
+				editing.Source.NodeInserted -= OnStyleChanged;
+				editing.Source.NodeRemoved -= OnStyleChanged;
+				editing.Source.NodesMoved -= OnStyleChanged;
+			}
 		}
 	}
 }

@@ -11,6 +11,7 @@ using Commands;
 using Diagrams.Parameters;
 using Diagrams.Styles;
 using Panels;
+using App.Diagrams.Descriptors;
 
 namespace RenreNex.UI.Parameters
 {
@@ -384,29 +385,29 @@ namespace RenreNex.UI.Parameters
 		private void UpdateMoveUpButton()
 		{
 			// The first entry cannot move up, and -1 means no selection.
-			upButton.IsEnabled = selectedVarsListBox.SelectedIndex > 0;
+			upButton.IsEnabled = selectedVarsListBox.SelectedIndex() > 0;
 		}
 
 		private void UpdateMoveDownButton()
 		{
 			// Move down is enabled only while the selected index is below ActiveIndex. With
 			// ActiveIndex 3, index 2 can move down but index 3 cannot.
-			downButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex
-				&& selectedVarsListBox.SelectedIndex < selectedVarsListBox.ActiveIndex;
+			downButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex()
+				&& selectedVarsListBox.SelectedIndex() < selectedVarsListBox.ActiveIndex();
 		}
 
 		private void UpdateRemoveButton()
 		{
 			// Remove and Out share the index condition but need opposite flat modes, so at most
 			// one of them is enabled.
-			removeButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex
-				&& !selectedVarsListBox.IsFlatMode;
+			removeButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex()
+				&& !selectedVarsListBox.IsFlatMode();
 		}
 
 		private void UpdateOutButton()
 		{
-			outButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex
-				&& selectedVarsListBox.IsFlatMode;
+			outButton.IsEnabled = 0 <= selectedVarsListBox.SelectedIndex()
+				&& selectedVarsListBox.IsFlatMode();
 		}
 
 		private void UpdateInButton()
@@ -462,32 +463,32 @@ namespace RenreNex.UI.Parameters
 
 		private void Remove()
 		{
-			if (selectedVarsListBox.Source != null)
+			if (selectedVarsListBox.Source() != null)
 			{
-				int selectedIndex = selectedVarsListBox.SelectedIndex;
+				int selectedIndex = selectedVarsListBox.SelectedIndex();
 				if (selectedIndex >= 0)
 				{
-					((PolarityArrowStyle)selectedVarsListBox.Source).Remove(selectedIndex);
+					selectedVarsListBox.Source().Remove(selectedIndex);
 				}
 				// When the list has become empty, no selection is made.
-				if (((ICollection)selectedVarsListBox.Source).Count > 0)
+				if (((ICollection)selectedVarsListBox.Source()).Count > 0)
 				{
 					// After a removal the same position is selected again, clamped to the new last
 					// entry. For example, with 5 entries and index 4 removed, the count becomes 4
 					// and index 3 is selected.
-					selectedVarsListBox.SelectItemAt(Math.Min(selectedIndex, ((ICollection)selectedVarsListBox.Source).Count - 1));
+					selectedVarsListBox.SelectItemAt(Math.Min(selectedIndex, ((ICollection)selectedVarsListBox.Source()).Count - 1));
 				}
 			}
 		}
 
 		private void MoveUp()
 		{
-			if (selectedVarsListBox.Source != null)
+			if (selectedVarsListBox.Source() != null)
 			{
-				int selectedIndex = selectedVarsListBox.SelectedIndex;
+				int selectedIndex = selectedVarsListBox.SelectedIndex();
 				if (selectedIndex > 0)
 				{
-					((PolarityArrowStyle)selectedVarsListBox.Source).Swap(selectedIndex, selectedIndex - 1);
+					selectedVarsListBox.Source().Swap(selectedIndex, selectedIndex - 1);
 					// The selection follows the moved entry, so repeated clicks keep moving the
 					// same entry.
 					selectedVarsListBox.SelectItemAt(selectedIndex - 1);
@@ -497,13 +498,13 @@ namespace RenreNex.UI.Parameters
 
 		private void MoveDown()
 		{
-			if (selectedVarsListBox.Source != null)
+			if (selectedVarsListBox.Source() != null)
 			{
-				int selectedIndex = selectedVarsListBox.SelectedIndex;
+				int selectedIndex = selectedVarsListBox.SelectedIndex();
 				// Swapping with selectedIndex + 1 stays within the entries up to ActiveIndex.
-				if (selectedIndex < selectedVarsListBox.ActiveIndex)
+				if (selectedIndex < selectedVarsListBox.ActiveIndex())
 				{
-					((PolarityArrowStyle)selectedVarsListBox.Source).Swap(selectedIndex, selectedIndex + 1);
+					selectedVarsListBox.Source().Swap(selectedIndex, selectedIndex + 1);
 					selectedVarsListBox.SelectItemAt(selectedIndex + 1);
 				}
 			}
@@ -514,7 +515,7 @@ namespace RenreNex.UI.Parameters
 		/// </summary>
 		public int GetSelectedIndex()
 		{
-			return selectedVarsListBox.SelectedIndex;
+			return selectedVarsListBox.SelectedIndex();
 		}
 
 		public void AddSelectedIndexChanged(EventHandler handler)

@@ -8,10 +8,10 @@ namespace RenreNex.Diagrams.Equations.Nodes
 		/// <summary>
 		/// The entries the node is known by in the variables of its model: its key among them.
 		/// </summary>
-		private VariableSet.Entry primaryIndex;
-		private VariableSet.Entry secondaryIndex;
-		private VariableSet.Entry tertiaryIndex;
-		private VariableSet.Entry quaternaryIndex;
+		private ParameterGroup.Entry primaryIndex;
+		private ParameterGroup.Entry secondaryIndex;
+		private ParameterGroup.Entry tertiaryIndex;
+		private ParameterGroup.Entry quaternaryIndex;
 
 		private string message;
 

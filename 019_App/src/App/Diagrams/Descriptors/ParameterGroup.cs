@@ -5,13 +5,13 @@ using System.Runtime.CompilerServices;
 namespace App.Diagrams.Descriptors
 {
 	/// <summary>
-	/// The variables of a scope (a page): their equations, the links of the model between them,
-	/// and the keys the nodes of the variables are known by. A variable added, removed or
-	/// changed is told by its own event.
+	/// The variables of a scope (a page), which a chart may plot: their equations, the links of
+	/// the model between them, and the keys the nodes of the variables are known by. A variable
+	/// added, removed or changed is told by its own event.
 	/// </summary>
-	public class VariableSet
+	public class ParameterGroup
 	{
-		private static readonly ConditionalWeakTable<object, VariableSet> sets = new ConditionalWeakTable<object, VariableSet>();
+		private static readonly ConditionalWeakTable<object, ParameterGroup> sets = new ConditionalWeakTable<object, ParameterGroup>();
 
 		private readonly List<EquationModel> variables = new List<EquationModel>();
 		private readonly List<KeyValuePair<EquationModel, EquationModel>> links = new List<KeyValuePair<EquationModel, EquationModel>>();
@@ -24,9 +24,9 @@ namespace App.Diagrams.Descriptors
 		/// <summary>
 		/// The variables of a scope; a scope has one set.
 		/// </summary>
-		public static VariableSet Of(object scope)
+		public static ParameterGroup Of(object scope)
 		{
-			return sets.GetValue(scope, key => new VariableSet());
+			return sets.GetValue(scope, key => new ParameterGroup());
 		}
 
 		public IList<EquationModel> Variables
@@ -143,10 +143,10 @@ namespace App.Diagrams.Descriptors
 		/// </summary>
 		public sealed class Entry
 		{
-			private readonly VariableSet owner;
+			private readonly ParameterGroup owner;
 			private IComparable key;
 
-			internal Entry(VariableSet owner, IComparable key)
+			internal Entry(ParameterGroup owner, IComparable key)
 			{
 				this.owner = owner;
 				this.key = key;
