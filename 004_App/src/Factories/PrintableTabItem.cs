@@ -242,6 +242,7 @@ namespace Factories
         {
             // Zoom is unsupported here; callers must not read or apply zoom on a printable tab.
             get { throw new NotSupportedException(); }
+            set { throw new NotSupportedException(); }
         }
 
         /// <summary>
@@ -407,7 +408,7 @@ namespace Factories
 			    if (isActive)
 			    {
 				    // Assumes the tab is hosted; a null HostTab would throw here.
-				    TabItem tabItem = HostTab;
+				    TabItem tabItem = HostTab();
 				    if (tabItem.Parent is TabControl tabControl)
                     {
 					    // The panel is activated and the tab selected only when the tab control

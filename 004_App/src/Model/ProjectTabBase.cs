@@ -51,44 +51,44 @@ namespace Model
 	    /// </summary>
 	    private bool initialized;
 
-	    public abstract bool IsModified();
+	    public abstract bool IsModified { get; }
 
-	    public abstract bool IsReadOnly();
+	    public abstract bool IsReadOnly { get; }
 
-	    public abstract bool IsVisibleInTree();
+	    public abstract bool IsVisibleInTree { get; }
 
-	    public abstract bool CanClose();
+	    public abstract bool CanClose { get; }
 
-	    public abstract bool CanSave();
+	    public abstract bool CanSave { get; }
 
-	    public abstract bool CanUndo();
+	    public abstract bool CanUndo { get; }
 
-	    public abstract bool CanRedo();
+	    public abstract bool CanRedo { get; }
 
-	    public abstract bool IsDirty();
+	    public abstract bool IsDirty { get; }
 
-	    public abstract bool IsLocked();
+	    public abstract bool IsLocked { get; }
 
-	    public abstract bool IsSaved();
+	    public abstract bool IsSaved { get; }
 
 	    /// <summary>
 	    /// Declared with new because TabItem, through FrameworkElement, already has an IsLoaded
 	    /// property. Code that sees this object only as a FrameworkElement reaches WPF's property,
-	    /// not this method.
+	    /// not this one.
 	    /// </summary>
-	    public new abstract bool IsLoaded();
+	    public new abstract bool IsLoaded { get; }
 
-	    public abstract bool IsPinned();
+	    public abstract bool IsPinned { get; }
 
-	    public abstract bool IsExpanded();
+	    public abstract bool IsExpanded { get; }
 
-	    public abstract bool IsFocusable();
+	    public abstract bool IsFocusable { get; }
 
-	    public abstract string Title();
+	    public abstract string Title { get; }
 
-	    public abstract string Status();
+	    public abstract string Status { get; }
 
-	    public abstract double Zoom();
+	    public abstract double Zoom { get; set; }
 
 	    /// <summary>
 	    /// The range of accepted zoom values is left to the subclass; this class does not validate
@@ -97,21 +97,21 @@ namespace Model
 	    public abstract void ApplyZoom(double zoom);
 
 	    /// <summary>
-	    /// Hides TabItem's Content property with a method. WPF bindings and XAML still use the
-	    /// inherited property, not this method.
+	    /// Hides TabItem's Content property. WPF bindings and XAML still use the inherited
+	    /// property, not this one.
 	    /// </summary>
-	    public new abstract object Content();
+	    public new abstract object Content { get; }
 
 	    /// <summary>
 	    /// Hides FrameworkElement's DataContext property. Bindings still resolve through the
-	    /// inherited property, so this method's result does not reach them unless a subclass also
+	    /// inherited property, so this property's value does not reach them unless a subclass also
 	    /// assigns the property.
 	    /// </summary>
-	    public new abstract object DataContext();
+	    public new abstract object DataContext { get; }
 
-	    public abstract UIElement Presenter();
+	    public abstract UIElement Presenter { get; }
 
-	    public abstract bool IsActive();
+	    public abstract bool IsActive { get; }
 
 	    public abstract void SetActive(bool active);
 
