@@ -7,11 +7,11 @@ using System.Reflection;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;
 
-using Abstractions;
+using global::Abstractions;
 using App.Layout;
 using Captions;
 using Flows;
-using Model;
+using global::Model;
 using Presentation;
 
 /// <summary>
@@ -24,11 +24,11 @@ public class BoundaryNodeView : BoundaryNode, IPropertySheetProvider
     {
     }
 
-    public override ShapeElement GetShapeLayer() => (ShapeElement)((ElementHost)this).Layers()[0];
+    public override ShapeElement GetShapeLayer() => (ShapeElement)GetElements()[0];
 
-    public override ImageItem GetImageLayer() => (ImageItem)((ElementHost)this).Layers()[1];
+    public override ImageItem GetImageLayer() => (ImageItem)GetElements()[1];
 
-    public override DescribedItem GetDescriptiveLayer() => (DescribedItem)((ElementHost)this).Layers()[2];
+    public override DescribedItem GetDescriptiveLayer() => (DescribedItem)GetElements()[2];
 
     public IPropertySheet GetPropertySheet() => new BoundaryNodeView.NodePropertySheet(this);
 
@@ -66,8 +66,8 @@ public class BoundaryNodeView : BoundaryNode, IPropertySheetProvider
         protected override void Bind()
         {
             base.Bind();
-            ((RectangleBase)node).AddValueChanged(new RectangularNodeEventHandler(BoundaryRectangleChanging));
-            ((RectangleBase)node).AddStateChanged(new RectangularNodeEventHandler(BoundaryRectangleChanged));
+            ((RectangleBase)(object)node).AddValueChanged(new RectangleChangedEventHandler(BoundaryRectangleChanging));
+            ((RectangleBase)(object)node).AddStateChanged(new RectangleChangedEventHandler(BoundaryRectangleChanged));
             // The descriptive layer is looked up again here; Unbind must reach the same instance
             // for the removal to work.
             node.GetDescriptiveLayer().AddChanging(new ResizeHandler(DescriptiveLayerChanging));
@@ -77,8 +77,8 @@ public class BoundaryNodeView : BoundaryNode, IPropertySheetProvider
         protected override void Unbind()
         {
             base.Unbind();
-            ((RectangleBase)node).RemoveValueChanged(new RectangularNodeEventHandler(BoundaryRectangleChanging));
-            node.RemoveStateChanged(new RectangularNodeEventHandler(BoundaryRectangleChanged));
+            ((RectangleBase)(object)node).RemoveValueChanged(new RectangleChangedEventHandler(BoundaryRectangleChanging));
+            ((RectangleBase)(object)node).RemoveStateChanged(new RectangleChangedEventHandler(BoundaryRectangleChanged));
             node.GetDescriptiveLayer().RemoveChanging(new ResizeHandler(DescriptiveLayerChanging));
             node.GetDescriptiveLayer().RemoveChanged(new ResizeHandler(DescriptiveLayerChanged));
         }
