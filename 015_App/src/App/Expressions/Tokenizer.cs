@@ -6,7 +6,7 @@ namespace App.Expressions {
     /// <summary>
     /// Represents a delimeter token.
     /// </summary>
-    public class Delimiter: Model.Token {
+    public class Delimiter: global::Model.Token {
         /// <summary>
         /// Keys are the exact symbol text; values are boxed SlotId entries, unboxed in
         /// LookupSlotId.
@@ -88,7 +88,7 @@ namespace App.Expressions {
     /// <summary>
     /// Represents a spacer token.
     /// </summary>
-    public class Spacer: Model.Token {
+    public class Spacer: global::Model.Token {
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Spacer"/> class with the specified space.

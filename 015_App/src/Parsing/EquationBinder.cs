@@ -1,0 +1,215 @@
+using System;
+using App.Evaluation;
+using App.Facility;
+using App.Functions;
+using App.Functions2;
+using Comparisons;
+using Core2;
+using Model;
+using Expression = CodeDomAdapters.Expression;
+
+namespace Core
+{
+	/// <summary>
+	/// Makes the expression of the model that an equation's syntax tree stands for: a name is a
+	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
+	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
+	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
+	/// prod, integ, not). A phrase that is not an expression of a variable is an error, with its
+	/// place in the text.
+	/// </summary>
+	public class EquationBinder
+	{
+		/// <summary>
+		/// Return the expression of the syntax tree.
+		/// </summary>
+		public static Expression Bind(Expr tree)
+		{
+			if (tree is IntegerLiteral integer)
+			{
+				return Expression.LiftInt32(integer.Value);
+			}
+			if (tree is DoubleLiteral number)
+			{
+				return Expression.LiftDouble(number.Value);
+			}
+			if (tree is NamedBinding name)
+			{
+				return BindName(name);
+			}
+			if (tree is BinaryExpression binary)
+			{
+				return BindOperator(binary);
+			}
+			if (tree is Conditional conditional)
+			{
+				return new IfThenElse(Bind(conditional.Condition), Bind(conditional.ThenBranch), Bind(conditional.ElseBranch));
+			}
+			if (tree is Application application)
+			{
+				return BindCall(application);
+			}
+			throw new ErrorBase(tree.Span(), "An expression is expected: " + tree);
+		}
+
+		private static Expression BindName(NamedBinding name)
+		{
+			switch (name.GetBinding())
+			{
+				case TokenKind.Value0:
+					return Expression.Reference(name.GetName());
+				case TokenKind.Value1:
+					return Expression.Zero;
+				case TokenKind.Value2:
+					return Expression.Spot;
+				case TokenKind.Value3:
+					return Expression.Strike;
+				case TokenKind.Value4:
+					return Expression.Rate;
+				case TokenKind.Value7:
+					return Expression.Pi;
+				case TokenKind.Value8:
+					return Expression.True;
+				case TokenKind.Value9:
+					return Expression.False;
+				case TokenKind.Value10:
+					return Expression.LiftDouble(double.PositiveInfinity);
+				case TokenKind.Value11:
+					return Expression.LiftDouble(double.NaN);
+				default:
+					throw new ErrorBase(name.Span(), "The keyword " + name.GetName() + " is not a value");
+			}
+		}
+
+		private static Expression BindOperator(BinaryExpression binary)
+		{
+			Expression left = Bind(binary.Left);
+			Expression right = Bind(binary.Right);
+			switch (binary.Operator)
+			{
+				case Channel.Alpha:
+					return new BinaryArithmetic(left, Category.Value0, right);
+				case Channel.AlphaAlt:
+					return new BinaryArithmetic(left, Category.Value1, right);
+				case Channel.Beta:
+					return new BinaryArithmetic(left, Category.Value2, right);
+				case Channel.BetaAlt:
+					return new BinaryArithmetic(left, Category.Value3, right);
+				case Channel.GammaAlt:
+					return new ComparisonExpression(left, Core2.Phase.Value0, right);
+				case Channel.Delta:
+					return new ComparisonExpression(left, Core2.Phase.Value1, right);
+				case Channel.EpsilonAlt:
+					return new ComparisonExpression(left, Core2.Phase.Value2, right);
+				case Channel.Zeta:
+					return new ComparisonExpression(left, Core2.Phase.Value3, right);
+				case Channel.ZetaAlt:
+					return new ComparisonExpression(left, Core2.Phase.Value4, right);
+				case Channel.Eta:
+					return new ComparisonExpression(left, Core2.Phase.Value5, right);
+				case Channel.DeltaAlt:
+					return new BinaryLogicOperator(left, Level.Value0, right);
+				case Channel.Epsilon:
+					return new BinaryLogicOperator(left, Level.Value1, right);
+				default:
+					throw new ErrorBase(binary.Span(), "The operator is not allowed in an equation: " + binary);
+			}
+		}
+
+		private static Expression BindCall(Application application)
+		{
+			NamedBinding function = application.Function as NamedBinding;
+			if (function == null || function.GetBinding() == TokenKind.Value0)
+			{
+				throw new ErrorBase(application.Function.Span(), "Unknown function: " + application.Function);
+			}
+			Expr[] items = application.Argument is ExpressionList list ? list.Items : new Expr[] { application.Argument };
+			Expression[] args = new Expression[items.Length];
+			for (int i = 0; i < items.Length; i++)
+			{
+				args[i] = Bind(items[i]);
+			}
+			string word = function.GetName();
+			switch (function.GetBinding())
+			{
+				case TokenKind.Value31:
+					return Unary(application, word, args, Symbol.Value1);
+				case TokenKind.Value32:
+					return Unary(application, word, args, Symbol.Value2);
+				case TokenKind.Value33:
+					return Unary(application, word, args, Symbol.Value3);
+				case TokenKind.Value34:
+					return Unary(application, word, args, Symbol.Value4);
+				case TokenKind.Value45:
+					return Unary(application, word, args, Symbol.Value5);
+				case TokenKind.Value46:
+					return args.Length == 2 ? new BinaryArithmetic(args[0], Category.Value6, args[1]) : Unary(application, word, args, Symbol.Value6);
+				case TokenKind.Value47:
+					return Unary(application, word, args, Symbol.Value7);
+				case TokenKind.Value48:
+					return Unary(application, word, args, Symbol.Value8);
+				case TokenKind.Value49:
+					return Unary(application, word, args, Symbol.Value9);
+				case TokenKind.Value50:
+					return Unary(application, word, args, Symbol.Value10);
+				case TokenKind.Value51:
+					return Unary(application, word, args, Symbol.Value11);
+				case TokenKind.Value52:
+					return args.Length == 2 ? new BinaryArithmetic(args[0], Category.Value7, args[1]) : Unary(application, word, args, Symbol.Value12);
+				case TokenKind.Value53:
+					return Unary(application, word, args, Symbol.Value13);
+				case TokenKind.Value54:
+					return Unary(application, word, args, Symbol.Value14);
+				case TokenKind.Value55:
+					return Unary(application, word, args, Symbol.Value15);
+				case TokenKind.Value35:
+					Expect(application, word, args, 2);
+					return new BinaryArithmetic(args[0], Category.Value4, args[1]);
+				case TokenKind.Value36:
+					Expect(application, word, args, 2);
+					return new BinaryArithmetic(args[0], Category.Value5, args[1]);
+				case TokenKind.Value37:
+					return Aggregate(application, word, args, Stage.Value0);
+				case TokenKind.Value38:
+					return Aggregate(application, word, args, Stage.Value1);
+				case TokenKind.Value41:
+					return Aggregate(application, word, args, Stage.Value2);
+				case TokenKind.Value39:
+					return Aggregate(application, word, args, Stage.Value3);
+				case TokenKind.Value40:
+					return Aggregate(application, word, args, Stage.Value4);
+				case TokenKind.Value22:
+					Expect(application, word, args, 2);
+					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value76:
+					Expect(application, word, args, 1);
+					return new LogicalNotOperator(Mark.Value0, args[0]);
+				default:
+					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
+			}
+		}
+
+		private static Expression Unary(Application application, string word, Expression[] args, Symbol symbol)
+		{
+			Expect(application, word, args, 1);
+			return new UnaryArithmetic(symbol, args[0]);
+		}
+
+		private static Expression Aggregate(Application application, string word, Expression[] args, Stage stage)
+		{
+			if (args.Length == 0)
+			{
+				throw new ErrorBase(application.Span(), "The function " + word + " takes at least one argument");
+			}
+			return new AggregateComputation(stage, args);
+		}
+
+		private static void Expect(Application application, string word, Expression[] args, int count)
+		{
+			if (args.Length != count)
+			{
+				throw new ErrorBase(application.Span(), "The function " + word + " takes " + count + (count == 1 ? " argument" : " arguments"));
+			}
+		}
+	}
+}
