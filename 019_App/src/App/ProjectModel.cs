@@ -129,6 +129,83 @@ namespace App
 		}
 
 		/// <summary>
+		/// The model of the project's pages as the translator takes it: the start and stop times,
+		/// the time, the step and the run count of its simulation, then each variable placed on a
+		/// page, named as its element and given as a result by its equation. A stock integrates
+		/// its inflows less its outflows (the flows linked to it and from it) from its equation,
+		/// its initial value. A variable whose equation cannot be read stays without one, so the
+		/// model is not resolved.
+		/// </summary>
+		public global::App.Expressions.Domain CreateDomain()
+		{
+			global::App.Expressions.Domain domain = new global::App.Expressions.ModelingSystem().GetOpenedView();
+			global::Core2.ITermCollection units = domain.GetClosedView().Children();
+			Define(units, global::Core2.ResourceStrings.FirstString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StartTime));
+			Define(units, global::Core2.ResourceStrings.SecondString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StopTime));
+			Define(units, global::Core2.ResourceStrings.ThirdString, global::Core2.Status.Value4, new global::ComputeNodes.TimeBlock());
+			Define(units, global::Core2.ResourceStrings.FourthString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.DTime));
+			Define(units, global::Core2.ResourceStrings.SeventhString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftInt32(queue.RunCount));
+			for (int i = 0; i < pages.Count; i++)
+			{
+				global::Documents.Document page = pages.GetItem(i).GetDocument();
+				foreach (global::Documents.EntryBase entry in page.Entries())
+				{
+					RenreNex.UI.Documents.DesignElement element = entry as RenreNex.UI.Documents.DesignElement;
+					if (element == null || element.GetEquation() == null)
+					{
+						continue;
+					}
+					global::Core2.DataUnit unit = units.Find(element.GetName());
+					global::CodeDomAdapters.Expression value;
+					try
+					{
+						value = global::Core.EquationBinder.Bind(global::Core.EquationParser.Parse(element.GetEquation().GetEquation()));
+					}
+					catch (global::Core.ErrorBase)
+					{
+						continue;
+					}
+					if (element.Tool == RenreNex.UI.Documents.DesignTool.Stock)
+					{
+						value = new global::App.Facility.IntegrateExpression(Flows(page, element, true) - Flows(page, element, false), value);
+					}
+					unit.SetValue(new global::App.Blocks.ResultComputation(value));
+				}
+			}
+			return domain;
+		}
+
+		private static void Define(global::Core2.ITermCollection units, string name, global::Core2.Status level, global::CodeDomAdapters.CodeGenerator value)
+		{
+			global::Core2.DataUnit unit = units.Find(name);
+			unit.SetCategory(level);
+			unit.SetValue(value);
+		}
+
+		/// <summary>
+		/// The sum of the flows linked to the stock on its page (inflows), or from it (outflows).
+		/// </summary>
+		private static global::CodeDomAdapters.Expression Flows(global::Documents.Document page, RenreNex.UI.Documents.DesignElement stock, bool inflows)
+		{
+			global::CodeDomAdapters.Expression sum = null;
+			foreach (global::Documents.EntryBase entry in page.Entries())
+			{
+				RenreNex.UI.Documents.DesignLink link = entry as RenreNex.UI.Documents.DesignLink;
+				if (link == null || link.Tool != RenreNex.UI.Documents.DesignTool.Link)
+				{
+					continue;
+				}
+				RenreNex.UI.Documents.DesignElement flow = inflows ? link.From : link.To;
+				if ((inflows ? link.To : link.From) == stock && flow.Tool == RenreNex.UI.Documents.DesignTool.Flow)
+				{
+					global::CodeDomAdapters.Expression reference = global::CodeDomAdapters.Expression.Reference(flow.GetName());
+					sum = sum == null ? reference : sum + reference;
+				}
+			}
+			return sum ?? global::CodeDomAdapters.Expression.LiftDouble(0.0);
+		}
+
+		/// <summary>
 		/// The title of the project.
 		/// </summary>
 		public string Title

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Resources;
-using System.Text.RegularExpressions;
 using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
@@ -13,6 +12,8 @@ using Collections;
 using Documents;
 using RenreNex.UI.Documents;
 using RenreNex.UI.Projects;
+using Core;
+using NamedBinding = Model.NamedBinding;
 
 namespace RenreNex.UI.Equations
 {
@@ -31,11 +32,6 @@ namespace RenreNex.UI.Equations
 		private static readonly string emptyNameText = resources.GetString("emptyNameText");
 		private static readonly string duplicatedNameText = resources.GetString("duplicatedNameText");
 		private static readonly string undefinedVariableText = resources.GetString("undefinedVariableText");
-
-		/// <summary>
-		/// The words of the equations that name no variable.
-		/// </summary>
-		private static readonly HashSet<string> keywords = new HashSet<string> { "and", "or", "not", "time", "pi", "true", "false", "if", "then", "else" };
 
 		private EquationModel model;
 		private TextBox nameBox;
@@ -143,17 +139,23 @@ namespace RenreNex.UI.Equations
 			{
 				found.Add(duplicatedNameText.Replace("{0}", trimmed));
 			}
-			foreach (Match match in Regex.Matches(equation, @"(?<![A-Za-z0-9_.])[A-Za-z_][A-Za-z0-9_]*"))
+			if (equation.Trim().Length > 0)
 			{
-				string word = match.Value;
-				bool isFunction = Regex.IsMatch(equation.Substring(match.Index + match.Length), @"^\s*\(");
-				if (!isFunction && !keywords.Contains(word) && !names.Contains(word))
+				try
 				{
-					string error = undefinedVariableText.Replace("{0}", word);
-					if (!found.Contains(error))
+					Expr tree = EquationParser.Parse(equation);
+					EquationBinder.Bind(tree);
+					foreach (NamedBinding word in EquationParser.CollectNames(tree))
 					{
-						found.Add(error);
+						if (!names.Contains(word.GetName()))
+						{
+							found.Add(undefinedVariableText.Replace("{0}", word.GetName()));
+						}
 					}
+				}
+				catch (ErrorBase e)
+				{
+					found.Add(e.Message);
 				}
 			}
 			return found;

@@ -1296,6 +1296,10 @@ namespace RenreNex.UI.Projects
 		public ChangeKind TryStartSimulation()
 		{
 			ChangeKind result = ChangeKind.Off;
+			// The source is made from the model as it stands before it is judged.
+			if (this.run != null) {
+				this.run.RefreshTestSimulationProject();
+			}
 			// When export is not allowed, the unresolved popup is shown and nothing runs. The
 			// result is Off in both cases.
 			if (!this.IsExportAllowed) {

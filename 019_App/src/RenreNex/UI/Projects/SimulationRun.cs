@@ -145,10 +145,21 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
-		/// Takes the source that the host holds now, before a run.
+		/// Makes the host's source of the model anew from the project as it stands now, unless its
+		/// job is running, and tells that the source is updated. The job of the source replaced
+		/// is let go with its compiled model.
 		/// </summary>
 		public void RefreshTestSimulationProject()
 		{
+			if (!IsRunning)
+			{
+				ModelSource previous = host.ModelSource;
+				host.ModelSource = new ModelSource(host.Model().CreateDomain());
+				if (previous != null && previous.HasJob)
+				{
+					previous.Job.Dispose();
+				}
+			}
 			modelUpdated?.Invoke(this, new ModelUpdatedArgs());
 		}
 

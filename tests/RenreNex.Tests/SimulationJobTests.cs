@@ -1,0 +1,279 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
+using App.Selection;
+using Documents;
+using RenreNex.Lang.Simulations;
+using RenreNex.UI.Documents;
+using RenreNex.UI.Projects;
+using RenreNex.UI.Utils;
+using Xunit;
+
+namespace RenreNex.Tests
+{
+	/// <summary>
+	/// J14, J15 and J16 from the project window: a model drawn on a page with its equations is
+	/// run, its results reach the providers, and it is exported as an application.
+	/// </summary>
+	public class SimulationJobTests
+	{
+		private sealed class Project : IDisposable
+		{
+			public ProjectForm Form;
+			public Window Window;
+			public DesignPage Design;
+			public Document Page;
+			public string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+
+			public DesignElement Element(string name)
+			{
+				return Page.Entries().OfType<DesignElement>().Single(e => e.GetName() == name);
+			}
+
+			public void Dispose()
+			{
+				File.Delete(Path);
+			}
+		}
+
+		private static Project Open()
+		{
+			var project = new Project();
+			project.Form = new ProjectForm();
+			project.Window = new Window { Width = 1000, Height = 800, Content = project.Form.RootControl };
+			project.Window.Show();
+			project.Form.HookWindowEvents();
+			project.Form.FileManager.OpenFromArgs(new string[0]);
+			var page = (DiagramPage)((ControlAdapter)project.Form.MainDiagram).SelectedProject;
+			Dispatcher.UIThread.RunJobs();
+			project.Design = (DesignPage)page.View;
+			project.Page = page.GetModel().GetDocument();
+			return project;
+		}
+
+		private static void Click(Project project, double x, double y)
+		{
+			Point at = ((Interaction.CenteringView)project.Design.View).Overlay.TranslatePoint(new Point(x, y), project.Window).Value;
+			project.Window.MouseMove(at);
+			project.Window.MouseDown(at, MouseButton.Left);
+			project.Window.MouseUp(at, MouseButton.Left);
+		}
+
+		private static void Drag(Project project, double x, double y, double toX, double toY)
+		{
+			Point at = ((Interaction.CenteringView)project.Design.View).Overlay.TranslatePoint(new Point(x, y), project.Window).Value;
+			Point to = ((Interaction.CenteringView)project.Design.View).Overlay.TranslatePoint(new Point(toX, toY), project.Window).Value;
+			project.Window.MouseMove(at);
+			project.Window.MouseDown(at, MouseButton.Left);
+			project.Window.MouseMove(to);
+			project.Window.MouseUp(to, MouseButton.Left);
+		}
+
+		/// <summary>
+		/// A stock drained by a flow: Stock1 starts at 100, Flow1 = Stock1 * Auxiliary1 goes out
+		/// of it, Auxiliary1 = 0.1; from 0 to 10 with the step 0.5 and the method given.
+		/// </summary>
+		private static Project Decay(ViewState method)
+		{
+			Project project = Open();
+			project.Design.ToolBar.SelectTool(DesignTool.Stock);
+			Click(project, 100, 100);
+			project.Design.ToolBar.SelectTool(DesignTool.Flow);
+			Click(project, 300, 100);
+			project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+			Click(project, 300, 250);
+			project.Design.ToolBar.SelectTool(DesignTool.Link);
+			Drag(project, 110, 110, 305, 105);
+			project.Element("Stock1").GetEquation().SetEquation("100");
+			project.Element("Flow1").GetEquation().SetEquation("Stock1 * Auxiliary1");
+			project.Element("Auxiliary1").GetEquation().SetEquation("0.1");
+			global::App.SimulationSpecs specs = project.Form.Model.Model().Specs();
+			specs.StopTime = 10;
+			specs.DTime = 0.5;
+			specs.Method = method;
+			typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(project.Form.FileManager, project.Path);
+			project.Form.FileManager.Save();
+			return project;
+		}
+
+		/// <summary>
+		/// Start as the menu and the toolbar do, and wait until the job of the run is over.
+		/// </summary>
+		private static SimulationJob Run(Project project)
+		{
+			project.Form.SimulationPanel.TryStartSimulation();
+			ModelSource source = project.Form.Model.ModelSource;
+			Assert.True(source.HasJob);
+			for (int i = 0; i < 1000 && (source.Job.IsRunning || !project.Form.SimulationPanel.IsComplete); i++)
+			{
+				Thread.Sleep(10);
+				Dispatcher.UIThread.RunJobs();
+			}
+			Dispatcher.UIThread.RunJobs();
+			Assert.True(project.Form.SimulationPanel.IsComplete);
+			return source.Job;
+		}
+
+		private static T Provider<T>(SimulationJob job)
+		{
+			var request = (RunRequest)typeof(SimulationJob).GetField("request", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(job);
+			return request.Providers.OfType<T>().Single();
+		}
+
+		private static Panel PanelOf(object provider, string field)
+		{
+			return (Panel)provider.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(provider);
+		}
+
+		/// <summary>The values of the table of the run at its stop time, by name.</summary>
+		private static double TableValue(SimulationJob job, string name)
+		{
+			Grid table = PanelOf(Provider<Charts.TableProvider>(job), "hostPanel").Children.OfType<Grid>().Single();
+			var cells = table.Children.OfType<TextBlock>().ToArray();
+			for (int i = 0; i < cells.Length; i += 2)
+			{
+				if (cells[i].Text == name)
+				{
+					return double.Parse(cells[i + 1].Text, System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			throw new InvalidOperationException(name);
+		}
+
+		/// <summary>J14: the drawn model runs with Euler's method and with Runge-Kutta's to its values, which the table of the results window shows at the stop time (J15).</summary>
+		[AvaloniaTheory]
+		[InlineData(ViewState.Euler)]
+		[InlineData(ViewState.RungeKutta4)]
+		public void DrawnModelRunsToItsValues(ViewState method)
+		{
+			using (Project project = Decay(method))
+			{
+				SimulationJob job = Run(project);
+				// 20 steps of h = -0.05 from 100: Euler multiplies by 1 + h, Runge-Kutta's fourth
+				// order by the series of exp(h) to h^4, so it meets the closed form 100 exp(-0.1 t)
+				// at t = 10 to a few millionths.
+				double h = -0.05;
+				double step = method == ViewState.Euler ? 1 + h : 1 + h + h * h / 2 + h * h * h / 6 + h * h * h * h / 24;
+				double stock = 100 * Math.Pow(step, 20);
+				Assert.Equal(stock, TableValue(job, "Stock1"), 9);
+				Assert.Equal(stock * 0.1, TableValue(job, "Flow1"), 9);
+				Assert.Equal(0.1, TableValue(job, "Auxiliary1"));
+				Assert.InRange(TableValue(job, "Stock1") - 100 * Math.Exp(-1), method == ViewState.Euler ? -1.0 : -1e-5, 1e-5);
+			}
+		}
+
+		/// <summary>The keywords and functions of an equation are the terms they name, at the stop time 10.</summary>
+		[AvaloniaTheory]
+		[InlineData("abs(0 - time) + sqrt(time * 10) + int(time / 4) + round(time / 4)", 24)]
+		[InlineData("exp(0) + log(1) + sin(0) + cos(0) + tan(0) + log(8, 2)", 5)]
+		[InlineData("mod(time, 3) + 2 ^ 3 + power(2, 2) + min(time, 3, 5) + max(time, 3)", 26)]
+		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]
+		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi", 10.5)]
+		public void EquationTermsGiveTheirValues(string equation, double expected)
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Element("Auxiliary1").GetEquation().SetEquation(equation);
+				Assert.Equal(expected, TableValue(Run(project), "Auxiliary1"), 9);
+			}
+		}
+
+		/// <summary>J15: the chart of the results window is drawn from the run's series; Reset drops the results.</summary>
+		[AvaloniaFact]
+		public void ChartShowsTheRunAndResetDropsIt()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				SimulationJob job = Run(project);
+				Image chart = PanelOf(Provider<Charts.ChartProvider>(job), "Canvas").Children.OfType<Image>().Single();
+				Assert.NotNull(chart.Source);
+
+				project.Form.SimulationPanel.ResetModel();
+				Assert.False(job.IsRunning);
+				Assert.False(project.Form.SimulationPanel.IsComplete);
+			}
+		}
+
+		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
+		[AvaloniaFact]
+		public void UnresolvedNameShowsItsMessage()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Element("Flow1").GetEquation().SetEquation("Stock1 * k");
+				project.Form.SimulationPanel.TryStartSimulation();
+				var message = Assert.IsType<MessageControl>(project.Form.Popup.GetContent());
+				Assert.False(project.Form.Model.ModelSource.HasJob);
+				Assert.Contains("k: the name is not defined", project.Form.Model.ModelSource.Errors);
+			}
+		}
+
+		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments.</summary>
+		[AvaloniaTheory]
+		[InlineData("Stock1 *", "Incomplete expression")]
+		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
+		[InlineData("if Stock1 > 1 then 2", "Expected the 'else' keyword")]
+		[InlineData("Stock1 = 1", "Invalid token = in the current context")]
+		[InlineData("foo(Stock1)", "Unknown function: foo")]
+		[InlineData("abs(Stock1, 2)", "The function abs takes 1 argument")]
+		public void EquationErrorsAreShown(string equation, string error)
+		{
+			using (Project project = Open())
+			{
+				project.Design.ToolBar.SelectTool(DesignTool.Stock);
+				Click(project, 100, 100);
+				Click(project, 110, 110);
+				var item = ((Control)project.Form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
+				item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+				Dispatcher.UIThread.RunJobs();
+				var form = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(project.Form);
+				var editor = form.DiagramEditor;
+				editor.GetLogicalDescendants().OfType<TextBox>().ElementAt(1).Text = equation;
+				editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+				Assert.Equal(error, editor.GetLogicalDescendants().OfType<TextBlock>().Last().Text);
+				Assert.Equal("", project.Element("Stock1").GetEquation().GetEquation());
+			}
+		}
+
+		/// <summary>J16: after a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill.</summary>
+		[AvaloniaFact]
+		public void ExportedApplicationHasItsFourFilesFilledIn()
+		{
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Project project = Decay(ViewState.Euler))
+				{
+					Run(project);
+					Assert.True(project.Form.SimulationPanel.IsComplete);
+					typeof(ProjectSimulation).GetMethod("ExportApplication", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(project.Form.SimulationPanel, new object[] { folder, project.Path });
+
+					Assert.Equal(new[] { "Directory.Build.props", "Model.cs", "Model.csproj", "README.txt", "Run.cs" }, Directory.GetFiles(folder).Select(System.IO.Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+					foreach (string file in Directory.GetFiles(folder))
+					{
+						Assert.DoesNotContain("${", File.ReadAllText(file));
+					}
+					Assert.Contains("context.StopTime = 10;", File.ReadAllText(System.IO.Path.Combine(folder, "Run.cs")));
+					string library = System.IO.Path.GetDirectoryName(typeof(ProjectSimulation).Assembly.Location);
+					Assert.Contains("<RenreNexLib>" + library + "</RenreNexLib>", File.ReadAllText(System.IO.Path.Combine(folder, "Directory.Build.props")));
+					Assert.Contains("SimulationModel", File.ReadAllText(System.IO.Path.Combine(folder, "Model.cs")));
+					Assert.IsType<MessageControl>(project.Form.Popup.GetContent());
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}
