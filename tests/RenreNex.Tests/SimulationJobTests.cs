@@ -244,6 +244,38 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>
+		/// Compile the exported Model.cs and Run.cs against the libraries the exported project
+		/// names, run the program and give what it writes.
+		/// </summary>
+		private static string RunExported(string folder, string library)
+		{
+			var trees = new[] { "Model.cs", "Run.cs" }.Select(f => Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(File.ReadAllText(System.IO.Path.Combine(folder, f))));
+			string runtime = System.IO.Path.GetDirectoryName(typeof(object).Assembly.Location);
+			var references = Directory.GetFiles(runtime, "*.dll").Where(f => !System.IO.Path.GetFileName(f).StartsWith("Microsoft.VisualBasic"))
+				.Concat(new[] { "RenreNex.Basis.Controls.dll", "Simulation.Qualeto.dll", "FSharp.Core.dll" }.Select(f => System.IO.Path.Combine(library, f)))
+				.Select(f => (Microsoft.CodeAnalysis.MetadataReference)Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(f));
+			var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create("Exported", trees, references,
+				new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.ConsoleApplication));
+			using (var image = new MemoryStream())
+			{
+				var result = compilation.Emit(image);
+				Assert.True(result.Success, string.Join("\n", result.Diagnostics.Where(d => d.Severity == Microsoft.CodeAnalysis.DiagnosticSeverity.Error)));
+				TextWriter console = Console.Out;
+				var output = new StringWriter();
+				Console.SetOut(output);
+				try
+				{
+					Assembly.Load(image.ToArray()).EntryPoint.Invoke(null, null);
+				}
+				finally
+				{
+					Console.SetOut(console);
+				}
+				return output.ToString();
+			}
+		}
+
 		/// <summary>J16: after a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill.</summary>
 		[AvaloniaFact]
 		public void ExportedApplicationHasItsFourFilesFilledIn()
@@ -266,8 +298,8 @@ namespace RenreNex.Tests
 					Assert.Contains("context.StopTime = 10;", File.ReadAllText(System.IO.Path.Combine(folder, "Run.cs")));
 					string library = System.IO.Path.GetDirectoryName(typeof(ProjectSimulation).Assembly.Location);
 					Assert.Contains("<RenreNexLib>" + library + "</RenreNexLib>", File.ReadAllText(System.IO.Path.Combine(folder, "Directory.Build.props")));
-					Assert.Contains("SimulationModel", File.ReadAllText(System.IO.Path.Combine(folder, "Model.cs")));
 					Assert.IsType<MessageControl>(project.Form.Popup.GetContent());
+					Assert.Contains("Stock1 = ", RunExported(folder, library));
 				}
 			}
 			finally
