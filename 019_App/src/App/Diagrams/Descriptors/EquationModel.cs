@@ -1,14 +1,18 @@
 using System;
+using System.Collections;
+using System.Collections.Specialized;
 using App.Selection;
+using Collections;
 using Modifications;
 
 namespace App.Diagrams.Descriptors
 {
 	/// <summary>
 	/// The equation of a variable of the model: the variable's name and kind, the equation that
-	/// gives its value and its description. Each change is told by its own event.
+	/// gives its value and its description. Each change is told by its own event. A chart plots
+	/// it by its name.
 	/// </summary>
-	public class EquationModel : NodeDescriptor
+	public class EquationModel : NodeDescriptor, IBindingSource
 	{
 		/// <summary>
 		/// The single shared descriptor, created by the static constructor. The public constructor
@@ -20,6 +24,10 @@ namespace App.Diagrams.Descriptors
 		private string kind = "";
 		private string equation = "";
 		private string description = "";
+		private object variable;
+		private object scope;
+		private EventHandler keyChanged;
+		private readonly IDictionary properties = new HybridDictionary ();
 		private EventHandler changed;
 		private EventHandler nameChanged;
 		private EventHandler stateChanged;
@@ -46,8 +54,45 @@ namespace App.Diagrams.Descriptors
 				if (name != value) {
 					name = value;
 					nameChanged?.Invoke (this, EventArgs.Empty);
+					keyChanged?.Invoke (this, EventArgs.Empty);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The scope of the variable's name (its page), or null.
+		/// </summary>
+		public object Scope {
+			get {
+				return scope;
+			}
+			set {
+				if (scope != value) {
+					scope = value;
+					keyChanged?.Invoke (this, EventArgs.Empty);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The variables of the scope, or null without a scope.
+		/// </summary>
+		public ParameterGroup GetVariables ()
+		{
+			return scope == null ? null : ParameterGroup.Of (scope);
+		}
+
+		/// <summary>
+		/// Told when the name or the scope has changed: the key of the variable.
+		/// </summary>
+		public void AddKeyChanged (EventHandler handler)
+		{
+			keyChanged += handler;
+		}
+
+		public void RemoveKeyChanged (EventHandler handler)
+		{
+			keyChanged -= handler;
 		}
 
 		/// <summary>
@@ -73,6 +118,20 @@ namespace App.Diagrams.Descriptors
 				changed?.Invoke (this, EventArgs.Empty);
 				stateChanged?.Invoke (this, EventArgs.Empty);
 			}
+		}
+
+		/// <summary>
+		/// The variable's own model: the stock of a stock, the flow of a flow; null for the
+		/// others.
+		/// </summary>
+		public object GetVariable ()
+		{
+			return variable;
+		}
+
+		public void SetVariable (object value)
+		{
+			variable = value;
 		}
 
 		public string GetDescription ()
@@ -145,6 +204,27 @@ namespace App.Diagrams.Descriptors
 		public override string GetFullName ()
 		{
 			return "Test.TestBindingNode";
+		}
+
+		IDictionary IBindingSource.A ()
+		{
+			return properties;
+		}
+
+		IDictionary IBindingSource.Properties {
+			get {
+				return properties;
+			}
+		}
+
+		object IBindingSource.GetName ()
+		{
+			return name;
+		}
+
+		public override string ToString ()
+		{
+			return name;
 		}
 
 		public static EquationModel Instance {

@@ -15,6 +15,9 @@ namespace RenreNex.UI.Documents
 	/// <summary>
 	/// A link placed on a page between two elements: drawn from the middle of one to the middle
 	/// of the other, it follows both when they move, and leaves the page with either of them.
+	/// While on the page, a link of the model joins the variables it goes from and to, a link
+	/// from a flow to a stock makes the flow an inflow of the stock, and a link from a stock to a
+	/// flow makes it an outflow.
 	/// </summary>
 	public class DesignLink : EntryBase, Binding
 	{
@@ -26,6 +29,7 @@ namespace RenreNex.UI.Documents
 		private readonly LinkHandle handle;
 		private readonly ElementWrapper wrapper;
 		private readonly BindingTraits traits;
+		private App.Diagrams.Descriptors.ParameterGroup linkedIn;
 
 		public DesignLink(DesignTool tool, DesignElement from, DesignElement to)
 		{
@@ -40,6 +44,8 @@ namespace RenreNex.UI.Documents
 				false, false, true);
 			from.DisabledEvent().AddHandler(OnEndRemoved);
 			to.DisabledEvent().AddHandler(OnEndRemoved);
+			EnabledEvent().AddHandler(OnAdded);
+			DisabledEvent().AddHandler(OnRemoved);
 		}
 
 		/// <summary>
@@ -99,6 +105,58 @@ namespace RenreNex.UI.Documents
 		{
 			FrameModel frame = element.Frame;
 			return new Point(frame.Left() + 0.5 * frame.Width(), frame.Top() + 0.5 * frame.Height());
+		}
+
+		private void OnAdded(object sender, EventArgs e)
+		{
+			if (tool == DesignTool.Link && from.GetEquation() != null && to.GetEquation() != null)
+			{
+				linkedIn = App.Diagrams.Descriptors.ParameterGroup.Of(Document().Value);
+				linkedIn.Link(from.GetEquation(), to.GetEquation());
+			}
+			if (IsFlowLink())
+			{
+				Stock().GetConnections().Connect(Side(), Flow());
+			}
+		}
+
+		private void OnRemoved(object sender, EventArgs e)
+		{
+			if (linkedIn != null)
+			{
+				linkedIn.Unlink(from.GetEquation(), to.GetEquation());
+				linkedIn = null;
+			}
+			if (IsFlowLink())
+			{
+				Stock().GetConnections().Disconnect(Side(), Flow());
+			}
+		}
+
+		/// <summary>
+		/// Whether the link is a link of the model between a flow and a stock.
+		/// </summary>
+		private bool IsFlowLink()
+		{
+			return tool == DesignTool.Link && Stock() != null && Flow() != null;
+		}
+
+		private Flows.Stock Stock()
+		{
+			return to.GetStock() ?? from.GetStock();
+		}
+
+		private Domain.StockFlow Flow()
+		{
+			return from.GetFlow() ?? to.GetFlow();
+		}
+
+		/// <summary>
+		/// A flow linked to a stock is one of its inflows; linked from it, one of its outflows.
+		/// </summary>
+		private Domain.Alignment Side()
+		{
+			return to.GetStock() != null ? Domain.Alignment.Left : Domain.Alignment.Right;
 		}
 
 		/// <summary>
