@@ -6,9 +6,10 @@ using Modifications;
 namespace App
 {
 	/// <summary>
-	/// Records the changes of a project's pages as steps of the project editor, so that they can
-	/// be undone and make the project modified. Nothing is recorded while the batch is suspended,
-	/// while the handlers are disabled, or while a step is being undone or redone.
+	/// Records the changes of a project's pages, of their elements, of the simulation and of the
+	/// subdomains as steps of the project editor, so that they can be undone and make the project
+	/// modified. Nothing is recorded while the batch is suspended, while the handlers are disabled,
+	/// or while a step is being undone or redone.
 	/// </summary>
 	public class ProjectHistory
 	{
@@ -21,6 +22,7 @@ namespace App
 		private bool replaying;
 		private SimulationSpecs specs;
 		private SimulationQueue queue;
+		private string subdomains = "";
 
 		public ProjectHistory(ProjectModel model)
 		{
@@ -114,6 +116,27 @@ namespace App
 				Record(new SimulationStep(this, specs, queue, newSpecs, newQueue));
 				specs = newSpecs;
 				queue = newQueue;
+			}
+		}
+
+		/// <summary>
+		/// The model took other subdomains: they are what later changes are told from.
+		/// </summary>
+		internal void OnSubdomainsSet()
+		{
+			subdomains = model.SubdomainsXml();
+		}
+
+		/// <summary>
+		/// Records the change of the subdomains since they were last set or recorded.
+		/// </summary>
+		public void RecordSubdomains()
+		{
+			string newSubdomains = model.SubdomainsXml();
+			if (newSubdomains != subdomains)
+			{
+				Record(new SubdomainStep(this, subdomains, newSubdomains));
+				subdomains = newSubdomains;
 			}
 		}
 
@@ -291,6 +314,33 @@ namespace App
 			public override void OnRevert()
 			{
 				history.Replay(() => step = changes.Revert(step));
+			}
+		}
+
+		/// <summary>
+		/// The subdomains changed.
+		/// </summary>
+		private class SubdomainStep : SelectionBase
+		{
+			private readonly ProjectHistory history;
+			private readonly string oldSubdomains;
+			private readonly string newSubdomains;
+
+			public SubdomainStep(ProjectHistory history, string oldSubdomains, string newSubdomains)
+			{
+				this.history = history;
+				this.oldSubdomains = oldSubdomains;
+				this.newSubdomains = newSubdomains;
+			}
+
+			public override void OnApply()
+			{
+				history.model.SetSubdomainsXml(newSubdomains);
+			}
+
+			public override void OnRevert()
+			{
+				history.model.SetSubdomainsXml(oldSubdomains);
 			}
 		}
 

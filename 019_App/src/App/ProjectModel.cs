@@ -27,6 +27,7 @@ namespace App
 		private const string shownAttribute = "shown";
 		private const string specsElement = "specs";
 		private const string queueElement = "queue";
+		private const string subdomainsElement = "subdomains";
 
 		private readonly DiagramList pages;
 		private readonly ProjectInfo info;
@@ -36,6 +37,8 @@ namespace App
 		private readonly List<string> builtinObjects = new List<string>();
 		private SimulationSpecs specs = new SimulationSpecs();
 		private SimulationQueue queue = new SimulationQueue();
+		private readonly global::Model.SubdomainCollection subdomains = new global::Model.SubdomainCollection(new global::Model.SubdomainTemplate());
+		private global::Model.Subdomain simulatedSubdomain;
 		private EventHandler<ModelChangedArgs> modelChanged;
 
 		public ProjectModel()
@@ -108,6 +111,68 @@ namespace App
 		public SimulationQueue Queue()
 		{
 			return queue;
+		}
+
+		/// <summary>
+		/// The subdomains of the project: the parts of the model that can be simulated alone.
+		/// </summary>
+		public global::Model.SubdomainCollection Subdomains()
+		{
+			return subdomains;
+		}
+
+		/// <summary>
+		/// The subdomain chosen to be simulated, or null for the entire model.
+		/// </summary>
+		public global::Model.Subdomain SimulatedSubdomain()
+		{
+			return subdomains.IndexOf(simulatedSubdomain) < 0 ? null : simulatedSubdomain;
+		}
+
+		public void SetSimulatedSubdomain(global::Model.Subdomain value)
+		{
+			simulatedSubdomain = value;
+		}
+
+		/// <summary>
+		/// The subdomains written as XML, or an empty text when there are none.
+		/// </summary>
+		public string SubdomainsXml()
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			XmlWriterSettings settings = new XmlWriterSettings();
+			settings.OmitXmlDeclaration = true;
+			settings.ConformanceLevel = ConformanceLevel.Fragment;
+			using (XmlWriter writer = XmlWriter.Create(text, settings))
+			{
+				subdomains.WriteXml(writer);
+			}
+			return text.ToString();
+		}
+
+		/// <summary>
+		/// Takes the subdomains written by SubdomainsXml in place of the project's.
+		/// </summary>
+		public void SetSubdomainsXml(string xml)
+		{
+			for (int i = subdomains.Count - 1; i >= 0; i--)
+			{
+				subdomains.GetSubdomain(i).Deactivate();
+				subdomains.RemoveAt(i);
+			}
+			if (xml.Length > 0)
+			{
+				XmlReaderSettings settings = new XmlReaderSettings();
+				settings.IgnoreComments = true;
+				settings.IgnoreWhitespace = true;
+				settings.ConformanceLevel = ConformanceLevel.Fragment;
+				using (XmlReader reader = XmlReader.Create(new StringReader(xml), settings))
+				{
+					reader.MoveToContent();
+					subdomains.ReadXml(reader);
+				}
+			}
+			history.OnSubdomainsSet();
 		}
 
 		/// <summary>
@@ -290,6 +355,7 @@ namespace App
 				writer.WriteAttributeString("period", XmlConvert.ToString(queue.TimePeriod));
 				writer.WriteAttributeString("logged", XmlConvert.ToString(queue.SpecsLoggingMaxCount));
 				writer.WriteEndElement();
+				subdomains.WriteXml(writer);
 				writer.WriteStartElement(modulesElement);
 				if (containsExternalFiles)
 				{
@@ -390,6 +456,10 @@ namespace App
 						queue.TimePeriod = XmlConvert.ToDouble(element.GetAttribute("period"));
 						queue.SpecsLoggingMaxCount = XmlConvert.ToInt32(element.GetAttribute("logged"));
 						SetSimulation(specs, queue);
+					}
+					else if (node.Name == subdomainsElement)
+					{
+						SetSubdomainsXml(node.OuterXml);
 					}
 					else if (node.Name == modulesElement)
 					{

@@ -794,6 +794,7 @@ namespace RenreNex.UI.Projects
 					obj.Dispose();
 				}
 				model.RequestedObjects().Clear();
+				model.SetSubdomainsXml("");
 				model.BuiltinObjects().Clear();
 			}
 			finally
