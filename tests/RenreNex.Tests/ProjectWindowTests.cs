@@ -237,5 +237,61 @@ namespace RenreNex.Tests
             redo.Command.Execute(null);
             Assert.Equal("Stock1", ((DesignElement)Assert.Single(entries)).GetName());
         }
+
+        /// <summary>J18: Help > Topics hands the documentation file and Feedback the mail link to the launcher (the headless one opens nothing, so each is named in a message); Register is refused and stays offered; About shows the text with no one registered.</summary>
+        [AvaloniaFact]
+        public void HelpMenuOpensItsTargets()
+        {
+            var (form, window) = OpenWindow();
+            Func<string, MenuItem> help = header => form.RootControl.GetLogicalDescendants().OfType<MenuItem>().Single(m => (string)m.Header == header);
+            Func<string> message = () => form.Popup.GetContent().GetLogicalDescendants().OfType<TextBlock>().First().Text;
+
+            help("_Topics").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal(ProjectHelp.DocumentationPath, message());
+            Assert.EndsWith("RenreNex.pdf", ProjectHelp.DocumentationPath);
+            help("_Feedback").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            Assert.StartsWith("mailto:", message());
+
+            help("_Register...").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            Assert.False(form.Model.Registration().IsValid());
+            Assert.Equal("The registration service refused the registration.", Assert.Single(window.OwnedWindows).GetLogicalDescendants().OfType<TextBlock>().First().Text);
+            Assert.True(help("_Register...").IsEnabled);
+
+            help("_About").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Contains("Registered to: ---", message());
+        }
+
+        /// <summary>J3: the command line opens one file at most; a project that names external modules asks to be trusted, and No starts a new model instead.</summary>
+        [AvaloniaFact]
+        public void OpeningRefusesManyFilesAndUntrustedModules()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                form.FileManager.OpenFromArgs(new[] { path, path });
+                Assert.StartsWith("Too many input files", Assert.IsType<MessageControl>(form.Popup.GetContent()).GetLogicalDescendants().OfType<TextBlock>().First().Text);
+
+                form.Model.Model().RequestedObjects().Add("Tanks.dll");
+                typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
+                form.FileManager.Save();
+
+                var (other, otherWindow) = OpenWindow();
+                other.FileManager.OpenFromArgs(new[] { path });
+                Assert.Equal(new[] { "Tanks.dll" }, other.Model.Model().RequestedObjects());
+                var question = Assert.IsType<YesNoControl>(other.Popup.GetContent());
+                question.NoButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Assert.Empty(other.Model.Model().RequestedObjects());
+                Assert.Empty(PageNames(other));
+                Assert.Equal("Untitled - RenreNex", otherWindow.Title);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
