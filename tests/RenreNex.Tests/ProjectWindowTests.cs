@@ -293,5 +293,27 @@ namespace RenreNex.Tests
                 File.Delete(path);
             }
         }
+
+        /// <summary>J5: the navigation tree's menu deletes the page chosen in the tree, after yes, and moves a page down; the tabs follow.</summary>
+        [AvaloniaFact]
+        public void TreeMenuDeletesAndMovesItsPage()
+        {
+            var (form, window) = OpenWindow();
+            TreeView tree = form.RootControl.GetLogicalDescendants().OfType<TreeView>().First(t => t.ItemCount > 0);
+            Action<int, string> click = (index, header) =>
+            {
+                tree.SelectedItem = ((TreeViewItem)tree.Items[0]).Items[index];
+                tree.ContextMenu.Open(tree);
+                tree.ContextMenu.Items.OfType<MenuItem>().Single(m => (string)m.Header == header).RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            };
+
+            click(2, "Delete");
+            Assert.IsType<YesNoControl>(form.Popup.GetContent()).YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(new[] { "Diagram_1", "Diagram_2" }, PageNames(form));
+
+            click(0, "Move down");
+            Assert.Equal(new[] { "Diagram_2", "Diagram_1" }, PageNames(form));
+            Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
+        }
     }
 }

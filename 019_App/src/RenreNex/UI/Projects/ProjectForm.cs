@@ -147,9 +147,9 @@ namespace RenreNex.UI.Projects
 			diagramTable.ContentChanged += diagramTable_Changed;
 			diagramTable.PopupRequested += OnPopupAction;
 			new DiagramTableMenu().SetTable(diagramTable);
-			secondaryDiagramTable = CreateDiagramTable();
-			secondaryDiagramTable.SetModel(exportOptions.Model().LibraryObjects());
-			secondaryDiagramTable.PopupRequested += OnPopupAction;
+			// The secondary table is the one shown: the tree selects a page in the main table and
+			// deletes or moves the page selected in the secondary one.
+			secondaryDiagramTable = diagramTable;
 
 			projectSimulation = new ProjectSimulation();
 			simulation.Runner = projectSimulation;
