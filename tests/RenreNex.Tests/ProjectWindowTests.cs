@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
@@ -314,6 +315,37 @@ namespace RenreNex.Tests
             click(0, "Move down");
             Assert.Equal(new[] { "Diagram_2", "Diagram_1" }, PageNames(form));
             Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
+        }
+
+        /// <summary>J1: closing the window stops the run going on.</summary>
+        [AvaloniaFact]
+        public void ClosingStopsTheRun()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                var stock = new DesignElement("s", DesignTool.Stock, "Stock1");
+                ((DiagramPage)form.MainDiagram.GetCurrentDocument()).GetModel().GetDocument().Entries().Add(stock);
+                stock.Complete();
+                stock.GetEquation().SetEquation("100");
+                form.Model.Model().Specs().StopTime = 1e7;
+                form.Model.Model().Specs().DTime = 100;
+                typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
+                form.FileManager.Save();
+                form.SimulationPanel.TryStartSimulation();
+                Thread.Sleep(100);
+                Dispatcher.UIThread.RunJobs();
+                Assert.True(form.SimulationPanel.IsResetAllowed);
+
+                window.Close();
+                Thread.Sleep(200);
+                Assert.False(form.Model.ModelSource.Job.IsRunning);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
