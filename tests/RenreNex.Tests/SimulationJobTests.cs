@@ -203,6 +203,30 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J14: Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
+		[AvaloniaFact]
+		public void StopEndsTheRunsBeforeTheirCount()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Queue().RunCount = 1000;
+				project.Form.SimulationPanel.TryStartSimulation();
+				SimulationJob job = project.Form.Model.ModelSource.Job;
+				Assert.True(job.IsRunning);
+				project.Form.SimulationPanel.ResetModel();
+				for (int i = 0; i < 3000 && job.IsRunning; i++)
+				{
+					Thread.Sleep(10);
+					Dispatcher.UIThread.RunJobs();
+				}
+				Dispatcher.UIThread.RunJobs();
+				Assert.False(job.IsRunning);
+				Assert.False(project.Form.SimulationPanel.IsResetAllowed);
+				// The table has a header, then a caption and a grid for each run that ended.
+				Assert.InRange(PanelOf(Provider<Charts.TableProvider>(job), "hostPanel").Children.Count, 1, 1 + 2 * 999);
+			}
+		}
+
 		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
 		[AvaloniaFact]
 		public void UnresolvedNameShowsItsMessage()
