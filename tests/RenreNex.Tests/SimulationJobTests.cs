@@ -222,8 +222,9 @@ namespace RenreNex.Tests
 				Dispatcher.UIThread.RunJobs();
 				Assert.False(job.IsRunning);
 				Assert.False(project.Form.SimulationPanel.IsResetAllowed);
-				// The table has a header, then a caption and a grid for each run that ended.
-				Assert.InRange(PanelOf(Provider<Charts.TableProvider>(job), "hostPanel").Children.Count, 1, 1 + 2 * 999);
+				// A table shown has a header, then a caption and a grid for each run that ended; none
+				// is shown when no run began.
+				Assert.InRange(PanelOf(Provider<Charts.TableProvider>(job), "hostPanel").Children.Count, 0, 1 + 2 * 999);
 			}
 		}
 
