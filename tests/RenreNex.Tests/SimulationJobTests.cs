@@ -152,22 +152,23 @@ namespace RenreNex.Tests
 		/// <summary>J14: the drawn model runs with Euler's method and with Runge-Kutta's to its values, which the table of the results window shows at the stop time (J15).</summary>
 		[AvaloniaTheory]
 		[InlineData(ViewState.Euler)]
+		[InlineData(ViewState.RungeKutta2)]
 		[InlineData(ViewState.RungeKutta4)]
 		public void DrawnModelRunsToItsValues(ViewState method)
 		{
 			using (Project project = Decay(method))
 			{
 				SimulationJob job = Run(project);
-				// 20 steps of h = -0.05 from 100: Euler multiplies by 1 + h, Runge-Kutta's fourth
-				// order by the series of exp(h) to h^4, so it meets the closed form 100 exp(-0.1 t)
-				// at t = 10 to a few millionths.
+				// 20 steps of h = -0.05 from 100: Euler multiplies by 1 + h, Runge-Kutta's second and
+				// fourth orders by the series of exp(h) to h^2 and to h^4, so the fourth meets the
+				// closed form 100 exp(-0.1 t) at t = 10 to a few millionths.
 				double h = -0.05;
-				double step = method == ViewState.Euler ? 1 + h : 1 + h + h * h / 2 + h * h * h / 6 + h * h * h * h / 24;
+				double step = method == ViewState.Euler ? 1 + h : method == ViewState.RungeKutta2 ? 1 + h + h * h / 2 : 1 + h + h * h / 2 + h * h * h / 6 + h * h * h * h / 24;
 				double stock = 100 * Math.Pow(step, 20);
 				Assert.Equal(stock, TableValue(job, "Stock1"), 9);
 				Assert.Equal(stock * 0.1, TableValue(job, "Flow1"), 9);
 				Assert.Equal(0.1, TableValue(job, "Auxiliary1"));
-				Assert.InRange(TableValue(job, "Stock1") - 100 * Math.Exp(-1), method == ViewState.Euler ? -1.0 : -1e-5, 1e-5);
+				Assert.InRange(TableValue(job, "Stock1") - 100 * Math.Exp(-1), method == ViewState.RungeKutta4 ? -1e-5 : -1.0, method == ViewState.RungeKutta4 ? 1e-5 : 1.0);
 			}
 		}
 
