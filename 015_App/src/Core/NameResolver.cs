@@ -119,7 +119,7 @@ namespace Core
                 // The recursion runs before the invoke, so the innermost access is applied first
                 // and the outermost last.
                 expression = ApplyScopesRecursive(access.Source as IndexedAccess, expression);
-                expression = expression.Invoke(Expression.LiftStringArray(names));
+                expression = Expression.Invoke(expression, Expression.LiftStringArray(names));
             }
             return expression;
         }

@@ -191,7 +191,7 @@ namespace Model
 		{
 			// Only a width is taken from the options, because this node has no height.
 			this.Series = options.Tags;
-			this.Width = options.MinDepth;
+			this.Width = options.Capacity;
 		}
 
 		/// <summary>
@@ -255,7 +255,7 @@ namespace Model
 		/// </summary>
 		/// <param name="tracedContext">the trace context of phrase</param>
 		/// <param name="tags">the series names</param>
-		public LastValues(SourceSpan tracedContext, TagList tags)
+		public LastValues(SourceSpan tracedContext, Core.TagList tags)
 			: base(tracedContext)
 		{
 			// Only the series names are kept, because this node has no size options.
