@@ -13,6 +13,14 @@ namespace Collections
 
 		double Scale { get; set; }
 
+		double MaxValue { get; set; }
+
+		bool DefaultIsVisible ();
+
+		double DefaultOpacity ();
+
+		double DefaultMaxValue ();
+
 		event EventHandler VisibleChanged;
 
 		event EventHandler OpacityChanged;

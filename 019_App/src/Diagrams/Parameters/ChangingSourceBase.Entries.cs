@@ -61,6 +61,17 @@ namespace Diagrams.Parameters
 		}
 
 		/// <summary>
+		/// Removes every entry, the last first.
+		/// </summary>
+		public void Clear()
+		{
+			while (entries.Count > 0)
+			{
+				Remove(entries.Count - 1);
+			}
+		}
+
+		/// <summary>
 		/// Exchanges two entries.
 		/// </summary>
 		public void Swap(int first, int second)

@@ -16,6 +16,13 @@ namespace Diagrams.Parameters
 		{
 		}
 
+		/// <summary>
+		/// The parameters of the given owner.
+		/// </summary>
+		protected ObservableParameterList(object owner) : this()
+		{
+		}
+
 		public bool IsRecording()
 		{
 			return recording;

@@ -10,7 +10,7 @@ namespace Diagrams.Parameters
   ///</summary>
   public partial class Plot
   {
-    private PlottedVariables variables;
+    private ChangingSourceBase variables;
     private Snapshot editSnapshot;
 
     public event EventHandler TemplateChanging;
@@ -41,6 +41,14 @@ namespace Diagrams.Parameters
         }
         return variables;
       }
+    }
+
+    ///<summary>
+    /// The plot plots the given variables, as the chart whose layer it is holds them.
+    ///</summary>
+    public void SetSource(ChangingSourceBase source)
+    {
+      variables = source;
     }
 
     public bool IsEditing

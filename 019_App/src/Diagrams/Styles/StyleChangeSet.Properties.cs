@@ -15,10 +15,13 @@ namespace Diagrams.Styles
         private readonly object owner;
         private readonly ChangeScope changeScope = new ChangeScope();
         private readonly List<SelectionBase> steps = new List<SelectionBase>();
-        private bool isVisible = true;
-        private double opacity = 1.0;
+        private const bool defaultIsVisible = true;
+        private const double defaultOpacity = 1.0;
+        private const double defaultMaxValue = 0.0;
+        private bool isVisible = defaultIsVisible;
+        private double opacity = defaultOpacity;
         private double scale = 1.0;
-        private double maxValue;
+        private double maxValue = defaultMaxValue;
         private bool isSelected;
         private double width;
         private double height;
@@ -112,6 +115,21 @@ namespace Diagrams.Styles
                     OnRangeChanged(EventArgs.Empty);
                 }
             }
+        }
+
+        public bool DefaultIsVisible()
+        {
+            return defaultIsVisible;
+        }
+
+        public double DefaultOpacity()
+        {
+            return defaultOpacity;
+        }
+
+        public double DefaultMaxValue()
+        {
+            return defaultMaxValue;
         }
 
         public bool IsSelected

@@ -50,7 +50,7 @@ namespace App.Diagrams.Bases
 
         private static void WriteParameters(XmlWriter writer, ChangingSourceBase parameters)
         {
-            foreach (ParameterReference parameter in (IEnumerable)parameters)
+            foreach (IBindingSource parameter in (IEnumerable)parameters)
             {
                 // Each parameter is written in its own "ref-node" element. ReadXml expects exactly
                 // this shape.

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.FSharp.Control;
 
 namespace App.Diagrams.Links
 {
@@ -13,6 +14,7 @@ namespace App.Diagrams.Links
 		private bool invalid = true;
 		private bool dataInvalid = true;
 		private EventHandler redrawn;
+		private readonly FSharpEvent<EventHandler<EventArgs>, EventArgs> layoutChanged = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
 
 		protected ViewHandle(object owner)
 		{
@@ -61,6 +63,19 @@ namespace App.Diagrams.Links
 		public void RemoveRedrawn(EventHandler handler)
 		{
 			redrawn -= handler;
+		}
+
+		/// <summary>
+		/// Occurs when the place or the size of the view on its page changed.
+		/// </summary>
+		public IEvent<EventHandler<EventArgs>, EventArgs> GetLayoutChanged()
+		{
+			return layoutChanged.Publish;
+		}
+
+		public void NotifyLayoutChanged()
+		{
+			layoutChanged.Trigger(this, EventArgs.Empty);
 		}
 
 		/// <summary>

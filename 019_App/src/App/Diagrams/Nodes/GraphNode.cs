@@ -17,7 +17,7 @@ namespace App.Diagrams.Nodes
     /// <summary>
     /// Chart node: the plot is at layer 0 and the description at layer 1, as GraphStyle lists them.
     /// </summary>
-    public class GraphNode : GraphNodeBase, IPropertySheetProvider
+    public partial class GraphNode : GraphNodeBase, IPropertySheetProvider
     {
         public override Plot GetPlot()
         {

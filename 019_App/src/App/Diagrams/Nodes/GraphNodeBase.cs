@@ -9,7 +9,7 @@ namespace App.Diagrams.Nodes
     /// <summary>
     /// Graph node base. After layout it returns to normal mode and refreshes.
     /// </summary>
-    public abstract class GraphNodeBase : CanvasLabelNode, ControlEventArgs<ExperimentWriter>
+    public abstract partial class GraphNodeBase : CanvasLabelNode, IExperimentProvider<ExperimentWriter>
     {
         public GraphNodeBase(string name) : base(name)
         {

@@ -12,6 +12,7 @@ using Frames;
 using Interaction;
 using Microsoft.FSharp.Core;
 using RenreNex.Diagrams.Equations.Nodes;
+using GraphNode = App.Diagrams.Nodes.GraphNode;
 
 namespace RenreNex.UI.Documents
 {
@@ -21,7 +22,8 @@ namespace RenreNex.UI.Documents
 	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
 	/// edits and whose name is the element's, and the node that states its errors among the
 	/// variables of its page while it is on one; a stock holds its stock, with its type and the flows
-	/// linked to it, and a flow its flow; a graph holds its plot, the style the plot editor edits.
+	/// linked to it, and a flow its flow; a graph holds its chart node, whose plot is the style the
+	/// plot editor edits, which takes the frame of the element and is drawn in it.
 	/// </summary>
 	public class DesignElement : FrameElement, IStyleProvider
 	{
@@ -29,12 +31,12 @@ namespace RenreNex.UI.Documents
 		private const string nameAttribute = "name";
 
 		private readonly DesignTool tool;
+		private readonly GraphNode graph;
 		private readonly Plot plot;
 		private readonly EquationModel equation;
 		private readonly Flows.Stock stock;
 		private readonly StockFlow flow;
 		private readonly EquationNode node;
-		private readonly System.Collections.Generic.List<string> plottedNames = new System.Collections.Generic.List<string>();
 		private string name;
 		private event EventHandler nameChanged;
 
@@ -43,7 +45,8 @@ namespace RenreNex.UI.Documents
 		{
 			this.tool = tool;
 			this.name = name;
-			plot = tool == DesignTool.Graph ? new Plot() : null;
+			graph = tool == DesignTool.Graph ? new GraphNode(name) : null;
+			plot = graph == null ? null : graph.GetPlot();
 			stock = tool == DesignTool.Stock ? new Flows.Stock() : null;
 			flow = tool == DesignTool.Flow ? new StockFlow(name) : null;
 			if (IsVariable(tool))
@@ -62,6 +65,7 @@ namespace RenreNex.UI.Documents
 			}
 			this.traits = new global::Documents.BindingTraits(
 				new CanvasAttacher(new LabelledContent(this, this.traits.aj())), this.traits.aK(), true, true, false);
+			PlaceGraph();
 		}
 
 		/// <summary>
@@ -78,6 +82,29 @@ namespace RenreNex.UI.Documents
 		public IGraphicStyle GetStyle()
 		{
 			return plot;
+		}
+
+		/// <summary>
+		/// The chart node of a graph; null for the other kinds.
+		/// </summary>
+		public GraphNode GetGraph()
+		{
+			return graph;
+		}
+
+		/// <summary>
+		/// The chart node takes the frame of the graph.
+		/// </summary>
+		private void PlaceGraph()
+		{
+			if (graph != null)
+			{
+				graph.SetStart(Frame.Left());
+				graph.SetPosition(Frame.Top());
+				graph.SetLength(Frame.Width());
+				graph.SetValue(Frame.Height());
+				graph.GetHost().NotifyLayoutChanged();
+			}
 		}
 
 		/// <summary>
@@ -209,10 +236,7 @@ namespace RenreNex.UI.Documents
 			if (plot != null)
 			{
 				plot.WriteXml(writer);
-				foreach (object variable in plot.Source)
-				{
-					writer.WriteElementString("plotted", variable.ToString());
-				}
+				graph.WriteXml(writer);
 			}
 			writer.WriteEndElement();
 		}
@@ -243,18 +267,24 @@ namespace RenreNex.UI.Documents
 			{
 				result.flow.Dirty = XmlConvert.ToBoolean(element.GetAttribute("bidirectional"));
 			}
-			foreach (XmlElement plotted in element.GetElementsByTagName("plotted"))
+			if (result.graph != null)
 			{
-				result.plottedNames.Add(plotted.InnerText);
-			}
-			XmlElement plotElement = element["plot"];
-			if (result.plot != null && plotElement != null)
-			{
-				using (XmlReader reader = new XmlNodeReader(plotElement))
+				foreach (XmlNode child in element.ChildNodes)
 				{
-					reader.MoveToContent();
-					result.plot.ReadXml(reader);
+					XmlElement childElement = child as XmlElement;
+					if (childElement != null)
+					{
+						using (XmlReader reader = new XmlNodeReader(childElement))
+						{
+							reader.MoveToContent();
+							if (!result.plot.ReadXml(reader))
+							{
+								result.graph.ReadXml(reader);
+							}
+						}
+					}
 				}
+				result.graph.Reset();
 			}
 			return result;
 		}
@@ -265,15 +295,14 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		public void ResolvePlotted(System.Collections.Generic.IDictionary<string, DesignElement> elements)
 		{
-			foreach (string plottedName in plottedNames)
+			if (graph != null)
 			{
-				DesignElement variable;
-				if (elements.TryGetValue(plottedName, out variable) && variable.equation != null)
+				graph.ResolveParameters(delegate(string plottedName)
 				{
-					plot.Source.Add(variable.equation);
-				}
+					DesignElement variable;
+					return elements.TryGetValue(plottedName, out variable) ? variable.equation : null;
+				});
 			}
-			plottedNames.Clear();
 		}
 
 		/// <summary>
@@ -400,12 +429,17 @@ namespace RenreNex.UI.Documents
 				text.IsHitTestVisible = false;
 				Place();
 				canvas.Children.Add(text);
+				if (owner.graph != null)
+				{
+					owner.graph.SetCanvas(canvas);
+				}
 				bounds = owner.Frame.BoundsChanged().Subscribe(new Observer(this));
 				owner.AddNameChanged(OnNameChanged);
 			}
 
 			public void Place()
 			{
+				owner.PlaceGraph();
 				FrameModel frame = owner.Frame;
 				text.Text = owner.name;
 				text.Width = Math.Max(frame.Width(), 80);
@@ -422,6 +456,10 @@ namespace RenreNex.UI.Documents
 			{
 				owner.RemoveNameChanged(OnNameChanged);
 				bounds.Dispose();
+				if (owner.graph != null)
+				{
+					owner.graph.SetCanvas(null);
+				}
 				canvas.Children.Remove(text);
 				shape.Dispose();
 			}

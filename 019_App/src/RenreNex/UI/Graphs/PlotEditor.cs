@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Resources;
 using Avalonia.Controls;
 using Avalonia.Layout;
@@ -10,14 +11,16 @@ using App.Diagrams.Descriptors;
 using RenreNex.UI.Documents;
 using RenreNex.UI.Parameters;
 using RenreNex.UI.Projects;
+using GraphNode = App.Diagrams.Nodes.GraphNode;
 
 namespace RenreNex.UI.Graphs
 {
 	/// <summary>
-	/// The editor of the chart selected on the current page: its plot type, title, marks, grid and
-	/// the variables of the page it plots.
-	/// The edits go into the chart's style at once and are kept by Apply or OK; Cancel puts the
-	/// style back as it was. Without a selected chart it says so.
+	/// The editor of the chart selected on the current page: its plot type, title, marks, grid,
+	/// the variables of the page it plots and its axes, each of which scales itself or keeps the
+	/// minimum and maximum given.
+	/// The edits go into the chart's style and axes at once and are kept by Apply or OK; Cancel
+	/// puts them back as they were. Without a selected chart it says so.
 	/// </summary>
 	public class PlotEditor : DiagramEditor
 	{
@@ -26,8 +29,16 @@ namespace RenreNex.UI.Graphs
 		private static readonly string titleText = resources.GetString("titleText");
 		private static readonly string showMarksText = resources.GetString("showMarksText");
 		private static readonly string showGridText = resources.GetString("showGridText");
+		private static readonly string xAxisText = resources.GetString("xAxisText");
+		private static readonly string yAxisText = resources.GetString("yAxisText");
+		private static readonly string autoScaleText = resources.GetString("autoScaleText");
+		private static readonly string minimumText = resources.GetString("minimumText");
+		private static readonly string maximumText = resources.GetString("maximumText");
 
 		private IGraphicStyle editing;
+		private GraphNode editingGraph;
+		private AxisValues axesOnEdit;
+		private StackPanel yAxesPanel;
 
 		protected override string GetTitle(object element)
 		{
@@ -51,6 +62,12 @@ namespace RenreNex.UI.Graphs
 				FollowVariables(false);
 				editing.CancelEdit();
 				editing = null;
+				if (editingGraph != null)
+				{
+					FollowAxes(false);
+					axesOnEdit.Restore(editingGraph);
+					editingGraph = null;
+				}
 			}
 			IGraphicStyle style = element is IStyleProvider ? ((IStyleProvider)element).GetStyle() : element as IGraphicStyle;
 			if (style == null)
@@ -95,6 +112,17 @@ namespace RenreNex.UI.Graphs
 			panel.Children.Add(marks);
 			panel.Children.Add(grid);
 			panel.Children.Add(variables);
+			DesignElement designElement = element as DesignElement;
+			editingGraph = designElement == null ? null : designElement.GetGraph();
+			if (editingGraph != null)
+			{
+				axesOnEdit = new AxisValues(editingGraph);
+				panel.Children.Add(CreateAxis(xAxisText, editingGraph.GetXAxis()));
+				yAxesPanel = new StackPanel();
+				panel.Children.Add(yAxesPanel);
+				ShowYAxes();
+				FollowAxes(true);
+			}
 			return panel;
 		}
 
@@ -108,6 +136,10 @@ namespace RenreNex.UI.Graphs
 				editing.EndEdit();
 				editing.BeginEdit();
 			}
+			if (editingGraph != null)
+			{
+				axesOnEdit = new AxisValues(editingGraph);
+			}
 		}
 
 		private void Edit(Action change)
@@ -119,6 +151,83 @@ namespace RenreNex.UI.Graphs
 		private void OnStyleChanged(object sender, EventArgs e)
 		{
 			SetModified(true);
+		}
+
+		/// <summary>
+		/// A row of an axis: whether it scales itself, and its minimum and maximum.
+		/// </summary>
+		private Control CreateAxis(string name, IShapeProperties axis)
+		{
+			CheckBox autoScale = new CheckBox();
+			autoScale.Content = autoScaleText;
+			autoScale.IsChecked = axis.IsVisible;
+			TextBox minimum = new TextBox();
+			minimum.Text = axis.Opacity.ToString(CultureInfo.CurrentCulture);
+			minimum.IsEnabled = !axis.IsVisible;
+			TextBox maximum = new TextBox();
+			maximum.Text = axis.MaxValue.ToString(CultureInfo.CurrentCulture);
+			maximum.IsEnabled = !axis.IsVisible;
+			autoScale.IsCheckedChanged += (sender, e) => Edit(() =>
+			{
+				axis.IsVisible = autoScale.IsChecked == true;
+				minimum.IsEnabled = maximum.IsEnabled = !axis.IsVisible;
+			});
+			minimum.TextChanged += (sender, e) => EditNumber(minimum.Text, value => axis.Opacity = value);
+			maximum.TextChanged += (sender, e) => EditNumber(maximum.Text, value => axis.MaxValue = value);
+			StackPanel row = new StackPanel();
+			row.Orientation = Orientation.Horizontal;
+			row.Children.Add(new Label { Content = name });
+			row.Children.Add(autoScale);
+			row.Children.Add(new Label { Content = minimumText });
+			row.Children.Add(minimum);
+			row.Children.Add(new Label { Content = maximumText });
+			row.Children.Add(maximum);
+			return row;
+		}
+
+		/// <summary>
+		/// A text that is not a number leaves the value as it is.
+		/// </summary>
+		private void EditNumber(string text, Action<double> change)
+		{
+			double value;
+			if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value))
+			{
+				Edit(() => change(value));
+			}
+		}
+
+		/// <summary>
+		/// A row for each y axis of the graph, which has one for each variable it plots.
+		/// </summary>
+		private void ShowYAxes()
+		{
+			yAxesPanel.Children.Clear();
+			ISegmentList axes = editingGraph.GetYAxes();
+			for (int i = 0; i < axes.Count; i++)
+			{
+				yAxesPanel.Children.Add(CreateAxis(string.Format(CultureInfo.CurrentCulture, yAxisText, i + 1), axes[i]));
+			}
+		}
+
+		private void OnYAxesChanged(object sender, EventArgs e)
+		{
+			ShowYAxes();
+		}
+
+		private void FollowAxes(bool follow)
+		{
+			ISegmentList axes = editingGraph.GetYAxes();
+			if (follow)
+			{
+				axes.ItemsChanged += OnYAxesChanged;
+				axes.ItemMoved += OnYAxesChanged;
+			}
+			else
+			{
+				axes.ItemsChanged -= OnYAxesChanged;
+				axes.ItemMoved -= OnYAxesChanged;
+			}
 		}
 
 		private void FollowVariables(bool follow)
@@ -134,6 +243,43 @@ namespace RenreNex.UI.Graphs
 				editing.Source.NodeInserted -= OnStyleChanged;
 				editing.Source.NodeRemoved -= OnStyleChanged;
 				editing.Source.NodesMoved -= OnStyleChanged;
+			}
+		}
+
+		/// <summary>
+		/// The settings of the axes of a graph when an edit began, the y axes by their index.
+		/// </summary>
+		private sealed class AxisValues
+		{
+			private readonly bool[] autoScales;
+			private readonly double[] minimums;
+			private readonly double[] maximums;
+
+			public AxisValues(GraphNode graph)
+			{
+				ISegmentList yAxes = graph.GetYAxes();
+				autoScales = new bool[yAxes.Count + 1];
+				minimums = new double[yAxes.Count + 1];
+				maximums = new double[yAxes.Count + 1];
+				for (int i = 0; i <= yAxes.Count; i++)
+				{
+					IShapeProperties axis = i == 0 ? graph.GetXAxis() : yAxes[i - 1];
+					autoScales[i] = axis.IsVisible;
+					minimums[i] = axis.Opacity;
+					maximums[i] = axis.MaxValue;
+				}
+			}
+
+			public void Restore(GraphNode graph)
+			{
+				ISegmentList yAxes = graph.GetYAxes();
+				for (int i = 0; i < autoScales.Length && i <= yAxes.Count; i++)
+				{
+					IShapeProperties axis = i == 0 ? graph.GetXAxis() : yAxes[i - 1];
+					axis.IsVisible = autoScales[i];
+					axis.Opacity = minimums[i];
+					axis.MaxValue = maximums[i];
+				}
 			}
 		}
 	}

@@ -1662,7 +1662,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// The providers of the runs' output, each in its own part of the window of the results:
 		/// the deviation chart, the histogram of the last values, their statistics, the table of
-		/// the runs and the summary text.
+		/// the runs and the summary text; and the graphs on the pages of the project.
 		/// </summary>
 		private IEnumerable<IExperimentProvider<ExperimentWriter>> CreateExperimentProviders()
 		{
@@ -1679,6 +1679,15 @@ namespace RenreNex.UI.Projects
 			providers.Add(new global::Charts.StatsProvider(AddResultsPanel(results)));
 			providers.Add(new global::Charts.TableProvider(AddResultsPanel(results)));
 			providers.Add(new global::Charts.TextReportProvider(AddResultsPanel(results)));
+			global::Collections.DiagramList pages = this.host.Model().LibraryObjects();
+			for (int i = 0; i < pages.Count; i++) {
+				foreach (global::Documents.EntryBase entry in pages.GetItem(i).GetDocument().Entries()) {
+					RenreNex.UI.Documents.DesignElement element = entry as RenreNex.UI.Documents.DesignElement;
+					if (element != null && element.GetGraph() != null) {
+						providers.Add(element.GetGraph());
+					}
+				}
+			}
 			return providers;
 		}
 
