@@ -329,7 +329,7 @@ namespace RenreNex.Tests
                 ((DiagramPage)form.MainDiagram.GetCurrentDocument()).GetModel().GetDocument().Entries().Add(stock);
                 stock.Complete();
                 stock.GetEquation().SetEquation("100");
-                form.Model.Model().Specs().StopTime = 1e7;
+                form.Model.Model().Specs().StopTime = 1e9;
                 form.Model.Model().Specs().DTime = 100;
                 typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
                 form.FileManager.Save();
@@ -339,7 +339,10 @@ namespace RenreNex.Tests
                 Assert.True(form.SimulationPanel.IsResetAllowed);
 
                 window.Close();
-                Thread.Sleep(200);
+                for (int i = 0; i < 30 && form.Model.ModelSource.Job.IsRunning; i++)
+                {
+                    Thread.Sleep(100);
+                }
                 Assert.False(form.Model.ModelSource.Job.IsRunning);
             }
             finally
