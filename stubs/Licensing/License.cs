@@ -1,3 +1,5 @@
+// Stands in for the licence of the program's maker, which cannot be had from here: it makes no key
+// and never reports a valid licence.
 namespace RenreNex.UI.Licensing
 {
 	/// <summary>
