@@ -204,6 +204,21 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J15: the results window lists the last values of every run, a row for each run after the names.</summary>
+		[AvaloniaFact]
+		public void LastValuesOfEveryRunAreListed()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Queue().RunCount = 2;
+				SimulationJob job = Run(project);
+				string[] rows = PanelOf(Provider<Charts.SignalProvider>(job), "hostPanel").Children.OfType<TextBox>().Single().Text.Trim().Split('\n');
+				string[] names = rows[0].Split(',');
+				Assert.Equal(new[] { "Run", "0", "1" }, rows.Select(row => row.Split(',')[0]));
+				Assert.Equal(100 * Math.Pow(0.95, 20), double.Parse(rows[2].Split(',')[Array.IndexOf(names, "Stock1")], System.Globalization.CultureInfo.InvariantCulture), 9);
+			}
+		}
+
 		/// <summary>J14: Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
 		[AvaloniaFact]
 		public void StopEndsTheRunsBeforeTheirCount()

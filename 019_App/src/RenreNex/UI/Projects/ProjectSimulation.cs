@@ -1662,7 +1662,8 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// The providers of the runs' output, each in its own part of the window of the results:
 		/// the deviation chart, the histogram of the last values, their statistics, the table of
-		/// the runs and the summary text; and the graphs on the pages of the project.
+		/// the runs, the summary text and the last values run by run; and the graphs on the pages
+		/// of the project.
 		/// </summary>
 		private IEnumerable<IExperimentProvider<ExperimentWriter>> CreateExperimentProviders()
 		{
@@ -1679,6 +1680,7 @@ namespace RenreNex.UI.Projects
 			providers.Add(new global::Charts.StatsProvider(AddResultsPanel(results)));
 			providers.Add(new global::Charts.TableProvider(AddResultsPanel(results)));
 			providers.Add(new global::Charts.TextReportProvider(AddResultsPanel(results)));
+			providers.Add(new global::Charts.SignalProvider(AddResultsPanel(results)));
 			global::Collections.DiagramList pages = this.host.Model().LibraryObjects();
 			for (int i = 0; i < pages.Count; i++) {
 				foreach (global::Documents.EntryBase entry in pages.GetItem(i).GetDocument().Entries()) {
