@@ -1,19 +1,22 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Themes.Fluent;
 using RenreNex.UI.Projects;
 
 namespace RenreNex
 {
     /// <summary>
-    /// The application: the Fluent theme and the main window, which holds the project window.
+    /// The application: the Fluent theme, with the data grid's, and the main window, which holds
+    /// the project window.
     /// </summary>
     public class App : Application
     {
         public override void Initialize()
         {
             Styles.Add(new FluentTheme());
+            Styles.Add(new StyleInclude(new System.Uri("avares://RenreNex/")) { Source = new System.Uri("avares://Avalonia.Controls.DataGrid/Themes/Fluent.xaml") });
         }
 
         public override void OnFrameworkInitializationCompleted()
