@@ -210,6 +210,26 @@ namespace RenreNex.Tests
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
         }
 
+        /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>
+        [AvaloniaFact]
+        public void EquationEditorFollowsTheSelection()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            Click(window, design, 110, 110);
+            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
+            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var equationForm = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            Assert.Equal("Stock1", equationForm.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().First().Text);
+
+            Click(window, design, 310, 110);
+            Assert.Equal("Auxiliary1", equationForm.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().First().Text);
+        }
+
         /// <summary>J11: the plot editor takes the variables a graph plots from the variables of its page; a variable goes in once, Cancel takes the edit back, OK keeps it, and the graph plots it again once the project is read back.</summary>
         [AvaloniaFact]
         public void PlotEditorTakesThePlottedVariablesFromThePage()

@@ -144,6 +144,8 @@ namespace RenreNex.UI.Projects
 			diagramTable.SetModel(exportOptions.Model().LibraryObjects());
 			diagramTable.FocusGained += diagramTable_GotFocus;
 			diagramTable.FocusLost += diagramTable_LostFocus;
+			// Another element selected on the page is shown in the editor window that is open.
+			diagramTable.StateChanged += diagramTable_LostFocus;
 			diagramTable.ContentChanged += diagramTable_Changed;
 			diagramTable.PopupRequested += OnPopupAction;
 			new DiagramTableMenu().SetTable(diagramTable);
