@@ -219,6 +219,30 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J13: the randomness, the seed and the run count reach the runs: a random draw differs from run to run with the strong generator, and the seeded generator draws the same again when the model is started again.</summary>
+		[AvaloniaFact]
+		public void RandomnessSeedAndRunCountReachTheRuns()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Element("Auxiliary1").GetEquation().SetEquation("random(0, 1)");
+				project.Form.Model.Model().Queue().RunCount = 3;
+				Func<string[]> draws = () =>
+				{
+					SimulationJob job = Run(project);
+					string[] rows = PanelOf(Provider<Charts.SignalProvider>(job), "hostPanel").Children.OfType<TextBox>().Single().Text.Trim().Split('\n');
+					int column = Array.IndexOf(rows[0].Split(','), "Auxiliary1");
+					project.Form.SimulationPanel.ResetModel();
+					return rows.Skip(1).Select(row => row.Split(',')[column]).ToArray();
+				};
+				Assert.Equal(3, draws().Distinct().Count());
+
+				project.Form.Model.Model().Specs().Randomness = PriorityLevel.SimpleWithSeed;
+				project.Form.Model.Model().Specs().RandomSeed = 7;
+				Assert.Equal(draws(), draws());
+			}
+		}
+
 		/// <summary>J14: Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
 		[AvaloniaFact]
 		public void StopEndsTheRunsBeforeTheirCount()

@@ -15,8 +15,9 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not). A phrase that is not an expression of a variable is an error, with its
-	/// place in the text.
+	/// prod, integ, not, and the random draws random, randomInt, normal, exponential, erlang,
+	/// poisson and binomial from the generator of the run). A phrase that is not an expression of
+	/// a variable is an error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -181,6 +182,30 @@ namespace Core
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value58:
+					Expect(application, word, args, 2);
+					return Expression.Sum2(args[0], args[1]);
+				case TokenKind.Value59:
+					Expect(application, word, args, 2);
+					return Expression.Window(args[0], args[1]);
+				case TokenKind.Value60:
+					Expect(application, word, args, 3);
+					return Expression.Max2(args[0], args[1], args[2]);
+				case TokenKind.Value61:
+					Expect(application, word, args, 2);
+					return Expression.Rank(args[0], args[1]);
+				case TokenKind.Value62:
+					Expect(application, word, args, 1);
+					return Expression.Count(args[0]);
+				case TokenKind.Value63:
+					Expect(application, word, args, 2);
+					return Expression.Change(args[0], args[1]);
+				case TokenKind.Value64:
+					Expect(application, word, args, 1);
+					return Expression.Median(args[0]);
+				case TokenKind.Value65:
+					Expect(application, word, args, 2);
+					return Expression.Ratio(args[0], args[1]);
 				case TokenKind.Value76:
 					Expect(application, word, args, 1);
 					return new LogicalNotOperator(Mark.Value0, args[0]);
