@@ -10,7 +10,7 @@ public class DeferredRefresher : Model.DiagramCommandSet
     {
         // Only one refresh is queued at a time while not visible; repeated requests add nothing
         // until the event clears the flag.
-        if (!IsVisible() && !IsPendingRender)
+        if (!IsVisible && !IsPendingRender)
         {
             IsPendingRender = true;
 

@@ -11,7 +11,7 @@ namespace Model
 	/// <summary>
 	/// Represents a tab control of project pages.
 	/// </summary>
-	public class DiagramCommandSet : TabControl, IDisposable
+	public partial class DiagramCommandSet : TabControl, IDisposable
 	{
 		private TabControl tabControl;
 		private ICommand navigateFirstCommand;
@@ -102,6 +102,7 @@ namespace Model
 			// Subscribers hear of the new selection only after every mirrored field has been
 			// updated for it.
 			RaiseSelectionChanged (e);
+			RefreshTabs (e);
 			// Page active flags are brought in line with the selection after subscribers have been
 			// told.
 			SyncSelection ();
@@ -1692,6 +1693,7 @@ namespace Model
 				RefreshPage (SelectedPage);
 				RefreshState ();
 			}
+			OnEventRaised (EventArgs.Empty);
 		}
 		#endregion Event Handlers
 		#region Commands
