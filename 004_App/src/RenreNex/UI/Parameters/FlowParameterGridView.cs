@@ -90,7 +90,7 @@ namespace RenreNex.UI.Parameters
             grid.Columns.Add(new DataGridTextColumn() { Header = nameText, Binding = new Binding("ParameterName") });
             // TwoWay with PropertyChanged pushes each check box click to the source at once,
             // rather than waiting for the cell to leave edit mode.
-            Binding bidirectionalBining = new Binding("IsParameterBidirectional") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
+            Binding bidirectionalBining = new Binding("IsBidirectional") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
             grid.Columns.Add(new DataGridCheckBoxColumn() { Header = bidirectionalText, Binding = bidirectionalBining });
             // The grid starts with an empty list. FillRows later replaces both the list and
             // ItemsSource.
