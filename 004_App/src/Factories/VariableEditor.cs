@@ -83,11 +83,11 @@ namespace Factories
 				HorizontalAlignment.Stretch;
 			this.assistant.VerticalAlignment =
 				VerticalAlignment.Stretch;
-			this.assistant.Editor.Edit = true;
-			this.assistant.Editor.Root +=
+			this.assistant.GetPalette().IsDetailVisible = true;
+			this.assistant.GetPalette().ItemActivated +=
 				new EventHandler(Assistant_Root);
 			// After the assistant changes an expression, focus goes back to the input box.
-			this.assistant.Editor.ExpressionChanged +=
+			this.assistant.GetPalette().Confirmed +=
 				new EventHandler(Text_LostFocus);
 			this.keypad = new KeypadControl();
 			this.keypad.AddTokenSelected(new SeriesAddedHandler(Keypad_TokenSelected));
@@ -98,7 +98,7 @@ namespace Factories
 			panelSummation.Children.Add(this.keypad);
 			this.args = new ArgumentView();
 			this.args.HorizontalAlignment = HorizontalAlignment.Left;
-			this.args.Editor.Root += new EventHandler(Arg_Root);
+			this.args.Editor.ItemActivated += new EventHandler(Arg_Root);
 			this.args.Margin = new Thickness(0, 0, spacing, 0);
 			StackPanel panelEquation = new StackPanel();
 			panelEquation.Orientation = Orientation.Horizontal;
@@ -179,18 +179,18 @@ namespace Factories
 		
 		void Arg_Root(object sender, EventArgs e)
 		{
-			if (args.Editor.Argument != null)
+			if (args.Editor.Selected != null)
 			{
-				args.Editor.Argument.InsertText(textBox);
+				args.Editor.Selected.InsertInto(textBox);
 			}
 			textBox.Focus();
 		}
 		
 		void Assistant_Root(object sender, EventArgs e)
 		{
-			if (assistant.Editor.Argument != null)
+			if (assistant.GetPalette().Selected != null)
 			{
-				assistant.Editor.Argument.InsertText(textBox);
+				assistant.GetPalette().Selected.InsertInto(textBox);
 			}
 			textBox.Focus();
 		}
