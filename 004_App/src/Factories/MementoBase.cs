@@ -6,7 +6,7 @@ namespace Factories
     /// <summary>
     /// It presents an operation bound to a diagram table.
     /// </summary>
-    public abstract class MementoBase: Subject
+    public abstract partial class MementoBase: Subject
     {
         /// <summary>
         /// It holds a diagram table which this operation works with.

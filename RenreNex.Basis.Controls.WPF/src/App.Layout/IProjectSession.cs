@@ -17,12 +17,12 @@ namespace App.Layout
 		bool CanExecute();
 
 		/// <summary>
-		/// Forgets the changes: the project counts as saved.
+		/// Holds the recording of changes back while the project is replaced.
 		/// </summary>
 		void Reset();
 
 		/// <summary>
-		/// Marks the project as changed.
+		/// Ends the hold begun by Reset.
 		/// </summary>
 		void ForceExecute();
 

@@ -14,6 +14,11 @@ namespace App.Layout
         /// </summary>
         private bool onlyPermanentValue;
 
+        /// <summary>
+        /// Holds the design tab's undo step count at capture time.
+        /// </summary>
+        private int undoStepsCountValue;
+
         public DiagramPageMemento(DiagramPage p):base(p)
         {
             // Only the active flag and undo step count are saved; other page state is outside this
@@ -22,7 +27,7 @@ namespace App.Layout
             undoStepsCountValue = p.DesignTab.msm.undoStepsCount;
         }
 
-        protected override void ApplyTo(DiagramPage p)
+        protected override void HandlePage(DiagramPage p)
         {
             ((ProjectTabBase)p.DesignTab).SetActive(onlyPermanentValue);
             // The active state is restored before the undo count.
@@ -36,11 +41,11 @@ namespace App.Layout
             // of different pages never merge.
             return
                 m1 != null &&
-                ReferenceEquals(m1.getType(), this.getType()) && 
-                ReferenceEquals(m1.getOwner(), this.getOwner());
+                ReferenceEquals(m1.GetType(), this.GetType()) && 
+                ReferenceEquals(m1.Page(), this.Page());
         }
         
-        public override void CopyFrom(Subject m)
+        public override void Apply(Subject m)
         {
             // The cast throws if given anything other than a DiagramPageMemento; call Matches
             // first.

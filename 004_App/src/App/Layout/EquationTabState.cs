@@ -4,27 +4,32 @@ namespace App.Layout;
 using RenreNex.UI.Documents;
 
 using Factories;
-using Model;
+using global::Model;
 
 public class EquationTabState 
     : MementoBase
 {
     private bool IsSelecting;
 
+    /// <summary>
+    /// The index of the equation selected on the page at capture time, or -1.
+    /// </summary>
+    private int savedState;
+
     public EquationTabState(DiagramPage diagramPage)
         : base(diagramPage)
     {
-        IsSelecting = diagramPage.EquationTab().IsSelectionEnabled();
+        IsSelecting = diagramPage.EquationTab.IsSelectionEnabled();
         savedState = CaptureState(diagramPage);
     }
     
-    protected override void RestorePage(DiagramPage diagramPage)
+    protected override void HandlePage(DiagramPage diagramPage)
     {
-        diagramPage.EquationTab().SetSelectionEnabled(IsSelecting);
+        diagramPage.EquationTab.SetSelectionEnabled(IsSelecting);
         RestoreState(diagramPage, savedState);
     }
     
-    public override bool IsSameStateAs(Subject obj)
+    public override bool Matches(Subject obj)
     {
         var pageState = obj as EquationTabState;
         
@@ -32,11 +37,11 @@ public class EquationTabState
         // selection and saved state are not compared.
         return
             pageState is null == false &&
-            ReferenceEquals(pageState.Source(), Source()) &&
+            ReferenceEquals(pageState.GetTable(), GetTable()) &&
             ReferenceEquals(pageState.Page(), Page());
     }
     
-    public override void CopyStateFrom(Subject obj)
+    public override void Apply(Subject obj)
     {
         // A direct cast, so a subject of another type throws InvalidCastException.
         var pageState = (EquationTabState)obj;
@@ -45,8 +50,18 @@ public class EquationTabState
         savedState = pageState.savedState;
     }
     
+    private static int CaptureState(DiagramPage diagramPage)
+    {
+        return diagramPage.EquationTab.SelectedIndex;
+    }
+
+    private static void RestoreState(DiagramPage diagramPage, int state)
+    {
+        diagramPage.EquationTab.SelectedIndex = state;
+    }
+
     /// <summary>
     /// If the document is null, the text ends after "for ".
     /// </summary>
-    public override string ToString() => "state of the equation tab for " + Owner().Document()?.ToString();
+    public override string ToString() => "state of the equation tab for " + Page().Element?.ToString();
 }

@@ -15,17 +15,17 @@ public abstract class EditorPanelBase
 	/// <summary>
 	/// Returns or sets whether the panel is the first one.
 	/// </summary>
-	public abstract bool IsFirst { get; set; }
+	public virtual bool IsFirst { get; set; }
 
 	/// <summary>
 	/// Returns or sets whether the panel is the last one.
 	/// </summary>
-	public abstract bool IsLast { get; set; }
+	public virtual bool IsLast { get; set; }
 
 	/// <summary>
 	/// Returns or sets whether the panel is active.
 	/// </summary>
-	public abstract bool IsActive { get; set; }
+	public virtual bool IsActive { get; set; }
 
 	/// <summary>
 	/// Resets the panel.
@@ -35,5 +35,42 @@ public abstract class EditorPanelBase
 	/// <summary>
 	/// Commits the panel.
 	/// </summary>
-	public abstract void Commit();
+	public virtual void Commit()
+	{
+	}
+
+	/// <summary>
+	/// Returns whether the equation editor is open.
+	/// </summary>
+	public abstract bool IsEquationEditorOpen();
+
+	/// <summary>
+	/// Opens or closes the equation editor.
+	/// </summary>
+	public abstract void SetEquationEditorOpen(bool value);
+
+	/// <summary>
+	/// Returns whether the plot editor is open.
+	/// </summary>
+	public abstract bool IsPlotEditorOpen();
+
+	/// <summary>
+	/// Opens or closes the plot editor.
+	/// </summary>
+	public abstract void SetPlotEditorOpen(bool value);
+
+	/// <summary>
+	/// Returns whether the subdomain editor is open.
+	/// </summary>
+	public abstract bool IsSubdomainEditorOpen();
+
+	/// <summary>
+	/// Opens or closes the subdomain editor.
+	/// </summary>
+	public abstract void SetSubdomainEditorOpen(bool value);
+
+	/// <summary>
+	/// Releases the panel.
+	/// </summary>
+	public abstract void Release();
 }

@@ -6,7 +6,7 @@ namespace App.Tree;
 /// <summary>
 /// Represents a control for editing a model item.
 /// </summary>
-public abstract class ItemEditor : System.Windows.Controls.UserControl
+public abstract partial class ItemEditor : System.Windows.Controls.UserControl
 {
     /// <summary>
     /// Compared by reference in SetModel, so assigning a different instance that is equal in

@@ -188,7 +188,7 @@ namespace RenreNex.UI.Documents
         /// <summary>
         /// Get the control to be added to the stack panel of the main window.
         /// </summary>    
-        public override WPF::Control DiagramView
+        public WPF::Control DiagramView
         {
             get { return designControl; }
         }

@@ -10,7 +10,7 @@ using Factories;
 
 namespace RenreNex.UI.Documents
 {
-	public partial class DiagramPage: DocumentPage
+	public partial class DiagramPage
 	{
 		private static readonly string diagramHeader;
 		private static readonly string equationHeader;
@@ -32,7 +32,7 @@ namespace RenreNex.UI.Documents
 		
 		public DiagramPage()
 		{
-			designPage = new DesignPageItem(this);
+			designPage = new PageDesigner(this);
 			equationPage = new EquationPage(this);
 			
 			designPage.HostTab().Header = diagramHeader;
@@ -110,14 +110,14 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		private void RecordDesignChange(object sender, ValueChangedArgs e)
 		{
-			if (IsActive() && (diagramPage != null))
-				diagramPage.SendCommand(new RecordBase.StartRecord(GetActiveState(), e.Location));
+			if (IsActive && (diagramPage != null))
+				diagramPage.SendCommand(new RecordBase.StartRecord(GetActiveState(), e.A()));
 		}
 		
 		private void RecordEquationChange(object sender, ValueChangedArgs e)
 		{
-			if (IsActive() && (diagramPage != null))
-				diagramPage.SendCommand(new RecordBase.CompleteRecord(GetActiveState(), e.Location));
+			if (IsActive && (diagramPage != null))
+				diagramPage.SendCommand(new RecordBase.CompleteRecord(GetActiveState(), e.A()));
 		}
 	}
 }

@@ -290,22 +290,22 @@ namespace RenreNex.UI.Documents
 				{
 					TextPromptControl renameName = new TextPromptControl(nameText);
 					// The prompt starts filled with the current name.
-					renameName.Answer = target.Name.Value;
+					renameName.SetAnswer(target.GetName().GetText());
 
 					renameName.SetBackgroundFrom((Control)((DiagramCommandSet)this).Control);
 					
-					renameName.Accepted += 
+					renameName.AddAccepted(
 						delegate(object sender, EventArgs e)
 						{
 							AcceptRename(popup, renameName, target);
-						};
+						});
 
-					renameName.Cancelled += 
+					renameName.AddCancelled(
 						delegate(object sender, EventArgs e) 
 						{
 							// Cancelling only hides the popup and leaves the name as it was.
 							popup.IsShown = false;
-						};
+						});
 
 					popup.Content = renameName;
 				}));
@@ -333,18 +333,18 @@ namespace RenreNex.UI.Documents
 					
 							yesNoControl.InheritBackground((Control)((DiagramCommandSet)this).Control);
 
-							yesNoControl.Yes += 
+							yesNoControl.AddYesHandler(
 								delegate(object sender, EventArgs args)
 								{
 									AcceptDelete(popup, selectedPage, target);
-								};
+								});
 
-							yesNoControl.No += 
+							yesNoControl.AddNoHandler(
 								delegate(object sender, EventArgs args)
 								{
 									// Answering no only hides the popup.
 									popup.IsShown = false;
-								};
+								});
 					
 							popup.Content = yesNoControl;
 						}));

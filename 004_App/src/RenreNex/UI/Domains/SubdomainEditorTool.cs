@@ -72,7 +72,7 @@ public class SubdomainEditorTool : UserControl
     {
         if (subdomainEditor.GetProject() != null)
         {
-            ElementCollection elements = subdomainEditor.GetProject()!.PanelManager;
+            ElementCollection elements = subdomainEditor.GetProject()!.PanelManager();
             if (subdomainEditor.GetCanApply())
             {
                 if (elements.ExclusiveElement == null)

@@ -127,7 +127,7 @@ namespace RenreNex.UI.Domains
         {
             if (editor.GetProject() != null)
             {
-                ElementCollection frmCtrl = editor.GetProject().PanelManager;
+                ElementCollection frmCtrl = editor.GetProject().PanelManager();
                 if (editor.GetCanApply())
                 {
                     // The slot is free, so this form takes it.

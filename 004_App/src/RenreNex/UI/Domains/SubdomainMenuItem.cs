@@ -223,7 +223,7 @@ namespace RenreNex.UI.Domains
             anItem.Header = editSubdomainText;
             anItem.Click += delegate(object sender, RoutedEventArgs e)
             {
-                projectForm.EditorPanel.SetIsActive(true);
+                projectForm.EditorPanel.SetSubdomainEditorOpen(true);
             };
             return anItem;
         }

@@ -203,7 +203,7 @@ namespace RenreNex.UI.Equations
       // model already wired to it. A null project leaves the model with no diagram.
       if (!(this._project == null)) 
 	{
-	  ((global::Model.IEquationModel)this._model).SetDiagram ((global::Model.DiagramCommandSet)this._project.Diagram);
+	  ((global::Model.IEquationModel)this._model).SetDiagram ((global::Model.DiagramCommandSet)this._project.Diagram ());
 	}
       if (!(this._projectChanged == null)) 
 	{
@@ -326,7 +326,7 @@ namespace RenreNex.UI.Equations
 	{
 	  this._tabControl.SelectedItem = this._equationTabItem;
 	  // Only reads the title and drops the result.
-	  _ = this._variableEditor.Title;
+	  _ = ((global::App.Tree.ItemEditor)this._variableEditor).Title;
 	}	
     }
 
@@ -614,6 +614,12 @@ namespace RenreNex.UI.Equations
     public bool IsActive
     {
       get { return this._canApply; }
+    }
+
+    // The control is active while its changes can be applied
+    bool global::App.Tree.IPlotControl.IsActive ()
+    {
+      return this.IsActive;
     }
 
     // The method to change the applying flag

@@ -98,7 +98,7 @@ namespace RenreNex.UI.Equations
 		{
 			if (this.editor.GetProject() != null)
 			{
-				ElementCollection ws = this.editor.GetProject().Elements;
+				ElementCollection ws = this.editor.GetProject().PanelManager();
 				if (this.editor.IsActive)
 				{
 					if (ws.ExclusiveElement == null)

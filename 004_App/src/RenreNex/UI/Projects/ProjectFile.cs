@@ -15,6 +15,7 @@ using RenreNex.Diagrams;
 using RenreNex.UI.Utils;
 using App.Layout;
 using App.Tree;
+using Collections;
 using Auxiliaries2;
 using Model;
 
@@ -240,12 +241,12 @@ namespace RenreNex.UI.Projects
 							control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 							control.AddNoHandler(delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 								this.NewWithoutSaving();
 							});
 							control.AddYesHandler(delegate(object obj, EventArgs e)
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 								this.Save();
 								// Save may be cancelled in the dialog or fail; the new project is
 								// created only if the session reports no unsaved changes
@@ -256,7 +257,7 @@ namespace RenreNex.UI.Projects
 									this.NewWithoutSaving();
 								}
 							});
-							popup.Content(control);
+							popup.Content = control;
 						});
 				}
 				else
@@ -402,9 +403,9 @@ namespace RenreNex.UI.Projects
 							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 							};
-							popup.Content(control);
+							popup.Content = control;
 						});
 				}
 				finally
@@ -448,9 +449,9 @@ namespace RenreNex.UI.Projects
 							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 							};
-							popup.Content(control);
+							popup.Content = control;
 						});
 				}
 				finally
@@ -464,14 +465,14 @@ namespace RenreNex.UI.Projects
 		{
 			// External modules are written unless current settings exist and ask to ignore them;
 			// with no current settings they are always written.
-			bool writeLibs = this.appSettings.GetCurrent() == null || !this.appSettings.GetCurrent().GetIgnoreExternalModules();
+			bool writeLibs = this.appSettings.GetCurrent() == null || !this.appSettings.GetCurrent().IsBuiltin();
 			bool librariesWritable = false;
 			using (MemoryStream stream = new MemoryStream())
 			{
 				// WriteXmlToStream returns the number of bytes written; only that many bytes are
 				// compressed, because GetBuffer returns the whole backing array, which can be
 				// longer than the data.
-				var count = this.model.WriteXmlToStream(stream, writeLibs, out librariesWritable);
+				var count = this.model.SaveToStream(stream, writeLibs, out librariesWritable);
 				byte[] buffer = stream.GetBuffer();
 				GZipHelper.Compress(f, buffer, 0, (int)count);	
 			}
@@ -485,9 +486,9 @@ namespace RenreNex.UI.Projects
 						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
-							popup.IsShown(false);
+							popup.IsShown = false;
 						};
-						popup.Content(control);
+						popup.Content = control;
 					});
 			}
 		}
@@ -500,7 +501,7 @@ namespace RenreNex.UI.Projects
 			bool librariesWritable = false;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				var count = this.model.WriteXmlToStream(memoryStream, writeLibs, out librariesWritable);
+				var count = this.model.SaveToStream(memoryStream, writeLibs, out librariesWritable);
 				// GetBuffer returns the backing array, which can extend past the written data, so
 				// only the first count bytes are handed to the compressor.
 				byte[] buffer = memoryStream.GetBuffer();
@@ -514,9 +515,9 @@ namespace RenreNex.UI.Projects
 						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
-							popup.IsShown(false);
+							popup.IsShown = false;
 						};
-						popup.Content(control);
+						popup.Content = control;
 					});
 			}
 		}
@@ -525,7 +526,7 @@ namespace RenreNex.UI.Projects
 		{
 			using (Stream stream = GZipHelper.DecompressFile(f))
 			{
-				this.model.ReadXmlFromStream(stream);
+				this.model.OpenFromStream(stream);
 			}
 		}
 
@@ -533,7 +534,7 @@ namespace RenreNex.UI.Projects
 		{
 			using (Stream stream1 = await GZipHelper.DecompressAsync(stream))
 			{
-				this.model.ReadXmlFromStream(stream1);
+				this.model.OpenFromStream(stream1);
 			}
 		}
 
@@ -581,14 +582,14 @@ namespace RenreNex.UI.Projects
 							control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 							control.AddNoHandler(delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 								this.NewWithoutSaving();
 							});
 							control.AddYesHandler(delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 							});
-							popup.Content(control);						
+							popup.Content = control;						
 						});
 				}
 			}
@@ -600,9 +601,9 @@ namespace RenreNex.UI.Projects
 						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
-							popup.IsShown(false);
+							popup.IsShown = false;
 						};
-						popup.Content(control);
+						popup.Content = control;
 					});
 			}
 			finally
@@ -657,12 +658,12 @@ namespace RenreNex.UI.Projects
 			// selected; with exactly one it is loaded; more than one is refused with an error box.
 			if (files.Length == 0)
 			{
-				this.projectForm.SecondaryDiagram().New();
-				this.projectForm.SecondaryDiagram().New();
-				this.projectForm.SecondaryDiagram().New();
-				((System.Windows.Controls.Primitives.Selector)this.projectForm.SecondaryDiagram()).SelectedIndex = 0;
-				this.projectForm.SecondaryDiagram().SelectCurrentEditor();
-				((IProjectSession)this.projectForm.Content()).Refresh();
+				this.projectForm.SecondaryDiagram.NewPage();
+				this.projectForm.SecondaryDiagram.NewPage();
+				this.projectForm.SecondaryDiagram.NewPage();
+				((System.Windows.Controls.Primitives.Selector)this.projectForm.SecondaryDiagram).SelectedIndex = 0;
+				this.projectForm.SecondaryDiagram.SelectCurrentEditor();
+				((IProjectSession)this.projectForm.Content).Refresh();
 			}
 			else if (files.Length == 1)
 			{
@@ -714,14 +715,14 @@ namespace RenreNex.UI.Projects
 								control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 								control.AddNoHandler(delegate(object obj, EventArgs e) 
 								{
-									popup.IsShown(false);
+									popup.IsShown = false;
 									this.NewWithoutSaving();
 								});
 								control.AddYesHandler(delegate(object obj, EventArgs e) 
 								{
-									popup.IsShown(false);
+									popup.IsShown = false;
 								});
-								popup.Content(control);						
+								popup.Content = control;						
 							});
 					}
 				}
@@ -733,9 +734,9 @@ namespace RenreNex.UI.Projects
 							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
-								popup.IsShown(false);
+								popup.IsShown = false;
 							};
-							popup.Content(control);
+							popup.Content = control;
 						});
 				}
 				finally
@@ -747,10 +748,10 @@ namespace RenreNex.UI.Projects
 
 		private void ClearEditor()
 		{
-			this.projectForm.Editor().Clear();
+			this.projectForm.PanelManager().Clear();
 		}
 
-		private void OnModelChanged(object sender, ModelEventArgs e)
+		private void OnModelChanged(object sender, ModelChangedArgs e)
 		{
 			Window window1 = this.projectForm.Window();
 			if (window1 != null)
@@ -762,7 +763,7 @@ namespace RenreNex.UI.Projects
 		private int ContentFileIndex()
 		{
 			// Selects the first content file, or -1 (no selection) when the model has none.
-			if (this.model.GetContentFiles().Count > 0) 
+			if (this.model.LibraryObjects().Count > 0) 
 			{
 				return 0;				
 			}
@@ -774,7 +775,7 @@ namespace RenreNex.UI.Projects
 
 		private string ProjectTitle()
 		{
-			string title = this.model.GetInfo().GetTitle();
+			string title = this.model.Info().Title();
 			// Example: title "Model" with file "x.qualeto" gives "Model [x.qualeto] - RenreNex";
 			// with no file name it gives "Model - RenreNex".
 			if (this.fileNameValue != "") 
@@ -796,7 +797,7 @@ namespace RenreNex.UI.Projects
 			// into one, and the result is cut to 128 characters. For example, "a/b:c" becomes
 			// "a_b_c".
 			if (String.IsNullOrEmpty(this.fileNameValue)) {
-				var name = this.model.GetInfo().GetName();
+				var name = this.model.Info().Name();
 				name = Regex.Replace(name, @"[^\w\s-_]", "_");
 				name = Regex.Replace(name, @"[_]+", "_");
 				if(name.Length > 128)
@@ -819,18 +820,18 @@ namespace RenreNex.UI.Projects
 						control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
 						control.AddNoHandler(delegate(object obj, EventArgs e)
 						{
-							popup.IsShown(false);
+							popup.IsShown = false;
 							completionHandler(true);
 						});
 						control.AddYesHandler(delegate(object obj, EventArgs e)
 						{
-							popup.IsShown(false);
+							popup.IsShown = false;
 							this.Save();
 							// The open goes ahead only if saving cleared the unsaved state; a
 							// cancelled or failed save leaves the current project in place.
 							completionHandler(!this.undoCmd.CanExecute());
 						});
-						popup.Content(control);
+						popup.Content = control;
 					});
 			}
 			else

@@ -80,17 +80,17 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Gets the command bound to Ctrl+Z.
 		/// </summary>
-		public ICommand PrimaryCommand
+		public ICommand PrimaryCommand()
 		{
-			get { return prevCommand; }
+			return prevCommand;
 		}
 
 		/// <summary>
 		/// Gets the command bound to Ctrl+Y.
 		/// </summary>
-		public ICommand SecondaryCommand
+		public ICommand SecondaryCommand()
 		{
-			get { return nextCommand; }
+			return nextCommand;
 		}
 
 		/// <summary>
@@ -120,25 +120,25 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Gets the object that represents the documents of the model.
 		/// </summary>
-		public DiagramTable Diagram
+		public DiagramTable Diagram()
 		{
-			get { return modelDocuments; }
+			return modelDocuments;
 		}
 
 		/// <summary>
 		/// Gets the object that represents the menu on the file tasks.
 		/// </summary>
-		public ProjectFile File
+		public ProjectFile File()
 		{
-			get { return projectFile; }
+			return projectFile;
 		}
 
 		/// <summary>
 		/// Gets the object that represents the menu on the simulation tasks.
 		/// </summary>
-		public ProjectSimulation Simulation
+		public ProjectSimulation Simulation()
 		{
-			get { return projectSimulation; }
+			return projectSimulation;
 		}
 
 		/// <summary>
@@ -152,17 +152,17 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Gets the object that represents the menu on the help tasks.
 		/// </summary>
-		public ProjectHelp Help
+		public ProjectHelp Help()
 		{
-			get { return projectHelp; }
+			return projectHelp;
 		}
 
 		/// <summary>
 		/// Gets the collection of the opened panels.
 		/// </summary>
-		public ElementCollection PanelManager
+		public ElementCollection PanelManager()
 		{
-			get { return panelManager; }
+			return panelManager;
 		}
 
 		/// <summary>
@@ -192,9 +192,9 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Gets the window that represents the standard form of the project window.
 		/// </summary>
-		public Window Window
+		public Window Window()
 		{
-			get { return window; }
+			return window;
 		}
 		
 		/// <summary>
@@ -348,7 +348,7 @@ namespace RenreNex.UI.Projects
 			{
 				closed(this, e);
 			}
-			runtime.GetHistory().GetCurrent().Refresh();
+			runtime.GetHistory().GetEditor().Refresh();
 		}
 
 		/// <summary>
@@ -492,7 +492,7 @@ namespace RenreNex.UI.Projects
 
 		private void OnPopupRequested(object sender, ProjectPopupEventArgs e)
 		{
-			BindCompletion(e.ProjectAction);
+			ShowPopup(e.ProjectAction);
 		}
 
 		private void OnDocumentChanging(object sender, EventArgs e)
@@ -639,10 +639,10 @@ namespace RenreNex.UI.Projects
 				subdomainEditor = new SubdomainEditorTool();
 				subdomainEditor.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
 				subdomainEditor.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
-				miniSubdomainEditor = subdomainEditor.Editor;
-				miniSubdomainEditor.SetModelDirty(true);
-				miniSubdomainEditor.AddCloseRequested(new EventHandler(OnCloseMiniSubdomainEditor));
-				miniSubdomainEditor.AddDialogRequested(new EventHandler(OnCloseMiniSubdomainEditor));
+				miniSubdomainEditor = subdomainEditor.GetEditor();
+				miniSubdomainEditor.SetIsActive(true);
+				miniSubdomainEditor.AddAcceptRequested(new EventHandler(OnCloseMiniSubdomainEditor));
+				miniSubdomainEditor.AddCancelRequested(new EventHandler(OnCloseMiniSubdomainEditor));
 				Grid.SetRow(subdomainEditor, 1);
 				Grid.SetColumn(subdomainEditor, 1);
 				// reduce width of the document area if not this editor is active
@@ -672,9 +672,9 @@ namespace RenreNex.UI.Projects
 				subdomainForm.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 				subdomainForm.SizeToContent = SizeToContent.WidthAndHeight;
 				miniSubdomainEditor = subdomainForm.Editor;
-				miniSubdomainEditor.SetModelDirty(true);
-				miniSubdomainEditor.AddCloseRequested(new EventHandler(OnCloseMiniSubdomainEditor));
-				miniSubdomainEditor.AddDialogRequested(new EventHandler(OnCloseMiniSubdomainEditor));
+				miniSubdomainEditor.SetIsActive(true);
+				miniSubdomainEditor.AddAcceptRequested(new EventHandler(OnCloseMiniSubdomainEditor));
+				miniSubdomainEditor.AddCancelRequested(new EventHandler(OnCloseMiniSubdomainEditor));
 				subdomainForm.Show();
 				// bind to this project form
 				miniSubdomainEditor.SetProject(this);
@@ -1037,7 +1037,7 @@ namespace RenreNex.UI.Projects
 				this.owner = owner;
 			}
 
-			public override bool IsEquationOpen()
+			public override bool IsEquationEditorOpen()
 			{
 				return owner.miniEquationEditor != null;
 			}
@@ -1046,7 +1046,7 @@ namespace RenreNex.UI.Projects
 			/// Passing true opens the editor through the same path as a selection. Passing false
 			/// closes it, which does nothing if it is not open.
 			/// </summary>
-			public override void SetEquationOpen(bool value)
+			public override void SetEquationEditorOpen(bool value)
 			{
 				if (value)
 				{
@@ -1056,14 +1056,14 @@ namespace RenreNex.UI.Projects
 				owner.CloseEquationEditor();
 			}
 
-			public override bool IsSubdomainOpen()
+			public override bool IsSubdomainEditorOpen()
 			{
 				// Subdomain openness is judged by the form, while equation and plot openness are
 				// judged by the mini editor.
 				return owner.subdomainForm != null;
 			}
 
-			public override void SetSubdomainOpen(bool value)
+			public override void SetSubdomainEditorOpen(bool value)
 			{
 				if (value)
 				{
@@ -1073,12 +1073,12 @@ namespace RenreNex.UI.Projects
 				owner.CloseSubdomainEditor();
 			}
 
-			public override bool IsPlotOpen()
+			public override bool IsPlotEditorOpen()
 			{
 				return owner.miniPlotEditor != null;
 			}
 
-			public override void SetPlotOpen(bool value)
+			public override void SetPlotEditorOpen(bool value)
 			{
 				if (value)
 				{
@@ -1131,7 +1131,7 @@ namespace RenreNex.UI.Projects
 				// The simulation returned by the session is itself cast to IProjectSession. The
 				// cast throws if it is not one.
 				session = (IProjectSession)((IProjectSession)form.Content).GetSimulation();
-				commands = form.Diagram;
+				commands = form.Diagram();
 				session.AddCanStartChanged(new EventHandler(OnSessionChanged));
 				commands.AddEditingChanged(new EventHandler(OnCommandsChanged));
 			}
@@ -1176,7 +1176,7 @@ namespace RenreNex.UI.Projects
 			public StopSimulationCommand(ProjectForm form)
 			{
 				session = (IProjectSession)((IProjectSession)form.Content).GetSimulation();
-				commands = form.Diagram;
+				commands = form.Diagram();
 				session.AddCanStopChanged(new EventHandler(OnSessionChanged));
 				commands.AddModifyingChanged(new EventHandler(OnCommandsChanged));
 			}
@@ -1225,7 +1225,7 @@ namespace RenreNex.UI.Projects
 			public GuardedCommand(ProjectForm form, ICommand command)
 			{
 				this.form = form;
-				elements = form.PanelManager;
+				elements = form.PanelManager();
 				this.command = command;
 				elements.ExclusiveChanged += new EventHandler(OnExclusiveChanged);
 				command.CanExecuteChanged += new EventHandler(OnCommandChanged);

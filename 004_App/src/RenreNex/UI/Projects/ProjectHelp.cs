@@ -203,11 +203,11 @@ namespace RenreNex.UI.Projects
 			catch (Exception exception)
 			{
 				// Failures go to a popup on the current form, so this path needs a form to be set.
-				form.ShowMessage(
+				form.ShowPopup(
 					delegate(ProjectPopup p)
 					{
 						RenreNex.UI.Utils.MessageControl messageControl = new RenreNex.UI.Utils.MessageControl(exception.Message);
-						messageControl.CopyBackground(((Model.DiagramCommandSet)form.Diagram).PopupBackground);
+						messageControl.CopyBackground(form.Diagram().Host());
 						messageControl.Confirmed +=
 							delegate(object sender, EventArgs ea)
 							{
@@ -243,11 +243,11 @@ namespace RenreNex.UI.Projects
 			}
 			catch (Exception exception)
 			{
-				form.ShowMessage(
+				form.ShowPopup(
 					delegate(ProjectPopup p)
 					{
 						RenreNex.UI.Utils.MessageControl messageControl = new RenreNex.UI.Utils.MessageControl(exception.Message);
-						messageControl.CopyBackground(((Model.DiagramCommandSet)form.Diagram).PopupBackground);
+						messageControl.CopyBackground(form.Diagram().Host());
 						messageControl.Confirmed +=
 							delegate(object sender, EventArgs ea)
 							{
@@ -276,7 +276,7 @@ namespace RenreNex.UI.Projects
 			// Without a form there is nowhere to show the text, so the request is ignored.
 			if (form != null)
 			{
-				form.ShowMessage(ShowLargeMessageInPopup);
+				form.ShowPopup(ShowLargeMessageInPopup);
 			}
 		}
 		
@@ -307,7 +307,7 @@ namespace RenreNex.UI.Projects
 		private void ShowLargeMessageInPopup(ProjectPopup p)
 		{
 			RenreNex.UI.Utils.LargeMessageControl messageControl = new RenreNex.UI.Utils.LargeMessageControl(About());
-			messageControl.CopyBackground(((Model.DiagramCommandSet)form.Diagram).PopupBackground);
+			messageControl.CopyBackground(form.Diagram().Host());
 			messageControl.Confirmed +=
 				delegate(object sender, EventArgs ea)
 				{

@@ -446,13 +446,13 @@ namespace RenreNex.UI.Projects {
 			// Services are cached before any handler is hooked, because a handler may fire at once
 			// and reads these fields.
 			if ((_ParentForm != null)) {
-				_Content = _ParentForm.Content();
+				_Content = _ParentForm.Content;
 				_Diagram = _ParentForm.Diagram();
 				_File = _ParentForm.File();
 				_Help = _ParentForm.Help();
-				_EditorPanel = _ParentForm.EditorPanel();
+				_EditorPanel = _ParentForm.EditorPanel;
 				_Simulation = _ParentForm.Simulation();
-				_Model = _ParentForm.Model();
+				_Model = _ParentForm.Model;
 				_PanelManager = _ParentForm.PanelManager();
 				_Content.AddModifiedChanged(new EventHandler(this.OnContentModifiedChanged));
 				_Diagram.AddExportChanged(new EventHandler(this.OnDiagramExportChanged));
@@ -490,11 +490,11 @@ namespace RenreNex.UI.Projects {
 			// is only called after attach.
 			this.undo.Command = _ParentForm.PrimaryCommand();
 			this.redo.Command = _ParentForm.SecondaryCommand();
-			this.cut.Command = _Diagram.GetCutCommand();
-			this.copy.Command = _Diagram.GetCopyCommand();
-			this.paste.Command = _Diagram.GetPasteCommand();
-			this.delete.Command = _Diagram.GetDeleteCommand();
-			this.selectAll.Command = _Diagram.GetSelectAllCommand();
+			this.cut.Command = _Diagram.CutCommand;
+			this.copy.Command = _Diagram.CopyCommand;
+			this.paste.Command = _Diagram.PasteCommand;
+			this.delete.Command = _Diagram.DeleteCommand;
+			this.selectAll.Command = _Diagram.SelectAllCommand;
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace RenreNex.UI.Projects {
             this.SubdomainMenuItem = new RenreNex.UI.Domains.SubdomainMenuItem();
             // The header is set on the wrapped menu item, because the wrapper itself is not the
             // MenuItem.
-            this.SubdomainMenuItem.GetMenuItem().Header = subdomainSpecsText;
+            this.SubdomainMenuItem.Menu.Header = subdomainSpecsText;
             // 
             // SimulationMenu
             // 
@@ -712,7 +712,7 @@ namespace RenreNex.UI.Projects {
             this.SimulationMenu.Header = simulationText;
             // The array order sets the item order, with separators grouping setup, run control and
             // export.
-            foreach (System.Windows.Controls.Control item in new System.Windows.Controls.Control[] {this.SubdomainMenuItem.GetMenuItem(), this.ParametersCommand, new System.Windows.Controls.Separator(), this.StartSimulationCommand, this.StopSimulationCommand, new System.Windows.Controls.Separator(), this.ExportApplicationCommand}) {
+            foreach (System.Windows.Controls.Control item in new System.Windows.Controls.Control[] {this.SubdomainMenuItem.Menu, this.ParametersCommand, new System.Windows.Controls.Separator(), this.StartSimulationCommand, this.StopSimulationCommand, new System.Windows.Controls.Separator(), this.ExportApplicationCommand}) {
                 this.SimulationMenu.Items.Add(item);
             }
             return this.SimulationMenu;
@@ -992,7 +992,7 @@ namespace RenreNex.UI.Projects {
 		private void UpdateSubdomainMenu(object sender, EventArgs e) {
 			// Called on every attach and detach, including with null, so the subdomain item never
 			// keeps the old form.
-			this.SubdomainMenuItem.SetForm(this._ParentForm);
+			this.SubdomainMenuItem.Project = this._ParentForm;
 		}
 
 		/// <summary>
@@ -1009,7 +1009,7 @@ namespace RenreNex.UI.Projects {
 			if ((_ParentForm != null)) {
 				// The secondary diagram is fetched from the form on each click, not cached, so it
 				// always reflects the form's current one.
-				_ParentForm.SecondaryDiagram().NewDiagram();
+				_ParentForm.SecondaryDiagram.NewPage();
 			}
 		}
 
@@ -1040,13 +1040,13 @@ namespace RenreNex.UI.Projects {
 
 		private void ZoomOut_Click(object sender, RoutedEventArgs e) {
 			if ((_Diagram != null)) {
-				_Diagram.ZoomOut();
+				_Diagram.NavigateLast();
 			}
 		}
 
 		private void ZoomIn_Click(object sender, RoutedEventArgs e) {
 			if ((_Diagram != null)) {
-				_Diagram.ZoomIn();
+				_Diagram.NavigateFirst();
 			}
 		}
 
@@ -1138,7 +1138,7 @@ namespace RenreNex.UI.Projects {
 		private void OnExclusiveChanged(object sender, EventArgs e) {
 			// While any panel element holds exclusive mode, New, Open and Start are disabled. They
 			// are re-enabled when exclusive mode ends.
-			bool enable = (this._PanelManager.ExclusiveElement() == null);
+			bool enable = (this._PanelManager.ExclusiveElement == null);
 			this.NewMenuItem.IsEnabled = enable;
 			this.CommandNewModel.IsEnabled = enable;
 			this.CommandNewDiagram.IsEnabled = enable;

@@ -413,10 +413,10 @@ namespace RenreNex.UI.Projects
                     navigation.form.ShowPopupThen(delegate(ProjectPopup popup)
                     {
                         var control = new TextPromptControl(renameText);
-                        control.SetAnswer(runtime.a().A());
+                        control.SetAnswer(runtime.GetText());
                         // The prompt takes its background from the secondary diagram control, so
                         // that diagram must be a DiagramCommandSet and must not be null.
-                        control.SetBackgroundFrom((Control) ((DiagramCommandSet) navigation.form.SecondaryDiagram).A());
+                        control.SetBackgroundFrom((Control) ((DiagramCommandSet) navigation.form.SecondaryDiagram).Host());
                         // Both cancel and accept only hide the popup; the prompt's answer is not
                         // applied to the runtime here.
                         control.AddCancelled(delegate
@@ -516,7 +516,7 @@ namespace RenreNex.UI.Projects
                 item.Click += delegate
                 {
                     // This acts on the form's secondary diagram, not on the runtime passed in.
-                    navigation.form.SecondaryDiagram.D();
+                    navigation.form.SecondaryDiagram.NewPage();
                 };
             }
         }
@@ -546,7 +546,7 @@ namespace RenreNex.UI.Projects
             private void OnClick(object sender, RoutedEventArgs e)
             {
                 navigation.selectRuntime(runtime);
-                navigation.form.SecondaryDiagram.f();
+                navigation.form.SecondaryDiagram.DeleteSelectedPage();
             }
         }
 
@@ -574,17 +574,17 @@ namespace RenreNex.UI.Projects
             /// </summary>
             private void OnClick(object sender, RoutedEventArgs e)
             {
-                var list = navigation.form.SecondaryDiagram.A();
+                var list = navigation.form.SecondaryDiagram.Store;
                 // The index guard only works if a() returns a non-positive value, such as -1, when
                 // the element is missing; in that case nothing moves.
-                var i = list.a(element);
+                var i = list.IndexOf(element);
 
                 // The element at index 0 is already first, so nothing happens.
                 if (i > 0)
                 {                    
                     // Swaps positions i and i - 1; for example, with i = 3 the element moves to 2,
                     // and the selection follows it to 2.
-                    list.A(i, i - 1);
+                    list.MoveTo(i, i - 1);
                     navigation.form.SecondaryDiagram.SelectedIndex = i - 1;
                 }
             }
@@ -614,14 +614,14 @@ namespace RenreNex.UI.Projects
             /// </summary>
             private void OnClick(object sender, RoutedEventArgs e)
             {
-                var list = navigation.form.SecondaryDiagram.A();
-                var i = list.a(element);
+                var list = navigation.form.SecondaryDiagram.Store;
+                var i = list.IndexOf(element);
 
                 // The last element, at Count - 1, stays where it is. For example, with Count = 5
                 // and i = 4, nothing happens.
                 if (i < list.Count - 1)
                 {                    
-                    list.A(i, i + 1);
+                    list.MoveTo(i, i + 1);
                     // The selection follows the moved element, so repeated clicks keep moving the
                     // same element.
                     navigation.form.SecondaryDiagram.SelectedIndex = i + 1;

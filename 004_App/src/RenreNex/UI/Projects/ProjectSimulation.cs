@@ -1,3 +1,5 @@
+using App.Selection;
+using Collections;
 using App.Tree;
 using Bindings;
 using Microsoft.Win32;
@@ -102,7 +104,7 @@ namespace RenreNex.UI.Projects
         /// <summary>
         /// Хранит сеанс моделирования проекта.
         /// </summary>
-        private SimulationSession session;
+        private SimulationRun session;
 
         /// <summary>
         /// Хранит признак IsBusy.
@@ -342,11 +344,11 @@ namespace RenreNex.UI.Projects
         /// <summary>
         /// Проверяет, доступен ли узел модели для редактирования.
         /// </summary>
-        private Boolean CanEditNode(IModelNode value)
+        private Boolean CanEditNode(ModelSource value)
         {
             // Nodes that fail this first test are always editable. Only the remaining nodes need a
             // host with an object that passes the final check.
-            if (!value.G())
+            if (!value.IsValid)
             {
                 return true;
             }
@@ -361,7 +363,7 @@ namespace RenreNex.UI.Projects
                 return false;
             }
 
-            if (!modelHost.A().B())
+            if (!modelHost.A().IsDetermined)
             {
                 return false;
             }
@@ -494,7 +496,7 @@ namespace RenreNex.UI.Projects
         {
             // Loading and changing parameters both go through this method. It requires a session
             // to exist and throws otherwise.
-            session.J();
+            session.Refresh();
         }
 
         public Boolean IsBusy()
@@ -561,7 +563,7 @@ namespace RenreNex.UI.Projects
         {
             // Busy is cleared whenever the first object is missing or reports this condition,
             // before the session is looked at at all.
-            if (ajc == null || ajc.g())
+            if (ajc == null || ajc.HasErrors)
             {
                 SetBusy(false);
                 return;
@@ -569,7 +571,7 @@ namespace RenreNex.UI.Projects
 
             // A missing session or a missing document node always means "not busy". The later
             // checks would throw without this guard.
-            if (session == null || session.B() == null)
+            if (session == null || session.CurrentDocument == null)
             {
                 SetBusy(false);
                 return;
@@ -578,13 +580,13 @@ namespace RenreNex.UI.Projects
             // When this session condition holds, the result is decided here from the node's own
             // flag. The second check of the same condition further down is reached only when this
             // one is false.
-            if (session.d())
+            if (session.IsRunning)
             {
-                SetBusy(session.B().H());
+                SetBusy(session.CurrentDocument.IsDiagram);
                 return;
             }
 
-            if (!session.B().f())
+            if (!session.CurrentDocument.IsResolved)
             {
                 SetBusy(false);
                 return;
@@ -592,15 +594,15 @@ namespace RenreNex.UI.Projects
 
             // A node that cannot be edited is never busy. Nodes that fail the first test in
             // CanEditNode always count as editable.
-            if (!CanEditNode(session.B()))
+            if (!CanEditNode(session.CurrentDocument))
             {
                 SetBusy(false);
                 return;
             }
 
-            if (session.d())
+            if (session.IsRunning)
             {
-                SetBusy(!session.B().h());
+                SetBusy(!session.CurrentDocument.IsDiagram);
                 return;
             }
 
@@ -610,7 +612,7 @@ namespace RenreNex.UI.Projects
 
         private void UpdateCanStop()
         {
-            if (session == null || session.B() == null)
+            if (session == null || session.CurrentDocument == null)
             {
                 SetCanStop(false);
                 return;
@@ -618,9 +620,9 @@ namespace RenreNex.UI.Projects
 
             // Stop is possible only when the node reports this condition, and then only while its
             // other flag is false.
-            if (session.B().g())
+            if (session.CurrentDocument.HasJob)
             {
-                SetCanStop(!session.B().H());
+                SetCanStop(!session.CurrentDocument.IsDiagram);
                 return;
             }
 
@@ -631,7 +633,7 @@ namespace RenreNex.UI.Projects
         {
             if (session != null)
             {
-                SetCanRun(session.d());
+                SetCanRun(session.IsRunning);
                 return;
             }
 
@@ -651,7 +653,7 @@ namespace RenreNex.UI.Projects
             {
                 // Export needs both a document node and this node condition. A missing node
                 // disables export instead of throwing.
-                SetCanExport(session.B() != null && session.B().f());
+                SetCanExport(session.CurrentDocument != null && session.CurrentDocument.IsResolved);
                 return;
             }
 
@@ -673,19 +675,19 @@ namespace RenreNex.UI.Projects
         private void UpdateCanOpen()
         {
             // Open and Reset use identical conditions, so the two flags always change together.
-            if (session == null || session.b() == null)
+            if (session == null || session.CurrentEntry == null)
             {
                 SetCanOpen(false);
                 return;
             }
 
-            if (session.d())
+            if (session.IsRunning)
             {
                 SetCanOpen(false);
                 return;
             }
 
-            if (!session.b().L())
+            if (!session.CurrentEntry.IsLoaded)
             {
                 SetCanOpen(false);
                 return;
@@ -693,7 +695,7 @@ namespace RenreNex.UI.Projects
 
             // The final check reads a different session member from the earlier checks. It is
             // called only after those checks have passed.
-            if (!session.D().A())
+            if (!session.Experiment.IsDefined)
             {
                 SetCanOpen(false);
                 return;
@@ -704,25 +706,25 @@ namespace RenreNex.UI.Projects
 
         private void UpdateCanReset()
         {
-            if (session == null || session.b() == null)
+            if (session == null || session.CurrentEntry == null)
             {
                 SetCanReset(false);
                 return;
             }
 
-            if (session.d())
+            if (session.IsRunning)
             {
                 SetCanReset(false);
                 return;
             }
 
-            if (!session.b().L())
+            if (!session.CurrentEntry.IsLoaded)
             {
                 SetCanReset(false);
                 return;
             }
 
-            if (!session.D().A())
+            if (!session.Experiment.IsDefined)
             {
                 SetCanReset(false);
                 return;
@@ -735,7 +737,7 @@ namespace RenreNex.UI.Projects
         {
             if (session != null)
             {
-                SetPopupOpen(session.E());
+                SetPopupOpen(session.IsOpen);
                 return;
             }
 
@@ -749,7 +751,7 @@ namespace RenreNex.UI.Projects
                 // The lock flag is set only while the popup condition holds together with the
                 // second session condition. OnPopupStateChanged updates the popup flag first and
                 // the lock flag second.
-                SetLocked(session.E() && session.e());
+                SetLocked(session.IsOpen && session.IsClosable);
                 return;
             }
 
@@ -760,7 +762,7 @@ namespace RenreNex.UI.Projects
         {
             // Simulating depends on the cached busy flag. Every handler therefore calls UpdateBusy
             // before UpdateSimulating, and reversing that order would use a stale value.
-            SetSimulating(isBusy && aiw != null && aiw.aF().A());
+            SetSimulating(isBusy && aiw != null && aiw.ResultsControl.HasResults);
         }
 
         private void SetBusy(Boolean value)
@@ -1348,7 +1350,7 @@ namespace RenreNex.UI.Projects
             // yields a path; without a path nothing runs and no result flag is set.
             if (isBusy)
             {
-                String projectDocumentPath = form != null ? await form.File().K() : null;
+                String projectDocumentPath = form != null ? await form.File().GetSavedPathAsync() : null;
                 if (projectDocumentPath != null)
                 {
                     // The result flag is raised before compiling. It stays raised even if
@@ -1357,36 +1359,36 @@ namespace RenreNex.UI.Projects
 
                     // The session step below is skipped when the session reports the condition
                     // that also enables Run.
-                    if (!session.d())
+                    if (!session.IsRunning)
                     {
-                        session.i();
+                        session.RefreshTestSimulationProject();
                     }
 
-                    IModelNode documentState = session.B();
+                    ModelSource documentState = session.CurrentDocument;
                     // Compilation happens on this thread with the wait cursor shown. It returns
                     // the experiment object that both branches below start.
-                    RunResult experiment = CompileModel(documentState, dispatcher, projectDocumentPath);
-                    if (!experiment.j())
+                    SimulationJob experiment = CompileModel(documentState, dispatcher, projectDocumentPath);
+                    if (!experiment.IsReady)
                     {
                         // A full context is built only on this branch. It carries the solver, the
                         // random source, the seed and the time span taken from the model's current
                         // settings, so later edits to those settings do not affect a run already
                         // started.
                         SimulationContext context = new SimulationContext();
-                        context.Method = global::Model.SolverMethodConverter.ToSimulationMethod(aiw.aE().d());
-                        context.Randomness = global::Model.g.a(aiw.aE().E());
-                        context.RandomSeed = aiw.aE().e();
-                        context.StartTime = aiw.aE().F();
-                        context.StopTime = aiw.aE().f();
-                        context.DTime = aiw.aE().G();
-                        experiment.A(CreateJob(context), GetStepInterval(enableDebug), GetStepLimit());
+                        context.Method = MethodMapper.ToEngineMethod(aiw.SpecsControl.Method);
+                        context.Randomness = RandomnessMapper.ToEngineRandomness(aiw.SpecsControl.Randomness);
+                        context.RandomSeed = aiw.SpecsControl.RandomSeed;
+                        context.StartTime = aiw.SpecsControl.StartTime;
+                        context.StopTime = aiw.SpecsControl.StopTime;
+                        context.DTime = aiw.SpecsControl.DTime;
+                        experiment.Start(CreateJob(context), GetStepInterval(enableDebug), GetStepLimit());
                     }
                     else
                     {
                         // This branch starts the experiment without a new job, reusing whatever
                         // the experiment already holds, but with the same step interval and limit
                         // rules.
-                        experiment.A(GetStepInterval(enableDebug), GetStepLimit());
+                        experiment.Start(GetStepInterval(enableDebug), GetStepLimit());
                     }
                 }
             }
@@ -1395,18 +1397,18 @@ namespace RenreNex.UI.Projects
         /// <summary>
         /// Создает задание моделирования по текущим параметрам.
         /// </summary>
-        private SimulationJob CreateJob(SimulationContext context)
+        private RunRequest CreateJob(SimulationContext context)
         {
             global::Simulation.Qualeto.Method method;
             // The solver choice has three cases. The default value maps to Euler, the one named
             // value maps to second-order Runge-Kutta, and every other value falls to fourth-order
             // Runge-Kutta. Adding a new solver value without a branch here would silently select
             // RK4.
-            if (aiw.aE().d() == default(Theme))
+            if (aiw.SpecsControl.Method == ViewState.Euler)
             {
                 method = global::Simulation.Qualeto.Method.Euler;
             }
-            else if (aiw.aE().d() == Theme.a)
+            else if (aiw.SpecsControl.Method == ViewState.RungeKutta2)
             {
                 method = global::Simulation.Qualeto.Method.RungeKutta2;
             }
@@ -1419,13 +1421,13 @@ namespace RenreNex.UI.Projects
             // The random source also has three cases. The default value is the plain generator,
             // the one named value is a plain generator seeded with the stored seed, and all others
             // are the strong generator. The seed is used only in the middle case.
-            if (aiw.aE().E() == default(Layout2))
+            if (aiw.SpecsControl.Randomness == PriorityLevel.Simple)
             {
                 generator = global::Simulation.Qualeto.GeneratorType.SimpleGenerator;
             }
-            else if (aiw.aE().E() == Layout2.a)
+            else if (aiw.SpecsControl.Randomness == PriorityLevel.SimpleWithSeed)
             {
-                generator = global::Simulation.Qualeto.GeneratorType.NewSimpleGeneratorWithSeed(aiw.aE().e());
+                generator = global::Simulation.Qualeto.GeneratorType.NewSimpleGeneratorWithSeed(aiw.SpecsControl.RandomSeed);
             }
             else
             {
@@ -1434,13 +1436,13 @@ namespace RenreNex.UI.Projects
 
             // The spec takes start time, stop time and step in that order. These are the same
             // three getters that the popup and the Run.cs template use for the same fields.
-            global::Simulation.Qualeto.Specs specs = new global::Simulation.Qualeto.Specs(aiw.aE().F(), aiw.aE().f(), aiw.aE().G(), method, generator);
+            global::Simulation.Qualeto.Specs specs = new global::Simulation.Qualeto.Specs(aiw.SpecsControl.StartTime, aiw.SpecsControl.StopTime, aiw.SpecsControl.DTime, method, generator);
             global::Simulation.Qualeto.Experiments.Experiment experiment = new global::Simulation.Qualeto.Experiments.Experiment() { Specs = specs };
             // The providers are materialised into an array once, so the job holds a fixed set even
             // if the source sequence changes later.
             global::Simulation.Qualeto.Experiments.IExperimentProvider<global::Simulation.Qualeto.Experiments.ExperimentWriter>[] providers = N().ToArray();
-            experiment.RunCount = aiw.ae().E();
-            return new SimulationJob(experiment, context, aiw.ae().d(), aiw.ae().E(), providers);
+            experiment.RunCount = aiw.SimulationQueue.RunCount;
+            return new RunRequest(experiment, context, aiw.SimulationQueue.IsLogging, aiw.SimulationQueue.RunCount, providers);
         }
 
         /// <summary>
@@ -1450,12 +1452,12 @@ namespace RenreNex.UI.Projects
         {
             if (enableDebug)
             {
-                double dt = aiw.aE().G();
+                double dt = aiw.SpecsControl.DTime;
                 // The debug interval is the configured span divided by the integration step,
                 // rounded to the nearest whole step. For example, a span of 0.5 with a step of 0.1
                 // gives 5 steps. A span shorter than half a step rounds to 0, and a negative span
                 // gives a negative count; both fall through to the check below.
-                int steps = (int)Math.Round(aiw.ae().c() / dt);
+                int steps = (int)Math.Round(aiw.SimulationQueue.TimePeriod / dt);
                 // The interval is never allowed below one step, so a debug run always reports at
                 // least once per step.
                 if (steps <= 0)
@@ -1476,23 +1478,23 @@ namespace RenreNex.UI.Projects
         /// </summary>
         private long GetStepLimit()
         {
-            double dt = aiw.aE().G();
+            double dt = aiw.SpecsControl.DTime;
             // The limit is the configured value times the step, rounded and then truncated to a
             // long. For example, 1000 with a step of 0.01 gives 10. A NaN or infinite product
             // makes the conversion to long give an unspecified value.
-            return (long)Math.Round(aiw.ae().D() * dt);
+            return (long)Math.Round(aiw.SimulationQueue.SpecsLoggingMaxCount * dt);
         }
 
         /// <summary>
         /// Компилирует модель, показывая курсор ожидания.
         /// </summary>
-        private RunResult CompileModel(IModelNode node, UiDispatcher uiDispatcher, string projectFile)
+        private SimulationJob CompileModel(ModelSource node, UiDispatcher uiDispatcher, string projectFile)
         {
             // When this check holds, the node returns an existing result and no wait cursor is
             // shown.
-            if (node.g())
+            if (node.HasJob)
             {
-                return node.l();
+                return node.Job;
             }
 
             // The previous cursor is saved so that the finally block can restore it. This holds
@@ -1503,7 +1505,7 @@ namespace RenreNex.UI.Projects
             ((FrameworkElement)form.Window()).Cursor = System.Windows.Input.Cursors.Wait;
             try
             {
-                return node.A(uiDispatcher, default(RunFlags), projectFile);
+                return node.CreateJob(uiDispatcher, default(ExecutionMode), projectFile);
             }
             finally
             {
@@ -1521,7 +1523,7 @@ namespace RenreNex.UI.Projects
             // session between events.
             if (canStop)
             {
-                session.B().l().C();
+                session.CurrentDocument.Job.Stop();
             }
         }
 
@@ -1534,7 +1536,7 @@ namespace RenreNex.UI.Projects
             // whenever there is no session.
             if (canRun)
             {
-                session.I();
+                session.StopSimulation();
             }
         }
 
@@ -1547,7 +1549,7 @@ namespace RenreNex.UI.Projects
             // does nothing.
             if (isPopupOpen)
             {
-                form.A(ShowResetPopup);
+                form.ShowPopup(ShowResetPopup);
             }
         }
 
@@ -1560,7 +1562,7 @@ namespace RenreNex.UI.Projects
             // the session step is skipped.
             if (isPopupOpen)
             {
-                session.j();
+                session.ReloadSimulationProject();
             }
 
             SetResultAvailable(false);
@@ -1576,7 +1578,7 @@ namespace RenreNex.UI.Projects
             // returned state is Off on both paths.
             if (!CanSave())
             {
-                form.A(ShowUnresolvedPopup);
+                form.ShowPopup(ShowUnresolvedPopup);
                 return state;
             }
 
@@ -1595,7 +1597,7 @@ namespace RenreNex.UI.Projects
         /// </summary>
         public void EditParameters()
         {
-            form.A(ShowParametersPopup);
+            form.ShowPopup(ShowParametersPopup);
         }
 
         /// <summary>
@@ -1618,7 +1620,7 @@ namespace RenreNex.UI.Projects
             {
                 // The export continues only when the project file yields a path. A cancelled or
                 // closed folder dialog ends the export without writing anything.
-                String filePath0 = form != null ? await form.File().K() : null;
+                String filePath0 = form != null ? await form.File().GetSavedPathAsync() : null;
                 if (filePath0 != null)
                 {
                     OpenFolderDialog dialog = new OpenFolderDialog();
@@ -1789,7 +1791,7 @@ namespace RenreNex.UI.Projects
         {
             if (aiw != null)
             {
-                String name = aiw.a().a();
+                String name = aiw.Document.Info().Name();
                 // Every character that is not a word character, whitespace or one of the listed
                 // punctuation marks becomes an underscore. Runs of underscores are then collapsed
                 // to one, so "a//b" becomes "a_b".
@@ -1894,12 +1896,12 @@ namespace RenreNex.UI.Projects
             YesNoControl control = new YesNoControl(resetText);
             // Each popup copies its background from the diagram's control, so all popups share the
             // editor's look.
-            control.InheritBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).A());
+            control.InheritBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
 
             // Declining the reset only hides the popup. No session or flag state changes.
             control.AddNoHandler(delegate (Object sender, EventArgs e)
             {
-                popup.IsShown(false);
+                popup.IsShown = false;
             });
 
             // Accepting the reset raises the result flag before the session step runs.
@@ -1907,12 +1909,12 @@ namespace RenreNex.UI.Projects
             // values.
             control.AddYesHandler(delegate (Object sender, EventArgs e)
             {
-                popup.IsShown(false);
+                popup.IsShown = false;
                 SetResultAvailable(true);
-                session.j();
+                session.ReloadSimulationProject();
             });
 
-            popup.Content(control);
+            popup.Content = control;
         }
 
         /// <summary>
@@ -1921,14 +1923,14 @@ namespace RenreNex.UI.Projects
         private void ShowUnresolvedPopup(ProjectPopup popup)
         {
             MessageControl control = new MessageControl(simulationUnresolvedText);
-            control.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).A());
+            control.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
 
             control.Confirmed += delegate (Object sender, EventArgs e)
             {
-                popup.IsShown(false);
+                popup.IsShown = false;
             };
 
-            popup.Content(control);
+            popup.Content = control;
         }
 
         /// <summary>
@@ -1939,66 +1941,66 @@ namespace RenreNex.UI.Projects
             SelectParameterControl control = new SelectParameterControl();
             // The editor is filled through the same formatters that the accept handler parses
             // back. Any value shown can therefore round-trip, including infinities and NaN.
-            control.SetStartTime(FormatReal(aiw.aE().F()));
-            control.SetStopTime(FormatReal(aiw.aE().f()));
-            control.SetDTime(FormatReal(aiw.aE().G()));
-            control.SetIntegrationMethod(aiw.aE().d());
-            control.SetRandomSource(aiw.aE().E());
-            control.SetRandomSeed(FormatInt(aiw.aE().e()));
-            control.SetRunCount(FormatInt(aiw.ae().E()));
+            control.SetStartTime(FormatReal(aiw.SpecsControl.StartTime));
+            control.SetStopTime(FormatReal(aiw.SpecsControl.StopTime));
+            control.SetDTime(FormatReal(aiw.SpecsControl.DTime));
+            control.SetIntegrationMethod((Theme)aiw.SpecsControl.Method);
+            control.SetRandomSource((Layout2)aiw.SpecsControl.Randomness);
+            control.SetRandomSeed(FormatInt(aiw.SpecsControl.RandomSeed));
+            control.SetRunCount(FormatInt(aiw.SimulationQueue.RunCount));
 
-            control.SetBackgroundFrom((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).A());
+            control.SetBackgroundFrom((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
 
             control.AddCancelled(delegate (Object sender, EventArgs e)
             {
-                popup.IsShown(false);
+                popup.IsShown = false;
             });
 
             control.AddAccepted(delegate (Object sender, EventArgs e)
             {
                 // The popup is closed before parsing, so a parse error is reported in a separate
                 // error popup rather than in the still-open editor.
-                popup.IsShown(false);
+                popup.IsShown = false;
 
                 try
                 {
                     // The values are applied one after another. If a later parse throws, the
                     // values already applied stay changed. Start, stop and step are set first, so
                     // a bad seed leaves the new time span in place.
-                    aiw.C("Updating the parameters");
-                    aiw.aE().A(ParseReal(control.GetStartTime()));
-                    aiw.aE().a(ParseReal(control.GetStopTime()));
-                    aiw.aE().B(ParseReal(control.GetDTime()));
+                    aiw.TraceMessage("Updating the parameters");
+                    aiw.SpecsControl.StartTime = ParseReal(control.GetStartTime());
+                    aiw.SpecsControl.StopTime = ParseReal(control.GetStopTime());
+                    aiw.SpecsControl.DTime = ParseReal(control.GetDTime());
                     // The run count is parsed and applied twice: once to the settings holding the
                     // time span and once to the settings used for the experiment run count.
-                    aiw.aE().a(ParseInt(control.GetRunCount()));
-                    aiw.aE().A(control.GetIntegrationMethod());
-                    aiw.aE().A(control.GetRandomSource());
-                    aiw.aE().A(ParseInt(control.GetRandomSeed()));
-                    aiw.ae().A(ParseInt(control.GetRunCount()));
+                    aiw.SpecsControl.RunCount = ParseInt(control.GetRunCount());
+                    aiw.SpecsControl.Method = (ViewState)control.GetIntegrationMethod();
+                    aiw.SpecsControl.Randomness = (PriorityLevel)control.GetRandomSource();
+                    aiw.SpecsControl.RandomSeed = ParseInt(control.GetRandomSeed());
+                    aiw.SimulationQueue.RunCount = ParseInt(control.GetRunCount());
 
-                    aiw.ac();
+                    aiw.UpdateControls();
                 }
                 catch (Exception ex)
                 {
                     // The exception message is shown to the user as is, in a popup styled with the
                     // same background as the others.
-                    form.A(delegate (ProjectPopup errorPopup)
+                    form.ShowPopup(delegate (ProjectPopup errorPopup)
                     {
                         MessageControl errorControl = new MessageControl(ex.Message);
-                        errorControl.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).A());
+                        errorControl.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
 
                         errorControl.Confirmed += delegate (Object errorSender, EventArgs errorArgs)
                         {
-                            errorPopup.IsShown(false);
+                            errorPopup.IsShown = false;
                         };
 
-                        errorPopup.Content(errorControl);
+                        errorPopup.Content = errorControl;
                     });
                 }
             });
 
-            popup.Content(control);
+            popup.Content = control;
         }
 
         /// <summary>
@@ -2016,14 +2018,14 @@ namespace RenreNex.UI.Projects
         {
             // The done message uses the text loaded under the title key as its message body.
             MessageControl content = new MessageControl(exportApplicationDoneTitle);
-            content.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).A());
+            content.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
 
             content.Confirmed += delegate (Object sender, EventArgs e)
             {
-                popup.IsShown(false);
+                popup.IsShown = false;
             };
 
-            popup.Content(content);
+            popup.Content = content;
         }
 
         /// <summary>
@@ -2034,9 +2036,9 @@ namespace RenreNex.UI.Projects
             // The settings are written with the invariant culture, so a decimal point is always a
             // dot whatever the user's locale is. That keeps the generated C# source parseable.
             return text
-                .Replace("${StartTime}", aiw.aE().F().ToString(CultureInfo.InvariantCulture))
-                .Replace("${StopTime}", aiw.aE().f().ToString(CultureInfo.InvariantCulture))
-                .Replace("${DTime}", aiw.aE().G().ToString(CultureInfo.InvariantCulture));
+                .Replace("${StartTime}", aiw.SpecsControl.StartTime.ToString(CultureInfo.InvariantCulture))
+                .Replace("${StopTime}", aiw.SpecsControl.StopTime.ToString(CultureInfo.InvariantCulture))
+                .Replace("${DTime}", aiw.SpecsControl.DTime.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>

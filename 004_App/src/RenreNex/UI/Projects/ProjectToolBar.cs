@@ -183,7 +183,7 @@ namespace RenreNex.UI.Projects
 			// All six services are read again on every change, and all become null together when
 			// the form is null. With a form set, UpdateButtons and the click handlers use them
 			// without null checks.
-			session = activeForm == null ? null : activeForm.Content();
+			session = activeForm == null ? null : activeForm.Content;
 			file = activeForm == null ? null : activeForm.File();
 			diagramCommands = activeForm == null ? null : activeForm.Diagram();
 			help = activeForm == null ? null : activeForm.Help();
@@ -615,12 +615,12 @@ namespace RenreNex.UI.Projects
 		
 		private void ZoomInButton_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
-			diagramCommands.ZoomIn();
+			diagramCommands.NavigateFirst();
 		}
 		
 		private void ZoomOutButton_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
-			diagramCommands.ZoomOut();
+			diagramCommands.NavigateLast();
 		}
 		
 		private void FeedbackButton_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -773,7 +773,7 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		private void OnRunChanged(object sender, EventArgs e)
 		{
-			bool canStart = panelManager.ExclusiveElement() == null && !simulation.CanRun();
+			bool canStart = panelManager.ExclusiveElement == null && !simulation.CanRun();
 			bool canStop = simulation.CanRun();
 			
 			SetEnabled(startButton, canStart);
@@ -790,7 +790,7 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		private void OnExclusiveChanged(object sender, EventArgs e)
 		{
-			bool noExclusive = panelManager.ExclusiveElement() == null;
+			bool noExclusive = panelManager.ExclusiveElement == null;
 			bool canStart = noExclusive && !simulation.CanRun();
 			bool canNew = noExclusive;
 			bool canOpen = noExclusive;
