@@ -4,6 +4,7 @@ using App.Axes;
 using App.Panels;
 using App.Tree;
 using Presentation;
+using PanelElement = Presentation.ResizableBase;
 
 namespace SfmNodes
 {
@@ -185,9 +186,9 @@ namespace SfmNodes
             /// <summary>
             /// The base decorator updates first, then the editor syncs to the same synchronizer.
             /// </summary>
-            public override void OnSelectionChanged(NodeSynchronizer synchronizer)
+            public override void NotifyChange(NodeSynchronizer synchronizer)
             {
-                base.OnSelectionChanged(synchronizer);
+                base.NotifyChange(synchronizer);
                 editor.SyncSelection(synchronizer);
             }
         }

@@ -6,7 +6,7 @@ namespace SfmNodes
 	/// <summary>
 	/// Represents an abstract stock node.
 	/// </summary>
-	public abstract class StockNodeBase : SelectableLink
+	public abstract partial class StockNodeBase : SelectableLink
 	{
 		/// <summary>
 		/// Called before the stock changes.

@@ -31,6 +31,14 @@ namespace Presentation
 		}
 
 		/// <summary>
+		/// Returns the host of the node; null while the node is not attached.
+		/// </summary>
+		protected NodeHost GetHost()
+		{
+			return node.GetHost();
+		}
+
+		/// <summary>
 		/// Returns the room taken to the left of the node.
 		/// </summary>
 		protected virtual int GetLeftOffset()

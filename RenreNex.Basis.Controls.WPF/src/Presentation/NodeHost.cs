@@ -18,6 +18,8 @@ namespace Presentation
 		private readonly List<ResizableBase> nodes;
 		private ValueChangedHandler changeRecorded;
 		private readonly FSharpEvent<EventHandler, EventArgs> changed;
+		private readonly FSharpEvent<EventHandler, EventArgs> activated;
+		private readonly FSharpEvent<EventHandler, EventArgs> deactivated;
 
 		/// <summary>
 		/// Creates a host drawing on the canvas.
@@ -27,6 +29,8 @@ namespace Presentation
 			this.canvas = canvas;
 			nodes = new List<ResizableBase>();
 			changed = new FSharpEvent<EventHandler, EventArgs>();
+			activated = new FSharpEvent<EventHandler, EventArgs>();
+			deactivated = new FSharpEvent<EventHandler, EventArgs>();
 		}
 
 		/// <summary>
@@ -36,6 +40,38 @@ namespace Presentation
 		public IDelegateEvent<EventHandler> GetChanged()
 		{
 			return changed.Publish;
+		}
+
+		/// <summary>
+		/// Returns the event raised when the host becomes the active one.
+		/// </summary>
+		public IDelegateEvent<EventHandler> Activated()
+		{
+			return activated.Publish;
+		}
+
+		/// <summary>
+		/// Returns the event raised when the host is no longer the active one.
+		/// </summary>
+		public IDelegateEvent<EventHandler> Deactivated()
+		{
+			return deactivated.Publish;
+		}
+
+		/// <summary>
+		/// Makes the host the active one.
+		/// </summary>
+		public void Activate()
+		{
+			activated.Trigger(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Ends the host being the active one.
+		/// </summary>
+		public void Deactivate()
+		{
+			deactivated.Trigger(this, EventArgs.Empty);
 		}
 
 		/// <summary>
