@@ -10,15 +10,19 @@ namespace SfmNodes
     /// </summary>
     public class CurvedLink : LinkElement, RenreNex.Sheets.IPropertySheetProvider
     {
+        public CurvedLink(string id) : base(id)
+        {
+        }
+
         public override CurveShape CurveLayer2()
         {
             // Layer 0 is the curve and layer 1 the description. The casts depend on this order.
-            return (CurveShape) ((ElementHost) this).GetLayers()[0];
+            return (CurveShape) ((ElementHost) this).Children()[0];
         }
 
         public override DescribedItem DescriptiveLayer3()
         {
-            return (DescribedItem) ((ElementHost) this).GetLayers()[1];
+            return (DescribedItem) ((ElementHost) this).Children()[1];
         }
 
         public RenreNex.Sheets.IPropertySheet GetPropertySheet()

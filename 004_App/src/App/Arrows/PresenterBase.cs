@@ -1,4 +1,4 @@
-using App.Presentation;
+using App.Boundaries;
 using StockFlow.Connectors;
 
 namespace App.Arrows
@@ -20,7 +20,7 @@ namespace App.Arrows
 		/// <summary>
 		/// Returns the state, creating it when needed.
 		/// </summary>
-		protected override ElementState GetOrCreateState()
+		protected override ElementState CreateModel()
 		{
 			// The state is created lazily on first request and then reused; the check is not
 			// synchronized, so two threads calling at once could each create one.

@@ -8,7 +8,7 @@ namespace App.Overlays
     /// <summary>
     /// Represents the base type for link nodes.
     /// </summary>
-    public abstract class LinkNodeBase : LinkShapeBase
+    public abstract partial class LinkNodeBase : LinkShapeBase
     {
         /// <summary>
         /// Initializes a new instance of the class.
