@@ -16,7 +16,7 @@ namespace Auxiliaries
 	/// <summary>
 	/// Represents the stock node.
 	/// </summary>
-	public class StockNode : StockNodeCore, IPropertySheetProvider
+	public class StockNode : StockNodeBase, IPropertySheetProvider
 	{
 		/// <summary>
 		/// Initializes a new instance of the class.

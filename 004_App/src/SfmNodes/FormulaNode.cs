@@ -5,6 +5,7 @@ using Captions;
 using Flows;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;
+using RectangleEventHandler = Abstractions.RectangleChangedEventHandler;
 
 namespace SfmNodes
 {

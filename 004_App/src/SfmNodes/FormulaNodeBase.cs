@@ -7,7 +7,7 @@ namespace SfmNodes
 	/// <summary>
 	/// Represents an abstract resizable node.
 	/// </summary>
-	public abstract class FormulaNodeBase : ResizableOverlay
+	public abstract partial class FormulaNodeBase : ResizableOverlay
 	{
 		/// <summary>
 		/// Initializes a new instance of the class.

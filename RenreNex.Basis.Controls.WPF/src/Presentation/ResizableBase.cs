@@ -154,6 +154,14 @@ namespace Presentation
 		}
 
 		/// <summary>
+		/// Returns the layers of the node: its elements, in their order.
+		/// </summary>
+		public IShape[] GetLayers()
+		{
+			return GetElements();
+		}
+
+		/// <summary>
 		/// Returns the descriptor of the node's kind; null when the kind has none.
 		/// </summary>
 		public virtual NodeDescriptor GetDescriptor()

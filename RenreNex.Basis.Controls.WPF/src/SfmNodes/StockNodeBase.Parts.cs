@@ -7,7 +7,7 @@ namespace SfmNodes
 		/// <summary>
 		/// Returns the stock of the node.
 		/// </summary>
-		public Stock GetStock()
+		public virtual Stock GetStock()
 		{
 			return GetNamedNode();
 		}

@@ -1,0 +1,29 @@
+using App.Overlays;
+
+namespace SfmNodes
+{
+	public abstract partial class FormulaNodeBase
+	{
+		private EventfulNamedObject referencedPath;
+
+		/// <summary>
+		/// Gets the named object the reference node refers to; null while it refers to none.
+		/// </summary>
+		public EventfulNamedObject GetReferencedPath()
+		{
+			return referencedPath;
+		}
+
+		/// <summary>
+		/// Points the reference node at the named object and draws it again.
+		/// </summary>
+		public void SetReferencedPath(EventfulNamedObject value)
+		{
+			if (referencedPath != value)
+			{
+				referencedPath = value;
+				RefreshState();
+			}
+		}
+	}
+}
