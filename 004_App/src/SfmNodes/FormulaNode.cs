@@ -29,7 +29,7 @@ namespace SfmNodes
 		{
 			// Relies on the component order of the descriptor: index 0 is the shape, index 1 the
 			// label.
-			return (ShapeElement)GetLayers()[0];
+			return (ShapeElement)Children()[0];
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace SfmNodes
 		/// </summary>
 		public override LabelElement GetLabelLayer()
 		{
-			return (LabelElement)GetLayers()[1];
+			return (LabelElement)Children()[1];
 		}
 
 		/// <summary>

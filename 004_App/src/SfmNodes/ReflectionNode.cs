@@ -9,6 +9,7 @@ using Flows;
 using Model;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;
+using RectangleEventHandler = Abstractions.RectangleChangedEventHandler;
 
 namespace SfmNodes
 {

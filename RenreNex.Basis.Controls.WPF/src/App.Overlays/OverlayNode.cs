@@ -5,7 +5,7 @@ namespace App.Overlays
 	/// <summary>
 	/// A node drawn over the diagram, over the nodes it stands for.
 	/// </summary>
-	public abstract class OverlayNode : ObservableShape
+	public abstract class OverlayNode : Captions.RectangleBase
 	{
 		/// <summary>
 		/// Creates the node with the given name.

@@ -3,7 +3,7 @@ namespace App.Overlays
 	/// <summary>
 	/// Represents an abstract stock-and-flow node.
 	/// </summary>
-	public abstract class SfmNodeBase : OverlayNode
+	public abstract partial class SfmNodeBase : OverlayNode
 	{
 		/// <summary>
 		/// Initializes a new instance of the class.

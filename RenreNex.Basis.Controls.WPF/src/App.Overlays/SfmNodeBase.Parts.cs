@@ -1,0 +1,29 @@
+using SfmNodes;
+
+namespace App.Overlays
+{
+	public abstract partial class SfmNodeBase
+	{
+		private FormulaNodeBase referenceNode;
+
+		/// <summary>
+		/// Gets the reference node this node reflects; null while it reflects none.
+		/// </summary>
+		public FormulaNodeBase GetReferenceNode()
+		{
+			return referenceNode;
+		}
+
+		/// <summary>
+		/// Makes this node reflect the reference node and draws it again.
+		/// </summary>
+		public void SetReferenceNode(FormulaNodeBase value)
+		{
+			if (referenceNode != value)
+			{
+				referenceNode = value;
+				RefreshState();
+			}
+		}
+	}
+}
