@@ -77,7 +77,7 @@ namespace Auxiliaries {
 			// A changed state is revalidated rather than reset; only an unchanged state is put
 			// back to None.
 			if (dirty) {
-				Revalidate ();
+				RefreshState ();
 			} else {
 
 				// Events are raised only when the state actually moves to None.

@@ -19,6 +19,14 @@ namespace SfmNodes
 		}
 
 		/// <summary>
+		/// Returns the text of the node's error; null while it has none.
+		/// </summary>
+		protected virtual string GetErrorText()
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// Returns whether the node may be dropped into this one: it is at the top and lies
 		/// within this node's bounds.
 		/// </summary>
