@@ -329,8 +329,9 @@ namespace RenreNex.Tests
                 ((DiagramPage)form.MainDiagram.GetCurrentDocument()).GetModel().GetDocument().Entries().Add(stock);
                 stock.Complete();
                 stock.GetEquation().SetEquation("100");
-                form.Model.Model().Specs().StopTime = 1e9;
+                form.Model.Model().Specs().StopTime = 1e6;
                 form.Model.Model().Specs().DTime = 100;
+                form.Model.Model().Queue().RunCount = 1000;
                 typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
                 form.FileManager.Save();
                 form.SimulationPanel.TryStartSimulation();

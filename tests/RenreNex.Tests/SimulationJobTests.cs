@@ -243,6 +243,17 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J14: a run with a small time step goes on to the stop time (the most steps logged limit only a logged run).</summary>
+		[AvaloniaFact]
+		public void SmallTimeStepRunsToTheStopTime()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 0.01;
+				Assert.Equal(100 * Math.Pow(0.999, 1000), TableValue(Run(project), "Stock1"), 9);
+			}
+		}
+
 		/// <summary>J14: Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
 		[AvaloniaFact]
 		public void StopEndsTheRunsBeforeTheirCount()

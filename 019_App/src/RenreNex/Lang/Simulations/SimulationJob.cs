@@ -60,8 +60,8 @@ namespace RenreNex.Lang.Simulations
 		}
 
 		/// <summary>
-		/// Runs the request; stepCount, when not negative, and maxStepCount limit the steps of
-		/// each run.
+		/// Runs the request; stepCount, when not negative, limits the steps of each run, and
+		/// maxStepCount, the most steps logged, limits them when the runs are logged.
 		/// </summary>
 		public void Start(RunRequest request, int stepCount, long maxStepCount)
 		{
@@ -81,7 +81,7 @@ namespace RenreNex.Lang.Simulations
 			{
 				steps = stepCount;
 			}
-			if (maxStepCount > 0 && maxStepCount < steps)
+			if (request.IsLogging && maxStepCount > 0 && maxStepCount < steps)
 			{
 				steps = maxStepCount;
 			}
