@@ -15,9 +15,10 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, and the random draws random, randomInt, normal, exponential, erlang,
-	/// poisson and binomial from the generator of the run). A phrase that is not an expression of
-	/// a variable is an error, with its place in the text.
+	/// prod, integ, not, the smooths and delays of the first, third and n-th order, and the
+	/// random draws random, randomInt, normal, exponential, erlang, poisson and binomial from
+	/// the generator of the run). A phrase that is not an expression of a variable is an error,
+	/// with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -182,6 +183,18 @@ namespace Core
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value23:
+					return args.Length == 3 ? Expression.Annuity(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.AnnuityFromSpot);
+				case TokenKind.Value24:
+					return args.Length == 3 ? Expression.Annuity360(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.AnnuityFromYield);
+				case TokenKind.Value25:
+					return args.Length == 4 ? Expression.AnnuityTerms(args[0], args[1], Order(application, word, items), args[3]) : Expression.AnnuityPeriods(args[0], args[1], Order(application, word, items));
+				case TokenKind.Value26:
+					return args.Length == 3 ? Expression.Futures(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.FuturesFromSpot);
+				case TokenKind.Value27:
+					return args.Length == 3 ? Expression.Futures360(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.FuturesFromYield);
+				case TokenKind.Value28:
+					return args.Length == 4 ? Expression.FuturesTerms(args[0], args[1], Order(application, word, items), args[3]) : Expression.FuturesPeriods(args[0], args[1], Order(application, word, items));
 				case TokenKind.Value58:
 					Expect(application, word, args, 2);
 					return Expression.Sum2(args[0], args[1]);
@@ -212,6 +225,24 @@ namespace Core
 				default:
 					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
 			}
+		}
+
+		private static Expression Lagged(Application application, string word, Expression[] args, Func<Expression, Expression, Expression> lag)
+		{
+			Expect(application, word, args, 2);
+			return lag(args[0], args[1]);
+		}
+
+		/// <summary>
+		/// The order of an n-th order smooth or delay: its third argument, a whole number.
+		/// </summary>
+		private static int Order(Application application, string word, Expr[] items)
+		{
+			if (items.Length < 3 || items.Length > 4 || !(items[2] is IntegerLiteral order) || order.Value < 1)
+			{
+				throw new ErrorBase(application.Span(), "The function " + word + " takes its order as its third argument, a whole number");
+			}
+			return order.Value;
 		}
 
 		private static Expression Unary(Application application, string word, Expression[] args, Symbol symbol)
