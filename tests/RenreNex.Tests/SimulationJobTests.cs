@@ -180,6 +180,7 @@ namespace RenreNex.Tests
 		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]
 		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi", 10.5)]
 		[InlineData("smooth(time, 2) + delay(3, 2) - smoothN(3, 2, 3, 3)", 8.006342423877868)]
+		[InlineData("sinwave(2, 8) + coswave(2, 8) + forecast(1, 2, 3) + trend(1, 2, 0)", 3)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))

@@ -15,10 +15,10 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, the smooths and delays of the first, third and n-th order, and the
-	/// random draws random, randomInt, normal, exponential, erlang, poisson and binomial from
-	/// the generator of the run). A phrase that is not an expression of a variable is an error,
-	/// with its place in the text.
+	/// prod, integ, not, the smooths and delays of the first, third and n-th order, forecast,
+	/// trend, sinwave, coswave, and the random draws random, randomInt, normal, exponential,
+	/// erlang, poisson and binomial from the generator of the run). A phrase that is not an
+	/// expression of a variable is an error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -195,6 +195,18 @@ namespace Core
 					return args.Length == 3 ? Expression.Futures360(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.FuturesFromYield);
 				case TokenKind.Value28:
 					return args.Length == 4 ? Expression.FuturesTerms(args[0], args[1], Order(application, word, items), args[3]) : Expression.FuturesPeriods(args[0], args[1], Order(application, word, items));
+				case TokenKind.Value29:
+					Expect(application, word, args, 3);
+					return Expression.Accrual(args[0], args[1], args[2]);
+				case TokenKind.Value30:
+					Expect(application, word, args, 3);
+					return Expression.Yield(args[0], args[1], args[2]);
+				case TokenKind.Value56:
+					Expect(application, word, args, 2);
+					return Expression.Scale(args[0], args[1]);
+				case TokenKind.Value57:
+					Expect(application, word, args, 2);
+					return Expression.ScaleInverse(args[0], args[1]);
 				case TokenKind.Value58:
 					Expect(application, word, args, 2);
 					return Expression.Sum2(args[0], args[1]);
