@@ -166,7 +166,7 @@ namespace RenreNex.Tests
             Assert.Equal(Commands.DisplayMode.Sticks, reopened.GetStyle().PlotType);
         }
 
-        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page.</summary>
+        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void EquationEditorEditsTheSelectedVariable()
         {
@@ -208,6 +208,11 @@ namespace RenreNex.Tests
             model.OpenFromStream(saved);
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.GetName() == "Water");
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
+
+            form.Simulation.Undo();
+            Assert.Equal(("Stock1", "", ""), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
+            form.Simulation.Redo();
+            Assert.Equal(("Water", "Auxiliary1 * 2"), (stock.GetName(), stock.GetEquation().GetEquation()));
         }
 
         /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>

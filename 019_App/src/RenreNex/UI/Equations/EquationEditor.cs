@@ -107,10 +107,15 @@ namespace RenreNex.UI.Equations
 			return found.Count == 0;
 		}
 
+		/// <summary>
+		/// A changed name, equation or description is a step of the page's change log, so the
+		/// project is modified and the step is undone and redone.
+		/// </summary>
 		protected override void Apply()
 		{
 			if (model != null)
 			{
+				string name = model.Name, equation = model.GetEquation(), description = model.GetDescription();
 				model.Name = nameBox.Text.Trim();
 				model.SetEquation(equationBox.Text ?? "");
 				descriptionEditor.Commit();
@@ -119,7 +124,27 @@ namespace RenreNex.UI.Equations
 					flowPanel.Commit();
 				}
 				errors.Text = GetNodeMessage();
+				if (GetPage() != null && (name != model.Name || equation != model.GetEquation() || description != model.GetDescription()))
+				{
+					global::Documents.ChangeLog changes = GetPage().GetDocument().Changes();
+					changes.Record(Restore(changes, model, name, equation, description));
+					changes.Flush();
+				}
 			}
+		}
+
+		/// <summary>
+		/// Puts the name, equation and description back, recording what puts them forward again.
+		/// </summary>
+		private static Action Restore(global::Documents.ChangeLog changes, EquationModel model, string name, string equation, string description)
+		{
+			return () =>
+			{
+				changes.Record(Restore(changes, model, model.Name, model.GetEquation(), model.GetDescription()));
+				model.Name = name;
+				model.SetEquation(equation);
+				model.SetDescription(description);
+			};
 		}
 
 		/// <summary>
