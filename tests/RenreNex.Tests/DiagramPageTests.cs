@@ -123,7 +123,7 @@ namespace RenreNex.Tests
             Assert.Equal(1.25, design.View.Zoom.Scale);
         }
 
-        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, and the plot is saved with the page.</summary>
+        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()
         {
@@ -164,6 +164,11 @@ namespace RenreNex.Tests
             model.OpenFromStream(saved);
             var reopened = (DesignElement)Assert.Single(model.LibraryObjects().GetItem(0).GetDocument().Entries());
             Assert.Equal(Commands.DisplayMode.Sticks, reopened.GetStyle().PlotType);
+
+            form.Simulation.Undo();
+            Assert.Equal(Commands.DisplayMode.Lines, plot.PlotType);
+            form.Simulation.Redo();
+            Assert.Equal(Commands.DisplayMode.Sticks, plot.PlotType);
         }
 
         /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page, and the edit is undone and redone (J8).</summary>

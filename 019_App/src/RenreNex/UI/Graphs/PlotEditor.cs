@@ -38,6 +38,7 @@ namespace RenreNex.UI.Graphs
 		private IGraphicStyle editing;
 		private GraphNode editingGraph;
 		private AxisValues axesOnEdit;
+		private PlotValues valuesOnEdit;
 		private StackPanel yAxesPanel;
 
 		protected override string GetTitle(object element)
@@ -123,6 +124,7 @@ namespace RenreNex.UI.Graphs
 				ShowYAxes();
 				FollowAxes(true);
 			}
+			valuesOnEdit = new PlotValues(style, editingGraph);
 			return panel;
 		}
 
@@ -140,6 +142,14 @@ namespace RenreNex.UI.Graphs
 			{
 				axesOnEdit = new AxisValues(editingGraph);
 			}
+			PlotValues applied = new PlotValues(editing, editingGraph);
+			if (GetPage() != null && editing != null && !applied.Equals(valuesOnEdit))
+			{
+				global::Documents.ChangeLog changes = GetPage().GetDocument().Changes();
+				changes.Record(valuesOnEdit.Restore(changes));
+				changes.Flush();
+			}
+			valuesOnEdit = applied;
 		}
 
 		private void Edit(Action change)
@@ -247,6 +257,67 @@ namespace RenreNex.UI.Graphs
 		}
 
 		/// <summary>
+		/// The settings of a chart that an applied edit changes: its plot type, title, marks, grid,
+		/// the variables it plots and its axes. Putting them back records what puts the others
+		/// back again, so an applied edit is a step of the page's change log.
+		/// </summary>
+		private sealed class PlotValues
+		{
+			private readonly IGraphicStyle style;
+			private readonly GraphNode graph;
+			private readonly DisplayMode plotType;
+			private readonly string title;
+			private readonly bool showMarks;
+			private readonly bool showGrid;
+			private readonly object[] variables;
+			private readonly AxisValues axes;
+
+			public PlotValues(IGraphicStyle style, GraphNode graph)
+			{
+				this.style = style;
+				this.graph = graph;
+				if (style != null)
+				{
+					plotType = style.PlotType;
+					title = style.Title;
+					showMarks = style.ShowMarks;
+					showGrid = style.ShowGrid;
+					variables = new object[style.Source.Count];
+					style.Source.CopyTo(variables, 0);
+				}
+				axes = graph == null ? null : new AxisValues(graph);
+			}
+
+			public bool Equals(PlotValues other)
+			{
+				return other != null && plotType == other.plotType && title == other.title && showMarks == other.showMarks
+					&& showGrid == other.showGrid && System.Linq.Enumerable.SequenceEqual(variables, other.variables)
+					&& (axes == null ? other.axes == null : axes.Equals(other.axes));
+			}
+
+			public Action Restore(global::Documents.ChangeLog changes)
+			{
+				return () =>
+				{
+					changes.Record(new PlotValues(style, graph).Restore(changes));
+					style.PlotType = plotType;
+					style.Title = title;
+					style.ShowMarks = showMarks;
+					style.ShowGrid = showGrid;
+					style.Source.Clear();
+					foreach (object variable in variables)
+					{
+						style.Source.Add(variable);
+					}
+					if (graph != null)
+					{
+						axes.Restore(graph);
+					}
+				};
+			}
+		}
+
+		/// <summary>
 		/// The settings of the axes of a graph when an edit began, the y axes by their index.
 		/// </summary>
 		private sealed class AxisValues
@@ -268,6 +339,13 @@ namespace RenreNex.UI.Graphs
 					minimums[i] = axis.Opacity;
 					maximums[i] = axis.MaxValue;
 				}
+			}
+
+			public bool Equals(AxisValues other)
+			{
+				return System.Linq.Enumerable.SequenceEqual(autoScales, other.autoScales)
+					&& System.Linq.Enumerable.SequenceEqual(minimums, other.minimums)
+					&& System.Linq.Enumerable.SequenceEqual(maximums, other.maximums);
 			}
 
 			public void Restore(GraphNode graph)
