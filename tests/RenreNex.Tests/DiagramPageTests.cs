@@ -203,6 +203,7 @@ namespace RenreNex.Tests
 
             boxes[0].Text = "Water";
             editor.GetLogicalDescendants().OfType<global::App.Tabs.EquationDescriptionEditor>().Single().GetLogicalDescendants().OfType<TextBox>().Last().Text = "The water in the tank";
+            ((StackPanel)editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.DiscriminantPanel>().Single().Content).Children.OfType<ComboBox>().Single(box => box.IsVisible).SelectedItem = "conveyor";
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Equal(("Water", "Auxiliary1 * 2", "The water in the tank"), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
 
@@ -215,9 +216,9 @@ namespace RenreNex.Tests
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
 
             form.Simulation.Undo();
-            Assert.Equal(("Stock1", "", ""), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
+            Assert.Equal(("Stock1", "", "", Abstractions.Scale.Reservoir), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription(), stock.GetStock().StockType()));
             form.Simulation.Redo();
-            Assert.Equal(("Water", "Auxiliary1 * 2"), (stock.GetName(), stock.GetEquation().GetEquation()));
+            Assert.Equal(("Water", "Auxiliary1 * 2", Abstractions.Scale.Conveyer), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetStock().StockType()));
         }
 
         /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>

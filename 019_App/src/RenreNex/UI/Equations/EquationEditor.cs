@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Resources;
 using Avalonia.Controls;
 using Avalonia.Layout;
@@ -108,14 +109,14 @@ namespace RenreNex.UI.Equations
 		}
 
 		/// <summary>
-		/// A changed name, equation or description is a step of the page's change log, so the
-		/// project is modified and the step is undone and redone.
+		/// An applied change is a step of the page's change log, so the project is modified and
+		/// the step is undone and redone.
 		/// </summary>
 		protected override void Apply()
 		{
 			if (model != null)
 			{
-				string name = model.Name, equation = model.GetEquation(), description = model.GetDescription();
+				VariableValues values = new VariableValues(model);
 				model.Name = nameBox.Text.Trim();
 				model.SetEquation(equationBox.Text ?? "");
 				descriptionEditor.Commit();
@@ -124,27 +125,86 @@ namespace RenreNex.UI.Equations
 					flowPanel.Commit();
 				}
 				errors.Text = GetNodeMessage();
-				if (GetPage() != null && (name != model.Name || equation != model.GetEquation() || description != model.GetDescription()))
+				if (GetPage() != null && !values.Equals(new VariableValues(model)))
 				{
 					global::Documents.ChangeLog changes = GetPage().GetDocument().Changes();
-					changes.Record(Restore(changes, model, name, equation, description));
+					changes.Record(values.Restore(changes));
 					changes.Flush();
 				}
 			}
 		}
 
 		/// <summary>
-		/// Puts the name, equation and description back, recording what puts them forward again.
+		/// What the editor applies to a variable: its name, equation and description, and for a
+		/// stock its kind and the order and two-way flags of its flows. Putting them back records
+		/// what puts the others back again.
 		/// </summary>
-		private static Action Restore(global::Documents.ChangeLog changes, EquationModel model, string name, string equation, string description)
+		private sealed class VariableValues
 		{
-			return () =>
+			private readonly EquationModel model;
+			private readonly string name;
+			private readonly string equation;
+			private readonly string description;
+			private readonly Flows.Stock stock;
+			private readonly Abstractions.Scale stockType;
+			private readonly Domain.IChartElement[][] flows;
+			private readonly bool[] twoWay;
+
+			public VariableValues(EquationModel model)
 			{
-				changes.Record(Restore(changes, model, model.Name, model.GetEquation(), model.GetDescription()));
-				model.Name = name;
-				model.SetEquation(equation);
-				model.SetDescription(description);
-			};
+				this.model = model;
+				name = model.Name;
+				equation = model.GetEquation();
+				description = model.GetDescription();
+				stock = model.GetVariable() as Flows.Stock;
+				if (stock != null)
+				{
+					stockType = stock.StockType();
+					flows = new Domain.IChartElement[][] { SideFlows(Domain.Alignment.Left).ToArray(), SideFlows(Domain.Alignment.Right).ToArray() };
+					twoWay = flows[0].Concat(flows[1]).Select(flow => flow.Dirty).ToArray();
+				}
+			}
+
+			private IList<Domain.IChartElement> SideFlows(Domain.Alignment side)
+			{
+				return stock.GetConnections().GetFlows(side);
+			}
+
+			public bool Equals(VariableValues other)
+			{
+				return name == other.name && equation == other.equation && description == other.description
+					&& (stock == null || (stockType == other.stockType && flows[0].SequenceEqual(other.flows[0])
+						&& flows[1].SequenceEqual(other.flows[1]) && twoWay.SequenceEqual(other.twoWay)));
+			}
+
+			public Action Restore(global::Documents.ChangeLog changes)
+			{
+				return () =>
+				{
+					changes.Record(new VariableValues(model).Restore(changes));
+					model.Name = name;
+					model.SetEquation(equation);
+					model.SetDescription(description);
+					if (stock != null)
+					{
+						stock.SetStockType(stockType);
+						Domain.IChartElement[] all = flows[0].Concat(flows[1]).ToArray();
+						for (int i = 0; i < all.Length; i++)
+						{
+							all[i].Dirty = twoWay[i];
+						}
+						for (int side = 0; side < 2; side++)
+						{
+							IList<Domain.IChartElement> list = SideFlows(side == 0 ? Domain.Alignment.Left : Domain.Alignment.Right);
+							list.Clear();
+							foreach (Domain.IChartElement flow in flows[side])
+							{
+								list.Add(flow);
+							}
+						}
+					}
+				};
+			}
 		}
 
 		/// <summary>
