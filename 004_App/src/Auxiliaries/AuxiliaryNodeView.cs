@@ -14,28 +14,35 @@ using Captions;
 using Flows;
 using Model;
 using SfmNodes;
+using NamedNode = SfmNodes.NamedNode;
+using RectangularNodeEventHandler = Abstractions.RectangleChangedEventHandler;
 
 /// <summary>
 /// Auxiliary node whose layers are fixed by position: 0 is the shape, 1 the image, 2 the
 /// description.
 /// </summary>
-public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
+public class AuxiliaryNodeView : LabeledAuxiliaryNode, IPropertySheetProvider
 {
+    public AuxiliaryNodeView(String name)
+        : base(name)
+    {
+    }
+
     public override ShapeElement GetShapeLayer()
     {
         // Throws InvalidCastException if the layer order differs from the one the module's
         // factories build.
-        return (ShapeElement)((ElementHost)this).Layers()[0];
+        return (ShapeElement)((ElementHost)this).Children()[0];
     }
 
     public override ImageItem GetImageLayer()
     {
-        return (ImageItem)((ElementHost)this).Layers()[1];
+        return (ImageItem)((ElementHost)this).Children()[1];
     }
 
     private DescribedItem GetDescriptionLayer()
     {
-        return (DescribedItem)((ElementHost)this).Layers()[2];
+        return (DescribedItem)((ElementHost)this).Children()[2];
     }
 
     public IPropertySheet GetPropertySheet()
@@ -84,12 +91,12 @@ public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
         {
             get
             {
-                return namedNode.NameLabelLayer().GetText();
+                return namedNode.LabelLayer3().GetText();
             }
 
             set
             {
-                namedNode.NameLabelLayer().SetText(value);
+                namedNode.LabelLayer3().SetText(value);
             }
         }
 
@@ -117,7 +124,7 @@ public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
         protected override void Bind()
         {
             base.Bind();
-            LabelElement layer = namedNode.NameLabelLayer();
+            LabelElement layer = namedNode.LabelLayer3();
             // Rendered maps to Changing and Measured maps to Changed, matching the handlers passed
             // in.
             layer.AddRenderedHandler(
@@ -137,7 +144,7 @@ public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
         protected override void Unbind()
         {
             base.Unbind();
-            LabelElement layer = namedNode.NameLabelLayer();
+            LabelElement layer = namedNode.LabelLayer3();
             // Removal uses new delegate instances; this works because delegates to the same target
             // and method compare equal.
             layer.RemoveRenderedHandler(
@@ -159,7 +166,7 @@ public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
         {
             // Only text changes of the label affect the AuxiliaryName property, so other sizing
             // members are ignored.
-            if (member == Sizing.Text)
+            if (member == Sizing.A)
             {
                 OnPropertySheetChanging(EventArgs.Empty);
             }
@@ -168,7 +175,7 @@ public class AuxiliaryNodeView : AuxiliaryNodeShape, IPropertySheetProvider
         private void NameLabelLayerChanged(LabelElement layer,
             Sizing member)
         {
-            if (member == Sizing.Text)
+            if (member == Sizing.A)
             {
                 OnPropertySheetChanged(EventArgs.Empty);
             }

@@ -7,7 +7,7 @@ using System;
 /// <summary>
 /// Abstract base for auxiliary nodes; it only passes the name up to AuxiliaryNodeBase.
 /// </summary>
-public abstract class AuxiliaryNode : AuxiliaryNodeBase
+public abstract partial class AuxiliaryNode : AuxiliaryNodeBase
 {
     public AuxiliaryNode(String name)
         : base(name)
