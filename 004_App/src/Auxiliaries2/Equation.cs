@@ -134,6 +134,15 @@ namespace Auxiliaries2
 		}
 
 		/// <summary>
+		/// Returns what defines the variable: the element that holds its equation; null for an
+		/// equation held by none.
+		/// </summary>
+		public object GetDefinition()
+		{
+			return owner;
+		}
+
+		/// <summary>
 		/// Gives the equation to the element that holds it.
 		/// </summary>
 		public void SetOwner(object value)
