@@ -123,7 +123,7 @@ namespace RenreNex.Tests
             Assert.Equal(1.25, design.View.Zoom.Scale);
         }
 
-        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, and the plot is saved with the page.</summary>
+        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()
         {
@@ -164,9 +164,14 @@ namespace RenreNex.Tests
             model.OpenFromStream(saved);
             var reopened = (DesignElement)Assert.Single(model.LibraryObjects().GetItem(0).GetDocument().Entries());
             Assert.Equal(Commands.DisplayMode.Sticks, reopened.GetStyle().PlotType);
+
+            form.Simulation.Undo();
+            Assert.Equal(Commands.DisplayMode.Lines, plot.PlotType);
+            form.Simulation.Redo();
+            Assert.Equal(Commands.DisplayMode.Sticks, plot.PlotType);
         }
 
-        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page.</summary>
+        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void EquationEditorEditsTheSelectedVariable()
         {
@@ -208,6 +213,11 @@ namespace RenreNex.Tests
             model.OpenFromStream(saved);
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.GetName() == "Water");
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
+
+            form.Simulation.Undo();
+            Assert.Equal(("Stock1", "", ""), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
+            form.Simulation.Redo();
+            Assert.Equal(("Water", "Auxiliary1 * 2"), (stock.GetName(), stock.GetEquation().GetEquation()));
         }
 
         /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>

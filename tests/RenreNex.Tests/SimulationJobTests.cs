@@ -172,13 +172,15 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>The keywords and functions of an equation are the terms they name, at the stop time 10.</summary>
+		/// <summary>The keywords and functions of an equation are the terms they name, at the stop time 10 (a smooth of the time by Euler's steps of 0.5 lags it by 2).</summary>
 		[AvaloniaTheory]
 		[InlineData("abs(0 - time) + sqrt(time * 10) + int(time / 4) + round(time / 4)", 24)]
 		[InlineData("exp(0) + log(1) + sin(0) + cos(0) + tan(0) + log(8, 2)", 5)]
 		[InlineData("mod(time, 3) + 2 ^ 3 + power(2, 2) + min(time, 3, 5) + max(time, 3)", 26)]
 		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]
 		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi", 10.5)]
+		[InlineData("smooth(time, 2) + delay(3, 2) - smoothN(3, 2, 3, 3)", 8.006342423877868)]
+		[InlineData("sinwave(2, 8) + coswave(2, 8) + forecast(1, 2, 3) + trend(1, 2, 0)", 3)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))
@@ -216,6 +218,41 @@ namespace RenreNex.Tests
 				string[] names = rows[0].Split(',');
 				Assert.Equal(new[] { "Run", "0", "1" }, rows.Select(row => row.Split(',')[0]));
 				Assert.Equal(100 * Math.Pow(0.95, 20), double.Parse(rows[2].Split(',')[Array.IndexOf(names, "Stock1")], System.Globalization.CultureInfo.InvariantCulture), 9);
+			}
+		}
+
+		/// <summary>J13: the randomness, the seed and the run count reach the runs: a random draw differs from run to run with the strong generator, and the seeded generator draws the same again when the model is started again.</summary>
+		[AvaloniaFact]
+		public void RandomnessSeedAndRunCountReachTheRuns()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Element("Auxiliary1").GetEquation().SetEquation("random(0, 1)");
+				project.Form.Model.Model().Queue().RunCount = 3;
+				Func<string[]> draws = () =>
+				{
+					SimulationJob job = Run(project);
+					string[] rows = PanelOf(Provider<Charts.SignalProvider>(job), "hostPanel").Children.OfType<TextBox>().Single().Text.Trim().Split('\n');
+					int column = Array.IndexOf(rows[0].Split(','), "Auxiliary1");
+					project.Form.SimulationPanel.ResetModel();
+					return rows.Skip(1).Select(row => row.Split(',')[column]).ToArray();
+				};
+				Assert.Equal(3, draws().Distinct().Count());
+
+				project.Form.Model.Model().Specs().Randomness = PriorityLevel.SimpleWithSeed;
+				project.Form.Model.Model().Specs().RandomSeed = 7;
+				Assert.Equal(draws(), draws());
+			}
+		}
+
+		/// <summary>J14: a run with a small time step goes on to the stop time (the most steps logged limit only a logged run).</summary>
+		[AvaloniaFact]
+		public void SmallTimeStepRunsToTheStopTime()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 0.01;
+				Assert.Equal(100 * Math.Pow(0.999, 1000), TableValue(Run(project), "Stock1"), 9);
 			}
 		}
 
