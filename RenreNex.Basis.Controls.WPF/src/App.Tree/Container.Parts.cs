@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Windows.Controls;
 
 using RenreNex.UI.Projects;
 using RenreNex.UI.Names;
@@ -10,14 +9,6 @@ namespace App.Tree
 	public partial class Container
 	{
 		private OwnerBridge bridge;
-
-		/// <summary>
-		/// Returns the items of the current project that the container keeps.
-		/// </summary>
-		public ICollection GetItems()
-		{
-			return bridge.A().GetItems();
-		}
 
 		/// <summary>
 		/// It joins the container to the items it keeps for its owner.
@@ -69,11 +60,6 @@ namespace App.Tree
 				{
 					items.Remove(value);
 				}
-			}
-
-			public ICollection GetItems()
-			{
-				return ArrayList.ReadOnly(items);
 			}
 		}
 
