@@ -322,7 +322,7 @@ namespace RenreNex.UI.Equations
 	  this._tabControl.SelectedItem = this._equationTabItem;
 	  return;
 	} 
-      if (this._model.Variable.GetOwner () == null) 
+      if (this._model.Variable.GetDefinition () == null) 
 	{
 	  this._tabControl.SelectedItem = this._equationTabItem;
 	  // Only reads the title and drops the result.
