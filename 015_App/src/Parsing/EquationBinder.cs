@@ -15,10 +15,10 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, the smooths and delays of the first, third and n-th order, forecast,
-	/// trend, sinwave, coswave, and the random draws random, randomInt, normal, exponential,
-	/// erlang, poisson and binomial from the generator of the run). A phrase that is not an
-	/// expression of a variable is an error, with its place in the text.
+	/// prod, integ, not, step, pulse, ramp, the smooths and delays of the first, third and n-th
+	/// order, forecast, trend, sinwave, coswave, and the random draws random, randomInt, normal,
+	/// exponential, erlang, poisson and binomial from the generator of the run). A phrase that is
+	/// not an expression of a variable is an error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -183,6 +183,23 @@ namespace Core
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value16:
+					if (args.Length == 1)
+					{
+						return Step(Expression.LiftDouble(1.0), args[0]);
+					}
+					Expect(application, word, args, 2);
+					return Step(args[0], args[1]);
+				case TokenKind.Value17:
+					if (args.Length != 3)
+					{
+						Expect(application, word, args, 2);
+					}
+					Expression since = args.Length == 3 ? new BinaryArithmetic(Expression.Zero - args[0], Category.Value5, args[2]) : Expression.Zero - args[0];
+					return new IfThenElse(new BinaryLogicOperator(AtLeast(Expression.Zero, args[0]), Level.Value0, Below(since, args[1])), Expression.LiftDouble(1.0), Expression.LiftDouble(0.0));
+				case TokenKind.Value18:
+					Expect(application, word, args, 3);
+					return new IfThenElse(Below(Expression.Zero, args[1]), Expression.LiftDouble(0.0), args[0] * (new AggregateComputation(Stage.Value0, new Expression[] { Expression.Zero, args[2] }) - args[1]));
 				case TokenKind.Value23:
 					return args.Length == 3 ? Expression.Annuity(args[0], args[1], args[2]) : Lagged(application, word, args, Expression.AnnuityFromSpot);
 				case TokenKind.Value24:
@@ -237,6 +254,24 @@ namespace Core
 				default:
 					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
 			}
+		}
+
+		/// <summary>
+		/// The height from the start time on, and zero before it.
+		/// </summary>
+		private static Expression Step(Expression height, Expression start)
+		{
+			return new IfThenElse(AtLeast(Expression.Zero, start), height, Expression.LiftDouble(0.0));
+		}
+
+		private static Expression AtLeast(Expression left, Expression right)
+		{
+			return new ComparisonExpression(left, Core2.Phase.Value5, right);
+		}
+
+		private static Expression Below(Expression left, Expression right)
+		{
+			return new ComparisonExpression(left, Core2.Phase.Value2, right);
 		}
 
 		private static Expression Lagged(Application application, string word, Expression[] args, Func<Expression, Expression, Expression> lag)
