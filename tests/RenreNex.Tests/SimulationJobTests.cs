@@ -181,7 +181,7 @@ namespace RenreNex.Tests
 		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi", 10.5)]
 		[InlineData("smooth(time, 2) + delay(3, 2) - smoothN(3, 2, 3, 3)", 8.006342423877868)]
 		[InlineData("sinwave(2, 8) + coswave(2, 8) + forecast(1, 2, 3) + trend(1, 2, 0)", 3)]
-		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8)", 12)]
+		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))

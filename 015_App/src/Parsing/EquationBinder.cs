@@ -15,10 +15,11 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, step, pulse, ramp, the smooths and delays of the first, third and n-th
-	/// order, forecast, trend, sinwave, coswave, and the random draws random, randomInt, normal,
-	/// exponential, erlang, poisson and binomial from the generator of the run). A phrase that is
-	/// not an expression of a variable is an error, with its place in the text.
+	/// prod, integ, not, init, discrete, step, pulse, ramp, the smooths and delays of the first,
+	/// third and n-th order, forecast, trend, sinwave, coswave, and the random draws random,
+	/// randomInt, normal, exponential, erlang, poisson and binomial from the generator of the
+	/// run). A phrase that is not an expression of a variable is an error, with its place in the
+	/// text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -183,6 +184,12 @@ namespace Core
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value13:
+					Expect(application, word, args, 1);
+					return Expression.Discrete(args[0]);
+				case TokenKind.Value14:
+					Expect(application, word, args, 1);
+					return Expression.LiftReference(args[0]);
 				case TokenKind.Value16:
 					if (args.Length == 1)
 					{
