@@ -335,8 +335,11 @@ namespace RenreNex.Tests
                 typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
                 form.FileManager.Save();
                 form.SimulationPanel.TryStartSimulation();
-                Thread.Sleep(100);
-                Dispatcher.UIThread.RunJobs();
+                for (int i = 0; i < 50 && !form.SimulationPanel.IsResetAllowed; i++)
+                {
+                    Thread.Sleep(100);
+                    Dispatcher.UIThread.RunJobs();
+                }
                 Assert.True(form.SimulationPanel.IsResetAllowed);
 
                 window.Close();
