@@ -221,6 +221,36 @@ namespace RenreNex.Tests
             Assert.Equal(("Water", "Auxiliary1 * 2", Abstractions.Scale.Conveyer), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetStock().StockType()));
         }
 
+        /// <summary>J10: the equation editor edits a flow's kind; after Apply it is kept in the saved project, and the edit is undone (J8).</summary>
+        [AvaloniaFact]
+        public void EquationEditorEditsTheKindOfAFlow()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Flow);
+            Click(window, design, 100, 100);
+            Click(window, design, 110, 110);
+            var flow = (DesignElement)page.GetModel().GetDocument().Entries().Last();
+            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
+            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var editor = ((RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).DiagramEditor;
+            var kind = ((StackPanel)editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.DiscriminantPanel>().Single().Content).Children.OfType<ComboBox>().Single(box => box.IsVisible && box.Items.Contains("overflow"));
+            Assert.Equal("unknownflow", kind.SelectedItem);
+            kind.SelectedItem = "overflow";
+            editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.Tool == DesignTool.Flow);
+            Assert.Equal(global::Domain.TextAlignment2.Bottom, reopened.GetFlow().Position);
+
+            form.Simulation.Undo();
+            Assert.Equal(global::Domain.TextAlignment2.Top, flow.GetFlow().Position);
+        }
+
         /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>
         [AvaloniaFact]
         public void EquationEditorFollowsTheSelection()

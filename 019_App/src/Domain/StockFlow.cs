@@ -1,15 +1,18 @@
+using System;
 using System.Collections;
 using System.Collections.Specialized;
 using Collections;
+using Flows;
 
 namespace Domain
 {
 	/// <summary>
-	/// A flow of the model as the stocks it is linked to list it: its name, and whether it runs
-	/// both ways (Dirty, as the flow grids read and write it). Each change is told by its own
-	/// event.
+	/// A flow of the model as the stocks it is linked to list it: its name, whether it runs
+	/// both ways (Dirty, as the flow grids read and write it, Locked as the equation editor does)
+	/// and its kind (Position, the Anchor of the series the equation editor edits). Each change is
+	/// told by its own event. The flow is the reservoir of its own series.
 	/// </summary>
-	public class StockFlow : IChartElement
+	public class StockFlow : Reservoir, IChartElement, IPlotSeries
 	{
 		private string name;
 		private bool active;
@@ -24,6 +27,8 @@ namespace Domain
 		public StockFlow(string name)
 		{
 			this.name = name;
+			PlotSeries = this;
+			Smooth = true;
 		}
 
 		public string Name
@@ -86,6 +91,7 @@ namespace Domain
 				{
 					dirty = value;
 					AxisMoved?.Invoke(this, new AxisArgs());
+					Grouped?.Invoke(this, EventArgs.Empty);
 				}
 			}
 		}
@@ -138,9 +144,63 @@ namespace Domain
 				{
 					position = value;
 					DataChanged?.Invoke(this, new DataChangedArgs());
+					Scrolled?.Invoke(this, EventArgs.Empty);
 				}
 			}
 		}
+
+		Reservoir IPlotSeries.Layout
+		{
+			get { return this; }
+		}
+
+		bool IPlotSeries.Locked
+		{
+			get { return Dirty; }
+			set { Dirty = value; }
+		}
+
+		TextAlignment2 IPlotSeries.Anchor
+		{
+			get { return Position; }
+			set { Position = value; }
+		}
+
+		/// <summary>
+		/// Whether the flow's kind is offered for editing: a flow's is.
+		/// </summary>
+		public bool Smooth { get; set; }
+
+		public bool Visible { get; set; }
+
+		public bool Enabled { get; set; }
+
+		public int Order { get; set; }
+
+		public int Width { get; set; }
+
+		public bool Filled { get; set; }
+
+		public TextAlignment2 Alignment { get; set; }
+
+		public bool Hidden { get; set; }
+
+		/// <summary>
+		/// The flow does not hold its stocks: the stocks hold it (FlowConnections).
+		/// </summary>
+		Stock IPlotSeries.Border
+		{
+			get { return null; }
+		}
+
+		Stock IPlotSeries.Fill
+		{
+			get { return null; }
+		}
+
+		public event EventHandler Resized, Moved, Selected, Hovered, Clicked, Dragged, Focused, Blurred, Loaded, Unloaded,
+			Updated, Painted, Measured, Scrolled, Zoomed, Pressed, Released, Entered, Exited, Edited, Saved, Reset, Renamed,
+			Sorted, Filtered, Grouped, Split, Merged;
 
 		public event AxisEventHandler AxisChanged;
 

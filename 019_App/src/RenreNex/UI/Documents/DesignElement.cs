@@ -22,8 +22,9 @@ namespace RenreNex.UI.Documents
 	/// the model (auxiliary, stock, flow, reference) holds its equation, which the equation editor
 	/// edits and whose name is the element's, and the node that states its errors among the
 	/// variables of its page while it is on one; a stock holds its stock, with its type and the flows
-	/// linked to it, and a flow its flow; a graph holds its chart node, whose plot is the style the
-	/// plot editor edits, which takes the frame of the element and is drawn in it.
+	/// linked to it, and a flow its flow, with its two-way flag and its kind; a graph holds its
+	/// chart node, whose plot is the style the plot editor edits, which takes the frame of the
+	/// element and is drawn in it.
 	/// </summary>
 	public class DesignElement : FrameElement, IStyleProvider
 	{
@@ -228,6 +229,10 @@ namespace RenreNex.UI.Documents
 			{
 				writer.WriteAttributeString("bidirectional", XmlConvert.ToString(true));
 			}
+			if (flow != null && flow.Position != TextAlignment2.Top)
+			{
+				writer.WriteAttributeString("speciality", flow.Position.ToString());
+			}
 			if (equation != null)
 			{
 				writer.WriteAttributeString("equation", equation.GetEquation());
@@ -266,6 +271,10 @@ namespace RenreNex.UI.Documents
 			if (result.flow != null && element.HasAttribute("bidirectional"))
 			{
 				result.flow.Dirty = XmlConvert.ToBoolean(element.GetAttribute("bidirectional"));
+			}
+			if (result.flow != null && element.HasAttribute("speciality"))
+			{
+				result.flow.Position = Enum.Parse<TextAlignment2>(element.GetAttribute("speciality"));
 			}
 			if (result.graph != null)
 			{
@@ -327,6 +336,7 @@ namespace RenreNex.UI.Documents
 			if (flow != null)
 			{
 				copy.flow.Dirty = flow.Dirty;
+				copy.flow.Position = flow.Position;
 			}
 			copy.Frame.SetBounds(Frame.Left() + dx, Frame.Top() + dy, Frame.Width(), Frame.Height());
 			return copy;

@@ -135,9 +135,9 @@ namespace RenreNex.UI.Equations
 		}
 
 		/// <summary>
-		/// What the editor applies to a variable: its name, equation and description, and for a
-		/// stock its kind and the order and two-way flags of its flows. Putting them back records
-		/// what puts the others back again.
+		/// What the editor applies to a variable: its name, equation and description, for a stock
+		/// its kind and the order and two-way flags of its flows, and for a flow its two-way flag and
+		/// its kind. Putting them back records what puts the others back again.
 		/// </summary>
 		private sealed class VariableValues
 		{
@@ -149,6 +149,9 @@ namespace RenreNex.UI.Equations
 			private readonly Abstractions.Scale stockType;
 			private readonly Domain.IChartElement[][] flows;
 			private readonly bool[] twoWay;
+			private readonly Domain.StockFlow flow;
+			private readonly bool flowTwoWay;
+			private readonly Domain.TextAlignment2 flowKind;
 
 			public VariableValues(EquationModel model)
 			{
@@ -163,6 +166,12 @@ namespace RenreNex.UI.Equations
 					flows = new Domain.IChartElement[][] { SideFlows(Domain.Alignment.Left).ToArray(), SideFlows(Domain.Alignment.Right).ToArray() };
 					twoWay = flows[0].Concat(flows[1]).Select(flow => flow.Dirty).ToArray();
 				}
+				flow = model.GetVariable() as Domain.StockFlow;
+				if (flow != null)
+				{
+					flowTwoWay = flow.Dirty;
+					flowKind = flow.Position;
+				}
 			}
 
 			private IList<Domain.IChartElement> SideFlows(Domain.Alignment side)
@@ -174,7 +183,8 @@ namespace RenreNex.UI.Equations
 			{
 				return name == other.name && equation == other.equation && description == other.description
 					&& (stock == null || (stockType == other.stockType && flows[0].SequenceEqual(other.flows[0])
-						&& flows[1].SequenceEqual(other.flows[1]) && twoWay.SequenceEqual(other.twoWay)));
+						&& flows[1].SequenceEqual(other.flows[1]) && twoWay.SequenceEqual(other.twoWay)))
+					&& (flow == null || (flowTwoWay == other.flowTwoWay && flowKind == other.flowKind));
 			}
 
 			public Action Restore(global::Documents.ChangeLog changes)
@@ -185,6 +195,11 @@ namespace RenreNex.UI.Equations
 					model.Name = name;
 					model.SetEquation(equation);
 					model.SetDescription(description);
+					if (flow != null)
+					{
+						flow.Dirty = flowTwoWay;
+						flow.Position = flowKind;
+					}
 					if (stock != null)
 					{
 						stock.SetStockType(stockType);
