@@ -182,6 +182,7 @@ namespace RenreNex.Tests
 		[InlineData("smooth(time, 2) + delay(3, 2) - smoothN(3, 2, 3, 3)", 8.006342423877868)]
 		[InlineData("sinwave(2, 8) + coswave(2, 8) + forecast(1, 2, 3) + trend(1, 2, 0)", 3)]
 		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]
+		[InlineData("table((0, 0), (10, 5), (20, 0))(time / 2 + 1) + stepwise(table((8, 3), (0, 1), (4, 2)))(time - 3) + int(triangular(3, 3.5, 4))", 8)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))
@@ -296,7 +297,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments.</summary>
+		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers.</summary>
 		[AvaloniaTheory]
 		[InlineData("Stock1 *", "Incomplete expression")]
 		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
@@ -304,6 +305,7 @@ namespace RenreNex.Tests
 		[InlineData("Stock1 = 1", "Invalid token = in the current context")]
 		[InlineData("foo(Stock1)", "Unknown function: foo")]
 		[InlineData("abs(Stock1, 2)", "The function abs takes 1 argument")]
+		[InlineData("table((0, 0), (1, Stock1))(2)", "The table takes its points as pairs of numbers (x, y)")]
 		public void EquationErrorsAreShown(string equation, string error)
 		{
 			using (Project project = Open())

@@ -15,11 +15,12 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
 	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, init, discrete, step, pulse, ramp, the smooths and delays of the first,
-	/// third and n-th order, forecast, trend, sinwave, coswave, and the random draws random,
-	/// randomInt, normal, exponential, erlang, poisson and binomial from the generator of the
-	/// run). A phrase that is not an expression of a variable is an error, with its place in the
-	/// text.
+	/// prod, integ, not, init, discrete, step, pulse, ramp, the lookup table of points and its
+	/// stepwise form, each applied to its argument as table(...)(x), the smooths and delays of the
+	/// first, third and n-th order, forecast, trend, sinwave, coswave, and the random draws
+	/// random, randomInt, triangular, normal, exponential, erlang, poisson and binomial from the
+	/// generator of the run). A phrase that is not an expression of a variable is an error, with
+	/// its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -122,11 +123,19 @@ namespace Core
 		private static Expression BindCall(Application application)
 		{
 			NamedBinding function = application.Function as NamedBinding;
+			Expr[] items = application.Argument is ExpressionList list ? list.Items : new Expr[] { application.Argument };
+			if (function == null && application.Function is Application)
+			{
+				return Expression.Invoke(Bind(application.Function), Array.ConvertAll(items, Bind));
+			}
 			if (function == null || function.GetBinding() == TokenKind.Value0)
 			{
 				throw new ErrorBase(application.Function.Span(), "Unknown function: " + application.Function);
 			}
-			Expr[] items = application.Argument is ExpressionList list ? list.Items : new Expr[] { application.Argument };
+			if (function.GetBinding() == TokenKind.Value19)
+			{
+				return Table(application, Array.TrueForAll(items, item => item is ExpressionList) ? items : new Expr[] { application.Argument });
+			}
 			Expression[] args = new Expression[items.Length];
 			for (int i = 0; i < items.Length; i++)
 			{
@@ -181,6 +190,9 @@ namespace Core
 					return Aggregate(application, word, args, Stage.Value3);
 				case TokenKind.Value40:
 					return Aggregate(application, word, args, Stage.Value4);
+				case TokenKind.Value20:
+					Expect(application, word, args, 1);
+					return Expression.Ln(args[0]);
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
@@ -261,6 +273,30 @@ namespace Core
 				default:
 					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
 			}
+		}
+
+		/// <summary>
+		/// The lookup table of the points (x, y), each a pair of numbers.
+		/// </summary>
+		private static Expression Table(Application application, Expr[] points)
+		{
+			double[] xs = new double[points.Length];
+			double[] ys = new double[points.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				Expr[] pair = points[i] is ExpressionList list ? list.Items : new Expr[0];
+				if (pair.Length != 2 || !IsNumber(pair[0], out xs[i]) || !IsNumber(pair[1], out ys[i]))
+				{
+					throw new ErrorBase(points[i].Span(), "The table takes its points as pairs of numbers (x, y)");
+				}
+			}
+			return Expression.Interpolate(xs, ys);
+		}
+
+		private static bool IsNumber(Expr tree, out double value)
+		{
+			value = tree is IntegerLiteral integer ? integer.Value : tree is DoubleLiteral number ? number.Value : double.NaN;
+			return tree is IntegerLiteral || tree is DoubleLiteral;
 		}
 
 		/// <summary>

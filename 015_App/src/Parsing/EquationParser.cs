@@ -24,9 +24,11 @@ namespace Core
 	/// product  := unary (('*' | '/') unary)*
 	/// unary    := ('-' | '+') unary | power
 	/// power    := primary ('^' unary)?
-	/// primary  := number | name | name '(' (expr (',' expr)*)? ')' | '(' expr ')' | 'if' ...
-	/// A negated number is a negative literal, another negated term is 0 minus the term; not x is
-	/// the call not (x) and x ^ y the call power (x, y).
+	/// primary  := number | name ('(' (expr (',' expr)*)? ')')* | '(' expr (',' expr)* ')' | 'if' ...
+	/// A list in brackets is a point of a table, table((x1, y1), (x2, y2)); a call of a call,
+	/// table(...)(x), applies the function that the first call makes. A negated number is a
+	/// negative literal, another negated term is 0 minus the term; not x is the call not (x) and
+	/// x ^ y the call power (x, y).
 	/// </remarks>
 	public class EquationParser
 	{
@@ -410,12 +412,18 @@ namespace Core
 			if (token.Is("("))
 			{
 				Next();
-				Expr inner = ParseExpression();
+				List<Expr> items = new List<Expr>();
+				do
+				{
+					items.Add(ParseExpression());
+				}
+				while (Accept(","));
+				LexicalToken right = Current;
 				if (!Accept(")"))
 				{
 					throw new ExpectedRightParenthesisError(Current.Span());
 				}
-				return inner;
+				return items.Count == 1 ? items[0] : new ExpressionList(new SourceSpan(token.Span().Start, right.Span().End), items.ToArray());
 			}
 			if (token.Is("if"))
 			{
@@ -436,29 +444,29 @@ namespace Core
 			if (token.IsName() && !IsReservedWord(token.Text()))
 			{
 				Next();
-				NamedBinding name = new NamedBinding(token.Span(), token.Text());
-				if (!Current.Is("("))
+				Expr call = new NamedBinding(token.Span(), token.Text());
+				while (Current.Is("("))
 				{
-					return name;
-				}
-				Next();
-				List<Expr> arguments = new List<Expr>();
-				if (!Current.Is(")"))
-				{
-					do
+					LexicalToken open = Next();
+					List<Expr> arguments = new List<Expr>();
+					if (!Current.Is(")"))
 					{
-						arguments.Add(ParseExpression());
+						do
+						{
+							arguments.Add(ParseExpression());
+						}
+						while (Accept(","));
 					}
-					while (Accept(","));
+					LexicalToken close = Current;
+					if (!Accept(")"))
+					{
+						throw new ExpectedRightParenthesisError(close.Span());
+					}
+					SourceSpan span = new SourceSpan(token.Span().Start, close.Span().End);
+					Expr argument = arguments.Count == 1 ? arguments[0] : new ExpressionList(new SourceSpan(open.Span().Start, close.Span().End), arguments.ToArray());
+					call = new Application(span, call, argument);
 				}
-				LexicalToken close = Current;
-				if (!Accept(")"))
-				{
-					throw new ExpectedRightParenthesisError(close.Span());
-				}
-				SourceSpan span = new SourceSpan(token.Span().Start, close.Span().End);
-				Expr argument = arguments.Count == 1 ? arguments[0] : new ExpressionList(new SourceSpan(token.Span().End, close.Span().End), arguments.ToArray());
-				return new Application(span, name, argument);
+				return call;
 			}
 			throw new InvalidTokenError(token.Span(), token);
 		}

@@ -38,7 +38,9 @@ namespace App.Functions2
 
 		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
-			return new global::Blocks2.TriangularBlock(this.Minimum, this.Median, this.Maximum);
+			if (this.Argument == null)
+				return new global::Blocks2.TriangularExpression(this.Minimum, this.Median, this.Maximum);
+			return new global::Blocks2.TriangularExpression(this.Minimum, this.Median, this.Maximum, this.Argument);
 		}
 
 		public override string ToString()
