@@ -19,8 +19,9 @@ namespace Core
 	/// stepwise form, each applied to its argument as table(...)(x), the smooths and delays of the
 	/// first, third and n-th order, forecast, trend, sinwave, coswave, and the random draws
 	/// random, randomInt, triangular, normal, exponential, erlang, poisson and binomial from the
-	/// generator of the run). A phrase that is not an expression of a variable is an error, with
-	/// its place in the text.
+	/// generator of the run, and their parameter forms, randomParam to binomialParam, fixed for a
+	/// run). A phrase that is not an expression of a variable is an error, with its place in the
+	/// text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -267,6 +268,30 @@ namespace Core
 				case TokenKind.Value65:
 					Expect(application, word, args, 2);
 					return Expression.Ratio(args[0], args[1]);
+				case TokenKind.Value66:
+					Expect(application, word, args, 2);
+					return Expression.Covariance(args[0], args[1]);
+				case TokenKind.Value67:
+					Expect(application, word, args, 2);
+					return Expression.Correlation(args[0], args[1]);
+				case TokenKind.Value68:
+					Expect(application, word, args, 3);
+					return Expression.Regression(args[0], args[1], args[2]);
+				case TokenKind.Value69:
+					Expect(application, word, args, 2);
+					return Expression.Beta(args[0], args[1]);
+				case TokenKind.Value70:
+					Expect(application, word, args, 1);
+					return Expression.StdDev(args[0]);
+				case TokenKind.Value71:
+					Expect(application, word, args, 2);
+					return Expression.Variance(args[0], args[1]);
+				case TokenKind.Value72:
+					Expect(application, word, args, 1);
+					return Expression.Kurtosis(args[0]);
+				case TokenKind.Value73:
+					Expect(application, word, args, 2);
+					return Expression.Skew(args[0], args[1]);
 				case TokenKind.Value76:
 					Expect(application, word, args, 1);
 					return new LogicalNotOperator(Mark.Value0, args[0]);
