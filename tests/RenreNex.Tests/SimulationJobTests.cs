@@ -178,7 +178,7 @@ namespace RenreNex.Tests
 		[InlineData("exp(0) + log(1) + sin(0) + cos(0) + tan(0) + log(8, 2)", 5)]
 		[InlineData("mod(time, 3) + 2 ^ 3 + power(2, 2) + min(time, 3, 5) + max(time, 3)", 26)]
 		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]
-		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi", 10.5)]
+		[InlineData("starttime + stoptime + dt + arctan(1, 1) * 4 - pi + runIndex + 100 * runCount", 110.5)]
 		[InlineData("smooth(time, 2) + delay(3, 2) - smoothN(3, 2, 3, 3)", 8.006342423877868)]
 		[InlineData("sinwave(2, 8) + coswave(2, 8) + forecast(1, 2, 3) + trend(1, 2, 0)", 3)]
 		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]

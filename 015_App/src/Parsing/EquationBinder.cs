@@ -13,15 +13,15 @@ namespace Core
 	/// <summary>
 	/// Makes the expression of the model that an equation's syntax tree stands for: a name is a
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
-	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan), and a call of a built-in
-	/// function is the term the function names (the arithmetic functions, min, max, mean, sum,
-	/// prod, integ, not, init, discrete, step, pulse, ramp, the lookup table of points and its
-	/// stepwise form, each applied to its argument as table(...)(x), the smooths and delays of the
-	/// first, third and n-th order, forecast, trend, sinwave, coswave, and the random draws
-	/// random, randomInt, triangular, normal, exponential, erlang, poisson and binomial from the
-	/// generator of the run, and their parameter forms, randomParam to binomialParam, fixed for a
-	/// run). A phrase that is not an expression of a variable is an error, with its place in the
-	/// text.
+	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan, runIndex, runCount), and a
+	/// call of a built-in function is the term the function names (the arithmetic functions, min,
+	/// max, mean, sum, prod, integ, not, init, discrete, step, pulse, ramp, the lookup table of
+	/// points and its stepwise form, each applied to its argument as table(...)(x), the smooths
+	/// and delays of the first, third and n-th order, forecast, trend, sinwave, coswave, and the
+	/// random draws random, randomInt, triangular, normal, exponential, erlang, poisson and
+	/// binomial from the generator of the run, and their parameter forms, randomParam to
+	/// binomialParam, fixed for a run). A phrase that is not an expression of a variable is an
+	/// error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -81,6 +81,10 @@ namespace Core
 					return Expression.LiftDouble(double.PositiveInfinity);
 				case TokenKind.Value11:
 					return Expression.LiftDouble(double.NaN);
+				case TokenKind.Value106:
+					return Expression.Unit;
+				case TokenKind.Value107:
+					return Expression.Dividend;
 				default:
 					throw new ErrorBase(name.Span(), "The keyword " + name.GetName() + " is not a value");
 			}
