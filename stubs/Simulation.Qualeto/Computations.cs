@@ -294,22 +294,40 @@ namespace Simulation.Qualeto
         /// <summary>
         /// Enqueues the computation at every integration time point from the current one on, and
         /// at the stages of the steps between them, with the given priority against the other
-        /// events of the same time.
+        /// events of the same time: each one, when it comes, enqueues the next, so a run holds one
+        /// event of the computation at a time.
         /// </summary>
         public static Eventive<Unit> EnqueueWithNextPhasedIntegTimesByPriority(int priority, Eventive<Unit> m) =>
             new Eventive<Unit>(Fn.F<Point, Unit>(p =>
             {
                 int n = p.Phase == 0 ? p.Iteration : p.Iteration + 1;
-                for (int i = n; i < p.Specs.IterationCount; i++)
-                {
-                    foreach (int phase in p.Specs.Phases(i))
-                    {
-                        Point target = p.Run.IntegPoint(i, phase);
-                        p.Run.EventQueue.Enqueue(target.Time, Fn.F<Point, Unit>(_ => m.Invoke.Invoke(target)), priority);
-                    }
-                }
+                EnqueueNext(p.Run, PhasedIntegPoints(p.Run, n).GetEnumerator(), priority, m);
                 return null;
             }));
+
+        private static IEnumerable<Point> PhasedIntegPoints(Run run, int from)
+        {
+            for (int i = from; i < run.Specs.IterationCount; i++)
+            {
+                foreach (int phase in run.Specs.Phases(i))
+                {
+                    yield return run.IntegPoint(i, phase);
+                }
+            }
+        }
+
+        private static void EnqueueNext(Run run, IEnumerator<Point> points, int priority, Eventive<Unit> m)
+        {
+            if (points.MoveNext())
+            {
+                Point target = points.Current;
+                run.EventQueue.Enqueue(target.Time, Fn.F<Point, Unit>(_ =>
+                {
+                    EnqueueNext(run, points, priority, m);
+                    return m.Invoke.Invoke(target);
+                }), priority);
+            }
+        }
 
     }
 
