@@ -24,35 +24,15 @@ namespace RenreNex.Tests
     /// </summary>
     public class ChartNodeTests
     {
-        private static (ProjectForm, Window, DiagramPage, DesignPage) OpenPage()
-        {
-            var form = new ProjectForm();
-            var window = new Window { Width = 1000, Height = 800, Content = form.RootControl };
-            window.Show();
-            form.HookWindowEvents();
-            form.FileManager.OpenFromArgs(new string[0]);
-            var page = (DiagramPage)((ControlAdapter)form.MainDiagram).SelectedProject;
-            Dispatcher.UIThread.RunJobs();
-            return (form, window, page, (DesignPage)page.View);
-        }
-
-        private static void Click(Window window, DesignPage design, double x, double y)
-        {
-            Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(x, y), window).Value;
-            window.MouseMove(at);
-            window.MouseDown(at, MouseButton.Left);
-            window.MouseUp(at, MouseButton.Left);
-        }
-
         /// <summary>A page with a stock, Stock1 = 100, and a graph that plots it, selected.</summary>
         private static (ProjectForm, DesignElement) GraphOfStock()
         {
-            var (form, window, page, design) = OpenPage();
+            var (form, window, page, design) = DiagramPageTests.OpenPage();
             design.ToolBar.SelectTool(DesignTool.Stock);
-            Click(window, design, 400, 100);
+            DiagramPageTests.Click(window, design, 400, 100);
             design.ToolBar.SelectTool(DesignTool.Graph);
-            Click(window, design, 100, 100);
-            Click(window, design, 120, 120);
+            DiagramPageTests.Click(window, design, 100, 100);
+            DiagramPageTests.Click(window, design, 120, 120);
             var elements = page.GetModel().GetDocument().Entries().OfType<DesignElement>().ToArray();
             var stock = elements.Single(e => e.Tool == DesignTool.Stock);
             stock.GetEquation().SetEquation("100");

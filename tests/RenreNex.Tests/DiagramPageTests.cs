@@ -19,7 +19,7 @@ namespace RenreNex.Tests
 {
     public class DiagramPageTests
     {
-        private static (ProjectForm, Window, DiagramPage, DesignPage) OpenPage()
+        internal static (ProjectForm, Window, DiagramPage, DesignPage) OpenPage()
         {
             var form = new ProjectForm();
             var window = new Window { Width = 1000, Height = 800, Content = form.RootControl };
@@ -31,7 +31,7 @@ namespace RenreNex.Tests
             return (form, window, page, (DesignPage)page.View);
         }
 
-        private static void Click(Window window, DesignPage design, double x, double y)
+        internal static void Click(Window window, DesignPage design, double x, double y)
         {
             Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(x, y), window).Value;
             window.MouseMove(at);
