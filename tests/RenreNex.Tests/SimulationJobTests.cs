@@ -184,12 +184,32 @@ namespace RenreNex.Tests
 		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]
 		[InlineData("table((0, 0), (10, 5), (20, 0))(time / 2 + 1) + stepwise(table((8, 3), (0, 1), (4, 2)))(time - 3) + int(triangular(3, 3.5, 4))", 8)]
 		[InlineData("randomParam(2, 2) + randomIntParam(3, 3) + normalParam(5, 0) + binomialParam(1, 4) + poissonParam(0) + int(triangularParam(3, 3.5, 4)) + (if exponentialParam(1) >= 0 and erlangParam(1, 2) >= 0 then 1 else 0)", 18)]
+		[InlineData("conveyor(1, 2, 0, 1.5)", 1.5)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))
 			{
 				project.Element("Auxiliary1").GetEquation().SetEquation(equation);
 				Assert.Equal(expected, TableValue(Run(project), "Auxiliary1"), 9);
+			}
+		}
+
+		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2), so it holds 1 * 2 however its flow out (Flow1 = 0.1 Stock1) runs; an integral stock would be far from it.</summary>
+		[AvaloniaFact]
+		public void ConveyorStockConveysItsInflow()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Design.ToolBar.SelectTool(DesignTool.Flow);
+				Click(project, 100, 400);
+				project.Design.ToolBar.SelectTool(DesignTool.Link);
+				Drag(project, 105, 405, 110, 110);
+				project.Element("Stock1").GetStock().SetStockType(Abstractions.Scale.Conveyer);
+				project.Element("Stock1").GetEquation().SetEquation("2");
+				project.Element("Flow2").GetEquation().SetEquation("1");
+				SimulationJob job = Run(project);
+				Assert.Equal(2, TableValue(job, "Stock1"), 9);
+				Assert.Equal(0.2, TableValue(job, "Flow1"), 9);
 			}
 		}
 

@@ -201,6 +201,12 @@ namespace Core
 				case TokenKind.Value22:
 					Expect(application, word, args, 2);
 					return new IntegrateExpression(args[0], args[1]);
+				case TokenKind.Value86:
+					if (args.Length < 2 || args.Length > 5)
+					{
+						throw new ErrorBase(application.Span(), "The function " + word + " takes from 2 to 5 arguments");
+					}
+					return args.Length == 2 ? Expression.Convolve(args[0], args[1]) : args.Length == 3 ? Expression.ConvolveStep(args[0], args[1], args[2]) : args.Length == 4 ? Expression.ConvolveFour(args[0], args[1], args[2], args[3]) : Expression.ConvolveFive(args[0], args[1], args[2], args[3], args[4]);
 				case TokenKind.Value13:
 					Expect(application, word, args, 1);
 					return Expression.Discrete(args[0]);

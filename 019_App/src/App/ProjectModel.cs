@@ -198,7 +198,8 @@ namespace App
 		/// the time, the step and the run count of its simulation, then each variable placed on a
 		/// page, named as its element and given as a result by its equation. A stock integrates
 		/// its inflows less its outflows (the flows linked to it and from it) from its equation,
-		/// its initial value. A variable whose equation cannot be read stays without one, so the
+		/// its initial value; a conveyor stock conveys its inflows over the transit time its
+		/// equation gives. A variable whose equation cannot be read stays without one, so the
 		/// model is not resolved.
 		/// </summary>
 		public global::App.Expressions.Domain CreateDomain()
@@ -230,7 +231,11 @@ namespace App
 					{
 						continue;
 					}
-					if (element.Tool == RenreNex.UI.Documents.DesignTool.Stock)
+					if (element.Tool == RenreNex.UI.Documents.DesignTool.Stock && element.GetStock().StockType() == global::Abstractions.Scale.Conveyer)
+					{
+						value = global::CodeDomAdapters.Expression.Convolve(Flows(page, element, true), value);
+					}
+					else if (element.Tool == RenreNex.UI.Documents.DesignTool.Stock)
 					{
 						value = new global::App.Facility.IntegrateExpression(Flows(page, element, true) - Flows(page, element, false), value);
 					}
