@@ -194,7 +194,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2), so it holds 1 * 2 however its flow out (Flow1 = 0.1 Stock1) runs; an integral stock would be far from it.</summary>
+		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2): it holds 1 * 2, and its flow out, its outflow, carries 1 (nothing overflows or leaks without a capacity and a decay rate).</summary>
 		[AvaloniaFact]
 		public void ConveyorStockConveysItsInflow()
 		{
@@ -207,9 +207,12 @@ namespace RenreNex.Tests
 				project.Element("Stock1").GetStock().SetStockType(Abstractions.Scale.Conveyer);
 				project.Element("Stock1").GetEquation().SetEquation("2");
 				project.Element("Flow2").GetEquation().SetEquation("1");
+				project.Element("Flow1").GetEquation().SetEquation("outflow(Stock1)");
+				project.Element("Auxiliary1").GetEquation().SetEquation("overflow(Stock1) + leakflow(Stock1)");
 				SimulationJob job = Run(project);
 				Assert.Equal(2, TableValue(job, "Stock1"), 9);
-				Assert.Equal(0.2, TableValue(job, "Flow1"), 9);
+				Assert.Equal(1, TableValue(job, "Flow1"), 9);
+				Assert.Equal(0, TableValue(job, "Auxiliary1"), 9);
 			}
 		}
 

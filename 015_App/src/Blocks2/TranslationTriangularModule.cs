@@ -23,7 +23,7 @@ namespace Blocks2
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DescribedTransact(Mapper descriptor) : base(descriptor.Argument())
+        public DescribedTransact(Mapper descriptor) : base(descriptor.Recipient())
         {
             this.descriptor = descriptor;
         }
@@ -41,7 +41,7 @@ namespace Blocks2
             Trace.Assert(Object.ReferenceEquals(unit, idescr.Result()), "unit == idescr.Result");
             // The source becomes an input of the result unit, so it is evaluated before the
             // transact.
-            idescr.Result().GetInputs().Add(idescr.Argument());
+            idescr.Result().GetInputs().Add(idescr.Recipient());
             // Returns a node built on the instantiated descriptor, leaving the original descriptor
             // unbound.
             return new DescribedTransact(idescr);
@@ -55,7 +55,7 @@ namespace Blocks2
             // Unlike Append, this registers the existing descriptor in place and returns this
             // node, without instantiating a new one.
             Trace.Assert(Object.ReferenceEquals(unit, this.descriptor.Result()), "unit == descr.Result");
-            this.descriptor.Result().GetInputs().Add(this.descriptor.Argument());
+            this.descriptor.Result().GetInputs().Add(this.descriptor.Recipient());
             // The owner's initialization owner becomes a child of the result unit, so it is tied
             // to the transact's result.
             this.descriptor.Result().GetChildren().Add(this.descriptor.Recipient().GetInitOwner());

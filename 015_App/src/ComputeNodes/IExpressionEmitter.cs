@@ -3127,7 +3127,8 @@ namespace ComputeNodes
 			IMinOperator, 
 			IPowerOperator, 
 			ILogOperator, 
-			CodeExpressionRef
+			CodeExpressionRef,
+			global::App.CodeGeneration.IFlowGenerator
 		{
 			private System.CodeDom.CodeExpression[] arguments;
 			private global::ComputeNodes.IExpressionEmitter outer;
@@ -3218,6 +3219,29 @@ namespace ComputeNodes
 				}
 			}
 			
+			/// <summary>
+			/// The flows of a conveyor are read from the conveyor the unit holds.
+			/// </summary>
+			ICodeGenerator global::App.CodeGeneration.IFlowGenerator.CreateOutflow (SimulationCodeTypes expr)
+			{
+				return ((global::App.CodeGeneration.IFlowGenerator) this.GetSource (expr)).CreateOutflow (expr);
+			}
+
+			ICodeGenerator global::App.CodeGeneration.IFlowGenerator.CreateOverflow (SimulationCodeTypes expr)
+			{
+				return ((global::App.CodeGeneration.IFlowGenerator) this.GetSource (expr)).CreateOverflow (expr);
+			}
+
+			ICodeGenerator global::App.CodeGeneration.IFlowGenerator.CreateLeakFlow (SimulationCodeTypes expr)
+			{
+				return ((global::App.CodeGeneration.IFlowGenerator) this.GetSource (expr)).CreateLeakFlow (expr);
+			}
+
+			ICodeGenerator global::App.CodeGeneration.IFlowGenerator.CreateMaxInflow (SimulationCodeTypes expr)
+			{
+				return ((global::App.CodeGeneration.IFlowGenerator) this.GetSource (expr)).CreateMaxInflow (expr);
+			}
+
 			/// <summary>
 			/// Returns the field reference with no flag or mode test.
 			/// </summary>

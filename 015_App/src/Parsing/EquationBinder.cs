@@ -207,6 +207,15 @@ namespace Core
 						throw new ErrorBase(application.Span(), "The function " + word + " takes from 2 to 5 arguments");
 					}
 					return args.Length == 2 ? Expression.Convolve(args[0], args[1]) : args.Length == 3 ? Expression.ConvolveStep(args[0], args[1], args[2]) : args.Length == 4 ? Expression.ConvolveFour(args[0], args[1], args[2], args[3]) : Expression.ConvolveFive(args[0], args[1], args[2], args[3], args[4]);
+				case TokenKind.Value90:
+					Expect(application, word, args, 1);
+					return Expression.OptionDelta(args[0]);
+				case TokenKind.Value92:
+					Expect(application, word, args, 1);
+					return Expression.OptionGamma(args[0]);
+				case TokenKind.Value93:
+					Expect(application, word, args, 1);
+					return Expression.OptionVega(args[0]);
 				case TokenKind.Value13:
 					Expect(application, word, args, 1);
 					return Expression.Discrete(args[0]);

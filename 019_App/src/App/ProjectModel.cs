@@ -199,8 +199,9 @@ namespace App
 		/// page, named as its element and given as a result by its equation. A stock integrates
 		/// its inflows less its outflows (the flows linked to it and from it) from its equation,
 		/// its initial value; a conveyor stock conveys its inflows over the transit time its
-		/// equation gives. A variable whose equation cannot be read stays without one, so the
-		/// model is not resolved.
+		/// equation gives. Each unit defined here has its priority raised, so the modelling
+		/// system keeps it and what it uses when it drops the units that nothing uses. A variable
+		/// whose equation cannot be read stays without one, so the model is not resolved.
 		/// </summary>
 		public global::App.Expressions.Domain CreateDomain()
 		{
@@ -240,6 +241,7 @@ namespace App
 						value = new global::App.Facility.IntegrateExpression(Flows(page, element, true) - Flows(page, element, false), value);
 					}
 					unit.SetValue(new global::App.Blocks.ResultComputation(value));
+					unit.SetPriority(unit.GetPriority() + 1);
 				}
 			}
 			return domain;
@@ -250,6 +252,7 @@ namespace App
 			global::Core2.DataUnit unit = units.Find(name);
 			unit.SetCategory(level);
 			unit.SetValue(value);
+			unit.SetPriority(unit.GetPriority() + 1);
 		}
 
 		/// <summary>

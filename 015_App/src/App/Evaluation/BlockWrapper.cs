@@ -5,7 +5,8 @@ namespace App.Evaluation
 {
 	/// <summary>
 	/// A flow of a conveyor (its inflow, outflow, overflow or leakage flow), chosen by the
-	/// operation applied to the conveyor's reference.
+	/// operation applied to the conveyor's reference. Its translation is a mapper, which applies
+	/// the operation once the type of the conveyor is known.
 	/// </summary>
 	public class BlockWrapper : App.Expressions.ComputationFunction
 	{
@@ -20,22 +21,16 @@ namespace App.Evaluation
 
 		public override Expression Derivative(DataUnit unit)
 		{
-			Expression flow = this.operation.Evaluate(this.conveyor.Simplify(), unit);
-			if (flow == null)
-			{
-				return new ErrorMessage("The " + this.operation + " function expects a conveyor");
-			}
-			return flow.Derivative(unit);
+			global::Model.Mapper mapper = global::Model.Mapper.Create(unit, this.operation, this.conveyor);
+			unit.GetInputs().F(mapper.Result());
+			return new global::Expressions.MapReference(mapper.Result());
 		}
 
 		public override Expression Gradient(DataUnit unit)
 		{
-			Expression flow = this.operation.Evaluate(this.conveyor.Simplify(), unit);
-			if (flow == null)
-			{
-				return new ErrorMessage("The " + this.operation + " function expects a conveyor");
-			}
-			return flow.Gradient(unit);
+			global::Model.Mapper mapper = global::Model.Mapper.CreateUnscaled(unit, this.operation, this.conveyor);
+			unit.GetInputs().F(mapper.Result());
+			return new global::Expressions.MapReference(mapper.Result());
 		}
 
 		public override string ToString()

@@ -330,9 +330,9 @@ namespace App.Expressions {
 		/// Suspends before the base call so that notifications raised during the detach are queued.
 		/// AttachResumed resumes only after its base call, and the two must be paired.
 		/// </summary>
-		protected override void OnOpening(global::CodeDomAdapters.TrackedSet x) {
+		protected override void OnInit(global::CodeDomAdapters.TrackedSet x) {
 			this.SuspendNotifications();
-			base.OnOpening(x);
+			base.OnInit(x);
 		}
 
 		/// <summary>
@@ -343,8 +343,8 @@ namespace App.Expressions {
 			this.RunOrQueue(y);
 		}
 
-		protected override void OnOpened(global::CodeDomAdapters.TrackedSet x) {
-			base.OnOpened(x);
+		protected override void OnClose(global::CodeDomAdapters.TrackedSet x) {
+			base.OnClose(x);
 			this.ResumeNotifications();
 		}
 		
@@ -391,7 +391,7 @@ namespace App.Expressions {
 		}
 
 		internal void NotifyNode(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
-			base.OnContextProcess(x, y);
+			this.OnContextProcess(x, y);
 		}
 
 		internal void RemoveNodeChild(global::Core2.ChangeArgs x) {
