@@ -20,8 +20,8 @@ namespace Core
 	/// and delays of the first, third and n-th order, forecast, trend, sinwave, coswave, and the
 	/// random draws random, randomInt, triangular, normal, exponential, erlang, poisson and
 	/// binomial from the generator of the run, and their parameter forms, randomParam to
-	/// binomialParam, fixed for a run). A phrase that is not an expression of a variable is an
-	/// error, with its place in the text.
+	/// binomialParam, fixed for a run, and the net present values npv and npve of a stream). A
+	/// phrase that is not an expression of a variable is an error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -296,6 +296,12 @@ namespace Core
 				case TokenKind.Value73:
 					Expect(application, word, args, 2);
 					return Expression.Skew(args[0], args[1]);
+				case TokenKind.Value108:
+					Expect(application, word, args, 4);
+					return Expression.Apply4(args[0], args[1], args[2], args[3]);
+				case TokenKind.Value109:
+					Expect(application, word, args, 4);
+					return Expression.Apply4Alt(args[0], args[1], args[2], args[3]);
 				case TokenKind.Value76:
 					Expect(application, word, args, 1);
 					return new LogicalNotOperator(Mark.Value0, args[0]);
