@@ -15,7 +15,8 @@ namespace Core
 	/// reference to the unit of that name in the unit's scope, a keyword is the value it names
 	/// (time, starttime, stoptime, dt, pi, true, false, infinity, nan, runIndex, runCount), and a
 	/// call of a built-in function is the term the function names (the arithmetic functions, min,
-	/// max, mean, sum, prod, integ, not, init, discrete, step, pulse, ramp, the lookup table of
+	/// max, mean, sum, prod, integ, the conveyor and its outflow, overflow and leakflow, not,
+	/// init, discrete, step, pulse, ramp, the lookup table of
 	/// points and its stepwise form, each applied to its argument as table(...)(x), the smooths
 	/// and delays of the first, third and n-th order, forecast, trend, sinwave, coswave, and the
 	/// random draws random, randomInt, triangular, normal, exponential, erlang, poisson and
