@@ -198,7 +198,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2): it holds 1 * 2, and its flow out, its outflow, carries 1 (nothing overflows or leaks without a capacity and a decay rate).</summary>
+		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2): it holds 1 * 2, its outflow carries 1 (nothing overflows or leaks without a capacity and a decay rate), and its flow out of the kind outflow, with no equation of its own, is that outflow, which fills the stock downstream (Stock2) from the time 2.</summary>
 		[AvaloniaFact]
 		public void ConveyorStockConveysItsInflow()
 		{
@@ -206,17 +206,24 @@ namespace RenreNex.Tests
 			{
 				project.Design.ToolBar.SelectTool(DesignTool.Flow);
 				Click(project, 100, 400);
+				project.Design.ToolBar.SelectTool(DesignTool.Stock);
+				Click(project, 500, 100);
 				project.Design.ToolBar.SelectTool(DesignTool.Link);
 				Drag(project, 105, 405, 110, 110);
+				project.Design.ToolBar.SelectTool(DesignTool.Link);
+				Drag(project, 305, 105, 510, 110);
 				project.Element("Stock1").GetStock().SetStockType(Abstractions.Scale.Conveyer);
 				project.Element("Stock1").GetEquation().SetEquation("2");
+				project.Element("Stock2").GetEquation().SetEquation("0");
 				project.Element("Flow2").GetEquation().SetEquation("1");
-				project.Element("Flow1").GetEquation().SetEquation("outflow(Stock1)");
-				project.Element("Auxiliary1").GetEquation().SetEquation("overflow(Stock1) + leakflow(Stock1)");
+				project.Element("Flow1").GetFlow().Position = Domain.TextAlignment2.Middle;
+				project.Element("Flow1").GetEquation().SetEquation("");
+				project.Element("Auxiliary1").GetEquation().SetEquation("outflow(Stock1) + 10 * (overflow(Stock1) + leakflow(Stock1))");
 				SimulationJob job = Run(project);
 				Assert.Equal(2, TableValue(job, "Stock1"), 9);
+				Assert.Equal(1, TableValue(job, "Auxiliary1"), 9);
 				Assert.Equal(1, TableValue(job, "Flow1"), 9);
-				Assert.Equal(0, TableValue(job, "Auxiliary1"), 9);
+				Assert.Equal(8, TableValue(job, "Stock2"), 9);
 			}
 		}
 

@@ -199,9 +199,10 @@ namespace App
 		/// page, named as its element and given as a result by its equation. A stock integrates
 		/// its inflows less its outflows (the flows linked to it and from it) from its equation,
 		/// its initial value; a conveyor stock conveys its inflows over the transit time its
-		/// equation gives. Each unit defined here has its priority raised, so the modelling
-		/// system keeps it and what it uses when it drops the units that nothing uses. A variable
-		/// whose equation cannot be read stays without one, so the model is not resolved.
+		/// equation gives, and a flow of the kind outflow, overflow or leakflow out of it is its
+		/// outflow, overflow or leakage. Each unit defined here has its priority raised, so the
+		/// modelling system keeps it and what it uses when it drops the units that nothing uses. A
+		/// variable whose equation cannot be read stays without one, so the model is not resolved.
 		/// </summary>
 		public global::App.Expressions.Domain CreateDomain()
 		{
@@ -223,10 +224,10 @@ namespace App
 						continue;
 					}
 					global::Core2.DataUnit unit = units.Find(element.GetName());
-					global::CodeDomAdapters.Expression value;
+					global::CodeDomAdapters.Expression value = element.Tool == RenreNex.UI.Documents.DesignTool.Flow ? Conveyed(page, element) : null;
 					try
 					{
-						value = global::Core.EquationBinder.Bind(global::Core.EquationParser.Parse(element.GetEquation().GetEquation()));
+						value = value ?? global::Core.EquationBinder.Bind(global::Core.EquationParser.Parse(element.GetEquation().GetEquation()));
 					}
 					catch (global::Core.ErrorBase)
 					{
@@ -253,6 +254,33 @@ namespace App
 			unit.SetCategory(level);
 			unit.SetValue(value);
 			unit.SetPriority(unit.GetPriority() + 1);
+		}
+
+		/// <summary>
+		/// What a flow of the kind outflow, overflow or leakflow takes from the conveyor stock it
+		/// flows out of on its page: the conveyor's outflow, overflow or leakage; null for a flow of
+		/// no kind or out of no conveyor, which keeps its own equation.
+		/// </summary>
+		private static global::CodeDomAdapters.Expression Conveyed(global::Documents.Document page, RenreNex.UI.Documents.DesignElement flow)
+		{
+			foreach (global::Documents.EntryBase entry in page.Entries())
+			{
+				RenreNex.UI.Documents.DesignLink link = entry as RenreNex.UI.Documents.DesignLink;
+				if (link != null && link.Tool == RenreNex.UI.Documents.DesignTool.Link && link.To == flow && link.From.Tool == RenreNex.UI.Documents.DesignTool.Stock && link.From.GetStock().StockType() == global::Abstractions.Scale.Conveyer)
+				{
+					global::CodeDomAdapters.Expression conveyor = global::CodeDomAdapters.Expression.Reference(link.From.GetName());
+					switch (flow.GetFlow().Position)
+					{
+						case global::Domain.TextAlignment2.Middle:
+							return global::CodeDomAdapters.Expression.OptionDelta(conveyor);
+						case global::Domain.TextAlignment2.Bottom:
+							return global::CodeDomAdapters.Expression.OptionGamma(conveyor);
+						case global::Domain.TextAlignment2.Baseline:
+							return global::CodeDomAdapters.Expression.OptionVega(conveyor);
+					}
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
