@@ -69,10 +69,9 @@ namespace RenreNex.Tests
         public void PlotEditorEditsTheAxes()
         {
             var (form, graph) = GraphOfStock();
-            var plotItem = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Plot"));
             Control OpenEditor()
             {
-                plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+                DiagramPageTests.ClickWindowMenu(form, "Plot");
                 Dispatcher.UIThread.RunJobs();
                 return ((RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).DiagramEditor;
             }

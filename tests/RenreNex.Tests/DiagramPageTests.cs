@@ -31,6 +31,12 @@ namespace RenreNex.Tests
             return (form, window, page, (DesignPage)page.View);
         }
 
+        /// <summary>Clicks the window's menu item whose header starts with the given text.</summary>
+        internal static void ClickWindowMenu(ProjectForm form, string header)
+        {
+            ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith(header)).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+        }
+
         internal static void Click(Window window, DesignPage design, double x, double y)
         {
             Point at = ((Interaction.CenteringView)design.View).Overlay.TranslatePoint(new Point(x, y), window).Value;
@@ -134,8 +140,7 @@ namespace RenreNex.Tests
             var graph = (DesignElement)Assert.Single(page.GetModel().GetDocument().Entries());
             Assert.True(graph.IsSelected());
             var table = (ControlAdapter)form.MainDiagram;
-            var plotItem = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Plot"));
-            plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            ClickWindowMenu(form, "Plot");
             Dispatcher.UIThread.RunJobs();
             var plotForm = (RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             Assert.NotNull(plotForm);
@@ -148,7 +153,7 @@ namespace RenreNex.Tests
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Cancel").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Equal(Commands.DisplayMode.Lines, plot.PlotType);
 
-            plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            ClickWindowMenu(form, "Plot");
             Dispatcher.UIThread.RunJobs();
             plotForm = (RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             editor = plotForm.DiagramEditor;
@@ -182,8 +187,7 @@ namespace RenreNex.Tests
             Click(window, design, 100, 100);
             Click(window, design, 110, 110);
             var stock = (DesignElement)page.GetModel().GetDocument().Entries().Last();
-            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
-            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            ClickWindowMenu(form, "Equation");
             Dispatcher.UIThread.RunJobs();
             var equationForm = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             var editor = equationForm.DiagramEditor;
@@ -230,8 +234,7 @@ namespace RenreNex.Tests
             Click(window, design, 100, 100);
             Click(window, design, 110, 110);
             var flow = (DesignElement)page.GetModel().GetDocument().Entries().Last();
-            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
-            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            ClickWindowMenu(form, "Equation");
             Dispatcher.UIThread.RunJobs();
             var editor = ((RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).DiagramEditor;
             var kind = ((StackPanel)editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.DiscriminantPanel>().Single().Content).Children.OfType<ComboBox>().Single(box => box.IsVisible && box.Items.Contains("overflow"));
@@ -261,8 +264,7 @@ namespace RenreNex.Tests
             design.ToolBar.SelectTool(DesignTool.Stock);
             Click(window, design, 100, 100);
             Click(window, design, 110, 110);
-            var item = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
-            item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            ClickWindowMenu(form, "Equation");
             Dispatcher.UIThread.RunJobs();
             var equationForm = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
             Assert.Equal("Stock1", equationForm.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().First().Text);
@@ -283,10 +285,9 @@ namespace RenreNex.Tests
             Click(window, design, 120, 120);
             var graph = (DesignElement)page.GetModel().GetDocument().Entries().Last();
             var plot = (global::Diagrams.Parameters.Plot)graph.GetStyle();
-            var plotItem = ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Plot"));
             RenreNex.UI.Projects.DiagramEditor OpenEditor()
             {
-                plotItem.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+                ClickWindowMenu(form, "Plot");
                 Dispatcher.UIThread.RunJobs();
                 return ((RenreNex.UI.Graphs.PlotForm)typeof(ProjectForm).GetField("editPlotForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).DiagramEditor;
             }

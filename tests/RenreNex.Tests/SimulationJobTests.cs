@@ -348,8 +348,7 @@ namespace RenreNex.Tests
 				project.Design.ToolBar.SelectTool(DesignTool.Stock);
 				Click(project, 100, 100);
 				Click(project, 110, 110);
-				var item = ((Control)project.Form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith("Equation"));
-				item.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+				DiagramPageTests.ClickWindowMenu(project.Form, "Equation");
 				Dispatcher.UIThread.RunJobs();
 				var form = (RenreNex.UI.Equations.EquationForm)typeof(ProjectForm).GetField("editEquationForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(project.Form);
 				var editor = form.DiagramEditor;
