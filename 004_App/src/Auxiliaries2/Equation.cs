@@ -236,30 +236,6 @@ namespace Auxiliaries2
 			failed -= handler;
 		}
 
-		/// <summary>
-		/// Tells the listeners that the evaluation of the equation has started.
-		/// </summary>
-		public void NotifyStarted()
-		{
-			Raise(started);
-		}
-
-		/// <summary>
-		/// Tells the listeners that the evaluation of the equation has stopped.
-		/// </summary>
-		public void NotifyStopped()
-		{
-			Raise(stopped);
-		}
-
-		/// <summary>
-		/// Tells the listeners that the evaluation of the equation has failed.
-		/// </summary>
-		public void NotifyFailed()
-		{
-			Raise(failed);
-		}
-
 		private void Raise(EventHandler handler)
 		{
 			if (handler != null)

@@ -80,19 +80,6 @@ namespace Modifications
 		}
 
 		/// <summary>
-		/// Raised with the binding as sender when its property becomes available or unavailable.
-		/// </summary>
-		public void AddAvailabilityChanged(EventHandler handler)
-		{
-			availabilityChanged += handler;
-		}
-
-		public void RemoveAvailabilityChanged(EventHandler handler)
-		{
-			availabilityChanged -= handler;
-		}
-
-		/// <summary>
 		/// Subscribes to the layer.
 		/// </summary>
 		protected virtual void PushToTarget()

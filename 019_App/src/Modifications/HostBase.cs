@@ -73,11 +73,6 @@ namespace Modifications
 			OnChanged();
 		}
 
-		public object GetAlternateValue()
-		{
-			return alternateValue;
-		}
-
 		public void SetAlternateValue(object value)
 		{
 			alternateValue = value;

@@ -187,20 +187,6 @@ namespace ShapeRendering
 
 		#region Parent, activation and pointer
 
-		/// <summary>
-		/// The element this one is part of, or null.
-		/// </summary>
-		public ElementModifyControl GetParentElement()
-		{
-			return parent;
-		}
-
-		public void AttachToParent(ElementModifyControl value)
-		{
-			parent = value;
-			OnAttachedToParent(EventArgs.Empty);
-		}
-
 		public void DetachFromParent()
 		{
 			if (parent != null)

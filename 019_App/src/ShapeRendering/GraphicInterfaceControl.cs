@@ -50,16 +50,6 @@ namespace ShapeRendering
 
 		#region Render pass
 
-		/// <summary>
-		/// Draws the element: the pass starts, runs and ends.
-		/// </summary>
-		public void RenderPass()
-		{
-			OnStartRender(EventArgs.Empty);
-			OnRenderPass(EventArgs.Empty);
-			OnEndRender(EventArgs.Empty);
-		}
-
 		protected virtual void OnStartRender(EventArgs e)
 		{
 		}

@@ -51,11 +51,6 @@ namespace ShapeRendering
 			get { return isTextVisible; }
 		}
 
-		public void SetTextVisible(bool value)
-		{
-			isTextVisible = value;
-		}
-
 		/// <summary>
 		/// Whether the label is being edited.
 		/// </summary>

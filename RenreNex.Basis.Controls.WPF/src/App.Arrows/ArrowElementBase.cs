@@ -50,18 +50,6 @@ namespace App.Arrows
 		}
 
 		/// <summary>
-		/// Returns the handle of the arrow, made on first use.
-		/// </summary>
-		public HandleBase GetArrowHandle()
-		{
-			if (handle == null)
-			{
-				handle = CreateArrowHandle();
-			}
-			return handle;
-		}
-
-		/// <summary>
 		/// Returns the state of the layer the arrow is drawn on.
 		/// </summary>
 		protected virtual ElementState GetArrowLayer()

@@ -12,23 +12,5 @@ namespace App.Arrows
 		{
 			this.connector = connector;
 		}
-
-		public ArrowElementBase GetConnector()
-		{
-			return connector;
-		}
-
-		/// <summary>
-		/// Returns whether the end of the connector is being moved rather than its start.
-		/// </summary>
-		public bool IsAtEnd()
-		{
-			return atEnd;
-		}
-
-		public void SetAtEnd(bool value)
-		{
-			atEnd = value;
-		}
 	}
 }

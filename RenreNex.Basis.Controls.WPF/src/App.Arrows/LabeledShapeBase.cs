@@ -31,14 +31,6 @@ namespace App.Arrows
 			{
 				this.shape = shape;
 			}
-
-			/// <summary>
-			/// Returns whether the label is drawn turned with the shape.
-			/// </summary>
-			public bool IsRotated()
-			{
-				return shape.AllowsRotation();
-			}
 		}
 
 		/// <summary>

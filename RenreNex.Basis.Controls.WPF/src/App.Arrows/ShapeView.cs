@@ -32,14 +32,6 @@ namespace App.Arrows
 		}
 
 		/// <summary>
-		/// Returns how often the view has been drawn again.
-		/// </summary>
-		public int GetVersion()
-		{
-			return version;
-		}
-
-		/// <summary>
 		/// Draws the view again.
 		/// </summary>
 		public virtual void Refresh()

@@ -13,17 +13,5 @@ namespace App.Overlays
 		{
 			return referenceNode;
 		}
-
-		/// <summary>
-		/// Makes this node reflect the reference node and draws it again.
-		/// </summary>
-		public void SetReferenceNode(FormulaNodeBase value)
-		{
-			if (referenceNode != value)
-			{
-				referenceNode = value;
-				RefreshState();
-			}
-		}
 	}
 }

@@ -18,13 +18,5 @@ namespace App.Panels
 		{
 			return store;
 		}
-
-		/// <summary>
-		/// Returns whether the selection adds to what is selected.
-		/// </summary>
-		public bool IsAdding()
-		{
-			return adding;
-		}
 	}
 }

@@ -28,13 +28,5 @@ namespace App.Series
 		{
 			references.Remove(reference);
 		}
-
-		/// <summary>
-		/// Returns the references attached to the element.
-		/// </summary>
-		public IList<WPFCommand> GetReferences()
-		{
-			return references.AsReadOnly();
-		}
 	}
 }

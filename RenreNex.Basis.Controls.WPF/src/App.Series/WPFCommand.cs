@@ -362,33 +362,6 @@ namespace App.Series
 			GetView().Invalidate();
 		}
 
-		/// <summary>
-		/// Returns whether the pointer is over the element.
-		/// </summary>
-		public bool IsEntered()
-		{
-			return entered;
-		}
-
-		/// <summary>
-		/// Tells the element the pointer has come over it or left it.
-		/// </summary>
-		public void SetEntered(bool value)
-		{
-			if (entered != value)
-			{
-				entered = value;
-				if (value)
-				{
-					OnEnter(EventArgs.Empty);
-				}
-				else
-				{
-					OnLeave(EventArgs.Empty);
-				}
-			}
-		}
-
 		protected virtual void OnEnter(EventArgs e)
 		{
 		}

@@ -18,16 +18,6 @@ namespace App.Tree
 			this.index = index;
 		}
 
-		public ListItem GetOldItem()
-		{
-			return oldItem;
-		}
-
-		public ListItem GetNewItem()
-		{
-			return newItem;
-		}
-
 		public int GetIndex()
 		{
 			return index;

@@ -34,14 +34,6 @@ namespace Auxiliaries2
 		}
 
 		/// <summary>
-		/// Puts the element into the selection of the store.
-		/// </summary>
-		public void SetStore(SelectionStore value)
-		{
-			store = value;
-		}
-
-		/// <summary>
 		/// The view of the element's label.
 		/// </summary>
 		protected class ElementLabelView : ViewBase

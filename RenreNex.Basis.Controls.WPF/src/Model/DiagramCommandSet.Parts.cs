@@ -247,11 +247,7 @@ namespace Model
 
 		public void AddEditingChanged(EventHandler handler) { IsFrozenChanged += handler; }
 
-		public void RemoveEditingChanged(EventHandler handler) { IsFrozenChanged -= handler; }
-
 		public void AddModifyingChanged(EventHandler handler) { IsLockedChanged += handler; }
-
-		public void RemoveModifyingChanged(EventHandler handler) { IsLockedChanged -= handler; }
 
 		#endregion
 

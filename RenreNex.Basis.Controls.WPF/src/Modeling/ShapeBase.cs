@@ -19,14 +19,6 @@ namespace Modeling
 		}
 
 		/// <summary>
-		/// Shows the shape in the view whose history records its changes; null shows it in none.
-		/// </summary>
-		public void SetView(IProjectSession value)
-		{
-			view = value;
-		}
-
-		/// <summary>
 		/// Returns whether the shape is shown in a view that records its changes now.
 		/// </summary>
 		protected bool HasView()

@@ -33,15 +33,6 @@ namespace Nodes
 		}
 
 		/// <summary>
-		/// Puts the node into its owner; the node's context is ready from then on.
-		/// </summary>
-		public void SetOwnerNode(DiagramNodeBase value)
-		{
-			ownerNode = value;
-			OnContextReady();
-		}
-
-		/// <summary>
 		/// Returns the node at the top of the owners of this one.
 		/// </summary>
 		public DiagramNodeBase GetRoot()
@@ -64,22 +55,6 @@ namespace Nodes
 		}
 
 		/// <summary>
-		/// Returns the root the node was last bound to.
-		/// </summary>
-		public DiagramNodeBase GetBoundRoot()
-		{
-			return root;
-		}
-
-		/// <summary>
-		/// Returns the context the node was last bound in.
-		/// </summary>
-		public c.IElementContext GetBoundContext()
-		{
-			return boundContext;
-		}
-
-		/// <summary>
 		/// Evaluates the node: it is told before.
 		/// </summary>
 		public void Evaluate()
@@ -99,14 +74,6 @@ namespace Nodes
 		/// </summary>
 		protected virtual void OnBeforeEvaluation()
 		{
-		}
-
-		/// <summary>
-		/// Returns the layer the node was on when it was last made the one edited.
-		/// </summary>
-		public int GetActiveLayerIndex()
-		{
-			return layerIndex;
 		}
 
 		protected partial class DiagramNodeShapeFactory

@@ -23,23 +23,6 @@ namespace Presentation
 		}
 
 		/// <summary>
-		/// Gets whether the arrows at the ends are shown.
-		/// </summary>
-		public bool GetArrowsVisible()
-		{
-			return arrowsVisible;
-		}
-
-		public void SetArrowsVisible(bool value)
-		{
-			if (arrowsVisible != value)
-			{
-				arrowsVisible = value;
-				GetView().Invalidate();
-			}
-		}
-
-		/// <summary>
 		/// Places the arrows at the ends of the shape's box again.
 		/// </summary>
 		protected override void OnRestoreState(EventArgs e)

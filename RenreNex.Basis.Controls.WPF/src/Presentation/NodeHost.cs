@@ -131,22 +131,6 @@ namespace Presentation
 		}
 
 		/// <summary>
-		/// Adds a handler of the changes the nodes record.
-		/// </summary>
-		public void AddChangeRecorded(ValueChangedHandler handler)
-		{
-			changeRecorded += handler;
-		}
-
-		/// <summary>
-		/// Removes a handler of the changes the nodes record.
-		/// </summary>
-		public void RemoveChangeRecorded(ValueChangedHandler handler)
-		{
-			changeRecorded -= handler;
-		}
-
-		/// <summary>
 		/// Hands on a change recorded by a node.
 		/// </summary>
 		internal void RecordChange(UndoableCommand change)

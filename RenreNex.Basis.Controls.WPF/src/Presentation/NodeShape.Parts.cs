@@ -14,23 +14,6 @@ namespace Presentation
 		private bool pointsVisible = true;
 
 		/// <summary>
-		/// Gets whether the points of the shape are shown.
-		/// </summary>
-		public bool GetPointsVisible()
-		{
-			return pointsVisible;
-		}
-
-		public void SetPointsVisible(bool value)
-		{
-			if (pointsVisible != value)
-			{
-				pointsVisible = value;
-				GetView().Invalidate();
-			}
-		}
-
-		/// <summary>
 		/// Places the three points inside the shape's box again: two corners on the left and the
 		/// middle of the right edge.
 		/// </summary>

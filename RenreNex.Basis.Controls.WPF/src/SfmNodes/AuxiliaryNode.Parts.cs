@@ -19,14 +19,6 @@ namespace SfmNodes
 		}
 
 		/// <summary>
-		/// Gives the auxiliary the node that shows its name.
-		/// </summary>
-		public void SetNamedNode(NamedNode value)
-		{
-			namedNode = value;
-		}
-
-		/// <summary>
 		/// Gets the description of the auxiliary: the text of its descriptive layer.
 		/// </summary>
 		public string Description()

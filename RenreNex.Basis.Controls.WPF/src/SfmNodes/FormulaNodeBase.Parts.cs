@@ -13,17 +13,5 @@ namespace SfmNodes
 		{
 			return referencedPath;
 		}
-
-		/// <summary>
-		/// Points the reference node at the named object and draws it again.
-		/// </summary>
-		public void SetReferencedPath(EventfulNamedObject value)
-		{
-			if (referencedPath != value)
-			{
-				referencedPath = value;
-				RefreshState();
-			}
-		}
 	}
 }

@@ -16,11 +16,6 @@ namespace StockFlow.Labels
 		{
 		}
 
-		public double GetRadiusX()
-		{
-			return _rectangle.RadiusX;
-		}
-
 		public void SetRadiusX(double value)
 		{
 			if (_rectangle.RadiusX != value)
@@ -31,11 +26,6 @@ namespace StockFlow.Labels
 			}
 		}
 
-		public double GetRadiusY()
-		{
-			return _rectangle.RadiusY;
-		}
-
 		public void SetRadiusY(double value)
 		{
 			if (_rectangle.RadiusY != value)
@@ -44,14 +34,6 @@ namespace StockFlow.Labels
 				_rectangle.RadiusY = value;
 				OnAfterMemberChanged(ShapeProperty.RadiusY);
 			}
-		}
-
-		/// <summary>
-		/// Returns the box of the shape with the radii of its corners.
-		/// </summary>
-		public ShapeRectangle GetRectangle()
-		{
-			return _rectangle;
 		}
 
 		/// <summary>

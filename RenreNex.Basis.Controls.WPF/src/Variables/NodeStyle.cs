@@ -18,10 +18,5 @@ namespace Variables
 		{
 			return direction;
 		}
-
-		public void SetDirection(ArrowDirection value)
-		{
-			direction = value;
-		}
 	}
 }

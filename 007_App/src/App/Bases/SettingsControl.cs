@@ -46,12 +46,6 @@ namespace App.Bases
             return this.iz.it;
         }
 
-        public void SetFormat(PageFormat format)
-        {
-            this.ix.value = format;
-            this.formatChanged.Invoke(EventArgs.Empty);
-        }
-
         public void C(EventHandler<EventArgs> handler)
         {
             this.jc.Publish.AddHandler(handler);

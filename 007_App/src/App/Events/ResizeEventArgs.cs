@@ -21,15 +21,5 @@ namespace App.Events
             this.oldCount = oldCount;
             this.newCount = newCount;
         }
-
-        public int OldCount()
-        {
-            return this.oldCount;
-        }
-
-        public int NewCount()
-        {
-            return this.newCount;
-        }
     }
 }

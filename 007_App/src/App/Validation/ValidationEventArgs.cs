@@ -14,15 +14,5 @@ namespace App.Validation
         {
             return this.message;
         }
-
-        public void Refuse(string message)
-        {
-            this.message = message;
-        }
-
-        public bool IsRefused()
-        {
-            return this.message != null;
-        }
     }
 }

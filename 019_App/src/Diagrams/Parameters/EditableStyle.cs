@@ -29,11 +29,6 @@ namespace Diagrams.Parameters
 			return recordingEnabled && suspended == 0;
 		}
 
-		public void SetRecordingEnabled(bool value)
-		{
-			recordingEnabled = value;
-		}
-
 		public bool IsUpdating()
 		{
 			return updating > 0;

@@ -28,11 +28,6 @@ namespace Diagrams.Parameters
 			return recording;
 		}
 
-		public void SetRecording(bool value)
-		{
-			recording = value;
-		}
-
 		/// <summary>
 		/// Whether changes can be recorded now.
 		/// </summary>
@@ -56,14 +51,6 @@ namespace Diagrams.Parameters
 			int index = Count;
 			Insert(index, parameter);
 			OnAdded(parameter, index);
-			OnChanged(EventArgs.Empty);
-		}
-
-		public void RemoveParameter(int index)
-		{
-			IBindingSource parameter = (IBindingSource)this[index];
-			Remove(index);
-			OnRemoved(parameter, index);
 			OnChanged(EventArgs.Empty);
 		}
 

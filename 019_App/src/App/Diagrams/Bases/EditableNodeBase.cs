@@ -91,14 +91,6 @@ namespace App.Diagrams.Bases
 		}
 
 		/// <summary>
-		/// Gives the node the undo batch its edits are recorded in; null records none.
-		/// </summary>
-		public void SetUndo(UndoBatch value)
-		{
-			undo = value;
-		}
-
-		/// <summary>
 		/// Whether the node's edits are recorded: it has an undo batch that is not suspended.
 		/// </summary>
 		public bool IsUndoEnabled()

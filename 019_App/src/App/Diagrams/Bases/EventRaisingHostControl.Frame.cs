@@ -31,27 +31,9 @@ namespace App.Diagrams.Bases
 			set { hasBottomCaption = value; }
 		}
 
-		/// <summary>
-		/// Asks for the host to be drawn again on its next pass.
-		/// </summary>
-		public void RequestRedraw(bool value)
-		{
-			shouldRedraw = value;
-		}
-
 		public void SetLocked(bool value)
 		{
 			isLocked = value;
-		}
-
-		public void SetInteractive(bool value)
-		{
-			isInteractive = value;
-		}
-
-		public void SetFocusable(bool value)
-		{
-			isFocusable = value;
 		}
 
 		protected partial class EventRaisingHostRenderer

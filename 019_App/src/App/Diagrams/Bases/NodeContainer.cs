@@ -21,14 +21,5 @@ namespace App.Diagrams.Bases
 		{
 			return lineStyle;
 		}
-
-		public void SetLineStyle(LineStyle value)
-		{
-			if (lineStyle != value)
-			{
-				lineStyle = value;
-				GetContext().Invalidate();
-			}
-		}
 	}
 }

@@ -14,11 +14,6 @@ namespace App.Diagrams.Links
 		{
 		}
 
-		public object GetConnectedModel()
-		{
-			return model;
-		}
-
 		/// <summary>
 		/// Connects the node to a model; a node connected to another is disconnected first.
 		/// </summary>

@@ -83,11 +83,6 @@ namespace App.Diagrams.Links
 			return page;
 		}
 
-		public void SetPage(Collections.DiagramList value)
-		{
-			page = value;
-		}
-
 		/// <summary>
 		/// Reads the values of the model into the node's bound properties.
 		/// </summary>
@@ -252,16 +247,6 @@ namespace App.Diagrams.Links
 		public bool IsLoading()
 		{
 			return loadDepth > 0;
-		}
-
-		public void BeginLoad()
-		{
-			loadDepth++;
-		}
-
-		public void EndLoad()
-		{
-			loadDepth--;
 		}
 
 		/// <summary>

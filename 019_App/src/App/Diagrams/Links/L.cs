@@ -52,14 +52,6 @@ namespace App.Diagrams.Links
 		}
 
 		/// <summary>
-		/// The tokens attached to the node.
-		/// </summary>
-		public IList<Token> GetTokens()
-		{
-			return tokens;
-		}
-
-		/// <summary>
 		/// Whether the token is attached already.
 		/// </summary>
 		protected bool A(Token token)

@@ -20,11 +20,6 @@ namespace App.Diagrams.Links
 			return model;
 		}
 
-		public void SetModelElement(object value)
-		{
-			model = value;
-		}
-
 		/// <summary>
 		/// The view of the node; made on first use.
 		/// </summary>

@@ -17,12 +17,6 @@ namespace App.Diagrams.Links
 		{
 		}
 
-		public void SetDataSource(ShapeElement value)
-		{
-			dataSource = value;
-			Validate();
-		}
-
 		/// <summary>
 		/// Whether the overlay has a data source and is on a diagram.
 		/// </summary>
@@ -53,14 +47,6 @@ namespace App.Diagrams.Links
 		protected virtual bool IsSelfLinkAllowed
 		{
 			get { return true; }
-		}
-
-		/// <summary>
-		/// Whether the overlay may link its source to the target.
-		/// </summary>
-		public bool CanLinkTo(ShapeElement target)
-		{
-			return target != dataSource || IsSelfLinkAllowed;
 		}
 
 		/// <summary>

@@ -55,16 +55,6 @@ namespace App.Diagrams.Links
 			get { return dataInvalid; }
 		}
 
-		public void AddRedrawn(EventHandler handler)
-		{
-			redrawn += handler;
-		}
-
-		public void RemoveRedrawn(EventHandler handler)
-		{
-			redrawn -= handler;
-		}
-
 		/// <summary>
 		/// Occurs when the place or the size of the view on its page changed.
 		/// </summary>

@@ -59,11 +59,6 @@ namespace App.Diagrams.Links
 			return wrapped;
 		}
 
-		public void SetWrapped(object value)
-		{
-			wrapped = value;
-		}
-
 		public bool IsActive()
 		{
 			return active;

@@ -158,19 +158,6 @@ namespace App.Diagrams.Nodes
 			return parameters;
 		}
 
-		public void SetParameters(IRecordIndex value)
-		{
-			parameters = value;
-		}
-
-		/// <summary>
-		/// How the parameters agree with those of the binding.
-		/// </summary>
-		public RecordKind GetConsistency()
-		{
-			return consistency;
-		}
-
 		protected void SetConsistency(RecordKind value)
 		{
 			consistency = value;

@@ -37,19 +37,9 @@ namespace RenreNex.UI.Models
 			return Variable;
 		}
 
-		public PanelItem GetNameItem()
-		{
-			return nameItem;
-		}
-
 		public void SetDescription(string text)
 		{
 			descriptionItem.SetText(text);
-		}
-
-		public void SetErrorMessage(string text)
-		{
-			errorMessageItem.SetText(text);
 		}
 	}
 }
