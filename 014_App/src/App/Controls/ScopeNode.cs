@@ -73,12 +73,6 @@ namespace App.Controls
 				this.provider = provider;
 			}
 
-			/// <summary>The number of entries over all keys.</summary>
-			public int EntryCount()
-			{
-				return count;
-			}
-
 			public IEnumerator GetEntries()
 			{
 				return new ItemMapEnumerator(this);

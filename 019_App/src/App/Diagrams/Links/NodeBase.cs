@@ -10,14 +10,6 @@ namespace App.Diagrams.Links
 		{
 		}
 
-		/// <summary>
-		/// Asks the node to evaluate its function.
-		/// </summary>
-		public void CallFunction()
-		{
-			OnFunctionCalled(System.EventArgs.Empty);
-		}
-
 		public virtual void OnFunctionCalled(System.EventArgs e)
 		{
 		}
@@ -28,22 +20,6 @@ namespace App.Diagrams.Links
 		protected virtual bool IsDetached()
 		{
 			return !IsAttached();
-		}
-
-		/// <summary>
-		/// Tells the node that an element it refers to changed; a node not yet confirmed on its
-		/// page hands the notification on to its delegate.
-		/// </summary>
-		public void NotifyReferencedElement(App.Selection.EdgeKind kind, bool delegated)
-		{
-			if (delegated)
-			{
-				ReferencedElementReceivedNotificationToDelegate(kind);
-			}
-			else
-			{
-				ReferencedElementReceivedNotification(kind);
-			}
 		}
 
 		protected virtual void ReferencedElementReceivedNotification(App.Selection.EdgeKind kind)
