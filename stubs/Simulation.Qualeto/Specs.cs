@@ -29,9 +29,6 @@ namespace Simulation.Qualeto
 
         public static Method RungeKutta4 { get; } = new Method(Tags.RungeKutta4);
 
-
-
-
         public override string ToString() => Tag == Tags.Euler ? "Euler" : Tag == Tags.RungeKutta2 ? "RungeKutta2" : "RungeKutta4";
     }
 
@@ -58,9 +55,6 @@ namespace Simulation.Qualeto
         public static GeneratorType StrongGenerator { get; } = new GeneratorType(Tags.StrongGenerator);
 
         public static GeneratorType NewSimpleGeneratorWithSeed(int item) => new SimpleGeneratorWithSeed(item);
-
-
-
 
         [Serializable]
         public sealed class SimpleGeneratorWithSeed : GeneratorType

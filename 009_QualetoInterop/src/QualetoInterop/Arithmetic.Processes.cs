@@ -7,16 +7,12 @@ using Simulation.Qualeto.Blocks;
 namespace QualetoInterop
 {
     /// <summary>
-    /// The members of Arithmetic that 009's own closures call but that were missing from the
-    /// decompiled sources. Each one is written from its callers: it builds the process, simulation
-    /// or dynamics out of the closure class that 009 already declares for that job (for example
-    /// RunBlockHandler for a priority block, RefBlockDispatcher for a reference assignment), so
-    /// the behaviour stays in those closures and these members only construct them.
+    /// Builds the processes, simulations and dynamics of Arithmetic out of the closure classes
+    /// that do the work (for example RunBlockHandler for a priority block, RefBlockDispatcher for
+    /// a reference assignment).
     /// </summary>
     public static partial class Arithmetic
     {
-        // ---- Transact processes ------------------------------------------------------------
-
         /// <summary>
         /// Runs the priority block for the transact and then gives the transact that priority
         /// (see PriorityBlock): the int the block yields reaches A(int, transact) through
@@ -181,8 +177,6 @@ namespace QualetoInterop
             }
         }
 
-        // ---- Reference readers -------------------------------------------------------------
-
         internal static FSharpFunc<T, Eventive<int>> ReadReference<T>(Ref<int> reference) =>
             new IntRefReadEvent<T>(reference);
 
@@ -212,8 +206,6 @@ namespace QualetoInterop
         /// </summary>
         public static Simulation<NumericValue> ReferenceComputationChangedDynamicsExpression(NumericValue reference) =>
             new Simulation<NumericValue>(new ConstantRunEight(ReferenceComputationChangedExpression(reference)));
-
-        // ---- Branches ----------------------------------------------------------------------
 
         /// <summary>
         /// Picks a branch per run from a parameter.
@@ -245,8 +237,6 @@ namespace QualetoInterop
             Simulation<NumericValue> branch = flag ? whenTrue : whenFalse;
             return new Dynamics<double>(new DynamicsToDouble(new Dynamics<NumericValue>(new RunSimulationAtPoint(branch))));
         }
-
-        // ---- Values ------------------------------------------------------------------------
 
         /// <summary>
         /// A range with constant integer bounds, both inclusive.

@@ -8,8 +8,7 @@ using Simulation.Qualeto;
 namespace QualetoInterop;
 
 /// <summary>
-/// The members of MapStoreOps that its closures call but that were missing from the decompiled
-/// sources: loading a registry of keyed simulations and reading all its keys in a run into a map.
+/// Loads a registry of keyed simulations and reads all its keys in a run into a map.
 /// </summary>
 public static partial class MapStoreOps
 {

@@ -10,18 +10,12 @@ using TM = Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FShar
 namespace QualetoInterop
 {
     /// <summary>
-    /// The per-transact process builders of ProcessBuilders that 009's block closures call but
-    /// that were missing from the decompiled sources. Each is written from its callers: the block
-    /// closure hands over the transact, and the builder constructs the process closure that 009
-    /// declares for that step (for example QueueEntryProcess for an enqueue with a counted
-    /// block). The names are those of the callers; which block of the language each one serves
-    /// is read from the chain that leads to it (Arithmetic.QueueBlock → ProcessBuilders.Enqueue →
-    /// EnqueueFunc → QueueProcessClosure → EnterQueue, and so on).
+    /// The per-transact process builders of ProcessBuilders: the block closure hands over the
+    /// transact, and the builder constructs the process closure for that step (for example
+    /// QueueEntryProcess for an enqueue with a counted block).
     /// </summary>
     public static partial class ProcessBuilders
     {
-        // ---- Facilities ---------------------------------------------------------------------
-
         /// <summary>
         /// SEIZE (ProcessBuilders.Seize → FacilityBlockFactory → FacilityProcInvoker): waits for the
         /// facility, then passes the transact on.
@@ -58,8 +52,6 @@ namespace QualetoInterop
             Block<TM, bool> priorityMode, Block<TM, bool> removeMode, Block<TM, Unit> transfer, TM transact) =>
             new Proc<TM>(new SafeTransactRunner(label, facility, priorityMode, removeMode, transfer, transact));
 
-        // ---- Storages -----------------------------------------------------------------------
-
         /// <summary>
         /// ENTER (ProcessBuilders.Store → StorageBlockFactory → StorageAcquireProcess): computes the
         /// count for the transact, then enters the storage with it.
@@ -86,8 +78,6 @@ namespace QualetoInterop
         internal static Proc<TM> StorageProc(Storage storage, int count, TM transact) =>
             new Proc<TM>(new ProcInvokeWrapper(transact,
                 new Proc<Unit>(new EventiveInvokeClosure(StorageModule.Leave(count, storage)))));
-
-        // ---- Queues -------------------------------------------------------------------------
 
         /// <summary>
         /// QUEUE (ProcessBuilders.Enqueue → EnqueueFunc → QueueProcessClosure): computes the count
@@ -116,8 +106,6 @@ namespace QualetoInterop
         internal static Proc<TM> a(Queue queue, int count, TM transact) =>
             new Proc<TM>(new ProcWrapperFunc(transact,
                 new Proc<Unit>(new EventiveInvokeFunc(QueueModule.Dequeue(transact.TransactId, count, queue)))));
-
-        // ---- Assembly sets ------------------------------------------------------------------
 
         /// <summary>
         /// ASSEMBLE (IntSourceBlock → CountToTransactBlock → TransactProcessInvoker): computes the
@@ -258,8 +246,6 @@ namespace QualetoInterop
             }
         }
 
-        // ---- Chains and counters ------------------------------------------------------------
-
         /// <summary>
         /// MATCH (TransactMatchClosure): waits for the matching transact of the set.
         /// </summary>
@@ -317,8 +303,6 @@ namespace QualetoInterop
         internal static Proc<TM> SelectBlockProc(Simulation<Block<TM, Unit>> model, Block<TM, int> countBlock, TM transact) =>
             new Proc<TM>(new SafeBlockRunner(model, countBlock, transact));
 
-        // ---- Timeouts and transfers ---------------------------------------------------------
-
         /// <summary>
         /// TRANSFER: the transact goes on in the block and does not come back (RunBlockProcess).
         /// </summary>
@@ -338,8 +322,6 @@ namespace QualetoInterop
         internal static Proc<TM> TimedTransactProc(BlockNode owner, Simulation<ProcessRef> model,
             FSharpFunc<TM, Eventive<double>> time, TM transact) =>
             new Proc<TM>(new ProcessStarter(owner, model, time, transact));
-
-        // ---- The unit-process holder of ProcessBuilders.9 -----------------------------------
 
         internal sealed partial class ProcessHolder
         {
