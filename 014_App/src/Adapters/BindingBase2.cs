@@ -4,10 +4,12 @@ namespace Adapters
 {
 	public abstract class BindingBase2 : ActionLoggerBase
 	{
+		private readonly ActionLogger parentLogger;
+
 		protected BindingBase2(App.Core2.TreeNode node) : base(node)
 		{
-			// The decompiled body stored the host's logger in a field that nothing reads; no
-			// element here has a logger, so the entry keeps none.
+			// A node without a host gets no parent logger.
+			this.parentLogger = node.GetHost() != null ? node.GetHost().GetLogger() : null;
 		}
 	}
 }

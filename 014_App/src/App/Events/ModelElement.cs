@@ -47,6 +47,12 @@ namespace App.Events
         public abstract NamePath GetTypeDescriptor();
         protected abstract TreeNode CreateEntry(IStorageProvider provider);
 
+        /// <summary>The logger of the element's actions: none, unless a subclass gives one.</summary>
+        public virtual ActionLogger GetLogger()
+        {
+            return null;
+        }
+
         /// <summary>
         /// Starts at 1, so a new element is suspended and IsUnsuspended() stays false until Resume
         /// is called once. The Resume that brings the count from 1 to 0 raises OnUnloading.
