@@ -7,6 +7,10 @@ namespace Core
 {
     public class BindingResolver
     {
+        public static Tuple<NamedBinding[], Expr[]> ResolveRanges(RangeExpr type)
+        {
+            return ParseRangeVars(type, type.GetValue());
+        }
 
         /// <summary>
         /// The declaration takes one of two shapes, a single bind or an array of binds, and any
