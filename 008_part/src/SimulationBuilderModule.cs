@@ -8,14 +8,6 @@ using RenreNex.Lang.Simulations;
 public static partial class SimulationBuilderModule
 {
     /// <summary>
-    /// Returns a simulation that runs the model in the current run and gives its results.
-    /// </summary>
-    internal static Simulation<ResultSet> BuildSimulation(SimulationModel model)
-    {
-        return new Simulation<ResultSet>(new ModelSimulation(model));
-    }
-
-    /// <summary>
     /// Reads the run index and builds the simulation with it.
     /// </summary>
     internal static Simulation<ResultSet> BuildSimulation(SimulationModel model, Unit unitVar)

@@ -10,7 +10,6 @@ namespace Contracts
         public ConnectorItem(ConnectorOwner owner)
         {
             this.owner = owner;
-            owner.Attach(this);
         }
 
         public ConnectorOwner GetOwner()

@@ -115,16 +115,6 @@ namespace Flows
             RaiseAfterChange(Model.Pivot.Geometry);
         }
 
-        /// <summary>
-        /// Moves a vertex; this changes the point collection only.
-        /// </summary>
-        public void MoveVertex(int index, double x, double y)
-        {
-            RaiseBeforeChange(Model.Pivot.PointCollection);
-            geometry.GetPoints().SetPoint(index, x, y);
-            RaiseAfterChange(Model.Pivot.PointCollection);
-        }
-
         public bool GetClosed()
         {
             return closed;

@@ -22,16 +22,6 @@ namespace SfmNodes
             return zoom;
         }
 
-        public double GetOffsetX()
-        {
-            return offsetX;
-        }
-
-        public double GetOffsetY()
-        {
-            return offsetY;
-        }
-
         /// <summary>
         /// Gets the context with the same zoom and the opposite offset.
         /// </summary>

@@ -18,16 +18,6 @@ namespace SfmNodes
             return context;
         }
 
-        public void AddContextChanged(EventHandler handler)
-        {
-            contextChanged += handler;
-        }
-
-        public void RemoveContextChanged(EventHandler handler)
-        {
-            contextChanged -= handler;
-        }
-
         public void BeginUpdate()
         {
             updateCount++;

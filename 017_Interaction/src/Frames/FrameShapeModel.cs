@@ -54,13 +54,6 @@ namespace Frames
       return this.strokeDash;
     }
 
-    public void SetShapeKind(ShapeKind value)
-    {
-      this.kind = value;
-      this.kindEvent.Trigger(this, EventArgs.Empty);
-      this.OnChanged();
-    }
-
     public void SetFill(IBrush value)
     {
       this.fill = value;
@@ -72,13 +65,6 @@ namespace Frames
     {
       this.stroke = value;
       this.strokeEvent.Trigger(this, EventArgs.Empty);
-      this.OnChanged();
-    }
-
-    public void SetStrokeThickness(double value)
-    {
-      this.strokeThickness = value;
-      this.thicknessEvent.Trigger(this, EventArgs.Empty);
       this.OnChanged();
     }
 

@@ -34,16 +34,6 @@ namespace h
       return this.zIndex;
     }
 
-    public void SetZIndex(int value)
-    {
-      if (this.zIndex != value)
-        {
-          this.zIndex = value;
-          this.zIndexEvent.Trigger(this, EventArgs.Empty);
-          this.OnChanged();
-        }
-    }
-
     public IObservable<EventArgs> ZIndexChanged()
     {
       return this.zIndexEvent.Publish;

@@ -32,12 +32,6 @@ namespace App.Panels
             ys.Add(y);
         }
 
-        public void SetPoint(int index, double x, double y)
-        {
-            xs[index] = x;
-            ys[index] = y;
-        }
-
         public void RemoveAt(int index)
         {
             xs.RemoveAt(index);

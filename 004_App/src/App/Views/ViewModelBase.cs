@@ -60,16 +60,6 @@ namespace App.Views
             return !IsReadOnly;
         }
 
-        public void AddModelIterationInfoChanged(EventHandler handler)
-        {
-            modelIterationInfoChanged += handler;
-        }
-
-        public void RemoveModelIterationInfoChanged(EventHandler handler)
-        {
-            modelIterationInfoChanged -= handler;
-        }
-
         public void AddRefreshed(EventHandler handler)
         {
             refreshed += handler;

@@ -17,11 +17,6 @@ namespace App.Contracts
             this.pattern = pattern ?? Array.Empty<int>();
         }
 
-        public int[] Pattern()
-        {
-            return (int[])this.pattern.Clone();
-        }
-
         public bool Equals(DashStyle other)
         {
             return other != null && this.pattern.SequenceEqual(other.pattern);
@@ -54,11 +49,6 @@ namespace App.Contracts
         public HatchStyle(string pattern)
         {
             this.pattern = pattern;
-        }
-
-        public bool IsSolid()
-        {
-            return this.pattern == null;
         }
 
         public bool Equals(HatchStyle other)

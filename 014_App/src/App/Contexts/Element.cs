@@ -43,11 +43,6 @@ namespace App.Contexts
             return bound;
         }
 
-        public bool IsRegistered()
-        {
-            return registered;
-        }
-
         /// <summary>
         /// Attaching: the element is initialized before it is bound.
         /// </summary>

@@ -210,18 +210,6 @@ namespace App.Selection
 			}
 		}
 
-		/// <summary>
-		/// Marks the start or the end of a long operation.
-		/// </summary>
-		public void SetProcessing(bool value)
-		{
-			if (isProcessing != value)
-			{
-				isProcessing = value;
-				ProcessingChanged?.Invoke(this, EventArgs.Empty);
-			}
-		}
-
 		public void Cut()
 		{
 			if (this.CanCut)

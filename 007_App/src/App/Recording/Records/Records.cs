@@ -82,16 +82,6 @@ namespace App.Recording.Records
             this.append = append;
         }
 
-        public string Text()
-        {
-            return this.text;
-        }
-
-        public bool IsAppend()
-        {
-            return this.append;
-        }
-
         public override string Description()
         {
             return this.text;
@@ -109,11 +99,6 @@ namespace App.Recording.Records
         public EndRecord(bool prepend)
         {
             this.prepend = prepend;
-        }
-
-        public bool IsPrepend()
-        {
-            return this.prepend;
         }
 
         public override string Description()

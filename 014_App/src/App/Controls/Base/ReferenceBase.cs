@@ -66,11 +66,6 @@ namespace App.Controls.Base
             }
         }
 
-        public bool IsInactive()
-        {
-            return inactive;
-        }
-
         /// <summary>
         /// Takes the reference out of use; its storage is kept for a later Reactivate.
         /// </summary>

@@ -47,22 +47,6 @@ namespace RenreNex.UI.Documents
 			}
 		}
 
-		/// <summary>
-		/// The element that last entered the page.
-		/// </summary>
-		public DiagramList GetImportedItem()
-		{
-			return importedItem;
-		}
-
-		/// <summary>
-		/// The provider of the property sheet of the page's element, or null.
-		/// </summary>
-		public IPropertySheetProvider GetPropertySheetProvider()
-		{
-			return propertySheetProvider;
-		}
-
 		public void SetPropertySheetProvider(IPropertySheetProvider value)
 		{
 			if (propertySheetProvider != value)
@@ -70,26 +54,6 @@ namespace RenreNex.UI.Documents
 				propertySheetProvider = value;
 				OnDiagramPropertySheetProviderChanged(value);
 			}
-		}
-
-		public void AddElementImported(EventHandler handler)
-		{
-			elementImported += handler;
-		}
-
-		public void RemoveElementImported(EventHandler handler)
-		{
-			elementImported -= handler;
-		}
-
-		public void AddPropertySheetProviderChanged(EventHandler handler)
-		{
-			propertySheetProviderChanged += handler;
-		}
-
-		public void RemovePropertySheetProviderChanged(EventHandler handler)
-		{
-			propertySheetProviderChanged -= handler;
 		}
 
 		protected virtual void OnElementImported(EventArgs e)
