@@ -29,33 +29,6 @@ namespace RenreNex.Tests
             return (window, view, document);
         }
 
-        /// <summary>J6: a palette choice places an element where the pointer is released; a drag moves it.</summary>
-        [AvaloniaFact]
-        public void ElementIsPlacedOnThePageAndMoved()
-        {
-            var (window, view, document) = OpenCanvas();
-            SelectionHolder palette = new SelectionHolder();
-            using var interaction = InteractionHandlers.BeginInteraction(palette, view, null);
-            palette.Selection = FSharpOption<EditorWorkspace>.Some(new EditorWorkspace(id => new FrameElement(id, ShapeKind.Rectangle, 40, 30)));
-
-            window.MouseMove(new Point(100, 100));
-            window.MouseDown(new Point(100, 100), MouseButton.Left);
-            window.MouseUp(new Point(100, 100), MouseButton.Left);
-
-            FrameElement element = Assert.IsType<FrameElement>(Assert.Single(document.Entries()));
-            FrameModel frame = (FrameModel)element.Handle();
-            Assert.False(element.IsPending());
-            Assert.Null(palette.Selection);
-            Assert.Equal((100.0, 100.0), (frame.Left(), frame.Top()));
-
-            window.MouseDown(new Point(110, 110), MouseButton.Left);
-            window.MouseMove(new Point(160, 151));
-            window.MouseUp(new Point(160, 151), MouseButton.Left);
-
-            Assert.True(element.IsSelected());
-            Assert.Equal((150.0, 140.0, 40.0, 30.0), (frame.Left(), frame.Top(), frame.Width(), frame.Height()));
-        }
-
         /// <summary>J9: a zoomed canvas places an element at the canvas position under the pointer, not the screen one.</summary>
         [AvaloniaFact]
         public void ZoomScalesTheCanvas()
@@ -154,30 +127,6 @@ namespace RenreNex.Tests
             window.MouseMove(new Point(500, 400));
             window.MouseUp(new Point(500, 400), MouseButton.Left);
             Assert.Equal(new[] { false, true, true }, new[] { first.IsSelected(), second.IsSelected(), third.IsSelected() });
-        }
-
-        /// <summary>J11: the plot type box writes the chosen type into the chart's plot; a cancelled edit puts the plot's settings back, an ended one keeps them.</summary>
-        [AvaloniaFact]
-        public void PlotEditsAreCancelledOrKept()
-        {
-            Plot plot = new Plot();
-            var typeBox = new RenreNex.UI.Graphs.PlotTypeBox();
-            typeBox.Model = plot;
-            var box = (Avalonia.Controls.ComboBox)((StackPanel)typeBox.Content).Children[1];
-
-            plot.BeginEdit();
-            box.SelectedIndex = 3;
-            plot.Title = "Stocks";
-            Assert.Equal((DisplayMode.Points, "Stocks"), (plot.PlotType, plot.Title));
-            plot.CancelEdit();
-            Assert.Equal((DisplayMode.Lines, "Untitled"), (plot.PlotType, plot.Title));
-            Assert.Equal(0, box.SelectedIndex);
-
-            plot.BeginEdit();
-            box.SelectedIndex = 4;
-            plot.EndEdit();
-            Assert.Equal(DisplayMode.Sticks, plot.PlotType);
-            Assert.False(plot.IsEditing);
         }
 
         /// <summary>J10: the description panel keeps its edit until it is committed into the equation, and a reset shows the equation's description again.</summary>

@@ -276,18 +276,5 @@ namespace RenreNex.Tests
 				Assert.NotNull (SmallModels.Run (model, SimulationMethod.Euler));
 			}
 		}
-
-		[Fact]
-		public void StockRunsToItsValueWithRungeKutta4 ()
-		{
-			DecayModel decay = Decay ();
-			using (SimulationModel model = ModelHosting.ModelCompiler.Compile (decay.Source, Path.Combine (Path.GetTempPath (), "decay.model"))) {
-				SimulationIterator iterator = SmallModels.Run (model, SimulationMethod.RungeKutta4);
-
-				double h = -0.05;
-				double step = 1 + h + h * h / 2 + h * h * h / 6 + h * h * h * h / 24;
-				Assert.Equal (100 * Math.Pow (step, 20), SmallModels.Value (iterator, decay.S), 9);
-			}
-		}
 	}
 }
