@@ -95,7 +95,7 @@ namespace Core {
                 TypeSymbol.SizedType sized = (TypeSymbol.SizedType)type;
                 // A sized type becomes an array of its inner mask with a fixed dimension taken
                 // from Size(). A sized type of a sized type yields nested arrays.
-                return new ArrayValueType(ToMask(span, name, sized.Inner), new FixedArrayReference(new int[sized.Size]));
+                return new ArrayValueType(ToMask(span, name, sized.Inner), new FixedDimension(sized.Size));
             } else {
                 // ArrayType is not listed for inputs and ends here, like any other unlisted type.
                 throw new SyntaxError(span, "The following parameter has unknown type: " + name);

@@ -17,29 +17,29 @@ namespace App.Expressions
             rank = n;
         }
 
-        public override IExpressionNode Next
+        public override IExpressionNode Next()
         {
-            get { return null; }
+            return null;
         }
 
-        public override int Depth
+        public override int Depth()
         {
-            get { return rank; }
+            return rank;
         }
 
-        public override int SubRank
+        public override int SubRank()
         {
-            get { return rank; }
+            return rank;
         }
 
-        public override DataUnit Current
+        public override DataUnit Current()
         {
-            get { return null; }
+            return null;
         }
 
-        public override DimensionKind Owner
+        public override ModelCollection Owner()
         {
-            get { return DimensionKinds.Fixed; }
+            return EmptyList.Instance;
         }
 
         /// <summary>
