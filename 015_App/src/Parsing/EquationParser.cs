@@ -32,7 +32,7 @@ namespace Core
 	/// </remarks>
 	public class EquationParser
 	{
-		private static readonly string[] Symbols = { "==", "!=", "<=", ">=", "+", "-", "*", "/", "^", "(", ")", ",", "<", ">" };
+		private static readonly string[] Symbols = { "==", "!=", "<=", ">=", "<-", "..", "+", "-", "*", "/", "^", "(", ")", ",", "<", ">", "[", "]", "|" };
 
 		private readonly string text;
 		private readonly List<LexicalToken> tokens = new List<LexicalToken>();
@@ -163,7 +163,8 @@ namespace Core
 			{
 				i++;
 			}
-			if (i < text.Length && text[i] == '.')
+			// The dots of a range, 1..N, follow a number and are no decimal point.
+			if (i < text.Length && text[i] == '.' && (i + 1 == text.Length || text[i + 1] != '.'))
 			{
 				i++;
 				while (i < text.Length && char.IsDigit(text[i]))

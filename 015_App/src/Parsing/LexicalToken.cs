@@ -43,7 +43,7 @@ namespace Core
 		/// </summary>
 		public bool IsNumber()
 		{
-			return this.text.Length > 0 && (char.IsDigit(this.text[0]) || this.text[0] == '.');
+			return this.text.Length > 0 && char.IsDigit(this.text[this.text[0] == '.' && this.text.Length > 1 ? 1 : 0]);
 		}
 
 		/// <summary>
