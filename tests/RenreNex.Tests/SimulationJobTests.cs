@@ -189,6 +189,9 @@ namespace RenreNex.Tests
 		[InlineData("npv(1, 0.1, 2, 3)", 25.783151211356554)]
 		// npve: (2 + dt * sum of 1.05^-k, k = 1..21) * 3, a factor 1 / (1 + 0.1 dt) a step
 		[InlineData("npve(1, 0.1, 2, 3)", 25.231729060771414)]
+		// arrays: 30 + 5 + 10 * 7 + 100 * 3 + 6 + 5 + 1 + 24; 1 + 2 + 3 + 2 + 4 + 6 + 3 (the length of the second dimension) + 6 (the third item)
+		[InlineData("sum([ i * 2 | i <- 1..5 ]) + length([ i | i <- 1..5 ]) + 10 * high([ i | i <- 2..7 ]) + 100 * low([ i | i <- 3..4 ]) + mean([ i * 2 | i <- 1..5 ]) + max([ i | i <- 1..5 ]) + min([ i | i <- 1..5 ]) + prod([ i | i <- 1..4 ])", 441)]
+		[InlineData("sum([ i * j | i <- 1..2, j <- 1..3 ]) + length([ i * j | i <- 1..2, j <- 1..3 ], 1) + [ i * 2 | i <- 1..5 ][3]", 27)]
 		public void EquationTermsGiveTheirValues(string equation, double expected)
 		{
 			using (Project project = Decay(ViewState.Euler))
@@ -332,7 +335,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers.</summary>
+		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, an index of an array with no range.</summary>
 		[AvaloniaTheory]
 		[InlineData("Stock1 *", "Incomplete expression")]
 		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
@@ -341,6 +344,7 @@ namespace RenreNex.Tests
 		[InlineData("foo(Stock1)", "Unknown function: foo")]
 		[InlineData("abs(Stock1, 2)", "The function abs takes 1 argument")]
 		[InlineData("table((0, 0), (1, Stock1))(2)", "The table takes its points as pairs of numbers (x, y)")]
+		[InlineData("[ i | i <- ]", "Invalid token ] in the current context")]
 		public void EquationErrorsAreShown(string equation, string error)
 		{
 			using (Project project = Open())

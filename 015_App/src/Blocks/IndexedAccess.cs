@@ -5,7 +5,7 @@ namespace Blocks
     /// <summary>
     /// Represents an indexed access.
     /// </summary>
-    public class IndexedAccess : Node
+    public class IndexedAccess : Expr
     {
         public Node Source { get; }
 

@@ -5,7 +5,7 @@ namespace Blocks
     /// <summary>
     /// Represents a range.
     /// </summary>
-    public class RangeExpr : Node
+    public class RangeExpr : Expr
     {
         public Node Low { get; }
 

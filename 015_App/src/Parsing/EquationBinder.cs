@@ -3,6 +3,7 @@ using App.Evaluation;
 using App.Facility;
 using App.Functions;
 using App.Functions2;
+using Blocks;
 using Comparisons;
 using Core2;
 using Model;
@@ -21,8 +22,12 @@ namespace Core
 	/// and delays of the first, third and n-th order, forecast, trend, sinwave, coswave, and the
 	/// random draws random, randomInt, triangular, normal, exponential, erlang, poisson and
 	/// binomial from the generator of the run, and their parameter forms, randomParam to
-	/// binomialParam, fixed for a run, and the net present values npv and npve of a stream). A
-	/// phrase that is not an expression of a variable is an error, with its place in the text.
+	/// binomialParam, fixed for a run, and the net present values npv and npve of a stream). An
+	/// array [ f(i1, ..., iM) | i1 &lt;- l1..h1, ..., iM &lt;- lM..hM ] is the item over the ranges
+	/// of its indexes, a[i1, ..., iM] its element, length, low and high its length and bounds, of
+	/// its first dimension or of the one given, and min, max, mean, sum and prod of an array alone
+	/// aggregate its items. A phrase that is not an expression of a variable is an error, with its
+	/// place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -54,6 +59,14 @@ namespace Core
 			if (tree is Application application)
 			{
 				return BindCall(application);
+			}
+			if (tree is Sequence array)
+			{
+				return BindArray(array);
+			}
+			if (tree is IndexedAccess element)
+			{
+				return Bind((Expr)element.Source)[Array.ConvertAll(EquationParser.IndexesOf(element), index => Bind((Expr)index))];
 			}
 			throw new ErrorBase(tree.Span(), "An expression is expected: " + tree);
 		}
@@ -196,6 +209,12 @@ namespace Core
 					return Aggregate(application, word, args, Stage.Value3);
 				case TokenKind.Value40:
 					return Aggregate(application, word, args, Stage.Value4);
+				case TokenKind.Value42:
+					return Dimension(application, word, items, args, Expression.Lag, Expression.LagPeriods);
+				case TokenKind.Value43:
+					return Dimension(application, word, items, args, Expression.Lead, Expression.LeadPeriods);
+				case TokenKind.Value44:
+					return Dimension(application, word, items, args, Expression.Delta, Expression.DeltaPeriods);
 				case TokenKind.Value20:
 					Expect(application, word, args, 1);
 					return Expression.Ln(args[0]);
@@ -324,6 +343,39 @@ namespace Core
 				default:
 					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
 			}
+		}
+
+		/// <summary>
+		/// The array of the item over the ranges of its indexes, low..high each.
+		/// </summary>
+		private static Expression BindArray(Sequence array)
+		{
+			string[] names = new string[array.Items.Length - 1];
+			Expression[] ranges = new Expression[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				Update index = (Update)array.Items[i + 1];
+				names[i] = ((NamedBinding)index.Target).GetName();
+				ranges[i] = new global::Expressions.RangeComputation(Bind((Expr)((RangeExpr)index.Value).Low), Bind((Expr)((RangeExpr)index.Value).High));
+			}
+			return Expression.Call(Bind(array.Items[0]), ranges, names);
+		}
+
+		/// <summary>
+		/// The length or a bound of an array: of its first dimension, or of the dimension that the
+		/// second argument gives, a whole number counted from 0.
+		/// </summary>
+		private static Expression Dimension(Application application, string word, Expr[] items, Expression[] args, Func<Expression, Expression> first, Func<Expression, int, Expression> byDimension)
+		{
+			if (args.Length == 1)
+			{
+				return first(args[0]);
+			}
+			if (args.Length != 2 || !(items[1] is IntegerLiteral dimension))
+			{
+				throw new ErrorBase(application.Span(), "The function " + word + " takes an array and its dimension, a whole number");
+			}
+			return byDimension(args[0], dimension.Value);
 		}
 
 		/// <summary>

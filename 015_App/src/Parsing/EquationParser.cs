@@ -24,7 +24,11 @@ namespace Core
 	/// product  := unary (('*' | '/') unary)*
 	/// unary    := ('-' | '+') unary | power
 	/// power    := primary ('^' unary)?
-	/// primary  := number | name ('(' (expr (',' expr)*)? ')')* | '(' expr (',' expr)* ')' | 'if' ...
+	/// primary  := number | name ('(' (expr (',' expr)*)? ')')* element* | '(' expr (',' expr)* ')' | 'if' ...
+	///           | '[' expr '|' name '&lt;-' expr '..' expr (',' name '&lt;-' expr '..' expr)* ']' element*
+	/// element  := '[' expr (',' expr)* ']'
+	/// An array in brackets is an item over the ranges of its indexes, [ i * 2 | i &lt;- 1..5 ];
+	/// indexes in brackets after an array take its element.
 	/// A list in brackets is a point of a table, table((x1, y1), (x2, y2)); a call of a call,
 	/// table(...)(x), applies the function that the first call makes. A negated number is a
 	/// negative literal, another negated term is 0 minus the term; not x is the call not (x) and
@@ -95,6 +99,31 @@ namespace Core
 				CollectNames(application.Function, names, seen);
 				CollectNames(application.Argument, names, seen);
 			}
+			else if (tree is IndexedAccess element)
+			{
+				CollectNames((Expr)element.Source, names, seen);
+				foreach (Node index in IndexesOf(element))
+				{
+					CollectNames((Expr)index, names, seen);
+				}
+			}
+			else if (tree is Sequence array)
+			{
+				// The names of the indexes stand for no variable in the item of the array.
+				HashSet<string> bound = new HashSet<string>(seen);
+				for (int i = 1; i < array.Items.Length; i++)
+				{
+					Update index = (Update)array.Items[i];
+					CollectNames((Expr)((RangeExpr)index.Value).Low, names, seen);
+					CollectNames((Expr)((RangeExpr)index.Value).High, names, seen);
+					bound.Add(((NamedBinding)index.Target).GetName());
+				}
+				CollectNames(array.Items[0], names, bound);
+				foreach (NamedBinding found in names)
+				{
+					seen.Add(found.GetName());
+				}
+			}
 			else if (tree is ExpressionList list)
 			{
 				foreach (Expr item in list.Items)
@@ -102,6 +131,14 @@ namespace Core
 					CollectNames(item, names, seen);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Return the indexes of an element of an array, one or several.
+		/// </summary>
+		public static Node[] IndexesOf(IndexedAccess element)
+		{
+			return element.Index is ArrayNode indexes ? indexes.GetItems() : new Node[] { element.Index };
 		}
 
 		#region Scanner
@@ -426,6 +463,11 @@ namespace Core
 				}
 				return items.Count == 1 ? items[0] : new ExpressionList(new SourceSpan(token.Span().Start, right.Span().End), items.ToArray());
 			}
+			if (token.Is("["))
+			{
+				Next();
+				return ParseElements(token, ParseArray(token));
+			}
 			if (token.Is("if"))
 			{
 				Next();
@@ -467,9 +509,73 @@ namespace Core
 					Expr argument = arguments.Count == 1 ? arguments[0] : new ExpressionList(new SourceSpan(open.Span().Start, close.Span().End), arguments.ToArray());
 					call = new Application(span, call, argument);
 				}
-				return call;
+				return ParseElements(token, call);
 			}
 			throw new InvalidTokenError(token.Span(), token);
+		}
+
+		/// <summary>
+		/// Read the indexes in brackets, if any, that take an element of the array.
+		/// </summary>
+		private Expr ParseElements(LexicalToken first, Expr array)
+		{
+			while (Current.Is("["))
+			{
+				Next();
+				Expr index = ParseExpression();
+				List<Expr> indexes = new List<Expr> { index };
+				while (Accept(","))
+				{
+					indexes.Add(ParseExpression());
+				}
+				LexicalToken close = Current;
+				if (!Accept("]"))
+				{
+					throw new ExpectedBracketError(close.Span());
+				}
+				array = new IndexedAccess(new SourceSpan(first.Span().Start, close.Span().End), array, indexes.Count == 1 ? index : new ArrayNode(Join(index, indexes[indexes.Count - 1]), indexes.ToArray()));
+			}
+			return array;
+		}
+
+		/// <summary>
+		/// Read the array [ f(i1, ..., iM) | i1 &lt;- l1..h1, ..., iM &lt;- lM..hM ] after its left
+		/// bracket: the sequence of its item and the updates of its indexes by their ranges.
+		/// </summary>
+		private Expr ParseArray(LexicalToken open)
+		{
+			List<Expr> parts = new List<Expr> { ParseExpression() };
+			if (!Accept("|"))
+			{
+				throw new InvalidTokenError(Current.Span(), Current);
+			}
+			do
+			{
+				LexicalToken index = Current;
+				if (!index.IsName() || KeywordTable.GetToken(index.Text()) != TokenKind.Value0)
+				{
+					throw new ExpectedNameError(index.Span());
+				}
+				Next();
+				if (!Accept("<-"))
+				{
+					throw new ExpectedLeftArrowError(Current.Span());
+				}
+				Expr low = ParseExpression();
+				if (!Accept(".."))
+				{
+					throw new InvalidTokenError(Current.Span(), Current);
+				}
+				Expr high = ParseExpression();
+				parts.Add(new Update(new SourceSpan(index.Span().Start, high.Span().End), new NamedBinding(index.Span(), index.Text()), new RangeExpr(Join(low, high), low, high)));
+			}
+			while (Accept(","));
+			LexicalToken close = Current;
+			if (!Accept("]"))
+			{
+				throw new ExpectedBracketError(close.Span());
+			}
+			return new Sequence(new SourceSpan(open.Span().Start, close.Span().End), Placeholder.Empty, parts.ToArray());
 		}
 
 		/// <summary>

@@ -168,8 +168,8 @@ namespace App.Expressions
             [SpecialName]
             public global::Core2.DataUnit Item(string name)
             {
-                // All name and key lookups in this view go to the amo scope; local units are
-                // reached only through Value().
+                // Name and key lookups in this view go to the parent scope; only Find by name
+                // reaches a local unit first.
                 return owner.parent.Children().Item(name);
             }
 
@@ -189,9 +189,13 @@ namespace App.Expressions
                 return owner.parent.Children().Contains(key);
             }
 
+            /// <summary>
+            /// A local unit of the name, such as an index of an array that the units beneath
+            /// this scope read by its name, is found before a unit of the parent scope.
+            /// </summary>
             public global::Core2.DataUnit Find(string name)
             {
-                return owner.parent.Children().Find(name);
+                return owner.localUnits.Item(name) ?? owner.parent.Children().Find(name);
             }
 
             public global::Core2.DataUnit Find(global::Core2.UnitKey key)
