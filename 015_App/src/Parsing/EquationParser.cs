@@ -522,18 +522,18 @@ namespace Core
 			while (Current.Is("["))
 			{
 				Next();
-				Expr index = ParseExpression();
-				List<Expr> indexes = new List<Expr> { index };
-				while (Accept(","))
+				List<Expr> indexes = new List<Expr>();
+				do
 				{
 					indexes.Add(ParseExpression());
 				}
+				while (Accept(","));
 				LexicalToken close = Current;
 				if (!Accept("]"))
 				{
 					throw new ExpectedBracketError(close.Span());
 				}
-				array = new IndexedAccess(new SourceSpan(first.Span().Start, close.Span().End), array, indexes.Count == 1 ? index : new ArrayNode(Join(index, indexes[indexes.Count - 1]), indexes.ToArray()));
+				array = new IndexedAccess(new SourceSpan(first.Span().Start, close.Span().End), array, indexes.Count == 1 ? indexes[0] : new ArrayNode(Join(indexes[0], indexes[indexes.Count - 1]), indexes.ToArray()));
 			}
 			return array;
 		}
