@@ -391,7 +391,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J16: after a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill.</summary>
+		/// <summary>J16: after a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill; it runs with the project's method, randomness, seed and run count to the values of the program's runs.</summary>
 		[AvaloniaFact]
 		public void ExportedApplicationHasItsFourFilesFilledIn()
 		{
@@ -401,7 +401,12 @@ namespace RenreNex.Tests
 			{
 				using (Project project = Decay(ViewState.Euler))
 				{
-					Run(project);
+					project.Element("Auxiliary1").GetEquation().SetEquation("random(0, 0.2)");
+					project.Form.Model.Model().Queue().RunCount = 2;
+					project.Form.Model.Model().Specs().Randomness = PriorityLevel.SimpleWithSeed;
+					project.Form.Model.Model().Specs().RandomSeed = 7;
+					string[] rows = PanelOf(Provider<Charts.SignalProvider>(Run(project)), "hostPanel").Children.OfType<TextBox>().Single().Text.Trim().Split('\n');
+					int column = Array.IndexOf(rows[0].Split(','), "Stock1");
 					Assert.True(project.Form.SimulationPanel.IsComplete);
 					typeof(ProjectSimulation).GetMethod("ExportApplication", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(project.Form.SimulationPanel, new object[] { folder, project.Path });
 
@@ -414,7 +419,14 @@ namespace RenreNex.Tests
 					string library = System.IO.Path.GetDirectoryName(typeof(ProjectSimulation).Assembly.Location);
 					Assert.Contains("<RenreNexLib>" + library + "</RenreNexLib>", File.ReadAllText(System.IO.Path.Combine(folder, "Directory.Build.props")));
 					Assert.IsType<MessageControl>(project.Form.Popup.GetContent());
-					Assert.Contains("Stock1 = ", RunExported(folder, library));
+					string[] runs = RunExported(folder, library).Split("run = ");
+					Assert.Equal(1 + 2 * 21, runs.Length);
+					for (int run = 0; run < 2; run++)
+					{
+						string stop = runs[21 * (run + 1)];
+						Assert.StartsWith(run + ", t = 10", stop);
+						Assert.Contains("Stock1 = " + rows[run + 1].Split(',')[column].Trim() + "\n", stop);
+					}
 				}
 			}
 			finally

@@ -1449,7 +1449,7 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
-		/// Creates a file with the simulation time parameters substituted.
+		/// Creates a file with the simulation specs substituted.
 		/// </summary>
 		private void WriteSubstitutedFile(
 			Stream tempStream,
@@ -1764,7 +1764,8 @@ namespace RenreNex.UI.Projects
 		}
 
 		/// <summary>
-		/// Substitutes the simulation time parameters in the template.
+		/// Substitutes the simulation specs and the run count in the template, as a run in the
+		/// program takes them.
 		/// </summary>
 		private string SubstituteTimeParameters(string template)
 		{
@@ -1772,6 +1773,10 @@ namespace RenreNex.UI.Projects
 			// decimal separator.
 			return
 				template
+				.Replace("${Method}", MethodMapper.ToEngineMethod(this.project.SpecsControl.Method).ToString())
+				.Replace("${Randomness}", RandomnessMapper.ToEngineRandomness(this.project.SpecsControl.Randomness).ToString())
+				.Replace("${RandomSeed}", this.project.SpecsControl.RandomSeed.ToString(CultureInfo.InvariantCulture))
+				.Replace("${RunCount}", this.project.SimulationQueue.RunCount.ToString(CultureInfo.InvariantCulture))
 				.Replace("${StartTime}", this.project.SpecsControl.StartTime.ToString(CultureInfo.InvariantCulture))
 				.Replace("${StopTime}", this.project.SpecsControl.StopTime.ToString(CultureInfo.InvariantCulture))
 				.Replace("${DTime}", this.project.SpecsControl.DTime.ToString(CultureInfo.InvariantCulture));
