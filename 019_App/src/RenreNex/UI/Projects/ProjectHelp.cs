@@ -20,6 +20,7 @@ namespace RenreNex.UI.Projects
 		private static readonly string appVersion;
 		private static readonly string copyrightNotice;
 		private static readonly string docFileName;
+		private static readonly string docOpenError;
 		private static readonly string licenseeHeader;
 		private static readonly string licenseHeader;
 		private static readonly string legalNoticeHeader;
@@ -37,6 +38,7 @@ namespace RenreNex.UI.Projects
 			appVersion = resources.GetString("appVersion");
 			copyrightNotice = resources.GetString("copyrightNotice");
 			docFileName = resources.GetString("docFileName");
+			docOpenError = resources.GetString("docOpenError");
 			licenseeHeader = resources.GetString("licenseeHeader");
 			licenseHeader = resources.GetString("licenseHeader");
 			legalNoticeHeader = resources.GetString("legalNoticeHeader");
@@ -117,7 +119,7 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		public void ShowTopics()
 		{
-			Launch(DocumentationPath, launcher => launcher.LaunchFileInfoAsync(new FileInfo(DocumentationPath)));
+			Launch(string.Format(docOpenError, DocumentationPath), launcher => launcher.LaunchFileInfoAsync(new FileInfo(DocumentationPath)));
 		}
 
 		/// <summary>
@@ -174,9 +176,9 @@ namespace RenreNex.UI.Projects
 
 		/// <summary>
 		/// Hands the request to the launcher of the window; a failure is shown in a popup, with
-		/// the target when the launcher could not open it.
+		/// the given text when the launcher could not open the target.
 		/// </summary>
-		private async void Launch(string target, Func<Avalonia.Platform.Storage.ILauncher, Task<bool>> request)
+		private async void Launch(string failure, Func<Avalonia.Platform.Storage.ILauncher, Task<bool>> request)
 		{
 			if (form == null)
 			{
@@ -188,7 +190,7 @@ namespace RenreNex.UI.Projects
 				TopLevel topLevel = TopLevel.GetTopLevel(form.RootControl);
 				if (topLevel == null || !await request(topLevel.Launcher))
 				{
-					error = target;
+					error = failure;
 				}
 			}
 			catch (Exception exception)
