@@ -239,7 +239,7 @@ namespace RenreNex.Tests
             Assert.Equal("Stock1", ((DesignElement)Assert.Single(entries)).GetName());
         }
 
-        /// <summary>J18: Help > Topics hands the documentation file and Feedback the mail link to the launcher (the headless one opens nothing, so each is named in a message); Register is refused and stays offered; About shows the text with no one registered.</summary>
+        /// <summary>J18: Help > Topics hands the documentation file that the build placed and Feedback the mail link to the launcher (the headless one opens nothing, so the message says that the document could not be opened, with its path, and names the link); Register is refused and stays offered; About shows the text with no one registered.</summary>
         [AvaloniaFact]
         public void HelpMenuOpensItsTargets()
         {
@@ -249,8 +249,8 @@ namespace RenreNex.Tests
 
             help("_Topics").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
             Dispatcher.UIThread.RunJobs();
-            Assert.Equal(ProjectHelp.DocumentationPath, message());
-            Assert.EndsWith("RenreNex.pdf", ProjectHelp.DocumentationPath);
+            Assert.Equal("The document could not be opened: " + ProjectHelp.DocumentationPath, message());
+            Assert.True(File.Exists(ProjectHelp.DocumentationPath));
             help("_Feedback").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
             Dispatcher.UIThread.RunJobs();
             Assert.StartsWith("mailto:", message());
