@@ -317,6 +317,27 @@ namespace RenreNex.Tests
             Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
         }
 
+        /// <summary>J5: the tab menu's move items follow the tab chosen: the chosen page is moved right, then left, and stays chosen.</summary>
+        [AvaloniaFact]
+        public void TabMenuMovesTheChosenPage()
+        {
+            var (form, window) = OpenWindow();
+            TabControl tabs = form.MainDiagram.TabControl;
+            Func<string, MenuItem> item = header => tabs.ContextMenu.Items.OfType<MenuItem>().Single(m => (string)m.Header == header);
+
+            tabs.SelectedIndex = 1;
+            Assert.True(item("Move to the right").IsEnabled);
+            item("Move to the right").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal(new[] { "Diagram_1", "Diagram_3", "Diagram_2" }, PageNames(form));
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.False(item("Move to the right").IsEnabled);
+
+            item("Move to the left").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            item("Move to the left").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal(new[] { "Diagram_2", "Diagram_1", "Diagram_3" }, PageNames(form));
+            Assert.False(item("Move to the left").IsEnabled);
+        }
+
         /// <summary>J1: closing the window stops the run going on.</summary>
         [AvaloniaFact]
         public void ClosingStopsTheRun()

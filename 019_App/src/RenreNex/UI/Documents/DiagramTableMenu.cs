@@ -162,7 +162,7 @@ namespace RenreNex.UI.Documents
 			if (diagramTable != null) {
                 ((Control)diagramTable.GetControl()).ContextMenu = null;
 				// An equal delegate is removed, undoing the subscription from OnTableAttached.
-				diagramTable.RemoveSelectedIndexChanged(new EventHandler(SelectedDiagramPageIndexChanged));
+				diagramTable.SelectionChanged -= SelectedDiagramPageIndexChanged;
 			}
 			if (tableDetached != null) {
 				tableDetached(this, e);
@@ -176,7 +176,7 @@ namespace RenreNex.UI.Documents
 		{
 			if (diagramTable != null) {
                 ((Control)diagramTable.GetControl()).ContextMenu = menu;
-				diagramTable.AddSelectedIndexChanged(new EventHandler(SelectedDiagramPageIndexChanged));
+				diagramTable.SelectionChanged += SelectedDiagramPageIndexChanged;
 			}
 			// Runs even when the table is null; the method then returns without changing the
 			// items.
