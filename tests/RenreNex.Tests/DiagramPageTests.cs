@@ -129,6 +129,27 @@ namespace RenreNex.Tests
             Assert.Equal(1.25, design.View.Zoom.Scale);
         }
 
+        /// <summary>J7: clicking an element enables the toolbar's Cut, Copy and Delete, which act on it.</summary>
+        [AvaloniaFact]
+        public void ToolbarEditButtonsFollowTheSelection()
+        {
+            var (form, window, page, design) = OpenPage();
+            Document document = page.GetModel().GetDocument();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            var toolbar = ((Control)form.RootControl).GetLogicalDescendants().OfType<ProjectToolBar>().Single();
+            Button[] buttons = new[] { "Cut", "Copy", "Delete" }.Select(tip => toolbar.Children.OfType<Button>().Single(b => (string)ToolTip.GetTip(b) == tip)).ToArray();
+            Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
+
+            Click(window, design, 110, 110);
+            Assert.All(buttons, b => Assert.True(b.IsHitTestVisible));
+            buttons[1].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.True(((ControlAdapter)form.MainDiagram).CanPaste);
+            buttons[2].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Empty(document.Entries());
+            Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
+        }
+
         /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()

@@ -1465,6 +1465,7 @@ namespace App.Selection
 		private void OnPageStateChanged(object sender, EventArgs args)
 		{
 			this.OnStateChanged(args);
+			RaiseEditStateChanged();
 		}
 
 		/// <summary>
