@@ -150,6 +150,35 @@ namespace RenreNex.Tests
             Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
         }
 
+        /// <summary>J7: a graph pasted with the variables it plots plots their pasted copies; a graph pasted alone plots the originals.</summary>
+        [AvaloniaFact]
+        public void PastedGraphPlotsThePastedVariables()
+        {
+            var (form, window, page, design) = OpenPage();
+            var table = (ControlAdapter)form.MainDiagram;
+            var entries = page.GetModel().GetDocument().Entries();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 300);
+            var originals = entries.Cast<DesignElement>().ToArray();
+            originals[2].GetGraph().GetParameters().Add(originals[0].GetEquation());
+            originals[2].GetGraph().GetParameters().Add(originals[1].GetEquation());
+
+            table.SelectAll();
+            table.Copy();
+            table.Paste();
+            var pasted = entries.Cast<DesignElement>().Skip(3).ToArray();
+            Assert.Equal(new object[] { pasted[0].GetEquation(), pasted[1].GetEquation() }, pasted[2].GetGraph().GetParameters().Cast<object>());
+
+            Click(window, design, 105, 305);
+            table.Copy();
+            table.Paste();
+            Assert.Equal(new object[] { originals[0].GetEquation(), originals[1].GetEquation() }, ((DesignElement)entries.Last()).GetGraph().GetParameters().Cast<object>());
+        }
+
         /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()

@@ -40,25 +40,21 @@ namespace App.Diagrams.Bases
 		}
 
 		/// <summary>
-		/// Each parameter held by its name takes the one the given lookup finds by that name, or
-		/// is dropped when there is none.
+		/// Each parameter takes the one the given lookup finds by its name; one held by its name
+		/// alone is dropped when there is none.
 		/// </summary>
 		public void ResolveParameters(Func<string, IBindingSource> find)
 		{
 			for (int i = parameters.Count - 1; i >= 0; i--)
 			{
-				NamedParameter named = parameters[i] as NamedParameter;
-				if (named != null)
+				IBindingSource parameter = find(Convert.ToString(((IBindingSource)parameters[i]).GetName()));
+				if (parameter != null)
 				{
-					IBindingSource parameter = find(named.Name);
-					if (parameter != null)
-					{
-						parameters.Update(i, parameter);
-					}
-					else
-					{
-						parameters.Remove(i);
-					}
+					parameters.Update(i, parameter);
+				}
+				else if (parameters[i] is NamedParameter)
+				{
+					parameters.Remove(i);
 				}
 			}
 		}

@@ -300,7 +300,7 @@ namespace RenreNex.UI.Documents
 
 		/// <summary>
 		/// A graph read from a project plots again the variables of its page it plotted, by
-		/// their names.
+		/// their names; a pasted graph plots the pasted copies of the variables pasted with it.
 		/// </summary>
 		public void ResolvePlotted(System.Collections.Generic.IDictionary<string, DesignElement> elements)
 		{
@@ -315,7 +315,8 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
-		/// A copy of the element, with the same kind, name and size, moved by the offsets.
+		/// A copy of the element, with the same kind, name and size, moved by the offsets; a graph's
+		/// copy plots the same variables.
 		/// </summary>
 		public DesignElement Copy(double dx, double dy)
 		{
@@ -323,6 +324,10 @@ namespace RenreNex.UI.Documents
 			if (plot != null)
 			{
 				copy.plot.CopyFrom(plot);
+				foreach (object parameter in graph.GetParameters())
+				{
+					copy.graph.GetParameters().Add(parameter);
+				}
 			}
 			if (equation != null)
 			{

@@ -365,13 +365,19 @@ namespace RenreNex.UI.Documents
 			document.Z().b();
 			document.BeginUpdate("Paste");
 			List<DesignElement> pasted = new List<DesignElement>();
+			Dictionary<string, DesignElement> copies = new Dictionary<string, DesignElement>();
 			foreach (DesignElement element in clipboard)
 			{
 				DesignElement copy = element.Copy(PasteOffset, PasteOffset);
+				copies[copy.GetName()] = copy;
 				copy.SetName(DesignElement.NewName(document, copy.Tool));
 				document.Entries().Add(copy);
 				copy.Complete();
 				pasted.Add(copy);
+			}
+			foreach (DesignElement copy in pasted)
+			{
+				copy.ResolvePlotted(copies);
 			}
 			document.EndUpdate();
 			foreach (DesignElement copy in pasted)
