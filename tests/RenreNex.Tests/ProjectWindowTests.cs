@@ -174,7 +174,7 @@ namespace RenreNex.Tests
             Assert.Equal(100.0, form.Model.Model().Specs().StopTime);
         }
 
-        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements and links.</summary>
+        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements, links and the variables its graph plots, and the run count of the queue.</summary>
         [AvaloniaFact]
         public async Task ExportedPageOpensAsProject()
         {
@@ -189,10 +189,15 @@ namespace RenreNex.Tests
                 page.GetModel().GetDocument().Entries().Add(stock);
                 page.GetModel().GetDocument().Entries().Add(flow);
                 page.GetModel().GetDocument().Entries().Add(new DesignLink(DesignTool.Link, flow, stock));
+                var graph = new DesignElement("g", DesignTool.Graph, "Graph1");
+                page.GetModel().GetDocument().Entries().Add(graph);
                 foreach (var entry in page.GetModel().GetDocument().Entries())
                 {
                     entry.Complete();
                 }
+                graph.GetGraph().GetParameters().Add(stock.GetEquation());
+                graph.GetGraph().GetParameters().Add(flow.GetEquation());
+                form.Model.Model().Queue().RunCount = 3;
                 Assert.True(form.MainDiagram.CanExport);
                 Assert.Equal(page.ExportTitle, form.MainDiagram.ExportTitle());
                 using (var stream = File.Create(path))
@@ -203,8 +208,11 @@ namespace RenreNex.Tests
                 form.FileManager.OpenFile(path);
                 Assert.Equal(new[] { "Diagram_2" }, PageNames(form));
                 var entries = form.SimulationState.GetDiagrams().GetItem(0).GetDocument().Entries();
-                Assert.Equal(new[] { "Stock1", "Flow1" }, entries.OfType<DesignElement>().Select(e => e.GetName()));
+                var elements = entries.OfType<DesignElement>().ToArray();
+                Assert.Equal(new[] { "Stock1", "Flow1", "Graph1" }, elements.Select(e => e.GetName()));
                 Assert.Equal("Stock1", Assert.Single(entries.OfType<DesignLink>()).To.GetName());
+                Assert.Equal(new object[] { elements[0].GetEquation(), elements[1].GetEquation() }, elements[2].GetGraph().GetParameters().Cast<object>());
+                Assert.Equal(3, form.Model.Model().Queue().RunCount);
             }
             finally
             {

@@ -187,6 +187,7 @@ namespace RenreNex.UI.Documents
 			model.Specs().Randomness = project.Specs().Randomness;
 			model.Specs().RandomSeed = project.Specs().RandomSeed;
 			model.Specs().RunCount = project.Specs().RunCount;
+			model.Queue().RunCount = project.Queue().RunCount;
 			bool hasExternalModules;
 			using (MemoryStream memory = new MemoryStream())
 			{
