@@ -129,6 +129,56 @@ namespace RenreNex.Tests
             Assert.Equal(1.25, design.View.Zoom.Scale);
         }
 
+        /// <summary>J7: clicking an element enables the toolbar's Cut, Copy and Delete, which act on it.</summary>
+        [AvaloniaFact]
+        public void ToolbarEditButtonsFollowTheSelection()
+        {
+            var (form, window, page, design) = OpenPage();
+            Document document = page.GetModel().GetDocument();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            var toolbar = ((Control)form.RootControl).GetLogicalDescendants().OfType<ProjectToolBar>().Single();
+            Button[] buttons = new[] { "Cut", "Copy", "Delete" }.Select(tip => toolbar.Children.OfType<Button>().Single(b => (string)ToolTip.GetTip(b) == tip)).ToArray();
+            Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
+
+            Click(window, design, 110, 110);
+            Assert.All(buttons, b => Assert.True(b.IsHitTestVisible));
+            buttons[1].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.True(((ControlAdapter)form.MainDiagram).CanPaste);
+            buttons[2].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            Assert.Empty(document.Entries());
+            Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
+        }
+
+        /// <summary>J7: a graph pasted with the variables it plots plots their pasted copies; a graph pasted alone plots the originals.</summary>
+        [AvaloniaFact]
+        public void PastedGraphPlotsThePastedVariables()
+        {
+            var (form, window, page, design) = OpenPage();
+            var table = (ControlAdapter)form.MainDiagram;
+            var entries = page.GetModel().GetDocument().Entries();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 300);
+            var originals = entries.Cast<DesignElement>().ToArray();
+            originals[2].GetGraph().GetParameters().Add(originals[0].GetEquation());
+            originals[2].GetGraph().GetParameters().Add(originals[1].GetEquation());
+
+            table.SelectAll();
+            table.Copy();
+            table.Paste();
+            var pasted = entries.Cast<DesignElement>().Skip(3).ToArray();
+            Assert.Equal(new object[] { pasted[0].GetEquation(), pasted[1].GetEquation() }, pasted[2].GetGraph().GetParameters().Cast<object>());
+
+            Click(window, design, 105, 305);
+            table.Copy();
+            table.Paste();
+            Assert.Equal(new object[] { originals[0].GetEquation(), originals[1].GetEquation() }, ((DesignElement)entries.Last()).GetGraph().GetParameters().Cast<object>());
+        }
+
         /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()

@@ -174,7 +174,7 @@ namespace RenreNex.Tests
             Assert.Equal(100.0, form.Model.Model().Specs().StopTime);
         }
 
-        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements and links.</summary>
+        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements, links and the variables its graph plots, and the run count of the queue.</summary>
         [AvaloniaFact]
         public async Task ExportedPageOpensAsProject()
         {
@@ -189,10 +189,15 @@ namespace RenreNex.Tests
                 page.GetModel().GetDocument().Entries().Add(stock);
                 page.GetModel().GetDocument().Entries().Add(flow);
                 page.GetModel().GetDocument().Entries().Add(new DesignLink(DesignTool.Link, flow, stock));
+                var graph = new DesignElement("g", DesignTool.Graph, "Graph1");
+                page.GetModel().GetDocument().Entries().Add(graph);
                 foreach (var entry in page.GetModel().GetDocument().Entries())
                 {
                     entry.Complete();
                 }
+                graph.GetGraph().GetParameters().Add(stock.GetEquation());
+                graph.GetGraph().GetParameters().Add(flow.GetEquation());
+                form.Model.Model().Queue().RunCount = 3;
                 Assert.True(form.MainDiagram.CanExport);
                 Assert.Equal(page.ExportTitle, form.MainDiagram.ExportTitle());
                 using (var stream = File.Create(path))
@@ -203,8 +208,11 @@ namespace RenreNex.Tests
                 form.FileManager.OpenFile(path);
                 Assert.Equal(new[] { "Diagram_2" }, PageNames(form));
                 var entries = form.SimulationState.GetDiagrams().GetItem(0).GetDocument().Entries();
-                Assert.Equal(new[] { "Stock1", "Flow1" }, entries.OfType<DesignElement>().Select(e => e.GetName()));
+                var elements = entries.OfType<DesignElement>().ToArray();
+                Assert.Equal(new[] { "Stock1", "Flow1", "Graph1" }, elements.Select(e => e.GetName()));
                 Assert.Equal("Stock1", Assert.Single(entries.OfType<DesignLink>()).To.GetName());
+                Assert.Equal(new object[] { elements[0].GetEquation(), elements[1].GetEquation() }, elements[2].GetGraph().GetParameters().Cast<object>());
+                Assert.Equal(3, form.Model.Model().Queue().RunCount);
             }
             finally
             {
@@ -315,6 +323,27 @@ namespace RenreNex.Tests
             click(0, "Move down");
             Assert.Equal(new[] { "Diagram_2", "Diagram_1" }, PageNames(form));
             Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
+        }
+
+        /// <summary>J5: the tab menu's move items follow the tab chosen: the chosen page is moved right, then left, and stays chosen.</summary>
+        [AvaloniaFact]
+        public void TabMenuMovesTheChosenPage()
+        {
+            var (form, window) = OpenWindow();
+            TabControl tabs = form.MainDiagram.TabControl;
+            Func<string, MenuItem> item = header => tabs.ContextMenu.Items.OfType<MenuItem>().Single(m => (string)m.Header == header);
+
+            tabs.SelectedIndex = 1;
+            Assert.True(item("Move to the right").IsEnabled);
+            item("Move to the right").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal(new[] { "Diagram_1", "Diagram_3", "Diagram_2" }, PageNames(form));
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.False(item("Move to the right").IsEnabled);
+
+            item("Move to the left").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            item("Move to the left").RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            Assert.Equal(new[] { "Diagram_2", "Diagram_1", "Diagram_3" }, PageNames(form));
+            Assert.False(item("Move to the left").IsEnabled);
         }
 
         /// <summary>J1: closing the window stops the run going on.</summary>

@@ -151,6 +151,7 @@ namespace RenreNex.UI.Documents
 			model.Specs().Randomness = project.Specs().Randomness;
 			model.Specs().RandomSeed = project.Specs().RandomSeed;
 			model.Specs().RunCount = project.Specs().RunCount;
+			model.Queue().RunCount = project.Queue().RunCount;
 			bool hasExternalModules;
 			using (MemoryStream memory = new MemoryStream())
 			{
@@ -329,13 +330,19 @@ namespace RenreNex.UI.Documents
 			document.Z().b();
 			document.BeginUpdate("Paste");
 			List<DesignElement> pasted = new List<DesignElement>();
+			Dictionary<string, DesignElement> copies = new Dictionary<string, DesignElement>();
 			foreach (DesignElement element in clipboard)
 			{
 				DesignElement copy = element.Copy(PasteOffset, PasteOffset);
+				copies[copy.GetName()] = copy;
 				copy.SetName(DesignElement.NewName(document, copy.Tool));
 				document.Entries().Add(copy);
 				copy.Complete();
 				pasted.Add(copy);
+			}
+			foreach (DesignElement copy in pasted)
+			{
+				copy.ResolvePlotted(copies);
 			}
 			document.EndUpdate();
 			foreach (DesignElement copy in pasted)
