@@ -87,5 +87,25 @@ namespace RenreNex.Tests
                 File.Delete(path);
             }
         }
+
+        /// <summary>J12: the subdomain editor opens on the first subdomain with its name and title, and applies the name typed there.</summary>
+        [AvaloniaFact]
+        public void EditorShowsAndAppliesTheFirstSubdomain()
+        {
+            var form = new ProjectForm();
+            new Window { Content = form.RootControl }.Show();
+            form.FileManager.OpenFromArgs(new string[0]);
+            SubdomainEditor editor = OpenEditor(form);
+            Press(editor, "Add");
+            editor.GetLogicalDescendants().OfType<TextBox>().Last().Text = "The lake";
+            Press(editor, "OK");
+
+            editor = OpenEditor(form);
+            TextBox[] boxes = editor.GetLogicalDescendants().OfType<TextBox>().ToArray();
+            Assert.Equal(("Subdomain1", "The lake"), (boxes[0].Text, boxes[1].Text));
+            boxes[0].Text = "Lake";
+            Press(editor, "Apply");
+            Assert.Equal("Lake", form.Model.Model().Subdomains().GetSubdomain(0).GetName());
+        }
     }
 }

@@ -95,8 +95,8 @@ namespace RenreNex.UI.Domains
 			registry.SetSubdomainCollection(GetForm() == null ? null : GetForm().Model.Model().Subdomains());
 			titles.Clear();
 			messageBlock.Text = "";
-			UpdateList(registry.Count > 0 ? 0 : -1);
 			updateCount--;
+			UpdateList(registry.Count > 0 ? 0 : -1);
 			return content;
 		}
 
