@@ -14,6 +14,7 @@ using RenreNex.UI.Projects;
 using App.Selection;
 using Xunit;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 
 namespace RenreNex.Tests
 {
@@ -271,6 +272,164 @@ namespace RenreNex.Tests
 
             Click(window, design, 310, 110);
             Assert.Equal("Auxiliary1", equationForm.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().First().Text);
+        }
+
+        private static T Editor<T>(ProjectForm form, string field)
+        {
+            return (T)typeof(ProjectForm).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+        }
+
+        private static void Press(Control editor, string text)
+        {
+            editor.GetLogicalDescendants().OfType<Button>().Last(b => b.Content as string == text).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+        }
+
+        /// <summary>A stock with the inflows Flow1 and Flow2, selected, in the equation editor's window.</summary>
+        private static (ProjectForm, DesignElement, RenreNex.UI.Equations.EquationForm) EditStockWithInflows()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Flow);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Flow);
+            Click(window, design, 100, 300);
+            foreach (double y in new[] { 105.0, 305.0 })
+            {
+                design.ToolBar.SelectTool(DesignTool.Link);
+                Drag(window, design, 105, y, 310, 110);
+            }
+            Click(window, design, 310, 110);
+            ClickWindowMenu(form, "Equation");
+            Dispatcher.UIThread.RunJobs();
+            return (form, (DesignElement)page.GetModel().GetDocument().Entries().First(), Editor<RenreNex.UI.Equations.EquationForm>(form, "editEquationForm"));
+        }
+
+        /// <summary>J10: the first press into the equation editor's window, on a row of the inflows grid, selects the row; the editor is not built again under it.</summary>
+        [AvaloniaFact]
+        public void FirstPressIntoTheEquationEditorReachesTheFlowsGrid()
+        {
+            var (form, stock, editorWindow) = EditStockWithInflows();
+            var content = editorWindow.DiagramEditor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.InflowPanel>().Single();
+            var row = content.GetVisualDescendants().OfType<DataGridRow>().First();
+            Point at = row.TranslatePoint(new Point(20, 10), editorWindow).Value;
+            editorWindow.MouseDown(at, MouseButton.Left);
+            editorWindow.MouseUp(at, MouseButton.Left);
+            Dispatcher.UIThread.RunJobs();
+            Assert.Same(content, editorWindow.DiagramEditor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.InflowPanel>().Single());
+            Assert.Equal(0, content.GetLogicalDescendants().OfType<RenreNex.UI.Parameters.FlowParameterGridView>().Single().SelectedIndex);
+        }
+
+        /// <summary>J10: the order of a stock's inflows set with Up and applied is the stock's, is saved, and is undone.</summary>
+        [AvaloniaFact]
+        public void InflowOrderAppliedIsKeptAndSaved()
+        {
+            var (form, stock, editorWindow) = EditStockWithInflows();
+            var editor = editorWindow.DiagramEditor;
+            var inflows = editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.InflowPanel>().Single();
+            inflows.GetLogicalDescendants().OfType<RenreNex.UI.Parameters.FlowParameterGridView>().Single().SelectedIndex = 1;
+            Press(inflows, "Up");
+            Press(editor, "Apply");
+            string[] Names(DesignElement element) => element.GetStock().GetConnections().GetFlows(global::Domain.Alignment.Left).Select(f => f.GetName().ToString()).ToArray();
+            Assert.Equal(new[] { "Flow2", "Flow1" }, Names(stock));
+
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            Assert.Equal(new[] { "Flow2", "Flow1" }, Names(model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().First()));
+            form.Simulation.Undo();
+            Assert.Equal(new[] { "Flow1", "Flow2" }, Names(stock));
+        }
+
+        /// <summary>J10: the keypad beside the equation inserts its lexemes at the caret, removes the character before it, and clears the equation.</summary>
+        [AvaloniaFact]
+        public void KeypadTypesIntoTheEquation()
+        {
+            var (form, stock, editorWindow) = EditStockWithInflows();
+            var keypad = editorWindow.DiagramEditor.GetLogicalDescendants().OfType<global::App.KeypadPanel>().Single();
+            TextBox equation = editorWindow.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().ElementAt(1);
+            foreach (string key in new[] { "1", "2", "«" })
+            {
+                Press(keypad, key);
+            }
+            equation.CaretIndex = 0;
+            Press(keypad, "(");
+            equation.CaretIndex = 2;
+            Press(keypad, "and");
+            Assert.Equal("(1 and", equation.Text);
+            Press(keypad, "C");
+            Assert.Equal("", equation.Text);
+        }
+
+        /// <summary>J10: Apply is off until an edit; an applied rename names the element in the editor's title and flow captions.</summary>
+        [AvaloniaFact]
+        public void EquationEditorAppliesOnlyEditsAndFollowsARename()
+        {
+            var (form, stock, editorWindow) = EditStockWithInflows();
+            var editor = editorWindow.DiagramEditor;
+            Button apply = editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply");
+            Assert.False(apply.IsEnabled);
+            editor.GetLogicalDescendants().OfType<TextBox>().First().Text = "Water";
+            Dispatcher.UIThread.RunJobs();
+            Assert.True(apply.IsEnabled);
+            Press(editor, "Apply");
+            Assert.EndsWith(" Water", editor.GetLogicalDescendants().OfType<TextBlock>().First().Text);
+            Assert.All(new Control[] { editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.InflowPanel>().Single(), editor.GetLogicalDescendants().OfType<RenreNex.UI.Equations.OutflowPanel>().Single() },
+                panel => Assert.Contains("Water", panel.GetLogicalDescendants().OfType<TextBox>().First().Text));
+        }
+
+        /// <summary>J11: the limits of a y axis applied stay when the plot editor is closed with OK, and are saved.</summary>
+        [AvaloniaFact]
+        public void PlotEditorKeepsYAxisLimits()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 100);
+            Click(window, design, 120, 120);
+            var graph = (DesignElement)page.GetModel().GetDocument().Entries().Last();
+            graph.GetStyle().Source.Add(page.GetModel().GetDocument().Entries().OfType<DesignElement>().First().GetEquation());
+            ClickWindowMenu(form, "Plot");
+            Dispatcher.UIThread.RunJobs();
+            var editor = Editor<RenreNex.UI.Graphs.PlotForm>(form, "editPlotForm").DiagramEditor;
+            Control yAxis = editor.GetLogicalDescendants().OfType<StackPanel>().Last(row => row.Children.FirstOrDefault() is Label label && label.Content as string == "Y axis 1");
+            yAxis.GetLogicalDescendants().OfType<CheckBox>().Single().IsChecked = false;
+            TextBox[] limits = yAxis.GetLogicalDescendants().OfType<TextBox>().ToArray();
+            limits[0].Text = "0";
+            limits[1].Text = "200";
+            Dispatcher.UIThread.RunJobs();
+            Press(editor, "Apply");
+            Press(editor, "OK");
+            Dispatcher.UIThread.RunJobs();
+            var axis = graph.GetGraph().GetYAxes()[0];
+            Assert.Equal((false, 0.0, 200.0), (axis.IsVisible, axis.Opacity, axis.MaxValue));
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            axis = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Last().GetGraph().GetYAxes()[0];
+            Assert.Equal((false, 0.0, 200.0), (axis.IsVisible, axis.Opacity, axis.MaxValue));
+        }
+
+        /// <summary>J11: the open plot editor shows the chart selected next on the page.</summary>
+        [AvaloniaFact]
+        public void PlotEditorFollowsTheSelection()
+        {
+            var (form, window, page, design) = OpenPage();
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Graph);
+            Click(window, design, 100, 400);
+            Click(window, design, 120, 120);
+            ClickWindowMenu(form, "Plot");
+            Dispatcher.UIThread.RunJobs();
+            var editor = Editor<RenreNex.UI.Graphs.PlotForm>(form, "editPlotForm").DiagramEditor;
+            Click(window, design, 120, 420);
+            Assert.Same(page.GetModel().GetDocument().Entries().Last(), editor.Element);
         }
 
         /// <summary>J11: the plot editor takes the variables a graph plots from the variables of its page; a variable goes in once, Cancel takes the edit back, OK keeps it, and the graph plots it again once the project is read back.</summary>

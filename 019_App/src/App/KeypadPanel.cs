@@ -90,6 +90,9 @@ namespace App
             backspaceButton = CreateButton("«");
             backspaceButton.Click += OnBackspaceClick;
 
+            clearButton = CreateButton("C");
+            clearButton.Click += OnClearClick;
+
             equalButton = CreateButton("==");
             equalButton.Click += OnEqualClick;
 
@@ -147,7 +150,7 @@ namespace App
             LayoutGrid();
 
             // add buttons
-            foreach (Button button in new[] { openParenButton, closeParenButton, backspaceButton, powerButton,
+            foreach (Button button in new[] { openParenButton, closeParenButton, backspaceButton, clearButton, powerButton,
                 sevenButton, eightButton, nineButton, multiplyButton, fourButton, fiveButton, sixButton, divideButton, oneButton,
                 twoButton, threeButton, minusButton, zeroButton, dotButton, plusButton, spaceButton, commaButton, notButton,
                 andButton, orButton, equalButton, notEqualButton, lessOrEqualButton, lessButton, greaterOrEqualButton, greaterButton })
@@ -170,11 +173,13 @@ namespace App
             Grid.SetRow(closeParenButton, 0);
             Grid.SetColumn(closeParenButton, 1);
 
-            // Backspace spans columns 2 and 3 of row 0, so it sits directly above the operator
-            // column that starts with the power key at column 3.
+            // Clear sits directly above the operator column that starts with the power key at
+            // column 3, backspace beside it.
             Grid.SetRow(backspaceButton, 0);
             Grid.SetColumn(backspaceButton, 2);
-            Grid.SetColumnSpan(backspaceButton, 2);
+
+            Grid.SetRow(clearButton, 0);
+            Grid.SetColumn(clearButton, 3);
 
             // Not, and, or fill rows 0 to 2 of columns 5 and 6. The comparison pairs fill rows 3
             // to 5 of the same columns, one per column.
@@ -253,8 +258,8 @@ namespace App
             Grid.SetRow(greaterButton, 5);
             Grid.SetColumn(greaterButton, 6);
 
-            // Column 3 holds the arithmetic operators from top to bottom: ^ * / - +. Backspace
-            // fills the cell above them.
+            // Column 3 holds the arithmetic operators from top to bottom: ^ * / - +. Clear fills
+            // the cell above them.
             Grid.SetRow(powerButton, 1);
             Grid.SetColumn(powerButton, 3);
 
@@ -505,6 +510,7 @@ namespace App
         private Button dotButton;
         private Button spaceButton;
         private Button backspaceButton;
+        private Button clearButton;
         private Button equalButton;
         private Button notEqualButton;
         private Button greaterOrEqualButton;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using App.Selection;
 using Collections;
@@ -365,13 +366,10 @@ namespace App
 							element.WriteXml(writer, elementElement);
 						}
 					}
-					foreach (Documents.EntryBase entry in page.GetDocument().Entries())
+					// The links of a stock's flows are read back in the order of its flows.
+					foreach (RenreNex.UI.Documents.DesignLink link in page.GetDocument().Entries().OfType<RenreNex.UI.Documents.DesignLink>().OrderBy(link => link.FlowIndex()))
 					{
-						RenreNex.UI.Documents.DesignLink link = entry as RenreNex.UI.Documents.DesignLink;
-						if (link != null)
-						{
-							link.WriteXml(writer, linkElement);
-						}
+						link.WriteXml(writer, linkElement);
 					}
 					writer.WriteEndElement();
 				}

@@ -134,6 +134,15 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
+		/// The place of the link's flow among the flows of its side of the stock, or -1 for a link
+		/// that is not a flow's.
+		/// </summary>
+		public int FlowIndex()
+		{
+			return IsFlowLink() ? Stock().GetConnections().GetFlows(Side()).IndexOf(Flow()) : -1;
+		}
+
+		/// <summary>
 		/// Whether the link is a link of the model between a flow and a stock.
 		/// </summary>
 		private bool IsFlowLink()

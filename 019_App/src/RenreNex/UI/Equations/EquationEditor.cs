@@ -6,6 +6,7 @@ using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
 
+using App;
 using App.Diagrams.Descriptors;
 using App.Selection;
 using App.Tabs;
@@ -70,9 +71,13 @@ namespace RenreNex.UI.Equations
 				return new DescriptionPanelStub();
 			}
 			nameBox = new TextBox { Text = model.Name };
-			nameBox.TextChanged += (sender, e) => SetModified(true);
+			nameBox.TextChanged += (sender, e) => SetModified(IsEdited());
 			equationBox = new TextBox { Text = model.GetEquation(), AcceptsReturn = true, MinWidth = 300 };
-			equationBox.TextChanged += (sender, e) => SetModified(true);
+			equationBox.TextChanged += (sender, e) => SetModified(IsEdited());
+			KeypadPanel keypad = new KeypadPanel();
+			keypad.ExpressionChanged += (sender, e) => e.Lexeme.ApplyTo(equationBox);
+			keypad.BackspaceRequested += (sender, e) => RemoveBeforeCaret();
+			keypad.ClearRequested += (sender, e) => equationBox.Text = "";
 			descriptionEditor = new EquationDescriptionEditor();
 			descriptionEditor.SetModel(model);
 			descriptionEditor.ModifiedChanged += (sender, e) => SetModified(IsEdited());
@@ -82,7 +87,7 @@ namespace RenreNex.UI.Equations
 			panel.Children.Add(new Label { Content = nameText });
 			panel.Children.Add(nameBox);
 			panel.Children.Add(new Label { Content = equationText });
-			panel.Children.Add(equationBox);
+			panel.Children.Add(new StackPanel { Orientation = Orientation.Horizontal, Children = { equationBox, keypad } });
 			panel.Children.Add(descriptionEditor);
 			foreach (EditorPanelBase flowPanel in flowPanels)
 			{
@@ -123,6 +128,7 @@ namespace RenreNex.UI.Equations
 				foreach (EditorPanelBase flowPanel in flowPanels)
 				{
 					flowPanel.Commit();
+					flowPanel.SetModel(model);
 				}
 				errors.Text = GetNodeMessage();
 				if (GetPage() != null && !values.Equals(new VariableValues(model)))
@@ -242,8 +248,29 @@ namespace RenreNex.UI.Equations
 			return "";
 		}
 
+		/// <summary>
+		/// The keypad's backspace: the selection, or else the character before the caret, is
+		/// removed.
+		/// </summary>
+		private void RemoveBeforeCaret()
+		{
+			if (equationBox.SelectionStart == equationBox.SelectionEnd && equationBox.CaretIndex > 0)
+			{
+				equationBox.SelectionStart = equationBox.CaretIndex - 1;
+			}
+			equationBox.SelectedText = "";
+		}
+
+		/// <summary>
+		/// Whether the boxes or panels differ from the variable; a box's change told after the
+		/// editor has let go of its variable is none.
+		/// </summary>
 		private bool IsEdited()
 		{
+			if (model == null)
+			{
+				return false;
+			}
 			foreach (EditorPanelBase flowPanel in flowPanels)
 			{
 				if (flowPanel.IsModified())

@@ -103,8 +103,14 @@ public partial class InflowPanel : EditorPanelBase
         RefreshCaption();
     }
     
+    protected override void OnRefreshed(EventArgs e)
+    {
+        base.OnRefreshed(e);
+        RefreshCaption();
+    }
+
     /// <summary>
-    /// Completes the editing if it has not been yet done.
+    /// Completes the editing if it has not been yet done; the stock takes the order of the grid.
     /// </summary>
     public override void OnCommit()
     {
@@ -112,6 +118,13 @@ public partial class InflowPanel : EditorPanelBase
         // the base connects.
         if (collector.CodeChanged != null) {
             inflowsView.FinishEditing();
+        }
+        if (GetEditedObject() is Stock stock) {
+            var inflows = stock.GetConnections().GetFlows(Alignment.Left);
+            inflows.Clear();
+            for (int i = 0; i < inflowsView.Parameters.Count; i++) {
+                inflows.Add(inflowsView.Parameters.GetParameter(i));
+            }
         }
         
         base.OnCommit();
@@ -145,7 +158,7 @@ public partial class InflowPanel : EditorPanelBase
     {
         if (GetEditedObject() is Stock stock) {
             // The inflows are copied into an array, so the grid works on a snapshot rather than
-            // the live sequence.
+            // the live sequence until it is committed.
             inflowsPanel.LoadFromData(stock.InflowSeq.ToArray());
             inflowsView.IsEnabled = true;        
             SetActive(true);

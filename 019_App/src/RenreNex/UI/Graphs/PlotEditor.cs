@@ -61,11 +61,16 @@ namespace RenreNex.UI.Graphs
 			{
 				editing.PlotTypeChanged -= OnStyleChanged;
 				FollowVariables(false);
+				// The axes are let go first: rows built for the axes that the cancel makes again
+				// would write their defaults over the values put back.
+				if (editingGraph != null)
+				{
+					FollowAxes(false);
+				}
 				editing.CancelEdit();
 				editing = null;
 				if (editingGraph != null)
 				{
-					FollowAxes(false);
 					axesOnEdit.Restore(editingGraph);
 					editingGraph = null;
 				}

@@ -213,8 +213,7 @@ namespace RenreNex.UI.Projects
 				{
 					return;
 				}
-				Apply();
-				SetModified(false);
+				ApplyEdits();
 			}
 			OnCloseRequested(EventArgs.Empty);
 		}
@@ -225,7 +224,16 @@ namespace RenreNex.UI.Projects
 			{
 				return;
 			}
+			ApplyEdits();
+		}
+
+		/// <summary>
+		/// The header names the element as the applied edits left it.
+		/// </summary>
+		private void ApplyEdits()
+		{
 			Apply();
+			header.Text = GetTitle(element);
 			SetModified(false);
 		}
 

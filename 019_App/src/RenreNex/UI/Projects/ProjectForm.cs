@@ -975,10 +975,17 @@ namespace RenreNex.UI.Projects
 			}
 		}
 
+		/// <summary>
+		/// The editor is built again only for another element, so a press into its window, which
+		/// takes the focus from the page, reaches the control pressed.
+		/// </summary>
 		private void ShowEquationEditorWindow()
 		{
 			CreateEquationForm();
-			editEquation.RefreshDiagram();
+			if (editEquation.Element != diagramTable.ActiveDiagram)
+			{
+				editEquation.RefreshDiagram();
+			}
 		}
 
 		private void ShowEquationEditorPane()
@@ -1127,6 +1134,10 @@ namespace RenreNex.UI.Projects
 		private void ShowPlotForm()
 		{
 			CreatePlotForm();
+			if (editPlot.Element != diagramTable.ActiveDiagram)
+			{
+				editPlot.RefreshDiagram();
+			}
 		}
 
 		private void ShowPlotEditorTool()
