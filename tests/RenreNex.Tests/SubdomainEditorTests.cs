@@ -88,7 +88,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J12: the subdomain editor opens on the first subdomain with its name and title, and applies the name typed there.</summary>
+        /// <summary>J12: the subdomain editor opens on the first subdomain with its name and title, Apply off, and applies the name typed there.</summary>
         [AvaloniaFact]
         public void EditorShowsAndAppliesTheFirstSubdomain()
         {
@@ -101,9 +101,14 @@ namespace RenreNex.Tests
             Press(editor, "OK");
 
             editor = OpenEditor(form);
+            Dispatcher.UIThread.RunJobs();
+            Button apply = editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply");
+            Assert.False(apply.IsEnabled);
             TextBox[] boxes = editor.GetLogicalDescendants().OfType<TextBox>().ToArray();
             Assert.Equal(("Subdomain1", "The lake"), (boxes[0].Text, boxes[1].Text));
             boxes[0].Text = "Lake";
+            Dispatcher.UIThread.RunJobs();
+            Assert.True(apply.IsEnabled);
             Press(editor, "Apply");
             Assert.Equal("Lake", form.Model.Model().Subdomains().GetSubdomain(0).GetName());
         }

@@ -174,9 +174,14 @@ namespace RenreNex.UI.Domains
 			}
 		}
 
+		/// <summary>
+		/// A box is edited when it differs from the subdomain shown; the change that showing it
+		/// tells afterwards is no edit.
+		/// </summary>
 		private void OnTextChanged()
 		{
-			if (updateCount == 0)
+			SubdomainItem item = shownIndex < 0 ? null : registry.GetItem(shownIndex);
+			if (updateCount == 0 && ((nameBox.Text ?? "") != (item == null ? "" : registry.GetItemName(shownIndex)) || (titleBox.Text ?? "") != TitleOf(item)))
 			{
 				SetModified(true);
 			}
@@ -242,18 +247,25 @@ namespace RenreNex.UI.Domains
 			updateCount++;
 			int index = nameList.SelectedIndex;
 			shownIndex = index;
-			SubdomainItem item = index < 0 ? null : registry.GetItem(index);
+			nameBox.Text = index < 0 ? "" : registry.GetItemName(index);
+			titleBox.Text = TitleOf(index < 0 ? null : registry.GetItem(index));
+			nameBox.IsEnabled = index >= 0;
+			titleBox.IsEnabled = index >= 0;
+			removeButton.IsEnabled = index >= 0;
+			updateCount--;
+		}
+
+		/// <summary>
+		/// The title of a subdomain as edited, or as the project holds it.
+		/// </summary>
+		private string TitleOf(SubdomainItem item)
+		{
 			string title;
 			if (item == null || !titles.TryGetValue(item, out title))
 			{
 				title = item == null || item.GetSubdomain() == null ? "" : item.GetSubdomain().GetCaption().GetText();
 			}
-			nameBox.Text = index < 0 ? "" : registry.GetItemName(index);
-			titleBox.Text = title;
-			nameBox.IsEnabled = index >= 0;
-			titleBox.IsEnabled = index >= 0;
-			removeButton.IsEnabled = index >= 0;
-			updateCount--;
+			return title;
 		}
 	}
 }
