@@ -380,7 +380,7 @@ namespace RenreNex.Tests
                 panel => Assert.Contains("Water", panel.GetLogicalDescendants().OfType<TextBox>().First().Text));
         }
 
-        /// <summary>J11: the limits of a y axis applied stay when the plot editor is closed with OK, and are saved.</summary>
+        /// <summary>J11: Apply of the plot editor is off until an edit; the limits of a y axis applied stay when the editor is closed with OK, and are saved.</summary>
         [AvaloniaFact]
         public void PlotEditorKeepsYAxisLimits()
         {
@@ -395,6 +395,7 @@ namespace RenreNex.Tests
             ClickWindowMenu(form, "Plot");
             Dispatcher.UIThread.RunJobs();
             var editor = Editor<RenreNex.UI.Graphs.PlotForm>(form, "editPlotForm").DiagramEditor;
+            Assert.False(editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply").IsEnabled);
             Control yAxis = editor.GetLogicalDescendants().OfType<StackPanel>().Last(row => row.Children.FirstOrDefault() is Label label && label.Content as string == "Y axis 1");
             yAxis.GetLogicalDescendants().OfType<CheckBox>().Single().IsChecked = false;
             TextBox[] limits = yAxis.GetLogicalDescendants().OfType<TextBox>().ToArray();

@@ -90,7 +90,7 @@ namespace RenreNex.UI.Graphs
 			typeBox.Model = style;
 			TextBox title = new TextBox();
 			title.Text = style.Title;
-			title.TextChanged += (sender, e) => Edit(() => style.Title = title.Text);
+			title.TextChanged += (sender, e) => EditText(title.Text, style.Title, () => style.Title = title.Text);
 			CheckBox marks = new CheckBox();
 			marks.Content = showMarksText;
 			marks.IsChecked = style.ShowMarks;
@@ -187,8 +187,8 @@ namespace RenreNex.UI.Graphs
 				axis.IsVisible = autoScale.IsChecked == true;
 				minimum.IsEnabled = maximum.IsEnabled = !axis.IsVisible;
 			});
-			minimum.TextChanged += (sender, e) => EditNumber(minimum.Text, value => axis.Opacity = value);
-			maximum.TextChanged += (sender, e) => EditNumber(maximum.Text, value => axis.MaxValue = value);
+			minimum.TextChanged += (sender, e) => EditNumber(minimum.Text, axis.Opacity, value => axis.Opacity = value);
+			maximum.TextChanged += (sender, e) => EditNumber(maximum.Text, axis.MaxValue, value => axis.MaxValue = value);
 			StackPanel row = new StackPanel();
 			row.Orientation = Orientation.Horizontal;
 			row.Children.Add(new Label { Content = name });
@@ -201,14 +201,25 @@ namespace RenreNex.UI.Graphs
 		}
 
 		/// <summary>
-		/// A text that is not a number leaves the value as it is.
+		/// A text that is not a number, or is the value shown, leaves the value as it is.
 		/// </summary>
-		private void EditNumber(string text, Action<double> change)
+		private void EditNumber(string text, double shown, Action<double> change)
 		{
 			double value;
-			if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value))
+			if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value) && value != shown)
 			{
 				Edit(() => change(value));
+			}
+		}
+
+		/// <summary>
+		/// The change that showing a text tells afterwards is no edit.
+		/// </summary>
+		private void EditText(string text, string shown, Action change)
+		{
+			if (text != shown)
+			{
+				Edit(change);
 			}
 		}
 
