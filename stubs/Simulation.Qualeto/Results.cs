@@ -28,17 +28,21 @@ namespace Simulation.Qualeto
 
         public Signal<double> SignalInStopTime => stop.Publish;
 
-        /// <summary>Enqueues the triggers of the signals through the run; call it at the start time.</summary>
-        internal void Schedule(Run run)
+        /// <summary>
+        /// Enqueues the triggers of the signals at the integration time of the iteration; call it
+        /// at the start time. Each, when it comes, enqueues the next, so a run holds one at a time.
+        /// </summary>
+        internal void Schedule(Run run, int i = 0)
         {
             int n = run.Specs.IterationCount;
-            for (int i = 0; i < n; i++)
+            if (i < n)
             {
                 Point p = run.IntegPoint(i);
                 bool first = i == 0;
                 bool last = i == n - 1;
                 run.EventQueue.Enqueue(p.Time, FuncConvert.FromFunc<Point, Unit>(q =>
                 {
+                    Schedule(run, i + 1);
                     if (first)
                         start.Trigger(p.Time, p);
                     integ.Trigger(p.Time, p);

@@ -318,6 +318,29 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J1, J14: a run of 10^7 steps is under way at once, and Stop ends it where it is: the text report has the lines of the steps run, not all.</summary>
+		[AvaloniaFact]
+		public void StopEndsALongRunAtOnce()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 1e-6;
+				project.Form.SimulationPanel.TryStartSimulation();
+				SimulationJob job = project.Form.Model.ModelSource.Job;
+				Thread.Sleep(500);
+				project.Form.SimulationPanel.ResetModel();
+				for (int i = 0; i < 3000 && job.IsRunning; i++)
+				{
+					Thread.Sleep(10);
+					Dispatcher.UIThread.RunJobs();
+				}
+				Dispatcher.UIThread.RunJobs();
+				Assert.False(job.IsRunning);
+				string report = PanelOf(Provider<Charts.TextReportProvider>(job), "Canvas").Children.OfType<TextBox>().Single().Text;
+				Assert.InRange(report.Count(c => c == '\n'), 3, 10000000);
+			}
+		}
+
 		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
 		[AvaloniaFact]
 		public void UnresolvedNameShowsItsMessage()
