@@ -32,6 +32,7 @@ namespace RenreNex
                 };
                 desktop.Exit += (sender, e) => form.Dispose();
                 desktop.MainWindow = window;
+                desktop.ShutdownMode = ShutdownMode.OnMainWindowClose;
             }
             base.OnFrameworkInitializationCompleted();
         }
