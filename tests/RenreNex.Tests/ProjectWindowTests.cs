@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
+using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Collections;
@@ -32,6 +34,41 @@ namespace RenreNex.Tests
             form.HookWindowEvents();
             form.FileManager.OpenFromArgs(new string[0]);
             return (form, window);
+        }
+
+        /// <summary>
+        /// The file pickers of a window: each picks the given path once the window's thread has
+        /// gone on, as a picker that the user answers does.
+        /// </summary>
+        public class Picker : DispatchProxy
+        {
+            public static string Path;
+
+            public static void Use(Window window, string path)
+            {
+                Path = path;
+                typeof(TopLevel).GetField("_storageProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(window, Create<IStorageProvider, Picker>());
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                switch (method.Name)
+                {
+                    case "SaveFilePickerAsync": return Later(Create<IStorageFile, Picker>());
+                    case "OpenFilePickerAsync": return Later<IReadOnlyList<IStorageFile>>(new[] { Create<IStorageFile, Picker>() });
+                    case "get_Path": return new Uri(Path);
+                    case "OpenWriteAsync": return Task.FromResult<Stream>(File.Create(Path));
+                    case "OpenReadAsync": return Task.FromResult<Stream>(new MemoryStream(File.ReadAllBytes(Path)));
+                    case "Dispose": return null;
+                }
+                throw new NotSupportedException(method.Name);
+            }
+
+            private static async Task<T> Later<T>(T value)
+            {
+                await Task.Yield();
+                return value;
+            }
         }
 
         private static string[] PageNames(ProjectForm form)
@@ -315,6 +352,119 @@ namespace RenreNex.Tests
             click(0, "Move down");
             Assert.Equal(new[] { "Diagram_2", "Diagram_1" }, PageNames(form));
             Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
+        }
+
+        /// <summary>J1: closing a modified project asks first; No closes the window, Yes saves through the picker and then closes it.</summary>
+        [AvaloniaFact]
+        public void ClosingModifiedProjectAsksToSave()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                form.SecondaryDiagram.CreateNewDiagram();
+                window.Close();
+                Assert.True(window.IsVisible);
+                Assert.IsType<YesNoControl>(form.Popup.GetContent()).NoButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Assert.False(window.IsVisible);
+
+                (form, window) = OpenWindow();
+                Picker.Use(window, path);
+                form.SecondaryDiagram.CreateNewDiagram();
+                window.Close();
+                Assert.IsType<YesNoControl>(form.Popup.GetContent()).YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Dispatcher.UIThread.RunJobs();
+                Assert.False(window.IsVisible);
+                Assert.True(File.Exists(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>J2, J3: the Yes of New and of Open waits for the save through the picker, then gives the new model and the open picker.</summary>
+        [AvaloniaFact]
+        public void YesSavesThroughThePickerBeforeNewAndOpen()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                Picker.Use(window, path);
+                form.SecondaryDiagram.CreateNewDiagram();
+                form.FileManager.CloseProject();
+                Assert.IsType<YesNoControl>(form.Popup.GetContent()).YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Dispatcher.UIThread.RunJobs();
+                Assert.Empty(PageNames(form));
+                Assert.True(File.Exists(path));
+
+                form.SecondaryDiagram.CreateNewDiagram();
+                form.FileManager.Open();
+                Assert.IsType<YesNoControl>(form.Popup.GetContent()).YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Dispatcher.UIThread.RunJobs();
+                Assert.Equal(new[] { "Diagram_1" }, PageNames(form));
+                Assert.False(form.Simulation.HasAnyModification());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>J3: a file that is not a project fails to open: after the message a new model stands under no file's name, Save all leaves the old file alone, and edits are recorded.</summary>
+        [AvaloniaFact]
+        public void FailedOpenLeavesTheOldFileAlone()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            string bad = Path.ChangeExtension(path, ".txt");
+            try
+            {
+                var (form, window) = OpenWindow();
+                typeof(ProjectFile).GetField("filePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.FileManager, path);
+                form.FileManager.Save();
+                byte[] saved = File.ReadAllBytes(path);
+                File.WriteAllText(bad, "not a project");
+
+                form.FileManager.OpenFile(bad);
+                Assert.IsType<MessageControl>(form.Popup.GetContent());
+                Assert.Equal("Untitled - RenreNex", window.Title);
+                form.FileManager.Save();
+                Assert.Equal(saved, File.ReadAllBytes(path));
+                form.SecondaryDiagram.CreateNewDiagram();
+                Assert.True(form.Simulation.CanUndo);
+            }
+            finally
+            {
+                File.Delete(path);
+                File.Delete(bad);
+            }
+        }
+
+        /// <summary>J4: a project saved as into a folder with a space in its name bears the folder's name, and Ctrl+S writes it there again.</summary>
+        [AvaloniaFact]
+        public void SavedIntoFolderWithSpaceSavesAgain()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + " my dir");
+            string path = Path.Combine(folder, "model.qualeto");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var (form, window) = OpenWindow();
+                Picker.Use(window, path);
+                form.FileManager.SaveAs();
+                Dispatcher.UIThread.RunJobs();
+                Assert.Equal("Untitled [" + path + "] - RenreNex", window.Title);
+
+                form.SecondaryDiagram.CreateNewDiagram();
+                window.KeyPressQwerty(PhysicalKey.S, RawInputModifiers.Control);
+                Assert.False(form.Simulation.HasAnyModification());
+                Assert.Null(form.Popup.GetContent());
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>J1: closing the window stops the run going on.</summary>

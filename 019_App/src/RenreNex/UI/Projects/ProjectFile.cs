@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Resources;
 using System.Text.RegularExpressions;
@@ -157,6 +158,7 @@ namespace RenreNex.UI.Projects
 			if (form != null)
 			{
 				model.RemoveModelChanged(HandleFormChanged);
+				form.RemoveClosing(HandleFormClosing);
 				Uninit();
 				commandEditor = null;
 				modelEditor = null;
@@ -179,6 +181,7 @@ namespace RenreNex.UI.Projects
 				exportOptions = form.Model;
 				model = exportOptions.Model();
 				model.AddModelChanged(HandleFormChanged);
+				form.AddClosing(HandleFormClosing);
 				Init();
 			}
 			if (formChanged != null)
@@ -278,13 +281,13 @@ namespace RenreNex.UI.Projects
 							p.SetShown(false);
 							CreateNewFile();
 						};
-						control.YesClicked += (sender, e)=>
+						control.YesClicked += async (sender, e)=>
 						{
 							p.SetShown(false);
-							Save();
-							// Modifications are checked again because Save may have failed or may
-							// have started a picker that is not finished yet; a new project is
-							// created only when nothing is left unsaved.
+							await SaveAsync();
+							// Modifications are checked again because the save may have failed or the
+							// picker may have been cancelled; a new project is created only when nothing
+							// is left unsaved.
 							requestForSave = commandEditor.HasAnyModification();
 							if (!requestForSave) CreateNewFile();
 						};
@@ -378,9 +381,7 @@ namespace RenreNex.UI.Projects
 			if (form != null) {
 				FileName();
 				// RunSynchronously only runs SaveAsWithPicker until its first await, because that
-				// method is async void; SaveAs returns while the picker is still open. Callers
-				// that check HasAnyModification right after Save may therefore still see the
-				// project as modified.
+				// method is async void; SaveAs returns while the picker is still open.
 				Task task = new Task(SaveAsWithPicker);
 				task.RunSynchronously();
 			}
@@ -402,7 +403,7 @@ namespace RenreNex.UI.Projects
 					});
 				if (file is not null) {
 					using (var fileStream = await file.OpenWriteAsync()) {
-						await SaveToStream (fileStream, file.Path.AbsolutePath);
+						await SaveToStream (fileStream, file.Path.LocalPath);
 					}
 				}
 			}
@@ -420,7 +421,7 @@ namespace RenreNex.UI.Projects
 				});
 			if (file is not null) {
 				using (var fileStream = await file.OpenWriteAsync()) {
-					await SaveToStream (fileStream, file.Path.AbsolutePath);
+					await SaveToStream (fileStream, file.Path.LocalPath);
 				}
 			}
 		}
@@ -536,11 +537,11 @@ namespace RenreNex.UI.Projects
 						p.SetShown(false);
 						callback (true);
 					};
-					control.YesClicked += (sender, e) => {
+					control.YesClicked += async (sender, e) => {
 						p.SetShown(false);
-						Save ();
+						await SaveAsync ();
 						// The callback receives false while modifications remain, for example when
-						// the save failed or the picker has not finished, so opening another file
+						// the save failed or the picker was cancelled, so opening another file
 						// does not discard unsaved work.
 						callback (!commandEditor.HasAnyModification ());
 					};
@@ -593,7 +594,7 @@ namespace RenreNex.UI.Projects
 				});
 			if (files.Count > 0) {
 				using (var fileStream = await files [0].OpenReadAsync ()) {
-					await OpenFromFileStream (fileStream, files [0].Path.AbsolutePath);
+					await OpenFromFileStream (fileStream, files [0].Path.LocalPath);
 				}
 			}
 		}
@@ -686,6 +687,10 @@ namespace RenreNex.UI.Projects
 						});
 					}
 				} catch (Exception e) {
+					// The released project is not left under the old file's name: a new one
+					// takes its place, and the editor records edits again.
+					commandEditor.EndUpdate ();
+					CreateNewFile ();
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
 						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
@@ -744,6 +749,10 @@ namespace RenreNex.UI.Projects
 						});
 					}
 				} catch (Exception e) {
+					// The released project is not left under the old file's name: a new one
+					// takes its place, and the editor records edits again.
+					commandEditor.EndUpdate ();
+					CreateNewFile ();
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
 						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
@@ -803,6 +812,39 @@ namespace RenreNex.UI.Projects
 				((UndoBatch)model.History().Batch()).Resume();
 				commandEditor.EndUpdate();
 			}
+		}
+
+		// Ask the user whether to save the modified project before the window closes
+		private void HandleFormClosing(object sender, CancelEventArgs e)
+		{
+			if (commandEditor.HasAnyModification())
+			{
+				e.Cancel = true;
+				form.ShowPopup((p)=>
+				{
+					YesNoControl control = new YesNoControl(saveBeforeClose);
+					control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					control.NoClicked += (sender2, e2)=>
+					{
+						p.SetShown(false);
+						CloseWindow();
+					};
+					control.YesClicked += async (sender2, e2)=>
+					{
+						p.SetShown(false);
+						await SaveAsync();
+						if (!commandEditor.HasAnyModification()) CloseWindow();
+					};
+					p.SetContent(control);
+				});
+			}
+		}
+
+		// Close the window without asking again
+		private void CloseWindow()
+		{
+			form.RemoveClosing(HandleFormClosing);
+			((Avalonia.Controls.Window)form.TopLevelWindow).Close();
 		}
 
 		// Update the form
