@@ -321,6 +321,32 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J1, J14: a run of 10^7 steps is under way at once (its first step reaches the text report within 3 s, where holding every step at the start took over 7 s), and Stop ends it.</summary>
+		[AvaloniaFact]
+		public void StopEndsALongRunAtOnce()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 1e-6;
+				project.Form.SimulationPanel.TryStartSimulation();
+				SimulationJob job = project.Form.Model.ModelSource.Job;
+				var stepped = new ManualResetEventSlim();
+				Provider<Charts.TextReportProvider>(job).StopCondition = new Simulation.Qualeto.Eventive<bool>(Microsoft.FSharp.Core.FuncConvert.FromFunc<Simulation.Qualeto.Point, bool>(p =>
+				{
+					stepped.Set();
+					return true;
+				}));
+				Assert.True(stepped.Wait(3000));
+				project.Form.SimulationPanel.ResetModel();
+				for (int i = 0; i < 3000 && job.IsRunning; i++)
+				{
+					Thread.Sleep(10);
+					Dispatcher.UIThread.RunJobs();
+				}
+				Assert.False(job.IsRunning);
+			}
+		}
+
 		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
 		[AvaloniaFact]
 		public void UnresolvedNameShowsItsMessage()
