@@ -102,11 +102,7 @@ namespace RenreNex.Tests
             SetX(editor, "2", "8");
             Press(editor, "OK");
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = DiagramPageTests.Reopened(form);
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.Tool == DesignTool.Graph).GetGraph();
             Assert.Equal((false, 2.0, 8.0), (reopened.GetXAxis().IsVisible, reopened.GetXAxis().Opacity, reopened.GetXAxis().MaxValue));
             Assert.Equal(new object[] { "Stock1" }, reopened.GetParameters().Cast<IBindingSource>().Select(p => p.GetName()));

@@ -81,11 +81,7 @@ namespace RenreNex.Tests
             Assert.Equal(("Stock1", "Auxiliary1"), (link.From.GetName(), link.To.GetName()));
             Assert.Equal((150.0, 140.0), (stock.Frame.Left(), stock.Frame.Top()));
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             Document reopened = model.LibraryObjects().GetItem(0).GetDocument();
             Assert.Equal(new[] { "Stock1", "Auxiliary1" }, reopened.Entries().OfType<DesignElement>().Select(e => e.GetName()));
             Assert.Equal((150.0, 140.0), (reopened.Entries().OfType<DesignElement>().First().Frame.Left(), reopened.Entries().OfType<DesignElement>().First().Frame.Top()));
@@ -213,11 +209,7 @@ namespace RenreNex.Tests
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Equal(Commands.DisplayMode.Sticks, plot.PlotType);
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             var reopened = (DesignElement)Assert.Single(model.LibraryObjects().GetItem(0).GetDocument().Entries());
             Assert.Equal(Commands.DisplayMode.Sticks, reopened.GetStyle().PlotType);
 
@@ -262,11 +254,7 @@ namespace RenreNex.Tests
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "OK").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Equal(("Water", "Auxiliary1 * 2", "The water in the tank"), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetEquation().GetDescription()));
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.GetName() == "Water");
             Assert.Equal(("Auxiliary1 * 2", "The water in the tank"), (reopened.GetEquation().GetEquation(), reopened.GetEquation().GetDescription()));
 
@@ -293,11 +281,7 @@ namespace RenreNex.Tests
             kind.SelectedItem = "overflow";
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Apply").RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             var reopened = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Single(e => e.Tool == DesignTool.Flow);
             Assert.Equal(global::Domain.TextAlignment2.Bottom, reopened.GetFlow().Position);
 
@@ -322,6 +306,17 @@ namespace RenreNex.Tests
 
             Click(window, design, 310, 110);
             Assert.Equal("Auxiliary1", equationForm.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().First().Text);
+        }
+
+        /// <summary>The project of the window, saved and read back.</summary>
+        internal static ProjectModel Reopened(ProjectForm form)
+        {
+            var saved = new MemoryStream();
+            form.Model.Model().SaveToStream(saved, false, out bool external);
+            saved.Position = 0;
+            var model = new ProjectModel();
+            model.OpenFromStream(saved);
+            return model;
         }
 
         private static T Editor<T>(ProjectForm form, string field)
@@ -383,11 +378,7 @@ namespace RenreNex.Tests
             string[] Names(DesignElement element) => element.GetStock().GetConnections().GetFlows(global::Domain.Alignment.Left).Select(f => f.GetName().ToString()).ToArray();
             Assert.Equal(new[] { "Flow2", "Flow1" }, Names(stock));
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             Assert.Equal(new[] { "Flow2", "Flow1" }, Names(model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().First()));
             form.Simulation.Undo();
             Assert.Equal(new[] { "Flow1", "Flow2" }, Names(stock));
@@ -457,11 +448,7 @@ namespace RenreNex.Tests
             Dispatcher.UIThread.RunJobs();
             var axis = graph.GetGraph().GetYAxes()[0];
             Assert.Equal((false, 0.0, 200.0), (axis.IsVisible, axis.Opacity, axis.MaxValue));
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             axis = model.LibraryObjects().GetItem(0).GetDocument().Entries().OfType<DesignElement>().Last().GetGraph().GetYAxes()[0];
             Assert.Equal((false, 0.0, 200.0), (axis.IsVisible, axis.Opacity, axis.MaxValue));
         }
@@ -523,11 +510,7 @@ namespace RenreNex.Tests
             Press(editor, ">>");
             Press(editor, "OK");
 
-            var saved = new MemoryStream();
-            form.Model.Model().SaveToStream(saved, false, out bool external);
-            saved.Position = 0;
-            var model = new ProjectModel();
-            model.OpenFromStream(saved);
+            var model = Reopened(form);
             var entries = model.LibraryObjects().GetItem(0).GetDocument().Entries().Cast<DesignElement>().ToArray();
             var reopened = (global::Diagrams.Parameters.Plot)entries.Single(e => e.Tool == DesignTool.Graph).GetStyle();
             Assert.Same(entries.Single(e => e.Tool == DesignTool.Stock).GetEquation(), Assert.Single(reopened.Source.Cast<object>()));
