@@ -227,6 +227,40 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>
+		/// J14: a queue and a server written as equations: transacts come by an exponential stream
+		/// of the mean gap 1, queue for the facility, hold it for the service time and leave; the
+		/// queue's content grows when the service time exceeds the gap and stays near zero when it
+		/// is far below, and the facility is in use while a transact holds it.
+		/// </summary>
+		[AvaloniaTheory]
+		[InlineData(2.0, 10, 1)]
+		[InlineData(0.01, 0, 0)]
+		public void QueueAndServerModelRuns(double service, double least, double most)
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 100, 400);
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 300, 400);
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 500, 400);
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 500, 250);
+				project.Element("Flow1").GetEquation().SetEquation("0");
+				project.Element("Auxiliary1").GetEquation().SetEquation("Queue.create()");
+				project.Element("Auxiliary2").GetEquation().SetEquation("Facility.create()");
+				project.Element("Auxiliary3").GetEquation().SetEquation("do! Block.runByStream(Stream.exponential(1), Block.queue(Auxiliary1) >>> Block.seize(Auxiliary2) >>> Block.depart(Auxiliary1) >>> Block.advance(" + service.ToString(System.Globalization.CultureInfo.InvariantCulture) + ") >>> Block.release(Auxiliary2) >>> Block.terminate)");
+				project.Element("Auxiliary4").GetEquation().SetEquation("Queue.content(Auxiliary1)");
+				project.Element("Auxiliary5").GetEquation().SetEquation("Facility.utilisationCount(Auxiliary2)");
+				project.Form.Model.Model().Specs().StopTime = 50;
+				SimulationJob job = Run(project);
+				Assert.InRange(TableValue(job, "Auxiliary4"), least, least == 0 ? 1 : 1000);
+				Assert.InRange(TableValue(job, "Auxiliary5"), most == 0 ? 0 : 1, 1);
+			}
+		}
+
 		/// <summary>J15: the chart of the results window is drawn from the run's series; Reset drops the results.</summary>
 		[AvaloniaFact]
 		public void ChartShowsTheRunAndResetDropsIt()
@@ -332,7 +366,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers.</summary>
+		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, a block's phrase not written as the editor offers it.</summary>
 		[AvaloniaTheory]
 		[InlineData("Stock1 *", "Incomplete expression")]
 		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
@@ -341,6 +375,8 @@ namespace RenreNex.Tests
 		[InlineData("foo(Stock1)", "Unknown function: foo")]
 		[InlineData("abs(Stock1, 2)", "The function abs takes 1 argument")]
 		[InlineData("table((0, 0), (1, Stock1))(2)", "The table takes its points as pairs of numbers (x, y)")]
+		[InlineData("Block.seize(Stock1, 2)", "The function Block.seize takes 1 argument")]
+		[InlineData("Block.assign(Stock1)", "The function Block.assign takes its arguments as the equation editor offers them")]
 		public void EquationErrorsAreShown(string equation, string error)
 		{
 			using (Project project = Open())

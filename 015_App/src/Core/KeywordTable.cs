@@ -159,6 +159,13 @@ namespace Core {
             keywords.Add((object)"Block.link", (object)TokenKind.Value146);
             keywords.Add((object)"Block.linkByPriority", (object)TokenKind.Value147);
             keywords.Add((object)"Block.count", (object)TokenKind.Value148);
+            keywords.Add((object)"Block.unlink", (object)TokenKind.Value145);
+            keywords.Add((object)"Block.select", (object)TokenKind.Value236);
+            keywords.Add((object)"Block.preempt", (object)TokenKind.Value237);
+            keywords.Add((object)"Block.assign", (object)TokenKind.Value238);
+            keywords.Add((object)"Block.await", (object)TokenKind.Value239);
+            keywords.Add((object)"Block.unlinkN", (object)TokenKind.Value240);
+            keywords.Add((object)"transfer", (object)TokenKind.Value84);
             keywords.Add((object)"GeneratorBlock.byStream", (object)TokenKind.Value149);
             keywords.Add((object)"GeneratorBlock.bySignal", (object)TokenKind.Value150);
             keywords.Add((object)"transact", (object)TokenKind.Value151);

@@ -245,6 +245,11 @@ namespace Core
 		Value233 = 233,
 		Value234 = 234,
 		Value235 = 235,
+		Value236 = 236,
+		Value237 = 237,
+		Value238 = 238,
+		Value239 = 239,
+		Value240 = 240,
 	}
 	/// <summary>
 	/// A token collection can hand out a cursor as well as being enumerated and counted as an

@@ -21,8 +21,11 @@ namespace Core
 	/// and delays of the first, third and n-th order, forecast, trend, sinwave, coswave, and the
 	/// random draws random, randomInt, triangular, normal, exponential, erlang, poisson and
 	/// binomial from the generator of the run, and their parameter forms, randomParam to
-	/// binomialParam, fixed for a run, and the net present values npv and npve of a stream). A
-	/// phrase that is not an expression of a variable is an error, with its place in the text.
+	/// binomialParam, fixed for a run, and the net present values npv and npve of a stream). The
+	/// process forms are the terms of the streams, signals, blocks and their composition b1 &gt;&gt;&gt;
+	/// b2, generators and runs, of the queues, facilities, storages, chains, counters, references
+	/// and statistics, and do! of an action, such as a run. A phrase that is not an expression of
+	/// a variable is an error, with its place in the text.
 	/// </summary>
 	public class EquationBinder
 	{
@@ -55,6 +58,10 @@ namespace Core
 			{
 				return BindCall(application);
 			}
+			if (tree is DoExpression action)
+			{
+				return Expression.Epsilon(Bind(action.Operand));
+			}
 			throw new ErrorBase(tree.Span(), "An expression is expected: " + tree);
 		}
 
@@ -86,6 +93,22 @@ namespace Core
 					return Expression.Unit;
 				case TokenKind.Value107:
 					return Expression.Dividend;
+				case TokenKind.Value110:
+					return Expression.Empty;
+				case TokenKind.Value111:
+					return Expression.Infinity;
+				case TokenKind.Value112:
+					return Expression.Minimum;
+				case TokenKind.Value125:
+					return Expression.Maximum;
+				case TokenKind.Value192:
+					return Expression.SquareRoot;
+				case TokenKind.Value193:
+					return Expression.Exponential;
+				case TokenKind.Value195:
+					return Expression.Sign;
+				case TokenKind.Value196:
+					return Expression.Logarithm;
 				default:
 					throw new ErrorBase(name.Span(), "The keyword " + name.GetName() + " is not a value");
 			}
@@ -121,6 +144,8 @@ namespace Core
 					return new BinaryLogicOperator(left, Level.Value0, right);
 				case Channel.Epsilon:
 					return new BinaryLogicOperator(left, Level.Value1, right);
+				case Channel.EtaAlt:
+					return Expression.Alpha(left, right);
 				default:
 					throw new ErrorBase(binary.Span(), "The operator is not allowed in an equation: " + binary);
 			}
@@ -142,12 +167,20 @@ namespace Core
 			{
 				return Table(application, Array.TrueForAll(items, item => item is ExpressionList) ? items : new Expr[] { application.Argument });
 			}
+			string word = function.GetName();
+			if (function.GetBinding() >= TokenKind.Value236 || function.GetBinding() == TokenKind.Value145)
+			{
+				return BindBlockPhrase(application, word, function.GetBinding(), items);
+			}
 			Expression[] args = new Expression[items.Length];
 			for (int i = 0; i < items.Length; i++)
 			{
 				args[i] = Bind(items[i]);
 			}
-			string word = function.GetName();
+			if (function.GetBinding() >= TokenKind.Value110)
+			{
+				return BindProcess(application, word, function.GetBinding(), args);
+			}
 			switch (function.GetBinding())
 			{
 				case TokenKind.Value31:
@@ -324,6 +357,364 @@ namespace Core
 				default:
 					throw new ErrorBase(function.Span(), "The function " + word + " cannot be used in an equation");
 			}
+		}
+
+		/// <summary>
+		/// The process forms: the streams and signals, the blocks, their generators and runs, the
+		/// queues, facilities, storages, chains, counters and references, and the statistics, each
+		/// the term of the expression model that builds it. A queue, depart, enter or leave takes
+		/// one unit where no count is given.
+		/// </summary>
+		private static Expression BindProcess(Application application, string word, TokenKind kind, Expression[] args)
+		{
+			switch (kind)
+			{
+				case TokenKind.Value113:
+					Expect(application, word, args, 2);
+					return Expression.Take(args[0], args[1]);
+				case TokenKind.Value116:
+					Expect(application, word, args, 2);
+					return Expression.Difference(args[0], args[1]);
+				case TokenKind.Value117:
+					Expect(application, word, args, 2);
+					return Expression.Cross(args[0], args[1]);
+				case TokenKind.Value118:
+					Expect(application, word, args, 3);
+					return Expression.Clamp(args[0], args[1], args[2]);
+				case TokenKind.Value119:
+					Expect(application, word, args, 2);
+					return Expression.Area(args[0], args[1]);
+				case TokenKind.Value120:
+					return One(application, word, args, Expression.Sign2);
+				case TokenKind.Value121:
+					Expect(application, word, args, 2);
+					return Expression.Dot(args[0], args[1]);
+				case TokenKind.Value122:
+					return One(application, word, args, Expression.Spread);
+				case TokenKind.Value123:
+					Expect(application, word, args, 2);
+					return Expression.Projection(args[0], args[1]);
+				case TokenKind.Value126:
+					Expect(application, word, args, 2);
+					return Expression.Shift(args[0], args[1]);
+				case TokenKind.Value127:
+					return One(application, word, args, Expression.Double);
+				case TokenKind.Value128:
+					Expect(application, word, args, 2);
+					return Expression.Gamma(args[0], args[1]);
+				case TokenKind.Value129:
+					Expect(application, word, args, 2);
+					return Expression.GammaLagged(args[0], args[1]);
+				case TokenKind.Value130:
+					Expect(application, word, args, 2);
+					return Expression.GammaScaled(args[0], args[1]);
+				case TokenKind.Value131:
+					return One(application, word, args, Expression.Zeta);
+				case TokenKind.Value132:
+					return One(application, word, args, Expression.Eta);
+				case TokenKind.Value133:
+					return One(application, word, args, Expression.Lambda);
+				case TokenKind.Value134:
+					return Counted(application, word, args, Expression.Compare);
+				case TokenKind.Value135:
+					return Counted(application, word, args, Expression.Hold);
+				case TokenKind.Value136:
+					return One(application, word, args, Expression.Wrap);
+				case TokenKind.Value137:
+					return One(application, word, args, Expression.Tail);
+				case TokenKind.Value138:
+					return One(application, word, args, Expression.Head);
+				case TokenKind.Value139:
+					return Counted(application, word, args, Expression.Slice);
+				case TokenKind.Value140:
+					return Counted(application, word, args, Expression.Repeat);
+				case TokenKind.Value141:
+					Expect(application, word, args, 2);
+					return Expression.Zip(args[0], args[1]);
+				case TokenKind.Value142:
+					return One(application, word, args, Expression.Flatten);
+				case TokenKind.Value143:
+					return One(application, word, args, Expression.Unique);
+				case TokenKind.Value144:
+					return One(application, word, args, Expression.Reverse);
+				case TokenKind.Value146:
+					return One(application, word, args, Expression.Abs2);
+				case TokenKind.Value147:
+					Expect(application, word, args, 2);
+					return Expression.Pair(args[0], args[1]);
+				case TokenKind.Value148:
+					return One(application, word, args, Expression.Quadruple);
+				case TokenKind.Value149:
+					return One(application, word, args, Expression.Theta);
+				case TokenKind.Value150:
+					return One(application, word, args, Expression.Rho);
+				case TokenKind.Value153:
+					return None(application, word, args, Expression.Zero2);
+				case TokenKind.Value154:
+					return None(application, word, args, Expression.One);
+				case TokenKind.Value155:
+					return One(application, word, args, Expression.Square);
+				case TokenKind.Value156:
+					return None(application, word, args, Expression.Two);
+				case TokenKind.Value157:
+					return One(application, word, args, Expression.Cube);
+				case TokenKind.Value158:
+					return One(application, word, args, Expression.Inverse);
+				case TokenKind.Value159:
+					return One(application, word, args, Expression.Exp2);
+				case TokenKind.Value160:
+					return One(application, word, args, Expression.Log2);
+				case TokenKind.Value161:
+					return One(application, word, args, Expression.Log10);
+				case TokenKind.Value162:
+					return One(application, word, args, Expression.Erf);
+				case TokenKind.Value163:
+					return One(application, word, args, Expression.Erfc);
+				case TokenKind.Value164:
+					return One(application, word, args, Expression.Gamma1);
+				case TokenKind.Value165:
+					return One(application, word, args, Expression.Gamma2);
+				case TokenKind.Value166:
+					return One(application, word, args, Expression.Beta3);
+				case TokenKind.Value167:
+					return One(application, word, args, Expression.Digamma);
+				case TokenKind.Value168:
+					return One(application, word, args, Expression.Sinh);
+				case TokenKind.Value169:
+					return One(application, word, args, Expression.Cosh);
+				case TokenKind.Value170:
+					return One(application, word, args, Expression.Tanh);
+				case TokenKind.Value171:
+					return One(application, word, args, Expression.Asinh);
+				case TokenKind.Value172:
+					return One(application, word, args, Expression.Acosh);
+				case TokenKind.Value173:
+					return One(application, word, args, Expression.Atanh);
+				case TokenKind.Value174:
+					return One(application, word, args, Expression.Asin);
+				case TokenKind.Value175:
+					return One(application, word, args, Expression.Atan);
+				case TokenKind.Value176:
+					return One(application, word, args, Expression.Sec);
+				case TokenKind.Value177:
+					return One(application, word, args, Expression.Csc);
+				case TokenKind.Value178:
+					return One(application, word, args, Expression.Cot);
+				case TokenKind.Value179:
+					return One(application, word, args, Expression.Haversine);
+				case TokenKind.Value180:
+					return One(application, word, args, Expression.Logistic);
+				case TokenKind.Value181:
+					return One(application, word, args, Expression.Softplus);
+				case TokenKind.Value182:
+					return One(application, word, args, Expression.Relu);
+				case TokenKind.Value183:
+					return One(application, word, args, Expression.LeakyRelu);
+				case TokenKind.Value184:
+					return One(application, word, args, Expression.Elu);
+				case TokenKind.Value185:
+					return One(application, word, args, Expression.Selu);
+				case TokenKind.Value186:
+					return One(application, word, args, Expression.Gelu);
+				case TokenKind.Value188:
+					return One(application, word, args, Expression.Triple);
+				case TokenKind.Value189:
+					return One(application, word, args, Expression.Frac);
+				case TokenKind.Value190:
+					return One(application, word, args, Expression.Fract);
+				case TokenKind.Value197:
+					return One(application, word, args, Expression.Mask0);
+				case TokenKind.Value198:
+					return One(application, word, args, Expression.Mask1);
+				case TokenKind.Value199:
+					return One(application, word, args, Expression.Mask2);
+				case TokenKind.Value200:
+					return One(application, word, args, Expression.Mask3);
+				case TokenKind.Value201:
+					return One(application, word, args, Expression.Mask4);
+				case TokenKind.Value202:
+					return One(application, word, args, Expression.Mask5);
+				case TokenKind.Value203:
+					return One(application, word, args, Expression.Mask6);
+				case TokenKind.Value204:
+					Expect(application, word, args, 2);
+					return Expression.Pair2(args[0], args[1]);
+				case TokenKind.Value205:
+					Expect(application, word, args, 2);
+					return Expression.Pair3(args[0], args[1]);
+				case TokenKind.Value206:
+					return One(application, word, args, Expression.Step0);
+				case TokenKind.Value207:
+					return One(application, word, args, Expression.Step1);
+				case TokenKind.Value208:
+					return One(application, word, args, Expression.Step2);
+				case TokenKind.Value209:
+					return One(application, word, args, Expression.Step3);
+				case TokenKind.Value210:
+					return One(application, word, args, Expression.Step4);
+				case TokenKind.Value211:
+					return One(application, word, args, Expression.Step5);
+				case TokenKind.Value212:
+					return One(application, word, args, Expression.Step6);
+				case TokenKind.Value213:
+					return One(application, word, args, Expression.Step7);
+				case TokenKind.Value214:
+					return One(application, word, args, Expression.Step8);
+				case TokenKind.Value215:
+					return One(application, word, args, Expression.Step9);
+				case TokenKind.Value216:
+					return One(application, word, args, Expression.Step10);
+				case TokenKind.Value217:
+					return One(application, word, args, Expression.Step11);
+				case TokenKind.Value218:
+					return One(application, word, args, Expression.Step12);
+				case TokenKind.Value219:
+					return One(application, word, args, Expression.Step13);
+				case TokenKind.Value220:
+					Expect(application, word, args, 3);
+					return Expression.Chain(args[0], args[1], args[2]);
+				case TokenKind.Value222:
+					return None(application, word, args, Expression.ConstantA);
+				case TokenKind.Value223:
+					return None(application, word, args, Expression.ConstantB);
+				case TokenKind.Value224:
+					return None(application, word, args, Expression.ConstantC);
+				case TokenKind.Value225:
+					return None(application, word, args, Expression.ConstantD);
+				case TokenKind.Value226:
+					return One(application, word, args, Expression.Swish);
+				case TokenKind.Value227:
+					return One(application, word, args, Expression.Mish);
+				case TokenKind.Value228:
+					return One(application, word, args, Expression.Hardtanh);
+				case TokenKind.Value229:
+					return One(application, word, args, Expression.Sigmoid);
+				case TokenKind.Value230:
+					return One(application, word, args, Expression.Hardsigmoid);
+				case TokenKind.Value232:
+					return None(application, word, args, Expression.Empty2);
+				case TokenKind.Value233:
+					return One(application, word, args, Expression.Cbrt);
+				case TokenKind.Value234:
+					return One(application, word, args, Expression.Expm1);
+				case TokenKind.Value235:
+					return One(application, word, args, Expression.Log1p);
+				default:
+					throw new ErrorBase(application.Function.Span(), "The function " + word + " cannot be used in an equation");
+			}
+		}
+
+		/// <summary>
+		/// The block forms whose arguments are phrases: Block.select(if x then y else z),
+		/// Block.preempt(f[, priorityMode=f1, removalMode=f2[, transfer(b) via transact.a]]),
+		/// Block.assign(transact.a &lt;- v), Block.assign(ref(r) &lt;- v), Block.await(s),
+		/// Block.await(transact.a &lt;- s), Block.unlink(c, transfer(b)), Block.unlink(c,
+		/// transfer(b) if e) and Block.unlinkN(c, transfer(b), n).
+		/// </summary>
+		private static Expression BindBlockPhrase(Application application, string word, TokenKind kind, Expr[] items)
+		{
+			Update update = items.Length == 1 ? items[0] as Update : null;
+			switch (kind)
+			{
+				case TokenKind.Value236:
+					if (items.Length == 1 && items[0] is Conditional select && select.ElseBranch != null)
+					{
+						return Expression.Between(Bind(select.Condition), Bind(select.ThenBranch), Bind(select.ElseBranch));
+					}
+					break;
+				case TokenKind.Value237:
+					Assignment priority = items.Length >= 3 ? items[1] as Assignment : null;
+					Assignment removal = items.Length >= 3 ? items[2] as Assignment : null;
+					Connection via = items.Length == 4 ? items[3] as Connection : null;
+					if (items.Length == 1)
+					{
+						return Expression.Block(Bind(items[0]), false, false);
+					}
+					if (priority != null && priority.Name == "priorityMode" && removal != null && removal.Name == "removalMode" && (items.Length == 3 || via != null && Attribute(via.Target) != null))
+					{
+						return via == null ? Expression.Block(Bind(items[0]), Bind(priority.Value), Bind(removal.Value)) : Expression.NamedBlock(Bind(items[0]), Bind(priority.Value), Bind(removal.Value), Transfer(via.Source), Attribute(via.Target));
+					}
+					break;
+				case TokenKind.Value238:
+					if (update != null && Attribute(update.Target) != null)
+					{
+						return Expression.NamedValue(Attribute(update.Target), Bind(update.Value));
+					}
+					if (update != null && update.Target is Application reference && reference.Function is NamedBinding refWord && refWord.GetBinding() == TokenKind.Value189)
+					{
+						return Expression.Beta2(Bind(reference.Argument), Bind(update.Value));
+					}
+					break;
+				case TokenKind.Value239:
+					if (update != null && Attribute(update.Target) != null)
+					{
+						return Expression.Label(Bind(update.Value), Attribute(update.Target));
+					}
+					if (items.Length == 1 && update == null)
+					{
+						return Expression.Label(Bind(items[0]), null);
+					}
+					break;
+				case TokenKind.Value145:
+					if (items.Length == 2 && items[1] is Conditional when && when.ElseBranch == null)
+					{
+						return Expression.IndexRange(Bind(items[0]), Transfer(when.ThenBranch), Bind(when.Condition));
+					}
+					if (items.Length == 2)
+					{
+						return Expression.Index(Bind(items[0]), Transfer(items[1]));
+					}
+					break;
+				case TokenKind.Value240:
+					if (items.Length == 3)
+					{
+						return Expression.Interval(Bind(items[0]), Transfer(items[1]), Bind(items[2]));
+					}
+					break;
+			}
+			throw new ErrorBase(application.Span(), "The function " + word + " takes its arguments as the equation editor offers them");
+		}
+
+		/// <summary>
+		/// The name of the attribute of transact.a, or null for another phrase.
+		/// </summary>
+		private static string Attribute(Expr tree)
+		{
+			NamedBinding name = tree as NamedBinding;
+			return name != null && name.GetName().StartsWith("transact.", StringComparison.Ordinal) ? name.GetName().Substring(9) : null;
+		}
+
+		/// <summary>
+		/// The block of transfer(b).
+		/// </summary>
+		private static Expression Transfer(Expr tree)
+		{
+			if (tree is Application transfer && transfer.Function is NamedBinding name && name.GetBinding() == TokenKind.Value84)
+			{
+				return Bind(transfer.Argument);
+			}
+			throw new ErrorBase(tree.Span(), "A transfer is written transfer(b)");
+		}
+
+		private static Expression None(Application application, string word, Expression[] args, Func<Expression> term)
+		{
+			Expect(application, word, args, 0);
+			return term();
+		}
+
+		private static Expression One(Application application, string word, Expression[] args, Func<Expression, Expression> term)
+		{
+			Expect(application, word, args, 1);
+			return term(args[0]);
+		}
+
+		private static Expression Counted(Application application, string word, Expression[] args, Func<Expression, Expression, Expression> term)
+		{
+			if (args.Length != 1)
+			{
+				Expect(application, word, args, 2);
+			}
+			return term(args[0], args.Length == 2 ? args[1] : Expression.LiftInt32(1));
 		}
 
 		/// <summary>

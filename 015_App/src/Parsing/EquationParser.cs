@@ -15,7 +15,7 @@ namespace Core
 	/// </summary>
 	/// <remarks>
 	/// equation := expr
-	/// expr     := 'if' expr 'then' expr 'else' expr | or
+	/// expr     := or ('>>>' or)*
 	/// or       := and ('or' and)*
 	/// and      := not ('and' not)*
 	/// not      := 'not' not | compare
@@ -24,15 +24,20 @@ namespace Core
 	/// product  := unary (('*' | '/') unary)*
 	/// unary    := ('-' | '+') unary | power
 	/// power    := primary ('^' unary)?
-	/// primary  := number | name ('(' (expr (',' expr)*)? ')')* | '(' expr (',' expr)* ')' | 'if' ...
+	/// primary  := number | name ('(' (arg (',' arg)*)? ')')* | '(' expr (',' expr)* ')' | 'if' ...
+	///           | 'do!' or
+	/// arg      := name '=' expr | expr ('&lt;-' expr | 'via' expr | 'if' expr)?
 	/// A list in brackets is a point of a table, table((x1, y1), (x2, y2)); a call of a call,
 	/// table(...)(x), applies the function that the first call makes. A negated number is a
 	/// negative literal, another negated term is 0 minus the term; not x is the call not (x) and
-	/// x ^ y the call power (x, y).
+	/// x ^ y the call power (x, y). The process forms compose blocks, b1 >>> b2, and take in their
+	/// arguments the named flags of a preemption (priorityMode=f1), an assignment of an attribute
+	/// or a reference (transact.a &lt;- v, ref(r) &lt;- v), and a transfer via an attribute or under
+	/// a condition (transfer(b) via transact.a, transfer(b) if e).
 	/// </remarks>
 	public class EquationParser
 	{
-		private static readonly string[] Symbols = { "==", "!=", "<=", ">=", "<-", "..", "+", "-", "*", "/", "^", "(", ")", ",", "<", ">", "[", "]", "|" };
+		private static readonly string[] Symbols = { ">>>", "==", "!=", "<=", ">=", "<-", "..", "+", "-", "*", "/", "^", "(", ")", ",", "<", ">", "[", "]", "|", "=" };
 
 		private readonly string text;
 		private readonly List<LexicalToken> tokens = new List<LexicalToken>();
@@ -74,7 +79,7 @@ namespace Core
 		{
 			if (tree is NamedBinding name)
 			{
-				if (name.GetBinding() == TokenKind.Value0 && seen.Add(name.GetName()))
+				if (name.GetBinding() == TokenKind.Value0 && !name.GetName().StartsWith("transact.", StringComparison.Ordinal) && seen.Add(name.GetName()))
 				{
 					names.Add(name);
 				}
@@ -101,6 +106,24 @@ namespace Core
 				{
 					CollectNames(item, names, seen);
 				}
+			}
+			else if (tree is DoExpression action)
+			{
+				CollectNames(action.Operand, names, seen);
+			}
+			else if (tree is Update update)
+			{
+				CollectNames(update.Target, names, seen);
+				CollectNames(update.Value, names, seen);
+			}
+			else if (tree is Connection connection)
+			{
+				CollectNames(connection.Source, names, seen);
+				CollectNames(connection.Target, names, seen);
+			}
+			else if (tree is Assignment flag)
+			{
+				CollectNames(flag.Value, names, seen);
 			}
 		}
 
@@ -129,6 +152,10 @@ namespace Core
 				else if (char.IsLetter(c) || c == '_')
 				{
 					i = ScanName(i);
+					if (string.CompareOrdinal(text, start, "do!", 0, 3) == 0 && i == start + 2)
+					{
+						i++;
+					}
 					// A dotted name, such as a name of a subdomain's variable, is one token.
 					while (i + 1 < text.Length && text[i] == '.' && (char.IsLetter(text[i + 1]) || text[i + 1] == '_'))
 					{
@@ -240,7 +267,45 @@ namespace Core
 
 		private Expr ParseExpression()
 		{
-			return ParseOr();
+			Expr left = ParseOr();
+			while (Accept(">>>"))
+			{
+				Expr right = ParseOr();
+				left = new BinaryExpression(Join(left, right), Channel.EtaAlt, left, right);
+			}
+			return left;
+		}
+
+		/// <summary>
+		/// An argument of a call: a named flag, an assignment, a transfer via an attribute or under
+		/// a condition, or an expression.
+		/// </summary>
+		private Expr ParseArgument()
+		{
+			if (Current.IsName() && tokens[position + 1].Is("="))
+			{
+				LexicalToken name = Next();
+				Next();
+				Expr flag = ParseExpression();
+				return new Assignment(new SourceSpan(name.Span().Start, flag.Span().End), name.Text(), flag);
+			}
+			Expr argument = ParseExpression();
+			if (Accept("<-"))
+			{
+				Expr value = ParseExpression();
+				return new Update(Join(argument, value), argument, value);
+			}
+			if (Accept("via"))
+			{
+				Expr attribute = ParseExpression();
+				return new Connection(Join(argument, attribute), attribute, argument);
+			}
+			if (Accept("if"))
+			{
+				Expr condition = ParseExpression();
+				return new Conditional(Join(argument, condition), condition, argument, null);
+			}
+			return argument;
 		}
 
 		private Expr ParseOr()
@@ -426,6 +491,12 @@ namespace Core
 				}
 				return items.Count == 1 ? items[0] : new ExpressionList(new SourceSpan(token.Span().Start, right.Span().End), items.ToArray());
 			}
+			if (token.Is("do!"))
+			{
+				Next();
+				Expr action = ParseOr();
+				return new DoExpression(new SourceSpan(token.Span().Start, action.Span().End), action);
+			}
 			if (token.Is("if"))
 			{
 				Next();
@@ -454,7 +525,7 @@ namespace Core
 					{
 						do
 						{
-							arguments.Add(ParseExpression());
+							arguments.Add(ParseArgument());
 						}
 						while (Accept(","));
 					}

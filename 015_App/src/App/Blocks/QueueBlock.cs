@@ -56,11 +56,11 @@ namespace App.Blocks
 		}
 
 		/// <summary>
-		/// Both conditions must hold: a keyed first argument and a scalar second argument.
+		/// Both conditions must hold: a queue (boxed) first argument and a scalar second argument.
 		/// </summary>
 		private TypeMask MonadOfResult(TypeMask n1, TypeMask n2)
 		{
-			if (TypeMask.IsKeyed(n1) && TypeMask.IsOptional(n2))
+			if (TypeMask.IsBoxed(n1) && TypeMask.IsOptional(n2))
 			{
 				return TypeMask.TaggedFull;
 			}
@@ -72,14 +72,14 @@ namespace App.Blocks
 
 		private TypeMask CheckMonadOfInput(TypeMask n1, TypeMask n2)
 		{
-			if (TypeMask.IsKeyed(n1) && TypeMask.IsOptional(n2))
+			if (TypeMask.IsBoxed(n1) && TypeMask.IsOptional(n2))
 			{
 				return TypeMask.TaggedFull;
 			}
 
 			// The error names the failing argument: the second when the queue is valid, otherwise
 			// the first, so a bad queue is reported before a bad increment.
-			if (TypeMask.IsKeyed(n1))
+			if (TypeMask.IsBoxed(n1))
 			{
 				throw new InvalidTermException(
 					this.p1,

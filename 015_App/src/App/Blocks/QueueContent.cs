@@ -54,9 +54,9 @@ namespace App.Blocks
 
 		public override Marker ToDescriptor()
 		{
-			// A keyed argument gives a sized nested result; anything else gives Marker.Tertiary
+			// A queue (boxed) argument gives a sized nested result; anything else gives Marker.Tertiary
 			// instead of an error.
-			if (TypeMask.IsKeyed(this.p0.Simplify().Options()))
+			if (TypeMask.IsBoxed(this.p0.Simplify().Options()))
 			{
 				return new Marker(TypeMask.SizedNested);
 			}
@@ -68,8 +68,8 @@ namespace App.Blocks
 
 		public override Marker ToReference()
 		{
-			// The strict form throws unless the argument is keyed.
-			if (TypeMask.IsKeyed(this.p0.Normalize().Options()))
+			// The strict form throws unless the argument is a queue (boxed).
+			if (TypeMask.IsBoxed(this.p0.Normalize().Options()))
 			{
 				return new Marker(TypeMask.SizedNested);
 			}

@@ -47,13 +47,16 @@ namespace App.Evaluation
 		}
 
 		/// <summary>
-		/// Both operands must be blocks; anything else gives the error mask.
+		/// The first operand must be a block and the second a block or a block chain (one that ends
+		/// the transacts, as Block.terminate does); the composition is what the second is. Anything
+		/// else gives the error mask.
 		/// </summary>
 		public override Marker ToDescriptor()
 		{
-			if (TypeMask.IsTagged(this.first.Simplify().Options()) && TypeMask.IsTagged(this.second.Simplify().Options()))
+			TypeMask second = this.second.Simplify().Options();
+			if (TypeMask.IsTagged(this.first.Simplify().Options()) && (TypeMask.IsTagged(second) || TypeMask.IsAligned(second)))
 			{
-				return new Marker(TypeMask.TaggedOptional);
+				return new Marker(TypeMask.IsAligned(second) ? TypeMask.AlignedOptional : TypeMask.TaggedOptional);
 			}
 			return new Marker(CounterDefaults.Error);
 		}
@@ -64,11 +67,12 @@ namespace App.Evaluation
 			{
 				throw new InvalidTermException(this.first, "Expected the block");
 			}
-			if (!TypeMask.IsTagged(this.second.Normalize().Options()))
+			TypeMask second = this.second.Normalize().Options();
+			if (!TypeMask.IsTagged(second) && !TypeMask.IsAligned(second))
 			{
 				throw new InvalidTermException(this.second, "Expected the block");
 			}
-			return new Marker(TypeMask.TaggedOptional);
+			return new Marker(TypeMask.IsAligned(second) ? TypeMask.AlignedOptional : TypeMask.TaggedOptional);
 		}
 
 		public override string Translate(string simulation)

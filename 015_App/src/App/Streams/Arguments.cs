@@ -59,14 +59,14 @@ namespace Expressions {
             return new global::Expressions.ZeroEntryEnqueueCountFunction(this.operand.Gradient(unit));
         }
         public override global::Core2.Marker Simplify() {
-            // A keyed queue operand gives a sized nested marker; any other operand falls back to
+            // A queue (boxed) operand gives a sized nested marker; any other operand falls back to
             // Tertiary here, whereas Normalize throws.
-            if (global::Core2.TypeMask.IsKeyed(this.operand.Simplify().Options()))
+            if (global::Core2.TypeMask.IsBoxed(this.operand.Simplify().Options()))
                 return new global::Core2.Marker(global::Core2.TypeMask.SizedNested);
             return global::Core2.Marker.Tertiary;
         }
         public override global::Core2.Marker Normalize() {
-            if (global::Core2.TypeMask.IsKeyed(this.operand.Normalize().Options()))
+            if (global::Core2.TypeMask.IsBoxed(this.operand.Normalize().Options()))
                 return new global::Core2.Marker(global::Core2.TypeMask.SizedNested);
             throw new global::CacheMetricExpressions.InvalidTermException(this.operand, "Expected the queue entity");
         }

@@ -114,7 +114,7 @@ namespace App.Translation
             return "Facility.create()";
         }
 
-        protected class FacilityBinding : ICeilOperator, ICodeGenerator
+        protected class FacilityBinding : IDivideOperator, ICodeGenerator
         {
             private DataUnit unit;
             private CodeExpression[] indices;
@@ -140,6 +140,11 @@ namespace App.Translation
                     return EntityCodeBuilder.BuildReference(types, unit);
                 }
                 return EntityCodeBuilder.BuildCall(types, unit, indices);
+            }
+
+            public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
+            {
+                return Render(types);
             }
         }
     }
