@@ -228,6 +228,27 @@ namespace RenreNex.Tests
 		}
 
 		/// <summary>
+		/// A process model: Auxiliary1 to AuxiliaryN (N the count of the equations) with the
+		/// equations given, from 0 to 50 with the step 0.5; Flow1 is 0.
+		/// </summary>
+		private static Project Process(params string[] equations)
+		{
+			Project project = Decay(ViewState.Euler);
+			for (int i = 1; i < equations.Length; i++)
+			{
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 100 + 200 * (i % 4), 250 + 150 * (i / 4));
+			}
+			project.Element("Flow1").GetEquation().SetEquation("0");
+			for (int i = 0; i < equations.Length; i++)
+			{
+				project.Element("Auxiliary" + (i + 1)).GetEquation().SetEquation(equations[i]);
+			}
+			project.Form.Model.Model().Specs().StopTime = 50;
+			return project;
+		}
+
+		/// <summary>
 		/// J14: a queue and a server written as equations: transacts come by an exponential stream
 		/// of the mean gap 1, queue for the facility, hold it for the service time and leave; the
 		/// queue's content grows when the service time exceeds the gap and stays near zero when it
@@ -238,26 +259,42 @@ namespace RenreNex.Tests
 		[InlineData(0.01, 0, 0)]
 		public void QueueAndServerModelRuns(double service, double least, double most)
 		{
-			using (Project project = Decay(ViewState.Euler))
+			using (Project project = Process("Queue.create()", "Facility.create()",
+				"do! Block.runByStream(Stream.exponential(1), Block.queue(Auxiliary1) >>> Block.seize(Auxiliary2) >>> Block.depart(Auxiliary1) >>> Block.advance(" + service.ToString(System.Globalization.CultureInfo.InvariantCulture) + ") >>> Block.release(Auxiliary2) >>> Block.terminate)",
+				"Queue.content(Auxiliary1)", "Facility.utilisationCount(Auxiliary2)"))
 			{
-				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
-				Click(project, 100, 400);
-				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
-				Click(project, 300, 400);
-				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
-				Click(project, 500, 400);
-				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
-				Click(project, 500, 250);
-				project.Element("Flow1").GetEquation().SetEquation("0");
-				project.Element("Auxiliary1").GetEquation().SetEquation("Queue.create()");
-				project.Element("Auxiliary2").GetEquation().SetEquation("Facility.create()");
-				project.Element("Auxiliary3").GetEquation().SetEquation("do! Block.runByStream(Stream.exponential(1), Block.queue(Auxiliary1) >>> Block.seize(Auxiliary2) >>> Block.depart(Auxiliary1) >>> Block.advance(" + service.ToString(System.Globalization.CultureInfo.InvariantCulture) + ") >>> Block.release(Auxiliary2) >>> Block.terminate)");
-				project.Element("Auxiliary4").GetEquation().SetEquation("Queue.content(Auxiliary1)");
-				project.Element("Auxiliary5").GetEquation().SetEquation("Facility.utilisationCount(Auxiliary2)");
-				project.Form.Model.Model().Specs().StopTime = 50;
 				SimulationJob job = Run(project);
 				Assert.InRange(TableValue(job, "Auxiliary4"), least, least == 0 ? 1 : 1000);
 				Assert.InRange(TableValue(job, "Auxiliary5"), most == 0 ? 0 : 1, 1);
+			}
+		}
+
+		/// <summary>
+		/// J14: the process forms in equations give what the run makes of them, read at the stop
+		/// time 50 from the last auxiliary; the transacts come at 1, 2, 3, ... (Stream.random(1, 1)).
+		/// </summary>
+		[AvaloniaTheory]
+		// an attribute read: each transact waits in the queue for the time its attribute holds
+		[InlineData(2.5, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.assign(transact.d <- 2.5) >>> Block.queue(Auxiliary1) >>> Block.advance(transact.d) >>> Block.depart(Auxiliary1) >>> Block.terminate)", "SamplingStats.mean(Queue.waitTime(Auxiliary1))")]
+		// a condition on an attribute selects the block
+		[InlineData(49, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.assign(transact.x <- 0) >>> Block.select(if transact.x > 0 then Block.terminate else Block.queue(Auxiliary1) >>> Block.terminate))", "Queue.content(Auxiliary1)")]
+		// a storage of 2 units held by the first two transacts has none left
+		[InlineData(0, "Storage.create(2)", "do! Block.runByStream(Stream.random(1, 1), Block.enter(Auxiliary1) >>> Block.advance(100) >>> Block.leave(Auxiliary1) >>> Block.terminate)", "Storage.content(Auxiliary1) + Storage.capacity(Auxiliary1) - 2")]
+		// a counter and a reference count the transacts made at 1, 2, ..., 49
+		[InlineData(98, "TransactCounter.create()", "Ref.create(0)", "do! Block.runByStream(Stream.random(1, 1), Block.count(Auxiliary1) >>> Block.assign(ref(Auxiliary2) <- ref(Auxiliary2) + 1) >>> Block.terminate)", "TransactCounter.totalCount(Auxiliary1) + ref(Auxiliary2)")]
+		// 30 transacts taken from a stream, each enqueued by 2
+		[InlineData(60, "Queue.create()", "do! Block.run(GeneratorBlock.byStream(Stream.take(Stream.randomInt(1, 1), 30)), Block.queue(Auxiliary1, 2) >>> Block.depart(Auxiliary1, 2) >>> Block.terminate)", "Queue.enqueueCount(Auxiliary1)")]
+		// a transact split in 2 goes on with its 2 copies
+		[InlineData(147, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.split(2, Block.queue(Auxiliary1) >>> Block.terminate) >>> Block.queue(Auxiliary1) >>> Block.terminate)", "Queue.content(Auxiliary1)")]
+		// transacts by a signal stay in a link chain
+		[InlineData(1, "LinkChain.createLIFO()", "do! Block.runBySignal(Signal.merge(Signal.exponential(1), Signal.empty), Block.linkByPriority(Auxiliary1, 1))", "if LinkChain.queueLength(Auxiliary1) > 10 and TimingStats.max(LinkChain.queueLengthStats(Auxiliary1)) == LinkChain.queueLength(Auxiliary1) then 1 else 0")]
+		// statistics made and read in equations
+		[InlineData(2, "SamplingStats.add(1, SamplingStats.add(3, SamplingStats.emptyFloats))", "SamplingStats.mean(SamplingStats.append(Auxiliary1, SamplingStats.add(2, SamplingStats.emptyFloats))) + TimingStats.count(TimingStats.add(1, 2, TimingStats.emptyFloats)) - 1")]
+		public void ProcessFormsGiveTheirValues(double expected, params string[] equations)
+		{
+			using (Project project = Process(equations))
+			{
+				Assert.Equal(expected, TableValue(Run(project), "Auxiliary" + equations.Length), 9);
 			}
 		}
 

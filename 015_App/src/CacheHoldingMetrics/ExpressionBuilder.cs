@@ -10,7 +10,7 @@ namespace CacheHoldingMetrics
     {
         /// <summary>
         /// Same shape as the plain link delegate, but calls LinkByPriority with the priority,
-        /// rendered through Render5, ahead of the transact and chain value.
+        /// an integer as Block.priority renders it (RenderNegated), ahead of the transact and chain value.
         /// </summary>
         public static CodeExpression BuildLinkByPriorityDelegate(SimulationCodeTypes types, ILogOperator chain, IRoundOperator priority)
         {
@@ -20,7 +20,7 @@ namespace CacheHoldingMetrics
             CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
             CodeExpression transact = new CodeArgumentReferenceExpression("transact");
             CodeExpression chainValue = new CodePropertyReferenceExpression(chain.Render(types), "Value");
-            CodeExpression link = new CodeMethodInvokeExpression(linkChainModule, "LinkByPriority", priority.Render5(types), transact, chainValue);
+            CodeExpression link = new CodeMethodInvokeExpression(linkChainModule, "LinkByPriority", priority.RenderNegated(types), transact, chainValue);
 
             string inputTypeName = CodeGenerator.GenerateExpression(transactType);
             string outputTypeName = CodeGenerator.GenerateExpression(unitType);

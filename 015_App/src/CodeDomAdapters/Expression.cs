@@ -710,7 +710,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Beta3(Expression z) => new WaitTimeDispatcher(z);
 
-	public static Expression Digamma(Expression z) => new TotalHoldingTimeFunction(z);
+	public static Expression Digamma(Expression z) => new TotalHoldingTimeBlock(z);
 
 	public static Expression Sinh(Expression z) => new SinhNode(z);
 
@@ -743,7 +743,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression LeakyRelu(Expression z) => new QueueEnqueueCountFunction(z);
 
-	public static Expression Elu(Expression z) => new ZeroEntryEnqueueCountFunction(z);
+	public static Expression Elu(Expression z) => new global::Expressions.Expressions2(z);
 
 	public static Expression Selu(Expression z) => new QueueWaitTimeFunction(z);
 

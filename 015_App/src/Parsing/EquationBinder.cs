@@ -371,7 +371,7 @@ namespace Core
 			{
 				case TokenKind.Value113:
 					Expect(application, word, args, 2);
-					return Expression.Take(args[0], args[1]);
+					return new ModelExpressions.TakeStreamExpression(args[1], args[0]);
 				case TokenKind.Value116:
 					Expect(application, word, args, 2);
 					return Expression.Difference(args[0], args[1]);
@@ -538,7 +538,7 @@ namespace Core
 					return One(application, word, args, Expression.Mask6);
 				case TokenKind.Value204:
 					Expect(application, word, args, 2);
-					return Expression.Pair2(args[0], args[1]);
+					return Expression.Pair2(args[1], args[0]);
 				case TokenKind.Value205:
 					Expect(application, word, args, 2);
 					return Expression.Pair3(args[0], args[1]);

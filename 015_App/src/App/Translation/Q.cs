@@ -142,9 +142,12 @@ namespace App.Translation
                 return EntityCodeBuilder.BuildCall(types, unit, indices);
             }
 
+            /// <summary>
+            /// The count of the facility as it is created: its one unit.
+            /// </summary>
             public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
             {
-                return Render(types);
+                return new CodePrimitiveExpression(1);
             }
         }
     }
