@@ -290,6 +290,10 @@ namespace RenreNex.Tests
 		[InlineData(1, "LinkChain.createLIFO()", "do! Block.runBySignal(Signal.merge(Signal.exponential(1), Signal.empty), Block.linkByPriority(Auxiliary1, 1))", "if LinkChain.queueLength(Auxiliary1) > 10 and TimingStats.max(LinkChain.queueLengthStats(Auxiliary1)) == LinkChain.queueLength(Auxiliary1) then 1 else 0")]
 		// statistics made and read in equations
 		[InlineData(2, "SamplingStats.add(1, SamplingStats.add(3, SamplingStats.emptyFloats))", "SamplingStats.mean(SamplingStats.append(Auxiliary1, SamplingStats.add(2, SamplingStats.emptyFloats))) + TimingStats.count(TimingStats.add(1, 2, TimingStats.emptyFloats)) - 1")]
+		// each transact preempts the facility, holds it and returns it; transfer to a block ends it
+		[InlineData(49, "Facility.create()", "do! Block.runByStream(Stream.random(1, 1), Block.preempt(Auxiliary1, priorityMode=true, removalMode=true, transfer(Block.terminate) via transact.r) >>> Block.advance(0.5) >>> Block.return(Auxiliary1) >>> Block.transfer(Block.terminate))", "Facility.captureCount(Auxiliary1)")]
+		// transacts linked at 1, 2, ..., 49, one unlinked at 2, 4, ..., 48
+		[InlineData(25, "LinkChain.createFIFO()", "do! Block.runByStream(Stream.random(1, 1), Block.link(Auxiliary1))", "do! Block.runByStream(Stream.random(2, 2), Block.unlinkN(Auxiliary1, transfer(Block.terminate), 1) >>> Block.terminate)", "LinkChain.queueLength(Auxiliary1)")]
 		public void ProcessFormsGiveTheirValues(double expected, params string[] equations)
 		{
 			using (Project project = Process(equations))
