@@ -294,6 +294,8 @@ namespace RenreNex.Tests
 		[InlineData(49, "Facility.create()", "do! Block.runByStream(Stream.random(1, 1), Block.preempt(Auxiliary1, priorityMode=true, removalMode=true, transfer(Block.terminate) via transact.r) >>> Block.advance(0.5) >>> Block.return(Auxiliary1) >>> Block.transfer(Block.terminate))", "Facility.captureCount(Auxiliary1)")]
 		// transacts linked at 1, 2, ..., 49, one unlinked at 2, 4, ..., 48
 		[InlineData(25, "LinkChain.createFIFO()", "do! Block.runByStream(Stream.random(1, 1), Block.link(Auxiliary1))", "do! Block.runByStream(Stream.random(2, 2), Block.unlinkN(Auxiliary1, transfer(Block.terminate), 1) >>> Block.terminate)", "LinkChain.queueLength(Auxiliary1)")]
+		// a storage of 2 units held 1.5 by transacts that come every 1 keeps none waiting
+		[InlineData(0, "Storage.create(2)", "do! Block.runByStream(Stream.random(1, 1), Block.enter(Auxiliary1, 1) >>> Block.advance(1.5) >>> Block.leave(Auxiliary1, 1) >>> Block.terminate)", "Storage.totalWaitTime(Auxiliary1) + SamplingStats.max(Storage.waitTime(Auxiliary1)) + Storage.queueLength(Auxiliary1)")]
 		public void ProcessFormsGiveTheirValues(double expected, params string[] equations)
 		{
 			using (Project project = Process(equations))

@@ -97,14 +97,8 @@ namespace App.CodeGeneration
 				// A non-null node means indexed access, using the parameters it supplies.
 				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
-				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
-				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
-				// The generated method must take a parameter named "point".
-				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
-
-				// Emits LinkChainModule.TotalWaitTime(queue.Value).Invoke.Invoke(point) to read
-				// the total at the current point.
-				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "TotalWaitTime", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+				// Emits StorageModule.TotalWaitTime(storage.Value).Invoke.Invoke(point); the storage's binding is its value wrapper.
+				return global::CacheMetricExpressions.TotalWaitTimeExpression.Build(types, (global::CacheMetricExpressions.ValueWrapper)((node != null) ? this.expression.CreateIndexedExpression(types, parameters) : this.expression.CreateExpression(types)));
 			}
 		}
 	}

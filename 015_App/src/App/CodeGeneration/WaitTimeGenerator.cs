@@ -79,14 +79,8 @@ namespace App.CodeGeneration
 				// The node's presence selects the indexed expression and supplies its parameters.
 				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
-				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
-				// Both branches render an expression that is then read through ".Value".
-				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
-				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
-
-				// Emits LinkChainModule.WaitTime(queue.Value).Invoke.Invoke(point), which needs
-				// "point" in scope in the generated method.
-				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "WaitTime", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+				// Emits StorageModule.WaitTime(storage.Value).Invoke.Invoke(point); the storage's binding is its value wrapper.
+				return global::CacheMetricExpressions.WaitTimeExpression.Build(types, (global::CacheMetricExpressions.ValueWrapper)((node != null) ? this.expression.CreateIndexedExpression(types, parameters) : this.expression.CreateExpression(types)));
 			}
 		}
 	}
