@@ -290,7 +290,7 @@ namespace RenreNex.Tests
 		// a transact split in 2 goes on with its 2 copies
 		[InlineData(147, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.split(2, Block.queue(Auxiliary1) >>> Block.terminate) >>> Block.queue(Auxiliary1) >>> Block.terminate)", "Queue.content(Auxiliary1)")]
 		// transacts by a signal stay in a link chain
-		[InlineData(1, "LinkChain.createLIFO()", "do! Block.runBySignal(Signal.merge(Signal.exponential(1), Signal.empty), Block.linkByPriority(Auxiliary1, 1))", "if LinkChain.queueLength(Auxiliary1) > 10 and TimingStats.max(LinkChain.queueLengthStats(Auxiliary1)) == LinkChain.queueLength(Auxiliary1) then 1 else 0")]
+		[InlineData(1, "LinkChain.createByPriorities()", "do! Block.runBySignal(Signal.merge(Signal.exponential(1), Signal.empty), Block.linkByPriority(Auxiliary1, 1))", "if LinkChain.queueLength(Auxiliary1) > 10 and TimingStats.max(LinkChain.queueLengthStats(Auxiliary1)) == LinkChain.queueLength(Auxiliary1) then 1 else 0")]
 		// statistics made and read in equations
 		[InlineData(2, "SamplingStats.add(1, SamplingStats.add(3, SamplingStats.emptyFloats))", "SamplingStats.mean(SamplingStats.append(Auxiliary1, SamplingStats.add(2, SamplingStats.emptyFloats))) + TimingStats.count(TimingStats.add(1, 2, TimingStats.emptyFloats)) - 1")]
 		// each transact preempts the facility, holds it and returns it; transfer to a block ends it

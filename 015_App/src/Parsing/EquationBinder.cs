@@ -627,7 +627,8 @@ namespace Core
 		/// Block.preempt(f[, priorityMode=f1, removalMode=f2[, transfer(b) via transact.a]]),
 		/// Block.assign(transact.a &lt;- v), Block.assign(ref(r) &lt;- v), Block.await(s),
 		/// Block.await(transact.a &lt;- s), Block.unlink(c, transfer(b)), Block.unlink(c,
-		/// transfer(b) if e) and Block.unlinkN(c, transfer(b), n).
+		/// transfer(b) if e) and Block.unlinkN(c, transfer(b), n). A preemption without its flags
+		/// takes them false.
 		/// </summary>
 		private static Expression BindBlockPhrase(Application application, string word, TokenKind kind, Expr[] items)
 		{
