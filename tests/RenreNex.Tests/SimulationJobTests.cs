@@ -230,6 +230,83 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>
+		/// A process model: Auxiliary1 to AuxiliaryN (N the count of the equations) with the
+		/// equations given, from 0 to 50 with the step 0.5; Flow1 is 0.
+		/// </summary>
+		private static Project Process(params string[] equations)
+		{
+			Project project = Decay(ViewState.Euler);
+			for (int i = 1; i < equations.Length; i++)
+			{
+				project.Design.ToolBar.SelectTool(DesignTool.Auxiliary);
+				Click(project, 100 + 200 * (i % 4), 250 + 150 * (i / 4));
+			}
+			project.Element("Flow1").GetEquation().SetEquation("0");
+			for (int i = 0; i < equations.Length; i++)
+			{
+				project.Element("Auxiliary" + (i + 1)).GetEquation().SetEquation(equations[i]);
+			}
+			project.Form.Model.Model().Specs().StopTime = 50;
+			return project;
+		}
+
+		/// <summary>
+		/// J14: a queue and a server written as equations: transacts come by an exponential stream
+		/// of the mean gap 1, queue for the facility, hold it for the service time and leave; the
+		/// queue's content grows when the service time exceeds the gap and stays near zero when it
+		/// is far below, and the facility is in use while a transact holds it.
+		/// </summary>
+		[AvaloniaTheory]
+		[InlineData(2.0, 10, 1)]
+		[InlineData(0.01, 0, 0)]
+		public void QueueAndServerModelRuns(double service, double least, double most)
+		{
+			using (Project project = Process("Queue.create()", "Facility.create()",
+				"do! Block.runByStream(Stream.exponential(1), Block.queue(Auxiliary1) >>> Block.seize(Auxiliary2) >>> Block.depart(Auxiliary1) >>> Block.advance(" + service.ToString(System.Globalization.CultureInfo.InvariantCulture) + ") >>> Block.release(Auxiliary2) >>> Block.terminate)",
+				"Queue.content(Auxiliary1)", "Facility.utilisationCount(Auxiliary2)"))
+			{
+				SimulationJob job = Run(project);
+				Assert.InRange(TableValue(job, "Auxiliary4"), least, least == 0 ? 1 : 1000);
+				Assert.InRange(TableValue(job, "Auxiliary5"), most == 0 ? 0 : 1, 1);
+			}
+		}
+
+		/// <summary>
+		/// J14: the process forms in equations give what the run makes of them, read at the stop
+		/// time 50 from the last auxiliary; the transacts come at 1, 2, 3, ... (Stream.random(1, 1)).
+		/// </summary>
+		[AvaloniaTheory]
+		// an attribute read: each transact waits in the queue for the time its attribute holds
+		[InlineData(2.5, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.assign(transact.d <- 2.5) >>> Block.queue(Auxiliary1) >>> Block.advance(transact.d) >>> Block.depart(Auxiliary1) >>> Block.terminate)", "SamplingStats.mean(Queue.waitTime(Auxiliary1))")]
+		// a condition on an attribute selects the block
+		[InlineData(49, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.assign(transact.x <- 0) >>> Block.select(if transact.x > 0 then Block.terminate else Block.queue(Auxiliary1) >>> Block.terminate))", "Queue.content(Auxiliary1)")]
+		// a storage of 2 units held by the first two transacts has none left
+		[InlineData(0, "Storage.create(2)", "do! Block.runByStream(Stream.random(1, 1), Block.enter(Auxiliary1) >>> Block.advance(100) >>> Block.leave(Auxiliary1) >>> Block.terminate)", "Storage.content(Auxiliary1) + Storage.capacity(Auxiliary1) - 2")]
+		// a counter and a reference count the transacts made at 1, 2, ..., 49
+		[InlineData(98, "TransactCounter.create()", "Ref.create(0)", "do! Block.runByStream(Stream.random(1, 1), Block.count(Auxiliary1) >>> Block.assign(ref(Auxiliary2) <- ref(Auxiliary2) + 1) >>> Block.terminate)", "TransactCounter.totalCount(Auxiliary1) + ref(Auxiliary2)")]
+		// 30 transacts taken from a stream, each enqueued by 2
+		[InlineData(60, "Queue.create()", "do! Block.run(GeneratorBlock.byStream(Stream.take(Stream.randomInt(1, 1), 30)), Block.queue(Auxiliary1, 2) >>> Block.depart(Auxiliary1, 2) >>> Block.terminate)", "Queue.enqueueCount(Auxiliary1)")]
+		// a transact split in 2 goes on with its 2 copies
+		[InlineData(147, "Queue.create()", "do! Block.runByStream(Stream.random(1, 1), Block.split(2, Block.queue(Auxiliary1) >>> Block.terminate) >>> Block.queue(Auxiliary1) >>> Block.terminate)", "Queue.content(Auxiliary1)")]
+		// transacts by a signal stay in a link chain
+		[InlineData(1, "LinkChain.createByPriorities()", "do! Block.runBySignal(Signal.merge(Signal.exponential(1), Signal.empty), Block.linkByPriority(Auxiliary1, 1))", "if LinkChain.queueLength(Auxiliary1) > 10 and TimingStats.max(LinkChain.queueLengthStats(Auxiliary1)) == LinkChain.queueLength(Auxiliary1) then 1 else 0")]
+		// statistics made and read in equations
+		[InlineData(2, "SamplingStats.add(1, SamplingStats.add(3, SamplingStats.emptyFloats))", "SamplingStats.mean(SamplingStats.append(Auxiliary1, SamplingStats.add(2, SamplingStats.emptyFloats))) + TimingStats.count(TimingStats.add(1, 2, TimingStats.emptyFloats)) - 1")]
+		// each transact preempts the facility, holds it and returns it; transfer to a block ends it
+		[InlineData(49, "Facility.create()", "do! Block.runByStream(Stream.random(1, 1), Block.preempt(Auxiliary1, priorityMode=true, removalMode=true, transfer(Block.terminate) via transact.r) >>> Block.advance(0.5) >>> Block.return(Auxiliary1) >>> Block.transfer(Block.terminate))", "Facility.captureCount(Auxiliary1)")]
+		// transacts linked at 1, 2, ..., 49, one unlinked at 2, 4, ..., 48
+		[InlineData(25, "LinkChain.createFIFO()", "do! Block.runByStream(Stream.random(1, 1), Block.link(Auxiliary1))", "do! Block.runByStream(Stream.random(2, 2), Block.unlinkN(Auxiliary1, transfer(Block.terminate), 1) >>> Block.terminate)", "LinkChain.queueLength(Auxiliary1)")]
+		// a storage of 2 units held 1.5 by transacts that come every 1 keeps none waiting
+		[InlineData(0, "Storage.create(2)", "do! Block.runByStream(Stream.random(1, 1), Block.enter(Auxiliary1, 1) >>> Block.advance(1.5) >>> Block.leave(Auxiliary1, 1) >>> Block.terminate)", "Storage.totalWaitTime(Auxiliary1) + SamplingStats.max(Storage.waitTime(Auxiliary1)) + Storage.queueLength(Auxiliary1)")]
+		public void ProcessFormsGiveTheirValues(double expected, params string[] equations)
+		{
+			using (Project project = Process(equations))
+			{
+				Assert.Equal(expected, TableValue(Run(project), "Auxiliary" + equations.Length), 9);
+			}
+		}
+
 		/// <summary>J15: the chart of the results window is drawn from the run's series; Reset drops the results.</summary>
 		[AvaloniaFact]
 		public void ChartShowsTheRunAndResetDropsIt()
@@ -361,7 +438,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, an index of an array with no range.</summary>
+		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, an index of an array with no range, a block's phrase not written as the editor offers it.</summary>
 		[AvaloniaTheory]
 		[InlineData("Stock1 *", "Incomplete expression")]
 		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
@@ -370,6 +447,8 @@ namespace RenreNex.Tests
 		[InlineData("foo(Stock1)", "Unknown function: foo")]
 		[InlineData("abs(Stock1, 2)", "The function abs takes 1 argument")]
 		[InlineData("table((0, 0), (1, Stock1))(2)", "The table takes its points as pairs of numbers (x, y)")]
+		[InlineData("Block.seize(Stock1, 2)", "The function Block.seize takes 1 argument")]
+		[InlineData("Block.assign(Stock1)", "The function Block.assign takes its arguments as the equation editor offers them")]
 		[InlineData("[ i | i <- ]", "Invalid token ] in the current context")]
 		public void EquationErrorsAreShown(string equation, string error)
 		{

@@ -114,7 +114,7 @@ namespace App.Translation
             return "Facility.create()";
         }
 
-        protected class FacilityBinding : ICeilOperator, ICodeGenerator
+        protected class FacilityBinding : IDivideOperator, ICodeGenerator
         {
             private DataUnit unit;
             private CodeExpression[] indices;
@@ -140,6 +140,14 @@ namespace App.Translation
                     return EntityCodeBuilder.BuildReference(types, unit);
                 }
                 return EntityCodeBuilder.BuildCall(types, unit, indices);
+            }
+
+            /// <summary>
+            /// The count of the facility as it is created: its one unit.
+            /// </summary>
+            public virtual CodeExpression RenderAlt(SimulationCodeTypes types)
+            {
+                return new CodePrimitiveExpression(1);
             }
         }
     }
