@@ -299,6 +299,10 @@ namespace RenreNex.Tests
 		[InlineData(25, "LinkChain.createFIFO()", "do! Block.runByStream(Stream.random(1, 1), Block.link(Auxiliary1))", "do! Block.runByStream(Stream.random(2, 2), Block.unlinkN(Auxiliary1, transfer(Block.terminate), 1) >>> Block.terminate)", "LinkChain.queueLength(Auxiliary1)")]
 		// a storage of 2 units held 1.5 by transacts that come every 1 keeps none waiting
 		[InlineData(0, "Storage.create(2)", "do! Block.runByStream(Stream.random(1, 1), Block.enter(Auxiliary1, 1) >>> Block.advance(1.5) >>> Block.leave(Auxiliary1, 1) >>> Block.terminate)", "Storage.totalWaitTime(Auxiliary1) + SamplingStats.max(Storage.waitTime(Auxiliary1)) + Storage.queueLength(Auxiliary1)")]
+		// each transact awaits two changes of a reference changed at 13.25, 26.5 and 39.75: those come at 27 to 49 still wait
+		[InlineData(23, "Queue.create()", "Ref.create(0)", "do! Block.runByStream(Stream.random(1, 1), Block.queue(Auxiliary1) >>> Block.await(Ref.changed(Auxiliary2)) >>> Block.await(transact.a <- Ref.changed(Auxiliary2)) >>> Block.depart(Auxiliary1) >>> Block.terminate)", "do! Block.runByStream(Stream.random(13.25, 13.25), Block.assign(ref(Auxiliary2) <- ref(Auxiliary2) + 1) >>> Block.terminate)", "Queue.content(Auxiliary1)")]
+		// transacts that held the facility 0.5 each are unlinked at 2.2, 4.4, ..., 24.2 while its total holding time is below 12: those linked at 24.5 to 49.5 stay
+		[InlineData(26, "Facility.create()", "LinkChain.createFIFO()", "do! Block.runByStream(Stream.random(1, 1), Block.seize(Auxiliary1) >>> Block.advance(0.5) >>> Block.release(Auxiliary1) >>> Block.link(Auxiliary2))", "do! Block.runByStream(Stream.random(2.2, 2.2), Block.unlink(Auxiliary2, transfer(Block.terminate) if Facility.totalHoldingTime(Auxiliary1) < 12) >>> Block.terminate)", "LinkChain.queueLength(Auxiliary2)")]
 		public void ProcessFormsGiveTheirValues(double expected, params string[] equations)
 		{
 			using (Project project = Process(equations))

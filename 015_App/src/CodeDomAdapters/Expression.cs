@@ -710,7 +710,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Beta3(Expression z) => new WaitTimeDispatcher(z);
 
-	public static Expression Digamma(Expression z) => new TotalHoldingTimeBlock(z);
+	public static Expression Digamma(Expression z) => new TotalHoldingTimeDispatcher(z);
 
 	public static Expression Sinh(Expression z) => new SinhNode(z);
 

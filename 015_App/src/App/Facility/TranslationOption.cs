@@ -252,6 +252,53 @@ namespace App.Facility
     }
 
     /// <summary>
+    /// The translation of the 'Facility.totalHoldingTime' function, in the transact space or
+    /// outside any block.
+    /// </summary>
+    public class TotalHoldingTimeDispatcher : App.Expressions.ComputationFunction
+    {
+        private CodeDomAdapters.Expression facility;
+
+        public TotalHoldingTimeDispatcher(CodeDomAdapters.Expression ba)
+        {
+            facility = ba;
+        }
+
+        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        {
+            if (ba.GetContext().IsTransactSpace())
+            {
+                return new TotalHoldingTimeFunction(facility).Derivative(ba);
+            }
+            if (ba.GetContext().IsNestedTransactSubSpace())
+            {
+                // nested in the block computation
+                return new App.Evaluation.ErrorMessage("The Facility.totalHoldingTime function cannot be nested within block computation");
+            }
+            return new TotalHoldingTimeBlock(facility).Derivative(ba);
+        }
+
+        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        {
+            if (ba.GetContext().IsTransactSpace())
+            {
+                return new TotalHoldingTimeFunction(facility).Gradient(ba);
+            }
+            if (ba.GetContext().IsNestedTransactSubSpace())
+            {
+                // nested in the block computation
+                return new App.Evaluation.ErrorMessage("The Facility.totalHoldingTime function cannot be nested within block computation");
+            }
+            return new TotalHoldingTimeBlock(facility).Gradient(ba);
+        }
+
+        public override string ToString()
+        {
+            return "Facility.totalHoldingTime(" + facility + ")";
+        }
+    }
+
+    /// <summary>
     /// The translation of the 'Facility.utilisationCountStats' function.
     /// </summary>
     public class UtilisationCountStatsBlock : App.Expressions.ComputationFunction
