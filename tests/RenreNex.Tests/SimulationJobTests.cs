@@ -266,6 +266,8 @@ namespace RenreNex.Tests
 				"do! Block.runByStream(Stream.exponential(1), Block.queue(Auxiliary1) >>> Block.seize(Auxiliary2) >>> Block.depart(Auxiliary1) >>> Block.advance(" + service.ToString(System.Globalization.CultureInfo.InvariantCulture) + ") >>> Block.release(Auxiliary2) >>> Block.terminate)",
 				"Queue.content(Auxiliary1)", "Facility.utilisationCount(Auxiliary2)"))
 			{
+				project.Form.Model.Model().Specs().Randomness = PriorityLevel.SimpleWithSeed;
+				project.Form.Model.Model().Specs().RandomSeed = 7;
 				SimulationJob job = Run(project);
 				Assert.InRange(TableValue(job, "Auxiliary4"), least, least == 0 ? 1 : 1000);
 				Assert.InRange(TableValue(job, "Auxiliary5"), most == 0 ? 0 : 1, 1);
