@@ -424,6 +424,20 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>J15: the text report of a run of many steps has a line for each integration time, and lays out only the lines in view.</summary>
+		[AvaloniaFact]
+		public void TextReportLaysOutOnlyTheLinesInView()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 0.001;
+				ListBox report = PanelOf(Provider<Charts.TextReportProvider>(Run(project)), "Canvas").Children.OfType<ListBox>().Single();
+				Dispatcher.UIThread.RunJobs();
+				Assert.Equal(1 + 10001, report.ItemCount);
+				Assert.InRange(report.GetRealizedContainers().Count(), 1, 100);
+			}
+		}
+
 		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
 		[AvaloniaFact]
 		public void UnresolvedNameShowsItsMessage()

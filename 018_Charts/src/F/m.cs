@@ -125,11 +125,12 @@ namespace F
 					caption.Margin = new Thickness(0.0, 10.0, 0.0, 10.0);
 					provider.Canvas.Children.Add(caption);
 				}
-				TextBox box = new TextBox();
-				box.IsReadOnly = true;
+				// A line an item, so that only the lines in view are laid out of a report that has a
+				// line for each integration time.
+				ListBox box = new ListBox();
 				box.Width = owner.Width;
 				box.Height = owner.Height;
-				box.Text = buffers[i].ToString();
+				box.ItemsSource = buffers[i].ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
 				box.HorizontalAlignment = HorizontalAlignment.Left;
 				box.Margin = new Thickness(10.0, 0.0, 0.0, 0.0);
 				provider.Canvas.Children.Add(box);
