@@ -176,6 +176,38 @@ namespace RenreNex.Tests
             Assert.Equal(new object[] { originals[0].GetEquation(), originals[1].GetEquation() }, ((DesignElement)entries.Last()).GetGraph().GetParameters().Cast<object>());
         }
 
+        /// <summary>J7, J8: a pasted selection keeps the links between its elements, and its equations name the pasted copies; undo takes the whole paste back.</summary>
+        [AvaloniaFact]
+        public void PastedSelectionKeepsItsLinksAndNamesItsCopies()
+        {
+            var (form, window, page, design) = OpenPage();
+            var table = (ControlAdapter)form.MainDiagram;
+            var entries = page.GetModel().GetDocument().Entries();
+            design.ToolBar.SelectTool(DesignTool.Stock);
+            Click(window, design, 100, 100);
+            design.ToolBar.SelectTool(DesignTool.Flow);
+            Click(window, design, 300, 100);
+            design.ToolBar.SelectTool(DesignTool.Auxiliary);
+            Click(window, design, 300, 300);
+            foreach (double y in new[] { 105.0, 305.0 })
+            {
+                design.ToolBar.SelectTool(DesignTool.Link);
+                Drag(window, design, 110, 110, 305, y);
+            }
+            entries.OfType<DesignElement>().Last().GetEquation().SetEquation("Stock1 * 0.5");
+
+            table.SelectAll();
+            table.Copy();
+            table.Paste();
+            var reopened = Reopened(form).LibraryObjects().GetItem(0).GetDocument().Entries();
+            Assert.Equal(new[] { "Stock1 Auxiliary1", "Stock1 Flow1", "Stock2 Auxiliary2", "Stock2 Flow2" }, reopened.OfType<DesignLink>().Select(l => l.From.GetName() + " " + l.To.GetName()).OrderBy(l => l));
+            Assert.Equal("Stock2 * 0.5", reopened.OfType<DesignElement>().Last().GetEquation().GetEquation());
+            Assert.Equal("Flow2", reopened.OfType<DesignElement>().ElementAt(3).GetStock().GetConnections().GetFlows(global::Domain.Alignment.Right).Single().GetName().ToString());
+
+            form.Simulation.Undo();
+            Assert.Equal(5, entries.Count);
+        }
+
         /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()

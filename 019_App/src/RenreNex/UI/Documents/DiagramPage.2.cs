@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Resources;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Platform.Storage;
@@ -163,14 +164,14 @@ namespace RenreNex.UI.Documents
 
 	/// <summary>
 	/// The page shows the canvas of its model's elements. Its edit commands act on the elements
-	/// selected on the canvas: the copies are kept on a clipboard shared by the pages, and pasted
-	/// copies are placed beside the originals.
+	/// selected on the canvas: the copies, with the selected links between them, are kept on a
+	/// clipboard shared by the pages, and pasted copies are placed beside the originals.
 	/// </summary>
 	public partial class DiagramPage
 	{
 		private const double PasteOffset = 10.0;
 
-		private static readonly List<DesignElement> clipboard = new List<DesignElement>();
+		private static readonly List<EntryBase> clipboard = new List<EntryBase>();
 
 		private Document document;
 
@@ -299,16 +300,35 @@ namespace RenreNex.UI.Documents
 			{
 				return;
 			}
+			Keep(document.Z());
+			RaiseEditStateChanged();
+		}
+
+		/// <summary>
+		/// Keeps on the clipboard copies of the entries' elements, and of the entries' links whose
+		/// two ends are among them.
+		/// </summary>
+		private static void Keep(IEnumerable<EntryBase> entries)
+		{
 			clipboard.Clear();
-			foreach (EntryBase entry in document.Z())
+			Dictionary<EntryBase, DesignElement> copies = new Dictionary<EntryBase, DesignElement>();
+			foreach (EntryBase entry in entries)
 			{
 				DesignElement element = entry as DesignElement;
 				if (element != null)
 				{
-					clipboard.Add(element.Copy(0, 0));
+					copies[element] = element.Copy(0, 0);
+					clipboard.Add(copies[element]);
 				}
 			}
-			RaiseEditStateChanged();
+			foreach (EntryBase entry in entries)
+			{
+				DesignLink link = entry as DesignLink;
+				if (link != null && copies.ContainsKey(link.From) && copies.ContainsKey(link.To))
+				{
+					clipboard.Add(new DesignLink(link.Tool, copies[link.From], copies[link.To]));
+				}
+			}
 		}
 
 		public override void Cut()
@@ -318,8 +338,9 @@ namespace RenreNex.UI.Documents
 		}
 
 		/// <summary>
-		/// Places copies of the clipboard's elements beside where they were copied from; the
-		/// copies alone are selected.
+		/// Places copies of the clipboard's elements beside where they were copied from, linked as
+		/// they were; a copy's equation names the copies of the elements pasted with it. The copies
+		/// alone are selected.
 		/// </summary>
 		public override void Paste()
 		{
@@ -329,31 +350,47 @@ namespace RenreNex.UI.Documents
 			}
 			document.Z().b();
 			document.BeginUpdate("Paste");
-			List<DesignElement> pasted = new List<DesignElement>();
+			List<EntryBase> pasted = new List<EntryBase>();
 			Dictionary<string, DesignElement> copies = new Dictionary<string, DesignElement>();
-			foreach (DesignElement element in clipboard)
+			foreach (EntryBase entry in clipboard)
 			{
-				DesignElement copy = element.Copy(PasteOffset, PasteOffset);
-				copies[copy.GetName()] = copy;
-				copy.SetName(DesignElement.NewName(document, copy.Tool));
-				document.Entries().Add(copy);
-				copy.Complete();
-				pasted.Add(copy);
+				DesignElement element = entry as DesignElement;
+				if (element != null)
+				{
+					DesignElement copy = element.Copy(PasteOffset, PasteOffset);
+					copies[copy.GetName()] = copy;
+					copy.SetName(DesignElement.NewName(document, copy.Tool));
+					document.Entries().Add(copy);
+					copy.Complete();
+					pasted.Add(copy);
+				}
 			}
 			foreach (DesignElement copy in pasted)
 			{
 				copy.ResolvePlotted(copies);
+				if (copy.GetEquation() != null)
+				{
+					copy.GetEquation().SetEquation(Regex.Replace(copy.GetEquation().GetEquation(), @"(?<![\w.])\w+",
+						match => copies.ContainsKey(match.Value) ? copies[match.Value].GetName() : match.Value));
+				}
+			}
+			foreach (EntryBase entry in clipboard)
+			{
+				DesignLink link = entry as DesignLink;
+				if (link != null)
+				{
+					DesignLink copy = new DesignLink(link.Tool, copies[link.From.GetName()], copies[link.To.GetName()]);
+					document.Entries().Add(copy);
+					copy.Complete();
+					pasted.Add(copy);
+				}
 			}
 			document.EndUpdate();
-			foreach (DesignElement copy in pasted)
+			foreach (EntryBase copy in pasted)
 			{
 				copy.B(true);
 			}
-			clipboard.Clear();
-			foreach (DesignElement copy in pasted)
-			{
-				clipboard.Add(copy.Copy(0, 0));
-			}
+			Keep(pasted);
 			RaiseEditStateChanged();
 		}
 
