@@ -184,7 +184,7 @@ namespace RenreNex.Tests
             Assert.True(history.CanRedo());
         }
 
-        /// <summary>J10: the equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it.</summary>
+        /// <summary>J10: the equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it, but not the index of an array or the words of a process form.</summary>
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void EquationNodesStateTheErrorsOfTheirVariables()
         {
@@ -209,6 +209,10 @@ namespace RenreNex.Tests
             water.GetEquation().SetEquation("2 * Rate");
             Assert.Equal("The variable is used but not linked.", water.GetNode().GetMessage());
             document.Entries().Add(new RenreNex.UI.Documents.DesignLink(RenreNex.UI.Documents.DesignTool.Link, rate, water));
+            Assert.Null(water.GetNode().GetMessage());
+            water.GetEquation().SetEquation("sum([ i * Rate | i <- 1..5 ])");
+            Assert.Null(water.GetNode().GetMessage());
+            water.GetEquation().SetEquation("do! Block.runByStream(Stream.random(1, 1), Block.queue(Rate) >>> Block.preempt(Rate, priorityMode=true) >>> Block.terminate)");
             Assert.Null(water.GetNode().GetMessage());
 
             water.GetEquation().SetEquation("(Rate");

@@ -1,8 +1,9 @@
 using System;
-using System.Text.RegularExpressions;
 using App.Diagrams.Descriptors;
 using App.Events;
 using App.Selection;
+using Core;
+using Model;
 
 namespace App.Diagrams.Nodes
 {
@@ -15,11 +16,6 @@ namespace App.Diagrams.Nodes
 	/// </summary>
 	public abstract class ExpressionNodeBase
 	{
-		/// <summary>
-		/// The words of the equations that name no variable.
-		/// </summary>
-		private static readonly string[] keywords = { "and", "or", "not", "time", "pi", "true", "false", "if", "then", "else" };
-
 		private readonly string name;
 		private EquationModel model;
 		private ParameterGroup variables;
@@ -166,7 +162,8 @@ namespace App.Diagrams.Nodes
 		/// <summary>
 		/// Finds the state of the equation: defined when it is not empty, resolved when every
 		/// variable it names is in the scope, connected when a link of the model goes from each
-		/// of them to the variable. An equation whose brackets do not match is not read.
+		/// of them to the variable. An equation whose brackets do not match, or that the parser
+		/// cannot read, is not read.
 		/// </summary>
 		private void Evaluate()
 		{
@@ -178,17 +175,22 @@ namespace App.Diagrams.Nodes
 			try
 			{
 				CheckBrackets(model.GetEquation());
-				foreach (Match match in Regex.Matches(model.GetEquation(), @"(?<![A-Za-z0-9_.])[A-Za-z_][A-Za-z0-9_]*\b(?!\s*\()"))
+				foreach (NamedBinding word in defined ? EquationParser.CollectNames(EquationParser.Parse(model.GetEquation())) : new NamedBinding[0])
 				{
-					if (Array.IndexOf(keywords, match.Value) < 0 && match.Value != model.Name)
+					if (word.GetName() != model.Name)
 					{
-						EquationModel named = variables == null ? null : variables.Find(match.Value);
+						EquationModel named = variables == null ? null : variables.Find(word.GetName());
 						resolved &= named != null;
 						connected &= named == null || variables.IsLinked(named, model);
 					}
 				}
 			}
 			catch (FormatException e)
+			{
+				exception = e;
+				defined = false;
+			}
+			catch (ErrorBase e)
 			{
 				exception = e;
 				defined = false;
