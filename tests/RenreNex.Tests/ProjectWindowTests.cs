@@ -412,6 +412,50 @@ namespace RenreNex.Tests
             }
         }
 
+        /// <summary>J1: Yes through Avalonia's own picker window (a desktop's without GTK): a cancelled picker leaves the window open, a picked file is written and the program ends, no window left to stop it.</summary>
+        [AvaloniaFact]
+        public void YesThroughThePickerWindowEndsTheProgram()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            var lifetime = new ClassicDesktopStyleApplicationLifetime();
+            typeof(ClassicDesktopStyleApplicationLifetime).GetMethod("BeforeInit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lifetime, null);
+            try
+            {
+                new App { ApplicationLifetime = lifetime }.OnFrameworkInitializationCompleted();
+                Window window = lifetime.MainWindow;
+                window.Show();
+                typeof(TopLevel).GetField("_storageProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(window, Activator.CreateInstance(typeof(Avalonia.Dialogs.ManagedFileDialogOptions).Assembly.GetType("Avalonia.Dialogs.ManagedStorageProvider"), window, null));
+                // The shutdown is stopped here, so that the test's dispatcher goes on; a window left open would stop it too.
+                Window[] left = null;
+                lifetime.ShutdownRequested += (sender, e) => { left = lifetime.Windows.ToArray(); e.Cancel = true; };
+                window.GetLogicalDescendants().OfType<TabControl>().First().ContextMenu.Items.OfType<MenuItem>().First().RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+                Action<string> closeAndPick = button =>
+                {
+                    window.Close();
+                    lifetime.Windows.Select(w => w.Content).OfType<YesNoControl>().Single().YesButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                    Dispatcher.UIThread.RunJobs();
+                    Window picker = window.OwnedWindows.Single();
+                    picker.GetVisualDescendants().OfType<TextBox>().Last().Text = path;
+                    picker.GetVisualDescendants().OfType<Button>().Single(b => (b.Content as string) == button).Command.Execute(null);
+                    Dispatcher.UIThread.RunJobs();
+                };
+                closeAndPick("Cancel");
+                Assert.True(window.IsVisible);
+                Assert.False(File.Exists(path));
+                Assert.Null(left);
+
+                closeAndPick("OK");
+                Assert.True(File.Exists(path));
+                Assert.False(window.IsVisible);
+                Assert.Empty(left);
+            }
+            finally
+            {
+                lifetime.Dispose();
+                File.Delete(path);
+            }
+        }
+
         /// <summary>J2, J3: the Yes of New and of Open waits for the save through the picker, then gives the new model and the open picker.</summary>
         [AvaloniaFact]
         public void YesSavesThroughThePickerBeforeNewAndOpen()

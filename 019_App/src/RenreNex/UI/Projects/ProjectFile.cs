@@ -833,7 +833,9 @@ namespace RenreNex.UI.Projects
 					{
 						p.SetShown(false);
 						await SaveAsync();
-						if (!commandEditor.HasAnyModification()) CloseWindow();
+						// Posted, so that a picker window, from whose close the save goes on here, is closed
+						// before the main one: left open, it would cancel the shutdown on the main one's close.
+						if (!commandEditor.HasAnyModification()) Avalonia.Threading.Dispatcher.UIThread.Post(CloseWindow);
 					};
 					p.SetContent(control);
 				});
