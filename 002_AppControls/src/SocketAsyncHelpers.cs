@@ -108,10 +108,14 @@ public static partial class SocketAsyncHelpers
       if (!pending)
       {
         ((IDelegateEvent<EventHandler<SocketAsyncEventArgs>>) Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>((FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.SubscribeReceive(this.EventArgs), (FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.UnsubscribeReceive(this.EventArgs), (FSharpFunc<FSharpFunc<object, FSharpFunc<SocketAsyncEventArgs, Unit>>, EventHandler<SocketAsyncEventArgs>>) SocketAsyncHelpers.SendHandlerInvokerFactory.Instance)).RemoveHandler(handler);
-        // On the synchronous path only a thrown exception counts as failure. args.SocketError is
-        // not checked here.
+        // On the synchronous path a thrown exception or a non-success args.SocketError counts as
+        // failure, matching CompletionHandler.
         if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Exception>(error, (Exception) null))
-          return onSuccess.Invoke((Unit) null);
+        {
+          if (this.EventArgs.SocketError == SocketError.Success)
+            return onSuccess.Invoke((Unit) null);
+          return onError.Invoke((Exception) new SocketException((int) this.EventArgs.SocketError));
+        }
         return onError.Invoke(error);
       }
       // When the operation is pending, nothing is reported now. CompletionHandler calls the
