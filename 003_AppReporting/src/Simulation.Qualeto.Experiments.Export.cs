@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Collections.Concurrent;
 using System.Web;
@@ -24,7 +25,7 @@ namespace App.Reporting
             writer.Write("<p>");
             // Only the file name is linked, so the report must sit in the same directory as the
             // file.
-            writer.Write("<a href=\"" + HttpUtility.UrlEncode(Path.GetFileName(filename)) + "\" >");
+            writer.Write("<a href=\"" + Uri.EscapeDataString(Path.GetFileName(filename)) + "\" >");
             // Text is HTML-encoded so markup characters in titles cannot break the page.
             writer.Write(HttpUtility.HtmlEncode(text));
             writer.Write("</a>");
