@@ -126,9 +126,9 @@ namespace App.Arrows
                 {
                     double left = arrow.GetLeft();
                     double top = arrow.GetTop();
-                    double width = arrow.GetCenterX() - left;
-                    // Height is taken as GetRight minus top.
-                    double height = arrow.GetRight() - top;
+                    double width = arrow.GetRight() - left;
+                    // Height is taken as GetBottom minus top.
+                    double height = arrow.GetBottom() - top;
                     double radiusX = 0.5 * width + 0.25 * arrow.GetShapeLayer().GetThickness();
                     double radiusY = 0.5 * height + 0.25 * arrow.GetShapeLayer().GetThickness();
                     double x1 = left + 0.5 * width + radiusX * Math.Cos(Math.PI / 4);
@@ -147,8 +147,8 @@ namespace App.Arrows
                     double offset = 0.5 * arrow.GetShapeLayer().GetThickness();
                     double left = arrow.GetLeft() + offset;
                     double top = arrow.GetTop() + offset;
-                    double width = arrow.GetCenterX() - left - offset;
-                    double height = arrow.GetRight() - top - offset;
+                    double width = arrow.GetRight() - left - offset;
+                    double height = arrow.GetBottom() - top - offset;
                     double radiusX = 0.5 * width + 0.25 * arrow.GetShapeLayer().GetThickness();
                     double radiusY = 0.5 * height + 0.25 * arrow.GetShapeLayer().GetThickness();
                     // The x signs are swapped relative to the first stroke, which mirrors the
