@@ -116,8 +116,8 @@ namespace App.Arrows
                 {
                     double left = arrow.GetLeft();
                     double top = arrow.GetTop();
-                    double width = arrow.GetCenterX() - left;
-                    double height = arrow.GetRight() - top;
+                    double width = arrow.GetRight() - left;
+                    double height = arrow.GetBottom() - top;
                     // The radius reaches past half the box by a quarter of the thickness, so the
                     // ends overhang slightly.
                     double rx = 0.5 * width + 0.25 * arrow.Marker.GetThickness();
@@ -138,8 +138,8 @@ namespace App.Arrows
                     double o = 0.5 * arrow.Marker.GetThickness();
                     double x0 = arrow.GetLeft() + o;
                     double y0 = arrow.GetTop() + o;
-                    double w0 = arrow.GetCenterX() - x0 - o;
-                    double h0 = arrow.GetRight() - y0 - o;
+                    double w0 = arrow.GetRight() - x0 - o;
+                    double h0 = arrow.GetBottom() - y0 - o;
                     double rx = 0.5 * w0 + 0.25 * arrow.Marker.GetThickness();
                     double ry = 0.5 * h0 + 0.25 * arrow.Marker.GetThickness();
                     double angle = Math.PI / 4;
