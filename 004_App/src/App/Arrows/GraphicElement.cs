@@ -185,19 +185,19 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
 
         protected override int ComputeLeft()
         {
-            // Integer division truncates: a thickness of 3 adds 1, and a thickness of 1 adds 0.
-            return base.ComputeLeft() + this._element.GetThickness() / 2;
+            // Integer division truncates: a thickness of 3 moves the edge by 1, and a thickness of 1 by 0.
+            return base.ComputeLeft() - this._element.GetThickness() / 2;
         }
 
         protected override int ComputeTop()
         {
-            return base.ComputeTop() + this._element.GetThickness() / 2;
+            return base.ComputeTop() - this._element.GetThickness() / 2;
         }
 
         protected override int ComputeRight()
         {
-            // The right and bottom edges also add the offset rather than subtract it, so the whole
-            // box shifts by half the thickness.
+            // The right and bottom edges add the offset while the left and top subtract it, so the
+            // box grows by half the thickness.
             return base.ComputeRight() + this._element.GetThickness() / 2;
         }
 
@@ -301,12 +301,12 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
 
             private static System.Windows.Shapes.Shape CreateTopRight(GraphicElement element)
             {
-                // The right-hand corners take their x from GetCenterX rather than GetRight, so
-                // they sit 5 units from the horizontal centre.
+                // The top-right corner takes its x from GetRight, so it sits 5 units outside the
+                // right bound.
                 return CreateCorner(element,
-                    element.GetCenterX() + 5d, element.GetTop(),
-                    element.GetCenterX() + 5d, element.GetTop() - 5d,
-                    element.GetCenterX(), element.GetTop() - 5d);
+                    element.GetRight() + 5d, element.GetTop(),
+                    element.GetRight() + 5d, element.GetTop() - 5d,
+                    element.GetRight(), element.GetTop() - 5d);
             }
 
             private static System.Windows.Shapes.Shape CreateBottomRight(GraphicElement element)
