@@ -223,8 +223,8 @@ namespace App.Arrows
 		/// </summary>
 		protected override double GetWidth()
 		{
-			// Width uses the smaller StencilSize2 allowance, and only when stencil text is shown.
-			return base.GetWidth() + (HasStencilText ? StencilSize2 : 0d);
+			// Width uses the larger StencilSize allowance, and only when stencil text is shown.
+			return base.GetWidth() + (HasStencilText ? StencilSize : 0d);
 		}
 
 		/// <summary>
