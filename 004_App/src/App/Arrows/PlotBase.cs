@@ -585,11 +585,11 @@ namespace App.Arrows
 			// brings the counter back to zero, or by the next Notify outside suspension.
 			if (updateCount == 0) {
 				if (pendingUpdate != null) {
-					OnModelChanged (pendingUpdate);
-					// The update is cleared only after OnModelChanged returns. A change queued
-					// from inside the handler is merged into this same update and then dropped
-					// along with it.
+					b.ModelUpdate update = pendingUpdate;
+					// The update is cleared before OnModelChanged runs. A change queued from
+					// inside the handler starts a new update and is delivered in turn.
 					pendingUpdate = null;
+					OnModelChanged (update);
 				}
 				EndPlot ();
 			}
