@@ -597,21 +597,21 @@ namespace App.Auxiliaries {
                         break;
                     }
                 }
-                if (found == 3) {
+                if (found >= 2) {
                     return ChildState.Mixed;
                 }
-                // When not all three states occur, the result is the first of Inactive, Blocked,
-                // Active that is absent from the items, so an empty list yields Inactive.
-                if (!hasInactive) {
+                // When only one state occurs, the result is that state, so an empty list yields
+                // Inactive.
+                if (hasInactive) {
                     return ChildState.Inactive;
                 }
-                if (!hasBlocked) {
+                if (hasBlocked) {
                     return ChildState.Blocked;
                 }
-                if (!hasActive) {
+                if (hasActive) {
                     return ChildState.Active;
                 }
-                return ChildState.Mixed;
+                return ChildState.Inactive;
             }
 
             /// <summary>
