@@ -98,7 +98,7 @@ public partial class StockNode : J, RenreNex.Sheets.IPropertySheetProvider
             var t = App.Kinds.StockModelDescriptor.Instance;
             // The description and the image both come from the same descriptor for the current
             // type.
-            this.ImageLayer3.A(t.Describe(this.StockLayer.p()));
+            this.SetDescription(t.Describe(this.StockLayer.p()));
             this.ImageLayer3.A(t.A(this.StockLayer.p()));
 
             base.au();
