@@ -155,8 +155,8 @@ namespace App.Boundaries
                     double o = 0.5 * connector.Marker.GetThickness();
                     double x0 = connector.GetLeft() + o;
                     double y0 = connector.GetTop() + o;
-                    double w0 = connector.GetCenterX() - x0 - o;
-                    double h0 = connector.GetRight() - y0 - o;
+                    double w0 = connector.GetRight() - x0 - o;
+                    double h0 = connector.GetBottom() - y0 - o;
                     double x1 = 0d;
                     double y1 = 0d;
                     double x2 = 0d;
@@ -190,8 +190,8 @@ namespace App.Boundaries
                     double o = 0.5 * connector.Marker.GetThickness();
                     double x0 = connector.GetLeft() + o;
                     double y0 = connector.GetTop() + o;
-                    double w0 = connector.GetCenterX() - x0 - o;
-                    double h0 = connector.GetRight() - y0 - o;
+                    double w0 = connector.GetRight() - x0 - o;
+                    double h0 = connector.GetBottom() - y0 - o;
                     double x1 = 0d;
                     double y1 = 0d;
                     double x2 = 0d;
