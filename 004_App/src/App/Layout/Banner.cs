@@ -171,6 +171,7 @@ namespace App.Layout
                     // value changes, and it leaves the cached display text untouched.
                     this.OnStateChanged();
                     this.useCompositeLabelValue = value;                    
+                    this.UpdateLabelElement();
                     this.OnUseDisplayTextChanged(EventArgs.Empty);
                 }
             }
@@ -275,7 +276,7 @@ namespace App.Layout
                 }
             }            
             // set the text for the label element
-            this.labelElement.Text = this.labelValue;
+            this.labelElement.Text = this.useCompositeLabelValue ? this.DisplayText : this.labelValue;
             // if the label is given
             if (!String.IsNullOrEmpty(this.labelValue))
             {
