@@ -179,9 +179,9 @@ namespace App.Layout
             public override bool CanMergeWith(ChangeRecord entry)
             {
                 CurveFlagChange entry2 = entry as CurveFlagChange;
-                // Unlike the other curve entries, this check does not test redoEnabled, so an
-                // entry that already has a redo value still accepts merges.
-                return (entry2 != null) && (entry2.recorder == this.recorder);
+                // Like the other curve entries, this check tests redoEnabled, so an entry that
+                // already has a redo value accepts no further merges.
+                return (entry2 != null) && !this.redoEnabled && (entry2.recorder == this.recorder);
             }
             
             /// <summary>
