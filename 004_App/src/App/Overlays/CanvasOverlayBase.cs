@@ -93,7 +93,7 @@ namespace App.Overlays
 				double height = GetDepth() - top;
 				System.Windows.Controls.Canvas.SetLeft(overlay, GetX());
 				System.Windows.Controls.Canvas.SetTop(overlay, top);
-				overlay.Width = GetRight();
+				overlay.Width = GetRight() - GetX();
 				overlay.Height = height;
 			}
 		}
