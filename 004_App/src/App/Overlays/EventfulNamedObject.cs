@@ -51,19 +51,25 @@ namespace App.Overlays
         }
 
         /// <summary>
-        /// After the base attach, the parent is cleared by passing null to SetParent.
+        /// After the base attach, the node subscribes to diagram changes.
         /// </summary>
         public override void OnAttached(EventArgs e)
         {
             base.OnAttached(e);
-            this.SetParent(null);
+            if (!subscribed)
+            {
+                GetDiagram().GetChanged().AddHandler(OnDiagramChanged);
+                subscribed = true;
+            }
         }
 
         /// <summary>
-        /// State is refreshed after the base detach so it reflects the detached node.
+        /// The node unsubscribes from diagram changes, and state is refreshed after the base
+        /// detach so it reflects the detached node.
         /// </summary>
         public override void OnDetached(EventArgs e)
         {
+            Unsubscribe();
             base.OnDetached(e);
             RefreshState();
         }
