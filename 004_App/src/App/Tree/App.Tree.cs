@@ -162,9 +162,9 @@ public class KeypadControl : System.Windows.Controls.UserControl
         {
             grid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition());
             grid.ColumnDefinitions[j].Width = new System.Windows.GridLength(1.0, System.Windows.GridUnitType.Star);
-            // All columns share one size group so they stay equal when the control is stretched;
-            // this only takes effect because the grid is marked as the sharing scope below.
-            grid.ColumnDefinitions[j].SharedSizeGroup = "A";
+            // Equal star widths already keep the columns equal when the control is stretched, so
+            // no size group is set; a shared group would make star columns act as auto.
+            grid.ColumnDefinitions[j].SharedSizeGroup = null;
         }
 
         // Without this call the SharedSizeGroup names would look for a scope further up the tree
