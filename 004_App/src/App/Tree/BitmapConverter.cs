@@ -12,7 +12,8 @@ public class BitmapConverter
         // Stride assumes four bytes per pixel, e.g. width 100 gives a row of 400 bytes.
         var s = w * 4;
         var pixels = new byte[s * h];
-        image.CopyPixels(pixels, s, 0);
+        var converted = new System.Windows.Media.Imaging.FormatConvertedBitmap(image, System.Windows.Media.PixelFormats.Bgra32, null, 0);
+        converted.CopyPixels(pixels, s, 0);
         return System.Windows.Media.Imaging.BitmapSource.Create(
             w, h,
             96.0, 96.0,
