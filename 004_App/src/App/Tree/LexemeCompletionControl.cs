@@ -882,8 +882,8 @@ namespace App.Tree
         // On lexeme is changed.
         void OnLexemeChanged(object sender, EventArgs e)
         {
-            // Redrawing only; a ListBox item shows ToString, which returns Text.
-            lexemeListBox.InvalidateVisual();
+            // Regenerates the items, since a ListBox item shows ToString, which returns Text.
+            lexemeListBox.Items.Refresh();
         }
 
         // On lexeme description is changed.
