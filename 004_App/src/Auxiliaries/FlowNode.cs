@@ -251,12 +251,12 @@ namespace Auxiliaries
 
 			private void ClearError()
 			{
-				((FlowElement)owner).ClearDirty();
+				((FlowNode)owner).ClearDirty();
 			}
 
 			private ValueAccessor Fail(Visibility issue)
 			{
-				((FlowElement)owner).SetState(issue);
+				((FlowNode)owner).SetState(issue);
 				// Always returns null, so callers can return the result of Fail directly.
 				return null;
 			}
@@ -264,7 +264,7 @@ namespace Auxiliaries
 			protected override void Reset()
 			{
 				base.Reset();
-				((FlowElement)owner).ResetState();
+				((FlowNode)owner).ResetState();
 			}
 
 			private static CaptionLabel FindLabel(IConnector connector)
