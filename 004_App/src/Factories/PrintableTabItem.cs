@@ -75,13 +75,14 @@ namespace Factories
 			    isPrintQueueInitialized = true;
 
 			    // Extract the default printer
-			    PrintServer printServer = new LocalPrintServer();
-			    // Takes the first queue the local print server lists, which need not be the queue
-			    // the system marks as default.
+			    LocalPrintServer printServer = new LocalPrintServer();
+			    // Takes the queue the system marks as default; the first listed queue is used only
+			    // when no default is set.
+			    defaultPrintQueue = printServer.DefaultPrintQueue;
 			    System.Collections.IEnumerator printQueuesEnum = printServer.GetPrintQueues().GetEnumerator();
                 // With no installed queues the enumerator yields nothing and defaultPrintQueue
                 // stays null.
-                if (printQueuesEnum.MoveNext())
+                if (defaultPrintQueue == null && printQueuesEnum.MoveNext())
                 {
 				    defaultPrintQueue = (PrintQueue)printQueuesEnum.Current;
                 }
