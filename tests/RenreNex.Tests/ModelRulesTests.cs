@@ -184,6 +184,20 @@ namespace RenreNex.Tests
             Assert.True(history.CanRedo());
         }
 
+        [Fact]
+        public void LabelTextChangesAreUndoneOneByOne()
+        {
+            Flows.LabelElement label = new Flows.LabelElement();
+            Factories.ChangeHistory history = new Factories.ChangeHistory();
+            ((Factories.LayerBase)label.GetStyle()).AddListener((sender, args) => history.Record(args.A()));
+            label.SetText("Water");
+            label.SetText("Water level");
+
+            history.Undo();
+            Assert.Equal("Water", label.GetText());
+            Assert.True(history.CanUndo());
+        }
+
         /// <summary>J10: the equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it, but not the index of an array or the words of a process form.</summary>
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void EquationNodesStateTheErrorsOfTheirVariables()

@@ -134,7 +134,7 @@ namespace Flows
 			public override bool CanMerge(global::Factories.ChangeRecord record)
 			{
 				global::Flows.LabelLayer2.TextChange change = record as global::Flows.LabelLayer2.TextChange;
-				return change != null && change.layer == this.layer;
+				return change != null && this.after == null && change.layer == this.layer;
 			}
 
 			/// <summary>
