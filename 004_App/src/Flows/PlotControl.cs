@@ -53,6 +53,10 @@ namespace Flows
 				{
 					Refresh();
 					OnChanging(EventArgs.Empty);
+					if (document != null)
+					{
+						UnhookDocument();
+					}
 					document = value;
 					// Handlers are hooked only when the new document is non-null; setting null
 					// still clears the frozen flag and raises the refreshed handlers.
