@@ -179,7 +179,7 @@ namespace Flows
 			public override bool IsNoOp()
 			{
 				// Equal old and new templates make the record a no-op.
-				return object.Equals(oldValue, newValue);
+				return hasOldValue && hasNewValue && object.Equals(oldValue, newValue);
 			}
 		}
 
