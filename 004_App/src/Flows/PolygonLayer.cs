@@ -124,13 +124,13 @@ namespace Flows {
             }
             
             /// <summary>
-            /// Same-type records on the same layer merge, whether or not a new value is already
-            /// present.
+            /// Same-type records on the same layer merge only while no new value is present.
             /// </summary>
             public override bool CanMerge(Factories.ChangeRecord item) {
                 Flows.PolygonLayer.PolygonObjectChange ch = (item as Flows.PolygonLayer.PolygonObjectChange);
                 return ((ch != null) 
-                            && object.ReferenceEquals(ch.layer, this.layer));
+                            && ((this.newValue == null) 
+                            && object.ReferenceEquals(ch.layer, this.layer)));
             }
             
             public override void Merge(Factories.ChangeRecord item) {
