@@ -117,10 +117,10 @@ namespace Nodes {
 					double inset = 0.5 * node.GetShapeLayer ().GetStrokeThickness ();
 					double left = node.GetLeft () + inset;
 					double top = node.GetTop () + inset;
-					double width = node.GetCenterX () - left - inset;
-					// Width and height are measured from the centre X and from the right edge, so
-					// the overlay box depends on those getters and not on the full bounds.
-					double height = node.GetRight () - top - inset;
+					double width = node.GetRight () - left - inset;
+					// Width and height are measured to the right and bottom edges, so the overlay
+					// box covers the full bounds.
+					double height = node.GetBottom () - top - inset;
 
 					double startX = 0, startY = 0, endX = 0, endY = 0;
 
@@ -155,8 +155,8 @@ namespace Nodes {
 					var inset = 0.5 * node.GetShapeLayer ().GetStrokeThickness ();
 					var left = node.GetLeft () + inset;
 					var top = node.GetTop () + inset;
-					var width = node.GetCenterX () - left - inset;
-					var height = node.GetRight () - top - inset;
+					var width = node.GetRight () - left - inset;
+					var height = node.GetBottom () - top - inset;
 
 					double startX = 0, startY = 0, endX = 0, endY = 0, arrowX = 0, arrowY = 0;
 
