@@ -136,9 +136,9 @@ namespace Presentation {
 
 		public override void OnParentChanged (EventArgs e) {
 
-			// Unlike the enabled handler, this one realigns only when the shape is loaded but not
+			// Like the enabled handler, this one realigns only when the shape is loaded and
 			// attached.
-			if (IsLoaded () && !IsAttached ()) {
+			if (IsLoaded () && IsAttached ()) {
 
 				BeginUpdate ();
 				Snap ();
