@@ -228,8 +228,8 @@ namespace RenreNex.UI.Documents
 			if (SelectedIndex >= 0) 
 			{
 				TabItem tabItem = (TabItem)((ItemsControl)((DiagramCommandSet)this).Control).Items [SelectedIndex]; 
-				DiagramPage selectedPage = (DiagramPage)tabItem.Tag;
-				PageIndex = ((Selector)selectedPage.EquationTab).SelectedIndex;
+				DiagramPage selectedPage = tabItem.Tag as DiagramPage;
+				PageIndex = (selectedPage != null) ? ((Selector)selectedPage.EquationTab).SelectedIndex : -1;
 			}
 
 			UpdateControlState ();
