@@ -40,8 +40,7 @@ namespace RenreNex.UI.Equations
 			
 			lexemesListBox = new LexemeListControl();
 			lexemesListBox.HorizontalAlignment = HorizontalAlignment.Stretch;
-			// A vertical StackPanel gives its children unbounded height, so Stretch does not limit
-			// the list's height inside the panel below.
+			// Stretch lets the list fill the height that the panel below leaves after the header.
 			lexemesListBox.VerticalAlignment   = VerticalAlignment.Stretch;
 			// Entries are appended one at a time in this order, so their indices follow this
 			// listing and any ItemAdded handler runs once per entry. Each Lexeme must be a
@@ -287,8 +286,9 @@ namespace RenreNex.UI.Equations
 
 			// layout
 
-			StackPanel panel = new StackPanel();
-			// Children stack in insertion order, so the header sits above the list.
+			DockPanel panel = new DockPanel();
+			// The header docks at the top and the list, added last, fills the remaining height.
+			DockPanel.SetDock(header, Dock.Top);
 			panel.Children.Add(header);
 			panel.Children.Add(lexemesListBox);
 			this.Content = panel;
