@@ -391,6 +391,8 @@ public partial class ParameterEditBox : UserControl
 
 	private void SelectedParametersSelectedIndexChangedHandler(object sender, EventArgs e)
 	{
+		UpdateUpButton();
+		UpdateDownButton();
 		UpdateRemoveButton();
 		UpdateOutButton();
 	}
@@ -413,7 +415,7 @@ public partial class ParameterEditBox : UserControl
 
 	private void UpdateDownButton()
 	{
-		downButton.IsEnabled = 0 <= selectedParameters.SelectedIndex && selectedParameters.SelectedIndex < selectedParameters.Count;
+		downButton.IsEnabled = 0 <= selectedParameters.SelectedIndex && selectedParameters.SelectedIndex < selectedParameters.Count - 1;
 	}
 
 	private void UpdateRemoveButton()
@@ -517,7 +519,7 @@ public partial class ParameterEditBox : UserControl
 		if (selectedParameters.GetItems() != null)
 		{
 			int k = selectedParameters.SelectedIndex;
-			if (k < selectedParameters.Count)
+			if (k + 1 < selectedParameters.Count)
 			{
 				((IMovableList)selectedParameters.GetItems()).Move(k, k + 1);
 				// The moved entry stays selected at its new position.
