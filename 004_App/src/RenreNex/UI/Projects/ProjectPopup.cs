@@ -269,12 +269,14 @@ namespace RenreNex.UI.Projects
             window.ResizeMode = ResizeMode.NoResize;
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.Content = child;
 
             // This handler is attached before the remembered handlers, so it runs first and clears
             // the field before they run.
             window.Closed += delegate(Object sender, EventArgs e)
             {
                 window = null;
+                newWindow.Content = null;
 
                 foreach (var item in closedList)
                 {
