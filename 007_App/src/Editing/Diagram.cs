@@ -475,11 +475,11 @@ namespace Graph
             // its own arguments. It is lowered again only if no handler or the inner Record
             // throws.
             _states += 1;
-            // Changed fires before the inner Record and Changing after it, so a handler on Changed
+            // Changing fires before the inner Record and Changed after it, so a handler on Changing
             // still sees the history as it was before this edit.
-            _changed.Trigger(this, args);
-            _subject.Record(p);
             _changing.Trigger(this, args);
+            _subject.Record(p);
+            _changed.Trigger(this, args);
             _states -= 1;
         }
 
@@ -642,7 +642,7 @@ namespace Graph
             // checked.
             if (d.LbDepthCounter == 1)
             {
-                return _subject.IsBeginBalanced && HasNoOpenEnds();
+                return _subject.IsBeginBalanced && HasNoOpenBegins() && HasNoOpenEnds();
             }
             else
             {
