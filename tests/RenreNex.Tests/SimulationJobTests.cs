@@ -184,6 +184,7 @@ namespace RenreNex.Tests
 		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]
 		[InlineData("table((0, 0), (10, 5), (20, 0))(time / 2 + 1) + stepwise(table((8, 3), (0, 1), (4, 2)))(time - 3) + int(triangular(3, 3.5, 4))", 8)]
 		[InlineData("randomParam(2, 2) + randomIntParam(3, 3) + normalParam(5, 0) + binomialParam(1, 4) + poissonParam(0) + int(triangularParam(3, 3.5, 4)) + (if exponentialParam(1) >= 0 and erlangParam(1, 2) >= 0 then 1 else 0)", 18)]
+		[InlineData("if poisson(1000) > 500 and poissonParam(1000) > 500 then 1 else 0", 1)]
 		[InlineData("conveyor(1, 2, 0, 1.5)", 1.5)]
 		// npv: (2 + dt * sum of 0.95^k, k = 0..20) * 3, a factor 1 - 0.1 dt a step
 		[InlineData("npv(1, 0.1, 2, 3)", 25.783151211356554)]

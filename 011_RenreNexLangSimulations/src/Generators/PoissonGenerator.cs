@@ -11,10 +11,14 @@ namespace RenreNex.Lang.Simulations.Generators
 		}
 
 		public double Next(double mean) {
+			if (mean > 500) {
+				return Next(mean / 2) + Next(mean - mean / 2);
+			}
+
 			int n = 0;
 			double u = gen.Next();
 			// The cumulative weights are subtracted until the uniform is used up; a large mean
-			// makes e underflow.
+			// is split above so that e does not underflow.
 			double e = Math.Exp(-mean);
 
 			while (u > e) {
