@@ -5,6 +5,7 @@ namespace RenreNex.Lang.Simulations
 	/// <summary>
 	/// Represents a simulation object that has an identifier and name.
 	/// </summary>
+    [Serializable]
     public abstract class SimulationObject
 	{
 		/// <summary>
