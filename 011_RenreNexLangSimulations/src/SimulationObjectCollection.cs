@@ -188,9 +188,15 @@ namespace RenreNex.Lang.Simulations
 		/// </summary>
 		public override int GetHashCode()
 		{
-			// This hashes the list reference, not its contents, so two equal collections over
-			// different lists usually get different hashes.
-			return this.objects.GetHashCode ();
+			// This hashes the contents in order, so equal collections over different lists get
+			// the same hash.
+			int hash = 17;
+			foreach (Object obj in this.objects)
+			{
+				hash = unchecked (hash * 31 + (obj == null ? 0 : obj.GetHashCode ()));
+			}
+
+			return hash;
 		}
 	}
 }
