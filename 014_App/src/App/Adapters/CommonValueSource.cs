@@ -400,9 +400,9 @@ namespace App.Adapters
 				{
 					commonValue = null;
 					mismatched = o;
-					// Unlike OtherPropertyChange, the mix is known for certain here, so it stays
-					// cached with commonValue null and no rescan is needed.
-					synchronized = true;
+					// The element may have been the only one holding the common value, so the
+					// elements may still agree and the cache is rebuilt on the next read.
+					synchronized = false;
 					OnChanging(EventArgs.Empty);
 					return true;
 				}
