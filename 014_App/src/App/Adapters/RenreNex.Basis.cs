@@ -855,9 +855,8 @@ namespace App.Adapters
 					target++;
 				}
 
-				// Fills trailing slots with the last source y. This stops at size-1, so the final
-				// slot is written only if the last source point lands on it.
-				for (; target < size - 1; target++)
+				// Fills trailing slots, up to and including the final slot, with the last source y.
+				for (; target < size; target++)
 				{
 					newX[target] = GetGridX(target, size);
 					newY[target] = y;
@@ -1529,13 +1528,28 @@ namespace App.Adapters
 		}
 
 		/// <summary>
-		/// MemberwiseClone makes a shallow copy that shares the arrays, the key and value
-		/// collections and the subscribed handlers with the original.
+		/// The copy gets its own arrays and key and value collections, and starts with no
+		/// subscribed handlers.
 		/// </summary>
 		[Obfuscation(Exclude = true, ApplyToMembers = true)]
 		public virtual object Clone()
 		{
-			return (PointSeries)MemberwiseClone();
+			PointSeries clone = (PointSeries)MemberwiseClone();
+			clone.xValues = (double[])xValues.Clone();
+			clone.yValues = (double[])yValues.Clone();
+			clone.keyList = new KeyCollection(clone);
+			clone.valueList = new ValueCollection(clone);
+			clone.xArgs = null;
+			clone.yArgs = null;
+			clone.changing = null;
+			clone.changed = null;
+			clone.seriesChanging = null;
+			clone.seriesChanged = null;
+			clone.seriesKindChanging = null;
+			clone.seriesKindChanged = null;
+			clone.pointChanging = null;
+			clone.pointChanged = null;
+			return clone;
 		}
 
 		/// <summary>
