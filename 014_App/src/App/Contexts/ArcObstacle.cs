@@ -269,18 +269,20 @@ namespace App.Contexts {
             var b1 = (x1 - x2) * (y1 - y) - (x1 - x) * (y1 - y2);
             var b2 = Math.Abs(b1) > 1e-6;
             if (b2) {
-                this.startPoint = start;
-                this.endPoint = end;
                 var p1 = 0.5 * (x1 * x1 - x2 * x2 + (y1 * y1 - y2 * y2));
                 var p2 = 0.5 * (x1 * x1 - x * x + (y1 * y1 - y * y));
                 var a1 = p1 * (y1 - y) - p2 * (y1 - y2);
                 var b = p2 * (x1 - x2) - p1 * (x1 - x);
                 // center and radius
-                this.center = new PointD(a1 / b1, b / b1);
-                this.radius = Math.Sqrt((x1 - this.center.GetX()) * (x1 - this.center.GetX()) + (y1 - this.center.GetY()) * (y1 - this.center.GetY()));
-                if (this.radius > MaxRadius) {
+                var aCenter = new PointD(a1 / b1, b / b1);
+                var aRadius = Math.Sqrt((x1 - aCenter.GetX()) * (x1 - aCenter.GetX()) + (y1 - aCenter.GetY()) * (y1 - aCenter.GetY()));
+                if (aRadius > MaxRadius) {
                     return false;
                 }
+                this.startPoint = start;
+                this.endPoint = end;
+                this.center = aCenter;
+                this.radius = aRadius;
                 // direction
                 var cx = this.center.GetX();
                 var cy = this.center.GetY();
