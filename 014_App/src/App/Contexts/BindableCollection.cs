@@ -628,8 +628,8 @@ namespace App.Contexts
         }
 
         /// <summary>
-        /// Returns null for an empty input, not an empty list. Null results of WrapItem are kept in
-        /// the list, so the output has one entry per record, in the same order.
+        /// Returns null when no record gives an element, not an empty list. Null results of
+        /// WrapItem are left out, so the output holds only elements, in record order.
         /// </summary>
         protected ICollection WrapItems(ICollection records)
         {
@@ -637,10 +637,11 @@ namespace App.Contexts
             foreach (IStorageRecord record in records)
             {
                 Element item = WrapItem(record);
+                if (item == null) continue;
 
                 if (result == null)
                 {
-                    // The list is created only once a first record is seen, sized to the record
+                    // The list is created only once a first element is made, sized to the record
                     // count.
                     result = new ArrayList(records.Count);
                 }
@@ -659,8 +660,8 @@ namespace App.Contexts
         }
 
         /// <summary>
-        /// Returns null for an empty input. Records with no registered element yield a null entry,
-        /// so positions match the input.
+        /// Returns null when no record has an element. Records with no registered element are
+        /// left out of the result.
         /// </summary>
         protected ICollection ResolveItems(ICollection records)
         {
@@ -668,6 +669,7 @@ namespace App.Contexts
             foreach (IStorageRecord record in records)
             {
                 Element item = registry.GetBindingItem(record);
+                if (item == null) continue;
 
                 if (result == null)
                 {
@@ -1426,8 +1428,8 @@ namespace App.Contexts
 
             public void A(object sender, CollectionEventArgs e)
             {
-                // Records in the batch that have no element give null entries from ResolveItems,
-                // which are then passed on to DetachBindingItems.
+                // Records in the batch that have no element are left out by ResolveItems, so
+                // only registered elements are passed on to DetachBindingItems.
                 owner.RemoveEntities(e.Items);
             }
         }
