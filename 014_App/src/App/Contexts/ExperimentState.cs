@@ -33,7 +33,7 @@ namespace App.Contexts
 		
 		private void MarkFinished()
 		{
-			active = true;
+			active = false;
 			OnChanged(EventArgs.Empty);
 		}
 		
