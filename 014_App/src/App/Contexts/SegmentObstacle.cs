@@ -277,7 +277,7 @@ namespace App.Contexts {
             var maxX = Math.Max(this.startPoint.GetX(), this.endPoint.GetX());
             var minY = Math.Min(this.startPoint.GetY(), this.endPoint.GetY());
             var maxY = Math.Max(this.startPoint.GetY(), this.endPoint.GetY());
-            return ((minX <= intersection.GetX()) && (intersection.GetX() <= maxX)) && ((minY <= intersection.GetY()) && (intersection.GetY() <= maxY));
+            return ((minX - 1e-6 <= intersection.GetX()) && (intersection.GetX() <= maxX + 1e-6)) && ((minY - 1e-6 <= intersection.GetY()) && (intersection.GetY() <= maxY + 1e-6));
         }
     }
 
