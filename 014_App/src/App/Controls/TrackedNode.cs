@@ -481,9 +481,13 @@ public abstract class TrackedNode : SemiReplicaCounter
 	protected override void OnLinkAdding(TreeItem link)
 	{
 		base.OnLinkAdding(link);
-		if (relations.ActiveSource() == this)
+		if (GetOwner() == this)
 		{
 			relations.RelayPairAdding(link);
+		}
+		else if (relations.ActiveSource() == this)
+		{
+			relations.RelayPairChanging(link);
 		}
 	}
 
