@@ -114,8 +114,8 @@ namespace App.Core
         /// </summary>
         public int DispatchUpTo(int numberOfTasks)
         {
-            // Locks are never nested in this method. outputTasks is held only while dequeuing a
-            // batch, and inputTasks only while waiting and moving tasks. The method returns fewer
+            // outputTasks is taken inside inputTasks only while moving tasks, never the other way
+            // round; otherwise each lock is held alone. The method returns fewer
             // than numberOfTasks only when dispatching stopped, and a zero or negative count
             // returns 0 at once.
             int collected = 0;
@@ -170,9 +170,9 @@ namespace App.Core
                     try
                     {
                         Monitor.Enter(thisOutputTasks, ref entered);
-                        // Both conditions are rechecked after each wake-up. This handles a wake-up
-                        // that finds the queue still empty as well as a stop from Release.
-                        while ((this.inputTasks.Count == 0) && this.isCollected)
+                        // The conditions are rechecked after each wake-up. This handles a wake-up
+                        // that finds the queues still empty as well as a stop from Release.
+                        while ((this.inputTasks.Count == 0) && (this.outputTasks.Count == 0) && this.isCollected)
                         {
                             //Wait for arriving a new task
                             Monitor.Wait(this.inputTasks);
@@ -181,7 +181,14 @@ namespace App.Core
                         // surplus stays in outputTasks for the next pass or the next caller.
                         while (this.inputTasks.Count > 0 && this.isCollected)
                         {
-                            this.outputTasks.Enqueue(this.inputTasks.Dequeue());
+                            lock (this.outputTasks)
+                            {
+                                this.outputTasks.Enqueue(this.inputTasks.Dequeue());
+                            }
+                        }
+                        if (this.outputTasks.Count > numberOfTasks - collected)
+                        {
+                            Monitor.PulseAll(this.inputTasks);
                         }
                     }
                     finally
