@@ -132,12 +132,12 @@ namespace App.Core2
 
 		public bool IsSuspended
 		{
-			get { return suspendCount == 0L; }
+			get { return suspendCount != 0L; }
 		}
 
 		public bool IsReferenced
 		{
-			get { return referenceCount == 0L; }
+			get { return referenceCount != 0L; }
 		}
 
 		/// <summary>
