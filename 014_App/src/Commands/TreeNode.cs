@@ -603,7 +603,7 @@ namespace Commands
 
 		/// <summary>
 		/// Orders the nodes for RemoveRange so they come in descending index order: the children
-		/// reversed when all are removed, or sorted by descending name for a sorted list.
+		/// reversed when all are removed, or sorted by descending index for a sorted list.
 		/// </summary>
 		private ICollection GetNodesToRemove(ICollection items)
 		{
@@ -624,7 +624,12 @@ namespace Commands
 					TreeNode[] sorted = new TreeNode[nodes.Count];
 					nodes.CopyTo(sorted, 0);
 					nodes = sorted;
-					Array.Sort(sorted, SortedChildren.descending);
+					int[] keys = new int[sorted.Length];
+					for (int i = 0; i < sorted.Length; i++)
+					{
+						keys[i] = -sorted[i].index;
+					}
+					Array.Sort(keys, sorted);
 				}
 				else
 				{
