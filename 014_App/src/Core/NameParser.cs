@@ -131,11 +131,11 @@ namespace Core
 				}
 				else
 				{
-					// A quote can never start a part here, because quoted is never set to true in
-					// this loop.
+					// A quote starts a quoted part.
 					if (ch == '"')
 					{
-						ThrowInvalid(text, index);
+						inName = true;
+						quoted = true;
 					}
 					else if (char.IsLetterOrDigit(ch) || ch == '_')
 					{
@@ -149,7 +149,7 @@ namespace Core
 					}
 				}
 			}
-			// Only an unquoted part can still be open here, and it is flushed as the last part.
+			// An open quoted part is incomplete; an open unquoted part is flushed as the last part.
 			if (inName)
 			{
 				if (quoted)
