@@ -60,9 +60,17 @@ namespace Hosting
 
 		public override int GetHashCode()
 		{
-			// The hash uses the array references, not their contents, so two equal instances with
-			// different arrays can hash differently.
-			return pData_.GetHashCode() ^ mData_.GetHashCode();
+			// The hash uses the contents of the first Count points, matching what Equals compares.
+			unchecked
+			{
+				int hash = pCount_;
+				for (int i = 0; i < pCount_; i++)
+				{
+					hash = hash * 31 + (pData_[i] + 0.0).GetHashCode();
+					hash = hash * 31 + (mData_[i] + 0.0).GetHashCode();
+				}
+				return hash;
+			}
 		}
 
 		public override bool Equals(object obj)
