@@ -629,7 +629,7 @@ namespace Hosting
 		{
 			// Starts at the head's left link; when that link is a thread, it is null and nothing
 			// is written.
-			WriteSubtree (writer, head.Left, 0);
+			WriteSubtree (writer, RootLeftChild, 0);
 		}
 
 		private void WriteSubtree (TextWriter writer, TreeNode node, int indent)
