@@ -78,7 +78,7 @@ public class RootNode : RootBase
 		// Existing entries get tree nodes up front; an empty source creates none.
 		if (rootNode.c().Count > 0)
 		{
-			P(o(rootNode.c()));
+			P(O(rootNode.c()));
 		}
 	}
 
