@@ -1,6 +1,6 @@
 namespace Sections;
 
-public abstract class SectionHost : SectionOwner {
+public abstract partial class SectionHost : SectionOwner {
 	protected abstract class SectionNode : TreeNodeBase {
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Title() {
