@@ -656,7 +656,9 @@ namespace App.Expressions {
 				// Foreground is entered before background and exited after it. Each Enter throws
 				// if its state is already active, so a nested Suspend from a handler fails here.
 				EnterForeground();
+				try {
 				EnterBackground();
+				try {
 				GetClosedView();
 				global::Core2.ITermEnumerator x = sortingNodes.GetTermEnumerator();
 				System.IDisposable y;
@@ -713,8 +715,14 @@ namespace App.Expressions {
 				// here and not carried into the next flush.
 				sortingNodes.Clear();
 				GetStartedView();
-				ExitBackground();
-				ExitForeground();
+				}
+				finally {
+					ExitBackground();
+				}
+				}
+				finally {
+					ExitForeground();
+				}
 			}
 		}
 
@@ -773,14 +781,18 @@ namespace App.Expressions {
 		/// running recursively. The stack is LIFO: if A then B were queued, B runs before A.
 		/// </summary>
 		private void ResumeNotifications() {
-			if (this.notificationDepth - 1 == 0) {
-				while (this.pendingRunnables.Count > 0) {
-					global::Core2.IRunnable x = pendingRunnables.Pop();
-					x.Run();
-					OnNotified(x);
+			try {
+				if (this.notificationDepth - 1 == 0) {
+					while (this.pendingRunnables.Count > 0) {
+						global::Core2.IRunnable x = pendingRunnables.Pop();
+						x.Run();
+						OnNotified(x);
+					}
 				}
 			}
-			this.notificationDepth--;
+			finally {
+				this.notificationDepth--;
+			}
 		}
 
 		/// <summary>
@@ -803,9 +815,18 @@ namespace App.Expressions {
 		private void EnterForeground() {
 			SuspendNotifications();
 			if (this.foregroundDepth++ != 0) {
+				this.foregroundDepth--;
+				this.notificationDepth--;
 				throw new System.InvalidOperationException(ForegroundStateMessage);
 			}
-			AllClosed();
+			try {
+				AllClosed();
+			}
+			catch {
+				this.foregroundDepth--;
+				ResumeNotifications();
+				throw;
+			}
 		}
 
 		/// <summary>
@@ -816,24 +837,41 @@ namespace App.Expressions {
 			if (--this.foregroundDepth != 0) {
 				throw new System.InvalidOperationException(ForegroundStateMessage);
 			}
-			IsDeep();
-			ResumeNotifications();
+			try {
+				IsDeep();
+			}
+			finally {
+				ResumeNotifications();
+			}
 		}
 
 		private void EnterBackground() {
 			SuspendNotifications();
 			if (this.backgroundDepth++ != 0) {
+				this.backgroundDepth--;
+				this.notificationDepth--;
 				throw new System.InvalidOperationException(BackgroundStateMessage);
 			}
-			IsSuspended();
+			try {
+				IsSuspended();
+			}
+			catch {
+				this.backgroundDepth--;
+				ResumeNotifications();
+				throw;
+			}
 		}
 
 		private void ExitBackground() {
 			if (--this.backgroundDepth != 0) {
 				throw new System.InvalidOperationException(BackgroundStateMessage);
 			}
-			Resume();
-			ResumeNotifications();
+			try {
+				Resume();
+			}
+			finally {
+				ResumeNotifications();
+			}
 		}
 	}
 }
