@@ -42,7 +42,7 @@ namespace App.Expressions
 
         public override Operand RewriteLazy (EvalContext unit)
         {
-            return new ArrayBoundExpr (this.array.Rewrite (unit), this.kind);
+            return new ArrayBoundExpr (this.array.RewriteLazy (unit), this.kind);
         }
 
         private ActionShape InferShape (ActionShape arrayShape)
