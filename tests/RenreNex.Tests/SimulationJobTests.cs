@@ -175,6 +175,7 @@ namespace RenreNex.Tests
 		/// <summary>The keywords and functions of an equation are the terms they name, at the stop time 10 (a smooth of the time by Euler's steps of 0.5 lags it by 2).</summary>
 		[AvaloniaTheory]
 		[InlineData("abs(0 - time) + sqrt(time * 10) + int(time / 4) + round(time / 4)", 24)]
+		[InlineData("int(0 - time / 4)", -2)]
 		[InlineData("exp(0) + log(1) + sin(0) + cos(0) + tan(0) + log(8, 2)", 5)]
 		[InlineData("mod(time, 3) + 2 ^ 3 + power(2, 2) + min(time, 3, 5) + max(time, 3)", 26)]
 		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]

@@ -312,11 +312,11 @@ namespace App.Functions
                         return new CodeMethodInvokeExpression(math, "Sqrt", argument);
 
                     case Symbol.Value3:
-                        // A non-sized argument is floored as a double, so -2.5 becomes -3; floor,
-                        // not truncation toward zero, decides negative values.
+                        // A non-sized argument is truncated as a double, so -2.5 becomes -2;
+                        // truncation toward zero decides negative values.
                         if (!translation.IsArgumentSized())
                         {
-                            return new CodeMethodInvokeExpression(math, "Floor", ConvertHelper.ToDouble(argument));
+                            return new CodeMethodInvokeExpression(math, "Truncate", ConvertHelper.ToDouble(argument));
                         }
 
                         // A sized argument is already integer, so its integer rendering is used
