@@ -76,9 +76,9 @@ namespace App.Translation
 		/// <param name="prefix">The prefix used for translation.</param>
 		public override string ToSource(string prefix)
 		{
-			// The field text is written into the script unquoted, as the first argument of
+			// The field text is written into the script as a quoted string, as the first argument of
 			// AssignmentBlock.
-			return string.Format("simulation.Bind({0}, function(x) {{\n  return simulation.Return (TranslationOptionModule.AssignmentBlock({1}, x));\n}})",
+			return string.Format("simulation.Bind({0}, function(x) {{\n  return simulation.Return (TranslationOptionModule.AssignmentBlock(\"{1}\", x));\n}})",
 				this.bzi.a(prefix),
 				this.bzh);
 		}
