@@ -300,7 +300,7 @@ namespace App.Translation
 					// Holds only when nested expressions were supplied and the context's scope has
 					// an anchor. Otherwise the three accessors use the context-only factory
 					// overloads.
-					return (nestedSimulationExpr != null && this.expression.context.GetScope().GetAnchor() != null);
+					return (nestedSimulationExpr != null && this.expression.context != null && this.expression.context.GetScope().GetAnchor() != null);
 				}
 			}
 
