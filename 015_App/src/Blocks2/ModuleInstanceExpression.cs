@@ -93,8 +93,9 @@ namespace Blocks2
 				parent.GetLocalScope().AddLocalModelExpression(item);
 			}
 
-			parent.GetLocalScope().AddLocalModelExpression(this.instance.CloneExpression());
-			return new ModuleInstanceExpression(parent, this.instance.CloneExpression(), theArgs0);
+			EvalContext theInstance0 = this.instance.CloneExpression();
+			parent.GetLocalScope().AddLocalModelExpression(theInstance0);
+			return new ModuleInstanceExpression(parent, theInstance0, theArgs0);
 		}
 
 		/// <summary>
@@ -371,7 +372,8 @@ namespace Blocks2
 						return new OutputReferenceGen(this, name).BuildOutputReference();
 					};
 
-					return new OutputShape(shape.GetSource(), new OutputSymbol(symbol.GetDefinition(), getOutputName, this.parent.GetModel().GetArrayIndexing()));
+					EvalContext theContext0 = this.parent != null ? this.parent : this.instance;
+					return new OutputShape(shape.GetSource(), new OutputSymbol(symbol.GetDefinition(), getOutputName, theContext0.GetModel().GetArrayIndexing()));
 				}
 				else
 				{
@@ -521,7 +523,7 @@ namespace Blocks2
 			}
 
 			// In an initial parent context the application is wrapped in ComputationLift.
-			if (this.parent.IsInitial())
+			if (this.parent != null && this.parent.IsInitial())
 			{
 				return new ComputationLift(new ModuleInstanceApplication(this.instance.GetExpression().ToSimulationExpression(), args0));
 			}
