@@ -1127,7 +1127,7 @@ namespace RandomVariants
         /// </summary>
         public override string BuildBindScript(string udtRef)
         {
-            return string.Format("simulation.Map({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
+            return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
                 operand.Render(udtRef));
         }
 
