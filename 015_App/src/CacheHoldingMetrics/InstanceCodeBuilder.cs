@@ -340,7 +340,7 @@ global::Core2.Status bound = argument.LowerBound;
 if (kind.IsOption4 ()) {
 // The cast throws InvalidCastException if the created expression does not implement the interface
 // chosen for this kind. The same holds for every branch below.
-global::CacheMetricExpressions.IRoundOperator expr = (unit != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.RenderAlt(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -358,7 +358,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption3 ()) {
-global::CacheMetricExpressions.IRoundOperator expr = (unit != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.RenderNegated(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -375,7 +375,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption2 ()) {
-global::CacheMetricExpressions.IRoundOperator expr = (unit != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render5(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -392,7 +392,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption26 ()) {
-global::CacheMetricExpressions.ISqrtOperator expr = (unit != null) ? (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ISqrtOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render3(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -409,7 +409,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption27 ()) {
-global::CacheMetricExpressions.IMultiplyOperator expr = (unit != null) ? (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IMultiplyOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render4(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -426,7 +426,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption28 ()) {
-global::CacheMetricExpressions.IRangeNode expr = (unit != null) ? (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IRangeNode expr = (parameters != null) ? (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -443,7 +443,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption29 ()) {
-global::CacheMetricExpressions.IAbsOperator expr = (unit != null) ? (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IAbsOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -460,7 +460,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 }
 } else {
 if (kind.IsOption32 ()) {
-global::App.Expressions.ExpressionRenderer expr = (unit != null) ? (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateExpression(types);
+global::App.Expressions.ExpressionRenderer expr = (parameters != null) ? (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -479,52 +479,52 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 // From here through Option12, the rendered value is returned directly and LowerBound() has no
 // effect.
 if (kind.IsOption13 ()) {
-global::CacheMetricExpressions.ISubtractOperator expr = (unit != null) ? (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ISubtractOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption14 ()) {
-global::CacheMetricExpressions.ISubtractOperator expr = (unit != null) ? (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ISubtractOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISubtractOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption16 ()) {
-global::App.Expressions.CodeStreamBase expr = (unit != null) ? (global::App.Expressions.CodeStreamBase) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.CodeStreamBase) unit.GetValue().CreateExpression(types);
+global::App.Expressions.CodeStreamBase expr = (parameters != null) ? (global::App.Expressions.CodeStreamBase) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.CodeStreamBase) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption17 ()) {
-global::CacheMetricExpressions.ExpressionBase expr = (unit != null) ? (global::CacheMetricExpressions.ExpressionBase) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ExpressionBase) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ExpressionBase expr = (parameters != null) ? (global::CacheMetricExpressions.ExpressionBase) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ExpressionBase) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption20 ()) {
-global::CacheMetricExpressions.ICeilOperator expr = (unit != null) ? (global::CacheMetricExpressions.ICeilOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ICeilOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ICeilOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ICeilOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ICeilOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption21 ()) {
-global::CacheMetricExpressions.IDivideOperator expr = (unit != null) ? (global::CacheMetricExpressions.IDivideOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IDivideOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IDivideOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IDivideOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IDivideOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption22 ()) {
-global::CacheMetricExpressions.ValueWrapper expr = (unit != null) ? (global::CacheMetricExpressions.ValueWrapper) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ValueWrapper) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ValueWrapper expr = (parameters != null) ? (global::CacheMetricExpressions.ValueWrapper) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ValueWrapper) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption23 ()) {
-global::CacheMetricExpressions.INegateOperator expr = (unit != null) ? (global::CacheMetricExpressions.INegateOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.INegateOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.INegateOperator expr = (parameters != null) ? (global::CacheMetricExpressions.INegateOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.INegateOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption24 ()) {
-global::CacheMetricExpressions.ILogOperator expr = (unit != null) ? (global::CacheMetricExpressions.ILogOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ILogOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.ILogOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ILogOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ILogOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
 if (kind.IsOption12 ()) {
-global::App.Expressions.ExpressionEmitter expr = (unit != null) ? (global::App.Expressions.ExpressionEmitter) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.ExpressionEmitter) unit.GetValue().CreateExpression(types);
+global::App.Expressions.ExpressionEmitter expr = (parameters != null) ? (global::App.Expressions.ExpressionEmitter) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.ExpressionEmitter) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
@@ -534,7 +534,7 @@ global::Core2.TypeMask mask = ((global::CodeDomAdapters.ClrTypeDescriptor) kind.
 // At least one of these six qualifier flags must be set. Without any of them the method throws
 // InvalidOperationException.
 if (mask.HasSized() || mask.HasOptional () || mask.HasWeak () || mask.HasGlobal () || mask.HasLazy () || mask.HasStatic ()) {
-global::CacheMetricExpressions.IFloorOperator expr = (unit != null) ? (global::CacheMetricExpressions.IFloorOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IFloorOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IFloorOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IFloorOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IFloorOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
@@ -546,7 +546,7 @@ if (kind.IsOption11 ()) {
 global::Core2.TypeMask mask = ((global::CodeDomAdapters.ArrayValueType) kind.Options()).GetQualifier();
 // Only this first group of qualifiers can be wrapped into a lambda under the Value4 bound rule.
 if (mask.HasPinned() || mask.HasSized() || mask.HasOptional () || mask.HasPooled () || mask.HasWeak () || mask.HasGlobal () || mask.HasLazy () || mask.HasStatic ()) {
-global::CacheMetricExpressions.IMinOperator expr = (unit != null) ? (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IMinOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 if (bound != global::Core2.Status.Value4) {
 return result;
@@ -565,7 +565,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 // The second group of qualifiers returns the plain value with no lambda wrapping. A mask with no
 // flag from either group throws.
 if (mask.HasTagged() || mask.HasAligned () || mask.HasTyped () || mask.HasRanged () || mask.HasBoxed () || mask.HasLooped () || mask.HasNamed () || mask.HasDynamic () || mask.HasCached () || mask.HasPacked () || mask.HasAsync ()) {
-global::CacheMetricExpressions.IMinOperator expr = (unit != null) ? (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateExpression(types);
+global::CacheMetricExpressions.IMinOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
 return result;
 } else {
