@@ -1372,7 +1372,7 @@ namespace CodeGen
         
         System.CodeDom.CodeExpression ToExpression(IActionAccessor accessor)
         {
-            if (variable.GetVariableType().IsSimulation())
+            if (variable.GetVariableType().IsAction())
             {
                 return accessor.GetMinExpression();
             }
