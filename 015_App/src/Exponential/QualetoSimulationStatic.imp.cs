@@ -62,12 +62,12 @@ namespace Exponential
         {
             // Braces are doubled because string.Format treats single braces as placeholders; {0}
             // is the operand's own script text.
-            return string.Format("simulation.Bind({0}, function(a) {{ return {1}; }})", cgq.a(o), BuildReturnExpression());
+            return string.Format("simulation.Bind({0}, function(mu) {{ return {1}; }})", cgq.a(o), BuildReturnExpression());
         }
 
         private string BuildReturnExpression()
         {
-            // The returned text names mu, so it is only meaningful inside the function(a) body
+            // The returned text names mu, so it is only meaningful inside the function(mu) body
             // built by FormatBinding.
             return "simulation.Return(TranslationOptionModule.ExponentialBlockExpression(mu))";
         }
