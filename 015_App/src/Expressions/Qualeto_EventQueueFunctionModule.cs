@@ -109,8 +109,8 @@ namespace Expressions {
             var id = counter++;
             var c1 = new TransactScope (i, "(split-block-" + id + ")");
             // This result node is created under the split scope c1 instead of under the context,
-            // and is named only ".(delay)".
-            ChangeNotice b = new ResultNode (c1, ".(delay)");
+            // and its name is derived from the numbered split scope.
+            ChangeNotice b = new ResultNode (c1, "(split-block-" + id + ").(delay)");
             var c = c1 .Value () .Lookup ("(value)");
             var d = b .Value () .Lookup ("(block)");
             var e = c1 .Value () .Lookup ("(entity)");
