@@ -143,7 +143,7 @@ namespace Model
 		{
 			// The argument prints inline, so a list argument of a and b gives "new T(a, b)" rather
 			// than "new T([a, b])".
-			return "new " + this.Type?.ToString() + "(" + this.Argument.ToInlineString() + ")";
+			return "new " + this.Type?.ToString() + "(" + this.Argument?.ToInlineString() + ")";
 		}
 	}
 
