@@ -41,9 +41,8 @@ namespace ModelExpressions
 
 		public override string Describe(string indent)
 		{
-			// Converting a string with invariant format info returns the raw text. The value is
-			// inserted without quotes or escaping.
-			return "simulation.Return(TranslationOptionModule.FromString(" + System.Convert.ToString(value, System.Globalization.NumberFormatInfo.InvariantInfo) + "))";
+			// ToString returns the value as a quoted, escaped literal. It is inserted as such.
+			return "simulation.Return(TranslationOptionModule.FromString(" + ToString() + "))";
 		}
 
 		public override ICodeGenerator CreateExpression(SimulationCodeTypes unit)
