@@ -87,13 +87,14 @@ namespace Modules
 			foreach (CodeContext copy in copies)
 			{
 				// Each copied input is registered with the space before the target, and the target
-				// copy is registered separately from the one passed to the constructor.
+				// copy registered is the same one passed to the constructor.
 				context.v().F(copy);
 			}
-			context.v().F(target.aD());
-			// Calling target.aD() twice yields two separate values, so the registered target and
-			// the stored target are not the same object.
-			return new ModuleInstance(context, target.aD(), copies);
+			CodeContext targetCopy = target.aD();
+			context.v().F(targetCopy);
+			// The target is copied once, so the registered target and the stored target are the
+			// same object.
+			return new ModuleInstance(context, targetCopy, copies);
 		}
 
 		public override CodeVisitor ApplyToSpaceLazy(CodeContext context)
