@@ -1380,11 +1380,11 @@ namespace Modules
 	    }
 
 	    /// <summary>
-	    /// Returns the assign form of the constant-1 emitter, not its value form.
+	    /// Returns the value form of the constant-1 emitter, not its assign form.
 	    /// </summary>
 	    public virtual System.CodeDom.CodeExpression GetInnerExpression ()
 	    {
-		return cbm.GetAssignExpression();
+		return cbm.GetValueExpression();
 	    }
 	}
     }
