@@ -50,10 +50,10 @@ namespace Random
 		/// </summary>
 		public override string Translate (string expr)
 		{
-			// Map rather than Bind is used because the initial value is a plain function of r, not
-			// a further computation.
+			// Bind rather than Map is used because the callback returns a further computation
+			// wrapped by Return.
 			return string.Format(
-				"simulation.Map({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
+				"simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationInitialValue (r));\n}})",
 				_data.Describe (expr));
 		}
 
