@@ -208,7 +208,7 @@ namespace Referencing
         /// </summary>
         public override CodeExpressionResult CreateIndexed(CodeExpression[] d)
         {
-            return new ModulePropertyExpression(this, d);
+            return new ModulePropertyExpression(this).CreateIndexed(d);
         }
 
         /// <summary>
