@@ -37,7 +37,7 @@ namespace Referencing
         /// </summary>
         public override Expression Backward(CodeContext context)
         {
-            ComponentBuilder builder = new ComponentBuilder(context.GetEnvironment(), "(npv-" + (counter++) + ")");
+            ComponentBuilder builder = new ComponentBuilder(context.GetEnvironment(), "(npve-" + (counter++) + ")");
             CodeContext dt = builder.GetDefinitions().Declare("(dt)");
             CodeContext df = builder.GetDefinitions().Declare("(df)");
             CodeContext stream = builder.GetDefinitions().Declare("(stream)");
