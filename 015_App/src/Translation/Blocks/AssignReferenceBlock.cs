@@ -160,7 +160,7 @@ namespace Translation.Blocks
 			// The reference is bound first and the value second, so the script evaluates them in
 			// that order.
 			return string.Format ("simulation.Bind({0}, function(r) {{\n" +
-				"  simulation.Bind({1}, function(x) {{\n" +
+				"  return simulation.Bind({1}, function(x) {{\n" +
 				"    return simulation.Return (TranslationOptionModule.AssignmentReferenceComputationBlock (r, x));\n" +
 				"  }})\n" +
 				"}})", text1, text2);
