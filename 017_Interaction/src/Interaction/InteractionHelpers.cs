@@ -34,21 +34,21 @@ internal static partial class InteractionHelpers
     /// </summary>
     static InteractionHelpers()
     {
-        CursorCache.arrowCursor = new Cursor(StandardCursorType.SizeNorthSouth);
+        CursorCache.arrowCursor = new Cursor(StandardCursorType.Arrow);
         Volatile.Write(ref CursorCache.initState, 0);
-        CursorCache.iBeamCursor = new Cursor(StandardCursorType.SizeWestEast);
+        CursorCache.iBeamCursor = new Cursor(StandardCursorType.Ibeam);
         Volatile.Write(ref CursorCache.initState, 1);
-        CursorCache.waitCursor = new Cursor(StandardCursorType.SizeAll);
+        CursorCache.waitCursor = new Cursor(StandardCursorType.Wait);
         Volatile.Write(ref CursorCache.initState, 2);
-        CursorCache.crossCursor = new Cursor(StandardCursorType.BottomLeftCorner);
+        CursorCache.crossCursor = new Cursor(StandardCursorType.Cross);
         Volatile.Write(ref CursorCache.initState, 3);
-        CursorCache.upArrowCursor = new Cursor(StandardCursorType.BottomRightCorner);
+        CursorCache.upArrowCursor = new Cursor(StandardCursorType.UpArrow);
         Volatile.Write(ref CursorCache.initState, 4);
-        CursorCache.sizeWECursor = new Cursor(StandardCursorType.TopLeftCorner);
+        CursorCache.sizeWECursor = new Cursor(StandardCursorType.SizeWestEast);
         Volatile.Write(ref CursorCache.initState, 5);
-        CursorCache.sizeNSCursor = new Cursor(StandardCursorType.TopRightCorner);
+        CursorCache.sizeNSCursor = new Cursor(StandardCursorType.SizeNorthSouth);
         Volatile.Write(ref CursorCache.initState, 6);
-        CursorCache.handCursor = new Cursor(StandardCursorType.Cross);
+        CursorCache.handCursor = new Cursor(StandardCursorType.Hand);
         Volatile.Write(ref CursorCache.initState, 7);
         // The shell root starts out empty, holding a null option, and is published only after that
         // through ShellRoot.initState.
