@@ -376,7 +376,7 @@ namespace Interaction {
       internal PrimaryButtonReleasedFilter() {
       }
       public override bool Invoke(PointerReleasedEventArgs args) {
-        return (args.InitialPressMouseButton & MouseButton.Left) == MouseButton.Left;
+        return args.InitialPressMouseButton == MouseButton.Left;
       }
       internal static readonly PrimaryButtonReleasedFilter Instance = new PrimaryButtonReleasedFilter();
     }
@@ -543,7 +543,7 @@ namespace Interaction {
       internal PrimaryButtonReleasedFilterSecond() {
       }
       public override bool Invoke(PointerReleasedEventArgs args) {
-        return (args.InitialPressMouseButton & MouseButton.Left) == MouseButton.Left;
+        return args.InitialPressMouseButton == MouseButton.Left;
       }
       internal static readonly PrimaryButtonReleasedFilterSecond Instance = new PrimaryButtonReleasedFilterSecond();
     }
