@@ -436,6 +436,20 @@ namespace RenreNex.Tests
             Assert.Equal("", equation.Text);
         }
 
+        /// <summary>J10: a keypad lexeme replaces a selection made from right to left, spaced from its neighbours like one made from left to right.</summary>
+        [AvaloniaFact]
+        public void KeypadReplacesASelectionMadeBackwards()
+        {
+            var (form, stock, editorWindow) = EditStockWithInflows();
+            var keypad = editorWindow.DiagramEditor.GetLogicalDescendants().OfType<global::App.KeypadPanel>().Single();
+            TextBox equation = editorWindow.DiagramEditor.GetLogicalDescendants().OfType<TextBox>().ElementAt(1);
+            equation.Text = "1+2";
+            equation.SelectionStart = 2;
+            equation.SelectionEnd = 1;
+            Press(keypad, "and");
+            Assert.Equal("1 and 2", equation.Text);
+        }
+
         /// <summary>J10: Apply is off until an edit; an applied rename names the element in the editor's title and flow captions.</summary>
         [AvaloniaFact]
         public void EquationEditorAppliesOnlyEditsAndFollowsARename()

@@ -299,8 +299,8 @@ public class Lexeme
             var text = Value;
             // Both selection ends are captured before the replacement, because setting
             // SelectedText moves them.
-            var selectionStart = textBox.SelectionStart;
-            var selectionEnd = textBox.SelectionEnd;
+            var selectionStart = Math.Min(textBox.SelectionStart, textBox.SelectionEnd);
+            var selectionEnd = Math.Max(textBox.SelectionStart, textBox.SelectionEnd);
             // Counts the leading space added in front of the text, so a cursor offset stays
             // relative to the lexeme rather than the padding.
             var x = 0;
