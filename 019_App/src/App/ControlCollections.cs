@@ -114,6 +114,10 @@ namespace App
 			{
 				items.RemoveAt(index);
 				OnItemRemoved(control);
+				if (activeControl == control)
+				{
+					ActiveControl = null;
+				}
 			}
 		}
 
