@@ -534,10 +534,9 @@ namespace App.Diagrams.Descriptors
 	{
 		protected EditableNode(Group owner)
 		{
-			// The count starts at 1, so MarkDirty does nothing and no edit counts as dirty until
-			// something lowers it to 0. Only EndUpdate lowers it, and every BeginUpdate here is
-			// matched by one EndUpdate.
-			updateCount = 1;
+			// The count starts at 0, so MarkDirty records edits as dirty from the start. Every
+			// BeginUpdate here is matched by one EndUpdate.
+			updateCount = 0;
 			group = owner;
 		}
 
