@@ -39,8 +39,9 @@ namespace App.Diagrams.Links {
 		/// </summary>
 		protected override void OnFirstConnected(global::System.EventArgs e) {
 			base.OnFirstConnected(e);
-			// Reconnecting does not resubscribe here; the layers are refreshed through CA and
-			// subscription is left to Subscribe.
+			// Reconnecting resubscribes to model changes through Subscribe and refreshes the
+			// layers through CA.
+			this.Subscribe();
 			CA();
 		}
 
@@ -57,6 +58,7 @@ namespace App.Diagrams.Links {
 		/// </summary>
 		protected override void OnSecondConnected(global::System.EventArgs e) {
 			base.OnSecondConnected(e);
+			this.Subscribe();
 			CA();
 		}
 
