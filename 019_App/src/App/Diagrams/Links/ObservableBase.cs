@@ -40,6 +40,7 @@ namespace App.Diagrams.Links
 		protected override void OnPostRender (EventArgs e)
 		{
 			base.OnPostRender (e);
+			Subscribe ();
 			UpdateBindings ();
 		}
 
