@@ -75,7 +75,7 @@ namespace App.Diagrams.Links
 
 		public override bool CanMove {
 			get {
-				return true;
+				return false;
 			}
 			set {
 				throw new NotSupportedException ();
