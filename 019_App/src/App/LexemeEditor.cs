@@ -187,8 +187,19 @@ public class LexemeEditor: UserControl
 
     private void LexemeNameChanged(object? source, EventArgs e)
     {
-        // A rename only redraws the list; the items themselves are unchanged and show the lexeme
-        // name through ToString.
+        // The item text is built from ToString when the item is added, so the renamed lexeme is
+        // put back in place to rebuild it, keeping the selection without raising Chosen.
+        int index = lexemeListBox.Items.IndexOf(source);
+        if (index >= 0) {
+            bool wasSelected = lexemeListBox.SelectedIndex == index;
+            lexemeListBox.SelectionChanged -= this.LexemeListBox_SelectionChanged;
+            lexemeListBox.Items.RemoveAt(index);
+            lexemeListBox.Items.Insert(index, source);
+            if (wasSelected) {
+                lexemeListBox.SelectedIndex = index;
+            }
+            lexemeListBox.SelectionChanged += this.LexemeListBox_SelectionChanged;
+        }
         lexemeListBox.InvalidateVisual();
     }
     
