@@ -58,9 +58,9 @@ namespace Diagrams.Parameters
 
             public override bool GetIsEmpty()
             {
-                // Uses object.Equals and ignores the has-flags. A record with one side set to null
-                // and the other unset compares equal and counts as empty.
-                return object.Equals(undoValue, redoValue);
+                // Uses object.Equals. A record counts as empty only when both sides are set and
+                // compare equal.
+                return hasUndoValue && hasRedoValue && object.Equals(undoValue, redoValue);
             }
         }
 
