@@ -23,7 +23,7 @@ namespace Domain
     None = 0,
     Legend = 1,
     Axes = 2,
-    Grid = 3,
+    Grid = 2048,
     Border = 4,
     Shadow = 8,
     Background = 16,
