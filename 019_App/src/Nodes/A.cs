@@ -54,8 +54,8 @@ namespace Nodes
 		public override void OnSizeChanged(System.EventArgs e)
 		{
 			base.OnSizeChanged(e);
-			// A size change only adds overlays and does not remove them first.
-			AddOverlays();
+			// A size change removes the overlays first and then adds them again.
+			ResetOverlays();
 		}
 		
 		public override void OnVisualChanged(System.EventArgs e)
@@ -68,7 +68,7 @@ namespace Nodes
 		
 		private void OnDiagramLayoutChanged(object sender, System.EventArgs e)
 		{
-			AddOverlays();
+			ResetOverlays();
 		}
 		
 		protected override void ArrangeOverlay(global::Layout.RectangleMember member)
