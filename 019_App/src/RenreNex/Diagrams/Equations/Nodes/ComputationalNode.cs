@@ -222,11 +222,7 @@ namespace RenreNex.Diagrams.Equations.Nodes
 				GetModel ().GetVariables ().RemoveAdded (new EventHandler (Variables_Added));
 				GetModel ().GetVariables ().RemoveReset (new EventHandler (Variables_Reset));
 			}
-			if (IsActive) {
-				RefreshCore ();
-			} else {
-				ResetState ();
-			}
+			ResetState ();
 			base.OnModelDetaching (e);
 		}
 
