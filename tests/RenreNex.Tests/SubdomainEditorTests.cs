@@ -112,5 +112,22 @@ namespace RenreNex.Tests
             Press(editor, "Apply");
             Assert.Equal("Lake", form.Model.Model().Subdomains().GetSubdomain(0).GetName());
         }
+
+        /// <summary>J1, J12: closing the project window closes the subdomain editor's window with it.</summary>
+        [AvaloniaFact]
+        public void ClosingTheWindowClosesTheEditor()
+        {
+            var form = new ProjectForm();
+            var window = new Window { Content = form.RootControl };
+            window.Show();
+            form.HookWindowEvents();
+            form.FileManager.OpenFromArgs(new string[0]);
+            var editorWindow = TopLevel.GetTopLevel(OpenEditor(form));
+            Assert.True(editorWindow.IsVisible);
+
+            window.Close();
+            Dispatcher.UIThread.RunJobs();
+            Assert.False(editorWindow.IsVisible);
+        }
     }
 }

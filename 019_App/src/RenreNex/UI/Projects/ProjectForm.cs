@@ -411,6 +411,7 @@ namespace RenreNex.UI.Projects
 		protected virtual void OnClosed(EventArgs e)
 		{
 			CloseEquationForm();
+			CloseSubdomainForm();
 			ClosePlotForm();
 			if (closed != null)
 			{
@@ -934,7 +935,7 @@ namespace RenreNex.UI.Projects
 
 		private void editEquation_CloseRequested(object sender, EventArgs args)
 		{
-			if (editEquationForm != null)
+			if (editEquation != null)
 			{
 				// close the equation editor
 				CloseEquationEditor();
@@ -943,7 +944,7 @@ namespace RenreNex.UI.Projects
 
 		private void editSubdomain_CloseRequested(object sender, EventArgs args)
 		{
-			if (editSubdomainForm != null)
+			if (editSubdomain != null)
 			{
 				// close the subdomain editor
 				CloseSubdomainEditor();
