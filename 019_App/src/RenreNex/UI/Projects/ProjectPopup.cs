@@ -219,11 +219,13 @@ namespace RenreNex.UI.Projects
             window.CanResize = false;
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             window.SizeToContent = SizeToContent.WidthAndHeight;        
+            window.Content = content;
             // On close the field is cleared and the stored handlers are detached, so the closed
             // window holds no reference to them.
             window.Closed += delegate (Object sender, EventArgs ev)
             {
                 this.window = null;
+                createdWindow.Content = null;
                 foreach (EventHandler handler in this.closedHandlers)
                 {
                     createdWindow.Closed -= handler;
