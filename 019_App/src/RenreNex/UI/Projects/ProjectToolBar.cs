@@ -265,6 +265,7 @@ namespace RenreNex.UI.Projects
 			// adjust runs after all subscriptions, so the buttons reflect the new form's current
 			// state even if no change event ever fires. Attached is raised only after that, so
 			// listeners see an up-to-date toolbar.
+			IsEnabled = (controls == null) || (controls.ActiveControl == null);
 			adjust ();
 			if (attached != null)
 			{
@@ -532,8 +533,8 @@ namespace RenreNex.UI.Projects
 				setVisible (buttonCopy, controlAdapter.CanCopy);
 				setVisible (buttonPaste, controlAdapter.CanPaste);
 				setVisible (buttonDelete, controlAdapter.CanDelete);
-				setVisible (buttonUndo, editor.CanUndo && !controlAdapter.IsUndoBlocked);
-				setVisible (buttonRedo, editor.CanRedo && !controlAdapter.IsRedoBlocked);
+				setVisible (buttonUndo, editor.CanUndo && !controlAdapter.IsUndoBlocked && form.FirstCommand.CanExecute (null));
+				setVisible (buttonRedo, editor.CanRedo && !controlAdapter.IsRedoBlocked && form.SecondCommand.CanExecute (null));
 				setVisible (buttonZoomOut, controlAdapter.CanZoomOut);
 				setVisible (buttonZoomIn, controlAdapter.CanZoomIn);
 				setVisible (buttonFeedback, true);
