@@ -311,20 +311,18 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
 
             private static System.Windows.Shapes.Shape CreateBottomRight(GraphicElement element)
             {
-                // GetRight is passed as a y coordinate here, so the bottom corners sit at the
-                // right bound plus 5.
                 return CreateCorner(element,
-                    element.GetCenterX() + 5d, element.GetRight(),
-                    element.GetCenterX() + 5d, element.GetRight() + 5d,
-                    element.GetCenterX(), element.GetRight() + 5d);
+                    element.GetRight() + 5d, element.GetBottom(),
+                    element.GetRight() + 5d, element.GetBottom() + 5d,
+                    element.GetRight(), element.GetBottom() + 5d);
             }
 
             private static System.Windows.Shapes.Shape CreateBottomLeft(GraphicElement element)
             {
                 return CreateCorner(element,
-                    element.GetLeft() - 5d, element.GetRight(),
-                    element.GetLeft() - 5d, element.GetRight() + 5d,
-                    element.GetLeft(), element.GetRight() + 5d);
+                    element.GetLeft() - 5d, element.GetBottom(),
+                    element.GetLeft() - 5d, element.GetBottom() + 5d,
+                    element.GetLeft(), element.GetBottom() + 5d);
             }
         }
     }
