@@ -143,9 +143,9 @@ namespace App.Layout
             public override bool CanMergeWith(ChangeRecord entry)
             {
                 DescriptionChange entry2 = entry as DescriptionChange;
-                // This check does not test redoEnabled, so successive text edits keep merging into
-                // one entry.
-                return (entry2 != null) && (entry2.recorder == this.recorder);
+                // Only an entry that has no redo value yet may absorb another entry, so each edit
+                // stays one entry.
+                return (entry2 != null) && !this.redoEnabled && (entry2.recorder == this.recorder);
             }
             
             /// <summary>
