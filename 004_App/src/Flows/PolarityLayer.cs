@@ -91,9 +91,9 @@ namespace Flows
 			public override bool CanMerge(global::Factories.ChangeRecord record)
 			{
 				global::Flows.PolarityLayer.PolarityChange change = record as global::Flows.PolarityLayer.PolarityChange;
-				// Any two changes to the same layer merge, even when this one already has its
-				// after value.
-				return change != null && change.layer == this.layer;
+				// Merging stops once this change has an after value, so each edit takes exactly
+				// one after-half.
+				return change != null && !this.hasAfter && change.layer == this.layer;
 			}
 
 			public override void MergeFrom(global::Factories.ChangeRecord record)
