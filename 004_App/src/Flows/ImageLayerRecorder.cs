@@ -207,9 +207,7 @@ namespace Flows
             /// </summary>
             public override bool IsRedundant()
             {
-                // This check ignores the enabled flags, so a before-entry that was never merged,
-                // with a null undo image and no redo value, also counts as redundant.
-                return object.Equals(undoValue, redoValue);
+                return undoEnabled && redoEnabled && object.Equals(undoValue, redoValue);
             }
         }
 
@@ -296,9 +294,7 @@ namespace Flows
             /// </summary>
             public override bool IsRedundant()
             {
-                // This uses value equality, so a null name matches an entry that never received a
-                // redo value.
-                return object.Equals(undoValue, redoValue);
+                return undoEnabled && redoEnabled && object.Equals(undoValue, redoValue);
             }
         }
 
