@@ -137,7 +137,7 @@ namespace App.Translation
 		/// </summary>
 		public override System.String Translate (System.String dynamicSpace) {
 			return System.String.Format (
-				"simulation.Bind({0}, function(r) {{\n  simulation.Bind({1}, function(x) {{\n    return simulation.Return (TranslationOptionModule.AssignmentReferenceComputationBlock (r, x));\n  }})\n}})", 
+				"simulation.Bind({0}, function(r) {{\n  return simulation.Bind({1}, function(x) {{\n    return simulation.Return (TranslationOptionModule.AssignmentReferenceComputationBlock (r, x));\n  }})\n}})", 
 				referenceBox.Describe (dynamicSpace),
 				this.computationBox.Describe (dynamicSpace));
 		}
