@@ -152,7 +152,7 @@ namespace App.Translation
             // applied to its result x.
             return String.Format(
                 "simulation.Bind({0}, function(x) {{\n" +
-                "  return simulation.Return (TranslationOptionModule.AssignmentBlock({1}, x));\n" +
+                "  return simulation.Return (TranslationOptionModule.AssignmentBlock(\"{1}\", x));\n" +
                 "}})",
                 this.expression.Describe(prefix),
                 this.targetName);
