@@ -34,7 +34,7 @@ namespace App.Expressions
 		}
 		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
 		{
-			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
+			return new ArrayBoundExpression (inner.TranslateDirect (unit), kind, dimension);
 		}
 		#pragma warning restore 1591
 		
