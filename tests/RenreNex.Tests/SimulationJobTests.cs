@@ -175,6 +175,7 @@ namespace RenreNex.Tests
 		/// <summary>The keywords and functions of an equation are the terms they name, at the stop time 10 (a smooth of the time by Euler's steps of 0.5 lags it by 2).</summary>
 		[AvaloniaTheory]
 		[InlineData("abs(0 - time) + sqrt(time * 10) + int(time / 4) + round(time / 4)", 24)]
+		[InlineData("int(0 - time / 4)", -2)]
 		[InlineData("exp(0) + log(1) + sin(0) + cos(0) + tan(0) + log(8, 2)", 5)]
 		[InlineData("mod(time, 3) + 2 ^ 3 + power(2, 2) + min(time, 3, 5) + max(time, 3)", 26)]
 		[InlineData("if time >= 10 and not (time < 5) or time == 0 then -Stock1 / Stock1 else 0.1", -1)]
@@ -184,6 +185,7 @@ namespace RenreNex.Tests
 		[InlineData("step(2, 5) + step(20) + pulse(9, 2) + pulse(1, 1, 3) + pulse(2, 1, 3) + ramp(2, 4, 8) + init(time + 1) + discrete(time)", 23)]
 		[InlineData("table((0, 0), (10, 5), (20, 0))(time / 2 + 1) + stepwise(table((8, 3), (0, 1), (4, 2)))(time - 3) + int(triangular(3, 3.5, 4))", 8)]
 		[InlineData("randomParam(2, 2) + randomIntParam(3, 3) + normalParam(5, 0) + binomialParam(1, 4) + poissonParam(0) + int(triangularParam(3, 3.5, 4)) + (if exponentialParam(1) >= 0 and erlangParam(1, 2) >= 0 then 1 else 0)", 18)]
+		[InlineData("if poisson(1000) > 500 and poissonParam(1000) > 500 then 1 else 0", 1)]
 		[InlineData("conveyor(1, 2, 0, 1.5)", 1.5)]
 		// npv: (2 + dt * sum of 0.95^k, k = 0..20) * 3, a factor 1 - 0.1 dt a step
 		[InlineData("npv(1, 0.1, 2, 3)", 25.783151211356554)]
