@@ -41,7 +41,7 @@ namespace RenreNex.Tests
             return (form, graph);
         }
 
-        /// <summary>J15: the graph on the page is a provider of the run; at its end the graph draws what it plots in the image that fills its frame.</summary>
+        /// <summary>The graph on the page is a provider of the run; at its end the graph draws what it plots in the image that fills its frame.</summary>
         [AvaloniaFact]
         public void GraphOnThePageDrawsTheRun()
         {
@@ -64,7 +64,7 @@ namespace RenreNex.Tests
             Assert.Equal((160.0, 120.0), (image.Width, image.Height));
         }
 
-        /// <summary>J11: the plot editor edits the axes of the graph, a y axis for each plotted variable; Cancel puts them back, OK keeps them, and they are saved with the page.</summary>
+        /// <summary>The plot editor edits the axes of the graph, a y axis for each plotted variable; Cancel puts them back, OK keeps them, and they are saved with the page.</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheAxes()
         {

@@ -34,7 +34,7 @@ namespace RenreNex.Tests
             Dispatcher.UIThread.RunJobs();
         }
 
-        /// <summary>J15: a deviation chart over two runs is drawn as an image of the asked width and its aspect height.</summary>
+        /// <summary>A deviation chart over two runs is drawn as an image of the asked width and its aspect height.</summary>
         [AvaloniaFact]
         public void DeviationChartRendersImageOfTheAskedSize()
         {

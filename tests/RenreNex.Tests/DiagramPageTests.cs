@@ -56,7 +56,7 @@ namespace RenreNex.Tests
             window.MouseUp(to, MouseButton.Left);
         }
 
-        /// <summary>J6: on the page canvas of the project window, a design tool places its element, the pointer moves it, the link tool connects two elements, and the elements and links are kept in the saved project.</summary>
+        /// <summary>On the page canvas of the project window, a design tool places its element, the pointer moves it, the link tool connects two elements, and the elements and links are kept in the saved project.</summary>
         [AvaloniaFact]
         public void ElementsArePlacedMovedAndConnectedOnThePage()
         {
@@ -88,7 +88,7 @@ namespace RenreNex.Tests
             Assert.Equal("Auxiliary1", Assert.Single(reopened.Entries().OfType<DesignLink>()).To.GetName());
         }
 
-        /// <summary>J7, J9: the edit commands act on the canvas selection; deleting an element takes its links with it; zoom scales the canvas.</summary>
+        /// <summary>The edit commands act on the canvas selection; deleting an element takes its links with it; zoom scales the canvas.</summary>
         [AvaloniaFact]
         public void EditCommandsAndZoomActOnTheCanvas()
         {
@@ -126,7 +126,7 @@ namespace RenreNex.Tests
             Assert.Equal(1.25, design.View.Zoom.Scale);
         }
 
-        /// <summary>J7: clicking an element enables the toolbar's Cut, Copy and Delete, which act on it.</summary>
+        /// <summary>Clicking an element enables the toolbar's Cut, Copy and Delete, which act on it.</summary>
         [AvaloniaFact]
         public void ToolbarEditButtonsFollowTheSelection()
         {
@@ -147,7 +147,7 @@ namespace RenreNex.Tests
             Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
         }
 
-        /// <summary>J7: a graph pasted with the variables it plots plots their pasted copies; a graph pasted alone plots the originals.</summary>
+        /// <summary>A graph pasted with the variables it plots plots their pasted copies; a graph pasted alone plots the originals.</summary>
         [AvaloniaFact]
         public void PastedGraphPlotsThePastedVariables()
         {
@@ -176,7 +176,7 @@ namespace RenreNex.Tests
             Assert.Equal(new object[] { originals[0].GetEquation(), originals[1].GetEquation() }, ((DesignElement)entries.Last()).GetGraph().GetParameters().Cast<object>());
         }
 
-        /// <summary>J7, J8: a pasted selection keeps the links between its elements, and its equations name the pasted copies; undo takes the whole paste back.</summary>
+        /// <summary>A pasted selection keeps the links between its elements, and its equations name the pasted copies; undo takes the whole paste back.</summary>
         [AvaloniaFact]
         public void PastedSelectionKeepsItsLinksAndNamesItsCopies()
         {
@@ -208,7 +208,7 @@ namespace RenreNex.Tests
             Assert.Equal(5, entries.Count);
         }
 
-        /// <summary>J11: a selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone (J8).</summary>
+        /// <summary>A selected graph opens the plot editor on its plot; Cancel puts the plot back, OK keeps the edits, the plot is saved with the page, and the edit is undone and redone.</summary>
         [AvaloniaFact]
         public void PlotEditorEditsTheSelectedGraph()
         {
@@ -251,7 +251,7 @@ namespace RenreNex.Tests
             Assert.Equal(Commands.DisplayMode.Sticks, plot.PlotType);
         }
 
-        /// <summary>J10: the equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page, and the edit is undone and redone (J8).</summary>
+        /// <summary>The equation editor edits the selected variable's name, equation and description; an undefined variable or a repeated name is shown and not applied; the equation is saved with the page, and the edit is undone and redone.</summary>
         [AvaloniaFact]
         public void EquationEditorEditsTheSelectedVariable()
         {
@@ -296,7 +296,7 @@ namespace RenreNex.Tests
             Assert.Equal(("Water", "Auxiliary1 * 2", Abstractions.Scale.Conveyer), (stock.GetName(), stock.GetEquation().GetEquation(), stock.GetStock().StockType()));
         }
 
-        /// <summary>J10: the equation editor edits a flow's kind; after Apply it is kept in the saved project, and the edit is undone (J8).</summary>
+        /// <summary>The equation editor edits a flow's kind; after Apply it is kept in the saved project, and the edit is undone.</summary>
         [AvaloniaFact]
         public void EquationEditorEditsTheKindOfAFlow()
         {
@@ -321,7 +321,7 @@ namespace RenreNex.Tests
             Assert.Equal(global::Domain.TextAlignment2.Top, flow.GetFlow().Position);
         }
 
-        /// <summary>J10: the equation editor that is open shows the variable selected next on the page.</summary>
+        /// <summary>The equation editor that is open shows the variable selected next on the page.</summary>
         [AvaloniaFact]
         public void EquationEditorFollowsTheSelection()
         {
@@ -382,7 +382,7 @@ namespace RenreNex.Tests
             return (form, (DesignElement)page.GetModel().GetDocument().Entries().First(), Editor<RenreNex.UI.Equations.EquationForm>(form, "editEquationForm"));
         }
 
-        /// <summary>J10: the first press into the equation editor's window, on a row of the inflows grid, selects the row; the editor is not built again under it.</summary>
+        /// <summary>The first press into the equation editor's window, on a row of the inflows grid, selects the row; the editor is not built again under it.</summary>
         [AvaloniaFact]
         public void FirstPressIntoTheEquationEditorReachesTheFlowsGrid()
         {
@@ -397,7 +397,7 @@ namespace RenreNex.Tests
             Assert.Equal(0, content.GetLogicalDescendants().OfType<RenreNex.UI.Parameters.FlowParameterGridView>().Single().SelectedIndex);
         }
 
-        /// <summary>J10: the order of a stock's inflows set with Up and applied is the stock's, is saved, and is undone.</summary>
+        /// <summary>The order of a stock's inflows set with Up and applied is the stock's, is saved, and is undone.</summary>
         [AvaloniaFact]
         public void InflowOrderAppliedIsKeptAndSaved()
         {
@@ -416,7 +416,7 @@ namespace RenreNex.Tests
             Assert.Equal(new[] { "Flow1", "Flow2" }, Names(stock));
         }
 
-        /// <summary>J10: the keypad beside the equation inserts its lexemes at the caret, removes the character before it, and clears the equation.</summary>
+        /// <summary>The keypad beside the equation inserts its lexemes at the caret, removes the character before it, and clears the equation.</summary>
         [AvaloniaFact]
         public void KeypadTypesIntoTheEquation()
         {
@@ -436,7 +436,7 @@ namespace RenreNex.Tests
             Assert.Equal("", equation.Text);
         }
 
-        /// <summary>J10: Apply is off until an edit; an applied rename names the element in the editor's title and flow captions.</summary>
+        /// <summary>Apply is off until an edit; an applied rename names the element in the editor's title and flow captions.</summary>
         [AvaloniaFact]
         public void EquationEditorAppliesOnlyEditsAndFollowsARename()
         {
@@ -453,7 +453,7 @@ namespace RenreNex.Tests
                 panel => Assert.Contains("Water", panel.GetLogicalDescendants().OfType<TextBox>().First().Text));
         }
 
-        /// <summary>J11: Apply of the plot editor is off until an edit; the limits of a y axis applied stay when the editor is closed with OK, and are saved.</summary>
+        /// <summary>Apply of the plot editor is off until an edit; the limits of a y axis applied stay when the editor is closed with OK, and are saved.</summary>
         [AvaloniaFact]
         public void PlotEditorKeepsYAxisLimits()
         {
@@ -485,7 +485,7 @@ namespace RenreNex.Tests
             Assert.Equal((false, 0.0, 200.0), (axis.IsVisible, axis.Opacity, axis.MaxValue));
         }
 
-        /// <summary>J11: the open plot editor shows the chart selected next on the page.</summary>
+        /// <summary>The open plot editor shows the chart selected next on the page.</summary>
         [AvaloniaFact]
         public void PlotEditorFollowsTheSelection()
         {
@@ -502,7 +502,7 @@ namespace RenreNex.Tests
             Assert.Same(page.GetModel().GetDocument().Entries().Last(), editor.Element);
         }
 
-        /// <summary>J11: the plot editor takes the variables a graph plots from the variables of its page; a variable goes in once, Cancel takes the edit back, OK keeps it, and the graph plots it again once the project is read back.</summary>
+        /// <summary>The plot editor takes the variables a graph plots from the variables of its page; a variable goes in once, Cancel takes the edit back, OK keeps it, and the graph plots it again once the project is read back.</summary>
         [AvaloniaFact]
         public void PlotEditorTakesThePlottedVariablesFromThePage()
         {

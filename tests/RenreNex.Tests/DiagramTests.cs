@@ -29,7 +29,7 @@ namespace RenreNex.Tests
             return (window, view, document);
         }
 
-        /// <summary>J9: a zoomed canvas places an element at the canvas position under the pointer, not the screen one.</summary>
+        /// <summary>A zoomed canvas places an element at the canvas position under the pointer, not the screen one.</summary>
         [AvaloniaFact]
         public void ZoomScalesTheCanvas()
         {
@@ -129,7 +129,7 @@ namespace RenreNex.Tests
             Assert.Equal(new[] { false, true, true }, new[] { first.IsSelected(), second.IsSelected(), third.IsSelected() });
         }
 
-        /// <summary>J10: the description panel keeps its edit until it is committed into the equation, and a reset shows the equation's description again.</summary>
+        /// <summary>The description panel keeps its edit until it is committed into the equation, and a reset shows the equation's description again.</summary>
         [AvaloniaFact]
         public void DescriptionEditsWaitForCommit()
         {
@@ -256,7 +256,7 @@ namespace RenreNex.Tests
             Assert.Equal(new object[] { "y", "z" }, variables.Cast<object>().ToArray());
         }
 
-        /// <summary>J10: the model links of a page make flows the inflows and outflows of a stock; the flow panels list them, keep or revert the flows' two-way flags, and set the stock's kind.</summary>
+        /// <summary>The model links of a page make flows the inflows and outflows of a stock; the flow panels list them, keep or revert the flows' two-way flags, and set the stock's kind.</summary>
         [AvaloniaFact]
         public void FlowPanelsEditTheFlowsAndKindOfAStock()
         {

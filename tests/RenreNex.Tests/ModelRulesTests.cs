@@ -184,7 +184,7 @@ namespace RenreNex.Tests
             Assert.True(history.CanRedo());
         }
 
-        /// <summary>J10: the equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it, but not the index of an array or the words of a process form.</summary>
+        /// <summary>The equation node of a variable on a page states it undefined without an equation, states a name that another variable of the page has until one is renamed, a variable it names that the page lacks, and one not linked to it, but not the index of an array or the words of a process form.</summary>
         [Avalonia.Headless.XUnit.AvaloniaFact]
         public void EquationNodesStateTheErrorsOfTheirVariables()
         {

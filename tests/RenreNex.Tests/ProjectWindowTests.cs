@@ -77,7 +77,7 @@ namespace RenreNex.Tests
             return Enumerable.Range(0, pages.Count).Select(i => pages.GetItem(i).GetName().GetText()).ToArray();
         }
 
-        /// <summary>J1: the program's window holds the project window: its menus open, and the toolbar, the tree and the first page are there.</summary>
+        /// <summary>The program's window holds the project window: its menus open, and the toolbar, the tree and the first page are there.</summary>
         [AvaloniaFact]
         public void StartShowsProjectWindow()
         {
@@ -106,7 +106,7 @@ namespace RenreNex.Tests
             Assert.Equal(0, tabs.SelectedIndex);
         }
 
-        /// <summary>J2: after a change, New model asks to save; No gives the new, empty model.</summary>
+        /// <summary>After a change, New model asks to save; No gives the new, empty model.</summary>
         [AvaloniaFact]
         public void NewModelAfterChangeAsksToSave()
         {
@@ -126,7 +126,7 @@ namespace RenreNex.Tests
             Assert.False(form.Simulation.HasAnyModification());
         }
 
-        /// <summary>J4 then J3: the project saved to a .qualeto file is read back with the same pages and title, unmodified.</summary>
+        /// <summary>The project saved to a .qualeto file is read back with the same pages and title, unmodified.</summary>
         [AvaloniaFact]
         public void SavedProjectOpensBackAlike()
         {
@@ -157,7 +157,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J5: a page is renamed through its text prompt and deleted after yes; the tabs and the tree follow.</summary>
+        /// <summary>A page is renamed through its text prompt and deleted after yes; the tabs and the tree follow.</summary>
         [AvaloniaFact]
         public void PagesRenamedAndDeleted()
         {
@@ -183,7 +183,7 @@ namespace RenreNex.Tests
             Assert.Equal(new[] { "Diagram_1", "Flows", "Diagram_3" }, PageNames(form));
         }
 
-        /// <summary>J13: Simulation > Parameters sets the specs from the popup; a bad number shows its message and keeps the value.</summary>
+        /// <summary>Simulation > Parameters sets the specs from the popup; a bad number shows its message and keeps the value.</summary>
         [AvaloniaFact]
         public void ParametersPopupSetsSpecs()
         {
@@ -211,7 +211,7 @@ namespace RenreNex.Tests
             Assert.Equal(100.0, form.Model.Model().Specs().StopTime);
         }
 
-        /// <summary>J17: the current page is exported as a project of its own, which opens with that page alone, its elements, links and the variables its graph plots, and the run count of the queue.</summary>
+        /// <summary>The current page is exported as a project of its own, which opens with that page alone, its elements, links and the variables its graph plots, and the run count of the queue.</summary>
         [AvaloniaFact]
         public async Task ExportedPageOpensAsProject()
         {
@@ -257,7 +257,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J8: an element placed on the page is the last edit: Ctrl+Z takes it off and leaves the project unmodified, Edit > Redo puts it back.</summary>
+        /// <summary>An element placed on the page is the last edit: Ctrl+Z takes it off and leaves the project unmodified, Edit > Redo puts it back.</summary>
         [AvaloniaFact]
         public void ElementPlacedIsUndoneAndRedone()
         {
@@ -284,7 +284,7 @@ namespace RenreNex.Tests
             Assert.Equal("Stock1", ((DesignElement)Assert.Single(entries)).GetName());
         }
 
-        /// <summary>J18: Help > Topics hands the documentation file that the build placed and Feedback the mail link to the launcher (the headless one opens nothing, so the message says that the document could not be opened, with its path, and names the link); Register is refused and stays offered; About shows the text with no one registered.</summary>
+        /// <summary>Help > Topics hands the documentation file that the build placed and Feedback the mail link to the launcher (the headless one opens nothing, so the message says that the document could not be opened, with its path, and names the link); Register is refused and stays offered; About shows the text with no one registered.</summary>
         [AvaloniaFact]
         public void HelpMenuOpensItsTargets()
         {
@@ -310,7 +310,7 @@ namespace RenreNex.Tests
             Assert.Contains("Registered to: ---", message());
         }
 
-        /// <summary>J3: the command line opens one file at most; a project that names external modules asks to be trusted, and No starts a new model instead.</summary>
+        /// <summary>The command line opens one file at most; a project that names external modules asks to be trusted, and No starts a new model instead.</summary>
         [AvaloniaFact]
         public void OpeningRefusesManyFilesAndUntrustedModules()
         {
@@ -340,7 +340,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J5: the navigation tree's menu deletes the page chosen in the tree, after yes, and moves a page down; the tabs follow.</summary>
+        /// <summary>The navigation tree's menu deletes the page chosen in the tree, after yes, and moves a page down; the tabs follow.</summary>
         [AvaloniaFact]
         public void TreeMenuDeletesAndMovesItsPage()
         {
@@ -362,7 +362,7 @@ namespace RenreNex.Tests
             Assert.Equal("Diagram 1", ((TextBlock)((TabItem)form.MainDiagram.TabControl.Items[form.MainDiagram.GetSelectedTabIndex()]).Header).Text);
         }
 
-        /// <summary>J5: the tab menu's move items follow the tab chosen: the chosen page is moved right, then left, and stays chosen.</summary>
+        /// <summary>The tab menu's move items follow the tab chosen: the chosen page is moved right, then left, and stays chosen.</summary>
         [AvaloniaFact]
         public void TabMenuMovesTheChosenPage()
         {
@@ -383,7 +383,7 @@ namespace RenreNex.Tests
             Assert.False(item("Move to the left").IsEnabled);
         }
 
-        /// <summary>J1: closing a modified project asks first; No closes the window, Yes saves through the picker and then closes it.</summary>
+        /// <summary>Closing a modified project asks first; No closes the window, Yes saves through the picker and then closes it.</summary>
         [AvaloniaFact]
         public void ClosingModifiedProjectAsksToSave()
         {
@@ -412,7 +412,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J1: Yes through Avalonia's own picker window (a desktop's without GTK): a cancelled picker leaves the window open, a picked file is written and the program ends, no window left to stop it.</summary>
+        /// <summary>Yes through Avalonia's own picker window (a desktop's without GTK): a cancelled picker leaves the window open, a picked file is written and the program ends, no window left to stop it.</summary>
         [AvaloniaFact]
         public void YesThroughThePickerWindowEndsTheProgram()
         {
@@ -456,7 +456,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J2, J3: the Yes of New and of Open waits for the save through the picker, then gives the new model and the open picker.</summary>
+        /// <summary>The Yes of New and of Open waits for the save through the picker, then gives the new model and the open picker.</summary>
         [AvaloniaFact]
         public void YesSavesThroughThePickerBeforeNewAndOpen()
         {
@@ -485,7 +485,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J3: a file that is not a project fails to open: after the message a new model stands under no file's name, Save all leaves the old file alone, and edits are recorded.</summary>
+        /// <summary>A file that is not a project fails to open: after the message a new model stands under no file's name, Save all leaves the old file alone, and edits are recorded.</summary>
         [AvaloniaFact]
         public void FailedOpenLeavesTheOldFileAlone()
         {
@@ -514,7 +514,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J4: a project saved as into a folder with a space in its name bears the folder's name, and Ctrl+S writes it there again.</summary>
+        /// <summary>A project saved as into a folder with a space in its name bears the folder's name, and Ctrl+S writes it there again.</summary>
         [AvaloniaFact]
         public void SavedIntoFolderWithSpaceSavesAgain()
         {
@@ -540,7 +540,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J1: closing the window stops the run going on.</summary>
+        /// <summary>Closing the window stops the run going on.</summary>
         [AvaloniaFact]
         public void ClosingStopsTheRun()
         {

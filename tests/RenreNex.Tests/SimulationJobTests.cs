@@ -21,7 +21,7 @@ using Xunit;
 namespace RenreNex.Tests
 {
 	/// <summary>
-	/// J14, J15 and J16 from the project window: a model drawn on a page with its equations is
+	/// A model drawn on a page with its equations is
 	/// run, its results reach the providers, and it is exported as an application.
 	/// </summary>
 	public class SimulationJobTests
@@ -149,7 +149,7 @@ namespace RenreNex.Tests
 			throw new InvalidOperationException(name);
 		}
 
-		/// <summary>J14: the drawn model runs with Euler's method and with Runge-Kutta's to its values, which the table of the results window shows at the stop time (J15).</summary>
+		/// <summary>The drawn model runs with Euler's method and with Runge-Kutta's to its values, which the table of the results window shows at the stop time.</summary>
 		[AvaloniaTheory]
 		[InlineData(ViewState.Euler)]
 		[InlineData(ViewState.RungeKutta2)]
@@ -201,7 +201,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: a conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2): it holds 1 * 2, its outflow carries 1 (nothing overflows or leaks without a capacity and a decay rate), and its flow out of the kind outflow, with no equation of its own, is that outflow, which fills the stock downstream (Stock2) from the time 2.</summary>
+		/// <summary>A conveyor stock conveys its inflow (Flow2 = 1) over the transit time its equation gives (2): it holds 1 * 2, its outflow carries 1 (nothing overflows or leaks without a capacity and a decay rate), and its flow out of the kind outflow, with no equation of its own, is that outflow, which fills the stock downstream (Stock2) from the time 2.</summary>
 		[AvaloniaFact]
 		public void ConveyorStockConveysItsInflow()
 		{
@@ -252,7 +252,7 @@ namespace RenreNex.Tests
 		}
 
 		/// <summary>
-		/// J14: a queue and a server written as equations: transacts come by an exponential stream
+		/// A queue and a server written as equations: transacts come by an exponential stream
 		/// of the mean gap 1, queue for the facility, hold it for the service time and leave; the
 		/// queue's content grows when the service time exceeds the gap and stays near zero when it
 		/// is far below, and the facility is in use while a transact holds it.
@@ -275,7 +275,7 @@ namespace RenreNex.Tests
 		}
 
 		/// <summary>
-		/// J14: the process forms in equations give what the run makes of them, read at the stop
+		/// The process forms in equations give what the run makes of them, read at the stop
 		/// time 50 from the last auxiliary; the transacts come at 1, 2, 3, ... (Stream.random(1, 1)).
 		/// </summary>
 		[AvaloniaTheory]
@@ -313,7 +313,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J15: the chart of the results window is drawn from the run's series; Reset drops the results.</summary>
+		/// <summary>The chart of the results window is drawn from the run's series; Reset drops the results.</summary>
 		[AvaloniaFact]
 		public void ChartShowsTheRunAndResetDropsIt()
 		{
@@ -329,7 +329,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J15: the results window lists the last values of every run, a row for each run after the names.</summary>
+		/// <summary>The results window lists the last values of every run, a row for each run after the names.</summary>
 		[AvaloniaFact]
 		public void LastValuesOfEveryRunAreListed()
 		{
@@ -344,7 +344,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J13: the randomness, the seed and the run count reach the runs: a random draw differs from run to run with the strong generator, and the seeded generator draws the same again when the model is started again.</summary>
+		/// <summary>The randomness, the seed and the run count reach the runs: a random draw differs from run to run with the strong generator, and the seeded generator draws the same again when the model is started again.</summary>
 		[AvaloniaFact]
 		public void RandomnessSeedAndRunCountReachTheRuns()
 		{
@@ -368,7 +368,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: a run with a small time step goes on to the stop time (the most steps logged limit only a logged run).</summary>
+		/// <summary>A run with a small time step goes on to the stop time (the most steps logged limit only a logged run).</summary>
 		[AvaloniaFact]
 		public void SmallTimeStepRunsToTheStopTime()
 		{
@@ -379,7 +379,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
+		/// <summary>Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
 		[AvaloniaFact]
 		public void StopEndsTheRunsBeforeTheirCount()
 		{
@@ -404,7 +404,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J1, J14: a run of 10^7 steps is under way at once (its first step reaches the text report within 3 s, where holding every step at the start took over 7 s), and Stop ends it.</summary>
+		/// <summary>A run of 10^7 steps is under way at once (its first step reaches the text report within 3 s, where holding every step at the start took over 7 s), and Stop ends it.</summary>
 		[AvaloniaFact]
 		public void StopEndsALongRunAtOnce()
 		{
@@ -430,7 +430,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J15: the text report of a run of many steps has a line for each integration time, and lays out only the lines in view.</summary>
+		/// <summary>The text report of a run of many steps has a line for each integration time, and lays out only the lines in view.</summary>
 		[AvaloniaFact]
 		public void TextReportLaysOutOnlyTheLinesInView()
 		{
@@ -444,7 +444,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J14: a model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
+		/// <summary>A model with a name that nothing defines is not run; the window says it is unresolved and the source names the name.</summary>
 		[AvaloniaFact]
 		public void UnresolvedNameShowsItsMessage()
 		{
@@ -458,7 +458,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J10's errors come from the equation's reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, an index of an array with no range, a block's phrase not written as the editor offers it.</summary>
+		/// <summary>An equation's errors come from its reading: an incomplete or unreadable equation, an unknown function, a wrong count of arguments, a table's point that is not a pair of numbers, an index of an array with no range, a block's phrase not written as the editor offers it.</summary>
 		[AvaloniaTheory]
 		[InlineData("Stock1 *", "Incomplete expression")]
 		[InlineData("(Stock1 + 1", "Expected the right parenthesis")]
@@ -520,7 +520,7 @@ namespace RenreNex.Tests
 			}
 		}
 
-		/// <summary>J16: after a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill; it runs with the project's method, randomness, seed and run count to the values of the program's runs.</summary>
+		/// <summary>After a run, the application is exported beside the model's code, the four files from their templates with nothing left to fill; it runs with the project's method, randomness, seed and run count to the values of the program's runs.</summary>
 		[AvaloniaFact]
 		public void ExportedApplicationHasItsFourFilesFilledIn()
 		{

@@ -16,7 +16,7 @@ namespace RenreNex.Tests
 
     public class StartTests
     {
-        /// <summary>J1: the App, started headless, opens its main window.</summary>
+        /// <summary>The App, started headless, opens its main window.</summary>
         [AvaloniaFact]
         public void AppOpensMainWindow()
         {

@@ -36,7 +36,7 @@ namespace RenreNex.Tests
             editor.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == text).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         }
 
-        /// <summary>J12: Simulation > Subdomain specs > Edit subdomain... adds subdomains with their names and titles; an empty or repeated name is refused; OK gives them to the project, which lists them in the menu, saves them and undoes them.</summary>
+        /// <summary>Simulation > Subdomain specs > Edit subdomain... adds subdomains with their names and titles; an empty or repeated name is refused; OK gives them to the project, which lists them in the menu, saves them and undoes them.</summary>
         [AvaloniaFact]
         public void SubdomainsAreEditedListedAndSaved()
         {
@@ -88,7 +88,7 @@ namespace RenreNex.Tests
             }
         }
 
-        /// <summary>J12: the subdomain editor opens on the first subdomain with its name and title, Apply off, and applies the name typed there.</summary>
+        /// <summary>The subdomain editor opens on the first subdomain with its name and title, Apply off, and applies the name typed there.</summary>
         [AvaloniaFact]
         public void EditorShowsAndAppliesTheFirstSubdomain()
         {

@@ -166,7 +166,7 @@ namespace RenreNex.Tests
 	}
 
 	/// <summary>
-	/// J14's translator pipeline: a model domain through CacheModelFactory to a compile unit that
+	/// The translator pipeline: a model domain through CacheModelFactory to a compile unit that
 	/// ModelCompiler compiles and that runs on the simulation library.
 	/// </summary>
 	public class TranslatorPipelineTests
