@@ -9,7 +9,7 @@ using Xunit;
 namespace RenreNex.Tests
 {
     /// <summary>
-    /// Rules of 014 (model, commands, adapters) that the jobs rest on.
+    /// Rules of 014 (model, commands, adapters) that the program rests on.
     /// </summary>
     public class App014Tests
     {
