@@ -1788,7 +1788,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         }
         // A target with raised priority is not entered. Instead the source's sorted mark is
         // dropped through Invalidate, so it will be visited again.
-        if (target.priority != 0)
+        if (target.priority != Priority.Normal)
         {
             source.Invalidate();
             return;
@@ -1820,7 +1820,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             source.AdvanceSort(ref state, ref link, ref child);
             return;
         }
-        if (!(source.priority != 0) && source.inputHead.NextOutput == null)
+        if (!(source.priority != Priority.Normal) && source.inputHead.NextOutput == null)
         {
             source.inputHead.NextOutput = source.inputHead;
             source.outputHead.NextInput = source.outputHead;
@@ -1839,7 +1839,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (parent.priority != 0)
+        if (parent.priority != Priority.Normal)
         {
             unit.Invalidate();
             unit.AdvanceSort(ref state, ref link, ref child);
@@ -1875,7 +1875,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return;
         }
         // A raised-priority child makes its parent lose the sorted mark instead of being entered.
-        if (unit.priority != 0)
+        if (unit.priority != Priority.Normal)
         {
             parent.Invalidate();
             return;
@@ -1905,7 +1905,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             source.AdvanceVisit(ref state, ref link, ref child);
             return;
         }
-        if (!(source.priority != 0))
+        if (!(source.priority != Priority.Normal))
         {
             if (source.inputHead.NextOutput == null || source.outputHead.NextInput != null)
             {
@@ -1924,7 +1924,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (parent.priority != 0)
+        if (parent.priority != Priority.Normal)
         {
             unit.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -1951,7 +1951,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             unit.ResumeVisit(ref state, ref link, ref child);
             return;
         }
-        if (!(unit.priority != 0))
+        if (!(unit.priority != Priority.Normal))
         {
             if (unit.inputHead.NextOutput == null || unit.outputHead.NextInput != null)
             {
@@ -1979,7 +1979,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             link = target.inputHead;
             return;
         }
-        if (!(target.priority != 0) && target.inputHead.NextOutput != null)
+        if (!(target.priority != Priority.Normal) && target.inputHead.NextOutput != null)
         {
             if (target.outputHead.NextInput != null)
             {
@@ -2006,7 +2006,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             source.AdvanceSort(ref state, ref link, ref child);
             return;
         }
-        if (!(source.priority != 0) && source.inputHead.NextOutput != null)
+        if (!(source.priority != Priority.Normal) && source.inputHead.NextOutput != null)
         {
             if (source.outputHead.NextInput != null)
             {
@@ -2026,7 +2026,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (parent.priority != 0)
+        if (parent.priority != Priority.Normal)
         {
             unit.AdvanceSort(ref state, ref link, ref child);
             return;
@@ -2058,7 +2058,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             unit.ResumeSort(ref state, ref link, ref child);
             return;
         }
-        if (!(unit.priority != 0) && unit.inputHead.NextOutput != null)
+        if (!(unit.priority != Priority.Normal) && unit.inputHead.NextOutput != null)
         {
             if (unit.outputHead.NextInput != null)
             {
@@ -2080,7 +2080,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     internal void Sort()
     {
-        if (priority == 0 && inputHead.NextOutput == null)
+        if (priority == Priority.Normal && inputHead.NextOutput == null)
         {
             inputHead.NextOutput = inputHead;
             outputHead.NextInput = outputHead;
@@ -2120,7 +2120,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     private void Invalidate()
     {
-        if (priority == 0 && inputHead.NextOutput != null && outputHead.NextInput != null)
+        if (priority == Priority.Normal && inputHead.NextOutput != null && outputHead.NextInput != null)
         {
             outputHead.NextInput = null;
             visitLink = null;
@@ -2158,7 +2158,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     internal void Unsort()
     {
-        if (priority == 0 && inputHead.NextOutput != null)
+        if (priority == Priority.Normal && inputHead.NextOutput != null)
         {
             // A fully sorted unit becomes persistent, so its activations survive the unsort.
             if (outputHead.NextInput != null)
