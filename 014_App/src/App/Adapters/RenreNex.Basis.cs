@@ -1276,7 +1276,7 @@ namespace App.Adapters
 			// endpoint picked by direction is returned: y0 if direction is negative, else y1.
 			// Otherwise this is a straight line through (x0,y0) and (x1,y1). Example: x=2 between
 			// (0,0) and (4,8) gives 4.
-			double result = ((!(Math.Abs(x1 - x0) > 1E-07)) ? ((direction < 0.0) ? y0 : y1) : (y0 + (x - x0) * (y1 - y0) / (x1 - x0)));
+			double result = ((!(Math.Abs(x1 - x0) > Tolerance)) ? ((direction < 0.0) ? y0 : y1) : (y0 + (x - x0) * (y1 - y0) / (x1 - x0)));
 			// The result is snapped to the y resolution so that stored values always carry
 			// yPrecision decimals.
 			if (yPrecision >= 0 && yPrecision <= 15)
