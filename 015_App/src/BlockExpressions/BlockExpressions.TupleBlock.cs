@@ -9,7 +9,7 @@ namespace BlockExpressions
 	/// <summary>Represents an array.</summary>
 	public partial class TupleBlock : global::Expressions.ComputedExpression
 	{
-		private global::a.EvalContext bor;
+		private global::ExpressionSemantics.EvalContext bor;
 		private int[] bov;
 		private C.Operand[] bos;
 		/// <summary>Initializes a new instance of the class.</summary>
@@ -26,7 +26,7 @@ namespace BlockExpressions
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
 		/// <param name="items">An array of items.</param>
 		protected TupleBlock(
-			a.EvalContext env,
+			ExpressionSemantics.EvalContext env,
 			params global::C.Operand[] items)
 		{
 			this.bor = env;
@@ -36,7 +36,7 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Translate(a.EvalContext env)
+		public override global::C.Operand Translate(ExpressionSemantics.EvalContext env)
 		{
 			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
@@ -49,7 +49,7 @@ namespace BlockExpressions
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand TranslateDirect(a.EvalContext env)
+		public override global::C.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
 		{
 			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
@@ -69,7 +69,7 @@ namespace BlockExpressions
 			return string.Format("simulation.Bind(SimulationModule.OfArray({0}), function(ys) {{\n  return simulation.Return(TranslationOptionModule.Arr(0, ys));\n}})", list);
 		}
 		
-		private a.ActionShape ResolveType()
+		private ExpressionSemantics.ActionShape ResolveType()
 		{
 			Trace.Assert(this.bor != null, "unit != null");
 			// The shape is cached in bov. An empty shape means the nesting is ragged, which gives
@@ -88,7 +88,7 @@ namespace BlockExpressions
 					this.bor.T().i());
 			}
 			// Item types are folded starting from apz across all leaves in order.
-			a.ActionShape itemType = this.CombineTypes(global::a.ActionShape.apz, this.bov);
+			ExpressionSemantics.ActionShape itemType = this.CombineTypes(global::ExpressionSemantics.ActionShape.apz, this.bov);
 			// The memoized value is rebuilt only when the combined item type changes; otherwise
 			// the same instance is returned.
 			if (this.bou == null)
@@ -103,12 +103,12 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef ResultKind()
+		public override ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new a.TypeRef(this.ResolveType());
+			return new ExpressionSemantics.TypeRef(this.ResolveType());
 		}
 		
-		private a.ActionShape ResolveStrictType()
+		private ExpressionSemantics.ActionShape ResolveStrictType()
 		{
 			Trace.Assert(this.bor != null, "unit != null");
 			if (this.bov == null)
@@ -125,7 +125,7 @@ namespace BlockExpressions
 				this.bot = new global::Expressions.ShapeInfo(this.bov,
 					this.bor.T().i());
 			}
-			a.ActionShape itemType = this.CombineStrictTypes(global::a.ActionShape.apz, this.bov);
+			ExpressionSemantics.ActionShape itemType = this.CombineStrictTypes(global::ExpressionSemantics.ActionShape.apz, this.bov);
 			if (this.bou == null)
 			{
 				this.bou = new global::C.MemoizedValue(itemType, this.bot);
@@ -138,9 +138,9 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef RequireKind()
+		public override ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new a.TypeRef(this.ResolveStrictType());
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictType());
 		}
 
 		/// <summary>Generate a code.</summary>
@@ -326,8 +326,8 @@ namespace BlockExpressions
 			}
 		}
 		
-		private a.ActionShape CombineTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes)
 		{
 			return this.CombineTypes(candidateType, sizes, 0);
@@ -336,8 +336,8 @@ namespace BlockExpressions
 		/// <summary>
 		/// The casts below rely on HasShape having confirmed that every inner level is a tuple.
 		/// </summary>
-		private a.ActionShape CombineTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes,
 			int depth)
 		{
@@ -347,7 +347,7 @@ namespace BlockExpressions
 				{
 					// The candidate is updated and then tested. The first leaf that fails the test
 					// ends the whole combination with "nothing".
-					if (!global::a.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
+					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
 						return global::C.ComputationNothing.a;
 					}
@@ -363,15 +363,15 @@ namespace BlockExpressions
 			return candidateType;
 		}
 
-		private a.ActionShape CombineStrictTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineStrictTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes)
 		{
 			return this.CombineStrictTypes(candidateType, sizes, 0);
 		}
 
-		private a.ActionShape CombineStrictTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineStrictTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes,
 			int depth)
 		{
@@ -379,7 +379,7 @@ namespace BlockExpressions
 			{
 				for (int index = 0; index < this.bos.Length; index++)
 				{
-					if (!global::a.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
+					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
 						// The error points at the offending item rather than the whole tuple.
 						throw new global::d.CompilationError(this.bos[index],

@@ -28,14 +28,14 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Translate(a.EvalContext env)
+		public override global::C.Operand Translate(ExpressionSemantics.EvalContext env)
 		{
 			return new global::Blocks.IdentityBlock().Translate(env);
 		}
 			
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand TranslateDirect(a.EvalContext env)
+		public override global::C.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
 		{
 			// first of all, we should unpack
 			// the block, so that all calculations
@@ -43,7 +43,7 @@ namespace BlockExpressions
 			// the current unit if the translation
 
 			string name = null;
-			a.Space space = env.T();
+			ExpressionSemantics.Space space = env.T();
 			// The counter is read and then incremented, so each call gets a distinct space name
 			// within one run.
 			name = "(unlink-block-" + A++ + ")";
@@ -52,15 +52,15 @@ namespace BlockExpressions
 			// The delay space hangs off the unlink space, and the transact and calc spaces both
 			// hang off the delay space. Each name extends its parent's name with a fixed suffix.
 			global::C.BlockVariable delaySpace = new Y(env.T(), unlinkSpace.d() + ".(delay)");
-			global::C.BlockVariable transactSpace = new global::Expressions.TransactBlock((a.Space)delaySpace, delaySpace.d() + ".(transact)");
-			x calcSpace = new x((a.Space)delaySpace, delaySpace.d() + ".(calc-transact)");
+			global::C.BlockVariable transactSpace = new global::Expressions.TransactBlock((ExpressionSemantics.Space)delaySpace, delaySpace.d() + ".(transact)");
+			x calcSpace = new x((ExpressionSemantics.Space)delaySpace, delaySpace.d() + ".(calc-transact)");
 
 			// create the free variables
 
-			a.EvalContext valueVar = unlinkSpace.e().b("(value)");
-			a.EvalContext chainVar = transactSpace.e().b("(link-chain)");
-			a.EvalContext blockVar = calcSpace.e().b("(block)");
-			a.EvalContext entityVar = unlinkSpace.e().b("(entity)");
+			ExpressionSemantics.EvalContext valueVar = unlinkSpace.e().b("(value)");
+			ExpressionSemantics.EvalContext chainVar = transactSpace.e().b("(link-chain)");
+			ExpressionSemantics.EvalContext blockVar = calcSpace.e().b("(block)");
+			ExpressionSemantics.EvalContext entityVar = unlinkSpace.e().b("(entity)");
 
 			// register the value identifier
 

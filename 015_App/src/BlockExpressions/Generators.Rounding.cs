@@ -3,6 +3,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using a;
+using ExpressionSemantics;
 using A;
 using B;
 using C;

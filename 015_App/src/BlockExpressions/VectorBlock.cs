@@ -1,4 +1,5 @@
 using a;
+using ExpressionSemantics;
 using App.Expressions;
 using Blocks;
 using Blocks2;

@@ -3,6 +3,7 @@ using System.CodeDom;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 using d;
 using Expressions;
 using Translation;
@@ -11,7 +12,7 @@ namespace Blocks
 {
 	public partial class LeakFlowExpression : ComputedExpression
 	{
-		private global::a.EvalContext evaluationUnit;
+		private global::ExpressionSemantics.EvalContext evaluationUnit;
 		private global::C.Operand innerExpression;
 		public LeakFlowExpression (Operand innerExpression, EvalContext evaluationUnit)
 		{

@@ -6,6 +6,7 @@ using C;
 using Expressions;
 using Invocation;
 using a;
+using ExpressionSemantics;
 
 namespace Blocks;
 

@@ -12,6 +12,7 @@ using D;
 using Expressions;
 using StreamAndUnlinkExpressions;
 using a;
+using ExpressionSemantics;
 using d;
 
 namespace Blocks;

@@ -2,6 +2,7 @@ using System.Diagnostics;
 
 using C;
 using a;
+using ExpressionSemantics;
 using Blocks;
 using Expressions;
 using StreamAndUnlinkExpressions;

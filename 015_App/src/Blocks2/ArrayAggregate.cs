@@ -6,6 +6,7 @@ using A;
 using C;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
 using Translation;
 

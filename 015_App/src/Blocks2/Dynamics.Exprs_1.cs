@@ -3,13 +3,13 @@ namespace Blocks2
 	public partial class FacilityUtilisationCount : global::Translation.ComputationBase
 	{
 		private global::C.Operand cit;
-		private global::a.EvalContext cis;
+		private global::ExpressionSemantics.EvalContext cis;
 		/// <summary>
 		/// Only Advance calls this, to bind the copy to a unit; the public constructor sets cis to
 		/// null.
 		/// </summary>
 		protected
-		FacilityUtilisationCount (global::a.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCount (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
 		{
 			this.cis = This;
 			this.cit = arg;
@@ -27,7 +27,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying drops the facility argument and resolves a wrapper around the integer
 			// constant 0 in the same unit.
@@ -37,7 +37,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy stores the unit in cis for the emit steps and bindings, together with the
 			// argument copied into that unit.
@@ -47,21 +47,21 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Returns ami rather than throwing when the argument is not a facility, unlike
 			// GetFacilityKind.
-			if (global::a.ActionShape.L (cit.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.apx);
+			if (global::ExpressionSemantics.ActionShape.L (cit.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apx);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cit.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.apx);
+			if (global::ExpressionSemantics.ActionShape.L (cit.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apx);
 			} else {
 				// The error is reported against the argument, not against this expression.
 				throw new global::d.CompilationError (cit, "Expected the facility entity");
@@ -103,7 +103,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// All emit steps hand over cis and cit, with cis still null if the expression was
 			// never advanced.
@@ -115,7 +115,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.A (code, mode, this.cis, this.cit);
 		}
@@ -125,7 +125,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.d.A (code, mode, index, this.cis, this.cit);
@@ -136,14 +136,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.a (code, mode, this.cis, this.cit);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.B (code, mode, this.cis, this.cit);
 		}
@@ -163,7 +163,7 @@ namespace Blocks2
 
 		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityUtilisationCountBinding (FacilityUtilisationCount This)
 			{

@@ -3,12 +3,12 @@ namespace Blocks2
 	public partial class FacilityUtilisationCountStats : global::Translation.ComputationBase
 	{
 		private global::C.Operand cix;
-		private global::a.EvalContext ciw;
+		private global::ExpressionSemantics.EvalContext ciw;
 		/// <summary>
 		/// Advance uses this to tie the copy to a unit; otherwise ciw stays null.
 		/// </summary>
 		protected
-		FacilityUtilisationCountStats (global::a.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCountStats (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
 		{
 			this.ciw = This;
 			this.cix = arg;
@@ -23,7 +23,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// A fresh F.T sample is paired with the integer constant 0 in an
 			// IntTimingStatsAddBlock; the argument is not read.
@@ -46,7 +46,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// ciw on the copy is the unit that the emit steps and the binding pass on.
 			return new global::Blocks2.FacilityUtilisationCountStats (unit, cix.g (unit));
@@ -55,21 +55,21 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Probe form: ami for a non-facility argument, where GetFacilityKind raises a
 			// CompilationError.
-			if (global::a.ActionShape.L (cix.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.are);
+			if (global::ExpressionSemantics.ActionShape.L (cix.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.are);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cix.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.are);
+			if (global::ExpressionSemantics.ActionShape.L (cix.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.are);
 			} else {
 				throw new global::d.CompilationError (cix, "Expected the facility entity");
 			}
@@ -110,7 +110,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// The helpers in E get both fields; ciw is null for an expression made by the public
 			// constructor.
@@ -122,7 +122,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.A (code, mode, this.ciw, this.cix);
 		}
@@ -132,7 +132,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.E.A (code, mode, index, this.ciw, this.cix);
@@ -143,14 +143,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.a (code, mode, this.ciw, this.cix);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.B (code, mode, this.ciw, this.cix);
 		}
@@ -173,7 +173,7 @@ namespace Blocks2
 		/// </summary>
 		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityUtilisationCountStatsBinding (FacilityUtilisationCountStats This)
 			{

@@ -3,13 +3,13 @@ namespace Blocks2
 	public partial class FacilityWaitTime : global::Translation.ComputationBase
 	{
 		private global::C.Operand cjb;
-		private global::a.EvalContext cja;
+		private global::ExpressionSemantics.EvalContext cja;
 		/// <summary>
 		/// Only Advance calls this, giving the copy its unit; the public constructor leaves cja
 		/// null.
 		/// </summary>
 		protected
-		FacilityWaitTime (global::a.EvalContext This, global::C.Operand arg)
+		FacilityWaitTime (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
 		{
 			this.cja = This;
 			this.cjb = arg;
@@ -27,7 +27,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying swaps the expression for a wrapper around a new F.r sample; the argument
 			// is dropped.
@@ -45,7 +45,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy holds the unit in cja, which the emit steps and binding use, and the
 			// argument copied into that unit.
@@ -55,21 +55,21 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Returns ami for a non-facility argument; GetFacilityKind throws a CompilationError
 			// in that case.
-			if (global::a.ActionShape.L (cjb.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.arc);
+			if (global::ExpressionSemantics.ActionShape.L (cjb.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.arc);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cjb.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.arc);
+			if (global::ExpressionSemantics.ActionShape.L (cjb.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.arc);
 			} else {
 				throw new global::d.CompilationError (cjb, "Expected the facility entity");
 			}
@@ -110,7 +110,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// The helpers in e receive cja as it is, which is null before Advance.
 			global::Translation.e.A (code, mode, this.cja, this.cjb);
@@ -121,7 +121,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.e.A (code, mode, this.cja, this.cjb);
 		}
@@ -131,7 +131,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.e.A (code, mode, index, this.cja, this.cjb);
@@ -142,14 +142,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.e.a (code, mode, this.cja, this.cjb);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.e.B (code, mode, this.cja, this.cjb);
 		}
@@ -172,7 +172,7 @@ namespace Blocks2
 		/// </summary>
 		protected class FacilityWaitTimeBinding : global::d.P, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityWaitTimeBinding (FacilityWaitTime This)
 			{

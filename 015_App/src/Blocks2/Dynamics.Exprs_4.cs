@@ -3,12 +3,12 @@ namespace Blocks2
 	public partial class GatherExpression : global::Translation.ComputationBase
 	{
 		private global::C.Operand cjf;
-		private global::a.EvalContext cje;
+		private global::ExpressionSemantics.EvalContext cje;
 		/// <summary>
 		/// Advance uses this to keep the unit in cje, which Unwrap checks.
 		/// </summary>
 		protected
-		GatherExpression (global::a.EvalContext This, global::C.Operand arg)
+		GatherExpression (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
 		{
 			this.cje = This;
 			this.cjf = arg;
@@ -26,7 +26,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying ignores the argument and yields the identity block resolved in the unit.
 			return new global::Blocks2.ForwardBuilder ().Generate (unit);
@@ -35,7 +35,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			return new global::Blocks2.GatherExpression (unit, cjf.g (unit));
 		}
@@ -43,10 +43,10 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		private global::a.ActionShape TryRestrictType (global::a.ActionShape t)
+		private global::ExpressionSemantics.ActionShape TryRestrictType (global::ExpressionSemantics.ActionShape t)
 		{
-			if (global::a.ActionShape.B (t)) {
-				return global::a.ActionShape.aqi;
+			if (global::ExpressionSemantics.ActionShape.B (t)) {
+				return global::ExpressionSemantics.ActionShape.aqi;
 			} else {
 				// A non-scalar shape yields ComputationNothing.a here instead of an error.
 				return global::C.ComputationNothing.a;
@@ -56,10 +56,10 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		private global::a.ActionShape RestrictType (global::a.ActionShape t)
+		private global::ExpressionSemantics.ActionShape RestrictType (global::ExpressionSemantics.ActionShape t)
 		{
-			if (global::a.ActionShape.B (t)) {
-				return global::a.ActionShape.aqi;
+			if (global::ExpressionSemantics.ActionShape.B (t)) {
+				return global::ExpressionSemantics.ActionShape.aqi;
 			} else {
 				throw new global::d.CompilationError (cjf, "Expected a scalar expression");
 			}
@@ -68,19 +68,19 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Only a scalar argument passes; the result type is then aqi whatever the input shape
 			// was.
 			return
-				new global::a.TypeRef (
+				new global::ExpressionSemantics.TypeRef (
 					TryRestrictType (cjf.v ().A ()));
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
 			return
-				new global::a.TypeRef (
+				new global::ExpressionSemantics.TypeRef (
 					RestrictType (cjf.W().A()));
 		}
 
@@ -119,7 +119,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -128,7 +128,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 		}
@@ -147,7 +147,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -157,7 +157,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 

@@ -2,12 +2,12 @@ namespace Blocks2
 {
 	public partial class ForwardBuilder : global::Translation.ComputationBase
 	{
-		private global::a.EvalContext cjl;
+		private global::ExpressionSemantics.EvalContext cjl;
 		/// <summary>
 		/// Keeps the unit so that Resolve and Advance each return a copy tied to the given unit.
 		/// </summary>
 		protected
-		ForwardBuilder (global::a.EvalContext This)
+		ForwardBuilder (global::ExpressionSemantics.EvalContext This)
 		{
 			this.cjl = This;
 		}
@@ -23,7 +23,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// There is no argument to simplify, so resolving just rebinds to the unit.
 			return
@@ -33,7 +33,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			return
 				new global::Blocks2.ForwardBuilder (unit);
@@ -42,17 +42,17 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// The kind is fixed at aqh, so both the probing and the checking form always succeed.
 			return
-				new global::a.TypeRef (global::a.ActionShape.aqh);
+				new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.aqh);
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
 			return
-				new global::a.TypeRef (global::a.ActionShape.aqh);
+				new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.aqh);
 		}
 
 		public override string BuildBindScript (string arg)
@@ -87,7 +87,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -96,7 +96,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -105,7 +105,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 		}
@@ -115,7 +115,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -124,7 +124,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 

@@ -12,7 +12,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			return this.A.Generate (unit);
 		}
@@ -20,7 +20,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Advance resolves rather than advances the wrapped node, so both steps give the same
 			// result for the same unit.

@@ -3,11 +3,11 @@ namespace Blocks2
 	public partial class InstanceExpression : global::Translation.ComputationBase
 	{
 		private global::C.ExpressionNode cjn;
-		private global::a.EvalContext cjm;
+		private global::ExpressionSemantics.EvalContext cjm;
 		/// <summary>
 		/// Create an expression bound to the equation, assigning it to the first specified unit.
 		/// </summary>
-		public InstanceExpression (global::a.EvalContext unit)
+		public InstanceExpression (global::ExpressionSemantics.EvalContext unit)
 		{
 			this.cjm = unit;
 			this.cjn = null;
@@ -17,7 +17,7 @@ namespace Blocks2
 		/// Create an expression bound to the equation, assigning it to the first specified unit,
 		/// and redefining the instance unit with the second one.
 		/// </summary>
-		public InstanceExpression (global::a.EvalContext unit,
+		public InstanceExpression (global::ExpressionSemantics.EvalContext unit,
 		          global::C.ExpressionNode old_unit)
 		{
 			this.cjm = unit;
@@ -27,7 +27,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Units are compared by reference: both must belong to the same system of equations.
 			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
@@ -47,7 +47,7 @@ namespace Blocks2
 				// cjm.
 				return this.cjn.GenerateChained (unit);
 			} else {
-				global::a.EvalContext x = cjm.Resolve ();
+				global::ExpressionSemantics.EvalContext x = cjm.Resolve ();
 				// The unit records the unit from cjm.aD() before deciding which expression to
 				// return.
 				unit.GetChildren ().Add (x);
@@ -66,7 +66,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
 				throw
@@ -87,12 +87,12 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			return cjm.GetTypeRef ();
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
 			return cjm.GetTypeRef ();
 		}
@@ -142,7 +142,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -151,7 +151,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -160,7 +160,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 		}
@@ -170,13 +170,13 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 

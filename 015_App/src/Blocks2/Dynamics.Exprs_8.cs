@@ -3,19 +3,19 @@ namespace Blocks2
 	public partial class IntegExpression : global::Translation.ComputationBase
 	{
 		private global::C.Operand cjr;
-		private global::a.EvalContext b;
-		private global::a.EvalContext cjq;
-		private global::a.EvalContext cjp;
-		private global::a.EvalContext cjo;
+		private global::ExpressionSemantics.EvalContext b;
+		private global::ExpressionSemantics.EvalContext cjq;
+		private global::ExpressionSemantics.EvalContext cjp;
+		private global::ExpressionSemantics.EvalContext cjo;
 		/// <summary>
 		/// Advance expects cjo, the synchronization unit expects cjq and the entity unit expects b
 		/// as the unit they are advanced in.
 		/// </summary>
 		public
-		IntegExpression (global::a.EvalContext o_unit,
-		            global::a.EvalContext v_unit,
-		            global::a.EvalContext s_unit,
-		            global::a.EvalContext i_unit,
+		IntegExpression (global::ExpressionSemantics.EvalContext o_unit,
+		            global::ExpressionSemantics.EvalContext v_unit,
+		            global::ExpressionSemantics.EvalContext s_unit,
+		            global::ExpressionSemantics.EvalContext i_unit,
 		            global::C.Operand expr)
 		{
 			cjo = o_unit;
@@ -28,7 +28,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Resolve is meant to run in the initial unit, cjo.aD(); the argument is resolved
 			// there and wrapped with that unit.
@@ -44,7 +44,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Advance expects the value unit itself, and one for which ac() holds.
 			global::System.Diagnostics.Trace.Assert ((object)unit == (object)cjo, "unit == value");
@@ -64,24 +64,24 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// The scalar check is made on the type of cjo.aD(), not on cjr.
 			if (cjo.aD ().u().b ()) {
 				return
-					new global::a.TypeRef (
-						global::a.ActionShape.apu);
+					new global::ExpressionSemantics.TypeRef (
+						global::ExpressionSemantics.ActionShape.apu);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
 			if (cjo.aD ().u().b ()) {
 				return
-					new global::a.TypeRef (
-						global::a.ActionShape.apu);
+					new global::ExpressionSemantics.TypeRef (
+						global::ExpressionSemantics.ActionShape.apu);
 			} else {
 				// The error is reported against cjr with the text A.s.A looks up for
 				// Scalar_Init_Integ.
@@ -135,7 +135,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// All emit steps go through c.Y with cjo only; cjp appears in the synchronization
 			// unit's emit steps.
@@ -147,7 +147,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::c.Y.A (code, mode, this.cjo);
 		}
@@ -157,7 +157,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::c.Y.A (code, mode, index, this.cjo);
@@ -168,14 +168,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::c.Y.a (code, mode, this.cjo);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::c.Y.B (code, mode, this.cjo);
 		}
@@ -282,7 +282,7 @@ namespace Blocks2
 			/// <summary>
 			/// Simplify the expression within the context of first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+			public override global::C.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
 			{
 				// Simplifying is not supported; this unit is meant to be advanced in cjq.
 				throw new global::System.InvalidOperationException();
@@ -291,7 +291,7 @@ namespace Blocks2
 			/// <summary>
 			/// Duplicate the expression within the first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+			public override global::C.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
 			{
 				global::System.Diagnostics.Trace.Assert (
 					(object)unit == (object)cjt.cjq,
@@ -308,25 +308,25 @@ namespace Blocks2
 			/// <summary>
 			/// Get type restriction.
 			/// </summary>
-			public override global::a.TypeRef TryGetFacilityKind ()
+			public override global::ExpressionSemantics.TypeRef TryGetFacilityKind ()
 			{
 				// Here the scalar check is on cjp's type, and the error names cju with the
 				// Scalar_Diff_Integ text.
 				if (cjt.cjp.u().b ()) {
 					return
-						new global::a.TypeRef (
-							global::a.ActionShape.apu);
+						new global::ExpressionSemantics.TypeRef (
+							global::ExpressionSemantics.ActionShape.apu);
 				} else {
-					return global::a.TypeRef.ami;
+					return global::ExpressionSemantics.TypeRef.ami;
 				}
 			}
 
-			public override global::a.TypeRef GetFacilityKind()
+			public override global::ExpressionSemantics.TypeRef GetFacilityKind()
 			{
 				if (cjt.cjp.u().b ()) {
 					return
-						new global::a.TypeRef (
-							global::a.ActionShape.apu);
+						new global::ExpressionSemantics.TypeRef (
+							global::ExpressionSemantics.ActionShape.apu);
 				} else {
 					throw new global::d.CompilationError (cju, global::A.s.A("Scalar_Diff_Integ"));
 				}
@@ -344,7 +344,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitMembers (
 				global::System.CodeDom.CodeTypeMemberCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 				global::c.Y.nq.A (code, mode, cjt.cjo, cjt.cjp);
 			}
@@ -354,7 +354,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitStatements (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 				global::c.Y.nq.A (code, mode, cjt.cjo, cjt.cjp);
 			}
@@ -364,7 +364,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitStatementsAt (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode,
+				global::ExpressionSemantics.GenOptions mode,
 				int index)
 			{
 				global::c.Y.nq.A (code, mode, index, cjt.cjo, cjt.cjp);
@@ -375,14 +375,14 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitSetup (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 				global::c.Y.nq.a (code, mode, cjt.cjo, cjt.cjp);
 			}
 
 			public override void EmitTeardown (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 				global::c.Y.nq.B (code, mode, cjt.cjo, cjt.cjp);
 			}
@@ -414,7 +414,7 @@ namespace Blocks2
 			/// <summary>
 			/// Simplify the expression within the context of first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Resolve (global::a.EvalContext unit)
+			public override global::C.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
 			{
 				throw new global::System.InvalidOperationException();
 			}
@@ -422,14 +422,14 @@ namespace Blocks2
 			/// <summary>
 			/// Duplicate the expression within the first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Advance (global::a.EvalContext unit)
+			public override global::C.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
 			{
 				// The entity unit is b, and it records the initial unit of cjo in v().
 				global::System.Diagnostics.Trace.Assert (
 					(object)unit == (object)cjv.b,
 					"unit == integ.entity");
 
-				unit.v ().F ((global::a.EvalContext)cjv.cjo.aD ());
+				unit.v ().F ((global::ExpressionSemantics.EvalContext)cjv.cjo.aD ());
 
 				return this;
 			}
@@ -437,20 +437,20 @@ namespace Blocks2
 			/// <summary>
 			/// Get type restriction.
 			/// </summary>
-			public override global::a.TypeRef TryGetFacilityKind ()
+			public override global::ExpressionSemantics.TypeRef TryGetFacilityKind ()
 			{
 				// The kind is fixed at aqf whatever the units' types, and nothing is emitted for
 				// this unit.
 				return
-					new global::a.TypeRef (
-						global::a.ActionShape.aqf);
+					new global::ExpressionSemantics.TypeRef (
+						global::ExpressionSemantics.ActionShape.aqf);
 			}
 
-			public override global::a.TypeRef GetFacilityKind()
+			public override global::ExpressionSemantics.TypeRef GetFacilityKind()
 			{
 				return
-					new global::a.TypeRef (
-						global::a.ActionShape.aqf);
+					new global::ExpressionSemantics.TypeRef (
+						global::ExpressionSemantics.ActionShape.aqf);
 			}
 
 			public override string RenderBinding (string arg)
@@ -463,7 +463,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitMembers (
 				global::System.CodeDom.CodeTypeMemberCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 			}
 
@@ -472,7 +472,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitStatements (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 			}
 
@@ -481,7 +481,7 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitStatementsAt (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode,
+				global::ExpressionSemantics.GenOptions mode,
 				int index)
 			{
 			}
@@ -491,13 +491,13 @@ namespace Blocks2
 			/// </summary>
 			public override void EmitSetup (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 			}
 
 			public override void EmitTeardown (
 				global::System.CodeDom.CodeStatementCollection code,
-				global::a.GenOptions mode)
+				global::ExpressionSemantics.GenOptions mode)
 			{
 			}
 

@@ -6,6 +6,7 @@ using B;
 using C;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
 using Translation;
 

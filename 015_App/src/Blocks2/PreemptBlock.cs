@@ -1,6 +1,7 @@
 namespace Blocks2
 {
     using a;
+    using ExpressionSemantics;
     using A;
     using C;
     using d;

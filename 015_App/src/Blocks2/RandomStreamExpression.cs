@@ -4,12 +4,12 @@ namespace Blocks2
 	{
 		private global::C.Operand cup;
 		private global::C.Operand cuo;
-		private global::a.EvalContext cun;
+		private global::ExpressionSemantics.EvalContext cun;
 		/// <summary>
 		/// The context is stored only for GetSourceExpression. The public constructor sets it to
 		/// null.
 		/// </summary>
-		protected RandomStreamExpression(a.EvalContext context, global::C.Operand first, global::C.Operand second)
+		protected RandomStreamExpression(ExpressionSemantics.EvalContext context, global::C.Operand first, global::C.Operand second)
 		{
 			cun = context;
 			cuo = first;
@@ -27,12 +27,12 @@ namespace Blocks2
 		/// Both operands are ignored here. The stream form resolves to an empty stream copied into
 		/// the context.
 		/// </summary>
-		public override global::C.ExpressionNode Generate(a.EvalContext context)
+		public override global::C.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode GenerateChained(a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
 		{
 			return new RandomStreamExpression(context, cuo.g(context), cup.g(context));
 		}
@@ -41,10 +41,10 @@ namespace Blocks2
 		/// Returns aqn only when both shapes pass ActionShape.B. Otherwise it returns
 		/// ComputationNothing.a and never throws.
 		/// </summary>
-		private a.ActionShape DomainShape(a.ActionShape first, a.ActionShape second)
+		private ExpressionSemantics.ActionShape DomainShape(ExpressionSemantics.ActionShape first, ExpressionSemantics.ActionShape second)
 		{
-			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
-				return global::a.ActionShape.aqn;
+			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
+				return global::ExpressionSemantics.ActionShape.aqn;
 			} 
 			return global::C.ComputationNothing.a;
 		}
@@ -53,25 +53,25 @@ namespace Blocks2
 		/// The second argument is named only when the first passes. If both fail, the first is
 		/// reported.
 		/// </summary>
-		private a.ActionShape ScalarShape(a.ActionShape first, a.ActionShape second)
+		private ExpressionSemantics.ActionShape ScalarShape(ExpressionSemantics.ActionShape first, ExpressionSemantics.ActionShape second)
 		{
-			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
-				return global::a.ActionShape.aqn;
-			} else if (global::a.ActionShape.B(first)) {
+			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
+				return global::ExpressionSemantics.ActionShape.aqn;
+			} else if (global::ExpressionSemantics.ActionShape.B(first)) {
 				throw new global::d.CompilationError(cup, "Expected the second argument to be a scalar expression");
 			} else {
 				throw new global::d.CompilationError(cuo, "Expected the first argument to be a scalar expression");
 			}
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
-			return new a.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
+			return new ExpressionSemantics.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			return new a.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
+			return new ExpressionSemantics.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
 		}
 		
 		public override string BuildBindScript(string scope)
@@ -91,23 +91,23 @@ namespace Blocks2
 			return new RandomStreamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 
-		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 

@@ -1,6 +1,7 @@
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using B;
 using C;
@@ -347,7 +348,7 @@ namespace Blocks2
 
         protected class RunCountExpression : ArgumentExpression, ValueExpression
         {
-            private global::a.EvalContext Context;
+            private global::ExpressionSemantics.EvalContext Context;
             /// <summary>
             /// Create a new generator within the specified context.
             /// </summary>

@@ -2,6 +2,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using a;
+using ExpressionSemantics;
 using A;
 using B;
 using C;
@@ -663,7 +664,7 @@ namespace Blocks2
         /// </summary>
         protected class RefValueExpression : ArgumentExpression, ValueExpression, ReferenceSourceTotal, ExpressionSourceSampler, CodeBuilderStatsBase, ExpressionSourceTyped
         {
-            private global::a.EvalContext Context;
+            private global::ExpressionSemantics.EvalContext Context;
             /// <summary>
             /// Create a new generator with the specified expression.
             /// </summary>

@@ -1,5 +1,6 @@
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
 
 namespace C

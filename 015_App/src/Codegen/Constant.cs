@@ -1663,12 +1663,12 @@ public class Constant : CodeGeneration.OperationNode
             // yields picks one of six Ref payloads (int, double, or sampling or timing statistics
             // of either), and anything else throws.
             var refKind = ((C.U)(kind.A())).B();
-            if (global::a.ScalarKind.b(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<int>>));
-            else if (global::a.ScalarKind.B(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<double>>));
-            else if (global::a.ScalarKind.N(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.SamplingStats<int>>>));
-            else if (global::a.ScalarKind.n(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.SamplingStats<double>>>));
-            else if (global::a.ScalarKind.O(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<int>>>));
-            else if (global::a.ScalarKind.o(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<double>>>));
+            if (global::ExpressionSemantics.ScalarKind.b(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<int>>));
+            else if (global::ExpressionSemantics.ScalarKind.B(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<double>>));
+            else if (global::ExpressionSemantics.ScalarKind.N(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.SamplingStats<int>>>));
+            else if (global::ExpressionSemantics.ScalarKind.n(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.SamplingStats<double>>>));
+            else if (global::ExpressionSemantics.ScalarKind.O(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<int>>>));
+            else if (global::ExpressionSemantics.ScalarKind.o(refKind)) return new System.CodeDom.CodeTypeReference(typeof(Lazy<Simulation.Qualeto.Ref<Simulation.Qualeto.TimingStats<double>>>));
             else throw new System.InvalidOperationException();
         }
         else if (kind.N()) return new System.CodeDom.CodeTypeReference(typeof(Simulation.Qualeto.SamplingStats<int>));
@@ -1694,14 +1694,14 @@ public class Constant : CodeGeneration.OperationNode
     /// TargetAccessor.GetKind picks between them by HasIndices, so an accessor from CreateAccessor
     /// on an indexed context throws here instead of reading a wrong shape.
     /// </summary>
-    private a.ScalarKind GetDirectKind()
+    private ExpressionSemantics.ScalarKind GetDirectKind()
     {
         var scalarKind = context.u().A();
         if (context.T().i() == null) return scalarKind;
         else throw new System.InvalidOperationException();
     }
 
-    private a.ScalarKind GetIndexedKind()
+    private ExpressionSemantics.ScalarKind GetIndexedKind()
     {
         var scalarKind = context.u().A();
         if (context.T().i() != null) return scalarKind;
@@ -1745,7 +1745,7 @@ public class Constant : CodeGeneration.OperationNode
 
         private bool IsStored() => owner.HasStorage();
 
-        private a.ScalarKind GetKind()
+        private ExpressionSemantics.ScalarKind GetKind()
         {
             return (!HasIndices()) ? owner.GetDirectKind() : owner.GetIndexedKind();
         }
@@ -1775,7 +1775,7 @@ public class Constant : CodeGeneration.OperationNode
         /// </summary>
         public virtual System.CodeDom.CodeExpression k()
         {
-            a.ScalarKind kind = GetKind();
+            ExpressionSemantics.ScalarKind kind = GetKind();
             
             if (IsStored())
             {
@@ -1795,7 +1795,7 @@ public class Constant : CodeGeneration.OperationNode
 
         public virtual System.CodeDom.CodeExpression L()
         {
-            a.ScalarKind kind = GetKind();
+            ExpressionSemantics.ScalarKind kind = GetKind();
             
             if (IsStored())
             {
@@ -1813,7 +1813,7 @@ public class Constant : CodeGeneration.OperationNode
 
         public virtual System.CodeDom.CodeExpression l()
         {
-            a.ScalarKind kind = GetKind();
+            ExpressionSemantics.ScalarKind kind = GetKind();
             
             if (IsStored())
             {

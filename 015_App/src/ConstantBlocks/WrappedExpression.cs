@@ -5,7 +5,7 @@ namespace ConstantBlocks
 	/// </summary>
 	public class WrappedExpression: StreamAndUnlinkExpressions.OperandWrapper
 	{
-		public WrappedExpression (a.EvalContext unit, C.Operand operand) : base (unit, operand) 
+		public WrappedExpression (ExpressionSemantics.EvalContext unit, C.Operand operand) : base (unit, operand) 
 		{
 		}
 
@@ -17,17 +17,17 @@ namespace ConstantBlocks
 		/// Returns a new wrapper around the operand bound to the given unit. This instance is left
 		/// unchanged, and Bind below does exactly the same.
 		/// </summary>
-		public override C.ExpressionNode Instantiate (a.EvalContext unit)
+		public override C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 		{
 			return new WrappedExpression (unit, this.operand.Bind (unit));
 		}
 
-		public override C.ExpressionNode Bind (a.EvalContext unit)
+		public override C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 		{
 			return new WrappedExpression (unit, this.operand.Bind (unit));
 		}
 
-		public override void EmitStatementsAt (System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt (System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 

@@ -71,32 +71,32 @@ namespace Constructors {
 		}
 		
 		// analyse the type of result	
-		private global::a.ScalarKind AnalyseType (global::a.ScalarKind x, global::a.ScalarKind y)
+		private global::ExpressionSemantics.ScalarKind AnalyseType (global::ExpressionSemantics.ScalarKind x, global::ExpressionSemantics.ScalarKind y)
 		{
 			// The first operand is checked before the second, so when both are wrong the invalid
 			// marker comes from the first test.
-			if (!global::a.ScalarKind.o (x)) {
+			if (!global::ExpressionSemantics.ScalarKind.o (x)) {
 				return global::C.InvalidExpression.a;
 			}
-			if (!global::a.ScalarKind.B (y)) {
+			if (!global::ExpressionSemantics.ScalarKind.B (y)) {
 				return global::C.InvalidExpression.a;
 			}
-			return global::a.ScalarKind.S;
+			return global::ExpressionSemantics.ScalarKind.S;
 		}
 		
 		/// <summary>
 		/// This gives the same answers as AnalyseType, but it throws instead of returning the
 		/// invalid marker, and the error is attached to the offending operand.
 		/// </summary>
-		private global::a.ScalarKind CheckType (global::a.ScalarKind x, global::a.ScalarKind y)
+		private global::ExpressionSemantics.ScalarKind CheckType (global::ExpressionSemantics.ScalarKind x, global::ExpressionSemantics.ScalarKind y)
 		{
-			if (!global::a.ScalarKind.o (x)) {
+			if (!global::ExpressionSemantics.ScalarKind.o (x)) {
 				throw new global::d.ExpressionException (this.x, "The first argument must be a floating-based timing statistics");
 			}
-			if (!global::a.ScalarKind.B (y)) {
+			if (!global::ExpressionSemantics.ScalarKind.B (y)) {
 				throw new global::d.ExpressionException (this.y, "The second argument must be a scalar");
 			}
-			return global::a.ScalarKind.S;
+			return global::ExpressionSemantics.ScalarKind.S;
 		}
 		
 		/// <summary>

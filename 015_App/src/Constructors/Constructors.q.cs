@@ -55,7 +55,7 @@ namespace Constructors {
 		{
 			// The safe and checked type results are always the same, because this expression has
 			// no operands that could fail.
-			return new global::a.CodeExpressionInfo (global::a.ScalarKind.s);
+			return new global::a.CodeExpressionInfo (global::ExpressionSemantics.ScalarKind.s);
 		}
 		
 		/// <summary>
@@ -64,7 +64,7 @@ namespace Constructors {
 		/// <returns>The types</returns>
 		public override global::a.CodeExpressionInfo ComputeChecked ()
 		{
-			return new global::a.CodeExpressionInfo (global::a.ScalarKind.s);
+			return new global::a.CodeExpressionInfo (global::ExpressionSemantics.ScalarKind.s);
 		}
 		
 		/// <summary>

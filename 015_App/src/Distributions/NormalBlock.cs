@@ -3,7 +3,7 @@ using System.Diagnostics;
 using CodeContext = a.CodeContext;
 using CodeExpressionInfo = a.CodeExpressionInfo;
 using CodeGenContext = a.CodeGenContext;
-using ScalarKind = a.ScalarKind;
+using ScalarKind = ExpressionSemantics.ScalarKind;
 using CodeExpressionResult = A.CodeExpressionResult;
 using CodeVisitor = C.CodeVisitor;
 using Expression = C.Expression;

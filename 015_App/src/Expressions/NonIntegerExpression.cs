@@ -19,27 +19,27 @@ namespace Expressions
         /// <summary>
         /// Rewraps the bound operand so the real typing survives binding.
         /// </summary>
-        public override global::C.Operand Translate(global::a.EvalContext context) {
+        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext context) {
             return new NonIntegerExpression(inner.Translate(context));
         }
         
         /// <summary>
         /// Same rewrapping as Bind, for deferred binding.
         /// </summary>
-        public override global::C.Operand TranslateDirect(global::a.EvalContext context) {
+        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext context) {
             return new NonIntegerExpression(inner.TranslateDirect(context));
         }
         
         /// <summary>
         /// A null result passes through unchanged; an integer is widened, so 3 evaluates as 3.0.
         /// </summary>
-        public override global::a.ExpressionInfo ToConstant() {
-            global::a.ExpressionInfo info = inner.ToConstant();
+        public override global::ExpressionSemantics.ExpressionInfo ToConstant() {
+            global::ExpressionSemantics.ExpressionInfo info = inner.ToConstant();
             if (info != null) {
                 if (!info.IsInteger()) {
                     return info;
                 } else {
-                    return (global::a.ExpressionInfo.FromDouble((double) info.GetInteger()));
+                    return (global::ExpressionSemantics.ExpressionInfo.FromDouble((double) info.GetInteger()));
                 }
             } else {
                 return info;
@@ -49,24 +49,24 @@ namespace Expressions
         /// <summary>
         /// Integer shapes become Real; real shapes and any other shape are returned as given.
         /// </summary>
-        private global::a.ActionShape NormalizeLeft(global::a.ActionShape shape) {
-            if (global::a.ActionShape.IsReal(shape)) {
+        private global::ExpressionSemantics.ActionShape NormalizeLeft(global::ExpressionSemantics.ActionShape shape) {
+            if (global::ExpressionSemantics.ActionShape.IsReal(shape)) {
                 return shape;
             } else {
-                if (global::a.ActionShape.IsInteger(shape)) {
-                    return shape.Replace(global::a.ActionShape.Real);
+                if (global::ExpressionSemantics.ActionShape.IsInteger(shape)) {
+                    return shape.Replace(global::ExpressionSemantics.ActionShape.Real);
                 } else {
                     return shape;
                 }
             }
         }
         
-        private global::a.ActionShape NormalizeRight(global::a.ActionShape shape) {
-            if (global::a.ActionShape.IsReal(shape)) {
+        private global::ExpressionSemantics.ActionShape NormalizeRight(global::ExpressionSemantics.ActionShape shape) {
+            if (global::ExpressionSemantics.ActionShape.IsReal(shape)) {
                 return shape;
             } else {
-                if (global::a.ActionShape.IsInteger(shape)) {
-                    return shape.Replace(global::a.ActionShape.Real);
+                if (global::ExpressionSemantics.ActionShape.IsInteger(shape)) {
+                    return shape.Replace(global::ExpressionSemantics.ActionShape.Real);
                 } else {
                     return shape;
                 }
@@ -77,12 +77,12 @@ namespace Expressions
         /// Both reductions widen only integer shapes, so a shape that is neither integer nor real
         /// keeps its type.
         /// </summary>
-        public override global::a.TypeRef ResultKind() {
-            return new global::a.TypeRef(NormalizeLeft(inner.ResultKind().GetShape()));
+        public override global::ExpressionSemantics.TypeRef ResultKind() {
+            return new global::ExpressionSemantics.TypeRef(NormalizeLeft(inner.ResultKind().GetShape()));
         }
         
-        public override global::a.TypeRef RequireKind() {
-            return new global::a.TypeRef(NormalizeRight(inner.RequireKind().GetShape()));
+        public override global::ExpressionSemantics.TypeRef RequireKind() {
+            return new global::ExpressionSemantics.TypeRef(NormalizeRight(inner.RequireKind().GetShape()));
         }
         
         /// <summary>

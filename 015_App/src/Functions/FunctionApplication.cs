@@ -6,6 +6,7 @@ using App.Queueing;
 using B;
 using C;
 using a;
+using ExpressionSemantics;
 using d;
 
 namespace Functions;

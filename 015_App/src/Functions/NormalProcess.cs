@@ -65,7 +65,7 @@ namespace Functions
         /// there the call becomes a plain NormalFunction, dropping xname. Inside a block the error
         /// is returned as the bound operand, not thrown.
         /// </summary>
-        public override global::C.Operand Bind(global::a.EvalContext ne) {
+        public override global::C.Operand Bind(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).Translate(ne);
             else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.Bind(ne);
@@ -74,7 +74,7 @@ namespace Functions
         /// <summary>
         /// Mirrors Bind, using TranslateDirect at the top level.
         /// </summary>
-        public override global::C.Operand BindDeferred(global::a.EvalContext ne) {
+        public override global::C.Operand BindDeferred(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).TranslateDirect(ne);
             else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.BindDeferred(ne);

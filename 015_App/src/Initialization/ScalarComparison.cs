@@ -23,27 +23,27 @@ namespace Initialization
 		/// Cached by InferType or InferStrictType and read by the code builder to choose how the
 		/// operands are built; they hold TypeRef.Unknown until inference runs.
 		/// </summary>
-		private global::a.TypeRef leftType;
-		private global::a.TypeRef rightType;
+		private global::ExpressionSemantics.TypeRef leftType;
+		private global::ExpressionSemantics.TypeRef rightType;
 
 		/// <summary>
 		/// Creates a new comparison of the specified operands.
 		/// </summary>
 		public ScalarComparison(global::C.Operand left, global::a.RelationalOperatorOption opt, global::C.Operand right)
 		{
-			this.leftType = global::a.TypeRef.Unknown;
-			this.rightType = global::a.TypeRef.Unknown;
+			this.leftType = global::ExpressionSemantics.TypeRef.Unknown;
+			this.rightType = global::ExpressionSemantics.TypeRef.Unknown;
 			this.left = left;
 			this.opt = opt;
 			this.right = right;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::C.Operand Rewrite(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.Translate (unit), opt, right.Translate (unit));
 		}
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::C.Operand RewriteLazy(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.TranslateDirect (unit), opt, right.TranslateDirect (unit));
 		}
@@ -54,59 +54,59 @@ namespace Initialization
 		/// to a float shape. The right operand is unified into the result for the left, so the
 		/// purity test covers both operands.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape leftShape, global::a.ActionShape rightShape)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape leftShape, global::ExpressionSemantics.ActionShape rightShape)
 		{
-			global::a.ActionShape shape = global::a.ActionShape.Float;
+			global::ExpressionSemantics.ActionShape shape = global::ExpressionSemantics.ActionShape.Float;
 			shape = shape.Unify(leftShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
 				return global::C.ComputationNothing.Instance;
 			}
 			shape = shape.Unify(rightShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
 				return global::C.ComputationNothing.Instance;
 			}
-			if (!global::a.ActionShape.IsPure(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{
-				return global::a.ActionShape.DynamicBoolean;
+				return global::ExpressionSemantics.ActionShape.DynamicBoolean;
 			}
-			return global::a.ActionShape.Boolean;
+			return global::ExpressionSemantics.ActionShape.Boolean;
 		}
 		
-		private global::a.ActionShape RequireShape(global::a.ActionShape leftShape, global::a.ActionShape rightShape)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape leftShape, global::ExpressionSemantics.ActionShape rightShape)
 		{
-			global::a.ActionShape shape = global::a.ActionShape.Float;
+			global::ExpressionSemantics.ActionShape shape = global::ExpressionSemantics.ActionShape.Float;
 			shape = shape.Unify(leftShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
 				throw new global::d.CompilationError(this, "The left expression must be a scalar");
 			}
 			shape = shape.Unify(rightShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
 				throw new global::d.CompilationError(this, "The right expression must be a scalar");
 			}
-			if (!global::a.ActionShape.IsPure(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{
-				return global::a.ActionShape.DynamicBoolean;
+				return global::ExpressionSemantics.ActionShape.DynamicBoolean;
 			}
-			return global::a.ActionShape.Boolean;
+			return global::ExpressionSemantics.ActionShape.Boolean;
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef InferType()
+		public override global::ExpressionSemantics.TypeRef InferType()
 		{
 			leftType = left.ResultKind();
 			rightType = right.ResultKind();
-			return new global::a.TypeRef(CheckShape(leftType.Shape(), rightType.Shape()));
+			return new global::ExpressionSemantics.TypeRef(CheckShape(leftType.Shape(), rightType.Shape()));
 		}
 		
-		public override global::a.TypeRef InferStrictType()
+		public override global::ExpressionSemantics.TypeRef InferStrictType()
 		{
 			leftType = left.RequireKind();
 			rightType = right.RequireKind();
-			return new global::a.TypeRef(RequireShape(leftType.Shape(), rightType.Shape()));
+			return new global::ExpressionSemantics.TypeRef(RequireShape(leftType.Shape(), rightType.Shape()));
 		}
 		
 		public override string EmitScript(string s)

@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using f;

@@ -38,11 +38,11 @@ namespace Modules {
         }
 
         public override global::a.CodeExpressionInfo GetDescriptor() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqg);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqg);
         }
 
         public override global::a.CodeExpressionInfo GetDescriptorInfo() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqg);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqg);
         }
 
         /// <summary>

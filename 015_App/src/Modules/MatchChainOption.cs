@@ -27,11 +27,11 @@ namespace Modules {
         }
 
         public override global::a.CodeExpressionInfo GetDescriptor() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqf);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqf);
         }
 
         public override global::a.CodeExpressionInfo GetDescriptorInfo() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqf);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqf);
         }
 
         /// <summary>

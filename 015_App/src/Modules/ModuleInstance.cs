@@ -5,7 +5,7 @@ using System.Text;
 using CodeContext = a.CodeContext;
 using CodeExpressionInfo = a.CodeExpressionInfo;
 using CodeGenContext = a.CodeGenContext;
-using ScalarKind = a.ScalarKind;
+using ScalarKind = ExpressionSemantics.ScalarKind;
 using SpaceInfo = a.SpaceInfo;
 using CodeExpressionResult = A.CodeExpressionResult;
 using CodeFactory = B.CodeFactory;

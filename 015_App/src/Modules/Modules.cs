@@ -328,7 +328,7 @@ namespace Modules
 		return a.CodeExpressionInfo.als; // stop processing
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace Modules
 		throw new d.SpaceException(cay.b());
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 	    
 	public override void AddMembers (System.CodeDom.CodeTypeMemberCollection ctmc, a.CodeGenContext _lbl)
@@ -441,7 +441,7 @@ namespace Modules
 		}
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -458,7 +458,7 @@ namespace Modules
 		}
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 	    
 	public override void AddMembers (System.CodeDom.CodeTypeMemberCollection ctmc, a.CodeGenContext _lbl)
@@ -564,7 +564,7 @@ namespace Modules
 		}
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -589,7 +589,7 @@ namespace Modules
 		}
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 	    
 	public override void AddMembers (System.CodeDom.CodeTypeMemberCollection ctmc, a.CodeGenContext _lbl)
@@ -661,7 +661,7 @@ namespace Modules
 		return a.CodeExpressionInfo.als; // stop processing
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -670,7 +670,7 @@ namespace Modules
 		throw new d.SpaceException(cbb.A());
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
 	public override A.CodeExpressionResult CreateExpression()
@@ -812,7 +812,7 @@ namespace Modules
 		return a.CodeExpressionInfo.als; // stop processing
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -825,7 +825,7 @@ namespace Modules
 		throw new d.SpaceException(cbd.A());
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
 	public override A.CodeExpressionResult CreateExpression()
@@ -965,7 +965,7 @@ namespace Modules
 		return a.CodeExpressionInfo.als; // stop processing
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -978,7 +978,7 @@ namespace Modules
 		throw new d.SpaceException(cbf.A());
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
 	public override A.CodeExpressionResult CreateExpression()
@@ -1118,7 +1118,7 @@ namespace Modules
 		return a.CodeExpressionInfo.als; // stop processing
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
@@ -1131,7 +1131,7 @@ namespace Modules
 		throw new d.SpaceException(cbh.A());
 	    }
 
-	    return new a.CodeExpressionInfo(a.ScalarKind.ape);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
 	public override A.CodeExpressionResult CreateExpression()
@@ -1274,12 +1274,12 @@ namespace Modules
         /// </summary>
         public override a.CodeExpressionInfo GetStatus()
         {
-	    return new a.CodeExpressionInfo(a.ScalarKind.aqd);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.aqd);
         }
 
         public override a.CodeExpressionInfo GetStatusOrThrow()
         {
-	    return new a.CodeExpressionInfo(a.ScalarKind.aqd);
+	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.aqd);
         }
 
 	/// <summary>

@@ -27,11 +27,11 @@ namespace Modules {
         }
 
         public override global::a.CodeExpressionInfo GetDescriptor() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqc);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqc);
         }
 
         public override global::a.CodeExpressionInfo GetDescriptorInfo() {
-            return new global::a.CodeExpressionInfo(global::a.ScalarKind.aqc);
+            return new global::a.CodeExpressionInfo(global::ExpressionSemantics.ScalarKind.aqc);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace RandomVariants
 		/// <summary>
 		/// The third operand is handed to the base class, and the first two are stored here.
 		/// </summary>
-		protected RandomIntOptionalExpression(a.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomIntOptionalExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
 		:
 			base(context, third)
 		{
@@ -36,7 +36,7 @@ namespace RandomVariants
 		/// A null third operand stays null after resolution, so the two-argument form survives into
 		/// emitters and ToString. The first two operands use G, and the third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = ctf.G(context);
 			C.Operand second = ctg.G(context);
@@ -47,7 +47,7 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = ctf.g(context);
 			C.Operand second = ctg.g(context);
@@ -62,12 +62,12 @@ namespace RandomVariants
 		/// The first two operands are tested in order. The base check is reached only when both
 		/// pass, and it handles the third operand.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!ctf.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!ctg.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -77,7 +77,7 @@ namespace RandomVariants
 		/// Checking stops at the first non-scalar operand. The base check runs only after both
 		/// pass.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctf.W().b()) {
 				throw new global::d.CompilationError(ctf, "The argument must be a scalar expression");
@@ -110,27 +110,27 @@ namespace RandomVariants
 			return new RandomIntOptionalCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(members, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomIntEmitter.A(statements, options, index, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.a(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.B(statements, options, cji, ctf, ctg, cjj);
 		}

@@ -7,7 +7,7 @@ namespace RandomVariants
 		/// <summary>
 		/// Only the resolve methods call this, passing operands already resolved in the context.
 		/// </summary>
-		protected RandomIntPairExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomIntPairExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
 		:
 			base(context)
 		{
@@ -25,13 +25,13 @@ namespace RandomVariants
 		/// The assertion is kept in release builds and reports through the trace listeners when it
 		/// fails. Operands use G here and g in ResolveInSpace.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomIntPairExpression(context, csw.G(context), csx.G(context));
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomIntPairExpression(context, csw.g(context), csx.g(context));
@@ -41,14 +41,14 @@ namespace RandomVariants
 		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
 		/// Otherwise the shape is apv.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!csw.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!csx.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
-				return new a.TypeRef(global::a.ActionShape.apv);
+				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 		}
 		
@@ -56,14 +56,14 @@ namespace RandomVariants
 		/// The first non-scalar operand is reported. If both are non-scalar, only the first is
 		/// named.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!csw.W().b()) {
 				throw new global::d.CompilationError(csw, "The argument must be a scalar expression");
 			} else if (!csx.W().b()) {
 				throw new global::d.CompilationError(csx, "The argument must be a scalar expression");
 			} else {
-				return new a.TypeRef(global::a.ActionShape.apv);
+				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 		}
 		
@@ -90,27 +90,27 @@ namespace RandomVariants
 			return new RandomIntPairCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntPairEmitter.A(members, options, cjh, csw, csx);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntPairEmitter.A(statements, options, cjh, csw, csx);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomIntPairEmitter.A(statements, options, index, cjh, csw, csx);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntPairEmitter.a(statements, options, cjh, csw, csx);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntPairEmitter.B(statements, options, cjh, csw, csx);
 		}

@@ -7,7 +7,7 @@ namespace RandomVariants
 		/// <summary>
 		/// ctp is always null in this class, so the emitters always get a null third operand.
 		/// </summary>
-		protected RandomIntParamExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomIntParamExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
 		:
 			base(context)
 		{
@@ -31,14 +31,14 @@ namespace RandomVariants
 		/// There is no third operand to resolve. The copy is rebuilt from the two resolved operands
 		/// with G.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = ctn.G(context);
 			C.Operand second = cto.G(context);
 			return new RandomIntParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = ctn.g(context);
 			C.Operand second = cto.g(context);
@@ -49,12 +49,12 @@ namespace RandomVariants
 		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
 		/// The base check is reached only when both pass.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!ctn.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!cto.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -63,7 +63,7 @@ namespace RandomVariants
 		/// <summary>
 		/// Reports the first non-scalar operand. The base check runs only when both are scalar.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctn.W().b()) {
 				throw new global::d.CompilationError(ctn, "The argument must be a scalar expression");
@@ -96,25 +96,25 @@ namespace RandomVariants
 			return new RandomIntParamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(members, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(statements, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.B(statements, options, cjk, ctn, cto, ctp);
 		}

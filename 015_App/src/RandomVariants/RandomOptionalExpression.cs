@@ -7,7 +7,7 @@ namespace RandomVariants
 		/// <summary>
 		/// The third operand goes to the base class. This class keeps only the first two.
 		/// </summary>
-		protected RandomOptionalExpression(a.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomOptionalExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
 		:
 			base(context, third)
 		{
@@ -37,7 +37,7 @@ namespace RandomVariants
 		/// and ToString still see the two-argument form. The first two operands use G, and the
 		/// third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = cso.G(context);
 			C.Operand second = csp.G(context);
@@ -48,7 +48,7 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = cso.g(context);
 			C.Operand second = csp.g(context);
@@ -63,12 +63,12 @@ namespace RandomVariants
 		/// Only the first two operands are tested here. The base check runs only after both pass,
 		/// and it covers the third operand and the space.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!cso.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!csp.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -78,7 +78,7 @@ namespace RandomVariants
 		/// The first operand is tested before the second. The base check runs only when both are
 		/// scalar, so a non-scalar first operand hides any other error.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cso.W().b()) {
 				throw new global::d.CompilationError(cso, "The argument must be a scalar expression");
@@ -110,27 +110,27 @@ namespace RandomVariants
 			return new RandomOptionalCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(members, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomParamEmitter.A(statements, options, index, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.a(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.B(statements, options, cji, cso, csp, cjj);
 		}

@@ -7,7 +7,7 @@ namespace RandomVariants
 		/// <summary>
 		/// cug is always null here, so the emitters never get a third operand.
 		/// </summary>
-		protected RandomParamExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomParamExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
 		:
 			base(context)
 		{
@@ -30,14 +30,14 @@ namespace RandomVariants
 		/// <summary>
 		/// Only the two operands exist, and they are resolved with G before the copy is built.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = cue.G(context);
 			C.Operand second = cuf.G(context);
 			return new RandomParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			C.Operand first = cue.g(context);
 			C.Operand second = cuf.g(context);
@@ -48,12 +48,12 @@ namespace RandomVariants
 		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
 		/// The base check is reached only after both pass.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!cue.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!cuf.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -63,7 +63,7 @@ namespace RandomVariants
 		/// Throws on the first non-scalar operand, with the first named when both fail. The base
 		/// check runs last.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cue.W().b()) {
 				throw new global::d.CompilationError(cue, "The argument must be a scalar expression");
@@ -96,25 +96,25 @@ namespace RandomVariants
 			return new RandomParamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(members, options, cjk, cue, cuf, cug);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(statements, options, cjk, cue, cuf, cug);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.B(statements, options, cjk, cue, cuf, cug);
 		}

@@ -3,12 +3,13 @@ using System.CodeDom;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 
 namespace StreamAndUnlinkExpressions;
 
 public partial class ForwardingExpression : global::e.v
 {
-    private global::a.EvalContext deg;
+    private global::ExpressionSemantics.EvalContext deg;
     /// <summary>
     /// The context is kept for code emission and for ToCompiledForm. The public constructor leaves
     /// it null.

@@ -8,11 +8,11 @@ namespace StreamAndUnlinkExpressions
 		/// Null when the instance comes from the public constructor; only Rebind supplies a
 		/// context, and the nested Expression copies whatever is held here.
 		/// </summary>
-		private readonly global::a.EvalContext context;
+		private readonly global::ExpressionSemantics.EvalContext context;
 		private readonly global::C.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageAverageHoldingTime(global::a.EvalContext context, global::C.Operand entity) : base()
+		protected StorageAverageHoldingTime(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
@@ -21,13 +21,13 @@ namespace StreamAndUnlinkExpressions
 		public StorageAverageHoldingTime(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// The entity is not consulted. Reduction always yields a NaN double constant wrapped
 			// in TimeBound, evaluated with the context argument rather than the stored field.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::StreamAndUnlinkExpressions.DoubleConstant(global::System.Double.NaN)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a new instance, with the entity rebound under the same context, and leaves
 			// this one unchanged.
@@ -37,26 +37,26 @@ namespace StreamAndUnlinkExpressions
 		/// Non-throwing twin of Validate: an entity that fails the check yields TypeRef.ami instead
 		/// of an error. It inspects entity.v(), while Validate inspects entity.W().
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.v().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.v().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apv);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 			else
 			{
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 		/// <summary>
 		/// A failed check throws a CompilationError tied to the entity, so the message points at
 		/// the operand rather than at this call.
 		/// </summary>
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.W().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.W().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apv);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 			else
 			{
@@ -82,23 +82,23 @@ namespace StreamAndUnlinkExpressions
 		/// Every generation hook hands the stored context and entity to the matching helper on
 		/// Translation.o. AddStatementsAt also forwards its insert index.
 		/// </summary>
-		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.o.A(members, options, this.context, this.entity);
 		}
-		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.o.A(statements, options, this.context, this.entity);
 		}
-		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index)
 		{
 			global::Translation.o.A(statements, options, index, this.context, this.entity);
 		}
-		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.o.a(statements, options, this.context, this.entity);
 		}
-		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.o.B(statements, options, this.context, this.entity);
 		}
@@ -114,7 +114,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.averageHoldingTime' expression.</summary>
 		protected class Expression : global::d.ArgumentExpression, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public Expression(global::StreamAndUnlinkExpressions.StorageAverageHoldingTime owner)
 			{

@@ -7,11 +7,11 @@ namespace StreamAndUnlinkExpressions
 		/// Null unless this instance was produced by Rebind. ContentExpression copies it as it
 		/// stands.
 		/// </summary>
-		private readonly global::a.EvalContext context;
+		private readonly global::ExpressionSemantics.EvalContext context;
 		private readonly global::C.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContent(global::a.EvalContext context, global::C.Operand entity) : base()
+		protected StorageContent(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
@@ -20,14 +20,14 @@ namespace StreamAndUnlinkExpressions
 		public StorageContent(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// Unlike the NaN and zero fallbacks of the sibling statistics, reduction here still
 			// depends on the entity. It wraps a CapacityBlock over the entity in TimeBound and
 			// evaluates it with the context argument, not the stored field.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a fresh instance holding the context and the rebound entity, and leaves the
 			// original as it was.
@@ -37,26 +37,26 @@ namespace StreamAndUnlinkExpressions
 		/// Returns TypeRef.ami rather than throwing when the entity fails the check. On success the
 		/// kind is apx, the same kind StorageContentUtilisation reports.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.v().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.v().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apx);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apx);
 			}
 			else
 			{
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 		/// <summary>
 		/// Same kind as GetKindIfStorage, but this checks entity.W() and fails with a
 		/// CompilationError on the entity.
 		/// </summary>
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.W().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.W().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apx);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apx);
 			}
 			else
 			{
@@ -81,23 +81,23 @@ namespace StreamAndUnlinkExpressions
 		/// Code generation is delegated to Translation.P with the stored context and entity. The
 		/// index overload only adds the insert position.
 		/// </summary>
-		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.P.A(members, options, this.context, this.entity);
 		}
-		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.P.A(statements, options, this.context, this.entity);
 		}
-		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index)
 		{
 			global::Translation.P.A(statements, options, index, this.context, this.entity);
 		}
-		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.P.a(statements, options, this.context, this.entity);
 		}
-		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.P.B(statements, options, this.context, this.entity);
 		}
@@ -113,7 +113,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.content' expression.</summary>
 		protected class ContentExpression : global::d.ArgumentExpression, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public ContentExpression(global::StreamAndUnlinkExpressions.StorageContent owner)
 			{

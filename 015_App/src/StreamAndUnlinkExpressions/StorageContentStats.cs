@@ -3,7 +3,7 @@ namespace StreamAndUnlinkExpressions
 	/// <summary>Represents a translator for the 'Storage.contentStats' expression.</summary>
 	public class StorageContentStats : global::Translation.ComputationBase
 	{
-		private readonly global::a.EvalContext context;
+		private readonly global::ExpressionSemantics.EvalContext context;
 		private readonly global::C.Operand entity;
 		/// <summary>
 		/// An extra operand that the other storage statistics do not have. The public constructor
@@ -13,7 +13,7 @@ namespace StreamAndUnlinkExpressions
 		private readonly global::C.Operand parameter;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContentStats(global::a.EvalContext context, global::C.Operand entity, global::C.Operand parameter) : base()
+		protected StorageContentStats(global::ExpressionSemantics.EvalContext context, global::C.Operand entity, global::C.Operand parameter) : base()
 		{
 			this.context = context;
 			this.entity = entity;
@@ -23,14 +23,14 @@ namespace StreamAndUnlinkExpressions
 		public StorageContentStats(global::C.Operand entity) : this(null, entity, global::C.Operand.anw)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// Reduction pairs a new F.T operand with a CapacityBlock over the entity in an
 			// IntTimingStatsAddBlock, then evaluates that under TimeBound with the context
 			// argument. The parameter takes no part.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Blocks.IntTimingStatsAddBlock((global::C.Operand) new global::F.T(), (global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Both operands are rebound with the given context before a new instance is returned.
 			return new global::StreamAndUnlinkExpressions.StorageContentStats(context, this.entity.g(context), this.parameter.g(context));
@@ -39,26 +39,26 @@ namespace StreamAndUnlinkExpressions
 		/// On success the kind is are, unlike the apv and apx of the sibling statistics. A failed
 		/// check gives TypeRef.ami, not an error.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.v().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.v().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.are);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.are);
 			}
 			else
 			{
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 		/// <summary>
 		/// Uses entity.W() where GetKindIfStorage uses entity.v(). A failed check throws a
 		/// CompilationError on the entity.
 		/// </summary>
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.W().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.W().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.are);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.are);
 			}
 			else
 			{
@@ -79,23 +79,23 @@ namespace StreamAndUnlinkExpressions
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this, arguments);
 		}
-		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.A(members, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.A(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index)
 		{
 			global::Translation.p.A(statements, options, index, this.context, this.entity, this.parameter);
 		}
-		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.a(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.B(statements, options, this.context, this.entity, this.parameter);
 		}
@@ -111,7 +111,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.contentStats' expression.</summary>
 		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public ContentStatsExpression(global::StreamAndUnlinkExpressions.StorageContentStats owner)
 			{

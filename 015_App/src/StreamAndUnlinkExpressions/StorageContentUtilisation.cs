@@ -6,11 +6,11 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Null unless the instance came from Rebind. UtilisationExpression copies it as it stands.
 		/// </summary>
-		private readonly global::a.EvalContext context;
+		private readonly global::ExpressionSemantics.EvalContext context;
 		private readonly global::C.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContentUtilisation(global::a.EvalContext context, global::C.Operand entity) : base()
+		protected StorageContentUtilisation(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
@@ -19,13 +19,13 @@ namespace StreamAndUnlinkExpressions
 		public StorageContentUtilisation(global::C.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
+		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// The entity plays no part in reduction. The result is always the integer constant 0
 			// under TimeBound, evaluated with the context argument.
 			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Expressions2.IntConstantExpression(0)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
+		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a new instance bound to the context, with the entity rebound under the same
 			// context.
@@ -35,26 +35,26 @@ namespace StreamAndUnlinkExpressions
 		/// Reports kind apx, the same as StorageContent, and TypeRef.ami when the entity fails the
 		/// check.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.v().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.v().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apx);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apx);
 			}
 			else
 			{
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 		/// <summary>
 		/// Strict counterpart of GetKindIfStorage. It checks entity.W() and throws a
 		/// CompilationError that points at the entity.
 		/// </summary>
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.W().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.W().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.apx);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apx);
 			}
 			else
 			{
@@ -79,23 +79,23 @@ namespace StreamAndUnlinkExpressions
 		/// Generation hooks forward the stored context and entity to Translation.Q. AddStatementsAt
 		/// passes its index through unchanged.
 		/// </summary>
-		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.Q.A(members, options, this.context, this.entity);
 		}
-		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.Q.A(statements, options, this.context, this.entity);
 		}
-		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index)
 		{
 			global::Translation.Q.A(statements, options, index, this.context, this.entity);
 		}
-		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.Q.a(statements, options, this.context, this.entity);
 		}
-		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.Q.B(statements, options, this.context, this.entity);
 		}
@@ -113,7 +113,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>It represents a translator for the 'Storage.contentUtilisation' expression.</summary>
 		protected class UtilisationExpression : global::d.ArgumentExpression, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public UtilisationExpression(global::StreamAndUnlinkExpressions.StorageContentUtilisation owner)
 			{

@@ -9,8 +9,8 @@ using RenreNex.Lang.Simulations;
 namespace StreamAndUnlinkExpressions {
 	public partial class StorageContentUtilisationStats : global::Translation.ComputationBase {
 		private global::C.Operand operand;
-		private global::a.EvalContext context;
-protected StorageContentUtilisationStats (global::a.EvalContext context, global::C.Operand operand) {
+		private global::ExpressionSemantics.EvalContext context;
+protected StorageContentUtilisationStats (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
@@ -21,28 +21,28 @@ public StorageContentUtilisationStats (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Blocks.IntTimingStatsAddBlock (new global::F.EmptyIntTimingStats (), new global::Expressions2.IntConstantExpression (((int) (0)))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  // The translated operand and the context are kept together. The code-generation hooks below pass
  // this.context on, and it is null for a node built with the public constructor.
  return new StorageContentUtilisationStats (context, this.operand.TranslateDirect (context));
 }
-public override global::a.TypeRef ResolveTargetEntity () {
+public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
  // Here a non-storage operand gives TypeRef.None. ExpectStorageValue tests the same condition
  // through RequireKind and raises CompilationError on the operand instead.
- if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntTimingStatsDynamics);
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntTimingStatsDynamics);
  }
  else {
- return global::a.TypeRef.None;
+ return global::ExpressionSemantics.TypeRef.None;
  }
 }
-public override global::a.TypeRef ResolveSourceEntity () {
- if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntTimingStatsDynamics);
+public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntTimingStatsDynamics);
  }
  else {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
@@ -59,19 +59,19 @@ return new ContentStatsExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new ContentStatsExpression (this, arguments);
 }
-public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index) {
 global::Translation.ContentUtilisationStatsCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
 public override global::C.Operand ResolveBlock () {
@@ -85,7 +85,7 @@ public override String ToString() {
 /// BuildExpression hands to ContentUtilisationStatsCode.
 /// </summary>
 protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression {
-		private global::a.EvalContext Context;
+		private global::ExpressionSemantics.EvalContext Context;
 public ContentStatsExpression (StorageContentUtilisationStats owner) {
  this.Context = owner.context;
 }
@@ -101,8 +101,8 @@ public virtual global::System.CodeDom.CodeExpression BuildExpression () { return
 	}
 	public partial class StorageQueueLength : global::Translation.ComputationBase {
 		private global::C.Operand operand;
-		private global::a.EvalContext context;
-protected StorageQueueLength (global::a.EvalContext context, global::C.Operand operand) {
+		private global::ExpressionSemantics.EvalContext context;
+protected StorageQueueLength (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
@@ -110,31 +110,31 @@ public StorageQueueLength (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StorageQueueLength (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
 /// The rule is the same as for content utilisation statistics, but the value is integer dynamics
 /// rather than timing statistics.
 /// </summary>
-public override global::a.TypeRef ResolveTargetEntity () {
- if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
+public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
- return global::a.TypeRef.None;
+ return global::ExpressionSemantics.TypeRef.None;
  }
 }
 /// <summary>
 /// The failure is reported against the operand, so the error points at the non-storage argument.
 /// </summary>
-public override global::a.TypeRef ResolveSourceEntity () {
- if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
+public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
@@ -149,19 +149,19 @@ return new QueueLengthExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new QueueLengthExpression (this, arguments);
 }
-public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
 global::Translation.QueueLengthCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.QueueLengthCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index) {
 global::Translation.QueueLengthCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.QueueLengthCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.QueueLengthCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
 public override global::C.Operand ResolveBlock () {
@@ -175,7 +175,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class QueueLengthExpression : global::d.ArgumentExpression, global::A.ValueExpression {
-		private global::a.EvalContext Context;
+		private global::ExpressionSemantics.EvalContext Context;
 public QueueLengthExpression (StorageQueueLength owner) {
  this.Context = owner.context;
 }
@@ -192,8 +192,8 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 	}
 	public partial class StorageUsedContent : global::Translation.ComputationBase {
 		private global::C.Operand operand;
-		private global::a.EvalContext context;
-protected StorageUsedContent (global::a.EvalContext context, global::C.Operand operand) {
+		private global::ExpressionSemantics.EvalContext context;
+protected StorageUsedContent (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
@@ -201,28 +201,28 @@ public StorageUsedContent (global::C.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StorageUsedContent (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
 /// Here a non-storage operand gives TypeRef.None, while ExpectStorageValue below raises
 /// CompilationError for it.
 /// </summary>
-public override global::a.TypeRef ResolveTargetEntity () {
- if (global::a.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
+public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.ResultKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
- return global::a.TypeRef.None;
+ return global::ExpressionSemantics.TypeRef.None;
  }
 }
-public override global::a.TypeRef ResolveSourceEntity () {
- if (global::a.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
- return new global::a.TypeRef (global::a.ActionShape.IntDynamics);
+public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
+ if (global::ExpressionSemantics.ActionShape.IsStorage (this.operand.RequireKind ().GetShape ())) {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
  throw new global::d.CompilationError (this.operand, "Expected the storage entity");
@@ -237,19 +237,19 @@ return new UsedContentExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new UsedContentExpression (this, arguments);
 }
-public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
 global::Translation.UsedContentCode.AddMembers (members, options, this.context, this.operand);
 }
-public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.UsedContentCode.AddStatements (statements, options, this.context, this.operand);
 }
-public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index) {
 global::Translation.UsedContentCode.AddIndexedStatements (statements, options, index, this.context, this.operand);
 }
-public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.UsedContentCode.AddInitStatements (statements, options, this.context, this.operand);
 }
-public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.UsedContentCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
 public override global::C.Operand ResolveBlock () {
@@ -263,7 +263,7 @@ public override String ToString() {
 /// the owner's context alone.
 /// </summary>
 protected class UsedContentExpression : global::d.ArgumentExpression, global::A.ValueExpression {
-		private global::a.EvalContext Context;
+		private global::ExpressionSemantics.EvalContext Context;
 public UsedContentExpression (StorageUsedContent owner) {
  this.Context = owner.context;
 }
@@ -280,7 +280,7 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 	}
 	public partial class TableFunction : global::Translation.ComputationBase {
 		private global::C.Operand operand;
-		private global::a.EvalContext context;
+		private global::ExpressionSemantics.EvalContext context;
 		private double[] ks;
 		private double[] ys;
 		private double[] xs;
@@ -288,7 +288,7 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 /// Resolve and ResolveChildren use this constructor to attach a context to an existing table
 /// without copying its arrays.
 /// </summary>
-private TableFunction (global::a.EvalContext context, global::C.Operand operand, double[] xs, double[] ys,
+private TableFunction (global::ExpressionSemantics.EvalContext context, global::C.Operand operand, double[] xs, double[] ys,
 double[] ks) {
  this.context = context;
  this.operand = operand;
@@ -307,7 +307,7 @@ public TableFunction(global::C.Operand operand, double[] xs, double[] ys, double
  this.ys = ys;
  this.ks = ks;
 }
-public  override global::C.ExpressionNode Generate (global::a.EvalContext context) {
+public  override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  // The copy shares the xs, ys and ks arrays with this instance, so changing an element through
  // either one changes both. When the context is the same reference, no copy is made.
  if (!object.ReferenceEquals (this.context, context)) {
@@ -315,7 +315,7 @@ public  override global::C.ExpressionNode Generate (global::a.EvalContext contex
  }
 return this;
 }
-public override  global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
+public override  global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  if (!object.ReferenceEquals (this.context, context)) {
  return new TableFunction (context, this.operand, this.xs, this.ys, this.ks);
  }
@@ -325,11 +325,11 @@ return this;
 /// The table shape is returned whatever the operand is, so neither this method nor
 /// ExpectStorageValue ever reports an error.
 /// </summary>
-public override global::a.TypeRef ResolveTargetEntity () {
- return new global::a.TypeRef (global::a.ActionShape.Table);
+public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Table);
 }
-public override global::a.TypeRef ResolveSourceEntity () {
- return new global::a.TypeRef (global::a.ActionShape.Table);
+public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
+ return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Table);
 }
 /// <summary>
 /// The script form passes only xs and ys. ks reaches only the generated .NET code, through the
@@ -351,7 +351,7 @@ return new TableFunctionExpression (this);
 public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new TableFunctionExpression (this);
 }
-public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
  // xs, ys and ks must have the same length. The loop runs to xs.Length and indexes all three
  // arrays, so a shorter ys or ks throws IndexOutOfRangeException.
  CodeExpression[] x = new CodeExpression[this.xs.Length], y = new
@@ -381,13 +381,13 @@ members.Add (fieldX);
 members.Add (fieldY);
 members.Add (fieldK);
 }
-public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
-public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index) {
 }
-public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
-public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
 /// <summary>
 /// The operand is returned unchanged as the node.
@@ -444,11 +444,11 @@ public virtual CodeExpression BuildYExpression () {
 	public partial class StreamTake : global::Translation.ComputationBase {
 		private global::C.Operand count;
 		private global::C.Operand stream;
-		private global::a.EvalContext context;
+		private global::ExpressionSemantics.EvalContext context;
 /// <summary>
 /// ResolveChildren uses this constructor to attach the context after translating both operands.
 /// </summary>
-protected StreamTake (global::a.EvalContext context, global::C.Operand stream, global::C.Operand count) {
+protected StreamTake (global::ExpressionSemantics.EvalContext context, global::C.Operand stream, global::C.Operand count) {
  this.context = context;
  this.stream = stream;
  this.count = count;
@@ -458,19 +458,19 @@ public StreamTake (global::C.Operand stream, global::C.Operand count) {
  this.stream = stream;
  this.count = count;
 }
-public override global::C.ExpressionNode Generate (global::a.EvalContext context) {
+public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::App.Translation.EmptyStream ()
 .CopyIntoSpace (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::a.EvalContext context) {
+public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StreamTake (context, this.stream.TranslateDirect (context), this.count.TranslateDirect (context));
 }
 /// <summary>
 /// This is the lenient form used by ReadValue: a mismatch gives ComputationNothing.Shape instead of
 /// an error. On success the result has the same shape as the input stream.
 /// </summary>
-private global::a.ActionShape InferShape (global::a.ActionShape streamShape, global::a.ActionShape countShape) {
- if (global::a.ActionShape.IsStream (streamShape) && global::a.ActionShape.IsInt (countShape)) {
+private global::ExpressionSemantics.ActionShape InferShape (global::ExpressionSemantics.ActionShape streamShape, global::ExpressionSemantics.ActionShape countShape) {
+ if (global::ExpressionSemantics.ActionShape.IsStream (streamShape) && global::ExpressionSemantics.ActionShape.IsInt (countShape)) {
  return streamShape;
  }
  else {
@@ -481,25 +481,25 @@ private global::a.ActionShape InferShape (global::a.ActionShape streamShape, glo
 /// Unlike InferShape, a mismatch here is an error. When both arguments are wrong, the error names
 /// the stream, because the count is blamed only once the stream shape is accepted.
 /// </summary>
-private global::a.ActionShape CheckShape (global::a.ActionShape streamShape, global::a.ActionShape countShape) {
- if (global::a.ActionShape.IsStream (streamShape) && global::a.ActionShape.IsInt (countShape)) {
+private global::ExpressionSemantics.ActionShape CheckShape (global::ExpressionSemantics.ActionShape streamShape, global::ExpressionSemantics.ActionShape countShape) {
+ if (global::ExpressionSemantics.ActionShape.IsStream (streamShape) && global::ExpressionSemantics.ActionShape.IsInt (countShape)) {
  return streamShape;
  }
  else {
- if (global::a.ActionShape.IsStream (streamShape)) {
+ if (global::ExpressionSemantics.ActionShape.IsStream (streamShape)) {
  throw new global::d.CompilationError (this.count, "Expected the second argument to be an integer count");
  }
  throw new global::d.CompilationError (this.stream, "Expected the first argument to be a stream");
  }
 }
-public override global::a.TypeRef ResolveTargetEntity () {
- return new global::a.TypeRef (this.InferShape (this.stream.ResultKind ().GetShape (), this.count.ResultKind ().GetShape ()));
+public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
+ return new global::ExpressionSemantics.TypeRef (this.InferShape (this.stream.ResultKind ().GetShape (), this.count.ResultKind ().GetShape ()));
 }
 /// <summary>
 /// This uses RequireKind on both operands, so the strict check covers the stream and the count.
 /// </summary>
-public override global::a.TypeRef ResolveSourceEntity () {
- return new global::a.TypeRef (this.CheckShape (this.stream.RequireKind ().GetShape (), this.count.RequireKind ().GetShape ()));
+public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
+ return new global::ExpressionSemantics.TypeRef (this.CheckShape (this.stream.RequireKind ().GetShape (), this.count.RequireKind ().GetShape ()));
 }
 public override string BuildBindScript (string scope) {
  // The stream is bound to s before the count is bound to n, so the stream's computation comes
@@ -515,15 +515,15 @@ return new StreamTakeExpression (this, arguments);
 /// <summary>
 /// Take declares no members or statements. All of its generated code comes from BuildExpression.
 /// </summary>
-public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options) {
+public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
 }
-public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
-public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index) {
+public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index) {
 }
-public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
-public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options) {
+public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
 public override global::C.Operand ResolveBlock () {
  // A null context counts as non-initial, so an unresolved node also yields StreamTakeOperation.

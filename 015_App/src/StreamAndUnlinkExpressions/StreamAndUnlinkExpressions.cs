@@ -30,15 +30,15 @@ namespace StreamAndUnlinkExpressions
 
     public override bool IsEqualTo(int ba) => constantValue == ba;
 
-    public override global::C.Operand Evaluate(a.EvalContext ba) => this;
+    public override global::C.Operand Evaluate(ExpressionSemantics.EvalContext ba) => this;
 
-    public override global::C.Operand Simplify(a.EvalContext ba) => this;
+    public override global::C.Operand Simplify(ExpressionSemantics.EvalContext ba) => this;
 
-    public override a.ExpressionInfo ToConstantNode () => global::a.ExpressionInfo.FromConstant(this.constantValue);
+    public override ExpressionSemantics.ExpressionInfo ToConstantNode () => global::ExpressionSemantics.ExpressionInfo.FromConstant(this.constantValue);
 
-    public override a.TypeRef ZeroDerivative() => new a.TypeRef(global::a.ActionShape.Double);
+    public override ExpressionSemantics.TypeRef ZeroDerivative() => new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Double);
 
-    public override a.TypeRef ZeroGradient () => new a.TypeRef(global::a.ActionShape.Double);
+    public override ExpressionSemantics.TypeRef ZeroGradient () => new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Double);
 
     /// <summary>
     /// The value is written with the invariant culture so the generated code always uses a '.'
@@ -186,7 +186,7 @@ namespace StreamAndUnlinkExpressions
       Second = ba;
     }
 
-    public override global::C.Operand Evaluate (a.EvalContext cy)
+    public override global::C.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The mode is checked in this order. At the top level the call is rewritten into an
       // ErlangFunction. In a nested block the error is returned as an operand, not thrown. Every
@@ -201,7 +201,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    public override global::C.Operand Simplify (a.EvalContext cy)
+    public override global::C.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ErlangFunction x = new ErlangFunction (First, Second);
@@ -247,7 +247,7 @@ namespace StreamAndUnlinkExpressions
       First = a;
     }
 
-    public override global::C.Operand Evaluate (a.EvalContext cy)
+    public override global::C.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The checks mirror ErlangDistribution: top level translates through ExponentialFunction,
       // nested blocks return an error operand, and other modes use the base behaviour.
@@ -261,7 +261,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    public override global::C.Operand Simplify (a.EvalContext cy)
+    public override global::C.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ExponentialFunction y = new ExponentialFunction (First);

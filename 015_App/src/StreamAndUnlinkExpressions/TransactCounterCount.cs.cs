@@ -9,11 +9,11 @@ namespace StreamAndUnlinkExpressions
 	public partial class TransactCounterCount : Translation.ComputationBase
 	{
 		private global::C.Operand countEntity;
-		private global::a.EvalContext countUnit;
+		private global::ExpressionSemantics.EvalContext countUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterCount (a.EvalContext unit, C.Operand value)
+		protected TransactCounterCount (ExpressionSemantics.EvalContext unit, C.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -32,36 +32,36 @@ namespace StreamAndUnlinkExpressions
 			this.countEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the count, whatever the
 			// entity is.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterCount (unit, countEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Uses ResultKind and answers NotDefined for a non-counter argument instead of
 			// failing. GetRequiredDependency uses RequireKind and raises a CompilationError at the
 			// operand.
-			if (a.ActionShape.IsTransactCounter (countEntity.ResultKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (countEntity.ResultKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
-				return a.TypeRef.NotDefined;
+				return ExpressionSemantics.TypeRef.NotDefined;
 			}
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			if (a.ActionShape.IsTransactCounter (countEntity.RequireKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (countEntity.RequireKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
 				throw new d.CompilationError (countEntity, "Expected the TransactCounter entity");
 			}
@@ -90,29 +90,29 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterCountCode with the held unit
 			// and entity.
 			Translation.TransactCounterCountCode.AddMembers (collection, owner, countUnit, countEntity);
 		}
 		
-		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddStatements (collection, owner, countUnit, countEntity);
 		}
 
-		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterCountCode.AddStatementsAt (collection, owner, experimentLevel, countUnit, countEntity);
 		}
 		
-		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddInitialStatements (collection, owner, countUnit, countEntity);
 		}
 		
-		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterCountCode.AddFinalStatements (collection, owner, countUnit, countEntity);
 		}
@@ -132,7 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class CountBuilder : d.ArgumentExpression, A.ValueExpression
 		{
-			private global::a.EvalContext Owner;
+			private global::ExpressionSemantics.EvalContext Owner;
 			public CountBuilder (TransactCounterCount ext)
 			{
 				// The builder keeps only the unit as Owner; its value, assign and increment

@@ -9,11 +9,11 @@ namespace StreamAndUnlinkExpressions
 	public partial class TransactCounterRate : Translation.ComputationBase
 	{
 		private global::C.Operand rateEntity;
-		private global::a.EvalContext rateUnit;
+		private global::ExpressionSemantics.EvalContext rateUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterRate (a.EvalContext unit, C.Operand value)
+		protected TransactCounterRate (ExpressionSemantics.EvalContext unit, C.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -32,36 +32,36 @@ namespace StreamAndUnlinkExpressions
 			this.rateEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound double 0.0 for the rate, where the count and total
 			// count use the integer 0.
 			return new TimeBound (new DoubleConstant (0.0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterRate (unit, rateEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Depends on the rate-specific counter entity type, not the base counter entity used
 			// by count and totalCount. A non-counter argument gives NotDefined here but a
 			// CompilationError in GetRequiredDependency.
-			if (a.ActionShape.IsTransactCounter (rateEntity.ResultKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterRateEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (rateEntity.ResultKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterRateEntity);
 			} else {
-				return a.TypeRef.NotDefined;
+				return ExpressionSemantics.TypeRef.NotDefined;
 			}
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			if (a.ActionShape.IsTransactCounter (rateEntity.RequireKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterRateEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (rateEntity.RequireKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterRateEntity);
 			} else {
 				throw new d.CompilationError (rateEntity, "Expected the TransactCounter entity");
 			}
@@ -90,29 +90,29 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterRateCode with the held unit
 			// and entity.
 			Translation.TransactCounterRateCode.AddMembers (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddStatements (collection, owner, rateUnit, rateEntity);
 		}
 
-		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterRateCode.AddStatementsAt (collection, owner, experimentLevel, rateUnit, rateEntity);
 		}
 		
-		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddInitialStatements (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterRateCode.AddFinalStatements (collection, owner, rateUnit, rateEntity);
 		}
@@ -132,7 +132,7 @@ namespace StreamAndUnlinkExpressions
 		
 		protected class RateBuilder : d.ArgumentExpression, A.ValueExpression
 		{
-			private global::a.EvalContext Owner;
+			private global::ExpressionSemantics.EvalContext Owner;
 			public RateBuilder (TransactCounterRate ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

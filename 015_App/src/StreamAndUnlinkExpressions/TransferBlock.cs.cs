@@ -9,13 +9,13 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransferBlock : Translation.ComputationBase
 	{
-		private global::a.EvalContext targetUnit;
-		private global::a.EvalContext sourceUnit;
-		private global::a.EvalContext unit;
+		private global::ExpressionSemantics.EvalContext targetUnit;
+		private global::ExpressionSemantics.EvalContext sourceUnit;
+		private global::ExpressionSemantics.EvalContext unit;
 		/// <summary>
 		/// Creates a transfer.
 		/// </summary>
-		public TransferBlock (a.EvalContext unit, a.EvalContext sourceUnit, a.EvalContext targetUnit)
+		public TransferBlock (ExpressionSemantics.EvalContext unit, ExpressionSemantics.EvalContext sourceUnit, ExpressionSemantics.EvalContext targetUnit)
 		{
 			// Rebind later asserts that it is called with this same unit instance.
 			this.unit = unit;
@@ -23,13 +23,13 @@ namespace StreamAndUnlinkExpressions
 			this.targetUnit = targetUnit;
 		}
 		
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving replaces the transfer with a terminate block rebound in the given unit.
 			return new TerminateBlock ().Generate (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// Trace.Assert stays active in release builds, where TRACE is defined by default, so
 			// rebinding in another unit is reported there too.
@@ -45,14 +45,14 @@ namespace StreamAndUnlinkExpressions
 			return this;
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
-			return new a.TypeRef (a.ActionShape.BaseTransferBlockEntityExtension);
+			return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransferBlockEntityExtension);
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			return new a.TypeRef (a.ActionShape.BaseTransferBlockEntityExtension);
+			return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransferBlockEntityExtension);
 		}
 		
 		/// <summary>
@@ -79,7 +79,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 		}
 		
@@ -87,19 +87,19 @@ namespace StreamAndUnlinkExpressions
 		/// A transfer adds no code-model statements at any stage; only its script expression
 		/// carries it.
 		/// </summary>
-		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 		}
 
-		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner, int experimentLevel)
 		{
 		}
 		
-		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 		}
 		
-		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 		}
 		
@@ -156,26 +156,26 @@ namespace StreamAndUnlinkExpressions
 			/// <summary>
 			/// This entity unit cannot be resolved; it is only rebound in the target unit.
 			/// </summary>
-			public override C.ExpressionNode Resolve (a.EvalContext unit)
+			public override C.ExpressionNode Resolve (ExpressionSemantics.EvalContext unit)
 			{
 				throw new InvalidOperationException ();
 			}
 			
-			public override C.ExpressionNode Rebind (a.EvalContext unit)
+			public override C.ExpressionNode Rebind (ExpressionSemantics.EvalContext unit)
 			{
 				// Only the transfer's target unit may rebind this entity unit.
 				Trace.Assert (ReferenceEquals (unit, transferBlock.targetUnit), "unit == transfer.entity");
 				return this;
 			}
 			
-			public override a.TypeRef GetDependency ()
+			public override ExpressionSemantics.TypeRef GetDependency ()
 			{
-				return new a.TypeRef (a.ActionShape.TransferBlockEntityUnit);
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.TransferBlockEntityUnit);
 			}
 			
-			public override a.TypeRef GetRequiredDependency ()
+			public override ExpressionSemantics.TypeRef GetRequiredDependency ()
 			{
-				return new a.TypeRef (a.ActionShape.TransferBlockEntityUnit);
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.TransferBlockEntityUnit);
 			}
 			
 			/// <summary>
@@ -190,23 +190,23 @@ namespace StreamAndUnlinkExpressions
 			/// <summary>
 			/// Add some code that should be present at the level of the code outside of all members.
 			/// </summary>
-			public override void AddMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+			public override void AddMembers (CodeTypeMemberCollection collection, ExpressionSemantics.GenOptions owner)
 			{
 			}
 			
-			public override void AddStatements (CodeStatementCollection collection, a.GenOptions owner)
+			public override void AddStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 			{
 			}
 
-			public override void AddStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+			public override void AddStatementsAt (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner, int experimentLevel)
 			{
 			}
 			
-			public override void AddInitialStatements (CodeStatementCollection collection, a.GenOptions owner)
+			public override void AddInitialStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 			{
 			}
 			
-			public override void AddFinalStatements (CodeStatementCollection collection, a.GenOptions owner)
+			public override void AddFinalStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 			{
 			}
 			

@@ -2,6 +2,7 @@ using System.CodeDom;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 
 namespace StreamAndUnlinkExpressions;
 
@@ -10,7 +11,7 @@ public partial class TriangularStreamExpression : global::e.v
     private global::C.Operand dcr;
     private global::C.Operand dcq;
     private global::C.Operand dcp;
-    private global::a.EvalContext dco;
+    private global::ExpressionSemantics.EvalContext dco;
     /// <summary>
     /// This constructor keeps the context, so ToCompiledForm can choose its result from it. The
     /// public constructor leaves the context null.

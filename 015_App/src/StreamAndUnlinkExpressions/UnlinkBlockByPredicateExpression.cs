@@ -4,16 +4,17 @@ using System.Diagnostics;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 
 namespace StreamAndUnlinkExpressions;
 
 public partial class UnlinkBlockByPredicateExpression : global::e.v
 {
-    private global::a.EvalContext C;
-    private global::a.EvalContext b;
-    private global::a.EvalContext ddk;
-    private global::a.EvalContext ddj;
-    private global::a.EvalContext ddi;
+    private global::ExpressionSemantics.EvalContext C;
+    private global::ExpressionSemantics.EvalContext b;
+    private global::ExpressionSemantics.EvalContext ddk;
+    private global::ExpressionSemantics.EvalContext ddj;
+    private global::ExpressionSemantics.EvalContext ddi;
     public UnlinkBlockByPredicateExpression(EvalContext value, EvalContext chain, EvalContext block, EvalContext predicate, EvalContext entity)
     {
         ddi = value;
@@ -237,11 +238,11 @@ public partial class UnlinkBlockByPredicateExpression : global::e.v
 
 public partial class UnlinkBlockNExpression : global::e.v
 {
-    private global::a.EvalContext C;
-    private global::a.EvalContext b;
-    private global::a.EvalContext ddw;
-    private global::a.EvalContext ddv;
-    private global::a.EvalContext ddu;
+    private global::ExpressionSemantics.EvalContext C;
+    private global::ExpressionSemantics.EvalContext b;
+    private global::ExpressionSemantics.EvalContext ddw;
+    private global::ExpressionSemantics.EvalContext ddv;
+    private global::ExpressionSemantics.EvalContext ddu;
     /// <summary>
     /// Here b holds the count and C holds the entity, the same layout as in the predicate node.
     /// </summary>

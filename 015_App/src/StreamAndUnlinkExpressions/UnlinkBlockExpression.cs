@@ -4,15 +4,16 @@ using System.Diagnostics;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 
 namespace StreamAndUnlinkExpressions
 {
     public partial class UnlinkBlockExpression : global::e.v
     {
-        private global::a.EvalContext b;
-        private global::a.EvalContext ddb;
-        private global::a.EvalContext dda;
-        private global::a.EvalContext dcz;
+        private global::ExpressionSemantics.EvalContext b;
+        private global::ExpressionSemantics.EvalContext ddb;
+        private global::ExpressionSemantics.EvalContext dda;
+        private global::ExpressionSemantics.EvalContext dcz;
         /// <summary>
         /// The value, chain, block and entity contexts are held by reference. Reduce and the entity
         /// node assert identity against them.

@@ -2,6 +2,7 @@ namespace Translation
 {
     using System;
     using a;
+    using ExpressionSemantics;
     using A;
     using C;
     using CD = System.CodeDom;

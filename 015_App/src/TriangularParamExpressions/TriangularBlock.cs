@@ -1,4 +1,5 @@
 using a;
+using ExpressionSemantics;
 using A;
 using B;
 using C;

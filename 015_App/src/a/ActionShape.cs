@@ -1,6 +1,6 @@
 using System;
 
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The shape of a value of the model language: a scalar, a statistics, a resource, a stream,

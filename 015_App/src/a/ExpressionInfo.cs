@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The value of a constant expression: an integer or a real number.

@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The integration method that the simulation iterator is generated for.

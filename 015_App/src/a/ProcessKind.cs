@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The kind of items that a stream or a generator delivers: transacts or arrivals.

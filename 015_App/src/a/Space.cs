@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The space where an expression is translated: the model itself, a transact space inside a

@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The instance index of a space: the items of an indexed unit that its units are computed for.

@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The type of an expression: its shape, or one of the answers for an expression that has no

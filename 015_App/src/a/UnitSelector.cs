@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// Finds the unit that stands for a given unit within another owner.

@@ -18,7 +18,7 @@ namespace App.Expressions
 		/// Set as a side effect of CheckShape or RequireShape and read by the code builder, so type
 		/// inference must run before BuildValue, which otherwise throws.
 		/// </summary>
-		private global::a.ActionShape operand;
+		private global::ExpressionSemantics.ActionShape operand;
 
 		public ArrayBoundExpression(global::C.Operand inner, global::a.ArrayBoundKind kind, int dimension)
 		{
@@ -28,11 +28,11 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
@@ -43,7 +43,7 @@ namespace App.Expressions
 		/// array accepts dimensions 0 to rank - 1, so rank 2 accepts 0 and 1 and rejects 2. A range
 		/// has the single dimension 0.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape shape)
 		{
 			operand = shape;
 			if (operand is global::C.ArrayShape)
@@ -52,7 +52,7 @@ namespace App.Expressions
 				{
 					return global::C.ComputationNothing.Instance;
 				}
-				return global::a.ActionShape.Integer;
+				return global::ExpressionSemantics.ActionShape.Integer;
 			}
 			else if (operand is global::C.ComputationFactory)
 			{
@@ -60,9 +60,9 @@ namespace App.Expressions
 				{
 					if (!operand.IsPure())
 					{
-						return global::a.ActionShape.DynamicInteger;
+						return global::ExpressionSemantics.ActionShape.DynamicInteger;
 					}
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
 				return global::C.ComputationNothing.Instance;
 			}
@@ -72,7 +72,7 @@ namespace App.Expressions
 			}
 		}
 		
-		private global::a.ActionShape RequireShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape shape)
 		{
 			operand = shape;
 			if (operand is global::C.ArrayShape)
@@ -81,7 +81,7 @@ namespace App.Expressions
 				{
 					throw new global::d.CompilationError(this, "Invalid array dimension");
 				}
-				return global::a.ActionShape.Integer;
+				return global::ExpressionSemantics.ActionShape.Integer;
 			}
 			else if (operand is global::C.ComputationFactory)
 			{
@@ -89,9 +89,9 @@ namespace App.Expressions
 				{
 					if (!operand.IsPure())
 					{
-						return global::a.ActionShape.DynamicInteger;
+						return global::ExpressionSemantics.ActionShape.DynamicInteger;
 					}
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
 				throw new global::d.CompilationError(this, "Invalid range dimension");
 			}
@@ -102,14 +102,14 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef(CheckShape(inner.ResultKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(CheckShape(inner.ResultKind().Shape()));
 		}
 		
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef(RequireShape(inner.RequireKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(RequireShape(inner.RequireKind().Shape()));
 		}
 		
 		public override string ToScript(string s)

@@ -22,17 +22,17 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			// The eager rewrite ignores inner and translates to an identity block.
 			return new global::Blocks.IdentityBlock ().Translate (unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
-			global::a.Space sp =
+			global::ExpressionSemantics.Space sp =
 				unit.Space ();
-			global::a.EvalContext recv = 
+			global::ExpressionSemantics.EvalContext recv = 
 				new global::Expressions.NamedBlock (sp, "(release-block-" + (nextBlockId++).ToString () + ")").Enter ().Declare ("(value)");
 			unit.Nested ().Add (recv);
 			recv.SetBody (new global::Blocks2.ReleaseBlockComputation (inner));

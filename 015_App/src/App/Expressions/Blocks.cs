@@ -33,11 +33,11 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
-        a.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
         // The new unit is added to the calling unit's units, so every rewrite leaves one more unit
         // behind, even if the result is discarded.
         sim.GetUnits().Add(model);
@@ -52,11 +52,11 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
-        a.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form uses the argument as it is, with no lift and no parent reference.
         model.CombineWith((C.ExpressionNode)new ResultComputation(argument));
@@ -115,7 +115,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a return block becomes the identity block. The returned
         // expression plays no part in that form.
@@ -127,11 +127,11 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(return-block-" + nextId++ + ")";
-        a.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // Only the block form carries the returned expression, inside its own unit in a
         // BlockExpression space.
@@ -176,7 +176,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both rewrite paths throw NotSupportedException, so any expression tree that contains
         // this node cannot be translated in either monad.
@@ -188,7 +188,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         throw new NotSupportedException();
     }
@@ -220,11 +220,11 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // As in ResultBlock, the simulation form lifts both the generator and the identifier into
         // computations and reads the result through the parent unit.
@@ -237,11 +237,11 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form passes the generator and identifier through without lifting them.
         model.CombineWith((C.ExpressionNode)new RunGeneratorComputation(generator, id));
@@ -276,16 +276,16 @@ public class RunCountBlock : ExpressionTranslator
     /// Both monads share this builder, so the simulation and block forms of runCount are the same
     /// integer unit. Each call still makes a new unit.
     /// </summary>
-    private C.Operand Build(a.EvalContext sim)
+    private C.Operand Build(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-count-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
-        a.EvalContext parentUnit = model.GetParentUnit();
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext parentUnit = model.GetParentUnit();
         sim.GetUnits().Add(model);
         // The integer kind is set on the parent of the new unit, not on the unit that holds the
         // computation.
-        parentUnit.SetKind(a.ScalarKind.Integer);
+        parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
         model.CombineWith((C.ExpressionNode)new RunCountComputation());
         return new ExpressionWrapper(model);
     }
@@ -295,7 +295,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -305,7 +305,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -338,14 +338,14 @@ public class RunIndexBlock : ExpressionTranslator
     /// The shared builder makes runIndex identical in both monads. The integer kind goes on the
     /// parent unit, as in RunCountBlock.
     /// </summary>
-    private C.Operand Build(a.EvalContext sim)
+    private C.Operand Build(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-index-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
-        a.EvalContext parentUnit = model.GetParentUnit();
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext parentUnit = model.GetParentUnit();
         sim.GetUnits().Add(model);
-        parentUnit.SetKind(a.ScalarKind.Integer);
+        parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
         // The fully qualified name is needed because this class has the same name as the Blocks2
         // computation node it wraps.
         model.CombineWith((C.ExpressionNode)new global::Blocks2.RunIndexBlock());
@@ -357,7 +357,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -367,7 +367,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -406,7 +406,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both operands are rewritten in the same monad, and a new node is built, so the original
         // node is never changed.
@@ -418,7 +418,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAdd(sample.TranslateDirect(sim), stats.TranslateDirect(sim));
     }
@@ -427,22 +427,22 @@ public class SamplingStatsAdd : ComputedExpression
     /// This is the lenient type rule. It never throws and answers ComputationNothing.Shape for any
     /// mismatch, so callers that only probe a type can continue.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
         // The statistics operand decides the element type, and the sample must then match it. For
         // example, add(3, intStats) is IntSamplingStats, while add(2.5, intStats) gives Nothing
         // here and a compilation error below.
-        if (a.ActionShape.IsIntSamplingStats(shape2))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
         {
-            if (a.ActionShape.IsInt(shape1))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsInt(shape1))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
                 return C.ComputationNothing.Shape;
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape2))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
-            if (a.ActionShape.IsDouble(shape1))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDouble(shape1))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
                 return C.ComputationNothing.Shape;
         }
@@ -455,19 +455,19 @@ public class SamplingStatsAdd : ComputedExpression
     /// blames the sample when the sample is the wrong scalar and the statistics when they are not
     /// SamplingStats.
     /// </summary>
-    private a.ActionShape CalcType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
-        if (a.ActionShape.IsIntSamplingStats(shape2))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
         {
-            if (a.ActionShape.IsInt(shape1))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsInt(shape1))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
                 throw new d.CompilationError(sample, "Expected the first argument to be an integer expression");
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape2))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
-            if (a.ActionShape.IsDouble(shape1))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDouble(shape1))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
                 throw new d.CompilationError(sample, "Expected the first argument to be a scalar expression");
         }
@@ -481,22 +481,22 @@ public class SamplingStatsAdd : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type1 = sample.ResultKind();
-        a.TypeRef type2 = stats.ResultKind();
-        return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = sample.ResultKind();
+        ExpressionSemantics.TypeRef type2 = stats.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type1 = sample.RequireKind();
-        a.TypeRef type2 = stats.RequireKind();
-        return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = sample.RequireKind();
+        ExpressionSemantics.TypeRef type2 = stats.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
@@ -642,7 +642,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.Translate(sim), second.Translate(sim));
     }
@@ -652,26 +652,26 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.TranslateDirect(sim), second.TranslateDirect(sim));
     }
 
-    private a.ActionShape CalcValueType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
         // Both operands must be SamplingStats of the same element type. Mixing integer and double
         // statistics gives Nothing here.
-        if (a.ActionShape.IsIntSamplingStats(shape1))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape1))
         {
-            if (a.ActionShape.IsIntSamplingStats(shape2))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
                 return C.ComputationNothing.Shape;
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape1))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
-            if (a.ActionShape.IsDoubleSamplingStats(shape2))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
                 return C.ComputationNothing.Shape;
         }
@@ -682,19 +682,19 @@ public class SamplingStatsAppend : ComputedExpression
     /// <summary>
     /// Every mismatch, including a bad second operand, is reported against the first operand.
     /// </summary>
-    private a.ActionShape CalcType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
-        if (a.ActionShape.IsIntSamplingStats(shape1))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape1))
         {
-            if (a.ActionShape.IsIntSamplingStats(shape2))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
                 throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape1))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
-            if (a.ActionShape.IsDoubleSamplingStats(shape2))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
                 throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
@@ -708,22 +708,22 @@ public class SamplingStatsAppend : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type1 = first.ResultKind();
-        a.TypeRef type2 = second.ResultKind();
-        return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = first.ResultKind();
+        ExpressionSemantics.TypeRef type2 = second.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type1 = first.RequireKind();
-        a.TypeRef type2 = second.RequireKind();
-        return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = first.RequireKind();
+        ExpressionSemantics.TypeRef type2 = second.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
@@ -866,7 +866,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.Translate(sim));
     }
@@ -876,22 +876,22 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.TranslateDirect(sim));
     }
 
-    private a.ActionShape CalcValueType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape)
     {
         switch (operation)
         {
             // Count is Int for both integer and double statistics.
             case a.StatsOperation.Count:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Int;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
                     else
                         return C.ComputationNothing.Shape;
                 }
@@ -900,10 +900,10 @@ public class SamplingStatsAccessor : ComputedExpression
             case a.StatsOperation.Minimum:
             case a.StatsOperation.Maximum:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
                         return C.ComputationNothing.Shape;
                 }
@@ -914,10 +914,10 @@ public class SamplingStatsAccessor : ComputedExpression
             case a.StatsOperation.Variance:
             case a.StatsOperation.Deviation:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Double;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
                         return C.ComputationNothing.Shape;
                 }
@@ -930,26 +930,26 @@ public class SamplingStatsAccessor : ComputedExpression
         }
     }
 
-    private a.ActionShape CalcType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape)
     {
         switch (operation)
         {
             case a.StatsOperation.Count:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Int;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
                     else
                         throw new d.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             case a.StatsOperation.Minimum:
             case a.StatsOperation.Maximum:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
                         throw new d.CompilationError(stats, "Expected the SamplingStats instance");
                 }
@@ -958,10 +958,10 @@ public class SamplingStatsAccessor : ComputedExpression
             case a.StatsOperation.Variance:
             case a.StatsOperation.Deviation:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Double;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
                         throw new d.CompilationError(stats, "Expected the SamplingStats instance");
                 }
@@ -978,20 +978,20 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type = stats.ResultKind();
-        return new a.TypeRef(CalcValueType(type.GetShape()));
+        ExpressionSemantics.TypeRef type = stats.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type = stats.RequireKind();
-        return new a.TypeRef(CalcType(type.GetShape()));
+        ExpressionSemantics.TypeRef type = stats.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type.GetShape()));
     }
 
     /// <summary>
@@ -1196,15 +1196,15 @@ public class SamplingStatsAccessor : ComputedExpression
             // The element type is found with the lenient inference, so this step relies on the
             // strict check having already succeeded. An operand that is neither integer nor double
             // statistics ends in InvalidOperationException.
-            a.ActionShape shape = owner.stats.ResultKind().GetShape();
+            ExpressionSemantics.ActionShape shape = owner.stats.ResultKind().GetShape();
             A.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             // The shape picks which interface the operand builder is cast to. Integer statistics
             // go through CreateStatement, and double statistics through CreateExpression.
-            if (a.ActionShape.IsIntSamplingStats(shape))
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
             {
                 return ((d.IntStatsExpression)ce1).CreateStatement();
             }
-            else if (a.ActionShape.IsDoubleSamplingStats(shape))
+            else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
             {
                 return ((d.DoubleStatsExpression)ce1).CreateExpression();
             }
@@ -1241,7 +1241,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Seizing only has meaning inside a block. In the simulation monad it becomes the identity
         // block, and the resource is not used.
@@ -1253,11 +1253,11 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(seize-block-" + nextId++ + ")";
-        a.EvalContext model = new SeizeSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new SeizeSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The fully qualified name is needed because this class and the Blocks2 node share the
         // name SeizeBlock. The resource operand is handed over without being rewritten.
@@ -1304,7 +1304,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a select becomes the empty block, not the identity block used by
         // seize, return and split. The predicate and both alternatives are dropped.
@@ -1316,11 +1316,11 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(select-block-" + nextId++ + ")";
-        a.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The predicate and both alternatives are passed to the Blocks2 node without being
         // rewritten. The fully qualified name avoids a clash with this class.
@@ -1343,7 +1343,7 @@ public class SelectBlock : ExpressionTranslator
 /// </summary>
 public class GeneratorBySignal : ComputedExpression
 {
-    private readonly a.EvalContext context;
+    private readonly ExpressionSemantics.EvalContext context;
     private readonly C.Operand signal;
 
     /// <summary>
@@ -1361,7 +1361,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <param name="signal_e">the expression that evaluates to a signal.</param>
-    public GeneratorBySignal(a.EvalContext sim, C.Operand signal_e) : base()
+    public GeneratorBySignal(ExpressionSemantics.EvalContext sim, C.Operand signal_e) : base()
     {
         context = sim;
         signal = signal_e;
@@ -1372,7 +1372,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The rewrite records the unit it was rewritten in. The one-argument constructor leaves
         // that context null, so only rewritten nodes carry it.
@@ -1384,7 +1384,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new GeneratorBySignal(sim, signal.TranslateDirect(sim));
     }
@@ -1393,15 +1393,15 @@ public class GeneratorBySignal : ComputedExpression
     /// Only arrival and preemptible-arrival signals can drive a block generator, and each kind maps
     /// to its own generator shape.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ProcessKind kind)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ProcessKind kind)
     {
-        if (a.ProcessKind.IsArrival(kind))
+        if (ExpressionSemantics.ProcessKind.IsArrival(kind))
         {
-            return a.ActionShape.ArrivalBlockGenerator;
+            return ExpressionSemantics.ActionShape.ArrivalBlockGenerator;
         }
-        else if (a.ProcessKind.IsPreemptibleArrival(kind))
+        else if (ExpressionSemantics.ProcessKind.IsPreemptibleArrival(kind))
         {
-            return a.ActionShape.PreemptibleBlockGenerator;
+            return ExpressionSemantics.ActionShape.PreemptibleBlockGenerator;
         }
         else
         {
@@ -1409,15 +1409,15 @@ public class GeneratorBySignal : ComputedExpression
         }
     }
 
-    private a.ActionShape CalcType(a.ProcessKind kind)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ProcessKind kind)
     {
-        if (a.ProcessKind.IsArrival(kind))
+        if (ExpressionSemantics.ProcessKind.IsArrival(kind))
         {
-            return a.ActionShape.ArrivalBlockGenerator;
+            return ExpressionSemantics.ActionShape.ArrivalBlockGenerator;
         }
-        else if (a.ProcessKind.IsPreemptibleArrival(kind))
+        else if (ExpressionSemantics.ProcessKind.IsPreemptibleArrival(kind))
         {
-            return a.ActionShape.PreemptibleBlockGenerator;
+            return ExpressionSemantics.ActionShape.PreemptibleBlockGenerator;
         }
         else
         {
@@ -1428,9 +1428,9 @@ public class GeneratorBySignal : ComputedExpression
     /// <summary>
     /// A non-signal operand yields Nothing before its process kind is examined.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape)
     {
-        if (a.ActionShape.IsSignal(shape))
+        if (ExpressionSemantics.ActionShape.IsSignal(shape))
         {
             return CalcValueType(shape.GetProcessKind());
         }
@@ -1440,9 +1440,9 @@ public class GeneratorBySignal : ComputedExpression
         }
     }
 
-    private a.ActionShape CalcType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape)
     {
-        if (a.ActionShape.IsSignal(shape))
+        if (ExpressionSemantics.ActionShape.IsSignal(shape))
         {
             return CalcType(shape.GetProcessKind());
         }
@@ -1456,18 +1456,18 @@ public class GeneratorBySignal : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        return new a.TypeRef(CalcValueType(signal.ResultKind().GetShape()));
+        return new ExpressionSemantics.TypeRef(CalcValueType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        return new a.TypeRef(CalcType(signal.ResultKind().GetShape()));
+        return new ExpressionSemantics.TypeRef(CalcType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
@@ -1588,7 +1588,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, the smoothing collapses to its initial value, and the source, value and
         // order are not used.
@@ -1600,9 +1600,9 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(smoothN-" + nextId++ + ")";
         C.SpaceBuilder block = new DerivedSpace(activeSpace, name);
         // The delay and singular spaces are built over the active space, not over the block space.
@@ -1612,11 +1612,11 @@ public class SmoothNBlock : ExpressionTranslator
         C.SpaceBuilder singular = new h.SingularSpace(sim.GetSpace(), block.GetName() + ".(singular)");
         // The input and the delayed value both live in the delay space, the synchronisation unit
         // in the singular space, and the entity and the result in the block space.
-        a.EvalContext input = delay.CreateModel().AddUnit("(input)");
-        a.EvalContext delayed = delay.CreateModel().AddUnit("(value)");
-        a.EvalContext synch = singular.CreateModel().AddUnit("(synch)");
-        a.EvalContext entity = block.CreateModel().AddUnit("(entity)");
-        a.EvalContext result = block.CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext input = delay.CreateModel().AddUnit("(input)");
+        ExpressionSemantics.EvalContext delayed = delay.CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext synch = singular.CreateModel().AddUnit("(synch)");
+        ExpressionSemantics.EvalContext entity = block.CreateModel().AddUnit("(entity)");
+        ExpressionSemantics.EvalContext result = block.CreateModel().AddUnit("(value)");
         result.GetParentUnit();
         // Only the result unit is registered with the calling unit. The other four units are
         // reached through the smoothing node that holds them.
@@ -1633,7 +1633,7 @@ public class SmoothNBlock : ExpressionTranslator
         synch.CombineWith((C.ExpressionNode)synchronization);
         entity.CombineWith((C.ExpressionNode)entityUnit);
         // The smoothed result is always a double, whatever the kind of the source.
-        result.SetKind(a.ScalarKind.Double);
+        result.SetKind(ExpressionSemantics.ScalarKind.Double);
         result.CombineWith((C.ExpressionNode)smooth);
         return new ExpressionWrapper(result);
     }
@@ -1674,7 +1674,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, a split becomes the identity block, and the count and subordinate
         // computation are not used.
@@ -1686,19 +1686,19 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(split-block-" + nextId++ + ")";
         // The block expression also serves as the parent space of the delay space. That is why it
-        // is cast to a.Space.
+        // is cast to ExpressionSemantics.Space.
         BlockExpression block_e = new BlockExpression(activeSpace, name);
-        C.SpaceBuilder delay_e = new DelaySpace((a.Space)block_e, ".(delay)");
-        a.EvalContext result_e = block_e.CreateModel().AddUnit("(value)");
+        C.SpaceBuilder delay_e = new DelaySpace((ExpressionSemantics.Space)block_e, ".(delay)");
+        ExpressionSemantics.EvalContext result_e = block_e.CreateModel().AddUnit("(value)");
         // The sub-block unit lives in the delay space, while the result and the entity live in the
         // block space.
-        a.EvalContext blocks_e = delay_e.CreateModel().AddUnit("(block)");
-        a.EvalContext entity_e = block_e.CreateModel().AddUnit("(entity)");
+        ExpressionSemantics.EvalContext blocks_e = delay_e.CreateModel().AddUnit("(block)");
+        ExpressionSemantics.EvalContext entity_e = block_e.CreateModel().AddUnit("(entity)");
         // Only the result unit is registered with the calling unit. The sub-block and entity units
         // are reachable through the split node.
         sim.GetUnits().Add(result_e);
@@ -1745,7 +1745,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // This node is only meant to appear inside a transact space. The dispatcher in
         // StorageAverageHoldingTime only reaches it from that branch.
@@ -1760,7 +1760,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(sim.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // The lazy rewrite keeps this node and rewrites only the storage operand. Its script and
@@ -1772,17 +1772,17 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
         // The lenient inference answers Nothing for anything that is not a storage, where the
         // strict version below raises an error. Both give Double for a storage.
-        if (a.ActionShape.IsStorage(storage.ResultKind().GetShape()))
+        if (ExpressionSemantics.ActionShape.IsStorage(storage.ResultKind().GetShape()))
         {
-            return new a.TypeRef(a.ActionShape.Double);
+            return new ExpressionSemantics.TypeRef(ExpressionSemantics.ActionShape.Double);
         }
         else
         {
-            return a.TypeRef.Nothing;
+            return ExpressionSemantics.TypeRef.Nothing;
         }
     }
 
@@ -1790,11 +1790,11 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        if (a.ActionShape.IsStorage(storage.RequireKind().GetShape()))
+        if (ExpressionSemantics.ActionShape.IsStorage(storage.RequireKind().GetShape()))
         {
-            return new a.TypeRef(a.ActionShape.Double);
+            return new ExpressionSemantics.TypeRef(ExpressionSemantics.ActionShape.Double);
         }
         else
         {
@@ -1928,7 +1928,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The assertion accepts any space that is not a transact space, and it also accepts nested
         // transact sub-spaces. The dispatcher in StorageAverageHoldingTime never sends the nested
@@ -1945,18 +1945,18 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(!sim.GetSpace().IsTransactSpace() || sim.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         // Unlike the other counters in this file, this one starts at 0, so the first unit is named
         // "(storage-average-holding-time-0)".
         string name = "(storage-average-holding-time-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The Double kind is set on the new unit itself. RunCountBlock and RunIndexBlock set their
         // kind on the parent unit instead.
-        model.SetKind(a.ScalarKind.Double);
+        model.SetKind(ExpressionSemantics.ScalarKind.Double);
         // The lazy form hands the storage operand, not yet rewritten, to the
         // StreamAndUnlinkExpressions node that does the real work.
         model.CombineWith((C.ExpressionNode)new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime(storage));
@@ -1994,7 +1994,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The transact-space test runs before the nested-sub-space test, so a space that answers
         // yes to both is treated as a transact space. Any other space goes to the block form.
@@ -2022,7 +2022,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         if (sim.GetSpace().IsTransactSpace())
         {

@@ -25,13 +25,13 @@ namespace App.Expressions
         /// The descriptor's context is both added to u's nested contexts and wrapped as the result,
         /// so the returned node refers to that context rather than to fun1 and fun2.
         /// </summary>
-        public override global::C.Operand Translate(global::a.EvalContext u) {
+        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext u) {
             global::B.ComputationDescriptor sh = global::B.ComputationDescriptor.Create(u, fun1, fun2);
             u.Nested().Add(sh.Context());
             return new ExpressionWrapper(sh.Context());
         }
 
-        public override global::C.Operand TranslateDirect(global::a.EvalContext u) {
+        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u) {
             global::B.ComputationDescriptor sh = global::B.ComputationDescriptor.CreateLazy(u, fun1, fun2);
             u.Nested().Add(sh.Context());
             return new ExpressionWrapper(sh.Context());

@@ -21,7 +21,7 @@ namespace App.Expressions
 		/// directly, and a block space gets a ComputationException node that is returned rather
 		/// than thrown. Any other space becomes a RefComputation.
 		/// </summary>
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
@@ -34,7 +34,7 @@ namespace App.Expressions
 			return new RefComputation(argument).Rewrite(unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{

@@ -18,7 +18,7 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			// Valid only in a transact space. The eager rewrite drops the signal and becomes a
 			// no-op rewritten in the same context.
@@ -26,7 +26,7 @@ namespace App.Expressions
 			return new global::F.NoopExpression().Rewrite(unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceChanged(inner.TranslateDirect(unit));
@@ -36,20 +36,20 @@ namespace App.Expressions
 		/// A non-reference argument yields TypeRef.None, unlike the ComputationNothing shape the
 		/// other nodes here return from a failed lenient check.
 		/// </summary>
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			if (global::a.ActionShape.IsReference(inner.ResultKind().Shape()))
+			if (global::ExpressionSemantics.ActionShape.IsReference(inner.ResultKind().Shape()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.Signal);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Signal);
 			}
-			return global::a.TypeRef.None;
+			return global::ExpressionSemantics.TypeRef.None;
 		}
 		
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			if (global::a.ActionShape.IsReference(inner.RequireKind().Shape()))
+			if (global::ExpressionSemantics.ActionShape.IsReference(inner.RequireKind().Shape()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.Signal);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Signal);
 			}
 			throw new global::d.CompilationError(inner, "Expected the reference entity");
 		}

@@ -23,13 +23,13 @@ namespace App.Expressions
 		/// Valid only in a transact space. The eager rewrite turns the read into a ReferenceInit of
 		/// the rewritten argument, while the lazy form stays a ReferenceValue.
 		/// </summary>
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new global::Initialization.ReferenceInit(inner.Translate(unit));
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceValue(inner.TranslateDirect(unit));
@@ -40,72 +40,72 @@ namespace App.Expressions
 		/// Lenient form of RequireShape. Maps Ref&lt;T&gt; to T for the six element shapes below;
 		/// any other element or a non-reference gives ComputationNothing.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape shape)
 		{
-			if (global::a.ActionShape.IsReference(shape))
+			if (global::ExpressionSemantics.ActionShape.IsReference(shape))
 			{
 				// The cast assumes every shape that passes IsReference is a TypedReference; any
 				// other shape throws InvalidCastException.
-				global::a.ActionShape element = ((global::C.TypedReference)shape).ElementShape();
+				global::ExpressionSemantics.ActionShape element = ((global::C.TypedReference)shape).ElementShape();
 				// Integer tests come before their float counterparts, so an element that passes
 				// both maps to the integer form.
-				if (global::a.ActionShape.IsInteger(element))
+				if (global::ExpressionSemantics.ActionShape.IsInteger(element))
 				{
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				if (global::a.ActionShape.IsFloat(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloat(element))
 				{
-					return global::a.ActionShape.Float;
+					return global::ExpressionSemantics.ActionShape.Float;
 				}
-				if (global::a.ActionShape.IsIntegerSamplingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsIntegerSamplingStats(element))
 				{
-					return global::a.ActionShape.IntegerSamplingStats;
+					return global::ExpressionSemantics.ActionShape.IntegerSamplingStats;
 				}
-				if (global::a.ActionShape.IsFloatSamplingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloatSamplingStats(element))
 				{
-					return global::a.ActionShape.FloatSamplingStats;
+					return global::ExpressionSemantics.ActionShape.FloatSamplingStats;
 				}
-				if (global::a.ActionShape.IsIntegerTimingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsIntegerTimingStats(element))
 				{
-					return global::a.ActionShape.IntegerTimingStats;
+					return global::ExpressionSemantics.ActionShape.IntegerTimingStats;
 				}
-				if (global::a.ActionShape.IsFloatTimingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloatTimingStats(element))
 				{
-					return global::a.ActionShape.FloatTimingStats;
+					return global::ExpressionSemantics.ActionShape.FloatTimingStats;
 				}
 				return global::C.ComputationNothing.Instance;
 			}
 			return global::C.ComputationNothing.Instance;
 		}
 		
-		private global::a.ActionShape RequireShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape shape)
 		{
-			if (global::a.ActionShape.IsReference(shape))
+			if (global::ExpressionSemantics.ActionShape.IsReference(shape))
 			{
-				global::a.ActionShape element = ((global::C.TypedReference)shape).ElementShape();
-				if (global::a.ActionShape.IsInteger(element))
+				global::ExpressionSemantics.ActionShape element = ((global::C.TypedReference)shape).ElementShape();
+				if (global::ExpressionSemantics.ActionShape.IsInteger(element))
 				{
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				if (global::a.ActionShape.IsFloat(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloat(element))
 				{
-					return global::a.ActionShape.Float;
+					return global::ExpressionSemantics.ActionShape.Float;
 				}
-				if (global::a.ActionShape.IsIntegerSamplingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsIntegerSamplingStats(element))
 				{
-					return global::a.ActionShape.IntegerSamplingStats;
+					return global::ExpressionSemantics.ActionShape.IntegerSamplingStats;
 				}
-				if (global::a.ActionShape.IsFloatSamplingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloatSamplingStats(element))
 				{
-					return global::a.ActionShape.FloatSamplingStats;
+					return global::ExpressionSemantics.ActionShape.FloatSamplingStats;
 				}
-				if (global::a.ActionShape.IsIntegerTimingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsIntegerTimingStats(element))
 				{
-					return global::a.ActionShape.IntegerTimingStats;
+					return global::ExpressionSemantics.ActionShape.IntegerTimingStats;
 				}
-				if (global::a.ActionShape.IsFloatTimingStats(element))
+				if (global::ExpressionSemantics.ActionShape.IsFloatTimingStats(element))
 				{
-					return global::a.ActionShape.FloatTimingStats;
+					return global::ExpressionSemantics.ActionShape.FloatTimingStats;
 				}
 				throw new global::d.CompilationError(inner, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
 			}
@@ -113,14 +113,14 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef(CheckShape(inner.ResultKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(CheckShape(inner.ResultKind().Shape()));
 		}
 		
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef(RequireShape(inner.RequireKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(RequireShape(inner.RequireKind().Shape()));
 		}
 		
 		public override string ToScript(string s)

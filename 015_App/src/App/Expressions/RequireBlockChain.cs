@@ -21,12 +21,12 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext u)
+		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.Translate (u));
 		}
 
-		public override global::C.Operand TranslateDirect(global::a.EvalContext u)
+		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.TranslateDirect (u));
 		}
@@ -35,9 +35,9 @@ namespace App.Expressions
 		/// Passes a block chain shape through unchanged, so the result type is exactly the
 		/// argument's; any other shape becomes ComputationNothing.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape m)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape m)
 		{
-			if (global::a.ActionShape.IsBlockChain (m))
+			if (global::ExpressionSemantics.ActionShape.IsBlockChain (m))
 			{
 				return m;
 			}
@@ -47,9 +47,9 @@ namespace App.Expressions
 			}
 		}
 
-		private global::a.ActionShape RequireShape(global::a.ActionShape m)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape m)
 		{
-			if (global::a.ActionShape.IsBlockChain (m))
+			if (global::ExpressionSemantics.ActionShape.IsBlockChain (m))
 			{
 				return m;
 			}
@@ -59,14 +59,14 @@ namespace App.Expressions
 			}
 		}
 
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef (CheckShape (inner.ResultKind ().Shape ()));
+			return new global::ExpressionSemantics.TypeRef (CheckShape (inner.ResultKind ().Shape ()));
 		}
 
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
+			return new global::ExpressionSemantics.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
 		}
 		
 		/// <summary>

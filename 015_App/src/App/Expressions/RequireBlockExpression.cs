@@ -20,39 +20,39 @@ namespace App.Expressions
             this.Argument = argument;
         }
 
-        public override global::C.Operand Translate(global::a.EvalContext x)
+        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext x)
         {
             // Rewriting rebuilds the wrapper so the block requirement survives each visit.
             return new RequireBlockExpression(Argument.Translate(x));
         }
 
-        public override global::C.Operand TranslateDirect(global::a.EvalContext x)
+        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext x)
         {
             return new RequireBlockExpression(Argument.TranslateDirect(x));
         }
 
-        private global::a.ActionShape ToBlockShape(global::a.ActionShape x)
+        private global::ExpressionSemantics.ActionShape ToBlockShape(global::ExpressionSemantics.ActionShape x)
         {
             // A non-block argument yields the shape of ComputationNothing instead of an error.
             // Only ToRequiredBlock reports the failure.
-            if (!global::a.ActionShape.IsBlock(x)) return global::C.ComputationNothing.Shape; else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) return global::C.ComputationNothing.Shape; else return x;
         }
 
-        private global::a.ActionShape RequireBlockShape(global::a.ActionShape x)
+        private global::ExpressionSemantics.ActionShape RequireBlockShape(global::ExpressionSemantics.ActionShape x)
         {
             // The error is raised with the wrapped argument as its operand, not with this
             // requireBlock wrapper.
-            if (!global::a.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
         }
 
-        public override global::a.TypeRef ResultKind()
+        public override global::ExpressionSemantics.TypeRef ResultKind()
         {
-            return new global::a.TypeRef(ToBlockShape(Argument.ResultKind().GetShape()));
+            return new global::ExpressionSemantics.TypeRef(ToBlockShape(Argument.ResultKind().GetShape()));
         }
 
-        public override global::a.TypeRef RequireKind()
+        public override global::ExpressionSemantics.TypeRef RequireKind()
         {
-            return new global::a.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
+            return new global::ExpressionSemantics.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
         }
 
         public override string ToScript(string x)

@@ -1,4 +1,5 @@
 using a;
+using ExpressionSemantics;
 using C;
 using F;
 using Blocks;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using C;
 using a;
+using ExpressionSemantics;
 using F;
 using Expressions;
 

@@ -17,7 +17,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Generate(a.EvalContext env)
+		public override C.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 		{
 			// This works on a copy of the description, which must already belong to env; the
 			// assert checks that precondition.
@@ -29,7 +29,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode GenerateChained(a.EvalContext env)
+		public override C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 		{
 			// Unlike Reduce, this keeps the held description, so it must already belong to env.
 			System.Diagnostics.Trace.Assert(env == this.bys.B(), "unit == descr.Result");
@@ -42,12 +42,12 @@ namespace App.Translation
 			return this;
 		}
 		
-		private a.ActionShape ResolveType()
+		private ExpressionSemantics.ActionShape ResolveType()
 		{
 			// An element type that fails the check makes the whole accumulator "nothing" before
 			// any index is looked at.
-			a.ActionShape elementType = this.bys.a().u().A();
-			if (global::a.ActionShape.a(elementType))
+			ExpressionSemantics.ActionShape elementType = this.bys.a().u().A();
+			if (global::ExpressionSemantics.ActionShape.a(elementType))
 			{
 				return C.ComputationNothing.a;
 			}
@@ -93,10 +93,10 @@ namespace App.Translation
 		/// This mirrors ResolveType but throws at the first failing variable and names it in the
 		/// error.
 		/// </summary>
-		private a.ActionShape ResolveStrictType()
+		private ExpressionSemantics.ActionShape ResolveStrictType()
 		{
-			a.ActionShape elementType = this.bys.a().u().A();
-			if (global::a.ActionShape.a(elementType))
+			ExpressionSemantics.ActionShape elementType = this.bys.a().u().A();
+			if (global::ExpressionSemantics.ActionShape.a(elementType))
 			{
 				throw new d.FlowException(this.bys.a(), 
 					"The array element cannot be resolved");
@@ -139,15 +139,15 @@ namespace App.Translation
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef ResolveTargetEntity()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			return new a.TypeRef(this.ResolveType());
+			return new ExpressionSemantics.TypeRef(this.ResolveType());
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef ResolveSourceEntity()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			return new a.TypeRef(this.ResolveStrictType());
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictType());
 		}
 				
 		/// <summary>Return iff the result can be generated as a function without
@@ -192,7 +192,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitTypeMembers(
 			CodeTypeMemberCollection members,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -202,7 +202,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -213,7 +213,7 @@ namespace App.Translation
 		/// <param name="count">The count.</param>
 		public override void EmitStatementsAt(
 			CodeStatementCollection statements,
-			a.GenOptions options,
+			ExpressionSemantics.GenOptions options,
 			int count)
 		{
 			// do nothing
@@ -224,7 +224,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitDeclarations(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -234,7 +234,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitPostStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -276,7 +276,7 @@ namespace App.Translation
 			/// <summary>Closes the expression returning an identical expression
 			/// that has no free variables.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode Generate(a.EvalContext env)
+			public override C.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 			{
 				// Reduce pairs the item with a copy of the description, while Rebuild keeps the
 				// original.
@@ -285,19 +285,19 @@ namespace App.Translation
 
 			/// <summary>Unpack the expression.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode GenerateChained(a.EvalContext env)
+			public override C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 			{
 				return new ArrayElementAccess(this.byu, this.byv, this.byw.g(env));
 			}
 			
-			private a.ActionShape ResolveIndexType(a.ActionShape resultType)
+			private ExpressionSemantics.ActionShape ResolveIndexType(ExpressionSemantics.ActionShape resultType)
 			{
 				// check that the variable's expression type is constant
-				a.EvalContext variable = this.byu.A(this.byv);
+				ExpressionSemantics.EvalContext variable = this.byu.A(this.byv);
 				// The index variable must be a scalar literal; anything else, including no value
 				// at all, gives "nothing".
 				if (variable.V() == null || 
-					variable.V().c() != global::a.ScalarKind.ScalarLiteral)
+					variable.V().c() != global::ExpressionSemantics.ScalarKind.ScalarLiteral)
 				{
 					return C.ComputationNothing.a;
 				}
@@ -317,21 +317,21 @@ namespace App.Translation
 				}
 				// When the check on indexType is false, byx is returned as is; otherwise its
 				// derived form is returned.
-				if (global::a.ActionShape.c(indexType) == false)
+				if (global::ExpressionSemantics.ActionShape.c(indexType) == false)
 				{
 					return this.byx;
 				}
 				return this.byx.A();
 			}
 			
-			private a.ActionShape ResolveStrictIndexType(a.ActionShape resultType)
+			private ExpressionSemantics.ActionShape ResolveStrictIndexType(ExpressionSemantics.ActionShape resultType)
 			{
 				// check that the variable's expression type is constant
-				a.EvalContext variable = this.byu.A(this.byv);
+				ExpressionSemantics.EvalContext variable = this.byu.A(this.byv);
 				// The strict variant rejects a non-constant range and a non-factory result type
 				// with errors that name the variable.
 				if (variable.V() == null || 
-					variable.V().c() != global::a.ScalarKind.ScalarLiteral)
+					variable.V().c() != global::ExpressionSemantics.ScalarKind.ScalarLiteral)
 				{
 					throw new d.FlowException(variable,
 						"The array range must be constant");
@@ -350,7 +350,7 @@ namespace App.Translation
 				{
 					this.byx = C.R.A(indexType.B());
 				}
-				if (global::a.ActionShape.c(indexType) == false)
+				if (global::ExpressionSemantics.ActionShape.c(indexType) == false)
 				{
 					return this.byx;
 				}
@@ -358,15 +358,15 @@ namespace App.Translation
 			}
 			
 			/// <summary>Gets the expression type.</summary>
-			public override a.TypeRef ResolveTargetEntity()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity()
 			{
-				return new a.TypeRef(this.ResolveIndexType(this.byw.v().A()));
+				return new ExpressionSemantics.TypeRef(this.ResolveIndexType(this.byw.v().A()));
 			}
 			
 			/// <summary>Gets the exclusive expression type.</summary>
-			public override a.TypeRef ResolveSourceEntity()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity()
 			{
-				return new a.TypeRef(this.ResolveStrictIndexType(this.byw.W().A()));
+				return new ExpressionSemantics.TypeRef(this.ResolveStrictIndexType(this.byw.W().A()));
 			}
 
 			/// <summary>Prepares the environment for the translation.</summary>
@@ -409,7 +409,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitTypeMembers(
 				CodeTypeMemberCollection members,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -419,7 +419,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitStatements(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -430,7 +430,7 @@ namespace App.Translation
 			/// <param name="count">The count.</param>
 			public override void EmitStatementsAt(
 				CodeStatementCollection statements,
-				a.GenOptions options,
+				ExpressionSemantics.GenOptions options,
 				int count)
 			{
 				// do nothing
@@ -441,7 +441,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitDeclarations(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -451,7 +451,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitPostStatements(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}

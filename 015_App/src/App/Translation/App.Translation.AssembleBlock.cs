@@ -6,7 +6,7 @@ namespace App.Translation
 	public partial class AssembleBlock : global::Translation.ComputationBase
 	{
 		// for internal use
-		protected AssembleBlock(a.EvalContext env, C.Operand block)
+		protected AssembleBlock(ExpressionSemantics.EvalContext env, C.Operand block)
 		{
 			// Rebuild uses this to attach the unit. The public constructor leaves it null.
 			this.bzc = env;
@@ -23,7 +23,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Reduce(a.EvalContext env)
+		public override C.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
 		{
 			// The block operand is not carried over; the result comes entirely from
 			// ForwardBuilder.
@@ -32,42 +32,42 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Rebuild(a.EvalContext env)
+		public override C.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
 		{
 			return new AssembleBlock(env, this.bzd.g(env));
 		}
 		
-		private a.ActionShape ResolveBlockType(a.ActionShape blockType)
+		private ExpressionSemantics.ActionShape ResolveBlockType(ExpressionSemantics.ActionShape blockType)
 		{
 			// Only a block that passes the scalar test gets type aqi; any other block gives
 			// "nothing", and the strict variant throws.
-			if (global::a.ActionShape.B(blockType))
+			if (global::ExpressionSemantics.ActionShape.B(blockType))
 			{
-				return global::a.ActionShape.aqi;
+				return global::ExpressionSemantics.ActionShape.aqi;
 			}
 			return C.ComputationNothing.a;
 		}
 		
-		private a.ActionShape ResolveStrictBlockType(a.ActionShape blockType)
+		private ExpressionSemantics.ActionShape ResolveStrictBlockType(ExpressionSemantics.ActionShape blockType)
 		{
-			if (global::a.ActionShape.B(blockType))
+			if (global::ExpressionSemantics.ActionShape.B(blockType))
 			{
-				return global::a.ActionShape.aqi;
+				return global::ExpressionSemantics.ActionShape.aqi;
 			}
 			throw new d.CompilationError(this.bzd,
 				"Expected a scalar expression");
 		}
 		
 		/// <summary>Gets the expression type.</summary>
-		public override a.TypeRef AsValue()
+		public override ExpressionSemantics.TypeRef AsValue()
 		{
-			return new a.TypeRef(this.ResolveBlockType(this.bzd.v().A()));
+			return new ExpressionSemantics.TypeRef(this.ResolveBlockType(this.bzd.v().A()));
 		}
 		
 		/// <summary>Gets the exclusive expression type.</summary>
-		public override a.TypeRef AsStrictValue()
+		public override ExpressionSemantics.TypeRef AsStrictValue()
 		{
-			return new a.TypeRef(this.ResolveStrictBlockType(this.bzd.W().A()));
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictBlockType(this.bzd.W().A()));
 		}
 
 		/// <summary>Prepares the environment for the translation.</summary>
@@ -96,7 +96,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitMembers(
 			CodeTypeMemberCollection members,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -106,7 +106,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -117,7 +117,7 @@ namespace App.Translation
 		/// <param name="count">The count.</param>
 		public override void EmitStatementsAt(
 			CodeStatementCollection statements,
-			a.GenOptions options,
+			ExpressionSemantics.GenOptions options,
 			int count)
 		{
 			// do nothing
@@ -128,7 +128,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitInit(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -138,7 +138,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitFinal(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}

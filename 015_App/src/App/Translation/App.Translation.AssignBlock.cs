@@ -6,7 +6,7 @@ namespace App.Translation
 	public partial class AssignBlock : global::Translation.ComputationBase
 	{
 		// for internal use
-		protected AssignBlock(a.EvalContext env, string field, C.Operand value)
+		protected AssignBlock(ExpressionSemantics.EvalContext env, string field, C.Operand value)
 		{
 			// Rebuild uses this to attach the unit. The public constructor leaves it null.
 			this.bzg = env;
@@ -25,7 +25,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Reduce(a.EvalContext env)
+		public override C.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
 		{
 			// Neither the field nor the value is carried over; the result comes entirely from
 			// ForwardBuilder.
@@ -34,42 +34,42 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Rebuild(a.EvalContext env)
+		public override C.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
 		{
 			return new AssignBlock(env, this.bzh, this.bzi.g(env));
 		}
 		
-		private a.ActionShape ResolveValueType(a.ActionShape valueType)
+		private ExpressionSemantics.ActionShape ResolveValueType(ExpressionSemantics.ActionShape valueType)
 		{
 			// Only a value that passes the scalar test gives type aqi; any other value gives
 			// "nothing", and the strict variant throws.
-			if (global::a.ActionShape.B(valueType))
+			if (global::ExpressionSemantics.ActionShape.B(valueType))
 			{
-				return global::a.ActionShape.aqi;
+				return global::ExpressionSemantics.ActionShape.aqi;
 			}
 			return C.ComputationNothing.a;
 		}
 		
-		private a.ActionShape ResolveStrictValueType(a.ActionShape valueType)
+		private ExpressionSemantics.ActionShape ResolveStrictValueType(ExpressionSemantics.ActionShape valueType)
 		{
-			if (global::a.ActionShape.B(valueType))
+			if (global::ExpressionSemantics.ActionShape.B(valueType))
 			{
-				return global::a.ActionShape.aqi;
+				return global::ExpressionSemantics.ActionShape.aqi;
 			}
 			throw new d.CompilationError(this.bzi,
 				"Expected a scalar expression");
 		}
 		
 		/// <summary>Gets the expression type.</summary>
-		public override a.TypeRef AsValue()
+		public override ExpressionSemantics.TypeRef AsValue()
 		{
-			return new a.TypeRef(this.ResolveValueType(this.bzi.v().A()));
+			return new ExpressionSemantics.TypeRef(this.ResolveValueType(this.bzi.v().A()));
 		}
 		
 		/// <summary>Gets the exclusive expression type.</summary>
-		public override a.TypeRef AsStrictValue()
+		public override ExpressionSemantics.TypeRef AsStrictValue()
 		{
-			return new a.TypeRef(this.ResolveStrictValueType(this.bzi.W().A()));
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictValueType(this.bzi.W().A()));
 		}
 
 		/// <summary>Prepares the environment for the translation.</summary>
@@ -100,7 +100,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitMembers(
 			CodeTypeMemberCollection members,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -110,7 +110,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -121,7 +121,7 @@ namespace App.Translation
 		/// <param name="count">The count.</param>
 		public override void EmitStatementsAt(
 			CodeStatementCollection statements,
-			a.GenOptions options,
+			ExpressionSemantics.GenOptions options,
 			int count)
 		{
 			// do nothing
@@ -132,7 +132,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitInit(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -142,7 +142,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitFinal(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}

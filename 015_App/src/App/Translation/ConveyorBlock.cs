@@ -91,7 +91,7 @@ namespace App.Translation
 			/// This reference's indices are passed through, so a reference to an element reaches
 			/// the same element of the part. Without indices the plain reference is used.
 			/// </summary>
-			private A.ValueExpression ReferenceTo (a.EvalContext unit) 
+			private A.ValueExpression ReferenceTo (ExpressionSemantics.EvalContext unit) 
 			{
 				if (unit != null) {
 					if (this.indices == null)
@@ -118,7 +118,7 @@ namespace App.Translation
 			this.handle = new global::C.BlockHandle (descr);
 		}
 
-		public override global::C.ExpressionNode Generate (a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Dependencies are recorded on the resolved descriptor, and the new block holds that
 			// descriptor. Later Bind and emit calls therefore see the resolved units, not this
@@ -148,7 +148,7 @@ namespace App.Translation
 		/// Unlike Instantiate, Bind keeps this instance and its descriptor. Only here are the three
 		/// synchronizers registered as dependents of the conveyor.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The unit is compared against this descriptor as it stands, without resolving it
 			// first.
@@ -178,24 +178,24 @@ namespace App.Translation
 		/// Returns Unknown while any present optional input has no known status. The required
 		/// inputs are not consulted for the result type.
 		/// </summary>
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 			if (this.descr.SecondOptionalInput () != null)
 				if (!this.descr.SecondOptionalInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-			return new a.TypeRef (this.handle);
+			return new ExpressionSemantics.TypeRef (this.handle);
 		}
 
 		/// <summary>
 		/// Makes the same checks in the same order as ProbeStatus. The first unresolved optional
 		/// input is reported through FlowException instead of returning Unknown.
 		/// </summary>
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
@@ -205,7 +205,7 @@ namespace App.Translation
 				if (!this.descr.SecondOptionalInput ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SecondOptionalInput ());
 
-			return new a.TypeRef (this.handle);
+			return new ExpressionSemantics.TypeRef (this.handle);
 		}
 
 		/// <summary>
@@ -226,27 +226,27 @@ namespace App.Translation
 		/// All code generation is delegated to the conveyor emitter together with this block's
 		/// descriptor. The block itself keeps no emitted state.
 		/// </summary>
-		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitMembers (members, options, this.descr);
 		}
 
-		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitStatements (statements, options, this.descr);
 		}
 
-		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::c.ConveyorEmitter.EmitStatementsAt (statements, options, index, this.descr);
 		}
 
-		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitPrologue (statements, options, this.descr);
 		}
 
-		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitEpilogue (statements, options, this.descr);
 		}
@@ -290,7 +290,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				// The conveyor, the third input and, when present, the max inflow are recorded as
 				// dependencies of the inflow step.
@@ -313,7 +313,7 @@ namespace App.Translation
 			/// Records the same dependencies as Instantiate, but on this descriptor, and returns
 			/// this instance.
 			/// </summary>
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncInflow (),
@@ -332,22 +332,22 @@ namespace App.Translation
 			/// Max inflow is a dependency but is not checked here. The action shape is returned
 			/// once the conveyor and the third input are known.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Checks in the same order as ProbeStatus, so an unknown conveyor is reported before
 			/// an unknown third input.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
@@ -355,34 +355,34 @@ namespace App.Translation
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.ThirdInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Emission goes to the inflow emitter, which shares the descriptor with the conveyor
 			/// and the other parts.
 			/// </summary>
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -417,7 +417,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -435,7 +435,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncLeakageBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncLeakage (),
@@ -453,22 +453,22 @@ namespace App.Translation
 			/// Returns Unknown when inflow, or a present third optional input, is unknown;
 			/// otherwise returns the action shape.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.SyncInflow ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (this.descr.ThirdOptionalInput () != null)
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
-						return global::a.TypeRef.Unknown;
+						return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Reports inflow first, then the optional input, matching the probe order.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.SyncInflow ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncInflow ());
@@ -477,30 +477,30 @@ namespace App.Translation
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
 						throw new global::d.FlowException (this.descr.ThirdOptionalInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -532,7 +532,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -552,7 +552,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncCommitBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncCommit (),
@@ -571,29 +571,29 @@ namespace App.Translation
 			/// <summary>
 			/// All four inputs must be known. The optional one is skipped when absent.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.SyncLeakage ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.FourthInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (this.descr.ThirdOptionalInput () != null)
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
-						return global::a.TypeRef.Unknown;
+						return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// The exception names the first unresolved input in the order leakage, third, fourth,
 			/// third optional.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.SyncLeakage ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncLeakage ());
@@ -608,30 +608,30 @@ namespace App.Translation
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
 						throw new global::d.FlowException (this.descr.ThirdOptionalInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -711,7 +711,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -724,7 +724,7 @@ namespace App.Translation
 				return new ConveyorBlock.MaxInflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.MaxInflow (),
@@ -735,24 +735,24 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Throws FlowException naming the conveyor when its status is not known; otherwise
 			/// returns the action shape.
 			/// </summary>
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			public override A.ValueExpression CreateExpression ()
@@ -765,27 +765,27 @@ namespace App.Translation
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -864,7 +864,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -878,7 +878,7 @@ namespace App.Translation
 				return new ConveyorBlock.OutflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Outflow (),
@@ -894,18 +894,18 @@ namespace App.Translation
 			/// The commit step is checked before the conveyor. RequireStatus keeps the same order
 			/// when choosing which unit to report.
 			/// </summary>
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -913,7 +913,7 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			public override A.ValueExpression CreateExpression ()
@@ -926,27 +926,27 @@ namespace App.Translation
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1022,7 +1022,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1036,7 +1036,7 @@ namespace App.Translation
 				return new ConveyorBlock.OverflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Overflow (),
@@ -1048,18 +1048,18 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1067,7 +1067,7 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			public override A.ValueExpression CreateExpression ()
@@ -1080,27 +1080,27 @@ namespace App.Translation
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1176,7 +1176,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1190,7 +1190,7 @@ namespace App.Translation
 				return new ConveyorBlock.LeakageFlowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.LeakageFlow (),
@@ -1202,18 +1202,18 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1221,7 +1221,7 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			public override A.ValueExpression CreateExpression ()
@@ -1234,27 +1234,27 @@ namespace App.Translation
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitEpilogue (statements, options, this.descr);
 			}

@@ -6,7 +6,7 @@ namespace App.Translation
 	public partial class CountBlock: global::Translation.ComputationBase
 	{
 		private global::C.Operand operand;
-		private global::a.EvalContext unit;
+		private global::ExpressionSemantics.EvalContext unit;
 		/// <summary>
 		/// Represents the operation.
 		/// </summary>
@@ -43,7 +43,7 @@ namespace App.Translation
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		protected CountBlock (a.EvalContext unit, C.Operand operand)
+		protected CountBlock (ExpressionSemantics.EvalContext unit, C.Operand operand)
 		{
 			this.unit = unit;
 			this.operand = operand;
@@ -59,12 +59,12 @@ namespace App.Translation
 			this.operand = operand;
 		}
 
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			return new global::Blocks2.ForwardBuilder ().Generate (unit);
 		}
 
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The new block and its operand are bound to the same unit.
 			return new CountBlock (unit, this.operand.Translate (unit));
@@ -74,30 +74,30 @@ namespace App.Translation
 		/// A non-counter shape yields ComputationNothing here, while RequireCounter throws for the
 		/// same case.
 		/// </summary>
-		private a.ActionShape ProbeCounter (a.ActionShape shape)
+		private ExpressionSemantics.ActionShape ProbeCounter (ExpressionSemantics.ActionShape shape)
 		{
-			if (a.ActionShape.IsCounter (shape))
-				return a.ActionShape.Counter;
+			if (ExpressionSemantics.ActionShape.IsCounter (shape))
+				return ExpressionSemantics.ActionShape.Counter;
 			else
 				return C.ComputationNothing.Instance;
 		}
 
-		private a.ActionShape RequireCounter (a.ActionShape shape)
+		private ExpressionSemantics.ActionShape RequireCounter (ExpressionSemantics.ActionShape shape)
 		{
-			if (a.ActionShape.IsCounter (shape))
-				return a.ActionShape.Counter;
+			if (ExpressionSemantics.ActionShape.IsCounter (shape))
+				return ExpressionSemantics.ActionShape.Counter;
 			else
 				throw new d.CompilationError (this.operand, "Expected the transact counter");
 		}
 
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
-			return new a.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
+			return new ExpressionSemantics.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
 		}
 
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			return new a.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
+			return new ExpressionSemantics.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
 		}
 
 		public override string BuildBindScript (string scope)
@@ -121,23 +121,23 @@ namespace App.Translation
 		/// The counter emits no members or statements; its value comes from the expression built by
 		/// CountReference.
 		/// </summary>
-		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options) 
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index) 
+		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index) 
 		{
 		}
 
-		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;

@@ -3,13 +3,13 @@ namespace App.Translation
 	public partial class FacilityTotalWaitTime : global::Translation.ComputationBase
 	{
 		private global::C.Operand cip;
-		private global::a.EvalContext cio;
+		private global::ExpressionSemantics.EvalContext cio;
 		/// <summary>
 		/// Only Advance calls this, to tie the copy to a unit; the public constructor leaves cio
 		/// null.
 		/// </summary>
 		protected
-		FacilityTotalWaitTime (global::a.EvalContext This, global::C.Operand arg)
+		FacilityTotalWaitTime (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
 		{
 			this.cio = This;
 			this.cip = arg;
@@ -27,7 +27,7 @@ namespace App.Translation
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The argument plays no part here: the statistic is replaced by a wrapper around the
 			// double constant 0.0, and that wrapper is then resolved in the same unit.
@@ -38,7 +38,7 @@ namespace App.Translation
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy keeps the unit in cio, which every emit step and binding reads, and carries
 			// the argument copied into that unit.
@@ -48,21 +48,21 @@ namespace App.Translation
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Yields ami for a non-facility argument so callers can probe the type;
 			// GetFacilityKind throws a CompilationError instead.
-			if (global::a.ActionShape.L (cip.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.apv);
+			if (global::ExpressionSemantics.ActionShape.L (cip.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apv);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cip.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.apv);
+			if (global::ExpressionSemantics.ActionShape.L (cip.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apv);
 			} else {
 				throw new global::d.CompilationError (cip, "Expected the facility entity");
 			}
@@ -103,7 +103,7 @@ namespace App.Translation
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// cio is null unless this expression came from Advance, and the helpers in D receive
 			// it as it is.
@@ -115,7 +115,7 @@ namespace App.Translation
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.D.A (code, mode, this.cio, this.cip);
 		}
@@ -125,7 +125,7 @@ namespace App.Translation
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.D.A (code, mode, index, this.cio, this.cip);
@@ -136,14 +136,14 @@ namespace App.Translation
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.D.a (code, mode, this.cio, this.cip);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.D.B (code, mode, this.cio, this.cip);
 		}
@@ -163,7 +163,7 @@ namespace App.Translation
 
 		protected class FacilityTotalWaitTimeBinding : global::d.ArgumentExpression, global::A.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityTotalWaitTimeBinding (FacilityTotalWaitTime This)
 			{

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;

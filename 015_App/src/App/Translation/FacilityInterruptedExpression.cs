@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;
@@ -201,7 +202,7 @@ namespace App.Translation
 		/// </summary>
 		protected class InterruptedCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public InterruptedCodeBuilder (FacilityInterruptedExpression expr)
 			{
 				// The builder copies only the context, so one created before Specialize carries

@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;
@@ -200,7 +201,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public QueueLengthCodeBuilder (FacilityQueueLengthExpression expr)
 			{
 				// Only the context is copied into the builder; the three getters pass nothing else

@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;
@@ -205,7 +206,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthStatsCodeBuilder : CodeBuilderStatsBase, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			/// <summary>
 			/// Unlike the other facility builders, this one derives from CodeBuilderStatsBase
 			/// rather than ArgumentExpression and declares only GetValueExpression itself; it

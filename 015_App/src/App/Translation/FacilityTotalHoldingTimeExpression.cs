@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using d;
@@ -201,7 +202,7 @@ namespace App.Translation
 		/// </summary>
 		protected class TotalHoldingTimeCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public TotalHoldingTimeCodeBuilder (FacilityTotalHoldingTimeExpression expr)
 			{
 				// Only the context reaches the builder, so a builder made from an unspecialized

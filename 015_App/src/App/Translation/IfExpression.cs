@@ -5,6 +5,7 @@ using C;
 using D;
 using F;
 using a;
+using ExpressionSemantics;
 using d;
 using Expressions;
 using Translation;

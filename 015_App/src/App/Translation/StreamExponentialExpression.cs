@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
 using C;
 using c;

@@ -3,6 +3,7 @@ using System.Reflection.Emit;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
 using c;
 using C;

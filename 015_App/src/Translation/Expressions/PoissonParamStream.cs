@@ -4,6 +4,7 @@ using A;
 using C;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
 
 namespace Translation.Expressions

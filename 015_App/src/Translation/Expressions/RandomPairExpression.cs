@@ -8,7 +8,7 @@ namespace Translation.Expressions
 		/// Only the resolve methods call this, and they pass operands already resolved against the
 		/// given context.
 		/// </summary>
-		protected RandomPairExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomPairExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
 		:
 			base(context)
 		{
@@ -26,13 +26,13 @@ namespace Translation.Expressions
 		/// Trace.Assert stays active in release builds and reports through the trace listeners when
 		/// the condition fails. Operands are resolved with G here and with g in ResolveInSpace.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomPairExpression(context, csf.G(context), csg.G(context));
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomPairExpression(context, csf.g(context), csg.g(context));
@@ -42,14 +42,14 @@ namespace Translation.Expressions
 		/// Returns TypeRef.ami as soon as either operand fails the v().b() test, with the first
 		/// operand tested first. The apv shape is returned only when both pass.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!csf.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!csg.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
-				return new a.TypeRef(global::a.ActionShape.apv);
+				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 		}
 		
@@ -57,14 +57,14 @@ namespace Translation.Expressions
 		/// Throws on the first non-scalar operand. When both fail, the error points at the first
 		/// one.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!csf.W().b()) {
 				throw new global::d.CompilationError(csf, "The argument must be a scalar expression");
 			} else if (!csg.W().b()) {
 				throw new global::d.CompilationError(csg, "The argument must be a scalar expression");
 			} else {
-				return new a.TypeRef(global::a.ActionShape.apv);
+				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
 		}
 		
@@ -90,27 +90,27 @@ namespace Translation.Expressions
 			return new RandomPairCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomPairEmitter.A(members, options, cjh, csf, csg);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomPairEmitter.A(statements, options, cjh, csf, csg);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomPairEmitter.A(statements, options, index, cjh, csf, csg);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomPairEmitter.a(statements, options, cjh, csf, csg);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomPairEmitter.B(statements, options, cjh, csf, csg);
 		}

@@ -3,6 +3,7 @@ using System.CodeDom;
 using A;
 using C;
 using a;
+using ExpressionSemantics;
 
 #pragma warning disable 1591
 

@@ -8,6 +8,7 @@ using System.Text;
 using System.Numerics;
 
 using a;
+using ExpressionSemantics;
 using A;
 using B;
 using C;
