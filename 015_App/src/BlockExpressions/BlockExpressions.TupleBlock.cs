@@ -11,10 +11,10 @@ namespace BlockExpressions
 	{
 		private global::ExpressionSemantics.EvalContext bor;
 		private int[] bov;
-		private C.Operand[] bos;
+		private ExpressionTree.Operand[] bos;
 		/// <summary>Initializes a new instance of the class.</summary>
 		/// <param name="items">An array of items.</param>
-		public TupleBlock(params global::C.Operand[] items)
+		public TupleBlock(params global::ExpressionTree.Operand[] items)
 		{
 			// Instances built here have no unit. ResolveType and ResolveStrictType assert one, so
 			// typing works only on the copies that Substitute and Unlink return.
@@ -27,7 +27,7 @@ namespace BlockExpressions
 		/// <param name="items">An array of items.</param>
 		protected TupleBlock(
 			ExpressionSemantics.EvalContext env,
-			params global::C.Operand[] items)
+			params global::ExpressionTree.Operand[] items)
 		{
 			this.bor = env;
 			this.bos = items;
@@ -36,9 +36,9 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Translate(ExpressionSemantics.EvalContext env)
+		public override global::ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext env)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				// Every item is processed in order, and the result is a new tuple bound to env.
@@ -49,9 +49,9 @@ namespace BlockExpressions
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
+		public override global::ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				items[index] = this.bos[index].g(env);
@@ -80,7 +80,7 @@ namespace BlockExpressions
 			}
 			if (this.bov.Length == 0)
 			{
-				return global::C.ComputationNothing.a;
+				return global::ExpressionTree.ComputationNothing.a;
 			}
 			if (this.bot == null)
 			{
@@ -184,7 +184,7 @@ namespace BlockExpressions
 		/// values assuming the argument value is a computable candidate (like Differential).</param>
 		public VectorBlock ExpandBy(global::B.ExpansionKind candidateTransform)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				// Nested tuples expand recursively with the same kind. Leaves are kept as they are
@@ -294,7 +294,7 @@ namespace BlockExpressions
 
 		/// <summary>Return the item by the specified indices.</summary>
 		/// <param name="indices">The indices of the item.</param>
-		public global::C.Operand ElementAt(int[] indices)
+		public global::ExpressionTree.Operand ElementAt(int[] indices)
 		{
 			return this.ElementAt(indices, 0);
 		}
@@ -304,11 +304,11 @@ namespace BlockExpressions
 		/// out-of-range index throws IndexOutOfRangeException, and descending past a non-tuple
 		/// throws ArgumentException.
 		/// </summary>
-		private global::C.Operand ElementAt(
+		private global::ExpressionTree.Operand ElementAt(
 			int[] indices,
 			int depth)
 		{
-			global::C.Operand item = this.bos[indices[depth]];
+			global::ExpressionTree.Operand item = this.bos[indices[depth]];
 			if (depth == indices.Length - 1)
 			{
 				return item;
@@ -349,7 +349,7 @@ namespace BlockExpressions
 					// ends the whole combination with "nothing".
 					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
-						return global::C.ComputationNothing.a;
+						return global::ExpressionTree.ComputationNothing.a;
 					}
 				}
 			}

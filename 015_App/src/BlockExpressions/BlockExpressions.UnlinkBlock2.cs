@@ -5,12 +5,12 @@ namespace BlockExpressions
 	/// <summary>Represents a block form.</summary>
 	public partial class UnlinkBlock2 : global::Expressions.ExpressionTranslator
 	{
-		private global::C.Operand a;
-		private global::C.Operand bok;
+		private global::ExpressionTree.Operand a;
+		private global::ExpressionTree.Operand bok;
 		/// <summary>Initializes a new instance of the class.</summary>
 		/// <param name="block">The input block.</param>
 		/// <param name="chain">The link chain.</param>
-		public UnlinkBlock2(global::C.Operand block, global::C.Operand chain)
+		public UnlinkBlock2(global::ExpressionTree.Operand block, global::ExpressionTree.Operand chain)
 		{
 			this.bok = block;
 			this.a = chain;
@@ -28,14 +28,14 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Translate(ExpressionSemantics.EvalContext env)
+		public override global::ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext env)
 		{
 			return new global::Blocks.IdentityBlock().Translate(env);
 		}
 			
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
+		public override global::ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
 		{
 			// first of all, we should unpack
 			// the block, so that all calculations
@@ -73,11 +73,11 @@ namespace BlockExpressions
 			// variables must exist before these lines and are bound only afterwards.
 			global::StreamAndUnlinkExpressions.UnlinkBlockExpression.UnlinkBlockEntity entity = new global::StreamAndUnlinkExpressions.UnlinkBlockExpression.UnlinkBlockEntity(expression);
 			
-			chainVar.A((global::C.ExpressionNode)this.bok);
-			blockVar.A((global::C.ExpressionNode)(global::C.Operand)(new global::App.Expressions.RequireBlockChain(this.a)));
-			entityVar.A((global::C.ExpressionNode)entity);
+			chainVar.A((global::ExpressionTree.ExpressionNode)this.bok);
+			blockVar.A((global::ExpressionTree.ExpressionNode)(global::ExpressionTree.Operand)(new global::App.Expressions.RequireBlockChain(this.a)));
+			entityVar.A((global::ExpressionTree.ExpressionNode)entity);
 			// The value variable is bound to an expression that itself holds that variable.
-			valueVar.A((global::C.ExpressionNode)expression);
+			valueVar.A((global::ExpressionTree.ExpressionNode)expression);
 
 			// unpack the block expression
 

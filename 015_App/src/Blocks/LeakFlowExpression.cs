@@ -2,6 +2,7 @@ using System.CodeDom;
 
 using A;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using d;
@@ -13,7 +14,7 @@ namespace Blocks
 	public partial class LeakFlowExpression : ComputedExpression
 	{
 		private global::ExpressionSemantics.EvalContext evaluationUnit;
-		private global::C.Operand innerExpression;
+		private global::ExpressionTree.Operand innerExpression;
 		public LeakFlowExpression (Operand innerExpression, EvalContext evaluationUnit)
 		{
 			this.innerExpression = innerExpression;

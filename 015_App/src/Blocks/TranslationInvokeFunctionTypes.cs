@@ -3,6 +3,7 @@ using App.Expressions;
 using BlockExpressions;
 using Blocks2;
 using C;
+using ExpressionTree;
 using Expressions;
 using Invocation;
 using a;

@@ -8,6 +8,7 @@ using B;
 using BlockExpressions;
 using Blocks2;
 using C;
+using ExpressionTree;
 using D;
 using Expressions;
 using StreamAndUnlinkExpressions;

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using Blocks;
@@ -11,7 +12,7 @@ namespace Blocks
 {
 	public partial class AverageResidenceTimeExpression : ExpressionTranslator
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		private long sequenceNumber;
 		public AverageResidenceTimeExpression (Operand inner)
 		{
@@ -58,7 +59,7 @@ namespace App.Queueing
 {
 	public partial class AverageResidenceTimeFunction : ExpressionTranslator
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		public AverageResidenceTimeFunction (Operand inner)
 		{
 			this.inner = inner;

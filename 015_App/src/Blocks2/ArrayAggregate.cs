@@ -4,6 +4,7 @@ using System.Linq;
 
 using A;
 using C;
+using ExpressionTree;
 using D;
 using a;
 using ExpressionSemantics;

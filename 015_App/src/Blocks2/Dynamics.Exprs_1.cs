@@ -2,14 +2,14 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCount : global::Translation.ComputationBase
 	{
-		private global::C.Operand cit;
+		private global::ExpressionTree.Operand cit;
 		private global::ExpressionSemantics.EvalContext cis;
 		/// <summary>
 		/// Only Advance calls this, to bind the copy to a unit; the public constructor sets cis to
 		/// null.
 		/// </summary>
 		protected
-		FacilityUtilisationCount (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCount (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.cis = This;
 			this.cit = arg;
@@ -18,7 +18,7 @@ namespace Blocks2
 		/// <summary>
 		/// Create an expression.
 		/// </summary>
-		public FacilityUtilisationCount (global::C.Operand arg)
+		public FacilityUtilisationCount (global::ExpressionTree.Operand arg)
 		{
 			this.cis = null;
 			this.cit = arg;
@@ -27,17 +27,17 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying drops the facility argument and resolves a wrapper around the integer
 			// constant 0 in the same unit.
-			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::Expressions2.IntConstantExpression (0)));
+			global::ExpressionTree.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)));
 			return tmp.Generate (unit);
 		}
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy stores the unit in cis for the emit steps and bindings, together with the
 			// argument copied into that unit.
@@ -151,7 +151,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.UtilisationCountBlock (cit);
 		}

@@ -2,19 +2,19 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCountStats : global::Translation.ComputationBase
 	{
-		private global::C.Operand cix;
+		private global::ExpressionTree.Operand cix;
 		private global::ExpressionSemantics.EvalContext ciw;
 		/// <summary>
 		/// Advance uses this to tie the copy to a unit; otherwise ciw stays null.
 		/// </summary>
 		protected
-		FacilityUtilisationCountStats (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCountStats (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.ciw = This;
 			this.cix = arg;
 		}
 		
-		public FacilityUtilisationCountStats (global::C.Operand arg)
+		public FacilityUtilisationCountStats (global::ExpressionTree.Operand arg)
 		{
 			this.ciw = null;
 			this.cix = arg;
@@ -23,20 +23,20 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// A fresh F.T sample is paired with the integer constant 0 in an
 			// IntTimingStatsAddBlock; the argument is not read.
-			global::C.Operand sample =
-				(global::C.Operand)
+			global::ExpressionTree.Operand sample =
+				(global::ExpressionTree.Operand)
 				(new global::F.T ());
 			
-			global::C.ExpressionNode tmp =
+			global::ExpressionTree.ExpressionNode tmp =
 				new global::StreamAndUnlinkExpressions.g
-				 ((global::C.Operand)
+				 ((global::ExpressionTree.Operand)
 				  (new global::Blocks.IntTimingStatsAddBlock
 				   (sample,
-				    (global::C.Operand)(new global::Expressions2.IntConstantExpression (0)))));
+				    (global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)))));
 			
 			// Resolving happens on the wrapper, so what comes back is whatever g yields in this
 			// unit.
@@ -46,7 +46,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// ciw on the copy is the unit that the emit steps and the binding pass on.
 			return new global::Blocks2.FacilityUtilisationCountStats (unit, cix.g (unit));
@@ -158,7 +158,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.m (cix);
 		}

@@ -2,14 +2,14 @@ namespace Blocks2
 {
 	public partial class FacilityWaitTime : global::Translation.ComputationBase
 	{
-		private global::C.Operand cjb;
+		private global::ExpressionTree.Operand cjb;
 		private global::ExpressionSemantics.EvalContext cja;
 		/// <summary>
 		/// Only Advance calls this, giving the copy its unit; the public constructor leaves cja
 		/// null.
 		/// </summary>
 		protected
-		FacilityWaitTime (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
+		FacilityWaitTime (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.cja = This;
 			this.cjb = arg;
@@ -18,7 +18,7 @@ namespace Blocks2
 		/// <summary>
 		/// Create an expression.
 		/// </summary>
-		public FacilityWaitTime (global::C.Operand arg)
+		public FacilityWaitTime (global::ExpressionTree.Operand arg)
 		{
 			this.cja = null;
 			this.cjb = arg;
@@ -27,15 +27,15 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying swaps the expression for a wrapper around a new F.r sample; the argument
 			// is dropped.
-			global::C.Operand sample =
-				(global::C.Operand)
+			global::ExpressionTree.Operand sample =
+				(global::ExpressionTree.Operand)
 				(new global::F.r ());
 
-			global::C.ExpressionNode tmp =
+			global::ExpressionTree.ExpressionNode tmp =
 				new global::StreamAndUnlinkExpressions.g
 				 (sample);
 
@@ -45,7 +45,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy holds the unit in cja, which the emit steps and binding use, and the
 			// argument copied into that unit.
@@ -157,7 +157,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.o (cjb);
 		}

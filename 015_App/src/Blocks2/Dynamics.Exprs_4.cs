@@ -2,13 +2,13 @@ namespace Blocks2
 {
 	public partial class GatherExpression : global::Translation.ComputationBase
 	{
-		private global::C.Operand cjf;
+		private global::ExpressionTree.Operand cjf;
 		private global::ExpressionSemantics.EvalContext cje;
 		/// <summary>
 		/// Advance uses this to keep the unit in cje, which Unwrap checks.
 		/// </summary>
 		protected
-		GatherExpression (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
+		GatherExpression (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.cje = This;
 			this.cjf = arg;
@@ -17,7 +17,7 @@ namespace Blocks2
 		/// <summary>
 		/// Create an expression.
 		/// </summary>
-		public GatherExpression (global::C.Operand arg)
+		public GatherExpression (global::ExpressionTree.Operand arg)
 		{
 			this.cje = null;
 			this.cjf = arg;
@@ -26,7 +26,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying ignores the argument and yields the identity block resolved in the unit.
 			return new global::Blocks2.ForwardBuilder ().Generate (unit);
@@ -35,7 +35,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			return new global::Blocks2.GatherExpression (unit, cjf.g (unit));
 		}
@@ -49,7 +49,7 @@ namespace Blocks2
 				return global::ExpressionSemantics.ActionShape.aqi;
 			} else {
 				// A non-scalar shape yields ComputationNothing.a here instead of an error.
-				return global::C.ComputationNothing.a;
+				return global::ExpressionTree.ComputationNothing.a;
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// Without a unit, or when cje.aC() is false, the argument is gathered; otherwise the
 			// identity block stands in.

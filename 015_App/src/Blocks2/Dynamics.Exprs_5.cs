@@ -23,7 +23,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// There is no argument to simplify, so resolving just rebinds to the unit.
 			return
@@ -33,7 +33,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			return
 				new global::Blocks2.ForwardBuilder (unit);
@@ -131,10 +131,10 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// Returns the static Operand.aoi instead of building a block.
-			return global::C.Operand.aoi;
+			return global::ExpressionTree.Operand.aoi;
 		}
 
 		public override string ToString ()

@@ -2,9 +2,9 @@ namespace Blocks2
 {
 	public class InitExpression : global::Translation.BlockTranslatorBase
 	{
-		private global::C.ExpressionNode A;
+		private global::ExpressionTree.ExpressionNode A;
 		public
-		InitExpression (global::C.ExpressionNode arg)
+		InitExpression (global::ExpressionTree.ExpressionNode arg)
 		{
 			this.A = arg;
 		}
@@ -12,7 +12,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			return this.A.Generate (unit);
 		}
@@ -20,7 +20,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Advance resolves rather than advances the wrapped node, so both steps give the same
 			// result for the same unit.
@@ -32,7 +32,7 @@ namespace Blocks2
 			return "init (" + this.A + ")";
 		}
 
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.ComputationLift (this.A.ResolveBlock());
 		}

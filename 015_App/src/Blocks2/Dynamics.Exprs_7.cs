@@ -2,7 +2,7 @@ namespace Blocks2
 {
 	public partial class InstanceExpression : global::Translation.ComputationBase
 	{
-		private global::C.ExpressionNode cjn;
+		private global::ExpressionTree.ExpressionNode cjn;
 		private global::ExpressionSemantics.EvalContext cjm;
 		/// <summary>
 		/// Create an expression bound to the equation, assigning it to the first specified unit.
@@ -18,7 +18,7 @@ namespace Blocks2
 		/// and redefining the instance unit with the second one.
 		/// </summary>
 		public InstanceExpression (global::ExpressionSemantics.EvalContext unit,
-		          global::C.ExpressionNode old_unit)
+		          global::ExpressionTree.ExpressionNode old_unit)
 		{
 			this.cjm = unit;
 			this.cjn = old_unit;
@@ -27,7 +27,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Units are compared by reference: both must belong to the same system of equations.
 			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
@@ -66,7 +66,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
 				throw
@@ -189,7 +189,7 @@ namespace Blocks2
 			}
 		}
 
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return
 				new global::Blocks.MapLookupBlock (cjm);

@@ -2,7 +2,7 @@ namespace Blocks2
 {
 	public partial class IntegExpression : global::Translation.ComputationBase
 	{
-		private global::C.Operand cjr;
+		private global::ExpressionTree.Operand cjr;
 		private global::ExpressionSemantics.EvalContext b;
 		private global::ExpressionSemantics.EvalContext cjq;
 		private global::ExpressionSemantics.EvalContext cjp;
@@ -16,7 +16,7 @@ namespace Blocks2
 		            global::ExpressionSemantics.EvalContext v_unit,
 		            global::ExpressionSemantics.EvalContext s_unit,
 		            global::ExpressionSemantics.EvalContext i_unit,
-		            global::C.Operand expr)
+		            global::ExpressionTree.Operand expr)
 		{
 			cjo = o_unit;
 			cjp = v_unit;
@@ -28,7 +28,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Resolve is meant to run in the initial unit, cjo.aD(); the argument is resolved
 			// there and wrapped with that unit.
@@ -44,7 +44,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Advance expects the value unit itself, and one for which ac() holds.
 			global::System.Diagnostics.Trace.Assert ((object)unit == (object)cjo, "unit == value");
@@ -193,14 +193,14 @@ namespace Blocks2
 		}
 
 		// Get simplified representation.
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// Argument order matches Integ(f, i) in RenderBinding: cjp's value first, then that of
 			// the initial unit.
 			return
 				new global::Blocks.IntegBlock
-				(global::C.ExpressionNode.A (cjp.Z()),
-				 global::C.ExpressionNode.A (cjo.aD().Z()));
+				(global::ExpressionTree.ExpressionNode.A (cjp.Z()),
+				 global::ExpressionTree.ExpressionNode.A (cjo.aD().Z()));
 		}
 
 		protected partial class IntegBinding : global::d.ArgumentExpression, global::A.ValueExpression
@@ -270,10 +270,10 @@ namespace Blocks2
 
 		public partial class IntegSynchronizationUnit : global::StreamAndUnlinkExpressions.InvokeBase
 		{
-			private global::C.Operand cju;
+			private global::ExpressionTree.Operand cju;
 			private global::Blocks2.IntegExpression cjt;
 			public
-			IntegSynchronizationUnit (IntegExpression This, global::C.Operand expr) 
+			IntegSynchronizationUnit (IntegExpression This, global::ExpressionTree.Operand expr) 
 			{
 				cjt = This;
 				cju = expr;
@@ -282,7 +282,7 @@ namespace Blocks2
 			/// <summary>
 			/// Simplify the expression within the context of first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
 			{
 				// Simplifying is not supported; this unit is meant to be advanced in cjq.
 				throw new global::System.InvalidOperationException();
@@ -291,7 +291,7 @@ namespace Blocks2
 			/// <summary>
 			/// Duplicate the expression within the first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
 			{
 				global::System.Diagnostics.Trace.Assert (
 					(object)unit == (object)cjt.cjq,
@@ -395,7 +395,7 @@ namespace Blocks2
 			/// <summary>
 			/// Get simplified representation.
 			/// </summary>
-			public override global::C.Operand Unwrap()
+			public override global::ExpressionTree.Operand Unwrap()
 			{
 				// Neither helper unit has a simplified form; Unwrap always throws.
 				throw new global::System.NotSupportedException();
@@ -414,7 +414,7 @@ namespace Blocks2
 			/// <summary>
 			/// Simplify the expression within the context of first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Resolve (global::ExpressionSemantics.EvalContext unit)
 			{
 				throw new global::System.InvalidOperationException();
 			}
@@ -422,7 +422,7 @@ namespace Blocks2
 			/// <summary>
 			/// Duplicate the expression within the first specified unit.
 			/// </summary>
-			public override global::C.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Advance (global::ExpressionSemantics.EvalContext unit)
 			{
 				// The entity unit is b, and it records the initial unit of cjo in v().
 				global::System.Diagnostics.Trace.Assert (
@@ -509,7 +509,7 @@ namespace Blocks2
 			/// <summary>
 			/// Get simplified representation.
 			/// </summary>
-			public override global::C.Operand Unwrap()
+			public override global::ExpressionTree.Operand Unwrap()
 			{
 				throw new global::System.NotSupportedException();
 			}

@@ -4,6 +4,7 @@ using System.CodeDom;
 using A;
 using B;
 using C;
+using ExpressionTree;
 using D;
 using a;
 using ExpressionSemantics;

@@ -4,6 +4,7 @@ namespace Blocks2
     using ExpressionSemantics;
     using A;
     using C;
+    using ExpressionTree;
     using d;
     using Translation;
     using CD = System.CodeDom;

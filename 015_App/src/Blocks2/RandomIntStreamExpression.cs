@@ -2,21 +2,21 @@ namespace Blocks2
 {
 	public partial class RandomIntStreamExpression : global::Translation.ComputationBase
 	{
-		private global::C.Operand cty;
-		private global::C.Operand ctx;
+		private global::ExpressionTree.Operand cty;
+		private global::ExpressionTree.Operand ctx;
 		private global::ExpressionSemantics.EvalContext ctw;
 		/// <summary>
 		/// The context is kept only so that GetSourceExpression can test it. The public constructor
 		/// leaves it null.
 		/// </summary>
-		protected RandomIntStreamExpression(ExpressionSemantics.EvalContext context, global::C.Operand first, global::C.Operand second)
+		protected RandomIntStreamExpression(ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			ctw = context;
 			ctx = first;
 			cty = second;
 		}
 		
-		public RandomIntStreamExpression(global::C.Operand first, global::C.Operand second)
+		public RandomIntStreamExpression(global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			ctw = null;
 			ctx = first;
@@ -27,12 +27,12 @@ namespace Blocks2
 		/// The operands are ignored here. The stream form always resolves to an empty stream copied
 		/// into the context.
 		/// </summary>
-		public override global::C.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
 		{
 			return new RandomIntStreamExpression(context, ctx.g(context), cty.g(context));
 		}
@@ -46,7 +46,7 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
 				return global::ExpressionSemantics.ActionShape.aqn;
 			} 
-			return global::C.ComputationNothing.a;
+			return global::ExpressionTree.ComputationNothing.a;
 		}
 		
 		/// <summary>
@@ -111,7 +111,7 @@ namespace Blocks2
 		{
 		}
 
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// A null context always yields RandomIntStream. The empty stream is used only when a
 			// context is present and aC() holds.

@@ -2,21 +2,21 @@ namespace Blocks2
 {
 	public partial class RandomStreamExpression : global::Translation.ComputationBase
 	{
-		private global::C.Operand cup;
-		private global::C.Operand cuo;
+		private global::ExpressionTree.Operand cup;
+		private global::ExpressionTree.Operand cuo;
 		private global::ExpressionSemantics.EvalContext cun;
 		/// <summary>
 		/// The context is stored only for GetSourceExpression. The public constructor sets it to
 		/// null.
 		/// </summary>
-		protected RandomStreamExpression(ExpressionSemantics.EvalContext context, global::C.Operand first, global::C.Operand second)
+		protected RandomStreamExpression(ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			cun = context;
 			cuo = first;
 			cup = second;
 		}
 		
-		public RandomStreamExpression(global::C.Operand first, global::C.Operand second)
+		public RandomStreamExpression(global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			cun = null;
 			cuo = first;
@@ -27,12 +27,12 @@ namespace Blocks2
 		/// Both operands are ignored here. The stream form resolves to an empty stream copied into
 		/// the context.
 		/// </summary>
-		public override global::C.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
 		{
 			return new RandomStreamExpression(context, cuo.g(context), cup.g(context));
 		}
@@ -46,7 +46,7 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
 				return global::ExpressionSemantics.ActionShape.aqn;
 			} 
-			return global::C.ComputationNothing.a;
+			return global::ExpressionTree.ComputationNothing.a;
 		}
 		
 		/// <summary>
@@ -111,7 +111,7 @@ namespace Blocks2
 		{
 		}
 
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// A null context always gives RandomStream. EmptyStream is returned only with a
 			// context whose aC() holds.

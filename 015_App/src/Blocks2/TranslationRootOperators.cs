@@ -6,6 +6,7 @@ using ExpressionSemantics;
 using A;
 using B;
 using C;
+using ExpressionTree;
 using d;
 using D;
 using F;

@@ -1,7 +1,7 @@
 using a;
 using ExpressionSemantics;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// The shape of an expression whose type cannot be worked out; the lenient type checks return

@@ -3,7 +3,7 @@ using a;
 using ExpressionSemantics;
 using A;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// A node of the generated model: it is placed in a unit, typed, written as a script, and emits

@@ -4,7 +4,7 @@ using a;
 using ExpressionSemantics;
 using A;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// An expression of the model language. It is translated for the unit where it is used, typed,

@@ -5,11 +5,11 @@ namespace ConstantBlocks
 	/// </summary>
 	public class WrappedExpression: StreamAndUnlinkExpressions.OperandWrapper
 	{
-		public WrappedExpression (ExpressionSemantics.EvalContext unit, C.Operand operand) : base (unit, operand) 
+		public WrappedExpression (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand operand) : base (unit, operand) 
 		{
 		}
 
-		public WrappedExpression (C.Operand operand) : base (operand)
+		public WrappedExpression (ExpressionTree.Operand operand) : base (operand)
 		{
 		}
 
@@ -17,12 +17,12 @@ namespace ConstantBlocks
 		/// Returns a new wrapper around the operand bound to the given unit. This instance is left
 		/// unchanged, and Bind below does exactly the same.
 		/// </summary>
-		public override C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 		{
 			return new WrappedExpression (unit, this.operand.Bind (unit));
 		}
 
-		public override C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 		{
 			return new WrappedExpression (unit, this.operand.Bind (unit));
 		}
@@ -38,7 +38,7 @@ namespace ConstantBlocks
 			return "const (" + operand?.ToString () + ")";
 		}
 
-		public override C.Operand ToPlan ()
+		public override ExpressionTree.Operand ToPlan ()
 		{
 			return new F.ConstantPlan (this.operand);
 		}

@@ -7,10 +7,10 @@ namespace Expressions
 	/// Wraps an operand so its value and type always count as real; integer results are widened,
 	/// everything else passes through.
 	/// </summary>
-	public class NonIntegerExpression : global::C.Operand
+	public class NonIntegerExpression : global::ExpressionTree.Operand
 	{
-        private global::C.Operand inner;
-        public NonIntegerExpression(global::C.Operand operand) {
+        private global::ExpressionTree.Operand inner;
+        public NonIntegerExpression(global::ExpressionTree.Operand operand) {
             
             inner = operand;
             
@@ -19,14 +19,14 @@ namespace Expressions
         /// <summary>
         /// Rewraps the bound operand so the real typing survives binding.
         /// </summary>
-        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext context) {
+        public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext context) {
             return new NonIntegerExpression(inner.Translate(context));
         }
         
         /// <summary>
         /// Same rewrapping as Bind, for deferred binding.
         /// </summary>
-        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext context) {
+        public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext context) {
             return new NonIntegerExpression(inner.TranslateDirect(context));
         }
         
@@ -104,22 +104,22 @@ namespace Expressions
             return ("non-integer (" + inner + ")");
         }
 		
-		 public override global::C.Operand Apply(global::C.Operand operand)
+		 public override global::ExpressionTree.Operand Apply(global::ExpressionTree.Operand operand)
 		{ return (this.inner.Apply(operand)); }
 
-		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand> ba)
+		 public override global::ExpressionTree.Operand Apply(Func<global::ExpressionTree.Operand, global::ExpressionTree.Operand> ba)
 		{ return (this.inner.Apply(ba)); }
 
-		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb)
+		 public override global::ExpressionTree.Operand Apply(Func<global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand> ba, global::ExpressionTree.Operand bb)
 		{ return (this.inner.Apply(ba, bb)); }
 
-		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc)
+		 public override global::ExpressionTree.Operand Apply(Func<global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand> ba, global::ExpressionTree.Operand bb, global::ExpressionTree.Operand bc)
 		{ return (this.inner.Apply(ba, bb, bc)); }
 
-		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc, global::C.Operand bd)
+		 public override global::ExpressionTree.Operand Apply(Func<global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand> ba, global::ExpressionTree.Operand bb, global::ExpressionTree.Operand bc, global::ExpressionTree.Operand bd)
 		{ return (this.inner.Apply(ba, bb, bc, bd)); }
 
-		 public override global::C.Operand Apply(Func<global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand, global::C.Operand> ba, global::C.Operand bb, global::C.Operand bc, global::C.Operand bd, global::C.Operand be)
+		 public override global::ExpressionTree.Operand Apply(Func<global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand, global::ExpressionTree.Operand> ba, global::ExpressionTree.Operand bb, global::ExpressionTree.Operand bc, global::ExpressionTree.Operand bd, global::ExpressionTree.Operand be)
 		{ return (this.inner.Apply(ba, bb, bc, bd, be)); }
 	}
 }

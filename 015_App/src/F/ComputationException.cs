@@ -4,6 +4,7 @@ using a;
 using ExpressionSemantics;
 using A;
 using C;
+using ExpressionTree;
 
 namespace F
 {

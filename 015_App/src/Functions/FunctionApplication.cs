@@ -5,6 +5,7 @@ using A;
 using App.Queueing;
 using B;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using d;

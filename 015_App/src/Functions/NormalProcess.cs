@@ -5,14 +5,14 @@ namespace Functions
     /// </summary>
     public class NormalFunction : global::Blocks.GeneratorBlock
     {
-        private global::C.Operand xsd;
-        private global::C.Operand xm;
-        public NormalFunction(global::C.Operand xm, global::C.Operand xsd) {
+        private global::ExpressionTree.Operand xsd;
+        private global::ExpressionTree.Operand xm;
+        public NormalFunction(global::ExpressionTree.Operand xm, global::ExpressionTree.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;
         }
         
-        protected override global::C.ExpressionNode CreateNormal() {
+        protected override global::ExpressionTree.ExpressionNode CreateNormal() {
             return new global::Translation.Expressions.NormalExpression(this.xm, this.xsd);
         }
         
@@ -26,14 +26,14 @@ namespace Functions
     /// </summary>
     public class NormalParamFunction : global::Blocks.ForwardingBlock
     {
-        private global::C.Operand xsd;
-        private global::C.Operand xm;
-        public NormalParamFunction(global::C.Operand xm, global::C.Operand xsd) {
+        private global::ExpressionTree.Operand xsd;
+        private global::ExpressionTree.Operand xm;
+        public NormalParamFunction(global::ExpressionTree.Operand xm, global::ExpressionTree.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;
         }
         
-        protected override global::C.ExpressionNode CreateNormalParam() {
+        protected override global::ExpressionTree.ExpressionNode CreateNormalParam() {
             return new global::Translation.Expressions.NormalParamTranslation(this.xm, this.xsd);
         }
         
@@ -44,9 +44,9 @@ namespace Functions
 
     public class NormalWithExtraArgument : global::Blocks.NamedGeneratorBlock
     {
-        private global::C.Operand xsd;
-        private global::C.Operand xm;
-        public NormalWithExtraArgument(global::C.Operand xm, global::C.Operand xsd) {
+        private global::ExpressionTree.Operand xsd;
+        private global::ExpressionTree.Operand xm;
+        public NormalWithExtraArgument(global::ExpressionTree.Operand xm, global::ExpressionTree.Operand xsd) {
             this.xm = xm;
             this.xsd = xsd;
         }
@@ -55,7 +55,7 @@ namespace Functions
         /// Only this constructor hands xname to the base; CreateNormalExtended and ToString test it
         /// for null.
         /// </summary>
-        public NormalWithExtraArgument(global::C.Operand xm, global::C.Operand xsd, global::C.Operand xname) : base(xname) {
+        public NormalWithExtraArgument(global::ExpressionTree.Operand xm, global::ExpressionTree.Operand xsd, global::ExpressionTree.Operand xname) : base(xname) {
             this.xm = xm;
             this.xsd = xsd;
         }
@@ -65,7 +65,7 @@ namespace Functions
         /// there the call becomes a plain NormalFunction, dropping xname. Inside a block the error
         /// is returned as the bound operand, not thrown.
         /// </summary>
-        public override global::C.Operand Bind(global::ExpressionSemantics.EvalContext ne) {
+        public override global::ExpressionTree.Operand Bind(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).Translate(ne);
             else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.Bind(ne);
@@ -74,7 +74,7 @@ namespace Functions
         /// <summary>
         /// Mirrors Bind, using TranslateDirect at the top level.
         /// </summary>
-        public override global::C.Operand BindDeferred(global::ExpressionSemantics.EvalContext ne) {
+        public override global::ExpressionTree.Operand BindDeferred(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).TranslateDirect(ne);
             else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.BindDeferred(ne);
@@ -83,7 +83,7 @@ namespace Functions
         /// <summary>
         /// Without xname the two-argument node is built.
         /// </summary>
-        protected override global::C.ExpressionNode CreateNormalExtended() {
+        protected override global::ExpressionTree.ExpressionNode CreateNormalExtended() {
             if (this.xname == null)
                 return new global::Translation.Expressions.NormalTranslation(this.xm, this.xsd);
             else

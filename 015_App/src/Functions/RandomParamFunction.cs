@@ -1,4 +1,5 @@
 using C;
+using ExpressionTree;
 using Blocks;
 using RandomVariants;
 

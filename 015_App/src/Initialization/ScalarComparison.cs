@@ -16,9 +16,9 @@ namespace Initialization
 	/// </remarks>
 	public class ScalarComparison : global::App.Queueing.OperatorExpression
 	{
-		private global::C.Operand left;
+		private global::ExpressionTree.Operand left;
 		private global::a.RelationalOperatorOption opt;
-		private global::C.Operand right;
+		private global::ExpressionTree.Operand right;
 		/// <summary>
 		/// Cached by InferType or InferStrictType and read by the code builder to choose how the
 		/// operands are built; they hold TypeRef.Unknown until inference runs.
@@ -29,7 +29,7 @@ namespace Initialization
 		/// <summary>
 		/// Creates a new comparison of the specified operands.
 		/// </summary>
-		public ScalarComparison(global::C.Operand left, global::a.RelationalOperatorOption opt, global::C.Operand right)
+		public ScalarComparison(global::ExpressionTree.Operand left, global::a.RelationalOperatorOption opt, global::ExpressionTree.Operand right)
 		{
 			this.leftType = global::ExpressionSemantics.TypeRef.Unknown;
 			this.rightType = global::ExpressionSemantics.TypeRef.Unknown;
@@ -39,11 +39,11 @@ namespace Initialization
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Rewrite(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.Translate (unit), opt, right.Translate (unit));
 		}
-		public override global::C.Operand RewriteLazy(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand RewriteLazy(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.TranslateDirect (unit), opt, right.TranslateDirect (unit));
 		}
@@ -60,12 +60,12 @@ namespace Initialization
 			shape = shape.Unify(leftShape);
 			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 			shape = shape.Unify(rightShape);
 			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{

@@ -4,6 +4,7 @@ using a;
 using ExpressionSemantics;
 using A;
 using C;
+using ExpressionTree;
 using f;
 using g;
 using L;

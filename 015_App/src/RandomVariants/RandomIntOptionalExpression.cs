@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomIntOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
-		private global::C.Operand ctg;
-		private global::C.Operand ctf;
+		private global::ExpressionTree.Operand ctg;
+		private global::ExpressionTree.Operand ctf;
 		/// <summary>
 		/// The third operand is handed to the base class, and the first two are stored here.
 		/// </summary>
-		protected RandomIntOptionalExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomIntOptionalExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(context, third)
 		{
@@ -18,13 +18,13 @@ namespace RandomVariants
 		/// <summary>
 		/// No third operand reaches the base, so this is the two-argument randomInt form.
 		/// </summary>
-		public RandomIntOptionalExpression(C.Operand first, C.Operand second)
+		public RandomIntOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			ctf = first;
 			ctg = second;
 		}
 
-		public RandomIntOptionalExpression(C.Operand first, C.Operand second, C.Operand third)
+		public RandomIntOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(third)
 		{
@@ -36,10 +36,10 @@ namespace RandomVariants
 		/// A null third operand stays null after resolution, so the two-argument form survives into
 		/// emitters and ToString. The first two operands use G, and the third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctf.G(context);
-			C.Operand second = ctg.G(context);
+			ExpressionTree.Operand first = ctf.G(context);
+			ExpressionTree.Operand second = ctg.G(context);
 			if (cjj == null) {
 				return new RandomIntOptionalExpression(context, first, second, null);
 			} else {
@@ -47,10 +47,10 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctf.g(context);
-			C.Operand second = ctg.g(context);
+			ExpressionTree.Operand first = ctf.g(context);
+			ExpressionTree.Operand second = ctg.g(context);
 			if (cjj == null) {
 				return new RandomIntOptionalExpression(context, first, second, null);
 			} else {
@@ -135,7 +135,7 @@ namespace RandomVariants
 			global::D.RandomIntEmitter.B(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Wrapped in ComputationLift exactly when cji.aC() holds, the same case ToString
 			// prints as "init (randomInt:...)".

@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomIntPairExpression : Blocks2.SingleSpaceExpression
 	{
-		private global::C.Operand csx;
-		private global::C.Operand csw;
+		private global::ExpressionTree.Operand csx;
+		private global::ExpressionTree.Operand csw;
 		/// <summary>
 		/// Only the resolve methods call this, passing operands already resolved in the context.
 		/// </summary>
-		protected RandomIntPairExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomIntPairExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -15,7 +15,7 @@ namespace RandomVariants
 			csx = second;
 		}
 		
-		public RandomIntPairExpression(C.Operand first, C.Operand second)
+		public RandomIntPairExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			csw = first;
 			csx = second;
@@ -25,13 +25,13 @@ namespace RandomVariants
 		/// The assertion is kept in release builds and reports through the trace listeners when it
 		/// fails. Operands use G here and g in ResolveInSpace.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomIntPairExpression(context, csw.G(context), csx.G(context));
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomIntPairExpression(context, csw.g(context), csx.g(context));
@@ -115,7 +115,7 @@ namespace RandomVariants
 			global::D.RandomIntPairEmitter.B(statements, options, cjh, csw, csx);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			return new Functions.RandomIntFunction(csw, csx);
 		}
@@ -127,8 +127,8 @@ namespace RandomVariants
 		
 		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
-			private global::C.Operand a;
-			private global::C.Operand csy;
+			private global::ExpressionTree.Operand a;
+			private global::ExpressionTree.Operand csy;
 			private System.CodeDom.CodeExpression[] csz;
 			private global::RandomVariants.RandomIntPairExpression A;
 			/// <summary>

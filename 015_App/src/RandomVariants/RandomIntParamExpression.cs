@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomIntParamExpression : Blocks2.SpaceScopedExpression
 	{
-		private global::C.Operand cto;
-		private global::C.Operand ctn;
+		private global::ExpressionTree.Operand cto;
+		private global::ExpressionTree.Operand ctn;
 		/// <summary>
 		/// ctp is always null in this class, so the emitters always get a null third operand.
 		/// </summary>
-		protected RandomIntParamExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomIntParamExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -20,7 +20,7 @@ namespace RandomVariants
 		/// ctp is set to null here as well, so both constructors give the emitters the same
 		/// two-operand shape.
 		/// </summary>
-		public RandomIntParamExpression(C.Operand first, C.Operand second)
+		public RandomIntParamExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			ctn = first;
 			cto = second;
@@ -31,17 +31,17 @@ namespace RandomVariants
 		/// There is no third operand to resolve. The copy is rebuilt from the two resolved operands
 		/// with G.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctn.G(context);
-			C.Operand second = cto.G(context);
+			ExpressionTree.Operand first = ctn.G(context);
+			ExpressionTree.Operand second = cto.G(context);
 			return new RandomIntParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctn.g(context);
-			C.Operand second = cto.g(context);
+			ExpressionTree.Operand first = ctn.g(context);
+			ExpressionTree.Operand second = cto.g(context);
 			return new RandomIntParamExpression(context, first, second);
 		}
 		
@@ -119,7 +119,7 @@ namespace RandomVariants
 			global::D.RandomIntEmitter.B(statements, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Always returns RandomIntParamBlock, whatever the state of cjk, and never wraps it in
 			// ComputationLift.

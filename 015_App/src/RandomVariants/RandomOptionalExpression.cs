@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
-		private global::C.Operand csp;
-		private global::C.Operand cso;
+		private global::ExpressionTree.Operand csp;
+		private global::ExpressionTree.Operand cso;
 		/// <summary>
 		/// The third operand goes to the base class. This class keeps only the first two.
 		/// </summary>
-		protected RandomOptionalExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomOptionalExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(context, third)
 		{
@@ -18,13 +18,13 @@ namespace RandomVariants
 		/// <summary>
 		/// No third operand is passed to the base here, so this is the two-argument form.
 		/// </summary>
-		public RandomOptionalExpression(C.Operand first, C.Operand second)
+		public RandomOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			cso = first;
 			csp = second;
 		}
 
-		public RandomOptionalExpression(C.Operand first, C.Operand second, C.Operand third)
+		public RandomOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(third)
 		{
@@ -37,10 +37,10 @@ namespace RandomVariants
 		/// and ToString still see the two-argument form. The first two operands use G, and the
 		/// third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cso.G(context);
-			C.Operand second = csp.G(context);
+			ExpressionTree.Operand first = cso.G(context);
+			ExpressionTree.Operand second = csp.G(context);
 			if (cjj == null) {
 				return new RandomOptionalExpression(context, first, second, null);
 			} else {
@@ -48,10 +48,10 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cso.g(context);
-			C.Operand second = csp.g(context);
+			ExpressionTree.Operand first = cso.g(context);
+			ExpressionTree.Operand second = csp.g(context);
 			if (cjj == null) {
 				return new RandomOptionalExpression(context, first, second, null);
 			} else {
@@ -135,7 +135,7 @@ namespace RandomVariants
 			global::D.RandomParamEmitter.B(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// When cji.aC() holds, the function is wrapped in ComputationLift. This is the same
 			// case that ToString prints in the init form.

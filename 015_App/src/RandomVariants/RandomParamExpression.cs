@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomParamExpression : Blocks2.SpaceScopedExpression
 	{
-		private global::C.Operand cuf;
-		private global::C.Operand cue;
+		private global::ExpressionTree.Operand cuf;
+		private global::ExpressionTree.Operand cue;
 		/// <summary>
 		/// cug is always null here, so the emitters never get a third operand.
 		/// </summary>
-		protected RandomParamExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomParamExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -20,7 +20,7 @@ namespace RandomVariants
 		/// cug is set to null here too, so both constructors give the same two-operand emitter
 		/// calls.
 		/// </summary>
-		public RandomParamExpression(C.Operand first, C.Operand second)
+		public RandomParamExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			cue = first;
 			cuf = second;
@@ -30,17 +30,17 @@ namespace RandomVariants
 		/// <summary>
 		/// Only the two operands exist, and they are resolved with G before the copy is built.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cue.G(context);
-			C.Operand second = cuf.G(context);
+			ExpressionTree.Operand first = cue.G(context);
+			ExpressionTree.Operand second = cuf.G(context);
 			return new RandomParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cue.g(context);
-			C.Operand second = cuf.g(context);
+			ExpressionTree.Operand first = cue.g(context);
+			ExpressionTree.Operand second = cuf.g(context);
 			return new RandomParamExpression(context, first, second);
 		}
 		
@@ -119,7 +119,7 @@ namespace RandomVariants
 			global::D.RandomParamEmitter.B(statements, options, cjk, cue, cuf, cug);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Always returns RandomParamFunction with two operands, with no ComputationLift case
 			// and no dependence on cjk.

@@ -9,25 +9,25 @@ namespace StreamAndUnlinkExpressions
 		/// context, and the nested Expression copies whatever is held here.
 		/// </summary>
 		private readonly global::ExpressionSemantics.EvalContext context;
-		private readonly global::C.Operand entity;
+		private readonly global::ExpressionTree.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageAverageHoldingTime(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
+		protected StorageAverageHoldingTime(global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
 		}
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		public StorageAverageHoldingTime(global::C.Operand entity) : this(null, entity)
+		public StorageAverageHoldingTime(global::ExpressionTree.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// The entity is not consulted. Reduction always yields a NaN double constant wrapped
 			// in TimeBound, evaluated with the context argument rather than the stored field.
-			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::StreamAndUnlinkExpressions.DoubleConstant(global::System.Double.NaN)).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::StreamAndUnlinkExpressions.DoubleConstant(global::System.Double.NaN)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a new instance, with the entity rebound under the same context, and leaves
 			// this one unchanged.
@@ -102,7 +102,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			global::Translation.o.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.StorageAverageHoldingTime(this.entity);
 		}

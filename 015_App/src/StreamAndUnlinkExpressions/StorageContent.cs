@@ -8,26 +8,26 @@ namespace StreamAndUnlinkExpressions
 		/// stands.
 		/// </summary>
 		private readonly global::ExpressionSemantics.EvalContext context;
-		private readonly global::C.Operand entity;
+		private readonly global::ExpressionTree.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContent(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
+		protected StorageContent(global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
 		}
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		public StorageContent(global::C.Operand entity) : this(null, entity)
+		public StorageContent(global::ExpressionTree.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// Unlike the NaN and zero fallbacks of the sibling statistics, reduction here still
 			// depends on the entity. It wraps a CapacityBlock over the entity in TimeBound and
 			// evaluates it with the context argument, not the stored field.
-			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity)).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::App.Expressions.CapacityBlock(this.entity)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a fresh instance holding the context and the rebound entity, and leaves the
 			// original as it was.
@@ -101,7 +101,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			global::Translation.P.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.ContentSelector(this.entity);
 		}

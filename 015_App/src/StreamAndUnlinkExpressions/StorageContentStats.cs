@@ -4,33 +4,33 @@ namespace StreamAndUnlinkExpressions
 	public class StorageContentStats : global::Translation.ComputationBase
 	{
 		private readonly global::ExpressionSemantics.EvalContext context;
-		private readonly global::C.Operand entity;
+		private readonly global::ExpressionTree.Operand entity;
 		/// <summary>
 		/// An extra operand that the other storage statistics do not have. The public constructor
 		/// fills it with Operand.anw. It is rebound with the entity and passed to every
 		/// Translation.p helper.
 		/// </summary>
-		private readonly global::C.Operand parameter;
+		private readonly global::ExpressionTree.Operand parameter;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContentStats(global::ExpressionSemantics.EvalContext context, global::C.Operand entity, global::C.Operand parameter) : base()
+		protected StorageContentStats(global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand entity, global::ExpressionTree.Operand parameter) : base()
 		{
 			this.context = context;
 			this.entity = entity;
 			this.parameter = parameter;
 		}
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		public StorageContentStats(global::C.Operand entity) : this(null, entity, global::C.Operand.anw)
+		public StorageContentStats(global::ExpressionTree.Operand entity) : this(null, entity, global::ExpressionTree.Operand.anw)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// Reduction pairs a new F.T operand with a CapacityBlock over the entity in an
 			// IntTimingStatsAddBlock, then evaluates that under TimeBound with the context
 			// argument. The parameter takes no part.
-			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Blocks.IntTimingStatsAddBlock((global::C.Operand) new global::F.T(), (global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::Blocks.IntTimingStatsAddBlock((global::ExpressionTree.Operand) new global::F.T(), (global::ExpressionTree.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Both operands are rebound with the given context before a new instance is returned.
 			return new global::StreamAndUnlinkExpressions.StorageContentStats(context, this.entity.g(context), this.parameter.g(context));
@@ -99,7 +99,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			global::Translation.p.B(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.ContentStatsSelector(this.entity);
 		}

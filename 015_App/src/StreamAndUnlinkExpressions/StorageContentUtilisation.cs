@@ -7,25 +7,25 @@ namespace StreamAndUnlinkExpressions
 		/// Null unless the instance came from Rebind. UtilisationExpression copies it as it stands.
 		/// </summary>
 		private readonly global::ExpressionSemantics.EvalContext context;
-		private readonly global::C.Operand entity;
+		private readonly global::ExpressionTree.Operand entity;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContentUtilisation(global::ExpressionSemantics.EvalContext context, global::C.Operand entity) : base()
+		protected StorageContentUtilisation(global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand entity) : base()
 		{
 			this.context = context;
 			this.entity = entity;
 		}
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		public StorageContentUtilisation(global::C.Operand entity) : this(null, entity)
+		public StorageContentUtilisation(global::ExpressionTree.Operand entity) : this(null, entity)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// The entity plays no part in reduction. The result is always the integer constant 0
 			// under TimeBound, evaluated with the context argument.
-			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Expressions2.IntConstantExpression(0)).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::Expressions2.IntConstantExpression(0)).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Returns a new instance bound to the context, with the entity rebound under the same
 			// context.
@@ -99,7 +99,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			global::Translation.Q.B(statements, options, this.context, this.entity);
 		}
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// Maps back to a ContentUtilisationSelector over the same entity. Only the entity is
 			// passed, so the stored context does not carry over.

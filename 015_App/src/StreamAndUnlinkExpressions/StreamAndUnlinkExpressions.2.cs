@@ -8,24 +8,24 @@ using RenreNex.Lang.Simulations;
 
 namespace StreamAndUnlinkExpressions {
 	public partial class StorageContentUtilisationStats : global::Translation.ComputationBase {
-		private global::C.Operand operand;
+		private global::ExpressionTree.Operand operand;
 		private global::ExpressionSemantics.EvalContext context;
-protected StorageContentUtilisationStats (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
+protected StorageContentUtilisationStats (global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
 /// <summary>
 /// The context stays null until ResolveChildren builds a copy through the protected constructor.
 /// </summary>
-public StorageContentUtilisationStats (global::C.Operand operand) {
+public StorageContentUtilisationStats (global::ExpressionTree.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Blocks.IntTimingStatsAddBlock (new global::F.EmptyIntTimingStats (), new global::Expressions2.IntConstantExpression (((int) (0)))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  // The translated operand and the context are kept together. The code-generation hooks below pass
  // this.context on, and it is null for a node built with the public constructor.
  return new StorageContentUtilisationStats (context, this.operand.TranslateDirect (context));
@@ -74,7 +74,7 @@ global::Translation.ContentUtilisationStatsCode.AddInitStatements (statements, o
 public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.ContentUtilisationStatsCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand ResolveBlock () {
+public override global::ExpressionTree.Operand ResolveBlock () {
 return new global::App.Expressions.ContentUtilisationStatsSelector (this.operand);
 }
 public override String ToString() {
@@ -100,21 +100,21 @@ public virtual global::System.CodeDom.CodeExpression BuildExpression () { return
 }
 	}
 	public partial class StorageQueueLength : global::Translation.ComputationBase {
-		private global::C.Operand operand;
+		private global::ExpressionTree.Operand operand;
 		private global::ExpressionSemantics.EvalContext context;
-protected StorageQueueLength (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
+protected StorageQueueLength (global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
-public StorageQueueLength (global::C.Operand operand) {
+public StorageQueueLength (global::ExpressionTree.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StorageQueueLength (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
@@ -164,7 +164,7 @@ global::Translation.QueueLengthCode.AddInitStatements (statements, options, this
 public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.QueueLengthCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand ResolveBlock () {
+public override global::ExpressionTree.Operand ResolveBlock () {
 return new global::App.Expressions.QueueLengthSelector (this.operand);
 }
 public override String ToString() {
@@ -191,21 +191,21 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class StorageUsedContent : global::Translation.ComputationBase {
-		private global::C.Operand operand;
+		private global::ExpressionTree.Operand operand;
 		private global::ExpressionSemantics.EvalContext context;
-protected StorageUsedContent (global::ExpressionSemantics.EvalContext context, global::C.Operand operand) {
+protected StorageUsedContent (global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand operand) {
  this.context = context;
  this.operand = operand;
 }
-public StorageUsedContent (global::C.Operand operand) {
+public StorageUsedContent (global::ExpressionTree.Operand operand) {
  this.context = null;
  this.operand = operand;
 }
-public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StorageUsedContent (context, this.operand.TranslateDirect (context));
 }
 /// <summary>
@@ -252,7 +252,7 @@ global::Translation.UsedContentCode.AddInitStatements (statements, options, this
 public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 global::Translation.UsedContentCode.AddFinalStatements (statements, options, this.context, this.operand);
 }
-public override global::C.Operand ResolveBlock () {
+public override global::ExpressionTree.Operand ResolveBlock () {
 return new global::BlockExpressions.UsedContentSelector (this.operand);
 }
 public override String ToString() {
@@ -279,7 +279,7 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 }
 	}
 	public partial class TableFunction : global::Translation.ComputationBase {
-		private global::C.Operand operand;
+		private global::ExpressionTree.Operand operand;
 		private global::ExpressionSemantics.EvalContext context;
 		private double[] ks;
 		private double[] ys;
@@ -288,7 +288,7 @@ public virtual global::System.CodeDom.CodeExpression BuildFinalExpression () { r
 /// Resolve and ResolveChildren use this constructor to attach a context to an existing table
 /// without copying its arrays.
 /// </summary>
-private TableFunction (global::ExpressionSemantics.EvalContext context, global::C.Operand operand, double[] xs, double[] ys,
+private TableFunction (global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand operand, double[] xs, double[] ys,
 double[] ks) {
  this.context = context;
  this.operand = operand;
@@ -300,14 +300,14 @@ double[] ks) {
 /// The context stays null until Resolve supplies one. AddMembers and Evaluate read it, so they need
 /// a resolved node.
 /// </summary>
-public TableFunction(global::C.Operand operand, double[] xs, double[] ys, double[] ks) {
+public TableFunction(global::ExpressionTree.Operand operand, double[] xs, double[] ys, double[] ks) {
  this.context = null;
  this.operand = operand;
  this.xs = xs;
  this.ys = ys;
  this.ks = ks;
 }
-public  override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
+public  override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  // The copy shares the xs, ys and ks arrays with this instance, so changing an element through
  // either one changes both. When the context is the same reference, no copy is made.
  if (!object.ReferenceEquals (this.context, context)) {
@@ -315,7 +315,7 @@ public  override global::C.ExpressionNode Generate (global::ExpressionSemantics.
  }
 return this;
 }
-public override  global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
+public override  global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  if (!object.ReferenceEquals (this.context, context)) {
  return new TableFunction (context, this.operand, this.xs, this.ys, this.ks);
  }
@@ -392,7 +392,7 @@ public override void EmitPostStatements (global::System.CodeDom.CodeStatementCol
 /// <summary>
 /// The operand is returned unchanged as the node.
 /// </summary>
-public override global::C.Operand ResolveBlock () {
+public override global::ExpressionTree.Operand ResolveBlock () {
 return this.operand;
 }
 public override String ToString() {
@@ -442,27 +442,27 @@ public virtual CodeExpression BuildYExpression () {
 }
 	}
 	public partial class StreamTake : global::Translation.ComputationBase {
-		private global::C.Operand count;
-		private global::C.Operand stream;
+		private global::ExpressionTree.Operand count;
+		private global::ExpressionTree.Operand stream;
 		private global::ExpressionSemantics.EvalContext context;
 /// <summary>
 /// ResolveChildren uses this constructor to attach the context after translating both operands.
 /// </summary>
-protected StreamTake (global::ExpressionSemantics.EvalContext context, global::C.Operand stream, global::C.Operand count) {
+protected StreamTake (global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand stream, global::ExpressionTree.Operand count) {
  this.context = context;
  this.stream = stream;
  this.count = count;
 }
-public StreamTake (global::C.Operand stream, global::C.Operand count) {
+public StreamTake (global::ExpressionTree.Operand stream, global::ExpressionTree.Operand count) {
  this.context = null;
  this.stream = stream;
  this.count = count;
 }
-public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
  return new global::App.Translation.EmptyStream ()
 .CopyIntoSpace (context);
 }
-public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
+public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
  return new StreamTake (context, this.stream.TranslateDirect (context), this.count.TranslateDirect (context));
 }
 /// <summary>
@@ -474,7 +474,7 @@ private global::ExpressionSemantics.ActionShape InferShape (global::ExpressionSe
  return streamShape;
  }
  else {
- return global::C.ComputationNothing.Shape;
+ return global::ExpressionTree.ComputationNothing.Shape;
  }
 }
 /// <summary>
@@ -525,7 +525,7 @@ public override void EmitDeclarations (global::System.CodeDom.CodeStatementColle
 }
 public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options) {
 }
-public override global::C.Operand ResolveBlock () {
+public override global::ExpressionTree.Operand ResolveBlock () {
  // A null context counts as non-initial, so an unresolved node also yields StreamTakeOperation.
  // Only an initial context gets an empty stream.
  if (this.context == null || !this.context.IsInitial ()) {

@@ -30,9 +30,9 @@ namespace StreamAndUnlinkExpressions
 
     public override bool IsEqualTo(int ba) => constantValue == ba;
 
-    public override global::C.Operand Evaluate(ExpressionSemantics.EvalContext ba) => this;
+    public override global::ExpressionTree.Operand Evaluate(ExpressionSemantics.EvalContext ba) => this;
 
-    public override global::C.Operand Simplify(ExpressionSemantics.EvalContext ba) => this;
+    public override global::ExpressionTree.Operand Simplify(ExpressionSemantics.EvalContext ba) => this;
 
     public override ExpressionSemantics.ExpressionInfo ToConstantNode () => global::ExpressionSemantics.ExpressionInfo.FromConstant(this.constantValue);
 
@@ -139,13 +139,13 @@ namespace StreamAndUnlinkExpressions
 
   public class ErlangFunction : global::Blocks.GeneratorBlock
   {
-    public ErlangFunction(global::C.Operand a, global::C.Operand ba)
+    public ErlangFunction(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunction () =>
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunction () =>
       new global::Exponential.ErlangPairCall (First, Second);
 
     public override string ToString() =>
@@ -155,13 +155,13 @@ namespace StreamAndUnlinkExpressions
 
   public class ErlangParamFunction : global::Blocks.ForwardingBlock
   {
-    public ErlangParamFunction(global::C.Operand a, global::C.Operand ba)
+    public ErlangParamFunction(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunction () =>
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunction () =>
       new global::Exponential.ErlangParamCall (First, Second);
 
     public override string ToString() =>
@@ -174,19 +174,19 @@ namespace StreamAndUnlinkExpressions
   /// </summary>
   public class ErlangDistribution : global::Blocks.RandomBlock
   {
-    public ErlangDistribution (global::C.Operand a, global::C.Operand ba)
+    public ErlangDistribution (global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    public ErlangDistribution (global::C.Operand a, global::C.Operand ba, global::C.Operand bb) : base (bb)
+    public ErlangDistribution (global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba, global::ExpressionTree.Operand bb) : base (bb)
     {
       First = a;
       Second = ba;
     }
 
-    public override global::C.Operand Evaluate (ExpressionSemantics.EvalContext cy)
+    public override global::ExpressionTree.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The mode is checked in this order. At the top level the call is rewritten into an
       // ErlangFunction. In a nested block the error is returned as an operand, not thrown. Every
@@ -201,7 +201,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    public override global::C.Operand Simplify (ExpressionSemantics.EvalContext cy)
+    public override global::ExpressionTree.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ErlangFunction x = new ErlangFunction (First, Second);
@@ -213,7 +213,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunctionWithShape ()
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunctionWithShape ()
     {
       // With no Input the two-operand call is built, and otherwise Input is passed as a third
       // argument. ToString below follows the same split.
@@ -237,17 +237,17 @@ namespace StreamAndUnlinkExpressions
 
   public class ExponentialDistribution : global::Blocks.RandomBlock
   {
-    public ExponentialDistribution(global::C.Operand a)
+    public ExponentialDistribution(global::ExpressionTree.Operand a)
     {
       First = a;
     }
 
-    public ExponentialDistribution(global::C.Operand a, global::C.Operand ba) : base(ba)
+    public ExponentialDistribution(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba) : base(ba)
     {
       First = a;
     }
 
-    public override global::C.Operand Evaluate (ExpressionSemantics.EvalContext cy)
+    public override global::ExpressionTree.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The checks mirror ErlangDistribution: top level translates through ExponentialFunction,
       // nested blocks return an error operand, and other modes use the base behaviour.
@@ -261,7 +261,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    public override global::C.Operand Simplify (ExpressionSemantics.EvalContext cy)
+    public override global::ExpressionTree.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ExponentialFunction y = new ExponentialFunction (First);
@@ -273,7 +273,7 @@ namespace StreamAndUnlinkExpressions
       }
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunctionWithShape ()
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunctionWithShape ()
     {
       if (Input == null) {
         return new global::Exponential.ExponentialExpression (First);

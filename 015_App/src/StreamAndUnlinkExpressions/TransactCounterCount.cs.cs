@@ -8,12 +8,12 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterCount : Translation.ComputationBase
 	{
-		private global::C.Operand countEntity;
+		private global::ExpressionTree.Operand countEntity;
 		private global::ExpressionSemantics.EvalContext countUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterCount (ExpressionSemantics.EvalContext unit, C.Operand value)
+		protected TransactCounterCount (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -24,7 +24,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		public TransactCounterCount (C.Operand value)
+		public TransactCounterCount (ExpressionTree.Operand value)
 		{
 			// The unit stays null here. Rebind produces a new instance that carries one, and the
 			// code generators below receive whichever unit this instance holds.
@@ -32,14 +32,14 @@ namespace StreamAndUnlinkExpressions
 			this.countEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the count, whatever the
 			// entity is.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
@@ -117,7 +117,7 @@ namespace StreamAndUnlinkExpressions
 			Translation.TransactCounterCountCode.AddFinalStatements (collection, owner, countUnit, countEntity);
 		}
 		
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterCountDispatcher (countEntity);
 		}

@@ -8,12 +8,12 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterRate : Translation.ComputationBase
 	{
-		private global::C.Operand rateEntity;
+		private global::ExpressionTree.Operand rateEntity;
 		private global::ExpressionSemantics.EvalContext rateUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterRate (ExpressionSemantics.EvalContext unit, C.Operand value)
+		protected TransactCounterRate (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -24,7 +24,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		public TransactCounterRate (C.Operand value)
+		public TransactCounterRate (ExpressionTree.Operand value)
 		{
 			// The unit stays null here. Rebind produces a new instance that carries one, and the
 			// code generators receive whichever unit this instance holds.
@@ -32,14 +32,14 @@ namespace StreamAndUnlinkExpressions
 			this.rateEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound double 0.0 for the rate, where the count and total
 			// count use the integer 0.
 			return new TimeBound (new DoubleConstant (0.0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
@@ -117,7 +117,7 @@ namespace StreamAndUnlinkExpressions
 			Translation.TransactCounterRateCode.AddFinalStatements (collection, owner, rateUnit, rateEntity);
 		}
 		
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterRateDispatcher (rateEntity);
 		}

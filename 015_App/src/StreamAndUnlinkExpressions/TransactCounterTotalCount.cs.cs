@@ -8,12 +8,12 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterTotalCount : Translation.ComputationBase
 	{
-		private global::C.Operand totalEntity;
+		private global::ExpressionTree.Operand totalEntity;
 		private global::ExpressionSemantics.EvalContext totalUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterTotalCount (ExpressionSemantics.EvalContext unit, C.Operand value)
+		protected TransactCounterTotalCount (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -24,7 +24,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		public TransactCounterTotalCount (C.Operand value)
+		public TransactCounterTotalCount (ExpressionTree.Operand value)
 		{
 			// The unit stays null here. Rebind produces a new instance that carries one, and the
 			// code generators receive whichever unit this instance holds.
@@ -32,14 +32,14 @@ namespace StreamAndUnlinkExpressions
 			this.totalEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the total count, the same as
 			// for count.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
@@ -117,7 +117,7 @@ namespace StreamAndUnlinkExpressions
 			Translation.TransactCounterTotalCountCode.AddFinalStatements (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterTotalCountDispatcher (totalEntity);
 		}

@@ -23,13 +23,13 @@ namespace StreamAndUnlinkExpressions
 			this.targetUnit = targetUnit;
 		}
 		
-		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving replaces the transfer with a terminate block rebound in the given unit.
 			return new TerminateBlock ().Generate (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// Trace.Assert stays active in release builds, where TRACE is defined by default, so
 			// rebinding in another unit is reported there too.
@@ -116,10 +116,10 @@ namespace StreamAndUnlinkExpressions
 			}
 		}
 		
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			// The output entity is built from the source unit's parameter, not from the target.
-			return new BlockExpressions.BlockTransfer (C.ExpressionNode.Of (sourceUnit.Parameter ()));
+			return new BlockExpressions.BlockTransfer (ExpressionTree.ExpressionNode.Of (sourceUnit.Parameter ()));
 		}
 		
 		protected class TransferBlockBuilder : d.CountExpressionBase, A.ValueExpression
@@ -156,12 +156,12 @@ namespace StreamAndUnlinkExpressions
 			/// <summary>
 			/// This entity unit cannot be resolved; it is only rebound in the target unit.
 			/// </summary>
-			public override C.ExpressionNode Resolve (ExpressionSemantics.EvalContext unit)
+			public override ExpressionTree.ExpressionNode Resolve (ExpressionSemantics.EvalContext unit)
 			{
 				throw new InvalidOperationException ();
 			}
 			
-			public override C.ExpressionNode Rebind (ExpressionSemantics.EvalContext unit)
+			public override ExpressionTree.ExpressionNode Rebind (ExpressionSemantics.EvalContext unit)
 			{
 				// Only the transfer's target unit may rebind this entity unit.
 				Trace.Assert (ReferenceEquals (unit, transferBlock.targetUnit), "unit == transfer.entity");
@@ -221,7 +221,7 @@ namespace StreamAndUnlinkExpressions
 			/// <summary>
 			/// This entity unit has no output entity, so callers must not ask for one.
 			/// </summary>
-			public override C.Operand GetOutputEntity ()
+			public override ExpressionTree.Operand GetOutputEntity ()
 			{
 				throw new NotSupportedException ();
 			}

@@ -1,6 +1,7 @@
 using System.CodeDom;
 using A;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 
@@ -8,9 +9,9 @@ namespace StreamAndUnlinkExpressions;
 
 public partial class TriangularStreamExpression : global::e.v
 {
-    private global::C.Operand dcr;
-    private global::C.Operand dcq;
-    private global::C.Operand dcp;
+    private global::ExpressionTree.Operand dcr;
+    private global::ExpressionTree.Operand dcq;
+    private global::ExpressionTree.Operand dcp;
     private global::ExpressionSemantics.EvalContext dco;
     /// <summary>
     /// This constructor keeps the context, so ToCompiledForm can choose its result from it. The

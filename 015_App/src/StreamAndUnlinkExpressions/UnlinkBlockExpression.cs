@@ -3,6 +3,7 @@ using System.CodeDom;
 using System.Diagnostics;
 using A;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 

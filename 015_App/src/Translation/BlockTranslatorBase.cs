@@ -5,6 +5,7 @@ namespace Translation
     using ExpressionSemantics;
     using A;
     using C;
+    using ExpressionTree;
     using CD = System.CodeDom;
 
     /// <summary>

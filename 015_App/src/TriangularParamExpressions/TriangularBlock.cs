@@ -3,6 +3,7 @@ using ExpressionSemantics;
 using A;
 using B;
 using C;
+using ExpressionTree;
 using d;
 using i;
 using Translation;

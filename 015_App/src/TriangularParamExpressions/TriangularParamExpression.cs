@@ -1,6 +1,7 @@
 using System.CodeDom;
 using A;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 
@@ -8,9 +9,9 @@ namespace TriangularParamExpressions;
 
 public partial class TriangularParamExpression : global::i.D
 {
-    private global::C.Operand dcf;
-    private global::C.Operand dce;
-    private global::C.Operand dcd;
+    private global::ExpressionTree.Operand dcf;
+    private global::ExpressionTree.Operand dce;
+    private global::ExpressionTree.Operand dcd;
     /// <summary>
     /// Used by Evaluate and Reduce to rebuild the node around operands already processed in the
     /// given context.

@@ -52,7 +52,7 @@ namespace ExpressionSemantics
 		/// <summary>
 		/// The node that computes the unit's value.
 		/// </summary>
-		public abstract C.ExpressionNode GetExpression ();
+		public abstract ExpressionTree.ExpressionNode GetExpression ();
 
 		/// <summary>
 		/// The name of the unit as the model shows it.

@@ -7,7 +7,7 @@ namespace d
 	/// </summary>
 	public class CompilationError : Exception
 	{
-		private readonly C.Operand expression;
+		private readonly ExpressionTree.Operand expression;
 
 		public CompilationError ()
 			: this (null, "The expression cannot be compiled")
@@ -19,12 +19,12 @@ namespace d
 		{
 		}
 
-		public CompilationError (C.Operand expression)
+		public CompilationError (ExpressionTree.Operand expression)
 			: this (expression, "The expression cannot be compiled")
 		{
 		}
 
-		public CompilationError (C.Operand expression, string message)
+		public CompilationError (ExpressionTree.Operand expression, string message)
 			: base (expression == null ? message : message + ": " + expression)
 		{
 			this.expression = expression;
@@ -33,7 +33,7 @@ namespace d
 		/// <summary>
 		/// The expression that cannot be compiled, or null.
 		/// </summary>
-		public C.Operand Expression {
+		public ExpressionTree.Operand Expression {
 			get { return this.expression; }
 		}
 	}

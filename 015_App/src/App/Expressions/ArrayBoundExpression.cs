@@ -11,7 +11,7 @@ namespace App.Expressions
 	/// </remarks>
 	public class ArrayBoundExpression : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		private global::a.ArrayBoundKind kind;
 		private int dimension;
 		/// <summary>
@@ -20,7 +20,7 @@ namespace App.Expressions
 		/// </summary>
 		private global::ExpressionSemantics.ActionShape operand;
 
-		public ArrayBoundExpression(global::C.Operand inner, global::a.ArrayBoundKind kind, int dimension)
+		public ArrayBoundExpression(global::ExpressionTree.Operand inner, global::a.ArrayBoundKind kind, int dimension)
 		{
 			this.inner = inner;
 			this.kind = kind;
@@ -28,11 +28,11 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
@@ -50,7 +50,7 @@ namespace App.Expressions
 			{
 				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
 				{
-					return global::C.ComputationNothing.Instance;
+					return global::ExpressionTree.ComputationNothing.Instance;
 				}
 				return global::ExpressionSemantics.ActionShape.Integer;
 			}
@@ -64,11 +64,11 @@ namespace App.Expressions
 					}
 					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 			else
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 		}
 		

@@ -14,21 +14,21 @@ namespace App.Expressions
 		/// </summary>
 		private static long nextBlockId = 1;
 		
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
-		public BlockRelease (global::C.Operand inner)
+		public BlockRelease (global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			// The eager rewrite ignores inner and translates to an identity block.
 			return new global::Blocks.IdentityBlock ().Translate (unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			global::ExpressionSemantics.Space sp =
 				unit.Space ();

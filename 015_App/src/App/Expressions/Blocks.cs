@@ -17,13 +17,13 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     private static long nextId = 1L;
 
-    private readonly C.Operand argument;
+    private readonly ExpressionTree.Operand argument;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ResultBlock"/> class.
     /// </summary>
     /// <param name="arg">the argument of the function.</param>
-    public ResultBlock(C.Operand arg)
+    public ResultBlock(ExpressionTree.Operand arg)
     {
         argument = arg;
     }
@@ -33,7 +33,7 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
@@ -43,7 +43,7 @@ public class ResultBlock : ExpressionTranslator
         sim.GetUnits().Add(model);
         // The simulation form lifts the argument into a computation. It also wraps the result in a
         // reference to the new unit's parent, so the value is read through that unit.
-        model.CombineWith((C.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (C.ExpressionNode)new ResultComputation((C.Operand)new ComputationLift(argument))));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (ExpressionTree.ExpressionNode)new ResultComputation((ExpressionTree.Operand)new ComputationLift(argument))));
         return new ExpressionWrapper(model);
     }
 
@@ -52,14 +52,14 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
         ExpressionSemantics.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form uses the argument as it is, with no lift and no parent reference.
-        model.CombineWith((C.ExpressionNode)new ResultComputation(argument));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ResultComputation(argument));
         return new ExpressionWrapper(model);
     }
 
@@ -99,13 +99,13 @@ public class ReturnBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand value_e;
+    private readonly ExpressionTree.Operand value_e;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ReturnBlock"/> class.
     /// </summary>
     /// <param name="value">the expression that returns the result.</param>
-    public ReturnBlock(C.Operand value)
+    public ReturnBlock(ExpressionTree.Operand value)
     {
         value_e = value;
     }
@@ -115,7 +115,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a return block becomes the identity block. The returned
         // expression plays no part in that form.
@@ -127,7 +127,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(return-block-" + nextId++ + ")";
@@ -135,7 +135,7 @@ public class ReturnBlock : ExpressionTranslator
         sim.GetUnits().Add(model);
         // Only the block form carries the returned expression, inside its own unit in a
         // BlockExpression space.
-        model.CombineWith((C.ExpressionNode)new ReturnBlockComputation(value_e));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReturnBlockComputation(value_e));
         return new ExpressionWrapper(model);
     }
 
@@ -154,9 +154,9 @@ public class ReturnBlock : ExpressionTranslator
 /// </summary>
 public class UnsupportedBlock : ExpressionTranslator
 {
-    private readonly C.Operand first;
+    private readonly ExpressionTree.Operand first;
     private readonly string name;
-    private readonly C.Operand second;
+    private readonly ExpressionTree.Operand second;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="UnsupportedBlock"/> class.
@@ -164,7 +164,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// <param name="first">the argument of the bind operation that should be evaluated first.</param>
     /// <param name="name">the name that corresponds to the result of the first evaluation.</param>
     /// <param name="second">the expression that evaluates using the name.</param>
-    public UnsupportedBlock(C.Operand first, string name, C.Operand second)
+    public UnsupportedBlock(ExpressionTree.Operand first, string name, ExpressionTree.Operand second)
     {
         this.first = first;
         this.name = name;
@@ -176,7 +176,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both rewrite paths throw NotSupportedException, so any expression tree that contains
         // this node cannot be translated in either monad.
@@ -188,7 +188,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         throw new NotSupportedException();
     }
@@ -201,15 +201,15 @@ public class RunBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand generator;
-    private readonly C.Operand id;
+    private readonly ExpressionTree.Operand generator;
+    private readonly ExpressionTree.Operand id;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="RunBlock"/> class.
     /// </summary>
     /// <param name="generator">the generator of blocks</param>
     /// <param name="id">the block identifier</param>
-    public RunBlock(C.Operand generator, C.Operand id)
+    public RunBlock(ExpressionTree.Operand generator, ExpressionTree.Operand id)
     {
         this.generator = generator;
         this.id = id;
@@ -220,7 +220,7 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
@@ -228,7 +228,7 @@ public class RunBlock : ExpressionTranslator
         sim.GetUnits().Add(model);
         // As in ResultBlock, the simulation form lifts both the generator and the identifier into
         // computations and reads the result through the parent unit.
-        model.CombineWith((C.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (C.ExpressionNode)new RunGeneratorComputation(C.Operand.Lift(generator), C.Operand.Lift(id))));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (ExpressionTree.ExpressionNode)new RunGeneratorComputation(ExpressionTree.Operand.Lift(generator), ExpressionTree.Operand.Lift(id))));
         return new ExpressionWrapper(model);
     }
 
@@ -237,14 +237,14 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
         ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form passes the generator and identifier through without lifting them.
-        model.CombineWith((C.ExpressionNode)new RunGeneratorComputation(generator, id));
+        model.CombineWith((ExpressionTree.ExpressionNode)new RunGeneratorComputation(generator, id));
         return new ExpressionWrapper(model);
     }
 
@@ -276,7 +276,7 @@ public class RunCountBlock : ExpressionTranslator
     /// Both monads share this builder, so the simulation and block forms of runCount are the same
     /// integer unit. Each call still makes a new unit.
     /// </summary>
-    private C.Operand Build(ExpressionSemantics.EvalContext sim)
+    private ExpressionTree.Operand Build(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-count-" + nextId++ + ")";
@@ -286,7 +286,7 @@ public class RunCountBlock : ExpressionTranslator
         // The integer kind is set on the parent of the new unit, not on the unit that holds the
         // computation.
         parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
-        model.CombineWith((C.ExpressionNode)new RunCountComputation());
+        model.CombineWith((ExpressionTree.ExpressionNode)new RunCountComputation());
         return new ExpressionWrapper(model);
     }
 
@@ -295,7 +295,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -305,7 +305,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -338,7 +338,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// The shared builder makes runIndex identical in both monads. The integer kind goes on the
     /// parent unit, as in RunCountBlock.
     /// </summary>
-    private C.Operand Build(ExpressionSemantics.EvalContext sim)
+    private ExpressionTree.Operand Build(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-index-" + nextId++ + ")";
@@ -348,7 +348,7 @@ public class RunIndexBlock : ExpressionTranslator
         parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
         // The fully qualified name is needed because this class has the same name as the Blocks2
         // computation node it wraps.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.RunIndexBlock());
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.RunIndexBlock());
         return new ExpressionWrapper(model);
     }
 
@@ -357,7 +357,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -367,7 +367,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -387,15 +387,15 @@ public class RunIndexBlock : ExpressionTranslator
 /// </summary>
 public class SamplingStatsAdd : ComputedExpression
 {
-    private readonly C.Operand sample;
-    private readonly C.Operand stats;
+    private readonly ExpressionTree.Operand sample;
+    private readonly ExpressionTree.Operand stats;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAdd"/> class.
     /// </summary>
     /// <param name="x">the value to add.</param>
     /// <param name="st">the sampling statistics to add to.</param>
-    public SamplingStatsAdd(C.Operand x, C.Operand st)
+    public SamplingStatsAdd(ExpressionTree.Operand x, ExpressionTree.Operand st)
     {
         sample = x;
         stats = st;
@@ -406,7 +406,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both operands are rewritten in the same monad, and a new node is built, so the original
         // node is never changed.
@@ -418,7 +418,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAdd(sample.TranslateDirect(sim), stats.TranslateDirect(sim));
     }
@@ -437,17 +437,17 @@ public class SamplingStatsAdd : ComputedExpression
             if (ExpressionSemantics.ActionShape.IsInt(shape1))
                 return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
             if (ExpressionSemantics.ActionShape.IsDouble(shape1))
                 return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
     }
 
     /// <summary>
@@ -623,15 +623,15 @@ public class SamplingStatsAdd : ComputedExpression
 /// </summary>
 public class SamplingStatsAppend : ComputedExpression
 {
-    private readonly C.Operand first;
-    private readonly C.Operand second;
+    private readonly ExpressionTree.Operand first;
+    private readonly ExpressionTree.Operand second;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAppend"/> class.
     /// </summary>
     /// <param name="st1">the sampling statistics to append to.</param>
     /// <param name="st2">the sampling statistics to add from.</param>
-    public SamplingStatsAppend(C.Operand st1, C.Operand st2)
+    public SamplingStatsAppend(ExpressionTree.Operand st1, ExpressionTree.Operand st2)
     {
         first = st1;
         second = st2;
@@ -642,7 +642,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.Translate(sim), second.Translate(sim));
     }
@@ -652,7 +652,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.TranslateDirect(sim), second.TranslateDirect(sim));
     }
@@ -666,17 +666,17 @@ public class SamplingStatsAppend : ComputedExpression
             if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
                 return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
             if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
                 return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
     }
 
     /// <summary>
@@ -848,14 +848,14 @@ public class SamplingStatsAppend : ComputedExpression
 public class SamplingStatsAccessor : ComputedExpression
 {
     private readonly a.StatsOperation operation;
-    private readonly C.Operand stats;
+    private readonly ExpressionTree.Operand stats;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAccessor"/> class.
     /// </summary>
     /// <param name="op">the operation</param>
     /// <param name="st">the sampling statistics.</param>
-    public SamplingStatsAccessor(a.StatsOperation op, C.Operand st)
+    public SamplingStatsAccessor(a.StatsOperation op, ExpressionTree.Operand st)
     {
         operation = op;
         stats = st;
@@ -866,7 +866,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.Translate(sim));
     }
@@ -876,7 +876,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.TranslateDirect(sim));
     }
@@ -893,7 +893,7 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Int;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // Minimum and Maximum keep the element type, giving Int for integer statistics and
             // Double for double statistics.
@@ -905,7 +905,7 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Double;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // Moment-based results are always Double, even for integer statistics. For example,
             // the mean of the integer samples 1 and 2 is 1.5.
@@ -919,13 +919,13 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Double;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // An operation outside this switch passes type inference as Nothing. ScriptBody,
             // ToString and TranslateCore then throw InvalidOperationException for it.
             default:
                 {
-                    return C.ComputationNothing.Shape;
+                    return ExpressionTree.ComputationNothing.Shape;
                 }
         }
     }
@@ -969,7 +969,7 @@ public class SamplingStatsAccessor : ComputedExpression
             // operation it doesn't know. It returns Nothing like the lenient one.
             default:
                 {
-                    return C.ComputationNothing.Shape;
+                    return ExpressionTree.ComputationNothing.Shape;
                 }
         }
     }
@@ -1225,13 +1225,13 @@ public class SeizeBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand resource;
+    private readonly ExpressionTree.Operand resource;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SeizeBlock"/> class.
     /// </summary>
     /// <param name="r">the expression that evaluates to a resource.</param>
-    public SeizeBlock(C.Operand r)
+    public SeizeBlock(ExpressionTree.Operand r)
     {
         resource = r;
     }
@@ -1241,7 +1241,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Seizing only has meaning inside a block. In the simulation monad it becomes the identity
         // block, and the resource is not used.
@@ -1253,7 +1253,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(seize-block-" + nextId++ + ")";
@@ -1261,7 +1261,7 @@ public class SeizeBlock : ExpressionTranslator
         sim.GetUnits().Add(model);
         // The fully qualified name is needed because this class and the Blocks2 node share the
         // name SeizeBlock. The resource operand is handed over without being rewritten.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.SeizeBlock(resource));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SeizeBlock(resource));
         return new ExpressionWrapper(model);
     }
 
@@ -1282,9 +1282,9 @@ public class SelectBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand predicate;
-    private readonly C.Operand alternative1;
-    private readonly C.Operand alternative2;
+    private readonly ExpressionTree.Operand predicate;
+    private readonly ExpressionTree.Operand alternative1;
+    private readonly ExpressionTree.Operand alternative2;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SelectBlock"/> class.
@@ -1292,7 +1292,7 @@ public class SelectBlock : ExpressionTranslator
     /// <param name="p">the predicate, which evaluates to a boolean.</param>
     /// <param name="alternative1">the expression, which computes the first alternative block.</param>
     /// <param name="alternative2">the expression, which computes the second alternative block.</param>
-    public SelectBlock(C.Operand p, C.Operand alternative1, C.Operand alternative2)
+    public SelectBlock(ExpressionTree.Operand p, ExpressionTree.Operand alternative1, ExpressionTree.Operand alternative2)
     {
         predicate = p;
         this.alternative1 = alternative1;
@@ -1304,7 +1304,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a select becomes the empty block, not the identity block used by
         // seize, return and split. The predicate and both alternatives are dropped.
@@ -1316,7 +1316,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(select-block-" + nextId++ + ")";
@@ -1324,7 +1324,7 @@ public class SelectBlock : ExpressionTranslator
         sim.GetUnits().Add(model);
         // The predicate and both alternatives are passed to the Blocks2 node without being
         // rewritten. The fully qualified name avoids a clash with this class.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.SelectBlock(predicate, alternative1, alternative2));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SelectBlock(predicate, alternative1, alternative2));
         return new ExpressionWrapper(model);
     }
 
@@ -1344,13 +1344,13 @@ public class SelectBlock : ExpressionTranslator
 public class GeneratorBySignal : ComputedExpression
 {
     private readonly ExpressionSemantics.EvalContext context;
-    private readonly C.Operand signal;
+    private readonly ExpressionTree.Operand signal;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="GeneratorBySignal"/> class.
     /// </summary>
     /// <param name="signal_e">the expression that evaluates to a signal.</param>
-    public GeneratorBySignal(C.Operand signal_e) : base()
+    public GeneratorBySignal(ExpressionTree.Operand signal_e) : base()
     {
         context = null;
         signal = signal_e;
@@ -1361,7 +1361,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <param name="signal_e">the expression that evaluates to a signal.</param>
-    public GeneratorBySignal(ExpressionSemantics.EvalContext sim, C.Operand signal_e) : base()
+    public GeneratorBySignal(ExpressionSemantics.EvalContext sim, ExpressionTree.Operand signal_e) : base()
     {
         context = sim;
         signal = signal_e;
@@ -1372,7 +1372,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The rewrite records the unit it was rewritten in. The one-argument constructor leaves
         // that context null, so only rewritten nodes carry it.
@@ -1384,7 +1384,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new GeneratorBySignal(sim, signal.TranslateDirect(sim));
     }
@@ -1405,7 +1405,7 @@ public class GeneratorBySignal : ComputedExpression
         }
         else
         {
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
         }
     }
 
@@ -1436,7 +1436,7 @@ public class GeneratorBySignal : ComputedExpression
         }
         else
         {
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
         }
     }
 
@@ -1560,10 +1560,10 @@ public class SmoothNBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand source;
-    private readonly C.Operand value;
+    private readonly ExpressionTree.Operand source;
+    private readonly ExpressionTree.Operand value;
     private readonly int order;
-    private readonly C.Operand initial;
+    private readonly ExpressionTree.Operand initial;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SmoothNBlock"/> class.
@@ -1572,7 +1572,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// <param name="v_e">the specified value to smooth.</param>
     /// <param name="n">the order of the method.</param>
     /// <param name="i_e">the initial value.</param>
-    public SmoothNBlock(C.Operand expr, C.Operand v_e, int n, C.Operand i_e)
+    public SmoothNBlock(ExpressionTree.Operand expr, ExpressionTree.Operand v_e, int n, ExpressionTree.Operand i_e)
     {
         // The order must be positive, for example 3 for a third-order smoothing. Trace.Assert
         // reports a failure through the trace listeners and does not throw by default.
@@ -1588,7 +1588,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, the smoothing collapses to its initial value, and the source, value and
         // order are not used.
@@ -1600,7 +1600,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(smoothN-" + nextId++ + ")";
@@ -1628,13 +1628,13 @@ public class SmoothNBlock : ExpressionTranslator
         SmoothBlock.SmoothEntityUnit entityUnit = new SmoothBlock.SmoothEntityUnit(smooth);
         // The source feeds the input unit and the value to smooth feeds the delayed unit. These
         // are the same operands that the synchronisation node also receives.
-        input.CombineWith((C.ExpressionNode)source);
-        delayed.CombineWith((C.ExpressionNode)value);
-        synch.CombineWith((C.ExpressionNode)synchronization);
-        entity.CombineWith((C.ExpressionNode)entityUnit);
+        input.CombineWith((ExpressionTree.ExpressionNode)source);
+        delayed.CombineWith((ExpressionTree.ExpressionNode)value);
+        synch.CombineWith((ExpressionTree.ExpressionNode)synchronization);
+        entity.CombineWith((ExpressionTree.ExpressionNode)entityUnit);
         // The smoothed result is always a double, whatever the kind of the source.
         result.SetKind(ExpressionSemantics.ScalarKind.Double);
-        result.CombineWith((C.ExpressionNode)smooth);
+        result.CombineWith((ExpressionTree.ExpressionNode)smooth);
         return new ExpressionWrapper(result);
     }
 
@@ -1655,15 +1655,15 @@ public class SplitBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand count;
-    private readonly C.Operand computation;
+    private readonly ExpressionTree.Operand count;
+    private readonly ExpressionTree.Operand computation;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SplitBlock"/> class.
     /// </summary>
     /// <param name="q">the expression that returns an integer value denoting a number of outcoming sub-blocks.</param>
     /// <param name="comp">the subordinate computation.</param>
-    public SplitBlock(C.Operand q, C.Operand comp)
+    public SplitBlock(ExpressionTree.Operand q, ExpressionTree.Operand comp)
     {
         count = q;
         computation = comp;
@@ -1674,7 +1674,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, a split becomes the identity block, and the count and subordinate
         // computation are not used.
@@ -1686,7 +1686,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(split-block-" + nextId++ + ")";
@@ -1708,9 +1708,9 @@ public class SplitBlock : ExpressionTranslator
         global::Blocks2.SplitBlock.SplitBlockEntityUnit entityUnit = new global::Blocks2.SplitBlock.SplitBlockEntityUnit(split);
         // The subordinate computation is wrapped so that it must form a block chain. The count
         // operand goes straight to the split node without being rewritten.
-        blocks_e.CombineWith((C.ExpressionNode)(C.Operand)new RequireBlockChain(computation));
-        entity_e.CombineWith((C.ExpressionNode)entityUnit);
-        result_e.CombineWith((C.ExpressionNode)split);
+        blocks_e.CombineWith((ExpressionTree.ExpressionNode)(ExpressionTree.Operand)new RequireBlockChain(computation));
+        entity_e.CombineWith((ExpressionTree.ExpressionNode)entityUnit);
+        result_e.CombineWith((ExpressionTree.ExpressionNode)split);
         return new ExpressionWrapper(result_e);
     }
 
@@ -1729,13 +1729,13 @@ public class SplitBlock : ExpressionTranslator
 /// </summary>
 public class TransactStorageAverageHoldingTime : ComputedExpression
 {
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="TransactStorageAverageHoldingTime"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public TransactStorageAverageHoldingTime(C.Operand s) : base()
+    public TransactStorageAverageHoldingTime(ExpressionTree.Operand s) : base()
     {
         storage = s;
     }
@@ -1745,7 +1745,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // This node is only meant to appear inside a transact space. The dispatcher in
         // StorageAverageHoldingTime only reaches it from that branch.
@@ -1760,7 +1760,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(sim.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // The lazy rewrite keeps this node and rewrites only the storage operand. Its script and
@@ -1912,13 +1912,13 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
 {
     private static long nextId;
 
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="StorageAverageHoldingTimeBlock"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public StorageAverageHoldingTimeBlock(C.Operand s)
+    public StorageAverageHoldingTimeBlock(ExpressionTree.Operand s)
     {
         storage = s;
     }
@@ -1928,7 +1928,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The assertion accepts any space that is not a transact space, and it also accepts nested
         // transact sub-spaces. The dispatcher in StorageAverageHoldingTime never sends the nested
@@ -1945,7 +1945,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(!sim.GetSpace().IsTransactSpace() || sim.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
         ExpressionSemantics.Space activeSpace = sim.GetSpace();
@@ -1959,7 +1959,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
         model.SetKind(ExpressionSemantics.ScalarKind.Double);
         // The lazy form hands the storage operand, not yet rewritten, to the
         // StreamAndUnlinkExpressions node that does the real work.
-        model.CombineWith((C.ExpressionNode)new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime(storage));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime(storage));
         return new ExpressionWrapper(model);
     }
 
@@ -1978,13 +1978,13 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
 /// </summary>
 public class StorageAverageHoldingTime : ExpressionTranslator
 {
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="StorageAverageHoldingTime"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public StorageAverageHoldingTime(C.Operand s) : base()
+    public StorageAverageHoldingTime(ExpressionTree.Operand s) : base()
     {
         storage = s;
     }
@@ -1994,7 +1994,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The transact-space test runs before the nested-sub-space test, so a space that answers
         // yes to both is treated as a transact space. Any other space goes to the block form.
@@ -2022,7 +2022,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         if (sim.GetSpace().IsTransactSpace())
         {

@@ -1,6 +1,7 @@
 using a;
 using ExpressionSemantics;
 using C;
+using ExpressionTree;
 using F;
 using Blocks2;
 using Expressions;

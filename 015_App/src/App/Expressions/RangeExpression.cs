@@ -10,11 +10,11 @@ namespace App.Expressions
 	/// </remarks>
 	public class RangeExpression : global::Expressions.ExpressionTranslator
 	{
-		private global::C.Operand fun1;
-		private global::C.Operand fun2;
+		private global::ExpressionTree.Operand fun1;
+		private global::ExpressionTree.Operand fun2;
 
 		#pragma warning disable 1591
-		public RangeExpression(global::C.Operand fun1, global::C.Operand fun2)
+		public RangeExpression(global::ExpressionTree.Operand fun1, global::ExpressionTree.Operand fun2)
 		{
 			this.fun1 = fun1;
 			this.fun2 = fun2;
@@ -25,13 +25,13 @@ namespace App.Expressions
         /// The descriptor's context is both added to u's nested contexts and wrapped as the result,
         /// so the returned node refers to that context rather than to fun1 and fun2.
         /// </summary>
-        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext u) {
+        public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext u) {
             global::B.ComputationDescriptor sh = global::B.ComputationDescriptor.Create(u, fun1, fun2);
             u.Nested().Add(sh.Context());
             return new ExpressionWrapper(sh.Context());
         }
 
-        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u) {
+        public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u) {
             global::B.ComputationDescriptor sh = global::B.ComputationDescriptor.CreateLazy(u, fun1, fun2);
             u.Nested().Add(sh.Context());
             return new ExpressionWrapper(sh.Context());

@@ -8,9 +8,9 @@ namespace App.Expressions
 	/// </remarks>
 	public class RefFunction : global::Expressions.ExpressionTranslator
 	{
-		private global::C.Operand argument;
+		private global::ExpressionTree.Operand argument;
 		
-		public RefFunction(global::C.Operand argument)
+		public RefFunction(global::ExpressionTree.Operand argument)
 		{
 			this.argument = argument;
 		}
@@ -21,7 +21,7 @@ namespace App.Expressions
 		/// directly, and a block space gets a ComputationException node that is returned rather
 		/// than thrown. Any other space becomes a RefComputation.
 		/// </summary>
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
@@ -34,7 +34,7 @@ namespace App.Expressions
 			return new RefComputation(argument).Rewrite(unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{

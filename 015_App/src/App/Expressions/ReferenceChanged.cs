@@ -10,15 +10,15 @@ namespace App.Expressions
 	/// </remarks>
 	public class ReferenceChanged : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
-		public ReferenceChanged(global::C.Operand inner)
+		public ReferenceChanged(global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			// Valid only in a transact space. The eager rewrite drops the signal and becomes a
 			// no-op rewritten in the same context.
@@ -26,7 +26,7 @@ namespace App.Expressions
 			return new global::F.NoopExpression().Rewrite(unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceChanged(inner.TranslateDirect(unit));

@@ -11,9 +11,9 @@ namespace App.Expressions
 	/// </remarks>
 	public class ReferenceValue : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
-		public ReferenceValue(global::C.Operand inner)
+		public ReferenceValue(global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
@@ -23,13 +23,13 @@ namespace App.Expressions
 		/// Valid only in a transact space. The eager rewrite turns the read into a ReferenceInit of
 		/// the rewritten argument, while the lazy form stays a ReferenceValue.
 		/// </summary>
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new global::Initialization.ReferenceInit(inner.Translate(unit));
 		}
 		
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			System.Diagnostics.Trace.Assert(unit.Space().IsTransactSpace(), "unit.Space.IsTransactSpace");
 			return new ReferenceValue(inner.TranslateDirect(unit));
@@ -73,9 +73,9 @@ namespace App.Expressions
 				{
 					return global::ExpressionSemantics.ActionShape.FloatTimingStats;
 				}
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
-			return global::C.ComputationNothing.Instance;
+			return global::ExpressionTree.ComputationNothing.Instance;
 		}
 		
 		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape shape)

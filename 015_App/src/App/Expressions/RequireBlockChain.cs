@@ -10,23 +10,23 @@ namespace App.Expressions
 	/// </remarks>
 	public class RequireBlockChain : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
 		/// <remarks>
 		/// Creates a new RequireBlockChain object.
 		/// </remarks>
-		public RequireBlockChain(global::C.Operand inner)
+		public RequireBlockChain(global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext u)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.Translate (u));
 		}
 
-		public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.TranslateDirect (u));
 		}
@@ -43,7 +43,7 @@ namespace App.Expressions
 			}
 			else
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 		}
 

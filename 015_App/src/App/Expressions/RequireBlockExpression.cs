@@ -10,23 +10,23 @@ namespace App.Expressions
     /// </summary>
     public class RequireBlockExpression : E
     {
-        private readonly global::C.Operand Argument;
+        private readonly global::ExpressionTree.Operand Argument;
 
         /// <summary>
         /// Initializes an instance of the class.
         /// </summary>
-        public RequireBlockExpression(global::C.Operand argument)
+        public RequireBlockExpression(global::ExpressionTree.Operand argument)
         {
             this.Argument = argument;
         }
 
-        public override global::C.Operand Translate(global::ExpressionSemantics.EvalContext x)
+        public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext x)
         {
             // Rewriting rebuilds the wrapper so the block requirement survives each visit.
             return new RequireBlockExpression(Argument.Translate(x));
         }
 
-        public override global::C.Operand TranslateDirect(global::ExpressionSemantics.EvalContext x)
+        public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext x)
         {
             return new RequireBlockExpression(Argument.TranslateDirect(x));
         }
@@ -35,7 +35,7 @@ namespace App.Expressions
         {
             // A non-block argument yields the shape of ComputationNothing instead of an error.
             // Only ToRequiredBlock reports the failure.
-            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) return global::C.ComputationNothing.Shape; else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) return global::ExpressionTree.ComputationNothing.Shape; else return x;
         }
 
         private global::ExpressionSemantics.ActionShape RequireBlockShape(global::ExpressionSemantics.ActionShape x)

@@ -1,6 +1,7 @@
 using a;
 using ExpressionSemantics;
 using C;
+using ExpressionTree;
 using Blocks;
 using Expressions;
 using App.Expressions;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using F;

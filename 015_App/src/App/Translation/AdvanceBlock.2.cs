@@ -3,6 +3,7 @@ using ExpressionSemantics;
 using A;
 using Blocks2;
 using C;
+using ExpressionTree;
 using d;
 using F;
 using System.CodeDom;

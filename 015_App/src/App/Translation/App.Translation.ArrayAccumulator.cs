@@ -17,7 +17,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 		{
 			// This works on a copy of the description, which must already belong to env; the
 			// assert checks that precondition.
@@ -29,7 +29,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 		{
 			// Unlike Reduce, this keeps the held description, so it must already belong to env.
 			System.Diagnostics.Trace.Assert(env == this.bys.B(), "unit == descr.Result");
@@ -49,7 +49,7 @@ namespace App.Translation
 			ExpressionSemantics.ActionShape elementType = this.bys.a().u().A();
 			if (global::ExpressionSemantics.ActionShape.a(elementType))
 			{
-				return C.ComputationNothing.a;
+				return ExpressionTree.ComputationNothing.a;
 			}
 			// Every index must resolve to C.R, and no two indices may share the same B(). With
 			// three indices the pairs checked are (0,1), (0,2) and (1,2). A single index is
@@ -59,18 +59,18 @@ namespace App.Translation
 				C.R firstIndexType = this.bys.A(first).u().A() as C.R;
 				if (firstIndexType == null)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				for (int second = first + 1; second < this.bys.A(); second++)
 				{
 					C.R secondIndexType = this.bys.A(second).u().A() as C.R;
 					if (secondIndexType == null)
 					{
-						return C.ComputationNothing.a;
+						return ExpressionTree.ComputationNothing.a;
 					}
 					if (firstIndexType.B() == secondIndexType.B())
 					{
-						return C.ComputationNothing.a;
+						return ExpressionTree.ComputationNothing.a;
 					}
 				}
 			}
@@ -240,7 +240,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Return the dependency parent.</summary>
-		public override C.Operand ResolveBlock()
+		public override ExpressionTree.Operand ResolveBlock()
 		{
 			// The dependency parent comes straight from the description.
 			return this.bys.b();
@@ -255,7 +255,7 @@ namespace App.Translation
 		/// <summary>Represents a definition of an array item that corresponds to the specified index.</summary>
 		public partial class ArrayElementAccess : global::Translation.ComputationBase
 		{
-			private global::C.Operand byw;
+			private global::ExpressionTree.Operand byw;
 			private int byv;
 			/// <summary>Initializes a new instance of the class.</summary>
 			/// <param name="arrayAccumulator">The array accumulator description</param>
@@ -264,7 +264,7 @@ namespace App.Translation
 			public ArrayElementAccess(
 				B.H arrayAccumulator,
 				int index,
-				C.Operand result)
+				ExpressionTree.Operand result)
 			{
 				// index is the position of this item's variable in the accumulator's index list.
 				this.byu = arrayAccumulator;
@@ -276,7 +276,7 @@ namespace App.Translation
 			/// <summary>Closes the expression returning an identical expression
 			/// that has no free variables.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
+			public override ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 			{
 				// Reduce pairs the item with a copy of the description, while Rebuild keeps the
 				// original.
@@ -285,7 +285,7 @@ namespace App.Translation
 
 			/// <summary>Unpack the expression.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
+			public override ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 			{
 				return new ArrayElementAccess(this.byu, this.byv, this.byw.g(env));
 			}
@@ -299,12 +299,12 @@ namespace App.Translation
 				if (variable.V() == null || 
 					variable.V().c() != global::ExpressionSemantics.ScalarKind.ScalarLiteral)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				C.ComputationFactory indexType = resultType as C.ComputationFactory;
 				if (indexType == null)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				// byx is rebuilt only when the index type's B() changes.
 				if (this.byx == null)
@@ -463,7 +463,7 @@ namespace App.Translation
 			}
 			
 			/// <summary>The dependency parent is not supported for an array item.</summary>
-			public override C.Operand ResolveBlock()
+			public override ExpressionTree.Operand ResolveBlock()
 			{
 				// Item access has no inner dependency; callers use GetIndexExpression instead.
 				throw new NotSupportedException();
@@ -471,7 +471,7 @@ namespace App.Translation
 
 			/// <summary>Return the parent value that can contain additional dependencies on other expressions.</summary>
 			/// <remarks>We need it to process the iterator expressions.</remarks>
-			public virtual C.Operand GetIndexExpression()
+			public virtual ExpressionTree.Operand GetIndexExpression()
 			{
 				return this.byw;
 			}

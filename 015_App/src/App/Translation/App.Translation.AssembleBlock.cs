@@ -6,7 +6,7 @@ namespace App.Translation
 	public partial class AssembleBlock : global::Translation.ComputationBase
 	{
 		// for internal use
-		protected AssembleBlock(ExpressionSemantics.EvalContext env, C.Operand block)
+		protected AssembleBlock(ExpressionSemantics.EvalContext env, ExpressionTree.Operand block)
 		{
 			// Rebuild uses this to attach the unit. The public constructor leaves it null.
 			this.bzc = env;
@@ -14,7 +14,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Initializes a new instance of the class.</summary>
-		public AssembleBlock(C.Operand block)
+		public AssembleBlock(ExpressionTree.Operand block)
 		{
 			this.bzc = null;
 			this.bzd = block;
@@ -23,7 +23,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
 		{
 			// The block operand is not carried over; the result comes entirely from
 			// ForwardBuilder.
@@ -32,7 +32,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
 		{
 			return new AssembleBlock(env, this.bzd.g(env));
 		}
@@ -45,7 +45,7 @@ namespace App.Translation
 			{
 				return global::ExpressionSemantics.ActionShape.aqi;
 			}
-			return C.ComputationNothing.a;
+			return ExpressionTree.ComputationNothing.a;
 		}
 		
 		private ExpressionSemantics.ActionShape ResolveStrictBlockType(ExpressionSemantics.ActionShape blockType)
@@ -144,7 +144,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Return the dependency parent.</summary>
-		public override C.Operand GetReplacement()
+		public override ExpressionTree.Operand GetReplacement()
 		{
 			// An instance with no unit, as built by the public constructor, always takes the
 			// second branch.

@@ -6,7 +6,7 @@ namespace App.Translation
 	public partial class AssignBlock : global::Translation.ComputationBase
 	{
 		// for internal use
-		protected AssignBlock(ExpressionSemantics.EvalContext env, string field, C.Operand value)
+		protected AssignBlock(ExpressionSemantics.EvalContext env, string field, ExpressionTree.Operand value)
 		{
 			// Rebuild uses this to attach the unit. The public constructor leaves it null.
 			this.bzg = env;
@@ -15,7 +15,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Initializes a new instance of the class.</summary>
-		public AssignBlock(string field, C.Operand value)
+		public AssignBlock(string field, ExpressionTree.Operand value)
 		{
 			this.bzg = null;
 			this.bzh = field;
@@ -25,7 +25,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode Reduce(ExpressionSemantics.EvalContext env)
 		{
 			// Neither the field nor the value is carried over; the result comes entirely from
 			// ForwardBuilder.
@@ -34,7 +34,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
+		public override ExpressionTree.ExpressionNode Rebuild(ExpressionSemantics.EvalContext env)
 		{
 			return new AssignBlock(env, this.bzh, this.bzi.g(env));
 		}
@@ -47,7 +47,7 @@ namespace App.Translation
 			{
 				return global::ExpressionSemantics.ActionShape.aqi;
 			}
-			return C.ComputationNothing.a;
+			return ExpressionTree.ComputationNothing.a;
 		}
 		
 		private ExpressionSemantics.ActionShape ResolveStrictValueType(ExpressionSemantics.ActionShape valueType)
@@ -148,7 +148,7 @@ namespace App.Translation
 		}
 
 		/// <summary>Return the dependency parent.</summary>
-		public override C.Operand GetReplacement()
+		public override ExpressionTree.Operand GetReplacement()
 		{
 			// An instance with no unit, as built by the public constructor, always takes the
 			// second branch.

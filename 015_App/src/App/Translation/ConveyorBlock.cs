@@ -118,7 +118,7 @@ namespace App.Translation
 			this.handle = new global::C.BlockHandle (descr);
 		}
 
-		public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Dependencies are recorded on the resolved descriptor, and the new block holds that
 			// descriptor. Later Bind and emit calls therefore see the resolved units, not this
@@ -148,7 +148,7 @@ namespace App.Translation
 		/// Unlike Instantiate, Bind keeps this instance and its descriptor. Only here are the three
 		/// synchronizers registered as dependents of the conveyor.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The unit is compared against this descriptor as it stands, without resolving it
 			// first.
@@ -269,7 +269,7 @@ namespace App.Translation
 		/// <summary>
 		/// Only the conveyor itself has a plan form. Every nested part below throws from ToPlan.
 		/// </summary>
-		public override global::C.Operand ResolveBlock ()
+		public override global::ExpressionTree.Operand ResolveBlock ()
 		{
 			return this.descr.ToPlan ();
 		}
@@ -290,7 +290,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				// The conveyor, the third input and, when present, the max inflow are recorded as
 				// dependencies of the inflow step.
@@ -313,7 +313,7 @@ namespace App.Translation
 			/// Records the same dependencies as Instantiate, but on this descriptor, and returns
 			/// this instance.
 			/// </summary>
-			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncInflow (),
@@ -395,7 +395,7 @@ namespace App.Translation
 			/// <summary>
 			/// Synchronizers have no plan form, so this always throws NotSupportedException.
 			/// </summary>
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -417,7 +417,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -435,7 +435,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncLeakageBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncLeakage (),
@@ -510,7 +510,7 @@ namespace App.Translation
 				return "(... synchronizing the conveyor leakage ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -532,7 +532,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -552,7 +552,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncCommitBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncCommit (),
@@ -641,7 +641,7 @@ namespace App.Translation
 				return "(... committing the conveyor update ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -711,7 +711,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -724,7 +724,7 @@ namespace App.Translation
 				return new ConveyorBlock.MaxInflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.MaxInflow (),
@@ -795,7 +795,7 @@ namespace App.Translation
 				return "(... the conveyor maxinflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -864,7 +864,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -878,7 +878,7 @@ namespace App.Translation
 				return new ConveyorBlock.OutflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Outflow (),
@@ -956,7 +956,7 @@ namespace App.Translation
 				return "(... the conveyor outflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -1022,7 +1022,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1036,7 +1036,7 @@ namespace App.Translation
 				return new ConveyorBlock.OverflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Overflow (),
@@ -1110,7 +1110,7 @@ namespace App.Translation
 				return "(... the conveyor overflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -1176,7 +1176,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1190,7 +1190,7 @@ namespace App.Translation
 				return new ConveyorBlock.LeakageFlowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.LeakageFlow (),
@@ -1264,7 +1264,7 @@ namespace App.Translation
 				return "(... the conveyor leakage flow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}

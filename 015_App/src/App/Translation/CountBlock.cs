@@ -5,7 +5,7 @@ namespace App.Translation
 	/// </summary>
 	public partial class CountBlock: global::Translation.ComputationBase
 	{
-		private global::C.Operand operand;
+		private global::ExpressionTree.Operand operand;
 		private global::ExpressionSemantics.EvalContext unit;
 		/// <summary>
 		/// Represents the operation.
@@ -43,7 +43,7 @@ namespace App.Translation
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		protected CountBlock (ExpressionSemantics.EvalContext unit, C.Operand operand)
+		protected CountBlock (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand operand)
 		{
 			this.unit = unit;
 			this.operand = operand;
@@ -52,19 +52,19 @@ namespace App.Translation
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		public CountBlock (C.Operand operand)
+		public CountBlock (ExpressionTree.Operand operand)
 		{
 			// An unbound block has no unit, so ToPlan always produces a count plan for it.
 			this.unit = null;
 			this.operand = operand;
 		}
 
-		public override C.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			return new global::Blocks2.ForwardBuilder ().Generate (unit);
 		}
 
-		public override C.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The new block and its operand are bound to the same unit.
 			return new CountBlock (unit, this.operand.Translate (unit));
@@ -79,7 +79,7 @@ namespace App.Translation
 			if (ExpressionSemantics.ActionShape.IsCounter (shape))
 				return ExpressionSemantics.ActionShape.Counter;
 			else
-				return C.ComputationNothing.Instance;
+				return ExpressionTree.ComputationNothing.Instance;
 		}
 
 		private ExpressionSemantics.ActionShape RequireCounter (ExpressionSemantics.ActionShape shape)
@@ -144,7 +144,7 @@ namespace App.Translation
 		/// <summary>
 		/// Represents the corresponding constructing expression type.
 		/// </summary>
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			// A count plan is built when unbound or when the unit is not counting. A counting unit
 			// gets the identity block instead.

@@ -3,6 +3,7 @@ using a;
 using ExpressionSemantics;
 using A;
 using C;
+using ExpressionTree;
 using d;
 using F;
 using Blocks;

@@ -2,14 +2,14 @@ namespace App.Translation
 {
 	public partial class FacilityTotalWaitTime : global::Translation.ComputationBase
 	{
-		private global::C.Operand cip;
+		private global::ExpressionTree.Operand cip;
 		private global::ExpressionSemantics.EvalContext cio;
 		/// <summary>
 		/// Only Advance calls this, to tie the copy to a unit; the public constructor leaves cio
 		/// null.
 		/// </summary>
 		protected
-		FacilityTotalWaitTime (global::ExpressionSemantics.EvalContext This, global::C.Operand arg)
+		FacilityTotalWaitTime (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.cio = This;
 			this.cip = arg;
@@ -18,7 +18,7 @@ namespace App.Translation
 		/// <summary>
 		/// Create an expression.
 		/// </summary>
-		public FacilityTotalWaitTime (global::C.Operand arg)
+		public FacilityTotalWaitTime (global::ExpressionTree.Operand arg)
 		{
 			this.cio = null;
 			this.cip = arg;
@@ -27,18 +27,18 @@ namespace App.Translation
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The argument plays no part here: the statistic is replaced by a wrapper around the
 			// double constant 0.0, and that wrapper is then resolved in the same unit.
-			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::StreamAndUnlinkExpressions.DoubleConstant (0.0)));
+			global::ExpressionTree.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::ExpressionTree.Operand)(new global::StreamAndUnlinkExpressions.DoubleConstant (0.0)));
 			return tmp.Generate (unit);
 		}
 		
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy keeps the unit in cio, which every emit step and binding reads, and carries
 			// the argument copied into that unit.
@@ -151,7 +151,7 @@ namespace App.Translation
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.TotalWaitTimeFunction (cip);
 		}

@@ -2,6 +2,7 @@ using System.Linq;
 using System.CodeDom;
 using A;
 using C;
+using ExpressionTree;
 using D;
 using F;
 using a;

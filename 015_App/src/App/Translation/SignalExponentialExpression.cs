@@ -5,6 +5,7 @@ using a;
 using ExpressionSemantics;
 using A;
 using C;
+using ExpressionTree;
 using c;
 using d;
 using F;

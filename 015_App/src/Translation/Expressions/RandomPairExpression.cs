@@ -2,13 +2,13 @@ namespace Translation.Expressions
 {
 	public partial class RandomPairExpression : Blocks2.SingleSpaceExpression
 	{
-		private global::C.Operand csg;
-		private global::C.Operand csf;
+		private global::ExpressionTree.Operand csg;
+		private global::ExpressionTree.Operand csf;
 		/// <summary>
 		/// Only the resolve methods call this, and they pass operands already resolved against the
 		/// given context.
 		/// </summary>
-		protected RandomPairExpression(ExpressionSemantics.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomPairExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -16,7 +16,7 @@ namespace Translation.Expressions
 			csg = second;
 		}
 		
-		public RandomPairExpression(C.Operand first, C.Operand second)
+		public RandomPairExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			csf = first;
 			csg = second;
@@ -26,13 +26,13 @@ namespace Translation.Expressions
 		/// Trace.Assert stays active in release builds and reports through the trace listeners when
 		/// the condition fails. Operands are resolved with G here and with g in ResolveInSpace.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomPairExpression(context, csf.G(context), csg.G(context));
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
 			System.Diagnostics.Trace.Assert(context.T().C(), "unit.Space.IsTransactSpace");
 			return new RandomPairExpression(context, csf.g(context), csg.g(context));
@@ -115,7 +115,7 @@ namespace Translation.Expressions
 			global::D.RandomPairEmitter.B(statements, options, cjh, csf, csg);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			return new Functions.RandomFunction(csf, csg);
 		}
@@ -127,8 +127,8 @@ namespace Translation.Expressions
 		
 		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
 		{
-			private global::C.Operand a;
-			private global::C.Operand csh;
+			private global::ExpressionTree.Operand a;
+			private global::ExpressionTree.Operand csh;
 			private System.CodeDom.CodeExpression[] csi;
 			private global::Translation.Expressions.RandomPairExpression A;
 			/// <summary>

@@ -2,6 +2,7 @@ using System.CodeDom;
 
 using A;
 using C;
+using ExpressionTree;
 using a;
 using ExpressionSemantics;
 
