@@ -43,27 +43,27 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public partial class SimulationTask:global::C.g
+	public partial class SimulationTask:global::Simulation.Runtime.Tasks.g
 	{
 		protected readonly SimulationBinding Model;
 		
 		protected readonly ProcessState Monitor;
 		
-		private global::C.s current;
-		private global::C.j sink;
+		private global::Simulation.Runtime.Tasks.s current;
+		private global::Simulation.Runtime.Tasks.j sink;
 		
 		private CancellationTokenSource cancellation;
 		
 		private readonly object syncRoot = new object();
 
-		public SimulationTask(SimulationBinding model, global::C.e context, global::C.J parameters):base(model, context, parameters)
+		public SimulationTask(SimulationBinding model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters):base(model, context, parameters)
 		{
 			Model = model;
 			Monitor = CreateMonitor();
 		}
 
 		[SpecialName]
-		public override global::C.o GetMonitor()
+		public override global::Simulation.Runtime.Tasks.o GetMonitor()
 		{
 			return Monitor;
 		}
@@ -74,22 +74,22 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::C.s GetCurrent()
+		public override global::Simulation.Runtime.Tasks.s GetCurrent()
 		{
 			return current;
 		}
 
 		[SpecialName]
-		public override global::C.j GetSink()
+		public override global::Simulation.Runtime.Tasks.j GetSink()
 		{
 			return sink;
 		}
 
-		public override void A(global::C.s item)
+		public override void A(global::Simulation.Runtime.Tasks.s item)
 		{
 		}
 
-		public override void A(global::C.s item, Int32 count)
+		public override void A(global::Simulation.Runtime.Tasks.s item, Int32 count)
 		{
 		}
 
@@ -97,7 +97,7 @@ namespace Simulation.Runtime
 		/// Rejects the call when j() reports true. The flags are set before the item is attached,
 		/// so the state is already updated when the attach notification goes out.
 		/// </summary>
-		public override void EnqueueAfter(global::C.s item, Int32 count, Int64 offset)
+		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.s item, Int32 count, Int64 offset)
 		{
 			if (base.j()) throw new InvalidOperationException();
 			base.b(false);
@@ -184,12 +184,12 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only the first item is kept. Later items are ignored until Detach clears current.
 		/// </summary>
-		void Attach(global::C.s item)
+		void Attach(global::Simulation.Runtime.Tasks.s item)
 		{
 			if (current==null)
-			{ global::C.T f = new global::C.T(item);
+			{ global::Simulation.Runtime.Tasks.T f = new global::Simulation.Runtime.Tasks.T(item);
 			current = item;
-				((global::C.g)this).A(f);
+				((global::Simulation.Runtime.Tasks.g)this).A(f);
 			}
 		}
 		
@@ -199,9 +199,9 @@ namespace Simulation.Runtime
 		void Detach()
 		{
 			if ((current!=null))
-			{ global::C.T item = new global::C.T(current);
+			{ global::Simulation.Runtime.Tasks.T item = new global::Simulation.Runtime.Tasks.T(current);
 			current = null;
-				((global::C.g)this).a(item);
+				((global::Simulation.Runtime.Tasks.g)this).a(item);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::C.g)owner).A(new global::C.D(failure));
+				((global::Simulation.Runtime.Tasks.g)owner).A(new global::Simulation.Runtime.Tasks.D(failure));
 			}
 		}
 
@@ -267,12 +267,12 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::C.g)context.owner).A(new global::C.D(failure));
+				((global::Simulation.Runtime.Tasks.g)context.owner).A(new global::Simulation.Runtime.Tasks.D(failure));
 			}
 		}
 	}
 
-	public partial class SimulationBinding:global::C.K
+	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.K
 	{
 		private global::d.U parent;
 		
@@ -288,7 +288,7 @@ namespace Simulation.Runtime
 		
 		private bool transacted;
 		
-		public SimulationBinding(global::C.E owner):base(owner)
+		public SimulationBinding(global::Simulation.Runtime.Tasks.E owner):base(owner)
 		{
 		}
 
@@ -562,7 +562,7 @@ namespace Simulation.Runtime
 			transacted = true;
 		}
 
-		void CreateTask(global::C.e context, global::C.J parameters)
+		void CreateTask(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters)
 		{
 			base.A(new SimulationTask(this, context, parameters));
 		}
@@ -574,7 +574,7 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::C.g A(global::C.e context, global::C.J parameters, String name)
+		public override global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters, String name)
 		{
 			if (result.HasValue==false)
 			{
@@ -639,11 +639,11 @@ namespace Simulation.Runtime
 			}
 			
 			ClearResult();
-			base.A((global::C.g)null);
+			base.A((global::Simulation.Runtime.Tasks.g)null);
 		}
 	}
 
-	public class ProcessState:global::C.o
+	public class ProcessState:global::Simulation.Runtime.Tasks.o
 	{
 		protected readonly SimulationTask owner;
 		

@@ -1,11 +1,11 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	/// <summary>
 	/// Represents an owner of a result binding: a context factory or an experiment context.
 	/// </summary>
 	public abstract class E
 	{
-		private global::C.K binding;
+		private global::Simulation.Runtime.Tasks.K binding;
 
 		/// <summary>
 		/// Return what gives the model definition.
@@ -15,7 +15,7 @@ namespace C
 		/// <summary>
 		/// Return the binding or null.
 		/// </summary>
-		public global::C.K M()
+		public global::Simulation.Runtime.Tasks.K M()
 		{
 			return this.binding;
 		}
@@ -23,11 +23,11 @@ namespace C
 		/// <summary>
 		/// Replace the binding; the old one is released and the new one initialized.
 		/// </summary>
-		public void A(global::C.K value)
+		public void A(global::Simulation.Runtime.Tasks.K value)
 		{
 			if (this.binding != value)
 			{
-				global::C.K old = this.binding;
+				global::Simulation.Runtime.Tasks.K old = this.binding;
 				this.binding = value;
 				if (old != null)
 				{

@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 
@@ -7,14 +7,14 @@ namespace C
 	/// </summary>
 	public abstract class K
 	{
-		private readonly global::C.E owner;
-		private global::C.g task;
-		private global::C.J parameters;
+		private readonly global::Simulation.Runtime.Tasks.E owner;
+		private global::Simulation.Runtime.Tasks.g task;
+		private global::Simulation.Runtime.Tasks.J parameters;
 		private String name;
 		private bool ready;
 		private bool running;
 
-		protected K(global::C.E owner)
+		protected K(global::Simulation.Runtime.Tasks.E owner)
 		{
 			this.owner = owner;
 		}
@@ -22,7 +22,7 @@ namespace C
 		/// <summary>
 		/// Return the owner.
 		/// </summary>
-		public global::C.E A()
+		public global::Simulation.Runtime.Tasks.E A()
 		{
 			return this.owner;
 		}
@@ -52,7 +52,7 @@ namespace C
 		/// <summary>
 		/// Return the parameters of the last request.
 		/// </summary>
-		public global::C.J Parameters
+		public global::Simulation.Runtime.Tasks.J Parameters
 		{
 			get
 			{
@@ -84,7 +84,7 @@ namespace C
 		/// <summary>
 		/// Return the current task or null.
 		/// </summary>
-		public global::C.g l()
+		public global::Simulation.Runtime.Tasks.g l()
 		{
 			return this.task;
 		}
@@ -92,11 +92,11 @@ namespace C
 		/// <summary>
 		/// Replace the current task; the old one is closed.
 		/// </summary>
-		protected void A(global::C.g value)
+		protected void A(global::Simulation.Runtime.Tasks.g value)
 		{
 			if (this.task != value)
 			{
-				global::C.g old = this.task;
+				global::Simulation.Runtime.Tasks.g old = this.task;
 				this.task = value;
 				if (old != null)
 				{
@@ -108,7 +108,7 @@ namespace C
 		/// <summary>
 		/// Take the parameters and the name of a new request.
 		/// </summary>
-		protected void A(global::C.J parameters, String name)
+		protected void A(global::Simulation.Runtime.Tasks.J parameters, String name)
 		{
 			this.parameters = parameters;
 			this.name = name;
@@ -117,14 +117,14 @@ namespace C
 		/// <summary>
 		/// Return the task that computes the results with the specified parameters.
 		/// </summary>
-		public abstract global::C.g A(global::C.e context, global::C.J parameters, String name);
+		public abstract global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters, String name);
 
 		/// <summary>
 		/// Stop computing the results.
 		/// </summary>
 		public virtual void Stop()
 		{
-			this.A((global::C.g)null);
+			this.A((global::Simulation.Runtime.Tasks.g)null);
 		}
 
 		protected virtual void Initialize()
@@ -133,7 +133,7 @@ namespace C
 
 		protected virtual void Release()
 		{
-			this.A((global::C.g)null);
+			this.A((global::Simulation.Runtime.Tasks.g)null);
 		}
 
 		internal void Bind()

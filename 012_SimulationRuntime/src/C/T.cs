@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 
@@ -7,14 +7,14 @@ namespace C
 	/// </summary>
 	public class T : EventArgs
 	{
-		private readonly global::C.s item;
+		private readonly global::Simulation.Runtime.Tasks.s item;
 
-		public T(global::C.s item)
+		public T(global::Simulation.Runtime.Tasks.s item)
 		{
 			this.item = item;
 		}
 
-		public global::C.s Item
+		public global::Simulation.Runtime.Tasks.s Item
 		{
 			get
 			{

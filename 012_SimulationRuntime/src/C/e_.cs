@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 	using System.Threading;

@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 	using System.Collections.Generic;
@@ -13,16 +13,16 @@ namespace C
 	/// </summary>
 	public abstract class g
 	{
-		private readonly global::C.K model;
-		private readonly global::C.e context;
-		private readonly global::C.J parameters;
+		private readonly global::Simulation.Runtime.Tasks.K model;
+		private readonly global::Simulation.Runtime.Tasks.e context;
+		private readonly global::Simulation.Runtime.Tasks.J parameters;
 		private readonly object syncRoot = new object();
 		private CancellationTokenSource work;
 		private bool running;
 		private bool finished;
 		private bool closed;
 
-		protected g(global::C.K model, global::C.e context, global::C.J parameters)
+		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters)
 		{
 			this.model = model;
 			this.context = context;
@@ -32,22 +32,22 @@ namespace C
 		/// <summary>
 		/// Raised when an item is attached.
 		/// </summary>
-		public event EventHandler<global::C.T> Attached;
+		public event EventHandler<global::Simulation.Runtime.Tasks.T> Attached;
 
 		/// <summary>
 		/// Raised when an item is detached.
 		/// </summary>
-		public event EventHandler<global::C.T> Detached;
+		public event EventHandler<global::Simulation.Runtime.Tasks.T> Detached;
 
 		/// <summary>
 		/// Raised when the work stops with an error.
 		/// </summary>
-		public event EventHandler<global::C.D> Failed;
+		public event EventHandler<global::Simulation.Runtime.Tasks.D> Failed;
 
 		/// <summary>
 		/// Return the binding that made the task.
 		/// </summary>
-		public global::C.K Binding
+		public global::Simulation.Runtime.Tasks.K Binding
 		{
 			get
 			{
@@ -77,17 +77,17 @@ namespace C
 			}
 		}
 
-		public abstract global::C.o GetMonitor();
+		public abstract global::Simulation.Runtime.Tasks.o GetMonitor();
 
-		public abstract global::C.s GetCurrent();
+		public abstract global::Simulation.Runtime.Tasks.s GetCurrent();
 
-		public abstract global::C.j GetSink();
+		public abstract global::Simulation.Runtime.Tasks.j GetSink();
 
-		public abstract void A(global::C.s item);
+		public abstract void A(global::Simulation.Runtime.Tasks.s item);
 
-		public abstract void A(global::C.s item, Int32 count);
+		public abstract void A(global::Simulation.Runtime.Tasks.s item, Int32 count);
 
-		public abstract void EnqueueAfter(global::C.s item, Int32 count, Int64 offset);
+		public abstract void EnqueueAfter(global::Simulation.Runtime.Tasks.s item, Int32 count, Int64 offset);
 
 		public abstract void Reset();
 
@@ -104,7 +104,7 @@ namespace C
 		/// <summary>
 		/// Return the context of the notifications.
 		/// </summary>
-		public global::C.e E()
+		public global::Simulation.Runtime.Tasks.e E()
 		{
 			return this.context;
 		}
@@ -112,7 +112,7 @@ namespace C
 		/// <summary>
 		/// Return the parameters of the runs.
 		/// </summary>
-		public global::C.J e()
+		public global::Simulation.Runtime.Tasks.J e()
 		{
 			return this.parameters;
 		}
@@ -149,28 +149,28 @@ namespace C
 			this.Stop();
 		}
 
-		internal void A(global::C.T args)
+		internal void A(global::Simulation.Runtime.Tasks.T args)
 		{
-			EventHandler<global::C.T> handler = this.Attached;
+			EventHandler<global::Simulation.Runtime.Tasks.T> handler = this.Attached;
 			if (handler != null)
 			{
 				handler(this, args);
 			}
 		}
 
-		internal void a(global::C.T args)
+		internal void a(global::Simulation.Runtime.Tasks.T args)
 		{
 			this.Cancel();
-			EventHandler<global::C.T> handler = this.Detached;
+			EventHandler<global::Simulation.Runtime.Tasks.T> handler = this.Detached;
 			if (handler != null)
 			{
 				handler(this, args);
 			}
 		}
 
-		internal void A(global::C.D args)
+		internal void A(global::Simulation.Runtime.Tasks.D args)
 		{
-			EventHandler<global::C.D> handler = this.Failed;
+			EventHandler<global::Simulation.Runtime.Tasks.D> handler = this.Failed;
 			if (handler != null)
 			{
 				handler(this, args);
@@ -193,7 +193,7 @@ namespace C
 				catch (Exception e)
 				{
 					items.Dispose();
-					this.A(new global::C.D(e));
+					this.A(new global::Simulation.Runtime.Tasks.D(e));
 					return;
 				}
 				if (more)
@@ -214,7 +214,7 @@ namespace C
 		/// </summary>
 		protected void n()
 		{
-			global::C.s item = this.GetCurrent();
+			global::Simulation.Runtime.Tasks.s item = this.GetCurrent();
 			if (item == null || this.work != null)
 			{
 				return;
@@ -227,7 +227,7 @@ namespace C
 			experiment.RunCount = this.parameters.RunCount;
 			Collector collector = new Collector(this.GetSink());
 			source.Start();
-			experiment.RunAsync(new IExperimentProvider<global::C.j>[] { collector }, source.Model, cancellation.Token).ContinueWith(run =>
+			experiment.RunAsync(new IExperimentProvider<global::Simulation.Runtime.Tasks.j>[] { collector }, source.Model, cancellation.Token).ContinueWith(run =>
 			{
 				if (run.IsCanceled)
 				{
@@ -235,7 +235,7 @@ namespace C
 				}
 				if (run.IsFaulted)
 				{
-					this.context.A(() => this.A(new global::C.D(run.Exception.GetBaseException())));
+					this.context.A(() => this.A(new global::Simulation.Runtime.Tasks.D(run.Exception.GetBaseException())));
 					return;
 				}
 				source.Complete(collector.Results);
@@ -252,12 +252,12 @@ namespace C
 		/// <summary>
 		/// Takes the result set of each run, in the order of the runs.
 		/// </summary>
-		sealed class Collector : IExperimentProvider<global::C.j>, IExperimentRenderer
+		sealed class Collector : IExperimentProvider<global::Simulation.Runtime.Tasks.j>, IExperimentRenderer
 		{
-			private readonly global::C.j sink;
+			private readonly global::Simulation.Runtime.Tasks.j sink;
 			private readonly List<ResultSet> results = new List<ResultSet>();
 
-			public Collector(global::C.j sink)
+			public Collector(global::Simulation.Runtime.Tasks.j sink)
 			{
 				this.sink = sink;
 			}
@@ -270,7 +270,7 @@ namespace C
 				}
 			}
 
-			public IExperimentRenderer CreateRenderer(ExperimentContext<global::C.j> context)
+			public IExperimentRenderer CreateRenderer(ExperimentContext<global::Simulation.Runtime.Tasks.j> context)
 			{
 				return this;
 			}

@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 
@@ -7,14 +7,14 @@ namespace C
 	/// </summary>
 	public abstract class o
 	{
-		private readonly global::C.g task;
+		private readonly global::Simulation.Runtime.Tasks.g task;
 
-		protected o(global::C.g task)
+		protected o(global::Simulation.Runtime.Tasks.g task)
 		{
 			this.task = task;
 		}
 
-		public global::C.g Task
+		public global::Simulation.Runtime.Tasks.g Task
 		{
 			get
 			{

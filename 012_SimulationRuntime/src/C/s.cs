@@ -1,4 +1,4 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	/// <summary>
 	/// An item of work of a task: the result source to compute.

@@ -3,7 +3,7 @@ namespace E
 	/// <summary>
 	/// The context of a model in an experiment.
 	/// </summary>
-	public class P : global::C.E
+	public class P : global::Simulation.Runtime.Tasks.E
 	{
 		private readonly global::E.Q factory;
 		private readonly global::d.E experiment;

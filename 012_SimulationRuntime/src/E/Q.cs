@@ -5,7 +5,7 @@ namespace E
 	/// <summary>
 	/// Makes the experiment contexts of a model, one an experiment.
 	/// </summary>
-	public abstract class Q : global::C.E
+	public abstract class Q : global::Simulation.Runtime.Tasks.E
 	{
 		private readonly global::a.j source;
 		private readonly Dictionary<global::d.E, global::E.P> contexts = new Dictionary<global::d.E, global::E.P>();
