@@ -333,10 +333,10 @@ namespace Simulation.Runtime
 				
 				if (parent!=null)
 				{
-					((global::a.h)parent).c(new global::a.H(this.OnParentRefreshed));
-					((global::a.h)parent).a(new global::a.H(this.OnParentUpdated));
-					((global::a.h)parent).d(new global::a.H(this.OnParentReallocated));
-					((global::a.h)parent).p(new global::a.P(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.h)parent).c(new global::Simulation.Runtime.Events.H(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.h)parent).a(new global::Simulation.Runtime.Events.H(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.h)parent).d(new global::Simulation.Runtime.Events.H(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.h)parent).p(new global::Simulation.Runtime.Events.P(this.OnParentTransact));
 					// Cleared only after all four handlers are removed, because the removal calls
 					// go through this field.
 					parent = null;
@@ -345,10 +345,10 @@ namespace Simulation.Runtime
 				if (value!=null)
 				{
 					parent = value;
-					((global::a.h)parent).C(new global::a.H(this.OnParentRefreshed));
-					((global::a.h)parent).A(new global::a.H(this.OnParentUpdated));
-					((global::a.h)parent).D(new global::a.H(this.OnParentReallocated));
-					((global::a.h)parent).P(new global::a.P(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.h)parent).C(new global::Simulation.Runtime.Events.H(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.h)parent).A(new global::Simulation.Runtime.Events.H(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.h)parent).D(new global::Simulation.Runtime.Events.H(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.h)parent).P(new global::Simulation.Runtime.Events.P(this.OnParentTransact));
 				}
 				
 				this.OnStateChanged(EventArgs.Empty);
@@ -557,7 +557,7 @@ namespace Simulation.Runtime
 		/// Any transaction on the parent marks the binding so that the next request builds a fresh
 		/// task, even with identical parameters.
 		/// </summary>
-		void OnParentTransact(object sender, global::a.N args)
+		void OnParentTransact(object sender, global::Simulation.Runtime.Events.N args)
 		{
 			transacted = true;
 		}
@@ -701,7 +701,7 @@ namespace Simulation.Runtime
 	
 	public class ContextFactory:global::E.Q
 	{
-		public ContextFactory(global::a.j source):base(source)
+		public ContextFactory(global::Simulation.Runtime.Events.j source):base(source)
 		{
 		}
 

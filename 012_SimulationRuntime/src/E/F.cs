@@ -3,7 +3,7 @@ namespace E
 	/// <summary>
 	/// The parent of the context factories of a model: it gives the model definition.
 	/// </summary>
-	public class F : global::a.j
+	public class F : global::Simulation.Runtime.Events.j
 	{
 		private readonly global::e.P definition;
 

@@ -14,7 +14,7 @@ namespace E
 			this.experiment = experiment;
 		}
 
-		public override global::a.j A()
+		public override global::Simulation.Runtime.Events.j A()
 		{
 			return this.factory.A();
 		}

@@ -7,15 +7,15 @@ namespace E
 	/// </summary>
 	public abstract class Q : global::Simulation.Runtime.Tasks.E
 	{
-		private readonly global::a.j source;
+		private readonly global::Simulation.Runtime.Events.j source;
 		private readonly Dictionary<global::d.E, global::E.P> contexts = new Dictionary<global::d.E, global::E.P>();
 
-		protected Q(global::a.j source)
+		protected Q(global::Simulation.Runtime.Events.j source)
 		{
 			this.source = source;
 		}
 
-		public override global::a.j A()
+		public override global::Simulation.Runtime.Events.j A()
 		{
 			return this.source;
 		}

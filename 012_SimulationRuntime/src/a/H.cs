@@ -1,4 +1,4 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	/// <summary>
 	/// Handles a change of a result source.

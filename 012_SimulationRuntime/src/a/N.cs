@@ -1,4 +1,4 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	using System;
 

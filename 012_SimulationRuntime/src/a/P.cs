@@ -1,7 +1,7 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	/// <summary>
 	/// Handles a transaction on a result source.
 	/// </summary>
-	public delegate void P(object sender, global::a.N args);
+	public delegate void P(object sender, global::Simulation.Runtime.Events.N args);
 }

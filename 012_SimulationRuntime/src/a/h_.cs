@@ -1,4 +1,4 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	/// <summary>
 	/// The events of a result source: refreshed, updated, reallocated and transacted. The upper-case
@@ -6,20 +6,20 @@ namespace a
 	/// </summary>
 	public interface h
 	{
-		void C(global::a.H handler);
+		void C(global::Simulation.Runtime.Events.H handler);
 
-		void c(global::a.H handler);
+		void c(global::Simulation.Runtime.Events.H handler);
 
-		void A(global::a.H handler);
+		void A(global::Simulation.Runtime.Events.H handler);
 
-		void a(global::a.H handler);
+		void a(global::Simulation.Runtime.Events.H handler);
 
-		void D(global::a.H handler);
+		void D(global::Simulation.Runtime.Events.H handler);
 
-		void d(global::a.H handler);
+		void d(global::Simulation.Runtime.Events.H handler);
 
-		void P(global::a.P handler);
+		void P(global::Simulation.Runtime.Events.P handler);
 
-		void p(global::a.P handler);
+		void p(global::Simulation.Runtime.Events.P handler);
 	}
 }

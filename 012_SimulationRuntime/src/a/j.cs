@@ -1,4 +1,4 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	/// <summary>
 	/// Gives the model definition whose results are bound.

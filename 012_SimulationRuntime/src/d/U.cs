@@ -8,15 +8,15 @@ namespace d
 	/// <summary>
 	/// Represents the results of a model in an experiment, with the events of their changes.
 	/// </summary>
-	public class U : global::b.Z, global::a.h
+	public class U : global::b.Z, global::Simulation.Runtime.Events.h
 	{
 		private readonly global::e.P definition;
 		private readonly global::d.E experiment;
 		private readonly object syncRoot = new object();
-		private global::a.H refreshed;
-		private global::a.H updated;
-		private global::a.H reallocated;
-		private global::a.P transacted;
+		private global::Simulation.Runtime.Events.H refreshed;
+		private global::Simulation.Runtime.Events.H updated;
+		private global::Simulation.Runtime.Events.H reallocated;
+		private global::Simulation.Runtime.Events.P transacted;
 		private IList<ResultSet> results;
 		private bool running;
 		private bool changed;
@@ -141,7 +141,7 @@ namespace d
 			this.Raise(this.reallocated);
 		}
 
-		void Raise(global::a.H handler)
+		void Raise(global::Simulation.Runtime.Events.H handler)
 		{
 			if (handler != null)
 			{
@@ -149,48 +149,48 @@ namespace d
 			}
 			if (this.transacted != null)
 			{
-				this.transacted(this, new global::a.N());
+				this.transacted(this, new global::Simulation.Runtime.Events.N());
 			}
 		}
 
-		public void C(global::a.H handler)
+		public void C(global::Simulation.Runtime.Events.H handler)
 		{
-			this.refreshed = (global::a.H)Delegate.Combine(this.refreshed, handler);
+			this.refreshed = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.refreshed, handler);
 		}
 
-		public void c(global::a.H handler)
+		public void c(global::Simulation.Runtime.Events.H handler)
 		{
-			this.refreshed = (global::a.H)Delegate.Remove(this.refreshed, handler);
+			this.refreshed = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.refreshed, handler);
 		}
 
-		public void A(global::a.H handler)
+		public void A(global::Simulation.Runtime.Events.H handler)
 		{
-			this.updated = (global::a.H)Delegate.Combine(this.updated, handler);
+			this.updated = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.updated, handler);
 		}
 
-		public void a(global::a.H handler)
+		public void a(global::Simulation.Runtime.Events.H handler)
 		{
-			this.updated = (global::a.H)Delegate.Remove(this.updated, handler);
+			this.updated = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.updated, handler);
 		}
 
-		public void D(global::a.H handler)
+		public void D(global::Simulation.Runtime.Events.H handler)
 		{
-			this.reallocated = (global::a.H)Delegate.Combine(this.reallocated, handler);
+			this.reallocated = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.reallocated, handler);
 		}
 
-		public void d(global::a.H handler)
+		public void d(global::Simulation.Runtime.Events.H handler)
 		{
-			this.reallocated = (global::a.H)Delegate.Remove(this.reallocated, handler);
+			this.reallocated = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.reallocated, handler);
 		}
 
-		public void P(global::a.P handler)
+		public void P(global::Simulation.Runtime.Events.P handler)
 		{
-			this.transacted = (global::a.P)Delegate.Combine(this.transacted, handler);
+			this.transacted = (global::Simulation.Runtime.Events.P)Delegate.Combine(this.transacted, handler);
 		}
 
-		public void p(global::a.P handler)
+		public void p(global::Simulation.Runtime.Events.P handler)
 		{
-			this.transacted = (global::a.P)Delegate.Remove(this.transacted, handler);
+			this.transacted = (global::Simulation.Runtime.Events.P)Delegate.Remove(this.transacted, handler);
 		}
 	}
 }
