@@ -17,7 +17,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Each model gets its own factory, which in turn creates one context per experiment.
 		/// </summary>
-		protected override global::E.Q CreateFactory(global::E.F parent) =>new ContextFactory(parent);
+		protected override global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.F parent) =>new ContextFactory(parent);
 
 		[SpecialName]
 		public override bool IsEnabled()
@@ -26,7 +26,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public class ExperimentContext:global::E.P
+	public class ExperimentContext:global::Simulation.Runtime.Contexts.P
 	{
 		public ExperimentContext(ContextFactory factory, global::d.E experiment):base(factory, experiment)
 		{
@@ -360,15 +360,15 @@ namespace Simulation.Runtime
 		/// </summary>
 		global::d.U ResolveParent()
 		{
-			if ((base.A() is global::E.Q))
+			if ((base.A() is global::Simulation.Runtime.Contexts.Q))
 			{
 				return base.A().A().G().a().b();
 			}
 			else
 			{
-				if ((base.A() is global::E.P))
+				if ((base.A() is global::Simulation.Runtime.Contexts.P))
 				{
-					return base.A().A().G().A(((global::E.P)(base.A())).G());
+					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.P)(base.A())).G());
 				}
 				else
 				{
@@ -699,13 +699,13 @@ namespace Simulation.Runtime
 		}
 	}
 	
-	public class ContextFactory:global::E.Q
+	public class ContextFactory:global::Simulation.Runtime.Contexts.Q
 	{
 		public ContextFactory(global::Simulation.Runtime.Events.j source):base(source)
 		{
 		}
 
-		protected override global::E.P CreateContext(global::d.E experiment) =>new ExperimentContext(this, experiment);
+		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::d.E experiment) =>new ExperimentContext(this, experiment);
 
 		protected override void Initialize()
 		{

@@ -4,7 +4,7 @@
 public abstract class U
 {
 	private readonly global::e.P definition;
-	private global::E.Q factory;
+	private global::Simulation.Runtime.Contexts.Q factory;
 
 	protected U(global::e.P definition)
 	{
@@ -14,7 +14,7 @@ public abstract class U
 	/// <summary>
 	/// Make the context factory for the specified parent.
 	/// </summary>
-	protected abstract global::E.Q CreateFactory(global::E.F parent);
+	protected abstract global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.F parent);
 
 	/// <summary>
 	/// Return whether the runner can run the model.
@@ -28,11 +28,11 @@ public abstract class U
 	/// Return the context factory of the model, made and initialized at the first call, or null
 	/// while the runner is not enabled.
 	/// </summary>
-	public global::E.Q A()
+	public global::Simulation.Runtime.Contexts.Q A()
 	{
 		if (this.factory == null && this.IsEnabled())
 		{
-			this.factory = this.CreateFactory(new global::E.F(this.definition));
+			this.factory = this.CreateFactory(new global::Simulation.Runtime.Contexts.F(this.definition));
 			this.factory.Open();
 		}
 		return this.factory;

@@ -1,4 +1,4 @@
-namespace E
+namespace Simulation.Runtime.Contexts
 {
 	/// <summary>
 	/// The parent of the context factories of a model: it gives the model definition.

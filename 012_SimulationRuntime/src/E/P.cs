@@ -1,14 +1,14 @@
-namespace E
+namespace Simulation.Runtime.Contexts
 {
 	/// <summary>
 	/// The context of a model in an experiment.
 	/// </summary>
 	public class P : global::Simulation.Runtime.Tasks.E
 	{
-		private readonly global::E.Q factory;
+		private readonly global::Simulation.Runtime.Contexts.Q factory;
 		private readonly global::d.E experiment;
 
-		public P(global::E.Q factory, global::d.E experiment)
+		public P(global::Simulation.Runtime.Contexts.Q factory, global::d.E experiment)
 		{
 			this.factory = factory;
 			this.experiment = experiment;

@@ -1,4 +1,4 @@
-namespace E
+namespace Simulation.Runtime.Contexts
 {
 	using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ namespace E
 	public abstract class Q : global::Simulation.Runtime.Tasks.E
 	{
 		private readonly global::Simulation.Runtime.Events.j source;
-		private readonly Dictionary<global::d.E, global::E.P> contexts = new Dictionary<global::d.E, global::E.P>();
+		private readonly Dictionary<global::d.E, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::d.E, global::Simulation.Runtime.Contexts.P>();
 
 		protected Q(global::Simulation.Runtime.Events.j source)
 		{
@@ -23,14 +23,14 @@ namespace E
 		/// <summary>
 		/// Make the context of the specified experiment.
 		/// </summary>
-		protected abstract global::E.P CreateContext(global::d.E experiment);
+		protected abstract global::Simulation.Runtime.Contexts.P CreateContext(global::d.E experiment);
 
 		/// <summary>
 		/// Return the context of the specified experiment, made and initialized at the first call.
 		/// </summary>
-		public global::E.P A(global::d.E experiment)
+		public global::Simulation.Runtime.Contexts.P A(global::d.E experiment)
 		{
-			global::E.P context;
+			global::Simulation.Runtime.Contexts.P context;
 			lock (this.contexts)
 			{
 				if (this.contexts.TryGetValue(experiment, out context))
