@@ -28,7 +28,7 @@ namespace Simulation.Runtime
 
 	public class ExperimentContext:global::Simulation.Runtime.Contexts.P
 	{
-		public ExperimentContext(ContextFactory factory, global::d.E experiment):base(factory, experiment)
+		public ExperimentContext(ContextFactory factory, global::Simulation.Runtime.Experiments.E experiment):base(factory, experiment)
 		{
 		}
 
@@ -274,7 +274,7 @@ namespace Simulation.Runtime
 
 	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.K
 	{
-		private global::d.U parent;
+		private global::Simulation.Runtime.Experiments.U parent;
 		
 		private EventHandler resultChanged;
 		
@@ -299,7 +299,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			global::d.U source = ResolveParent();
+			global::Simulation.Runtime.Experiments.U source = ResolveParent();
 			this.SetParent(source);
 			base.a(((global::b.Z)source).E());
 			base.B(((global::b.Z)source).e());
@@ -318,14 +318,14 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public global::d.U GetSource()=>parent;
+		public global::Simulation.Runtime.Experiments.U GetSource()=>parent;
 
 		/// <summary>
 		/// Setting the same parent again does nothing. On a change, ResultChanged fires before the
 		/// handlers move and StateChanged fires after, so listeners see the old binding first and
 		/// the new one last.
 		/// </summary>
-		void SetParent(global::d.U value)
+		void SetParent(global::Simulation.Runtime.Experiments.U value)
 		{
 			if (parent!=value)
 			{
@@ -358,7 +358,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only a factory or an experiment context can own a binding. Any other owner throws.
 		/// </summary>
-		global::d.U ResolveParent()
+		global::Simulation.Runtime.Experiments.U ResolveParent()
 		{
 			if ((base.A() is global::Simulation.Runtime.Contexts.Q))
 			{
@@ -705,7 +705,7 @@ namespace Simulation.Runtime
 		{
 		}
 
-		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::d.E experiment) =>new ExperimentContext(this, experiment);
+		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.E experiment) =>new ExperimentContext(this, experiment);
 
 		protected override void Initialize()
 		{

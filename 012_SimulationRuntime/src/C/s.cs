@@ -5,14 +5,14 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public class s
 	{
-		private readonly global::d.U source;
+		private readonly global::Simulation.Runtime.Experiments.U source;
 
-		public s(global::d.U source)
+		public s(global::Simulation.Runtime.Experiments.U source)
 		{
 			this.source = source;
 		}
 
-		public global::d.U Source
+		public global::Simulation.Runtime.Experiments.U Source
 		{
 			get
 			{

@@ -6,9 +6,9 @@ namespace Simulation.Runtime.Contexts
 	public class P : global::Simulation.Runtime.Tasks.E
 	{
 		private readonly global::Simulation.Runtime.Contexts.Q factory;
-		private readonly global::d.E experiment;
+		private readonly global::Simulation.Runtime.Experiments.E experiment;
 
-		public P(global::Simulation.Runtime.Contexts.Q factory, global::d.E experiment)
+		public P(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.E experiment)
 		{
 			this.factory = factory;
 			this.experiment = experiment;
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Contexts
 		/// <summary>
 		/// Return the experiment.
 		/// </summary>
-		public global::d.E G()
+		public global::Simulation.Runtime.Experiments.E G()
 		{
 			return this.experiment;
 		}

@@ -1,4 +1,4 @@
-namespace d
+namespace Simulation.Runtime.Experiments
 {
 	using Simulation.Qualeto.Experiments;
 
@@ -37,7 +37,7 @@ namespace d
 		/// <summary>
 		/// Return the result source of the experiment in the model that made it, or null.
 		/// </summary>
-		public global::d.U b()
+		public global::Simulation.Runtime.Experiments.U b()
 		{
 			return (this.definition == null) ? null : this.definition.A(this);
 		}

@@ -1,4 +1,4 @@
-namespace d
+namespace Simulation.Runtime.Experiments
 {
 	using System;
 	using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace d
 	public class U : global::b.Z, global::Simulation.Runtime.Events.h
 	{
 		private readonly global::e.P definition;
-		private readonly global::d.E experiment;
+		private readonly global::Simulation.Runtime.Experiments.E experiment;
 		private readonly object syncRoot = new object();
 		private global::Simulation.Runtime.Events.H refreshed;
 		private global::Simulation.Runtime.Events.H updated;
@@ -24,7 +24,7 @@ namespace d
 		/// <summary>
 		/// Create the source of the specified model in the specified experiment.
 		/// </summary>
-		public U(global::e.P definition, global::d.E experiment)
+		public U(global::e.P definition, global::Simulation.Runtime.Experiments.E experiment)
 		{
 			this.definition = definition;
 			this.experiment = experiment;
@@ -44,7 +44,7 @@ namespace d
 		/// <summary>
 		/// Return the experiment.
 		/// </summary>
-		public global::d.E Experiment
+		public global::Simulation.Runtime.Experiments.E Experiment
 		{
 			get
 			{

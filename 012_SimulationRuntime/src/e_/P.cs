@@ -10,8 +10,8 @@ namespace e
 	public class P
 	{
 		private readonly Simulation<ResultSet> simulation;
-		private readonly Dictionary<global::d.E, global::d.U> sources = new Dictionary<global::d.E, global::d.U>();
-		private global::d.E experiment;
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Experiments.U> sources = new Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Experiments.U>();
+		private global::Simulation.Runtime.Experiments.E experiment;
 
 		/// <summary>
 		/// Create the definition of a model given by its simulation.
@@ -35,13 +35,13 @@ namespace e
 		/// <summary>
 		/// Return the default experiment of the model.
 		/// </summary>
-		public global::d.E a()
+		public global::Simulation.Runtime.Experiments.E a()
 		{
 			lock (this.sources)
 			{
 				if (this.experiment == null)
 				{
-					this.experiment = new global::d.E(new global::Simulation.Qualeto.Experiments.Experiment(), this);
+					this.experiment = new global::Simulation.Runtime.Experiments.E(new global::Simulation.Qualeto.Experiments.Experiment(), this);
 				}
 				return this.experiment;
 			}
@@ -50,14 +50,14 @@ namespace e
 		/// <summary>
 		/// Return the result source of the model in the specified experiment.
 		/// </summary>
-		public global::d.U A(global::d.E experiment)
+		public global::Simulation.Runtime.Experiments.U A(global::Simulation.Runtime.Experiments.E experiment)
 		{
 			lock (this.sources)
 			{
-				global::d.U source;
+				global::Simulation.Runtime.Experiments.U source;
 				if (!this.sources.TryGetValue(experiment, out source))
 				{
-					source = new global::d.U(this, experiment);
+					source = new global::Simulation.Runtime.Experiments.U(this, experiment);
 					this.sources.Add(experiment, source);
 				}
 				return source;
