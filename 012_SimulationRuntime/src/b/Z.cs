@@ -1,4 +1,4 @@
-namespace b
+namespace Simulation.Runtime.Results
 {
 	/// <summary>
 	/// The state of a result source.

@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Experiments
 	/// <summary>
 	/// Represents the results of a model in an experiment, with the events of their changes.
 	/// </summary>
-	public class U : global::b.Z, global::Simulation.Runtime.Events.h
+	public class U : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
 	{
 		private readonly global::e.P definition;
 		private readonly global::Simulation.Runtime.Experiments.E experiment;
