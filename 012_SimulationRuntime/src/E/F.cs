@@ -5,14 +5,14 @@ namespace Simulation.Runtime.Contexts
 	/// </summary>
 	public class F : global::Simulation.Runtime.Events.j
 	{
-		private readonly global::e.P definition;
+		private readonly global::Simulation.Runtime.Definitions.P definition;
 
-		public F(global::e.P definition)
+		public F(global::Simulation.Runtime.Definitions.P definition)
 		{
 			this.definition = definition;
 		}
 
-		public global::e.P G()
+		public global::Simulation.Runtime.Definitions.P G()
 		{
 			return this.definition;
 		}

@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Experiments
 	public class E
 	{
 		private readonly Experiment experiment;
-		private readonly global::e.P definition;
+		private readonly global::Simulation.Runtime.Definitions.P definition;
 
 		/// <summary>
 		/// Create an experiment with the specified specs and run count.
@@ -17,7 +17,7 @@ namespace Simulation.Runtime.Experiments
 		{
 		}
 
-		internal E(Experiment experiment, global::e.P definition)
+		internal E(Experiment experiment, global::Simulation.Runtime.Definitions.P definition)
 		{
 			this.experiment = experiment;
 			this.definition = definition;

@@ -10,7 +10,7 @@ namespace Simulation.Runtime.Experiments
 	/// </summary>
 	public class U : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
 	{
-		private readonly global::e.P definition;
+		private readonly global::Simulation.Runtime.Definitions.P definition;
 		private readonly global::Simulation.Runtime.Experiments.E experiment;
 		private readonly object syncRoot = new object();
 		private global::Simulation.Runtime.Events.H refreshed;
@@ -24,7 +24,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Create the source of the specified model in the specified experiment.
 		/// </summary>
-		public U(global::e.P definition, global::Simulation.Runtime.Experiments.E experiment)
+		public U(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.E experiment)
 		{
 			this.definition = definition;
 			this.experiment = experiment;

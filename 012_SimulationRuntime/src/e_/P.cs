@@ -1,4 +1,4 @@
-namespace e
+namespace Simulation.Runtime.Definitions
 {
 	using System.Collections.Generic;
 	using Simulation.Qualeto;
