@@ -30,7 +30,7 @@ namespace Nodes
 		/// Strips the namespace prefix from the text.
 		private string TrimNamespace(string txt)
 		{
-			var content = this.Content as b.SizedItem;
+			var content = this.Content as ShapeParameters.SizedItem;
 			if (content != null) {
 				// The separating dot is part of the prefix, so for the namespace "M" the text
 				// "M.x" becomes "x" and the text "Mx" stays unchanged. Text is returned unchanged

@@ -87,11 +87,11 @@ namespace Nodes
 			/// Rectangle changes and description changes are both forwarded as generic sheet
 			/// changing and changed notifications, so the sheet refreshes when either one changes.
 			/// </summary>
-			private void GraphRectangleChanging(StockFlow.Labels.ShapeBase node, b.ShapeProperty member) {
+			private void GraphRectangleChanging(StockFlow.Labels.ShapeBase node, ShapeParameters.ShapeProperty member) {
 				OnPropertySheetChanging (System.EventArgs.Empty);
 			}
 
-			private void GraphRectangleChanged(StockFlow.Labels.ShapeBase node, b.ShapeProperty member) {
+			private void GraphRectangleChanged(StockFlow.Labels.ShapeBase node, ShapeParameters.ShapeProperty member) {
 				OnPropertySheetChanged (System.EventArgs.Empty);
 			}
 

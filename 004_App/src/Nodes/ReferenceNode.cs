@@ -93,12 +93,12 @@ public class ReferenceNode : ReferenceNodeBase, RenreNex.Sheets.IPropertySheetPr
             this.OnPropertySheetChanged(e);
         }
 
-        private void ReferenceRectangleChanging(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void ReferenceRectangleChanging(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanging(EventArgs.Empty);
         }
 
-        private void ReferenceRectangleChanged(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void ReferenceRectangleChanged(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanged(EventArgs.Empty);
         }

@@ -144,12 +144,12 @@ public partial class ReflectionNode : ReflectionNodeBase, RenreNex.Sheets.IPrope
             this.OnPropertySheetChanged(e);
         }
 
-        private void ReflectionRectangleChanging(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void ReflectionRectangleChanging(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanging(EventArgs.Empty);
         }
 
-        private void ReflectionRectangleChanged(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void ReflectionRectangleChanged(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanged(EventArgs.Empty);
         }

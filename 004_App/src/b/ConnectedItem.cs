@@ -1,4 +1,4 @@
-namespace b;
+namespace ShapeParameters;
 
 /// <summary>
 /// An item that is connected to its owner.
@@ -8,9 +8,9 @@ public class ConnectedItem : global::Listening.ConnectedItemBase
     /// <summary>
     /// Gets the item this one belongs to.
     /// </summary>
-    public global::b.SizedItem GetOrigin()
+    public global::ShapeParameters.SizedItem GetOrigin()
     {
         // The cast throws if the owner is not a SizedItem.
-        return (global::b.SizedItem)base.GetOwner();
+        return (global::ShapeParameters.SizedItem)base.GetOwner();
     }
 }

@@ -1,4 +1,4 @@
-namespace b;
+namespace ShapeParameters;
 
 /// <summary>
 /// Marks a node that is the source of the nodes that refer to it.

@@ -1,4 +1,4 @@
-namespace b;
+namespace ShapeParameters;
 
 /// <summary>
 /// An item that has a position within its owner.
@@ -8,16 +8,16 @@ public class PositionedItem : global::App.Kinds.PositionedItemBase
     /// <summary>
     /// Gets the item this one belongs to.
     /// </summary>
-    public global::b.SizedItem GetOrigin()
+    public global::ShapeParameters.SizedItem GetOrigin()
     {
         // The cast throws if the owner is not a SizedItem.
-        return (global::b.SizedItem)base.GetOwner();
+        return (global::ShapeParameters.SizedItem)base.GetOwner();
     }
 
     /// <summary>
     /// The owner and index are passed unchanged to the base constructor.
     /// </summary>
-    public PositionedItem(global::b.SizedItem owner, int index)
+    public PositionedItem(global::ShapeParameters.SizedItem owner, int index)
         : base(owner, index)
     {
     }

@@ -1,4 +1,4 @@
-namespace b;
+namespace ShapeParameters;
 
 /// <summary>
 /// A parameter of a shape that is about to change or has changed: its position, its size, the

@@ -1,4 +1,4 @@
-namespace b;
+namespace ShapeParameters;
 
 /// <summary>
 /// An item that has a size within its owner.
@@ -8,14 +8,14 @@ public class SizedItem : global::App.Kinds.SizedItemBase
     /// <summary>
     /// Gets the item this one belongs to.
     /// </summary>
-    public global::b.SizedItem GetOrigin()
+    public global::ShapeParameters.SizedItem GetOrigin()
     {
         // Owners are SizedItems as well, so the items can form a chain; the cast throws if the
         // owner is of another type.
-        return (global::b.SizedItem)base.GetOwner();
+        return (global::ShapeParameters.SizedItem)base.GetOwner();
     }
 
-    public SizedItem(global::b.SizedItem owner, int first, int second)
+    public SizedItem(global::ShapeParameters.SizedItem owner, int first, int second)
         : base(owner, first, second)
     {
     }

@@ -1,6 +1,6 @@
 using System.Windows;
 
-using b;
+using ShapeParameters;
 
 namespace StockFlow.Labels
 {

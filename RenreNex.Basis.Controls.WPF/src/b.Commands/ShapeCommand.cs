@@ -1,7 +1,7 @@
 using App.Layout;
 using Factories;
 
-namespace b.Commands
+namespace ShapeParameters.Commands
 {
 	/// <summary>
 	/// The undo record of one parameter of a shape. The (value, shape) constructor keeps the value

@@ -1,4 +1,4 @@
-namespace b.Commands
+namespace ShapeParameters.Commands
 {
 	/// <summary>
 	/// The undo record of the vertical radius of the corners of a shape.

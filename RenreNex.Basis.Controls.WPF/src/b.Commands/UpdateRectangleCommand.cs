@@ -1,4 +1,4 @@
-namespace b.Commands
+namespace ShapeParameters.Commands
 {
 	/// <summary>
 	/// The undo record of the whole box of a shape.

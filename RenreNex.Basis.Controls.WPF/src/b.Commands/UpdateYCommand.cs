@@ -1,4 +1,4 @@
-namespace b.Commands
+namespace ShapeParameters.Commands
 {
 	/// <summary>
 	/// The undo record of the top edge of a shape.

@@ -1,4 +1,4 @@
-namespace b
+namespace ShapeParameters
 {
 	/// <summary>
 	/// Handles a parameter of a shape that is about to change or has changed.

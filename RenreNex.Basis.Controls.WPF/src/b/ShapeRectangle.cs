@@ -1,4 +1,4 @@
-namespace b
+namespace ShapeParameters
 {
 	/// <summary>
 	/// The box of a shape with the radii of its corners.

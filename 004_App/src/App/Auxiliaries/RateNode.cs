@@ -240,12 +240,12 @@ public partial class RateNode : e, RenreNex.Sheets.IPropertySheetProvider
         /// <summary>
         /// Every shape property change refreshes the sheet, whichever member changed.
         /// </summary>
-        private void RateRectangleChanging(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void RateRectangleChanging(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanging(EventArgs.Empty);
         }
 
-        private void RateRectangleChanged(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void RateRectangleChanged(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanged(EventArgs.Empty);
         }

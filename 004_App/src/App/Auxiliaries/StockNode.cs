@@ -265,12 +265,12 @@ public partial class StockNode : J, RenreNex.Sheets.IPropertySheetProvider
             this.OnPropertySheetChanged(EventArgs.Empty);
         }
 
-        private void StockRectangleChanging(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void StockRectangleChanging(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanging(EventArgs.Empty);
         }
 
-        private void StockRectangleChanged(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void StockRectangleChanged(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanged(EventArgs.Empty);
         }

@@ -5,7 +5,7 @@ using App.Arrows;
 using App.Containers;
 using App.Events;
 using App.Model;
-using b;
+using ShapeParameters;
 using StockFlow.Labels;
 using Switching;
 using RenreNex.Diagrams.SFM.Sheets;

@@ -52,7 +52,7 @@ namespace App.Boundaries
 		{
 			base.OnCloned();
 
-			b.SizedItem item = Content as b.SizedItem;
+			ShapeParameters.SizedItem item = Content as ShapeParameters.SizedItem;
 			// A clone whose content lies outside is given a new reference to that content.
 			if ((item != null) && (item.IsOutside)) 
 			{

@@ -6,7 +6,7 @@ using Switching;
 using App.Boundaries;
 using App.Containers;
 using StockFlow.Labels;
-using b;
+using ShapeParameters;
 using ShapeBase = StockFlow.Labels.ShapeBase;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;

@@ -10,12 +10,12 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// <summary>
     /// This event is raised when one of the shape parameters is about to change.
     /// </summary>
-    private event global::b.ShapeEventHandler RectangleChanging;
+    private event global::ShapeParameters.ShapeEventHandler RectangleChanging;
 
     /// <summary>
     /// This event is raised after the shape parameters have changed.
     /// </summary>
-    private event global::b.ShapeEventHandler RectangleChanged;
+    private event global::ShapeParameters.ShapeEventHandler RectangleChanged;
 
     #endregion // Private events
 
@@ -25,24 +25,24 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Add a handler to the "RectangleChanging" event handlers list.
     /// </summary>
     /// <param name="handler"> The handler to add. </param>
-    public void AddChanging(global::b.ShapeEventHandler handler)
+    public void AddChanging(global::ShapeParameters.ShapeEventHandler handler)
     {
         // Lock-free add: the combined delegate is swapped in only if the field still holds the
         // list this loop read, otherwise the loop retries with the newer list, so a concurrent add
         // or remove is never lost.
-        global::b.ShapeEventHandler previous;
-        global::b.ShapeEventHandler current = RectangleChanging;
+        global::ShapeParameters.ShapeEventHandler previous;
+        global::ShapeParameters.ShapeEventHandler current = RectangleChanging;
 
         do
         {
             previous = current;
-            global::b.ShapeEventHandler updated
-                = (global::b.ShapeEventHandler)System.Delegate.Combine(
+            global::ShapeParameters.ShapeEventHandler updated
+                = (global::ShapeParameters.ShapeEventHandler)System.Delegate.Combine(
                     previous, handler);
             // CompareExchange returns the value the field held before the call; matching the
             // snapshot means this update went in and the loop ends.
             current = System.Threading.Interlocked.
-                CompareExchange<global::b.ShapeEventHandler>(
+                CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanging, updated, previous);
         }
         while ((object)current != (object)previous);
@@ -52,21 +52,21 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Remove a handler from the "RectangleChanging" event handlers list.
     /// </summary>
     /// <param name="handler"> The handler to remove. </param>
-    public void RemoveChanging(global::b.ShapeEventHandler handler)
+    public void RemoveChanging(global::ShapeParameters.ShapeEventHandler handler)
     {
         // Same retry scheme as AddChanging; removing a handler that is not in the list leaves the
         // delegate unchanged, and the loop still ends after one pass.
-        global::b.ShapeEventHandler previous;
-        global::b.ShapeEventHandler current = RectangleChanging;
+        global::ShapeParameters.ShapeEventHandler previous;
+        global::ShapeParameters.ShapeEventHandler current = RectangleChanging;
 
         do
         {
             previous = current;
-            global::b.ShapeEventHandler updated
-                = (global::b.ShapeEventHandler)System.Delegate.Remove(
+            global::ShapeParameters.ShapeEventHandler updated
+                = (global::ShapeParameters.ShapeEventHandler)System.Delegate.Remove(
                     previous, handler);
             current = System.Threading.Interlocked.
-                CompareExchange<global::b.ShapeEventHandler>(
+                CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanging, updated, previous);
         }
         while ((object)current != (object)previous);
@@ -76,19 +76,19 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Add a handler to the "RectangleChanged" event handlers list.
     /// </summary>
     /// <param name="handler"> The handler to add. </param>
-    public void AddChanged(global::b.ShapeEventHandler handler)
+    public void AddChanged(global::ShapeParameters.ShapeEventHandler handler)
     {
-        global::b.ShapeEventHandler previous;
-        global::b.ShapeEventHandler current = RectangleChanged;
+        global::ShapeParameters.ShapeEventHandler previous;
+        global::ShapeParameters.ShapeEventHandler current = RectangleChanged;
 
         do
         {
             previous = current;
-            global::b.ShapeEventHandler updated
-                = (global::b.ShapeEventHandler)System.Delegate.Combine(
+            global::ShapeParameters.ShapeEventHandler updated
+                = (global::ShapeParameters.ShapeEventHandler)System.Delegate.Combine(
                     previous, handler);
             current = System.Threading.Interlocked.
-                CompareExchange<global::b.ShapeEventHandler>(
+                CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanged, updated, previous);
         }
         while ((object)current != (object)previous);
@@ -98,20 +98,20 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Remove a handler from the "RectangleChanged" event handlers list.
     /// </summary>
     /// <param name="handler"> The handler to remove. </param>
-    public void RemoveChanged(global::b.ShapeEventHandler handler)
+    public void RemoveChanged(global::ShapeParameters.ShapeEventHandler handler)
     {
         // Same retry scheme as RemoveChanging, applied to the RectangleChanged list.
-        global::b.ShapeEventHandler previous;
-        global::b.ShapeEventHandler current = RectangleChanged;
+        global::ShapeParameters.ShapeEventHandler previous;
+        global::ShapeParameters.ShapeEventHandler current = RectangleChanged;
 
         do
         {
             previous = current;
-            global::b.ShapeEventHandler updated
-                = (global::b.ShapeEventHandler)System.Delegate.Remove(
+            global::ShapeParameters.ShapeEventHandler updated
+                = (global::ShapeParameters.ShapeEventHandler)System.Delegate.Remove(
                     previous, handler);
             current = System.Threading.Interlocked.
-                CompareExchange<global::b.ShapeEventHandler>(
+                CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanged, updated, previous);
         }
         while ((object)current != (object)previous);
@@ -121,7 +121,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// This method fires the "RectangleChanging" event.
     /// </summary>
     /// <param name="property"> The shape parameter that is about to change. </param>
-    protected virtual void OnChanging(global::b.ShapeProperty property)
+    protected virtual void OnChanging(global::ShapeParameters.ShapeProperty property)
     {
         // The field is read twice, so a handler removed on another thread between the check and
         // the call could leave it null at the call.
@@ -135,7 +135,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// This method fires the "RectangleChanged" event.
     /// </summary>
     /// <param name="property"> The shape parameter that has changed. </param>
-    protected virtual void OnChanged(global::b.ShapeProperty property)
+    protected virtual void OnChanged(global::ShapeParameters.ShapeProperty property)
     {
         if (this.RectangleChanged != null)
         {
@@ -147,7 +147,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Order matters: outside listeners hear of the change before the undo command with the old
     /// value is pushed.
     /// </summary>
-    private void OnBeforeMemberChanged(global::b.ShapeProperty property)
+    private void OnBeforeMemberChanged(global::ShapeParameters.ShapeProperty property)
     {
         this.OnChanging(property);
         this.OnViewChanging(property);
@@ -157,7 +157,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// Mirror order of OnBeforeMemberChanged: the command with the new value is pushed first, then
     /// outside listeners hear of it, so they see the command stack already updated.
     /// </summary>
-    private void OnAfterMemberChanged(global::b.ShapeProperty property)
+    private void OnAfterMemberChanged(global::ShapeParameters.ShapeProperty property)
     {
         this.OnViewChanged(property);
         this.OnChanged(property);
@@ -166,36 +166,36 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     /// <summary>
     /// Shapes without a view push no undo command; only the events fire.
     /// </summary>
-    private void OnViewChanging(global::b.ShapeProperty property)
+    private void OnViewChanging(global::ShapeParameters.ShapeProperty property)
     {
         if (base.HasView())
         {
             switch (property)
             {
-            case global::b.ShapeProperty.X:
+            case global::ShapeParameters.ShapeProperty.X:
                 // Before the change, the command is built as (old value, shape), which captures
                 // the value that is about to be replaced.
-                base.PushUpdateCommand(new global::b.Commands.UpdateXCommand(_rectangle.X, this));
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateXCommand(_rectangle.X, this));
                 return;
-            case global::b.ShapeProperty.Y:
-                base.PushUpdateCommand(new global::b.Commands.UpdateYCommand(_rectangle.Y, this));
+            case global::ShapeParameters.ShapeProperty.Y:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateYCommand(_rectangle.Y, this));
                 return;
-            case global::b.ShapeProperty.Width:
-                base.PushUpdateCommand(new global::b.Commands.UpdateWidthCommand(_rectangle.Width, this));
+            case global::ShapeParameters.ShapeProperty.Width:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateWidthCommand(_rectangle.Width, this));
                 return;
-            case global::b.ShapeProperty.Height:
-                base.PushUpdateCommand(new global::b.Commands.UpdateHeightCommand(_rectangle.Height, this));
+            case global::ShapeParameters.ShapeProperty.Height:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateHeightCommand(_rectangle.Height, this));
                 return;
-            case global::b.ShapeProperty.RadiusX:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRadiusXCommand(_rectangle.RadiusX, this));
+            case global::ShapeParameters.ShapeProperty.RadiusX:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRadiusXCommand(_rectangle.RadiusX, this));
                 return;
-            case global::b.ShapeProperty.RadiusY:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRadiusYCommand(_rectangle.RadiusY, this));
+            case global::ShapeParameters.ShapeProperty.RadiusY:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRadiusYCommand(_rectangle.RadiusY, this));
                 return;
             // All covers a change to the whole rectangle and captures every member in a single
             // command.
-            case global::b.ShapeProperty.All:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRectangleCommand(_rectangle, this));
+            case global::ShapeParameters.ShapeProperty.All:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRectangleCommand(_rectangle, this));
                 return;
             default:
                 // Any ShapeProperty value not listed here throws, but only while a view exists.
@@ -205,34 +205,34 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
         }
     }
 
-    private void OnViewChanged(global::b.ShapeProperty property)
+    private void OnViewChanged(global::ShapeParameters.ShapeProperty property)
     {
         if (base.HasView())
         {
             switch (property)
             {
-            case global::b.ShapeProperty.X:
+            case global::ShapeParameters.ShapeProperty.X:
                 // After the change, the argument order is reversed to (shape, new value), which
                 // selects the overload that records the value just set.
-                base.PushUpdateCommand(new global::b.Commands.UpdateXCommand(this, _rectangle.X));
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateXCommand(this, _rectangle.X));
                 return;
-            case global::b.ShapeProperty.Y:
-                base.PushUpdateCommand(new global::b.Commands.UpdateYCommand(this, _rectangle.Y));
+            case global::ShapeParameters.ShapeProperty.Y:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateYCommand(this, _rectangle.Y));
                 return;
-            case global::b.ShapeProperty.Width:
-                base.PushUpdateCommand(new global::b.Commands.UpdateWidthCommand(this, _rectangle.Width));
+            case global::ShapeParameters.ShapeProperty.Width:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateWidthCommand(this, _rectangle.Width));
                 return;
-            case global::b.ShapeProperty.Height:
-                base.PushUpdateCommand(new global::b.Commands.UpdateHeightCommand(this, _rectangle.Height));
+            case global::ShapeParameters.ShapeProperty.Height:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateHeightCommand(this, _rectangle.Height));
                 return;
-            case global::b.ShapeProperty.RadiusX:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRadiusXCommand(this, _rectangle.RadiusX));
+            case global::ShapeParameters.ShapeProperty.RadiusX:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRadiusXCommand(this, _rectangle.RadiusX));
                 return;
-            case global::b.ShapeProperty.RadiusY:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRadiusYCommand(this, _rectangle.RadiusY));
+            case global::ShapeParameters.ShapeProperty.RadiusY:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRadiusYCommand(this, _rectangle.RadiusY));
                 return;
-            case global::b.ShapeProperty.All:
-                base.PushUpdateCommand(new global::b.Commands.UpdateRectangleCommand(this, _rectangle));
+            case global::ShapeParameters.ShapeProperty.All:
+                base.PushUpdateCommand(new global::ShapeParameters.Commands.UpdateRectangleCommand(this, _rectangle));
                 return;
             default:
                 throw new System.InvalidOperationException(
@@ -258,11 +258,11 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
         // exactly, so NaN never equals itself and always counts as a change.
         if (_rectangle.Left != value)
         {
-            this.OnBeforeMemberChanged(global::b.ShapeProperty.X);
+            this.OnBeforeMemberChanged(global::ShapeParameters.ShapeProperty.X);
             // The field is written strictly between the before and after notifications, so the
             // commands capture the old and new values respectively.
             _rectangle.Left = value;
-            this.OnAfterMemberChanged(global::b.ShapeProperty.X);
+            this.OnAfterMemberChanged(global::ShapeParameters.ShapeProperty.X);
         }
     }
 
@@ -289,9 +289,9 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     {
         if (_rectangle.Top != value)
         {
-            this.OnBeforeMemberChanged(global::b.ShapeProperty.Y);
+            this.OnBeforeMemberChanged(global::ShapeParameters.ShapeProperty.Y);
             _rectangle.Top = value;
-            this.OnAfterMemberChanged(global::b.ShapeProperty.Y);
+            this.OnAfterMemberChanged(global::ShapeParameters.ShapeProperty.Y);
         }
     }
 
@@ -318,9 +318,9 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     {
         if (_rectangle.Width != value)
         {
-            this.OnBeforeMemberChanged(global::b.ShapeProperty.Width);
+            this.OnBeforeMemberChanged(global::ShapeParameters.ShapeProperty.Width);
             _rectangle.Width = value;
-            this.OnAfterMemberChanged(global::b.ShapeProperty.Width);
+            this.OnAfterMemberChanged(global::ShapeParameters.ShapeProperty.Width);
         }
     }
 
@@ -339,9 +339,9 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
     {
         if (_rectangle.Height != value)
         {
-            this.OnBeforeMemberChanged(global::b.ShapeProperty.Height);
+            this.OnBeforeMemberChanged(global::ShapeParameters.ShapeProperty.Height);
             _rectangle.Height = value;
-            this.OnAfterMemberChanged(global::b.ShapeProperty.Height);
+            this.OnAfterMemberChanged(global::ShapeParameters.ShapeProperty.Height);
         }
     }
 
