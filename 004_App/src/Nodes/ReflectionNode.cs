@@ -168,17 +168,17 @@ public partial class ReflectionNode : ReflectionNodeBase, RenreNex.Sheets.IPrope
         /// Only label changes of this channel mode refresh the sheet, matching the rate and stock
         /// sheets.
         /// </summary>
-        private void ReferenceLabelChanging(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void ReferenceLabelChanging(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanging(EventArgs.Empty);
             }
         }
 
-        private void ReferenceLabelChanged(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void ReferenceLabelChanged(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanged(EventArgs.Empty);
             }

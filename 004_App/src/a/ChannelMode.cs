@@ -1,4 +1,4 @@
-namespace a
+namespace Channels
 {
     /// <summary>
     /// What changed on a channel: its text, its default value, its connection, its settings or

@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom;
 
-using a;
 using ExpressionSemantics;
 using A;
 using C;

@@ -1,4 +1,3 @@
-using a;
 using ExpressionSemantics;
 
 namespace ExpressionTree

@@ -1,5 +1,4 @@
 using System.CodeDom;
-using a;
 using ExpressionSemantics;
 using A;
 

@@ -1,6 +1,5 @@
 using System;
 using System.CodeDom;
-using a;
 using ExpressionSemantics;
 using A;
 using C;

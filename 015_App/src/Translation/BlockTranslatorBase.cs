@@ -1,7 +1,6 @@
 namespace Translation
 {
     using System;
-    using a;
     using ExpressionSemantics;
     using A;
     using C;

@@ -221,17 +221,17 @@ public partial class RateNode : e, RenreNex.Sheets.IPropertySheetProvider
         /// Only label changes of this channel mode count as a rename, and the other label channels
         /// do not refresh the sheet.
         /// </summary>
-        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanging(EventArgs.Empty);
             }
         }
 
-        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanged(EventArgs.Empty);
             }

@@ -239,17 +239,17 @@ public partial class StockNode : J, RenreNex.Sheets.IPropertySheetProvider
         /// Only label changes of this channel mode refresh the sheet, and other label channels are
         /// ignored.
         /// </summary>
-        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanging(EventArgs.Empty);
             }
         }
 
-        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanged(EventArgs.Empty);
             }

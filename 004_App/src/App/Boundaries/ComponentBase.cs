@@ -1,5 +1,6 @@
 using System;
 using a;
+using Channels;
 using Conditions;
 
 namespace App.Boundaries
