@@ -7,18 +7,18 @@ namespace App.Containers
 	/// </summary>
 	public class ElementModel
 	{
-		private a.NodeValue selection;
+		private ModelElements.NodeValue selection;
 		private bool isEnabled;
 		private int thickness;
 		private bool isHighlighted;
-		private a.DispatchChangeHandler changed;
+		private ModelElements.DispatchChangeHandler changed;
 
 		/// <summary>
 		/// Creates an enabled model with its primary point selected and a line one unit thick.
 		/// </summary>
 		public ElementModel()
 		{
-			selection = a.NodeValue.Primary;
+			selection = ModelElements.NodeValue.Primary;
 			isEnabled = true;
 			thickness = 1;
 		}
@@ -26,7 +26,7 @@ namespace App.Containers
 		/// <summary>
 		/// Gets or sets the selected point.
 		/// </summary>
-		public a.NodeValue Selection
+		public ModelElements.NodeValue Selection
 		{
 			get { return selection; }
 			set
@@ -34,7 +34,7 @@ namespace App.Containers
 				if (selection != value)
 				{
 					selection = value;
-					Raise(a.ChangeKind.Selection);
+					Raise(ModelElements.ChangeKind.Selection);
 				}
 			}
 		}
@@ -50,7 +50,7 @@ namespace App.Containers
 				if (isEnabled != value)
 				{
 					isEnabled = value;
-					Raise(a.ChangeKind.Enabled);
+					Raise(ModelElements.ChangeKind.Enabled);
 				}
 			}
 		}
@@ -66,7 +66,7 @@ namespace App.Containers
 				if (thickness != value)
 				{
 					thickness = value;
-					Raise(a.ChangeKind.Thickness);
+					Raise(ModelElements.ChangeKind.Thickness);
 				}
 			}
 		}
@@ -82,7 +82,7 @@ namespace App.Containers
 				if (isHighlighted != value)
 				{
 					isHighlighted = value;
-					Raise(a.ChangeKind.Highlighted);
+					Raise(ModelElements.ChangeKind.Highlighted);
 				}
 			}
 		}
@@ -90,22 +90,22 @@ namespace App.Containers
 		/// <summary>
 		/// Tells the change handlers that the geometry or the style of the element has changed.
 		/// </summary>
-		public void NotifyChanged(a.ChangeKind kind)
+		public void NotifyChanged(ModelElements.ChangeKind kind)
 		{
 			Raise(kind);
 		}
 
-		public void AddChangeHandler(a.DispatchChangeHandler handler)
+		public void AddChangeHandler(ModelElements.DispatchChangeHandler handler)
 		{
 			changed += handler;
 		}
 
-		public void RemoveChangeHandler(a.DispatchChangeHandler handler)
+		public void RemoveChangeHandler(ModelElements.DispatchChangeHandler handler)
 		{
 			changed -= handler;
 		}
 
-		private void Raise(a.ChangeKind kind)
+		private void Raise(ModelElements.ChangeKind kind)
 		{
 			if (changed != null)
 			{

@@ -15,7 +15,7 @@ namespace StockFlow.Connectors
 	/// layout of that box made by the kind of element, a context that follows which of its
 	/// points is selected, and a decorator that draws its handles while it is selected.
 	/// </summary>
-	public abstract class ViewElement : a.IModelElement
+	public abstract class ViewElement : ModelElements.IModelElement
 	{
 		private readonly string name;
 		private readonly object[] models;

@@ -1,4 +1,4 @@
-namespace a
+namespace ModelElements
 {
 	/// <summary>
 	/// What of an element's model has changed: its geometry (position, size, bounds) or its look

@@ -1,4 +1,4 @@
-namespace a
+namespace ModelElements
 {
 	/// <summary>
 	/// Handles a change of an element's model.

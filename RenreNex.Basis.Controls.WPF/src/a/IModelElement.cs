@@ -1,4 +1,4 @@
-namespace a
+namespace ModelElements
 {
 	/// <summary>
 	/// An element made of models: the primary one comes first.

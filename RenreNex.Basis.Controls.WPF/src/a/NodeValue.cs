@@ -1,4 +1,4 @@
-namespace a
+namespace ModelElements
 {
 	/// <summary>
 	/// Which of its two points an element takes as its selection.

@@ -16,6 +16,6 @@ public class CanvasElement : GraphicElement
     public override global::App.Containers.ElementModel GetPrimaryPoint()
     {
         // Index 0 of GetModels must hold an ElementModel; otherwise the cast throws.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 }

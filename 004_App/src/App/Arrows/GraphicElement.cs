@@ -23,28 +23,28 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     {
         // The constructor calls the virtual GetPrimaryPoint, so a subclass override runs before
         // its own constructor body; the model must already be reachable at that point.
-        GetPrimaryPoint().AddChangeHandler(new global::a.DispatchChangeHandler(this.OnModelChanged));
+        GetPrimaryPoint().AddChangeHandler(new global::ModelElements.DispatchChangeHandler(this.OnModelChanged));
     }
 
     /// <summary>
     /// Updates the view after the specified kind of change.
     /// </summary>
-    protected virtual void ApplyMode(global::a.ChangeKind kind)
+    protected virtual void ApplyMode(global::ModelElements.ChangeKind kind)
     {
         // Geometry changes trigger a relayout, while visual-state changes only refresh the
         // presenter. Any other ChangeKind throws, so adding a new kind needs a case here.
         switch (kind)
         {
-        case global::a.ChangeKind.Position:
-        case global::a.ChangeKind.Size:
-        case global::a.ChangeKind.Bounds:
+        case global::ModelElements.ChangeKind.Position:
+        case global::ModelElements.ChangeKind.Size:
+        case global::ModelElements.ChangeKind.Bounds:
             GetView().Relayout();
             return;
-        case global::a.ChangeKind.Selection:
-        case global::a.ChangeKind.Enabled:
-        case global::a.ChangeKind.Thickness:
-        case global::a.ChangeKind.Highlighted:
-        case global::a.ChangeKind.Style:
+        case global::ModelElements.ChangeKind.Selection:
+        case global::ModelElements.ChangeKind.Enabled:
+        case global::ModelElements.ChangeKind.Thickness:
+        case global::ModelElements.ChangeKind.Highlighted:
+        case global::ModelElements.ChangeKind.Style:
             GetPresenter().Refresh();
             return;
         default:
@@ -52,7 +52,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
         }
     }
 
-    private void OnModelChanged(global::App.Containers.ElementModel model, global::a.ChangeKind kind)
+    private void OnModelChanged(global::App.Containers.ElementModel model, global::ModelElements.ChangeKind kind)
     {
         this.ApplyMode(kind);
     }
@@ -60,7 +60,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// Gets the selection of the element.
     /// </summary>
-    public global::a.NodeValue GetSelection()
+    public global::ModelElements.NodeValue GetSelection()
     {
         return GetPrimaryPoint().Selection;
     }
@@ -68,7 +68,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// Sets the selection of the element.
     /// </summary>
-    public void SetSelection(global::a.NodeValue value)
+    public void SetSelection(global::ModelElements.NodeValue value)
     {
         GetPrimaryPoint().Selection = value;
     }
@@ -150,9 +150,9 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
         // Only Primary and Secondary selections have a context; any other selection value throws.
         switch (GetPrimaryPoint().Selection)
         {
-        case global::a.NodeValue.Primary:
+        case global::ModelElements.NodeValue.Primary:
             return GetPrimaryContext();
-        case global::a.NodeValue.Secondary:
+        case global::ModelElements.NodeValue.Secondary:
             return GetSecondaryContext();
         default:
             throw new System.InvalidOperationException();

@@ -14,7 +14,7 @@ public class LinkedNode : global::App.Arrows.ElementContainerBase
     {
         // Models are read by position: index 0 is the element model and index 1 is the label, and
         // a wrong type at either position throws on the cast.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ public class LinkedNode : global::App.Arrows.ElementContainerBase
     /// </summary>
     public override global::Switching.LabelModel GetSecondEndpoint()
     {
-        return (global::Switching.LabelModel)((global::a.IModelElement)this).GetModels()[1];
+        return (global::Switching.LabelModel)((global::ModelElements.IModelElement)this).GetModels()[1];
     }
 
     #endregion // Public Members

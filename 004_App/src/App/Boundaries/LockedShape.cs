@@ -14,7 +14,7 @@ public class LockedShape : global::App.Arrows.LayoutControl
     public override global::App.Containers.PolygonModel GetAnchor()
     {
         // Index 0 must hold a PolygonModel; otherwise the cast throws.
-        return (global::App.Containers.PolygonModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.PolygonModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>

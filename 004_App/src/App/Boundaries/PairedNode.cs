@@ -14,7 +14,7 @@ public class PairedNode : global::App.Arrows.DualElementBase
     {
         // Index 0 is the element model and index 1 the channel source; a model of the wrong type
         // throws on the cast.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ public class PairedNode : global::App.Arrows.DualElementBase
     /// </summary>
     public override global::Switching.IChannelSource GetSecondaryPoint()
     {
-        return (global::Switching.IChannelSource)((global::a.IModelElement)this).GetModels()[1];
+        return (global::Switching.IChannelSource)((global::ModelElements.IModelElement)this).GetModels()[1];
     }
 
     #endregion // Public Members

@@ -12,7 +12,7 @@ public class ImageView : global::App.Boundaries.ConnectionBase
     {
         // Index 0 is the source model and index 1 the channel target, and each cast throws if the
         // model at that position has another type.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>
@@ -20,6 +20,6 @@ public class ImageView : global::App.Boundaries.ConnectionBase
     /// </summary>
     public override global::Switching.IChannelSource GetTo()
     {
-        return (global::Switching.IChannelSource)((global::a.IModelElement)this).GetModels()[1];
+        return (global::Switching.IChannelSource)((global::ModelElements.IModelElement)this).GetModels()[1];
     }
 }

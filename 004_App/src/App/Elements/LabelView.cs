@@ -11,7 +11,7 @@ public class LabelView : global::App.Boundaries.TextShapeBase
     public override global::Switching.IChangeTarget GetLabel()
     {
         // Index 0 must implement IChangeTarget; otherwise the cast throws.
-        return (global::Switching.IChangeTarget)((global::a.IModelElement)this).GetModels()[0];
+        return (global::Switching.IChangeTarget)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>

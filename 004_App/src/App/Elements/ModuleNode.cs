@@ -12,7 +12,7 @@ public class ModuleNode : NodeBase
     {
         // Models by position: index 0 is the element, 1 the label and 2 the style, so the model
         // list must hold at least three entries for GetStyle.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>
@@ -20,11 +20,11 @@ public class ModuleNode : NodeBase
     /// </summary>
     public override global::Switching.LabelModel GetSecondaryPoint()
     {
-        return (global::Switching.LabelModel)((global::a.IModelElement)this).GetModels()[1];
+        return (global::Switching.LabelModel)((global::ModelElements.IModelElement)this).GetModels()[1];
     }
 
     private global::Switching.StyleModel GetStyle()
     {
-        return (global::Switching.StyleModel)((global::a.IModelElement)this).GetModels()[2];
+        return (global::Switching.StyleModel)((global::ModelElements.IModelElement)this).GetModels()[2];
     }
 }

@@ -11,7 +11,7 @@ public class ModuleView : ModuleViewBase
     public override global::App.Containers.ElementModel GetPrimaryPoint()
     {
         // Same positional layout as ModuleNode: index 0 the element, 1 the label, 2 the style.
-        return (global::App.Containers.ElementModel)((global::a.IModelElement)this).GetModels()[0];
+        return (global::App.Containers.ElementModel)((global::ModelElements.IModelElement)this).GetModels()[0];
     }
 
     /// <summary>
@@ -19,11 +19,11 @@ public class ModuleView : ModuleViewBase
     /// </summary>
     public override global::Switching.LabelModel GetSecondaryPoint()
     {
-        return (global::Switching.LabelModel)((global::a.IModelElement)this).GetModels()[1];
+        return (global::Switching.LabelModel)((global::ModelElements.IModelElement)this).GetModels()[1];
     }
 
     private global::Switching.StyleModel GetStyle()
     {
-        return (global::Switching.StyleModel)((global::a.IModelElement)this).GetModels()[2];
+        return (global::Switching.StyleModel)((global::ModelElements.IModelElement)this).GetModels()[2];
     }
 }
