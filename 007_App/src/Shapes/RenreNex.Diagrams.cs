@@ -528,7 +528,7 @@ namespace Shapes {
         /// the geometry box, and every other kind gets a rectangle source.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        public global::c.ShapeHandle CreateHandle() {
+        public global::ConnectorDragging.ShapeHandle CreateHandle() {
             ShapeElement q = this;
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();

@@ -7,8 +7,8 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
 using App.Contracts;
 using App.Bases;
-using Cursor = c.Cursor;
-using Context = c.Context;
+using Cursor = ConnectorDragging.Cursor;
+using Context = ConnectorDragging.Context;
 
 namespace XmlParsing {
 internal static partial class ClosureAdapters

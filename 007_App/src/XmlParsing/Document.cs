@@ -6,7 +6,7 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using App.Contracts;
 using App.Bases;
-using c;
+using ConnectorDragging;
 
 namespace XmlParsing {
   [CompilationMapping(SourceConstructFlags.Module)]

@@ -602,7 +602,7 @@ internal static partial class ChangeRegistry
     {
         public Box Rectangle;
 
-        ElementSource global::c.ShapeHandle.GetSource()
+        ElementSource global::ConnectorDragging.ShapeHandle.GetSource()
         {
             // The source holds only the rectangle's location; its size is not passed on.
             Point location = Rectangle.Location();
@@ -619,7 +619,7 @@ internal static partial class ChangeRegistry
     {
         public BoxF Shape;
 
-        ElementSource global::c.ShapeHandle.GetSource()
+        ElementSource global::ConnectorDragging.ShapeHandle.GetSource()
         {
             Point location = Shape.Location();
             return new ElementSource(location.X(), location.Y());

@@ -1,6 +1,6 @@
 using System;
 
-namespace c
+namespace ConnectorDragging
 {
     /// <summary>
     /// The end of a connector that is dragged over the page. It has an area, takes a tag when

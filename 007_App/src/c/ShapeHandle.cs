@@ -1,4 +1,4 @@
-namespace c
+namespace ConnectorDragging
 {
     /// <summary>
     /// A handle to a shape's geometry: the point the shape is placed at.

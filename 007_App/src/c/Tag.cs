@@ -1,4 +1,4 @@
-namespace c
+namespace ConnectorDragging
 {
     /// <summary>
     /// The receiving side of a connection: it accepts a cursor and is then linked to it.

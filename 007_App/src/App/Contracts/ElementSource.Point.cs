@@ -69,7 +69,7 @@ namespace App.Contracts
         /// </summary>
         public interface IVertexHolder
         {
-            global::c.Cursor F();
+            global::ConnectorDragging.Cursor F();
         }
     }
 }

@@ -16,8 +16,8 @@ namespace App.Contracts
         /// item that is a vertex holder. pendingVertex and pendingEdge are set together by TryPair
         /// and cleared together by Flush.
         /// </summary>
-        internal FSharpOption<c.Cursor> pendingVertex;
-        internal FSharpOption<c.Context> pendingEdge;
+        internal FSharpOption<ConnectorDragging.Cursor> pendingVertex;
+        internal FSharpOption<ConnectorDragging.Context> pendingEdge;
         internal System.EventHandler<System.EventArgs> removeHandler;
         internal System.EventHandler<System.EventArgs> updateHandler;
         internal System.EventHandler<System.EventArgs> addHandler;
@@ -139,17 +139,17 @@ namespace App.Contracts
         internal void Flush()
         {
             Matcher<T0> self = this;
-            FSharpOption<c.Cursor> vertex = self.pendingVertex;
-            FSharpOption<c.Context> edge = self.pendingEdge;
+            FSharpOption<ConnectorDragging.Cursor> vertex = self.pendingVertex;
+            FSharpOption<ConnectorDragging.Context> edge = self.pendingEdge;
             if (vertex != null)
             {
-                FSharpOption<c.Cursor> someVertex = vertex;
+                FSharpOption<ConnectorDragging.Cursor> someVertex = vertex;
                 if (edge != null)
                 {
-                    FSharpOption<c.Context> someEdge = edge;
-                    c.Context context = someEdge.Value;
-                    c.Cursor cursor = someVertex.Value;
-                    c.Tag tag = context.e();
+                    FSharpOption<ConnectorDragging.Context> someEdge = edge;
+                    ConnectorDragging.Context context = someEdge.Value;
+                    ConnectorDragging.Cursor cursor = someVertex.Value;
+                    ConnectorDragging.Tag tag = context.e();
                     tag.a(cursor);
                     cursor.a(tag);
                 }
@@ -166,13 +166,13 @@ namespace App.Contracts
         /// and false is returned.
         /// </summary>
         [CompilationArgumentCounts(new int[] { 1, 1 })]
-        internal bool TryPair(c.Cursor cursor, c.Context context)
+        internal bool TryPair(ConnectorDragging.Cursor cursor, ConnectorDragging.Context context)
         {
             Matcher<T0> self = this;
             if (cursor.A(context.e()) && context.e().A(cursor))
             {
-                self.pendingVertex = FSharpOption<c.Cursor>.Some(cursor);
-                self.pendingEdge = FSharpOption<c.Context>.Some(context);
+                self.pendingVertex = FSharpOption<ConnectorDragging.Cursor>.Some(cursor);
+                self.pendingEdge = FSharpOption<ConnectorDragging.Context>.Some(context);
                 return true;
             }
             else
@@ -193,7 +193,7 @@ namespace App.Contracts
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {
-                c.Cursor cursor = holder.F();
+                ConnectorDragging.Cursor cursor = holder.F();
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.AddHandlerAction(cursor), new ClosureAdapters.RemoveHandlerAction(cursor), ClosureAdapters.HandlerConverter.Instance).AddHandler(self.addHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ChangedAction(cursor), new ClosureAdapters.EndAction(cursor), ClosureAdapters.SecondHandlerConverter.Instance).AddHandler(self.updateHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ResetAction(cursor), new ClosureAdapters.ClearAction(cursor), ClosureAdapters.ThirdHandlerConverter.Instance).AddHandler(self.removeHandler);
@@ -211,7 +211,7 @@ namespace App.Contracts
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {
-                c.Cursor cursor = holder.F();
+                ConnectorDragging.Cursor cursor = holder.F();
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.StartAction(cursor), new ClosureAdapters.StopAction(cursor), ClosureAdapters.FourthHandlerConverter.Instance).RemoveHandler(self.addHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.PauseAction(cursor), new ClosureAdapters.ResumeAction(cursor), ClosureAdapters.FifthHandlerConverter.Instance).RemoveHandler(self.updateHandler);
                 RuntimeHelpers.CreateEvent<System.EventHandler<System.EventArgs>, System.EventArgs>(new ClosureAdapters.ShowAction(cursor), new ClosureAdapters.HideAction(cursor), ClosureAdapters.SixthHandlerConverter.Instance).RemoveHandler(self.removeHandler);
