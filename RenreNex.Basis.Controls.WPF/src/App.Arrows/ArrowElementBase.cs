@@ -75,7 +75,7 @@ namespace App.Arrows
 		/// <summary>
 		/// The context of the arrow is its connector context.
 		/// </summary>
-		protected override c.IElementContext CreateContext()
+		protected override ElementContexts.IElementContext CreateContext()
 		{
 			return Context;
 		}

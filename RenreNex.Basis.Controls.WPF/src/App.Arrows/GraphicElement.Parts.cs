@@ -2,8 +2,8 @@ namespace App.Arrows;
 
 public abstract partial class GraphicElement : global::Shaping.NodeData
 {
-    private global::c.IElementContext _primaryContext;
-    private global::c.IElementContext _secondaryContext;
+    private global::ElementContexts.IElementContext _primaryContext;
+    private global::ElementContexts.IElementContext _secondaryContext;
     private object[] _parts;
 
     /// <summary>

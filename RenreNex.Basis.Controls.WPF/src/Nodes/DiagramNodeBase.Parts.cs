@@ -22,7 +22,7 @@ namespace Nodes
 
 		private DiagramNodeBase ownerNode;
 		private DiagramNodeBase root;
-		private c.IElementContext boundContext;
+		private ElementContexts.IElementContext boundContext;
 
 		/// <summary>
 		/// Returns the node this one belongs to; null for a node of its own.
@@ -48,7 +48,7 @@ namespace Nodes
 		/// <summary>
 		/// Binds the node to the root it is evaluated under, in the context of its owner.
 		/// </summary>
-		protected void Bind(DiagramNodeBase root, c.IElementContext context)
+		protected void Bind(DiagramNodeBase root, ElementContexts.IElementContext context)
 		{
 			this.root = root;
 			boundContext = context;

@@ -135,7 +135,7 @@ namespace StockFlow.Connectors
 		/// <summary>
 		/// Creates the context of the element; null when it is edited in none.
 		/// </summary>
-		protected virtual c.IElementContext CreateContext()
+		protected virtual ElementContexts.IElementContext CreateContext()
 		{
 			return null;
 		}
@@ -143,7 +143,7 @@ namespace StockFlow.Connectors
 		/// <summary>
 		/// Returns the context the element is edited in now.
 		/// </summary>
-		public c.IElementContext GetContext()
+		public ElementContexts.IElementContext GetContext()
 		{
 			return CreateContext();
 		}

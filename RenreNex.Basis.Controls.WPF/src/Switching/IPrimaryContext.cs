@@ -3,7 +3,7 @@ namespace Switching
 	/// <summary>
 	/// The context of an element whose primary point is selected.
 	/// </summary>
-	public interface IPrimaryContext : c.IElementContext
+	public interface IPrimaryContext : ElementContexts.IElementContext
 	{
 	}
 }

@@ -1,4 +1,4 @@
-namespace c
+namespace ElementContexts
 {
 	/// <summary>
 	/// The context an element is edited in: the point of it that is selected.

@@ -124,7 +124,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// Created on first use and then reused, so repeated primary selections share one context.
     /// </summary>
-    private global::c.IElementContext GetPrimaryContext()
+    private global::ElementContexts.IElementContext GetPrimaryContext()
     {
         if (_primaryContext == null)
         {
@@ -133,7 +133,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
         return _primaryContext;
     }
 
-    private global::c.IElementContext GetSecondaryContext()
+    private global::ElementContexts.IElementContext GetSecondaryContext()
     {
         if (_secondaryContext == null)
         {
@@ -145,7 +145,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// Creates a context that corresponds to the current selection.
     /// </summary>
-    protected override global::c.IElementContext CreateContext()
+    protected override global::ElementContexts.IElementContext CreateContext()
     {
         // Only Primary and Secondary selections have a context; any other selection value throws.
         switch (GetPrimaryPoint().Selection)
@@ -332,7 +332,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// A base context that knows its owner element.
     /// </summary>
-    protected partial class ContextBase : global::c.IElementContext
+    protected partial class ContextBase : global::ElementContexts.IElementContext
     {
         protected GraphicElement GetOwner()
         {
@@ -348,7 +348,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// The context used for the primary selection.
     /// </summary>
-    protected class PrimaryContext : ContextBase, global::Switching.IPrimaryContext, global::c.IElementContext
+    protected class PrimaryContext : ContextBase, global::Switching.IPrimaryContext, global::ElementContexts.IElementContext
     {
         public PrimaryContext(GraphicElement owner)
             : base(owner)
@@ -359,7 +359,7 @@ public abstract partial class GraphicElement : global::StockFlow.Connectors.View
     /// <summary>
     /// The context used for the secondary selection.
     /// </summary>
-    protected class SecondaryContext : PrimaryContext, global::Switching.ISecondaryContext, global::c.IElementContext
+    protected class SecondaryContext : PrimaryContext, global::Switching.ISecondaryContext, global::ElementContexts.IElementContext
     {
         public SecondaryContext(GraphicElement owner)
             : base(owner)
