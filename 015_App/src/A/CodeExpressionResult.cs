@@ -1,4 +1,4 @@
-namespace A
+namespace CodeExpressions
 {
 	/// <summary>
 	/// The code expression that an expression emits; the emitter that reads it casts it to the

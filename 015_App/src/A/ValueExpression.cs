@@ -1,4 +1,4 @@
-namespace A
+namespace CodeExpressions
 {
 	/// <summary>
 	/// The code expression that an operand or an expression node makes for the generated model.

@@ -144,13 +144,13 @@ namespace BlockExpressions
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			throw new NotSupportedException();
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] arguments)
 		{
 			throw new NotSupportedException();
 		}

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using ExpressionTree;

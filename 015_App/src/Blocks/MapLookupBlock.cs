@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 
 using ExpressionSemantics;
-using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using Core;

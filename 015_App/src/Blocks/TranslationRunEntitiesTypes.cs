@@ -3,6 +3,7 @@
 using System.CodeDom;
 using System.Diagnostics;
 using A;
+using CodeExpressions;
 using App.Expressions;
 using B;
 using BlockExpressions;

@@ -3,6 +3,7 @@ using System.CodeDom;
 using System.Linq;
 
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using D;

@@ -80,7 +80,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityUtilisationCountBinding
@@ -90,7 +90,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -161,7 +161,7 @@ namespace Blocks2
 			return "Facility.utilisationCount(" + cit + ")";
 		}
 
-		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			public

@@ -87,7 +87,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityUtilisationCountStatsBinding
@@ -97,7 +97,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -171,7 +171,7 @@ namespace Blocks2
 		/// <summary>
 		/// This binding defines only GetMainExpression, on top of CodeBuilderStatsBase.
 		/// </summary>
-		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::A.ValueExpression
+		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			public

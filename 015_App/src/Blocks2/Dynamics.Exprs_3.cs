@@ -87,7 +87,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityWaitTimeBinding
@@ -97,7 +97,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -170,7 +170,7 @@ namespace Blocks2
 		/// <summary>
 		/// The binding keeps the unit only and defines just GetMainExpression over its base d.P.
 		/// </summary>
-		protected class FacilityWaitTimeBinding : global::d.P, global::A.ValueExpression
+		protected class FacilityWaitTimeBinding : global::d.P, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			public

@@ -96,7 +96,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new GatherBinding
@@ -106,7 +106,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -180,7 +180,7 @@ namespace Blocks2
 			return "Block.gather(" + cjf + ")";
 		}
 
-		protected class GatherBinding : global::d.CountExpressionBase, global::A.ValueExpression
+		protected class GatherBinding : global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
 			private global::d.ArgumentExpression A;
 			public

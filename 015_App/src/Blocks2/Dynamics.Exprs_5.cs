@@ -65,7 +65,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new IdentityBinding();
@@ -74,7 +74,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			// The instance index makes no difference to the identity binding.
@@ -142,7 +142,7 @@ namespace Blocks2
 			return "Block.identity";
 		}
 		
-		private class IdentityBinding : global::d.CountExpressionBase, global::A.ValueExpression
+		private class IdentityBinding : global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
 			public
 			IdentityBinding ()

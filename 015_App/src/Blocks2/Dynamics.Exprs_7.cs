@@ -123,7 +123,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return cjm.GetExpression ().CreateExpression ();
 		}
@@ -131,7 +131,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return cjm.GetExpression ().CreateExpression (index);

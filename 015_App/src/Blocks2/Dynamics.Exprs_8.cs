@@ -112,7 +112,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new IntegBinding
@@ -122,7 +122,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -203,7 +203,7 @@ namespace Blocks2
 				 global::ExpressionTree.ExpressionNode.A (cjo.aD().Z()));
 		}
 
-		protected partial class IntegBinding : global::d.ArgumentExpression, global::A.ValueExpression
+		protected partial class IntegBinding : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cjs;
 			private global::Blocks2.IntegExpression A;

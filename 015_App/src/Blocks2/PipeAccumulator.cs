@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 
 using A;
+using CodeExpressions;
 using B;
 using C;
 using ExpressionTree;

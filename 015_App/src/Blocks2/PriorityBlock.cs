@@ -3,6 +3,7 @@ namespace Blocks2
     using a;
     using ExpressionSemantics;
     using A;
+    using CodeExpressions;
     using C;
     using ExpressionTree;
     using d;

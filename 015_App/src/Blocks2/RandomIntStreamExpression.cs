@@ -81,12 +81,12 @@ namespace Blocks2
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomIntStream(m1, m2));\n  }})\n}})", ctx.a(scope), cty.a(scope));
 		}
 
-		public override A.ValueExpression CreateExpression()
+		public override CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new RandomIntStreamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntStreamCodeFactory(this, arguments);
 		}
@@ -127,7 +127,7 @@ namespace Blocks2
 			return "Stream.randomInt(" + ctx + ", " + cty + ")";
 		}	
 		
-		protected partial class RandomIntStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
+		protected partial class RandomIntStreamCodeFactory : global::d.IEmptyStream, CodeExpressions.ValueExpression
 		{
 			private global::d.ArgumentExpression a;
 			private global::d.ArgumentExpression A;

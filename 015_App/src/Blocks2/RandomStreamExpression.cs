@@ -81,12 +81,12 @@ namespace Blocks2
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomStream(m1, m2));\n  }})\n}})", cuo.a(scope), cup.a(scope));
 		}
 
-		public override A.ValueExpression CreateExpression()
+		public override CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new RandomStreamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomStreamCodeFactory(this, arguments);
 		}
@@ -127,7 +127,7 @@ namespace Blocks2
 			return "Stream.random(" + cuo + ", " + cup + ")";
 		}	
 		
-		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
+		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, CodeExpressions.ValueExpression
 		{
 			private global::d.ArgumentExpression a;
 			private global::d.ArgumentExpression A;

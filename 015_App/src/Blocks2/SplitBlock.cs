@@ -5,6 +5,7 @@ using System.Diagnostics;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;

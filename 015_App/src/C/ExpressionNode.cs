@@ -1,6 +1,6 @@
 using System.CodeDom;
 using ExpressionSemantics;
-using A;
+using CodeExpressions;
 
 namespace ExpressionTree
 {

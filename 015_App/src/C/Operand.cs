@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using ExpressionSemantics;
-using A;
+using CodeExpressions;
 
 namespace ExpressionTree
 {

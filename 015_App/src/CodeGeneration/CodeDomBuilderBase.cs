@@ -41,7 +41,7 @@ namespace CodeGeneration
             throw new System.NotSupportedException();
         }
 
-        public override global::A.CodeExpressionResult BuildExpression()
+        public override global::CodeExpressions.CodeExpressionResult BuildExpression()
         {
             throw new System.NotSupportedException();
         }
@@ -50,7 +50,7 @@ namespace CodeGeneration
         /// The expressions array is never read here, so null or empty input still ends in
         /// NotSupportedException.
         /// </summary>
-        public override global::A.CodeExpressionResult BuildExpressionList(System.CodeDom.CodeExpression[] expressions)
+        public override global::CodeExpressions.CodeExpressionResult BuildExpressionList(System.CodeDom.CodeExpression[] expressions)
         {
             throw new System.NotSupportedException();
         }

@@ -73,7 +73,7 @@ public class Constant : CodeGeneration.OperationNode
     /// expression; otherwise it is the one reached through context.aD().Z(). Only the b() branch of
     /// AddAssignmentStatement reads through here.
     /// </summary>
-    private A.CodeExpressionResult GetSourceTarget()
+    private CodeExpressions.CodeExpressionResult GetSourceTarget()
     {
         return (!context.ac()) ? expression.A() : context.aD().Z().A();
     }
@@ -82,7 +82,7 @@ public class Constant : CodeGeneration.OperationNode
     /// Indexed form of GetSourceTarget with the same choice of source. The indices must come from
     /// the block whose statements receive the assignment.
     /// </summary>
-    private A.CodeExpressionResult GetIndexedSourceTarget(System.CodeDom.CodeExpression[] indices)
+    private CodeExpressions.CodeExpressionResult GetIndexedSourceTarget(System.CodeDom.CodeExpression[] indices)
     {
         return (!context.ac()) ? expression.A(indices) : context.aD().Z().A(indices);
     }
@@ -92,21 +92,21 @@ public class Constant : CodeGeneration.OperationNode
     /// AddSetterAssignment and TargetAccessor. Unlike GetSourceTarget it never looks at
     /// context.ac().
     /// </summary>
-    public virtual A.CodeExpressionResult GetBaseTarget() => expression.A();
+    public virtual CodeExpressions.CodeExpressionResult GetBaseTarget() => expression.A();
 
-    public virtual A.CodeExpressionResult GetIndexedBaseTarget(System.CodeDom.CodeExpression[] indices) => expression.A(indices);
+    public virtual CodeExpressions.CodeExpressionResult GetIndexedBaseTarget(System.CodeDom.CodeExpression[] indices) => expression.A(indices);
 
     /// <summary>
     /// The accessor holds this node, not a snapshot. Every read re-evaluates kind, storage and
     /// indexing from the node's context.
     /// </summary>
-    public override A.CodeExpressionResult CreateAccessor() => new TargetAccessor(this);
+    public override CodeExpressions.CodeExpressionResult CreateAccessor() => new TargetAccessor(this);
 
     /// <summary>
     /// The indices take effect only when the context is indexed (see TargetAccessor.HasIndices).
     /// Otherwise the accessor behaves like the one from CreateAccessor.
     /// </summary>
-    public override A.CodeExpressionResult CreateIndexedAccessor(System.CodeDom.CodeExpression[] indices) => new TargetAccessor(this, indices);
+    public override CodeExpressions.CodeExpressionResult CreateIndexedAccessor(System.CodeDom.CodeExpression[] indices) => new TargetAccessor(this, indices);
     
     /// <summary>
     /// Declares at most one field. Kinds E, d, alt and G declare nothing and do not throw. b and
@@ -1720,7 +1720,7 @@ public class Constant : CodeGeneration.OperationNode
     /// GetValueExpression casts use. Each member checks the kind, then returns the field reference,
     /// forwards to the target, or throws InvalidOperationException.
     /// </summary>
-    protected class TargetAccessor : d.CodeEmitterBase, A.CodeExpressionResult, d.IArrayAccess, CodeGeneration.T, CodeGeneration.S, d.ICountAccess, d.IScalarAccess, CodeGeneration.ExpressionBase2, d.ILengthAccess, d.O, d.IInitialAccess, d.IUnitAccess, d.K, d.l, d.ICollectionAccess, d.r, d.ExpressionSourceBase, d.u, d.IBoundAccess, d.IMemberAccess, d.IStateAccess, d.IOffsetAccess, d.IFallbackAccess, d.Q, d.s, d.IRawValue, d.q, d.IIndexedAccess, d.T, d.p
+    protected class TargetAccessor : d.CodeEmitterBase, CodeExpressions.CodeExpressionResult, d.IArrayAccess, CodeGeneration.T, CodeGeneration.S, d.ICountAccess, d.IScalarAccess, CodeGeneration.ExpressionBase2, d.ILengthAccess, d.O, d.IInitialAccess, d.IUnitAccess, d.K, d.l, d.ICollectionAccess, d.r, d.ExpressionSourceBase, d.u, d.IBoundAccess, d.IMemberAccess, d.IStateAccess, d.IOffsetAccess, d.IFallbackAccess, d.Q, d.s, d.IRawValue, d.q, d.IIndexedAccess, d.T, d.p
     {
         private Constant owner;
         private System.CodeDom.CodeExpression[] indices;
@@ -1754,7 +1754,7 @@ public class Constant : CodeGeneration.OperationNode
         /// Direct or indexed source, decided by the same HasIndices rule as the kind and the
         /// reference, so all three always agree.
         /// </summary>
-        private A.CodeExpressionResult GetTarget()
+        private CodeExpressions.CodeExpressionResult GetTarget()
         {
             return (!HasIndices()) ? owner.GetBaseTarget() : owner.GetIndexedBaseTarget(indices);
         }
@@ -1788,7 +1788,7 @@ public class Constant : CodeGeneration.OperationNode
             {
                 // Without storage, only kind C is forwarded to the target's own k(). Kinds c and D
                 // throw here even though they are accepted when stored.
-                if (kind.C()) return ((d.CodeEmitterBase)((A.CodeExpressionResult)(GetTarget()))).k();
+                if (kind.C()) return ((d.CodeEmitterBase)((CodeExpressions.CodeExpressionResult)(GetTarget()))).k();
                 else throw new System.InvalidOperationException();
             }
         }
@@ -1806,7 +1806,7 @@ public class Constant : CodeGeneration.OperationNode
             }
             else
             {
-                if (kind.C()) return ((d.CodeEmitterBase)((A.CodeExpressionResult)(GetTarget()))).L();
+                if (kind.C()) return ((d.CodeEmitterBase)((CodeExpressions.CodeExpressionResult)(GetTarget()))).L();
                 else throw new System.InvalidOperationException();
             }
         }
@@ -1824,7 +1824,7 @@ public class Constant : CodeGeneration.OperationNode
             }
             else
             {
-                if (kind.C()) return ((d.CodeEmitterBase)((A.CodeExpressionResult)(GetTarget()))).l();
+                if (kind.C()) return ((d.CodeEmitterBase)((CodeExpressions.CodeExpressionResult)(GetTarget()))).l();
                 else throw new System.InvalidOperationException();
             }
         }
@@ -1879,36 +1879,36 @@ public class Constant : CodeGeneration.OperationNode
         /// </summary>
         public virtual System.CodeDom.CodeExpression A(d.CodeEmitterBase[] items)
         {
-            return (GetKind().E()) ? ((d.IArrayAccess)((A.CodeExpressionResult)(GetTarget()))).A(items) : throw new System.InvalidOperationException();
+            return (GetKind().E()) ? ((d.IArrayAccess)((CodeExpressions.CodeExpressionResult)(GetTarget()))).A(items) : throw new System.InvalidOperationException();
         }
 
         public virtual System.CodeDom.CodeExpression a()
         {
-            return (GetKind().g()) ? ((d.IIndexedAccess)((A.CodeExpressionResult)(GetTarget()))).a() : throw new System.InvalidOperationException();
+            return (GetKind().g()) ? ((d.IIndexedAccess)((CodeExpressions.CodeExpressionResult)(GetTarget()))).a() : throw new System.InvalidOperationException();
         }
 
-        public virtual A.CodeExpressionResult A(System.CodeDom.CodeExpression[] subscripts)
+        public virtual CodeExpressions.CodeExpressionResult A(System.CodeDom.CodeExpression[] subscripts)
         {
             return (GetKind().g()) ? ((d.IScalarAccess)(GetTarget())).A(subscripts) : throw new System.InvalidOperationException();
         }
 
-        public virtual A.CodeExpressionResult P()
+        public virtual CodeExpressions.CodeExpressionResult P()
         {
             // These four test the kind's runtime type rather than a predicate on it.
             return (GetKind() is global::C.q) ? ((CodeGeneration.ExpressionBase2)(GetTarget())).P() : throw new System.InvalidOperationException();
         }
 
-        public virtual A.CodeExpressionResult p()
+        public virtual CodeExpressions.CodeExpressionResult p()
         {
             return (GetKind() is global::C.q) ? ((CodeGeneration.ExpressionBase2)(GetTarget())).p() : throw new System.InvalidOperationException();
         }
 
-        public virtual A.CodeExpressionResult Q()
+        public virtual CodeExpressions.CodeExpressionResult Q()
         {
             return (GetKind() is global::C.q) ? ((CodeGeneration.ExpressionBase2)(GetTarget())).Q() : throw new System.InvalidOperationException();
         }
 
-        public virtual A.CodeExpressionResult q()
+        public virtual CodeExpressions.CodeExpressionResult q()
         {
             return (GetKind() is global::C.q) ? ((CodeGeneration.ExpressionBase2)(GetTarget())).q() : throw new System.InvalidOperationException();
         }
@@ -1924,7 +1924,7 @@ public class Constant : CodeGeneration.OperationNode
             }
             else
             {
-                if (kind.I() || kind.i()) return ((d.ILengthAccess)((A.CodeExpressionResult)(GetTarget()))).B();
+                if (kind.I() || kind.i()) return ((d.ILengthAccess)((CodeExpressions.CodeExpressionResult)(GetTarget()))).B();
                 else throw new System.InvalidOperationException();
             }
         }

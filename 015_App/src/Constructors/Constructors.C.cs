@@ -158,7 +158,7 @@ namespace Constructors {
 		/// Generate the program text for compilation and running.
 		/// </summary>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter ()
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter ()
 		{
 			return new AddCodeEmitter (this);
 		}
@@ -168,7 +168,7 @@ namespace Constructors {
 		/// </summary>
 		/// <param name="args">specifies the named arguments</param>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
 		{
 			return new AddCodeEmitter (this, args);
 		}
@@ -185,7 +185,7 @@ namespace Constructors {
 		/// <summary>
 		/// Provides a specialized expression.
 		/// </summary>
-		protected class AddCodeEmitter : global::d.IFallbackAccess, global::A.CodeExpressionResult {
+		protected class AddCodeEmitter : global::d.IFallbackAccess, global::CodeExpressions.CodeExpressionResult {
 
 			// the emitter of the second expression
 			private global::d.CodeEmitterBase secondEmitter;

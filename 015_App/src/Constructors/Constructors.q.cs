@@ -71,7 +71,7 @@ namespace Constructors {
 		/// Generate the program text for compilation and running.
 		/// </summary>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter ()
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter ()
 		{
 			// Neither overload needs the named arguments, because the emitted code is a plain
 			// static property reference.
@@ -83,7 +83,7 @@ namespace Constructors {
 		/// </summary>
 		/// <param name="args">specifies the named arguments</param>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
 		{
 			return new EmptyDoublesCodeEmitter (this);
 		}
@@ -100,7 +100,7 @@ namespace Constructors {
 		/// <summary>
 		/// Provides a specialized member reference.
 		/// </summary>
-		protected class EmptyDoublesCodeEmitter : global::d.IFallbackAccess, global::A.CodeExpressionResult {
+		protected class EmptyDoublesCodeEmitter : global::d.IFallbackAccess, global::CodeExpressions.CodeExpressionResult {
 
 			/// <summary>
 			/// Initializes a new instance.

@@ -71,7 +71,7 @@ namespace Constructors {
 		/// Generate the program text for compilation and running.
 		/// </summary>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter ()
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter ()
 		{
 			return new EmptyInt32sCodeEmitter (this);
 		}
@@ -81,7 +81,7 @@ namespace Constructors {
 		/// </summary>
 		/// <param name="args">specifies the named arguments</param>
 		/// <returns>The program</returns>
-		public override global::A.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
+		public override global::CodeExpressions.CodeExpressionResult CreateEmitter (System.CodeDom.CodeExpression[] args)
 		{
 			// The named arguments are ignored, as in the other overload.
 			return new EmptyInt32sCodeEmitter (this);
@@ -99,7 +99,7 @@ namespace Constructors {
 		/// <summary>
 		/// Provides a specialized member reference.
 		/// </summary>
-		protected class EmptyInt32sCodeEmitter : global::d.IOffsetAccess, global::A.CodeExpressionResult {
+		protected class EmptyInt32sCodeEmitter : global::d.IOffsetAccess, global::CodeExpressions.CodeExpressionResult {
 
 			/// <summary>
 			/// Initializes a new instance.

@@ -2,7 +2,7 @@ using System.CodeDom;
 using CodeContext = a.CodeContext;
 using CodeExpressionInfo = a.CodeExpressionInfo;
 using CodeGenContext = a.CodeGenContext;
-using CodeExpressionResult = A.CodeExpressionResult;
+using CodeExpressionResult = CodeExpressions.CodeExpressionResult;
 using CodeVisitor = C.CodeVisitor;
 using Expression = C.Expression;
 using NormalCodeGen = D.NormalCodeGen;

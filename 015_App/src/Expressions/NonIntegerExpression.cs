@@ -92,11 +92,11 @@ namespace Expressions
             return inner.ToScript(text);
         }
         
-        public override global::A.ValueExpression CreateCodeExpression() {
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression() {
             return inner.CreateCodeExpression();
         }
         
-        public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] args) {
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] args) {
             return inner.CreateCodeExpression(args);
         }
         

@@ -2,6 +2,7 @@ using System.CodeDom;
 using System.Linq;
 using System.Text;
 using A;
+using CodeExpressions;
 using App.Queueing;
 using B;
 using C;

@@ -156,12 +156,12 @@ namespace Initialization
 		}
 		
 		#pragma warning disable 1591
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::CodeExpressions.ValueExpression CreateCodeBuilder()
 		{
 			return new ScalarComparison.ScalarComparisonCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeBuilder(CodeExpression[] e)
 		{
 			return new ScalarComparison.ScalarComparisonCodeBuilder(this, e);
 		}
@@ -205,7 +205,7 @@ namespace Initialization
 		/// <summary>
 		/// Builds the code of the comparison.
 		/// </summary>
-		protected class ScalarComparisonCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class ScalarComparisonCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ScalarComparison owner;
 			private CodeExpression[] arguments;
@@ -226,7 +226,7 @@ namespace Initialization
 				this.arguments = arguments;
 			}
 
-			private global::A.ValueExpression LeftBuilder()
+			private global::CodeExpressions.ValueExpression LeftBuilder()
 			{
 				if (arguments == null)
 				{
@@ -235,7 +235,7 @@ namespace Initialization
 				return owner.left.CreateCodeExpression(arguments);
 			}
 
-			private global::A.ValueExpression RightBuilder()
+			private global::CodeExpressions.ValueExpression RightBuilder()
 			{
 				if (arguments == null)
 				{

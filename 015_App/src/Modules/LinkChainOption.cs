@@ -65,11 +65,11 @@ namespace Modules {
             }
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder() {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder() {
             return new global::Modules.LinkChainOption.LinkChainExpression(this);
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
             return new global::Modules.LinkChainOption.LinkChainExpression(this, arguments);
         }
 
@@ -129,7 +129,7 @@ namespace Modules {
         /// Captures the option's context when it is constructed, so a builder made before binding
         /// keeps the null context even after the option is bound.
         /// </summary>
-        protected class LinkChainExpression : global::d.p, global::A.CodeExpressionResult {
+        protected class LinkChainExpression : global::d.p, global::CodeExpressions.CodeExpressionResult {
             public LinkChainExpression(global::Modules.LinkChainOption option) {
                 this.A = option.context;
                 arguments = null;

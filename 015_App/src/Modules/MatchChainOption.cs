@@ -41,11 +41,11 @@ namespace Modules {
             return "TranslationOptionModule.CreateMatchChain()";
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder() {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder() {
             return new global::Modules.MatchChainOption.MatchChainExpression(this);
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
             return new global::Modules.MatchChainOption.MatchChainExpression(this, arguments);
         }
 
@@ -89,7 +89,7 @@ namespace Modules {
         /// The context is copied once when the builder is made; binding the option afterwards does
         /// not update an existing builder.
         /// </summary>
-        protected class MatchChainExpression : global::d.Q, global::A.CodeExpressionResult {
+        protected class MatchChainExpression : global::d.Q, global::CodeExpressions.CodeExpressionResult {
             public MatchChainExpression(global::Modules.MatchChainOption option) {
                 this.A = option.context;
                 arguments = null;

@@ -118,12 +118,12 @@ namespace Modules
 	    return new a.CodeExpressionInfo(cav);
         }
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new ConveyorExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new ConveyorExpression(this, cxt);
 	}
@@ -182,7 +182,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class ConveyorExpression : CodeGeneration.ExpressionBase2, d.CodeEmitterBase, A.CodeExpressionResult
+	protected partial class ConveyorExpression : CodeGeneration.ExpressionBase2, d.CodeEmitterBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cax;
 	    private global::Modules.ConveyorUnit caw;
@@ -236,22 +236,22 @@ namespace Modules
 		}
 	    }
 
-	    public A.CodeExpressionResult ForPrimary()
+	    public CodeExpressions.CodeExpressionResult ForPrimary()
 	    {
 		return ForUnit(caw.cau.f());
 	    }
 
-	    public A.CodeExpressionResult ForSecondary()
+	    public CodeExpressions.CodeExpressionResult ForSecondary()
 	    {
 		return ForUnit(caw.cau.G());
 	    }
 
-	    public A.CodeExpressionResult ForTertiary()
+	    public CodeExpressions.CodeExpressionResult ForTertiary()
 	    {
 		return ForUnit(caw.cau.g());
 	    }
 
-	    public A.CodeExpressionResult ForQuaternary()
+	    public CodeExpressions.CodeExpressionResult ForQuaternary()
 	    {
 		return ForUnit(caw.cau.H());
 	    }
@@ -262,7 +262,7 @@ namespace Modules
 	    /// ForPrimary through ForQuaternary fail rather than return null when the matching unit is
 	    /// absent.
 	    /// </summary>
-	    A.CodeExpressionResult ForUnit (a.CodeContext unit)
+	    CodeExpressions.CodeExpressionResult ForUnit (a.CodeContext unit)
 	    {
 		if (unit != null) {
 		    if (cax == null) {
@@ -673,12 +673,12 @@ namespace Modules
 	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new MaxInflowExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new MaxInflowExpression(this, cxt);
 	}
@@ -720,7 +720,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class MaxInflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
+	protected partial class MaxInflowExpression : d.CodeEmitterBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cbc;
 	    private global::Modules.ConveyorUnit.MaxInflow A;
@@ -828,12 +828,12 @@ namespace Modules
 	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new OutflowExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new OutflowExpression(this, cxt);
 	}
@@ -875,7 +875,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class OutflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
+	protected partial class OutflowExpression : d.CodeEmitterBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cbe;
 	    private global::Modules.ConveyorUnit.Outflow A;
@@ -981,12 +981,12 @@ namespace Modules
 	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new OverflowExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new OverflowExpression(this, cxt);
 	}
@@ -1028,7 +1028,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class OverflowExpression : d.CodeEmitterBase, A.CodeExpressionResult
+	protected partial class OverflowExpression : d.CodeEmitterBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cbg;
 	    private global::Modules.ConveyorUnit.Overflow A;
@@ -1134,12 +1134,12 @@ namespace Modules
 	    return new a.CodeExpressionInfo(ExpressionSemantics.ScalarKind.ape);
         }
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new LeakageFlowExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new LeakageFlowExpression(this, cxt);
 	}
@@ -1181,7 +1181,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class LeakageFlowExpression : d.CodeEmitterBase, A.CodeExpressionResult
+	protected partial class LeakageFlowExpression : d.CodeEmitterBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cbi;
 	    private global::Modules.ConveyorUnit.LeakageFlow A;
@@ -1290,12 +1290,12 @@ namespace Modules
 	    return "TranslationOptionModule.CreateFacility()";
 	}
 
-	public override A.CodeExpressionResult CreateExpression()
+	public override CodeExpressions.CodeExpressionResult CreateExpression()
 	{
 	    return new FacilityExpression(this);
 	}
 
-	public override A.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
+	public override CodeExpressions.CodeExpressionResult CreateExpression(System.CodeDom.CodeExpression[] cxt)
 	{
 	    return new FacilityExpression(this, cxt);
 	}
@@ -1341,7 +1341,7 @@ namespace Modules
 
 	/* ..inner classes.. */
 
-	protected partial class FacilityExpression: d.ExpressionSourceBase, A.CodeExpressionResult
+	protected partial class FacilityExpression: d.ExpressionSourceBase, CodeExpressions.CodeExpressionResult
 	{
 	    private System.CodeDom.CodeExpression[] cbl;
 	    /// <summary>

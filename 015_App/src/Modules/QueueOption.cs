@@ -41,11 +41,11 @@ namespace Modules {
             return "TranslationOptionModule.CreateQueue()";
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder() {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder() {
             return new global::Modules.QueueOption.QueueExpression(this);
         }
 
-        public override global::A.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
+        public override global::CodeExpressions.CodeExpressionResult CreateExpressionBuilder(global::System.CodeDom.CodeExpression[] arguments) {
             return new global::Modules.QueueOption.QueueExpression(this, arguments);
         }
 
@@ -89,7 +89,7 @@ namespace Modules {
         /// The builder keeps the option's context from the moment it is built, so building before
         /// binding yields expressions for a null context.
         /// </summary>
-        protected class QueueExpression : global::d.r, global::A.CodeExpressionResult {
+        protected class QueueExpression : global::d.r, global::CodeExpressions.CodeExpressionResult {
             public QueueExpression(global::Modules.QueueOption option) {
                 this.A = option.context;
                 arguments = null;

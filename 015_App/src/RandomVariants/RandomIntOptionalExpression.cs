@@ -100,12 +100,12 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomInt(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomIntOptionalCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntOptionalCodeFactory(this, arguments);
 		}
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cth;
 			private global::RandomVariants.RandomIntOptionalExpression A;

@@ -80,12 +80,12 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomIntBlockExpression(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomIntPairCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntPairCodeFactory(this, arguments);
 		}
@@ -125,7 +125,7 @@ namespace RandomVariants
 			return "randomInt(" + csw + ", " + csx + ")"; 
 		}
 		
-		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionTree.Operand a;
 			private global::ExpressionTree.Operand csy;

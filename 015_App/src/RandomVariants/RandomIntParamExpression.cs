@@ -86,12 +86,12 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomIntParam(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomIntParamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntParamCodeFactory(this, arguments);
 		}
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomIntParam(" + ctn + ", " + cto + ")";
 		}
 		
-		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] ctq;
 			private global::RandomVariants.RandomIntParamExpression A;

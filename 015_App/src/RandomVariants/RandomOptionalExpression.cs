@@ -100,12 +100,12 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.Random(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomOptionalCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomOptionalCodeFactory(this, arguments);
 		}
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] csq;
 			private global::RandomVariants.RandomOptionalExpression A;

@@ -86,12 +86,12 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomParam(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomParamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomParamCodeFactory(this, arguments);
 		}
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomParam(" + cue + ", " + cuf + ")";
 		}
 		
-		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cuh;
 			private global::RandomVariants.RandomParamExpression A;

@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using a;

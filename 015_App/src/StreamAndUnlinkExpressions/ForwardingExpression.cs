@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using a;

@@ -70,11 +70,11 @@ namespace StreamAndUnlinkExpressions
 			// lines: simulation.Bind(s, function(r) {, the return line, and }).
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageAverageHoldingTimeDynamicsExpression (r);\n}})", this.entity.a(variable));
 		}
-		public override global::A.ValueExpression CreateExpression()
+		public override global::CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime.Expression(this);
 		}
-		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime.Expression(this, arguments);
 		}
@@ -112,7 +112,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.averageHoldingTime' expression.</summary>
-		protected class Expression : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class Expression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

@@ -69,11 +69,11 @@ namespace StreamAndUnlinkExpressions
 			// }) on its own line. The braces are doubled because of string.Format.
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentDynamicsExpression (r);\n}})", this.entity.a(variable));
 		}
-		public override global::A.ValueExpression CreateExpression()
+		public override global::CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContent.ContentExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContent.ContentExpression(this, arguments);
 		}
@@ -111,7 +111,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.content' expression.</summary>
-		protected class ContentExpression : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class ContentExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

@@ -71,11 +71,11 @@ namespace StreamAndUnlinkExpressions
 			// doubled braces come out as single braces after string.Format.
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentStatsDynamicsExpression (r);\n}})", this.entity.a(variable));
 		}
-		public override global::A.ValueExpression CreateExpression()
+		public override global::CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this, arguments);
 		}
@@ -109,7 +109,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.contentStats' expression.</summary>
-		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression
+		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

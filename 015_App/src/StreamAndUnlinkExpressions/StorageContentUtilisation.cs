@@ -67,11 +67,11 @@ namespace StreamAndUnlinkExpressions
 			// call whose function returns StorageContentUtilisationDynamicsExpression (r).
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentUtilisationDynamicsExpression (r);\n}})", this.entity.a(variable));
 		}
-		public override global::A.ValueExpression CreateExpression()
+		public override global::CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentUtilisation.UtilisationExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentUtilisation.UtilisationExpression(this, arguments);
 		}
@@ -111,7 +111,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.contentUtilisation' expression.</summary>
-		protected class UtilisationExpression : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class UtilisationExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

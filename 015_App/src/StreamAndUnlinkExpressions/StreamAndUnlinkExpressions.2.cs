@@ -53,10 +53,10 @@ public override string BuildBindScript (string scope) {
  // simulation.Bind(s, function(r) {, the return of the dynamics expression applied to r, then }).
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentUtilisationStatsDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
 }
-public override global::A.ValueExpression CreateExpression () {
+public override global::CodeExpressions.ValueExpression CreateExpression () {
 return new ContentStatsExpression (this);
 }
-public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
+public override global::CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new ContentStatsExpression (this, arguments);
 }
 public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
@@ -84,7 +84,7 @@ public override String ToString() {
 /// This is the code-generation view of the node. It carries only the owner's context, which
 /// BuildExpression hands to ContentUtilisationStatsCode.
 /// </summary>
-protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression {
+protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::CodeExpressions.ValueExpression {
 		private global::ExpressionSemantics.EvalContext Context;
 public ContentStatsExpression (StorageContentUtilisationStats owner) {
  this.Context = owner.context;
@@ -143,10 +143,10 @@ public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
 public override string BuildBindScript (string scope) {
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageQueueLengthDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
 }
-public override global::A.ValueExpression CreateExpression () {
+public override global::CodeExpressions.ValueExpression CreateExpression () {
 return new QueueLengthExpression (this);
 }
-public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
+public override global::CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new QueueLengthExpression (this, arguments);
 }
 public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
@@ -174,7 +174,7 @@ public override String ToString() {
 /// Besides the main expression, this also supplies the init and final expressions, all built from
 /// the owner's context alone.
 /// </summary>
-protected class QueueLengthExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+protected class QueueLengthExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression {
 		private global::ExpressionSemantics.EvalContext Context;
 public QueueLengthExpression (StorageQueueLength owner) {
  this.Context = owner.context;
@@ -231,10 +231,10 @@ public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
 public override string BuildBindScript (string scope) {
  return string.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageUsedContentDynamicsExpression (r);\n}})", this.operand.ToScript (scope));
 }
-public override global::A.ValueExpression CreateExpression () {
+public override global::CodeExpressions.ValueExpression CreateExpression () {
 return new UsedContentExpression (this);
 }
-public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
+public override global::CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new UsedContentExpression (this, arguments);
 }
 public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
@@ -262,7 +262,7 @@ public override String ToString() {
 /// Besides the main expression, this also supplies the init and final expressions, all built from
 /// the owner's context alone.
 /// </summary>
-protected class UsedContentExpression : global::d.ArgumentExpression, global::A.ValueExpression {
+protected class UsedContentExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression {
 		private global::ExpressionSemantics.EvalContext Context;
 public UsedContentExpression (StorageUsedContent owner) {
  this.Context = owner.context;
@@ -342,13 +342,13 @@ TableModule.JsName,
 global::a.TextHelpers.ToArrayLiteral (this.xs),
 global::a.TextHelpers.ToArrayLiteral (this.ys));
 }
-public override global::A.ValueExpression CreateExpression () {
+public override global::CodeExpressions.ValueExpression CreateExpression () {
 return new TableFunctionExpression (this);
 }
 /// <summary>
 /// The arguments are not kept here. The scalar input arrives later, through Evaluate.
 /// </summary>
-public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
+public override global::CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new TableFunctionExpression (this);
 }
 public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options) {
@@ -406,7 +406,7 @@ public override String ToString() {
  }
  return global::BlockExpressions.TableText.Format (this.xs, this.ys);
 }
-protected partial class TableFunctionExpression : global::Translation.FunctionExpressionBase, global::d.IArrayEvaluator, global::A.ValueExpression {
+protected partial class TableFunctionExpression : global::Translation.FunctionExpressionBase, global::d.IArrayEvaluator, global::CodeExpressions.ValueExpression {
 		private global::StreamAndUnlinkExpressions.TableFunction owner;
 public TableFunctionExpression (TableFunction owner) {
  this.owner = owner;
@@ -506,10 +506,10 @@ public override string BuildBindScript (string scope) {
  // first. Doubled braces are string.Format escapes and become single braces in the script.
  return string.Format ("simulation.Bind({0}, function(s) {{\n  return simulation.Bind({1}, function(n) {{\n    return simulation.Return (TranslationOptionModule.TakeStream(s, n));\n  }})\n}})", this.stream.ToScript (scope), this.count.ToScript (scope));
 }
-public override global::A.ValueExpression CreateExpression () {
+public override global::CodeExpressions.ValueExpression CreateExpression () {
 return new StreamTakeExpression (this);
 }
-public override global::A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
+public override global::CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] arguments) {
 return new StreamTakeExpression (this, arguments);
 }
 /// <summary>
@@ -536,7 +536,7 @@ return new global::F.EmptyStream ();
 public override String ToString() {
  return "Stream.take(" + this.stream + ", " + this.count + ")";
 }
-protected partial class StreamTakeExpression : global::d.IEmptyStream, global::A.ValueExpression {
+protected partial class StreamTakeExpression : global::d.IEmptyStream, global::CodeExpressions.ValueExpression {
 		private global::d.ArgumentExpression Count;
 public StreamTakeExpression (StreamTake owner) {
  // The stream's code expression must implement IEmptyStream, and the count's must be an

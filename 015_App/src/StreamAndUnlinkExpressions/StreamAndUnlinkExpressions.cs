@@ -55,9 +55,9 @@ namespace StreamAndUnlinkExpressions
     /// </summary>
     public override int? ToNullableInt () => new int?();
 
-    public override global::A.ValueExpression ToCodeDom() => new DoubleCodeExpression (this);
+    public override global::CodeExpressions.ValueExpression ToCodeDom() => new DoubleCodeExpression (this);
 
-    public override global::A.ValueExpression ToCodeDomWithArgs(CodeExpression[] ba) => new DoubleCodeExpression (this);
+    public override global::CodeExpressions.ValueExpression ToCodeDomWithArgs(CodeExpression[] ba) => new DoubleCodeExpression (this);
 
     public override string ToString()
     {
@@ -99,7 +99,7 @@ namespace StreamAndUnlinkExpressions
     /// Holds a copy of the constant taken at construction and renders it as a CodeDom expression.
     /// </summary>
     protected class DoubleCodeExpression : global::d.ArgumentExpression,
-    global::A.ValueExpression
+    global::CodeExpressions.ValueExpression
     {
       public DoubleCodeExpression (DoubleConstant ba)
       {

@@ -1,6 +1,7 @@
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using ExpressionTree;

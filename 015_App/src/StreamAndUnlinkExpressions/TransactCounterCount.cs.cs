@@ -77,12 +77,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterCountDynamicsExpression (r);\n}})", countEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new CountBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateExpression (CodeExpression [] args)
+		public override CodeExpressions.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new CountBuilder (this, args);
 		}
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.count(" + countEntity + ")";
 		}
 		
-		protected class CountBuilder : d.ArgumentExpression, A.ValueExpression
+		protected class CountBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public CountBuilder (TransactCounterCount ext)

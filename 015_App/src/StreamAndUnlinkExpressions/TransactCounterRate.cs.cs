@@ -77,12 +77,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterRateDynamicsExpression (r);\n}})", rateEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new RateBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateExpression (CodeExpression [] args)
+		public override CodeExpressions.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new RateBuilder (this, args);
 		}
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.rate(" + rateEntity + ")";
 		}
 		
-		protected class RateBuilder : d.ArgumentExpression, A.ValueExpression
+		protected class RateBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public RateBuilder (TransactCounterRate ext)

@@ -77,12 +77,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterTotalCountDynamicsExpression (r);\n}})", totalEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new TotalCountBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateExpression (CodeExpression [] args)
+		public override CodeExpressions.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new TotalCountBuilder (this, args);
 		}
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.totalCount(" + totalEntity + ")";
 		}
 		
-		protected class TotalCountBuilder : d.ArgumentExpression, A.ValueExpression
+		protected class TotalCountBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public TotalCountBuilder (TransactCounterTotalCount ext)

@@ -66,12 +66,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Delay(function() {{\n  var x = simulation.Delay(function() {{ return {0}.get_Map().eval().get_Item({1}); }});\n  return simulation.Return(TranslationOptionModule.TransferBlock (x));\n}})", directive, sourceUnit.GetName ());
 		}
 		
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new TransferBlockBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateExpression (CodeExpression [] args)
+		public override CodeExpressions.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new TransferBlockBuilder (this, args);
 		}
@@ -122,7 +122,7 @@ namespace StreamAndUnlinkExpressions
 			return new BlockExpressions.BlockTransfer (ExpressionTree.ExpressionNode.Of (sourceUnit.Parameter ()));
 		}
 		
-		protected class TransferBlockBuilder : d.CountExpressionBase, A.ValueExpression
+		protected class TransferBlockBuilder : d.CountExpressionBase, CodeExpressions.ValueExpression
 		{
 			public TransferBlockBuilder (TransferBlock ext)
 			{

@@ -1,5 +1,6 @@
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using a;

@@ -2,6 +2,7 @@ using System;
 using System.CodeDom;
 using System.Diagnostics;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using a;

@@ -2,7 +2,7 @@ namespace Translation
 {
     using System;
     using ExpressionSemantics;
-    using A;
+    using CodeExpressions;
     using C;
     using ExpressionTree;
     using CD = System.CodeDom;

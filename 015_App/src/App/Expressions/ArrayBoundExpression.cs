@@ -147,12 +147,12 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this, e);
 		}
@@ -184,7 +184,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code of the bound function.
 		/// </summary>
-		protected class ArrayBoundCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class ArrayBoundCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ArrayBoundExpression owner;
 			private CodeExpression[] arguments;
@@ -205,7 +205,7 @@ namespace App.Expressions
 				this.arguments = arguments;
 			}
 
-			private global::A.ValueExpression InnerBuilder()
+			private global::CodeExpressions.ValueExpression InnerBuilder()
 			{
 				if (arguments == null)
 				{

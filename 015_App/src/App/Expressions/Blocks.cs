@@ -516,7 +516,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new AddMethodCall(this);
     }
@@ -526,7 +526,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AddMethodCall(this, args);
     }
@@ -545,7 +545,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// <summary>
     /// Represents the code of the operation that adds a value to sampling statistics.
     /// </summary>
-    protected class AddMethodCall : d.IntStatsExpression, A.ValueExpression, d.DoubleStatsExpression
+    protected class AddMethodCall : d.IntStatsExpression, CodeExpressions.ValueExpression, d.DoubleStatsExpression
     {
         private readonly SamplingStatsAdd owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -742,7 +742,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new AppendMethodCall(this);
     }
@@ -752,7 +752,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AppendMethodCall(this, args);
     }
@@ -771,7 +771,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// <summary>
     /// Represents the code of the operation that appends sampling statistics.
     /// </summary>
-    protected class AppendMethodCall : d.IntStatsExpression, A.ValueExpression, d.DoubleStatsExpression
+    protected class AppendMethodCall : d.IntStatsExpression, CodeExpressions.ValueExpression, d.DoubleStatsExpression
     {
         private readonly SamplingStatsAppend owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -1039,7 +1039,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new StatPropertyReference(this);
     }
@@ -1049,7 +1049,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StatPropertyReference(this, args);
     }
@@ -1088,7 +1088,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for sampling statistics.
     /// </summary>
-    protected class StatPropertyReference : d.ArgumentExpression, A.ValueExpression
+    protected class StatPropertyReference : d.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly SamplingStatsAccessor owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -1197,7 +1197,7 @@ public class SamplingStatsAccessor : ComputedExpression
             // strict check having already succeeded. An operand that is neither integer nor double
             // statistics ends in InvalidOperationException.
             ExpressionSemantics.ActionShape shape = owner.stats.ResultKind().GetShape();
-            A.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
+            CodeExpressions.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             // The shape picks which interface the operand builder is cast to. Integer statistics
             // go through CreateStatement, and double statistics through CreateExpression.
             if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
@@ -1486,7 +1486,7 @@ public class GeneratorBySignal : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new SignalGeneratorExpression(this);
     }
@@ -1496,7 +1496,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new SignalGeneratorExpression(this, args);
     }
@@ -1515,7 +1515,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <summary>
     /// Represents the code of the "BlockGenerator.bySignal" generator.
     /// </summary>
-    protected class SignalGeneratorExpression : d.BlockGeneratorExpression, A.ValueExpression
+    protected class SignalGeneratorExpression : d.BlockGeneratorExpression, CodeExpressions.ValueExpression
     {
         private readonly d.IEmptySignal signal;
 
@@ -1818,7 +1818,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new StorageHoldingTimeExpression(this);
     }
@@ -1828,7 +1828,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StorageHoldingTimeExpression(this, args);
     }
@@ -1847,7 +1847,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for storages.
     /// </summary>
-    protected class StorageHoldingTimeExpression : d.ArgumentExpression, A.ValueExpression
+    protected class StorageHoldingTimeExpression : d.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly d.IBlockStart storage;
 

@@ -61,12 +61,12 @@ namespace App.Expressions
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationChangedBlockExpression (r));\n}})", inner.ToScript(s));
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new ReferenceChanged.ReferenceChangedCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ReferenceChanged.ReferenceChangedCodeBuilder(this, e);
 		}
@@ -80,7 +80,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code of the reference change signal.
 		/// </summary>
-		protected class ReferenceChangedCodeBuilder : global::d.IEmptySignal, global::A.ValueExpression
+		protected class ReferenceChangedCodeBuilder : global::d.IEmptySignal, global::CodeExpressions.ValueExpression
 		{
 			private global::d.ReferenceExpression reference;
 			

@@ -130,12 +130,12 @@ namespace App.Expressions
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.ReferenceComputationValueBlockExpression (r));\n}})", inner.ToScript(s));
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new ReferenceValue.ReferenceValueCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ReferenceValue.ReferenceValueCodeBuilder(this, e);
 		}
@@ -149,7 +149,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code that reads the reference value.
 		/// </summary>
-		protected class ReferenceValueCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression, global::d.RawExpression, global::d.TimeReadExpression, global::d.CodeBuilderStatsBase, global::d.FinalExpression
+		protected class ReferenceValueCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression, global::d.RawExpression, global::d.TimeReadExpression, global::d.CodeBuilderStatsBase, global::d.FinalExpression
 		{
 			private global::d.ReferenceExpression reference;
 			

@@ -77,12 +77,12 @@ namespace App.Expressions
 			return inner.ToScript (s);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this, e);
 		}
@@ -99,7 +99,7 @@ namespace App.Expressions
 		/// <remarks>
 		/// requireBlockChain(expr).
 		/// </remarks>
-		protected class RequireBlockChainCodeBuilder: global::d.CountExpressionBase, global::A.ValueExpression
+		protected class RequireBlockChainCodeBuilder: global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
 			/// <summary>
 			/// Must be a CountExpressionBase. Both constructors cast the argument's builder to it

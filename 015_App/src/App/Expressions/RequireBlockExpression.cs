@@ -60,12 +60,12 @@ namespace App.Expressions
             return Argument.ToScript(x);
         }
 
-        public override global::A.ValueExpression CreateCodeExpression()
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression()
         {
             return new BlockBuilder(this);
         }
 
-        public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] x)
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] x)
         {
             return new BlockBuilder(this, x);
         }
@@ -75,7 +75,7 @@ namespace App.Expressions
             return "requireBlock(" + Argument + ")";
         }
 
-        protected class BlockBuilder : D, global::A.ValueExpression
+        protected class BlockBuilder : D, global::CodeExpressions.ValueExpression
         {
             /// <summary>
             /// Initializes an instance of the class.

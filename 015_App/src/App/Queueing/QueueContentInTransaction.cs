@@ -2,6 +2,7 @@ using System.CodeDom;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using ExpressionTree;

@@ -176,13 +176,13 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression CreateExpression()
+		public override CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new AccumulatorExpression(this);
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateExpression(CodeExpression[] arguments)
 		{
 			return new AccumulatorExpression(this, arguments);
 		}
@@ -378,7 +378,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression CreateExpression()
+			public override CodeExpressions.ValueExpression CreateExpression()
 			{
 				// Reading works only through BuildCodeWith, which builds the same read whatever
 				// arguments it is given.
@@ -386,19 +386,19 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
+			public override CodeExpressions.ValueExpression CreateExpression(CodeExpression[] arguments)
 			{
 				return new ElementReadExpression(this);
 			}
 
 			/// <summary>Generate a code getting the exclusive data type.</summary>
-			public virtual A.ValueExpression AsWritable()
+			public virtual CodeExpressions.ValueExpression AsWritable()
 			{
 				return new ElementWriteExpression(this);
 			}
 
 			/// <summary>Generate a code getting the exclusive data type.</summary>
-			public virtual A.ValueExpression AsWritableWith(CodeExpression[] arguments)
+			public virtual CodeExpressions.ValueExpression AsWritableWith(CodeExpression[] arguments)
 			{
 				// Writing works only through the argument-free AsWritable.
 				throw new InvalidOperationException();
@@ -477,7 +477,7 @@ namespace App.Translation
 			}
 			
 			/// <summary>Represents an expression that reads the array item.</summary>
-			protected partial class ElementReadExpression : d.ArgumentExpression, A.ValueExpression
+			protected partial class ElementReadExpression : d.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private global::App.Translation.ArrayAccumulator.ArrayElementAccess A;
 				/// <summary>Initialize the instance.</summary>
@@ -510,7 +510,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Represents an expression that returns an exclusive data.</summary>
-			protected partial class ElementWriteExpression : d.V, A.ValueExpression
+			protected partial class ElementWriteExpression : d.V, CodeExpressions.ValueExpression
 			{
 				private global::App.Translation.ArrayAccumulator.ArrayElementAccess byy;
 				/// <summary>Initialize the instance.</summary>
@@ -554,7 +554,7 @@ namespace App.Translation
 		}
 		
 		/// <summary>Represents an expression of the array accumulator.</summary>
-		protected partial class AccumulatorExpression : d.n, A.ValueExpression, d.Z
+		protected partial class AccumulatorExpression : d.n, CodeExpressions.ValueExpression, d.Z
 		{
 			private System.CodeDom.CodeExpression[] bzb;
 			private global::App.Translation.ArrayAccumulator bza;
@@ -591,7 +591,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate the code with the additional arguments.</summary>
-			public A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+			public CodeExpressions.ValueExpression BuildCodeWith(CodeExpression[] arguments)
 			{
 				// Stored arguments come before the new ones.
 				return this.bza.bys.a().Z().A(this.CombineArguments(arguments));

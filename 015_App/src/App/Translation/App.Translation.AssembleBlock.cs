@@ -80,13 +80,13 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCode()
+		public override CodeExpressions.ValueExpression BuildCode()
 		{
 			return new AssembleExpression(this);
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression BuildCodeWith(CodeExpression[] arguments)
 		{
 			return new AssembleExpression(this, arguments);
 		}
@@ -166,7 +166,7 @@ namespace App.Translation
 		}
 		
 		/// <summary>Represents a definition.</summary>
-		protected partial class AssembleExpression : d.CountExpressionBase, A.ValueExpression
+		protected partial class AssembleExpression : d.CountExpressionBase, CodeExpressions.ValueExpression
 		{
 			/// <summary>Initializes a new instance of the class.</summary>
 			public AssembleExpression(

@@ -84,13 +84,13 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCode()
+		public override CodeExpressions.ValueExpression BuildCode()
 		{
 			return new AssignExpression(this);
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression BuildCodeWith(CodeExpression[] arguments)
 		{
 			return new AssignExpression(this, arguments);
 		}
@@ -171,7 +171,7 @@ namespace App.Translation
 		}
 		
 		/// <summary>Represents a definition.</summary>
-		protected partial class AssignExpression : d.CountExpressionBase, A.ValueExpression
+		protected partial class AssignExpression : d.CountExpressionBase, CodeExpressions.ValueExpression
 		{
 			/// <summary>Initializes a new instance of the class.</summary>
 			public AssignExpression(

@@ -8,7 +8,7 @@ namespace App.Translation
 	/// </summary>
 	public partial class ConveyorBlock : global::Translation.ComputationBase
 	{
-		protected partial class ConveyorReference : global::Translation.CellValue, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class ConveyorReference : global::Translation.CellValue, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] indices;
 			private global::App.Translation.ConveyorBlock owner;
@@ -67,22 +67,22 @@ namespace App.Translation
 			/// The four accessors map to parts of the same descriptor: first is max inflow, second
 			/// outflow, third overflow, fourth leakage flow.
 			/// </summary>
-			public A.ValueExpression ReferenceFirst ()
+			public CodeExpressions.ValueExpression ReferenceFirst ()
 			{
 				return ReferenceTo (this.owner.descr.MaxInflow ());
 			}
 
-			public A.ValueExpression ReferenceSecond ()
+			public CodeExpressions.ValueExpression ReferenceSecond ()
 			{
 				return ReferenceTo (this.owner.descr.Outflow ());
 			}
 
-			public A.ValueExpression ReferenceThird ()
+			public CodeExpressions.ValueExpression ReferenceThird ()
 			{
 				return ReferenceTo (this.owner.descr.Overflow ());
 			}
 
-			public A.ValueExpression ReferenceFourth ()
+			public CodeExpressions.ValueExpression ReferenceFourth ()
 			{
 				return ReferenceTo (this.owner.descr.LeakageFlow ());
 			}
@@ -91,7 +91,7 @@ namespace App.Translation
 			/// This reference's indices are passed through, so a reference to an element reaches
 			/// the same element of the part. Without indices the plain reference is used.
 			/// </summary>
-			private A.ValueExpression ReferenceTo (ExpressionSemantics.EvalContext unit) 
+			private CodeExpressions.ValueExpression ReferenceTo (ExpressionSemantics.EvalContext unit) 
 			{
 				if (unit != null) {
 					if (this.indices == null)
@@ -212,12 +212,12 @@ namespace App.Translation
 		/// Each reference holds this block rather than its descriptor, so it always reads the
 		/// descriptor this block holds.
 		/// </summary>
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new ConveyorBlock.ConveyorReference (this);
 		}
 
-		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+		public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new ConveyorBlock.ConveyorReference (this, indices);
 		}
@@ -652,7 +652,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class MaxInflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class MaxInflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class MaxInflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.MaxInflowBlock owner;
@@ -755,12 +755,12 @@ namespace App.Translation
 				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this, indices);
 			}
@@ -806,7 +806,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OutflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OutflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class OutflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OutflowBlock owner;
@@ -916,12 +916,12 @@ namespace App.Translation
 				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this, indices);
 			}
@@ -967,7 +967,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OverflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OverflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class OverflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OverflowBlock owner;
@@ -1070,12 +1070,12 @@ namespace App.Translation
 				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this, indices);
 			}
@@ -1121,7 +1121,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class LeakageFlowBlock: global::Translation.ComputationBase
 		{
-			protected partial class LeakageFlowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class LeakageFlowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.LeakageFlowBlock owner;
@@ -1224,12 +1224,12 @@ namespace App.Translation
 				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this, indices);
 			}

@@ -10,7 +10,7 @@ namespace App.Translation
 		/// <summary>
 		/// Represents the operation.
 		/// </summary>
-		protected class CountReference: d.CountExpressionBase, A.ValueExpression
+		protected class CountReference: d.CountExpressionBase, CodeExpressions.ValueExpression
 		{
 			/// <summary>
 			/// Initializes a new instance.
@@ -107,12 +107,12 @@ namespace App.Translation
 			return string.Format ("simulation.Bind({0}, function(c) {{\n  return simulation.Return (TranslationOptionModule.CountBlock(c));\n}})", this.operand.ToScript (scope));
 		}
 
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new CountBlock.CountReference (this);
 		}
 
-		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+		public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new CountBlock.CountReference (this, indices);
 		}

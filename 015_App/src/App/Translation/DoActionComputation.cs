@@ -2,6 +2,7 @@ using System;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;

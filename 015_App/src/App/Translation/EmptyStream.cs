@@ -1,6 +1,7 @@
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using c;

@@ -4,6 +4,7 @@ using System.CodeDom;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;

@@ -5,6 +5,7 @@ using System.CodeDom;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using c;
 using C;
 using d;

@@ -80,12 +80,12 @@ namespace Translation.Expressions
 			return "simulation.Return(TranslationOptionModule.RandomBlockExpression(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomPairCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomPairCodeFactory(this, arguments);
 		}
@@ -125,7 +125,7 @@ namespace Translation.Expressions
 			return "random(" + csf + ", " + csg + ")";
 		}
 		
-		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionTree.Operand a;
 			private global::ExpressionTree.Operand csh;

@@ -10,6 +10,7 @@ using System.Numerics;
 using a;
 using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using d;
