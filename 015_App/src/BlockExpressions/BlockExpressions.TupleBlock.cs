@@ -117,7 +117,7 @@ namespace BlockExpressions
 			}
 			if (this.bov.Length == 0)
 			{
-				throw new global::d.CompilationError(this,
+				throw new global::ExpressionCompilation.CompilationError(this,
 					"Invalid sizes");
 			}
 			if (this.bot == null)
@@ -382,7 +382,7 @@ namespace BlockExpressions
 					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
 						// The error points at the offending item rather than the whole tuple.
-						throw new global::d.CompilationError(this.bos[index],
+						throw new global::ExpressionCompilation.CompilationError(this.bos[index],
 							"Expected a scalar");
 					}
 				}

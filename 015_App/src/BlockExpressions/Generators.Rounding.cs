@@ -10,6 +10,7 @@ using B;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
 
 using App.Expressions;

@@ -7,6 +7,7 @@ using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Expressions;
 using Translation;
 

@@ -16,6 +16,7 @@ using StreamAndUnlinkExpressions;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 
 namespace Blocks;
 

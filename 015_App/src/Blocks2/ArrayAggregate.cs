@@ -10,6 +10,7 @@ using D;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 namespace Blocks2

@@ -64,7 +64,7 @@ namespace Blocks2
 				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apx);
 			} else {
 				// The error is reported against the argument, not against this expression.
-				throw new global::d.CompilationError (cit, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cit, "Expected the facility entity");
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace Blocks2
 			return "Facility.utilisationCount(" + cit + ")";
 		}
 
-		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class FacilityUtilisationCountBinding : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			public

@@ -71,7 +71,7 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.L (cix.W().A())) {
 				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.are);
 			} else {
-				throw new global::d.CompilationError (cix, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cix, "Expected the facility entity");
 			}
 		}
 

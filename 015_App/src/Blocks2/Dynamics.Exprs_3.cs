@@ -71,7 +71,7 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.L (cjb.W().A())) {
 				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.arc);
 			} else {
-				throw new global::d.CompilationError (cjb, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cjb, "Expected the facility entity");
 			}
 		}
 

@@ -61,7 +61,7 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.B (t)) {
 				return global::ExpressionSemantics.ActionShape.aqi;
 			} else {
-				throw new global::d.CompilationError (cjf, "Expected a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError (cjf, "Expected a scalar expression");
 			}
 		}
 
@@ -182,19 +182,19 @@ namespace Blocks2
 
 		protected class GatherBinding : global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
-			private global::d.ArgumentExpression A;
+			private global::ExpressionCompilation.ArgumentExpression A;
 			public
 			GatherBinding (GatherExpression This)
 			{
 				// The cast goes through object, so a value of another type fails only at run time
 				// with an InvalidCastException.
-				this.A = (global::d.ArgumentExpression)(object)This.cjf.A ();
+				this.A = (global::ExpressionCompilation.ArgumentExpression)(object)This.cjf.A ();
 			}
 
 			public
 			GatherBinding (GatherExpression This, global::System.CodeDom.CodeExpression[] index)
 			{
-				this.A = (global::d.ArgumentExpression)(object)This.cjf.A (index);
+				this.A = (global::ExpressionCompilation.ArgumentExpression)(object)This.cjf.A (index);
 			}
 
 			public virtual global::System.CodeDom.CodeExpression GetMainExpression ()

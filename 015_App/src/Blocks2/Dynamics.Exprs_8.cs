@@ -85,7 +85,7 @@ namespace Blocks2
 			} else {
 				// The error is reported against cjr with the text A.s.A looks up for
 				// Scalar_Init_Integ.
-				throw new global::d.CompilationError (cjr, global::A.s.A("Scalar_Init_Integ"));
+				throw new global::ExpressionCompilation.CompilationError (cjr, global::A.s.A("Scalar_Init_Integ"));
 			}
 		}
 
@@ -203,7 +203,7 @@ namespace Blocks2
 				 global::ExpressionTree.ExpressionNode.A (cjo.aD().Z()));
 		}
 
-		protected partial class IntegBinding : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected partial class IntegBinding : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cjs;
 			private global::Blocks2.IntegExpression A;
@@ -328,7 +328,7 @@ namespace Blocks2
 						new global::ExpressionSemantics.TypeRef (
 							global::ExpressionSemantics.ActionShape.apu);
 				} else {
-					throw new global::d.CompilationError (cju, global::A.s.A("Scalar_Diff_Integ"));
+					throw new global::ExpressionCompilation.CompilationError (cju, global::A.s.A("Scalar_Diff_Integ"));
 				}
 			}
 

@@ -8,6 +8,7 @@ using D;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 namespace Blocks2

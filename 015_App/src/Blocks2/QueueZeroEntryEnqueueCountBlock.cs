@@ -7,6 +7,7 @@ namespace Blocks2
     using C;
     using ExpressionTree;
     using d;
+    using ExpressionCompilation;
     using Translation;
     using CD = System.CodeDom;
 

@@ -58,9 +58,9 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
 				return global::ExpressionSemantics.ActionShape.aqn;
 			} else if (global::ExpressionSemantics.ActionShape.B(first)) {
-				throw new global::d.CompilationError(cty, "Expected the second argument to be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cty, "Expected the second argument to be a scalar expression");
 			} else {
-				throw new global::d.CompilationError(ctx, "Expected the first argument to be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctx, "Expected the first argument to be a scalar expression");
 			}
 		}
 		
@@ -129,20 +129,20 @@ namespace Blocks2
 		
 		protected partial class RandomIntStreamCodeFactory : global::d.IEmptyStream, CodeExpressions.ValueExpression
 		{
-			private global::d.ArgumentExpression a;
-			private global::d.ArgumentExpression A;
+			private global::ExpressionCompilation.ArgumentExpression a;
+			private global::ExpressionCompilation.ArgumentExpression A;
 			public RandomIntStreamCodeFactory(RandomIntStreamExpression owner)
 			{
 				// Each cast throws InvalidCastException if the operand's generator is not an
 				// ArgumentExpression.
-				this.A = (global::d.ArgumentExpression)owner.ctx.A();
-				this.a = (global::d.ArgumentExpression)owner.cty.A();
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.ctx.A();
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cty.A();
 			}
 			
 			public RandomIntStreamCodeFactory(RandomIntStreamExpression owner, System.CodeDom.CodeExpression[] arguments)
 			{
-				this.A = (global::d.ArgumentExpression)owner.ctx.A(arguments);
-				this.a = (global::d.ArgumentExpression)owner.cty.A(arguments);
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.ctx.A(arguments);
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cty.A(arguments);
 			}
 		
 			public virtual System.CodeDom.CodeExpression BuildStreamCode()

@@ -58,9 +58,9 @@ namespace Blocks2
 			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
 				return global::ExpressionSemantics.ActionShape.aqn;
 			} else if (global::ExpressionSemantics.ActionShape.B(first)) {
-				throw new global::d.CompilationError(cup, "Expected the second argument to be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cup, "Expected the second argument to be a scalar expression");
 			} else {
-				throw new global::d.CompilationError(cuo, "Expected the first argument to be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cuo, "Expected the first argument to be a scalar expression");
 			}
 		}
 		
@@ -129,20 +129,20 @@ namespace Blocks2
 		
 		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, CodeExpressions.ValueExpression
 		{
-			private global::d.ArgumentExpression a;
-			private global::d.ArgumentExpression A;
+			private global::ExpressionCompilation.ArgumentExpression a;
+			private global::ExpressionCompilation.ArgumentExpression A;
 			public RandomStreamCodeFactory(RandomStreamExpression owner)
 			{
 				// The casts throw InvalidCastException unless each operand's generator is an
 				// ArgumentExpression.
-				this.A = (global::d.ArgumentExpression)owner.cuo.A();
-				this.a = (global::d.ArgumentExpression)owner.cup.A();
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.cuo.A();
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cup.A();
 			}
 			
 			public RandomStreamCodeFactory(RandomStreamExpression owner, System.CodeDom.CodeExpression[] arguments)
 			{
-				this.A = (global::d.ArgumentExpression)owner.cuo.A(arguments);
-				this.a = (global::d.ArgumentExpression)owner.cup.A(arguments);
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.cuo.A(arguments);
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cup.A(arguments);
 			}
 		
 			public virtual System.CodeDom.CodeExpression BuildStreamCode()

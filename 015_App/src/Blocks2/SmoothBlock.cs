@@ -9,6 +9,7 @@ using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 using AppExpr = App.Expressions;

@@ -7,6 +7,7 @@ using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using Translation;
 using App.Expressions;

@@ -9,6 +9,7 @@ using B;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using F;
 using Translation;

@@ -7,6 +7,7 @@ using C;
 using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using Blocks;
 using Blocks2;
 using StreamAndUnlinkExpressions;

@@ -9,6 +9,7 @@ using C;
 using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using Translation;
 using Blocks2;
 using StreamAndUnlinkExpressions;

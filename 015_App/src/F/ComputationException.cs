@@ -42,7 +42,7 @@ namespace F
 
 		public override TypeRef RequireKind ()
 		{
-			throw new d.CompilationError (this, this.message);
+			throw new ExpressionCompilation.CompilationError (this, this.message);
 		}
 
 		public override string ToScript (string monad)

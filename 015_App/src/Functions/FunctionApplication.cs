@@ -10,6 +10,7 @@ using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 
 namespace Functions;
 

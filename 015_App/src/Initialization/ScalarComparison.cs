@@ -80,12 +80,12 @@ namespace Initialization
 			shape = shape.Unify(leftShape);
 			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				throw new global::d.CompilationError(this, "The left expression must be a scalar");
+				throw new global::ExpressionCompilation.CompilationError(this, "The left expression must be a scalar");
 			}
 			shape = shape.Unify(rightShape);
 			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				throw new global::d.CompilationError(this, "The right expression must be a scalar");
+				throw new global::ExpressionCompilation.CompilationError(this, "The right expression must be a scalar");
 			}
 			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{
@@ -205,7 +205,7 @@ namespace Initialization
 		/// <summary>
 		/// Builds the code of the comparison.
 		/// </summary>
-		protected class ScalarComparisonCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class ScalarComparisonCodeBuilder : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ScalarComparison owner;
 			private CodeExpression[] arguments;
@@ -264,8 +264,8 @@ namespace Initialization
 			{
 				// Both operand builders must be ArgumentExpression; any other builder throws
 				// InvalidCastException.
-				global::d.ArgumentExpression x = (global::d.ArgumentExpression)LeftBuilder();
-				global::d.ArgumentExpression y = (global::d.ArgumentExpression)RightBuilder();
+				global::ExpressionCompilation.ArgumentExpression x = (global::ExpressionCompilation.ArgumentExpression)LeftBuilder();
+				global::ExpressionCompilation.ArgumentExpression y = (global::ExpressionCompilation.ArgumentExpression)RightBuilder();
 				if (owner.leftType.IsInteger() && owner.rightType.IsInteger())
 				{
 					return Compare(x.BuildRight(), y.BuildRight());

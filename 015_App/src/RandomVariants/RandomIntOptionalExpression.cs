@@ -80,9 +80,9 @@ namespace RandomVariants
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctf.W().b()) {
-				throw new global::d.CompilationError(ctf, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctf, "The argument must be a scalar expression");
 			} else if (!ctg.W().b()) {
-				throw new global::d.CompilationError(ctg, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctg, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cth;
 			private global::RandomVariants.RandomIntOptionalExpression A;

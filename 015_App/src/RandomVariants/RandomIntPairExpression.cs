@@ -59,9 +59,9 @@ namespace RandomVariants
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!csw.W().b()) {
-				throw new global::d.CompilationError(csw, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csw, "The argument must be a scalar expression");
 			} else if (!csx.W().b()) {
-				throw new global::d.CompilationError(csx, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csx, "The argument must be a scalar expression");
 			} else {
 				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
@@ -125,7 +125,7 @@ namespace RandomVariants
 			return "randomInt(" + csw + ", " + csx + ")"; 
 		}
 		
-		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomIntPairCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionTree.Operand a;
 			private global::ExpressionTree.Operand csy;

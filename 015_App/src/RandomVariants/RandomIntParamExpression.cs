@@ -66,9 +66,9 @@ namespace RandomVariants
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctn.W().b()) {
-				throw new global::d.CompilationError(ctn, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctn, "The argument must be a scalar expression");
 			} else if (!cto.W().b()) {
-				throw new global::d.CompilationError(cto, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cto, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomIntParam(" + ctn + ", " + cto + ")";
 		}
 		
-		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] ctq;
 			private global::RandomVariants.RandomIntParamExpression A;

@@ -81,9 +81,9 @@ namespace RandomVariants
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cso.W().b()) {
-				throw new global::d.CompilationError(cso, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cso, "The argument must be a scalar expression");
 			} else if (!csp.W().b()) {
-				throw new global::d.CompilationError(csp, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csp, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] csq;
 			private global::RandomVariants.RandomOptionalExpression A;

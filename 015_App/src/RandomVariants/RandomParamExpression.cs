@@ -66,9 +66,9 @@ namespace RandomVariants
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cue.W().b()) {
-				throw new global::d.CompilationError(cue, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cue, "The argument must be a scalar expression");
 			} else if (!cuf.W().b()) {
-				throw new global::d.CompilationError(cuf, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cuf, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomParam(" + cue + ", " + cuf + ")";
 		}
 		
-		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cuh;
 			private global::RandomVariants.RandomParamExpression A;

@@ -60,7 +60,7 @@ namespace StreamAndUnlinkExpressions
 			}
 			else
 			{
-				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
+				throw new global::ExpressionCompilation.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
 		public override string BuildBindScript(string variable)
@@ -112,7 +112,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.averageHoldingTime' expression.</summary>
-		protected class Expression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class Expression : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

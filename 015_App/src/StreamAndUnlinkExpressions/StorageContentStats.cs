@@ -62,7 +62,7 @@ namespace StreamAndUnlinkExpressions
 			}
 			else
 			{
-				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
+				throw new global::ExpressionCompilation.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
 		public override string BuildBindScript(string variable)

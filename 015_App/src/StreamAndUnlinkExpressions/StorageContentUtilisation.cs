@@ -58,7 +58,7 @@ namespace StreamAndUnlinkExpressions
 			}
 			else
 			{
-				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
+				throw new global::ExpressionCompilation.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
 		public override string BuildBindScript(string variable)
@@ -111,7 +111,7 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.contentUtilisation' expression.</summary>
-		protected class UtilisationExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class UtilisationExpression : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>

@@ -45,7 +45,7 @@ public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
  return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntTimingStatsDynamics);
  }
  else {
- throw new global::d.CompilationError (this.operand, "Expected the storage entity");
+ throw new global::ExpressionCompilation.CompilationError (this.operand, "Expected the storage entity");
  }
 }
 public override string BuildBindScript (string scope) {
@@ -137,7 +137,7 @@ public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
  return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
- throw new global::d.CompilationError (this.operand, "Expected the storage entity");
+ throw new global::ExpressionCompilation.CompilationError (this.operand, "Expected the storage entity");
  }
 }
 public override string BuildBindScript (string scope) {
@@ -174,7 +174,7 @@ public override String ToString() {
 /// Besides the main expression, this also supplies the init and final expressions, all built from
 /// the owner's context alone.
 /// </summary>
-protected class QueueLengthExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression {
+protected class QueueLengthExpression : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression {
 		private global::ExpressionSemantics.EvalContext Context;
 public QueueLengthExpression (StorageQueueLength owner) {
  this.Context = owner.context;
@@ -225,7 +225,7 @@ public override global::ExpressionSemantics.TypeRef ResolveSourceEntity () {
  return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.IntDynamics);
  }
  else {
- throw new global::d.CompilationError (this.operand, "Expected the storage entity");
+ throw new global::ExpressionCompilation.CompilationError (this.operand, "Expected the storage entity");
  }
 }
 public override string BuildBindScript (string scope) {
@@ -262,7 +262,7 @@ public override String ToString() {
 /// Besides the main expression, this also supplies the init and final expressions, all built from
 /// the owner's context alone.
 /// </summary>
-protected class UsedContentExpression : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression {
+protected class UsedContentExpression : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression {
 		private global::ExpressionSemantics.EvalContext Context;
 public UsedContentExpression (StorageUsedContent owner) {
  this.Context = owner.context;
@@ -416,7 +416,7 @@ public TableFunctionExpression (TableFunction owner) {
 /// The emitted call is Interpolate(tableX&lt;i&gt;, tableY&lt;i&gt;, tableK&lt;i&gt;, input) on the
 /// fields AddMembers declared, so both must use the same context index.
 /// </summary>
-public virtual CodeExpression Evaluate (global::d.ArgumentExpression[] arguments) {
+public virtual CodeExpression Evaluate (global::ExpressionCompilation.ArgumentExpression[] arguments) {
  if (!(arguments.Length == 1)) {
  throw new global::d.TableException (this.owner, "The table function must have one scalar parameter");
  }
@@ -487,9 +487,9 @@ private global::ExpressionSemantics.ActionShape CheckShape (global::ExpressionSe
  }
  else {
  if (global::ExpressionSemantics.ActionShape.IsStream (streamShape)) {
- throw new global::d.CompilationError (this.count, "Expected the second argument to be an integer count");
+ throw new global::ExpressionCompilation.CompilationError (this.count, "Expected the second argument to be an integer count");
  }
- throw new global::d.CompilationError (this.stream, "Expected the first argument to be a stream");
+ throw new global::ExpressionCompilation.CompilationError (this.stream, "Expected the first argument to be a stream");
  }
 }
 public override global::ExpressionSemantics.TypeRef ResolveTargetEntity () {
@@ -537,17 +537,17 @@ public override String ToString() {
  return "Stream.take(" + this.stream + ", " + this.count + ")";
 }
 protected partial class StreamTakeExpression : global::d.IEmptyStream, global::CodeExpressions.ValueExpression {
-		private global::d.ArgumentExpression Count;
+		private global::ExpressionCompilation.ArgumentExpression Count;
 public StreamTakeExpression (StreamTake owner) {
  // The stream's code expression must implement IEmptyStream, and the count's must be an
  // ArgumentExpression. Anything else throws InvalidCastException at construction.
  this.Source = (global::d.IEmptyStream)owner.stream.CreateCodeExpression ();
- this.Count = (global::d.ArgumentExpression)owner.count.CreateCodeExpression ();
+ this.Count = (global::ExpressionCompilation.ArgumentExpression)owner.count.CreateCodeExpression ();
 }
 public StreamTakeExpression (StreamTake owner, global::System.CodeDom.CodeExpression[] arguments) {
  // The same casts apply as in the other constructor. The arguments are forwarded to both operands.
  this.Source = (global::d.IEmptyStream)owner.stream.CreateCodeExpression (arguments);
- this.Count = (global::d.ArgumentExpression)owner.count.CreateCodeExpression (arguments);
+ this.Count = (global::ExpressionCompilation.ArgumentExpression)owner.count.CreateCodeExpression (arguments);
 }
 public virtual global::System.CodeDom.CodeExpression BuildExpression () { return global::d.ExpressionFactory.TakeStream (this.Source, this.Count);}
 }

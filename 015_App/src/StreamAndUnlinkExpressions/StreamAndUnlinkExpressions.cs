@@ -98,7 +98,7 @@ namespace StreamAndUnlinkExpressions
     /// <summary>
     /// Holds a copy of the constant taken at construction and renders it as a CodeDom expression.
     /// </summary>
-    protected class DoubleCodeExpression : global::d.ArgumentExpression,
+    protected class DoubleCodeExpression : global::ExpressionCompilation.ArgumentExpression,
     global::CodeExpressions.ValueExpression
     {
       public DoubleCodeExpression (DoubleConstant ba)

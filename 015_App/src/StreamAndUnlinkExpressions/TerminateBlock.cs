@@ -6,6 +6,7 @@ using B;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 using Blocks;
 using System.CodeDom;

@@ -63,7 +63,7 @@ namespace StreamAndUnlinkExpressions
 			if (ExpressionSemantics.ActionShape.IsTransactCounter (countEntity.RequireKind ().GetShape ())) {
 				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
-				throw new d.CompilationError (countEntity, "Expected the TransactCounter entity");
+				throw new ExpressionCompilation.CompilationError (countEntity, "Expected the TransactCounter entity");
 			}
 		}
 		
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.count(" + countEntity + ")";
 		}
 		
-		protected class CountBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected class CountBuilder : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public CountBuilder (TransactCounterCount ext)

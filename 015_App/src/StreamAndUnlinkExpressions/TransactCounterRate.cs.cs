@@ -63,7 +63,7 @@ namespace StreamAndUnlinkExpressions
 			if (ExpressionSemantics.ActionShape.IsTransactCounter (rateEntity.RequireKind ().GetShape ())) {
 				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterRateEntity);
 			} else {
-				throw new d.CompilationError (rateEntity, "Expected the TransactCounter entity");
+				throw new ExpressionCompilation.CompilationError (rateEntity, "Expected the TransactCounter entity");
 			}
 		}
 		
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.rate(" + rateEntity + ")";
 		}
 		
-		protected class RateBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected class RateBuilder : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public RateBuilder (TransactCounterRate ext)

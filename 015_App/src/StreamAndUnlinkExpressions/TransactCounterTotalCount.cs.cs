@@ -63,7 +63,7 @@ namespace StreamAndUnlinkExpressions
 			if (ExpressionSemantics.ActionShape.IsTransactCounter (totalEntity.RequireKind ().GetShape ())) {
 				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
-				throw new d.CompilationError (totalEntity, "Expected the TransactCounter entity");
+				throw new ExpressionCompilation.CompilationError (totalEntity, "Expected the TransactCounter entity");
 			}
 		}
 		
@@ -130,7 +130,7 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.totalCount(" + totalEntity + ")";
 		}
 		
-		protected class TotalCountBuilder : d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected class TotalCountBuilder : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext Owner;
 			public TotalCountBuilder (TransactCounterTotalCount ext)

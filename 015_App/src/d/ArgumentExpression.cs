@@ -1,4 +1,4 @@
-namespace d
+namespace ExpressionCompilation
 {
 	/// <summary>
 	/// A code expression that can be passed as an argument of the generated code.

@@ -1,6 +1,6 @@
 using System;
 
-namespace d
+namespace ExpressionCompilation
 {
 	/// <summary>
 	/// A model expression that cannot be translated: its type is not the one its place asks for.

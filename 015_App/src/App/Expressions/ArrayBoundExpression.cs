@@ -79,7 +79,7 @@ namespace App.Expressions
 			{
 				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
 				{
-					throw new global::d.CompilationError(this, "Invalid array dimension");
+					throw new global::ExpressionCompilation.CompilationError(this, "Invalid array dimension");
 				}
 				return global::ExpressionSemantics.ActionShape.Integer;
 			}
@@ -93,11 +93,11 @@ namespace App.Expressions
 					}
 					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				throw new global::d.CompilationError(this, "Invalid range dimension");
+				throw new global::ExpressionCompilation.CompilationError(this, "Invalid range dimension");
 			}
 			else
 			{
-				throw new global::d.CompilationError(inner, "Expected an array or range");
+				throw new global::ExpressionCompilation.CompilationError(inner, "Expected an array or range");
 			}
 		}
 		
@@ -184,7 +184,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code of the bound function.
 		/// </summary>
-		protected class ArrayBoundCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class ArrayBoundCodeBuilder : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ArrayBoundExpression owner;
 			private CodeExpression[] arguments;

@@ -462,18 +462,18 @@ public class SamplingStatsAdd : ComputedExpression
             if (ExpressionSemantics.ActionShape.IsInt(shape1))
                 return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                throw new d.CompilationError(sample, "Expected the first argument to be an integer expression");
+                throw new ExpressionCompilation.CompilationError(sample, "Expected the first argument to be an integer expression");
         }
         else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
             if (ExpressionSemantics.ActionShape.IsDouble(shape1))
                 return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                throw new d.CompilationError(sample, "Expected the first argument to be a scalar expression");
+                throw new ExpressionCompilation.CompilationError(sample, "Expected the first argument to be a scalar expression");
         }
         else
         {
-            throw new d.CompilationError(stats, "Expected the second argument to be a SamplingStats expression");
+            throw new ExpressionCompilation.CompilationError(stats, "Expected the second argument to be a SamplingStats expression");
         }
     }
 
@@ -598,11 +598,11 @@ public class SamplingStatsAdd : ComputedExpression
             return new System.CodeDom.CodeMethodInvokeExpression(ce1, "Add", new System.CodeDom.CodeExpression[] { ce2 });
         }
 
-        private d.ArgumentExpression ValueCode()
+        private ExpressionCompilation.ArgumentExpression ValueCode()
         {
             // A null args array means the operand builder is made without arguments. Otherwise the
             // same array is passed down unchanged to every operand.
-            return (d.ArgumentExpression)(args != null ? owner.sample.CreateCodeExpression(args) : owner.sample.CreateCodeExpression());
+            return (ExpressionCompilation.ArgumentExpression)(args != null ? owner.sample.CreateCodeExpression(args) : owner.sample.CreateCodeExpression());
         }
 
         private d.IntStatsExpression IntStatsCode()
@@ -689,18 +689,18 @@ public class SamplingStatsAppend : ComputedExpression
             if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
                 return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+                throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
         else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
             if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
                 return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+                throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
         else
         {
-            throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+            throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
     }
 
@@ -941,7 +941,7 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Int;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             case a.StatsOperation.Minimum:
             case a.StatsOperation.Maximum:
@@ -951,7 +951,7 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Double;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             case a.StatsOperation.Mean:
             case a.StatsOperation.Mean2:
@@ -963,7 +963,7 @@ public class SamplingStatsAccessor : ComputedExpression
                     else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
                         return ExpressionSemantics.ActionShape.Double;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             // Unlike the other branches, the strict check does not raise a CompilationError for an
             // operation it doesn't know. It returns Nothing like the lenient one.
@@ -1088,7 +1088,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for sampling statistics.
     /// </summary>
-    protected class StatPropertyReference : d.ArgumentExpression, CodeExpressions.ValueExpression
+    protected class StatPropertyReference : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly SamplingStatsAccessor owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -1421,7 +1421,7 @@ public class GeneratorBySignal : ComputedExpression
         }
         else
         {
-            throw new d.CompilationError(signal, "Unknown type of arrival events");
+            throw new ExpressionCompilation.CompilationError(signal, "Unknown type of arrival events");
         }
     }
 
@@ -1448,7 +1448,7 @@ public class GeneratorBySignal : ComputedExpression
         }
         else
         {
-            throw new d.CompilationError(signal, "Expected a signal computation");
+            throw new ExpressionCompilation.CompilationError(signal, "Expected a signal computation");
         }
     }
 
@@ -1798,7 +1798,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
         }
         else
         {
-            throw new d.CompilationError(storage, "Expected the storage entity");
+            throw new ExpressionCompilation.CompilationError(storage, "Expected the storage entity");
         }
     }
 
@@ -1847,7 +1847,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for storages.
     /// </summary>
-    protected class StorageHoldingTimeExpression : d.ArgumentExpression, CodeExpressions.ValueExpression
+    protected class StorageHoldingTimeExpression : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly d.IBlockStart storage;
 

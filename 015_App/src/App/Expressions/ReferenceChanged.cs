@@ -51,7 +51,7 @@ namespace App.Expressions
 			{
 				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Signal);
 			}
-			throw new global::d.CompilationError(inner, "Expected the reference entity");
+			throw new global::ExpressionCompilation.CompilationError(inner, "Expected the reference entity");
 		}
 		
 		public override string ToScript(string s)

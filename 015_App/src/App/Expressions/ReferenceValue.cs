@@ -107,9 +107,9 @@ namespace App.Expressions
 				{
 					return global::ExpressionSemantics.ActionShape.FloatTimingStats;
 				}
-				throw new global::d.CompilationError(inner, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
+				throw new global::ExpressionCompilation.CompilationError(inner, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
 			}
-			throw new global::d.CompilationError(inner, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
+			throw new global::ExpressionCompilation.CompilationError(inner, "Expected the reference entity of one of the following types: Ref<int>, Ref<float>, Ref<SamplingStats<int>>, Ref<SamplingStats<float>>, Ref<TimingStats<int>> or Ref<TimingStats<float>>");
 		}
 		
 		#pragma warning disable 1591
@@ -149,7 +149,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code that reads the reference value.
 		/// </summary>
-		protected class ReferenceValueCodeBuilder : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression, global::d.RawExpression, global::d.TimeReadExpression, global::d.CodeBuilderStatsBase, global::d.FinalExpression
+		protected class ReferenceValueCodeBuilder : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression, global::d.RawExpression, global::d.TimeReadExpression, global::d.CodeBuilderStatsBase, global::d.FinalExpression
 		{
 			private global::d.ReferenceExpression reference;
 			

@@ -55,7 +55,7 @@ namespace App.Expressions
 			}
 			else
 			{
-				throw new global::d.CompilationError (inner, "The argument must be a block chain expression");
+				throw new global::ExpressionCompilation.CompilationError (inner, "The argument must be a block chain expression");
 			}
 		}
 

@@ -42,7 +42,7 @@ namespace App.Expressions
         {
             // The error is raised with the wrapped argument as its operand, not with this
             // requireBlock wrapper.
-            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) throw new global::ExpressionCompilation.CompilationError(Argument, "The argument must be a block expression"); else return x;
         }
 
         public override global::ExpressionSemantics.TypeRef ResultKind()

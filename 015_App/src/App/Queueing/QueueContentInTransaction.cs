@@ -7,6 +7,7 @@ using B;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using Expressions;
 using Expressions2;

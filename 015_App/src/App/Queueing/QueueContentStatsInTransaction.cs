@@ -6,6 +6,7 @@ using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using F;
 using Blocks;

@@ -6,6 +6,7 @@ using Blocks2;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
 using System.CodeDom;
 using Translation;

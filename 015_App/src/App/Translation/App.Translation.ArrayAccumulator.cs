@@ -477,7 +477,7 @@ namespace App.Translation
 			}
 			
 			/// <summary>Represents an expression that reads the array item.</summary>
-			protected partial class ElementReadExpression : d.ArgumentExpression, CodeExpressions.ValueExpression
+			protected partial class ElementReadExpression : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private global::App.Translation.ArrayAccumulator.ArrayElementAccess A;
 				/// <summary>Initialize the instance.</summary>

@@ -54,7 +54,7 @@ namespace App.Translation
 			{
 				return global::ExpressionSemantics.ActionShape.aqi;
 			}
-			throw new d.CompilationError(this.bzd,
+			throw new ExpressionCompilation.CompilationError(this.bzd,
 				"Expected a scalar expression");
 		}
 		
@@ -172,9 +172,9 @@ namespace App.Translation
 			public AssembleExpression(
 				AssembleBlock block)
 			{
-				// The block must generate a d.ArgumentExpression; otherwise the cast throws
+				// The block must generate a ExpressionCompilation.ArgumentExpression; otherwise the cast throws
 				// InvalidCastException.
-				this.A = (d.ArgumentExpression)block.bzd.A();
+				this.A = (ExpressionCompilation.ArgumentExpression)block.bzd.A();
 			}
 
 			/// <summary>Initializes a new instance of the class.</summary>
@@ -182,7 +182,7 @@ namespace App.Translation
 				AssembleBlock block,
 				System.CodeDom.CodeExpression[] arguments)
 			{
-				this.A = (d.ArgumentExpression)block.bzd.A(arguments);
+				this.A = (ExpressionCompilation.ArgumentExpression)block.bzd.A(arguments);
 			}
 
 			/// <summary>Gets the portion value.</summary>

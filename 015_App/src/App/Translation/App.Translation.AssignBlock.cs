@@ -56,7 +56,7 @@ namespace App.Translation
 			{
 				return global::ExpressionSemantics.ActionShape.aqi;
 			}
-			throw new d.CompilationError(this.bzi,
+			throw new ExpressionCompilation.CompilationError(this.bzi,
 				"Expected a scalar expression");
 		}
 		
@@ -178,9 +178,9 @@ namespace App.Translation
 				AssignBlock block)
 			{
 				this.A = block.bzh;
-				// The value must generate a d.ArgumentExpression; otherwise the cast throws
+				// The value must generate a ExpressionCompilation.ArgumentExpression; otherwise the cast throws
 				// InvalidCastException.
-				this.bzj = (d.ArgumentExpression)block.bzi.A();
+				this.bzj = (ExpressionCompilation.ArgumentExpression)block.bzi.A();
 			}
 
 			/// <summary>Initializes a new instance of the class.</summary>
@@ -189,7 +189,7 @@ namespace App.Translation
 				System.CodeDom.CodeExpression[] arguments)
 			{
 				this.A = block.bzh;
-				this.bzj = (d.ArgumentExpression)block.bzi.A(arguments);
+				this.bzj = (ExpressionCompilation.ArgumentExpression)block.bzi.A(arguments);
 			}
 
 			/// <summary>Gets the portion value.</summary>

@@ -8,7 +8,7 @@ namespace App.Translation
 	/// </summary>
 	public partial class ConveyorBlock : global::Translation.ComputationBase
 	{
-		protected partial class ConveyorReference : global::Translation.CellValue, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class ConveyorReference : global::Translation.CellValue, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] indices;
 			private global::App.Translation.ConveyorBlock owner;
@@ -652,7 +652,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class MaxInflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class MaxInflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
+			protected partial class MaxInflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.MaxInflowBlock owner;
@@ -806,7 +806,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OutflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OutflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
+			protected partial class OutflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OutflowBlock owner;
@@ -967,7 +967,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OverflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OverflowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
+			protected partial class OverflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OverflowBlock owner;
@@ -1121,7 +1121,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class LeakageFlowBlock: global::Translation.ComputationBase
 		{
-			protected partial class LeakageFlowReference: global::d.ArgumentExpression, CodeExpressions.ValueExpression
+			protected partial class LeakageFlowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.LeakageFlowBlock owner;

@@ -87,7 +87,7 @@ namespace App.Translation
 			if (ExpressionSemantics.ActionShape.IsCounter (shape))
 				return ExpressionSemantics.ActionShape.Counter;
 			else
-				throw new d.CompilationError (this.operand, "Expected the transact counter");
+				throw new ExpressionCompilation.CompilationError (this.operand, "Expected the transact counter");
 		}
 
 		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()

@@ -64,7 +64,7 @@ namespace App.Translation
 			if (global::ExpressionSemantics.ActionShape.L (cip.W().A())) {
 				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apv);
 			} else {
-				throw new global::d.CompilationError (cip, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cip, "Expected the facility entity");
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace App.Translation
 			return "Facility.totalWaitTime(" + cip + ")";
 		}
 
-		protected class FacilityTotalWaitTimeBinding : global::d.ArgumentExpression, global::CodeExpressions.ValueExpression
+		protected class FacilityTotalWaitTimeBinding : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private global::ExpressionSemantics.EvalContext A;
 			public

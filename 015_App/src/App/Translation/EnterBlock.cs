@@ -7,6 +7,7 @@ using C;
 using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using F;
 using Blocks;
 using Blocks2;

@@ -8,6 +8,7 @@ using CodeExpressions;
 using C;
 using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Expressions;
 using Translation;
 using Blocks;

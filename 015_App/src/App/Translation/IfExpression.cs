@@ -9,6 +9,7 @@ using F;
 using a;
 using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Expressions;
 using Translation;
 using Blocks;

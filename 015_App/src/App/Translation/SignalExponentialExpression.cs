@@ -9,6 +9,7 @@ using C;
 using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using F;
 using Translation;
 

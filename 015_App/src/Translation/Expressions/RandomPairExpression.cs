@@ -60,9 +60,9 @@ namespace Translation.Expressions
 		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!csf.W().b()) {
-				throw new global::d.CompilationError(csf, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csf, "The argument must be a scalar expression");
 			} else if (!csg.W().b()) {
-				throw new global::d.CompilationError(csg, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csg, "The argument must be a scalar expression");
 			} else {
 				return new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.apv);
 			}
@@ -125,7 +125,7 @@ namespace Translation.Expressions
 			return "random(" + csf + ", " + csg + ")";
 		}
 		
-		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, CodeExpressions.ValueExpression
+		protected partial class RandomPairCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private global::ExpressionTree.Operand a;
 			private global::ExpressionTree.Operand csh;
