@@ -11,7 +11,7 @@ namespace Bindings
 		/// <summary>
 		/// The items of the collection.
 		/// </summary>
-		protected readonly List<F.ListItem> Items = new List<F.ListItem>();
+		protected readonly List<ItemLists.ListItem> Items = new List<ItemLists.ListItem>();
 
 		/// <summary>
 		/// Gets the number of items.
@@ -24,7 +24,7 @@ namespace Bindings
 		/// <summary>
 		/// Gets the item at the index.
 		/// </summary>
-		public virtual F.ListItem GetItemAt(int index)
+		public virtual ItemLists.ListItem GetItemAt(int index)
 		{
 			return Items[index];
 		}
@@ -32,7 +32,7 @@ namespace Bindings
 		/// <summary>
 		/// Replaces the item at the index.
 		/// </summary>
-		public virtual void SetItemAt(int index, F.ListItem item)
+		public virtual void SetItemAt(int index, ItemLists.ListItem item)
 		{
 			Items[index] = item;
 		}
@@ -40,7 +40,7 @@ namespace Bindings
 		/// <summary>
 		/// Adds an item at the end.
 		/// </summary>
-		public virtual void Add(F.ListItem item)
+		public virtual void Add(ItemLists.ListItem item)
 		{
 			Items.Add(item);
 		}
@@ -48,7 +48,7 @@ namespace Bindings
 		/// <summary>
 		/// Inserts an item at the index.
 		/// </summary>
-		public virtual void InsertItem(int index, F.ListItem item)
+		public virtual void InsertItem(int index, ItemLists.ListItem item)
 		{
 			Items.Insert(index, item);
 		}
@@ -56,7 +56,7 @@ namespace Bindings
 		/// <summary>
 		/// Removes the first occurrence of the item; false when it is not held.
 		/// </summary>
-		public virtual bool Remove(F.ListItem item)
+		public virtual bool Remove(ItemLists.ListItem item)
 		{
 			int index = IndexOf(item);
 			if (index >= 0)
@@ -86,7 +86,7 @@ namespace Bindings
 		/// <summary>
 		/// Whether the item is held.
 		/// </summary>
-		public virtual bool Contains(F.ListItem item)
+		public virtual bool Contains(ItemLists.ListItem item)
 		{
 			return IndexOf(item) >= 0;
 		}
@@ -94,7 +94,7 @@ namespace Bindings
 		/// <summary>
 		/// Gets the index of the item, or -1.
 		/// </summary>
-		public virtual int IndexOf(F.ListItem item)
+		public virtual int IndexOf(ItemLists.ListItem item)
 		{
 			return Items.IndexOf(item);
 		}
@@ -102,7 +102,7 @@ namespace Bindings
 		/// <summary>
 		/// Copies the items into the array, from the array index on.
 		/// </summary>
-		public virtual void CopyTo(F.ListItem[] items, int arrayIndex)
+		public virtual void CopyTo(ItemLists.ListItem[] items, int arrayIndex)
 		{
 			for (int i = 0; i < get_Count(); i++)
 			{
@@ -113,7 +113,7 @@ namespace Bindings
 		/// <summary>
 		/// Enumerates the items in order.
 		/// </summary>
-		public virtual IEnumerator<F.ListItem> GetEnumerator()
+		public virtual IEnumerator<ItemLists.ListItem> GetEnumerator()
 		{
 			for (int i = 0; i < get_Count(); i++)
 			{

@@ -1,4 +1,4 @@
-namespace F
+namespace ItemLists
 {
 	/// <summary>
 	/// An item of a list that an item collection holds.

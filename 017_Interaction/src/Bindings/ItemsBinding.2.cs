@@ -19,7 +19,7 @@ namespace Bindings
                 return this.jq.Count;
             }
 
-            public override global::F.ListItem GetItemAt(int index)
+            public override global::ItemLists.ListItem GetItemAt(int index)
             {
                 return this.jq[index];
             }
@@ -29,9 +29,9 @@ namespace Bindings
             /// the control's displayed Items at the same index. Every mutator must update all
             /// three, or indexes drift between list and display.
             /// </summary>
-            public override void SetItemAt(int index, global::F.ListItem node)
+            public override void SetItemAt(int index, global::ItemLists.ListItem node)
             {
-                global::F.ListItem oldValue = this.jq[index];
+                global::ItemLists.ListItem oldValue = this.jq[index];
                 // Assigning the identical instance returns early, so the item is not detached and
                 // re-attached and the display entry is not rebuilt.
                 if (object.ReferenceEquals(node, oldValue))
@@ -48,21 +48,21 @@ namespace Bindings
                 this.jp.it.Items[index] = ((global::Models.L)node).A();
             }
 
-            public override void Add(global::F.ListItem node)
+            public override void Add(global::ItemLists.ListItem node)
             {
                 this.jp.A(node);
                 this.jq.Add(node);
                 this.jp.it.Items.Add(((global::Models.L)node).A());
             }
 
-            public override void InsertItem(int index, global::F.ListItem node)
+            public override void InsertItem(int index, global::ItemLists.ListItem node)
             {
                 this.jp.A(node);
                 this.jq.Insert(index, node);
                 this.jp.it.Items.Insert(index, ((global::Models.L)node).A());
             }
 
-            public override bool Remove(global::F.ListItem node)
+            public override bool Remove(global::ItemLists.ListItem node)
             {
                 // Removal is by the backing list's IndexOf, so with duplicates only the first
                 // occurrence goes. A missing item returns false and changes nothing.
@@ -77,7 +77,7 @@ namespace Bindings
 
             public override void RemoveItemAt(int index)
             {
-                global::F.ListItem node = this.jq[index];
+                global::ItemLists.ListItem node = this.jq[index];
                 this.jp.a(node);
                 this.jq.RemoveAt(index);
                 this.jp.it.Items.RemoveAt(index);
@@ -87,7 +87,7 @@ namespace Bindings
             {
                 // Every item is detached before either list is emptied, so detach callbacks can
                 // still see the full collection.
-                foreach (global::F.ListItem node in this.jq)
+                foreach (global::ItemLists.ListItem node in this.jq)
                 {
                     this.jp.a(node);
                 }
@@ -95,22 +95,22 @@ namespace Bindings
                 this.jp.it.Items.Clear();
             }
 
-            public override bool Contains(global::F.ListItem node)
+            public override bool Contains(global::ItemLists.ListItem node)
             {
                 return this.jq.Contains(node);
             }
 
-            public override int IndexOf(global::F.ListItem node)
+            public override int IndexOf(global::ItemLists.ListItem node)
             {
                 return this.jq.IndexOf(node);
             }
 
-            public override void CopyTo(global::F.ListItem[] nodes, int arrayIndex)
+            public override void CopyTo(global::ItemLists.ListItem[] nodes, int arrayIndex)
             {
                 this.jq.CopyTo(nodes, arrayIndex);
             }
 
-            public override IEnumerator<global::F.ListItem> GetEnumerator()
+            public override IEnumerator<global::ItemLists.ListItem> GetEnumerator()
             {
                 return this.jq.GetEnumerator();
             }

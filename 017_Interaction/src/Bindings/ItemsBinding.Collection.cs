@@ -6,10 +6,10 @@ namespace Bindings
 	{
 		internal sealed partial class ItemsControlCollection
 		{
-			internal global::F.SelectionPresenter jp;
-			internal List<global::F.ListItem> jq = new List<global::F.ListItem>();
+			internal global::ItemLists.SelectionPresenter jp;
+			internal List<global::ItemLists.ListItem> jq = new List<global::ItemLists.ListItem>();
 
-			internal ItemsControlCollection(global::F.SelectionPresenter presenter)
+			internal ItemsControlCollection(global::ItemLists.SelectionPresenter presenter)
 			{
 				this.jp = presenter;
 			}

@@ -20,7 +20,7 @@ namespace Bindings
 		internal sealed class StatusProvider : global::Bindings.O
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Source;
+			public global::ItemLists.SelectionPresenter Source;
 			string global::Bindings.O.A()
 			{
 				// Reads the ref cell's current contents on every call, so later updates to iu are
@@ -105,10 +105,10 @@ namespace Bindings
 		internal sealed class SelectedItemForwarder : FSharpFunc<SelectionChangedEventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter ViewModel;
-			public List<global::F.ListItem> Items;
+			public global::ItemLists.SelectionPresenter ViewModel;
+			public List<global::ItemLists.ListItem> Items;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal SelectedItemForwarder(global::F.SelectionPresenter viewModel, List<global::F.ListItem> items)
+			internal SelectedItemForwarder(global::ItemLists.SelectionPresenter viewModel, List<global::ItemLists.ListItem> items)
 			{
 				this.ViewModel = viewModel;
 				this.Items = items;
@@ -119,15 +119,15 @@ namespace Bindings
 				// reported item always matches the control's state after the change, whatever the
 				// event carried.
 				int index = ((SelectingItemsControl)ViewModel.it).SelectedIndex;
-				global::F.SelectionPresenter presenter = ViewModel;
-				FSharpOption<global::F.ListItem> selected;
+				global::ItemLists.SelectionPresenter presenter = ViewModel;
+				FSharpOption<global::ItemLists.ListItem> selected;
 				// A negative index means no tab is selected; it is reported as None (null option)
 				// instead of indexing Items, which would throw. Items must stay in the same order
 				// as the tabs, or the wrong item is reported; an index past the end of Items
 				// throws ArgumentOutOfRangeException.
 				if (index >= 0)
 				{
-					selected = FSharpOption<global::F.ListItem>.Some(Items[index]);
+					selected = FSharpOption<global::ItemLists.ListItem>.Some(Items[index]);
 				}
 				else
 				{
@@ -190,10 +190,10 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedPrimary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedPrimary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedPrimary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
@@ -204,7 +204,7 @@ namespace Bindings
 				// Some(Item) is compared structurally with jm.contents, so when jm holds None or
 				// another item, nothing is raised. With several items subscribed to the same
 				// source, this check keeps only one of them forwarding.
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					// The presenter's own iw is passed as sender, not the original sender, so
 					// listeners on iv see one consistent source whichever item raised the event.
@@ -281,10 +281,10 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedSecondary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedSecondary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedSecondary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
@@ -293,7 +293,7 @@ namespace Bindings
 			{
 				// Same selected-item check as the primary handler: the event reaches jc only while
 				// Item is the selection in jm.
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					// This one and the next four raise different presenter events (jc, jd, je, jf,
 					// jg) but all pass jh as sender; moving one of them to another sender changes
@@ -369,17 +369,17 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedTertiary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedTertiary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedTertiary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
 			}
 			public override Unit Invoke(EventArgs args)
 			{
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					this.Presenter.jd.Trigger(this.Presenter.jh, args);
 					return null;
@@ -452,17 +452,17 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedQuaternary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedQuaternary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedQuaternary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
 			}
 			public override Unit Invoke(EventArgs args)
 			{
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					this.Presenter.je.Trigger(this.Presenter.jh, args);
 					return null;
@@ -535,17 +535,17 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedQuinary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedQuinary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedQuinary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
 			}
 			public override Unit Invoke(EventArgs args)
 			{
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					this.Presenter.jf.Trigger(this.Presenter.jh, args);
 					return null;
@@ -618,17 +618,17 @@ namespace Bindings
 		internal sealed class NotifyIfMatchedSenary : FSharpFunc<EventArgs, Unit>
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			public global::F.SelectionPresenter Presenter;
-			public global::F.ListItem Item;
+			public global::ItemLists.SelectionPresenter Presenter;
+			public global::ItemLists.ListItem Item;
 			[global::System.Diagnostics.DebuggerNonUserCode]
-			internal NotifyIfMatchedSenary(global::F.SelectionPresenter presenter, global::F.ListItem item)
+			internal NotifyIfMatchedSenary(global::ItemLists.SelectionPresenter presenter, global::ItemLists.ListItem item)
 			{
 				this.Presenter = presenter;
 				this.Item = item;
 			}
 			public override Unit Invoke(EventArgs args)
 			{
-				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::F.ListItem>>(FSharpOption<global::F.ListItem>.Some(Item), Presenter.jm.contents))
+				if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<global::ItemLists.ListItem>>(FSharpOption<global::ItemLists.ListItem>.Some(Item), Presenter.jm.contents))
 				{
 					this.Presenter.jg.Trigger(this.Presenter.jh, args);
 					return null;

@@ -3,7 +3,7 @@ using Avalonia.Controls;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 
-namespace F
+namespace ItemLists
 {
 	/// <summary>
 	/// Presents a list of items as the tabs of a tab control: the selected item, its status text,
