@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using App.Contracts;
 
-namespace F
+namespace SpatialStores
 {
     /// <summary>
     /// The spatial store behind KeyedCollection: it holds observable nodes and finds those whose

@@ -164,6 +164,6 @@ namespace App.Contracts
 
         internal object wrapperKey;
         internal object itemKey;
-        internal F.ItemStore store;
+        internal SpatialStores.ItemStore store;
     }
 }
