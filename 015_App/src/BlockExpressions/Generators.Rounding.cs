@@ -12,6 +12,7 @@ using ExpressionTree;
 using d;
 using ExpressionCompilation;
 using F;
+using ExpressionErrors;
 
 using App.Expressions;
 using Blocks;

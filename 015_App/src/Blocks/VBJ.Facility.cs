@@ -3,6 +3,7 @@ using ExpressionSemantics;
 using C;
 using ExpressionTree;
 using F;
+using ExpressionErrors;
 using Expressions;
 using Expressions2;
 using App.Expressions;

@@ -76,7 +76,7 @@ namespace App.Queueing
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
 				// The error is returned as the operand rather than thrown.
-				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+				return new ExpressionErrors.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
 			}
 			// Outside transact spaces the forward form yields a NaN placeholder, while the chained
 			// form builds a numbered derived unit.
@@ -91,7 +91,7 @@ namespace App.Queueing
 			}
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
-				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+				return new ExpressionErrors.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
 			}
 			return new AverageResidenceTimeExpression(inner).TranslateDirect(unit);
 		}

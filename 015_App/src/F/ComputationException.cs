@@ -5,7 +5,7 @@ using CodeExpressions;
 using C;
 using ExpressionTree;
 
-namespace F
+namespace ExpressionErrors
 {
 	/// <summary>
 	/// An expression that cannot be computed where it is used, with the message that says why.

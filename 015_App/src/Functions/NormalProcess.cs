@@ -67,7 +67,7 @@ namespace Functions
         /// </summary>
         public override global::ExpressionTree.Operand Bind(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).Translate(ne);
-            else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
+            else if (ne.GetScope().IsInsideBlock()) return (new global::ExpressionErrors.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.Bind(ne);
         }
         
@@ -76,7 +76,7 @@ namespace Functions
         /// </summary>
         public override global::ExpressionTree.Operand BindDeferred(global::ExpressionSemantics.EvalContext ne) {
             if (ne.GetScope().IsTopLevel()) return (new NormalFunction(this.xm, this.xsd)).TranslateDirect(ne);
-            else if (ne.GetScope().IsInsideBlock()) return (new global::F.ComputationException("The normal function can be used only on the top level of block computations"));
+            else if (ne.GetScope().IsInsideBlock()) return (new global::ExpressionErrors.ComputationException("The normal function can be used only on the top level of block computations"));
             else return base.BindDeferred(ne);
         }
         

@@ -195,7 +195,7 @@ namespace StreamAndUnlinkExpressions
         ErlangFunction x = new ErlangFunction (First, Second);
         return x.Translate (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The erlang function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The erlang function can be used only on the top level of block computations");
       } else {
         return base.Evaluate (cy);
       }
@@ -207,7 +207,7 @@ namespace StreamAndUnlinkExpressions
         ErlangFunction x = new ErlangFunction (First, Second);
         return x.TranslateDirect (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The erlang function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The erlang function can be used only on the top level of block computations");
       } else {
         return base.Simplify (cy);
       }
@@ -255,7 +255,7 @@ namespace StreamAndUnlinkExpressions
         ExponentialFunction y = new ExponentialFunction (First);
         return y.Translate (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The exponential function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The exponential function can be used only on the top level of block computations");
       } else {
         return base.Evaluate (cy);
       }
@@ -267,7 +267,7 @@ namespace StreamAndUnlinkExpressions
         ExponentialFunction y = new ExponentialFunction (First);
         return y.TranslateDirect (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The exponential function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The exponential function can be used only on the top level of block computations");
       } else {
         return base.Simplify (cy);
       }

@@ -2007,7 +2007,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
             // A nested transact sub-space gets an error node as the result instead of an
             // exception. The rewrite still finishes, and the message travels with the expression
             // tree.
-            return new F.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
+            return new ExpressionErrors.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
         }
         else
         {
@@ -2032,7 +2032,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
         {
             // This is the lazy counterpart of the nested-space case above. It returns the same
             // error node, so the two rewrite paths reject the same spaces in the same way.
-            return new F.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
+            return new ExpressionErrors.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
         }
         else
         {

@@ -29,7 +29,7 @@ namespace App.Expressions
 			}
 			if (unit.Space().IsBlockSpace())
 			{
-				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+				return new global::ExpressionErrors.ComputationException("The ref function cannot be nested within block computation");
 			}
 			return new RefComputation(argument).Rewrite(unit);
 		}
@@ -42,7 +42,7 @@ namespace App.Expressions
 			}
 			if (unit.Space().IsBlockSpace())
 			{
-				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+				return new global::ExpressionErrors.ComputationException("The ref function cannot be nested within block computation");
 			}
 			return new RefComputation(argument).RewriteLazy(unit);
 		}

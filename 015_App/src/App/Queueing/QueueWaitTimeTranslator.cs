@@ -4,6 +4,7 @@ using ExpressionTree;
 using a;
 using ExpressionSemantics;
 using F;
+using ExpressionErrors;
 using Expressions;
 
 namespace App.Queueing
