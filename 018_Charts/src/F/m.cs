@@ -14,7 +14,7 @@ using Point = Simulation.Qualeto.Point;
 using Simulation.Qualeto.Experiments;
 using Simulation.Qualeto.Results;
 
-namespace F
+namespace TextReportRendering
 {
 	/// <summary>
 	/// Renders a text report of every run: a line at each integration time while the stop
