@@ -146,7 +146,7 @@ public class TableProvider : IExperimentProvider<ExperimentWriter>
       entries.Add(new Tuple<int, FSharpRef<FSharpList<Tuple<string, string>>>>(i - 1, new FSharpRef<FSharpList<Tuple<string, string>>>(FSharpList<Tuple<string, string>>.Empty)));
     // The map is built here once, so every run's slot exists before any run writes into it.
     FSharpMap<int, FSharpRef<FSharpList<Tuple<string, string>>>> initValue = MapModule.OfSeq(entries);
-    return new H.TableRenderer(this, experimentFormatInfo, runCount, initValue);
+    return new TableRendering.TableRenderer(this, experimentFormatInfo, runCount, initValue);
   }
 }
 

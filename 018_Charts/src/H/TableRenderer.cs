@@ -12,7 +12,7 @@ using Point = Simulation.Qualeto.Point;
 using Simulation.Qualeto.Experiments;
 using Simulation.Qualeto.Results;
 
-namespace H
+namespace TableRendering
 {
 	/// <summary>
 	/// Renders a table for every run: the name and the value of each result at the end of the
