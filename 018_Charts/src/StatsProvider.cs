@@ -166,7 +166,7 @@ public class StatsProvider : IExperimentProvider<ExperimentWriter>
     FSharpRef<SamplingStats<double>[]> builders = new FSharpRef<SamplingStats<double>[]>(new SamplingStats<double>[0]);
     // One lock for the renderer, shared across runs, guards both the names and the builders.
     object syncRoot = new object();
-    return new f.StatsRenderer(this, experimentFormatInfo, variableNames, builders, syncRoot);
+    return new StatsRendering.StatsRenderer(this, experimentFormatInfo, variableNames, builders, syncRoot);
   }
 }
 #pragma warning restore 1591

@@ -11,7 +11,7 @@ using Point = Simulation.Qualeto.Point;
 using Simulation.Qualeto.Experiments;
 using Simulation.Qualeto.Results;
 
-namespace f
+namespace StatsRendering
 {
 	/// <summary>
 	/// Renders the statistics of the last values of every run: each run adds the values it has at
