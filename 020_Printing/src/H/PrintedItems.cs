@@ -1,6 +1,6 @@
 using System;
 
-namespace H {
+namespace PrintedItems {
     /// <summary>
     /// A printed chart.
     /// </summary>

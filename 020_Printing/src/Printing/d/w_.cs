@@ -22,14 +22,14 @@ namespace Printing.d {
         /// Make a new report.
         /// </summary>
         public virtual b.k Create() {
-            return new H.z();
+            return new PrintedItems.z();
         }
 
         /// <summary>
         /// Make a new report with the specified name.
         /// </summary>
         public virtual b.k CreateFrom(string name) {
-            H.z item = new H.z();
+            PrintedItems.z item = new PrintedItems.z();
             item.Name = name;
             return item;
         }

@@ -22,14 +22,14 @@ namespace Printing.d {
         /// Make a new chart.
         /// </summary>
         public virtual b.k Create() {
-            return new H.y();
+            return new PrintedItems.y();
         }
 
         /// <summary>
         /// Make a new chart with the specified name.
         /// </summary>
         public virtual b.k CreateFrom(string name) {
-            H.y item = new H.y();
+            PrintedItems.y item = new PrintedItems.y();
             item.Name = name;
             return item;
         }
