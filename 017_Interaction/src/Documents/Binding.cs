@@ -8,7 +8,7 @@ namespace Documents
   {
     Handles.ElementWrapper Wrapper();
 
-    h.EntryHandle Handle();
+    CanvasEntries.EntryHandle Handle();
 
     BindingTraits BK();
   }

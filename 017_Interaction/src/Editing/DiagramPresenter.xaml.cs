@@ -17,7 +17,7 @@ namespace Editing
     internal FSharpRef<EditorView> selfRef;
     internal object openKey;
     internal object closeKey;
-    internal IStore<h.EntryHandle> items;
+    internal IStore<CanvasEntries.EntryHandle> items;
     internal ActivationScope scope;
     internal FSharpEvent<EventHandler<EventArgs>, EventArgs> updatedEvent;
 
@@ -39,12 +39,12 @@ namespace Editing
 
     internal void AddItem(Binding binding)
     {
-      ((ICollection<h.EntryHandle>)this.items).Add(binding.Handle());
+      ((ICollection<CanvasEntries.EntryHandle>)this.items).Add(binding.Handle());
     }
 
     internal void RemoveItem(Binding binding)
     {
-      ((ICollection<h.EntryHandle>)this.items).Remove(binding.Handle());
+      ((ICollection<CanvasEntries.EntryHandle>)this.items).Remove(binding.Handle());
     }
 
     /// <summary>

@@ -27,14 +27,14 @@ namespace Editing
       this.selfRef = new FSharpRef<EditorView>(null);
       this.openKey = new object();
       this.closeKey = new object();
-      this.items = (IStore<h.EntryHandle>)workflow.Store();
+      this.items = (IStore<CanvasEntries.EntryHandle>)workflow.Store();
       this.scope = new ActivationScope(workflow);
       this.updatedEvent = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
       this.selfRef.contents = this;
 
       FSharpFunc<EventInfo, Unit> attach = new InteractionHelpers.AttachOwner(this);
       FSharpFunc<EventInfo, Unit> detach = new InteractionHelpers.DetachOwner(this);
-      foreach (h.EntryHandle handle in new List<h.EntryHandle>(this.items))
+      foreach (CanvasEntries.EntryHandle handle in new List<CanvasEntries.EntryHandle>(this.items))
         {
           attach.Invoke(new EventInfo(handle));
         }
@@ -50,10 +50,10 @@ namespace Editing
     /// </summary>
     public static EditorView Create(Document document)
     {
-      Holder<h.EntryHandle> first = new Holder<h.EntryHandle>(new M<h.EntryHandle>());
-      Holder<h.EntryHandle> second = new Holder<h.EntryHandle>(new M<h.EntryHandle>());
-      Holder<h.EntryHandle> third = new Holder<h.EntryHandle>(new M<h.EntryHandle>());
-      Holder<h.EntryHandle> fourth = new Holder<h.EntryHandle>(new M<h.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> first = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> second = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> third = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> fourth = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
       return (EditorView)InteractionHelpers.CreateView(document, first, second, third, fourth, new OwnerTarget(first));
     }
   }

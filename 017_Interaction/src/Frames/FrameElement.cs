@@ -30,7 +30,7 @@ namespace Frames
       return this.wrapper;
     }
 
-    public h.EntryHandle Handle()
+    public CanvasEntries.EntryHandle Handle()
     {
       return this.handle;
     }

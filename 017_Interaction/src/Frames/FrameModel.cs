@@ -8,7 +8,7 @@ namespace Frames
   /// The canvas model of an element that takes a rectangle of the canvas: it can be moved and
   /// resized by its grips. Each change is recorded in the log of the element's document.
   /// </summary>
-  public class FrameModel : h.EntryHandle
+  public class FrameModel : CanvasEntries.EntryHandle
   {
     internal double left;
     internal double top;

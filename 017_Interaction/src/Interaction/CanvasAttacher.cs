@@ -93,9 +93,9 @@ namespace Interaction
   /// </summary>
   internal sealed class NodeEnumerator
   {
-    internal System.Collections.Generic.IEnumerator<h.EntryHandle> inner;
+    internal System.Collections.Generic.IEnumerator<CanvasEntries.EntryHandle> inner;
 
-    internal NodeEnumerator(System.Collections.Generic.IEnumerator<h.EntryHandle> inner)
+    internal NodeEnumerator(System.Collections.Generic.IEnumerator<CanvasEntries.EntryHandle> inner)
     {
       this.inner = inner;
     }
@@ -105,7 +105,7 @@ namespace Interaction
       return this.inner.MoveNext();
     }
 
-    internal h.EntryHandle Current
+    internal CanvasEntries.EntryHandle Current
     {
       get { return this.inner.Current; }
     }

@@ -23,7 +23,7 @@ namespace Interaction
         {
             double width = Math.Max(CenteringView.MinimumWidth, view.ViewportWidth);
             double height = Math.Max(CenteringView.MinimumHeight, view.ViewportHeight);
-            foreach (h.EntryHandle handle in view.Workflow.Store().Entries)
+            foreach (CanvasEntries.EntryHandle handle in view.Workflow.Store().Entries)
             {
                 FrameModel frame = handle as FrameModel;
                 if (frame != null)

@@ -12,7 +12,7 @@ using Microsoft.FSharp.Core.CompilerServices;
 using Documents;
 using Events;
 using Frames;
-using h;
+using CanvasEntries;
 using Mover = Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>;
 using UnitAsync = Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>;
 using DragChoice = Microsoft.FSharp.Core.FSharpChoice<Avalonia.Input.PointerEventArgs, Avalonia.Input.PointerReleasedEventArgs>;

@@ -10,7 +10,7 @@ using Microsoft.FSharp.Core.CompilerServices;
 using Documents;
 using Editing;
 using Handles;
-using h;
+using CanvasEntries;
 
 namespace Interaction;
 

@@ -7,7 +7,7 @@ using Microsoft.FSharp.Core;
 using Documents;
 using Editing;
 using Handles;
-using h;
+using CanvasEntries;
 
 namespace Interaction;
 

@@ -6,7 +6,7 @@ using Microsoft.FSharp.Core.CompilerServices;
 using Documents;
 using Editing;
 using Handles;
-using h;
+using CanvasEntries;
 
 namespace Interaction;
 

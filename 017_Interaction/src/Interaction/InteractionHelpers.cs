@@ -20,7 +20,7 @@ using Accessors;
 using Documents;
 using Editing;
 using Handles;
-using h;
+using CanvasEntries;
 
 namespace Interaction;
 

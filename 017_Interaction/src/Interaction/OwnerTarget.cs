@@ -10,11 +10,11 @@ namespace Interaction
   /// </summary>
   public class OwnerTarget
   {
-    internal Holder<h.EntryHandle> holder;
+    internal Holder<CanvasEntries.EntryHandle> holder;
     internal FSharpEvent<EventHandler<EventArgs>, EventArgs> firstEvent = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
     internal FSharpEvent<EventHandler<EventArgs>, EventArgs> secondEvent = new FSharpEvent<EventHandler<EventArgs>, EventArgs>();
 
-    public OwnerTarget(Holder<h.EntryHandle> holder)
+    public OwnerTarget(Holder<CanvasEntries.EntryHandle> holder)
     {
       this.holder = holder;
       FSharpRef<OwnerTarget> self = new FSharpRef<OwnerTarget>(null);

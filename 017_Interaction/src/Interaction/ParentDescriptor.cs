@@ -15,16 +15,16 @@ namespace Interaction
   public class ParentDescriptor
   {
     internal FSharpOption<Lazy<CenteringView>> view;
-    internal Holder<h.EntryHandle> primary;
-    internal Holder<h.EntryHandle> secondary;
-    internal Holder<h.EntryHandle> tertiary;
-    internal Holder<h.EntryHandle> quaternary;
+    internal Holder<CanvasEntries.EntryHandle> primary;
+    internal Holder<CanvasEntries.EntryHandle> secondary;
+    internal Holder<CanvasEntries.EntryHandle> tertiary;
+    internal Holder<CanvasEntries.EntryHandle> quaternary;
     internal OwnerTarget host;
     internal FSharpOption<Document> document;
     internal EventHandler<EventArgs> itemsHandler;
     internal FSharpEvent<EventHandler<EventArgs>, EventArgs>[] relayed;
 
-    public ParentDescriptor(FSharpOption<Lazy<CenteringView>> view, Holder<h.EntryHandle> primary, Holder<h.EntryHandle> secondary, Holder<h.EntryHandle> tertiary, Holder<h.EntryHandle> quaternary, OwnerTarget host)
+    public ParentDescriptor(FSharpOption<Lazy<CenteringView>> view, Holder<CanvasEntries.EntryHandle> primary, Holder<CanvasEntries.EntryHandle> secondary, Holder<CanvasEntries.EntryHandle> tertiary, Holder<CanvasEntries.EntryHandle> quaternary, OwnerTarget host)
     {
       this.view = view;
       this.primary = primary;
@@ -77,8 +77,8 @@ namespace Interaction
 
     public void AttachItem(ItemWrapper item)
     {
-      IStore<h.EntryHandle> store = this.secondary.Store();
-      h.EntryHandle handle = item.binding.Handle();
+      IStore<CanvasEntries.EntryHandle> store = this.secondary.Store();
+      CanvasEntries.EntryHandle handle = item.binding.Handle();
       if (!store.Contains(handle))
         {
           store.Add(handle);
@@ -136,8 +136,8 @@ namespace Interaction
     /// </summary>
     internal void Synchronize()
     {
-      IStore<h.EntryHandle> store = this.primary.Store();
-      List<h.EntryHandle> wanted = new List<h.EntryHandle>();
+      IStore<CanvasEntries.EntryHandle> store = this.primary.Store();
+      List<CanvasEntries.EntryHandle> wanted = new List<CanvasEntries.EntryHandle>();
       if (this.document != null)
         {
           foreach (EntryBase entry in this.document.Value.Entries())
@@ -150,7 +150,7 @@ namespace Interaction
             }
         }
 
-      foreach (h.EntryHandle handle in new List<h.EntryHandle>(store))
+      foreach (CanvasEntries.EntryHandle handle in new List<CanvasEntries.EntryHandle>(store))
         {
           if (!wanted.Contains(handle))
             {
@@ -158,7 +158,7 @@ namespace Interaction
             }
         }
 
-      foreach (h.EntryHandle handle in wanted)
+      foreach (CanvasEntries.EntryHandle handle in wanted)
         {
           if (!store.Contains(handle))
             {

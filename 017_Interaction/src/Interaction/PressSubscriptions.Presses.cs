@@ -17,14 +17,14 @@ namespace Interaction {
     /// The bound elements of the first layer under a point of the canvas, topmost first.
     /// </summary>
     internal static FSharpList<Binding> ElementsAt(ParentDescriptor workflow, double x, double y) {
-      List<h.EntryHandle> hits = new List<h.EntryHandle>();
-      foreach (h.EntryHandle handle in workflow.Store().Entries) {
+      List<CanvasEntries.EntryHandle> hits = new List<CanvasEntries.EntryHandle>();
+      foreach (CanvasEntries.EntryHandle handle in workflow.Store().Entries) {
         if (handle.Contains(x, y) && handle.Element() is Binding) {
           hits.Add(handle);
         }
       }
       // A stable sort keeps the store order among equal z-indexes; the later one lies on top.
-      List<h.EntryHandle> ordered = new List<h.EntryHandle>(hits);
+      List<CanvasEntries.EntryHandle> ordered = new List<CanvasEntries.EntryHandle>(hits);
       ordered.Sort((left, right) => right.ZIndex() != left.ZIndex() ? right.ZIndex().CompareTo(left.ZIndex()) : hits.IndexOf(right).CompareTo(hits.IndexOf(left)));
       FSharpList<Binding> result = FSharpList<Binding>.Empty;
       for (int i = ordered.Count - 1; i >= 0; i--) {
@@ -112,7 +112,7 @@ namespace Interaction {
     /// </summary>
     internal static void SelectInside(ParentDescriptor workflow, Document document, Rect rect) {
       FSharpList<Binding> inside = FSharpList<Binding>.Empty;
-      foreach (h.EntryHandle handle in workflow.Store().Entries) {
+      foreach (CanvasEntries.EntryHandle handle in workflow.Store().Entries) {
         FrameModel frame = handle as FrameModel;
         if (frame != null && handle.Element() is Binding && rect.Contains(new Rect(frame.Left(), frame.Top(), frame.Width(), frame.Height()))) {
           inside = FSharpList<Binding>.Cons((Binding)handle.Element(), inside);

@@ -2,7 +2,7 @@ using System;
 using Documents;
 using Microsoft.FSharp.Control;
 
-namespace h
+namespace CanvasEntries
 {
   /// <summary>
   /// The canvas model of an element: its place in the z-order and the change it reports when it

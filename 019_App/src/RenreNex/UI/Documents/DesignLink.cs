@@ -71,7 +71,7 @@ namespace RenreNex.UI.Documents
 			return wrapper;
 		}
 
-		public h.EntryHandle Handle()
+		public CanvasEntries.EntryHandle Handle()
 		{
 			return handle;
 		}
@@ -182,7 +182,7 @@ namespace RenreNex.UI.Documents
 		/// <summary>
 		/// The canvas model of a link: it is hit near the segment between the middles of its ends.
 		/// </summary>
-		private sealed class LinkHandle : h.EntryHandle
+		private sealed class LinkHandle : CanvasEntries.EntryHandle
 		{
 			private readonly DesignLink link;
 
