@@ -3,7 +3,6 @@ using System.CodeDom;
 
 using ExpressionSemantics;
 using CodeExpressions;
-using C;
 using ExpressionTree;
 using Core;
 using Expressions;

@@ -2,7 +2,6 @@ using System;
 using System.CodeDom;
 using ExpressionSemantics;
 using CodeExpressions;
-using C;
 using ExpressionTree;
 
 namespace ExpressionErrors

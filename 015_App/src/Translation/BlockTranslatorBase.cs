@@ -3,7 +3,6 @@ namespace Translation
     using System;
     using ExpressionSemantics;
     using CodeExpressions;
-    using C;
     using ExpressionTree;
     using CD = System.CodeDom;
 

@@ -1,5 +1,4 @@
 using ExpressionSemantics;
-using C;
 using ExpressionTree;
 
 namespace Translation

@@ -1,6 +1,6 @@
 using System;
 
-namespace C
+namespace ReactiveModels
 {
 	/// <summary>
 	/// A model that the views of its items, nodes and layouts report to, and that reports its

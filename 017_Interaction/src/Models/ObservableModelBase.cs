@@ -11,7 +11,7 @@ namespace Models
     [Serializable]
     [AbstractClass]
     [CompilationMapping(SourceConstructFlags.ObjectType)]
-    public abstract partial class ObservableModelBase : global::C.ReactiveObject, IViewListener
+    public abstract partial class ObservableModelBase : global::ReactiveModels.ReactiveObject, IViewListener
     {
         [SpecialName]
         public FSharpOption<StateSource> GetCurrentSource()
