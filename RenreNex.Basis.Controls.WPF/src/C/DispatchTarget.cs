@@ -1,6 +1,6 @@
 using System;
 
-namespace C
+namespace Dispatching
 {
     /// <summary>
     /// Runs actions on the thread that owns a target, posting them there when the caller is on

@@ -7,7 +7,7 @@ public partial class ProjectSimulation
     /// <summary>
     /// Posts actions to the thread of the owning control.
     /// </summary>
-    private partial class UiDispatcher : global::C.DispatchTarget
+    private partial class UiDispatcher : global::Dispatching.DispatchTarget
     {
         protected System.Windows.Controls.Control control;
 
