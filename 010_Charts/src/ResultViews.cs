@@ -8,7 +8,7 @@ namespace Charts {
     /// </summary>
     internal static class ResultViews {
         internal static Microsoft.FSharp.Core.FSharpFunc<T, Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>> CreateResultHandler<T>(Microsoft.FSharp.Core.FSharpOption<string[]>[] names, Simulation.Qualeto.Results.ResultValue<string>[] values) {
-            return new J.ResultProbe<T>(names, values);
+            return new ResultRecording.ResultProbe<T>(names, values);
         }
 
         internal static void AddLabeledValueRow<T>(ResultsPanel panel, T value, string label) {

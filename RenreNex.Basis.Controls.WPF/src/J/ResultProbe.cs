@@ -3,7 +3,7 @@ using Microsoft.FSharp.Core;
 using Simulation.Qualeto;
 using Simulation.Qualeto.Results;
 
-namespace J
+namespace ResultRecording
 {
     /// <summary>
     /// A signal handler that records the texts of the values, as they are at the point it runs,
