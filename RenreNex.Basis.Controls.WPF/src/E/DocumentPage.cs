@@ -7,7 +7,7 @@ using Model;
 using RenreNex.UI.Documents;
 using RenreNex.UI.Projects;
 
-namespace E
+namespace DocumentPages
 {
 	/// <summary>
 	/// A page of a project's page table: a tab holding its own tabs of views of one model page.

@@ -1,6 +1,6 @@
 namespace RenreNex.UI.Documents;
 
-public partial class DiagramPage : global::E.DocumentPage
+public partial class DiagramPage : global::DocumentPages.DocumentPage
 {
     /// <summary>
     /// The designer of a diagram page.
