@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.g)owner).A(new global::Simulation.Runtime.Tasks.D(failure));
+				((global::Simulation.Runtime.Tasks.g)owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.g)context.owner).A(new global::Simulation.Runtime.Tasks.D(failure));
+				((global::Simulation.Runtime.Tasks.g)context.owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}

@@ -42,7 +42,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Raised when the work stops with an error.
 		/// </summary>
-		public event EventHandler<global::Simulation.Runtime.Tasks.D> Failed;
+		public event EventHandler<global::Simulation.Runtime.Tasks.TaskFailedEventArgs> Failed;
 
 		/// <summary>
 		/// Return the binding that made the task.
@@ -168,9 +168,9 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		internal void A(global::Simulation.Runtime.Tasks.D args)
+		internal void A(global::Simulation.Runtime.Tasks.TaskFailedEventArgs args)
 		{
-			EventHandler<global::Simulation.Runtime.Tasks.D> handler = this.Failed;
+			EventHandler<global::Simulation.Runtime.Tasks.TaskFailedEventArgs> handler = this.Failed;
 			if (handler != null)
 			{
 				handler(this, args);
@@ -193,7 +193,7 @@ namespace Simulation.Runtime.Tasks
 				catch (Exception e)
 				{
 					items.Dispose();
-					this.A(new global::Simulation.Runtime.Tasks.D(e));
+					this.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(e));
 					return;
 				}
 				if (more)
@@ -235,7 +235,7 @@ namespace Simulation.Runtime.Tasks
 				}
 				if (run.IsFaulted)
 				{
-					this.context.A(() => this.A(new global::Simulation.Runtime.Tasks.D(run.Exception.GetBaseException())));
+					this.context.A(() => this.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(run.Exception.GetBaseException())));
 					return;
 				}
 				source.Complete(collector.Results);

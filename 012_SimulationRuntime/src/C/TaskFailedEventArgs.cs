@@ -5,11 +5,11 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Tells of an error that stopped the work of a task.
 	/// </summary>
-	public class D : EventArgs
+	public class TaskFailedEventArgs : EventArgs
 	{
 		private readonly Exception error;
 
-		public D(Exception error)
+		public TaskFailedEventArgs(Exception error)
 		{
 			this.error = error;
 		}
