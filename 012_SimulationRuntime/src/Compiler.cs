@@ -187,7 +187,7 @@ namespace Simulation.Runtime
 		void Attach(global::Simulation.Runtime.Tasks.s item)
 		{
 			if (current==null)
-			{ global::Simulation.Runtime.Tasks.T f = new global::Simulation.Runtime.Tasks.T(item);
+			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
 				((global::Simulation.Runtime.Tasks.g)this).A(f);
 			}
@@ -199,7 +199,7 @@ namespace Simulation.Runtime
 		void Detach()
 		{
 			if ((current!=null))
-			{ global::Simulation.Runtime.Tasks.T item = new global::Simulation.Runtime.Tasks.T(current);
+			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
 				((global::Simulation.Runtime.Tasks.g)this).a(item);
 			}

@@ -32,12 +32,12 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Raised when an item is attached.
 		/// </summary>
-		public event EventHandler<global::Simulation.Runtime.Tasks.T> Attached;
+		public event EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> Attached;
 
 		/// <summary>
 		/// Raised when an item is detached.
 		/// </summary>
-		public event EventHandler<global::Simulation.Runtime.Tasks.T> Detached;
+		public event EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> Detached;
 
 		/// <summary>
 		/// Raised when the work stops with an error.
@@ -149,19 +149,19 @@ namespace Simulation.Runtime.Tasks
 			this.Stop();
 		}
 
-		internal void A(global::Simulation.Runtime.Tasks.T args)
+		internal void A(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
 		{
-			EventHandler<global::Simulation.Runtime.Tasks.T> handler = this.Attached;
+			EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> handler = this.Attached;
 			if (handler != null)
 			{
 				handler(this, args);
 			}
 		}
 
-		internal void a(global::Simulation.Runtime.Tasks.T args)
+		internal void a(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
 		{
 			this.Cancel();
-			EventHandler<global::Simulation.Runtime.Tasks.T> handler = this.Detached;
+			EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> handler = this.Detached;
 			if (handler != null)
 			{
 				handler(this, args);

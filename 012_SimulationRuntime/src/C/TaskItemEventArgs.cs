@@ -5,11 +5,11 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Tells of an item attached to or detached from a task.
 	/// </summary>
-	public class T : EventArgs
+	public class TaskItemEventArgs : EventArgs
 	{
 		private readonly global::Simulation.Runtime.Tasks.s item;
 
-		public T(global::Simulation.Runtime.Tasks.s item)
+		public TaskItemEventArgs(global::Simulation.Runtime.Tasks.s item)
 		{
 			this.item = item;
 		}
