@@ -9,7 +9,7 @@ namespace Simulation.Runtime.Tasks
 	{
 		private readonly global::Simulation.Runtime.Tasks.E owner;
 		private global::Simulation.Runtime.Tasks.g task;
-		private global::Simulation.Runtime.Tasks.J parameters;
+		private global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private String name;
 		private bool ready;
 		private bool running;
@@ -52,7 +52,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the parameters of the last request.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.J Parameters
+		public global::Simulation.Runtime.Tasks.TaskParameters Parameters
 		{
 			get
 			{
@@ -108,7 +108,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Take the parameters and the name of a new request.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.J parameters, String name)
+		protected void A(global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			this.parameters = parameters;
 			this.name = name;
@@ -117,7 +117,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the task that computes the results with the specified parameters.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters, String name);
+		public abstract global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
 
 		/// <summary>
 		/// Stop computing the results.

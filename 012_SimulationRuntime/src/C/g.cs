@@ -15,14 +15,14 @@ namespace Simulation.Runtime.Tasks
 	{
 		private readonly global::Simulation.Runtime.Tasks.K model;
 		private readonly global::Simulation.Runtime.Tasks.e context;
-		private readonly global::Simulation.Runtime.Tasks.J parameters;
+		private readonly global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private readonly object syncRoot = new object();
 		private CancellationTokenSource work;
 		private bool running;
 		private bool finished;
 		private bool closed;
 
-		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.J parameters)
+		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			this.model = model;
 			this.context = context;
@@ -112,7 +112,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the parameters of the runs.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.J e()
+		public global::Simulation.Runtime.Tasks.TaskParameters e()
 		{
 			return this.parameters;
 		}

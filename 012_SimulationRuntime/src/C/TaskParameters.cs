@@ -5,12 +5,12 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// The parameters of the runs that a task makes: the specs and the run count.
 	/// </summary>
-	public class J
+	public class TaskParameters
 	{
 		private readonly Specs specs;
 		private readonly int runCount;
 
-		public J(Specs specs, int runCount)
+		public TaskParameters(Specs specs, int runCount)
 		{
 			this.specs = specs;
 			this.runCount = runCount;
