@@ -49,7 +49,7 @@ namespace Simulation.Runtime
 		
 		protected readonly ProcessState Monitor;
 		
-		private global::Simulation.Runtime.Tasks.s current;
+		private global::Simulation.Runtime.Tasks.TaskItem current;
 		private global::Simulation.Runtime.Tasks.j sink;
 		
 		private CancellationTokenSource cancellation;
@@ -74,7 +74,7 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::Simulation.Runtime.Tasks.s GetCurrent()
+		public override global::Simulation.Runtime.Tasks.TaskItem GetCurrent()
 		{
 			return current;
 		}
@@ -85,11 +85,11 @@ namespace Simulation.Runtime
 			return sink;
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.s item)
+		public override void A(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.s item, Int32 count)
+		public override void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
 		{
 		}
 
@@ -97,7 +97,7 @@ namespace Simulation.Runtime
 		/// Rejects the call when j() reports true. The flags are set before the item is attached,
 		/// so the state is already updated when the attach notification goes out.
 		/// </summary>
-		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.s item, Int32 count, Int64 offset)
+		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset)
 		{
 			if (base.j()) throw new InvalidOperationException();
 			base.b(false);
@@ -184,7 +184,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only the first item is kept. Later items are ignored until Detach clears current.
 		/// </summary>
-		void Attach(global::Simulation.Runtime.Tasks.s item)
+		void Attach(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 			if (current==null)
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);

@@ -7,14 +7,14 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public class TaskItemEventArgs : EventArgs
 	{
-		private readonly global::Simulation.Runtime.Tasks.s item;
+		private readonly global::Simulation.Runtime.Tasks.TaskItem item;
 
-		public TaskItemEventArgs(global::Simulation.Runtime.Tasks.s item)
+		public TaskItemEventArgs(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 			this.item = item;
 		}
 
-		public global::Simulation.Runtime.Tasks.s Item
+		public global::Simulation.Runtime.Tasks.TaskItem Item
 		{
 			get
 			{

@@ -79,15 +79,15 @@ namespace Simulation.Runtime.Tasks
 
 		public abstract global::Simulation.Runtime.Tasks.o GetMonitor();
 
-		public abstract global::Simulation.Runtime.Tasks.s GetCurrent();
+		public abstract global::Simulation.Runtime.Tasks.TaskItem GetCurrent();
 
 		public abstract global::Simulation.Runtime.Tasks.j GetSink();
 
-		public abstract void A(global::Simulation.Runtime.Tasks.s item);
+		public abstract void A(global::Simulation.Runtime.Tasks.TaskItem item);
 
-		public abstract void A(global::Simulation.Runtime.Tasks.s item, Int32 count);
+		public abstract void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count);
 
-		public abstract void EnqueueAfter(global::Simulation.Runtime.Tasks.s item, Int32 count, Int64 offset);
+		public abstract void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset);
 
 		public abstract void Reset();
 
@@ -214,7 +214,7 @@ namespace Simulation.Runtime.Tasks
 		/// </summary>
 		protected void n()
 		{
-			global::Simulation.Runtime.Tasks.s item = this.GetCurrent();
+			global::Simulation.Runtime.Tasks.TaskItem item = this.GetCurrent();
 			if (item == null || this.work != null)
 			{
 				return;

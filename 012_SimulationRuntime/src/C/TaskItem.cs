@@ -3,11 +3,11 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// An item of work of a task: the result source to compute.
 	/// </summary>
-	public class s
+	public class TaskItem
 	{
 		private readonly global::Simulation.Runtime.Experiments.U source;
 
-		public s(global::Simulation.Runtime.Experiments.U source)
+		public TaskItem(global::Simulation.Runtime.Experiments.U source)
 		{
 			this.source = source;
 		}
