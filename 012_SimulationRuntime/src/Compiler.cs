@@ -63,7 +63,7 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::Simulation.Runtime.Tasks.o GetMonitor()
+		public override global::Simulation.Runtime.Tasks.TaskWatcher GetMonitor()
 		{
 			return Monitor;
 		}
@@ -643,7 +643,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public class ProcessState:global::Simulation.Runtime.Tasks.o
+	public class ProcessState:global::Simulation.Runtime.Tasks.TaskWatcher
 	{
 		protected readonly SimulationTask owner;
 		

@@ -77,7 +77,7 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		public abstract global::Simulation.Runtime.Tasks.o GetMonitor();
+		public abstract global::Simulation.Runtime.Tasks.TaskWatcher GetMonitor();
 
 		public abstract global::Simulation.Runtime.Tasks.TaskItem GetCurrent();
 

@@ -5,11 +5,11 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Watches the state of a task.
 	/// </summary>
-	public abstract class o
+	public abstract class TaskWatcher
 	{
 		private readonly global::Simulation.Runtime.Tasks.g task;
 
-		protected o(global::Simulation.Runtime.Tasks.g task)
+		protected TaskWatcher(global::Simulation.Runtime.Tasks.g task)
 		{
 			this.task = task;
 		}
