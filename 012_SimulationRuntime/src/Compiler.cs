@@ -56,7 +56,7 @@ namespace Simulation.Runtime
 		
 		private readonly object syncRoot = new object();
 
-		public SimulationTask(SimulationBinding model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters):base(model, context, parameters)
+		public SimulationTask(SimulationBinding model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters):base(model, context, parameters)
 		{
 			Model = model;
 			Monitor = CreateMonitor();
@@ -562,7 +562,7 @@ namespace Simulation.Runtime
 			transacted = true;
 		}
 
-		void CreateTask(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
+		void CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			base.A(new SimulationTask(this, context, parameters));
 		}
@@ -574,7 +574,7 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		public override global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			if (result.HasValue==false)
 			{

@@ -14,7 +14,7 @@ namespace Simulation.Runtime.Tasks
 	public abstract class g
 	{
 		private readonly global::Simulation.Runtime.Tasks.K model;
-		private readonly global::Simulation.Runtime.Tasks.e context;
+		private readonly global::Simulation.Runtime.Tasks.NotificationContext context;
 		private readonly global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private readonly object syncRoot = new object();
 		private CancellationTokenSource work;
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		private bool finished;
 		private bool closed;
 
-		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.e context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
+		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			this.model = model;
 			this.context = context;
@@ -104,7 +104,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the context of the notifications.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.e E()
+		public global::Simulation.Runtime.Tasks.NotificationContext E()
 		{
 			return this.context;
 		}

@@ -7,15 +7,15 @@ namespace Simulation.Runtime.Tasks
 	/// The context that the notifications of a task run in: the synchronization context it is made
 	/// in, or the thread pool.
 	/// </summary>
-	public class e
+	public class NotificationContext
 	{
 		private readonly SynchronizationContext sync;
 
-		public e() : this(SynchronizationContext.Current)
+		public NotificationContext() : this(SynchronizationContext.Current)
 		{
 		}
 
-		public e(SynchronizationContext sync)
+		public NotificationContext(SynchronizationContext sync)
 		{
 			this.sync = sync;
 		}
