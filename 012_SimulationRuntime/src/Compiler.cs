@@ -50,7 +50,7 @@ namespace Simulation.Runtime
 		protected readonly ProcessState Monitor;
 		
 		private global::Simulation.Runtime.Tasks.TaskItem current;
-		private global::Simulation.Runtime.Tasks.j sink;
+		private global::Simulation.Runtime.Tasks.IRunResultSink sink;
 		
 		private CancellationTokenSource cancellation;
 		
@@ -80,7 +80,7 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::Simulation.Runtime.Tasks.j GetSink()
+		public override global::Simulation.Runtime.Tasks.IRunResultSink GetSink()
 		{
 			return sink;
 		}

@@ -81,7 +81,7 @@ namespace Simulation.Runtime.Tasks
 
 		public abstract global::Simulation.Runtime.Tasks.TaskItem GetCurrent();
 
-		public abstract global::Simulation.Runtime.Tasks.j GetSink();
+		public abstract global::Simulation.Runtime.Tasks.IRunResultSink GetSink();
 
 		public abstract void A(global::Simulation.Runtime.Tasks.TaskItem item);
 
@@ -227,7 +227,7 @@ namespace Simulation.Runtime.Tasks
 			experiment.RunCount = this.parameters.RunCount;
 			Collector collector = new Collector(this.GetSink());
 			source.Start();
-			experiment.RunAsync(new IExperimentProvider<global::Simulation.Runtime.Tasks.j>[] { collector }, source.Model, cancellation.Token).ContinueWith(run =>
+			experiment.RunAsync(new IExperimentProvider<global::Simulation.Runtime.Tasks.IRunResultSink>[] { collector }, source.Model, cancellation.Token).ContinueWith(run =>
 			{
 				if (run.IsCanceled)
 				{
@@ -252,12 +252,12 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Takes the result set of each run, in the order of the runs.
 		/// </summary>
-		sealed class Collector : IExperimentProvider<global::Simulation.Runtime.Tasks.j>, IExperimentRenderer
+		sealed class Collector : IExperimentProvider<global::Simulation.Runtime.Tasks.IRunResultSink>, IExperimentRenderer
 		{
-			private readonly global::Simulation.Runtime.Tasks.j sink;
+			private readonly global::Simulation.Runtime.Tasks.IRunResultSink sink;
 			private readonly List<ResultSet> results = new List<ResultSet>();
 
-			public Collector(global::Simulation.Runtime.Tasks.j sink)
+			public Collector(global::Simulation.Runtime.Tasks.IRunResultSink sink)
 			{
 				this.sink = sink;
 			}
@@ -270,7 +270,7 @@ namespace Simulation.Runtime.Tasks
 				}
 			}
 
-			public IExperimentRenderer CreateRenderer(ExperimentContext<global::Simulation.Runtime.Tasks.j> context)
+			public IExperimentRenderer CreateRenderer(ExperimentContext<global::Simulation.Runtime.Tasks.IRunResultSink> context)
 			{
 				return this;
 			}

@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Receives the result set of each run that a task completes.
 	/// </summary>
-	public interface j
+	public interface IRunResultSink
 	{
 		void A(int runIndex, ResultSet results);
 	}
