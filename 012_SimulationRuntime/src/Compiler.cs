@@ -43,7 +43,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public partial class SimulationTask:global::Simulation.Runtime.Tasks.g
+	public partial class SimulationTask:global::Simulation.Runtime.Tasks.ResultTask
 	{
 		protected readonly SimulationBinding Model;
 		
@@ -189,7 +189,7 @@ namespace Simulation.Runtime
 			if (current==null)
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
-				((global::Simulation.Runtime.Tasks.g)this).A(f);
+				((global::Simulation.Runtime.Tasks.ResultTask)this).A(f);
 			}
 		}
 		
@@ -201,7 +201,7 @@ namespace Simulation.Runtime
 			if ((current!=null))
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
-				((global::Simulation.Runtime.Tasks.g)this).a(item);
+				((global::Simulation.Runtime.Tasks.ResultTask)this).a(item);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.g)owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+				((global::Simulation.Runtime.Tasks.ResultTask)owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.g)context.owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+				((global::Simulation.Runtime.Tasks.ResultTask)context.owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}
@@ -574,7 +574,7 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		public override global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			if (result.HasValue==false)
 			{
@@ -639,7 +639,7 @@ namespace Simulation.Runtime
 			}
 			
 			ClearResult();
-			base.A((global::Simulation.Runtime.Tasks.g)null);
+			base.A((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 	}
 

@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Tasks
 	public abstract class K
 	{
 		private readonly global::Simulation.Runtime.Tasks.E owner;
-		private global::Simulation.Runtime.Tasks.g task;
+		private global::Simulation.Runtime.Tasks.ResultTask task;
 		private global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private String name;
 		private bool ready;
@@ -84,7 +84,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the current task or null.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.g l()
+		public global::Simulation.Runtime.Tasks.ResultTask l()
 		{
 			return this.task;
 		}
@@ -92,11 +92,11 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Replace the current task; the old one is closed.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.g value)
+		protected void A(global::Simulation.Runtime.Tasks.ResultTask value)
 		{
 			if (this.task != value)
 			{
-				global::Simulation.Runtime.Tasks.g old = this.task;
+				global::Simulation.Runtime.Tasks.ResultTask old = this.task;
 				this.task = value;
 				if (old != null)
 				{
@@ -117,14 +117,14 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the task that computes the results with the specified parameters.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Tasks.g A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
+		public abstract global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
 
 		/// <summary>
 		/// Stop computing the results.
 		/// </summary>
 		public virtual void Stop()
 		{
-			this.A((global::Simulation.Runtime.Tasks.g)null);
+			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		protected virtual void Initialize()
@@ -133,7 +133,7 @@ namespace Simulation.Runtime.Tasks
 
 		protected virtual void Release()
 		{
-			this.A((global::Simulation.Runtime.Tasks.g)null);
+			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		internal void Bind()

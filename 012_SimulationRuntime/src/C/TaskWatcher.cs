@@ -7,14 +7,14 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public abstract class TaskWatcher
 	{
-		private readonly global::Simulation.Runtime.Tasks.g task;
+		private readonly global::Simulation.Runtime.Tasks.ResultTask task;
 
-		protected TaskWatcher(global::Simulation.Runtime.Tasks.g task)
+		protected TaskWatcher(global::Simulation.Runtime.Tasks.ResultTask task)
 		{
 			this.task = task;
 		}
 
-		public global::Simulation.Runtime.Tasks.g Task
+		public global::Simulation.Runtime.Tasks.ResultTask Task
 		{
 			get
 			{

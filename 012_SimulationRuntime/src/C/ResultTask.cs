@@ -11,7 +11,7 @@ namespace Simulation.Runtime.Tasks
 	/// Represents a task that computes the results of a model: the attached item is run in the
 	/// background by the parameters, and the notifications go through the context.
 	/// </summary>
-	public abstract class g
+	public abstract class ResultTask
 	{
 		private readonly global::Simulation.Runtime.Tasks.K model;
 		private readonly global::Simulation.Runtime.Tasks.NotificationContext context;
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		private bool finished;
 		private bool closed;
 
-		protected g(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
+		protected ResultTask(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			this.model = model;
 			this.context = context;
