@@ -272,7 +272,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.K
+	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.ResultBinding
 	{
 		private global::Simulation.Runtime.Experiments.U parent;
 		

@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public abstract class E
 	{
-		private global::Simulation.Runtime.Tasks.K binding;
+		private global::Simulation.Runtime.Tasks.ResultBinding binding;
 
 		/// <summary>
 		/// Return what gives the model definition.
@@ -15,7 +15,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the binding or null.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.K M()
+		public global::Simulation.Runtime.Tasks.ResultBinding M()
 		{
 			return this.binding;
 		}
@@ -23,11 +23,11 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Replace the binding; the old one is released and the new one initialized.
 		/// </summary>
-		public void A(global::Simulation.Runtime.Tasks.K value)
+		public void A(global::Simulation.Runtime.Tasks.ResultBinding value)
 		{
 			if (this.binding != value)
 			{
-				global::Simulation.Runtime.Tasks.K old = this.binding;
+				global::Simulation.Runtime.Tasks.ResultBinding old = this.binding;
 				this.binding = value;
 				if (old != null)
 				{

@@ -13,7 +13,7 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public abstract class ResultTask
 	{
-		private readonly global::Simulation.Runtime.Tasks.K model;
+		private readonly global::Simulation.Runtime.Tasks.ResultBinding model;
 		private readonly global::Simulation.Runtime.Tasks.NotificationContext context;
 		private readonly global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private readonly object syncRoot = new object();
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		private bool finished;
 		private bool closed;
 
-		protected ResultTask(global::Simulation.Runtime.Tasks.K model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
+		protected ResultTask(global::Simulation.Runtime.Tasks.ResultBinding model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			this.model = model;
 			this.context = context;
@@ -47,7 +47,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the binding that made the task.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.K Binding
+		public global::Simulation.Runtime.Tasks.ResultBinding Binding
 		{
 			get
 			{

@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Binds the results of a model to its owner and makes the tasks that compute them.
 	/// </summary>
-	public abstract class K
+	public abstract class ResultBinding
 	{
 		private readonly global::Simulation.Runtime.Tasks.E owner;
 		private global::Simulation.Runtime.Tasks.ResultTask task;
@@ -14,7 +14,7 @@ namespace Simulation.Runtime.Tasks
 		private bool ready;
 		private bool running;
 
-		protected K(global::Simulation.Runtime.Tasks.E owner)
+		protected ResultBinding(global::Simulation.Runtime.Tasks.E owner)
 		{
 			this.owner = owner;
 		}
