@@ -288,7 +288,7 @@ namespace Simulation.Runtime
 		
 		private bool transacted;
 		
-		public SimulationBinding(global::Simulation.Runtime.Tasks.E owner):base(owner)
+		public SimulationBinding(global::Simulation.Runtime.Tasks.BindingOwner owner):base(owner)
 		{
 		}
 

@@ -7,14 +7,14 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public abstract class ResultBinding
 	{
-		private readonly global::Simulation.Runtime.Tasks.E owner;
+		private readonly global::Simulation.Runtime.Tasks.BindingOwner owner;
 		private global::Simulation.Runtime.Tasks.ResultTask task;
 		private global::Simulation.Runtime.Tasks.TaskParameters parameters;
 		private String name;
 		private bool ready;
 		private bool running;
 
-		protected ResultBinding(global::Simulation.Runtime.Tasks.E owner)
+		protected ResultBinding(global::Simulation.Runtime.Tasks.BindingOwner owner)
 		{
 			this.owner = owner;
 		}
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the owner.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.E A()
+		public global::Simulation.Runtime.Tasks.BindingOwner A()
 		{
 			return this.owner;
 		}

@@ -3,7 +3,7 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// The context of a model in an experiment.
 	/// </summary>
-	public class P : global::Simulation.Runtime.Tasks.E
+	public class P : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Contexts.Q factory;
 		private readonly global::Simulation.Runtime.Experiments.E experiment;

@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// Makes the experiment contexts of a model, one an experiment.
 	/// </summary>
-	public abstract class Q : global::Simulation.Runtime.Tasks.E
+	public abstract class Q : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Events.j source;
 		private readonly Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Contexts.P>();

@@ -3,7 +3,7 @@ namespace Simulation.Runtime.Tasks
 	/// <summary>
 	/// Represents an owner of a result binding: a context factory or an experiment context.
 	/// </summary>
-	public abstract class E
+	public abstract class BindingOwner
 	{
 		private global::Simulation.Runtime.Tasks.ResultBinding binding;
 
