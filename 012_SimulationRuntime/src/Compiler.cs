@@ -28,7 +28,7 @@ namespace Simulation.Runtime
 
 	public class ExperimentContext:global::Simulation.Runtime.Contexts.P
 	{
-		public ExperimentContext(ContextFactory factory, global::Simulation.Runtime.Experiments.E experiment):base(factory, experiment)
+		public ExperimentContext(ContextFactory factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment):base(factory, experiment)
 		{
 		}
 
@@ -705,7 +705,7 @@ namespace Simulation.Runtime
 		{
 		}
 
-		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.E experiment) =>new ExperimentContext(this, experiment);
+		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment) =>new ExperimentContext(this, experiment);
 
 		protected override void Initialize()
 		{

@@ -6,9 +6,9 @@ namespace Simulation.Runtime.Contexts
 	public class P : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Contexts.Q factory;
-		private readonly global::Simulation.Runtime.Experiments.E experiment;
+		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
-		public P(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.E experiment)
+		public P(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.factory = factory;
 			this.experiment = experiment;
@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Contexts
 		/// <summary>
 		/// Return the experiment.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.E G()
+		public global::Simulation.Runtime.Experiments.ModelExperiment G()
 		{
 			return this.experiment;
 		}

@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Contexts
 	public abstract class Q : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Events.j source;
-		private readonly Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Contexts.P>();
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P>();
 
 		protected Q(global::Simulation.Runtime.Events.j source)
 		{
@@ -23,12 +23,12 @@ namespace Simulation.Runtime.Contexts
 		/// <summary>
 		/// Make the context of the specified experiment.
 		/// </summary>
-		protected abstract global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.E experiment);
+		protected abstract global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment);
 
 		/// <summary>
 		/// Return the context of the specified experiment, made and initialized at the first call.
 		/// </summary>
-		public global::Simulation.Runtime.Contexts.P A(global::Simulation.Runtime.Experiments.E experiment)
+		public global::Simulation.Runtime.Contexts.P A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			global::Simulation.Runtime.Contexts.P context;
 			lock (this.contexts)

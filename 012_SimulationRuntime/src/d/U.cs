@@ -11,7 +11,7 @@ namespace Simulation.Runtime.Experiments
 	public class U : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
 	{
 		private readonly global::Simulation.Runtime.Definitions.P definition;
-		private readonly global::Simulation.Runtime.Experiments.E experiment;
+		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 		private readonly object syncRoot = new object();
 		private global::Simulation.Runtime.Events.H refreshed;
 		private global::Simulation.Runtime.Events.H updated;
@@ -24,7 +24,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Create the source of the specified model in the specified experiment.
 		/// </summary>
-		public U(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.E experiment)
+		public U(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.definition = definition;
 			this.experiment = experiment;
@@ -44,7 +44,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Return the experiment.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.E Experiment
+		public global::Simulation.Runtime.Experiments.ModelExperiment Experiment
 		{
 			get
 			{

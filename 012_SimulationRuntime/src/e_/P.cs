@@ -10,8 +10,8 @@ namespace Simulation.Runtime.Definitions
 	public class P
 	{
 		private readonly Simulation<ResultSet> simulation;
-		private readonly Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Experiments.U> sources = new Dictionary<global::Simulation.Runtime.Experiments.E, global::Simulation.Runtime.Experiments.U>();
-		private global::Simulation.Runtime.Experiments.E experiment;
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.U> sources = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.U>();
+		private global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
 		/// <summary>
 		/// Create the definition of a model given by its simulation.
@@ -35,13 +35,13 @@ namespace Simulation.Runtime.Definitions
 		/// <summary>
 		/// Return the default experiment of the model.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.E a()
+		public global::Simulation.Runtime.Experiments.ModelExperiment a()
 		{
 			lock (this.sources)
 			{
 				if (this.experiment == null)
 				{
-					this.experiment = new global::Simulation.Runtime.Experiments.E(new global::Simulation.Qualeto.Experiments.Experiment(), this);
+					this.experiment = new global::Simulation.Runtime.Experiments.ModelExperiment(new global::Simulation.Qualeto.Experiments.Experiment(), this);
 				}
 				return this.experiment;
 			}
@@ -50,7 +50,7 @@ namespace Simulation.Runtime.Definitions
 		/// <summary>
 		/// Return the result source of the model in the specified experiment.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.U A(global::Simulation.Runtime.Experiments.E experiment)
+		public global::Simulation.Runtime.Experiments.U A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			lock (this.sources)
 			{

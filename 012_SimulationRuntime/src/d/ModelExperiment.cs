@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Experiments
 	/// <summary>
 	/// Represents an experiment that a model runs in.
 	/// </summary>
-	public class E
+	public class ModelExperiment
 	{
 		private readonly Experiment experiment;
 		private readonly global::Simulation.Runtime.Definitions.P definition;
@@ -13,11 +13,11 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Create an experiment with the specified specs and run count.
 		/// </summary>
-		public E(Experiment experiment) : this(experiment, null)
+		public ModelExperiment(Experiment experiment) : this(experiment, null)
 		{
 		}
 
-		internal E(Experiment experiment, global::Simulation.Runtime.Definitions.P definition)
+		internal ModelExperiment(Experiment experiment, global::Simulation.Runtime.Definitions.P definition)
 		{
 			this.experiment = experiment;
 			this.definition = definition;
