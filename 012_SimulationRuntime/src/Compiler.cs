@@ -274,7 +274,7 @@ namespace Simulation.Runtime
 
 	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.ResultBinding
 	{
-		private global::Simulation.Runtime.Experiments.U parent;
+		private global::Simulation.Runtime.Experiments.ResultSource parent;
 		
 		private EventHandler resultChanged;
 		
@@ -299,7 +299,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			global::Simulation.Runtime.Experiments.U source = ResolveParent();
+			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
 			base.a(((global::Simulation.Runtime.Results.Z)source).E());
 			base.B(((global::Simulation.Runtime.Results.Z)source).e());
@@ -318,14 +318,14 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public global::Simulation.Runtime.Experiments.U GetSource()=>parent;
+		public global::Simulation.Runtime.Experiments.ResultSource GetSource()=>parent;
 
 		/// <summary>
 		/// Setting the same parent again does nothing. On a change, ResultChanged fires before the
 		/// handlers move and StateChanged fires after, so listeners see the old binding first and
 		/// the new one last.
 		/// </summary>
-		void SetParent(global::Simulation.Runtime.Experiments.U value)
+		void SetParent(global::Simulation.Runtime.Experiments.ResultSource value)
 		{
 			if (parent!=value)
 			{
@@ -358,7 +358,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only a factory or an experiment context can own a binding. Any other owner throws.
 		/// </summary>
-		global::Simulation.Runtime.Experiments.U ResolveParent()
+		global::Simulation.Runtime.Experiments.ResultSource ResolveParent()
 		{
 			if ((base.A() is global::Simulation.Runtime.Contexts.Q))
 			{

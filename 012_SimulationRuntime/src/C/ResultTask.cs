@@ -221,7 +221,7 @@ namespace Simulation.Runtime.Tasks
 			}
 			CancellationTokenSource cancellation = new CancellationTokenSource();
 			this.work = cancellation;
-			global::Simulation.Runtime.Experiments.U source = item.Source;
+			global::Simulation.Runtime.Experiments.ResultSource source = item.Source;
 			Experiment experiment = new Experiment();
 			experiment.Specs = this.parameters.Specs;
 			experiment.RunCount = this.parameters.RunCount;

@@ -5,14 +5,14 @@ namespace Simulation.Runtime.Tasks
 	/// </summary>
 	public class TaskItem
 	{
-		private readonly global::Simulation.Runtime.Experiments.U source;
+		private readonly global::Simulation.Runtime.Experiments.ResultSource source;
 
-		public TaskItem(global::Simulation.Runtime.Experiments.U source)
+		public TaskItem(global::Simulation.Runtime.Experiments.ResultSource source)
 		{
 			this.source = source;
 		}
 
-		public global::Simulation.Runtime.Experiments.U Source
+		public global::Simulation.Runtime.Experiments.ResultSource Source
 		{
 			get
 			{

@@ -37,7 +37,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Return the result source of the experiment in the model that made it, or null.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.U b()
+		public global::Simulation.Runtime.Experiments.ResultSource b()
 		{
 			return (this.definition == null) ? null : this.definition.A(this);
 		}

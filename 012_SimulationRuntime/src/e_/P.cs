@@ -10,7 +10,7 @@ namespace Simulation.Runtime.Definitions
 	public class P
 	{
 		private readonly Simulation<ResultSet> simulation;
-		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.U> sources = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.U>();
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource> sources = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource>();
 		private global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
 		/// <summary>
@@ -50,14 +50,14 @@ namespace Simulation.Runtime.Definitions
 		/// <summary>
 		/// Return the result source of the model in the specified experiment.
 		/// </summary>
-		public global::Simulation.Runtime.Experiments.U A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public global::Simulation.Runtime.Experiments.ResultSource A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			lock (this.sources)
 			{
-				global::Simulation.Runtime.Experiments.U source;
+				global::Simulation.Runtime.Experiments.ResultSource source;
 				if (!this.sources.TryGetValue(experiment, out source))
 				{
-					source = new global::Simulation.Runtime.Experiments.U(this, experiment);
+					source = new global::Simulation.Runtime.Experiments.ResultSource(this, experiment);
 					this.sources.Add(experiment, source);
 				}
 				return source;

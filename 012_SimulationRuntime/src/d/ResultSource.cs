@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Experiments
 	/// <summary>
 	/// Represents the results of a model in an experiment, with the events of their changes.
 	/// </summary>
-	public class U : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
+	public class ResultSource : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
 	{
 		private readonly global::Simulation.Runtime.Definitions.P definition;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
@@ -24,7 +24,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Create the source of the specified model in the specified experiment.
 		/// </summary>
-		public U(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public ResultSource(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.definition = definition;
 			this.experiment = experiment;
