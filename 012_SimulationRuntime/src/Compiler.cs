@@ -10,7 +10,7 @@ namespace Simulation.Runtime
 
 	public class ModelRunner:U
 	{
-		public ModelRunner(global::Simulation.Runtime.Definitions.P definition):base(definition)
+		public ModelRunner(global::Simulation.Runtime.Definitions.ModelDefinition definition):base(definition)
 		{
 		}
 

@@ -3,10 +3,10 @@
 /// </summary>
 public abstract class U
 {
-	private readonly global::Simulation.Runtime.Definitions.P definition;
+	private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 	private global::Simulation.Runtime.Contexts.Q factory;
 
-	protected U(global::Simulation.Runtime.Definitions.P definition)
+	protected U(global::Simulation.Runtime.Definitions.ModelDefinition definition)
 	{
 		this.definition = definition;
 	}

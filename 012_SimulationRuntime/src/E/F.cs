@@ -5,14 +5,14 @@ namespace Simulation.Runtime.Contexts
 	/// </summary>
 	public class F : global::Simulation.Runtime.Events.j
 	{
-		private readonly global::Simulation.Runtime.Definitions.P definition;
+		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 
-		public F(global::Simulation.Runtime.Definitions.P definition)
+		public F(global::Simulation.Runtime.Definitions.ModelDefinition definition)
 		{
 			this.definition = definition;
 		}
 
-		public global::Simulation.Runtime.Definitions.P G()
+		public global::Simulation.Runtime.Definitions.ModelDefinition G()
 		{
 			return this.definition;
 		}

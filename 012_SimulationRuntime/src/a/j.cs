@@ -5,6 +5,6 @@ namespace Simulation.Runtime.Events
 	/// </summary>
 	public interface j
 	{
-		global::Simulation.Runtime.Definitions.P G();
+		global::Simulation.Runtime.Definitions.ModelDefinition G();
 	}
 }

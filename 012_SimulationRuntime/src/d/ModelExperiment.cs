@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Experiments
 	public class ModelExperiment
 	{
 		private readonly Experiment experiment;
-		private readonly global::Simulation.Runtime.Definitions.P definition;
+		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 
 		/// <summary>
 		/// Create an experiment with the specified specs and run count.
@@ -17,7 +17,7 @@ namespace Simulation.Runtime.Experiments
 		{
 		}
 
-		internal ModelExperiment(Experiment experiment, global::Simulation.Runtime.Definitions.P definition)
+		internal ModelExperiment(Experiment experiment, global::Simulation.Runtime.Definitions.ModelDefinition definition)
 		{
 			this.experiment = experiment;
 			this.definition = definition;

@@ -10,7 +10,7 @@ namespace Simulation.Runtime.Experiments
 	/// </summary>
 	public class ResultSource : global::Simulation.Runtime.Results.Z, global::Simulation.Runtime.Events.h
 	{
-		private readonly global::Simulation.Runtime.Definitions.P definition;
+		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 		private readonly object syncRoot = new object();
 		private global::Simulation.Runtime.Events.H refreshed;
@@ -24,7 +24,7 @@ namespace Simulation.Runtime.Experiments
 		/// <summary>
 		/// Create the source of the specified model in the specified experiment.
 		/// </summary>
-		public ResultSource(global::Simulation.Runtime.Definitions.P definition, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public ResultSource(global::Simulation.Runtime.Definitions.ModelDefinition definition, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.definition = definition;
 			this.experiment = experiment;

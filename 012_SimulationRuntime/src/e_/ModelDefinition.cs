@@ -7,7 +7,7 @@ namespace Simulation.Runtime.Definitions
 	/// <summary>
 	/// Defines a compiled model to run: its simulation and its result sources, one an experiment.
 	/// </summary>
-	public class P
+	public class ModelDefinition
 	{
 		private readonly Simulation<ResultSet> simulation;
 		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource> sources = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource>();
@@ -16,7 +16,7 @@ namespace Simulation.Runtime.Definitions
 		/// <summary>
 		/// Create the definition of a model given by its simulation.
 		/// </summary>
-		public P(Simulation<ResultSet> simulation)
+		public ModelDefinition(Simulation<ResultSet> simulation)
 		{
 			this.simulation = simulation;
 		}
