@@ -301,8 +301,8 @@ namespace Simulation.Runtime
 			base.Initialize();
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
-			base.a(((global::Simulation.Runtime.Results.Z)source).E());
-			base.B(((global::Simulation.Runtime.Results.Z)source).e());
+			base.a(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
+			base.B(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
 		}
 
 		/// <summary>
@@ -377,12 +377,12 @@ namespace Simulation.Runtime
 			}
 		}
 
-		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.Z source)
+		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			base.B(source.e());
 		}
 
-		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.Z source)
+		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			base.a(source.E());
 		}
@@ -390,7 +390,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Acts only when the source reports F() and a task exists.
 		/// </summary>
-		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.Z source)
+		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			if ((source.F()&&base.l()!=null)) base.l().M();
 		}
@@ -485,7 +485,7 @@ namespace Simulation.Runtime
 		{
 			if ((GetSource()!=null))
 			{
-				((global::Simulation.Runtime.Results.Z)GetSource()).f();
+				((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).f();
 			}
 			
 			this.SetResult(null);
@@ -583,7 +583,7 @@ namespace Simulation.Runtime
 			}
 			else
 			{
-				if (((global::Simulation.Runtime.Results.Z)GetSource()).F())
+				if (((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).F())
 				{
 					this.A(parameters, name);
 					this.CreateTask(context, parameters);
@@ -635,7 +635,7 @@ namespace Simulation.Runtime
 		{
 			if ((GetSource()!=null))
 			{
-				((global::Simulation.Runtime.Results.Z)GetSource()).f();
+				((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).f();
 			}
 			
 			ClearResult();

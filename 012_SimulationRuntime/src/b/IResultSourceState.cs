@@ -3,7 +3,7 @@ namespace Simulation.Runtime.Results
 	/// <summary>
 	/// The state of a result source.
 	/// </summary>
-	public interface Z
+	public interface IResultSourceState
 	{
 		/// <summary>
 		/// Return whether the source holds the results of its last run.
