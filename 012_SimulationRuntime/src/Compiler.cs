@@ -333,9 +333,9 @@ namespace Simulation.Runtime
 				
 				if (parent!=null)
 				{
-					((global::Simulation.Runtime.Events.h)parent).c(new global::Simulation.Runtime.Events.H(this.OnParentRefreshed));
-					((global::Simulation.Runtime.Events.h)parent).a(new global::Simulation.Runtime.Events.H(this.OnParentUpdated));
-					((global::Simulation.Runtime.Events.h)parent).d(new global::Simulation.Runtime.Events.H(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.h)parent).c(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.h)parent).a(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.h)parent).d(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
 					((global::Simulation.Runtime.Events.h)parent).p(new global::Simulation.Runtime.Events.P(this.OnParentTransact));
 					// Cleared only after all four handlers are removed, because the removal calls
 					// go through this field.
@@ -345,9 +345,9 @@ namespace Simulation.Runtime
 				if (value!=null)
 				{
 					parent = value;
-					((global::Simulation.Runtime.Events.h)parent).C(new global::Simulation.Runtime.Events.H(this.OnParentRefreshed));
-					((global::Simulation.Runtime.Events.h)parent).A(new global::Simulation.Runtime.Events.H(this.OnParentUpdated));
-					((global::Simulation.Runtime.Events.h)parent).D(new global::Simulation.Runtime.Events.H(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.h)parent).C(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.h)parent).A(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.h)parent).D(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
 					((global::Simulation.Runtime.Events.h)parent).P(new global::Simulation.Runtime.Events.P(this.OnParentTransact));
 				}
 				

@@ -6,17 +6,17 @@ namespace Simulation.Runtime.Events
 	/// </summary>
 	public interface h
 	{
-		void C(global::Simulation.Runtime.Events.H handler);
+		void C(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void c(global::Simulation.Runtime.Events.H handler);
+		void c(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void A(global::Simulation.Runtime.Events.H handler);
+		void A(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void a(global::Simulation.Runtime.Events.H handler);
+		void a(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void D(global::Simulation.Runtime.Events.H handler);
+		void D(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void d(global::Simulation.Runtime.Events.H handler);
+		void d(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
 		void P(global::Simulation.Runtime.Events.P handler);
 

@@ -13,9 +13,9 @@ namespace Simulation.Runtime.Experiments
 		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 		private readonly object syncRoot = new object();
-		private global::Simulation.Runtime.Events.H refreshed;
-		private global::Simulation.Runtime.Events.H updated;
-		private global::Simulation.Runtime.Events.H reallocated;
+		private global::Simulation.Runtime.Events.ResultSourceHandler refreshed;
+		private global::Simulation.Runtime.Events.ResultSourceHandler updated;
+		private global::Simulation.Runtime.Events.ResultSourceHandler reallocated;
 		private global::Simulation.Runtime.Events.P transacted;
 		private IList<ResultSet> results;
 		private bool running;
@@ -141,7 +141,7 @@ namespace Simulation.Runtime.Experiments
 			this.Raise(this.reallocated);
 		}
 
-		void Raise(global::Simulation.Runtime.Events.H handler)
+		void Raise(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
 			if (handler != null)
 			{
@@ -153,34 +153,34 @@ namespace Simulation.Runtime.Experiments
 			}
 		}
 
-		public void C(global::Simulation.Runtime.Events.H handler)
+		public void C(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.refreshed = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.refreshed, handler);
+			this.refreshed = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Combine(this.refreshed, handler);
 		}
 
-		public void c(global::Simulation.Runtime.Events.H handler)
+		public void c(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.refreshed = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.refreshed, handler);
+			this.refreshed = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Remove(this.refreshed, handler);
 		}
 
-		public void A(global::Simulation.Runtime.Events.H handler)
+		public void A(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.updated = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.updated, handler);
+			this.updated = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Combine(this.updated, handler);
 		}
 
-		public void a(global::Simulation.Runtime.Events.H handler)
+		public void a(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.updated = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.updated, handler);
+			this.updated = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Remove(this.updated, handler);
 		}
 
-		public void D(global::Simulation.Runtime.Events.H handler)
+		public void D(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.reallocated = (global::Simulation.Runtime.Events.H)Delegate.Combine(this.reallocated, handler);
+			this.reallocated = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Combine(this.reallocated, handler);
 		}
 
-		public void d(global::Simulation.Runtime.Events.H handler)
+		public void d(global::Simulation.Runtime.Events.ResultSourceHandler handler)
 		{
-			this.reallocated = (global::Simulation.Runtime.Events.H)Delegate.Remove(this.reallocated, handler);
+			this.reallocated = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Remove(this.reallocated, handler);
 		}
 
 		public void P(global::Simulation.Runtime.Events.P handler)

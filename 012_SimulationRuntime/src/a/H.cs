@@ -1,7 +1,0 @@
-namespace Simulation.Runtime.Events
-{
-	/// <summary>
-	/// Handles a change of a result source.
-	/// </summary>
-	public delegate void H(object sender, global::Simulation.Runtime.Results.IResultSourceState source);
-}
