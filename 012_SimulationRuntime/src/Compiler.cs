@@ -557,7 +557,7 @@ namespace Simulation.Runtime
 		/// Any transaction on the parent marks the binding so that the next request builds a fresh
 		/// task, even with identical parameters.
 		/// </summary>
-		void OnParentTransact(object sender, global::Simulation.Runtime.Events.N args)
+		void OnParentTransact(object sender, global::Simulation.Runtime.Events.ResultTransactionEventArgs args)
 		{
 			transacted = true;
 		}

@@ -3,5 +3,5 @@ namespace Simulation.Runtime.Events
 	/// <summary>
 	/// Handles a transaction on a result source.
 	/// </summary>
-	public delegate void P(object sender, global::Simulation.Runtime.Events.N args);
+	public delegate void P(object sender, global::Simulation.Runtime.Events.ResultTransactionEventArgs args);
 }

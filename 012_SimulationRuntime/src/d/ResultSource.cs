@@ -149,7 +149,7 @@ namespace Simulation.Runtime.Experiments
 			}
 			if (this.transacted != null)
 			{
-				this.transacted(this, new global::Simulation.Runtime.Events.N());
+				this.transacted(this, new global::Simulation.Runtime.Events.ResultTransactionEventArgs());
 			}
 		}
 

@@ -5,7 +5,7 @@ namespace Simulation.Runtime.Events
 	/// <summary>
 	/// Describes a transaction on a result source.
 	/// </summary>
-	public class N : EventArgs
+	public class ResultTransactionEventArgs : EventArgs
 	{
 	}
 }
