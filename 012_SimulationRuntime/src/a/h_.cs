@@ -18,8 +18,8 @@ namespace Simulation.Runtime.Events
 
 		void d(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
-		void P(global::Simulation.Runtime.Events.P handler);
+		void P(global::Simulation.Runtime.Events.ResultTransactionHandler handler);
 
-		void p(global::Simulation.Runtime.Events.P handler);
+		void p(global::Simulation.Runtime.Events.ResultTransactionHandler handler);
 	}
 }

@@ -16,7 +16,7 @@ namespace Simulation.Runtime.Experiments
 		private global::Simulation.Runtime.Events.ResultSourceHandler refreshed;
 		private global::Simulation.Runtime.Events.ResultSourceHandler updated;
 		private global::Simulation.Runtime.Events.ResultSourceHandler reallocated;
-		private global::Simulation.Runtime.Events.P transacted;
+		private global::Simulation.Runtime.Events.ResultTransactionHandler transacted;
 		private IList<ResultSet> results;
 		private bool running;
 		private bool changed;
@@ -183,14 +183,14 @@ namespace Simulation.Runtime.Experiments
 			this.reallocated = (global::Simulation.Runtime.Events.ResultSourceHandler)Delegate.Remove(this.reallocated, handler);
 		}
 
-		public void P(global::Simulation.Runtime.Events.P handler)
+		public void P(global::Simulation.Runtime.Events.ResultTransactionHandler handler)
 		{
-			this.transacted = (global::Simulation.Runtime.Events.P)Delegate.Combine(this.transacted, handler);
+			this.transacted = (global::Simulation.Runtime.Events.ResultTransactionHandler)Delegate.Combine(this.transacted, handler);
 		}
 
-		public void p(global::Simulation.Runtime.Events.P handler)
+		public void p(global::Simulation.Runtime.Events.ResultTransactionHandler handler)
 		{
-			this.transacted = (global::Simulation.Runtime.Events.P)Delegate.Remove(this.transacted, handler);
+			this.transacted = (global::Simulation.Runtime.Events.ResultTransactionHandler)Delegate.Remove(this.transacted, handler);
 		}
 	}
 }
