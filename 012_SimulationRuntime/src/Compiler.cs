@@ -333,10 +333,10 @@ namespace Simulation.Runtime
 				
 				if (parent!=null)
 				{
-					((global::Simulation.Runtime.Events.h)parent).c(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
-					((global::Simulation.Runtime.Events.h)parent).a(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
-					((global::Simulation.Runtime.Events.h)parent).d(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
-					((global::Simulation.Runtime.Events.h)parent).p(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).c(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).a(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).d(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).p(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
 					// Cleared only after all four handlers are removed, because the removal calls
 					// go through this field.
 					parent = null;
@@ -345,10 +345,10 @@ namespace Simulation.Runtime
 				if (value!=null)
 				{
 					parent = value;
-					((global::Simulation.Runtime.Events.h)parent).C(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
-					((global::Simulation.Runtime.Events.h)parent).A(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
-					((global::Simulation.Runtime.Events.h)parent).D(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
-					((global::Simulation.Runtime.Events.h)parent).P(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).C(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).A(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).D(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).P(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
 				}
 				
 				this.OnStateChanged(EventArgs.Empty);

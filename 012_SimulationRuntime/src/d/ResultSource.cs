@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Experiments
 	/// <summary>
 	/// Represents the results of a model in an experiment, with the events of their changes.
 	/// </summary>
-	public class ResultSource : global::Simulation.Runtime.Results.IResultSourceState, global::Simulation.Runtime.Events.h
+	public class ResultSource : global::Simulation.Runtime.Results.IResultSourceState, global::Simulation.Runtime.Events.IResultSourceEvents
 	{
 		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;

@@ -4,7 +4,7 @@ namespace Simulation.Runtime.Events
 	/// The events of a result source: refreshed, updated, reallocated and transacted. The upper-case
 	/// methods add a handler, the lower-case ones remove it.
 	/// </summary>
-	public interface h
+	public interface IResultSourceEvents
 	{
 		void C(global::Simulation.Runtime.Events.ResultSourceHandler handler);
 
