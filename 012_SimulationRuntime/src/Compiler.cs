@@ -701,7 +701,7 @@ namespace Simulation.Runtime
 	
 	public class ContextFactory:global::Simulation.Runtime.Contexts.Q
 	{
-		public ContextFactory(global::Simulation.Runtime.Events.j source):base(source)
+		public ContextFactory(global::Simulation.Runtime.Events.IDefinitionSource source):base(source)
 		{
 		}
 

@@ -10,7 +10,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return what gives the model definition.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Events.j A();
+		public abstract global::Simulation.Runtime.Events.IDefinitionSource A();
 
 		/// <summary>
 		/// Return the binding or null.

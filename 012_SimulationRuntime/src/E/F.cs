@@ -3,7 +3,7 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// The parent of the context factories of a model: it gives the model definition.
 	/// </summary>
-	public class F : global::Simulation.Runtime.Events.j
+	public class F : global::Simulation.Runtime.Events.IDefinitionSource
 	{
 		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 

@@ -14,7 +14,7 @@ namespace Simulation.Runtime.Contexts
 			this.experiment = experiment;
 		}
 
-		public override global::Simulation.Runtime.Events.j A()
+		public override global::Simulation.Runtime.Events.IDefinitionSource A()
 		{
 			return this.factory.A();
 		}

@@ -7,15 +7,15 @@ namespace Simulation.Runtime.Contexts
 	/// </summary>
 	public abstract class Q : global::Simulation.Runtime.Tasks.BindingOwner
 	{
-		private readonly global::Simulation.Runtime.Events.j source;
+		private readonly global::Simulation.Runtime.Events.IDefinitionSource source;
 		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P>();
 
-		protected Q(global::Simulation.Runtime.Events.j source)
+		protected Q(global::Simulation.Runtime.Events.IDefinitionSource source)
 		{
 			this.source = source;
 		}
 
-		public override global::Simulation.Runtime.Events.j A()
+		public override global::Simulation.Runtime.Events.IDefinitionSource A()
 		{
 			return this.source;
 		}
