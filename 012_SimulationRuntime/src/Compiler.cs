@@ -17,7 +17,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Each model gets its own factory, which in turn creates one context per experiment.
 		/// </summary>
-		protected override global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.F parent) =>new ContextFactory(parent);
+		protected override global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent) =>new ContextFactory(parent);
 
 		[SpecialName]
 		public override bool IsEnabled()

@@ -14,7 +14,7 @@ public abstract class U
 	/// <summary>
 	/// Make the context factory for the specified parent.
 	/// </summary>
-	protected abstract global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.F parent);
+	protected abstract global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent);
 
 	/// <summary>
 	/// Return whether the runner can run the model.
@@ -32,7 +32,7 @@ public abstract class U
 	{
 		if (this.factory == null && this.IsEnabled())
 		{
-			this.factory = this.CreateFactory(new global::Simulation.Runtime.Contexts.F(this.definition));
+			this.factory = this.CreateFactory(new global::Simulation.Runtime.Contexts.ContextFactoryParent(this.definition));
 			this.factory.Open();
 		}
 		return this.factory;

@@ -3,11 +3,11 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// The parent of the context factories of a model: it gives the model definition.
 	/// </summary>
-	public class F : global::Simulation.Runtime.Events.IDefinitionSource
+	public class ContextFactoryParent : global::Simulation.Runtime.Events.IDefinitionSource
 	{
 		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 
-		public F(global::Simulation.Runtime.Definitions.ModelDefinition definition)
+		public ContextFactoryParent(global::Simulation.Runtime.Definitions.ModelDefinition definition)
 		{
 			this.definition = definition;
 		}
