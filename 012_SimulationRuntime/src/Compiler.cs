@@ -26,7 +26,7 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public class ExperimentContext:global::Simulation.Runtime.Contexts.P
+	public class ExperimentContext:global::Simulation.Runtime.Contexts.ExperimentContextBase
 	{
 		public ExperimentContext(ContextFactory factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment):base(factory, experiment)
 		{
@@ -366,9 +366,9 @@ namespace Simulation.Runtime
 			}
 			else
 			{
-				if ((base.A() is global::Simulation.Runtime.Contexts.P))
+				if ((base.A() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.P)(base.A())).G());
+					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.A())).G());
 				}
 				else
 				{
@@ -705,7 +705,7 @@ namespace Simulation.Runtime
 		{
 		}
 
-		protected override global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment) =>new ExperimentContext(this, experiment);
+		protected override global::Simulation.Runtime.Contexts.ExperimentContextBase CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment) =>new ExperimentContext(this, experiment);
 
 		protected override void Initialize()
 		{

@@ -8,7 +8,7 @@ namespace Simulation.Runtime.Contexts
 	public abstract class Q : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Events.IDefinitionSource source;
-		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P> contexts = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.P>();
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.ExperimentContextBase> contexts = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.ExperimentContextBase>();
 
 		protected Q(global::Simulation.Runtime.Events.IDefinitionSource source)
 		{
@@ -23,14 +23,14 @@ namespace Simulation.Runtime.Contexts
 		/// <summary>
 		/// Make the context of the specified experiment.
 		/// </summary>
-		protected abstract global::Simulation.Runtime.Contexts.P CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment);
+		protected abstract global::Simulation.Runtime.Contexts.ExperimentContextBase CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment);
 
 		/// <summary>
 		/// Return the context of the specified experiment, made and initialized at the first call.
 		/// </summary>
-		public global::Simulation.Runtime.Contexts.P A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public global::Simulation.Runtime.Contexts.ExperimentContextBase A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
-			global::Simulation.Runtime.Contexts.P context;
+			global::Simulation.Runtime.Contexts.ExperimentContextBase context;
 			lock (this.contexts)
 			{
 				if (this.contexts.TryGetValue(experiment, out context))

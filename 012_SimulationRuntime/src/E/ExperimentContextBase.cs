@@ -3,12 +3,12 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// The context of a model in an experiment.
 	/// </summary>
-	public class P : global::Simulation.Runtime.Tasks.BindingOwner
+	public class ExperimentContextBase : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Contexts.Q factory;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
-		public P(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public ExperimentContextBase(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.factory = factory;
 			this.experiment = experiment;
