@@ -17,7 +17,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Each model gets its own factory, which in turn creates one context per experiment.
 		/// </summary>
-		protected override global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent) =>new ContextFactory(parent);
+		protected override global::Simulation.Runtime.Contexts.ContextFactoryBase CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent) =>new ContextFactory(parent);
 
 		[SpecialName]
 		public override bool IsEnabled()
@@ -360,7 +360,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		global::Simulation.Runtime.Experiments.ResultSource ResolveParent()
 		{
-			if ((base.A() is global::Simulation.Runtime.Contexts.Q))
+			if ((base.A() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
 				return base.A().A().G().a().b();
 			}
@@ -699,7 +699,7 @@ namespace Simulation.Runtime
 		}
 	}
 	
-	public class ContextFactory:global::Simulation.Runtime.Contexts.Q
+	public class ContextFactory:global::Simulation.Runtime.Contexts.ContextFactoryBase
 	{
 		public ContextFactory(global::Simulation.Runtime.Events.IDefinitionSource source):base(source)
 		{

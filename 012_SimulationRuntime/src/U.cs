@@ -4,7 +4,7 @@
 public abstract class U
 {
 	private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
-	private global::Simulation.Runtime.Contexts.Q factory;
+	private global::Simulation.Runtime.Contexts.ContextFactoryBase factory;
 
 	protected U(global::Simulation.Runtime.Definitions.ModelDefinition definition)
 	{
@@ -14,7 +14,7 @@ public abstract class U
 	/// <summary>
 	/// Make the context factory for the specified parent.
 	/// </summary>
-	protected abstract global::Simulation.Runtime.Contexts.Q CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent);
+	protected abstract global::Simulation.Runtime.Contexts.ContextFactoryBase CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent);
 
 	/// <summary>
 	/// Return whether the runner can run the model.
@@ -28,7 +28,7 @@ public abstract class U
 	/// Return the context factory of the model, made and initialized at the first call, or null
 	/// while the runner is not enabled.
 	/// </summary>
-	public global::Simulation.Runtime.Contexts.Q A()
+	public global::Simulation.Runtime.Contexts.ContextFactoryBase A()
 	{
 		if (this.factory == null && this.IsEnabled())
 		{

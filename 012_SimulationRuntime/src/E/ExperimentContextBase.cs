@@ -5,10 +5,10 @@ namespace Simulation.Runtime.Contexts
 	/// </summary>
 	public class ExperimentContextBase : global::Simulation.Runtime.Tasks.BindingOwner
 	{
-		private readonly global::Simulation.Runtime.Contexts.Q factory;
+		private readonly global::Simulation.Runtime.Contexts.ContextFactoryBase factory;
 		private readonly global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
-		public ExperimentContextBase(global::Simulation.Runtime.Contexts.Q factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
+		public ExperimentContextBase(global::Simulation.Runtime.Contexts.ContextFactoryBase factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			this.factory = factory;
 			this.experiment = experiment;

@@ -5,12 +5,12 @@ namespace Simulation.Runtime.Contexts
 	/// <summary>
 	/// Makes the experiment contexts of a model, one an experiment.
 	/// </summary>
-	public abstract class Q : global::Simulation.Runtime.Tasks.BindingOwner
+	public abstract class ContextFactoryBase : global::Simulation.Runtime.Tasks.BindingOwner
 	{
 		private readonly global::Simulation.Runtime.Events.IDefinitionSource source;
 		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.ExperimentContextBase> contexts = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Contexts.ExperimentContextBase>();
 
-		protected Q(global::Simulation.Runtime.Events.IDefinitionSource source)
+		protected ContextFactoryBase(global::Simulation.Runtime.Events.IDefinitionSource source)
 		{
 			this.source = source;
 		}
