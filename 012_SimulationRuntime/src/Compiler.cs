@@ -8,7 +8,7 @@ namespace Simulation.Runtime
 	using Simulation.Qualeto;
 	using Simulation.Qualeto.Results;
 
-	public class ModelRunner:U
+	public class ModelRunner:ModelRunnerBase
 	{
 		public ModelRunner(global::Simulation.Runtime.Definitions.ModelDefinition definition):base(definition)
 		{

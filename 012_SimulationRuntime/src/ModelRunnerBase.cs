@@ -1,12 +1,12 @@
 /// <summary>
 /// Runs a model definition: it makes the factory of the model's experiment contexts when enabled.
 /// </summary>
-public abstract class U
+public abstract class ModelRunnerBase
 {
 	private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 	private global::Simulation.Runtime.Contexts.ContextFactoryBase factory;
 
-	protected U(global::Simulation.Runtime.Definitions.ModelDefinition definition)
+	protected ModelRunnerBase(global::Simulation.Runtime.Definitions.ModelDefinition definition)
 	{
 		this.definition = definition;
 	}
