@@ -241,6 +241,6 @@ public class TextReportProvider : IExperimentProvider<ExperimentWriter>
     }));
     // The renderer gets this provider, the experiment's format info, the run count and the per-run
     // buffers built above.
-    return new TextReportRendering.m(this, formatInfo, runCount, fSharpMap);
+    return new TextReportRendering.TextReportRenderer(this, formatInfo, runCount, fSharpMap);
   }
 }

@@ -21,14 +21,14 @@ namespace TextReportRendering
 	/// condition holds, with the time and the values of the results. The reports are shown after
 	/// the last run, and written to the output path when the provider names one.
 	/// </summary>
-	internal sealed class m : IExperimentRenderer
+	internal sealed class TextReportRenderer : IExperimentRenderer
 	{
 		private readonly Charts.TextReportProvider provider;
 		private readonly ExperimentFormatInfo formatInfo;
 		private readonly int runCount;
 		private readonly FSharpMap<int, StringBuilder> buffers;
 
-		internal m(Charts.TextReportProvider provider, ExperimentFormatInfo formatInfo, int runCount, FSharpMap<int, StringBuilder> buffers)
+		internal TextReportRenderer(Charts.TextReportProvider provider, ExperimentFormatInfo formatInfo, int runCount, FSharpMap<int, StringBuilder> buffers)
 		{
 			this.provider = provider;
 			this.formatInfo = formatInfo;
