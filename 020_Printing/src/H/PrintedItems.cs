@@ -5,7 +5,7 @@ namespace PrintedItems {
     /// A printed chart.
     /// </summary>
     [Serializable]
-    public class y : Printing.b.k {
+    public class PrintedChart : Printing.b.k {
     }
 
     /// <summary>

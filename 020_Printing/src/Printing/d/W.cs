@@ -6,7 +6,7 @@ namespace Printing.d {
     /// The base of the chart print settings.
     /// </summary>
     [Serializable]
-    public abstract class W : PageSettings<PrintedItems.y> {
+    public abstract class W : PageSettings<PrintedItems.PrintedChart> {
         private static readonly a.D registry = new a.D("Chart");
 
         protected W() : base(registry) {

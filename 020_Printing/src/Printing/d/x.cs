@@ -22,14 +22,14 @@ namespace Printing.d {
         /// Make a new chart.
         /// </summary>
         public virtual b.k Create() {
-            return new PrintedItems.y();
+            return new PrintedItems.PrintedChart();
         }
 
         /// <summary>
         /// Make a new chart with the specified name.
         /// </summary>
         public virtual b.k CreateFrom(string name) {
-            PrintedItems.y item = new PrintedItems.y();
+            PrintedItems.PrintedChart item = new PrintedItems.PrintedChart();
             item.Name = name;
             return item;
         }
