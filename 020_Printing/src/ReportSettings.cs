@@ -22,7 +22,7 @@ namespace Printing {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
         internal b.k ApplyDefaults(b.k item) {
-            var block = (PrintedItems.z)item;
+            var block = (PrintedItems.PrintedReport)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);
             block.bK().A(this.Header);

@@ -12,6 +12,6 @@ namespace PrintedItems {
     /// A printed report.
     /// </summary>
     [Serializable]
-    public class z : Printing.b.k {
+    public class PrintedReport : Printing.b.k {
     }
 }

@@ -22,14 +22,14 @@ namespace Printing.d {
         /// Make a new report.
         /// </summary>
         public virtual b.k Create() {
-            return new PrintedItems.z();
+            return new PrintedItems.PrintedReport();
         }
 
         /// <summary>
         /// Make a new report with the specified name.
         /// </summary>
         public virtual b.k CreateFrom(string name) {
-            PrintedItems.z item = new PrintedItems.z();
+            PrintedItems.PrintedReport item = new PrintedItems.PrintedReport();
             item.Name = name;
             return item;
         }

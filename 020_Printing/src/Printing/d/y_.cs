@@ -6,7 +6,7 @@ namespace Printing.d {
     /// The base of the report print settings.
     /// </summary>
     [Serializable]
-    public abstract class y : PageSettings<PrintedItems.z> {
+    public abstract class y : PageSettings<PrintedItems.PrintedReport> {
         private static readonly a.D registry = new a.D("Report");
 
         protected y() : base(registry) {
