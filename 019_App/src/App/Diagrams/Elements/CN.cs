@@ -49,8 +49,8 @@ namespace App.Diagrams.Elements {
 			// Checked in this order: E, then Stock, then Reservoir; a model matching several types
 			// takes the first branch.
 			var model = this.bX();
-			if (model is global::Domain.E) {
-				return this.CreateItem(model as global::Domain.E);
+			if (model is global::Domain.VariableEquation) {
+				return this.CreateItem(model as global::Domain.VariableEquation);
 			}
 			if (model is Stock) {
 				return this.CreateItem(model as Stock);
@@ -63,7 +63,7 @@ namespace App.Diagrams.Elements {
 			return new DefaultModelFactory(this);
 		}
 
-		private PanelItem CreateItem(global::Domain.E model) {
+		private PanelItem CreateItem(global::Domain.VariableEquation model) {
 			return new global::RenreNex.UI.Models.VariableModelNode(model, new ModelSource(model));
 		}
 

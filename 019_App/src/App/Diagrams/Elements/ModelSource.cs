@@ -8,7 +8,7 @@ namespace App.Diagrams.Elements
 	/// </summary>
 	public class ModelSource : TextLabel
 	{
-		public ModelSource(global::Domain.E model)
+		public ModelSource(global::Domain.VariableEquation model)
 		{
 			SetText(model.Name);
 		}

@@ -4,12 +4,12 @@ namespace Domain
 	/// An equation of the model that is neither a stock nor a reservoir: the name of its variable
 	/// and the equation that gives its value.
 	/// </summary>
-	public class E
+	public class VariableEquation
 	{
 		private string name;
 		private string equation;
 
-		public E(string name)
+		public VariableEquation(string name)
 		{
 			this.name = name;
 		}
