@@ -17,17 +17,17 @@ namespace Bindings
 		[global::System.Serializable]
 		[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
 		[global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-		internal sealed class StatusProvider : global::Bindings.O
+		internal sealed class StatusProvider : global::Bindings.IStatusSource
 		{
 			[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
 			public global::ItemLists.SelectionPresenter Source;
-			string global::Bindings.O.A()
+			string global::Bindings.IStatusSource.A()
 			{
 				// Reads the ref cell's current contents on every call, so later updates to iu are
 				// seen; nothing is cached here.
 				return Source.iu.contents;
 			}
-			global::System.IObservable<global::System.EventArgs> global::Bindings.O.a()
+			global::System.IObservable<global::System.EventArgs> global::Bindings.IStatusSource.a()
 			{
 				// Publish returns the observable side of iv; subscribers get notified when iv is
 				// triggered, for example by the primary matched-item handler.

@@ -5,7 +5,7 @@ namespace Bindings
 	/// <summary>
 	/// A source of a status: its text and the changes of it.
 	/// </summary>
-	public interface O
+	public interface IStatusSource
 	{
 		string A();
 
