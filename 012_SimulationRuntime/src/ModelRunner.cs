@@ -8,16 +8,16 @@ namespace Simulation.Runtime
 	using Simulation.Qualeto;
 	using Simulation.Qualeto.Results;
 
-	public class ModelRunner:U
+	public class ModelRunner:ModelRunnerBase
 	{
-		public ModelRunner(global::e.P definition):base(definition)
+		public ModelRunner(global::Simulation.Runtime.Definitions.ModelDefinition definition):base(definition)
 		{
 		}
 
 		/// <summary>
 		/// Each model gets its own factory, which in turn creates one context per experiment.
 		/// </summary>
-		protected override global::E.Q CreateFactory(global::E.F parent) =>new ContextFactory(parent);
+		protected override global::Simulation.Runtime.Contexts.ContextFactoryBase CreateFactory(global::Simulation.Runtime.Contexts.ContextFactoryParent parent) =>new ContextFactory(parent);
 
 		[SpecialName]
 		public override bool IsEnabled()
@@ -26,9 +26,9 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public class ExperimentContext:global::E.P
+	public class ExperimentContext:global::Simulation.Runtime.Contexts.ExperimentContextBase
 	{
-		public ExperimentContext(ContextFactory factory, global::d.E experiment):base(factory, experiment)
+		public ExperimentContext(ContextFactory factory, global::Simulation.Runtime.Experiments.ModelExperiment experiment):base(factory, experiment)
 		{
 		}
 
@@ -43,27 +43,27 @@ namespace Simulation.Runtime
 		}
 	}
 
-	public partial class SimulationTask:global::C.g
+	public partial class SimulationTask:global::Simulation.Runtime.Tasks.ResultTask
 	{
 		protected readonly SimulationBinding Model;
 		
 		protected readonly ProcessState Monitor;
 		
-		private global::C.s current;
-		private global::C.j sink;
+		private global::Simulation.Runtime.Tasks.TaskItem current;
+		private global::Simulation.Runtime.Tasks.IRunResultSink sink;
 		
 		private CancellationTokenSource cancellation;
 		
 		private readonly object syncRoot = new object();
 
-		public SimulationTask(SimulationBinding model, global::C.e context, global::C.J parameters):base(model, context, parameters)
+		public SimulationTask(SimulationBinding model, global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters):base(model, context, parameters)
 		{
 			Model = model;
 			Monitor = CreateMonitor();
 		}
 
 		[SpecialName]
-		public override global::C.o GetMonitor()
+		public override global::Simulation.Runtime.Tasks.TaskWatcher GetMonitor()
 		{
 			return Monitor;
 		}
@@ -74,22 +74,22 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public override global::C.s GetCurrent()
+		public override global::Simulation.Runtime.Tasks.TaskItem GetCurrent()
 		{
 			return current;
 		}
 
 		[SpecialName]
-		public override global::C.j GetSink()
+		public override global::Simulation.Runtime.Tasks.IRunResultSink GetSink()
 		{
 			return sink;
 		}
 
-		public override void A(global::C.s item)
+		public override void A(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 		}
 
-		public override void A(global::C.s item, Int32 count)
+		public override void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
 		{
 		}
 
@@ -97,7 +97,7 @@ namespace Simulation.Runtime
 		/// Rejects the call when j() reports true. The flags are set before the item is attached,
 		/// so the state is already updated when the attach notification goes out.
 		/// </summary>
-		public override void EnqueueAfter(global::C.s item, Int32 count, Int64 offset)
+		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset)
 		{
 			if (base.j()) throw new InvalidOperationException();
 			base.b(false);
@@ -184,12 +184,12 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only the first item is kept. Later items are ignored until Detach clears current.
 		/// </summary>
-		void Attach(global::C.s item)
+		void Attach(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 			if (current==null)
-			{ global::C.T f = new global::C.T(item);
+			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
-				((global::C.g)this).A(f);
+				((global::Simulation.Runtime.Tasks.ResultTask)this).A(f);
 			}
 		}
 		
@@ -199,9 +199,9 @@ namespace Simulation.Runtime
 		void Detach()
 		{
 			if ((current!=null))
-			{ global::C.T item = new global::C.T(current);
+			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
-				((global::C.g)this).a(item);
+				((global::Simulation.Runtime.Tasks.ResultTask)this).a(item);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::C.g)owner).A(new global::C.D(failure));
+				((global::Simulation.Runtime.Tasks.ResultTask)owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,14 +267,14 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::C.g)context.owner).A(new global::C.D(failure));
+				((global::Simulation.Runtime.Tasks.ResultTask)context.owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}
 
-	public partial class SimulationBinding:global::C.K
+	public partial class SimulationBinding:global::Simulation.Runtime.Tasks.ResultBinding
 	{
-		private global::d.U parent;
+		private global::Simulation.Runtime.Experiments.ResultSource parent;
 		
 		private EventHandler resultChanged;
 		
@@ -288,7 +288,7 @@ namespace Simulation.Runtime
 		
 		private bool transacted;
 		
-		public SimulationBinding(global::C.E owner):base(owner)
+		public SimulationBinding(global::Simulation.Runtime.Tasks.BindingOwner owner):base(owner)
 		{
 		}
 
@@ -299,10 +299,10 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			global::d.U source = ResolveParent();
+			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
-			base.a(((global::b.Z)source).E());
-			base.B(((global::b.Z)source).e());
+			base.a(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
+			base.B(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
 		}
 
 		/// <summary>
@@ -318,14 +318,14 @@ namespace Simulation.Runtime
 		}
 
 		[SpecialName]
-		public global::d.U GetSource()=>parent;
+		public global::Simulation.Runtime.Experiments.ResultSource GetSource()=>parent;
 
 		/// <summary>
 		/// Setting the same parent again does nothing. On a change, ResultChanged fires before the
 		/// handlers move and StateChanged fires after, so listeners see the old binding first and
 		/// the new one last.
 		/// </summary>
-		void SetParent(global::d.U value)
+		void SetParent(global::Simulation.Runtime.Experiments.ResultSource value)
 		{
 			if (parent!=value)
 			{
@@ -333,10 +333,10 @@ namespace Simulation.Runtime
 				
 				if (parent!=null)
 				{
-					((global::a.h)parent).c(new global::a.H(this.OnParentRefreshed));
-					((global::a.h)parent).a(new global::a.H(this.OnParentUpdated));
-					((global::a.h)parent).d(new global::a.H(this.OnParentReallocated));
-					((global::a.h)parent).p(new global::a.P(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).c(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).a(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).d(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).p(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
 					// Cleared only after all four handlers are removed, because the removal calls
 					// go through this field.
 					parent = null;
@@ -345,10 +345,10 @@ namespace Simulation.Runtime
 				if (value!=null)
 				{
 					parent = value;
-					((global::a.h)parent).C(new global::a.H(this.OnParentRefreshed));
-					((global::a.h)parent).A(new global::a.H(this.OnParentUpdated));
-					((global::a.h)parent).D(new global::a.H(this.OnParentReallocated));
-					((global::a.h)parent).P(new global::a.P(this.OnParentTransact));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).C(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentRefreshed));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).A(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentUpdated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).D(new global::Simulation.Runtime.Events.ResultSourceHandler(this.OnParentReallocated));
+					((global::Simulation.Runtime.Events.IResultSourceEvents)parent).P(new global::Simulation.Runtime.Events.ResultTransactionHandler(this.OnParentTransact));
 				}
 				
 				this.OnStateChanged(EventArgs.Empty);
@@ -358,17 +358,17 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Only a factory or an experiment context can own a binding. Any other owner throws.
 		/// </summary>
-		global::d.U ResolveParent()
+		global::Simulation.Runtime.Experiments.ResultSource ResolveParent()
 		{
-			if ((base.A() is global::E.Q))
+			if ((base.A() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
 				return base.A().A().G().a().b();
 			}
 			else
 			{
-				if ((base.A() is global::E.P))
+				if ((base.A() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.A().A().G().A(((global::E.P)(base.A())).G());
+					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.A())).G());
 				}
 				else
 				{
@@ -377,12 +377,12 @@ namespace Simulation.Runtime
 			}
 		}
 
-		void OnParentRefreshed(object sender, global::b.Z source)
+		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			base.B(source.e());
 		}
 
-		void OnParentUpdated(object sender, global::b.Z source)
+		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			base.a(source.E());
 		}
@@ -390,7 +390,7 @@ namespace Simulation.Runtime
 		/// <summary>
 		/// Acts only when the source reports F() and a task exists.
 		/// </summary>
-		void OnParentReallocated(object sender, global::b.Z source)
+		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
 			if ((source.F()&&base.l()!=null)) base.l().M();
 		}
@@ -485,7 +485,7 @@ namespace Simulation.Runtime
 		{
 			if ((GetSource()!=null))
 			{
-				((global::b.Z)GetSource()).f();
+				((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).f();
 			}
 			
 			this.SetResult(null);
@@ -557,12 +557,12 @@ namespace Simulation.Runtime
 		/// Any transaction on the parent marks the binding so that the next request builds a fresh
 		/// task, even with identical parameters.
 		/// </summary>
-		void OnParentTransact(object sender, global::a.N args)
+		void OnParentTransact(object sender, global::Simulation.Runtime.Events.ResultTransactionEventArgs args)
 		{
 			transacted = true;
 		}
 
-		void CreateTask(global::C.e context, global::C.J parameters)
+		void CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
 			base.A(new SimulationTask(this, context, parameters));
 		}
@@ -574,7 +574,7 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::C.g A(global::C.e context, global::C.J parameters, String name)
+		public override global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			if (result.HasValue==false)
 			{
@@ -583,7 +583,7 @@ namespace Simulation.Runtime
 			}
 			else
 			{
-				if (((global::b.Z)GetSource()).F())
+				if (((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).F())
 				{
 					this.A(parameters, name);
 					this.CreateTask(context, parameters);
@@ -635,15 +635,15 @@ namespace Simulation.Runtime
 		{
 			if ((GetSource()!=null))
 			{
-				((global::b.Z)GetSource()).f();
+				((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).f();
 			}
 			
 			ClearResult();
-			base.A((global::C.g)null);
+			base.A((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 	}
 
-	public class ProcessState:global::C.o
+	public class ProcessState:global::Simulation.Runtime.Tasks.TaskWatcher
 	{
 		protected readonly SimulationTask owner;
 		
@@ -699,13 +699,13 @@ namespace Simulation.Runtime
 		}
 	}
 	
-	public class ContextFactory:global::E.Q
+	public class ContextFactory:global::Simulation.Runtime.Contexts.ContextFactoryBase
 	{
-		public ContextFactory(global::a.j source):base(source)
+		public ContextFactory(global::Simulation.Runtime.Events.IDefinitionSource source):base(source)
 		{
 		}
 
-		protected override global::E.P CreateContext(global::d.E experiment) =>new ExperimentContext(this, experiment);
+		protected override global::Simulation.Runtime.Contexts.ExperimentContextBase CreateContext(global::Simulation.Runtime.Experiments.ModelExperiment experiment) =>new ExperimentContext(this, experiment);
 
 		protected override void Initialize()
 		{

@@ -3,11 +3,16 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
+using ExpressionErrors;
 
 using App.Expressions;
 using Blocks;

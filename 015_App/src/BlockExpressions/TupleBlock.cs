@@ -9,12 +9,12 @@ namespace BlockExpressions
 	/// <summary>Represents an array.</summary>
 	public partial class TupleBlock : global::Expressions.ComputedExpression
 	{
-		private global::a.EvalContext bor;
+		private global::ExpressionSemantics.EvalContext bor;
 		private int[] bov;
-		private C.Operand[] bos;
+		private ExpressionTree.Operand[] bos;
 		/// <summary>Initializes a new instance of the class.</summary>
 		/// <param name="items">An array of items.</param>
-		public TupleBlock(params global::C.Operand[] items)
+		public TupleBlock(params global::ExpressionTree.Operand[] items)
 		{
 			// Instances built here have no unit. ResolveType and ResolveStrictType assert one, so
 			// typing works only on the copies that Substitute and Unlink return.
@@ -26,8 +26,8 @@ namespace BlockExpressions
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
 		/// <param name="items">An array of items.</param>
 		protected TupleBlock(
-			a.EvalContext env,
-			params global::C.Operand[] items)
+			ExpressionSemantics.EvalContext env,
+			params global::ExpressionTree.Operand[] items)
 		{
 			this.bor = env;
 			this.bos = items;
@@ -36,9 +36,9 @@ namespace BlockExpressions
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand Translate(a.EvalContext env)
+		public override global::ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext env)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				// Every item is processed in order, and the result is a new tuple bound to env.
@@ -49,9 +49,9 @@ namespace BlockExpressions
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override global::C.Operand TranslateDirect(a.EvalContext env)
+		public override global::ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext env)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				items[index] = this.bos[index].g(env);
@@ -69,7 +69,7 @@ namespace BlockExpressions
 			return string.Format("simulation.Bind(SimulationModule.OfArray({0}), function(ys) {{\n  return simulation.Return(TranslationOptionModule.Arr(0, ys));\n}})", list);
 		}
 		
-		private a.ActionShape ResolveType()
+		private ExpressionSemantics.ActionShape ResolveType()
 		{
 			Trace.Assert(this.bor != null, "unit != null");
 			// The shape is cached in bov. An empty shape means the nesting is ragged, which gives
@@ -80,7 +80,7 @@ namespace BlockExpressions
 			}
 			if (this.bov.Length == 0)
 			{
-				return global::C.ComputationNothing.a;
+				return global::ExpressionTree.ComputationNothing.a;
 			}
 			if (this.bot == null)
 			{
@@ -88,7 +88,7 @@ namespace BlockExpressions
 					this.bor.T().i());
 			}
 			// Item types are folded starting from apz across all leaves in order.
-			a.ActionShape itemType = this.CombineTypes(global::a.ActionShape.apz, this.bov);
+			ExpressionSemantics.ActionShape itemType = this.CombineTypes(global::ExpressionSemantics.ActionShape.apz, this.bov);
 			// The memoized value is rebuilt only when the combined item type changes; otherwise
 			// the same instance is returned.
 			if (this.bou == null)
@@ -103,12 +103,12 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef ResultKind()
+		public override ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new a.TypeRef(this.ResolveType());
+			return new ExpressionSemantics.TypeRef(this.ResolveType());
 		}
 		
-		private a.ActionShape ResolveStrictType()
+		private ExpressionSemantics.ActionShape ResolveStrictType()
 		{
 			Trace.Assert(this.bor != null, "unit != null");
 			if (this.bov == null)
@@ -117,7 +117,7 @@ namespace BlockExpressions
 			}
 			if (this.bov.Length == 0)
 			{
-				throw new global::d.CompilationError(this,
+				throw new global::ExpressionCompilation.CompilationError(this,
 					"Invalid sizes");
 			}
 			if (this.bot == null)
@@ -125,7 +125,7 @@ namespace BlockExpressions
 				this.bot = new global::Expressions.ShapeInfo(this.bov,
 					this.bor.T().i());
 			}
-			a.ActionShape itemType = this.CombineStrictTypes(global::a.ActionShape.apz, this.bov);
+			ExpressionSemantics.ActionShape itemType = this.CombineStrictTypes(global::ExpressionSemantics.ActionShape.apz, this.bov);
 			if (this.bou == null)
 			{
 				this.bou = new global::C.MemoizedValue(itemType, this.bot);
@@ -138,19 +138,19 @@ namespace BlockExpressions
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef RequireKind()
+		public override ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new a.TypeRef(this.ResolveStrictType());
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictType());
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			throw new NotSupportedException();
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] arguments)
 		{
 			throw new NotSupportedException();
 		}
@@ -184,7 +184,7 @@ namespace BlockExpressions
 		/// values assuming the argument value is a computable candidate (like Differential).</param>
 		public VectorBlock ExpandBy(global::B.ExpansionKind candidateTransform)
 		{
-			global::C.Operand[] items = new global::C.Operand[this.bos.Length];
+			global::ExpressionTree.Operand[] items = new global::ExpressionTree.Operand[this.bos.Length];
 			for (int index = 0; index < this.bos.Length; index++)
 			{
 				// Nested tuples expand recursively with the same kind. Leaves are kept as they are
@@ -294,7 +294,7 @@ namespace BlockExpressions
 
 		/// <summary>Return the item by the specified indices.</summary>
 		/// <param name="indices">The indices of the item.</param>
-		public global::C.Operand ElementAt(int[] indices)
+		public global::ExpressionTree.Operand ElementAt(int[] indices)
 		{
 			return this.ElementAt(indices, 0);
 		}
@@ -304,11 +304,11 @@ namespace BlockExpressions
 		/// out-of-range index throws IndexOutOfRangeException, and descending past a non-tuple
 		/// throws ArgumentException.
 		/// </summary>
-		private global::C.Operand ElementAt(
+		private global::ExpressionTree.Operand ElementAt(
 			int[] indices,
 			int depth)
 		{
-			global::C.Operand item = this.bos[indices[depth]];
+			global::ExpressionTree.Operand item = this.bos[indices[depth]];
 			if (depth == indices.Length - 1)
 			{
 				return item;
@@ -326,8 +326,8 @@ namespace BlockExpressions
 			}
 		}
 		
-		private a.ActionShape CombineTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes)
 		{
 			return this.CombineTypes(candidateType, sizes, 0);
@@ -336,8 +336,8 @@ namespace BlockExpressions
 		/// <summary>
 		/// The casts below rely on HasShape having confirmed that every inner level is a tuple.
 		/// </summary>
-		private a.ActionShape CombineTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes,
 			int depth)
 		{
@@ -347,9 +347,9 @@ namespace BlockExpressions
 				{
 					// The candidate is updated and then tested. The first leaf that fails the test
 					// ends the whole combination with "nothing".
-					if (!global::a.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
+					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
-						return global::C.ComputationNothing.a;
+						return global::ExpressionTree.ComputationNothing.a;
 					}
 				}
 			}
@@ -363,15 +363,15 @@ namespace BlockExpressions
 			return candidateType;
 		}
 
-		private a.ActionShape CombineStrictTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineStrictTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes)
 		{
 			return this.CombineStrictTypes(candidateType, sizes, 0);
 		}
 
-		private a.ActionShape CombineStrictTypes(
-			a.ActionShape candidateType,
+		private ExpressionSemantics.ActionShape CombineStrictTypes(
+			ExpressionSemantics.ActionShape candidateType,
 			int[] sizes,
 			int depth)
 		{
@@ -379,10 +379,10 @@ namespace BlockExpressions
 			{
 				for (int index = 0; index < this.bos.Length; index++)
 				{
-					if (!global::a.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
+					if (!global::ExpressionSemantics.ActionShape.B(candidateType = candidateType.A(this.bos[index].v().A())))
 					{
 						// The error points at the offending item rather than the whole tuple.
-						throw new global::d.CompilationError(this.bos[index],
+						throw new global::ExpressionCompilation.CompilationError(this.bos[index],
 							"Expected a scalar");
 					}
 				}

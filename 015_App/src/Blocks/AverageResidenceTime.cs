@@ -1,7 +1,9 @@
 using System.Diagnostics;
 
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 using Blocks;
 using Expressions;
 using StreamAndUnlinkExpressions;
@@ -10,7 +12,7 @@ namespace Blocks
 {
 	public partial class AverageResidenceTimeExpression : ExpressionTranslator
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		private long sequenceNumber;
 		public AverageResidenceTimeExpression (Operand inner)
 		{
@@ -57,7 +59,7 @@ namespace App.Queueing
 {
 	public partial class AverageResidenceTimeFunction : ExpressionTranslator
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		public AverageResidenceTimeFunction (Operand inner)
 		{
 			this.inner = inner;
@@ -74,7 +76,7 @@ namespace App.Queueing
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
 				// The error is returned as the operand rather than thrown.
-				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+				return new ExpressionErrors.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
 			}
 			// Outside transact spaces the forward form yields a NaN placeholder, while the chained
 			// form builds a numbered derived unit.
@@ -89,7 +91,7 @@ namespace App.Queueing
 			}
 			if (unit.Space.IsNestedTransactSubSpace())
 			{
-				return new F.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
+				return new ExpressionErrors.ComputationException("The LinkChain.averageResidenceTime function cannot be nested within block computation");
 			}
 			return new AverageResidenceTimeExpression(inner).TranslateDirect(unit);
 		}

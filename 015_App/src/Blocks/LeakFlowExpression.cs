@@ -1,9 +1,13 @@
 using System.CodeDom;
 
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Expressions;
 using Translation;
 
@@ -11,8 +15,8 @@ namespace Blocks
 {
 	public partial class LeakFlowExpression : ComputedExpression
 	{
-		private global::a.EvalContext evaluationUnit;
-		private global::C.Operand innerExpression;
+		private global::ExpressionSemantics.EvalContext evaluationUnit;
+		private global::ExpressionTree.Operand innerExpression;
 		public LeakFlowExpression (Operand innerExpression, EvalContext evaluationUnit)
 		{
 			this.innerExpression = innerExpression;

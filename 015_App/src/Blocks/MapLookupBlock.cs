@@ -1,9 +1,9 @@
 using System;
 using System.CodeDom;
 
-using a;
-using A;
-using C;
+using ExpressionSemantics;
+using CodeExpressions;
+using ExpressionTree;
 using Core;
 using Expressions;
 

@@ -3,9 +3,11 @@ using App.Expressions;
 using BlockExpressions;
 using Blocks2;
 using C;
+using ExpressionTree;
 using Expressions;
 using Invocation;
 using a;
+using ExpressionSemantics;
 
 namespace Blocks;
 

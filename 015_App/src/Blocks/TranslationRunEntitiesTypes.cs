@@ -3,16 +3,20 @@
 using System.CodeDom;
 using System.Diagnostics;
 using A;
+using CodeExpressions;
 using App.Expressions;
 using B;
 using BlockExpressions;
 using Blocks2;
 using C;
+using ExpressionTree;
 using D;
 using Expressions;
 using StreamAndUnlinkExpressions;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 
 namespace Blocks;
 

@@ -3,10 +3,14 @@ using System.CodeDom;
 using System.Linq;
 
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 namespace Blocks2

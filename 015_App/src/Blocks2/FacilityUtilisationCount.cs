@@ -2,14 +2,14 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCount : global::Translation.ComputationBase
 	{
-		private global::C.Operand cit;
-		private global::a.EvalContext cis;
+		private global::ExpressionTree.Operand cit;
+		private global::ExpressionSemantics.EvalContext cis;
 		/// <summary>
 		/// Only Advance calls this, to bind the copy to a unit; the public constructor sets cis to
 		/// null.
 		/// </summary>
 		protected
-		FacilityUtilisationCount (global::a.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCount (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.cis = This;
 			this.cit = arg;
@@ -18,7 +18,7 @@ namespace Blocks2
 		/// <summary>
 		/// Create an expression.
 		/// </summary>
-		public FacilityUtilisationCount (global::C.Operand arg)
+		public FacilityUtilisationCount (global::ExpressionTree.Operand arg)
 		{
 			this.cis = null;
 			this.cit = arg;
@@ -27,17 +27,17 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Simplifying drops the facility argument and resolves a wrapper around the integer
 			// constant 0 in the same unit.
-			global::C.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::C.Operand)(new global::Expressions2.IntConstantExpression (0)));
+			global::ExpressionTree.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)));
 			return tmp.Generate (unit);
 		}
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// The copy stores the unit in cis for the emit steps and bindings, together with the
 			// argument copied into that unit.
@@ -47,24 +47,24 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Returns ami rather than throwing when the argument is not a facility, unlike
 			// GetFacilityKind.
-			if (global::a.ActionShape.L (cit.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.apx);
+			if (global::ExpressionSemantics.ActionShape.L (cit.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apx);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cit.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.apx);
+			if (global::ExpressionSemantics.ActionShape.L (cit.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.apx);
 			} else {
 				// The error is reported against the argument, not against this expression.
-				throw new global::d.CompilationError (cit, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cit, "Expected the facility entity");
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityUtilisationCountBinding
@@ -90,7 +90,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -103,7 +103,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// All emit steps hand over cis and cit, with cis still null if the expression was
 			// never advanced.
@@ -115,7 +115,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.A (code, mode, this.cis, this.cit);
 		}
@@ -125,7 +125,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.d.A (code, mode, index, this.cis, this.cit);
@@ -136,14 +136,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.a (code, mode, this.cis, this.cit);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.d.B (code, mode, this.cis, this.cit);
 		}
@@ -151,7 +151,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.UtilisationCountBlock (cit);
 		}
@@ -161,9 +161,9 @@ namespace Blocks2
 			return "Facility.utilisationCount(" + cit + ")";
 		}
 
-		protected class FacilityUtilisationCountBinding : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class FacilityUtilisationCountBinding : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityUtilisationCountBinding (FacilityUtilisationCount This)
 			{

@@ -2,19 +2,19 @@ namespace Blocks2
 {
 	public partial class FacilityUtilisationCountStats : global::Translation.ComputationBase
 	{
-		private global::C.Operand cix;
-		private global::a.EvalContext ciw;
+		private global::ExpressionTree.Operand cix;
+		private global::ExpressionSemantics.EvalContext ciw;
 		/// <summary>
 		/// Advance uses this to tie the copy to a unit; otherwise ciw stays null.
 		/// </summary>
 		protected
-		FacilityUtilisationCountStats (global::a.EvalContext This, global::C.Operand arg)
+		FacilityUtilisationCountStats (global::ExpressionSemantics.EvalContext This, global::ExpressionTree.Operand arg)
 		{
 			this.ciw = This;
 			this.cix = arg;
 		}
 		
-		public FacilityUtilisationCountStats (global::C.Operand arg)
+		public FacilityUtilisationCountStats (global::ExpressionTree.Operand arg)
 		{
 			this.ciw = null;
 			this.cix = arg;
@@ -23,20 +23,20 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// A fresh F.T sample is paired with the integer constant 0 in an
 			// IntTimingStatsAddBlock; the argument is not read.
-			global::C.Operand sample =
-				(global::C.Operand)
+			global::ExpressionTree.Operand sample =
+				(global::ExpressionTree.Operand)
 				(new global::F.T ());
 			
-			global::C.ExpressionNode tmp =
+			global::ExpressionTree.ExpressionNode tmp =
 				new global::StreamAndUnlinkExpressions.g
-				 ((global::C.Operand)
+				 ((global::ExpressionTree.Operand)
 				  (new global::Blocks.IntTimingStatsAddBlock
 				   (sample,
-				    (global::C.Operand)(new global::Expressions2.IntConstantExpression (0)))));
+				    (global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)))));
 			
 			// Resolving happens on the wrapper, so what comes back is whatever g yields in this
 			// unit.
@@ -46,7 +46,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			// ciw on the copy is the unit that the emit steps and the binding pass on.
 			return new global::Blocks2.FacilityUtilisationCountStats (unit, cix.g (unit));
@@ -55,23 +55,23 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Probe form: ami for a non-facility argument, where GetFacilityKind raises a
 			// CompilationError.
-			if (global::a.ActionShape.L (cix.v ().A ())) {
-				return new global::a.TypeRef (global::a.ActionShape.are);
+			if (global::ExpressionSemantics.ActionShape.L (cix.v ().A ())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.are);
 			} else {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.L (cix.W().A())) {
-				return new global::a.TypeRef (global::a.ActionShape.are);
+			if (global::ExpressionSemantics.ActionShape.L (cix.W().A())) {
+				return new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.are);
 			} else {
-				throw new global::d.CompilationError (cix, "Expected the facility entity");
+				throw new global::ExpressionCompilation.CompilationError (cix, "Expected the facility entity");
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new FacilityUtilisationCountStatsBinding
@@ -97,7 +97,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			return
@@ -110,7 +110,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			// The helpers in E get both fields; ciw is null for an expression made by the public
 			// constructor.
@@ -122,7 +122,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.A (code, mode, this.ciw, this.cix);
 		}
@@ -132,7 +132,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 			global::Translation.E.A (code, mode, index, this.ciw, this.cix);
@@ -143,14 +143,14 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.a (code, mode, this.ciw, this.cix);
 		}
 
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 			global::Translation.E.B (code, mode, this.ciw, this.cix);
 		}
@@ -158,7 +158,7 @@ namespace Blocks2
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::Blocks.m (cix);
 		}
@@ -171,9 +171,9 @@ namespace Blocks2
 		/// <summary>
 		/// This binding defines only GetMainExpression, on top of CodeBuilderStatsBase.
 		/// </summary>
-		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::A.ValueExpression
+		protected class FacilityUtilisationCountStatsBinding : global::d.CodeBuilderStatsBase, global::CodeExpressions.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			public
 			FacilityUtilisationCountStatsBinding (FacilityUtilisationCountStats This)
 			{

@@ -2,12 +2,12 @@ namespace Blocks2
 {
 	public partial class ForwardBuilder : global::Translation.ComputationBase
 	{
-		private global::a.EvalContext cjl;
+		private global::ExpressionSemantics.EvalContext cjl;
 		/// <summary>
 		/// Keeps the unit so that Resolve and Advance each return a copy tied to the given unit.
 		/// </summary>
 		protected
-		ForwardBuilder (global::a.EvalContext This)
+		ForwardBuilder (global::ExpressionSemantics.EvalContext This)
 		{
 			this.cjl = This;
 		}
@@ -23,7 +23,7 @@ namespace Blocks2
 		/// <summary>
 		/// Simplify the expression within the context of first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode Generate (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// There is no argument to simplify, so resolving just rebinds to the unit.
 			return
@@ -33,7 +33,7 @@ namespace Blocks2
 		/// <summary>
 		/// Duplicate the expression within the first specified unit.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (global::a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
 			return
 				new global::Blocks2.ForwardBuilder (unit);
@@ -42,17 +42,17 @@ namespace Blocks2
 		/// <summary>
 		/// Get type restriction.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity ()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// The kind is fixed at aqh, so both the probing and the checking form always succeed.
 			return
-				new global::a.TypeRef (global::a.ActionShape.aqh);
+				new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.aqh);
 		}
 
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
 			return
-				new global::a.TypeRef (global::a.ActionShape.aqh);
+				new global::ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.aqh);
 		}
 
 		public override string BuildBindScript (string arg)
@@ -65,7 +65,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression ()
+		public override global::CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return
 				new IdentityBinding();
@@ -74,7 +74,7 @@ namespace Blocks2
 		/// <summary>
 		/// Generate the expression considering the instance index.
 		/// </summary>
-		public override global::A.ValueExpression CreateExpression (
+		public override global::CodeExpressions.ValueExpression CreateExpression (
 			global::System.CodeDom.CodeExpression[] index)
 		{
 			// The instance index makes no difference to the identity binding.
@@ -87,7 +87,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitTypeMembers (
 			global::System.CodeDom.CodeTypeMemberCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -96,7 +96,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -105,7 +105,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitStatementsAt (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode,
+			global::ExpressionSemantics.GenOptions mode,
 			int index)
 		{
 		}
@@ -115,7 +115,7 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitDeclarations (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
@@ -124,17 +124,17 @@ namespace Blocks2
 		/// </summary>
 		public override void EmitPostStatements (
 			global::System.CodeDom.CodeStatementCollection code,
-			global::a.GenOptions mode)
+			global::ExpressionSemantics.GenOptions mode)
 		{
 		}
 
 		/// <summary>
 		/// Get simplified representation.
 		/// </summary>
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// Returns the static Operand.aoi instead of building a block.
-			return global::C.Operand.aoi;
+			return global::ExpressionTree.Operand.aoi;
 		}
 
 		public override string ToString ()
@@ -142,7 +142,7 @@ namespace Blocks2
 			return "Block.identity";
 		}
 		
-		private class IdentityBinding : global::d.CountExpressionBase, global::A.ValueExpression
+		private class IdentityBinding : global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
 			public
 			IdentityBinding ()

@@ -2,11 +2,15 @@ using System;
 using System.CodeDom;
 
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 namespace Blocks2

@@ -1,9 +1,13 @@
 namespace Blocks2
 {
     using a;
+    using ExpressionSemantics;
     using A;
+    using CodeExpressions;
     using C;
+    using ExpressionTree;
     using d;
+    using ExpressionCompilation;
     using Translation;
     using CD = System.CodeDom;
 

@@ -2,21 +2,21 @@ namespace Blocks2
 {
 	public partial class RandomStreamExpression : global::Translation.ComputationBase
 	{
-		private global::C.Operand cup;
-		private global::C.Operand cuo;
-		private global::a.EvalContext cun;
+		private global::ExpressionTree.Operand cup;
+		private global::ExpressionTree.Operand cuo;
+		private global::ExpressionSemantics.EvalContext cun;
 		/// <summary>
 		/// The context is stored only for GetSourceExpression. The public constructor sets it to
 		/// null.
 		/// </summary>
-		protected RandomStreamExpression(a.EvalContext context, global::C.Operand first, global::C.Operand second)
+		protected RandomStreamExpression(ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			cun = context;
 			cuo = first;
 			cup = second;
 		}
 		
-		public RandomStreamExpression(global::C.Operand first, global::C.Operand second)
+		public RandomStreamExpression(global::ExpressionTree.Operand first, global::ExpressionTree.Operand second)
 		{
 			cun = null;
 			cuo = first;
@@ -27,12 +27,12 @@ namespace Blocks2
 		/// Both operands are ignored here. The stream form resolves to an empty stream copied into
 		/// the context.
 		/// </summary>
-		public override global::C.ExpressionNode Generate(a.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext context)
 		{
 			return new global::App.Translation.EmptyStream().CopyIntoSpace(context);
 		}
 		
-		public override global::C.ExpressionNode GenerateChained(a.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext context)
 		{
 			return new RandomStreamExpression(context, cuo.g(context), cup.g(context));
 		}
@@ -41,37 +41,37 @@ namespace Blocks2
 		/// Returns aqn only when both shapes pass ActionShape.B. Otherwise it returns
 		/// ComputationNothing.a and never throws.
 		/// </summary>
-		private a.ActionShape DomainShape(a.ActionShape first, a.ActionShape second)
+		private ExpressionSemantics.ActionShape DomainShape(ExpressionSemantics.ActionShape first, ExpressionSemantics.ActionShape second)
 		{
-			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
-				return global::a.ActionShape.aqn;
+			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
+				return global::ExpressionSemantics.ActionShape.aqn;
 			} 
-			return global::C.ComputationNothing.a;
+			return global::ExpressionTree.ComputationNothing.a;
 		}
 		
 		/// <summary>
 		/// The second argument is named only when the first passes. If both fail, the first is
 		/// reported.
 		/// </summary>
-		private a.ActionShape ScalarShape(a.ActionShape first, a.ActionShape second)
+		private ExpressionSemantics.ActionShape ScalarShape(ExpressionSemantics.ActionShape first, ExpressionSemantics.ActionShape second)
 		{
-			if (global::a.ActionShape.B(first) && global::a.ActionShape.B(second)) {
-				return global::a.ActionShape.aqn;
-			} else if (global::a.ActionShape.B(first)) {
-				throw new global::d.CompilationError(cup, "Expected the second argument to be a scalar expression");
+			if (global::ExpressionSemantics.ActionShape.B(first) && global::ExpressionSemantics.ActionShape.B(second)) {
+				return global::ExpressionSemantics.ActionShape.aqn;
+			} else if (global::ExpressionSemantics.ActionShape.B(first)) {
+				throw new global::ExpressionCompilation.CompilationError(cup, "Expected the second argument to be a scalar expression");
 			} else {
-				throw new global::d.CompilationError(cuo, "Expected the first argument to be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cuo, "Expected the first argument to be a scalar expression");
 			}
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
-			return new a.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
+			return new ExpressionSemantics.TypeRef(DomainShape(cuo.v().A(), cup.v().A()));
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			return new a.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
+			return new ExpressionSemantics.TypeRef(ScalarShape(cuo.W().A(), cup.W().A()));
 		}
 		
 		public override string BuildBindScript(string scope)
@@ -81,37 +81,37 @@ namespace Blocks2
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Return (TranslationOptionModule.RandomStream(m1, m2));\n  }})\n}})", cuo.a(scope), cup.a(scope));
 		}
 
-		public override A.ValueExpression CreateExpression()
+		public override CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new RandomStreamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateExpression(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomStreamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 
-		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			// A null context always gives RandomStream. EmptyStream is returned only with a
 			// context whose aC() holds.
@@ -127,22 +127,22 @@ namespace Blocks2
 			return "Stream.random(" + cuo + ", " + cup + ")";
 		}	
 		
-		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, A.ValueExpression
+		protected partial class RandomStreamCodeFactory : global::d.IEmptyStream, CodeExpressions.ValueExpression
 		{
-			private global::d.ArgumentExpression a;
-			private global::d.ArgumentExpression A;
+			private global::ExpressionCompilation.ArgumentExpression a;
+			private global::ExpressionCompilation.ArgumentExpression A;
 			public RandomStreamCodeFactory(RandomStreamExpression owner)
 			{
 				// The casts throw InvalidCastException unless each operand's generator is an
 				// ArgumentExpression.
-				this.A = (global::d.ArgumentExpression)owner.cuo.A();
-				this.a = (global::d.ArgumentExpression)owner.cup.A();
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.cuo.A();
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cup.A();
 			}
 			
 			public RandomStreamCodeFactory(RandomStreamExpression owner, System.CodeDom.CodeExpression[] arguments)
 			{
-				this.A = (global::d.ArgumentExpression)owner.cuo.A(arguments);
-				this.a = (global::d.ArgumentExpression)owner.cup.A(arguments);
+				this.A = (global::ExpressionCompilation.ArgumentExpression)owner.cuo.A(arguments);
+				this.a = (global::ExpressionCompilation.ArgumentExpression)owner.cup.A(arguments);
 			}
 		
 			public virtual System.CodeDom.CodeExpression BuildStreamCode()

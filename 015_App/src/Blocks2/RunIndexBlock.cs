@@ -2,10 +2,14 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 using AppExpr = App.Expressions;

@@ -2,9 +2,13 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 using AppExpr = App.Expressions;

@@ -3,9 +3,13 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 
 using AppExpr = App.Expressions;

@@ -1,10 +1,14 @@
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using F;
 using Translation;
@@ -347,7 +351,7 @@ namespace Blocks2
 
         protected class RunCountExpression : ArgumentExpression, ValueExpression
         {
-            private global::a.EvalContext Context;
+            private global::ExpressionSemantics.EvalContext Context;
             /// <summary>
             /// Create a new generator within the specified context.
             /// </summary>

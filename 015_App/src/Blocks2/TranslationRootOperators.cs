@@ -2,10 +2,14 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using F;
 using Translation;
@@ -663,7 +667,7 @@ namespace Blocks2
         /// </summary>
         protected class RefValueExpression : ArgumentExpression, ValueExpression, ReferenceSourceTotal, ExpressionSourceSampler, CodeBuilderStatsBase, ExpressionSourceTyped
         {
-            private global::a.EvalContext Context;
+            private global::ExpressionSemantics.EvalContext Context;
             /// <summary>
             /// Create a new generator with the specified expression.
             /// </summary>

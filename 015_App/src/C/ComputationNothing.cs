@@ -1,6 +1,6 @@
-using a;
+using ExpressionSemantics;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// The shape of an expression whose type cannot be worked out; the lenient type checks return

@@ -1,8 +1,8 @@
 using System.CodeDom;
-using a;
-using A;
+using ExpressionSemantics;
+using CodeExpressions;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// A node of the generated model: it is placed in a unit, typed, written as a script, and emits

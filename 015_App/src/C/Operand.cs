@@ -1,9 +1,9 @@
 using System;
 using System.CodeDom;
-using a;
-using A;
+using ExpressionSemantics;
+using CodeExpressions;
 
-namespace C
+namespace ExpressionTree
 {
 	/// <summary>
 	/// An expression of the model language. It is translated for the unit where it is used, typed,

@@ -1,5 +1,5 @@
-using a;
-using C;
+using ExpressionSemantics;
+using ExpressionTree;
 
 namespace Expressions
 {

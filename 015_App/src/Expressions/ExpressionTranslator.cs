@@ -1,8 +1,8 @@
 using System;
 using System.CodeDom;
-using a;
-using A;
-using C;
+using ExpressionSemantics;
+using CodeExpressions;
+using ExpressionTree;
 
 namespace Expressions
 {

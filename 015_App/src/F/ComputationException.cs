@@ -1,10 +1,10 @@
 using System;
 using System.CodeDom;
-using a;
-using A;
-using C;
+using ExpressionSemantics;
+using CodeExpressions;
+using ExpressionTree;
 
-namespace F
+namespace ExpressionErrors
 {
 	/// <summary>
 	/// An expression that cannot be computed where it is used, with the message that says why.
@@ -41,7 +41,7 @@ namespace F
 
 		public override TypeRef RequireKind ()
 		{
-			throw new d.CompilationError (this, this.message);
+			throw new ExpressionCompilation.CompilationError (this, this.message);
 		}
 
 		public override string ToScript (string monad)

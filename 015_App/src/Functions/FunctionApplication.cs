@@ -2,11 +2,15 @@ using System.CodeDom;
 using System.Linq;
 using System.Text;
 using A;
+using CodeExpressions;
 using App.Queueing;
 using B;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 
 namespace Functions;
 

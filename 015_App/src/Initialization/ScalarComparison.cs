@@ -16,34 +16,34 @@ namespace Initialization
 	/// </remarks>
 	public class ScalarComparison : global::App.Queueing.OperatorExpression
 	{
-		private global::C.Operand left;
+		private global::ExpressionTree.Operand left;
 		private global::a.RelationalOperatorOption opt;
-		private global::C.Operand right;
+		private global::ExpressionTree.Operand right;
 		/// <summary>
 		/// Cached by InferType or InferStrictType and read by the code builder to choose how the
 		/// operands are built; they hold TypeRef.Unknown until inference runs.
 		/// </summary>
-		private global::a.TypeRef leftType;
-		private global::a.TypeRef rightType;
+		private global::ExpressionSemantics.TypeRef leftType;
+		private global::ExpressionSemantics.TypeRef rightType;
 
 		/// <summary>
 		/// Creates a new comparison of the specified operands.
 		/// </summary>
-		public ScalarComparison(global::C.Operand left, global::a.RelationalOperatorOption opt, global::C.Operand right)
+		public ScalarComparison(global::ExpressionTree.Operand left, global::a.RelationalOperatorOption opt, global::ExpressionTree.Operand right)
 		{
-			this.leftType = global::a.TypeRef.Unknown;
-			this.rightType = global::a.TypeRef.Unknown;
+			this.leftType = global::ExpressionSemantics.TypeRef.Unknown;
+			this.rightType = global::ExpressionSemantics.TypeRef.Unknown;
 			this.left = left;
 			this.opt = opt;
 			this.right = right;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Rewrite(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand Rewrite(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.Translate (unit), opt, right.Translate (unit));
 		}
-		public override global::C.Operand RewriteLazy(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand RewriteLazy(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ScalarComparison (left.TranslateDirect (unit), opt, right.TranslateDirect (unit));
 		}
@@ -54,59 +54,59 @@ namespace Initialization
 		/// to a float shape. The right operand is unified into the result for the left, so the
 		/// purity test covers both operands.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape leftShape, global::a.ActionShape rightShape)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape leftShape, global::ExpressionSemantics.ActionShape rightShape)
 		{
-			global::a.ActionShape shape = global::a.ActionShape.Float;
+			global::ExpressionSemantics.ActionShape shape = global::ExpressionSemantics.ActionShape.Float;
 			shape = shape.Unify(leftShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 			shape = shape.Unify(rightShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
-			if (!global::a.ActionShape.IsPure(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{
-				return global::a.ActionShape.DynamicBoolean;
+				return global::ExpressionSemantics.ActionShape.DynamicBoolean;
 			}
-			return global::a.ActionShape.Boolean;
+			return global::ExpressionSemantics.ActionShape.Boolean;
 		}
 		
-		private global::a.ActionShape RequireShape(global::a.ActionShape leftShape, global::a.ActionShape rightShape)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape leftShape, global::ExpressionSemantics.ActionShape rightShape)
 		{
-			global::a.ActionShape shape = global::a.ActionShape.Float;
+			global::ExpressionSemantics.ActionShape shape = global::ExpressionSemantics.ActionShape.Float;
 			shape = shape.Unify(leftShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				throw new global::d.CompilationError(this, "The left expression must be a scalar");
+				throw new global::ExpressionCompilation.CompilationError(this, "The left expression must be a scalar");
 			}
 			shape = shape.Unify(rightShape);
-			if (!global::a.ActionShape.IsFloat(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsFloat(shape))
 			{
-				throw new global::d.CompilationError(this, "The right expression must be a scalar");
+				throw new global::ExpressionCompilation.CompilationError(this, "The right expression must be a scalar");
 			}
-			if (!global::a.ActionShape.IsPure(shape))
+			if (!global::ExpressionSemantics.ActionShape.IsPure(shape))
 			{
-				return global::a.ActionShape.DynamicBoolean;
+				return global::ExpressionSemantics.ActionShape.DynamicBoolean;
 			}
-			return global::a.ActionShape.Boolean;
+			return global::ExpressionSemantics.ActionShape.Boolean;
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef InferType()
+		public override global::ExpressionSemantics.TypeRef InferType()
 		{
 			leftType = left.ResultKind();
 			rightType = right.ResultKind();
-			return new global::a.TypeRef(CheckShape(leftType.Shape(), rightType.Shape()));
+			return new global::ExpressionSemantics.TypeRef(CheckShape(leftType.Shape(), rightType.Shape()));
 		}
 		
-		public override global::a.TypeRef InferStrictType()
+		public override global::ExpressionSemantics.TypeRef InferStrictType()
 		{
 			leftType = left.RequireKind();
 			rightType = right.RequireKind();
-			return new global::a.TypeRef(RequireShape(leftType.Shape(), rightType.Shape()));
+			return new global::ExpressionSemantics.TypeRef(RequireShape(leftType.Shape(), rightType.Shape()));
 		}
 		
 		public override string EmitScript(string s)
@@ -156,12 +156,12 @@ namespace Initialization
 		}
 		
 		#pragma warning disable 1591
-		public override global::A.ValueExpression CreateCodeBuilder()
+		public override global::CodeExpressions.ValueExpression CreateCodeBuilder()
 		{
 			return new ScalarComparison.ScalarComparisonCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeBuilder(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeBuilder(CodeExpression[] e)
 		{
 			return new ScalarComparison.ScalarComparisonCodeBuilder(this, e);
 		}
@@ -205,7 +205,7 @@ namespace Initialization
 		/// <summary>
 		/// Builds the code of the comparison.
 		/// </summary>
-		protected class ScalarComparisonCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class ScalarComparisonCodeBuilder : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ScalarComparison owner;
 			private CodeExpression[] arguments;
@@ -226,7 +226,7 @@ namespace Initialization
 				this.arguments = arguments;
 			}
 
-			private global::A.ValueExpression LeftBuilder()
+			private global::CodeExpressions.ValueExpression LeftBuilder()
 			{
 				if (arguments == null)
 				{
@@ -235,7 +235,7 @@ namespace Initialization
 				return owner.left.CreateCodeExpression(arguments);
 			}
 
-			private global::A.ValueExpression RightBuilder()
+			private global::CodeExpressions.ValueExpression RightBuilder()
 			{
 				if (arguments == null)
 				{
@@ -264,8 +264,8 @@ namespace Initialization
 			{
 				// Both operand builders must be ArgumentExpression; any other builder throws
 				// InvalidCastException.
-				global::d.ArgumentExpression x = (global::d.ArgumentExpression)LeftBuilder();
-				global::d.ArgumentExpression y = (global::d.ArgumentExpression)RightBuilder();
+				global::ExpressionCompilation.ArgumentExpression x = (global::ExpressionCompilation.ArgumentExpression)LeftBuilder();
+				global::ExpressionCompilation.ArgumentExpression y = (global::ExpressionCompilation.ArgumentExpression)RightBuilder();
 				if (owner.leftType.IsInteger() && owner.rightType.IsInteger())
 				{
 					return Compare(x.BuildRight(), y.BuildRight());

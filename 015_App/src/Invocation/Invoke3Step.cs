@@ -1,8 +1,11 @@
 using System;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using f;
 using g;
 using L;

@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomIntOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
-		private global::C.Operand ctg;
-		private global::C.Operand ctf;
+		private global::ExpressionTree.Operand ctg;
+		private global::ExpressionTree.Operand ctf;
 		/// <summary>
 		/// The third operand is handed to the base class, and the first two are stored here.
 		/// </summary>
-		protected RandomIntOptionalExpression(a.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomIntOptionalExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(context, third)
 		{
@@ -18,13 +18,13 @@ namespace RandomVariants
 		/// <summary>
 		/// No third operand reaches the base, so this is the two-argument randomInt form.
 		/// </summary>
-		public RandomIntOptionalExpression(C.Operand first, C.Operand second)
+		public RandomIntOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			ctf = first;
 			ctg = second;
 		}
 
-		public RandomIntOptionalExpression(C.Operand first, C.Operand second, C.Operand third)
+		public RandomIntOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(third)
 		{
@@ -36,10 +36,10 @@ namespace RandomVariants
 		/// A null third operand stays null after resolution, so the two-argument form survives into
 		/// emitters and ToString. The first two operands use G, and the third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctf.G(context);
-			C.Operand second = ctg.G(context);
+			ExpressionTree.Operand first = ctf.G(context);
+			ExpressionTree.Operand second = ctg.G(context);
 			if (cjj == null) {
 				return new RandomIntOptionalExpression(context, first, second, null);
 			} else {
@@ -47,10 +47,10 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctf.g(context);
-			C.Operand second = ctg.g(context);
+			ExpressionTree.Operand first = ctf.g(context);
+			ExpressionTree.Operand second = ctg.g(context);
 			if (cjj == null) {
 				return new RandomIntOptionalExpression(context, first, second, null);
 			} else {
@@ -62,12 +62,12 @@ namespace RandomVariants
 		/// The first two operands are tested in order. The base check is reached only when both
 		/// pass, and it handles the third operand.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!ctf.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!ctg.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -77,12 +77,12 @@ namespace RandomVariants
 		/// Checking stops at the first non-scalar operand. The base check runs only after both
 		/// pass.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctf.W().b()) {
-				throw new global::d.CompilationError(ctf, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctf, "The argument must be a scalar expression");
 			} else if (!ctg.W().b()) {
-				throw new global::d.CompilationError(ctg, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctg, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -100,42 +100,42 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomInt(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomIntOptionalCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntOptionalCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(members, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomIntEmitter.A(statements, options, index, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.a(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.B(statements, options, cji, ctf, ctg, cjj);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Wrapped in ComputationLift exactly when cji.aC() holds, the same case ToString
 			// prints as "init (randomInt:...)".
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomIntOptionalCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cth;
 			private global::RandomVariants.RandomIntOptionalExpression A;

@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomIntParamExpression : Blocks2.SpaceScopedExpression
 	{
-		private global::C.Operand cto;
-		private global::C.Operand ctn;
+		private global::ExpressionTree.Operand cto;
+		private global::ExpressionTree.Operand ctn;
 		/// <summary>
 		/// ctp is always null in this class, so the emitters always get a null third operand.
 		/// </summary>
-		protected RandomIntParamExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomIntParamExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -20,7 +20,7 @@ namespace RandomVariants
 		/// ctp is set to null here as well, so both constructors give the emitters the same
 		/// two-operand shape.
 		/// </summary>
-		public RandomIntParamExpression(C.Operand first, C.Operand second)
+		public RandomIntParamExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			ctn = first;
 			cto = second;
@@ -31,17 +31,17 @@ namespace RandomVariants
 		/// There is no third operand to resolve. The copy is rebuilt from the two resolved operands
 		/// with G.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctn.G(context);
-			C.Operand second = cto.G(context);
+			ExpressionTree.Operand first = ctn.G(context);
+			ExpressionTree.Operand second = cto.G(context);
 			return new RandomIntParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = ctn.g(context);
-			C.Operand second = cto.g(context);
+			ExpressionTree.Operand first = ctn.g(context);
+			ExpressionTree.Operand second = cto.g(context);
 			return new RandomIntParamExpression(context, first, second);
 		}
 		
@@ -49,12 +49,12 @@ namespace RandomVariants
 		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
 		/// The base check is reached only when both pass.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!ctn.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!cto.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -63,12 +63,12 @@ namespace RandomVariants
 		/// <summary>
 		/// Reports the first non-scalar operand. The base check runs only when both are scalar.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!ctn.W().b()) {
-				throw new global::d.CompilationError(ctn, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(ctn, "The argument must be a scalar expression");
 			} else if (!cto.W().b()) {
-				throw new global::d.CompilationError(cto, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cto, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -86,40 +86,40 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomIntParam(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomIntParamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomIntParamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(members, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.A(statements, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomIntEmitter.B(statements, options, cjk, ctn, cto, ctp);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Always returns RandomIntParamBlock, whatever the state of cjk, and never wraps it in
 			// ComputationLift.
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomIntParam(" + ctn + ", " + cto + ")";
 		}
 		
-		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomIntParamCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] ctq;
 			private global::RandomVariants.RandomIntParamExpression A;

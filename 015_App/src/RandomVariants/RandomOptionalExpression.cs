@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomOptionalExpression : Blocks2.DoubleSpaceExpression
 	{
-		private global::C.Operand csp;
-		private global::C.Operand cso;
+		private global::ExpressionTree.Operand csp;
+		private global::ExpressionTree.Operand cso;
 		/// <summary>
 		/// The third operand goes to the base class. This class keeps only the first two.
 		/// </summary>
-		protected RandomOptionalExpression(a.EvalContext context, C.Operand first, C.Operand second, C.Operand third)
+		protected RandomOptionalExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(context, third)
 		{
@@ -18,13 +18,13 @@ namespace RandomVariants
 		/// <summary>
 		/// No third operand is passed to the base here, so this is the two-argument form.
 		/// </summary>
-		public RandomOptionalExpression(C.Operand first, C.Operand second)
+		public RandomOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			cso = first;
 			csp = second;
 		}
 
-		public RandomOptionalExpression(C.Operand first, C.Operand second, C.Operand third)
+		public RandomOptionalExpression(ExpressionTree.Operand first, ExpressionTree.Operand second, ExpressionTree.Operand third)
 		:
 			base(third)
 		{
@@ -37,10 +37,10 @@ namespace RandomVariants
 		/// and ToString still see the two-argument form. The first two operands use G, and the
 		/// third uses g.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cso.G(context);
-			C.Operand second = csp.G(context);
+			ExpressionTree.Operand first = cso.G(context);
+			ExpressionTree.Operand second = csp.G(context);
 			if (cjj == null) {
 				return new RandomOptionalExpression(context, first, second, null);
 			} else {
@@ -48,10 +48,10 @@ namespace RandomVariants
 			}
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cso.g(context);
-			C.Operand second = csp.g(context);
+			ExpressionTree.Operand first = cso.g(context);
+			ExpressionTree.Operand second = csp.g(context);
 			if (cjj == null) {
 				return new RandomOptionalExpression(context, first, second, null);
 			} else {
@@ -63,12 +63,12 @@ namespace RandomVariants
 		/// Only the first two operands are tested here. The base check runs only after both pass,
 		/// and it covers the third operand and the space.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!cso.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!csp.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -78,12 +78,12 @@ namespace RandomVariants
 		/// The first operand is tested before the second. The base check runs only when both are
 		/// scalar, so a non-scalar first operand hides any other error.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cso.W().b()) {
-				throw new global::d.CompilationError(cso, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cso, "The argument must be a scalar expression");
 			} else if (!csp.W().b()) {
-				throw new global::d.CompilationError(csp, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(csp, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -100,42 +100,42 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.Random(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomOptionalCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomOptionalCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(members, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::D.RandomParamEmitter.A(statements, options, index, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.a(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.B(statements, options, cji, cso, csp, cjj);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// When cji.aC() holds, the function is wrapped in ComputationLift. This is the same
 			// case that ToString prints in the init form.
@@ -168,7 +168,7 @@ namespace RandomVariants
 			}
 		}
 		
-		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomOptionalCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] csq;
 			private global::RandomVariants.RandomOptionalExpression A;

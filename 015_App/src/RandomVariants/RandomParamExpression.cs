@@ -2,12 +2,12 @@ namespace RandomVariants
 {
 	public partial class RandomParamExpression : Blocks2.SpaceScopedExpression
 	{
-		private global::C.Operand cuf;
-		private global::C.Operand cue;
+		private global::ExpressionTree.Operand cuf;
+		private global::ExpressionTree.Operand cue;
 		/// <summary>
 		/// cug is always null here, so the emitters never get a third operand.
 		/// </summary>
-		protected RandomParamExpression(a.EvalContext context, C.Operand first, C.Operand second)
+		protected RandomParamExpression(ExpressionSemantics.EvalContext context, ExpressionTree.Operand first, ExpressionTree.Operand second)
 		:
 			base(context)
 		{
@@ -20,7 +20,7 @@ namespace RandomVariants
 		/// cug is set to null here too, so both constructors give the same two-operand emitter
 		/// calls.
 		/// </summary>
-		public RandomParamExpression(C.Operand first, C.Operand second)
+		public RandomParamExpression(ExpressionTree.Operand first, ExpressionTree.Operand second)
 		{
 			cue = first;
 			cuf = second;
@@ -30,17 +30,17 @@ namespace RandomVariants
 		/// <summary>
 		/// Only the two operands exist, and they are resolved with G before the copy is built.
 		/// </summary>
-		public override C.ExpressionNode ResolveTransact(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveTransact(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cue.G(context);
-			C.Operand second = cuf.G(context);
+			ExpressionTree.Operand first = cue.G(context);
+			ExpressionTree.Operand second = cuf.G(context);
 			return new RandomParamExpression(context, first, second);
 		}
 		
-		public override C.ExpressionNode ResolveInSpace(a.EvalContext context)
+		public override ExpressionTree.ExpressionNode ResolveInSpace(ExpressionSemantics.EvalContext context)
 		{
-			C.Operand first = cue.g(context);
-			C.Operand second = cuf.g(context);
+			ExpressionTree.Operand first = cue.g(context);
+			ExpressionTree.Operand second = cuf.g(context);
 			return new RandomParamExpression(context, first, second);
 		}
 		
@@ -48,12 +48,12 @@ namespace RandomVariants
 		/// Returns TypeRef.ami when either operand fails v().b(), testing the first operand first.
 		/// The base check is reached only after both pass.
 		/// </summary>
-		public override a.TypeRef CheckDomain ()
+		public override ExpressionSemantics.TypeRef CheckDomain ()
 		{
 			if (!cue.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else if (!cuf.v().b()) {
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			} else {
 				return base.CheckDomain();
 			}
@@ -63,12 +63,12 @@ namespace RandomVariants
 		/// Throws on the first non-scalar operand, with the first named when both fail. The base
 		/// check runs last.
 		/// </summary>
-		public override a.TypeRef CheckScalarArguments ()
+		public override ExpressionSemantics.TypeRef CheckScalarArguments ()
 		{
 			if (!cue.W().b()) {
-				throw new global::d.CompilationError(cue, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cue, "The argument must be a scalar expression");
 			} else if (!cuf.W().b()) {
-				throw new global::d.CompilationError(cuf, "The argument must be a scalar expression");
+				throw new global::ExpressionCompilation.CompilationError(cuf, "The argument must be a scalar expression");
 			} else {
 				return base.CheckScalarArguments();
 			}
@@ -86,40 +86,40 @@ namespace RandomVariants
 			return "simulation.Return(TranslationOptionModule.RandomParam(a, b))";
 		}
 		
-		public override A.ValueExpression CreateCodeGen()
+		public override CodeExpressions.ValueExpression CreateCodeGen()
 		{
 			return new RandomParamCodeFactory(this);
 		}
 		
-		public override A.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateCodeGenWithArgs(System.CodeDom.CodeExpression[] arguments)
 		{
 			return new RandomParamCodeFactory(this, arguments);
 		}
 		
-		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitMembers(System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(members, options, cjk, cue, cuf, cug);
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.A(statements, options, cjk, cue, cuf, cug);
 		}
 		
-		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitIndexedStatements(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 		}
 		
-		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitAssignments(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 		}
 		
-		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations(System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::D.RandomParamEmitter.B(statements, options, cjk, cue, cuf, cug);
 		}
 		
-		public override C.Operand GetSourceExpression()
+		public override ExpressionTree.Operand GetSourceExpression()
 		{
 			// Always returns RandomParamFunction with two operands, with no ComputationLift case
 			// and no dependence on cjk.
@@ -131,7 +131,7 @@ namespace RandomVariants
 			return "randomParam(" + cue + ", " + cuf + ")";
 		}
 		
-		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class RandomParamCodeFactory : global::Translation.CallFrameBase, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] cuh;
 			private global::RandomVariants.RandomParamExpression A;

@@ -3,34 +3,34 @@ namespace StreamAndUnlinkExpressions
 	/// <summary>Represents a translator for the 'Storage.contentStats' expression.</summary>
 	public class StorageContentStats : global::Translation.ComputationBase
 	{
-		private readonly global::a.EvalContext context;
-		private readonly global::C.Operand entity;
+		private readonly global::ExpressionSemantics.EvalContext context;
+		private readonly global::ExpressionTree.Operand entity;
 		/// <summary>
 		/// An extra operand that the other storage statistics do not have. The public constructor
 		/// fills it with Operand.anw. It is rebound with the entity and passed to every
 		/// Translation.p helper.
 		/// </summary>
-		private readonly global::C.Operand parameter;
+		private readonly global::ExpressionTree.Operand parameter;
 
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		protected StorageContentStats(global::a.EvalContext context, global::C.Operand entity, global::C.Operand parameter) : base()
+		protected StorageContentStats(global::ExpressionSemantics.EvalContext context, global::ExpressionTree.Operand entity, global::ExpressionTree.Operand parameter) : base()
 		{
 			this.context = context;
 			this.entity = entity;
 			this.parameter = parameter;
 		}
 		/// <summary>Initializes a new instance of the class with the specified entity.</summary>
-		public StorageContentStats(global::C.Operand entity) : this(null, entity, global::C.Operand.anw)
+		public StorageContentStats(global::ExpressionTree.Operand entity) : this(null, entity, global::ExpressionTree.Operand.anw)
 		{
 		}
-		public override global::C.ExpressionNode Generate(global::a.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode Generate(global::ExpressionSemantics.EvalContext context)
 		{
 			// Reduction pairs a new F.T operand with a CapacityBlock over the entity in an
 			// IntTimingStatsAddBlock, then evaluates that under TimeBound with the context
 			// argument. The parameter takes no part.
-			return (global::C.ExpressionNode) new global::TimeBound((global::C.Operand) new global::Blocks.IntTimingStatsAddBlock((global::C.Operand) new global::F.T(), (global::C.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::Blocks.IntTimingStatsAddBlock((global::ExpressionTree.Operand) new global::F.T(), (global::ExpressionTree.Operand) new global::App.Expressions.CapacityBlock(this.entity))).F(context);
 		}
-		public override global::C.ExpressionNode GenerateChained(global::a.EvalContext context)
+		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{
 			// Both operands are rebound with the given context before a new instance is returned.
 			return new global::StreamAndUnlinkExpressions.StorageContentStats(context, this.entity.g(context), this.parameter.g(context));
@@ -39,30 +39,30 @@ namespace StreamAndUnlinkExpressions
 		/// On success the kind is are, unlike the apv and apx of the sibling statistics. A failed
 		/// check gives TypeRef.ami, not an error.
 		/// </summary>
-		public override global::a.TypeRef ResolveTargetEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.v().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.v().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.are);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.are);
 			}
 			else
 			{
-				return global::a.TypeRef.ami;
+				return global::ExpressionSemantics.TypeRef.ami;
 			}
 		}
 		/// <summary>
 		/// Uses entity.W() where GetKindIfStorage uses entity.v(). A failed check throws a
 		/// CompilationError on the entity.
 		/// </summary>
-		public override global::a.TypeRef ResolveSourceEntity()
+		public override global::ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			if (global::a.ActionShape.l(this.entity.W().A()))
+			if (global::ExpressionSemantics.ActionShape.l(this.entity.W().A()))
 			{
-				return new global::a.TypeRef(global::a.ActionShape.are);
+				return new global::ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.are);
 			}
 			else
 			{
-				throw new global::d.CompilationError(this.entity, "Expected the storage entity");
+				throw new global::ExpressionCompilation.CompilationError(this.entity, "Expected the storage entity");
 			}
 		}
 		public override string BuildBindScript(string variable)
@@ -71,35 +71,35 @@ namespace StreamAndUnlinkExpressions
 			// doubled braces come out as single braces after string.Format.
 			return string.Format("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.StorageContentStatsDynamicsExpression (r);\n}})", this.entity.a(variable));
 		}
-		public override global::A.ValueExpression CreateExpression()
+		public override global::CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this);
 		}
-		public override global::A.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
+		public override global::CodeExpressions.ValueExpression CreateExpression(global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::StreamAndUnlinkExpressions.StorageContentStats.ContentStatsExpression(this, arguments);
 		}
-		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::a.GenOptions options)
+		public override void EmitTypeMembers(global::System.CodeDom.CodeTypeMemberCollection members, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.A(members, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.A(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options, int index)
+		public override void EmitStatementsAt(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options, int index)
 		{
 			global::Translation.p.A(statements, options, index, this.context, this.entity, this.parameter);
 		}
-		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitDeclarations(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.a(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::a.GenOptions options)
+		public override void EmitPostStatements(global::System.CodeDom.CodeStatementCollection statements, global::ExpressionSemantics.GenOptions options)
 		{
 			global::Translation.p.B(statements, options, this.context, this.entity, this.parameter);
 		}
-		public override global::C.Operand ResolveBlock()
+		public override global::ExpressionTree.Operand ResolveBlock()
 		{
 			return new global::App.Expressions.ContentStatsSelector(this.entity);
 		}
@@ -109,9 +109,9 @@ namespace StreamAndUnlinkExpressions
 		}
 
 		/// <summary>It represents a translator for the 'Storage.contentStats' expression.</summary>
-		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::A.ValueExpression
+		protected class ContentStatsExpression : global::d.CodeBuilderStatsBase, global::CodeExpressions.ValueExpression
 		{
-			private global::a.EvalContext A;
+			private global::ExpressionSemantics.EvalContext A;
 			/// <summary>Initializes a new instance of the class.</summary>
 			public ContentStatsExpression(global::StreamAndUnlinkExpressions.StorageContentStats owner)
 			{

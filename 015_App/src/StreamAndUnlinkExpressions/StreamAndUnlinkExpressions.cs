@@ -30,15 +30,15 @@ namespace StreamAndUnlinkExpressions
 
     public override bool IsEqualTo(int ba) => constantValue == ba;
 
-    public override global::C.Operand Evaluate(a.EvalContext ba) => this;
+    public override global::ExpressionTree.Operand Evaluate(ExpressionSemantics.EvalContext ba) => this;
 
-    public override global::C.Operand Simplify(a.EvalContext ba) => this;
+    public override global::ExpressionTree.Operand Simplify(ExpressionSemantics.EvalContext ba) => this;
 
-    public override a.ExpressionInfo ToConstantNode () => global::a.ExpressionInfo.FromConstant(this.constantValue);
+    public override ExpressionSemantics.ExpressionInfo ToConstantNode () => global::ExpressionSemantics.ExpressionInfo.FromConstant(this.constantValue);
 
-    public override a.TypeRef ZeroDerivative() => new a.TypeRef(global::a.ActionShape.Double);
+    public override ExpressionSemantics.TypeRef ZeroDerivative() => new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Double);
 
-    public override a.TypeRef ZeroGradient () => new a.TypeRef(global::a.ActionShape.Double);
+    public override ExpressionSemantics.TypeRef ZeroGradient () => new ExpressionSemantics.TypeRef(global::ExpressionSemantics.ActionShape.Double);
 
     /// <summary>
     /// The value is written with the invariant culture so the generated code always uses a '.'
@@ -55,9 +55,9 @@ namespace StreamAndUnlinkExpressions
     /// </summary>
     public override int? ToNullableInt () => new int?();
 
-    public override global::A.ValueExpression ToCodeDom() => new DoubleCodeExpression (this);
+    public override global::CodeExpressions.ValueExpression ToCodeDom() => new DoubleCodeExpression (this);
 
-    public override global::A.ValueExpression ToCodeDomWithArgs(CodeExpression[] ba) => new DoubleCodeExpression (this);
+    public override global::CodeExpressions.ValueExpression ToCodeDomWithArgs(CodeExpression[] ba) => new DoubleCodeExpression (this);
 
     public override string ToString()
     {
@@ -98,8 +98,8 @@ namespace StreamAndUnlinkExpressions
     /// <summary>
     /// Holds a copy of the constant taken at construction and renders it as a CodeDom expression.
     /// </summary>
-    protected class DoubleCodeExpression : global::d.ArgumentExpression,
-    global::A.ValueExpression
+    protected class DoubleCodeExpression : global::ExpressionCompilation.ArgumentExpression,
+    global::CodeExpressions.ValueExpression
     {
       public DoubleCodeExpression (DoubleConstant ba)
       {
@@ -139,13 +139,13 @@ namespace StreamAndUnlinkExpressions
 
   public class ErlangFunction : global::Blocks.GeneratorBlock
   {
-    public ErlangFunction(global::C.Operand a, global::C.Operand ba)
+    public ErlangFunction(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunction () =>
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunction () =>
       new global::Exponential.ErlangPairCall (First, Second);
 
     public override string ToString() =>
@@ -155,13 +155,13 @@ namespace StreamAndUnlinkExpressions
 
   public class ErlangParamFunction : global::Blocks.ForwardingBlock
   {
-    public ErlangParamFunction(global::C.Operand a, global::C.Operand ba)
+    public ErlangParamFunction(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunction () =>
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunction () =>
       new global::Exponential.ErlangParamCall (First, Second);
 
     public override string ToString() =>
@@ -174,19 +174,19 @@ namespace StreamAndUnlinkExpressions
   /// </summary>
   public class ErlangDistribution : global::Blocks.RandomBlock
   {
-    public ErlangDistribution (global::C.Operand a, global::C.Operand ba)
+    public ErlangDistribution (global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba)
     {
       First = a;
       Second = ba;
     }
 
-    public ErlangDistribution (global::C.Operand a, global::C.Operand ba, global::C.Operand bb) : base (bb)
+    public ErlangDistribution (global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba, global::ExpressionTree.Operand bb) : base (bb)
     {
       First = a;
       Second = ba;
     }
 
-    public override global::C.Operand Evaluate (a.EvalContext cy)
+    public override global::ExpressionTree.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The mode is checked in this order. At the top level the call is rewritten into an
       // ErlangFunction. In a nested block the error is returned as an operand, not thrown. Every
@@ -195,25 +195,25 @@ namespace StreamAndUnlinkExpressions
         ErlangFunction x = new ErlangFunction (First, Second);
         return x.Translate (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The erlang function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The erlang function can be used only on the top level of block computations");
       } else {
         return base.Evaluate (cy);
       }
     }
 
-    public override global::C.Operand Simplify (a.EvalContext cy)
+    public override global::ExpressionTree.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ErlangFunction x = new ErlangFunction (First, Second);
         return x.TranslateDirect (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The erlang function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The erlang function can be used only on the top level of block computations");
       } else {
         return base.Simplify (cy);
       }
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunctionWithShape ()
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunctionWithShape ()
     {
       // With no Input the two-operand call is built, and otherwise Input is passed as a third
       // argument. ToString below follows the same split.
@@ -237,17 +237,17 @@ namespace StreamAndUnlinkExpressions
 
   public class ExponentialDistribution : global::Blocks.RandomBlock
   {
-    public ExponentialDistribution(global::C.Operand a)
+    public ExponentialDistribution(global::ExpressionTree.Operand a)
     {
       First = a;
     }
 
-    public ExponentialDistribution(global::C.Operand a, global::C.Operand ba) : base(ba)
+    public ExponentialDistribution(global::ExpressionTree.Operand a, global::ExpressionTree.Operand ba) : base(ba)
     {
       First = a;
     }
 
-    public override global::C.Operand Evaluate (a.EvalContext cy)
+    public override global::ExpressionTree.Operand Evaluate (ExpressionSemantics.EvalContext cy)
     {
       // The checks mirror ErlangDistribution: top level translates through ExponentialFunction,
       // nested blocks return an error operand, and other modes use the base behaviour.
@@ -255,25 +255,25 @@ namespace StreamAndUnlinkExpressions
         ExponentialFunction y = new ExponentialFunction (First);
         return y.Translate (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The exponential function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The exponential function can be used only on the top level of block computations");
       } else {
         return base.Evaluate (cy);
       }
     }
 
-    public override global::C.Operand Simplify (a.EvalContext cy)
+    public override global::ExpressionTree.Operand Simplify (ExpressionSemantics.EvalContext cy)
     {
       if (cy.GetMode ().IsBlockTopLevel()) {
         ExponentialFunction y = new ExponentialFunction (First);
         return y.TranslateDirect (cy);
       } else if (cy.GetMode ().IsBlockNested()) {
-        return new F.ComputationException ("The exponential function can be used only on the top level of block computations");
+        return new ExpressionErrors.ComputationException ("The exponential function can be used only on the top level of block computations");
       } else {
         return base.Simplify (cy);
       }
     }
 
-    protected override global::C.ExpressionNode CreateRuntimeFunctionWithShape ()
+    protected override global::ExpressionTree.ExpressionNode CreateRuntimeFunctionWithShape ()
     {
       if (Input == null) {
         return new global::Exponential.ExponentialExpression (First);

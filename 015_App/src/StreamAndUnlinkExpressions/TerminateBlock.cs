@@ -1,8 +1,12 @@
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 using Blocks;
 using System.CodeDom;

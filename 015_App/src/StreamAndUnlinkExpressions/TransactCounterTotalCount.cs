@@ -8,12 +8,12 @@ namespace StreamAndUnlinkExpressions
 	/// </summary>
 	public partial class TransactCounterTotalCount : Translation.ComputationBase
 	{
-		private global::C.Operand totalEntity;
-		private global::a.EvalContext totalUnit;
+		private global::ExpressionTree.Operand totalEntity;
+		private global::ExpressionSemantics.EvalContext totalUnit;
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		protected TransactCounterTotalCount (a.EvalContext unit, C.Operand value)
+		protected TransactCounterTotalCount (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand value)
 		{
 			// Keeps the evaluation context for this instance; Rebind uses this constructor to
 			// attach one.
@@ -24,7 +24,7 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Creates an extension.
 		/// </summary>
-		public TransactCounterTotalCount (C.Operand value)
+		public TransactCounterTotalCount (ExpressionTree.Operand value)
 		{
 			// The unit stays null here. Rebind produces a new instance that carries one, and the
 			// code generators receive whichever unit this instance holds.
@@ -32,38 +32,38 @@ namespace StreamAndUnlinkExpressions
 			this.totalEntity = value;
 		}
 		
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Resolving stands in a time-bound integer constant 0 for the total count, the same as
 			// for count.
 			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
 		}
 		
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The entity is translated in the given unit first, and a new instance is returned
 			// rather than this one being changed.
 			return new TransactCounterTotalCount (unit, totalEntity.TranslateDirect (unit));
 		}
 		
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			// Shares the base counter entity type with count. A non-counter argument gives
 			// NotDefined here, while GetRequiredDependency uses RequireKind and raises a
 			// CompilationError at the operand.
-			if (a.ActionShape.IsTransactCounter (totalEntity.ResultKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (totalEntity.ResultKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
-				return a.TypeRef.NotDefined;
+				return ExpressionSemantics.TypeRef.NotDefined;
 			}
 		}
 		
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			if (a.ActionShape.IsTransactCounter (totalEntity.RequireKind ().GetShape ())) {
-				return new a.TypeRef (a.ActionShape.BaseTransactCounterEntity);
+			if (ExpressionSemantics.ActionShape.IsTransactCounter (totalEntity.RequireKind ().GetShape ())) {
+				return new ExpressionSemantics.TypeRef (ExpressionSemantics.ActionShape.BaseTransactCounterEntity);
 			} else {
-				throw new d.CompilationError (totalEntity, "Expected the TransactCounter entity");
+				throw new ExpressionCompilation.CompilationError (totalEntity, "Expected the TransactCounter entity");
 			}
 		}
 		
@@ -77,12 +77,12 @@ namespace StreamAndUnlinkExpressions
 			return String.Format ("simulation.Bind({0}, function(r) {{\n  return TranslationOptionModule.TransactCounterTotalCountDynamicsExpression (r);\n}})", totalEntity.ToScript (directive));
 		}
 		
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new TotalCountBuilder (this);
 		}
 		
-		public override A.ValueExpression CreateExpression (CodeExpression [] args)
+		public override CodeExpressions.ValueExpression CreateExpression (CodeExpression [] args)
 		{
 			return new TotalCountBuilder (this, args);
 		}
@@ -90,34 +90,34 @@ namespace StreamAndUnlinkExpressions
 		/// <summary>
 		/// Add some code that should be present at the level of the code outside of all members.
 		/// </summary>
-		public override void EmitTypeMembers (CodeTypeMemberCollection collection, a.GenOptions owner)
+		public override void EmitTypeMembers (CodeTypeMemberCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			// All code-model generation goes through TransactCounterTotalCountCode with the held
 			// unit and entity.
 			Translation.TransactCounterTotalCountCode.AddMembers (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override void EmitStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddStatements (collection, owner, totalUnit, totalEntity);
 		}
 
-		public override void EmitStatementsAt (CodeStatementCollection collection, a.GenOptions owner, int experimentLevel)
+		public override void EmitStatementsAt (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner, int experimentLevel)
 		{
 			Translation.TransactCounterTotalCountCode.AddStatementsAt (collection, owner, experimentLevel, totalUnit, totalEntity);
 		}
 		
-		public override void EmitDeclarations (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitDeclarations (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddInitialStatements (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override void EmitPostStatements (CodeStatementCollection collection, a.GenOptions owner)
+		public override void EmitPostStatements (CodeStatementCollection collection, ExpressionSemantics.GenOptions owner)
 		{
 			Translation.TransactCounterTotalCountCode.AddFinalStatements (collection, owner, totalUnit, totalEntity);
 		}
 		
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			return new BlockExpressions.TransactCounterTotalCountDispatcher (totalEntity);
 		}
@@ -130,9 +130,9 @@ namespace StreamAndUnlinkExpressions
 			return "TransactCounter.totalCount(" + totalEntity + ")";
 		}
 		
-		protected class TotalCountBuilder : d.ArgumentExpression, A.ValueExpression
+		protected class TotalCountBuilder : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
-			private global::a.EvalContext Owner;
+			private global::ExpressionSemantics.EvalContext Owner;
 			public TotalCountBuilder (TransactCounterTotalCount ext)
 			{
 				// The builder keeps only the unit as Owner; value, assign and increment

@@ -1,16 +1,19 @@
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 
 namespace StreamAndUnlinkExpressions;
 
 public partial class TriangularStreamExpression : global::e.v
 {
-    private global::C.Operand dcr;
-    private global::C.Operand dcq;
-    private global::C.Operand dcp;
-    private global::a.EvalContext dco;
+    private global::ExpressionTree.Operand dcr;
+    private global::ExpressionTree.Operand dcq;
+    private global::ExpressionTree.Operand dcp;
+    private global::ExpressionSemantics.EvalContext dco;
     /// <summary>
     /// This constructor keeps the context, so ToCompiledForm can choose its result from it. The
     /// public constructor leaves the context null.

@@ -1,9 +1,9 @@
 namespace Translation
 {
     using System;
-    using a;
-    using A;
-    using C;
+    using ExpressionSemantics;
+    using CodeExpressions;
+    using ExpressionTree;
     using CD = System.CodeDom;
 
     /// <summary>

@@ -1,15 +1,18 @@
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 
 namespace TriangularParamExpressions;
 
 public partial class TriangularParamExpression : global::i.D
 {
-    private global::C.Operand dcf;
-    private global::C.Operand dce;
-    private global::C.Operand dcd;
+    private global::ExpressionTree.Operand dcf;
+    private global::ExpressionTree.Operand dce;
+    private global::ExpressionTree.Operand dcd;
     /// <summary>
     /// Used by Evaluate and Reduce to rebuild the node around operands already processed in the
     /// given context.

@@ -1,4 +1,4 @@
-namespace a
+namespace ExpressionSemantics
 {
 	/// <summary>
 	/// The unit of the model for which an expression is translated.
@@ -52,7 +52,7 @@ namespace a
 		/// <summary>
 		/// The node that computes the unit's value.
 		/// </summary>
-		public abstract C.ExpressionNode GetExpression ();
+		public abstract ExpressionTree.ExpressionNode GetExpression ();
 
 		/// <summary>
 		/// The name of the unit as the model shows it.

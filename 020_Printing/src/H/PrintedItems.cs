@@ -1,17 +1,17 @@
 using System;
 
-namespace H {
+namespace PrintedItems {
     /// <summary>
     /// A printed chart.
     /// </summary>
     [Serializable]
-    public class y : Printing.b.k {
+    public class PrintedChart : Printing.b.k {
     }
 
     /// <summary>
     /// A printed report.
     /// </summary>
     [Serializable]
-    public class z : Printing.b.k {
+    public class PrintedReport : Printing.b.k {
     }
 }

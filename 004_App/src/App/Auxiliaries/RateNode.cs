@@ -221,17 +221,17 @@ public partial class RateNode : e, RenreNex.Sheets.IPropertySheetProvider
         /// Only label changes of this channel mode count as a rename, and the other label channels
         /// do not refresh the sheet.
         /// </summary>
-        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanging(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanging(EventArgs.Empty);
             }
         }
 
-        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::a.ChannelMode member)
+        private void NameLabelLayerChanged(Switching.IChannelSource layer, global::Channels.ChannelMode member)
         {
-            if (member == global::a.ChannelMode.h)
+            if (member == global::Channels.ChannelMode.h)
             {
                 this.OnPropertySheetChanged(EventArgs.Empty);
             }
@@ -240,12 +240,12 @@ public partial class RateNode : e, RenreNex.Sheets.IPropertySheetProvider
         /// <summary>
         /// Every shape property change refreshes the sheet, whichever member changed.
         /// </summary>
-        private void RateRectangleChanging(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void RateRectangleChanging(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanging(EventArgs.Empty);
         }
 
-        private void RateRectangleChanged(StockFlow.Labels.ShapeBase node, global::b.ShapeProperty member)
+        private void RateRectangleChanged(StockFlow.Labels.ShapeBase node, global::ShapeParameters.ShapeProperty member)
         {
             this.OnPropertySheetChanged(EventArgs.Empty);
         }

@@ -11,16 +11,16 @@ namespace App.Expressions
 	/// </remarks>
 	public class ArrayBoundExpression : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		private global::a.ArrayBoundKind kind;
 		private int dimension;
 		/// <summary>
 		/// Set as a side effect of CheckShape or RequireShape and read by the code builder, so type
 		/// inference must run before BuildValue, which otherwise throws.
 		/// </summary>
-		private global::a.ActionShape operand;
+		private global::ExpressionSemantics.ActionShape operand;
 
-		public ArrayBoundExpression(global::C.Operand inner, global::a.ArrayBoundKind kind, int dimension)
+		public ArrayBoundExpression(global::ExpressionTree.Operand inner, global::a.ArrayBoundKind kind, int dimension)
 		{
 			this.inner = inner;
 			this.kind = kind;
@@ -28,11 +28,11 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.Translate (unit), kind, dimension);
 		}
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			return new ArrayBoundExpression (inner.TranslateDirect (unit), kind, dimension);
 		}
@@ -43,16 +43,16 @@ namespace App.Expressions
 		/// array accepts dimensions 0 to rank - 1, so rank 2 accepts 0 and 1 and rejects 2. A range
 		/// has the single dimension 0.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape shape)
 		{
 			operand = shape;
 			if (operand is global::C.ArrayShape)
 			{
 				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
 				{
-					return global::C.ComputationNothing.Instance;
+					return global::ExpressionTree.ComputationNothing.Instance;
 				}
-				return global::a.ActionShape.Integer;
+				return global::ExpressionSemantics.ActionShape.Integer;
 			}
 			else if (operand is global::C.ComputationFactory)
 			{
@@ -60,28 +60,28 @@ namespace App.Expressions
 				{
 					if (!operand.IsPure())
 					{
-						return global::a.ActionShape.DynamicInteger;
+						return global::ExpressionSemantics.ActionShape.DynamicInteger;
 					}
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 			else
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 		}
 		
-		private global::a.ActionShape RequireShape(global::a.ActionShape shape)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape shape)
 		{
 			operand = shape;
 			if (operand is global::C.ArrayShape)
 			{
 				if (dimension < 0 || ((global::C.ArrayShape)operand).Bounds().Rank() - 1 < dimension)
 				{
-					throw new global::d.CompilationError(this, "Invalid array dimension");
+					throw new global::ExpressionCompilation.CompilationError(this, "Invalid array dimension");
 				}
-				return global::a.ActionShape.Integer;
+				return global::ExpressionSemantics.ActionShape.Integer;
 			}
 			else if (operand is global::C.ComputationFactory)
 			{
@@ -89,27 +89,27 @@ namespace App.Expressions
 				{
 					if (!operand.IsPure())
 					{
-						return global::a.ActionShape.DynamicInteger;
+						return global::ExpressionSemantics.ActionShape.DynamicInteger;
 					}
-					return global::a.ActionShape.Integer;
+					return global::ExpressionSemantics.ActionShape.Integer;
 				}
-				throw new global::d.CompilationError(this, "Invalid range dimension");
+				throw new global::ExpressionCompilation.CompilationError(this, "Invalid range dimension");
 			}
 			else
 			{
-				throw new global::d.CompilationError(inner, "Expected an array or range");
+				throw new global::ExpressionCompilation.CompilationError(inner, "Expected an array or range");
 			}
 		}
 		
 		#pragma warning disable 1591
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef(CheckShape(inner.ResultKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(CheckShape(inner.ResultKind().Shape()));
 		}
 		
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef(RequireShape(inner.RequireKind().Shape()));
+			return new global::ExpressionSemantics.TypeRef(RequireShape(inner.RequireKind().Shape()));
 		}
 		
 		public override string ToScript(string s)
@@ -147,12 +147,12 @@ namespace App.Expressions
 		}
 		
 		#pragma warning disable 1591
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new ArrayBoundExpression.ArrayBoundCodeBuilder(this, e);
 		}
@@ -184,7 +184,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Builds the code of the bound function.
 		/// </summary>
-		protected class ArrayBoundCodeBuilder : global::d.ArgumentExpression, global::A.ValueExpression
+		protected class ArrayBoundCodeBuilder : global::ExpressionCompilation.ArgumentExpression, global::CodeExpressions.ValueExpression
 		{
 			private ArrayBoundExpression owner;
 			private CodeExpression[] arguments;
@@ -205,7 +205,7 @@ namespace App.Expressions
 				this.arguments = arguments;
 			}
 
-			private global::A.ValueExpression InnerBuilder()
+			private global::CodeExpressions.ValueExpression InnerBuilder()
 			{
 				if (arguments == null)
 				{

@@ -14,25 +14,25 @@ namespace App.Expressions
 		/// </summary>
 		private static long nextBlockId = 1;
 		
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
-		public BlockRelease (global::C.Operand inner)
+		public BlockRelease (global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			// The eager rewrite ignores inner and translates to an identity block.
 			return new global::Blocks.IdentityBlock ().Translate (unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
-			global::a.Space sp =
+			global::ExpressionSemantics.Space sp =
 				unit.Space ();
-			global::a.EvalContext recv = 
+			global::ExpressionSemantics.EvalContext recv = 
 				new global::Expressions.NamedBlock (sp, "(release-block-" + (nextBlockId++).ToString () + ")").Enter ().Declare ("(value)");
 			unit.Nested ().Add (recv);
 			recv.SetBody (new global::Blocks2.ReleaseBlockComputation (inner));

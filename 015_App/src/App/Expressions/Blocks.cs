@@ -17,13 +17,13 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     private static long nextId = 1L;
 
-    private readonly C.Operand argument;
+    private readonly ExpressionTree.Operand argument;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ResultBlock"/> class.
     /// </summary>
     /// <param name="arg">the argument of the function.</param>
-    public ResultBlock(C.Operand arg)
+    public ResultBlock(ExpressionTree.Operand arg)
     {
         argument = arg;
     }
@@ -33,17 +33,17 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
-        a.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
         // The new unit is added to the calling unit's units, so every rewrite leaves one more unit
         // behind, even if the result is discarded.
         sim.GetUnits().Add(model);
         // The simulation form lifts the argument into a computation. It also wraps the result in a
         // reference to the new unit's parent, so the value is read through that unit.
-        model.CombineWith((C.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (C.ExpressionNode)new ResultComputation((C.Operand)new ComputationLift(argument))));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (ExpressionTree.ExpressionNode)new ResultComputation((ExpressionTree.Operand)new ComputationLift(argument))));
         return new ExpressionWrapper(model);
     }
 
@@ -52,14 +52,14 @@ public class ResultBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(result-" + nextId++ + ")";
-        a.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new Model(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form uses the argument as it is, with no lift and no parent reference.
-        model.CombineWith((C.ExpressionNode)new ResultComputation(argument));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ResultComputation(argument));
         return new ExpressionWrapper(model);
     }
 
@@ -99,13 +99,13 @@ public class ReturnBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand value_e;
+    private readonly ExpressionTree.Operand value_e;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ReturnBlock"/> class.
     /// </summary>
     /// <param name="value">the expression that returns the result.</param>
-    public ReturnBlock(C.Operand value)
+    public ReturnBlock(ExpressionTree.Operand value)
     {
         value_e = value;
     }
@@ -115,7 +115,7 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a return block becomes the identity block. The returned
         // expression plays no part in that form.
@@ -127,15 +127,15 @@ public class ReturnBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(return-block-" + nextId++ + ")";
-        a.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // Only the block form carries the returned expression, inside its own unit in a
         // BlockExpression space.
-        model.CombineWith((C.ExpressionNode)new ReturnBlockComputation(value_e));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReturnBlockComputation(value_e));
         return new ExpressionWrapper(model);
     }
 
@@ -154,9 +154,9 @@ public class ReturnBlock : ExpressionTranslator
 /// </summary>
 public class UnsupportedBlock : ExpressionTranslator
 {
-    private readonly C.Operand first;
+    private readonly ExpressionTree.Operand first;
     private readonly string name;
-    private readonly C.Operand second;
+    private readonly ExpressionTree.Operand second;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="UnsupportedBlock"/> class.
@@ -164,7 +164,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// <param name="first">the argument of the bind operation that should be evaluated first.</param>
     /// <param name="name">the name that corresponds to the result of the first evaluation.</param>
     /// <param name="second">the expression that evaluates using the name.</param>
-    public UnsupportedBlock(C.Operand first, string name, C.Operand second)
+    public UnsupportedBlock(ExpressionTree.Operand first, string name, ExpressionTree.Operand second)
     {
         this.first = first;
         this.name = name;
@@ -176,7 +176,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both rewrite paths throw NotSupportedException, so any expression tree that contains
         // this node cannot be translated in either monad.
@@ -188,7 +188,7 @@ public class UnsupportedBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         throw new NotSupportedException();
     }
@@ -201,15 +201,15 @@ public class RunBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand generator;
-    private readonly C.Operand id;
+    private readonly ExpressionTree.Operand generator;
+    private readonly ExpressionTree.Operand id;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="RunBlock"/> class.
     /// </summary>
     /// <param name="generator">the generator of blocks</param>
     /// <param name="id">the block identifier</param>
-    public RunBlock(C.Operand generator, C.Operand id)
+    public RunBlock(ExpressionTree.Operand generator, ExpressionTree.Operand id)
     {
         this.generator = generator;
         this.id = id;
@@ -220,15 +220,15 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // As in ResultBlock, the simulation form lifts both the generator and the identifier into
         // computations and reads the result through the parent unit.
-        model.CombineWith((C.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (C.ExpressionNode)new RunGeneratorComputation(C.Operand.Lift(generator), C.Operand.Lift(id))));
+        model.CombineWith((ExpressionTree.ExpressionNode)new ReferenceComputation(model.GetParentUnit(), (ExpressionTree.ExpressionNode)new RunGeneratorComputation(ExpressionTree.Operand.Lift(generator), ExpressionTree.Operand.Lift(id))));
         return new ExpressionWrapper(model);
     }
 
@@ -237,14 +237,14 @@ public class RunBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-block-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The block form passes the generator and identifier through without lifting them.
-        model.CombineWith((C.ExpressionNode)new RunGeneratorComputation(generator, id));
+        model.CombineWith((ExpressionTree.ExpressionNode)new RunGeneratorComputation(generator, id));
         return new ExpressionWrapper(model);
     }
 
@@ -276,17 +276,17 @@ public class RunCountBlock : ExpressionTranslator
     /// Both monads share this builder, so the simulation and block forms of runCount are the same
     /// integer unit. Each call still makes a new unit.
     /// </summary>
-    private C.Operand Build(a.EvalContext sim)
+    private ExpressionTree.Operand Build(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-count-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
-        a.EvalContext parentUnit = model.GetParentUnit();
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext parentUnit = model.GetParentUnit();
         sim.GetUnits().Add(model);
         // The integer kind is set on the parent of the new unit, not on the unit that holds the
         // computation.
-        parentUnit.SetKind(a.ScalarKind.Integer);
-        model.CombineWith((C.ExpressionNode)new RunCountComputation());
+        parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
+        model.CombineWith((ExpressionTree.ExpressionNode)new RunCountComputation());
         return new ExpressionWrapper(model);
     }
 
@@ -295,7 +295,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -305,7 +305,7 @@ public class RunCountBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -338,17 +338,17 @@ public class RunIndexBlock : ExpressionTranslator
     /// The shared builder makes runIndex identical in both monads. The integer kind goes on the
     /// parent unit, as in RunCountBlock.
     /// </summary>
-    private C.Operand Build(a.EvalContext sim)
+    private ExpressionTree.Operand Build(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(run-index-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
-        a.EvalContext parentUnit = model.GetParentUnit();
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext parentUnit = model.GetParentUnit();
         sim.GetUnits().Add(model);
-        parentUnit.SetKind(a.ScalarKind.Integer);
+        parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
         // The fully qualified name is needed because this class has the same name as the Blocks2
         // computation node it wraps.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.RunIndexBlock());
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.RunIndexBlock());
         return new ExpressionWrapper(model);
     }
 
@@ -357,7 +357,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -367,7 +367,7 @@ public class RunIndexBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return Build(sim);
     }
@@ -387,15 +387,15 @@ public class RunIndexBlock : ExpressionTranslator
 /// </summary>
 public class SamplingStatsAdd : ComputedExpression
 {
-    private readonly C.Operand sample;
-    private readonly C.Operand stats;
+    private readonly ExpressionTree.Operand sample;
+    private readonly ExpressionTree.Operand stats;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAdd"/> class.
     /// </summary>
     /// <param name="x">the value to add.</param>
     /// <param name="st">the sampling statistics to add to.</param>
-    public SamplingStatsAdd(C.Operand x, C.Operand st)
+    public SamplingStatsAdd(ExpressionTree.Operand x, ExpressionTree.Operand st)
     {
         sample = x;
         stats = st;
@@ -406,7 +406,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Both operands are rewritten in the same monad, and a new node is built, so the original
         // node is never changed.
@@ -418,7 +418,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAdd(sample.TranslateDirect(sim), stats.TranslateDirect(sim));
     }
@@ -427,27 +427,27 @@ public class SamplingStatsAdd : ComputedExpression
     /// This is the lenient type rule. It never throws and answers ComputationNothing.Shape for any
     /// mismatch, so callers that only probe a type can continue.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
         // The statistics operand decides the element type, and the sample must then match it. For
         // example, add(3, intStats) is IntSamplingStats, while add(2.5, intStats) gives Nothing
         // here and a compilation error below.
-        if (a.ActionShape.IsIntSamplingStats(shape2))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
         {
-            if (a.ActionShape.IsInt(shape1))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsInt(shape1))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape2))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
-            if (a.ActionShape.IsDouble(shape1))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDouble(shape1))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
     }
 
     /// <summary>
@@ -455,25 +455,25 @@ public class SamplingStatsAdd : ComputedExpression
     /// blames the sample when the sample is the wrong scalar and the statistics when they are not
     /// SamplingStats.
     /// </summary>
-    private a.ActionShape CalcType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
-        if (a.ActionShape.IsIntSamplingStats(shape2))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
         {
-            if (a.ActionShape.IsInt(shape1))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsInt(shape1))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                throw new d.CompilationError(sample, "Expected the first argument to be an integer expression");
+                throw new ExpressionCompilation.CompilationError(sample, "Expected the first argument to be an integer expression");
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape2))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
         {
-            if (a.ActionShape.IsDouble(shape1))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDouble(shape1))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                throw new d.CompilationError(sample, "Expected the first argument to be a scalar expression");
+                throw new ExpressionCompilation.CompilationError(sample, "Expected the first argument to be a scalar expression");
         }
         else
         {
-            throw new d.CompilationError(stats, "Expected the second argument to be a SamplingStats expression");
+            throw new ExpressionCompilation.CompilationError(stats, "Expected the second argument to be a SamplingStats expression");
         }
     }
 
@@ -481,22 +481,22 @@ public class SamplingStatsAdd : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type1 = sample.ResultKind();
-        a.TypeRef type2 = stats.ResultKind();
-        return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = sample.ResultKind();
+        ExpressionSemantics.TypeRef type2 = stats.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type1 = sample.RequireKind();
-        a.TypeRef type2 = stats.RequireKind();
-        return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = sample.RequireKind();
+        ExpressionSemantics.TypeRef type2 = stats.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
@@ -516,7 +516,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new AddMethodCall(this);
     }
@@ -526,7 +526,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AddMethodCall(this, args);
     }
@@ -545,7 +545,7 @@ public class SamplingStatsAdd : ComputedExpression
     /// <summary>
     /// Represents the code of the operation that adds a value to sampling statistics.
     /// </summary>
-    protected class AddMethodCall : d.IntStatsExpression, A.ValueExpression, d.DoubleStatsExpression
+    protected class AddMethodCall : d.IntStatsExpression, CodeExpressions.ValueExpression, d.DoubleStatsExpression
     {
         private readonly SamplingStatsAdd owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -598,11 +598,11 @@ public class SamplingStatsAdd : ComputedExpression
             return new System.CodeDom.CodeMethodInvokeExpression(ce1, "Add", new System.CodeDom.CodeExpression[] { ce2 });
         }
 
-        private d.ArgumentExpression ValueCode()
+        private ExpressionCompilation.ArgumentExpression ValueCode()
         {
             // A null args array means the operand builder is made without arguments. Otherwise the
             // same array is passed down unchanged to every operand.
-            return (d.ArgumentExpression)(args != null ? owner.sample.CreateCodeExpression(args) : owner.sample.CreateCodeExpression());
+            return (ExpressionCompilation.ArgumentExpression)(args != null ? owner.sample.CreateCodeExpression(args) : owner.sample.CreateCodeExpression());
         }
 
         private d.IntStatsExpression IntStatsCode()
@@ -623,15 +623,15 @@ public class SamplingStatsAdd : ComputedExpression
 /// </summary>
 public class SamplingStatsAppend : ComputedExpression
 {
-    private readonly C.Operand first;
-    private readonly C.Operand second;
+    private readonly ExpressionTree.Operand first;
+    private readonly ExpressionTree.Operand second;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAppend"/> class.
     /// </summary>
     /// <param name="st1">the sampling statistics to append to.</param>
     /// <param name="st2">the sampling statistics to add from.</param>
-    public SamplingStatsAppend(C.Operand st1, C.Operand st2)
+    public SamplingStatsAppend(ExpressionTree.Operand st1, ExpressionTree.Operand st2)
     {
         first = st1;
         second = st2;
@@ -642,7 +642,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.Translate(sim), second.Translate(sim));
     }
@@ -652,55 +652,55 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAppend(first.TranslateDirect(sim), second.TranslateDirect(sim));
     }
 
-    private a.ActionShape CalcValueType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
         // Both operands must be SamplingStats of the same element type. Mixing integer and double
         // statistics gives Nothing here.
-        if (a.ActionShape.IsIntSamplingStats(shape1))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape1))
         {
-            if (a.ActionShape.IsIntSamplingStats(shape2))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape1))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
-            if (a.ActionShape.IsDoubleSamplingStats(shape2))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                return C.ComputationNothing.Shape;
+                return ExpressionTree.ComputationNothing.Shape;
         }
         else
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
     }
 
     /// <summary>
     /// Every mismatch, including a bad second operand, is reported against the first operand.
     /// </summary>
-    private a.ActionShape CalcType(a.ActionShape shape1, a.ActionShape shape2)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape1, ExpressionSemantics.ActionShape shape2)
     {
-        if (a.ActionShape.IsIntSamplingStats(shape1))
+        if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape1))
         {
-            if (a.ActionShape.IsIntSamplingStats(shape2))
-                return a.ActionShape.IntSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.IntSamplingStats;
             else
-                throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+                throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
-        else if (a.ActionShape.IsDoubleSamplingStats(shape1))
+        else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape1))
         {
-            if (a.ActionShape.IsDoubleSamplingStats(shape2))
-                return a.ActionShape.DoubleSamplingStats;
+            if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape2))
+                return ExpressionSemantics.ActionShape.DoubleSamplingStats;
             else
-                throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+                throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
         else
         {
-            throw new d.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
+            throw new ExpressionCompilation.CompilationError(first, "Expected the both arguments to be SamplingStats expressions of the same type");
         }
     }
 
@@ -708,22 +708,22 @@ public class SamplingStatsAppend : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type1 = first.ResultKind();
-        a.TypeRef type2 = second.ResultKind();
-        return new a.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = first.ResultKind();
+        ExpressionSemantics.TypeRef type2 = second.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type1 = first.RequireKind();
-        a.TypeRef type2 = second.RequireKind();
-        return new a.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
+        ExpressionSemantics.TypeRef type1 = first.RequireKind();
+        ExpressionSemantics.TypeRef type2 = second.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type1.GetShape(), type2.GetShape()));
     }
 
     /// <summary>
@@ -742,7 +742,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new AppendMethodCall(this);
     }
@@ -752,7 +752,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new AppendMethodCall(this, args);
     }
@@ -771,7 +771,7 @@ public class SamplingStatsAppend : ComputedExpression
     /// <summary>
     /// Represents the code of the operation that appends sampling statistics.
     /// </summary>
-    protected class AppendMethodCall : d.IntStatsExpression, A.ValueExpression, d.DoubleStatsExpression
+    protected class AppendMethodCall : d.IntStatsExpression, CodeExpressions.ValueExpression, d.DoubleStatsExpression
     {
         private readonly SamplingStatsAppend owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -848,14 +848,14 @@ public class SamplingStatsAppend : ComputedExpression
 public class SamplingStatsAccessor : ComputedExpression
 {
     private readonly a.StatsOperation operation;
-    private readonly C.Operand stats;
+    private readonly ExpressionTree.Operand stats;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SamplingStatsAccessor"/> class.
     /// </summary>
     /// <param name="op">the operation</param>
     /// <param name="st">the sampling statistics.</param>
-    public SamplingStatsAccessor(a.StatsOperation op, C.Operand st)
+    public SamplingStatsAccessor(a.StatsOperation op, ExpressionTree.Operand st)
     {
         operation = op;
         stats = st;
@@ -866,7 +866,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.Translate(sim));
     }
@@ -876,36 +876,36 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new SamplingStatsAccessor(operation, stats.TranslateDirect(sim));
     }
 
-    private a.ActionShape CalcValueType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape)
     {
         switch (operation)
         {
             // Count is Int for both integer and double statistics.
             case a.StatsOperation.Count:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Int;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // Minimum and Maximum keep the element type, giving Int for integer statistics and
             // Double for double statistics.
             case a.StatsOperation.Minimum:
             case a.StatsOperation.Maximum:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // Moment-based results are always Double, even for integer statistics. For example,
             // the mean of the integer samples 1 and 2 is 1.5.
@@ -914,62 +914,62 @@ public class SamplingStatsAccessor : ComputedExpression
             case a.StatsOperation.Variance:
             case a.StatsOperation.Deviation:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Double;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
-                        return C.ComputationNothing.Shape;
+                        return ExpressionTree.ComputationNothing.Shape;
                 }
             // An operation outside this switch passes type inference as Nothing. ScriptBody,
             // ToString and TranslateCore then throw InvalidOperationException for it.
             default:
                 {
-                    return C.ComputationNothing.Shape;
+                    return ExpressionTree.ComputationNothing.Shape;
                 }
         }
     }
 
-    private a.ActionShape CalcType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape)
     {
         switch (operation)
         {
             case a.StatsOperation.Count:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Int;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             case a.StatsOperation.Minimum:
             case a.StatsOperation.Maximum:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Int;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Int;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             case a.StatsOperation.Mean:
             case a.StatsOperation.Mean2:
             case a.StatsOperation.Variance:
             case a.StatsOperation.Deviation:
                 {
-                    if (a.ActionShape.IsIntSamplingStats(shape))
-                        return a.ActionShape.Double;
-                    else if (a.ActionShape.IsDoubleSamplingStats(shape))
-                        return a.ActionShape.Double;
+                    if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
+                    else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
+                        return ExpressionSemantics.ActionShape.Double;
                     else
-                        throw new d.CompilationError(stats, "Expected the SamplingStats instance");
+                        throw new ExpressionCompilation.CompilationError(stats, "Expected the SamplingStats instance");
                 }
             // Unlike the other branches, the strict check does not raise a CompilationError for an
             // operation it doesn't know. It returns Nothing like the lenient one.
             default:
                 {
-                    return C.ComputationNothing.Shape;
+                    return ExpressionTree.ComputationNothing.Shape;
                 }
         }
     }
@@ -978,20 +978,20 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        a.TypeRef type = stats.ResultKind();
-        return new a.TypeRef(CalcValueType(type.GetShape()));
+        ExpressionSemantics.TypeRef type = stats.ResultKind();
+        return new ExpressionSemantics.TypeRef(CalcValueType(type.GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        a.TypeRef type = stats.RequireKind();
-        return new a.TypeRef(CalcType(type.GetShape()));
+        ExpressionSemantics.TypeRef type = stats.RequireKind();
+        return new ExpressionSemantics.TypeRef(CalcType(type.GetShape()));
     }
 
     /// <summary>
@@ -1039,7 +1039,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new StatPropertyReference(this);
     }
@@ -1049,7 +1049,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StatPropertyReference(this, args);
     }
@@ -1088,7 +1088,7 @@ public class SamplingStatsAccessor : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for sampling statistics.
     /// </summary>
-    protected class StatPropertyReference : d.ArgumentExpression, A.ValueExpression
+    protected class StatPropertyReference : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly SamplingStatsAccessor owner;
         private readonly System.CodeDom.CodeExpression[] args;
@@ -1196,15 +1196,15 @@ public class SamplingStatsAccessor : ComputedExpression
             // The element type is found with the lenient inference, so this step relies on the
             // strict check having already succeeded. An operand that is neither integer nor double
             // statistics ends in InvalidOperationException.
-            a.ActionShape shape = owner.stats.ResultKind().GetShape();
-            A.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
+            ExpressionSemantics.ActionShape shape = owner.stats.ResultKind().GetShape();
+            CodeExpressions.ValueExpression ce1 = (args != null ? owner.stats.CreateCodeExpression(args) : owner.stats.CreateCodeExpression());
             // The shape picks which interface the operand builder is cast to. Integer statistics
             // go through CreateStatement, and double statistics through CreateExpression.
-            if (a.ActionShape.IsIntSamplingStats(shape))
+            if (ExpressionSemantics.ActionShape.IsIntSamplingStats(shape))
             {
                 return ((d.IntStatsExpression)ce1).CreateStatement();
             }
-            else if (a.ActionShape.IsDoubleSamplingStats(shape))
+            else if (ExpressionSemantics.ActionShape.IsDoubleSamplingStats(shape))
             {
                 return ((d.DoubleStatsExpression)ce1).CreateExpression();
             }
@@ -1225,13 +1225,13 @@ public class SeizeBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand resource;
+    private readonly ExpressionTree.Operand resource;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SeizeBlock"/> class.
     /// </summary>
     /// <param name="r">the expression that evaluates to a resource.</param>
-    public SeizeBlock(C.Operand r)
+    public SeizeBlock(ExpressionTree.Operand r)
     {
         resource = r;
     }
@@ -1241,7 +1241,7 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Seizing only has meaning inside a block. In the simulation monad it becomes the identity
         // block, and the resource is not used.
@@ -1253,15 +1253,15 @@ public class SeizeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(seize-block-" + nextId++ + ")";
-        a.EvalContext model = new SeizeSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new SeizeSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The fully qualified name is needed because this class and the Blocks2 node share the
         // name SeizeBlock. The resource operand is handed over without being rewritten.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.SeizeBlock(resource));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SeizeBlock(resource));
         return new ExpressionWrapper(model);
     }
 
@@ -1282,9 +1282,9 @@ public class SelectBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand predicate;
-    private readonly C.Operand alternative1;
-    private readonly C.Operand alternative2;
+    private readonly ExpressionTree.Operand predicate;
+    private readonly ExpressionTree.Operand alternative1;
+    private readonly ExpressionTree.Operand alternative2;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SelectBlock"/> class.
@@ -1292,7 +1292,7 @@ public class SelectBlock : ExpressionTranslator
     /// <param name="p">the predicate, which evaluates to a boolean.</param>
     /// <param name="alternative1">the expression, which computes the first alternative block.</param>
     /// <param name="alternative2">the expression, which computes the second alternative block.</param>
-    public SelectBlock(C.Operand p, C.Operand alternative1, C.Operand alternative2)
+    public SelectBlock(ExpressionTree.Operand p, ExpressionTree.Operand alternative1, ExpressionTree.Operand alternative2)
     {
         predicate = p;
         this.alternative1 = alternative1;
@@ -1304,7 +1304,7 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // In the simulation monad a select becomes the empty block, not the identity block used by
         // seize, return and split. The predicate and both alternatives are dropped.
@@ -1316,15 +1316,15 @@ public class SelectBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(select-block-" + nextId++ + ")";
-        a.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The predicate and both alternatives are passed to the Blocks2 node without being
         // rewritten. The fully qualified name avoids a clash with this class.
-        model.CombineWith((C.ExpressionNode)new global::Blocks2.SelectBlock(predicate, alternative1, alternative2));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SelectBlock(predicate, alternative1, alternative2));
         return new ExpressionWrapper(model);
     }
 
@@ -1343,14 +1343,14 @@ public class SelectBlock : ExpressionTranslator
 /// </summary>
 public class GeneratorBySignal : ComputedExpression
 {
-    private readonly a.EvalContext context;
-    private readonly C.Operand signal;
+    private readonly ExpressionSemantics.EvalContext context;
+    private readonly ExpressionTree.Operand signal;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="GeneratorBySignal"/> class.
     /// </summary>
     /// <param name="signal_e">the expression that evaluates to a signal.</param>
-    public GeneratorBySignal(C.Operand signal_e) : base()
+    public GeneratorBySignal(ExpressionTree.Operand signal_e) : base()
     {
         context = null;
         signal = signal_e;
@@ -1361,7 +1361,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <param name="signal_e">the expression that evaluates to a signal.</param>
-    public GeneratorBySignal(a.EvalContext sim, C.Operand signal_e) : base()
+    public GeneratorBySignal(ExpressionSemantics.EvalContext sim, ExpressionTree.Operand signal_e) : base()
     {
         context = sim;
         signal = signal_e;
@@ -1372,7 +1372,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The rewrite records the unit it was rewritten in. The one-argument constructor leaves
         // that context null, so only rewritten nodes carry it.
@@ -1384,7 +1384,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         return new GeneratorBySignal(sim, signal.TranslateDirect(sim));
     }
@@ -1393,62 +1393,62 @@ public class GeneratorBySignal : ComputedExpression
     /// Only arrival and preemptible-arrival signals can drive a block generator, and each kind maps
     /// to its own generator shape.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ProcessKind kind)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ProcessKind kind)
     {
-        if (a.ProcessKind.IsArrival(kind))
+        if (ExpressionSemantics.ProcessKind.IsArrival(kind))
         {
-            return a.ActionShape.ArrivalBlockGenerator;
+            return ExpressionSemantics.ActionShape.ArrivalBlockGenerator;
         }
-        else if (a.ProcessKind.IsPreemptibleArrival(kind))
+        else if (ExpressionSemantics.ProcessKind.IsPreemptibleArrival(kind))
         {
-            return a.ActionShape.PreemptibleBlockGenerator;
+            return ExpressionSemantics.ActionShape.PreemptibleBlockGenerator;
         }
         else
         {
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
         }
     }
 
-    private a.ActionShape CalcType(a.ProcessKind kind)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ProcessKind kind)
     {
-        if (a.ProcessKind.IsArrival(kind))
+        if (ExpressionSemantics.ProcessKind.IsArrival(kind))
         {
-            return a.ActionShape.ArrivalBlockGenerator;
+            return ExpressionSemantics.ActionShape.ArrivalBlockGenerator;
         }
-        else if (a.ProcessKind.IsPreemptibleArrival(kind))
+        else if (ExpressionSemantics.ProcessKind.IsPreemptibleArrival(kind))
         {
-            return a.ActionShape.PreemptibleBlockGenerator;
+            return ExpressionSemantics.ActionShape.PreemptibleBlockGenerator;
         }
         else
         {
-            throw new d.CompilationError(signal, "Unknown type of arrival events");
+            throw new ExpressionCompilation.CompilationError(signal, "Unknown type of arrival events");
         }
     }
 
     /// <summary>
     /// A non-signal operand yields Nothing before its process kind is examined.
     /// </summary>
-    private a.ActionShape CalcValueType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcValueType(ExpressionSemantics.ActionShape shape)
     {
-        if (a.ActionShape.IsSignal(shape))
+        if (ExpressionSemantics.ActionShape.IsSignal(shape))
         {
             return CalcValueType(shape.GetProcessKind());
         }
         else
         {
-            return C.ComputationNothing.Shape;
+            return ExpressionTree.ComputationNothing.Shape;
         }
     }
 
-    private a.ActionShape CalcType(a.ActionShape shape)
+    private ExpressionSemantics.ActionShape CalcType(ExpressionSemantics.ActionShape shape)
     {
-        if (a.ActionShape.IsSignal(shape))
+        if (ExpressionSemantics.ActionShape.IsSignal(shape))
         {
             return CalcType(shape.GetProcessKind());
         }
         else
         {
-            throw new d.CompilationError(signal, "Expected a signal computation");
+            throw new ExpressionCompilation.CompilationError(signal, "Expected a signal computation");
         }
     }
 
@@ -1456,18 +1456,18 @@ public class GeneratorBySignal : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
-        return new a.TypeRef(CalcValueType(signal.ResultKind().GetShape()));
+        return new ExpressionSemantics.TypeRef(CalcValueType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        return new a.TypeRef(CalcType(signal.ResultKind().GetShape()));
+        return new ExpressionSemantics.TypeRef(CalcType(signal.ResultKind().GetShape()));
     }
 
     /// <summary>
@@ -1486,7 +1486,7 @@ public class GeneratorBySignal : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new SignalGeneratorExpression(this);
     }
@@ -1496,7 +1496,7 @@ public class GeneratorBySignal : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new SignalGeneratorExpression(this, args);
     }
@@ -1515,7 +1515,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <summary>
     /// Represents the code of the "BlockGenerator.bySignal" generator.
     /// </summary>
-    protected class SignalGeneratorExpression : d.BlockGeneratorExpression, A.ValueExpression
+    protected class SignalGeneratorExpression : d.BlockGeneratorExpression, CodeExpressions.ValueExpression
     {
         private readonly d.IEmptySignal signal;
 
@@ -1560,10 +1560,10 @@ public class SmoothNBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand source;
-    private readonly C.Operand value;
+    private readonly ExpressionTree.Operand source;
+    private readonly ExpressionTree.Operand value;
     private readonly int order;
-    private readonly C.Operand initial;
+    private readonly ExpressionTree.Operand initial;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SmoothNBlock"/> class.
@@ -1572,7 +1572,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// <param name="v_e">the specified value to smooth.</param>
     /// <param name="n">the order of the method.</param>
     /// <param name="i_e">the initial value.</param>
-    public SmoothNBlock(C.Operand expr, C.Operand v_e, int n, C.Operand i_e)
+    public SmoothNBlock(ExpressionTree.Operand expr, ExpressionTree.Operand v_e, int n, ExpressionTree.Operand i_e)
     {
         // The order must be positive, for example 3 for a third-order smoothing. Trace.Assert
         // reports a failure through the trace listeners and does not throw by default.
@@ -1588,7 +1588,7 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, the smoothing collapses to its initial value, and the source, value and
         // order are not used.
@@ -1600,9 +1600,9 @@ public class SmoothNBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(smoothN-" + nextId++ + ")";
         C.SpaceBuilder block = new DerivedSpace(activeSpace, name);
         // The delay and singular spaces are built over the active space, not over the block space.
@@ -1612,11 +1612,11 @@ public class SmoothNBlock : ExpressionTranslator
         C.SpaceBuilder singular = new h.SingularSpace(sim.GetSpace(), block.GetName() + ".(singular)");
         // The input and the delayed value both live in the delay space, the synchronisation unit
         // in the singular space, and the entity and the result in the block space.
-        a.EvalContext input = delay.CreateModel().AddUnit("(input)");
-        a.EvalContext delayed = delay.CreateModel().AddUnit("(value)");
-        a.EvalContext synch = singular.CreateModel().AddUnit("(synch)");
-        a.EvalContext entity = block.CreateModel().AddUnit("(entity)");
-        a.EvalContext result = block.CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext input = delay.CreateModel().AddUnit("(input)");
+        ExpressionSemantics.EvalContext delayed = delay.CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext synch = singular.CreateModel().AddUnit("(synch)");
+        ExpressionSemantics.EvalContext entity = block.CreateModel().AddUnit("(entity)");
+        ExpressionSemantics.EvalContext result = block.CreateModel().AddUnit("(value)");
         result.GetParentUnit();
         // Only the result unit is registered with the calling unit. The other four units are
         // reached through the smoothing node that holds them.
@@ -1628,13 +1628,13 @@ public class SmoothNBlock : ExpressionTranslator
         SmoothBlock.SmoothEntityUnit entityUnit = new SmoothBlock.SmoothEntityUnit(smooth);
         // The source feeds the input unit and the value to smooth feeds the delayed unit. These
         // are the same operands that the synchronisation node also receives.
-        input.CombineWith((C.ExpressionNode)source);
-        delayed.CombineWith((C.ExpressionNode)value);
-        synch.CombineWith((C.ExpressionNode)synchronization);
-        entity.CombineWith((C.ExpressionNode)entityUnit);
+        input.CombineWith((ExpressionTree.ExpressionNode)source);
+        delayed.CombineWith((ExpressionTree.ExpressionNode)value);
+        synch.CombineWith((ExpressionTree.ExpressionNode)synchronization);
+        entity.CombineWith((ExpressionTree.ExpressionNode)entityUnit);
         // The smoothed result is always a double, whatever the kind of the source.
-        result.SetKind(a.ScalarKind.Double);
-        result.CombineWith((C.ExpressionNode)smooth);
+        result.SetKind(ExpressionSemantics.ScalarKind.Double);
+        result.CombineWith((ExpressionTree.ExpressionNode)smooth);
         return new ExpressionWrapper(result);
     }
 
@@ -1655,15 +1655,15 @@ public class SplitBlock : ExpressionTranslator
 {
     private static long nextId = 1L;
 
-    private readonly C.Operand count;
-    private readonly C.Operand computation;
+    private readonly ExpressionTree.Operand count;
+    private readonly ExpressionTree.Operand computation;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SplitBlock"/> class.
     /// </summary>
     /// <param name="q">the expression that returns an integer value denoting a number of outcoming sub-blocks.</param>
     /// <param name="comp">the subordinate computation.</param>
-    public SplitBlock(C.Operand q, C.Operand comp)
+    public SplitBlock(ExpressionTree.Operand q, ExpressionTree.Operand comp)
     {
         count = q;
         computation = comp;
@@ -1674,7 +1674,7 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // Outside a block, a split becomes the identity block, and the count and subordinate
         // computation are not used.
@@ -1686,19 +1686,19 @@ public class SplitBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         string name = "(split-block-" + nextId++ + ")";
         // The block expression also serves as the parent space of the delay space. That is why it
-        // is cast to a.Space.
+        // is cast to ExpressionSemantics.Space.
         BlockExpression block_e = new BlockExpression(activeSpace, name);
-        C.SpaceBuilder delay_e = new DelaySpace((a.Space)block_e, ".(delay)");
-        a.EvalContext result_e = block_e.CreateModel().AddUnit("(value)");
+        C.SpaceBuilder delay_e = new DelaySpace((ExpressionSemantics.Space)block_e, ".(delay)");
+        ExpressionSemantics.EvalContext result_e = block_e.CreateModel().AddUnit("(value)");
         // The sub-block unit lives in the delay space, while the result and the entity live in the
         // block space.
-        a.EvalContext blocks_e = delay_e.CreateModel().AddUnit("(block)");
-        a.EvalContext entity_e = block_e.CreateModel().AddUnit("(entity)");
+        ExpressionSemantics.EvalContext blocks_e = delay_e.CreateModel().AddUnit("(block)");
+        ExpressionSemantics.EvalContext entity_e = block_e.CreateModel().AddUnit("(entity)");
         // Only the result unit is registered with the calling unit. The sub-block and entity units
         // are reachable through the split node.
         sim.GetUnits().Add(result_e);
@@ -1708,9 +1708,9 @@ public class SplitBlock : ExpressionTranslator
         global::Blocks2.SplitBlock.SplitBlockEntityUnit entityUnit = new global::Blocks2.SplitBlock.SplitBlockEntityUnit(split);
         // The subordinate computation is wrapped so that it must form a block chain. The count
         // operand goes straight to the split node without being rewritten.
-        blocks_e.CombineWith((C.ExpressionNode)(C.Operand)new RequireBlockChain(computation));
-        entity_e.CombineWith((C.ExpressionNode)entityUnit);
-        result_e.CombineWith((C.ExpressionNode)split);
+        blocks_e.CombineWith((ExpressionTree.ExpressionNode)(ExpressionTree.Operand)new RequireBlockChain(computation));
+        entity_e.CombineWith((ExpressionTree.ExpressionNode)entityUnit);
+        result_e.CombineWith((ExpressionTree.ExpressionNode)split);
         return new ExpressionWrapper(result_e);
     }
 
@@ -1729,13 +1729,13 @@ public class SplitBlock : ExpressionTranslator
 /// </summary>
 public class TransactStorageAverageHoldingTime : ComputedExpression
 {
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="TransactStorageAverageHoldingTime"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public TransactStorageAverageHoldingTime(C.Operand s) : base()
+    public TransactStorageAverageHoldingTime(ExpressionTree.Operand s) : base()
     {
         storage = s;
     }
@@ -1745,7 +1745,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // This node is only meant to appear inside a transact space. The dispatcher in
         // StorageAverageHoldingTime only reaches it from that branch.
@@ -1760,7 +1760,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(sim.GetSpace().IsTransactSpace(), "unit.Space.IsTransactSpace");
         // The lazy rewrite keeps this node and rewrites only the storage operand. Its script and
@@ -1772,17 +1772,17 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression without raising errors.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef ResultKind()
+    public override ExpressionSemantics.TypeRef ResultKind()
     {
         // The lenient inference answers Nothing for anything that is not a storage, where the
         // strict version below raises an error. Both give Double for a storage.
-        if (a.ActionShape.IsStorage(storage.ResultKind().GetShape()))
+        if (ExpressionSemantics.ActionShape.IsStorage(storage.ResultKind().GetShape()))
         {
-            return new a.TypeRef(a.ActionShape.Double);
+            return new ExpressionSemantics.TypeRef(ExpressionSemantics.ActionShape.Double);
         }
         else
         {
-            return a.TypeRef.Nothing;
+            return ExpressionSemantics.TypeRef.Nothing;
         }
     }
 
@@ -1790,15 +1790,15 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Infers the type of the expression, raising an error for invalid arguments.
     /// </summary>
     /// <returns>the inferred type</returns>
-    public override a.TypeRef RequireKind()
+    public override ExpressionSemantics.TypeRef RequireKind()
     {
-        if (a.ActionShape.IsStorage(storage.RequireKind().GetShape()))
+        if (ExpressionSemantics.ActionShape.IsStorage(storage.RequireKind().GetShape()))
         {
-            return new a.TypeRef(a.ActionShape.Double);
+            return new ExpressionSemantics.TypeRef(ExpressionSemantics.ActionShape.Double);
         }
         else
         {
-            throw new d.CompilationError(storage, "Expected the storage entity");
+            throw new ExpressionCompilation.CompilationError(storage, "Expected the storage entity");
         }
     }
 
@@ -1818,7 +1818,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// Creates the code builder.
     /// </summary>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression()
+    public override CodeExpressions.ValueExpression CreateCodeExpression()
     {
         return new StorageHoldingTimeExpression(this);
     }
@@ -1828,7 +1828,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// </summary>
     /// <param name="args">the arguments</param>
     /// <returns>the code builder</returns>
-    public override A.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
+    public override CodeExpressions.ValueExpression CreateCodeExpression(System.CodeDom.CodeExpression[] args)
     {
         return new StorageHoldingTimeExpression(this, args);
     }
@@ -1847,7 +1847,7 @@ public class TransactStorageAverageHoldingTime : ComputedExpression
     /// <summary>
     /// Represents the code of the unary operation that is defined for storages.
     /// </summary>
-    protected class StorageHoldingTimeExpression : d.ArgumentExpression, A.ValueExpression
+    protected class StorageHoldingTimeExpression : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
     {
         private readonly d.IBlockStart storage;
 
@@ -1912,13 +1912,13 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
 {
     private static long nextId;
 
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="StorageAverageHoldingTimeBlock"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public StorageAverageHoldingTimeBlock(C.Operand s)
+    public StorageAverageHoldingTimeBlock(ExpressionTree.Operand s)
     {
         storage = s;
     }
@@ -1928,7 +1928,7 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The assertion accepts any space that is not a transact space, and it also accepts nested
         // transact sub-spaces. The dispatcher in StorageAverageHoldingTime never sends the nested
@@ -1945,21 +1945,21 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         System.Diagnostics.Trace.Assert(!sim.GetSpace().IsTransactSpace() || sim.GetSpace().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-        a.Space activeSpace = sim.GetSpace();
+        ExpressionSemantics.Space activeSpace = sim.GetSpace();
         // Unlike the other counters in this file, this one starts at 0, so the first unit is named
         // "(storage-average-holding-time-0)".
         string name = "(storage-average-holding-time-" + nextId++ + ")";
-        a.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
+        ExpressionSemantics.EvalContext model = new DerivedSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
         // The Double kind is set on the new unit itself. RunCountBlock and RunIndexBlock set their
         // kind on the parent unit instead.
-        model.SetKind(a.ScalarKind.Double);
+        model.SetKind(ExpressionSemantics.ScalarKind.Double);
         // The lazy form hands the storage operand, not yet rewritten, to the
         // StreamAndUnlinkExpressions node that does the real work.
-        model.CombineWith((C.ExpressionNode)new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime(storage));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::StreamAndUnlinkExpressions.StorageAverageHoldingTime(storage));
         return new ExpressionWrapper(model);
     }
 
@@ -1978,13 +1978,13 @@ public class StorageAverageHoldingTimeBlock : ExpressionTranslator
 /// </summary>
 public class StorageAverageHoldingTime : ExpressionTranslator
 {
-    private readonly C.Operand storage;
+    private readonly ExpressionTree.Operand storage;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="StorageAverageHoldingTime"/> class.
     /// </summary>
     /// <param name="s">the expression that evaluates to a storage.</param>
-    public StorageAverageHoldingTime(C.Operand s) : base()
+    public StorageAverageHoldingTime(ExpressionTree.Operand s) : base()
     {
         storage = s;
     }
@@ -1994,7 +1994,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the simulation monad.</returns>
-    public override C.Operand Translate(a.EvalContext sim)
+    public override ExpressionTree.Operand Translate(ExpressionSemantics.EvalContext sim)
     {
         // The transact-space test runs before the nested-sub-space test, so a space that answers
         // yes to both is treated as a transact space. Any other space goes to the block form.
@@ -2007,7 +2007,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
             // A nested transact sub-space gets an error node as the result instead of an
             // exception. The rewrite still finishes, and the message travels with the expression
             // tree.
-            return new F.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
+            return new ExpressionErrors.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
         }
         else
         {
@@ -2022,7 +2022,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
     /// </summary>
     /// <param name="sim">the unit to which the expression is belonged.</param>
     /// <returns>the expression having a representation in the block monad.</returns>
-    public override C.Operand TranslateDirect(a.EvalContext sim)
+    public override ExpressionTree.Operand TranslateDirect(ExpressionSemantics.EvalContext sim)
     {
         if (sim.GetSpace().IsTransactSpace())
         {
@@ -2032,7 +2032,7 @@ public class StorageAverageHoldingTime : ExpressionTranslator
         {
             // This is the lazy counterpart of the nested-space case above. It returns the same
             // error node, so the two rewrite paths reject the same spaces in the same way.
-            return new F.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
+            return new ExpressionErrors.ComputationException("The Storage.averageHoldingTime function cannot be nested within block computation");
         }
         else
         {

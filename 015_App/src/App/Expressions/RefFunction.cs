@@ -8,9 +8,9 @@ namespace App.Expressions
 	/// </remarks>
 	public class RefFunction : global::Expressions.ExpressionTranslator
 	{
-		private global::C.Operand argument;
+		private global::ExpressionTree.Operand argument;
 		
-		public RefFunction(global::C.Operand argument)
+		public RefFunction(global::ExpressionTree.Operand argument)
 		{
 			this.argument = argument;
 		}
@@ -21,7 +21,7 @@ namespace App.Expressions
 		/// directly, and a block space gets a ComputationException node that is returned rather
 		/// than thrown. Any other space becomes a RefComputation.
 		/// </summary>
-		public override global::C.Operand Translate(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
@@ -29,12 +29,12 @@ namespace App.Expressions
 			}
 			if (unit.Space().IsBlockSpace())
 			{
-				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+				return new global::ExpressionErrors.ComputationException("The ref function cannot be nested within block computation");
 			}
 			return new RefComputation(argument).Rewrite(unit);
 		}
 		
-		public override global::C.Operand TranslateDirect(global::a.EvalContext unit)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext unit)
 		{
 			if (unit.Space().IsTransactSpace())
 			{
@@ -42,7 +42,7 @@ namespace App.Expressions
 			}
 			if (unit.Space().IsBlockSpace())
 			{
-				return new global::F.ComputationException("The ref function cannot be nested within block computation");
+				return new global::ExpressionErrors.ComputationException("The ref function cannot be nested within block computation");
 			}
 			return new RefComputation(argument).RewriteLazy(unit);
 		}

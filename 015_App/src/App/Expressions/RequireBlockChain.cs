@@ -10,23 +10,23 @@ namespace App.Expressions
 	/// </remarks>
 	public class RequireBlockChain : global::Expressions.ComputedExpression
 	{
-		private global::C.Operand inner;
+		private global::ExpressionTree.Operand inner;
 		
 		/// <remarks>
 		/// Creates a new RequireBlockChain object.
 		/// </remarks>
-		public RequireBlockChain(global::C.Operand inner)
+		public RequireBlockChain(global::ExpressionTree.Operand inner)
 		{
 			this.inner = inner;
 		}
 		
 		#pragma warning disable 1591
-		public override global::C.Operand Translate(global::a.EvalContext u)
+		public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.Translate (u));
 		}
 
-		public override global::C.Operand TranslateDirect(global::a.EvalContext u)
+		public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext u)
 		{
 			return new RequireBlockChain (inner.TranslateDirect (u));
 		}
@@ -35,38 +35,38 @@ namespace App.Expressions
 		/// Passes a block chain shape through unchanged, so the result type is exactly the
 		/// argument's; any other shape becomes ComputationNothing.
 		/// </summary>
-		private global::a.ActionShape CheckShape(global::a.ActionShape m)
+		private global::ExpressionSemantics.ActionShape CheckShape(global::ExpressionSemantics.ActionShape m)
 		{
-			if (global::a.ActionShape.IsBlockChain (m))
+			if (global::ExpressionSemantics.ActionShape.IsBlockChain (m))
 			{
 				return m;
 			}
 			else
 			{
-				return global::C.ComputationNothing.Instance;
+				return global::ExpressionTree.ComputationNothing.Instance;
 			}
 		}
 
-		private global::a.ActionShape RequireShape(global::a.ActionShape m)
+		private global::ExpressionSemantics.ActionShape RequireShape(global::ExpressionSemantics.ActionShape m)
 		{
-			if (global::a.ActionShape.IsBlockChain (m))
+			if (global::ExpressionSemantics.ActionShape.IsBlockChain (m))
 			{
 				return m;
 			}
 			else
 			{
-				throw new global::d.CompilationError (inner, "The argument must be a block chain expression");
+				throw new global::ExpressionCompilation.CompilationError (inner, "The argument must be a block chain expression");
 			}
 		}
 
-		public override global::a.TypeRef ResultKind()
+		public override global::ExpressionSemantics.TypeRef ResultKind()
 		{
-			return new global::a.TypeRef (CheckShape (inner.ResultKind ().Shape ()));
+			return new global::ExpressionSemantics.TypeRef (CheckShape (inner.ResultKind ().Shape ()));
 		}
 
-		public override global::a.TypeRef RequireKind()
+		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::a.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
+			return new global::ExpressionSemantics.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
 		}
 		
 		/// <summary>
@@ -77,12 +77,12 @@ namespace App.Expressions
 			return inner.ToScript (s);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression()
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression()
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this);
 		}
 		
-		public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] e)
+		public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] e)
 		{
 			return new RequireBlockChain.RequireBlockChainCodeBuilder(this, e);
 		}
@@ -99,7 +99,7 @@ namespace App.Expressions
 		/// <remarks>
 		/// requireBlockChain(expr).
 		/// </remarks>
-		protected class RequireBlockChainCodeBuilder: global::d.CountExpressionBase, global::A.ValueExpression
+		protected class RequireBlockChainCodeBuilder: global::d.CountExpressionBase, global::CodeExpressions.ValueExpression
 		{
 			/// <summary>
 			/// Must be a CountExpressionBase. Both constructors cast the argument's builder to it

@@ -10,49 +10,49 @@ namespace App.Expressions
     /// </summary>
     public class RequireBlockExpression : E
     {
-        private readonly global::C.Operand Argument;
+        private readonly global::ExpressionTree.Operand Argument;
 
         /// <summary>
         /// Initializes an instance of the class.
         /// </summary>
-        public RequireBlockExpression(global::C.Operand argument)
+        public RequireBlockExpression(global::ExpressionTree.Operand argument)
         {
             this.Argument = argument;
         }
 
-        public override global::C.Operand Translate(global::a.EvalContext x)
+        public override global::ExpressionTree.Operand Translate(global::ExpressionSemantics.EvalContext x)
         {
             // Rewriting rebuilds the wrapper so the block requirement survives each visit.
             return new RequireBlockExpression(Argument.Translate(x));
         }
 
-        public override global::C.Operand TranslateDirect(global::a.EvalContext x)
+        public override global::ExpressionTree.Operand TranslateDirect(global::ExpressionSemantics.EvalContext x)
         {
             return new RequireBlockExpression(Argument.TranslateDirect(x));
         }
 
-        private global::a.ActionShape ToBlockShape(global::a.ActionShape x)
+        private global::ExpressionSemantics.ActionShape ToBlockShape(global::ExpressionSemantics.ActionShape x)
         {
             // A non-block argument yields the shape of ComputationNothing instead of an error.
             // Only ToRequiredBlock reports the failure.
-            if (!global::a.ActionShape.IsBlock(x)) return global::C.ComputationNothing.Shape; else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) return global::ExpressionTree.ComputationNothing.Shape; else return x;
         }
 
-        private global::a.ActionShape RequireBlockShape(global::a.ActionShape x)
+        private global::ExpressionSemantics.ActionShape RequireBlockShape(global::ExpressionSemantics.ActionShape x)
         {
             // The error is raised with the wrapped argument as its operand, not with this
             // requireBlock wrapper.
-            if (!global::a.ActionShape.IsBlock(x)) throw new global::d.CompilationError(Argument, "The argument must be a block expression"); else return x;
+            if (!global::ExpressionSemantics.ActionShape.IsBlock(x)) throw new global::ExpressionCompilation.CompilationError(Argument, "The argument must be a block expression"); else return x;
         }
 
-        public override global::a.TypeRef ResultKind()
+        public override global::ExpressionSemantics.TypeRef ResultKind()
         {
-            return new global::a.TypeRef(ToBlockShape(Argument.ResultKind().GetShape()));
+            return new global::ExpressionSemantics.TypeRef(ToBlockShape(Argument.ResultKind().GetShape()));
         }
 
-        public override global::a.TypeRef RequireKind()
+        public override global::ExpressionSemantics.TypeRef RequireKind()
         {
-            return new global::a.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
+            return new global::ExpressionSemantics.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
         }
 
         public override string ToScript(string x)
@@ -60,12 +60,12 @@ namespace App.Expressions
             return Argument.ToScript(x);
         }
 
-        public override global::A.ValueExpression CreateCodeExpression()
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression()
         {
             return new BlockBuilder(this);
         }
 
-        public override global::A.ValueExpression CreateCodeExpression(CodeExpression[] x)
+        public override global::CodeExpressions.ValueExpression CreateCodeExpression(CodeExpression[] x)
         {
             return new BlockBuilder(this, x);
         }
@@ -75,7 +75,7 @@ namespace App.Expressions
             return "requireBlock(" + Argument + ")";
         }
 
-        protected class BlockBuilder : D, global::A.ValueExpression
+        protected class BlockBuilder : D, global::CodeExpressions.ValueExpression
         {
             /// <summary>
             /// Initializes an instance of the class.

@@ -1,9 +1,13 @@
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using Expressions;
 using Expressions2;

@@ -1,6 +1,9 @@
 using a;
+using ExpressionSemantics;
 using C;
+using ExpressionTree;
 using F;
+using ExpressionErrors;
 using Expressions;
 
 namespace App.Queueing

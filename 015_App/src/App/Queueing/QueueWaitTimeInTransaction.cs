@@ -1,8 +1,12 @@
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using D;
 using F;
 using Expressions;

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 using F;
+using ExpressionErrors;
 using Expressions;
 
 namespace App.Queueing

@@ -1,8 +1,12 @@
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using Blocks2;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
 using System.CodeDom;
 using Translation;

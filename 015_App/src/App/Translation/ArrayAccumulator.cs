@@ -17,7 +17,7 @@ namespace App.Translation
 		/// <summary>Closes the expression returning an identical expression
 		/// that has no free variables.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode Generate(a.EvalContext env)
+		public override ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 		{
 			// This works on a copy of the description, which must already belong to env; the
 			// assert checks that precondition.
@@ -29,7 +29,7 @@ namespace App.Translation
 
 		/// <summary>Unpack the expression.</summary>
 		/// <param name="env">Stores the information about the formed unit of the translation.</param>
-		public override C.ExpressionNode GenerateChained(a.EvalContext env)
+		public override ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 		{
 			// Unlike Reduce, this keeps the held description, so it must already belong to env.
 			System.Diagnostics.Trace.Assert(env == this.bys.B(), "unit == descr.Result");
@@ -42,14 +42,14 @@ namespace App.Translation
 			return this;
 		}
 		
-		private a.ActionShape ResolveType()
+		private ExpressionSemantics.ActionShape ResolveType()
 		{
 			// An element type that fails the check makes the whole accumulator "nothing" before
 			// any index is looked at.
-			a.ActionShape elementType = this.bys.a().u().A();
-			if (global::a.ActionShape.a(elementType))
+			ExpressionSemantics.ActionShape elementType = this.bys.a().u().A();
+			if (global::ExpressionSemantics.ActionShape.a(elementType))
 			{
-				return C.ComputationNothing.a;
+				return ExpressionTree.ComputationNothing.a;
 			}
 			// Every index must resolve to C.R, and no two indices may share the same B(). With
 			// three indices the pairs checked are (0,1), (0,2) and (1,2). A single index is
@@ -59,18 +59,18 @@ namespace App.Translation
 				C.R firstIndexType = this.bys.A(first).u().A() as C.R;
 				if (firstIndexType == null)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				for (int second = first + 1; second < this.bys.A(); second++)
 				{
 					C.R secondIndexType = this.bys.A(second).u().A() as C.R;
 					if (secondIndexType == null)
 					{
-						return C.ComputationNothing.a;
+						return ExpressionTree.ComputationNothing.a;
 					}
 					if (firstIndexType.B() == secondIndexType.B())
 					{
-						return C.ComputationNothing.a;
+						return ExpressionTree.ComputationNothing.a;
 					}
 				}
 			}
@@ -93,10 +93,10 @@ namespace App.Translation
 		/// This mirrors ResolveType but throws at the first failing variable and names it in the
 		/// error.
 		/// </summary>
-		private a.ActionShape ResolveStrictType()
+		private ExpressionSemantics.ActionShape ResolveStrictType()
 		{
-			a.ActionShape elementType = this.bys.a().u().A();
-			if (global::a.ActionShape.a(elementType))
+			ExpressionSemantics.ActionShape elementType = this.bys.a().u().A();
+			if (global::ExpressionSemantics.ActionShape.a(elementType))
 			{
 				throw new d.FlowException(this.bys.a(), 
 					"The array element cannot be resolved");
@@ -139,15 +139,15 @@ namespace App.Translation
 		}
 		
 		/// <summary>Get the expression type.</summary>
-		public override a.TypeRef ResolveTargetEntity()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity()
 		{
-			return new a.TypeRef(this.ResolveType());
+			return new ExpressionSemantics.TypeRef(this.ResolveType());
 		}
 		
 		/// <summary>Get the exclusive expression type.</summary>
-		public override a.TypeRef ResolveSourceEntity()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity()
 		{
-			return new a.TypeRef(this.ResolveStrictType());
+			return new ExpressionSemantics.TypeRef(this.ResolveStrictType());
 		}
 				
 		/// <summary>Return iff the result can be generated as a function without
@@ -176,13 +176,13 @@ namespace App.Translation
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression CreateExpression()
+		public override CodeExpressions.ValueExpression CreateExpression()
 		{
 			return new AccumulatorExpression(this);
 		}
 
 		/// <summary>Generate a code.</summary>
-		public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
+		public override CodeExpressions.ValueExpression CreateExpression(CodeExpression[] arguments)
 		{
 			return new AccumulatorExpression(this, arguments);
 		}
@@ -192,7 +192,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitTypeMembers(
 			CodeTypeMemberCollection members,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -202,7 +202,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -213,7 +213,7 @@ namespace App.Translation
 		/// <param name="count">The count.</param>
 		public override void EmitStatementsAt(
 			CodeStatementCollection statements,
-			a.GenOptions options,
+			ExpressionSemantics.GenOptions options,
 			int count)
 		{
 			// do nothing
@@ -224,7 +224,7 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitDeclarations(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
@@ -234,13 +234,13 @@ namespace App.Translation
 		/// <param name="options">The generation options.</param>
 		public override void EmitPostStatements(
 			CodeStatementCollection statements,
-			a.GenOptions options)
+			ExpressionSemantics.GenOptions options)
 		{
 			// do nothing
 		}
 
 		/// <summary>Return the dependency parent.</summary>
-		public override C.Operand ResolveBlock()
+		public override ExpressionTree.Operand ResolveBlock()
 		{
 			// The dependency parent comes straight from the description.
 			return this.bys.b();
@@ -255,7 +255,7 @@ namespace App.Translation
 		/// <summary>Represents a definition of an array item that corresponds to the specified index.</summary>
 		public partial class ArrayElementAccess : global::Translation.ComputationBase
 		{
-			private global::C.Operand byw;
+			private global::ExpressionTree.Operand byw;
 			private int byv;
 			/// <summary>Initializes a new instance of the class.</summary>
 			/// <param name="arrayAccumulator">The array accumulator description</param>
@@ -264,7 +264,7 @@ namespace App.Translation
 			public ArrayElementAccess(
 				B.H arrayAccumulator,
 				int index,
-				C.Operand result)
+				ExpressionTree.Operand result)
 			{
 				// index is the position of this item's variable in the accumulator's index list.
 				this.byu = arrayAccumulator;
@@ -276,7 +276,7 @@ namespace App.Translation
 			/// <summary>Closes the expression returning an identical expression
 			/// that has no free variables.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode Generate(a.EvalContext env)
+			public override ExpressionTree.ExpressionNode Generate(ExpressionSemantics.EvalContext env)
 			{
 				// Reduce pairs the item with a copy of the description, while Rebuild keeps the
 				// original.
@@ -285,26 +285,26 @@ namespace App.Translation
 
 			/// <summary>Unpack the expression.</summary>
 			/// <param name="env">Stores the information about the formed unit of the translation.</param>
-			public override C.ExpressionNode GenerateChained(a.EvalContext env)
+			public override ExpressionTree.ExpressionNode GenerateChained(ExpressionSemantics.EvalContext env)
 			{
 				return new ArrayElementAccess(this.byu, this.byv, this.byw.g(env));
 			}
 			
-			private a.ActionShape ResolveIndexType(a.ActionShape resultType)
+			private ExpressionSemantics.ActionShape ResolveIndexType(ExpressionSemantics.ActionShape resultType)
 			{
 				// check that the variable's expression type is constant
-				a.EvalContext variable = this.byu.A(this.byv);
+				ExpressionSemantics.EvalContext variable = this.byu.A(this.byv);
 				// The index variable must be a scalar literal; anything else, including no value
 				// at all, gives "nothing".
 				if (variable.V() == null || 
-					variable.V().c() != global::a.ScalarKind.ScalarLiteral)
+					variable.V().c() != global::ExpressionSemantics.ScalarKind.ScalarLiteral)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				C.ComputationFactory indexType = resultType as C.ComputationFactory;
 				if (indexType == null)
 				{
-					return C.ComputationNothing.a;
+					return ExpressionTree.ComputationNothing.a;
 				}
 				// byx is rebuilt only when the index type's B() changes.
 				if (this.byx == null)
@@ -317,21 +317,21 @@ namespace App.Translation
 				}
 				// When the check on indexType is false, byx is returned as is; otherwise its
 				// derived form is returned.
-				if (global::a.ActionShape.c(indexType) == false)
+				if (global::ExpressionSemantics.ActionShape.c(indexType) == false)
 				{
 					return this.byx;
 				}
 				return this.byx.A();
 			}
 			
-			private a.ActionShape ResolveStrictIndexType(a.ActionShape resultType)
+			private ExpressionSemantics.ActionShape ResolveStrictIndexType(ExpressionSemantics.ActionShape resultType)
 			{
 				// check that the variable's expression type is constant
-				a.EvalContext variable = this.byu.A(this.byv);
+				ExpressionSemantics.EvalContext variable = this.byu.A(this.byv);
 				// The strict variant rejects a non-constant range and a non-factory result type
 				// with errors that name the variable.
 				if (variable.V() == null || 
-					variable.V().c() != global::a.ScalarKind.ScalarLiteral)
+					variable.V().c() != global::ExpressionSemantics.ScalarKind.ScalarLiteral)
 				{
 					throw new d.FlowException(variable,
 						"The array range must be constant");
@@ -350,7 +350,7 @@ namespace App.Translation
 				{
 					this.byx = C.R.A(indexType.B());
 				}
-				if (global::a.ActionShape.c(indexType) == false)
+				if (global::ExpressionSemantics.ActionShape.c(indexType) == false)
 				{
 					return this.byx;
 				}
@@ -358,15 +358,15 @@ namespace App.Translation
 			}
 			
 			/// <summary>Gets the expression type.</summary>
-			public override a.TypeRef ResolveTargetEntity()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity()
 			{
-				return new a.TypeRef(this.ResolveIndexType(this.byw.v().A()));
+				return new ExpressionSemantics.TypeRef(this.ResolveIndexType(this.byw.v().A()));
 			}
 			
 			/// <summary>Gets the exclusive expression type.</summary>
-			public override a.TypeRef ResolveSourceEntity()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity()
 			{
-				return new a.TypeRef(this.ResolveStrictIndexType(this.byw.W().A()));
+				return new ExpressionSemantics.TypeRef(this.ResolveStrictIndexType(this.byw.W().A()));
 			}
 
 			/// <summary>Prepares the environment for the translation.</summary>
@@ -378,7 +378,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression CreateExpression()
+			public override CodeExpressions.ValueExpression CreateExpression()
 			{
 				// Reading works only through BuildCodeWith, which builds the same read whatever
 				// arguments it is given.
@@ -386,19 +386,19 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate a code.</summary>
-			public override A.ValueExpression CreateExpression(CodeExpression[] arguments)
+			public override CodeExpressions.ValueExpression CreateExpression(CodeExpression[] arguments)
 			{
 				return new ElementReadExpression(this);
 			}
 
 			/// <summary>Generate a code getting the exclusive data type.</summary>
-			public virtual A.ValueExpression AsWritable()
+			public virtual CodeExpressions.ValueExpression AsWritable()
 			{
 				return new ElementWriteExpression(this);
 			}
 
 			/// <summary>Generate a code getting the exclusive data type.</summary>
-			public virtual A.ValueExpression AsWritableWith(CodeExpression[] arguments)
+			public virtual CodeExpressions.ValueExpression AsWritableWith(CodeExpression[] arguments)
 			{
 				// Writing works only through the argument-free AsWritable.
 				throw new InvalidOperationException();
@@ -409,7 +409,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitTypeMembers(
 				CodeTypeMemberCollection members,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -419,7 +419,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitStatements(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -430,7 +430,7 @@ namespace App.Translation
 			/// <param name="count">The count.</param>
 			public override void EmitStatementsAt(
 				CodeStatementCollection statements,
-				a.GenOptions options,
+				ExpressionSemantics.GenOptions options,
 				int count)
 			{
 				// do nothing
@@ -441,7 +441,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitDeclarations(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -451,7 +451,7 @@ namespace App.Translation
 			/// <param name="options">The generation options.</param>
 			public override void EmitPostStatements(
 				CodeStatementCollection statements,
-				a.GenOptions options)
+				ExpressionSemantics.GenOptions options)
 			{
 				// do nothing
 			}
@@ -463,7 +463,7 @@ namespace App.Translation
 			}
 			
 			/// <summary>The dependency parent is not supported for an array item.</summary>
-			public override C.Operand ResolveBlock()
+			public override ExpressionTree.Operand ResolveBlock()
 			{
 				// Item access has no inner dependency; callers use GetIndexExpression instead.
 				throw new NotSupportedException();
@@ -471,13 +471,13 @@ namespace App.Translation
 
 			/// <summary>Return the parent value that can contain additional dependencies on other expressions.</summary>
 			/// <remarks>We need it to process the iterator expressions.</remarks>
-			public virtual C.Operand GetIndexExpression()
+			public virtual ExpressionTree.Operand GetIndexExpression()
 			{
 				return this.byw;
 			}
 			
 			/// <summary>Represents an expression that reads the array item.</summary>
-			protected partial class ElementReadExpression : d.ArgumentExpression, A.ValueExpression
+			protected partial class ElementReadExpression : ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private global::App.Translation.ArrayAccumulator.ArrayElementAccess A;
 				/// <summary>Initialize the instance.</summary>
@@ -510,7 +510,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Represents an expression that returns an exclusive data.</summary>
-			protected partial class ElementWriteExpression : d.V, A.ValueExpression
+			protected partial class ElementWriteExpression : d.V, CodeExpressions.ValueExpression
 			{
 				private global::App.Translation.ArrayAccumulator.ArrayElementAccess byy;
 				/// <summary>Initialize the instance.</summary>
@@ -554,7 +554,7 @@ namespace App.Translation
 		}
 		
 		/// <summary>Represents an expression of the array accumulator.</summary>
-		protected partial class AccumulatorExpression : d.n, A.ValueExpression, d.Z
+		protected partial class AccumulatorExpression : d.n, CodeExpressions.ValueExpression, d.Z
 		{
 			private System.CodeDom.CodeExpression[] bzb;
 			private global::App.Translation.ArrayAccumulator bza;
@@ -591,7 +591,7 @@ namespace App.Translation
 			}
 
 			/// <summary>Generate the code with the additional arguments.</summary>
-			public A.ValueExpression BuildCodeWith(CodeExpression[] arguments)
+			public CodeExpressions.ValueExpression BuildCodeWith(CodeExpression[] arguments)
 			{
 				// Stored arguments come before the new ones.
 				return this.bza.bys.a().Z().A(this.CombineArguments(arguments));

@@ -8,7 +8,7 @@ namespace App.Translation
 	/// </summary>
 	public partial class ConveyorBlock : global::Translation.ComputationBase
 	{
-		protected partial class ConveyorReference : global::Translation.CellValue, global::d.ArgumentExpression, A.ValueExpression
+		protected partial class ConveyorReference : global::Translation.CellValue, global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 		{
 			private System.CodeDom.CodeExpression[] indices;
 			private global::App.Translation.ConveyorBlock owner;
@@ -67,22 +67,22 @@ namespace App.Translation
 			/// The four accessors map to parts of the same descriptor: first is max inflow, second
 			/// outflow, third overflow, fourth leakage flow.
 			/// </summary>
-			public A.ValueExpression ReferenceFirst ()
+			public CodeExpressions.ValueExpression ReferenceFirst ()
 			{
 				return ReferenceTo (this.owner.descr.MaxInflow ());
 			}
 
-			public A.ValueExpression ReferenceSecond ()
+			public CodeExpressions.ValueExpression ReferenceSecond ()
 			{
 				return ReferenceTo (this.owner.descr.Outflow ());
 			}
 
-			public A.ValueExpression ReferenceThird ()
+			public CodeExpressions.ValueExpression ReferenceThird ()
 			{
 				return ReferenceTo (this.owner.descr.Overflow ());
 			}
 
-			public A.ValueExpression ReferenceFourth ()
+			public CodeExpressions.ValueExpression ReferenceFourth ()
 			{
 				return ReferenceTo (this.owner.descr.LeakageFlow ());
 			}
@@ -91,7 +91,7 @@ namespace App.Translation
 			/// This reference's indices are passed through, so a reference to an element reaches
 			/// the same element of the part. Without indices the plain reference is used.
 			/// </summary>
-			private A.ValueExpression ReferenceTo (a.EvalContext unit) 
+			private CodeExpressions.ValueExpression ReferenceTo (ExpressionSemantics.EvalContext unit) 
 			{
 				if (unit != null) {
 					if (this.indices == null)
@@ -118,7 +118,7 @@ namespace App.Translation
 			this.handle = new global::C.BlockHandle (descr);
 		}
 
-		public override global::C.ExpressionNode Generate (a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			// Dependencies are recorded on the resolved descriptor, and the new block holds that
 			// descriptor. Later Bind and emit calls therefore see the resolved units, not this
@@ -148,7 +148,7 @@ namespace App.Translation
 		/// Unlike Instantiate, Bind keeps this instance and its descriptor. Only here are the three
 		/// synchronizers registered as dependents of the conveyor.
 		/// </summary>
-		public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The unit is compared against this descriptor as it stands, without resolving it
 			// first.
@@ -178,24 +178,24 @@ namespace App.Translation
 		/// Returns Unknown while any present optional input has no known status. The required
 		/// inputs are not consulted for the result type.
 		/// </summary>
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 			if (this.descr.SecondOptionalInput () != null)
 				if (!this.descr.SecondOptionalInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-			return new a.TypeRef (this.handle);
+			return new ExpressionSemantics.TypeRef (this.handle);
 		}
 
 		/// <summary>
 		/// Makes the same checks in the same order as ProbeStatus. The first unresolved optional
 		/// input is reported through FlowException instead of returning Unknown.
 		/// </summary>
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
 			if (this.descr.FirstOptionalInput () != null)
 				if (!this.descr.FirstOptionalInput ().Status ().IsKnown ())
@@ -205,19 +205,19 @@ namespace App.Translation
 				if (!this.descr.SecondOptionalInput ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SecondOptionalInput ());
 
-			return new a.TypeRef (this.handle);
+			return new ExpressionSemantics.TypeRef (this.handle);
 		}
 
 		/// <summary>
 		/// Each reference holds this block rather than its descriptor, so it always reads the
 		/// descriptor this block holds.
 		/// </summary>
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new ConveyorBlock.ConveyorReference (this);
 		}
 
-		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+		public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new ConveyorBlock.ConveyorReference (this, indices);
 		}
@@ -226,27 +226,27 @@ namespace App.Translation
 		/// All code generation is delegated to the conveyor emitter together with this block's
 		/// descriptor. The block itself keeps no emitted state.
 		/// </summary>
-		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitMembers (members, options, this.descr);
 		}
 
-		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitStatements (statements, options, this.descr);
 		}
 
-		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 		{
 			global::c.ConveyorEmitter.EmitStatementsAt (statements, options, index, this.descr);
 		}
 
-		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitPrologue (statements, options, this.descr);
 		}
 
-		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 		{
 			global::c.ConveyorEmitter.EmitEpilogue (statements, options, this.descr);
 		}
@@ -269,7 +269,7 @@ namespace App.Translation
 		/// <summary>
 		/// Only the conveyor itself has a plan form. Every nested part below throws from ToPlan.
 		/// </summary>
-		public override global::C.Operand ResolveBlock ()
+		public override global::ExpressionTree.Operand ResolveBlock ()
 		{
 			return this.descr.ToPlan ();
 		}
@@ -290,7 +290,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				// The conveyor, the third input and, when present, the max inflow are recorded as
 				// dependencies of the inflow step.
@@ -313,7 +313,7 @@ namespace App.Translation
 			/// Records the same dependencies as Instantiate, but on this descriptor, and returns
 			/// this instance.
 			/// </summary>
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncInflow (),
@@ -332,22 +332,22 @@ namespace App.Translation
 			/// Max inflow is a dependency but is not checked here. The action shape is returned
 			/// once the conveyor and the third input are known.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Checks in the same order as ProbeStatus, so an unknown conveyor is reported before
 			/// an unknown third input.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
@@ -355,34 +355,34 @@ namespace App.Translation
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.ThirdInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Emission goes to the inflow emitter, which shares the descriptor with the conveyor
 			/// and the other parts.
 			/// </summary>
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.InflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -395,7 +395,7 @@ namespace App.Translation
 			/// <summary>
 			/// Synchronizers have no plan form, so this always throws NotSupportedException.
 			/// </summary>
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -417,7 +417,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -435,7 +435,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncLeakageBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncLeakage (),
@@ -453,22 +453,22 @@ namespace App.Translation
 			/// Returns Unknown when inflow, or a present third optional input, is unknown;
 			/// otherwise returns the action shape.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.SyncInflow ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (this.descr.ThirdOptionalInput () != null)
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
-						return global::a.TypeRef.Unknown;
+						return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Reports inflow first, then the optional input, matching the probe order.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.SyncInflow ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncInflow ());
@@ -477,30 +477,30 @@ namespace App.Translation
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
 						throw new global::d.FlowException (this.descr.ThirdOptionalInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -510,7 +510,7 @@ namespace App.Translation
 				return "(... synchronizing the conveyor leakage ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -532,7 +532,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Instantiate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Instantiate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -552,7 +552,7 @@ namespace App.Translation
 				return new ConveyorBlock.SyncCommitBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode Bind (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Bind (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.SyncCommit (),
@@ -571,29 +571,29 @@ namespace App.Translation
 			/// <summary>
 			/// All four inputs must be known. The optional one is skipped when absent.
 			/// </summary>
-			public override a.TypeRef ProbeStatus ()
+			public override ExpressionSemantics.TypeRef ProbeStatus ()
 			{
 				if (!this.descr.SyncLeakage ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.ThirdInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.FourthInput ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (this.descr.ThirdOptionalInput () != null)
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
-						return global::a.TypeRef.Unknown;
+						return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// The exception names the first unresolved input in the order leakage, third, fourth,
 			/// third optional.
 			/// </summary>
-			public override a.TypeRef RequireStatus ()
+			public override ExpressionSemantics.TypeRef RequireStatus ()
 			{			
 				if (!this.descr.SyncLeakage ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncLeakage ());
@@ -608,30 +608,30 @@ namespace App.Translation
 					if (!this.descr.ThirdOptionalInput ().Status ().IsKnown ())
 						throw new global::d.FlowException (this.descr.ThirdOptionalInput ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPrologue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitEpilogue (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.CommitEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -641,7 +641,7 @@ namespace App.Translation
 				return "(... committing the conveyor update ...)";
 			}
 
-			public override global::C.Operand ToPlan ()
+			public override global::ExpressionTree.Operand ToPlan ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -652,7 +652,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class MaxInflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class MaxInflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class MaxInflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.MaxInflowBlock owner;
@@ -711,7 +711,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -724,7 +724,7 @@ namespace App.Translation
 				return new ConveyorBlock.MaxInflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.MaxInflow (),
@@ -735,57 +735,57 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
 			/// <summary>
 			/// Throws FlowException naming the conveyor when its status is not known; otherwise
 			/// returns the action shape.
 			/// </summary>
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.MaxInflowBlock.MaxInflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.MaxInflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -795,7 +795,7 @@ namespace App.Translation
 				return "(... the conveyor maxinflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -806,7 +806,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OutflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OutflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class OutflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OutflowBlock owner;
@@ -864,7 +864,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -878,7 +878,7 @@ namespace App.Translation
 				return new ConveyorBlock.OutflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Outflow (),
@@ -894,18 +894,18 @@ namespace App.Translation
 			/// The commit step is checked before the conveyor. RequireStatus keeps the same order
 			/// when choosing which unit to report.
 			/// </summary>
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -913,40 +913,40 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OutflowBlock.OutflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OutflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -956,7 +956,7 @@ namespace App.Translation
 				return "(... the conveyor outflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -967,7 +967,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class OverflowBlock: global::Translation.ComputationBase
 		{
-			protected partial class OverflowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class OverflowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.OverflowBlock owner;
@@ -1022,7 +1022,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1036,7 +1036,7 @@ namespace App.Translation
 				return new ConveyorBlock.OverflowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.Overflow (),
@@ -1048,18 +1048,18 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1067,40 +1067,40 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.OverflowBlock.OverflowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.OverflowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1110,7 +1110,7 @@ namespace App.Translation
 				return "(... the conveyor overflow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}
@@ -1121,7 +1121,7 @@ namespace App.Translation
 		/// </summary>
 		public partial class LeakageFlowBlock: global::Translation.ComputationBase
 		{
-			protected partial class LeakageFlowReference: global::d.ArgumentExpression, A.ValueExpression
+			protected partial class LeakageFlowReference: global::ExpressionCompilation.ArgumentExpression, CodeExpressions.ValueExpression
 			{
 				private System.CodeDom.CodeExpression[] indices;
 				private global::App.Translation.ConveyorBlock.LeakageFlowBlock owner;
@@ -1176,7 +1176,7 @@ namespace App.Translation
 				this.descr = descr;
 			}
 
-			public override global::C.ExpressionNode Generate (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 			{
 				B.BlockDescriptor idescr = this.descr.Resolve ();
 
@@ -1190,7 +1190,7 @@ namespace App.Translation
 				return new ConveyorBlock.LeakageFlowBlock (idescr);
 			}
 
-			public override global::C.ExpressionNode GenerateChained (a.EvalContext unit)
+			public override global::ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 			{
 				System.Diagnostics.Trace.Assert (
 					unit == this.descr.LeakageFlow (),
@@ -1202,18 +1202,18 @@ namespace App.Translation
 				return this;
 			}
 
-			public override a.TypeRef ResolveTargetEntity ()
+			public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 			{
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
-					return global::a.TypeRef.Unknown;
+					return global::ExpressionSemantics.TypeRef.Unknown;
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override a.TypeRef ResolveSourceEntity ()
+			public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 			{			
 				if (!this.descr.SyncCommit ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.SyncCommit ());
@@ -1221,40 +1221,40 @@ namespace App.Translation
 				if (!this.descr.Conveyer ().Status ().IsKnown ())
 					throw new global::d.FlowException (this.descr.Conveyer ());
 
-				return new a.TypeRef (global::a.ActionShape.Action);
+				return new ExpressionSemantics.TypeRef (global::ExpressionSemantics.ActionShape.Action);
 			}
 
-			public override A.ValueExpression CreateExpression ()
+			public override CodeExpressions.ValueExpression CreateExpression ()
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this);
 			}
 
-			public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+			public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 			{
 				return new ConveyorBlock.LeakageFlowBlock.LeakageFlowReference (this, indices);
 			}
 
-			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options)
+			public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitMembers (members, options, this.descr);
 			}
 
-			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitStatements (statements, options, this.descr);
 			}
 
-			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index)
+			public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitStatementsAt (statements, options, index, this.descr);
 			}
 
-			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitPrologue (statements, options, this.descr);
 			}
 
-			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options)
+			public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options)
 			{
 				global::c.ConveyorEmitter.LeakageFlowEmitter.EmitEpilogue (statements, options, this.descr);
 			}
@@ -1264,7 +1264,7 @@ namespace App.Translation
 				return "(... the conveyor leakage flow ...)";
 			}
 
-			public override global::C.Operand ResolveBlock ()
+			public override global::ExpressionTree.Operand ResolveBlock ()
 			{
 				throw new NotSupportedException ();
 			}

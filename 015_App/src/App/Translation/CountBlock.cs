@@ -5,12 +5,12 @@ namespace App.Translation
 	/// </summary>
 	public partial class CountBlock: global::Translation.ComputationBase
 	{
-		private global::C.Operand operand;
-		private global::a.EvalContext unit;
+		private global::ExpressionTree.Operand operand;
+		private global::ExpressionSemantics.EvalContext unit;
 		/// <summary>
 		/// Represents the operation.
 		/// </summary>
-		protected class CountReference: d.CountExpressionBase, A.ValueExpression
+		protected class CountReference: d.CountExpressionBase, CodeExpressions.ValueExpression
 		{
 			/// <summary>
 			/// Initializes a new instance.
@@ -43,7 +43,7 @@ namespace App.Translation
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		protected CountBlock (a.EvalContext unit, C.Operand operand)
+		protected CountBlock (ExpressionSemantics.EvalContext unit, ExpressionTree.Operand operand)
 		{
 			this.unit = unit;
 			this.operand = operand;
@@ -52,19 +52,19 @@ namespace App.Translation
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		public CountBlock (C.Operand operand)
+		public CountBlock (ExpressionTree.Operand operand)
 		{
 			// An unbound block has no unit, so ToPlan always produces a count plan for it.
 			this.unit = null;
 			this.operand = operand;
 		}
 
-		public override C.ExpressionNode Generate (a.EvalContext unit)
+		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
 			return new global::Blocks2.ForwardBuilder ().Generate (unit);
 		}
 
-		public override C.ExpressionNode GenerateChained (a.EvalContext unit)
+		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)
 		{
 			// The new block and its operand are bound to the same unit.
 			return new CountBlock (unit, this.operand.Translate (unit));
@@ -74,30 +74,30 @@ namespace App.Translation
 		/// A non-counter shape yields ComputationNothing here, while RequireCounter throws for the
 		/// same case.
 		/// </summary>
-		private a.ActionShape ProbeCounter (a.ActionShape shape)
+		private ExpressionSemantics.ActionShape ProbeCounter (ExpressionSemantics.ActionShape shape)
 		{
-			if (a.ActionShape.IsCounter (shape))
-				return a.ActionShape.Counter;
+			if (ExpressionSemantics.ActionShape.IsCounter (shape))
+				return ExpressionSemantics.ActionShape.Counter;
 			else
-				return C.ComputationNothing.Instance;
+				return ExpressionTree.ComputationNothing.Instance;
 		}
 
-		private a.ActionShape RequireCounter (a.ActionShape shape)
+		private ExpressionSemantics.ActionShape RequireCounter (ExpressionSemantics.ActionShape shape)
 		{
-			if (a.ActionShape.IsCounter (shape))
-				return a.ActionShape.Counter;
+			if (ExpressionSemantics.ActionShape.IsCounter (shape))
+				return ExpressionSemantics.ActionShape.Counter;
 			else
-				throw new d.CompilationError (this.operand, "Expected the transact counter");
+				throw new ExpressionCompilation.CompilationError (this.operand, "Expected the transact counter");
 		}
 
-		public override a.TypeRef ResolveTargetEntity ()
+		public override ExpressionSemantics.TypeRef ResolveTargetEntity ()
 		{
-			return new a.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
+			return new ExpressionSemantics.TypeRef (this.ProbeCounter (this.operand.Probe ().Shape ()));
 		}
 
-		public override a.TypeRef ResolveSourceEntity ()
+		public override ExpressionSemantics.TypeRef ResolveSourceEntity ()
 		{
-			return new a.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
+			return new ExpressionSemantics.TypeRef (this.RequireCounter (this.operand.Require ().Shape ()));
 		}
 
 		public override string BuildBindScript (string scope)
@@ -107,12 +107,12 @@ namespace App.Translation
 			return string.Format ("simulation.Bind({0}, function(c) {{\n  return simulation.Return (TranslationOptionModule.CountBlock(c));\n}})", this.operand.ToScript (scope));
 		}
 
-		public override A.ValueExpression CreateExpression ()
+		public override CodeExpressions.ValueExpression CreateExpression ()
 		{
 			return new CountBlock.CountReference (this);
 		}
 
-		public override A.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
+		public override CodeExpressions.ValueExpression CreateExpression (global::System.CodeDom.CodeExpression[] indices)
 		{
 			return new CountBlock.CountReference (this, indices);
 		}
@@ -121,30 +121,30 @@ namespace App.Translation
 		/// The counter emits no members or statements; its value comes from the expression built by
 		/// CountReference.
 		/// </summary>
-		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, a.GenOptions options) 
+		public override void EmitTypeMembers (global::System.CodeDom.CodeTypeMemberCollection members, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options, int index) 
+		public override void EmitStatementsAt (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options, int index) 
 		{
 		}
 
-		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitDeclarations (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
-		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, a.GenOptions options) 
+		public override void EmitPostStatements (global::System.CodeDom.CodeStatementCollection statements, ExpressionSemantics.GenOptions options) 
 		{
 		}
 
 		/// <summary>
 		/// Represents the corresponding constructing expression type.
 		/// </summary>
-		public override C.Operand ResolveBlock ()
+		public override ExpressionTree.Operand ResolveBlock ()
 		{
 			// A count plan is built when unbound or when the unit is not counting. A counting unit
 			// gets the identity block instead.

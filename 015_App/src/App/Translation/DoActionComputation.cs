@@ -1,8 +1,12 @@
 using System;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
 using Blocks;
 using Translation;

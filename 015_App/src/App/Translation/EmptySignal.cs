@@ -1,6 +1,9 @@
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using c;
 using d;
 using Translation;

@@ -1,9 +1,13 @@
 using System;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using F;
 using Blocks;
 using Blocks2;

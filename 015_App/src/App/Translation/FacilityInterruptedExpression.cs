@@ -2,9 +2,13 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 using StreamAndUnlinkExpressions;
 using Blocks;
@@ -201,7 +205,7 @@ namespace App.Translation
 		/// </summary>
 		protected class InterruptedCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public InterruptedCodeBuilder (FacilityInterruptedExpression expr)
 			{
 				// The builder copies only the context, so one created before Specialize carries

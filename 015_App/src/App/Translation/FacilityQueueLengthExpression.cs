@@ -2,9 +2,13 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 using StreamAndUnlinkExpressions;
 using Expressions2;
@@ -200,7 +204,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public QueueLengthCodeBuilder (FacilityQueueLengthExpression expr)
 			{
 				// Only the context is copied into the builder; the three getters pass nothing else

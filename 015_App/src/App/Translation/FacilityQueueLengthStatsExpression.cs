@@ -2,9 +2,13 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using F;
 using Translation;
 using StreamAndUnlinkExpressions;
@@ -205,7 +209,7 @@ namespace App.Translation
 		/// </summary>
 		protected class QueueLengthStatsCodeBuilder : CodeBuilderStatsBase, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			/// <summary>
 			/// Unlike the other facility builders, this one derives from CodeBuilderStatsBase
 			/// rather than ArgumentExpression and declares only GetValueExpression itself; it

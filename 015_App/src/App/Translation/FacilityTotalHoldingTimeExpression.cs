@@ -2,9 +2,13 @@ using System;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using d;
+using ExpressionCompilation;
 using Translation;
 using StreamAndUnlinkExpressions;
 using Blocks;
@@ -201,7 +205,7 @@ namespace App.Translation
 		/// </summary>
 		protected class TotalHoldingTimeCodeBuilder : ArgumentExpression, ValueExpression
 		{
-			private global::a.EvalContext fContext;
+			private global::ExpressionSemantics.EvalContext fContext;
 			public TotalHoldingTimeCodeBuilder (FacilityTotalHoldingTimeExpression expr)
 			{
 				// Only the context reaches the builder, so a builder made from an unspecialized

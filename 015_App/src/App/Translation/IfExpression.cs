@@ -1,11 +1,15 @@
 using System.Linq;
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using D;
 using F;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 using Expressions;
 using Translation;
 using Blocks;

@@ -2,10 +2,14 @@ using System;
 using System.Linq;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using F;
 using Translation;
 

@@ -3,10 +3,14 @@ using System.Linq;
 using System.IO;
 using System.CodeDom;
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using c;
 using d;
+using ExpressionCompilation;
 using F;
 using Translation;
 

@@ -1,8 +1,10 @@
 using System;
 using System.CodeDom;
 using A;
+using CodeExpressions;
 using C;
 using a;
+using ExpressionSemantics;
 using CodeDomAdapters;
 
 namespace Simulation.Values

@@ -2,7 +2,9 @@ using System.Reflection.Emit;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using d;
 using Blocks;

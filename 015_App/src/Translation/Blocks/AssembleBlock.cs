@@ -1,7 +1,9 @@
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using C;
 using d;
 using Blocks;

@@ -3,7 +3,9 @@ using System.Reflection.Emit;
 using System.CodeDom;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using c;
 using C;
 using d;

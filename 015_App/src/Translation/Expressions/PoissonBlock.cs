@@ -1,10 +1,14 @@
 using System.CodeDom;
 
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using D;
 using a;
+using ExpressionSemantics;
 using d;
+using ExpressionCompilation;
 
 namespace Translation.Expressions
 {

@@ -1,8 +1,11 @@
 using System.CodeDom;
 
 using A;
+using CodeExpressions;
 using C;
+using ExpressionTree;
 using a;
+using ExpressionSemantics;
 
 #pragma warning disable 1591
 

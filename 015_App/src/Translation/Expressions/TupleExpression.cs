@@ -8,7 +8,9 @@ using System.Text;
 using System.Numerics;
 
 using a;
+using ExpressionSemantics;
 using A;
+using CodeExpressions;
 using B;
 using C;
 using d;

@@ -22,14 +22,14 @@ namespace Printing.d {
         /// Make a new report.
         /// </summary>
         public virtual b.k Create() {
-            return new H.z();
+            return new PrintedItems.PrintedReport();
         }
 
         /// <summary>
         /// Make a new report with the specified name.
         /// </summary>
         public virtual b.k CreateFrom(string name) {
-            H.z item = new H.z();
+            PrintedItems.PrintedReport item = new PrintedItems.PrintedReport();
             item.Name = name;
             return item;
         }

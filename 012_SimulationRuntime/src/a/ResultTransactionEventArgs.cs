@@ -1,11 +1,11 @@
-namespace a
+namespace Simulation.Runtime.Events
 {
 	using System;
 
 	/// <summary>
 	/// Describes a transaction on a result source.
 	/// </summary>
-	public class N : EventArgs
+	public class ResultTransactionEventArgs : EventArgs
 	{
 	}
 }

@@ -1,20 +1,20 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 
 	/// <summary>
 	/// Watches the state of a task.
 	/// </summary>
-	public abstract class o
+	public abstract class TaskWatcher
 	{
-		private readonly global::C.g task;
+		private readonly global::Simulation.Runtime.Tasks.ResultTask task;
 
-		protected o(global::C.g task)
+		protected TaskWatcher(global::Simulation.Runtime.Tasks.ResultTask task)
 		{
 			this.task = task;
 		}
 
-		public global::C.g Task
+		public global::Simulation.Runtime.Tasks.ResultTask Task
 		{
 			get
 			{

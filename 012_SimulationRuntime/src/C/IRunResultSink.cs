@@ -1,11 +1,11 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using Simulation.Qualeto.Results;
 
 	/// <summary>
 	/// Receives the result set of each run that a task completes.
 	/// </summary>
-	public interface j
+	public interface IRunResultSink
 	{
 		void A(int runIndex, ResultSet results);
 	}

@@ -1,9 +1,9 @@
-namespace b
+namespace Simulation.Runtime.Results
 {
 	/// <summary>
 	/// The state of a result source.
 	/// </summary>
-	public interface Z
+	public interface IResultSourceState
 	{
 		/// <summary>
 		/// Return whether the source holds the results of its last run.

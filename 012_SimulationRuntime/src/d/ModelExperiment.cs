@@ -1,23 +1,23 @@
-namespace d
+namespace Simulation.Runtime.Experiments
 {
 	using Simulation.Qualeto.Experiments;
 
 	/// <summary>
 	/// Represents an experiment that a model runs in.
 	/// </summary>
-	public class E
+	public class ModelExperiment
 	{
 		private readonly Experiment experiment;
-		private readonly global::e.P definition;
+		private readonly global::Simulation.Runtime.Definitions.ModelDefinition definition;
 
 		/// <summary>
 		/// Create an experiment with the specified specs and run count.
 		/// </summary>
-		public E(Experiment experiment) : this(experiment, null)
+		public ModelExperiment(Experiment experiment) : this(experiment, null)
 		{
 		}
 
-		internal E(Experiment experiment, global::e.P definition)
+		internal ModelExperiment(Experiment experiment, global::Simulation.Runtime.Definitions.ModelDefinition definition)
 		{
 			this.experiment = experiment;
 			this.definition = definition;
@@ -37,7 +37,7 @@ namespace d
 		/// <summary>
 		/// Return the result source of the experiment in the model that made it, or null.
 		/// </summary>
-		public global::d.U b()
+		public global::Simulation.Runtime.Experiments.ResultSource b()
 		{
 			return (this.definition == null) ? null : this.definition.A(this);
 		}

@@ -1,4 +1,4 @@
-namespace e
+namespace Simulation.Runtime.Definitions
 {
 	using System.Collections.Generic;
 	using Simulation.Qualeto;
@@ -7,16 +7,16 @@ namespace e
 	/// <summary>
 	/// Defines a compiled model to run: its simulation and its result sources, one an experiment.
 	/// </summary>
-	public class P
+	public class ModelDefinition
 	{
 		private readonly Simulation<ResultSet> simulation;
-		private readonly Dictionary<global::d.E, global::d.U> sources = new Dictionary<global::d.E, global::d.U>();
-		private global::d.E experiment;
+		private readonly Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource> sources = new Dictionary<global::Simulation.Runtime.Experiments.ModelExperiment, global::Simulation.Runtime.Experiments.ResultSource>();
+		private global::Simulation.Runtime.Experiments.ModelExperiment experiment;
 
 		/// <summary>
 		/// Create the definition of a model given by its simulation.
 		/// </summary>
-		public P(Simulation<ResultSet> simulation)
+		public ModelDefinition(Simulation<ResultSet> simulation)
 		{
 			this.simulation = simulation;
 		}
@@ -35,13 +35,13 @@ namespace e
 		/// <summary>
 		/// Return the default experiment of the model.
 		/// </summary>
-		public global::d.E a()
+		public global::Simulation.Runtime.Experiments.ModelExperiment a()
 		{
 			lock (this.sources)
 			{
 				if (this.experiment == null)
 				{
-					this.experiment = new global::d.E(new global::Simulation.Qualeto.Experiments.Experiment(), this);
+					this.experiment = new global::Simulation.Runtime.Experiments.ModelExperiment(new global::Simulation.Qualeto.Experiments.Experiment(), this);
 				}
 				return this.experiment;
 			}
@@ -50,14 +50,14 @@ namespace e
 		/// <summary>
 		/// Return the result source of the model in the specified experiment.
 		/// </summary>
-		public global::d.U A(global::d.E experiment)
+		public global::Simulation.Runtime.Experiments.ResultSource A(global::Simulation.Runtime.Experiments.ModelExperiment experiment)
 		{
 			lock (this.sources)
 			{
-				global::d.U source;
+				global::Simulation.Runtime.Experiments.ResultSource source;
 				if (!this.sources.TryGetValue(experiment, out source))
 				{
-					source = new global::d.U(this, experiment);
+					source = new global::Simulation.Runtime.Experiments.ResultSource(this, experiment);
 					this.sources.Add(experiment, source);
 				}
 				return source;

@@ -14,21 +14,21 @@ using Point = Simulation.Qualeto.Point;
 using Simulation.Qualeto.Experiments;
 using Simulation.Qualeto.Results;
 
-namespace F
+namespace TextReportRendering
 {
 	/// <summary>
 	/// Renders a text report of every run: a line at each integration time while the stop
 	/// condition holds, with the time and the values of the results. The reports are shown after
 	/// the last run, and written to the output path when the provider names one.
 	/// </summary>
-	internal sealed class m : IExperimentRenderer
+	internal sealed class TextReportRenderer : IExperimentRenderer
 	{
 		private readonly Charts.TextReportProvider provider;
 		private readonly ExperimentFormatInfo formatInfo;
 		private readonly int runCount;
 		private readonly FSharpMap<int, StringBuilder> buffers;
 
-		internal m(Charts.TextReportProvider provider, ExperimentFormatInfo formatInfo, int runCount, FSharpMap<int, StringBuilder> buffers)
+		internal TextReportRenderer(Charts.TextReportProvider provider, ExperimentFormatInfo formatInfo, int runCount, FSharpMap<int, StringBuilder> buffers)
 		{
 			this.provider = provider;
 			this.formatInfo = formatInfo;

@@ -1,15 +1,15 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	using System;
 
 	/// <summary>
 	/// Tells of an error that stopped the work of a task.
 	/// </summary>
-	public class D : EventArgs
+	public class TaskFailedEventArgs : EventArgs
 	{
 		private readonly Exception error;
 
-		public D(Exception error)
+		public TaskFailedEventArgs(Exception error)
 		{
 			this.error = error;
 		}

@@ -1,21 +1,21 @@
-namespace C
+namespace Simulation.Runtime.Tasks
 {
 	/// <summary>
 	/// Represents an owner of a result binding: a context factory or an experiment context.
 	/// </summary>
-	public abstract class E
+	public abstract class BindingOwner
 	{
-		private global::C.K binding;
+		private global::Simulation.Runtime.Tasks.ResultBinding binding;
 
 		/// <summary>
 		/// Return what gives the model definition.
 		/// </summary>
-		public abstract global::a.j A();
+		public abstract global::Simulation.Runtime.Events.IDefinitionSource A();
 
 		/// <summary>
 		/// Return the binding or null.
 		/// </summary>
-		public global::C.K M()
+		public global::Simulation.Runtime.Tasks.ResultBinding M()
 		{
 			return this.binding;
 		}
@@ -23,11 +23,11 @@ namespace C
 		/// <summary>
 		/// Replace the binding; the old one is released and the new one initialized.
 		/// </summary>
-		public void A(global::C.K value)
+		public void A(global::Simulation.Runtime.Tasks.ResultBinding value)
 		{
 			if (this.binding != value)
 			{
-				global::C.K old = this.binding;
+				global::Simulation.Runtime.Tasks.ResultBinding old = this.binding;
 				this.binding = value;
 				if (old != null)
 				{

@@ -1,7 +1,0 @@
-namespace a
-{
-	/// <summary>
-	/// Handles a change of a result source.
-	/// </summary>
-	public delegate void H(object sender, global::b.Z source);
-}
