@@ -6,7 +6,7 @@ namespace Adapters
 	{
 		private readonly ActionLogger parentLogger;
 
-		protected BindingBase2(App.Core2.TreeNode node) : base(node)
+		protected BindingBase2(App.TreeNodes.TreeNode node) : base(node)
 		{
 			// A node without a host gets no parent logger.
 			this.parentLogger = node.GetHost() != null ? node.GetHost().GetLogger() : null;

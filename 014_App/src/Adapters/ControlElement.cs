@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 
 using App.Core;
-using App.Core2;
+using App.TreeNodes;
 using App.Adapters;
 using App.Contexts;
 using Adapters;

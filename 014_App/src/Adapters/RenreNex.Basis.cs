@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using App.Events;
 using ModelElement = App.Events.ModelElement;
 using Core;

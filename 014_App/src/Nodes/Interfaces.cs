@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Xml;
 using App.Adapters;
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using App.Events;
 using Core;
 using ItemAddedHandler = Core.ItemAddedHandler;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using App.Core2;
+using App.TreeNodes;
 using App.Events;
 using Core;
 

@@ -1,4 +1,4 @@
-using App.Core2;
+using App.TreeNodes;
 using App.Events;
 using ModelElement = App.Events.ModelElement;
 using System.Collections;

@@ -69,55 +69,55 @@ namespace Nodes
     /// contract's notifications besides the entry events below.
     /// </summary>
     [global::System.Reflection.DefaultMember("Item")]
-    public interface IStorageIndexer : global::App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
+    public interface IStorageIndexer : global::App.TreeNodes.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
     {
-        global::App.Core2.TreeItem GetEntry(global::Core.IStorageProvider provider);
+        global::App.TreeNodes.TreeItem GetEntry(global::Core.IStorageProvider provider);
 
         bool HasEntry(global::Core.IStorageProvider provider);
 
-        void AddEntryHandler(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryHandler(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryHandler(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryHandler(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void AddEntryChanged(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryChanged(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryChanged(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryChanged(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void AddEntryDeleted(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryDeleted(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryDeleted(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryDeleted(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void AddEntryMoved(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryMoved(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryMoved(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryMoved(global::App.TreeNodes.ItemAddedHandler handler);
 
         /// <summary>
         /// Renamed, copied, locked and unlocked use ResizeHandler, while the other entry events use
         /// ItemAddedHandler; a handler registered for one group cannot be passed to the other.
         /// </summary>
-        void AddEntryRenamed(global::App.Core2.ResizeHandler handler);
+        void AddEntryRenamed(global::App.TreeNodes.ResizeHandler handler);
 
-        void RemoveEntryRenamed(global::App.Core2.ResizeHandler handler);
+        void RemoveEntryRenamed(global::App.TreeNodes.ResizeHandler handler);
 
-        void AddEntryCopied(global::App.Core2.ResizeHandler handler);
+        void AddEntryCopied(global::App.TreeNodes.ResizeHandler handler);
 
-        void RemoveEntryCopied(global::App.Core2.ResizeHandler handler);
+        void RemoveEntryCopied(global::App.TreeNodes.ResizeHandler handler);
 
-        void AddEntryLocked(global::App.Core2.ResizeHandler handler);
+        void AddEntryLocked(global::App.TreeNodes.ResizeHandler handler);
 
-        void RemoveEntryLocked(global::App.Core2.ResizeHandler handler);
+        void RemoveEntryLocked(global::App.TreeNodes.ResizeHandler handler);
 
-        void AddEntryUnlocked(global::App.Core2.ResizeHandler handler);
+        void AddEntryUnlocked(global::App.TreeNodes.ResizeHandler handler);
 
-        void RemoveEntryUnlocked(global::App.Core2.ResizeHandler handler);
+        void RemoveEntryUnlocked(global::App.TreeNodes.ResizeHandler handler);
 
-        void AddEntryPinned(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryPinned(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryPinned(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryPinned(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void AddEntryTagged(global::App.Core2.ItemAddedHandler handler);
+        void AddEntryTagged(global::App.TreeNodes.ItemAddedHandler handler);
 
-        void RemoveEntryTagged(global::App.Core2.ItemAddedHandler handler);
+        void RemoveEntryTagged(global::App.TreeNodes.ItemAddedHandler handler);
     }
 
     /// <summary>
@@ -125,30 +125,30 @@ namespace Nodes
     /// uses SelectHandler from ISelectionSource's namespace.
     /// </summary>
     [global::System.Reflection.DefaultMember("Item")]
-    public interface IStorageCollection : global::App.Core2.ISelectionSource, System.Collections.ICollection, System.Collections.IEnumerable
+    public interface IStorageCollection : global::App.TreeNodes.ISelectionSource, System.Collections.ICollection, System.Collections.IEnumerable
     {
         global::App.Contexts.StorageItem GetItem(IStorageRecord record);
 
         bool ContainsItem(IStorageRecord record);
 
-        void AddItemChanged(global::App.Core2.SelectHandler handler);
+        void AddItemChanged(global::App.TreeNodes.SelectHandler handler);
 
-        void RemoveItemChanged(global::App.Core2.SelectHandler handler);
+        void RemoveItemChanged(global::App.TreeNodes.SelectHandler handler);
 
-        void AddItemStored(global::App.Core2.SelectHandler handler);
+        void AddItemStored(global::App.TreeNodes.SelectHandler handler);
 
-        void RemoveItemStored(global::App.Core2.SelectHandler handler);
+        void RemoveItemStored(global::App.TreeNodes.SelectHandler handler);
 
-        void AddItemPurged(global::App.Core2.SelectHandler handler);
+        void AddItemPurged(global::App.TreeNodes.SelectHandler handler);
 
-        void RemoveItemPurged(global::App.Core2.SelectHandler handler);
+        void RemoveItemPurged(global::App.TreeNodes.SelectHandler handler);
 
-        void AddItemMoved(global::App.Core2.SelectHandler handler);
+        void AddItemMoved(global::App.TreeNodes.SelectHandler handler);
 
-        void RemoveItemMoved(global::App.Core2.SelectHandler handler);
+        void RemoveItemMoved(global::App.TreeNodes.SelectHandler handler);
 
-        void AddItemRenamed(global::App.Core2.SelectHandler handler);
+        void AddItemRenamed(global::App.TreeNodes.SelectHandler handler);
 
-        void RemoveItemRenamed(global::App.Core2.SelectHandler handler);
+        void RemoveItemRenamed(global::App.TreeNodes.SelectHandler handler);
     }
 }

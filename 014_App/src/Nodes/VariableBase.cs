@@ -1,7 +1,7 @@
 using Nodes;
 using App.Contexts;
 using App.Events;
-using App.Core2;
+using App.TreeNodes;
 
 namespace Nodes;
 

@@ -12,8 +12,8 @@ namespace App.Contexts
         /// FindElement only looks up; GetOrCreateLink adds a missing element.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        App.Events.ModelElement FindElement(global::App.Core2.CacheBase p0);
+        App.Events.ModelElement FindElement(global::App.TreeNodes.CacheBase p0);
 
-        App.Events.ModelElement GetOrCreateLink(global::App.Core2.CacheBase p0);
+        App.Events.ModelElement GetOrCreateLink(global::App.TreeNodes.CacheBase p0);
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 using System.Threading;
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 using Wrappers;
 

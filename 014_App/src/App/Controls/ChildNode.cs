@@ -1,6 +1,6 @@
 #define TRACE
 using System.Diagnostics;
-using App.Core2;
+using App.TreeNodes;
 using ModelElement = App.Events.ModelElement;
 
 namespace App.Controls

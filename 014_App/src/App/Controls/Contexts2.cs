@@ -7,11 +7,11 @@ public abstract partial class Contexts2 : Events2
 {
     private Contexts2.ChildCollection children;
 
-    protected Contexts2(App.Core2.TreeNode node) : base(node)
+    protected Contexts2(App.TreeNodes.TreeNode node) : base(node)
     {
         children = new Contexts2.ChildCollection(this);
     }
-    public override App.Core2.TreeItem CreateCopy()
+    public override App.TreeNodes.TreeItem CreateCopy()
     {
         return this;
     }
@@ -47,44 +47,44 @@ public abstract partial class Contexts2 : Events2
         throw new System.InvalidOperationException();
     }
     /// <summary>Called before a child is added to this node.</summary>
-    protected virtual void OnChildAdded(App.Core2.CacheBase key, ElementNodeBase child)
+    protected virtual void OnChildAdded(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.AddEntry(key, (App.Core2.TreeItem)child);
+        children.AddEntry(key, (App.TreeNodes.TreeItem)child);
     }
     /// <summary>Called after a child has been added to this node.</summary>
-    protected virtual void OnChildRemoved(App.Core2.CacheBase key, ElementNodeBase child)
+    protected virtual void OnChildRemoved(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.ReplaceEntry(key, (App.Core2.TreeItem)child);
+        children.ReplaceEntry(key, (App.TreeNodes.TreeItem)child);
     }
     /// <summary>Called before a child is removed from this node.</summary>
-    protected virtual void OnChildAttached(App.Core2.CacheBase key, ElementNodeBase child)
+    protected virtual void OnChildAttached(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.UpdateEntry(key, (App.Core2.TreeItem)child);
+        children.UpdateEntry(key, (App.TreeNodes.TreeItem)child);
     }
     /// <summary>Called after a child has been removed from this node.</summary>
-    protected virtual void OnChildDetached(App.Core2.CacheBase key, ElementNodeBase child)
+    protected virtual void OnChildDetached(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.RemoveEntry(key, (App.Core2.TreeItem)child);
+        children.RemoveEntry(key, (App.TreeNodes.TreeItem)child);
     }
-    internal void AddChild(App.Core2.CacheBase key, ElementNodeBase child)
+    internal void AddChild(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAdded(key, child);
     }
-    internal void RemoveChild(App.Core2.CacheBase key, ElementNodeBase child)
+    internal void RemoveChild(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
         this.OnChildRemoved(key, child);
     }
-    internal void AttachChild(App.Core2.CacheBase key, ElementNodeBase child)
+    internal void AttachChild(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
         this.OnChildAttached(key, child);
     }
-    internal void DetachChild(App.Core2.CacheBase key, ElementNodeBase child)
+    internal void DetachChild(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
         this.OnChildDetached(key, child);
     }
     /// <summary>Represents a collection of children.</summary>
     [DefaultMember("Item")]
-    protected partial class ChildCollection : global::Nodes.IItemCollection, App.Core2.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
+    protected partial class ChildCollection : global::Nodes.IItemCollection, App.TreeNodes.IChangeNotifier, System.Collections.ICollection, System.Collections.IEnumerable
     {
         private static System.Collections.IList emptyList;
         private Contexts2 owner;
@@ -154,23 +154,23 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key, or null.</returns>
         [System.Runtime.CompilerServices.SpecialName]
-        public App.Core2.TreeItem GetEntry(global::App.Core2.CacheBase key)
+        public App.TreeNodes.TreeItem GetEntry(global::App.TreeNodes.CacheBase key)
         {
             if (entries == null)
             {
                 return null;
             }
-            return ((App.Core2.TreeItem)entries[key]);
+            return ((App.TreeNodes.TreeItem)entries[key]);
         }
         /// <summary>Returns true if contains a child with the specified key.</summary>
         /// <param name="key">The specified key.</param>
-        public bool ContainsKey(App.Core2.CacheBase key)
+        public bool ContainsKey(App.TreeNodes.CacheBase key)
         {
             return (entries != null && entries.Contains(key));
         }
         /// <summary>Returns true if contains the specified child.</summary>
         /// <param name="item">The specified child.</param>
-        public bool Matches(App.Core2.TreeItem item)
+        public bool Matches(App.TreeNodes.TreeItem item)
         {
             return (entries != null && (object)item == entries[((ViewLink)item.GetOwner()).GetViewDataItem()]);
         }
@@ -178,9 +178,9 @@ public abstract partial class Contexts2 : Events2
         /// <param name="key">The specified key.</param>
         /// <returns>Returns the child that has the specified key.</returns>
         /// <exception cref="System.ArgumentException">Occurs when there is no child defined for the specified key.</exception>
-        public App.Core2.TreeItem GetOrThrow(global::App.Core2.CacheBase key)
+        public App.TreeNodes.TreeItem GetOrThrow(global::App.TreeNodes.CacheBase key)
         {
-            App.Core2.TreeItem item = this.GetEntry(key);
+            App.TreeNodes.TreeItem item = this.GetEntry(key);
             if (item == null)
             {
                 throw new System.ArgumentException();
@@ -188,104 +188,104 @@ public abstract partial class Contexts2 : Events2
             return item;
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnStart(App.Core2.ResizeHandler handler)
+        public void AttachOnStart(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnStart(App.Core2.ResizeHandler handler)
+        public void DetachOnStart(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnStop(App.Core2.ResizeHandler handler)
+        public void AttachOnStop(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnStop(App.Core2.ResizeHandler handler)
+        public void DetachOnStop(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnPause(App.Core2.ResizeHandler handler)
+        public void AttachOnPause(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnPause(App.Core2.ResizeHandler handler)
+        public void DetachOnPause(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnResume(App.Core2.ResizeHandler handler)
+        public void AttachOnResume(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnResume(App.Core2.ResizeHandler handler)
+        public void DetachOnResume(App.TreeNodes.ResizeHandler handler)
         {
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnOpen(App.Core2.ItemAddedHandler handler)
+        public void AttachOnOpen(App.TreeNodes.ItemAddedHandler handler)
         {
-            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
+            handlers = App.TreeNodes.NavigationEvents2.AddHandler(handlers, App.TreeNodes.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnOpen(App.Core2.ItemAddedHandler handler)
+        public void DetachOnOpen(App.TreeNodes.ItemAddedHandler handler)
         {
-            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ActivatedKey, handler);
+            App.TreeNodes.NavigationEvents2.RemoveHandler(handlers, App.TreeNodes.NavigationEvents2.ActivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnClose(App.Core2.ItemAddedHandler handler)
+        public void AttachOnClose(App.TreeNodes.ItemAddedHandler handler)
         {
-            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
+            handlers = App.TreeNodes.NavigationEvents2.AddHandler(handlers, App.TreeNodes.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnClose(App.Core2.ItemAddedHandler handler)
+        public void DetachOnClose(App.TreeNodes.ItemAddedHandler handler)
         {
-            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.DeactivatedKey, handler);
+            App.TreeNodes.NavigationEvents2.RemoveHandler(handlers, App.TreeNodes.NavigationEvents2.DeactivatedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnSave(App.Core2.ItemAddedHandler handler)
+        public void AttachOnSave(App.TreeNodes.ItemAddedHandler handler)
         {
-            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
+            handlers = App.TreeNodes.NavigationEvents2.AddHandler(handlers, App.TreeNodes.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnSave(App.Core2.ItemAddedHandler handler)
+        public void DetachOnSave(App.TreeNodes.ItemAddedHandler handler)
         {
-            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.UnloadedKey, handler);
+            App.TreeNodes.NavigationEvents2.RemoveHandler(handlers, App.TreeNodes.NavigationEvents2.UnloadedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void AttachOnLoad(App.Core2.ItemAddedHandler handler)
+        public void AttachOnLoad(App.TreeNodes.ItemAddedHandler handler)
         {
-            handlers = App.Core2.NavigationEvents2.AddHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
+            handlers = App.TreeNodes.NavigationEvents2.AddHandler(handlers, App.TreeNodes.NavigationEvents2.ChangedKey, handler);
         }
         [System.Runtime.CompilerServices.SpecialName]
-        public void DetachOnLoad(App.Core2.ItemAddedHandler handler)
+        public void DetachOnLoad(App.TreeNodes.ItemAddedHandler handler)
         {
-            App.Core2.NavigationEvents2.RemoveHandler(handlers, App.Core2.NavigationEvents2.ChangedKey, handler);
+            App.TreeNodes.NavigationEvents2.RemoveHandler(handlers, App.TreeNodes.NavigationEvents2.ChangedKey, handler);
         }
 
         /// <summary>Notifies the listeners before the specified child is added.</summary>
-        protected virtual void RaiseItemAdded(App.Core2.TreeItem item)
+        protected virtual void RaiseItemAdded(App.TreeNodes.TreeItem item)
         {
-            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ActivatedKey, this, item);
+            App.TreeNodes.NavigationEvents2.RaiseEvent(handlers, App.TreeNodes.NavigationEvents2.ActivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been added.</summary>
-        protected virtual void RaiseItemRemoved(App.Core2.TreeItem item)
+        protected virtual void RaiseItemRemoved(App.TreeNodes.TreeItem item)
         {
-            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.DeactivatedKey, this, item);
+            App.TreeNodes.NavigationEvents2.RaiseEvent(handlers, App.TreeNodes.NavigationEvents2.DeactivatedKey, this, item);
         }
 
         /// <summary>Notifies the listeners before the specified child is removed.</summary>
-        protected virtual void RaiseItemChanged(App.Core2.TreeItem item)
+        protected virtual void RaiseItemChanged(App.TreeNodes.TreeItem item)
         {
-            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.UnloadedKey, this, item);
+            App.TreeNodes.NavigationEvents2.RaiseEvent(handlers, App.TreeNodes.NavigationEvents2.UnloadedKey, this, item);
         }
 
         /// <summary>Notifies the listeners after the specified child has been removed.</summary>
-        protected virtual void RaiseCountChanged(App.Core2.TreeItem item)
+        protected virtual void RaiseCountChanged(App.TreeNodes.TreeItem item)
         {
-            App.Core2.NavigationEvents2.RaiseEvent(handlers, App.Core2.NavigationEvents2.ChangedKey, this, item);
+            App.TreeNodes.NavigationEvents2.RaiseEvent(handlers, App.TreeNodes.NavigationEvents2.ChangedKey, this, item);
         }
 
         /// <summary>Adds the specified child.</summary>
-        internal void AddEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
+        internal void AddEntry(App.TreeNodes.CacheBase key, App.TreeNodes.TreeItem item)
         {
             this.RaiseItemAdded(item);
             if (entries == null)
@@ -298,16 +298,16 @@ public abstract partial class Contexts2 : Events2
             }
             entries.Add(key, item);
         }
-        internal void ReplaceEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
+        internal void ReplaceEntry(App.TreeNodes.CacheBase key, App.TreeNodes.TreeItem item)
         {
             this.RaiseItemRemoved(item);
         }
-        internal void UpdateEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
+        internal void UpdateEntry(App.TreeNodes.CacheBase key, App.TreeNodes.TreeItem item)
         {
             this.RaiseItemChanged(item);
         }
         /// <summary>Removes the specified child.</summary>
-        internal void RemoveEntry(App.Core2.CacheBase key, App.Core2.TreeItem item)
+        internal void RemoveEntry(App.TreeNodes.CacheBase key, App.TreeNodes.TreeItem item)
         {
             if (entries != null)
             {
@@ -326,7 +326,7 @@ public abstract partial class Contexts2 : Events2
         {
             if (entries != null)
             {
-                foreach (App.Core2.TreeItem item in entries.Values)
+                foreach (App.TreeNodes.TreeItem item in entries.Values)
                 {
                     item.SetAttached(true);
                 }
@@ -339,7 +339,7 @@ public abstract partial class Contexts2 : Events2
         {
             if (entries != null)
             {
-                foreach (App.Core2.TreeItem item in entries.Values)
+                foreach (App.TreeNodes.TreeItem item in entries.Values)
                 {
                     item.SetAttached(false);
                 }

@@ -6,7 +6,7 @@ namespace App.Controls
 	public abstract class ControlNode : ReadOnlyLinkBase
 	{
 		/// <summary>The activation whose state the control's loaded state follows.</summary>
-		protected readonly App.Core2.ItemRegistry target = new App.Core2.ItemRegistry();
+		protected readonly App.TreeNodes.ItemRegistry target = new App.TreeNodes.ItemRegistry();
 
 		protected ControlNode(global::Wrappers.IBindingSource source) : base(source)
 		{

@@ -7,7 +7,7 @@ public class CounterHost : ScopeNode
     {
         this.SetExpanded(true);
     }
-    protected override App.Core2.TreeNode CreateEntry(global::Core.IStorageProvider item)
+    protected override App.TreeNodes.TreeNode CreateEntry(global::Core.IStorageProvider item)
     {
         return new IndexedCounterHost(this, item);
     }
@@ -93,7 +93,7 @@ public class CounterHost : ScopeNode
     }
     private void RefreshItem(global::Core.IStorageProvider item)
     {
-        App.Core2.SlotPair pair = this.ResolveCachedReference(item);
+        App.TreeNodes.SlotPair pair = this.ResolveCachedReference(item);
         if (pair.Left() != null)
         {
             this.dataSource.NotifyElementUpdated(pair.Left());
@@ -105,7 +105,7 @@ public class CounterHost : ScopeNode
     }
     private void AttachItem(global::Core.IStorageProvider item)
     {
-        App.Core2.SlotPair pair = this.ResolveReference(item);
+        App.TreeNodes.SlotPair pair = this.ResolveReference(item);
         if (pair.Left() != null)
         {
             this.dataSource.RemoveEntryInternal(pair.Left());
@@ -118,7 +118,7 @@ public class CounterHost : ScopeNode
     private void AttachItems(System.Collections.ICollection items)
     {
         this.dataSource.Suspend();
-        App.Core2.CollectionPair pair = this.ResolveEntries(items);
+        App.TreeNodes.CollectionPair pair = this.ResolveEntries(items);
         if (pair.First() != null)
         {
             this.dataSource.RemoveEntriesInternal(pair.First());
@@ -131,7 +131,7 @@ public class CounterHost : ScopeNode
     }
     private void DetachItem(global::Core.IStorageProvider item)
     {
-        App.Core2.SlotPair pair = this.ResolveCachedReference(item);
+        App.TreeNodes.SlotPair pair = this.ResolveCachedReference(item);
         if (pair.Left() != null)
         {
             this.dataSource.DetachEntryInternal(pair.Left());
@@ -144,7 +144,7 @@ public class CounterHost : ScopeNode
     private void DetachItems(System.Collections.ICollection items)
     {
         this.dataSource.Suspend();
-        App.Core2.CollectionPair pair = this.ResolveCachedEntries(items);
+        App.TreeNodes.CollectionPair pair = this.ResolveCachedEntries(items);
         if (pair.First() != null)
         {
             this.dataSource.DetachEntriesInternal(pair.First());

@@ -1,6 +1,6 @@
 using System.Collections;
 using App.Controls.Base;
-using App.Core2;
+using App.TreeNodes;
 using App.Rules;
 using Core;
 using Nodes;

@@ -1,4 +1,4 @@
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 
 namespace App.Controls

@@ -2,18 +2,18 @@ namespace App.Controls;
 /// <summary>Represents an abstract node that shares an observer with related nodes.</summary>
 public abstract partial class Events2 : App.Controls.Base.ViewBase
 {
-    private App.Core2.PageNode observer;
+    private App.TreeNodes.PageNode observer;
 
-    protected Events2(App.Core2.TreeNode node) : base(node)
+    protected Events2(App.TreeNodes.TreeNode node) : base(node)
     {
-        observer = new App.Core2.PageNode(this);
+        observer = new App.TreeNodes.PageNode(this);
     }
-    protected Events2(App.Core2.TreeNode node, Events2 source) : base(node)
+    protected Events2(App.TreeNodes.TreeNode node, Events2 source) : base(node)
     {
         observer = source.CreateLayout();
     }
     /// <summary>Gets the observer.</summary>
-    public override App.Core2.PageNode CreateLayout()
+    public override App.TreeNodes.PageNode CreateLayout()
     {
         return observer;
     }

@@ -6,7 +6,7 @@ public class IndexedCounterHost : VariableNode
     {
         this.SetEnabled(true);
     }
-    protected override App.Core2.TreeItem CreateEntry()
+    protected override App.TreeNodes.TreeItem CreateEntry()
     {
         return new DefaultPanel(this);
     }

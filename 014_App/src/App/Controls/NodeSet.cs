@@ -1,6 +1,6 @@
 using global::System.Collections;
 using global::App.Controls.Base;
-using global::App.Core2;
+using global::App.TreeNodes;
 using global::App.Events;
 using global::Nodes;
 using global::Wrappers;

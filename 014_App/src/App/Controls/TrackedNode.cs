@@ -1,7 +1,7 @@
 using global::System;
 using global::System.Collections;
 using global::App.Controls.Base;
-using global::App.Core2;
+using global::App.TreeNodes;
 using global::App.Events;
 using global::Nodes;
 

@@ -135,28 +135,28 @@ public partial class TreeSyncNode : ValueNode
     private void BeginAdd(global::Core.IStorageProvider item)
     {
         this.BeginUpdate();
-        this.AttachElement(((App.Core2.CacheBase)this).EnsureEntry((global::Nodes.INodeSource)item));
+        this.AttachElement(((App.TreeNodes.CacheBase)this).EnsureEntry((global::Nodes.INodeSource)item));
     }
     private void EndAdd(global::Core.IStorageProvider item)
     {
-        this.CompleteAttachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.CompleteAttachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndUpdate();
     }
     private void BeginRemove(global::Core.IStorageProvider item)
     {
         this.BeginRemoval();
-        this.DetachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.DetachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
     }
     private void EndRemove(global::Core.IStorageProvider item)
     {
-        this.CompleteDetachElement(((App.Core2.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.CompleteDetachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndRemoval();
     }
     private void BeginAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.SlotPair pair = element.ResolveOrCreateLink(item);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.SlotPair pair = element.ResolveOrCreateLink(item);
         if (pair.Left() != null)
         {
             this.AttachElement(pair.Left());
@@ -168,8 +168,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
             this.CompleteAttachElement(pair.Left());
@@ -183,8 +183,8 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
             this.DetachElement(pair.Left());
@@ -196,8 +196,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.SlotPair pair = element.ResolveCachedLink(item);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
             this.CompleteDetachElement(pair.Left());
@@ -211,8 +211,8 @@ public partial class TreeSyncNode : ValueNode
     private void BeginAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.CollectionPair pair = element.SplitAllEntries(items);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.CollectionPair pair = element.SplitAllEntries(items);
         if (pair.First() != null)
         {
             this.AttachElements(pair.First());
@@ -224,8 +224,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
             this.CompleteAttachElements(pair.First());
@@ -239,8 +239,8 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
             this.DetachElements(pair.First());
@@ -252,8 +252,8 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.Core2.CacheBase)this).LoadEntryByKey(source);
-        App.Core2.CollectionPair pair = element.SplitCachedEntries(items);
+        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
             this.CompleteDetachElements(pair.First());
@@ -328,23 +328,23 @@ public partial class TreeSyncNode : ValueNode
         this.OnElementsReplaced(elements);
         this.ReleaseEntries(elements);
     }
-    private void AttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    private void AttachNode(App.TreeNodes.TreeNode node, App.Events.ModelElement element)
     {
         element.NotifyEntryCommitted(node);
         node.NotifyAttaching();
         node.SetEnabled(true);
     }
-    private void CompleteAttachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    private void CompleteAttachNode(App.TreeNodes.TreeNode node, App.Events.ModelElement element)
     {
         node.NotifyActivated();
         element.NotifyEntryFlushing(node);
     }
-    private void DetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    private void DetachNode(App.TreeNodes.TreeNode node, App.Events.ModelElement element)
     {
         element.NotifyEntryFlushed(node);
         node.NotifyDetaching();
     }
-    private void CompleteDetachNode(App.Core2.TreeNode node, App.Events.ModelElement element)
+    private void CompleteDetachNode(App.TreeNodes.TreeNode node, App.Events.ModelElement element)
     {
         node.SetEnabled(false);
         node.NotifyActivatedReset();
@@ -356,18 +356,18 @@ public partial class TreeSyncNode : ValueNode
         element.NotifyEntriesUpdating(nodes);
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).NotifyAttaching();
+            ((App.TreeNodes.TreeNode)node).NotifyAttaching();
         }
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).SetEnabled(true);
+            ((App.TreeNodes.TreeNode)node).SetEnabled(true);
         }
     }
     private void CompleteAttachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
     {
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).NotifyActivated();
+            ((App.TreeNodes.TreeNode)node).NotifyActivated();
         }
         element.NotifyEntriesUpdated(nodes);
     }
@@ -376,18 +376,18 @@ public partial class TreeSyncNode : ValueNode
         element.NotifyEntriesReplacing(nodes);
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).NotifyDetaching();
+            ((App.TreeNodes.TreeNode)node).NotifyDetaching();
         }
     }
     private void CompleteDetachNodes(System.Collections.ICollection nodes, App.Events.ModelElement element)
     {
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).SetEnabled(false);
+            ((App.TreeNodes.TreeNode)node).SetEnabled(false);
         }
         foreach (object node in nodes)
         {
-            ((App.Core2.TreeNode)node).NotifyActivatedReset();
+            ((App.TreeNodes.TreeNode)node).NotifyActivatedReset();
         }
         element.NotifyEntriesRelinking(nodes);
         element.DeactivateEntries(nodes);

@@ -3,7 +3,7 @@ namespace App.Controls
 	public abstract class ValueNode : LinkBase
 	{
 		/// <summary>The activation the node reports as its loaded state.</summary>
-		protected readonly App.Core2.ItemRegistry flag = new App.Core2.ItemRegistry();
+		protected readonly App.TreeNodes.ItemRegistry flag = new App.TreeNodes.ItemRegistry();
 
 		protected ValueNode(App.Contexts.TrackedCollectionBase source, global::Nodes.IStorageRecord record) : base(source, record)
 		{

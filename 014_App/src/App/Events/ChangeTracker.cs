@@ -1,5 +1,5 @@
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 
 namespace App.Events

@@ -3,15 +3,15 @@ using System.Collections;
 using System.Diagnostics;
 using System.Threading;
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using Core;
 using Nodes;
 using Wrappers;
 
 namespace App.Events
 {
-	using ItemNode = App.Core2.ItemNode;
-	using ItemAddedHandler = App.Core2.ItemAddedHandler;
+	using ItemNode = App.TreeNodes.ItemNode;
+	using ItemAddedHandler = App.TreeNodes.ItemAddedHandler;
 
 	/// <summary>
 	/// Wraps a tracked collection and an optional selected data source. It exposes three derived
@@ -2478,41 +2478,41 @@ namespace App.Events
 			// исходный контейнер
 			private ModelAdapter owner;
 
-			private App.Core2.ItemChangedHandler itemAdding;
-			private App.Core2.ItemChangedHandler itemAdded;
-			private App.Core2.ItemChangedHandler itemRemoving;
-			private App.Core2.ItemChangedHandler itemRemoved;
+			private App.TreeNodes.ItemChangedHandler itemAdding;
+			private App.TreeNodes.ItemChangedHandler itemAdded;
+			private App.TreeNodes.ItemChangedHandler itemRemoving;
+			private App.TreeNodes.ItemChangedHandler itemRemoved;
 
 			private RecordHandler itemsAdding;
 			private RecordHandler itemsAdded;
 			private RecordHandler itemsRemoving;
 			private RecordHandler itemsRemoved;
 
-			private App.Core2.ItemChangedHandler itemChanging;
-			private App.Core2.ItemChangedHandler itemChanged;
-			private App.Core2.ItemChangedHandler itemMoving;
-			private App.Core2.ItemChangedHandler itemMoved;
+			private App.TreeNodes.ItemChangedHandler itemChanging;
+			private App.TreeNodes.ItemChangedHandler itemChanged;
+			private App.TreeNodes.ItemChangedHandler itemMoving;
+			private App.TreeNodes.ItemChangedHandler itemMoved;
 
 			private RecordHandler itemsSetting;
 			private RecordHandler itemsSet;
 			private RecordHandler itemsReplacing;
 			private RecordHandler itemsReplaced;
 
-			private App.Core2.ItemChangedHandler itemSwapping;
-			private App.Core2.ItemChangedHandler itemSet;
-			private App.Core2.ItemChangedHandler itemReplacing;
-			private App.Core2.ItemChangedHandler itemReplaced;
+			private App.TreeNodes.ItemChangedHandler itemSwapping;
+			private App.TreeNodes.ItemChangedHandler itemSet;
+			private App.TreeNodes.ItemChangedHandler itemReplacing;
+			private App.TreeNodes.ItemChangedHandler itemReplaced;
 
 			private RecordHandler itemsChanging;
 			private RecordHandler itemsChanged;
 			private RecordHandler itemsMoving;
 			private RecordHandler itemsMoved;
 
-			private App.Core2.ItemChangedHandler itemFlushing;
-			private App.Core2.ItemChangedHandler itemFlushed;
-			private App.Core2.ItemChangedHandler itemClearing;
-			private App.Core2.ItemChangedHandler itemCleared;
-			private App.Core2.ItemChangedHandler itemSetting;
+			private App.TreeNodes.ItemChangedHandler itemFlushing;
+			private App.TreeNodes.ItemChangedHandler itemFlushed;
+			private App.TreeNodes.ItemChangedHandler itemClearing;
+			private App.TreeNodes.ItemChangedHandler itemCleared;
+			private App.TreeNodes.ItemChangedHandler itemSetting;
 
 			// конструктор создает производный контейнер
 			public FolderListAdapter(ModelAdapter owner)
@@ -2591,90 +2591,90 @@ namespace App.Events
 			/// Folder subscriptions use the lock-free compare-and-swap loop. A lost race is
 			/// retried, never dropped.
 			/// </summary>
-			public void AddItemAdding(App.Core2.ItemChangedHandler value)
+			public void AddItemAdding(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdding;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdding, after, before) != before);
 			}
 
-			public void RemoveItemAdding(App.Core2.ItemChangedHandler value)
+			public void RemoveItemAdding(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdding;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdding, after, before) != before);
 			}
 
-			public void AddItemAdded(App.Core2.ItemChangedHandler value)
+			public void AddItemAdded(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdded;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdded, after, before) != before);
 			}
 
-			public void RemoveItemAdded(App.Core2.ItemChangedHandler value)
+			public void RemoveItemAdded(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemAdded;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemAdded, after, before) != before);
 			}
 
-			public void AddItemRemoving(App.Core2.ItemChangedHandler value)
+			public void AddItemRemoving(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoving;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoving, after, before) != before);
 			}
 
-			public void RemoveItemRemoving(App.Core2.ItemChangedHandler value)
+			public void RemoveItemRemoving(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoving;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoving, after, before) != before);
 			}
 
-			public void AddItemRemoved(App.Core2.ItemChangedHandler value)
+			public void AddItemRemoved(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoved;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoved, after, before) != before);
 			}
 
-			public void RemoveItemRemoved(App.Core2.ItemChangedHandler value)
+			public void RemoveItemRemoved(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemRemoved;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemRemoved, after, before) != before);
 			}
@@ -2767,90 +2767,90 @@ namespace App.Events
 					ref this.itemsRemoved, after, before) != before);
 			}
 
-			public void AddItemChanging(App.Core2.ItemChangedHandler value)
+			public void AddItemChanging(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanging;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanging, after, before) != before);
 			}
 
-			public void RemoveItemChanging(App.Core2.ItemChangedHandler value)
+			public void RemoveItemChanging(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanging;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanging, after, before) != before);
 			}
 
-			public void AddItemChanged(App.Core2.ItemChangedHandler value)
+			public void AddItemChanged(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanged;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanged, after, before) != before);
 			}
 
-			public void RemoveItemChanged(App.Core2.ItemChangedHandler value)
+			public void RemoveItemChanged(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemChanged;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemChanged, after, before) != before);
 			}
 
-			public void AddItemMoving(App.Core2.ItemChangedHandler value)
+			public void AddItemMoving(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoving;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoving, after, before) != before);
 			}
 
-			public void RemoveItemMoving(App.Core2.ItemChangedHandler value)
+			public void RemoveItemMoving(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoving;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoving, after, before) != before);
 			}
 
-			public void AddItemMoved(App.Core2.ItemChangedHandler value)
+			public void AddItemMoved(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoved;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoved, after, before) != before);
 			}
 
-			public void RemoveItemMoved(App.Core2.ItemChangedHandler value)
+			public void RemoveItemMoved(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemMoved;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemMoved, after, before) != before);
 			}
@@ -2943,90 +2943,90 @@ namespace App.Events
 					ref this.itemsReplaced, after, before) != before);
 			}
 
-			public void AddItemSwapping(App.Core2.ItemChangedHandler value)
+			public void AddItemSwapping(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSwapping;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSwapping, after, before) != before);
 			}
 
-			public void RemoveItemSwapping(App.Core2.ItemChangedHandler value)
+			public void RemoveItemSwapping(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSwapping;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSwapping, after, before) != before);
 			}
 
-			public void AddItemSet(App.Core2.ItemChangedHandler value)
+			public void AddItemSet(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSet;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSet, after, before) != before);
 			}
 
-			public void RemoveItemSet(App.Core2.ItemChangedHandler value)
+			public void RemoveItemSet(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSet;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSet, after, before) != before);
 			}
 
-			public void AddItemReplacing(App.Core2.ItemChangedHandler value)
+			public void AddItemReplacing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplacing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplacing, after, before) != before);
 			}
 
-			public void RemoveItemReplacing(App.Core2.ItemChangedHandler value)
+			public void RemoveItemReplacing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplacing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplacing, after, before) != before);
 			}
 
-			public void AddItemReplaced(App.Core2.ItemChangedHandler value)
+			public void AddItemReplaced(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplaced;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplaced, after, before) != before);
 			}
 
-			public void RemoveItemReplaced(App.Core2.ItemChangedHandler value)
+			public void RemoveItemReplaced(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemReplaced;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemReplaced, after, before) != before);
 			}
@@ -3119,112 +3119,112 @@ namespace App.Events
 					ref this.itemsMoved, after, before) != before);
 			}
 
-			public void AddItemFlushing(App.Core2.ItemChangedHandler value)
+			public void AddItemFlushing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushing, after, before) != before);
 			}
 
-			public void RemoveItemFlushing(App.Core2.ItemChangedHandler value)
+			public void RemoveItemFlushing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushing, after, before) != before);
 			}
 
-			public void AddItemFlushed(App.Core2.ItemChangedHandler value)
+			public void AddItemFlushed(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushed;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushed, after, before) != before);
 			}
 
-			public void RemoveItemFlushed(App.Core2.ItemChangedHandler value)
+			public void RemoveItemFlushed(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemFlushed;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemFlushed, after, before) != before);
 			}
 
-			public void AddItemClearing(App.Core2.ItemChangedHandler value)
+			public void AddItemClearing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemClearing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemClearing, after, before) != before);
 			}
 
-			public void RemoveItemClearing(App.Core2.ItemChangedHandler value)
+			public void RemoveItemClearing(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemClearing;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemClearing, after, before) != before);
 			}
 
-			public void AddItemCleared(App.Core2.ItemChangedHandler value)
+			public void AddItemCleared(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemCleared;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemCleared, after, before) != before);
 			}
 
-			public void RemoveItemCleared(App.Core2.ItemChangedHandler value)
+			public void RemoveItemCleared(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemCleared;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemCleared, after, before) != before);
 			}
 
-			public void AddItemSetting(App.Core2.ItemChangedHandler value)
+			public void AddItemSetting(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSetting;
-					after = (App.Core2.ItemChangedHandler)Delegate.Combine(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSetting, after, before) != before);
 			}
 
-			public void RemoveItemSetting(App.Core2.ItemChangedHandler value)
+			public void RemoveItemSetting(App.TreeNodes.ItemChangedHandler value)
 			{
-				App.Core2.ItemChangedHandler before, after;
+				App.TreeNodes.ItemChangedHandler before, after;
 				do
 				{
 					before = this.itemSetting;
-					after = (App.Core2.ItemChangedHandler)Delegate.Remove(before, value);
+					after = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(before, value);
 				} while (Interlocked.CompareExchange(
 					ref this.itemSetting, after, before) != before);
 			}
@@ -3237,7 +3237,7 @@ namespace App.Events
 			{
 				if (itemAdding != null)
 				{
-					itemAdding(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemAdding(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3245,7 +3245,7 @@ namespace App.Events
 			{
 				if (itemAdded != null)
 				{
-					itemAdded(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemAdded(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3253,7 +3253,7 @@ namespace App.Events
 			{
 				if (itemRemoving != null)
 				{
-					itemRemoving(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemRemoving(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3261,7 +3261,7 @@ namespace App.Events
 			{
 				if (itemRemoved != null)
 				{
-					itemRemoved(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemRemoved(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3304,7 +3304,7 @@ namespace App.Events
 			{
 				if (itemChanging != null)
 				{
-					itemChanging(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemChanging(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3312,7 +3312,7 @@ namespace App.Events
 			{
 				if (itemChanged != null)
 				{
-					itemChanged(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemChanged(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3320,7 +3320,7 @@ namespace App.Events
 			{
 				if (itemMoving != null)
 				{
-					itemMoving(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemMoving(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3328,7 +3328,7 @@ namespace App.Events
 			{
 				if (itemMoved != null)
 				{
-					itemMoved(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemMoved(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3368,7 +3368,7 @@ namespace App.Events
 			{
 				if (itemSwapping != null)
 				{
-					itemSwapping(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemSwapping(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3376,7 +3376,7 @@ namespace App.Events
 			{
 				if (itemSet != null)
 				{
-					itemSet(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemSet(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3384,7 +3384,7 @@ namespace App.Events
 			{
 				if (itemReplacing != null)
 				{
-					itemReplacing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemReplacing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3392,7 +3392,7 @@ namespace App.Events
 			{
 				if (itemReplaced != null)
 				{
-					itemReplaced(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemReplaced(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3432,7 +3432,7 @@ namespace App.Events
 			{
 				if (itemFlushing != null)
 				{
-					itemFlushing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemFlushing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3440,7 +3440,7 @@ namespace App.Events
 			{
 				if (itemFlushed != null)
 				{
-					itemFlushed(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemFlushed(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3448,7 +3448,7 @@ namespace App.Events
 			{
 				if (itemClearing != null)
 				{
-					itemClearing(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemClearing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3456,7 +3456,7 @@ namespace App.Events
 			{
 				if (itemCleared != null)
 				{
-					itemCleared(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemCleared(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3464,7 +3464,7 @@ namespace App.Events
 			{
 				if (itemSetting != null)
 				{
-					itemSetting(this, App.Core2.NodeEventArgs.CreateFromValue(item));
+					itemSetting(this, App.TreeNodes.NodeEventArgs.CreateFromValue(item));
 				}
 			}
 
@@ -3660,7 +3660,7 @@ namespace App.Events
 			}
 
 			// доступ к элементам
-			public App.Core2.PageNode FindPair(IStorageProvider key)
+			public App.TreeNodes.PageNode FindPair(IStorageProvider key)
 			{
 				// A key with no pair yields null. A found pair is returned as its handle.
 				TreeItem re = owner.Source().GetReferenceIndex.GetEntry(key);
@@ -3720,7 +3720,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper over the live reference index.
-				return App.Core2.NodeCollection.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
+				return App.TreeNodes.NodeCollection.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
 			}
 
 			/// <summary>

@@ -4,11 +4,11 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Threading;
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using Core;
 using Nodes;
-using ItemAddedHandler = App.Core2.ItemAddedHandler;
-using ItemChangedHandler = App.Core2.ItemChangedHandler;
+using ItemAddedHandler = App.TreeNodes.ItemAddedHandler;
+using ItemChangedHandler = App.TreeNodes.ItemChangedHandler;
 
 namespace App.Events
 {
@@ -1260,7 +1260,7 @@ namespace App.Events
             {
                 if (activatingHandler != null)
                 {
-                    activatingHandler(this, new App.Core2.ItemEventArgs(node));
+                    activatingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1268,7 +1268,7 @@ namespace App.Events
             {
                 if (activatedHandler != null)
                 {
-                    activatedHandler(this, new App.Core2.ItemEventArgs(node));
+                    activatedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1276,7 +1276,7 @@ namespace App.Events
             {
                 if (deactivatingHandler != null)
                 {
-                    deactivatingHandler(this, new App.Core2.ItemEventArgs(node));
+                    deactivatingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1284,7 +1284,7 @@ namespace App.Events
             {
                 if (deactivatedHandler != null)
                 {
-                    deactivatedHandler(this, new App.Core2.ItemEventArgs(node));
+                    deactivatedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1324,7 +1324,7 @@ namespace App.Events
             {
                 if (entryUpdatingHandler != null)
                 {
-                    entryUpdatingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryUpdatingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1332,7 +1332,7 @@ namespace App.Events
             {
                 if (entryUpdatedHandler != null)
                 {
-                    entryUpdatedHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryUpdatedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1340,7 +1340,7 @@ namespace App.Events
             {
                 if (entryReplacingHandler != null)
                 {
-                    entryReplacingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryReplacingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1348,7 +1348,7 @@ namespace App.Events
             {
                 if (entryReplacedHandler != null)
                 {
-                    entryReplacedHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryReplacedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1388,7 +1388,7 @@ namespace App.Events
             {
                 if (entryRelinkingHandler != null)
                 {
-                    entryRelinkingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryRelinkingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1396,7 +1396,7 @@ namespace App.Events
             {
                 if (entryRelinkedHandler != null)
                 {
-                    entryRelinkedHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryRelinkedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1404,7 +1404,7 @@ namespace App.Events
             {
                 if (entryDetachingHandler != null)
                 {
-                    entryDetachingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryDetachingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1412,7 +1412,7 @@ namespace App.Events
             {
                 if (entryDetachedHandler != null)
                 {
-                    entryDetachedHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryDetachedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1420,7 +1420,7 @@ namespace App.Events
             {
                 if (entryReattachingHandler != null)
                 {
-                    entryReattachingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryReattachingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1428,7 +1428,7 @@ namespace App.Events
             {
                 if (entryReattachedHandler != null)
                 {
-                    entryReattachedHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryReattachedHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 
@@ -1436,7 +1436,7 @@ namespace App.Events
             {
                 if (entryFlushingHandler != null)
                 {
-                    entryFlushingHandler(this, new App.Core2.ItemEventArgs(node));
+                    entryFlushingHandler(this, new App.TreeNodes.ItemEventArgs(node));
                 }
             }
 

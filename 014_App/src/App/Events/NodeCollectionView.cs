@@ -29,7 +29,7 @@ public class NodeCollectionView : System.Collections.ICollection
     {
         // Every item must be a TreeNode; any other item makes the cast throw an
         // InvalidCastException.
-        foreach (App.Core2.TreeNode node in this.inner)
+        foreach (App.TreeNodes.TreeNode node in this.inner)
         {
             // Starting at index, one slot is written per item, so the array needs Count free slots
             // from there or SetValue throws.
@@ -58,6 +58,6 @@ public class NodeCollectionView : System.Collections.ICollection
         public bool MoveNext() => this.inner.MoveNext();
 
         //Gets a value wrapped by the iterator
-        public object Current => ((App.Core2.TreeNode)this.inner.Current).CreateStyle();
+        public object Current => ((App.TreeNodes.TreeNode)this.inner.Current).CreateStyle();
     }
 }

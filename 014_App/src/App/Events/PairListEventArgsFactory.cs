@@ -1,5 +1,5 @@
 using System.Collections;
-using App.Core2;
+using App.TreeNodes;
 
 namespace App.Events
 {

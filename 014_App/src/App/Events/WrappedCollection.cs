@@ -1,13 +1,13 @@
 using System;
 using System.Collections;
 using System.Threading;
-using App.Core2;
+using App.TreeNodes;
 using Core;
 using Nodes;
 
 namespace App.Events;
 
-using ItemAddedHandler = App.Core2.ItemAddedHandler;
+using ItemAddedHandler = App.TreeNodes.ItemAddedHandler;
 
 /// <summary>
 /// Wraps one model element and exposes its children through an item view and its links through a
@@ -1273,101 +1273,101 @@ public class WrappedCollection
         /// Subscription uses the same lock-free compare-and-swap scheme as the outer class. The
         /// Add/Remove pairs below repeat it for each handler field.
         /// </summary>
-        private App.Core2.ItemChangedHandler itemAdding;
+        private App.TreeNodes.ItemChangedHandler itemAdding;
 
-        public void AddItemAdding(App.Core2.ItemChangedHandler handler)
+        public void AddItemAdding(App.TreeNodes.ItemChangedHandler handler)
         {
             // The loop retries until the field still holds the delegate it was built from. The
             // comparison is by reference, so a concurrent change forces a rebuild instead of being
             // overwritten.
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemAdding;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemAdding;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemAdding(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemAdding(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemAdding;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemAdding;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemAdded;
+        private App.TreeNodes.ItemChangedHandler itemAdded;
 
-        public void AddItemAdded(App.Core2.ItemChangedHandler handler)
+        public void AddItemAdded(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemAdded;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemAdded;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemAdded(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemAdded(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemAdded;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemAdded;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemRemoving;
+        private App.TreeNodes.ItemChangedHandler itemRemoving;
 
-        public void AddItemRemoving(App.Core2.ItemChangedHandler handler)
+        public void AddItemRemoving(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemRemoving;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemRemoving;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemRemoving(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemRemoving(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemRemoving;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemRemoving;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemRemoved;
+        private App.TreeNodes.ItemChangedHandler itemRemoved;
 
-        public void AddItemRemoved(App.Core2.ItemChangedHandler handler)
+        public void AddItemRemoved(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemRemoved;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemRemoved;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemRemoved(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemRemoved(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemRemoved;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemRemoved;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1468,98 +1468,98 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemChanging;
+        private App.TreeNodes.ItemChangedHandler itemChanging;
 
-        public void AddItemChanging(App.Core2.ItemChangedHandler handler)
+        public void AddItemChanging(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemChanging;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemChanging;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemChanging(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemChanging(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemChanging;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemChanging;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemChanged;
+        private App.TreeNodes.ItemChangedHandler itemChanged;
 
-        public void AddItemChanged(App.Core2.ItemChangedHandler handler)
+        public void AddItemChanged(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemChanged;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemChanged;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemChanged(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemChanged(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemChanged;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemChanged;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemMoving;
+        private App.TreeNodes.ItemChangedHandler itemMoving;
 
-        public void AddItemMoving(App.Core2.ItemChangedHandler handler)
+        public void AddItemMoving(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemMoving;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemMoving;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemMoving(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemMoving(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemMoving;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemMoving;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemMoved;
+        private App.TreeNodes.ItemChangedHandler itemMoved;
 
-        public void AddItemMoved(App.Core2.ItemChangedHandler handler)
+        public void AddItemMoved(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemMoved;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemMoved;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemMoved(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemMoved(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemMoved;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemMoved;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1660,98 +1660,98 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemSwapping;
+        private App.TreeNodes.ItemChangedHandler itemSwapping;
 
-        public void AddItemSwapping(App.Core2.ItemChangedHandler handler)
+        public void AddItemSwapping(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSwapping;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSwapping;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSwapping(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemSwapping(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSwapping;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSwapping;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemSet;
+        private App.TreeNodes.ItemChangedHandler itemSet;
 
-        public void AddItemSet(App.Core2.ItemChangedHandler handler)
+        public void AddItemSet(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSet;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSet;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSet(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemSet(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSet;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSet;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemReplacing;
+        private App.TreeNodes.ItemChangedHandler itemReplacing;
 
-        public void AddItemReplacing(App.Core2.ItemChangedHandler handler)
+        public void AddItemReplacing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemReplacing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemReplacing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemReplacing(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemReplacing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemReplacing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemReplacing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemReplaced;
+        private App.TreeNodes.ItemChangedHandler itemReplaced;
 
-        public void AddItemReplaced(App.Core2.ItemChangedHandler handler)
+        public void AddItemReplaced(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemReplaced;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemReplaced;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemReplaced(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemReplaced(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemReplaced;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemReplaced;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1852,122 +1852,122 @@ public class WrappedCollection
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemFlushing;
+        private App.TreeNodes.ItemChangedHandler itemFlushing;
 
-        public void AddItemFlushing(App.Core2.ItemChangedHandler handler)
+        public void AddItemFlushing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemFlushing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemFlushing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemFlushing(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemFlushing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemFlushing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemFlushing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemFlushed;
+        private App.TreeNodes.ItemChangedHandler itemFlushed;
 
-        public void AddItemFlushed(App.Core2.ItemChangedHandler handler)
+        public void AddItemFlushed(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemFlushed;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemFlushed;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemFlushed(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemFlushed(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemFlushed;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemFlushed;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemClearing;
+        private App.TreeNodes.ItemChangedHandler itemClearing;
 
-        public void AddItemClearing(App.Core2.ItemChangedHandler handler)
+        public void AddItemClearing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemClearing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemClearing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemClearing(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemClearing(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemClearing;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemClearing;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemCleared;
+        private App.TreeNodes.ItemChangedHandler itemCleared;
 
-        public void AddItemCleared(App.Core2.ItemChangedHandler handler)
+        public void AddItemCleared(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemCleared;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemCleared;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemCleared(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemCleared(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemCleared;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemCleared;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
             } while ((object)current != (object)original);
         }
 
-        private App.Core2.ItemChangedHandler itemSetting;
+        private App.TreeNodes.ItemChangedHandler itemSetting;
 
-        public void AddItemSetting(App.Core2.ItemChangedHandler handler)
+        public void AddItemSetting(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSetting;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSetting;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Combine(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
             } while ((object)current != (object)original);
         }
 
-        public void RemoveItemSetting(App.Core2.ItemChangedHandler handler)
+        public void RemoveItemSetting(App.TreeNodes.ItemChangedHandler handler)
         {
-            App.Core2.ItemChangedHandler original;
-            App.Core2.ItemChangedHandler current = itemSetting;
+            App.TreeNodes.ItemChangedHandler original;
+            App.TreeNodes.ItemChangedHandler current = itemSetting;
             do {
                 original = current;
-                App.Core2.ItemChangedHandler updated = (App.Core2.ItemChangedHandler)Delegate.Remove(original, handler);
+                App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
             } while ((object)current != (object)original);
         }
@@ -1987,28 +1987,28 @@ public class WrappedCollection
         protected virtual void OnItemAdding(TreeNode node)
         {
             if (itemAdding != null) {
-                itemAdding(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemAdding(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemAdded(TreeNode node)
         {
             if (itemAdded != null) {
-                itemAdded(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemAdded(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemRemoving(TreeNode node)
         {
             if (itemRemoving != null) {
-                itemRemoving(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemRemoving(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemRemoved(TreeNode node)
         {
             if (itemRemoved != null) {
-                itemRemoved(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemRemoved(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2047,28 +2047,28 @@ public class WrappedCollection
         protected virtual void OnItemChanging(TreeNode node)
         {
             if (itemChanging != null) {
-                itemChanging(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemChanging(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemChanged(TreeNode node)
         {
             if (itemChanged != null) {
-                itemChanged(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemChanged(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemMoving(TreeNode node)
         {
             if (itemMoving != null) {
-                itemMoving(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemMoving(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemMoved(TreeNode node)
         {
             if (itemMoved != null) {
-                itemMoved(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemMoved(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2111,28 +2111,28 @@ public class WrappedCollection
         protected virtual void OnItemSetting(TreeNode node)
         {
             if (itemSwapping != null) {
-                itemSwapping(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemSwapping(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemSet(TreeNode node)
         {
             if (itemSet != null) {
-                itemSet(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemSet(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemReplacing(TreeNode node)
         {
             if (itemReplacing != null) {
-                itemReplacing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemReplacing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemReplaced(TreeNode node)
         {
             if (itemReplaced != null) {
-                itemReplaced(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemReplaced(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
@@ -2167,35 +2167,35 @@ public class WrappedCollection
         protected virtual void OnItemClearing(TreeNode node)
         {
             if (itemFlushing != null) {
-                itemFlushing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemFlushing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemCleared(TreeNode node)
         {
             if (itemFlushed != null) {
-                itemFlushed(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemFlushed(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemFlushing(TreeNode node)
         {
             if (itemClearing != null) {
-                itemClearing(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemClearing(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemFlushed(TreeNode node)
         {
             if (itemCleared != null) {
-                itemCleared(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemCleared(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
 
         protected virtual void OnItemSwapping(TreeNode node)
         {
             if (itemSetting != null) {
-                itemSetting(this, App.Core2.NodeEventArgs.CreateFromValue(node));
+                itemSetting(this, App.TreeNodes.NodeEventArgs.CreateFromValue(node));
             }
         }
     }
@@ -2349,7 +2349,7 @@ public class WrappedCollection
         /// Returns null when no link matches the key. Otherwise it returns the link's handle, not
         /// the TreeItem itself.
         /// </summary>
-        public App.Core2.PageNode FindPair(IStorageProvider key)
+        public App.TreeNodes.PageNode FindPair(IStorageProvider key)
         {
             TreeItem item = owner.Source().GetLinks().GetEntry(key);
             if (item == null) {
@@ -2401,7 +2401,7 @@ public class WrappedCollection
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return App.Core2.NodeCollection.Wrap(owner.Source().GetLinks()).GetEnumerator();
+            return App.TreeNodes.NodeCollection.Wrap(owner.Source().GetLinks()).GetEnumerator();
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 namespace App.Rules;
 public abstract class LayerBase : ViewBaseNode
 {
-    protected LayerBase(App.Core2.TreeNode node) : base(node)
+    protected LayerBase(App.TreeNodes.TreeNode node) : base(node)
     {
     }
 }
@@ -17,7 +17,7 @@ public abstract partial class SelectionBase
             protected override void OnDeselected()
             {
                 base.OnDeselected();
-                App.Core2.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
+                App.TreeNodes.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
                 if (node != null)
                 {
                     node.NotifyDeactivated();
@@ -27,7 +27,7 @@ public abstract partial class SelectionBase
             protected override void OnSelected()
             {
                 base.OnSelected();
-                App.Core2.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
+                App.TreeNodes.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
                 if (node != null)
                 {
                     node.NotifyDeactivatedAndExit();

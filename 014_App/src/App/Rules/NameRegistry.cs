@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 
 
-using App.Core2;
+using App.TreeNodes;
 using App.Events;
 using ModelElement = App.Events.ModelElement;
 using Core;
@@ -12,7 +12,7 @@ using Nodes;
 
 namespace App.Rules
 {
-	using ItemEventArgs = global::App.Core2.ItemEventArgs;
+	using ItemEventArgs = global::App.TreeNodes.ItemEventArgs;
 
 	/// <summary>Keeps the directional links between named entities and notifies the subscribers about them.</summary>
 	public abstract class NameRegistry : global::Adapters.TreeNode

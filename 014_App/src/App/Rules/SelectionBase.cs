@@ -1,5 +1,5 @@
 using global::System.Collections;
-using global::App.Core2;
+using global::App.TreeNodes;
 using global::Nodes;
 
 namespace App.Rules;

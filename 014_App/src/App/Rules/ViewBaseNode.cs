@@ -1,4 +1,4 @@
-using App.Core2;
+using App.TreeNodes;
 using BindingBase2 = Adapters.BindingBase2;
 
 namespace App.Rules

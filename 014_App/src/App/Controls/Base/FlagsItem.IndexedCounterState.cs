@@ -14,11 +14,11 @@ public abstract partial class FlagsItem
         {
             ((FlagsItem)this.GetOwner()).SetFlagAll(active);
         }
-        private void SetIndexedActive(App.Core2.Direction direction, int index, bool active)
+        private void SetIndexedActive(App.TreeNodes.Direction direction, int index, bool active)
         {
             ((FlagsItem)this.GetOwner()).SetFlagA(direction, index, active);
         }
-        private void ClearIndexedActive(App.Core2.Direction direction, int index, bool active)
+        private void ClearIndexedActive(App.TreeNodes.Direction direction, int index, bool active)
         {
             ((FlagsItem)this.GetOwner()).SetFlagB(direction, index, active);
         }
@@ -55,7 +55,7 @@ public abstract partial class FlagsItem
                 this.SetActive(false);
             }
         }
-        private void AcquireIndexed(App.Core2.Direction direction, int index)
+        private void AcquireIndexed(App.TreeNodes.Direction direction, int index)
         {
             if (this.indexedCounts[index] == 0)
             {
@@ -66,7 +66,7 @@ public abstract partial class FlagsItem
                 this.SetIndexedActive(direction, index, false);
             }
         }
-        private void IncrementIndexed(App.Core2.Direction direction, int index)
+        private void IncrementIndexed(App.TreeNodes.Direction direction, int index)
         {
             ref int ready = ref this.indexedReadyCounts[index];
             int value = ready + 1;
@@ -76,7 +76,7 @@ public abstract partial class FlagsItem
                 this.SetIndexedActive(direction, index, true);
             }
         }
-        private void ReleaseIndexed(App.Core2.Direction direction, int index)
+        private void ReleaseIndexed(App.TreeNodes.Direction direction, int index)
         {
             int ready = this.indexedReadyCounts[index];
             ref int total = ref this.indexedCounts[index];
@@ -91,26 +91,26 @@ public abstract partial class FlagsItem
                 this.ClearIndexedActive(direction, index, false);
             }
         }
-        private void DecrementIndexed(App.Core2.Direction direction, int index)
+        private void DecrementIndexed(App.TreeNodes.Direction direction, int index)
         {
             if (this.indexedReadyCounts[index]-- == this.indexedCounts[index])
             {
                 this.SetIndexedActive(direction, index, false);
             }
         }
-        private void AcquireItem(App.Core2.Direction direction)
+        private void AcquireItem(App.TreeNodes.Direction direction)
         {
             this.AcquireIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
         }
-        private void IncrementItem(App.Core2.Direction direction)
+        private void IncrementItem(App.TreeNodes.Direction direction)
         {
             this.IncrementIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
         }
-        private void ReleaseItem(App.Core2.Direction direction)
+        private void ReleaseItem(App.TreeNodes.Direction direction)
         {
             this.ReleaseIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
         }
-        private void DecrementItem(App.Core2.Direction direction)
+        private void DecrementItem(App.TreeNodes.Direction direction)
         {
             this.DecrementIndexed(direction, App.Rules.NameRegistry.ToExtendedIndex(direction));
         }

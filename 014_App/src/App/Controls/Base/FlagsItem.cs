@@ -1,5 +1,5 @@
 using global::Core;
-using global::App.Core2;
+using global::App.TreeNodes;
 using global::App.Events;
 using ModelElement = global::App.Events.ModelElement;
 using global::App.Rules;

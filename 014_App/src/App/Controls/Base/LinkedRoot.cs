@@ -1,4 +1,4 @@
-using global::App.Core2;
+using global::App.TreeNodes;
 using global::App.Events;
 using global::Wrappers;
 

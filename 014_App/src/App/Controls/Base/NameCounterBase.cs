@@ -3,7 +3,7 @@ using System.Collections;
 
 
 using App.Contexts;
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 
 

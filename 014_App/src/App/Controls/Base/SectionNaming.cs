@@ -1,6 +1,6 @@
 using Core;
 using App.Events;
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 using ModelElement = App.Events.ModelElement;
 

@@ -1,7 +1,7 @@
 using System.Collections;
 
 
-using App.Core2;
+using App.TreeNodes;
 using Nodes;
 
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 
-using App.Core2;
+using App.TreeNodes;
 using App.Rules;
 using Nodes;
 

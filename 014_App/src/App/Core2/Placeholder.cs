@@ -1,7 +1,0 @@
-namespace App.Core2;
-
-/// <summary>
-/// Empty class with no members; nothing in these files refers to it.
-/// </summary>
-public class Placeholder {
-}
