@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using ModelHosting;
 using RenreNex.Lang.Simulations;
 using Xunit;
@@ -67,7 +67,7 @@ namespace RenreNex.Tests
 		{
 			DataUnit f = null;
 			ModelSource source = Model (units =>
-				f = SmallModels.Define (units, "f", Status.Value4, Expression.Reference (Core2.ResourceStrings.ThirdString) * 3d));
+				f = SmallModels.Define (units, "f", Status.Value4, Expression.Reference (ModelGraph.ResourceStrings.ThirdString) * 3d));
 
 			Assert.True (source.IsResolved);
 			using (SimulationModel model = ModelCompiler.Compile (source, ProjectFile)) {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
-using Core2;
+using ModelGraph;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using RenreNex.Lang.Simulations;
@@ -103,11 +103,11 @@ namespace RenreNex.Tests
 		{
 			var domain = new global::App.Expressions.ModelingSystem ().GetOpenedView ();
 			ITermCollection units = domain.GetClosedView ().Children ();
-			Define (units, Core2.ResourceStrings.FirstString, Status.Value1, 0d);
-			Define (units, Core2.ResourceStrings.SecondString, Status.Value1, 10d);
-			Define (units, Core2.ResourceStrings.ThirdString, Status.Value4, new ComputeNodes.TimeBlock ());
-			Define (units, Core2.ResourceStrings.FourthString, Status.Value1, 0.5);
-			Define (units, Core2.ResourceStrings.SeventhString, Status.Value1, 1);
+			Define (units, ModelGraph.ResourceStrings.FirstString, Status.Value1, 0d);
+			Define (units, ModelGraph.ResourceStrings.SecondString, Status.Value1, 10d);
+			Define (units, ModelGraph.ResourceStrings.ThirdString, Status.Value4, new ComputeNodes.TimeBlock ());
+			Define (units, ModelGraph.ResourceStrings.FourthString, Status.Value1, 0.5);
+			Define (units, ModelGraph.ResourceStrings.SeventhString, Status.Value1, 1);
 			equations (units);
 			return domain;
 		}

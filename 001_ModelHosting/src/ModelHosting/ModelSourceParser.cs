@@ -1,6 +1,6 @@
 using CacheMetricExpressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using RenreNex.Lang.Simulations;
 
 using System;

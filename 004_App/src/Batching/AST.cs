@@ -36,7 +36,7 @@ namespace Batching {
         }
     }
 }
-namespace Core2 {
+namespace SfmFlows {
 
     /// <summary>
     /// The abstract element that represents a flow.
@@ -83,7 +83,7 @@ namespace Elements
     /// <summary>
     /// The element that represents a link.
     /// </summary>
-    public class LinkElement : global::Core2.FlowBase
+    public class LinkElement : global::SfmFlows.FlowBase
     {
         public LinkElement(string name)
             : base(name) {
@@ -202,7 +202,7 @@ namespace Elements
     /// <summary>
     /// The abstract element that represents a reference.
     /// </summary>
-    public abstract class ReferenceElementBase : global::Core2.x
+    public abstract class ReferenceElementBase : global::SfmFlows.x
     {
         public ReferenceElementBase(string name)
             : base(name) {

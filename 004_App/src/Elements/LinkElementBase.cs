@@ -3,7 +3,7 @@ namespace Elements
     /// <summary>
     /// The abstract element that represents a link.
     /// </summary>
-    public abstract partial class LinkElementBase : global::Core2.X
+    public abstract partial class LinkElementBase : global::SfmFlows.X
     {
         protected override a CreateHandler() {
             return new LinkElementHandler(this);
@@ -13,7 +13,7 @@ namespace Elements
             BK().aq();
         }
 
-        public global::Core2.jt ReferenceState {
+        public global::SfmFlows.jt ReferenceState {
             get {
                 return referenceState;
             }

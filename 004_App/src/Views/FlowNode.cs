@@ -1,5 +1,5 @@
 using B;
-using Core2;
+using SfmFlows;
 using Tracking;
 using RenreNex.Sheets;
 using RenreNex.Diagrams.SFM.Sheets;

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 
 namespace Blocks {

@@ -7,7 +7,7 @@ using App.Facility;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Scoping;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 using ExpressionBase = App.Blocks.ExpressionBase;

@@ -6,7 +6,7 @@ using App.CodeGeneration;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Scoping;
 using App.Functions2;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

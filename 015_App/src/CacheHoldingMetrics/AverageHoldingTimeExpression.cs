@@ -2,7 +2,7 @@ namespace CacheHoldingMetrics
 {
     using System.CodeDom;
     using CacheMetricExpressions;
-    using Core2;
+    using ModelGraph;
     using Model;
 
     /// <summary>

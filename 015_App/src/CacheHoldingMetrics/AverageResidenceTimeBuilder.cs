@@ -1,6 +1,6 @@
 using System.CodeDom;
 using CacheMetricExpressions;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

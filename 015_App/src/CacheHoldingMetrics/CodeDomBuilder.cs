@@ -6,7 +6,7 @@ namespace CacheHoldingMetrics
     using Model;
     using CacheMetricExpressions;
     using Core;
-    using Core2;
+    using ModelGraph;
     
     /// <summary>
     /// Renders reads of a model variable as a real, an integer or a flag. Each kind has exactly one

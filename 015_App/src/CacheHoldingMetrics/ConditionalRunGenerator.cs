@@ -5,7 +5,7 @@ namespace CacheHoldingMetrics
     using Model;
     using CacheMetricExpressions;
     using Core;
-    using Core2;
+    using ModelGraph;
     
     /// <summary>
     /// Builds a block that sends each transact into one of two blocks depending on a condition.

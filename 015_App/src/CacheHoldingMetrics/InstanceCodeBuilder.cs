@@ -12,7 +12,7 @@ public class InstanceCodeBuilder : global::Model.CodeGenBase {
 /// indexing applied.
 /// </summary>
 public static CodeExpression InstanceFieldReference(
-global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded) {
+global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded) {
 return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetId().ToString());
 }
 
@@ -21,7 +21,7 @@ return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst
 /// the given indices. It needs a non-null expression node on the trigger's context.
 /// </summary>
 public static CodeExpression InstanceCallExpression(
-global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
+global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetId().ToString());
 return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
@@ -31,7 +31,7 @@ return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, 
 /// "inst" field than InstanceFieldReference.
 /// </summary>
 public static CodeExpression ChildInstanceFieldReference(
-global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded) {
+global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded) {
 return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetInitUnit().GetId().ToString());
 }
 
@@ -40,7 +40,7 @@ return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst
 /// node.
 /// </summary>
 public static CodeExpression ChildInstanceCallExpression(
-global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
+global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "inst" + guarded.Trigger().GetInitUnit().GetId().ToString());
 return guarded.Trigger().GetInitUnit().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
@@ -52,8 +52,8 @@ return guarded.Trigger().GetInitUnit().GetContext().GetLayer().RenderWithArgs(ty
 /// </summary>
 public static void AddInstanceFields(
 System.CodeDom.CodeTypeMemberCollection members,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 CodeTypeReference instanceType = types.MapDeclaringType(GetInstanceType(options, guarded));
 CodeTypeReference inputType = types.MapDeclaringType(GetInputType(guarded));
@@ -79,8 +79,8 @@ members.Add(inputField);
 /// </summary>
 public static void AppendInstanceInitialization(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (guarded.IsActive()) {
 AppendPreInitialization(statements, types, options, guarded);
@@ -113,7 +113,7 @@ input)));
 } else {
 // Declare yields a statement block whose Expressions() are the index variables it introduces. The
 // input and instance blocks each get their own indices.
-global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
+global::ModelGraph.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
 CodeExpression[] inputIndices = inputBlock.Expressions();
 CodeExpression input = InputCallExpression(types, guarded, inputIndices);
 CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(GetInputType(guarded)), new CodeExpression[] {});
@@ -123,7 +123,7 @@ CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name);
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
-global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
+global::ModelGraph.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
 CodeExpression[] instanceIndices = instanceBlock.Expressions();
 // The input is rendered again with the instance block's indices, because the indices from the
 // input block are not in scope inside the instance block.
@@ -152,8 +152,8 @@ statements.AddRange(instanceBlock.Statements());
 /// </summary>
 private static void AppendPreInitialization(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression input = InputFieldReference(types, guarded);
@@ -179,7 +179,7 @@ new CodeArgumentReferenceExpression("run0"),
 new CodeArgumentReferenceExpression("parameters"),
 input)));
 } else {
-global::Core2.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
+global::ModelGraph.StatementBlock inputBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InputFieldReference(types, guarded), types.MapDeclaringType(GetInputType(guarded)));
 CodeExpression[] inputIndices = inputBlock.Expressions();
 CodeExpression input = InputCallExpression(types, guarded, inputIndices);
 CodeExpression newInput = new CodeObjectCreateExpression(types.MapDeclaringType(GetInputType(guarded)), new CodeExpression[] {});
@@ -189,7 +189,7 @@ CodeExpression argumentValue = CreateArgumentExpression(types, guarded, i);
 CodeExpression property = new CodePropertyReferenceExpression(input, guarded.Owner().Inputs[i].Name + "Initial");
 inputBlock.StatementCollection().Add(new CodeAssignStatement(property, argumentValue));
 }
-global::Core2.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
+global::ModelGraph.StatementBlock instanceBlock = guarded.Trigger().GetContext().GetLayer().Declare(types, InstanceFieldReference(types, guarded), types.MapDeclaringType(GetInstanceType(options, guarded)));
 CodeExpression[] instanceIndices = instanceBlock.Expressions();
 CodeExpression indexedInput = InputCallExpression(types, guarded, instanceIndices);
 CodeExpression instance = InstanceCallExpression(types, guarded, instanceIndices);
@@ -212,8 +212,8 @@ statements.AddRange(instanceBlock.Statements());
 /// </summary>
 public static void AppendIteration(
 CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 int phase,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive ()) {
@@ -227,7 +227,7 @@ new CodeArgumentReferenceExpression("point0"))));
 } else {
 // DeclareAll produces a block covering every index of the expression node, so Iterate is called
 // once per indexed instance.
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
+global::ModelGraph.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 block.StatementCollection().Add(new CodeExpressionStatement(
@@ -246,8 +246,8 @@ statements.AddRange(block.Statements());
 /// </summary>
 public static void AppendCorrection(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive ()) {
 if (guarded.Trigger().GetContext().GetLayer() == null) {
@@ -259,7 +259,7 @@ instance,
 new CodeArgumentReferenceExpression("parameters"),
 new CodeArgumentReferenceExpression("point0"))));
 } else {
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
+global::ModelGraph.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 block.StatementCollection().Add(new CodeExpressionStatement(
@@ -279,8 +279,8 @@ statements.AddRange(block.Statements());
 /// </summary>
 public static void AppendSubElementInputs(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (guarded.Trigger().GetContext().GetLayer() != null) {
 CodeExpression input = InputFieldReference(types, guarded);
@@ -294,8 +294,8 @@ statements.AddRange(guarded.Trigger().GetContext().GetLayer().Assign(types, inpu
 /// </summary>
 public static void AppendDisposal(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (guarded.Trigger().GetContext().GetLayer() == null) {
 CodeExpression instance = InstanceFieldReference(types, guarded);
@@ -307,7 +307,7 @@ new CodeMethodInvokeExpression(
 disposable,
 "Dispose")));
 } else {
-global::Core2.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
+global::ModelGraph.StatementBlock block = guarded.Trigger().GetContext().GetLayer().DeclareAll(types);
 CodeExpression[] indices = block.Expressions();
 CodeExpression instance = InstanceCallExpression(types, guarded, indices);
 CodeExpression disposable = new CodeCastExpression(typeof (System.IDisposable), instance);
@@ -324,16 +324,16 @@ statements.AddRange(block.Statements());
 /// the argument's Kind(). A kind that is not handled below throws InvalidOperationException.
 /// </summary>
 private static CodeExpression CreateArgumentExpression(
-global::Core2.SimulationCodeTypes types,
+global::ModelGraph.SimulationCodeTypes types,
 global::Model.Guarded guarded,
 int index) {
-global::Core2.DataUnit unit = guarded.Items()[index];
-global::Core2.IExpressionNode node = unit.GetContext().GetLayer();
+global::ModelGraph.DataUnit unit = guarded.Items()[index];
+global::ModelGraph.IExpressionNode node = unit.GetContext().GetLayer();
 // parameters stays null when the unit has no expression node.
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
 global::Model.Argument argument = guarded.Owner().Inputs[index];
-global::Core2.Marker kind = argument.Kind;
-global::Core2.Status bound = argument.LowerBound;
+global::ModelGraph.Marker kind = argument.Kind;
+global::ModelGraph.Status bound = argument.LowerBound;
 // For this kind, and for Option3, 2, 26, 27, 28, 29 and 32, a lower bound of Status.Value4 on an
 // inactive instance turns the rendered value into lambda source text. For example, a rendered "x +
 // 1" becomes "(point) => x + 1" when types.IsArray() is true, and "() => x + 1" otherwise.
@@ -342,7 +342,7 @@ if (kind.IsOption4 ()) {
 // chosen for this kind. The same holds for every branch below.
 global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.RenderAlt(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 // An active instance always receives the plain value, even when the bound is Value4.
@@ -360,7 +360,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption3 ()) {
 global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.RenderNegated(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -377,7 +377,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption2 ()) {
 global::CacheMetricExpressions.IRoundOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRoundOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render5(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -394,7 +394,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption26 ()) {
 global::CacheMetricExpressions.ISqrtOperator expr = (parameters != null) ? (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.ISqrtOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render3(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -411,7 +411,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption27 ()) {
 global::CacheMetricExpressions.IMultiplyOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMultiplyOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render4(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -428,7 +428,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption28 ()) {
 global::CacheMetricExpressions.IRangeNode expr = (parameters != null) ? (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IRangeNode) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -445,7 +445,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption29 ()) {
 global::CacheMetricExpressions.IAbsOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IAbsOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -462,7 +462,7 @@ return new CodeSnippetExpression("() => " + global::Core.CodeGenerator.GenerateE
 if (kind.IsOption32 ()) {
 global::App.Expressions.ExpressionRenderer expr = (parameters != null) ? (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::App.Expressions.ExpressionRenderer) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -530,7 +530,7 @@ return result;
 } else {
 if (kind.IsOption33 ()) {
 // Options() must be a ClrTypeDescriptor for this kind, or the cast throws.
-global::Core2.TypeMask mask = ((global::CodeDomAdapters.ClrTypeDescriptor) kind.Options()).GetQualifier();
+global::ModelGraph.TypeMask mask = ((global::CodeDomAdapters.ClrTypeDescriptor) kind.Options()).GetQualifier();
 // At least one of these six qualifier flags must be set. Without any of them the method throws
 // InvalidOperationException.
 if (mask.HasSized() || mask.HasOptional () || mask.HasWeak () || mask.HasGlobal () || mask.HasLazy () || mask.HasStatic ()) {
@@ -543,12 +543,12 @@ throw new System.InvalidOperationException();
 } else {
 if (kind.IsOption11 ()) {
 // Options() must be an ArrayValueType for this kind.
-global::Core2.TypeMask mask = ((global::CodeDomAdapters.ArrayValueType) kind.Options()).GetQualifier();
+global::ModelGraph.TypeMask mask = ((global::CodeDomAdapters.ArrayValueType) kind.Options()).GetQualifier();
 // Only this first group of qualifiers can be wrapped into a lambda under the Value4 bound rule.
 if (mask.HasPinned() || mask.HasSized() || mask.HasOptional () || mask.HasPooled () || mask.HasWeak () || mask.HasGlobal () || mask.HasLazy () || mask.HasStatic ()) {
 global::CacheMetricExpressions.IMinOperator expr = (parameters != null) ? (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateIndexedExpression(types, parameters) : (global::CacheMetricExpressions.IMinOperator) unit.GetValue().CreateExpression(types);
 CodeExpression result = expr.Render(types);
-if (bound != global::Core2.Status.Value4) {
+if (bound != global::ModelGraph.Status.Value4) {
 return result;
 } else {
 if (guarded.IsActive ()) {
@@ -596,11 +596,11 @@ throw new System.InvalidOperationException();
 }
 }
 
-private static CodeExpression InputFieldReference(global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded) {
+private static CodeExpression InputFieldReference(global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded) {
 return new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "instInput" + guarded.Trigger().GetId().ToString());
 }
 
-private static CodeExpression InputCallExpression(global::Core2.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
+private static CodeExpression InputCallExpression(global::ModelGraph.SimulationCodeTypes types, global::Model.Guarded guarded, CodeExpression[] indices) {
 CodeExpression field = new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "instInput" + guarded.Trigger().GetId().ToString());
 return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, field);
 }
@@ -610,7 +610,7 @@ return guarded.Trigger().GetContext().GetLayer().RenderWithArgs(types, indices, 
 /// example, class "Queue" with process name "Process" gives "QueueProcess".
 /// </summary>
 private static CodeTypeReference GetInstanceType(
-global::Core2.CodeGenOptions options,
+global::ModelGraph.CodeGenOptions options,
 global::Model.Guarded guarded) {
 if (!guarded.IsActive()) {
 return new CodeTypeReference(guarded.Owner().Name + global::Model.SimulationIteratorGenerator.GetProcessName(options));

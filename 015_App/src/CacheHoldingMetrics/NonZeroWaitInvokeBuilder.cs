@@ -3,7 +3,7 @@ using App.Generators;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

@@ -9,47 +9,47 @@ namespace CacheHoldingMetrics {
 /// </summary>
 public class NormalGeneratorCodeBuilder : global::Model.CodeGenBase {
 public static CodeExpression CreateGeneratorExpression(
-global::Core2.SimulationCodeTypes types,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 return global::App.Generators.IndexedFieldGenerator.GetPrimaryValueExpression(types, unit, new NormalGeneratorSource(unit, mean, deviation));
 }
 
 public static CodeExpression CreateStartExpression(
-global::Core2.SimulationCodeTypes types,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 return global::App.Generators.IndexedFieldGenerator.GetSecondaryValueExpression(types, unit, new NormalGeneratorSource(unit, mean, deviation));
 }
 
 public static CodeExpression CreateStopExpression(
-global::Core2.SimulationCodeTypes types,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 return global::App.Generators.IndexedFieldGenerator.GetTertiaryValueExpression(types, unit, new NormalGeneratorSource(unit, mean, deviation));
 }
 
 public static CodeExpression CreateDefaultExpression(
-global::Core2.SimulationCodeTypes types,
-global::Core2.DataUnit unit) {
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.DataUnit unit) {
 return global::App.Generators.IndexedFieldGenerator.GetIndexlessFieldReference(types, unit);
 }
 
 public static CodeExpression CreateExpressionWithArguments(
-global::Core2.SimulationCodeTypes types,
+global::ModelGraph.SimulationCodeTypes types,
 CodeExpression[] indices,
-global::Core2.DataUnit unit) {
+global::ModelGraph.DataUnit unit) {
 return global::App.Generators.IndexedFieldGenerator.GetIndexedFieldReference(types, indices, unit);
 }
 
 public static void AddGeneratorMembers(
 System.CodeDom.CodeTypeMemberCollection members,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 global::App.Generators.IndexedFieldGenerator.AddGeneratedField(members, types, options, unit, new NormalGeneratorSource(unit, mean, deviation));
@@ -57,9 +57,9 @@ global::App.Generators.IndexedFieldGenerator.AddGeneratedField(members, types, o
 
 public static void AppendGeneratorInitialization(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 global::App.Generators.IndexedFieldGenerator.AddFieldAssignment(statements, types, options, unit, new NormalGeneratorSource(unit, mean, deviation));
@@ -67,10 +67,10 @@ global::App.Generators.IndexedFieldGenerator.AddFieldAssignment(statements, type
 
 public static void AppendGeneratorIteration(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
 int phase,
-global::Core2.DataUnit unit,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 global::App.Generators.IndexedFieldGenerator.AddFieldAssignmentAtZero(statements, types, options, phase, unit, new NormalGeneratorSource(unit, mean, deviation));
@@ -78,9 +78,9 @@ global::App.Generators.IndexedFieldGenerator.AddFieldAssignmentAtZero(statements
 
 public static void AppendGeneratorPreInitialization(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 // Pre-initialization hands only the unit to AddUnsupportedStatement. Mean and deviation are not
@@ -90,9 +90,9 @@ global::App.Generators.IndexedFieldGenerator.AddUnsupportedStatement(statements,
 
 public static void AppendGeneratorCorrection(
 System.CodeDom.CodeStatementCollection statements,
-global::Core2.SimulationCodeTypes types,
-global::Core2.CodeGenOptions options,
-global::Core2.DataUnit unit,
+global::ModelGraph.SimulationCodeTypes types,
+global::ModelGraph.CodeGenOptions options,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 // Correction passes no source, so mean and deviation do not affect the generated update.
@@ -104,12 +104,12 @@ global::App.Generators.IndexedFieldGenerator.AddFieldUpdate(statements, types, o
 /// IndexedFieldGenerator manages.
 /// </summary>
 public class NormalGeneratorSource : global::App.Generators.IndexedFieldGenerator.IndexedFieldSource {
-private readonly global::Core2.DataUnit unit;
+private readonly global::ModelGraph.DataUnit unit;
 private readonly global::CodeDomAdapters.Expression mean;
 private readonly global::CodeDomAdapters.Expression deviation;
 
 public NormalGeneratorSource(
-global::Core2.DataUnit unit,
+global::ModelGraph.DataUnit unit,
 global::CodeDomAdapters.Expression mean,
 global::CodeDomAdapters.Expression deviation) {
 this.unit = unit;
@@ -134,8 +134,8 @@ return new CodeObjectCreateExpression(typeof(NormalGenerator), run);
 /// Produces deviation * gen.Next() + mean in three forms, depending on HasIndexAt. For example,
 /// mean 10, deviation 2 and Next() returning 0.5 give 2 * 0.5 + 10 = 11.
 /// </summary>
-public override CodeExpression BuildValue (global::Core2.SimulationCodeTypes types) {
-global::Core2.IExpressionNode node = unit.GetContext().GetLayer();
+public override CodeExpression BuildValue (global::ModelGraph.SimulationCodeTypes types) {
+global::ModelGraph.IExpressionNode node = unit.GetContext().GetLayer();
 CodeExpression[] parameters = (node != null) ? node.Parameters() : null;
 // The field name "gen" plus the unit id must match the field that AddGeneratedField declares. It
 // is indexed only when the unit has an expression node.

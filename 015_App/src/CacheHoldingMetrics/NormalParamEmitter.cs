@@ -2,7 +2,7 @@ using System.CodeDom;
 
 using App.Generators;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

@@ -2,7 +2,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

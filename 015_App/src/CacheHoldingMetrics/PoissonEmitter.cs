@@ -3,7 +3,7 @@ using System.CodeDom;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Model;
 using RenreNex.Lang.Simulations.Generators;
 

@@ -1,7 +1,7 @@
 using System.CodeDom;
 
 using CacheMetricExpressions;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

@@ -2,7 +2,7 @@ using System.CodeDom;
 
 using CacheMetricExpressions;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheHoldingMetrics

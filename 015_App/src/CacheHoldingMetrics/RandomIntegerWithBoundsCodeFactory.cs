@@ -1,7 +1,7 @@
 using System.CodeDom;
 
 using Model;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.Generators;
 using CacheMetricExpressions;

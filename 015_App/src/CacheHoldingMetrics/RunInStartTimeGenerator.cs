@@ -4,7 +4,7 @@ namespace CacheHoldingMetrics
     using Model;
     using CacheMetricExpressions;
     using Core;
-    using Core2;
+    using ModelGraph;
     
     public class RunInStartTimeGenerator : CodeGenBase
     {

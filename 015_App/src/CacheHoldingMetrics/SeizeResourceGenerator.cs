@@ -5,7 +5,7 @@ namespace CacheHoldingMetrics
     using Model;
     using CacheMetricExpressions;
     using Core;
-    using Core2;
+    using ModelGraph;
     
     /// <summary>
     /// Builds a block that seizes an amount of the facility for each transact and then passes that

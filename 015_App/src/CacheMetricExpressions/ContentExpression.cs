@@ -1,7 +1,7 @@
 namespace CacheMetricExpressions
 {
     using System.CodeDom;
-    using Core2;
+    using ModelGraph;
     using Model;
 
     /// <summary>

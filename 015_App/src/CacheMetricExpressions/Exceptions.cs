@@ -1,6 +1,6 @@
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace CacheMetricExpressions

@@ -5,8 +5,8 @@ namespace CacheMetricExpressions
 	/// </summary>
 	public interface ExpressionBase : global::Core.ICodeGenerator
 	{
-		System.CodeDom.CodeExpression GetPlainExpression(global::Core2.SimulationCodeTypes types);
+		System.CodeDom.CodeExpression GetPlainExpression(global::ModelGraph.SimulationCodeTypes types);
 
-		System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes types) => GetPlainExpression(types);
+		System.CodeDom.CodeExpression Render(global::ModelGraph.SimulationCodeTypes types) => GetPlainExpression(types);
 	}
 }

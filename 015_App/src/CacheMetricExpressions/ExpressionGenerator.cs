@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 using System.Diagnostics;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using Model;
 using ModelExpressions;

@@ -1,5 +1,5 @@
 using System.CodeDom;
-using Core2;
+using ModelGraph;
 
 namespace CacheMetricExpressions
 {

@@ -1,6 +1,6 @@
 using System.CodeDom;
 using App.Expressions;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheMetricExpressions

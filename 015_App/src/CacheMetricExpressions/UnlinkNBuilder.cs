@@ -1,6 +1,6 @@
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CacheMetricExpressions

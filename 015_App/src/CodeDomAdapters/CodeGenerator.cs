@@ -1,7 +1,7 @@
 using System.CodeDom;
 using System.Diagnostics;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace CodeDomAdapters
 {

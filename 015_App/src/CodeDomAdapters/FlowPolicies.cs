@@ -1,6 +1,6 @@
 using global::System;
 
-using global::Core2;
+using global::ModelGraph;
 
 using global::App.Streams;
 
@@ -10,17 +10,17 @@ using global::Microsoft.FSharp.Core;
 
 namespace CodeDomAdapters;
 
-public class OutflowPolicy : global::Core2.Operation
+public class OutflowPolicy : global::ModelGraph.Operation
 {
     /// <summary>
     /// The operation has no inverse, so negating it yields the same operation.
     /// </summary>
-    public override global::Core2.Operation Negate()
+    public override global::ModelGraph.Operation Negate()
     {
         return this;
     }
 
-    public override Expression Evaluate(global::Core2.Marker marker, global::Core2.DataUnit unit)
+    public override Expression Evaluate(global::ModelGraph.Marker marker, global::ModelGraph.DataUnit unit)
     {
         // Produces an expression only when the marker's options are a QueueReference. Any other
         // marker yields null.
@@ -28,7 +28,7 @@ public class OutflowPolicy : global::Core2.Operation
 
         if (reference != null)
         {
-            global::Core2.DataUnit outflow = reference.GetQualifier().ResolveOutflow();
+            global::ModelGraph.DataUnit outflow = reference.GetQualifier().ResolveOutflow();
 
             return new global::App.Streams.Outflow(new MapReference(unit), outflow);
         }
@@ -36,9 +36,9 @@ public class OutflowPolicy : global::Core2.Operation
         return null;
     }
 
-    public override global::Core2.Direction Result()
+    public override global::ModelGraph.Direction Result()
     {
-        return global::Core2.Direction.Value1;
+        return global::ModelGraph.Direction.Value1;
     }
 
     public override string ToString()
@@ -50,20 +50,20 @@ public class OutflowPolicy : global::Core2.Operation
 /// <summary>
 /// Mirrors OutflowPolicy, but reads the queue's overflow instead of its outflow.
 /// </summary>
-public class OverflowPolicy : global::Core2.Operation
+public class OverflowPolicy : global::ModelGraph.Operation
 {
-    public override global::Core2.Operation Negate()
+    public override global::ModelGraph.Operation Negate()
     {
         return this;
     }
 
-    public override Expression Evaluate(global::Core2.Marker marker, global::Core2.DataUnit unit)
+    public override Expression Evaluate(global::ModelGraph.Marker marker, global::ModelGraph.DataUnit unit)
     {
         Conveyer reference = marker.Options() as Conveyer;
 
         if (reference != null)
         {
-            global::Core2.DataUnit overflow = reference.GetQualifier().ResolveOverflow();
+            global::ModelGraph.DataUnit overflow = reference.GetQualifier().ResolveOverflow();
 
             return new global::App.Streams.Overflow(new MapReference(unit), overflow);
         }
@@ -71,9 +71,9 @@ public class OverflowPolicy : global::Core2.Operation
         return null;
     }
 
-    public override global::Core2.Direction Result()
+    public override global::ModelGraph.Direction Result()
     {
-        return global::Core2.Direction.Value1;
+        return global::ModelGraph.Direction.Value1;
     }
 
     public override string ToString()

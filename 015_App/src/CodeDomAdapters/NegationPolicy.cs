@@ -1,4 +1,4 @@
-using global::Core2;
+using global::ModelGraph;
 using global::Expressions;
 
 namespace CodeDomAdapters;
@@ -6,14 +6,14 @@ namespace CodeDomAdapters;
 /// <summary>
 /// The inflow of a conveyor, which its inflow unit holds.
 /// </summary>
-public class NegationPolicy : global::Core2.Operation
+public class NegationPolicy : global::ModelGraph.Operation
 {
-    public override global::Core2.Operation Negate()
+    public override global::ModelGraph.Operation Negate()
     {
         return this;
     }
 
-    public override Expression Evaluate(global::Core2.Marker marker, global::Core2.DataUnit unit)
+    public override Expression Evaluate(global::ModelGraph.Marker marker, global::ModelGraph.DataUnit unit)
     {
         Conveyer reference = marker.Options() as Conveyer;
         if (reference != null)
@@ -23,9 +23,9 @@ public class NegationPolicy : global::Core2.Operation
         return null;
     }
 
-    public override global::Core2.Direction Result()
+    public override global::ModelGraph.Direction Result()
     {
-        return global::Core2.Direction.Value1;
+        return global::ModelGraph.Direction.Value1;
     }
 
     public override string ToString()

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Core2;
+using ModelGraph;
 
 namespace CodeDomAdapters
 {

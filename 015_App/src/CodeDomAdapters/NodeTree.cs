@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using App.Expressions;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace CodeDomAdapters

@@ -1,4 +1,4 @@
-using Core2;
+using ModelGraph;
 
 namespace CodeDomAdapters
 {

@@ -4,9 +4,9 @@ using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
-using Phase = Core2.Phase;
+using Phase = ModelGraph.Phase;
 
 namespace Comparisons
 {

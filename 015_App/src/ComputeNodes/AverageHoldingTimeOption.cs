@@ -5,7 +5,7 @@ using App.CodeGeneration;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

@@ -2,7 +2,7 @@ using System.CodeDom;
 using App.CodeGeneration;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace ComputeNodes

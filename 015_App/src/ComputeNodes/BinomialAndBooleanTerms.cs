@@ -1,5 +1,5 @@
 using System.CodeDom;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using App.Streams;
@@ -63,7 +63,7 @@ namespace ComputeNodes
 		/// a nested context it returns an error term, and otherwise it falls back to the base
 		/// optional-argument handling.
 		/// </summary>
-		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			// C is checked before j, so when both are true the binomial draw wins.
 			if (unit.GetContext().IsTransactSpace())
@@ -76,7 +76,7 @@ namespace ComputeNodes
 			}
 			return base.Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
 			if (unit.GetContext().IsTransactSpace())
 			{
@@ -130,11 +130,11 @@ namespace ComputeNodes
 		{
 			return this.value == other;
 		}
-		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			return this;
 		}
-		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
 			return this;
 		}
@@ -144,29 +144,29 @@ namespace ComputeNodes
 			// in the generated source.
 			return string.Format("simulation.Return(TranslationOptionModule.FromBoolean({0}))", (object)(this.value ? "true" : "false"));
 		}
-		public override global::Core2.DynamicValue ResultType()
+		public override global::ModelGraph.DynamicValue ResultType()
 		{
-			return global::Core2.DynamicValue.FromBool(this.value);
+			return global::ModelGraph.DynamicValue.FromBool(this.value);
 		}
 		/// <summary>
 		/// The status and the default status are both PinnedNested.
 		/// </summary>
-		public override global::Core2.Marker Simplify()
+		public override global::ModelGraph.Marker Simplify()
 		{
-			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
+			return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.PinnedNested);
 		}
-		public override global::Core2.Marker Normalize()
+		public override global::ModelGraph.Marker Normalize()
 		{
-			return new global::Core2.Marker(global::Core2.TypeMask.PinnedNested);
+			return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.PinnedNested);
 		}
 		/// <summary>
 		/// Arguments are ignored, since a constant has no indices.
 		/// </summary>
-		public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types)
+		public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes types)
 		{
 			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
 		}
-		public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments)
+		public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments)
 		{
 			return new global::ComputeNodes.BooleanConstantTerm.BooleanExpressionNode(this);
 		}
@@ -185,17 +185,17 @@ namespace ComputeNodes
 			{
 				this.value = term.value;
 			}
-			public virtual global::System.CodeDom.CodeExpression Render5(global::Core2.SimulationCodeTypes types)
+			public virtual global::System.CodeDom.CodeExpression Render5(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// Both numeric renders wrap the raw boolean primitive in a conversion, so each
 				// gives 0 or 1.
 				return global::Model.ConvertHelper.ToDouble(this.RenderAlt(types));
 			}
-			public virtual global::System.CodeDom.CodeExpression RenderNegated(global::Core2.SimulationCodeTypes types)
+			public virtual global::System.CodeDom.CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes types)
 			{
 				return global::Model.ConvertHelper.ToInt32(this.RenderAlt(types));
 			}
-			public virtual global::System.CodeDom.CodeExpression RenderAlt(global::Core2.SimulationCodeTypes types)
+			public virtual global::System.CodeDom.CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes types)
 			{
 				return new global::System.CodeDom.CodePrimitiveExpression((object)this.value);
 			}

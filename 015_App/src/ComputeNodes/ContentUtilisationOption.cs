@@ -8,7 +8,7 @@ using App.Functions2;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

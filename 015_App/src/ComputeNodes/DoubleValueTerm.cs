@@ -6,7 +6,7 @@ using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 	
 namespace ComputeNodes

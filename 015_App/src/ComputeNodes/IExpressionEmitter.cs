@@ -7,7 +7,7 @@ using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using Simulation.Expressions;
 using App.Translation;
@@ -19,7 +19,7 @@ namespace ComputeNodes
 	public partial class IExpressionEmitter: ComputeNodeBase
 	{
 		protected global::CodeDomAdapters.Expression expression;
-		private global::Core2.DataUnit dataUnit;
+		private global::ModelGraph.DataUnit dataUnit;
 		public IExpressionEmitter (DataUnit unit, Expression entry) : base()
 		{
 		this.dataUnit = unit;

@@ -9,7 +9,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

@@ -14,7 +14,7 @@ namespace ComputeNodes
             this.value = null;
         }
 
-        protected TerminateBlock(global::Core2.DataUnit value)
+        protected TerminateBlock(global::ModelGraph.DataUnit value)
         {
             this.value = value;
         }
@@ -23,24 +23,24 @@ namespace ComputeNodes
         /// Append and Prepend both return a new block holding the given unit and leave this
         /// instance unchanged. The public constructor leaves the unit null.
         /// </summary>
-        public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit value)
+        public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit value)
         {
             return new TerminateBlock(value);
         }
 
-        public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit value)
+        public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit value)
         {
             return new TerminateBlock(value);
         }
 
-        public override global::Core2.Marker ToDescriptor()
+        public override global::ModelGraph.Marker ToDescriptor()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.AlignedFull);
         }
 
-        public override global::Core2.Marker ToReference()
+        public override global::ModelGraph.Marker ToReference()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.AlignedFull);
         }
 
         public override String Translate(String inPort)
@@ -49,39 +49,39 @@ namespace ComputeNodes
             return "simulation.Return(TranslationOptionModule.TerminateBlock())";
         }
 
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes translator)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes translator)
         {
             return new TerminateTranslator();
         }
 
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes translator, CodeExpression[] arguments)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes translator, CodeExpression[] arguments)
         {
             // The index arguments are ignored; indexed and plain uses render the same terminate
             // expression.
             return new TerminateTranslator();
         }
 
-        public override void EmitMember(CodeTypeMemberCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitMember(CodeTypeMemberCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing, because there is no variable
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitStatements(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe, int localTime)
+        public override void EmitStatementsAt(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe, int localTime)
         {
             // do nothing
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitInitialization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitFinalization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
@@ -102,7 +102,7 @@ namespace ComputeNodes
             {
             }
 
-            public virtual CodeExpression Render(global::Core2.SimulationCodeTypes translator)
+            public virtual CodeExpression Render(global::ModelGraph.SimulationCodeTypes translator)
             {
                 return global::CacheMetricExpressions.TerminateExpression.Build(translator);
             }
@@ -111,6 +111,6 @@ namespace ComputeNodes
         /// <summary>
         /// Stored by the constructors but never read in this class.
         /// </summary>
-        private global::Core2.DataUnit value;
+        private global::ModelGraph.DataUnit value;
     }
 }

@@ -15,16 +15,16 @@ namespace ComputeNodes
             this.value = null;
         }
 
-        private TimeBlock(global::Core2.DataUnit value)
+        private TimeBlock(global::ModelGraph.DataUnit value)
         {
             this.value = value;
         }
 
-        public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
         {
             // The start unit is looked up through the scope of the given unit and must exist
             // before it is wrapped and differentiated.
-            global::Core2.DataUnit start = unit.GetScope().GetOpenedView().GetClosedView().Children().Item(global::Core2.ResourceStrings.FirstString);
+            global::ModelGraph.DataUnit start = unit.GetScope().GetOpenedView().GetClosedView().Children().Item(global::ModelGraph.ResourceStrings.FirstString);
             Trace.Assert(start != null, "starttime != null");
             global::CodeDomAdapters.Expression quantityExpression = new global::App.Facility.InstanceExpression(start);
             // Unlike Prepend, Append does not return a TimeBlock. It returns an emitter pairing
@@ -32,19 +32,19 @@ namespace ComputeNodes
             return new IExpressionEmitter(unit, quantityExpression.Gradient(unit));
         }
 
-        public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit value)
+        public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit value)
         {
             return new TimeBlock(value);
         }
 
-        public override global::Core2.Marker ToDescriptor()
+        public override global::ModelGraph.Marker ToDescriptor()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional, global::Core.ScopeKeyword.Time);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional, global::Core.ScopeKeyword.Time);
         }
 
-        public override global::Core2.Marker ToReference()
+        public override global::ModelGraph.Marker ToReference()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional, global::Core.ScopeKeyword.Time);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional, global::Core.ScopeKeyword.Time);
         }
 
         public override String Translate(String inPort)
@@ -52,12 +52,12 @@ namespace ComputeNodes
             return "simulation.Return(TranslationOptionModule.Time())";
         }
 
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes translator)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes translator)
         {
             return new TimeTranslator(this, translator);
         }
 
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes translator, CodeExpression[] arguments)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes translator, CodeExpression[] arguments)
         {
             return new TimeTranslator(this, translator);
         }
@@ -66,7 +66,7 @@ namespace ComputeNodes
         /// Reads value.GetId(), so it needs an instance made through Prepend. On an instance from
         /// the public constructor, value is null and this call throws.
         /// </summary>
-        public override void EmitMember(CodeTypeMemberCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitMember(CodeTypeMemberCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             CodeMemberField statement = new CodeMemberField();
             statement.Name = ("var" + value.GetId());
@@ -74,7 +74,7 @@ namespace ComputeNodes
             statements.Add(statement);
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitStatements(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             CodeThisReferenceExpression thisExpression = new CodeThisReferenceExpression();
             CodeExpression statement1 = new CodeFieldReferenceExpression(thisExpression, "var" + value.GetId());
@@ -84,7 +84,7 @@ namespace ComputeNodes
             statements.Add(translator.CreateAssignment(statement1, translator.MapExpression(statement2)));
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe, int localTime)
+        public override void EmitStatementsAt(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe, int localTime)
         {
             CodeThisReferenceExpression thisExpression = new CodeThisReferenceExpression();
             CodeExpression statement1 = new CodeFieldReferenceExpression(thisExpression, "var" + value.GetId());
@@ -94,12 +94,12 @@ namespace ComputeNodes
             statements.Add(translator.CreateAssignmentValue(statement1, translator.MapExpression(statement2)));
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitInitialization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitFinalization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
@@ -112,7 +112,7 @@ namespace ComputeNodes
 
         public override String ToString()
         {
-            return global::Core2.ResourceStrings.ThirdString;
+            return global::ModelGraph.ResourceStrings.ThirdString;
         }
 
         public override global::CodeDomAdapters.Expression GetStatements()
@@ -128,26 +128,26 @@ namespace ComputeNodes
             /// Only the owner is kept; the translator passed here is not stored, and each render
             /// call takes its own.
             /// </summary>
-            public TimeTranslator(TimeBlock owner, global::Core2.SimulationCodeTypes translator)
+            public TimeTranslator(TimeBlock owner, global::ModelGraph.SimulationCodeTypes translator)
             {
                 this.owner = owner;
             }
 
-            public virtual CodeExpression Render5(global::Core2.SimulationCodeTypes translator)
+            public virtual CodeExpression Render5(global::ModelGraph.SimulationCodeTypes translator)
             {
                 // conventional variable
 
                 return translator.MapExpression(owner.GetVariableReference());
             }
 
-            public virtual CodeExpression RenderNegated(global::Core2.SimulationCodeTypes translator)
+            public virtual CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes translator)
             {
                 // conventional variable
 
                 return global::Model.ConvertHelper.ToInt32(translator.MapExpression(owner.GetVariableReference()));
             }
 
-            public virtual CodeExpression RenderAlt(global::Core2.SimulationCodeTypes translator)
+            public virtual CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes translator)
             {
                 // conventional variable
 
@@ -157,6 +157,6 @@ namespace ComputeNodes
             private TimeBlock owner;
         }
 
-        private global::Core2.DataUnit value;
+        private global::ModelGraph.DataUnit value;
     }
 }

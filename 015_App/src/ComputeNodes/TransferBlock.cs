@@ -11,21 +11,21 @@ namespace ComputeNodes
     /// </summary>
     public class TransferBlock : global::App.CodeGeneration.ComputeNodeBase
     {
-        public TransferBlock(global::Core2.DataUnit unit, global::Core2.DataUnit activation, global::Core2.DataUnit value)
+        public TransferBlock(global::ModelGraph.DataUnit unit, global::ModelGraph.DataUnit activation, global::ModelGraph.DataUnit value)
         {
             this.unit = unit;
             this.activation = activation;
             this.value = value;
         }
 
-        public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
         {
             // Delegates to a fresh TerminateBlock, so the result is a terminate block holding the
             // unit, not a TransferBlock.
             return new TerminateBlock().Append(unit);
         }
 
-        public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit unit)
         {
             // Precondition: the unit must be the one given to the constructor. Activation and
             // value become its children, and value is also registered as an input.
@@ -37,14 +37,14 @@ namespace ComputeNodes
             return this;
         }
 
-        public override global::Core2.Marker ToDescriptor()
+        public override global::ModelGraph.Marker ToDescriptor()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.AlignedFull);
         }
 
-        public override global::Core2.Marker ToReference()
+        public override global::ModelGraph.Marker ToReference()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.AlignedFull);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.AlignedFull);
         }
 
         public override String Translate(String inPort)
@@ -58,39 +58,39 @@ namespace ComputeNodes
                    "})";
         }
 
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes translator)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes translator)
         {
             return new TransferTranslator(this, translator);
         }
 
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes translator, CodeExpression[] arguments)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes translator, CodeExpression[] arguments)
         {
             // Index arguments go to the activation value's indexed expression; the plain overload
             // goes to its unindexed one.
             return new TransferTranslator(this, translator, arguments);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitMember(CodeTypeMemberCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing, because there is no variable
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitStatements(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe, int localTime)
+        public override void EmitStatementsAt(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe, int localTime)
         {
             // do nothing
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitInitialization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+        public override void EmitFinalization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
         {
             // do nothing
         }
@@ -123,12 +123,12 @@ namespace ComputeNodes
                 this.owner = owner;
             }
 
-            public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+            public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
             {
                 throw new InvalidOperationException();
             }
 
-            public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit unit)
+            public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit unit)
             {
                 // Only checks that the unit is the owner's value, then returns this same node.
                 Trace.Assert(unit == owner.value, "unit == transfer.entity");
@@ -136,14 +136,14 @@ namespace ComputeNodes
                 return this;
             }
 
-            public override global::Core2.Marker ToDescriptor()
+            public override global::ModelGraph.Marker ToDescriptor()
             {
-                return new global::Core2.Marker(global::Core2.TypeMask.Volatile);
+                return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Volatile);
             }
 
-            public override global::Core2.Marker ToReference()
+            public override global::ModelGraph.Marker ToReference()
             {
-                return new global::Core2.Marker(global::Core2.TypeMask.Volatile);
+                return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Volatile);
             }
 
             public override String Translate(String inPort)
@@ -151,27 +151,27 @@ namespace ComputeNodes
                 return "simulation.Return(TranslationOptionModule.None())";
             }
 
-            public override void EmitMember(CodeTypeMemberCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+            public override void EmitMember(CodeTypeMemberCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
             {
                 // do nothing, because there is no variable
             }
 
-            public override void EmitStatements(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+            public override void EmitStatements(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
             {
                 // do nothing
             }
 
-            public override void EmitStatementsAt(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe, int localTime)
+            public override void EmitStatementsAt(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe, int localTime)
             {
                 // do nothing
             }
 
-            public override void EmitInitialization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+            public override void EmitInitialization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
             {
                 // do nothing
             }
 
-            public override void EmitFinalization(CodeStatementCollection statements, global::Core2.SimulationCodeTypes translator, global::Core2.CodeGenOptions xe)
+            public override void EmitFinalization(CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes translator, global::ModelGraph.CodeGenOptions xe)
             {
                 // do nothing
             }
@@ -191,7 +191,7 @@ namespace ComputeNodes
 
         protected class TransferTranslator : global::CacheMetricExpressions.ISubtractOperator, global::Core.ICodeGenerator
         {
-            public TransferTranslator(TransferBlock owner, global::Core2.SimulationCodeTypes translator)
+            public TransferTranslator(TransferBlock owner, global::ModelGraph.SimulationCodeTypes translator)
             {
                 // The activation value's expression must implement ISubtractOperator. Otherwise
                 // the cast throws InvalidCastException here, at construction rather than at render
@@ -199,12 +199,12 @@ namespace ComputeNodes
                 this.provider = (global::CacheMetricExpressions.ISubtractOperator)owner.activation.GetValue().CreateExpression(translator);
             }
 
-            public TransferTranslator(TransferBlock owner, global::Core2.SimulationCodeTypes translator, CodeExpression[] arguments)
+            public TransferTranslator(TransferBlock owner, global::ModelGraph.SimulationCodeTypes translator, CodeExpression[] arguments)
             {
                 this.provider = (global::CacheMetricExpressions.ISubtractOperator)owner.activation.GetValue().CreateIndexedExpression(translator, arguments);
             }
 
-            public virtual CodeExpression Render(global::Core2.SimulationCodeTypes translator)
+            public virtual CodeExpression Render(global::ModelGraph.SimulationCodeTypes translator)
             {
                 // All rendering goes through the provider built from the activation value.
                 return global::CacheMetricExpressions.TransferDelegateBuilder.BuildTransferDelegate(translator, provider);
@@ -213,8 +213,8 @@ namespace ComputeNodes
             private global::CacheMetricExpressions.ISubtractOperator provider;
         }
 
-        private global::Core2.DataUnit unit;
-        private global::Core2.DataUnit activation;
-        private global::Core2.DataUnit value;
+        private global::ModelGraph.DataUnit unit;
+        private global::ModelGraph.DataUnit activation;
+        private global::ModelGraph.DataUnit value;
     }
 }

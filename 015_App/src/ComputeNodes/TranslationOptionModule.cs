@@ -9,7 +9,7 @@ using App.Functions2;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using ModelExpressions;
 using CacheHoldingMetrics;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

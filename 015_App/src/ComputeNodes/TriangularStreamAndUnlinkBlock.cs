@@ -10,12 +10,12 @@ namespace ComputeNodes
 	/// </summary>
 	public class TriangularStream : global::App.CodeGeneration.ComputeNodeBase
 	{
-		private readonly global::Core2.DataUnit _unit;
+		private readonly global::ModelGraph.DataUnit _unit;
 		private readonly global::CodeDomAdapters.Expression _min;
 		private readonly global::CodeDomAdapters.Expression _mode;
 		private readonly global::CodeDomAdapters.Expression _max;
 		
-		protected TriangularStream(global::Core2.DataUnit unit, global::CodeDomAdapters.Expression min, global::CodeDomAdapters.Expression mode, global::CodeDomAdapters.Expression max)
+		protected TriangularStream(global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression min, global::CodeDomAdapters.Expression mode, global::CodeDomAdapters.Expression max)
 		{
 			this._unit = unit;
 			this._min = min;
@@ -31,12 +31,12 @@ namespace ComputeNodes
 			this._max = max;
 		}
 		
-		public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
 		{
 			return new global::App.Translation.EmptyStream().Append(unit);
 		}
 		
-		public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit unit)
 		{
 			// Returns a new node and leaves this one unchanged. Each argument is transformed
 			// against the same unit, and the unit is kept for the check in GetStatements.
@@ -47,13 +47,13 @@ namespace ComputeNodes
 				this._max.Gradient(unit));
 		}
 		
-		private global::Core2.TypeMask EvaluateScalar(global::Core2.TypeMask min, global::Core2.TypeMask m, global::Core2.TypeMask max)
+		private global::ModelGraph.TypeMask EvaluateScalar(global::ModelGraph.TypeMask min, global::ModelGraph.TypeMask m, global::ModelGraph.TypeMask max)
 		{
 			// All three arguments must pass; a single failure yields the Error mask rather than an
 			// exception.
-			if ((global::Core2.TypeMask.IsOptional(min) && global::Core2.TypeMask.IsOptional(m)) && global::Core2.TypeMask.IsOptional(max))
+			if ((global::ModelGraph.TypeMask.IsOptional(min) && global::ModelGraph.TypeMask.IsOptional(m)) && global::ModelGraph.TypeMask.IsOptional(max))
 			{
-				return global::Core2.TypeMask.TypedFull;
+				return global::ModelGraph.TypeMask.TypedFull;
 			}
 			return global::CodeDomAdapters.CounterDefaults.Error;
 		}
@@ -63,35 +63,35 @@ namespace ComputeNodes
 		/// order min, mode, max. The exception names that argument, so only the first bad argument
 		/// is reported.
 		/// </summary>
-		private global::Core2.TypeMask EvaluateExpression(global::Core2.TypeMask min, global::Core2.TypeMask m, global::Core2.TypeMask max)
+		private global::ModelGraph.TypeMask EvaluateExpression(global::ModelGraph.TypeMask min, global::ModelGraph.TypeMask m, global::ModelGraph.TypeMask max)
 		{
-			if (!global::Core2.TypeMask.IsOptional(min))
+			if (!global::ModelGraph.TypeMask.IsOptional(min))
 			{
 				throw new global::CacheMetricExpressions.InvalidTermException(this._min, "Expected the first argument to be a scalar expression");
 			}
-			if (!global::Core2.TypeMask.IsOptional(m))
+			if (!global::ModelGraph.TypeMask.IsOptional(m))
 			{
 				throw new global::CacheMetricExpressions.InvalidTermException(this._mode, "Expected the second argument to be a scalar expression");
 			}
-			if (!global::Core2.TypeMask.IsOptional(max))
+			if (!global::ModelGraph.TypeMask.IsOptional(max))
 			{
 				throw new global::CacheMetricExpressions.InvalidTermException(this._max, "Expected the third argument to be a scalar expression");
 			}
-			return global::Core2.TypeMask.TypedFull;
+			return global::ModelGraph.TypeMask.TypedFull;
 		}
 		
-		public override global::Core2.Marker ToDescriptor()
+		public override global::ModelGraph.Marker ToDescriptor()
 		{
-			return new global::Core2.Marker(
+			return new global::ModelGraph.Marker(
 				this.EvaluateScalar(
 					this._min.Simplify().Options(), 
 					this._mode.Simplify().Options(), 
 					this._max.Simplify().Options()));
 		}
 		
-		public override global::Core2.Marker ToReference()
+		public override global::ModelGraph.Marker ToReference()
 		{
-			return new global::Core2.Marker(
+			return new global::ModelGraph.Marker(
 				this.EvaluateExpression(
 					this._min.Normalize().Options(), 
 					this._mode.Normalize().Options(), 
@@ -106,33 +106,33 @@ namespace ComputeNodes
 			return string.Format("simulation.Bind({0}, function(m1) {{\n  return simulation.Bind({1}, function(m2) {{\n    return simulation.Bind({2}, function(m3) {{\n      return simulation.Return (TranslationOptionModule.TriangularStream(m1, m2, m3));\n    }})\n  }})\n}})", this._min.Describe(currentSimulationName), this._mode.Describe(currentSimulationName), this._max.Describe(currentSimulationName));
 		}
 		
-		public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes context)
+		public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes context)
 		{
 			return new TriangularStream.TriangularCodeGen(this, context);
 		}
 		
-		public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
+		public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
 		{
 			return new TriangularStream.TriangularCodeGen(this, context, args);
 		}
 		
-		public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit, int tuples)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit, int tuples)
 		{
 		}
 		
-		public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
@@ -168,7 +168,7 @@ namespace ComputeNodes
 			private readonly global::CacheMetricExpressions.IRoundOperator _mode;
 			private readonly global::CacheMetricExpressions.IRoundOperator _max;
 			
-			public TriangularCodeGen(global::ComputeNodes.TriangularStream outer, global::Core2.SimulationCodeTypes context)
+			public TriangularCodeGen(global::ComputeNodes.TriangularStream outer, global::ModelGraph.SimulationCodeTypes context)
 			{
 				// Each argument's generator must implement IRoundOperator; otherwise the cast
 				// throws InvalidCastException here, at construction, not at Render.
@@ -177,14 +177,14 @@ namespace ComputeNodes
 				this._max = (global::CacheMetricExpressions.IRoundOperator)outer._max.CreateExpression(context);
 			}
 			
-			public TriangularCodeGen(global::ComputeNodes.TriangularStream outer, global::Core2.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
+			public TriangularCodeGen(global::ComputeNodes.TriangularStream outer, global::ModelGraph.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
 			{
 				this._min = (global::CacheMetricExpressions.IRoundOperator)outer._min.CreateIndexedExpression(context, args);
 				this._mode = (global::CacheMetricExpressions.IRoundOperator)outer._mode.CreateIndexedExpression(context, args);
 				this._max = (global::CacheMetricExpressions.IRoundOperator)outer._max.CreateIndexedExpression(context, args);
 			}
 			
-			public virtual System.CodeDom.CodeExpression GetInitExpression(global::Core2.SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression GetInitExpression(global::ModelGraph.SimulationCodeTypes context)
 			{
 				return global::CacheMetricExpressions.RandomTriangularMapBuilder.BuildRandomTriangularMap(context, this._min, this._mode, this._max);
 			}
@@ -197,12 +197,12 @@ namespace ComputeNodes
 	/// </summary>
 	public class UnlinkBlock : global::App.CodeGeneration.ComputeNodeBase
 	{
-		private readonly global::Core2.DataUnit _value;
-		private readonly global::Core2.DataUnit _chain;
-		private readonly global::Core2.DataUnit _block;
-		private readonly global::Core2.DataUnit _entity;
+		private readonly global::ModelGraph.DataUnit _value;
+		private readonly global::ModelGraph.DataUnit _chain;
+		private readonly global::ModelGraph.DataUnit _block;
+		private readonly global::ModelGraph.DataUnit _entity;
 		
-		public UnlinkBlock(global::Core2.DataUnit value, global::Core2.DataUnit chain, global::Core2.DataUnit block, global::Core2.DataUnit entity)
+		public UnlinkBlock(global::ModelGraph.DataUnit value, global::ModelGraph.DataUnit chain, global::ModelGraph.DataUnit block, global::ModelGraph.DataUnit entity)
 		{
 			this._value = value;
 			this._chain = chain;
@@ -210,12 +210,12 @@ namespace ComputeNodes
 			this._entity = entity;
 		}
 		
-		public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
 		{
 			return new global::App.Blocks.ExpressionBuilder().Append(unit);
 		}
 		
-		public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit unit)
 		{
 			// Trace.Assert is compiled only when TRACE is defined, which the #define at the top of
 			// the file ensures. The unit passed in must be the very object given as value, not an
@@ -230,41 +230,41 @@ namespace ComputeNodes
 			return this;
 		}
 		
-		private global::Core2.TypeMask EvaluateScalar(global::Core2.TypeMask stamp)
+		private global::ModelGraph.TypeMask EvaluateScalar(global::ModelGraph.TypeMask stamp)
 		{
 			// The chain's mask must be cached and its qualifier full or optional. Any other mask
 			// fails here, and in EvaluateExpression as well.
-			if (global::Core2.TypeMask.IsCached(stamp))
+			if (global::ModelGraph.TypeMask.IsCached(stamp))
 			{
-				if (global::Core2.Qualifier.IsFull(stamp.GetQualifier()) || global::Core2.Qualifier.IsOptional(stamp.GetQualifier()))
+				if (global::ModelGraph.Qualifier.IsFull(stamp.GetQualifier()) || global::ModelGraph.Qualifier.IsOptional(stamp.GetQualifier()))
 				{
-					return global::Core2.TypeMask.TaggedOptional;
+					return global::ModelGraph.TypeMask.TaggedOptional;
 				}
 			}
 			return global::CodeDomAdapters.CounterDefaults.Error;
 		}
 		
-		private global::Core2.TypeMask EvaluateExpression(global::Core2.TypeMask stamp)
+		private global::ModelGraph.TypeMask EvaluateExpression(global::ModelGraph.TypeMask stamp)
 		{
-			if (global::Core2.TypeMask.IsCached(stamp))
+			if (global::ModelGraph.TypeMask.IsCached(stamp))
 			{
-				if (global::Core2.Qualifier.IsFull(stamp.GetQualifier()) || global::Core2.Qualifier.IsOptional(stamp.GetQualifier()))
+				if (global::ModelGraph.Qualifier.IsFull(stamp.GetQualifier()) || global::ModelGraph.Qualifier.IsOptional(stamp.GetQualifier()))
 				{
-					return global::Core2.TypeMask.TaggedOptional;
+					return global::ModelGraph.TypeMask.TaggedOptional;
 				}
 			}
 			// The exception is attached to the chain unit, since that is the only value inspected.
 			throw new global::CacheMetricExpressions.InvalidUnitException(this._chain, "Expected the LinkChain entity");
 		}
 		
-		public override global::Core2.Marker ToDescriptor()
+		public override global::ModelGraph.Marker ToDescriptor()
 		{
-			return new global::Core2.Marker(this.EvaluateScalar(this._chain.GetStyle().Options()));
+			return new global::ModelGraph.Marker(this.EvaluateScalar(this._chain.GetStyle().Options()));
 		}
 		
-		public override global::Core2.Marker ToReference()
+		public override global::ModelGraph.Marker ToReference()
 		{
-			return new global::Core2.Marker(this.EvaluateExpression(this._chain.GetStyle().Options()));
+			return new global::ModelGraph.Marker(this.EvaluateExpression(this._chain.GetStyle().Options()));
 		}
 		
 		public override string Translate(string currentSimulationName)
@@ -275,33 +275,33 @@ namespace ComputeNodes
 			return string.Format("simulation.Bind({0}.get_Map().eval().get_Item({1}), function(c) {{\n  var x = simulation.Delay(function() {{ return {0}.get_Map().eval().get_Item({2}); }});\n  return simulation.Return(TranslationOptionModule.UnlinkBlock (c, x));\n}})", currentSimulationName, this._chain.GetId(), this._block.GetId());
 		}
 		
-		public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes context)
+		public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes context)
 		{
 			return new global::ComputeNodes.UnlinkBlock.UnlinkBlockCodeGen(this, context);
 		}
 		
-		public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
+		public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
 		{
 			return new global::ComputeNodes.UnlinkBlock.UnlinkBlockCodeGen(this, context, args);
 		}
 		
-		public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit, int tuples)
+		public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit, int tuples)
 		{
 		}
 		
-		public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
-		public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+		public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 		{
 		}
 		
@@ -326,7 +326,7 @@ namespace ComputeNodes
 			private readonly global::CacheMetricExpressions.ILogOperator _chain;
 			private readonly global::CacheMetricExpressions.ISubtractOperator _block;
 			
-			public UnlinkBlockCodeGen(global::ComputeNodes.UnlinkBlock outer, global::Core2.SimulationCodeTypes context)
+			public UnlinkBlockCodeGen(global::ComputeNodes.UnlinkBlock outer, global::ModelGraph.SimulationCodeTypes context)
 			{
 				// Code is built from the units' values, not the units. The casts throw if those
 				// generators lack ILogOperator or ISubtractOperator.
@@ -334,13 +334,13 @@ namespace ComputeNodes
 				this._block = (global::CacheMetricExpressions.ISubtractOperator)outer._block.GetValue().CreateExpression(context);
 			}
 			
-			public UnlinkBlockCodeGen(global::ComputeNodes.UnlinkBlock outer, global::Core2.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
+			public UnlinkBlockCodeGen(global::ComputeNodes.UnlinkBlock outer, global::ModelGraph.SimulationCodeTypes context, System.CodeDom.CodeExpression[] args)
 			{
 				this._chain = (global::CacheMetricExpressions.ILogOperator)outer._chain.GetValue().CreateIndexedExpression(context, args);
 				this._block = (global::CacheMetricExpressions.ISubtractOperator)outer._block.GetValue().CreateIndexedExpression(context, args);
 			}
 			
-			public virtual System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes context)
+			public virtual System.CodeDom.CodeExpression Render(global::ModelGraph.SimulationCodeTypes context)
 			{
 				return global::CacheMetricExpressions.UnlinkBuilder.BuildUnlink(context, this._chain, this._block);
 			}
@@ -359,26 +359,26 @@ namespace ComputeNodes
 				this._owner = unlink;
 			}
 			
-			public override global::CodeDomAdapters.CodeGenerator Append(global::Core2.DataUnit unit)
+			public override global::CodeDomAdapters.CodeGenerator Append(global::ModelGraph.DataUnit unit)
 			{
 				throw new global::System.InvalidOperationException();
 			}
 			
-			public override global::CodeDomAdapters.CodeGenerator Prepend(global::Core2.DataUnit unit)
+			public override global::CodeDomAdapters.CodeGenerator Prepend(global::ModelGraph.DataUnit unit)
 			{
 				// Only the owner's entity unit, by reference, may be prepended.
 				global::System.Diagnostics.Trace.Assert(object.ReferenceEquals(unit, this._owner._entity), "unit == unlink.entity");
 				return this;
 			}
 			
-			public override global::Core2.Marker ToDescriptor()
+			public override global::ModelGraph.Marker ToDescriptor()
 			{
-				return new global::Core2.Marker(global::Core2.TypeMask.Volatile);
+				return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Volatile);
 			}
 			
-			public override global::Core2.Marker ToReference()
+			public override global::ModelGraph.Marker ToReference()
 			{
-				return new global::Core2.Marker(global::Core2.TypeMask.Volatile);
+				return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Volatile);
 			}
 			
 			public override string Translate(string currentSimulationName)
@@ -386,23 +386,23 @@ namespace ComputeNodes
 				return "simulation.Return(TranslationOptionModule.None())";
 			}
 			
-			public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+			public override void EmitMember(System.CodeDom.CodeTypeMemberCollection typeNamespace, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 			{
 			}
 			
-			public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+			public override void EmitStatements(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 			{
 			}
 			
-			public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit, int tuples)
+			public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit, int tuples)
 			{
 			}
 			
-			public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+			public override void EmitInitialization(System.CodeDom.CodeStatementCollection fileLine, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 			{
 			}
 			
-			public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::Core2.SimulationCodeTypes context, global::Core2.CodeGenOptions unit)
+			public override void EmitFinalization(System.CodeDom.CodeStatementCollection traversedStatements, global::ModelGraph.SimulationCodeTypes context, global::ModelGraph.CodeGenOptions unit)
 			{
 			}
 			

@@ -7,7 +7,7 @@ using App.CodeGeneration;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheHoldingMetrics;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

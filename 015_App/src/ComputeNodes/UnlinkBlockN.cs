@@ -4,7 +4,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using ModelExpressions;

@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 using App.CodeGeneration;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace ComputeNodes
 {

@@ -18,14 +18,14 @@ namespace Core
 			// Built once so the three iterator classes get the same parameter list.
 			var parameters = Model.SimulationModelGenerator.BuildParameterList(domain);
 			// One symbol table is shared by the model class and all three iterators.
-			Core2.SimulationCodeTypes symbols = new Core2.SimulationCodeTypes();
+			ModelGraph.SimulationCodeTypes symbols = new ModelGraph.SimulationCodeTypes();
 
 			CodeNamespace ns = new CodeNamespace();
 			ns.Name = "RenreNex.Lang.Simulations.Auto";
 			ns.Types.Add(Model.SimulationModelGenerator.GenerateModel(domain, symbols, name));
-			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, Core2.CodeGenOptions.A, parameters, name));
-			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, Core2.CodeGenOptions.a, parameters, name));
-			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, Core2.CodeGenOptions.B, parameters, name));
+			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, ModelGraph.CodeGenOptions.A, parameters, name));
+			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, ModelGraph.CodeGenOptions.a, parameters, name));
+			ns.Types.Add(Model.SimulationIteratorGenerator.CreateIteratorClass(domain, symbols, ModelGraph.CodeGenOptions.B, parameters, name));
 
 			CodeCompileUnit unit = new CodeCompileUnit();
 			unit.Namespaces.Add(ns);

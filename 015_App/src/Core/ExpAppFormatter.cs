@@ -1,6 +1,6 @@
 using System;
 using System.Resources;
-using Core2;
+using ModelGraph;
 using App.Expressions;
 
 namespace Core

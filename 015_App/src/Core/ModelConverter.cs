@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Blocks;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Model;
 using App.Expressions;
 

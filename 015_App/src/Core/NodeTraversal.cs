@@ -1,5 +1,5 @@
 using App.Expressions;
-using Core2;
+using ModelGraph;
 
 namespace Core
 {
@@ -13,11 +13,11 @@ namespace Core
             ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
             // ContainsKeyMaybe can return null; if any of the five names is absent, the matching
             // InitEnvironment call below throws a NullReferenceException.
-            DataUnit initVar = P.Children().Item(Core2.ResourceStrings.ThirdString);
-            DataUnit initConstVar = P.Children().Item(Core2.ResourceStrings.FirstString);
-            DataUnit specsVar = P.Children().Item(Core2.ResourceStrings.SecondString);
-            DataUnit runVar = P.Children().Item(Core2.ResourceStrings.FourthString);
-            DataUnit finalVar = P.Children().Item(Core2.ResourceStrings.SeventhString);
+            DataUnit initVar = P.Children().Item(ModelGraph.ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.Children().Item(ModelGraph.ResourceStrings.FirstString);
+            DataUnit specsVar = P.Children().Item(ModelGraph.ResourceStrings.SecondString);
+            DataUnit runVar = P.Children().Item(ModelGraph.ResourceStrings.FourthString);
+            DataUnit finalVar = P.Children().Item(ModelGraph.ResourceStrings.SeventhString);
             // The five units are initialised in this fixed order; DetachAll frees them in the same
             // order, not the reverse.
             initVar.GetActivations().Insert(E);
@@ -30,11 +30,11 @@ namespace Core
         public static void DetachAll(Domain E)
         {
             ChangeArgs P = E.Owner().GetOpenedView().GetClosedView();
-            DataUnit initVar = P.Children().Item(Core2.ResourceStrings.ThirdString);
-            DataUnit initConstVar = P.Children().Item(Core2.ResourceStrings.FirstString);
-            DataUnit specsVar = P.Children().Item(Core2.ResourceStrings.SecondString);
-            DataUnit runVar = P.Children().Item(Core2.ResourceStrings.FourthString);
-            DataUnit finalVar = P.Children().Item(Core2.ResourceStrings.SeventhString);
+            DataUnit initVar = P.Children().Item(ModelGraph.ResourceStrings.ThirdString);
+            DataUnit initConstVar = P.Children().Item(ModelGraph.ResourceStrings.FirstString);
+            DataUnit specsVar = P.Children().Item(ModelGraph.ResourceStrings.SecondString);
+            DataUnit runVar = P.Children().Item(ModelGraph.ResourceStrings.FourthString);
+            DataUnit finalVar = P.Children().Item(ModelGraph.ResourceStrings.SeventhString);
             // Mirrors AttachAll: every environment initialised there is freed here for the same
             // domain.
             initVar.GetActivations().RemoveAt(E);
@@ -74,27 +74,27 @@ namespace Core
         {
             // Each accessor below resolves one fixed resource name through FindNamed, so each
             // returns null when that name is not defined.
-            return FindNamed(m, Core2.ResourceStrings.ThirdString);
+            return FindNamed(m, ModelGraph.ResourceStrings.ThirdString);
         }
 
         public static DataUnit GetParent(Domain m)
         {
-            return FindNamed(m, Core2.ResourceStrings.FirstString);
+            return FindNamed(m, ModelGraph.ResourceStrings.FirstString);
         }
 
         public static DataUnit GetChild(Domain m)
         {
-            return FindNamed(m, Core2.ResourceStrings.SecondString);
+            return FindNamed(m, ModelGraph.ResourceStrings.SecondString);
         }
 
         public static DataUnit GetSibling(Domain m)
         {
-            return FindNamed(m, Core2.ResourceStrings.FourthString);
+            return FindNamed(m, ModelGraph.ResourceStrings.FourthString);
         }
 
         public static DataUnit GetLeaf(Domain m)
         {
-            return FindNamed(m, Core2.ResourceStrings.SeventhString);
+            return FindNamed(m, ModelGraph.ResourceStrings.SeventhString);
         }
     }
 }

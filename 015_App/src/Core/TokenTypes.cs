@@ -270,11 +270,11 @@ namespace Core
 	/// </summary>
 	public interface IExpressionWriter
 	{
-		global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types);
+		global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes types);
 		/// <summary>
 		/// The arguments are CodeDom expressions that are already built, one for each index the
 		/// generator takes.
 		/// </summary>
-		global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] arguments);
+		global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] arguments);
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheMetricExpressions;
 using CacheHoldingMetrics;
 using Model;
@@ -15,9 +15,9 @@ namespace Expressions
 	/// </summary>
 	public partial class ArrayDimension : App.Expressions.SamplingTermBase
 	{
-		private global::Core2.TypeMask arrayType;
+		private global::ModelGraph.TypeMask arrayType;
 		private int dimension;
-		private global::Core2.Tag kind;
+		private global::ModelGraph.Tag kind;
 		private global::CodeDomAdapters.Expression array;
 		/// <summary>
 		/// Creates a new expression

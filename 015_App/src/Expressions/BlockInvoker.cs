@@ -2,7 +2,7 @@ namespace Expressions;
 
 using System.CodeDom;
 using CacheMetricExpressions;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using Core;
 using App.Blocks;

@@ -1,7 +1,7 @@
 using System;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheMetricExpressions;
 using CacheHoldingMetrics;
 
@@ -13,7 +13,7 @@ namespace Expressions
 	public partial class MapReference : App.Expressions.SamplingTermBase
 	{
 		private global::CodeDomAdapters.Expression cachedExpression;
-		private global::Core2.DataUnit target;
+		private global::ModelGraph.DataUnit target;
 		/// <summary>
 		/// Creates a new state reference.
 		/// </summary>

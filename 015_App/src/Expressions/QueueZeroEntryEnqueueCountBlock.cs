@@ -14,7 +14,7 @@ namespace Expressions
         /// <summary>
         /// Plain evaluation gives the constant 0. The assert rejects a plain transact space.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Functions2.ConstantReturn(0).Derivative(unit);
@@ -25,18 +25,18 @@ namespace Expressions
         /// its value is set, and holds QueueZeroEntryEnqueueCount. The caller gets a reference to
         /// it.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-zero-entry-enqueue-count-";
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
-            child.SetCategory(Core2.Status.Value4);
+            child.SetCategory(ModelGraph.Status.Value4);
             child.SetValue(new App.Blocks.QueueZeroEntryEnqueueCount(this.queue));
             return new MapReference(child);
         }

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.CodeDom;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheMetricExpressions;
 using CacheHoldingMetrics;
 using Model;

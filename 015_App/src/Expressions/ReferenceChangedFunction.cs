@@ -1,6 +1,6 @@
 using System.CodeDom;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using CacheMetricExpressions;
 using CacheHoldingMetrics;
 using Model;

@@ -1,7 +1,7 @@
 using App.Expressions;
 using App.Facility;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace Expressions
 {

@@ -3,7 +3,7 @@ namespace Expressions;
 using System;
 using CacheMetricExpressions;
 using Models;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.Blocks;
 using App.Expressions;

@@ -1,6 +1,6 @@
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Models;
 
 namespace Expressions

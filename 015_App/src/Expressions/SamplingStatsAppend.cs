@@ -3,7 +3,7 @@ using App.Expressions;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace Expressions
 {

@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
@@ -111,7 +111,7 @@ namespace Expressions {
 
     public partial class BlockGeneratorBySignal : SamplingTermBase {
 		private global::CodeDomAdapters.Expression Signal;
-		private global::Core2.DataUnit Symbol;
+		private global::ModelGraph.DataUnit Symbol;
         /// <summary>
         /// A Symbol of null marks a term that has not yet been bound to a DataUnit; Derivative and
         /// Gradient always return a copy bound to p.

@@ -3,7 +3,7 @@ using System;
 using App.Evaluation;
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace Expressions
 {

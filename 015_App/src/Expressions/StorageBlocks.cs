@@ -3,7 +3,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using CodeDomAdapters;
 using CacheHoldingMetrics;

@@ -1,6 +1,6 @@
 namespace Model
 {
-	using Core2;
+	using ModelGraph;
 	using Models;
 
 	public partial class ArrayQuery

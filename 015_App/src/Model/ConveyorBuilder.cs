@@ -8,7 +8,7 @@ namespace Model
 	using Blocks2;
 	using CodeDomAdapters;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using Expressions;
 	using ModelExpressions;
 	using Models;

@@ -7,8 +7,8 @@ using App.Expressions;
 using CacheMetricExpressions;
 using ComputeNodes;
 using Core;
-using Core2;
-using ResourceStrings = Core2.ResourceStrings;
+using ModelGraph;
+using ResourceStrings = ModelGraph.ResourceStrings;
 
 namespace Model
 {

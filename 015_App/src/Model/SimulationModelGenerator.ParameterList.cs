@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using App.Expressions;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 
 /// <summary>
 /// Represents a factory of C# simulation models.

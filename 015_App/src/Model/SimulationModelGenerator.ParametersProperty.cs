@@ -1,7 +1,7 @@
 namespace Model;
 
 using System.CodeDom;
-using Core2;
+using ModelGraph;
 
 /// <summary>
 /// Represents a factory of C# simulation models.

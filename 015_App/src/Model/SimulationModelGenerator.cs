@@ -5,7 +5,7 @@ using System.CodeDom;
 using App.Expressions;
 using CacheMetricExpressions;
 using ComputeNodes;
-using Core2;
+using ModelGraph;
 using RenreNex.Lang.Simulations.Parameters;
 
 /// <summary>

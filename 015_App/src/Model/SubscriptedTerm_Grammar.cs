@@ -14,7 +14,7 @@ namespace Model
 	using App.Facility;
 	using CodeDomAdapters;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using Models;
 	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

@@ -8,7 +8,7 @@ namespace Model
 	using CacheMetricExpressions;
 	using CodeDomAdapters;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 	/// <summary>

@@ -9,13 +9,13 @@ namespace Model
 		/// The pair is fixed at construction, because there are no setters and the fields are only
 		/// assigned in the constructor.
 		/// </summary>
-		private Core2.DataUnit first;
-		private Core2.DataUnit second;
+		private ModelGraph.DataUnit first;
+		private ModelGraph.DataUnit second;
 
 		/// <summary>
 		/// Returns the first data unit.
 		/// </summary>
-		public Core2.DataUnit First ()
+		public ModelGraph.DataUnit First ()
 		{
 			// Returns the unit exactly as it was passed in, which may be null.
 			return this.first;
@@ -24,7 +24,7 @@ namespace Model
 		/// <summary>
 		/// Returns the second data unit.
 		/// </summary>
-		public Core2.DataUnit Second ()
+		public ModelGraph.DataUnit Second ()
 		{
 			return this.second;
 		}
@@ -32,17 +32,17 @@ namespace Model
 		/// <summary>
 		/// Initializes a new instance of the class.
 		/// </summary>
-		public Core2.DataUnit GetFirstUnit ()
+		public ModelGraph.DataUnit GetFirstUnit ()
 		{
 			return this.first;
 		}
 
-		public Core2.DataUnit GetSecondUnit ()
+		public ModelGraph.DataUnit GetSecondUnit ()
 		{
 			return this.second;
 		}
 
-		public ValuePair (Core2.DataUnit first, Core2.DataUnit second)
+		public ValuePair (ModelGraph.DataUnit first, ModelGraph.DataUnit second)
 		{
 			this.first = first;
 			this.second = second;

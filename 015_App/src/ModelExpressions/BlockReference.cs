@@ -5,42 +5,42 @@ namespace ModelExpressions
 /// constructor.
 /// </summary>
 public class BlockReference : App.Expressions.ComputationFunction {
-  protected readonly Core2.UnitKey key;
+  protected readonly ModelGraph.UnitKey key;
   protected readonly string name;
 
-  public BlockReference(Core2.UnitKey key) {
+  public BlockReference(ModelGraph.UnitKey key) {
     this.key = key;
     this.name = (string) null;
   }
   public BlockReference(string name) {
-    this.key = (Core2.UnitKey) null;
+    this.key = (ModelGraph.UnitKey) null;
     this.name = name;
   }
-  protected virtual Core2.ChangeArgs ResolveScope(Core2.ChangeArgs context) {
+  protected virtual ModelGraph.ChangeArgs ResolveScope(ModelGraph.ChangeArgs context) {
     return context;
   }
   /// <summary>
   /// Inside a substituting scope the value is exposed as a system variable; otherwise a plain unit
   /// transfer is made.
   /// </summary>
-  protected virtual CodeDomAdapters.Expression CreateTransfer(Core2.DataUnit unit, Core2.DataUnit value) {
+  protected virtual CodeDomAdapters.Expression CreateTransfer(ModelGraph.DataUnit unit, ModelGraph.DataUnit value) {
     return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.InstanceExpression(value);
   }
 
-  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
-    Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
+  public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) {
+    ModelGraph.ChangeArgs context = this.ResolveScope(unit.GetContext());
     // A null key means the reference was built from a name.
-    Core2.DataUnit target = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
+    ModelGraph.DataUnit target = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     // Transform reads the target's initial unit, while BuildTransfer uses the target unit itself.
-    Core2.DataUnit valueArg = target.GetInitUnit();
+    ModelGraph.DataUnit valueArg = target.GetInitUnit();
     unit.GetInputs().F(valueArg);
     return this.CreateTransfer(target, valueArg);
   }
 
-  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
-    Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
-    Core2.DataUnit valueArg = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
-    Core2.DataUnit target = valueArg;
+  public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit) {
+    ModelGraph.ChangeArgs context = this.ResolveScope(unit.GetContext());
+    ModelGraph.DataUnit valueArg = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
+    ModelGraph.DataUnit target = valueArg;
     unit.GetInputs().F(valueArg);
     return this.CreateTransfer(target, valueArg);
   }

@@ -15,20 +15,20 @@ public class BlockTransfer : App.Expressions.ComputationFunction {
   /// <summary>
   /// Outside a transact the transfer is the identity block.
   /// </summary>
-  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) {
     return new App.Facility.IdentityBlock().Derivative(unit);
   }
-  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
-    Core2.ChangeArgs context = unit.GetContext();
+  public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit) {
+    ModelGraph.ChangeArgs context = unit.GetContext();
     long id = counter;
     ++counter;
     CodeDomAdapters.ChangeNotice blockActivity = new Models.TimerNode(context, "(transfer-block-" + id.ToString() + ")");
     // The delay node hangs off the caller's context; only its name derives from the block node.
     CodeDomAdapters.ChangeNotice delayActivity = new Models.ResultNode(unit.GetContext(), blockActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice transactActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)delayActivity, delayActivity.FullPath() + ".(transact)");
-    Core2.DataUnit valueArg = blockActivity.Value().b("(value)");
-    Core2.DataUnit blockArg = transactActivity.Value().b("(block)");
-    Core2.DataUnit entityArg = blockActivity.Value().b("(entity)");
+    CodeDomAdapters.ChangeNotice transactActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)delayActivity, delayActivity.FullPath() + ".(transact)");
+    ModelGraph.DataUnit valueArg = blockActivity.Value().b("(value)");
+    ModelGraph.DataUnit blockArg = transactActivity.Value().b("(block)");
+    ModelGraph.DataUnit entityArg = blockActivity.Value().b("(entity)");
     // Only the value is an input of the unit; the block and the entity are reached through the
     // transfer block.
     unit.GetInputs().F(valueArg);

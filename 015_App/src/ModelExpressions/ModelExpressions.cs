@@ -29,7 +29,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             global::CodeDomAdapters.Expression[] args1 = new global::CodeDomAdapters.Expression [this.bmn.Length];
 
@@ -44,7 +44,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             global::CodeDomAdapters.Expression[] args1 = new global::CodeDomAdapters.Expression [this.bmn.Length];
 
@@ -59,7 +59,7 @@ namespace ModelExpressions
         /// This is the tolerant form of InferType and follows the same rules. It returns
         /// CounterDefaults.a instead of throwing, for use during the initial pass.
         /// </summary>
-        private global::Core2.TypeMask TryInferType(global::CodeDomAdapters.ArrayValueType m)
+        private global::ModelGraph.TypeMask TryInferType(global::CodeDomAdapters.ArrayValueType m)
         {
             if (m == null) {
                 return global::CodeDomAdapters.CounterDefaults.a;
@@ -74,16 +74,16 @@ namespace ModelExpressions
             // The mask starts at SizedNested and is intersected with each argument's options in
             // turn. Every argument must stay Sized, and Nested survives only if every argument
             // keeps it.
-            global::Core2.TypeMask k = global::Core2.TypeMask.SizedNested;
+            global::ModelGraph.TypeMask k = global::ModelGraph.TypeMask.SizedNested;
 
             for (int i = 0; i < this.bmn.Length; i++) {
-                if (!global::Core2.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Simplify().Options()))) {
+                if (!global::ModelGraph.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Simplify().Options()))) {
                     return global::CodeDomAdapters.CounterDefaults.a;
                 }
             }
 
             // If any argument drops Nested, the result type is turned negative with ToNegative.
-            if (!global::Core2.TypeMask.IsNested(k)) {
+            if (!global::ModelGraph.TypeMask.IsNested(k)) {
                 return m.GetQualifier().ToNegative();
             } else {
                 return m.GetQualifier();
@@ -95,7 +95,7 @@ namespace ModelExpressions
         /// InvalidTermException on a null type or an arity mismatch, naming the computation. On a
         /// bad argument it names that argument.
         /// </summary>
-        private global::Core2.TypeMask InferType(global::CodeDomAdapters.ArrayValueType m)
+        private global::ModelGraph.TypeMask InferType(global::CodeDomAdapters.ArrayValueType m)
         {
             if (m == null) {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
@@ -105,15 +105,15 @@ namespace ModelExpressions
                 throw new global::CacheMetricExpressions.InvalidTermException(this.bmm); 
             }
 
-            global::Core2.TypeMask k = global::Core2.TypeMask.SizedNested;
+            global::ModelGraph.TypeMask k = global::ModelGraph.TypeMask.SizedNested;
 
             for (int i = 0; i < this.bmn.Length; i++) {
-                if (!global::Core2.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Simplify().Options()))) {
+                if (!global::ModelGraph.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Simplify().Options()))) {
                     throw new global::CacheMetricExpressions.InvalidTermException(this.bmn [i]);
                 }
             }
 
-            if (!global::Core2.TypeMask.IsNested(k)) {
+            if (!global::ModelGraph.TypeMask.IsNested(k)) {
                 return m.GetQualifier().ToNegative();
             } else {
                 return m.GetQualifier();
@@ -123,20 +123,20 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines the note.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
             // The computation's type is found with the same pass as the arguments. The cast to
             // ArrayValueType gives null for any other type, and null is then treated as an invalid
             // term.
-            return new global::Core2.Marker(this.TryInferType(this.bmm.Simplify().Options() as global::CodeDomAdapters.ArrayValueType));
+            return new global::ModelGraph.Marker(this.TryInferType(this.bmm.Simplify().Options() as global::CodeDomAdapters.ArrayValueType));
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines the note.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            return new global::Core2.Marker(this.InferType(this.bmm.Normalize().Options() as global::CodeDomAdapters.ArrayValueType));
+            return new global::ModelGraph.Marker(this.InferType(this.bmm.Normalize().Options() as global::CodeDomAdapters.ArrayValueType));
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace ModelExpressions
         /// </summary>
         public override string Describe(string v)
         {
-            string args = global::Core2.ResultFormatter.FormatList(
+            string args = global::ModelGraph.ResultFormatter.FormatList(
                 (from arg in this.bmn
                  select (string)(arg.Describe(v))).ToArray());
 
@@ -159,7 +159,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             // The cast requires the computation's generator to implement IIndexBinder. Any other
             // generator throws InvalidCastException here.
@@ -172,7 +172,7 @@ namespace ModelExpressions
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
         /// <param name="args">The output code expressions that correspond to the event streams of initial expression.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             global::App.Expressions.IIndexBinder o = (global::App.Expressions.IIndexBinder)this.bmm.CreateIndexedExpression(g, args);
             return o.BindArguments(g, this.RenderArguments(g, args));
@@ -182,7 +182,7 @@ namespace ModelExpressions
         /// Every argument is rendered with RenderNegated, which ThatBinding and TimeBinding render
         /// as an Int32 conversion. Each argument generator must therefore implement IRoundOperator.
         /// </summary>
-        private CodeExpression[] RenderArguments(global::Core2.SimulationCodeTypes s)
+        private CodeExpression[] RenderArguments(global::ModelGraph.SimulationCodeTypes s)
         {
             CodeExpression[] args = new CodeExpression [this.bmn.Length];
 
@@ -193,7 +193,7 @@ namespace ModelExpressions
             return args;
         }
 
-        private CodeExpression[] RenderArguments(global::Core2.SimulationCodeTypes s, CodeExpression[] e)
+        private CodeExpression[] RenderArguments(global::ModelGraph.SimulationCodeTypes s, CodeExpression[] e)
         {
             CodeExpression[] args = new CodeExpression [this.bmn.Length];
 
@@ -230,12 +230,12 @@ namespace ModelExpressions
     /// </summary>
     public partial class SystemVariable : global::App.Expressions.SamplingTermBase
     {
-        private global::Core2.DataUnit bmu;
+        private global::ModelGraph.DataUnit bmu;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="unit">A unit of computation that contains the node.</param>
-        public SystemVariable(global::Core2.DataUnit unit)
+        public SystemVariable(global::ModelGraph.DataUnit unit)
         {
             this.bmu = unit;
         }
@@ -243,7 +243,7 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines the node.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
             return this.bmu.GetStyle();
         }
@@ -251,7 +251,7 @@ namespace ModelExpressions
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines the node.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
             return this.bmu.GetStyle();
         }
@@ -260,7 +260,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // A substitution may only move between units in the same scope. The check comes first,
             // so a foreign unit never reaches GetInputs().
@@ -275,7 +275,7 @@ namespace ModelExpressions
                     throw new ArgumentException ("The substitute index is invalid");
                 }
 
-                global::Core2.DataUnit unit2 = this.bmu.GetInitUnit();
+                global::ModelGraph.DataUnit unit2 = this.bmu.GetInitUnit();
                 // The init unit is recorded as an input of the target even when it is the
                 // referenced unit itself.
                 unit.GetInputs().F(unit2);
@@ -307,7 +307,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             if (unit.GetScope() != this.bmu.GetScope()) {
                 throw new ArgumentException("The system of equations must be the same");
@@ -348,7 +348,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return this.bmu.GetValue().CreateExpression(g);
         }
@@ -358,7 +358,7 @@ namespace ModelExpressions
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
         /// <param name="args">The output code expressions that correspond to the event streams.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return this.bmu.GetValue().CreateIndexedExpression(g, args);
         }
@@ -378,13 +378,13 @@ namespace ModelExpressions
     public partial class StepExpression : global::App.Expressions.SamplingTermBase
     {
         private global::CodeDomAdapters.Expression bmw;
-        private global::Core2.Unit2 bmv;
+        private global::ModelGraph.Unit2 bmv;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="op">The operation.</param>
         /// <param name="arg">The argument of this operation.</param>
-        public StepExpression(global::Core2.Unit2 op, global::CodeDomAdapters.Expression arg)
+        public StepExpression(global::ModelGraph.Unit2 op, global::CodeDomAdapters.Expression arg)
         {
             this.bmv = op;
             this.bmw = arg;
@@ -394,7 +394,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.StepExpression(this.bmv, this.bmw.Derivative(unit));
         }
@@ -403,7 +403,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.StepExpression(this.bmv, this.bmw.Gradient(unit));
         }
@@ -412,38 +412,38 @@ namespace ModelExpressions
         /// The argument must be Shared, which the InferType message describes as a table reference.
         /// The result is always Bounded.
         /// </summary>
-        private global::Core2.TypeMask TryInferType(global::Core2.TypeMask m)
+        private global::ModelGraph.TypeMask TryInferType(global::ModelGraph.TypeMask m)
         {
-            if (!global::Core2.TypeMask.IsShared(m)) {
+            if (!global::ModelGraph.TypeMask.IsShared(m)) {
                 return global::CodeDomAdapters.CounterDefaults.a;
             }
 
-            return global::Core2.TypeMask.Bounded;
+            return global::ModelGraph.TypeMask.Bounded;
         }
 
-        private global::Core2.TypeMask InferType(global::Core2.TypeMask m)
+        private global::ModelGraph.TypeMask InferType(global::ModelGraph.TypeMask m)
         {
-            if (!global::Core2.TypeMask.IsShared(m)) {
+            if (!global::ModelGraph.TypeMask.IsShared(m)) {
                 throw new global::CacheMetricExpressions.InvalidTermException(this, "The argument must be a table reference");
             }
 
-            return global::Core2.TypeMask.Bounded;
+            return global::ModelGraph.TypeMask.Bounded;
         }
 
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
-            return new global::Core2.Marker(this.TryInferType(this.bmw.Simplify().Options()));
+            return new global::ModelGraph.Marker(this.TryInferType(this.bmw.Simplify().Options()));
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            return new global::Core2.Marker(this.InferType(this.bmw.Normalize().Options()));
+            return new global::ModelGraph.Marker(this.InferType(this.bmw.Normalize().Options()));
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return new global::ModelExpressions.StepExpression.StepBinding(this, g);
         }
@@ -469,7 +469,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return new global::ModelExpressions.StepExpression.StepBinding(this, g, args);
         }
@@ -482,7 +482,7 @@ namespace ModelExpressions
             // Only Value0, which prints as "step", is supported. Any other operation throws, both
             // here and in RenderArgs.
             switch (this.bmv) {
-                case global::Core2.Unit2.Value0:
+                case global::ModelGraph.Unit2.Value0:
                     return "step (" + this.bmw + ")";
                 default:
                     throw new InvalidOperationException();
@@ -501,7 +501,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generation visitor.</param>
-            public StepBinding(global::ModelExpressions.StepExpression op, global::Core2.SimulationCodeTypes g)
+            public StepBinding(global::ModelExpressions.StepExpression op, global::ModelGraph.SimulationCodeTypes g)
                 : this(op, g, null)
             {
             }
@@ -512,7 +512,7 @@ namespace ModelExpressions
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generation visitor.</param>
             /// <param name="args">The output code expressions that correspond to the event streams.</param>
-            public StepBinding(global::ModelExpressions.StepExpression op, global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+            public StepBinding(global::ModelExpressions.StepExpression op, global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
             {
                 this.bmx = op;
                 this.bmy = args;
@@ -521,7 +521,7 @@ namespace ModelExpressions
             /// <summary>
             /// Computes the specified term and returns the result.
             /// </summary>
-            private global::Core.ICodeGenerator CreateArgumentGenerator(global::Core2.SimulationCodeTypes g)
+            private global::Core.ICodeGenerator CreateArgumentGenerator(global::ModelGraph.SimulationCodeTypes g)
             {
                 // A null argument array means the unindexed constructor was used, so the table
                 // argument is generated without indices.
@@ -536,7 +536,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
             /// <param name="args">The target expressions.</param>
-            public virtual CodeExpression RenderArgs(global::Core2.SimulationCodeTypes g, global::CacheMetricExpressions.IRoundOperator[] args)
+            public virtual CodeExpression RenderArgs(global::ModelGraph.SimulationCodeTypes g, global::CacheMetricExpressions.IRoundOperator[] args)
             {
                 // The step function takes exactly one argument, which becomes the third argument
                 // of BuiltInFunctions.Transform.
@@ -545,7 +545,7 @@ namespace ModelExpressions
                 }
 
                 switch (this.bmx.bmv) {
-                    case global::Core2.Unit2.Value0:
+                    case global::ModelGraph.Unit2.Value0:
                         // The cast requires the table argument's generator to be a table translator.
                         // Its X and Y references become the first two arguments of Transform.
                         global::CacheMetricExpressions.TranslatorBase c = (global::CacheMetricExpressions.TranslatorBase)this.CreateArgumentGenerator(g);
@@ -584,7 +584,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             return this.CreateUnit(unit);
         }
@@ -593,17 +593,17 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             return this.CreateUnit(unit);
         }
 
-        private global::CodeDomAdapters.Expression CreateUnit(global::Core2.DataUnit unit)
+        private global::CodeDomAdapters.Expression CreateUnit(global::ModelGraph.DataUnit unit)
         {
-            global::Core2.ChangeArgs s = unit.GetContext();
+            global::ModelGraph.ChangeArgs s = unit.GetContext();
             // The static counter gives each unit a distinct name within the process. It starts at
             // 1 and is never reset, so the numbers keep growing across translations.
-            global::Core2.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().b("(value)");
             // The new unit is registered as an input of the calling unit before it gets its value.
             // Derivative and Gradient both go through here, so both create a fresh unit on every
             // call.
@@ -774,7 +774,7 @@ namespace ModelExpressions
         /// Substitutes the terms with new expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // Derivative ignores the count and the stream and always yields an empty stream. Only
             // Gradient builds a take node.
@@ -785,11 +785,11 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
-            global::Core2.ChangeArgs s = unit.GetContext();
+            global::ModelGraph.ChangeArgs s = unit.GetContext();
             // The take node's name is numbered from the static counter A, which starts at 1.
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::ComputeNodes.i(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
@@ -826,13 +826,13 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // In Derivative, the terminate computation is wrapped in a ReferenceComputation on the
             // new unit's init unit. Gradient instead marks the unit with Status.Value4 and stores
             // the computation directly.
-            global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.ChangeArgs s = unit.GetContext();
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
             unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.TerminateBlock()));
             return new global::Expressions.MapReference(unit2);
@@ -842,12 +842,12 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
-            global::Core2.ChangeArgs s = unit.GetContext();
-            global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.ChangeArgs s = unit.GetContext();
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
-            unit2.SetCategory(global::Core2.Status.Value4);
+            unit2.SetCategory(global::ModelGraph.Status.Value4);
             unit2.SetValue(new global::ComputeNodes.TerminateBlock());
             return new global::Expressions.MapReference(unit2);
         }
@@ -872,7 +872,7 @@ namespace ModelExpressions
     public partial class ThatExpression : global::App.Expressions.SamplingTermBase
     {
         private string bnh;
-        private global::Core2.DataUnit bng;
+        private global::ModelGraph.DataUnit bng;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -888,7 +888,7 @@ namespace ModelExpressions
         /// </summary>
         /// <param name="unit">The unit of computation.</param>
         /// <param name="attrName">The name of attribute.</param>
-        public ThatExpression(global::Core2.DataUnit unit, string attrName)
+        public ThatExpression(global::ModelGraph.DataUnit unit, string attrName)
         {
             this.bng = unit;
             this.bnh = attrName;
@@ -898,7 +898,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // The original unit is dropped and the term is rebound to the unit being translated.
             // The attribute name is kept.
@@ -909,7 +909,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.ThatExpression(unit, this.bnh);
         }
@@ -917,19 +917,19 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
             // The attribute type is always Optional, without looking at the attribute, so no type
             // error is raised here.
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional);
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional);
         }
 
         /// <summary>
@@ -946,7 +946,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return new global::ModelExpressions.ThatExpression.ThatBinding(this, g);
         }
@@ -955,7 +955,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return new global::ModelExpressions.ThatExpression.ThatBinding(this, g, args);
         }
@@ -979,7 +979,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
-            public ThatBinding(global::ModelExpressions.ThatExpression op, global::Core2.SimulationCodeTypes g)
+            public ThatBinding(global::ModelExpressions.ThatExpression op, global::ModelGraph.SimulationCodeTypes g)
             {
                 // Only the attribute name is captured. The generator and the index arguments are
                 // not used by this binding.
@@ -992,7 +992,7 @@ namespace ModelExpressions
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
             /// <param name="args">The target expressions.</param>
-            public ThatBinding(global::ModelExpressions.ThatExpression op, global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+            public ThatBinding(global::ModelExpressions.ThatExpression op, global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
             {
                 this.A = op.bnh;
             }
@@ -1001,7 +1001,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression Render5(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression Render5(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.MapLookupConverter.ToDouble(this.A);
             }
@@ -1010,7 +1010,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderNegated(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.MapLookupConverter.ToInt32(this.A);
             }
@@ -1019,7 +1019,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderAlt(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.MapLookupConverter.ToBoolean(this.A);
             }
@@ -1042,7 +1042,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // Time is only valid inside a transact space. TimeVariableExpression sends other
             // contexts elsewhere before reaching this term.
@@ -1054,7 +1054,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return this;
@@ -1063,19 +1063,19 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
             // Time is typed OptionalNested in both passes. Nested keeps an ApplyExpression result
             // non-negative when time is one of its arguments.
-            return new global::Core2.Marker(global::Core2.TypeMask.OptionalNested);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.OptionalNested);
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.OptionalNested);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.OptionalNested);
         }
 
         /// <summary>
@@ -1090,7 +1090,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return new global::ModelExpressions.TimeExpression.TimeBinding(this, g);
         }
@@ -1099,7 +1099,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return new global::ModelExpressions.TimeExpression.TimeBinding(this, g, args);
         }
@@ -1122,7 +1122,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
-            public TimeBinding(global::ModelExpressions.TimeExpression op, global::Core2.SimulationCodeTypes g)
+            public TimeBinding(global::ModelExpressions.TimeExpression op, global::ModelGraph.SimulationCodeTypes g)
             {
             }
 
@@ -1132,7 +1132,7 @@ namespace ModelExpressions
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
             /// <param name="args">The target expressions.</param>
-            public TimeBinding(global::ModelExpressions.TimeExpression op, global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+            public TimeBinding(global::ModelExpressions.TimeExpression op, global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
             {
             }
 
@@ -1140,7 +1140,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression Render5(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression Render5(global::ModelGraph.SimulationCodeTypes g)
             {
                 // Time is rendered as a reference to a generated parameter named "time". That
                 // parameter must exist in the emitted method.
@@ -1151,7 +1151,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderNegated(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.ConvertHelper.ToInt32(this.Render5(g));
             }
@@ -1160,7 +1160,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderAlt(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.ConvertHelper.ToBoolean(this.Render5(g));
             }
@@ -1193,7 +1193,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // Derivative ignores delay, block and otherwise and yields an identity block. The
             // timeout node is only built in Gradient.
@@ -1204,24 +1204,24 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
-            global::Core2.ChangeArgs s = unit.GetContext();
+            global::ModelGraph.ChangeArgs s = unit.GetContext();
 
             // The layout is a timer node with a delay node nested inside it, and a transact node
             // nested inside that. Their names extend the parent's name, for example
             // "(timeout-block-1).(delay).(transact)".
             global::Models.TimerNode unit2 = new global::Models.TimerNode(s, "(timeout-block-" + global::ModelExpressions.TimeoutBlockExpression.A++ + ")");
             global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.FullPath() + ".(delay)");
-            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::Core2.ChangeArgs)unit2Delay, unit2Delay.FullPath() + ".(transact)");
+            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::ModelGraph.ChangeArgs)unit2Delay, unit2Delay.FullPath() + ".(transact)");
 
-            global::Core2.DataUnit unit3 = unit2.Value().b("(value)");
+            global::ModelGraph.DataUnit unit3 = unit2.Value().b("(value)");
 
-            global::Core2.DataUnit unit_dt = unit2Transact.Value().b("(dt)");
-            global::Core2.DataUnit unit_b = unit2Transact.Value().b("(block)");
-            global::Core2.DataUnit unit_oe = unit2Transact.Value().b("(or-else)");
+            global::ModelGraph.DataUnit unit_dt = unit2Transact.Value().b("(dt)");
+            global::ModelGraph.DataUnit unit_b = unit2Transact.Value().b("(block)");
+            global::ModelGraph.DataUnit unit_oe = unit2Transact.Value().b("(or-else)");
 
-            global::Core2.DataUnit unit_e = unit2.Value().b("(entity)");
+            global::ModelGraph.DataUnit unit_e = unit2.Value().b("(entity)");
 
             // Only the value unit is registered as an input of the caller. The dt, block, or-else
             // and entity units are reached through the TimeoutBlock.
@@ -1273,7 +1273,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // A transact space uses the time term directly. A block context reports an error,
             // because time may not be nested in a block. Any other context resolves time through a
@@ -1283,7 +1283,7 @@ namespace ModelExpressions
             } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
-                return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Derivative(unit);
+                return new global::ModelExpressions.BlockReference(global::ModelGraph.ResourceStrings.ThirdString).Derivative(unit);
             }
         }
 
@@ -1291,14 +1291,14 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace()) {
                 return new global::ModelExpressions.TimeExpression().Gradient(unit);
             } else if (unit.GetContext().IsNestedTransactSubSpace()) {
                 return new global::App.Evaluation.ErrorMessage("The time variable cannot be nested within block computation");
             } else {
-                return new global::ModelExpressions.BlockReference(global::Core2.ResourceStrings.ThirdString).Gradient(unit);
+                return new global::ModelExpressions.BlockReference(global::ModelGraph.ResourceStrings.ThirdString).Gradient(unit);
             }
         }
 
@@ -1336,7 +1336,7 @@ namespace ModelExpressions
         /// Substitutes the terms with new expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.TimingStatsAddExpression(this.bnj.Derivative(unit), this.bnk.Derivative(unit), this.B.Derivative(unit));
         }
@@ -1345,7 +1345,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.TimingStatsAddExpression(this.bnj.Gradient(unit), this.bnk.Gradient(unit), this.B.Gradient(unit));
         }
@@ -1355,26 +1355,26 @@ namespace ModelExpressions
         /// stats argument needs a Sized value and gives LazyNested. A Static stats argument needs
         /// an Optional value and gives StaticNested. Anything else fails.
         /// </summary>
-        private global::Core2.TypeMask TryInferType(global::Core2.TypeMask t, global::Core2.TypeMask v, global::Core2.TypeMask s)
+        private global::ModelGraph.TypeMask TryInferType(global::ModelGraph.TypeMask t, global::ModelGraph.TypeMask v, global::ModelGraph.TypeMask s)
         {
-            if (global::Core2.TypeMask.IsOptional(t))
+            if (global::ModelGraph.TypeMask.IsOptional(t))
             {
-                if (global::Core2.TypeMask.IsLazy(s))
+                if (global::ModelGraph.TypeMask.IsLazy(s))
                 {
-                    if (global::Core2.TypeMask.IsSized(v))
+                    if (global::ModelGraph.TypeMask.IsSized(v))
                     {
-                        return global::Core2.TypeMask.LazyNested;
+                        return global::ModelGraph.TypeMask.LazyNested;
                     }
                     else
                     {
                         return global::CodeDomAdapters.CounterDefaults.a;
                     }
                 }
-                else if (global::Core2.TypeMask.IsStatic(s))
+                else if (global::ModelGraph.TypeMask.IsStatic(s))
                 {
-                    if (global::Core2.TypeMask.IsOptional(v))
+                    if (global::ModelGraph.TypeMask.IsOptional(v))
                     {
-                        return global::Core2.TypeMask.StaticNested;
+                        return global::ModelGraph.TypeMask.StaticNested;
                     }
                     else
                     {
@@ -1392,28 +1392,28 @@ namespace ModelExpressions
             }
         }
 
-        private global::Core2.TypeMask InferType(global::Core2.TypeMask t, global::Core2.TypeMask v, global::Core2.TypeMask s)
+        private global::ModelGraph.TypeMask InferType(global::ModelGraph.TypeMask t, global::ModelGraph.TypeMask v, global::ModelGraph.TypeMask s)
         {
             // Mismatches are reported in order: first time, then stats, then value. Each error
             // names the argument that failed.
-            if (global::Core2.TypeMask.IsOptional(t))
+            if (global::ModelGraph.TypeMask.IsOptional(t))
             {
-                if (global::Core2.TypeMask.IsLazy(s))
+                if (global::ModelGraph.TypeMask.IsLazy(s))
                 {
-                    if (global::Core2.TypeMask.IsSized(v))
+                    if (global::ModelGraph.TypeMask.IsSized(v))
                     {
-                        return global::Core2.TypeMask.LazyNested;
+                        return global::ModelGraph.TypeMask.LazyNested;
                     }
                     else
                     {
                         throw new global::CacheMetricExpressions.InvalidTermException(this.bnk, "Expected the second argument to be an integer expression");
                     }
                 }
-                else if (global::Core2.TypeMask.IsStatic(s))
+                else if (global::ModelGraph.TypeMask.IsStatic(s))
                 {
-                    if (global::Core2.TypeMask.IsOptional(v))
+                    if (global::ModelGraph.TypeMask.IsOptional(v))
                     {
-                        return global::Core2.TypeMask.StaticNested;
+                        return global::ModelGraph.TypeMask.StaticNested;
                     }
                     else
                     {
@@ -1434,25 +1434,25 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
-            global::Core2.Marker f1 = this.bnj.Simplify();
-            global::Core2.Marker f2 = this.bnk.Simplify();
-            global::Core2.Marker f3 = this.B.Simplify();
+            global::ModelGraph.Marker f1 = this.bnj.Simplify();
+            global::ModelGraph.Marker f2 = this.bnk.Simplify();
+            global::ModelGraph.Marker f3 = this.B.Simplify();
 
-            return new global::Core2.Marker(this.TryInferType(f1.Options(), f2.Options(), f3.Options()));
+            return new global::ModelGraph.Marker(this.TryInferType(f1.Options(), f2.Options(), f3.Options()));
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            global::Core2.Marker f1 = this.bnj.Normalize();
-            global::Core2.Marker f2 = this.bnk.Normalize();
-            global::Core2.Marker f3 = this.B.Normalize();
+            global::ModelGraph.Marker f1 = this.bnj.Normalize();
+            global::ModelGraph.Marker f2 = this.bnk.Normalize();
+            global::ModelGraph.Marker f3 = this.B.Normalize();
 
-            return new global::Core2.Marker(this.InferType(f1.Options(), f2.Options(), f3.Options()));
+            return new global::ModelGraph.Marker(this.InferType(f1.Options(), f2.Options(), f3.Options()));
         }
 
         /// <summary>
@@ -1475,7 +1475,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return new global::ModelExpressions.TimingStatsAddExpression.TimingStatsAddBinding(this, g);
         }
@@ -1484,7 +1484,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return new global::ModelExpressions.TimingStatsAddExpression.TimingStatsAddBinding(this, g, args);
         }
@@ -1509,7 +1509,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generation visitor.</param>
-            public TimingStatsAddBinding(global::ModelExpressions.TimingStatsAddExpression op, global::Core2.SimulationCodeTypes g)
+            public TimingStatsAddBinding(global::ModelExpressions.TimingStatsAddExpression op, global::ModelGraph.SimulationCodeTypes g)
                 : this(op, g, null)
             {
             }
@@ -1520,7 +1520,7 @@ namespace ModelExpressions
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generation visitor.</param>
             /// <param name="args">The target expressions.</param>
-            public TimingStatsAddBinding(global::ModelExpressions.TimingStatsAddExpression op, global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+            public TimingStatsAddBinding(global::ModelExpressions.TimingStatsAddExpression op, global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
             {
                 this.A = op;
                 this.bnl = args;
@@ -1530,7 +1530,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression GetPointerExpression(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression GetPointerExpression(global::ModelGraph.SimulationCodeTypes g)
             {
                 // The range form renders the value with RenderNegated, which is an Int32
                 // conversion. Render uses Render5 instead, so the same term gives an integer or a
@@ -1545,7 +1545,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression Render(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression Render(global::ModelGraph.SimulationCodeTypes g)
             {
                 CodeExpression x = this.GetStatsOperator(g).Render(g);
                 CodeExpression a1 = this.GetTimeOperator(g).Render5(g);
@@ -1556,7 +1556,7 @@ namespace ModelExpressions
             /// <summary>
             /// Computes the time point.
             /// </summary>
-            private global::CacheMetricExpressions.IRoundOperator GetTimeOperator(global::Core2.SimulationCodeTypes g)
+            private global::CacheMetricExpressions.IRoundOperator GetTimeOperator(global::ModelGraph.SimulationCodeTypes g)
             {
                 // A null bnl means the unindexed constructor was used. Every argument then goes
                 // through CreateExpression, not CreateIndexedExpression.
@@ -1570,7 +1570,7 @@ namespace ModelExpressions
             /// <summary>
             /// Computes the unit value.
             /// </summary>
-            private global::CacheMetricExpressions.IRoundOperator GetValueOperator(global::Core2.SimulationCodeTypes g)
+            private global::CacheMetricExpressions.IRoundOperator GetValueOperator(global::ModelGraph.SimulationCodeTypes g)
             {
                 return
                     (global::CacheMetricExpressions.IRoundOperator)(
@@ -1582,7 +1582,7 @@ namespace ModelExpressions
             /// <summary>
             /// Computes the statistics.
             /// </summary>
-            private global::CacheMetricExpressions.IRangeNode GetStatsRange(global::Core2.SimulationCodeTypes g)
+            private global::CacheMetricExpressions.IRangeNode GetStatsRange(global::ModelGraph.SimulationCodeTypes g)
             {
                 return
                     (global::CacheMetricExpressions.IRangeNode)(
@@ -1594,7 +1594,7 @@ namespace ModelExpressions
             /// <summary>
             /// Computes the statistics.
             /// </summary>
-            private global::CacheMetricExpressions.IAbsOperator GetStatsOperator(global::Core2.SimulationCodeTypes g)
+            private global::CacheMetricExpressions.IAbsOperator GetStatsOperator(global::ModelGraph.SimulationCodeTypes g)
             {
                 return
                     (global::CacheMetricExpressions.IAbsOperator)(

@@ -3,7 +3,7 @@ using App.Expressions;
 using App.Functions2;
 using CodeDomAdapters;
 using ComputeNodes;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 namespace ModelExpressions;

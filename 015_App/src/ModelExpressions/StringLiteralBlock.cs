@@ -2,7 +2,7 @@ using System.CodeDom;
 using App.Expressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace ModelExpressions
 {

@@ -1,7 +1,7 @@
 using App.Evaluation;
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace ModelExpressions
 {

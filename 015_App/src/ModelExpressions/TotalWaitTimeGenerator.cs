@@ -2,7 +2,7 @@ using System.Diagnostics;
 using App.Expressions;
 using CodeDomAdapters;
 using ComputeNodes;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

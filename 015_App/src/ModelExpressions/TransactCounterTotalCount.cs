@@ -5,7 +5,7 @@ using App.Functions2;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 namespace ModelExpressions;
 /// <summary>

@@ -8,7 +8,7 @@ namespace ModelExpressions
     public class TransactFunction : global::App.Expressions.SamplingTermBase
     {
         private string attributeName;
-        private global::Core2.DataUnit unit;
+        private global::ModelGraph.DataUnit unit;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
@@ -24,7 +24,7 @@ namespace ModelExpressions
         /// </summary>
         /// <param name="unit">The unit of computation.</param>
         /// <param name="attrName">The name of attribute.</param>
-        public TransactFunction(global::Core2.DataUnit unit, string attrName)
+        public TransactFunction(global::ModelGraph.DataUnit unit, string attrName)
         {
             this.unit = unit;
             this.attributeName = attrName;
@@ -34,7 +34,7 @@ namespace ModelExpressions
         /// Substitutes the terms with other expression.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
         {
             // The original unit is dropped and the term is rebound to the unit being translated.
             // The attribute name is kept.
@@ -45,7 +45,7 @@ namespace ModelExpressions
         /// Substitutes the indices and returns a new term.
         /// </summary>
         /// <param name="unit">The computation unit to translate</param>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             return new global::ModelExpressions.TransactFunction(unit, this.attributeName);
         }
@@ -53,19 +53,19 @@ namespace ModelExpressions
         /// <summary>
         /// Returns an initial, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Simplify()
+        public override global::ModelGraph.Marker Simplify()
         {
             // The attribute type is always Optional, without looking at the attribute, so no type
             // error is raised here.
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional);
         }
 
         /// <summary>
         /// Returns a final, possibly non-recursive expression that defines how to initially calculate the term.
         /// </summary>
-        public override global::Core2.Marker Normalize()
+        public override global::ModelGraph.Marker Normalize()
         {
-            return new global::Core2.Marker(global::Core2.TypeMask.Optional);
+            return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.Optional);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes g)
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes g)
         {
             return new global::ModelExpressions.TransactFunction.TransactBinding(this, g);
         }
@@ -91,7 +91,7 @@ namespace ModelExpressions
         /// Accepts the code generator visitor.
         /// </summary>
         /// <param name="g">The code generator visitor.</param>
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
         {
             return new global::ModelExpressions.TransactFunction.TransactBinding(this, g, args);
         }
@@ -115,7 +115,7 @@ namespace ModelExpressions
             /// </summary>
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
-            public TransactBinding(global::ModelExpressions.TransactFunction op, global::Core2.SimulationCodeTypes g)
+            public TransactBinding(global::ModelExpressions.TransactFunction op, global::ModelGraph.SimulationCodeTypes g)
             {
                 // Only the attribute name is captured. The generator and the index arguments are
                 // not used by this binding.
@@ -128,7 +128,7 @@ namespace ModelExpressions
             /// <param name="op">The parent operation.</param>
             /// <param name="g">The code generator visitor.</param>
             /// <param name="args">The target expressions.</param>
-            public TransactBinding(global::ModelExpressions.TransactFunction op, global::Core2.SimulationCodeTypes g, CodeExpression[] args)
+            public TransactBinding(global::ModelExpressions.TransactFunction op, global::ModelGraph.SimulationCodeTypes g, CodeExpression[] args)
             {
                 this.attributeName = op.attributeName;
             }
@@ -137,7 +137,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression Render5(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression Render5(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.ParameterConverter.ConvertToDouble(this.attributeName);
             }
@@ -146,7 +146,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderNegated(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.ParameterConverter.ConvertToInt32(this.attributeName);
             }
@@ -155,7 +155,7 @@ namespace ModelExpressions
             /// Returns the code expression that corresponds to the term.
             /// </summary>
             /// <param name="g">The code generation visitor.</param>
-            public virtual CodeExpression RenderAlt(global::Core2.SimulationCodeTypes g)
+            public virtual CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes g)
             {
                 return global::Model.ParameterConverter.ConvertToBoolean(this.attributeName);
             }

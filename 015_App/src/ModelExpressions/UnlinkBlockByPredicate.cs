@@ -15,11 +15,11 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     this.target = target;
     this.predicate = predicate;
   }
-  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) {
     return new App.Facility.IdentityBlock().Derivative(unit);
   }
-  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
-    Core2.ChangeArgs context = unit.GetContext();
+  public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit) {
+    ModelGraph.ChangeArgs context = unit.GetContext();
     string name = "(unlink-block-by-predicate-";
     // The static counter gives each unlink step its own node name, so two steps in one model never
     // collide; it is not synchronized across threads.
@@ -29,14 +29,14 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     // "(unlink-block-by-predicate-3)" for the third step; child nodes append suffixes to it.
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
     CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
-    DefaultNode pairEventActivity = new DefaultNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
-    Core2.DataUnit valueArg = bodyActivity.Value().b("(value)");
-    Core2.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
-    Core2.DataUnit blockArg = eventActivity.Value().b("(block)");
-    Core2.DataUnit predArg = pairEventActivity.Value().b("(pred)");
-    Core2.DataUnit entityArg = bodyActivity.Value().b("(entity)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
+    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+    DefaultNode pairEventActivity = new DefaultNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
+    ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
+    ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
+    ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
+    ModelGraph.DataUnit predArg = pairEventActivity.Value().b("(pred)");
+    ModelGraph.DataUnit entityArg = bodyActivity.Value().b("(entity)");
     // The value unit is registered as an input before its value is set, so the dependency exists
     // even though the value is filled in later.
     unit.GetInputs().F(valueArg);

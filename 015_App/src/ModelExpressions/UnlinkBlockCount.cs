@@ -15,11 +15,11 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     this.target = target;
     this.count = count;
   }
-  public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) {
+  public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) {
     return new App.Facility.IdentityBlock().Derivative(unit);
   }
-  public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit) {
-    Core2.ChangeArgs context = unit.GetContext();
+  public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit) {
+    ModelGraph.ChangeArgs context = unit.GetContext();
     string name = "(unlink-block-n-";
     // The per-class counter keeps names unique among count-based steps; it is separate from the
     // predicate counter because the name prefixes differ.
@@ -28,15 +28,15 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     // With id 2 the node name is "(unlink-block-n-2)".
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
     CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-    Models.ExprNode eventActivity = new Models.ExprNode((Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
-    Core2.DataUnit valueArg = bodyActivity.Value().b("(value)");
-    Core2.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
-    Core2.DataUnit blockArg = eventActivity.Value().b("(block)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
+    Models.ExprNode eventActivity = new Models.ExprNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+    ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
+    ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
+    ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
     // The count and block arguments hang off the same calc-transact node, unlike the predicate
     // version, which gives the predicate its own pair node.
-    Core2.DataUnit countArg = eventActivity.Value().b("(count)");
-    Core2.DataUnit entityArg = bodyActivity.Value().b("(entity)");
+    ModelGraph.DataUnit countArg = eventActivity.Value().b("(count)");
+    ModelGraph.DataUnit entityArg = bodyActivity.Value().b("(entity)");
     unit.GetInputs().F(valueArg);
     ComputeNodes.UnlinkBlockN inputValue = new ComputeNodes.UnlinkBlockN(valueArg, chainArg, blockArg, countArg, entityArg);
     // The no-op entity wraps the compute node, so the compute node must exist first.

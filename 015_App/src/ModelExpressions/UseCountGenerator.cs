@@ -2,7 +2,7 @@ using System.Diagnostics;
 using App.Expressions;
 using App.Functions2;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

@@ -5,7 +5,7 @@ using App.Expressions;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace ModelExpressions
 {

@@ -1,6 +1,6 @@
 using App.Expressions;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace Models
 {

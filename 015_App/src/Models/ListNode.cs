@@ -1,5 +1,5 @@
 using App.Expressions;
-using Core2;
+using ModelGraph;
 
 namespace Models
 {

@@ -5,7 +5,7 @@ using App.Functions;
 using App.Functions2;
 using Blocks;
 using Comparisons;
-using Core2;
+using ModelGraph;
 using Model;
 using Expression = CodeDomAdapters.Expression;
 
@@ -141,17 +141,17 @@ namespace Core
 				case Channel.BetaAlt:
 					return new BinaryArithmetic(left, Category.Value3, right);
 				case Channel.GammaAlt:
-					return new ComparisonExpression(left, Core2.Phase.Value0, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value0, right);
 				case Channel.Delta:
-					return new ComparisonExpression(left, Core2.Phase.Value1, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value1, right);
 				case Channel.EpsilonAlt:
-					return new ComparisonExpression(left, Core2.Phase.Value2, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value2, right);
 				case Channel.Zeta:
-					return new ComparisonExpression(left, Core2.Phase.Value3, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value3, right);
 				case Channel.ZetaAlt:
-					return new ComparisonExpression(left, Core2.Phase.Value4, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value4, right);
 				case Channel.Eta:
-					return new ComparisonExpression(left, Core2.Phase.Value5, right);
+					return new ComparisonExpression(left, ModelGraph.Phase.Value5, right);
 				case Channel.DeltaAlt:
 					return new BinaryLogicOperator(left, Level.Value0, right);
 				case Channel.Epsilon:
@@ -803,12 +803,12 @@ namespace Core
 
 		private static Expression AtLeast(Expression left, Expression right)
 		{
-			return new ComparisonExpression(left, Core2.Phase.Value5, right);
+			return new ComparisonExpression(left, ModelGraph.Phase.Value5, right);
 		}
 
 		private static Expression Below(Expression left, Expression right)
 		{
-			return new ComparisonExpression(left, Core2.Phase.Value2, right);
+			return new ComparisonExpression(left, ModelGraph.Phase.Value2, right);
 		}
 
 		private static Expression Lagged(Application application, string word, Expression[] args, Func<Expression, Expression, Expression> lag)

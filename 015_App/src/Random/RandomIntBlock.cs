@@ -8,7 +8,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Random

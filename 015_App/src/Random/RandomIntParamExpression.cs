@@ -6,7 +6,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Random

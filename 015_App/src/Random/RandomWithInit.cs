@@ -7,7 +7,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 using ExpressionBase = App.Blocks.ExpressionBase;
 

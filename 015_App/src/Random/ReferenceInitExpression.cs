@@ -1,7 +1,7 @@
 using App.Blocks;
 using App.Facility;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 
 namespace Random

@@ -10,7 +10,7 @@ namespace Scoping
 	using CodeDomAdapters;
 	using ComputeNodes;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 

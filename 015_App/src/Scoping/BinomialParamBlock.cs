@@ -9,7 +9,7 @@ namespace Scoping
 	using CodeDomAdapters;
 	using ComputeNodes;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 

@@ -1,5 +1,5 @@
 using Core;
-using Core2;
+using ModelGraph;
 using Models;
 
 namespace Scoping

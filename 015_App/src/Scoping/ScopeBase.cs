@@ -10,13 +10,13 @@ namespace Scoping
         /// Represents the simulation parent.
         /// </summary>
         [global::System.Runtime.CompilerServices.SpecialNameAttribute]
-        public abstract Core2.Operation Scope();
+        public abstract ModelGraph.Operation Scope();
 
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent
 		/// with the qualified name for all local attributes.
 		/// </summary>
-		public ScopeBase(Core2.ChangeArgs model, string prefix) : base(model, prefix)
+		public ScopeBase(ModelGraph.ChangeArgs model, string prefix) : base(model, prefix)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace Scoping
 		/// Initializes a new resolver for the specified model and its parent
 		/// with the qualified name for all local attributes.
 		/// </summary>
-		public ScopeBase(Core2.ChangeArgs model, Core2.ChangeArgs parent, string prefix) : base(model, parent, prefix)
+		public ScopeBase(ModelGraph.ChangeArgs model, ModelGraph.ChangeArgs parent, string prefix) : base(model, parent, prefix)
 		{
 		}
 	}

@@ -208,12 +208,12 @@ namespace App
 		public global::App.Expressions.Domain CreateDomain()
 		{
 			global::App.Expressions.Domain domain = new global::App.Expressions.ModelingSystem().GetOpenedView();
-			global::Core2.ITermCollection units = domain.GetClosedView().Children();
-			Define(units, global::Core2.ResourceStrings.FirstString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StartTime));
-			Define(units, global::Core2.ResourceStrings.SecondString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StopTime));
-			Define(units, global::Core2.ResourceStrings.ThirdString, global::Core2.Status.Value4, new global::ComputeNodes.TimeBlock());
-			Define(units, global::Core2.ResourceStrings.FourthString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.DTime));
-			Define(units, global::Core2.ResourceStrings.SeventhString, global::Core2.Status.Value1, global::CodeDomAdapters.Expression.LiftInt32(queue.RunCount));
+			global::ModelGraph.ITermCollection units = domain.GetClosedView().Children();
+			Define(units, global::ModelGraph.ResourceStrings.FirstString, global::ModelGraph.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StartTime));
+			Define(units, global::ModelGraph.ResourceStrings.SecondString, global::ModelGraph.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.StopTime));
+			Define(units, global::ModelGraph.ResourceStrings.ThirdString, global::ModelGraph.Status.Value4, new global::ComputeNodes.TimeBlock());
+			Define(units, global::ModelGraph.ResourceStrings.FourthString, global::ModelGraph.Status.Value1, global::CodeDomAdapters.Expression.LiftDouble(specs.DTime));
+			Define(units, global::ModelGraph.ResourceStrings.SeventhString, global::ModelGraph.Status.Value1, global::CodeDomAdapters.Expression.LiftInt32(queue.RunCount));
 			for (int i = 0; i < pages.Count; i++)
 			{
 				global::Documents.Document page = pages.GetItem(i).GetDocument();
@@ -224,7 +224,7 @@ namespace App
 					{
 						continue;
 					}
-					global::Core2.DataUnit unit = units.Find(element.GetName());
+					global::ModelGraph.DataUnit unit = units.Find(element.GetName());
 					global::CodeDomAdapters.Expression value = element.Tool == RenreNex.UI.Documents.DesignTool.Flow ? Conveyed(page, element) : null;
 					try
 					{
@@ -249,9 +249,9 @@ namespace App
 			return domain;
 		}
 
-		private static void Define(global::Core2.ITermCollection units, string name, global::Core2.Status level, global::CodeDomAdapters.CodeGenerator value)
+		private static void Define(global::ModelGraph.ITermCollection units, string name, global::ModelGraph.Status level, global::CodeDomAdapters.CodeGenerator value)
 		{
-			global::Core2.DataUnit unit = units.Find(name);
+			global::ModelGraph.DataUnit unit = units.Find(name);
 			unit.SetCategory(level);
 			unit.SetValue(value);
 			unit.SetPriority(unit.GetPriority() + 1);

@@ -4,7 +4,7 @@ using System.CodeDom;
 namespace App.Blocks
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
 
     /// <summary>
     /// Node that holds a value restricted to its initial form: binding it to any unit binds the
@@ -20,22 +20,22 @@ namespace App.Blocks
             this.inner = inner;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             return inner.Append(owner);
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             return inner.Append(owner);
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
             return inner.ToDescriptor();
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
             return inner.ToReference();
         }
@@ -55,37 +55,37 @@ namespace App.Blocks
             return inner.GetDepthOrNull();
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return inner.CreateExpression(types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return inner.CreateIndexedExpression(types, indices);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             inner.EmitMember(members, types, options);
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             inner.EmitStatements(statements, types, options);
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
             inner.EmitStatementsAt(statements, types, options, index);
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             inner.EmitInitialization(statements, types, options);
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             inner.EmitFinalization(statements, types, options);
         }

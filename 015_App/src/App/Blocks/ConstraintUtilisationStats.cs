@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.CodeGeneration;
 using ComputeNodes;
@@ -14,7 +14,7 @@ namespace App.Blocks {
 	/// </summary>
 	public class ConstraintUtilisationStats : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected ConstraintUtilisationStats (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -90,7 +90,7 @@ namespace App.Blocks {
 		}
 
 		protected class ConstraintUtilisationStatsCodeWriter : IRangeNode, ICodeGenerator {
-			private global::Core2.DataUnit scope;
+			private global::ModelGraph.DataUnit scope;
 
 			public ConstraintUtilisationStatsCodeWriter (ConstraintUtilisationStats p) {
 				scope = p.scope;

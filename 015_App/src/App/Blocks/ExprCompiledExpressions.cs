@@ -5,7 +5,7 @@ using System.Linq;
 namespace App.Blocks
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     using CacheHoldingMetrics;
     /// <summary>
     /// Node that stands for a reference to another equation's unit; typing, weight, depth and code
@@ -13,22 +13,22 @@ namespace App.Blocks
     /// </summary>
     public class ReferenceComputation : App.CodeGeneration.ComputeNodeBase
     {
-        private readonly Core2.DataUnit unit;
+        private readonly ModelGraph.DataUnit unit;
         private readonly CodeDomAdapters.CodeGenerator replacement;
 
-        public ReferenceComputation(Core2.DataUnit unit)
+        public ReferenceComputation(ModelGraph.DataUnit unit)
         {
             this.unit = unit;
             replacement = null;
         }
 
-        public ReferenceComputation(Core2.DataUnit unit, CodeDomAdapters.CodeGenerator replacement)
+        public ReferenceComputation(ModelGraph.DataUnit unit, CodeDomAdapters.CodeGenerator replacement)
         {
             this.unit = unit;
             this.replacement = replacement;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             // Both ends of a reference must belong to the same system of equations; compared by
             // identity, so two equal but distinct scopes are still rejected.
@@ -65,7 +65,7 @@ namespace App.Blocks
         /// Unlike Append, this keeps the original unit as the input and ignores any replacement,
         /// while applying the same scope and index checks.
         /// </summary>
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             if (!ReferenceEquals(owner.GetScope(), unit.GetScope()))
             {
@@ -79,12 +79,12 @@ namespace App.Blocks
             return this;
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
             return unit.GetStyle();
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
             return unit.GetStyle();
         }
@@ -108,12 +108,12 @@ namespace App.Blocks
             return unit.GetValue().GetDepthOrNull();
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return unit.GetValue().CreateExpression(types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return unit.GetValue().CreateIndexedExpression(types, indices);
         }
@@ -122,23 +122,23 @@ namespace App.Blocks
         /// A reference owns no storage of its own, so all emit steps add nothing; the referenced
         /// unit emits its own code.
         /// </summary>
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
@@ -166,11 +166,11 @@ namespace App.Blocks
     /// </summary>
     public class ResultComputation : App.CodeGeneration.ComputeNodeBase
     {
-        private readonly Core2.DataUnit unit;
+        private readonly ModelGraph.DataUnit unit;
         private readonly CodeDomAdapters.Expression expression;
         private readonly global::CodeDomAdapters.IPathProvider parent;
 
-        protected ResultComputation(Core2.DataUnit unit, CodeDomAdapters.Expression expression, global::CodeDomAdapters.IPathProvider parent)
+        protected ResultComputation(ModelGraph.DataUnit unit, CodeDomAdapters.Expression expression, global::CodeDomAdapters.IPathProvider parent)
         {
             this.unit = unit;
             this.expression = expression;
@@ -188,24 +188,24 @@ namespace App.Blocks
             parent = null;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             // Append passes a null parent, so the node it returns emits nothing; only Prepend
             // locates a parent and enables the emit steps.
             return new ResultComputation(owner, expression.Derivative(owner), null);
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             return new ResultComputation(owner, expression.Gradient(owner), global::Model.ParentLocator.FindParent(owner.GetContext()));
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
             return expression.Simplify();
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
             return expression.Normalize();
         }
@@ -225,17 +225,17 @@ namespace App.Blocks
             return expression.AsNullableInt32();
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return expression.CreateExpression(types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return expression.CreateIndexedExpression(types, indices);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             // Every emit step is guarded by the parent; with a null parent the node contributes an
             // expression only.
@@ -245,7 +245,7 @@ namespace App.Blocks
             }
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             if (parent != null)
             {
@@ -253,7 +253,7 @@ namespace App.Blocks
             }
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
             if (parent != null)
             {
@@ -261,7 +261,7 @@ namespace App.Blocks
             }
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             if (parent != null)
             {
@@ -269,7 +269,7 @@ namespace App.Blocks
             }
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             if (parent != null)
             {
@@ -300,10 +300,10 @@ namespace App.Blocks
     /// </summary>
     public class ReturnBlock : App.CodeGeneration.ComputeNodeBase
     {
-        private readonly Core2.DataUnit unit;
+        private readonly ModelGraph.DataUnit unit;
         private readonly CodeDomAdapters.Expression block;
 
-        protected ReturnBlock(Core2.DataUnit unit, CodeDomAdapters.Expression block)
+        protected ReturnBlock(ModelGraph.DataUnit unit, CodeDomAdapters.Expression block)
         {
             this.unit = unit;
             this.block = block;
@@ -315,14 +315,14 @@ namespace App.Blocks
             this.block = block;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             // Appending does not keep the block: it is replaced by whatever a fresh
             // ExpressionBuilder produces for the owner.
             return new ExpressionBuilder().Append(owner);
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             return new ReturnBlock(owner, block.Gradient(owner));
         }
@@ -331,13 +331,13 @@ namespace App.Blocks
         /// Lenient form used for descriptors: any other mask gives the undefined counter mask
         /// instead of an error.
         /// </summary>
-        private Core2.TypeMask InferMask(Core2.TypeMask mask)
+        private ModelGraph.TypeMask InferMask(ModelGraph.TypeMask mask)
         {
-            if (Core2.TypeMask.IsLooped(mask))
+            if (ModelGraph.TypeMask.IsLooped(mask))
             {
-                if (Core2.Qualifier.IsFull(mask.GetQualifier()) || Core2.Qualifier.IsOptional(mask.GetQualifier()))
+                if (ModelGraph.Qualifier.IsFull(mask.GetQualifier()) || ModelGraph.Qualifier.IsOptional(mask.GetQualifier()))
                 {
-                    return Core2.TypeMask.TaggedOptional;
+                    return ModelGraph.TypeMask.TaggedOptional;
                 }
             }
             return CodeDomAdapters.CounterDefaults.Undefined;
@@ -347,26 +347,26 @@ namespace App.Blocks
         /// Strict twin of InferMask used for references: the same accepted cases, but any other
         /// mask throws naming the block.
         /// </summary>
-        private Core2.TypeMask CheckMask(Core2.TypeMask mask)
+        private ModelGraph.TypeMask CheckMask(ModelGraph.TypeMask mask)
         {
-            if (Core2.TypeMask.IsLooped(mask))
+            if (ModelGraph.TypeMask.IsLooped(mask))
             {
-                if (Core2.Qualifier.IsFull(mask.GetQualifier()) || Core2.Qualifier.IsOptional(mask.GetQualifier()))
+                if (ModelGraph.Qualifier.IsFull(mask.GetQualifier()) || ModelGraph.Qualifier.IsOptional(mask.GetQualifier()))
                 {
-                    return Core2.TypeMask.TaggedOptional;
+                    return ModelGraph.TypeMask.TaggedOptional;
                 }
             }
             throw new CacheMetricExpressions.InvalidTermException(block, "Expected the facility entity");
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
-            return new Core2.Marker(InferMask(block.Simplify().Options()));
+            return new ModelGraph.Marker(InferMask(block.Simplify().Options()));
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
-            return new Core2.Marker(CheckMask(block.Normalize().Options()));
+            return new ModelGraph.Marker(CheckMask(block.Normalize().Options()));
         }
 
         public override string Translate(string simulation)
@@ -376,33 +376,33 @@ namespace App.Blocks
             return "simulation.Bind(" + block.Describe(simulation) + ", function(r) {\n  return simulation.Return (TranslationOptionModule.ReturnBlock(r));\n})";
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new ReturnBlock.ReturnBlockBinding(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return new ReturnBlock.ReturnBlockBinding(this, types, indices);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
@@ -429,17 +429,17 @@ namespace App.Blocks
         {
             private readonly CacheMetricExpressions.IDivideOperator operand;
 
-            public ReturnBlockBinding(ReturnBlock outer, Core2.SimulationCodeTypes types)
+            public ReturnBlockBinding(ReturnBlock outer, ModelGraph.SimulationCodeTypes types)
             {
                 operand = (CacheMetricExpressions.IDivideOperator)outer.block.CreateExpression(types);
             }
 
-            public ReturnBlockBinding(ReturnBlock outer, Core2.SimulationCodeTypes types, CodeExpression[] indices)
+            public ReturnBlockBinding(ReturnBlock outer, ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
             {
                 operand = (CacheMetricExpressions.IDivideOperator)outer.block.CreateIndexedExpression(types, indices);
             }
 
-            public virtual CodeExpression Render(Core2.SimulationCodeTypes types)
+            public virtual CodeExpression Render(ModelGraph.SimulationCodeTypes types)
             {
                 return CacheHoldingMetrics.ReturnResourceGenerator.GenerateReturn(types, operand);
             }
@@ -452,72 +452,72 @@ namespace App.Blocks
     /// </summary>
     public class RootComputation : App.CodeGeneration.ExpressionBase
     {
-        private readonly Core2.DataUnit unit;
-        private readonly Core2.DataUnit root;
+        private readonly ModelGraph.DataUnit unit;
+        private readonly ModelGraph.DataUnit root;
         private readonly bool expanded;
 
-        public RootComputation(Core2.DataUnit unit, Core2.DataUnit root)
+        public RootComputation(ModelGraph.DataUnit unit, ModelGraph.DataUnit root)
         {
             this.unit = unit;
             this.root = root;
             expanded = false;
         }
 
-        private RootComputation(Core2.DataUnit unit, Core2.DataUnit root, bool expanded)
+        private RootComputation(ModelGraph.DataUnit unit, ModelGraph.DataUnit root, bool expanded)
         {
             this.unit = unit;
             this.root = root;
             this.expanded = expanded;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override Core2.DynamicValue CreateHandle()
+        public override ModelGraph.DynamicValue CreateHandle()
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
             // Descriptors still resolve so type inference can proceed before any attempt to
             // generate code reaches the throwing members.
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
             throw new System.NotSupportedException("Yet not supported the root() operator");
         }
@@ -539,11 +539,11 @@ namespace App.Blocks
     /// </summary>
     public class RunBlock : App.CodeGeneration.ComputeNodeBase
     {
-        private readonly Core2.DataUnit unit;
+        private readonly ModelGraph.DataUnit unit;
         private readonly CodeDomAdapters.Expression generator;
         private readonly CodeDomAdapters.Expression block;
 
-        protected RunBlock(Core2.DataUnit unit, CodeDomAdapters.Expression generator, CodeDomAdapters.Expression block)
+        protected RunBlock(ModelGraph.DataUnit unit, CodeDomAdapters.Expression generator, CodeDomAdapters.Expression block)
         {
             this.unit = unit;
             this.generator = generator;
@@ -557,12 +557,12 @@ namespace App.Blocks
             this.block = block;
         }
 
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             return new RunBlock(owner, generator.Derivative(owner), block.Derivative(owner));
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             return new RunBlock(owner, generator.Gradient(owner), block.Gradient(owner));
         }
@@ -571,32 +571,32 @@ namespace App.Blocks
         /// Any pairing of full or optional qualifiers gives Keyed; any other qualifier on either
         /// side gives the undefined mask.
         /// </summary>
-        private Core2.TypeMask InferMask(Core2.Qualifier generatorQualifier, Core2.Qualifier blockQualifier)
+        private ModelGraph.TypeMask InferMask(ModelGraph.Qualifier generatorQualifier, ModelGraph.Qualifier blockQualifier)
         {
-            if (Core2.Qualifier.IsFull(generatorQualifier))
+            if (ModelGraph.Qualifier.IsFull(generatorQualifier))
             {
-                if (Core2.Qualifier.IsFull(blockQualifier))
+                if (ModelGraph.Qualifier.IsFull(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
-                else if (Core2.Qualifier.IsOptional(blockQualifier))
+                else if (ModelGraph.Qualifier.IsOptional(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
                 else
                 {
                     return CodeDomAdapters.CounterDefaults.Undefined;
                 }
             }
-            else if (Core2.Qualifier.IsOptional(generatorQualifier))
+            else if (ModelGraph.Qualifier.IsOptional(generatorQualifier))
             {
-                if (Core2.Qualifier.IsFull(blockQualifier))
+                if (ModelGraph.Qualifier.IsFull(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
-                else if (Core2.Qualifier.IsOptional(blockQualifier))
+                else if (ModelGraph.Qualifier.IsOptional(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
                 else
                 {
@@ -613,32 +613,32 @@ namespace App.Blocks
         /// Same table as InferMask, but failures throw: an unknown generator qualifier is reported
         /// against the generator, an unknown block qualifier against the block.
         /// </summary>
-        private Core2.TypeMask CheckMask(Core2.Qualifier generatorQualifier, Core2.Qualifier blockQualifier)
+        private ModelGraph.TypeMask CheckMask(ModelGraph.Qualifier generatorQualifier, ModelGraph.Qualifier blockQualifier)
         {
-            if (Core2.Qualifier.IsFull(generatorQualifier))
+            if (ModelGraph.Qualifier.IsFull(generatorQualifier))
             {
-                if (Core2.Qualifier.IsFull(blockQualifier))
+                if (ModelGraph.Qualifier.IsFull(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
-                else if (Core2.Qualifier.IsOptional(blockQualifier))
+                else if (ModelGraph.Qualifier.IsOptional(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
                 else
                 {
                     throw new CacheMetricExpressions.InvalidTermException(block, "Unknown type of transacts");
                 }
             }
-            else if (Core2.Qualifier.IsOptional(generatorQualifier))
+            else if (ModelGraph.Qualifier.IsOptional(generatorQualifier))
             {
-                if (Core2.Qualifier.IsFull(blockQualifier))
+                if (ModelGraph.Qualifier.IsFull(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
-                else if (Core2.Qualifier.IsOptional(blockQualifier))
+                else if (ModelGraph.Qualifier.IsOptional(blockQualifier))
                 {
-                    return Core2.TypeMask.Keyed;
+                    return ModelGraph.TypeMask.Keyed;
                 }
                 else
                 {
@@ -655,9 +655,9 @@ namespace App.Blocks
         /// The qualifier table applies only when the generator mask is typed and the block mask
         /// aligned; otherwise the result is undefined.
         /// </summary>
-        private Core2.TypeMask InferMask(Core2.TypeMask generatorMask, Core2.TypeMask blockMask)
+        private ModelGraph.TypeMask InferMask(ModelGraph.TypeMask generatorMask, ModelGraph.TypeMask blockMask)
         {
-            if (Core2.TypeMask.IsTyped(generatorMask) && Core2.TypeMask.IsAligned(blockMask))
+            if (ModelGraph.TypeMask.IsTyped(generatorMask) && ModelGraph.TypeMask.IsAligned(blockMask))
             {
                 return InferMask(generatorMask.GetQualifier(), blockMask.GetQualifier());
             }
@@ -668,11 +668,11 @@ namespace App.Blocks
         /// Checks the generator first, so when both operands are wrong the error names the
         /// generator.
         /// </summary>
-        private Core2.TypeMask CheckMask(Core2.TypeMask generatorMask, Core2.TypeMask blockMask)
+        private ModelGraph.TypeMask CheckMask(ModelGraph.TypeMask generatorMask, ModelGraph.TypeMask blockMask)
         {
-            if (Core2.TypeMask.IsTyped(generatorMask))
+            if (ModelGraph.TypeMask.IsTyped(generatorMask))
             {
-                if (Core2.TypeMask.IsAligned(blockMask))
+                if (ModelGraph.TypeMask.IsAligned(blockMask))
                 {
                     return CheckMask(generatorMask.GetQualifier(), blockMask.GetQualifier());
                 }
@@ -687,14 +687,14 @@ namespace App.Blocks
             }
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
-            return new Core2.Marker(InferMask(generator.Simplify().Options(), block.Simplify().Options()));
+            return new ModelGraph.Marker(InferMask(generator.Simplify().Options(), block.Simplify().Options()));
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
-            return new Core2.Marker(CheckMask(generator.Normalize().Options(), block.Normalize().Options()));
+            return new ModelGraph.Marker(CheckMask(generator.Normalize().Options(), block.Normalize().Options()));
         }
 
         public override string Translate(string simulation)
@@ -704,33 +704,33 @@ namespace App.Blocks
             return "simulation.Bind(" + generator.Describe(simulation) + ", function(g) {\n  return simulation.Bind(" + block.Describe(simulation) + ", function(b) {\n    return simulation.Return (TranslationOptionModule.RunGeneratorBlock(g, b));\n  })\n})";
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new RunBlock.RunBlockBinding(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return new RunBlock.RunBlockBinding(this, types, indices);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
@@ -759,19 +759,19 @@ namespace App.Blocks
             /// Both operands are cast when the binding is built, so a mismatched operand type fails
             /// at creation, not at render time.
             /// </summary>
-            public RunBlockBinding(RunBlock outer, Core2.SimulationCodeTypes types)
+            public RunBlockBinding(RunBlock outer, ModelGraph.SimulationCodeTypes types)
             {
                 generatorOperand = (CacheMetricExpressions.IModuloOperator)outer.generator.CreateExpression(types);
                 blockOperand = (CacheMetricExpressions.ISubtractOperator)outer.block.CreateExpression(types);
             }
 
-            public RunBlockBinding(RunBlock outer, Core2.SimulationCodeTypes types, CodeExpression[] indices)
+            public RunBlockBinding(RunBlock outer, ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
             {
                 generatorOperand = (CacheMetricExpressions.IModuloOperator)outer.generator.CreateIndexedExpression(types, indices);
                 blockOperand = (CacheMetricExpressions.ISubtractOperator)outer.block.CreateIndexedExpression(types, indices);
             }
 
-            public virtual CodeExpression Render(Core2.SimulationCodeTypes types)
+            public virtual CodeExpression Render(ModelGraph.SimulationCodeTypes types)
             {
                 return CacheHoldingMetrics.RunInStartTimeGenerator.GenerateRunInStart(types, generatorOperand, blockOperand);
             }
@@ -784,14 +784,14 @@ namespace App.Blocks
     /// </summary>
     public class RunCount : App.CodeGeneration.ComputeNodeBase
     {
-        private readonly Core2.DataUnit unit;
+        private readonly ModelGraph.DataUnit unit;
 
         public RunCount()
         {
             unit = null;
         }
 
-        private RunCount(Core2.DataUnit unit)
+        private RunCount(ModelGraph.DataUnit unit)
         {
             this.unit = unit;
         }
@@ -800,24 +800,24 @@ namespace App.Blocks
         /// Append and Prepend behave the same, only recording the owner that the binding later
         /// passes to the counter code.
         /// </summary>
-        public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit owner)
         {
             return new RunCount(owner);
         }
 
-        public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit owner)
+        public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit owner)
         {
             return new RunCount(owner);
         }
 
-        public override Core2.Marker ToDescriptor()
+        public override ModelGraph.Marker ToDescriptor()
         {
-            return new Core2.Marker(Core2.TypeMask.SizedNested);
+            return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
         }
 
-        public override Core2.Marker ToReference()
+        public override ModelGraph.Marker ToReference()
         {
-            return new Core2.Marker(Core2.TypeMask.SizedNested);
+            return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
         }
 
         public override string Translate(string simulation)
@@ -829,33 +829,33 @@ namespace App.Blocks
         /// The binding receives the owner unit, which is null when the node was never bound through
         /// Append or Prepend.
         /// </summary>
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new RunCountBinding(unit);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, CodeExpression[] indices)
         {
             return new RunCountBinding(unit);
         }
 
-        public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int index)
+        public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int index)
         {
         }
 
-        public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
-        public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+        public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
         {
         }
 
@@ -875,24 +875,24 @@ namespace App.Blocks
         /// </summary>
         protected class RunCountBinding : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
-            private readonly Core2.DataUnit unit;
+            private readonly ModelGraph.DataUnit unit;
 
-            public RunCountBinding(Core2.DataUnit owner)
+            public RunCountBinding(ModelGraph.DataUnit owner)
             {
                 unit = owner;
             }
 
-            public virtual CodeExpression Render5(Core2.SimulationCodeTypes types)
+            public virtual CodeExpression Render5(ModelGraph.SimulationCodeTypes types)
             {
                 return global::Model.ConvertHelper.ToDouble(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }
 
-            public virtual CodeExpression RenderNegated(Core2.SimulationCodeTypes types)
+            public virtual CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes types)
             {
                 return CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit);
             }
 
-            public virtual CodeExpression RenderAlt(Core2.SimulationCodeTypes types)
+            public virtual CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes types)
             {
                 return global::Model.ConvertHelper.ToBoolean(CacheHoldingMetrics.RunCountGenerator.GenerateRunCount(unit));
             }

@@ -5,7 +5,7 @@ namespace App.Blocks
 	using System.Runtime.CompilerServices;
 	using Microsoft.FSharp.Core;
 	using App.CodeGeneration;
-	using global::Core2;
+	using global::ModelGraph;
 	using App.Facility;
 	using App.Streams;
 	using CodeDomAdapters;

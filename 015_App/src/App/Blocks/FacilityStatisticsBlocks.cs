@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.CodeGeneration;
 using App.Generators;
@@ -13,7 +13,7 @@ using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 namespace App.Blocks {
 	public partial class FacilityQueueLength : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected FacilityQueueLength (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -115,7 +115,7 @@ namespace App.Blocks {
 		}
 
 		protected class QueueLengthCodeWriter : IRoundOperator, ICodeGenerator {
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 
 			/// <summary>
 			/// context is taken but not used; the writer keeps only the node's scope, which is null
@@ -151,7 +151,7 @@ namespace App.Blocks {
 
 	public partial class FacilityQueueLengthStats : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected FacilityQueueLengthStats (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -235,7 +235,7 @@ namespace App.Blocks {
 		}
 
 		protected class QueueLengthStatsCodeWriter : IRangeNode, ICodeGenerator {
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 
 			public QueueLengthStatsCodeWriter (FacilityQueueLengthStats p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -255,7 +255,7 @@ namespace App.Blocks {
 
 	public partial class FacilityTotalHoldingTime : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected FacilityTotalHoldingTime (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -339,7 +339,7 @@ namespace App.Blocks {
 		}
 
 		protected class HoldingTimeCodeWriter : IRoundOperator, ICodeGenerator {
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 
 			public HoldingTimeCodeWriter (FacilityTotalHoldingTime p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -367,7 +367,7 @@ namespace App.Blocks {
 
 	public partial class FacilityTotalWaitTime : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected FacilityTotalWaitTime (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -446,7 +446,7 @@ namespace App.Blocks {
 		}
 
 		protected class WaitTimeCodeWriter : IRoundOperator, ICodeGenerator {
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 
 			public WaitTimeCodeWriter (FacilityTotalWaitTime p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -474,7 +474,7 @@ namespace App.Blocks {
 
 	public partial class FacilityUtilisationCount : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression fac;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected FacilityUtilisationCount (DataUnit scope, Expression fac) {
 			this.scope = scope;
 			this.fac = fac;
@@ -553,7 +553,7 @@ namespace App.Blocks {
 		}
 
 		protected class UtilisationCodeWriter : IRoundOperator, ICodeGenerator {
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 
 			public UtilisationCodeWriter (FacilityUtilisationCount p, SimulationCodeTypes context) {
 				Scope = p.scope;
@@ -581,7 +581,7 @@ namespace App.Blocks {
 
 	public partial class BlockGather : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression blk;
-		private global::Core2.DataUnit scope;
+		private global::ModelGraph.DataUnit scope;
 		protected BlockGather (DataUnit scope, Expression blk) {
 			this.scope = scope;
 			this.blk = blk;

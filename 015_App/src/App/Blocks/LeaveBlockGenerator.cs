@@ -6,7 +6,7 @@ using App.Facility;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheHoldingMetrics;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

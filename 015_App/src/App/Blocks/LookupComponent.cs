@@ -3,7 +3,7 @@ using System.CodeDom;
 using System.Collections.Generic;
 using System.Text;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using CodeDomAdapters;
 using CacheHoldingMetrics;

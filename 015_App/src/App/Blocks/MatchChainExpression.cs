@@ -4,7 +4,7 @@ namespace App.Blocks
 	using System;
 	using System.CodeDom;
 
-	using global::Core2;
+	using global::ModelGraph;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;

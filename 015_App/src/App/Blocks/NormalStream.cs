@@ -11,7 +11,7 @@ namespace App.Blocks
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
     using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace App.Blocks
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
     using global::Model;
     using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

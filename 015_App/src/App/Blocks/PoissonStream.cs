@@ -1,7 +1,7 @@
 using System;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;

@@ -5,7 +5,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks

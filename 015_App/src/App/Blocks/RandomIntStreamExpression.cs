@@ -1,6 +1,6 @@
 namespace App.Blocks;
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
 
 using System.CodeDom;
 
@@ -11,14 +11,14 @@ using System.CodeDom;
 /// </summary>
 public class RandomIntStreamExpression : App.CodeGeneration.ComputeNodeBase
 {
-    private Core2.DataUnit descr_1;
+    private ModelGraph.DataUnit descr_1;
     private CodeDomAdapters.Expression expr1_1;
     private CodeDomAdapters.Expression expr2_1;
 
     /// <summary>
     /// Keeps the unit given to Prepend, which GetStatements checks for an init unit.
     /// </summary>
-    protected RandomIntStreamExpression( Core2.DataUnit descr, CodeDomAdapters.Expression expr1, CodeDomAdapters.Expression expr2 )
+    protected RandomIntStreamExpression( ModelGraph.DataUnit descr, CodeDomAdapters.Expression expr1, CodeDomAdapters.Expression expr2 )
     {
         descr_1 = descr;
         expr1_1 = expr1;
@@ -35,44 +35,44 @@ public class RandomIntStreamExpression : App.CodeGeneration.ComputeNodeBase
         expr2_1 = expr2;
     }
     
-    public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit descr)
     {
         // Both bounds are ignored here; the result is whatever an empty stream appends for the
         // unit.
         return new App.Translation.EmptyStream().Append( descr );
     }
     
-    public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit descr)
     {
         // Both bounds take the gradient for the same unit, and the unit is kept for GetStatements.
         return new RandomIntStreamExpression( descr, this.expr1_1.Gradient(descr), this.expr2_1.Gradient(descr) );
     }
     
-    private Core2.TypeMask InferResultType(Core2.TypeMask m1, Core2.TypeMask m2)
+    private ModelGraph.TypeMask InferResultType(ModelGraph.TypeMask m1, ModelGraph.TypeMask m2)
     {
         // Never throws: anything but two optional masks gives the Error mask. CheckResultType is
         // the throwing form.
-        if (Core2.TypeMask.IsOptional(m1) && Core2.TypeMask.IsOptional(m2)) { return Core2.TypeMask.TypedFull;  }
+        if (ModelGraph.TypeMask.IsOptional(m1) && ModelGraph.TypeMask.IsOptional(m2)) { return ModelGraph.TypeMask.TypedFull;  }
         return CodeDomAdapters.CounterDefaults.Error;
     }
 
-    private Core2.TypeMask CheckResultType(Core2.TypeMask m1, Core2.TypeMask m2)
+    private ModelGraph.TypeMask CheckResultType(ModelGraph.TypeMask m1, ModelGraph.TypeMask m2)
     {
         // If both bounds fail, the first one is named. The second is blamed only when the first
         // passes.
-        if (Core2.TypeMask.IsOptional(m1) && Core2.TypeMask.IsOptional(m2)) { return Core2.TypeMask.TypedFull; }
-        else if (Core2.TypeMask.IsOptional(m1)) { throw new CacheMetricExpressions.InvalidTermException( expr2_1, "Expected the second argument to be a scalar expression" ); }
+        if (ModelGraph.TypeMask.IsOptional(m1) && ModelGraph.TypeMask.IsOptional(m2)) { return ModelGraph.TypeMask.TypedFull; }
+        else if (ModelGraph.TypeMask.IsOptional(m1)) { throw new CacheMetricExpressions.InvalidTermException( expr2_1, "Expected the second argument to be a scalar expression" ); }
         else { throw new CacheMetricExpressions.InvalidTermException( expr1_1, "Expected the first argument to be a scalar expression" ); }
     }
 
-    public override Core2.Marker ToDescriptor()
+    public override ModelGraph.Marker ToDescriptor()
     {
-        return new Core2.Marker( InferResultType( expr1_1.Simplify().Options(), expr2_1.Simplify().Options() ) );
+        return new ModelGraph.Marker( InferResultType( expr1_1.Simplify().Options(), expr2_1.Simplify().Options() ) );
     }
 
-    public override Core2.Marker ToReference()
+    public override ModelGraph.Marker ToReference()
     {
-        return new Core2.Marker( CheckResultType( expr1_1.Normalize().Options(), expr2_1.Normalize().Options() ) );
+        return new ModelGraph.Marker( CheckResultType( expr1_1.Normalize().Options(), expr2_1.Normalize().Options() ) );
     }
 
     public override string Translate(string s)
@@ -88,33 +88,33 @@ public class RandomIntStreamExpression : App.CodeGeneration.ComputeNodeBase
                              expr2_1.Describe(s));
     }
 
-    public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes tenv)
+    public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes tenv)
     {
         return new RandomIntBinding(this, tenv);
     }
 
-    public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+    public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
     {
         return new RandomIntBinding(this, tenv, pars);
     }
 
-    public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p, int level)
+    public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p, int level)
     {
     }
 
-    public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
@@ -144,20 +144,20 @@ public class RandomIntStreamExpression : App.CodeGeneration.ComputeNodeBase
         private CacheMetricExpressions.IRoundOperator expr1_1;
         private CacheMetricExpressions.IRoundOperator expr2_1;
 
-	    public RandomIntBinding(RandomIntStreamExpression outer, Core2.SimulationCodeTypes tenv)
+	    public RandomIntBinding(RandomIntStreamExpression outer, ModelGraph.SimulationCodeTypes tenv)
 	    {
 	        expr1_1 = (CacheMetricExpressions.IRoundOperator) outer.expr1_1.CreateExpression(tenv);
 	        expr2_1 = (CacheMetricExpressions.IRoundOperator) outer.expr2_1.CreateExpression(tenv);
     	}
 
-        public RandomIntBinding(RandomIntStreamExpression outer, Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+        public RandomIntBinding(RandomIntStreamExpression outer, ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
         {
             // Both bounds get the same index arguments.
             expr1_1 = (CacheMetricExpressions.IRoundOperator) outer.expr1_1.CreateIndexedExpression(tenv, pars);
             expr2_1 = (CacheMetricExpressions.IRoundOperator) outer.expr2_1.CreateIndexedExpression(tenv, pars);
         }
 
-        public virtual CodeExpression GetInitExpression(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression GetInitExpression(ModelGraph.SimulationCodeTypes tenv)
         {
             return CacheHoldingMetrics.RandomUniformIntMapCode.BuildUniformIntMapExpression( tenv, expr1_1, expr2_1);
         }

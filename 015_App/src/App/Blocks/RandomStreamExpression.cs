@@ -7,7 +7,7 @@ using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

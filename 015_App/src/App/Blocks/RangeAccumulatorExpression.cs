@@ -1,6 +1,6 @@
 namespace App.Blocks;
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
 
 using System.CodeDom;
 using System.Diagnostics;
@@ -13,7 +13,7 @@ using System.Diagnostics;
 public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 {
     private global::Model.RangeNode idescr_1;
-    private Core2.TypeMask halfAtomicUnit;
+    private ModelGraph.TypeMask halfAtomicUnit;
 
     public RangeAccumulatorExpression( global::Model.RangeNode idescr )
     {
@@ -23,7 +23,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         halfAtomicUnit = CodeDomAdapters.RangeValueType.HasMarked();
     }
 
-    public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit descr)
     {
         // Works on the root node, not this node, and returns a new node that wraps that root.
         global::Model.RangeNode result = this.idescr_1.GetOrCreateRoot();
@@ -40,7 +40,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         return new RangeAccumulatorExpression( result );
     }
 
-    public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit descr)
     {
         // Same precondition and registration as Append, but on this node itself. The node is
         // returned unchanged.
@@ -52,11 +52,11 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         return this;
     }
 
-    private Core2.TypeMask InferResultType(Core2.TypeMask m1, Core2.TypeMask m2)
+    private ModelGraph.TypeMask InferResultType(ModelGraph.TypeMask m1, ModelGraph.TypeMask m2)
     {
         // Starts from SizedNested and narrows by each index type in turn. Any step that loses
         // Sized fails, and Nested surviving both steps makes the result positive.
-        Core2.TypeMask result = Core2.TypeMask.SizedNested;
+        ModelGraph.TypeMask result = ModelGraph.TypeMask.SizedNested;
 
         // A non-null context means the range is not top-level (see the exception text in
         // CheckResultType). This gives the Error mask instead of throwing.
@@ -64,15 +64,15 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         {
             return CodeDomAdapters.CounterDefaults.Error;
         }
-        else if (!Core2.TypeMask.IsSized(result = result.Intersect(m1)))
+        else if (!ModelGraph.TypeMask.IsSized(result = result.Intersect(m1)))
         {
             return CodeDomAdapters.CounterDefaults.Error;
         }
-        else if (!Core2.TypeMask.IsSized(result = result.Intersect(m2)))
+        else if (!ModelGraph.TypeMask.IsSized(result = result.Intersect(m2)))
         {
             return CodeDomAdapters.CounterDefaults.Error;
         }
-        else if (!Core2.TypeMask.IsNested(result))
+        else if (!ModelGraph.TypeMask.IsNested(result))
         {
             return halfAtomicUnit;
         }
@@ -82,9 +82,9 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         }
     }
 
-    private Core2.TypeMask CheckResultType(Core2.TypeMask m1, Core2.TypeMask m2)
+    private ModelGraph.TypeMask CheckResultType(ModelGraph.TypeMask m1, ModelGraph.TypeMask m2)
     {
-        Core2.TypeMask result = Core2.TypeMask.SizedNested;
+        ModelGraph.TypeMask result = ModelGraph.TypeMask.SizedNested;
 
         // The checks run in this order: top-level, then start, then last. Only the first failure
         // is reported.
@@ -92,15 +92,15 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         {
             throw new CacheMetricExpressions.InvalidUnitException(idescr_1.RangeResult(), "The range must be a top-level expression");
         }
-        if (!Core2.TypeMask.IsSized(result = result.Intersect(m1)))
+        if (!ModelGraph.TypeMask.IsSized(result = result.Intersect(m1)))
         {
             throw new CacheMetricExpressions.InvalidUnitException(idescr_1.Start(), "The start index must be an integer");
         }
-        else if (!Core2.TypeMask.IsSized(result = result.Intersect(m2)))
+        else if (!ModelGraph.TypeMask.IsSized(result = result.Intersect(m2)))
         {
             throw new CacheMetricExpressions.InvalidUnitException(idescr_1.Last(), "The last index must be an integer");
         }
-        else if (!Core2.TypeMask.IsNested(result))
+        else if (!ModelGraph.TypeMask.IsNested(result))
         {
             return halfAtomicUnit;
         }
@@ -110,21 +110,21 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         }
     }
 
-    public override Core2.Marker ToDescriptor()
+    public override ModelGraph.Marker ToDescriptor()
     {
         // The index types come from the node's Start and Last styles, not from any argument.
-        Core2.Marker f1 = idescr_1.Start().GetStyle();
-        Core2.Marker f2 = idescr_1.Last().GetStyle();
+        ModelGraph.Marker f1 = idescr_1.Start().GetStyle();
+        ModelGraph.Marker f2 = idescr_1.Last().GetStyle();
 
-        return new Core2.Marker(InferResultType(f1.Options(), f2.Options()));
+        return new ModelGraph.Marker(InferResultType(f1.Options(), f2.Options()));
     }
 
-    public override Core2.Marker ToReference()
+    public override ModelGraph.Marker ToReference()
     {
-        Core2.Marker f1 = idescr_1.Start().GetStyle();
-        Core2.Marker f2 = idescr_1.Last().GetStyle();
+        ModelGraph.Marker f1 = idescr_1.Start().GetStyle();
+        ModelGraph.Marker f2 = idescr_1.Last().GetStyle();
 
-        return new Core2.Marker(CheckResultType(f1.Options(), f2.Options()));
+        return new ModelGraph.Marker(CheckResultType(f1.Options(), f2.Options()));
     }
 
     public override string Translate(string s)
@@ -141,39 +141,39 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
                              idescr_1.Last().GetId());
     }
 
-    public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes tenv)
+    public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes tenv)
     {
         return new RangeBinding(this, tenv);
     }
 
-    public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+    public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
     {
         return new RangeBinding(this, tenv, pars);
     }
 
-    public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
         // Every Emit* method passes the same node, so the fields, statements, init and update all
         // refer to one piece of delayed state.
         CacheHoldingMetrics.DelayedStateCode.AddDelayedStateFields(members, tenv, p, this.idescr_1);
     }
 
-    public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
         CacheHoldingMetrics.DelayedStateCode.AddDelayedStateStatements(statements, tenv, p, this.idescr_1);
     }
 
-    public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p, int level)
+    public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p, int level)
     {
         CacheHoldingMetrics.DelayedStateCode.AddDelayedStateIndexedStatements(statements, tenv, p, level, this.idescr_1);
     }
 
-    public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
         CacheHoldingMetrics.DelayedStateCode.AddDelayedStateInitStatements(statements, tenv, p, this.idescr_1);
     }
 
-    public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
         CacheHoldingMetrics.DelayedStateCode.AddDelayedStateUpdateStatements(statements, tenv, p, this.idescr_1);
     }
@@ -196,11 +196,11 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
        /// <summary>
        /// A null parameter array marks the non-indexed binding.
        /// </summary>
-       public RangeBinding( RangeAccumulatorExpression outer, Core2.SimulationCodeTypes tenv ) : this( outer, tenv, null)
+       public RangeBinding( RangeAccumulatorExpression outer, ModelGraph.SimulationCodeTypes tenv ) : this( outer, tenv, null)
        {
        }
 
-	    public RangeBinding( RangeAccumulatorExpression outer, Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+	    public RangeBinding( RangeAccumulatorExpression outer, ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
 	    {
 	    	this.idescr_1 = outer.idescr_1;
 	    	this.pars_1 = pars;
@@ -215,7 +215,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
             return this.pars_1 != null && this.idescr_1.RangeResult().GetContext().GetLayer() != null;
         }
         
-        public virtual CodeExpression Render(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression Render(ModelGraph.SimulationCodeTypes tenv)
         {
             if (!this.HasParameters())
             {
@@ -227,7 +227,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
             }
         }
 
-        public virtual CodeExpression RenderFlagged(Core2.SimulationCodeTypes tenv, bool next)
+        public virtual CodeExpression RenderFlagged(ModelGraph.SimulationCodeTypes tenv, bool next)
         {
             if (!this.HasParameters())
             {
@@ -243,7 +243,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         /// The inverted renderers use the Last-based helpers; the plain ones use the state-based
         /// helpers.
         /// </summary>
-        public virtual CodeExpression RenderInverted(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression RenderInverted(ModelGraph.SimulationCodeTypes tenv)
         {
             if (!this.HasParameters())
             {
@@ -255,7 +255,7 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
             }
         }
 
-        public virtual CodeExpression RenderFlaggedInverted(Core2.SimulationCodeTypes tenv, bool next)
+        public virtual CodeExpression RenderFlaggedInverted(ModelGraph.SimulationCodeTypes tenv, bool next)
         {
             if (!this.HasParameters())
             {

@@ -1,6 +1,6 @@
 namespace App.Blocks;
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
 
 using System.CodeDom;
 
@@ -11,10 +11,10 @@ using System.CodeDom;
 /// </summary>
 public class ReferenceChangedExpression : App.CodeGeneration.ComputeNodeBase
 {
-    private Core2.DataUnit descr_1;
+    private ModelGraph.DataUnit descr_1;
     private CodeDomAdapters.Expression expr1_1;
 
-    protected ReferenceChangedExpression( Core2.DataUnit descr, CodeDomAdapters.Expression expr )
+    protected ReferenceChangedExpression( ModelGraph.DataUnit descr, CodeDomAdapters.Expression expr )
     {
         descr_1 = descr;
         expr1_1 = expr;
@@ -26,39 +26,39 @@ public class ReferenceChangedExpression : App.CodeGeneration.ComputeNodeBase
         expr1_1 = expr1;
     }
     
-    public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit descr)
     {
         // The reference is ignored here; the result is whatever an empty signal appends for the
         // unit.
         return new App.Translation.EmptySignal().Append(descr);
     }
     
-    public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit descr)
+    public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit descr)
     {
         // The reference takes the gradient for the given unit, and the unit is kept with the new
         // node.
         return new ReferenceChangedExpression( descr, this.expr1_1.Gradient(descr) );
     }
 
-    public override Core2.Marker ToDescriptor()
+    public override ModelGraph.Marker ToDescriptor()
     {
         // A non-async argument gives the Tertiary marker here instead of an error. ToReference
         // throws in that case.
-        if (Core2.TypeMask.IsAsync( expr1_1.Simplify().Options() ))
+        if (ModelGraph.TypeMask.IsAsync( expr1_1.Simplify().Options() ))
         {
-            return new Core2.Marker( Core2.TypeMask.RangedOptional );
+            return new ModelGraph.Marker( ModelGraph.TypeMask.RangedOptional );
         }
         else
         {
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
     }
 
-    public override Core2.Marker ToReference()
+    public override ModelGraph.Marker ToReference()
     {
-        if (Core2.TypeMask.IsAsync(expr1_1.Normalize().Options()))
+        if (ModelGraph.TypeMask.IsAsync(expr1_1.Normalize().Options()))
         {
-            return new Core2.Marker( Core2.TypeMask.RangedOptional );
+            return new ModelGraph.Marker( ModelGraph.TypeMask.RangedOptional );
         }
         else
         {
@@ -76,33 +76,33 @@ public class ReferenceChangedExpression : App.CodeGeneration.ComputeNodeBase
                              expr1_1.Describe(s));
     }
 
-    public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes tenv)
+    public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes tenv)
     {
         return new ReferenceChangedBinding(this, tenv);
     }
 
-    public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+    public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
     {
         return new ReferenceChangedBinding(this, tenv, pars);
     }
 
-    public override void EmitMember(CodeTypeMemberCollection members, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitMember(CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitStatements(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitStatements(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitStatementsAt(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p, int level)
+    public override void EmitStatementsAt(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p, int level)
     {
     }
 
-    public override void EmitInitialization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitInitialization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
-    public override void EmitFinalization(CodeStatementCollection statements, Core2.SimulationCodeTypes tenv, Core2.CodeGenOptions p)
+    public override void EmitFinalization(CodeStatementCollection statements, ModelGraph.SimulationCodeTypes tenv, ModelGraph.CodeGenOptions p)
     {
     }
 
@@ -124,17 +124,17 @@ public class ReferenceChangedExpression : App.CodeGeneration.ComputeNodeBase
     {
         private CacheMetricExpressions.IFloorOperator expr1_1;
 
-	    public ReferenceChangedBinding(ReferenceChangedExpression outer, Core2.SimulationCodeTypes tenv)
+	    public ReferenceChangedBinding(ReferenceChangedExpression outer, ModelGraph.SimulationCodeTypes tenv)
 	    {
 	        expr1_1 = (CacheMetricExpressions.IFloorOperator) outer.expr1_1.CreateExpression(tenv);
     	}
 
-        public ReferenceChangedBinding(ReferenceChangedExpression outer, Core2.SimulationCodeTypes tenv, CodeExpression[] pars)
+        public ReferenceChangedBinding(ReferenceChangedExpression outer, ModelGraph.SimulationCodeTypes tenv, CodeExpression[] pars)
         {
             expr1_1 = (CacheMetricExpressions.IFloorOperator) outer.expr1_1.CreateIndexedExpression(tenv, pars);
         }
 
-        public virtual CodeExpression GetPlainExpression(Core2.SimulationCodeTypes tenv)
+        public virtual CodeExpression GetPlainExpression(ModelGraph.SimulationCodeTypes tenv)
         {
             return CacheHoldingMetrics.ChangedMapLazyExpressionCode.BuildChangedMapLazyAltExpression( tenv, this.expr1_1 );
         }

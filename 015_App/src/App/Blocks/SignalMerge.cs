@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using CacheHoldingMetrics;

@@ -4,7 +4,7 @@ namespace App.Blocks
 	using System;
 	using System.CodeDom;
 
-	using global::Core2;
+	using global::ModelGraph;
 	using CodeDomAdapters;
 	using CacheMetricExpressions;
 	using App.CodeGeneration;
@@ -32,7 +32,7 @@ namespace App.Blocks
 		/// </summary>
 		protected class TotalWaitTimeBuilder : IRoundOperator, Core.ICodeGenerator
 		{
-			private global::Core2.DataUnit Scope;
+			private global::ModelGraph.DataUnit Scope;
 			/// <summary>
 			/// Initializes a new instance of the Fragment.
 			/// </summary>

@@ -3,7 +3,7 @@ namespace App.CodeGeneration;
 using System.CodeDom;
 using CacheHoldingMetrics;
 using global::Core;
-using global::Core2;
+using global::ModelGraph;
 using CodeDomAdapters;
 using App.Expressions;
 

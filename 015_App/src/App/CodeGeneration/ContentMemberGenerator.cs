@@ -4,7 +4,7 @@ namespace App.CodeGeneration
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using global::Core2;
+    using global::ModelGraph;
     using global::Model;
 
     /// <summary>

@@ -4,7 +4,7 @@ namespace App.CodeGeneration
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using global::Core2;
+    using global::ModelGraph;
 
     /// <summary>
     /// Generates the members that keep the content statistics of a storage.

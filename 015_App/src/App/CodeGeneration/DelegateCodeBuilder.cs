@@ -1,5 +1,5 @@
 using System.CodeDom;
-using Core2;
+using ModelGraph;
 using Model;
 using App.Expressions;
 using App.Generators;

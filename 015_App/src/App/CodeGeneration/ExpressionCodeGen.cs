@@ -4,7 +4,7 @@ using System.CodeDom;
 using App.Generators;
 using CacheMetricExpressions;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.CodeGeneration

@@ -1,6 +1,6 @@
 using global::System;
 using global::System.CodeDom;
-using global::Core2;
+using global::ModelGraph;
 using global::App.Generators;
 using global::CacheMetricExpressions;
 
@@ -16,7 +16,7 @@ namespace App.CodeGeneration
 		/// Reverses the direction of its siblings: the base value is the integer count, and the
 		/// double form is derived from it by conversion.
 		/// </summary>
-		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::Model.ConvertHelper.ToDouble(global::App.CodeGeneration.QueueCountGenerator.GetCounterValueExpression(types, unit));
 		}
@@ -25,12 +25,12 @@ namespace App.CodeGeneration
 		/// Gives the count unchanged from the base, with no conversion, because the field itself is
 		/// Int32.
 		/// </summary>
-		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::App.Generators.DelayStateCodeGen.GenerateDelayValue(types, unit);
 		}
 
-		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			// Converts the integer count to Boolean for callers that need a flag.
 			return global::Model.ConvertHelper.ToBoolean(global::App.CodeGeneration.QueueCountGenerator.GetCounterValueExpression(types, unit));
@@ -40,27 +40,27 @@ namespace App.CodeGeneration
 		/// Each Add method hands a new QueueCountMember to the matching base routine: field,
 		/// statement, statement at an index, the unsupported path, or a direct update.
 		/// </summary>
-		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayField(members, types, options, unit, new global::App.CodeGeneration.QueueCountGenerator.QueueCountMember(unit, expression));
 		}
 
-		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatement(statements, types, options, unit, new global::App.CodeGeneration.QueueCountGenerator.QueueCountMember(unit, expression));
 		}
 
-		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, int index, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, int index, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatementAt(statements, types, options, index, unit, new global::App.CodeGeneration.QueueCountGenerator.QueueCountMember(unit, expression));
 		}
 
-		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayUnsupported(statements, types, options, unit, new global::App.CodeGeneration.QueueCountGenerator.QueueCountMember(unit, expression));
 		}
 
-		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayUpdate(statements, types, options, unit, new global::App.CodeGeneration.QueueCountGenerator.QueueCountMember(unit, expression));
 		}
@@ -70,32 +70,32 @@ namespace App.CodeGeneration
 		/// </summary>
 		public class QueueCountMember : global::App.Generators.DelayStateCodeGen.DelayValueSource
 		{
-			private global::Core2.DataUnit unit;
+			private global::ModelGraph.DataUnit unit;
 			private global::CodeDomAdapters.Expression expression;
 
-			public QueueCountMember(global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+			public QueueCountMember(global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 			{
 				this.unit = unit;
 				this.expression = expression;
 			}
 
-			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::ModelGraph.SimulationCodeTypes types)
 			{
 				return types.Int32Type();
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// Starts at 0 so the field holds a valid count before the first update. An empty
 				// queue and an unread queue therefore look the same.
 				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)0);
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// When this node is non-null, its parameters pick the indexed form of the queue
 				// expression. Otherwise the plain form is used.
-				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
+				global::ModelGraph.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");

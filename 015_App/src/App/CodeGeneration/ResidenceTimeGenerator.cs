@@ -1,6 +1,6 @@
 using global::System;
 using global::System.CodeDom;
-using global::Core2;
+using global::ModelGraph;
 using global::App.Generators;
 using global::CacheMetricExpressions;
 
@@ -16,7 +16,7 @@ namespace App.CodeGeneration
 		/// Hides the base method with `new`, so a call through this type resolves here at compile
 		/// time; it only forwards to the base.
 		/// </summary>
-		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::App.Generators.DelayStateCodeGen.GenerateDelayValue(types, unit);
 		}
@@ -25,7 +25,7 @@ namespace App.CodeGeneration
 		/// Wraps the double delay value in an Int32 conversion, so the generated expression has
 		/// integer type.
 		/// </summary>
-		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::Model.ConvertHelper.ToInt32(global::App.CodeGeneration.ResidenceTimeGenerator.GenerateDelayValue(types, unit));
 		}
@@ -34,7 +34,7 @@ namespace App.CodeGeneration
 		/// Wraps the same delay value in a Boolean conversion; the value is still produced by
 		/// GenerateDelayValue.
 		/// </summary>
-		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::Model.ConvertHelper.ToBoolean(global::App.CodeGeneration.ResidenceTimeGenerator.GenerateDelayValue(types, unit));
 		}
@@ -43,29 +43,29 @@ namespace App.CodeGeneration
 		/// Each Add method builds a new ResidenceTimeMember and passes it to the base. The base
 		/// decides what to emit from the member's type, initial value and update value.
 		/// </summary>
-		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayField(members, types, options, unit, new global::App.CodeGeneration.ResidenceTimeGenerator.ResidenceTimeMember(unit, expression));
 		}
 
-		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatement(statements, types, options, unit, new global::App.CodeGeneration.ResidenceTimeGenerator.ResidenceTimeMember(unit, expression));
 		}
 
-		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, int index, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, int index, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatementAt(statements, types, options, index, unit, new global::App.CodeGeneration.ResidenceTimeGenerator.ResidenceTimeMember(unit, expression));
 		}
 
-		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			// Goes to the base "unsupported" path. The member is still passed so the base can see
 			// which statistic was asked for.
 			global::App.Generators.DelayStateCodeGen.AddDelayUnsupported(statements, types, options, unit, new global::App.CodeGeneration.ResidenceTimeGenerator.ResidenceTimeMember(unit, expression));
 		}
 
-		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayUpdate(statements, types, options, unit, new global::App.CodeGeneration.ResidenceTimeGenerator.ResidenceTimeMember(unit, expression));
 		}
@@ -75,21 +75,21 @@ namespace App.CodeGeneration
 		/// </summary>
 		public class ResidenceTimeMember : global::App.Generators.DelayStateCodeGen.DelayValueSource
 		{
-			private global::Core2.DataUnit unit;
+			private global::ModelGraph.DataUnit unit;
 			private global::CodeDomAdapters.Expression expression;
 
-			public ResidenceTimeMember(global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+			public ResidenceTimeMember(global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 			{
 				this.unit = unit;
 				this.expression = expression;
 			}
 
-			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::ModelGraph.SimulationCodeTypes types)
 			{
 				return types.DoubleType();
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// Starts at NaN rather than 0, so a read before the first update gives NaN and not
 				// a real-looking zero. NaN is never equal to itself, so an equality test on this
@@ -97,11 +97,11 @@ namespace App.CodeGeneration
 				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)double.NaN);
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// A non-null node means the unit sits in an indexed context. Its parameters then
 				// select the element the queue expression refers to.
-				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
+				global::ModelGraph.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// The rendered queue expression is read through ".Value", so the indexed and plain

@@ -4,7 +4,7 @@ namespace App.CodeGeneration
     using App.Generators;
     using CacheMetricExpressions;
     using CodeDomAdapters;
-    using global::Core2;
+    using global::ModelGraph;
 
     /// <summary>
     /// Generates the kept content utilisation statistics of a storage.

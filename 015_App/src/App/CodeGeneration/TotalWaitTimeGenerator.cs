@@ -1,6 +1,6 @@
 using global::System;
 using global::System.CodeDom;
-using global::Core2;
+using global::ModelGraph;
 using global::App.Generators;
 using global::CacheMetricExpressions;
 
@@ -15,7 +15,7 @@ namespace App.CodeGeneration
 		/// <summary>
 		/// Hides the base method and forwards to it unchanged.
 		/// </summary>
-		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static new global::System.CodeDom.CodeExpression GenerateDelayValue(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::App.Generators.DelayStateCodeGen.GenerateDelayValue(types, unit);
 		}
@@ -24,7 +24,7 @@ namespace App.CodeGeneration
 		/// Converts the double total to Int32 in the generated expression. Any fractional part is
 		/// then subject to that conversion's rules.
 		/// </summary>
-		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterValueExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::Model.ConvertHelper.ToInt32(global::App.CodeGeneration.TotalWaitTimeGenerator.GenerateDelayValue(types, unit));
 		}
@@ -32,7 +32,7 @@ namespace App.CodeGeneration
 		/// <summary>
 		/// Converts the same double total to Boolean.
 		/// </summary>
-		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::Core2.SimulationCodeTypes types, global::Core2.DataUnit unit)
+		public static global::System.CodeDom.CodeExpression GetCounterTypeExpression(global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.DataUnit unit)
 		{
 			return global::Model.ConvertHelper.ToBoolean(global::App.CodeGeneration.TotalWaitTimeGenerator.GenerateDelayValue(types, unit));
 		}
@@ -41,27 +41,27 @@ namespace App.CodeGeneration
 		/// The Add methods share one pattern: each builds a new TotalWaitTimeMember and picks the
 		/// base routine for field, statement, indexed statement, unsupported path or direct update.
 		/// </summary>
-		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterMember(global::System.CodeDom.CodeTypeMemberCollection members, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayField(members, types, options, unit, new global::App.CodeGeneration.TotalWaitTimeGenerator.TotalWaitTimeMember(unit, expression));
 		}
 
-		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatement(statements, types, options, unit, new global::App.CodeGeneration.TotalWaitTimeGenerator.TotalWaitTimeMember(unit, expression));
 		}
 
-		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, int index, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddIndexedCounterStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, int index, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayStatementAt(statements, types, options, index, unit, new global::App.CodeGeneration.TotalWaitTimeGenerator.TotalWaitTimeMember(unit, expression));
 		}
 
-		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterReferenceStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayUnsupported(statements, types, options, unit, new global::App.CodeGeneration.TotalWaitTimeGenerator.TotalWaitTimeMember(unit, expression));
 		}
 
-		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::Core2.SimulationCodeTypes types, global::Core2.CodeGenOptions options, global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+		public static void AddCounterDirectStatement(global::System.CodeDom.CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes types, global::ModelGraph.CodeGenOptions options, global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 		{
 			global::App.Generators.DelayStateCodeGen.AddDelayUpdate(statements, types, options, unit, new global::App.CodeGeneration.TotalWaitTimeGenerator.TotalWaitTimeMember(unit, expression));
 		}
@@ -71,31 +71,31 @@ namespace App.CodeGeneration
 		/// </summary>
 		public class TotalWaitTimeMember : global::App.Generators.DelayStateCodeGen.DelayValueSource
 		{
-			private global::Core2.DataUnit unit;
+			private global::ModelGraph.DataUnit unit;
 			private global::CodeDomAdapters.Expression expression;
 
-			public TotalWaitTimeMember(global::Core2.DataUnit unit, global::CodeDomAdapters.Expression expression)
+			public TotalWaitTimeMember(global::ModelGraph.DataUnit unit, global::CodeDomAdapters.Expression expression)
 			{
 				this.unit = unit;
 				this.expression = expression;
 			}
 
-			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeTypeReference CreateTypeReference(global::ModelGraph.SimulationCodeTypes types)
 			{
 				return types.DoubleType();
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateInitialValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// Seeds with 0d, a double literal, so the initial value matches the declared
 				// double type. An integer literal 0 would emit an int-typed primitive.
 				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)0d);
 			}
 
-			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::Core2.SimulationCodeTypes types)
+			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
 			{
 				// A non-null node means indexed access, using the parameters it supplies.
-				global::Core2.IExpressionNode node = this.unit.GetContext().GetLayer();
+				global::ModelGraph.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				// Emits StorageModule.TotalWaitTime(storage.Value).Invoke.Invoke(point); the storage's binding is its value wrapper.
 				return global::CacheMetricExpressions.TotalWaitTimeExpression.Build(types, (global::CacheMetricExpressions.ValueWrapper)((node != null) ? this.expression.CreateIndexedExpression(types, parameters) : this.expression.CreateExpression(types)));

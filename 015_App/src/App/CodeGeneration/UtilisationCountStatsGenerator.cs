@@ -2,7 +2,7 @@ using System.CodeDom;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.CodeGeneration;
 

@@ -1,6 +1,6 @@
 using System.Text;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.Evaluation
 {

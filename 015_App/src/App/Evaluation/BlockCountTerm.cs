@@ -2,7 +2,7 @@ using App.Expressions;
 using App.Facility;
 using App.Translation;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 
 namespace App.Evaluation

@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using App.Expressions;
@@ -28,20 +28,20 @@ namespace App.Evaluation
 		/// When evaluated directly rather than compiled, the term defers to an identity block over
 		/// the same unit.
 		/// </summary>
-		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			return new global::App.Facility.IdentityBlock().Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
-			global::Core2.ChangeArgs context = unit.GetContext();
+			global::ModelGraph.ChangeArgs context = unit.GetContext();
 			string prefix = "(advance-block-";
 			// The static counter starts at 1 and goes up once per Compile, so every compiled block
 			// gets a distinct name, e.g. "(advance-block-1)" and then "(advance-block-2)". It is
 			// not synchronized.
 			long index = global::App.Evaluation.AdvanceBlockTerm.counter;
 			global::App.Evaluation.AdvanceBlockTerm.counter = index + 1L;
-			global::Core2.DataUnit valueUnit;
+			global::ModelGraph.DataUnit valueUnit;
 			long number = index;
 			valueUnit = new global::App.Expressions.TransactScope(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
 			// The new unit is registered as an input of the calling unit before its value is set,
@@ -61,7 +61,7 @@ namespace App.Evaluation
 	}
 	public partial class SubscriptedTerm : global::App.Expressions.ComputationFunction
 	{
-		private global::Core2.UnitKey[] keys;
+		private global::ModelGraph.UnitKey[] keys;
 		private string[] names;
 		private global::CodeDomAdapters.Expression[] ranges;
 		private global::CodeDomAdapters.Expression body;
@@ -74,16 +74,16 @@ namespace App.Evaluation
 			this.body = body;
 			this.ranges = ranges;
 			this.names = names;
-			this.keys = (global::Core2.UnitKey[])null;
+			this.keys = (global::ModelGraph.UnitKey[])null;
 		}
-		public SubscriptedTerm(global::CodeDomAdapters.Expression body, global::CodeDomAdapters.Expression[] ranges, global::Core2.UnitKey[] keys)
+		public SubscriptedTerm(global::CodeDomAdapters.Expression body, global::CodeDomAdapters.Expression[] ranges, global::ModelGraph.UnitKey[] keys)
 		{
 			this.body = body;
 			this.ranges = ranges;
 			this.names = (string[])null;
 			this.keys = keys;
 		}
-		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			// Evaluate uses the A factory and Compile uses the a factory. Both register the
 			// resulting unit as an input and return a reference to it.
@@ -91,7 +91,7 @@ namespace App.Evaluation
 			unit.GetInputs().F(result.GetResultRoot());
 			return new global::Expressions.MapReference(result.GetResultRoot());
 		}
-		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
 			global::Model.ArrayQuery result = ((this.names != null) ? global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.names) : global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.keys));
 			unit.GetInputs().F(result.GetResultRoot());
@@ -131,7 +131,7 @@ namespace App.Evaluation
 			}
 			return builder.ToString();
 		}
-		private static string Join(global::Core2.UnitKey[] items)
+		private static string Join(global::ModelGraph.UnitKey[] items)
 		{
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
 			for (int i = 0; i < items.Length; i++)
@@ -237,7 +237,7 @@ namespace App.Evaluation
 				global::ModelExpressions.BlockReference[] nameReferences = System.Linq.Enumerable.ToArray<global::ModelExpressions.BlockReference>(System.Linq.Enumerable.Select<string, global::ModelExpressions.BlockReference>(this.names, name => new global::ModelExpressions.BlockReference(name)));
 				return new global::App.Evaluation.SubscriptedTerm(new global::ModelExpressions.ApplyExpression(term, nameReferences), this.ranges, this.names);
 			}
-			global::ModelExpressions.BlockReference[] keyReferences = System.Linq.Enumerable.ToArray<global::ModelExpressions.BlockReference>(System.Linq.Enumerable.Select<global::Core2.UnitKey, global::ModelExpressions.BlockReference>(this.keys, key => new global::ModelExpressions.BlockReference(key)));
+			global::ModelExpressions.BlockReference[] keyReferences = System.Linq.Enumerable.ToArray<global::ModelExpressions.BlockReference>(System.Linq.Enumerable.Select<global::ModelGraph.UnitKey, global::ModelExpressions.BlockReference>(this.keys, key => new global::ModelExpressions.BlockReference(key)));
 			return new global::App.Evaluation.SubscriptedTerm(new global::ModelExpressions.ApplyExpression(term, keyReferences), this.ranges, this.keys);
 		}
 		/// <summary>
@@ -246,7 +246,7 @@ namespace App.Evaluation
 		/// </summary>
 		private bool HasSameSubscripts(global::App.Evaluation.SubscriptedTerm other)
 		{
-			return other != null && global::App.Evaluation.SubscriptedTerm.ArraysEqual<string>(this.names, other.names) && global::App.Evaluation.SubscriptedTerm.ArraysEqual<global::Core2.UnitKey>(this.keys, other.keys) && global::App.Evaluation.SubscriptedTerm.ArraysEqual<global::CodeDomAdapters.Expression>(this.ranges, other.ranges);
+			return other != null && global::App.Evaluation.SubscriptedTerm.ArraysEqual<string>(this.names, other.names) && global::App.Evaluation.SubscriptedTerm.ArraysEqual<global::ModelGraph.UnitKey>(this.keys, other.keys) && global::App.Evaluation.SubscriptedTerm.ArraysEqual<global::CodeDomAdapters.Expression>(this.ranges, other.ranges);
 		}
 		/// <summary>
 		/// Two null arrays are equal; a null array never equals a non-null one. Items are compared
@@ -295,19 +295,19 @@ namespace App.Evaluation
 		{
 			this.block = block;
 		}
-		public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			return new global::App.Facility.IdentityBlock().Derivative(unit);
 		}
-		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
-			global::Core2.ChangeArgs context = unit.GetContext();
+			global::ModelGraph.ChangeArgs context = unit.GetContext();
 			string prefix = "(assemble-block-";
 			// The counter starts at 1 and is separate from the advance-block counter, so both
 			// kinds of block can produce the same number.
 			long index = global::App.Evaluation.AssembleBlockTerm.counter;
 			global::App.Evaluation.AssembleBlockTerm.counter = index + 1L;
-			global::Core2.DataUnit valueUnit;
+			global::ModelGraph.DataUnit valueUnit;
 			long number = index;
 			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
 			unit.GetInputs().F(valueUnit);

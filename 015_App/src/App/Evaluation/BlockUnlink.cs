@@ -16,23 +16,23 @@ namespace App.Evaluation
 			this.target = target;
 		}
 
-		public override CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit)
+		public override CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
 		{
 			return new App.Facility.IdentityBlock().Derivative(unit);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
+		public override CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
 		{
-			global::Core2.ChangeArgs context = unit.GetContext();
+			global::ModelGraph.ChangeArgs context = unit.GetContext();
 			long id = counter++;
 			CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, "(unlink-block-" + id.ToString() + ")");
 			CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-			CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((global::Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-			Models.ExprNode eventActivity = new Models.ExprNode((global::Core2.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
-			global::Core2.DataUnit valueArg = bodyActivity.Value().Lookup("(value)");
-			global::Core2.DataUnit chainArg = delayActivity.Value().Lookup("(link-chain)");
-			global::Core2.DataUnit blockArg = eventActivity.Value().Lookup("(block)");
-			global::Core2.DataUnit entityArg = bodyActivity.Value().Lookup("(entity)");
+			CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((global::ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
+			Models.ExprNode eventActivity = new Models.ExprNode((global::ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+			global::ModelGraph.DataUnit valueArg = bodyActivity.Value().Lookup("(value)");
+			global::ModelGraph.DataUnit chainArg = delayActivity.Value().Lookup("(link-chain)");
+			global::ModelGraph.DataUnit blockArg = eventActivity.Value().Lookup("(block)");
+			global::ModelGraph.DataUnit entityArg = bodyActivity.Value().Lookup("(entity)");
 			unit.GetInputs().Add(valueArg);
 			ComputeNodes.UnlinkBlock inputValue = new ComputeNodes.UnlinkBlock(valueArg, chainArg, blockArg, entityArg);
 			chainArg.SetValue((CodeDomAdapters.CodeGenerator)chain);

@@ -2,7 +2,7 @@
 
 namespace App.Evaluation
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Stream form of the facility capture count, valid only where the dispatcher sends it.
 	/// </summary>
@@ -13,7 +13,7 @@ namespace App.Evaluation
 			this.FacilityExpr = fac;
 		}
 
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			// Trace is defined at the top of this file, so the assertion stays active in release
 			// builds.
@@ -22,17 +22,17 @@ namespace App.Evaluation
 			return (new App.Functions2.ConstantReturn(0)).Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			System.Diagnostics.Trace.Assert(!info.GetContext().IsTransactSpace() || info.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-			Core2.ChangeArgs mt = info.GetContext();
+			ModelGraph.ChangeArgs mt = info.GetContext();
 			// Unlike the other streams, this counter starts at the default 0, so the first name is
 			// "(facility-capture-count-0)".
 			string name = "(facility-capture-count-" + (_Counter++) + ")";
-			Core2.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
+			ModelGraph.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
 			// The variable is registered as a declaration before its category and value are set.
 			info.GetInputs().Add(ret);
-			ret.SetCategory(Core2.Status.Value4);
+			ret.SetCategory(ModelGraph.Status.Value4);
 			ret.SetValue(new App.Translation.CaptureCountExpression(this.FacilityExpr));
 			return new global::Expressions.MapReference(ret);
 		}

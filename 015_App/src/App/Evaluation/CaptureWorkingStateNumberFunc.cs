@@ -1,7 +1,7 @@
 namespace App.Evaluation
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// The translation of the 'Facility.captureCount' function within the transact space.
     /// </summary>
@@ -17,32 +17,32 @@ namespace App.Evaluation
         /// <summary>
         /// Valid only in the transact space; the value returned here is a zero count placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Functions2.ConstantReturn(0).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new CaptureWorkingStateNumberFunc(facility.Gradient(ba));
         }
 
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -52,12 +52,12 @@ namespace App.Evaluation
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityCaptureCountBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new CaptureWorkingStateNumberFuncExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new CaptureWorkingStateNumberFuncExpression(this, ba, bb);
         }
@@ -75,27 +75,27 @@ namespace App.Evaluation
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, Core2.SimulationCodeTypes bb)
+            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public CaptureWorkingStateNumberFuncExpression(CaptureWorkingStateNumberFunc ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToDouble(RenderNegated(ba));
             }
 
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.CaptureCountCodeBuilder.CreateCaptureCountCall(ba, expression);
             }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToBoolean(RenderNegated(ba));
             }

@@ -2,7 +2,7 @@ using App.Blocks;
 using App.Expressions;
 using App.Facility;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 
 namespace App.Evaluation

@@ -1,6 +1,6 @@
 using App.Blocks;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.Evaluation
 {

@@ -4,7 +4,7 @@ using App.Expressions;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace App.Evaluation
 {

@@ -1,6 +1,6 @@
 namespace App.Evaluation
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Stream form of erlang, used outside transact space.
 	/// </summary>
@@ -15,21 +15,21 @@ namespace App.Evaluation
 		/// <summary>
 		/// Evaluation yields an empty stream; only probing declares the backing variable.
 		/// </summary>
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			return (new EmptyStreamExpression()).Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
-			Core2.ChangeArgs mt = info.GetContext();
+			ModelGraph.ChangeArgs mt = info.GetContext();
 			// The static counter keeps each generated timer name distinct within the process, for
 			// example "(erlang-stream-1)" then "(erlang-stream-2)".
 			string name = "(erlang-stream-" + (_Counter++) + ")";
-			Core2.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
+			ModelGraph.DataUnit ret = new Models.TimerNode(mt, name).Value().Lookup("(value)");
 			// The variable is registered as a declaration before its category and value are set.
 			info.GetInputs().Add(ret);
-			ret.SetCategory(Core2.Status.Value4);
+			ret.SetCategory(ModelGraph.Status.Value4);
 			ret.SetValue(new App.Translation.ErlangStreamCombinator(this.Arg1, this.Arg2));
 			return new global::Expressions.MapReference(ret);
 		}

@@ -1,7 +1,7 @@
 namespace App.Evaluation
 {
 	using Core = global::Core;
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Error term returned where a function is not allowed; it carries its message until something
 	/// forces it.
@@ -17,25 +17,25 @@ namespace App.Evaluation
 		/// Evaluating and probing return the same instance, so the error travels unchanged up the
 		/// expression tree.
 		/// </summary>
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			return this;
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			return this;
 		}
 
-		public override Core2.Marker Simplify()
+		public override ModelGraph.Marker Simplify()
 		{
-			return Core2.Marker.Tertiary;
+			return ModelGraph.Marker.Tertiary;
 		}
 
 		/// <summary>
 		/// Forcing the term raises the stored message as an invalid-term exception.
 		/// </summary>
-		public override Core2.Marker Normalize()
+		public override ModelGraph.Marker Normalize()
 		{
 			throw new CacheMetricExpressions.InvalidTermException(this, this.Message);
 		}
@@ -48,12 +48,12 @@ namespace App.Evaluation
 			throw new System.InvalidOperationException();
 		}
 
-		public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes info)
+		public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes info)
 		{
 			throw new System.InvalidOperationException();
 		}
 
-		public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes info, System.CodeDom.CodeExpression[] ies)
+		public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes info, System.CodeDom.CodeExpression[] ies)
 		{
 			throw new System.InvalidOperationException();
 		}

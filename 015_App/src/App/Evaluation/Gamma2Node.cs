@@ -1,5 +1,5 @@
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.Evaluation
 {

@@ -12,7 +12,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

@@ -3,7 +3,7 @@ using System;
 using App.Blocks;
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

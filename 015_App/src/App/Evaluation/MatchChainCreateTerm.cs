@@ -2,7 +2,7 @@ using App.Blocks;
 using App.Expressions;
 using App.Translation;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

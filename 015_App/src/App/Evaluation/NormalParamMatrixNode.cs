@@ -1,6 +1,6 @@
 using App.Facility;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.Evaluation
 {

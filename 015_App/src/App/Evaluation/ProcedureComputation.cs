@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.Evaluation

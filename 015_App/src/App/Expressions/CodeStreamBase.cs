@@ -5,8 +5,8 @@ namespace App.Expressions
 	/// </summary>
 	public interface CodeStreamBase : global::Core.ICodeGenerator
 	{
-		System.CodeDom.CodeExpression GetInitExpression(global::Core2.SimulationCodeTypes types);
+		System.CodeDom.CodeExpression GetInitExpression(global::ModelGraph.SimulationCodeTypes types);
 
-		System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes types) => GetInitExpression(types);
+		System.CodeDom.CodeExpression Render(global::ModelGraph.SimulationCodeTypes types) => GetInitExpression(types);
 	}
 }

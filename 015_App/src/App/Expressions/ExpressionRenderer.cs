@@ -5,6 +5,6 @@ namespace App.Expressions
 	/// </summary>
 	public interface ExpressionRenderer : global::Core.ICodeGenerator
 	{
-		System.CodeDom.CodeExpression Render(global::Core2.SimulationCodeTypes types);
+		System.CodeDom.CodeExpression Render(global::ModelGraph.SimulationCodeTypes types);
 	}
 }

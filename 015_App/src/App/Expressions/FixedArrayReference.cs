@@ -32,7 +32,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Get the nested rank node, which is absent.
 		/// </summary>
-		public override global::Core2.IExpressionNode Next ()
+		public override global::ModelGraph.IExpressionNode Next ()
 		{
 		    return null;
 		}
@@ -56,7 +56,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Return the current unit, which is not defined here.
 		/// </summary>
-		public override global::Core2.DataUnit Current ()
+		public override global::ModelGraph.DataUnit Current ()
 		{
 		    return null;
 		}
@@ -72,7 +72,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the lower bound
 		/// </summary>
-		public override CodeExpression Render (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression Render (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // Each element is used directly as a lower bound; the index i must be below SubRank.
 		    return new CodePrimitiveExpression (bounds [i]);
@@ -81,7 +81,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the upper bound, which is not supported.
 		/// </summary>
-		public override CodeExpression RenderIndexed (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression RenderIndexed (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // Callers must not ask this dimension for an upper bound, because it carries no length
 		    // to derive one from.

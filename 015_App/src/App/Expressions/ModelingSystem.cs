@@ -9,21 +9,21 @@ namespace App.Expressions {
 
 		private NodeCollection sortingNodes;
 		
-		private global::Core2.KeyHandler flushing;
-		private global::Core2.KeyHandler flushed;
-		private global::Core2.KeyHandler activated;
-		private global::Core2.KeyHandler deactivating;
-		private global::Core2.KeyedVisitor notified;
-		private global::Core2.KeyHandler foregroundStarted;
-		private global::Core2.KeyHandler foregroundEnded;
-		private global::Core2.KeyHandler backgroundStarted;
-		private global::Core2.KeyHandler backgroundEnded;
+		private global::ModelGraph.KeyHandler flushing;
+		private global::ModelGraph.KeyHandler flushed;
+		private global::ModelGraph.KeyHandler activated;
+		private global::ModelGraph.KeyHandler deactivating;
+		private global::ModelGraph.KeyedVisitor notified;
+		private global::ModelGraph.KeyHandler foregroundStarted;
+		private global::ModelGraph.KeyHandler foregroundEnded;
+		private global::ModelGraph.KeyHandler backgroundStarted;
+		private global::ModelGraph.KeyHandler backgroundEnded;
 
 		private int depth;
 		private int notificationDepth;
 		private int foregroundDepth;
 		private int backgroundDepth;
-		private global::Core2.ObjectStack pendingRunnables = new global::Core2.ObjectStack();
+		private global::ModelGraph.ObjectStack pendingRunnables = new global::ModelGraph.ObjectStack();
 
 		private const string ForegroundStateMessage = "The modeling system is in a foreground computing state.";
 		private const string BackgroundStateMessage = "The modeling system is in a background computing state.";
@@ -64,12 +64,12 @@ namespace App.Expressions {
 		/// lost. Combining with a null field yields x alone.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddFlushing(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = flushing;
-			global::Core2.KeyHandler z;
+		public void AddFlushing(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = flushing;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref flushing, aa, z);
 			} while ((object)y != z);
 		}
@@ -79,188 +79,188 @@ namespace App.Expressions {
 		/// is removed, the field becomes null and the raise methods skip it.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveFlushing(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = flushing;
-			global::Core2.KeyHandler z;
+		public void RemoveFlushing(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = flushing;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref flushing, aa, z);
 			} while ((object)y != z);
 		}
 		
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddFlushed(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = flushed;
-			global::Core2.KeyHandler z;
+		public void AddFlushed(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = flushed;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref flushed, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveFlushed(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = flushed;
-			global::Core2.KeyHandler z;
+		public void RemoveFlushed(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = flushed;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref flushed, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddActivated(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = activated;
-			global::Core2.KeyHandler z;
+		public void AddActivated(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = activated;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref activated, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveActivated(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = activated;
-			global::Core2.KeyHandler z;
+		public void RemoveActivated(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = activated;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref activated, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddDeactivating(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = deactivating;
-			global::Core2.KeyHandler z;
+		public void AddDeactivating(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = deactivating;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref deactivating, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveDeactivating(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = deactivating;
-			global::Core2.KeyHandler z;
+		public void RemoveDeactivating(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = deactivating;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref deactivating, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddNotified(global::Core2.KeyedVisitor x) {
-			global::Core2.KeyedVisitor y = notified;
-			global::Core2.KeyedVisitor z;
+		public void AddNotified(global::ModelGraph.KeyedVisitor x) {
+			global::ModelGraph.KeyedVisitor y = notified;
+			global::ModelGraph.KeyedVisitor z;
 			do {
 				z = y;
-				global::Core2.KeyedVisitor aa = (global::Core2.KeyedVisitor)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyedVisitor aa = (global::ModelGraph.KeyedVisitor)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref notified, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveNotified(global::Core2.KeyedVisitor x) {
-			global::Core2.KeyedVisitor y = notified;
-			global::Core2.KeyedVisitor z;
+		public void RemoveNotified(global::ModelGraph.KeyedVisitor x) {
+			global::ModelGraph.KeyedVisitor y = notified;
+			global::ModelGraph.KeyedVisitor z;
 			do {
 				z = y;
-				global::Core2.KeyedVisitor aa = (global::Core2.KeyedVisitor)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyedVisitor aa = (global::ModelGraph.KeyedVisitor)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref notified, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddForegroundStarted(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = foregroundStarted;
-			global::Core2.KeyHandler z;
+		public void AddForegroundStarted(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = foregroundStarted;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref foregroundStarted, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveForegroundStarted(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = foregroundStarted;
-			global::Core2.KeyHandler z;
+		public void RemoveForegroundStarted(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = foregroundStarted;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref foregroundStarted, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddForegroundEnded(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = foregroundEnded;
-			global::Core2.KeyHandler z;
+		public void AddForegroundEnded(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = foregroundEnded;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref foregroundEnded, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveForegroundEnded(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = foregroundEnded;
-			global::Core2.KeyHandler z;
+		public void RemoveForegroundEnded(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = foregroundEnded;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref foregroundEnded, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddBackgroundStarted(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = backgroundStarted;
-			global::Core2.KeyHandler z;
+		public void AddBackgroundStarted(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = backgroundStarted;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref backgroundStarted, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveBackgroundStarted(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = backgroundStarted;
-			global::Core2.KeyHandler z;
+		public void RemoveBackgroundStarted(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = backgroundStarted;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref backgroundStarted, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void AddBackgroundEnded(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = backgroundEnded;
-			global::Core2.KeyHandler z;
+		public void AddBackgroundEnded(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = backgroundEnded;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Combine(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Combine(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref backgroundEnded, aa, z);
 			} while ((object)y != z);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void RemoveBackgroundEnded(global::Core2.KeyHandler x) {
-			global::Core2.KeyHandler y = backgroundEnded;
-			global::Core2.KeyHandler z;
+		public void RemoveBackgroundEnded(global::ModelGraph.KeyHandler x) {
+			global::ModelGraph.KeyHandler y = backgroundEnded;
+			global::ModelGraph.KeyHandler z;
 			do {
 				z = y;
-				global::Core2.KeyHandler aa = (global::Core2.KeyHandler)System.Delegate.Remove(z, x);
+				global::ModelGraph.KeyHandler aa = (global::ModelGraph.KeyHandler)System.Delegate.Remove(z, x);
 				y = System.Threading.Interlocked.CompareExchange(ref backgroundEnded, aa, z);
 			} while ((object)y != z);
 		}
@@ -296,7 +296,7 @@ namespace App.Expressions {
 			}
 		}
 
-		protected virtual void OnNotified(global::Core2.IRunnable x) {
+		protected virtual void OnNotified(global::ModelGraph.IRunnable x) {
 			if (notified != null) {
 				notified(this, this, x);
 			}
@@ -338,7 +338,7 @@ namespace App.Expressions {
 		/// <summary>
 		/// The base runs first, so the runnable is queued or run only after the base has seen it.
 		/// </summary>
-		protected override void OnProcess(global::CodeDomAdapters.TrackedSet x, global::Core2.IRunnable y) {
+		protected override void OnProcess(global::CodeDomAdapters.TrackedSet x, global::ModelGraph.IRunnable y) {
 			base.OnProcess(x, y);
 			this.RunOrQueue(y);
 		}
@@ -348,53 +348,53 @@ namespace App.Expressions {
 			this.ResumeNotifications();
 		}
 		
-		protected override void ForwardContextOpen(global::Core2.ChangeArgs x) {
+		protected override void ForwardContextOpen(global::ModelGraph.ChangeArgs x) {
 			this.SuspendNotifications();
 			base.ForwardContextOpen(x);
 		}
 
-		protected override void OnContextProcess(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
+		protected override void OnContextProcess(global::ModelGraph.ChangeArgs x, global::ModelGraph.IRunnable y) {
 			base.OnContextProcess(x, y);
 			this.RunOrQueue(y);
 		}
 
-		protected override void ForwardContextClose(global::Core2.ChangeArgs x) {
+		protected override void ForwardContextClose(global::ModelGraph.ChangeArgs x) {
 			base.ForwardContextClose(x);
 			this.ResumeNotifications();
 		}
 
-		protected override void OnBooting(global::Core2.DataUnit x) {
+		protected override void OnBooting(global::ModelGraph.DataUnit x) {
 			this.SuspendNotifications();
 			base.OnBooting(x);
 		}
 
-		protected override void OnNodeProcess(global::Core2.DataUnit x, global::Core2.IRunnable y) {
+		protected override void OnNodeProcess(global::ModelGraph.DataUnit x, global::ModelGraph.IRunnable y) {
 			base.OnNodeProcess(x, y);
 			this.RunOrQueue(y);
 		}
 
-		protected override void OnBooted(global::Core2.DataUnit x) {
+		protected override void OnBooted(global::ModelGraph.DataUnit x) {
 			base.OnBooted(x);
 			this.ResumeNotifications();
 		}
 
-		internal void AddNode(global::Core2.ChangeArgs x) {
+		internal void AddNode(global::ModelGraph.ChangeArgs x) {
 			base.ForwardContextOpen(x);
 		}
 
-		internal void RemoveNode(global::Core2.ChangeArgs x) {
+		internal void RemoveNode(global::ModelGraph.ChangeArgs x) {
 			base.ForwardContextClose(x);
 		}
 
-		internal void AddNodeChild(global::Core2.ChangeArgs x) {
+		internal void AddNodeChild(global::ModelGraph.ChangeArgs x) {
 			base.OnContextChanged(x);
 		}
 
-		internal void NotifyNode(global::Core2.ChangeArgs x, global::Core2.IRunnable y) {
+		internal void NotifyNode(global::ModelGraph.ChangeArgs x, global::ModelGraph.IRunnable y) {
 			this.OnContextProcess(x, y);
 		}
 
-		internal void RemoveNodeChild(global::Core2.ChangeArgs x) {
+		internal void RemoveNodeChild(global::ModelGraph.ChangeArgs x) {
 			base.OnContextReset(x);
 		}
 
@@ -488,7 +488,7 @@ namespace App.Expressions {
 			base.OnNodeSiblingRemoved(x);
 		}
 		
-		internal void LinkItemRecord(global::Core2.DataUnit x, global::CodeDomAdapters.NodeBase y) {
+		internal void LinkItemRecord(global::ModelGraph.DataUnit x, global::CodeDomAdapters.NodeBase y) {
 			base.OnNodeLinked(x, y);
 		}
 
@@ -496,14 +496,14 @@ namespace App.Expressions {
 		/// x must also be a NodeBase when its priority is 0, or the cast throws
 		/// InvalidCastException after the event host has already been told.
 		/// </summary>
-		internal void UnlinkItemRecord(global::Core2.DataUnit x, global::CodeDomAdapters.NodeBase y) {
+		internal void UnlinkItemRecord(global::ModelGraph.DataUnit x, global::CodeDomAdapters.NodeBase y) {
 			base.OnNodeUnlinked(x, y);
 			if (x.GetPriority() == 0) {
 				this.sortingNodes.Add((global::CodeDomAdapters.NodeBase)x);
 			}
 		}
 
-		internal void LinkRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void LinkRecordPair(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeMoving(x, y);
 		}
 
@@ -511,7 +511,7 @@ namespace App.Expressions {
 		/// Each side is queued separately. The DataUnit side must be a NodeBase whenever its
 		/// priority is 0.
 		/// </summary>
-		internal void UnlinkRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void UnlinkRecordPair(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeMoved(x, y);
 			if (x.GetPriority() == 0) {
 				this.sortingNodes.Add(x);
@@ -521,27 +521,27 @@ namespace App.Expressions {
 			}
 		}
 
-		internal void AddRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void AddRecordPair(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeAttached(x, y);
 		}
 
-		internal void ChainRecordPair(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void ChainRecordPair(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeDetached(x, y);
 		}
 
-		internal void AddRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void AddRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeReplacing(x, y);
 		}
 
-		internal void RemoveRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void RemoveRecordPairGroup(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeReplaced(x, y);
 		}
 
-		internal void AddRecordPairItem(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void AddRecordPairItem(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeBound(x, y);
 		}
 
-		internal void RemoveRecordPairItem(global::CodeDomAdapters.NodeBase x, global::Core2.DataUnit y) {
+		internal void RemoveRecordPairItem(global::CodeDomAdapters.NodeBase x, global::ModelGraph.DataUnit y) {
 			base.OnNodeUnbound(x, y);
 		}
 
@@ -549,7 +549,7 @@ namespace App.Expressions {
 			base.OnNodeRefreshed(x);
 		}
 
-		internal void NotifyRecord(global::CodeDomAdapters.NodeBase x, global::Core2.IRunnable y) {
+		internal void NotifyRecord(global::CodeDomAdapters.NodeBase x, global::ModelGraph.IRunnable y) {
 			base.OnNodeProcess(x, y);
 		}
 		
@@ -637,7 +637,7 @@ namespace App.Expressions {
 			base.OnInit(x);
 		}
 
-		internal void NotifyObject(global::CodeDomAdapters.TrackedSet x, global::Core2.IRunnable y) {
+		internal void NotifyObject(global::CodeDomAdapters.TrackedSet x, global::ModelGraph.IRunnable y) {
 			base.OnProcess(x, y);
 		}
 
@@ -660,7 +660,7 @@ namespace App.Expressions {
 				EnterBackground();
 				try {
 				GetClosedView();
-				global::Core2.ITermEnumerator x = sortingNodes.GetTermEnumerator();
+				global::ModelGraph.ITermEnumerator x = sortingNodes.GetTermEnumerator();
 				System.IDisposable y;
 				try {
 					while (x.MoveNext()) {
@@ -766,7 +766,7 @@ namespace App.Expressions {
 		/// Runs the runnable at once when nothing is suspended, and raises notified only after Run
 		/// returns. Otherwise it defers both until the matching ResumeNotifications.
 		/// </summary>
-		private void RunOrQueue(global::Core2.IRunnable x) {
+		private void RunOrQueue(global::ModelGraph.IRunnable x) {
 			if (this.notificationDepth == 0) {
 				x.Run();
 				this.OnNotified(x);
@@ -784,7 +784,7 @@ namespace App.Expressions {
 			try {
 				if (this.notificationDepth - 1 == 0) {
 					while (this.pendingRunnables.Count > 0) {
-						global::Core2.IRunnable x = pendingRunnables.Pop();
+						global::ModelGraph.IRunnable x = pendingRunnables.Pop();
 						x.Run();
 						OnNotified(x);
 					}

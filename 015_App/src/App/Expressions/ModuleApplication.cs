@@ -1,5 +1,5 @@
 using System.Text;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using Expressions;
 using Models;

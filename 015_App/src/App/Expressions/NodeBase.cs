@@ -8,7 +8,7 @@ using global::System.Collections.Generic;
 
 using global::System.Runtime.CompilerServices;
 
-using global::Core2;
+using global::ModelGraph;
 
 using global::CodeDomAdapters;
 
@@ -30,7 +30,7 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
 
     internal NodeBase next;
 
-    protected NodeBase(global::Core2.ChangeArgs args)
+    protected NodeBase(global::ModelGraph.ChangeArgs args)
         : base(args)
     {
     }
@@ -194,7 +194,7 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
         unitKey.ForwardDrain(this);
     }
 
-    protected override void OnInputAdded(global::Core2.DataUnit unit)
+    protected override void OnInputAdded(global::ModelGraph.DataUnit unit)
     {
         base.OnInputAdded(unit);
         // The child is passed first and this node second, the reverse of RaiseItemAdded. The owner
@@ -202,13 +202,13 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
         unitKey.ForwardPair(unit, this);
     }
 
-    protected override void OnInputRemoved(global::Core2.DataUnit unit)
+    protected override void OnInputRemoved(global::ModelGraph.DataUnit unit)
     {
         base.OnInputRemoved(unit);
         unitKey.ForwardPairAlt(unit, this);
     }
 
-    protected override void NotifyInput(global::Core2.DataUnit unit)
+    protected override void NotifyInput(global::ModelGraph.DataUnit unit)
     {
         base.NotifyInput(unit);
         // Input and output are reported through the same OnAdded and OnRemoved calls used for
@@ -216,43 +216,43 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
         unitKey.ForwardChain(this, unit);
     }
 
-    protected override void NotifyOutput(global::Core2.DataUnit unit)
+    protected override void NotifyOutput(global::ModelGraph.DataUnit unit)
     {
         base.NotifyOutput(unit);
         unitKey.ForwardChainAlt(this, unit);
     }
 
-    protected override void OnOutputAdded(global::Core2.DataUnit unit)
+    protected override void OnOutputAdded(global::ModelGraph.DataUnit unit)
     {
         base.OnOutputAdded(unit);
         unitKey.ForwardLink(this, unit);
     }
 
-    protected override void OnOutputRemoved(global::Core2.DataUnit unit)
+    protected override void OnOutputRemoved(global::ModelGraph.DataUnit unit)
     {
         base.OnOutputRemoved(unit);
         unitKey.ForwardLinkAlt(this, unit);
     }
 
-    protected override void OnParentAdded(global::Core2.DataUnit unit)
+    protected override void OnParentAdded(global::ModelGraph.DataUnit unit)
     {
         base.OnParentAdded(unit);
         unitKey.ForwardBind(this, unit);
     }
 
-    protected override void OnParentRemoved(global::Core2.DataUnit unit)
+    protected override void OnParentRemoved(global::ModelGraph.DataUnit unit)
     {
         base.OnParentRemoved(unit);
         unitKey.ForwardBindAlt(this, unit);
     }
 
-    protected override void OnActivationAdded(global::Core2.DataUnit unit)
+    protected override void OnActivationAdded(global::ModelGraph.DataUnit unit)
     {
         base.OnActivationAdded(unit);
         unitKey.ForwardMerge(this, unit);
     }
 
-    protected override void OnActivationRemoved(global::Core2.DataUnit unit)
+    protected override void OnActivationRemoved(global::ModelGraph.DataUnit unit)
     {
         base.OnActivationRemoved(unit);
         unitKey.ForwardMergeAlt(this, unit);
@@ -264,7 +264,7 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
         unitKey.ForwardSplit(this);
     }
 
-    protected override void OnScheduled(global::Core2.IRunnable runnable)
+    protected override void OnScheduled(global::ModelGraph.IRunnable runnable)
     {
         base.OnScheduled(runnable);
         unitKey.ForwardWithFlags(this, runnable);
@@ -281,7 +281,7 @@ public abstract class NodeBase : global::CodeDomAdapters.NodeBase
 /// Intrusive doubly linked list. Links live on the units themselves in slot index, so one unit can
 /// belong to several collections at once, one per slot.
 /// </summary>
-internal class NodeCollection : global::CodeDomAdapters.ModelCollection, global::Core2.ITermSequence, IEnumerable, ICollection
+internal class NodeCollection : global::CodeDomAdapters.ModelCollection, global::ModelGraph.ITermSequence, IEnumerable, ICollection
 {
     protected readonly ModelingSystem owner;
 
@@ -431,7 +431,7 @@ internal class NodeCollection : global::CodeDomAdapters.ModelCollection, global:
 
     public void CopyTo(Array array, int arrayIndex)
     {
-        global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+        global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
 
         try
         {
@@ -453,12 +453,12 @@ internal class NodeCollection : global::CodeDomAdapters.ModelCollection, global:
         }
     }
 
-    public global::Core2.ITermEnumerator GetTermEnumerator()
+    public global::ModelGraph.ITermEnumerator GetTermEnumerator()
     {
         return new global::CodeDomAdapters.NodeEnumerator(this);
     }
 
-    public global::Core2.ITermEnumerator GetEnumerator(global::Core2.TermPredicate predicate)
+    public global::ModelGraph.ITermEnumerator GetEnumerator(global::ModelGraph.TermPredicate predicate)
     {
         return new global::CodeDomAdapters.NodeEnumerator(this, predicate);
     }

@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 using Core;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 namespace App.Expressions
 {
 	/// <summary>Represents the non-integer numbers.</summary>

@@ -8,13 +8,13 @@ namespace App.Expressions
 	public class OffsetArrayReference : global::CodeDomAdapters.ArrayDimension
 	{
 		private int[] sizes;
-		private global::Core2.IExpressionNode next;
+		private global::ModelGraph.IExpressionNode next;
 		private int depth;
 		
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		public OffsetArrayReference (int[] bounds, global::Core2.IExpressionNode rankN)
+		public OffsetArrayReference (int[] bounds, global::ModelGraph.IExpressionNode rankN)
 		{
 			// The sizes array is kept by reference, so later changes by the caller show through.
 			sizes = bounds;
@@ -34,7 +34,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Get the nested rank node.
 		/// </summary>
-		public override global::Core2.IExpressionNode Next ()
+		public override global::ModelGraph.IExpressionNode Next ()
 		{
 		    return next;
 		}
@@ -58,7 +58,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Return the current unit, which is not defined here.
 		/// </summary>
-		public override global::Core2.DataUnit Current ()
+		public override global::ModelGraph.DataUnit Current ()
 		{
 		    return null;
 		}
@@ -74,7 +74,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the lower bound
 		/// </summary>
-		public override CodeExpression Render (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression Render (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // Every dimension starts at zero regardless of i.
 		    return new CodePrimitiveExpression (0);
@@ -83,7 +83,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the upper bound
 		/// </summary>
-		public override CodeExpression RenderIndexed (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression RenderIndexed (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // The upper bound is inclusive, so a size of 10 gives 9; a size of zero gives -1, an
 		    // empty range.

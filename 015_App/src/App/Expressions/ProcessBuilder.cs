@@ -14,7 +14,7 @@ namespace App.Expressions
 	/// </summary>
 	public class ProcessBuilder : global::CodeDomAdapters.ChangeNotice
 	{
-		private global::Core2.ITermCollection localUnits;
+		private global::ModelGraph.ITermCollection localUnits;
 
 		private IDictionary table;
 		private string name;
@@ -22,7 +22,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Initializes a new definition with the specified name inside the specified one.
 		/// </summary>
-		public ProcessBuilder(global::Core2.ChangeArgs context, string name) : this(context, context.GetOwner(), name)
+		public ProcessBuilder(global::ModelGraph.ChangeArgs context, string name) : this(context, context.GetOwner(), name)
 		{
 		}
 
@@ -30,7 +30,7 @@ namespace App.Expressions
 		/// Initializes a new definition with the specified name inside the specified one and
 		/// owned by the specified root definition.
 		/// </summary>
-		public ProcessBuilder(global::Core2.ChangeArgs context, global::Core2.ChangeArgs rootContext, string name) : base(context, rootContext)
+		public ProcessBuilder(global::ModelGraph.ChangeArgs context, global::ModelGraph.ChangeArgs rootContext, string name) : base(context, rootContext)
 		{
 			this.localUnits = new ProcessBuilder.LocalView(this);
 			this.table = new HybridDictionary();
@@ -41,7 +41,7 @@ namespace App.Expressions
 		/// Names are resolved in the enclosing definition.
 		/// </summary>
 		[SpecialName]
-		public override global::Core2.ITermCollection Children()
+		public override global::ModelGraph.ITermCollection Children()
 		{
 			return parent.Children();
 		}
@@ -50,7 +50,7 @@ namespace App.Expressions
 		/// Return the local units of the definition.
 		/// </summary>
 		[SpecialName]
-		public override global::Core2.ITermCollection Value()
+		public override global::ModelGraph.ITermCollection Value()
 		{
 			return localUnits;
 		}
@@ -65,7 +65,7 @@ namespace App.Expressions
 		/// Represents the local units, created by name on request.
 		/// </summary>
 		[DefaultMember("Item")]
-		protected class LocalView : global::Core2.ITermCollection, ICollection, IEnumerable
+		protected class LocalView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
 			private ProcessBuilder owner;
 
@@ -99,13 +99,13 @@ namespace App.Expressions
 			}
 
 			[SpecialName]
-			public global::Core2.DataUnit Item(string name)
+			public global::ModelGraph.DataUnit Item(string name)
 			{
-				return (global::Core2.DataUnit)owner.table[name];
+				return (global::ModelGraph.DataUnit)owner.table[name];
 			}
 
 			[SpecialName]
-			public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+			public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
 			{
 				return this.Item(key.ToString());
 			}
@@ -115,7 +115,7 @@ namespace App.Expressions
 				return owner.table.Contains(name);
 			}
 
-			public bool Contains(global::Core2.UnitKey key)
+			public bool Contains(global::ModelGraph.UnitKey key)
 			{
 				return this.ContainsName(key.ToString());
 			}
@@ -123,9 +123,9 @@ namespace App.Expressions
 			/// <summary>
 			/// Returns the existing unit or creates and starts a new one.
 			/// </summary>
-			public global::Core2.DataUnit Find(string name)
+			public global::ModelGraph.DataUnit Find(string name)
 			{
-				global::Core2.DataUnit unit = this.Item(name);
+				global::ModelGraph.DataUnit unit = this.Item(name);
 				if (unit == null)
 				{
 					unit = this.Lookup(name);
@@ -133,7 +133,7 @@ namespace App.Expressions
 				return unit;
 			}
 
-			public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+			public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
 			{
 				return this.Find(key.ToString());
 			}
@@ -141,18 +141,18 @@ namespace App.Expressions
 			/// <summary>
 			/// Creates and starts a new unit; a name that is already present throws.
 			/// </summary>
-			public global::Core2.DataUnit Lookup(string name)
+			public global::ModelGraph.DataUnit Lookup(string name)
 			{
 				if (owner.table.Contains(name))
 				{
 					throw new InvalidOperationException("Unit " + name + " cannot be allocated twice!");
 				}
-				global::Core2.DataUnit unit = new ProcessBuilder.LocalUnit(owner, name);
+				global::ModelGraph.DataUnit unit = new ProcessBuilder.LocalUnit(owner, name);
 				unit.Start();
 				return unit;
 			}
 
-			public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+			public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
 			{
 				return this.Lookup(key.ToString());
 			}
@@ -165,7 +165,7 @@ namespace App.Expressions
 				}
 			}
 
-			public global::Core2.ITermEnumerator GetTermEnumerator()
+			public global::ModelGraph.ITermEnumerator GetTermEnumerator()
 			{
 				return new ProcessBuilder.LocalEnumerator(owner);
 			}
@@ -184,7 +184,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents a local unit of the definition.
 		/// </summary>
-		protected class LocalUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class LocalUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
 			private readonly ProcessBuilder owner;
 			private readonly string unitName;
@@ -217,7 +217,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents an enumerator over the local units.
 		/// </summary>
-		protected class LocalEnumerator : global::Core2.ITermEnumerator, IEnumerator
+		protected class LocalEnumerator : global::ModelGraph.ITermEnumerator, IEnumerator
 		{
 			private IEnumerator inner;
 
@@ -237,9 +237,9 @@ namespace App.Expressions
 			}
 
 			[SpecialName]
-			public global::Core2.DataUnit Current()
+			public global::ModelGraph.DataUnit Current()
 			{
-				return (global::Core2.DataUnit)this.inner.Current;
+				return (global::ModelGraph.DataUnit)this.inner.Current;
 			}
 
 			object IEnumerator.Current

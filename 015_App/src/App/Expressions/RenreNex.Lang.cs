@@ -1,7 +1,7 @@
 namespace App.Expressions
 {
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
 
     /// <summary>
     /// A pipeline keeps links to an inner and an output stage and raises refresh, attach and detach
@@ -64,7 +64,7 @@ namespace App.Expressions
 namespace App.Expressions
 {
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
     using System.Reflection;
     using System.Runtime.CompilerServices;
 
@@ -197,7 +197,7 @@ namespace Core
 
 namespace Core
 {
-    using global::Core2;
+    using global::ModelGraph;
     using System.Reflection;
     using System.Runtime.CompilerServices;
 

@@ -9,14 +9,14 @@ namespace App.Expressions
 	public class SizedArrayReference : global::CodeDomAdapters.ArrayDimension
 	{
 		private int[] lowerBounds;
-		private Func<global::Core2.SimulationCodeTypes, CodeExpression> arrayFn;
-		private global::Core2.IExpressionNode next;
+		private Func<global::ModelGraph.SimulationCodeTypes, CodeExpression> arrayFn;
+		private global::ModelGraph.IExpressionNode next;
 		private int depth;
 		
 		/// <summary>
 		/// Initializes a new instance.
 		/// </summary>
-		public SizedArrayReference (int[] lowerBound, Func<global::Core2.SimulationCodeTypes, CodeExpression> upperBoundFn, global::Core2.IExpressionNode rankN)
+		public SizedArrayReference (int[] lowerBound, Func<global::ModelGraph.SimulationCodeTypes, CodeExpression> upperBoundFn, global::ModelGraph.IExpressionNode rankN)
 		{
 			// The array is kept by reference, not copied, so later changes by the caller to the
 			// bounds show through GetElements and Render.
@@ -39,7 +39,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Get the nested rank node.
 		/// </summary>
-		public override global::Core2.IExpressionNode Next ()
+		public override global::ModelGraph.IExpressionNode Next ()
 		{
 		    return next;
 		}
@@ -63,7 +63,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Return the current unit, which is not defined here.
 		/// </summary>
-		public override global::Core2.DataUnit Current ()
+		public override global::ModelGraph.DataUnit Current ()
 		{
 		    return null;
 		}
@@ -79,7 +79,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the lower bound
 		/// </summary>
-		public override CodeExpression Render (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression Render (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // The index i must be below SubRank, or the array access throws.
 		    return new CodePrimitiveExpression (lowerBounds [i]);
@@ -88,7 +88,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Generate an expression for the upper bound
 		/// </summary>
-		public override CodeExpression RenderIndexed (global::Core2.SimulationCodeTypes compilerInfo, int i)
+		public override CodeExpression RenderIndexed (global::ModelGraph.SimulationCodeTypes compilerInfo, int i)
 		{
 		    // The array expression is rebuilt on every call from the supplied function, so the
 		    // result follows whatever the compiler info maps it to.

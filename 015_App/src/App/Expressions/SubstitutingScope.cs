@@ -12,8 +12,8 @@ namespace App.Expressions
 	/// </summary>
 	public class SubstitutingScope : global::CodeDomAdapters.ChangeNotice
 	{
-		private global::Core2.ITermCollection units;
-		private global::Core2.ITermCollection localUnits;
+		private global::ModelGraph.ITermCollection units;
+		private global::ModelGraph.ITermCollection localUnits;
 
         private IDictionary table;
         private string prefix;
@@ -23,7 +23,7 @@ namespace App.Expressions
 		/// Initializes a new resolver for the specified model and its parent
 		/// with the qualified name for all local attributes.
 		/// </summary>
-		public SubstitutingScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix, false)
+		public SubstitutingScope(global::ModelGraph.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix, false)
 		{
 		}
 
@@ -31,7 +31,7 @@ namespace App.Expressions
         /// Initializes a new resolver for the specified model and its parent
         /// with the qualified name for all local attributes.
         /// </summary>
-        public SubstitutingScope(global::Core2.ChangeArgs model, string prefix, bool substituting) : this(model, model.GetOwner(), prefix, substituting)
+        public SubstitutingScope(global::ModelGraph.ChangeArgs model, string prefix, bool substituting) : this(model, model.GetOwner(), prefix, substituting)
         {
         }
 
@@ -39,7 +39,7 @@ namespace App.Expressions
         /// Initializes a new resolver for the specified model and its parent
         /// with the qualified name for all local attributes.
 		/// </summary>
-		public SubstitutingScope(global::Core2.ChangeArgs model, global::Core2.ChangeArgs parent, string prefix): this(model, parent, prefix, false)
+		public SubstitutingScope(global::ModelGraph.ChangeArgs model, global::ModelGraph.ChangeArgs parent, string prefix): this(model, parent, prefix, false)
 		{
 		}
 
@@ -47,7 +47,7 @@ namespace App.Expressions
         /// Initializes a new resolver for the specified model and its parent
         /// with the qualified name for all local attributes.
         /// </summary>
-        public SubstitutingScope(global::Core2.ChangeArgs model, global::Core2.ChangeArgs parent, string prefix, bool substituting) : base(model, parent)
+        public SubstitutingScope(global::ModelGraph.ChangeArgs model, global::ModelGraph.ChangeArgs parent, string prefix, bool substituting) : base(model, parent)
         {
             // Each view holds only a back reference to this scope and reads the live table, so
             // there is no copy of units to keep in sync.
@@ -64,7 +64,7 @@ namespace App.Expressions
         /// Return a dictionary of simulation units, which must cache internally all units.
         /// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Children()
+        public override global::ModelGraph.ITermCollection Children()
         {
             return units;
         }
@@ -73,7 +73,7 @@ namespace App.Expressions
         /// Return a dictionary of local units.
         /// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Value()
+        public override global::ModelGraph.ITermCollection Value()
         {
             return localUnits;
         }
@@ -110,7 +110,7 @@ namespace App.Expressions
         /// <summary>
         /// Return a value indicating whether the two units belong to different initialization owners.
         /// </summary>
-        protected virtual bool AreDifferent(global::Core2.DataUnit first, global::Core2.DataUnit second)
+        protected virtual bool AreDifferent(global::ModelGraph.DataUnit first, global::ModelGraph.DataUnit second)
         {
             // Two units differ only when their init owners are different objects; equal but
             // separate owners still count as different.
@@ -120,7 +120,7 @@ namespace App.Expressions
         /// <summary>
         /// Return the function call which was left by the simulation unit to restore itself by the parent.
         /// </summary>
-        public static string SubstituteName(global::Core2.DataUnit unit)
+        public static string SubstituteName(global::ModelGraph.DataUnit unit)
 		{
             // For example, a unit whose id is 42 yields "(substitute-42)".
             return "(substitute-" + unit.GetId().ToString() + ")";
@@ -130,7 +130,7 @@ namespace App.Expressions
         /// Represents a dictionary of simulation units.
         /// </summary>
         [DefaultMember("Item")]
-		protected class UnitView : global::Core2.ITermCollection, ICollection, IEnumerable
+		protected class UnitView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private SubstitutingScope owner;
 
@@ -166,7 +166,7 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
             {
                 // Name and key lookups in this view go to the parent scope; only Find by name
                 // reaches a local unit first.
@@ -174,7 +174,7 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
             {
                 return owner.parent.Children().Item(key);
             }
@@ -184,7 +184,7 @@ namespace App.Expressions
                 return owner.parent.Children().ContainsName(name);
             }
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
             {
                 return owner.parent.Children().Contains(key);
             }
@@ -193,22 +193,22 @@ namespace App.Expressions
             /// A local unit of the name, such as an index of an array that the units beneath
             /// this scope read by its name, is found before a unit of the parent scope.
             /// </summary>
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
             {
                 return owner.localUnits.Item(name) ?? owner.parent.Children().Find(name);
             }
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
             {
                 return owner.parent.Children().Find(key);
             }
 
-            public global::Core2.DataUnit Lookup(string name)
+            public global::ModelGraph.DataUnit Lookup(string name)
             {
                 return owner.parent.Children().Lookup(name);
             }
 
-            public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
             {
                 return owner.parent.Children().Lookup(key);
             }
@@ -219,12 +219,12 @@ namespace App.Expressions
             /// </summary>
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -238,11 +238,11 @@ namespace App.Expressions
                 }
             }
 
-            public global::Core2.ITermEnumerator GetTermEnumerator()
+            public global::ModelGraph.ITermEnumerator GetTermEnumerator()
             {
                 // Term enumeration walks the owner context, but GetEnumerator2 walks only the
                 // local units, so the two can yield different sets.
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
             }
 
             public IEnumerator GetEnumerator2()
@@ -252,7 +252,7 @@ namespace App.Expressions
 
             IEnumerator IEnumerable.GetEnumerator()
 			{
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace App.Expressions
         /// Represents a dictionary of local units.
         /// </summary>
         [DefaultMember("Item")]
-		protected class EntryView : global::Core2.ITermCollection, ICollection, IEnumerable
+		protected class EntryView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private SubstitutingScope owner;
 
@@ -294,19 +294,19 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
             {
                 // An absent name yields null rather than an exception, and Find and Lookup rely on
                 // that.
-                return (global::Core2.DataUnit)owner.table[name];
+                return (global::ModelGraph.DataUnit)owner.table[name];
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
             {
                 // Keys are stored and matched by their ToString text, so two keys with equal text
                 // name the same local unit.
-                return (global::Core2.DataUnit)owner.table[key.ToString()];
+                return (global::ModelGraph.DataUnit)owner.table[key.ToString()];
             }
 
             public bool ContainsName(string name)
@@ -314,7 +314,7 @@ namespace App.Expressions
                 return owner.table.Contains(name);
             }
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
             {
                 return owner.table.Contains(key.ToString());
             }
@@ -323,9 +323,9 @@ namespace App.Expressions
             /// Find returns an existing unit or creates and starts a new one, so repeated calls
             /// with one name yield the same unit.
             /// </summary>
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
             {
-                global::Core2.DataUnit unit = this.Item(name);
+                global::ModelGraph.DataUnit unit = this.Item(name);
                 if (unit == null)
                 {
                     unit = new SubstitutingScope.SubstitutedUnit(owner, name);
@@ -336,9 +336,9 @@ namespace App.Expressions
                 return unit;
             }
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
             {
-                global::Core2.DataUnit unit = this.Item(key);
+                global::ModelGraph.DataUnit unit = this.Item(key);
                 if (unit == null)
                 {
                     unit = new SubstitutingScope.SubstitutedUnit(owner, key.ToString());
@@ -351,9 +351,9 @@ namespace App.Expressions
             /// Lookup allocates only; a second request for a name that is already present throws
             /// instead of returning the existing unit.
             /// </summary>
-            public global::Core2.DataUnit Lookup(string name)
+            public global::ModelGraph.DataUnit Lookup(string name)
             {
-                global::Core2.DataUnit unit = this.Item(name);
+                global::ModelGraph.DataUnit unit = this.Item(name);
                 if (unit == null)
                 {
                     unit = new SubstitutingScope.SubstitutedUnit(owner, name);
@@ -366,9 +366,9 @@ namespace App.Expressions
                 return unit;
             }
 
-            public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
             {
-                global::Core2.DataUnit unit = this.Item(key);
+                global::ModelGraph.DataUnit unit = this.Item(key);
                 if (unit == null)
                 {
                     unit = new SubstitutingScope.SubstitutedUnit(owner, key.ToString());
@@ -377,7 +377,7 @@ namespace App.Expressions
                 else
                 {
                     string left = "Unit ";
-                    global::Core2.UnitKey right = key;
+                    global::ModelGraph.UnitKey right = key;
                     string text;
                     // The key cannot be null here, since key.ToString() was already called while
                     // looking it up.
@@ -396,12 +396,12 @@ namespace App.Expressions
 
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -415,7 +415,7 @@ namespace App.Expressions
                 }
             }
 
-            public global::Core2.ITermEnumerator GetTermEnumerator()
+            public global::ModelGraph.ITermEnumerator GetTermEnumerator()
             {
                 return new SubstitutingScope.EntryEnumerator(owner);
             }
@@ -434,7 +434,7 @@ namespace App.Expressions
         /// <summary>
         /// Represents a local unit.
         /// </summary>
-		protected class SubstitutedUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class SubstitutedUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
             /// <summary>
             /// The parent dispatcher.
@@ -489,22 +489,22 @@ namespace App.Expressions
                 base.RaiseInitialized();
                 if (this.owner.substituting)
                 {
-                    global::Core2.DataUnit initUnit = this.GetInitUnit();
-                    initUnit.AddInputAddedHandler(new global::Core2.PairAction(this.HandleLinkAdded));
-                    initUnit.AddInputRemovedHandler(new global::Core2.PairAction(this.HandleLinkRemoved));
+                    global::ModelGraph.DataUnit initUnit = this.GetInitUnit();
+                    initUnit.AddInputAddedHandler(new global::ModelGraph.PairAction(this.HandleLinkAdded));
+                    initUnit.AddInputRemovedHandler(new global::ModelGraph.PairAction(this.HandleLinkRemoved));
                 }
             }
 
             /// <summary>
             /// Bind the sensitive state to the new simulation unit.
             /// </summary>
-            protected override void OnInputAdded(global::Core2.DataUnit unit)
+            protected override void OnInputAdded(global::ModelGraph.DataUnit unit)
             {
                 if (!this.owner.substituting)
                 {
                     // Each new link forwards assigned values into this unit; the handler is
                     // removed again in OnLinkRemoved.
-                    unit.AddValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.AddValueCallback(new global::ModelGraph.TermAssignHandler(this.HandleValueAssigned));
                 }
                 base.OnInputAdded(unit);
             }
@@ -512,13 +512,13 @@ namespace App.Expressions
             /// <summary>
             /// Unbind the sensitive state from the simulation unit.
             /// </summary>
-            protected override void OnInputRemoved(global::Core2.DataUnit unit)
+            protected override void OnInputRemoved(global::ModelGraph.DataUnit unit)
 			{
                 if (!this.owner.substituting)
                 {
                     // A fresh delegate over the same method is passed, which matches the one
                     // registered earlier by target and method.
-                    unit.RemoveValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.RemoveValueCallback(new global::ModelGraph.TermAssignHandler(this.HandleValueAssigned));
                 }
                 base.OnInputRemoved(unit);
 			}
@@ -526,29 +526,29 @@ namespace App.Expressions
 			/// <summary>
 			/// Bind the sensitive state of a unit to another.
 			/// </summary>
-			private void HandleLinkAdded(object sender, global::Core2.DataUnit unit, global::Core2.DataUnit other)
+			private void HandleLinkAdded(object sender, global::ModelGraph.DataUnit unit, global::ModelGraph.DataUnit other)
             {
                 if (this.owner.substituting)
                 {
-                    unit.AddValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.AddValueCallback(new global::ModelGraph.TermAssignHandler(this.HandleValueAssigned));
                 }
             }
 
 			/// <summary>
 			/// Unbind the sensitive state of a unit from another.
 			/// </summary>
-			private void HandleLinkRemoved(object sender, global::Core2.DataUnit unit, global::Core2.DataUnit other)
+			private void HandleLinkRemoved(object sender, global::ModelGraph.DataUnit unit, global::ModelGraph.DataUnit other)
             {
                 if (this.owner.substituting)
                 {
-                    unit.RemoveValueCallback(new global::Core2.TermAssignHandler(this.HandleValueAssigned));
+                    unit.RemoveValueCallback(new global::ModelGraph.TermAssignHandler(this.HandleValueAssigned));
                 }
             }
 
 			/// <summary>
 			/// Update the value that is calculated by the parent.
 			/// </summary>
-			private void HandleValueAssigned(object sender, global::Core2.DataUnit unit, object value)
+			private void HandleValueAssigned(object sender, global::ModelGraph.DataUnit unit, object value)
 			{
                 // A value assigned on a linked unit is passed on as this unit's value.
                 this.OnValue(value);
@@ -571,18 +571,18 @@ namespace App.Expressions
             /// values can arrive when the computation is spawned in some dispatchers. If the
             /// values are different then the result is the indefinite value null.
             /// </summary>
-            private object ResolveValue(global::Core2.DataUnit unit, object computation)
+            private object ResolveValue(global::ModelGraph.DataUnit unit, object computation)
 			{
 				// This combines the inputs. Nulls are ignored, equal values merge, and two unequal
 				// non-null values give null. For example 5, null, 5 gives 5, and 5, 7 gives null.
 				// With no inputs the result is null.
 				object result = null;
-                global::Core2.ITermEnumerator enumerator = unit.GetInputs().GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = unit.GetInputs().GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit input = enumerator.Current();
+                        global::ModelGraph.DataUnit input = enumerator.Current();
                         // Inputs that share this unit's init owner are skipped, so a unit does not
                         // feed on its own initialization.
                         if (this.owner.AreDifferent(input, unit))
@@ -620,7 +620,7 @@ namespace App.Expressions
         /// <summary>
         /// Represents an enumerator over the dictionary of local units.
         /// </summary>
-		protected class EntryEnumerator : global::Core2.ITermEnumerator, IEnumerator
+		protected class EntryEnumerator : global::ModelGraph.ITermEnumerator, IEnumerator
 		{
             private System.Collections.IEnumerator inner;
 
@@ -640,9 +640,9 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Current()
+            public global::ModelGraph.DataUnit Current()
             {
-                return (global::Core2.DataUnit)this.inner.Current;
+                return (global::ModelGraph.DataUnit)this.inner.Current;
             }
 
             object IEnumerator.Current

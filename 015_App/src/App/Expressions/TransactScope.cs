@@ -28,8 +28,8 @@ namespace App.Expressions
 		/// </summary>
 		private const string TransactPrefix = "transact.";
 
-		private global::Core2.ITermCollection units;
-		private global::Core2.ITermCollection hiddenUnits;
+		private global::ModelGraph.ITermCollection units;
+		private global::ModelGraph.ITermCollection hiddenUnits;
 
         private IDictionary transactTable;
         private IDictionary hiddenTable;
@@ -38,14 +38,14 @@ namespace App.Expressions
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-		public TransactScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
+		public TransactScope(global::ModelGraph.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
 		{
 		}
 		
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-        public TransactScope(global::Core2.ChangeArgs model, global::Core2.ChangeArgs parent, string prefix) : base(model, parent)
+        public TransactScope(global::ModelGraph.ChangeArgs model, global::ModelGraph.ChangeArgs parent, string prefix) : base(model, parent)
 		{
             units = new TransactScope.TransactView(this);
             this.hiddenUnits = new TransactScope.ScopeHiddenView(this);
@@ -68,7 +68,7 @@ namespace App.Expressions
 		/// Return a dictionary of simulation units, which must cache internally all units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Children()
+        public override global::ModelGraph.ITermCollection Children()
         {
             return units;
         }
@@ -77,7 +77,7 @@ namespace App.Expressions
 		/// Return a dictionary of local units, which must cache internally all the units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Value()
+        public override global::ModelGraph.ITermCollection Value()
         {
             return this.hiddenUnits;
         }
@@ -95,7 +95,7 @@ namespace App.Expressions
 		/// Represents a dictionary of simulation units.
 		/// </summary>
 		[DefaultMember("Item")]
-        public class TransactView : global::Core2.ITermCollection, ICollection, IEnumerable
+        public class TransactView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private TransactScope owner;
 
@@ -135,7 +135,7 @@ namespace App.Expressions
             }
 
 			[SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
@@ -145,13 +145,13 @@ namespace App.Expressions
                     {
                         throw new InvalidOperationException("The transact attribute " + name + " must have at least one sub-level name");
                     }
-                    return (global::Core2.DataUnit)owner.transactTable[name];
+                    return (global::ModelGraph.DataUnit)owner.transactTable[name];
                 }
                 return owner.parent.Children().Item(name);
 			}
 
 			[SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
 			{
 				return this.Item(key.ToString());
 			}
@@ -161,16 +161,16 @@ namespace App.Expressions
                 return this.Item(name) != null;
             }
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
 			{
 				return this.Item(key) != null;
 			}
 
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
-					global::Core2.DataUnit unit = this.Item(name);
+					global::ModelGraph.DataUnit unit = this.Item(name);
                     if (unit == null)
                     {
                         // A missing transactional unit is created on demand, so Find never returns
@@ -182,12 +182,12 @@ namespace App.Expressions
                 return owner.parent.Children().Find(name);
 			}
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
 			{
 				return this.Find(key.ToString());
 			}
 
-			public global::Core2.DataUnit Lookup(string name)
+			public global::ModelGraph.DataUnit Lookup(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
@@ -198,7 +198,7 @@ namespace App.Expressions
 					// The term is everything after the first dot. For example, "transact.a.b"
 					// gives "a.b".
 					string term = name.Substring(1 + name.IndexOf('.'));
-                    global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.transactTable[name];
+                    global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.transactTable[name];
                     if (unit == null)
 					{
 						unit = new TransactScope.TransactOnlyUnit(owner, name);
@@ -218,19 +218,19 @@ namespace App.Expressions
                 return owner.parent.Children().Lookup(name);
 			}
 
-			public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+			public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
 			{
 				return this.Lookup(key.ToString());
 			}
 
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -244,9 +244,9 @@ namespace App.Expressions
                 }
             }
 
-			public global::Core2.ITermEnumerator GetTermEnumerator()
+			public global::ModelGraph.ITermEnumerator GetTermEnumerator()
 			{
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
 			}
 
             public IEnumerator GetEnumerator2()
@@ -257,14 +257,14 @@ namespace App.Expressions
 
             IEnumerator IEnumerable.GetEnumerator()
 			{
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
 			}
 		}
 
 		/// <summary>
 		/// Represents a simulation unit.
 		/// </summary>
-		protected class TransactOnlyUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class TransactOnlyUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
             private string unitName;
             private TransactScope owner;
@@ -312,7 +312,7 @@ namespace App.Expressions
 		/// Represents a local unit dictionary.
 		/// </summary>
 		[DefaultMember("Item")]
-        protected class ScopeHiddenView : global::Core2.ITermCollection, ICollection, IEnumerable
+        protected class ScopeHiddenView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private TransactScope owner;
 
@@ -346,15 +346,15 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
 			{
-                return (global::Core2.DataUnit)owner.hiddenTable[name];
+                return (global::ModelGraph.DataUnit)owner.hiddenTable[name];
 			}
 
             [SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
 			{
-                return (global::Core2.DataUnit)owner.hiddenTable[key.ToString()];
+                return (global::ModelGraph.DataUnit)owner.hiddenTable[key.ToString()];
 			}
 
             public bool ContainsName(string name)
@@ -362,26 +362,26 @@ namespace App.Expressions
                 return owner.hiddenTable.Contains(name);
 			}
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
 			{
                 return owner.hiddenTable.Contains(key.ToString());
 			}
 
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
 			{
                 // For hidden units Find is the same as Lookup, so looking up an existing name
                 // throws.
                 return this.Lookup(name);
 			}
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
 			{
                 return this.Lookup(key);
 			}
 
-			public global::Core2.DataUnit Lookup(string name)
+			public global::ModelGraph.DataUnit Lookup(string name)
 			{
-                global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.hiddenTable[name];
+                global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.hiddenTable[name];
                 if (unit == null)
 				{
 					unit = new TransactScope.ScopeHiddenUnit(owner, name);
@@ -394,9 +394,9 @@ namespace App.Expressions
 				return unit;
 			}
 
-            public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
 			{
-                global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.hiddenTable[key.ToString()];
+                global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.hiddenTable[key.ToString()];
                 if (unit == null)
                 {
                     unit = new TransactScope.ScopeHiddenUnit(owner, key.ToString());
@@ -405,7 +405,7 @@ namespace App.Expressions
                 else
                 {
                     string left = "Hidden unit ";
-                    global::Core2.UnitKey right = key;
+                    global::ModelGraph.UnitKey right = key;
                     string text;
                     if (key == null)
                     {
@@ -422,12 +422,12 @@ namespace App.Expressions
 
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -441,7 +441,7 @@ namespace App.Expressions
                 }
             }
 
-			public global::Core2.ITermEnumerator GetTermEnumerator()
+			public global::ModelGraph.ITermEnumerator GetTermEnumerator()
 			{
                 return new TransactScope.ScopeHiddenEnumerator(owner);
 			}
@@ -460,7 +460,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents a local unit in the parent.
 		/// </summary>
-		protected class ScopeHiddenUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class ScopeHiddenUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
             /// <summary>
             /// The parent dispatcher.
@@ -508,7 +508,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents an enumerator over the dictionary of local units.
 		/// </summary>
-		protected class ScopeHiddenEnumerator : global::Core2.ITermEnumerator, IEnumerator
+		protected class ScopeHiddenEnumerator : global::ModelGraph.ITermEnumerator, IEnumerator
 		{
             private IEnumerator inner;
 
@@ -527,9 +527,9 @@ namespace App.Expressions
 			}
 
 			[SpecialName]
-            public global::Core2.DataUnit Current()
+            public global::ModelGraph.DataUnit Current()
             {
-                return (global::Core2.DataUnit)this.inner.Current;
+                return (global::ModelGraph.DataUnit)this.inner.Current;
             }
 
             object IEnumerator.Current

@@ -28,7 +28,7 @@ namespace App.Expressions
 		private const string TransactPrefix = "transact.";
 		private const string ThatPrefix = "that.";
 
-		private global::Core2.ITermCollection units, hiddenUnits;
+		private global::ModelGraph.ITermCollection units, hiddenUnits;
         private IDictionary transactTable;
         private IDictionary hiddenTable;
         private string prefix;
@@ -36,14 +36,14 @@ namespace App.Expressions
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-		public TransactThatScope(global::Core2.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
+		public TransactThatScope(global::ModelGraph.ChangeArgs model, string prefix) : this(model, model.GetOwner(), prefix)
 		{
 		}
 
 		/// <summary>
 		/// Initializes a new resolver for the specified model and its parent.
 		/// </summary>
-        public TransactThatScope(global::Core2.ChangeArgs model, global::Core2.ChangeArgs parent, string prefix) : base(model, parent)
+        public TransactThatScope(global::ModelGraph.ChangeArgs model, global::ModelGraph.ChangeArgs parent, string prefix) : base(model, parent)
 		{
             this.units = new TransactThatScope.TransactThatView(this);
             this.hiddenUnits = new TransactThatScope.HiddenView(this);
@@ -90,7 +90,7 @@ namespace App.Expressions
 		/// Return a dictionary of simulation units, which must cache internally all units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Children()
+        public override global::ModelGraph.ITermCollection Children()
         {
             return this.units;
         }
@@ -99,7 +99,7 @@ namespace App.Expressions
 		/// Return a dictionary of local units, which must cache internally all the units.
 		/// </summary>
         [SpecialName]
-        public override global::Core2.ITermCollection Value()
+        public override global::ModelGraph.ITermCollection Value()
         {
             return this.hiddenUnits;
         }
@@ -117,7 +117,7 @@ namespace App.Expressions
 		/// Represents a dictionary of simulation units.
 		/// </summary>
 		[DefaultMember("Item")]
-		public class TransactThatView : global::Core2.ITermCollection, ICollection, IEnumerable
+		public class TransactThatView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private TransactThatScope owner;
 
@@ -157,7 +157,7 @@ namespace App.Expressions
             }
 
 			[SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture) || name.StartsWith(ThatPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
@@ -170,13 +170,13 @@ namespace App.Expressions
                     }
                     // Prefixed names are read only from transactTable, so a missing one gives null
                     // rather than falling back to the parent.
-                    return (global::Core2.DataUnit)owner.transactTable[name];
+                    return (global::ModelGraph.DataUnit)owner.transactTable[name];
                 }
                 return owner.parent.Children().Item(name);
 			}
 
 			[SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
 			{
 				return this.Item(key.ToString());
 			}
@@ -188,16 +188,16 @@ namespace App.Expressions
                 return this.Item(name) != null;
             }
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
 			{
 				return this.Item(key) != null;
 			}
 
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture) || name.StartsWith(ThatPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
-					global::Core2.DataUnit unit = this.Item(name);
+					global::ModelGraph.DataUnit unit = this.Item(name);
                     if (unit == null)
                     {
                         // A missing prefixed unit is created on demand, so Find never returns null
@@ -209,12 +209,12 @@ namespace App.Expressions
                 return owner.parent.Children().Find(name);
 			}
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
 			{
 				return this.Find(key.ToString());
 			}
 
-			public global::Core2.DataUnit Lookup(string name)
+			public global::ModelGraph.DataUnit Lookup(string name)
 			{
                 if (name.StartsWith(TransactPrefix, false, Thread.CurrentThread.CurrentCulture) || name.StartsWith(ThatPrefix, false, Thread.CurrentThread.CurrentCulture))
                 {
@@ -225,7 +225,7 @@ namespace App.Expressions
 					// The term is everything after the first dot. For example, "that.a.b" gives
 					// "a.b" and "transact.x" gives "x".
 					string term = name.Substring(1 + name.IndexOf('.'));
-                    global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.transactTable[name];
+                    global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.transactTable[name];
                     if (unit == null)
 					{
 						unit = new TransactThatScope.TransactThatUnit(owner, name);
@@ -257,19 +257,19 @@ namespace App.Expressions
                 return owner.parent.Children().Lookup(name);
 			}
 
-			public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+			public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
 			{
 				return this.Lookup(key.ToString());
 			}
 
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -283,9 +283,9 @@ namespace App.Expressions
                 }
             }
 
-			public global::Core2.ITermEnumerator GetTermEnumerator()
+			public global::ModelGraph.ITermEnumerator GetTermEnumerator()
 			{
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
 			}
 
             public IEnumerator GetEnumerator2()
@@ -297,14 +297,14 @@ namespace App.Expressions
 
             IEnumerator IEnumerable.GetEnumerator()
 			{
-                return new global::Core2.ChangeArgs.ContextEnumerator(owner);
+                return new global::ModelGraph.ChangeArgs.ContextEnumerator(owner);
 			}
 		}
 
 		/// <summary>
 		/// Represents a simulation unit.
 		/// </summary>
-		protected class TransactThatUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class TransactThatUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
             private string unitName;
             private TransactThatScope owner;
@@ -353,7 +353,7 @@ namespace App.Expressions
 		/// Represents a local units dictionary.
 		/// </summary>
 		[DefaultMember("Item")]
-		protected class HiddenView : global::Core2.ITermCollection, ICollection, IEnumerable
+		protected class HiddenView : global::ModelGraph.ITermCollection, ICollection, IEnumerable
 		{
             private TransactThatScope owner;
 
@@ -387,15 +387,15 @@ namespace App.Expressions
             }
 
             [SpecialName]
-            public global::Core2.DataUnit Item(string name)
+            public global::ModelGraph.DataUnit Item(string name)
 			{
-                return (global::Core2.DataUnit)owner.hiddenTable[name];
+                return (global::ModelGraph.DataUnit)owner.hiddenTable[name];
 			}
 
             [SpecialName]
-            public global::Core2.DataUnit Item(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Item(global::ModelGraph.UnitKey key)
 			{
-                return (global::Core2.DataUnit)owner.hiddenTable[key.ToString()];
+                return (global::ModelGraph.DataUnit)owner.hiddenTable[key.ToString()];
 			}
 
             public bool ContainsName(string name)
@@ -403,7 +403,7 @@ namespace App.Expressions
                 return owner.hiddenTable.Contains(name);
 			}
 
-            public bool Contains(global::Core2.UnitKey key)
+            public bool Contains(global::ModelGraph.UnitKey key)
 			{
                 return owner.hiddenTable.Contains(key.ToString());
 			}
@@ -412,19 +412,19 @@ namespace App.Expressions
             /// For hidden units Find is the same as Lookup, so looking up an existing name throws
             /// instead of returning the unit.
             /// </summary>
-            public global::Core2.DataUnit Find(string name)
+            public global::ModelGraph.DataUnit Find(string name)
 			{
                 return this.Lookup(name);
 			}
 
-            public global::Core2.DataUnit Find(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key)
 			{
                 return this.Lookup(key);
 			}
 
-			public global::Core2.DataUnit Lookup(string name)
+			public global::ModelGraph.DataUnit Lookup(string name)
 			{
-                global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.hiddenTable[name];
+                global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.hiddenTable[name];
                 if (unit == null)
 				{
 					unit = new TransactThatScope.HiddenUnit(owner, name);
@@ -437,9 +437,9 @@ namespace App.Expressions
 				return unit;
 			}
 
-            public global::Core2.DataUnit Lookup(global::Core2.UnitKey key)
+            public global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key)
 			{
-                global::Core2.DataUnit unit = (global::Core2.DataUnit)owner.hiddenTable[key.ToString()];
+                global::ModelGraph.DataUnit unit = (global::ModelGraph.DataUnit)owner.hiddenTable[key.ToString()];
                 if (unit == null)
                 {
                     unit = new TransactThatScope.HiddenUnit(owner, key.ToString());
@@ -448,7 +448,7 @@ namespace App.Expressions
                 else
                 {
                     string left = "Hidden unit ";
-                    global::Core2.UnitKey right = key;
+                    global::ModelGraph.UnitKey right = key;
                     string text;
                     if (key == null)
                     {
@@ -465,12 +465,12 @@ namespace App.Expressions
 
             public void CopyTo(Array array, int index)
             {
-                global::Core2.ITermEnumerator enumerator = this.GetTermEnumerator();
+                global::ModelGraph.ITermEnumerator enumerator = this.GetTermEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        global::Core2.DataUnit unit = enumerator.Current();
+                        global::ModelGraph.DataUnit unit = enumerator.Current();
                         array.SetValue(unit, index++);
                     }
                 }
@@ -484,7 +484,7 @@ namespace App.Expressions
                 }
             }
 
-			public global::Core2.ITermEnumerator GetTermEnumerator()
+			public global::ModelGraph.ITermEnumerator GetTermEnumerator()
 			{
                 return new TransactThatScope.HiddenEnumerator(owner);
 			}
@@ -503,7 +503,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents a local unit in the parent.
 		/// </summary>
-		protected class HiddenUnit : global::Core2.ChangeArgs.ContextUnit
+		protected class HiddenUnit : global::ModelGraph.ChangeArgs.ContextUnit
 		{
             /// <summary>
             /// The parent dispatcher.
@@ -552,7 +552,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Represents an enumerator over the dictionary of local units.
 		/// </summary>
-		protected class HiddenEnumerator : global::Core2.ITermEnumerator, IEnumerator
+		protected class HiddenEnumerator : global::ModelGraph.ITermEnumerator, IEnumerator
 		{
             private IEnumerator inner;
 
@@ -572,9 +572,9 @@ namespace App.Expressions
 			}
 
 			[SpecialName]
-            public global::Core2.DataUnit Current()
+            public global::ModelGraph.DataUnit Current()
             {
-                return (global::Core2.DataUnit)this.inner.Current;
+                return (global::ModelGraph.DataUnit)this.inner.Current;
             }
 
             object IEnumerator.Current

@@ -10,9 +10,9 @@ namespace App.Expressions
 		/// <summary>
 		/// Create a field definition.
 		/// </summary>
-		public static void AddField (CodeTypeMemberCollection code, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type)
+		public static void AddField (CodeTypeMemberCollection code, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
+		    global::ModelGraph.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		    // The field type is the unit's type mapped through the compiler info, then wrapped by
 		    // the index node for arrays.
 		    CodeTypeReference monoidType = compilerInfo.MapTypeArgument (
@@ -32,15 +32,15 @@ namespace App.Expressions
 		/// <summary>
 		/// Create the initialization of the field.
 		/// </summary>
-		public static void AddInitialization (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
+		public static void AddInitialization (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
+		    global::ModelGraph.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		
 		    if (rankIndex != null)
 		    {
 		        // For arrays the index node declares the array and its loops; the conditional
 		        // assignment goes into the innermost body so it runs once per element.
-		        global::Core2.StatementBlock arrInitializer = rankIndex.Declare (
+		        global::ModelGraph.StatementBlock arrInitializer = rankIndex.Declare (
 		            compilerInfo, GetFieldReference (type), compilerInfo.MapTypeArgument (GetTypeReference (type)));
 		
 		        // Initialization passes true, so the plain assignment form is used.
@@ -60,7 +60,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Create the assignment of the field.
 		/// </summary>
-		public static void AddAssignment (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, int indicesCount, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
+		public static void AddAssignment (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, int indicesCount, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
 		    // When indices are given and the style is Option5 nothing is emitted; a reset always
 		    // passes zero indices and so is never skipped here.
@@ -69,13 +69,13 @@ namespace App.Expressions
 		        return;
 		    }
 		
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
+		    global::ModelGraph.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		
 		    if (rankIndex != null)
 		    {
 		        // Unlike initialization, DeclareAll only loops over existing elements without
 		        // declaring the array again.
-		        global::Core2.StatementBlock arrInitializer = rankIndex.DeclareAll (compilerInfo);
+		        global::ModelGraph.StatementBlock arrInitializer = rankIndex.DeclareAll (compilerInfo);
 		
 		        // Assignment passes false, so the value-assignment form is used.
 		        AddConditionalAssignment (arrInitializer.GetInnerStatements (), compilerInfo, binding, type,
@@ -93,7 +93,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Create the assignment of the field without indices.
 		/// </summary>
-		public static void AddReset (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
+		public static void AddReset (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
 		    // A reset is an assignment with zero indices, which bypasses the Option5 skip.
 		    AddAssignment (statements, compilerInfo, binding, 0, type, initArg1, initArg2, initArg3);
@@ -102,7 +102,7 @@ namespace App.Expressions
 		/// <summary>
 		/// Create the update of the field.
 		/// </summary>
-		public static void AddUpdate (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
+		public static void AddUpdate (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
 		    AddArrayUpdate (statements, compilerInfo, binding, type, initArg1, initArg2, initArg3);
 		}
@@ -110,9 +110,9 @@ namespace App.Expressions
 		/// <summary>
 		/// It emits "if condition then field = second else field = third", per element for arrays.
 		/// </summary>
-		private static void AddConditionalAssignment (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3, bool isInitializer)
+		private static void AddConditionalAssignment (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3, bool isInitializer)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
+		    global::ModelGraph.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 		    CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		    CodeExpression monoidField = new CodeFieldReferenceExpression (
@@ -124,7 +124,7 @@ namespace App.Expressions
 		    }
 		
 		    // The style options shape how both values are rendered.
-		    global::Core2.TypeMask semantics = type.GetStyle ().Options ();
+		    global::ModelGraph.TypeMask semantics = type.GetStyle ().Options ();
 		
 		    // The condition and both values are rendered with the element indices for arrays and
 		    // without them otherwise.
@@ -156,9 +156,9 @@ namespace App.Expressions
 		    }
 		}
 		
-		private static void AddArrayUpdate (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
+		private static void AddArrayUpdate (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression initArg1, global::CodeDomAdapters.Expression initArg2, global::CodeDomAdapters.Expression initArg3)
 		{
-		    global::Core2.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
+		    global::ModelGraph.IExpressionNode rankIndex = type.GetContext ().GetLayer ();
 
 		    // Only arrays get an update; for a scalar unit nothing is emitted.
 		    if (rankIndex != null)

@@ -2,9 +2,9 @@ using System.CodeDom;
 
 namespace App.Facility {
     public partial class LeakFlow : global::App.Expressions.SamplingTermBase {
-        private global::Core2.DataUnit context;
+        private global::ModelGraph.DataUnit context;
         private global::CodeDomAdapters.Expression inner;
-        public LeakFlow(global::CodeDomAdapters.Expression inner, global::Core2.DataUnit context) {
+        public LeakFlow(global::CodeDomAdapters.Expression inner, global::ModelGraph.DataUnit context) {
             this.inner = inner;
             this.context = context;
         }
@@ -12,14 +12,14 @@ namespace App.Facility {
         /// Registers the context's init unit as an input of unit, and the resulting LeakFlow
         /// carries that init unit in place of the original context.
         /// </summary>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             unit.GetInputs().Append(context.GetInitUnit());
             return new LeakFlow(inner.Derivative(unit), context.GetInitUnit());
         }
         /// <summary>
         /// Unlike Derivative, this keeps the original context and registers it as an input.
         /// </summary>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             unit.GetInputs().Append(context);
             return new LeakFlow(inner.Gradient(unit), context);
         }
@@ -27,30 +27,30 @@ namespace App.Facility {
         /// The inner expression counts as a scalar only when its options are a ScalarValue;
         /// anything else yields the counter default.
         /// </summary>
-        private global::Core2.TypeMask GetTypeMask(global::CodeDomAdapters.Conveyer value) {
+        private global::ModelGraph.TypeMask GetTypeMask(global::CodeDomAdapters.Conveyer value) {
             if (value == null) {
                 return global::CodeDomAdapters.CounterDefaults.Default;
             }
-            return global::Core2.TypeMask.OptionalNested;
+            return global::ModelGraph.TypeMask.OptionalNested;
         }
-        private global::Core2.TypeMask GetTypeMaskStrict(global::CodeDomAdapters.Conveyer value) {
+        private global::ModelGraph.TypeMask GetTypeMaskStrict(global::CodeDomAdapters.Conveyer value) {
             if (value == null) {
                 throw new global::CacheMetricExpressions.InvalidTermException(inner);
             }
-            return global::Core2.TypeMask.OptionalNested;
+            return global::ModelGraph.TypeMask.OptionalNested;
         }
-        public override global::Core2.Marker Simplify() {
-            return new global::Core2.Marker(GetTypeMask(inner.Simplify().Options() as global::CodeDomAdapters.Conveyer));
+        public override global::ModelGraph.Marker Simplify() {
+            return new global::ModelGraph.Marker(GetTypeMask(inner.Simplify().Options() as global::CodeDomAdapters.Conveyer));
         }
-        public override global::Core2.Marker Normalize() {
-            return new global::Core2.Marker(GetTypeMaskStrict(inner.Normalize().Options() as global::CodeDomAdapters.Conveyer));
+        public override global::ModelGraph.Marker Normalize() {
+            return new global::ModelGraph.Marker(GetTypeMaskStrict(inner.Normalize().Options() as global::CodeDomAdapters.Conveyer));
         }
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types) {
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes types) {
             // Requires the inner generator to be an IFlowGenerator; otherwise the cast throws
             // InvalidCastException.
             return ((global::App.CodeGeneration.IFlowGenerator)inner.CreateExpression(types)).CreateLeakFlow(types);
         }
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, CodeExpression[] indexes) {
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes types, CodeExpression[] indexes) {
             return ((global::App.CodeGeneration.IFlowGenerator)inner.CreateIndexedExpression(types, indexes)).CreateLeakFlow(types);
         }
         public override string Describe(string map) {
@@ -68,10 +68,10 @@ namespace App.Facility {
             this.target = target;
             this.label = label;
         }
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             return new IdentityBlock().Derivative(unit);
         }
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             // The static counter is shared by every LeaveBlock and incremented on each call, so
             // each generated scope gets a distinct name such as "(leave-block-1)".
             var scope = new global::App.Expressions.TransactScope(unit.GetContext(), "(leave-block-" + labelCounter++ + ")");

@@ -1,6 +1,6 @@
 namespace App.Facility
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Dispatches captureCount by computation space: the working-state function in transact space,
 	/// an error in nested block computations, and a stream elsewhere.
@@ -12,7 +12,7 @@ namespace App.Facility
 			this.FacilityExpr = fac;
 		}
 
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			// The transact-space test comes first, so it wins over the nested check.
 			if (info.GetContext().IsTransactSpace())
@@ -24,7 +24,7 @@ namespace App.Facility
 			return (new App.Evaluation.CaptureCountStream(this.FacilityExpr)).Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
 				return (new App.Evaluation.CaptureWorkingStateNumberFunc(this.FacilityExpr)).Gradient(info);

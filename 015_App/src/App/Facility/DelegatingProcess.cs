@@ -1,6 +1,6 @@
 namespace App.Facility
 {
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// Passes the computation from Z to the stream parameter helper; only the nested form uses the
     /// checked variant.
@@ -14,12 +14,12 @@ namespace App.Facility
 
         protected CodeDomAdapters.CodeGenerator Z() => CreateParamInstance();
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             return App.Streams.ParameterComputation.Apply(ba, Z());
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             return App.Streams.ParameterComputation.ApplyChecked(ba, Z());
         }

@@ -1,7 +1,7 @@
 namespace App.Facility
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// The translation of the 'Facility.queueLength' function outside the transact space.
     /// </summary>
@@ -20,7 +20,7 @@ namespace App.Facility
         /// Allowed outside the transact space or in a nested transact sub-space only; the value is
         /// a zero placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -31,16 +31,16 @@ namespace App.Facility
         /// Creates a fresh named input variable that holds the facility statistic and returns a
         /// reference to it.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-queue-length-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
-            v1.SetCategory(Core2.Status.Value4);
+            v1.SetCategory(ModelGraph.Status.Value4);
 
             v1.SetValue(new App.Blocks.FacilityQueueLength(facility));
 
@@ -71,7 +71,7 @@ namespace App.Facility
         /// Allowed outside the transact space or in a nested transact sub-space only; the value is
         /// a zero placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -82,16 +82,16 @@ namespace App.Facility
         /// Creates a fresh named input variable that holds the facility statistic and returns a
         /// reference to it.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
-            v1.SetCategory(Core2.Status.Value4);
+            v1.SetCategory(ModelGraph.Status.Value4);
 
             v1.SetValue(new App.Blocks.FacilityUtilisationCount(facility));
 

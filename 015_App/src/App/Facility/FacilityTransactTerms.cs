@@ -1,7 +1,7 @@
 namespace App.Facility
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// The translation of the 'Facility.queueLength' function within the transact space.
     /// </summary>
@@ -17,32 +17,32 @@ namespace App.Facility
         /// <summary>
         /// Valid only in the transact space; the value returned here is a zero count placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Functions2.ConstantReturn(0).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new TotalHoldingTimeCore(facility.Gradient(ba));
         }
 
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -52,12 +52,12 @@ namespace App.Facility
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityQueueLengthBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new TotalHoldingTimeCoreExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new TotalHoldingTimeCoreExpression(this, ba, bb);
         }
@@ -75,27 +75,27 @@ namespace App.Facility
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public TotalHoldingTimeCoreExpression(TotalHoldingTimeCore ba, Core2.SimulationCodeTypes bb)
+            public TotalHoldingTimeCoreExpression(TotalHoldingTimeCore ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public TotalHoldingTimeCoreExpression(TotalHoldingTimeCore ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public TotalHoldingTimeCoreExpression(TotalHoldingTimeCore ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToDouble(RenderNegated(ba));
             }
 
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.QueueCountExpressionBuilder.CreateExpression(ba, expression);
             }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToBoolean(RenderNegated(ba));
             }
@@ -117,32 +117,32 @@ namespace App.Facility
         /// <summary>
         /// Valid only in the transact space; the value returned here is a zero count placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Functions2.ConstantReturn(0).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new m(facility.Gradient(ba));
         }
 
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.SizedNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -152,12 +152,12 @@ namespace App.Facility
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityUtilisationCountBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new mExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new mExpression(this, ba, bb);
         }
@@ -175,27 +175,27 @@ namespace App.Facility
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public mExpression(m ba, Core2.SimulationCodeTypes bb)
+            public mExpression(m ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public mExpression(m ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public mExpression(m ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToDouble(RenderNegated(ba));
             }
 
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.UtilisationCountExpressionBuilder.CreateExpression(ba, expression);
             }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToBoolean(RenderNegated(ba));
             }
@@ -217,32 +217,32 @@ namespace App.Facility
         /// <summary>
         /// Valid only in the transact space; the value returned here is empty statistics with a zero count.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new n(facility.Gradient(ba));
         }
 
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.LazyNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.LazyNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -252,12 +252,12 @@ namespace App.Facility
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityUtilisationCountStatsBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new nExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new nExpression(this, ba, bb);
         }
@@ -275,17 +275,17 @@ namespace App.Facility
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public nExpression(n ba, Core2.SimulationCodeTypes bb)
+            public nExpression(n ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public nExpression(n ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public nExpression(n ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression GetPointerExpression(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression GetPointerExpression(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.UtilisationCountStatsExpressionBuilder.CreateExpression(ba, expression);
             }

@@ -1,6 +1,6 @@
 namespace App.Facility
 {
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// It represents the generator block.
     /// </summary>
@@ -22,16 +22,16 @@ namespace App.Facility
         /// Needs a transact scope in the context; any other context throws
         /// InvalidOperationException.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             App.Expressions.TransactScope v1 = (object)ba.GetContext() as App.Expressions.TransactScope;
             if (v1 != null)
             {
-                Core2.ITermCollection v = v1.Value();
+                ModelGraph.ITermCollection v = v1.Value();
                 string name = "(generator-block-"; name += counter++;
                 // The variable is looked up in the scope's term collection, not created as a new
                 // timer node.
-                Core2.DataUnit v2 = v.Lookup(name + ")");
+                ModelGraph.DataUnit v2 = v.Lookup(name + ")");
                 ba.GetInputs().F(v2);
                 // The plain form wraps the generator inside a reference computation on the init
                 // unit.
@@ -47,16 +47,16 @@ namespace App.Facility
         /// The nested form stores the generator directly and marks it with the category that the
         /// nested blocks use.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             App.Expressions.TransactScope v1 = (object)ba.GetContext() as App.Expressions.TransactScope;
             if (v1 != null)
             {
-                Core2.ITermCollection v = v1.Value();
+                ModelGraph.ITermCollection v = v1.Value();
                 string name = "(generator-block-"; name += counter++;
-                Core2.DataUnit v2 = v.Lookup(name + ")");
+                ModelGraph.DataUnit v2 = v.Lookup(name + ")");
                 ba.GetInputs().F(v2);
-                v2.SetCategory(Core2.Status.Value4);
+                v2.SetCategory(ModelGraph.Status.Value4);
                 v2.SetValue(y());
 
                 // return the reference to the variable

@@ -1,7 +1,7 @@
 using App.Blocks;
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 using CacheHoldingMetrics;

@@ -1,11 +1,11 @@
-using Core2;
+using ModelGraph;
 using Core;
 using CodeDomAdapters;
 using App.Expressions;
 
 namespace App.Facility {
 	public partial class InstanceExpression : SamplingTermBase {
-		private global::Core2.DataUnit unit;
+		private global::ModelGraph.DataUnit unit;
 		/// <summary>
 		/// Wraps one data unit. Both rewrites reject a target from another scope and return a node
 		/// over a unit with the target's key.

@@ -1,7 +1,7 @@
 using System;
 using App.Expressions;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Invocations;
 using Models;

@@ -1,5 +1,5 @@
 using System;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using Expressions;

@@ -1,7 +1,7 @@
 namespace App.Facility
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     /// <summary>
     /// The translation of the 'Facility.queueLength' function.
     /// </summary>
@@ -22,7 +22,7 @@ namespace App.Facility
         /// Picks one of three forms from the context: the transact-space term, an error when nested
         /// in block computation, or the plain computation form.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             // The transact-space test must come before the nesting test, so a query written inside
             // a transact is never rejected as nested.
@@ -44,7 +44,7 @@ namespace App.Facility
         /// Mirrors Evaluate in the same order of checks, but asks each helper for its nested form
         /// instead.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -83,7 +83,7 @@ namespace App.Facility
         /// Valid only in the transact space, which the assert enforces; the value returned here is
         /// a zero placeholder of double type.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new ComputeNodes.DoubleValueTerm(0.0d).Derivative(ba);
@@ -93,7 +93,7 @@ namespace App.Facility
         /// Only the facility term is rewritten against the unit; the wrapper stays a
         /// TotalHoldingTimeFunction, so its types and source form still apply.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new TotalHoldingTimeFunction(facility.Gradient(ba));
@@ -103,24 +103,24 @@ namespace App.Facility
         /// A looped facility type gives an optional nested marker; any other facility type falls
         /// back to the tertiary marker.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.OptionalNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.OptionalNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
         /// <summary>
         /// Unlike GetValueType, anything but a looped facility is rejected here, because a holding
         /// time has no meaning without a facility entity.
         /// </summary>
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.OptionalNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.OptionalNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -134,12 +134,12 @@ namespace App.Facility
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityTotalHoldingTimeBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new TotalHoldingTimeExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new TotalHoldingTimeExpression(this, ba, bb);
         }
@@ -157,17 +157,17 @@ namespace App.Facility
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public TotalHoldingTimeExpression(TotalHoldingTimeFunction ba, Core2.SimulationCodeTypes bb)
+            public TotalHoldingTimeExpression(TotalHoldingTimeFunction ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public TotalHoldingTimeExpression(TotalHoldingTimeFunction ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public TotalHoldingTimeExpression(TotalHoldingTimeFunction ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.TotalHoldingTimeExpressionBuilder.CreateExpression(ba, expression);
             }
@@ -175,7 +175,7 @@ namespace App.Facility
             /// <summary>
             /// Converts the rendered value to an integer for contexts that need one.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToInt32(Render5(ba));
             }
@@ -183,7 +183,7 @@ namespace App.Facility
             /// <summary>
             /// Converts the rendered value to a boolean for contexts that need one.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes ba)
             {
                 return global::Model.ConvertHelper.ToBoolean(Render5(ba));
             }
@@ -212,7 +212,7 @@ namespace App.Facility
         /// Allowed outside the transact space or in a nested transact sub-space only; the value is
         /// a zero placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -223,21 +223,21 @@ namespace App.Facility
         /// Creates a fresh named input variable that holds the block computation and returns a
         /// reference to it rather than the computation itself.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             // With the counter at 3, the name becomes "(facility-total-holding-time-3)" once the
             // closing parenthesis is added below.
             string name = "(facility-total-holding-time-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             // The variable must be registered in the unit's inputs before it is given a category
             // and a value.
             ba.GetInputs().F(v1);
 
-            v1.SetCategory(Core2.Status.Value4);
+            v1.SetCategory(ModelGraph.Status.Value4);
 
             v1.SetValue(new App.Blocks.FacilityTotalHoldingTime(facility));
 
@@ -264,7 +264,7 @@ namespace App.Facility
             facility = ba;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -278,7 +278,7 @@ namespace App.Facility
             return new TotalHoldingTimeBlock(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -319,7 +319,7 @@ namespace App.Facility
         /// The placeholder combines empty statistics with a zero constant and is produced without
         /// any variable being created.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -330,17 +330,17 @@ namespace App.Facility
         /// Follows the same steps as TotalHoldingTimeBlock, but the stored value is the utilisation
         /// statistics block for the facility.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-stats-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
-            v1.SetCategory(Core2.Status.Value4);
+            v1.SetCategory(ModelGraph.Status.Value4);
 
             v1.SetValue(new App.Blocks.ConstraintUtilisationStats(facility));
 
@@ -370,7 +370,7 @@ namespace App.Facility
         /// Inside a transact, the query goes to the term form; outside any block, it goes to
         /// UtilisationCountStatsBlock.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -384,7 +384,7 @@ namespace App.Facility
             return new UtilisationCountStatsBlock(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -420,7 +420,7 @@ namespace App.Facility
         /// Same dispatch order as the other facility queries: transact space first, then the
         /// nesting error, then the plain form.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -434,7 +434,7 @@ namespace App.Facility
             return new N(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -473,13 +473,13 @@ namespace App.Facility
         /// Valid only in the transact space; the value returned is an empty computation
         /// placeholder.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Evaluation.EmptyComputation().Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new WaitTimeFunction(facility.Gradient(ba));
@@ -489,20 +489,20 @@ namespace App.Facility
         /// Same shape as the total holding time term, but a looped facility gives a lazy nested
         /// marker here.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsLooped(facility.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Simplify().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.LazyNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested);
             }
-            return Core2.Marker.Tertiary;
+            return ModelGraph.Marker.Tertiary;
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsLooped(facility.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsLooped(facility.Normalize().Options()))
             {
-                return new Core2.Marker(Core2.TypeMask.LazyNested);
+                return new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested);
             }
             throw new CacheMetricExpressions.InvalidTermException(facility, "Expected the facility entity");
         }
@@ -515,12 +515,12 @@ namespace App.Facility
             return string.Format("simulation.Bind({0}, function(r) {{\n  return simulation.Return (TranslationOptionModule.FacilityWaitTimeBlockExpression (r));\n}})", facility.Describe(ba));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes ba)
         {
             return new WaitTimeExpression(this, ba);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
             return new WaitTimeExpression(this, ba, bb);
         }
@@ -538,17 +538,17 @@ namespace App.Facility
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public WaitTimeExpression(WaitTimeFunction ba, Core2.SimulationCodeTypes bb)
+            public WaitTimeExpression(WaitTimeFunction ba, ModelGraph.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public WaitTimeExpression(WaitTimeFunction ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public WaitTimeExpression(WaitTimeFunction ba, ModelGraph.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }
 
-            public virtual System.CodeDom.CodeExpression Render4(Core2.SimulationCodeTypes ba)
+            public virtual System.CodeDom.CodeExpression Render4(ModelGraph.SimulationCodeTypes ba)
             {
                 return App.Generators.WaitTimeExpressionBuilder.CreateExpression(ba, expression);
             }
@@ -573,7 +573,7 @@ namespace App.Facility
             facility = ba;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
@@ -584,17 +584,17 @@ namespace App.Facility
         /// Registers a new input variable that holds the wait-time block and returns a reference to
         /// it.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
             // create the new variable
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-wait-time-"; name += counter++;
-            Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v1);
 
-            v1.SetCategory(Core2.Status.Value4);
+            v1.SetCategory(ModelGraph.Status.Value4);
 
             v1.SetValue(new App.Blocks.ConstraintWaitTime(facility));
 
@@ -624,7 +624,7 @@ namespace App.Facility
         /// Inside a transact, the query goes to WaitTimeFunction; outside any block, it goes to
         /// WaitTimeBlock; a nested block gets an error.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -638,7 +638,7 @@ namespace App.Facility
             return new WaitTimeBlock(facility).Derivative(ba);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
@@ -675,22 +675,22 @@ namespace App.Facility
             computation = ba;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             return Build(ba, computation);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             return Build(ba, computation);
         }
 
-        public static CodeDomAdapters.Expression Create(Core2.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
+        public static CodeDomAdapters.Expression Create(ModelGraph.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
         {
             return Build(ba, bb);
         }
 
-        public static CodeDomAdapters.Expression CreateNested(Core2.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
+        public static CodeDomAdapters.Expression CreateNested(ModelGraph.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
         {
             return Build(ba, bb);
         }
@@ -699,12 +699,12 @@ namespace App.Facility
         /// All four entry points share this method, so the plain and nested forms are the same
         /// here, and no category is set on the variable.
         /// </summary>
-        private static CodeDomAdapters.Expression Build(Core2.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
+        private static CodeDomAdapters.Expression Build(ModelGraph.DataUnit ba, CodeDomAdapters.CodeGenerator bb)
         {
             // create the new variable
-            Core2.ChangeArgs x = ba.GetContext();
+            ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(finite-"; name += counter++;
-            Core2.DataUnit v = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v = new Models.TimerNode(x, name + ")").Value().b("(value)");
             ba.GetInputs().F(v);
 
             // The computation is bound to the variable's init unit, so it is evaluated there

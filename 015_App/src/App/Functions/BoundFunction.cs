@@ -19,7 +19,7 @@ namespace App.Functions {
         /// Rebuilds the application with the function and every argument passed through Derivative
         /// with the same unit, so the result keeps the same arity as this one.
         /// </summary>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             var results = new global::CodeDomAdapters.Expression[arguments.Length];
             for (var i = 0; i < arguments.Length; i++) {
                 results[i] = arguments[i].Derivative(unit);
@@ -30,7 +30,7 @@ namespace App.Functions {
         /// <summary>
         /// Same shape as Derivative, using Gradient on the function and on each argument.
         /// </summary>
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             var results = new global::CodeDomAdapters.Expression[arguments.Length];
             for (var i = 0; i < arguments.Length; i++) {
                 results[i] = arguments[i].Gradient(unit);
@@ -42,20 +42,20 @@ namespace App.Functions {
         /// Lenient type check: returns the counter default instead of failing when the function is
         /// not bounded or when any argument leaves the mask non-optional.
         /// </summary>
-        private global::Core2.TypeMask GetTypeMask() {
+        private global::ModelGraph.TypeMask GetTypeMask() {
             var marker = function.Simplify();
-            if (!global::Core2.TypeMask.IsBounded(marker.Options())) {
+            if (!global::ModelGraph.TypeMask.IsBounded(marker.Options())) {
                 return global::CodeDomAdapters.CounterDefaults.Default;
             }
             // The mask starts at OptionalNested and is narrowed by intersecting each argument's
             // options in turn; with no arguments it stays OptionalNested.
-            var mask = global::Core2.TypeMask.OptionalNested;
+            var mask = global::ModelGraph.TypeMask.OptionalNested;
             for (var i = 0; i < arguments.Length; i++) {
                 var previous = mask;
                 marker = arguments[i].Simplify();
                 // Stops at the first argument whose intersection is not optional, so later
                 // arguments are never simplified.
-                if (!global::Core2.TypeMask.IsOptional(mask = previous.Intersect(marker.Options()))) {
+                if (!global::ModelGraph.TypeMask.IsOptional(mask = previous.Intersect(marker.Options()))) {
                     return global::CodeDomAdapters.CounterDefaults.Default;
                 }
             }
@@ -66,28 +66,28 @@ namespace App.Functions {
         /// Strict counterpart of GetTypeMask: the same checks, but it throws InvalidTermException
         /// naming the offending argument instead of falling back to the default.
         /// </summary>
-        private global::Core2.TypeMask GetTypeMaskStrict() {
+        private global::ModelGraph.TypeMask GetTypeMaskStrict() {
             var marker = function.Normalize();
-            if (!global::Core2.TypeMask.IsBounded(marker.Options())) {
+            if (!global::ModelGraph.TypeMask.IsBounded(marker.Options())) {
                 throw new global::CacheMetricExpressions.InvalidTermException(this, global::Core.ResourceStrings.Get("Function_First_Argument"));
             }
-            var mask = global::Core2.TypeMask.OptionalNested;
+            var mask = global::ModelGraph.TypeMask.OptionalNested;
             for (var i = 0; i < arguments.Length; i++) {
                 var previous = mask;
                 marker = arguments[i].Normalize();
-                if (!global::Core2.TypeMask.IsOptional(mask = previous.Intersect(marker.Options()))) {
+                if (!global::ModelGraph.TypeMask.IsOptional(mask = previous.Intersect(marker.Options()))) {
                     throw new global::CacheMetricExpressions.InvalidTermException(this, global::Core.ResourceStrings.Get("Scalar_Argument", arguments[i].ToString()));
                 }
             }
             return mask;
         }
 
-        public override global::Core2.Marker Simplify() {
-            return new global::Core2.Marker(this.GetTypeMask());
+        public override global::ModelGraph.Marker Simplify() {
+            return new global::ModelGraph.Marker(this.GetTypeMask());
         }
 
-        public override global::Core2.Marker Normalize() {
-            return new global::Core2.Marker(this.GetTypeMaskStrict());
+        public override global::ModelGraph.Marker Normalize() {
+            return new global::ModelGraph.Marker(this.GetTypeMaskStrict());
         }
 
         /// <summary>
@@ -96,16 +96,16 @@ namespace App.Functions {
         /// string.Format.
         /// </summary>
         public override string Describe(string context) {
-            var list = global::Core2.ResultFormatter.FormatList(arguments.Select(argument => argument.Describe(context)).ToArray());
+            var list = global::ModelGraph.ResultFormatter.FormatList(arguments.Select(argument => argument.Describe(context)).ToArray());
             return string.Format("simulation.Bind({0}, function(f) {{\n  return simulation.Bind(SimulationModule.OfArray({1}), function(xs) {{\n    return simulation.Return(TranslationOptionModule.Apply(f, xs));\n  }});\n}})",
                 function.Describe(context), list);
         }
 
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types) {
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes types) {
             return new BoundFunctionCall(this, types);
         }
 
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, CodeExpression[] indexes) {
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes types, CodeExpression[] indexes) {
             return new BoundFunctionCall(this, types, indexes);
         }
 
@@ -128,10 +128,10 @@ namespace App.Functions {
         protected partial class BoundFunctionCall : global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator {
             private System.CodeDom.CodeExpression[] indexes;
             private global::App.Functions.BoundFunction owner;
-            public BoundFunctionCall(BoundFunction owner, global::Core2.SimulationCodeTypes types) : this(owner, types, null) {
+            public BoundFunctionCall(BoundFunction owner, global::ModelGraph.SimulationCodeTypes types) : this(owner, types, null) {
             }
 
-            public BoundFunctionCall(BoundFunction owner, global::Core2.SimulationCodeTypes types, CodeExpression[] indexes) {
+            public BoundFunctionCall(BoundFunction owner, global::ModelGraph.SimulationCodeTypes types, CodeExpression[] indexes) {
                 this.owner = owner;
                 this.indexes = indexes;
             }
@@ -140,7 +140,7 @@ namespace App.Functions {
             /// When indexes were given, each argument is generated as an indexed expression with
             /// the same indexes as the function.
             /// </summary>
-            private global::Core.ICodeGenerator GetArgumentGenerator(global::Core2.SimulationCodeTypes types, int index) {
+            private global::Core.ICodeGenerator GetArgumentGenerator(global::ModelGraph.SimulationCodeTypes types, int index) {
                 if (indexes == null) {
                     return owner.arguments[index].CreateExpression(types);
                 } else {
@@ -148,7 +148,7 @@ namespace App.Functions {
                 }
             }
 
-            private global::Core.ICodeGenerator GetFunctionGenerator(global::Core2.SimulationCodeTypes types) {
+            private global::Core.ICodeGenerator GetFunctionGenerator(global::ModelGraph.SimulationCodeTypes types) {
                 if (indexes == null) {
                     return owner.function.CreateExpression(types);
                 } else {
@@ -161,7 +161,7 @@ namespace App.Functions {
             /// generator is an IIndexOperator; any other generator throws InvalidCastException
             /// here.
             /// </summary>
-            public virtual CodeExpression Render5(global::Core2.SimulationCodeTypes types) {
+            public virtual CodeExpression Render5(global::ModelGraph.SimulationCodeTypes types) {
                 var operands = new global::CacheMetricExpressions.IRoundOperator[owner.arguments.Length];
                 for (var i = 0; i < owner.arguments.Length; i++) {
                     operands[i] = (global::CacheMetricExpressions.IRoundOperator)GetArgumentGenerator(types, i);
@@ -172,14 +172,14 @@ namespace App.Functions {
             /// <summary>
             /// Converts the rendered call to Int32.
             /// </summary>
-            public virtual CodeExpression RenderNegated(global::Core2.SimulationCodeTypes types) {
+            public virtual CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes types) {
                 return global::Model.ConvertHelper.ToInt32(Render5(types));
             }
 
             /// <summary>
             /// Converts the rendered call to Boolean.
             /// </summary>
-            public virtual CodeExpression RenderAlt(global::Core2.SimulationCodeTypes types) {
+            public virtual CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes types) {
                 return global::Model.ConvertHelper.ToBoolean(Render5(types));
             }
         }

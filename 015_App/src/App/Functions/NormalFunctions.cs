@@ -1,5 +1,5 @@
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using App.Evaluation;
 using App.Facility;
 using App.Poisson;

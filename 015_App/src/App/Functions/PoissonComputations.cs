@@ -1,6 +1,6 @@
 using System;
 
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using Expressions;
 using Models;

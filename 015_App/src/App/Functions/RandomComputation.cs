@@ -1,6 +1,6 @@
 using System;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 
 namespace App.Functions
 {

@@ -2,7 +2,7 @@ using System;
 
 namespace App.Functions
 {
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     public partial class RandomFunction : App.Facility.GeneratorBlock
     {
         private global::CodeDomAdapters.Expression maxValue;
@@ -105,7 +105,7 @@ namespace App.Functions
         /// In a transaction this delegates to RandomIntFunction, so the bounds are used there
         /// without any generator.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -123,7 +123,7 @@ namespace App.Functions
             }
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {

@@ -1,6 +1,6 @@
 namespace App.Functions2
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Chooses the erlang form by computation space: the generator block in transact space, an
 	/// error in nested block computations, and the base contextual node elsewhere.
@@ -26,7 +26,7 @@ namespace App.Functions2
 
 		private CodeDomAdapters.Expression Arg2;
 
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			// The transact-space test comes first, so the nested check only decides for contexts
 			// that are not transact space.
@@ -38,7 +38,7 @@ namespace App.Functions2
 			return base.Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
 				return (new Erlang(this.Arg1, this.Arg2)).Gradient(info);

@@ -1,6 +1,6 @@
 namespace App.Functions2
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 	/// <summary>
 	/// Chooses the exponential form by computation space, in the same order as the erlang function.
 	/// </summary>
@@ -19,7 +19,7 @@ namespace App.Functions2
 			this.Arg = value;
 		}
 
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			// The transact-space test comes first, so the nested check only decides for contexts
 			// that are not transact space.
@@ -30,7 +30,7 @@ namespace App.Functions2
 			return base.Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			if (info.GetContext().IsTransactSpace())
 				return (new Exponential(this.Arg)).Gradient(info);

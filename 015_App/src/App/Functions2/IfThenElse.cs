@@ -4,7 +4,7 @@ using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 
 namespace App.Functions2;
 

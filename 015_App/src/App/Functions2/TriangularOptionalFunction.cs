@@ -1,6 +1,6 @@
 namespace App.Functions2
 {
-	using Core2 = global::Core2;
+	using ModelGraph = global::ModelGraph;
 
 	/// <summary>
 	/// The random value of the triangular distribution, optionally drawn from the specified
@@ -22,14 +22,14 @@ namespace App.Functions2
 			this.Maximum = maximum;
 		}
 
-		public override CodeDomAdapters.Expression Derivative(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit info)
 		{
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The triangular function can be used only on the top level of block computations");
 			return base.Derivative(info);
 		}
 
-		public override CodeDomAdapters.Expression Gradient(Core2.DataUnit info)
+		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)
 		{
 			if (info.GetContext().IsNestedTransactSubSpace())
 				return new App.Evaluation.ErrorMessage("The triangular function can be used only on the top level of block computations");

@@ -10,7 +10,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression Generate (global::Core2.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IRoundOperator pa0)
+		public static CodeExpression Generate (global::ModelGraph.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IRoundOperator pa0)
 		{		    
 		    CodeExpression expr1 = compilerInfo.BlockModuleExpression ();
 		    CodeExpression expr2 = compilerInfo.TransactTypeExpression ();

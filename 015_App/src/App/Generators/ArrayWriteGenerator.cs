@@ -10,7 +10,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression Generate (global::Core2.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IFloorOperator pa0, CodeExpression pa1)
+		public static CodeExpression Generate (global::ModelGraph.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IFloorOperator pa0, CodeExpression pa1)
 		{
 		    CodeExpression expr1 = compilerInfo.BlockModuleExpression ();
 		    // Several module and type expressions are built here but only some reach the result.

@@ -11,7 +11,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression GetPrimaryValueExpression (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static CodeExpression GetPrimaryValueExpression (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    // Each call builds a fresh binomial source from the unit and the two argument
 		    // expressions and hands it to the shared indexed-field code.
@@ -21,7 +21,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression GetSecondaryValueExpression (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static CodeExpression GetSecondaryValueExpression (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    return IndexedFieldGenerator.GetSecondaryValueExpression (compilerInfo, intType, new BinomialGeneratorSource (intType, myarg2, initArg));
 		}
@@ -29,7 +29,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression GetTertiaryValueExpression (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static CodeExpression GetTertiaryValueExpression (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit intType, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    return IndexedFieldGenerator.GetTertiaryValueExpression (compilerInfo, intType, new BinomialGeneratorSource (intType, myarg2, initArg));
 		}
@@ -37,7 +37,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression GetIndexlessFieldReference (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit param0)
+		public static CodeExpression GetIndexlessFieldReference (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit param0)
 		{
 		    return IndexedFieldGenerator.GetIndexlessFieldReference (compilerInfo, param0);
 		}
@@ -45,7 +45,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression GetIndexedFieldReference (global::Core2.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::Core2.DataUnit param0)
+		public static CodeExpression GetIndexedFieldReference (global::ModelGraph.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::ModelGraph.DataUnit param0)
 		{
 		    return IndexedFieldGenerator.GetIndexedFieldReference (compilerInfo, indices, param0);
 		}
@@ -53,7 +53,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create a generator field definition.
 		/// </summary>
-		public static void AddGeneratedField (CodeTypeMemberCollection code, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static void AddGeneratedField (CodeTypeMemberCollection code, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    IndexedFieldGenerator.AddGeneratedField (code, compilerInfo, binding, type, new BinomialGeneratorSource (type, myarg2, initArg));
 		}
@@ -61,7 +61,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create a generator field assignment.
 		/// </summary>
-		public static void AddFieldAssignment (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static void AddFieldAssignment (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    IndexedFieldGenerator.AddFieldAssignment (statements, compilerInfo, binding, type, new BinomialGeneratorSource (type, myarg2, initArg));
 		}
@@ -69,7 +69,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create a generator field assignment.
 		/// </summary>
-		public static void AddFieldAssignmentAtZero (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, int indicesCount, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static void AddFieldAssignmentAtZero (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, int indicesCount, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    IndexedFieldGenerator.AddFieldAssignmentAtZero (statements, compilerInfo, binding, indicesCount, type, new BinomialGeneratorSource (type, myarg2, initArg));
 		}
@@ -77,7 +77,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create an initializer for the generator field.
 		/// </summary>
-		public static void AddUnsupportedStatement (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static void AddUnsupportedStatement (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    // The argument expressions are accepted for a uniform signature but not passed on.
 		    IndexedFieldGenerator.AddUnsupportedStatement (statements, compilerInfo, binding, type);
@@ -86,7 +86,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create an update for the generator field.
 		/// </summary>
-		public static void AddFieldUpdate (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
+		public static void AddFieldUpdate (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg)
 		{
 		    // As above, only the unit reaches the update; the argument expressions are dropped.
 		    IndexedFieldGenerator.AddFieldUpdate (statements, compilerInfo, binding, type);
@@ -97,14 +97,14 @@ namespace App.Generators
 		/// </summary>
 		public class BinomialGeneratorSource : IndexedFieldGenerator.IndexedFieldSource
 		{
-		    private global::Core2.DataUnit unit;
+		    private global::ModelGraph.DataUnit unit;
 		    private global::CodeDomAdapters.Expression arg;
 		    private global::CodeDomAdapters.Expression countArg;
 
 		    /// <summary>
 		    /// Initializes a new instance of the class.
 		    /// </summary>
-		    public BinomialGeneratorSource (global::Core2.DataUnit intType, global::CodeDomAdapters.Expression myarg, global::CodeDomAdapters.Expression initArg)
+		    public BinomialGeneratorSource (global::ModelGraph.DataUnit intType, global::CodeDomAdapters.Expression myarg, global::CodeDomAdapters.Expression initArg)
 		    {
 		        unit = intType;
 		        arg = myarg;
@@ -136,11 +136,11 @@ namespace App.Generators
 		    /// <summary>
 		    /// Get an expression that draws the next value from the generator.
 		    /// </summary>
-		    public override CodeExpression BuildValue (global::Core2.SimulationCodeTypes compilerInfo)
+		    public override CodeExpression BuildValue (global::ModelGraph.SimulationCodeTypes compilerInfo)
 		    {
 		        // A non-null index node means the unit is an array, and its parameters supply the
 		        // loop indices used in every indexed expression below.
-		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
+		        global::ModelGraph.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
 		        CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		        CodeExpression thisExpr = new CodeThisReferenceExpression ();

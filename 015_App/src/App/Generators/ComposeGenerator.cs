@@ -10,7 +10,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression Generate (global::Core2.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.ISubtractOperator pa0, global::CacheMetricExpressions.ISubtractOperator pa1)
+		public static CodeExpression Generate (global::ModelGraph.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.ISubtractOperator pa0, global::CacheMetricExpressions.ISubtractOperator pa1)
 		{
 		    CodeExpression expr1 = compilerInfo.BlockModuleExpression ();
 		    CodeExpression iterationsMethodExpr1 = pa0.Render (compilerInfo);

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.CodeDom;
-using Core2;
+using ModelGraph;
 using Model;
 using CacheMetricExpressions;
 using RenreNex.Lang.Simulations.Stocks;

@@ -1,6 +1,6 @@
 using System.CodeDom;
 using Model;
-using Core2;
+using ModelGraph;
 using Core;
 using CacheMetricExpressions;
 using CodeDomAdapters;

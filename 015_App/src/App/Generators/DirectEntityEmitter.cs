@@ -5,7 +5,7 @@ using Simulation.Qualeto;
 using Simulation.Qualeto.Results;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using CacheMetricExpressions;
 

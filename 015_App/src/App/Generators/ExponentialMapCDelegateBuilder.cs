@@ -1,7 +1,7 @@
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CacheMetricExpressions;
 using Model;
 

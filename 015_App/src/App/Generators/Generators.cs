@@ -2,7 +2,7 @@ using System.CodeDom;
 using System.Collections.Generic;
 using CacheMetricExpressions;
 using Model;
-using Core2;
+using ModelGraph;
 using App.CodeGeneration;
 
 namespace App.Generators {

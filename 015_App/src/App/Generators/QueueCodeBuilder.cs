@@ -6,7 +6,7 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.Generators;

@@ -10,7 +10,7 @@ namespace App.Generators
 		/// <summary>
 		/// Evaluate an expression of a simulation type.
 		/// </summary>
-		public static CodeExpression Generate (global::Core2.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IRoundOperator pa0, global::CacheMetricExpressions.IRoundOperator pa1)
+		public static CodeExpression Generate (global::ModelGraph.SimulationCodeTypes compilerInfo, global::CacheMetricExpressions.IRoundOperator pa0, global::CacheMetricExpressions.IRoundOperator pa1)
 		{
 		    CodeExpression expr1 = compilerInfo.StreamExtraModuleExpression ();
 		

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.CodeDom;
 
-using Core2;
+using ModelGraph;
 using Core;
 using Model;
 using CacheMetricExpressions;

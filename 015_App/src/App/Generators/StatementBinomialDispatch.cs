@@ -11,7 +11,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a reference to the variable.
 		/// </summary>
-		public static CodeExpression GetVarReference (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit param0)
+		public static CodeExpression GetVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetVarReference (compilerInfo, param0);
 		}
@@ -19,7 +19,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a reference to the variable by the specified indices.
 		/// </summary>
-		public static CodeExpression GetIndexedVarReference (global::Core2.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::Core2.DataUnit param0)
+		public static CodeExpression GetIndexedVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetIndexedVarReference (compilerInfo, indices, param0);
 		}
@@ -27,7 +27,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a wrapped reference to the variable.
 		/// </summary>
-		public static CodeExpression GetWrappedVarReference (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit param0)
+		public static CodeExpression GetWrappedVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetWrappedVarReference (compilerInfo, param0);
 		}
@@ -35,7 +35,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a wrapped reference to the variable by the specified indices.
 		/// </summary>
-		public static CodeExpression GetWrappedIndexedVarReference (global::Core2.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::Core2.DataUnit param0)
+		public static CodeExpression GetWrappedIndexedVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetWrappedIndexedVarReference (compilerInfo, indices, param0);
 		}
@@ -43,7 +43,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a scaled reference to the variable.
 		/// </summary>
-		public static CodeExpression GetScaledVarReference (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit param0)
+		public static CodeExpression GetScaledVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetScaledVarReference (compilerInfo, param0);
 		}
@@ -51,7 +51,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a scaled reference to the variable by the specified indices.
 		/// </summary>
-		public static CodeExpression GetScaledIndexedVarReference (global::Core2.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::Core2.DataUnit param0)
+		public static CodeExpression GetScaledIndexedVarReference (global::ModelGraph.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetScaledIndexedVarReference (compilerInfo, indices, param0);
 		}
@@ -59,7 +59,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a reference to the generator.
 		/// </summary>
-		public static CodeExpression GetGenReference (global::Core2.SimulationCodeTypes compilerInfo, global::Core2.DataUnit param0)
+		public static CodeExpression GetGenReference (global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetGenReference (compilerInfo, param0);
 		}
@@ -67,7 +67,7 @@ namespace App.Generators
 		/// <summary>
 		/// Get a reference to the generator by the specified indices.
 		/// </summary>
-		public static CodeExpression GetIndexedGenReference (global::Core2.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::Core2.DataUnit param0)
+		public static CodeExpression GetIndexedGenReference (global::ModelGraph.SimulationCodeTypes compilerInfo, CodeExpression[] indices, global::ModelGraph.DataUnit param0)
 		{
 		    return VariableFieldGenerator.GetIndexedGenReference (compilerInfo, indices, param0);
 		}
@@ -75,7 +75,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create the variable and generator field definitions.
 		/// </summary>
-		public static void AddVarAndGenFields (CodeTypeMemberCollection code, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
+		public static void AddVarAndGenFields (CodeTypeMemberCollection code, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
 		{
 		    // Each call builds a fresh statement source from the unit and the three argument
 		    // expressions.
@@ -85,7 +85,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create the variable and generator assignments.
 		/// </summary>
-		public static void AddVarAndGenAssignments (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
+		public static void AddVarAndGenAssignments (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
 		{
 		    VariableFieldGenerator.AddVarAndGenAssignments (statements, compilerInfo, binding, type, new BinomialStatementSource (type, myarg2, initArg, extraArg));
 		}
@@ -93,7 +93,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create the variable and generator assignments.
 		/// </summary>
-		public static void AddVarAndGenAssignmentsAtZero (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, int indicesCount, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
+		public static void AddVarAndGenAssignmentsAtZero (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, int indicesCount, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
 		{
 		    VariableFieldGenerator.AddVarAndGenAssignmentsAtZero (statements, compilerInfo, binding, indicesCount, type, new BinomialStatementSource (type, myarg2, initArg, extraArg));
 		}
@@ -101,7 +101,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create an initializer for the variable.
 		/// </summary>
-		public static void AddUnsupportedVarStatement (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
+		public static void AddUnsupportedVarStatement (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
 		{
 		    // The argument expressions are accepted for a uniform signature but only the unit is
 		    // passed on.
@@ -111,7 +111,7 @@ namespace App.Generators
 		/// <summary>
 		/// Create an update for the variable.
 		/// </summary>
-		public static void AddVarUpdate (CodeStatementCollection statements, global::Core2.SimulationCodeTypes compilerInfo, global::Core2.CodeGenOptions binding, global::Core2.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
+		public static void AddVarUpdate (CodeStatementCollection statements, global::ModelGraph.SimulationCodeTypes compilerInfo, global::ModelGraph.CodeGenOptions binding, global::ModelGraph.DataUnit type, global::CodeDomAdapters.Expression myarg2, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression extraArg)
 		{
 		    // The update likewise passes on only the unit.
 		    VariableFieldGenerator.AddVarUpdate (statements, compilerInfo, binding, type);
@@ -122,7 +122,7 @@ namespace App.Generators
 		/// </summary>
 		public class BinomialStatementSource : VariableFieldGenerator.VariableFieldSource
 		{
-		    private global::Core2.DataUnit unit;
+		    private global::ModelGraph.DataUnit unit;
 		    private global::CodeDomAdapters.Expression arg;
 		    private global::CodeDomAdapters.Expression countArg;
 		    /// <summary>
@@ -133,7 +133,7 @@ namespace App.Generators
 		    /// <summary>
 		    /// Initializes a new instance of the class.
 		    /// </summary>
-		    public BinomialStatementSource (global::Core2.DataUnit intType, global::CodeDomAdapters.Expression myarg, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression otherArg)
+		    public BinomialStatementSource (global::ModelGraph.DataUnit intType, global::CodeDomAdapters.Expression myarg, global::CodeDomAdapters.Expression initArg, global::CodeDomAdapters.Expression otherArg)
 		    {
 		        unit = intType;
 		        arg = myarg;
@@ -166,11 +166,11 @@ namespace App.Generators
 		    /// <summary>
 		    /// Get an expression that draws the next value from the generator.
 		    /// </summary>
-		    public override CodeExpression BuildVarValue (global::Core2.SimulationCodeTypes compilerInfo)
+		    public override CodeExpression BuildVarValue (global::ModelGraph.SimulationCodeTypes compilerInfo)
 		    {
 		        // A non-null index node marks the unit as an array; its parameters index every
 		        // per-element expression below.
-		        global::Core2.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
+		        global::ModelGraph.IExpressionNode rankIndex = unit.GetContext ().GetLayer ();
 		        CodeExpression[] indices = rankIndex != null ? rankIndex.Parameters () : null;
 
 		        // The field name "gen" plus the unit id must match the declared generator field.

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using Microsoft.FSharp.Core;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.Generators;

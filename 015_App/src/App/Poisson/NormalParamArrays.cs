@@ -7,7 +7,7 @@ namespace App.Poisson
 	using CodeDomAdapters;
 	using ComputeNodes;
 	using global::Core;
-	using global::Core2;
+	using global::ModelGraph;
 	using global::Expressions;
 	using global::Simulation.Expressions;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;

@@ -12,7 +12,7 @@ namespace App.Poisson
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
     using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 

@@ -3,7 +3,7 @@ using System;
 namespace App.Streams
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
     public partial class PreemptBlock : App.Expressions.ComputationFunction
     {
         private static long nextId;
@@ -51,22 +51,22 @@ namespace App.Streams
         /// Outside probing, a preempt block evaluates to the identity block, so the surrounding
         /// computation's value passes through unchanged.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Each call makes a new, uniquely named child value under the unit's context, and the
         /// caller gets back a reference to that child rather than the block itself. Calling it
         /// twice for the same expression gives two separate children, such as ids 3 and 4.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(preempt-block-";
             // The id is read and the counter advanced before the name is built, so no two probes
             // of this class share a name while the counter keeps increasing.
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             // The name is the prefix, the id and a closing parenthesis. For id 7 that gives
             // "(preempt-block-7)", and the value lives in its "(value)" child.
@@ -121,19 +121,19 @@ namespace App.Streams
         /// Like the preempt block, evaluation yields the identity block and does not change the
         /// passed value.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Same allocation scheme as the preempt block, except that the child is created inside a
         /// transact scope named "(priority-block-N)".
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(priority-block-";
             long id = nextId;
             nextId = id + 1;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             // For id 2 the scope name is "(priority-block-2)". The value is held in its "(value)"
             // child.
@@ -175,19 +175,19 @@ namespace App.Streams
         /// <summary>
         /// Evaluation yields the identity block. The queue effect exists only in the probed child.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) { return new App.Facility.IdentityBlock().Derivative(unit); }
 
         /// <summary>
         /// Creates a transact scope named "(queue-block-N)", registers its value child on the unit,
         /// and returns a reference to it.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-block-";
             long id = nextId;
             nextId = id + 1;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             child = new App.Expressions.TransactScope(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
@@ -214,7 +214,7 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation gives the constant 0 in place of the live
         /// content.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Functions2.ConstantReturn(0).Derivative(unit);
@@ -224,7 +224,7 @@ namespace App.Streams
         /// Probes the queue sub-expression under the same unit and wraps the result again, so the
         /// probed tree keeps this node's shape.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueContentExpression(this.queue.Gradient(unit));
@@ -234,14 +234,14 @@ namespace App.Streams
         /// A boxed queue type gives a sized nested marker. Any other type gives Marker.Tertiary
         /// here instead of failing, unlike the strict variant.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.SizedNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested));
             } else
             {
-                return Core2.Marker.Tertiary;
+                return ModelGraph.Marker.Tertiary;
             }
         }
 
@@ -249,11 +249,11 @@ namespace App.Streams
         /// Strict typing rejects anything that is not boxed by throwing InvalidTermException, with
         /// the queue term attached for the message.
         /// </summary>
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.SizedNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested));
             } else
             {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.queue, "Expected the queue entity");
@@ -275,12 +275,12 @@ namespace App.Streams
         /// The code generator is built from the queue's generator. The indexed overload below
         /// passes the indices through to the queue.
         /// </summary>
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new ContentEvaluation(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
         {
             return new ContentEvaluation(this, types, indices);
         }
@@ -288,25 +288,25 @@ namespace App.Streams
         protected partial class ContentEvaluation : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
             private global::CacheMetricExpressions.ICeilOperator queueGenerator;
-            public ContentEvaluation(QueueContentExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
+            public ContentEvaluation(QueueContentExpression expression, ModelGraph.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
-            public ContentEvaluation(QueueContentExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
+            public ContentEvaluation(QueueContentExpression expression, ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
             /// <summary>
             /// Double form: the same content invocation converted to double.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
             /// <summary>
             /// Base invocation that the double and boolean forms wrap. All three read the same
             /// queue generator.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentInvokeBuilder.BuildContentInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentInvokeBuilder.BuildContentInvoke(types, this.queueGenerator); }
 
             /// <summary>
             /// Boolean form: the content invocation converted to boolean.
             /// </summary>
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()
@@ -328,7 +328,7 @@ namespace App.Streams
         /// The assert rejects a plain transact space unless it is also a nested sub-space. Plain
         /// evaluation gives 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Functions2.ConstantReturn(0).Derivative(unit);
@@ -339,20 +339,20 @@ namespace App.Streams
         /// Value4, and stores the content block in it. The caller gets back a reference to that
         /// child.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-content-";
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             // For id 5 the node name is "(queue-content-5)".
             child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
             // The category is set on the child before its value is assigned.
-            child.SetCategory(Core2.Status.Value4);
+            child.SetCategory(ModelGraph.Status.Value4);
             child.SetValue(new App.Blocks.QueueContent(this.queue));
             return new global::Expressions.MapReference(child);
         }
@@ -375,13 +375,13 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation picks between empty statistics and the
         /// constant 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueContentStatsExpression(this.queue.Gradient(unit));
@@ -390,14 +390,14 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a lazy nested marker, and any other type gives Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
-                return Core2.Marker.Tertiary;
+                return ModelGraph.Marker.Tertiary;
             }
         }
 
@@ -405,11 +405,11 @@ namespace App.Streams
         /// A non-boxed queue throws InvalidTermException, the same rule as the other strict checks
         /// in this file.
         /// </summary>
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.queue, "Expected the queue entity");
@@ -426,12 +426,12 @@ namespace App.Streams
                 "}})", new object[] { this.queue.Describe(indent) }));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new ContentStatsEvaluation(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
         {
             return new ContentStatsEvaluation(this, types, indices);
         }
@@ -439,11 +439,11 @@ namespace App.Streams
         protected partial class ContentStatsEvaluation : CacheMetricExpressions.IRangeNode, Core.ICodeGenerator
         {
             private global::CacheMetricExpressions.ICeilOperator queueGenerator;
-            public ContentStatsEvaluation(QueueContentStatsExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
+            public ContentStatsEvaluation(QueueContentStatsExpression expression, ModelGraph.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
-            public ContentStatsEvaluation(QueueContentStatsExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
+            public ContentStatsEvaluation(QueueContentStatsExpression expression, ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression GetPointerExpression(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentStatsInvokeBuilder.BuildContentStatsInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression GetPointerExpression(ModelGraph.SimulationCodeTypes types) { return CacheHoldingMetrics.ContentStatsInvokeBuilder.BuildContentStatsInvoke(types, this.queueGenerator); }
         }
 
         public override String ToString()
@@ -465,7 +465,7 @@ namespace App.Streams
         /// Same space rule as the other block classes. Plain evaluation gives the same
         /// empty-statistics choice as the expression form.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
@@ -475,18 +475,18 @@ namespace App.Streams
         /// The value child is named "(queue-content-stats-N)", carries category Value4, and holds
         /// QueueContentStats for the queue.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-content-stats-";
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
-            child.SetCategory(Core2.Status.Value4);
+            child.SetCategory(ModelGraph.Status.Value4);
             child.SetValue(new App.Blocks.QueueContentStats(this.queue));
             return new global::Expressions.MapReference(child);
         }
@@ -509,7 +509,7 @@ namespace App.Streams
         /// The transact check comes first. A nested sub-space therefore becomes an error only when
         /// the context is not also reported as a transact space.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -529,7 +529,7 @@ namespace App.Streams
         /// Uses the same three-way split as Evaluate, so evaluation and probing always pick the
         /// same variant for a context.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -562,7 +562,7 @@ namespace App.Streams
         /// and the last branch goes to QueueContentBlock, whose assert accepts a non-transact
         /// space.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -580,7 +580,7 @@ namespace App.Streams
         /// Probing follows the same branches, so a probe never builds the block inside a
         /// transaction.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -611,7 +611,7 @@ namespace App.Streams
         /// <summary>
         /// Requires a transact space. Plain evaluation gives the constant 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Functions2.ConstantReturn(0).Derivative(unit);
@@ -620,7 +620,7 @@ namespace App.Streams
         /// <summary>
         /// Probes the queue operand and rebuilds this node around the result.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueEnqueueCountExpression(this.queue.Gradient(unit));
@@ -629,25 +629,25 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a sized nested marker. Any other type falls back to Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.SizedNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested));
             } else
             {
-                return Core2.Marker.Tertiary;
+                return ModelGraph.Marker.Tertiary;
             }
         }
 
         /// <summary>
         /// A non-boxed queue throws InvalidTermException.
         /// </summary>
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.SizedNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.SizedNested));
             } else
             {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.queue, "Expected the queue entity");
@@ -664,12 +664,12 @@ namespace App.Streams
                 "}})", new object[] { this.queue.Describe(indent) }));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new EnqueueCountEvaluation(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
         {
             return new EnqueueCountEvaluation(this, types, indices);
         }
@@ -677,15 +677,15 @@ namespace App.Streams
         protected partial class EnqueueCountEvaluation : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
             private global::CacheMetricExpressions.ICeilOperator queueGenerator;
-            public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
+            public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, ModelGraph.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
-            public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
+            public EnqueueCountEvaluation(QueueEnqueueCountExpression expression, ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression Render5(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression Render5(ModelGraph.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToDouble(this.RenderNegated(types)); }
 
-            public virtual System.CodeDom.CodeExpression RenderNegated(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.EnqueueCountInvokeBuilder.BuildEnqueueCountInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression RenderNegated(ModelGraph.SimulationCodeTypes types) { return CacheHoldingMetrics.EnqueueCountInvokeBuilder.BuildEnqueueCountInvoke(types, this.queueGenerator); }
 
-            public virtual System.CodeDom.CodeExpression RenderAlt(Core2.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
+            public virtual System.CodeDom.CodeExpression RenderAlt(ModelGraph.SimulationCodeTypes types) { return global::Model.ConvertHelper.ToBoolean(this.RenderNegated(types)); }
         }
 
         public override String ToString()
@@ -706,7 +706,7 @@ namespace App.Streams
         /// <summary>
         /// Outside a transaction or in a nested sub-space. Plain evaluation gives 0.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Functions2.ConstantReturn(0).Derivative(unit);
@@ -716,18 +716,18 @@ namespace App.Streams
         /// Creates a child named "(queue-enqueue-count-N)" with category Value4 that holds
         /// QueueEnqueueCount, and returns a reference to that child.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-enqueue-count-";
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
-            child.SetCategory(Core2.Status.Value4);
+            child.SetCategory(ModelGraph.Status.Value4);
             child.SetValue(new App.Blocks.QueueEnqueueCount(this.queue));
             return new global::Expressions.MapReference(child);
         }
@@ -746,7 +746,7 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -760,7 +760,7 @@ namespace App.Streams
             }
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -792,13 +792,13 @@ namespace App.Streams
         /// Requires a transact space. Plain evaluation yields an empty computation rather than a
         /// number.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Evaluation.EmptyComputation().Derivative(unit);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueNonZeroEntryWaitTimeExpression(this.queue.Gradient(unit));
@@ -808,22 +808,22 @@ namespace App.Streams
         /// A boxed queue gives lazy nested, any other type gives Marker.Tertiary, and the strict
         /// variant throws.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
-                return Core2.Marker.Tertiary;
+                return ModelGraph.Marker.Tertiary;
             }
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.queue, "Expected the queue entity");
@@ -841,12 +841,12 @@ namespace App.Streams
                 "}})", new object[] { this.queue.Describe(indent) }));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new NonZeroEntryWaitTimeEvaluation(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
         {
             return new NonZeroEntryWaitTimeEvaluation(this, types, indices);
         }
@@ -854,11 +854,11 @@ namespace App.Streams
         protected partial class NonZeroEntryWaitTimeEvaluation : CacheMetricExpressions.IMultiplyOperator, Core.ICodeGenerator
         {
             private global::CacheMetricExpressions.ICeilOperator queueGenerator;
-            public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
+            public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, ModelGraph.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
-            public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
+            public NonZeroEntryWaitTimeEvaluation(QueueNonZeroEntryWaitTimeExpression expression, ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression Render4(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.NonZeroWaitInvokeBuilder.BuildNonZeroWaitInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression Render4(ModelGraph.SimulationCodeTypes types) { return CacheHoldingMetrics.NonZeroWaitInvokeBuilder.BuildNonZeroWaitInvoke(types, this.queueGenerator); }
         }
 
         public override String ToString()
@@ -879,7 +879,7 @@ namespace App.Streams
         /// Only the transact branch builds the expression form. The error branch returns a value
         /// and throws nothing.
         /// </summary>
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -893,7 +893,7 @@ namespace App.Streams
             }
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -921,13 +921,13 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new App.Evaluation.EmptyComputation().Derivative(unit);
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new QueueWaitTimeExpression(this.queue.Gradient(unit));
@@ -936,22 +936,22 @@ namespace App.Streams
         /// <summary>
         /// A boxed queue gives a lazy nested marker. Any other type gives Marker.Tertiary.
         /// </summary>
-        public override Core2.Marker Simplify()
+        public override ModelGraph.Marker Simplify()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Simplify().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Simplify().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
-                return Core2.Marker.Tertiary;
+                return ModelGraph.Marker.Tertiary;
             }
         }
 
-        public override Core2.Marker Normalize()
+        public override ModelGraph.Marker Normalize()
         {
-            if (Core2.TypeMask.IsBoxed(this.queue.Normalize().Options()))
+            if (ModelGraph.TypeMask.IsBoxed(this.queue.Normalize().Options()))
             {
-                return (new Core2.Marker(Core2.TypeMask.LazyNested));
+                return (new ModelGraph.Marker(ModelGraph.TypeMask.LazyNested));
             } else
             {
                 throw new global::CacheMetricExpressions.InvalidTermException(this.queue, "Expected the queue entity");
@@ -968,12 +968,12 @@ namespace App.Streams
                 "}})", new object[] { this.queue.Describe(indent) }));
         }
 
-        public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes types)
+        public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes types)
         {
             return new WaitTimeEvaluation(this, types);
         }
 
-        public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
+        public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices)
         {
             return new WaitTimeEvaluation(this, types, indices);
         }
@@ -981,11 +981,11 @@ namespace App.Streams
         protected partial class WaitTimeEvaluation : CacheMetricExpressions.IMultiplyOperator, Core.ICodeGenerator
         {
             private global::CacheMetricExpressions.ICeilOperator queueGenerator;
-            public WaitTimeEvaluation(QueueWaitTimeExpression expression, Core2.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
+            public WaitTimeEvaluation(QueueWaitTimeExpression expression, ModelGraph.SimulationCodeTypes types) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateExpression(types))); }
 
-            public WaitTimeEvaluation(QueueWaitTimeExpression expression, Core2.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
+            public WaitTimeEvaluation(QueueWaitTimeExpression expression, ModelGraph.SimulationCodeTypes types, System.CodeDom.CodeExpression[] indices) { this.queueGenerator = ((CacheMetricExpressions.ICeilOperator)(expression.queue.CreateIndexedExpression(types, indices))); }
 
-            public virtual System.CodeDom.CodeExpression Render4(Core2.SimulationCodeTypes types) { return CacheHoldingMetrics.WaitTimeInvokeBuilder.BuildWaitTimeInvoke(types, this.queueGenerator); }
+            public virtual System.CodeDom.CodeExpression Render4(ModelGraph.SimulationCodeTypes types) { return CacheHoldingMetrics.WaitTimeInvokeBuilder.BuildWaitTimeInvoke(types, this.queueGenerator); }
         }
 
         public override String ToString()
@@ -1003,7 +1003,7 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new App.Evaluation.EmptyComputation().Derivative(unit);
@@ -1013,18 +1013,18 @@ namespace App.Streams
         /// Creates a child named "(queue-wait-time-N)" with category Value4 that holds
         /// QueueWaitTime, and returns a reference to that child.
         /// </summary>
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            Core2.ChangeArgs space = unit.GetContext();
+            ModelGraph.ChangeArgs space = unit.GetContext();
             String prefix = "(queue-wait-time-";
             long id = nextId;
             nextId = id + 1L;
-            Core2.DataUnit child;
+            ModelGraph.DataUnit child;
             long current = id;
             child = new Models.TimerNode(space, (prefix + (current + (")")))).Value().Lookup("(value)");
             unit.GetInputs().Add(child);
-            child.SetCategory(Core2.Status.Value4);
+            child.SetCategory(ModelGraph.Status.Value4);
             child.SetValue(new App.Blocks.QueueWaitTime(this.queue));
             return new global::Expressions.MapReference(child);
         }
@@ -1043,7 +1043,7 @@ namespace App.Streams
             this.queue = queue;
         }
 
-        public override CodeDomAdapters.Expression Derivative(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {
@@ -1057,7 +1057,7 @@ namespace App.Streams
             }
         }
 
-        public override CodeDomAdapters.Expression Gradient(Core2.DataUnit unit)
+        public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
         {
             if (unit.GetContext().IsTransactSpace())
             {

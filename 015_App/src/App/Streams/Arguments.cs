@@ -15,23 +15,23 @@ namespace App.Streams {
         public NonZeroEntryWaitTimeFunction (global::CodeDomAdapters.Expression function) {
             this.innerFunction = function;
         }
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             // TRACE is defined in this file, so this assert runs in every build: the context must
             // be unpinned, or pinned with a pinned ancestor.
             global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             return new global::App.Evaluation.EmptyComputation().Derivative(unit);
         }
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             global::System.Diagnostics.Trace.Assert (!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            global::Core2.ChangeArgs context = unit.GetContext();
+            global::ModelGraph.ChangeArgs context = unit.GetContext();
             // Post-increment takes the current value, so successive calls give names like
             // "(queue-non-zero-entry-wait-time-0)", then "-1", keeping each node name distinct.
             long index = counter++;
-            global::Core2.DataUnit node = new global::Models.TimerNode(context, "(queue-non-zero-entry-wait-time-" + index.ToString() + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(queue-non-zero-entry-wait-time-" + index.ToString() + ")").Value().b("(value)");
             // The node is registered among the unit's inputs before its category and value are
             // set.
             unit.GetInputs().F(node);
-            node.SetCategory(global::Core2.Status.Value4);
+            node.SetCategory(global::ModelGraph.Status.Value4);
             node.SetValue(new global::App.Blocks.QueueNonZeroEntryWaitTime(this.innerFunction));
             return new global::Expressions.MapReference(node);
         }
@@ -48,36 +48,36 @@ namespace Expressions {
         public ZeroEntryEnqueueCountFunction (global::CodeDomAdapters.Expression queue) {
             this.operand = queue;
         }
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             // Both forms require a pinned context; Expressions2 routes only pinned contexts here.
             global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // The derivative of an enqueue count is always the constant 0.
             return new global::App.Functions2.ConstantReturn(0).Derivative(unit);
         }
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             return new global::Expressions.ZeroEntryEnqueueCountFunction(this.operand.Gradient(unit));
         }
-        public override global::Core2.Marker Simplify() {
+        public override global::ModelGraph.Marker Simplify() {
             // A queue (boxed) operand gives a sized nested marker; any other operand falls back to
             // Tertiary here, whereas Normalize throws.
-            if (global::Core2.TypeMask.IsBoxed(this.operand.Simplify().Options()))
-                return new global::Core2.Marker(global::Core2.TypeMask.SizedNested);
-            return global::Core2.Marker.Tertiary;
+            if (global::ModelGraph.TypeMask.IsBoxed(this.operand.Simplify().Options()))
+                return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.SizedNested);
+            return global::ModelGraph.Marker.Tertiary;
         }
-        public override global::Core2.Marker Normalize() {
-            if (global::Core2.TypeMask.IsBoxed(this.operand.Normalize().Options()))
-                return new global::Core2.Marker(global::Core2.TypeMask.SizedNested);
+        public override global::ModelGraph.Marker Normalize() {
+            if (global::ModelGraph.TypeMask.IsBoxed(this.operand.Normalize().Options()))
+                return new global::ModelGraph.Marker(global::ModelGraph.TypeMask.SizedNested);
             throw new global::CacheMetricExpressions.InvalidTermException(this.operand, "Expected the queue entity");
         }
         public override string Describe(string indent) {
             // The indent is passed only to the operand; the rest of the script text is fixed.
             return "simulation.Bind(" + operand.Describe(indent) + ", function(r) {\n  return simulation.Return (TranslationOptionModule.QueueZeroEntryEnqueueCountBlockExpression (r));\n})";
         }
-        public override global::Core.ICodeGenerator CreateExpression(global::Core2.SimulationCodeTypes types) {
+        public override global::Core.ICodeGenerator CreateExpression(global::ModelGraph.SimulationCodeTypes types) {
             return new global::Expressions.ZeroEntryEnqueueCountFunction.ZeroEntryEnqueueCountExpression (this, types);
         }
-        public override global::Core.ICodeGenerator CreateIndexedExpression(global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments) {
+        public override global::Core.ICodeGenerator CreateIndexedExpression(global::ModelGraph.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments) {
             return new global::Expressions.ZeroEntryEnqueueCountFunction.ZeroEntryEnqueueCountExpression (this, types, arguments);
         }
         public override string ToString() {
@@ -85,22 +85,22 @@ namespace Expressions {
         }
         protected class ZeroEntryEnqueueCountExpression: global::CacheMetricExpressions.IRoundOperator, global::Core.ICodeGenerator {
             private readonly global::CacheMetricExpressions.ICeilOperator queueCode;
-            public ZeroEntryEnqueueCountExpression (global::Expressions.ZeroEntryEnqueueCountFunction owner, global::Core2.SimulationCodeTypes types) {
+            public ZeroEntryEnqueueCountExpression (global::Expressions.ZeroEntryEnqueueCountFunction owner, global::ModelGraph.SimulationCodeTypes types) {
                 // The operand's generator must implement ICeilOperator, or this cast throws
                 // InvalidCastException.
                 this.queueCode = (global::CacheMetricExpressions.ICeilOperator)owner.operand.CreateExpression (types);
             }
-            public ZeroEntryEnqueueCountExpression (global::Expressions.ZeroEntryEnqueueCountFunction owner, global::Core2.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments) {
+            public ZeroEntryEnqueueCountExpression (global::Expressions.ZeroEntryEnqueueCountFunction owner, global::ModelGraph.SimulationCodeTypes types, global::System.CodeDom.CodeExpression[] arguments) {
                 this.queueCode = (global::CacheMetricExpressions.ICeilOperator)owner.operand.CreateIndexedExpression (types, arguments);
             }
-            public virtual global::System.CodeDom.CodeExpression Render5(global::Core2.SimulationCodeTypes types) {
+            public virtual global::System.CodeDom.CodeExpression Render5(global::ModelGraph.SimulationCodeTypes types) {
                 // Render5 and RenderAlt wrap the same invocation, as a double and as a boolean.
                 return global::Model.ConvertHelper.ToDouble (this.RenderNegated (types));
             }
-            public virtual global::System.CodeDom.CodeExpression RenderNegated(global::Core2.SimulationCodeTypes types) {
+            public virtual global::System.CodeDom.CodeExpression RenderNegated(global::ModelGraph.SimulationCodeTypes types) {
                 return global::CacheHoldingMetrics.ZeroEnqueueInvokeBuilder.BuildZeroEnqueueInvoke (types, this.queueCode);
             }
-            public virtual global::System.CodeDom.CodeExpression RenderAlt(global::Core2.SimulationCodeTypes types) {
+            public virtual global::System.CodeDom.CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes types) {
                 return global::Model.ConvertHelper.ToBoolean (this.RenderNegated (types));
             }
         }
@@ -114,7 +114,7 @@ namespace Expressions {
         public Expressions2 (global::CodeDomAdapters.Expression queue) {
             this.queue = queue;
         }
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             // Checking IsTransactSpace first means a pinned context with a pinned ancestor still takes
             // this branch; the error applies only to unpinned contexts inside a pinned one.
             if (unit.GetContext().IsTransactSpace())
@@ -124,7 +124,7 @@ namespace Expressions {
             // A context with no pinned ancestor builds the count as a block.
             return new global::Expressions.QueueZeroEntryEnqueueCountBlock(this.queue).Derivative(unit);
         }
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             if (unit.GetContext().IsTransactSpace())
                 return new global::Expressions.ZeroEntryEnqueueCountFunction(this.queue).Gradient(unit);
             else if (unit.GetContext().IsNestedTransactSubSpace())
@@ -147,16 +147,16 @@ namespace Expressions {
             this.lowerBound = minimum;
             this.upperBound = maximum;
         }
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             // The non-derivative form yields an empty stream rather than a registered node.
             return new global::App.Evaluation.EmptyStreamExpression().Derivative(unit);
         }
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
-            global::Core2.ChangeArgs context = unit.GetContext();
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
+            global::ModelGraph.ChangeArgs context = unit.GetContext();
             long index = counter++;
-            global::Core2.DataUnit node = new global::Models.TimerNode(context, "(random-int-stream-" + index.ToString() + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(random-int-stream-" + index.ToString() + ")").Value().b("(value)");
             unit.GetInputs().F(node);
-            node.SetCategory(global::Core2.Status.Value4);
+            node.SetCategory(global::ModelGraph.Status.Value4);
             node.SetValue(new global::App.Blocks.RandomIntStreamExpression(this.lowerBound, this.upperBound));
             return new global::Expressions.MapReference(node);
         }

@@ -8,11 +8,11 @@ namespace App.Streams {
             this.target = target;
         }
 
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             return new global::ModelExpressions.TerminateBlockExpression().Derivative(unit);
         }
 
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             // The counter is incremented on every Gradient call, so node names stay unique across
             // LinkBlock instances.
             var node = new global::Models.ValueNode(unit.GetContext(), "(link-block-" + counter++ + ")");
@@ -40,11 +40,11 @@ namespace App.Streams {
             this.priority = priority;
         }
 
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             return new global::ModelExpressions.TerminateBlockExpression().Derivative(unit);
         }
 
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             var node = new global::Models.ValueNode(unit.GetContext(), "(link-block-by-priority-" + counter++ + ")");
             var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
@@ -68,7 +68,7 @@ namespace App.Streams {
             this.chain = chain;
         }
 
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             // Only valid outside transact spaces or inside a nested transact subspace;
             // LinkChainAverageResidenceTimeFunction routes the other cases away before reaching
             // here.
@@ -77,13 +77,13 @@ namespace App.Streams {
             return new global::ComputeNodes.DoubleValueTerm(double.NaN).Derivative(unit);
         }
 
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var node = new global::Models.TimerNode(unit.GetContext(), "(link-chain-average-residence-time-" + counter++ + ")");
             var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
             // The value unit is placed in category Value4 before its generator is attached.
-            valueUnit.SetCategory(global::Core2.Status.Value4);
+            valueUnit.SetCategory(global::ModelGraph.Status.Value4);
             valueUnit.SetValue(new global::App.Blocks.AverageResidenceBlock(chain));
             return new global::Expressions.MapReference(valueUnit);
         }
@@ -104,7 +104,7 @@ namespace App.Streams {
         /// error message, and every other context goes to the block form whose assertion then
         /// holds.
         /// </summary>
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             if (unit.GetContext().IsTransactSpace()) {
                 return new LinkChainResidenceTime(chain).Derivative(unit);
             }
@@ -114,7 +114,7 @@ namespace App.Streams {
             return new LinkChainAverageResidenceTimeBlock(chain).Derivative(unit);
         }
 
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             if (unit.GetContext().IsTransactSpace()) {
                 return new LinkChainResidenceTime(chain).Gradient(unit);
             }
@@ -136,19 +136,19 @@ namespace App.Streams {
             this.chain = chain;
         }
 
-        public override global::CodeDomAdapters.Expression Derivative(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit) {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             // Yields the Derivative of a zero constant, matching the NaN case used for residence
             // time.
             return new global::App.Functions2.ConstantReturn(0).Derivative(unit);
         }
 
-        public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit) {
+        public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             var node = new global::Models.TimerNode(unit.GetContext(), "(link-chain-queue-length-" + counter++ + ")");
             var valueUnit = node.Value().Lookup("(value)");
             unit.GetInputs().Append(valueUnit);
-            valueUnit.SetCategory(global::Core2.Status.Value4);
+            valueUnit.SetCategory(global::ModelGraph.Status.Value4);
             valueUnit.SetValue(new global::App.Blocks.QueueLengthBlock(chain));
             return new global::Expressions.MapReference(valueUnit);
         }

@@ -9,7 +9,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.Streams

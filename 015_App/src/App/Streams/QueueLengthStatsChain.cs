@@ -5,7 +5,7 @@ using App.Expressions;
 using App.Facility;
 using App.Functions2;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

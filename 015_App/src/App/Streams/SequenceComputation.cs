@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Core2;
+using ModelGraph;
 using Model;
 using CodeDomAdapters;
 using Expressions;

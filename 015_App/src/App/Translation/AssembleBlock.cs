@@ -1,20 +1,20 @@
 namespace App.Translation
 {
     using Core = global::Core;
-    using Core2 = global::Core2;
+    using ModelGraph = global::ModelGraph;
 /// <summary>
 /// Compute node for the assemble block; its structure matches the advance block, differing only in
 /// the term, text and render generator it uses.
 /// </summary>
 public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
 {
-  private readonly Core2.DataUnit outArg;
+  private readonly ModelGraph.DataUnit outArg;
   private readonly CodeDomAdapters.Expression op0;
 
   /// <summary>
   /// Used by Prepend to carry the output unit and the derived operand.
   /// </summary>
-  protected AssembleBlock(Core2.DataUnit outArg, CodeDomAdapters.Expression op0)
+  protected AssembleBlock(ModelGraph.DataUnit outArg, CodeDomAdapters.Expression op0)
   {
     this.outArg = outArg;
     this.op0 = op0;
@@ -22,42 +22,42 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
 
   public AssembleBlock(CodeDomAdapters.Expression op0)
   {
-    this.outArg = (Core2.DataUnit) null;
+    this.outArg = (ModelGraph.DataUnit) null;
     this.op0 = op0;
   }
 
-  public override CodeDomAdapters.CodeGenerator Append(Core2.DataUnit prm)
+  public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit prm)
   {
     return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().Append(prm);
   }
 
-  public override CodeDomAdapters.CodeGenerator Prepend(Core2.DataUnit prm)
+  public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit prm)
   {
     // Returns a new node over the gradient of the operand with respect to prm; this node is left
     // unchanged.
     return (CodeDomAdapters.CodeGenerator) new AssembleBlock(prm, this.op0.Gradient(prm));
   }
 
-  private Core2.TypeMask ResolveMask(Core2.TypeMask ts)
+  private ModelGraph.TypeMask ResolveMask(ModelGraph.TypeMask ts)
   {
     // An optional operand keeps the tagged optional mask; any other operand gets the counter
     // default mask.
-    return Core2.TypeMask.IsOptional(ts) ? Core2.TypeMask.TaggedOptional : CodeDomAdapters.CounterDefaults.a;
+    return ModelGraph.TypeMask.IsOptional(ts) ? ModelGraph.TypeMask.TaggedOptional : CodeDomAdapters.CounterDefaults.a;
   }
   
-  private Core2.TypeMask RequireScalarMask(Core2.TypeMask ts)
+  private ModelGraph.TypeMask RequireScalarMask(ModelGraph.TypeMask ts)
   {
     // A reference requires an optional operand; any other operand throws with the message
     // "Expected a scalar expression".
-    return Core2.TypeMask.IsOptional(ts) ? Core2.TypeMask.TaggedOptional : throw new CacheMetricExpressions.InvalidTermException(this.op0, "Expected a scalar expression");
+    return ModelGraph.TypeMask.IsOptional(ts) ? ModelGraph.TypeMask.TaggedOptional : throw new CacheMetricExpressions.InvalidTermException(this.op0, "Expected a scalar expression");
   }
 
-  public override Core2.Marker ToDescriptor() {
-    return new Core2.Marker(this.ResolveMask(this.op0.Simplify().Options()));
+  public override ModelGraph.Marker ToDescriptor() {
+    return new ModelGraph.Marker(this.ResolveMask(this.op0.Simplify().Options()));
   }
 
-  public override Core2.Marker ToReference() {
-    return new Core2.Marker(this.RequireScalarMask(this.op0.Normalize().Options()));
+  public override ModelGraph.Marker ToReference() {
+    return new ModelGraph.Marker(this.RequireScalarMask(this.op0.Normalize().Options()));
   }
 
   public override string Translate(string prm) {
@@ -66,11 +66,11 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
     return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AssembleBlock(d));\n}})", (object) this.op0.Describe(prm));
   }
 
-  public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes c) {
+  public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes c) {
     return (Core.ICodeGenerator) new AssembleBlock.AssembleBlockEmitter(this, c);
   }
 
-  public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes c, System.CodeDom.CodeExpression[] eps) {
+  public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes c, System.CodeDom.CodeExpression[] eps) {
     return (Core.ICodeGenerator) new AssembleBlock.AssembleBlockEmitter(this, c, eps);
   }
 
@@ -78,23 +78,23 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
   /// The assemble block emits no members or statements of its own; output comes through its
   /// emitter.
   /// </summary>
-  public override void EmitMember(System.CodeDom.CodeTypeMemberCollection members, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+  public override void EmitMember(System.CodeDom.CodeTypeMemberCollection members, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
   {
   }
 
-  public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+  public override void EmitStatements(System.CodeDom.CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
   {
   }
 
-  public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options, int times)
+  public override void EmitStatementsAt(System.CodeDom.CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options, int times)
   {
   }
 
-  public override void EmitInitialization(System.CodeDom.CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+  public override void EmitInitialization(System.CodeDom.CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
   {
   }
 
-  public override void EmitFinalization(System.CodeDom.CodeStatementCollection statements, Core2.SimulationCodeTypes types, Core2.CodeGenOptions options)
+  public override void EmitFinalization(System.CodeDom.CodeStatementCollection statements, ModelGraph.SimulationCodeTypes types, ModelGraph.CodeGenOptions options)
   {
   }
 
@@ -114,17 +114,17 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
   protected class AssembleBlockEmitter : CacheMetricExpressions.ISubtractOperator, Core.ICodeGenerator
   {
     private global::CacheMetricExpressions.IRoundOperator A;
-    public AssembleBlockEmitter(AssembleBlock activity, Core2.SimulationCodeTypes ts)
+    public AssembleBlockEmitter(AssembleBlock activity, ModelGraph.SimulationCodeTypes ts)
     {
       this.A = (CacheMetricExpressions.IRoundOperator) (object) activity.op0.CreateExpression(ts);
     }
 
-    public AssembleBlockEmitter(AssembleBlock activity, Core2.SimulationCodeTypes ts, System.CodeDom.CodeExpression[] eps)
+    public AssembleBlockEmitter(AssembleBlock activity, ModelGraph.SimulationCodeTypes ts, System.CodeDom.CodeExpression[] eps)
     {
       this.A = (CacheMetricExpressions.IRoundOperator) (object) activity.op0.CreateIndexedExpression(ts, eps);
     }
 
-    public virtual System.CodeDom.CodeExpression Render(Core2.SimulationCodeTypes ts)
+    public virtual System.CodeDom.CodeExpression Render(ModelGraph.SimulationCodeTypes ts)
     {
       // Rendering uses the time-point return generator, whereas the advance emitter uses the hold
       // generator.

@@ -9,14 +9,14 @@ namespace App.Translation
 	using CacheMetricExpressions;
 	using CodeDomAdapters;
 	using global::Core;
-	using global::Core2;
+	using global::ModelGraph;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 
 	public partial class AssignBlock : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression computationBox;
 		private global::CodeDomAdapters.Expression referenceBox;
-		private global::Core2.DataUnit initSpace;
+		private global::ModelGraph.DataUnit initSpace;
 
 		/// <summary>
 		/// Used by Prepend to bind a copy to a data unit. The public constructor leaves initSpace
@@ -191,7 +191,7 @@ namespace App.Translation
 		protected partial class AssignPlan : ISubtractOperator, ICodeGenerator {
 			private global::Core.ICodeGenerator computationExpression;
 			private global::CacheMetricExpressions.IFloorOperator referenceExpression;
-			private global::Core2.TypeMask referenceType;
+			private global::ModelGraph.TypeMask referenceType;
 			private global::App.Translation.AssignBlock box;
 			public AssignPlan (AssignBlock box, SimulationCodeTypes space, TypeMask refTyp) {
 				this.box = box;

@@ -9,14 +9,14 @@ namespace App.Translation
 	using CacheMetricExpressions;
 	using CodeDomAdapters;
 	using global::Core;
-	using global::Core2;
+	using global::ModelGraph;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 
 	public partial class AwaitBlock : ComputeNodeBase {
 		private string name;
 		private global::CodeDomAdapters.Expression computationBox;
-		private global::Core2.DataUnit initSpace;
+		private global::ModelGraph.DataUnit initSpace;
 
 		/// <summary>
 		/// Used by Prepend to bind a copy to a data unit. A null name means the awaited value is

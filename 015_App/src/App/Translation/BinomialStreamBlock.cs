@@ -9,14 +9,14 @@ namespace App.Translation
 	using CacheMetricExpressions;
 	using CodeDomAdapters;
 	using global::Core;
-	using global::Core2;
+	using global::ModelGraph;
 	using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 
 	public partial class BinomialStreamBlock : ComputeNodeBase {
 		private global::CodeDomAdapters.Expression pBox;
 		private global::CodeDomAdapters.Expression nBox;
-		private global::Core2.DataUnit initSpace;
+		private global::ModelGraph.DataUnit initSpace;
 
 		/// <summary>
 		/// Argument order is n then p, the reverse of the binomial expression blocks. Translate and

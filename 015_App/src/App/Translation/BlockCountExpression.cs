@@ -1,6 +1,6 @@
 using System;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.Expressions;
 using App.Evaluation;

@@ -9,7 +9,7 @@ using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CacheHoldingMetrics;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

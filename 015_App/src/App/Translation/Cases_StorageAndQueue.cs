@@ -2,7 +2,7 @@ using System;
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using Expressions;
@@ -228,7 +228,7 @@ namespace App.Translation {
     /// </summary>
     protected class LinkChainInvoker : ILogOperator, ICodeGenerator 
     {
-      private global::Core2.DataUnit A;
+      private global::ModelGraph.DataUnit A;
       private CodeExpression[] args;
 
       /// <summary>
@@ -488,7 +488,7 @@ namespace App.Translation {
     /// </summary>
     protected class StorageInvoker : ValueWrapper, ICodeGenerator 
     {
-      private global::Core2.DataUnit A;
+      private global::ModelGraph.DataUnit A;
       private CodeExpression[] args;
       private IRoundOperator arg;
 
@@ -725,7 +725,7 @@ namespace App.Translation {
     /// </summary>
     protected class TransactCounterInvoker : CodeExpressionRef, ICodeGenerator 
     {
-      private global::Core2.DataUnit A;
+      private global::ModelGraph.DataUnit A;
       private CodeExpression[] args;
 
       /// <summary>

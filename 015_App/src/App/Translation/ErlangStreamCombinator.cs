@@ -9,7 +9,7 @@ namespace App.Translation
     using CacheMetricExpressions;
     using CodeDomAdapters;
     using global::Core;
-    using global::Core2;
+    using global::ModelGraph;
     using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
     /// <summary>

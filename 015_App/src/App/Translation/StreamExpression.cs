@@ -7,7 +7,7 @@ using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {

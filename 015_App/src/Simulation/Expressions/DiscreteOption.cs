@@ -6,7 +6,7 @@ using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 

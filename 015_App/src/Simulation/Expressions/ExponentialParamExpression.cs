@@ -7,7 +7,7 @@ using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Simulation.Expressions {

@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// The integration method that a simulation iterator class is generated for.

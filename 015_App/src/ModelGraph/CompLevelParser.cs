@@ -1,6 +1,6 @@
 using System;
 
-namespace Core2
+namespace ModelGraph
 {
     public class CompLevelParser
     {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Represents a custom stack.

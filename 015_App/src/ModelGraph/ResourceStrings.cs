@@ -1,6 +1,6 @@
 using global::System;
 
-namespace Core2;
+namespace ModelGraph;
 
 /// <summary>
 /// Texts are resolved once, when the type is first used. A later change of language will not

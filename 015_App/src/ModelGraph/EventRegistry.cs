@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Specialized;
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Adds, removes and invokes event handlers kept in an events dictionary.

@@ -3,7 +3,7 @@ using CodeDomAdapters;
 using Core;
 using Region = Core.ScopeKeyword;
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Represents a marker.

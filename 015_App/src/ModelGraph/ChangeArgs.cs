@@ -1,4 +1,4 @@
-namespace Core2 {
+namespace ModelGraph {
 	/// <summary>
 	/// This is the base class for all basic definitions in the language.
 	/// </summary>
@@ -280,776 +280,776 @@ namespace Core2 {
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddAttachedHandler(global::Core2.BlockHandler handler) {
+		public void AddAttachedHandler(global::ModelGraph.BlockHandler handler) {
 			// The field is null until the first handler is added. The registry's result replaces
 			// it on every add.
-			handlers = global::Core2.EventRegistry.AddHandler(handlers, global::Core2.EventRegistry.ChangedKey, handler);
+			handlers = global::ModelGraph.EventRegistry.AddHandler(handlers, global::ModelGraph.EventRegistry.ChangedKey, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveAttachedHandler(global::Core2.BlockHandler handler) {
-			global::Core2.EventRegistry.RemoveHandler(handlers, global::Core2.EventRegistry.ChangedKey, handler);
+		public void RemoveAttachedHandler(global::ModelGraph.BlockHandler handler) {
+			global::ModelGraph.EventRegistry.RemoveHandler(handlers, global::ModelGraph.EventRegistry.ChangedKey, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDetachedHandler(global::Core2.BlockHandler handler) {
-			handlers = global::Core2.EventRegistry.AddHandler(handlers, global::Core2.EventRegistry.SavedKey, handler);
+		public void AddDetachedHandler(global::ModelGraph.BlockHandler handler) {
+			handlers = global::ModelGraph.EventRegistry.AddHandler(handlers, global::ModelGraph.EventRegistry.SavedKey, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDetachedHandler(global::Core2.BlockHandler handler) {
-			global::Core2.EventRegistry.RemoveHandler(handlers, global::Core2.EventRegistry.SavedKey, handler);
+		public void RemoveDetachedHandler(global::ModelGraph.BlockHandler handler) {
+			global::ModelGraph.EventRegistry.RemoveHandler(handlers, global::ModelGraph.EventRegistry.SavedKey, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddRenamedHandler(global::Core2.BlockHandler handler) {
-			handlers = global::Core2.EventRegistry.AddHandler(handlers, global::Core2.EventRegistry.LoadedKey, handler);
+		public void AddRenamedHandler(global::ModelGraph.BlockHandler handler) {
+			handlers = global::ModelGraph.EventRegistry.AddHandler(handlers, global::ModelGraph.EventRegistry.LoadedKey, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveRenamedHandler(global::Core2.BlockHandler handler) {
-			global::Core2.EventRegistry.RemoveHandler(handlers, global::Core2.EventRegistry.LoadedKey, handler);
+		public void RemoveRenamedHandler(global::ModelGraph.BlockHandler handler) {
+			global::ModelGraph.EventRegistry.RemoveHandler(handlers, global::ModelGraph.EventRegistry.LoadedKey, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddChildHandler(global::Core2.BlockVisitor handler) {
+		public void AddChildHandler(global::ModelGraph.BlockVisitor handler) {
 			// Handlers on this key are raised by OnMoved, which also passes the runnable.
-			handlers = global::Core2.EventRegistry.AddHandler(handlers, global::Core2.EventRegistry.ClosedKey, handler);
+			handlers = global::ModelGraph.EventRegistry.AddHandler(handlers, global::ModelGraph.EventRegistry.ClosedKey, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveChildHandler(global::Core2.BlockVisitor handler) {
-			global::Core2.EventRegistry.RemoveHandler(handlers, global::Core2.EventRegistry.ClosedKey, handler);
+		public void RemoveChildHandler(global::ModelGraph.BlockVisitor handler) {
+			global::ModelGraph.EventRegistry.RemoveHandler(handlers, global::ModelGraph.EventRegistry.ClosedKey, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddMovedHandler(global::Core2.BlockHandler handler) {
+		public void AddMovedHandler(global::ModelGraph.BlockHandler handler) {
 			// Handlers on this key are raised by OnChildChanged.
-			handlers = global::Core2.EventRegistry.AddHandler(handlers, global::Core2.EventRegistry.FailedKey, handler);
+			handlers = global::ModelGraph.EventRegistry.AddHandler(handlers, global::ModelGraph.EventRegistry.FailedKey, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveMovedHandler(global::Core2.BlockHandler handler) {
-			global::Core2.EventRegistry.RemoveHandler(handlers, global::Core2.EventRegistry.FailedKey, handler);
+		public void RemoveMovedHandler(global::ModelGraph.BlockHandler handler) {
+			global::ModelGraph.EventRegistry.RemoveHandler(handlers, global::ModelGraph.EventRegistry.FailedKey, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddPointerHandler(global::Core2.TermAction handler) {
+		public void AddPointerHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnPointerPressed.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyAul, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyAul, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemovePointerHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyAul, handler);
+		public void RemovePointerHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyAul, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddShownHandler(global::Core2.TermAction handler) {
+		public void AddShownHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnPointerReleased.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyAum, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyAum, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveShownHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyAum, handler);
+		public void RemoveShownHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyAum, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddHiddenHandler(global::Core2.TermAction handler) {
+		public void AddHiddenHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnShown.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyB, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyB, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveHiddenHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyB, handler);
+		public void RemoveHiddenHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyB, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddFocusedHandler(global::Core2.TermAction handler) {
+		public void AddFocusedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnHidden.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerB, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerB, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveFocusedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerB, handler);
+		public void RemoveFocusedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerB, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddBlurredHandler(global::Core2.TermAction handler) {
+		public void AddBlurredHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnFocused.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyC, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyC, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveBlurredHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyC, handler);
+		public void RemoveBlurredHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyC, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddResizedHandler(global::Core2.TermAction handler) {
+		public void AddResizedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnBlurred.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerC, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerC, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveResizedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerC, handler);
+		public void RemoveResizedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerC, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddMovedNodeHandler(global::Core2.TermAction handler) {
+		public void AddMovedNodeHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnResized.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyD, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyD, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveMovedNodeHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyD, handler);
+		public void RemoveMovedNodeHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyD, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddEnabledHandler(global::Core2.TermAction handler) {
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerD, handler);
+		public void AddEnabledHandler(global::ModelGraph.TermAction handler) {
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerD, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveEnabledHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerD, handler);
+		public void RemoveEnabledHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerD, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDisabledHandler(global::Core2.TermAction handler) {
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyE, handler);
+		public void AddDisabledHandler(global::ModelGraph.TermAction handler) {
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyE, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDisabledHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyE, handler);
+		public void RemoveDisabledHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyE, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddPressedHandler(global::Core2.TermAction handler) {
+		public void AddPressedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnDragged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerE, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerE, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemovePressedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerE, handler);
+		public void RemovePressedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerE, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddReleasedHandler(global::Core2.TermAction handler) {
+		public void AddReleasedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnTextChanged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyF, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyF, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveReleasedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyF, handler);
+		public void RemoveReleasedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyF, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddClickedHandler(global::Core2.TermAction handler) {
+		public void AddClickedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnLayoutChanged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerF, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerF, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveClickedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerF, handler);
+		public void RemoveClickedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerF, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDraggedHandler(global::Core2.TermAction handler) {
+		public void AddDraggedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnStyleChanged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyG, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyG, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDraggedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyG, handler);
+		public void RemoveDraggedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyG, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDragStartedHandler(global::Core2.TermAction handler) {
+		public void AddDragStartedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnVisibilityChanged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerG, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerG, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDragStartedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerG, handler);
+		public void RemoveDragStartedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerG, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDragEndedHandler(global::Core2.TermAction handler) {
+		public void AddDragEndedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnCollapsed.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyH, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyH, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDragEndedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyH, handler);
+		public void RemoveDragEndedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyH, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddValueChangedHandler(global::Core2.TermAction handler) {
+		public void AddValueChangedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnDragStarted.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerH, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerH, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveValueChangedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerH, handler);
+		public void RemoveValueChangedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerH, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddSelectedHandler(global::Core2.TermAction handler) {
+		public void AddSelectedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnDragEnded.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyI, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyI, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveSelectedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyI, handler);
+		public void RemoveSelectedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyI, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDeselectedHandler(global::Core2.TermAction handler) {
+		public void AddDeselectedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnValueChanged.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerI, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerI, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDeselectedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerI, handler);
+		public void RemoveDeselectedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerI, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddExpandedHandler(global::Core2.TermAction handler) {
+		public void AddExpandedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnSelected.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyJ, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyJ, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveExpandedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyJ, handler);
+		public void RemoveExpandedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyJ, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddCollapsedHandler(global::Core2.TermAction handler) {
+		public void AddCollapsedHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnDeselected.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerJ, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerJ, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveCollapsedHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerJ, handler);
+		public void RemoveCollapsedHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerJ, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddScrolledHandler(global::Core2.TermAction handler) {
+		public void AddScrolledHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnExpanded.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyK, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyK, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveScrolledHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyK, handler);
+		public void RemoveScrolledHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyK, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddKeyDownHandler(global::Core2.TermAssignHandler handler) {
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerK, handler);
+		public void AddKeyDownHandler(global::ModelGraph.TermAssignHandler handler) {
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerK, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveKeyDownHandler(global::Core2.TermAssignHandler handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerK, handler);
+		public void RemoveKeyDownHandler(global::ModelGraph.TermAssignHandler handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerK, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddKeyUpHandler(global::Core2.TermAssignHandler handler) {
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyL, handler);
+		public void AddKeyUpHandler(global::ModelGraph.TermAssignHandler handler) {
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyL, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveKeyUpHandler(global::Core2.TermAssignHandler handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyL, handler);
+		public void RemoveKeyUpHandler(global::ModelGraph.TermAssignHandler handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyL, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddTextChangedHandler(global::Core2.PairAction handler) {
+		public void AddTextChangedHandler(global::ModelGraph.PairAction handler) {
 			// Handlers on this key are raised by OnScrolled, which passes the other unit first.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerL, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerL, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveTextChangedHandler(global::Core2.PairAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerL, handler);
+		public void RemoveTextChangedHandler(global::ModelGraph.PairAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerL, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddLayoutChangedHandler(global::Core2.PairAction handler) {
+		public void AddLayoutChangedHandler(global::ModelGraph.PairAction handler) {
 			// Handlers on this key are raised by OnDragEntered, which passes the other unit first.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyM, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyM, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveLayoutChangedHandler(global::Core2.PairAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyM, handler);
+		public void RemoveLayoutChangedHandler(global::ModelGraph.PairAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyM, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddStyleChangedHandler(global::Core2.PairHandler handler) {
+		public void AddStyleChangedHandler(global::ModelGraph.PairHandler handler) {
 			// Handlers on this key are raised by OnDragLeft.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyLowerN, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerN, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveStyleChangedHandler(global::Core2.PairHandler handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyLowerN, handler);
+		public void RemoveStyleChangedHandler(global::ModelGraph.PairHandler handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyLowerN, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddVisibilityChangedHandler(global::Core2.PairHandler handler) {
+		public void AddVisibilityChangedHandler(global::ModelGraph.PairHandler handler) {
 			// Handlers on this key are raised by OnDropped.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyAun, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyAun, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveVisibilityChangedHandler(global::Core2.PairHandler handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyAun, handler);
+		public void RemoveVisibilityChangedHandler(global::ModelGraph.PairHandler handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyAun, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDragEnterHandler(global::Core2.PairCallback handler) {
+		public void AddDragEnterHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnFocusGained.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyP, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyP, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDragEnterHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyP, handler);
+		public void RemoveDragEnterHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyP, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDragLeaveHandler(global::Core2.PairCallback handler) {
+		public void AddDragLeaveHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnFocusLost.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyQ2, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyQ2, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDragLeaveHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyQ2, handler);
+		public void RemoveDragLeaveHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyQ2, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddDropHandler(global::Core2.PairCallback handler) {
+		public void AddDropHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnHovered.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyQ, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyQ, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveDropHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyQ, handler);
+		public void RemoveDropHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyQ, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddFocusGainedHandler(global::Core2.PairCallback handler) {
+		public void AddFocusGainedHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnWheel.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyR2, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyR2, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveFocusGainedHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyR2, handler);
+		public void RemoveFocusGainedHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyR2, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddFocusLostHandler(global::Core2.PairCallback handler) {
+		public void AddFocusLostHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnTap.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyR, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyR, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveFocusLostHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyR, handler);
+		public void RemoveFocusLostHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyR, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddHoverHandler(global::Core2.PairCallback handler) {
+		public void AddHoverHandler(global::ModelGraph.PairCallback handler) {
 			// Handlers on this key are raised by OnResize.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyS2, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyS2, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveHoverHandler(global::Core2.PairCallback handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyS2, handler);
+		public void RemoveHoverHandler(global::ModelGraph.PairCallback handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyS2, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddWheelHandler(global::Core2.TermAction handler) {
+		public void AddWheelHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnReleased.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyT, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyT, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveWheelHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyT, handler);
+		public void RemoveWheelHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyT, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddResizeHandler(global::Core2.TermHandler handler) {
+		public void AddResizeHandler(global::ModelGraph.TermHandler handler) {
 			// Handlers on this key are raised by CreatePartial, which also passes the runnable.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyU2, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyU2, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveResizeHandler(global::Core2.TermHandler handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyU2, handler);
+		public void RemoveResizeHandler(global::ModelGraph.TermHandler handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyU2, handler);
 		}
 		/// <summary>
 		/// Adds the action.
 		/// </summary>
-		public void AddTapHandler(global::Core2.TermAction handler) {
+		public void AddTapHandler(global::ModelGraph.TermAction handler) {
 			// Handlers on this key are raised by OnPointerMoved.
-			handlers = global::Core2.EventHelper.AddHandler(handlers, global::Core2.EventHelper.EventKeyU, handler);
+			handlers = global::ModelGraph.EventHelper.AddHandler(handlers, global::ModelGraph.EventHelper.EventKeyU, handler);
 		}
 		/// <summary>
 		/// Removes the action.
 		/// </summary>
-		public void RemoveTapHandler(global::Core2.TermAction handler) {
-			global::Core2.EventHelper.RemoveHandler(handlers, global::Core2.EventHelper.EventKeyU, handler);
+		public void RemoveTapHandler(global::ModelGraph.TermAction handler) {
+			global::ModelGraph.EventHelper.RemoveHandler(handlers, global::ModelGraph.EventHelper.EventKeyU, handler);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnAttached(ChangeArgs definition) {
-			global::Core2.EventRegistry.Raise(handlers, global::Core2.EventRegistry.ChangedKey, this, definition);
+			global::ModelGraph.EventRegistry.Raise(handlers, global::ModelGraph.EventRegistry.ChangedKey, this, definition);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDetached(ChangeArgs definition) {
-			global::Core2.EventRegistry.Raise(handlers, global::Core2.EventRegistry.SavedKey, this, definition);
+			global::ModelGraph.EventRegistry.Raise(handlers, global::ModelGraph.EventRegistry.SavedKey, this, definition);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnRenamed(ChangeArgs definition) {
-			global::Core2.EventRegistry.Raise(handlers, global::Core2.EventRegistry.LoadedKey, this, definition);
+			global::ModelGraph.EventRegistry.Raise(handlers, global::ModelGraph.EventRegistry.LoadedKey, this, definition);
 		}
 		/// <summary>
 		/// Raises the event for the specified point of time.
 		/// </summary>
 		protected virtual void OnMoved(ChangeArgs definition, IRunnable runnable) {
-			global::Core2.EventRegistry.Raise(handlers, global::Core2.EventRegistry.ClosedKey, this, definition, runnable);
+			global::ModelGraph.EventRegistry.Raise(handlers, global::ModelGraph.EventRegistry.ClosedKey, this, definition, runnable);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnChildChanged(ChangeArgs definition) {
-			global::Core2.EventRegistry.Raise(handlers, global::Core2.EventRegistry.FailedKey, this, definition);
+			global::ModelGraph.EventRegistry.Raise(handlers, global::ModelGraph.EventRegistry.FailedKey, this, definition);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnPointerPressed(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyAul, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyAul, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnPointerReleased(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyAum, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyAum, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnShown(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyB, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyB, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnHidden(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerB, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerB, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnFocused(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyC, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyC, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the specified point of time.
 		/// </summary>
 		protected virtual void OnBlurred(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerC, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerC, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnResized(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyD, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyD, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnEnabled(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerD, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerD, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDisabled(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyE, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyE, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDragged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerE, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerE, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDragStarted(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerH, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerH, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDragEnded(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyI, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyI, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnValueChanged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerI, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerI, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnSelected(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyJ, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyJ, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDeselected(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerJ, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerJ, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnExpanded(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyK, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyK, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnKeyDown(DataUnit unit, object value) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerK, this, unit, value);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerK, this, unit, value);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnKeyUp(DataUnit unit, object value) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyL, this, unit, value);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyL, this, unit, value);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnTextChanged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyF, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyF, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnLayoutChanged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerF, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerF, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnStyleChanged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyG, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyG, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnVisibilityChanged(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerG, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerG, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnCollapsed(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyH, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyH, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnScrolled(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerL, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerL, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDragEntered(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyM, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyM, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDragLeft(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyLowerN, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyLowerN, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnDropped(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyAun, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyAun, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnFocusGained(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyP, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyP, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnFocusLost(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyQ2, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyQ2, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnHovered(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyQ, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyQ, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnWheel(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyR2, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyR2, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnTap(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyR, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyR, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnResize(DataUnit unit, DataUnit other) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyS2, this, unit, other);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyS2, this, unit, other);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnReleased(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyT, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyT, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void CreatePartial(DataUnit unit, IRunnable runnable) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyU2, this, unit, runnable);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyU2, this, unit, runnable);
 		}
 		/// <summary>
 		/// Raises the event for the current definition.
 		/// </summary>
 		protected virtual void OnPointerMoved(DataUnit unit) {
-			global::Core2.EventHelper.Raise(handlers, global::Core2.EventHelper.EventKeyU, this, unit);
+			global::ModelGraph.EventHelper.Raise(handlers, global::ModelGraph.EventHelper.EventKeyU, this, unit);
 		}
 		/// <summary>
 		/// Raises the event for the current definition and also for all non-hereditable definitions.

@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// A part of the model graph: a unit, an expression or a code generator.

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Globalization;
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Represents a value.

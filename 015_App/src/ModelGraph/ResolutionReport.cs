@@ -6,7 +6,7 @@ using CodeDomAdapters;
 using App.Expressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
-namespace Core2;
+namespace ModelGraph;
 
 
 using Domain = App.Expressions.Domain;

@@ -1,6 +1,6 @@
 using CodeDomAdapters;
 
-namespace Core2
+namespace ModelGraph
 {
 
 /// <summary>

@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// The key of a unit of the model: a unit is found by its key as by its name. Keys are

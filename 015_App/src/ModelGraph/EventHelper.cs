@@ -4,7 +4,7 @@ using global::System.CodeDom.Compiler;
 
 using global::System.Collections.Specialized;
 
-namespace Core2;
+namespace ModelGraph;
 
 /// <summary>
 /// Keeps one handler chain per key in a shared dictionary, so a type can expose many events without

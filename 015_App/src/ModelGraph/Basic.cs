@@ -1,7 +1,7 @@
 using System;
 using CodeDomAdapters;
 
-namespace Core2
+namespace ModelGraph
 {
 	#region TypeMask
 

@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// The priority of a unit. Normal units take part in the sort and refresh traversals; a unit

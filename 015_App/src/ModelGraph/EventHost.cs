@@ -4,7 +4,7 @@ using System.Threading;
 using Core;
 using CodeDomAdapters;
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Holds one multicast delegate per event and exposes an Add/Remove pair for each, plus a

@@ -14,7 +14,7 @@ using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 #nullable disable
 
-namespace Core2;
+namespace ModelGraph;
 
 using Domain = App.Expressions.Domain;
 

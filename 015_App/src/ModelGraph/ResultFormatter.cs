@@ -7,7 +7,7 @@ using Microsoft.FSharp.Core;
 using App.Expressions;
 using Core;
 
-namespace Core2
+namespace ModelGraph
 {
 	using Domain = App.Expressions.Domain;
 	/// <summary>

@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
 	public delegate void ComponentHandler(object sender, global::Core.ComponentBase component);
 }

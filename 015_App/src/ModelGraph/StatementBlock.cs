@@ -1,7 +1,7 @@
 using System.CodeDom;
 #nullable disable
 
-namespace Core2
+namespace ModelGraph
 {
 	/// <summary>
 	/// Copies share the same arrays and collection; a default value returns null from every

@@ -1,6 +1,6 @@
 #define TRACE
 
-namespace Core2
+namespace ModelGraph
 {
     using System;
     using System.Diagnostics;

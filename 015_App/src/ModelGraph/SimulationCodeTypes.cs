@@ -1,4 +1,4 @@
-namespace Core2
+namespace ModelGraph
 {
     using System;
     using System.Collections.Generic;
