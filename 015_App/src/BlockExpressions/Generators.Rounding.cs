@@ -16,7 +16,7 @@ using ExpressionErrors;
 
 using App.Expressions;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using Expressions;
 using Expressions2;
 using TriangularParamExpressions;

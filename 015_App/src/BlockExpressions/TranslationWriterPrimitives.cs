@@ -45,7 +45,7 @@ using StorageWaitTime = StreamAndUnlinkExpressions.StorageWaitTime;
 using StreamTake = StreamAndUnlinkExpressions.StreamTake;
 using TableFunction = StreamAndUnlinkExpressions.TableFunction;
 using TerminateBlock = StreamAndUnlinkExpressions.TerminateBlock;
-using ReferenceComputation = Blocks2.ReferenceComputation;
+using ReferenceComputation = BlockComputations.ReferenceComputation;
 using ITableData = Translation.ITableData;
 
 namespace BlockExpressions

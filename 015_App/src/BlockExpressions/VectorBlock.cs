@@ -2,7 +2,7 @@ using a;
 using ExpressionSemantics;
 using App.Expressions;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using Expressions;
 using StreamAndUnlinkExpressions;
 using System;

@@ -43,7 +43,7 @@ namespace Blocks
 			unit.Children().Add(valueUnit);
 
 			valueUnit.SetKind(ScalarKind.Double);
-			valueUnit.SetBody((ExpressionNode)new global::Blocks2.ExpressionWrapper(inner));
+			valueUnit.SetBody((ExpressionNode)new global::BlockComputations.ExpressionWrapper(inner));
 
 			return new global::App.Expressions.ExpressionWrapper(valueUnit);
 		}

@@ -9,7 +9,7 @@ using Expressions2;
 using App.Expressions;
 using App.Translation;
 using BlockExpressions;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 
 namespace Blocks

@@ -1,7 +1,7 @@
 using System;
 
 using App.Expressions;
-using Blocks2;
+using BlockComputations;
 using Core;
 using Expressions;
 using Operands;

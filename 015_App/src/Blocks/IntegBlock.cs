@@ -1,6 +1,6 @@
 using App.Expressions;
 using BlockExpressions;
-using Blocks2;
+using BlockComputations;
 using Core;
 using Expressions;
 using Operands;

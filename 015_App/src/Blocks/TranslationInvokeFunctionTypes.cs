@@ -1,7 +1,7 @@
 using System;
 using App.Expressions;
 using BlockExpressions;
-using Blocks2;
+using BlockComputations;
 using C;
 using ExpressionTree;
 using Expressions;

@@ -7,7 +7,7 @@ using CodeExpressions;
 using App.Expressions;
 using B;
 using BlockExpressions;
-using Blocks2;
+using BlockComputations;
 using C;
 using ExpressionTree;
 using D;

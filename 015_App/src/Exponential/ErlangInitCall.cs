@@ -9,7 +9,7 @@ using c;
 using d;
 using ExpressionCompilation;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 using Translation;
 

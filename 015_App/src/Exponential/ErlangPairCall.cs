@@ -8,7 +8,7 @@ using ExpressionTree;
 using c;
 using d;
 using ExpressionCompilation;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 using Translation;
 

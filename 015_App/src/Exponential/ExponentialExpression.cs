@@ -12,7 +12,7 @@ using d;
 using ExpressionCompilation;
 using Translation;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 
 namespace Exponential

@@ -11,7 +11,7 @@ using c;
 using d;
 using ExpressionCompilation;
 using Translation;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 
 namespace Exponential

@@ -5,7 +5,7 @@ namespace Model
 	using App.Facility;
 	using App.Streams;
 	using App.Translation;
-	using Blocks2;
+	using BlockComputations;
 	using CodeDomAdapters;
 	using Core;
 	using ModelGraph;

@@ -1,6 +1,6 @@
 namespace RandomVariants
 {
-	public partial class RandomIntOptionalExpression : Blocks2.DoubleSpaceExpression
+	public partial class RandomIntOptionalExpression : BlockComputations.DoubleSpaceExpression
 	{
 		private global::ExpressionTree.Operand ctg;
 		private global::ExpressionTree.Operand ctf;

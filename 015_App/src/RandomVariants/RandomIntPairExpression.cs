@@ -1,6 +1,6 @@
 namespace RandomVariants
 {
-	public partial class RandomIntPairExpression : Blocks2.SingleSpaceExpression
+	public partial class RandomIntPairExpression : BlockComputations.SingleSpaceExpression
 	{
 		private global::ExpressionTree.Operand csx;
 		private global::ExpressionTree.Operand csw;

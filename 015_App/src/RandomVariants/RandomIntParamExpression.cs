@@ -1,6 +1,6 @@
 namespace RandomVariants
 {
-	public partial class RandomIntParamExpression : Blocks2.SpaceScopedExpression
+	public partial class RandomIntParamExpression : BlockComputations.SpaceScopedExpression
 	{
 		private global::ExpressionTree.Operand cto;
 		private global::ExpressionTree.Operand ctn;

@@ -1,6 +1,6 @@
 namespace RandomVariants
 {
-	public partial class RandomOptionalExpression : Blocks2.DoubleSpaceExpression
+	public partial class RandomOptionalExpression : BlockComputations.DoubleSpaceExpression
 	{
 		private global::ExpressionTree.Operand csp;
 		private global::ExpressionTree.Operand cso;

@@ -1,6 +1,6 @@
 namespace RandomVariants
 {
-	public partial class RandomParamExpression : Blocks2.SpaceScopedExpression
+	public partial class RandomParamExpression : BlockComputations.SpaceScopedExpression
 	{
 		private global::ExpressionTree.Operand cuf;
 		private global::ExpressionTree.Operand cue;

@@ -35,7 +35,7 @@ namespace App.Expressions
 			global::ExpressionSemantics.EvalContext recv = 
 				new global::Expressions.NamedBlock (sp, "(release-block-" + (nextBlockId++).ToString () + ")").Enter ().Declare ("(value)");
 			unit.Nested ().Add (recv);
-			recv.SetBody (new global::Blocks2.ReleaseBlockComputation (inner));
+			recv.SetBody (new global::BlockComputations.ReleaseBlockComputation (inner));
 			return new ExpressionWrapper (recv);
 		}
 		#pragma warning restore 1591

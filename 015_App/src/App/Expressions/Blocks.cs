@@ -1,7 +1,7 @@
 using System;
 using BlockExpressions;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using Expressions;
 
 namespace App.Expressions;
@@ -346,9 +346,9 @@ public class RunIndexBlock : ExpressionTranslator
         ExpressionSemantics.EvalContext parentUnit = model.GetParentUnit();
         sim.GetUnits().Add(model);
         parentUnit.SetKind(ExpressionSemantics.ScalarKind.Integer);
-        // The fully qualified name is needed because this class has the same name as the Blocks2
+        // The fully qualified name is needed because this class has the same name as the BlockComputations
         // computation node it wraps.
-        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.RunIndexBlock());
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::BlockComputations.RunIndexBlock());
         return new ExpressionWrapper(model);
     }
 
@@ -1259,9 +1259,9 @@ public class SeizeBlock : ExpressionTranslator
         string name = "(seize-block-" + nextId++ + ")";
         ExpressionSemantics.EvalContext model = new SeizeSpace(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
-        // The fully qualified name is needed because this class and the Blocks2 node share the
+        // The fully qualified name is needed because this class and the BlockComputations node share the
         // name SeizeBlock. The resource operand is handed over without being rewritten.
-        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SeizeBlock(resource));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::BlockComputations.SeizeBlock(resource));
         return new ExpressionWrapper(model);
     }
 
@@ -1322,9 +1322,9 @@ public class SelectBlock : ExpressionTranslator
         string name = "(select-block-" + nextId++ + ")";
         ExpressionSemantics.EvalContext model = new BlockExpression(activeSpace, name).CreateModel().AddUnit("(value)");
         sim.GetUnits().Add(model);
-        // The predicate and both alternatives are passed to the Blocks2 node without being
+        // The predicate and both alternatives are passed to the BlockComputations node without being
         // rewritten. The fully qualified name avoids a clash with this class.
-        model.CombineWith((ExpressionTree.ExpressionNode)new global::Blocks2.SelectBlock(predicate, alternative1, alternative2));
+        model.CombineWith((ExpressionTree.ExpressionNode)new global::BlockComputations.SelectBlock(predicate, alternative1, alternative2));
         return new ExpressionWrapper(model);
     }
 
@@ -1704,8 +1704,8 @@ public class SplitBlock : ExpressionTranslator
         sim.GetUnits().Add(result_e);
         // The split node is built before its entity unit, because SplitBlockEntityUnit takes the
         // split node as its owner.
-        global::Blocks2.SplitBlock split = new global::Blocks2.SplitBlock(result_e, count, blocks_e, entity_e);
-        global::Blocks2.SplitBlock.SplitBlockEntityUnit entityUnit = new global::Blocks2.SplitBlock.SplitBlockEntityUnit(split);
+        global::BlockComputations.SplitBlock split = new global::BlockComputations.SplitBlock(result_e, count, blocks_e, entity_e);
+        global::BlockComputations.SplitBlock.SplitBlockEntityUnit entityUnit = new global::BlockComputations.SplitBlock.SplitBlockEntityUnit(split);
         // The subordinate computation is wrapped so that it must form a block chain. The count
         // operand goes straight to the split node without being rewritten.
         blocks_e.CombineWith((ExpressionTree.ExpressionNode)(ExpressionTree.Operand)new RequireBlockChain(computation));

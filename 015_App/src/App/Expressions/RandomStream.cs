@@ -3,7 +3,7 @@ using ExpressionSemantics;
 using C;
 using ExpressionTree;
 using F;
-using Blocks2;
+using BlockComputations;
 using Expressions;
 using BlockExpressions;
 

@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using System.Diagnostics;
-using Blocks2;
+using BlockComputations;
 using BlockExpressions;
 using CodeDomBuilders;
 using CodeValues;

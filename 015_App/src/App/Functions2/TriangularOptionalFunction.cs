@@ -39,8 +39,8 @@ namespace App.Functions2
 		protected override CodeDomAdapters.CodeGenerator CreateOptionalInstance()
 		{
 			if (this.Argument == null)
-				return new global::Blocks2.TriangularExpression(this.Minimum, this.Median, this.Maximum);
-			return new global::Blocks2.TriangularExpression(this.Minimum, this.Median, this.Maximum, this.Argument);
+				return new global::BlockComputations.TriangularExpression(this.Minimum, this.Median, this.Maximum);
+			return new global::BlockComputations.TriangularExpression(this.Minimum, this.Median, this.Maximum, this.Argument);
 		}
 
 		public override string ToString()

@@ -15,7 +15,7 @@ namespace App.Functions2
 
 		protected override CodeDomAdapters.CodeGenerator CreateParamInstance()
 		{
-			return new global::Blocks2.TriangularParamExpression(this.Minimum, this.Median, this.Maximum);
+			return new global::BlockComputations.TriangularParamExpression(this.Minimum, this.Median, this.Maximum);
 		}
 
 		public override string ToString()

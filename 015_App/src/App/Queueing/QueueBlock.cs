@@ -48,7 +48,7 @@ namespace App.Queueing
             // named "(value)".
             EvalContext lu = new BlockSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
-            lu.Assign(new Blocks2.QueueBlock(first, second));
+            lu.Assign(new BlockComputations.QueueBlock(first, second));
             return new ExpressionWrapper(lu);
         }
 

@@ -48,7 +48,7 @@ namespace App.Queueing
             EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
             lu.Assign(ScalarKind.Void);
-            lu.Assign(new Blocks2.QueueContentBlock(queue));
+            lu.Assign(new BlockComputations.QueueContentBlock(queue));
             return new ExpressionWrapper(lu);
         }
 

@@ -52,7 +52,7 @@ namespace App.Queueing
             EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
             lu.Assign(ScalarKind.Void);
-            lu.Assign(new Blocks2.QueueContentStatsBlock(queue));
+            lu.Assign(new BlockComputations.QueueContentStatsBlock(queue));
             return new ExpressionWrapper(lu);
         }
 

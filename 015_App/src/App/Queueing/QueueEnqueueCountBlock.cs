@@ -49,7 +49,7 @@ namespace App.Queueing
             EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
             lu.Assign(ScalarKind.Void);
-            lu.Assign(new Blocks2.QueueEnqueueCountBlock(queue));
+            lu.Assign(new BlockComputations.QueueEnqueueCountBlock(queue));
             return new ExpressionWrapper(lu);
         }
 

@@ -2,7 +2,7 @@ using a;
 using ExpressionSemantics;
 using A;
 using CodeExpressions;
-using Blocks2;
+using BlockComputations;
 using C;
 using ExpressionTree;
 using d;

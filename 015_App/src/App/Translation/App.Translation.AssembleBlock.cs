@@ -27,7 +27,7 @@ namespace App.Translation
 		{
 			// The block operand is not carried over; the result comes entirely from
 			// ForwardBuilder.
-			return new global::Blocks2.ForwardBuilder().F(env);
+			return new global::BlockComputations.ForwardBuilder().F(env);
 		}
 
 		/// <summary>Unpack the expression.</summary>

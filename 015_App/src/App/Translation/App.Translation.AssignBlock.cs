@@ -29,7 +29,7 @@ namespace App.Translation
 		{
 			// Neither the field nor the value is carried over; the result comes entirely from
 			// ForwardBuilder.
-			return new global::Blocks2.ForwardBuilder().F(env);
+			return new global::BlockComputations.ForwardBuilder().F(env);
 		}
 
 		/// <summary>Unpack the expression.</summary>

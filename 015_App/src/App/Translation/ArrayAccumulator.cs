@@ -583,7 +583,7 @@ namespace App.Translation
 				{
 					return ((d.W)this.bza.bys.a().Z().A()).K();
 				}
-				if (this.bza.bys.a().Z() is global::Blocks2.ReferenceComputation)
+				if (this.bza.bys.a().Z() is global::BlockComputations.ReferenceComputation)
 				{
 					return ((d.W)this.bza.bys.a().Z().A()).K();
 				}

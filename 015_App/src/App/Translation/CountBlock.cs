@@ -61,7 +61,7 @@ namespace App.Translation
 
 		public override ExpressionTree.ExpressionNode Generate (ExpressionSemantics.EvalContext unit)
 		{
-			return new global::Blocks2.ForwardBuilder ().Generate (unit);
+			return new global::BlockComputations.ForwardBuilder ().Generate (unit);
 		}
 
 		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)

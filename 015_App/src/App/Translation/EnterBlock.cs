@@ -10,7 +10,7 @@ using d;
 using ExpressionCompilation;
 using F;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using Translation;
 
 namespace App.Translation

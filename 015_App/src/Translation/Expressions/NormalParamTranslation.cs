@@ -6,7 +6,7 @@ using Nodes;
 using Building;
 using CodeGen;
 using Functions;
-using Blocks2;
+using BlockComputations;
 
 namespace Translation.Expressions
 {

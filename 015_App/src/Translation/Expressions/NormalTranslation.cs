@@ -7,7 +7,7 @@ using Building;
 using CodeGen;
 using Functions;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 
 namespace Translation.Expressions
 {	

@@ -15,7 +15,7 @@ namespace Translation.Expressions
 	/// <summary>
 	/// Represents the Poisson random value computed within a block.
 	/// </summary>
-	public class PoissonBlock: Blocks2.SingleSpaceExpression
+	public class PoissonBlock: BlockComputations.SingleSpaceExpression
 	{
 		/// <summary>
 		/// The argument is the mean given to the Poisson block. Its result type is Double however

@@ -15,7 +15,7 @@ namespace Translation.Expressions
 	/// <summary>
 	/// Represents the Poisson random value with an optional second argument.
 	/// </summary>
-	public class PoissonInitialized: Blocks2.DoubleSpaceExpression
+	public class PoissonInitialized: BlockComputations.DoubleSpaceExpression
 	{
 		/// <summary>
 		/// The optional second argument lives in the base class as arg2. Instantiate and Reduce

@@ -15,7 +15,7 @@ namespace Translation.Expressions
 	/// <summary>
 	/// Represents the Poisson random parameter that depends on the mean parameter.
 	/// </summary>
-	public class PoissonParamStream: Blocks2.SpaceScopedExpression
+	public class PoissonParamStream: BlockComputations.SpaceScopedExpression
 	{
 		readonly Operand arg;
 		/// <summary>

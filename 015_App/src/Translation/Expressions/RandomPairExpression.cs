@@ -1,6 +1,6 @@
 namespace Translation.Expressions
 {
-	public partial class RandomPairExpression : Blocks2.SingleSpaceExpression
+	public partial class RandomPairExpression : BlockComputations.SingleSpaceExpression
 	{
 		private global::ExpressionTree.Operand csg;
 		private global::ExpressionTree.Operand csf;
