@@ -107,7 +107,7 @@ namespace Abstractions
         /// Occurs when an update is received.
         /// </summary>
         /// <param name="pa">The event data.</param>
-        protected override void OnUpdated(global::Auxiliaries2.UpdateEventArgs pa)
+        protected override void OnUpdated(global::SfmElements.UpdateEventArgs pa)
         {
             // As with Validated, the base handles the update before subscribers are told.
             base.OnUpdated(pa);

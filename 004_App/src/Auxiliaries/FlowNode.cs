@@ -2,7 +2,7 @@ using System;
 using Abstractions;
 using App.Overlays;
 using App.Series;
-using Auxiliaries2;
+using SfmElements;
 using Bindings;
 using Contracts;
 using SfmNodes;

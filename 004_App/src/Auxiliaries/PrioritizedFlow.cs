@@ -1,5 +1,5 @@
 using Abstractions;
-using Auxiliaries2;
+using SfmElements;
 using Contracts;
 
 namespace Auxiliaries {

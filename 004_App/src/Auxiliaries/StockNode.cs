@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Reflection;
 using Abstractions;
 using App.Layout;
-using Auxiliaries2;
+using SfmElements;
 using Captions;
 using Flows;
 using Model;

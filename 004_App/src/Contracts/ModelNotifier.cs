@@ -126,16 +126,16 @@ namespace Contracts
 		}
 
 		/// <summary>
-		/// The holder must be an Auxiliaries2.Equation, or the cast throws InvalidCastException
+		/// The holder must be an SfmElements.Equation, or the cast throws InvalidCastException
 		/// before any handler is added.
 		/// </summary>
 		private void AttachHolder(IStockHolder holder, bool notify)
 		{
 			if (holder != null)
 			{
-				((global::Auxiliaries2.Equation)holder).AddStarted(new EventHandler(this.OnHolderStarted));
-				((global::Auxiliaries2.Equation)holder).AddStopped(new EventHandler(this.OnHolderStopped));
-				((global::Auxiliaries2.Equation)holder).AddFailed(new EventHandler(this.OnHolderFailed));
+				((global::SfmElements.Equation)holder).AddStarted(new EventHandler(this.OnHolderStarted));
+				((global::SfmElements.Equation)holder).AddStopped(new EventHandler(this.OnHolderStopped));
+				((global::SfmElements.Equation)holder).AddFailed(new EventHandler(this.OnHolderFailed));
 				// Opened is raised only after all three holder handlers are in place.
 				this.OnOpened(CreateEventArgs(holder, notify));
 			}
@@ -149,9 +149,9 @@ namespace Contracts
 		{
 			if (holder != null)
 			{
-				((global::Auxiliaries2.Equation)holder).RemoveStarted(new EventHandler(this.OnHolderStarted));
-				((global::Auxiliaries2.Equation)holder).RemoveStopped(new EventHandler(this.OnHolderStopped));
-				((global::Auxiliaries2.Equation)holder).RemoveFailed(new EventHandler(this.OnHolderFailed));
+				((global::SfmElements.Equation)holder).RemoveStarted(new EventHandler(this.OnHolderStarted));
+				((global::SfmElements.Equation)holder).RemoveStopped(new EventHandler(this.OnHolderStopped));
+				((global::SfmElements.Equation)holder).RemoveFailed(new EventHandler(this.OnHolderFailed));
 				this.OnClosed(CreateEventArgs(holder, notify));
 			}
 		}

@@ -2,7 +2,7 @@ namespace Contracts {
     /// <summary>
     /// Gives typed access to the domain this source points at.
     /// </summary>
-    public class ShapeSource : Auxiliaries2.SourceBase {
+    public class ShapeSource : SfmElements.SourceBase {
         
         [System.Runtime.CompilerServices.SpecialName]
         public Model.Domain GetDomain() {

@@ -1,7 +1,7 @@
 using System;
 using App.Layout;
 using Arcs;
-using Auxiliaries2;
+using SfmElements;
 using Model;
 
 namespace Factories

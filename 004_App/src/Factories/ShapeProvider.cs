@@ -12,7 +12,7 @@ namespace Factories {
     public class ShapeProvider : Model.Template {
         
         public override Model.Domain Create() {
-            return new DomainLogger(new Auxiliaries2.ConnectorEnds(source, clone, context), context);
+            return new DomainLogger(new SfmElements.ConnectorEnds(source, clone, context), context);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using Arcs;
-using Auxiliaries2;
+using SfmElements;
 using Model;
 
 namespace Factories

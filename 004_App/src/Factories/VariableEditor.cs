@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 
 using App.Tree;
-using Auxiliaries2;
+using SfmElements;
 using RenreNex.UI.Equations;
 
 namespace Factories

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-using Auxiliaries2;
+using SfmElements;
 using Model;
 
 namespace Factories

@@ -2,7 +2,7 @@ using System;
 
 using App.Axes;
 using App.Panels;
-using Auxiliaries2;
+using SfmElements;
 
 namespace Flows {
 

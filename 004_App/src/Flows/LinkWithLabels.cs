@@ -1,6 +1,6 @@
 using System;
 
-using Auxiliaries2;
+using SfmElements;
 
 namespace Flows {
 

@@ -1,6 +1,6 @@
 using System;
 using App.Layout;
-using Auxiliaries2;
+using SfmElements;
 using Contracts;
 
 namespace Flows

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using App.Layout;
 using Arcs;
-using Auxiliaries2;
+using SfmElements;
 using Contracts;
 
 namespace Model

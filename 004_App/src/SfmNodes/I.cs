@@ -214,7 +214,7 @@ namespace App.Overlays
         public ActivatableItem(string name) : base(name)
         {
         }
-        protected override void OnAttach(global::Auxiliaries2.h owner)
+        protected override void OnAttach(global::SfmElements.h owner)
         {
             base.OnAttach(owner);
             this.A = base.Bg();
@@ -225,7 +225,7 @@ namespace App.Overlays
                 ((global::Contracts.S)this.A.B()).O();
             }
         }
-        protected override void OnDetach(global::Auxiliaries2.h owner)
+        protected override void OnDetach(global::SfmElements.h owner)
         {
             base.OnDetach(owner);
             if (this.A is not null)
@@ -702,7 +702,7 @@ namespace App.Overlays
         /// Returns null for any equation that is not an ExpressionBase, so callers can test one
         /// result for both cases.
         /// </summary>
-        protected static global::Contracts.N GetBindingOf(global::Auxiliaries2.Equation equation)
+        protected static global::Contracts.N GetBindingOf(global::SfmElements.Equation equation)
         {
             if (equation is not ExpressionBase)
             {

@@ -1,4 +1,4 @@
-using Auxiliaries2;
+using SfmElements;
 
 namespace Factories
 {

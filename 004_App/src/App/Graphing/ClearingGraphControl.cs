@@ -1,7 +1,7 @@
 using System;
 using Abstractions;
 using Arcs;
-using Auxiliaries2;
+using SfmElements;
 
 namespace App.Graphing
 {

@@ -1,5 +1,5 @@
 using App.Graphing;
-using Auxiliaries2;
+using SfmElements;
 
 namespace App.Series
 {

@@ -12,7 +12,7 @@ public abstract partial class ItemEditor : System.Windows.Controls.UserControl
     /// Compared by reference in SetModel, so assigning a different instance that is equal in
     /// content still raises both model events.
     /// </summary>
-    private Auxiliaries2.Equation myModel;
+    private SfmElements.Equation myModel;
 
     /// <summary>
     /// Title, subtitle and caption change only together through SetTitles and share one pair of
@@ -60,7 +60,7 @@ public abstract partial class ItemEditor : System.Windows.Controls.UserControl
     /// <summary>
     /// Gets the edited model.
     /// </summary>
-    public Auxiliaries2.Equation Model => myModel;
+    public SfmElements.Equation Model => myModel;
 
     /// <summary>
     /// Gets the title.
@@ -231,7 +231,7 @@ public abstract partial class ItemEditor : System.Windows.Controls.UserControl
     /// <summary>
     /// Sets the model.
     /// </summary>
-    internal void SetModel(Auxiliaries2.Equation value)
+    internal void SetModel(SfmElements.Equation value)
     {
         // Reference comparison means that passing null when the model is already null raises
         // nothing.

@@ -11,7 +11,7 @@ public abstract class ItemViewer : System.Windows.Controls.UserControl
     /// The model is compared by reference when set, so a distinct but equal instance still counts
     /// as a change.
     /// </summary>
-    private Auxiliaries2.Equation myModel;
+    private SfmElements.Equation myModel;
 
     /// <summary>
     /// These three are written only together in SetTitles and share the title events.
@@ -36,7 +36,7 @@ public abstract class ItemViewer : System.Windows.Controls.UserControl
     /// <summary>
     /// Gets the viewed model.
     /// </summary>
-    public Auxiliaries2.Equation Model => myModel;
+    public SfmElements.Equation Model => myModel;
 
     /// <summary>
     /// Gets the title.
@@ -115,7 +115,7 @@ public abstract class ItemViewer : System.Windows.Controls.UserControl
     /// <summary>
     /// Sets the model.
     /// </summary>
-    internal void SetModel(Auxiliaries2.Equation value)
+    internal void SetModel(SfmElements.Equation value)
     {
         // Passing the model already held, or null when none is held, raises no events.
         if (!ReferenceEquals(myModel, value)) {

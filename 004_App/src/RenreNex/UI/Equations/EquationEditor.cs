@@ -406,7 +406,7 @@ namespace RenreNex.UI.Equations
       // holds no model.
       if (this.IsVisible && this._model.Variable != null)
         {
-	  global::Auxiliaries2.Equation variable = this._model.Variable;
+	  global::SfmElements.Equation variable = this._model.Variable;
 	  this._equationPanelStub.IsEnabled = true;
 	  this._descriptionPanelStub.IsEnabled = true;
 	  this._variableEditor.SetModel (variable);
@@ -420,11 +420,11 @@ namespace RenreNex.UI.Equations
 	  this._equationPanelStub.IsEnabled = false;
 	  this._descriptionPanelStub.IsEnabled = false;
 	  // The casts pick the Equation overload of SetModel for the null argument.
-	  this._variableEditor.SetModel ((global::Auxiliaries2.Equation)null);
-	  this._variableEditor.Model.SetModel ((global::Auxiliaries2.Equation)null);
-	  this._equationPanelStub.SetModel ((global::Auxiliaries2.Equation)null);
-	  this._descriptionPanel.SetModel ((global::Auxiliaries2.Equation)null);
-	  this._descriptionPanelStub.SetModel ((global::Auxiliaries2.Equation)null);
+	  this._variableEditor.SetModel ((global::SfmElements.Equation)null);
+	  this._variableEditor.Model.SetModel ((global::SfmElements.Equation)null);
+	  this._equationPanelStub.SetModel ((global::SfmElements.Equation)null);
+	  this._descriptionPanel.SetModel ((global::SfmElements.Equation)null);
+	  this._descriptionPanelStub.SetModel ((global::SfmElements.Equation)null);
 	}
       // Must balance the Activate above on every path; if the count is left above zero,
       // RefreshCanApply stops updating the flag and the Apply button.

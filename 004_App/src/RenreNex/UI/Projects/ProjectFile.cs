@@ -16,7 +16,7 @@ using RenreNex.UI.Utils;
 using App.Layout;
 using App.Tree;
 using Collections;
-using Auxiliaries2;
+using SfmElements;
 using Model;
 
 namespace RenreNex.UI.Projects

@@ -12,7 +12,7 @@ using RenreNex.UI.Domains;
 using App.Tree;
 using App.Layout;
 using Arcs;
-using Auxiliaries2;
+using SfmElements;
 using Bindings;
 using Factories;
 using Model;

@@ -371,7 +371,7 @@ namespace RenreNex.Diagrams.Equations.Nodes
         {
             // The key pairs the model's scope with its name. It dereferences GetModel(), so it
             // needs a model.
-            return new global::Auxiliaries2.CompositeKey(this.GetModel().GetScope(), this.GetModel().GetName());
+            return new global::SfmElements.CompositeKey(this.GetModel().GetScope(), this.GetModel().GetName());
         }
     }
 }

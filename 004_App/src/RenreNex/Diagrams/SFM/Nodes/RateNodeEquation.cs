@@ -1,7 +1,7 @@
 using System;
 using System.Resources;
 using Auxiliaries;
-using Auxiliaries2;
+using SfmElements;
 using Bindings;
 using Contracts;
 using SfmNodes;

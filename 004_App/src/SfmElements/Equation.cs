@@ -1,6 +1,6 @@
 using System;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// The equation of a variable of the model: its name, the expression that defines it,

@@ -2,7 +2,7 @@ using App.Layout;
 using Captions;
 using Model;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// Describes the rate node.

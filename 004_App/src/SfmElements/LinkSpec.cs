@@ -1,17 +1,17 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Here the component array is built in the instance constructor. Only the one static instance
     /// is created, so the array is still shared.
     /// </summary>
     public class LinkSpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.LinkSpec instance;
+        private static readonly global::SfmElements.LinkSpec instance;
         private readonly global::Model.IDescribable[] components;
 
         private LinkSpec() {
             components = new global::Model.IDescribable[] { global::Captions.SimpleGateFactory.Instance2 };
         }
 
-        public static global::Auxiliaries2.LinkSpec Instance() {
+        public static global::SfmElements.LinkSpec Instance() {
             return instance;
         }
 
@@ -28,7 +28,7 @@ namespace Auxiliaries2 {
         }
 
         static LinkSpec() {
-            instance = new global::Auxiliaries2.LinkSpec();
+            instance = new global::SfmElements.LinkSpec();
         }
     }
 }

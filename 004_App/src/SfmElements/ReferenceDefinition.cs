@@ -2,7 +2,7 @@ using Captions;
 using Flows;
 using Model;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// Describes the reference node.

@@ -1,7 +1,7 @@
 using App.Axes;
 using Model;
 
-namespace Auxiliaries2 {
+namespace SfmElements {
 
 	/// <summary>
 	/// Represents an element with a view.

@@ -1,12 +1,12 @@
-namespace Auxiliaries2
+namespace SfmElements
 {
     public class SfmStock : global::Model.NodeDescriptor
     {
-        private static readonly global::Auxiliaries2.SfmStock instance;
+        private static readonly global::SfmElements.SfmStock instance;
 
         private static readonly global::Model.IDescribable[] components;
 
-        public static global::Auxiliaries2.SfmStock Instance
+        public static global::SfmElements.SfmStock Instance
         {
             get
             {
@@ -47,7 +47,7 @@ namespace Auxiliaries2
         {
             // The static constructor runs once, before Instance is first read, so every reader
             // gets this same object.
-            instance = new global::Auxiliaries2.SfmStock();
+            instance = new global::SfmElements.SfmStock();
             // These four builders make the element's diagram parts. Components hands out this one
             // array every time, so writing into it changes it for all callers.
             components = new global::Model.IDescribable[]{global::Captions.ManagedLayerFactory.Instance14, global::Captions.ReturnBranchFactory.Instance10, global::App.Layout.DescribedItemFactory.Instance, global::Flows.StockFactory.Instance};

@@ -1,16 +1,16 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Single shared descriptor. Its component array is built once in the static constructor and
     /// shared by all callers.
     /// </summary>
     public class PolaritySpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.PolaritySpec instance;
+        private static readonly global::SfmElements.PolaritySpec instance;
         private static readonly global::Model.IDescribable[] components;
 
         private PolaritySpec() : base() {
         }
 
-        public static global::Auxiliaries2.PolaritySpec Instance() {
+        public static global::SfmElements.PolaritySpec Instance() {
             return instance;
         }
 
@@ -27,7 +27,7 @@ namespace Auxiliaries2 {
         }
 
         static PolaritySpec() {
-            instance = new global::Auxiliaries2.PolaritySpec();
+            instance = new global::SfmElements.PolaritySpec();
             components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.LoopFactory.Instance5 };
         }
     }

@@ -1,9 +1,9 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Single descriptor with three components, built once in the static constructor.
     /// </summary>
     public class RateSpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.RateSpec instance;
+        private static readonly global::SfmElements.RateSpec instance;
         private static readonly global::Model.IDescribable[] components;
 
         private RateSpec() {
@@ -22,7 +22,7 @@ namespace Auxiliaries2 {
         }
 
         static RateSpec() {
-            instance = new global::Auxiliaries2.RateSpec();
+            instance = new global::SfmElements.RateSpec();
             components = new global::Model.IDescribable[] { global::Captions.GatedLayerFactory.Instance7, global::App.Layout.ImageItemFactory.Instance, global::App.Layout.DescribedItemFactory.Instance };
         }
     }

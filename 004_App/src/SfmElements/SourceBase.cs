@@ -1,4 +1,4 @@
-namespace Auxiliaries2
+namespace SfmElements
 {
     /// <summary>
     /// The data of a change of an item of a list.

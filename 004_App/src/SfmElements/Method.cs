@@ -1,4 +1,4 @@
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// The texts an equation is shown with.

@@ -1,16 +1,16 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Single shared descriptor. Its component array is built once in the static constructor and
     /// shared by all callers.
     /// </summary>
     public class NameSpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.NameSpec instance;
+        private static readonly global::SfmElements.NameSpec instance;
         private static readonly global::Model.IDescribable[] components;
 
         private NameSpec() {
         }
 
-        public static global::Auxiliaries2.NameSpec Instance() {
+        public static global::SfmElements.NameSpec Instance() {
             return instance;
         }
 
@@ -27,7 +27,7 @@ namespace Auxiliaries2 {
         }
 
         static NameSpec() {
-            instance = new global::Auxiliaries2.NameSpec();
+            instance = new global::SfmElements.NameSpec();
             components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.FlowHost.Instance3 };
         }
     }

@@ -1,6 +1,6 @@
 using Abstractions;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// Represents an auxiliary variable that notifies about its changes.

@@ -1,4 +1,4 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     using App.Graphing;
     using Captions;
     using Contracts;

@@ -3,7 +3,7 @@ using Captions;
 using Flows;
 using Model;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
     /// <summary>
     /// Describes the link node.

@@ -1,4 +1,4 @@
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// An object that stands for the equation of a variable, so that what selects it selects

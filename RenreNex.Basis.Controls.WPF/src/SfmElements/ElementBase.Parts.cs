@@ -2,7 +2,7 @@ using App.Axes;
 using App.Panels;
 using Model;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	public abstract partial class ElementBase
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace Auxiliaries2
+namespace SfmElements
 {
 	/// <summary>
 	/// The variation an equation takes part in: its name, the expression it varies by, and its

@@ -1,4 +1,4 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     using Abstractions;
     using App.Graphing;
     using Captions;
@@ -343,7 +343,7 @@ namespace Auxiliaries2 {
 
 namespace Flows {
     using App.Graphing;
-    using Auxiliaries2;
+    using SfmElements;
     using Contracts;
     using System;
     using System.Collections;
@@ -755,7 +755,7 @@ namespace Flows {
     }
 }
 
-namespace Auxiliaries2 {
+namespace SfmElements {
     using Abstractions;
 
     public class FlowTypeOne : ChangeNotifier
@@ -766,7 +766,7 @@ namespace Auxiliaries2 {
     }
 }
 
-namespace Auxiliaries2 {
+namespace SfmElements {
     using Abstractions;
 
     public class FlowTypeTwo : ChangeNotifier
@@ -777,7 +777,7 @@ namespace Auxiliaries2 {
     }
 }
 
-namespace Auxiliaries2 {
+namespace SfmElements {
     using Abstractions;
 
     public class FlowTypeThree : ChangeNotifier

@@ -1,16 +1,16 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Single shared descriptor. Its component array is built once in the static constructor and
     /// shared by all callers.
     /// </summary>
     public class FlowSpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.FlowSpec instance;
+        private static readonly global::SfmElements.FlowSpec instance;
         private static readonly global::Model.IDescribable[] components;
 
         private FlowSpec() {
         }
 
-        public static global::Auxiliaries2.FlowSpec Instance() {
+        public static global::SfmElements.FlowSpec Instance() {
             return instance;
         }
 
@@ -27,7 +27,7 @@ namespace Auxiliaries2 {
         }
 
         static FlowSpec() {
-            instance = new global::Auxiliaries2.FlowSpec();
+            instance = new global::SfmElements.FlowSpec();
             components = new global::Model.IDescribable[] { global::Captions.BasicLayerFactory.Instance, global::Flows.FlowModelFactory.Instance };
         }
     }

@@ -1,16 +1,16 @@
-namespace Auxiliaries2 {
+namespace SfmElements {
     /// <summary>
     /// Single shared descriptor. Its component array is built once in the static constructor and
     /// shared by all callers.
     /// </summary>
     public class ReferenceSpec : global::Model.NodeDescriptor {
-        private static readonly global::Auxiliaries2.ReferenceSpec instance;
+        private static readonly global::SfmElements.ReferenceSpec instance;
         private static readonly global::Model.IDescribable[] components;
 
         private ReferenceSpec() {
         }
 
-        public static global::Auxiliaries2.ReferenceSpec Instance() {
+        public static global::SfmElements.ReferenceSpec Instance() {
             return instance;
         }
 
@@ -27,7 +27,7 @@ namespace Auxiliaries2 {
         }
 
         static ReferenceSpec() {
-            instance = new global::Auxiliaries2.ReferenceSpec();
+            instance = new global::SfmElements.ReferenceSpec();
             components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.ShuntFactory.Instance8 };
         }
     }
