@@ -8,7 +8,7 @@ namespace Commands
 
 	using App.Contexts;
 
-	using Commands2;
+	using EditActions;
 
 	using Core;
 

@@ -5,7 +5,7 @@ using global::System.Text;
 
 namespace Core
 {
-    public delegate void NestedChangedHandler(object sender, global::Commands2.ToggleItem e);
+    public delegate void NestedChangedHandler(object sender, global::EditActions.ToggleItem e);
 
     public delegate void ItemAddedHandler(object sender, NodeEventArgs e);
 

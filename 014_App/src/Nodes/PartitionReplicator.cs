@@ -1,7 +1,7 @@
 using System;
 
 using App.Adapters;
-using Commands2;
+using EditActions;
 using Core;
 using Wrappers;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Core;
 using Nodes;
-using Commands2;
+using EditActions;
 
 namespace Wrappers
 {

@@ -1,6 +1,6 @@
 using App.Adapters;
 using App.Rules;
-using Commands2;
+using EditActions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

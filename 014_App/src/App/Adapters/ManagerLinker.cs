@@ -1,4 +1,4 @@
-using Commands2;
+using EditActions;
 using System;
 
 namespace App.Adapters

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Reflection;
 using App.Core;
-using Commands2;
+using EditActions;
 using Wrappers;
 
 namespace App.Adapters

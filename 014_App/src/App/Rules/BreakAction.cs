@@ -5,7 +5,7 @@ namespace App.Rules
     /// <summary>
     /// Subclass of the group close; RemoveTrailingBreaks removes a trailing one from the history.
     /// </summary>
-    public class BreakAction : Commands2.GroupCloseAction
+    public class BreakAction : EditActions.GroupCloseAction
     {
         public override String ToString() =>
             "Breaking";

@@ -2,7 +2,7 @@ using Adapters;
 using App.Adapters;
 using App.Contexts;
 using App.Events;
-using Commands2;
+using EditActions;
 using Wrappers;
 
 namespace App.Rules;

@@ -2,7 +2,7 @@ using Adapters;
 using App.Adapters;
 using App.Events;
 using App.Rules;
-using Commands2;
+using EditActions;
 using Wrappers;
 
 namespace App.Controls.Base;

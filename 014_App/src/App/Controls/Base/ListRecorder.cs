@@ -3,7 +3,7 @@ using App.Adapters;
 using App.Contexts;
 using App.Events;
 using App.Rules;
-using Commands2;
+using EditActions;
 using Core;
 using Wrappers;
 

@@ -3,7 +3,7 @@ using Core;
 using Nodes;
 using Wrappers;
 
-namespace Commands2
+namespace EditActions
 {
 	/// <summary>
     /// A recording node that belongs to a record list.

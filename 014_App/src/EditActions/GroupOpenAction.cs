@@ -1,6 +1,6 @@
 using System;
 
-namespace Commands2
+namespace EditActions
 {
     public class GroupOpenAction : Wrappers.EditAction
     {

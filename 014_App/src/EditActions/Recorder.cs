@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// Wraps another history. It marks top-level step boundaries: groups raise opened and closed

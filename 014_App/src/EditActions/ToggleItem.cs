@@ -1,7 +1,7 @@
 using Core;
 using Wrappers;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// A paired layout item that carries a flag which, once cleared, stays cleared.

@@ -5,7 +5,7 @@ using Core;
 using Nodes;
 using Wrappers;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// A node list that records each add, remove and move as an undoable command while its recorder

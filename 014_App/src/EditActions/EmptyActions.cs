@@ -1,6 +1,6 @@
 using System;
 
-namespace Commands2
+namespace EditActions
 {
     // MARK: - Empty Post-Action
     public class EmptyPostAction : Wrappers.EditAction

@@ -2,7 +2,7 @@ using App.Adapters;
 using Wrappers;
 using System;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// Adds named operations: each operation is recorded as a group holding a start and an end

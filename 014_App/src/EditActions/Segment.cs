@@ -1,7 +1,7 @@
 using App.Adapters;
 using Wrappers;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// Event data for one segment of a series: its index plus four numeric positions along it.

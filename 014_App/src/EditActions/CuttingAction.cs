@@ -1,6 +1,6 @@
 using System;
 
-namespace Commands2
+namespace EditActions
 {
     /// <summary>
     /// Marker only; replaying it always throws. Push reacts to it by flagging that the history must

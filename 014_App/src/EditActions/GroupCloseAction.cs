@@ -1,7 +1,7 @@
 using Wrappers;
 using System;
 
-namespace Commands2
+namespace EditActions
 {
     public class GroupCloseAction : EditAction
     {
