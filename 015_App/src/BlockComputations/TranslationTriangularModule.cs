@@ -262,7 +262,7 @@ namespace BlockComputations
         public override Expression GetStatements()
         {
             // The runtime function gets only the three arguments, not the unit.
-            return new App.Functions2.TriangularOptionalFunction(this.min, this.median, this.max);
+            return new App.FunctionTerms.TriangularOptionalFunction(this.min, this.median, this.max);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using ModelGraph;
 using Scoping;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 using ExpressionBase = App.Blocks.ExpressionBase;
-using TriangularOptionalFunction = App.Functions2.TriangularOptionalFunction;
+using TriangularOptionalFunction = App.FunctionTerms.TriangularOptionalFunction;
 
 namespace BlockComputations;
 

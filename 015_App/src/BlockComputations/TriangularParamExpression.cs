@@ -8,7 +8,7 @@ using CodeDomAdapters;
 using Core;
 using ModelGraph;
 using Scoping;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace BlockComputations;

@@ -4,7 +4,7 @@ using System.CodeDom;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;

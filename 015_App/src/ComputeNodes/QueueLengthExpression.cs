@@ -4,7 +4,7 @@ using Core;
 using ModelGraph;
 using CodeDomAdapters;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using ModelExpressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

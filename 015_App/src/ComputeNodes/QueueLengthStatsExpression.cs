@@ -6,7 +6,7 @@ using CodeDomAdapters;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using ModelExpressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

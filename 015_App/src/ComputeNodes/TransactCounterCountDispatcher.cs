@@ -18,7 +18,7 @@ namespace ComputeNodes
 
 		public override Expression Derivative(DataUnit unit)
 		{
-			return new App.Functions2.ConstantReturn(0).Derivative(unit);
+			return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
 		}
 
 		public override Expression Gradient(DataUnit unit)

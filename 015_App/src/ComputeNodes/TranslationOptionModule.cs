@@ -5,7 +5,7 @@ using App.Blocks;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;

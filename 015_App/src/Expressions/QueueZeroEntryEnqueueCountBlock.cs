@@ -17,7 +17,7 @@ namespace Expressions
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using CacheMetricExpressions;
 using App.Expressions;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using ComputeNodes;
 using Models;
 

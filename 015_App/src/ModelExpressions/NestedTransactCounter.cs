@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using App.Expressions;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeDomAdapters;
 using ComputeNodes;
 using ModelGraph;

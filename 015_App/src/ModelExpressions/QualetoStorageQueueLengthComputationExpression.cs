@@ -26,7 +26,7 @@ namespace ModelExpressions
         public override Expression Derivative(DataUnit unit)
         {
 			Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn (0).Derivative (unit);
+            return new App.FunctionTerms.ConstantReturn (0).Derivative (unit);
         }
 
         public override Expression Gradient(DataUnit unit)

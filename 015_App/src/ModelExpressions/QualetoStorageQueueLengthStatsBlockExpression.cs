@@ -25,7 +25,7 @@ namespace ModelExpressions
         public override Expression Derivative(DataUnit unit)
         {
 			Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Facility.ChoiceExpression (new App.Evaluation.EmptyValueTerm (), new App.Functions2.ConstantReturn (0)).Derivative (unit);
+            return new App.Facility.ChoiceExpression (new App.Evaluation.EmptyValueTerm (), new App.FunctionTerms.ConstantReturn (0)).Derivative (unit);
         }
 
         public override Expression Gradient(DataUnit unit)

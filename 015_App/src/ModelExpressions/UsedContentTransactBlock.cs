@@ -1,7 +1,7 @@
 using System.CodeDom;
 using System.Diagnostics;
 using App.Expressions;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;

@@ -2,7 +2,7 @@ using System;
 using App.Evaluation;
 using App.Facility;
 using App.Functions;
-using App.Functions2;
+using App.FunctionTerms;
 using Blocks;
 using Comparisons;
 using ModelGraph;

@@ -26,7 +26,7 @@ namespace App.Blocks {
 		}
 
 		public override CodeGenerator Append (DataUnit scope) {
-			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyValueTerm (), new global::App.Functions2.ConstantReturn (0))).Append (scope);
+			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyValueTerm (), new global::App.FunctionTerms.ConstantReturn (0))).Append (scope);
 		}
 
 		public override CodeGenerator Prepend (DataUnit scope) {

@@ -29,7 +29,7 @@ namespace App.Blocks {
 		/// zero.
 		/// </summary>
 		public override CodeGenerator Append (DataUnit scope) {
-			return new IExpressionEmitter (new global::App.Functions2.ConstantReturn (0)).Append (scope);
+			return new IExpressionEmitter (new global::App.FunctionTerms.ConstantReturn (0)).Append (scope);
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace App.Blocks {
 		public override CodeGenerator Append (DataUnit scope) {
 			// The appended contribution pairs empty statistics with the constant 0, so the
 			// statistics start out empty.
-			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyValueTerm (), new global::App.Functions2.ConstantReturn (0))).Append (scope);
+			return new IExpressionEmitter (new global::App.Facility.ChoiceExpression (new global::App.Evaluation.EmptyValueTerm (), new global::App.FunctionTerms.ConstantReturn (0))).Append (scope);
 		}
 
 		public override CodeGenerator Prepend (DataUnit scope) {
@@ -486,7 +486,7 @@ namespace App.Blocks {
 		}
 
 		public override CodeGenerator Append (DataUnit scope) {
-			return new IExpressionEmitter (new global::App.Functions2.ConstantReturn (0)).Append (scope);
+			return new IExpressionEmitter (new global::App.FunctionTerms.ConstantReturn (0)).Append (scope);
 		}
 
 		public override CodeGenerator Prepend (DataUnit scope) {

@@ -96,7 +96,7 @@ namespace App.Blocks
 			return new ComputeNodes.IExpressionEmitter (
 				new App.Facility.ChoiceExpression (
 					new App.Evaluation.EmptyValueTerm (),
-					new App.Functions2.ConstantReturn (0)))
+					new App.FunctionTerms.ConstantReturn (0)))
 				.Append (unit);
 		}
 

@@ -7,7 +7,7 @@ using CodeDomAdapters;
 using CacheMetricExpressions;
 using ComputeNodes;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Streams;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

@@ -2,7 +2,7 @@ using System.CodeDom;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;

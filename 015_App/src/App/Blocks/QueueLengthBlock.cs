@@ -62,7 +62,7 @@ namespace App.Blocks
 		/// </summary>
 		public override CodeGenerator Append (DataUnit unit)
 		{
-			return new ComputeNodes.IExpressionEmitter (new App.Functions2.ConstantReturn (0)).Append (unit);
+			return new ComputeNodes.IExpressionEmitter (new App.FunctionTerms.ConstantReturn (0)).Append (unit);
 		}
 
 		public override CodeGenerator Prepend (DataUnit unit)

@@ -1,6 +1,6 @@
 using System.CodeDom;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;

@@ -19,7 +19,7 @@ namespace App.Evaluation
 			// builds.
 			System.Diagnostics.Trace.Assert(!info.GetContext().IsTransactSpace() || info.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 			// Evaluation returns the constant zero instead of a stream.
-			return (new App.Functions2.ConstantReturn(0)).Derivative(info);
+			return (new App.FunctionTerms.ConstantReturn(0)).Derivative(info);
 		}
 
 		public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit info)

@@ -20,7 +20,7 @@ namespace App.Evaluation
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)

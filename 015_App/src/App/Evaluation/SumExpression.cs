@@ -30,7 +30,7 @@ namespace App.Evaluation
 		{
 			if (this.items.Length == 0)
 			{
-				return new App.Functions2.ConstantReturn(0);
+				return new App.FunctionTerms.ConstantReturn(0);
 			}
 			Expression result = this.items[0];
 			for (int i = 1; i < this.items.Length; i++)

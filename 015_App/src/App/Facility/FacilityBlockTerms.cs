@@ -24,7 +24,7 @@ namespace App.Facility
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(ba);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace App.Facility
         {
             System.Diagnostics.Trace.Assert(!ba.GetContext().IsTransactSpace() || ba.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
 
-            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(ba);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
@@ -120,7 +120,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Derivative(ba);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
@@ -220,7 +220,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(ba);
+            return new ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.FunctionTerms.ConstantReturn(0)).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)

@@ -7,7 +7,7 @@ using Model;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using App.Streams;
-using App.Functions2;
+using App.FunctionTerms;
 
 namespace App.Functions
 {

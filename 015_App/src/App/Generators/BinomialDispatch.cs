@@ -159,12 +159,12 @@ namespace App.Generators
 		        CodeExpression itemReadMethodExpr;
 		        // A constant count is folded to an int at generation time, so no rounding code is
 		        // emitted.
-		        if (countArg is global::App.Functions2.ConstantReturn || countArg is global::ComputeNodes.DoubleValueTerm)
+		        if (countArg is global::App.FunctionTerms.ConstantReturn || countArg is global::ComputeNodes.DoubleValueTerm)
 		        {
 		            // A double constant is rounded with Math.Round, which rounds halves to even,
 		            // so 2.5 becomes 2 and 3.5 becomes 4.
-		            int initIntValue = (countArg is global::App.Functions2.ConstantReturn) ?
-		                (countArg as global::App.Functions2.ConstantReturn).Value  :
+		            int initIntValue = (countArg is global::App.FunctionTerms.ConstantReturn) ?
+		                (countArg as global::App.FunctionTerms.ConstantReturn).Value  :
 		                (int) Math.Round ((countArg as global::ComputeNodes.DoubleValueTerm).GetValue ());
 		
 		            // The first argument is cast to the rounding operator interface; an argument

@@ -193,12 +193,12 @@ namespace App.Generators
 		        CodeExpression countExpr;
 		        // A constant count becomes an int literal at generation time; otherwise rounding
 		        // is emitted into the generated code.
-		        if (countArg is global::App.Functions2.ConstantReturn || countArg is global::ComputeNodes.DoubleValueTerm)
+		        if (countArg is global::App.FunctionTerms.ConstantReturn || countArg is global::ComputeNodes.DoubleValueTerm)
 		        {
 		            // Math.Round rounds halves to even, so a constant of 2.5 gives 2 and 3.5 gives
 		            // 4.
-		            int countValue = (countArg is global::App.Functions2.ConstantReturn) ?
-		                (countArg as global::App.Functions2.ConstantReturn).Value  :
+		            int countValue = (countArg is global::App.FunctionTerms.ConstantReturn) ?
+		                (countArg as global::App.FunctionTerms.ConstantReturn).Value  :
 		                (int) Math.Round ((countArg as global::ComputeNodes.DoubleValueTerm).GetValue ());
 
 		            countExpr = new CodePrimitiveExpression (countValue);

@@ -217,7 +217,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.FunctionTerms.ConstantReturn(0)).Derivative(unit);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit unit)
@@ -468,7 +468,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.Functions2.ConstantReturn(0)).Derivative(unit);
+            return new App.Facility.ChoiceExpression(new App.Evaluation.EmptyValueTerm(), new App.FunctionTerms.ConstantReturn(0)).Derivative(unit);
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>
@@ -709,7 +709,7 @@ namespace App.Streams
         public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit)
         {
             System.Diagnostics.Trace.Assert(unit.GetContext().IsTransactSpace().Equals(false) || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
-            return new App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         /// <summary>

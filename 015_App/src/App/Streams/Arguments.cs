@@ -52,7 +52,7 @@ namespace Expressions {
             // Both forms require a pinned context; Expressions2 routes only pinned contexts here.
             global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
             // The derivative of an enqueue count is always the constant 0.
-            return new global::App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new global::App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
         public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             global::System.Diagnostics.Trace.Assert (unit.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");

@@ -140,7 +140,7 @@ namespace App.Streams {
             Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
             // Yields the Derivative of a zero constant, matching the NaN case used for residence
             // time.
-            return new global::App.Functions2.ConstantReturn(0).Derivative(unit);
+            return new global::App.FunctionTerms.ConstantReturn(0).Derivative(unit);
         }
 
         public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {

@@ -3,7 +3,7 @@ using System.CodeDom;
 using App.Evaluation;
 using App.Expressions;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;

@@ -3,7 +3,7 @@ using App.Blocks;
 using App.Evaluation;
 using App.Expressions;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeDomAdapters;
 using ModelGraph;
 using Expressions;

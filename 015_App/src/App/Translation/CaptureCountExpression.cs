@@ -2,7 +2,7 @@ using System.CodeDom;
 
 using App.CodeGeneration;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;

@@ -4,7 +4,7 @@ using System.CodeDom;
 using App.Blocks;
 using App.CodeGeneration;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
@@ -383,9 +383,9 @@ namespace Simulation.Expressions
 
 		public override Expression GetStatements ()
 		{
-			// The stage uses the ErlangParam from App.Functions2, not this class, so the name must
+			// The stage uses the ErlangParam from App.FunctionTerms, not this class, so the name must
 			// stay qualified.
-			return new App.Functions2.ErlangParam (fMean, fName);
+			return new App.FunctionTerms.ErlangParam (fMean, fName);
 		}
 
 		public override string ToString()

@@ -3,7 +3,7 @@ using System.Diagnostics;
 
 using App.Blocks;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;

@@ -2,7 +2,7 @@ using System.CodeDom;
 
 using App.Blocks;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;

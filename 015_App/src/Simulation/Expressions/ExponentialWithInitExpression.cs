@@ -1,7 +1,7 @@
 using System.CodeDom;
 
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;

@@ -1,4 +1,4 @@
-namespace App.Functions2
+namespace App.FunctionTerms
 {
 	/// <summary>
 	/// Delegating-process form of erlang, with both arguments handed to the parameter generator.

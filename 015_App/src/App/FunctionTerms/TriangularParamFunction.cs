@@ -1,4 +1,4 @@
-namespace App.Functions2
+namespace App.FunctionTerms
 {
 	/// <summary>
 	/// The random parameter of the triangular distribution, drawn once per run:

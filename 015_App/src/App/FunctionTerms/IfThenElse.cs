@@ -6,7 +6,7 @@ using CodeDomAdapters;
 using Core;
 using ModelGraph;
 
-namespace App.Functions2;
+namespace App.FunctionTerms;
 
 /// <summary>
 /// Inline conditional that needs an optional predicate and two branch types that intersect with the

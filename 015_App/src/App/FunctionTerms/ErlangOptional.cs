@@ -1,4 +1,4 @@
-namespace App.Functions2
+namespace App.FunctionTerms
 {
 	using ModelGraph = global::ModelGraph;
 	/// <summary>

@@ -8,7 +8,7 @@ using Core;
 using ModelGraph;
 using Model;
 
-namespace App.Functions2;
+namespace App.FunctionTerms;
 
 /// <summary>
 /// Integer literal node. It is its own result when evaluated or probed, and its type is always

@@ -1,4 +1,4 @@
-namespace App.Functions2
+namespace App.FunctionTerms
 {
 	/// <summary>
 	/// Wraps the two-argument erlang call as a generator block, used when the expression is

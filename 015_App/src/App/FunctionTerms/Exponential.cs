@@ -1,4 +1,4 @@
-namespace App.Functions2
+namespace App.FunctionTerms
 {
 	/// <summary>
 	/// Generator-block form of exponential, taking a single argument.
