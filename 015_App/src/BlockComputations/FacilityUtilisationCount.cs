@@ -31,7 +31,7 @@ namespace BlockComputations
 		{
 			// Simplifying drops the facility argument and resolves a wrapper around the integer
 			// constant 0 in the same unit.
-			global::ExpressionTree.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)));
+			global::ExpressionTree.ExpressionNode tmp = new global::StreamAndUnlinkExpressions.g ((global::ExpressionTree.Operand)(new global::TypedExpressions.IntConstantExpression (0)));
 			return tmp.Generate (unit);
 		}
 		/// <summary>

@@ -36,7 +36,7 @@ namespace BlockComputations
 				 ((global::ExpressionTree.Operand)
 				  (new global::Blocks.IntTimingStatsAddBlock
 				   (sample,
-				    (global::ExpressionTree.Operand)(new global::Expressions2.IntConstantExpression (0)))));
+				    (global::ExpressionTree.Operand)(new global::TypedExpressions.IntConstantExpression (0)))));
 			
 			// Resolving happens on the wrapper, so what comes back is whatever g yields in this
 			// unit.

@@ -49,7 +49,7 @@ namespace BlockComputations
             // The queue operand is ignored. The value is 0 added to EmptyTimingStats, built as an
             // IntTimingStatsAddBlock, so the result has the timing-stats shape.
             return new StreamAndUnlinkExpressions.ReturnExpression(
-                new Blocks.IntTimingStatsAddBlock(new F.EmptyTimingStats(), new Expressions2.IntConstantExpression(0))).Generate(context);
+                new Blocks.IntTimingStatsAddBlock(new F.EmptyTimingStats(), new TypedExpressions.IntConstantExpression(0))).Generate(context);
         }
 
         /// <summary>

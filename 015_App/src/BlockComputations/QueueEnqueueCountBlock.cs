@@ -47,7 +47,7 @@ namespace BlockComputations
         public override ExpressionNode Generate(EvalContext context)
         {
             // The queue operand is ignored here: the generated value is always the constant 0.
-            return new StreamAndUnlinkExpressions.ReturnExpression(new Expressions2.IntConstantExpression(0)).Generate(context);
+            return new StreamAndUnlinkExpressions.ReturnExpression(new TypedExpressions.IntConstantExpression(0)).Generate(context);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace BlockComputations
         {
             // The queue operand is ignored here: the generated value is always the constant 0, as
             // for the other count properties.
-            return new StreamAndUnlinkExpressions.ReturnExpression(new Expressions2.IntConstantExpression(0)).Generate(context);
+            return new StreamAndUnlinkExpressions.ReturnExpression(new TypedExpressions.IntConstantExpression(0)).Generate(context);
         }
 
         /// <summary>

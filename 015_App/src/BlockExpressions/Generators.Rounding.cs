@@ -18,7 +18,7 @@ using App.Expressions;
 using Blocks;
 using BlockComputations;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using TriangularParamExpressions;
 
 namespace BlockExpressions

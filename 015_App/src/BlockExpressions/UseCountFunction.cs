@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using App.Expressions;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using Model;
 using Operands;
 using StreamAndUnlinkExpressions;

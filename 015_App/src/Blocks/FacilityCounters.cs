@@ -5,7 +5,7 @@ using ExpressionTree;
 using F;
 using ExpressionErrors;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using App.Expressions;
 using App.Translation;
 using BlockExpressions;

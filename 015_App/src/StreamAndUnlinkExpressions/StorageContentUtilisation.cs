@@ -23,7 +23,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			// The entity plays no part in reduction. The result is always the integer constant 0
 			// under TimeBound, evaluated with the context argument.
-			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::Expressions2.IntConstantExpression(0)).F(context);
+			return (global::ExpressionTree.ExpressionNode) new global::TimeBound((global::ExpressionTree.Operand) new global::TypedExpressions.IntConstantExpression(0)).F(context);
 		}
 		public override global::ExpressionTree.ExpressionNode GenerateChained(global::ExpressionSemantics.EvalContext context)
 		{

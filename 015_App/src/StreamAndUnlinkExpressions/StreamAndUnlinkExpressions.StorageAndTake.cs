@@ -22,7 +22,7 @@ public StorageContentUtilisationStats (global::ExpressionTree.Operand operand) {
  this.operand = operand;
 }
 public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
- return new global::TimeBound (new global::Blocks.IntTimingStatsAddBlock (new global::F.EmptyIntTimingStats (), new global::Expressions2.IntConstantExpression (((int) (0)))))
+ return new global::TimeBound (new global::Blocks.IntTimingStatsAddBlock (new global::F.EmptyIntTimingStats (), new global::TypedExpressions.IntConstantExpression (((int) (0)))))
 .Resolve (context);
 }
 public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
@@ -111,7 +111,7 @@ public StorageQueueLength (global::ExpressionTree.Operand operand) {
  this.operand = operand;
 }
 public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
- return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
+ return new global::TimeBound (new global::TypedExpressions.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
 public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {
@@ -202,7 +202,7 @@ public StorageUsedContent (global::ExpressionTree.Operand operand) {
  this.operand = operand;
 }
 public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext context) {
- return new global::TimeBound (new global::Expressions2.IntConstantExpression (((int) (0))))
+ return new global::TimeBound (new global::TypedExpressions.IntConstantExpression (((int) (0))))
 .Resolve (context);
 }
 public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext context) {

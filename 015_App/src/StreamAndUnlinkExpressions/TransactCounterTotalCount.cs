@@ -36,7 +36,7 @@ namespace StreamAndUnlinkExpressions
 		{
 			// Resolving stands in a time-bound integer constant 0 for the total count, the same as
 			// for count.
-			return new TimeBound (new Expressions2.IntConstantExpression (0)).Resolve (unit);
+			return new TimeBound (new TypedExpressions.IntConstantExpression (0)).Resolve (unit);
 		}
 		
 		public override ExpressionTree.ExpressionNode GenerateChained (ExpressionSemantics.EvalContext unit)

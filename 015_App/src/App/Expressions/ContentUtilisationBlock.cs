@@ -2,7 +2,7 @@ using System.CodeDom;
 using System.Diagnostics;
 using CodeGeneration;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using Model;
 using Operands;
 using Statistics;

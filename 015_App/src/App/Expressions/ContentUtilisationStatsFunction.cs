@@ -3,7 +3,7 @@ using BlockExpressions;
 using Blocks;
 using Errors;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using Model;
 using Operands;
 using StreamAndUnlinkExpressions;

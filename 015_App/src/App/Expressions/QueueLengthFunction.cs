@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using BlockExpressions;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using Model;
 using Operands;
 using StreamAndUnlinkExpressions;

@@ -4,7 +4,7 @@ using Blocks;
 using CodeGeneration;
 using Errors;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using Model;
 using Operands;
 using Values;

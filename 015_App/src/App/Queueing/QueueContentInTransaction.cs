@@ -10,7 +10,7 @@ using d;
 using ExpressionCompilation;
 using D;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 
 namespace App.Queueing
 {

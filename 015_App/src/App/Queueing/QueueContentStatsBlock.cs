@@ -5,7 +5,7 @@ using ExpressionTree;
 using F;
 using Blocks;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using BlockExpressions;
 using App.Expressions;
 using App.Evaluation;

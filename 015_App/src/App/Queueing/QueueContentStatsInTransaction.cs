@@ -11,7 +11,7 @@ using D;
 using F;
 using Blocks;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using App.Evaluation;
 
 namespace App.Queueing

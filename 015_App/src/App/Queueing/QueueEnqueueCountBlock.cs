@@ -3,7 +3,7 @@ using ExpressionSemantics;
 using C;
 using ExpressionTree;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using BlockExpressions;
 using App.Expressions;
 

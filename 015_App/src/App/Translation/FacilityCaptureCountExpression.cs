@@ -12,7 +12,7 @@ using ExpressionCompilation;
 using F;
 using Expressions;
 using Translation;
-using Expressions2;
+using TypedExpressions;
 using StreamAndUnlinkExpressions;
 
 namespace App.Translation

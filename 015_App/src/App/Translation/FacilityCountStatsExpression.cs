@@ -12,7 +12,7 @@ using ExpressionCompilation;
 using F;
 using Translation;
 using Blocks;
-using Expressions2;
+using TypedExpressions;
 using StreamAndUnlinkExpressions;
 
 namespace App.Translation

@@ -11,7 +11,7 @@ using d;
 using ExpressionCompilation;
 using Translation;
 using StreamAndUnlinkExpressions;
-using Expressions2;
+using TypedExpressions;
 using Blocks;
 
 namespace App.Translation

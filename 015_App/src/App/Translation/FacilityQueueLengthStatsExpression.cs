@@ -12,7 +12,7 @@ using ExpressionCompilation;
 using F;
 using Translation;
 using StreamAndUnlinkExpressions;
-using Expressions2;
+using TypedExpressions;
 using Blocks;
 using App.Evaluation;
 

@@ -9,7 +9,7 @@ using Core;
 using Operands;
 using Statistics;
 
-namespace Expressions2
+namespace TypedExpressions
 {
 	/// <summary>
 	/// The unit represents an integer constant.

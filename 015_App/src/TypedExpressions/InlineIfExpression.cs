@@ -6,7 +6,7 @@ using Compilation;
 using Core;
 using Operands;
 
-namespace Expressions2
+namespace TypedExpressions
 {
 	/// <summary>
 	/// The unit represents the inline if clause: if ... then ... else ...
