@@ -1,6 +1,6 @@
 namespace Contexts
 {
-    public class BindingBase : global::Domains2.ContextBase
+    public class BindingBase : global::SubDomains.ContextBase
     {
         /// <summary>
         /// ItemBinder subclass with nothing overridden, only a parameterless constructor.

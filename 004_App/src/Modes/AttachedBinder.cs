@@ -1,6 +1,6 @@
 namespace Modes
 {
-    public class AttachedBinder : global::Domains2.ModeBinder
+    public class AttachedBinder : global::SubDomains.ModeBinder
     {
         public AttachedBinder(global::ItemSource source)
             : base(source)

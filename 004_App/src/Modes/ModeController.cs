@@ -6,7 +6,7 @@ namespace Modes
     /// Binds three states to one ModeSource and routes each ModeKind change only to its matching
     /// state.
     /// </summary>
-    public class ModeController : global::Domains2.ModeBinder
+    public class ModeController : global::SubDomains.ModeBinder
     {
         private readonly ModeOneState modeOne;
         private readonly ModeTwoState modeTwo;
@@ -83,7 +83,7 @@ namespace Modes
             return modeOne.c() || modeTwo.c() || modeThree.c();
         }
 
-        protected abstract class ModeStateBase : global::Domains2.ModeBinder.ModeBinderState
+        protected abstract class ModeStateBase : global::SubDomains.ModeBinder.ModeBinderState
         {
             protected ModeStateBase(ModeController owner)
                 : base(owner)

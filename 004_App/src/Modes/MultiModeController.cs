@@ -2,7 +2,7 @@ using System;
 
 namespace Modes
 {
-    public partial class MultiModeController : global::Domains2.ModeBinder
+    public partial class MultiModeController : global::SubDomains.ModeBinder
     {
         private readonly AlphaState alpha;
         private readonly BetaState beta;
@@ -82,7 +82,7 @@ namespace Modes
             return alpha.c() || beta.c() || gamma.c() || delta.c();
         }
 
-        protected abstract class MultiModeStateBase : global::Domains2.ModeBinder.ModeBinderState
+        protected abstract class MultiModeStateBase : global::SubDomains.ModeBinder.ModeBinderState
         {
             protected MultiModeStateBase(MultiModeController owner)
                 : base(owner)

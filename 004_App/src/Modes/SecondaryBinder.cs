@@ -1,6 +1,6 @@
 namespace Modes
 {
-    public class SecondaryBinder : global::Domains2.ModeBinder
+    public class SecondaryBinder : global::SubDomains.ModeBinder
     {
         public SecondaryBinder(global::GroupSource source)
             : base(source)

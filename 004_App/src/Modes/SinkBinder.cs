@@ -1,6 +1,6 @@
 namespace Modes
 {
-    public class SinkBinder : global::Domains2.ModeBinder
+    public class SinkBinder : global::SubDomains.ModeBinder
     {
         public SinkBinder(global::ContextSource source)
             : base(source)

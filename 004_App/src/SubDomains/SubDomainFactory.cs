@@ -1,4 +1,4 @@
-namespace Domains2
+namespace SubDomains
 {
     public partial class SubDomainFactory : global::Domains.SubDomainFactoryBase
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Domains2
+namespace SubDomains
 {
     /// <summary>
     /// Every notice is written before the base handler runs, and only when sink.CanLog() is true.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Domains2
+namespace SubDomains
 {
     /// <summary>
     /// Every write goes through the sink given at construction and is skipped when sink.CanLog() is

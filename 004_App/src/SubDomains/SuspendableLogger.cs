@@ -1,6 +1,6 @@
 using System;
 
-namespace Domains2
+namespace SubDomains
 {
     /// <summary>
     /// Wraps an ILogSink and drops output while suspendCount is above zero. Suspend and Resume
