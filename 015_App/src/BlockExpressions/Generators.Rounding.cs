@@ -16,9 +16,9 @@ using ExpressionErrors;
 
 using App.Expressions;
 using Blocks;
-using Blocks2;
+using BlockComputations;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using TriangularParamExpressions;
 
 namespace BlockExpressions

@@ -38,14 +38,14 @@ using ComputedExpression = Expressions.ComputedExpression;
 using ConstantSpace = Expressions.ConstantSpace;
 using ExpressionTranslator = Expressions.ExpressionTranslator;
 using Names = Expressions.Names;
-using IntConstantExpression = Expressions2.IntConstantExpression;
+using IntConstantExpression = TypedExpressions.IntConstantExpression;
 using ExpressionWrapper = App.Expressions.ExpressionWrapper;
 using StorageUsedContent = StreamAndUnlinkExpressions.StorageUsedContent;
 using StorageWaitTime = StreamAndUnlinkExpressions.StorageWaitTime;
 using StreamTake = StreamAndUnlinkExpressions.StreamTake;
 using TableFunction = StreamAndUnlinkExpressions.TableFunction;
 using TerminateBlock = StreamAndUnlinkExpressions.TerminateBlock;
-using ReferenceComputation = Blocks2.ReferenceComputation;
+using ReferenceComputation = BlockComputations.ReferenceComputation;
 using ITableData = Translation.ITableData;
 
 namespace BlockExpressions

@@ -5,11 +5,11 @@ using ExpressionTree;
 using F;
 using ExpressionErrors;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using App.Expressions;
 using App.Translation;
 using BlockExpressions;
-using Blocks2;
+using BlockComputations;
 using StreamAndUnlinkExpressions;
 
 namespace Blocks

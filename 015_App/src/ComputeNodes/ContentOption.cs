@@ -4,11 +4,11 @@ using System.CodeDom;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Expressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 

@@ -1,12 +1,12 @@
 using System;
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using ModelExpressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

@@ -1,10 +1,10 @@
 using System;
 using System.CodeDom;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using ModelExpressions;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;

@@ -3,7 +3,7 @@ using System.CodeDom;
 using System.Diagnostics;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using CodeDomAdapters;
 using CacheHoldingMetrics;
@@ -11,7 +11,7 @@ using CacheMetricExpressions;
 using App.Expressions;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using ComputeNodes;
 using Models;
 

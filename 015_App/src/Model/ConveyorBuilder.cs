@@ -5,10 +5,10 @@ namespace Model
 	using App.Facility;
 	using App.Streams;
 	using App.Translation;
-	using Blocks2;
+	using BlockComputations;
 	using CodeDomAdapters;
 	using Core;
-	using Core2;
+	using ModelGraph;
 	using Expressions;
 	using ModelExpressions;
 	using Models;

@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using App.Expressions;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeDomAdapters;
 using ComputeNodes;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 namespace ModelExpressions;

@@ -1,11 +1,11 @@
 using System.Diagnostics;
 using System.CodeDom;
 using App.Expressions;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 namespace ModelExpressions;
 /// <summary>

@@ -1,8 +1,8 @@
 using System.Diagnostics;
 using App.Expressions;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

@@ -2,12 +2,12 @@ using System;
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using ComputeNodes;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Streams;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 

@@ -1,12 +1,12 @@
 using System.CodeDom;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Streams;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Blocks

@@ -2,12 +2,12 @@ using System;
 using System.CodeDom;
 
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 using CodeDomAdapters;
 using CacheMetricExpressions;
 using App.Streams;
-using App.Functions2;
+using App.FunctionTerms;
 
 namespace App.Functions
 {

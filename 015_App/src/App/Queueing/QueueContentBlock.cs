@@ -3,7 +3,7 @@ using ExpressionSemantics;
 using C;
 using ExpressionTree;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using BlockExpressions;
 using App.Expressions;
 
@@ -48,7 +48,7 @@ namespace App.Queueing
             EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
             lu.Assign(ScalarKind.Void);
-            lu.Assign(new Blocks2.QueueContentBlock(queue));
+            lu.Assign(new BlockComputations.QueueContentBlock(queue));
             return new ExpressionWrapper(lu);
         }
 

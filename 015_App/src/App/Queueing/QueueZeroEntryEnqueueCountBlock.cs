@@ -3,7 +3,7 @@ using ExpressionSemantics;
 using C;
 using ExpressionTree;
 using Expressions;
-using Expressions2;
+using TypedExpressions;
 using BlockExpressions;
 using App.Expressions;
 
@@ -49,7 +49,7 @@ namespace App.Queueing
             EvalContext lu = new DerivedSpace(context.CurrentSpace(), label0).GenerateExpression().WithNewValueSpace("(value)");
             context.Environment().Assign(lu);
             lu.Assign(ScalarKind.Void);
-            lu.Assign(new Blocks2.QueueZeroEntryEnqueueCountBlock(queue));
+            lu.Assign(new BlockComputations.QueueZeroEntryEnqueueCountBlock(queue));
             return new ExpressionWrapper(lu);
         }
 

@@ -3,13 +3,13 @@ using System.CodeDom;
 using App.Evaluation;
 using App.Expressions;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheHoldingMetrics;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using Model;
 
 namespace App.Streams

@@ -3,9 +3,9 @@ using App.Blocks;
 using App.Evaluation;
 using App.Expressions;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CodeDomAdapters;
-using Core2;
+using ModelGraph;
 using Expressions;
 using Models;
 

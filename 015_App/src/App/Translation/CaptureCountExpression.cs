@@ -2,12 +2,12 @@ using System.CodeDom;
 
 using App.CodeGeneration;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {

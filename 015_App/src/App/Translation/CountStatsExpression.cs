@@ -3,12 +3,12 @@ using System.CodeDom;
 using App.CodeGeneration;
 using App.Evaluation;
 using App.Facility;
-using App.Functions2;
+using App.FunctionTerms;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using ComputeNodes;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = global::CodeDomAdapters.CodeGenerator;
 
 namespace App.Translation {

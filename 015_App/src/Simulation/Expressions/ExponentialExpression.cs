@@ -3,12 +3,12 @@ using System.Diagnostics;
 
 using App.Blocks;
 using App.CodeGeneration;
-using App.Functions2;
+using App.FunctionTerms;
 using App.Generators;
 using CacheMetricExpressions;
 using CodeDomAdapters;
 using Core;
-using Core2;
+using ModelGraph;
 using CodeGenerator = CodeDomAdapters.CodeGenerator;
 
 namespace Simulation.Expressions {

@@ -1,9 +1,0 @@
-namespace Auxiliaries2
-{
-    /// <summary>
-    /// The data of a change of an item of a list.
-    /// </summary>
-    public class SourceBase : Model.ChildChange
-    {
-    }
-}

@@ -1,4 +1,0 @@
-namespace Core2
-{
-	public delegate void ComponentHandler(object sender, global::Core.ComponentBase component);
-}

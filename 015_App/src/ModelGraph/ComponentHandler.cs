@@ -1,0 +1,4 @@
+namespace ModelGraph
+{
+	public delegate void ComponentHandler(object sender, global::Core.ComponentBase component);
+}
