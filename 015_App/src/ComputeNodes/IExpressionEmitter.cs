@@ -2967,7 +2967,7 @@ namespace ComputeNodes
 				else 
 					if (TypeMask.IsGlobal (lr)) 
 				{
-					return expr.CompUnitNames ();
+					return expr.LazyDoubleSamplingStatsRefType ();
 				}
 				else 
 					if (TypeMask.IsLazy (lr)) 

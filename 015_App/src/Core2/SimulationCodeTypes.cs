@@ -211,10 +211,10 @@ namespace Core2
         }
     
         /// <summary>
-        /// Despite its name, this returns the lazy double sampling-statistics reference type, the
-        /// partner of DoubleSamplingStatsRefType below.
+        /// The lazy double sampling-statistics reference type, the partner of
+        /// DoubleSamplingStatsRefType below.
         /// </summary>
-        public virtual System.CodeDom.CodeTypeReference CompUnitNames()
+        public virtual System.CodeDom.CodeTypeReference LazyDoubleSamplingStatsRefType()
         {
             return new System.CodeDom.CodeTypeReference(typeof(System.Lazy<Ref<SamplingStats<System.Double>>>));
         }

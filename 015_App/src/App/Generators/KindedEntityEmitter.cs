@@ -325,7 +325,7 @@ namespace App.Generators
             }
             if (TypeMask.IsGlobal(mask))
             {
-                return generator.CompUnitNames();
+                return generator.LazyDoubleSamplingStatsRefType();
             }
             if (TypeMask.IsLazy(mask))
             {
