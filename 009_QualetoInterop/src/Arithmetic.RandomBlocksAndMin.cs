@@ -211,10 +211,10 @@ public static partial class Arithmetic
     }
 
     /// <summary>
-    /// Despite its name this computes the maximum: the seeds are int.MinValue and
-    /// double.NegativeInfinity, and the operators are the Max variants.
+    /// The seeds are int.MinValue and double.NegativeInfinity, and the operators are the Max
+    /// variants.
     /// </summary>
-    public static NumericValue Constant(NumericValue[] values)
+    public static NumericValue Max(NumericValue[] values)
     {
         // An empty list yields negative infinity, the identity for max, so folding it into a
         // larger max leaves the other operands unchanged.

@@ -666,7 +666,7 @@ namespace QualetoInterop
         {
           values[i] = Get(items[i]);
         }
-        return Expression.NewKnownValue(Arithmetic.Constant(values));
+        return Expression.NewKnownValue(Arithmetic.Max(values));
       }
       return Expression.Empty;
     }
