@@ -128,7 +128,7 @@ public static partial class Arithmetic
         // The count is turned into a parameter, which is then passed on as the number of items to
         // take.
         Parameter<int> items = ArrayOps.GetScalar<Parameter<int>>(ClosureFactory.ToParameter<int>(ToInt(count)));
-        return NumericValue.Wrap(StreamFunctions.Delay(source, items));
+        return NumericValue.Wrap(StreamFunctions.TakeFirst(source, items));
     }
 
     /// <summary>

@@ -63,12 +63,12 @@ public static class StreamFunctions
         Matrix.Create(Boxed<StreamData>.Create(StreamModule.Empty<Arrival<FSharpMap<string, object>>>()));
 
     /// Limit the scalar stream to the number of items read from the specified parameter.
-    public static Matrix Delay(Matrix stream, Parameter<int> limit)
+    public static Matrix TakeFirst(Matrix stream, Parameter<int> limit)
     {
         // The input must be a scalar stream; GetScalar is applied before the limit is set up.
         StreamData source = ArrayOps.GetScalar(stream.Stream);
         // StreamWorkflow.stream.Delay wraps the construction, so the parameter is read only when
-        // the stream starts, not when Delay is called. A model whose parameter changes between
+        // the stream starts, not when TakeFirst is called. A model whose parameter changes between
         // runs therefore gets the count of the run in progress.
         StreamData limited = StreamWorkflow.stream.Delay<Arrival<FSharpMap<string, object>>>(new DelayedStream(limit, source));
         return Matrix.Create(Boxed<StreamData>.Create(limited));
@@ -187,7 +187,7 @@ public static class StreamFunctions
     }
 
     /// <summary>
-    /// The deferred body of Delay. It binds the parameter-reading process to TakeStream, so the
+    /// The deferred body of TakeFirst. It binds the parameter-reading process to TakeStream, so the
     /// inner stream is limited to the count read from the parameter at run time.
     /// </summary>
     [Serializable]
