@@ -107,9 +107,9 @@ namespace QualetoInterop
             return new Simulation<NumericValue>(new ConstantRunThree(value));
         }
 
-        internal static Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<SamplingStats<int>> source)
+        internal static Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<SamplingStats<int>> source)
         {
-            // Int sampling statistics pass through the same wrapping despite the method name.
+            // Int sampling statistics pass through the same wrapping.
             NumericValue value = NumericValue.Wrap(Cell<SamplingStats<int>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<int>>>.A(source)));
             return new Simulation<NumericValue>(new ConstantRunFour(value));
         }
@@ -126,7 +126,7 @@ namespace QualetoInterop
             return new Simulation<NumericValue>(new ConstantRunSix(value));
         }
 
-        internal static Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<TimingStats<double>> source)
+        internal static Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<TimingStats<double>> source)
         {
             // Double timing statistics are wrapped here with the same cell and box pattern as the
             // other Lift methods.

@@ -217,7 +217,7 @@ namespace QualetoInterop
         /// name can accept different element types, so the argument type and the class must be read
         /// together.
         /// </summary>
-        internal static Simulation.Qualeto.Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<bool> dynamics) {
+        internal static Simulation.Qualeto.Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<bool> dynamics) {
             NumericValue value = NumericValue.Wrap(Cell<bool>.Create(Boxed<Simulation.Qualeto.Dynamics<bool>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new BoolLiftSimulation(value));
         }
@@ -225,11 +225,11 @@ namespace QualetoInterop
         /// Same wrapping of int dynamics as the overloads below. Only ConstantOutcomeThree
         /// distinguishes this result.
         /// </summary>
-        internal static Simulation.Qualeto.Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<int> dynamics) {
+        internal static Simulation.Qualeto.Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<int> dynamics) {
             NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new ConstantOutcomeThree(value));
         }
-        internal static Simulation.Qualeto.Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<Simulation.Qualeto.TimingStats<int>> dynamics) {
+        internal static Simulation.Qualeto.Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<Simulation.Qualeto.TimingStats<int>> dynamics) {
             NumericValue value = NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<Simulation.Qualeto.TimingStats<int>>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new ConstantOutcomeFour(value));
         }
@@ -261,11 +261,11 @@ namespace QualetoInterop
             NumericValue value = NumericValue.Wrap(Cell<Simulation.Qualeto.TimingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<Simulation.Qualeto.TimingStats<int>>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new ConstantResultSimulationAlt(value));
         }
-        internal static Simulation.Qualeto.Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<double> dynamics) {
+        internal static Simulation.Qualeto.Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<double> dynamics) {
             NumericValue value = NumericValue.Wrap(Cell<double>.Create(Boxed<Simulation.Qualeto.Dynamics<double>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new ConstantResultSimulationB(value));
         }
-        internal static Simulation.Qualeto.Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<Simulation.Qualeto.SamplingStats<double>> dynamics) {
+        internal static Simulation.Qualeto.Simulation<NumericValue> LiftDynamics(Simulation.Qualeto.Dynamics<Simulation.Qualeto.SamplingStats<double>> dynamics) {
             NumericValue value = NumericValue.Wrap(Cell<Simulation.Qualeto.SamplingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<Simulation.Qualeto.SamplingStats<double>>>.Create(dynamics)));
             return new Simulation.Qualeto.Simulation<NumericValue>(new ConstantResultSimulationC(value));
         }

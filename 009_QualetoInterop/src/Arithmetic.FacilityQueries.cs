@@ -471,10 +471,10 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(global::Simulation.Qualeto.Run run)
       {
-        // The dynamics is only obtained here and is not sampled. LiftBoolDynamics decides how it
+        // The dynamics is only obtained here and is not sampled. LiftDynamics decides how it
         // is turned into a value within the run.
         global::Simulation.Qualeto.Dynamics<bool> @bool = this.Simulation.Invoke.Invoke(run);
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftBoolDynamics(@bool);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftDynamics(@bool);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -558,7 +558,7 @@ namespace QualetoInterop
         // This step yields an integer dynamics. It is passed to the same lifting helper used for
         // the boolean case, so that helper decides how the element type is handled.
         global::Simulation.Qualeto.Dynamics<int> dynamics = this.Simulation.Invoke.Invoke(run);
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftBoolDynamics(dynamics);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftDynamics(dynamics);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -643,7 +643,7 @@ namespace QualetoInterop
         // Timing statistics over integer counts are taken from the run here. The lifting helper
         // turns the whole statistics object into a value, not a single number.
         global::Simulation.Qualeto.Dynamics<global::Simulation.Qualeto.TimingStats<int>> dynamics = this.Simulation.Invoke.Invoke(run);
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftBoolDynamics(dynamics);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.LiftDynamics(dynamics);
         return @simulation.Invoke.Invoke(run);
       }
     }

@@ -243,7 +243,7 @@ public static partial class Arithmetic
             // The helper turns the per-run double series into a NumericValue simulation. Its
             // result is meaningful only when it is evaluated with the run that produced the
             // series.
-            global::Simulation.Qualeto.Simulation<NumericValue> func2 = global::QualetoInterop.Arithmetic.LiftBoolDynamics(func);
+            global::Simulation.Qualeto.Simulation<NumericValue> func2 = global::QualetoInterop.Arithmetic.LiftDynamics(func);
             return func2.Invoke.Invoke(r);
         }
     }
@@ -325,7 +325,7 @@ public static partial class Arithmetic
             global::Simulation.Qualeto.Dynamics<global::Simulation.Qualeto.SamplingStats<double>> func = Simulation.Invoke.Invoke(r);
             // The helper is applied to the sampling statistics series for this run. The output is
             // still a simulation that needs r.
-            global::Simulation.Qualeto.Simulation<NumericValue> func2 = global::QualetoInterop.Arithmetic.LiftBoolDynamics(func);
+            global::Simulation.Qualeto.Simulation<NumericValue> func2 = global::QualetoInterop.Arithmetic.LiftDynamics(func);
             return func2.Invoke.Invoke(r);
         }
     }

@@ -439,7 +439,7 @@ namespace QualetoInterop {
                 // Both the source and the lifted simulation are run with one run, so the
                 // statistics belong to that run.
                 Dynamics<SamplingStats<int>> dynamics = this.Source.Invoke.Invoke(run);
-                Simulation<NumericValue> simulation = LiftBoolDynamics(dynamics);
+                Simulation<NumericValue> simulation = LiftDynamics(dynamics);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -536,7 +536,7 @@ namespace QualetoInterop {
                 // The dynamics comes from this run, and the lifted simulation is run with the same
                 // run object.
                 Dynamics<TimingStats<double>> dynamics = this.Source.Invoke.Invoke(run);
-                Simulation<NumericValue> simulation = LiftBoolDynamics(dynamics);
+                Simulation<NumericValue> simulation = LiftDynamics(dynamics);
                 return simulation.Invoke.Invoke(run);
             }
         }
