@@ -28,7 +28,7 @@ namespace Auxiliaries2 {
 
         static NameSpec() {
             instance = new global::Auxiliaries2.NameSpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.FlowHost.Instance3 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.TitleCaptionFactory.Instance3 };
         }
     }
 }

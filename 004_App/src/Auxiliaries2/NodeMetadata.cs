@@ -58,10 +58,10 @@ namespace Auxiliaries2
         private static readonly NameMetadata instance = new NameMetadata();
 
         /// <summary>
-        /// Shared and static. Position 0 is the shape, and position 1 comes from FlowHost.
+        /// Shared and static. Position 0 is the shape, and position 1 comes from TitleCaptionFactory.
         /// </summary>
         private static readonly IDescribable[] layerKinds =
-            new IDescribable[] { ShapeFactory.Instance, FlowHost.Instance3 };
+            new IDescribable[] { ShapeFactory.Instance, TitleCaptionFactory.Instance3 };
 
         private NameMetadata()
         {

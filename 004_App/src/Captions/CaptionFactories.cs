@@ -3,14 +3,11 @@ using Model;
 
 namespace Captions
 {
-    /// <summary>
-    /// Despite the name, creates a TitleCaption.
-    /// </summary>
-    public class FlowHost : LabelFactory
+    public class TitleCaptionFactory : LabelFactory
     {
-        public static readonly FlowHost Instance3 = new FlowHost();
+        public static readonly TitleCaptionFactory Instance3 = new TitleCaptionFactory();
 
-        protected FlowHost()
+        protected TitleCaptionFactory()
         {
         }
 
