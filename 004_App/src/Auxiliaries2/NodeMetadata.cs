@@ -99,7 +99,7 @@ namespace Auxiliaries2
         /// Order sets the layer indices: shape at 0, the loop layer at 1 and the description at 2.
         /// </summary>
         private static readonly IDescribable[] layerKinds =
-            new IDescribable[] { ShapeFactory.Instance, LoopFactory.Instance5, DescribedItemFactory.Instance };
+            new IDescribable[] { ShapeFactory.Instance, ValueCaptionFactory.Instance5, DescribedItemFactory.Instance };
 
         private PolarityMetadata()
         {

@@ -28,7 +28,7 @@ namespace Auxiliaries2 {
 
         static PolaritySpec() {
             instance = new global::Auxiliaries2.PolaritySpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.LoopFactory.Instance5 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.ValueCaptionFactory.Instance5 };
         }
     }
 }

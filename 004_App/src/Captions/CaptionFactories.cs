@@ -17,14 +17,11 @@ namespace Captions
         }
     }
 
-    /// <summary>
-    /// Despite the name, creates a ValueCaption.
-    /// </summary>
-    public class LoopFactory : LabelFactory
+    public class ValueCaptionFactory : LabelFactory
     {
-        public static readonly LoopFactory Instance5 = new LoopFactory();
+        public static readonly ValueCaptionFactory Instance5 = new ValueCaptionFactory();
 
-        protected LoopFactory()
+        protected ValueCaptionFactory()
         {
         }
 
