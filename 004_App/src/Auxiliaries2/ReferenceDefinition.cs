@@ -17,7 +17,7 @@ namespace Auxiliaries2
 		private static readonly IDescribable[] components = new IDescribable[]
 		{
 			ShapeFactory.Instance,
-			ShuntFactory.Instance8
+			HintCaptionFactory.Instance8
 		};
 
 		private ReferenceDefinition()

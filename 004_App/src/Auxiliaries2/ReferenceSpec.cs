@@ -28,7 +28,7 @@ namespace Auxiliaries2 {
 
         static ReferenceSpec() {
             instance = new global::Auxiliaries2.ReferenceSpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.ShuntFactory.Instance8 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.HintCaptionFactory.Instance8 };
         }
     }
 }

@@ -31,14 +31,11 @@ namespace Captions
         }
     }
 
-    /// <summary>
-    /// Despite the name, creates a HintCaption.
-    /// </summary>
-    public class ShuntFactory : LabelFactory
+    public class HintCaptionFactory : LabelFactory
     {
-        public static readonly ShuntFactory Instance8 = new ShuntFactory();
+        public static readonly HintCaptionFactory Instance8 = new HintCaptionFactory();
 
-        protected ShuntFactory()
+        protected HintCaptionFactory()
         {
         }
 
