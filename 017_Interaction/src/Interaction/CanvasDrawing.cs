@@ -260,14 +260,14 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the fill when the element's fill changes.
+        /// Re-applies the fill to the attached shape when the element's fill changes.
         /// </summary>
-        internal sealed class ShapeAttacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class FillApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeAttacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal FillApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -444,7 +444,7 @@ namespace Interaction
                 // slot, the handlers see an empty slot and do nothing.
                 IDisposable zIndexSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((EntryHandle)Owner).ZIndexChanged(), new ZIndexSetter(Owner, shapeRef));
                 IDisposable boundsSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((FrameModel)Owner).BoundsChanged(), new ShapeRefresher(Owner, shapeRef));
-                IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new ShapeAttacher(Owner, shapeRef));
+                IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new FillApplier(Owner, shapeRef));
                 IDisposable thicknessSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeThicknessChanged(), new StrokeThicknessSetter(Owner, shapeRef));
                 IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new ShapeReattacher(Owner, shapeRef));
                 IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new ShapeDetacher(Owner, shapeRef));
