@@ -310,15 +310,14 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the stroke brush when the element's stroke
-        /// changes.
+        /// Re-applies the stroke brush to the attached shape when the element's stroke changes.
         /// </summary>
-        internal sealed class ShapeReattacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class StrokeApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeReattacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal StrokeApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -446,7 +445,7 @@ namespace Interaction
                 IDisposable boundsSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((FrameModel)Owner).BoundsChanged(), new ShapeRefresher(Owner, shapeRef));
                 IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new FillApplier(Owner, shapeRef));
                 IDisposable thicknessSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeThicknessChanged(), new StrokeThicknessSetter(Owner, shapeRef));
-                IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new ShapeReattacher(Owner, shapeRef));
+                IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new StrokeApplier(Owner, shapeRef));
                 IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new ShapeDetacher(Owner, shapeRef));
                 IDisposable kindSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.ShapeKindChanged(), new CanvasHandleRebuilder(Owner, canvasRef, shapeRef));
 
