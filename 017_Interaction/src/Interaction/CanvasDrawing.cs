@@ -335,15 +335,15 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the dash pattern when the element's stroke dash
+        /// Re-applies the dash pattern to the attached shape when the element's stroke dash
         /// changes.
         /// </summary>
-        internal sealed class ShapeDetacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class StrokeDashApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeDetacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal StrokeDashApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -446,7 +446,7 @@ namespace Interaction
                 IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new FillApplier(Owner, shapeRef));
                 IDisposable thicknessSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeThicknessChanged(), new StrokeThicknessSetter(Owner, shapeRef));
                 IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new StrokeApplier(Owner, shapeRef));
-                IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new ShapeDetacher(Owner, shapeRef));
+                IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new StrokeDashApplier(Owner, shapeRef));
                 IDisposable kindSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.ShapeKindChanged(), new CanvasHandleRebuilder(Owner, canvasRef, shapeRef));
 
                 // The slots are new and empty here, so this detach does nothing. Attach still sees
