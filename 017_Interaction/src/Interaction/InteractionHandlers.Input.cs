@@ -52,7 +52,7 @@ public static partial class InteractionHandlers
             new PointerEnteredInputHandler(next, overlay, selection, found, overElement, overOther, isActive));
         IDisposable exited = CommonExtensions.SubscribeToObservable(
             RuntimeHelpers.CreateEvent<EventHandler<PointerEventArgs>, PointerEventArgs>(new PointerExitedAttacher(overlay), new PointerExitedDetacher(overlay), PointerExitedFactory.Instance),
-            new PointerEnteredAlternateHandler(next, overlay, selection, found, overElement, overOther, isActive));
+            new PointerExitedInputHandler(next, overlay, selection, found, overElement, overOther, isActive));
         IDisposable moved = CommonExtensions.SubscribeToObservable(
             RuntimeHelpers.CreateEvent<EventHandler<PointerEventArgs>, PointerEventArgs>(new PointerMovedAttacher(overlay), new PointerMovedDetacher(overlay), PointerMovedFactory.Instance),
             new PointerMovedInputHandler(next, context, overlay, selection, pendingSelection, found, overElement, overOther, isActive, ElementInputRemover.Instance));

@@ -1321,7 +1321,7 @@ public static partial class InteractionHandlers
         }
     }
 
-    internal sealed class PointerEnteredAlternateHandler : FSharpFunc<PointerEventArgs, Unit>
+    internal sealed class PointerExitedInputHandler : FSharpFunc<PointerEventArgs, Unit>
     {
         public FSharpOption<PointerHandler> Options;
         public OverlayCanvas Element;
@@ -1331,7 +1331,7 @@ public static partial class InteractionHandlers
         public FSharpRef<bool> IsCaptured;
         public FSharpRef<bool> IsCommitted;
 
-        internal PointerEnteredAlternateHandler(FSharpOption<PointerHandler> options, OverlayCanvas element, FSharpRef<FSharpOption<Binding>> selection, FSharpRef<bool> isPressed, FSharpRef<bool> isDragging, FSharpRef<bool> isCaptured, FSharpRef<bool> isCommitted)
+        internal PointerExitedInputHandler(FSharpOption<PointerHandler> options, OverlayCanvas element, FSharpRef<FSharpOption<Binding>> selection, FSharpRef<bool> isPressed, FSharpRef<bool> isDragging, FSharpRef<bool> isCaptured, FSharpRef<bool> isCommitted)
         {
             Options = options;
             Element = element;
@@ -1342,9 +1342,6 @@ public static partial class InteractionHandlers
             IsCommitted = isCommitted;
         }
 
-        /// <summary>
-        /// Despite the class name, this routes to HandleExited.
-        /// </summary>
         public override Unit Invoke(PointerEventArgs e)
         {
             HandleExited(Options, Element, Selection, IsPressed, IsDragging, IsCaptured, IsCommitted, new PointerBase(e));
