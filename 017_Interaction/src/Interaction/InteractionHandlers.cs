@@ -45,7 +45,7 @@ public static partial class InteractionHandlers
         FSharpFunc<Unit, Unit> attachPrototype = new PrototypeAttachAction(selection, completed, enabled, disabled, cursorChanged);
         detachPrototype = new PrototypeDetachAction(selection, completed, enabled, disabled, cursorChanged);
         FSharpFunc<PointerBase, Unit> startPrototype = new PrototypeStarter(holder, workflow, overlay, selection, attachPrototype);
-        cancelPrototype = new PrototypeCommitHandler(overlay, selection, detachPrototype);
+        cancelPrototype = new PrototypeCancelHandler(overlay, selection, detachPrototype);
 
         // The four handlers are forced here, after detachPrototype and cancelPrototype have been
         // assigned. Each lambda reads those variables when it runs, so forcing any earlier would
@@ -1992,7 +1992,7 @@ public static partial class InteractionHandlers
                     // it subscribes to.
                     Selection.contents = FSharpOption<Binding>.Some(element);
                     // This opens an update group. PrototypeCompletionHandler closes it with
-                    // EndUpdate, and PrototypeCommitHandler rolls it back with CancelUpdate.
+                    // EndUpdate, and PrototypeCancelHandler rolls it back with CancelUpdate.
                     document.BeginUpdate("Prototyping");
                     document.Entries().Add(entry);
                     OnSelected.Invoke(null);
@@ -2022,13 +2022,13 @@ public static partial class InteractionHandlers
         }
     }
 
-    internal sealed class PrototypeCommitHandler : FSharpFunc<FSharpOption<PointerBase>, Unit>
+    internal sealed class PrototypeCancelHandler : FSharpFunc<FSharpOption<PointerBase>, Unit>
     {
         public OverlayCanvas Element;
         public FSharpRef<FSharpOption<Binding>> Selection;
         public FSharpFunc<Unit, Unit> OnSelected;
 
-        internal PrototypeCommitHandler(OverlayCanvas element, FSharpRef<FSharpOption<Binding>> selection, FSharpFunc<Unit, Unit> onSelected)
+        internal PrototypeCancelHandler(OverlayCanvas element, FSharpRef<FSharpOption<Binding>> selection, FSharpFunc<Unit, Unit> onSelected)
         {
             Element = element;
             Selection = selection;
@@ -2036,7 +2036,7 @@ public static partial class InteractionHandlers
         }
 
         /// <summary>
-        /// Despite the class name, this discards the prototype. It removes the entry and rolls back
+        /// Discards the prototype: it removes the entry and rolls back
         /// the update group. OnSelected holds the detach action.
         /// </summary>
         public override Unit Invoke(FSharpOption<PointerBase> args)
