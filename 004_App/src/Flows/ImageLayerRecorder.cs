@@ -31,7 +31,7 @@ namespace Flows
                 {
                     case Corner.Image:
                         // The log message is sent before the image entry, so it opens the group
-                        // that the ResetNotice in RemoveListener closes.
+                        // that the ResetNotice in RecordAfter closes.
                         DispatchChange(new LogMessage("Changing the image"));
                         DispatchChange(
                             new ImageSourceChange(
@@ -58,7 +58,7 @@ namespace Flows
                                 GetImageItem().GetSelection(), this));
                         break;
                     // A member without a case here throws, so a new Corner member needs a case in
-                    // both RecordBefore and RemoveListener.
+                    // both RecordBefore and RecordAfter.
                     default:
                         throw new System.ArgumentException(
                             "Invalid image layer member: " + member.ToString());
@@ -70,9 +70,8 @@ namespace Flows
         /// Records the item member changed event.
         /// </summary>
         /// <param name="member">The item member that is changed.</param>
-        public void RemoveListener(Corner member)
+        public void RecordAfter(Corner member)
         {
-            // This method records the after-value of a change, despite its name.
             if (HasListeners() && !suppressed)
             {
                 switch (member)

@@ -216,9 +216,8 @@ namespace App.Layout
         /// <param name="member">The event member.</param>
         protected virtual void OnChanged(Corner member)
         {
-            // RemoveListener is the method on ImageLayer that records the after-value of a change.
             if (cachedLayer != null) {
-                ((ImageLayer)cachedLayer).RemoveListener(member);
+                ((ImageLayer)cachedLayer).RecordAfter(member);
             }
             if (cachedView != null) {
                 ((ImageLayerSink)cachedView).OnChanged(member);
