@@ -1214,10 +1214,10 @@ namespace Wrappers
 		}
 
 		/// <summary>
-		/// Despite the name, returns the smallest x greater than v among all points, or v itself
+		/// Returns the smallest x greater than v among all points, or v itself
 		/// when none is greater.
 		/// </summary>
-		public new double NormalAtLength(double v)
+		public double NearestXAbove(double v)
 		{
 			double result = v;
 			for (int i = 0; i < nPoints; i++)
