@@ -4381,11 +4381,10 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         }
 
         /// <summary>
-        /// Despite the name, this only reports whether the key's unit is Active and removes
-        /// nothing. The other probes likewise test Idle, Deferred or Pending, and all give false
-        /// for a missing key.
+        /// Reports whether the key's unit is Active. The other probes likewise test Idle, Deferred or
+        /// Pending, and all give false for a missing key.
         /// </summary>
-        public bool RemoveKey(Domain key)
+        public bool IsKeyActive(Domain key)
         {
             return this.IsActive(this.Find(key));
         }

@@ -38,7 +38,7 @@ namespace App.Expressions
 		global::Core2.DataUnit Lookup(global::App.Expressions.Domain key);
 		bool ContainsKey(global::App.Expressions.Domain key);
 		bool Contains(global::Core2.DataUnit unit);
-		bool RemoveKey(global::App.Expressions.Domain key);
+		bool IsKeyActive(global::App.Expressions.Domain key);
 		bool Remove2(global::Core2.DataUnit unit);
 		bool HasKey(global::App.Expressions.Domain key);
 		bool Contains2(global::Core2.DataUnit unit);
