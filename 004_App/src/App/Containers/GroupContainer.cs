@@ -19,7 +19,7 @@ namespace App.Containers
         private bool locked;
         /// <summary>
         /// Starts at 1 and stays above zero while the source is unsubscribed or an update is
-        /// running; Unlock acts only at zero.
+        /// running; LockUnlessUpdating acts only at zero.
         /// </summary>
         private int updateCount;
         private EventHandler stateChanged;
@@ -165,7 +165,7 @@ namespace App.Containers
 
         /// <summary>
         /// Removal works because delegates built from the same instance method compare equal.
-        /// BeginUpdate here holds Unlock off until the source is subscribed again.
+        /// BeginUpdate here holds LockUnlessUpdating off until the source is subscribed again.
         /// </summary>
         private void UnsubscribeSource()
         {
@@ -230,13 +230,13 @@ namespace App.Containers
         protected override void OnLeftEnabledChanged()
         {
             base.OnLeftEnabledChanged();
-            Unlock();
+            LockUnlessUpdating();
         }
 
         protected override void OnRightEnabledChanged()
         {
             base.OnRightEnabledChanged();
-            Unlock();
+            LockUnlessUpdating();
         }
 
         private void AttachItem(ToggleItem item)
@@ -265,7 +265,7 @@ namespace App.Containers
 
         private void ItemInvalidated(object sender, EventArgs e)
         {
-            Unlock();
+            LockUnlessUpdating();
         }
 
         /// <summary>
@@ -331,10 +331,7 @@ namespace App.Containers
             }
         }
 
-        /// <summary>
-        /// Despite the name this sets the lock to true, and only when the update count is zero.
-        /// </summary>
-        protected void Unlock()
+        protected void LockUnlessUpdating()
         {
             if (updateCount == 0)
             {
@@ -346,13 +343,13 @@ namespace App.Containers
         {
             if (value)
             {
-                Unlock();
+                LockUnlessUpdating();
             }
         }
 
         /// <summary>
         /// Not guarded; calls without a matching BeginUpdate push the count below zero, where
-        /// Unlock never acts.
+        /// LockUnlessUpdating never acts.
         /// </summary>
         protected void EndUpdate()
         {
