@@ -260,7 +260,7 @@ namespace App.Containers
         /// </summary>
         private void ItemModified(object sender, EventArgs e)
         {
-            UnlockIf(((ToggleItem)sender).IsModified());
+            LockUnlessUpdatingIf(((ToggleItem)sender).IsModified());
         }
 
         private void ItemInvalidated(object sender, EventArgs e)
@@ -339,7 +339,7 @@ namespace App.Containers
             }
         }
 
-        protected void UnlockIf(bool value)
+        protected void LockUnlessUpdatingIf(bool value)
         {
             if (value)
             {
