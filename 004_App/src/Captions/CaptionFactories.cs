@@ -3,14 +3,11 @@ using Model;
 
 namespace Captions
 {
-    /// <summary>
-    /// Despite the name, creates a TitleCaption.
-    /// </summary>
-    public class FlowHost : LabelFactory
+    public class TitleCaptionFactory : LabelFactory
     {
-        public static readonly FlowHost Instance3 = new FlowHost();
+        public static readonly TitleCaptionFactory Instance3 = new TitleCaptionFactory();
 
-        protected FlowHost()
+        protected TitleCaptionFactory()
         {
         }
 
@@ -20,14 +17,11 @@ namespace Captions
         }
     }
 
-    /// <summary>
-    /// Despite the name, creates a ValueCaption.
-    /// </summary>
-    public class LoopFactory : LabelFactory
+    public class ValueCaptionFactory : LabelFactory
     {
-        public static readonly LoopFactory Instance5 = new LoopFactory();
+        public static readonly ValueCaptionFactory Instance5 = new ValueCaptionFactory();
 
-        protected LoopFactory()
+        protected ValueCaptionFactory()
         {
         }
 
@@ -37,14 +31,11 @@ namespace Captions
         }
     }
 
-    /// <summary>
-    /// Despite the name, creates a HintCaption.
-    /// </summary>
-    public class ShuntFactory : LabelFactory
+    public class HintCaptionFactory : LabelFactory
     {
-        public static readonly ShuntFactory Instance8 = new ShuntFactory();
+        public static readonly HintCaptionFactory Instance8 = new HintCaptionFactory();
 
-        protected ShuntFactory()
+        protected HintCaptionFactory()
         {
         }
 

@@ -28,7 +28,7 @@ namespace SfmElements {
 
         static NameSpec() {
             instance = new global::SfmElements.NameSpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.FlowHost.Instance3 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.TitleCaptionFactory.Instance3 };
         }
     }
 }

@@ -58,10 +58,10 @@ namespace SfmElements
         private static readonly NameMetadata instance = new NameMetadata();
 
         /// <summary>
-        /// Shared and static. Position 0 is the shape, and position 1 comes from FlowHost.
+        /// Shared and static. Position 0 is the shape, and position 1 comes from TitleCaptionFactory.
         /// </summary>
         private static readonly IDescribable[] layerKinds =
-            new IDescribable[] { ShapeFactory.Instance, FlowHost.Instance3 };
+            new IDescribable[] { ShapeFactory.Instance, TitleCaptionFactory.Instance3 };
 
         private NameMetadata()
         {
@@ -99,7 +99,7 @@ namespace SfmElements
         /// Order sets the layer indices: shape at 0, the loop layer at 1 and the description at 2.
         /// </summary>
         private static readonly IDescribable[] layerKinds =
-            new IDescribable[] { ShapeFactory.Instance, LoopFactory.Instance5, DescribedItemFactory.Instance };
+            new IDescribable[] { ShapeFactory.Instance, ValueCaptionFactory.Instance5, DescribedItemFactory.Instance };
 
         private PolarityMetadata()
         {

@@ -28,7 +28,7 @@ namespace SfmElements {
 
         static PolaritySpec() {
             instance = new global::SfmElements.PolaritySpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.LoopFactory.Instance5 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.ValueCaptionFactory.Instance5 };
         }
     }
 }

@@ -28,7 +28,7 @@ namespace SfmElements {
 
         static ReferenceSpec() {
             instance = new global::SfmElements.ReferenceSpec();
-            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.ShuntFactory.Instance8 };
+            components = new global::Model.IDescribable[] { global::Flows.ShapeFactory.Instance, global::Captions.HintCaptionFactory.Instance8 };
         }
     }
 }

@@ -260,14 +260,14 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the fill when the element's fill changes.
+        /// Re-applies the fill to the attached shape when the element's fill changes.
         /// </summary>
-        internal sealed class ShapeAttacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class FillApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeAttacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal FillApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -310,15 +310,14 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the stroke brush when the element's stroke
-        /// changes.
+        /// Re-applies the stroke brush to the attached shape when the element's stroke changes.
         /// </summary>
-        internal sealed class ShapeReattacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class StrokeApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeReattacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal StrokeApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -336,15 +335,15 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Despite its name, this only re-applies the dash pattern when the element's stroke dash
+        /// Re-applies the dash pattern to the attached shape when the element's stroke dash
         /// changes.
         /// </summary>
-        internal sealed class ShapeDetacher : FSharpFunc<EventArgs, Unit>
+        internal sealed class StrokeDashApplier : FSharpFunc<EventArgs, Unit>
         {
             public FrameShapeModel Owner;
             public ShapeSlot ShapeRef;
 
-            internal ShapeDetacher(FrameShapeModel owner, ShapeSlot shapeRef)
+            internal StrokeDashApplier(FrameShapeModel owner, ShapeSlot shapeRef)
             {
                 Owner = owner;
                 ShapeRef = shapeRef;
@@ -444,10 +443,10 @@ namespace Interaction
                 // slot, the handlers see an empty slot and do nothing.
                 IDisposable zIndexSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((EntryHandle)Owner).ZIndexChanged(), new ZIndexSetter(Owner, shapeRef));
                 IDisposable boundsSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((FrameModel)Owner).BoundsChanged(), new ShapeRefresher(Owner, shapeRef));
-                IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new ShapeAttacher(Owner, shapeRef));
+                IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new FillApplier(Owner, shapeRef));
                 IDisposable thicknessSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeThicknessChanged(), new StrokeThicknessSetter(Owner, shapeRef));
-                IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new ShapeReattacher(Owner, shapeRef));
-                IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new ShapeDetacher(Owner, shapeRef));
+                IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new StrokeApplier(Owner, shapeRef));
+                IDisposable dashSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeDashChanged(), new StrokeDashApplier(Owner, shapeRef));
                 IDisposable kindSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.ShapeKindChanged(), new CanvasHandleRebuilder(Owner, canvasRef, shapeRef));
 
                 // The slots are new and empty here, so this detach does nothing. Attach still sees

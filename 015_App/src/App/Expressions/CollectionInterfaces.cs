@@ -38,7 +38,7 @@ namespace App.Expressions
 		global::ModelGraph.DataUnit Lookup(global::App.Expressions.Domain key);
 		bool ContainsKey(global::App.Expressions.Domain key);
 		bool Contains(global::ModelGraph.DataUnit unit);
-		bool RemoveKey(global::App.Expressions.Domain key);
+		bool IsKeyActive(global::App.Expressions.Domain key);
 		bool Remove2(global::ModelGraph.DataUnit unit);
 		bool HasKey(global::App.Expressions.Domain key);
 		bool Contains2(global::ModelGraph.DataUnit unit);
