@@ -17,7 +17,7 @@ namespace Flows
         private string cfy;
         private int cfz;
         private bool cga;
-        private EventHandler<App.Layout.f> cge;
+        private EventHandler<App.Layout.LayoutChangedEventArgs> cge;
 
         /// <summary>
         /// Gets the default title of the label.
@@ -135,12 +135,12 @@ namespace Flows
             return string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length;
         }
 
-        public void AddLayoutChanged(EventHandler<App.Layout.f> handler)
+        public void AddLayoutChanged(EventHandler<App.Layout.LayoutChangedEventArgs> handler)
         {
             cge += handler;
         }
 
-        public void RemoveLayoutChanged(EventHandler<App.Layout.f> handler)
+        public void RemoveLayoutChanged(EventHandler<App.Layout.LayoutChangedEventArgs> handler)
         {
             cge -= handler;
         }

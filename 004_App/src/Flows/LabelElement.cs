@@ -169,7 +169,7 @@ namespace Flows
 			}
 		}
 
-		protected virtual void RaiseLayoutChanged(global::App.Layout.f args)
+		protected virtual void RaiseLayoutChanged(global::App.Layout.LayoutChangedEventArgs args)
 		{
 			if (this.cge != null)
 			{

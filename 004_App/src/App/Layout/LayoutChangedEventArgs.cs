@@ -5,7 +5,7 @@ namespace App.Layout
     /// <summary>
     /// The data of a change of the layout of an element.
     /// </summary>
-    public class f : EventArgs
+    public class LayoutChangedEventArgs : EventArgs
     {
     }
 }
