@@ -3,7 +3,7 @@ namespace App.Panels
     /// <summary>
     /// An element that tells the handlers of its label members about their changes.
     /// </summary>
-    public interface v
+    public interface ILabelMemberEvents
     {
         void AddRenderedHandler(global::Model.FocusHandler handler);
 
