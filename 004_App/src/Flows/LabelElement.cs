@@ -1,6 +1,6 @@
 namespace Flows
 {
-	public partial class LabelElement : global::Factories.ElementBase, global::App.Panels.ILabelMemberEvents, global::Factories.E
+	public partial class LabelElement : global::Factories.ElementBase, global::App.Panels.ILabelMemberEvents, global::Factories.ILabelTextSource
 	{
 		private string text;
 

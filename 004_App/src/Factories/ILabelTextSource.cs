@@ -3,7 +3,7 @@ namespace Factories
     /// <summary>
     /// An element whose text is shown as a label.
     /// </summary>
-    public interface E
+    public interface ILabelTextSource
     {
         string GetText();
     }
