@@ -59,9 +59,9 @@ namespace Core
             }
             else if (h == null)
             {
-                // Handlers whose target is an F go in the later list. All other
+                // Handlers whose target is an IPropertyChainLink go in the later list. All other
                 // handlers go in the first list.
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return new ActionEvent(null, m);
                 }
@@ -72,7 +72,7 @@ namespace Core
             }
             else
             {
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     // Every operator returns a new instance, because the fields are readonly.
                     return Create(h._enter, (ItemAddedHandler)Delegate.Combine(h._ok, m));
@@ -97,7 +97,7 @@ namespace Core
             {
                 return null;
             }
-            else if (m.Target is F)
+            else if (m.Target is IPropertyChainLink)
             {
                 // Removes from the list chosen by the same target test as in +, so the target type
                 // must not change between + and -.

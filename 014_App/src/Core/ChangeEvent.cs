@@ -58,9 +58,9 @@ namespace Core
             }
             else if (h == null)
             {
-                // Only handlers whose target is an F go in the first list. All
+                // Only handlers whose target is an IPropertyChainLink go in the first list. All
                 // others run later.
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return new ChangeEvent(m, null);
                 }
@@ -71,7 +71,7 @@ namespace Core
             }
             else
             {
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return Create((ItemAddedHandler)Delegate.Combine(h._append, m), h._delete);
                 }
@@ -95,7 +95,7 @@ namespace Core
             {
                 return null;
             }
-            else if (m.Target is F)
+            else if (m.Target is IPropertyChainLink)
             {
                 return Create((ItemAddedHandler)Delegate.Remove(h._append, m), h._delete);
             }

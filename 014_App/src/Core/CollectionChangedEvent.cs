@@ -58,9 +58,9 @@ namespace Core
             }
             else if (h == null)
             {
-                // Only targets that are an F go in the later list. The default
+                // Only targets that are an IPropertyChainLink go in the later list. The default
                 // is the first list.
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return new CollectionChangedEvent(null, m);
                 }
@@ -71,7 +71,7 @@ namespace Core
             }
             else
             {
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return Create(h._append, (RecordRemovedHandler)Delegate.Combine(h._delete, m));
                 }
@@ -95,7 +95,7 @@ namespace Core
             {
                 return null;
             }
-            else if (m.Target is F)
+            else if (m.Target is IPropertyChainLink)
             {
                 return Create(h._append, (RecordRemovedHandler)Delegate.Remove(h._delete, m));
             }

@@ -57,9 +57,9 @@ namespace Core
             }
             else if (h == null)
             {
-                // Only targets that are an F run in the first list. The rest
+                // Only targets that are an IPropertyChainLink run in the first list. The rest
                 // go in the later list.
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return new CollectionChangingEvent(m, null);
                 }
@@ -70,7 +70,7 @@ namespace Core
             }
             else
             {
-                if (m.Target is F)
+                if (m.Target is IPropertyChainLink)
                 {
                     return Create((RecordRemovedHandler)Delegate.Combine(h._enter, m), h._ok);
                 }
@@ -94,7 +94,7 @@ namespace Core
             {
                 return null;
             }
-            else if (m.Target is F)
+            else if (m.Target is IPropertyChainLink)
             {
                 return Create((RecordRemovedHandler)Delegate.Remove(h._enter, m), h._ok);
             }

@@ -6,7 +6,7 @@ namespace Core
 
 	/// <summary>
 	/// Every normal handler runs before every late handler, whatever order they were added in; a
-	/// handler is late when its target is an F.
+	/// handler is late when its target is an IPropertyChainLink.
 	/// </summary>
 	public class DualEventChain
 	{
@@ -56,7 +56,7 @@ namespace Core
 			{
 				// A handler's tier depends on its target, so removal has to use a delegate with
 				// the same target to reach the same tier.
-				if (handler.Target is F)
+				if (handler.Target is IPropertyChainLink)
 				{
 					return new DualEventChain(null, handler);
 				}
@@ -64,7 +64,7 @@ namespace Core
 			}
 			else
 			{
-				if (handler.Target is F)
+				if (handler.Target is IPropertyChainLink)
 				{
 					return new DualEventChain(chain.handlers, (ItemChangedHandler)Delegate.Combine(chain.lateHandlers, handler));
 				}
@@ -82,7 +82,7 @@ namespace Core
 			{
 				return null;
 			}
-			if (handler.Target is F)
+			if (handler.Target is IPropertyChainLink)
 			{
 				return DualEventChain.Create(chain.handlers, (ItemChangedHandler)Delegate.Remove(chain.lateHandlers, handler));
 			}

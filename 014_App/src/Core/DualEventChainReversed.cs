@@ -5,7 +5,7 @@ namespace Core
 	using System;
 
 	/// <summary>
-	/// Early handlers, those whose target is an F, always run before the normal ones.
+	/// Early handlers, those whose target is an IPropertyChainLink, always run before the normal ones.
 	/// </summary>
 	public class DualEventChainReversed
 	{
@@ -55,7 +55,7 @@ namespace Core
 			}
 			if (chain == null)
 			{
-				if (handler.Target is F)
+				if (handler.Target is IPropertyChainLink)
 				{
 					return new DualEventChainReversed(handler, null);
 				}
@@ -63,7 +63,7 @@ namespace Core
 			}
 			else
 			{
-				if (handler.Target is F)
+				if (handler.Target is IPropertyChainLink)
 				{
 					return new DualEventChainReversed((ItemChangedHandler)Delegate.Combine(chain.earlyHandlers, handler), chain.handlers);
 				}
@@ -81,7 +81,7 @@ namespace Core
 			{
 				return null;
 			}
-			if (handler.Target is F)
+			if (handler.Target is IPropertyChainLink)
 			{
 				return DualEventChainReversed.Create((ItemChangedHandler)Delegate.Remove(chain.earlyHandlers, handler), chain.handlers);
 			}

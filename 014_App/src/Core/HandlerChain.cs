@@ -10,7 +10,7 @@ namespace Core
 	public class HandlerChain
 	{
 		/// <summary>
-		/// Handlers are bucketed by target type and raised as IRecordList targets first, then F
+		/// Handlers are bucketed by target type and raised as IRecordList targets first, then IPropertyChainLink
 		/// targets, then all others, whatever the order in which they were added.
 		/// </summary>
 		public static HandlerChain operator +(HandlerChain chain, ValueHandler handler)
@@ -24,7 +24,7 @@ namespace Core
 				{
 					return new HandlerChain(handler, null, null);
 				}
-				else if (handler.Target is F)
+				else if (handler.Target is IPropertyChainLink)
 				{
 					return new HandlerChain(null, handler, null);
 				}
@@ -39,7 +39,7 @@ namespace Core
 				{
 					return new HandlerChain((ValueHandler) Delegate.Combine(chain.firstHandlers, handler), chain.secondHandlers, chain.otherHandlers);
 				}
-				else if (handler.Target is F)
+				else if (handler.Target is IPropertyChainLink)
 				{
 					return new HandlerChain(chain.firstHandlers, (ValueHandler) Delegate.Combine(chain.secondHandlers, handler), chain.otherHandlers);
 				}
@@ -59,7 +59,7 @@ namespace Core
 			{
 				return Create((ValueHandler) Delegate.Remove(chain.firstHandlers, handler), chain.secondHandlers, chain.otherHandlers);
 			}
-			else if (handler.Target is F)
+			else if (handler.Target is IPropertyChainLink)
 			{
 				return Create(chain.firstHandlers, (ValueHandler) Delegate.Remove(chain.secondHandlers, handler), chain.otherHandlers);
 			}

@@ -361,7 +361,7 @@ namespace Core {
                 throw new System.ArgumentException("Incorrect entry name");
             }
         }
-        protected abstract class ChainLink : F {
+        protected abstract class ChainLink : IPropertyChainLink {
             protected readonly PropertyChain chain;
             protected readonly int linkIndex;
             protected readonly int depth;
