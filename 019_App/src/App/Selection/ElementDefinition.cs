@@ -4,7 +4,7 @@ namespace App.Selection
 	/// The definition of a kind of model element: its full name, its display name and the layer
 	/// definitions it depends on, in the order of the children of its nodes.
 	/// </summary>
-	public abstract class ElementDefinition : s
+	public abstract class ElementDefinition : ElementDescriptorBase
 	{
 		public abstract string FullName { get; }
 

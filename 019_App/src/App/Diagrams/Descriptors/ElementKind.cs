@@ -6,7 +6,7 @@ namespace App.Diagrams.Descriptors
 	/// A kind of element of the diagrams: the element kind with its tag, which places the
 	/// elements of the kind among the others drawn on the same layer.
 	/// </summary>
-	public abstract class ElementKind : s
+	public abstract class ElementKind : ElementDescriptorBase
 	{
 		/// <summary>
 		/// The offset of the kind's elements inside their layer's band of z values; kinds that

@@ -6,7 +6,7 @@ namespace App.Diagrams.Descriptors {
 	/// <summary>
 	/// Описывает элемент 'RenreNex.SFM.Name'.
 	/// </summary>
-	public class ItemBase : global::App.Selection.s {
+	public class ItemBase : global::App.Selection.ElementDescriptorBase {
 		private static readonly ItemBase instance;
 
 		private static readonly IContainer[] keys;

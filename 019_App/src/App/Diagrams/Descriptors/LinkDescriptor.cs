@@ -6,7 +6,7 @@ namespace App.Diagrams.Descriptors {
 	/// <summary>
 	/// Описывает элемент 'RenreNex.SFM.Link'.
 	/// </summary>
-	public class LinkDescriptor : global::App.Selection.s {
+	public class LinkDescriptor : global::App.Selection.ElementDescriptorBase {
 		private static readonly LinkDescriptor instance;
 
 		private readonly IContainer[] keys;

@@ -6,7 +6,7 @@ namespace App.Diagrams.Descriptors {
 	/// <summary>
 	/// Описывает элемент 'RenreNex.SFM.Polarity'.
 	/// </summary>
-	public class PolarityDescriptor : global::App.Selection.s {
+	public class PolarityDescriptor : global::App.Selection.ElementDescriptorBase {
 		private static readonly PolarityDescriptor instance;
 
 		private static readonly IContainer[] keys;

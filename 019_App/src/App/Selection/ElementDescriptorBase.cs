@@ -4,7 +4,7 @@ namespace App.Selection
 	/// Describes a kind of model element by its stored type name, its display name and the layer
 	/// types it is defined by.
 	/// </summary>
-	public abstract class s
+	public abstract class ElementDescriptorBase
 	{
 		/// <summary>
 		/// Returns the stable type name under which the element kind is stored.
