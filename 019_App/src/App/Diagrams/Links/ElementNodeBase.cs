@@ -12,7 +12,7 @@ namespace App.Diagrams.Links
 	/// A node of a diagram built from layers, in a fixed order, over a model. Its bound
 	/// properties follow the model's values: they are read again on each render.
 	/// </summary>
-	public abstract class ElementNodeBase : S
+	public abstract class ElementNodeBase : ILayeredNode
 	{
 		private readonly string name;
 		private readonly List<object> children = new List<object>();
@@ -47,7 +47,7 @@ namespace App.Diagrams.Links
 			return children;
 		}
 
-		IList S.CF()
+		IList ILayeredNode.CF()
 		{
 			return children;
 		}

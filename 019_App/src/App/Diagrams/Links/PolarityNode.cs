@@ -18,21 +18,21 @@ namespace App.Diagrams.Links {
 		public override ShapeLayer GetShapeLayer() {
 			// Layer order is shape, label, then description at index 2; the casts depend on that
 			// order.
-			return (ShapeLayer)((global::App.Selection.S)this).CF()[0];
+			return (ShapeLayer)((global::App.Selection.ILayeredNode)this).CF()[0];
 		}
 
 		/// <summary>
 		/// Возвращает слой метки.
 		/// </summary>
 		public override LabelLayer GetLabelLayer() {
-			return (LabelLayer)((global::App.Selection.S)this).CF()[1];
+			return (LabelLayer)((global::App.Selection.ILayeredNode)this).CF()[1];
 		}
 
 		/// <summary>
 		/// Возвращает описательный слой.
 		/// </summary>
 		public override DescriptionLayer GetPolarityLayer() {
-			return (DescriptionLayer)((global::App.Selection.S)this).CF()[2];
+			return (DescriptionLayer)((global::App.Selection.ILayeredNode)this).CF()[2];
 		}
 
 		/// <summary>

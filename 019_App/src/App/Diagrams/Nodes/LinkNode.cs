@@ -15,14 +15,14 @@ namespace App.Diagrams.Nodes {
 		public override CurveStyle bG() {
 			// Index 0 of the layer list is the curve layer and index 1 the description layer; the
 			// casts throw if the order changes.
-			return (CurveStyle)((global::App.Selection.S)this).CF()[0];
+			return (CurveStyle)((global::App.Selection.ILayeredNode)this).CF()[0];
 		}
 
 		/// <summary>
 		/// Возвращает описательный слой.
 		/// </summary>
 		public override DescriptionLayer bz() {
-			return (DescriptionLayer)((global::App.Selection.S)this).CF()[1];
+			return (DescriptionLayer)((global::App.Selection.ILayeredNode)this).CF()[1];
 		}
 
 		/// <summary>

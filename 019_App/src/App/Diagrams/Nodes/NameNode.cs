@@ -16,14 +16,14 @@ namespace App.Diagrams.Nodes {
 		public override ShapeLayer GetShapeLayer() {
 			// Index 0 is the shape layer and index 1 the label layer; the casts depend on that
 			// order.
-			return (ShapeLayer)((global::App.Selection.S)this).CF()[0];
+			return (ShapeLayer)((global::App.Selection.ILayeredNode)this).CF()[0];
 		}
 
 		/// <summary>
 		/// Возвращает слой метки.
 		/// </summary>
 		public override LabelLayer GetLabelLayer() {
-			return (LabelLayer)((global::App.Selection.S)this).CF()[1];
+			return (LabelLayer)((global::App.Selection.ILayeredNode)this).CF()[1];
 		}
 
 		/// <summary>

@@ -5,7 +5,7 @@ namespace App.Selection
 	/// <summary>
 	/// A diagram node seen through its layers.
 	/// </summary>
-	public interface S
+	public interface ILayeredNode
 	{
 		/// <summary>
 		/// The layers of the node, in order.
