@@ -105,11 +105,11 @@ namespace App.Facility
     /// <summary>
     /// The translation of the 'Facility.utilisationCount' function within the transact space.
     /// </summary>
-    public class m : App.Expressions.SamplingTermBase
+    public class UtilisationCountCore : App.Expressions.SamplingTermBase
     {
         private CodeDomAdapters.Expression facility;
 
-        public m(CodeDomAdapters.Expression ba)
+        public UtilisationCountCore(CodeDomAdapters.Expression ba)
         {
             facility = ba;
         }
@@ -126,7 +126,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new m(facility.Gradient(ba));
+            return new UtilisationCountCore(facility.Gradient(ba));
         }
 
         public override Core2.Marker Simplify()
@@ -154,12 +154,12 @@ namespace App.Facility
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
         {
-            return new mExpression(this, ba);
+            return new UtilisationCountCoreExpression(this, ba);
         }
 
         public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
-            return new mExpression(this, ba, bb);
+            return new UtilisationCountCoreExpression(this, ba, bb);
         }
 
         public override string ToString()
@@ -171,16 +171,16 @@ namespace App.Facility
         /// Code generator for the term; both constructors require the facility generator to
         /// implement IDivideOperator, or the cast throws.
         /// </summary>
-        protected class mExpression : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
+        protected class UtilisationCountCoreExpression : CacheMetricExpressions.IRoundOperator, Core.ICodeGenerator
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public mExpression(m ba, Core2.SimulationCodeTypes bb)
+            public UtilisationCountCoreExpression(UtilisationCountCore ba, Core2.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public mExpression(m ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public UtilisationCountCoreExpression(UtilisationCountCore ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }

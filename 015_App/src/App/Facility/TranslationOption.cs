@@ -424,7 +424,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).Derivative(ba);
+                return new UtilisationCountCore(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -438,7 +438,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).Gradient(ba);
+                return new UtilisationCountCore(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
