@@ -205,11 +205,11 @@ namespace App.Facility
     /// <summary>
     /// The translation of the 'Facility.utilisationCountStats' function within the transact space.
     /// </summary>
-    public class n : App.Expressions.SamplingTermBase
+    public class UtilisationCountStatsCore : App.Expressions.SamplingTermBase
     {
         private CodeDomAdapters.Expression facility;
 
-        public n(CodeDomAdapters.Expression ba)
+        public UtilisationCountStatsCore(CodeDomAdapters.Expression ba)
         {
             facility = ba;
         }
@@ -226,7 +226,7 @@ namespace App.Facility
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
         {
             System.Diagnostics.Trace.Assert(ba.GetContext().IsTransactSpace(), "unit.Space.IsTransactSpace");
-            return new n(facility.Gradient(ba));
+            return new UtilisationCountStatsCore(facility.Gradient(ba));
         }
 
         public override Core2.Marker Simplify()
@@ -254,12 +254,12 @@ namespace App.Facility
 
         public override Core.ICodeGenerator CreateExpression(Core2.SimulationCodeTypes ba)
         {
-            return new nExpression(this, ba);
+            return new UtilisationCountStatsCoreExpression(this, ba);
         }
 
         public override Core.ICodeGenerator CreateIndexedExpression(Core2.SimulationCodeTypes ba, System.CodeDom.CodeExpression[] bb)
         {
-            return new nExpression(this, ba, bb);
+            return new UtilisationCountStatsCoreExpression(this, ba, bb);
         }
 
         public override string ToString()
@@ -271,16 +271,16 @@ namespace App.Facility
         /// Code generator for the term; both constructors require the facility generator to
         /// implement IDivideOperator, or the cast throws.
         /// </summary>
-        protected class nExpression : CacheMetricExpressions.IRangeNode, Core.ICodeGenerator
+        protected class UtilisationCountStatsCoreExpression : CacheMetricExpressions.IRangeNode, Core.ICodeGenerator
         {
             private CacheMetricExpressions.IDivideOperator expression;
 
-            public nExpression(n ba, Core2.SimulationCodeTypes bb)
+            public UtilisationCountStatsCoreExpression(UtilisationCountStatsCore ba, Core2.SimulationCodeTypes bb)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateExpression(bb);
             }
 
-            public nExpression(n ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
+            public UtilisationCountStatsCoreExpression(UtilisationCountStatsCore ba, Core2.SimulationCodeTypes bb, System.CodeDom.CodeExpression[] bc)
             {
                 expression = (CacheMetricExpressions.IDivideOperator)ba.facility.CreateIndexedExpression(bb, bc);
             }

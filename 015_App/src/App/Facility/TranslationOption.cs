@@ -374,7 +374,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).Derivative(ba);
+                return new UtilisationCountStatsCore(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -388,7 +388,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).Gradient(ba);
+                return new UtilisationCountStatsCore(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
