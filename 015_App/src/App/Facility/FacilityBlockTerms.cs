@@ -5,13 +5,13 @@ namespace App.Facility
     /// <summary>
     /// The translation of the 'Facility.queueLength' function outside the transact space.
     /// </summary>
-    public class H : App.Expressions.ComputationFunction
+    public class QueueLengthBlockTerm : App.Expressions.ComputationFunction
     {
         private static long counter;
 
         private CodeDomAdapters.Expression facility;
 
-        public H(CodeDomAdapters.Expression ba)
+        public QueueLengthBlockTerm(CodeDomAdapters.Expression ba)
         {
             facility = ba;
         }

@@ -37,7 +37,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).Derivative(ba);
+            return new QueueLengthBlockTerm(facility).Derivative(ba);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).Gradient(ba);
+            return new QueueLengthBlockTerm(facility).Gradient(ba);
         }
 
         public override string ToString()
