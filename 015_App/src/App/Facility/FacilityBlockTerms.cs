@@ -56,13 +56,13 @@ namespace App.Facility
     /// <summary>
     /// The translation of the 'Facility.utilisationCount' function outside the transact space.
     /// </summary>
-    public class N : App.Expressions.ComputationFunction
+    public class UtilisationCountBlockTerm : App.Expressions.ComputationFunction
     {
         private static long counter;
 
         private CodeDomAdapters.Expression facility;
 
-        public N(CodeDomAdapters.Expression ba)
+        public UtilisationCountBlockTerm(CodeDomAdapters.Expression ba)
         {
             facility = ba;
         }

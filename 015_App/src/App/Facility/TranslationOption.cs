@@ -431,7 +431,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).Derivative(ba);
+            return new UtilisationCountBlockTerm(facility).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(Core2.DataUnit ba)
@@ -445,7 +445,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).Gradient(ba);
+            return new UtilisationCountBlockTerm(facility).Gradient(ba);
         }
 
         public override string ToString()
