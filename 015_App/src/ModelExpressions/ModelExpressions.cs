@@ -791,7 +791,7 @@ namespace ModelExpressions
             // The take node's name is numbered from the static counter A, which starts at 1.
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
             unit.GetInputs().F(unit2);
-            unit2.SetValue(new global::ComputeNodes.i(this.bne, this.a));
+            unit2.SetValue(new global::ComputeNodes.TakeStreamNode(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
         }
 

@@ -13,19 +13,19 @@ namespace ComputeNodes {
 	/// <summary>
 	/// The stream of the first items of a stream: <c>Stream.take</c>.
 	/// </summary>
-	public class i : ComputeNodeBase {
+	public class TakeStreamNode : ComputeNodeBase {
 
 		private readonly DataUnit _unit;
 		private readonly Expression _count;
 		private readonly Expression _stream;
 
-		protected i (DataUnit unit, Expression count, Expression stream) {
+		protected TakeStreamNode (DataUnit unit, Expression count, Expression stream) {
 			_unit = unit;
 			_count = count;
 			_stream = stream;
 		}
 
-		public i (Expression count, Expression stream) {
+		public TakeStreamNode (Expression count, Expression stream) {
 			_unit = null;
 			_count = count;
 			_stream = stream;
@@ -38,7 +38,7 @@ namespace ComputeNodes {
 
 		public override CodeGenerator Prepend (DataUnit unit)
 		{
-			return new i (unit, _count.Gradient (unit), _stream.Gradient (unit));
+			return new TakeStreamNode (unit, _count.Gradient (unit), _stream.Gradient (unit));
 		}
 
 		private TypeMask GetDescriptorMask (TypeMask count, TypeMask stream)
@@ -124,7 +124,7 @@ namespace ComputeNodes {
 			private readonly IRoundOperator count;
 			private readonly CodeStreamBase stream;
 
-			public TakeBinding (i owner, SimulationCodeTypes types, CodeExpression[] args)
+			public TakeBinding (TakeStreamNode owner, SimulationCodeTypes types, CodeExpression[] args)
 			{
 				count = (IRoundOperator)(args == null ? owner._count.CreateExpression (types) : owner._count.CreateIndexedExpression (types, args));
 				stream = (CodeStreamBase)(args == null ? owner._stream.CreateExpression (types) : owner._stream.CreateIndexedExpression (types, args));
