@@ -11,7 +11,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// The model of the tree: the root item of the project and an item for each page.
 		/// </summary>
-		private App.Tree.i navigationModel;
+		private App.Tree.NavigationTreeModel navigationModel;
 
 		/// <summary>
 		/// The changing handlers still see the old form.

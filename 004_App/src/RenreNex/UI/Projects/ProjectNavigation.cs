@@ -114,7 +114,7 @@ namespace RenreNex.UI.Projects
             menu = new ContextMenu();
 
             // link up with the navigation model
-            navigationModel = new App.Tree.i();
+            navigationModel = new App.Tree.NavigationTreeModel();
             // The model's two notifications clear the tree and then add its root again, so the
             // tree shows only the model's current item.
             navigationModel.C(new EventHandler(navigationItemSelectedHandler));

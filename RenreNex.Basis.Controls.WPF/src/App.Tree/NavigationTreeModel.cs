@@ -10,7 +10,7 @@ namespace App.Tree
 	/// its pages. The root item carries the project's runtime in its tag and each page item its
 	/// page.
 	/// </summary>
-	public class i
+	public class NavigationTreeModel
 	{
 		private ProjectForm form;
 		private TreeViewItem rootItem;
