@@ -9,7 +9,7 @@ namespace App.Tree
 	/// </summary>
 	public class NodeSynchronizer : Bindings.X
 	{
-		private App.Panels.A content;
+		private App.Panels.TreeHostContent content;
 		private TreeItem currentView;
 		private bool handled;
 		private EventHandler clearRequested;
@@ -46,12 +46,12 @@ namespace App.Tree
 			selectionChanged += handler;
 		}
 
-		App.Panels.A Bindings.X.A()
+		App.Panels.TreeHostContent Bindings.X.A()
 		{
 			return content;
 		}
 
-		void Bindings.X.A(App.Panels.A value)
+		void Bindings.X.A(App.Panels.TreeHostContent value)
 		{
 			if (object.ReferenceEquals(content, value))
 			{

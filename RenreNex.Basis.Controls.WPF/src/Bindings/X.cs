@@ -15,11 +15,11 @@ namespace Bindings
 		/// <summary>
 		/// Returns the content.
 		/// </summary>
-		App.Panels.A A();
+		App.Panels.TreeHostContent A();
 
 		/// <summary>
 		/// Sets the content.
 		/// </summary>
-		void A(App.Panels.A content);
+		void A(App.Panels.TreeHostContent content);
 	}
 }

@@ -82,7 +82,7 @@ namespace App.Tree
         /// <summary>
         /// Returns the content.
         /// </summary>
-        public App.Panels.A GetContent()
+        public App.Panels.TreeHostContent GetContent()
         {
             return ((Bindings.X)this.asm).A();
         }
@@ -90,7 +90,7 @@ namespace App.Tree
         /// <summary>
         /// Sets the content.
         /// </summary>
-        public void SetContent(App.Panels.A content)
+        public void SetContent(App.Panels.TreeHostContent content)
         {
             ((Bindings.X)this.asm).A(content);
         }

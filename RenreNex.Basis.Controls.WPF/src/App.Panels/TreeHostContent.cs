@@ -5,7 +5,7 @@ namespace App.Panels
 	/// <summary>
 	/// The content of a tree host: it makes the item that shows it.
 	/// </summary>
-	public abstract class A
+	public abstract class TreeHostContent
 	{
 		/// <summary>
 		/// Creates the root item that shows this content.
