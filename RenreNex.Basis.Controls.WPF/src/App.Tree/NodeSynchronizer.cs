@@ -7,7 +7,7 @@ namespace App.Tree
 	/// host to clear its root, then to add the new item, and tells that the content and the
 	/// selection changed. A request passed on to several views is handled once.
 	/// </summary>
-	public class NodeSynchronizer : Bindings.X
+	public class NodeSynchronizer : Bindings.ITreeContentHolder
 	{
 		private App.Panels.TreeHostContent content;
 		private TreeItem currentView;
@@ -41,17 +41,17 @@ namespace App.Tree
 			contentChanged += handler;
 		}
 
-		void Bindings.X.A(EventHandler handler)
+		void Bindings.ITreeContentHolder.A(EventHandler handler)
 		{
 			selectionChanged += handler;
 		}
 
-		App.Panels.TreeHostContent Bindings.X.A()
+		App.Panels.TreeHostContent Bindings.ITreeContentHolder.A()
 		{
 			return content;
 		}
 
-		void Bindings.X.A(App.Panels.TreeHostContent value)
+		void Bindings.ITreeContentHolder.A(App.Panels.TreeHostContent value)
 		{
 			if (object.ReferenceEquals(content, value))
 			{

@@ -34,7 +34,7 @@ namespace App.Tree
             // content changes are passed on as this control's events.
             this.asm.C(new EventHandler(this.OnClearRequested));
             this.asm.D(new EventHandler(this.OnAddRequested));
-            ((Bindings.X)this.asm).A(new EventHandler(this.OnSynchronizerSelectionChanged));
+            ((Bindings.ITreeContentHolder)this.asm).A(new EventHandler(this.OnSynchronizerSelectionChanged));
             this.asm.B(new EventHandler(this.OnSynchronizerContentChanged));
             
             // The root panel's view is wrapped in a scroll viewer, so a tall or wide tree scrolls
@@ -84,7 +84,7 @@ namespace App.Tree
         /// </summary>
         public App.Panels.TreeHostContent GetContent()
         {
-            return ((Bindings.X)this.asm).A();
+            return ((Bindings.ITreeContentHolder)this.asm).A();
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace App.Tree
         /// </summary>
         public void SetContent(App.Panels.TreeHostContent content)
         {
-            ((Bindings.X)this.asm).A(content);
+            ((Bindings.ITreeContentHolder)this.asm).A(content);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Bindings
 	/// <summary>
 	/// A holder of the content shown in a tree, which tells of changes of its selection.
 	/// </summary>
-	public interface X
+	public interface ITreeContentHolder
 	{
 		/// <summary>
 		/// Adds a handler of the selection changes.
