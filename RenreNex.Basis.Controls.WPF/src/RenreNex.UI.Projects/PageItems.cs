@@ -85,7 +85,7 @@ namespace RenreNex.UI.Projects
 		{
 			if (added != null)
 			{
-				added(this, new k(new object[] { e.GetItem() }));
+				added(this, new ItemsChangedEventArgs(new object[] { e.GetItem() }));
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace RenreNex.UI.Projects
 		{
 			if (removed != null)
 			{
-				removed(this, new k(new object[] { e.GetItem() }));
+				removed(this, new ItemsChangedEventArgs(new object[] { e.GetItem() }));
 			}
 		}
 	}

@@ -125,7 +125,7 @@ namespace App.Tree
         /// <summary>
         /// Handle the items added.
         /// </summary>
-        private void HandleItemsAdded(object sender, Abstractions.k e)
+        private void HandleItemsAdded(object sender, Abstractions.ItemsChangedEventArgs e)
         {
             AddItems(e.a());
         }
@@ -133,7 +133,7 @@ namespace App.Tree
         /// <summary>
         /// Handle the items removed.
         /// </summary>
-        private void HandleItemsRemoved(object sender, Abstractions.k e)
+        private void HandleItemsRemoved(object sender, Abstractions.ItemsChangedEventArgs e)
         {
             RemoveItems(e.a());
         }

@@ -6,11 +6,11 @@ namespace App.Abstractions
 	/// <summary>
 	/// Tells which items came or went.
 	/// </summary>
-	public class k : EventArgs
+	public class ItemsChangedEventArgs : EventArgs
 	{
 		private readonly ICollection items;
 
-		public k(ICollection items)
+		public ItemsChangedEventArgs(ICollection items)
 		{
 			this.items = items;
 		}
@@ -27,5 +27,5 @@ namespace App.Abstractions
 	/// <summary>
 	/// Handles items that came or went.
 	/// </summary>
-	public delegate void OpenHandler(object sender, k e);
+	public delegate void OpenHandler(object sender, ItemsChangedEventArgs e);
 }
