@@ -222,7 +222,7 @@ namespace RenreNex.UI.Projects
         /// <summary>
         /// Check whether the tract is relevant.
         /// </summary>
-        private Boolean isTractIncluded(G tract)
+        private Boolean isTractIncluded(ProjectTract tract)
         {
             // This needs a current form; it throws if the form is null. It also leaves out the
             // tract whose a() is the form's own runtime.
@@ -232,7 +232,7 @@ namespace RenreNex.UI.Projects
         /// <summary>
         /// Get a new brush depending on the tract.
         /// </summary>
-        private static Brush getTractBrush(G tract)
+        private static Brush getTractBrush(ProjectTract tract)
         {
             if (tract.d())
             {
@@ -248,7 +248,7 @@ namespace RenreNex.UI.Projects
         /// Report that the tract has no tree node.
         /// </summary>
         [Conditional("DEBUG")]
-        private void tractNotFound(G tract)
+        private void tractNotFound(ProjectTract tract)
         {
             // The attribute removes calls to this method in builds without DEBUG, so the exception
             // is thrown only in debug builds.

@@ -5,7 +5,7 @@ namespace RenreNex.UI.Projects
 	/// <summary>
 	/// A tract of a project: the entire model of its runtime, or one of the runtime's subdomains.
 	/// </summary>
-	public class G
+	public class ProjectTract
 	{
 		private readonly ProjectRuntime runtime;
 		private readonly Subdomain subdomain;
@@ -13,7 +13,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// The tract of the entire model.
 		/// </summary>
-		public G(ProjectRuntime runtime)
+		public ProjectTract(ProjectRuntime runtime)
 			: this(runtime, null)
 		{
 		}
@@ -21,7 +21,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// The tract of a subdomain of the model.
 		/// </summary>
-		public G(ProjectRuntime runtime, Subdomain subdomain)
+		public ProjectTract(ProjectRuntime runtime, Subdomain subdomain)
 		{
 			this.runtime = runtime;
 			this.subdomain = subdomain;
