@@ -190,8 +190,8 @@ namespace Model
 						// made.
 						root.maxInflow = maxInflow.GetInitUnit();
 					}
-					Assign(maxInflow, new P.C(this));
-					Assign(syncInflow, new P.qr(this));
+					Assign(maxInflow, new ConveyorValue.C(this));
+					Assign(syncInflow, new ConveyorValue.qr(this));
 				}
 			}
 			return Synced(maxInflow);
@@ -216,8 +216,8 @@ namespace Model
 					{
 						root.outflow = outflow.GetInitUnit();
 					}
-					Assign(outflow, new P.c(this));
-					Assign(syncInflow, new P.qr(this));
+					Assign(outflow, new ConveyorValue.c(this));
+					Assign(syncInflow, new ConveyorValue.qr(this));
 				}
 			}
 			return Synced(outflow);
@@ -242,8 +242,8 @@ namespace Model
 					{
 						root.overflow = overflow.GetInitUnit();
 					}
-					Assign(overflow, new P.D(this));
-					Assign(syncLeakage, new P.qs(this));
+					Assign(overflow, new ConveyorValue.D(this));
+					Assign(syncLeakage, new ConveyorValue.qs(this));
 				}
 			}
 			return Synced(overflow);
@@ -268,8 +268,8 @@ namespace Model
 					{
 						root.leakageFlow = leakageFlow.GetInitUnit();
 					}
-					Assign(leakageFlow, new P.d(this));
-					Assign(syncCommit, new P.qt(this));
+					Assign(leakageFlow, new ConveyorValue.d(this));
+					Assign(syncCommit, new ConveyorValue.qt(this));
 				}
 			}
 			return Synced(leakageFlow);
@@ -534,10 +534,10 @@ namespace Model
 					conveyor.AssignDirect(conveyor.GetOrCreateRoot().valueInit, valueInit);
 				}
 
-				conveyor.Assign(conveyor.syncInflow, new P.qr(conveyor));
-				conveyor.Assign(conveyor.syncLeakage, new P.qs(conveyor));
-				conveyor.Assign(conveyor.syncCommit, new P.qt(conveyor));
-				conveyor.Assign(conveyor.value, new P(conveyor));
+				conveyor.Assign(conveyor.syncInflow, new ConveyorValue.qr(conveyor));
+				conveyor.Assign(conveyor.syncLeakage, new ConveyorValue.qs(conveyor));
+				conveyor.Assign(conveyor.syncCommit, new ConveyorValue.qt(conveyor));
+				conveyor.Assign(conveyor.value, new ConveyorValue(conveyor));
 			}
 			return conveyor;
 		}

@@ -17,11 +17,11 @@ namespace Model
 	/// The value of a conveyor: the content of the conveyer object that its units keep, with the
 	/// units of its flows and of its synchronization nested here.
 	/// </summary>
-	public class P : ComputeNodeBase
+	public class ConveyorValue : ComputeNodeBase
 	{
 		private readonly ConveyorBuilder builder;
 
-		public P(ConveyorBuilder builder)
+		public ConveyorValue(ConveyorBuilder builder)
 		{
 			this.builder = builder;
 		}
@@ -31,7 +31,7 @@ namespace Model
 			ConveyorBuilder root = this.builder.GetOrCreateRoot();
 			Trace.Assert(unit == root.Value(), "unit == descr.Conveyer");
 			AddInputs(unit, root);
-			return new P(root);
+			return new ConveyorValue(root);
 		}
 
 		public override CodeGenerator Prepend(DataUnit unit)
