@@ -190,7 +190,7 @@ namespace Model
 						// made.
 						root.maxInflow = maxInflow.GetInitUnit();
 					}
-					Assign(maxInflow, new ConveyorValue.C(this));
+					Assign(maxInflow, new ConveyorValue.MaxInflowNode(this));
 					Assign(syncInflow, new ConveyorValue.qr(this));
 				}
 			}
@@ -216,7 +216,7 @@ namespace Model
 					{
 						root.outflow = outflow.GetInitUnit();
 					}
-					Assign(outflow, new ConveyorValue.c(this));
+					Assign(outflow, new ConveyorValue.OutflowNode(this));
 					Assign(syncInflow, new ConveyorValue.qr(this));
 				}
 			}
@@ -242,7 +242,7 @@ namespace Model
 					{
 						root.overflow = overflow.GetInitUnit();
 					}
-					Assign(overflow, new ConveyorValue.D(this));
+					Assign(overflow, new ConveyorValue.OverflowNode(this));
 					Assign(syncLeakage, new ConveyorValue.qs(this));
 				}
 			}
@@ -268,7 +268,7 @@ namespace Model
 					{
 						root.leakageFlow = leakageFlow.GetInitUnit();
 					}
-					Assign(leakageFlow, new ConveyorValue.d(this));
+					Assign(leakageFlow, new ConveyorValue.LeakageFlowNode(this));
 					Assign(syncCommit, new ConveyorValue.qt(this));
 				}
 			}

@@ -192,33 +192,33 @@ namespace Model
 
 			public virtual ICodeGenerator CreateOutflow(SimulationCodeTypes types)
 			{
-				return new c.FlowBinding(this.builder, this.args);
+				return new OutflowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateOverflow(SimulationCodeTypes types)
 			{
-				return new D.FlowBinding(this.builder, this.args);
+				return new OverflowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateLeakFlow(SimulationCodeTypes types)
 			{
-				return new d.FlowBinding(this.builder, this.args);
+				return new LeakageFlowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateMaxInflow(SimulationCodeTypes types)
 			{
-				return new C.FlowBinding(this.builder, this.args);
+				return new MaxInflowNode.FlowBinding(this.builder, this.args);
 			}
 		}
 
 		/// <summary>
 		/// The maximum inflow of the conveyor.
 		/// </summary>
-		public class C : ComputeNodeBase
+		public class MaxInflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public C(ConveyorBuilder builder)
+			public MaxInflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -228,7 +228,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.MaxInflow(), "unit == descr.C");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new C(root);
+				return new MaxInflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -334,11 +334,11 @@ namespace Model
 		/// <summary>
 		/// The outflow of the conveyor.
 		/// </summary>
-		public class c : ComputeNodeBase
+		public class OutflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public c(ConveyorBuilder builder)
+			public OutflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -348,7 +348,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.Outflow(), "unit == descr.c");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new c(root);
+				return new OutflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -454,11 +454,11 @@ namespace Model
 		/// <summary>
 		/// The overflow of the conveyor.
 		/// </summary>
-		public class D : ComputeNodeBase
+		public class OverflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public D(ConveyorBuilder builder)
+			public OverflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -468,7 +468,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.Overflow(), "unit == descr.D");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new D(root);
+				return new OverflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -574,11 +574,11 @@ namespace Model
 		/// <summary>
 		/// The leakage flow of the conveyor.
 		/// </summary>
-		public class d : ComputeNodeBase
+		public class LeakageFlowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public d(ConveyorBuilder builder)
+			public LeakageFlowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -588,7 +588,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.LeakageFlow(), "unit == descr.d");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new d(root);
+				return new LeakageFlowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
