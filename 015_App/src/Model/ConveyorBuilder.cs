@@ -191,7 +191,7 @@ namespace Model
 						root.maxInflow = maxInflow.GetInitUnit();
 					}
 					Assign(maxInflow, new ConveyorValue.MaxInflowNode(this));
-					Assign(syncInflow, new ConveyorValue.qr(this));
+					Assign(syncInflow, new ConveyorValue.InflowSyncNode(this));
 				}
 			}
 			return Synced(maxInflow);
@@ -217,7 +217,7 @@ namespace Model
 						root.outflow = outflow.GetInitUnit();
 					}
 					Assign(outflow, new ConveyorValue.OutflowNode(this));
-					Assign(syncInflow, new ConveyorValue.qr(this));
+					Assign(syncInflow, new ConveyorValue.InflowSyncNode(this));
 				}
 			}
 			return Synced(outflow);
@@ -243,7 +243,7 @@ namespace Model
 						root.overflow = overflow.GetInitUnit();
 					}
 					Assign(overflow, new ConveyorValue.OverflowNode(this));
-					Assign(syncLeakage, new ConveyorValue.qs(this));
+					Assign(syncLeakage, new ConveyorValue.LeakageSyncNode(this));
 				}
 			}
 			return Synced(overflow);
@@ -269,7 +269,7 @@ namespace Model
 						root.leakageFlow = leakageFlow.GetInitUnit();
 					}
 					Assign(leakageFlow, new ConveyorValue.LeakageFlowNode(this));
-					Assign(syncCommit, new ConveyorValue.qt(this));
+					Assign(syncCommit, new ConveyorValue.CommitSyncNode(this));
 				}
 			}
 			return Synced(leakageFlow);
@@ -534,9 +534,9 @@ namespace Model
 					conveyor.AssignDirect(conveyor.GetOrCreateRoot().valueInit, valueInit);
 				}
 
-				conveyor.Assign(conveyor.syncInflow, new ConveyorValue.qr(conveyor));
-				conveyor.Assign(conveyor.syncLeakage, new ConveyorValue.qs(conveyor));
-				conveyor.Assign(conveyor.syncCommit, new ConveyorValue.qt(conveyor));
+				conveyor.Assign(conveyor.syncInflow, new ConveyorValue.InflowSyncNode(conveyor));
+				conveyor.Assign(conveyor.syncLeakage, new ConveyorValue.LeakageSyncNode(conveyor));
+				conveyor.Assign(conveyor.syncCommit, new ConveyorValue.CommitSyncNode(conveyor));
 				conveyor.Assign(conveyor.value, new ConveyorValue(conveyor));
 			}
 			return conveyor;

@@ -694,11 +694,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the inflow of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qr : UnsupportedComputeNode
+		public class InflowSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qr(ConveyorBuilder builder)
+			public InflowSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -713,12 +713,12 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qr Register(DataUnit unit, ConveyorBuilder descr)
+			private static InflowSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncInflow(), "unit == descr.qr");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.Inflow());
-				return new qr(descr);
+				return new InflowSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()
@@ -775,11 +775,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the leakage of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qs : UnsupportedComputeNode
+		public class LeakageSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qs(ConveyorBuilder builder)
+			public LeakageSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -794,12 +794,12 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qs Register(DataUnit unit, ConveyorBuilder descr)
+			private static LeakageSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncLeakage(), "unit == descr.qs");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.SyncInflow());
-				return new qs(descr);
+				return new LeakageSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()
@@ -856,11 +856,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the commit of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qt : UnsupportedComputeNode
+		public class CommitSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qt(ConveyorBuilder builder)
+			public CommitSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -875,13 +875,13 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qt Register(DataUnit unit, ConveyorBuilder descr)
+			private static CommitSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncCommit(), "unit == descr.qt");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.SyncInflow());
 				unit.GetInputs().Add(descr.SyncLeakage());
-				return new qt(descr);
+				return new CommitSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()
