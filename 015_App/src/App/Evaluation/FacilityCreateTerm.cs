@@ -56,7 +56,7 @@ namespace App.Evaluation
 			
 			unit.GetInputs().F(value);
 			// The facility is built through the init unit of the value.
-			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.Q()));
+			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.FacilityOption()));
 
 			return new MapReference(value);
 		}

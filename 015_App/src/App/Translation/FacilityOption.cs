@@ -14,11 +14,11 @@ namespace App.Translation
     /// Compute node for a facility, made by Facility.create(). It follows the same pattern as
     /// QueueOption, but uses EntityCodeBuilder and the facility's type mask.
     /// </summary>
-    public class Q : ComputeNodeBase
+    public class FacilityOption : ComputeNodeBase
     {
         private DataUnit unit;
 
-        protected Q(DataUnit unit)
+        protected FacilityOption(DataUnit unit)
         {
             this.unit = unit;
         }
@@ -27,7 +27,7 @@ namespace App.Translation
         /// Leaves the unit null. Append or Prepend must be called to get a node whose emit methods
         /// have a unit to pass on.
         /// </summary>
-        public Q()
+        public FacilityOption()
         {
             unit = null;
         }
@@ -38,12 +38,12 @@ namespace App.Translation
         /// </summary>
         public override CodeGenerator Append(DataUnit unit)
         {
-            return new Q(unit);
+            return new FacilityOption(unit);
         }
 
         public override CodeGenerator Prepend(DataUnit unit)
         {
-            return new Q(unit);
+            return new FacilityOption(unit);
         }
 
         /// <summary>
@@ -119,13 +119,13 @@ namespace App.Translation
             private DataUnit unit;
             private CodeExpression[] indices;
 
-            public FacilityBinding(Q owner, SimulationCodeTypes types)
+            public FacilityBinding(FacilityOption owner, SimulationCodeTypes types)
             {
                 unit = owner.unit;
                 indices = null;
             }
 
-            public FacilityBinding(Q owner, SimulationCodeTypes types, CodeExpression[] indices)
+            public FacilityBinding(FacilityOption owner, SimulationCodeTypes types, CodeExpression[] indices)
             {
                 unit = owner.unit;
                 this.indices = indices;
