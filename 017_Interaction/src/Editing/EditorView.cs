@@ -50,10 +50,10 @@ namespace Editing
     /// </summary>
     public static EditorView Create(Document document)
     {
-      Holder<CanvasEntries.EntryHandle> first = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
-      Holder<CanvasEntries.EntryHandle> second = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
-      Holder<CanvasEntries.EntryHandle> third = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
-      Holder<CanvasEntries.EntryHandle> fourth = new Holder<CanvasEntries.EntryHandle>(new M<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> first = new Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> second = new Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> third = new Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      Holder<CanvasEntries.EntryHandle> fourth = new Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
       return (EditorView)InteractionHelpers.CreateView(document, first, second, third, fourth, new OwnerTarget(first));
     }
   }

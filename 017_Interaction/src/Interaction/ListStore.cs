@@ -9,7 +9,7 @@ namespace Interaction
   /// <summary>
   /// A list store: each change is reported after it is made, with the item as payload.
   /// </summary>
-  public class M<T> : IStore<T>
+  public class ListStore<T> : IStore<T>
   {
     internal List<T> items = new List<T>();
     internal FSharpEvent<EventHandler<EventInfo>, EventInfo> addedEvent = new FSharpEvent<EventHandler<EventInfo>, EventInfo>();
