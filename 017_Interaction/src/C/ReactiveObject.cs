@@ -22,9 +22,9 @@ namespace ReactiveModels
 
 		public abstract void DeactivateItemView(Models.ItemView node);
 
-		public abstract void AttachLayout(Models.K shape);
+		public abstract void AttachLayout(Models.LayoutShape shape);
 
-		public abstract void DetachLayout(Models.K shape);
+		public abstract void DetachLayout(Models.LayoutShape shape);
 
 		public abstract void RaiseActiveChanged(EventArgs e);
 

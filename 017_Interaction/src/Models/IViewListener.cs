@@ -22,9 +22,9 @@ namespace Models
 
 		void b(ItemView node);
 
-		void A(K shape);
+		void A(LayoutShape shape);
 
-		void a(K shape);
+		void a(LayoutShape shape);
 	}
 
 	/// <summary>

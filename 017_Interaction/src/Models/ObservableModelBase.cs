@@ -94,11 +94,11 @@ namespace Models
         {
         }
 
-        public override void AttachLayout(K shape)
+        public override void AttachLayout(LayoutShape shape)
         {
         }
 
-        public override void DetachLayout(K shape)
+        public override void DetachLayout(LayoutShape shape)
         {
         }
 
@@ -320,12 +320,12 @@ namespace Models
             DeactivateItemView(node);
         }
 
-        void IViewListener.A(K shape)
+        void IViewListener.A(LayoutShape shape)
         {
             AttachLayout(shape);
         }
 
-        void IViewListener.a(K shape)
+        void IViewListener.a(LayoutShape shape)
         {
             DetachLayout(shape);
         }
