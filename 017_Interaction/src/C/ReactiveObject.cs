@@ -12,11 +12,11 @@ namespace ReactiveModels
 
 		public abstract void DetachItemView(Models.ItemView node);
 
-		public abstract void AttachNode(Models.j detector);
+		public abstract void AttachNode(Models.ModelViewNode detector);
 
-		public abstract void DetachNode(Models.j detector);
+		public abstract void DetachNode(Models.ModelViewNode detector);
 
-		public abstract void ActivateNode(Models.j detector);
+		public abstract void ActivateNode(Models.ModelViewNode detector);
 
 		public abstract void ActivateItemView(Models.ItemView node);
 

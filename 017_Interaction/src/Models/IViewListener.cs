@@ -12,11 +12,11 @@ namespace Models
 
 		void a(ItemView node);
 
-		void A(j detector);
+		void A(ModelViewNode detector);
 
-		void a(j detector);
+		void a(ModelViewNode detector);
 
-		void B(j detector);
+		void B(ModelViewNode detector);
 
 		void B(ItemView node);
 

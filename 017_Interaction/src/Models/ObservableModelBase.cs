@@ -74,15 +74,15 @@ namespace Models
         {
         }
 
-        public override void AttachNode(j detector)
+        public override void AttachNode(ModelViewNode detector)
         {
         }
 
-        public override void DetachNode(j detector)
+        public override void DetachNode(ModelViewNode detector)
         {
         }
 
-        public override void ActivateNode(j detector)
+        public override void ActivateNode(ModelViewNode detector)
         {
         }
 
@@ -295,17 +295,17 @@ namespace Models
             DetachItemView(node);
         }
 
-        void IViewListener.A(j detector)
+        void IViewListener.A(ModelViewNode detector)
         {
             AttachNode(detector);
         }
 
-        void IViewListener.a(j detector)
+        void IViewListener.a(ModelViewNode detector)
         {
             DetachNode(detector);
         }
 
-        void IViewListener.B(j detector)
+        void IViewListener.B(ModelViewNode detector)
         {
             ActivateNode(detector);
         }
