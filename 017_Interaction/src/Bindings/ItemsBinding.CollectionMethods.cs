@@ -45,21 +45,21 @@ namespace Bindings
                 this.jq[index] = node;
                 // Each item must be castable to L; an item of another type throws here, after the
                 // backing list has already changed.
-                this.jp.it.Items[index] = ((global::Models.L)node).A();
+                this.jp.it.Items[index] = ((global::Models.ITabItem)node).A();
             }
 
             public override void Add(global::ItemLists.ListItem node)
             {
                 this.jp.A(node);
                 this.jq.Add(node);
-                this.jp.it.Items.Add(((global::Models.L)node).A());
+                this.jp.it.Items.Add(((global::Models.ITabItem)node).A());
             }
 
             public override void InsertItem(int index, global::ItemLists.ListItem node)
             {
                 this.jp.A(node);
                 this.jq.Insert(index, node);
-                this.jp.it.Items.Insert(index, ((global::Models.L)node).A());
+                this.jp.it.Items.Insert(index, ((global::Models.ITabItem)node).A());
             }
 
             public override bool Remove(global::ItemLists.ListItem node)

@@ -3,7 +3,7 @@ namespace Models
 	/// <summary>
 	/// An item shown as a tab: it gives the content of its tab.
 	/// </summary>
-	public interface L
+	public interface ITabItem
 	{
 		object A();
 	}
