@@ -90,12 +90,12 @@ namespace Bindings
         /// Drops the change and passes the whole document on.
         /// </summary>
         [Serializable]
-        internal sealed class E : FSharpFunc<global::Models.StateChange, Unit>
+        internal sealed class AllEventsSubscriber : FSharpFunc<global::Models.StateChange, Unit>
         {
             public FSharpFunc<Document, Unit> A;
             public Document State;
 
-            internal E(FSharpFunc<Document, Unit> a, Document state)
+            internal AllEventsSubscriber(FSharpFunc<Document, Unit> a, Document state)
             {
                 this.A = a;
                 this.State = state;

@@ -127,7 +127,7 @@ namespace Bindings
                 IEvent<global::Models.ChangeDelegate, global::Models.StateChange> s = cc.af();
                 IObservable<global::Models.StateChange> p2 = ObservableModule.Merge<global::Models.StateChange>(p, q);
                 IObservable<global::Models.StateChange> q2 = ObservableModule.Merge<global::Models.StateChange>(r, s);
-                return ObservableModule.Map<global::Models.StateChange, Unit>(new E(this.A, cc), ObservableModule.Merge<global::Models.StateChange>(p2, q2));
+                return ObservableModule.Map<global::Models.StateChange, Unit>(new AllEventsSubscriber(this.A, cc), ObservableModule.Merge<global::Models.StateChange>(p2, q2));
             }
         }
     }
