@@ -8,7 +8,7 @@ namespace App.Diagrams.Nodes {
 	/// <summary>
 	/// Представляет абстрактный узел диаграммы с событиями присоединения.
 	/// </summary>
-	public abstract class EventedNode : L, IEventSource {
+	public abstract class EventedNode : TokenNodeBase, IEventSource {
 
 		/// <summary>
 		/// Holds the token accepted by the last successful check until the attach completes or is

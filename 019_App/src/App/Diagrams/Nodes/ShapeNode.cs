@@ -8,7 +8,7 @@ namespace App.Diagrams.Nodes {
 	/// <summary>
 	/// Представляет абстрактную фигуру диаграммы.
 	/// </summary>
-	public abstract partial class ShapeNode : L {
+	public abstract partial class ShapeNode : TokenNodeBase {
 
 		private NodeContainer diagram;
 

@@ -7,12 +7,12 @@ namespace App.Diagrams.Links
 	/// A node with a view of its own that follows the view onto the canvas and off it; tokens
 	/// may be attached to it, one each, and never its own.
 	/// </summary>
-	public abstract class L : NodeBase
+	public abstract class TokenNodeBase : NodeBase
 	{
 		private readonly List<Token> tokens = new List<Token>();
 		private ViewHandle view;
 
-		protected L(string name) : base(name)
+		protected TokenNodeBase(string name) : base(name)
 		{
 		}
 
