@@ -24,7 +24,7 @@ namespace App.Diagrams.Elements {
 	/// <summary>
 	/// Представляет абстрактный элемент диаграммы.
 	/// </summary>
-	public abstract class ElementNode : N, IPlotSource, IBindingHost {
+	public abstract class ElementNode : ModelNodeBase, IPlotSource, IBindingHost {
 
 		/// <summary>
 		/// Инициализирует новый объект.

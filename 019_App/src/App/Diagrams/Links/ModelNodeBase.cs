@@ -3,12 +3,12 @@ namespace App.Diagrams.Links
 	/// <summary>
 	/// A node that shows an element of the model, with a view of its own.
 	/// </summary>
-	public abstract class N : NodeBase
+	public abstract class ModelNodeBase : NodeBase
 	{
 		private object model;
 		private ViewHandle view;
 
-		protected N(string name) : base(name)
+		protected ModelNodeBase(string name) : base(name)
 		{
 		}
 
