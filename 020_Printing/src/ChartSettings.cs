@@ -6,9 +6,9 @@ namespace Printing {
     [Serializable]
     public class ChartSettings : d.W {
         internal a.U Layout;
-        internal m Theme;
+        internal PageText Theme;
         internal int Margin;
-        internal m Header;
+        internal PageText Header;
         public override string GetName() {
             return ((a.D)Printing.d.W.d()).A();
         }

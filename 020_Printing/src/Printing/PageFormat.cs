@@ -12,9 +12,9 @@ namespace Printing {
 
         public int Margin { get; private set; }
 
-        public m Header { get; private set; }
+        public PageText Header { get; private set; }
 
-        public m Theme { get; private set; }
+        public PageText Theme { get; private set; }
 
         public bool HeaderVisible { get; private set; }
 
@@ -28,11 +28,11 @@ namespace Printing {
             this.Margin = value;
         }
 
-        public void A(m value) {
+        public void A(PageText value) {
             this.Header = value;
         }
 
-        public void a(m value) {
+        public void a(PageText value) {
             this.Theme = value;
         }
 

@@ -5,10 +5,10 @@ namespace RenreNex.Basis {
     /// A text of a printed page: its header or the name of its theme.
     /// </summary>
     [Serializable]
-    public class m {
+    public class PageText {
         private readonly string text;
 
-        public m(string text) {
+        public PageText(string text) {
             this.text = text;
         }
 
