@@ -5,15 +5,15 @@ using RenreNex.Diagrams;
 namespace Printing {
     [Serializable]
     public class ReportSettings : d.y {
-        internal a.U Layout;
+        internal Settings.U Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((a.D)Printing.d.y.d()).A();
+            return ((Settings.D)Printing.d.y.d()).A();
         }
         public override b.k Lookup(string name) {
-            return ((a.D)Printing.d.y.d()).a(name);
+            return ((Settings.D)Printing.d.y.d()).a(name);
         }
         public override b.k Create() {
             return this.ApplyDefaults(base.Create());

@@ -7,9 +7,9 @@ namespace Printing {
     [Serializable]
     public abstract class PageSettings<T> where T : b.k, new() {
         [NonSerialized]
-        private readonly a.D registry;
+        private readonly Settings.D registry;
 
-        protected PageSettings(a.D registry) {
+        protected PageSettings(Settings.D registry) {
             this.registry = registry;
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Printing.a {
+namespace Printing.Settings {
     /// <summary>
     /// The named items of one kind of print settings.
     /// </summary>

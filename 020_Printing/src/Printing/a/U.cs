@@ -1,4 +1,4 @@
-namespace Printing.a {
+namespace Printing.Settings {
     /// <summary>
     /// The layout of a printed page.
     /// </summary>

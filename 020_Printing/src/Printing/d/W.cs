@@ -7,7 +7,7 @@ namespace Printing.d {
     /// </summary>
     [Serializable]
     public abstract class W : PageSettings<PrintedItems.PrintedChart> {
-        private static readonly a.D registry = new a.D("Chart");
+        private static readonly Settings.D registry = new Settings.D("Chart");
 
         protected W() : base(registry) {
         }
@@ -15,7 +15,7 @@ namespace Printing.d {
         /// <summary>
         /// Return the named chart settings.
         /// </summary>
-        public static a.D d() {
+        public static Settings.D d() {
             return registry;
         }
     }

@@ -6,7 +6,7 @@ namespace Printing.d {
     /// </summary>
     [Serializable]
     public abstract class Y : PageSettings<g.Z> {
-        private static readonly a.D registry = new a.D("Page");
+        private static readonly Settings.D registry = new Settings.D("Page");
 
         protected Y() : base(registry) {
         }
@@ -14,7 +14,7 @@ namespace Printing.d {
         /// <summary>
         /// Return the named page settings.
         /// </summary>
-        public static a.D d() {
+        public static Settings.D d() {
             return registry;
         }
     }

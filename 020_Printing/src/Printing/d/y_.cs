@@ -7,7 +7,7 @@ namespace Printing.d {
     /// </summary>
     [Serializable]
     public abstract class y : PageSettings<PrintedItems.PrintedReport> {
-        private static readonly a.D registry = new a.D("Report");
+        private static readonly Settings.D registry = new Settings.D("Report");
 
         protected y() : base(registry) {
         }
@@ -15,7 +15,7 @@ namespace Printing.d {
         /// <summary>
         /// Return the named report settings.
         /// </summary>
-        public static a.D d() {
+        public static Settings.D d() {
             return registry;
         }
     }
