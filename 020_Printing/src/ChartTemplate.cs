@@ -4,10 +4,10 @@ using RenreNex.Basis;
 namespace Printing {
     [Serializable]
     public partial class ChartTemplate : d.x {
-        public override b.k Create() {
+        public override Items.k Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.k CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
     }

@@ -12,16 +12,16 @@ namespace Printing {
         public override string GetName() {
             return ((Settings.D)Printing.d.Y.d()).A();
         }
-        public override b.k Lookup(string name) {
+        public override Items.k Lookup(string name) {
             return ((Settings.D)Printing.d.Y.d()).a(name);
         }
-        public override b.k Create() {
+        public override Items.k Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.k CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
-        internal b.k ApplyDefaults(b.k item) {
+        internal Items.k ApplyDefaults(Items.k item) {
             var block = (g.Z)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);

@@ -5,13 +5,13 @@ namespace PrintedItems {
     /// A printed chart.
     /// </summary>
     [Serializable]
-    public class PrintedChart : Printing.b.k {
+    public class PrintedChart : Printing.Items.k {
     }
 
     /// <summary>
     /// A printed report.
     /// </summary>
     [Serializable]
-    public class PrintedReport : Printing.b.k {
+    public class PrintedReport : Printing.Items.k {
     }
 }

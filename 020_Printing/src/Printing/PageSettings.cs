@@ -5,7 +5,7 @@ namespace Printing {
     /// Print settings of one kind: they make new items and items based on the named ones.
     /// </summary>
     [Serializable]
-    public abstract class PageSettings<T> where T : b.k, new() {
+    public abstract class PageSettings<T> where T : Items.k, new() {
         [NonSerialized]
         private readonly Settings.D registry;
 
@@ -21,12 +21,12 @@ namespace Printing {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public abstract b.k Lookup(string name);
+        public abstract Items.k Lookup(string name);
 
         /// <summary>
         /// Make a new item.
         /// </summary>
-        public virtual b.k Create() {
+        public virtual Items.k Create() {
             return new T();
         }
 
@@ -34,10 +34,10 @@ namespace Printing {
         /// Make an item with the specified name, in the format of the item named so if there is
         /// one; the new item is the one named so from then on.
         /// </summary>
-        public virtual b.k CreateFrom(string name) {
+        public virtual Items.k CreateFrom(string name) {
             T item = new T();
             item.Name = name;
-            b.k source = this.registry.a(name);
+            Items.k source = this.registry.a(name);
             if (source != null) {
                 source.bK().CopyTo(item.bK());
             }

@@ -8,7 +8,7 @@ namespace Printing.Settings {
     [Serializable]
     public class D {
         private readonly string name;
-        private readonly Dictionary<string, b.k> items = new Dictionary<string, b.k>();
+        private readonly Dictionary<string, Items.k> items = new Dictionary<string, Items.k>();
 
         public D(string name) {
             this.name = name;
@@ -24,14 +24,14 @@ namespace Printing.Settings {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public b.k a(string itemName) {
+        public Items.k a(string itemName) {
             lock (this.items) {
-                b.k item;
+                Items.k item;
                 return this.items.TryGetValue(itemName, out item) ? item : null;
             }
         }
 
-        internal void Add(b.k item) {
+        internal void Add(Items.k item) {
             lock (this.items) {
                 this.items[item.Name] = item;
             }

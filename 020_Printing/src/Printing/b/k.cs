@@ -1,6 +1,6 @@
 using System;
 
-namespace Printing.b {
+namespace Printing.Items {
     /// <summary>
     /// A printed item: its name and its page format.
     /// </summary>

@@ -21,14 +21,14 @@ namespace Printing.d {
         /// <summary>
         /// Make a new chart.
         /// </summary>
-        public virtual b.k Create() {
+        public virtual Items.k Create() {
             return new PrintedItems.PrintedChart();
         }
 
         /// <summary>
         /// Make a new chart with the specified name.
         /// </summary>
-        public virtual b.k CreateFrom(string name) {
+        public virtual Items.k CreateFrom(string name) {
             PrintedItems.PrintedChart item = new PrintedItems.PrintedChart();
             item.Name = name;
             return item;
@@ -37,7 +37,7 @@ namespace Printing.d {
         /// <summary>
         /// Give the item the format of the template.
         /// </summary>
-        protected b.k ApplyDefaults(b.k item) {
+        protected Items.k ApplyDefaults(Items.k item) {
             this.format.CopyTo(item.bK());
             return item;
         }

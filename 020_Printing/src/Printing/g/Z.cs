@@ -5,6 +5,6 @@ namespace Printing.g {
     /// A printed page.
     /// </summary>
     [Serializable]
-    public class Z : b.k {
+    public class Z : Items.k {
     }
 }
