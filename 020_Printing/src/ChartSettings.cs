@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ChartSettings : d.W {
+    public class ChartSettings : Bases.W {
         internal Settings.U Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.D)Printing.d.W.d()).A();
+            return ((Settings.D)Printing.Bases.W.d()).A();
         }
         public override Items.k Lookup(string name) {
-            return ((Settings.D)Printing.d.W.d()).a(name);
+            return ((Settings.D)Printing.Bases.W.d()).a(name);
         }
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());

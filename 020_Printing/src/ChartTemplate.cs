@@ -3,7 +3,7 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ChartTemplate : d.x {
+    public partial class ChartTemplate : Bases.x {
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());
         }

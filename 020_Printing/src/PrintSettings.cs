@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class PrintSettings : d.Y {
+    public class PrintSettings : Bases.Y {
         internal Settings.U Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.D)Printing.d.Y.d()).A();
+            return ((Settings.D)Printing.Bases.Y.d()).A();
         }
         public override Items.k Lookup(string name) {
-            return ((Settings.D)Printing.d.Y.d()).a(name);
+            return ((Settings.D)Printing.Bases.Y.d()).a(name);
         }
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());

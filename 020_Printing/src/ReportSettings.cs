@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ReportSettings : d.y {
+    public class ReportSettings : Bases.y {
         internal Settings.U Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.D)Printing.d.y.d()).A();
+            return ((Settings.D)Printing.Bases.y.d()).A();
         }
         public override Items.k Lookup(string name) {
-            return ((Settings.D)Printing.d.y.d()).a(name);
+            return ((Settings.D)Printing.Bases.y.d()).a(name);
         }
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());

@@ -3,7 +3,7 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ReportTemplate : d.w {
+    public partial class ReportTemplate : Bases.w {
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());
         }

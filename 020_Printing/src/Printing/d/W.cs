@@ -1,7 +1,7 @@
 using System;
 using RenreNex.Basis;
 
-namespace Printing.d {
+namespace Printing.Bases {
     /// <summary>
     /// The base of the chart print settings.
     /// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace Printing.d {
+namespace Printing.Bases {
     /// <summary>
     /// The base of the page print settings.
     /// </summary>

@@ -1,7 +1,7 @@
 using System;
 using RenreNex.Basis;
 
-namespace Printing.d {
+namespace Printing.Bases {
     /// <summary>
     /// The base of a chart template: it makes charts in its format.
     /// </summary>
