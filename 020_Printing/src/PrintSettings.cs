@@ -22,7 +22,7 @@ namespace Printing {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
         internal Items.k ApplyDefaults(Items.k item) {
-            var block = (g.Z)item;
+            var block = (Pages.Z)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);
             block.bK().A(this.Header);

@@ -5,7 +5,7 @@ namespace Printing.Bases {
     /// The base of the page print settings.
     /// </summary>
     [Serializable]
-    public abstract class Y : PageSettings<g.Z> {
+    public abstract class Y : PageSettings<Pages.Z> {
         private static readonly Settings.D registry = new Settings.D("Page");
 
         protected Y() : base(registry) {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Printing.g {
+namespace Printing.Pages {
     /// <summary>
     /// A printed page.
     /// </summary>
