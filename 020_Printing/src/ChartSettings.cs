@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.D)Printing.Bases.W.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.W.d()).A();
         }
         public override Items.k Lookup(string name) {
-            return ((Settings.D)Printing.Bases.W.d()).a(name);
+            return ((Settings.PrintItemRegistry)Printing.Bases.W.d()).a(name);
         }
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());

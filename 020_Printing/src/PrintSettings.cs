@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.D)Printing.Bases.Y.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).A();
         }
         public override Items.k Lookup(string name) {
-            return ((Settings.D)Printing.Bases.Y.d()).a(name);
+            return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).a(name);
         }
         public override Items.k Create() {
             return this.ApplyDefaults(base.Create());

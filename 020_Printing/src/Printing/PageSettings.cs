@@ -7,9 +7,9 @@ namespace Printing {
     [Serializable]
     public abstract class PageSettings<T> where T : Items.k, new() {
         [NonSerialized]
-        private readonly Settings.D registry;
+        private readonly Settings.PrintItemRegistry registry;
 
-        protected PageSettings(Settings.D registry) {
+        protected PageSettings(Settings.PrintItemRegistry registry) {
             this.registry = registry;
         }
 

@@ -7,7 +7,7 @@ namespace Printing.Bases {
     /// </summary>
     [Serializable]
     public abstract class W : PageSettings<PrintedItems.PrintedChart> {
-        private static readonly Settings.D registry = new Settings.D("Chart");
+        private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Chart");
 
         protected W() : base(registry) {
         }
@@ -15,7 +15,7 @@ namespace Printing.Bases {
         /// <summary>
         /// Return the named chart settings.
         /// </summary>
-        public static Settings.D d() {
+        public static Settings.PrintItemRegistry d() {
             return registry;
         }
     }

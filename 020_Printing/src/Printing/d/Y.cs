@@ -6,7 +6,7 @@ namespace Printing.Bases {
     /// </summary>
     [Serializable]
     public abstract class Y : PageSettings<Pages.Z> {
-        private static readonly Settings.D registry = new Settings.D("Page");
+        private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Page");
 
         protected Y() : base(registry) {
         }
@@ -14,7 +14,7 @@ namespace Printing.Bases {
         /// <summary>
         /// Return the named page settings.
         /// </summary>
-        public static Settings.D d() {
+        public static Settings.PrintItemRegistry d() {
             return registry;
         }
     }

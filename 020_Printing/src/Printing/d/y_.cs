@@ -7,7 +7,7 @@ namespace Printing.Bases {
     /// </summary>
     [Serializable]
     public abstract class y : PageSettings<PrintedItems.PrintedReport> {
-        private static readonly Settings.D registry = new Settings.D("Report");
+        private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Report");
 
         protected y() : base(registry) {
         }
@@ -15,7 +15,7 @@ namespace Printing.Bases {
         /// <summary>
         /// Return the named report settings.
         /// </summary>
-        public static Settings.D d() {
+        public static Settings.PrintItemRegistry d() {
             return registry;
         }
     }

@@ -6,11 +6,11 @@ namespace Printing.Settings {
     /// The named items of one kind of print settings.
     /// </summary>
     [Serializable]
-    public class D {
+    public class PrintItemRegistry {
         private readonly string name;
         private readonly Dictionary<string, Items.k> items = new Dictionary<string, Items.k>();
 
-        public D(string name) {
+        public PrintItemRegistry(string name) {
             this.name = name;
         }
 
