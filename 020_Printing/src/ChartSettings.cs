@@ -5,7 +5,7 @@ using RenreNex.Diagrams;
 namespace Printing {
     [Serializable]
     public class ChartSettings : Bases.W {
-        internal Settings.U Layout;
+        internal Settings.PageLayout Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;

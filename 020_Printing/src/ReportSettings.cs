@@ -5,7 +5,7 @@ using RenreNex.Diagrams;
 namespace Printing {
     [Serializable]
     public class ReportSettings : Bases.y {
-        internal Settings.U Layout;
+        internal Settings.PageLayout Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;

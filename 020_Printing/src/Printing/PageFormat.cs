@@ -8,7 +8,7 @@ namespace Printing {
     /// </summary>
     [Serializable]
     public class PageFormat {
-        public Settings.U Layout { get; private set; }
+        public Settings.PageLayout Layout { get; private set; }
 
         public int Margin { get; private set; }
 
@@ -20,7 +20,7 @@ namespace Printing {
 
         public bool ThemeApplied { get; private set; }
 
-        public void A(Settings.U value) {
+        public void A(Settings.PageLayout value) {
             this.Layout = value;
         }
 

@@ -2,6 +2,6 @@ namespace Printing.Settings {
     /// <summary>
     /// The layout of a printed page.
     /// </summary>
-    public enum U {
+    public enum PageLayout {
     }
 }
