@@ -12,16 +12,16 @@ namespace Printing {
         public override string GetName() {
             return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).A();
         }
-        public override Items.k Lookup(string name) {
+        public override Items.PrintedItem Lookup(string name) {
             return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).a(name);
         }
-        public override Items.k Create() {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override Items.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
-        internal Items.k ApplyDefaults(Items.k item) {
+        internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             var block = (Pages.Z)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);

@@ -4,10 +4,10 @@ using RenreNex.Basis;
 namespace Printing {
     [Serializable]
     public partial class ReportTemplate : Bases.w {
-        public override Items.k Create() {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override Items.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
     }

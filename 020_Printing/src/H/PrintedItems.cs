@@ -5,13 +5,13 @@ namespace PrintedItems {
     /// A printed chart.
     /// </summary>
     [Serializable]
-    public class PrintedChart : Printing.Items.k {
+    public class PrintedChart : Printing.Items.PrintedItem {
     }
 
     /// <summary>
     /// A printed report.
     /// </summary>
     [Serializable]
-    public class PrintedReport : Printing.Items.k {
+    public class PrintedReport : Printing.Items.PrintedItem {
     }
 }

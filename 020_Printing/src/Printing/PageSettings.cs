@@ -5,7 +5,7 @@ namespace Printing {
     /// Print settings of one kind: they make new items and items based on the named ones.
     /// </summary>
     [Serializable]
-    public abstract class PageSettings<T> where T : Items.k, new() {
+    public abstract class PageSettings<T> where T : Items.PrintedItem, new() {
         [NonSerialized]
         private readonly Settings.PrintItemRegistry registry;
 
@@ -21,12 +21,12 @@ namespace Printing {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public abstract Items.k Lookup(string name);
+        public abstract Items.PrintedItem Lookup(string name);
 
         /// <summary>
         /// Make a new item.
         /// </summary>
-        public virtual Items.k Create() {
+        public virtual Items.PrintedItem Create() {
             return new T();
         }
 
@@ -34,10 +34,10 @@ namespace Printing {
         /// Make an item with the specified name, in the format of the item named so if there is
         /// one; the new item is the one named so from then on.
         /// </summary>
-        public virtual Items.k CreateFrom(string name) {
+        public virtual Items.PrintedItem CreateFrom(string name) {
             T item = new T();
             item.Name = name;
-            Items.k source = this.registry.a(name);
+            Items.PrintedItem source = this.registry.a(name);
             if (source != null) {
                 source.bK().CopyTo(item.bK());
             }

@@ -8,7 +8,7 @@ namespace Printing.Settings {
     [Serializable]
     public class PrintItemRegistry {
         private readonly string name;
-        private readonly Dictionary<string, Items.k> items = new Dictionary<string, Items.k>();
+        private readonly Dictionary<string, Items.PrintedItem> items = new Dictionary<string, Items.PrintedItem>();
 
         public PrintItemRegistry(string name) {
             this.name = name;
@@ -24,14 +24,14 @@ namespace Printing.Settings {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public Items.k a(string itemName) {
+        public Items.PrintedItem a(string itemName) {
             lock (this.items) {
-                Items.k item;
+                Items.PrintedItem item;
                 return this.items.TryGetValue(itemName, out item) ? item : null;
             }
         }
 
-        internal void Add(Items.k item) {
+        internal void Add(Items.PrintedItem item) {
             lock (this.items) {
                 this.items[item.Name] = item;
             }

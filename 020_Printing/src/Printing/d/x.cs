@@ -21,14 +21,14 @@ namespace Printing.Bases {
         /// <summary>
         /// Make a new chart.
         /// </summary>
-        public virtual Items.k Create() {
+        public virtual Items.PrintedItem Create() {
             return new PrintedItems.PrintedChart();
         }
 
         /// <summary>
         /// Make a new chart with the specified name.
         /// </summary>
-        public virtual Items.k CreateFrom(string name) {
+        public virtual Items.PrintedItem CreateFrom(string name) {
             PrintedItems.PrintedChart item = new PrintedItems.PrintedChart();
             item.Name = name;
             return item;
@@ -37,7 +37,7 @@ namespace Printing.Bases {
         /// <summary>
         /// Give the item the format of the template.
         /// </summary>
-        protected Items.k ApplyDefaults(Items.k item) {
+        protected Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             this.format.CopyTo(item.bK());
             return item;
         }

@@ -5,7 +5,7 @@ namespace Printing.Items {
     /// A printed item: its name and its page format.
     /// </summary>
     [Serializable]
-    public abstract class k {
+    public abstract class PrintedItem {
         private readonly PageFormat format = new PageFormat();
 
         /// <summary>
