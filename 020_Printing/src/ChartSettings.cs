@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ChartSettings : Bases.W {
+    public class ChartSettings : Bases.ChartSettingsBase {
         internal Settings.PageLayout Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.PrintItemRegistry)Printing.Bases.W.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.ChartSettingsBase.d()).A();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return ((Settings.PrintItemRegistry)Printing.Bases.W.d()).a(name);
+            return ((Settings.PrintItemRegistry)Printing.Bases.ChartSettingsBase.d()).a(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());

@@ -6,10 +6,10 @@ namespace Printing.Bases {
     /// The base of the chart print settings.
     /// </summary>
     [Serializable]
-    public abstract class W : PageSettings<PrintedItems.PrintedChart> {
+    public abstract class ChartSettingsBase : PageSettings<PrintedItems.PrintedChart> {
         private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Chart");
 
-        protected W() : base(registry) {
+        protected ChartSettingsBase() : base(registry) {
         }
 
         /// <summary>
