@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class PrintSettings : Bases.Y {
+    public class PrintSettings : Bases.PrintSettingsBase {
         internal Settings.PageLayout Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.PrintSettingsBase.d()).A();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return ((Settings.PrintItemRegistry)Printing.Bases.Y.d()).a(name);
+            return ((Settings.PrintItemRegistry)Printing.Bases.PrintSettingsBase.d()).a(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());

@@ -5,10 +5,10 @@ namespace Printing.Bases {
     /// The base of the page print settings.
     /// </summary>
     [Serializable]
-    public abstract class Y : PageSettings<Pages.Z> {
+    public abstract class PrintSettingsBase : PageSettings<Pages.Z> {
         private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Page");
 
-        protected Y() : base(registry) {
+        protected PrintSettingsBase() : base(registry) {
         }
 
         /// <summary>
