@@ -4,16 +4,16 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ReportSettings : Bases.y {
+    public class ReportSettings : Bases.ReportSettingsBase {
         internal Settings.PageLayout Layout;
         internal PageText Theme;
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.PrintItemRegistry)Printing.Bases.y.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).A();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return ((Settings.PrintItemRegistry)Printing.Bases.y.d()).a(name);
+            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).a(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());

@@ -6,10 +6,10 @@ namespace Printing.Bases {
     /// The base of the report print settings.
     /// </summary>
     [Serializable]
-    public abstract class y : PageSettings<PrintedItems.PrintedReport> {
+    public abstract class ReportSettingsBase : PageSettings<PrintedItems.PrintedReport> {
         private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Report");
 
-        protected y() : base(registry) {
+        protected ReportSettingsBase() : base(registry) {
         }
 
         /// <summary>
