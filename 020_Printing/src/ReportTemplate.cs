@@ -3,7 +3,7 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ReportTemplate : Bases.w {
+    public partial class ReportTemplate : Bases.ReportTemplateBase {
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }

@@ -6,7 +6,7 @@ namespace Printing.Bases {
     /// The base of a report template: it makes reports in its format.
     /// </summary>
     [Serializable]
-    public abstract class w {
+    public abstract class ReportTemplateBase {
         private readonly PageFormat format = new PageFormat();
 
         /// <summary>
