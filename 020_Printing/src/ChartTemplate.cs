@@ -3,7 +3,7 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ChartTemplate : Bases.x {
+    public partial class ChartTemplate : Bases.ChartTemplateBase {
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }

@@ -6,7 +6,7 @@ namespace Printing.Bases {
     /// The base of a chart template: it makes charts in its format.
     /// </summary>
     [Serializable]
-    public abstract class x {
+    public abstract class ChartTemplateBase {
         private readonly PageFormat format = new PageFormat();
 
         /// <summary>
