@@ -22,7 +22,7 @@ namespace Printing {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
         internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
-            var block = (Pages.Z)item;
+            var block = (Pages.PrintedPage)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);
             block.bK().A(this.Header);

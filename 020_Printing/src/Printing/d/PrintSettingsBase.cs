@@ -5,7 +5,7 @@ namespace Printing.Bases {
     /// The base of the page print settings.
     /// </summary>
     [Serializable]
-    public abstract class PrintSettingsBase : PageSettings<Pages.Z> {
+    public abstract class PrintSettingsBase : PageSettings<Pages.PrintedPage> {
         private static readonly Settings.PrintItemRegistry registry = new Settings.PrintItemRegistry("Page");
 
         protected PrintSettingsBase() : base(registry) {

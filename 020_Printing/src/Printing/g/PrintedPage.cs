@@ -5,6 +5,6 @@ namespace Printing.Pages {
     /// A printed page.
     /// </summary>
     [Serializable]
-    public class Z : Items.PrintedItem {
+    public class PrintedPage : Items.PrintedItem {
     }
 }
