@@ -1,4 +1,4 @@
-using App.Diagrams.Bases.H;
+using App.Diagrams.Bases.NodeViews;
 
 namespace ShapeRendering.v
 {

@@ -41,7 +41,7 @@ namespace App.Diagrams.Elements {
 		/// <summary>
 		/// Представление узла.
 		/// </summary>
-		protected class WrappedNodeView : global::App.Diagrams.Bases.H.NodeViewBase {
+		protected class WrappedNodeView : global::App.Diagrams.Bases.NodeViews.NodeViewBase {
 			private static readonly int priority;
 
 			private readonly WrappedNode owner;

@@ -1,6 +1,6 @@
 using App.Diagrams.Links;
 
-namespace App.Diagrams.Bases.H
+namespace App.Diagrams.Bases.NodeViews
 {
 	/// <summary>
 	/// A view of a node.
