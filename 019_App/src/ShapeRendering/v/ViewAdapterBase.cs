@@ -1,7 +1,7 @@
 using App.Diagrams.Links;
 using Microsoft.FSharp.Control;
 
-namespace ShapeRendering.v
+namespace ShapeRendering.NodeViews
 {
 	/// <summary>
 	/// The view that puts a node on the canvas.

@@ -1,6 +1,6 @@
 using App.Diagrams.Bases.NodeViews;
 
-namespace ShapeRendering.v
+namespace ShapeRendering.NodeViews
 {
 	/// <summary>
 	/// The view of a node, made by the node from itself; the nodes tell their views apart by

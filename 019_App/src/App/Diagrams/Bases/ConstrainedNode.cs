@@ -1,6 +1,6 @@
 namespace App.Diagrams.Bases {
 	using global::App.Diagrams.Links;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 
 	/// <summary>
 	/// Представляет абстрактный узел диаграммы с ограничениями.

@@ -5,7 +5,7 @@ namespace App.Diagrams.Elements {
 	using global::Diagrams.Parameters;
 	using global::Domain;
 	using global::ShapeRendering;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 	using Stock = global::Flows.Stock;
 
 	/// <summary>
@@ -94,7 +94,7 @@ namespace App.Diagrams.Elements {
 		/// <summary>
 		/// Представление элемента.
 		/// </summary>
-		protected class ElementView : global::ShapeRendering.v.ViewBase {
+		protected class ElementView : global::ShapeRendering.NodeViews.ViewBase {
 			private readonly ElementNode owner;
 
 			/// <summary>

@@ -3,7 +3,7 @@ namespace App.Diagrams.Nodes {
 	using global::App.Diagrams.Bases;
 	using global::App.Diagrams.Links;
 	using global::Panels;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 
 	/// <summary>
 	/// Представляет абстрактный узел диаграммы с событиями присоединения.

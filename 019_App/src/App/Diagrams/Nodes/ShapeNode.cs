@@ -3,7 +3,7 @@ namespace App.Diagrams.Nodes {
 	using global::App.Diagrams.Bases;
 	using global::App.Diagrams.Links;
 	using global::Domain;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 
 	/// <summary>
 	/// Представляет абстрактную фигуру диаграммы.
