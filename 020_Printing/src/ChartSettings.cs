@@ -4,24 +4,24 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ChartSettings : d.W {
-        internal a.U Layout;
-        internal m Theme;
+    public class ChartSettings : Bases.ChartSettingsBase {
+        internal Settings.PageLayout Layout;
+        internal PageText Theme;
         internal int Margin;
-        internal m Header;
+        internal PageText Header;
         public override string GetName() {
-            return ((a.D)Printing.d.W.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.ChartSettingsBase.d()).A();
         }
-        public override b.k Lookup(string name) {
-            return ((a.D)Printing.d.W.d()).a(name);
+        public override Items.PrintedItem Lookup(string name) {
+            return ((Settings.PrintItemRegistry)Printing.Bases.ChartSettingsBase.d()).a(name);
         }
-        public override b.k Create() {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
-        internal b.k ApplyDefaults(b.k item) {
+        internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             var block = (PrintedItems.PrintedChart)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);

@@ -3,11 +3,11 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ChartTemplate : d.x {
-        public override b.k Create() {
+    public partial class ChartTemplate : Bases.ChartTemplateBase {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
     }

@@ -4,24 +4,24 @@ using RenreNex.Diagrams;
 
 namespace Printing {
     [Serializable]
-    public class ReportSettings : d.y {
-        internal a.U Layout;
-        internal m Theme;
+    public class ReportSettings : Bases.ReportSettingsBase {
+        internal Settings.PageLayout Layout;
+        internal PageText Theme;
         internal int Margin;
-        internal m Header;
+        internal PageText Header;
         public override string GetName() {
-            return ((a.D)Printing.d.y.d()).A();
+            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).A();
         }
-        public override b.k Lookup(string name) {
-            return ((a.D)Printing.d.y.d()).a(name);
+        public override Items.PrintedItem Lookup(string name) {
+            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).a(name);
         }
-        public override b.k Create() {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
-        internal b.k ApplyDefaults(b.k item) {
+        internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             var block = (PrintedItems.PrintedReport)item;
             block.bK().A(this.Layout);
             block.bK().A(this.Margin);

@@ -3,11 +3,11 @@ using RenreNex.Basis;
 
 namespace Printing {
     [Serializable]
-    public partial class ReportTemplate : d.w {
-        public override b.k Create() {
+    public partial class ReportTemplate : Bases.ReportTemplateBase {
+        public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
         }
-        public override b.k CreateFrom(string name) {
+        public override Items.PrintedItem CreateFrom(string name) {
             return this.ApplyDefaults(base.CreateFrom(name));
         }
     }

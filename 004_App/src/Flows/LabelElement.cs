@@ -1,6 +1,6 @@
 namespace Flows
 {
-	public partial class LabelElement : global::Factories.ElementBase, global::App.Panels.v, global::Factories.E
+	public partial class LabelElement : global::Factories.ElementBase, global::App.Panels.ILabelMemberEvents, global::Factories.ILabelTextSource
 	{
 		private string text;
 
@@ -169,7 +169,7 @@ namespace Flows
 			}
 		}
 
-		protected virtual void RaiseLayoutChanged(global::App.Layout.f args)
+		protected virtual void RaiseLayoutChanged(global::App.Layout.LayoutChangedEventArgs args)
 		{
 			if (this.cge != null)
 			{

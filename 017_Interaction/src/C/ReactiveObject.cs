@@ -12,19 +12,19 @@ namespace ReactiveModels
 
 		public abstract void DetachItemView(Models.ItemView node);
 
-		public abstract void AttachNode(Models.j detector);
+		public abstract void AttachNode(Models.ModelViewNode detector);
 
-		public abstract void DetachNode(Models.j detector);
+		public abstract void DetachNode(Models.ModelViewNode detector);
 
-		public abstract void ActivateNode(Models.j detector);
+		public abstract void ActivateNode(Models.ModelViewNode detector);
 
 		public abstract void ActivateItemView(Models.ItemView node);
 
 		public abstract void DeactivateItemView(Models.ItemView node);
 
-		public abstract void AttachLayout(Models.K shape);
+		public abstract void AttachLayout(Models.LayoutShape shape);
 
-		public abstract void DetachLayout(Models.K shape);
+		public abstract void DetachLayout(Models.LayoutShape shape);
 
 		public abstract void RaiseActiveChanged(EventArgs e);
 

@@ -12,19 +12,19 @@ namespace Models
 
 		void a(ItemView node);
 
-		void A(j detector);
+		void A(ModelViewNode detector);
 
-		void a(j detector);
+		void a(ModelViewNode detector);
 
-		void B(j detector);
+		void B(ModelViewNode detector);
 
 		void B(ItemView node);
 
 		void b(ItemView node);
 
-		void A(K shape);
+		void A(LayoutShape shape);
 
-		void a(K shape);
+		void a(LayoutShape shape);
 	}
 
 	/// <summary>

@@ -74,15 +74,15 @@ namespace Models
         {
         }
 
-        public override void AttachNode(j detector)
+        public override void AttachNode(ModelViewNode detector)
         {
         }
 
-        public override void DetachNode(j detector)
+        public override void DetachNode(ModelViewNode detector)
         {
         }
 
-        public override void ActivateNode(j detector)
+        public override void ActivateNode(ModelViewNode detector)
         {
         }
 
@@ -94,11 +94,11 @@ namespace Models
         {
         }
 
-        public override void AttachLayout(K shape)
+        public override void AttachLayout(LayoutShape shape)
         {
         }
 
-        public override void DetachLayout(K shape)
+        public override void DetachLayout(LayoutShape shape)
         {
         }
 
@@ -295,17 +295,17 @@ namespace Models
             DetachItemView(node);
         }
 
-        void IViewListener.A(j detector)
+        void IViewListener.A(ModelViewNode detector)
         {
             AttachNode(detector);
         }
 
-        void IViewListener.a(j detector)
+        void IViewListener.a(ModelViewNode detector)
         {
             DetachNode(detector);
         }
 
-        void IViewListener.B(j detector)
+        void IViewListener.B(ModelViewNode detector)
         {
             ActivateNode(detector);
         }
@@ -320,12 +320,12 @@ namespace Models
             DeactivateItemView(node);
         }
 
-        void IViewListener.A(K shape)
+        void IViewListener.A(LayoutShape shape)
         {
             AttachLayout(shape);
         }
 
-        void IViewListener.a(K shape)
+        void IViewListener.a(LayoutShape shape)
         {
             DetachLayout(shape);
         }

@@ -8,19 +8,19 @@ namespace Printing {
     /// </summary>
     [Serializable]
     public class PageFormat {
-        public a.U Layout { get; private set; }
+        public Settings.PageLayout Layout { get; private set; }
 
         public int Margin { get; private set; }
 
-        public m Header { get; private set; }
+        public PageText Header { get; private set; }
 
-        public m Theme { get; private set; }
+        public PageText Theme { get; private set; }
 
         public bool HeaderVisible { get; private set; }
 
         public bool ThemeApplied { get; private set; }
 
-        public void A(a.U value) {
+        public void A(Settings.PageLayout value) {
             this.Layout = value;
         }
 
@@ -28,11 +28,11 @@ namespace Printing {
             this.Margin = value;
         }
 
-        public void A(m value) {
+        public void A(PageText value) {
             this.Header = value;
         }
 
-        public void a(m value) {
+        public void a(PageText value) {
             this.Theme = value;
         }
 

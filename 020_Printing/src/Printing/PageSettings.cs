@@ -5,11 +5,11 @@ namespace Printing {
     /// Print settings of one kind: they make new items and items based on the named ones.
     /// </summary>
     [Serializable]
-    public abstract class PageSettings<T> where T : b.k, new() {
+    public abstract class PageSettings<T> where T : Items.PrintedItem, new() {
         [NonSerialized]
-        private readonly a.D registry;
+        private readonly Settings.PrintItemRegistry registry;
 
-        protected PageSettings(a.D registry) {
+        protected PageSettings(Settings.PrintItemRegistry registry) {
             this.registry = registry;
         }
 
@@ -21,12 +21,12 @@ namespace Printing {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public abstract b.k Lookup(string name);
+        public abstract Items.PrintedItem Lookup(string name);
 
         /// <summary>
         /// Make a new item.
         /// </summary>
-        public virtual b.k Create() {
+        public virtual Items.PrintedItem Create() {
             return new T();
         }
 
@@ -34,10 +34,10 @@ namespace Printing {
         /// Make an item with the specified name, in the format of the item named so if there is
         /// one; the new item is the one named so from then on.
         /// </summary>
-        public virtual b.k CreateFrom(string name) {
+        public virtual Items.PrintedItem CreateFrom(string name) {
             T item = new T();
             item.Name = name;
-            b.k source = this.registry.a(name);
+            Items.PrintedItem source = this.registry.a(name);
             if (source != null) {
                 source.bK().CopyTo(item.bK());
             }

@@ -37,7 +37,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).Derivative(ba);
+            return new QueueLengthBlockTerm(facility).Derivative(ba);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace App.Facility
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.queueLength function cannot be nested within block computation");
             }
-            return new H(facility).Gradient(ba);
+            return new QueueLengthBlockTerm(facility).Gradient(ba);
         }
 
         public override string ToString()
@@ -374,7 +374,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).Derivative(ba);
+                return new UtilisationCountStatsCore(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -388,7 +388,7 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new n(facility).Gradient(ba);
+                return new UtilisationCountStatsCore(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
@@ -424,28 +424,28 @@ namespace App.Facility
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).Derivative(ba);
+                return new UtilisationCountCore(facility).Derivative(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).Derivative(ba);
+            return new UtilisationCountBlockTerm(facility).Derivative(ba);
         }
 
         public override CodeDomAdapters.Expression Gradient(ModelGraph.DataUnit ba)
         {
             if (ba.GetContext().IsTransactSpace())
             {
-                return new m(facility).Gradient(ba);
+                return new UtilisationCountCore(facility).Gradient(ba);
             }
             if (ba.GetContext().IsNestedTransactSubSpace())
             {
                 // nested in the block computation
                 return new App.Evaluation.ErrorMessage("The Facility.utilisationCount function cannot be nested within block computation");
             }
-            return new N(facility).Gradient(ba);
+            return new UtilisationCountBlockTerm(facility).Gradient(ba);
         }
 
         public override string ToString()

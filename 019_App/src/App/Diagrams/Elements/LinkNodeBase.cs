@@ -5,7 +5,7 @@ namespace App.Diagrams.Elements {
 	using global::Diagrams.Parameters;
 	using global::Domain;
 	using global::ShapeRendering;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 	using Stock = global::Flows.Stock;
 
 	/// <summary>
@@ -24,7 +24,7 @@ namespace App.Diagrams.Elements {
 	/// <summary>
 	/// Представляет абстрактный элемент диаграммы.
 	/// </summary>
-	public abstract class ElementNode : N, IPlotSource, IBindingHost {
+	public abstract class ElementNode : ModelNodeBase, IPlotSource, IBindingHost {
 
 		/// <summary>
 		/// Инициализирует новый объект.
@@ -94,7 +94,7 @@ namespace App.Diagrams.Elements {
 		/// <summary>
 		/// Представление элемента.
 		/// </summary>
-		protected class ElementView : global::ShapeRendering.v.ViewBase {
+		protected class ElementView : global::ShapeRendering.NodeViews.ViewBase {
 			private readonly ElementNode owner;
 
 			/// <summary>

@@ -3,12 +3,12 @@ namespace App.Diagrams.Nodes {
 	using global::App.Diagrams.Bases;
 	using global::App.Diagrams.Links;
 	using global::Panels;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 
 	/// <summary>
 	/// Представляет абстрактный узел диаграммы с событиями присоединения.
 	/// </summary>
-	public abstract class EventedNode : L, IEventSource {
+	public abstract class EventedNode : TokenNodeBase, IEventSource {
 
 		/// <summary>
 		/// Holds the token accepted by the last successful check until the attach completes or is

@@ -3,12 +3,12 @@ namespace App.Diagrams.Nodes {
 	using global::App.Diagrams.Bases;
 	using global::App.Diagrams.Links;
 	using global::Domain;
-	using global::ShapeRendering.v;
+	using global::ShapeRendering.NodeViews;
 
 	/// <summary>
 	/// Представляет абстрактную фигуру диаграммы.
 	/// </summary>
-	public abstract partial class ShapeNode : L {
+	public abstract partial class ShapeNode : TokenNodeBase {
 
 		private NodeContainer diagram;
 

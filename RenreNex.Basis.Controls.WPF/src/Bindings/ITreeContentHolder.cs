@@ -5,7 +5,7 @@ namespace Bindings
 	/// <summary>
 	/// A holder of the content shown in a tree, which tells of changes of its selection.
 	/// </summary>
-	public interface X
+	public interface ITreeContentHolder
 	{
 		/// <summary>
 		/// Adds a handler of the selection changes.
@@ -15,11 +15,11 @@ namespace Bindings
 		/// <summary>
 		/// Returns the content.
 		/// </summary>
-		App.Panels.A A();
+		App.Panels.TreeHostContent A();
 
 		/// <summary>
 		/// Sets the content.
 		/// </summary>
-		void A(App.Panels.A content);
+		void A(App.Panels.TreeHostContent content);
 	}
 }

@@ -1,7 +1,7 @@
-namespace Printing.a {
+namespace Printing.Settings {
     /// <summary>
     /// The layout of a printed page.
     /// </summary>
-    public enum U {
+    public enum PageLayout {
     }
 }

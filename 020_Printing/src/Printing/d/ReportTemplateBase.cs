@@ -1,12 +1,12 @@
 using System;
 using RenreNex.Basis;
 
-namespace Printing.d {
+namespace Printing.Bases {
     /// <summary>
     /// The base of a report template: it makes reports in its format.
     /// </summary>
     [Serializable]
-    public abstract class w {
+    public abstract class ReportTemplateBase {
         private readonly PageFormat format = new PageFormat();
 
         /// <summary>
@@ -21,14 +21,14 @@ namespace Printing.d {
         /// <summary>
         /// Make a new report.
         /// </summary>
-        public virtual b.k Create() {
+        public virtual Items.PrintedItem Create() {
             return new PrintedItems.PrintedReport();
         }
 
         /// <summary>
         /// Make a new report with the specified name.
         /// </summary>
-        public virtual b.k CreateFrom(string name) {
+        public virtual Items.PrintedItem CreateFrom(string name) {
             PrintedItems.PrintedReport item = new PrintedItems.PrintedReport();
             item.Name = name;
             return item;
@@ -37,7 +37,7 @@ namespace Printing.d {
         /// <summary>
         /// Give the item the format of the template.
         /// </summary>
-        protected b.k ApplyDefaults(b.k item) {
+        protected Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             this.format.CopyTo(item.bK());
             return item;
         }

@@ -1,11 +1,11 @@
 using System;
 
-namespace Printing.b {
+namespace Printing.Items {
     /// <summary>
     /// A printed item: its name and its page format.
     /// </summary>
     [Serializable]
-    public abstract class k {
+    public abstract class PrintedItem {
         private readonly PageFormat format = new PageFormat();
 
         /// <summary>

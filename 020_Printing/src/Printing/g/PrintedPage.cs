@@ -1,10 +1,10 @@
 using System;
 
-namespace Printing.g {
+namespace Printing.Pages {
     /// <summary>
     /// A printed page.
     /// </summary>
     [Serializable]
-    public class Z : b.k {
+    public class PrintedPage : Items.PrintedItem {
     }
 }

@@ -17,11 +17,11 @@ namespace Model
 	/// The value of a conveyor: the content of the conveyer object that its units keep, with the
 	/// units of its flows and of its synchronization nested here.
 	/// </summary>
-	public class P : ComputeNodeBase
+	public class ConveyorValue : ComputeNodeBase
 	{
 		private readonly ConveyorBuilder builder;
 
-		public P(ConveyorBuilder builder)
+		public ConveyorValue(ConveyorBuilder builder)
 		{
 			this.builder = builder;
 		}
@@ -31,7 +31,7 @@ namespace Model
 			ConveyorBuilder root = this.builder.GetOrCreateRoot();
 			Trace.Assert(unit == root.Value(), "unit == descr.Conveyer");
 			AddInputs(unit, root);
-			return new P(root);
+			return new ConveyorValue(root);
 		}
 
 		public override CodeGenerator Prepend(DataUnit unit)
@@ -192,33 +192,33 @@ namespace Model
 
 			public virtual ICodeGenerator CreateOutflow(SimulationCodeTypes types)
 			{
-				return new c.FlowBinding(this.builder, this.args);
+				return new OutflowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateOverflow(SimulationCodeTypes types)
 			{
-				return new D.FlowBinding(this.builder, this.args);
+				return new OverflowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateLeakFlow(SimulationCodeTypes types)
 			{
-				return new d.FlowBinding(this.builder, this.args);
+				return new LeakageFlowNode.FlowBinding(this.builder, this.args);
 			}
 
 			public virtual ICodeGenerator CreateMaxInflow(SimulationCodeTypes types)
 			{
-				return new C.FlowBinding(this.builder, this.args);
+				return new MaxInflowNode.FlowBinding(this.builder, this.args);
 			}
 		}
 
 		/// <summary>
 		/// The maximum inflow of the conveyor.
 		/// </summary>
-		public class C : ComputeNodeBase
+		public class MaxInflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public C(ConveyorBuilder builder)
+			public MaxInflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -228,7 +228,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.MaxInflow(), "unit == descr.C");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new C(root);
+				return new MaxInflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -334,11 +334,11 @@ namespace Model
 		/// <summary>
 		/// The outflow of the conveyor.
 		/// </summary>
-		public class c : ComputeNodeBase
+		public class OutflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public c(ConveyorBuilder builder)
+			public OutflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -348,7 +348,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.Outflow(), "unit == descr.c");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new c(root);
+				return new OutflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -454,11 +454,11 @@ namespace Model
 		/// <summary>
 		/// The overflow of the conveyor.
 		/// </summary>
-		public class D : ComputeNodeBase
+		public class OverflowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public D(ConveyorBuilder builder)
+			public OverflowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -468,7 +468,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.Overflow(), "unit == descr.D");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new D(root);
+				return new OverflowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -574,11 +574,11 @@ namespace Model
 		/// <summary>
 		/// The leakage flow of the conveyor.
 		/// </summary>
-		public class d : ComputeNodeBase
+		public class LeakageFlowNode : ComputeNodeBase
 		{
 			private readonly ConveyorBuilder builder;
 
-			public d(ConveyorBuilder builder)
+			public LeakageFlowNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -588,7 +588,7 @@ namespace Model
 				ConveyorBuilder root = this.builder.GetOrCreateRoot();
 				Trace.Assert(unit == root.LeakageFlow(), "unit == descr.d");
 				unit.GetInputs().Add(root.SyncCommit());
-				return new d(root);
+				return new LeakageFlowNode(root);
 			}
 
 			public override CodeGenerator Prepend(DataUnit unit)
@@ -694,11 +694,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the inflow of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qr : UnsupportedComputeNode
+		public class InflowSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qr(ConveyorBuilder builder)
+			public InflowSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -713,12 +713,12 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qr Register(DataUnit unit, ConveyorBuilder descr)
+			private static InflowSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncInflow(), "unit == descr.qr");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.Inflow());
-				return new qr(descr);
+				return new InflowSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()
@@ -775,11 +775,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the leakage of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qs : UnsupportedComputeNode
+		public class LeakageSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qs(ConveyorBuilder builder)
+			public LeakageSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -794,12 +794,12 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qs Register(DataUnit unit, ConveyorBuilder descr)
+			private static LeakageSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncLeakage(), "unit == descr.qs");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.SyncInflow());
-				return new qs(descr);
+				return new LeakageSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()
@@ -856,11 +856,11 @@ namespace Model
 		/// <summary>
 		/// The unit that synchronizes the commit of the conveyor: it runs after the units it reads.
 		/// </summary>
-		public class qt : UnsupportedComputeNode
+		public class CommitSyncNode : UnsupportedComputeNode
 		{
 			private readonly ConveyorBuilder builder;
 
-			public qt(ConveyorBuilder builder)
+			public CommitSyncNode(ConveyorBuilder builder)
 			{
 				this.builder = builder;
 			}
@@ -875,13 +875,13 @@ namespace Model
 				return Register(unit, this.builder);
 			}
 
-			private static qt Register(DataUnit unit, ConveyorBuilder descr)
+			private static CommitSyncNode Register(DataUnit unit, ConveyorBuilder descr)
 			{
 				Trace.Assert(unit == descr.SyncCommit(), "unit == descr.qt");
 				unit.GetInputs().Add(descr.Value());
 				unit.GetInputs().Add(descr.SyncInflow());
 				unit.GetInputs().Add(descr.SyncLeakage());
-				return new qt(descr);
+				return new CommitSyncNode(descr);
 			}
 
 			public override Marker ToDescriptor()

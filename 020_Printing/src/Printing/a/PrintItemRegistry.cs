@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 
-namespace Printing.a {
+namespace Printing.Settings {
     /// <summary>
     /// The named items of one kind of print settings.
     /// </summary>
     [Serializable]
-    public class D {
+    public class PrintItemRegistry {
         private readonly string name;
-        private readonly Dictionary<string, b.k> items = new Dictionary<string, b.k>();
+        private readonly Dictionary<string, Items.PrintedItem> items = new Dictionary<string, Items.PrintedItem>();
 
-        public D(string name) {
+        public PrintItemRegistry(string name) {
             this.name = name;
         }
 
@@ -24,14 +24,14 @@ namespace Printing.a {
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public b.k a(string itemName) {
+        public Items.PrintedItem a(string itemName) {
             lock (this.items) {
-                b.k item;
+                Items.PrintedItem item;
                 return this.items.TryGetValue(itemName, out item) ? item : null;
             }
         }
 
-        internal void Add(b.k item) {
+        internal void Add(Items.PrintedItem item) {
             lock (this.items) {
                 this.items[item.Name] = item;
             }
