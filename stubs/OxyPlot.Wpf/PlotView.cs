@@ -1,5 +1,5 @@
 // Stand-in for OxyPlot.Wpf's PlotView (OxyPlot.Wpf is not served by NuGet): a WPF element that
-// draws a PlotModel of OxyPlot.Core through WpfRenderContext. It holds only what 010_Charts uses.
+// draws a PlotModel of OxyPlot.Core through WpfRenderContext. It holds only what the WPF charts use.
 namespace OxyPlot.Wpf
 {
     using System.Windows;

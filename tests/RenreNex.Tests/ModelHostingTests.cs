@@ -9,7 +9,7 @@ using Xunit;
 namespace RenreNex.Tests
 {
 	/// <summary>
-	/// 001's model source and compiler on models that cannot be compiled: the reasons are named,
+	/// The model source and compiler (ModelHosting) on models that cannot be compiled: the reasons are named,
 	/// and ModelCompiler stops with SimulationModelException before any code is made.
 	/// </summary>
 	public class ModelHostingTests

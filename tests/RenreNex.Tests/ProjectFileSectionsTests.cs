@@ -11,7 +11,7 @@ using Xunit;
 namespace RenreNex.Tests
 {
     /// <summary>
-    /// The sections of the project file that 014 and 007 write and read back: fonts, images,
+    /// The sections of the project file that the model and XmlParsing write and read back: fonts, images,
     /// templates, partitions, graph nodes and relations.
     /// </summary>
     public class ProjectFileSectionsTests

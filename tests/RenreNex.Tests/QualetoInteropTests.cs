@@ -6,7 +6,7 @@ using Xunit;
 
 namespace RenreNex.Tests
 {
-    /// <summary>009's runtime functions, through its own entry points, in runs of the simulation library.</summary>
+    /// <summary>QualetoInterop's runtime functions, through their own entry points, in runs of the simulation library.</summary>
     public class QualetoInteropTests
     {
         private static readonly Specs Specs = new Specs(0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator);
@@ -198,7 +198,7 @@ namespace RenreNex.Tests
         }
 
         /// <summary>
-        /// The stock y' = -y, y(0) = 1, integrated through 009 (Arithmetic.Integ, ArrayOps.IntegrateDynamics):
+        /// The stock y' = -y, y(0) = 1, integrated through QualetoInterop (Arithmetic.Integ, ArrayOps.IntegrateDynamics):
         /// it starts at 1 and follows e^-t.
         /// </summary>
         [Fact]

@@ -11,7 +11,7 @@ using MapArrival = Simulation.Qualeto.Arrival<Microsoft.FSharp.Collections.FShar
 
 namespace RenreNex.Tests
 {
-    /// <summary>013's blocks and 016's result arrays, in runs of the simulation library.</summary>
+    /// <summary>The blocks (Simulation.Qualeto.Blocks) and the result arrays (Simulation.Qualeto.Results), in runs of the simulation library.</summary>
     public class SimulationQualetoTests
     {
         private static readonly Specs Specs = new Specs(0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator);
@@ -55,7 +55,7 @@ namespace RenreNex.Tests
         }
 
         /// <summary>
-        /// 013 AwaitMapAssign: the transact waits for the arrival, then goes on at its time with the
+        /// AwaitMapAssign: the transact waits for the arrival, then goes on at its time with the
         /// arrival's values added under "prefix.key", a key of the same name replaced.
         /// </summary>
         [Fact]
@@ -71,7 +71,7 @@ namespace RenreNex.Tests
             Assert.Equal(3, item.Item2.Value.Count);
         }
 
-        /// <summary>013 AwaitMap: the transact goes on unchanged at the arrival time.</summary>
+        /// <summary>AwaitMap: the transact goes on unchanged at the arrival time.</summary>
         [Fact]
         public void AwaitMapPassesTheTransactOnUnchangedAtTheArrivalTime()
         {
@@ -95,7 +95,7 @@ namespace RenreNex.Tests
         }
 
         /// <summary>
-        /// 016 Array1: the start index is part of the value; equal elements under another start
+        /// Array1: the start index is part of the value; equal elements under another start
         /// index are another array, and arrays sort by start index first.
         /// </summary>
         [Fact]

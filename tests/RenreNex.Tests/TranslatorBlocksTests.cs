@@ -18,7 +18,7 @@ using MapTransact = Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collecti
 namespace RenreNex.Tests
 {
 	/// <summary>
-	/// 015's discrete-event constructs: the code they generate compiles against the simulation
+	/// The translator's discrete-event constructs: the code they generate compiles against the simulation
 	/// library and does in a short run what the construct says.
 	/// </summary>
 	public class TranslatorBlocksTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace RenreNex.Tests
 {
 	/// <summary>
-	/// 015's code builders write parts of the model code that ModelCompiler compiles against the
+	/// The translator's code builders write parts of the model code that ModelCompiler compiles against the
 	/// simulation library; what they emit by name must exist there.
 	/// </summary>
 	public class TranslatorTests

@@ -9,9 +9,9 @@ using Xunit;
 namespace RenreNex.Tests
 {
     /// <summary>
-    /// Rules of 014 (model, commands, adapters) that the program rests on.
+    /// The parameter lists of the model, on which its commands and adapters rest.
     /// </summary>
-    public class App014Tests
+    public class ParameterListTests
     {
         /// <summary>A storage node that stands for a parameter's type.</summary>
         private sealed class TypeNode : global::Core.IStorageProvider
