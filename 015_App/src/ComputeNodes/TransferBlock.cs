@@ -30,9 +30,9 @@ namespace ComputeNodes
             // Precondition: the unit must be the one given to the constructor. Activation and
             // value become its children, and value is also registered as an input.
             Trace.Assert(unit == this.unit, "unit == value");
-            unit.GetChildren().F(activation);
-            unit.GetChildren().F(value);
-            unit.GetInputs().F(value);
+            unit.GetChildren().AddUnit(activation);
+            unit.GetChildren().AddUnit(value);
+            unit.GetInputs().AddUnit(value);
 
             return this;
         }

@@ -223,10 +223,10 @@ namespace ComputeNodes
 			global::System.Diagnostics.Trace.Assert(object.ReferenceEquals(unit, this._value), "unit == value");
 			// The entity is registered both as a child and as an input. The block is only a child,
 			// and the chain is only an input.
-			unit.GetChildren().F(this._block);
-			unit.GetChildren().F(this._entity);
-			unit.GetInputs().F(this._chain);
-			unit.GetInputs().F(this._entity);
+			unit.GetChildren().AddUnit(this._block);
+			unit.GetChildren().AddUnit(this._entity);
+			unit.GetInputs().AddUnit(this._chain);
+			unit.GetInputs().AddUnit(this._entity);
 			return this;
 		}
 		

@@ -18,13 +18,13 @@ namespace Expressions {
     /// </summary>
     public override Expression Derivative(DataUnit unit) {
       RangeNode u = RangeNode.Create(unit, this.first, this.second);
-      unit.GetInputs().F(u.RangeResult());
+      unit.GetInputs().AddUnit(u.RangeResult());
       return new MapReference(u.RangeResult());
     }
 
     public override Expression Gradient(DataUnit unit) {
       RangeNode u = RangeNode.CreateUnscaled(unit, this.first, this.second);
-      unit.GetInputs().F(u.RangeResult());
+      unit.GetInputs().AddUnit(u.RangeResult());
       return new MapReference(u.RangeResult());
     }
     

@@ -34,7 +34,7 @@ namespace Expressions {
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-changed-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
-      unit.GetInputs().F(u);
+      unit.GetInputs().AddUnit(u);
       u.SetValue(new App.Blocks.ReferenceChangedExpression(source));
       return new MapReference(u);
     }
@@ -220,7 +220,7 @@ namespace Expressions {
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-init-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
-      unit.GetInputs().F(u);
+      unit.GetInputs().AddUnit(u);
       // Evaluate ties the computation to the node's init unit; Compile below instead marks the
       // category and stores an InitBaseExpression.
       u.SetValue(new App.Blocks.ReferenceComputation(u.GetInitUnit(), new ReferenceInitExpression(source)));
@@ -232,7 +232,7 @@ namespace Expressions {
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-{counter++})";
       DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
-      unit.GetInputs().F(u);
+      unit.GetInputs().AddUnit(u);
       u.SetCategory(Status.Value4);
       u.SetValue(new App.Blocks.InitBaseExpression(source));
       return new MapReference(u);

@@ -33,7 +33,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     Core2.DataUnit target = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     // Transform reads the target's initial unit, while BuildTransfer uses the target unit itself.
     Core2.DataUnit valueArg = target.GetInitUnit();
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     return this.CreateTransfer(target, valueArg);
   }
 
@@ -41,7 +41,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     Core2.ChangeArgs context = this.ResolveScope(unit.GetContext());
     Core2.DataUnit valueArg = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     Core2.DataUnit target = valueArg;
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     return this.CreateTransfer(target, valueArg);
   }
 

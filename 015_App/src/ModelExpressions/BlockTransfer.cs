@@ -31,7 +31,7 @@ public class BlockTransfer : App.Expressions.ComputationFunction {
     Core2.DataUnit entityArg = blockActivity.Value().b("(entity)");
     // Only the value is an input of the unit; the block and the entity are reached through the
     // transfer block.
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     ComputeNodes.TransferBlock transfer = new ComputeNodes.TransferBlock(valueArg, blockArg, entityArg);
     ComputeNodes.TransferBlock.TransferEntityUnit entity = new ComputeNodes.TransferBlock.TransferEntityUnit(transfer);
     blockArg.SetValue((CodeDomAdapters.CodeGenerator)(CodeDomAdapters.Expression)new Expressions.BlockInvoker(target));

@@ -278,7 +278,7 @@ namespace ModelExpressions
                 global::Core2.DataUnit unit2 = this.bmu.GetInitUnit();
                 // The init unit is recorded as an input of the target even when it is the
                 // referenced unit itself.
-                unit.GetInputs().F(unit2);
+                unit.GetInputs().AddUnit(unit2);
 
                 if (!object.ReferenceEquals(unit2, this.bmu)) {
                     return new global::ModelExpressions.SystemVariable(unit2);
@@ -320,7 +320,7 @@ namespace ModelExpressions
 
                 // Gradient registers the referenced unit itself as the input, not its init unit,
                 // and returns this term unchanged.
-                unit.GetInputs().F(this.bmu);
+                unit.GetInputs().AddUnit(this.bmu);
                 return this;
             }
 
@@ -607,7 +607,7 @@ namespace ModelExpressions
             // The new unit is registered as an input of the calling unit before it gets its value.
             // Derivative and Gradient both go through here, so both create a fresh unit on every
             // call.
-            unit.GetInputs().F(unit2);
+            unit.GetInputs().AddUnit(unit2);
             unit2.SetValue(new global::ComputeNodes.TableExpression(this, this.bnb, this.bnc, this.bnd));
             return new global::Expressions.MapReference(unit2);
         }
@@ -790,7 +790,7 @@ namespace ModelExpressions
             global::Core2.ChangeArgs s = unit.GetContext();
             // The take node's name is numbered from the static counter A, which starts at 1.
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
-            unit.GetInputs().F(unit2);
+            unit.GetInputs().AddUnit(unit2);
             unit2.SetValue(new global::ComputeNodes.i(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
         }
@@ -833,7 +833,7 @@ namespace ModelExpressions
             // the computation directly.
             global::Core2.ChangeArgs s = unit.GetContext();
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
-            unit.GetInputs().F(unit2);
+            unit.GetInputs().AddUnit(unit2);
             unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.TerminateBlock()));
             return new global::Expressions.MapReference(unit2);
         }
@@ -846,7 +846,7 @@ namespace ModelExpressions
         {
             global::Core2.ChangeArgs s = unit.GetContext();
             global::Core2.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
-            unit.GetInputs().F(unit2);
+            unit.GetInputs().AddUnit(unit2);
             unit2.SetCategory(global::Core2.Status.Value4);
             unit2.SetValue(new global::ComputeNodes.TerminateBlock());
             return new global::Expressions.MapReference(unit2);
@@ -1225,7 +1225,7 @@ namespace ModelExpressions
 
             // Only the value unit is registered as an input of the caller. The dt, block, or-else
             // and entity units are reached through the TimeoutBlock.
-            unit.GetInputs().F(unit3);
+            unit.GetInputs().AddUnit(unit3);
 
             // The TimeoutBlock and the empty block that wraps it are created before any unit
             // values are set, so they hold references to the units, not to their contents.

@@ -39,7 +39,7 @@ public override Expression Gradient(DataUnit unit) {
     long id = nextId;
     nextId = id + 1L;
     DataUnit unit1 = new TimerNode(space, $"(transact-counter-total-count-{id})").Value().b("(value)");
-    unit.GetInputs().F(unit1);
+    unit.GetInputs().AddUnit(unit1);
     unit1.SetCategory(Status.Value4);
     unit1.SetValue(new TransactCounterTotal(counter));
     // Callers get a reference to the new unit, whose value holds the TransactCounterTotal term.

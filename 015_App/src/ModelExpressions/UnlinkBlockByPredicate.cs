@@ -39,7 +39,7 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     Core2.DataUnit entityArg = bodyActivity.Value().b("(entity)");
     // The value unit is registered as an input before its value is set, so the dependency exists
     // even though the value is filled in later.
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     ComputeNodes.UnlinkBlockByPredicate inputValue = new ComputeNodes.UnlinkBlockByPredicate(valueArg, chainArg, blockArg, predArg, entityArg);
     // The entity wraps the compute node itself, so it must be created after that node and before
     // the entity argument is assigned.

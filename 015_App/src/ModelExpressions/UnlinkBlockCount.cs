@@ -37,7 +37,7 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     // version, which gives the predicate its own pair node.
     Core2.DataUnit countArg = eventActivity.Value().b("(count)");
     Core2.DataUnit entityArg = bodyActivity.Value().b("(entity)");
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     ComputeNodes.UnlinkBlockN inputValue = new ComputeNodes.UnlinkBlockN(valueArg, chainArg, blockArg, countArg, entityArg);
     // The no-op entity wraps the compute node, so the compute node must exist first.
     ComputeNodes.UnlinkBlockN.NoOpUnlinkBlock lazinessValue = new ComputeNodes.UnlinkBlockN.NoOpUnlinkBlock(inputValue);

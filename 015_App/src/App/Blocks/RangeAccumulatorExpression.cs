@@ -34,8 +34,8 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
 
         // Start is registered as an input of the result before Last, in the same order as in
         // Prepend.
-        result.RangeResult().GetInputs().F( result.Start() );
-        result.RangeResult().GetInputs().F( result.Last() );
+        result.RangeResult().GetInputs().AddUnit( result.Start() );
+        result.RangeResult().GetInputs().AddUnit( result.Last() );
 
         return new RangeAccumulatorExpression( result );
     }
@@ -46,8 +46,8 @@ public class RangeAccumulatorExpression : App.CodeGeneration.ComputeNodeBase
         // returned unchanged.
         Trace.Assert(descr == idescr_1.RangeResult(), "unit == descr.Result");
 
-        idescr_1.RangeResult().GetInputs().F(idescr_1.Start());
-        idescr_1.RangeResult().GetInputs().F(idescr_1.Last());
+        idescr_1.RangeResult().GetInputs().AddUnit(idescr_1.Start());
+        idescr_1.RangeResult().GetInputs().AddUnit(idescr_1.Last());
 
         return this;
     }

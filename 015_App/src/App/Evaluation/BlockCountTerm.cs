@@ -49,7 +49,7 @@ namespace App.Evaluation
 			var builder = new TransactScope(context, name);
 			var value = builder.Value().b("(value)");
 			
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			// The input is kept unevaluated inside BlockCountExpression.
 			value.SetValue(new BlockCountExpression(this.input));
 

@@ -46,7 +46,7 @@ namespace App.Evaluation
 			valueUnit = new global::App.Expressions.TransactScope(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
 			// The new unit is registered as an input of the calling unit before its value is set,
 			// so the dependency exists even if setting the value fails.
-			unit.GetInputs().F(valueUnit);
+			unit.GetInputs().AddUnit(valueUnit);
 			valueUnit.SetValue((global::CodeDomAdapters.CodeGenerator) new global::App.Translation.AdvanceBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);
 		}
@@ -88,13 +88,13 @@ namespace App.Evaluation
 			// Evaluate uses the A factory and Compile uses the a factory. Both register the
 			// resulting unit as an input and return a reference to it.
 			global::Model.ArrayQuery result = ((this.names != null) ? global::Model.ArrayQuery.Create(unit, this.body, this.ranges, this.names) : global::Model.ArrayQuery.Create(unit, this.body, this.ranges, this.keys));
-			unit.GetInputs().F(result.GetResultRoot());
+			unit.GetInputs().AddUnit(result.GetResultRoot());
 			return new global::Expressions.MapReference(result.GetResultRoot());
 		}
 		public override global::CodeDomAdapters.Expression Gradient(global::Core2.DataUnit unit)
 		{
 			global::Model.ArrayQuery result = ((this.names != null) ? global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.names) : global::Model.ArrayQuery.CreateDetached(unit, this.body, this.ranges, this.keys));
-			unit.GetInputs().F(result.GetResultRoot());
+			unit.GetInputs().AddUnit(result.GetResultRoot());
 			return new global::Expressions.MapReference(result.GetResultRoot());
 		}
 		/// <summary>
@@ -310,7 +310,7 @@ namespace App.Evaluation
 			global::Core2.DataUnit valueUnit;
 			long number = index;
 			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
-			unit.GetInputs().F(valueUnit);
+			unit.GetInputs().AddUnit(valueUnit);
 			valueUnit.SetValue((global::CodeDomAdapters.CodeGenerator) new global::App.Translation.AssembleBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);
 		}

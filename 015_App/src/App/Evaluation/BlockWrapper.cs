@@ -22,14 +22,14 @@ namespace App.Evaluation
 		public override Expression Derivative(DataUnit unit)
 		{
 			global::Model.Mapper mapper = global::Model.Mapper.Create(unit, this.operation, this.conveyor);
-			unit.GetInputs().F(mapper.Result());
+			unit.GetInputs().AddUnit(mapper.Result());
 			return new global::Expressions.MapReference(mapper.Result());
 		}
 
 		public override Expression Gradient(DataUnit unit)
 		{
 			global::Model.Mapper mapper = global::Model.Mapper.CreateUnscaled(unit, this.operation, this.conveyor);
-			unit.GetInputs().F(mapper.Result());
+			unit.GetInputs().AddUnit(mapper.Result());
 			return new global::Expressions.MapReference(mapper.Result());
 		}
 

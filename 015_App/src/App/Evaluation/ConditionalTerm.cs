@@ -50,7 +50,7 @@ namespace App.Evaluation
 			
 			// The value is registered among the unit inputs before its computation is assigned;
 			// the returned reference points at this registered value.
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			// Delayed translation wraps each operand in an InitWrapper and evaluates through the
 			// init unit, while start translation passes the operands unwrapped.
 			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.o(
@@ -72,7 +72,7 @@ namespace App.Evaluation
 			var builder = new ProcessBuilder(context, name);
 			var value = builder.Value().b("(value)");
 			
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			value.SetValue(new App.Translation.o(this.condition, this.trueExpression, this.falseExpression));
 
 			return new MapReference(value);

@@ -82,7 +82,7 @@ namespace App.Evaluation
 			ConveyorBuilder builder = ConveyorBuilder.Create(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
 
 			// The same builder result is registered as an input and then returned as a reference.
-			unit.GetInputs().F(builder.Value());
+			unit.GetInputs().AddUnit(builder.Value());
 			return new MapReference(builder.Value());
 		}
 
@@ -93,7 +93,7 @@ namespace App.Evaluation
 		{
 			ConveyorBuilder builder = ConveyorBuilder.CreateUnscaled(unit, this.Capacity, this.TransportTime, this.PreparationTime, this.HoldingTime, this.PassingTime);
 
-			unit.GetInputs().F(builder.Value());
+			unit.GetInputs().AddUnit(builder.Value());
 			return new MapReference(builder.Value());
 		}
 

@@ -55,7 +55,7 @@ namespace App.Evaluation
 			var builder = new TimerBase(context, name);
 			var value = builder.Value().b("(value)");
 			
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			// The inner expression is kept unevaluated inside DiscreteOption.
 			value.SetValue(new DiscreteOption(this.expression));
 

@@ -60,7 +60,7 @@ namespace App.Evaluation
 			var builder = new TimerNode(context, name);
 			var value = builder.Value().b("(value)");
 			
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			// The discipline is passed to the chain construction unchanged.
 			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new App.Translation.LinkChainSpec(this.discipline)));
 

@@ -53,7 +53,7 @@ namespace App.Evaluation
 			var builder = new TimerNode(context, name);
 			var value = builder.Value().b("(value)");
 			
-			unit.GetInputs().F(value);
+			unit.GetInputs().AddUnit(value);
 			// The chain is built through the init unit of the value.
 			value.SetValue(new ReferenceComputation(value.GetInitUnit(), new MatchChainOption()));
 

@@ -22,7 +22,7 @@ namespace App.Expressions
 		void Add(global::Core2.DataUnit unit);
 		void Remove(global::Core2.DataUnit unit);
 		void Clear();
-		void F(global::Core2.DataUnit unit) => Add(unit);
+		void AddUnit(global::Core2.DataUnit unit) => Add(unit);
 		void Append(global::Core2.DataUnit unit) => Add(unit);
 	}
 	/// <summary>

@@ -38,7 +38,7 @@ namespace App.Facility
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-queue-length-"; name += counter++;
             Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(Core2.Status.Value4);
 
@@ -89,7 +89,7 @@ namespace App.Facility
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-"; name += counter++;
             Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(Core2.Status.Value4);
 

@@ -32,7 +32,7 @@ namespace App.Facility
                 // The variable is looked up in the scope's term collection, not created as a new
                 // timer node.
                 Core2.DataUnit v2 = v.Lookup(name + ")");
-                ba.GetInputs().F(v2);
+                ba.GetInputs().AddUnit(v2);
                 // The plain form wraps the generator inside a reference computation on the init
                 // unit.
                 v2.SetValue(new App.Blocks.ReferenceComputation(v2.GetInitUnit(), new App.Blocks.ConstraintGenerator(y())));
@@ -55,7 +55,7 @@ namespace App.Facility
                 Core2.ITermCollection v = v1.Value();
                 string name = "(generator-block-"; name += counter++;
                 Core2.DataUnit v2 = v.Lookup(name + ")");
-                ba.GetInputs().F(v2);
+                ba.GetInputs().AddUnit(v2);
                 v2.SetCategory(Core2.Status.Value4);
                 v2.SetValue(y());
 

@@ -235,7 +235,7 @@ namespace App.Facility
             Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
             // The variable must be registered in the unit's inputs before it is given a category
             // and a value.
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(Core2.Status.Value4);
 
@@ -338,7 +338,7 @@ namespace App.Facility
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-stats-"; name += counter++;
             Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(Core2.Status.Value4);
 
@@ -592,7 +592,7 @@ namespace App.Facility
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(facility-wait-time-"; name += counter++;
             Core2.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(Core2.Status.Value4);
 
@@ -705,7 +705,7 @@ namespace App.Facility
             Core2.ChangeArgs x = ba.GetContext();
             string name = "(finite-"; name += counter++;
             Core2.DataUnit v = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v);
+            ba.GetInputs().AddUnit(v);
 
             // The computation is bound to the variable's init unit, so it is evaluated there
             // rather than where the call appears.

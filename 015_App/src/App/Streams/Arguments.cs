@@ -30,7 +30,7 @@ namespace App.Streams {
             global::Core2.DataUnit node = new global::Models.TimerNode(context, "(queue-non-zero-entry-wait-time-" + index.ToString() + ")").Value().b("(value)");
             // The node is registered among the unit's inputs before its category and value are
             // set.
-            unit.GetInputs().F(node);
+            unit.GetInputs().AddUnit(node);
             node.SetCategory(global::Core2.Status.Value4);
             node.SetValue(new global::App.Blocks.QueueNonZeroEntryWaitTime(this.innerFunction));
             return new global::Expressions.MapReference(node);
@@ -155,7 +155,7 @@ namespace Expressions {
             global::Core2.ChangeArgs context = unit.GetContext();
             long index = counter++;
             global::Core2.DataUnit node = new global::Models.TimerNode(context, "(random-int-stream-" + index.ToString() + ")").Value().b("(value)");
-            unit.GetInputs().F(node);
+            unit.GetInputs().AddUnit(node);
             node.SetCategory(global::Core2.Status.Value4);
             node.SetValue(new global::App.Blocks.RandomIntStreamExpression(this.lowerBound, this.upperBound));
             return new global::Expressions.MapReference(node);

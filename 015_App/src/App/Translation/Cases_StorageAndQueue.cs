@@ -319,7 +319,7 @@ namespace App.Translation {
       // Both Append and Prepend make this call with capacity on the inputs of aModel before
       // building the bound copy. Keep the two in step so that both forms of the directive treat
       // the capacity alike.
-      aModel.GetInputs().F(capacity);
+      aModel.GetInputs().AddUnit(capacity);
       return new StorageSpec(aModel, capacity);
     }
 
@@ -329,7 +329,7 @@ namespace App.Translation {
     /// <param name="aModel">the parent model component</param>
     public override CodeGenerator Prepend(DataUnit aModel)
     {
-      aModel.GetInputs().F(capacity);
+      aModel.GetInputs().AddUnit(capacity);
       return new StorageSpec(aModel, capacity);
     }
 
