@@ -36,8 +36,6 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
   /// </summary>
   public static Boxed<T0> Create(T0 x) => new Boxed<T0>.ScalarCase(x);
 
-  public static Boxed<T0> A(T0 x) => new Boxed<T0>.ScalarCase(x);
-
   public static Boxed<T0> Of(T0 x) => new Boxed<T0>.ScalarCase(x);
 
   public static Boxed<T0> NewScalar(T0 x) => new Boxed<T0>.ScalarCase(x);

@@ -40,7 +40,7 @@ public static partial class ClosureFactory
         // The bind is placed inside the condition's dynamics, so the result stays a dynamics cell
         // rather than being widened to simulation.
         Dynamics<bool> combined = new Dynamics<bool>(new DynamicsBind(next, dynamics));
-        result = Cell<bool>.A(Boxed<Dynamics<bool>>.A(combined));
+        result = Cell<bool>.A(Boxed<Dynamics<bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new DynamicsRun(result));
       }
 
@@ -51,7 +51,7 @@ public static partial class ClosureFactory
         // Like the dynamics case, the result keeps the block kind, so later steps can still run it
         // per transact.
         Block<TransactMap, bool> combined = new Block<TransactMap, bool>(new BlockBind(next, block));
-        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.A(combined));
+        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new BlockRun(result));
       }
 
@@ -60,7 +60,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventiveCase eventiveCase = (Cell<bool>.EventiveCase)condition;
         FSharpFunc<TransactMap, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<bool>>>(eventiveCase.xz);
         FSharpFunc<TransactMap, Eventive<bool>> combined = new EventiveBind(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.A(combined));
+        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantRunValue2(result));
       }
 
@@ -69,7 +69,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventivePairArgCase pairCase = (Cell<bool>.EventivePairArgCase)condition;
         FSharpFunc<TransactPair, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactPair, Eventive<bool>>>(pairCase.ya);
         FSharpFunc<TransactPair, Eventive<bool>> combined = new TupleEventBind(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.A(combined));
+        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new RunValueHolder(result));
       }
 
@@ -84,7 +84,7 @@ public static partial class ClosureFactory
         if (ArrayOps.GetScalar<bool>(constantCase.xu))
           return next;
 
-        result = Cell<bool>.A(Boxed<bool>.A(false));
+        result = Cell<bool>.A(Boxed<bool>.Scalar(false));
         return new Simulation<Cell<bool>>(new ConstantOutcomeRun(result));
       }
     }
@@ -120,7 +120,7 @@ public static partial class ClosureFactory
         Cell<bool>.DynamicsCase dynamicsCase = (Cell<bool>.DynamicsCase)condition;
         Dynamics<bool> dynamics = ArrayOps.GetScalar<Dynamics<bool>>(dynamicsCase.xx);
         Dynamics<bool> combined = new Dynamics<bool>(new DynamicsApplyParameter(next, dynamics));
-        result = Cell<bool>.A(Boxed<Dynamics<bool>>.A(combined));
+        result = Cell<bool>.A(Boxed<Dynamics<bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new DynamicsRunAlt(result));
       }
 
@@ -129,7 +129,7 @@ public static partial class ClosureFactory
         Cell<bool>.BlockCase blockCase = (Cell<bool>.BlockCase)condition;
         Block<TransactMap, bool> block = ArrayOps.GetScalar<Block<TransactMap, bool>>(blockCase.xy);
         Block<TransactMap, bool> combined = new Block<TransactMap, bool>(new BlockBindAlt(next, block));
-        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.A(combined));
+        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new BlockRunAlt(result));
       }
 
@@ -138,7 +138,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventiveCase eventiveCase = (Cell<bool>.EventiveCase)condition;
         FSharpFunc<TransactMap, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<bool>>>(eventiveCase.xz);
         FSharpFunc<TransactMap, Eventive<bool>> combined = new EventiveBindAlt(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.A(combined));
+        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantOutcome2(result));
       }
 
@@ -147,7 +147,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventivePairArgCase pairCase = (Cell<bool>.EventivePairArgCase)condition;
         FSharpFunc<TransactPair, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactPair, Eventive<bool>>>(pairCase.ya);
         FSharpFunc<TransactPair, Eventive<bool>> combined = new TupleEventBindAlt(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.A(combined));
+        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantBoolResult(result));
       }
 
@@ -159,7 +159,7 @@ public static partial class ClosureFactory
         // returns next unchanged.
         if (ArrayOps.GetScalar<bool>(constantCase.xu))
         {
-          result = Cell<bool>.A(Boxed<bool>.A(true));
+          result = Cell<bool>.A(Boxed<bool>.Scalar(true));
           return new Simulation<Cell<bool>>(new ReturnTrueRun(result));
         }
 
