@@ -11,7 +11,7 @@ namespace QualetoInterop
         {
             // The dynamics are boxed and put in a cell before wrapping; the result ignores the run
             // and always yields this same wrapped value.
-            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.A(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunResultNinth(value));
         }
 
@@ -19,13 +19,13 @@ namespace QualetoInterop
         {
             // Several Lift methods share this boxing step for int dynamics and differ only in the
             // run closure chosen below.
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunResultTenth(value));
         }
 
         internal static Simulation<NumericValue> LiftIntSnapshot(Simulation.Qualeto.Dynamics<int> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRun(value));
         }
 
@@ -33,19 +33,19 @@ namespace QualetoInterop
         {
             // Sampling statistics are wrapped the same way as plain values; which statistic is
             // exposed depends on the run closure that follows.
-            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunResult(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleValue(Simulation.Qualeto.Dynamics<SamplingStats<double>> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantStatsRun(value));
         }
 
         internal static Simulation<NumericValue> LiftIntTotal(Simulation.Qualeto.Dynamics<int> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantIntRun(value));
         }
 
@@ -53,7 +53,7 @@ namespace QualetoInterop
         {
             // The same TimingStats source feeds LiftDoubleTotal, LiftDoubleMean and
             // CountIntDynamics; only the closure passed to the Simulation differs.
-            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.A(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantTimingRun(value));
         }
 
@@ -61,68 +61,68 @@ namespace QualetoInterop
         {
             // Plain double dynamics get the same cell wrapping, so callers can treat them and
             // statistics alike as NumericValue.
-            NumericValue value = NumericValue.Wrap(Cell<double>.A(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<double>.Create(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantDoubleRun(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleSample(Simulation.Qualeto.Dynamics<SamplingStats<double>> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantSamplingRun(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleSample(Simulation.Qualeto.Dynamics<double> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<double>.A(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<double>.Create(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantDoubleValueRun(value));
         }
 
         internal static Simulation<NumericValue> LiftIntMax(Simulation.Qualeto.Dynamics<int> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantIntValueRun(value));
         }
 
         internal static Simulation<NumericValue> LiftIntMin(Simulation.Qualeto.Dynamics<int> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantEmptyRun(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleTotal(Simulation.Qualeto.Dynamics<double> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<double>.A(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<double>.Create(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunOne(value));
         }
 
         internal static Simulation<NumericValue> LiftIntCountDelayed(Simulation.Qualeto.Dynamics<int> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<int>.A(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<int>.Create(Boxed<Simulation.Qualeto.Dynamics<int>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunTwo(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleMean(Simulation.Qualeto.Dynamics<double> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<double>.A(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<double>.Create(Boxed<Simulation.Qualeto.Dynamics<double>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunThree(value));
         }
 
         internal static Simulation<NumericValue> LiftBoolDynamics(Simulation.Qualeto.Dynamics<SamplingStats<int>> source)
         {
             // Int sampling statistics pass through the same wrapping despite the method name.
-            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<int>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<int>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<int>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunFour(value));
         }
 
         internal static Simulation<NumericValue> LiftDoubleTotal(Simulation.Qualeto.Dynamics<SamplingStats<double>> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.A(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<SamplingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<SamplingStats<double>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunFive(value));
         }
 
         internal static Simulation<NumericValue> CountIntDynamics(Simulation.Qualeto.Dynamics<TimingStats<int>> source)
         {
-            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.A(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<TimingStats<int>>.Create(Boxed<Simulation.Qualeto.Dynamics<TimingStats<int>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunSix(value));
         }
 
@@ -130,7 +130,7 @@ namespace QualetoInterop
         {
             // Double timing statistics are wrapped here with the same cell and box pattern as the
             // other Lift methods.
-            NumericValue value = NumericValue.Wrap(Cell<TimingStats<double>>.A(Boxed<Simulation.Qualeto.Dynamics<TimingStats<double>>>.Scalar(source)));
+            NumericValue value = NumericValue.Wrap(Cell<TimingStats<double>>.Create(Boxed<Simulation.Qualeto.Dynamics<TimingStats<double>>>.Scalar(source)));
             return new Simulation<NumericValue>(new ConstantRunSeven(value));
         }
 

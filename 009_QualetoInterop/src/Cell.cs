@@ -34,7 +34,7 @@ namespace QualetoInterop
         public static Cell<T0> FromBlock(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
         public bool IsTupleTransactFunction => Tag == 6;
         /// <summary>
-        /// The callers' other names for the factories: Create, A and Of choose the case by the
+        /// The callers' other names for the factories: Create and Of choose the case by the
         /// argument's type like FromBlock; each New... names its case.
         /// </summary>
         public static Cell<T0> Create(Boxed<T0> x) => new ConstantCase(x);
@@ -44,13 +44,6 @@ namespace QualetoInterop
         public static Cell<T0> Create(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
         public static Cell<T0> Create(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
         public static Cell<T0> Create(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
-        public static Cell<T0> A(Boxed<T0> x) => new ConstantCase(x);
-        public static Cell<T0> A(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
-        public static Cell<T0> A(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);
-        public static Cell<T0> A(Boxed<Simulation.Qualeto.Dynamics<T0>> x) => new DynamicsCase(x);
-        public static Cell<T0> A(Boxed<Simulation.Qualeto.Blocks.Block<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, T0>> x) => new BlockCase(x);
-        public static Cell<T0> A(Boxed<Microsoft.FSharp.Core.FSharpFunc<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventiveCase(x);
-        public static Cell<T0> A(Boxed<Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>, Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>, Simulation.Qualeto.Eventive<T0>>> x) => new EventivePairArgCase(x);
         public static Cell<T0> Of(Boxed<T0> x) => new ConstantCase(x);
         public static Cell<T0> Of(Boxed<Simulation.Qualeto.Parameter<T0>> x) => new ParameterCase(x);
         public static Cell<T0> Of(Boxed<Simulation.Qualeto.Simulation<T0>> x) => new SimulationCase(x);

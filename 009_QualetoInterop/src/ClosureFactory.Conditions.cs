@@ -40,7 +40,7 @@ public static partial class ClosureFactory
         // The bind is placed inside the condition's dynamics, so the result stays a dynamics cell
         // rather than being widened to simulation.
         Dynamics<bool> combined = new Dynamics<bool>(new DynamicsBind(next, dynamics));
-        result = Cell<bool>.A(Boxed<Dynamics<bool>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<Dynamics<bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new DynamicsRun(result));
       }
 
@@ -51,7 +51,7 @@ public static partial class ClosureFactory
         // Like the dynamics case, the result keeps the block kind, so later steps can still run it
         // per transact.
         Block<TransactMap, bool> combined = new Block<TransactMap, bool>(new BlockBind(next, block));
-        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<Block<TransactMap, bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new BlockRun(result));
       }
 
@@ -60,7 +60,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventiveCase eventiveCase = (Cell<bool>.EventiveCase)condition;
         FSharpFunc<TransactMap, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<bool>>>(eventiveCase.xz);
         FSharpFunc<TransactMap, Eventive<bool>> combined = new EventiveBind(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantRunValue2(result));
       }
 
@@ -69,7 +69,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventivePairArgCase pairCase = (Cell<bool>.EventivePairArgCase)condition;
         FSharpFunc<TransactPair, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactPair, Eventive<bool>>>(pairCase.ya);
         FSharpFunc<TransactPair, Eventive<bool>> combined = new TupleEventBind(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new RunValueHolder(result));
       }
 
@@ -84,7 +84,7 @@ public static partial class ClosureFactory
         if (ArrayOps.GetScalar<bool>(constantCase.xu))
           return next;
 
-        result = Cell<bool>.A(Boxed<bool>.Scalar(false));
+        result = Cell<bool>.Create(Boxed<bool>.Scalar(false));
         return new Simulation<Cell<bool>>(new ConstantOutcomeRun(result));
       }
     }
@@ -120,7 +120,7 @@ public static partial class ClosureFactory
         Cell<bool>.DynamicsCase dynamicsCase = (Cell<bool>.DynamicsCase)condition;
         Dynamics<bool> dynamics = ArrayOps.GetScalar<Dynamics<bool>>(dynamicsCase.xx);
         Dynamics<bool> combined = new Dynamics<bool>(new DynamicsApplyParameter(next, dynamics));
-        result = Cell<bool>.A(Boxed<Dynamics<bool>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<Dynamics<bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new DynamicsRunAlt(result));
       }
 
@@ -129,7 +129,7 @@ public static partial class ClosureFactory
         Cell<bool>.BlockCase blockCase = (Cell<bool>.BlockCase)condition;
         Block<TransactMap, bool> block = ArrayOps.GetScalar<Block<TransactMap, bool>>(blockCase.xy);
         Block<TransactMap, bool> combined = new Block<TransactMap, bool>(new BlockBindAlt(next, block));
-        result = Cell<bool>.A(Boxed<Block<TransactMap, bool>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<Block<TransactMap, bool>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new BlockRunAlt(result));
       }
 
@@ -138,7 +138,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventiveCase eventiveCase = (Cell<bool>.EventiveCase)condition;
         FSharpFunc<TransactMap, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<bool>>>(eventiveCase.xz);
         FSharpFunc<TransactMap, Eventive<bool>> combined = new EventiveBindAlt(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<FSharpFunc<TransactMap, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantOutcome2(result));
       }
 
@@ -147,7 +147,7 @@ public static partial class ClosureFactory
         Cell<bool>.EventivePairArgCase pairCase = (Cell<bool>.EventivePairArgCase)condition;
         FSharpFunc<TransactPair, Eventive<bool>> eventive = ArrayOps.GetScalar<FSharpFunc<TransactPair, Eventive<bool>>>(pairCase.ya);
         FSharpFunc<TransactPair, Eventive<bool>> combined = new TupleEventBindAlt(next, eventive);
-        result = Cell<bool>.A(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
+        result = Cell<bool>.Create(Boxed<FSharpFunc<TransactPair, Eventive<bool>>>.Scalar(combined));
         return new Simulation<Cell<bool>>(new ConstantBoolResult(result));
       }
 
@@ -159,7 +159,7 @@ public static partial class ClosureFactory
         // returns next unchanged.
         if (ArrayOps.GetScalar<bool>(constantCase.xu))
         {
-          result = Cell<bool>.A(Boxed<bool>.Scalar(true));
+          result = Cell<bool>.Create(Boxed<bool>.Scalar(true));
           return new Simulation<Cell<bool>>(new ReturnTrueRun(result));
         }
 
@@ -188,11 +188,11 @@ public static partial class ClosureFactory
           case 4:
           case 5:
           case 6:
-            return Cell<T>.A(ToConstant<T>(first));
+            return Cell<T>.Create(ToConstant<T>(first));
           case 1:
-            return Cell<T>.A(ToParameter<T>(first));
+            return Cell<T>.Create(ToParameter<T>(first));
           case 2:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
         }
         break;
 
@@ -204,9 +204,9 @@ public static partial class ClosureFactory
           case 4:
           case 5:
           case 6:
-            return Cell<T>.A(ToParameter<T>(first));
+            return Cell<T>.Create(ToParameter<T>(first));
           case 2:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
         }
         break;
 
@@ -219,7 +219,7 @@ public static partial class ClosureFactory
           case 4:
           case 5:
           case 6:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
         }
         break;
 
@@ -227,15 +227,15 @@ public static partial class ClosureFactory
         switch (second.Tag)
         {
           case 0:
-            return Cell<T>.A(ToConstant<T>(first));
+            return Cell<T>.Create(ToConstant<T>(first));
           case 1:
-            return Cell<T>.A(ToParameter<T>(first));
+            return Cell<T>.Create(ToParameter<T>(first));
           case 2:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
           case 4:
           case 5:
           case 6:
-            return Cell<T>.A(ToBlock<T>(first));
+            return Cell<T>.Create(ToBlock<T>(first));
         }
         break;
 
@@ -243,16 +243,16 @@ public static partial class ClosureFactory
         switch (second.Tag)
         {
           case 0:
-            return Cell<T>.A(ToConstant<T>(first));
+            return Cell<T>.Create(ToConstant<T>(first));
           case 1:
-            return Cell<T>.A(ToParameter<T>(first));
+            return Cell<T>.Create(ToParameter<T>(first));
           case 2:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
           case 4:
-            return Cell<T>.A(ToBlock<T>(first));
+            return Cell<T>.Create(ToBlock<T>(first));
           case 5:
           case 6:
-            return Cell<T>.A(ToExpression<T>(first));
+            return Cell<T>.Create(ToExpression<T>(first));
         }
         break;
 
@@ -262,24 +262,24 @@ public static partial class ClosureFactory
         switch (second.Tag)
         {
           case 0:
-            return Cell<T>.A(ToConstant<T>(first));
+            return Cell<T>.Create(ToConstant<T>(first));
           case 1:
-            return Cell<T>.A(ToParameter<T>(first));
+            return Cell<T>.Create(ToParameter<T>(first));
           case 2:
-            return Cell<T>.A(ToSimulation<T>(first));
+            return Cell<T>.Create(ToSimulation<T>(first));
           case 4:
-            return Cell<T>.A(ToBlock<T>(first));
+            return Cell<T>.Create(ToBlock<T>(first));
           case 5:
-            return Cell<T>.A(ToExpression<T>(first));
+            return Cell<T>.Create(ToExpression<T>(first));
           case 6:
-            return Cell<T>.A(ToExpressionPair<T>(first));
+            return Cell<T>.Create(ToExpressionPair<T>(first));
         }
         break;
     }
 
     // Reached when either tag is 3, or for any pair not listed above, so dynamics is the common
     // kind for all of those.
-    return Cell<T>.A(ToDynamics<T>(first));
+    return Cell<T>.Create(ToDynamics<T>(first));
   }
 
   [CompilationArgumentCounts(new int[] { 1, 1 })]
@@ -303,35 +303,35 @@ public static partial class ClosureFactory
       {
         Boxed<Parameter<T>> array = ToParameter<T>(source);
         Parameter<int>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<Parameter<int>>(ToParameter<int>(index)));
-        return Cell<T>.A(ArrayOps.ParameterFromArray<T>(array, items));
+        return Cell<T>.Create(ArrayOps.ParameterFromArray<T>(array, items));
       }
 
       case 2:
       {
         Boxed<Simulation<T>> array = ToSimulation<T>(source);
         Simulation<int>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<Simulation<int>>(ToSimulation<int>(index)));
-        return Cell<T>.A(ArrayOps.SimulationFromArray<T>(array, items));
+        return Cell<T>.Create(ArrayOps.SimulationFromArray<T>(array, items));
       }
 
       case 3:
       {
         Boxed<Dynamics<T>> array = ToDynamics<T>(source);
         Dynamics<int>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<Dynamics<int>>(ToDynamics<int>(index)));
-        return Cell<T>.A(ArrayOps.DynamicsFromArray<T>(array, items));
+        return Cell<T>.Create(ArrayOps.DynamicsFromArray<T>(array, items));
       }
 
       case 4:
       {
         Boxed<Block<TransactMap, T>> array = ToBlock<T>(source);
         Block<TransactMap, int>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<Block<TransactMap, int>>(ToBlock<int>(index)));
-        return Cell<T>.A(ArrayOps.BlockFromArray<TransactMap, T>(array, items));
+        return Cell<T>.Create(ArrayOps.BlockFromArray<TransactMap, T>(array, items));
       }
 
       case 5:
       {
         Boxed<FSharpFunc<TransactMap, Eventive<T>>> array = ToExpression<T>(source);
         FSharpFunc<TransactMap, Eventive<int>>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<FSharpFunc<TransactMap, Eventive<int>>>(ToExpression<int>(index)));
-        return Cell<T>.A(ArrayOps.EventiveFromArray<T>(array, items));
+        return Cell<T>.Create(ArrayOps.EventiveFromArray<T>(array, items));
       }
 
       case 6:
@@ -340,7 +340,7 @@ public static partial class ClosureFactory
         FSharpFunc<TransactPair, Eventive<int>>[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<FSharpFunc<TransactPair, Eventive<int>>>(ToExpressionPair<int>(index)));
         // The pair-argument kind uses the same EventiveFromArray name as tag 5. Overload
         // resolution picks the version that takes pair functions.
-        return Cell<T>.A(ArrayOps.EventiveFromArray<T>(array, items));
+        return Cell<T>.Create(ArrayOps.EventiveFromArray<T>(array, items));
       }
 
       // Tag 0 and any unmatched tag take the constant path. Here every index is read as a plain
@@ -349,7 +349,7 @@ public static partial class ClosureFactory
       {
         Boxed<T> array = ToConstant<T>(source);
         int[] items = System.Array.ConvertAll(indices, index => ArrayOps.GetScalar<int>(ToConstant<int>(index)));
-        return Cell<T>.A(ArrayOps.GetElements<T>(array, items));
+        return Cell<T>.Create(ArrayOps.GetElements<T>(array, items));
       }
     }
   }

@@ -48,7 +48,7 @@ namespace QualetoInterop
             int z = aa.Item1;
             // Bounds are inclusive, so (3, 7) has 7 - 3 + 1 = 5 elements; an upper bound below the
             // lower gives zero or less.
-            return Cell<int>.A(Boxed<int>.Scalar(y - z + 1));
+            return Cell<int>.Create(Boxed<int>.Scalar(y - z + 1));
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
@@ -63,7 +63,7 @@ namespace QualetoInterop
                 aa = ArrayOps.GetScalar<Tuple<int, int>>(arg00);
                 int y_5 = aa.Item2;
                 int z = aa.Item1;
-                checked1 = Cell<int>.A(Boxed<int>.Scalar(y_5 - z + 1));
+                checked1 = Cell<int>.Create(Boxed<int>.Scalar(y_5 - z + 1));
             }
             else { throw new NumericException("Illegal range dimension."); }
             return checked1;
@@ -75,7 +75,7 @@ namespace QualetoInterop
             global::System.Tuple<int, int> aa;
             aa = ArrayOps.GetScalar<Tuple<int, int>>(arg00);
             int z = aa.Item1;
-            return Cell<int>.A(Boxed<int>.Scalar(z));
+            return Cell<int>.Create(Boxed<int>.Scalar(z));
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
@@ -88,7 +88,7 @@ namespace QualetoInterop
                 global::System.Tuple<int, int> z;
                 z = ArrayOps.GetScalar<Tuple<int, int>>(arg00);
                 int aa = z.Item1;
-                checked1 = Cell<int>.A(Boxed<int>.Scalar(aa));
+                checked1 = Cell<int>.Create(Boxed<int>.Scalar(aa));
             }
             else { throw new NumericException("Illegal range dimension."); }
             return checked1;
@@ -100,7 +100,7 @@ namespace QualetoInterop
             global::System.Tuple<int, int> aa;
             aa = ArrayOps.GetScalar<Tuple<int, int>>(arg00);
             int z = aa.Item2;
-            return Cell<int>.A(Boxed<int>.Scalar(z));
+            return Cell<int>.Create(Boxed<int>.Scalar(z));
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
@@ -113,7 +113,7 @@ namespace QualetoInterop
                 global::System.Tuple<int, int> z;
                 z = ArrayOps.GetScalar<Tuple<int, int>>(arg00);
                 int aa = z.Item2;
-                checked1 = Cell<int>.A(Boxed<int>.Scalar(aa));
+                checked1 = Cell<int>.Create(Boxed<int>.Scalar(aa));
             }
             else { throw new NumericException("Illegal range dimension."); }
             return checked1;
