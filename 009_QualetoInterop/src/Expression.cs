@@ -50,8 +50,6 @@ public abstract class Expression
     /// </summary>
     public static Expression NewKnownValue(NumericValue value) => new KnownValue(value);
 
-    public static Expression A(NumericValue value) => new KnownValue(value);
-
     public static Expression NewIndexValue(NumericValue value) => new IndexValue(value);
 
     [DebuggerNonUserCode]

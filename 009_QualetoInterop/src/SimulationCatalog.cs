@@ -44,22 +44,22 @@ namespace QualetoInterop
     /// </summary>
     [global::Microsoft.FSharp.Core.CompiledName("Time")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression TimeResult = Expression.A(Arithmetic.Time);
+    internal static readonly Expression TimeResult = Expression.NewKnownValue(Arithmetic.Time);
     [global::Microsoft.FSharp.Core.CompiledName("StartTime")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression StartTimeResult = Expression.A(Arithmetic.StartTime);
+    internal static readonly Expression StartTimeResult = Expression.NewKnownValue(Arithmetic.StartTime);
     [global::Microsoft.FSharp.Core.CompiledName("StopTime")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression StopTimeResult = Expression.A(Arithmetic.StopTime);
+    internal static readonly Expression StopTimeResult = Expression.NewKnownValue(Arithmetic.StopTime);
     [global::Microsoft.FSharp.Core.CompiledName("DT")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression DeltaTimeResult = Expression.A(Arithmetic.DT2);
+    internal static readonly Expression DeltaTimeResult = Expression.NewKnownValue(Arithmetic.DT2);
     [global::Microsoft.FSharp.Core.CompiledName("RunIndex")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression RunIndexResult = Expression.A(Arithmetic.RunIndex);
+    internal static readonly Expression RunIndexResult = Expression.NewKnownValue(Arithmetic.RunIndex);
     [global::Microsoft.FSharp.Core.CompiledName("RunCount")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Expression RunCountResult = Expression.A(Arithmetic.RunCount);
+    internal static readonly Expression RunCountResult = Expression.NewKnownValue(Arithmetic.RunCount);
     /// <summary>
     /// A mutable static shared across all users of the class.
     /// </summary>
