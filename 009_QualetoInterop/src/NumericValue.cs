@@ -45,8 +45,6 @@ namespace QualetoInterop {
         public static NumericValue Wrap(AwaitSignal x) => new SignalValue(x);
         public static NumericValue Wrap(HoldingTimeExpr x) => new ProcessorValue(x);
         public static NumericValue Wrap(BlockHandle x) => new ListValue(x);
-        public static NumericValue A(Cell<int> x) => new IntValue(x);
-        public static NumericValue A(Cell<double> x) => new DoubleValue(x);
 
         /// <summary>
         /// Case numbers the switches name: a literal (tag 1) is read as an integer.

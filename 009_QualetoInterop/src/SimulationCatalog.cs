@@ -19,25 +19,25 @@ namespace QualetoInterop
     /// </summary>
     [global::Microsoft.FSharp.Core.CompiledName("Time")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue TimeDynamics = NumericValue.A(Cell<double>.Create(Boxed<Dynamics<double>>.Scalar(DynamicsModule.Time)));
+    internal static readonly NumericValue TimeDynamics = NumericValue.Wrap(Cell<double>.Create(Boxed<Dynamics<double>>.Scalar(DynamicsModule.Time)));
     [global::Microsoft.FSharp.Core.CompiledName("StartTime")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue StartTimeParameter = NumericValue.A(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.StartTime)));
+    internal static readonly NumericValue StartTimeParameter = NumericValue.Wrap(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.StartTime)));
     [global::Microsoft.FSharp.Core.CompiledName("StopTime")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue StopTimeParameter = NumericValue.A(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.StopTime)));
+    internal static readonly NumericValue StopTimeParameter = NumericValue.Wrap(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.StopTime)));
     [global::Microsoft.FSharp.Core.CompiledName("DT")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue DeltaTimeParameter = NumericValue.A(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.DT)));
+    internal static readonly NumericValue DeltaTimeParameter = NumericValue.Wrap(Cell<double>.Create(Boxed<Parameter<double>>.Scalar(ParameterModule.DT)));
     /// <summary>
     /// Run index and run count are integer cells, while the time values above are double cells.
     /// </summary>
     [global::Microsoft.FSharp.Core.CompiledName("RunIndex")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue RunIndexParameter = NumericValue.A(Cell<int>.Create(Boxed<Parameter<int>>.Scalar(ParameterModule.RunIndex)));
+    internal static readonly NumericValue RunIndexParameter = NumericValue.Wrap(Cell<int>.Create(Boxed<Parameter<int>>.Scalar(ParameterModule.RunIndex)));
     [global::Microsoft.FSharp.Core.CompiledName("RunCount")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly NumericValue RunCountParameter = NumericValue.A(Cell<int>.Create(Boxed<Parameter<int>>.Scalar(ParameterModule.RunCount)));
+    internal static readonly NumericValue RunCountParameter = NumericValue.Wrap(Cell<int>.Create(Boxed<Parameter<int>>.Scalar(ParameterModule.RunCount)));
     /// <summary>
     /// Result forms of the same quantities. Each pairs by compiled name with a NumericValue field
     /// above it.

@@ -162,7 +162,7 @@ namespace QualetoInterop
     /// </summary>
     internal static Simulation<Expression> BuildIndexedSimulation<T>(T head, Signal2<T> source, FSharpList<T> tail, T key, int index, Unit unit)
     {
-      Expression indexExpression = Expression.NewKnownValue(NumericValue.A(Cell<int>.Create(Boxed<int>.Scalar(index))));
+      Expression indexExpression = Expression.NewKnownValue(NumericValue.Wrap(Cell<int>.Create(Boxed<int>.Scalar(index))));
       return SimulationHelpers.CreateListSimulation<T>(head, tail, source.A(key, new Simulation<Expression>((FSharpFunc<Run, Expression>) new SimulationCatalog.ConstantResult(indexExpression))));
     }
 
