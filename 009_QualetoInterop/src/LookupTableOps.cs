@@ -68,7 +68,7 @@ public static class LookupTableOps
         else
         {
             Boxed<Table> table = ((Cell2.LookupTableValue)x).yi;
-            return Cell2.A(ArrayOps.GetElement<Table>(table, i));
+            return Cell2.Create(ArrayOps.GetElement<Table>(table, i));
         }
     }
 
@@ -118,7 +118,7 @@ public static class LookupTableOps
             for (int i = 0; i < array.Length; ++i)
                 array[i] = AsLookupTable(lst[i]);
 
-            return Cell2.A(ArrayOps.CombineAll<Table>(n, array));
+            return Cell2.Create(ArrayOps.CombineAll<Table>(n, array));
         }
     }
 

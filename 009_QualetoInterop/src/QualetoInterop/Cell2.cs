@@ -19,7 +19,6 @@ namespace QualetoInterop
 
         public static Cell2 Create(Boxed<Table> x) => new LookupTableValue(x);
 
-        public static Cell2 A(Boxed<Table> x) => new LookupTableValue(x);
 
         public static Cell2 a(Boxed<Table> x) => new StepwiseLookupValue(x);
 
