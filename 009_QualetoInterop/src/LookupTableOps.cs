@@ -63,7 +63,7 @@ public static class LookupTableOps
             Boxed<Table> table = ((Cell2.StepwiseLookupValue)x).yj;
             // The lower-case constructor rebuilds a stepwise value and the upper-case one below
             // rebuilds a lookup value, so indexing keeps the kind.
-            return Cell2.a(ArrayOps.GetElement<Table>(table, i));
+            return Cell2.NewStepwiseLookupValue(ArrayOps.GetElement<Table>(table, i));
         }
         else
         {
@@ -111,7 +111,7 @@ public static class LookupTableOps
 
             // The result keeps the stepwise kind of its inputs, built with the lower-case
             // constructor.
-            return Cell2.a(ArrayOps.CombineAll<Table>(n, array));
+            return Cell2.NewStepwiseLookupValue(ArrayOps.CombineAll<Table>(n, array));
         }
         else
         {

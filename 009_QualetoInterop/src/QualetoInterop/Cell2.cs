@@ -19,9 +19,6 @@ namespace QualetoInterop
 
         public static Cell2 Create(Boxed<Table> x) => new LookupTableValue(x);
 
-
-        public static Cell2 a(Boxed<Table> x) => new StepwiseLookupValue(x);
-
         [Serializable]
         public sealed class LookupTableValue : Cell2
         {
