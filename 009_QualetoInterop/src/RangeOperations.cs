@@ -15,7 +15,7 @@ namespace QualetoInterop
         public static Boxed<Tuple<int, int>> RangeOf(FloatConverter x) { return x.ym; }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
-        public static FloatConverter FromBounds(int x, int y) { return FloatConverter.A(Boxed<Tuple<int, int>>.Scalar(new System.Tuple<int, int>(x, y))); }
+        public static FloatConverter FromBounds(int x, int y) { return FloatConverter.Create(Boxed<Tuple<int, int>>.Scalar(new System.Tuple<int, int>(x, y))); }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
         public static FloatConverter Combine(int x, FloatConverter[] y)
@@ -28,7 +28,7 @@ namespace QualetoInterop
                 items[i] = y[i].ym;
             }
             // Stacks the bounds of every given range along dimension x.
-            return FloatConverter.A(ArrayOps.CombineAll<Tuple<int, int>>(x, items));
+            return FloatConverter.Create(ArrayOps.CombineAll<Tuple<int, int>>(x, items));
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]
@@ -36,7 +36,7 @@ namespace QualetoInterop
         {
             Boxed<Tuple<int, int>> arg00 = x.ym;
             // Selects the y-th bound pair as its own range, reducing the rank by one.
-            return FloatConverter.A(ArrayOps.GetElement<Tuple<int, int>>(arg00, y));
+            return FloatConverter.Create(ArrayOps.GetElement<Tuple<int, int>>(arg00, y));
         }
 
         public static Cell<int> Extent(FloatConverter x)
@@ -135,7 +135,7 @@ namespace QualetoInterop
                 if (y == x.Length) { return z; }
                 Boxed<Tuple<int, int>> arg00 = z.ym;
                 int forLoopEnd00 = x[y];
-                z = FloatConverter.A(ArrayOps.GetElement<Tuple<int, int>>(arg00, forLoopEnd00));
+                z = FloatConverter.Create(ArrayOps.GetElement<Tuple<int, int>>(arg00, forLoopEnd00));
                 y++;
             }
         }

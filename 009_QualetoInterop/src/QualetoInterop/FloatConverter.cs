@@ -17,6 +17,6 @@ namespace QualetoInterop
 
         public Boxed<Tuple<int, int>> Value => ym;
 
-        public static FloatConverter A(Boxed<Tuple<int, int>> x) => new FloatConverter(x);
+        public static FloatConverter Create(Boxed<Tuple<int, int>> x) => new FloatConverter(x);
     }
 }
