@@ -81,7 +81,7 @@ namespace Bindings
         {
             public override global::Documents.Document Invoke(global::Documents.Document cc)
             {
-                this.A.Invoke(cc.Z());
+                this.A.Invoke(cc.Selection());
                 return cc;
             }
         }
@@ -93,7 +93,7 @@ namespace Bindings
 
             public override Unit Invoke(global::Models.StateChange parms)
             {
-                return this.A.Invoke(this.State.Z());
+                return this.A.Invoke(this.State.Selection());
             }
         }
 

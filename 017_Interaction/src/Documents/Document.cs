@@ -43,7 +43,7 @@ namespace Documents
     /// <summary>
     /// Gets the selected entries.
     /// </summary>
-    public EntrySet Z()
+    public EntrySet Selection()
     {
       return this.selection;
     }

@@ -71,7 +71,7 @@ namespace Documents
     /// </summary>
     public bool IsSelected()
     {
-      return this.document != null && this.document.Value.Z().Contains(this);
+      return this.document != null && this.document.Value.Selection().Contains(this);
     }
 
     /// <summary>
@@ -86,11 +86,11 @@ namespace Documents
 
       if (selected)
         {
-          this.document.Value.Z().Add(this);
+          this.document.Value.Selection().Add(this);
         }
       else
         {
-          this.document.Value.Z().Remove(this);
+          this.document.Value.Selection().Remove(this);
         }
 
       this.selectedEvent.Trigger(this, EventArgs.Empty);

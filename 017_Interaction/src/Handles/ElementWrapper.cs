@@ -125,7 +125,7 @@ namespace Handles
             {
               if ((state.pointerArgs.KeyModifiers & KeyModifiers.Shift) != KeyModifiers.Shift && entry.Document() != null)
                 {
-                  entry.Document().Value.Z().b();
+                  entry.Document().Value.Selection().b();
                 }
 
               entry.B(true);

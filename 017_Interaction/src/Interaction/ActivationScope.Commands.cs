@@ -89,7 +89,7 @@ namespace Interaction
     internal void Open()
     {
       Document document = OptionModule.GetValue(this.workspace.Document());
-      foreach (EntryBase entry in document.Z())
+      foreach (EntryBase entry in document.Selection())
         {
           document.aA().Add(entry);
         }
@@ -100,7 +100,7 @@ namespace Interaction
     internal void Close()
     {
       Document document = OptionModule.GetValue(this.workspace.Document());
-      foreach (EntryBase entry in document.Z())
+      foreach (EntryBase entry in document.Selection())
         {
           document.aA().Remove(entry);
         }

@@ -53,8 +53,8 @@ namespace Interaction
       if (document != null)
         {
           var current = document.Value;
-          this.A(current.Z());
-          this.A(current.y(), current.Z());
+          this.A(current.Selection());
+          this.A(current.y(), current.Selection());
         }
 
       this.UpdateVisibility();
@@ -170,7 +170,7 @@ namespace Interaction
     {
       // GetValue throws when no document is loaded, so Commit and Reset require an open document.
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.Z().C();
+      document.Selection().C();
     }
 
     internal void Reset()

@@ -172,7 +172,7 @@ public static partial class InteractionHandlers
         FSharpOption<Document> document = context.Document();
         if (document != null && pendingSelection.contents == null && !state.ShiftPressed)
         {
-            document.Value.Z().b();
+            document.Value.Selection().b();
         }
     }
 

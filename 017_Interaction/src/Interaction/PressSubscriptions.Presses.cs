@@ -141,7 +141,7 @@ namespace Interaction {
         }
         List<FrameModel> frames = new List<FrameModel>();
         FSharpList<CanvasHandler> builders = FSharpList<CanvasHandler>.Empty;
-        foreach (EntryBase entry in document.Value.Z()) {
+        foreach (EntryBase entry in document.Value.Selection()) {
           Binding binding = entry as Binding;
           if (binding != null && binding.BK().ak() && binding.Handle() is FrameModel) {
             frames.Add((FrameModel)binding.Handle());
@@ -181,7 +181,7 @@ namespace Interaction {
         }
         PointerState state = new PointerState(e, Target.Overlay);
         if (ElementsAt(Target.Workflow, state.PointX, state.PointY).IsEmpty) {
-          document.Value.Z().b();
+          document.Value.Selection().b();
           document.Value.aA().b();
         }
         return null;

@@ -82,7 +82,7 @@ namespace Interaction {
       } else if (!entry.IsSelected()) {
         // The two document-wide clears run before the entry is set. If either clear also reaches
         // this entry, setting it last keeps it set afterwards.
-        document.Z().b();
+        document.Selection().b();
         document.aA().b();
         entry.B(true);
       }

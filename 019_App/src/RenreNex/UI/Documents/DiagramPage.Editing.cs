@@ -277,11 +277,11 @@ namespace RenreNex.UI.Documents
 		{
 			get
 			{
-				if (document == null || document.Z().a() != 1)
+				if (document == null || document.Selection().a() != 1)
 				{
 					return null;
 				}
-				foreach (EntryBase entry in document.Z())
+				foreach (EntryBase entry in document.Selection())
 				{
 					DesignElement element = entry as DesignElement;
 					if (element != null && element.GetEquation() != null)
@@ -300,7 +300,7 @@ namespace RenreNex.UI.Documents
 			{
 				return;
 			}
-			Keep(document.Z());
+			Keep(document.Selection());
 			RaiseEditStateChanged();
 		}
 
@@ -348,7 +348,7 @@ namespace RenreNex.UI.Documents
 			{
 				return;
 			}
-			document.Z().b();
+			document.Selection().b();
 			document.BeginUpdate("Paste");
 			List<EntryBase> pasted = new List<EntryBase>();
 			Dictionary<string, DesignElement> copies = new Dictionary<string, DesignElement>();
@@ -401,7 +401,7 @@ namespace RenreNex.UI.Documents
 		{
 			if (HasSelection())
 			{
-				document.Z().C();
+				document.Selection().C();
 				RaiseEditStateChanged();
 			}
 		}
@@ -419,7 +419,7 @@ namespace RenreNex.UI.Documents
 
 		private bool HasSelection()
 		{
-			return document != null && document.Z().a() > 0;
+			return document != null && document.Selection().a() > 0;
 		}
 
 		private void OnSelectionChanged(object sender, global::Models.StateChange e)
