@@ -40,7 +40,7 @@ namespace Bindings
             /// </summary>
             public override global::Documents.Document Invoke(global::Documents.Document n)
             {
-                this.A.Invoke(n.y());
+                this.A.Invoke(n.RemovedEntries());
                 return n;
             }
         }
@@ -56,7 +56,7 @@ namespace Bindings
             /// </summary>
             public override Unit Invoke(global::Models.StateChange parms)
             {
-                return this.A.Invoke(this.State.y());
+                return this.A.Invoke(this.State.RemovedEntries());
             }
         }
 

@@ -59,7 +59,7 @@ namespace Documents
     /// <summary>
     /// Gets the entries that were taken out of the document and can be put back.
     /// </summary>
-    public EntrySet y()
+    public EntrySet RemovedEntries()
     {
       return this.removedEntries;
     }

@@ -57,7 +57,7 @@ namespace Documents
       foreach (EntryBase entry in this.items.ToArray())
         {
           this.owner.Entries().Remove(entry);
-          this.owner.y().Add(entry);
+          this.owner.RemovedEntries().Add(entry);
         }
       this.owner.EndUpdate();
     }

@@ -54,7 +54,7 @@ namespace Interaction
         {
           var current = document.Value;
           this.A(current.Selection());
-          this.A(current.y(), current.Selection());
+          this.A(current.RemovedEntries(), current.Selection());
         }
 
       this.UpdateVisibility();
@@ -154,7 +154,7 @@ namespace Interaction
           var current = document.Value;
           // Visible only while the document reports a positive count and no activation is
           // outstanding.
-          bool visible = current.y().a() > 0 ? this.activeCount == 0 : false;
+          bool visible = current.RemovedEntries().a() > 0 ? this.activeCount == 0 : false;
 
           if (this.visibleState != visible)
             {
@@ -176,7 +176,7 @@ namespace Interaction
     internal void Reset()
     {
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.y().c();
+      document.RemovedEntries().c();
     }
   }
 }
