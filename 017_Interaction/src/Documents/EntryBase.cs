@@ -61,7 +61,7 @@ namespace Documents
     /// <summary>
     /// Gets the values that the views keep with the entry.
     /// </summary>
-    public IDictionary<object, object> Z()
+    public IDictionary<object, object> Properties()
     {
       return this.properties;
     }

@@ -55,7 +55,7 @@ namespace Editing
     {
       IDisposable subscription = binding.BK().aj().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
-      entry.Z().Add(this.openKey, (object)subscription);
+      entry.Properties().Add(this.openKey, (object)subscription);
     }
 
     internal void UntrackOpen(Binding binding)
@@ -63,8 +63,8 @@ namespace Editing
       // The subscription is removed from the map before it is disposed, so the entry never holds a
       // disposed subscription. The key has to be present, or the lookup fails.
       var entry = (EntryBase)(object)binding;
-      var subscription = (IDisposable)entry.Z()[this.openKey];
-      entry.Z().Remove(this.openKey);
+      var subscription = (IDisposable)entry.Properties()[this.openKey];
+      entry.Properties().Remove(this.openKey);
       subscription.Dispose();
     }
 
@@ -76,14 +76,14 @@ namespace Editing
     {
       IDisposable subscription = binding.BK().aK().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
-      entry.Z().Add(this.closeKey, (object)subscription);
+      entry.Properties().Add(this.closeKey, (object)subscription);
     }
 
     internal void UntrackClose(Binding binding)
     {
       var entry = (EntryBase)(object)binding;
-      var subscription = (IDisposable)entry.Z()[this.closeKey];
-      entry.Z().Remove(this.closeKey);
+      var subscription = (IDisposable)entry.Properties()[this.closeKey];
+      entry.Properties().Remove(this.closeKey);
       subscription.Dispose();
     }
   }

@@ -67,7 +67,7 @@ internal static partial class InteractionHelpers
             {
                 EventHandler<EventArgs> retrack = new EntryEventHandler(Owner).HandleEntryEvent;
                 EventHandler<EventArgs> relay = (sender, e) => retrack(binding.Wrapper(), e);
-                entry.Z()[Owner.updatedEvent] = relay;
+                entry.Properties()[Owner.updatedEvent] = relay;
                 entry.SelectedChanged().AddHandler(relay);
             }
 
@@ -94,18 +94,18 @@ internal static partial class InteractionHelpers
             if (entry != null)
             {
                 object relay;
-                if (entry.Z().TryGetValue(Owner.updatedEvent, out relay))
+                if (entry.Properties().TryGetValue(Owner.updatedEvent, out relay))
                 {
-                    entry.Z().Remove(Owner.updatedEvent);
+                    entry.Properties().Remove(Owner.updatedEvent);
                     entry.SelectedChanged().RemoveHandler((EventHandler<EventArgs>)relay);
                 }
 
-                if (entry.Z().ContainsKey(Owner.closeKey))
+                if (entry.Properties().ContainsKey(Owner.closeKey))
                 {
                     Owner.UntrackClose(binding);
                 }
 
-                if (entry.Z().ContainsKey(Owner.openKey))
+                if (entry.Properties().ContainsKey(Owner.openKey))
                 {
                     Owner.UntrackOpen(binding);
                 }
