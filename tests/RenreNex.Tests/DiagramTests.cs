@@ -83,7 +83,7 @@ namespace RenreNex.Tests
             FrameModel frame = (FrameModel)element.Handle();
             int drawn = ((CenteringView)view).Surface.Pane.Children.Count;
 
-            element.B(true);
+            element.SetSelected(true);
             Assert.Equal(drawn + 8, ((CenteringView)view).Surface.Pane.Children.Count);
 
             window.MouseDown(new Point(100, 100), MouseButton.Left);
@@ -96,7 +96,7 @@ namespace RenreNex.Tests
             window.MouseUp(new Point(300, 300), MouseButton.Left);
             Assert.Equal((140.0, 130.0, 0.0, 0.0), (frame.Left(), frame.Top(), frame.Width(), frame.Height()));
 
-            element.B(false);
+            element.SetSelected(false);
             Assert.Equal(drawn, ((CenteringView)view).Surface.Pane.Children.Count);
         }
 

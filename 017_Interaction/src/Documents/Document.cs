@@ -171,7 +171,7 @@ namespace Documents
             return false;
           }
 
-        entry.B(false);
+        entry.SetSelected(false);
         this.owner.openEntries.Remove(entry);
         this.items.Remove(entry);
         entry.document = null;

@@ -77,7 +77,7 @@ namespace Documents
     /// <summary>
     /// Selects or unselects the entry. An entry outside a document cannot be selected.
     /// </summary>
-    public void B(bool selected)
+    public void SetSelected(bool selected)
     {
       if (this.document == null || selected == this.IsSelected())
         {

@@ -39,7 +39,7 @@ namespace Documents
         {
           if (ReferenceEquals(this, this.owner.selection))
             {
-              entry.B(false);
+              entry.SetSelected(false);
             }
           else
             {

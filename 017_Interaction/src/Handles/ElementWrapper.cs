@@ -128,7 +128,7 @@ namespace Handles
                   entry.Document().Value.Selection().b();
                 }
 
-              entry.B(true);
+              entry.SetSelected(true);
             }
 
           this.pressed = true;

@@ -120,7 +120,7 @@ namespace Interaction {
       }
       FSharpList<EntryBase> entries = ListModule.Filter<EntryBase>(UnselectedItemFilter.Instance, ListModule.Map<Binding, EntryBase>(ItemUnboxer.Instance, inside));
       foreach (EntryBase entry in entries) {
-        entry.B(true);
+        entry.SetSelected(true);
       }
     }
 

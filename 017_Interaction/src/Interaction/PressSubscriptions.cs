@@ -78,13 +78,13 @@ namespace Interaction {
       if ((pointer.pointerArgs.KeyModifiers & KeyModifiers.Shift) == KeyModifiers.Shift) {
         // With Shift held, the entry's flag is inverted whatever its current state, and the rest
         // of the selection is left as it is.
-        entry.B(!entry.IsSelected());
+        entry.SetSelected(!entry.IsSelected());
       } else if (!entry.IsSelected()) {
         // The two document-wide clears run before the entry is set. If either clear also reaches
         // this entry, setting it last keeps it set afterwards.
         document.Selection().b();
         document.aA().b();
-        entry.B(true);
+        entry.SetSelected(true);
       }
     }
     [global::System.SerializableAttribute()]

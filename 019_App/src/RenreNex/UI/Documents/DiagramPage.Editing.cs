@@ -388,7 +388,7 @@ namespace RenreNex.UI.Documents
 			document.EndUpdate();
 			foreach (EntryBase copy in pasted)
 			{
-				copy.B(true);
+				copy.SetSelected(true);
 			}
 			Keep(pasted);
 			RaiseEditStateChanged();
@@ -412,7 +412,7 @@ namespace RenreNex.UI.Documents
 			{
 				foreach (EntryBase entry in document.Entries())
 				{
-					entry.B(true);
+					entry.SetSelected(true);
 				}
 			}
 		}
