@@ -25,7 +25,7 @@ namespace Documents
     /// <summary>
     /// Gets the number of entries.
     /// </summary>
-    public int a()
+    public int Count()
     {
       return this.items.Count;
     }

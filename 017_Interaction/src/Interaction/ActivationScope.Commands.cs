@@ -71,8 +71,8 @@ namespace Interaction
     /// </summary>
     internal void A(EntrySet removed, EntrySet selection)
     {
-      bool selected = selection.a() > 0;
-      bool kept = removed.a() > 0;
+      bool selected = selection.Count() > 0;
+      bool kept = removed.Count() > 0;
       if (this.busy != selected)
         {
           this.busy = selected;

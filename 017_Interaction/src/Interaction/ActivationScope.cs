@@ -154,7 +154,7 @@ namespace Interaction
           var current = document.Value;
           // Visible only while the document reports a positive count and no activation is
           // outstanding.
-          bool visible = current.RemovedEntries().a() > 0 ? this.activeCount == 0 : false;
+          bool visible = current.RemovedEntries().Count() > 0 ? this.activeCount == 0 : false;
 
           if (this.visibleState != visible)
             {

@@ -277,7 +277,7 @@ namespace RenreNex.UI.Documents
 		{
 			get
 			{
-				if (document == null || document.Selection().a() != 1)
+				if (document == null || document.Selection().Count() != 1)
 				{
 					return null;
 				}
@@ -419,7 +419,7 @@ namespace RenreNex.UI.Documents
 
 		private bool HasSelection()
 		{
-			return document != null && document.Selection().a() > 0;
+			return document != null && document.Selection().Count() > 0;
 		}
 
 		private void OnSelectionChanged(object sender, global::Models.StateChange e)
