@@ -33,7 +33,7 @@ namespace Documents
     /// <summary>
     /// Empties the set.
     /// </summary>
-    public void b()
+    public void Clear()
     {
       foreach (EntryBase entry in this.items.ToArray())
         {

@@ -125,7 +125,7 @@ namespace Handles
             {
               if ((state.pointerArgs.KeyModifiers & KeyModifiers.Shift) != KeyModifiers.Shift && entry.Document() != null)
                 {
-                  entry.Document().Value.Selection().b();
+                  entry.Document().Value.Selection().Clear();
                 }
 
               entry.SetSelected(true);

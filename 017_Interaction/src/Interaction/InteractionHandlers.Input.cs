@@ -172,7 +172,7 @@ public static partial class InteractionHandlers
         FSharpOption<Document> document = context.Document();
         if (document != null && pendingSelection.contents == null && !state.ShiftPressed)
         {
-            document.Value.Selection().b();
+            document.Value.Selection().Clear();
         }
     }
 

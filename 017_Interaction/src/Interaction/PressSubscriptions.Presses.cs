@@ -181,8 +181,8 @@ namespace Interaction {
         }
         PointerState state = new PointerState(e, Target.Overlay);
         if (ElementsAt(Target.Workflow, state.PointX, state.PointY).IsEmpty) {
-          document.Value.Selection().b();
-          document.Value.aA().b();
+          document.Value.Selection().Clear();
+          document.Value.aA().Clear();
         }
         return null;
       }

@@ -82,8 +82,8 @@ namespace Interaction {
       } else if (!entry.IsSelected()) {
         // The two document-wide clears run before the entry is set. If either clear also reaches
         // this entry, setting it last keeps it set afterwards.
-        document.Selection().b();
-        document.aA().b();
+        document.Selection().Clear();
+        document.aA().Clear();
         entry.SetSelected(true);
       }
     }

@@ -348,7 +348,7 @@ namespace RenreNex.UI.Documents
 			{
 				return;
 			}
-			document.Selection().b();
+			document.Selection().Clear();
 			document.BeginUpdate("Paste");
 			List<EntryBase> pasted = new List<EntryBase>();
 			Dictionary<string, DesignElement> copies = new Dictionary<string, DesignElement>();
