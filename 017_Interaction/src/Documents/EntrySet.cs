@@ -51,7 +51,7 @@ namespace Documents
     /// <summary>
     /// Takes the entries of the set out of the document and keeps them among its removed entries.
     /// </summary>
-    public void C()
+    public void RemoveFromDocument()
     {
       this.owner.BeginUpdate("Remove");
       foreach (EntryBase entry in this.items.ToArray())

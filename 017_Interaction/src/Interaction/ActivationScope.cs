@@ -170,7 +170,7 @@ namespace Interaction
     {
       // GetValue throws when no document is loaded, so Commit and Reset require an open document.
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.Selection().C();
+      document.Selection().RemoveFromDocument();
     }
 
     internal void Reset()

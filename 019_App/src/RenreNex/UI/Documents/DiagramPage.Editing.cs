@@ -401,7 +401,7 @@ namespace RenreNex.UI.Documents
 		{
 			if (HasSelection())
 			{
-				document.Selection().C();
+				document.Selection().RemoveFromDocument();
 				RaiseEditStateChanged();
 			}
 		}
