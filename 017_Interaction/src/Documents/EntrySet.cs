@@ -65,7 +65,7 @@ namespace Documents
     /// <summary>
     /// Puts the entries of the set back into the document.
     /// </summary>
-    public void c()
+    public void RestoreToDocument()
     {
       this.owner.BeginUpdate("Restore");
       foreach (EntryBase entry in this.items.ToArray())

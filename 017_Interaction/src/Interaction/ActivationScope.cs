@@ -176,7 +176,7 @@ namespace Interaction
     internal void Reset()
     {
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.RemovedEntries().c();
+      document.RemovedEntries().RestoreToDocument();
     }
   }
 }
