@@ -51,7 +51,7 @@ namespace Documents
     /// <summary>
     /// Gets the open entries.
     /// </summary>
-    public EntrySet aA()
+    public EntrySet OpenEntries()
     {
       return this.openEntries;
     }

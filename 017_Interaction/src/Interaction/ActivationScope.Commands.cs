@@ -43,7 +43,7 @@ namespace Interaction
       bool openOne = false;
       foreach (EntryBase entry in selection)
         {
-          if (document.aA().Contains(entry))
+          if (document.OpenEntries().Contains(entry))
             {
               openOne = true;
             }
@@ -91,7 +91,7 @@ namespace Interaction
       Document document = OptionModule.GetValue(this.workspace.Document());
       foreach (EntryBase entry in document.Selection())
         {
-          document.aA().Add(entry);
+          document.OpenEntries().Add(entry);
         }
 
       this.Refresh();
@@ -102,7 +102,7 @@ namespace Interaction
       Document document = OptionModule.GetValue(this.workspace.Document());
       foreach (EntryBase entry in document.Selection())
         {
-          document.aA().Remove(entry);
+          document.OpenEntries().Remove(entry);
         }
 
       this.Refresh();

@@ -184,7 +184,7 @@ public static partial class InteractionHandlers
         EntryBase entry = pendingSelection.contents == null ? null : pendingSelection.contents.Value as EntryBase;
         if (entry != null && entry.Document() != null)
         {
-            entry.Document().Value.aA().Add(entry);
+            entry.Document().Value.OpenEntries().Add(entry);
             state.eventArgs.Handled = true;
         }
     }

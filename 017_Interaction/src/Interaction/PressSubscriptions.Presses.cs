@@ -182,7 +182,7 @@ namespace Interaction {
         PointerState state = new PointerState(e, Target.Overlay);
         if (ElementsAt(Target.Workflow, state.PointX, state.PointY).IsEmpty) {
           document.Value.Selection().Clear();
-          document.Value.aA().Clear();
+          document.Value.OpenEntries().Clear();
         }
         return null;
       }

@@ -83,7 +83,7 @@ namespace Interaction {
         // The two document-wide clears run before the entry is set. If either clear also reaches
         // this entry, setting it last keeps it set afterwards.
         document.Selection().Clear();
-        document.aA().Clear();
+        document.OpenEntries().Clear();
         entry.SetSelected(true);
       }
     }
