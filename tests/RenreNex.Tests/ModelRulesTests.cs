@@ -167,7 +167,7 @@ namespace RenreNex.Tests
         {
             Flows.Plot plot = new Flows.Plot();
             Factories.ChangeHistory history = new Factories.ChangeHistory();
-            ((Factories.LayerBase)plot.GetStyle()).AddListener((sender, args) => history.Record(args.A()));
+            ((Factories.LayerBase)plot.GetStyle()).AddListener((sender, args) => history.Record(args.Change()));
             plot.SetKind(Bindings.Units.TimeSeries);
             plot.SetTitle("Stocks");
 
@@ -189,7 +189,7 @@ namespace RenreNex.Tests
         {
             Flows.LabelElement label = new Flows.LabelElement();
             Factories.ChangeHistory history = new Factories.ChangeHistory();
-            ((Factories.LayerBase)label.GetStyle()).AddListener((sender, args) => history.Record(args.A()));
+            ((Factories.LayerBase)label.GetStyle()).AddListener((sender, args) => history.Record(args.Change()));
             label.SetText("Water");
             label.SetText("Water level");
 

@@ -68,7 +68,7 @@ namespace Factories
 				this.listeners(this, args);
 				return;
 			}
-			((global::System.IDisposable)args.A()).Dispose();
+			((global::System.IDisposable)args.Change()).Dispose();
 		}
 
 		protected void DispatchChange(global::App.Layout.UndoableCommand change)

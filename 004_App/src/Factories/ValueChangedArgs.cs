@@ -22,7 +22,7 @@ namespace Factories
         /// <summary>
         /// Gets the record of the change.
         /// </summary>
-        public App.Layout.UndoableCommand A()
+        public App.Layout.UndoableCommand Change()
         {
             return change;
         }

@@ -155,7 +155,7 @@ namespace Model
         {
             // Calling base.Update runs the base implementation directly, so an override of Update
             // in a subclass is not used for shape value changes.
-            base.Update(args.A());
+            base.Update(args.Change());
         }
     }
 }

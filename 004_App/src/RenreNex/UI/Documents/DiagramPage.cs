@@ -111,13 +111,13 @@ namespace RenreNex.UI.Documents
 		private void RecordDesignChange(object sender, ValueChangedArgs e)
 		{
 			if (IsActive && (diagramPage != null))
-				diagramPage.SendCommand(new RecordBase.StartRecord(GetActiveState(), e.A()));
+				diagramPage.SendCommand(new RecordBase.StartRecord(GetActiveState(), e.Change()));
 		}
 		
 		private void RecordEquationChange(object sender, ValueChangedArgs e)
 		{
 			if (IsActive && (diagramPage != null))
-				diagramPage.SendCommand(new RecordBase.CompleteRecord(GetActiveState(), e.A()));
+				diagramPage.SendCommand(new RecordBase.CompleteRecord(GetActiveState(), e.Change()));
 		}
 	}
 }
