@@ -644,11 +644,11 @@ namespace App
 
 			// The source must already contain the new entry at this position when the notification
 			// arrives.
-			item.Header = this.GetItemHeader(e.A());
+			item.Header = this.GetItemHeader(e.Index());
 
             #pragma warning restore CS8602
 			
-			treeView.Items.Insert(e.A(), item);
+			treeView.Items.Insert(e.Index(), item);
 			
 			this.EndUpdate();
 			
@@ -666,7 +666,7 @@ namespace App
 		    
 			// Removing the selected entry clears the selection; removing one before it lowers the
 			// index by one.
-			treeView.Items.RemoveAt(e.A());
+			treeView.Items.RemoveAt(e.Index());
 			
 			this.EndUpdate();
 			

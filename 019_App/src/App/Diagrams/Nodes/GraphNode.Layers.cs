@@ -30,15 +30,15 @@ namespace App.Diagrams.Nodes
 		private void OnParameterInserted(object sender, NodeIndexArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			axes.Insert(Math.Min(e.A(), axes.Count), axes.Owner.Create());
+			axes.Insert(Math.Min(e.Index(), axes.Count), axes.Owner.Create());
 		}
 
 		private void OnParameterRemoved(object sender, NodeIndexArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			if (e.A() < axes.Count)
+			if (e.Index() < axes.Count)
 			{
-				axes.RemoveAt(e.A());
+				axes.RemoveAt(e.Index());
 			}
 		}
 
