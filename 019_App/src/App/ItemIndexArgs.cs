@@ -14,7 +14,7 @@ namespace App
 			this.index = index;
 		}
 
-		public int A()
+		public int Index()
 		{
 			return index;
 		}

@@ -500,7 +500,7 @@ namespace App
 			// The source must already contain the new entry at this index. Inserting shifts later
 			// entries, so the selected index is re-read even when the selection itself is
 			// unchanged.
-			listBox.Items.Insert(e.A(), this.GetItemHeader(e.A()));
+			listBox.Items.Insert(e.Index(), this.GetItemHeader(e.Index()));
 			
 			this.UpdateSelectedIndex();
 			
@@ -511,7 +511,7 @@ namespace App
 		{
 			// Removing the selected entry clears the selection; removing an earlier one lowers the
 			// index by one.
-			listBox.Items.RemoveAt(e.A());
+			listBox.Items.RemoveAt(e.Index());
 			
 			this.UpdateSelectedIndex();
 			
