@@ -681,7 +681,7 @@ namespace App
 		/// </summary>
 		private void OnNodesMoved(object sender, NodeMoveArgs e)
 		{
-			((TreeViewItem)treeView.Items[e.A()]).Header = this.GetItemHeader(e.A());
+			((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.First());
 			((TreeViewItem)treeView.Items[e.a()]).Header = this.GetItemHeader(e.a());
 
 			this.UpdateSelectedIndex();
