@@ -682,7 +682,7 @@ namespace App
 		private void OnNodesMoved(object sender, NodeMoveArgs e)
 		{
 			((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.First());
-			((TreeViewItem)treeView.Items[e.a()]).Header = this.GetItemHeader(e.a());
+			((TreeViewItem)treeView.Items[e.Second()]).Header = this.GetItemHeader(e.Second());
 
 			this.UpdateSelectedIndex();
 		}

@@ -48,8 +48,8 @@ namespace App.Diagrams.Nodes
 		private void OnParametersMoved(object sender, NodeMoveArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			int low = Math.Min(e.First(), e.a());
-			int high = Math.Max(e.First(), e.a());
+			int low = Math.Min(e.First(), e.Second());
+			int high = Math.Max(e.First(), e.Second());
 			if (high < axes.Count)
 			{
 				axes.Move(low, high);
