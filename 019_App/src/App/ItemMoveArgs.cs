@@ -16,7 +16,7 @@ namespace App
 			this.second = second;
 		}
 
-		public int A()
+		public int First()
 		{
 			return first;
 		}

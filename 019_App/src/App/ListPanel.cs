@@ -524,7 +524,7 @@ namespace App
 		/// </summary>
 		private void OnItemsMoved(object sender, ItemMoveArgs e)
 		{
-			listBox.Items[e.A()] = this.GetItemHeader(e.A());
+			listBox.Items[e.First()] = this.GetItemHeader(e.First());
 			listBox.Items[e.a()] = this.GetItemHeader(e.a());
 			
 			this.UpdateSelectedIndex();
