@@ -21,7 +21,7 @@ namespace App
 			return first;
 		}
 
-		public int a()
+		public int Second()
 		{
 			return second;
 		}

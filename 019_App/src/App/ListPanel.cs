@@ -525,7 +525,7 @@ namespace App
 		private void OnItemsMoved(object sender, ItemMoveArgs e)
 		{
 			listBox.Items[e.First()] = this.GetItemHeader(e.First());
-			listBox.Items[e.a()] = this.GetItemHeader(e.a());
+			listBox.Items[e.Second()] = this.GetItemHeader(e.Second());
 			
 			this.UpdateSelectedIndex();
 		}
