@@ -17,7 +17,7 @@ namespace App
 			this.second = second;
 		}
 
-		public int B()
+		public int First()
 		{
 			return first;
 		}
