@@ -22,7 +22,7 @@ namespace App
 			return first;
 		}
 
-		public int b()
+		public int Second()
 		{
 			return second;
 		}

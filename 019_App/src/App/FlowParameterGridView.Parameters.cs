@@ -45,7 +45,7 @@ namespace RenreNex.UI.Parameters
             FlowParameterList list = (FlowParameterList)sender;
             if (collector != null)
             {
-                collector.Record(() => list.MoveParameter(e.First(), e.b()));
+                collector.Record(() => list.MoveParameter(e.First(), e.Second()));
             }
         }
 

@@ -690,14 +690,14 @@ namespace App
 		private void OnNodesUpdated(object sender, CldArrowDefinition e)
 		{
 			// When both indices are equal, a single entry is refreshed.
-			if (e.First() != e.b())
+			if (e.First() != e.Second())
 			{
         		((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.First());
-        		((TreeViewItem)treeView.Items[e.b()]).Header = this.GetItemHeader(e.b());
+        		((TreeViewItem)treeView.Items[e.Second()]).Header = this.GetItemHeader(e.Second());
 			}
 			else
 			{
-        		((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.b());
+        		((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.Second());
 			}
 
 			this.UpdateSelectedIndex();
