@@ -559,7 +559,7 @@ namespace App.Contexts
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemAdding(e);
             item.I();
-            item.a(true);
+            item.SetBound(true);
             item.i();
             RaiseItemAdded(e);
         }
@@ -579,7 +579,7 @@ namespace App.Contexts
 
             foreach (object item in items)
             {
-                ((Element)item).a(true);
+                ((Element)item).SetBound(true);
             }
 
             foreach (object item in items)
@@ -598,7 +598,7 @@ namespace App.Contexts
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemRemoving(e);
             item.J();
-            item.a(false);
+            item.SetBound(false);
             item.j();
             RaiseItemRemoved(e);
         }
@@ -617,7 +617,7 @@ namespace App.Contexts
 
             foreach (object item in items)
             {
-                ((Element)item).a(false);
+                ((Element)item).SetBound(false);
             }
 
             foreach (object item in items)

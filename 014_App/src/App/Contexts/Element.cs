@@ -52,7 +52,7 @@ namespace App.Contexts
             OnAttaching();
         }
 
-        internal void a(bool value)
+        internal void SetBound(bool value)
         {
             bound = value;
         }
