@@ -1226,7 +1226,7 @@ namespace App.Contexts
                 // its version check.
                 count++;
                 version++;
-                item.A(true);
+                item.SetRegistered(true);
             }
 
             internal void UnregisterItemAdded(ItemEventArgs e)
@@ -1248,7 +1248,7 @@ namespace App.Contexts
                 ((IStorageProvider)item.G()).Tags().Remove(key);
                 count--;
                 version++;
-                item.A(false);
+                item.SetRegistered(false);
                 OnItemRemovedRaised(e);
             }
 
@@ -1263,7 +1263,7 @@ namespace App.Contexts
                     ((IStorageProvider)item.G()).Tags().Add(key, item);
                     count++;
                     version++;
-                    item.A(true);
+                    item.SetRegistered(true);
                 }
             }
 
@@ -1288,7 +1288,7 @@ namespace App.Contexts
                     ((IStorageProvider)item.G()).Tags().Remove(key);
                     count--;
                     version++;
-                    item.A(false);
+                    item.SetRegistered(false);
                 }
                 OnItemsRemovedRaised(e);
             }

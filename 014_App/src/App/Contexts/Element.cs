@@ -72,7 +72,7 @@ namespace App.Contexts
             OnDetached();
         }
 
-        internal void A(bool value)
+        internal void SetRegistered(bool value)
         {
             registered = value;
         }
