@@ -558,7 +558,7 @@ namespace App.Contexts
         {
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemAdding(e);
-            item.I();
+            item.BeginAttach();
             item.SetBound(true);
             item.i();
             RaiseItemAdded(e);
@@ -574,7 +574,7 @@ namespace App.Contexts
             RaiseItemsAdding(e);
             foreach (object item in items)
             {
-                ((Element)item).I();
+                ((Element)item).BeginAttach();
             }
 
             foreach (object item in items)

@@ -46,7 +46,7 @@ namespace App.Contexts
         /// <summary>
         /// Attaching: the element is initialized before it is bound.
         /// </summary>
-        internal void I()
+        internal void BeginAttach()
         {
             EnsureInitialized();
             OnAttaching();
