@@ -560,7 +560,7 @@ namespace App.Contexts
             RaiseItemAdding(e);
             item.BeginAttach();
             item.SetBound(true);
-            item.i();
+            item.EndAttach();
             RaiseItemAdded(e);
         }
 
@@ -584,7 +584,7 @@ namespace App.Contexts
 
             foreach (object item in items)
             {
-                ((Element)item).i();
+                ((Element)item).EndAttach();
             }
             RaiseItemsAdded(e);
         }

@@ -57,7 +57,7 @@ namespace App.Contexts
             bound = value;
         }
 
-        internal void i()
+        internal void EndAttach()
         {
             OnAttached();
         }
