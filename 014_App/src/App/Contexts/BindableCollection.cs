@@ -597,7 +597,7 @@ namespace App.Contexts
         {
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemRemoving(e);
-            item.J();
+            item.BeginDetach();
             item.SetBound(false);
             item.j();
             RaiseItemRemoved(e);
@@ -612,7 +612,7 @@ namespace App.Contexts
             RaiseItemsRemoving(e);
             foreach (object item in items)
             {
-                ((Element)item).J();
+                ((Element)item).BeginDetach();
             }
 
             foreach (object item in items)

@@ -62,7 +62,7 @@ namespace App.Contexts
             OnAttached();
         }
 
-        internal void J()
+        internal void BeginDetach()
         {
             OnDetaching();
         }
