@@ -599,7 +599,7 @@ namespace App.Contexts
             RaiseItemRemoving(e);
             item.BeginDetach();
             item.SetBound(false);
-            item.j();
+            item.EndDetach();
             RaiseItemRemoved(e);
         }
 
@@ -622,7 +622,7 @@ namespace App.Contexts
 
             foreach (object item in items)
             {
-                ((Element)item).j();
+                ((Element)item).EndDetach();
             }
             RaiseItemsRemoved(e);
         }

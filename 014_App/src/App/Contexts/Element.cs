@@ -67,7 +67,7 @@ namespace App.Contexts
             OnDetaching();
         }
 
-        internal void j()
+        internal void EndDetach()
         {
             OnDetached();
         }
