@@ -28,7 +28,7 @@ namespace App.Contexts
         /// <summary>
         /// The record the element is bound to.
         /// </summary>
-        public IStorageRecord G()
+        public IStorageRecord Record()
         {
             return record;
         }
