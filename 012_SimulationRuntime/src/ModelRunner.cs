@@ -360,15 +360,15 @@ namespace Simulation.Runtime
 		/// </summary>
 		global::Simulation.Runtime.Experiments.ResultSource ResolveParent()
 		{
-			if ((base.A() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
+			if ((base.Owner() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
-				return base.A().A().G().a().b();
+				return base.Owner().A().G().a().b();
 			}
 			else
 			{
-				if ((base.A() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
+				if ((base.Owner() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.A())).G());
+					return base.Owner().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
 				}
 				else
 				{

@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the owner.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.BindingOwner A()
+		public global::Simulation.Runtime.Tasks.BindingOwner Owner()
 		{
 			return this.owner;
 		}
