@@ -301,7 +301,7 @@ namespace Simulation.Runtime
 			base.Initialize();
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
-			base.a(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
+			base.SetReady(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
 			base.B(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
 		}
 
@@ -313,7 +313,7 @@ namespace Simulation.Runtime
 		{
 			base.Release();
 			this.SetParent(null);
-			base.a(false);
+			base.SetReady(false);
 			base.B(false);
 		}
 
@@ -384,7 +384,7 @@ namespace Simulation.Runtime
 
 		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.a(source.E());
+			base.SetReady(source.E());
 		}
 
 		/// <summary>

@@ -71,7 +71,7 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		protected void a(bool value)
+		protected void SetReady(bool value)
 		{
 			this.ready = value;
 		}
