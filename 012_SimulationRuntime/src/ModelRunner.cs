@@ -302,7 +302,7 @@ namespace Simulation.Runtime
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
 			base.SetReady(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
-			base.B(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
+			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
 		}
 
 		/// <summary>
@@ -314,7 +314,7 @@ namespace Simulation.Runtime
 			base.Release();
 			this.SetParent(null);
 			base.SetReady(false);
-			base.B(false);
+			base.SetRunning(false);
 		}
 
 		[SpecialName]
@@ -379,7 +379,7 @@ namespace Simulation.Runtime
 
 		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.B(source.e());
+			base.SetRunning(source.e());
 		}
 
 		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)

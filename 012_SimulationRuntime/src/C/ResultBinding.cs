@@ -76,7 +76,7 @@ namespace Simulation.Runtime.Tasks
 			this.ready = value;
 		}
 
-		protected void B(bool value)
+		protected void SetRunning(bool value)
 		{
 			this.running = value;
 		}
