@@ -392,7 +392,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			if ((source.F()&&base.l()!=null)) base.l().M();
+			if ((source.F()&&base.CurrentTask()!=null)) base.CurrentTask().M();
 		}
 
 		[SpecialName]
@@ -590,14 +590,14 @@ namespace Simulation.Runtime
 				}
 				else
 				{
-					if ((base.l()==null))
+					if ((base.CurrentTask()==null))
 					{
 						this.A(parameters, name);
 						this.CreateTask(context, parameters);
 					}
 					else
 					{
-						if ((base.l().e()!=parameters))
+						if ((base.CurrentTask().e()!=parameters))
 						{
 							this.A(parameters, name);
 							this.CreateTask(context, parameters);
@@ -611,7 +611,7 @@ namespace Simulation.Runtime
 							}
 							else
 							{
-								if ((base.l().E()!=context))
+								if ((base.CurrentTask().E()!=context))
 								{
 									this.CreateTask(context, parameters);
 								}
@@ -624,7 +624,7 @@ namespace Simulation.Runtime
 			// Cleared on every call, so a transaction only forces a rebuild on the next request
 			// after it happens.
 			transacted = false;
-			return base.l();
+			return base.CurrentTask();
 		}
 
 		/// <summary>

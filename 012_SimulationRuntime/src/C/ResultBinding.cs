@@ -84,7 +84,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the current task or null.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.ResultTask l()
+		public global::Simulation.Runtime.Tasks.ResultTask CurrentTask()
 		{
 			return this.task;
 		}
