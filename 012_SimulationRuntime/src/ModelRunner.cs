@@ -564,7 +564,7 @@ namespace Simulation.Runtime
 
 		void CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
-			base.A(new SimulationTask(this, context, parameters));
+			base.SetTask(new SimulationTask(this, context, parameters));
 		}
 
 		/// <summary>
@@ -639,7 +639,7 @@ namespace Simulation.Runtime
 			}
 			
 			ClearResult();
-			base.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			base.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 	}
 

@@ -92,7 +92,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Replace the current task; the old one is closed.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.ResultTask value)
+		protected void SetTask(global::Simulation.Runtime.Tasks.ResultTask value)
 		{
 			if (this.task != value)
 			{
@@ -124,7 +124,7 @@ namespace Simulation.Runtime.Tasks
 		/// </summary>
 		public virtual void Stop()
 		{
-			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		protected virtual void Initialize()
@@ -133,7 +133,7 @@ namespace Simulation.Runtime.Tasks
 
 		protected virtual void Release()
 		{
-			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		internal void Bind()
