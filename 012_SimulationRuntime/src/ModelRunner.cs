@@ -578,35 +578,35 @@ namespace Simulation.Runtime
 		{
 			if (result.HasValue==false)
 			{
-				this.A(parameters, name);
+				this.SetRequest(parameters, name);
 				this.CreateTask(context, parameters);
 			}
 			else
 			{
 				if (((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).F())
 				{
-					this.A(parameters, name);
+					this.SetRequest(parameters, name);
 					this.CreateTask(context, parameters);
 				}
 				else
 				{
 					if ((base.CurrentTask()==null))
 					{
-						this.A(parameters, name);
+						this.SetRequest(parameters, name);
 						this.CreateTask(context, parameters);
 					}
 					else
 					{
 						if ((base.CurrentTask().e()!=parameters))
 						{
-							this.A(parameters, name);
+							this.SetRequest(parameters, name);
 							this.CreateTask(context, parameters);
 						}
 						else
 						{
 							if (transacted)
 							{
-								this.A(parameters, name);
+								this.SetRequest(parameters, name);
 								this.CreateTask(context, parameters);
 							}
 							else

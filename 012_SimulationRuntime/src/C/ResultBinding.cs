@@ -108,7 +108,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Take the parameters and the name of a new request.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		protected void SetRequest(global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			this.parameters = parameters;
 			this.name = name;
