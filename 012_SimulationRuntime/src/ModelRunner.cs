@@ -574,7 +574,7 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		public override global::Simulation.Runtime.Tasks.ResultTask CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			if (result.HasValue==false)
 			{

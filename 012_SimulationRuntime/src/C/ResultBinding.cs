@@ -117,7 +117,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the task that computes the results with the specified parameters.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
+		public abstract global::Simulation.Runtime.Tasks.ResultTask CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
 
 		/// <summary>
 		/// Stop computing the results.
