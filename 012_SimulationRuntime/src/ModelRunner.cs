@@ -101,7 +101,7 @@ namespace Simulation.Runtime
 		{
 			if (base.j()) throw new InvalidOperationException();
 			base.b(false);
-			base.a(true);
+			base.SetRunning(true);
 			this.Attach(item);
 			// n() runs under syncRoot, so concurrent enqueues on this task are serialised.
 			lock(syncRoot)
@@ -131,7 +131,7 @@ namespace Simulation.Runtime
 			try
 			{
 				cancellation = null;
-				base.a(false);
+				base.SetRunning(false);
 				base.b(true);
 				Detach();
 			}
@@ -163,7 +163,7 @@ namespace Simulation.Runtime
 					cancellation = null;
 				}
 				
-				base.a(false);
+				base.SetRunning(false);
 				base.b(true);
 				Detach();
 			}

@@ -133,7 +133,7 @@ namespace Simulation.Runtime.Tasks
 			return this.closed;
 		}
 
-		protected void a(bool value)
+		protected void SetRunning(bool value)
 		{
 			this.running = value;
 		}
