@@ -100,7 +100,7 @@ namespace Simulation.Runtime
 		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset)
 		{
 			if (base.j()) throw new InvalidOperationException();
-			base.b(false);
+			base.SetFinished(false);
 			base.SetRunning(true);
 			this.Attach(item);
 			// n() runs under syncRoot, so concurrent enqueues on this task are serialised.
@@ -132,7 +132,7 @@ namespace Simulation.Runtime
 			{
 				cancellation = null;
 				base.SetRunning(false);
-				base.b(true);
+				base.SetFinished(true);
 				Detach();
 			}
 			catch(Exception e)
@@ -164,7 +164,7 @@ namespace Simulation.Runtime
 				}
 				
 				base.SetRunning(false);
-				base.b(true);
+				base.SetFinished(true);
 				Detach();
 			}
 			catch(Exception e)

@@ -138,7 +138,7 @@ namespace Simulation.Runtime.Tasks
 			this.running = value;
 		}
 
-		protected void b(bool value)
+		protected void SetFinished(bool value)
 		{
 			this.finished = value;
 		}
