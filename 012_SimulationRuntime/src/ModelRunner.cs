@@ -216,7 +216,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		Unit ScheduleFinish(Unit unit)
 		{
-			base.E().A(new Action(RunFinish));
+			base.Context().A(new Action(RunFinish));
 			
 			return unit;
 		}
@@ -611,7 +611,7 @@ namespace Simulation.Runtime
 							}
 							else
 							{
-								if ((base.CurrentTask().E()!=context))
+								if ((base.CurrentTask().Context()!=context))
 								{
 									this.CreateTask(context, parameters);
 								}

@@ -104,7 +104,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the context of the notifications.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.NotificationContext E()
+		public global::Simulation.Runtime.Tasks.NotificationContext Context()
 		{
 			return this.context;
 		}
