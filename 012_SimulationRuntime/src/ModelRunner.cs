@@ -597,7 +597,7 @@ namespace Simulation.Runtime
 					}
 					else
 					{
-						if ((base.CurrentTask().e()!=parameters))
+						if ((base.CurrentTask().Parameters()!=parameters))
 						{
 							this.SetRequest(parameters, name);
 							this.CreateTask(context, parameters);

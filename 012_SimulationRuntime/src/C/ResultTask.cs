@@ -112,7 +112,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the parameters of the runs.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.TaskParameters e()
+		public global::Simulation.Runtime.Tasks.TaskParameters Parameters()
 		{
 			return this.parameters;
 		}
