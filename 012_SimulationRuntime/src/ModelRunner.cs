@@ -99,7 +99,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset)
 		{
-			if (base.j()) throw new InvalidOperationException();
+			if (base.IsClosed()) throw new InvalidOperationException();
 			base.SetFinished(false);
 			base.SetRunning(true);
 			this.Attach(item);

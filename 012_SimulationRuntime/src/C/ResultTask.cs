@@ -128,7 +128,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return whether the task is closed and takes no more work.
 		/// </summary>
-		protected bool j()
+		protected bool IsClosed()
 		{
 			return this.closed;
 		}
