@@ -392,7 +392,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			if ((source.F()&&base.CurrentTask()!=null)) base.CurrentTask().M();
+			if ((source.F()&&base.CurrentTask()!=null)) base.CurrentTask().OnModelChanged();
 		}
 
 		[SpecialName]

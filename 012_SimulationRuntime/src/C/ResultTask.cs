@@ -120,7 +120,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// The model has changed: the work in progress is dropped.
 		/// </summary>
-		public void M()
+		public void OnModelChanged()
 		{
 			this.Stop();
 		}
