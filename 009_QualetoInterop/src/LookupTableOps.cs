@@ -63,12 +63,12 @@ public static class LookupTableOps
             Boxed<Table> table = ((Cell2.StepwiseLookupValue)x).yj;
             // The lower-case constructor rebuilds a stepwise value and the upper-case one below
             // rebuilds a lookup value, so indexing keeps the kind.
-            return Cell2.a(ArrayOps.GetElement<Table>(table, i));
+            return Cell2.NewStepwiseLookupValue(ArrayOps.GetElement<Table>(table, i));
         }
         else
         {
             Boxed<Table> table = ((Cell2.LookupTableValue)x).yi;
-            return Cell2.A(ArrayOps.GetElement<Table>(table, i));
+            return Cell2.Create(ArrayOps.GetElement<Table>(table, i));
         }
     }
 
@@ -111,14 +111,14 @@ public static class LookupTableOps
 
             // The result keeps the stepwise kind of its inputs, built with the lower-case
             // constructor.
-            return Cell2.a(ArrayOps.CombineAll<Table>(n, array));
+            return Cell2.NewStepwiseLookupValue(ArrayOps.CombineAll<Table>(n, array));
         }
         else
         {
             for (int i = 0; i < array.Length; ++i)
                 array[i] = AsLookupTable(lst[i]);
 
-            return Cell2.A(ArrayOps.CombineAll<Table>(n, array));
+            return Cell2.Create(ArrayOps.CombineAll<Table>(n, array));
         }
     }
 

@@ -99,9 +99,9 @@ namespace Simulation.Runtime
 		/// </summary>
 		public override void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset)
 		{
-			if (base.j()) throw new InvalidOperationException();
-			base.b(false);
-			base.a(true);
+			if (base.IsClosed()) throw new InvalidOperationException();
+			base.SetFinished(false);
+			base.SetRunning(true);
 			this.Attach(item);
 			// n() runs under syncRoot, so concurrent enqueues on this task are serialised.
 			lock(syncRoot)
@@ -131,8 +131,8 @@ namespace Simulation.Runtime
 			try
 			{
 				cancellation = null;
-				base.a(false);
-				base.b(true);
+				base.SetRunning(false);
+				base.SetFinished(true);
 				Detach();
 			}
 			catch(Exception e)
@@ -163,8 +163,8 @@ namespace Simulation.Runtime
 					cancellation = null;
 				}
 				
-				base.a(false);
-				base.b(true);
+				base.SetRunning(false);
+				base.SetFinished(true);
 				Detach();
 			}
 			catch(Exception e)
@@ -216,7 +216,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		Unit ScheduleFinish(Unit unit)
 		{
-			base.E().A(new Action(RunFinish));
+			base.Context().A(new Action(RunFinish));
 			
 			return unit;
 		}
@@ -301,8 +301,8 @@ namespace Simulation.Runtime
 			base.Initialize();
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
-			base.a(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
-			base.B(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
+			base.SetReady(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
+			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
 		}
 
 		/// <summary>
@@ -313,8 +313,8 @@ namespace Simulation.Runtime
 		{
 			base.Release();
 			this.SetParent(null);
-			base.a(false);
-			base.B(false);
+			base.SetReady(false);
+			base.SetRunning(false);
 		}
 
 		[SpecialName]
@@ -360,15 +360,15 @@ namespace Simulation.Runtime
 		/// </summary>
 		global::Simulation.Runtime.Experiments.ResultSource ResolveParent()
 		{
-			if ((base.A() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
+			if ((base.Owner() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
-				return base.A().A().G().a().b();
+				return base.Owner().A().G().a().b();
 			}
 			else
 			{
-				if ((base.A() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
+				if ((base.Owner() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.A().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.A())).G());
+					return base.Owner().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
 				}
 				else
 				{
@@ -379,12 +379,12 @@ namespace Simulation.Runtime
 
 		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.B(source.e());
+			base.SetRunning(source.e());
 		}
 
 		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.a(source.E());
+			base.SetReady(source.E());
 		}
 
 		/// <summary>
@@ -392,7 +392,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		void OnParentReallocated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			if ((source.F()&&base.l()!=null)) base.l().M();
+			if ((source.F()&&base.CurrentTask()!=null)) base.CurrentTask().OnModelChanged();
 		}
 
 		[SpecialName]
@@ -564,7 +564,7 @@ namespace Simulation.Runtime
 
 		void CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters)
 		{
-			base.A(new SimulationTask(this, context, parameters));
+			base.SetTask(new SimulationTask(this, context, parameters));
 		}
 
 		/// <summary>
@@ -574,44 +574,44 @@ namespace Simulation.Runtime
 		/// matches. A differing context alone creates a new task without calling A(parameters,
 		/// name) again.
 		/// </summary>
-		public override global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		public override global::Simulation.Runtime.Tasks.ResultTask CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			if (result.HasValue==false)
 			{
-				this.A(parameters, name);
+				this.SetRequest(parameters, name);
 				this.CreateTask(context, parameters);
 			}
 			else
 			{
 				if (((global::Simulation.Runtime.Results.IResultSourceState)GetSource()).F())
 				{
-					this.A(parameters, name);
+					this.SetRequest(parameters, name);
 					this.CreateTask(context, parameters);
 				}
 				else
 				{
-					if ((base.l()==null))
+					if ((base.CurrentTask()==null))
 					{
-						this.A(parameters, name);
+						this.SetRequest(parameters, name);
 						this.CreateTask(context, parameters);
 					}
 					else
 					{
-						if ((base.l().e()!=parameters))
+						if ((base.CurrentTask().Parameters()!=parameters))
 						{
-							this.A(parameters, name);
+							this.SetRequest(parameters, name);
 							this.CreateTask(context, parameters);
 						}
 						else
 						{
 							if (transacted)
 							{
-								this.A(parameters, name);
+								this.SetRequest(parameters, name);
 								this.CreateTask(context, parameters);
 							}
 							else
 							{
-								if ((base.l().E()!=context))
+								if ((base.CurrentTask().Context()!=context))
 								{
 									this.CreateTask(context, parameters);
 								}
@@ -624,7 +624,7 @@ namespace Simulation.Runtime
 			// Cleared on every call, so a transaction only forces a rebuild on the next request
 			// after it happens.
 			transacted = false;
-			return base.l();
+			return base.CurrentTask();
 		}
 
 		/// <summary>
@@ -639,7 +639,7 @@ namespace Simulation.Runtime
 			}
 			
 			ClearResult();
-			base.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			base.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 	}
 

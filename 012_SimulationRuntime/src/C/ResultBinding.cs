@@ -22,7 +22,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the owner.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.BindingOwner A()
+		public global::Simulation.Runtime.Tasks.BindingOwner Owner()
 		{
 			return this.owner;
 		}
@@ -71,12 +71,12 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		protected void a(bool value)
+		protected void SetReady(bool value)
 		{
 			this.ready = value;
 		}
 
-		protected void B(bool value)
+		protected void SetRunning(bool value)
 		{
 			this.running = value;
 		}
@@ -84,7 +84,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the current task or null.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.ResultTask l()
+		public global::Simulation.Runtime.Tasks.ResultTask CurrentTask()
 		{
 			return this.task;
 		}
@@ -92,7 +92,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Replace the current task; the old one is closed.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.ResultTask value)
+		protected void SetTask(global::Simulation.Runtime.Tasks.ResultTask value)
 		{
 			if (this.task != value)
 			{
@@ -108,7 +108,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Take the parameters and the name of a new request.
 		/// </summary>
-		protected void A(global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
+		protected void SetRequest(global::Simulation.Runtime.Tasks.TaskParameters parameters, String name)
 		{
 			this.parameters = parameters;
 			this.name = name;
@@ -117,14 +117,14 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the task that computes the results with the specified parameters.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Tasks.ResultTask A(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
+		public abstract global::Simulation.Runtime.Tasks.ResultTask CreateTask(global::Simulation.Runtime.Tasks.NotificationContext context, global::Simulation.Runtime.Tasks.TaskParameters parameters, String name);
 
 		/// <summary>
 		/// Stop computing the results.
 		/// </summary>
 		public virtual void Stop()
 		{
-			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		protected virtual void Initialize()
@@ -133,7 +133,7 @@ namespace Simulation.Runtime.Tasks
 
 		protected virtual void Release()
 		{
-			this.A((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
 		}
 
 		internal void Bind()

@@ -104,7 +104,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the context of the notifications.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.NotificationContext E()
+		public global::Simulation.Runtime.Tasks.NotificationContext Context()
 		{
 			return this.context;
 		}
@@ -112,7 +112,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return the parameters of the runs.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.TaskParameters e()
+		public global::Simulation.Runtime.Tasks.TaskParameters Parameters()
 		{
 			return this.parameters;
 		}
@@ -120,7 +120,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// The model has changed: the work in progress is dropped.
 		/// </summary>
-		public void M()
+		public void OnModelChanged()
 		{
 			this.Stop();
 		}
@@ -128,17 +128,17 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return whether the task is closed and takes no more work.
 		/// </summary>
-		protected bool j()
+		protected bool IsClosed()
 		{
 			return this.closed;
 		}
 
-		protected void a(bool value)
+		protected void SetRunning(bool value)
 		{
 			this.running = value;
 		}
 
-		protected void b(bool value)
+		protected void SetFinished(bool value)
 		{
 			this.finished = value;
 		}

@@ -33,7 +33,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     ModelGraph.DataUnit target = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     // Transform reads the target's initial unit, while BuildTransfer uses the target unit itself.
     ModelGraph.DataUnit valueArg = target.GetInitUnit();
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     return this.CreateTransfer(target, valueArg);
   }
 
@@ -41,7 +41,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     ModelGraph.ChangeArgs context = this.ResolveScope(unit.GetContext());
     ModelGraph.DataUnit valueArg = this.key == null ? context.Children().Find(this.name) : context.Children().Find(this.key);
     ModelGraph.DataUnit target = valueArg;
-    unit.GetInputs().F(valueArg);
+    unit.GetInputs().AddUnit(valueArg);
     return this.CreateTransfer(target, valueArg);
   }
 

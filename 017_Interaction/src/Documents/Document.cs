@@ -43,7 +43,7 @@ namespace Documents
     /// <summary>
     /// Gets the selected entries.
     /// </summary>
-    public EntrySet Z()
+    public EntrySet Selection()
     {
       return this.selection;
     }
@@ -51,7 +51,7 @@ namespace Documents
     /// <summary>
     /// Gets the open entries.
     /// </summary>
-    public EntrySet aA()
+    public EntrySet OpenEntries()
     {
       return this.openEntries;
     }
@@ -59,7 +59,7 @@ namespace Documents
     /// <summary>
     /// Gets the entries that were taken out of the document and can be put back.
     /// </summary>
-    public EntrySet y()
+    public EntrySet RemovedEntries()
     {
       return this.removedEntries;
     }
@@ -171,7 +171,7 @@ namespace Documents
             return false;
           }
 
-        entry.B(false);
+        entry.SetSelected(false);
         this.owner.openEntries.Remove(entry);
         this.items.Remove(entry);
         entry.document = null;

@@ -61,7 +61,7 @@ namespace Documents
     /// <summary>
     /// Gets the values that the views keep with the entry.
     /// </summary>
-    public IDictionary<object, object> Z()
+    public IDictionary<object, object> Properties()
     {
       return this.properties;
     }
@@ -71,13 +71,13 @@ namespace Documents
     /// </summary>
     public bool IsSelected()
     {
-      return this.document != null && this.document.Value.Z().Contains(this);
+      return this.document != null && this.document.Value.Selection().Contains(this);
     }
 
     /// <summary>
     /// Selects or unselects the entry. An entry outside a document cannot be selected.
     /// </summary>
-    public void B(bool selected)
+    public void SetSelected(bool selected)
     {
       if (this.document == null || selected == this.IsSelected())
         {
@@ -86,11 +86,11 @@ namespace Documents
 
       if (selected)
         {
-          this.document.Value.Z().Add(this);
+          this.document.Value.Selection().Add(this);
         }
       else
         {
-          this.document.Value.Z().Remove(this);
+          this.document.Value.Selection().Remove(this);
         }
 
       this.selectedEvent.Trigger(this, EventArgs.Empty);

@@ -25,7 +25,7 @@ namespace Documents
     /// <summary>
     /// Gets the number of entries.
     /// </summary>
-    public int a()
+    public int Count()
     {
       return this.items.Count;
     }
@@ -33,13 +33,13 @@ namespace Documents
     /// <summary>
     /// Empties the set.
     /// </summary>
-    public void b()
+    public void Clear()
     {
       foreach (EntryBase entry in this.items.ToArray())
         {
           if (ReferenceEquals(this, this.owner.selection))
             {
-              entry.B(false);
+              entry.SetSelected(false);
             }
           else
             {
@@ -51,13 +51,13 @@ namespace Documents
     /// <summary>
     /// Takes the entries of the set out of the document and keeps them among its removed entries.
     /// </summary>
-    public void C()
+    public void RemoveFromDocument()
     {
       this.owner.BeginUpdate("Remove");
       foreach (EntryBase entry in this.items.ToArray())
         {
           this.owner.Entries().Remove(entry);
-          this.owner.y().Add(entry);
+          this.owner.RemovedEntries().Add(entry);
         }
       this.owner.EndUpdate();
     }
@@ -65,7 +65,7 @@ namespace Documents
     /// <summary>
     /// Puts the entries of the set back into the document.
     /// </summary>
-    public void c()
+    public void RestoreToDocument()
     {
       this.owner.BeginUpdate("Restore");
       foreach (EntryBase entry in this.items.ToArray())

@@ -125,10 +125,10 @@ namespace Handles
             {
               if ((state.pointerArgs.KeyModifiers & KeyModifiers.Shift) != KeyModifiers.Shift && entry.Document() != null)
                 {
-                  entry.Document().Value.Z().b();
+                  entry.Document().Value.Selection().Clear();
                 }
 
-              entry.B(true);
+              entry.SetSelected(true);
             }
 
           this.pressed = true;

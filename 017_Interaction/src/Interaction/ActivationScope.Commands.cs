@@ -43,7 +43,7 @@ namespace Interaction
       bool openOne = false;
       foreach (EntryBase entry in selection)
         {
-          if (document.aA().Contains(entry))
+          if (document.OpenEntries().Contains(entry))
             {
               openOne = true;
             }
@@ -71,8 +71,8 @@ namespace Interaction
     /// </summary>
     internal void A(EntrySet removed, EntrySet selection)
     {
-      bool selected = selection.a() > 0;
-      bool kept = removed.a() > 0;
+      bool selected = selection.Count() > 0;
+      bool kept = removed.Count() > 0;
       if (this.busy != selected)
         {
           this.busy = selected;
@@ -89,9 +89,9 @@ namespace Interaction
     internal void Open()
     {
       Document document = OptionModule.GetValue(this.workspace.Document());
-      foreach (EntryBase entry in document.Z())
+      foreach (EntryBase entry in document.Selection())
         {
-          document.aA().Add(entry);
+          document.OpenEntries().Add(entry);
         }
 
       this.Refresh();
@@ -100,9 +100,9 @@ namespace Interaction
     internal void Close()
     {
       Document document = OptionModule.GetValue(this.workspace.Document());
-      foreach (EntryBase entry in document.Z())
+      foreach (EntryBase entry in document.Selection())
         {
-          document.aA().Remove(entry);
+          document.OpenEntries().Remove(entry);
         }
 
       this.Refresh();

@@ -53,8 +53,8 @@ namespace Interaction
       if (document != null)
         {
           var current = document.Value;
-          this.A(current.Z());
-          this.A(current.y(), current.Z());
+          this.A(current.Selection());
+          this.A(current.RemovedEntries(), current.Selection());
         }
 
       this.UpdateVisibility();
@@ -154,7 +154,7 @@ namespace Interaction
           var current = document.Value;
           // Visible only while the document reports a positive count and no activation is
           // outstanding.
-          bool visible = current.y().a() > 0 ? this.activeCount == 0 : false;
+          bool visible = current.RemovedEntries().Count() > 0 ? this.activeCount == 0 : false;
 
           if (this.visibleState != visible)
             {
@@ -170,13 +170,13 @@ namespace Interaction
     {
       // GetValue throws when no document is loaded, so Commit and Reset require an open document.
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.Z().C();
+      document.Selection().RemoveFromDocument();
     }
 
     internal void Reset()
     {
       var document = OptionModule.GetValue(this.workspace.Document());
-      document.y().c();
+      document.RemovedEntries().RestoreToDocument();
     }
   }
 }

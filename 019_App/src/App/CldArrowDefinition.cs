@@ -17,12 +17,12 @@ namespace App
 			this.second = second;
 		}
 
-		public int B()
+		public int First()
 		{
 			return first;
 		}
 
-		public int b()
+		public int Second()
 		{
 			return second;
 		}

@@ -16,12 +16,12 @@ namespace App
 			this.second = second;
 		}
 
-		public int A()
+		public int First()
 		{
 			return first;
 		}
 
-		public int a()
+		public int Second()
 		{
 			return second;
 		}

@@ -644,11 +644,11 @@ namespace App
 
 			// The source must already contain the new entry at this position when the notification
 			// arrives.
-			item.Header = this.GetItemHeader(e.A());
+			item.Header = this.GetItemHeader(e.Index());
 
             #pragma warning restore CS8602
 			
-			treeView.Items.Insert(e.A(), item);
+			treeView.Items.Insert(e.Index(), item);
 			
 			this.EndUpdate();
 			
@@ -666,7 +666,7 @@ namespace App
 		    
 			// Removing the selected entry clears the selection; removing one before it lowers the
 			// index by one.
-			treeView.Items.RemoveAt(e.A());
+			treeView.Items.RemoveAt(e.Index());
 			
 			this.EndUpdate();
 			
@@ -681,8 +681,8 @@ namespace App
 		/// </summary>
 		private void OnNodesMoved(object sender, NodeMoveArgs e)
 		{
-			((TreeViewItem)treeView.Items[e.A()]).Header = this.GetItemHeader(e.A());
-			((TreeViewItem)treeView.Items[e.a()]).Header = this.GetItemHeader(e.a());
+			((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.First());
+			((TreeViewItem)treeView.Items[e.Second()]).Header = this.GetItemHeader(e.Second());
 
 			this.UpdateSelectedIndex();
 		}
@@ -690,14 +690,14 @@ namespace App
 		private void OnNodesUpdated(object sender, CldArrowDefinition e)
 		{
 			// When both indices are equal, a single entry is refreshed.
-			if (e.B() != e.b())
+			if (e.First() != e.Second())
 			{
-        		((TreeViewItem)treeView.Items[e.B()]).Header = this.GetItemHeader(e.B());
-        		((TreeViewItem)treeView.Items[e.b()]).Header = this.GetItemHeader(e.b());
+        		((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.First());
+        		((TreeViewItem)treeView.Items[e.Second()]).Header = this.GetItemHeader(e.Second());
 			}
 			else
 			{
-        		((TreeViewItem)treeView.Items[e.B()]).Header = this.GetItemHeader(e.b());
+        		((TreeViewItem)treeView.Items[e.First()]).Header = this.GetItemHeader(e.Second());
 			}
 
 			this.UpdateSelectedIndex();

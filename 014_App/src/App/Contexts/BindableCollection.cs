@@ -558,9 +558,9 @@ namespace App.Contexts
         {
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemAdding(e);
-            item.I();
-            item.a(true);
-            item.i();
+            item.BeginAttach();
+            item.SetBound(true);
+            item.EndAttach();
             RaiseItemAdded(e);
         }
 
@@ -574,17 +574,17 @@ namespace App.Contexts
             RaiseItemsAdding(e);
             foreach (object item in items)
             {
-                ((Element)item).I();
+                ((Element)item).BeginAttach();
             }
 
             foreach (object item in items)
             {
-                ((Element)item).a(true);
+                ((Element)item).SetBound(true);
             }
 
             foreach (object item in items)
             {
-                ((Element)item).i();
+                ((Element)item).EndAttach();
             }
             RaiseItemsAdded(e);
         }
@@ -597,9 +597,9 @@ namespace App.Contexts
         {
             ItemEventArgs e = new ItemEventArgs(item);
             RaiseItemRemoving(e);
-            item.J();
-            item.a(false);
-            item.j();
+            item.BeginDetach();
+            item.SetBound(false);
+            item.EndDetach();
             RaiseItemRemoved(e);
         }
 
@@ -612,17 +612,17 @@ namespace App.Contexts
             RaiseItemsRemoving(e);
             foreach (object item in items)
             {
-                ((Element)item).J();
+                ((Element)item).BeginDetach();
             }
 
             foreach (object item in items)
             {
-                ((Element)item).a(false);
+                ((Element)item).SetBound(false);
             }
 
             foreach (object item in items)
             {
-                ((Element)item).j();
+                ((Element)item).EndDetach();
             }
             RaiseItemsRemoved(e);
         }
@@ -859,7 +859,7 @@ namespace App.Contexts
             {
                 // Compares references, so this is true only when the record's tag points to this
                 // exact element, not to another element for the same record.
-                return item != null && (object)GetBindingItem(item.G()) == item;
+                return item != null && (object)GetBindingItem(item.Record()) == item;
             }
 
             /// <summary>
@@ -1221,12 +1221,12 @@ namespace App.Contexts
                 // as unregistered.
                 OnItemAddingRaised(e);
                 Element item = e.A();
-                ((IStorageProvider)item.G()).Tags().Add(key, item);
+                ((IStorageProvider)item.Record()).Tags().Add(key, item);
                 // Every registration bumps version, and any enumerator taken earlier then fails
                 // its version check.
                 count++;
                 version++;
-                item.A(true);
+                item.SetRegistered(true);
             }
 
             internal void UnregisterItemAdded(ItemEventArgs e)
@@ -1245,10 +1245,10 @@ namespace App.Contexts
                 // The tag is removed before the removed handlers run, so those handlers already
                 // see the element as gone.
                 Element item = e.A();
-                ((IStorageProvider)item.G()).Tags().Remove(key);
+                ((IStorageProvider)item.Record()).Tags().Remove(key);
                 count--;
                 version++;
-                item.A(false);
+                item.SetRegistered(false);
                 OnItemRemovedRaised(e);
             }
 
@@ -1260,10 +1260,10 @@ namespace App.Contexts
                 OnItemsAddingRaised(e);
                 foreach (Element item in e.A())
                 {
-                    ((IStorageProvider)item.G()).Tags().Add(key, item);
+                    ((IStorageProvider)item.Record()).Tags().Add(key, item);
                     count++;
                     version++;
-                    item.A(true);
+                    item.SetRegistered(true);
                 }
             }
 
@@ -1285,10 +1285,10 @@ namespace App.Contexts
                 // for the batch.
                 foreach (Element item in e.A())
                 {
-                    ((IStorageProvider)item.G()).Tags().Remove(key);
+                    ((IStorageProvider)item.Record()).Tags().Remove(key);
                     count--;
                     version++;
-                    item.A(false);
+                    item.SetRegistered(false);
                 }
                 OnItemsRemovedRaised(e);
             }

@@ -28,7 +28,7 @@ namespace App.Contexts
         /// <summary>
         /// The record the element is bound to.
         /// </summary>
-        public IStorageRecord G()
+        public IStorageRecord Record()
         {
             return record;
         }
@@ -46,33 +46,33 @@ namespace App.Contexts
         /// <summary>
         /// Attaching: the element is initialized before it is bound.
         /// </summary>
-        internal void I()
+        internal void BeginAttach()
         {
             EnsureInitialized();
             OnAttaching();
         }
 
-        internal void a(bool value)
+        internal void SetBound(bool value)
         {
             bound = value;
         }
 
-        internal void i()
+        internal void EndAttach()
         {
             OnAttached();
         }
 
-        internal void J()
+        internal void BeginDetach()
         {
             OnDetaching();
         }
 
-        internal void j()
+        internal void EndDetach()
         {
             OnDetached();
         }
 
-        internal void A(bool value)
+        internal void SetRegistered(bool value)
         {
             registered = value;
         }

@@ -22,7 +22,7 @@ namespace App.Expressions
 		void Add(global::ModelGraph.DataUnit unit);
 		void Remove(global::ModelGraph.DataUnit unit);
 		void Clear();
-		void F(global::ModelGraph.DataUnit unit) => Add(unit);
+		void AddUnit(global::ModelGraph.DataUnit unit) => Add(unit);
 		void Append(global::ModelGraph.DataUnit unit) => Add(unit);
 	}
 	/// <summary>

@@ -38,7 +38,7 @@ namespace App.Facility
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-queue-length-"; name += counter++;
             ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);
 
@@ -89,7 +89,7 @@ namespace App.Facility
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-"; name += counter++;
             ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
-            ba.GetInputs().F(v1);
+            ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);
 

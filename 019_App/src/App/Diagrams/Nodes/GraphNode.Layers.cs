@@ -30,15 +30,15 @@ namespace App.Diagrams.Nodes
 		private void OnParameterInserted(object sender, NodeIndexArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			axes.Insert(Math.Min(e.A(), axes.Count), axes.Owner.Create());
+			axes.Insert(Math.Min(e.Index(), axes.Count), axes.Owner.Create());
 		}
 
 		private void OnParameterRemoved(object sender, NodeIndexArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			if (e.A() < axes.Count)
+			if (e.Index() < axes.Count)
 			{
-				axes.RemoveAt(e.A());
+				axes.RemoveAt(e.Index());
 			}
 		}
 
@@ -48,8 +48,8 @@ namespace App.Diagrams.Nodes
 		private void OnParametersMoved(object sender, NodeMoveArgs e)
 		{
 			ISegmentList axes = GetYAxes();
-			int low = Math.Min(e.A(), e.a());
-			int high = Math.Max(e.A(), e.a());
+			int low = Math.Min(e.First(), e.Second());
+			int high = Math.Max(e.First(), e.Second());
 			if (high < axes.Count)
 			{
 				axes.Move(low, high);
