@@ -172,7 +172,7 @@ namespace App.Controls
                     // Every method here changes both, so index N in one always matches index N in
                     // the other.
                     items[index] = value;
-                    ((ItemsControl)host.tabHost).Items[index] = ((ItemViewBase)value).Element;
+                    host.tabHost.Items[index] = ((ItemViewBase)value).Element;
                 }
             }
 
@@ -184,7 +184,7 @@ namespace App.Controls
             {
                 host.Attach(item);
                 items.Add(item);
-                ((ItemsControl)host.tabHost).Items.Add(((ItemViewBase)item).Element);
+                host.tabHost.Items.Add(((ItemViewBase)item).Element);
             }
 
             /// <summary>
@@ -195,7 +195,7 @@ namespace App.Controls
             {
                 host.Attach(item);
                 items.Insert(index, item);
-                ((ItemsControl)host.tabHost).Items.Insert(index, ((ItemViewBase)item).Element);
+                host.tabHost.Items.Insert(index, ((ItemViewBase)item).Element);
             }
 
             /// <summary>
@@ -222,7 +222,7 @@ namespace App.Controls
                 global::Tabs.IViewContent item = items[index];
                 host.Detach(item);
                 items.RemoveAt(index);
-                ((ItemsControl)host.tabHost).Items.RemoveAt(index);
+                host.tabHost.Items.RemoveAt(index);
             }
 
             /// <summary>
@@ -236,7 +236,7 @@ namespace App.Controls
                     host.Detach(item);
                 }
                 items.Clear();
-                ((ItemsControl)host.tabHost).Items.Clear();
+                host.tabHost.Items.Clear();
             }
 
             public override bool Contains(global::Tabs.IViewContent item)

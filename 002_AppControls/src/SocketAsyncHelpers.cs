@@ -24,31 +24,31 @@ public static partial class SocketAsyncHelpers
     // Both cells start empty; after the try block exactly one of them is meaningful. A null error
     // is the signal that work finished normally.
     FSharpRef<T> result = new FSharpRef<T>(default(T));
-    FSharpRef<Exception> error = new FSharpRef<Exception>((Exception) null);
+    FSharpRef<Exception> error = new FSharpRef<Exception>(null);
     try
     {
-      result.contents = work.Invoke((Unit) null);
+      result.contents = work.Invoke(null);
     }
     catch (global::System.Exception ex)
     {
       // A throw of a non-Exception object arrives wrapped in RuntimeWrappedException. It is
       // unwrapped here so onError receives the thrown value itself.
-      object obj = ex is RuntimeWrappedException ? ((RuntimeWrappedException) ex).WrappedException : (object) ex;
+      object obj = ex is RuntimeWrappedException ? ((RuntimeWrappedException) ex).WrappedException : ex;
       error.contents = (Exception) obj;
     }
     FSharpAsync<Unit> fsharpAsync;
     // The success branch is chosen only when no exception was captured. A work function that
     // returns the default value of T still counts as success.
-    if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Exception>(error.contents, (Exception) null))
+    if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Exception>(error.contents, null))
     {
-      fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.ResultCapture<T>(onSuccess, result));
+      fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SocketAsyncHelpers.ResultCapture<T>(onSuccess, result));
       // Start is fire-and-forget with no cancellation token, so this method returns before the
       // callback has necessarily run.
-      FSharpAsync.Start(fsharpAsync, (FSharpOption<CancellationToken>) null);
+      FSharpAsync.Start(fsharpAsync, null);
       return;
     }
-    fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.ExceptionHandlerInvoker(onError, error));
-    FSharpAsync.Start(fsharpAsync, (FSharpOption<CancellationToken>) null);
+    fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SocketAsyncHelpers.ExceptionHandlerInvoker(onError, error));
+    FSharpAsync.Start(fsharpAsync, null);
   }
 
   /// <summary>
@@ -76,16 +76,16 @@ public static partial class SocketAsyncHelpers
       FSharpFunc<Exception, Unit> onError = continuations.Item2;
       // The handler must be able to remove itself from Completed. It is built lazily, after the
       // Lazy that refers to it exists, so it can capture its own reference.
-      Lazy<EventHandler<SocketAsyncEventArgs>> lazy = (Lazy<EventHandler<SocketAsyncEventArgs>>) null;
+      Lazy<EventHandler<SocketAsyncEventArgs>> lazy = null;
       SocketAsyncHelpers.ConnectHandlerFactory factory = new SocketAsyncHelpers.ConnectHandlerFactory(this.EventArgs, onSuccess, onError, lazy);
-      lazy = LazyExtensions.Create<EventHandler<SocketAsyncEventArgs>>((FSharpFunc<Unit, EventHandler<SocketAsyncEventArgs>>) factory);
+      lazy = LazyExtensions.Create<EventHandler<SocketAsyncEventArgs>>(factory);
       // The factory was built with a null Lazy, so it must be patched with the real one before
       // Value is read. Otherwise the handler would capture null.
       factory.Handler = lazy;
       // Forcing Value here creates the single delegate instance. Later add and remove calls pass
       // this same instance, so removal matches it.
       EventHandler<SocketAsyncEventArgs> handler = lazy.Value;
-      ((IDelegateEvent<EventHandler<SocketAsyncEventArgs>>) Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>((FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.SubscribeCompleted(this.EventArgs), (FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.UnsubscribeCompleted(this.EventArgs), (FSharpFunc<FSharpFunc<object, FSharpFunc<SocketAsyncEventArgs, Unit>>, EventHandler<SocketAsyncEventArgs>>) SocketAsyncHelpers.ReceiveHandlerInvokerFactory.Instance)).AddHandler(handler);
+            Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>(new SocketAsyncHelpers.SubscribeCompleted(this.EventArgs), new SocketAsyncHelpers.UnsubscribeCompleted(this.EventArgs), ReceiveHandlerInvokerFactory.Instance).AddHandler(handler);
       // The handler is attached before the operation starts. If the operation completes
       // asynchronously right away, Completed still has a listener.
       bool pending = false;
@@ -99,7 +99,7 @@ public static partial class SocketAsyncHelpers
       }
       catch (global::System.Exception ex)
       {
-        object obj = ex is RuntimeWrappedException ? ((RuntimeWrappedException) ex).WrappedException : (object) ex;
+        object obj = ex is RuntimeWrappedException ? ((RuntimeWrappedException) ex).WrappedException : ex;
         error = (Exception) obj;
       }
       // When Condition returns false or throws, Completed will never run the handler. The handler
@@ -107,20 +107,20 @@ public static partial class SocketAsyncHelpers
       // this path.
       if (!pending)
       {
-        ((IDelegateEvent<EventHandler<SocketAsyncEventArgs>>) Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>((FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.SubscribeReceive(this.EventArgs), (FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.UnsubscribeReceive(this.EventArgs), (FSharpFunc<FSharpFunc<object, FSharpFunc<SocketAsyncEventArgs, Unit>>, EventHandler<SocketAsyncEventArgs>>) SocketAsyncHelpers.SendHandlerInvokerFactory.Instance)).RemoveHandler(handler);
+                Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>(new SocketAsyncHelpers.SubscribeReceive(this.EventArgs), new SocketAsyncHelpers.UnsubscribeReceive(this.EventArgs), SendHandlerInvokerFactory.Instance).RemoveHandler(handler);
         // On the synchronous path a thrown exception or a non-success args.SocketError counts as
         // failure, matching CompletionHandler.
-        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Exception>(error, (Exception) null))
+        if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Exception>(error, null))
         {
           if (this.EventArgs.SocketError == SocketError.Success)
-            return onSuccess.Invoke((Unit) null);
-          return onError.Invoke((Exception) new SocketException((int) this.EventArgs.SocketError));
+            return onSuccess.Invoke(null);
+          return onError.Invoke(new SocketException((int)this.EventArgs.SocketError));
         }
         return onError.Invoke(error);
       }
       // When the operation is pending, nothing is reported now. CompletionHandler calls the
       // continuation when Completed fires.
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -182,16 +182,16 @@ public static partial class SocketAsyncHelpers
     /// </summary>
     internal void OnCompleted(object sender, SocketAsyncEventArgs args)
     {
-      ((IDelegateEvent<EventHandler<SocketAsyncEventArgs>>) Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>((FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.AddCompletedHandler(this.EventArgs), (FSharpFunc<EventHandler<SocketAsyncEventArgs>, Unit>) new SocketAsyncHelpers.RemoveCompletedHandler(this.EventArgs), (FSharpFunc<FSharpFunc<object, FSharpFunc<SocketAsyncEventArgs, Unit>>, EventHandler<SocketAsyncEventArgs>>) SocketAsyncHelpers.CompletedHandlerInvokerFactory.Instance)).RemoveHandler(this.LazyHandler.Value);
+            Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler<SocketAsyncEventArgs>, SocketAsyncEventArgs>(new SocketAsyncHelpers.AddCompletedHandler(this.EventArgs), new SocketAsyncHelpers.RemoveCompletedHandler(this.EventArgs), CompletedHandlerInvokerFactory.Instance).RemoveHandler(this.LazyHandler.Value);
       // Only SocketError.Success counts as success. Any other code is wrapped in a SocketException
       // that carries that code.
       if (args.SocketError == SocketError.Success)
       {
-        this.Continuation.Invoke((Unit) null);
+        this.Continuation.Invoke(null);
       }
       else
       {
-        this.ErrorContinuation.Invoke((Exception) new SocketException((int) args.SocketError));
+        this.ErrorContinuation.Invoke(new SocketException((int)args.SocketError));
       }
     }
   }
@@ -211,7 +211,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed += handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -230,7 +230,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed -= handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -285,7 +285,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed += handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -303,7 +303,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed -= handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -358,7 +358,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed += handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -377,7 +377,7 @@ public static partial class SocketAsyncHelpers
     public override Unit Invoke(EventHandler<SocketAsyncEventArgs> handler)
     {
       this.EventArgs.Completed -= handler;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -520,15 +520,15 @@ public static partial class SocketAsyncHelpers
       // Example: with a 4096-byte args buffer and a range of 0..10000, count is 4096. The range
       // 4096..10000 is left for SendRemainderWorkflow.
       int count = capacity < remaining ? capacity : remaining;
-      Array.Copy((Array) this.Buffer, this.StartOffset, (Array) chunk, 0, count);
+      Array.Copy(Buffer, this.StartOffset, chunk, 0, count);
       // The send window always starts at 0 in the args buffer, matching where Array.Copy placed
       // the chunk.
       this.EventArgs.SetBuffer(0, count);
       FSharpAsync<Unit> send = SocketAsyncHelpers.AwaitSend(this.Socket, this.EventArgs);
       // The continuation receives count so it can advance StartOffset by the number of bytes
       // copied into this chunk.
-      FSharpFunc<Unit, FSharpAsync<Unit>> next = (FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.SendRemainderWorkflow(this.Socket, this.Buffer, this.EventArgs, this.StartOffset, this.EndOffset, count);
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new SocketAsyncHelpers.BindSendContinuation(send, next));
+      FSharpFunc<Unit, FSharpAsync<Unit>> next = new SocketAsyncHelpers.SendRemainderWorkflow(this.Socket, this.Buffer, this.EventArgs, this.StartOffset, this.EndOffset, count);
+      return AsyncPrimitives.MakeAsync<Unit>(new SocketAsyncHelpers.BindSendContinuation(send, next));
     }
   }
 
@@ -565,7 +565,7 @@ public static partial class SocketAsyncHelpers
       // The next range starts right after the copied chunk, and the end of the range stays fixed.
       FSharpAsync<Unit> rest = SocketAsyncHelpers.SendRange(this.Socket, this.Buffer, this.EventArgs, this.StartOffset + this.ChunkSize, this.EndOffset);
       FSharpFunc<Unit, FSharpAsync<Unit>> next = SocketAsyncHelpers.ZeroAsyncActivation.Instance;
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new SocketAsyncHelpers.BindSendRemainder(rest, next));
+      return AsyncPrimitives.MakeAsync<Unit>(new SocketAsyncHelpers.BindSendRemainder(rest, next));
     }
   }
 
@@ -607,7 +607,7 @@ public static partial class SocketAsyncHelpers
 
     public override AsyncReturn Invoke(AsyncActivation<Unit> activation)
     {
-      return AsyncActivation<Unit>.Success(activation, (Unit) null);
+      return AsyncActivation<Unit>.Success(activation, null);
     }
 
     internal static readonly SocketAsyncHelpers.SuccessActivation Instance = new SocketAsyncHelpers.SuccessActivation();
@@ -626,7 +626,7 @@ public static partial class SocketAsyncHelpers
 
     public override FSharpAsync<Unit> Invoke(Unit unit)
     {
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) SocketAsyncHelpers.SuccessActivation.Instance);
+      return AsyncPrimitives.MakeAsync<Unit>(SuccessActivation.Instance);
     }
 
     internal static readonly SocketAsyncHelpers.ZeroAsyncActivation Instance = new SocketAsyncHelpers.ZeroAsyncActivation();
@@ -677,9 +677,9 @@ public static partial class SocketAsyncHelpers
       // A fresh list per call collects bytes across all receive rounds. It is turned into an array
       // only after the loop ends.
       List<byte> received = new List<byte>();
-      FSharpAsync<Unit> receive = SocketAsyncHelpers.ReceiveAll(this.Socket, this.EventArgs, received, (Unit) null);
-      FSharpFunc<Unit, FSharpAsync<byte[]>> next = (FSharpFunc<Unit, FSharpAsync<byte[]>>) new SocketAsyncHelpers.ReceivedBytesToArray(received);
-      return AsyncPrimitives.MakeAsync<byte[]>((FSharpFunc<AsyncActivation<byte[]>, AsyncReturn>) new SocketAsyncHelpers.BindBytesResult(receive, next));
+      FSharpAsync<Unit> receive = SocketAsyncHelpers.ReceiveAll(this.Socket, this.EventArgs, received, null);
+      FSharpFunc<Unit, FSharpAsync<byte[]>> next = new SocketAsyncHelpers.ReceivedBytesToArray(received);
+      return AsyncPrimitives.MakeAsync<byte[]>(new SocketAsyncHelpers.BindBytesResult(receive, next));
     }
   }
 
@@ -712,11 +712,11 @@ public static partial class SocketAsyncHelpers
       // This is an inclusive end index. Example: with Offset 0 and 5 bytes transferred, indices
       // 0..4 are copied.
       int last = this.EventArgs.Offset + this.EventArgs.BytesTransferred - 1;
-      FSharpAsync<Unit> copy = ExtraTopLevelOperators.DefaultAsyncBuilder.For<int>((IEnumerable<int>) Operators.OperatorIntrinsics.RangeInt32(offset, 1, last), (FSharpFunc<int, FSharpAsync<Unit>>) new SocketAsyncHelpers.CopyReceivedByte(this.Received, buffer));
+      FSharpAsync<Unit> copy = ExtraTopLevelOperators.DefaultAsyncBuilder.For<int>(Operators.OperatorIntrinsics.RangeInt32(offset, 1, last), new SocketAsyncHelpers.CopyReceivedByte(this.Received, buffer));
       // The next round is delayed, so it starts only after this round's bytes have been appended.
-      FSharpAsync<Unit> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.ReceiveAndAppendWorkflow(this.Socket, this.EventArgs, this.Received));
-      FSharpFunc<Unit, FSharpAsync<Unit>> next = (FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.ReturnAsyncOperation(fsharpAsync);
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new SocketAsyncHelpers.BindReturnOperation(copy, next));
+      FSharpAsync<Unit> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SocketAsyncHelpers.ReceiveAndAppendWorkflow(this.Socket, this.EventArgs, this.Received));
+      FSharpFunc<Unit, FSharpAsync<Unit>> next = new SocketAsyncHelpers.ReturnAsyncOperation(fsharpAsync);
+      return AsyncPrimitives.MakeAsync<Unit>(new SocketAsyncHelpers.BindReturnOperation(copy, next));
     }
   }
 
@@ -765,8 +765,8 @@ public static partial class SocketAsyncHelpers
     public override FSharpAsync<Unit> Invoke(Unit unit)
     {
       FSharpAsync<Unit> receive = SocketAsyncHelpers.AwaitReceive(this.Socket, this.EventArgs);
-      FSharpFunc<Unit, FSharpAsync<Unit>> next = (FSharpFunc<Unit, FSharpAsync<Unit>>) new SocketAsyncHelpers.ReceiveLoopWorkflow(this.Socket, this.EventArgs, this.Received);
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new SocketAsyncHelpers.BindReceiveLoop(receive, next));
+      FSharpFunc<Unit, FSharpAsync<Unit>> next = new SocketAsyncHelpers.ReceiveLoopWorkflow(this.Socket, this.EventArgs, this.Received);
+      return AsyncPrimitives.MakeAsync<Unit>(new SocketAsyncHelpers.BindReceiveLoop(receive, next));
     }
   }
 
@@ -846,7 +846,7 @@ public static partial class SocketAsyncHelpers
 
     public override AsyncReturn Invoke(AsyncActivation<Unit> activation)
     {
-      return AsyncActivation<Unit>.Success(activation, (Unit) null);
+      return AsyncActivation<Unit>.Success(activation, null);
     }
 
     internal static readonly SocketAsyncHelpers.SuccessReturnUnit Instance = new SocketAsyncHelpers.SuccessReturnUnit();
@@ -865,7 +865,7 @@ public static partial class SocketAsyncHelpers
 
     public override FSharpAsync<Unit> Invoke(Unit unit)
     {
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) SocketAsyncHelpers.SuccessReturnUnit.Instance);
+      return AsyncPrimitives.MakeAsync<Unit>(SuccessReturnUnit.Instance);
     }
 
     internal static readonly SocketAsyncHelpers.ZeroReturnUnit Instance = new SocketAsyncHelpers.ZeroReturnUnit();
@@ -916,9 +916,9 @@ public static partial class SocketAsyncHelpers
 
     public override FSharpAsync<Unit> Invoke(Unit unit)
     {
-      FSharpAsync<Unit> receive = SocketAsyncHelpers.ReceiveAll(this.Socket, this.EventArgs, this.Received, (Unit) null);
+      FSharpAsync<Unit> receive = SocketAsyncHelpers.ReceiveAll(this.Socket, this.EventArgs, this.Received, null);
       FSharpFunc<Unit, FSharpAsync<Unit>> next = SocketAsyncHelpers.ZeroReturnUnit.Instance;
-      return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new SocketAsyncHelpers.BindReceiveThen(receive, next));
+      return AsyncPrimitives.MakeAsync<Unit>(new SocketAsyncHelpers.BindReceiveThen(receive, next));
     }
   }
 
@@ -936,7 +936,7 @@ public static partial class SocketAsyncHelpers
     public override FSharpAsync<byte[]> Invoke(Unit unit)
     {
       byte[] returned = this.Received.ToArray();
-      return AsyncPrimitives.MakeAsync<byte[]>((FSharpFunc<AsyncActivation<byte[]>, AsyncReturn>) new SocketAsyncHelpers.ReturnBytesActivation(returned));
+      return AsyncPrimitives.MakeAsync<byte[]>(new SocketAsyncHelpers.ReturnBytesActivation(returned));
     }
   }
 
@@ -1008,7 +1008,7 @@ public static partial class SocketAsyncHelpers
       // BeginInvoke only queues the work and returns immediately. Exceptions from Work are caught
       // inside RunWithContinuations, not thrown into the dispatcher.
       System.Windows.Threading.DispatcherExtensions.BeginInvoke(this.Dispatcher, new Action(new SocketAsyncHelpers.DispatcherCallback<T>(this.Work, onSuccess, onError).Run));
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -1084,7 +1084,7 @@ public static partial class SocketAsyncHelpers
     /// The argument order differs from the fields: RunWithContinuations takes the error handler
     /// before the success continuation.
     /// </summary>
-    internal void Run() => SocketAsyncHelpers.RunWithContinuations<T>(this.Work, this.ErrorHandler, this.Continuation, (Unit) null);
+    internal void Run() => SocketAsyncHelpers.RunWithContinuations<T>(this.Work, this.ErrorHandler, this.Continuation, null);
   }
 
   /// <summary>

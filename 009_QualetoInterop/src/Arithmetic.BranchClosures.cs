@@ -46,7 +46,7 @@ namespace QualetoInterop
           // A non-Exception throw arrives wrapped in RuntimeWrappedException. Unwrapping it passes
           // the inner object to the error continuation, and the cast requires that object to be an
           // Exception.
-          object wrapped = (caught is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)(object)caught).WrappedException : ((object)caught);
+          object wrapped = (caught is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)(object)caught).WrappedException : caught;
           error = (Exception)wrapped;
         }
         // The process runs outside the try block, so exceptions raised by later continuations are
@@ -86,7 +86,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, null, point);
         }
         FSharpFunc<NumericValue, FSharpFunc<Point, Unit>> continuation = new global::QualetoInterop.Arithmetic.RunBlockClosure(this.Block, processId, parameters);
         // Reuses the caller's auxiliary parameters, so cancel and error handling stay shared
@@ -117,7 +117,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, null, point);
         }
         return FSharpFunc<double, Point>.InvokeFast<Unit>(parameters.Cont, this.Value, point);
       }
@@ -151,7 +151,7 @@ namespace QualetoInterop
         }
         catch (Exception caught)
         {
-          object wrapped = (caught is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)(object)caught).WrappedException : ((object)caught);
+          object wrapped = (caught is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)(object)caught).WrappedException : caught;
           error = (Exception)wrapped;
         }
         if (error == null)
@@ -185,7 +185,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast<Unit>(parameters.Aux.CCont, null, point);
         }
         FSharpFunc<double, FSharpFunc<Point, Unit>> continuation = new global::QualetoInterop.Arithmetic.DelayedValueProc(processId, parameters);
         // The original continuation is replaced by DelayedValueProc, but the auxiliary parameters

@@ -204,7 +204,7 @@ namespace QualetoInterop
 
                 // The caught error, not next, decides the path. next keeps its default value when
                 // construction fails and must never be invoked then.
-                if ((object)error == null)
+                if (error == null)
                 {
                     return next.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<double>, global::Simulation.Qualeto.Point>(pid, contParams, point));
                 }
@@ -286,7 +286,7 @@ namespace QualetoInterop
                     error = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException wrapped ? (global::System.Exception)wrapped.WrappedException : ex;
                 }
 
-                if ((object)error == null)
+                if (error == null)
                 {
                     // The process id and parameters captured when the condition started are used,
                     // not values from the condition's own continuation. The result therefore
@@ -396,7 +396,7 @@ namespace QualetoInterop
                 // The value continuation is called outside the try. Exceptions raised further down
                 // the chain therefore propagate instead of being reported as this computation's
                 // failure.
-                if ((object)error == null)
+                if (error == null)
                 {
                     return global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Cont, result, point);
                 }
@@ -452,7 +452,7 @@ namespace QualetoInterop
                     error = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException wrapped ? (global::System.Exception)wrapped.WrappedException : ex;
                 }
 
-                if ((object)error == null)
+                if (error == null)
                 {
                     // The outer process id and double parameters captured at construction are used
                     // here, so the block's result goes back to the original caller.
@@ -576,7 +576,7 @@ namespace QualetoInterop
                     error = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException wrapped ? (global::System.Exception)wrapped.WrappedException : ex;
                 }
 
-                if ((object)error == null)
+                if (error == null)
                 {
                     return next.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<double>, global::Simulation.Qualeto.Point>(this.ProcId, this.Params, point));
                 }
@@ -667,7 +667,7 @@ namespace QualetoInterop
 
                 // The success continuation is invoked outside the try, for the same reason as in
                 // SimulationRunContinuation2.
-                if ((object)error == null)
+                if (error == null)
                 {
                     return global::Microsoft.FSharp.Core.FSharpFunc<NumericValue, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Cont, result, point);
                 }

@@ -29,7 +29,7 @@ public static partial class Arithmetic
         // The process is invoked outside the try block, so a failure inside the running process is
         // not caught here and routed to ECont a second time; only failures while building the
         // process take the error path.
-        if ((object)error == null) {
+        if (error == null) {
           return proc.Invoke.Invoke(
             new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(ProcessId, ContinuationParams, point));
         } else {
@@ -59,7 +59,7 @@ public static partial class Arithmetic
         // it again.
         if (parameters.Aux.Id.CancellationActivated) {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, null, point);
         } else {
           // After Process finishes with unit, this starter resumes with Input, so the write step
           // is inserted into the chain while downstream still receives the original transaction.
@@ -115,7 +115,7 @@ public static partial class Arithmetic
                 : exn;
           error = (Exception)wrapped;
         }
-        if ((object)error == null) {
+        if (error == null) {
           return proc.Invoke.Invoke(
             new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(
               this.ProcessId, this.Parameters, point));
@@ -147,7 +147,7 @@ public static partial class Arithmetic
         // statistics.
         if (parameters.Aux.Id.CancellationActivated) {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, null, point);
         } else {
           // Chains into TimingStatsWriter2, which does the assignment; this class only starts the
           // computation of the value.
@@ -319,7 +319,7 @@ public static partial class Arithmetic
         // never evaluates Condition.
         if (parameters.Aux.Id.CancellationActivated) {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, null, point);
         } else {
           // RunGuardedBlock builds the process for this transaction; running it reuses the
           // caller's processId and parameters, so the branch runs inside the same process.
@@ -357,7 +357,7 @@ public static partial class Arithmetic
         Point point = x.Item3;
         if (parameters.Aux.Id.CancellationActivated) {
           parameters.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, (Unit)null, point);
+          return FSharpFunc<Unit, Point>.InvokeFast(parameters.Aux.CCont, null, point);
         } else {
           Proc<Unit> proc = default;
           Exception error = default;
@@ -375,7 +375,7 @@ public static partial class Arithmetic
                   : exn;
             error = (Exception)wrapped;
           }
-          if ((object)error == null) {
+          if (error == null) {
             // Invoked outside the try, so failures while the condition or a branch is running are
             // not caught here.
             return proc.Invoke.Invoke(

@@ -85,7 +85,7 @@ namespace QualetoInterop
             Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<NumericValue, NumericValue, NumericValue> combine = Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<NumericValue, NumericValue, NumericValue>.Adapt(CombineResults.Instance);
             // The parameter name "array" and the F# empty-input message give callers the same
             // exceptions as the F# Array.reduce.
-            if ((object)values == null) {
+            if (values == null) {
                 throw new System.ArgumentNullException("array");
             }
             if (values.Length == 0) {
@@ -191,7 +191,7 @@ namespace QualetoInterop
         /// null array throws with the same parameter name as the F# Array.map.
         /// </summary>
         private static T[] MapValues<T>(NumericValue[] values, System.Func<NumericValue, T> convert) {
-            if ((object)values == null) {
+            if (values == null) {
                 throw new System.ArgumentNullException("array");
             }
             // An empty input returns the shared empty array, not a new one. CombineValues never

@@ -176,7 +176,7 @@ namespace QualetoInterop
       {
         // F# represents the unit value as null at runtime, so passing null here supplies the unit
         // argument that IntSimulationToValue expects rather than an absent value.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.IntSimulationToValue(this.Simulation, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.IntSimulationToValue(this.Simulation, null);
         // The converted simulation is rebuilt on every call and then applied to the same run this
         // function received, so each invocation sees the state of that run only.
         return @simulation.Invoke.Invoke(run);
@@ -428,7 +428,7 @@ namespace QualetoInterop
       {
         // The facility is passed with the unit argument encoded as null, and the resulting
         // simulation is applied to the current run.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityIsInterrupted(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityIsInterrupted(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -515,7 +515,7 @@ namespace QualetoInterop
       public override NumericValue Invoke(global::Simulation.Qualeto.Run run)
       {
         // The count simulation is rebuilt per call, then run against the given run.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCount(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCount(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -600,7 +600,7 @@ namespace QualetoInterop
       {
         // The count statistics simulation is applied to the given run, so the value belongs to
         // that run alone.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCountStats(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCountStats(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -685,7 +685,7 @@ namespace QualetoInterop
       {
         // The capture count is evaluated inside the given run through a simulation built on each
         // call.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCaptureCount(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityCaptureCount(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -769,7 +769,7 @@ namespace QualetoInterop
       {
         // The utilisation count is built as a simulation and run immediately against the given
         // run.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityUtilisationCount(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityUtilisationCount(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }
@@ -855,7 +855,7 @@ namespace QualetoInterop
       {
         // The utilisation statistics are evaluated against the given run. They have the same
         // two-step shape as the other facility runners.
-        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityUtilisationCountStats(this.Facility, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<NumericValue> @simulation = global::QualetoInterop.Arithmetic.FacilityUtilisationCountStats(this.Facility, null);
         return @simulation.Invoke.Invoke(run);
       }
     }

@@ -53,7 +53,7 @@ namespace QualetoInterop
         // (Unit)null is how the F# unit value is passed from C#, and the argument carries no data.
         // The Simulation is fetched from Arithmetic again on every Invoke rather than kept in a
         // field.
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueZeroEntryEnqueueCount(this.Queue, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueZeroEntryEnqueueCount(this.Queue, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -148,7 +148,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueWaitTime(this.Queue, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueWaitTime(this.Queue, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -231,7 +231,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueNonZeroEntryWaitTime(this.Queue, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.QueueNonZeroEntryWaitTime(this.Queue, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -317,7 +317,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainQueueCount(this.LinkChain, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainQueueCount(this.LinkChain, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -402,7 +402,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainQueueCountStats(this.LinkChain, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainQueueCountStats(this.LinkChain, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -483,7 +483,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainTotalWaitTime(this.LinkChain, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainTotalWaitTime(this.LinkChain, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -563,7 +563,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainWaitTime(this.LinkChain, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainWaitTime(this.LinkChain, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -644,7 +644,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainAverageResidenceTime(this.LinkChain, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.LinkChainAverageResidenceTime(this.LinkChain, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -722,7 +722,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.TransactCounterTotalCount(this.TransactCounter, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.TransactCounterTotalCount(this.TransactCounter, null);
         return @in.Invoke.Invoke(@if);
       }
     }
@@ -800,7 +800,7 @@ namespace QualetoInterop
 
       public override NumericValue Invoke(Qualeto.Run @if)
       {
-        Qualeto.Simulation<NumericValue> @in = Arithmetic.TransactCounterCount(this.TransactCounter, (Unit)null);
+        Qualeto.Simulation<NumericValue> @in = Arithmetic.TransactCounterCount(this.TransactCounter, null);
         return @in.Invoke.Invoke(@if);
       }
     }

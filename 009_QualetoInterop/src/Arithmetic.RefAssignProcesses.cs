@@ -70,7 +70,7 @@ namespace QualetoInterop {
                 // computed or written.
                 if (cp.Aux.Id.CancellationActivated) {
                     cp.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, null, pt);
                 }
                 // The writer keeps the parent's ProcId and continuation parameters. After
                 // StatsProc delivers its value, the write and the continuation therefore run under
@@ -103,7 +103,7 @@ namespace QualetoInterop {
                 // continuation runs.
                 if (cp1.Aux.Id.CancellationActivated) {
                     cp1.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp1.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt1);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp1.Aux.CCont, null, pt1);
                 }
                 global::Microsoft.FSharp.Core.Unit u = null;
                 Exception ex = null;
@@ -142,7 +142,7 @@ namespace QualetoInterop {
                 global::Simulation.Qualeto.Point pt = input.Item3;
                 if (cp.Aux.Id.CancellationActivated) {
                     cp.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, null, pt);
                 }
                 // The stored transaction is returned, not one taken from the input tuple. The
                 // continuation receives the very item that began the chain.
@@ -208,7 +208,7 @@ namespace QualetoInterop {
                 global::Simulation.Qualeto.Point pt = input.Item3;
                 if (cp.Aux.Id.CancellationActivated) {
                     cp.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, null, pt);
                 }
                 // TransactProcStarter captures the parent id and parameters so that, when UnitProc
                 // finishes, the flow comes back to the transaction continuation of the original
@@ -293,7 +293,7 @@ namespace QualetoInterop {
                 // or written, and the cancel continuation runs exactly once.
                 if (cp.Aux.Id.CancellationActivated) {
                     cp.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, null, pt);
                 }
                 global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.TimingStats<int>, global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> cont = new global::QualetoInterop.Arithmetic.TimingStatsWriter(this.Transaction, this.TimingStatsRef, parentId, cp);
                 // The auxiliary parameters are shared with the parent, so the process id and error
@@ -320,7 +320,7 @@ namespace QualetoInterop {
                 global::Simulation.Qualeto.Point pt1 = input.Item3;
                 if (cp1.Aux.Id.CancellationActivated) {
                     cp1.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp1.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt1);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp1.Aux.CCont, null, pt1);
                 }
                 global::Microsoft.FSharp.Core.Unit u = null;
                 Exception ex = null;
@@ -357,7 +357,7 @@ namespace QualetoInterop {
                 global::Simulation.Qualeto.Point pt = input.Item3;
                 if (cp.Aux.Id.CancellationActivated) {
                     cp.Aux.Id.DeactivateCancellation();
-                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, pt);
+                    return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Aux.CCont, null, pt);
                 }
                 return global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(cp.Cont, this.Transaction, pt);
             }

@@ -59,7 +59,7 @@ namespace QualetoInterop {
       {
         // The null cast to Unit is how the F# unit value is passed from C#. The callee receives
         // unit, not a missing argument.
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageContentUtilisationValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageContentUtilisationValue(this.StoreRef, null);
         // The Simulation is built on every call and evaluated at once against the given run, so
         // nothing is cached between runs.
         return simulation.Invoke.Invoke(run);
@@ -141,7 +141,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageContentUtilisationStatsValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageContentUtilisationStatsValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -214,7 +214,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageQueueCountValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageQueueCountValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -286,7 +286,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageQueueCountStatsValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageQueueCountStatsValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -357,7 +357,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageTotalWaitTimeValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageTotalWaitTimeValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -429,7 +429,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageWaitTimeValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageWaitTimeValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -500,7 +500,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageAverageHoldingTimeValue(this.StoreRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.StorageAverageHoldingTimeValue(this.StoreRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -576,7 +576,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueContentValue(this.LineRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueContentValue(this.LineRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -646,7 +646,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueContentStatsValue(this.LineRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueContentStatsValue(this.LineRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -717,7 +717,7 @@ namespace QualetoInterop {
       /// </summary>
       public override global::QualetoInterop.NumericValue Invoke(Simulation.Qualeto.Run run)
       {
-        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueEnqueueCountValue(this.LineRef, (Microsoft.FSharp.Core.Unit)null);
+        Simulation.Qualeto.Simulation<global::QualetoInterop.NumericValue> simulation = global::QualetoInterop.Arithmetic.QueueEnqueueCountValue(this.LineRef, null);
         return simulation.Invoke.Invoke(run);
       }
     }

@@ -460,7 +460,7 @@ namespace QualetoInterop
                         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>
                         (
                         parameters.Aux.CCont,
-                        (global::Microsoft.FSharp.Core.Unit)null,
+                        null,
                         point
                         );
                 }
@@ -524,7 +524,7 @@ namespace QualetoInterop
                         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>
                         (
                         parameters.Aux.CCont,
-                        (global::Microsoft.FSharp.Core.Unit)null,
+                        null,
                         point
                         );
                 }
@@ -637,7 +637,7 @@ namespace QualetoInterop
                         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>
                         (
                         parameters.Aux.CCont,
-                        (global::Microsoft.FSharp.Core.Unit)null,
+                        null,
                         point
                         );
                 }
@@ -771,7 +771,7 @@ namespace QualetoInterop
                         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>
                         (
                         parameters.Aux.CCont,
-                        (global::Microsoft.FSharp.Core.Unit)null,
+                        null,
                         point
                         );
                 }

@@ -192,7 +192,7 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     int y = tag2;
     // Tags stay within 0 to 5, so the difference cannot overflow. For example, a scalar against an
     // Array2 gives 0 - 2 = -2.
-    return !(num == y) ? num - y : SimulationHelpers.CompareValues<T0>(this, x, (Unit) null);
+    return !(num == y) ? num - y : SimulationHelpers.CompareValues<T0>(this, x, null);
   }
 
   /// <summary>
@@ -219,7 +219,7 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     int tag2 = obj.caseTag;
     int num1 = tag1;
     int num2 = tag2;
-    return !(num1 == num2) ? num1 - num2 : SimulationHelpers.CompareValuesWith<T0>(y, this, obj, (Unit) null);
+    return !(num1 == num2) ? num1 - num2 : SimulationHelpers.CompareValuesWith<T0>(y, this, obj, null);
   }
 
   /// <summary>
@@ -227,7 +227,7 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
   /// </summary>
   public int GetHashCode(IEqualityComparer x)
   {
-    return this != null ? SimulationHelpers.HashValue<T0>(x, this, (Unit) null) : 0;
+    return this != null ? SimulationHelpers.HashValue<T0>(x, this, null) : 0;
   }
 
   /// <summary>
@@ -251,7 +251,7 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
     int tag1 = this.caseTag;
     int tag2 = x.caseTag;
     if (tag1 == tag2)
-      return SimulationHelpers.EqualValuesWith<T0>(this, x, y, (Unit) null);
+      return SimulationHelpers.EqualValuesWith<T0>(this, x, y, null);
     return false;
   }
 
@@ -271,7 +271,7 @@ public abstract class Boxed<T0> : IEquatable<Boxed<T0>>, IStructuralEquatable, I
   public bool Equals(Boxed<T0> x)
   {
     if (this != null)
-      return SimulationHelpers.EqualValues<T0>(this, x, (Unit) null);
+      return SimulationHelpers.EqualValues<T0>(this, x, null);
     return x == null;
   }
 

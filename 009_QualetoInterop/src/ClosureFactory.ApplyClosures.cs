@@ -95,7 +95,7 @@ namespace QualetoInterop
                     error = caught;
                     // A null caught exception means the computation returned normally, even when
                     // the result itself is null.
-                    if ((object)error == null)
+                    if (error == null)
                     {
                         return FSharpFunc<FSharpFunc<TArg, TResult>, Point>.InvokeFast(continuation.Cont, result, point);
                     }

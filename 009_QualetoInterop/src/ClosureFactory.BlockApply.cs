@@ -135,7 +135,7 @@ public static partial class ClosureFactory
                 // A non-Exception object thrown by other .NET code reaches this catch wrapped in
                 // RuntimeWrappedException. Unwrapping it hands the original object to the error
                 // continuation rather than the wrapper.
-                object wrapped = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException? (object)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+                object wrapped = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException? ((System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
                 error = (global::System.Exception)wrapped;
                 caught = error;
             }
@@ -144,7 +144,7 @@ public static partial class ClosureFactory
             // propagates normally and is not reported a second time as a failure of this
             // parameter.
             error = caught;
-            if ((object)error == null) {
+            if (error == null) {
                 // Success path. The value is passed to the normal continuation at the same point,
                 // so reading the parameter takes no model time.
                 return global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Simulation.Qualeto.Point>.InvokeFast(contParams.Cont, value, point);
@@ -255,14 +255,14 @@ public static partial class ClosureFactory
             } catch (global::System.Exception ex) {
                 // Non-Exception throwables are unwrapped, so ECont always receives the object that
                 // was actually thrown.
-                object wrapped = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException? (object)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+                object wrapped = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException? ((System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
                 error = (global::System.Exception)wrapped;
                 caught = error;
             }
             // The continuations are invoked after the try/catch. A failure further down the
             // process is therefore not misreported as a failure of this simulation value.
             error = caught;
-            if ((object)error == null) {
+            if (error == null) {
                 return global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Simulation.Qualeto.Point>.InvokeFast(contParams.Cont, value, point);
             }
             return global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Simulation.Qualeto.Point>.InvokeFast(contParams.Aux.ECont, error, point);

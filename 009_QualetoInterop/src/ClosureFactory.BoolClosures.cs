@@ -141,7 +141,7 @@ namespace QualetoInterop
       {
         // Binding happens on each invocation, so the parameter is read again for every run rather
         // than once when the closure is built.
-        global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<bool>> bound = BindCondition(this.Simulation, this.Parameter, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<bool>> bound = BindCondition(this.Simulation, this.Parameter, null);
         return bound.Invoke.Invoke(run);
       }
     }
@@ -226,7 +226,7 @@ namespace QualetoInterop
       public override global::QualetoInterop.Cell<bool> Invoke(global::Simulation.Qualeto.Run run)
       {
         // Binding happens on each invocation, so the condition is re-evaluated for every run.
-        global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<bool>> bound = BindCondition(this.Simulation, this.Condition, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Simulation<global::QualetoInterop.Cell<bool>> bound = BindCondition(this.Simulation, this.Condition, null);
         return bound.Invoke.Invoke(run);
       }
     }
@@ -292,7 +292,7 @@ namespace QualetoInterop
       {
         // Binding happens on each point, so the dynamics is sampled at every time point rather
         // than once per run.
-        global::Simulation.Qualeto.Dynamics<bool> bound = BindCondition(this.Simulation, this.Dynamics, (global::Microsoft.FSharp.Core.Unit)null);
+        global::Simulation.Qualeto.Dynamics<bool> bound = BindCondition(this.Simulation, this.Dynamics, null);
         return bound.Invoke.Invoke(point);
       }
     }
@@ -471,7 +471,7 @@ namespace QualetoInterop
           // cleared and control goes to the cancel continuation, so the block is never built or
           // run. Clearing the flag first stops the same cancellation from being handled again
           // further on.
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
         }
         else
         {
@@ -510,7 +510,7 @@ namespace QualetoInterop
           contParams.Aux.Id.DeactivateCancellation();
           // This takes the same cancellation path as the other process steps: clear the flag, then
           // resume through the cancel continuation with unit.
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
         }
         else
         {
@@ -530,7 +530,7 @@ namespace QualetoInterop
           }
           // Testing the captured error, not the process, tells the two outcomes apart. On the
           // error path, process keeps its default value and must not be invoked.
-          if ((object)error == null)
+          if (error == null)
           {
             return process.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<bool>, global::Simulation.Qualeto.Point>(procId, contParams, point));
           }
@@ -594,7 +594,7 @@ namespace QualetoInterop
         {
           error = ex;
         }
-        if ((object)error == null)
+        if (error == null)
         {
           // The next process runs with the process id and continuation parameters captured before
           // the wrapper replaced the continuation, so its result reaches the caller's original
@@ -638,7 +638,7 @@ namespace QualetoInterop
         if (contParams.Aux.Id.CancellationActivated)
         {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
         }
         else
         {
@@ -671,7 +671,7 @@ namespace QualetoInterop
         if (contParams.Aux.Id.CancellationActivated)
         {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
         }
         else
         {

@@ -61,7 +61,7 @@ namespace QualetoInterop {
             /// trailing unit argument only satisfies the helper's signature.
             /// </summary>
             public override Cell<bool> Invoke(Run run) {
-                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithParameter(Source, Switch, (Unit)null);
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithParameter(Source, Switch, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -130,7 +130,7 @@ namespace QualetoInterop {
             }
 
             public override Cell<bool> Invoke(Run run) {
-                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithSimulation(Source, Condition, (Unit)null);
+                Simulation<Cell<bool>> simulation = ClosureFactory.GuardWithSimulation(Source, Condition, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -186,7 +186,7 @@ namespace QualetoInterop {
             /// point.
             /// </summary>
             public override bool Invoke(Point point) {
-                Dynamics<bool> dynamics = ClosureFactory.GuardWithDynamics(Source, Trajectory, (Unit)null);
+                Dynamics<bool> dynamics = ClosureFactory.GuardWithDynamics(Source, Trajectory, null);
                 return dynamics.Invoke.Invoke(point);
             }
         }
@@ -340,7 +340,7 @@ namespace QualetoInterop {
                 Point point = args.Item4;
                 if (contParams.Aux.Id.CancellationActivated) {
                     contParams.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
                 }
                 // The process is built fresh on each call, so every transaction passed in gets its
                 // own process. Only the process id, parameters and point are forwarded, because
@@ -374,7 +374,7 @@ namespace QualetoInterop {
                 Point point = args.Item3;
                 if (contParams.Aux.Id.CancellationActivated) {
                     contParams.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
                 }
                 Proc<bool> process;
                 // Only building the block process is guarded here. An exception from
@@ -468,7 +468,7 @@ namespace QualetoInterop {
                 Point point = args.Item3;
                 if (contParams.Aux.Id.CancellationActivated) {
                     contParams.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
                 }
                 // Only the success continuation is swapped. Aux is reused unchanged, so
                 // cancellation and error handling stay tied to the original process id.
@@ -496,7 +496,7 @@ namespace QualetoInterop {
                 Point point = args.Item3;
                 if (contParams.Aux.Id.CancellationActivated) {
                     contParams.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+                    return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
                 }
                 Run run = point.Run;
                 Cell<bool> outcome;

@@ -21,7 +21,7 @@ namespace QualetoInterop {
               contParams.Aux.Id.DeactivateCancellation();
               // The unit argument passed to the cancel continuation is null because FSharp.Core
               // represents the unit value as null.
-              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, (__B__)null, point);
+              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, null, point);
             } else {
               // The wrapped function and the argument are combined into a Proc, which then runs
               // with the caller's process id, continuations and point unchanged.
@@ -54,7 +54,7 @@ namespace QualetoInterop {
             // pending, no simulation code runs and only the cancel continuation is invoked.
             if (contParams.Aux.Id.CancellationActivated) {
               contParams.Aux.Id.DeactivateCancellation();
-              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, (__B__)null, point);
+              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, null, point);
             } else {
               // A Simulation is evaluated against the whole Run, not the Point, so its result does
               // not vary with the current time inside that run.
@@ -78,7 +78,7 @@ namespace QualetoInterop {
               // Copying the captured exception back into error makes null mean "no failure", so a
               // single test picks between the value and error continuations.
               error = caught;
-              if ((object)error == null) {
+              if (error == null) {
                 // The value continuation runs outside the try block, so an exception raised by
                 // later steps of the process is not caught here and is not sent to ECont.
                 return FSharpFunc<T, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Cont, result, point);
@@ -126,7 +126,7 @@ namespace QualetoInterop {
           {
             // The function side ignores the Point's time and evaluates the Simulation against
             // point.Run, so every transact in one run gets the same function.
-            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>((FSharpFunc<global::Simulation.Qualeto.Point, FSharpFunc<T, TResult>>)new ClosureFactory.PointRunFunc<T, TResult>(this.SimulationFunc)), source.Invoke(transact));
+            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>(new ClosureFactory.PointRunFunc<T, TResult>(this.SimulationFunc)), source.Invoke(transact));
           }
         }
 
@@ -162,7 +162,7 @@ namespace QualetoInterop {
 
           public override global::Simulation.Qualeto.Eventive<TResult> Invoke(FSharpFunc<Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>>, global::Simulation.Qualeto.Eventive<T>> source, Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Blocks.Transact<_B_>> transacts)
           {
-            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>((FSharpFunc<global::Simulation.Qualeto.Point, FSharpFunc<T, TResult>>)new ClosureFactory.PointRunDelegate<T, TResult>(this.SimulationFunc)), source.Invoke(transacts));
+            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>(new ClosureFactory.PointRunDelegate<T, TResult>(this.SimulationFunc)), source.Invoke(transacts));
           }
         }
 
@@ -234,7 +234,7 @@ namespace QualetoInterop {
 
           public override global::Simulation.Qualeto.Dynamics<T> Invoke(T value)
           {
-            return new global::Simulation.Qualeto.Dynamics<T>((FSharpFunc<global::Simulation.Qualeto.Point, T>)new ClosureFactory.ConstantPointFunc2<T>(value));
+            return new global::Simulation.Qualeto.Dynamics<T>(new ClosureFactory.ConstantPointFunc2<T>(value));
           }
         }
 
@@ -269,7 +269,7 @@ namespace QualetoInterop {
 
           public override global::Simulation.Qualeto.Dynamics<T> Invoke(global::Simulation.Qualeto.Parameter<T> parameter)
           {
-            return new global::Simulation.Qualeto.Dynamics<T>((FSharpFunc<global::Simulation.Qualeto.Point, T>)new ClosureFactory.ParameterPointFunc<T>(parameter));
+            return new global::Simulation.Qualeto.Dynamics<T>(new ClosureFactory.ParameterPointFunc<T>(parameter));
           }
         }
 
@@ -320,7 +320,7 @@ namespace QualetoInterop {
 
           public override global::Simulation.Qualeto.Dynamics<T> Invoke(global::Simulation.Qualeto.Simulation<T> simulation)
           {
-            return new global::Simulation.Qualeto.Dynamics<T>((FSharpFunc<global::Simulation.Qualeto.Point, T>)new ClosureFactory.SimulationPointFunc<T>(simulation));
+            return new global::Simulation.Qualeto.Dynamics<T>(new ClosureFactory.SimulationPointFunc<T>(simulation));
           }
         }
 
@@ -374,10 +374,10 @@ namespace QualetoInterop {
           {
             // The target block only applies the function; it checks cancellation first, as
             // DynamicsProcRunner does.
-            global::Simulation.Qualeto.Blocks.Block<T, TResult> target = new global::Simulation.Qualeto.Blocks.Block<T, TResult>((FSharpFunc<global::System.Tuple<T, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<TResult>, global::Simulation.Qualeto.Point>, __B__>)new ClosureFactory.DynamicsProcRunner<T, TResult>(this.DynamicsFunc));
+            global::Simulation.Qualeto.Blocks.Block<T, TResult> target = new global::Simulation.Qualeto.Blocks.Block<T, TResult>(new ClosureFactory.DynamicsProcRunner<T, TResult>(this.DynamicsFunc));
             // The source and the target are joined by BlockChainTransact, which is handed both
             // blocks.
-            return new global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<_B_>, TResult>((FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<TResult>, global::Simulation.Qualeto.Point>, __B__>)new ClosureFactory.BlockChainTransact<T, TResult>(source, target));
+            return new global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<_B_>, TResult>(new ClosureFactory.BlockChainTransact<T, TResult>(source, target));
           }
         }
 
@@ -453,7 +453,7 @@ namespace QualetoInterop {
             // is dropped without applying the function.
             if (contParams.Aux.Id.CancellationActivated) {
               contParams.Aux.Id.DeactivateCancellation();
-              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, (__B__)null, point);
+              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, null, point);
             } else {
               // The function is taken from a Dynamics, so it is chosen again at each call's Point
               // before it is applied to arg.
@@ -486,7 +486,7 @@ namespace QualetoInterop {
             // process never evaluates it.
             if (contParams.Aux.Id.CancellationActivated) {
               contParams.Aux.Id.DeactivateCancellation();
-              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, (__B__)null, point);
+              return FSharpFunc<__B__, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.CCont, null, point);
             } else {
               T result, initial = default;
               result = initial;
@@ -504,7 +504,7 @@ namespace QualetoInterop {
               error = caught;
               // A null error means the try block finished normally; the continuation calls stay
               // outside the try so their own exceptions are not caught here.
-              if ((object)error == null) {
+              if (error == null) {
                 return FSharpFunc<T, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Cont, result, point);
               } else {
                 return FSharpFunc<Exception, global::Simulation.Qualeto.Point>.InvokeFast<__B__>(contParams.Aux.ECont, error, point);
@@ -545,7 +545,7 @@ namespace QualetoInterop {
 
           public override global::Simulation.Qualeto.Eventive<TResult> Invoke(FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<_B_>, global::Simulation.Qualeto.Eventive<T>> source, global::Simulation.Qualeto.Blocks.Transact<_B_> transact)
           {
-            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>((FSharpFunc<global::Simulation.Qualeto.Point, FSharpFunc<T, TResult>>)new ClosureFactory.DynamicsPointInvoker<T, TResult>(this.DynamicsFunc)), source.Invoke(transact));
+            return global::Simulation.Qualeto.EventiveModule.Ap<T, TResult>(new global::Simulation.Qualeto.Eventive<FSharpFunc<T, TResult>>(new ClosureFactory.DynamicsPointInvoker<T, TResult>(this.DynamicsFunc)), source.Invoke(transact));
           }
         }
 

@@ -418,25 +418,13 @@ namespace QualetoInterop
               Block<Transact<
               global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, Block<Transact<
               global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>>((FSharpFunc<Boxed<Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>>, Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>>)BlockUnwrapper.Instance, global::Simulation.Qualeto.SimulationModule
+              global::Microsoft.FSharp.Core.Unit>>>(BlockUnwrapper.Instance, global::Simulation.Qualeto.SimulationModule
               .Map<Cell<Block<Transact<
               global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
               global::Microsoft.FSharp.Core.Unit>>, Boxed<Block<Transact<
               global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, Block<Transact<
               global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>>>((FSharpFunc<
-              Cell<Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>, Boxed<Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, Block<Transact<
-              global::Microsoft.FSharp.Collections.FSharpMap<string, object>>,
-              global::Microsoft.FSharp.Core.Unit>>>>)BlockWrapper.Instance, source));
+              global::Microsoft.FSharp.Core.Unit>>>>(BlockWrapper.Instance, source));
             // The starter runs the unwrapped simulation as a cancellable process, which gives a
             // block that takes transacts and yields unit.
             Block<Transact<

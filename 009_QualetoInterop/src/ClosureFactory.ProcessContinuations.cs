@@ -28,7 +28,7 @@ namespace QualetoInterop {
           contParams.Aux.Id.DeactivateCancellation();
           // The cancellation flag is cleared before the cancel continuation runs, so anything
           // reached from CCont sees it already cleared. The rest of the step is skipped entirely.
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           global::Simulation.Qualeto.Proc<T0> initial, process;
           initial = default(global::Simulation.Qualeto.Proc<T0>);
@@ -137,7 +137,7 @@ namespace QualetoInterop {
         // condition.
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> continuation;
           continuation = new global::QualetoInterop.ClosureFactory.ConditionContinuation<T0>(this.First, this.Second, this.Input, procId, contParams);
@@ -173,7 +173,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           global::Simulation.Qualeto.Run run;
           run = point.Run;
@@ -257,7 +257,7 @@ namespace QualetoInterop {
           global::Simulation.Qualeto.Point point = args.Item3;
           if (contParams.Aux.Id.CancellationActivated) {
             contParams.Aux.Id.DeactivateCancellation();
-            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
           }
           // The process gives the outcome; the continuation applies it to the transaction.
           global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> nextParams = new global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.TransactContinuation<T0>(this.Input, procId, contParams), contParams.Aux);
@@ -287,7 +287,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> continuation;
           continuation = contParams.Cont;
@@ -339,7 +339,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           Microsoft.FSharp.Core.FSharpFunc<T0, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> continuation;
           continuation = new global::QualetoInterop.ClosureFactory.ValueClosure<T0>(procId, contParams);
@@ -370,7 +370,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           global::Simulation.Qualeto.Run run;
           run = point.Run;
@@ -450,7 +450,7 @@ namespace QualetoInterop {
           global::Simulation.Qualeto.Point point = args.Item3;
           if (contParams.Aux.Id.CancellationActivated) {
             contParams.Aux.Id.DeactivateCancellation();
-            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+            return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
           }
           // The process gives the outcome; the continuation applies it to the transaction.
           global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>> nextParams = new global::Simulation.Qualeto.ContParams<global::QualetoInterop.Cell<T0>>(new global::QualetoInterop.ClosureFactory.ResultContinuation<T0>(this.Input, procId, contParams), contParams.Aux);
@@ -475,7 +475,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           global::Microsoft.FSharp.Core.FSharpFunc<T0, global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> continuation;
           continuation = contParams.Cont;
@@ -526,7 +526,7 @@ namespace QualetoInterop {
         point = args.Item3;
         if (contParams.Aux.Id.CancellationActivated) {
           contParams.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<Unit, global::Simulation.Qualeto.Point>.InvokeFast<Unit>(contParams.Aux.CCont, null, point);
         } else {
           Microsoft.FSharp.Core.FSharpFunc<T0, Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> continuation;
           continuation = new global::QualetoInterop.ClosureFactory.ValueCapture<T0>(procId, contParams);

@@ -15,7 +15,7 @@ public static partial class ClosureFactory
         // The flag is cleared before the cancellation continuation runs, so the same request is
         // not handled a second time by a later step.
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -69,7 +69,7 @@ public static partial class ClosureFactory
       // closure is built. The second operand comes from the producer applied to this transact.
       // Combiner receives the arguments in that order: the sampled value first, then the produced
       // one.
-      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, new global::Simulation.Qualeto.Eventive<T0>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, T0>) new ClosureFactory.PointEvaluator<T0>(this.Source)), this.Producer.Invoke(transact));
+      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, new global::Simulation.Qualeto.Eventive<T0>(new ClosureFactory.PointEvaluator<T0>(this.Source)), this.Producer.Invoke(transact));
     }
   }
 
@@ -116,7 +116,7 @@ public static partial class ClosureFactory
     {
       // This is the same combination as the single-transact case, but the producer receives the
       // pair of transacts. The dynamics value is still the first argument to Combiner.
-      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, new global::Simulation.Qualeto.Eventive<T0>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, T0>) new ClosureFactory.PointSampler<T0>(this.Source)), this.Producer.Invoke(transact));
+      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, new global::Simulation.Qualeto.Eventive<T0>(new ClosureFactory.PointSampler<T0>(this.Source)), this.Producer.Invoke(transact));
     }
   }
 
@@ -164,7 +164,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -198,7 +198,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       // No exception handling is needed here, because nothing is evaluated before the continuation
       // is called.
@@ -230,7 +230,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -264,7 +264,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -313,7 +313,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -347,7 +347,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -396,7 +396,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -429,7 +429,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -476,7 +476,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -510,7 +510,7 @@ public static partial class ClosureFactory
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, (global::Microsoft.FSharp.Core.Unit) null, point);
+        return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(contParams.Aux.CCont, null, point);
       }
       else
       {
@@ -556,7 +556,7 @@ public static partial class ClosureFactory
     {
       // The argument order is reversed from the dynamics bind: the produced value is the first
       // argument to Combiner and the stored constant is the second.
-      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, this.Producer.Invoke(transact), new global::Simulation.Qualeto.Eventive<T1>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, T1>) new ClosureFactory.ConstantPointFunction2<T1>(this.Value)));
+      return global::Simulation.Qualeto.EventiveModule.Lift2<T0, T1, TResult>(this.Combiner, this.Producer.Invoke(transact), new global::Simulation.Qualeto.Eventive<T1>(new ClosureFactory.ConstantPointFunction2<T1>(this.Value)));
     }
   }
 

@@ -22,7 +22,7 @@ namespace QualetoInterop {
                 // stops here and a later step does not see the same request again.
                 if (parameters.Aux.Id.CancellationActivated) {
                     parameters.Aux.Id.DeactivateCancellation();
-                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, point));
+                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point));
                 } else {
                     // The process is built fresh on each call, so every start gets its own state
                     // rather than sharing one from an earlier run.
@@ -144,7 +144,7 @@ namespace QualetoInterop {
                 // runs the body or reaches the continuation that would run the following process.
                 if (parameters.Aux.Id.CancellationActivated) {
                     parameters.Aux.Id.DeactivateCancellation();
-                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, point));
+                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point));
                 } else {
                     // The body yields unit, so its continuation is a unit-typed closure that
                     // carries the following process, id and parameters; once the body finishes,
@@ -312,7 +312,7 @@ namespace QualetoInterop {
                 Simulation.Qualeto.Point point = args.Item3;
                 if (parameters.Aux.Id.CancellationActivated) {
                     parameters.Aux.Id.DeactivateCancellation();
-                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, point));
+                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point));
                 } else {
                     // The result is held in a local and the exception in another so the try block
                     // only builds the process; running it happens after the catch, so an error
@@ -337,7 +337,7 @@ namespace QualetoInterop {
                     error = failure;
                     // A null failure means the read succeeded; only then is the built process run
                     // with the caller's id, parameters and point.
-                    if ((object)error == null) {
+                    if (error == null) {
                         next = created;
                         return next.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId, Simulation.Qualeto.ContParams<T>, Simulation.Qualeto.Point>(id, parameters, point));
                     } else {
@@ -387,7 +387,7 @@ namespace QualetoInterop {
                 // through the cancel continuation without starting the body.
                 if (parameters.Aux.Id.CancellationActivated) {
                     parameters.Aux.Id.DeactivateCancellation();
-                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, point));
+                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point));
                 } else {
                     // Like the bind closure, this wraps the remaining process in a unit
                     // continuation so the body runs first and the process runs only after the body
@@ -414,7 +414,7 @@ namespace QualetoInterop {
                 // never delivers a value to its continuation.
                 if (parameters.Aux.Id.CancellationActivated) {
                     parameters.Aux.Id.DeactivateCancellation();
-                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, point));
+                    return (Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point));
                 } else {
                     // The stored value goes straight to the normal continuation at the current
                     // point, with no delay in simulated time.

@@ -60,14 +60,14 @@ namespace QualetoInterop {
         [System.Runtime.CompilerServices.SpecialName]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         internal object __DebugDisplay() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         /// <summary>
         /// Uses F# structured formatting, so the output follows the shape of the wrapped value
         /// rather than a hand-written layout.
         /// </summary>
         public override string ToString() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string, BlockSourceNode>("%+A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<BlockSourceNode, string>, Microsoft.FSharp.Core.Unit, string, string, BlockSourceNode>("%+A")).Invoke(this);
         }
     }
     /// <summary>
@@ -113,10 +113,10 @@ namespace QualetoInterop {
         [System.Runtime.CompilerServices.SpecialName]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         internal object __DebugDisplay() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Dial, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Dial, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         public override string ToString() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Dial, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string, Dial>("%+A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Dial, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Dial, string>, Microsoft.FSharp.Core.Unit, string, string, Dial>("%+A")).Invoke(this);
         }
     }
     /// <summary>
@@ -163,10 +163,10 @@ namespace QualetoInterop {
         [System.Runtime.CompilerServices.SpecialName]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         internal object __DebugDisplay() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         public override string ToString() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string, Matrix>("%+A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<Matrix, string>, Microsoft.FSharp.Core.Unit, string, string, Matrix>("%+A")).Invoke(this);
         }
     }
     /// <summary>
@@ -212,10 +212,10 @@ namespace QualetoInterop {
         [System.Runtime.CompilerServices.SpecialName]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         internal object __DebugDisplay() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         public override string ToString() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string, AwaitSignal>("%+A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<AwaitSignal, string>, Microsoft.FSharp.Core.Unit, string, string, AwaitSignal>("%+A")).Invoke(this);
         }
     }
     /// <summary>
@@ -297,10 +297,10 @@ namespace QualetoInterop {
         [System.Runtime.CompilerServices.SpecialName]
         [System.Diagnostics.DebuggerNonUserCodeAttribute]
         internal object __DebugDisplay() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
         public override string ToString() {
-            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>>((Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string, HoldingTimeExpr>("%+A")).Invoke(this);
+            return Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<HoldingTimeExpr, string>, Microsoft.FSharp.Core.Unit, string, string, HoldingTimeExpr>("%+A")).Invoke(this);
         }
         /// <summary>
         /// The case-0 subclass. Its field is hidden from the debugger, so the debugger shows it

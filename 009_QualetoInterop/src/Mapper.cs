@@ -119,8 +119,8 @@ namespace QualetoInterop
       // An action definition has no runnable step here. A null FSharpOption is how F# represents
       // None.
       if (!x.IsContinuationStep)
-        return (global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>) null;
-      return global::QualetoInterop.Mapper.TryGetResultSimulation(x, (global::Microsoft.FSharp.Core.Unit) null);
+        return null;
+      return global::QualetoInterop.Mapper.TryGetResultSimulation(x, null);
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ namespace QualetoInterop
     public static global::QualetoInterop.HoldingTimeExpr MemoizeAction(global::QualetoInterop.HoldingTimeExpr x)
     {
       if (!x.IsContinuationStep)
-        return global::QualetoInterop.HoldingTimeExpr.MakeAction(global::QualetoInterop.ArrayOps.MapArray((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>, global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>) Mapper.MemoFn.Instance, ((global::QualetoInterop.HoldingTimeExpr.ActionStep) x).action));
+        return global::QualetoInterop.HoldingTimeExpr.MakeAction(global::QualetoInterop.ArrayOps.MapArray(MemoFn.Instance, ((global::QualetoInterop.HoldingTimeExpr.ActionStep) x).action));
       throw new global::QualetoInterop.NumericException("Expected the action definition.");
     }
 
@@ -149,7 +149,7 @@ namespace QualetoInterop
       global::QualetoInterop.HoldingTimeExpr[] y,
       global::Microsoft.FSharp.Core.Unit z)
     {
-      global::Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr> combine = global::Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr>.Adapt((global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::Microsoft.FSharp.Core.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr>>) Mapper.CombineActionFn.Instance);
+      global::Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr> combine = global::Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr, global::QualetoInterop.HoldingTimeExpr>.Adapt(CombineActionFn.Instance);
       // Reduce throws ArgumentException when y is empty, so callers must pass at least one
       // element. CombineActions returns its left argument whenever both kinds match and throws
       // otherwise. The result is therefore simply y[0] once every element is known to share its
@@ -185,31 +185,31 @@ namespace QualetoInterop
     internal static global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>
       EmptySimulation(global::Microsoft.FSharp.Core.Unit x)
     {
-      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) Mapper.EmptyRunFn.Instance);
+      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(EmptyRunFn.Instance);
     }
 
     internal static global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>
       NoopSimulation(global::Microsoft.FSharp.Core.Unit x)
     {
-      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) Mapper.IdleRunFn.Instance);
+      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(IdleRunFn.Instance);
     }
 
     internal static global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>
       PassiveSimulation(global::Microsoft.FSharp.Core.Unit x)
     {
-      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) Mapper.ResetRunFn.Instance);
+      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(ResetRunFn.Instance);
     }
 
     internal static global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>
       ClearSimulation(global::Microsoft.FSharp.Core.Unit x)
     {
-      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) Mapper.NoopRunFn.Instance);
+      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(NoopRunFn.Instance);
     }
 
     internal static global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>
       ReleaseSimulation(global::Microsoft.FSharp.Core.Unit x)
     {
-      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) Mapper.ClearRunFn.Instance);
+      return new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(ClearRunFn.Instance);
     }
 
     /// <summary>
@@ -228,19 +228,19 @@ namespace QualetoInterop
         // returned simulation runs.
         case global::QualetoInterop.Boxed<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Array1Case array1:
           global::Simulation.Qualeto.Results.Array1<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>> array1Value = array1.array1Value;
-          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) new Mapper.Array1RunFn(array1Value)));
+          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(new Mapper.Array1RunFn(array1Value)));
         case global::QualetoInterop.Boxed<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Array2Case array2:
           global::Simulation.Qualeto.Results.Array2<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>> array2Value = array2.array2Value;
-          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) new Mapper.Array2RunFn(array2Value)));
+          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(new Mapper.Array2RunFn(array2Value)));
         case global::QualetoInterop.Boxed<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Array3Case array3:
           global::Simulation.Qualeto.Results.Array3<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>> array3Value = array3.array3Value;
-          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) new Mapper.Array3RunFn(array3Value)));
+          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(new Mapper.Array3RunFn(array3Value)));
         case global::QualetoInterop.Boxed<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Array4Case array4:
           global::Simulation.Qualeto.Results.Array4<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>> array4Value = array4.array4Value;
-          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) new Mapper.Array4RunFn(array4Value)));
+          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(new Mapper.Array4RunFn(array4Value)));
         case global::QualetoInterop.Boxed<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Array5Case array5:
           global::Simulation.Qualeto.Results.Array5<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>> array5Value = array5.array5Value;
-          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>((global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Run, global::Microsoft.FSharp.Core.Unit>) new Mapper.Array5RunFn(array5Value)));
+          return global::Microsoft.FSharp.Core.FSharpOption<global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>>.Some(new global::Simulation.Qualeto.Simulation<global::Microsoft.FSharp.Core.Unit>(new Mapper.Array5RunFn(array5Value)));
         // Any case other than Array1 to Array5 is cast to ScalarCase, and its stored simulation is
         // returned as is. Another case would raise InvalidCastException.
         default:
@@ -293,7 +293,7 @@ namespace QualetoInterop
       {
         // SequenceSimulations is called again on every run, so each run sequences the captured
         // array afresh instead of reusing a prebuilt simulation.
-        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array1Source, (global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array1Source, null).Invoke.Invoke(x);
       }
     }
 
@@ -313,7 +313,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return (global::Microsoft.FSharp.Core.Unit) null;
+        return null;
       }
 
       /// <summary>
@@ -343,7 +343,7 @@ namespace QualetoInterop
       {
         // FirstAction has to run first, and its own result is discarded.
         this.FirstAction.Invoke.Invoke(x);
-        return global::QualetoInterop.Mapper.EmptySimulation((global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.EmptySimulation(null).Invoke.Invoke(x);
       }
     }
 
@@ -362,7 +362,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array2Source, (global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array2Source, null).Invoke.Invoke(x);
       }
     }
 
@@ -378,7 +378,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return (global::Microsoft.FSharp.Core.Unit) null;
+        return null;
       }
 
       internal static readonly Mapper.IdleRunFn Instance = new Mapper.IdleRunFn();
@@ -405,7 +405,7 @@ namespace QualetoInterop
         global::Simulation.Qualeto.Run x)
       {
         this.FirstSimulation.Invoke.Invoke(x);
-        return global::QualetoInterop.Mapper.NoopSimulation((global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.NoopSimulation(null).Invoke.Invoke(x);
       }
     }
 
@@ -424,7 +424,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array3Source, (global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array3Source, null).Invoke.Invoke(x);
       }
     }
 
@@ -440,7 +440,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return (global::Microsoft.FSharp.Core.Unit) null;
+        return null;
       }
 
       internal static readonly Mapper.ResetRunFn Instance = new Mapper.ResetRunFn();
@@ -462,7 +462,7 @@ namespace QualetoInterop
         global::Simulation.Qualeto.Run x)
       {
         this.SecondSimulation.Invoke.Invoke(x);
-        return global::QualetoInterop.Mapper.PassiveSimulation((global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.PassiveSimulation(null).Invoke.Invoke(x);
       }
     }
 
@@ -481,7 +481,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array4Source, (global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array4Source, null).Invoke.Invoke(x);
       }
     }
 
@@ -497,7 +497,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return (global::Microsoft.FSharp.Core.Unit) null;
+        return null;
       }
 
       internal static readonly Mapper.NoopRunFn Instance = new Mapper.NoopRunFn();
@@ -519,7 +519,7 @@ namespace QualetoInterop
         global::Simulation.Qualeto.Run x)
       {
         this.ThirdSimulation.Invoke.Invoke(x);
-        return global::QualetoInterop.Mapper.ClearSimulation((global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.ClearSimulation(null).Invoke.Invoke(x);
       }
     }
 
@@ -538,7 +538,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array5Source, (global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.SequenceSimulations(this.Array5Source, null).Invoke.Invoke(x);
       }
     }
 
@@ -554,7 +554,7 @@ namespace QualetoInterop
       public override global::Microsoft.FSharp.Core.Unit Invoke(
         global::Simulation.Qualeto.Run x)
       {
-        return (global::Microsoft.FSharp.Core.Unit) null;
+        return null;
       }
 
       internal static readonly Mapper.ClearRunFn Instance = new Mapper.ClearRunFn();
@@ -576,7 +576,7 @@ namespace QualetoInterop
         global::Simulation.Qualeto.Run x)
       {
         this.FourthSimulation.Invoke.Invoke(x);
-        return global::QualetoInterop.Mapper.ReleaseSimulation((global::Microsoft.FSharp.Core.Unit) null).Invoke.Invoke(x);
+        return global::QualetoInterop.Mapper.ReleaseSimulation(null).Invoke.Invoke(x);
       }
     }
 

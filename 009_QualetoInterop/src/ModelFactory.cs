@@ -1473,7 +1473,7 @@ namespace QualetoInterop
             OptimizedClosures.FSharpFunc<BlockHandle, BlockHandle, BlockHandle> combine = OptimizedClosures.FSharpFunc<BlockHandle, BlockHandle, BlockHandle>.Adapt(CombineStatesFunc.Instance);
             // The parameter name "array" and the F# error string match the messages F# array
             // functions raise, so callers see the same errors they would get from Array.reduce.
-            if ((object)items == null)
+            if (items == null)
             {
                 throw new ArgumentNullException("array");
             }
@@ -1731,7 +1731,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateQueueState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateQueueState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -1794,7 +1794,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateFacilityState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateFacilityState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -1855,7 +1855,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateIntState(this.Count, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateIntState(this.Count, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -1908,7 +1908,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateStorageState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateStorageState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -1963,7 +1963,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateMatchChainState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateMatchChainState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -2018,7 +2018,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTransactCounterState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTransactCounterState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -2073,7 +2073,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateLinkChainState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateLinkChainState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -2128,7 +2128,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateRefIntState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateRefIntState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -2183,7 +2183,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateRefDoubleState((Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateRefDoubleState(null);
                 return simulation.Invoke.Invoke(run);
             }
 
@@ -2244,7 +2244,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateCountState(this.Count, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateCountState(this.Count, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -2303,7 +2303,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateDoubleState(this.Amount, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateDoubleState(this.Amount, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -2363,7 +2363,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateSamplingState(this.Stats, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateSamplingState(this.Stats, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -2419,7 +2419,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateSamplingState(this.Stats, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateSamplingState(this.Stats, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -2478,7 +2478,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTimingState(this.Stats, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTimingState(this.Stats, null);
                 return simulation.Invoke.Invoke(run);
             }
         }
@@ -2534,7 +2534,7 @@ namespace QualetoInterop
 
             public override BlockHandle Invoke(Simulation.Qualeto.Run run)
             {
-                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTimingState(this.Stats, (Unit)null);
+                Simulation.Qualeto.Simulation<BlockHandle> simulation = ModelFactory.CreateTimingState(this.Stats, null);
                 return simulation.Invoke.Invoke(run);
             }
         }

@@ -30,7 +30,7 @@ namespace QualetoInterop
                     // Exceptions thrown from non-CLS code arrive as RuntimeWrappedException;
                     // unwrapping here makes the error continuation receive the object that was
                     // actually thrown, not the wrapper.
-                    object bn = (!(bo is RuntimeWrappedException)) ? ((object)bo) : ((RuntimeWrappedException)bo).WrappedException;
+                    object bn = (!(bo is RuntimeWrappedException)) ? bo : ((RuntimeWrappedException)bo).WrappedException;
                     bm = (Exception)bn;
                     bl = bm;
                 }
@@ -38,7 +38,7 @@ namespace QualetoInterop
                 // The process is invoked only after the try block ends, so an exception raised
                 // inside the started process is never caught here and routed a second time to the
                 // error continuation.
-                if ((object)bm == null)
+                if (bm == null)
                 {
                     bk = bj;
                     return bk.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(ProcId, ContParams, bi));
@@ -77,7 +77,7 @@ namespace QualetoInterop
                 if (bj.Aux.Id.CancellationActivated)
                 {
                     bj.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, (Unit)null, bk);
+                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, null, bk);
                 }
                 // The body runs with unit parameters that share the caller's auxiliary
                 // continuations, so cancel and error from the body reach the outer process; only
@@ -115,7 +115,7 @@ namespace QualetoInterop
                 if (bk.Aux.Id.CancellationActivated)
                 {
                     bk.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(bk.Aux.CCont, (Unit)null, bl);
+                    return FSharpFunc<Unit, Point>.InvokeFast(bk.Aux.CCont, null, bl);
                 }
                 // A new chain process is built for every transaction, so the same runner can serve
                 // many transactions without sharing per-transaction state.
@@ -174,7 +174,7 @@ namespace QualetoInterop
                 if (bj.Aux.Id.CancellationActivated)
                 {
                     bj.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, (Unit)null, bk);
+                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, null, bk);
                 }
                 Proc<Transact<FSharpMap<string, object>>> bl, bm = default;
                 bl = bm;
@@ -190,12 +190,12 @@ namespace QualetoInterop
                 }
                 catch (Exception br)
                 {
-                    object bq = (!(br is RuntimeWrappedException)) ? ((object)br) : ((RuntimeWrappedException)br).WrappedException;
+                    object bq = (!(br is RuntimeWrappedException)) ? br : ((RuntimeWrappedException)br).WrappedException;
                     bp = (Exception)bq;
                     bn = bp;
                 }
                 bp = bn;
-                if ((object)bp == null)
+                if (bp == null)
                 {
                     bm = bl;
                     return bm.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(bi, bj, bk));
@@ -225,7 +225,7 @@ namespace QualetoInterop
                 if (bi.Aux.Id.CancellationActivated)
                 {
                     bi.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(bi.Aux.CCont, (Unit)null, bj);
+                    return FSharpFunc<Unit, Point>.InvokeFast(bi.Aux.CCont, null, bj);
                 }
                 // The model is evaluated against the Run of the current point, so it shares the
                 // same simulation run as the caller.
@@ -238,12 +238,12 @@ namespace QualetoInterop
                 }
                 catch (Exception bp)
                 {
-                    object bo = (!(bp is RuntimeWrappedException)) ? ((object)bp) : ((RuntimeWrappedException)bp).WrappedException;
+                    object bo = (!(bp is RuntimeWrappedException)) ? bp : ((RuntimeWrappedException)bp).WrappedException;
                     bn = (Exception)bo;
                     bm = bn;
                 }
                 bn = bm;
-                if ((object)bn == null)
+                if (bn == null)
                 {
                     // The normal continuation is called outside the try, so a failure further
                     // along is not reported twice through ECont.
@@ -297,12 +297,12 @@ namespace QualetoInterop
                 }
                 catch (Exception ex)
                 {
-                    object wrapped = (!(ex is RuntimeWrappedException)) ? ((object)ex) : ((RuntimeWrappedException)ex).WrappedException;
+                    object wrapped = (!(ex is RuntimeWrappedException)) ? ex : ((RuntimeWrappedException)ex).WrappedException;
                     failure = (Exception)wrapped;
                     bl = failure;
                 }
                 failure = bl;
-                if ((object)failure == null)
+                if (failure == null)
                 {
                     bk = bj;
                     // Continues under the ProcId and continuation captured when DataProcessStarter
@@ -338,7 +338,7 @@ namespace QualetoInterop
                 if (bj.Aux.Id.CancellationActivated)
                 {
                     bj.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, (Unit)null, bk);
+                    return FSharpFunc<Unit, Point>.InvokeFast(bj.Aux.CCont, null, bk);
                 }
                 // The arrival handler keeps the current ProcId and parameters so that, once the
                 // process reference exists, the transaction process resumes where it paused.
@@ -372,7 +372,7 @@ namespace QualetoInterop
                 if (cont.Aux.Id.CancellationActivated)
                 {
                     cont.Aux.Id.DeactivateCancellation();
-                    return FSharpFunc<Unit, Point>.InvokeFast(cont.Aux.CCont, (Unit)null, point);
+                    return FSharpFunc<Unit, Point>.InvokeFast(cont.Aux.CCont, null, point);
                 }
                 // Zero is only a placeholder; when evaluation throws, it is never passed on,
                 // because control goes to ECont instead.
@@ -384,10 +384,10 @@ namespace QualetoInterop
                 }
                 catch (Exception ex)
                 {
-                    object wrapped = (!(ex is RuntimeWrappedException)) ? ((object)ex) : ((RuntimeWrappedException)ex).WrappedException;
+                    object wrapped = (!(ex is RuntimeWrappedException)) ? ex : ((RuntimeWrappedException)ex).WrappedException;
                     caught = (Exception)wrapped;
                 }
-                if ((object)caught == null)
+                if (caught == null)
                 {
                     return FSharpFunc<int, Point>.InvokeFast(cont.Cont, value, point);
                 }

@@ -47,7 +47,7 @@ public static partial class ProcessBuilders
             // error is null exactly when the try block finished without throwing. This null check
             // is the only thing that chooses between the normal path and the error path.
             caught = error;
-            if ((object)caught == null) {
+            if (caught == null) {
                 next = proc;
                 // The same pid and cont are passed on, so the next step shares this process's
                 // cancellation state and error handling.
@@ -101,7 +101,7 @@ public static partial class ProcessBuilders
                 error = caught;
             }
             caught = error;
-            if ((object)caught == null) {
+            if (caught == null) {
                 return Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(cont.Cont, result, point);
             }
             return Microsoft.FSharp.Core.FSharpFunc<System.Exception, Simulation.Qualeto.Point>.InvokeFast<Microsoft.FSharp.Core.Unit>(cont.Aux.ECont, caught, point);
@@ -185,7 +185,7 @@ public static partial class ProcessBuilders
                 error = caught;
             }
             caught = error;
-            if ((object)caught == null) {
+            if (caught == null) {
                 next = proc;
                 return next.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId,
                         Simulation.Qualeto.ContParams<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>,
@@ -332,7 +332,7 @@ public static partial class ProcessBuilders
                 error = caught;
             }
             caught = error;
-            if ((object)caught == null) {
+            if (caught == null) {
                 next = proc;
                 return next.Invoke.Invoke(new System.Tuple<Simulation.Qualeto.ProcId,
                         Simulation.Qualeto.ContParams<Simulation.Qualeto.Blocks.Transact<Microsoft.FSharp.Collections.FSharpMap<string, object>>>,

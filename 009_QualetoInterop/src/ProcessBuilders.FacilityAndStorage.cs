@@ -96,7 +96,7 @@ namespace QualetoInterop
           var error =
             ex is System.Runtime.CompilerServices.RuntimeWrappedException wex
               ? (Exception)wex.WrappedException
-              : (Exception)ex;
+              : ex;
           return FSharpFunc<Exception, Point>.InvokeFast<Unit>(cont.Aux.ECont, error, point);
         }
         return FSharpFunc<Unit, Point>.InvokeFast<Unit>(cont.Cont, result, point);
@@ -170,7 +170,7 @@ namespace QualetoInterop
           var error =
             ex is System.Runtime.CompilerServices.RuntimeWrappedException wex
               ? (Exception)wex.WrappedException
-              : (Exception)ex;
+              : ex;
           return FSharpFunc<Exception, Point>.InvokeFast<Unit>(this.Params.Aux.ECont, error, point);
         }
         return result.Invoke.Invoke(new Tuple<ProcId, ContParams<T>, Point>(this.ProcId, this.Params, point));
@@ -366,7 +366,7 @@ namespace QualetoInterop
           var error =
             ex is System.Runtime.CompilerServices.RuntimeWrappedException wex
               ? (Exception)wex.WrappedException
-              : (Exception)ex;
+              : ex;
           return FSharpFunc<Exception, Point>.InvokeFast<Unit>(cont.Aux.ECont, error, point);
         }
         // Invoked outside the try so that a failure inside the storage process reports through its

@@ -45,7 +45,7 @@ public static partial class ProcessBuilders
         // Consume the pending cancellation so it is handled once, then leave through the
         // cancellation continuation instead of running the condition.
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       // The continuation receives the condition result and passes it to PreemptionHandler together
       // with the original flag, the facility and the alternative block.
@@ -108,7 +108,7 @@ public static partial class ProcessBuilders
       }
       // The proc only runs when building it raised nothing. Running it outside the try means
       // exceptions from inside the proc are not caught here a second time.
-      if ((object)(error = caught) == null)
+      if ((error = caught) == null)
       {
         readyProc = proc;
         return readyProc.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(procId, contParams, point));
@@ -152,7 +152,7 @@ public static partial class ProcessBuilders
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       // Chains the next stage: the bool from nextProc becomes the flag that
       // FacilityRunContinuation passes on.
@@ -178,7 +178,7 @@ public static partial class ProcessBuilders
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       // Passes the transact on unchanged to the normal continuation. This is the identity step
       // once cancellation has been ruled out.
@@ -208,7 +208,7 @@ public static partial class ProcessBuilders
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       // A new SeizeIf process is built for each transact, so the facility and both blocks are
       // shared by every transact that passes through.
@@ -242,7 +242,7 @@ public static partial class ProcessBuilders
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       Proc<Transact<FSharpMap<string, object>>> proc, readyProc = default(Proc<Transact<FSharpMap<string, object>>>);
       proc = readyProc;
@@ -264,7 +264,7 @@ public static partial class ProcessBuilders
         error = ex;
         caught = error;
       }
-      if ((object)(error = caught) == null)
+      if ((error = caught) == null)
       {
         readyProc = proc;
         return readyProc.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(procId, contParams, point));
@@ -290,7 +290,7 @@ public static partial class ProcessBuilders
       if (contParams.Aux.Id.CancellationActivated)
       {
         contParams.Aux.Id.DeactivateCancellation();
-        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, (Unit)null, point);
+        return FSharpFunc<Unit, Point>.InvokeFast(contParams.Aux.CCont, null, point);
       }
       Proc<Transact<FSharpMap<string, object>>> proc, readyProc = default(Proc<Transact<FSharpMap<string, object>>>);
       proc = readyProc;
@@ -306,7 +306,7 @@ public static partial class ProcessBuilders
         error = ex;
         caught = error;
       }
-      if ((object)(error = caught) == null)
+      if ((error = caught) == null)
       {
         readyProc = proc;
         return readyProc.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(procId, contParams, point));
@@ -347,7 +347,7 @@ public static partial class ProcessBuilders
         error = ex;
         caught = error;
       }
-      if ((object)(error = caught) == null)
+      if ((error = caught) == null)
       {
         readyProc = current;
         // Runs the stored proc with the procId and contParams captured at construction, not with

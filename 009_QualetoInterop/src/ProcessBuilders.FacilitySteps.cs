@@ -88,7 +88,7 @@ public static partial class ProcessBuilders
 			// is never invoked from inside the try. An exception raised further along the chain is
 			// therefore not caught here and reported against this step.
 			error = failure;
-			if ((object)error == null)
+			if (error == null)
 			{
 				return item.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(ProcessId, Continuation, point));
 			}
@@ -181,7 +181,7 @@ public static partial class ProcessBuilders
 				failure = error;
 			}
 			error = failure;
-			if ((object)error == null)
+			if (error == null)
 			{
 				return item.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(ProcessId, Continuation, point));
 			}
@@ -290,7 +290,7 @@ public static partial class ProcessBuilders
 				failure = error;
 			}
 			error = failure;
-			if ((object)error == null)
+			if (error == null)
 			{
 				return FSharpFunc<Unit, Point>.InvokeFast<Unit>(cont.Cont, result, point);
 			}
@@ -361,7 +361,7 @@ public static partial class ProcessBuilders
 				failure = error;
 			}
 			error = failure;
-			if ((object)error == null)
+			if (error == null)
 			{
 				return item.Invoke.Invoke(new Tuple<ProcId, ContParams<Transact<FSharpMap<string, object>>>, Point>(ProcessId, Continuation, point));
 			}

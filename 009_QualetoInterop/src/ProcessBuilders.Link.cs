@@ -24,7 +24,7 @@ namespace QualetoInterop {
           resumptionAux.Aux.Id.DeactivateCancellation();
           // Unit is represented by null in F#, so null is the value passed to the cancel
           // continuation.
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         // Both slots start as null. r only gets a value if construction below succeeds.
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<FSharpMap<string, object?>>> r, r2 = default(global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<FSharpMap<string, object?>>>);
@@ -47,7 +47,7 @@ namespace QualetoInterop {
         r2 = r;
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<FSharpMap<string, object?>>> obj3;
         // A null p3 means construction succeeded, so r2 holds a usable process.
-        if ((object)p3 == null)
+        if (p3 == null)
         {
           obj3 = r2;
           // The process runs with the same process id, continuation parameters and point that this
@@ -90,7 +90,7 @@ namespace QualetoInterop {
         // MatchTransactProc.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<FSharpMap<string, object?>>> arg_74_0 = ProcessBuilders.MatchTransactProc(Chain, y);
         // Control passes straight into the built process. Its continuation receives the transact
@@ -132,7 +132,7 @@ namespace QualetoInterop {
         // unchanged.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         // A new link process is built for every transact. Model and Links are shared across all of
         // them.
@@ -190,7 +190,7 @@ namespace QualetoInterop {
         // link.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>> r, r2 = default(global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>>);
         r = r2;
@@ -211,7 +211,7 @@ namespace QualetoInterop {
         }
         r2 = r;
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>> obj2;
-        if ((object)p3 == null)
+        if (p3 == null)
         {
           obj2 = r2;
           // Runs the composed step under the caller's id, continuations and point. The caller
@@ -244,7 +244,7 @@ namespace QualetoInterop {
         // A cancelled process does not evaluate Model at all.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p);
         }
         // Model is a function of the run, so it is evaluated against the run that owns the current
         // point.
@@ -263,7 +263,7 @@ namespace QualetoInterop {
         }
         // p2 is null only when Model returned normally.
         ex = p2;
-        if ((object)ex == null) {
+        if (ex == null) {
           // The continuation is called outside the try. An exception thrown by later steps is
           // therefore not caught here and not sent to ECont a second time.
           return FSharpFunc<global::QualetoInterop.ProcessRef, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Cont, processRef, p);
@@ -314,7 +314,7 @@ namespace QualetoInterop {
           catch (global::System.Exception ex) {
             p3 = (ex is RuntimeWrappedException) ? (global::System.Exception)((RuntimeWrappedException)(object)ex).WrappedException : ex;
           }
-          if ((object)p3 == null) {
+          if (p3 == null) {
             return r.Invoke.Invoke(new global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<T0>>, global::Simulation.Qualeto.Point>(ProcessId, ContinuationParams, p));
           }
           return FSharpFunc<System.Exception, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(ContinuationParams.Aux.ECont, p3, p);
@@ -348,7 +348,7 @@ namespace QualetoInterop {
         // that built it.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         // The continuation records the current process id and the original continuation
         // parameters, so the link can resume the outer process later.
@@ -383,7 +383,7 @@ namespace QualetoInterop {
         // A cancelled process skips the action entirely, so its side effects do not happen.
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p);
         }
         Microsoft.FSharp.Core.Unit unit = null;
         global::System.Exception p2 = default(global::System.Exception), ex;
@@ -397,7 +397,7 @@ namespace QualetoInterop {
           p2 = ex;
         }
         ex = p2;
-        if ((object)ex == null) {
+        if (ex == null) {
           // The continuation is called outside the try, so an exception thrown further down is not
           // handled here as a failure of the action.
           return FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Cont, unit, p);
@@ -424,7 +424,7 @@ namespace QualetoInterop {
         global::Simulation.Qualeto.Point p = args.Item3;
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p);
         }
         // Resumes right away with the stored transact, at the same point and with no time passing.
         return FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<T0>, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Cont, Input, p);
@@ -480,7 +480,7 @@ namespace QualetoInterop {
         global::Simulation.Qualeto.Point p2 = args.Item3;
         if (resumptionAux.Aux.Id.CancellationActivated) {
           resumptionAux.Aux.Id.DeactivateCancellation();
-          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, (Microsoft.FSharp.Core.Unit)null, p2);
+          return FSharpFunc<Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(resumptionAux.Aux.CCont, null, p2);
         }
         // This captures the current process id and the outer parameters, so returning Input
         // resumes the original caller.

@@ -22,7 +22,7 @@ public static partial class ProcessBuilders
                 bi.Aux.Id.DeactivateCancellation();
                 // Cancellation ends this step through CCont alone. Neither Cont nor ECont is
                 // called on this path.
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bi.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bj);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bi.Aux.CCont, null, bj);
             }
             global::Simulation.Qualeto.Run bk = bj.Run;
             global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit> bl, bm;
@@ -49,7 +49,7 @@ public static partial class ProcessBuilders
             // The error is kept in a local rather than handled inside the catch, so the
             // continuation calls below run outside the try block.
             bo = bn;
-            if ((object)bo == null)
+            if (bo == null)
             {
                 // The success path passes the built block on unchanged; nothing in this method
                 // inspects it.
@@ -122,7 +122,7 @@ public static partial class ProcessBuilders
                 bl = bm;
             }
             bm = bl;
-            if ((object)bm == null)
+            if (bm == null)
             {
                 bk = bj;
                 // Runs under the caller's ProcessId and Continuation, so the split finishes as
@@ -171,7 +171,7 @@ public static partial class ProcessBuilders
             if (bj.Aux.Id.CancellationActivated)
             {
                 bj.Aux.Id.DeactivateCancellation();
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bk);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, null, bk);
             }
             // The split closure captures this invocation's process id and continuation. That way
             // the split's result and errors go back to the same caller.
@@ -225,10 +225,10 @@ public static partial class ProcessBuilders
             {
                 // The simulation body is wrapped in a Proc so it can run inside the current
                 // process, and its block becomes the split target.
-                bm = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>>((global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit>)new global::QualetoInterop.ProcessBuilders.SimulationHolder(this.SimulationBody));
+                bm = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Microsoft.FSharp.Core.Unit>>(new global::QualetoInterop.ProcessBuilders.SimulationHolder(this.SimulationBody));
                 // Both Procs are built before anything runs, so a constructor failure is sent to
                 // ECont with no partial side effects.
-                bj = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>((global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit>)new global::QualetoInterop.ProcessBuilders.ProcessBodyContinuation(this.Payload, bh, bm));
+                bj = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>(new global::QualetoInterop.ProcessBuilders.ProcessBodyContinuation(this.Payload, bh, bm));
             }
             catch (global::System.Exception bp)
             {
@@ -237,7 +237,7 @@ public static partial class ProcessBuilders
                 bl = bn;
             }
             bn = bl;
-            if ((object)bn == null)
+            if (bn == null)
             {
                 bk = bj;
                 // Success runs the assembled chain under the captured id and continuation at the
@@ -280,7 +280,7 @@ public static partial class ProcessBuilders
             if (bj.Aux.Id.CancellationActivated)
             {
                 bj.Aux.Id.DeactivateCancellation();
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bk);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, null, bk);
             }
             global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> bl = new global::QualetoInterop.ProcessBuilders.SplitProcessClosure(this.SimulationBody, this.Payload, bi, bj);
             // Shares bj.Aux so cancelling the count process also affects the later split stages.
@@ -305,7 +305,7 @@ public static partial class ProcessBuilders
         {
             // Each call makes a new invoker bound to the given inner block; the instance holds no
             // state of its own.
-            return new global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>((global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit>)new global::QualetoInterop.ProcessBuilders.TransactProcessInvoker(bh));
+            return new global::Simulation.Qualeto.Blocks.Block<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>(new global::QualetoInterop.ProcessBuilders.TransactProcessInvoker(bh));
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ public static partial class ProcessBuilders
             if (bk.Aux.Id.CancellationActivated)
             {
                 bk.Aux.Id.DeactivateCancellation();
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bk.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bl);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bk.Aux.CCont, null, bl);
             }
             global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>> bm = global::QualetoInterop.ProcessBuilders.RunCountBlock(this.InnerBlock, bi);
             // The Proc from RunCountBlock runs with the caller's id and ContParams, so its result
@@ -377,7 +377,7 @@ public static partial class ProcessBuilders
             if (bj.Aux.Id.CancellationActivated)
             {
                 bj.Aux.Id.DeactivateCancellation();
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bk);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bj.Aux.CCont, null, bk);
             }
             global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>> bl, bm;
         
@@ -392,7 +392,7 @@ public static partial class ProcessBuilders
                 bo = global::Simulation.Qualeto.Blocks.BlockModule.Run<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, int>(this.Payload, this.InnerBlock);
                 // IntProcessStep gets the same Payload, so after the int step the original
                 // transact is what moves downstream.
-                bl = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>((global::Microsoft.FSharp.Core.FSharpFunc<global::System.Tuple<global::Simulation.Qualeto.ProcId, global::Simulation.Qualeto.ContParams<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>, global::Simulation.Qualeto.Point>, global::Microsoft.FSharp.Core.Unit>)new global::QualetoInterop.ProcessBuilders.IntProcessStep(this.Payload, bo));
+                bl = new global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>>(new global::QualetoInterop.ProcessBuilders.IntProcessStep(this.Payload, bo));
             }
             catch (global::System.Exception bq)
             {
@@ -401,7 +401,7 @@ public static partial class ProcessBuilders
                 bn = bp;
             }
             bp = bn;
-            if ((object)bp == null)
+            if (bp == null)
             {
                 bm = bl;
                 // Runs with the caller's id and continuation, with no new process started.
@@ -438,7 +438,7 @@ public static partial class ProcessBuilders
             if (bi.Aux.Id.CancellationActivated)
             {
                 bi.Aux.Id.DeactivateCancellation();
-                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bi.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, bj);
+                return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bi.Aux.CCont, null, bj);
             }
             // Always emits the captured Payload. Whatever the previous step produced is discarded.
             return global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Blocks.Transact<global::Microsoft.FSharp.Collections.FSharpMap<string, object>>, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(bi.Cont, this.Payload, bj);

@@ -21,7 +21,7 @@ namespace QualetoInterop
           // A cancelled process must not run its step. The flag is cleared first so the
           // cancellation is handled once, and control goes to the cancel continuation with a unit
           // value instead of the normal continuation.
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         global::Microsoft.FSharp.Core.Unit result = null;
         global::System.Exception error = null;
@@ -75,7 +75,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         else
         {
@@ -155,7 +155,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         // The inner process gets new ContParams that share the outer Aux. Cancellation, error and
         // cancel continuations therefore stay those of the outer process; only the success path is
@@ -250,7 +250,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::Simulation.Qualeto.Point, global::Microsoft.FSharp.Core.Unit>> resume = new global::QualetoInterop.ProcessBuilders.UnlinkClosure(this.Chain, this.Payload, this.Target, pid, parameters);
         // The int continuation shares the outer Aux, just as in NestedProcRunner, so a failure or
@@ -285,7 +285,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         // IncrementCounter is called on every invocation, so each transact passing the block
         // builds its own process around the shared Counter.
@@ -331,7 +331,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         global::Simulation.Qualeto.Proc<global::Simulation.Qualeto.Blocks.Transact<T0>> process = null;
         global::System.Exception error = null;
@@ -382,7 +382,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         global::Microsoft.FSharp.Core.Unit result = null;
         global::System.Exception error = null;
@@ -427,7 +427,7 @@ namespace QualetoInterop
         if (parameters.Aux.Id.CancellationActivated)
         {
           parameters.Aux.Id.DeactivateCancellation();
-          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, (global::Microsoft.FSharp.Core.Unit)null, point);
+          return global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Simulation.Qualeto.Point>.InvokeFast<global::Microsoft.FSharp.Core.Unit>(parameters.Aux.CCont, null, point);
         }
         else
         {

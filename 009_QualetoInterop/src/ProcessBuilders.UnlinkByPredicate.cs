@@ -144,7 +144,7 @@ namespace QualetoInterop
 					// F# code can throw objects that do not derive from System.Exception; the
 					// runtime wraps those in RuntimeWrappedException, so the wrapped object is
 					// unwrapped here before it is cast and passed to the error continuation.
-					var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+					var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
 					global::System.Exception bd = (global::System.Exception)tmp;
 					global::System.Exception bc = bd;
 					return global::Microsoft.FSharp.Core.FSharpFunc<
@@ -207,7 +207,7 @@ namespace QualetoInterop
 					}
 					catch (global::System.Exception ex)
 					{
-						var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+						var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
 						global::System.Exception bd = (global::System.Exception)tmp;
 						global::System.Exception bc = bd;
 						return global::Microsoft.FSharp.Core.FSharpFunc<
@@ -288,7 +288,7 @@ namespace QualetoInterop
 				}
 				catch (global::System.Exception ex)
 				{
-					var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+					var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
 					global::System.Exception bd = (global::System.Exception)tmp;
 					global::System.Exception bc = bd;
 					// Errors are sent to the captured outer ECont at point bi, because this
@@ -452,7 +452,7 @@ namespace QualetoInterop
 					}
 					catch (global::System.Exception ex)
 					{
-						var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : (object)ex;
+						var tmp = ex is global::System.Runtime.CompilerServices.RuntimeWrappedException ? ((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
 						global::System.Exception bd = (global::System.Exception)tmp;
 						global::System.Exception bc = bd;
 						return global::Microsoft.FSharp.Core.FSharpFunc<

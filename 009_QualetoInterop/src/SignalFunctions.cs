@@ -77,7 +77,7 @@ public static class SignalFunctions
     /// A signal fired with exponential delays whose mean is given by the specified dynamics.
     public static AwaitSignal FromDynamics(Dynamics<double> mean) =>
         AwaitSignal.Create(Boxed<SignalData>.Create(
-            (SignalData)SignalExtraModule.RandomExponentialMapC(new Eventive<double>(new DynamicsInvoker(mean)))));
+            SignalExtraModule.RandomExponentialMapC(new Eventive<double>(new DynamicsInvoker(mean)))));
 
     /// <summary>
     /// Applies GetElement once per index from position start onward, each step indexing into the

@@ -102,7 +102,7 @@ namespace QualetoInterop
       public override Signal2<T> Invoke(Unit unit)
       {
         // The map is wrapped in a Lazy so it is not built until it is first read.
-        return new Signal2<T>(LazyExtensions.Create<FSharpMap<T, Simulation<Expression>>>((FSharpFunc<Unit, FSharpMap<T, Simulation<Expression>>>) new SimulationCatalog.MapThunk<T>(this.Source, this.Value, this.Simulation, this.Keys, this.LazyState)), this.Source.abq, this.Source.abt, this.Source.a, this.Source.abr);
+        return new Signal2<T>(LazyExtensions.Create<FSharpMap<T, Simulation<Expression>>>(new SimulationCatalog.MapThunk<T>(this.Source, this.Value, this.Simulation, this.Keys, this.LazyState)), this.Source.abq, this.Source.abt, this.Source.a, this.Source.abr);
       }
     }
 
@@ -210,7 +210,7 @@ namespace QualetoInterop
 
       public override Expression Invoke(Run run)
       {
-        Simulation<Expression> simulation = SimulationHelpers.CreateSimulationFromArray<T>(this.Source, this.Values, this.Value, (Unit) null);
+        Simulation<Expression> simulation = SimulationHelpers.CreateSimulationFromArray<T>(this.Source, this.Values, this.Value, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -232,7 +232,7 @@ namespace QualetoInterop
 
       public override Expression Invoke(Run run)
       {
-        Simulation<Expression> simulation = SimulationHelpers.A<T>(this.Value, this.Values, this.Source, (Unit) null);
+        Simulation<Expression> simulation = SimulationHelpers.A<T>(this.Value, this.Values, this.Source, null);
         return simulation.Invoke.Invoke(run);
       }
     }
@@ -290,7 +290,7 @@ namespace QualetoInterop
 
       public override Expression Invoke(Run run)
       {
-        Simulation<Expression> simulation = SimulationHelpers.BuildIndexedSimulation<T>(this.Value, this.Source, this.Values, this.Initial, this.Index, (Unit) null);
+        Simulation<Expression> simulation = SimulationHelpers.BuildIndexedSimulation<T>(this.Value, this.Source, this.Values, this.Initial, this.Index, null);
         return simulation.Invoke.Invoke(run);
       }
     }

@@ -30,15 +30,15 @@ namespace QualetoInterop
         case 0:
           return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
         case 1:
-          return ((Boxed<T>.Array1Case) left).xh.CompareTo((object) (Array1<T>) ((Boxed<T>.Array1Case) right).xh, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+          return ((Boxed<T>.Array1Case) left).xh.CompareTo(((Boxed<T>.Array1Case)right).xh, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
         case 2:
-          return ((Boxed<T>.Array2Case) left).xi.CompareTo((object) (Array2<T>) ((Boxed<T>.Array2Case) right).xi, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+          return ((Boxed<T>.Array2Case) left).xi.CompareTo(((Boxed<T>.Array2Case)right).xi, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
         case 3:
-          return ((Boxed<T>.Array3Case) left).xj.CompareTo((object) (Array3<T>) ((Boxed<T>.Array3Case) right).xj, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+          return ((Boxed<T>.Array3Case) left).xj.CompareTo(((Boxed<T>.Array3Case)right).xj, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
         case 4:
-          return ((Boxed<T>.Array4Case) left).xk.CompareTo((object) (Array4<T>) ((Boxed<T>.Array4Case) right).xk, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+          return ((Boxed<T>.Array4Case) left).xk.CompareTo(((Boxed<T>.Array4Case)right).xk, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
         default:
-          return ((Boxed<T>.Array5Case) left).xl.CompareTo((object) (Array5<T>) ((Boxed<T>.Array5Case) right).xl, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
+          return ((Boxed<T>.Array5Case) left).xl.CompareTo(((Boxed<T>.Array5Case)right).xl, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
       }
     }
 
@@ -53,15 +53,15 @@ namespace QualetoInterop
         case 0:
           return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
         case 1:
-          return ((Boxed<T>.Array1Case) left).xh.CompareTo((object) (Array1<T>) ((Boxed<T>.Array1Case) right).xh, comparer);
+          return ((Boxed<T>.Array1Case) left).xh.CompareTo(((Boxed<T>.Array1Case)right).xh, comparer);
         case 2:
-          return ((Boxed<T>.Array2Case) left).xi.CompareTo((object) (Array2<T>) ((Boxed<T>.Array2Case) right).xi, comparer);
+          return ((Boxed<T>.Array2Case) left).xi.CompareTo(((Boxed<T>.Array2Case)right).xi, comparer);
         case 3:
-          return ((Boxed<T>.Array3Case) left).xj.CompareTo((object) (Array3<T>) ((Boxed<T>.Array3Case) right).xj, comparer);
+          return ((Boxed<T>.Array3Case) left).xj.CompareTo(((Boxed<T>.Array3Case)right).xj, comparer);
         case 4:
-          return ((Boxed<T>.Array4Case) left).xk.CompareTo((object) (Array4<T>) ((Boxed<T>.Array4Case) right).xk, comparer);
+          return ((Boxed<T>.Array4Case) left).xk.CompareTo(((Boxed<T>.Array4Case)right).xk, comparer);
         default:
-          return ((Boxed<T>.Array5Case) left).xl.CompareTo((object) (Array5<T>) ((Boxed<T>.Array5Case) right).xl, comparer);
+          return ((Boxed<T>.Array5Case) left).xl.CompareTo(((Boxed<T>.Array5Case)right).xl, comparer);
       }
     }
 
@@ -116,15 +116,15 @@ namespace QualetoInterop
         case 0:
           return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comparer, ((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
         case 1:
-          return ((Boxed<T>.Array1Case) left).xh.Equals((object) (Array1<T>) ((Boxed<T>.Array1Case) right).xh, comparer);
+          return ((Boxed<T>.Array1Case) left).xh.Equals((object)((Boxed<T>.Array1Case)right).xh, comparer);
         case 2:
-          return ((Boxed<T>.Array2Case) left).xi.Equals((object) (Array2<T>) ((Boxed<T>.Array2Case) right).xi, comparer);
+          return ((Boxed<T>.Array2Case) left).xi.Equals((object)((Boxed<T>.Array2Case)right).xi, comparer);
         case 3:
-          return ((Boxed<T>.Array3Case) left).xj.Equals((object) (Array3<T>) ((Boxed<T>.Array3Case) right).xj, comparer);
+          return ((Boxed<T>.Array3Case) left).xj.Equals((object)((Boxed<T>.Array3Case)right).xj, comparer);
         case 4:
-          return ((Boxed<T>.Array4Case) left).xk.Equals((object) (Array4<T>) ((Boxed<T>.Array4Case) right).xk, comparer);
+          return ((Boxed<T>.Array4Case) left).xk.Equals((object)((Boxed<T>.Array4Case)right).xk, comparer);
         default:
-          return ((Boxed<T>.Array5Case) left).xl.Equals((object) (Array5<T>) ((Boxed<T>.Array5Case) right).xl, comparer);
+          return ((Boxed<T>.Array5Case) left).xl.Equals((object)((Boxed<T>.Array5Case)right).xl, comparer);
       }
     }
 
@@ -141,15 +141,15 @@ namespace QualetoInterop
           case 0:
             return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<T>(((Boxed<T>.ScalarCase) left).xg, ((Boxed<T>.ScalarCase) right).xg);
           case 1:
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array1<T>>(((Boxed<T>.Array1Case) left).xh, (Array1<T>) ((Boxed<T>.Array1Case) right).xh);
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array1<T>>(((Boxed<T>.Array1Case) left).xh, ((Boxed<T>.Array1Case)right).xh);
           case 2:
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array2<T>>(((Boxed<T>.Array2Case) left).xi, (Array2<T>) ((Boxed<T>.Array2Case) right).xi);
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array2<T>>(((Boxed<T>.Array2Case) left).xi, ((Boxed<T>.Array2Case)right).xi);
           case 3:
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array3<T>>(((Boxed<T>.Array3Case) left).xj, (Array3<T>) ((Boxed<T>.Array3Case) right).xj);
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array3<T>>(((Boxed<T>.Array3Case) left).xj, ((Boxed<T>.Array3Case)right).xj);
           case 4:
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array4<T>>(((Boxed<T>.Array4Case) left).xk, (Array4<T>) ((Boxed<T>.Array4Case) right).xk);
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array4<T>>(((Boxed<T>.Array4Case) left).xk, ((Boxed<T>.Array4Case)right).xk);
           default:
-            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array5<T>>(((Boxed<T>.Array5Case) left).xl, (Array5<T>) ((Boxed<T>.Array5Case) right).xl);
+            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Array5<T>>(((Boxed<T>.Array5Case) left).xl, ((Boxed<T>.Array5Case)right).xl);
         }
       }
       else
@@ -163,7 +163,7 @@ namespace QualetoInterop
     internal static Simulation<Expression> BuildIndexedSimulation<T>(T head, Signal2<T> source, FSharpList<T> tail, T key, int index, Unit unit)
     {
       Expression indexExpression = Expression.NewKnownValue(NumericValue.Wrap(Cell<int>.Create(Boxed<int>.Scalar(index))));
-      return SimulationHelpers.CreateListSimulation<T>(head, tail, source.A(key, new Simulation<Expression>((FSharpFunc<Run, Expression>) new SimulationCatalog.ConstantResult(indexExpression))));
+      return SimulationHelpers.CreateListSimulation<T>(head, tail, source.A(key, new Simulation<Expression>(new SimulationCatalog.ConstantResult(indexExpression))));
     }
 
     /// <summary>
@@ -173,12 +173,12 @@ namespace QualetoInterop
     internal static Simulation<Expression> CreateArraySimulation(int count, Expression[] items)
     {
       Expression array = ExpressionFactory.FromArray(count, items);
-      return new Simulation<Expression>((FSharpFunc<Run, Expression>) new SimulationCatalog.ConstantRun(array));
+      return new Simulation<Expression>(new SimulationCatalog.ConstantRun(array));
     }
 
     internal static Simulation<Expression> CreateListSimulation<T>(T head, FSharpList<T> tail, Signal2<T> source)
     {
-      return new Simulation<Expression>((FSharpFunc<Run, Expression>) new SimulationCatalog.ListSimulation<T>(head, tail, source));
+      return new Simulation<Expression>(new SimulationCatalog.ListSimulation<T>(head, tail, source));
     }
 
     /// <summary>

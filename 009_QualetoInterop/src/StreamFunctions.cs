@@ -76,35 +76,35 @@ public static class StreamFunctions
 
     /// A stream with uniformly distributed delays.
     public static Matrix RandomUniform(double min, double max) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformMap(min, max)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomUniformMap(min, max)));
 
     /// A stream with uniformly distributed integer delays.
     public static Matrix RandomUniformInt(int min, int max) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomUniformIntMap(min, max)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomUniformIntMap(min, max)));
 
     /// A stream with triangularly distributed delays.
     public static Matrix RandomTriangular(double min, double median, double max) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomTriangularMap(min, median, max)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomTriangularMap(min, median, max)));
 
     /// A stream with normally distributed delays.
     public static Matrix RandomNormal(double mean, double deviation) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomNormalMap(mean, deviation)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomNormalMap(mean, deviation)));
 
     /// A stream with exponentially distributed delays.
     public static Matrix RandomExponential(double mean) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomExponentialMap(mean)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomExponentialMap(mean)));
 
     /// A stream with Erlang distributed delays.
     public static Matrix RandomErlang(double scale, int shape) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomErlangMap(scale, shape)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomErlangMap(scale, shape)));
 
     /// A stream with Poisson distributed delays.
     public static Matrix RandomPoisson(double mean) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomPoissonMap(mean)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomPoissonMap(mean)));
 
     /// A stream with binomially distributed delays.
     public static Matrix RandomBinomial(double probability, int trials) =>
-        Matrix.Create(Boxed<StreamData>.Create((StreamData)StreamExtraModule.RandomBinomialMap(probability, trials)));
+        Matrix.Create(Boxed<StreamData>.Create(StreamExtraModule.RandomBinomialMap(probability, trials)));
 
     /// <summary>
     /// Applies GetElement once per index from position start onward, each step indexing into the

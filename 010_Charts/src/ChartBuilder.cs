@@ -147,7 +147,7 @@ namespace Charts
         ResultValue<double> xValue;
         // A list with exactly one element has a non-null tail whose own tail is null; zero or
         // several X values fail here with the message below.
-        if ((object)xValues.TailOrNull != null && (object)xValues.TailOrNull.TailOrNull == null)
+        if (xValues.TailOrNull != null && xValues.TailOrNull.TailOrNull == null)
           xValue = xValues.HeadOrDefault;
         else
           xValue = PrintfModule.PrintFormatToStringThenFail<ResultValue<double>, ResultValue<double>>(new PrintfFormat<ResultValue<double>, Unit, string, ResultValue<double>, Unit>("Expected a single X series for the XY Chart."));

@@ -40,7 +40,7 @@ namespace Charts
                 textBlock.FontWeight = global::System.Windows.FontWeights.Bold;
                 textBlock.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).GetTitle();
                 textBlock.HorizontalAlignment = global::System.Windows.HorizontalAlignment.Center;
-                textBlock.Margin = new global::System.Windows.Thickness((double)0, (double)20, (double)0, (double)10);
+                textBlock.Margin = new global::System.Windows.Thickness(0, 20, 0, 10);
                 int num = this.Host.panel.Children.Add(textBlock);
                 string text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).B();
                 // The description is added when it is null or non-empty; only an empty string
@@ -49,17 +49,17 @@ namespace Charts
                 {
                     TextBlock textBlock2 = new TextBlock();
                     textBlock2.Text = (global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ReportHost>(this.Host.self.contents)).B();
-                    textBlock2.Margin = new global::System.Windows.Thickness((double)0, (double)10, (double)0, (double)10);
+                    textBlock2.Margin = new global::System.Windows.Thickness(0, 10, 0, 10);
                     num = this.Host.panel.Children.Add(textBlock2);
                 }
                 // Mode 1 shows a single plot for the first run; any other mode adds one section
                 // per run.
                 if (this.Mode == 1)
                 {
-                    ExperimentPlotting.AddFirstRunPlot(this.Host, this.Plots, (Microsoft.FSharp.Core.Unit)null);
+                    ExperimentPlotting.AddFirstRunPlot(this.Host, this.Plots, null);
                     return;
                 }
-                ExperimentPlotting.AddRunSections(this.Host, this.FormatInfo, this.Mode, this.Plots, (Microsoft.FSharp.Core.Unit)null);
+                ExperimentPlotting.AddRunSections(this.Host, this.FormatInfo, this.Mode, this.Plots, null);
             }
         }
     }

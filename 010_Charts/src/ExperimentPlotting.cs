@@ -42,8 +42,8 @@ namespace Charts
             var plotView = new PlotView();
             plotView.Model = v;
             plotView.IsEnabled = false;
-            plotView.Width = (double)LanguagePrimitives.IntrinsicFunctions.CheckThis(host.self.contents).GetPlotWidth();
-            plotView.Height = (double)LanguagePrimitives.IntrinsicFunctions.CheckThis(host.self.contents).GetPlotHeight();
+            plotView.Width = LanguagePrimitives.IntrinsicFunctions.CheckThis(host.self.contents).GetPlotWidth();
+            plotView.Height = LanguagePrimitives.IntrinsicFunctions.CheckThis(host.self.contents).GetPlotHeight();
             plotView.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
             var index = host.panel.Children.Add(plotView);
          }

@@ -254,7 +254,7 @@ namespace Charts
             var color = GetPaletteColor(provider, i);
             // Same hue as the line, with alpha fixed at 100 of 255, so the min–max band shows
             // through under the mean line drawn in the full colour.
-            return OxyColor.FromArgb((byte)100, color.R, color.G, color.B);
+            return OxyColor.FromArgb(100, color.R, color.G, color.B);
         }
 
         internal static LineSeries CreateMeanSeries(StatisticsChartProvider provider, int indexOf, double[] xs, FSharpRef<string[]> names, FSharpRef<SamplingStats<double>[][]> array, int i)

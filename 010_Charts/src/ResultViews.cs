@@ -16,21 +16,21 @@ namespace Charts {
             caption.FontWeight = System.Windows.FontWeights.Medium;
             caption.Text = label;
             caption.HorizontalAlignment = HorizontalAlignment.Center;
-            caption.Margin = new System.Windows.Thickness(((double)0), ((double)10), ((double)0), ((double)10));
+            caption.Margin = new System.Windows.Thickness(0, 10, 0, 10);
 
             var valueBox = new TextBox();
             valueBox.IsReadOnly = true;
             // Width and height come from the panel's own settings via b() and cd(); CheckThis
             // throws if panel.br.contents is still null, so the panel must be fully set up before
             // rows are added.
-            valueBox.Width = ((double)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ResultsPanel>(panel.br.contents).b());
-            valueBox.Height = ((double)Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ResultsPanel>(panel.br.contents).cd());
+            valueBox.Width = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ResultsPanel>(panel.br.contents).b();
+            valueBox.Height = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<ResultsPanel>(panel.br.contents).cd();
 
             var target = valueBox;
             var item = value;
             // A null value throws here, because ToString is called on it directly.
             target.Text = item.ToString();
-            valueBox.Margin = new System.Windows.Thickness(((double)10), ((double)0), ((double)0), ((double)0));
+            valueBox.Margin = new System.Windows.Thickness(10, 0, 0, 0);
             valueBox.HorizontalAlignment = HorizontalAlignment.Left;
             // The caption is added before the value box so that it appears above it in the panel's
             // children order.

@@ -282,7 +282,7 @@ namespace RenreNex.Lang.Simulations
 		{
 			// The returned value is cast back to the facility type; if the library returns another
 			// type the cast throws.
-			return new SimulationResultDictionaryFacilityRef ((Lazy<Facility<FSharpMap<string, Object>>>) this.model.CreateDictionaryFacilityRefByName (valueRef, name));
+			return new SimulationResultDictionaryFacilityRef (this.model.CreateDictionaryFacilityRefByName(valueRef, name));
 		}
 
 		/// <summary>
@@ -305,7 +305,7 @@ namespace RenreNex.Lang.Simulations
 		public SimulationResultDictionaryLinkChainRef CreateResultRef (string name, Lazy<LinkChain<FSharpMap<string, Object>>> valueRef)
 		{
 			// Same cast as for facilities, here to the dictionary link chain type.
-			return new SimulationResultDictionaryLinkChainRef ((Lazy<LinkChain<FSharpMap<string, Object>>>) this.model.CreateDictionaryLinkChainRefByName (valueRef, name));
+			return new SimulationResultDictionaryLinkChainRef (this.model.CreateDictionaryLinkChainRefByName(valueRef, name));
 		}
 
 		/// <summary>

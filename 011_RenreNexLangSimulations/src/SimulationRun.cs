@@ -165,7 +165,7 @@ namespace RenreNex.Lang.Simulations
 		public SimulationResultDictionaryFacilityRef CreateResultRef (string name, Lazy<Facility<FSharpMap<string, Object>>> valueRef)
 		{
 			// The cast throws if the library returns another type.
-			return new SimulationResultDictionaryFacilityRef ((Lazy<Facility<FSharpMap<string, Object>>>) this.model.CreateDictionaryFacilityRefByName (valueRef, name));
+			return new SimulationResultDictionaryFacilityRef (this.model.CreateDictionaryFacilityRefByName(valueRef, name));
 		}
 
 		/// <summary>
@@ -188,7 +188,7 @@ namespace RenreNex.Lang.Simulations
 		public SimulationResultDictionaryLinkChainRef CreateResultRef (string name, Lazy<LinkChain<FSharpMap<string, Object>>> valueRef)
 		{
 			// Cast back to the dictionary link chain type, as in SimulationContext.
-			return new SimulationResultDictionaryLinkChainRef ((Lazy<LinkChain<FSharpMap<string, Object>>>) this.model.CreateDictionaryLinkChainRefByName (valueRef, name));
+			return new SimulationResultDictionaryLinkChainRef (this.model.CreateDictionaryLinkChainRefByName(valueRef, name));
 		}
 
 		/// <summary>

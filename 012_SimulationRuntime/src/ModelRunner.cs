@@ -189,7 +189,7 @@ namespace Simulation.Runtime
 			if (current==null)
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
-				((global::Simulation.Runtime.Tasks.ResultTask)this).A(f);
+                this.A(f);
 			}
 		}
 		
@@ -201,7 +201,7 @@ namespace Simulation.Runtime
 			if ((current!=null))
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
-				((global::Simulation.Runtime.Tasks.ResultTask)this).a(item);
+                this.a(item);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.ResultTask)owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-				((global::Simulation.Runtime.Tasks.ResultTask)context.owner).A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                context.owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}
@@ -639,7 +639,7 @@ namespace Simulation.Runtime
 			}
 			
 			ClearResult();
-			base.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
+			base.SetTask(null);
 		}
 	}
 

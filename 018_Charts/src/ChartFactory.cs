@@ -71,7 +71,7 @@ namespace Charts
         public static OxyColor GetTransparentColor(ChartProvider chart, int i)
         {
             OxyColor lineColor = ChartFactory.GetPaletteColor(chart, i);
-            return OxyColor.FromArgb((byte)100, lineColor.R, lineColor.G, lineColor.B);
+            return OxyColor.FromArgb(100, lineColor.R, lineColor.G, lineColor.B);
         }
 
         /// <summary>

@@ -53,11 +53,11 @@ namespace Charts
 				Image image = new Image();
 				// The image is sized to the same plot width and height that the exporter used, so
 				// the PNG is shown at its native pixel size.
-				image.Width = ((double)o.PlotWidth());
-				image.Height = ((double)o.PlotHeight());
+				image.Width = o.PlotWidth();
+				image.Height = o.PlotHeight();
 				image.Source = visitedBitmap;
 				image.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Left;
-				((Avalonia.Collections.AvaloniaList<Control>)(o.Panel.Children)).Add(image);
+                o.Panel.Children.Add(image);
 				return;
 			}
 			return;
@@ -89,7 +89,7 @@ namespace Charts
 				textBlock.Text = text4;
 				textBlock.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center;
 				textBlock.Margin = new Avalonia.Thickness(0.0, 10.0, 0.0, 10.0);
-				((Avalonia.Collections.AvaloniaList<Control>)(o.Panel.Children)).Add(textBlock);
+                o.Panel.Children.Add(textBlock);
 				// Run numbers shown to the user start at 1, while the map is keyed from 0, so the
 				// map must hold keys 0 to totalRunCount minus 1.
 				FSharpRef<FSharpOption<Bitmap>> bmpRef = bmpRefs[runIndex - 1];
@@ -609,7 +609,7 @@ namespace Charts
 				exporter.Export(this.Plot, stream);
 				// The exporter leaves the stream position at its end. Without rewinding to zero,
 				// the Bitmap constructor would read from the end and find no image data.
-				long num = stream.Seek((long)0, SeekOrigin.Begin);
+				long num = stream.Seek(0, SeekOrigin.Begin);
 				// The bitmap is stored in this run's shared cell, which RenderHeader later reads
 				// on the UI thread. If a run never reaches this point, its cell keeps whatever it
 				// held before and AddBitmapImage handles that case.
@@ -861,20 +861,20 @@ namespace Charts
 
 			internal void RenderHeader()
 			{
-				((Avalonia.Collections.AvaloniaList<Control>)(this.Owner.Panel.Children)).Clear();
+                Owner.Panel.Children.Clear();
 				TextBlock title = new TextBlock();
 				title.FontWeight = FontWeight.Bold;
 				title.Text = this.Owner.DisplayTitle();
 				title.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center;
 				title.Margin = new Avalonia.Thickness(0.0, 20.0, 0.0, 10.0);
-				((Avalonia.Collections.AvaloniaList<Control>)(this.Owner.Panel.Children)).Add(title);
+                Owner.Panel.Children.Add(title);
 				// A caption block is added only when the caption is not the empty string.
 				if (!object.Equals(this.Owner.Caption(), ""))
 				{
 					TextBlock textBlock = new TextBlock();
 					textBlock.Text = this.Owner.Caption();
 					textBlock.Margin = new Avalonia.Thickness(0.0, 10.0, 0.0, 10.0);
-					((Avalonia.Collections.AvaloniaList<Control>)(this.Owner.Panel.Children)).Add(textBlock);
+                    Owner.Panel.Children.Add(textBlock);
 				}
 				// With a single run, the chart is shown without a per-run heading. With several
 				// runs, each chart is preceded by its own heading.

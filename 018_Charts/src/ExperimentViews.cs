@@ -34,13 +34,13 @@ internal static class ExperimentViews {
     TextBox valueBox = new TextBox();
     valueBox.IsReadOnly = true;
     // Size is converted to double because Avalonia widths and heights are doubles.
-    valueBox.Width = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).Size);
-    valueBox.Height = ((double) LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(provider.selfRef.contents).ComputeThreshold);
+    valueBox.Width = LanguagePrimitives.IntrinsicFunctions.CheckThis(provider.selfRef.contents).Size;
+    valueBox.Height = LanguagePrimitives.IntrinsicFunctions.CheckThis(provider.selfRef.contents).ComputeThreshold;
     valueBox.Text = value.ToString();
     valueBox.Margin = new Thickness(10.0, 0.0, 0.0, 0.0);
     valueBox.HorizontalAlignment = HorizontalAlignment.Left;
-    provider.hostPanel.Children.Add((Control) caption);
-    provider.hostPanel.Children.Add((Control) valueBox);
+    provider.hostPanel.Children.Add(caption);
+    provider.hostPanel.Children.Add(valueBox);
   }
 
   [global::System.Serializable]
@@ -114,7 +114,7 @@ internal static class ExperimentViews {
     public override bool Invoke(Simulation.Qualeto.Point point) {
       // The always-true filter is wrapped as an eventive and run at the given point, so the result
       // is always true.
-      Simulation.Qualeto.Eventive<bool> predicate = (new Simulation.Qualeto.Eventive<bool>((FSharpFunc<Simulation.Qualeto.Point, bool>) AlwaysTrueFilter.Instance));
+      Simulation.Qualeto.Eventive<bool> predicate = (new Simulation.Qualeto.Eventive<bool>(AlwaysTrueFilter.Instance));
       return predicate.Invoke.Invoke(point);
     }
 
@@ -194,7 +194,7 @@ internal static class ExperimentViews {
       // The per-value eventives are combined into one that yields a string array. It keeps the
       // order of ResultValues, which becomes the column order of the table.
       combined = Simulation.Qualeto.EventiveModule.OfArray<string>(items);
-      store = (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>((FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit>) new StoreOptionValue(this.Options, runIndex, combined)));
+      store = (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>(new StoreOptionValue(this.Options, runIndex, combined)));
       return store.Invoke.Invoke(point);
     }
   }
@@ -215,8 +215,8 @@ internal static class ExperimentViews {
       // Each invocation builds a reader for the current run's index and a collector that stores
       // that run's values under it.
       Simulation.Qualeto.Parameter<int> runIndexParameter = Simulation.Qualeto.ParameterModule.RunIndex;
-      runIndex = (new Simulation.Qualeto.Eventive<int>((FSharpFunc<Simulation.Qualeto.Point, int>) new ParameterReader(runIndexParameter)));
-      collect = (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>((FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit>) new CollectResultSeries(this.Options, this.Results, runIndex)));
+      runIndex = (new Simulation.Qualeto.Eventive<int>(new ParameterReader(runIndexParameter)));
+      collect = (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>(new CollectResultSeries(this.Options, this.Results, runIndex)));
       return collect.Invoke.Invoke(point);
     }
   }
@@ -236,7 +236,7 @@ internal static class ExperimentViews {
     /// result row into Options.
     /// </summary>
     public override Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit> Invoke(T0 input) {
-      return (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>((FSharpFunc<Simulation.Qualeto.Point, Microsoft.FSharp.Core.Unit>) new RunResultsCollector(this.Options, this.Results)));
+      return (new Simulation.Qualeto.Eventive<Microsoft.FSharp.Core.Unit>(new RunResultsCollector(this.Options, this.Results)));
     }
   }
 
@@ -341,9 +341,9 @@ internal static class ExperimentViews {
       else {
         // The format info is asked for a NumberFormatInfo. If it supplies none, the separator
         // falls back to a comma.
-        format = ((IFormatProvider) this.FormatInfo).GetFormat(typeof(System.Globalization.NumberFormatInfo));
+        format = FormatInfo.GetFormat(typeof(System.Globalization.NumberFormatInfo));
         numberFormat = format as System.Globalization.NumberFormatInfo;
-        if ((object) numberFormat != null) {
+        if (numberFormat != null) {
           // Where the decimal mark is a comma, a value such as "3,5" would split into two columns,
           // so a semicolon is used instead.
           if (string.Equals(numberFormat.NumberDecimalSeparator, ",")) {
@@ -385,7 +385,7 @@ internal static class ExperimentViews {
           option = this.ResultOptions[index];
           // An F# None is null at runtime. A run that stored no row is skipped, so the table can
           // have fewer rows than RunCount.
-          if ((object) option != null) {
+          if (option != null) {
             row = option.Value;
             // Each data row starts with its zero-based run index, then the stored values in the
             // order of the result values. For run 2 with values "1.5" and "7" and a ";" separator,
@@ -408,7 +408,7 @@ internal static class ExperimentViews {
       titleBlock.Text = LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Title;
       titleBlock.HorizontalAlignment = HorizontalAlignment.Center;
       titleBlock.Margin = new Thickness(0.0, 20.0, 0.0, 10.0);
-      this.Experiment.hostPanel.Children.Add((Control) titleBlock);
+      this.Experiment.hostPanel.Children.Add(titleBlock);
       // The StringBuilder is passed as the value, and its ToString gives the finished table text
       // for the read-only box.
       ExperimentViews.AddLabeledValueRow(this.Experiment, builder, LanguagePrimitives.IntrinsicFunctions.CheckThis<global::Charts.SignalProvider>(this.Experiment.selfRef.contents).Label);
@@ -434,14 +434,14 @@ internal static class ExperimentViews {
     }
 
     Simulation.Qualeto.Eventive<IDisposable> IExperimentRenderer.Simulate(Simulation.Qualeto.PredefinedSignalSet signalSet, Simulation.Qualeto.Results.ResultSet results) {
-      return (new Simulation.Qualeto.Eventive<IDisposable>((FSharpFunc<Simulation.Qualeto.Point, IDisposable>) new RenderExperimentFunc(this.Experiment, this.FormatInfo, this.RunNames, this.ResultOptions, this.Context, signalSet, results)));
+      return (new Simulation.Qualeto.Eventive<IDisposable>(new RenderExperimentFunc(this.Experiment, this.FormatInfo, this.RunNames, this.ResultOptions, this.Context, signalSet, results)));
     }
 
     void IExperimentRenderer.EndRendering() {
       // The summary touches Avalonia controls, so it is posted to the UI thread rather than run on
       // the thread that ends rendering. InvokeAsync is not awaited, so EndRendering can return
       // before the table is shown.
-      Dispatcher.UIThread.InvokeAsync((Action) new ExperimentSummaryRenderer(this.Experiment, this.FormatInfo, this.RunCount, this.RunNames, this.ResultOptions).RenderSummary);
+      Dispatcher.UIThread.InvokeAsync(new ExperimentSummaryRenderer(Experiment, FormatInfo, RunCount, RunNames, ResultOptions).RenderSummary);
     }
   }
 }

@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).A();
+            return Printing.Bases.ReportSettingsBase.d().A();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return ((Settings.PrintItemRegistry)Printing.Bases.ReportSettingsBase.d()).a(name);
+            return Printing.Bases.ReportSettingsBase.d().a(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());

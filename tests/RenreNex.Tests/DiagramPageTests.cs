@@ -27,7 +27,7 @@ namespace RenreNex.Tests
             window.Show();
             form.HookWindowEvents();
             form.FileManager.OpenFromArgs(new string[0]);
-            var page = (DiagramPage)((ControlAdapter)form.MainDiagram).SelectedProject;
+            var page = (DiagramPage)form.MainDiagram.SelectedProject;
             Dispatcher.UIThread.RunJobs();
             return (form, window, page, (DesignPage)page.View);
         }
@@ -35,7 +35,7 @@ namespace RenreNex.Tests
         /// <summary>Clicks the window's menu item whose header starts with the given text.</summary>
         internal static void ClickWindowMenu(ProjectForm form, string header)
         {
-            ((Control)form.RootControl).GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith(header)).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
+            form.RootControl.GetLogicalDescendants().OfType<MenuItem>().Single(m => m.Header is string h && h.Replace("_", "").StartsWith(header)).RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(MenuItem.ClickEvent));
         }
 
         internal static void Click(Window window, DesignPage design, double x, double y)
@@ -134,14 +134,14 @@ namespace RenreNex.Tests
             Document document = page.GetModel().GetDocument();
             design.ToolBar.SelectTool(DesignTool.Stock);
             Click(window, design, 100, 100);
-            var toolbar = ((Control)form.RootControl).GetLogicalDescendants().OfType<ProjectToolBar>().Single();
+            var toolbar = form.RootControl.GetLogicalDescendants().OfType<ProjectToolBar>().Single();
             Button[] buttons = new[] { "Cut", "Copy", "Delete" }.Select(tip => toolbar.Children.OfType<Button>().Single(b => (string)ToolTip.GetTip(b) == tip)).ToArray();
             Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);
 
             Click(window, design, 110, 110);
             Assert.All(buttons, b => Assert.True(b.IsHitTestVisible));
             buttons[1].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
-            Assert.True(((ControlAdapter)form.MainDiagram).CanPaste);
+            Assert.True(form.MainDiagram.CanPaste);
             buttons[2].RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
             Assert.Empty(document.Entries());
             Assert.DoesNotContain(buttons, b => b.IsHitTestVisible);

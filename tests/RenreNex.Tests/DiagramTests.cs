@@ -81,10 +81,10 @@ namespace RenreNex.Tests
             var (window, view, document) = OpenCanvas();
             FrameElement element = Place(document, 100, 100);
             FrameModel frame = (FrameModel)element.Handle();
-            int drawn = ((CenteringView)view).Surface.Pane.Children.Count;
+            int drawn = view.Surface.Pane.Children.Count;
 
             element.SetSelected(true);
-            Assert.Equal(drawn + 8, ((CenteringView)view).Surface.Pane.Children.Count);
+            Assert.Equal(drawn + 8, view.Surface.Pane.Children.Count);
 
             window.MouseDown(new Point(100, 100), MouseButton.Left);
             window.MouseMove(new Point(121, 109));
@@ -97,7 +97,7 @@ namespace RenreNex.Tests
             Assert.Equal((140.0, 130.0, 0.0, 0.0), (frame.Left(), frame.Top(), frame.Width(), frame.Height()));
 
             element.SetSelected(false);
-            Assert.Equal(drawn, ((CenteringView)view).Surface.Pane.Children.Count);
+            Assert.Equal(drawn, view.Surface.Pane.Children.Count);
         }
 
         /// <summary>A press selects the element under it alone; Shift adds or takes away; a rubber band selects what lies inside it.</summary>

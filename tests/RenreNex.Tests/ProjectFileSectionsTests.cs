@@ -181,7 +181,7 @@ namespace RenreNex.Tests
             Func<XmlReader, bool> read =
                 xml.Contains("<fonts>") ? new FontTable().ReadFonts :
                 xml.Contains("<images>") ? new ImageTable().ReadImages :
-                (Func<XmlReader, bool>)new TemplateTable().ReadTemplates;
+                new TemplateTable().ReadTemplates;
 
             var error = Assert.Throws<XmlException>(() => Read(xml, read));
             Assert.StartsWith(message, error.Message);

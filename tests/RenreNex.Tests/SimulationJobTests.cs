@@ -53,7 +53,7 @@ namespace RenreNex.Tests
 			project.Window.Show();
 			project.Form.HookWindowEvents();
 			project.Form.FileManager.OpenFromArgs(new string[0]);
-			var page = (DiagramPage)((ControlAdapter)project.Form.MainDiagram).SelectedProject;
+			var page = (DiagramPage)project.Form.MainDiagram.SelectedProject;
 			Dispatcher.UIThread.RunJobs();
 			project.Design = (DesignPage)page.View;
 			project.Page = page.GetModel().GetDocument();

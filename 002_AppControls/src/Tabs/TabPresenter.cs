@@ -41,7 +41,7 @@ namespace Tabs
 
     public TabControl GetTabHost => this.tabHost;
 
-    public override UIElement Element => (UIElement) this.tabHost;
+    public override UIElement Element => tabHost;
 
     public override INamedChangeSource Source => this.source;
 
@@ -64,10 +64,10 @@ namespace Tabs
       FSharpRef<ICommand> commandRef,
       FSharpEvent<EventHandler, EventArgs> stateChanged)
     {
-      return (ICommand) new ItemCollectionHost.CommandBinding(commandRef, stateChanged);
+      return new ItemCollectionHost.CommandBinding(commandRef, stateChanged);
     }
 
-    internal bool CanExecute(ICommand command) => command.CanExecute((object) null);
+    internal bool CanExecute(ICommand command) => command.CanExecute(null);
 
     /// <summary>
     /// All old values are sampled before any ref changes, so each notification below fires only
@@ -102,27 +102,27 @@ namespace Tabs
         // Without an item the label becomes empty and every command ref is cleared, so the exposed
         // commands stand for "nothing selected".
         this.sourceLabel.contents = "";
-        this.cloneCommandRef.contents = (ICommand) null;
-        this.closeCommandRef.contents = (ICommand) null;
-        this.saveCommandRef.contents = (ICommand) null;
-        this.renameCommandRef.contents = (ICommand) null;
-        this.pinCommandRef.contents = (ICommand) null;
+        this.cloneCommandRef.contents = null;
+        this.closeCommandRef.contents = null;
+        this.saveCommandRef.contents = null;
+        this.renameCommandRef.contents = null;
+        this.pinCommandRef.contents = null;
       }
       EventArgs empty = EventArgs.Empty;
       // The sender is the panel's own source or command, not the item's, so listeners bound to
       // this panel see a single stable sender across item switches.
       if (!string.Equals(oldName, this.source.Name))
-        this.sourceChanged.Trigger((object) this.source, empty);
+        this.sourceChanged.Trigger(source, empty);
       if (canClone != this.CanExecute(this.cloneCommand))
-        this.cloneStateChanged.Trigger((object) this.cloneCommand, empty);
+        this.cloneStateChanged.Trigger(cloneCommand, empty);
       if (canClose != this.CanExecute(this.closeCommand))
-        this.closeStateChanged.Trigger((object) this.closeCommand, empty);
+        this.closeStateChanged.Trigger(closeCommand, empty);
       if (canSave != this.CanExecute(this.saveCommand))
-        this.saveStateChanged.Trigger((object) this.saveCommand, empty);
+        this.saveStateChanged.Trigger(saveCommand, empty);
       if (canRename != this.CanExecute(this.renameCommand))
-        this.renameStateChanged.Trigger((object) this.renameCommand, empty);
+        this.renameStateChanged.Trigger(renameCommand, empty);
       if (canPin != this.CanExecute(this.pinCommand))
-        this.pinStateChanged.Trigger((object) this.pinCommand, empty);
+        this.pinStateChanged.Trigger(pinCommand, empty);
     }
 
     /// <summary>
@@ -151,7 +151,7 @@ namespace Tabs
       IDisposable disposable6 = CommonExtensions.SubscribeToObservable<EventArgs>(canExecuteChanged, new ItemCollectionHost.SubscriptionObserver(this, ic));
       // Entities.Add throws if the key is already there, so attaching the same item twice without
       // a Detach in between fails instead of stacking a second set of subscriptions.
-      ic.Entities.Add(this.subscriptionKey, (object) new ItemCollectionHost.SubscriptionBag(disposable1, disposable2, disposable3, disposable4, disposable5, disposable6));
+      ic.Entities.Add(this.subscriptionKey, new ItemCollectionHost.SubscriptionBag(disposable1, disposable2, disposable3, disposable4, disposable5, disposable6));
     }
 
     internal void Detach(IViewContent content)

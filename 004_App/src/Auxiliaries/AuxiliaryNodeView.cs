@@ -32,17 +32,17 @@ public class AuxiliaryNodeView : LabeledAuxiliaryNode, IPropertySheetProvider
     {
         // Throws InvalidCastException if the layer order differs from the one the module's
         // factories build.
-        return (ShapeElement)((ElementHost)this).Children()[0];
+        return (ShapeElement)this.Children()[0];
     }
 
     public override ImageItem GetImageLayer()
     {
-        return (ImageItem)((ElementHost)this).Children()[1];
+        return (ImageItem)this.Children()[1];
     }
 
     private DescribedItem GetDescriptionLayer()
     {
-        return (DescribedItem)((ElementHost)this).Children()[2];
+        return (DescribedItem)this.Children()[2];
     }
 
     public IPropertySheet GetPropertySheet()
@@ -131,9 +131,9 @@ public class AuxiliaryNodeView : LabeledAuxiliaryNode, IPropertySheetProvider
                 new FocusHandler(NameLabelLayerChanging));
             layer.AddMeasuredHandler(
                 new FocusHandler(NameLabelLayerChanged));
-            ((RectangleBase)auxiliaryNode).AddValueChanged(
+            auxiliaryNode.AddValueChanged(
                 new RectangularNodeEventHandler(AuxiliaryRectangleChanging));
-            ((RectangleBase)auxiliaryNode).AddStateChanged(
+            auxiliaryNode.AddStateChanged(
                 new RectangularNodeEventHandler(AuxiliaryRectangleChanged));
             auxiliaryNode.AddDescriptionChanging(
                 new EventHandler(AuxiliaryDescriptionChanging));
@@ -151,9 +151,9 @@ public class AuxiliaryNodeView : LabeledAuxiliaryNode, IPropertySheetProvider
                 new FocusHandler(NameLabelLayerChanging));
             layer.RemoveMeasuredHandler(
                 new FocusHandler(NameLabelLayerChanged));
-            ((RectangleBase)auxiliaryNode).RemoveValueChanged(
+            auxiliaryNode.RemoveValueChanged(
                 new RectangularNodeEventHandler(AuxiliaryRectangleChanging));
-            ((RectangleBase)auxiliaryNode).RemoveStateChanged(
+            auxiliaryNode.RemoveStateChanged(
                 new RectangularNodeEventHandler(AuxiliaryRectangleChanged));
             auxiliaryNode.RemoveDescriptionChanging(
                 new EventHandler(AuxiliaryDescriptionChanging));

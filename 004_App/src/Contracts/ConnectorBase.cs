@@ -15,6 +15,6 @@ public class ConnectorBase : ConnectorItem
     /// </summary>
     public ConnectorOwner GetConnectorKind()
     {
-        return (ConnectorOwner)base.GetOwner();
+        return base.GetOwner();
     }
 }

@@ -21,7 +21,7 @@ namespace Factories
 			do
 			{
 				snapshot = current;
-				global::Factories.ValueChangedHandler value = (global::Factories.ValueChangedHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Factories.ValueChangedHandler value = (global::Factories.ValueChangedHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Factories.ValueChangedHandler>(ref this.listeners, value, snapshot);
 			}
 			while (current != snapshot);
@@ -34,7 +34,7 @@ namespace Factories
 			do
 			{
 				snapshot = current;
-				global::Factories.ValueChangedHandler value = (global::Factories.ValueChangedHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Factories.ValueChangedHandler value = (global::Factories.ValueChangedHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Factories.ValueChangedHandler>(ref this.listeners, value, snapshot);
 			}
 			while (current != snapshot);

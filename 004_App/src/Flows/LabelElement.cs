@@ -17,7 +17,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.FocusHandler combined = (global::Model.FocusHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.FocusHandler combined = (global::Model.FocusHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.FocusHandler>(ref this.renderedHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -34,7 +34,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.FocusHandler combined = (global::Model.FocusHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.FocusHandler combined = (global::Model.FocusHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.FocusHandler>(ref this.renderedHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -59,7 +59,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.FocusHandler combined = (global::Model.FocusHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.FocusHandler combined = (global::Model.FocusHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.FocusHandler>(ref this.measuredHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -72,7 +72,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.FocusHandler combined = (global::Model.FocusHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.FocusHandler combined = (global::Model.FocusHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.FocusHandler>(ref this.measuredHandlers, combined, snapshot);
 			}
 			while (current != snapshot);

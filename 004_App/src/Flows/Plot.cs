@@ -41,7 +41,7 @@ namespace Flows
 				layerChangingHandler = global::System.Threading.Interlocked.CompareExchange<ChangeHandler>(
 					ref this.layerChanging, value, changeHandler);
 			}
-			while ((object) layerChangingHandler != (object) changeHandler);
+			while (layerChangingHandler != (object) changeHandler);
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace Flows
 				layerChangingHandler = global::System.Threading.Interlocked.CompareExchange<ChangeHandler>(
 					ref this.layerChanging, value, changeHandler);
 			}
-			while ((object) layerChangingHandler != (object) changeHandler);
+			while (layerChangingHandler != (object) changeHandler);
 		}
 
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Flows
 				layerChangedHandler = global::System.Threading.Interlocked.CompareExchange<ChangeHandler>(
 					ref this.layerChanged, value, changeHandler);
 			}
-			while ((object) layerChangedHandler != (object) changeHandler);
+			while (layerChangedHandler != (object) changeHandler);
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace Flows
 				layerChangedHandler = global::System.Threading.Interlocked.CompareExchange<ChangeHandler>(
 					ref this.layerChanged, value, changeHandler);
 			}
-			while ((object) layerChangedHandler != (object) changeHandler);
+			while (layerChangedHandler != (object) changeHandler);
 		}
 
 		/// <summary>
@@ -239,7 +239,7 @@ namespace Flows
 		/// </summary>
 		protected virtual short GetDefaultDataStep()
 		{
-			return (short) 0;
+			return 0;
 		}
 
 		/// <summary>

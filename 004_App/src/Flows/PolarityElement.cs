@@ -17,7 +17,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.HoverHandler combined = (global::Model.HoverHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.HoverHandler combined = (global::Model.HoverHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.HoverHandler>(ref this.changedHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -33,7 +33,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.HoverHandler combined = (global::Model.HoverHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.HoverHandler combined = (global::Model.HoverHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.HoverHandler>(ref this.changedHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -53,7 +53,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.HoverHandler combined = (global::Model.HoverHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.HoverHandler combined = (global::Model.HoverHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.HoverHandler>(ref this.measuredHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -69,7 +69,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.HoverHandler combined = (global::Model.HoverHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.HoverHandler combined = (global::Model.HoverHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.HoverHandler>(ref this.measuredHandlers, combined, snapshot);
 			}
 			while (current != snapshot);

@@ -17,7 +17,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.ScrollHandler>(ref this.beforeChangeHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -30,7 +30,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.ScrollHandler>(ref this.beforeChangeHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -47,7 +47,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)(global::System.Delegate)global::System.Delegate.Combine((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)global::System.Delegate.Combine(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.ScrollHandler>(ref this.afterChangeHandlers, combined, snapshot);
 			}
 			while (current != snapshot);
@@ -60,7 +60,7 @@ namespace Flows
 			do
 			{
 				snapshot = current;
-				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)(global::System.Delegate)global::System.Delegate.Remove((global::System.Delegate)snapshot, (global::System.Delegate)handler);
+				global::Model.ScrollHandler combined = (global::Model.ScrollHandler)global::System.Delegate.Remove(snapshot, handler);
 				current = global::System.Threading.Interlocked.CompareExchange<global::Model.ScrollHandler>(ref this.afterChangeHandlers, combined, snapshot);
 			}
 			while (current != snapshot);

@@ -77,11 +77,11 @@ namespace Model
 			// The control is its own inner tab control, and Tabs, SelectedPage and SyncSelection
 			// all read through this field.
 			this.tabControl = this;
-			((FrameworkElement)tabControl).Tag = this;
+            tabControl.Tag = this;
 			//
 			IsVisibleChanged += ControlVisibilityChanged;
-			((UIElement)tabControl).GotFocus += GotFocus_Event;
-			((UIElement)tabControl).LostFocus += LostFocus_Event;
+            tabControl.GotFocus += GotFocus_Event;
+            tabControl.LostFocus += LostFocus_Event;
 			//
 			DefaultMacros ();
 		}
@@ -204,12 +204,12 @@ namespace Model
 				// This returns null when nothing is selected or when the selected item is not a
 				// TabItem. The hard cast on Tag throws InvalidCastException unless each TabItem's
 				// Tag holds its ProjectTabBase; a null Tag yields null.
-				TabItem tabItem = ((Selector)Tabs).SelectedItem as TabItem;
+				TabItem tabItem = Tabs.SelectedItem as TabItem;
 				if (tabItem == null)
 				{
 					return null;
 				}
-				return (ProjectTabBase)((FrameworkElement)tabItem).Tag;
+				return (ProjectTabBase)tabItem.Tag;
 			}
 		}
 		/// <summary>
@@ -320,9 +320,9 @@ namespace Model
 		{
 			// This calls Refresh on every page. Each item must be a TabItem whose Tag is a
 			// ProjectTabBase, or the casts throw.
-			foreach (object item in (IEnumerable)((ItemsControl)Tabs).Items)
+			foreach (object item in Tabs.Items)
 			{
-				((ProjectTabBase)((FrameworkElement)(TabItem)item).Tag).Refresh ();
+				((ProjectTabBase)((TabItem)item).Tag).Refresh ();
 			}
 		}
 		/// <summary>
@@ -331,9 +331,9 @@ namespace Model
 		public virtual void RefreshAllPages ()
 		{
 			// The same rule applies here, with Reload instead of Refresh.
-			foreach (object item in (IEnumerable)((ItemsControl)Tabs).Items)
+			foreach (object item in Tabs.Items)
 			{
-				((ProjectTabBase)((FrameworkElement)(TabItem)item).Tag).Reload ();
+				((ProjectTabBase)((TabItem)item).Tag).Reload ();
 			}
 		}
 		/// <summary>
@@ -369,12 +369,12 @@ namespace Model
 			// The typed foreach casts every item, so an item that is not a TabItem throws
 			// InvalidCastException. Tabs without a ProjectTabBase Tag are skipped. Only the item
 			// that is reference-equal to SelectedItem is set active.
-			foreach (TabItem tabItem in (IEnumerable)((ItemsControl)tabControl).Items)
+			foreach (TabItem tabItem in tabControl.Items)
 			{
-				ProjectTabBase page = ((FrameworkElement)tabItem).Tag as ProjectTabBase;
+				ProjectTabBase page = tabItem.Tag as ProjectTabBase;
 				if (page != null)
 				{
-					page.SetActive (((Selector)tabControl).SelectedItem == tabItem);
+					page.SetActive (tabControl.SelectedItem == tabItem);
 				}
 			}
 		}

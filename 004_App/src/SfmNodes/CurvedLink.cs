@@ -17,12 +17,12 @@ namespace SfmNodes
         public override CurveShape CurveLayer2()
         {
             // Layer 0 is the curve and layer 1 the description. The casts depend on this order.
-            return (CurveShape) ((ElementHost) this).Children()[0];
+            return (CurveShape)this.Children()[0];
         }
 
         public override DescribedItem DescriptiveLayer3()
         {
-            return (DescribedItem) ((ElementHost) this).Children()[1];
+            return (DescribedItem)this.Children()[1];
         }
 
         public RenreNex.Sheets.IPropertySheet GetPropertySheet()

@@ -18,12 +18,12 @@ namespace SfmNodes
         public override ShapeElement ShapeLayer4()
         {
             // Layer 0 is the shape and layer 1 the label. The casts depend on that order.
-            return (ShapeElement) ((ElementHost) this).GetElements()[0];
+            return (ShapeElement)this.GetElements()[0];
         }
 
         public override LabelElement LabelLayer3()
         {
-            return (LabelElement) ((ElementHost) this).GetElements()[1];
+            return (LabelElement)this.GetElements()[1];
         }
 
         public RenreNex.Sheets.IPropertySheet GetPropertySheet()
@@ -72,10 +72,10 @@ namespace SfmNodes
                 // Rectangle changes of the name node are forwarded as sheet changes. Unbind
                 // removes the same pair.
                 base.Bind();
-                ((RectangleBase) this.node).AddValueChanged(
+                node.AddValueChanged(
                         new RectangleChangedEventHandler(
                             this.NameRectangleChanging));
-                ((RectangleBase) this.node).AddStateChanged(
+                node.AddStateChanged(
                         new RectangleChangedEventHandler(
                             this.NameRectangleChanged));
             }
@@ -86,10 +86,10 @@ namespace SfmNodes
             protected override void Unbind()
             {
                 base.Unbind();
-                ((RectangleBase) this.node).RemoveValueChanged(
+                node.RemoveValueChanged(
                         new RectangleChangedEventHandler(
                             this.NameRectangleChanging));
-                ((RectangleBase) this.node).RemoveStateChanged(
+                node.RemoveStateChanged(
                         new RectangleChangedEventHandler(
                             this.NameRectangleChanged));
             }

@@ -146,9 +146,9 @@ namespace SfmNodes
                 // Handlers are attached to the host here and nowhere in this class are they
                 // detached, so each state built adds another pair.
                 this.editor = editor;
-                ((IDelegateEvent<EventHandler>) GetHost().Deactivated()).AddHandler(
+                GetHost().Deactivated().AddHandler(
                     new EventHandler(editor.OnDeactivated));
-                ((IDelegateEvent<EventHandler>) GetHost().Activated()).AddHandler(
+                GetHost().Activated().AddHandler(
                     new EventHandler(editor.OnActivated));
             }
 

@@ -119,7 +119,7 @@ namespace Shapes
                 if (!sameSize) this.sizeChanged.Trigger(this, eventArgs);
                 if (!sameLocation) this.locationChanged.Trigger(this, eventArgs);
                 this.boxChanged.Trigger(this, eventArgs);
-                ((ObservableShape)obj).CommitBounds();
+                obj.CommitBounds();
                 this.host.Commit();
             }
         }
@@ -353,7 +353,7 @@ namespace Shapes
                 this.locationChanged.Trigger(this, eventArgs);
                 this.boxChanged.Trigger(this, eventArgs);
 
-                ((ObservableShape)obj1).CommitBounds();
+                obj1.CommitBounds();
 
                 this.host.Commit();
             }
@@ -496,7 +496,7 @@ namespace Shapes
             this.RecordMoveFinish(origin);
             this.locationChanged.Trigger(this, eventArgs);
             this.boxChanged.Trigger(this, eventArgs);
-            ((ObservableShape)this).CommitBounds();
+            this.CommitBounds();
             this.host.Commit();
         }
 

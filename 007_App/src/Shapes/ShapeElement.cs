@@ -217,7 +217,7 @@ namespace Shapes {
             q.RaiseStrokeChanged(oldValue, p);
             this.strokeChanged.Trigger(this, e);
             this.changed.Trigger(this, e);
-            ((global::App.Model.ObservableShape)q).CommitBounds();
+            q.CommitBounds();
             host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -246,7 +246,7 @@ namespace Shapes {
             q.RaiseStrokeWidthChanged(oldValue, p);
             this.strokeWidthChanged.Trigger(this, e);
             this.changed.Trigger(this, e);
-            ((global::App.Model.ObservableShape)q).CommitBounds();
+            q.CommitBounds();
             host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -430,7 +430,7 @@ namespace Shapes {
             if (System.Threading.Volatile.Read(ref init) < 1) {
                 Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.FailInit();
             }
-            return ((global::App.Model.ObservableShape)this).InRange(p.X(), p.Y());
+            return this.InRange(p.X(), p.Y());
         }
         /// <summary>
         /// Point hit test with three cases. With both an outline and a fill, the whole outer area

@@ -260,7 +260,7 @@ namespace XmlParsing
             {
                 // Unit is passed as null, as Unit values are in this code. Continuation receives
                 // value only if Prefix returned normally.
-                return AsyncHelpers.TryWith<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(this.Prefix, (Microsoft.FSharp.Core.Unit)null, new ValueContinuation<T>(this.Continuation, value), this.ExceptionHandler);
+                return AsyncHelpers.TryWith<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(this.Prefix, null, new ValueContinuation<T>(this.Continuation, value), this.ExceptionHandler);
             }
         }
         [System.Serializable()]
@@ -294,7 +294,7 @@ namespace XmlParsing
             {
                 // On success of Prefix the original exception is forwarded. If Prefix throws, its
                 // exception is forwarded instead and the original is dropped.
-                return AsyncHelpers.TryWith<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(this.Prefix, (Microsoft.FSharp.Core.Unit)null, new ExceptionValueClosure(ExceptionHandler, exception), ExceptionHandler);
+                return AsyncHelpers.TryWith<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(this.Prefix, null, new ExceptionValueClosure(ExceptionHandler, exception), ExceptionHandler);
             }
         }
         [System.Serializable()]
@@ -403,7 +403,7 @@ namespace XmlParsing
             {
                 // Current is read only inside ForEachBodyClosure at run time, after MoveNext has
                 // advanced, never while the step is being built.
-                return AsyncHelpers.Apply(new MoveNextClosure<T>(enumerator), AsyncHelpers.Apply<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(new ForEachBodyClosure<T>(this.Body, enumerator), (Microsoft.FSharp.Core.Unit)null));
+                return AsyncHelpers.Apply(new MoveNextClosure<T>(enumerator), AsyncHelpers.Apply<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(new ForEachBodyClosure<T>(this.Body, enumerator), null));
             }
         }
         [System.Serializable()]
@@ -419,7 +419,7 @@ namespace XmlParsing
             {
                 // The call goes through the non-generic IEnumerator interface, but it reaches the
                 // same MoveNext implementation.
-                return ((System.Collections.IEnumerator)this.Enumerator).MoveNext();
+                return Enumerator.MoveNext();
             }
         }
         [System.Serializable()]

@@ -241,7 +241,7 @@ internal static partial class ChangeRegistry
                 self.RecordMoveFinish(Element.moveOrigin);
                 Element.locationChanged.Trigger(self, args);
                 Element.boxChanged.Trigger(self, args);
-                ((ObservableShape)self).CommitBounds();
+                self.CommitBounds();
                 self.host.Commit();
             }
         }

@@ -159,7 +159,7 @@ namespace XmlParsing
             {
                 // The observer is attached to the event before Connect runs, so a value the source
                 // emits during Connect already reaches it.
-                IDisposable subscription = ((IObservable<T>)Publisher.Publish).Subscribe(observer);
+                IDisposable subscription = Publisher.Publish.Subscribe(observer);
                 Connect<T>(Source, CurrentInner, SubscriberCount, OnNext, null);
                 return new ShareSubscription(CurrentInner, SubscriberCount, subscription);
             }

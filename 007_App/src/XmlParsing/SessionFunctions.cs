@@ -18,7 +18,7 @@ public static class SessionFunctions {
     Node target = session; System.Guid id = System.Guid.NewGuid();
     // SetAction is called twice on the same node, with the document node first and the given
     // action second. The order is kept as written.
-    target.SetFocus(FSharpOption<IDocumentNode>.Some(new DocumentNode(id.ToString().ToLower()) as IDocumentNode)); session.SetAction(action); return session; }
+    target.SetFocus(FSharpOption<IDocumentNode>.Some(new DocumentNode(id.ToString().ToLower()))); session.SetAction(action); return session; }
   /// <summary>
   /// ProjectValue and ProjectEntry both project ChangeArgs to their source. TestValue and TestEntry
   /// both test IsComplete. AppendToList and AppendEntries both append source.Create() to a shared

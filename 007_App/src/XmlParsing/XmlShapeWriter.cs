@@ -497,11 +497,11 @@ namespace XmlParsing {
   /// </summary>
   internal static class NodeFinder {
     internal static void FindMatchingNode<TState, TItem>(Matcher<TState> matcher, Cursor cursor, IEnumerator<TItem> items) where TState : IChangeContext {
-      while (((IEnumerator)items).MoveNext()) {
-        object current = (object)items.Current;
+      while (items.MoveNext()) {
+        object current = items.Current;
         // Items that are not a Context are skipped without reaching the matcher.
         Context context = current as Context;
-        if ((object)context == null) {
+        if (context == null) {
           continue;
         }
         Tag tag = context.e();

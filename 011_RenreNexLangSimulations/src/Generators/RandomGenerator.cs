@@ -21,8 +21,8 @@ namespace RenreNex.Lang.Simulations.Generators
 		public RandomGenerator(SimulationRandomness rnd) {
 			this.provider =
 				rnd == SimulationRandomness.Strong
-				? (new StrongProvider() as RandomProvider)
-				: (new SimpleProvider() as RandomProvider);
+				? new StrongProvider()
+				: new SimpleProvider();
 		}
 
 		/// <summary>
@@ -38,8 +38,8 @@ namespace RenreNex.Lang.Simulations.Generators
 			} else {
 				this.provider =
 					rnd == SimulationRandomness.Strong
-					? (new StrongProvider() as RandomProvider)
-					: (new SimpleProvider() as RandomProvider);
+					? new StrongProvider()
+					: new SimpleProvider();
 			}
 		}
 

@@ -28,8 +28,8 @@ namespace RenreNex.Lang.Simulations.Generators
 
 			// Widening by 0.5 at each end gives the end values as large a rounding share as the
 			// inner ones.
-			dm = ((double) minimum) - 0.5;
-			dx = ((double) maximum) + 0.5;
+			dm = minimum - 0.5;
+			dx = maximum + 0.5;
 			x = dm + (dx - dm) * gen.Next();
 
 			// Math.Round rounds halves to even by default, so the clamp below catches the ends.

@@ -17,7 +17,7 @@ namespace RenreNex.Lang.Simulations.Utils
 		public static Unit ToUnit(Object arg)
         {
             // The argument is ignored; Unit is always null.
-            return (Unit) null;
+            return null;
         }
     }
 }

@@ -124,7 +124,7 @@ namespace Simulation.Runtime.Tasks
 		/// </summary>
 		public virtual void Stop()
 		{
-			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask(null);
 		}
 
 		protected virtual void Initialize()
@@ -133,7 +133,7 @@ namespace Simulation.Runtime.Tasks
 
 		protected virtual void Release()
 		{
-			this.SetTask((global::Simulation.Runtime.Tasks.ResultTask)null);
+			this.SetTask(null);
 		}
 
 		internal void Bind()

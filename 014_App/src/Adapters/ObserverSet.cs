@@ -269,7 +269,7 @@ namespace Adapters
 					if (0 <= index && index < trees.Count)
 					{
 						RectResultSequence results = new RectResultSequence(((SpatialTree)trees.GetByIndex(index)).QueryRect(rect));
-						current = (IEnumerator)results.GetRectEnumerator();
+						current = results.GetRectEnumerator();
 					}
 				} while (current != null);
 				return false;
@@ -329,7 +329,7 @@ namespace Adapters
 					if (0 <= index && index < trees.Count)
 					{
 						PointResultSequence results = new PointResultSequence(((SpatialTree)trees.GetByIndex(index)).QueryPoint(point));
-						current = (IEnumerator)results.GetResultEnumerator();
+						current = results.GetResultEnumerator();
 					}
 				} while (current != null);
 				return false;

@@ -64,7 +64,7 @@ namespace App.Controls
         /// <summary>
         /// The same data item is passed to the base and also kept as the key used in the container.
         /// </summary>
-        protected NodeLink(CacheBase dataItem, ObservableOwner container) : base((CacheBase)dataItem, (TrackedNode)container)
+        protected NodeLink(CacheBase dataItem, ObservableOwner container) : base(dataItem, container)
         {
             this.dataItem = dataItem;
             this.container = container;
@@ -128,7 +128,7 @@ namespace App.Controls
         protected readonly CacheBase dataItem;
         protected readonly ItemOwner owner;
 
-        protected ViewLink(NodeLink link, ItemOwner owner) : base((ModelElement)link, (TrackedLink)owner)
+        protected ViewLink(NodeLink link, ItemOwner owner) : base(link, owner)
         {
             // The key is taken from the wrapped link, so the view item and the model link share
             // one key.
@@ -202,7 +202,7 @@ namespace App.Controls
         /// </summary>
         private ObservableOwner.ChildCollection children;
 
-        protected ObservableOwner(TrackedCollectionBase dataSource, INodeSource nodeSource) : base((CacheBase)dataSource, nodeSource)
+        protected ObservableOwner(TrackedCollectionBase dataSource, INodeSource nodeSource) : base(dataSource, nodeSource)
         {
             this.dataSource = dataSource;
             children = new ObservableOwner.ChildCollection(this);
@@ -311,22 +311,22 @@ namespace App.Controls
         /// </summary>
         protected virtual void AddLink(CacheBase key, NodeLink link)
         {
-            children.StoreLink(key, (ModelElement)link);
+            children.StoreLink(key, link);
         }
 
         protected virtual void ActivateLink(CacheBase key, NodeLink link)
         {
-            children.NotifyLinkStored(key, (ModelElement)link);
+            children.NotifyLinkStored(key, link);
         }
 
         protected virtual void ReplaceLink(CacheBase key, NodeLink link)
         {
-            children.NotifyLinkReleased(key, (ModelElement)link);
+            children.NotifyLinkReleased(key, link);
         }
 
         protected virtual void RemoveLink(CacheBase key, NodeLink link)
         {
-            children.EraseLink(key, (ModelElement)link);
+            children.EraseLink(key, link);
         }
 
         internal void InsertLink(CacheBase key, NodeLink link)
@@ -409,7 +409,7 @@ namespace App.Controls
             /// </summary>
             public bool Matches(ModelElement element)
             {
-                return links != null && (object)element == links[element.GetContext()];
+                return links != null && element == links[element.GetContext()];
             }
 
             /// <summary>
@@ -738,22 +738,22 @@ namespace App.Controls
 
         protected virtual void AddItem(CacheBase key, ViewLink link)
         {
-            items.StoreItem(key, (TreeNode)link);
+            items.StoreItem(key, link);
         }
 
         protected virtual void ActivateItem(CacheBase key, ViewLink link)
         {
-            items.NotifyItemStored(key, (TreeNode)link);
+            items.NotifyItemStored(key, link);
         }
 
         protected virtual void ReplaceItem(CacheBase key, ViewLink link)
         {
-            items.NotifyItemReleased(key, (TreeNode)link);
+            items.NotifyItemReleased(key, link);
         }
 
         protected virtual void RemoveItem(CacheBase key, ViewLink link)
         {
-            items.EraseItem(key, (TreeNode)link);
+            items.EraseItem(key, link);
         }
 
         internal void InsertItem(CacheBase key, ViewLink link)
@@ -827,7 +827,7 @@ namespace App.Controls
             /// </summary>
             public bool Contains2(TreeNode item)
             {
-                return items != null && (object)item == items[item.GetHost().GetContext()];
+                return items != null && item == items[item.GetHost().GetContext()];
             }
 
             /// <summary>
@@ -840,7 +840,7 @@ namespace App.Controls
                 TreeNode item = this.GetItem(key);
                 if (item == null)
                 {
-                    ModelElement element = ((TreeNode)owner).GetHost().GetStorage().GetOrCreateLink(key);
+                    ModelElement element = owner.GetHost().GetStorage().GetOrCreateLink(key);
                     item = element.ResolveEntry(owner.GetContext());
                     element.InsertEntry(item);
                 }
@@ -1060,7 +1060,7 @@ namespace App.Controls
         {
             base.RaiseClosedInternal();
             // This is a reference comparison, so an equal but distinct selection does not count.
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyItemsChanged();
             }
@@ -1069,7 +1069,7 @@ namespace App.Controls
         protected override void RaiseClosed()
         {
             base.RaiseClosed();
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyRefreshed();
             }
@@ -1078,7 +1078,7 @@ namespace App.Controls
         protected override void RaiseStarted()
         {
             base.RaiseStarted();
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyFoldersChanged();
             }
@@ -1087,7 +1087,7 @@ namespace App.Controls
         protected override void RaiseStartedInternal()
         {
             base.RaiseStartedInternal();
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyComponentsChanged();
             }
@@ -1096,7 +1096,7 @@ namespace App.Controls
         protected override void RaiseStopped()
         {
             base.RaiseStopped();
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.NotifyStatusChanged();
             }
@@ -1105,7 +1105,7 @@ namespace App.Controls
         protected override void OnElementRelinking(ModelElement element)
         {
             base.OnElementRelinking(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordNoted(element);
             }
@@ -1114,7 +1114,7 @@ namespace App.Controls
         protected override void OnReplicaStateChanged(ModelElement element)
         {
             base.OnReplicaStateChanged(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordCommented(element);
             }
@@ -1123,7 +1123,7 @@ namespace App.Controls
         protected override void LoadEntry(ModelElement element)
         {
             base.LoadEntry(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordAssigned(element);
             }
@@ -1132,7 +1132,7 @@ namespace App.Controls
         protected override void OnElementDetached(ModelElement element)
         {
             base.OnElementDetached(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordQueued(element);
             }
@@ -1141,7 +1141,7 @@ namespace App.Controls
         protected override void OnElementReattaching(ModelElement element)
         {
             base.OnElementReattaching(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordRetried(element);
             }
@@ -1153,12 +1153,12 @@ namespace App.Controls
         /// </summary>
         protected override void OnReplicaAdded(ModelElement element)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordSynced(element);
             }
             base.OnReplicaAdded(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 element.GetRecord().SetActiveSource(element);
                 element.GetRecord().RaiseRefreshing();
@@ -1169,7 +1169,7 @@ namespace App.Controls
         protected override void OnElementAdded(ModelElement element)
         {
             base.OnElementAdded(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordExported(element);
             }
@@ -1181,7 +1181,7 @@ namespace App.Controls
         /// </summary>
         protected override void OnElementRemoving(ModelElement element)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordImported(element);
             }
@@ -1195,14 +1195,14 @@ namespace App.Controls
         /// </summary>
         protected override void OnReplicaRemoved(ModelElement element)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
-                element.GetRecord().SetActiveSource((ModelElement)null);
+                element.GetRecord().SetActiveSource(null);
                 element.GetRecord().RaiseRefreshing();
                 element.GetRecord().RaiseRefreshed();
             }
             base.OnReplicaRemoved(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordValidated(element);
             }
@@ -1214,12 +1214,12 @@ namespace App.Controls
         /// </summary>
         protected override void OnReplicasAdded(ICollection elements)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordPinned(elements);
             }
             base.OnReplicasAdded(elements);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 // Each step runs over the whole collection before the next begins, so every record
                 // has its active element set before any record updates or raises its state.
@@ -1241,7 +1241,7 @@ namespace App.Controls
         protected override void OnElementsAdded(ICollection elements)
         {
             base.OnElementsAdded(elements);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordUnpinned(elements);
             }
@@ -1249,7 +1249,7 @@ namespace App.Controls
 
         protected override void OnElementsRemoving(ICollection elements)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordTagged(elements);
             }
@@ -1262,13 +1262,13 @@ namespace App.Controls
         /// </summary>
         protected override void OnReplicasRemoved(ICollection elements)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 // All records are cleared first, then all update, then all raise, so no raise sees
                 // a record still naming a removed element.
                 foreach (ModelElement element in elements)
                 {
-                    element.GetRecord().SetActiveSource((ModelElement)null);
+                    element.GetRecord().SetActiveSource(null);
                 }
                 foreach (ModelElement element in elements)
                 {
@@ -1280,7 +1280,7 @@ namespace App.Controls
                 }
             }
             base.OnReplicasRemoved(elements);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordUntagged(elements);
             }
@@ -1292,7 +1292,7 @@ namespace App.Controls
         /// </summary>
         protected override void OnElementUpdating(ModelElement element)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordRenamed(element);
             }
@@ -1302,7 +1302,7 @@ namespace App.Controls
         protected override void OnElementUpdated(ModelElement element)
         {
             base.OnElementUpdated(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordRelinked(element);
             }
@@ -1310,7 +1310,7 @@ namespace App.Controls
 
         protected override void OnElementReplacing(ModelElement element)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordShared(element);
             }
@@ -1320,7 +1320,7 @@ namespace App.Controls
         protected override void OnElementReplaced(ModelElement element)
         {
             base.OnElementReplaced(element);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordHidden(element);
             }
@@ -1328,7 +1328,7 @@ namespace App.Controls
 
         protected override void OnElementsUpdating(ICollection elements)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordFlagged(elements);
             }
@@ -1338,7 +1338,7 @@ namespace App.Controls
         protected override void OnElementsUpdated(ICollection elements)
         {
             base.OnElementsUpdated(elements);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordUnflagged(elements);
             }
@@ -1346,7 +1346,7 @@ namespace App.Controls
 
         protected override void OnElementsReplacing(ICollection elements)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordStarred(elements);
             }
@@ -1356,7 +1356,7 @@ namespace App.Controls
         protected override void OnElementsReplaced(ICollection elements)
         {
             base.OnElementsReplaced(elements);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseRecordMarked(elements);
             }
@@ -1365,7 +1365,7 @@ namespace App.Controls
         protected override void OnNodeRelinking(TreeNode entry)
         {
             base.OnNodeRelinking(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemFlushing(entry);
             }
@@ -1374,7 +1374,7 @@ namespace App.Controls
         protected override void OnNodeRelinked(TreeNode entry)
         {
             base.OnNodeRelinked(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemFlushed(entry);
             }
@@ -1383,7 +1383,7 @@ namespace App.Controls
         protected override void OnNodeDetaching(TreeNode entry)
         {
             base.OnNodeDetaching(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemClearing(entry);
             }
@@ -1392,7 +1392,7 @@ namespace App.Controls
         protected override void OnNodeDetached(TreeNode entry)
         {
             base.OnNodeDetached(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemCleared(entry);
             }
@@ -1401,7 +1401,7 @@ namespace App.Controls
         protected override void OnNodeReattaching(TreeNode entry)
         {
             base.OnNodeReattaching(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemSetting(entry);
             }
@@ -1409,7 +1409,7 @@ namespace App.Controls
 
         protected override void OnNodeAdding(TreeNode entry)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemChanging(entry);
             }
@@ -1419,7 +1419,7 @@ namespace App.Controls
         protected override void OnTrackerItemAdded(TreeNode entry)
         {
             base.OnTrackerItemAdded(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemChanged(entry);
             }
@@ -1427,7 +1427,7 @@ namespace App.Controls
 
         protected override void OnNodeRemoving(TreeNode entry)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemMoving(entry);
             }
@@ -1437,7 +1437,7 @@ namespace App.Controls
         protected override void OnTrackerItemRemoved(TreeNode entry)
         {
             base.OnTrackerItemRemoved(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemMoved(entry);
             }
@@ -1445,7 +1445,7 @@ namespace App.Controls
 
         protected override void OnNodesAdding(ICollection entries)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsSetting(entries);
             }
@@ -1455,7 +1455,7 @@ namespace App.Controls
         protected override void OnTrackerItemsAdded(ICollection entries)
         {
             base.OnTrackerItemsAdded(entries);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsSet(entries);
             }
@@ -1463,7 +1463,7 @@ namespace App.Controls
 
         protected override void OnNodesRemoving(ICollection entries)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsReplacing(entries);
             }
@@ -1473,7 +1473,7 @@ namespace App.Controls
         protected override void OnTrackerItemsRemoved(ICollection entries)
         {
             base.OnTrackerItemsRemoved(entries);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsReplaced(entries);
             }
@@ -1481,7 +1481,7 @@ namespace App.Controls
 
         protected override void OnNodeUpdating(TreeNode entry)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemSwapping(entry);
             }
@@ -1491,7 +1491,7 @@ namespace App.Controls
         protected override void OnNodeUpdated(TreeNode entry)
         {
             base.OnNodeUpdated(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemSet(entry);
             }
@@ -1499,7 +1499,7 @@ namespace App.Controls
 
         protected override void OnNodeReplacing(TreeNode entry)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemReplacing(entry);
             }
@@ -1509,7 +1509,7 @@ namespace App.Controls
         protected override void OnNodeReplaced(TreeNode entry)
         {
             base.OnNodeReplaced(entry);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemReplaced(entry);
             }
@@ -1517,7 +1517,7 @@ namespace App.Controls
 
         protected override void OnNodesUpdating(ICollection entries)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsChanging(entries);
             }
@@ -1527,7 +1527,7 @@ namespace App.Controls
         protected override void OnNodesUpdated(ICollection entries)
         {
             base.OnNodesUpdated(entries);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsChanged(entries);
             }
@@ -1535,7 +1535,7 @@ namespace App.Controls
 
         protected override void OnNodesReplacing(ICollection entries)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsMoving(entries);
             }
@@ -1545,7 +1545,7 @@ namespace App.Controls
         protected override void OnNodesReplaced(ICollection entries)
         {
             base.OnNodesReplaced(entries);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaiseItemsMoved(entries);
             }
@@ -1554,7 +1554,7 @@ namespace App.Controls
         protected override void OnItemPinned(TreeItem link)
         {
             base.OnItemPinned(link);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairClearing(link);
             }
@@ -1562,7 +1562,7 @@ namespace App.Controls
 
         protected override void OnItemAdding(TreeItem link)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairChanging(link);
             }
@@ -1572,7 +1572,7 @@ namespace App.Controls
         protected override void OnItemAdded(TreeItem link)
         {
             base.OnItemAdded(link);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairChanged(link);
             }
@@ -1580,7 +1580,7 @@ namespace App.Controls
 
         protected override void OnItemRemoving(TreeItem link)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairMoving(link);
             }
@@ -1590,7 +1590,7 @@ namespace App.Controls
         protected override void OnItemRemoved(TreeItem link)
         {
             base.OnItemRemoved(link);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairMoved(link);
             }
@@ -1598,7 +1598,7 @@ namespace App.Controls
 
         protected override void OnItemsAdding(ICollection links)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsChanging(links);
             }
@@ -1608,7 +1608,7 @@ namespace App.Controls
         protected override void OnItemsAdded(ICollection links)
         {
             base.OnItemsAdded(links);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsChanged(links);
             }
@@ -1616,7 +1616,7 @@ namespace App.Controls
 
         protected override void OnItemsRemoving(ICollection links)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsMoving(links);
             }
@@ -1626,7 +1626,7 @@ namespace App.Controls
         protected override void OnItemsRemoved(ICollection links)
         {
             base.OnItemsRemoved(links);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsMoved(links);
             }
@@ -1634,7 +1634,7 @@ namespace App.Controls
 
         protected override void OnItemHandled(TreeItem link)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairSetting(link);
             }
@@ -1644,7 +1644,7 @@ namespace App.Controls
         protected override void OnItemChanged(TreeItem link)
         {
             base.OnItemChanged(link);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairSet(link);
             }
@@ -1652,7 +1652,7 @@ namespace App.Controls
 
         protected override void OnItemDeleted(TreeItem link)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairReplacing(link);
             }
@@ -1662,7 +1662,7 @@ namespace App.Controls
         protected override void OnItemMoved(TreeItem link)
         {
             base.OnItemMoved(link);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairReplaced(link);
             }
@@ -1670,7 +1670,7 @@ namespace App.Controls
 
         protected override void OnItemsRenamed(ICollection links)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsSetting(links);
             }
@@ -1680,7 +1680,7 @@ namespace App.Controls
         protected override void OnItemsCopied(ICollection links)
         {
             base.OnItemsCopied(links);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsSet(links);
             }
@@ -1688,7 +1688,7 @@ namespace App.Controls
 
         protected override void OnItemsLocked(ICollection links)
         {
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsReplacing(links);
             }
@@ -1698,7 +1698,7 @@ namespace App.Controls
         protected override void OnItemsUnlocked(ICollection links)
         {
             base.OnItemsUnlocked(links);
-            if ((object)bindingTarget.CurrentSelection() == this)
+            if (bindingTarget.CurrentSelection() == this)
             {
                 bindingTarget.RaisePairsReplaced(links);
             }

@@ -237,7 +237,7 @@ namespace Adapters
 		{			
 			if (item == null)
 				return -1;
-			return LocateItem(item.GetLength(), ((IRecordNotifier)item).Owner(), item);
+			return LocateItem(item.GetLength(), item.Owner(), item);
 		}
 
 		/// <summary>
@@ -380,7 +380,7 @@ namespace Adapters
 			int order = (priority.CompareTo(item.GetLength()));			
 			
 			if (order == 0)
-				order = VersionedName.Compare(key, ((IRecordNotifier)item).Owner());
+				order = VersionedName.Compare(key, item.Owner());
 			
 			return order;
 		}
@@ -649,7 +649,7 @@ namespace Adapters
 			int oldPriority = e.Item;
 			int newPriority = e.EndIndex;
 
-			UpdatePosition(item, oldPriority, newPriority, ((IRecordNotifier)item).Owner(), ((IRecordNotifier)item).Owner());
+			UpdatePosition(item, oldPriority, newPriority, item.Owner(), item.Owner());
 		}
 
 		/// <summary>

@@ -169,7 +169,7 @@ namespace Commands
 				source.RemoveSent(new DropHandler(OnHostSent));
 				source.RemoveReceiving(new DropHandler(OnHostReceiving));
 				source.RemoveReceived(new DropHandler(OnHostReceived));
-				RemoveTree(TreeNode.GetNode(source, (IStorageProvider)source.GetActiveOptions()));
+				RemoveTree(TreeNode.GetNode(source, source.GetActiveOptions()));
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace Commands
 			{
 				// The existing tree is replayed before the live handlers are hooked, so nothing is
 				// reported twice.
-				AddTree(TreeNode.GetNode(source, (IStorageProvider)source.GetActiveOptions()));
+				AddTree(TreeNode.GetNode(source, source.GetActiveOptions()));
 				source.AddUpdating(new ValidationHandler(OnHostUpdating));
 				source.AddLoaded(new ErrorHandler(OnHostLoaded));
 				source.AddOpening(new ZoomHandler(OnHostOpening));

@@ -732,7 +732,7 @@ namespace Commands
 				}
 				if (list.Count > 0)
 				{
-					children.AddRange(CreateNodes((ICollection)list));
+					children.AddRange(CreateNodes(list));
 				}
 			}
 		}
@@ -768,7 +768,7 @@ namespace Commands
 				{
 					// Children are removed in reverse order, so the deepest and last nodes are
 					// detached first.
-					RemoveNodes(children.RemoveRange(GetNodesToRemove((ICollection)list)));
+					RemoveNodes(children.RemoveRange(GetNodesToRemove(list)));
 				}
 			}
 		}
@@ -817,7 +817,7 @@ namespace Commands
 		private void OnEntryValidating(object sender, ToggleItem e)
 		{
 			// A rename another handler has already refused is not asked about again.
-			e.Node = e.Node && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((PairedLayout)e).Node(), e.GetSecond());
+			e.Node = e.Node && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), e.Node(), e.GetSecond());
 		}
 
 		private void OnEntryRenaming(object sender, PairedLayout e)
@@ -832,7 +832,7 @@ namespace Commands
 
 		private void OnChildValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
+			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), e.Node(), e.NewName());
 		}
 
 		private void OnChildRenaming(object sender, NameChangedArgs e)
@@ -847,7 +847,7 @@ namespace Commands
 
 		private void OnOwnerValueChanging(object sender, SwitchOption e)
 		{
-			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
+			e.Enabled = e.Enabled && CanRename(GetNode(source, ((Core.NodeEventArgs)e).Node()), e.Node(), e.NewName());
 		}
 
 		private void OnOwnerRenaming(object sender, NameChangedArgs e)

@@ -11,7 +11,7 @@ namespace Core
 	{
 		public static string DisplayOf(VersionedName name)
 		{
-			if (name != (VersionedName) null) return name.Display(); else return "";
+			if (name != null) return name.Display(); else return "";
 		}
 
 		public static string JoinDisplay(params VersionedName[] names)

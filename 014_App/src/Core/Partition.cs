@@ -271,9 +271,9 @@ namespace Core
 		{
 			// Copying a partition onto itself does nothing. The two partitions must share the same
 			// root object, or an ArgumentException is thrown.
-			if ((object)target != (object)source)
+			if (target != source)
 			{
-				if ((object)target.GetParent() != (object)source.GetParent())
+				if (target.GetParent() != source.GetParent())
 				{
 					throw new ArgumentException();
 				}
@@ -1069,83 +1069,83 @@ namespace Core
 		{
 			// For item arguments, the owner's entry handles the change. The cast treats the owner
 			// as a storage node.
-			this.GetEntry((IStorageProvider) e.Node()).BeginAttachItem(e);
+			this.GetEntry(e.Node()).BeginAttachItem(e);
 		}
 
 		protected void EndAttachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).EndAttachItem(e);
+			this.GetEntry(e.Node()).EndAttachItem(e);
 		}
 
 		protected void BeginDetachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).BeginDetachItem(e);
+			this.GetEntry(e.Node()).BeginDetachItem(e);
 		}
 
 		protected void EndDetachItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).EndDetachItem(e);
+			this.GetEntry(e.Node()).EndDetachItem(e);
 		}
 
 		protected void BeginSelectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).BeginSelectItem(e);
+			this.GetEntry(e.Node()).BeginSelectItem(e);
 		}
 
 		protected void EndSelectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).EndSelectItem(e);
+			this.GetEntry(e.Node()).EndSelectItem(e);
 		}
 
 		protected void BeginDeselectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).BeginDeselectItem(e);
+			this.GetEntry(e.Node()).BeginDeselectItem(e);
 		}
 
 		protected void EndDeselectItem(OwnedItemEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Node()).EndDeselectItem(e);
+			this.GetEntry(e.Node()).EndDeselectItem(e);
 		}
 
 		protected void BeginAttachRange(OwnedItemsEventArgs e)
 		{
 			// Range arguments are looked up by their item collection cast to a storage node.
-			this.GetEntry((IStorageProvider) e.Items()).BeginAttachRange(e);
+			this.GetEntry(e.Items()).BeginAttachRange(e);
 		}
 
 		protected void EndAttachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).EndAttachRange(e);
+			this.GetEntry(e.Items()).EndAttachRange(e);
 		}
 
 		protected void BeginDetachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).BeginDetachRange(e);
+			this.GetEntry(e.Items()).BeginDetachRange(e);
 		}
 
 		protected void EndDetachRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).EndDetachRange(e);
+			this.GetEntry(e.Items()).EndDetachRange(e);
 		}
 
 		protected void BeginSelectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).BeginSelectRange(e);
+			this.GetEntry(e.Items()).BeginSelectRange(e);
 		}
 
 		protected void EndSelectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).EndSelectRange(e);
+			this.GetEntry(e.Items()).EndSelectRange(e);
 		}
 
 		protected void BeginDeselectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).BeginDeselectRange(e);
+			this.GetEntry(e.Items()).BeginDeselectRange(e);
 		}
 
 		protected void EndDeselectRange(OwnedItemsEventArgs e)
 		{
-			this.GetEntry((IStorageProvider) e.Items()).EndDeselectRange(e);
+			this.GetEntry(e.Items()).EndDeselectRange(e);
 		}
 
 		/// <summary>Find the nearest attached owner of the node.</summary>
@@ -1156,12 +1156,12 @@ namespace Core
 			// BeginAttach registers it. The first owner found with an entry must be attached or an
 			// InvalidOperationException is thrown. Running off the top without reaching the root
 			// means the node is not under this partition, which throws an ArgumentException.
-			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
+			for (INodeSource owner = node.Owner(); owner != null; owner = owner.Owner())
 			{
-				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
+				PartitionEntry entry = this.GetEntry(owner);
 				if (entry == null)
 				{
-					if ((object) owner == (object) rootName)
+					if (owner == rootName)
 					{
 						return this.CreateContainerEntry(owner);
 					}
@@ -1186,9 +1186,9 @@ namespace Core
 			// InvalidOperationException is thrown. The walk stops at the root or at the first
 			// unselected owner. That owner receives the routed deselection, and selected owners
 			// below it are deselected on the way down.
-			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
+			for (INodeSource owner = node.Owner(); owner != null; owner = owner.Owner())
 			{
-				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
+				PartitionEntry entry = this.GetEntry(owner);
 				if (entry == null)
 				{
 					throw new InvalidOperationException();
@@ -1197,7 +1197,7 @@ namespace Core
 				{
 					throw new InvalidOperationException();
 				}
-				if ((object) owner == (object) rootName)
+				if (owner == rootName)
 				{
 					return entry;
 				}
@@ -1213,9 +1213,9 @@ namespace Core
 		/// <summary>Find the owner of the node that receives the detachment.</summary>
 		private PartitionEntry FindDetachingOwner(IStorageProvider node)
 		{
-			for (INodeSource owner = node.Owner(); owner != null; owner = ((IStorageProvider) owner).Owner())
+			for (INodeSource owner = node.Owner(); owner != null; owner = owner.Owner())
 			{
-				PartitionEntry entry = this.GetEntry((IStorageProvider) owner);
+				PartitionEntry entry = this.GetEntry(owner);
 				if (entry == null)
 				{
 					throw new InvalidOperationException();
@@ -1224,7 +1224,7 @@ namespace Core
 				{
 					throw new InvalidOperationException();
 				}
-				if ((object) owner == (object) rootName)
+				if (owner == rootName)
 				{
 					return entry;
 				}
@@ -1272,7 +1272,7 @@ namespace Core
 			// root, the root is not selected, and the child being removed is its last attached
 			// child (count of exactly 1). In every other case this returns null, so the owner
 			// stays attached and only the routed child is detached.
-			if ((object) entry.Node != (object) rootName || entry.IsSelected || entry.GetAttachedCount() != 1)
+			if (entry.Node != rootName || entry.IsSelected || entry.GetAttachedCount() != 1)
 			{
 				return null;
 			}
@@ -1333,7 +1333,7 @@ namespace Core
 			}
 			// The owner's entry has to exist by this point, because the routed attach above
 			// registers every container on the path.
-			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node());
+			PartitionEntry parent = this.GetEntry(e.Node());
 			parent.BeginSelectItem(e, entry);
 			if (range != null)
 			{
@@ -1374,7 +1374,7 @@ namespace Core
 				entry.BeginAttachRange(range, EntryScope.Own);
 				entry.EndAttachRange(range, EntryScope.Own);
 			}
-			PartitionEntry parent = this.GetEntry((IStorageProvider) e.Node());
+			PartitionEntry parent = this.GetEntry(e.Node());
 			parent.BeginSelectItem(e, entry);
 			if (range != null)
 			{
@@ -2368,7 +2368,7 @@ namespace Core
 			private int attachedCount;
 			private int selectedCount;
 
-			public ContainerEntry(Partition partition, INodeSource container): base(partition, (IStorageProvider) container)
+			public ContainerEntry(Partition partition, INodeSource container): base(partition, container)
 			{
 				this.container = container;
 			}
@@ -2713,7 +2713,7 @@ namespace Core
 			{
 				// The owner identity check limits activation to direct children of this container.
 				// A node reached through another owner is never counted as inactive here.
-				return entry != null && !entry.IsActive && (object) entry.Node.Owner() == (object) container;
+				return entry != null && !entry.IsActive && entry.Node.Owner() == container;
 			}
 
 			private bool IsActiveChild(PartitionEntry entry)
@@ -2914,7 +2914,7 @@ namespace Core
 			/// </summary>
 			public override OwnedItemsEventArgs GetAllRange()
 			{
-				return this.CreateRange((ICollection) container.GetOwner());
+				return this.CreateRange(container.GetOwner());
 			}
 
 			public override OwnedItemsEventArgs GetAttached(ICollection items, EntryScope scope)
@@ -2924,7 +2924,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetAttached(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterAttached((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterAttached(container.GetOwner(), scope));
 			}
 
 			public override OwnedItemsEventArgs GetDetached(ICollection items, EntryScope scope)
@@ -2934,7 +2934,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetDetached(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterDetached((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterDetached(container.GetOwner(), scope));
 			}
 
 			public override OwnedItemsEventArgs GetSelected(ICollection items, EntryScope scope)
@@ -2944,7 +2944,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetSelected(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterSelected((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterSelected(container.GetOwner(), scope));
 			}
 
 			public override OwnedItemsEventArgs GetUnselected(ICollection items, EntryScope scope)
@@ -2954,7 +2954,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetUnselected(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterUnselected((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterUnselected(container.GetOwner(), scope));
 			}
 
 			public override OwnedItemsEventArgs GetInactive(ICollection items, EntryScope scope)
@@ -2964,7 +2964,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetInactive(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterInactive((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterInactive(container.GetOwner(), scope));
 			}
 
 			public override OwnedItemsEventArgs GetActive(ICollection items, EntryScope scope)
@@ -2974,7 +2974,7 @@ namespace Core
 
 			public override OwnedItemsEventArgs GetActive(EntryScope scope)
 			{
-				return this.CreateRange(this.FilterActive((ICollection) container.GetOwner(), scope));
+				return this.CreateRange(this.FilterActive(container.GetOwner(), scope));
 			}
 
 			public override int GetAttachedCount()
@@ -3387,9 +3387,9 @@ namespace Core
 					this.BeginAttachItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteBeginAttach(ownerArgs);
-				partition.GetEntry((IStorageProvider) owner).BeginAttachItem(e);
+				partition.GetEntry(owner).BeginAttachItem(e);
 			}
 
 			public override void RouteEndAttach(OwnedItemEventArgs e)
@@ -3406,8 +3406,8 @@ namespace Core
 				}
 				// End steps run for the nearer owner before recursing upward, which is the reverse
 				// of RouteBeginAttach.
-				partition.GetEntry((IStorageProvider) owner).EndAttachItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				partition.GetEntry(owner).EndAttachItem(e);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteEndAttach(ownerArgs);
 			}
 
@@ -3423,9 +3423,9 @@ namespace Core
 					this.BeginDetachItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteBeginDetach(ownerArgs);
-				partition.GetEntry((IStorageProvider) owner).BeginDetachItem(e);
+				partition.GetEntry(owner).BeginDetachItem(e);
 			}
 
 			public override void RouteEndDetach(OwnedItemEventArgs e)
@@ -3440,8 +3440,8 @@ namespace Core
 					this.EndDetachItem(e);
 					return;
 				}
-				partition.GetEntry((IStorageProvider) owner).EndDetachItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				partition.GetEntry(owner).EndDetachItem(e);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteEndDetach(ownerArgs);
 			}
 
@@ -3461,9 +3461,9 @@ namespace Core
 					this.BeginDeselectItem(e);
 					return;
 				}
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteBeginDeselect(ownerArgs);
-				partition.GetEntry((IStorageProvider) owner).BeginDeselectItem(e);
+				partition.GetEntry(owner).BeginDeselectItem(e);
 			}
 
 			public override void RouteEndDeselect(OwnedItemEventArgs e)
@@ -3478,8 +3478,8 @@ namespace Core
 					this.EndDeselectItem(e);
 					return;
 				}
-				partition.GetEntry((IStorageProvider) owner).EndDeselectItem(e);
-				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(((IStorageProvider) owner).Owner(), owner);
+				partition.GetEntry(owner).EndDeselectItem(e);
+				OwnedItemEventArgs ownerArgs = new OwnedItemEventArgs(owner.Owner(), owner);
 				this.RouteEndDeselect(ownerArgs);
 			}
 
@@ -3651,12 +3651,12 @@ namespace Core
 
 			private void OnIndexedItemAdded(object sender, IndexedItem e)
 			{
-				this.HandleItemAdded((NodeEventArgs) e);
+				this.HandleItemAdded(e);
 			}
 
 			private void OnIndexedItemRemoved(object sender, IndexedItem e)
 			{
-				this.HandleItemRemoved((NodeEventArgs) e);
+				this.HandleItemRemoved(e);
 			}
 
 			private void OnItemAdded(object sender, NodeEventArgs e)
@@ -3842,7 +3842,7 @@ namespace Core
 				{
 					partition.NotifyMessage("Release a name for the partition", true);
 					partition.EndSuspend();
-					partition.Deactivate((IStorageProvider) container, (PartitionEntry) this);
+					partition.Deactivate(container, this);
 					partition.BeginSuspend();
 					partition.NotifyEmpty();
 				}

@@ -320,7 +320,7 @@ namespace Core {
                 if ((this.links != null) && (this.links.Length != 0)) {
                     this.links[0].Attach(this.root);
                 }
-                if ((object)this.current != (object)this.resolved) {
+                if (current != resolved) {
                     this.CommitCurrent();
                 }
             }
@@ -355,7 +355,7 @@ namespace Core {
         public static void SetEntry(PropertyChain chain, TypedNode entry) {
             // An entry is accepted only for the same root instance; an entry captured from another
             // chain is rejected.
-            if ((object)chain.Root == (object)entry.Node()) {
+            if (chain.Root == entry.Node()) {
                 chain.Items = entry.Descriptor();
             } else {
                 throw new System.ArgumentException("Incorrect entry name");
@@ -397,9 +397,9 @@ namespace Core {
                     // Depth 0 sits directly under the root, so only deeper links watch their
                     // source for owner changes and renames.
                     if ((this.depth > 0)) {
-                        this.owner = ((IStorageProvider)this.source).Owner();
-                        ((IStorageProvider)this.source).AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
-                        ((IStorageProvider)this.source).AddCommitted(new ValueHandler(this.OnNameCommitted));
+                        this.owner = source.Owner();
+                        source.AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
+                        source.AddCommitted(new ValueHandler(this.OnNameCommitted));
                     }
                     IStorageProvider found = this.source.GetOwner().GetItem(this.chain.names[this.depth]);
                     if ((found != null)) {
@@ -414,7 +414,7 @@ namespace Core {
                 }
             }
             public override void Refresh() {
-                this.Attach((IStorageProvider)this.source);
+                this.Attach(source);
             }
             public override void Release() {
                 // Empty means nothing is attached. For any other state, the state picks which
@@ -422,8 +422,8 @@ namespace Core {
                 if ((this.state != PropertyChain.ResolvingState.Empty)) {
                     if ((this.depth > 0)) {
                         this.owner = null;
-                        ((IStorageProvider)this.source).RemoveDetached(new global::System.EventHandler(this.OnOwnerChanged));
-                        ((IStorageProvider)this.source).RemoveCommitted(new ValueHandler(this.OnNameCommitted));
+                        source.RemoveDetached(new global::System.EventHandler(this.OnOwnerChanged));
+                        source.RemoveCommitted(new ValueHandler(this.OnNameCommitted));
                     }
                     switch (this.state) {
                         case PropertyChain.ResolvingState.Found:
@@ -471,7 +471,7 @@ namespace Core {
             }
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
                 // Only a real move to another owner rebuilds the chain, starting one link back.
-                if (((object)((IStorageProvider)this.source).Owner() != (object)this.owner)) {
+                if ((source.Owner() != owner)) {
                     this.chain.links[(this.linkIndex - 1)].Refresh();
                 }
             }
@@ -570,7 +570,7 @@ namespace Core {
             }
             public override void Attach(IStorageProvider node) {
                 // Reattaching the same item does nothing, so no events are raised again.
-                if ((object)this.target != (object)node) {
+                if (target != node) {
                     if ((this.target != null)) {
                         this.target.RemoveDetached(new global::System.EventHandler(this.OnOwnerChanged));
                         this.target.RemoveCommitted(new ValueHandler(this.OnNameCommitted));
@@ -583,7 +583,7 @@ namespace Core {
                         this.target.AddCommitted(new ValueHandler(this.OnNameCommitted));
                         this.target.AddDetached(new global::System.EventHandler(this.OnOwnerChanged));
                     }
-                    if ((object)this.chain.resolved != (object)node) {
+                    if (chain.resolved != node) {
                         this.chain.resolved = node;
                         // While an activity is open, only the resolved item is updated. The public
                         // value waits until EndActivity compares it with current and commits it.
@@ -622,7 +622,7 @@ namespace Core {
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
                 // The stored owner is updated before the refresh, so a repeated event for the same
                 // move does nothing.
-                if (((object)this.target.Owner() != (object)this.targetOwner)) {
+                if ((this.target.Owner() != targetOwner)) {
                     this.targetOwner = this.target.Owner();
                     this.chain.links[(this.linkIndex - 1)].Refresh();
                 }
@@ -689,12 +689,12 @@ namespace Core {
                 } else {
                     this.state = PropertyChain.ForwardingState.Forwarding;
                     if ((this.node.Owner() != null)) {
-                        this.chain.links[(this.linkIndex + 1)].Attach((IStorageProvider)this.node.Owner());
+                        this.chain.links[(this.linkIndex + 1)].Attach(this.node.Owner());
                     }
                 }
             }
             private void OnOwnerChanged(object sender, global::System.EventArgs e) {
-                if (((object)this.node.Owner() != (object)this.owner)) {
+                if ((this.node.Owner() != owner)) {
                     this.owner = this.node.Owner();
                     // The old downstream link is released before Resolve picks a new route for the
                     // new owner.

@@ -244,7 +244,7 @@ namespace Core
 		public static bool operator ==(VersionedName left, VersionedName right)
 		{
 			// The casts to object avoid calling this operator again recursively.
-			if ((object)left == (object)right) return true;
+			if (left == (object)right) return true;
 			if ((object)left == null) return false;
 			if ((object)right == null) return false;
 			return left.HasSameKey(right);

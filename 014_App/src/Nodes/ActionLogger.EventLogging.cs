@@ -89,56 +89,56 @@ namespace Nodes
 			// same argument cast to NodeEventArgs. Both casts throw InvalidCastException when the
 			// runtime types do not match.
 			Console.WriteLine("LogSubnameActivating(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 		
 		/// <summary>Responds to the subname activated event.</summary>
 		private void LogSubnameActivated(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameActivated(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 
 		/// <summary>Responds to the subname deactivating event.</summary>
 		private void LogSubnameDeactivating(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameDeactivating(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 
 		/// <summary>Responds to the subname deactivated event.</summary>
 		private void LogSubnameDeactivated(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameDeactivated(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 		
 		/// <summary>Responds to the subname selecting event.</summary>
 		private void LogSubnameSelecting(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameSelecting(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 		
 		/// <summary>Responds to the subname selected event.</summary>
 		private void LogSubnameSelected(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameSelected(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 		
 		/// <summary>Responds to the subname deselecting event.</summary>
 		private void LogSubnameDeselecting(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameDeselecting(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 
 		/// <summary>Responds to the subname deselected event.</summary>
 		private void LogSubnameDeselected(OwnedItemEventArgs e)
 		{
 			Console.WriteLine("LogSubnameDeselected(): space = {0}, name = {1}",
-				((IStorageProvider)e.Node()).Name(), ((NodeEventArgs)e).Node().Name());
+                e.Node().Name(), ((NodeEventArgs)e).Node().Name());
 		}
 		
 		/// <summary>Responds to the subrange activating event.</summary>
@@ -148,56 +148,56 @@ namespace Nodes
 			// argument viewed as CollectionEventArgs. An empty range still logs, with a count of
 			// 0.
 			Console.WriteLine("LogSubrangeActivating(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 		
 		/// <summary>Responds to the subrange activated event.</summary>
 		private void LogSubrangeActivated(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeActivated(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 
 		/// <summary>Responds to the subrange deactivating event.</summary>
 		private void LogSubrangeDeactivating(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeDeactivating(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 
 		/// <summary>Responds to the subrange deactivated event.</summary>
 		private void LogSubrangeDeactivated(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeDeactivated(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 		
 		/// <summary>Responds to the subrange selecting event.</summary>
 		private void LogSubrangeSelecting(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeSelecting(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 		
 		/// <summary>Responds to the subrange selected event.</summary>
 		private void LogSubrangeSelected(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeSelected(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 		
 		/// <summary>Responds to the subrange deselecting event.</summary>
 		private void LogSubrangeDeselecting(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeDeselecting(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 
 		/// <summary>Responds to the subrange deselected event.</summary>
 		private void LogSubrangeDeselected(OwnedItemsEventArgs e)
 		{
 			Console.WriteLine("LogSubrangeDeselected(): space = {0}, count = {1}",
-				((IStorageProvider)e.Items()).Name(), ((CollectionEventArgs)e).Items.Count);
+                e.Items().Name(), ((CollectionEventArgs)e).Items.Count);
 		}
 	}
 }

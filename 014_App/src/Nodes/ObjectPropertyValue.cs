@@ -115,7 +115,7 @@ namespace Nodes
 			// This raises the Changing handlers; no Changed list exists here.
 			if (changing != null)
 			{
-				changing((object)this, e);
+				changing(this, e);
 			}
 		} // OnChanged
 

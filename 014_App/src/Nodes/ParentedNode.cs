@@ -59,7 +59,7 @@ namespace Nodes {
 		public new void SetParent(Partition v) {
 			// Compared by reference, so setting the current parent again does nothing and raises
 			// no notifications.
-			if ((object) parent !=  (object) v) {
+			if (parent != v) {
 				// A new parent must share this node's base parent, or ArgumentException is thrown
 				// before anything changes.
 				ValidateParent(v);
@@ -150,7 +150,7 @@ namespace Nodes {
 		/// </summary>
 		private void ValidateParent(Partition ex) {
 			// A null partition passes the check; only a non-null one must share the base parent.
-			if ((ex!=null) && ((object) ex.GetParent() !=  (object) base.GetParent())) {
+			if ((ex!=null) && (ex.GetParent() != base.GetParent())) {
 				throw new ArgumentException();
 			}
 		}
@@ -274,10 +274,10 @@ namespace Nodes {
 		public new void ChangeParent(Partition ex) {
 			// The new parent may not be null or this node itself.
 			if (ex==null) throw new ArgumentException();
-			if ((object) ex ==  (object) this) throw new ArgumentException();
+			if (ex == this) throw new ArgumentException();
 			// Passing the current parent only pushes the state back, without raising parent-change
 			// notifications.
-			if ((object) ex == (object) parent) {
+			if (ex == parent) {
 				DeactivateParent();
 			} else {
 				ValidateParent(ex);

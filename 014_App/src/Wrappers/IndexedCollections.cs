@@ -96,7 +96,7 @@ namespace Wrappers
 			get 
             {
                 // With data, the array itself is the lock object, shared by anyone holding it.
-                return this.data == null ? this as object : this.data;
+                return this.data == null ? this : this.data;
             }
 		}
 

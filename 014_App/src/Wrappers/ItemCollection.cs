@@ -402,7 +402,7 @@ namespace Wrappers {
 			IndexBucket bucket=(IndexBucket) buckets[arg.NewName().BaseName()];
 			// The rename is allowed only if the option was enabled already and the new name is
 			// free or equals the item's own current name.
-			arg.Enabled = arg.Enabled && (bucket==null || !bucket.ContainsIndex(arg.NewName().Number()) ||  arg.NewName()==((NameChangedArgs) arg).Node());
+			arg.Enabled = arg.Enabled && (bucket==null || !bucket.ContainsIndex(arg.NewName().Number()) ||  arg.NewName()== arg.Node());
 			// Observers are told only of renames still enabled after the check.
 			if (arg.Enabled) OnChanging(arg);
 		}

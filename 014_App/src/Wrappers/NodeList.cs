@@ -36,7 +36,7 @@ namespace Wrappers
 				NestedChangedHandler combined = (NestedChangedHandler) Delegate.Combine(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref validatingHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace Wrappers
 				NestedChangedHandler combined = (NestedChangedHandler) Delegate.Remove(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref validatingHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace Wrappers
 				StorageEventHandler combined = (StorageEventHandler) Delegate.Combine(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref insertedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace Wrappers
 				StorageEventHandler combined = (StorageEventHandler) Delegate.Remove(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref insertedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Wrappers
 				StorageEventHandler combined = (StorageEventHandler) Delegate.Combine(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref removedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace Wrappers
 				StorageEventHandler combined = (StorageEventHandler) Delegate.Remove(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref removedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace Wrappers
 				MetaHandler combined = (MetaHandler) Delegate.Combine(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref movedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace Wrappers
 				MetaHandler combined = (MetaHandler) Delegate.Remove(previous, handler);
 				current = global::System.Threading.Interlocked.CompareExchange(ref movedHandlers, combined, previous);
 			}
-			while ((object) current != (object) previous);
+			while (current != (object) previous);
 		}
 
 		/// <summary>
@@ -677,14 +677,14 @@ namespace Wrappers
 			{
 				// A rename is refused when the new key already belongs to another element, which
 				// keeps the list's keys unique; renaming to the same key is allowed.
-				if (((NameChangedArgs)e).Node() != e.NewName() && this.Exists(e.NewName()))
+				if (e.Node() != e.NewName() && this.Exists(e.NewName()))
 				{
 					e.Enabled = false;
 					return;
 				}
 				// The list's own listeners may veto further, and their decision replaces the flag
 				// only when it differs.
-				ToggleItem args = this.CreateValidationArgs(((NodeEventArgs)e).Node(), this.IndexOfKey(((NameChangedArgs)e).Node()), ((NameChangedArgs)e).Node(), e.NewName());
+				ToggleItem args = this.CreateValidationArgs(((NodeEventArgs)e).Node(), this.IndexOfKey(e.Node()), e.Node(), e.NewName());
 				this.OnValidating(args);
 				if (e.Enabled != args.Node)
 				{

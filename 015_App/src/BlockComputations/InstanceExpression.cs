@@ -30,7 +30,7 @@ namespace BlockComputations
 		public override global::ExpressionTree.ExpressionNode Generate (global::ExpressionSemantics.EvalContext unit)
 		{
 			// Units are compared by reference: both must belong to the same system of equations.
-			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
+			if (unit.GetSystem() != cjm.GetSystem()) {
 				throw
 					new global::System.ArgumentException (
 						"The system of equations must be the same");
@@ -53,7 +53,7 @@ namespace BlockComputations
 				unit.GetChildren ().Add (x);
 				// A new expression is built only when aD() gave a different unit; otherwise this
 				// one is reused.
-				if ((object)x != (object)cjm) {
+				if (x != cjm) {
 					return
 						new InstanceExpression (
 							x);
@@ -68,7 +68,7 @@ namespace BlockComputations
 		/// </summary>
 		public override global::ExpressionTree.ExpressionNode GenerateChained (global::ExpressionSemantics.EvalContext unit)
 		{
-			if ((object)unit.GetSystem () != (object)cjm.GetSystem ()) {
+			if (unit.GetSystem() != cjm.GetSystem()) {
 				throw
 					new global::System.ArgumentException (
 						"The system of equations must be the same");

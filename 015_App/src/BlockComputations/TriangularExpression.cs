@@ -227,7 +227,7 @@ public class TriangularExpression : ExpressionBase
 		if (argument == null)
 		{
 	        string result =
-			    "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ")";
+			    "(" + expr1 + ", " + expr2 + ", " + expr3 + ")";
         	if (source == null)
         	{
             	return "triangular " + result;
@@ -248,7 +248,7 @@ public class TriangularExpression : ExpressionBase
 		else
 		{
 	        string result =
-			    "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ", " + ((object)argument) + ")";
+			    "(" + expr1 + ", " + expr2 + ", " + expr3 + ", " + argument + ")";
         	if (source == null)
         	{
             	return "triangular " + result;

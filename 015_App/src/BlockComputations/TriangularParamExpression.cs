@@ -188,7 +188,7 @@ public class TriangularParamExpression : RandomBaseExpression
     {
         return
             "triangularParam" +
-            "(" + ((object)expr1) + ", " + ((object)expr2) + ", " + ((object)expr3) + ")";
+            "(" + expr1 + ", " + expr2 + ", " + expr3 + ")";
     }
 
     protected class TriangularParamBuilder : DistributionBindingBase, IRoundOperator, ICodeGenerator

@@ -35,7 +35,7 @@ namespace ExpressionTree
 		public virtual double? GetDoubleValue ()
 		{
 			ExpressionInfo info = DescribeExpression ();
-			return info != null ? info.GetDouble () : (double?) null;
+			return info != null ? info.GetDouble () : null;
 		}
 
 		/// <summary>
@@ -44,7 +44,7 @@ namespace ExpressionTree
 		public virtual int? GetIntValue ()
 		{
 			ExpressionInfo info = DescribeExpression ();
-			return info != null && info.IsInteger () ? info.GetInteger () : (int?) null;
+			return info != null && info.IsInteger () ? info.GetInteger () : null;
 		}
 
 		/// <summary>

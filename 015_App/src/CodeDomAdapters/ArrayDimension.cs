@@ -39,7 +39,7 @@ namespace CodeDomAdapters
         {
             for (; node != null; node = node.Next())
             {
-                if ((object)node == (object)this)
+                if (node == this)
                 {
                     return true;
                 }

@@ -602,24 +602,24 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	/// From here many builders wrap their first argument in ConstantTerm before handing it to the
 	/// node; the remaining arguments are passed unchanged.
 	/// </summary>
-	public static Expression Compare(Expression a, Expression b) => new QueueBlock((Expression)new ConstantTerm(a), b);
+	public static Expression Compare(Expression a, Expression b) => new QueueBlock(new ConstantTerm(a), b);
 
-	public static Expression Hold(Expression a, Expression b) => new DepartBlock((Expression)new ConstantTerm(a), b);
+	public static Expression Hold(Expression a, Expression b) => new DepartBlock(new ConstantTerm(a), b);
 
-	public static Expression Wrap(Expression a) => new SeizeBlock((Expression)new ConstantTerm(a));
+	public static Expression Wrap(Expression a) => new SeizeBlock(new ConstantTerm(a));
 
 	/// <summary>
 	/// NamedBlock and Block both create a PreemptBlock; the five-argument form adds the string e.
 	/// </summary>
-	public static Expression NamedBlock(Expression a, Expression b, Expression c, Expression d, string e) => new PreemptBlock((Expression)new ConstantTerm(a), b, c, d, e);
-	public static Expression Block(Expression a, Expression b, Expression c) => new PreemptBlock((Expression)new ConstantTerm(a), b, c);
+	public static Expression NamedBlock(Expression a, Expression b, Expression c, Expression d, string e) => new PreemptBlock(new ConstantTerm(a), b, c, d, e);
+	public static Expression Block(Expression a, Expression b, Expression c) => new PreemptBlock(new ConstantTerm(a), b, c);
 
-	public static Expression Tail(Expression z) => new ReleaseBlock((Expression)new ConstantTerm(z));
+	public static Expression Tail(Expression z) => new ReleaseBlock(new ConstantTerm(z));
 
-	public static Expression Head(Expression a) => new ReturnBlock((Expression)new ConstantTerm(a));
+	public static Expression Head(Expression a) => new ReturnBlock(new ConstantTerm(a));
 
-	public static Expression Slice(Expression a, Expression b) => new SliceTerm((Expression)new ConstantTerm(a), b);
-	public static Expression Repeat(Expression a, Expression b) => new LeaveBlock((Expression)new ConstantTerm(a), b);
+	public static Expression Slice(Expression a, Expression b) => new SliceTerm(new ConstantTerm(a), b);
+	public static Expression Repeat(Expression a, Expression b) => new LeaveBlock(new ConstantTerm(a), b);
 
 	public static Expression Zip(Expression a, Expression b) => new SplitBlock(a, b);
 
@@ -629,37 +629,37 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	public static Expression Reverse(Expression a) => new ReverseComputation(a);
 	public static Expression Label(Expression a, string b) => new LabelTerm(a, b);
 
-	public static Expression Abs2(Expression a) => new LinkBlock((Expression)new ConstantTerm(a));
+	public static Expression Abs2(Expression a) => new LinkBlock(new ConstantTerm(a));
 
-	public static Expression Pair(Expression a, Expression b) => new LinkBlockByPriority((Expression)new ConstantTerm(a), b);
+	public static Expression Pair(Expression a, Expression b) => new LinkBlockByPriority(new ConstantTerm(a), b);
 
-	public static Expression Index(Expression a, Expression b) => new BlockUnlink((Expression)new ConstantTerm(a), b);
-	public static Expression IndexRange(Expression a, Expression b, Expression c) => new UnlinkBlockByPredicate((Expression)new ConstantTerm(a), b, c);
-	public static Expression Interval(Expression a, Expression b, Expression c) => new UnlinkBlockCount((Expression)new ConstantTerm(a), b, c);
+	public static Expression Index(Expression a, Expression b) => new BlockUnlink(new ConstantTerm(a), b);
+	public static Expression IndexRange(Expression a, Expression b, Expression c) => new UnlinkBlockByPredicate(new ConstantTerm(a), b, c);
+	public static Expression Interval(Expression a, Expression b, Expression c) => new UnlinkBlockCount(new ConstantTerm(a), b, c);
 	public static Expression Lookup(Expression a, Expression b, Expression c) => new TimeoutBlockExpression(a, b, c);
 
-	public static Expression Quadruple(Expression a) => new BlockCountTerm((Expression)new ConstantTerm(a));
+	public static Expression Quadruple(Expression a) => new BlockCountTerm(new ConstantTerm(a));
 
 	/// <summary>
 	/// Take wraps only its second argument in ConstantTerm; the first is passed as is.
 	/// </summary>
 	public static Expression Take(Expression a, Expression b) => new TakeStreamExpression(a, new ConstantTerm(b));
 
-	public static Expression Difference(Expression a, Expression b) => new RandomStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Difference(Expression a, Expression b) => new RandomStream(new ConstantTerm(a), new ConstantTerm(b));
 
-	public static Expression Cross(Expression a, Expression b) => new RandomIntStreamFunction((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Cross(Expression a, Expression b) => new RandomIntStreamFunction(new ConstantTerm(a), new ConstantTerm(b));
 
-	public static Expression Clamp(Expression a, Expression b, Expression c) => new App.Evaluation.TriangularStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b), (Expression)new ConstantTerm(c));
+	public static Expression Clamp(Expression a, Expression b, Expression c) => new App.Evaluation.TriangularStream(new ConstantTerm(a), new ConstantTerm(b), new ConstantTerm(c));
 
-	public static Expression Area(Expression a, Expression b) => new NormalStreamNode((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Area(Expression a, Expression b) => new NormalStreamNode(new ConstantTerm(a), new ConstantTerm(b));
 
-	public static Expression Sign2(Expression a) => new ExponentialStream((Expression)new ConstantTerm(a));
+	public static Expression Sign2(Expression a) => new ExponentialStream(new ConstantTerm(a));
 
-	public static Expression Dot(Expression a, Expression b) => new ErlangStream((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Dot(Expression a, Expression b) => new ErlangStream(new ConstantTerm(a), new ConstantTerm(b));
 
-	public static Expression Spread(Expression a) => new PoissonStreamComputation((Expression)new ConstantTerm(a));
+	public static Expression Spread(Expression a) => new PoissonStreamComputation(new ConstantTerm(a));
 
-	public static Expression Projection(Expression a, Expression b) => new ProjectionTerm((Expression)new ConstantTerm(a), (Expression)new ConstantTerm(b));
+	public static Expression Projection(Expression a, Expression b) => new ProjectionTerm(new ConstantTerm(a), new ConstantTerm(b));
 	/// <summary>
 	/// Shift passes both arguments without ConstantTerm wrapping, unlike the builders around it.
 	/// </summary>
@@ -673,7 +673,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 	public static Expression Zero2() => new QueueCreateTerm();
 
 	public static Expression One() => new FacilityCreateTerm();
-	public static Expression Square(Expression a) => new StorageCreator((Expression)new ConstantTerm(a));
+	public static Expression Square(Expression a) => new StorageCreator(new ConstantTerm(a));
 
 	public static Expression Two() => new MatchChainCreateTerm();
 
@@ -690,7 +690,7 @@ public abstract class Expression : IExpressionWriter, CountOptions<DataUnit>
 
 	public static Expression Empty2() => new TransactCounterCreator();
 
-	public static Expression Triple(Expression a) => new RefNode((Expression)new ConstantTerm(a));
+	public static Expression Triple(Expression a) => new RefNode(new ConstantTerm(a));
 	public static Expression Cube(Expression a) => new CubeNode(a);
 
 	public static Expression Inverse(Expression z) => new InverseNode(z);

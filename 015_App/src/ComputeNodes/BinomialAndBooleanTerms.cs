@@ -142,7 +142,7 @@ namespace ComputeNodes
 		{
 			// The literal is always written in lowercase as "true" or "false", matching C# syntax
 			// in the generated source.
-			return string.Format("simulation.Return(TranslationOptionModule.FromBoolean({0}))", (object)(this.value ? "true" : "false"));
+			return string.Format("simulation.Return(TranslationOptionModule.FromBoolean({0}))", this.value ? "true" : "false");
 		}
 		public override global::ModelGraph.DynamicValue ResultType()
 		{
@@ -197,7 +197,7 @@ namespace ComputeNodes
 			}
 			public virtual global::System.CodeDom.CodeExpression RenderAlt(global::ModelGraph.SimulationCodeTypes types)
 			{
-				return new global::System.CodeDom.CodePrimitiveExpression((object)this.value);
+				return new global::System.CodeDom.CodePrimitiveExpression(value);
 			}
 		}
 	}

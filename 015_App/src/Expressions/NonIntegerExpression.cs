@@ -39,7 +39,7 @@ namespace Expressions
                 if (!info.IsInteger()) {
                     return info;
                 } else {
-                    return (global::ExpressionSemantics.ExpressionInfo.FromDouble((double) info.GetInteger()));
+                    return (global::ExpressionSemantics.ExpressionInfo.FromDouble(info.GetInteger()));
                 }
             } else {
                 return info;

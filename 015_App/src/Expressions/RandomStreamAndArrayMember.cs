@@ -240,7 +240,7 @@ namespace Expressions {
         CodeExpression l = sub.Render(ctx);
         CodeExpression h = sub.RenderInverted(ctx);
         CodeExpression one = new CodePrimitiveExpression(1);
-        return new CodeBinaryOperatorExpression((CodeExpression)new CodeBinaryOperatorExpression
+        return new CodeBinaryOperatorExpression(new CodeBinaryOperatorExpression
           (h, CodeBinaryOperatorType.Subtract, l), CodeBinaryOperatorType.Add, one);
       }
     }

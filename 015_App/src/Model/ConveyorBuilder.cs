@@ -473,8 +473,8 @@ namespace Model
 			// "(conveyer-1)", the next "(conveyer-2)". It is shared by all conveyors and never
 			// reset.
 			ChangeNotice conveyer = new TimerNode(context, "(conveyer-" + uidGenerator++ + ")");
-			ChangeNotice delay = new ResultNode((ChangeArgs)conveyer, "(delay)");
-			ChangeNotice singular = new ListNode((ChangeArgs)conveyer, "(singular)");
+			ChangeNotice delay = new ResultNode(conveyer, "(delay)");
+			ChangeNotice singular = new ListNode(conveyer, "(singular)");
 			ConveyorBuilder conveyor = new ConveyorBuilder();
 			{
 				// Must be set before any Assign call, since Assign checks IsRoot.

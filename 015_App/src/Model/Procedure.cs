@@ -102,7 +102,7 @@ namespace Model
         /// </summary>
         public bool IsCanonical
         {
-            get { return (object)canonical == (object)this; }
+            get { return canonical == this; }
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace Model
 
         public bool IsCanonical
         {
-            get { return (object)canonical == (object)this; }
+            get { return canonical == this; }
         }
 
         /// <summary>

@@ -423,7 +423,7 @@ namespace Model
 						new CodeArgumentReferenceExpression ("point0"), "Point"), "Phase");
 			// The generated code compares point0.Point.Phase with this integer literal using
 			// identity equality.
-			CodeExpression varExpr = new CodePrimitiveExpression ((int)ph);
+			CodeExpression varExpr = new CodePrimitiveExpression (ph);
 			CodeExpression conditionExpr =
 				new CodeBinaryOperatorExpression (
 					fieldExpr, CodeBinaryOperatorType.IdentityEquality, varExpr);

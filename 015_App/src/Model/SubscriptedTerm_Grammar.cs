@@ -157,22 +157,22 @@ namespace Model
 			// form subscripts the element's statements directly.
 			return
 				this.IsOwnerSelf()
-                ? (Expression)new InitWrapper(
-					new SubscriptedTerm(
-						new ConstantTerm(
-							this.GetExpression(this.element)),
-						indexValues,
-						indexNames))
-				: (Expression)new SubscriptedTerm(
-					this.GetExpression(this.element),
-						indexValues,
-						indexNames);
+                ? new InitWrapper(
+                    new SubscriptedTerm(
+                        new ConstantTerm(
+                            this.GetExpression(this.element)),
+                        indexValues,
+                        indexNames))
+                : new SubscriptedTerm(
+                    this.GetExpression(this.element),
+                        indexValues,
+                        indexNames);
 		}
 
 		[SpecialName]
 		public bool IsOwnerSelf()
 		{
-			return (object)this.owner == (object)this;
+			return owner == this;
 		}
 
 		[SpecialName]
@@ -343,8 +343,8 @@ namespace Model
 		{
 			unit.SetValue(
 				this.IsOwnerSelf()
-				? (CodeGenerator)new ReferenceComputation(unit.GetInitUnit(), value)
-				: (CodeGenerator)value);
+				? new ReferenceComputation(unit.GetInitUnit(), value)
+                : value);
 		}
 		
 		private partial class SourceStream : TimerNode

@@ -10,10 +10,10 @@ public class BlockReference : App.Expressions.ComputationFunction {
 
   public BlockReference(ModelGraph.UnitKey key) {
     this.key = key;
-    this.name = (string) null;
+    this.name = null;
   }
   public BlockReference(string name) {
-    this.key = (ModelGraph.UnitKey) null;
+    this.key = null;
     this.name = name;
   }
   protected virtual ModelGraph.ChangeArgs ResolveScope(ModelGraph.ChangeArgs context) {
@@ -24,7 +24,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
   /// transfer is made.
   /// </summary>
   protected virtual CodeDomAdapters.Expression CreateTransfer(ModelGraph.DataUnit unit, ModelGraph.DataUnit value) {
-    return (object) unit.GetContext() is App.Expressions.SubstitutingScope ? (CodeDomAdapters.Expression) new SystemVariable(value) : (CodeDomAdapters.Expression) new App.Facility.InstanceExpression(value);
+    return unit.GetContext() is App.Expressions.SubstitutingScope ? new SystemVariable(value) : new App.Facility.InstanceExpression(value);
   }
 
   public override CodeDomAdapters.Expression Derivative(ModelGraph.DataUnit unit) {
@@ -53,7 +53,7 @@ public class BlockReference : App.Expressions.ComputationFunction {
     BlockReference idBlockByName = obj as BlockReference;
     // Keys are compared by reference, not by value, so two references with equal but distinct key
     // objects are not equal.
-    return idBlockByName != null ? object.ReferenceEquals((object) this.key, (object) idBlockByName.key) && this.name == idBlockByName.name : base.Equals(obj);
+    return idBlockByName != null ? object.ReferenceEquals(key, idBlockByName.key) && this.name == idBlockByName.name : base.Equals(obj);
   }
 
   public override int GetHashCode() {

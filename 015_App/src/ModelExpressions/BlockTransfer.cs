@@ -25,7 +25,7 @@ public class BlockTransfer : App.Expressions.ComputationFunction {
     CodeDomAdapters.ChangeNotice blockActivity = new Models.TimerNode(context, "(transfer-block-" + id.ToString() + ")");
     // The delay node hangs off the caller's context; only its name derives from the block node.
     CodeDomAdapters.ChangeNotice delayActivity = new Models.ResultNode(unit.GetContext(), blockActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice transactActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)delayActivity, delayActivity.FullPath() + ".(transact)");
+    CodeDomAdapters.ChangeNotice transactActivity = new App.Expressions.TransactScope(delayActivity, delayActivity.FullPath() + ".(transact)");
     ModelGraph.DataUnit valueArg = blockActivity.Value().b("(value)");
     ModelGraph.DataUnit blockArg = transactActivity.Value().b("(block)");
     ModelGraph.DataUnit entityArg = blockActivity.Value().b("(entity)");
@@ -34,10 +34,10 @@ public class BlockTransfer : App.Expressions.ComputationFunction {
     unit.GetInputs().AddUnit(valueArg);
     ComputeNodes.TransferBlock transfer = new ComputeNodes.TransferBlock(valueArg, blockArg, entityArg);
     ComputeNodes.TransferBlock.TransferEntityUnit entity = new ComputeNodes.TransferBlock.TransferEntityUnit(transfer);
-    blockArg.SetValue((CodeDomAdapters.CodeGenerator)(CodeDomAdapters.Expression)new Expressions.BlockInvoker(target));
-    entityArg.SetValue((CodeDomAdapters.CodeGenerator)entity);
+    blockArg.SetValue((CodeDomAdapters.CodeGenerator)new Expressions.BlockInvoker(target));
+    entityArg.SetValue(entity);
     // The value is assigned after all inputs it reads.
-    valueArg.SetValue((CodeDomAdapters.CodeGenerator)transfer);
+    valueArg.SetValue(transfer);
     return new Expressions.MapReference(valueArg);
   }
   public override string ToString() {

@@ -146,7 +146,7 @@ namespace ModelExpressions
         {
             string args = global::ModelGraph.ResultFormatter.FormatList(
                 (from arg in this.bmn
-                 select (string)(arg.Describe(v))).ToArray());
+                 select (arg.Describe(v))).ToArray());
 
             return string.Format(@"simulation.Bind({0}, function(a) {{
   return simulation.Bind(SimulationModule.OfArray({1}), function(xs) {{
@@ -1213,7 +1213,7 @@ namespace ModelExpressions
             // "(timeout-block-1).(delay).(transact)".
             global::Models.TimerNode unit2 = new global::Models.TimerNode(s, "(timeout-block-" + global::ModelExpressions.TimeoutBlockExpression.A++ + ")");
             global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.FullPath() + ".(delay)");
-            global::Models.ExprNode unit2Transact = new global::Models.ExprNode((global::ModelGraph.ChangeArgs)unit2Delay, unit2Delay.FullPath() + ".(transact)");
+            global::Models.ExprNode unit2Transact = new global::Models.ExprNode(unit2Delay, unit2Delay.FullPath() + ".(transact)");
 
             global::ModelGraph.DataUnit unit3 = unit2.Value().b("(value)");
 

@@ -29,9 +29,9 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     // "(unlink-block-by-predicate-3)" for the third step; child nodes append suffixes to it.
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
     CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
-    DefaultNode pairEventActivity = new DefaultNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope(subactivity, subactivity.FullPath() + ".(transact)");
+    CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode(subactivity, subactivity.FullPath() + ".(calc-transact)");
+    DefaultNode pairEventActivity = new DefaultNode(subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
     ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
     ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
     ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
@@ -45,12 +45,12 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     // the entity argument is assigned.
     ComputeNodes.UnlinkBlockByPredicate.UnlinkBlockEntity lazinessValue = new ComputeNodes.UnlinkBlockByPredicate.UnlinkBlockEntity(inputValue);
     chainArg.SetValue((CodeDomAdapters.CodeGenerator)block);
-    blockArg.SetValue((CodeDomAdapters.CodeGenerator)(CodeDomAdapters.Expression)new Expressions.BlockInvoker(target));
-    entityArg.SetValue((CodeDomAdapters.CodeGenerator)lazinessValue);
+    blockArg.SetValue((CodeDomAdapters.CodeGenerator)new Expressions.BlockInvoker(target));
+    entityArg.SetValue(lazinessValue);
     predArg.SetValue((CodeDomAdapters.CodeGenerator)predicate);
     // The value argument is set last, after every argument the compute node reads has been given
     // its value.
-    valueArg.SetValue((CodeDomAdapters.CodeGenerator)inputValue);
+    valueArg.SetValue(inputValue);
     return new Expressions.MapReference(valueArg);
   }
   public override string ToString() {

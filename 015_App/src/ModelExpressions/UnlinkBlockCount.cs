@@ -28,8 +28,8 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     // With id 2 the node name is "(unlink-block-n-2)".
     CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, name + id.ToString() + ")");
     CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-    Models.ExprNode eventActivity = new Models.ExprNode((ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+    CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope(subactivity, subactivity.FullPath() + ".(transact)");
+    Models.ExprNode eventActivity = new Models.ExprNode(subactivity, subactivity.FullPath() + ".(calc-transact)");
     ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
     ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
     ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
@@ -42,11 +42,11 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     // The no-op entity wraps the compute node, so the compute node must exist first.
     ComputeNodes.UnlinkBlockN.NoOpUnlinkBlock lazinessValue = new ComputeNodes.UnlinkBlockN.NoOpUnlinkBlock(inputValue);
     chainArg.SetValue((CodeDomAdapters.CodeGenerator)block);
-    blockArg.SetValue((CodeDomAdapters.CodeGenerator)(CodeDomAdapters.Expression)new Expressions.BlockInvoker(target));
-    entityArg.SetValue((CodeDomAdapters.CodeGenerator)lazinessValue);
+    blockArg.SetValue((CodeDomAdapters.CodeGenerator)new Expressions.BlockInvoker(target));
+    entityArg.SetValue(lazinessValue);
     countArg.SetValue((CodeDomAdapters.CodeGenerator)count);
     // The value argument is assigned after all inputs it reads.
-    valueArg.SetValue((CodeDomAdapters.CodeGenerator)inputValue);
+    valueArg.SetValue(inputValue);
     return new Expressions.MapReference(valueArg);
   }
   public override string ToString() {

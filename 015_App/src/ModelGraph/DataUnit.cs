@@ -326,7 +326,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 return;
             }
         }
-        else if ((object)parentLink.Parent != (object)parent)
+        else if (parentLink.Parent != parent)
         {
             if (parentLink.Parent != null)
             {
@@ -379,10 +379,10 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     public CodeGenerator GetInitialValue()
     {
         // Any non-init unit just returns the source last passed to ApplyValue.
-        if ((object)initUnit == (object)this && initialValue == null)
+        if (initUnit == this && initialValue == null)
         {
             DataUnit parent = this.GetParent();
-            if (parent != null && (object)parent.initUnit == (object)this && parent.initialValue != null)
+            if (parent != null && parent.initUnit == this && parent.initialValue != null)
             {
                 initialValue = new ConstraintGenerator(parent.initialValue);
             }
@@ -397,7 +397,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     public void SetValue(CodeGenerator source)
     {
         // An init unit's initUnit points at itself, so this check identifies init units.
-        if ((object)initUnit == (object)this)
+        if (initUnit == this)
         {
             throw new InvalidOperationException();
         }
@@ -415,7 +415,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     private void ApplyValue(CodeGenerator source)
     {
-        if ((object)initialValue != (object)source)
+        if (initialValue != source)
         {
             scope.DecrementDepth();
             // Three flags are taken up front. Clearing drops everything. With a context source,
@@ -575,7 +575,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             else
             {
                 // The enabled flag of an init unit follows its owner and cannot be set directly.
-                if ((object)initUnit == (object)this)
+                if (initUnit == this)
                 {
                     throw new InvalidOperationException();
                 }
@@ -607,7 +607,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     public void SetPriority(Priority newPriority)
     {
         // Init units keep their owner's ordering and are not meant to get their own priority.
-        Trace.Assert(!((object)initUnit == (object)this), "init != this");
+        Trace.Assert(!(initUnit == this), "init != this");
         // A nonzero priority makes the sort and refresh traversals skip this unit. See
         // SortOutputStep and the other step methods.
         if (priority != newPriority)
@@ -636,7 +636,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     public bool IsInitUnit()
     {
-        return (object)initUnit == (object)this;
+        return initUnit == this;
     }
 
     /// <summary>
@@ -644,7 +644,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     public bool IsInitOwned()
     {
-        return (object)initUnit != (object)this && initUnit != null;
+        return initUnit != this && initUnit != null;
     }
 
     /// <summary>Get the unit computing the initial value, creating it if needed.</summary>
@@ -707,7 +707,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             style = pendingStyle;
             this.OnStyleChanged();
             InputLink head = outputHead;
-            for (InputLink link = head.NextOutput; (object)link != (object)head; link = link.NextOutput)
+            for (InputLink link = head.NextOutput; link != head; link = link.NextOutput)
             {
                 link.Target.pendingStyle = Marker.Primary;
             }
@@ -810,7 +810,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             TermAction combined = (TermAction)Delegate.Combine(previous, handler);
             current = Interlocked.CompareExchange(ref changedHandler, combined, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     /// <summary>
@@ -827,7 +827,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             TermAction reduced = (TermAction)Delegate.Remove(previous, handler);
             current = Interlocked.CompareExchange(ref changedHandler, reduced, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     public void AddCategoryChangingHandler(TermAction handler)
@@ -1043,7 +1043,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             TermAssignHandler combined = (TermAssignHandler)Delegate.Combine(previous, handler);
             current = Interlocked.CompareExchange(ref valueCallback, combined, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     public void RemoveValueCallback(TermAssignHandler handler)
@@ -1056,7 +1056,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             TermAssignHandler reduced = (TermAssignHandler)Delegate.Remove(previous, handler);
             current = Interlocked.CompareExchange(ref valueCallback, reduced, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     public void AddInputAddedHandler(PairAction handler)
@@ -1251,7 +1251,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
 
     protected virtual void RaiseInitialized()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyAul, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyAul, this, this);
     }
 
     protected virtual void RaiseDisposed()
@@ -1266,102 +1266,102 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
 
     protected virtual void OnCategoryChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyB, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyB, this, this);
     }
 
     protected virtual void OnCategoryChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerB, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerB, this, this);
     }
 
     protected virtual void OnStyleChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyC, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyC, this, this);
     }
 
     protected virtual void OnStyleChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerC, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerC, this, this);
     }
 
     protected virtual void OnEnabledChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyD, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyD, this, this);
     }
 
     protected virtual void OnEnabledChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerD, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerD, this, this);
     }
 
     protected virtual void OnPriorityChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyE, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyE, this, this);
     }
 
     protected virtual void OnPriorityChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerE, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerE, this, this);
     }
 
     protected virtual void OnLinked()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyF, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyF, this, this);
     }
 
     protected virtual void OnKeyRefined()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerF, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerF, this, this);
     }
 
     protected virtual void OnKeyReleased()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyG, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyG, this, this);
     }
 
     protected virtual void OnKeyCreated()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerG, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerG, this, this);
     }
 
     protected virtual void OnKeyFinished()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyH, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyH, this, this);
     }
 
     protected virtual void OnValueChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerH, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerH, this, this);
     }
 
     protected virtual void OnValueChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyI, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyI, this, this);
     }
 
     protected virtual void OnFrameChanging()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerI, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerI, this, this);
     }
 
     protected virtual void OnFrameChanged()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyJ, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyJ, this, this);
     }
 
     protected virtual void OnDirty()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerJ, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerJ, this, this);
     }
 
     protected virtual void OnClean()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyK, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyK, this, this);
     }
 
     protected virtual void OnValue(object arg)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerK, (object)this, this, arg);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerK, this, this, arg);
     }
 
     protected virtual void RaiseValueCallback(object arg)
@@ -1378,12 +1378,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     protected virtual void OnInputAdded(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerL, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerL, this, unit, this);
     }
 
     protected virtual void OnInputRemoved(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyM, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyM, this, unit, this);
     }
 
     /// <summary>
@@ -1391,12 +1391,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     protected virtual void OnOutputAdded(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerM, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerM, this, this, unit);
     }
 
     protected virtual void OnOutputRemoved(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyN, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyN, this, this, unit);
     }
 
     /// <summary>
@@ -1404,7 +1404,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     protected virtual void NotifyInput(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyLowerN, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyLowerN, this, this, unit);
     }
 
     /// <summary>
@@ -1412,57 +1412,57 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     /// </summary>
     protected virtual void NotifyOutput(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyAun, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyAun, this, this, unit);
     }
 
     protected virtual void OnParentAdded(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyO, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyO, this, unit, this);
     }
 
     protected virtual void OnParentRemoved(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyP2, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyP2, this, unit, this);
     }
 
     protected virtual void OnActivationAdded(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyP, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyP, this, this, unit);
     }
 
     protected virtual void OnActivationRemoved(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyQ2, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyQ2, this, this, unit);
     }
 
     protected virtual void OnActivationActivated(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyQ, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyQ, this, this, unit);
     }
 
     protected virtual void OnActivationDeferred(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyR2, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyR2, this, this, unit);
     }
 
     protected virtual void OnActivationDeactivated(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyR, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyR, this, this, unit);
     }
 
     protected virtual void OnActivationPending(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyS2, (object)this, this, unit);
+        EventHelper.Raise(events, EventHelper.EventKeyS2, this, this, unit);
     }
 
     protected virtual void OnOwnerAdded(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyS, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyS, this, unit, this);
     }
 
     protected virtual void OnOwnerRemoved(DataUnit unit)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyT2, (object)this, unit, this);
+        EventHelper.Raise(events, EventHelper.EventKeyT2, this, unit, this);
     }
 
     /// <summary>
@@ -1488,17 +1488,17 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
 
     protected virtual void OnActivating()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyT, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyT, this, this);
     }
 
     protected virtual void OnScheduled(IRunnable runnable)
     {
-        EventHelper.Raise(events, EventHelper.EventKeyU2, (object)this, this, runnable);
+        EventHelper.Raise(events, EventHelper.EventKeyU2, this, this, runnable);
     }
 
     protected virtual void OnActivated()
     {
-        EventHelper.Raise(events, EventHelper.EventKeyU, (object)this, this);
+        EventHelper.Raise(events, EventHelper.EventKeyU, this, this);
     }
 
     protected virtual void BeforeRefresh()
@@ -1649,13 +1649,13 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (unit.resumeLink != null)
             {
-                if ((object)unit.resumeLink.Target == (object)unit)
+                if (unit.resumeLink.Target == unit)
                 {
                     link = unit.resumeLink;
                     unit.resumeLink = null;
                     state = 0;
                 }
-                else if ((object)unit.resumeLink.Source == (object)unit)
+                else if (unit.resumeLink.Source == unit)
                 {
                     link = unit.resumeLink;
                     unit.resumeLink = null;
@@ -1672,7 +1672,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 DataUnit nested = unit.resumeChild.Child;
                 // Entered as a parent from one of its children. Scanning continues in the ring
                 // that the saved link belongs to.
-                if ((object)parent == (object)unit)
+                if (parent == unit)
                 {
                     // A unit without children has no ring to scan. The loop resumes again on the
                     // nested unit itself, which is why ResumeAgain exists.
@@ -1689,7 +1689,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         state = 3;
                     }
                 }
-                else if ((object)nested == (object)unit)
+                else if (nested == unit)
                 {
                     child = unit.resumeChild;
                     unit.resumeChild = null;
@@ -1715,13 +1715,13 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         {
             if (unit.visitLink != null)
             {
-                if ((object)unit.visitLink.Target == (object)unit)
+                if (unit.visitLink.Target == unit)
                 {
                     link = unit.visitLink;
                     unit.visitLink = null;
                     state = 0;
                 }
-                else if ((object)unit.visitLink.Source == (object)unit)
+                else if (unit.visitLink.Source == unit)
                 {
                     link = unit.visitLink;
                     unit.visitLink = null;
@@ -1736,7 +1736,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 DataUnit parent = unit.visitChild.Parent;
                 DataUnit nested = unit.visitChild.Child;
-                if ((object)parent == (object)unit)
+                if (parent == unit)
                 {
                     if (nested.childHead == null)
                     {
@@ -1751,7 +1751,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         state = 3;
                     }
                 }
-                else if ((object)nested == (object)unit)
+                else if (nested == unit)
                 {
                     child = unit.visitChild;
                     unit.visitChild = null;
@@ -1780,7 +1780,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         link = link.NextOutput;
         DataUnit source = link.Source;
         DataUnit target = link.Target;
-        if ((object)link == (object)target.outputHead)
+        if (link == target.outputHead)
         {
             state = 1;
             link = target.inputHead;
@@ -1815,7 +1815,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceSort(ref state, ref link, ref child);
             return;
@@ -1869,7 +1869,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         child = child.Next;
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeSort(ref state, ref link, ref child);
             return;
@@ -1900,7 +1900,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -1946,7 +1946,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         child = child.Next;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeVisit(ref state, ref link, ref child);
             return;
@@ -1973,7 +1973,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextOutput;
         DataUnit target = link.Target;
-        if ((object)link == (object)target.outputHead)
+        if (link == target.outputHead)
         {
             state = 1;
             link = target.inputHead;
@@ -2001,7 +2001,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceSort(ref state, ref link, ref child);
             return;
@@ -2053,7 +2053,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         child = child.Next;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeSort(ref state, ref link, ref child);
             return;
@@ -2327,7 +2327,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2346,7 +2346,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2365,7 +2365,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         link = link.NextInput;
         DataUnit source = link.Source;
-        if ((object)link == (object)source.inputHead)
+        if (link == source.inputHead)
         {
             source.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2388,7 +2388,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (!parent.NeedsInit() || (object)parent.GetUnitKey() != (object)unit.GetUnitKey())
+        if (!parent.NeedsInit() || parent.GetUnitKey() != unit.GetUnitKey())
         {
             unit.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2404,7 +2404,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (!parent.NeedsInitBinding() || (object)parent.GetUnitKey() != (object)unit.GetUnitKey())
+        if (!parent.NeedsInitBinding() || parent.GetUnitKey() != unit.GetUnitKey())
         {
             unit.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2420,7 +2420,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     {
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if (!parent.NeedsInitSync() || (object)parent.GetUnitKey() != (object)unit.GetUnitKey())
+        if (!parent.NeedsInitSync() || parent.GetUnitKey() != unit.GetUnitKey())
         {
             unit.AdvanceVisit(ref state, ref link, ref child);
             return;
@@ -2441,12 +2441,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         child = child.Next;
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeVisit(ref state, ref link, ref child);
             return;
         }
-        if (unit.NeedsInit() && (object)unit.GetUnitKey() == (object)parent.GetUnitKey())
+        if (unit.NeedsInit() && unit.GetUnitKey() == parent.GetUnitKey())
         {
             unit.CreateInit();
             unit.visitLink = null;
@@ -2461,12 +2461,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         child = child.Next;
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeVisit(ref state, ref link, ref child);
             return;
         }
-        if (unit.NeedsInitBinding() && (object)unit.GetUnitKey() == (object)parent.GetUnitKey())
+        if (unit.NeedsInitBinding() && unit.GetUnitKey() == parent.GetUnitKey())
         {
             unit.BindInit();
             unit.visitLink = null;
@@ -2481,12 +2481,12 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         child = child.Next;
         DataUnit parent = child.Parent;
         DataUnit unit = child.Child;
-        if ((object)child == (object)unit.childHead)
+        if (child == unit.childHead)
         {
             unit.ResumeVisit(ref state, ref link, ref child);
             return;
         }
-        if (unit.NeedsInitSync() && (object)unit.GetUnitKey() == (object)parent.GetUnitKey())
+        if (unit.NeedsInitSync() && unit.GetUnitKey() == parent.GetUnitKey())
         {
             unit.SyncInit();
             unit.visitLink = null;
@@ -2704,7 +2704,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     private void ClearInputMarks()
     {
         InputLink head = inputHead;
-        for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+        for (InputLink link = head.NextInput; link != head; link = link.NextInput)
         {
             link.Selected = false;
             link.Checked = false;
@@ -2742,7 +2742,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         currentLink = null;
         currentKey = null;
         InputLink head = inputHead;
-        for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+        for (InputLink link = head.NextInput; link != head; link = link.NextInput)
         {
             DataUnit source = link.Source;
             if (source.value != null && source.committedKey != null)
@@ -2754,7 +2754,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     currentKey = source.committedKey;
                     currentLink = link;
                 }
-                else if ((object)currentKey == (object)source.committedKey)
+                else if (currentKey == source.committedKey)
                 {
                     // Both stay Selected but unchecked: the key is shared, and currentLink stays
                     // the first one found.
@@ -2794,9 +2794,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             return;
         }
         InputLink head = inputHead;
-        for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+        for (InputLink link = head.NextInput; link != head; link = link.NextInput)
         {
-            if (link.Selected && (object)link.Source.committedKey == (object)currentKey)
+            if (link.Selected && link.Source.committedKey == currentKey)
             {
                 link.Selected = false;
                 link.Checked = true;
@@ -2815,9 +2815,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             if (currentLink != null)
             {
                 InputLink head = inputHead;
-                for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+                for (InputLink link = head.NextInput; link != head; link = link.NextInput)
                 {
-                    if ((object)link != (object)currentLink && (object)link.Source.committedKey == (object)currentKey)
+                    if (link != currentLink && link.Source.committedKey == currentKey)
                     {
                         link.Selected = true;
                         link.Checked = currentLink.Checked = false;
@@ -2859,7 +2859,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 target.currentKey = source.committedKey;
                 target.currentLink = link;
             }
-            else if ((object)target.currentKey == (object)source.committedKey)
+            else if (target.currentKey == source.committedKey)
             {
                 target.currentLink.Checked = false;
                 link.Checked = false;
@@ -2889,7 +2889,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         DataUnit target = link.Target;
         if (link.Selected)
         {
-            if ((object)target.currentKey != (object)source.committedKey)
+            if (target.currentKey != source.committedKey)
             {
                 if (target.currentKey == null)
                 {
@@ -2915,7 +2915,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                     target.RecomputeCurrent();
                 }
             }
-            else if ((object)target.currentLink != (object)link)
+            else if (target.currentLink != link)
             {
                 target.currentLink.Checked = false;
                 link.Checked = false;
@@ -2942,7 +2942,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
     private static InputLink PropagateStyle(InputLink link)
     {
         DataUnit target = link.Target;
-        if ((object)target.committedKey != (object)target.currentKey || (target.style != target.pendingStyle && !target.pendingStyle.IsOption1()))
+        if (target.committedKey != target.currentKey || (target.style != target.pendingStyle && !target.pendingStyle.IsOption1()))
         {
             target.ApplyStyle();
             target.resumeLink = link;
@@ -2968,7 +2968,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 target.pendingStyle = target.ComputeStyle();
             }
-            if ((object)target.committedKey != (object)target.currentKey)
+            if (target.committedKey != target.currentKey)
             {
                 // The inherited key is kept (refined, linked) when it accepts the target as a unit
                 // of its own stage (IsCompatibleBefore: a constant or variable in a constant or
@@ -3135,7 +3135,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 target.currentKey = null;
             }
-            else if ((object)target.currentLink == (object)link)
+            else if (target.currentLink == link)
             {
                 target.currentLink = null;
                 target.currentKey = null;
@@ -3189,10 +3189,10 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 link = link.NextOutput;
                 source = link.Source;
                 target = link.Target;
-                if ((object)link == (object)target.outputHead)
+                if (link == target.outputHead)
                 {
                     // Reaching this unit's own sentinel means the walk is complete.
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         break;
                     }
@@ -3210,7 +3210,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                         link = CommitLink(AttachLink(link));
                     }
                 }
-                else if ((object)target != (object)this)
+                else if (target != this)
                 {
                     link = DetachLink(link);
                 }
@@ -3243,9 +3243,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = link.NextOutput;
                 target = link.Target;
-                if ((object)link == (object)target.outputHead)
+                if (link == target.outputHead)
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         return false;
                     }
@@ -3254,7 +3254,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 }
                 else
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         return true;
                     }
@@ -3275,9 +3275,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = link.NextOutput;
                 target = link.Target;
-                if ((object)link == (object)target.outputHead)
+                if (link == target.outputHead)
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         break;
                     }
@@ -3286,7 +3286,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 }
                 else
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         break;
                     }
@@ -3310,16 +3310,16 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = link.NextOutput;
                 target = link.Target;
-                if ((object)link == (object)target.outputHead)
+                if (link == target.outputHead)
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         break;
                     }
                     link = target.resumeLink;
                     target.resumeLink = null;
                 }
-                else if ((object)target != (object)this)
+                else if (target != this)
                 {
                     link = DetachLink(link);
                 }
@@ -3342,16 +3342,16 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = link.NextOutput;
                 target = link.Target;
-                if ((object)link == (object)target.outputHead)
+                if (link == target.outputHead)
                 {
-                    if ((object)target == (object)this)
+                    if (target == this)
                     {
                         break;
                     }
                     link = target.resumeLink;
                     target.resumeLink = null;
                 }
-                else if ((object)target != (object)this)
+                else if (target != this)
                 {
                     link = RestoreLink(link);
                 }
@@ -3422,7 +3422,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             }
             if (unit.parentLink != null)
             {
-                if ((object)unit.parentLink.Parent != (object)owner)
+                if (unit.parentLink.Parent != owner)
                 {
                     throw new InvalidOperationException("The parent unit for " + unit?.ToString() + " is already defined as " + unit.parentLink.Parent?.ToString() + " instead of " + owner?.ToString());
                 }
@@ -3480,7 +3480,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 ChildLink head = owner.childHead;
                 // Detaching always takes the first real node until the ring is empty, so the walk
                 // is safe against unlinking.
-                while ((object)head.Next != (object)head)
+                while (head.Next != head)
                 {
                     this.Detach(head.Next);
                 }
@@ -3508,7 +3508,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         private ChildLink Find(DataUnit unit)
         {
             ChildLink link = unit != null ? unit.parentLink : null;
-            if (link == null || (object)link.Parent != (object)owner)
+            if (link == null || link.Parent != owner)
             {
                 return null;
             }
@@ -3529,9 +3529,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             if (owner.childHead != null)
             {
                 ChildLink head = owner.childHead;
-                for (ChildLink link = head.Next; (object)link != (object)head; link = link.Next)
+                for (ChildLink link = head.Next; link != head; link = link.Next)
                 {
-                    array.SetValue((object)link.Child, index++);
+                    array.SetValue(link.Child, index++);
                 }
             }
         }
@@ -3575,9 +3575,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             }
             if (current == null)
             {
-                return !((object)(current = head.Next) == (object)head);
+                return !((current = head.Next) == head);
             }
-            return !((object)(current = current.Next) == (object)head);
+            return !((current = current.Next) == head);
         }
 
         public DataUnit Current()
@@ -3731,8 +3731,8 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             InputLink link = this.Find(unit);
             if (link != null)
             {
-                Trace.Assert((object)link.Source == (object)unit, "slot.inputUnit == unit");
-                Trace.Assert((object)link.Target == (object)owner, "slot.outputUnit == parent");
+                Trace.Assert(link.Source == unit, "slot.inputUnit == unit");
+                Trace.Assert(link.Target == owner, "slot.outputUnit == parent");
                 this.Detach(link);
             }
         }
@@ -3767,7 +3767,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 throw new InvalidOperationException("The input of " + owner?.ToString() + " is locked");
             }
             InputLink head = owner.inputHead;
-            while ((object)head.NextInput != (object)head)
+            while (head.NextInput != head)
             {
                 this.Detach(head.NextInput);
             }
@@ -3776,9 +3776,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         private InputLink Find(DataUnit unit)
         {
             InputLink head = owner.inputHead;
-            for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+            for (InputLink link = head.NextInput; link != head; link = link.NextInput)
             {
-                if ((object)link.Source == (object)unit)
+                if (link.Source == unit)
                 {
                     return link;
                 }
@@ -3794,9 +3794,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         public void CopyTo(Array array, int index)
         {
             InputLink head = owner.inputHead;
-            for (InputLink link = head.NextInput; (object)link != (object)head; link = link.NextInput)
+            for (InputLink link = head.NextInput; link != head; link = link.NextInput)
             {
-                array.SetValue((object)link.Source, index++);
+                array.SetValue(link.Source, index++);
             }
         }
 
@@ -3928,7 +3928,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 throw new InvalidOperationException("The output of " + owner?.ToString() + " is locked");
             }
             InputLink head = owner.outputHead;
-            while ((object)head.NextOutput != (object)head)
+            while (head.NextOutput != head)
             {
                 this.Detach(head.NextOutput);
             }
@@ -3937,9 +3937,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         private InputLink Find(DataUnit unit)
         {
             InputLink head = owner.outputHead;
-            for (InputLink link = head.NextOutput; (object)link != (object)head; link = link.NextOutput)
+            for (InputLink link = head.NextOutput; link != head; link = link.NextOutput)
             {
-                if ((object)link.Target == (object)unit)
+                if (link.Target == unit)
                 {
                     return link;
                 }
@@ -3955,9 +3955,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         public void CopyTo(Array array, int index)
         {
             InputLink head = owner.outputHead;
-            for (InputLink link = head.NextOutput; (object)link != (object)head; link = link.NextOutput)
+            for (InputLink link = head.NextOutput; link != head; link = link.NextOutput)
             {
-                array.SetValue((object)link.Target, index++);
+                array.SetValue(link.Target, index++);
             }
         }
 
@@ -3993,7 +3993,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             // Advancing past the end keeps returning false, because the sentinel's NextInput wraps
             // to the first node only on the next call.
             current = current == null ? head.NextInput : current.NextInput;
-            return !((object)current == (object)head);
+            return !(current == head);
         }
 
         public DataUnit Current()
@@ -4029,7 +4029,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         public bool MoveNext()
         {
             current = current == null ? head.NextOutput : current.NextOutput;
-            return !((object)current == (object)head);
+            return !(current == head);
         }
 
         public DataUnit Current()
@@ -4104,9 +4104,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = link.NextOutput;
                 unit = link.Target;
-                if ((object)unit.outputHead == (object)link)
+                if (unit.outputHead == link)
                 {
-                    if ((object)unit == (object)start)
+                    if (unit == start)
                     {
                         return false;
                     }
@@ -4141,7 +4141,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                             // key bookkeeping is inconsistent.
                             throw new InvalidOperationException(NullReferenceMessage + unit?.ToString());
                         }
-                        if ((object)unit.currentLink != (object)link)
+                        if (unit.currentLink != link)
                         {
                             throw new InvalidOperationException(InvalidReferenceMessage + unit?.ToString());
                         }
@@ -4169,9 +4169,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         private static bool IsOnlySelected(InputLink link)
         {
             InputLink head = link.Target.inputHead;
-            for (InputLink other = head.NextInput; (object)other != (object)head; other = other.NextInput)
+            for (InputLink other = head.NextInput; other != head; other = other.NextInput)
             {
-                if ((object)other != (object)link && other.Selected)
+                if (other != link && other.Selected)
                 {
                     return false;
                 }
@@ -4261,7 +4261,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
                 owner.OnActivationAdded(unit);
                 unit.OnOwnerAdded(owner);
             }
-            else if ((object)link.Owner != (object)owner)
+            else if (link.Owner != owner)
             {
                 throw new InvalidOperationException();
             }
@@ -4310,9 +4310,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             if (owner.activationHead != null)
             {
                 ActivationLink head = owner.activationHead;
-                for (ActivationLink link = head.Next; (object)link != (object)head; link = link.Next)
+                for (ActivationLink link = head.Next; link != head; link = link.Next)
                 {
-                    if ((object)link.Unit.GetUnitKey() == (object)key)
+                    if (link.Unit.GetUnitKey() == key)
                     {
                         return link;
                     }
@@ -4324,7 +4324,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
         private ActivationLink FindUnit(DataUnit unit)
         {
             ActivationLink link = unit != null ? unit.ownActivation : null;
-            if (link == null || (object)link.Owner != (object)owner)
+            if (link == null || link.Owner != owner)
             {
                 return null;
             }
@@ -4353,7 +4353,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             {
                 link = this.Attach(owner.CreateInitUnit(key));
                 link.Unit.OnActivating();
-                link.Unit.OnScheduled((IRunnable)new DeactivationHandler(this, link));
+                link.Unit.OnScheduled(new DeactivationHandler(this, link));
                 link.Unit.OnActivated();
             }
             return link.Unit;
@@ -4655,9 +4655,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             if (owner.activationHead != null)
             {
                 ActivationLink head = owner.activationHead;
-                for (ActivationLink link = head.Next; (object)link != (object)head; link = link.Next)
+                for (ActivationLink link = head.Next; link != head; link = link.Next)
                 {
-                    array.SetValue((object)link.Unit, index++);
+                    array.SetValue(link.Unit, index++);
                 }
             }
         }
@@ -4668,7 +4668,7 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             if (owner.activationHead != null)
             {
                 ActivationLink head = owner.activationHead;
-                for (ActivationLink link = head.Next; (object)link != (object)head; link = link.Next)
+                for (ActivationLink link = head.Next; link != head; link = link.Next)
                 {
                     if (link.State == ActivationState.Deferred)
                     {
@@ -4748,9 +4748,9 @@ public abstract class DataUnit : CountOptions<DataUnit>, IComparable, IComparabl
             }
             if (current == null)
             {
-                return !((object)(current = head.Next) == (object)head);
+                return !((current = head.Next) == head);
             }
-            return !((object)(current = current.Next) == (object)head);
+            return !((current = current.Next) == head);
         }
 
         public DataUnit Current()

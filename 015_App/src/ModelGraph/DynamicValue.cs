@@ -231,7 +231,7 @@ namespace ModelGraph
 			}
 			else if (this.intValue != null)
 			{
-				return (double)this.intValue.Value;
+				return intValue.Value;
 			}
 			else if (this.doubleValue != null)
 			{

@@ -59,7 +59,7 @@ namespace Random
 			// Otherwise the third argument takes the gradient even on this derivative path, while
 			// arg1 and arg2 take the derivative.
 			if (argument == null) {
-				return new RandomWithInit (unit, arg1, arg2, (Expression)null);
+				return new RandomWithInit (unit, arg1, arg2, null);
 			} else {
 				return new RandomWithInit (unit, arg1, arg2, argument.Gradient (unit));
 			}
@@ -72,7 +72,7 @@ namespace Random
 			// The null third argument is carried through unchanged, so ToString and the emit calls
 			// must accept argument being null.
 			if (argument == null) {
-				return new RandomWithInit (unit, arg1, arg2, (Expression)null);
+				return new RandomWithInit (unit, arg1, arg2, null);
 			} else {
 				return new RandomWithInit (unit, arg1, arg2, argument.Gradient (unit));
 			}

@@ -139,7 +139,7 @@ namespace Scoping
 			/// <summary>
 			/// With null outputs UseOutput is false, so every render takes the non-indexed path.
 			/// </summary>
-			public BinomialBlockPlan (BinomialBlock box, SimulationCodeTypes space) : this (box, space, (CodeExpression[]) null) {
+			public BinomialBlockPlan (BinomialBlock box, SimulationCodeTypes space) : this (box, space, null) {
 			}
 
 			public BinomialBlockPlan (BinomialBlock box, SimulationCodeTypes space, CodeExpression[] output) {

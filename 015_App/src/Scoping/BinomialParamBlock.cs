@@ -139,7 +139,7 @@ namespace Scoping
 		protected partial class BinomialParamPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
 			private System.CodeDom.CodeExpression[] output;
 			private global::Scoping.BinomialParamBlock box;
-			public BinomialParamPlan (BinomialParamBlock box, SimulationCodeTypes space) : this (box, space, (CodeExpression[]) null) {
+			public BinomialParamPlan (BinomialParamBlock box, SimulationCodeTypes space) : this (box, space, null) {
 			}
 
 			public BinomialParamPlan (BinomialParamBlock box, SimulationCodeTypes space, CodeExpression[] output) {

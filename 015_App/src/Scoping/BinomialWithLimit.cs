@@ -43,7 +43,7 @@ namespace Scoping
 			Expression p = this.pBox.Derivative (space);
 			Expression n = this.nBox.Derivative (space);
 			if (this.argument == null) {
-				return new BinomialWithLimit (space, p, n, (Expression) null);
+				return new BinomialWithLimit (space, p, n, null);
 			}
 			return new BinomialWithLimit (space, p, n, this.argument.Gradient (space));
 		}
@@ -52,7 +52,7 @@ namespace Scoping
 			Expression p = this.pBox.Gradient (space);
 			Expression n = this.nBox.Gradient (space);
 			if (this.argument == null) {
-				return new BinomialWithLimit (space, p, n, (Expression) null);
+				return new BinomialWithLimit (space, p, n, null);
 			}
 			return new BinomialWithLimit (space, p, n, this.argument.Gradient (space));
 		}
@@ -165,7 +165,7 @@ namespace Scoping
 		protected partial class BinomialWithLimitPlan : DistributionBindingBase, IRoundOperator, ICodeGenerator {
 			private System.CodeDom.CodeExpression[] output;
 			private global::Scoping.BinomialWithLimit box;
-			public BinomialWithLimitPlan (BinomialWithLimit box, SimulationCodeTypes space) : this (box, space, (CodeExpression[]) null) {
+			public BinomialWithLimitPlan (BinomialWithLimit box, SimulationCodeTypes space) : this (box, space, null) {
 			}
 
 			public BinomialWithLimitPlan (BinomialWithLimit box, SimulationCodeTypes space, CodeExpression[] output) {

@@ -118,7 +118,7 @@ namespace Bindings
 				// The tab control's SelectedIndex is read rather than anything in args, so the
 				// reported item always matches the control's state after the change, whatever the
 				// event carried.
-				int index = ((SelectingItemsControl)ViewModel.it).SelectedIndex;
+				int index = ViewModel.it.SelectedIndex;
 				global::ItemLists.SelectionPresenter presenter = ViewModel;
 				FSharpOption<global::ItemLists.ListItem> selected;
 				// A negative index means no tab is selected; it is reported as None (null option)
@@ -178,11 +178,11 @@ namespace Bindings
 			{
 				add
 				{
-					((global::Microsoft.FSharp.Control.IDelegateEvent<EventHandler>)CanExecuteChangedEvent.Publish).AddHandler(value);
+                    CanExecuteChangedEvent.Publish.AddHandler(value);
 				}
 				remove
 				{
-					((global::Microsoft.FSharp.Control.IDelegateEvent<EventHandler>)CanExecuteChangedEvent.Publish).RemoveHandler(value);
+                    CanExecuteChangedEvent.Publish.RemoveHandler(value);
 				}
 			}
 		}

@@ -39,12 +39,12 @@ namespace Editing
 
     internal void AddItem(Binding binding)
     {
-      ((ICollection<CanvasEntries.EntryHandle>)this.items).Add(binding.Handle());
+            items.Add(binding.Handle());
     }
 
     internal void RemoveItem(Binding binding)
     {
-      ((ICollection<CanvasEntries.EntryHandle>)this.items).Remove(binding.Handle());
+            items.Remove(binding.Handle());
     }
 
     /// <summary>
@@ -55,7 +55,7 @@ namespace Editing
     {
       IDisposable subscription = binding.BK().aj().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
-      entry.Properties().Add(this.openKey, (object)subscription);
+      entry.Properties().Add(this.openKey, subscription);
     }
 
     internal void UntrackOpen(Binding binding)
@@ -76,7 +76,7 @@ namespace Editing
     {
       IDisposable subscription = binding.BK().aK().Invoke(this.selfRef.contents.Surface.Pane);
       var entry = (EntryBase)(object)binding;
-      entry.Properties().Add(this.closeKey, (object)subscription);
+      entry.Properties().Add(this.closeKey, subscription);
     }
 
     internal void UntrackClose(Binding binding)

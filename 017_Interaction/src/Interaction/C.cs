@@ -235,13 +235,13 @@ textBlock.Text =text;
 
 // Unbounded space means no wrapping or clipping; the width is that of the text's longest line.
 Avalonia.Size available=new global::Avalonia.Size(Double.MaxValue, Double.MaxValue);
-((Control)textBlock).Measure(available);
+            textBlock.Measure(available);
 
-Avalonia.Size desired=((Control)textBlock).DesiredSize;
+Avalonia.Size desired= textBlock.DesiredSize;
 double width=desired.Width;
 
 
-Avalonia.Size desiredAgain=((Control)textBlock).DesiredSize;
+Avalonia.Size desiredAgain= textBlock.DesiredSize;
 
 
 
@@ -379,7 +379,7 @@ PointerPointProperties properties;
 
 // The point is taken relative to the target control, so button state is read in that control's
 // frame.
-PointerPoint point=((PointerEventArgs)args).GetCurrentPoint((Visual)this.Target);
+PointerPoint point= args.GetCurrentPoint(Target);
 properties=point.Properties;
 return properties.IsRightButtonPressed;}
 }
@@ -445,8 +445,8 @@ public static class HitTesting{
 [CompilationArgumentCounts(new int[]{1, 1})]
 public static FSharpOption<Control>HitTest(Control control, PointerEventArgs args){
 // The position is taken relative to the control, so the search covers only that control's subtree.
-Point position=args.GetPosition((Visual)control);
-Visual visual=((Visual)control).GetVisualAt(position);
+Point position=args.GetPosition(control);
+Visual visual= control.GetVisualAt(position);
 // A null visual means nothing lies under the pointer, and the result is None.
 if(!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Visual>(visual, null)){
 Control hit=visual as Control;

@@ -38,7 +38,7 @@ namespace Interaction
                     new SizeChangedUnsubscriber(overlay),
                     SizeChangedHandlerFactory.Instance),
                 new SizeChangedCanvasRefresher(view, events, canvas));
-            ((global::Avalonia.Controls.Panel)overlay.Backdrop).Children.Add(canvas);
+            overlay.Backdrop.Children.Add(canvas);
             // The canvas is added to the backdrop only after all three subscriptions are made. The
             // returned handle ends only the three subscriptions; nothing here removes the canvas
             // from the backdrop's children.

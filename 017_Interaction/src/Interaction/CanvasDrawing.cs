@@ -43,8 +43,8 @@ namespace Interaction
             Canvas canvas = canvasOption.Value;
             // ShapeKind code 1 gives an ellipse; every other code gives a rectangle, so a new kind
             // falls back to a rectangle unless it is handled here.
-            Shape shape = owner.ShapeKind().Code() == 1 ? (Shape)new Ellipse() : new Rectangle();
-            shape.ZIndex = ((EntryHandle)owner).ZIndex();
+            Shape shape = owner.ShapeKind().Code() == 1 ? new Ellipse() : new Rectangle();
+            shape.ZIndex = owner.ZIndex();
             ApplyBounds(owner, shape);
             ApplyFill(owner, shape);
             shape.StrokeThickness = owner.StrokeThickness();
@@ -227,7 +227,7 @@ namespace Interaction
                 FSharpOption<Shape> shape = ShapeRef.contents;
                 if (shape != null)
                 {
-                    shape.Value.ZIndex = ((EntryHandle)Owner).ZIndex();
+                    shape.Value.ZIndex = Owner.ZIndex();
                 }
                 return null;
             }
@@ -441,8 +441,8 @@ namespace Interaction
 
                 // The subscriptions start before the shape exists. Until AttachShape fills the
                 // slot, the handlers see an empty slot and do nothing.
-                IDisposable zIndexSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((EntryHandle)Owner).ZIndexChanged(), new ZIndexSetter(Owner, shapeRef));
-                IDisposable boundsSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(((FrameModel)Owner).BoundsChanged(), new ShapeRefresher(Owner, shapeRef));
+                IDisposable zIndexSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.ZIndexChanged(), new ZIndexSetter(Owner, shapeRef));
+                IDisposable boundsSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.BoundsChanged(), new ShapeRefresher(Owner, shapeRef));
                 IDisposable fillSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.FillChanged(), new FillApplier(Owner, shapeRef));
                 IDisposable thicknessSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeThicknessChanged(), new StrokeThicknessSetter(Owner, shapeRef));
                 IDisposable strokeSubscription = CommonExtensions.SubscribeToObservable<EventArgs>(Owner.StrokeChanged(), new StrokeApplier(Owner, shapeRef));

@@ -191,13 +191,13 @@ public static partial class InteractionHandlers
 
     internal static void RunSecondaryPointerPipeline(ParentDescriptor workflow, OverlayCanvas overlay, FSharpRef<FSharpOption<Binding>> selection, FSharpRef<FSharpOption<Binding>> hit, FSharpRef<bool> found, FSharpRef<bool> overElement, FSharpRef<bool> isActive, PointerState state, FSharpFunc<PointerState, FSharpFunc<Binding, Unit>> action)
     {
-        NodeEnumerator nodes = new NodeEnumerator(((IEnumerable<EntryHandle>)workflow.secondary.Store()).GetEnumerator());
+        NodeEnumerator nodes = new NodeEnumerator(workflow.secondary.Store().GetEnumerator());
         VisitElements(overlay, state, action, selection, hit, found, overElement, isActive, nodes);
     }
 
     internal static void RunTertiaryPointerPipeline(ParentDescriptor workflow, OverlayCanvas overlay, FSharpRef<FSharpOption<Binding>> selection, FSharpRef<FSharpOption<Binding>> hit, FSharpRef<bool> found, FSharpRef<bool> overOther, FSharpRef<bool> isActive, PointerState state, FSharpFunc<PointerState, FSharpFunc<Binding, Unit>> action)
     {
-        NodeEnumerator nodes = new NodeEnumerator(((IEnumerable<EntryHandle>)workflow.tertiary.Store()).GetEnumerator());
+        NodeEnumerator nodes = new NodeEnumerator(workflow.tertiary.Store().GetEnumerator());
         VisitElements(overlay, state, action, selection, hit, found, overOther, isActive, nodes);
     }
 

@@ -270,8 +270,8 @@ internal static partial class InteractionHelpers
         bool ICommand.CanExecute(object parameter) =>
             Command.ready;
         event EventHandler ICommand.CanExecuteChanged {
-            add => ((IDelegateEvent<EventHandler>)Command.openingEvent.Publish).AddHandler(value);
-            remove => ((IDelegateEvent<EventHandler>)Command.openingEvent.Publish).RemoveHandler(value);
+            add => Command.openingEvent.Publish.AddHandler(value);
+            remove => Command.openingEvent.Publish.RemoveHandler(value);
         }
         public ActivationScope Command;
     }
@@ -282,8 +282,8 @@ internal static partial class InteractionHelpers
         bool ICommand.CanExecute(object parameter) =>
             Command.pending;
         event EventHandler ICommand.CanExecuteChanged {
-            add => ((IDelegateEvent<EventHandler>)Command.closingEvent.Publish).AddHandler(value);
-            remove => ((IDelegateEvent<EventHandler>)Command.closingEvent.Publish).RemoveHandler(value);
+            add => Command.closingEvent.Publish.AddHandler(value);
+            remove => Command.closingEvent.Publish.RemoveHandler(value);
         }
         public ActivationScope Command;
     }
@@ -294,8 +294,8 @@ internal static partial class InteractionHelpers
         bool ICommand.CanExecute(object parameter) =>
             Command.visibleState;
         event EventHandler ICommand.CanExecuteChanged {
-            add => ((IDelegateEvent<EventHandler>)Command.visibilityChangedEvent.Publish).AddHandler(value);
-            remove => ((IDelegateEvent<EventHandler>)Command.visibilityChangedEvent.Publish).RemoveHandler(value);
+            add => Command.visibilityChangedEvent.Publish.AddHandler(value);
+            remove => Command.visibilityChangedEvent.Publish.RemoveHandler(value);
         }
         public ActivationScope Command;
     }
@@ -306,8 +306,8 @@ internal static partial class InteractionHelpers
         bool ICommand.CanExecute(object parameter) =>
             Command.busy;
         event EventHandler ICommand.CanExecuteChanged {
-            add => ((IDelegateEvent<EventHandler>)Command.startedEvent.Publish).AddHandler(value);
-            remove => ((IDelegateEvent<EventHandler>)Command.startedEvent.Publish).RemoveHandler(value);
+            add => Command.startedEvent.Publish.AddHandler(value);
+            remove => Command.startedEvent.Publish.RemoveHandler(value);
         }
         public ActivationScope Command;
     }
@@ -318,8 +318,8 @@ internal static partial class InteractionHelpers
         bool ICommand.CanExecute(object parameter) =>
             Command.dirty;
         event EventHandler ICommand.CanExecuteChanged {
-            add => ((IDelegateEvent<EventHandler>)Command.stoppedEvent.Publish).AddHandler(value);
-            remove => ((IDelegateEvent<EventHandler>)Command.stoppedEvent.Publish).RemoveHandler(value);
+            add => Command.stoppedEvent.Publish.AddHandler(value);
+            remove => Command.stoppedEvent.Publish.RemoveHandler(value);
         }
         public ActivationScope Command;
     }
@@ -347,7 +347,7 @@ internal static partial class InteractionHelpers
         {
             // The sender must be an ElementWrapper. Any other sender makes the unbox throw.
             ElementWrapper wrapper = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ElementWrapper>(sender);
-            object element = (object)wrapper.Element();
+            object element = wrapper.Element();
             if (element is Binding binding) {
                 Owner.UntrackOpen(binding);
                 Owner.TrackOpen(binding);
@@ -370,7 +370,7 @@ internal static partial class InteractionHelpers
         internal static void HandleEntryCommand(object sender, EventArgs args)
         {
             EntryHandle handle = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<EntryHandle>(sender);
-            object element = (object)((ElementAccessor)handle).Element();
+            object element = ((ElementAccessor)handle).Element();
             if (element is Binding binding) {
                 binding.Handle().Invalidate();
                 return;

@@ -20,10 +20,10 @@ namespace Interaction
     /// </summary>
     internal static ShellRoot Create()
     {
-      var first = new Documents.Holder<CanvasEntries.EntryHandle>((IStore<CanvasEntries.EntryHandle>)new ListStore<CanvasEntries.EntryHandle>());
-      var second = new Documents.Holder<CanvasEntries.EntryHandle>((IStore<CanvasEntries.EntryHandle>)new ListStore<CanvasEntries.EntryHandle>());
-      var third = new Documents.Holder<CanvasEntries.EntryHandle>((IStore<CanvasEntries.EntryHandle>)new ListStore<CanvasEntries.EntryHandle>());
-      var fourth = new Documents.Holder<CanvasEntries.EntryHandle>((IStore<CanvasEntries.EntryHandle>)new ListStore<CanvasEntries.EntryHandle>());
+      var first = new Documents.Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      var second = new Documents.Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      var third = new Documents.Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
+      var fourth = new Documents.Holder<CanvasEntries.EntryHandle>(new ListStore<CanvasEntries.EntryHandle>());
       var target = new OwnerTarget(first);
       var descriptor = new ParentDescriptor(null, first, second, third, fourth, target);
       var root = new ShellRoot(descriptor);

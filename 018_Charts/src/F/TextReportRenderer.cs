@@ -46,7 +46,7 @@ namespace TextReportRendering
 		/// </summary>
 		private string Separator()
 		{
-			NumberFormatInfo number = ((IFormatProvider)formatInfo).GetFormat(typeof(NumberFormatInfo)) as NumberFormatInfo;
+			NumberFormatInfo number = formatInfo.GetFormat(typeof(NumberFormatInfo)) as NumberFormatInfo;
 			return number != null && number.NumberDecimalSeparator == "," ? ";" : ",";
 		}
 

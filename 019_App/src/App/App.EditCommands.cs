@@ -242,7 +242,7 @@ namespace App
                     RenamePromptHandlers handlers = new RenamePromptHandlers(this, popup);
                     // The prompt takes its background from the main diagram control, which is
                     // assumed to be a ControlAdapter.
-                    nameControl.ApplyBackground(((ControlAdapter)owner.form.MainDiagram).GetControl());
+                    nameControl.ApplyBackground(owner.form.MainDiagram.GetControl());
                     // The prompt opens with the current name already filled in.
                     nameControl.SetText(NameUtilities.GetName(owner.binding.GetReference()));
                     nameControl.AddCancelHandler(handlers.OnCancel);

@@ -115,7 +115,7 @@ namespace App
 		public static bool operator ==(FileEntry x, FileEntry y)
 		{
 			// Casting to object keeps these comparisons from recursing into this operator.
-			if ((object)x == (object)y) {
+			if (x == (object)y) {
 				return true;
 			}
 			if ((object)x == null) {

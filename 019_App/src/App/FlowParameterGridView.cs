@@ -200,7 +200,7 @@ namespace RenreNex.UI.Parameters {
             }
             public string ParameterName {
                 get {
-                    return ((IBindingSource)parameter).GetName().ToString();
+                    return parameter.GetName().ToString();
                 }
             }
             public bool IsBidirectional {
@@ -365,7 +365,7 @@ namespace RenreNex.UI.Parameters {
             set {
                 // The object casts force a reference comparison, bypassing any == overload on
                 // FlowParameterList.
-                if ((object)parameters != (object)value) {
+                if (parameters != value) {
                     this.OnParametersChanging(EventArgs.Empty);
                     parameters = value;
                     this.OnParametersChanged(EventArgs.Empty);

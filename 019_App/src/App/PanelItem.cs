@@ -216,7 +216,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref hostChanging, ad, ac);
-			} while ((object)ab != (object)ac);
+			} while (ab != (object)ac);
 		}
 
 		/// <summary>
@@ -233,7 +233,7 @@ namespace App
 				// exchange still succeeds.
 				EventHandler ad = (EventHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref hostChanging, ad, ac);
-			} while ((object)ab != (object)ac);
+			} while (ab != (object)ac);
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref hostChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -263,7 +263,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref hostChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ownerChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -293,7 +293,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ownerChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 
 		/// <summary>
@@ -308,7 +308,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref selectionChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref selectionChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 		
 		/// <summary>
@@ -338,7 +338,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref activated, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -353,7 +353,7 @@ namespace App
 				ac = ab;
 				EventHandler ad = (EventHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<EventHandler>(ref activated, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 
 		/// <summary>
@@ -368,7 +368,7 @@ namespace App
 				ac = ab;
 				StyleChangedHandler ad = (StyleChangedHandler)System.Delegate.Combine(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<StyleChangedHandler>(ref itemsChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace App
 				ac = ab;
 				StyleChangedHandler ad = (StyleChangedHandler)System.Delegate.Remove(ac, handler);
 				ab = System.Threading.Interlocked.CompareExchange<StyleChangedHandler>(ref itemsChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 		
 		/// <summary>

@@ -14,7 +14,7 @@ namespace Modifications
 			public override void Apply()
 			{
 				base.Apply();
-				if ((object)applyValue != null)
+				if (applyValue != null)
 				{
 					host.isApplying = true;
 					// A fresh clone goes to the target each time, so the recorded instance itself
@@ -27,7 +27,7 @@ namespace Modifications
 			public override void Revert()
 			{
 				base.Revert();
-				if ((object)revertValue != null)
+				if (revertValue != null)
 				{
 					host.isApplying = true;
 					host.GetTarget().SetValue(revertValue.Clone());
@@ -41,14 +41,14 @@ namespace Modifications
 				{
 					// With both sides present, the comparison is between their geometries, not the
 					// wrapper objects.
-					if ((object)applyValue != null && (object)revertValue != null)
+					if (applyValue != null && revertValue != null)
 					{
 						ShapeGeometry applyGeometry = applyValue.GetGeometry();
 						ShapeGeometry revertGeometry = revertValue.GetGeometry();
 						return object.Equals(applyGeometry, revertGeometry);
 					}
 					// Reached when either side is null; linked only when both are null.
-					return object.Equals((object)applyValue, (object)revertValue);
+					return object.Equals(applyValue, revertValue);
 				}
 			}
 		}
@@ -85,7 +85,7 @@ namespace Modifications
 				get
 				{
 					// Compared as object references, not by value.
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}

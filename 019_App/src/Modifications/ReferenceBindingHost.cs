@@ -134,7 +134,7 @@ namespace Modifications
 				base.Apply();
 				// Casting to object makes this a plain reference null check that skips any
 				// equality operator FontDescriptor may define.
-				if ((object)applyValue != null)
+				if (applyValue != null)
 				{
 					host.isApplying = true;
 					host.GetTarget().SetValue(applyValue);
@@ -145,7 +145,7 @@ namespace Modifications
 			public override void Revert()
 			{
 				base.Revert();
-				if ((object)revertValue != null)
+				if (revertValue != null)
 				{
 					host.isApplying = true;
 					host.GetTarget().SetValue(revertValue);
@@ -195,7 +195,7 @@ namespace Modifications
 				{
 					// Compared as object references, so equal but distinct values do not count as
 					// linked.
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}

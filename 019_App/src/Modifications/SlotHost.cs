@@ -214,7 +214,7 @@ namespace Modifications
 				get
 				{
 					// Compared as object references, not by value.
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}
@@ -251,7 +251,7 @@ namespace Modifications
 				get
 				{
 					// Compared as object references, not by value.
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}
@@ -347,7 +347,7 @@ namespace Modifications
 				get
 				{
 					// Compared as object references, not by value.
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}
@@ -383,7 +383,7 @@ namespace Modifications
 			{
 				get
 				{
-					return hasApplyValue && hasRevertValue && (object)applyValue == (object)revertValue;
+					return hasApplyValue && hasRevertValue && applyValue == revertValue;
 				}
 			}
 		}

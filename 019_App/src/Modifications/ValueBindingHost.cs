@@ -41,7 +41,7 @@ namespace Modifications
 				{
 					// Compared with object.Equals, so equal values held in distinct instances
 					// still count as linked.
-					return object.Equals((object)applyValue, (object)revertValue);
+					return object.Equals(applyValue, revertValue);
 				}
 			}
 		}

@@ -215,9 +215,9 @@ namespace Panels
 			// The visual is removed at the same position, which relies on stack children matching
 			// the collection order.
 			stack.Children.RemoveAt(index);
-			item.SetOwner((ItemsPanel) null);
+			item.SetOwner(null);
 			// Host is cleared after owner, so HostChanging handlers see no owner already.
-			item.SetHost((PanelHost) null);
+			item.SetHost(null);
 			item.SetIndex(-1);
 			this.InvalidateFrom(index);
 		}

@@ -40,7 +40,7 @@ namespace Charts
         /// </summary>
         private string Separator()
         {
-            NumberFormatInfo number = ((IFormatProvider)formatInfo).GetFormat(typeof(NumberFormatInfo)) as NumberFormatInfo;
+            NumberFormatInfo number = formatInfo.GetFormat(typeof(NumberFormatInfo)) as NumberFormatInfo;
             return number != null && number.NumberDecimalSeparator == "," ? ";" : ",";
         }
 

@@ -217,7 +217,7 @@ namespace Presentation
 		protected static Shape CreateShape(ResizableBase node)
 		{
 			Rect bounds = node.GetBounds();
-			Shape shape = node.Data.GetShape() == Margin.Ellipse ? (Shape)new Ellipse() : new Rectangle();
+			Shape shape = node.Data.GetShape() == Margin.Ellipse ? new Ellipse() : new Rectangle();
 			shape.Width = bounds.Width;
 			shape.Height = bounds.Height;
 			shape.Stroke = SystemColors.HighlightBrush;

@@ -47,7 +47,7 @@ namespace RenreNex.UI.Parameters
 			else
 			{
 				this.flowViewItems = new List<ParameterRow>();
-				((ItemsControl)this.grid).ItemsSource = this.flowViewItems;
+                grid.ItemsSource = this.flowViewItems;
 				this.DoSelectedIndex(-1);
 				this.UpdateMaxIndex();
 			}

@@ -29,7 +29,7 @@ namespace App.Layout
 
         protected override void HandlePage(DiagramPage p)
         {
-            ((ProjectTabBase)p.DesignTab).SetActive(onlyPermanentValue);
+            p.DesignTab.SetActive(onlyPermanentValue);
             // The active state is restored before the undo count.
             p.DesignTab.msm.undoStepsCount = undoStepsCountValue;
         }

@@ -8,7 +8,7 @@ namespace App.Overlays {
         /// there.
         /// </summary>
         public override global::App.Layout.CurveShape GetCurve() {
-            return (global::App.Layout.CurveShape)((global::Model.ElementHost)this).GetElements()[0];
+            return (global::App.Layout.CurveShape)this.GetElements()[0];
         }
     }
 }

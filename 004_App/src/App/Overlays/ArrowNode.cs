@@ -24,13 +24,13 @@ namespace App.Overlays
         public override CurveShape GetCurveLayer()
         {
             // Layer order must match ArrowStyle's factories: the curve is at index 0.
-            return (CurveShape)((ElementHost)this).GetElements()[0];
+            return (CurveShape)this.GetElements()[0];
         }
 
         public override DescribedItem GetDescriptiveLayer()
         {
             // The descriptive layer sits at index 1, after the curve.
-            return (DescribedItem)((ElementHost)this).GetElements()[1];
+            return (DescribedItem)this.GetElements()[1];
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace App.Overlays
 			get
 			{
 				// The curve must be element 0, as the CurveFactory slot order gives it.
-				return (CurveShape)((ElementHost)this).GetElements()[0];
+				return (CurveShape)this.GetElements()[0];
 			}
 		}
 

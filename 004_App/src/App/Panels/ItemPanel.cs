@@ -50,7 +50,7 @@ namespace App.Panels
             public override int IndexOf(TreeItem item)
             {
                 // An item whose parent is another panel, or none, gives -1 without a scan.
-                if ((object)item.GetParentPanel() == (object)this.owner)
+                if (item.GetParentPanel() == owner)
                 {
                     // The stored index can be stale until the layout pass. A value past the end
                     // falls back to a full scan instead of going out of range.
@@ -61,7 +61,7 @@ namespace App.Panels
                     // The fast path applies when the stored index still points at this item.
                     // Otherwise the scan finds it. For example, after an insert at 0, an item
                     // stored as 2 is really at 3.
-                    if ((object)this.GetList()[item.GetIndexInParent()] == (object)item)
+                    if (this.GetList()[item.GetIndexInParent()] == item)
                     {
                         return item.GetIndexInParent();
                     }
@@ -76,13 +76,13 @@ namespace App.Panels
             public override bool Contains(TreeItem item)
             {
                 // This uses the same fast path and fallbacks as IndexOf.
-                if ((object)item.GetParentPanel() == (object)this.owner)
+                if (item.GetParentPanel() == owner)
                 {
                     if (item.GetIndexInParent() >= Count)
                     {
                         return base.Contains(item);
                     }
-                    if ((object)this.GetList()[item.GetIndexInParent()] == (object)item)
+                    if (this.GetList()[item.GetIndexInParent()] == item)
                     {
                         return true;
                     }
@@ -105,7 +105,7 @@ namespace App.Panels
                     // The old item is read before the slot is overwritten, so its view can be
                     // removed.
                     TreeItem old = this[index];
-                    if ((object)old != (object)value)
+                    if (old != value)
                     {
                         // The list is updated before the callbacks. The removal and insertion run
                         // in one suspension, so they give one layout request.
@@ -407,7 +407,7 @@ namespace App.Panels
             node.SetOwnerTree(this.GetOwnerTree());
             node.SetParentPanel(this);
             // An item that was already selected becomes the current item when it joins a control.
-            if (node.IsSelected() && (object)this.GetOwnerTree() != null)
+            if (node.IsSelected() && this.GetOwnerTree() != null)
             {
                 this.GetOwnerTree().SetCurrentItem(node);
             }
@@ -425,10 +425,10 @@ namespace App.Panels
         {
             // The view is removed at the same index that the list entry had.
             this.itemsPanel.Children.RemoveAt(index);
-            node.SetParentPanel((ItemPanel)null);
+            node.SetParentPanel(null);
             // Clearing the owner raises the item's owner-change event. If it was current, it stops
             // being current.
-            node.SetOwnerTree((TreeHostControl)null);
+            node.SetOwnerTree(null);
             // -1 marks the item as outside any panel, so it has no siblings.
             node.SetIndexInParent(-1);
             this.ScheduleReindex(index);
@@ -503,7 +503,7 @@ namespace App.Panels
         /// </summary>
         private void NotifyParentPanel()
         {
-            if ((object)this.GetHostPanel() != null)
+            if (this.GetHostPanel() != null)
             {
                 // The parent reindexes from this panel's position, so the cascade climbs to the
                 // root.
@@ -518,7 +518,7 @@ namespace App.Panels
         {
             // A panel without an owner control skips the suspension. Resume checks the same
             // condition, so the two calls stay paired.
-            if ((object)this.GetOwnerTree() != null)
+            if (this.GetOwnerTree() != null)
             {
                 this.GetOwnerTree().BeginSuspend();
             }
@@ -529,7 +529,7 @@ namespace App.Panels
         /// </summary>
         private void ResumeOwnerUpdates()
         {
-            if ((object)this.GetOwnerTree() != null)
+            if (this.GetOwnerTree() != null)
             {
                 this.GetOwnerTree().EndSuspend();
             }
@@ -540,7 +540,7 @@ namespace App.Panels
         /// </summary>
         private void FlushOwnerUpdates()
         {
-            if ((object)this.GetOwnerTree() != null)
+            if (this.GetOwnerTree() != null)
             {
                 this.GetOwnerTree().FlushUpdates();
             }

@@ -891,7 +891,7 @@ namespace App.Tree
         {
             // Description changes of lexemes other than the selected one are ignored, since only
             // the selected one is shown.
-            if ((object)Selected == sender)
+            if (Selected == sender)
             {
                 SetLexemeDescription();
             }

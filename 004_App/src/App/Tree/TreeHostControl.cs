@@ -129,7 +129,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.selectionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.selectionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.contentChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.contentChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace App.Tree
         public void SelectPrevious()
         {
             // With no current item, or at the first child, nothing changes.
-            if ((object)this.GetCurrentItem() != null && (object)this.GetCurrentItem().GetPreviousSibling() != null)
+            if (this.GetCurrentItem() != null && this.GetCurrentItem().GetPreviousSibling() != null)
             {
                 this.SetCurrentItem(this.GetCurrentItem().GetPreviousSibling());
             }
@@ -268,7 +268,7 @@ namespace App.Tree
         public void SelectNext()
         {
             // With no current item, or at the last child, nothing changes.
-            if ((object)this.GetCurrentItem() != null && (object)this.GetCurrentItem().GetNextSibling() != null)
+            if (this.GetCurrentItem() != null && this.GetCurrentItem().GetNextSibling() != null)
             {
                 this.SetCurrentItem(this.GetCurrentItem().GetNextSibling());
             }
@@ -288,7 +288,7 @@ namespace App.Tree
         public void SetCurrentItem(TreeItem item)
         {
             // Setting the item that is already current raises no events.
-            if (this.currentItem == (object)item)
+            if (this.currentItem == item)
             {
                 return;
             }
@@ -314,7 +314,7 @@ namespace App.Tree
                 // The walk goes from the old item up through every parent panel to the root. For
                 // example, an item in a panel under the root produces three notifications, and
                 // each panel can drop its highlight.
-                for (; (object)previous != null; previous = previous.GetParentPanel())
+                for (; previous != null; previous = previous.GetParentPanel())
                 {
                     previous.NotifyContainerChanged(previousArgs);
                 }
@@ -335,7 +335,7 @@ namespace App.Tree
                 nextArgs = new ItemEventArgs(this.currentItem);
                 // Every ancestor up to the root is told about the new item, so panels on its
                 // branch can show a highlight.
-                for (; (object)next != null; next = next.GetParentPanel())
+                for (; next != null; next = next.GetParentPanel())
                 {
                     next.NotifyContainerChanged(nextArgs);
                 }
@@ -360,7 +360,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.expansionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.expansionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.focusChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -414,7 +414,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.focusChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace App.Tree
         private void OnCurrentItemOwnerChanged(object sender, EventArgs e)
         {
             // This clears the current item and raises the before and after events.
-            this.SetCurrentItem((TreeItem)null);
+            this.SetCurrentItem(null);
         }
 
         /// <summary>

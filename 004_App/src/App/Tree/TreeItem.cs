@@ -185,7 +185,7 @@ namespace App.Tree
         {
             // With an owner control, the item is always made current through the control, whatever
             // the value. Without one, only the flag is set.
-            if ((object)this.ownerTree != null)
+            if (ownerTree != null)
             {
                 this.ownerTree.SetCurrentItem(this);
             }
@@ -218,7 +218,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.parentChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.parentChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.selectionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.selectionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.expansionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.expansionChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.visibilityChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.visibilityChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.layoutChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace App.Tree
                 updated = (EventHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.layoutChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace App.Tree
                 updated = (ElementChangedHandler)System.Delegate.Combine(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.containerChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace App.Tree
                 updated = (ElementChangedHandler)System.Delegate.Remove(previous, handler);
                 current = System.Threading.Interlocked.CompareExchange(ref this.containerChanged, updated, previous);
             }
-            while ((object)current != (object)previous);
+            while (current != (object)previous);
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace App.Tree
         {
             // An unchanged owner raises neither event, which also stops the recursion through
             // child panels.
-            if ((object)this.ownerTree == (object)tree)
+            if (ownerTree == tree)
             {
                 return;
             }
@@ -526,7 +526,7 @@ namespace App.Tree
         internal void SetParentPanel(ItemPanel panel)
         {
             // An unchanged panel raises no event.
-            if ((object)this.parentPanel == (object)panel)
+            if (parentPanel == panel)
             {
                 return;
             }

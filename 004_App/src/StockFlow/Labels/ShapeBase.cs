@@ -45,7 +45,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
                 CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanging, updated, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
                 CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanging, updated, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
                 CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanged, updated, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     /// <summary>
@@ -114,7 +114,7 @@ public abstract partial class ShapeBase : global::App.Containers.ConnectableElem
                 CompareExchange<global::ShapeParameters.ShapeEventHandler>(
                     ref RectangleChanged, updated, previous);
         }
-        while ((object)current != (object)previous);
+        while (current != (object)previous);
     }
 
     /// <summary>

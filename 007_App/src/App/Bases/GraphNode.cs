@@ -45,7 +45,7 @@ namespace App.Bases {
         // The node leaves its old graph before it joins the new one. A prototype lives in the
         // graph's Scope and an ordinary node lives in its Network, so removal must use the
         // collection that matches the current isPrototype flag.
-        if ((object)current != null) {
+        if (current != null) {
           Node oldGraph = current.Value;
           if (this.isPrototype) {
             // This setter never assigns this.parent itself. The field only changes through
@@ -59,7 +59,7 @@ namespace App.Bases {
         }
         // Passing None only detaches the node. Some attaches it to the new graph's Scope or
         // Network, again chosen by isPrototype.
-        if ((object)value != null) {
+        if (value != null) {
           Node newGraph = value.Value;
           if (this.isPrototype) {
             // AddRange takes an F# list, so the single node is wrapped in a one-element list.
@@ -76,8 +76,8 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
-        return (object)current.Value;
+      if (current != null) {
+        return current.Value;
       }
       return null;
     }
@@ -116,7 +116,7 @@ namespace App.Bases {
       // Expanding or collapsing needs an owning graph. With no parent it fails before any flag is
       // compared.
       FSharpOption<Node> current = this.parent;
-      if ((object)current == null) {
+      if (current == null) {
         PrintfModule.PrintFormatToStringThenFail<Unit, Unit>(new PrintfFormat<Unit, Unit, string, Unit, Unit>("The graph is not set"));
       }
       else {
@@ -156,7 +156,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current == null) {
+      if (current == null) {
         PrintfModule.PrintFormatToStringThenFail<Unit, Unit>(new PrintfFormat<Unit, Unit, string, Unit, Unit>("The graph is not set"));
       }
       else {
@@ -656,7 +656,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.CanRun(marker);
@@ -669,7 +669,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.CanAccept();
@@ -685,7 +685,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.CanClose();
@@ -698,7 +698,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.IsReady();
@@ -715,7 +715,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Execute(marker);
@@ -727,7 +727,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.ExecuteDefault();
@@ -739,7 +739,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Undo(marker);
@@ -751,7 +751,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.UndoDefault();
@@ -763,10 +763,10 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
-          return FSharpOption<ParentNode>.Some((ParentNode)graph);
+          return FSharpOption<ParentNode>.Some(graph);
         }
       }
       return null;
@@ -776,7 +776,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.GetTarget();
@@ -789,7 +789,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           return graph.GetAction();
@@ -802,7 +802,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Apply(source);
@@ -814,7 +814,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.ApplyChange(change);
@@ -826,7 +826,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Open2(path);
@@ -838,7 +838,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Open2(path, flag);
@@ -850,7 +850,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Close2();
@@ -866,7 +866,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.SetActive2(value);
@@ -878,7 +878,7 @@ namespace App.Bases {
         IntrinsicFunctions.FailInit();
       }
       FSharpOption<Node> current = this.parent;
-      if ((object)current != null) {
+      if (current != null) {
         if (!this.isPrototype) {
           Node graph = current.Value;
           graph.Reset();
@@ -1085,10 +1085,10 @@ namespace App.Bases {
       }
       // The path is cleared only when a pending value was actually present, which makes repeated
       // calls cheap. A detached node drops the value without notifying any graph.
-      if ((object)this.pendingLeft != null) {
+      if (pendingLeft != null) {
         this.pendingLeft = null;
         FSharpOption<Node> current = this.parent;
-        if ((object)current != null) {
+        if (current != null) {
           current.Value.ClearPath();
         }
       }
@@ -1097,10 +1097,10 @@ namespace App.Bases {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
-      if ((object)this.pendingRight != null) {
+      if (pendingRight != null) {
         this.pendingRight = null;
         FSharpOption<Node> current = this.parent;
-        if ((object)current != null) {
+        if (current != null) {
           current.Value.ClearPath();
         }
       }
@@ -1111,7 +1111,7 @@ namespace App.Bases {
       }
       // Nothing happens while the node is unbound or suspended. Resume repeats this work once the
       // node is no longer suspended.
-      if ((object)this.binding != null && !this.isSuspended) {
+      if (binding != null && !this.isSuspended) {
         FSharpOption<GraphNode> left = null;
         FSharpOption<GraphNode> right = null;
         GraphTerm term = this.binding.Value;
@@ -1154,11 +1154,11 @@ namespace App.Bases {
             break;
           }
         }
-        if ((object)left != null && (object)right != null) {
+        if (left != null && right != null) {
           GraphNode leftNode = left.Value;
           GraphNode rightNode = right.Value;
           FSharpOption<Node> current = this.parent;
-          if ((object)current != null) {
+          if (current != null) {
             Node graph = current.Value;
             // The node must be one end of its own binding. The graph is then told to connect the
             // opposite end. A binding that names neither end fails with "Invalid binding." For a

@@ -586,7 +586,7 @@ namespace App.Bases {
             if (current != null)
             {
                 Microsoft.FSharp.Core.FSharpOption<App.Contracts.IDocumentNode> context = current;
-                return (object)context.Value;
+                return context.Value;
             }
             return null;
         }
@@ -741,7 +741,7 @@ namespace App.Bases {
             if (current != null)
             {
                 Microsoft.FSharp.Core.FSharpOption<App.Model.ActionRegister> register = current;
-                return (object)register.Value;
+                return register.Value;
             }
             return null;
         }
@@ -775,7 +775,7 @@ namespace App.Bases {
                 App.Model.ActionRegister value = register.Value;
                 // The register is exposed as the host through its ParentNode interface, and None
                 // is returned when there is no register.
-                return Microsoft.FSharp.Core.FSharpOption<App.Contracts.ParentNode>.Some((App.Contracts.ParentNode)value);
+                return Microsoft.FSharp.Core.FSharpOption<App.Contracts.ParentNode>.Some(value);
             }
             return null;
         }

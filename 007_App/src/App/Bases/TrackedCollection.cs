@@ -61,7 +61,7 @@ namespace App.Bases
 			{
 				LanguagePrimitives.IntrinsicFunctions.FailInit();
 			}
-			return ((IEnumerable<T0>)inner).GetEnumerator();
+			return inner.GetEnumerator();
 		}
 
 		bool ICollection<T0>.IsReadOnly
@@ -84,7 +84,7 @@ namespace App.Bases
 				{
 					LanguagePrimitives.IntrinsicFunctions.FailInit();
 				}
-				return ((ICollection<T0>)inner).Count;
+				return inner.Count;
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace App.Bases
 			{
 				LanguagePrimitives.IntrinsicFunctions.FailInit();
 			}
-			return ((IEnumerable<T0>)inner).GetEnumerator();
+			return inner.GetEnumerator();
 		}
 
 		void ICollection<T0>.Add(T0 item)
@@ -104,7 +104,7 @@ namespace App.Bases
 			{
 				LanguagePrimitives.IntrinsicFunctions.FailInit();
 			}
-			((ICollection<T0>)inner).Add(item);
+            inner.Add(item);
 			diagramSlot.OnItemAdded(item);
 		}
 
@@ -128,7 +128,7 @@ namespace App.Bases
 			}
 			// When the store reports the item absent, the removal hook never runs and false is
 			// returned.
-			if (!((ICollection<T0>)inner).Remove(item))
+			if (!inner.Remove(item))
 			{
 				return false;
 			}
@@ -159,7 +159,7 @@ namespace App.Bases
 			// The items are copied into a list before Clear, because afterwards the store is empty
 			// and the reset hook would get nothing to unhook.
 			IEnumerable<T0> items = SeqModule.ToList(inner);
-			((ICollection<T0>)inner).Clear();
+            inner.Clear();
 			diagramSlot.OnItemsReset(items);
 		}
 
@@ -169,7 +169,7 @@ namespace App.Bases
 			{
 				LanguagePrimitives.IntrinsicFunctions.FailInit();
 			}
-			return ((ICollection<T0>)inner).Contains(item);
+			return inner.Contains(item);
 		}
 
 		void ICollection<T0>.CopyTo(T0[] array, int arrayIndex)
@@ -178,7 +178,7 @@ namespace App.Bases
 			{
 				LanguagePrimitives.IntrinsicFunctions.FailInit();
 			}
-			((ICollection<T0>)inner).CopyTo(array, arrayIndex);
+            inner.CopyTo(array, arrayIndex);
 		}
 
 		IEnumerable<T0> IBatchCollection<T0>.Query(Box area, ItemComparer group)
@@ -265,7 +265,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-				((IDelegateEvent<EventHandler>)element.S().StateChanged()).AddHandler(eventHostHandler);
+                element.S().StateChanged().AddHandler(eventHostHandler);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-				((IDelegateEvent<EventHandler>)element.S().StateChanged()).RemoveHandler(eventHostHandler);
+                element.S().StateChanged().RemoveHandler(eventHostHandler);
 			}
 		}
 	}

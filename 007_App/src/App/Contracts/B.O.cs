@@ -243,7 +243,7 @@ namespace App.Contracts
       // The new item is last, so only the comparison with its predecessor can fire.
       @this.RepositionItem(this.Items.Count - 1);
       T0 instance = aa;
-      ((IDelegateEvent<EventHandler<EventArgs>>)instance.Updated()).AddHandler(this.ChangedHandler);
+            instance.Updated().AddHandler(this.ChangedHandler);
     }
 
     bool global::System.Collections.Generic.ICollection<T0>.Remove(T0 aa)
@@ -254,7 +254,7 @@ namespace App.Contracts
       if (num >= 0)
       {
         T0 instance = aa;
-        ((IDelegateEvent<EventHandler<EventArgs>>)instance.Updated()).RemoveHandler(this.ChangedHandler);
+                instance.Updated().RemoveHandler(this.ChangedHandler);
         this.Items.RemoveAt(num);
         this.Version = this.Version + 1;
         return true;
@@ -274,7 +274,7 @@ namespace App.Contracts
         {
           T0 current = enumerator.Current;
           T0 instance = current;
-          ((IDelegateEvent<EventHandler<EventArgs>>)instance.Updated()).RemoveHandler(this.ChangedHandler);
+                    instance.Updated().RemoveHandler(this.ChangedHandler);
         }
       }
       finally

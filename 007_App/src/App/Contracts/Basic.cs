@@ -190,7 +190,7 @@ namespace App.Contracts
         /// </summary>
         [SpecialName]
         public static global::App.Contracts.Point Zero() {
-            return new global::App.Contracts.Point((double)0, (double)0);
+            return new global::App.Contracts.Point(0, 0);
         }
         public static global::App.Contracts.Point FromPointF(global::App.Contracts.ElementSource aa) {
             return new global::App.Contracts.Point(aa.RemoveAll(), aa.Size());
@@ -574,7 +574,7 @@ namespace App.Contracts
         /// </summary>
         [SpecialName]
         public static global::App.Contracts.Box Empty() {
-            return new global::App.Contracts.Box((double)0, (double)0, (double)0, (double)0);
+            return new global::App.Contracts.Box(0, 0, 0, 0);
         }
 
         public override string ToString()

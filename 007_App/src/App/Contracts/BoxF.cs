@@ -254,7 +254,7 @@ namespace App.Contracts
       // %f prints six decimals. For example, (1, 2, 3, 4) shows as "{ X = 1.000000; Y = 2.000000;
       // Width = 3.000000; Height = 4.000000 }".
       FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>> plainText = global::Microsoft.FSharp.Core.PrintfModule.PrintFormatToStringThen<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>>>(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>>, Unit, string, string, Tuple<double, double, double, double>>("{ X = %f; Y = %f; Width = %f; Height = %f }"));
-      return FSharpFunc<double, double>.InvokeFast<double, double, string>((FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, string>>>>) new global::XmlParsing.ClosureAdapters.Curried4ForwardFunc(plainText), this.Left, this.Top, this.Width, this.Height);
+      return FSharpFunc<double, double>.InvokeFast<double, double, string>(new global::XmlParsing.ClosureAdapters.Curried4ForwardFunc(plainText), this.Left, this.Top, this.Width, this.Height);
     }
 
     public bool IntersectsEllipse(Box aa)

@@ -55,7 +55,7 @@ namespace App.Contracts
 		}
 		public override string ToString()
 		{
-			return ExtraTopLevelOperators.PrintFormatToString((Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ElementMode, string>, Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ElementMode, string>, Unit, string, string, ElementMode>("%+A")).Invoke(this);
+			return ExtraTopLevelOperators.PrintFormatToString(new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ElementMode, string>, Unit, string, string, ElementMode>("%+A")).Invoke(this);
 		}
 		/// <summary>
 		/// Instances are ordered by tag, so Negative sorts before Positive: 0 - 1 = -1. Because
@@ -227,7 +227,7 @@ namespace App.Contracts
 		}
 		public override string ToString()
 		{
-			return ExtraTopLevelOperators.PrintFormatToString((Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ChangeSet, string>, Unit, string, string>)new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ChangeSet, string>, Unit, string, string, ChangeSet>("%+A")).Invoke(this);
+			return ExtraTopLevelOperators.PrintFormatToString(new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<ChangeSet, string>, Unit, string, string, ChangeSet>("%+A")).Invoke(this);
 		}
 		public int CompareTo(ChangeSet other)
 		{

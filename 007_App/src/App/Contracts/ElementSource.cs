@@ -25,7 +25,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
         // The version is read here, when the sequence is created, and handed to the generator
         // together with this collection.
         int _step = version;
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         int _idx = _step;
         T empty = (default(T));
         return new SequenceHelpers.SequenceGenerator<T>(_self,_idx,null,0,empty);
@@ -36,7 +36,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Remove all model entities.
     /// </summary>
     public void RemoveAll() {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         // Each pass removes the current head, and the loop ends only once first becomes null. If
         // RemoveItem ever left the head in place, this would never finish.
         while (_self.first != null) {
@@ -77,14 +77,14 @@ public abstract partial class ElementSource<T> : ICollection<T>
     public void CopyItemsTo(T[] array, int arrayIndex) {
         // Tokens are visited in enumeration order with their zero-based position. The setter is
         // given the target array and the start index.
-        SeqModule.IterateIndexed<T>(new SequenceHelpers.ArraySetter<T>(array,arrayIndex), ((System.Collections.Generic.IEnumerable<T>) this));
+        SeqModule.IterateIndexed<T>(new SequenceHelpers.ArraySetter<T>(array,arrayIndex), this);
     }
 
     /// <summary>
     /// Implement the interface.
     /// </summary>
     IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         // Both enumerators come from CreateEnumerable, so generic and non-generic enumeration
         // yield the same sequence.
         return ((System.Collections.IEnumerable) _self.CreateEnumerable()).GetEnumerator();
@@ -95,7 +95,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Implement the interface.
     /// </summary>
     IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator() {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         return _self.CreateEnumerable().GetEnumerator();
 
     }
@@ -123,7 +123,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Implement the interface.
     /// </summary>
     void ICollection<T>.Add(T item) {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         _self.AddItem(item);
     }
 
@@ -131,7 +131,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Implement the interface.
     /// </summary>
     bool ICollection<T>.Remove(T item) {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         return _self.RemoveItem(item);
     }
 
@@ -147,7 +147,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Implement the interface.
     /// </summary>
     void ICollection<T>.Clear() {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         // Clearing goes through RemoveAll, so every token is removed individually by RemoveItem.
         _self.RemoveAll();
     }
@@ -156,7 +156,7 @@ public abstract partial class ElementSource<T> : ICollection<T>
     /// Implement the interface.
     /// </summary>
     void ICollection<T>.CopyTo(T[] array, int arrayIndex) {
-        ElementSource<T> _self = ((ElementSource<T>) this);
+        ElementSource<T> _self = this;
         _self.CopyItemsTo(array,arrayIndex);
     }
 }

@@ -54,7 +54,7 @@ namespace App.Contracts
 		/// </summary>
 		public static FSharpFunc<XmlReader, ParseResult<IOperationWriter>> CreateReader()
 		{
-			return global::XmlParsing.XmlParser.Element<IOperationWriter>("op", global::XmlParsing.XmlDefaults.Default.Delay<IOperationWriter>((FSharpFunc<Unit, FSharpFunc<XmlReader, ParseResult<IOperationWriter>>>)global::XmlParsing.ConfigReaders.NameElementReader.Instance));
+			return global::XmlParsing.XmlParser.Element<IOperationWriter>("op", global::XmlParsing.XmlDefaults.Default.Delay<IOperationWriter>(XmlParsing.ConfigReaders.NameElementReader.Instance));
 		}
 	}
 	[Serializable()]

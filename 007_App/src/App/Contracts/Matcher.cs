@@ -24,7 +24,7 @@ namespace App.Contracts
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return ((System.Collections.Generic.IEnumerable<T0>)this.inner).GetEnumerator();
+            return inner.GetEnumerator();
         }
 
         bool System.Collections.Generic.ICollection<T0>.IsReadOnly
@@ -39,13 +39,13 @@ namespace App.Contracts
         {
             get
             {
-                return ((System.Collections.Generic.ICollection<T0>)this.inner).Count;
+                return inner.Count;
             }
         }
 
         System.Collections.Generic.IEnumerator<T0> System.Collections.Generic.IEnumerable<T0>.GetEnumerator()
         {
-            return ((System.Collections.Generic.IEnumerable<T0>)this.inner).GetEnumerator();
+            return inner.GetEnumerator();
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace App.Contracts
         /// </summary>
         void System.Collections.Generic.ICollection<T0>.Add(T0 item)
         {
-            ((System.Collections.Generic.ICollection<T0>)this.inner).Add(item);
+            inner.Add(item);
             this.Attach(item);
         }
 
@@ -100,18 +100,18 @@ namespace App.Contracts
                 // be read from it, and they are still passed to b.
                 removed = SeqModule.ToList(current);
             }
-            ((System.Collections.Generic.ICollection<T0>)self.inner).Clear();
+            self.inner.Clear();
             self.b(removed);
         }
 
         bool System.Collections.Generic.ICollection<T0>.Contains(T0 item)
         {
-            return ((System.Collections.Generic.ICollection<T0>)this.inner).Contains(item);
+            return inner.Contains(item);
         }
 
         void System.Collections.Generic.ICollection<T0>.CopyTo(T0[] array, int index)
         {
-            ((System.Collections.Generic.ICollection<T0>)this.inner).CopyTo(array, index);
+            inner.CopyTo(array, index);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace App.Contracts
         internal void Attach<TItem>(TItem item)
         {
             Matcher<T0> self = this;
-            object boxed = (object)item;
+            object boxed = item;
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {
@@ -207,7 +207,7 @@ namespace App.Contracts
         internal void Detach<TItem>(TItem item)
         {
             Matcher<T0> self = this;
-            object boxed = (object)item;
+            object boxed = item;
             ElementSource.IVertexHolder holder = boxed as ElementSource.IVertexHolder;
             if (holder != null)
             {

@@ -30,7 +30,7 @@ namespace App.Contracts
         internal void B(int index)
         {
             T0 item = this.Items[index];
-            ((Microsoft.FSharp.Control.IDelegateEvent<System.EventHandler<System.EventArgs>>)item.Updated()).RemoveHandler(this.ChangedHandler);
+            item.Updated().RemoveHandler(this.ChangedHandler);
             this.Items.RemoveAt(index);
             this.Version = this.Version + 1;
         }

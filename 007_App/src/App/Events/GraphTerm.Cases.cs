@@ -60,7 +60,7 @@ namespace App.Events
       if (object.ReferenceEquals(this, other)) {
         return true;
       }
-      if ((object)other == null || other.tag != this.tag) {
+      if (other == null || other.tag != this.tag) {
         return false;
       }
       return global::XmlParsing.UnionComparer.UnionCasesEqualStrict(this, other, null);
@@ -68,7 +68,7 @@ namespace App.Events
 
     public bool Equals(object obj, IEqualityComparer comparer) {
       GraphTerm other = obj as GraphTerm;
-      if ((object)other == null || other.tag != this.tag) {
+      if (other == null || other.tag != this.tag) {
         return false;
       }
       return global::XmlParsing.UnionComparer.UnionCasesEqual(this, other, comparer, null);

@@ -110,7 +110,7 @@ public abstract partial class RelationFunctor : IEquatable<RelationFunctor>, ISt
       // ByKey < ByName < ByPath < ByRange.
       return thisTag - otherTag;
     }
-    int result = GetKey().CompareTo((object)other.GetKey(), LanguagePrimitives.GenericComparer);
+    int result = GetKey().CompareTo(other.GetKey(), LanguagePrimitives.GenericComparer);
     if (result != 0) {
       return result;
     }
@@ -133,7 +133,7 @@ public abstract partial class RelationFunctor : IEquatable<RelationFunctor>, ISt
     if (thisTag != otherTag) {
       return thisTag - otherTag;
     }
-    int result = GetKey().CompareTo((object)other.GetKey(), comparer);
+    int result = GetKey().CompareTo(other.GetKey(), comparer);
     if (result != 0) {
       return result;
     }
@@ -150,7 +150,7 @@ public abstract partial class RelationFunctor : IEquatable<RelationFunctor>, ISt
     } else {
       // String hashes are randomized per process in .NET, so this hash differs between runs and
       // must not be persisted.
-      labelHash = ((object)label).GetHashCode();
+      labelHash = label.GetHashCode();
     }
     // Mixes the previous hash with the label hash and a fixed constant, and C# arithmetic wraps on
     // overflow. Tag 2 gives (2 << 6) + (2 >> 2) = 128 before the constant and label hash are

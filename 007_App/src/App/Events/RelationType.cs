@@ -77,8 +77,8 @@ public sealed class RelationType : IEquatable<RelationType>, IStructuralEquatabl
   public int Tag => tag;
   [CompilerGenerated]
   [DebuggerNonUserCode]
-  internal object __DebugDisplay() => ExtraTopLevelOperators.PrintFormatToString((PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string>)new PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
-  public override string ToString() => ExtraTopLevelOperators.PrintFormatToString((PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string>)new PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string, RelationType>("%+A")).Invoke(this);
+  internal object __DebugDisplay() => ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
+  public override string ToString() => ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<RelationType, string>, Unit, string, string, RelationType>("%+A")).Invoke(this);
   public int CompareTo(RelationType obj) {
     if (this != null) {
       if (obj != null) {
@@ -202,7 +202,7 @@ public class RelationTypeConverter
     }
     // Throws an exception whose message is "Invalid relation type " followed by the rejected
     // label.
-    return PrintfModule.PrintFormatToStringThenFail((PrintfFormat<FSharpFunc<string, RelationType>, Unit, string, RelationType>)new PrintfFormat<FSharpFunc<string, RelationType>, Unit, string, RelationType, string>("Invalid relation type %s")).Invoke(s);
+    return PrintfModule.PrintFormatToStringThenFail(new PrintfFormat<FSharpFunc<string, RelationType>, Unit, string, RelationType, string>("Invalid relation type %s")).Invoke(s);
   }
 }
 }

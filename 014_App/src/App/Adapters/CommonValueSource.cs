@@ -54,7 +54,7 @@ namespace App.Adapters
 			value.AttachOnExpire(PropertyContentChanged);
 			value.AttachOnRefresh(PropertyChanging);
 			properties = value;
-			PropertiesAdded((IEnumerable)value);
+			PropertiesAdded(value);
 		} // Set
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace App.Adapters
 			// Cleared before the replay, so PropertiesRemoved drops mismatched and Sync finds no
 			// element still holding the common value.
 			properties = null;
-			PropertiesRemoved((IEnumerable)col);
+			PropertiesRemoved(col);
 		} // Release
 
 		/// <summary>
@@ -235,7 +235,7 @@ namespace App.Adapters
 				expected = current;
 				EventHandler eventHandler = (EventHandler)Delegate.Combine(expected, value);
 				current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref changed, eventHandler, expected);
-			} while ((object)current != (object)expected);
+			} while (current != (object)expected);
 		} // AddChangedHandler
 
 		/// <summary>
@@ -251,7 +251,7 @@ namespace App.Adapters
 				expected = current;
 				EventHandler eventHandler = (EventHandler)Delegate.Remove(expected, value);
 				current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref changed, eventHandler, expected);
-			} while ((object)current != (object)expected);
+			} while (current != (object)expected);
 		} // RemoveChangedHandler
 
 		/// <summary>
@@ -267,7 +267,7 @@ namespace App.Adapters
 				expected = current;
 				EventHandler eventHandler = (EventHandler)Delegate.Combine(expected, value);
 				current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref changing, eventHandler, expected);
-			} while ((object)current != (object)expected);
+			} while (current != (object)expected);
 		} // AddChangingHandler
 
 		/// <summary>
@@ -283,7 +283,7 @@ namespace App.Adapters
 				expected = current;
 				EventHandler eventHandler = (EventHandler)Delegate.Remove(expected, value);
 				current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref changing, eventHandler, expected);
-			} while ((object)current != (object)expected);
+			} while (current != (object)expected);
 		} // RemoveChangingHandler
 
 		/// <summary>
@@ -294,7 +294,7 @@ namespace App.Adapters
 		{
 			if (changed != null)
 			{
-				changed((object)this, e);
+				changed(this, e);
 			}
 		} // OnChanged
 
@@ -306,14 +306,14 @@ namespace App.Adapters
 		{
 			if (changing != null)
 			{
-				changing((object)this, e);
+				changing(this, e);
 			}
 		} // OnChanging
 
 		// A common method to process changes of an element.
 		private void PropertyContentChanged(ValueSource o)
 		{
-			if ((object)o == (object)mismatched)
+			if (o == mismatched)
 			{
 				// A mismatched element that has lost its value no longer proves a mix, so it is
 				// forgotten.
@@ -457,7 +457,7 @@ namespace App.Adapters
 		// Processes an element that was removed.
 		private void PropertyRemoved(ValueSource o)
 		{
-			if ((object)mismatched == (object)o)
+			if (mismatched == o)
 			{
 				mismatched = null;
 			}

@@ -135,7 +135,7 @@ namespace App.Adapters
 		{
 			if (changed != null)
 			{
-				changed((object)this, e);
+				changed(this, e);
 			}
 		} // OnChanged
 
@@ -147,7 +147,7 @@ namespace App.Adapters
 		{
 			if (changing != null)
 			{
-				changing((object)this, e);
+				changing(this, e);
 			}
 		} // OnChanging
 

@@ -49,7 +49,7 @@ namespace App.Adapters
                 // Otherwise current holds the newer value and the loop retries with it.
                 current = Interlocked.CompareExchange(ref this.onAdded, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onAdded, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnRemoved(ValueChangedHandler value)
@@ -82,7 +82,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onRemoved, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnRemoved(ValueChangedHandler value)
@@ -96,7 +96,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onRemoved, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnMoved(ValueChangedHandler value)
@@ -110,7 +110,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onMoved, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnMoved(ValueChangedHandler value)
@@ -124,7 +124,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onMoved, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnSorted(ValueChangedHandler value)
@@ -138,7 +138,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onSorted, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnSorted(ValueChangedHandler value)
@@ -152,7 +152,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onSorted, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnFiltered(ValueChangedHandler value)
@@ -166,7 +166,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onFiltered, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnFiltered(ValueChangedHandler value)
@@ -180,7 +180,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onFiltered, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnRefreshed(ValueChangedHandler value)
@@ -194,7 +194,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onRefreshed, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnRefreshed(ValueChangedHandler value)
@@ -208,7 +208,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onRefreshed, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void AttachOnCleared(ValueChangedHandler value)
@@ -222,7 +222,7 @@ namespace App.Adapters
                 ValueChangedHandler combined = (ValueChangedHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.onCleared, combined, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         public void DetachOnCleared(ValueChangedHandler value)
@@ -236,7 +236,7 @@ namespace App.Adapters
                 ValueChangedHandler removed = (ValueChangedHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.onCleared, removed, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>

@@ -648,7 +648,7 @@ namespace App.Adapters
 		/// </summary>
 		private void UpdateXPrecision()
 		{
-			xPrecision = CountDecimals(bounds.GetWidth() / (double)(cardinality - 1));
+			xPrecision = CountDecimals(bounds.GetWidth() / (cardinality - 1));
 		}
 
 		private void UpdateYPrecision()
@@ -1244,7 +1244,7 @@ namespace App.Adapters
 			// Widening the range by a fifth of a grid step on each side catches grid points that
 			// rounding puts just outside the segment's ends. Example: step 2.5 widens each end by
 			// 0.5.
-			double step = bounds.GetWidth() / (double)(cardinality - 1);
+			double step = bounds.GetWidth() / (cardinality - 1);
 			int first = FindIndexAfter(x0 - step / 5.0);
 			int last = FindIndexBefore(x1 + step / 5.0);
 			SeriesKindEventArgs args = GetYArgs();
@@ -1294,7 +1294,7 @@ namespace App.Adapters
 
 		private double GetGridX(int index, int size)
 		{
-			return GetGridX(index, size, CountDecimals(bounds.GetWidth() / (double)(size - 1)));
+			return GetGridX(index, size, CountDecimals(bounds.GetWidth() / (size - 1)));
 		}
 
 		/// <summary>
@@ -1315,7 +1315,7 @@ namespace App.Adapters
 				return bounds.GetRight();
 			}
 
-			double x = bounds.GetX() + (double)index * (bounds.GetWidth() / (double)(size - 1));
+			double x = bounds.GetX() + index * (bounds.GetWidth() / (size - 1));
 			if (precision >= 0 && precision <= 15)
 			{
 				return Math.Round(x, precision);

@@ -89,7 +89,7 @@ namespace App.Adapters
                 }
                 else
                 {
-                    throw new InvalidOperationException("Invalid table type: " + (String)name);
+                    throw new InvalidOperationException("Invalid table type: " + name);
                 }
             }
         }
@@ -127,7 +127,7 @@ namespace App.Adapters
                 }
                 else
                 {
-                    throw new InvalidOperationException("Invalid table type: " + (String)name);
+                    throw new InvalidOperationException("Invalid table type: " + name);
                 }
             }
         }

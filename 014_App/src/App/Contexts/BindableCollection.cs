@@ -420,7 +420,7 @@ namespace App.Contexts
             // wrapping, and WrapItems would return null for it anyway.
             if (model.GetRecords().Count > 0)
             {
-                AddEntities((ICollection)model.GetRecords());
+                AddEntities(model.GetRecords());
             }
         }
 
@@ -448,7 +448,7 @@ namespace App.Contexts
             // registry is emptied of them.
             if (model.GetRecords().Count > 0)
             {
-                RemoveEntities((ICollection)model.GetRecords());
+                RemoveEntities(model.GetRecords());
             }
         }
 
@@ -845,7 +845,7 @@ namespace App.Contexts
 
                 // Every record is assumed to be an IStorageProvider. The as cast returns null when
                 // the record has no tag under this key.
-                return ((IStorageProvider)record).Tags()[key] as Element;
+                return record.Tags()[key] as Element;
             }
 
             /// <summary>Return true if an element is bound to the specified record.</summary>
@@ -859,7 +859,7 @@ namespace App.Contexts
             {
                 // Compares references, so this is true only when the record's tag points to this
                 // exact element, not to another element for the same record.
-                return item != null && (object)GetBindingItem(item.Record()) == item;
+                return item != null && GetBindingItem(item.Record()) == item;
             }
 
             /// <summary>
@@ -1221,7 +1221,7 @@ namespace App.Contexts
                 // as unregistered.
                 OnItemAddingRaised(e);
                 Element item = e.A();
-                ((IStorageProvider)item.Record()).Tags().Add(key, item);
+                item.Record().Tags().Add(key, item);
                 // Every registration bumps version, and any enumerator taken earlier then fails
                 // its version check.
                 count++;
@@ -1245,7 +1245,7 @@ namespace App.Contexts
                 // The tag is removed before the removed handlers run, so those handlers already
                 // see the element as gone.
                 Element item = e.A();
-                ((IStorageProvider)item.Record()).Tags().Remove(key);
+                item.Record().Tags().Remove(key);
                 count--;
                 version++;
                 item.SetRegistered(false);
@@ -1260,7 +1260,7 @@ namespace App.Contexts
                 OnItemsAddingRaised(e);
                 foreach (Element item in e.A())
                 {
-                    ((IStorageProvider)item.Record()).Tags().Add(key, item);
+                    item.Record().Tags().Add(key, item);
                     count++;
                     version++;
                     item.SetRegistered(true);
@@ -1285,7 +1285,7 @@ namespace App.Contexts
                 // for the batch.
                 foreach (Element item in e.A())
                 {
-                    ((IStorageProvider)item.Record()).Tags().Remove(key);
+                    item.Record().Tags().Remove(key);
                     count--;
                     version++;
                     item.SetRegistered(false);

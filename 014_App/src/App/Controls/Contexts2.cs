@@ -49,22 +49,22 @@ public abstract partial class Contexts2 : Events2
     /// <summary>Called before a child is added to this node.</summary>
     protected virtual void OnChildAdded(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.AddEntry(key, (App.TreeNodes.TreeItem)child);
+        children.AddEntry(key, child);
     }
     /// <summary>Called after a child has been added to this node.</summary>
     protected virtual void OnChildRemoved(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.ReplaceEntry(key, (App.TreeNodes.TreeItem)child);
+        children.ReplaceEntry(key, child);
     }
     /// <summary>Called before a child is removed from this node.</summary>
     protected virtual void OnChildAttached(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.UpdateEntry(key, (App.TreeNodes.TreeItem)child);
+        children.UpdateEntry(key, child);
     }
     /// <summary>Called after a child has been removed from this node.</summary>
     protected virtual void OnChildDetached(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
-        children.RemoveEntry(key, (App.TreeNodes.TreeItem)child);
+        children.RemoveEntry(key, child);
     }
     internal void AddChild(App.TreeNodes.CacheBase key, ElementNodeBase child)
     {
@@ -172,7 +172,7 @@ public abstract partial class Contexts2 : Events2
         /// <param name="item">The specified child.</param>
         public bool Matches(App.TreeNodes.TreeItem item)
         {
-            return (entries != null && (object)item == entries[((ViewLink)item.GetOwner()).GetViewDataItem()]);
+            return (entries != null && item == entries[((ViewLink)item.GetOwner()).GetViewDataItem()]);
         }
         /// <summary>Gets a child for the specified key.</summary>
         /// <param name="key">The specified key.</param>

@@ -133,7 +133,7 @@ namespace App.Controls
 					TreeNode node = SessionBase.ObservableHost.ObservableHostItem.FindNode(base.GetSelectedKey());
 					if (node == null)
 					{
-						base.SetNode((TreeNode)null);
+						base.SetNode(null);
 						return;
 					}
 					// The child is looked up in the found node's items using the owner element's

@@ -15,7 +15,7 @@ namespace App.Controls
 		/// <summary>
 		/// Keeps the view's data item as the key used with the contexts.
 		/// </summary>
-		protected ElementNodeBase(ViewLink link, Contexts2 contexts) : base((TreeNode)link, (Events2)contexts)
+		protected ElementNodeBase(ViewLink link, Contexts2 contexts) : base(link, contexts)
 		{
 			node = link.GetViewDataItem();
 			this.contexts = contexts;

@@ -20,7 +20,7 @@ public abstract partial class Events2 : App.Controls.Base.ViewBase
     protected override void OnDeactivated()
     {
         base.OnDeactivated();
-        if ((object)observer.PendingState() == this)
+        if (observer.PendingState() == this)
         {
             observer.RaiseLoading();
         }
@@ -28,7 +28,7 @@ public abstract partial class Events2 : App.Controls.Base.ViewBase
     protected override void OnDeactivatedAgain()
     {
         base.OnDeactivatedAgain();
-        if ((object)observer.PendingState() == this)
+        if (observer.PendingState() == this)
         {
             observer.RaiseLoading();
         }
@@ -36,7 +36,7 @@ public abstract partial class Events2 : App.Controls.Base.ViewBase
     protected override void OnClosed()
     {
         base.OnClosed();
-        if ((object)observer.PendingState() == this)
+        if (observer.PendingState() == this)
         {
             observer.RaiseLoaded();
         }

@@ -20,11 +20,11 @@ public class RootNode : ControlNode
         base.OnInitialize();
         this.RemoveOwnerEntry();
         this.SubscribeItems();
-        ((global::Core.IStorageProvider)this.owner).AddCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
+        owner.AddCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
     }
     protected override void OnFinalize()
     {
-        ((global::Core.IStorageProvider)this.owner).RemoveCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
+        owner.RemoveCommitted(new global::Core.ValueHandler(this.HandleOwnerCommitted));
         this.UnsubscribeItems();
         this.DetachOwnerEntry();
         base.OnFinalize();
@@ -35,7 +35,7 @@ public class RootNode : ControlNode
     }
     private void RemoveOwnerEntry()
     {
-        this.RemoveEntry(this.FindItem((global::Nodes.INodeSource)this.owner));
+        this.RemoveEntry(this.FindItem(owner));
     }
     private void DetachOwnerEntry()
     {

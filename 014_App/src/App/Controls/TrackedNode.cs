@@ -394,7 +394,7 @@ public abstract class TrackedNode : SemiReplicaCounter
 		if (relations.ActiveSource() == this && GetOwner() == this)
 		{
 			// The cast picks the TreeNode overload of SetOverlay for the null argument.
-			entry.CreateStyle().SetOverlay((TreeNode)null);
+			entry.CreateStyle().SetOverlay(null);
 			entry.CreateStyle().RaiseAttached();
 		}
 	}
@@ -405,7 +405,7 @@ public abstract class TrackedNode : SemiReplicaCounter
 		{
 			foreach (TreeNode item in entries)
 			{
-				item.CreateStyle().SetOverlay((TreeNode)null);
+				item.CreateStyle().SetOverlay(null);
 			}
 			foreach (TreeNode item2 in entries)
 			{
@@ -453,7 +453,7 @@ public abstract class TrackedNode : SemiReplicaCounter
 	{
 		if (relations.ActiveSource() == this && GetOwner() != this)
 		{
-			entry.CreateStyle().SetOverlay((TreeNode)null);
+			entry.CreateStyle().SetOverlay(null);
 			entry.CreateStyle().RaiseAttached();
 			entry.CreateStyle().RaiseDetached();
 		}
@@ -465,7 +465,7 @@ public abstract class TrackedNode : SemiReplicaCounter
 		{
 			foreach (TreeNode item in entries)
 			{
-				item.CreateStyle().SetOverlay((TreeNode)null);
+				item.CreateStyle().SetOverlay(null);
 			}
 			foreach (TreeNode item2 in entries)
 			{

@@ -31,8 +31,8 @@ public partial class TreeSyncNode : ValueNode
         partition.StateInsertedDone += (new global::Core.StateChangedHandler(this.HandleAdded));
         partition.StateCleared += (new global::Core.StateChangedHandler(this.HandleRemoving));
         partition.StateClearedDone += (new global::Core.StateChangedHandler(this.HandleRemoved));
-        partition.Join((global::Core.IStorageBinder)new TreeSyncNode.AttachHandler(this));
-        partition.Leave((global::Core.IStorageBinder)new TreeSyncNode.DetachHandler(this));
+        partition.Join(new TreeSyncNode.AttachHandler(this));
+        partition.Leave(new TreeSyncNode.DetachHandler(this));
     }
     protected override void OnFinalize()
     {
@@ -50,8 +50,8 @@ public partial class TreeSyncNode : ValueNode
         partition.StateInsertedDone -= (new global::Core.StateChangedHandler(this.HandleAdded));
         partition.StateCleared -= (new global::Core.StateChangedHandler(this.HandleRemoving));
         partition.StateClearedDone -= (new global::Core.StateChangedHandler(this.HandleRemoved));
-        partition.Join((global::Core.IStorageBinder)new TreeSyncNode.ActivateHandler(this));
-        partition.Leave((global::Core.IStorageBinder)new TreeSyncNode.DeactivateHandler(this));
+        partition.Join(new TreeSyncNode.ActivateHandler(this));
+        partition.Leave(new TreeSyncNode.DeactivateHandler(this));
     }
     private void HandleAdding(object sender, global::Core.NodeEventArgs e)
     {
@@ -135,27 +135,27 @@ public partial class TreeSyncNode : ValueNode
     private void BeginAdd(global::Core.IStorageProvider item)
     {
         this.BeginUpdate();
-        this.AttachElement(((App.TreeNodes.CacheBase)this).EnsureEntry((global::Nodes.INodeSource)item));
+        this.AttachElement(this.EnsureEntry((global::Nodes.INodeSource)item));
     }
     private void EndAdd(global::Core.IStorageProvider item)
     {
-        this.CompleteAttachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.CompleteAttachElement(this.LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndUpdate();
     }
     private void BeginRemove(global::Core.IStorageProvider item)
     {
         this.BeginRemoval();
-        this.DetachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.DetachElement(this.LoadEntryByKey((global::Nodes.INodeSource)item));
     }
     private void EndRemove(global::Core.IStorageProvider item)
     {
-        this.CompleteDetachElement(((App.TreeNodes.CacheBase)this).LoadEntryByKey((global::Nodes.INodeSource)item));
+        this.CompleteDetachElement(this.LoadEntryByKey((global::Nodes.INodeSource)item));
         this.EndRemoval();
     }
     private void BeginAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.SlotPair pair = element.ResolveOrCreateLink(item);
         if (pair.Left() != null)
         {
@@ -168,7 +168,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -183,7 +183,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -196,7 +196,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(global::Core.IStorageProvider item, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.SlotPair pair = element.ResolveCachedLink(item);
         if (pair.Left() != null)
         {
@@ -211,7 +211,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginUpdate();
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.CollectionPair pair = element.SplitAllEntries(items);
         if (pair.First() != null)
         {
@@ -224,7 +224,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndAdd(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
@@ -239,7 +239,7 @@ public partial class TreeSyncNode : ValueNode
     private void BeginRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
         this.BeginRemoval();
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {
@@ -252,7 +252,7 @@ public partial class TreeSyncNode : ValueNode
     }
     private void EndRemove(System.Collections.ICollection items, global::Nodes.INodeSource source)
     {
-        App.Events.ModelElement element = ((App.TreeNodes.CacheBase)this).LoadEntryByKey(source);
+        App.Events.ModelElement element = this.LoadEntryByKey(source);
         App.TreeNodes.CollectionPair pair = element.SplitCachedEntries(items);
         if (pair.First() != null)
         {

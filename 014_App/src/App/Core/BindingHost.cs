@@ -122,7 +122,7 @@ namespace App.Core
 			// up in the binding registry, and no selection (or a selection that is not an item of
 			// a tracked collection) clears the node.
 			StorageItem selected = adapter.CurrentSelection() as StorageItem;
-			node.SetCurrent(selected != null ? ((IRecordCollection)binding.GetRegistry()).GetBindingItem(selected.GetRecord()) : null);
+			node.SetCurrent(selected != null ? binding.GetRegistry().GetBindingItem(selected.GetRecord()) : null);
 		} // OnModelChanged
 
 		// The handler of the changes.

@@ -230,7 +230,7 @@ namespace App.Core
         {
             // The comparison is by reference. Setting the current source again does nothing, so
             // handlers are never attached twice.
-            if ((object)this.tasks != (object)value)
+            if (tasks != value)
             {
                 // Holding the input lock makes Enqueue from source events wait until the swap
                 // finishes. The locks inside OnDetaching and OnAttaching re-enter the same
@@ -260,7 +260,7 @@ namespace App.Core
                 EventHandler source = (EventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.detaching, source, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace App.Core
                 EventHandler source = (EventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.detaching, source, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace App.Core
                 EventHandler source = (EventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref this.attaching, source, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace App.Core
                 EventHandler source = (EventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref this.attaching, source, original);
             }
-            while ((object)current != (object)original);
+            while (current != (object)original);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace App.Events
             {
                 return null;
             }
-            ICollection links = element.GetLinks() as ICollection;
+            ICollection links = element.GetLinks();
             return links != null && links.Count > 0 ? links : null;
         }
 

@@ -1369,7 +1369,7 @@ namespace App.Events
 				// The cast assumes the source is a CacheBase. Any other TrackedCollectionBase
 				// makes this line, and every other member of this view, throw
 				// InvalidCastException.
-				ModelElement re = ((CacheBase)owner.Source()).GetEntryIndex.GetItem(key);
+				ModelElement re = owner.Source().GetEntryIndex.GetItem(key);
 
 				// A key with no entry yields null rather than an exception.
 				if (re == null)
@@ -1400,7 +1400,7 @@ namespace App.Events
 				{
 					// Lock on the index's own sync object so that callers serialise with the index
 					// rather than with this wrapper.
-					return ((CacheBase)this.owner.Source()).GetEntryIndex.SyncRoot;
+					return this.owner.Source().GetEntryIndex.SyncRoot;
 				}
 			}
 
@@ -1411,7 +1411,7 @@ namespace App.Events
 				{
 					// The count is taken from the live index, so it can differ from what a later
 					// CopyTo or enumeration sees if the index changes in between.
-					return ((CacheBase)this.owner.Source()).GetEntryIndex.Count;
+					return this.owner.Source().GetEntryIndex.Count;
 				}
 			}
 
@@ -1422,7 +1422,7 @@ namespace App.Events
 				// count of 3 and index 2, slots 2, 3 and 4 are filled. No bounds check is done
 				// first, so a short array only fails when SetValue reaches the missing slot, after
 				// the earlier slots have been written.
-				foreach (ModelElement element in ((CacheBase)this.owner.Source()).GetEntryIndex)
+				foreach (ModelElement element in this.owner.Source().GetEntryIndex)
 				{
 					array.SetValue(element.GetRecord(), index++);
 				}
@@ -1433,7 +1433,7 @@ namespace App.Events
 			{
 				// Enumerates through a wrapper over the index, so callers can use this view
 				// directly in a foreach loop.
-				return ItemCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetEntryIndex).GetEnumerator();
+				return ItemCollectionView.Wrap(owner.Source().GetEntryIndex).GetEnumerator();
 			}
 
 			/// <summary>
@@ -2526,7 +2526,7 @@ namespace App.Events
 			{
 				// Returns null when the key is not found. Otherwise it returns the node's own
 				// ItemNode rather than the TreeNode.
-				TreeNode re = ((CacheBase)owner.Source()).GetItemList.GetItemByKey(key);
+				TreeNode re = owner.Source().GetItemList.GetItemByKey(key);
 
 				if (re == null)
 				{
@@ -2555,7 +2555,7 @@ namespace App.Events
 				{
 					// Locks on the item list's sync object, the same one used by the underlying
 					// list.
-					return ((CacheBase)this.owner.Source()).GetItemList.SyncRoot;
+					return this.owner.Source().GetItemList.SyncRoot;
 				}
 			}
 
@@ -2564,7 +2564,7 @@ namespace App.Events
 			{
 				get
 				{
-					return ((CacheBase)this.owner.Source()).GetItemList.Count;
+					return this.owner.Source().GetItemList.Count;
 				}
 			}
 
@@ -2574,7 +2574,7 @@ namespace App.Events
 				// Writes each node's ItemNode starting at index. The array must hold Count slots
 				// from index onward, or SetValue throws partway through, after the earlier slots
 				// have been written.
-				foreach (TreeNode node in ((CacheBase)this.owner.Source()).GetItemList)
+				foreach (TreeNode node in this.owner.Source().GetItemList)
 				{
 					array.SetValue(node.CreateStyle(), index++);
 				}
@@ -2584,7 +2584,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper view over the live item list.
-				return NodeCollectionView.Wrap((ICollection)((CacheBase)this.owner.Source()).GetItemList).GetEnumerator();
+				return NodeCollectionView.Wrap(owner.Source().GetItemList).GetEnumerator();
 			}
 
 			/// <summary>
@@ -3720,7 +3720,7 @@ namespace App.Events
 			public IEnumerator GetEnumerator()
 			{
 				// Enumerates through a wrapper over the live reference index.
-				return App.TreeNodes.NodeCollection.Wrap((ICollection)this.owner.Source().GetReferenceIndex).GetEnumerator();
+				return App.TreeNodes.NodeCollection.Wrap(owner.Source().GetReferenceIndex).GetEnumerator();
 			}
 
 			/// <summary>

@@ -1206,7 +1206,7 @@ namespace App.Events
             /// </summary>
             public bool Contains2(TreeNode node)
             {
-                return node != null && (object)node == (object)this.GetItemByKey(node.GetContext());
+                return node != null && node == this.GetItemByKey(node.GetContext());
             }
 
             public void AddActivatingHandler(StateHandler value) { Subscribe(ref activatingHandler, value); }
@@ -1658,7 +1658,7 @@ namespace App.Events
             {
                 // Reference comparison: the item must be the exact instance stored under its
                 // provider.
-                return item != null && items[item.GetContext()] == (object)item;
+                return item != null && items[item.GetContext()] == item;
             }
 
             public void AttachOnOpen(ItemAddedHandler value) { Subscribe(ref openHandler, value); }

@@ -194,7 +194,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref refreshing, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref refreshing, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler refreshed;
@@ -226,7 +226,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref refreshed, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveRefreshed(EventHandler handler)
@@ -237,7 +237,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref refreshed, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler clearing;
@@ -254,7 +254,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref clearing, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveClearing(EventHandler handler)
@@ -265,7 +265,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref clearing, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler cleared;
@@ -278,7 +278,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref cleared, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveCleared(EventHandler handler)
@@ -289,7 +289,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref cleared, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler sorting;
@@ -302,7 +302,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref sorting, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveSorting(EventHandler handler)
@@ -313,7 +313,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref sorting, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler sorted;
@@ -326,7 +326,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref sorted, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveSorted(EventHandler handler)
@@ -337,7 +337,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref sorted, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler reordering;
@@ -350,7 +350,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref reordering, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveReordering(EventHandler handler)
@@ -361,7 +361,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref reordering, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     private EventHandler reordered;
@@ -374,7 +374,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Combine(original, handler);
             current = Interlocked.CompareExchange(ref reordered, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     public void RemoveReordered(EventHandler handler)
@@ -385,7 +385,7 @@ public class WrappedCollection
             original = current;
             EventHandler updated = (EventHandler)Delegate.Remove(original, handler);
             current = Interlocked.CompareExchange(ref reordered, updated, original);
-        } while ((object)current != (object)original);
+        } while (current != (object)original);
     }
 
     /// <summary>
@@ -1286,7 +1286,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemAdding(App.TreeNodes.ItemChangedHandler handler)
@@ -1297,7 +1297,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemAdded;
@@ -1310,7 +1310,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemAdded(App.TreeNodes.ItemChangedHandler handler)
@@ -1321,7 +1321,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemRemoving;
@@ -1334,7 +1334,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemRemoving(App.TreeNodes.ItemChangedHandler handler)
@@ -1345,7 +1345,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemRemoved;
@@ -1358,7 +1358,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemRemoved(App.TreeNodes.ItemChangedHandler handler)
@@ -1369,7 +1369,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsAdding;
@@ -1382,7 +1382,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsAdding(RecordHandler handler)
@@ -1393,7 +1393,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsAdded;
@@ -1406,7 +1406,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsAdded(RecordHandler handler)
@@ -1417,7 +1417,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsRemoving;
@@ -1430,7 +1430,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsRemoving(RecordHandler handler)
@@ -1441,7 +1441,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsRemoved;
@@ -1454,7 +1454,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsRemoved(RecordHandler handler)
@@ -1465,7 +1465,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemChanging;
@@ -1478,7 +1478,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemChanging(App.TreeNodes.ItemChangedHandler handler)
@@ -1489,7 +1489,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemChanged;
@@ -1502,7 +1502,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemChanged(App.TreeNodes.ItemChangedHandler handler)
@@ -1513,7 +1513,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemMoving;
@@ -1526,7 +1526,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemMoving(App.TreeNodes.ItemChangedHandler handler)
@@ -1537,7 +1537,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemMoved;
@@ -1550,7 +1550,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemMoved(App.TreeNodes.ItemChangedHandler handler)
@@ -1561,7 +1561,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsSetting;
@@ -1574,7 +1574,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsSetting(RecordHandler handler)
@@ -1585,7 +1585,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsSet;
@@ -1598,7 +1598,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsSet(RecordHandler handler)
@@ -1609,7 +1609,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsReplacing;
@@ -1622,7 +1622,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsReplacing(RecordHandler handler)
@@ -1633,7 +1633,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsReplaced;
@@ -1646,7 +1646,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsReplaced(RecordHandler handler)
@@ -1657,7 +1657,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemSwapping;
@@ -1670,7 +1670,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemSwapping(App.TreeNodes.ItemChangedHandler handler)
@@ -1681,7 +1681,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSwapping, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemSet;
@@ -1694,7 +1694,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemSet(App.TreeNodes.ItemChangedHandler handler)
@@ -1705,7 +1705,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemReplacing;
@@ -1718,7 +1718,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemReplacing(App.TreeNodes.ItemChangedHandler handler)
@@ -1729,7 +1729,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemReplaced;
@@ -1742,7 +1742,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemReplaced(App.TreeNodes.ItemChangedHandler handler)
@@ -1753,7 +1753,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsChanging;
@@ -1766,7 +1766,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsChanging(RecordHandler handler)
@@ -1777,7 +1777,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsChanged;
@@ -1790,7 +1790,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsChanged(RecordHandler handler)
@@ -1801,7 +1801,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsMoving;
@@ -1814,7 +1814,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsMoving(RecordHandler handler)
@@ -1825,7 +1825,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private RecordHandler itemsMoved;
@@ -1838,7 +1838,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemsMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemsMoved(RecordHandler handler)
@@ -1849,7 +1849,7 @@ public class WrappedCollection
                 original = current;
                 RecordHandler updated = (RecordHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemsMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemFlushing;
@@ -1862,7 +1862,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemFlushing(App.TreeNodes.ItemChangedHandler handler)
@@ -1873,7 +1873,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemFlushed;
@@ -1886,7 +1886,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemFlushed(App.TreeNodes.ItemChangedHandler handler)
@@ -1897,7 +1897,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemFlushed, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemClearing;
@@ -1910,7 +1910,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemClearing(App.TreeNodes.ItemChangedHandler handler)
@@ -1921,7 +1921,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemClearing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemCleared;
@@ -1934,7 +1934,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemCleared(App.TreeNodes.ItemChangedHandler handler)
@@ -1945,7 +1945,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemCleared, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private App.TreeNodes.ItemChangedHandler itemSetting;
@@ -1958,7 +1958,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemoveItemSetting(App.TreeNodes.ItemChangedHandler handler)
@@ -1969,7 +1969,7 @@ public class WrappedCollection
                 original = current;
                 App.TreeNodes.ItemChangedHandler updated = (App.TreeNodes.ItemChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref itemSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         /// <summary>
@@ -2418,7 +2418,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairAdding(SelectionChangedHandler handler)
@@ -2429,7 +2429,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairAdded;
@@ -2442,7 +2442,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairAdded(SelectionChangedHandler handler)
@@ -2453,7 +2453,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairRemoving;
@@ -2466,7 +2466,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairRemoving(SelectionChangedHandler handler)
@@ -2477,7 +2477,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairRemoved;
@@ -2490,7 +2490,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairRemoved(SelectionChangedHandler handler)
@@ -2501,7 +2501,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsAdding;
@@ -2514,7 +2514,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsAdding(DragHandler handler)
@@ -2525,7 +2525,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsAdding, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsAdded;
@@ -2538,7 +2538,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsAdded(DragHandler handler)
@@ -2549,7 +2549,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsAdded, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsRemoving;
@@ -2562,7 +2562,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsRemoving(DragHandler handler)
@@ -2573,7 +2573,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsRemoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsRemoved;
@@ -2586,7 +2586,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsRemoved(DragHandler handler)
@@ -2597,7 +2597,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsRemoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairChanging;
@@ -2610,7 +2610,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairChanging(SelectionChangedHandler handler)
@@ -2621,7 +2621,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairChanged;
@@ -2634,7 +2634,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairChanged(SelectionChangedHandler handler)
@@ -2645,7 +2645,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairMoving;
@@ -2658,7 +2658,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairMoving(SelectionChangedHandler handler)
@@ -2669,7 +2669,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairMoved;
@@ -2682,7 +2682,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairMoved(SelectionChangedHandler handler)
@@ -2693,7 +2693,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsChanging;
@@ -2706,7 +2706,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsChanging(DragHandler handler)
@@ -2717,7 +2717,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsChanging, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsChanged;
@@ -2730,7 +2730,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsChanged(DragHandler handler)
@@ -2741,7 +2741,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsChanged, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsMoving;
@@ -2754,7 +2754,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsMoving(DragHandler handler)
@@ -2765,7 +2765,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsMoving, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsMoved;
@@ -2778,7 +2778,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsMoved(DragHandler handler)
@@ -2789,7 +2789,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsMoved, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairSetting;
@@ -2802,7 +2802,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairSetting(SelectionChangedHandler handler)
@@ -2813,7 +2813,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairSet;
@@ -2826,7 +2826,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairSet(SelectionChangedHandler handler)
@@ -2837,7 +2837,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairReplacing;
@@ -2850,7 +2850,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairReplacing(SelectionChangedHandler handler)
@@ -2861,7 +2861,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairReplaced;
@@ -2874,7 +2874,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairReplaced(SelectionChangedHandler handler)
@@ -2885,7 +2885,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsSetting;
@@ -2898,7 +2898,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsSetting(DragHandler handler)
@@ -2909,7 +2909,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsSetting, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsSet;
@@ -2922,7 +2922,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsSet(DragHandler handler)
@@ -2933,7 +2933,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsSet, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsReplacing;
@@ -2946,7 +2946,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsReplacing(DragHandler handler)
@@ -2957,7 +2957,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsReplacing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private DragHandler pairsReplaced;
@@ -2970,7 +2970,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairsReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairsReplaced(DragHandler handler)
@@ -2981,7 +2981,7 @@ public class WrappedCollection
                 original = current;
                 DragHandler updated = (DragHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairsReplaced, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         private SelectionChangedHandler pairClearing;
@@ -2994,7 +2994,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Combine(original, handler);
                 current = Interlocked.CompareExchange(ref pairClearing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         public void RemovePairClearing(SelectionChangedHandler handler)
@@ -3005,7 +3005,7 @@ public class WrappedCollection
                 original = current;
                 SelectionChangedHandler updated = (SelectionChangedHandler)Delegate.Remove(original, handler);
                 current = Interlocked.CompareExchange(ref pairClearing, updated, original);
-            } while ((object)current != (object)original);
+            } while (current != (object)original);
         }
 
         /// <summary>

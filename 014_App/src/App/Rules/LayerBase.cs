@@ -17,22 +17,22 @@ public abstract partial class SelectionBase
             protected override void OnDeselected()
             {
                 base.OnDeselected();
-                App.TreeNodes.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
+                App.TreeNodes.TreeNode node = this.GetNode();
                 if (node != null)
                 {
                     node.NotifyDeactivated();
                 }
-                ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetElement().AddReference();
+                this.GetElement().AddReference();
             }
             protected override void OnSelected()
             {
                 base.OnSelected();
-                App.TreeNodes.TreeNode node = ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetNode();
+                App.TreeNodes.TreeNode node = this.GetNode();
                 if (node != null)
                 {
                     node.NotifyDeactivatedAndExit();
                 }
-                ((global::Nodes.SessionBase.ObservableHost.ObservableHostItem)this).GetElement().ReleaseReference();
+                this.GetElement().ReleaseReference();
             }
         }
     }

@@ -64,17 +64,17 @@ public partial class ItemRegistry
             ItemRegistry.RegistryKey other = obj as ItemRegistry.RegistryKey;
             if (other != null)
             {
-                if (this.key != (global::Core.VersionedName)null)
+                if (this.key != null)
                 {
                     return this.key.Equals(other.key);
                 }
-                return other.key == (global::Core.VersionedName)null;
+                return other.key == null;
             }
             return base.Equals(obj);
         }
         public override int GetHashCode()
         {
-            if (this.key != (global::Core.VersionedName)null)
+            if (this.key != null)
             {
                 return this.key.GetHashCode();
             }

@@ -80,7 +80,7 @@ public partial class ItemRegistry {
     public void Open(string key) {
         this.OnActivated();
         this.OnLoading();
-        this.OpenCore(key, (IDictionary)null);
+        this.OpenCore(key, null);
         this.Reload();
         this.currentKey = key;
         this.OnLoaded();
@@ -121,15 +121,15 @@ public partial class ItemRegistry {
     /// happens.
     /// </summary>
     public void MoveItem(global::Core.VersionedName from, global::Core.VersionedName to) {
-        int i = ((global::Adapters.ListBase)this.adapter).IndexOf(from);
+        int i = adapter.IndexOf(from);
         if (i < 0) {
-            if (((global::Adapters.ListBase)this.adapter).IndexOf(to) >= 0) {
+            if (adapter.IndexOf(to) >= 0) {
                 this.adapter.OnGrouped();
             }
             return;
         }
         RegistryKey node = ((RegistryEntry)this.adapter.GetIndexed(i)).ActiveNode();
-        int target = ((global::Adapters.ListBase)this.adapter).IndexOf(to);
+        int target = adapter.IndexOf(to);
         // Target key is free: the node is renamed in place, wrapped in Navigating/Navigated
         // events.
         if (target < 0) {
@@ -182,7 +182,7 @@ public partial class ItemRegistry {
     public void Reload() {
         ArrayList list = new ArrayList();
         try {
-            global::Adapters.ListBase entries = (global::Adapters.ListBase)this.adapter;
+            global::Adapters.ListBase entries = adapter;
             for (int i = 0; i < entries.Count; i++) {
                 RegistryKey node = ((RegistryEntry)entries.GetIndexed(i)).ActiveNode();
                 if (node == null) {
@@ -256,7 +256,7 @@ public partial class ItemRegistry {
     /// AddEventHandler may create the dictionary on first use, so its result must be stored back.
     /// </summary>
     public void AddActivated(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ActivatedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ActivatedKey, handler);
     }
 
     /// <summary>
@@ -267,7 +267,7 @@ public partial class ItemRegistry {
     }
 
     public void AddDeactivated(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.DeactivatedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.DeactivatedKey, handler);
     }
 
     public void RemoveDeactivated(EventHandler handler) {
@@ -275,7 +275,7 @@ public partial class ItemRegistry {
     }
 
     public void AddLoading(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.LoadingKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.LoadingKey, handler);
     }
 
     public void RemoveLoading(EventHandler handler) {
@@ -283,7 +283,7 @@ public partial class ItemRegistry {
     }
 
     public void AddLoaded(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.LoadedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.LoadedKey, handler);
     }
 
     public void RemoveLoaded(EventHandler handler) {
@@ -291,7 +291,7 @@ public partial class ItemRegistry {
     }
 
     public void AddSaving(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.SavingKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.SavingKey, handler);
     }
 
     public void RemoveSaving(EventHandler handler) {
@@ -299,7 +299,7 @@ public partial class ItemRegistry {
     }
 
     public void AddSaved(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.SavedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.SavedKey, handler);
     }
 
     public void RemoveSaved(EventHandler handler) {
@@ -307,7 +307,7 @@ public partial class ItemRegistry {
     }
 
     public void AddClosing(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ClosingKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ClosingKey, handler);
     }
 
     public void RemoveClosing(EventHandler handler) {
@@ -315,7 +315,7 @@ public partial class ItemRegistry {
     }
 
     public void AddClosed(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ClosedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ClosedKey, handler);
     }
 
     public void RemoveClosed(EventHandler handler) {
@@ -323,7 +323,7 @@ public partial class ItemRegistry {
     }
 
     public void AddNavigating(ActionHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.NavigatingKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.NavigatingKey, handler);
     }
 
     public void RemoveNavigating(ActionHandler handler) {
@@ -331,7 +331,7 @@ public partial class ItemRegistry {
     }
 
     public void AddNavigated(ActionHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.NavigatedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.NavigatedKey, handler);
     }
 
     public void RemoveNavigated(ActionHandler handler) {
@@ -339,7 +339,7 @@ public partial class ItemRegistry {
     }
 
     public void AddChanged(EventHandler handler) {
-        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ChangedKey, (Delegate)handler);
+        this.eventHandlers = NavigationEvents.AddEventHandler(this.eventHandlers, NavigationEvents.ChangedKey, handler);
     }
 
     public void RemoveChanged(EventHandler handler) {
@@ -406,7 +406,7 @@ public partial class ItemRegistry {
         // methods
 
         internal void InsertAt(int index, global::Adapters.ControlElement element) {
-            base.InsertItem(index, (global::App.Events.IRecordNotifier)(element));
+            base.InsertItem(index, element);
         }
 
         protected virtual void OnItemInserting(global::App.Events.IRecordNotifier item) {

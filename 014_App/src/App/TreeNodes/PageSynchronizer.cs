@@ -52,7 +52,7 @@ internal class PageSynchronizer
         foreach (object entry in this.store.PairsView())
         {
             PageItem item = PageItem.Create((PageNode)entry, this.domain);
-            this.items.Add((object)item);
+            this.items.Add(item);
             TreeItem previous = item.PreviousState();
             TreeItem current = item.CurrentState();
             // One entry can land in several lists. For example, null to shown counts as both
@@ -91,11 +91,11 @@ internal class PageSynchronizer
         if (list == null)
         {
             list = new System.Collections.ArrayList();
-            list.Add((object)item);
+            list.Add(item);
         }
         else
         {
-            list.Add((object)item);
+            list.Add(item);
         }
         return list;
     }
@@ -108,25 +108,25 @@ internal class PageSynchronizer
     {
         if (this.added != null)
         {
-            ItemNode.NotifyLinksUpdated((System.Collections.ICollection)this.added);
+            ItemNode.NotifyLinksUpdated(added);
             this.store.RelayPairsChanging(this.added);
             this.store.SourceState().RaisePairsChanging(this.added);
         }
         if (this.removed != null)
         {
-            ItemNode.NotifyLinksRelinking((System.Collections.ICollection)this.removed);
+            ItemNode.NotifyLinksRelinking(removed);
             this.store.RelayPairsMoving(this.removed);
             this.store.SourceState().RaisePairsMoving(this.removed);
         }
         if (this.shown != null)
         {
-            ItemNode.NotifyLinksReattaching((System.Collections.ICollection)this.shown);
+            ItemNode.NotifyLinksReattaching(shown);
             this.store.RelayPairsSetting(this.shown);
             this.store.SourceState().RaisePairsSetting(this.shown);
         }
         if (this.hidden != null)
         {
-            ItemNode.NotifyLinksRemoved((System.Collections.ICollection)this.hidden);
+            ItemNode.NotifyLinksRemoved(hidden);
             this.store.RelayPairsReplacing(this.hidden);
             this.store.SourceState().RaisePairsReplacing(this.hidden);
         }
@@ -157,25 +157,25 @@ internal class PageSynchronizer
         {
             this.store.SourceState().RaisePairsReplaced(this.hidden);
             this.store.RelayPairsReplaced(this.hidden);
-            ItemNode.NotifyLinksChanged((System.Collections.ICollection)this.hidden);
+            ItemNode.NotifyLinksChanged(hidden);
         }
         if (this.shown != null)
         {
             this.store.SourceState().RaisePairsSet(this.shown);
             this.store.RelayPairsSet(this.shown);
-            ItemNode.NotifyLinksRemoving((System.Collections.ICollection)this.shown);
+            ItemNode.NotifyLinksRemoving(shown);
         }
         if (this.removed != null)
         {
             this.store.SourceState().RaisePairsMoved(this.removed);
             this.store.RelayPairsMoved(this.removed);
-            ItemNode.NotifyLinksDetaching((System.Collections.ICollection)this.removed);
+            ItemNode.NotifyLinksDetaching(removed);
         }
         if (this.added != null)
         {
             this.store.SourceState().RaisePairsChanged(this.added);
             this.store.RelayPairsChanged(this.added);
-            ItemNode.NotifyLinksReplacing((System.Collections.ICollection)this.added);
+            ItemNode.NotifyLinksReplacing(added);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace App.Blocks
 		public override CodeGenerator Append(DataUnit scope)
 		{
 			// Append always yields a constant 0 in the given scope, whatever the queue is.
-			return new IExpressionEmitter((Expression)new ConstantReturn(0)).Append(scope);
+			return new IExpressionEmitter(new ConstantReturn(0)).Append(scope);
 		}
 	
 		public override CodeGenerator Prepend(DataUnit scope)

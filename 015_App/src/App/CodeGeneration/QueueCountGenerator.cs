@@ -88,7 +88,7 @@ namespace App.CodeGeneration
 			{
 				// Starts at 0 so the field holds a valid count before the first update. An empty
 				// queue and an unread queue therefore look the same.
-				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)0);
+				return new CodePrimitiveExpression(0);
 			}
 
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
@@ -98,14 +98,14 @@ namespace App.CodeGeneration
 				global::ModelGraph.IExpressionNode node = this.unit.GetContext().GetLayer();
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
-				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
+				global::System.CodeDom.CodeExpression value = new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
 				// The name must match the "point" parameter of the generated method, or the
 				// generated code will not compile.
-				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
+				global::System.CodeDom.CodeExpression point = new CodeArgumentReferenceExpression("point");
 
 				// Builds LinkChainModule.QueueCount(queue.Value).Invoke.Invoke(point), which reads
 				// the count at the current point.
-				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "QueueCount", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+				return new CodeMethodInvokeExpression(new CodePropertyReferenceExpression(new CodeMethodInvokeExpression(linkChainModule, "QueueCount", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
 			}
 		}
 	}

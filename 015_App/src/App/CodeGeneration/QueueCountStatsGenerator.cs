@@ -73,7 +73,7 @@ namespace App.CodeGeneration
 			{
 				// Seeds the field with the module's EmptyInt32s value, so the field holds an empty
 				// statistics object before the first update.
-				return (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)types.TimingStatsModuleExpression(), "EmptyInt32s");
+				return new CodePropertyReferenceExpression(types.TimingStatsModuleExpression(), "EmptyInt32s");
 			}
 
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
@@ -83,12 +83,12 @@ namespace App.CodeGeneration
 				global::System.CodeDom.CodeExpression[] parameters = ((node != null) ? node.Parameters() : null);
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// The rendered expression is accessed through ".Value" in both branches.
-				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
-				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
+				global::System.CodeDom.CodeExpression value = new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
+				global::System.CodeDom.CodeExpression point = new CodeArgumentReferenceExpression("point");
 
 				// Emits LinkChainModule.QueueCountStats(queue.Value).Invoke.Invoke(point). This
 				// relies on a "point" parameter in scope in the generated method.
-				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "QueueCountStats", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+				return new CodeMethodInvokeExpression(new CodePropertyReferenceExpression(new CodeMethodInvokeExpression(linkChainModule, "QueueCountStats", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
 			}
 		}
 	}

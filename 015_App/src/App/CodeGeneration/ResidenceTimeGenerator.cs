@@ -94,7 +94,7 @@ namespace App.CodeGeneration
 				// Starts at NaN rather than 0, so a read before the first update gives NaN and not
 				// a real-looking zero. NaN is never equal to itself, so an equality test on this
 				// field fails until it is set.
-				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)double.NaN);
+				return new CodePrimitiveExpression(double.NaN);
 			}
 
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)
@@ -106,14 +106,14 @@ namespace App.CodeGeneration
 				global::System.CodeDom.CodeTypeReferenceExpression linkChainModule = types.LinkChainModuleExpression();
 				// The rendered queue expression is read through ".Value", so the indexed and plain
 				// branches must both render to something with that property.
-				global::System.CodeDom.CodeExpression value = (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
+				global::System.CodeDom.CodeExpression value = new CodePropertyReferenceExpression(((node != null) ? ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateIndexedExpression(types, parameters)).Render(types) : ((global::CacheMetricExpressions.ILogOperator)this.expression.CreateExpression(types)).Render(types)), "Value");
 				// Refers to a parameter named "point", so the generated method that holds this
 				// expression must declare a parameter with that exact name.
-				global::System.CodeDom.CodeExpression point = (global::System.CodeDom.CodeExpression)new CodeArgumentReferenceExpression("point");
+				global::System.CodeDom.CodeExpression point = new CodeArgumentReferenceExpression("point");
 
 				// Emits LinkChainModule.AverageResidenceTime(queue.Value).Invoke.Invoke(point).
 				// The first Invoke yields the computation and the second runs it at the point.
-				return (global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)new CodeMethodInvokeExpression((global::System.CodeDom.CodeExpression)linkChainModule, "AverageResidenceTime", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
+				return new CodeMethodInvokeExpression(new CodePropertyReferenceExpression(new CodeMethodInvokeExpression(linkChainModule, "AverageResidenceTime", new global::System.CodeDom.CodeExpression[] { value }), "Invoke"), "Invoke", new global::System.CodeDom.CodeExpression[] { point });
 			}
 		}
 	}

@@ -89,7 +89,7 @@ namespace App.CodeGeneration
 			{
 				// Seeds with 0d, a double literal, so the initial value matches the declared
 				// double type. An integer literal 0 would emit an int-typed primitive.
-				return (global::System.CodeDom.CodeExpression)new CodePrimitiveExpression((object)0d);
+				return new CodePrimitiveExpression(0d);
 			}
 
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)

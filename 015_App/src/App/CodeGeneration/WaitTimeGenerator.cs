@@ -71,7 +71,7 @@ namespace App.CodeGeneration
 			{
 				// Seeds with SamplingStats EmptyDoubles, an empty sample set, so the field holds
 				// an empty statistics object before the first update.
-				return (global::System.CodeDom.CodeExpression)new CodePropertyReferenceExpression((global::System.CodeDom.CodeExpression)types.SamplingStatsModuleExpression(), "EmptyDoubles");
+				return new CodePropertyReferenceExpression(types.SamplingStatsModuleExpression(), "EmptyDoubles");
 			}
 
 			public override global::System.CodeDom.CodeExpression CreateUpdateValue(global::ModelGraph.SimulationCodeTypes types)

@@ -47,7 +47,7 @@ namespace App.Evaluation
 			// The new unit is registered as an input of the calling unit before its value is set,
 			// so the dependency exists even if setting the value fails.
 			unit.GetInputs().AddUnit(valueUnit);
-			valueUnit.SetValue((global::CodeDomAdapters.CodeGenerator) new global::App.Translation.AdvanceBlock(this.block));
+			valueUnit.SetValue(new global::App.Translation.AdvanceBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);
 		}
 		public override string ToString()
@@ -74,13 +74,13 @@ namespace App.Evaluation
 			this.body = body;
 			this.ranges = ranges;
 			this.names = names;
-			this.keys = (global::ModelGraph.UnitKey[])null;
+			this.keys = null;
 		}
 		public SubscriptedTerm(global::CodeDomAdapters.Expression body, global::CodeDomAdapters.Expression[] ranges, global::ModelGraph.UnitKey[] keys)
 		{
 			this.body = body;
 			this.ranges = ranges;
-			this.names = (string[])null;
+			this.names = null;
 			this.keys = keys;
 		}
 		public override global::CodeDomAdapters.Expression Derivative(global::ModelGraph.DataUnit unit)
@@ -175,7 +175,7 @@ namespace App.Evaluation
 				}
 				return new global::App.Evaluation.SubscriptedTerm(operation(this.body, first.body), this.ranges, this.keys);
 			}
-			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
+			throw new global::CacheMetricExpressions.InvalidTermException(this, "The array subscript mismatch");
 		}
 		public override global::CodeDomAdapters.Expression Transform3(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2)
 		{
@@ -189,7 +189,7 @@ namespace App.Evaluation
 				}
 				return new global::App.Evaluation.SubscriptedTerm(operation(this.body, first.body, second.body), this.ranges, this.keys);
 			}
-			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
+			throw new global::CacheMetricExpressions.InvalidTermException(this, "The array subscript mismatch");
 		}
 		public override global::CodeDomAdapters.Expression Transform4(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3)
 		{
@@ -204,7 +204,7 @@ namespace App.Evaluation
 				}
 				return new global::App.Evaluation.SubscriptedTerm(operation(this.body, first.body, second.body, third.body), this.ranges, this.keys);
 			}
-			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
+			throw new global::CacheMetricExpressions.InvalidTermException(this, "The array subscript mismatch");
 		}
 		public override global::CodeDomAdapters.Expression Transform5(global::System.Func<global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression, global::CodeDomAdapters.Expression> operation, global::CodeDomAdapters.Expression other1, global::CodeDomAdapters.Expression other2, global::CodeDomAdapters.Expression other3, global::CodeDomAdapters.Expression other4)
 		{
@@ -220,7 +220,7 @@ namespace App.Evaluation
 				}
 				return new global::App.Evaluation.SubscriptedTerm(operation(this.body, first.body, second.body, third.body, fourth.body), this.ranges, this.keys);
 			}
-			throw new global::CacheMetricExpressions.InvalidTermException((global::CodeDomAdapters.Expression)this, "The array subscript mismatch");
+			throw new global::CacheMetricExpressions.InvalidTermException(this, "The array subscript mismatch");
 		}
 		/// <summary>
 		/// A term that is not subscripted is lifted by applying it to block references for each
@@ -275,7 +275,7 @@ namespace App.Evaluation
 						return false;
 					}
 				}
-				else if (!left[i].Equals((object)right[i]))
+				else if (!left[i].Equals(right[i]))
 				{
 					return false;
 				}
@@ -311,7 +311,7 @@ namespace App.Evaluation
 			long number = index;
 			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
 			unit.GetInputs().AddUnit(valueUnit);
-			valueUnit.SetValue((global::CodeDomAdapters.CodeGenerator) new global::App.Translation.AssembleBlock(this.block));
+			valueUnit.SetValue(new global::App.Translation.AssembleBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);
 		}
 		public override string ToString()

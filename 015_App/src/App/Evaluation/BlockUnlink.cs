@@ -27,8 +27,8 @@ namespace App.Evaluation
 			long id = counter++;
 			CodeDomAdapters.ChangeNotice bodyActivity = new Models.TimerNode(context, "(unlink-block-" + id.ToString() + ")");
 			CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
-			CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope((global::ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(transact)");
-			Models.ExprNode eventActivity = new Models.ExprNode((global::ModelGraph.ChangeArgs)subactivity, subactivity.FullPath() + ".(calc-transact)");
+			CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope(subactivity, subactivity.FullPath() + ".(transact)");
+			Models.ExprNode eventActivity = new Models.ExprNode(subactivity, subactivity.FullPath() + ".(calc-transact)");
 			global::ModelGraph.DataUnit valueArg = bodyActivity.Value().Lookup("(value)");
 			global::ModelGraph.DataUnit chainArg = delayActivity.Value().Lookup("(link-chain)");
 			global::ModelGraph.DataUnit blockArg = eventActivity.Value().Lookup("(block)");
@@ -36,7 +36,7 @@ namespace App.Evaluation
 			unit.GetInputs().Add(valueArg);
 			ComputeNodes.UnlinkBlock inputValue = new ComputeNodes.UnlinkBlock(valueArg, chainArg, blockArg, entityArg);
 			chainArg.SetValue((CodeDomAdapters.CodeGenerator)chain);
-			blockArg.SetValue((CodeDomAdapters.CodeGenerator)(CodeDomAdapters.Expression)new global::Expressions.BlockInvoker(target));
+			blockArg.SetValue((CodeDomAdapters.CodeGenerator)new global::Expressions.BlockInvoker(target));
 			entityArg.SetValue(new ComputeNodes.UnlinkBlock.UnitUnlinkBlock(inputValue));
 			valueArg.SetValue(inputValue);
 			return new global::Expressions.MapReference(valueArg);

@@ -28,7 +28,7 @@ namespace App.Evaluation
 			string name = "(await-block-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue((CodeGenerator)new App.Translation.AwaitBlock(this.computation, this.label));
+			value.SetValue(new App.Translation.AwaitBlock(this.computation, this.label));
 			return new global::Expressions.MapReference(value);
 		}
 

@@ -28,7 +28,7 @@ namespace App.Evaluation
 			string name = "(assign-block-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue((CodeGenerator)new App.Translation.AssignmentNode(this.attribute, this.value));
+			value.SetValue(new App.Translation.AssignmentNode(this.attribute, this.value));
 			return new global::Expressions.MapReference(value);
 		}
 

@@ -26,7 +26,7 @@ namespace App.Evaluation
 			string name = "(match-chain-block-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue((CodeGenerator)new App.Blocks.MatchChainExpression(this.chain));
+			value.SetValue(new App.Blocks.MatchChainExpression(this.chain));
 			return new global::Expressions.MapReference(value);
 		}
 

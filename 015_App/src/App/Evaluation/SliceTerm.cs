@@ -28,7 +28,7 @@ namespace App.Evaluation
 			string name = "(enter-block-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue((CodeGenerator)new App.Translation.BlockEnter(this.storage, this.amount));
+			value.SetValue(new App.Translation.BlockEnter(this.storage, this.amount));
 			return new global::Expressions.MapReference(value);
 		}
 

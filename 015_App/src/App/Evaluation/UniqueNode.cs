@@ -26,7 +26,7 @@ namespace App.Evaluation
 			string name = "(gather-block-" + (counter++).ToString() + ")";
 			DataUnit value = new App.Expressions.TransactScope(unit.GetContext(), name).Value().Lookup("(value)");
 			unit.GetInputs().Add(value);
-			value.SetValue((CodeGenerator)new App.Blocks.BlockGather(this.block));
+			value.SetValue(new App.Blocks.BlockGather(this.block));
 			return new global::Expressions.MapReference(value);
 		}
 

@@ -62,7 +62,7 @@ namespace App.Expressions
         {
             // Adding a node already in this list does nothing and leaves count and version
             // unchanged.
-            if ((object)node.source == (object)this)
+            if (node.source == this)
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace App.Expressions
         {
             // Throws for a node from another list or from no list, so count is never decremented
             // for a foreign node.
-            if ((object)node.source != (object)this)
+            if (node.source != this)
             {
                 throw new InvalidOperationException();
             }
@@ -137,7 +137,7 @@ namespace App.Expressions
 
         public bool Contains(NodeBase node)
         {
-            return (object)node.source == (object)this;
+            return node.source == this;
         }
 
         public void CopyTo(Array array, int index)

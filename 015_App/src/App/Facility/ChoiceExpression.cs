@@ -73,7 +73,7 @@ namespace App.Facility {
 		/// item value, as ReturnCode expects.
 		/// </summary>
 		public override string Describe(string source) {
-			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }})}})", (object)stats.Describe(source), (object)item.Describe(source), (object)ReturnCode());
+			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }})}})", stats.Describe(source), item.Describe(source), ReturnCode());
 		}
 		private string ReturnCode() {
 			return "simulation.Return(TranslationOptionModule.IntTimingStatsAdd(a, b))";

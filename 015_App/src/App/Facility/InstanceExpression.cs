@@ -22,11 +22,11 @@ namespace App.Facility {
 		public override Expression Derivative(DataUnit target) {
 			// Scopes are compared by reference, so two distinct scope objects never count as the
 			// same system of equations.
-			if ((object)target.GetScope() != (object)unit.GetScope()) {
+			if (target.GetScope() != unit.GetScope()) {
 				throw new System.ArgumentException("The system of equations must be the same");
 			}
 			DataUnit initUnit;
-			if ((object)target.GetUnitKey() == (object)unit.GetUnitKey()) {
+			if (target.GetUnitKey() == unit.GetUnitKey()) {
 				// A non-null layer must have the target's layer as an ancestor. A null layer is
 				// always accepted.
 				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(target.GetContext().GetLayer())) {
@@ -35,7 +35,7 @@ namespace App.Facility {
 				initUnit = unit.GetInitUnit();
 				target.GetInputs().Append(initUnit);
 				// This node is reused when the unit is already its own init unit.
-				if ((object)initUnit != (object)unit) {
+				if (initUnit != unit) {
 					return new InstanceExpression(initUnit);
 				}
 				return this;
@@ -47,10 +47,10 @@ namespace App.Facility {
 			return new InstanceExpression(activation.GetInitUnit());
 		}
 		public override Expression Gradient(DataUnit target) {
-			if ((object)target.GetScope() != (object)unit.GetScope()) {
+			if (target.GetScope() != unit.GetScope()) {
 				throw new System.ArgumentException("The system of equations must be the same");
 			}
-			if ((object)target.GetUnitKey() == (object)unit.GetUnitKey()) {
+			if (target.GetUnitKey() == unit.GetUnitKey()) {
 				if (unit.GetContext().GetLayer() != null && !unit.GetContext().GetLayer().Matches(target.GetContext().GetLayer())) {
 					throw new System.ArgumentException("The instance index is invalid");
 				}
@@ -70,7 +70,7 @@ namespace App.Facility {
 			return new InstanceExpression(activation);
 		}
 		public override string Describe(string source) {
-			return string.Format("{0}.get_Map().eval().get_Item({1})", (object)source, (object)unit.GetId());
+			return string.Format("{0}.get_Map().eval().get_Item({1})", source, unit.GetId());
 		}
 		public override System.Nullable<double> AsNullableDouble() {
 			return unit.GetValue().GetWeightOrNull();

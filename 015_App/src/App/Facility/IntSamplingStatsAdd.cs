@@ -61,7 +61,7 @@ namespace App.Facility {
 		public override string Describe(string source) {
 			// Doubled braces are literal braces in string.Format. The nested binds name the stats
 			// value a and the item value b.
-			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }})}})", (object)stats.Describe(source), (object)item.Describe(source), (object)ReturnCode());
+			return string.Format("simulation.Bind({0}, function(a) {{ return simulation.Bind({1}, function(b) {{ return {2}; }})}})", stats.Describe(source), item.Describe(source), ReturnCode());
 		}
 		/// <summary>
 		/// a and b must match the lambda parameters written by Describe.

@@ -55,10 +55,10 @@ namespace App.Facility {
 			stateDerivative = new IntegrationState.IntegrationDerivative(state, derivative);
 			proxy = new IntegrationState.IntegrationProxy(state);
 			diffUnit.SetValue((CodeGenerator)derivative);
-			synchUnit.SetValue((CodeGenerator)stateDerivative);
-			entityUnit.SetValue((CodeGenerator)proxy);
+			synchUnit.SetValue(stateDerivative);
+			entityUnit.SetValue(proxy);
 			valueUnit.SetCategory(Status.Value4);
-			valueUnit.SetValue((CodeGenerator)state);
+			valueUnit.SetValue(state);
 			return new MapReference(valueUnit);
 		}
 		public override string ToString() {

@@ -55,10 +55,10 @@ namespace App.Facility {
 			secondUnit.SetValue((CodeGenerator)this.second);
 			// function receives references to the argument units rather than the argument
 			// expressions, so the result reads the values stored in those units.
-			resultUnit.SetValue((CodeGenerator)function.Invoke((Expression)new MapReference(firstUnit), (Expression)new MapReference(secondUnit)));
+			resultUnit.SetValue((CodeGenerator)function.Invoke(new MapReference(firstUnit), new MapReference(secondUnit)));
 			// The proxy binding keeps the result unit together with the original function and
 			// arguments.
-			proxyUnit.SetValue((CodeGenerator)new InvokeTwoBinding(resultUnit, function, first, this.second));
+			proxyUnit.SetValue(new InvokeTwoBinding(resultUnit, function, first, this.second));
 			outputUnit = useInitUnit ? proxyUnit.GetInitUnit() : proxyUnit;
 			// The target records exactly the unit that the returned reference points to.
 			target.GetInputs().Append(outputUnit);

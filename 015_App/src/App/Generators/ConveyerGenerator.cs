@@ -386,8 +386,8 @@ namespace App.Generators
                 IExpressionNode index = builder.Conveyer().GetContext().GetLayer();
                 CodeExpression content =
                     index == null ?
-                    (CodeExpression) ((IRoundOperator) builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
-                    (CodeExpression) ((IRoundOperator) builder.Capacity().GetValue().CreateIndexedExpression(types, index.Parameters())).Render5(types);
+                     ((IRoundOperator)builder.Capacity().GetValue().CreateExpression(types)).Render5(types) :
+                     ((IRoundOperator)builder.Capacity().GetValue().CreateIndexedExpression(types, index.Parameters())).Render5(types);
                 // With nullable simulation types, the generated constructor also receives the run
                 // argument "run0". The generated method that hosts this code must have a parameter
                 // with that name.
@@ -475,10 +475,10 @@ namespace App.Generators
             CodeExpression[] parameters = index != null ? index.Parameters() : null;
             var initialValue =
                 builder.ValueInit() != null ?
-                (index == null ? 
-                    (CodeExpression) ((IRoundOperator) builder.ValueInit().GetValue().CreateExpression(types)).Render5(types) :
-                    (CodeExpression) ((IRoundOperator) builder.ValueInit().GetValue().CreateIndexedExpression(types, parameters)).Render5(types)) :
-                (CodeExpression) new CodePrimitiveExpression(0.0d);
+                (index == null ?
+                     ((IRoundOperator)builder.ValueInit().GetValue().CreateExpression(types)).Render5(types) :
+                     ((IRoundOperator)builder.ValueInit().GetValue().CreateIndexedExpression(types, parameters)).Render5(types)) :
+                 new CodePrimitiveExpression(0.0d);
             var inflow =
                 index == null ? 
                 ((IRoundOperator) builder.Inflow().GetValue().CreateExpression(types)).Render5(types) :
@@ -488,7 +488,7 @@ namespace App.Generators
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var capacity =
-                builder.DecayRate() == null ? (CodeExpression) new CodePrimitiveExpression(0.0d) :
+                builder.DecayRate() == null ? new CodePrimitiveExpression(0.0d) :
                 index == null ? 
                 ((IRoundOperator) builder.DecayRate().GetValue().CreateExpression(types)).Render5(types) :
                 ((IRoundOperator) builder.DecayRate().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
@@ -537,7 +537,7 @@ namespace App.Generators
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateExpression(types)).Render5(types) :
                 ((IRoundOperator) builder.TransitTime().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);
             var capacity =
-                builder.DecayRate() == null ? (CodeExpression) new CodePrimitiveExpression(0.0d) :
+                builder.DecayRate() == null ? new CodePrimitiveExpression(0.0d) :
                 index == null ? 
                 ((IRoundOperator) builder.DecayRate().GetValue().CreateExpression(types)).Render5(types) :
                 ((IRoundOperator) builder.DecayRate().GetValue().CreateIndexedExpression(types, parameters)).Render5(types);

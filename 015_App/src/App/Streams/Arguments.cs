@@ -165,7 +165,7 @@ namespace Expressions {
         }
         static RandomIntStreamFunction() {
             // Starts indices at 1, so the first node is "(random-int-stream-1)".
-            counter = (long)1;
+            counter = 1;
         }
     }
 }

@@ -19,18 +19,18 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
   }
 
   public AdvanceBlock(CodeDomAdapters.Expression op0) {
-    this.outArg = (ModelGraph.DataUnit) null;
+    this.outArg = null;
     this.op0 = op0;
   }
 
   public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit prm) {
-    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().Append(prm);
+    return new App.Blocks.ExpressionBuilder().Append(prm);
   }
 
   public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit prm) {
     // Returns a new node over the gradient of the operand with respect to prm; this node is left
     // unchanged.
-    return (CodeDomAdapters.CodeGenerator) new AdvanceBlock(prm, this.op0.Gradient(prm));
+    return new AdvanceBlock(prm, this.op0.Gradient(prm));
   }
 
   private ModelGraph.TypeMask ResolveMask(ModelGraph.TypeMask ts)
@@ -58,15 +58,15 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
   public override string Translate(string prm) {
     // Doubled braces escape literal braces in string.Format; only {0} is replaced with the
     // operand's description.
-    return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AdvanceBlock(d));\n}})", (object) this.op0.Describe(prm));
+    return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AdvanceBlock(d));\n}})", this.op0.Describe(prm));
   }
 
   public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes c) {
-    return (Core.ICodeGenerator) new AdvanceBlock.AdvanceBlockEmitter(this, c);
+    return new AdvanceBlock.AdvanceBlockEmitter(this, c);
   }
 
   public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes c, System.CodeDom.CodeExpression[] eps) {
-    return (Core.ICodeGenerator) new AdvanceBlock.AdvanceBlockEmitter(this, c, eps);
+    return new AdvanceBlock.AdvanceBlockEmitter(this, c, eps);
   }
 
   /// <summary>
@@ -96,7 +96,7 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
   public override CodeDomAdapters.Expression GetStatements() {
     // When the output is an init unit the block acts as identity; otherwise it evaluates as an
     // advance term.
-    return this.outArg != null && this.outArg.IsInitUnit() ? (CodeDomAdapters.Expression) new App.Facility.IdentityBlock() : (CodeDomAdapters.Expression) new App.Evaluation.AdvanceBlockTerm(this.op0);
+    return this.outArg != null && this.outArg.IsInitUnit() ? new App.Facility.IdentityBlock() : new App.Evaluation.AdvanceBlockTerm(this.op0);
   }
 
   public override string ToString() {
@@ -126,7 +126,7 @@ public class AdvanceBlock : App.CodeGeneration.ComputeNodeBase {
     /// </summary>
     public virtual System.CodeDom.CodeExpression Render(ModelGraph.SimulationCodeTypes ts)
     {
-      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointHoldGenerator.Generate(ts, this.A);
+      return App.Generators.ArrayTimePointHoldGenerator.Generate(ts, this.A);
     }
   }
 }

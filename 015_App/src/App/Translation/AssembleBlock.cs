@@ -22,20 +22,20 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
 
   public AssembleBlock(CodeDomAdapters.Expression op0)
   {
-    this.outArg = (ModelGraph.DataUnit) null;
+    this.outArg = null;
     this.op0 = op0;
   }
 
   public override CodeDomAdapters.CodeGenerator Append(ModelGraph.DataUnit prm)
   {
-    return (CodeDomAdapters.CodeGenerator) new App.Blocks.ExpressionBuilder().Append(prm);
+    return new App.Blocks.ExpressionBuilder().Append(prm);
   }
 
   public override CodeDomAdapters.CodeGenerator Prepend(ModelGraph.DataUnit prm)
   {
     // Returns a new node over the gradient of the operand with respect to prm; this node is left
     // unchanged.
-    return (CodeDomAdapters.CodeGenerator) new AssembleBlock(prm, this.op0.Gradient(prm));
+    return new AssembleBlock(prm, this.op0.Gradient(prm));
   }
 
   private ModelGraph.TypeMask ResolveMask(ModelGraph.TypeMask ts)
@@ -63,15 +63,15 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
   public override string Translate(string prm) {
     // Doubled braces escape literal braces in string.Format; only {0} is replaced with the
     // operand's description.
-    return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AssembleBlock(d));\n}})", (object) this.op0.Describe(prm));
+    return string.Format("simulation.Bind({0}, function(d) {{\n  return simulation.Return (TranslationOptionModule.AssembleBlock(d));\n}})", this.op0.Describe(prm));
   }
 
   public override Core.ICodeGenerator CreateExpression(ModelGraph.SimulationCodeTypes c) {
-    return (Core.ICodeGenerator) new AssembleBlock.AssembleBlockEmitter(this, c);
+    return new AssembleBlock.AssembleBlockEmitter(this, c);
   }
 
   public override Core.ICodeGenerator CreateIndexedExpression(ModelGraph.SimulationCodeTypes c, System.CodeDom.CodeExpression[] eps) {
-    return (Core.ICodeGenerator) new AssembleBlock.AssembleBlockEmitter(this, c, eps);
+    return new AssembleBlock.AssembleBlockEmitter(this, c, eps);
   }
 
   /// <summary>
@@ -100,7 +100,7 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
 
   public override CodeDomAdapters.Expression GetStatements() {
     // An init-unit output makes the block identity; otherwise it evaluates as an assemble term.
-    return this.outArg != null && this.outArg.IsInitUnit() ? (CodeDomAdapters.Expression) new App.Facility.IdentityBlock() : (CodeDomAdapters.Expression) new App.Evaluation.AssembleBlockTerm(this.op0);
+    return this.outArg != null && this.outArg.IsInitUnit() ? new App.Facility.IdentityBlock() : new App.Evaluation.AssembleBlockTerm(this.op0);
   }
 
   public override string ToString() {
@@ -128,7 +128,7 @@ public class AssembleBlock : App.CodeGeneration.ComputeNodeBase
     {
       // Rendering uses the time-point return generator, whereas the advance emitter uses the hold
       // generator.
-      return (System.CodeDom.CodeExpression) App.Generators.ArrayTimePointReturnGenerator.Generate(ts, this.A);
+      return App.Generators.ArrayTimePointReturnGenerator.Generate(ts, this.A);
     }
   }
 }

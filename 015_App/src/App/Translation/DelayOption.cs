@@ -49,7 +49,7 @@ namespace App.Translation
         {
             // The assertions compare references, not equality. TRACE is defined at the top of this
             // file, so Trace.Assert stays active in release builds.
-            Trace.Assert((object)unit == (object)value.GetInitUnit(), "unit == value.Initial");
+            Trace.Assert(unit == value.GetInitUnit(), "unit == value.Initial");
             return new BindingWrapper(unit, initialTerm.Derivative(unit));
         }
 
@@ -60,7 +60,7 @@ namespace App.Translation
         /// </summary>
         public override CodeGenerator Prepend(DataUnit unit)
         {
-            Trace.Assert((object)unit == (object)value, "unit == value");
+            Trace.Assert(unit == value, "unit == value");
             Trace.Assert(unit.IsInitOwned(), "unit.HasInitial");
             unit.GetChildren().Add(input);
             unit.GetChildren().Add(delay);
@@ -347,7 +347,7 @@ namespace App.Translation
             {
                 // Must be the owner's entity unit. The init unit and the delay become its inputs,
                 // so they are handled before the entity, and through the entity before the value.
-                Trace.Assert((object)unit == (object)owner.entity, "unit == parent.entity");
+                Trace.Assert(unit == owner.entity, "unit == parent.entity");
                 unit.GetInputs().Add(owner.value.GetInitUnit());
                 unit.GetInputs().Add(owner.delay);
                 return this;

@@ -23,7 +23,7 @@ namespace App.Tabs
 		{
 			// The tab item's parent must be a TabControl whose Tag holds the owning DiagramTable;
 			// otherwise diagramTable stays null and Refresh does nothing.
-			TabControl tabs = (TabControl)((ITabPage)page).GetTabItem().Parent;
+			TabControl tabs = (TabControl)page.GetTabItem().Parent;
 			diagramTable = tabs.Tag as DiagramTable;
 			document = page.GetDocument();
 			// Null when the document target is not a DiagramList.

@@ -246,7 +246,7 @@ namespace Diagrams.Styles
 				// text-changed list.
 				EventHandler ad = (EventHandler)global::System.Delegate.Combine(ac, handler);
 				ab = global::System.Threading.Interlocked.CompareExchange<EventHandler>(ref textChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace Diagrams.Styles
 				ac = ab;
 				EventHandler ad = (EventHandler)global::System.Delegate.Remove(ac, handler);
 				ab = global::System.Threading.Interlocked.CompareExchange<EventHandler>(ref textChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 
 		/// <summary>
@@ -276,7 +276,7 @@ namespace Diagrams.Styles
 				ac = ab;
 				EventHandler ad = (EventHandler)global::System.Delegate.Combine(ac, handler);
 				ab = global::System.Threading.Interlocked.CompareExchange<EventHandler>(ref dateTimeChanged, ad, ac);
-			} while ((object)ab != (object)ac);				
+			} while (ab != (object)ac);				
 		}
 
 		/// <summary>
@@ -291,7 +291,7 @@ namespace Diagrams.Styles
 				ac = ab;
 				EventHandler ad = (EventHandler)global::System.Delegate.Remove(ac, handler);
 				ab = global::System.Threading.Interlocked.CompareExchange<EventHandler>(ref dateTimeChanged, ad, ac);
-			} while ((object)ab != (object)ac);			 
+			} while (ab != (object)ac);			 
 		}
 
 		/// <summary>

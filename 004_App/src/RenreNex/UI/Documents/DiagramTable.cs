@@ -227,9 +227,9 @@ namespace RenreNex.UI.Documents
 			// value.
 			if (SelectedIndex >= 0) 
 			{
-				TabItem tabItem = (TabItem)((ItemsControl)((DiagramCommandSet)this).Control).Items [SelectedIndex]; 
+				TabItem tabItem = (TabItem)((ItemsControl)this.Control).Items [SelectedIndex]; 
 				DiagramPage selectedPage = tabItem.Tag as DiagramPage;
-				PageIndex = (selectedPage != null) ? ((Selector)selectedPage.EquationTab).SelectedIndex : -1;
+				PageIndex = (selectedPage != null) ? selectedPage.EquationTab.SelectedIndex : -1;
 			}
 
 			UpdateControlState ();
@@ -286,13 +286,13 @@ namespace RenreNex.UI.Documents
 			var target = (PageValue is DiagramPage) ? ((DiagramPage)PageValue).Element : null;
 			if (target != null) 
 			{
-				((DiagramCommandSet)this).ShowPopupDialog(new ProjectPopupEventArgs(delegate(ProjectPopup popup)
+                this.ShowPopupDialog(new ProjectPopupEventArgs(delegate(ProjectPopup popup)
 				{
 					TextPromptControl renameName = new TextPromptControl(nameText);
 					// The prompt starts filled with the current name.
 					renameName.SetAnswer(target.GetName().GetText());
 
-					renameName.SetBackgroundFrom((Control)((DiagramCommandSet)this).Control);
+					renameName.SetBackgroundFrom(Control);
 					
 					renameName.AddAccepted(
 						delegate(object sender, EventArgs e)
@@ -324,14 +324,14 @@ namespace RenreNex.UI.Documents
 				int pageindex = SelectedIndex;
 				if (pageindex >= 0)
 				{
-					TabItem selectedItem = (TabItem)((ItemsControl)((DiagramCommandSet)this).Control).Items [pageindex]; 
+					TabItem selectedItem = (TabItem)((ItemsControl)this.Control).Items [pageindex]; 
 					DiagramPage selectedPage = (DiagramPage)selectedItem.Tag;
 					var target = selectedPage.Element;
-					((DiagramCommandSet)this).ShowPopupDialog(new ProjectPopupEventArgs(delegate(ProjectPopup popup)
+                    this.ShowPopupDialog(new ProjectPopupEventArgs(delegate(ProjectPopup popup)
 						{
 							YesNoControl yesNoControl = new YesNoControl(closeText);
 					
-							yesNoControl.InheritBackground((Control)((DiagramCommandSet)this).Control);
+							yesNoControl.InheritBackground(Control);
 
 							yesNoControl.AddYesHandler(
 								delegate(object sender, EventArgs args)
@@ -373,7 +373,7 @@ namespace RenreNex.UI.Documents
 			int index0 = SelectedIndex;
 			// The last page cannot move right; the index is compared against the tab count, not
 			// the store size.
-			if (index0 < ((ItemsControl)((DiagramCommandSet)this).Control).Items.Count - 1) 
+			if (index0 < ((ItemsControl)this.Control).Items.Count - 1) 
 			{
 				store.MoveTo (index0, index0 + 1);
 			}

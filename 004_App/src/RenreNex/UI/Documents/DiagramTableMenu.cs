@@ -145,8 +145,8 @@ namespace RenreNex.UI.Documents
 			// one menu never drives two tables.
 			if (eventPageTab != null) 
 			{
-				((FrameworkElement)((DiagramCommandSet)eventPageTab).Control).ContextMenu = null;
-				((DiagramCommandSet)eventPageTab).SelectionChanged -= TableSelectionChanged;
+                eventPageTab.Control.ContextMenu = null;
+                eventPageTab.SelectionChanged -= TableSelectionChanged;
 			}
 
 			if (TableChanging != null) 
@@ -162,8 +162,8 @@ namespace RenreNex.UI.Documents
 		{
 			if (eventPageTab != null) 
 			{
-				((FrameworkElement)((DiagramCommandSet)eventPageTab).Control).ContextMenu = menu;
-				((DiagramCommandSet)eventPageTab).SelectionChanged += TableSelectionChanged;
+                eventPageTab.Control.ContextMenu = menu;
+                eventPageTab.SelectionChanged += TableSelectionChanged;
 			}
 
 			// Move items are refreshed at once so they match the new table before its first
@@ -233,7 +233,7 @@ namespace RenreNex.UI.Documents
 			// Left is enabled only past the first tab; with no selection at minus one both tests
 			// still run, and right stays enabled while any tab exists.
 			moveToLeftMenuItem.IsEnabled = eventPageTab.SelectedIndex > 0;
-			moveToRightMenuItem.IsEnabled = eventPageTab.SelectedIndex < ((ItemsControl)((DiagramCommandSet)eventPageTab).Control).Items.Count - 1;
+			moveToRightMenuItem.IsEnabled = eventPageTab.SelectedIndex < ((ItemsControl)eventPageTab.Control).Items.Count - 1;
 		}
 	}
 }

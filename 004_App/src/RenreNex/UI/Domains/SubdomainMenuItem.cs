@@ -97,7 +97,7 @@ namespace RenreNex.UI.Domains
                 EventHandler newHandler = (EventHandler)Delegate.Combine(comparand, value);
                 handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modelChanging, newHandler, comparand);
             }
-            while ((object)handler != (object)comparand);
+            while (handler != (object)comparand);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace RenreNex.UI.Domains
                 EventHandler newHandler = (EventHandler)Delegate.Remove(comparand, value);
                 handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modelChanging, newHandler, comparand);
             }
-            while ((object)handler != (object)comparand);
+            while (handler != (object)comparand);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace RenreNex.UI.Domains
                 EventHandler newHandler = (EventHandler)Delegate.Combine(comparand, value);
                 handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modelChanged, newHandler, comparand);
             }
-            while ((object)handler != (object)comparand);
+            while (handler != (object)comparand);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace RenreNex.UI.Domains
                 EventHandler newHandler = (EventHandler)Delegate.Remove(comparand, value);
                 handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref modelChanged, newHandler, comparand);
             }
-            while ((object)handler != (object)comparand);
+            while (handler != (object)comparand);
         }
 
         /// <summary>

@@ -188,7 +188,7 @@ namespace RenreNex.UI.Equations
       // the old project, and before the changing handlers run.
       if (!(this._project == null)) 
 	{
-	  ((global::Model.IEquationModel)this._model).SetDiagram (null);
+                _model.SetDiagram (null);
 	}
       if (!(this._projectChanging == null)) 
 	{
@@ -203,7 +203,7 @@ namespace RenreNex.UI.Equations
       // model already wired to it. A null project leaves the model with no diagram.
       if (!(this._project == null)) 
 	{
-	  ((global::Model.IEquationModel)this._model).SetDiagram ((global::Model.DiagramCommandSet)this._project.Diagram ());
+                _model.SetDiagram (this._project.Diagram());
 	}
       if (!(this._projectChanged == null)) 
 	{
@@ -225,8 +225,8 @@ namespace RenreNex.UI.Equations
       this._model.SubscribeVariableChanged (new System.EventHandler (this.OnModelVariableChanged));
       this._model.SubscribeValuesChanged (new System.EventHandler (this.OnModelValuesChanged));
       this._model.SubscribeTextChanged (new System.EventHandler (this.OnModelTextChanged));
-      ((global::Model.IEquationModel)this._model).AddModelChanged (new System.EventHandler (this.ForwardModelChanged));
-      ((global::Model.IEquationModel)this._model).AddModelRefreshed (new System.EventHandler (this.ForwardModelRefreshed));
+            _model.AddModelChanged (new System.EventHandler (this.ForwardModelChanged));
+            _model.AddModelRefreshed (new System.EventHandler (this.ForwardModelRefreshed));
       // A second handler on the values change keeps GetText in step with the model name, with null
       // turned into an empty string.
       this._model.SubscribeValuesChanged (new System.EventHandler (this.OnModelNameChanged));
@@ -420,11 +420,11 @@ namespace RenreNex.UI.Equations
 	  this._equationPanelStub.IsEnabled = false;
 	  this._descriptionPanelStub.IsEnabled = false;
 	  // The casts pick the Equation overload of SetModel for the null argument.
-	  this._variableEditor.SetModel ((global::SfmElements.Equation)null);
-	  this._variableEditor.Model.SetModel ((global::SfmElements.Equation)null);
-	  this._equationPanelStub.SetModel ((global::SfmElements.Equation)null);
-	  this._descriptionPanel.SetModel ((global::SfmElements.Equation)null);
-	  this._descriptionPanelStub.SetModel ((global::SfmElements.Equation)null);
+	  this._variableEditor.SetModel (null);
+	  this._variableEditor.Model.SetModel (null);
+	  this._equationPanelStub.SetModel (null);
+	  this._descriptionPanel.SetModel (null);
+	  this._descriptionPanelStub.SetModel (null);
 	}
       // Must balance the Activate above on every path; if the count is left above zero,
       // RefreshCanApply stops updating the flag and the Apply button.
@@ -509,11 +509,11 @@ namespace RenreNex.UI.Equations
 	  this._descriptionPanelStub.SetHeader (text);
 	  return;
 	}
-      this._variableEditor.SetHeader ((string)null);
-      this._variableEditor.Model.SetHeader ((string)null);
-      this._equationPanelStub.SetHeader ((string)null);
-      this._descriptionPanel.SetHeader ((string)null);
-      this._descriptionPanelStub.SetHeader ((string)null);
+      this._variableEditor.SetHeader (null);
+      this._variableEditor.Model.SetHeader (null);
+      this._equationPanelStub.SetHeader (null);
+      this._descriptionPanel.SetHeader (null);
+      this._descriptionPanelStub.SetHeader (null);
     }
 
     // Switch between the variable editor and its stub
@@ -523,7 +523,7 @@ namespace RenreNex.UI.Equations
       // stub header otherwise.
       if (this._variableEditor.IsEnabled)
 	{
-	  this.AttachEquationControl ((System.Windows.Controls.Control)this._variableEditor, equationPaneText);
+	  this.AttachEquationControl (_variableEditor, equationPaneText);
 	  return;
 	}
       this.AttachEquationControl (this._equationPanelStub, equationPaneStubText);
@@ -534,7 +534,7 @@ namespace RenreNex.UI.Equations
     {
       if (this._descriptionPanel.IsEnabled)
 	{
-	  this.AttachDescriptionControl ((System.Windows.Controls.Control)this._descriptionPanel, descrPaneText);
+	  this.AttachDescriptionControl (_descriptionPanel, descrPaneText);
 	  return;
 	}
       this.AttachDescriptionControl (this._descriptionPanelStub, descrPaneStubText);
@@ -998,13 +998,13 @@ namespace RenreNex.UI.Equations
     // Get whether the model is dirty
     public bool GetModelDirty ()
     {
-      return ((global::Model.IEquationModel)this._model).GetDirty ();
+      return _model.GetDirty ();
     }
 
     // Set whether the model is dirty
     public void SetModelDirty (bool value)
     {
-      ((global::Model.IEquationModel)this._model).SetDirty (value);
+            _model.SetDirty (value);
     }
 
     // Add a new handler for the event emitted when the model has changed

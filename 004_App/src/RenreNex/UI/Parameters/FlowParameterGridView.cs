@@ -516,9 +516,9 @@ namespace RenreNex.UI.Parameters
             // selection. In both cases rowIndex is then synced to the grid's value.
             if (0 <= index && index < this.flowViewItems.Count)
             {
-                ((DataGrid)this.grid).SelectedIndex = index;
+                grid.SelectedIndex = index;
             }
-            this.DoSelectedIndex(((DataGrid)this.grid).SelectedIndex);
+            this.DoSelectedIndex(grid.SelectedIndex);
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace RenreNex.UI.Parameters
             // The index is clamped against the old row list before the refill. Example: 5 rows
             // with no selection (-1) give 0, so the first row gets selected. With row 4 selected
             // it stays 4, and if the refilled list has only 3 rows, EnsureRows does not apply it.
-            int rowIndex = Math.Max(0, Math.Min(this.flowViewItems.Count - 1, ((DataGrid)this.grid).SelectedIndex));
+            int rowIndex = Math.Max(0, Math.Min(this.flowViewItems.Count - 1, grid.SelectedIndex));
             this.FillRows();
             this.EnsureRows(rowIndex);
             this.UpdateMaxIndex();
@@ -552,11 +552,11 @@ namespace RenreNex.UI.Parameters
             // since List<T> raises no collection change notifications. This requires a flow to be
             // set, and the ICollection cast throws if the flow does not implement it.
             this.flowViewItems = new List<ParameterRow>();
-            for (int i = 0; i < ((ICollection)this.flowList).Count; i++)
+            for (int i = 0; i < flowList.Count; i++)
             {
                 flowViewItems.Add(new ParameterRow(this.flowList[i]));
             }
-            ((ItemsControl)this.grid).ItemsSource = this.flowViewItems;
+            grid.ItemsSource = this.flowViewItems;
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace RenreNex.UI.Parameters
         {
             // The grid's own selection is passed through EnsureRows, so rowIndex and
             // SelectedIndexChanged follow user clicks.
-            this.EnsureRows(((DataGrid)this.grid).SelectedIndex);
+            this.EnsureRows(grid.SelectedIndex);
         }
 
         /// <summary>

@@ -238,7 +238,7 @@ namespace RenreNex.UI.Projects
 					this.projectForm.ShowPopup(popup =>
 						{
 							YesNoControl control = new YesNoControl(saveBeforeNew);
-							control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+							control.InheritBackground(this.projectForm.Diagram().Host());
 							control.AddNoHandler(delegate(object obj, EventArgs e) 
 							{
 								popup.IsShown = false;
@@ -283,7 +283,7 @@ namespace RenreNex.UI.Projects
 			this.undoCmd.ForceExecute();
 			this.undoCmd.Refresh();
 			this.htmlEditorControl.UpdateView();
-			((System.Windows.Controls.Primitives.Selector)this.htmlEditorControl).SelectedIndex = this.ContentFileIndex();
+            htmlEditorControl.SelectedIndex = this.ContentFileIndex();
 			this.htmlEditorControl.SelectCurrentEditor();
 			// A new project has neither a saved path nor a file name, so the title shows no
 			// bracketed name and the next save opens the dialog.
@@ -400,7 +400,7 @@ namespace RenreNex.UI.Projects
 					this.projectForm.ShowPopup(popup =>
 						{
 							MessageControl control = new MessageControl(ex.Message);
-							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+							control.CopyBackground(this.projectForm.Diagram().Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
 								popup.IsShown = false;
@@ -446,7 +446,7 @@ namespace RenreNex.UI.Projects
 					this.projectForm.ShowPopup(popup =>
 						{
 							MessageControl control = new MessageControl(ex.Message);
-							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+							control.CopyBackground(this.projectForm.Diagram().Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
 								popup.IsShown = false;
@@ -483,7 +483,7 @@ namespace RenreNex.UI.Projects
 				this.projectForm.ShowPopup(popup =>
 					{
 						MessageControl control = new MessageControl(unsavedEquations);
-						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+						control.CopyBackground(this.projectForm.Diagram().Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
 							popup.IsShown = false;
@@ -512,7 +512,7 @@ namespace RenreNex.UI.Projects
 				this.projectForm.ShowPopup(popup =>
 					{
 						MessageControl control = new MessageControl(unsavedEquations);
-						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+						control.CopyBackground(this.projectForm.Diagram().Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
 							popup.IsShown = false;
@@ -562,7 +562,7 @@ namespace RenreNex.UI.Projects
 				this.undoCmd.ForceExecute();
 				this.undoCmd.Refresh();
 				this.htmlEditorControl.UpdateView();
-				((System.Windows.Controls.Primitives.Selector)this.htmlEditorControl).SelectedIndex = this.ContentFileIndex();
+                htmlEditorControl.SelectedIndex = this.ContentFileIndex();
 				this.htmlEditorControl.SelectCurrentEditor();
 				this.savedPath = name;
 				// The name is cleared even though the project came from a file, so the next Save
@@ -579,7 +579,7 @@ namespace RenreNex.UI.Projects
 				{
 					this.projectForm.ShowPopup(popup => {
 							YesNoControl control = new YesNoControl(doYouTrustExternalModulesText);
-							control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+							control.InheritBackground(this.projectForm.Diagram().Host());
 							control.AddNoHandler(delegate(object obj, EventArgs e) 
 							{
 								popup.IsShown = false;
@@ -598,7 +598,7 @@ namespace RenreNex.UI.Projects
 				this.projectForm.ShowPopup(popup =>
 					{
 						MessageControl control = new MessageControl(ex.Message);
-						control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+						control.CopyBackground(this.projectForm.Diagram().Host());
 						control.Confirmed += delegate(object obj, EventArgs e) 
 						{
 							popup.IsShown = false;
@@ -661,7 +661,7 @@ namespace RenreNex.UI.Projects
 				this.projectForm.SecondaryDiagram.NewPage();
 				this.projectForm.SecondaryDiagram.NewPage();
 				this.projectForm.SecondaryDiagram.NewPage();
-				((System.Windows.Controls.Primitives.Selector)this.projectForm.SecondaryDiagram).SelectedIndex = 0;
+                projectForm.SecondaryDiagram.SelectedIndex = 0;
 				this.projectForm.SecondaryDiagram.SelectCurrentEditor();
 				((IProjectSession)this.projectForm.Content).Refresh();
 			}
@@ -697,7 +697,7 @@ namespace RenreNex.UI.Projects
 					this.undoCmd.ForceExecute();
 					this.undoCmd.Refresh();
 					this.htmlEditorControl.UpdateView();
-					((System.Windows.Controls.Primitives.Selector)this.htmlEditorControl).SelectedIndex = this.ContentFileIndex();
+                    htmlEditorControl.SelectedIndex = this.ContentFileIndex();
 					this.htmlEditorControl.SelectCurrentEditor();
 					this.savedPath = fileName;
 					this.fileNameValue = "";
@@ -712,7 +712,7 @@ namespace RenreNex.UI.Projects
 					{
 						this.projectForm.ShowPopup(popup => {
 								YesNoControl control = new YesNoControl(doYouTrustExternalModulesText);
-								control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+								control.InheritBackground(this.projectForm.Diagram().Host());
 								control.AddNoHandler(delegate(object obj, EventArgs e) 
 								{
 									popup.IsShown = false;
@@ -731,7 +731,7 @@ namespace RenreNex.UI.Projects
 					this.projectForm.ShowPopup(popup =>
 						{
 							MessageControl control = new MessageControl(ex.Message);
-							control.CopyBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+							control.CopyBackground(this.projectForm.Diagram().Host());
 							control.Confirmed += delegate(object obj, EventArgs e) 
 							{
 								popup.IsShown = false;
@@ -817,7 +817,7 @@ namespace RenreNex.UI.Projects
 				this.projectForm.ShowPopup(popup =>
 					{
 						YesNoControl control = new YesNoControl(saveBeforeOpen);
-						control.InheritBackground(((DiagramCommandSet)this.projectForm.Diagram()).Host());
+						control.InheritBackground(this.projectForm.Diagram().Host());
 						control.AddNoHandler(delegate(object obj, EventArgs e)
 						{
 							popup.IsShown = false;

@@ -360,8 +360,8 @@ namespace RenreNex.UI.Projects
 			{
 				activated(this, e);
 			}
-			((DiagramCommandSet)modelDocuments).RefreshCommands();
-			((DeferredRefresher)modelDocuments).Suspend();
+            modelDocuments.RefreshCommands();
+            modelDocuments.Suspend();
 		}
 
 		/// <summary>
@@ -373,7 +373,7 @@ namespace RenreNex.UI.Projects
 			{
 				deactivated(this, e);
 			}
-			((DeferredRefresher)modelDocuments).Resume();
+            modelDocuments.Resume();
 		}
 
 		/// <summary>
@@ -394,11 +394,11 @@ namespace RenreNex.UI.Projects
 		/// </summary>
 		private void SetWindowKeyBindings(Window window)
 		{
-			ICommand cutCommand = new GuardedCommand(this, ((DiagramCommandSet)modelDocuments).CutCommand);
-			ICommand copyCommand = new GuardedCommand(this, ((DiagramCommandSet)modelDocuments).CopyCommand);
-			ICommand pasteCommand = new GuardedCommand(this, ((DiagramCommandSet)modelDocuments).PasteCommand);
-			ICommand deleteCommand = new GuardedCommand(this, ((DiagramCommandSet)modelDocuments).DeleteCommand);
-			ICommand selectAllCommand = new GuardedCommand(this, ((DiagramCommandSet)modelDocuments).SelectAllCommand);
+			ICommand cutCommand = new GuardedCommand(this, modelDocuments.CutCommand);
+			ICommand copyCommand = new GuardedCommand(this, modelDocuments.CopyCommand);
+			ICommand pasteCommand = new GuardedCommand(this, modelDocuments.PasteCommand);
+			ICommand deleteCommand = new GuardedCommand(this, modelDocuments.DeleteCommand);
+			ICommand selectAllCommand = new GuardedCommand(this, modelDocuments.SelectAllCommand);
 			// Undo and redo are wrapped only when not already guarded, so a command that is
 			// already a GuardedCommand is not wrapped twice.
 			ICommand prevKeyCommand =

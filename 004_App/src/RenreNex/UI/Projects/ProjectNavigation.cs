@@ -416,7 +416,7 @@ namespace RenreNex.UI.Projects
                         control.SetAnswer(runtime.GetText());
                         // The prompt takes its background from the secondary diagram control, so
                         // that diagram must be a DiagramCommandSet and must not be null.
-                        control.SetBackgroundFrom((Control) ((DiagramCommandSet) navigation.form.SecondaryDiagram).Host());
+                        control.SetBackgroundFrom(navigation.form.SecondaryDiagram.Host());
                         // Both cancel and accept only hide the popup; the prompt's answer is not
                         // applied to the runtime here.
                         control.AddCancelled(delegate

@@ -1501,15 +1501,15 @@ namespace RenreNex.UI.Projects
             // even when compilation throws, so the window never stays stuck on the wait cursor.
             // The cast assumes the form's window is a FrameworkElement; any other type throws
             // before the try block.
-            System.Windows.Input.Cursor cursor = ((FrameworkElement)form.Window()).Cursor;
-            ((FrameworkElement)form.Window()).Cursor = System.Windows.Input.Cursors.Wait;
+            System.Windows.Input.Cursor cursor = form.Window().Cursor;
+            form.Window().Cursor = System.Windows.Input.Cursors.Wait;
             try
             {
                 return node.CreateJob(uiDispatcher, default(ExecutionMode), projectFile);
             }
             finally
             {
-                ((FrameworkElement)form.Window()).Cursor = cursor;
+                form.Window().Cursor = cursor;
             }
         }
 
@@ -1896,7 +1896,7 @@ namespace RenreNex.UI.Projects
             YesNoControl control = new YesNoControl(resetText);
             // Each popup copies its background from the diagram's control, so all popups share the
             // editor's look.
-            control.InheritBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
+            control.InheritBackground(form.Diagram().Host());
 
             // Declining the reset only hides the popup. No session or flag state changes.
             control.AddNoHandler(delegate (Object sender, EventArgs e)
@@ -1923,7 +1923,7 @@ namespace RenreNex.UI.Projects
         private void ShowUnresolvedPopup(ProjectPopup popup)
         {
             MessageControl control = new MessageControl(simulationUnresolvedText);
-            control.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
+            control.CopyBackground(form.Diagram().Host());
 
             control.Confirmed += delegate (Object sender, EventArgs e)
             {
@@ -1949,7 +1949,7 @@ namespace RenreNex.UI.Projects
             control.SetRandomSeed(FormatInt(aiw.SpecsControl.RandomSeed));
             control.SetRunCount(FormatInt(aiw.SimulationQueue.RunCount));
 
-            control.SetBackgroundFrom((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
+            control.SetBackgroundFrom(form.Diagram().Host());
 
             control.AddCancelled(delegate (Object sender, EventArgs e)
             {
@@ -1988,7 +1988,7 @@ namespace RenreNex.UI.Projects
                     form.ShowPopup(delegate (ProjectPopup errorPopup)
                     {
                         MessageControl errorControl = new MessageControl(ex.Message);
-                        errorControl.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
+                        errorControl.CopyBackground(form.Diagram().Host());
 
                         errorControl.Confirmed += delegate (Object errorSender, EventArgs errorArgs)
                         {
@@ -2018,7 +2018,7 @@ namespace RenreNex.UI.Projects
         {
             // The done message uses the text loaded under the title key as its message body.
             MessageControl content = new MessageControl(exportApplicationDoneTitle);
-            content.CopyBackground((System.Windows.Controls.Control)((DiagramCommandSet)form.Diagram()).Host());
+            content.CopyBackground(form.Diagram().Host());
 
             content.Confirmed += delegate (Object sender, EventArgs e)
             {

@@ -52,7 +52,7 @@ public class ListRecorder : ReferenceList
         this.CheckItem((ReferenceRecorder)item);
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(UndoableRecorder.CreateInsertAction((ICounter)this, this.recorder, item, index));
+            this.recorder.Record(UndoableRecorder.CreateInsertAction(this, this.recorder, item, index));
         }
 
         base.OnInserting(item, index);
@@ -62,7 +62,7 @@ public class ListRecorder : ReferenceList
     {
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(UndoableRecorder.CreateRemoveAction((ICounter)this, this.recorder, item, index));
+            this.recorder.Record(UndoableRecorder.CreateRemoveAction(this, this.recorder, item, index));
         }
 
         base.OnRemoving(item, index);
@@ -72,7 +72,7 @@ public class ListRecorder : ReferenceList
     {
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(UndoableRecorder.CreateMoveAction((ICounter)this, this.recorder, item, oldIndex, newIndex));
+            this.recorder.Record(UndoableRecorder.CreateMoveAction(this, this.recorder, item, oldIndex, newIndex));
         }
 
         base.RaiseListChanged(item, oldIndex, newIndex);
@@ -122,7 +122,7 @@ public class ListRecorder : ReferenceList
 
     public static IDataSession CreateAddAction(IStorageProvider oldOwner, ListRecorder list)
     {
-        return new ListReferenceAction(oldOwner, (IPageHandler)list, list.recorder);
+        return new ListReferenceAction(oldOwner, list, list.recorder);
     }
 
     public static IDataSession CreateAddAction(IStorageProvider oldOwner, IPageHandler pageHandler, IColumnInfo recorder)
@@ -132,7 +132,7 @@ public class ListRecorder : ReferenceList
 
     public static IDataSession CreateSwapAction(ListRecorder list, IStorageProvider newOwner)
     {
-        return new ListReferenceAction((IPageHandler)list, list.recorder, newOwner);
+        return new ListReferenceAction(list, list.recorder, newOwner);
     }
 
     public static IDataSession CreateSwapAction(IPageHandler pageHandler, IColumnInfo recorder, IStorageProvider newOwner)

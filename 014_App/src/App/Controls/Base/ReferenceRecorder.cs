@@ -87,7 +87,7 @@ public class ReferenceRecorder : ReferenceBase
 
     public static IDataSession CreateSetAction(VersionedName oldKey, ReferenceRecorder reference)
     {
-        return new ReferenceSetAction(oldKey, (IHandleSource)reference, reference.recorder);
+        return new ReferenceSetAction(oldKey, reference, reference.recorder);
     }
 
     public static IDataSession CreateSetAction(VersionedName oldKey, IHandleSource handleSource, IColumnInfo recorder)
@@ -97,7 +97,7 @@ public class ReferenceRecorder : ReferenceBase
 
     public static IDataSession CreateSetAction(ReferenceRecorder reference, VersionedName newKey)
     {
-        return new ReferenceSetAction((IHandleSource)reference, reference.recorder, newKey);
+        return new ReferenceSetAction(reference, reference.recorder, newKey);
     }
 
     public static IDataSession CreateSetAction(IHandleSource handleSource, IColumnInfo recorder, VersionedName newKey)
@@ -107,7 +107,7 @@ public class ReferenceRecorder : ReferenceBase
 
     public static IDataSession CreateAddAction(IStorageProvider oldStorage, ReferenceRecorder reference)
     {
-        return new ReferenceAddAction(oldStorage, (IHandleSource)reference, reference.recorder);
+        return new ReferenceAddAction(oldStorage, reference, reference.recorder);
     }
 
     public static IDataSession CreateAddAction(IStorageProvider oldStorage, IHandleSource handleSource, IColumnInfo recorder)
@@ -117,7 +117,7 @@ public class ReferenceRecorder : ReferenceBase
 
     public static IDataSession CreateAddAction(ReferenceRecorder reference, IStorageProvider newStorage)
     {
-        return new ReferenceAddAction((IHandleSource)reference, reference.recorder, newStorage);
+        return new ReferenceAddAction(reference, reference.recorder, newStorage);
     }
 
     public static IDataSession CreateAddAction(IHandleSource handleSource, IColumnInfo recorder, IStorageProvider newStorage)

@@ -33,11 +33,11 @@ namespace RenreNex.Names.Parameters
 
 				// skip the ignored names
 
-				while (i1 < myNames.Count && IsSkipped(((IRecordIndex)myNames).GetIndexed(i1))) {
+				while (i1 < myNames.Count && IsSkipped(myNames.GetIndexed(i1))) {
 					i1++;
 				}
 
-				while (i2 < yourNames.Count && IsSkipped(((IRecordIndex)yourNames).GetIndexed(i2))) {
+				while (i2 < yourNames.Count && IsSkipped(yourNames.GetIndexed(i2))) {
 					i2++;
 				}
 
@@ -48,13 +48,13 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
+				if (0 < i1 && i1 < myNames.Count && myNames.GetIndexed(i1 - 1).Owner() == myNames.GetIndexed(i1).Owner())
 					return RecordKind.none;
 
 				// A duplicate can only be seen after one step past it, because the previous entry
 				// is compared with the current one. The first entry is never reported as a
 				// duplicate.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
+				if (0 < i2 && i2 < yourNames.Count && yourNames.GetIndexed(i2 - 1).Owner() == yourNames.GetIndexed(i2).Owner())
 					return RecordKind.none;
 
 				// find the difference
@@ -64,12 +64,12 @@ namespace RenreNex.Names.Parameters
 
 				// the names must be the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() != ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
+				if (myNames.GetIndexed(i1).Owner() != yourNames.GetIndexed(i2).Owner())
 					return RecordKind.Simple;
 
 				// the types values must be the same
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
+				if (!ReferenceEquals(myNames.GetIndexed(i1).Changes(), yourNames.GetIndexed(i2).Changes()))
 					return RecordKind.simple;
 
 				// Names and Changes matched here, so both lists advance one position together.
@@ -92,25 +92,25 @@ namespace RenreNex.Names.Parameters
 
 				// skip the ignored names
 
-				while (i1 < myNames.Count && IsSkipped(((IRecordIndex)myNames).GetIndexed(i1))) {
+				while (i1 < myNames.Count && IsSkipped(myNames.GetIndexed(i1))) {
 					i1++;
 				}
 
-				while (i2 < yourNames.Count && IsSkipped(((IRecordIndex)yourNames).GetIndexed(i2))) {
+				while (i2 < yourNames.Count && IsSkipped(yourNames.GetIndexed(i2))) {
 					i2++;
 				}
 
 				// the names equal to the specified one must have its type
 
-				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner() == myName.Owner()) {
+				while (i1 < myNames.Count && myNames.GetIndexed(i1).Owner() == myName.Owner()) {
 					// The post-increment advances i1 even when this check returns, but the cursor
 					// is not used after a return.
-					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes(), myName.Changes()))
+					if (!ReferenceEquals(myNames.GetIndexed(i1++).Changes(), myName.Changes()))
 						return RecordKind.simple;
 				}
 
-				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner() == myName.Owner()) {
-					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes(), myName.Changes()))
+				while (i2 < yourNames.Count && yourNames.GetIndexed(i2).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(yourNames.GetIndexed(i2++).Changes(), myName.Changes()))
 						return RecordKind.simple;
 				}
 
@@ -121,10 +121,10 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
+				if (0 < i1 && i1 < myNames.Count && myNames.GetIndexed(i1 - 1).Owner() == myNames.GetIndexed(i1).Owner())
 					return RecordKind.none;
 
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
+				if (0 < i2 && i2 < yourNames.Count && yourNames.GetIndexed(i2 - 1).Owner() == yourNames.GetIndexed(i2).Owner())
 					return RecordKind.none;
 
 				// find the difference
@@ -134,12 +134,12 @@ namespace RenreNex.Names.Parameters
 
 				// the names must be the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() != ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
+				if (myNames.GetIndexed(i1).Owner() != yourNames.GetIndexed(i2).Owner())
 					return RecordKind.Simple;
 
 				// the types values must be the same
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
+				if (!ReferenceEquals(myNames.GetIndexed(i1).Changes(), yourNames.GetIndexed(i2).Changes()))
 					return RecordKind.simple;
 
 				i1++;
@@ -161,11 +161,11 @@ namespace RenreNex.Names.Parameters
 
 				// skip the ignored names
 
-				while (i1 < myNames.Count && IsSkipped(((IRecordIndex)myNames).GetIndexed(i1))) {
+				while (i1 < myNames.Count && IsSkipped(myNames.GetIndexed(i1))) {
 					i1++;
 				}
 
-				while (i2 < yourNames.Count && IsSkipped(((IRecordIndex)yourNames).GetIndexed(i2))) {
+				while (i2 < yourNames.Count && IsSkipped(yourNames.GetIndexed(i2))) {
 					i2++;
 				}
 
@@ -176,38 +176,38 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
-					return GetErrorMessage(duplicateName, ((IRecordIndex)myNames).GetIndexed(i1));
+				if (0 < i1 && i1 < myNames.Count && myNames.GetIndexed(i1 - 1).Owner() == myNames.GetIndexed(i1).Owner())
+					return GetErrorMessage(duplicateName, myNames.GetIndexed(i1));
 
 				// Duplicates are checked before the end-of-list and ordering tests. Otherwise a
 				// repeated name would be reported as undeclared or unapplied.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(duplicateName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (0 < i2 && i2 < yourNames.Count && yourNames.GetIndexed(i2 - 1).Owner() == yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(duplicateName, yourNames.GetIndexed(i2));
 
 				// one of the lists is over
 
 				if (i1 == myNames.Count)
-					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
+					return GetErrorMessage(undeclaredName, yourNames.GetIndexed(i2));
 
 				// Both lists cannot be at their end here, because that case already returned null
 				// above.
 				if (i2 == yourNames.Count)
-					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
+					return GetErrorMessage(unappliedName, myNames.GetIndexed(i1));
 
 				// names are not the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() < ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
+				if (myNames.GetIndexed(i1).Owner() < yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(unappliedName, myNames.GetIndexed(i1));
 
 				// Because both lists are sorted, the smaller current name is missing from the
 				// other list. Only that entry is reported, and its cursor is not advanced.
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() > ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (myNames.GetIndexed(i1).Owner() > yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(undeclaredName, yourNames.GetIndexed(i2));
 
 				// names are the same, but have different types
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
-					return GetErrorMessage(ambiguousName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (!ReferenceEquals(myNames.GetIndexed(i1).Changes(), yourNames.GetIndexed(i2).Changes()))
+					return GetErrorMessage(ambiguousName, yourNames.GetIndexed(i2));
 
 				// Names and Changes matched here, so both lists advance one position together.
 				i1++;
@@ -228,23 +228,23 @@ namespace RenreNex.Names.Parameters
 
 				// skip the ignored names
 
-				while (i1 < myNames.Count && IsSkipped(((IRecordIndex)myNames).GetIndexed(i1))) {
+				while (i1 < myNames.Count && IsSkipped(myNames.GetIndexed(i1))) {
 					i1++;
 				}
 
-				while (i2 < yourNames.Count && IsSkipped(((IRecordIndex)yourNames).GetIndexed(i2))) {
+				while (i2 < yourNames.Count && IsSkipped(yourNames.GetIndexed(i2))) {
 					i2++;
 				}
 
 				// the names equal to the specified one must have its type
 
-				while (i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1).Owner() == myName.Owner()) {
-					if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1++).Changes(), myName.Changes()))
+				while (i1 < myNames.Count && myNames.GetIndexed(i1).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(myNames.GetIndexed(i1++).Changes(), myName.Changes()))
 						return GetErrorMessage(ambiguousName, myName);
 				}
 
-				while (i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2).Owner() == myName.Owner()) {
-					if (!ReferenceEquals(((IRecordIndex)yourNames).GetIndexed(i2++).Changes(), myName.Changes()))
+				while (i2 < yourNames.Count && yourNames.GetIndexed(i2).Owner() == myName.Owner()) {
+					if (!ReferenceEquals(yourNames.GetIndexed(i2++).Changes(), myName.Changes()))
 						return GetErrorMessage(ambiguousName, myName);
 				}
 
@@ -255,34 +255,34 @@ namespace RenreNex.Names.Parameters
 
 				// if there is a name that is duplicated
 
-				if (0 < i1 && i1 < myNames.Count && ((IRecordIndex)myNames).GetIndexed(i1 - 1).Owner() == ((IRecordIndex)myNames).GetIndexed(i1).Owner())
-					return GetErrorMessage(duplicateName, ((IRecordIndex)myNames).GetIndexed(i1));
+				if (0 < i1 && i1 < myNames.Count && myNames.GetIndexed(i1 - 1).Owner() == myNames.GetIndexed(i1).Owner())
+					return GetErrorMessage(duplicateName, myNames.GetIndexed(i1));
 
 				// Duplicates are checked before the end-of-list and ordering tests, for the same
 				// reason as in the two-list Describe.
-				if (0 < i2 && i2 < yourNames.Count && ((IRecordIndex)yourNames).GetIndexed(i2 - 1).Owner() == ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(duplicateName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (0 < i2 && i2 < yourNames.Count && yourNames.GetIndexed(i2 - 1).Owner() == yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(duplicateName, yourNames.GetIndexed(i2));
 
 				// one of the lists is over
 
 				if (i1 == myNames.Count)
-					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
+					return GetErrorMessage(undeclaredName, yourNames.GetIndexed(i2));
 
 				if (i2 == yourNames.Count)
-					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
+					return GetErrorMessage(unappliedName, myNames.GetIndexed(i1));
 
 				// names are not the same
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() < ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(unappliedName, ((IRecordIndex)myNames).GetIndexed(i1));
+				if (myNames.GetIndexed(i1).Owner() < yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(unappliedName, myNames.GetIndexed(i1));
 
-				if (((IRecordIndex)myNames).GetIndexed(i1).Owner() > ((IRecordIndex)yourNames).GetIndexed(i2).Owner())
-					return GetErrorMessage(undeclaredName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (myNames.GetIndexed(i1).Owner() > yourNames.GetIndexed(i2).Owner())
+					return GetErrorMessage(undeclaredName, yourNames.GetIndexed(i2));
 
 				// names are the same, but have different types
 
-				if (!ReferenceEquals(((IRecordIndex)myNames).GetIndexed(i1).Changes(), ((IRecordIndex)yourNames).GetIndexed(i2).Changes()))
-					return GetErrorMessage(ambiguousName, ((IRecordIndex)yourNames).GetIndexed(i2));
+				if (!ReferenceEquals(myNames.GetIndexed(i1).Changes(), yourNames.GetIndexed(i2).Changes()))
+					return GetErrorMessage(ambiguousName, yourNames.GetIndexed(i2));
 
 				// Names and Changes matched here, so both lists advance one position together.
 				i1++;

@@ -23,7 +23,7 @@ namespace App.Diagrams.Elements
 			// nothing.
 			accessor = base.GetAccessor ();
 			if (accessor != null) {
-				((UndoBatch)accessor.GetConnection ()).Open ();
+                accessor.GetConnection().Open ();
 			}
 		}
 
@@ -31,7 +31,7 @@ namespace App.Diagrams.Elements
 		{
 			base.OnDisconnect (e);
 			if (accessor != null) {
-				((UndoBatch)accessor.GetConnection ()).Close ();
+                accessor.GetConnection().Close ();
 				// Cleared so that a repeated disconnect does not close the batch a second time.
 				accessor = null;
 			}

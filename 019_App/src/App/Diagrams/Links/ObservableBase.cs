@@ -53,7 +53,7 @@ namespace App.Diagrams.Links
 		private void Subscribe ()
 		{
 			if (!subscribed) {
-				((IDelegateEvent<EventHandler<EventArgs>>)GetModel ().Changed).AddHandler (new EventHandler<EventArgs> (Model_Changed));
+                GetModel().Changed.AddHandler (new EventHandler<EventArgs> (Model_Changed));
 				subscribed = true;
 			}
 		}
@@ -65,7 +65,7 @@ namespace App.Diagrams.Links
 		private void Unsubscribe ()
 		{
 			if (subscribed) {
-				((IDelegateEvent<EventHandler<EventArgs>>)GetModel ().Changed).RemoveHandler (new EventHandler<EventArgs> (Model_Changed));
+                GetModel().Changed.RemoveHandler (new EventHandler<EventArgs> (Model_Changed));
 				subscribed = false;
 			}
 		}

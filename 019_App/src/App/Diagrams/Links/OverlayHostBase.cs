@@ -84,7 +84,7 @@ namespace App.Diagrams.Links
 				SetStart(dataSource.GetStart());
 				SetPosition(dataSource.GetPosition());
 				SetLength(dataSource.GetLength());
-				SetValue(((global::Adapters.ValueSource)dataSource).GetValue());
+				SetValue(dataSource.GetValue());
 			}
 			finally
 			{

@@ -105,7 +105,7 @@ namespace App.Diagrams.Links {
 			/// </summary>
 			protected override void Bind() {
 				base.Bind();
-				((ValueSource)this.node).AddChanging(new RectangleChangedHandler(this.PolarityRectangleChanging));
+                node.AddChanging(new RectangleChangedHandler(this.PolarityRectangleChanging));
 				// Subscribes to rectangle changes and to description changes so both show up as
 				// sheet changes.
 				this.node.AddChanged(new RectangleChangedHandler(this.PolarityRectangleChanged));
@@ -118,7 +118,7 @@ namespace App.Diagrams.Links {
 			/// </summary>
 			protected override void Unbind() {
 				base.Unbind();
-				((ValueSource)this.node).RemoveChanging(new RectangleChangedHandler(this.PolarityRectangleChanging));
+                node.RemoveChanging(new RectangleChangedHandler(this.PolarityRectangleChanging));
 				// Must mirror Bind exactly, or the node keeps the sheet alive through leftover
 				// handlers.
 				this.node.RemoveChanged(new RectangleChangedHandler(this.PolarityRectangleChanged));

@@ -19,7 +19,7 @@ namespace App.Diagrams.Nodes
 			foreach (App.Selection.IContainer type in GraphStyle.GetInstance().GetLayerTypes())
 			{
 				IProjectNode layer = type.GetNode();
-				GetLayers().Add(layer != null ? (object)layer : new DescriptionLayer());
+				GetLayers().Add(layer != null ? layer : new DescriptionLayer());
 			}
 			GetPlot().SetSource(GetParameters());
 			GetParameters().NodeInserted += OnParameterInserted;

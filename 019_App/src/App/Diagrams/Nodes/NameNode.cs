@@ -72,8 +72,8 @@ namespace App.Diagrams.Nodes {
 			protected override void Bind() {
 				// Requires the node to be a ValueSource; the cast throws otherwise.
 				base.Bind();
-				((ValueSource)this.node).AddChanging(new RectangleChangedHandler(this.NameRectangleChanging));
-				((ValueSource)this.node).AddChanged(new RectangleChangedHandler(this.NameRectangleChanged));
+                node.AddChanging(new RectangleChangedHandler(this.NameRectangleChanging));
+                node.AddChanged(new RectangleChangedHandler(this.NameRectangleChanged));
 			}
 
 			/// <summary>
@@ -82,8 +82,8 @@ namespace App.Diagrams.Nodes {
 			protected override void Unbind() {
 				// Removes delegates equal to those added in Bind, which must stay in step with it.
 				base.Unbind();
-				((ValueSource)this.node).RemoveChanging(new RectangleChangedHandler(this.NameRectangleChanging));
-				((ValueSource)this.node).RemoveChanged(new RectangleChangedHandler(this.NameRectangleChanged));
+                node.RemoveChanging(new RectangleChangedHandler(this.NameRectangleChanging));
+                node.RemoveChanged(new RectangleChangedHandler(this.NameRectangleChanged));
 			}
 
 			private void NameRectangleChanging(ValueSource node, BorderFlags member) {

@@ -173,7 +173,7 @@ namespace RenreNex.UI.Documents
 		{
 			base.AttachPage(page);
 			if (page is DiagramPage) {
-				((PageSelector)(DiagramPage)page).GetDiagrammer().AddSelectedIndexChanged(new EventHandler(SelectedTableSelectionChanged));
+				((DiagramPage)page).GetDiagrammer().AddSelectedIndexChanged(new EventHandler(SelectedTableSelectionChanged));
 			}
 			DocumentChanged();
 			SelectedItemChanged();
@@ -186,7 +186,7 @@ namespace RenreNex.UI.Documents
 		{
 			base.DetachPage(page);
 			if (page is DiagramPage) {
-				((PageSelector)(DiagramPage)page).GetDiagrammer().RemoveSelectedIndexChanged(new EventHandler(SelectedTableSelectionChanged));
+				((DiagramPage)page).GetDiagrammer().RemoveSelectedIndexChanged(new EventHandler(SelectedTableSelectionChanged));
 			}
 			DocumentChanged();
 			SelectedItemChanged();
@@ -262,9 +262,9 @@ namespace RenreNex.UI.Documents
 				// A stored index is pushed into the newly shown page first, then read back, so the
 				// table keeps whatever index that page actually accepted.
 				if (GetSelectedIndex() >= 0) {
-					((PageSelector)page).GetDiagrammer().SetSelectedTabIndex(GetSelectedIndex());
+                    page.GetDiagrammer().SetSelectedTabIndex(GetSelectedIndex());
 				}
-                SetSelectedIndex(((PageSelector)page).GetDiagrammer().GetSelectedTabIndex());
+                SetSelectedIndex(page.GetDiagrammer().GetSelectedTabIndex());
 			}
 			SelectedItemChanged();
 			PageChanged();
@@ -289,7 +289,7 @@ namespace RenreNex.UI.Documents
 		{
 			DiagramPage page = FindPage(list);
 			if (page != null) {
-				((ITabPage)page).SetActive(true);
+                page.SetActive(true);
 			}
 		}
 
@@ -390,20 +390,20 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		private void AddPage(DiagramList page, int pageIndex)
 		{
-			((IDelegateEvent<EventHandler>)page.GetChangedEvent()).AddHandler(new EventHandler(PageStateChanged));
+            page.GetChangedEvent().AddHandler(new EventHandler(PageStateChanged));
 			DiagramPage pageControl = new DiagramPage();
 			TextBlock header = new TextBlock();
 			header.Text = GetPageHeaderCaption(page);
-			header.FontSize = (double)Defaults.DefaultLimit;
-			((HeaderedContentControl)((ITabPage)pageControl).GetTabItem()).Header = header;
+			header.FontSize = Defaults.DefaultLimit;
+            pageControl.GetTabItem().Header = header;
 			pageControl.SetModel(page);
 			ItemsControl tabs = (ItemsControl)GetControl();
 			// Items.Insert at Count would also append; both branches keep the tab at the model
 			// index.
 			if (pageIndex == tabs.Items.Count) {
-				tabs.Items.Add(((ITabPage)pageControl).GetTabItem());
+				tabs.Items.Add(pageControl.GetTabItem());
 			} else {
-				tabs.Items.Insert(pageIndex, ((ITabPage)pageControl).GetTabItem());
+				tabs.Items.Insert(pageIndex, pageControl.GetTabItem());
 			}
 			AttachPage(pageControl);
 		}
@@ -413,14 +413,14 @@ namespace RenreNex.UI.Documents
 		/// </summary>
 		private void RemovePage(DiagramList page, int pageIndex)
 		{
-			((IDelegateEvent<EventHandler>)page.GetChangedEvent()).RemoveHandler(new EventHandler(PageStateChanged));
+            page.GetChangedEvent().RemoveHandler(new EventHandler(PageStateChanged));
 			ItemsControl tabs = (ItemsControl)GetControl();
 			DiagramPage pageControl = (DiagramPage)((TabItem)tabs.Items[pageIndex]).Tag;
 			// Throws when the tab at the index belongs to another model, since tabs and model are
 			// out of step.
 			if (pageControl.GetModel() == page) {
 				DetachPage(pageControl);
-				tabs.Items.Remove(((ITabPage)pageControl).GetTabItem());
+				tabs.Items.Remove(pageControl.GetTabItem());
 			} else {
 				throw new InvalidOperationException();
 			}
@@ -444,7 +444,7 @@ namespace RenreNex.UI.Documents
 				// new position.
 				DetachPage(pageControl);
 				tabs.Items.RemoveAt(sourceIndex);
-                tabs.Items.Insert(destIndex, ((ITabPage)pageControl).GetTabItem());
+                tabs.Items.Insert(destIndex, pageControl.GetTabItem());
                 AttachPage(pageControl);
 			} else {
 				pageControl = (DiagramPage)((TabItem)tabs.Items[destIndex]).Tag;
@@ -463,8 +463,8 @@ namespace RenreNex.UI.Documents
 			if (pageControl.GetModel() == page) {
 				TextBlock header = new TextBlock();
 				header.Text = GetPageHeaderCaption(page);
-				header.FontSize = (double)Defaults.DefaultLimit;
-				((HeaderedContentControl)((ITabPage)pageControl).GetTabItem()).Header = header;
+				header.FontSize = Defaults.DefaultLimit;
+                pageControl.GetTabItem().Header = header;
 			} else {
 				throw new InvalidOperationException();
 			}
@@ -545,7 +545,7 @@ namespace RenreNex.UI.Documents
 				dialog.prompt = new TextPromptControl(DiagramTable.nameText);
 				// The prompt starts with the model's current name.
 				dialog.prompt.SetText(model.GetName().GetText());
-				dialog.prompt.ApplyBackground((Control)table.GetControl());
+				dialog.prompt.ApplyBackground(table.GetControl());
 				dialog.prompt.AddCancelHandler(new EventHandler(dialog.ClosePopup));
 				dialog.prompt.AddOkHandler(new EventHandler(dialog.ApplyName));
 				dialog.popup.SetContent(dialog.prompt);
@@ -585,7 +585,7 @@ namespace RenreNex.UI.Documents
 				dialog.context = this;
 				dialog.popup = popup;
 				YesNoControl control = new YesNoControl(DiagramTable.closeText);
-				control.InheritBackground((Control)table.GetControl());
+				control.InheritBackground(table.GetControl());
 				control.NoClicked += new EventHandler(dialog.ClosePopup);
 				control.YesClicked += new EventHandler(dialog.ConfirmDelete);
 				dialog.popup.SetContent(control);

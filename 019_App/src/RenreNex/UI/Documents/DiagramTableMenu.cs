@@ -160,7 +160,7 @@ namespace RenreNex.UI.Documents
 		protected virtual void OnTableDetached(EventArgs e)
 		{
 			if (diagramTable != null) {
-                ((Control)diagramTable.GetControl()).ContextMenu = null;
+                diagramTable.GetControl().ContextMenu = null;
 				// An equal delegate is removed, undoing the subscription from OnTableAttached.
 				diagramTable.SelectionChanged -= SelectedDiagramPageIndexChanged;
 			}
@@ -175,7 +175,7 @@ namespace RenreNex.UI.Documents
 		protected virtual void OnTableAttached(EventArgs e)
 		{
 			if (diagramTable != null) {
-                ((Control)diagramTable.GetControl()).ContextMenu = menu;
+                diagramTable.GetControl().ContextMenu = menu;
 				diagramTable.SelectionChanged += SelectedDiagramPageIndexChanged;
 			}
 			// Runs even when the table is null; the method then returns without changing the

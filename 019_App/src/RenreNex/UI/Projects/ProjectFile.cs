@@ -275,7 +275,7 @@ namespace RenreNex.UI.Projects
 					form.ShowPopup((p)=>
 					{
 						YesNoControl control = new YesNoControl(saveBeforeNew);
-						control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
+						control.InheritBackground(form.MainDiagram.GetControl());
 						control.NoClicked += (sender, e)=>
 						{
 							p.SetShown(false);
@@ -432,9 +432,9 @@ namespace RenreNex.UI.Projects
 			if (form != null) {
 				// The wait cursor is shown during the save, and the finally block restores the
 				// previous cursor whether or not the save fails.
-				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow).Cursor;
-				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+				Avalonia.Input.Cursor previousCursor =
+                    form.TopLevelWindow.Cursor;
+                form.TopLevelWindow.Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					filePath = fileName;
 					modelEditor.CommitChanges();
@@ -450,7 +450,7 @@ namespace RenreNex.UI.Projects
 					form.ShowPopup((p)=>
 					{
 						MessageControl control = new MessageControl(e.Message);
-						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+						control.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 						control.Confirmed += (sender, args)=>
 						{
 							p.SetShown(false);
@@ -458,7 +458,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent(control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
+                    form.TopLevelWindow.Cursor = previousCursor;
 				}
 			}
 		}
@@ -467,9 +467,9 @@ namespace RenreNex.UI.Projects
 		private async Task SaveToStream (Stream fileStream, string fileName)
 		{
 			if (form != null) {
-				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow).Cursor;
-				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+				Avalonia.Input.Cursor previousCursor =
+                    form.TopLevelWindow.Cursor;
+                form.TopLevelWindow.Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					filePath = fileName;
 					modelEditor.CommitChanges();
@@ -485,7 +485,7 @@ namespace RenreNex.UI.Projects
 					form.ShowPopup((p)=>
 					{
 						MessageControl control = new MessageControl(e.Message);
-						control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+						control.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 						control.Confirmed += (sender, args)=>
 						{
 							p.SetShown(false);
@@ -493,7 +493,7 @@ namespace RenreNex.UI.Projects
 						p.SetContent(control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
+                    form.TopLevelWindow.Cursor = previousCursor;
 				}
 			}
 		}
@@ -516,7 +516,7 @@ namespace RenreNex.UI.Projects
 			if (hasExternalModules) {
 				form.ShowPopup ((p) => {
 					MessageControl control = new MessageControl(unsavedEquations);
-					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					control.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 					control.Confirmed += (sender, e) => {
 						p.SetShown(false);
 					};
@@ -532,7 +532,7 @@ namespace RenreNex.UI.Projects
 			if (requestForSave) {
 				form.ShowPopup ((p) => {
 					YesNoControl control = new YesNoControl(saveBeforeOpen);
-					control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					control.InheritBackground(form.MainDiagram.GetControl());
 					control.NoClicked += (sender, e) => {
 						p.SetShown(false);
 						callback (true);
@@ -614,7 +614,7 @@ namespace RenreNex.UI.Projects
 				form.SecondaryDiagram.CreateNewDiagram();
 				((ControlAdapter)form.SecondaryDiagram).SetSelectedIndex(0);
 				form.SecondaryDiagram.Update();
-				((ProjectEditor)form.Simulation).Refresh();
+                form.Simulation.Refresh();
 				return;
 			}
 			if (fileNames.Length == 1)
@@ -625,7 +625,7 @@ namespace RenreNex.UI.Projects
 			form.ShowPopup((p)=>
 			{
 				MessageControl control = new MessageControl(tooManyInputFilesText);
-				control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+				control.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 				control.Confirmed += (sender, e)=>
 				{
 					p.SetShown(false);
@@ -644,8 +644,8 @@ namespace RenreNex.UI.Projects
 		{
 			if (form != null) 
 			{
-				Avalonia.Input.Cursor previousCursor = ((InputElement)form.TopLevelWindow).Cursor;
-				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+				Avalonia.Input.Cursor previousCursor = form.TopLevelWindow.Cursor;
+                form.TopLevelWindow.Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					// reinitialize, because the project will be released
 					commandEditor.BeginUpdate ();
@@ -675,7 +675,7 @@ namespace RenreNex.UI.Projects
 					if (HasExternalModules ()) {
 						form.ShowPopup ((p) => {
 							YesNoControl control = new YesNoControl (doYouTrustExternalModulesText);
-							control.InheritBackground (((ControlAdapter)form.MainDiagram).GetControl ());
+							control.InheritBackground (form.MainDiagram.GetControl ());
 							control.NoClicked += (sender, e) => {
 								p.SetShown (false);
 								CreateNewFile ();
@@ -693,14 +693,14 @@ namespace RenreNex.UI.Projects
 					CreateNewFile ();
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
-						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
+						control.ApplyTopLevelBackground (form.MainDiagram.GetControl ());
 						control.Confirmed += (sender, args) => {
 							p.SetShown (false);
 						};
 						p.SetContent (control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
+                    form.TopLevelWindow.Cursor = previousCursor;
 				}
 			}
 		}
@@ -709,9 +709,9 @@ namespace RenreNex.UI.Projects
 		private async Task OpenFromFileStream (Stream fileStream, string fileName)
 		{
 			if (form != null) {
-				Avalonia.Input.Cursor previousCursor = 
-					((InputElement)form.TopLevelWindow).Cursor;
-				((InputElement)form.TopLevelWindow).Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
+				Avalonia.Input.Cursor previousCursor =
+                    form.TopLevelWindow.Cursor;
+                form.TopLevelWindow.Cursor = new Avalonia.Input.Cursor(StandardCursorType.Wait);
 				try {
 					// reinitialize, because the project will be released
 					commandEditor.BeginUpdate ();
@@ -737,7 +737,7 @@ namespace RenreNex.UI.Projects
 					if (HasExternalModules ()) {
 						form.ShowPopup ((p) => {
 							YesNoControl control = new YesNoControl (doYouTrustExternalModulesText);
-							control.InheritBackground (((ControlAdapter)form.MainDiagram).GetControl ());
+							control.InheritBackground (form.MainDiagram.GetControl ());
 							control.NoClicked += (sender, e) => {
 								p.SetShown (false);
 								CreateNewFile ();
@@ -755,14 +755,14 @@ namespace RenreNex.UI.Projects
 					CreateNewFile ();
 					form.ShowPopup ((p) => {
 						MessageControl control = new MessageControl (e.Message);
-						control.ApplyTopLevelBackground (((ControlAdapter)form.MainDiagram).GetControl ());
+						control.ApplyTopLevelBackground (form.MainDiagram.GetControl ());
 						control.Confirmed += (sender, args) => {
 							p.SetShown (false);
 						};
 						p.SetContent (control);
 					});
 				} finally {
-					((InputElement)form.TopLevelWindow).Cursor = previousCursor;
+                    form.TopLevelWindow.Cursor = previousCursor;
 				}
 			}
 		}
@@ -823,7 +823,7 @@ namespace RenreNex.UI.Projects
 				form.ShowPopup((p)=>
 				{
 					YesNoControl control = new YesNoControl(saveBeforeClose);
-					control.InheritBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					control.InheritBackground(form.MainDiagram.GetControl());
 					control.NoClicked += (sender2, e2)=>
 					{
 						p.SetShown(false);
@@ -947,7 +947,7 @@ namespace RenreNex.UI.Projects
 			if (hasExternalModules) {
 				form.ShowPopup ((p) => {
 					MessageControl control = new MessageControl(unsavedEquations);
-					control.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					control.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 					control.Confirmed += (sender, e) => {
 						p.SetShown(false);
 					};

@@ -1427,7 +1427,7 @@ namespace RenreNex.UI.Projects
 			public StartCommand(ProjectForm projectForm)
 			{
 				// Simulation.Parent must be a ProjectEditor, or this cast throws.
-				this.editor = (ProjectEditor)projectForm.Simulation.Parent;
+				this.editor = projectForm.Simulation.Parent;
 				this.diagram = projectForm.MainDiagram;
 				// Both sources change CanExecute, so either one re-raises CanExecuteChanged.
 				editor.CanStartChanged += editor_CanStartChanged;
@@ -1484,7 +1484,7 @@ namespace RenreNex.UI.Projects
 
 			public StopCommand(ProjectForm projectForm)
 			{
-				this.editor = (ProjectEditor)projectForm.Simulation.Parent;
+				this.editor = projectForm.Simulation.Parent;
 				this.diagram = projectForm.MainDiagram;
 				editor.CanStopChanged += editor_CanStopChanged;
 				diagram.ProcessingChanged += diagram_ProcessingChanged;

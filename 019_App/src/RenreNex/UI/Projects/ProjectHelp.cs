@@ -169,7 +169,7 @@ namespace RenreNex.UI.Projects
 		private void ShowAboutMessage(ProjectPopup p)
 		{
 			LargeMessageControl messageControl = new LargeMessageControl(About());
-			messageControl.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+			messageControl.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 			messageControl.Confirmed += (sender, e) => p.SetShown(false);
 			p.SetContent(messageControl);
 		}
@@ -202,7 +202,7 @@ namespace RenreNex.UI.Projects
 				form.ShowPopup(p =>
 				{
 					MessageControl messageControl = new MessageControl(error);
-					messageControl.ApplyTopLevelBackground(((ControlAdapter)form.MainDiagram).GetControl());
+					messageControl.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 					messageControl.Confirmed += (sender, e) => p.SetShown(false);
 					p.SetContent(messageControl);
 				});

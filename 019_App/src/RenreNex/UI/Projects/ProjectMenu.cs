@@ -946,7 +946,7 @@ namespace RenreNex.UI.Projects
 
 		private void RefreshEquationEditor(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
-			UpdateEquationEditor(sender, (global::System.EventArgs)e);
+			UpdateEquationEditor(sender, e);
 		}
 
 		private void UpdatePlotEditor(object sender, global::System.EventArgs e)
@@ -957,7 +957,7 @@ namespace RenreNex.UI.Projects
 
 		private void RefreshPlotEditor(object sender, Avalonia.Interactivity.RoutedEventArgs e)
 		{
-			UpdatePlotEditor(sender, (global::System.EventArgs)e);
+			UpdatePlotEditor(sender, e);
 		}
 
 		private void UpdateSubdomainEditor(object sender, global::System.EventArgs e)

@@ -267,7 +267,7 @@ namespace RenreNex.UI.Projects
         private void AddDiagramMenuItems(DiagramList item)
         {
             // adds the editing commands
-            if (((ControlAdapter)projectForm.SecondaryDiagram).GetControl().IsVisible)
+            if (projectForm.SecondaryDiagram.GetControl().IsVisible)
             {
                 // stores some useful values
                 DiagramList col = projectForm.SecondaryDiagram.GetModel();
@@ -371,7 +371,7 @@ namespace RenreNex.UI.Projects
                 {
                     TextPromptControl prompt = new TextPromptControl(ProjectNavigation.renameText);
                     prompt.SetText(state.GetText());
-                    prompt.ApplyBackground(((ControlAdapter)form.MainDiagram).GetControl());
+                    prompt.ApplyBackground(form.MainDiagram.GetControl());
                     prompt.AddCancelHandler((s, args) => p.SetShown(false));
                     prompt.AddOkHandler((s, args) =>
                     {

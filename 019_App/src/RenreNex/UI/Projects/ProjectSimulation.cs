@@ -1231,8 +1231,8 @@ namespace RenreNex.UI.Projects
 			}
 			// The cursor is saved before the wait cursor is shown and is restored in the finally
 			// block, even when CreateJob throws.
-			Cursor prevCursor = ((InputElement)this.form.TopLevelWindow).Cursor;
-			((InputElement)this.form.TopLevelWindow).Cursor = new Cursor(StandardCursorType.Wait);
+			Cursor prevCursor = form.TopLevelWindow.Cursor;
+            form.TopLevelWindow.Cursor = new Cursor(StandardCursorType.Wait);
 			try {
 				return
 					source.CreateJob(
@@ -1240,7 +1240,7 @@ namespace RenreNex.UI.Projects
 						ExecutionMode.Default,
 						projectDirectory);
 			} finally {
-				((InputElement)this.form.TopLevelWindow).Cursor = prevCursor;
+                form.TopLevelWindow.Cursor = prevCursor;
 			}
 		}
 
@@ -1584,7 +1584,7 @@ namespace RenreNex.UI.Projects
 		private void ShowResetPopup(ProjectPopup popup)
 		{
 			YesNoControl yesNoControl = new YesNoControl(resetText);
-			yesNoControl.InheritBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+			yesNoControl.InheritBackground(form.MainDiagram.GetControl());
 			yesNoControl.NoClicked += delegate (object sender, EventArgs args) {
 				popup.SetShown(false);
 			};
@@ -1603,7 +1603,7 @@ namespace RenreNex.UI.Projects
 		private void ShowUnresolvedPopup(ProjectPopup popup)
 		{
 			MessageControl simulationMessage = new MessageControl(simulationUnresolvedText);
-			simulationMessage.ApplyTopLevelBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+			simulationMessage.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 			simulationMessage.Confirmed += delegate(object sender, EventArgs args) {
 				popup.SetShown(false);
 			};
@@ -1623,7 +1623,7 @@ namespace RenreNex.UI.Projects
 			parameterControl.SetRandomGenerator(this.project.SpecsControl.Randomness);
 			parameterControl.SetSeed(FormatInt(this.project.SpecsControl.RandomSeed));
 			parameterControl.SetRunCount(FormatInt(this.project.SimulationQueue.RunCount));
-			parameterControl.ApplyBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+			parameterControl.ApplyBackground(form.MainDiagram.GetControl());
 			parameterControl.AddCancelHandler(delegate(object sender, EventArgs args) {
 				popup.SetShown(false);
 			});
@@ -1648,7 +1648,7 @@ namespace RenreNex.UI.Projects
 				} catch (Exception ex) {
 					this.form.ShowPopupThen(delegate(ProjectPopup errorPopup) {
 						MessageControl errorMessage = new MessageControl(ex.Message);
-						errorMessage.ApplyTopLevelBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+						errorMessage.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 						errorMessage.Confirmed += delegate(object sender2, EventArgs args2) {
 							errorPopup.SetShown(false);
 						};
@@ -1737,7 +1737,7 @@ namespace RenreNex.UI.Projects
 		{
 			this.form.ShowPopupThen(delegate(ProjectPopup popup) {
 				LargeMessageControl message = new LargeMessageControl(text);
-				message.ApplyTopLevelBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+				message.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 				message.Confirmed += delegate(object sender, EventArgs args) {
 					popup.SetShown(false);
 				};
@@ -1756,7 +1756,7 @@ namespace RenreNex.UI.Projects
 		private void ShowExportDonePopup(ProjectPopup popup)
 		{
 			MessageControl doneMessage = new MessageControl(exportApplicationDoneTitle);
-			doneMessage.ApplyTopLevelBackground(((ControlAdapter)this.form.MainDiagram).GetControl());
+			doneMessage.ApplyTopLevelBackground(form.MainDiagram.GetControl());
 			doneMessage.Confirmed += delegate(object sender, EventArgs args) {
 				popup.SetShown(false);
 			};

@@ -730,7 +730,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanZoomIn;
 			setVisible (buttonZoomIn, x);
-			setButtonImage (buttonZoomIn, x ? imageZoomIn : (Image)imageZoomInDisabled);
+			setButtonImage (buttonZoomIn, x ? imageZoomIn : imageZoomInDisabled);
 		}
 
 		/// <summary>
@@ -740,7 +740,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanZoomOut;
 			setVisible (buttonZoomOut, x);
-			setButtonImage (buttonZoomOut, x ? imageZoomOut : (Image)imageZoomOutDisabled);
+			setButtonImage (buttonZoomOut, x ? imageZoomOut : imageZoomOutDisabled);
 		}
 
 		/// <summary>
@@ -750,7 +750,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanPrint;
 			setVisible (buttonPrint, x);
-			setButtonImage (buttonPrint, x ? imagePrint : (Image)imagePrintDisabled);
+			setButtonImage (buttonPrint, x ? imagePrint : imagePrintDisabled);
 		}
 
 		/// <summary>
@@ -764,7 +764,7 @@ namespace RenreNex.UI.Projects
 			// expression.
 			bool x = editor.CanUndo && !controlAdapter.IsUndoBlocked && form.FirstCommand.CanExecute (null);
 			setVisible (buttonUndo, x);
-			setButtonImage (buttonUndo, x ? imageUndo : (Image)imageUndoDisabled);
+			setButtonImage (buttonUndo, x ? imageUndo : imageUndoDisabled);
 		}
 
 		/// <summary>
@@ -775,7 +775,7 @@ namespace RenreNex.UI.Projects
 			// Redo mirrors undo, using the form's second command and the adapter's redo block.
 			bool x = editor.CanRedo && !controlAdapter.IsRedoBlocked && form.SecondCommand.CanExecute (null);
 			setVisible (buttonRedo, x);
-			setButtonImage (buttonRedo, x ? imageRedo : (Image)imageRedoDisabled);
+			setButtonImage (buttonRedo, x ? imageRedo : imageRedoDisabled);
 		}
 
 		/// <summary>
@@ -785,7 +785,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = editor.CanSaveAll;
 			setVisible (buttonSaveAll, x);
-			setButtonImage (buttonSaveAll, x ? imageSaveAll : (Image)imageSaveAllDisabled);
+			setButtonImage (buttonSaveAll, x ? imageSaveAll : imageSaveAllDisabled);
 		}
 
 		/// <summary>
@@ -795,7 +795,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanCut;
 			setVisible (buttonCut, x);
-			setButtonImage (buttonCut, x ? imageCut : (Image)imageCutDisabled);
+			setButtonImage (buttonCut, x ? imageCut : imageCutDisabled);
 		}
 
 		/// <summary>
@@ -805,7 +805,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanCopy;
 			setVisible (buttonCopy, x);
-			setButtonImage (buttonCopy, x ? imageCopy : (Image)imageCopyDisabled);
+			setButtonImage (buttonCopy, x ? imageCopy : imageCopyDisabled);
 		}
 
 		/// <summary>
@@ -815,7 +815,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanPaste;
 			setVisible (buttonPaste, x);
-			setButtonImage (buttonPaste, x ? imagePaste : (Image)imagePasteDisabled);
+			setButtonImage (buttonPaste, x ? imagePaste : imagePasteDisabled);
 		}
 
 		/// <summary>
@@ -825,7 +825,7 @@ namespace RenreNex.UI.Projects
 		{
 			bool x = controlAdapter.CanDelete;
 			setVisible (buttonDelete, x);
-			setButtonImage (buttonDelete, x ? imageDelete : (Image)imageDeleteDisabled);
+			setButtonImage (buttonDelete, x ? imageDelete : imageDeleteDisabled);
 		}
 
 		/// <summary>
@@ -872,9 +872,9 @@ namespace RenreNex.UI.Projects
 			bool x = (controls.ActiveControl == null) && !simulation.IsResetAllowed;
 			bool y = simulation.IsResetAllowed;
 			setVisible (buttonStart, x);
-			setButtonImage (buttonStart, x ? imageStart : (Image)imageStartDisabled);
+			setButtonImage (buttonStart, x ? imageStart : imageStartDisabled);
 			setVisible (buttonStop, y);
-			setButtonImage (buttonStop, y ? imageStop : (Image)imageStopDisabled);
+			setButtonImage (buttonStop, y ? imageStop : imageStopDisabled);
 		}
 
 		/// <summary>
@@ -890,11 +890,11 @@ namespace RenreNex.UI.Projects
 			bool w = x;
 
 			setVisible (buttonStart, y);
-			setButtonImage (buttonStart, y ? imageStart : (Image)imageStartDisabled);
+			setButtonImage (buttonStart, y ? imageStart : imageStartDisabled);
 			setVisible (buttonNew, z);
-			setButtonImage (buttonNew, z ? imageNew : (Image)imageNewDisabled);
+			setButtonImage (buttonNew, z ? imageNew : imageNewDisabled);
 			setVisible (buttonOpen, w);
-			setButtonImage (buttonOpen, w ? imageOpen : (Image)imageOpenDisabled);
+			setButtonImage (buttonOpen, w ? imageOpen : imageOpenDisabled);
 
 			// This call recomputes Start using the same rule as above and refreshes Stop. Running
 			// it after the local updates lets Stop follow the current run state too.
