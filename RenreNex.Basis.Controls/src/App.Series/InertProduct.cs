@@ -7,7 +7,7 @@ namespace App.Series
     /// </summary>
     public class InertProduct : ShapeElement
     {
-        protected override bool k()
+        protected override bool GetDefaultBordered()
         {
             return false;
         }

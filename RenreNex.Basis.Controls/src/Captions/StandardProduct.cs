@@ -17,17 +17,17 @@ namespace Captions
             return Margin.Rectangle;
         }
 
-        protected override bool k()
+        protected override bool GetDefaultBordered()
         {
             return true;
         }
 
-        protected override int L()
+        protected override int GetDefaultBorderWidth()
         {
             return 2;
         }
 
-        protected override bool m()
+        protected override bool GetDefaultFilled()
         {
             return true;
         }

@@ -119,7 +119,7 @@ namespace Flows
         /// </summary>
         private void B(XmlWriter writer)
         {
-            if (bordered != k() || borderWidth != L())
+            if (bordered != GetDefaultBordered() || borderWidth != GetDefaultBorderWidth())
             {
                 writer.WriteStartElement("border");
                 writer.WriteElementString("visible", XmlConvert.ToString(bordered));
@@ -133,7 +133,7 @@ namespace Flows
         /// </summary>
         private void b(XmlWriter writer)
         {
-            if (filled != m())
+            if (filled != GetDefaultFilled())
             {
                 writer.WriteStartElement("fill");
                 writer.WriteElementString("visible", XmlConvert.ToString(filled));

@@ -135,17 +135,17 @@ namespace Flows
 			return global::Model.Margin.A;
 		}
 
-		protected virtual bool k()
+		protected virtual bool GetDefaultBordered()
 		{
 			return false;
 		}
 
-		protected virtual int L()
+		protected virtual int GetDefaultBorderWidth()
 		{
 			return 1;
 		}
 
-		protected virtual bool m()
+		protected virtual bool GetDefaultFilled()
 		{
 			return false;
 		}
@@ -156,11 +156,11 @@ namespace Flows
 		public ShapeElement()
 		{
 			this.shape = this.GetDefaultShape();
-			this.bordered = this.k();
-			this.borderWidth = this.L();
+			this.bordered = this.GetDefaultBordered();
+			this.borderWidth = this.GetDefaultBorderWidth();
 			this.cie = this.l();
 			this.cif = this.M();
-			this.filled = this.m();
+			this.filled = this.GetDefaultFilled();
 			this.cih = this.N();
 			this.cii = this.r();
 		}
@@ -230,11 +230,11 @@ namespace Flows
 		{
 			base.Reset();
 			this.shape = this.GetDefaultShape();
-			this.bordered = this.k();
-			this.borderWidth = this.L();
+			this.bordered = this.GetDefaultBordered();
+			this.borderWidth = this.GetDefaultBorderWidth();
 			this.cie = this.l();
 			this.cif = this.M();
-			this.filled = this.m();
+			this.filled = this.GetDefaultFilled();
 			this.cih = this.N();
 			this.cii = this.r();
 		}
