@@ -9,7 +9,7 @@ namespace Flows
             /// </summary>
             protected static void WriteItem(LabelElement label, object value)
             {
-                label.A((string)value);
+                label.SetTitle((string)value);
             }
         }
 

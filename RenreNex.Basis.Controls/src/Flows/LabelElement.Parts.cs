@@ -22,7 +22,7 @@ namespace Flows
         /// <summary>
         /// Gets the default title of the label.
         /// </summary>
-        protected virtual string m()
+        protected virtual string GetDefaultTitle()
         {
             return null;
         }
@@ -30,7 +30,7 @@ namespace Flows
         /// <summary>
         /// Gets the default secondary value of the label.
         /// </summary>
-        protected virtual int J()
+        protected virtual int GetDefaultSecondary()
         {
             return 0;
         }
@@ -38,7 +38,7 @@ namespace Flows
         /// <summary>
         /// Gets the default flag of the label.
         /// </summary>
-        protected virtual bool j()
+        protected virtual bool GetDefaultTertiary()
         {
             return false;
         }
@@ -46,7 +46,7 @@ namespace Flows
         /// <summary>
         /// Gets the title of the label.
         /// </summary>
-        public string A()
+        public string GetTitle()
         {
             return cfy;
         }
@@ -54,7 +54,7 @@ namespace Flows
         /// <summary>
         /// Gets the secondary value of the label.
         /// </summary>
-        public int K()
+        public int GetSecondary()
         {
             return cfz;
         }
@@ -62,7 +62,7 @@ namespace Flows
         /// <summary>
         /// Gets the flag of the label.
         /// </summary>
-        public bool k()
+        public bool GetTertiary()
         {
             return cga;
         }
@@ -91,7 +91,7 @@ namespace Flows
         /// <summary>
         /// Sets the title of the label.
         /// </summary>
-        public void A(string value)
+        public void SetTitle(string value)
         {
             if (!Object.Equals(cfy, value))
             {
@@ -104,7 +104,7 @@ namespace Flows
         /// <summary>
         /// Sets the secondary value of the label.
         /// </summary>
-        public void A(int value)
+        public void SetSecondary(int value)
         {
             if (cfz != value)
             {
@@ -117,7 +117,7 @@ namespace Flows
         /// <summary>
         /// Sets the flag of the label.
         /// </summary>
-        public void A(bool value)
+        public void SetTertiary(bool value)
         {
             if (cga != value)
             {

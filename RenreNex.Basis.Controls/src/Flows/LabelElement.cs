@@ -110,12 +110,12 @@ namespace Flows
 
 		public bool IsSecondaryDefault()
 		{
-			return global::System.Object.Equals(this.cfz, this.J());
+			return global::System.Object.Equals(this.cfz, this.GetDefaultSecondary());
 		}
 
 		public bool IsTertiaryDefault()
 		{
-			return global::System.Object.Equals(this.cga, this.j());
+			return global::System.Object.Equals(this.cga, this.GetDefaultTertiary());
 		}
 
 		protected virtual string GetDefaultText()
@@ -210,9 +210,9 @@ namespace Flows
 		public LabelElement()
 		{
 			this.text = this.GetDefaultText();
-			this.cfy = this.m();
-			this.cfz = this.J();
-			this.cga = this.j();
+			this.cfy = this.GetDefaultTitle();
+			this.cfz = this.GetDefaultSecondary();
+			this.cga = this.GetDefaultTertiary();
 			this.style = this.GetDefaultStyle();
 		}
 
@@ -224,9 +224,9 @@ namespace Flows
 		{
 			base.Reset();
 			this.text = this.GetDefaultText();
-			this.cfy = this.m();
-			this.cfz = this.J();
-			this.cga = this.j();
+			this.cfy = this.GetDefaultTitle();
+			this.cfz = this.GetDefaultSecondary();
+			this.cga = this.GetDefaultTertiary();
 			this.style = this.GetDefaultStyle();
 		}
 

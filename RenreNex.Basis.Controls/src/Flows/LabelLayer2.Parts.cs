@@ -7,7 +7,7 @@ namespace Flows
         /// </summary>
         public override object GetItem()
         {
-            return HasListeners().A();
+            return HasListeners().GetTitle();
         }
 
         /// <summary>

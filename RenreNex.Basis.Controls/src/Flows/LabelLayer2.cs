@@ -22,13 +22,13 @@ namespace Flows
 					base.DispatchChange(new global::Flows.LabelLayer2.TextChange(this.HasListeners().GetText(), this));
 					return;
 				case global::Model.Sizing.a:
-					base.DispatchChange(new global::Flows.LabelLayer2.SecondaryTextChange(this.HasListeners().K(), this));
+					base.DispatchChange(new global::Flows.LabelLayer2.SecondaryTextChange(this.HasListeners().GetSecondary(), this));
 					return;
 				case global::Model.Sizing.B:
-					base.DispatchChange(new global::Flows.LabelLayer2.TitleChange(this.HasListeners().A(), this));
+					base.DispatchChange(new global::Flows.LabelLayer2.TitleChange(this.HasListeners().GetTitle(), this));
 					return;
 				case global::Model.Sizing.b:
-					base.DispatchChange(new global::Flows.LabelLayer2.FlagChange(this.HasListeners().k(), this));
+					base.DispatchChange(new global::Flows.LabelLayer2.FlagChange(this.HasListeners().GetTertiary(), this));
 					return;
 				case global::Model.Sizing.C:
 					base.DispatchChange(new global::Flows.LabelLayer2.StyleChange(this.HasListeners().GetStyle2(), this));
@@ -52,13 +52,13 @@ namespace Flows
 					base.DispatchChange(new global::Flows.LabelLayer2.TextChange(this, this.HasListeners().GetText()));
 					return;
 				case global::Model.Sizing.a:
-					base.DispatchChange(new global::Flows.LabelLayer2.SecondaryTextChange(this, this.HasListeners().K()));
+					base.DispatchChange(new global::Flows.LabelLayer2.SecondaryTextChange(this, this.HasListeners().GetSecondary()));
 					return;
 				case global::Model.Sizing.B:
-					base.DispatchChange(new global::Flows.LabelLayer2.TitleChange(this, this.HasListeners().A()));
+					base.DispatchChange(new global::Flows.LabelLayer2.TitleChange(this, this.HasListeners().GetTitle()));
 					return;
 				case global::Model.Sizing.b:
-					base.DispatchChange(new global::Flows.LabelLayer2.FlagChange(this, this.HasListeners().k()));
+					base.DispatchChange(new global::Flows.LabelLayer2.FlagChange(this, this.HasListeners().GetTertiary()));
 					return;
 				case global::Model.Sizing.C:
 					base.DispatchChange(new global::Flows.LabelLayer2.StyleChange(this, this.HasListeners().GetStyle2()));
@@ -171,7 +171,7 @@ namespace Flows
 				if (this.hasBefore)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.cgr);
+					this.layer.HasListeners().SetSecondary(this.cgr);
 					this.layer.suppressed = false;
 				}
 			}
@@ -182,7 +182,7 @@ namespace Flows
 				if (this.hasAfter)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.cgs);
+					this.layer.HasListeners().SetSecondary(this.cgs);
 					this.layer.suppressed = false;
 				}
 			}
@@ -219,7 +219,7 @@ namespace Flows
 				if (this.cgu != null)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.cgu);
+					this.layer.HasListeners().SetTitle(this.cgu);
 					this.layer.suppressed = false;
 				}
 			}
@@ -230,7 +230,7 @@ namespace Flows
 				if (this.a != null)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.a);
+					this.layer.HasListeners().SetTitle(this.a);
 					this.layer.suppressed = false;
 				}
 			}
@@ -268,7 +268,7 @@ namespace Flows
 				if (this.hasBefore)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.cgx);
+					this.layer.HasListeners().SetTertiary(this.cgx);
 					this.layer.suppressed = false;
 				}
 			}
@@ -279,7 +279,7 @@ namespace Flows
 				if (this.hasAfter)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().A(this.cgy);
+					this.layer.HasListeners().SetTertiary(this.cgy);
 					this.layer.suppressed = false;
 				}
 			}
