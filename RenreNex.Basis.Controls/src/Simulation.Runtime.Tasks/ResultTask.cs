@@ -83,9 +83,9 @@ namespace Simulation.Runtime.Tasks
 
 		public abstract global::Simulation.Runtime.Tasks.IRunResultSink GetSink();
 
-		public abstract void A(global::Simulation.Runtime.Tasks.TaskItem item);
+		public abstract void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item);
 
-		public abstract void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count);
+		public abstract void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count);
 
 		public abstract void EnqueueAfter(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count, Int64 offset);
 
@@ -149,7 +149,7 @@ namespace Simulation.Runtime.Tasks
 			this.Stop();
 		}
 
-		internal void A(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
+		internal void OnAttached(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
 		{
 			EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> handler = this.Attached;
 			if (handler != null)
@@ -158,7 +158,7 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		internal void a(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
+		internal void OnDetached(global::Simulation.Runtime.Tasks.TaskItemEventArgs args)
 		{
 			this.Cancel();
 			EventHandler<global::Simulation.Runtime.Tasks.TaskItemEventArgs> handler = this.Detached;
@@ -168,7 +168,7 @@ namespace Simulation.Runtime.Tasks
 			}
 		}
 
-		internal void A(global::Simulation.Runtime.Tasks.TaskFailedEventArgs args)
+		internal void OnFailed(global::Simulation.Runtime.Tasks.TaskFailedEventArgs args)
 		{
 			EventHandler<global::Simulation.Runtime.Tasks.TaskFailedEventArgs> handler = this.Failed;
 			if (handler != null)
@@ -181,7 +181,7 @@ namespace Simulation.Runtime.Tasks
 		/// Step through the items in the context, one a call; an error stops the steps and is
 		/// reported.
 		/// </summary>
-		protected void A<T0>(IEnumerator<T0> items)
+		protected void StepThrough<T0>(IEnumerator<T0> items)
 		{
 			this.context.A(() =>
 			{
@@ -193,12 +193,12 @@ namespace Simulation.Runtime.Tasks
 				catch (Exception e)
 				{
 					items.Dispose();
-					this.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(e));
+					this.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(e));
 					return;
 				}
 				if (more)
 				{
-					this.A<T0>(items);
+					this.StepThrough<T0>(items);
 				}
 				else
 				{
@@ -212,7 +212,7 @@ namespace Simulation.Runtime.Tasks
 		/// made in the background, each result set goes to the sink and all of them to the item's
 		/// source; then the task stops in the context.
 		/// </summary>
-		protected void n()
+		protected void StartCurrentItem()
 		{
 			global::Simulation.Runtime.Tasks.TaskItem item = this.GetCurrent();
 			if (item == null || this.work != null)
@@ -235,7 +235,7 @@ namespace Simulation.Runtime.Tasks
 				}
 				if (run.IsFaulted)
 				{
-					this.context.A(() => this.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(run.Exception.GetBaseException())));
+					this.context.A(() => this.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(run.Exception.GetBaseException())));
 					return;
 				}
 				source.Complete(collector.Results);

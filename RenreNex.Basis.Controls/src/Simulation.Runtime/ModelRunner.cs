@@ -85,11 +85,11 @@ namespace Simulation.Runtime
 			return sink;
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.TaskItem item)
+		public override void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
+		public override void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
 		{
 		}
 
@@ -103,10 +103,10 @@ namespace Simulation.Runtime
 			base.SetFinished(false);
 			base.SetRunning(true);
 			this.Attach(item);
-			// n() runs under syncRoot, so concurrent enqueues on this task are serialised.
+			// StartCurrentItem() runs under syncRoot, so concurrent enqueues on this task are serialised.
 			lock(syncRoot)
 			{
-				n();
+				StartCurrentItem();
 			}
 		}
 
@@ -189,7 +189,7 @@ namespace Simulation.Runtime
 			if (current==null)
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
-                this.A(f);
+                this.OnAttached(f);
 			}
 		}
 		
@@ -201,13 +201,13 @@ namespace Simulation.Runtime
 			if ((current!=null))
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
-                this.a(item);
+                this.OnDetached(item);
 			}
 		}
 
 		void Enumerate<T>(IEnumerable<T> items)
 		{
-			this.A<T>(items.GetEnumerator());
+			this.StepThrough<T>(items.GetEnumerator());
 		}
 
 		/// <summary>
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-                owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                owner.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-                context.owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                context.owner.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}
