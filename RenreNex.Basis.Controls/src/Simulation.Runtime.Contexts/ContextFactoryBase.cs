@@ -15,7 +15,7 @@ namespace Simulation.Runtime.Contexts
 			this.source = source;
 		}
 
-		public override global::Simulation.Runtime.Events.IDefinitionSource A()
+		public override global::Simulation.Runtime.Events.IDefinitionSource GetDefinitionSource()
 		{
 			return this.source;
 		}

@@ -14,9 +14,9 @@ namespace Simulation.Runtime.Contexts
 			this.experiment = experiment;
 		}
 
-		public override global::Simulation.Runtime.Events.IDefinitionSource A()
+		public override global::Simulation.Runtime.Events.IDefinitionSource GetDefinitionSource()
 		{
-			return this.factory.A();
+			return this.factory.GetDefinitionSource();
 		}
 
 		/// <summary>

@@ -10,12 +10,12 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Return what gives the model definition.
 		/// </summary>
-		public abstract global::Simulation.Runtime.Events.IDefinitionSource A();
+		public abstract global::Simulation.Runtime.Events.IDefinitionSource GetDefinitionSource();
 
 		/// <summary>
 		/// Return the binding or null.
 		/// </summary>
-		public global::Simulation.Runtime.Tasks.ResultBinding M()
+		public global::Simulation.Runtime.Tasks.ResultBinding GetBinding()
 		{
 			return this.binding;
 		}
@@ -23,7 +23,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Replace the binding; the old one is released and the new one initialized.
 		/// </summary>
-		public void A(global::Simulation.Runtime.Tasks.ResultBinding value)
+		public void SetBinding(global::Simulation.Runtime.Tasks.ResultBinding value)
 		{
 			if (this.binding != value)
 			{

@@ -39,7 +39,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			if ((base.M()==null)) base.A(new SimulationBinding(this));
+			if ((base.GetBinding()==null)) base.SetBinding(new SimulationBinding(this));
 		}
 	}
 
@@ -362,13 +362,13 @@ namespace Simulation.Runtime
 		{
 			if ((base.Owner() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
-				return base.Owner().A().G().a().b();
+				return base.Owner().GetDefinitionSource().G().a().b();
 			}
 			else
 			{
 				if ((base.Owner() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.Owner().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
+					return base.Owner().GetDefinitionSource().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
 				}
 				else
 				{
@@ -710,7 +710,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			if ((base.M()==null)) base.A(new SimulationBinding(this));
+			if ((base.GetBinding()==null)) base.SetBinding(new SimulationBinding(this));
 		}
 	}
 }
