@@ -23,7 +23,7 @@ namespace Simulation.Runtime.Tasks
 		/// <summary>
 		/// Run the action in the context.
 		/// </summary>
-		public virtual void A(Action action)
+		public virtual void Post(Action action)
 		{
 			if (this.sync != null)
 			{

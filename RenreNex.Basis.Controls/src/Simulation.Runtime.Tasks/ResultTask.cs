@@ -183,7 +183,7 @@ namespace Simulation.Runtime.Tasks
 		/// </summary>
 		protected void StepThrough<T0>(IEnumerator<T0> items)
 		{
-			this.context.A(() =>
+			this.context.Post(() =>
 			{
 				bool more;
 				try
@@ -235,11 +235,11 @@ namespace Simulation.Runtime.Tasks
 				}
 				if (run.IsFaulted)
 				{
-					this.context.A(() => this.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(run.Exception.GetBaseException())));
+					this.context.Post(() => this.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(run.Exception.GetBaseException())));
 					return;
 				}
 				source.Complete(collector.Results);
-				this.context.A(() =>
+				this.context.Post(() =>
 				{
 					if (this.work == cancellation)
 					{

@@ -216,7 +216,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		Unit ScheduleFinish(Unit unit)
 		{
-			base.Context().A(new Action(RunFinish));
+			base.Context().Post(new Action(RunFinish));
 			
 			return unit;
 		}
