@@ -149,7 +149,7 @@ namespace App.Contracts
                     FSharpOption<ConnectorDragging.Context> someEdge = edge;
                     ConnectorDragging.Context context = someEdge.Value;
                     ConnectorDragging.Cursor cursor = someVertex.Value;
-                    ConnectorDragging.Tag tag = context.e();
+                    ConnectorDragging.Tag tag = context.GetTag();
                     tag.a(cursor);
                     cursor.a(tag);
                 }
@@ -169,7 +169,7 @@ namespace App.Contracts
         internal bool TryPair(ConnectorDragging.Cursor cursor, ConnectorDragging.Context context)
         {
             Matcher<T0> self = this;
-            if (cursor.A(context.e()) && context.e().A(cursor))
+            if (cursor.A(context.GetTag()) && context.GetTag().A(cursor))
             {
                 self.pendingVertex = FSharpOption<ConnectorDragging.Cursor>.Some(cursor);
                 self.pendingEdge = FSharpOption<ConnectorDragging.Context>.Some(context);

@@ -5,6 +5,6 @@ namespace ConnectorDragging
     /// </summary>
     public interface Context
     {
-        Tag e();
+        Tag GetTag();
     }
 }

@@ -504,7 +504,7 @@ namespace XmlParsing {
         if (context == null) {
           continue;
         }
-        Tag tag = context.e();
+        Tag tag = context.GetTag();
         App.Contracts.XmlElement element = (object)tag as App.Contracts.XmlElement;
         // Only element tags go through the owner check. Any other tag goes straight to the
         // matcher.
