@@ -150,8 +150,8 @@ namespace App.Contracts
                     ConnectorDragging.Context context = someEdge.Value;
                     ConnectorDragging.Cursor cursor = someVertex.Value;
                     ConnectorDragging.Tag tag = context.GetTag();
-                    tag.a(cursor);
-                    cursor.a(tag);
+                    tag.Link(cursor);
+                    cursor.Link(tag);
                 }
             }
             // Cleared whether or not a link was made, so a lone pending vertex or edge is dropped
@@ -169,7 +169,7 @@ namespace App.Contracts
         internal bool TryPair(ConnectorDragging.Cursor cursor, ConnectorDragging.Context context)
         {
             Matcher<T0> self = this;
-            if (cursor.A(context.GetTag()) && context.GetTag().A(cursor))
+            if (cursor.Accepts(context.GetTag()) && context.GetTag().Accepts(cursor))
             {
                 self.pendingVertex = FSharpOption<ConnectorDragging.Cursor>.Some(cursor);
                 self.pendingEdge = FSharpOption<ConnectorDragging.Context>.Some(context);

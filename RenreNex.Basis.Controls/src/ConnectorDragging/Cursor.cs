@@ -10,9 +10,9 @@ namespace ConnectorDragging
     {
         App.Contracts.Matcher A();
 
-        bool A(Tag tag);
+        bool Accepts(Tag tag);
 
-        void a(Tag tag);
+        void Link(Tag tag);
 
         void A(EventHandler<EventArgs> handler);
 

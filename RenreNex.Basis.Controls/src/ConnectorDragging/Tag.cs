@@ -5,8 +5,8 @@ namespace ConnectorDragging
     /// </summary>
     public interface Tag
     {
-        bool A(Cursor cursor);
+        bool Accepts(Cursor cursor);
 
-        void a(Cursor cursor);
+        void Link(Cursor cursor);
     }
 }
