@@ -26,7 +26,7 @@ namespace Documents
     /// <summary>
     /// Adds a handler of the layout changes.
     /// </summary>
-    public void A(EventHandler<EventArgs> handler)
+    public void AddLayoutHandler(EventHandler<EventArgs> handler)
     {
       this.layoutEvent.Publish.AddHandler(handler);
     }
@@ -34,7 +34,7 @@ namespace Documents
     /// <summary>
     /// Removes a handler of the layout changes.
     /// </summary>
-    public void a(EventHandler<EventArgs> handler)
+    public void RemoveLayoutHandler(EventHandler<EventArgs> handler)
     {
       this.layoutEvent.Publish.RemoveHandler(handler);
     }
@@ -42,7 +42,7 @@ namespace Documents
     /// <summary>
     /// Adds a handler of the changes of the entries.
     /// </summary>
-    public void C(EventHandler<EventArgs> handler)
+    public void AddItemsHandler(EventHandler<EventArgs> handler)
     {
       this.itemsEvent.Publish.AddHandler(handler);
     }
@@ -50,7 +50,7 @@ namespace Documents
     /// <summary>
     /// Removes a handler of the changes of the entries.
     /// </summary>
-    public void c(EventHandler<EventArgs> handler)
+    public void RemoveItemsHandler(EventHandler<EventArgs> handler)
     {
       this.itemsEvent.Publish.RemoveHandler(handler);
     }

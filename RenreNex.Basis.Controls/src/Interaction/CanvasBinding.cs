@@ -63,7 +63,7 @@ namespace Interaction
             public override global::Microsoft.FSharp.Core.Unit Invoke(
                 global::System.EventHandler<global::System.EventArgs> handler)
             {
-                this.Target.A(handler);
+                this.Target.AddLayoutHandler(handler);
                 // F# represents Unit as null, so returning null is the unit result and not a
                 // missing value.
                 return null;
@@ -89,7 +89,7 @@ namespace Interaction
             public override global::Microsoft.FSharp.Core.Unit Invoke(
                 global::System.EventHandler<global::System.EventArgs> handler)
             {
-                this.Target.a(handler);
+                this.Target.RemoveLayoutHandler(handler);
                 return null;
             }
         }
@@ -192,7 +192,7 @@ namespace Interaction
             public override global::Microsoft.FSharp.Core.Unit Invoke(
                 global::System.EventHandler<global::System.EventArgs> handler)
             {
-                this.Target.C(handler);
+                this.Target.AddItemsHandler(handler);
                 return null;
             }
         }
@@ -211,7 +211,7 @@ namespace Interaction
             public override global::Microsoft.FSharp.Core.Unit Invoke(
                 global::System.EventHandler<global::System.EventArgs> handler)
             {
-                this.Target.c(handler);
+                this.Target.RemoveItemsHandler(handler);
                 return null;
             }
         }

@@ -55,13 +55,13 @@ namespace Interaction
     {
       if (this.document != null)
         {
-          this.document.Value.c(this.itemsHandler);
+          this.document.Value.RemoveItemsHandler(this.itemsHandler);
         }
 
       this.document = value;
       if (value != null)
         {
-          value.Value.C(this.itemsHandler);
+          value.Value.AddItemsHandler(this.itemsHandler);
         }
 
       this.Synchronize();

@@ -26,7 +26,7 @@ namespace Trackers
       if (this.itemsHandler == null)
         {
           this.itemsHandler = (sender, e) => this.document.SetModified(true);
-          this.document.C(this.itemsHandler);
+          this.document.AddItemsHandler(this.itemsHandler);
         }
     }
 
@@ -38,7 +38,7 @@ namespace Trackers
       if (this.layoutHandler == null)
         {
           this.layoutHandler = (sender, e) => this.document.SetModified(true);
-          this.document.A(this.layoutHandler);
+          this.document.AddLayoutHandler(this.layoutHandler);
         }
     }
 
@@ -49,7 +49,7 @@ namespace Trackers
     {
       if (this.itemsHandler != null)
         {
-          this.document.c(this.itemsHandler);
+          this.document.RemoveItemsHandler(this.itemsHandler);
           this.itemsHandler = null;
         }
     }
@@ -61,7 +61,7 @@ namespace Trackers
     {
       if (this.layoutHandler != null)
         {
-          this.document.a(this.layoutHandler);
+          this.document.RemoveLayoutHandler(this.layoutHandler);
           this.layoutHandler = null;
         }
     }
