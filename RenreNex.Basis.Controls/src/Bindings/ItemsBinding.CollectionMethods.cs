@@ -40,8 +40,8 @@ namespace Bindings
                 }
                 // The old item is detached before the new one is attached and stored, so jp never
                 // sees both at once for this slot.
-                this.jp.a(oldValue);
-                this.jp.A(node);
+                this.jp.Detach(oldValue);
+                this.jp.Attach(node);
                 this.jq[index] = node;
                 // Each item must be castable to L; an item of another type throws here, after the
                 // backing list has already changed.
@@ -50,14 +50,14 @@ namespace Bindings
 
             public override void Add(global::ItemLists.ListItem node)
             {
-                this.jp.A(node);
+                this.jp.Attach(node);
                 this.jq.Add(node);
                 this.jp.it.Items.Add(((global::Models.ITabItem)node).A());
             }
 
             public override void InsertItem(int index, global::ItemLists.ListItem node)
             {
-                this.jp.A(node);
+                this.jp.Attach(node);
                 this.jq.Insert(index, node);
                 this.jp.it.Items.Insert(index, ((global::Models.ITabItem)node).A());
             }
@@ -78,7 +78,7 @@ namespace Bindings
             public override void RemoveItemAt(int index)
             {
                 global::ItemLists.ListItem node = this.jq[index];
-                this.jp.a(node);
+                this.jp.Detach(node);
                 this.jq.RemoveAt(index);
                 this.jp.it.Items.RemoveAt(index);
             }
@@ -89,7 +89,7 @@ namespace Bindings
                 // still see the full collection.
                 foreach (global::ItemLists.ListItem node in this.jq)
                 {
-                    this.jp.a(node);
+                    this.jp.Detach(node);
                 }
                 this.jq.Clear();
                 this.jp.it.Items.Clear();

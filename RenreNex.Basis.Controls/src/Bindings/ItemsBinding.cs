@@ -135,7 +135,7 @@ namespace Bindings
 				}
 				// The presenter receives Some(item) for a selected tab and None when the selection
 				// is cleared, so it can tell "nothing selected" apart from a real item.
-				presenter.A(selected);
+				presenter.SetSelected(selected);
 				return null;
 			}
 		}

@@ -42,7 +42,7 @@ namespace ItemLists
 		/// <summary>
 		/// Sets the selected item, or None.
 		/// </summary>
-		public void A(FSharpOption<ListItem> selected)
+		public void SetSelected(FSharpOption<ListItem> selected)
 		{
 			if (!Equals(this.jm.contents, selected))
 			{
@@ -54,18 +54,18 @@ namespace ItemLists
 		/// <summary>
 		/// Attaches an item that joins the list.
 		/// </summary>
-		public void A(ListItem item)
+		public void Attach(ListItem item)
 		{
 		}
 
 		/// <summary>
 		/// Detaches an item that leaves the list; a detached selected item is no longer selected.
 		/// </summary>
-		public void a(ListItem item)
+		public void Detach(ListItem item)
 		{
 			if (this.jm.contents != null && Equals(this.jm.contents.Value, item))
 			{
-				this.A((FSharpOption<ListItem>)null);
+				this.SetSelected((FSharpOption<ListItem>)null);
 			}
 		}
 	}
