@@ -23,12 +23,12 @@ namespace Printing {
         }
         internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             var block = (PrintedItems.PrintedChart)item;
-            block.bK().A(this.Layout);
-            block.bK().A(this.Margin);
-            block.bK().A(this.Header);
-            block.bK().a(this.Theme);
-            block.bK().A(true);
-            block.bK().a(true);
+            block.bK().SetLayout(this.Layout);
+            block.bK().SetMargin(this.Margin);
+            block.bK().SetHeader(this.Header);
+            block.bK().SetTheme(this.Theme);
+            block.bK().SetHeaderVisible(true);
+            block.bK().SetThemeApplied(true);
             return block;
         }
     }

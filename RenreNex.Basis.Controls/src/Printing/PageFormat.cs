@@ -20,27 +20,27 @@ namespace Printing {
 
         public bool ThemeApplied { get; private set; }
 
-        public void A(Settings.PageLayout value) {
+        public void SetLayout(Settings.PageLayout value) {
             this.Layout = value;
         }
 
-        public void A(int value) {
+        public void SetMargin(int value) {
             this.Margin = value;
         }
 
-        public void A(PageText value) {
+        public void SetHeader(PageText value) {
             this.Header = value;
         }
 
-        public void a(PageText value) {
+        public void SetTheme(PageText value) {
             this.Theme = value;
         }
 
-        public void A(bool value) {
+        public void SetHeaderVisible(bool value) {
             this.HeaderVisible = value;
         }
 
-        public void a(bool value) {
+        public void SetThemeApplied(bool value) {
             this.ThemeApplied = value;
         }
 
