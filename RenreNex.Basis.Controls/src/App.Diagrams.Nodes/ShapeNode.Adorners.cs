@@ -47,7 +47,7 @@ namespace App.Diagrams.Nodes {
 					return new Polyline {
 						Points = new Points(points),
 						Stroke = Brushes.Black,
-						StrokeThickness = forme.GetShapeLayer().o()
+						StrokeThickness = forme.GetShapeLayer().GetOutlineWidth()
 					};
 				}
 			}

@@ -155,7 +155,7 @@ namespace App.Diagrams.Nodes {
 					// Half the stroke width is applied on every side so the mark sits inside the
 					// outline. For example start 10, right edge 110, stroke 4: left 12, inner
 					// width 110 - 12 - 2 = 96.
-					var width = 0.5 * forme.GetShapeLayer().o();
+					var width = 0.5 * forme.GetShapeLayer().GetOutlineWidth();
 					var left = forme.GetStart() + width;
 					var top = forme.GetPosition() + width;
 					var width2 = forme.GetMinimum() - left - width;
@@ -193,7 +193,7 @@ namespace App.Diagrams.Nodes {
 				/// Создает фигуру уголка по направлению.
 				/// </summary>
 				private static global::Avalonia.Controls.Shapes.Shape CreateChevron(ShapeNode forme) {
-					var width = 0.5 * forme.GetShapeLayer().o();
+					var width = 0.5 * forme.GetShapeLayer().GetOutlineWidth();
 					var left = forme.GetStart() + width;
 					var top = forme.GetPosition() + width;
 					var width2 = forme.GetMinimum() - left - width;

@@ -149,7 +149,7 @@ namespace Modifications
 		/// <summary>
 		/// The width of the outline.
 		/// </summary>
-		public int o()
+		public int GetOutlineWidth()
 		{
 			return GetBorderWidth();
 		}
