@@ -265,7 +265,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-                element.S().StateChanged().AddHandler(eventHostHandler);
+                element.GetNotifier().StateChanged().AddHandler(eventHostHandler);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace App.Bases
 			object obj = item;
 			if (obj is XmlElement element)
 			{
-                element.S().StateChanged().RemoveHandler(eventHostHandler);
+                element.GetNotifier().StateChanged().RemoveHandler(eventHostHandler);
 			}
 		}
 	}

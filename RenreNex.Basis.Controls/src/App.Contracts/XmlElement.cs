@@ -5,6 +5,6 @@ namespace App.Contracts
     /// </summary>
     public interface XmlElement
     {
-        global::App.Contracts.IChangeNotifier S();
+        global::App.Contracts.IChangeNotifier GetNotifier();
     }
 }

@@ -521,7 +521,7 @@ namespace Shapes
 
         // [INTERFACE]
 
-        IChangeNotifier App.Contracts.XmlElement.S()
+        IChangeNotifier App.Contracts.XmlElement.GetNotifier()
         {
             return Notifier();
         }

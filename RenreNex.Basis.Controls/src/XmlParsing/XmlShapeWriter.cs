@@ -509,7 +509,7 @@ namespace XmlParsing {
         // Only element tags go through the owner check. Any other tag goes straight to the
         // matcher.
         if (element != null) {
-          OwnerHandle owner = element.S().Owner();
+          OwnerHandle owner = element.GetNotifier().Owner();
           OwnerHandle expected = OwnerHandle.a;
           // An element whose owner handle differs from OwnerHandle.a under generic equality is
           // skipped, not matched.
