@@ -404,16 +404,16 @@ namespace App.Contexts
             {
                 // The forwarder methods are bound to long-lived forwarder instances, so a new
                 // delegate built later for the same method compares equal and can be removed.
-                nodes.AddAttached(new ItemChangedHandler(addForwarder.A));
-                nodes.AddDetached(new ItemChangedHandler(removeForwarder.A));
+                nodes.AddAttached(new ItemChangedHandler(addForwarder.OnItemAttached));
+                nodes.AddDetached(new ItemChangedHandler(removeForwarder.OnItemDetached));
             }
             else if (model.GetRecords() is IStorageListener listener)
             {
-                listener.AddItemAdded(new ItemAddedHandler(addForwarder.A));
-                listener.AddItemRemoved(new ItemAddedHandler(removeForwarder.A));
+                listener.AddItemAdded(new ItemAddedHandler(addForwarder.OnNodeAdded));
+                listener.AddItemRemoved(new ItemAddedHandler(removeForwarder.OnNodeRemoved));
 
-                listener.AddRecordRemoved(new RecordRemovedHandler(addForwarder.A));
-                listener.AddRecordCleared(new RecordRemovedHandler(removeForwarder.A));
+                listener.AddRecordRemoved(new RecordRemovedHandler(addForwarder.OnBatchAdded));
+                listener.AddRecordCleared(new RecordRemovedHandler(removeForwarder.OnBatchRemoved));
             }
 
             // Handlers are attached before the existing records are wrapped. An empty store skips
@@ -432,16 +432,16 @@ namespace App.Contexts
             // matches the one added because it has the same target and method.
             if (model.GetRecords() is INodeCollection nodes)
             {
-                nodes.RemoveAttached(new ItemChangedHandler(addForwarder.A));
-                nodes.RemoveDetached(new ItemChangedHandler(removeForwarder.A));
+                nodes.RemoveAttached(new ItemChangedHandler(addForwarder.OnItemAttached));
+                nodes.RemoveDetached(new ItemChangedHandler(removeForwarder.OnItemDetached));
             }
             else if (model.GetRecords() is IStorageListener listener)
             {
-                listener.RemoveItemAdded(new ItemAddedHandler(addForwarder.A));
-                listener.RemoveItemRemoved(new ItemAddedHandler(removeForwarder.A));
+                listener.RemoveItemAdded(new ItemAddedHandler(addForwarder.OnNodeAdded));
+                listener.RemoveItemRemoved(new ItemAddedHandler(removeForwarder.OnNodeRemoved));
 
-                listener.RemoveRecordRemoved(new RecordRemovedHandler(addForwarder.A));
-                listener.RemoveRecordCleared(new RecordRemovedHandler(removeForwarder.A));
+                listener.RemoveRecordRemoved(new RecordRemovedHandler(addForwarder.OnBatchAdded));
+                listener.RemoveRecordCleared(new RecordRemovedHandler(removeForwarder.OnBatchRemoved));
             }
 
             // Elements for the records still in the store are detached and unregistered, so the
@@ -1382,19 +1382,19 @@ namespace App.Contexts
                 this.owner = owner;
             }
 
-            public void A(object sender, IndexedItem e)
+            public void OnItemAttached(object sender, IndexedItem e)
             {
                 // The IndexedItem is assumed to be a NodeEventArgs. Any other kind throws
                 // InvalidCastException.
                 owner.AddEntity((IStorageRecord)((NodeEventArgs)e).Node());
             }
 
-            public void A(object sender, NodeEventArgs e)
+            public void OnNodeAdded(object sender, NodeEventArgs e)
             {
                 owner.AddEntity((IStorageRecord)e.Node());
             }
 
-            public void A(object sender, CollectionEventArgs e)
+            public void OnBatchAdded(object sender, CollectionEventArgs e)
             {
                 // A batch from the store is wrapped and registered as one batch, so the batch
                 // handlers fire once for it.
@@ -1414,19 +1414,19 @@ namespace App.Contexts
                 this.owner = owner;
             }
 
-            public void A(object sender, IndexedItem e)
+            public void OnItemDetached(object sender, IndexedItem e)
             {
                 // As in AddForwarder, the IndexedItem must be a NodeEventArgs. A record with no
                 // registered element is ignored.
                 owner.RemoveEntity((IStorageRecord)((NodeEventArgs)e).Node());
             }
 
-            public void A(object sender, NodeEventArgs e)
+            public void OnNodeRemoved(object sender, NodeEventArgs e)
             {
                 owner.RemoveEntity((IStorageRecord)e.Node());
             }
 
-            public void A(object sender, CollectionEventArgs e)
+            public void OnBatchRemoved(object sender, CollectionEventArgs e)
             {
                 // Records in the batch that have no element are left out by ResolveItems, so
                 // only registered elements are passed on to DetachBindingItems.

@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IAddSink
     {
-        void A(object sender, global::Core.NodeEventArgs e);
+        void OnNodeAdded(object sender, global::Core.NodeEventArgs e);
     }
 }

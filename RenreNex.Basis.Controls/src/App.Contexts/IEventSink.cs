@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IEventSink
     {
-        void A(object sender, global::Nodes.IndexedItem e);
+        void OnItemAttached(object sender, global::Nodes.IndexedItem e);
     }
 }

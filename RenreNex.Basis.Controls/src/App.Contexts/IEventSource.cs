@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IEventSource
     {
-        void A(object sender, global::Nodes.IndexedItem e);
+        void OnItemDetached(object sender, global::Nodes.IndexedItem e);
     }
 }

@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IRemoveSink
     {
-        void A(object sender, global::Core.CollectionEventArgs e);
+        void OnBatchAdded(object sender, global::Core.CollectionEventArgs e);
     }
 }

@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IRemoveSinkBase
     {
-        void A(object sender, global::Core.CollectionEventArgs e);
+        void OnBatchRemoved(object sender, global::Core.CollectionEventArgs e);
     }
 }

@@ -5,6 +5,6 @@ namespace App.Contexts
     /// </summary>
     public interface IRemoveSource
     {
-        void A(object sender, global::Core.NodeEventArgs e);
+        void OnNodeRemoved(object sender, global::Core.NodeEventArgs e);
     }
 }
