@@ -70,8 +70,8 @@ namespace Bindings
             /// </summary>
             public override IObservable<Unit> Invoke(global::Documents.Document n)
             {
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = n.aD();
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = n.ad();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = n.RemovedEntryAdded();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = n.RemovedEntryRemoved();
                 return ObservableModule.Map<global::Models.StateChange, Unit>(new StateSubscriber(this.A, n), ObservableModule.Merge<global::Models.StateChange>(p, q));
             }
         }
@@ -106,8 +106,8 @@ namespace Bindings
             /// </summary>
             public override IObservable<Unit> Invoke(global::Documents.Document cc)
             {
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.aF();
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.af();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.SelectionAdded();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.SelectionRemoved();
                 return ObservableModule.Map<global::Models.StateChange, Unit>(new AltStateSubscriber(this.A, cc), ObservableModule.Merge<global::Models.StateChange>(p, q));
             }
         }
@@ -121,10 +121,10 @@ namespace Bindings
             /// </summary>
             public override IObservable<Unit> Invoke(global::Documents.Document cc)
             {
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.aD();
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.ad();
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> r = cc.aF();
-                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> s = cc.af();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> p = cc.RemovedEntryAdded();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> q = cc.RemovedEntryRemoved();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> r = cc.SelectionAdded();
+                IEvent<global::Models.ChangeDelegate, global::Models.StateChange> s = cc.SelectionRemoved();
                 IObservable<global::Models.StateChange> p2 = ObservableModule.Merge<global::Models.StateChange>(p, q);
                 IObservable<global::Models.StateChange> q2 = ObservableModule.Merge<global::Models.StateChange>(r, s);
                 return ObservableModule.Map<global::Models.StateChange, Unit>(new AllEventsSubscriber(this.A, cc), ObservableModule.Merge<global::Models.StateChange>(p2, q2));

@@ -67,7 +67,7 @@ namespace Documents
     /// <summary>
     /// Gets the tracker of the modifications.
     /// </summary>
-    public object aT()
+    public object Tracker()
     {
       return this.tracker;
     }
@@ -80,22 +80,22 @@ namespace Documents
       return this.changes;
     }
 
-    public IEvent<Models.ChangeDelegate, Models.StateChange> aD()
+    public IEvent<Models.ChangeDelegate, Models.StateChange> RemovedEntryAdded()
     {
       return this.removedEntries.addedEvent.Publish;
     }
 
-    public IEvent<Models.ChangeDelegate, Models.StateChange> ad()
+    public IEvent<Models.ChangeDelegate, Models.StateChange> RemovedEntryRemoved()
     {
       return this.removedEntries.removedEvent.Publish;
     }
 
-    public IEvent<Models.ChangeDelegate, Models.StateChange> aF()
+    public IEvent<Models.ChangeDelegate, Models.StateChange> SelectionAdded()
     {
       return this.selection.addedEvent.Publish;
     }
 
-    public IEvent<Models.ChangeDelegate, Models.StateChange> af()
+    public IEvent<Models.ChangeDelegate, Models.StateChange> SelectionRemoved()
     {
       return this.selection.removedEvent.Publish;
     }

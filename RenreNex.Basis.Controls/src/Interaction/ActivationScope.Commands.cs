@@ -136,20 +136,20 @@ namespace Interaction
 
         this.document = current.Value;
         this.handler = (sender, e) => scope.Refresh();
-        this.document.aD().AddHandler(this.handler);
-        this.document.ad().AddHandler(this.handler);
-        this.document.aF().AddHandler(this.handler);
-        this.document.af().AddHandler(this.handler);
+        this.document.RemovedEntryAdded().AddHandler(this.handler);
+        this.document.RemovedEntryRemoved().AddHandler(this.handler);
+        this.document.SelectionAdded().AddHandler(this.handler);
+        this.document.SelectionRemoved().AddHandler(this.handler);
       }
 
       public void Dispose()
       {
         if (this.document != null)
           {
-            this.document.aD().RemoveHandler(this.handler);
-            this.document.ad().RemoveHandler(this.handler);
-            this.document.aF().RemoveHandler(this.handler);
-            this.document.af().RemoveHandler(this.handler);
+            this.document.RemovedEntryAdded().RemoveHandler(this.handler);
+            this.document.RemovedEntryRemoved().RemoveHandler(this.handler);
+            this.document.SelectionAdded().RemoveHandler(this.handler);
+            this.document.SelectionRemoved().RemoveHandler(this.handler);
             this.document = null;
           }
       }

@@ -100,7 +100,7 @@ namespace Interaction
 
           if (document != null)
             {
-              var tracker = document.Value.aT() as Trackers.Tracker;
+              var tracker = document.Value.Tracker() as Trackers.Tracker;
 
               if (tracker != null)
                 {
@@ -127,7 +127,7 @@ namespace Interaction
 
           if (document != null)
             {
-              var tracker = document.Value.aT() as Trackers.Tracker;
+              var tracker = document.Value.Tracker() as Trackers.Tracker;
 
               if (tracker != null)
                 {

@@ -191,14 +191,14 @@ namespace RenreNex.UI.Documents
 		{
 			if (document != null)
 			{
-				document.aF().RemoveHandler(OnSelectionChanged);
-				document.af().RemoveHandler(OnSelectionChanged);
+				document.SelectionAdded().RemoveHandler(OnSelectionChanged);
+				document.SelectionRemoved().RemoveHandler(OnSelectionChanged);
 			}
 			document = GetModel() == null ? null : GetModel().GetDocument();
 			if (document != null)
 			{
-				document.aF().AddHandler(OnSelectionChanged);
-				document.af().AddHandler(OnSelectionChanged);
+				document.SelectionAdded().AddHandler(OnSelectionChanged);
+				document.SelectionRemoved().AddHandler(OnSelectionChanged);
 			}
 			ElementsView.ShowModel(GetModel());
 			base.OnContentChanged(e);
