@@ -46,7 +46,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(cond-", index.ToString(), ")");
 			var builder = new ProcessBuilder(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			// The value is registered among the unit inputs before its computation is assigned;
 			// the returned reference points at this registered value.
@@ -70,7 +70,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(cond-", index.ToString(), ")");
 			var builder = new ProcessBuilder(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			value.SetValue(new App.Translation.o(this.condition, this.trueExpression, this.falseExpression));

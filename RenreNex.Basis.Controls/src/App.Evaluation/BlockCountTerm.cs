@@ -47,7 +47,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(count-block-", index.ToString(), ")");
 			var builder = new TransactScope(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			// The input is kept unevaluated inside BlockCountExpression.

@@ -43,7 +43,7 @@ namespace App.Evaluation
 			global::App.Evaluation.AdvanceBlockTerm.counter = index + 1L;
 			global::ModelGraph.DataUnit valueUnit;
 			long number = index;
-			valueUnit = new global::App.Expressions.TransactScope(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
+			valueUnit = new global::App.Expressions.TransactScope(context, string.Concat(prefix, number.ToString(), ")")).Value().Lookup("(value)");
 			// The new unit is registered as an input of the calling unit before its value is set,
 			// so the dependency exists even if setting the value fails.
 			unit.GetInputs().AddUnit(valueUnit);
@@ -309,7 +309,7 @@ namespace App.Evaluation
 			global::App.Evaluation.AssembleBlockTerm.counter = index + 1L;
 			global::ModelGraph.DataUnit valueUnit;
 			long number = index;
-			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().b("(value)");
+			valueUnit = new global::Models.ValueNode(context, string.Concat(prefix, number.ToString(), ")")).Value().Lookup("(value)");
 			unit.GetInputs().AddUnit(valueUnit);
 			valueUnit.SetValue(new global::App.Translation.AssembleBlock(this.block));
 			return new global::Expressions.MapReference(valueUnit);

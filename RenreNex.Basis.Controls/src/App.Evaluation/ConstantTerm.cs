@@ -75,7 +75,7 @@ namespace App.Evaluation
 			// Post-increment gives names such as "(const-1)" then "(const-2)".
 			var name = string.Concat("(const-", index.ToString(), ")");
 			var builder = new TimerNode(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			// The binding is evaluated through the init unit of the value.

@@ -53,7 +53,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(discrete-", index.ToString(), ")");
 			var builder = new TimerBase(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			// The inner expression is kept unevaluated inside DiscreteOption.

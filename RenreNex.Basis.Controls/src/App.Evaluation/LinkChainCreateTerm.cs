@@ -58,7 +58,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(create-link-chain-", index.ToString(), ")");
 			var builder = new TimerNode(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			// The discipline is passed to the chain construction unchanged.

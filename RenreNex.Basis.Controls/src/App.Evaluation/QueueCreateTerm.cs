@@ -51,7 +51,7 @@ namespace App.Evaluation
 			var index = counter++;
 			var name = string.Concat("(create-queue-", index.ToString(), ")");
 			var builder = new TimerNode(context, name);
-			var value = builder.Value().b("(value)");
+			var value = builder.Value().Lookup("(value)");
 			
 			unit.GetInputs().AddUnit(value);
 			// The queue is built through the init unit of the value.

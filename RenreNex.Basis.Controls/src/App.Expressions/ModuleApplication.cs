@@ -36,15 +36,15 @@ namespace App.Expressions
 		private Expression Apply(DataUnit target)
 		{
 			ChangeNotice entity = new TimerNode(target.GetContext(), "(module-instance-" + (counter++).ToString() + ")");
-			DataUnit moduleUnit = entity.Value().b("(module)");
+			DataUnit moduleUnit = entity.Value().Lookup("(module)");
 			moduleUnit.SetValue((CodeGenerator)this.module);
 			DataUnit[] inputUnits = new DataUnit[this.inputs.Length];
 			for (int i = 0; i < this.inputs.Length; i++)
 			{
-				inputUnits[i] = entity.Value().b("(input-" + i.ToString() + ")");
+				inputUnits[i] = entity.Value().Lookup("(input-" + i.ToString() + ")");
 				inputUnits[i].SetValue((CodeGenerator)this.inputs[i]);
 			}
-			DataUnit valueUnit = entity.Value().b("(value)");
+			DataUnit valueUnit = entity.Value().Lookup("(value)");
 			target.GetInputs().Append(valueUnit);
 			valueUnit.SetValue(new App.Blocks.LookupComponent(moduleUnit, inputUnits));
 			return new MapReference(valueUnit);

@@ -37,7 +37,7 @@ namespace App.Facility
 
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-queue-length-"; name += counter++;
-            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);
@@ -88,7 +88,7 @@ namespace App.Facility
 
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-"; name += counter++;
-            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);

@@ -43,10 +43,10 @@ namespace App.Facility {
 			entity = new TimerNode(context, string.Concat(prefix, id.ToString(), ")"));
 			delay = new ResultNode(target.GetContext(), string.Concat(entity.FullPath(), ".(delay)"));
 			ListNode singular = new ListNode(target.GetContext(), string.Concat(entity.FullPath(), ".(singular)"));
-			valueUnit = entity.Value().b("(value)");
-			diffUnit = delay.Value().b("(diff)");
-			synchUnit = singular.Value().b("(synch)");
-			entityUnit = entity.Value().b("(entity)");
+			valueUnit = entity.Value().Lookup("(value)");
+			diffUnit = delay.Value().Lookup("(diff)");
+			synchUnit = singular.Value().Lookup("(synch)");
+			entityUnit = entity.Value().Lookup("(entity)");
 			valueUnit.GetInitUnit();
 			target.GetInputs().Append(valueUnit);
 			// The value, diff, synch and entity units all draw on one IntegrationState. Only the

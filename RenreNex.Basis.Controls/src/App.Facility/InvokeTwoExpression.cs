@@ -47,10 +47,10 @@ namespace App.Facility {
 			DataUnit outputUnit;
 			long id = current;
 			TimerNode node = new TimerNode(context, string.Concat(prefix, id.ToString(), ")"));
-			firstUnit = node.Value().b("(arg1)");
-			secondUnit = node.Value().b("(arg2)");
-			resultUnit = node.Value().b("(result)");
-			proxyUnit = node.Value().b("(proxy)");
+			firstUnit = node.Value().Lookup("(arg1)");
+			secondUnit = node.Value().Lookup("(arg2)");
+			resultUnit = node.Value().Lookup("(result)");
+			proxyUnit = node.Value().Lookup("(proxy)");
 			firstUnit.SetValue((CodeGenerator)first);
 			secondUnit.SetValue((CodeGenerator)this.second);
 			// function receives references to the argument units rather than the argument

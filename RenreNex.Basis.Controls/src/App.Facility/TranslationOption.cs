@@ -232,7 +232,7 @@ namespace App.Facility
             // With the counter at 3, the name becomes "(facility-total-holding-time-3)" once the
             // closing parenthesis is added below.
             string name = "(facility-total-holding-time-"; name += counter++;
-            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             // The variable must be registered in the unit's inputs before it is given a category
             // and a value.
             ba.GetInputs().AddUnit(v1);
@@ -337,7 +337,7 @@ namespace App.Facility
             // create the new variable
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-utilisation-count-stats-"; name += counter++;
-            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);
@@ -591,7 +591,7 @@ namespace App.Facility
             // create the new variable
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(facility-wait-time-"; name += counter++;
-            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v1 = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             ba.GetInputs().AddUnit(v1);
 
             v1.SetCategory(ModelGraph.Status.Value4);
@@ -704,7 +704,7 @@ namespace App.Facility
             // create the new variable
             ModelGraph.ChangeArgs x = ba.GetContext();
             string name = "(finite-"; name += counter++;
-            ModelGraph.DataUnit v = new Models.TimerNode(x, name + ")").Value().b("(value)");
+            ModelGraph.DataUnit v = new Models.TimerNode(x, name + ")").Value().Lookup("(value)");
             ba.GetInputs().AddUnit(v);
 
             // The computation is bound to the variable's init unit, so it is evaluated there

@@ -27,7 +27,7 @@ namespace App.Streams {
             // Post-increment takes the current value, so successive calls give names like
             // "(queue-non-zero-entry-wait-time-0)", then "-1", keeping each node name distinct.
             long index = counter++;
-            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(queue-non-zero-entry-wait-time-" + index.ToString() + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(queue-non-zero-entry-wait-time-" + index.ToString() + ")").Value().Lookup("(value)");
             // The node is registered among the unit's inputs before its category and value are
             // set.
             unit.GetInputs().AddUnit(node);
@@ -154,7 +154,7 @@ namespace Expressions {
         public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit) {
             global::ModelGraph.ChangeArgs context = unit.GetContext();
             long index = counter++;
-            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(random-int-stream-" + index.ToString() + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit node = new global::Models.TimerNode(context, "(random-int-stream-" + index.ToString() + ")").Value().Lookup("(value)");
             unit.GetInputs().AddUnit(node);
             node.SetCategory(global::ModelGraph.Status.Value4);
             node.SetValue(new global::App.Blocks.RandomIntStreamExpression(this.lowerBound, this.upperBound));

@@ -34,7 +34,7 @@ namespace Expressions {
       var name = $"(random-stream-{counter++})";
       // The node is created under the caller's context, added to the caller's inputs, then given
       // its category and value; the caller only ever sees the returned MapReference.
-      DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
+      DataUnit u = new Models.TimerNode(context, name).Value().Lookup("(value)");
       unit.GetInputs().AddUnit(u);
       u.SetCategory(Status.Value4);
       u.SetValue(new App.Blocks.RandomStreamExpression(this.first, this.second));

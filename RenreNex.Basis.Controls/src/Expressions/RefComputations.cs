@@ -33,7 +33,7 @@ namespace Expressions {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-changed-{counter++})";
-      DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
+      DataUnit u = new Models.TimerNode(context, name).Value().Lookup("(value)");
       unit.GetInputs().AddUnit(u);
       u.SetValue(new App.Blocks.ReferenceChangedExpression(source));
       return new MapReference(u);
@@ -219,7 +219,7 @@ namespace Expressions {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-init-{counter++})";
-      DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
+      DataUnit u = new Models.TimerNode(context, name).Value().Lookup("(value)");
       unit.GetInputs().AddUnit(u);
       // Evaluate ties the computation to the node's init unit; Compile below instead marks the
       // category and stores an InitBaseExpression.
@@ -231,7 +231,7 @@ namespace Expressions {
       System.Diagnostics.Trace.Assert(!unit.GetContext().IsTransactSpace() || unit.GetContext().IsNestedTransactSubSpace(), "!unit.Space.IsTransactSpace || unit.Space.IsNestedTransactSubSpace()");
       ChangeArgs context = unit.GetContext();
       var name = $"(reference-comp-{counter++})";
-      DataUnit u = new Models.TimerNode(context, name).Value().b("(value)");
+      DataUnit u = new Models.TimerNode(context, name).Value().Lookup("(value)");
       unit.GetInputs().AddUnit(u);
       u.SetCategory(Status.Value4);
       u.SetValue(new App.Blocks.InitBaseExpression(source));

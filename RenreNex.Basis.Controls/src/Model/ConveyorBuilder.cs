@@ -183,7 +183,7 @@ namespace Model
 				}
 				else
 				{
-					maxInflow = ((ChangeNotice)inflow.GetContext()).Value().b("(maxinflow)");
+					maxInflow = ((ChangeNotice)inflow.GetContext()).Value().Lookup("(maxinflow)");
 					if (root != null && root != this)
 					{
 						// Keeps a separate root copy in step with units added after the copy was
@@ -211,7 +211,7 @@ namespace Model
 				}
 				else
 				{
-					outflow = ((ChangeNotice)inflow.GetContext()).Value().b("(outflow)");
+					outflow = ((ChangeNotice)inflow.GetContext()).Value().Lookup("(outflow)");
 					if (root != null && root != this)
 					{
 						root.outflow = outflow.GetInitUnit();
@@ -237,7 +237,7 @@ namespace Model
 				}
 				else
 				{
-					overflow = ((ChangeNotice)inflow.GetContext()).Value().b("(overflow)");
+					overflow = ((ChangeNotice)inflow.GetContext()).Value().Lookup("(overflow)");
 					if (root != null && root != this)
 					{
 						root.overflow = overflow.GetInitUnit();
@@ -263,7 +263,7 @@ namespace Model
 				}
 				else
 				{
-					leakageFlow = ((ChangeNotice)inflow.GetContext()).Value().b("(leakage-flow)");
+					leakageFlow = ((ChangeNotice)inflow.GetContext()).Value().Lookup("(leakage-flow)");
 					if (root != null && root != this)
 					{
 						root.leakageFlow = leakageFlow.GetInitUnit();
@@ -480,21 +480,21 @@ namespace Model
 				// Must be set before any Assign call, since Assign checks IsRoot.
 				conveyor.root = synchronous ? conveyor : null;
 				conveyor.origin = null;
-				conveyor.value = conveyer.Value().b("(value)");
+				conveyor.value = conveyer.Value().Lookup("(value)");
 				conveyor.value.SetCategory(synchronous ? Status.Value1 : Status.Value4);
 				conveyor.scale = NodeTraversal.GetRoot(unit.GetUnitKey());
 				conveyor.offset = NodeTraversal.GetSibling(unit.GetUnitKey());
-				conveyor.inflow = delay.Value().b("(inflow)");
-				conveyor.transitTime = delay.Value().b("(transit-time)");
+				conveyor.inflow = delay.Value().Lookup("(inflow)");
+				conveyor.transitTime = delay.Value().Lookup("(transit-time)");
 
 				if (decayRate != null)
 				{
-					conveyor.decayRate = delay.Value().b("(decay-rate)");
+					conveyor.decayRate = delay.Value().Lookup("(decay-rate)");
 				}
 
-				conveyor.syncInflow = singular.Value().b("(sync-inflow)");
-				conveyor.syncLeakage = singular.Value().b("(sync-leakage)");
-				conveyor.syncCommit = singular.Value().b("(sync-commit)");
+				conveyor.syncInflow = singular.Value().Lookup("(sync-inflow)");
+				conveyor.syncLeakage = singular.Value().Lookup("(sync-leakage)");
+				conveyor.syncCommit = singular.Value().Lookup("(sync-commit)");
 
 				// Runs only after the sync units exist, because GetOrCreateRoot copies them. For
 				// an unscaled builder this creates the root copy; for a synchronous one the root
@@ -504,12 +504,12 @@ namespace Model
 					ChangeNotice parameters = new TimerNode(conveyor.GetOrCreateRoot().Value().GetContext(), "(params)");
 					if (capacity != null)
 					{
-						conveyor.GetOrCreateRoot().capacity = parameters.Value().b("(capacity)");
+						conveyor.GetOrCreateRoot().capacity = parameters.Value().Lookup("(capacity)");
 					}
 
 					if (valueInit != null)
 					{
-						conveyor.GetOrCreateRoot().valueInit = parameters.Value().b("(value-init)");
+						conveyor.GetOrCreateRoot().valueInit = parameters.Value().Lookup("(value-init)");
 					}
 				}
 
@@ -751,9 +751,9 @@ namespace Model
 				block.arguments = new DataUnit[items.Length];
 				for (int n = 0; n < items.Length; n++)
 				{
-					block.arguments[n] = pipe.Value().b("(arg-" + (n + 1) + ")");
+					block.arguments[n] = pipe.Value().Lookup("(arg-" + (n + 1) + ")");
 				}
-				block.result = pipe.Value().b("(result)");
+				block.result = pipe.Value().Lookup("(result)");
 
 				for (int n = 0; n < items.Length; n++)
 				{
@@ -898,9 +898,9 @@ namespace Model
 				range.origin = null;
 				ChangeArgs context = unit.GetContext();
 				ChangeNotice node = new TimerNode(context, "(range-" + uidGenerator++ + ")");
-				range.start = node.Value().b("(start)");
-				range.last = node.Value().b("(last)");
-				range.result = node.Value().b("(result)");
+				range.start = node.Value().Lookup("(start)");
+				range.last = node.Value().Lookup("(last)");
+				range.result = node.Value().Lookup("(result)");
 				range.Assign(range.start, synchronous ? Expression.LiftReference(from) : from);
 				range.Assign(range.last, synchronous ? Expression.LiftReference(to) : to);
 				range.Assign(range.result, new RangeAccumulatorExpression(range));
@@ -1093,7 +1093,7 @@ namespace Model
 			{
 				if (argument == null)
 				{
-					argument = Value().b("(arg)");
+					argument = Value().Lookup("(arg)");
 				}
 				return argument;
 			}
@@ -1103,7 +1103,7 @@ namespace Model
 			{
 				if (recipient == null)
 				{
-					recipient = Value().b("(recipient)");
+					recipient = Value().Lookup("(recipient)");
 				}
 				return recipient;
 			}
@@ -1113,7 +1113,7 @@ namespace Model
 			{
 				if (result == null)
 				{
-					result = Value().b("(result)");
+					result = Value().Lookup("(result)");
 				}
 				return result;
 			}

@@ -299,7 +299,7 @@ namespace Model
 					// array is used must hold at least indexValues.Length entries.
 					string s = names != null ? names[i] : keys[i].ToString();
 					
-					query.indices[i] = indexStream.Value().b(s);
+					query.indices[i] = indexStream.Value().Lookup(s);
 					query.indices[i].SetCategory(Status.Value1);
 
 					i = i + 1;
@@ -308,8 +308,8 @@ namespace Model
 				}
 			}
 			
-			query.element = valueStream.Value().b("(element)");
-			query.result = sourceStream.Value().b("(result)");
+			query.element = valueStream.Value().Lookup("(element)");
+			query.result = sourceStream.Value().Lookup("(result)");
 			
 			int lastValueIndex = (query.indices.Length) - 1;
 			if (0 <= lastValueIndex)

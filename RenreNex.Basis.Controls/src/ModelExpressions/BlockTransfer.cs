@@ -26,9 +26,9 @@ public class BlockTransfer : App.Expressions.ComputationFunction {
     // The delay node hangs off the caller's context; only its name derives from the block node.
     CodeDomAdapters.ChangeNotice delayActivity = new Models.ResultNode(unit.GetContext(), blockActivity.FullPath() + ".(delay)");
     CodeDomAdapters.ChangeNotice transactActivity = new App.Expressions.TransactScope(delayActivity, delayActivity.FullPath() + ".(transact)");
-    ModelGraph.DataUnit valueArg = blockActivity.Value().b("(value)");
-    ModelGraph.DataUnit blockArg = transactActivity.Value().b("(block)");
-    ModelGraph.DataUnit entityArg = blockActivity.Value().b("(entity)");
+    ModelGraph.DataUnit valueArg = blockActivity.Value().Lookup("(value)");
+    ModelGraph.DataUnit blockArg = transactActivity.Value().Lookup("(block)");
+    ModelGraph.DataUnit entityArg = blockActivity.Value().Lookup("(entity)");
     // Only the value is an input of the unit; the block and the entity are reached through the
     // transfer block.
     unit.GetInputs().AddUnit(valueArg);

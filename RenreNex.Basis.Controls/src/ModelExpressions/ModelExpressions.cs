@@ -603,7 +603,7 @@ namespace ModelExpressions
             global::ModelGraph.ChangeArgs s = unit.GetContext();
             // The static counter gives each unit a distinct name within the process. It starts at
             // 1 and is never reset, so the numbers keep growing across translations.
-            global::ModelGraph.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::App.Expressions.ProcessBuilder(s, "(table-" + global::ModelExpressions.TableExpression.bna++ + ")").Value().Lookup("(value)");
             // The new unit is registered as an input of the calling unit before it gets its value.
             // Derivative and Gradient both go through here, so both create a fresh unit on every
             // call.
@@ -789,7 +789,7 @@ namespace ModelExpressions
         {
             global::ModelGraph.ChangeArgs s = unit.GetContext();
             // The take node's name is numbered from the static counter A, which starts at 1.
-            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(take-stream-" + global::ModelExpressions.TakeStreamExpression.A++ + ")").Value().Lookup("(value)");
             unit.GetInputs().AddUnit(unit2);
             unit2.SetValue(new global::ComputeNodes.TakeStreamNode(this.bne, this.a));
             return new global::Expressions.MapReference(unit2);
@@ -832,7 +832,7 @@ namespace ModelExpressions
             // new unit's init unit. Gradient instead marks the unit with Status.Value4 and stores
             // the computation directly.
             global::ModelGraph.ChangeArgs s = unit.GetContext();
-            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().Lookup("(value)");
             unit.GetInputs().AddUnit(unit2);
             unit2.SetValue(new global::App.Blocks.ReferenceComputation(unit2.GetInitUnit(), new global::ComputeNodes.TerminateBlock()));
             return new global::Expressions.MapReference(unit2);
@@ -845,7 +845,7 @@ namespace ModelExpressions
         public override global::CodeDomAdapters.Expression Gradient(global::ModelGraph.DataUnit unit)
         {
             global::ModelGraph.ChangeArgs s = unit.GetContext();
-            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().b("(value)");
+            global::ModelGraph.DataUnit unit2 = new global::Models.TimerNode(s, "(terminate-block-" + global::ModelExpressions.TerminateBlockExpression.A++ + ")").Value().Lookup("(value)");
             unit.GetInputs().AddUnit(unit2);
             unit2.SetCategory(global::ModelGraph.Status.Value4);
             unit2.SetValue(new global::ComputeNodes.TerminateBlock());
@@ -1215,13 +1215,13 @@ namespace ModelExpressions
             global::Models.ResultNode unit2Delay = new global::Models.ResultNode(unit.GetContext(), unit2.FullPath() + ".(delay)");
             global::Models.ExprNode unit2Transact = new global::Models.ExprNode(unit2Delay, unit2Delay.FullPath() + ".(transact)");
 
-            global::ModelGraph.DataUnit unit3 = unit2.Value().b("(value)");
+            global::ModelGraph.DataUnit unit3 = unit2.Value().Lookup("(value)");
 
-            global::ModelGraph.DataUnit unit_dt = unit2Transact.Value().b("(dt)");
-            global::ModelGraph.DataUnit unit_b = unit2Transact.Value().b("(block)");
-            global::ModelGraph.DataUnit unit_oe = unit2Transact.Value().b("(or-else)");
+            global::ModelGraph.DataUnit unit_dt = unit2Transact.Value().Lookup("(dt)");
+            global::ModelGraph.DataUnit unit_b = unit2Transact.Value().Lookup("(block)");
+            global::ModelGraph.DataUnit unit_oe = unit2Transact.Value().Lookup("(or-else)");
 
-            global::ModelGraph.DataUnit unit_e = unit2.Value().b("(entity)");
+            global::ModelGraph.DataUnit unit_e = unit2.Value().Lookup("(entity)");
 
             // Only the value unit is registered as an input of the caller. The dt, block, or-else
             // and entity units are reached through the TimeoutBlock.

@@ -38,7 +38,7 @@ public override Expression Gradient(DataUnit unit) {
     // then "-1", and so on in call order.
     long id = nextId;
     nextId = id + 1L;
-    DataUnit unit1 = new TimerNode(space, $"(transact-counter-total-count-{id})").Value().b("(value)");
+    DataUnit unit1 = new TimerNode(space, $"(transact-counter-total-count-{id})").Value().Lookup("(value)");
     unit.GetInputs().AddUnit(unit1);
     unit1.SetCategory(Status.Value4);
     unit1.SetValue(new TransactCounterTotal(counter));

@@ -32,11 +32,11 @@ public class UnlinkBlockByPredicate : App.Expressions.ComputationFunction {
     CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope(subactivity, subactivity.FullPath() + ".(transact)");
     CodeDomAdapters.ChangeNotice eventActivity = new Models.ExprNode(subactivity, subactivity.FullPath() + ".(calc-transact)");
     DefaultNode pairEventActivity = new DefaultNode(subactivity, subactivity.FullPath() + ".(calc-transact-pair)");
-    ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
-    ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
-    ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
-    ModelGraph.DataUnit predArg = pairEventActivity.Value().b("(pred)");
-    ModelGraph.DataUnit entityArg = bodyActivity.Value().b("(entity)");
+    ModelGraph.DataUnit valueArg = bodyActivity.Value().Lookup("(value)");
+    ModelGraph.DataUnit chainArg = delayActivity.Value().Lookup("(link-chain)");
+    ModelGraph.DataUnit blockArg = eventActivity.Value().Lookup("(block)");
+    ModelGraph.DataUnit predArg = pairEventActivity.Value().Lookup("(pred)");
+    ModelGraph.DataUnit entityArg = bodyActivity.Value().Lookup("(entity)");
     // The value unit is registered as an input before its value is set, so the dependency exists
     // even though the value is filled in later.
     unit.GetInputs().AddUnit(valueArg);

@@ -30,13 +30,13 @@ public class UnlinkBlockCount : App.Expressions.ComputationFunction {
     CodeDomAdapters.ChangeNotice subactivity = new Models.ResultNode(unit.GetContext(), bodyActivity.FullPath() + ".(delay)");
     CodeDomAdapters.ChangeNotice delayActivity = new App.Expressions.TransactScope(subactivity, subactivity.FullPath() + ".(transact)");
     Models.ExprNode eventActivity = new Models.ExprNode(subactivity, subactivity.FullPath() + ".(calc-transact)");
-    ModelGraph.DataUnit valueArg = bodyActivity.Value().b("(value)");
-    ModelGraph.DataUnit chainArg = delayActivity.Value().b("(link-chain)");
-    ModelGraph.DataUnit blockArg = eventActivity.Value().b("(block)");
+    ModelGraph.DataUnit valueArg = bodyActivity.Value().Lookup("(value)");
+    ModelGraph.DataUnit chainArg = delayActivity.Value().Lookup("(link-chain)");
+    ModelGraph.DataUnit blockArg = eventActivity.Value().Lookup("(block)");
     // The count and block arguments hang off the same calc-transact node, unlike the predicate
     // version, which gives the predicate its own pair node.
-    ModelGraph.DataUnit countArg = eventActivity.Value().b("(count)");
-    ModelGraph.DataUnit entityArg = bodyActivity.Value().b("(entity)");
+    ModelGraph.DataUnit countArg = eventActivity.Value().Lookup("(count)");
+    ModelGraph.DataUnit entityArg = bodyActivity.Value().Lookup("(entity)");
     unit.GetInputs().AddUnit(valueArg);
     ComputeNodes.UnlinkBlockN inputValue = new ComputeNodes.UnlinkBlockN(valueArg, chainArg, blockArg, countArg, entityArg);
     // The no-op entity wraps the compute node, so the compute node must exist first.

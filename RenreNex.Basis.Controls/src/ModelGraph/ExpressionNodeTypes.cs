@@ -91,7 +91,6 @@ namespace ModelGraph
 		global::ModelGraph.DataUnit Find(global::ModelGraph.UnitKey key);
 		global::ModelGraph.DataUnit Lookup(string name);
 		global::ModelGraph.DataUnit Lookup(global::ModelGraph.UnitKey key);
-		global::ModelGraph.DataUnit b(string name) => Lookup(name);
 		global::ModelGraph.DataUnit CreateUnit(string name) => Lookup(name);
 		global::ModelGraph.ITermEnumerator GetTermEnumerator();
 		System.Collections.IEnumerator GetEnumerator2();
