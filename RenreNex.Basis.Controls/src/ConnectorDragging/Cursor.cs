@@ -8,22 +8,22 @@ namespace ConnectorDragging
     /// </summary>
     public interface Cursor
     {
-        App.Contracts.Matcher A();
+        App.Contracts.Matcher GetArea();
 
         bool Accepts(Tag tag);
 
         void Link(Tag tag);
 
-        void A(EventHandler<EventArgs> handler);
+        void AddAttachedHandler(EventHandler<EventArgs> handler);
 
-        void a(EventHandler<EventArgs> handler);
+        void RemoveAttachedHandler(EventHandler<EventArgs> handler);
 
-        void B(EventHandler<EventArgs> handler);
+        void AddMovedHandler(EventHandler<EventArgs> handler);
 
-        void b(EventHandler<EventArgs> handler);
+        void RemoveMovedHandler(EventHandler<EventArgs> handler);
 
-        void C(EventHandler<EventArgs> handler);
+        void AddDetachedHandler(EventHandler<EventArgs> handler);
 
-        void c(EventHandler<EventArgs> handler);
+        void RemoveDetachedHandler(EventHandler<EventArgs> handler);
     }
 }

@@ -692,7 +692,7 @@ internal static partial class ClosureAdapters
                     if (context != null)
                     {
                         // A matching context keeps the current state, so b is skipped.
-                        if (context.Matches(Box.FromRectangleF(cursor.A())))
+                        if (context.Matches(Box.FromRectangleF(cursor.GetArea())))
                         {
                             return;
                         }
@@ -727,7 +727,7 @@ internal static partial class ClosureAdapters
             Cursor cursor = (Cursor)sender;
             // The candidates come from hj for the cursor's value, compared with ItemComparer.b,
             // and FindMatchingNode walks them through the enumerator.
-            NodeFinder.FindMatchingNode<T, T>(this.Owner, cursor, this.Owner.inner.Query(Box.FromRectangleF(cursor.A()), ItemComparer.Vertical).GetEnumerator());
+            NodeFinder.FindMatchingNode<T, T>(this.Owner, cursor, this.Owner.inner.Query(Box.FromRectangleF(cursor.GetArea()), ItemComparer.Vertical).GetEnumerator());
             return;
         }
     }
@@ -804,7 +804,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.A(handler);
+            this.Target.AddAttachedHandler(handler);
             return null;
         }
     }
@@ -825,7 +825,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.a(handler);
+            this.Target.RemoveAttachedHandler(handler);
             return null;
         }
     }
@@ -892,7 +892,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.B(handler);
+            this.Target.AddMovedHandler(handler);
             return null;
         }
     }
@@ -909,7 +909,7 @@ internal static partial class ClosureAdapters
 
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.b(handler);
+            this.Target.RemoveMovedHandler(handler);
             return null;
         }
     }
@@ -968,7 +968,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.C(handler);
+            this.Target.AddDetachedHandler(handler);
             return null;
         }
     }
@@ -985,7 +985,7 @@ internal static partial class ClosureAdapters
 
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.c(handler);
+            this.Target.RemoveDetachedHandler(handler);
             return null;
         }
     }
@@ -1043,7 +1043,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.A(handler);
+            this.Target.AddAttachedHandler(handler);
             return null;
         }
     }
@@ -1060,7 +1060,7 @@ internal static partial class ClosureAdapters
 
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.a(handler);
+            this.Target.RemoveAttachedHandler(handler);
             return null;
         }
     }
@@ -1118,7 +1118,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.B(handler);
+            this.Target.AddMovedHandler(handler);
             return null;
         }
     }
@@ -1135,7 +1135,7 @@ internal static partial class ClosureAdapters
 
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.b(handler);
+            this.Target.RemoveMovedHandler(handler);
             return null;
         }
     }
@@ -1192,7 +1192,7 @@ internal static partial class ClosureAdapters
         /// </summary>
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.C(handler);
+            this.Target.AddDetachedHandler(handler);
             return null;
         }
     }
@@ -1209,7 +1209,7 @@ internal static partial class ClosureAdapters
 
         public override Unit Invoke(EventHandler<EventArgs> handler)
         {
-            this.Target.c(handler);
+            this.Target.RemoveDetachedHandler(handler);
             return null;
         }
     }
