@@ -25,7 +25,7 @@ namespace Flows
         /// <summary>
         /// Gets the default expression of the shape.
         /// </summary>
-        protected virtual RenreNex.Lang.Expr l()
+        protected virtual RenreNex.Lang.Expr GetDefaultExpression()
         {
             return null;
         }
@@ -33,7 +33,7 @@ namespace Flows
         /// <summary>
         /// Gets the default rotation of the shape, in degrees.
         /// </summary>
-        protected virtual double M()
+        protected virtual double GetDefaultRotation()
         {
             return 0.0;
         }
@@ -41,7 +41,7 @@ namespace Flows
         /// <summary>
         /// Gets the default expression of the label of the shape.
         /// </summary>
-        protected virtual RenreNex.Lang.Expr N()
+        protected virtual RenreNex.Lang.Expr GetDefaultLabelExpression()
         {
             return null;
         }
@@ -49,7 +49,7 @@ namespace Flows
         /// <summary>
         /// Gets the default orientation of the shape, in degrees.
         /// </summary>
-        protected virtual double r()
+        protected virtual double GetDefaultOrientation()
         {
             return 0.0;
         }

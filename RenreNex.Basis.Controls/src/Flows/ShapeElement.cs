@@ -158,11 +158,11 @@ namespace Flows
 			this.shape = this.GetDefaultShape();
 			this.bordered = this.GetDefaultBordered();
 			this.borderWidth = this.GetDefaultBorderWidth();
-			this.cie = this.l();
-			this.cif = this.M();
+			this.cie = this.GetDefaultExpression();
+			this.cif = this.GetDefaultRotation();
 			this.filled = this.GetDefaultFilled();
-			this.cih = this.N();
-			this.cii = this.r();
+			this.cih = this.GetDefaultLabelExpression();
+			this.cii = this.GetDefaultOrientation();
 		}
 
 		/// <summary>
@@ -232,11 +232,11 @@ namespace Flows
 			this.shape = this.GetDefaultShape();
 			this.bordered = this.GetDefaultBordered();
 			this.borderWidth = this.GetDefaultBorderWidth();
-			this.cie = this.l();
-			this.cif = this.M();
+			this.cie = this.GetDefaultExpression();
+			this.cif = this.GetDefaultRotation();
 			this.filled = this.GetDefaultFilled();
-			this.cih = this.N();
-			this.cii = this.r();
+			this.cih = this.GetDefaultLabelExpression();
+			this.cii = this.GetDefaultOrientation();
 		}
 
 		/// <summary>
