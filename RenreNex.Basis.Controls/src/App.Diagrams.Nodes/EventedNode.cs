@@ -56,34 +56,34 @@ namespace App.Diagrams.Nodes {
 			}
 		}
 
-		void IEventSource.A(EventHandler<EventArgs> value) {
+		void IEventSource.AddFirstRaisedHandler(EventHandler<EventArgs> value) {
 			this.FirstRaised += value;
 		}
 
-		void IEventSource.a(EventHandler<EventArgs> value) {
+		void IEventSource.RemoveFirstRaisedHandler(EventHandler<EventArgs> value) {
 			this.FirstRaised -= value;
 		}
 
-		void IEventSource.B(EventHandler<EventArgs> value) {
+		void IEventSource.AddSecondRaisedHandler(EventHandler<EventArgs> value) {
 			this.SecondRaised += value;
 		}
 
-		void IEventSource.b(EventHandler<EventArgs> value) {
+		void IEventSource.RemoveSecondRaisedHandler(EventHandler<EventArgs> value) {
 			this.SecondRaised -= value;
 		}
 
-		void IEventSource.C(EventHandler<EventArgs> value) {
+		void IEventSource.AddAttachingHandler(EventHandler<EventArgs> value) {
 			this.Attaching += value;
 		}
 
-		void IEventSource.c(EventHandler<EventArgs> value) {
+		void IEventSource.RemoveAttachingHandler(EventHandler<EventArgs> value) {
 			this.Attaching -= value;
 		}
 
 		/// <summary>
 		/// Проверяет, может ли элемент быть присоединен.
 		/// </summary>
-		bool IEventSource.A(IItem conn) {
+		bool IEventSource.CanAttach(IItem conn) {
 			// Cleared first so a rejected or non-token candidate never leaves an earlier token
 			// pending.
 			this.pendingToken = null;
@@ -105,7 +105,7 @@ namespace App.Diagrams.Nodes {
 		/// <summary>
 		/// Отменяет ожидающее присоединение.
 		/// </summary>
-		void IEventSource.a(IItem conn) {
+		void IEventSource.CancelAttach(IItem conn) {
 			this.pendingToken = null;
 		}
 

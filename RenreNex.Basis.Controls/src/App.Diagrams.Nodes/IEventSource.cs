@@ -8,26 +8,26 @@ namespace App.Diagrams.Nodes
 	/// </summary>
 	public interface IEventSource
 	{
-		void A(EventHandler<EventArgs> value);
+		void AddFirstRaisedHandler(EventHandler<EventArgs> value);
 
-		void a(EventHandler<EventArgs> value);
+		void RemoveFirstRaisedHandler(EventHandler<EventArgs> value);
 
-		void B(EventHandler<EventArgs> value);
+		void AddSecondRaisedHandler(EventHandler<EventArgs> value);
 
-		void b(EventHandler<EventArgs> value);
+		void RemoveSecondRaisedHandler(EventHandler<EventArgs> value);
 
-		void C(EventHandler<EventArgs> value);
+		void AddAttachingHandler(EventHandler<EventArgs> value);
 
-		void c(EventHandler<EventArgs> value);
+		void RemoveAttachingHandler(EventHandler<EventArgs> value);
 
 		/// <summary>
 		/// Whether the item may be attached; an accepted item waits to be attached.
 		/// </summary>
-		bool A(IItem item);
+		bool CanAttach(IItem item);
 
 		/// <summary>
 		/// Drops the item waiting to be attached.
 		/// </summary>
-		void a(IItem item);
+		void CancelAttach(IItem item);
 	}
 }
