@@ -35,7 +35,7 @@ namespace App.Bases
 
         public PageFormat Format()
         {
-            return this.ix.A();
+            return this.ix.GetFormat();
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace App.Bases
             this.value = value;
         }
 
-        public PageFormat A()
+        public PageFormat GetFormat()
         {
             return this.value;
         }

@@ -33,7 +33,7 @@ internal static partial class PageSetupReaders
             // value with itself.
             Box ab = Owner.iz.it;
 
-            Owner.iz = new SettingStore(Owner.ix.A(), Owner.iy);
+            Owner.iz = new SettingStore(Owner.ix.GetFormat(), Owner.iy);
             // Raised before the comparison, so jc fires on every reload even when nothing differs.
             Owner.jc.Trigger(LanguagePrimitives.IntrinsicFunctions.CheckThis(OwnerRef.contents), aa);
 
