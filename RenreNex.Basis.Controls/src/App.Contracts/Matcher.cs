@@ -62,7 +62,7 @@ namespace App.Contracts
         {
             Matcher<T0> self = this;
             self.inner.AddRange(items);
-            self.B(items);
+            self.AttachAll(items);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace App.Contracts
         {
             Matcher<T0> self = this;
             self.inner.ReplaceAll(items);
-            self.b(items);
+            self.DetachAll(items);
         }
 
         void System.Collections.Generic.ICollection<T0>.Clear()
@@ -101,7 +101,7 @@ namespace App.Contracts
                 removed = SeqModule.ToList(current);
             }
             self.inner.Clear();
-            self.b(removed);
+            self.DetachAll(removed);
         }
 
         bool System.Collections.Generic.ICollection<T0>.Contains(T0 item)
@@ -221,7 +221,7 @@ namespace App.Contracts
         /// <summary>
         /// Attaches the handlers to each of the items.
         /// </summary>
-        internal void B(System.Collections.Generic.IEnumerable<T0> items)
+        internal void AttachAll(System.Collections.Generic.IEnumerable<T0> items)
         {
             foreach (T0 item in items)
             {
@@ -232,7 +232,7 @@ namespace App.Contracts
         /// <summary>
         /// Detaches the handlers from each of the items.
         /// </summary>
-        internal void b(System.Collections.Generic.IEnumerable<T0> items)
+        internal void DetachAll(System.Collections.Generic.IEnumerable<T0> items)
         {
             foreach (T0 item in items)
             {
