@@ -20,7 +20,7 @@ namespace Flows
             /// </summary>
             protected static void WriteValue(LabelElement label, object value)
             {
-                label.a((string)value);
+                label.SetText((string)value);
             }
         }
     }

@@ -70,14 +70,6 @@ namespace Flows
         /// <summary>
         /// Sets the text of the label.
         /// </summary>
-        public void a(string value)
-        {
-            SetText(value);
-        }
-
-        /// <summary>
-        /// Sets the text of the label.
-        /// </summary>
         public void SetText(string value)
         {
             if (!Object.Equals(text, value))

@@ -111,7 +111,7 @@ namespace Flows
 				if (this.before != null)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().a(this.before);
+					this.layer.HasListeners().SetText(this.before);
 					this.layer.suppressed = false;
 				}
 			}
@@ -122,7 +122,7 @@ namespace Flows
 				if (this.after != null)
 				{
 					this.layer.suppressed = true;
-					this.layer.HasListeners().a(this.after);
+					this.layer.HasListeners().SetText(this.after);
 					this.layer.suppressed = false;
 				}
 			}
