@@ -91,9 +91,9 @@ namespace App.Tree
             // from the old runtime arrives during the switch.
             if (project != null)
             {
-                project.Runtime.aD().a(new Abstractions.OpenHandler(HandleItemsAdded));
-                project.Runtime.aD().b(new Abstractions.OpenHandler(HandleItemsRemoved));
-                RemoveItems(project.Runtime.aD());
+                project.Runtime.GetPages().a(new Abstractions.OpenHandler(HandleItemsAdded));
+                project.Runtime.GetPages().b(new Abstractions.OpenHandler(HandleItemsRemoved));
+                RemoveItems(project.Runtime.GetPages());
             }
 
             if (projectAttached != null)
@@ -111,9 +111,9 @@ namespace App.Tree
             {
                 // Existing items are added before subscribing, so changes made after subscription
                 // are not counted twice.
-                AddItems(project.Runtime.aD());
-                project.Runtime.aD().A(new Abstractions.OpenHandler(HandleItemsAdded));
-                project.Runtime.aD().B(new Abstractions.OpenHandler(HandleItemsRemoved));
+                AddItems(project.Runtime.GetPages());
+                project.Runtime.GetPages().A(new Abstractions.OpenHandler(HandleItemsAdded));
+                project.Runtime.GetPages().B(new Abstractions.OpenHandler(HandleItemsRemoved));
             }
 
             if (projectDetached != null)

@@ -63,7 +63,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Returns the pages of the model, as items that tell when pages come and go.
 		/// </summary>
-		public PageItems aD()
+		public PageItems GetPages()
 		{
 			return items;
 		}
