@@ -91,8 +91,8 @@ namespace App.Tree
             // from the old runtime arrives during the switch.
             if (project != null)
             {
-                project.Runtime.GetPages().a(new Abstractions.OpenHandler(HandleItemsAdded));
-                project.Runtime.GetPages().b(new Abstractions.OpenHandler(HandleItemsRemoved));
+                project.Runtime.GetPages().RemoveAddedHandler(new Abstractions.OpenHandler(HandleItemsAdded));
+                project.Runtime.GetPages().RemoveRemovedHandler(new Abstractions.OpenHandler(HandleItemsRemoved));
                 RemoveItems(project.Runtime.GetPages());
             }
 
@@ -112,8 +112,8 @@ namespace App.Tree
                 // Existing items are added before subscribing, so changes made after subscription
                 // are not counted twice.
                 AddItems(project.Runtime.GetPages());
-                project.Runtime.GetPages().A(new Abstractions.OpenHandler(HandleItemsAdded));
-                project.Runtime.GetPages().B(new Abstractions.OpenHandler(HandleItemsRemoved));
+                project.Runtime.GetPages().AddAddedHandler(new Abstractions.OpenHandler(HandleItemsAdded));
+                project.Runtime.GetPages().AddRemovedHandler(new Abstractions.OpenHandler(HandleItemsRemoved));
             }
 
             if (projectDetached != null)

@@ -52,7 +52,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Adds a handler of the pages added.
 		/// </summary>
-		public void A(OpenHandler handler)
+		public void AddAddedHandler(OpenHandler handler)
 		{
 			added += handler;
 		}
@@ -60,7 +60,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Adds a handler of the pages removed.
 		/// </summary>
-		public void B(OpenHandler handler)
+		public void AddRemovedHandler(OpenHandler handler)
 		{
 			removed += handler;
 		}
@@ -68,7 +68,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Removes a handler of the pages added.
 		/// </summary>
-		public void a(OpenHandler handler)
+		public void RemoveAddedHandler(OpenHandler handler)
 		{
 			added -= handler;
 		}
@@ -76,7 +76,7 @@ namespace RenreNex.UI.Projects
 		/// <summary>
 		/// Removes a handler of the pages removed.
 		/// </summary>
-		public void b(OpenHandler handler)
+		public void RemoveRemovedHandler(OpenHandler handler)
 		{
 			removed -= handler;
 		}
