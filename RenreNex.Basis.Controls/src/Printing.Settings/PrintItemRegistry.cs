@@ -17,14 +17,14 @@ namespace Printing.Settings {
         /// <summary>
         /// Return the name of the kind.
         /// </summary>
-        public string A() {
+        public string GetName() {
             return this.name;
         }
 
         /// <summary>
         /// Return the item with the specified name, or null.
         /// </summary>
-        public Items.PrintedItem a(string itemName) {
+        public Items.PrintedItem Find(string itemName) {
             lock (this.items) {
                 Items.PrintedItem item;
                 return this.items.TryGetValue(itemName, out item) ? item : null;

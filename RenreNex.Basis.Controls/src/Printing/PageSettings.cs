@@ -37,7 +37,7 @@ namespace Printing {
         public virtual Items.PrintedItem CreateFrom(string name) {
             T item = new T();
             item.Name = name;
-            Items.PrintedItem source = this.registry.a(name);
+            Items.PrintedItem source = this.registry.Find(name);
             if (source != null) {
                 source.bK().CopyTo(item.bK());
             }

@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return Printing.Bases.PrintSettingsBase.d().A();
+            return Printing.Bases.PrintSettingsBase.d().GetName();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return Printing.Bases.PrintSettingsBase.d().a(name);
+            return Printing.Bases.PrintSettingsBase.d().Find(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
