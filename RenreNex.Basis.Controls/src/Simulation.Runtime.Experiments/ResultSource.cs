@@ -74,7 +74,7 @@ namespace Simulation.Runtime.Experiments
 			}
 		}
 
-		public bool e()
+		public bool IsRunning()
 		{
 			lock (this.syncRoot)
 			{

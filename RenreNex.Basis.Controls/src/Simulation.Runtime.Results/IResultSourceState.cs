@@ -13,7 +13,7 @@ namespace Simulation.Runtime.Results
 		/// <summary>
 		/// Return whether the source is running.
 		/// </summary>
-		bool e();
+		bool IsRunning();
 
 		/// <summary>
 		/// Return whether the model changed since the results were made.

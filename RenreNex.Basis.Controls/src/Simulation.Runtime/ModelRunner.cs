@@ -302,7 +302,7 @@ namespace Simulation.Runtime
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
 			base.SetReady(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
-			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
+			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).IsRunning());
 		}
 
 		/// <summary>
@@ -379,7 +379,7 @@ namespace Simulation.Runtime
 
 		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.SetRunning(source.e());
+			base.SetRunning(source.IsRunning());
 		}
 
 		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
