@@ -12,12 +12,12 @@ namespace Captions
         {
         }
 
-        protected override int n()
+        protected override int GetDefaultSides()
         {
             return 3;
         }
 
-        protected override int o()
+        protected override int GetDefaultInteriorWeight()
         {
             return 1;
         }

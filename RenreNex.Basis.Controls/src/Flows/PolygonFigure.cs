@@ -26,7 +26,7 @@ namespace Flows
         /// <summary>
         /// Gets the default number of sides.
         /// </summary>
-        protected virtual int n()
+        protected virtual int GetDefaultSides()
         {
             return 4;
         }
@@ -34,7 +34,7 @@ namespace Flows
         /// <summary>
         /// Gets the default weight of the interior.
         /// </summary>
-        protected virtual int o()
+        protected virtual int GetDefaultInteriorWeight()
         {
             return 1;
         }
@@ -43,10 +43,10 @@ namespace Flows
         {
             geometry = new App.Layout.PolygonGeometry();
             closed = true;
-            sides = n();
+            sides = GetDefaultSides();
             smoothing = 0.0;
             selectedVertex = -1;
-            interiorWeight = o();
+            interiorWeight = GetDefaultInteriorWeight();
             exteriorWeight = 1;
         }
 
@@ -240,7 +240,7 @@ namespace Flows
         public override void WriteXml(XmlWriter writer)
         {
             base.WriteXml(writer);
-            if (interiorWeight != o())
+            if (interiorWeight != GetDefaultInteriorWeight())
             {
                 writer.WriteElementString("interior-weight", XmlConvert.ToString(interiorWeight));
             }
