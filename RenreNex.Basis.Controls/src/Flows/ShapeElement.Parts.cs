@@ -25,7 +25,7 @@ namespace Flows
         /// <summary>
         /// Gets the default expression of the shape.
         /// </summary>
-        protected virtual RenreNex.Lang.Expr l()
+        protected virtual RenreNex.Lang.Expr GetDefaultExpression()
         {
             return null;
         }
@@ -33,7 +33,7 @@ namespace Flows
         /// <summary>
         /// Gets the default rotation of the shape, in degrees.
         /// </summary>
-        protected virtual double M()
+        protected virtual double GetDefaultRotation()
         {
             return 0.0;
         }
@@ -41,7 +41,7 @@ namespace Flows
         /// <summary>
         /// Gets the default expression of the label of the shape.
         /// </summary>
-        protected virtual RenreNex.Lang.Expr N()
+        protected virtual RenreNex.Lang.Expr GetDefaultLabelExpression()
         {
             return null;
         }
@@ -49,7 +49,7 @@ namespace Flows
         /// <summary>
         /// Gets the default orientation of the shape, in degrees.
         /// </summary>
-        protected virtual double r()
+        protected virtual double GetDefaultOrientation()
         {
             return 0.0;
         }
@@ -119,7 +119,7 @@ namespace Flows
         /// </summary>
         private void B(XmlWriter writer)
         {
-            if (bordered != k() || borderWidth != L())
+            if (bordered != GetDefaultBordered() || borderWidth != GetDefaultBorderWidth())
             {
                 writer.WriteStartElement("border");
                 writer.WriteElementString("visible", XmlConvert.ToString(bordered));
@@ -133,7 +133,7 @@ namespace Flows
         /// </summary>
         private void b(XmlWriter writer)
         {
-            if (filled != m())
+            if (filled != GetDefaultFilled())
             {
                 writer.WriteStartElement("fill");
                 writer.WriteElementString("visible", XmlConvert.ToString(filled));

@@ -10,10 +10,10 @@ namespace Printing {
         internal int Margin;
         internal PageText Header;
         public override string GetName() {
-            return Printing.Bases.ReportSettingsBase.d().A();
+            return Printing.Bases.ReportSettingsBase.d().GetName();
         }
         public override Items.PrintedItem Lookup(string name) {
-            return Printing.Bases.ReportSettingsBase.d().a(name);
+            return Printing.Bases.ReportSettingsBase.d().Find(name);
         }
         public override Items.PrintedItem Create() {
             return this.ApplyDefaults(base.Create());
@@ -23,12 +23,12 @@ namespace Printing {
         }
         internal Items.PrintedItem ApplyDefaults(Items.PrintedItem item) {
             var block = (PrintedItems.PrintedReport)item;
-            block.bK().A(this.Layout);
-            block.bK().A(this.Margin);
-            block.bK().A(this.Header);
-            block.bK().a(this.Theme);
-            block.bK().A(true);
-            block.bK().a(true);
+            block.bK().SetLayout(this.Layout);
+            block.bK().SetMargin(this.Margin);
+            block.bK().SetHeader(this.Header);
+            block.bK().SetTheme(this.Theme);
+            block.bK().SetHeaderVisible(true);
+            block.bK().SetThemeApplied(true);
             return block;
         }
     }

@@ -39,7 +39,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			if ((base.M()==null)) base.A(new SimulationBinding(this));
+			if ((base.GetBinding()==null)) base.SetBinding(new SimulationBinding(this));
 		}
 	}
 
@@ -85,11 +85,11 @@ namespace Simulation.Runtime
 			return sink;
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.TaskItem item)
+		public override void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item)
 		{
 		}
 
-		public override void A(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
+		public override void Enqueue(global::Simulation.Runtime.Tasks.TaskItem item, Int32 count)
 		{
 		}
 
@@ -103,10 +103,10 @@ namespace Simulation.Runtime
 			base.SetFinished(false);
 			base.SetRunning(true);
 			this.Attach(item);
-			// n() runs under syncRoot, so concurrent enqueues on this task are serialised.
+			// StartCurrentItem() runs under syncRoot, so concurrent enqueues on this task are serialised.
 			lock(syncRoot)
 			{
-				n();
+				StartCurrentItem();
 			}
 		}
 
@@ -189,7 +189,7 @@ namespace Simulation.Runtime
 			if (current==null)
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs f = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(item);
 			current = item;
-                this.A(f);
+                this.OnAttached(f);
 			}
 		}
 		
@@ -201,13 +201,13 @@ namespace Simulation.Runtime
 			if ((current!=null))
 			{ global::Simulation.Runtime.Tasks.TaskItemEventArgs item = new global::Simulation.Runtime.Tasks.TaskItemEventArgs(current);
 			current = null;
-                this.a(item);
+                this.OnDetached(item);
 			}
 		}
 
 		void Enumerate<T>(IEnumerable<T> items)
 		{
-			this.A<T>(items.GetEnumerator());
+			this.StepThrough<T>(items.GetEnumerator());
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace Simulation.Runtime
 		/// </summary>
 		Unit ScheduleFinish(Unit unit)
 		{
-			base.Context().A(new Action(RunFinish));
+			base.Context().Post(new Action(RunFinish));
 			
 			return unit;
 		}
@@ -238,7 +238,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-                owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                owner.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Simulation.Runtime
 
 			internal void A()
 			{
-                context.owner.A(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
+                context.owner.OnFailed(new global::Simulation.Runtime.Tasks.TaskFailedEventArgs(failure));
 			}
 		}
 	}
@@ -302,7 +302,7 @@ namespace Simulation.Runtime
 			global::Simulation.Runtime.Experiments.ResultSource source = ResolveParent();
 			this.SetParent(source);
 			base.SetReady(((global::Simulation.Runtime.Results.IResultSourceState)source).E());
-			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).e());
+			base.SetRunning(((global::Simulation.Runtime.Results.IResultSourceState)source).IsRunning());
 		}
 
 		/// <summary>
@@ -362,13 +362,13 @@ namespace Simulation.Runtime
 		{
 			if ((base.Owner() is global::Simulation.Runtime.Contexts.ContextFactoryBase))
 			{
-				return base.Owner().A().G().a().b();
+				return base.Owner().GetDefinitionSource().G().a().b();
 			}
 			else
 			{
 				if ((base.Owner() is global::Simulation.Runtime.Contexts.ExperimentContextBase))
 				{
-					return base.Owner().A().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
+					return base.Owner().GetDefinitionSource().G().A(((global::Simulation.Runtime.Contexts.ExperimentContextBase)(base.Owner())).G());
 				}
 				else
 				{
@@ -379,7 +379,7 @@ namespace Simulation.Runtime
 
 		void OnParentRefreshed(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
 		{
-			base.SetRunning(source.e());
+			base.SetRunning(source.IsRunning());
 		}
 
 		void OnParentUpdated(object sender, global::Simulation.Runtime.Results.IResultSourceState source)
@@ -710,7 +710,7 @@ namespace Simulation.Runtime
 		protected override void Initialize()
 		{
 			base.Initialize();
-			if ((base.M()==null)) base.A(new SimulationBinding(this));
+			if ((base.GetBinding()==null)) base.SetBinding(new SimulationBinding(this));
 		}
 	}
 }
