@@ -191,13 +191,13 @@ namespace RenreNex.UI.Domains
 
         /// <summary>
         /// Layout: entire model, then a separator and one item per subdomain only if any exist,
-        /// then a separator and the edit entry. Nothing is rebuilt without a model view.
+        /// then a separator and the edit entry. Without a model view the menu is left empty.
         /// </summary>
         private void UpdateMenuItem()
         {
+            item.Items.Clear();
             if (modelView != null)
             {
-                item.Items.Clear();
                 item.Items.Add(CreateItemForObject(modelView));
                 if (modelView.Subdomains.Count > 0)
                 {
