@@ -32,8 +32,8 @@ namespace SfmNodes
         }
 
         /// <summary>
-        /// Holds the node accepted by the last press check until the press or the release clears
-        /// it. Null means there is no pending candidate.
+        /// Holds the node accepted by the last press check until the release clears it. Null means
+        /// there is no pending candidate.
         /// </summary>
         private BoundaryNode nodeOfPressPossible;
 
@@ -113,12 +113,12 @@ namespace SfmNodes
         }
         
         /// <summary>
-        /// Once the press is taken, the candidate is cleared. A later release then drops null
-        /// rather than this node.
+        /// Once the press is taken, the subscribers are told. The candidate stays set, so a later
+        /// release drops this node.
         /// </summary>
         void INodeEditor.NodeIsPressed(PanelElement source)
         {
-            this.nodeOfPressPossible = null;
+            RaiseNodePress(EventArgs.Empty);
         }
 
         /// <summary>
