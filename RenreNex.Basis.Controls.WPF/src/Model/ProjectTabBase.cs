@@ -852,13 +852,21 @@ namespace Model
 
 	    protected virtual void OnSaved(EventArgs e)
 	    {
+		    if (saved != null)
+		    {
+			    saved(this, e);
+		    }
+	    }
+
+	    protected virtual void OnClosing(EventArgs e)
+	    {
 		    if (closing != null)
 		    {
 			    closing(this, e);
 		    }
 	    }
 
-	    protected virtual void OnClosing(EventArgs e)
+	    protected virtual void OnClosed(EventArgs e)
 	    {
 		    if (closed != null)
 		    {
@@ -866,7 +874,7 @@ namespace Model
 		    }
 	    }
 
-	    protected virtual void OnClosed(EventArgs e)
+	    protected virtual void OnOpened(EventArgs e)
 	    {
 		    if (opened != null)
 		    {
@@ -874,7 +882,7 @@ namespace Model
 		    }
 	    }
 
-	    protected virtual void OnOpened(EventArgs e)
+	    protected virtual void OnModified(EventArgs e)
 	    {
 		    if (modified != null)
 		    {
@@ -882,19 +890,11 @@ namespace Model
 		    }
 	    }
 
-	    protected virtual void OnModified(EventArgs e)
+	    protected virtual void OnRenamed(EventArgs e)
 	    {
 		    if (renamed != null)
 		    {
 			    renamed(this, e);
-		    }
-	    }
-
-	    protected virtual void OnRenamed(EventArgs e)
-	    {
-		    if (saved != null)
-		    {
-			    saved(this, e);
 		    }
 	    }
 

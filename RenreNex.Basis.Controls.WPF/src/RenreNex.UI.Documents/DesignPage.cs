@@ -228,9 +228,9 @@ namespace RenreNex.UI.Documents
         {
             // One origin update raises three page events in this order, so handlers of later
             // events see the earlier ones already raised.
-            OnRenamed (args);
-            OnOpened (args);
+            OnSaved (args);
             OnModified (args);
+            OnRenamed (args);
         }
 
         /// <summary>
