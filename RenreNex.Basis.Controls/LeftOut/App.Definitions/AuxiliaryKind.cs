@@ -17,6 +17,11 @@ namespace App.Definitions
         }
 
         /// <summary>
+        /// Get the single instance.
+        /// </summary>
+        public static AuxiliaryKind Instance => instance;
+
+        /// <summary>
         /// Get the name of the component class.
         /// </summary>
         public override string AuxiliaryNamespace => "RenreNex.SFM.Auxiliary";
