@@ -39,21 +39,21 @@ namespace App.Axes {
         }
 
         /// <summary>
-        /// Runs after a model change. For an inversion change it unloads when now inverted and
-        /// loads otherwise. For a bidirectional change it recomputes the direction.
+        /// Runs after a model change. For a bidirectional change it unloads when inverted and
+        /// loads otherwise. For an inversion change it recomputes the direction.
         /// </summary>
         protected virtual void OnMChangedLower(FlowModel model, Orientation change) {
             bool bidirectional = model.GetBidirectional();
             bool inverted = model.GetInverted();
             switch (change) {
-            case Orientation.Inverted:
+            case Orientation.Bidirectional:
                 if (inverted) {
                     OnUnloaded(EventArgs.Empty);
                     return;
                 }
                 OnLoaded(EventArgs.Empty);
                 return;
-            case Orientation.Bidirectional:
+            case Orientation.Inverted:
                 if (!bidirectional) {
                     OnLoaded(EventArgs.Empty);
                     OnUnloaded(EventArgs.Empty);
