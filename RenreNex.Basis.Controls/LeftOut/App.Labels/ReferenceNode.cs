@@ -221,16 +221,15 @@ public abstract class ReferenceNode : ReferenceBase
     protected internal class ReferenceForwarder : ReferenceItem
     {
         /// <summary>
-        /// Each relay calls the base first and forwards to the owner only while forwarding is on.
-        /// The owner handler a relay calls does not follow from the relay's name, so pairings must
-        /// be changed with care.
+        /// Each relay calls the base first and forwards to the owner handler of the same event
+        /// only while forwarding is on.
         /// </summary>
         protected override void RelayAttached(EventArgs e)
         {
             base.RelayAttached(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnAssigningReference(this, e);
+                mOwner.OnNodeAttached(this, e);
             }
         }
 
@@ -239,7 +238,7 @@ public abstract class ReferenceNode : ReferenceBase
             base.RelayDetached(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnAssignedReference(this, e);
+                mOwner.OnNodeDetached(this, e);
             }
         }
 
@@ -248,7 +247,7 @@ public abstract class ReferenceNode : ReferenceBase
             base.RelayAssigning(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnNicknameChanging(this, e);
+                mOwner.OnAssigningReference(this, e);
             }
         }
 
@@ -257,7 +256,7 @@ public abstract class ReferenceNode : ReferenceBase
             base.RelayAssigned(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnNicknameChanged(this, e);
+                mOwner.OnAssignedReference(this, e);
             }
         }
 
@@ -266,7 +265,7 @@ public abstract class ReferenceNode : ReferenceBase
             base.RelayNicknameChanging(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnNodeAttached(this, e);
+                mOwner.OnNicknameChanging(this, e);
             }
         }
 
@@ -275,7 +274,7 @@ public abstract class ReferenceNode : ReferenceBase
             base.RelayNicknameChanged(e);
             if (mOwner.mForwarding)
             {
-                mOwner.OnNodeDetached(this, e);
+                mOwner.OnNicknameChanged(this, e);
             }
         }
 
