@@ -195,7 +195,7 @@ namespace RenreNex.UI.Models
 
         private void OnModelHighlight(object sender, EventArgs e)
         {
-            if (Variable.Model != null)
+            if (model != null)
             {
                 // Unsubscribe from every event added in OnModelUnhighlight before clearing the
                 // field, or the old model would keep calling into this node.
