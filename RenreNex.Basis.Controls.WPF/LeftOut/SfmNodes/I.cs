@@ -720,7 +720,7 @@ namespace App.Overlays
         {
             base.OnStateChanged(e);
             // The current binding is released and dropped; OnDataChanged creates a new one later.
-            if (L() is not null)
+            if (dsb is not null)
             {
                 dsb.M();
                 dsb = null;
