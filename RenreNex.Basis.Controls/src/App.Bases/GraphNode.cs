@@ -487,19 +487,15 @@ namespace App.Bases {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
-      // Loading fires here and then NotifyLoading fires it again, so subscribers receive it twice
-      // per call unless NotifyLoading is overridden.
-      this.Loading.Trigger(this, args);
+      // NotifyLoading, which by default triggers Loading, is the only place the event fires.
       this.NotifyLoading(args);
     }
     internal void RaiseLoaded(EventArgs args) {
       if (this.initState < 1) {
         IntrinsicFunctions.FailInit();
       }
-      // The order mirrors RaiseLoading: NotifyLoaded, which by default triggers Loaded, runs
-      // before the direct trigger. Loaded therefore also reaches subscribers twice by default.
+      // As in RaiseLoading, NotifyLoaded, which by default triggers Loaded, fires the event.
       this.NotifyLoaded(args);
-      this.Loaded.Trigger(this, args);
     }
     internal void RaiseCollapsing(EventArgs args) {
       if (this.initState < 1) {
