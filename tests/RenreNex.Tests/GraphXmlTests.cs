@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -247,6 +248,20 @@ namespace RenreNex.Tests
             string kind = Write(new ShapeKindChange(node, ShapeKind.Rectangle, ShapeKind.Ellipse).Create());
             Exception illegal = Assert.ThrowsAny<Exception>(() => Read(kind.Replace("EllipseShape", "Hexagon")));
             Assert.Equal("Illegal shape Hexagon", illegal.Message);
+        }
+
+        [Fact]
+        public void ConnectDeactivatesTheOldSelectionAndActivatesTheNew()
+        {
+            Node graph = new Node("g1");
+            Node other = new Node("g2");
+            List<string> seen = new List<string>();
+            graph.Deactivated().AddHandler(new EventHandler((s, e) => seen.Add("deactivated " + (graph.GetSelection() == null ? "none" : "binding"))));
+            graph.Activated().AddHandler(new EventHandler((s, e) => seen.Add("activated " + (graph.GetSelection() == null ? "none" : "binding"))));
+
+            graph.Connect(other);
+
+            Assert.Equal(new[] { "deactivated none", "activated binding" }, seen);
         }
     }
 }

@@ -284,12 +284,12 @@ namespace App.Bases {
             // Setting an equal selection fires no events.
             if (!areEqual(current, value))
             {
-                // Activated fires while the old selection is still stored. Deactivated fires after
+                // Deactivated fires while the old selection is still stored. Activated fires after
                 // the new value is in place. Handlers that read GetSelection see the old value in
                 // the first event and the new value in the second.
-                activated.Trigger(this, System.EventArgs.Empty);
-                selection = value;
                 deactivated.Trigger(this, System.EventArgs.Empty);
+                selection = value;
+                activated.Trigger(this, System.EventArgs.Empty);
             }
         }
 
