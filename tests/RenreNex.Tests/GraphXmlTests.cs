@@ -263,5 +263,29 @@ namespace RenreNex.Tests
 
             Assert.Equal(new[] { "deactivated none", "activated binding" }, seen);
         }
+
+        [Fact]
+        public void RelationStepsRedoAndUndoTheirOperation()
+        {
+            DocumentNode document = new DocumentNode("d");
+            Node graph = GraphIn(document, "g1");
+            SubgraphElement a = new SubgraphElement("a");
+            SubgraphElement b = new SubgraphElement("b");
+            graph.Network().AddRange(new GraphNode[] { a, b });
+            a.MoveBefore(RelationFunctor.NewByKey(RelationType.Composition, "owns"), b);
+            RelationPair pair = graph.Network().Relations().Single();
+
+            IPatchStep remove = new OperationFactory(RelationOp.Remove, pair, true, false).CreateFor(document);
+            remove.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Empty(graph.Network().Relations());
+            remove.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Single(graph.Network().Relations());
+
+            IPatchStep add = new OperationFactory(RelationOp.Add, pair, true, false).CreateFor(document);
+            add.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Empty(graph.Network().Relations());
+            add.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Single(graph.Network().Relations());
+        }
     }
 }

@@ -92,7 +92,7 @@ namespace App.Model
     {
         /// <summary>
         /// Undo adds when the operation is a removal and removes when it is an add. Execute below
-        /// does the reverse, and Apply in OperationPresentable matches Undo.
+        /// does the reverse, and Execute in OperationPresentable matches this Execute.
         /// </summary>
         public override void Undo(Marker marker, ElementMode mode)
         {
@@ -117,11 +117,11 @@ namespace App.Model
                 {
                     // The pair is built from the relation and both endpoints, and it always
                     // changes the source's Owner, never the target's.
-                    source.Owner().Remove(pair);
+                    source.Owner().Add(pair);
                 }
                 else
                 {
-                    source.Owner().Add(pair);
+                    source.Owner().Remove(pair);
                 }
             }
         }
@@ -143,11 +143,11 @@ namespace App.Model
                 RelationPair pair = new RelationPair(relation, source, target);
                 if (operation.IsRemove)
                 {
-                    source.Owner().Add(pair);
+                    source.Owner().Remove(pair);
                 }
                 else
                 {
-                    source.Owner().Remove(pair);
+                    source.Owner().Add(pair);
                 }
             }
         }
