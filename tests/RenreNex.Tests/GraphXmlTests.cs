@@ -287,5 +287,35 @@ namespace RenreNex.Tests
             add.Execute(Marker.Primary, ElementMode.Positive);
             Assert.Single(graph.Network().Relations());
         }
+
+        private sealed class CountingParent : global::App.Recording.BroadcasterBase
+        {
+            private readonly List<string> log;
+
+            public CountingParent(List<string> log)
+            {
+                this.log = log;
+            }
+
+            public override FSharpOption<ParentNode> ParentOption => null;
+            public override bool Accepts(Marker d) => true;
+            public override bool IsReady => true;
+            public override void Begin(Marker d) { }
+            public override void Finish(Marker d) { }
+            public override void Raise(IOperationSource d) { log.Add("raised"); }
+        }
+
+        [Fact]
+        public void BroadcasterRaisesChangingBeforeAndChangedAfterTheParent()
+        {
+            List<string> log = new List<string>();
+            ChangeBroadcaster broadcaster = new ChangeBroadcaster(new CountingParent(log));
+            broadcaster.Changing.AddHandler(new global::App.Recording.ChangeHandler((s, e) => log.Add("changing")));
+            broadcaster.Changed.AddHandler(new global::App.Recording.ChangeHandler((s, e) => log.Add("changed")));
+
+            broadcaster.Raise(new AppendSource("Edit", false));
+
+            Assert.Equal(new[] { "changing", "raised", "changed" }, log);
+        }
     }
 }

@@ -94,11 +94,10 @@ namespace App.Model
             // The depth is raised for the duration of the events and the parent call, so anything
             // raised from inside a handler counts as nested; it is then restored.
             this.depth = this.depth + 1;
-            // Changed fires before the parent sees the operation and Changing fires after it, even
-            // though the names suggest the reverse.
-            this.changedEvent.Trigger(this, a);
-            this.parent.Raise(d);
+            // Changing fires before the parent sees the operation and Changed fires after it.
             this.changingEvent.Trigger(this, a);
+            this.parent.Raise(d);
+            this.changedEvent.Trigger(this, a);
             this.depth = this.depth - 1;
         }
 
