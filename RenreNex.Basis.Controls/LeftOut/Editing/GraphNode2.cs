@@ -423,20 +423,18 @@ namespace Editing
             }
 
             /// <summary>
-            /// For attach, select, open and collapse, the public event fires before the virtual
-            /// hook runs. For detach, deselect, close and expand, the hook runs first. Keep this
-            /// order when adding new pairs.
+            /// For select, open and collapse, the public event fires before the virtual hook runs.
+            /// For deselect, close and expand, the hook runs first. Keep this order when adding new
+            /// pairs. Attach and detach, like activate and deactivate, fire through the hook alone.
             /// </summary>
             internal void RaiseAttached(EventArgs e)
             {
-                attached.Trigger(this, e);
                 OnAttached(e);
             }
 
             internal void RaiseDetached(EventArgs e)
             {
                 OnDetached(e);
-                detached.Trigger(this, e);
             }
 
             internal void RaiseSelected(EventArgs e)
@@ -529,9 +527,8 @@ namespace Editing
             }
 
             /// <summary>
-            /// The base implementation triggers the Attached event itself, and RaiseAttached both
-            /// triggers the event and calls this method. Overrides that do not call the base change
-            /// how many times subscribers are notified.
+            /// The base implementation triggers the Attached event, and RaiseAttached only calls
+            /// this method, so overrides must call the base or subscribers are not notified.
             /// </summary>
             public virtual void OnAttached(EventArgs e)
             {
@@ -539,8 +536,8 @@ namespace Editing
             }
 
             /// <summary>
-            /// The base implementation triggers the Detached event itself, and RaiseDetached calls
-            /// this method and then triggers the event.
+            /// The base implementation triggers the Detached event, and RaiseDetached only calls
+            /// this method.
             /// </summary>
             public virtual void OnDetached(EventArgs e)
             {
