@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -247,6 +248,74 @@ namespace RenreNex.Tests
             string kind = Write(new ShapeKindChange(node, ShapeKind.Rectangle, ShapeKind.Ellipse).Create());
             Exception illegal = Assert.ThrowsAny<Exception>(() => Read(kind.Replace("EllipseShape", "Hexagon")));
             Assert.Equal("Illegal shape Hexagon", illegal.Message);
+        }
+
+        [Fact]
+        public void ConnectDeactivatesTheOldSelectionAndActivatesTheNew()
+        {
+            Node graph = new Node("g1");
+            Node other = new Node("g2");
+            List<string> seen = new List<string>();
+            graph.Deactivated().AddHandler(new EventHandler((s, e) => seen.Add("deactivated " + (graph.GetSelection() == null ? "none" : "binding"))));
+            graph.Activated().AddHandler(new EventHandler((s, e) => seen.Add("activated " + (graph.GetSelection() == null ? "none" : "binding"))));
+
+            graph.Connect(other);
+
+            Assert.Equal(new[] { "deactivated none", "activated binding" }, seen);
+        }
+
+        [Fact]
+        public void RelationStepsRedoAndUndoTheirOperation()
+        {
+            DocumentNode document = new DocumentNode("d");
+            Node graph = GraphIn(document, "g1");
+            SubgraphElement a = new SubgraphElement("a");
+            SubgraphElement b = new SubgraphElement("b");
+            graph.Network().AddRange(new GraphNode[] { a, b });
+            a.MoveBefore(RelationFunctor.NewByKey(RelationType.Composition, "owns"), b);
+            RelationPair pair = graph.Network().Relations().Single();
+
+            IPatchStep remove = new OperationFactory(RelationOp.Remove, pair, true, false).CreateFor(document);
+            remove.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Empty(graph.Network().Relations());
+            remove.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Single(graph.Network().Relations());
+
+            IPatchStep add = new OperationFactory(RelationOp.Add, pair, true, false).CreateFor(document);
+            add.Undo(Marker.Primary, ElementMode.Positive);
+            Assert.Empty(graph.Network().Relations());
+            add.Execute(Marker.Primary, ElementMode.Positive);
+            Assert.Single(graph.Network().Relations());
+        }
+
+        private sealed class CountingParent : global::App.Recording.BroadcasterBase
+        {
+            private readonly List<string> log;
+
+            public CountingParent(List<string> log)
+            {
+                this.log = log;
+            }
+
+            public override FSharpOption<ParentNode> ParentOption => null;
+            public override bool Accepts(Marker d) => true;
+            public override bool IsReady => true;
+            public override void Begin(Marker d) { }
+            public override void Finish(Marker d) { }
+            public override void Raise(IOperationSource d) { log.Add("raised"); }
+        }
+
+        [Fact]
+        public void BroadcasterRaisesChangingBeforeAndChangedAfterTheParent()
+        {
+            List<string> log = new List<string>();
+            ChangeBroadcaster broadcaster = new ChangeBroadcaster(new CountingParent(log));
+            broadcaster.Changing.AddHandler(new global::App.Recording.ChangeHandler((s, e) => log.Add("changing")));
+            broadcaster.Changed.AddHandler(new global::App.Recording.ChangeHandler((s, e) => log.Add("changed")));
+
+            broadcaster.Raise(new AppendSource("Edit", false));
+
+            Assert.Equal(new[] { "changing", "raised", "changed" }, log);
         }
     }
 }
