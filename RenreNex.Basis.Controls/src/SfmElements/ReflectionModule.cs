@@ -16,7 +16,8 @@ public class ReflectionModule : NodeDescriptor
     private static IDescribable[] components = new IDescribable[]
     {
         ShuntLayerFactory.Instance9,
-        ImageItemFactory.Instance
+        ImageItemFactory.Instance,
+        DescribedItemFactory.Instance
     };
 
     private ReflectionModule()
