@@ -565,5 +565,49 @@ namespace RenreNex.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		private sealed class HostBinding : global::App.Contexts.BindingBase
+		{
+		}
+
+		private sealed class RecordingProvider : global::Simulation.Qualeto.Experiments.IExperimentProvider<global::Simulation.Qualeto.Experiments.ExperimentWriter>, global::Simulation.Qualeto.Experiments.IExperimentRenderer
+		{
+			public int Renderers;
+
+			public global::Simulation.Qualeto.Experiments.IExperimentRenderer CreateRenderer(global::Simulation.Qualeto.Experiments.ExperimentContext<global::Simulation.Qualeto.Experiments.ExperimentWriter> context)
+			{
+				Renderers++;
+				return this;
+			}
+
+			public void BeginRendering()
+			{
+			}
+
+			public global::Simulation.Qualeto.Eventive<IDisposable> Simulate(global::Simulation.Qualeto.PredefinedSignalSet signals, global::Simulation.Qualeto.Results.ResultSet results)
+			{
+				return null;
+			}
+
+			public void EndRendering()
+			{
+			}
+		}
+
+		/// <summary>
+		/// The experiment runner of a model's host runs the experiment it is given: its providers
+		/// are asked for their renderers.
+		/// </summary>
+		[Fact]
+		public void ExperimentRunnerRunsTheExperiment()
+		{
+			var host = new global::App.Contexts.SimulationHost(new HostBinding());
+			global::Commands.ChangeTracker runner = host.GetOrCreateState(new global::Commands.ListSettings(), global::Commands.SortMode.Ascending, "Model");
+			var provider = new RecordingProvider();
+			runner.Run(new global::Commands.ExperimentContext(new global::Simulation.Qualeto.Experiments.Experiment(), new SimulationContext(), global::Commands.RunMode.Interactive, 1, new[] { provider }), 0, 0);
+			Assert.True(runner.IsRunning);
+			Assert.Equal(1, provider.Renderers);
+			runner.Cancel();
+		}
 	}
 }

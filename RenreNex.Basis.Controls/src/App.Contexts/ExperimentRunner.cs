@@ -103,14 +103,14 @@ namespace App.Contexts
 		{
 			state.Complete();
 			
-			// A new source and workflow are built only when no source exists; Cancel sets it back
-			// to null.
+			// A new source and workflow are built, and the attached context's experiment is run with
+			// them, only when no source exists; Cancel sets it back to null.
 			if (cancellation == null)
 			{
 				cancellation = new CancellationTokenSource();
 				
 				SimulationBuilder builder = SimulationWorkflow.simulation;
-				builder.Delay<ResultSet>(FuncConvert.ToFSharpFunc<Unit, Simulation<ResultSet>>(unit =>
+				context.Experiment.RunAsync(context.Providers, builder.Delay<ResultSet>(FuncConvert.ToFSharpFunc<Unit, Simulation<ResultSet>>(unit =>
 					builder.Bind<int, ResultSet>(
 						Simulation<int>.From(ParameterModule.RunIndex),
 						FuncConvert.ToFSharpFunc<int, Simulation<ResultSet>>(runIndex =>
@@ -128,7 +128,7 @@ namespace App.Contexts
 												new SimulationRun(context.Context, run, runIndex, runCount);
 											return SimulationIterators.SimulationResults(
 												model.CurrentModel.Simulate(simulationRun));
-										}))))))));
+										})))))))), cancellation.Token);
 			}
 		}
 		
