@@ -63,5 +63,36 @@ namespace RenreNex.Tests
             Assert.Equal("The parameter b is not applied.", ParameterConsistencyCheck.Describe(mine, Names(("a", number))));
             Assert.Equal("The parameter a has another type here.", ParameterConsistencyCheck.Describe(mine, Names(("a", text), ("b", text))));
         }
+
+        [Fact]
+        public void ReferenceKeyAndStorageChangesAreUndoneAndRedoneOneByOne()
+        {
+            var history = new global::Wrappers.UndoManager();
+            var reference = new ReferenceRecorder(history);
+            var number = new TypeNode();
+            var text = new TypeNode();
+            history.Suspend();
+            reference.SetKey(global::Core.VersionedName.Parse("a"));
+            reference.SetStorage(number);
+            history.Resume();
+
+            reference.SetKey(global::Core.VersionedName.Parse("b"));
+            reference.SetKey(global::Core.VersionedName.Parse("a"));
+            reference.SetStorage(text);
+
+            history.Undo();
+            Assert.Same(number, reference.GetStorage());
+            history.Undo();
+            Assert.Equal("b", reference.GetKey().ToString());
+            history.Undo();
+            Assert.Equal("a", reference.GetKey().ToString());
+            Assert.False(history.CanUndo);
+            history.Redo();
+            Assert.Equal("b", reference.GetKey().ToString());
+            history.Redo();
+            history.Redo();
+            Assert.Equal("a", reference.GetKey().ToString());
+            Assert.Same(text, reference.GetStorage());
+        }
     }
 }

@@ -19,15 +19,15 @@ public class ReferenceRecorder : ReferenceBase
     }
 
     /// <summary>
-    /// Before a change an action holding only the new value is recorded, after it one holding only
-    /// the old value; the two are meant to merge into a single set action.
+    /// Before a change an action holding only the old value is recorded, after it one holding only
+    /// the new value; the two merge into a single set action.
     /// </summary>
     protected override void OnKeyChanged(VersionedName oldKey, VersionedName newKey)
     {
         base.OnKeyChanged(oldKey, newKey);
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(CreateSetAction(oldKey, this));
+            this.recorder.Record(CreateSetAction(this, newKey));
         }
     }
 
@@ -35,7 +35,7 @@ public class ReferenceRecorder : ReferenceBase
     {
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(CreateSetAction(this, newKey));
+            this.recorder.Record(CreateSetAction(oldKey, this));
         }
 
         base.OnKeyChanging(oldKey, newKey);
@@ -46,7 +46,7 @@ public class ReferenceRecorder : ReferenceBase
         base.OnStorageChanged(oldStorage, newStorage);
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(CreateAddAction(oldStorage, this));
+            this.recorder.Record(CreateAddAction(this, newStorage));
         }
     }
 
@@ -54,7 +54,7 @@ public class ReferenceRecorder : ReferenceBase
     {
         if (this.recorder.CanRecord())
         {
-            this.recorder.Record(CreateAddAction(this, newStorage));
+            this.recorder.Record(CreateAddAction(oldStorage, this));
         }
 
         base.OnStorageChanging(oldStorage, newStorage);
