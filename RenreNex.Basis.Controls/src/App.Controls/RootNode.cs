@@ -61,7 +61,7 @@ public class RootNode : ControlNode
         }
         if (this.owner.GetRecords().Count > 0)
         {
-            this.ReleaseEntries(this.DetachEntries(this.owner.GetRecords()));
+            this.ReleaseEntries(this.RemoveEntries(this.owner.GetRecords()));
         }
     }
     private void UnsubscribeItems()
