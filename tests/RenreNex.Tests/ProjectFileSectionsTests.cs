@@ -86,7 +86,7 @@ namespace RenreNex.Tests
         /// A node of a small name tree for the partition: a name, its owner, tags for the
         /// partition's entries and, for a node source, its children.
         /// </summary>
-        private sealed class TestNode : global::Nodes.INodeSource
+        private class TestNode : global::Nodes.INodeSource
         {
             private readonly Hashtable tags = new Hashtable();
             private readonly global::Core.VersionedName name;
@@ -164,50 +164,30 @@ namespace RenreNex.Tests
         }
 
         /// <summary>A bound source whose records are sources of the same kind, each with its partition.</summary>
-        private sealed class TestSource : global::Wrappers.IBindingSource, global::Nodes.IStorageRecord
+        private sealed class TestSource : TestNode, global::Wrappers.IBindingSource, global::Nodes.IStorageRecord
         {
-            private readonly Hashtable tags = new Hashtable();
-            private readonly global::Core.VersionedName name;
             private readonly global::Core.Partition partition;
-            public readonly TestList Records = new TestList();
 
-            public TestSource(string name)
+            public TestSource(string name, TestSource owner) : base(name, owner)
             {
-                this.name = global::Core.VersionedName.Parse(name);
                 partition = new global::Core.Partition(this);
             }
 
-            public global::Core.IRecordList GetRecords() => Records;
+            public global::Core.IRecordList GetRecords() => Children;
             public global::Core.Partition Descriptor() => partition;
             public global::Wrappers.IBindingSource Data() => this;
             public void AddSaved(EventHandler handler) { }
             public void RemoveSaved(EventHandler handler) { }
             public void AddDeleted(EventHandler handler) { }
             public void RemoveDeleted(EventHandler handler) { }
-            public IDictionary Tags() => tags;
-            public global::Core.VersionedName Name() => name;
-            public void ChangeName(global::Core.VersionedName p0) => throw new NotSupportedException();
-            public global::Nodes.INodeSource Owner() => null;
-            public global::Core.IRecordList GetOwner() => new TestList();
-            public void AddChanging(global::Core.ValueChangedHandler p0) { }
-            public void RemoveChanging(global::Core.ValueChangedHandler p0) { }
-            public void AddRenamed(global::Core.ValueHandler p0) { }
-            public void RemoveRenamed(global::Core.ValueHandler p0) { }
-            public void AddCommitted(global::Core.ValueHandler p0) { }
-            public void RemoveCommitted(global::Core.ValueHandler p0) { }
-            public void AddModified(EventHandler p0) { }
-            public void RemoveModified(EventHandler p0) { }
-            public void AddDetached(EventHandler p0) { }
-            public void RemoveDetached(EventHandler p0) { }
         }
 
         /// <summary>The binder of a bound source builds and activates the records it already holds, and lets them go again.</summary>
         [Fact]
         public void RootBuildsTheRecordsItsOwnerAlreadyHolds()
         {
-            var owner = new TestSource("owner");
-            var record = new TestSource("r1");
-            owner.Records.Add(record);
+            var owner = new TestSource("owner", null);
+            var record = new TestSource("r1", owner);
             var root = new global::App.Controls.RootNode(owner);
 
             root.Activate();
