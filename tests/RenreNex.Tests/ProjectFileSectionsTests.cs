@@ -163,6 +163,23 @@ namespace RenreNex.Tests
             Assert.Equal(xml, Write(read.WriteXml));
         }
 
+        /// <summary>A node following a parent partition tells ParentChanging before the switch and ParentChanged after it.</summary>
+        [Fact]
+        public void ParentedNodeRaisesParentChangingBeforeAndChangedAfterTheSwitch()
+        {
+            var root = new TestNode("root", null);
+            var node = new global::Nodes.ParentedNode(root);
+            var parent = new global::Core.Partition(root);
+            object seenChanging = "none", seenChanged = "none";
+            node.AddParentChanging((s, e) => seenChanging = node.GetParent());
+            node.AddParentChanged((s, e) => seenChanged = node.GetParent());
+
+            node.SetParent(parent);
+
+            Assert.Null(seenChanging);
+            Assert.Same(parent, seenChanged);
+        }
+
         /// <summary>A bound source whose records are sources of the same kind, each with its partition.</summary>
         private sealed class TestSource : TestNode, global::Wrappers.IBindingSource, global::Nodes.IStorageRecord
         {

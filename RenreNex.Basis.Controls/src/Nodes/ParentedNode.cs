@@ -63,9 +63,9 @@ namespace Nodes {
 				// A new parent must share this node's base parent, or ArgumentException is thrown
 				// before anything changes.
 				ValidateParent(v);
-				// The ParentChanged handlers run before the switch, and the ParentChanging
+				// The ParentChanging handlers run before the switch, and the ParentChanged
 				// handlers after it.
-				OnParentChanged(EventArgs.Empty);
+				OnParentChanging(EventArgs.Empty);
 				// Handlers are taken off the old parent before the field changes, since
 				// UnbindParent works on the current parent field.
 				UnbindParent();
@@ -73,7 +73,7 @@ namespace Nodes {
 				BindParent();
 				// Taking over the parent's state leaves the node inactive.
 				ApplyParent();
-				OnParentChanging(EventArgs.Empty);
+				OnParentChanged(EventArgs.Empty);
 			}
 		}
 
@@ -281,7 +281,7 @@ namespace Nodes {
 				DeactivateParent();
 			} else {
 				ValidateParent(ex);
-				OnParentChanged(EventArgs.Empty);
+				OnParentChanging(EventArgs.Empty);
 				UnbindParent();
 				// The state moves to the new partition after the old one is unbound and before the
 				// field is set, so the old parent's notifications are not forwarded during the
@@ -290,7 +290,7 @@ namespace Nodes {
 				parent=ex;
 				BindParent();
 				SetActive(false);
-				OnParentChanging(EventArgs.Empty);
+				OnParentChanged(EventArgs.Empty);
 			}
 		}
 
