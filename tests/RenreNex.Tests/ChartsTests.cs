@@ -63,5 +63,16 @@ namespace RenreNex.Tests
             Assert.Equal(header, lines[0]);
             Assert.Equal(header.Replace("Run", "0").Replace("x", 2.5.ToString(new CultureInfo(culture))), lines[1]);
         }
+
+        /// <summary>A legend template for a path with an empty name parses, and the other names still become references.</summary>
+        [Fact]
+        public void LegendParseSkipsEmptyPathName()
+        {
+            var path = new global::Core.NamePath(new[] { global::Core.VersionedName.Parse("A"), global::Core.VersionedName.Empty });
+            var parse = System.Threading.Tasks.Task.Run(() => global::Core.LegendFormatter.Parse(path, "x of A"));
+            Assert.True(parse.Wait(5000));
+            var other = new global::Core.NamePath(new[] { global::Core.VersionedName.Parse("B"), global::Core.VersionedName.Empty });
+            Assert.Equal("x of B", parse.Result.Format(path, other));
+        }
     }
 }

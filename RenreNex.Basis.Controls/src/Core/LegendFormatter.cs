@@ -73,7 +73,7 @@ namespace Core
             LegendFormatter result = null;
             while (n > 0)
             {
-                int j = text.IndexOf(b, i, n);
+                int j = b.Length == 0 ? -1 : text.IndexOf(b, i, n);
                 if (j >= 0)
                 {
                     // n2 is the end of the range. The remaining length is then measured from the
@@ -105,9 +105,9 @@ namespace Core
             {
                 while (n > 0)
                 {
-                    // If this text is empty, IndexOf matches at i and the range does not shrink.
+                    // An empty name is not matched: IndexOf would match it at i without shrinking the range.
                     string identifier = block.GetItem(index).Display();
-                    int j = text.IndexOf(identifier, i, n);
+                    int j = identifier.Length == 0 ? -1 : text.IndexOf(identifier, i, n);
                     if (j >= 0)
                     {
                         int i2 = i, j2 = j, i3 = j + identifier.Length, n2 = i + n;
