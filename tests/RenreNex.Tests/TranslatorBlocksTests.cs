@@ -138,5 +138,17 @@ namespace RenreNex.Tests
 			Assert.Equal (new[] { 3.5, 6.0, 8.5 }, seen.Select (s => s.Item1));
 			Assert.Equal (3, seen.Last ().Item2);
 		}
+
+		/// <summary>
+		/// An assignment of a non-scalar expression (empty statistics) is typed as an error, as
+		/// its strict check rejects it.
+		/// </summary>
+		[Fact]
+		public void AssignmentOfNonScalarExpressionIsTypedAsError ()
+		{
+			var node = new global::App.Translation.AssignmentNode ("x", new global::App.Evaluation.EmptyValueTerm ());
+			Assert.Same (global::CodeDomAdapters.CounterDefaults.Error, node.ToDescriptor ().Options ());
+			Assert.Throws<InvalidTermException> (() => node.ToReference ());
+		}
 	}
 }

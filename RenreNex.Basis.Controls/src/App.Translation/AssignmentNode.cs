@@ -93,9 +93,8 @@ namespace App.Translation
             }
             else
             {
-                // A non-optional type is not an error here; the descriptor falls back to Any so
-                // type evaluation can continue.
-                return CounterDefaults.Any;
+                // A non-optional type is marked as an error here; ComputeType throws for it.
+                return CounterDefaults.Error;
             }
         }
 
@@ -108,9 +107,8 @@ namespace App.Translation
             }
             else
             {
-                // Unlike EvaluateType, this path rejects a non-optional expression type instead of
-                // widening it to Any, so ToReference throws where ToDescriptor would still
-                // succeed.
+                // Unlike EvaluateType, this path throws for a non-optional expression type
+                // instead of marking it as an error.
                 throw new InvalidTermException(
                     this.expression,
                     "Expected a scalar expression");
