@@ -1467,7 +1467,7 @@ public class GeneratorBySignal : ComputedExpression
     /// <returns>the inferred type</returns>
     public override ExpressionSemantics.TypeRef RequireKind()
     {
-        return new ExpressionSemantics.TypeRef(CalcType(signal.ResultKind().GetShape()));
+        return new ExpressionSemantics.TypeRef(CalcType(signal.RequireKind().GetShape()));
     }
 
     /// <summary>

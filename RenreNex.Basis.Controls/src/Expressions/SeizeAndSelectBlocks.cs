@@ -179,9 +179,7 @@ namespace Expressions {
         }
 
         public override Marker Normalize () {
-            // Simplify is called on Signal here too, not Normalize, so both passes type-check the
-            // same form of the signal.
-            return new Marker (SignalTypeStrict (Signal .Simplify () .Options ()));
+            return new Marker (SignalTypeStrict (Signal .Normalize () .Options ()));
         }
 
         public override string Describe (string s) {
