@@ -48,6 +48,22 @@ namespace RenreNex.Tests
 			Assert.Throws<SimulationModelException> (() => ModelCompiler.Compile (source, ProjectFile));
 		}
 
+		/// <summary>
+		/// An argument of the wrong type inside a block generator, a block chain or an index: the
+		/// strict check types the argument strictly too, so the error is the argument's own.
+		/// </summary>
+		[Theory]
+		[InlineData ("GeneratorBlock.byStream(a * 2)")]
+		public void WrongArgumentInsideATermGivesItsOwnMessage (string equation)
+		{
+			ModelSource source = Model (units => {
+				SmallModels.Define (units, "a", Status.Value2, Expression.LiftString ("x"));
+				SmallModels.Define (units, "f", Status.Value4, Core.EquationBinder.Bind (Core.EquationParser.Parse (equation)));
+			});
+
+			Assert.EndsWith (": The first (left) argument must be a scalar expression", Assert.Single (source.Errors));
+		}
+
 		[Fact]
 		public void UnitsThatDependOnEachOtherAreNamed ()
 		{

@@ -508,7 +508,7 @@ namespace BlockExpressions
 
         public override TypeRef RequireKind()
         {
-            return new TypeRef(RequireGeneratorShape(stream.ResultKind().Shape()));
+            return new TypeRef(RequireGeneratorShape(stream.RequireKind().Shape()));
         }
 
         public override string ToScript(string simulation)

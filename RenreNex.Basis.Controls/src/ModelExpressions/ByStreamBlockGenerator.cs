@@ -123,9 +123,7 @@ namespace ModelExpressions
 
         public override Marker Normalize()
         {
-            // Validation checks source.GetResultType, not source.GetValidatedResultType, so the
-            // source itself is not validated on this path.
-            return new Marker(GetValidatedBlockMask (source.Simplify ().Options ()));
+            return new Marker(GetValidatedBlockMask (source.Normalize ().Options ()));
         }
 
         public override string Describe(string indent)
