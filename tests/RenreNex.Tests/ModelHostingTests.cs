@@ -54,6 +54,7 @@ namespace RenreNex.Tests
 		/// </summary>
 		[Theory]
 		[InlineData ("GeneratorBlock.byStream(a * 2)")]
+		[InlineData ("Block.split(Block.terminate, a * 2)")]
 		public void WrongArgumentInsideATermGivesItsOwnMessage (string equation)
 		{
 			ModelSource source = Model (units => {

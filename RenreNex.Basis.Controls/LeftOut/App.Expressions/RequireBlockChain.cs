@@ -66,7 +66,7 @@ namespace App.Expressions
 
 		public override global::ExpressionSemantics.TypeRef RequireKind()
 		{
-			return new global::ExpressionSemantics.TypeRef (RequireShape (inner.ResultKind ().Shape ()));
+			return new global::ExpressionSemantics.TypeRef (RequireShape (inner.RequireKind ().Shape ()));
 		}
 		
 		/// <summary>

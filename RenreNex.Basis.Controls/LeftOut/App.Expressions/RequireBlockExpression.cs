@@ -52,7 +52,7 @@ namespace App.Expressions
 
         public override global::ExpressionSemantics.TypeRef RequireKind()
         {
-            return new global::ExpressionSemantics.TypeRef(RequireBlockShape(Argument.ResultKind().GetShape()));
+            return new global::ExpressionSemantics.TypeRef(RequireBlockShape(Argument.RequireKind().GetShape()));
         }
 
         public override string ToScript(string x)

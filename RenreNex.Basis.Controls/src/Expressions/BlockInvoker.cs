@@ -70,7 +70,7 @@ public partial class BlockInvoker : SamplingTermBase
 
     public override Marker Normalize()
     {
-        return new Marker(this.validateBlock((target.Simplify()).Options()));
+        return new Marker(this.validateBlock((target.Normalize()).Options()));
     }
 
     public override string Describe(string code)

@@ -78,9 +78,7 @@ namespace Expressions
 		/// <returns>an expression information</returns>
 		public override Marker Normalize()
         {
-            // Resolves the argument with TryResolveType, so x itself never throws here; only the
-            // Tagged check below can.
-            return new Marker(this.LeftTypeAttr(this.x.Simplify().Options()));
+            return new Marker(this.LeftTypeAttr(this.x.Normalize().Options()));
         }
 
         /// <summary>
