@@ -55,6 +55,7 @@ namespace RenreNex.Tests
 		[Theory]
 		[InlineData ("GeneratorBlock.byStream(a * 2)")]
 		[InlineData ("Block.split(Block.terminate, a * 2)")]
+		[InlineData ("[ i | i <- 1..5 ][a * 2]")]
 		public void WrongArgumentInsideATermGivesItsOwnMessage (string equation)
 		{
 			ModelSource source = Model (units => {

@@ -712,7 +712,7 @@ namespace BlockExpressions
             ActionShape shape = ActionShape.Scalar;
 
             for (int i = 0; i < indices.Length; i++) {
-                shape = shape.Combine(indices[i].ResultKind().Shape());
+                shape = shape.Combine(indices[i].RequireKind().Shape());
 
                 if (!ActionShape.IsValid(shape)) {
                     throw new CompilationError(indices[i]);

@@ -108,7 +108,7 @@ namespace ModelExpressions
             global::ModelGraph.TypeMask k = global::ModelGraph.TypeMask.SizedNested;
 
             for (int i = 0; i < this.bmn.Length; i++) {
-                if (!global::ModelGraph.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Simplify().Options()))) {
+                if (!global::ModelGraph.TypeMask.IsSized(k = k.Intersect(this.bmn [i].Normalize().Options()))) {
                     throw new global::CacheMetricExpressions.InvalidTermException(this.bmn [i]);
                 }
             }
