@@ -54,6 +54,7 @@ namespace RenreNex.Tests
 		/// </summary>
 		[Theory]
 		[InlineData ("GeneratorBlock.byStream(a * 2)")]
+		[InlineData ("GeneratorBlock.bySignal(a * 2)")]
 		[InlineData ("Block.split(Block.terminate, a * 2)")]
 		[InlineData ("[ i | i <- 1..5 ][a * 2]")]
 		public void WrongArgumentInsideATermGivesItsOwnMessage (string equation)

@@ -38,21 +38,6 @@ namespace RenreNex.Tests
 			public CodeExpression RenderAlt (SimulationCodeTypes types) => new CodeVariableReferenceExpression (this.name);
 		}
 
-		/// <summary>
-		/// A signal operand that passes the lenient type check but fails the strict one.
-		/// </summary>
-		private sealed class IllTypedSignal : CodeDomAdapters.Expression
-		{
-			public override CodeDomAdapters.Expression Derivative (DataUnit a) => this;
-			public override CodeDomAdapters.Expression Gradient (DataUnit a) => this;
-			public override DynamicValue ResultType () => null;
-			public override Marker Simplify () => new Marker (TypeMask.RangedFull);
-			public override Marker Normalize () => throw new InvalidTermException (this, "ill-typed signal");
-			public override string Describe (string d) => "signal";
-			public override Core.ICodeGenerator CreateExpression (SimulationCodeTypes c) => null;
-			public override Core.ICodeGenerator CreateIndexedExpression (SimulationCodeTypes c, CodeExpression[] args) => null;
-		}
-
 		private static readonly Specs Specs = new Specs (0.0, 10.0, 0.5, Method.Euler, GeneratorType.SimpleGenerator);
 
 		/// <summary>
@@ -164,17 +149,6 @@ namespace RenreNex.Tests
 			var node = new global::App.Translation.AssignmentNode ("x", new global::App.Evaluation.EmptyValueTerm ());
 			Assert.Same (global::CodeDomAdapters.CounterDefaults.Error, node.ToDescriptor ().Options ());
 			Assert.Throws<InvalidTermException> (() => node.ToReference ());
-		}
-
-		/// <summary>
-		/// BlockGenerator.bySignal(s): the strict type check checks s strictly too, so an error
-		/// inside the signal is reported instead of passing.
-		/// </summary>
-		[Fact]
-		public void BySignalGeneratorStrictCheckReportsTheSignalsOwnError ()
-		{
-			var generator = new global::Expressions.BlockGeneratorBySignal (new IllTypedSignal ());
-			Assert.Contains ("ill-typed signal", Assert.Throws<InvalidTermException> (() => generator.Normalize ()).Message);
 		}
 	}
 }
