@@ -508,7 +508,7 @@ namespace BlockExpressions
 
         public override TypeRef RequireKind()
         {
-            return new TypeRef(RequireGeneratorShape(stream.ResultKind().Shape()));
+            return new TypeRef(RequireGeneratorShape(stream.RequireKind().Shape()));
         }
 
         public override string ToScript(string simulation)
@@ -712,7 +712,7 @@ namespace BlockExpressions
             ActionShape shape = ActionShape.Scalar;
 
             for (int i = 0; i < indices.Length; i++) {
-                shape = shape.Combine(indices[i].ResultKind().Shape());
+                shape = shape.Combine(indices[i].RequireKind().Shape());
 
                 if (!ActionShape.IsValid(shape)) {
                     throw new CompilationError(indices[i]);
