@@ -105,7 +105,8 @@ namespace Core
             {
                 while (n > 0)
                 {
-                    // An empty name is not matched: IndexOf would match it at i without shrinking the range.
+                    // An empty name is not matched: IndexOf would match it at i without shrinking
+                    // the range.
                     string identifier = block.GetItem(index).Display();
                     int j = identifier.Length == 0 ? -1 : text.IndexOf(identifier, i, n);
                     if (j >= 0)
