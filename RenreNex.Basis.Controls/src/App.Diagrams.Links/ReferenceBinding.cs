@@ -392,6 +392,13 @@ public abstract partial class ReferenceBinding : NodeBase
         private object newExpression;
         private object oldExpression;
 
+        internal ReexpressionChange(ReferenceBinding owner, object oldExpression, object newExpression)
+        {
+            this.owner = owner;
+            this.oldExpression = oldExpression;
+            this.newExpression = newExpression;
+        }
+
         /// <inheritdoc/>
         public override void OnApply()
         {
