@@ -106,9 +106,9 @@ public partial class StockNode : J, RenreNex.Sheets.IPropertySheetProvider
     }
 
     /// <inheritdoc/>
-    protected override void OnStockTypeChanging(global::a.Q member)
+    protected override void OnStockTypeChanged(global::a.Q member)
     {
-        base.OnStockTypeChanging(member);
+        base.OnStockTypeChanged(member);
 
         // synchronize the stock type with the stock image
         if (member == global::a.Q.Image && this.ImageLayer3.D())
