@@ -103,14 +103,14 @@ namespace RenreNex.UI.Models
         /// <summary>
         /// Stops tracking the variable and its model.
         /// </summary>
-        protected override void OnAttached(EventArgs e)
+        protected override void OnDetached(EventArgs e)
         {
-            base.OnAttached(e);
+            base.OnDetached(e);
             if (Diagram != null)
             {
-                // While attached, this handler runs once directly and is then dropped from the
+                // On detach, this handler runs once directly and is then dropped from the
                 // variable's events, so the node stops following the variable until it is
-                // detached.
+                // attached again.
                 OnModelHighlight(this, e);
                 Variable.Highlight -= OnModelHighlight;
                 Variable.Disable -= OnModelUnhighlight;
@@ -120,12 +120,12 @@ namespace RenreNex.UI.Models
         /// <summary>
         /// Starts tracking the variable and its model.
         /// </summary>
-        protected override void OnDetached(EventArgs e)
+        protected override void OnAttached(EventArgs e)
         {
-            base.OnDetached(e);
+            base.OnAttached(e);
             if (Diagram != null)
             {
-                // Detaching subscribes to both events first and then runs the unhighlight handler,
+                // Attaching subscribes to both events first and then runs the unhighlight handler,
                 // which rebinds to the model and refreshes all state.
                 Variable.Highlight += OnModelHighlight;
                 Variable.Disable += OnModelUnhighlight;
