@@ -949,7 +949,7 @@ namespace App.Overlays
                     A = observer;
                 }
                 /// <summary>
-                /// Child changes run OnBound before and OnUnbound after, so a node sees a child
+                /// Child changes run OnUnbound before and OnBound after, so a node sees a child
                 /// update as unbind and rebind in that order.
                 /// </summary>
                 public override void OnChildValueChanging()
@@ -957,7 +957,7 @@ namespace App.Overlays
                     base.OnChildValueChanging();
                     if (A.i())
                     {
-                        A.dsm.OnBound();
+                        A.dsm.OnUnbound();
                     }
                 }
                 public override void OnChildValueChanged()
@@ -965,7 +965,7 @@ namespace App.Overlays
                     base.OnChildValueChanged();
                     if (A.i())
                     {
-                        A.dsm.OnUnbound();
+                        A.dsm.OnBound();
                     }
                 }
             }
