@@ -239,6 +239,18 @@ namespace RenreNex.Tests
         }
 
         [Fact]
+        public void SettingTheDashPatternOrTheFillRaisesTheGeneralChangedEvent()
+        {
+            ShapeNode node = new ShapeNode("n1");
+            int changed = 0;
+            node.Shape.Changed().AddHandler(new EventHandler((s, e) => changed++));
+            node.Shape.SetStrokeDash(FSharpOption<FSharpList<double>>.Some(ListModule.OfArray(new[] { 4.0, 2.0 })));
+            Assert.Equal(1, changed);
+            node.Shape.SetFill(FSharpOption<Brush>.Some(new Brush(0.0, 0.0, 1.0, 0.5)));
+            Assert.Equal(2, changed);
+        }
+
+        [Fact]
         public void MalformedShapeOperationGivesItsError()
         {
             ShapeNode node = new ShapeNode("n1");

@@ -274,6 +274,7 @@ namespace Shapes {
             strokeDash = p;
             q.RaiseStrokeDashChanged(oldValue, p);
             this.strokeDashChanged.Trigger(this, e);
+            this.changed.Trigger(this, e);
             host.Commit();
         }
         [System.Runtime.CompilerServices.SpecialName]
@@ -299,6 +300,7 @@ namespace Shapes {
             this.fill = p;
             q.RaiseFillChanged(oldValue, p);
             this.fillChanged.Trigger(this, e);
+            this.changed.Trigger(this, e);
             host.Commit();
         }
         /// <summary>
