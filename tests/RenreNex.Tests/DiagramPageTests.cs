@@ -561,5 +561,35 @@ namespace RenreNex.Tests
             var reopened = (global::Diagrams.Parameters.Plot)entries.Single(e => e.Tool == DesignTool.Graph).GetStyle();
             Assert.Same(entries.Single(e => e.Tool == DesignTool.Stock).GetEquation(), Assert.Single(reopened.Source.Cast<object>()));
         }
+
+        private sealed class ProviderList : DiagramList, RenreNex.Sheets.IPropertySheetProvider
+        {
+            public ProviderList() : base("provider") { }
+            public RenreNex.Sheets.IPropertySheet GetPropertySheet() => null;
+        }
+
+        private sealed class ProviderPage : DiagramPage
+        {
+            public readonly System.Collections.Generic.List<RenreNex.Sheets.IPropertySheetProvider> Providers = new System.Collections.Generic.List<RenreNex.Sheets.IPropertySheetProvider>();
+            protected override void OnDiagramPropertySheetProviderChanged(RenreNex.Sheets.IPropertySheetProvider provider)
+            {
+                Providers.Add(provider);
+                base.OnDiagramPropertySheetProviderChanged(provider);
+            }
+        }
+
+        /// <summary>An element that provides the property sheet becomes the provider when it enters the page, and the provider is cleared when it leaves.</summary>
+        [AvaloniaFact]
+        public void LeavingElementClearsThePropertySheetProvider()
+        {
+            var page = new ProviderPage();
+            var design = (DesignPage)page.View;
+            var item = new ProviderList();
+
+            design.ImportElement(item);
+            design.DeportElement(item);
+
+            Assert.Equal(new RenreNex.Sheets.IPropertySheetProvider[] { item, null }, page.Providers);
+        }
     }
 }

@@ -30,9 +30,9 @@ namespace RenreNex.UI.Documents
 				base.OnElementDeport (item);
 
 				owner.OnActivate (System.EventArgs.Empty);
-				// The cast yields null when the item is not a property provider, which clears the
-				// provider.
-				owner.OnDiagramPropertySheetProviderChanged ((object)item as IPropertySheetProvider);
+				// The departed element no longer provides the property sheet, so the provider is
+				// cleared.
+				owner.SetPropertySheetProvider (null);
 
 				DesignActionHistory p = owner.ElementsView.DesignHistory;
 				if (p.Current != null) {
