@@ -340,6 +340,30 @@ namespace RenreNex.Tests
             }
         }
 
+        /// <summary>A project saved as through the picker keeps the external modules it names, as a save to its path does.</summary>
+        [AvaloniaFact]
+        public void SavedAsThroughThePickerKeepsTheExternalModules()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qualeto");
+            try
+            {
+                var (form, window) = OpenWindow();
+                form.Model.Model().RequestedObjects().Add("Tanks.dll");
+                Picker.Use(window, path);
+                form.FileManager.SaveAs();
+                Dispatcher.UIThread.RunJobs();
+                Assert.Null(form.Popup.GetContent());
+
+                var (other, otherWindow) = OpenWindow();
+                other.FileManager.OpenFile(path);
+                Assert.Equal(new[] { "Tanks.dll" }, other.Model.Model().RequestedObjects());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>The navigation tree's menu deletes the page chosen in the tree, after yes, and moves a page down; the tabs follow.</summary>
         [AvaloniaFact]
         public void TreeMenuDeletesAndMovesItsPage()

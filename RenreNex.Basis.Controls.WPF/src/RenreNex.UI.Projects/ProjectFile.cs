@@ -495,9 +495,9 @@ namespace RenreNex.UI.Projects
 
 		private async Task WriteToStreamAsync(Stream stream)
 		{
-			// Writing to a stream never includes external modules, whatever the current settings
-			// say; only the file path honours the ignore-modules setting.
-			bool writeLibs = false;
+			// External modules are written as in SaveAsIvmFile, unless current settings exist and
+			// ask to ignore them.
+			bool writeLibs = this.appSettings.GetCurrent() == null || !this.appSettings.GetCurrent().IsBuiltin();
 			bool librariesWritable = false;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{

@@ -501,12 +501,13 @@ namespace RenreNex.UI.Projects
 		// Write the compressed project to the specified stream
 		private async Task WriteFileStream (Stream fileStream)
 		{
+			bool containsExternalFiles = exportOptions.Model() == null || !exportOptions.Model().IsBuiltin();
 			bool hasExternalModules = false;
 			using (MemoryStream memFileStream = new MemoryStream ()) {
 				// Projects are serialized uncompressed into memory first, then gzip-compressed
 				// into the target stream. The cast to int means a serialized size above
 				// int.MaxValue would not fit.
-				int fileSize = (int) model.SaveToStream (memFileStream, false, out hasExternalModules);
+				int fileSize = (int) model.SaveToStream (memFileStream, containsExternalFiles, out hasExternalModules);
 				// GetBuffer returns the whole underlying array, which is usually longer than the
 				// written data, so only the first fileSize bytes returned by SaveToStream are
 				// compressed.
