@@ -381,6 +381,18 @@ namespace RenreNex.Tests
 			}
 		}
 
+		/// <summary>A logged run with a small time step goes on to the stop time when its steps are within the most steps logged.</summary>
+		[AvaloniaFact]
+		public void LoggedRunWithSmallTimeStepRunsToTheStopTime()
+		{
+			using (Project project = Decay(ViewState.Euler))
+			{
+				project.Form.Model.Model().Specs().DTime = 0.01;
+				project.Form.Model.Model().Queue().IsLogging = true;
+				Assert.Equal(100 * Math.Pow(0.999, 1000), TableValue(Run(project), "Stock1"), 9);
+			}
+		}
+
 		/// <summary>Stop, as the menu and the toolbar give it, ends the runs before their count is reached.</summary>
 		[AvaloniaFact]
 		public void StopEndsTheRunsBeforeTheirCount()

@@ -1478,11 +1478,9 @@ namespace RenreNex.UI.Projects
         /// </summary>
         private long GetStepLimit()
         {
-            double dt = aiw.SpecsControl.DTime;
-            // The limit is the configured value times the step, rounded and then truncated to a
-            // long. For example, 1000 with a step of 0.01 gives 10. A NaN or infinite product
-            // makes the conversion to long give an unspecified value.
-            return (long)Math.Round(aiw.SimulationQueue.SpecsLoggingMaxCount * dt);
+            // The limit is the configured value itself, the most steps logged, whatever the
+            // step. For example, 1000 gives 1000.
+            return aiw.SimulationQueue.SpecsLoggingMaxCount;
         }
 
         /// <summary>

@@ -1213,11 +1213,9 @@ namespace RenreNex.UI.Projects
 
 		private long GetMaxStepCount()
 		{
-			double dt = this.project.SpecsControl.DTime;
-			// The cap is SpecsLoggingMaxCount multiplied by the time step, then rounded; for
-			// example 1000 * 0.01 gives 10. A time step below 1 shrinks the cap and one above 1
-			// grows it.
-			return (long)Math.Round(this.project.SimulationQueue.SpecsLoggingMaxCount * dt);
+			// The cap is SpecsLoggingMaxCount itself, the most steps logged, whatever the time
+			// step; for example 1000 gives 1000.
+			return this.project.SimulationQueue.SpecsLoggingMaxCount;
 		}
 
 		private SimulationJob ExecuteModel(
