@@ -210,15 +210,14 @@ namespace Flows
 		}
 
 		/// <summary>
-		/// This handler copies visibility and the visible handler copies enabled state; the
-		/// crossing is kept as written.
+		/// This handler copies enabled state and the visible handler copies visibility.
 		/// </summary>
 		private void Document_EnabledChanged(object sender, EventArgs e)
 		{
 			if (!frozen)
 			{
 				BeginUpdate();
-				SetVisible(document.GetVisible());
+				SetEnabled(document.GetEnabled());
 				EndUpdate();
 			}
 			else
@@ -232,7 +231,7 @@ namespace Flows
 			if (!frozen)
 			{
 				BeginUpdate();
-				SetEnabled(document.GetEnabled());
+				SetVisible(document.GetVisible());
 				EndUpdate();
 			}
 			else
